@@ -1,0 +1,102 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using System;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// 3D artwork annotation animation configuration.
+    /// </summary>
+    public class Pdf3DAnimation
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Pdf3DAnimation"/> class.
+        /// </summary>
+        public Pdf3DAnimation()
+        {
+            // A new style starts with an explicit type, subtype None and a time multiplier of 1.
+            this.JoinResource = new PdfCosDictionaryContainer();
+            this.JoinResource[PdfNames.Type] = PdfNames._3DAnimationStyle;
+            this.JoinResource[PdfNames.Subtype] = PdfNames.None;
+            this.JoinResource[PdfNames.TM] = new PdfCosNumber(1);
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Pdf3DAnimation"/> class.
+        /// </summary>
+        /// <param name="address">The address.</param>
+        internal Pdf3DAnimation(PdfCosDictionary address)
+        {
+            JoinResource = address;
+        }
+
+        /// <summary>
+        /// Gets or sets the 3D animation configuration resource.
+        /// </summary>
+        internal PdfCosDictionary JoinResource { get; set; }
+
+        /// <summary>
+        /// Gets or sets the 3D artwork animation style.
+        /// </summary>
+        public Pdf3DAnimationStyle Style
+        {
+            // Unrecognised subtype names read as None.
+            get
+            {
+                Pdf3DAnimationStyle style = Pdf3DAnimationStyle.None;
+                string animationStyle = JoinResource.AllocateControl("/Subtype", "/None");
+
+                if (animationStyle == "/None")
+                {
+                    style = Pdf3DAnimationStyle.None;
+                }
+                else if (animationStyle == "/Linear")
+                {
+                    style = Pdf3DAnimationStyle.Linear;
+                }
+                else if (animationStyle == "/Oscillating")
+                {
+                    style = Pdf3DAnimationStyle.Oscillating;
+                }
+
+                return style;
+            }
+
+            // The enum member name is written with a leading slash, for example Linear becomes
+            // /Linear. Renaming an enum member changes the stored name.
+            set => JoinResource[PdfNames.Subtype] = new PdfCosName("/" + value);
+        }
+
+        /// <summary>
+        /// Gets or sets the play count - the number of times to play the animation.
+        /// </summary>
+        public int PlayCount
+        {
+            // Reads 0 when /PC is absent. Setters store the value exactly as given, with no range
+            // check.
+            get => JoinResource.RemovePlugin("/PC", 0);
+
+            set => JoinResource[PdfNames.PC] = new PdfCosNumber(value);
+        }
+
+        /// <summary>
+        /// Gets or sets the 3D artwork animation play back time multiplier.
+        /// </summary>
+        public double TimeMultiplier
+        {
+            get => JoinResource.EnableDialog("/TM", 1);
+
+            // Zero and negative multipliers are replaced by 1 before storing, so the stored value
+            // is always positive.
+            set
+            {
+                if (value <= 0)
+                {
+                    value = 1;
+                }
+
+                JoinResource[PdfNames.TM] = new PdfCosNumber(value);
+            }
+        }
+    }
+}

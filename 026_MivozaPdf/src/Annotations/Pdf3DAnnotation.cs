@@ -1,0 +1,99 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// 3D annotation.
+    /// </summary>
+    public class Pdf3DAnnotation : PdfAnnotation
+    {
+        /// <summary>
+        /// The 3D stream.
+        /// </summary>
+        private Pdf3DStream stream;
+
+        /// <summary>
+        /// The 3D annotation activation configuration.
+        /// </summary>
+        private Pdf3DActivation activation;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Pdf3DAnnotation"/> class.
+        /// </summary>
+        public Pdf3DAnnotation()
+        {
+            // Marks the dictionary as a 3D annotation. Stream and activation start unset.
+            this.GenerateEditor[PdfNames.Subtype] = PdfNames._3D;
+            this.annotationType = PdfAnnotationType._3D;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="Pdf3DAnnotation"/> class.
+        /// </summary>
+        /// <param name="address">The address.</param>
+        internal Pdf3DAnnotation(PdfCosDictionary address) : base(address)
+        {
+            // Wraps /3DD only when it is a dictionary. Any other kind of value leaves Stream null.
+            PdfCosDictionary stream = this.GenerateEditor[PdfNames._3DD] as PdfCosDictionary;
+            if (stream != null)
+            {
+                this.stream = new Pdf3DStream(stream);
+            }
+
+            // Wraps /3DA only when it is a dictionary. Otherwise Activation stays null.
+            PdfCosDictionary activation = this.GenerateEditor[PdfNames._3DA] as PdfCosDictionary;
+            if (activation != null)
+            {
+                this.activation = new Pdf3DActivation(activation);
+            }
+
+            this.annotationType = PdfAnnotationType._3D;
+        }
+
+        /// <summary>
+        /// Gets or sets the 3D stream.
+        /// </summary>
+        public Pdf3DStream Stream
+        {
+            get => stream;
+
+            // Keeps the wrapper and the /3DD entry in step. Assigning null clears the entry.
+            set
+            {
+                stream = value;
+                if (stream != null)
+                {
+                    this.GenerateEditor[PdfNames._3DD] = stream.CloneBuilder;
+                }
+                else
+                {
+                    this.GenerateEditor[PdfNames._3DD] = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the 3D annotation activation configuration.
+        /// </summary>
+        public Pdf3DActivation Activation
+        {
+            get => activation;
+
+            // Stores the activation's own dictionary, so later changes to the activation appear in
+            // this annotation.
+            set
+            {
+                activation = value;
+                if (activation != null)
+                {
+                    this.GenerateEditor[PdfNames._3DA] = activation.JoinResource;
+                }
+                else
+                {
+                    this.GenerateEditor[PdfNames._3DA] = null;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,319 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Annotations
+{
+    /// <summary>
+    /// A rich media annotation holding settings, content assets and a placeholder image that is
+    /// drawn as the normal appearance.
+    /// </summary>
+    public class PdfRichMediaAnnotation : PdfAnnotation
+    {
+        private PdfRichMediaSettings settings;
+        private PdfRichMediaContent content;
+        private PdfFormXObject placeholder;
+
+        public PdfRichMediaAnnotation()
+        {
+            GenerateEditor[PdfNames.Subtype] = PdfNames.RichMedia;
+            annotationType = PdfAnnotationType.RichMedia;
+            content = new PdfRichMediaContent();
+            GenerateEditor[PdfNames.RichMediaContent] = content.CloseBitmap;
+            settings = new PdfRichMediaSettings();
+            GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+        }
+
+        /// <summary>
+        /// A missing settings dictionary is created and stored, so Settings is never null after
+        /// loading. Content can stay null.
+        /// </summary>
+        internal PdfRichMediaAnnotation(PdfCosDictionary address)
+            : base(address)
+        {
+            annotationType = PdfAnnotationType.RichMedia;
+            var richMediaSettings = GenerateEditor[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            if (richMediaSettings != null)
+            {
+                settings = new PdfRichMediaSettings(richMediaSettings);
+            }
+            else
+            {
+                settings = new PdfRichMediaSettings();
+                GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+            }
+
+            var richMediaContent = GenerateEditor[PdfNames.RichMediaContent] as PdfCosDictionary;
+            if (richMediaContent != null)
+            {
+                content = new PdfRichMediaContent(richMediaContent);
+            }
+
+            var mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+            if (mk != null)
+            {
+                var placeholder = mk[PdfNames.I] as PdfCosStream;
+                if (placeholder != null)
+                {
+                    this.placeholder = new PdfFormXObject(placeholder);
+                }
+            }
+
+            // A loaded appearance is kept as it is. EnableDialog then only updates its matrix
+            // until Placeholder is set.
+            if (appearance != null)
+            {
+                isStandardAppearance = false;
+            }
+        }
+
+        public PdfRichMediaSettings Settings
+        {
+            get { return settings; }
+            internal set
+            {
+                settings = value;
+                GenerateEditor[PdfNames.RichMediaSettings] = settings == null ? null : settings.CloseBitmap;
+            }
+        }
+
+        public PdfRichMediaContent RichMediaContent
+        {
+            get { return content; }
+            internal set
+            {
+                content = value;
+            }
+        }
+
+        /// <summary>
+        /// Returns the bytes of the first asset's file, or null when there is no content, no
+        /// assets, or no embedded file.
+        /// </summary>
+        public byte[] FlashPayload
+        {
+            get
+            {
+                byte[] result = null;
+                if (content != null)
+                {
+                    if (content.Assets != null && content.Assets.Count > 0)
+                    {
+                        if (content.Assets[0].JoinResource.CloneBuilder != null)
+                        {
+                            result = content.Assets[0].JoinResource.CloneBuilder.CloseBitmap.ListMemory;
+                        }
+                    }
+                }
+                return result;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    throw new ArgumentNullException("FlashPayload", "FlashPayload data cannot be null.");
+                }
+
+                // Content can be null after loading a dictionary without RichMediaContent. A new
+                // one is stored here before assets are added.
+                if (content == null)
+                {
+                    content = new PdfRichMediaContent();
+                    GenerateEditor[PdfNames.RichMediaContent] = content.CloseBitmap;
+                }
+
+                PdfRichMediaAsset dataAsset = new PdfRichMediaAsset("FlashData", value);
+
+                if (content.Assets == null || content.Assets.Count == 0)
+                {
+                    content.Assets = new PdfRichMediaAssetCollection();
+                    content.Assets.Add(dataAsset);
+                }
+                else
+                {
+                    content.Assets[0] = new PdfRichMediaAsset("FlashData", value);
+                }
+
+                // Each set adds one more configuration and instance, but only configuration 0 and
+                // instance 0 are wired to asset 0. Repeated sets therefore accumulate empty
+                // entries.
+                content.Configurations.Add(new PdfRichMediaConfiguration());
+                content.Configurations[0].Instances.Add(new PdfRichMediaInstance());
+                content.Configurations[0].Instances[0].Asset = content.Assets[0];
+            }
+        }
+
+        /// <summary>
+        /// Returns an empty string instead of null when there is no first asset or embedded file.
+        /// </summary>
+        public string FlashFile
+        {
+            get
+            {
+                string result = "";
+                if (content != null && content.Assets != null)
+                {
+                    if (content.Assets.Count > 0)
+                    {
+                        if (content.Assets[0].JoinResource != null)
+                        {
+                            if (content.Assets[0].JoinResource.CloneBuilder != null)
+                            {
+                                result = content.Assets[0].JoinResource.CloseBitmap;
+                            }
+                        }
+                    }
+                }
+                return result;
+            }
+            set
+            {
+                if (String.IsNullOrEmpty(value))
+                {
+                    throw new ArgumentNullException("FlashFile", "FlashFile cannot be null or empty.");
+                }
+
+                // Only the file name part is stored, so "dir/movie.swf" is saved as "movie.swf".
+                // This needs content to be present and to already hold a first asset.
+                content.Assets[0].JoinResource.CloseBitmap = Path.GetFileName(value);
+                content.Assets[0].AssetName = Path.GetFileName(value);
+            }
+        }
+
+        public PdfRichMediaActivationCondition ActivationCondition
+        {
+            get
+            {
+                // Explicit activation is the default when there are no settings or no activation
+                // dictionary.
+                PdfRichMediaActivationCondition result = PdfRichMediaActivationCondition.ExplicitActivation;
+                if (settings != null)
+                {
+                    if (settings.MediaActivation != null)
+                    {
+                        result = settings.MediaActivation.ActivationCondition;
+                    }
+                }
+                return result;
+            }
+            set
+            {
+                if (settings == null)
+                {
+                    settings = new PdfRichMediaSettings();
+                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+                }
+                settings.MediaActivation.ActivationCondition = value;
+            }
+        }
+
+        public PdfRichMediaDeactivationCondition DeactivationCondition
+        {
+            get
+            {
+                // The default is returned only when settings are null. MediaDeactivation is read
+                // without a null check.
+                PdfRichMediaDeactivationCondition result = PdfRichMediaDeactivationCondition.ExplicitDeactivation;
+                if (settings != null)
+                {
+                    result = settings.MediaDeactivation.DeactivationCondition;
+                }
+                return result;
+            }
+            set
+            {
+                if (settings == null)
+                {
+                    settings = new PdfRichMediaSettings();
+                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+                }
+                settings.MediaDeactivation.DeactivationCondition = value;
+            }
+        }
+
+        public PdfFormXObject Placeholder
+        {
+            get
+            {
+                return placeholder;
+            }
+            set
+            {
+                if (placeholder != value)
+                {
+                    placeholder = value;
+                    if (placeholder != null)
+                    {
+                        var mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                        if (mk == null)
+                        {
+                            mk = new PdfCosDictionary();
+                            GenerateEditor[PdfNames.MK] = mk;
+                        }
+                        mk[PdfNames.I] = placeholder.ContentStreamContainer;
+                    }
+                    else
+                    {
+                        var mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                        if (mk != null)
+                        {
+                            mk[PdfNames.I] = null;
+                            // The MK dictionary is removed once it has no entries left, so no
+                            // empty MK is written.
+                            if (mk.Count == 0)
+                            {
+                                GenerateEditor[PdfNames.MK] = null;
+                            }
+                        }
+                    }
+                    // Setting a placeholder switches back to a generated appearance, replacing one
+                    // loaded from the file.
+                    isStandardAppearance = true;
+                    EnableDialog();
+                }
+            }
+        }
+
+        internal override void EnableDialog()
+        {
+            if (isStandardAppearance)
+            {
+                if (placeholder != null)
+                {
+                    double width = 0;
+                    double height = 0;
+                    // Sizing uses the annotation rectangle first, then the visual rectangle, and 0
+                    // by 0 when neither is present.
+                    if (InsertProcess != null)
+                    {
+                        width = InsertProcess.Width;
+                        height = InsertProcess.Height;
+                    }
+                    else if (VisualRectangle != null)
+                    {
+                        width = VisualRectangle.Width;
+                        height = VisualRectangle.Height;
+                    }
+
+                    PdfAnnotationAppearance appearance = new PdfAnnotationAppearance(width, height);
+                    appearance.Graphics.DrawFormXObject(placeholder, 0, 0, appearance.Width, appearance.Height);
+                    this.NormalAppearance = appearance;
+                }
+                else
+                {
+                    this.NormalAppearance = null;
+                }
+            }
+            else
+            {
+                // Only the matrix of the kept appearance is refreshed, so its content follows the
+                // current rotation without being redrawn.
+                PdfCosArray matrix = RebuildMemory();
+                appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+namespace Mivoza.Pdf.Annotations
+{
+    #region Using directives
+
+    using System.Collections.ObjectModel;
+
+    using Mivoza.Pdf.Core;
+    using Mivoza.Pdf.Core.Cos;
+
+    #endregion Using directives
+
+    /// <summary>Defines the set of Activation or Deactivation times in degrees and number of active objects in each in PDF.</summary>
+    /// <remarks>
+    /// <para />Instances of this class are supposed to be added to AddressList of PdfRichMediaActivation and PdfRichMediaDeactivation.
+    /// </remarks>
+    /// <example><code source="..\Examples\cs\PdfRichMediaInstanceCollectionExample.cs"/></example>
+    public class PdfRichMediaInstanceCollection : Collection<PdfRichMediaInstance>
+    {
+        private PdfRichMediaConfiguration configuration;
+
+        /// <summary>Initializes a new instance of the <see cref="PdfRichMediaInstanceCollection"/> class.</summary>
+        /// <param name="configuration">The configuration.</param>
+        /// <param name="assets">The assets.</param>
+        internal PdfRichMediaInstanceCollection(PdfRichMediaConfiguration configuration, PdfRichMediaAssetCollection assets)
+        {
+            // The configuration is kept so that later edits can find its Instances array.
+            this.configuration = configuration;
+
+            // When no Instances array exists, an empty one is created and stored, so the
+            // collection always has backing storage.
+            PdfCosArray instances = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+
+            if (instances == null)
+            {
+                instances = new PdfCosArray();
+                configuration.ListMemory[PdfNames.Instances] = instances;
+            }
+            else
+            {
+                // Entries that are not dictionaries are skipped, so list positions can differ from
+                // array positions, and indexInput counts only the kept entries.
+                int indexInput = 0;
+
+                for (int i = 0; i < instances.Length; i++)
+                {
+                    PdfCosDictionary instances1 = instances[i] as PdfCosDictionary;
+
+                    if (instances1 != null)
+                    {
+                        PdfRichMediaInstance richMediaInstance = new PdfRichMediaInstance(instances1, assets);
+
+                        // The base insert is called so that loaded entries are not appended to the
+                        // array a second time.
+                        base.InsertItem(indexInput, richMediaInstance);
+                        indexInput++;
+                    }
+                }
+            }
+        }
+
+        /// <summary>Inserts the item.</summary>
+        /// <param name="index">The index.</param>
+        /// <param name="newItem">The new item.</param>
+        protected override void InsertItem(int index, PdfRichMediaInstance newItem)
+        {
+            // An instance that is already in the list is ignored, which keeps the list and the
+            // array free of duplicates.
+            if (IndexOf(newItem) == -1)
+            {
+                PdfCosArray instances = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+                if (instances == null)
+                {
+                    instances = new PdfCosArray();
+                    configuration.ListMemory[PdfNames.Instances] = instances;
+                }
+
+                base.InsertItem(index, newItem);
+
+                // The dictionary is appended rather than inserted at index, so the array order can
+                // differ from the list order after a middle insert.
+                instances.Add(newItem.CloseBitmap);
+            }
+        }
+
+        /// <summary>Sets the item.</summary>
+        /// <param name="index">The index.</param>
+        /// <param name="newItem">The new item.</param>
+        protected override void SetItem(int index, PdfRichMediaInstance newItem)
+        {
+            PdfRichMediaInstance item = Items[index];
+
+            base.SetItem(index, newItem);
+
+            PdfCosArray uriActionsArray = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+
+            if (uriActionsArray == null)
+            {
+                uriActionsArray = new PdfCosArray();
+                configuration.ListMemory[PdfNames.Instances] = uriActionsArray;
+            }
+
+            // Writes at the list index, which assumes list positions and array positions still
+            // line up.
+            uriActionsArray[index] = newItem.CloseBitmap;
+        }
+
+        /// <summary>Removes the item.</summary>
+        /// <param name="index">The index.</param>
+        protected override void RemoveItem(int index)
+        {
+            PdfRichMediaInstance item = Items[index];
+
+            base.RemoveItem(index);
+
+            PdfCosArray uriActionsArray = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+
+            // Removes by list index; if the array is missing, this line throws.
+            uriActionsArray.RemoveAt(index);
+        }
+
+        /// <summary>Clears the items.</summary>
+        protected override void ClearItems()
+        {
+            // Drops the whole Instances entry; the next insert recreates it.
+            configuration.ListMemory[PdfNames.Instances] = null;
+
+            base.ClearItems();
+        }
+    }
+}

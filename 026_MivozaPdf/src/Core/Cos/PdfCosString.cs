@@ -1,0 +1,204 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Core.Cos
+{
+    /// <summary>
+    /// Represents PDF text string object.
+    /// </summary>
+    public class PdfCosString : PdfCosObject
+    {
+        #region Members
+
+        private string currentName;
+        private byte[] windowEnabled;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosString class with unspecified value.
+        /// </summary>
+        public PdfCosString()
+        {
+            pathMap = PdfCosObjectType.String;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosString class with the specified value.
+        /// </summary>
+        /// <param name="value">New string value.</param>
+        public PdfCosString(string value)
+            : this()
+        {
+            currentName = value;
+        }
+
+        #endregion
+
+        #region Internal constructors
+
+        internal PdfCosString(byte[] address)
+            : this()
+        {
+            windowEnabled = address;
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the string value.
+        /// </summary>
+        public string Value
+        {
+            get
+            {
+                return currentName;
+            }
+            set
+            {
+                currentName = value;
+                // Clearing the binary form makes Save encode the new text instead of writing
+                // outdated bytes.
+                windowEnabled = null;
+                ResolveLine();
+            }
+        }
+
+        /// <summary>
+        /// Gets binary value. For internal using only.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public byte[] BinaryValue
+        {
+            get
+            {
+                return windowEnabled;
+            }
+            internal set
+            {
+                windowEnabled = value;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Returns a string that represents the current string value.
+        /// </summary>
+        /// <returns>A string that represents the current string value.</returns>
+        public override string ToString()
+        {
+            return currentName;
+        }
+        #endregion
+
+
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            // Stored bytes take priority over the encoded text when both exist.
+            var maxCleanList = DialogToken.AllocateNode(currentName);
+            if (windowEnabled != null)
+            {
+                maxCleanList = windowEnabled;
+            }
+
+            if (maxCleanList != null)
+            {
+                // The bytes are encrypted with this object's number, so the same text written
+                // under another number gives different output.
+                maxCleanList = saveContext.UpdateAction.UncheckStore(maxCleanList, (int)objectNumber, 0);
+            }
+
+            UpdateProject(saveContext.ExitActivity, maxCleanList);
+        }
+
+        /// <summary>
+        /// Writes the bytes as a parenthesized literal string. Control characters, backslash and
+        /// both parentheses are escaped, and all other bytes pass through unchanged. For example,
+        /// a(b becomes (a\(b). A null array writes ().
+        /// </summary>
+        internal void UpdateProject(Stream address, byte[] previousAddress)
+        {
+            address.WriteByte((byte)'(');
+
+            if (previousAddress != null)
+            {
+                for (int j = 0; j < previousAddress.Length; j++)
+                {
+                    if (previousAddress[j] == (byte)'\r')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'r');
+                    }
+                    else if (previousAddress[j] == (byte)'\n')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'n');
+                    }
+                    else if (previousAddress[j] == (byte)'\t')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'t');
+                    }
+                    else if (previousAddress[j] == (byte)'\b')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'b');
+                    }
+                    else if (previousAddress[j] == (byte)'\f')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'f');
+                    }
+                    else if (previousAddress[j] == (byte)'\\')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'\\');
+                    }
+                    else if (previousAddress[j] == (byte)'(')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)'(');
+                    }
+                    else if (previousAddress[j] == (byte)')')
+                    {
+                        address.WriteByte((byte)'\\');
+                        address.WriteByte((byte)')');
+                    }
+                    else
+                    {
+                        address.WriteByte(previousAddress[j]);
+                    }
+                }
+            }
+
+            address.WriteByte((byte)')');
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            var objectToMatchString = objectToMatch as PdfCosString;
+            if (objectToMatchString == null)
+            {
+                return (false);
+            }
+            // Only the text values are compared; a string holding just binary data matches another
+            // only when both Values are null.
+            return (objectToMatchString.Value == Value);
+        }
+
+        internal override PdfCosObject OpenVector()
+        {
+            // The copy takes only the text, so binary content is not carried over.
+            return (new PdfCosString(currentName));
+        }
+    }
+}

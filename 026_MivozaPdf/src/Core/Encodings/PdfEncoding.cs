@@ -1,0 +1,205 @@
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Core.Encodings
+{
+	public class PdfEncoding
+	{
+		private string parentUrl;
+
+		protected bool isVertical;
+
+		public PdfEncoding()
+		{
+		}
+
+		public static PdfEncoding CreateEncoding(string path)
+		{
+			FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+			PdfEncoding result;
+			try
+			{
+				result = PdfEncoding.CreateEncoding(fileStream);
+			}
+			finally
+			{
+				if (fileStream != null)
+				{
+					fileStream.Dispose();
+				}
+			}
+			return result;
+		}
+
+		public static PdfEncoding CreateEncoding(Stream stream)
+		{
+			AssistantScope fontCMapReader = new AssistantScope();
+			byte[] array = new byte[32];
+			int num = 0;
+			for (int num2 = stream.ReadByte(); num2 != 10; num2 = stream.ReadByte())
+			{
+				array[num++] = (byte)num2;
+			}
+			fontCMapReader.SplitPciture = DriveSerializer.RebuildPath.ProcessSymbol(array, 0, num - 1);
+			int num3 = 0;
+			int num4 = 0;
+			while (stream.Read(array, 0, 4) == 4)
+			{
+				num3 = (int)array[0] * 256 + (int)array[1];
+				num4 = (int)array[2] * 256 + (int)array[3];
+				fontCMapReader.SortQueue(num3, ((char)num4).ToString());
+			}
+			return fontCMapReader;
+		}
+
+		internal static PdfEncoding AttachProject(string address)
+		{
+			PdfEncoding pdfEncoding = new DriveSerializer();
+			switch (address)
+			{
+			case "/Identity-H":
+			case "/UniJIS-UCS2-H":
+			case "/UniJIS-UTF16-H":
+			case "/UniKS-UCS2-H":
+			case "/UniKS-UTF16-H":
+			case "/UniCNS-UCS2-H":
+			case "/UniCNS-UTF16-H":
+			case "/UniGB-UCS2-H":
+			case "/UniGB-UTF16-H":
+				pdfEncoding = new Queue(false);
+				break;
+			case "/Identity-V":
+				pdfEncoding = new Queue(true);
+				break;
+			case "/MacRomanEncoding":
+				pdfEncoding = new PathList();
+				break;
+			}
+			return pdfEncoding;
+		}
+
+		internal static PdfEncoding QuoteBitmap(PdfCosObject address)
+		{
+			PdfEncoding pdfEncoding = new DriveSerializer();
+			PdfCosName pdfCosName = address as PdfCosName;
+			if (pdfCosName != null)
+			{
+				pdfEncoding = PdfEncoding.AttachProject(pdfCosName.Value);
+			}
+			else
+			{
+				PdfCosDictionary pdfCosDictionary = address as PdfCosDictionary;
+				if (pdfCosDictionary != null)
+				{
+					pdfCosName = (pdfCosDictionary[PdfNames.BaseEncoding] as PdfCosName);
+					if (pdfCosName != null)
+					{
+						pdfEncoding = PdfEncoding.AttachProject(pdfCosName.Value);
+					}
+					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Differences] as PdfCosArray;
+					if (pdfCosArray != null)
+					{
+						int num = 0;
+						for (int num2 = 0; num2 < pdfCosArray.Length; num2++)
+						{
+							PdfCosNumber pdfCosNumber = pdfCosArray[num2] as PdfCosNumber;
+							if (pdfCosNumber != null)
+							{
+								num = (int)pdfCosNumber.Value;
+							}
+							PdfCosName pdfCosName2 = pdfCosArray[num2] as PdfCosName;
+							if (pdfCosName2 != null && pdfCosName2.Value.Length > 1)
+							{
+								char value = (char)PdfAdobeGlyphList.LookupGlyphCode(pdfCosName2.Value.Substring(1));
+								pdfEncoding.SortQueue(num, value.ToString());
+							}
+						}
+					}
+				}
+			}
+			return pdfEncoding;
+		}
+
+		internal string SplitPciture
+		{
+			get
+			{
+				return parentUrl;
+			}
+			set
+			{
+				parentUrl = value;
+			}
+		}
+
+		internal bool ConnectBuilder
+		{
+			get
+			{
+				return isVertical;
+			}
+		}
+
+		internal virtual void SortQueue(int address, string previousAddress)
+		{
+		}
+
+		internal virtual int OrderStream(char address)
+		{
+			return -1;
+		}
+
+		internal virtual char[] FreeSelection(int address)
+		{
+			return null;
+		}
+
+		internal virtual byte[] EditProcess(string address)
+		{
+			return null;
+		}
+
+		internal virtual int EditProcess(string address, byte[] previousAddress, int outputMap)
+		{
+			return 0;
+		}
+
+		internal string ProcessSymbol(byte[] address)
+		{
+			if (address == null)
+			{
+				return null;
+			}
+			return this.ProcessSymbol(address, 0, address.Length);
+		}
+
+		internal virtual string ProcessSymbol(byte[] address, int previousAddress, int outputMap)
+		{
+			return null;
+		}
+
+		internal virtual bool ExitServer(string address)
+		{
+			return true;
+		}
+
+		internal static bool AllocateAssistant(string address)
+		{
+			if (address == null)
+			{
+				return false;
+			}
+			for (int i = 0; i < address.Length; i++)
+			{
+				if (address[i] > 'ÿ')
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System.Collections.ObjectModel;
+
+namespace Mivoza.Pdf.Core.Encodings
+{
+	public class PdfEncodingCollection : Collection<PdfEncoding>
+	{
+		internal PdfEncodingCollection()
+		{
+		}
+	}
+}

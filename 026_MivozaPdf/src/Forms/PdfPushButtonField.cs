@@ -1,0 +1,96 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Forms;
+
+public class PdfPushButtonField : PdfField
+{
+    public PdfPushButtonField(string name)
+        : base(name)
+    {
+        AttachMemory(name);
+
+        // field type is push button
+        Type = PdfFieldType.PushButton;
+
+        // insert field type
+        ProcessSymbol[PdfNames.FT] = PdfNames.Btn;
+
+        // field is push button
+        ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(1 << 16);
+
+        // set annotation dictionary fields
+        ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
+        ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
+        ProcessSymbol[PdfNames.H] = PdfNames.I;
+        ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+        // Annotation flag 4 is the PDF Print flag.
+        ProcessSymbol[PdfNames.F] = new PdfCosNumber(4);
+        ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+        PdfCosDictionary bs = new PdfCosDictionary();
+        bs[PdfNames.S] = PdfNames.S;
+        bs[PdfNames.W] = new PdfCosNumber(1);
+        ProcessSymbol[PdfNames.BS] = bs;
+
+        BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+
+        // update form path
+        RebuildPath();
+
+        // set default appearance
+        Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
+        Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
+    }
+
+    internal PdfPushButtonField(string name, PdfCosDictionary dictionary, bool attach)
+        : base(name)
+    {
+        // field type is push button
+        Type = PdfFieldType.PushButton;
+
+        // A loaded push button keeps its dictionary as is; no defaults or font are applied.
+        ProcessSymbol = dictionary;
+
+        if (attach)
+        {
+            // copy name to the member
+            this.name = name;
+
+            BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+        }
+
+        // update form path
+        RebuildPath();
+    }
+
+    #region Public Properties
+
+    public string Caption
+    {
+        // The caption is held by the first widget, which must be a PdfPushButtonWidget or the cast
+        // gives null.
+        get { return (Widgets[0] as PdfPushButtonWidget).Caption; }
+        set { (Widgets[0] as PdfPushButtonWidget).Caption = value; }
+    }
+
+    public override string AlternateName
+    {
+        get
+        {
+            string alternateName = base.AlternateName;
+            
+            // An empty alternate name falls back to the caption.
+            if (alternateName == "")
+                alternateName = Caption;
+
+            return alternateName;
+        }
+        set
+        {
+            base.AlternateName = value;
+        }
+    }
+    #endregion
+}

@@ -1,0 +1,44 @@
+using System.ComponentModel;
+
+namespace Mivoza.Pdf.Graphics.Fonts.Otf
+{
+    /// <summary>
+    /// Stores the table bytes unparsed; the two properties are set by callers, not by this parser.
+    /// </summary>
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class OtfGlyfTable : OtfTable
+    {
+        private uint uriList;
+        private ushort categoryAvailable;
+
+        internal OtfGlyfTable()
+        {
+            this.tag = 1735162214;
+        }
+
+        internal uint UpdateSymbol
+        {
+            get => this.uriList;
+            set => this.uriList = value;
+        }
+
+        internal ushort IncreaseAssistant
+        {
+            get => this.categoryAvailable;
+            set => this.categoryAvailable = value;
+        }
+
+        internal static OtfGlyfTable InsertServer(System.IO.Stream address, uint previousAddress)
+        {
+            var position = address.Position;
+            var instance = new OtfGlyfTable();
+            if (previousAddress > 0U)
+                instance.IsValid = position + previousAddress <= address.Length;
+            var available = System.Math.Max(0L, address.Length - position);
+            // The length is capped to the bytes left in the stream.
+            instance.tableData = new byte[System.Math.Min(previousAddress, available)];
+            var count = address.Read(instance.tableData, 0, instance.tableData.Length);
+            return instance;
+        }
+    }
+}

@@ -1,0 +1,68 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+
+namespace Mivoza.Pdf.Graphics.Fonts.Otf
+{
+	/// <summary>
+	/// Represents a OpenType loca table.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public class OtfLocaTable : OtfTable
+	{
+		private UInt32[] valuesEnabled;
+
+		internal OtfLocaTable(): base()
+		{
+			this.tag = 0x6C6F6361;	// "loca"
+		}
+
+		/// <summary>
+		/// Gets or sets the offsets.
+		/// </summary>
+		/// <value>
+		/// The offsets.
+		/// </value>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public UInt32[] Offsets { get { return this.valuesEnabled; } set { this.valuesEnabled = value; } }
+
+		internal static OtfLocaTable InsertServer(Stream address, uint previousAddress, int outputMap, int containerSet)
+		{
+			long y = address.Position;
+			
+			OtfLocaTable d = new OtfLocaTable();
+
+			if (previousAddress > 0)
+			{
+				d.IsValid = y + previousAddress <= address.Length;
+			}
+
+			d.valuesEnabled = new UInt32[containerSet + 1];
+
+			switch (outputMap)
+			{
+				case 0:
+					UInt16[] width = new UInt16[Math.Min(d.valuesEnabled.Length, previousAddress / 2)];
+					d.isValid = d.isValid && (d.valuesEnabled.Length == width.Length);
+					OtfTable.DisposeMethod(address, width, ref d.isValid);
+					for (int i = 0; i < width.Length; i++)
+					{
+						d.valuesEnabled[i] = width[i] * 2U;
+					}
+					break;
+				case 1:
+				case 256:
+					bool y1 = d.isValid;
+					OtfTable.SaveDirectory(address, d.valuesEnabled, ref d.isValid);
+					if (y1 && !d.isValid)
+					{
+						d.isValid = true;
+					}
+					break;
+			}
+
+			return d;
+		}
+	}
+}

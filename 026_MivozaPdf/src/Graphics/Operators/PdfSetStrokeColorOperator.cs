@@ -1,0 +1,66 @@
+using System;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.Operators
+{
+    /// <summary>
+    /// Sets the stroke colour from a list of components in the current stroke colour space.
+    /// </summary>
+    public class PdfSetStrokeColorOperator : PdfContentStreamOperator
+    {
+        private double[] colorComponents;
+
+        #region Constructors and Destructor
+
+        public PdfSetStrokeColorOperator()
+            : base(PdfContentStreamOperatorType.SetStrokeColor)
+        {
+        }
+
+        public PdfSetStrokeColorOperator(double[] colorComponents)
+            : base(PdfContentStreamOperatorType.SetStrokeColor)
+        {
+            // Unlike the property setter, the constructor does not check for null.
+            this.colorComponents = colorComponents;
+        }
+
+        #endregion //Constructors and Destructor
+
+        #region Public Properties
+
+        public double[] ColorComponents
+        {
+            get
+            {
+                return colorComponents;
+            }
+            set
+            {
+                // A null array is rejected here so that the write step always has components to
+                // emit.
+                if (value == null)
+                {
+                    throw new ArgumentNullException("ColorComponents");
+                }
+
+                colorComponents = value;
+            }
+        }
+
+        #endregion //Public Properties
+
+        #region Internal Methods
+
+        internal override void ShowPciture(System.IO.Stream stream)
+        {
+            // All components are written as given, with no clamping. The count has to match the
+            // active colour space.
+            PathEventArgs.ListMemory(stream, colorComponents);
+
+            base.ShowPciture(stream);
+        }
+
+        #endregion //Internal Methods
+    }
+
+}

@@ -1,0 +1,140 @@
+using System;
+
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Code 11 with '*' at both ends and check digits on by default.
+    /// </summary>
+    public class PdfCode11Barcode : Pdf1DBarcode
+    {
+        public PdfCode11Barcode()
+        {
+
+        }
+
+        public PdfCode11Barcode(String data) : base(data)
+        {
+
+        }
+
+        protected override void Initialize()
+        {
+            startSymbol = '*';
+            stopSymbol = '*';
+            allowedSymbols = "0123456789-";
+            enableCheckSum = true;
+
+            valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 1, 1, 1, 1, 2 });
+            valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            valuesHeader['8'] = new DiskAttribute('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            valuesHeader['9'] = new DiskAttribute('9', 9, new byte[] { 2, 1, 1, 1, 1 });
+            // '-' carries value 10, so it doubles as the check symbol for remainder 10.
+            valuesHeader['-'] = new DiskAttribute('-', 10, new byte[] { 1, 1, 2, 1, 1 });
+            // Value 0 shares '0's value, but GetSymbolByValue relies on dictionary order to return
+            // '0' for it.
+            valuesHeader['*'] = new DiskAttribute('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+        }
+
+        /// <summary>
+        /// C uses weights 1–10 counted from the right, modulo 11. K is added once data plus C
+        /// reaches 10 characters, with weights 1–9, also modulo 11. For "123": 1·3+2·2+3·1 = 10, so
+        /// C is '-'.
+        /// </summary>
+        protected internal override char[] GetCheckSumSymbols()
+        {
+            if (enableCheckSum)
+            {
+                char C = '\0';
+                char K = '\0';
+
+                // Calculate the C character. Give it to the data string
+                // then recalculate C and K.
+                int value = 0;
+                string dataWithCheckSum = this.data;
+                int length = dataWithCheckSum.Length;
+                int position;
+
+                for (position = 0; position < length; position++)
+                {
+                    int multiplier = (length - position) % 10;
+
+                    if (multiplier == 0)
+                    {
+                        multiplier = 10;
+                    }
+
+                    DiskAttribute symbol = valuesHeader[dataWithCheckSum[position]];
+
+                    if (symbol != null)
+                    {
+                        value += symbol.CloneBuilder * multiplier;
+                    }
+                        
+                }
+
+                value %= 11;
+
+                C = GetSymbolByValue(value);
+
+                // If no symbol matches, '\0' stays in result[0]; only K is dropped when missing.
+                if (C != '\0')
+                {
+                    dataWithCheckSum += C.ToString();
+                }
+
+                if (dataWithCheckSum.Length >= 10)
+                {
+                    value = 0;
+                    length = dataWithCheckSum.Length;
+
+                    for (position = 0; position < length; position++)
+                    {
+                        int multiplier = (length - position) % 9;
+
+                        if (multiplier == 0)
+                        {
+                            multiplier = 9;
+                        }
+
+                        DiskAttribute symbol = valuesHeader[dataWithCheckSum[position]];
+
+                        if (symbol != null)
+                        {
+                            value += symbol.CloneBuilder * multiplier;
+                        }
+                    }
+
+                    value %= 11;
+
+                    K = GetSymbolByValue(value);
+                }
+
+                int numberOfCheckSumSymbols = 1;
+                if (K != '\0')
+                {
+                    numberOfCheckSumSymbols++;
+                }
+
+                char[] result = new char[numberOfCheckSumSymbols];
+
+                result[0] = C;
+                if (K != '\0')
+                {
+                    result[1] = K;
+                }
+
+                return result;
+            }
+
+            return null;
+        }
+    }
+}

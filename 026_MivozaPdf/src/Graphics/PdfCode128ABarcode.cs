@@ -1,0 +1,183 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	/// <summary>
+	/// Represents ANSI/AIM BC4 - 2000 standard Code-128A Barcode.
+	/// </summary>
+	public class PdfCode128ABarcode : PdfCode128Barcode
+	{
+		/// <summary>
+		/// Each marker here must match the character given to the valuesHeader entry with the same
+		/// value below ('ô' 98, 'ü' 99, 'û' 100). Changing either side alone breaks the lookup.
+		/// </summary>
+		internal const char pathToken = 'ô';
+		internal const char nextGenerator = 'ü';
+		internal const char rootContainer = 'û';
+
+		/// <summary>
+		/// Initializes new instance of the PdfCode128ABarcode class.
+		/// </summary>
+		public PdfCode128ABarcode()
+		{
+			// Subset A is never mixed with other subsets, so both constructors clear the flag.
+			this.isMixedBarcode = false;
+		}
+
+		/// <summary>
+		/// Initializes new instance of the PdfCode128ABarcode class that will generate this specific data.
+		/// </summary>
+		/// <param name="data">Data to be encoded into the code-128 barcode.</param>
+		public PdfCode128ABarcode(string data) : base(data)
+		{
+			this.isMixedBarcode = false;
+		}
+
+		/// <summary>
+		/// Fills the subset A tables after the base setup. Base initialization runs first so that
+		/// these assignments are written over whatever it set, not the other way round.
+		/// </summary>
+		protected override void Initialize()
+		{
+			base.Initialize();
+
+			// Code value 103 is the subset A start symbol; its entry is registered below alongside
+			// the function codes.
+			startSymbol = 'ù';
+
+			// Every character listed here needs a matching valuesHeader entry below, and removing
+			// one here disallows it even if its entry remains. The string covers the control
+			// characters 0x00-0x1F, then 0x20 through '_', then the five markers 'ð' to 'ô'. 'ü',
+			// 'û' and 'ù' have entries but are not allowed as data.
+			allowedSymbols = "\x0000\x0001\x0002\x0003\x0004\x0005\x0006\x0007\x0008\x0009\x000A\x000B\x000C\x000D\x000E\x000F\x0010\x0011\x0012\x0013\x0014\x0015\x0016\x0017\x0018\x0019\x001A\x001B\x001C\x001D\x001E\x001F !\"#$%&\'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_ðñòóô";
+
+			// Each entry holds the character, its Code-128 value and six alternating bar/space
+			// widths in modules. The widths of each six-width pattern add up to 11, e.g.
+			// 1+1+1+4+2+2 = 11.
+			valuesHeader['\x0000'] = new DiskAttribute('\x0000', 64, new byte[] { 1, 1, 1, 4, 2, 2 });
+			valuesHeader['\x0001'] = new DiskAttribute('\x0001', 65, new byte[] { 1, 2, 1, 1, 2, 4 });
+			valuesHeader['\x0002'] = new DiskAttribute('\x0002', 66, new byte[] { 1, 2, 1, 4, 2, 1 });
+			valuesHeader['\x0003'] = new DiskAttribute('\x0003', 67, new byte[] { 1, 4, 1, 1, 2, 2 });
+			valuesHeader['\x0004'] = new DiskAttribute('\x0004', 68, new byte[] { 1, 4, 1, 2, 2, 1 });
+			valuesHeader['\x0005'] = new DiskAttribute('\x0005', 69, new byte[] { 1, 1, 2, 2, 1, 4 });
+			valuesHeader['\x0006'] = new DiskAttribute('\x0006', 70, new byte[] { 1, 1, 2, 4, 1, 2 });
+			valuesHeader['\x0007'] = new DiskAttribute('\x0007', 71, new byte[] { 1, 2, 2, 1, 1, 4 });
+			valuesHeader['\x0008'] = new DiskAttribute('\x0008', 72, new byte[] { 1, 2, 2, 4, 1, 1 });
+			valuesHeader['\x0009'] = new DiskAttribute('\x0009', 73, new byte[] { 1, 4, 2, 1, 1, 2 });
+			valuesHeader['\x000A'] = new DiskAttribute('\x000A', 74, new byte[] { 1, 4, 2, 2, 1, 1 });
+			valuesHeader['\x000B'] = new DiskAttribute('\x000B', 75, new byte[] { 2, 4, 1, 2, 1, 1 });
+			valuesHeader['\x000C'] = new DiskAttribute('\x000C', 76, new byte[] { 2, 2, 1, 1, 1, 4 });
+			valuesHeader['\x000D'] = new DiskAttribute('\x000D', 77, new byte[] { 4, 1, 3, 1, 1, 1 });
+			valuesHeader['\x000E'] = new DiskAttribute('\x000E', 78, new byte[] { 2, 4, 1, 1, 1, 2 });
+			valuesHeader['\x000F'] = new DiskAttribute('\x000F', 79, new byte[] { 1, 3, 4, 1, 1, 1 });
+			valuesHeader['\x0010'] = new DiskAttribute('\x0010', 80, new byte[] { 1, 1, 1, 2, 4, 2 });
+			valuesHeader['\x0011'] = new DiskAttribute('\x0011', 81, new byte[] { 1, 2, 1, 1, 4, 2 });
+			valuesHeader['\x0012'] = new DiskAttribute('\x0012', 82, new byte[] { 1, 2, 1, 2, 4, 1 });
+			valuesHeader['\x0013'] = new DiskAttribute('\x0013', 83, new byte[] { 1, 1, 4, 2, 1, 2 });
+			valuesHeader['\x0014'] = new DiskAttribute('\x0014', 84, new byte[] { 1, 2, 4, 1, 1, 2 });
+			valuesHeader['\x0015'] = new DiskAttribute('\x0015', 85, new byte[] { 1, 2, 4, 2, 1, 1 });
+			valuesHeader['\x0016'] = new DiskAttribute('\x0016', 86, new byte[] { 4, 1, 1, 2, 1, 2 });
+			valuesHeader['\x0017'] = new DiskAttribute('\x0017', 87, new byte[] { 4, 2, 1, 1, 1, 2 });
+			valuesHeader['\x0018'] = new DiskAttribute('\x0018', 88, new byte[] { 4, 2, 1, 2, 1, 1 });
+			valuesHeader['\x0019'] = new DiskAttribute('\x0019', 89, new byte[] { 2, 1, 2, 1, 4, 1 });
+			valuesHeader['\x001A'] = new DiskAttribute('\x001A', 90, new byte[] { 2, 1, 4, 1, 2, 1 });
+			valuesHeader['\x001B'] = new DiskAttribute('\x001B', 91, new byte[] { 4, 1, 2, 1, 2, 1 });
+			valuesHeader['\x001C'] = new DiskAttribute('\x001C', 92, new byte[] { 1, 1, 1, 1, 4, 3 });
+			valuesHeader['\x001D'] = new DiskAttribute('\x001D', 93, new byte[] { 1, 1, 1, 3, 4, 1 });
+			valuesHeader['\x001E'] = new DiskAttribute('\x001E', 94, new byte[] { 1, 3, 1, 1, 4, 1 });
+			valuesHeader['\x001F'] = new DiskAttribute('\x001F', 95, new byte[] { 1, 1, 4, 1, 1, 3 });
+			// Code values do not follow character order. Characters 0x20-0x5F take values 0-63
+			// (value = char - 0x20, so 'A' (0x41) is 33). The control characters 0x00-0x1F take
+			// values 64-95 (value = char + 64, so 0x0D is 77).
+			valuesHeader['\x0020'] = new DiskAttribute('\x0020', 0, new byte[] { 2, 1, 2, 2, 2, 2 });
+			valuesHeader['\x0021'] = new DiskAttribute('\x0021', 1, new byte[] { 2, 2, 2, 1, 2, 2 });
+			valuesHeader['\x0022'] = new DiskAttribute('\x0022', 2, new byte[] { 2, 2, 2, 2, 2, 1 });
+			valuesHeader['\x0023'] = new DiskAttribute('\x0023', 3, new byte[] { 1, 2, 1, 2, 2, 3 });
+			valuesHeader['\x0024'] = new DiskAttribute('\x0024', 4, new byte[] { 1, 2, 1, 3, 2, 2 });
+			valuesHeader['\x0025'] = new DiskAttribute('\x0025', 5, new byte[] { 1, 3, 1, 2, 2, 2 });
+			valuesHeader['\x0026'] = new DiskAttribute('\x0026', 6, new byte[] { 1, 2, 2, 2, 1, 3 });
+			valuesHeader['\x0027'] = new DiskAttribute('\x0027', 7, new byte[] { 1, 2, 2, 3, 1, 2 });
+			valuesHeader['\x0028'] = new DiskAttribute('\x0028', 8, new byte[] { 1, 3, 2, 2, 1, 2 });
+			valuesHeader['\x0029'] = new DiskAttribute('\x0029', 9, new byte[] { 2, 2, 1, 2, 1, 3 });
+			valuesHeader['\x002A'] = new DiskAttribute('\x002A', 10, new byte[] { 2, 2, 1, 3, 1, 2 });
+			valuesHeader['\x002B'] = new DiskAttribute('\x002B', 11, new byte[] { 2, 3, 1, 2, 1, 2 });
+			valuesHeader['\x002C'] = new DiskAttribute('\x002C', 12, new byte[] { 1, 1, 2, 2, 3, 2 });
+			valuesHeader['\x002D'] = new DiskAttribute('\x002D', 13, new byte[] { 1, 2, 2, 1, 3, 2 });
+			valuesHeader['\x002E'] = new DiskAttribute('\x002E', 14, new byte[] { 1, 2, 2, 2, 3, 1 });
+			valuesHeader['\x002F'] = new DiskAttribute('\x002F', 15, new byte[] { 1, 1, 3, 2, 2, 2 });
+			valuesHeader['\x0030'] = new DiskAttribute('\x0030', 16, new byte[] { 1, 2, 3, 1, 2, 2 });
+			valuesHeader['\x0031'] = new DiskAttribute('\x0031', 17, new byte[] { 1, 2, 3, 2, 2, 1 });
+			valuesHeader['\x0032'] = new DiskAttribute('\x0032', 18, new byte[] { 2, 2, 3, 2, 1, 1 });
+			valuesHeader['\x0033'] = new DiskAttribute('\x0033', 19, new byte[] { 2, 2, 1, 1, 3, 2 });
+			valuesHeader['\x0034'] = new DiskAttribute('\x0034', 20, new byte[] { 2, 2, 1, 2, 3, 1 });
+			valuesHeader['\x0035'] = new DiskAttribute('\x0035', 21, new byte[] { 2, 1, 3, 2, 1, 2 });
+			valuesHeader['\x0036'] = new DiskAttribute('\x0036', 22, new byte[] { 2, 2, 3, 1, 1, 2 });
+			valuesHeader['\x0037'] = new DiskAttribute('\x0037', 23, new byte[] { 3, 1, 2, 1, 3, 1 });
+			valuesHeader['\x0038'] = new DiskAttribute('\x0038', 24, new byte[] { 3, 1, 1, 2, 2, 2 });
+			valuesHeader['\x0039'] = new DiskAttribute('\x0039', 25, new byte[] { 3, 2, 1, 1, 2, 2 });
+			valuesHeader['\x003A'] = new DiskAttribute('\x003A', 26, new byte[] { 3, 2, 1, 2, 2, 1 });
+			valuesHeader['\x003B'] = new DiskAttribute('\x003B', 27, new byte[] { 3, 1, 2, 2, 1, 2 });
+			valuesHeader['\x003C'] = new DiskAttribute('\x003C', 28, new byte[] { 3, 2, 2, 1, 1, 2 });
+			valuesHeader['\x003D'] = new DiskAttribute('\x003D', 29, new byte[] { 3, 2, 2, 2, 1, 1 });
+			valuesHeader['\x003E'] = new DiskAttribute('\x003E', 30, new byte[] { 2, 1, 2, 1, 2, 3 });
+			valuesHeader['\x003F'] = new DiskAttribute('\x003F', 31, new byte[] { 2, 1, 2, 3, 2, 1 });
+			valuesHeader['\x0040'] = new DiskAttribute('\x0040', 32, new byte[] { 2, 3, 2, 1, 2, 1 });
+			valuesHeader['\x0041'] = new DiskAttribute('\x0041', 33, new byte[] { 1, 1, 1, 3, 2, 3 });
+			valuesHeader['\x0042'] = new DiskAttribute('\x0042', 34, new byte[] { 1, 3, 1, 1, 2, 3 });
+			valuesHeader['\x0043'] = new DiskAttribute('\x0043', 35, new byte[] { 1, 3, 1, 3, 2, 1 });
+			valuesHeader['\x0044'] = new DiskAttribute('\x0044', 36, new byte[] { 1, 1, 2, 3, 1, 3 });
+			valuesHeader['\x0045'] = new DiskAttribute('\x0045', 37, new byte[] { 1, 3, 2, 1, 1, 3 });
+			valuesHeader['\x0046'] = new DiskAttribute('\x0046', 38, new byte[] { 1, 3, 2, 3, 1, 1 });
+			valuesHeader['\x0047'] = new DiskAttribute('\x0047', 39, new byte[] { 2, 1, 1, 3, 1, 3 });
+			valuesHeader['\x0048'] = new DiskAttribute('\x0048', 40, new byte[] { 2, 3, 1, 1, 1, 3 });
+			valuesHeader['\x0049'] = new DiskAttribute('\x0049', 41, new byte[] { 2, 3, 1, 3, 1, 1 });
+			valuesHeader['\x004A'] = new DiskAttribute('\x004A', 42, new byte[] { 1, 1, 2, 1, 3, 3 });
+			valuesHeader['\x004B'] = new DiskAttribute('\x004B', 43, new byte[] { 1, 1, 2, 3, 3, 1 });
+			valuesHeader['\x004C'] = new DiskAttribute('\x004C', 44, new byte[] { 1, 3, 2, 1, 3, 1 });
+			valuesHeader['\x004D'] = new DiskAttribute('\x004D', 45, new byte[] { 1, 1, 3, 1, 2, 3 });
+			valuesHeader['\x004E'] = new DiskAttribute('\x004E', 46, new byte[] { 1, 1, 3, 3, 2, 1 });
+			valuesHeader['\x004F'] = new DiskAttribute('\x004F', 47, new byte[] { 1, 3, 3, 1, 2, 1 });
+			valuesHeader['\x0050'] = new DiskAttribute('\x0050', 48, new byte[] { 3, 1, 3, 1, 2, 1 });
+			valuesHeader['\x0051'] = new DiskAttribute('\x0051', 49, new byte[] { 2, 1, 1, 3, 3, 1 });
+			valuesHeader['\x0052'] = new DiskAttribute('\x0052', 50, new byte[] { 2, 3, 1, 1, 3, 1 });
+			valuesHeader['\x0053'] = new DiskAttribute('\x0053', 51, new byte[] { 2, 1, 3, 1, 1, 3 });
+			valuesHeader['\x0054'] = new DiskAttribute('\x0054', 52, new byte[] { 2, 1, 3, 3, 1, 1 });
+			valuesHeader['\x0055'] = new DiskAttribute('\x0055', 53, new byte[] { 2, 1, 3, 1, 3, 1 });
+			valuesHeader['\x0056'] = new DiskAttribute('\x0056', 54, new byte[] { 3, 1, 1, 1, 2, 3 });
+			valuesHeader['\x0057'] = new DiskAttribute('\x0057', 55, new byte[] { 3, 1, 1, 3, 2, 1 });
+			valuesHeader['\x0058'] = new DiskAttribute('\x0058', 56, new byte[] { 3, 3, 1, 1, 2, 1 });
+			valuesHeader['\x0059'] = new DiskAttribute('\x0059', 57, new byte[] { 3, 1, 2, 1, 1, 3 });
+			valuesHeader['\x005A'] = new DiskAttribute('\x005A', 58, new byte[] { 3, 1, 2, 3, 1, 1 });
+			valuesHeader['\x005B'] = new DiskAttribute('\x005B', 59, new byte[] { 3, 3, 2, 1, 1, 1 });
+			valuesHeader['\x005C'] = new DiskAttribute('\x005C', 60, new byte[] { 3, 1, 4, 1, 1, 1 });
+			valuesHeader['\x005D'] = new DiskAttribute('\x005D', 61, new byte[] { 2, 2, 1, 4, 1, 1 });
+			valuesHeader['\x005E'] = new DiskAttribute('\x005E', 62, new byte[] { 4, 3, 1, 1, 1, 1 });
+			valuesHeader['\x005F'] = new DiskAttribute('\x005F', 63, new byte[] { 1, 1, 1, 2, 2, 4 });
+
+			// These markers carry code values 96-102 instead of printable meanings, and the values
+			// are out of order: 'ò' is 96, 'ñ' 97, 'ô' 98, 'ü' 99, 'û' 100, 'ó' 101, 'ð' 102. Each
+			// character must stay paired with its own value and widths, even if the lines are
+			// reordered.
+			valuesHeader['ð'] = new DiskAttribute('ð', 102, new byte[] { 4, 1, 1, 1, 3, 1 });
+			valuesHeader['ñ'] = new DiskAttribute('ñ', 97, new byte[] { 4, 1, 1, 1, 1, 3 });
+			valuesHeader['ò'] = new DiskAttribute('ò', 96, new byte[] { 1, 1, 4, 3, 1, 1 });
+			valuesHeader['ó'] = new DiskAttribute('ó', 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+			valuesHeader['ô'] = new DiskAttribute('ô', 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+			valuesHeader['ü'] = new DiskAttribute('ü', 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+			valuesHeader['û'] = new DiskAttribute('û', 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+			valuesHeader['ù'] = new DiskAttribute('ù', 103, new byte[] { 2, 1, 1, 4, 1, 2 });
+			// 'ÿ' is the only entry with seven widths and a value of -1, so it must stay out of
+			// allowedSymbols and is never a data character. Every other pattern has six widths.
+			valuesHeader['ÿ'] = new DiskAttribute('ÿ', -1, new byte[] { 2, 3, 3, 1, 1, 1, 2 });
+		}
+
+		/// <summary>
+		/// Subset A needs no switch or shift markers added, so the data is returned unchanged.
+		/// Characters outside allowedSymbols are not filtered out here.
+		/// </summary>
+		protected override string GetDataToEncode(string originalData)
+		{
+			return originalData;
+		}
+	}
+}

@@ -1,0 +1,476 @@
+#if !(WINDOWS_UWP || WINDOWS_UWP_XBOX)
+using System;
+#endif
+
+namespace Mivoza.Pdf.Graphics
+{
+    // Summary:
+    //     Represents Code-128 barcode symbology.
+    public class PdfCode128Barcode : Pdf1DBarcode
+    {
+        #region Internal Members
+
+        protected bool isMixedBarcode;
+        
+        #endregion
+
+        #region Private Members
+
+        private int urlCount;
+
+        #endregion
+
+        #region Constructors
+
+        // Summary:
+        //     Initializes a new instance of the Mivoza.Pdf.Graphics.PdfCode128Barcode class.
+        public PdfCode128Barcode()
+        {
+            QuietZones.Left = QuietZones.Right = 10;
+            isMixedBarcode = true;
+        }
+        // Summary:
+        //     Initializes a new instance of the Mivoza.Pdf.Graphics.PdfCode128Barcode class.
+        // Parameters:
+        //   data:
+        //     Barcode data.
+        public PdfCode128Barcode(string data)
+            : this()
+        {
+            Data = data;
+        }
+
+        #endregion
+
+        #region Internal Methods
+
+        protected override void Initialize()
+        {
+            stopSymbol = 'ÿ';
+
+            allowedSymbols = "\x00\x01\x02\x03\x04\x05\x06\x07\x08\x09\x0a\x0b\x0c\x0d\x0e\x0f\x10\x11\x12\x13\x14\x15\x16\x17\x18\x19\x1a\x1b\x1c\x1d\x1e\x1f " +
+                             "!\"#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\\]^_`abcdefghijklmnopqrstuvwxyz{|}~\x7fðñòóô";
+
+            intercharacterGapSize = 0;
+            enableCheckSum = true;
+            showCheckSum = false;
+        }
+
+        protected internal override char[] GetCheckSumSymbols()
+        {
+            if (enableCheckSum)
+            {
+                string data = GetDataToEncode(this.data);
+                int checkSum = this.valuesHeader[startSymbol].CloneBuilder;
+                for (int index = 0; index < data.Length; index++)
+                {
+                    if (this.valuesHeader.ContainsKey(data[index]))
+                        checkSum += this.valuesHeader[data[index]].CloneBuilder * (index + 1);
+                }
+
+                checkSum %= 103;
+
+                char symbol = '\0';
+
+                if(isMixedBarcode)
+                {
+                    symbol = (char)(checkSum + urlCount);
+                }
+                else
+                {
+                    symbol = GetSymbolByValue(checkSum);
+                }
+
+                return new char[] { symbol };
+            }
+
+            return null;
+        }
+
+        protected override string GetDataToEncode(string originalData)
+        {
+            int checkSum = 0;
+            PdfCode128ABarcode tablePartA = new PdfCode128ABarcode();
+            PdfCode128BBarcode tablePartB = new PdfCode128BBarcode();
+            PdfCode128CBarcode tablePartC = new PdfCode128CBarcode();
+            valuesHeader.Clear();
+
+            if (string.IsNullOrEmpty(originalData))
+            {
+                this.startSymbol = tablePartA.parentContainer;
+                this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
+                this.stopSymbol = tablePartA.idHandle;
+                this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
+                this.valuesHeader['\0'] = tablePartA.UncheckPage['\0'];
+
+                return "";
+            }
+
+            if (originalData.Length == 1)
+            {
+                if (tablePartA.FindWindow.IndexOf(originalData[0]) != -1)
+                {
+                    //start table A
+                    checkSum = 103;
+                    this.startSymbol = tablePartA.parentContainer;
+                    this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
+                    this.stopSymbol = tablePartA.idHandle;
+                    this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
+                    this.valuesHeader[originalData[0]] = tablePartA.UncheckPage[originalData[0]];
+                    var diskAttribute = tablePartA.UncheckPage[originalData[0]];
+                    checkSum = (checkSum + diskAttribute.CloneBuilder) % 103;
+                    char symbolA = tablePartA.GetSymbolByValue(checkSum);
+                    char innerA = LoadWindow((char)checkSum);
+                    urlCount = innerA - checkSum;
+                    this.valuesHeader[innerA] = tablePartA.UncheckPage[symbolA];
+                    return originalData;
+                }
+                //start table B
+                checkSum = 104;
+                this.startSymbol = tablePartB.parentContainer;
+                this.valuesHeader[tablePartB.parentContainer] = tablePartB.UncheckPage[tablePartB.parentContainer];
+                this.stopSymbol = tablePartB.idHandle;
+                this.valuesHeader[tablePartB.idHandle] = tablePartB.UncheckPage[tablePartB.idHandle];
+                this.valuesHeader[originalData[0]] = tablePartB.UncheckPage[originalData[0]];
+                var disk = tablePartB.UncheckPage[originalData[0]];
+                checkSum = (checkSum + disk.CloneBuilder) % 103;
+                char key = tablePartB.GetSymbolByValue(checkSum);
+                char ike = LoadWindow((char)checkSum);
+                urlCount = ike - checkSum;
+                this.valuesHeader[ike] = tablePartB.UncheckPage[key];
+                return originalData;
+            }
+
+            string chart = "";
+            int i = 0;
+            System.Text.StringBuilder buffer = new System.Text.StringBuilder();
+            int step = 1;
+
+            if (char.IsDigit(originalData[0]) && char.IsDigit(originalData[1]))
+            {
+                chart = "C";
+                //start table C
+                checkSum = 105;
+                this.startSymbol = tablePartC.parentContainer;
+                this.valuesHeader[tablePartC.parentContainer] = tablePartC.UncheckPage[tablePartC.parentContainer];
+                var o = (char)((originalData[0] - 48) * 10 + (originalData[1] - 48));
+                char d = LoadWindow(o);
+                this.valuesHeader[d] = tablePartC.UncheckPage[o];
+                buffer.Append(d);
+                i += 2;
+                var disk = tablePartC.UncheckPage[o];
+                checkSum += disk.CloneBuilder * step;
+                step++;
+            }
+            else if (tablePartB.FindWindow.IndexOf(originalData[0]) != -1 && tablePartB.FindWindow.IndexOf(originalData[1]) != -1)
+            {
+                chart = "B";
+                //start table B
+                checkSum = 104;
+                this.startSymbol = tablePartB.parentContainer;
+                this.valuesHeader[tablePartB.parentContainer] = tablePartB.UncheckPage[tablePartB.parentContainer];
+
+                char c = LoadWindow(originalData[0]);
+                this.valuesHeader[c] = tablePartB.UncheckPage[originalData[0]];
+                buffer.Append(c);
+
+                c = LoadWindow(originalData[1]);
+                this.valuesHeader[c] = tablePartB.UncheckPage[originalData[1]];
+                buffer.Append(c);
+
+                i += 2;
+                var disk = tablePartB.UncheckPage[originalData[0]];
+                checkSum += disk.CloneBuilder * step;
+                step++;
+                disk = tablePartB.UncheckPage[originalData[1]];
+                checkSum += disk.CloneBuilder * step;
+                step++;
+            }
+            else if (tablePartA.FindWindow.IndexOf(originalData[0]) != -1 && tablePartA.FindWindow.IndexOf(originalData[1]) != -1)
+            {
+                chart = "A";
+                //start table A
+                checkSum = 103;
+                this.startSymbol = tablePartA.parentContainer;
+                this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
+
+                char c = LoadWindow(originalData[0]);
+                this.valuesHeader[c] = tablePartA.UncheckPage[originalData[0]];
+                buffer.Append(c);
+
+                c = LoadWindow(originalData[1]);
+                this.valuesHeader[c] = tablePartA.UncheckPage[originalData[1]];
+                buffer.Append(c);
+
+                i += 2;
+                var disk = tablePartA.UncheckPage[originalData[0]];
+                checkSum += disk.CloneBuilder * step;
+                step++;
+                disk = tablePartA.UncheckPage[originalData[1]];
+                checkSum += disk.CloneBuilder * step;
+                step++;
+            }
+            else if (tablePartB.FindWindow.IndexOf(originalData[0]) != -1) //B
+            {
+                chart = "B";
+                //start table B
+                checkSum = 104;
+                this.startSymbol = tablePartB.parentContainer;
+                this.valuesHeader[tablePartB.parentContainer] = tablePartB.UncheckPage[tablePartB.parentContainer];
+                char c = LoadWindow(originalData[0]);
+                this.valuesHeader[c] = tablePartB.UncheckPage[originalData[0]];
+                buffer.Append(c);
+                i++;
+                var disk = tablePartB.UncheckPage[originalData[0]];
+                checkSum += disk.CloneBuilder * step;
+                step++;
+            }
+            else
+            {
+                //Default - A
+                chart = "A";
+                //start table A
+                checkSum = 103;
+                this.startSymbol = tablePartA.parentContainer;
+                this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
+                char ud = LoadWindow(originalData[0]);
+                this.valuesHeader[ud] = tablePartA.UncheckPage[originalData[0]];
+                buffer.Append(ud);
+                i++;
+                var disks = tablePartA.UncheckPage[originalData[0]];
+                checkSum += disks.CloneBuilder * step;
+                step++;
+            }
+
+            while (i < originalData.Length)
+            {
+                if (chart == "A")
+                {
+                    int num;
+
+                    for (num = 0; i + num < originalData.Length; num++)
+                    {
+                        if (!char.IsDigit(originalData[i + num]))
+                        {
+                            break;
+                        }
+                    }
+
+                    if (num >= 4)
+                    {
+                        chart = "C";
+                        buffer.Append('ü');
+                        this.valuesHeader['ü'] = tablePartA.UncheckPage['ü'];
+                        var diskAttribute = tablePartA.UncheckPage['ü'];
+                        checkSum += diskAttribute.CloneBuilder * step;
+                        step++;
+                        continue;
+                    }
+
+                    if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                    {
+                        char c = LoadWindow(originalData[i]);
+                        buffer.Append(c);
+                        this.valuesHeader[c] = tablePartA.UncheckPage[originalData[i]];
+                        var disk = tablePartA.UncheckPage[originalData[i]];
+                        checkSum += disk.CloneBuilder * step;
+                        step++;
+                        i++;
+                        continue;
+                    }
+                    else if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                    {
+                        if (i + 1 < originalData.Length)
+                        {
+                            if (tablePartB.FindWindow.IndexOf(originalData[i + 1]) != -1)
+                            {
+                                chart = "B";
+                                buffer.Append('û');
+                                this.valuesHeader['û'] = tablePartA.UncheckPage['û'];
+                                var disk = tablePartA.UncheckPage['û'];
+                                checkSum += disk.CloneBuilder * step;
+                                step++;
+                                continue;
+                            }
+                        }
+                        buffer.Append('ô');
+                        this.valuesHeader['ô'] = tablePartA.UncheckPage['ô'];
+                        char c = LoadWindow(originalData[i]);
+                        buffer.Append(c);
+                        this.valuesHeader[c] = tablePartB.UncheckPage[originalData[i]];
+                        var disk1 = tablePartA.UncheckPage['ô'];
+                        checkSum += disk1.CloneBuilder * step;
+                        step++;
+                        var disk2 = tablePartB.UncheckPage[originalData[i]];
+                        checkSum += disk2.CloneBuilder * step;
+                        step++;
+                        i++;
+                        continue;
+                    }
+                }
+
+                if (chart == "B")
+                {
+                    int num;
+
+                    for (num = 0; i + num < originalData.Length; num++)
+                    {
+                        if (!char.IsDigit(originalData[i + num]))
+                        {
+                            break;
+                        }
+                    }
+
+                    if (num >= 4)
+                    {
+                        chart = "C";
+                        buffer.Append('ü');
+                        this.valuesHeader['ü'] = tablePartB.UncheckPage['ü'];
+                        var diskAttribute = tablePartB.UncheckPage['ü'];
+                        checkSum += diskAttribute.CloneBuilder * step;
+                        step++;
+                        continue;
+                    }
+
+                    if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                    {
+                        char c = LoadWindow(originalData[i]);
+                        buffer.Append(c);
+                        this.valuesHeader[c] = tablePartB.UncheckPage[originalData[i]];
+                        var disk = tablePartB.UncheckPage[originalData[i]];
+                        checkSum += disk.CloneBuilder * step;
+                        step++;
+                        i++;
+                        continue;
+                    }
+                    else if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                    {
+                        if (i + 1 < originalData.Length)
+                        {
+                            if (tablePartA.FindWindow.IndexOf(originalData[i + 1]) != -1)
+                            {
+                                chart = "A";
+                                buffer.Append('ú');
+                                this.valuesHeader['ú'] = tablePartB.UncheckPage['ú'];
+                                var disk = tablePartB.UncheckPage['ú'];
+                                checkSum += disk.CloneBuilder * step;
+                                step++;
+                                continue;
+                            }
+                        }
+                        buffer.Append('ô');
+                        this.valuesHeader['ô'] = tablePartB.UncheckPage['ô'];
+                        char c = LoadWindow(originalData[i]);
+                        buffer.Append(c);
+                        this.valuesHeader[c] = tablePartA.UncheckPage[originalData[i]];
+                        var disk1 = tablePartB.UncheckPage['ô'];
+                        checkSum += disk1.CloneBuilder * step;
+                        step++;
+                        var disk2 = tablePartA.UncheckPage[originalData[i]];
+                        checkSum += disk2.CloneBuilder * step;
+                        step++;
+                        i++;
+                        continue;
+                    }
+                }
+
+                if (chart == "C")
+                {
+                    if (i + 1 < originalData.Length)
+                    {
+                        if (char.IsDigit(originalData[i]))
+                        {
+                            if (char.IsDigit(originalData[i + 1]))
+                            {
+                                var o = (char)((originalData[i] - 48) * 10 + (originalData[i + 1] - 48));
+                                char c = LoadWindow(o);
+                                this.valuesHeader[c] = tablePartC.UncheckPage[o];
+                                buffer.Append(c);
+                                i += 2;
+                                var disk = tablePartC.UncheckPage[o];
+                                checkSum += disk.CloneBuilder * step;
+                                step++;
+                                continue;
+                            }
+                        }
+                    }
+
+                    if (i + 1 < originalData.Length)
+                    {
+                        if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                        {
+                            if (tablePartB.FindWindow.IndexOf(originalData[i + 1]) != -1)
+                            {
+                                chart = "B";
+                                buffer.Append('û');
+                                this.valuesHeader['û'] = tablePartC.UncheckPage['û'];
+                                var disk = tablePartC.UncheckPage['û'];
+                                checkSum += disk.CloneBuilder * step;
+                                step++;
+                                continue;
+                            }
+                        }
+                    }
+
+                    if (i + 1 < originalData.Length)
+                    {
+                        if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                        {
+                            if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                            {
+                                chart = "A";
+                                buffer.Append('ú');
+                                this.valuesHeader['ú'] = tablePartC.UncheckPage['ú'];
+                                var disk = tablePartC.UncheckPage['ú'];
+                                checkSum += disk.CloneBuilder * step;
+                                step++;
+                                continue;
+                            }
+                        }
+                    }
+
+                    if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                    {
+                        chart = "B";
+                        buffer.Append('û');
+                        this.valuesHeader['û'] = tablePartC.UncheckPage['û'];
+                        var disk = tablePartC.UncheckPage['û'];
+
+                        checkSum += disk.CloneBuilder * step;
+                        step++;
+                    }
+                    else
+                    {
+                        chart = "A";
+                        buffer.Append('ú');
+                        this.valuesHeader['ú'] = tablePartC.UncheckPage['ú'];
+                        var disk = tablePartC.UncheckPage['ú'];
+                        checkSum += disk.CloneBuilder * step;
+                        step++;
+                    }
+                }
+            }
+
+            checkSum %= 103;
+            char symbol = tablePartA.GetSymbolByValue(checkSum);
+            char inner = LoadWindow((char)checkSum);
+            urlCount = inner - checkSum;
+            this.valuesHeader[inner] = tablePartA.UncheckPage[symbol];
+            //print end table
+            this.stopSymbol = tablePartA.idHandle;
+            this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
+            return buffer.ToString();
+        }
+
+        private char LoadWindow(char address)
+        {
+            while (this.valuesHeader.ContainsKey(address))
+            {
+                address += (char)256;
+            }
+
+            return address;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,178 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Code 93 barcode. Symbols have six-element bar/space width patterns, and two check characters
+    /// are computed modulo 47.
+    /// </summary>
+    public class PdfCode93Barcode : Pdf1DBarcode
+    {
+        public PdfCode93Barcode()
+        {
+
+        }
+
+        public PdfCode93Barcode(string data)
+            : this()
+        {
+            this.Data = data;
+        }
+
+        /// <summary>
+        /// Sets up the symbol set, the start and stop symbols, and the width pattern for each
+        /// symbol. The checksum code depends on the numeric values stored here.
+        /// </summary>
+        protected override void Initialize()
+        {
+            this.startSymbol = '*';
+
+            // The stop symbol is '\xff'. Its table entry has seven widths instead of six, one more
+            // than the data symbols.
+            this.stopSymbol = '\xff';
+
+            this.allowedSymbols = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ-. $/+%";
+
+            this.enableCheckSum = true;
+
+            // Code 93 symbols sit directly next to each other, with no spacing between characters.
+            this.intercharacterGapSize = 0;
+
+            // In each entry, the second argument runs 0-42 for the allowed symbols in the order of
+            // allowedSymbols. The six widths of each pattern add up to 9.
+            this.valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
+            this.valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
+            this.valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
+            this.valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
+            this.valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 2, 1, 1, 1, 2 });
+            this.valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
+            this.valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
+            this.valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
+            this.valuesHeader['8'] = new DiskAttribute('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
+            this.valuesHeader['9'] = new DiskAttribute('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
+            this.valuesHeader['A'] = new DiskAttribute('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
+            this.valuesHeader['B'] = new DiskAttribute('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
+            this.valuesHeader['C'] = new DiskAttribute('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
+            this.valuesHeader['D'] = new DiskAttribute('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
+            this.valuesHeader['E'] = new DiskAttribute('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
+            this.valuesHeader['F'] = new DiskAttribute('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
+            this.valuesHeader['G'] = new DiskAttribute('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
+            this.valuesHeader['H'] = new DiskAttribute('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
+            this.valuesHeader['I'] = new DiskAttribute('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
+            this.valuesHeader['J'] = new DiskAttribute('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
+            this.valuesHeader['K'] = new DiskAttribute('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
+            this.valuesHeader['L'] = new DiskAttribute('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
+            this.valuesHeader['M'] = new DiskAttribute('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
+            this.valuesHeader['N'] = new DiskAttribute('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
+            this.valuesHeader['O'] = new DiskAttribute('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
+            this.valuesHeader['P'] = new DiskAttribute('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
+            this.valuesHeader['Q'] = new DiskAttribute('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
+            this.valuesHeader['R'] = new DiskAttribute('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
+            this.valuesHeader['S'] = new DiskAttribute('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
+            this.valuesHeader['T'] = new DiskAttribute('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
+            this.valuesHeader['U'] = new DiskAttribute('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
+            this.valuesHeader['V'] = new DiskAttribute('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
+            this.valuesHeader['W'] = new DiskAttribute('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
+            this.valuesHeader['X'] = new DiskAttribute('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
+            this.valuesHeader['Y'] = new DiskAttribute('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
+            this.valuesHeader['Z'] = new DiskAttribute('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
+            this.valuesHeader['-'] = new DiskAttribute('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
+            this.valuesHeader['.'] = new DiskAttribute('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
+            this.valuesHeader[' '] = new DiskAttribute(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
+            this.valuesHeader['$'] = new DiskAttribute('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
+            this.valuesHeader['/'] = new DiskAttribute('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
+            this.valuesHeader['+'] = new DiskAttribute('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
+            this.valuesHeader['%'] = new DiskAttribute('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
+            // The start and stop entries also carry 0 in the second argument, the same number as
+            // '0'.
+            this.valuesHeader['*'] = new DiskAttribute('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
+            this.valuesHeader['ÿ'] = new DiskAttribute('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
+            // 'û', 'ü', 'ý' and 'þ' continue the numbering at 43-46. With 0-42 this gives the 47
+            // values that a modulo-47 check result can take. They are not in allowedSymbols.
+            this.valuesHeader['û'] = new DiskAttribute('û', 43, new byte[] { 1, 2, 1, 2, 2, 0 });
+            this.valuesHeader['ü'] = new DiskAttribute('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
+            this.valuesHeader['ý'] = new DiskAttribute('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
+            this.valuesHeader['þ'] = new DiskAttribute('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
+        }
+
+        /// <summary>
+        /// Returns the two check symbols, or null when checksums are disabled. Both are worked out
+        /// from the data after GetDataToEncode, not from the raw text.
+        /// </summary>
+        protected internal override char[] GetCheckSumSymbols()
+        {
+            
+            if (this.enableCheckSum)
+            {
+                char[] checkSumSymbols = new char[2];
+
+                int accumulator = 0;
+                string encodedData = this.GetDataToEncode(this.data);
+                int encodedDataLength = encodedData.Length;
+                int i;
+                int weight;
+                DiskAttribute value;
+                for (i = 0; i < encodedDataLength; i++)
+                {
+                    // Weights count from the rightmost symbol, starting at 1 and going back to 1
+                    // after 20. With 25 symbols, the first symbol has weight 25 % 20 = 5, and the
+                    // symbol at i = 5 gets 20 instead of 0.
+                    weight = (encodedDataLength - i) % 20;
+                    if (weight == 0)
+                    {
+                        weight = 20;
+                    }
+                    value = this.valuesHeader[encodedData[i]];
+                    if (value != null)
+                    {
+                        accumulator += value.CloneBuilder * weight;
+                    }
+                }
+
+                // Keeps the result in 0-46 so it can be turned back into a symbol.
+                accumulator %= 47;
+
+                char checkSumSymbol1 = this.GetSymbolByValue(accumulator);
+                // A zero from GetSymbolByValue leaves the first slot as '\0' and does not add
+                // anything to encodedData.
+                if (checkSumSymbol1 != 0)
+                {
+                    checkSumSymbols[0] = checkSumSymbol1;
+                    // The second check symbol covers the first one, so it must be added before the
+                    // second pass.
+                    encodedData += checkSumSymbol1;
+                }
+
+                accumulator = 0;
+                encodedDataLength = encodedData.Length;
+                int k;
+                for (k = 0; k < encodedDataLength; k++)
+                {
+                    // Same scheme as the first pass, but the weights go back to 1 after 15 instead
+                    // of 20.
+                    weight = (encodedDataLength - k) % 15;
+                    if (weight == 0)
+                    {
+                        weight = 15;
+                    }
+                    DiskAttribute valueNormal = this.valuesHeader[encodedData[k]];
+                    if (valueNormal != null)
+                    {
+                        accumulator += valueNormal.CloneBuilder * weight;
+                    }
+                }
+                accumulator %= 47;
+
+                char checkSumSymbol2 = this.GetSymbolByValue(accumulator);
+                if (checkSumSymbol2 != 0)
+                {
+                    checkSumSymbols[1] = checkSumSymbol2;
+                }
+
+                return checkSumSymbols;
+
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+
+    /// <summary>
+    /// Represents Coop 25 barcode.
+    /// </summary>
+    public class PdfCoop25Barcode : PdfCode25Barcode
+    {
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCoop25Barcode class.
+        /// </summary>
+        public PdfCoop25Barcode()
+        { }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCoop25Barcode class with the specified data
+        /// to encode.
+        /// </summary>
+        /// <param name="data">
+        /// Data to encode as a barcode.
+        /// </param>
+        public PdfCoop25Barcode(string data) : base(data)
+        { }
+
+        /// <summary>
+        /// Coop 2 of 5 accepts digits only, and its start and stop use private marker characters
+        /// that can never occur in the data.
+        /// </summary>
+        protected override void Initialize()
+        {
+            // Coop 25 barcode allowed symbols.
+            startSymbol = '\xFE';
+            // '\xFE' and '\xFF' are table keys, so they must stay outside the allowed digits.
+            stopSymbol = '\xFF';
+
+            allowedSymbols = "0123456789";
+
+            // Coop 25 barcode wide to narrow ratio.
+            wideToNarrowRatio = 2;
+
+            // Each digit has five element widths, two of them wide and three narrow; with a ratio
+            // of 2, a wide element is twice a narrow one.
+            valuesHeader['0'] = new DiskAttribute('0', 00, new byte[] { 2, 2, 1, 1, 1 });
+            valuesHeader['1'] = new DiskAttribute('1', 01, new byte[] { 1, 1, 1, 2, 2 });
+            valuesHeader['2'] = new DiskAttribute('2', 02, new byte[] { 1, 1, 2, 1, 2 });
+            valuesHeader['3'] = new DiskAttribute('3', 03, new byte[] { 1, 1, 2, 2, 1 });
+            valuesHeader['4'] = new DiskAttribute('4', 04, new byte[] { 1, 2, 1, 1, 2 });
+            valuesHeader['5'] = new DiskAttribute('5', 05, new byte[] { 1, 2, 1, 2, 1 });
+            valuesHeader['6'] = new DiskAttribute('6', 06, new byte[] { 1, 2, 2, 1, 1 });
+            valuesHeader['7'] = new DiskAttribute('7', 07, new byte[] { 2, 1, 1, 1, 2 });
+            valuesHeader['8'] = new DiskAttribute('8', 08, new byte[] { 2, 1, 1, 2, 1 });
+            valuesHeader['9'] = new DiskAttribute('9', 09, new byte[] { 2, 1, 2, 1, 1 });
+            // Start and stop patterns have only three elements and value 0, so they add nothing to
+            // any check value computed from these values.
+            valuesHeader['\xFE'] = new DiskAttribute('\xFE', 00, new byte[] { 2, 1, 2 });
+            valuesHeader['\xFF'] = new DiskAttribute('\xFF', 00, new byte[] { 1, 2, 2 });
+        }
+    }
+}

@@ -1,0 +1,217 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents EAN/UCC-128 barcode.
+    /// </summary>
+    public class PdfEan128Barcode : PdfCode128Barcode
+    {
+
+        /// <summary>
+        /// Initializes a new instance of the PdfEan128Barcode class.
+        /// </summary>
+        public PdfEan128Barcode()
+        {
+            // EAN-128 is drawn from one fixed table, the Code B layout plus function symbols,
+            // rather than switching between code sets; both constructors set this flag.
+            isMixedBarcode = false;
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfEan128Barcode class with the specified data
+        /// to encode.
+        /// </summary>
+        /// <param name="data">
+        /// Data to encode as a barcode.
+        /// </param>
+        public PdfEan128Barcode(string data) : base(data)
+        {
+            isMixedBarcode = false;
+        }
+
+        /// <summary>
+        /// Used both as the FNC1 prefix in the encoded symbols and as the bracketed caption text;
+        /// no format check is made on it here.
+        /// </summary>
+        string nameToken;
+        /// <summary>
+        /// Gets or sets application identifier.
+        /// </summary>
+        public string ApplicationIdentifier
+        {
+            get { return nameToken; }
+            set
+            {
+                nameToken = value;
+            }
+        }
+
+        /// <summary>
+        /// base.Initialize runs first, so every table entry below overwrites the Code 128 values
+        /// for the same key.
+        /// </summary>
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            // EAN128 barcode allowed symbols.
+            startSymbol = '\xFD';
+
+            // '\xF0' to '\xF4' stand for function symbols and may appear in the data. '\xF5' and
+            // '\xF6' have table entries but are left out of this set, so the validator rejects
+            // them in input.
+            allowedSymbols = @" !""#$%&'()*+,-./0123456789:;<=>?@ABCDEFGHIJKLMNOPQRSTUVWXYZ[\]^_`abcdefghijklmnopqrstuvwxyz{|}~" + (char)127 + '\xF0' + '\xF1' + '\xF2' + '\xF3' + '\xF4';
+
+            valuesHeader[' '] = new DiskAttribute(' ', 00, new byte[] { 2, 1, 2, 2, 2, 2 });
+            valuesHeader['!'] = new DiskAttribute('!', 01, new byte[] { 2, 2, 2, 1, 2, 2 });
+            valuesHeader['"'] = new DiskAttribute('"', 02, new byte[] { 2, 2, 2, 2, 2, 1 });
+            valuesHeader['#'] = new DiskAttribute('#', 03, new byte[] { 1, 2, 1, 2, 2, 3 });
+            valuesHeader['$'] = new DiskAttribute('$', 04, new byte[] { 1, 2, 1, 3, 2, 2 });
+            valuesHeader['%'] = new DiskAttribute('%', 05, new byte[] { 1, 3, 1, 2, 2, 2 });
+            valuesHeader['&'] = new DiskAttribute('&', 06, new byte[] { 1, 2, 2, 2, 1, 3 });
+            valuesHeader['\''] = new DiskAttribute('\'', 07, new byte[] { 1, 2, 2, 3, 1, 2 });
+            valuesHeader['('] = new DiskAttribute('(', 08, new byte[] { 1, 3, 2, 2, 1, 2 });
+            valuesHeader[')'] = new DiskAttribute(')', 09, new byte[] { 2, 2, 1, 2, 1, 3 });
+            valuesHeader['*'] = new DiskAttribute('*', 10, new byte[] { 2, 2, 1, 3, 1, 2 });
+            valuesHeader['+'] = new DiskAttribute('+', 11, new byte[] { 2, 3, 1, 2, 1, 2 });
+            valuesHeader[','] = new DiskAttribute(',', 12, new byte[] { 1, 1, 2, 2, 3, 2 });
+            valuesHeader['-'] = new DiskAttribute('-', 13, new byte[] { 1, 2, 2, 1, 3, 2 });
+            valuesHeader['.'] = new DiskAttribute('.', 14, new byte[] { 1, 2, 2, 2, 3, 1 });
+            valuesHeader['/'] = new DiskAttribute('/', 15, new byte[] { 1, 1, 3, 2, 2, 2 });
+            valuesHeader['0'] = new DiskAttribute('0', 16, new byte[] { 1, 2, 3, 1, 2, 2 });
+            valuesHeader['1'] = new DiskAttribute('1', 17, new byte[] { 1, 2, 3, 2, 2, 1 });
+            valuesHeader['2'] = new DiskAttribute('2', 18, new byte[] { 2, 2, 3, 2, 1, 1 });
+            valuesHeader['3'] = new DiskAttribute('3', 19, new byte[] { 2, 2, 1, 1, 3, 2 });
+            valuesHeader['4'] = new DiskAttribute('4', 20, new byte[] { 2, 2, 1, 2, 3, 1 });
+            valuesHeader['5'] = new DiskAttribute('5', 21, new byte[] { 2, 1, 3, 2, 1, 2 });
+            valuesHeader['6'] = new DiskAttribute('6', 22, new byte[] { 2, 2, 3, 1, 1, 2 });
+            valuesHeader['7'] = new DiskAttribute('7', 23, new byte[] { 3, 1, 2, 1, 3, 1 });
+            valuesHeader['8'] = new DiskAttribute('8', 24, new byte[] { 3, 1, 1, 2, 2, 2 });
+            valuesHeader['9'] = new DiskAttribute('9', 25, new byte[] { 3, 2, 1, 1, 2, 2 });
+            valuesHeader[':'] = new DiskAttribute(':', 26, new byte[] { 3, 2, 1, 2, 2, 1 });
+            valuesHeader[';'] = new DiskAttribute(';', 27, new byte[] { 3, 1, 2, 2, 1, 2 });
+            valuesHeader['<'] = new DiskAttribute('<', 28, new byte[] { 3, 2, 2, 1, 1, 2 });
+            valuesHeader['='] = new DiskAttribute('=', 29, new byte[] { 3, 2, 2, 2, 1, 1 });
+            valuesHeader['>'] = new DiskAttribute('>', 30, new byte[] { 2, 1, 2, 1, 2, 3 });
+            valuesHeader['?'] = new DiskAttribute('?', 31, new byte[] { 2, 1, 2, 3, 2, 1 });
+            valuesHeader['@'] = new DiskAttribute('@', 32, new byte[] { 2, 3, 2, 1, 2, 1 });
+            valuesHeader['A'] = new DiskAttribute('A', 33, new byte[] { 1, 1, 1, 3, 2, 3 });
+            valuesHeader['B'] = new DiskAttribute('B', 34, new byte[] { 1, 3, 1, 1, 2, 3 });
+            valuesHeader['C'] = new DiskAttribute('C', 35, new byte[] { 1, 3, 1, 3, 2, 1 });
+            valuesHeader['D'] = new DiskAttribute('D', 36, new byte[] { 1, 1, 2, 3, 1, 3 });
+            valuesHeader['E'] = new DiskAttribute('E', 37, new byte[] { 1, 3, 2, 1, 1, 3 });
+            valuesHeader['F'] = new DiskAttribute('F', 38, new byte[] { 1, 3, 2, 3, 1, 1 });
+            valuesHeader['G'] = new DiskAttribute('G', 39, new byte[] { 2, 1, 1, 3, 1, 3 });
+            valuesHeader['H'] = new DiskAttribute('H', 40, new byte[] { 2, 3, 1, 1, 1, 3 });
+            valuesHeader['I'] = new DiskAttribute('I', 41, new byte[] { 2, 3, 1, 3, 1, 1 });
+            valuesHeader['J'] = new DiskAttribute('J', 42, new byte[] { 1, 1, 2, 1, 3, 3 });
+            valuesHeader['K'] = new DiskAttribute('K', 43, new byte[] { 1, 1, 2, 3, 3, 1 });
+            valuesHeader['L'] = new DiskAttribute('L', 44, new byte[] { 1, 3, 2, 1, 3, 1 });
+            valuesHeader['M'] = new DiskAttribute('M', 45, new byte[] { 1, 1, 3, 1, 2, 3 });
+            valuesHeader['N'] = new DiskAttribute('N', 46, new byte[] { 1, 1, 3, 3, 2, 1 });
+            valuesHeader['O'] = new DiskAttribute('O', 47, new byte[] { 1, 3, 3, 1, 2, 1 });
+            valuesHeader['P'] = new DiskAttribute('P', 48, new byte[] { 3, 1, 3, 1, 2, 1 });
+            valuesHeader['Q'] = new DiskAttribute('Q', 49, new byte[] { 2, 1, 1, 3, 3, 1 });
+            valuesHeader['R'] = new DiskAttribute('R', 50, new byte[] { 2, 3, 1, 1, 3, 1 });
+            valuesHeader['S'] = new DiskAttribute('S', 51, new byte[] { 2, 1, 3, 1, 1, 3 });
+            valuesHeader['T'] = new DiskAttribute('T', 52, new byte[] { 2, 1, 3, 3, 1, 1 });
+            valuesHeader['U'] = new DiskAttribute('U', 53, new byte[] { 2, 1, 3, 1, 3, 1 });
+            valuesHeader['V'] = new DiskAttribute('V', 54, new byte[] { 3, 1, 1, 1, 2, 3 });
+            valuesHeader['W'] = new DiskAttribute('W', 55, new byte[] { 3, 1, 1, 3, 2, 1 });
+            valuesHeader['X'] = new DiskAttribute('X', 56, new byte[] { 3, 3, 1, 1, 2, 1 });
+            valuesHeader['Y'] = new DiskAttribute('Y', 57, new byte[] { 3, 1, 2, 1, 1, 3 });
+            valuesHeader['Z'] = new DiskAttribute('Z', 58, new byte[] { 3, 1, 2, 3, 1, 1 });
+            valuesHeader['['] = new DiskAttribute('[', 59, new byte[] { 3, 3, 2, 1, 1, 1 });
+            valuesHeader['\\'] = new DiskAttribute('\\', 60, new byte[] { 3, 1, 4, 1, 1, 1 });
+            valuesHeader[']'] = new DiskAttribute(']', 61, new byte[] { 2, 2, 1, 4, 1, 1 });
+            valuesHeader['^'] = new DiskAttribute('^', 62, new byte[] { 4, 3, 1, 1, 1, 1 });
+            valuesHeader['_'] = new DiskAttribute('_', 63, new byte[] { 1, 1, 1, 2, 2, 4 });
+            valuesHeader['`'] = new DiskAttribute('`', 64, new byte[] { 1, 1, 1, 4, 2, 2 });
+            valuesHeader['a'] = new DiskAttribute('a', 65, new byte[] { 1, 2, 1, 1, 2, 4 });
+            valuesHeader['b'] = new DiskAttribute('b', 66, new byte[] { 1, 2, 1, 4, 2, 1 });
+            valuesHeader['c'] = new DiskAttribute('c', 67, new byte[] { 1, 4, 1, 1, 2, 2 });
+            valuesHeader['d'] = new DiskAttribute('d', 68, new byte[] { 1, 4, 1, 2, 2, 1 });
+            valuesHeader['e'] = new DiskAttribute('e', 69, new byte[] { 1, 1, 2, 2, 1, 4 });
+            valuesHeader['f'] = new DiskAttribute('f', 70, new byte[] { 1, 1, 2, 4, 1, 2 });
+            valuesHeader['g'] = new DiskAttribute('g', 71, new byte[] { 1, 2, 2, 1, 1, 4 });
+            valuesHeader['h'] = new DiskAttribute('h', 72, new byte[] { 1, 2, 2, 4, 1, 1 });
+            valuesHeader['i'] = new DiskAttribute('i', 73, new byte[] { 1, 4, 2, 1, 1, 2 });
+            valuesHeader['j'] = new DiskAttribute('j', 74, new byte[] { 1, 4, 2, 2, 1, 1 });
+            valuesHeader['k'] = new DiskAttribute('k', 75, new byte[] { 2, 4, 1, 2, 1, 1 });
+            valuesHeader['l'] = new DiskAttribute('l', 76, new byte[] { 2, 2, 1, 1, 1, 4 });
+            valuesHeader['m'] = new DiskAttribute('m', 77, new byte[] { 4, 1, 3, 1, 1, 1 });
+            valuesHeader['n'] = new DiskAttribute('n', 78, new byte[] { 2, 4, 1, 1, 1, 2 });
+            valuesHeader['o'] = new DiskAttribute('o', 79, new byte[] { 1, 3, 4, 1, 1, 1 });
+            valuesHeader['p'] = new DiskAttribute('p', 80, new byte[] { 1, 1, 1, 2, 4, 2 });
+            valuesHeader['q'] = new DiskAttribute('q', 81, new byte[] { 1, 2, 1, 1, 4, 2 });
+            valuesHeader['r'] = new DiskAttribute('r', 82, new byte[] { 1, 2, 1, 2, 4, 1 });
+            valuesHeader['s'] = new DiskAttribute('s', 83, new byte[] { 1, 1, 4, 2, 1, 2 });
+            valuesHeader['t'] = new DiskAttribute('t', 84, new byte[] { 1, 2, 4, 1, 1, 2 });
+            valuesHeader['u'] = new DiskAttribute('u', 85, new byte[] { 1, 2, 4, 2, 1, 1 });
+            valuesHeader['v'] = new DiskAttribute('v', 86, new byte[] { 4, 1, 1, 2, 1, 2 });
+            valuesHeader['w'] = new DiskAttribute('w', 87, new byte[] { 4, 2, 1, 1, 1, 2 });
+            valuesHeader['x'] = new DiskAttribute('x', 88, new byte[] { 4, 2, 1, 2, 1, 1 });
+            valuesHeader['y'] = new DiskAttribute('y', 89, new byte[] { 2, 1, 2, 1, 4, 1 });
+            valuesHeader['z'] = new DiskAttribute('z', 90, new byte[] { 2, 1, 4, 1, 2, 1 });
+            valuesHeader['{'] = new DiskAttribute('{', 91, new byte[] { 4, 1, 2, 1, 2, 1 });
+            valuesHeader['|'] = new DiskAttribute('|', 92, new byte[] { 1, 1, 1, 1, 4, 3 });
+            valuesHeader['}'] = new DiskAttribute('}', 93, new byte[] { 1, 1, 1, 3, 4, 1 });
+            valuesHeader['~'] = new DiskAttribute('~', 94, new byte[] { 1, 3, 1, 1, 4, 1 });
+            valuesHeader['\u007F'] = new DiskAttribute('\u007F', 95, new byte[] { 1, 1, 4, 1, 1, 3 });
+            // The marker characters map to Code 128 values out of order: '\xF0' is 102, the value
+            // GetDataToEncode puts first, which makes the output start with FNC1.
+            valuesHeader['\xF0'] = new DiskAttribute('\xF0', 102, new byte[] { 4, 1, 1, 1, 3, 1 });
+            valuesHeader['\xF1'] = new DiskAttribute('\xF1', 97, new byte[] { 4, 1, 1, 1, 1, 3 });
+            valuesHeader['\xF2'] = new DiskAttribute('\xF2', 96, new byte[] { 1, 1, 4, 3, 1, 1 });
+            valuesHeader['\xF3'] = new DiskAttribute('\xF3', 100, new byte[] { 1, 1, 4, 1, 3, 1 });
+            valuesHeader['\xF4'] = new DiskAttribute('\xF4', 98, new byte[] { 4, 1, 1, 3, 1, 1 });
+            valuesHeader['\xF5'] = new DiskAttribute('\xF5', 99, new byte[] { 1, 1, 3, 1, 4, 1 });
+            valuesHeader['\xF6'] = new DiskAttribute('\xF6', 101, new byte[] { 3, 1, 1, 1, 4, 1 });
+            // The start symbol has value 104, so Code B patterns apply from the start.
+            valuesHeader['\xFD'] = new DiskAttribute('\xFD', 104, new byte[] { 2, 1, 1, 2, 1, 4 });
+            // The stop pattern has seven elements where the others have six, and value -1 marks it
+            // as not a data value.
+            valuesHeader['\xFF'] = new DiskAttribute('\xFF', -1, new byte[] { 2, 3, 3, 1, 1, 1, 2 });
+        }
+
+        /// <summary>
+        /// The FNC1 marker comes before the identifier. A null identifier adds nothing, so the
+        /// output is "\xF0" + data.
+        /// </summary>
+        protected override string GetDataToEncode(string originalData)
+        {
+            return "\xF0" + nameToken + originalData;
+        }
+
+        /// <summary>
+        /// The caption shows the identifier in brackets, then the data, then the first check symbol
+        /// only when showCheckSum is on; for identifier "01" and data "123" the caption starts
+        /// "(01)123".
+        /// </summary>
+        protected override string GetBarcodeText()
+        {
+            string checkSumValue = "";
+
+            if (showCheckSum)
+            {
+                char[] checkSumChars = GetCheckSumSymbols();
+                if (checkSumChars != null) // it will be shown.
+                    checkSumValue = new string(checkSumChars[0], 1);
+            }
+            return "(" + nameToken + ")" + data + checkSumValue;
+        }
+
+        protected override string GetBarcodeSymbols()
+        {
+            // When start and stop are hidden or unset, they become empty strings and the check
+            // symbol is still added.
+            string startSymbol = (this.startSymbol == (char)0) || !showStartStopCharacters ? "" : new string(this.startSymbol, 1);
+            string stopSymbol = ((this.stopSymbol == (char)0) || !showStartStopCharacters) ? "" : new string(this.stopSymbol, 1);
+            // The check symbol is added to the data before GetDataToEncode prefixes FNC1 and the
+            // identifier, so it ends up after the data.
+            string checkSumValue = new string(GetCheckSumSymbols()[0], 1);
+            return startSymbol + GetDataToEncode(data + checkSumValue) + stopSymbol;
+        }
+    }
+}

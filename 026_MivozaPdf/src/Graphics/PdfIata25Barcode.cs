@@ -1,0 +1,45 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+	
+    public class PdfIata25Barcode : PdfCode25Barcode
+	{
+		
+		public PdfIata25Barcode()
+		{
+			
+		}
+
+		
+		public PdfIata25Barcode(string data)
+			: base(data)
+		{
+			
+		}
+
+		
+		protected override void Initialize()
+		{
+			// Sets up its own start, stop and digit patterns without calling the base Initialize.
+			startSymbol = '\u00FE';
+			stopSymbol = '\u00FF';
+			allowedSymbols = "0123456789";
+			// Each digit has nine elements in which a 2 marks a wide element, with wide set to
+			// twice narrow.
+			wideToNarrowRatio = 2.0;
+			valuesHeader['0'] = new DiskAttribute('0', 0, new byte[9] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
+			valuesHeader['1'] = new DiskAttribute('1', 1, new byte[9] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
+			valuesHeader['2'] = new DiskAttribute('2', 2, new byte[9] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
+			valuesHeader['3'] = new DiskAttribute('3', 3, new byte[9] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
+			valuesHeader['4'] = new DiskAttribute('4', 4, new byte[9] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
+			valuesHeader['5'] = new DiskAttribute('5', 5, new byte[9] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
+			valuesHeader['6'] = new DiskAttribute('6', 6, new byte[9] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
+			valuesHeader['7'] = new DiskAttribute('7', 7, new byte[9] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
+			valuesHeader['8'] = new DiskAttribute('8', 8, new byte[9] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
+			valuesHeader['9'] = new DiskAttribute('9', 9, new byte[9] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
+			valuesHeader['\u00FE'] = new DiskAttribute('\u00FE', 0, new byte[3] { 1, 1, 1 });
+			valuesHeader['\u00FF'] = new DiskAttribute('\u00FF', 0, new byte[3] { 2, 1, 1 });
+		}
+	}
+}

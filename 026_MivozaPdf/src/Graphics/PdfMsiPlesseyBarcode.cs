@@ -1,0 +1,89 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+  /// <summary>
+  /// Represents MSI Plessey barcode.
+  /// </summary>
+  public class PdfMsiPlesseyBarcode : Pdf1DBarcode
+  {
+    /// <summary>
+    /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfMsiPlesseyBarcode"/> class.
+    /// </summary>
+    public PdfMsiPlesseyBarcode()
+    {
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfMsiPlesseyBarcode"/> class.
+    /// </summary>
+    /// <param name="data">Data string.</param>
+    public PdfMsiPlesseyBarcode(string data)
+      : base(data)
+    {
+    }
+
+    protected override void Initialize()
+    {
+      startSymbol = 'þ';
+      stopSymbol = 'ÿ';
+      enableCheckSum = true;
+      allowedSymbols = "0123456789";
+      // Zero gap makes the eight-element digit patterns run together without extra space between
+      // them.
+      intercharacterGapSize = 0;
+
+      // Each digit is four bit pairs, 1,2 for one value and 2,1 for the other, read from the most
+      // significant bit; '5' is 0101, so 1,2,2,1,1,2,2,1.
+      valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
+      valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
+      valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
+      valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
+      valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
+      valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
+      valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
+      valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
+      valuesHeader['8'] = new DiskAttribute('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
+      valuesHeader['9'] = new DiskAttribute('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
+
+      valuesHeader['þ'] = new DiskAttribute('þ', 0, new byte[] { 2, 1 });
+      valuesHeader['ÿ'] = new DiskAttribute('ÿ', 0, new byte[] { 1, 2, 1 });
+    }
+
+    protected internal override char[] GetCheckSumSymbols()
+    {
+      // With enableCheckSum off this returns null and no check digit is added.
+      if (enableCheckSum)
+      {
+        char[] result = new char[1];
+        int charactersSum = 0;
+        // Weights run 2 to 7 from the rightmost digit and then repeat. Example: "12" gives 2*2 +
+        // 1*3 = 7, 11 - 7 = 4, check '4'.
+        int multiplier = 2;
+        for (int i = data.Length - 1; i >= 0; i--)
+        {
+          int digitValue = data[i] - '0';
+          charactersSum += digitValue * multiplier;
+          multiplier++;
+          if (multiplier > 7)
+          {
+            multiplier = 2;
+          }
+        }
+        // When the remainder is 0, the result is '0' rather than the character for 11.
+        if (charactersSum % 11 == 0)
+        {
+          result[0] = '0';
+        }
+        else
+        {
+          // A remainder of 1 gives 11 - 1 = 10, producing ':' (the character after '9'), which is
+          // not in allowedSymbols.
+          result[0] = (char)('0' + (11 - charactersSum % 11));
+        }
+        return result;
+      }
+      return null;
+    }
+  }
+}

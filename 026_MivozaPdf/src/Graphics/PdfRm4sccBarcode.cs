@@ -1,0 +1,125 @@
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics
+{
+  /// <summary>
+  /// Represents RM4SCC barcode.
+  /// </summary>
+  public class PdfRm4sccBarcode : PdfPostalBarcode
+  {
+    /// <summary>
+    /// Rows are indexed by the sum of the upper values mod 6, and columns by the sum of the lower
+    /// values mod 6.
+    /// </summary>
+    private char[][] checkSymbolTable;
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfRm4sccBarcode"/> class.
+    /// </summary>
+    public PdfRm4sccBarcode()
+    {
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="Mivoza.Pdf.Graphics.PdfRm4sccBarcode"/> class.
+    /// </summary>
+    /// <param name="data">Data string.</param>
+    public PdfRm4sccBarcode(string data)
+      : base(data)
+    {
+    }
+
+    protected override void Initialize()
+    {
+      base.Initialize();
+      startSymbol = '(';
+      stopSymbol = ')';
+      enableCheckSum = true;
+      allowedSymbols = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+
+      // Each row and column pair gives the character whose own values are those numbers. For
+      // example, row 1 column 1 is '0', whose value is 0x101.
+      checkSymbolTable = new char[6][];
+      checkSymbolTable[0] = new char[] { 'Z', 'U', 'V', 'W', 'X', 'Y' };
+      checkSymbolTable[1] = new char[] { '5', '0', '1', '2', '3', '4' };
+      checkSymbolTable[2] = new char[] { 'B', '6', '7', '8', '9', 'A' };
+      checkSymbolTable[3] = new char[] { 'H', 'C', 'D', 'E', 'F', 'G' };
+      checkSymbolTable[4] = new char[] { 'N', 'I', 'J', 'K', 'L', 'M' };
+      checkSymbolTable[5] = new char[] { 'T', 'O', 'P', 'Q', 'R', 'S' };
+
+      // The value packs the row in the high byte and the column in the low byte. For example,
+      // 0x101 means row 1, column 1.
+      valuesHeader['0'] = new ConnectionHelper('0', 0x101, new byte[] { 0, 0, 2, 2 });
+      valuesHeader['1'] = new ConnectionHelper('1', 0x102, new byte[] { 0, 6, 3, 2 });
+      valuesHeader['2'] = new ConnectionHelper('2', 0x103, new byte[] { 0, 6, 2, 3 });
+      valuesHeader['3'] = new ConnectionHelper('3', 0x104, new byte[] { 6, 0, 3, 2 });
+      valuesHeader['4'] = new ConnectionHelper('4', 0x105, new byte[] { 6, 0, 2, 3 });
+      valuesHeader['5'] = new ConnectionHelper('5', 0x100, new byte[] { 6, 6, 3, 3 });
+      valuesHeader['6'] = new ConnectionHelper('6', 0x201, new byte[] { 0, 3, 6, 2 });
+      valuesHeader['7'] = new ConnectionHelper('7', 0x202, new byte[] { 0, 2, 0, 2 });
+      valuesHeader['8'] = new ConnectionHelper('8', 0x203, new byte[] { 0, 2, 6, 3 });
+      valuesHeader['9'] = new ConnectionHelper('9', 0x204, new byte[] { 6, 3, 0, 2 });
+      valuesHeader['A'] = new ConnectionHelper('A', 0x205, new byte[] { 6, 3, 6, 3 });
+      valuesHeader['B'] = new ConnectionHelper('B', 0x200, new byte[] { 6, 2, 0, 3 });
+      valuesHeader['C'] = new ConnectionHelper('C', 0x301, new byte[] { 0, 3, 2, 6 });
+      valuesHeader['D'] = new ConnectionHelper('D', 0x302, new byte[] { 0, 2, 3, 6 });
+      valuesHeader['E'] = new ConnectionHelper('E', 0x303, new byte[] { 0, 2, 2, 0 });
+      valuesHeader['F'] = new ConnectionHelper('F', 0x304, new byte[] { 6, 3, 3, 6 });
+      valuesHeader['G'] = new ConnectionHelper('G', 0x305, new byte[] { 6, 3, 2, 0 });
+      valuesHeader['H'] = new ConnectionHelper('H', 0x300, new byte[] { 6, 2, 3, 0 });
+      valuesHeader['I'] = new ConnectionHelper('I', 0x401, new byte[] { 3, 0, 6, 2 });
+      valuesHeader['J'] = new ConnectionHelper('J', 0x402, new byte[] { 3, 6, 0, 2 });
+      valuesHeader['K'] = new ConnectionHelper('K', 0x403, new byte[] { 3, 6, 6, 3 });
+      valuesHeader['L'] = new ConnectionHelper('L', 0x404, new byte[] { 2, 0, 0, 2 });
+      valuesHeader['M'] = new ConnectionHelper('M', 0x405, new byte[] { 2, 0, 6, 3 });
+      valuesHeader['N'] = new ConnectionHelper('N', 0x400, new byte[] { 2, 6, 0, 3 });
+      valuesHeader['O'] = new ConnectionHelper('O', 0x501, new byte[] { 3, 0, 2, 6 });
+      valuesHeader['P'] = new ConnectionHelper('P', 0x502, new byte[] { 3, 6, 3, 6 });
+      valuesHeader['Q'] = new ConnectionHelper('Q', 0x503, new byte[] { 3, 6, 2, 0 });
+      valuesHeader['R'] = new ConnectionHelper('R', 0x504, new byte[] { 2, 0, 3, 6 });
+      valuesHeader['S'] = new ConnectionHelper('S', 0x505, new byte[] { 2, 0, 2, 0 });
+      valuesHeader['T'] = new ConnectionHelper('T', 0x500, new byte[] { 2, 6, 3, 0 });
+      valuesHeader['U'] = new ConnectionHelper('U', 0x1, new byte[] { 3, 3, 6, 6 });
+      valuesHeader['V'] = new ConnectionHelper('V', 0x2, new byte[] { 3, 2, 0, 6 });
+      valuesHeader['W'] = new ConnectionHelper('W', 0x3, new byte[] { 3, 2, 6, 0 });
+      valuesHeader['X'] = new ConnectionHelper('X', 0x4, new byte[] { 2, 3, 0, 6 });
+      valuesHeader['Y'] = new ConnectionHelper('Y', 0x5, new byte[] { 2, 3, 6, 0 });
+      valuesHeader['Z'] = new ConnectionHelper('Z', 0x0, new byte[] { 2, 2, 0, 0 });
+
+      // Start and stop use value 0x0, but they are never in data, so they never add to the check
+      // sums.
+      valuesHeader['('] = new ConnectionHelper('(', 0x0, new byte[] { 3 });
+      valuesHeader[')'] = new ConnectionHelper(')', 0x0, new byte[] { 2 });
+    }
+
+    protected internal override char[] GetCheckSumSymbols()
+    {
+      if (enableCheckSum)
+      {
+        char[] result = new char[1];
+        int totalCategorySum = 0;
+        int lastCategorySum = 0;
+
+        for (int i = 0; i < data.Length; i++)
+        {
+          // The cast assumes every data character maps to a ConnectionHelper; a character not in
+          // the table throws KeyNotFoundException.
+          ConnectionHelper bc = (ConnectionHelper)valuesHeader[data[i]];
+
+          // Sums stay small for normal data lengths, far from overflow before the % 6.
+          totalCategorySum += bc.CloneBuilder >> 8;
+          lastCategorySum += bc.CloneBuilder & 0xFF;
+        }
+
+        totalCategorySum %= 6;
+        lastCategorySum %= 6;
+
+        // Example: "0" gives totals 1 and 1, so the check is '0'; "U" gives 0 and 1, so the check
+        // is 'U'.
+        result[0] = checkSymbolTable[totalCategorySum][lastCategorySum];
+        return result;
+      }
+      return null;
+    }
+  }
+}

@@ -1,0 +1,277 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Encodings;
+using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.NetStandard;
+using System.IO;
+
+namespace Mivoza.Pdf.Graphics
+{
+    /// <summary>
+    /// Represents a PDF Type 1 Font, get it by importing metrics from adobe font metrics, or burn in a PDF document.
+    /// </summary>
+    public class PdfType1Font : PdfFont
+    {
+        double[] afmWidthTable;
+
+        #region Constructors
+
+        internal PdfType1Font(Stream metricsStream, bool isAfm, Stream fontStream, double size, bool embed)
+        {
+
+            this.Size = size;
+            SymbolSettings afmFont = null;
+            if (isAfm)
+            {
+                afmFont = TextFileSet.AllocateNode(metricsStream);
+            }
+            else
+            {
+                XmlFileSerializer pfmParser = new XmlFileSerializer("");
+                afmFont = pfmParser.JoinResource(metricsStream);
+            }
+
+            this.GenerateBuilder = this.CreateFontDictionary(afmFont, embed ? fontStream : null);
+            this.encoding = DriveSerializer.RebuildPath;
+            this.LoadFontMetrics();
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfType1Font class from an existing font dictionary, the font dictionary 
+        /// must specify a Type1Font font subtype.
+        /// </summary>
+        /// <param name="cosFontDictionary">A font dictionary object.</param>
+        internal PdfType1Font(PdfCosDictionary cosFontDictionary)
+        {
+            this.GenerateBuilder = cosFontDictionary;
+
+            PdfCosArray widthsCosArray = cosFontDictionary[PdfNames.Widths] as PdfCosArray;
+            if (widthsCosArray != null)
+            {
+                //get font supported character widths
+                double[] widthArray = widthsCosArray.InsertComponent();
+                int firstChar = cosFontDictionary.RemovePlugin("/FirstChar", 0);
+                int lastChar = cosFontDictionary.RemovePlugin("/LastChar", 255);
+
+                this.afmWidthTable = new double[256];
+
+                //pupulate complete character width table and fill empty values with zero
+                for (int currCharCode = firstChar; currCharCode <= lastChar; currCharCode++)
+                {
+                    this.afmWidthTable[currCharCode] = widthArray[currCharCode - firstChar];
+                }
+            }
+
+            //populate encoding differences
+            this.encoding = PdfEncoding.QuoteBitmap(cosFontDictionary[PdfNames.Encoding]);
+            this.LoadFontMetrics();
+        }
+
+        #endregion
+
+        #region Public API Methods
+
+        /// <summary>
+        /// Initializes a new instance of the PdfType1Font class with specified Adobe Font Metrics, use this function to bring your own imported fonts.
+        /// </summary>
+        /// <param name="metricsFile">A string that contains the path of the file that represent the font metrics ( .afm ).</param>
+        /// <param name="fontFile">A string that contains the path of the Type 1 font file ( .pfb or .pfa ).</param>
+        /// <param name="size">The font size in points.</param>
+        /// <param name="embed">Indicates whether embed font in the document or not.</param>
+        /// <returns>A PDF Type1 font.</returns>
+        public static PdfType1Font CreateWithAfmMetrics(string metricsFile, string fontFile, double size, bool embed)
+        {
+            using (FileStream afmFileStream = new FileStream(metricsFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream pfbFileStream = new FileStream(fontFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                return CreateWithAfmMetrics(afmFileStream, pfbFileStream, size, embed);
+            }
+        }
+
+        public static PdfType1Font CreateWithPfmMetrics(string metricsFile, string fontFile, double size, bool embed)
+        {
+            using (FileStream pfmFileStream = new FileStream(metricsFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream pfbFileStream = new FileStream(fontFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                return CreateWithPfmMetrics(pfmFileStream, pfbFileStream, size, embed);
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfType1Font class with specified Adobe Font Metrics, use this function to bring your own imported fonts.
+        /// </summary>
+        /// <param name="metricsStream">A stream that contains the file that represent the font metrics ( .afm ), must be positioned at the start.</param>
+        /// <param name="fontStream">A string that contains the Type 1 font file ( .pfb or .pfa ), must be positioned at the start.</param>
+        /// <param name="size">The font size in points.</param>
+        /// <param name="embed">Indicates whether embed font in the document or not.</param>
+        /// <returns>A PDF Type1 font.</returns>
+        public static PdfType1Font CreateWithAfmMetrics(Stream metricsStream, Stream fontStream, double size, bool embed)
+        {
+            return new PdfType1Font(metricsStream, true, fontStream, size, embed);
+
+        }
+
+        public static PdfType1Font CreateWithPfmMetrics(Stream metricsStream, Stream fontStream, double size, bool embed)
+        {
+            return new PdfType1Font(metricsStream, false, fontStream, size, embed);
+        }
+
+        #endregion
+
+        #region Internal Properties and Methods
+
+        private PdfCosDictionaryContainer CreateFontDictionary(SymbolSettings fontMetrics, Stream type1Font)
+        {
+
+            this.afmWidthTable = new double[256];
+            //cache character widths for GetCharWidth method
+            for (int i = 0; i < 256; i++)
+            {
+                if (fontMetrics.OpenVector.ContainsKey(i))
+                {
+                    this.afmWidthTable[i] = fontMetrics.OpenVector[i];
+                }
+                else
+                {
+                    this.afmWidthTable[i] = fontMetrics.RemoveFile;
+                }
+            }
+
+            PdfCosDictionaryContainer mainFontDictionary = new PdfCosDictionaryContainer();
+            PdfCosDictionaryContainer fontDescriptorDictionary = new PdfCosDictionaryContainer();
+
+            fontDescriptorDictionary[PdfNames.Type] = PdfNames.FontDescriptor;
+
+            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName("/" + ServerType.CloneBuilder(fontMetrics.RebuildPath));
+
+            fontDescriptorDictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.ReduceForm);
+            fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.ConnectDockingPane);
+            fontDescriptorDictionary[PdfNames.Descent] = new PdfCosNumber(fontMetrics.ConnectDeployment);
+            fontDescriptorDictionary[PdfNames.ItalicAngle] = new PdfCosNumber(fontMetrics.AllocateDockingPane);
+            fontDescriptorDictionary[PdfNames.StemV] = new PdfCosNumber(fontMetrics.AllocateView);
+
+            fontDescriptorDictionary[PdfNames.FontBBox] = new PdfCosArray(fontMetrics.SplitPciture);
+            fontDescriptorDictionary[PdfNames.Flags] = new PdfCosNumber(fontMetrics.FindPage);
+
+            //Create embedded Font object with actual metrics
+            if (type1Font != null)
+            {
+                int[] segmentLength = new int[3];
+
+                PdfBlockStream fontStream = AssistantSet.AllocateNode(type1Font, out segmentLength);
+
+                PdfCosStream fontStreamCosObj = new PdfCosStream();
+                fontStreamCosObj.InternalStream = Filter.ExitActivity(fontStream);
+                fontStream.Dispose();
+                fontStream = null;
+
+                fontStreamCosObj[PdfNames.Filter] = PdfNames.FlateDecode;
+                fontStreamCosObj[PdfNames.Length1] = new PdfCosNumber(segmentLength[0]);
+                fontStreamCosObj[PdfNames.Length2] = new PdfCosNumber(segmentLength[1]);
+                fontStreamCosObj[PdfNames.Length3] = new PdfCosNumber(segmentLength[2]);
+                fontDescriptorDictionary[PdfNames.FontFile] = fontStreamCosObj;
+            }
+
+            mainFontDictionary[PdfNames.Type] = PdfNames.Font;
+            mainFontDictionary[PdfNames.Subtype] = PdfNames.Type1;
+            mainFontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + ServerType.CloneBuilder(fontMetrics.RebuildPath));
+            mainFontDictionary[PdfNames.Name] = new PdfCosName("/" + ServerType.CloneBuilder(fontMetrics.RebuildPath));
+            mainFontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+
+            mainFontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
+            mainFontDictionary[PdfNames.LastChar] = new PdfCosNumber(255);
+
+            PdfCosArray widthsCosArray = new PdfCosArray(afmWidthTable);
+            mainFontDictionary[PdfNames.Widths] = widthsCosArray;
+
+            mainFontDictionary[PdfNames.FontDescriptor] = fontDescriptorDictionary;
+
+            return mainFontDictionary;
+        }
+
+        private void LoadFontMetrics()
+        {
+            PdfCosDictionary fontDescriptorDictionary = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+            if (fontDescriptorDictionary != null)
+            {
+                string fontName = ServerType.BatchBuildClient(fontDescriptorDictionary.AllocateControl("/FontName", "/").Substring(1));
+
+                PdfCosArray cosFontBBoxArr = fontDescriptorDictionary[PdfNames.FontBBox] as PdfCosArray;
+                if (cosFontBBoxArr == null)
+                {
+                    cosFontBBoxArr = new PdfCosArray(new double[4]);
+                }
+
+                double ascent = fontDescriptorDictionary.EnableDialog("/Ascent", 0);
+                double descent = fontDescriptorDictionary.EnableDialog("/Descent", 0);
+                double leading = fontDescriptorDictionary.EnableDialog("/Leading", 0);
+                double capHeight = fontDescriptorDictionary.EnableDialog("/CapHeight", 0);
+                double xHeight = fontDescriptorDictionary.EnableDialog("/XHeight", 0);
+                double stemV = fontDescriptorDictionary.EnableDialog("/StemV", 0);
+                double stemH = fontDescriptorDictionary.EnableDialog("/StemH", 0);
+                double avgWidth = fontDescriptorDictionary.EnableDialog("/AvgWidth", 0);
+                double maxWidth = fontDescriptorDictionary.EnableDialog("/MaxWidth", 0);
+                this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, cosFontBBoxArr.InsertComponent());
+            }
+        }
+
+        internal override double RebuildTextFile
+        {
+            get
+            {
+                double ret = 750;
+                PdfCosDictionary fdCosDict = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+
+                ret = fdCosDict.EnableDialog("/CapHeight", -1);
+
+                if (ret < 0)
+                {
+                    ret = fdCosDict.EnableDialog("/Ascent", -1);
+
+                    if (ret < 0)
+                    {
+                        ret = 750;
+                    }
+                }
+
+                return (this.Size * ret) / 1000.0f;
+            }
+        }
+
+        internal override double AttachMemory
+        {
+            get
+            {
+                return this.Size;
+            }
+        }
+
+        internal override bool RebuildPath
+        {
+            get
+            {
+                return true;
+            }
+        }
+
+        internal override byte[] GeneratePartition(string str, bool previousKeywordPosition)
+        {
+            str = "(" + AllocateDockingPane(str) + ")";
+            return this.encoding.EditProcess(str);
+        }
+
+        public override double GetCharWidth(char charCode)
+        {
+            byte[] encodedChars = DriveSerializer.RebuildPath.EditProcess(charCode.ToString());
+            double ret = 0;
+            if (encodedChars[0] < afmWidthTable.Length)
+            {
+                ret = afmWidthTable[encodedChars[0]];
+            }
+
+            return ret;
+        }
+
+        #endregion
+    }
+}

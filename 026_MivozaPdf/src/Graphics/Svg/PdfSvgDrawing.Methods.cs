@@ -1,0 +1,570 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Text.Encoding;
+using Mivoza.Pdf.Core.Xml;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.Svg
+{
+    /// <summary>
+    /// Represents an SVG drawing.
+    /// </summary>
+    public partial class PdfSvgDrawing : PdfFormXObject
+    {
+        /// <summary>
+        /// Pops the graphics state that CheckDrive pushed for an svg element.
+        /// </summary>
+        private void FreeNode(PdfGraphics address, XmlNode previousAddress)
+        {
+            address.RestoreGraphicsState();
+        }
+
+        /// <summary>
+        /// Pops the graphics state that EnableImage pushed for a g element.
+        /// </summary>
+        private void ResolveLine(PdfGraphics address, XmlNode previousAddress)
+        {
+            address.RestoreGraphicsState();
+        }
+
+        /// <summary>
+        /// Teardown step that runs after an element and its children are drawn. It has to mirror
+        /// BatchBuildRegistry so that saves and restores stay paired.
+        /// </summary>
+        private void ShowMenu(PdfGraphics address, XmlNode previousAddress)
+        {
+            switch (previousAddress.Name.LocalName)
+            {
+                case "svg":
+                    FreeNode(address, previousAddress);
+                    break;
+
+                case "g":
+                    ResolveLine(address, previousAddress);
+                    break;
+
+                case "rect":
+                    DeleteVector(address, previousAddress);
+                    break;
+
+                case "circle":
+                    RebuildMemory(address, previousAddress);
+                    break;
+
+                case "ellipse":
+                    TogglePlugin(address, previousAddress);
+                    break;
+
+                case "line":
+                    DisableStream(address, previousAddress);
+                    break;
+
+                case "polygon":
+                case "polyline":
+                    CloseSolution(address, previousAddress);
+                    break;
+
+                case "path":
+                    SplitDevice(address, previousAddress);
+                    break;
+
+                case "image":
+                    LoadWindow(address, previousAddress);
+                    break;
+
+                case "text":
+                    ListFunction(address, previousAddress);
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Setup for a nested svg element. It always saves state, so FreeNode's restore is always
+        /// balanced.
+        /// </summary>
+        private void CheckDrive(PdfGraphics address, XmlNode previousAddress)
+        {
+            address.SaveGraphicsState();
+
+            XmlNode tmpNode = ContextStream.ListMemory(previousAddress, childUrl.GetName("clip-path"));
+
+            if (tmpNode != null)
+            {
+                ExitMenuItem(address, previousAddress, tmpNode);
+            }
+        }
+
+        /// <summary>
+        /// Clips a nested svg element to its width and height, and maps its viewBox to that area
+        /// according to preserveAspectRatio. It returns the size that children use for percentages.
+        /// </summary>
+        private PdfSize CleanStub(PdfGraphics address, XmlNode previousAddress)
+        {
+            double width = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("width"), 0);
+            double height = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("height"), 0);
+
+            PdfPath clipPath = new PdfPath();
+
+            clipPath.AddRectangle(0, 0, width, height);
+
+            address.SetClip(clipPath);
+
+            string viewBox = "";
+
+            bool result = previousAddress.Attributes.TryGetValue(childUrl.GetName("viewBox"), out viewBox);
+
+            if (viewBox != null)
+            {
+                string[] viewSplit = viewBox.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+
+                if (viewSplit.Length < 4)
+                {
+                    return new PdfSize(width, height);
+                }
+
+                double minX = 0;
+
+                double.TryParse(viewSplit[0], NumberStyles.Float, CultureInfo.InvariantCulture, out minX);
+
+                double minY = 0;
+
+                double.TryParse(viewSplit[1], NumberStyles.Float, CultureInfo.InvariantCulture, out minY);
+
+                double maxX = 0;
+
+                bool isDoubleParsed2 = double.TryParse(viewSplit[2], NumberStyles.Float, CultureInfo.InvariantCulture, out maxX);
+
+                double maxY = 0;
+
+                bool isDoubleParsed3 = double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
+
+                if (maxX - minX > 0 && maxY - minY > 0)
+                {
+                    double svgWidth = maxX - minX;
+                    double svgHeight = maxY - minY;
+
+                    bool scale = true;
+
+                    string aspectRatio = "";
+
+                    bool aspectRatioFound = previousAddress.Attributes.TryGetValue(childUrl.GetName("preserveAspectRatio"), out aspectRatio);
+
+                    if (aspectRatio != null)
+                    {
+                        // Handles one, two, or three space-separated tokens. With three, the first
+                        // token is skipped. With two, a leading "defer" is dropped. An empty or
+                        // "none" align falls back to non-uniform scaling.
+                        string[] attributeParams = aspectRatio.Split(new char[] { ' ' });
+
+                        string align = "none";
+                        string meetOrSlice = "meet";
+
+                        if (attributeParams.Length >= 3)
+                        {
+                            align = attributeParams[1].Trim();
+                            meetOrSlice = attributeParams[2].Trim();
+                        }
+                        else
+                            if (attributeParams.Length == 2)
+                        {
+                            if (attributeParams[0].Trim() == "defer")
+                            {
+                                align = attributeParams[1].Trim();
+                            }
+                            else
+                            {
+                                align = attributeParams[0].Trim();
+                                meetOrSlice = attributeParams[1].Trim();
+                            }
+                        }
+                        else
+                                if (attributeParams.Length == 1)
+                        {
+                            align = attributeParams[0].Trim();
+                        }
+
+                        if (align != "none")
+                        {
+                            if (align != "")
+                            {
+                                scale = false;
+
+                                double containerRatio = width / height;
+
+                                double svgRatio = svgWidth / svgHeight;
+
+                                double scaleX = width / svgWidth;
+                                double scaleY = height / svgHeight;
+
+                                // The viewBox is wider than the box. For "meet", the scale is set
+                                // by the width, so only the vertical offset depends on alignment.
+                                // For "slice", the scale is set by the height, so only the
+                                // horizontal offset depends on alignment.
+                                if (svgRatio > containerRatio)
+                                {
+                                    if (meetOrSlice == "meet")
+                                    {
+                                        double minScale = Math.Min(scaleX, scaleY);
+
+                                        switch (align)
+                                        {
+                                            case "xMinYMin":
+
+                                                break;
+
+                                            case "xMinYMid":
+                                                // Centers the leftover height. For example, with
+                                                // height 100, a scale of 1 and a viewBox height of
+                                                // 50, the offset is (100 - 50) / 2 = 25.
+                                                address.TranslateTransform(0, (height - minScale * svgHeight) / 2);
+                                                break;
+
+                                            case "xMinYMax":
+                                                address.TranslateTransform(0, height - minScale * svgHeight);
+                                                break;
+
+                                            case "xMidYMin":
+
+                                                break;
+
+                                            case "xMidYMid":
+                                                address.TranslateTransform(0, (height - minScale * svgHeight) / 2);
+                                                break;
+
+                                            case "xMidYMax":
+                                                address.TranslateTransform(0, height - minScale * svgHeight);
+                                                break;
+
+                                            case "xMaxYMin":
+
+                                                break;
+
+                                            case "xMaxYMid":
+                                                address.TranslateTransform(0, (height - minScale * svgHeight) / 2);
+                                                break;
+
+                                            case "xMaxYMax":
+                                                address.TranslateTransform(0, height - minScale * svgHeight);
+                                                break;
+                                        }
+
+                                        // The translation is applied before the scale, so offsets
+                                        // are measured in the outer units.
+                                        address.ScaleTransform(minScale, minScale);
+                                    }
+                                    else
+                                    {
+                                        double maxScale = Math.Max(scaleX, scaleY);
+
+                                        switch (align)
+                                        {
+                                            case "xMinYMin":
+
+                                                break;
+
+                                            case "xMinYMid":
+
+                                                break;
+
+                                            case "xMinYMax":
+
+                                                break;
+
+                                            case "xMidYMin":
+                                                address.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
+                                                break;
+
+                                            case "xMidYMid":
+                                                address.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
+                                                break;
+
+                                            case "xMidYMax":
+                                                address.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
+                                                break;
+
+                                            case "xMaxYMin":
+                                                address.TranslateTransform(width - maxScale * svgWidth, 0);
+                                                break;
+
+                                            case "xMaxYMid":
+                                                address.TranslateTransform(width - maxScale * svgWidth, 0);
+                                                break;
+
+                                            case "xMaxYMax":
+                                                address.TranslateTransform(width - maxScale * svgWidth, 0);
+                                                break;
+                                        }
+
+                                        address.ScaleTransform(maxScale, maxScale);
+                                    }
+                                }
+                                else
+                                {
+                                    if (meetOrSlice == "meet")
+                                    {
+                                        double minScale = Math.Min(scaleX, scaleY);
+
+                                        switch (align)
+                                        {
+                                            case "xMinYMin":
+                                            case "xMinYMid":
+                                            case "xMinYMax":
+
+                                                break;
+
+                                            case "xMidYMin":
+                                            case "xMidYMid":
+                                            case "xMidYMax":
+                                                address.TranslateTransform((width - minScale * svgWidth) / 2, 0);
+                                                break;
+
+                                            case "xMaxYMin":
+                                            case "xMaxYMid":
+                                            case "xMaxYMax":
+                                                address.TranslateTransform(width - minScale * svgWidth, 0);
+                                                break;
+                                        }
+
+                                        address.ScaleTransform(minScale, minScale);
+                                    }
+                                    else
+                                    {
+                                        double maxScale = Math.Max(scaleX, scaleY);
+
+                                        switch (align)
+                                        {
+                                            case "xMinYMin":
+                                            case "xMidYMin":
+                                            case "xMaxYMin":
+
+                                                break;
+
+                                            case "xMinYMid":
+                                            case "xMidYMid":
+                                            case "xMaxYMid":
+                                                address.TranslateTransform(0, (height - maxScale * svgHeight) / 2);
+                                                break;
+
+                                            case "xMinYMax":
+                                            case "xMidYMax":
+                                            case "xMaxYMax":
+                                                address.TranslateTransform(0, height - maxScale * svgHeight);
+                                                break;
+                                        }
+
+                                        address.ScaleTransform(maxScale, maxScale);
+                                    }
+                                }
+                            }
+                        }
+                    }
+
+                    // Non-uniform stretch that fills both dimensions. It is used when
+                    // preserveAspectRatio is absent, "none", or empty.
+                    if (scale)
+                    {
+                        address.ScaleTransform(width / (maxX - minX), height / (maxY - minY));
+                    }
+                }
+            }
+
+            return new PdfSize(width, height);
+        }
+
+        private void DeleteVector(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void RebuildMemory(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void TogglePlugin(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void DisableStream(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void CloseSolution(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void SplitDevice(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void LoadWindow(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        private void ListFunction(PdfGraphics address, XmlNode previousAddress)
+        {
+            OrderSelection(address, previousAddress);
+        }
+
+        /// <summary>
+        /// Setup shared by the drawable elements. A graphics state is pushed only when a transform,
+        /// a clip, or a non-1 opacity is present. The push is recorded so that OrderSelection pops
+        /// only in that case.
+        /// </summary>
+        private void DeploySelection(PdfGraphics address, XmlNode previousAddress)
+        {
+            PdfMatrix matrix = ContextStream.ExitServer(previousAddress, childUrl.GetName("transform"));
+
+            XmlNode tmpNode = ContextStream.ListMemory(previousAddress, childUrl.GetName("clip-path"));
+
+            double strokeOpacity = ContextStream.CloseBitmap(previousAddress, childUrl.GetName("stroke-opacity"));
+
+            double fillOpacity = ContextStream.CloseBitmap(previousAddress, childUrl.GetName("fill-opacity"));
+
+            if (matrix != null || tmpNode != null || strokeOpacity != 1 || fillOpacity != 1)
+            {
+                address.SaveGraphicsState();
+
+                pathMap[previousAddress] = true;
+            }
+
+            if (strokeOpacity != 1 || fillOpacity != 1)
+            {
+                PdfExtendedGraphicState transparencyState = new PdfExtendedGraphicState();
+
+                if (strokeOpacity != 1)
+                {
+                    transparencyState.StrokeAlpha = strokeOpacity;
+                }
+
+                if (fillOpacity != 1)
+                {
+                    transparencyState.FillAlpha = fillOpacity;
+                }
+
+                address.SetExtendedGraphicState(transparencyState);
+            }
+
+            if (matrix != null)
+            {
+                address.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+            }
+
+            if (tmpNode != null)
+            {
+                ExitMenuItem(address, previousAddress, tmpNode);
+            }
+        }
+
+        /// <summary>
+        /// Teardown shared by the drawable elements. It restores state only for nodes that
+        /// DeploySelection recorded, and removes the entry so a reused node is not restored twice.
+        /// </summary>
+        private void OrderSelection(PdfGraphics address, XmlNode previousAddress)
+        {
+            if (pathMap.ContainsKey(previousAddress))
+            {
+                address.RestoreGraphicsState();
+
+                bool r = pathMap.Remove(previousAddress);
+            }
+        }
+
+        /// <summary>
+        /// Builds a single clip path from the clip element's path and rect children and intersects
+        /// it with the current clip. Children of other types are ignored.
+        /// </summary>
+        private void ExitMenuItem(PdfGraphics address, XmlNode previousAddress, XmlNode outputMap)
+        {
+            XmlNode node = null;
+
+            PdfPath path = new PdfPath();
+
+            for (int i = 0; i < outputMap.ChildNodes.Count; i++)
+            {
+                node = outputMap.ChildNodes[i];
+
+                if (node.Name.Value == "path")
+                {
+                    string d = null;
+
+                    bool result = node.Attributes.TryGetValue(childUrl.GetName("d"), out d);
+
+                    if (d != null)
+                    {
+                        RebuildFile(path, d);
+                    }
+                }
+
+                if (node.Name.Value == "rect")
+                {
+                    double x = ContextStream.ProcessSymbol(node, childUrl.GetName("x"), 0);
+
+                    double y = ContextStream.ProcessSymbol(node, childUrl.GetName("y"), 0);
+
+                    double width = ContextStream.ProcessSymbol(node, childUrl.GetName("width"), 0);
+                    double height = ContextStream.ProcessSymbol(node, childUrl.GetName("height"), 0);
+
+                    double rx = ContextStream.ProcessSymbol(node, childUrl.GetName("rx"), 0);
+                    double ry = ContextStream.ProcessSymbol(node, childUrl.GetName("ry"), 0);
+
+                    if (width > 0 && height > 0)
+                    {
+                        if (rx > 0 || ry > 0)
+                        {
+                            // Either radius defaults to the other one. Each radius is capped at
+                            // half the side it rounds, and the library call receives diameters.
+                            if (rx <= 0)
+                            {
+                                rx = ry;
+                            }
+
+                            if (ry <= 0)
+                            {
+                                ry = rx;
+                            }
+
+                            if (rx > width / 2)
+                            {
+                                rx = width / 2;
+                            }
+
+                            if (ry > height / 2)
+                            {
+                                ry = height / 2;
+                            }
+
+                            path.AddRoundRectangle(x, y, width, height, rx * 2, ry * 2);
+                        }
+                        else
+                        {
+                            path.AddRectangle(x, y, width, height);
+                        }
+                    }
+                }
+            }
+
+            string clipRule = null;
+
+            outputMap.Attributes.TryGetValue(childUrl.GetName("clip-rule"), out clipRule);
+
+            // clip-rule on the clip element takes priority. Otherwise it is taken from the clipped
+            // element, and anything other than "evenodd" uses nonzero winding.
+            if (clipRule == null)
+            {
+                clipRule = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("clip-rule"));
+            }
+
+            address.SetClip(path, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding);
+        }
+    }
+}

@@ -1,0 +1,915 @@
+using System;
+using System.Globalization;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Text.Encoding;
+using Mivoza.Pdf.Core.Xml;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Graphics.Svg
+{
+    /// <summary>
+    /// Represents an SVG drawing.
+    /// </summary>
+    public partial class PdfSvgDrawing : PdfFormXObject
+    {
+        /// <summary>
+        /// Initializes a new instance of the PdfSvgDrawing class.
+        /// </summary>
+        public PdfSvgDrawing(string fileName) : base(1, 1)
+        {
+            // The file is open only during loading. The document is fully read into memory before
+            // it is disposed.
+            using (FileStream stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                // Folder used to resolve relative image references. It is null for the stream
+                // constructor, where no folder is known.
+                dataEnabled = Path.GetDirectoryName(fileName) + "\\";
+
+                NavigateFile(stream);
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfSvgDrawing class.
+        /// </summary>
+        public PdfSvgDrawing(Stream stream) : base(1, 1)
+        {
+            NavigateFile(stream);
+            dataEnabled = null;
+        }
+
+        internal bool SplitLine
+        {
+            get
+            {
+                return propStoreCount;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the default regular font.
+        /// </summary>
+        public PdfFont DefaultRegularFont
+        {
+            set
+            {
+                managerCollection = value;
+            }
+            get
+            {
+                return managerCollection;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the default bold font.
+        /// </summary>
+        public PdfFont DefaultBoldFont
+        {
+            set
+            {
+                cancelList = value;
+            }
+            get
+            {
+                return cancelList;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the default italic font.
+        /// </summary>
+        public PdfFont DefaultItalicFont
+        {
+            set
+            {
+                keywordsCache = value;
+            }
+            get
+            {
+                return keywordsCache;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the default bold italic font.
+        /// </summary>
+        public PdfFont DefaultBoldItalicFont
+        {
+            set
+            {
+                fontPosition = value;
+            }
+            get
+            {
+                return fontPosition;
+            }
+        }
+
+        /// <summary>
+        /// Renders the SVG drawing.
+        /// </summary>
+        public void RenderSvgDrawing()
+        {
+            PublishOutline(-1);
+        }
+
+        /// <summary>
+        /// Renders once. Later calls do nothing, even if the default fonts have been changed since.
+        /// </summary>
+        internal void PublishOutline(int address)
+        {
+            if (!propStoreCount)
+            {
+                propStoreCount = true;
+
+                ShowPciture(idList.Root, address);
+            }
+        }
+
+        /// <summary>
+        /// Drawing step for an element, run after its setup and before its children. Only svg
+        /// returns a new size, which nested percentages then use.
+        /// </summary>
+        private PdfSize EnableBookmark(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        {
+            switch (previousAddress.Name.LocalName)
+            {
+                case "svg":
+                    outputMap = CleanStub(address, previousAddress);
+                    break;
+
+                case "rect":
+                    UpdateProject(address, previousAddress, outputMap);
+                    break;
+
+                case "circle":
+                    HideMenuItem(address, previousAddress);
+                    break;
+
+                case "ellipse":
+                    RebuildMethod(address, previousAddress);
+                    break;
+
+                case "line":
+                    RegisterDomain(address, previousAddress);
+                    break;
+
+                case "polygon":
+                    UncheckDrive(address, previousAddress, true);
+                    break;
+
+                case "polyline":
+                    UncheckDrive(address, previousAddress, false);
+                    break;
+
+                case "path":
+                    FormatAddin(address, previousAddress);
+                    break;
+
+                case "image":
+                    UncheckPage(address, previousAddress);
+                    break;
+
+                case "text":
+                    EnableDeployment(address, previousAddress, outputMap);
+                    break;
+            }
+
+            return outputMap;
+        }
+
+        private void UpdateProject(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        {
+            bool isPercentX = false;
+
+            double x = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
+
+            if (isPercentX)
+            {
+                // A percentage is taken against the enclosing size. For example, x = 10% in a
+                // 300-wide area gives 30.
+                x = (x * outputMap.Width / 100);
+            }
+
+            bool isPercentY = false;
+
+            double y = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
+
+            if (isPercentY)
+            {
+                y = (y * outputMap.Height / 100);
+            }
+
+            bool isPercentWidth = false;
+
+            double width = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("width"), 0, out isPercentWidth);
+
+            if (isPercentWidth)
+            {
+                width = (width * outputMap.Width / 100);
+            }
+
+            bool isPercentHeight = false;
+
+            double height = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("height"), 0, out isPercentHeight);
+
+            if (isPercentHeight)
+            {
+                height = (height * outputMap.Height / 100);
+            }
+
+            double rx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("rx"), 0);
+            double ry = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("ry"), 0);
+
+            PdfPen pen = null;
+
+            PdfBrush brush = null;
+
+            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+
+            if (width > 0 && height > 0)
+            {
+                if (rx > 0 || ry > 0)
+                {
+                    if (rx <= 0)
+                    {
+                        rx = ry;
+                    }
+
+                    if (ry <= 0)
+                    {
+                        ry = rx;
+                    }
+
+                    if (rx > width / 2)
+                    {
+                        rx = width / 2;
+                    }
+
+                    if (ry > height / 2)
+                    {
+                        ry = height / 2;
+                    }
+
+                    address.DrawRoundRectangle(pen, brush, x, y, width, height, rx * 2, ry * 2);
+                }
+                else
+                {
+                    address.DrawRectangle(pen, brush, x, y, width, height);
+                }
+            }
+        }
+
+        private void HideMenuItem(PdfGraphics address, XmlNode previousAddress)
+        {
+            double cx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cx"), 0);
+            double cy = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cy"), 0);
+
+            double r = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("r"), 0);
+
+            PdfPen pen = null;
+
+            PdfBrush brush = null;
+
+            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+
+            if (r > 0)
+            {
+                address.DrawEllipse(pen, brush, cx - r, cy - r, 2 * r, 2 * r);
+            }
+        }
+
+        private void RebuildMethod(PdfGraphics address, XmlNode previousAddress)
+        {
+            double cx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cx"), 0);
+            double cy = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cy"), 0);
+
+            double rx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("rx"), 0);
+            double ry = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("ry"), 0);
+
+            PdfPen pen = null;
+
+            PdfBrush brush = null;
+
+            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+
+            // Only rx is checked. An ellipse with ry zero or less but rx positive is still passed
+            // to DrawEllipse.
+            if (rx > 0)
+            {
+                address.DrawEllipse(pen, brush, cx - rx, cy - ry, 2 * rx, 2 * ry);
+            }
+        }
+
+        private void RegisterDomain(PdfGraphics address, XmlNode previousAddress)
+        {
+            double x1 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x1"), 0);
+            double y1 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y1"), 0);
+
+            double x2 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x2"), 0);
+            double y2 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y2"), 0);
+
+            double minX = Math.Min(x1, x2);
+            double maxX = Math.Max(x1, x2);
+
+            double minY = Math.Min(y1, y2);
+            double maxY = Math.Max(y1, y2);
+
+            PdfPen pen = null;
+
+            PdfBrush brush = null;
+
+            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
+
+            address.DrawLine(pen, x1, y1, x2, y2);
+        }
+
+        private void UncheckDrive(PdfGraphics address, XmlNode previousAddress, bool outputMap)
+        {
+            PdfPath path = new PdfPath();
+
+            string pointsAttrib = "";
+
+            if (previousAddress.Attributes.ContainsKey(childUrl.GetName("points")))
+            {
+                pointsAttrib = previousAddress.Attributes[childUrl.GetName("points")];
+            }
+
+            string[] pointsSplit = pointsAttrib.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+            bool isFirst = true;
+
+            for (int i = 0; i < pointsSplit.Length; i++)
+            {
+                // Each whitespace-separated token is read as an "x,y" pair. A token without a
+                // comma gives y = 0, and text that cannot be parsed gives 0.
+                string[] pointItem = pointsSplit[i].Split(new char[] { ',' });
+
+                double x = 0;
+
+                double.TryParse(pointItem[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+
+                double y = 0;
+
+                if (pointItem.Length > 1)
+                {
+                    bool isDoubleParsed = double.TryParse(pointItem[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                }
+
+                if (isFirst)
+                {
+                    path.StartSubpath(x, y);
+
+                    isFirst = false;
+                }
+                else
+                {
+                    path.AddLineTo(x, y);
+                }
+            }
+
+            if (outputMap)
+            {
+                path.CloseSubpath();
+            }
+
+            PdfPen pen = null;
+
+            PdfBrush brush = null;
+
+            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), path.UpdateAction, out pen, out brush);
+
+            address.DrawPath(pen, brush, path);
+        }
+
+        private void FormatAddin(PdfGraphics address, XmlNode previousAddress)
+        {
+            // Path opacity is applied here, as a plain fraction or a percentage divided by 100.
+            // DeploySelection may already have applied the same attribute in the enclosing state.
+            string strokeOpacityAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("stroke-opacity"));
+
+            double strokeOpacity = 1;
+
+            bool isPercent;
+
+            if (strokeOpacityAttrib.Length > 0)
+            {
+                isPercent = false;
+
+                strokeOpacity = ContextStream.EditProcess(strokeOpacityAttrib, strokeOpacity, out isPercent);
+
+                if (isPercent)
+                {
+                    strokeOpacity /= 100;
+                }
+            }
+
+            string fillOpacityAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("fill-opacity"));
+
+            double fillOpacity = 1;
+
+            if (fillOpacityAttrib.Length > 0)
+            {
+                isPercent = false;
+
+                fillOpacity = ContextStream.EditProcess(fillOpacityAttrib, fillOpacity, out isPercent);
+
+                if (isPercent)
+                {
+                    fillOpacity /= 100;
+                }
+            }
+
+            PdfExtendedGraphicState transparencyState = null;
+
+            if (strokeOpacity < 1 || fillOpacity < 1)
+            {
+                transparencyState = new PdfExtendedGraphicState();
+
+                transparencyState.StrokeAlpha = strokeOpacity;
+                transparencyState.FillAlpha = fillOpacity;
+            }
+
+            PdfPath path = new PdfPath();
+
+            string dAttrib = "";
+
+            if (previousAddress.Attributes.ContainsKey(childUrl.GetName("d")))
+            {
+                dAttrib = previousAddress.Attributes[childUrl.GetName("d")];
+            }
+
+            // An empty or missing d attribute draws nothing.
+            if (dAttrib.Length == 0)
+            {
+                return;
+            }
+
+            PdfPath activity = new PdfPath();
+
+            RebuildFile(activity, dAttrib);
+
+            PdfPen pen = null;
+
+            PdfBrush brush = null;
+
+            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), activity.UpdateAction, out pen, out brush);
+
+            if (transparencyState != null)
+            {
+                address.SaveGraphicsState();
+                address.SetExtendedGraphicState(transparencyState);
+            }
+
+            address.DrawPath(pen, brush, activity);
+
+            if (transparencyState != null)
+            {
+                address.RestoreGraphicsState();
+            }
+        }
+
+        /// <summary>
+        /// Draws an image clipped to its width and height, which default to 1. preserveAspectRatio
+        /// decides how the image is fitted and where it is placed.
+        /// </summary>
+        private void UncheckPage(PdfGraphics address, XmlNode previousAddress)
+        {
+            double width = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("width"), 1);
+            double height = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("height"), 1);
+
+            double outWidth = width;
+            double outHeight = height;
+
+            address.SaveGraphicsState();
+
+            PdfPath clipPath = new PdfPath();
+
+            clipPath.AddRectangle(0, 0, width, height);
+
+            address.SetClip(clipPath);
+
+            PdfImage pdfImage = ContextStream.AddDialog(previousAddress, childUrl.GetName("xlink:href"), dataEnabled);
+
+            if (pdfImage != null)
+            {
+                double imgWidth = pdfImage.Width;
+                double imgHeight = pdfImage.Height;
+
+                string aspectRatio = null;
+
+                bool aspectRatioFound = previousAddress.Attributes.TryGetValue(childUrl.GetName("preserveAspectRatio"), out aspectRatio);
+
+                if (aspectRatio != null)
+                {
+                    string[] attributeParams = aspectRatio.Split(new char[] { ' ' });
+
+                    string align = "none";
+                    string meetOrSlice = "meet";
+
+                    if (attributeParams.Length >= 3)
+                    {
+                        align = attributeParams[1].Trim();
+                        meetOrSlice = attributeParams[2].Trim();
+                    }
+                    else
+                        if (attributeParams.Length == 2)
+                    {
+                        if (attributeParams[0].Trim() == "defer")
+                        {
+                            align = attributeParams[1].Trim();
+                        }
+                        else
+                        {
+                            align = attributeParams[0].Trim();
+                            meetOrSlice = attributeParams[1].Trim();
+                        }
+                    }
+                    else
+                        if (attributeParams.Length == 1)
+                    {
+                        align = attributeParams[0].Trim();
+                    }
+
+                    if (align != "none")
+                    {
+                        if (align != "")
+                        {
+                            double imgRatio = imgWidth / imgHeight;
+
+                            double svgRatio = width / height;
+
+                            if (meetOrSlice == "meet")
+                            {
+                                // For "meet", the image height fills the box when the box is
+                                // relatively wider than the image. For example, a 200x100 box with
+                                // a 1:1 image gives a 100x100 image, offset (200 - 100) / 2 = 50
+                                // for xMid.
+                                if (svgRatio > imgRatio)
+                                {
+                                    outHeight = height;
+                                    outWidth = outHeight * imgRatio;
+
+                                    /* align values */
+
+                                    switch (align)
+                                    {
+                                        case "xMinYMin":
+                                        case "xMinYMid":
+                                        case "xMinYMax":
+
+                                            break;
+
+                                        case "xMidYMin":
+                                        case "xMidYMid":
+                                        case "xMidYMax":
+                                            address.TranslateTransform((width - outWidth) / 2, 0);
+                                            break;
+
+                                        case "xMaxYMin":
+                                        case "xMaxYMid":
+                                        case "xMaxYMax":
+                                            address.TranslateTransform(width - outWidth, 0);
+                                            break;
+                                    }
+                                }
+                                else
+                                {
+                                    outWidth = width;
+                                    outHeight = outWidth / imgRatio;
+
+                                    /* align values */
+
+                                    switch (align)
+                                    {
+                                        case "xMinYMin":
+                                        case "xMidYMin":
+                                        case "xMaxYMin":
+
+                                            break;
+
+                                        case "xMinYMid":
+                                        case "xMidYMid":
+                                        case "xMaxYMid":
+                                            address.TranslateTransform(0, (height - outHeight) / 2);
+                                            break;
+
+                                        case "xMinYMax":
+                                        case "xMidYMax":
+                                        case "xMaxYMax":
+                                            address.TranslateTransform(0, height - outHeight);
+                                            break;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                // "slice" uses the opposite comparison, so the image covers the
+                                // box and the clip trims what overflows.
+                                if (svgRatio < imgRatio)
+                                {
+                                    outHeight = height;
+                                    outWidth = outHeight * imgRatio;
+
+                                    /* align values */
+
+                                    switch (align)
+                                    {
+                                        case "xMinYMin":
+                                        case "xMinYMid":
+                                        case "xMinYMax":
+
+                                            break;
+
+                                        case "xMidYMin":
+                                        case "xMidYMid":
+                                        case "xMidYMax":
+                                            address.TranslateTransform((width - outWidth) / 2, 0);
+                                            break;
+
+                                        case "xMaxYMin":
+                                        case "xMaxYMid":
+                                        case "xMaxYMax":
+                                            address.TranslateTransform(width - outWidth, 0);
+                                            break;
+                                    }
+                                }
+                                else
+                                {
+                                    outWidth = width;
+                                    outHeight = outWidth / imgRatio;
+
+                                    /* align values */
+
+                                    switch (align)
+                                    {
+                                        case "xMinYMin":
+                                        case "xMidYMin":
+                                        case "xMaxYMin":
+
+                                            break;
+
+                                        case "xMinYMid":
+                                        case "xMidYMid":
+                                        case "xMaxYMid":
+                                            address.TranslateTransform(0, (height - outHeight) / 2);
+                                            break;
+
+                                        case "xMinYMax":
+                                        case "xMidYMax":
+                                        case "xMaxYMax":
+                                            address.TranslateTransform(0, height - outHeight);
+                                            break;
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+
+                PdfSize size = address.DrawImage(pdfImage, 0, 0, outWidth, outHeight);
+            }
+
+            // Pairs with the save above. It runs even when the image could not be loaded.
+            address.RestoreGraphicsState();
+        }
+
+        /// <summary>
+        /// Lays out each child run of a text element in turn. Each child's width and dy are added
+        /// to the running x and y of the next one.
+        /// </summary>
+        private void EnableDeployment(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        {
+            bool isPercentX = false;
+
+            double x = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
+
+            if (isPercentX)
+            {
+                x = (x * outputMap.Width / 100);
+            }
+
+            bool isPercentY = false;
+
+            double y = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
+
+            if (isPercentY)
+            {
+                y = (y * outputMap.Height / 100);
+            }
+
+            PdfSize advance = new PdfSize(0, 0);
+
+            for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
+            {
+                advance = OpenPartition(address, previousAddress.ChildNodes[i], x, y);
+
+                x += advance.Width;
+
+                y += advance.Height;
+            }
+        }
+
+        /// <summary>
+        /// Draws one text run. Its x and y default to the values passed in, dx and dy are added on
+        /// top, and the run is drawn only when font-size is positive.
+        /// </summary>
+        private PdfSize OpenPartition(PdfGraphics address, XmlNode previousAddress, double outputMap, double containerSet)
+        {
+            PdfMatrix matrix = ContextStream.ExitServer(previousAddress, childUrl.GetName("transform"));
+
+            if (matrix != null)
+            {
+                address.SaveGraphicsState();
+
+                address.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+            }
+
+            PdfSize size = new PdfSize(0, 0);
+
+            outputMap = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x"), outputMap);
+
+            containerSet = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y"), containerSet);
+
+            double dx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("dx"), 0);
+
+            double dy = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("dy"), 0);
+
+            outputMap += dx;
+
+            containerSet += dy;
+
+            #region font attributes
+
+            string fontSizeAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("font-size"));
+
+            double fontSize = 0;
+
+            if (fontSizeAttrib.Length > 0)
+            {
+                fontSize = ContextStream.EditProcess(fontSizeAttrib, fontSize);
+            }
+
+            /* preparing the font */
+
+            if (fontSize > 0)
+            {
+                /* Horizontal alignment */
+
+                PdfStringHorizontalAlign hAlign = PdfStringHorizontalAlign.Left;
+
+                switch (ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("text-anchor")))
+                {
+                    case "start":
+                        hAlign = PdfStringHorizontalAlign.Left;
+                        break;
+
+                    case "middle":
+                        hAlign = PdfStringHorizontalAlign.Center;
+                        break;
+
+                    case "end":
+                        hAlign = PdfStringHorizontalAlign.Right;
+                        break;
+                }
+
+                /* Vertical alignment */
+
+                PdfStringVerticalAlign vAlign = PdfStringVerticalAlign.Bottom;
+
+                string valign = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("dominant-baseline"));
+
+                if (valign == "")
+                {
+                    valign = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("alignment-baseline"));
+                }
+
+                switch (valign)
+                {
+                    case "baseline":
+                        vAlign = PdfStringVerticalAlign.Bottom;
+                        break;
+
+                    case "middle":
+                    case "central":
+                        vAlign = PdfStringVerticalAlign.Middle;
+                        break;
+
+                    case "hanging":
+                        vAlign = PdfStringVerticalAlign.Top;
+                        break;
+                }
+
+                // Bold and italic choose one of the four default fonts. A weight of 600 or more
+                // counts as bold, and oblique counts as italic.
+                PdfFont currentFont = managerCollection;
+
+                string fontStyleAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("font-style"));
+
+                bool isItalic = fontStyleAttrib == "italic" || fontStyleAttrib == "oblique";
+
+                string fontWeightAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("font-weight"));
+
+                bool isBold = (fontWeightAttrib == "bold" || fontWeightAttrib == "bolder" ||
+                               fontWeightAttrib == "600" || fontWeightAttrib == "700" ||
+                               fontWeightAttrib == "800" || fontWeightAttrib == "900");
+
+                if (isBold && isItalic)
+                {
+                    currentFont = fontPosition;
+                }
+                else
+                    if (isBold)
+                {
+                    currentFont = cancelList;
+                }
+                else
+                        if (isItalic)
+                {
+                    currentFont = keywordsCache;
+                }
+
+                // The default fonts are shared objects. Size and decorations are changed for this
+                // run and reset afterwards, so later runs do not inherit them.
+                double cachedFontSize = currentFont.Size;
+
+                currentFont.Size = fontSize;
+
+                switch (ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("text-decoration")))
+                {
+                    case "underline":
+                        currentFont.Underline = true;
+                        break;
+                    case "line-through":
+                        currentFont.Strikethrough = true;
+                        break;
+                }
+
+                PdfPen pen = null;
+
+                PdfBrush brush = null;
+
+                ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.QuoteBitmap(previousAddress.Content), fontSize), out pen, out brush);
+
+                /*draw the string */
+
+                PdfStringLayoutOptions layoutOptions = new PdfStringLayoutOptions();
+
+                #region PdfStringLayoutOptions
+
+                layoutOptions.X = outputMap;
+
+                layoutOptions.Y = containerSet;
+
+                layoutOptions.HorizontalAlign = hAlign;
+
+                layoutOptions.VerticalAlign = vAlign;
+
+                #endregion
+
+                PdfStringAppearanceOptions appearanceOptions = new PdfStringAppearanceOptions();
+
+                #region PdfStringAppearanceOptions
+
+                appearanceOptions.Font = currentFont;
+
+                appearanceOptions.Brush = brush;
+
+                appearanceOptions.Pen = pen;
+
+                #endregion
+
+                // A trailing space is drawn and measured, so consecutive runs do not touch each
+                // other.
+                address.DrawString(previousAddress.Content + " ", appearanceOptions, layoutOptions);
+
+                double tWidth = currentFont.QuoteBitmap(previousAddress.Content + " ");
+
+                size.Width = dx + tWidth;
+
+                size.Height = dy;
+
+                currentFont.Size = cachedFontSize;
+
+                currentFont.Underline = false;
+
+                currentFont.Strikethrough = false;
+            }
+
+            // This restore pairs with the save made when the transform parsed to a matrix. The
+            // check here is only for the attribute being present.
+            if (previousAddress.Attributes.ContainsKey(childUrl.GetName("transform")))
+            {
+                address.RestoreGraphicsState();
+            }
+
+            #endregion
+
+            return size;
+        }
+    }
+}

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Represents attribute class collection.
+    /// </summary>
+    public class PdfAttributeClassCollection : Collection<string>
+    {
+        #region Fields
+
+        /// <summary>
+        /// Exactly one of the two fields is in use: the array, or a single name read from the file.
+        /// The first change turns the single name into an array.
+        /// </summary>
+        private PdfCosArray address;
+        private PdfCosName previousAddress;
+
+        #endregion Fields
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfAttributeClassCollection class.
+        /// </summary>
+        public PdfAttributeClassCollection()
+        {
+            address = new PdfCosArray();
+        }
+
+        #endregion Constructors
+
+        #region Internal constructors
+
+        internal PdfAttributeClassCollection(PdfCosArray address)
+        {
+            this.address = address;
+            for (var i = 0; i < address.Length; i++)
+            {
+                var name = address[i] as PdfCosName;
+                if (name != null)
+                {
+                    base.InsertItem(i, name.Value);
+                }
+                else
+                {
+                    // A non-name element becomes a null string so that item indexes stay aligned
+                    // with array slots.
+                    base.InsertItem(i, null);
+                }
+            }
+        }
+
+        internal PdfAttributeClassCollection(PdfCosName address)
+        {
+            previousAddress = address;
+            base.InsertItem(0, address.Value);
+        }
+
+        #endregion Internal constructors
+
+        #region Internal properties
+
+        internal PdfCosObject ListMemory
+        {
+            get
+            {
+                if (address == null)
+                {
+                    return previousAddress;
+                }
+
+                return address;
+            }
+        }
+
+        #endregion Internal properties
+
+        #region Private functions
+
+        private void EnsureArray()
+        {
+            if (address == null)
+            {
+                address = new PdfCosArray();
+                if (previousAddress != null)
+                {
+                    address.Add(previousAddress);
+                    previousAddress = null;
+                }
+            }
+        }
+
+        #endregion Private functions
+
+        #region Protected overriden functions
+
+        protected override void InsertItem(int index, string newItem)
+        {
+            // Null or empty names throw before either store changes.
+            if (string.IsNullOrEmpty(newItem))
+            {
+                throw new ArgumentNullException("Attribute class name cannot be null or empty.");
+            }
+
+            if (address == null)
+            {
+                if (previousAddress != null)
+                {
+                    address = new PdfCosArray();
+                    address.Add(previousAddress);
+                    previousAddress = null;
+                }
+            }
+
+            // The trimmed name is kept in the collection without a slash; the stored name gets the
+            // slash and is encoded. For example " Table " is kept as "Table" and stored as
+            // "/Table" before encoding.
+            newItem = newItem.Trim();
+            base.InsertItem(index, newItem);
+            if (!newItem.StartsWith("/"))
+            {
+                newItem = "/" + newItem;
+            }
+            newItem = ServerType.CloneBuilder(newItem, true);
+            address.Insert(index, new PdfCosName(newItem));
+        }
+
+        protected override void SetItem(int index, string newItem)
+        {
+            if (string.IsNullOrEmpty(newItem))
+            {
+                throw new ArgumentNullException("Attribute class name cannot be null or empty.");
+            }
+
+            EnsureArray();
+            newItem = newItem.Trim();
+            base.SetItem(index, newItem);
+            if (!newItem.StartsWith("/"))
+            {
+                newItem = "/" + newItem;
+            }
+            newItem = ServerType.CloneBuilder(newItem, true);
+            address[index] = new PdfCosName(newItem);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            // The single-name form is turned into an array first, so the removal has an array to
+            // work on.
+            EnsureArray();
+            base.RemoveItem(index);
+            address.RemoveAt(index);
+        }
+
+        protected override void ClearItems()
+        {
+            EnsureArray();
+            base.ClearItems();
+            address.Clear();
+        }
+
+        #endregion Protected overriden functions
+    }
+}

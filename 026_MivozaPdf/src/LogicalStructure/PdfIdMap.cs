@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Represents element identifier dictionary.
+    /// </summary>
+    public class PdfIdMap
+    {
+        #region Fields
+
+        /// <summary>
+        /// A cache of elements assigned through this instance. It starts empty even when read from
+        /// a file, so the getter only finds ids that have been set here.
+        /// </summary>
+        private Dictionary<string, PdfStructureElement> address;
+        private ServerResolver previousAddress;
+
+        #endregion Fields
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfIdMap class.
+        /// </summary>
+        public PdfIdMap()
+        {
+            previousAddress = new ServerResolver();
+            address = new Dictionary<string, PdfStructureElement>();
+        }
+
+        #endregion Constructors
+
+        #region Internal constructors
+
+        internal PdfIdMap(PdfCosDictionary address)
+        {
+            previousAddress = new ServerResolver(address);
+            this.address = new Dictionary<string, PdfStructureElement>();
+        }
+
+        #endregion Internal constructors
+
+        #region Internal properties
+
+        internal PdfCosObject ListMemory => previousAddress.JoinResource;
+
+        #endregion Internal properties
+
+        #region Public properties
+
+        /// <summary>
+        /// Gets or sets element
+        /// </summary>
+        /// <param name="identifier">Identifier of the element to get/set.</param>
+        /// <returns>Element holding the provided identifier or null if not found.</returns>
+        public PdfStructureElement this[string identifier]
+        {
+            get
+            {
+                if (identifier == null)
+                {
+                    throw new ArgumentNullException("identifier cannot be null.");
+                }
+
+                PdfStructureElement elem = null;
+                if (address.ContainsKey(identifier))
+                {
+                    elem = address[identifier];
+                }
+
+                return elem;
+            }
+
+            set
+            {
+                if (identifier == null)
+                {
+                    throw new ArgumentNullException("identifier cannot be null.");
+                }
+
+                // A null value removes the id from both the cache and the underlying object.
+                if (value != null)
+                {
+                    address[identifier] = value;
+                    previousAddress.ListMemory(identifier, value.CosDictionary);
+                }
+                else
+                {
+                    address.Remove(identifier);
+                    previousAddress.CloseBitmap(identifier);
+                }
+            }
+        }
+
+        #endregion Public properties
+    }
+}

@@ -1,0 +1,109 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.LogicalStructure
+{
+    /// <summary>
+    /// Represents marked content referense.
+    /// </summary>
+    public class PdfMarkedContentReference : IPdfStructureElementContent
+    {
+        #region Fields
+
+        private PdfCosDictionary previousAddress;
+        private PdfPage outputMap;
+        private PdfFormXObject containerSet;
+
+        #endregion Fields
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfMarkedContentReference class.
+        /// </summary>
+        public PdfMarkedContentReference()
+        {
+            previousAddress = new PdfCosDictionaryContainer();
+            previousAddress[PdfNames.Type] = PdfNames.MCR;
+        }
+
+        #endregion Constructors
+
+        #region Internal constructors
+
+        /// <summary>
+        /// The page is set only when Pg refers to a page found in the document's page list;
+        /// otherwise Page stays null.
+        /// </summary>
+        internal PdfMarkedContentReference(PdfCosDictionary address, PdfFixedDocument previousAddress)
+        {
+            this.previousAddress = address;
+
+            // look up page if any
+            var pg = address[PdfNames.Pg] as PdfCosDictionary;
+            if (pg != null)
+            {
+                // convert to page indno
+                var pgIndno = previousAddress.Pages.ListMemory(pg);
+                if (pgIndno != -1)
+                {
+                    outputMap = previousAddress.Pages[pgIndno];
+                }
+            }
+        }
+
+        #endregion Internal constructors
+
+        #region IPdfStructureElementContent Members
+
+        /// <summary>
+        /// Gets underlying cos object.
+        /// </summary>
+        public PdfCosObject CosContent => previousAddress;
+
+        #endregion IPdfStructureElementContent Members
+
+        #region Public properties
+
+        /// <summary>
+        /// Gets or sets page where contained marked content is located.
+        /// </summary>
+        public PdfPage Page
+        {
+            get { return outputMap; }
+            set
+            {
+                outputMap = value;
+                // Setting null removes Pg, and setting a page stores its dictionary so the two
+                // stay in step.
+                previousAddress[PdfNames.Pg] = (outputMap != null) ? outputMap.CosDictionary : null;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets stream where contained marked content is located.
+        /// </summary>
+        public PdfFormXObject Stream
+        {
+            get { return containerSet; }
+            set
+            {
+                containerSet = value;
+                previousAddress[PdfNames.Stm] = (containerSet != null) ? containerSet.CosDictionary : null;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets identifier of the contained marked content in page or stream.
+        /// </summary>
+        public int Identifier
+        {
+            // An MCID that is missing reads as 0.
+            get { return previousAddress.RemovePlugin(PdfNames.MCID, 0); }
+            set { previousAddress[PdfNames.MCID] = new PdfCosNumber(value); }
+        }
+
+        #endregion Public properties
+    }
+}

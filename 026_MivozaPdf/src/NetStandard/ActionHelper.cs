@@ -1,0 +1,61 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Two 16-bit values, a 32-bit byte length and the bytes themselves.
+    /// </summary>
+    internal class ActionHelper : OtfTable
+    {
+        private ushort activeVariable;
+        private ushort timerMap;
+        private uint firstUri;
+        private byte[] lastHandler;
+
+        internal ActionHelper()
+        {
+        }
+
+        internal ushort RemoveMethod
+        {
+            get => this.activeVariable;
+            set => this.activeVariable = value;
+        }
+
+        internal ushort PublishForm
+        {
+            get => this.timerMap;
+            set => this.timerMap = value;
+        }
+
+        internal uint SelectPackage
+        {
+            get => this.firstUri;
+            set => this.firstUri = value;
+        }
+
+        internal byte[] DeleteXmlFile
+        {
+            get => this.lastHandler;
+            set => this.lastHandler = value;
+        }
+
+        internal static ActionHelper InsertServer(System.IO.Stream address, int previousAddress)
+        {
+            var instance = new ActionHelper();
+            if (previousAddress > 0)
+                instance.IsValid = address.Position + previousAddress <= address.Length;
+            instance.activeVariable = PublishDevice(address, ref instance.isValid);
+            instance.timerMap = PublishDevice(address, ref instance.isValid);
+            instance.firstUri = ExitNetwork(address, ref instance.isValid);
+            var available = System.Math.Max(0L, address.Length - address.Position);
+            // A length beyond the rest of the stream marks the record invalid, and only what
+            // remains is read.
+            if (instance.firstUri > available)
+                instance.isValid = false;
+            instance.lastHandler = new byte[System.Math.Min(instance.firstUri, available)];
+            ExtractAssistant(address, instance.lastHandler, ref instance.isValid);
+            return instance;
+        }
+    }
+}

@@ -1,0 +1,269 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Runs a compression codec over a base stream, either reading or writing through an internal buffer.
+    /// </summary>
+    internal class BufferedStreamCodec
+    {
+        private const int StatusOk = 0;
+        private const int StatusStreamEnd = 1;
+        private const int StatusBufferError = -5;
+
+        private AssemblyService _codec;
+        private bool _endOfInput;
+        private NetworkDictionary _flushMode;
+        private ActivityLayout _mode;
+        private AssemblyEventArgs _level;
+        private byte[] _buffer;
+        private Stream _stream;
+        private ClientSerializer _options;
+        private int _bufferSize = 16384;
+
+        internal BufferedStreamCodec(Stream stream, ActivityLayout mode, AssemblyEventArgs level)
+        {
+            _flushMode = NetworkDictionary.address;
+            this._stream = stream;
+            this._mode = mode;
+            this._level = level;
+            Codec.outputMap = 0;
+        }
+
+        private AssemblyService Codec
+        {
+            get
+            {
+                if (_codec == null)
+                {
+                    _codec = new AssemblyService();
+
+                    if (_mode == ActivityLayout.previousAddress)
+                    {
+                        _codec.BuildNetwork(true);
+                    }
+                    else
+                    {
+                        _codec.captionAvailable = this._options;
+                        _codec.RebuildTextFile(_level, true);
+                    }
+                }
+
+                return _codec;
+            }
+        }
+
+        /// <summary>
+        /// Buffered work data array.
+        /// </summary>
+        private byte[] WorkBuffer
+        {
+            get
+            {
+                if (_buffer == null)
+                {
+                    _buffer = new byte[_bufferSize];
+                }
+
+                return _buffer;
+            }
+        }
+
+        /// <summary>
+        /// Reads data from the base stream and processes it into the destination array.
+        /// </summary>
+        /// <param name="buffer">Destination byte storage.</param>
+        /// <param name="offset">First position to be written.</param>
+        /// <param name="count">Size of data to be read.</param>
+        /// <returns>
+        ///   Size of data copied to output array.
+        /// </returns>
+        internal int Read(byte[] buffer, int offset, int count)
+        {
+            if (count == 0)
+            {
+                return 0;
+            }
+
+            if (_endOfInput && _mode == 0)
+            {
+                return 0;
+            }
+
+            if (buffer == null)
+            {
+                throw new ArgumentNullException(nameof(buffer));
+            }
+
+            if (count < 0)
+            {
+                throw new ArgumentOutOfRangeException(nameof(count));
+            }
+
+            if (offset < buffer.GetLowerBound(0))
+            {
+                throw new ArgumentOutOfRangeException(nameof(offset));
+            }
+
+            if ((offset + count) > buffer.GetLength(0))
+            {
+                throw new ArgumentOutOfRangeException(nameof(count));
+            }
+
+            int res = StatusOk;
+
+            _codec.variableEnabled = buffer;
+            _codec.parentContainer = offset;
+            _codec.idHandle = count;
+            _codec.address = this.WorkBuffer;
+
+            do
+            {
+                if (_codec.outputMap == 0 && !_endOfInput)
+                {
+                    _codec.previousAddress = 0;
+                    _codec.outputMap = _stream.Read(_buffer, 0, _buffer.Length);
+
+                    if (_codec.outputMap == 0)
+                    {
+                        _endOfInput = true;
+                    }
+                }
+
+                res = _mode == 0 ? _codec.RebuildPath(this._flushMode) : _codec.SortQueue(this._flushMode);
+
+                if (_endOfInput && res == StatusBufferError)
+                {
+                    return 0;
+                }
+
+                if ((res != StatusOk) && (res != StatusStreamEnd))
+                {
+                    return 0;
+                }
+                else if ((_endOfInput || res == StatusStreamEnd) && _codec.idHandle == count)
+                {
+                    break;
+                }
+            } while (_codec.idHandle > 0 && !_endOfInput && res == StatusOk);
+
+            if (_codec.idHandle > 0)
+            {
+                if (res == StatusOk)
+                {
+                    _ = _codec.outputMap;
+                }
+
+                if ((_endOfInput) && (_mode == 0))
+                {
+                    res = _codec.RebuildPath(NetworkDictionary.variableEnabled);
+                    if ((res != StatusOk) && (res != StatusStreamEnd))
+                    {
+                        return 0;
+                    }
+                }
+            }
+
+            return count - _codec.idHandle;
+        }
+
+        /// <summary>
+        /// Processes the source data and writes the result to the base stream.
+        /// </summary>
+        internal int Write(byte[] buffer, int offset, int count)
+        {
+            if (count == 0)
+            {
+                return 0;
+            }
+
+            Codec.address = buffer;
+            _codec.previousAddress = offset;
+            _codec.outputMap = count;
+
+            bool isEof = false;
+
+            do
+            {
+                _codec.variableEnabled = WorkBuffer;
+                _codec.parentContainer = 0;
+                _codec.idHandle = _buffer.Length;
+
+                int res = _mode == 0 ? _codec.RebuildPath(this._flushMode) : _codec.SortQueue(this._flushMode);
+
+                if ((res != StatusOk) && (res != StatusStreamEnd))
+                {
+                    return 0;
+                }
+
+                _stream.Write(_buffer, 0, _buffer.Length - _codec.idHandle);
+
+                isEof = _codec.outputMap == 0 && _codec.idHandle != 0 || _buffer.Length - _codec.idHandle == 0;
+
+            } while (!isEof);
+
+            return _codec.outputMap;
+        }
+
+        /// <summary>
+        /// Flushes the work buffer if there is further data.
+        /// </summary>
+        internal void FlushInternal()
+        {
+            if (_codec == null)
+            {
+                return;
+            }
+
+            bool isEof = false;
+
+            do
+            {
+                _codec.variableEnabled = WorkBuffer;
+                _codec.parentContainer = 0;
+                _codec.idHandle = _buffer.Length;
+
+                int res = _mode == 0 ? _codec.RebuildPath(NetworkDictionary.variableEnabled) : _codec.SortQueue(NetworkDictionary.variableEnabled);
+
+                if ((res != StatusStreamEnd) && (res != StatusOk))
+                {
+                    return;
+                }
+
+                if (_buffer.Length - _codec.idHandle > 0)
+                {
+                    _stream.Write(_buffer, 0, _buffer.Length - _codec.idHandle);
+                }
+
+                isEof = _codec.outputMap == 0 && _codec.idHandle != 0 || _buffer.Length - _codec.idHandle == 0;
+
+            } while (!isEof);
+        }
+
+        /// <summary>
+        /// Releases all resources.
+        /// </summary>
+        internal void ReleaseAll()
+        {
+            if (Codec == null)
+            {
+                return;
+            }
+
+            if (_mode == 0)
+            {
+                _codec.GeneratePartition();
+            }
+            else
+            {
+                _ = _codec.JoinEmulator();
+            }
+
+            _codec = null;
+        }
+    }
+}

@@ -1,0 +1,119 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ConfigEditor : ActivatorQueue
+	{
+		private ImageSet childWindow;
+
+		private DriveSite[][] handlerSet;
+
+		internal ConfigEditor()
+		{
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			for (int i = 0; i < (int)address.Length; i++)
+			{
+				bool substituted = false;
+				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
+				if (coverageIndex != -1 && coverageIndex < (int)this.handlerSet.Length)
+				{
+					DriveSite[] rules = this.handlerSet[coverageIndex];
+					for (int j = 0; j < (int)rules.Length; j++)
+					{
+						DriveSite driveSite = rules[j];
+						int matched = 0;
+						for (int k = i + 1; k < (int)address.Length && matched < (int)driveSite.UpdateView.Length; k++)
+						{
+							if (address[k] != driveSite.UpdateView[matched])
+							{
+								break;
+							}
+							matched++;
+						}
+						if (matched == (int)driveSite.UpdateView.Length)
+						{
+							ushort[] records = driveSite.ProcessServer;
+							matched = 0;
+							while (matched < (int)records.Length)
+							{
+								ushort sequenceIndex = records[matched];
+								ushort lookupIndex = records[matched + 1];
+								if (sequenceIndex <= (int)driveSite.UpdateView.Length)
+								{
+									ushort glyph = (sequenceIndex == 0 ? address[i] : driveSite.UpdateView[sequenceIndex - 1]);
+									glyph = this.SubstituteGlyph(lookupIndex, glyph);
+									glyphs.Add(glyph);
+								}
+								matched = matched + 2;
+							}
+							substituted = true;
+							i = i + (int)driveSite.UpdateView.Length;
+							break;
+						}
+					}
+				}
+				if (!substituted)
+				{
+					glyphs.Add(address[i]);
+				}
+			}
+			return glyphs.ToArray();
+		}
+
+		public override string DisablePlugin()
+		{
+			return "Context lookup - format 1";
+		}
+
+		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+		{
+			System.Collections.ICollection lookups = this.InsertAssistant.FreeDialog.RegisterServer as System.Collections.ICollection;
+			if (lookups != null && lookupIndex >= lookups.Count)
+			{
+				return glyph;
+			}
+			MethodLayout lookup = this.InsertAssistant.FreeDialog.RegisterServer[lookupIndex] as MethodLayout;
+			return lookup != null ? lookup.DisposeBookmark(glyph) : glyph;
+		}
+
+		internal static ConfigEditor InsertStream(Stream address)
+		{
+			long position = address.Position;
+			ConfigEditor configEditor = new ConfigEditor();
+			configEditor.pathToken = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			ushort ruleSetCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
+			OtfTable.DisposeMethod(address, ruleSetOffsets, ref configEditor.isValid);
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				configEditor.childWindow = ImageSet.InsertServer(address);
+			}
+			configEditor.handlerSet = new DriveSite[ruleSetCount][];
+			for (int i = 0; i < ruleSetCount; i++)
+			{
+				if (ruleSetOffsets[i] != 0)
+				{
+					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
+					ushort[] ruleOffsets = new ushort[ruleCount];
+					OtfTable.DisposeMethod(address, ruleOffsets, ref configEditor.isValid);
+					configEditor.handlerSet[i] = new DriveSite[ruleCount];
+					for (int j = 0; j < ruleCount; j++)
+					{
+						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						configEditor.handlerSet[i][j] = DriveSite.InsertServer(address);
+					}
+				}
+			}
+			return configEditor;
+		}
+	}
+}

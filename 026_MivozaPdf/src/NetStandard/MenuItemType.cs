@@ -1,0 +1,193 @@
+using System;
+
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+using Mivoza.Pdf.Portfolios;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Wraps the collection dictionary, which holds the view mode, sort, schema and root folder.
+    /// </summary>
+    class MenuItemType
+    {
+        PdfCosDictionary memory;
+
+        internal MenuItemType()
+        {
+            memory = new PdfCosDictionary();
+
+            memory[PdfNames.Type] = PdfNames.Collection;
+
+            UpdateAction = new PdfPortfolioFolder();
+        }
+        internal MenuItemType(PdfCosDictionary dictionary)
+        {
+            memory = dictionary;
+            PdfCosDictionary sortDictionary = dictionary[PdfNames.Sort] as PdfCosDictionary;
+            if (sortDictionary != null)
+            {
+                sortInformation = new PdfPortfolioSortInformation(sortDictionary);
+            }
+
+            PdfCosDictionary schemaDictionary = dictionary[PdfNames.Schema] as PdfCosDictionary;
+            if (schemaDictionary != null)
+            {
+                attributeDefinitions = new PdfPortfolioAttributeDefinitions(schemaDictionary);
+            }
+
+            PdfCosDictionary folderDictionary = dictionary[PdfNames.Folders] as PdfCosDictionary;
+            if (folderDictionary != null)
+            {
+                rootFolder = new PdfPortfolioFolder(folderDictionary);
+            }
+            else
+            {
+                // A dictionary with no Folders entry gets a new root folder, and the setter writes
+                // it into the dictionary.
+                UpdateAction = new PdfPortfolioFolder();
+            }
+        }
+
+        internal PdfCosDictionary CloneBuilder
+        {
+            get
+            {
+                return memory;
+            }
+        }
+
+        internal PdfPortfolioDisplayMode BatchBuildClient
+        {
+            get
+            {
+                PdfPortfolioDisplayMode result = PdfPortfolioDisplayMode.Details;
+
+                // A missing or unknown View value falls back to Details.
+                switch (memory.AllocateControl("/View", "/D"))
+                {
+                    case "/D":
+                        result = PdfPortfolioDisplayMode.Details;
+                        break;
+                    case "/T":
+                        result = PdfPortfolioDisplayMode.Tile;
+                        break;
+                    case "/H":
+                        result = PdfPortfolioDisplayMode.Hidden;
+                        break;
+
+                }
+
+                return result;
+            }
+            set
+            {
+                // Stores the first letter of the enum name, so Details, Tile and Hidden become /D,
+                // /T and /H, which the getter maps back.
+                string name = "/" + value.ToString().Substring(0, 1);
+                memory[PdfNames.View] = PdfNames.GetMatchingName(name);
+            }
+        }
+
+
+        PdfPortfolioItem portfolioItem;
+
+        internal PdfPortfolioItem OpenEditor
+        {
+            get
+            {
+                return portfolioItem;
+            }
+            set
+            {
+                portfolioItem = value;
+            }
+        }
+
+
+        PdfPortfolioSortInformation sortInformation;
+
+        internal PdfPortfolioSortInformation CloseAspect
+        {
+            get
+            {
+                return sortInformation;
+            }
+            set
+            {
+                // Setting the same object again is skipped; null removes the Sort entry.
+                if (sortInformation != value)
+                {
+                    sortInformation = value;
+
+                    if (sortInformation != null)
+                    {
+                        memory[PdfNames.Sort] = sortInformation.JoinResource;
+                    }
+                    else
+                    {
+                        memory[PdfNames.Sort] = null;
+                    }
+                }
+            }
+        }
+
+        PdfPortfolioAttributeDefinitions attributeDefinitions;
+
+        internal PdfPortfolioAttributeDefinitions ExitActivity
+        {
+            get
+            {
+                return attributeDefinitions;
+            }
+            set
+            {
+                if (attributeDefinitions != value)
+                {
+                    attributeDefinitions = value;
+
+                    if (attributeDefinitions != null)
+                    {
+                        memory[PdfNames.Schema] = attributeDefinitions.ListMemory;
+                    }
+                    else
+                    {
+                        memory[PdfNames.Schema] = null;
+                    }
+                }
+            }
+        }
+
+
+
+
+        PdfPortfolioFolder rootFolder;
+
+        internal PdfPortfolioFolder UpdateAction
+        {
+            get
+            {
+                return rootFolder;
+            }
+            set
+            {
+                if (rootFolder != value)
+                {
+                    rootFolder = value;
+                    if (rootFolder != null)
+                    {
+                        memory[PdfNames.Folders] = rootFolder.CloneBuilder;
+                    }
+                    else
+                    {
+                        memory[PdfNames.Folders] = null;
+                    }
+                }
+            }
+        }
+
+
+
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class MethodLayout : LineList
+	{
+		private ViewStream[] rootFilter = null;							//подтаблицы в каждом формате
+
+		internal MethodLayout()
+		{
+		}
+
+		internal ViewStream[] AllocateMenu
+		{
+			get
+			{
+				return rootFilter;
+			}
+		}
+
+		/// <summary>
+		/// Альтернатива Substitution или Positioning для LookupSubTables вложенной записи
+		/// Чтение (type - в четвертой записи комментария=GSUB 1,2,3...	GPOS 1,2,3...)
+		/// </summary>
+		/// <param name="address">начало отсчета структур</param>
+		/// <param name="previousAddress">ожидаемая длина данных (при значении больше 0 - проверка по длине потока)</param>
+		internal static MethodLayout InsertServer(Stream address, int previousAddress, VectorToken outputMap)
+		{
+			long previousAddress2 = address.Position;
+
+			MethodLayout sender = new MethodLayout();
+			if (previousAddress > 0)
+			{
+				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+			}
+
+			//lookupType
+			LineList.PublishCommand(sender, address);
+
+			sender.rootFilter = new ViewStream[sender.parentKeywords.Length];
+
+			for (int i = 0; i < sender.parentKeywords.Length; i++)
+			{
+				long outputAddress = address.Seek(previousAddress2 + sender.parentKeywords[i], SeekOrigin.Begin);
+
+				ushort captionCollection = sender.captionCollection;
+				switch (captionCollection)
+				{
+					case 8:
+						break;
+					case 1:
+						sender.rootFilter[i] = ConnectionDesigner.InsertServer(address);
+						break;
+					case 2:
+						sender.rootFilter[i] = DeploymentSettings.InsertServer(address);
+						break;
+					case 3:
+						sender.rootFilter[i] = MethodInfo.InsertServer(address);
+						break;
+					case 4:
+						sender.rootFilter[i] = ImageOptions.InsertServer(address);
+						break;
+					case 5:
+						sender.rootFilter[i] = ActivatorQueue.InsertServer(address, outputMap);
+						break;
+					case 6:
+						sender.rootFilter[i] = BitmapList.InsertServer(address, outputMap);
+						break;
+					case 7:
+						ushort usedFormat;
+						sender.rootFilter[i] = DiskHelper.InsertServer(address, outputMap, out usedFormat);
+						break;
+				}
+			}
+
+			return sender;
+		}
+
+		internal int DisposeBookmark(int address)
+		{
+			int outputAddress = address;
+			for (int i = 0; i < rootFilter.Length; i++)
+			{
+				if (rootFilter[i] != null)
+				{
+					outputAddress = rootFilter[i].DisposeBookmark(outputAddress);
+				}
+			}
+			return outputAddress;
+		}
+
+		internal ushort[] CloneDevice(ushort[] address)
+		{
+			ushort[] outputAddress = address;
+			for (int i = 0; i < rootFilter.Length; i++)
+			{
+				if (rootFilter[i] != null)
+				{
+					outputAddress = rootFilter[i].CloneDevice(outputAddress);
+				}
+			}
+			return outputAddress;
+		}
+
+		public virtual string DisablePlugin()
+		{
+			string outputMap = "Unknown lookup type";
+
+			switch (captionCollection)
+			{
+				case 1:
+					outputMap = "Single";
+					break;
+				case 2:
+					outputMap = "Multiple";
+					break;
+				case 3:
+					outputMap = "Alternate";
+					break;
+				case 4:
+					outputMap = "Ligature";
+					break;
+				case 5:
+					outputMap = "Context";
+					break;
+				case 6:
+					outputMap = "ChainingContext";
+					break;
+				case 7:
+					outputMap = "ExtensionSubstitution";
+					break;
+				case 8:
+					outputMap = "ReverseChainingContextSingle";
+					break;
+			}
+
+			return outputMap;
+		}
+	}
+}

@@ -1,0 +1,38 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	internal partial class OptionsResolver
+	{
+		/// <summary>
+		/// Builds a fresh instance on every call, so callers never share the lists it fills.
+		/// </summary>
+		private static OptionsResolver FindPage()
+		{
+			OptionsResolver r = new OptionsResolver();
+			r.BatchBuildClient = "UniJIS-UCS2-HW-H";
+			r.CloseAspect = true;
+			r.ExitActivity.Add(
+				new PartitionCollection(0x0, 0x0, 0x0) );
+
+			ushort[,] values = {
+				{ 0x20, 0xED, 0xE7 },
+				{ 0x5C, 0x0, 0x220F },
+				{ 0x5D, 0x85, 0x124 },
+				{ 0xA5, 0x0, 0x123 }
+			};
+			// Column 1 packs two fields: bits above the low two give the PageToken's second
+			// argument, the low two bits the CommandHelper value; e.g. 0xED yields 0x3B and 1.
+			for ( int i = 0, count = values.GetLength( 0 ); i < count; i++ )
+				r.UpdateAction.Add(
+					new PageToken(
+						values[ i, 0 ],
+						(ushort)( values[ i, 1 ] >> 2 ),
+						(CommandHelper)( values[ i, 1 ] & 0x3 ),
+						values[ i, 2 ] ) );
+			
+			ushort[] values1 = { 0x0 };
+			r.SelectActivity.AddRange( values1 );
+
+			return r;
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class RegistryEventArgs : IconLoader
+	{
+		private ConditionLayout[] keywordsSet;
+
+		internal RegistryEventArgs()
+		{
+		}
+
+		public virtual string DisablePlugin()
+		{
+			return "Single adjustment lookup - format 2";
+		}
+
+		internal static RegistryEventArgs GeneratePage(Stream address)
+		{
+			long position = address.Position;
+			RegistryEventArgs registryEventArg = new RegistryEventArgs();
+			registryEventArg.pathToken = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.handlerEnabled = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			ushort valueCount = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.keywordsSet = new ConditionLayout[valueCount];
+			for (ushort i = 0; i < valueCount; i = (ushort)(i + 1))
+			{
+				registryEventArg.keywordsSet[i] = ConditionLayout.InsertServer(address);
+			}
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				registryEventArg.childWindow = ImageSet.InsertServer(address);
+			}
+			return registryEventArg;
+		}
+	}
+}

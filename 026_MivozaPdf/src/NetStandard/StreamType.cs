@@ -1,0 +1,76 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// One axis segment map: a count followed by that many coordinate mappings.
+    /// </summary>
+    internal class StreamType : OtfTable
+    {
+        /// <summary>
+        /// Number of value mappings in the segment map.
+        /// </summary>
+        private ushort mappingCount;
+
+        /// <summary>
+        /// Array of value mappings.
+        /// </summary>
+        private ControlInvoker[] mappings;
+
+        internal StreamType()
+        {
+        }
+
+        /// <summary>
+        /// Gets or sets number of value mappings in the segment map.
+        /// </summary>
+        internal ushort SaveActivator
+        {
+            get
+            {
+                return mappingCount;
+            }
+            set
+            {
+                mappingCount = value;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets array of value mappings.
+        /// </summary>
+        internal ControlInvoker[] AllocateStub
+        {
+            get
+            {
+                return mappings;
+            }
+            set
+            {
+                mappings = value;
+            }
+        }
+
+        /// <summary>
+        /// Reads the count, then each mapping in sequence from the current stream position.
+        /// </summary>
+        internal static StreamType InsertServer(System.IO.Stream stream, int startPosition)
+        {
+            StreamType StreamType = new StreamType();
+
+            if (startPosition > 0)
+            {
+                StreamType.IsValid = stream.Position + startPosition <= stream.Length;
+            }
+
+            StreamType.mappingCount = OtfTable.PublishDevice(stream, ref StreamType.isValid);
+            StreamType.mappings = new ControlInvoker[StreamType.mappingCount];
+            for (int i = 0; i < StreamType.mappingCount; i++)
+            {
+                StreamType.mappings[i] = ControlInvoker.InsertServer(stream, 0);
+            }
+
+            return StreamType;
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Imaging;
+using Mivoza.Pdf.Transforms;
+using Mivoza.Pdf.Content;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	///<summary>
+	/// Collects the content stream operators of a container, including those of its form XObjects.
+	///</summary>
+	internal class TemplateFactory : PdfPageTransform
+	{
+		// Collected content stream operators.
+		private PdfContentStreamOperatorCollection parentContainer;
+
+		///<summary>Initializes a new instance of the TemplateFactory class.</summary>
+		internal TemplateFactory()
+		{
+			this.parentContainer = new PdfContentStreamOperatorCollection();
+		}
+
+		/// <summary>Gets the collected content stream operators.</summary>
+		internal PdfContentStreamOperatorCollection RebuildTextFile
+		{
+			get
+			{
+				return this.parentContainer;
+			}
+		}
+
+		/// <summary>Parses all content streams of the current container.</summary>
+		internal override void CloseAspect()
+		{
+			this.transformedStreams.Push(new PdfBlockStream());
+			this.outputOperators = new List<PdfContentStreamOperator>();
+
+			this.Setup();
+
+			PdfCosArray cosArray = this.context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+
+			// Only content arrays are parsed.
+			if (cosArray != null)
+			{
+				// Parse each content stream of the array in sequence.
+				EmulatorInvoker parser = new EmulatorInvoker(null, this, this.workBuffer);
+				parser.Context = this.context;
+				for (int i = 0; i < cosArray.Length; i++)
+				{
+					PdfCosStream cosStream = cosArray[i] as PdfCosStream;
+					if (cosStream != null)
+					{
+						parser.ParseContent(cosStream.DecodedStream, false, false);
+					}
+				}
+				parser.HandleEndParsing();
+			}
+
+			this.CleanUp();
+		}
+
+		/// <summary>Collects the operator and passes form XObject display operators on for processing.</summary>
+		protected override void TransformOperator(PdfContentStreamOperator input, List<PdfContentStreamOperator> output)
+		{
+			this.parentContainer.Add(input);
+			PdfDisplayFormXObjectOperator displayOperator = input as PdfDisplayFormXObjectOperator;
+			if (displayOperator != null)
+			{
+				output.Add(displayOperator);
+			}
+		}
+	}
+}

@@ -1,0 +1,236 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Represents the AFM parser
+    /// </summary>
+    internal class TextFileSet
+    {
+        public TextFileSet()
+        {
+
+        }
+
+        internal static SymbolSettings AllocateNode(Stream stream)
+        {
+            StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+
+            string line = reader.ReadLine();
+
+            if (line == null)
+            {
+                throw new Exception("The AFM stream is empty.");
+            }
+
+            if (!line.StartsWith("StartFontMetrics"))
+            {
+                throw new Exception("The AFM Stream is not valid because it does not starts with StartFontMetrics tag.");
+            }
+
+            SymbolSettings ret = new SymbolSettings();
+
+            bool charMetricsStart = false;
+
+            do
+            {
+                line = reader.ReadLine();
+
+                if(line == null)
+                {
+                    break;
+                }
+
+                string[] strArr = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+
+                if (strArr.Length > 1)
+                {
+                    string val = strArr[0];
+
+                    switch (val)
+                    {
+                        case "FontName":
+                            ret.RebuildPath = strArr[1];
+                            break;
+                        case "FullName":
+                            ret.GeneratePartition = strArr[1];
+                            break;
+                        case "FamilyName":
+                            ret.QuoteOptions = strArr[1];
+                            break;
+                        case "Weight":
+                            ret.UncheckStore = strArr[1];
+                            break;
+                        case "FontBBox":
+                            ret.SplitPciture = new double[] { 
+                                double.Parse(strArr[1]),
+                                double.Parse(strArr[2]),
+                                double.Parse(strArr[3]),
+                                double.Parse(strArr[4]) };
+                            break;
+                        case "EncodingScheme":
+                            ret.QuoteReference = strArr[1];
+                            break;
+                        case "CharacterSet":
+                            ret.QuoteBitmap = strArr[1];
+                            break;
+                        case "CapHeight":
+                            ret.ReduceForm = double.Parse(strArr[1]);
+                            break;
+                        case "XHeight":
+                            ret.GenerateBuilder = double.Parse(strArr[1]);
+                            break;
+                        case "Ascender":
+                            ret.ConnectDockingPane = double.Parse(strArr[1]);
+                            break;
+                        case "Descender":
+                            ret.ConnectDeployment = double.Parse(strArr[1]);
+                            break;
+                        case "StdHW":
+                            ret.SearchWindow = double.Parse(strArr[1]);
+                            break;
+                        case "StdVW":
+                            ret.AllocateView = double.Parse(strArr[1]);
+                            break;
+                        case "UnderlinePosition":
+                            ret.ConnectBuilder = double.Parse(strArr[1]);
+                            break;
+                        case "UnderlineThickness":
+                            ret.AllocateAssistant = double.Parse(strArr[1]);
+                            break;
+                        case "ItalicAngle":
+                            ret.AllocateDockingPane = double.Parse(strArr[1]);
+                            break;
+
+                        case "IsFixedPitch":
+                            ret.AttachProject = (strArr[1] == "true") ? true : false;
+                            break;
+
+                        case "StartCharMetrics":
+                            charMetricsStart = true;
+                            break;
+
+                        default:
+
+                            break;
+                    }
+
+                }
+            } while (!charMetricsStart);
+
+            if(!charMetricsStart)
+            {
+                throw new Exception("The StartCharMetrics section is missing in AFM stream.");
+            }
+
+            bool charMetricsEnd = false;
+            double spaceWidth = 0;
+            double maxWidth = 0;
+            int firstChar = 999;
+            int lastChar = 0;
+
+            int charCode = -1;
+            while(true)
+            {
+                line = reader.ReadLine();
+                if (line == null)
+                {
+                    break;
+                }
+
+                if (line.StartsWith("EndCharMetrics"))
+                {
+                    charMetricsEnd = true;
+                    break;
+                }
+
+                string[] strArr = line.Split(new char[] { ' ', ';' }, StringSplitOptions.RemoveEmptyEntries );
+
+                for (int i = 0; i < strArr.Length; i++)
+                {
+                    bool broken = false;
+                    string val = strArr[i];
+                    switch (val)
+                    {
+                        case "C":
+                            charCode = int.Parse(strArr[i + 1]);
+                            break;
+                        case "WX":
+                            ret.OpenVector[charCode] = double.Parse(strArr[i + 1]);
+                            broken = true;
+                            break;
+                    }
+
+                    if(broken)
+                    {
+                        break;
+                    }
+                }
+
+                if(charCode != -1)
+                {
+
+                    if (charCode == (int)' ')
+                    {
+                        spaceWidth = ret.OpenVector[charCode];
+                    }
+
+                    if (charCode < firstChar)
+                    {
+                        firstChar = charCode;
+                    }
+
+                    if (charCode > lastChar)
+                    {
+                        lastChar = charCode;
+                    }
+
+                    if (ret.OpenVector[charCode] > maxWidth)
+                    {
+                        maxWidth = ret.OpenVector[charCode];
+                    }
+                }
+
+                charCode = -1;
+
+            }
+
+            ret.RemoveFile = spaceWidth;
+            ret.ViewDockingPane = firstChar;
+            ret.NavigateAssembly = lastChar;
+            ret.ConnectMenu = maxWidth;
+
+            if (!charMetricsEnd)
+            {
+                throw new Exception("The EndCharMetrics section is missing in AFM stream.");
+            }
+
+            bool endStream = false;
+            while(true)
+            {
+                line = reader.ReadLine();
+
+                if (line == null)
+                {
+                    break;
+                }
+
+                if (line.StartsWith("EndFontMetrics"))
+                {
+                    endStream = true;
+                    break;
+                }
+
+            }
+
+            if (!endStream)
+            {
+                throw new Exception("The EndFontMetrics section is missing in AFM stream.");
+            }
+
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ViewFactory : BitmapList
+	{
+		private ImageSet childWindow;
+
+		private SolutionEditor versionHeader;
+
+		private SolutionEditor reasonDisposed;
+
+		private SolutionEditor userData;
+
+		private IconCollection[][] propStoreMap;
+
+		internal ViewFactory()
+		{
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			for (int i = 0; i < (int)address.Length; i++)
+			{
+				bool substituted = false;
+				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
+				if (coverageIndex != -1 && coverageIndex < (int)this.propStoreMap.Length)
+				{
+					int classIndex = this.reasonDisposed.NavigatePackage(address[i]);
+					if (classIndex != -1 && classIndex < (int)this.propStoreMap.Length)
+					{
+						IconCollection[] rules = this.propStoreMap[classIndex];
+						for (int j = 0; j < (int)rules.Length; j++)
+						{
+							IconCollection iconCollection = rules[j];
+							int matched = 0;
+							int glyphIndex = i + 1;
+							while (glyphIndex < (int)address.Length && matched < (int)iconCollection.UpdateView.Length)
+							{
+								classIndex = this.reasonDisposed.NavigatePackage(address[glyphIndex]);
+								if (classIndex != iconCollection.UpdateView[matched])
+								{
+									break;
+								}
+								glyphIndex++;
+								matched++;
+							}
+							if (matched == (int)iconCollection.UpdateView.Length)
+							{
+								matched = 0;
+								glyphIndex = i - 1;
+								while (glyphIndex >= 0 && matched < (int)iconCollection.CleanConfig.Length)
+								{
+									classIndex = this.versionHeader.NavigatePackage(address[glyphIndex]);
+									if (classIndex != iconCollection.CleanConfig[matched])
+									{
+										break;
+									}
+									glyphIndex--;
+									matched++;
+								}
+								if (matched == (int)iconCollection.CleanConfig.Length)
+								{
+									matched = 0;
+									glyphIndex = i + (int)iconCollection.UpdateView.Length + 1;
+									while (glyphIndex < (int)address.Length && matched < (int)iconCollection.FindServer.Length)
+									{
+										classIndex = this.userData.NavigatePackage(address[glyphIndex]);
+										if (classIndex != iconCollection.FindServer[matched])
+										{
+											break;
+										}
+										glyphIndex++;
+										matched++;
+									}
+									if (matched == (int)iconCollection.FindServer.Length)
+									{
+										ushort[] records = iconCollection.ProcessServer;
+										for (matched = 0; matched < (int)records.Length; matched = matched + 2)
+										{
+											ushort sequenceIndex = records[matched];
+											ushort lookupIndex = records[matched + 1];
+											if (sequenceIndex <= (int)iconCollection.UpdateView.Length)
+											{
+												ushort glyph = (sequenceIndex == 0 ? address[i] : iconCollection.UpdateView[sequenceIndex - 1]);
+												glyph = this.SubstituteGlyph(lookupIndex, glyph);
+												glyphs.Add(glyph);
+											}
+										}
+										substituted = true;
+										i = i + (int)iconCollection.UpdateView.Length;
+										break;
+									}
+								}
+							}
+						}
+					}
+				}
+				if (!substituted)
+				{
+					glyphs.Add(address[i]);
+				}
+			}
+			return glyphs.ToArray();
+		}
+
+		public override string DisablePlugin()
+		{
+			return "Chaining context lookup - format 2";
+		}
+
+		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+		{
+			System.Collections.ICollection lookups = this.InsertAssistant.FreeDialog.RegisterServer as System.Collections.ICollection;
+			if (lookups != null && lookupIndex >= lookups.Count)
+			{
+				return glyph;
+			}
+			MethodLayout lookup = this.InsertAssistant.FreeDialog.RegisterServer[lookupIndex] as MethodLayout;
+			return lookup != null ? lookup.DisposeBookmark(glyph) : glyph;
+		}
+
+		internal static ViewFactory GeneratePage(Stream address)
+		{
+			long position = address.Position;
+			ViewFactory viewFactory = new ViewFactory();
+			viewFactory.pathToken = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort backtrackClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort inputClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort lookaheadClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort classSetCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort[] classSetOffsets = new ushort[classSetCount];
+			OtfTable.DisposeMethod(address, classSetOffsets, ref viewFactory.isValid);
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				viewFactory.childWindow = ImageSet.InsertServer(address);
+			}
+			if (backtrackClassOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)backtrackClassOffset), SeekOrigin.Begin);
+				viewFactory.versionHeader = SolutionEditor.InsertServer(address);
+			}
+			if (inputClassOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)inputClassOffset), SeekOrigin.Begin);
+				viewFactory.reasonDisposed = SolutionEditor.InsertServer(address);
+			}
+			if (lookaheadClassOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)lookaheadClassOffset), SeekOrigin.Begin);
+				viewFactory.userData = SolutionEditor.InsertServer(address);
+			}
+			viewFactory.propStoreMap = new IconCollection[classSetCount][];
+			for (int i = 0; i < classSetCount; i++)
+			{
+				if (classSetOffsets[i] != 0)
+				{
+					address.Seek(position + (long)((ulong)classSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+					ushort[] ruleOffsets = new ushort[ruleCount];
+					OtfTable.DisposeMethod(address, ruleOffsets, ref viewFactory.isValid);
+					viewFactory.propStoreMap[i] = new IconCollection[ruleCount];
+					for (ushort j = 0; j < ruleCount; j = (ushort)(j + 1))
+					{
+						address.Seek(position + (long)((ulong)classSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						viewFactory.propStoreMap[i][j] = IconCollection.InsertServer(address);
+					}
+				}
+			}
+			return viewFactory;
+		}
+	}
+}

@@ -1,0 +1,149 @@
+using Mivoza.Pdf;
+using System.Collections.Generic;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Walks a content stream and records whether device RGB, CMYK or gray colour is used,
+    /// including inside form XObjects.
+    /// </summary>
+    class ViewHelper : PdfContentParser
+    {
+        private bool usesRgb;
+        private bool usesCmyk;
+        private bool usesGray;
+
+        internal ViewHelper(PdfContentStreamContainer container, byte[] buffer) : base(container, buffer)
+        { }
+
+        /// <summary>
+        /// True once device RGB colour has been seen.
+        /// </summary>
+        internal bool ShowPciture
+        {
+            get { return this.usesRgb; }
+        }
+
+        /// <summary>
+        /// True once device CMYK colour has been seen.
+        /// </summary>
+        internal bool SearchPlugin
+        {
+            get { return this.usesCmyk; }
+        }
+
+        /// <summary>
+        /// True once device gray colour has been seen.
+        /// </summary>
+        internal bool BatchBuildRegistry
+        {
+            get { return this.usesGray; }
+        }
+
+        public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
+        {
+            if (op == PdfContentStreamOperatorType.DisplayXObject)
+            {
+                PdfCosName name = objectOperands[0] as PdfCosName;
+
+                PdfCosStream stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
+                if (stream != null)
+                {
+                    if (stream.AllocateControl("/Subtype", "") == "/Form")
+                    {
+                        // Forms are parsed recursively with a child parser sharing the work
+                        // buffer; their flags are OR-ed into this one.
+                        ViewHelper helper = new ViewHelper(new PdfFormXObject(stream), this.workBuffer);
+                        // Parent is set only during parsing so the form can resolve resources from
+                        // the enclosing context, then cleared so the stream is left unchanged.
+                        stream[PdfNames.Parent] = context as PdfCosDictionary;
+                        helper.Context = stream;
+                        helper.ParseContent(stream.DecodedStream, false, true);
+                        stream[PdfNames.Parent] = null;
+                        this.usesRgb |= helper.ShowPciture;
+                        this.usesCmyk |= helper.SearchPlugin;
+                        this.usesGray |= helper.BatchBuildRegistry;
+                    }
+                }
+            }
+            else if (op == PdfContentStreamOperatorType.BeginImage)
+            {
+                // Inline image data is raw bytes, so it is skipped by hand until the end marker
+                // rather than tokenised.
+                PdfCosDictionary parameters = this.windowInstance.OpenEditor(this.workBuffer, 0, 0);
+
+                int current = this.windowInstance.CloseBitmap.ReadByte();
+                // A CR LF pair after the image dictionary counts as one delimiter.
+                if (current == '\r')
+                {
+                    if (this.windowInstance.CloseBitmap.Peek() == '\n')
+                    {
+                        current = this.windowInstance.CloseBitmap.ReadByte();
+                    }
+                }
+
+                int previous = 0;
+
+                while (current != -1)
+                {
+                    if (current == 'E')
+                    {
+                        current = this.windowInstance.CloseBitmap.ReadByte();
+                        if (current == 'I')
+                        {
+                            // EI ends the data only when both the next byte and the preceding byte
+                            // pass the ServerType check, or the preceding byte is '>' or '~';
+                            // otherwise the bytes are image data.
+                            if (ServerType.CloseBitmap(this.windowInstance.CloseBitmap.Peek()))
+                            {
+                                if (ServerType.CloseBitmap(previous) || previous == '>' || previous == '~')
+                                {
+                                    break;
+                                }
+                            }
+                        }
+                    }
+
+                    previous = current;
+                    current = this.windowInstance.CloseBitmap.ReadByte();
+                }
+
+            }
+            else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
+            {
+                // Only the colour space name is checked; named spaces from resources are not
+                // resolved.
+                PdfCosName name = objectOperands[0] as PdfCosName;
+                this.usesRgb = this.usesRgb || name.Value == "/DeviceRGB";
+                this.usesCmyk = this.usesCmyk || name.Value == "/DeviceCMYK";
+                this.usesGray = this.usesGray || name.Value == "/DeviceGray";
+            }
+            else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
+            {
+                PdfCosName name = objectOperands[0] as PdfCosName;
+                this.usesRgb = this.usesRgb || name.Value == "/DeviceRGB";
+                this.usesCmyk = this.usesCmyk || name.Value == "/DeviceCMYK";
+                this.usesGray = this.usesGray || name.Value == "/DeviceGray";
+            }
+            else if (op == PdfContentStreamOperatorType.SetRgbStroke || op == PdfContentStreamOperatorType.SetRgbFill)
+            {
+                // The rg, k and g style operators imply device spaces without any colour space
+                // operator.
+                this.usesRgb = true;
+            }
+            else if (op == PdfContentStreamOperatorType.SetCmykStroke || op == PdfContentStreamOperatorType.SetCmykFill)
+            {
+                this.usesCmyk = true;
+            }
+            else if (op == PdfContentStreamOperatorType.SetGrayStroke || op == PdfContentStreamOperatorType.SetGrayFill)
+            {
+                this.usesGray = true;
+            }
+        }
+    }
+}

@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Portfolios
+{
+    /// <summary>
+    /// Represents a collection of PdfPortfolioItem elements.
+    /// </summary>
+    public class PdfPortfolioItemCollection : Collection<PdfPortfolioItem>
+    {
+        #region Fields
+
+        /// <summary>
+        /// Flat list of name/value pairs: even slots hold the file name string, odd slots the file
+        /// dictionary, so item k lives at slots 2k and 2k+1.
+        /// </summary>
+        private PdfCosArray address;
+
+        #endregion Fields
+
+        #region Internal constructors
+
+        internal PdfPortfolioItemCollection(PdfCosDictionary address)
+        {
+            // search for embedded files
+            var embeddedFilesDictionary = address[PdfNames.Names] as PdfCosDictionary;
+            if (embeddedFilesDictionary != null)
+            {
+                var emdeddedFilesCollection = embeddedFilesDictionary[PdfNames.EmbeddedFiles] as PdfCosDictionary;
+                if (emdeddedFilesCollection != null)
+                {
+                    // Only the name tree under Names/EmbeddedFiles is read; any other structure
+                    // leaves the list empty.
+                    this.address = FlattenNameTree(emdeddedFilesCollection);
+                }
+            }
+
+            if (this.address == null)
+            {
+                this.address = new PdfCosArray();
+            }
+
+            // Each pair becomes one item, e.g. slots 4 and 5 become item 2; base.InsertItem is
+            // used so the overridden insert does not add the pair to the array a second time.
+            for (var i = 0; i < this.address.Length; i += 2)
+            {
+                var file = new PdfPortfolioItem(this.address[i + 1] as PdfCosDictionary) {CloneBuilder = this.address[i] as PdfCosString};
+                base.InsertItem(i / 2, file);
+            }
+        }
+
+        #endregion Internal constructors
+
+        #region Internal properties
+
+        internal PdfCosArray JoinResource => address;
+
+        #endregion Internal properties
+
+        #region Private functions
+
+        /// <summary>
+        /// Collects every leaf pair of a name tree into one new array, in tree order.
+        /// </summary>
+        private PdfCosArray FlattenNameTree(PdfCosDictionary address)
+        {
+            var newAddress = new PdfCosArray();
+            CollectNameTreeEntries(newAddress, address);
+            return newAddress;
+        }
+
+        /// <summary>
+        /// Walks the tree with an explicit stack rather than recursion, and the visited set stops a
+        /// node that is reached twice, or a cycle in Kids, from being read again or looping
+        /// forever.
+        /// </summary>
+        private void CollectNameTreeEntries(PdfCosArray address, PdfCosDictionary previousAddress)
+        {
+            var visited = new HashSet<PdfCosDictionary>();
+            var pending = new Stack<PdfCosDictionary>();
+            pending.Push(previousAddress);
+
+            while (pending.Count > 0)
+            {
+                var node = pending.Pop();
+                if (node == null || !visited.Add(node))
+                {
+                    continue;
+                }
+
+                var arr = node[PdfNames.Names] as PdfCosArray;
+                if (arr != null)
+                {
+                    for (var i = 0; i < arr.Length; i += 2)
+                    {
+                        var fileName = arr[i] as PdfCosString;
+                        var fileStream = arr[i + 1] as PdfCosDictionary;
+
+                        // A pair whose value is not a dictionary is skipped, so the even/odd
+                        // pairing of the output array stays intact.
+                        if (fileStream != null)
+                        {
+                            address.Add(fileName);
+                            address.Add(fileStream);
+                        }
+                    }
+                }
+
+                var kids = node[PdfNames.Kids] as PdfCosArray;
+                if (kids != null)
+                {
+                    // push in reverse so kids are visited in their original order
+                    for (var i = kids.Length - 1; i >= 0; i--)
+                    {
+                        pending.Push(kids[i] as PdfCosDictionary);
+                    }
+                }
+            }
+        }
+
+        #endregion Private functions
+
+        #region Overriden protected functions
+
+        /// <summary>
+        /// An item that is already in the list is ignored, so the list never holds the same item
+        /// twice.
+        /// </summary>
+        protected override void InsertItem(int index, PdfPortfolioItem newItem)
+        {
+            // if already contains
+            if (IndexOf(newItem) != -1)
+            {
+                return;
+            }
+
+            base.InsertItem(index, newItem);
+
+            // if name is empty manually set
+            if (string.IsNullOrEmpty(newItem.CloneBuilder.Value))
+            {
+                // An empty name is replaced with a value built from the current ticks and the
+                // count, so the entry still has a non-empty key.
+                newItem.CloneBuilder.Value = DateTime.Now.Ticks + Count.ToString();
+            }
+
+            // insert file info
+            address.Insert(index * 2, newItem.CloneBuilder);
+            // Name and value go in at 2*index and 2*index+1 to keep the pair layout aligned with
+            // the item index.
+            address.Insert((index * 2) + 1, newItem.AddDialog.ListMemory);
+        }
+
+        protected override void SetItem(int index, PdfPortfolioItem newItem)
+        {
+            base.SetItem(index, newItem);
+
+            // set file info
+            address[index * 2] = newItem.CloneBuilder;
+            address[(index * 2) + 1] = newItem.AddDialog.ListMemory;
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+
+            // remove file info
+            address.RemoveAt((index * 2) + 1);
+            address.RemoveAt(index * 2);
+        }
+
+        protected override void ClearItems()
+        {
+            // clear file list
+            address.Clear();
+
+            base.ClearItems();
+        }
+
+        #endregion Overriden protected functions
+
+        #region Internal functions
+
+        /// <summary>
+        /// Encodes every file name and then sorts the items by ordinal name comparison.
+        /// </summary>
+        internal void AddDialog()
+        {
+            var nameConverter = DriveSerializer.RebuildPath;
+
+            // encode file names
+            for (var i = 0; i < Count; i++)
+            {
+                this[i].CloneBuilder.Value = nameConverter.ProcessSymbol(nameConverter.EditProcess(this[i].CloneBuilder.Value));
+            }
+
+            // sort file names
+            var done = false;
+            // Bubble sort: each pass swaps neighbours that are out of order and stops after a pass
+            // with no swap. Swaps go through the indexer, so SetItem keeps the array pairs in the
+            // same order.
+            while (!done)
+            {
+                done = true;
+
+                for (var i = 0; i < Count - 1; i++)
+                {
+                    // Ordinal comparison orders names by character code and ignores culture.
+                    if (string.CompareOrdinal(this[i].CloneBuilder.Value, this[i + 1].CloneBuilder.Value) > 0)
+                    {
+                        // swap items
+                        var tmp = this[i];
+                        this[i] = this[i + 1];
+                        this[i + 1] = tmp;
+
+                        // continue swapping
+                        done = false;
+                    }
+                }
+            }
+        }
+
+        #endregion Internal functions
+
+        #region Public properties
+
+        /// <summary>
+        /// Represents the embedded file with the specified name within the collection.
+        /// </summary>
+        /// <param name="name">Name of the embedded file to get.</param>
+        /// <returns>Embedded file with the specified name within the collection or null if the embedded file is not found.</returns>
+        public PdfPortfolioItem this[string name]
+        {
+            get
+            {
+                PdfPortfolioItem mail = null;
+
+                // search for the embedded file
+                for (var i = 0; i < Count; i++)
+                {
+                    // Exact, case-sensitive match; the first item with that name is returned.
+                    if (this[i].CloneBuilder.Value == name)
+                    {
+                        mail = this[i];
+                        break;
+                    }
+                }
+
+                return mail;
+            }
+        }
+
+        #endregion Public properties
+    }
+}

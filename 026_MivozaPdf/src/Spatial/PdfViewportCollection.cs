@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Spatial
+{
+    /// <summary>
+    /// Keeps the list of viewport wrappers and the underlying array in the same order.
+    /// </summary>
+    public class PdfViewportCollection : Collection<PdfViewport>
+    {
+        private PdfCosArray address;
+
+        public PdfViewportCollection()
+        {
+            address = new PdfCosArray();
+        }
+
+        internal PdfViewportCollection(PdfCosArray address)
+        {
+            this.address = address;
+
+            for (int i = 0; i < address.Length; i++)
+            {
+                PdfCosDictionary viewportAddress = address[i] as PdfCosDictionary;
+
+                if (viewportAddress != null)
+                {
+                    PdfViewport viewport = new PdfViewport(viewportAddress);
+
+                    // The base method is called directly so the existing array is not modified
+                    // while it is being read; skipped non-dictionary entries make later list
+                    // indices lower than their array positions.
+                    base.InsertItem(i, viewport);
+                }
+            }
+        }
+
+        internal PdfCosArray JoinResource
+        {
+            get
+            {
+                return address;
+            }
+        }
+
+        protected override void InsertItem(int index, PdfViewport newViewport)
+        {
+            base.InsertItem(index, newViewport);
+
+            // The dictionary is inserted only once, so adding a viewport already in the array does
+            // not duplicate it.
+            if (address.IndexOf(newViewport.AddDialog) == -1)
+            {
+                address.Insert(index, newViewport.AddDialog);
+            }
+        }
+
+        /// <summary>
+        /// Only the list is updated; the array keeps the previous viewport's dictionary.
+        /// </summary>
+        protected override void SetItem(int index, PdfViewport viewport)
+        {
+            base.SetItem(index, viewport);
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            PdfViewport viewport = this[index];
+
+            base.RemoveItem(index);
+
+            // Removal is by dictionary identity, not index, so it still works when list and array
+            // indices differ.
+            address.Remove(viewport.AddDialog);
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+
+            address.Clear();
+        }
+    }
+}

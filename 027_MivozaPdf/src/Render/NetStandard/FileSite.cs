@@ -1,0 +1,548 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Render.NetStandard {
+	internal partial class FileSite {
+		private string address;
+		private FileSite previousAddress;
+		private bool outputMap;
+		private List<PartitionSite> containerSet;
+		private List<DeviceOptions> variableEnabled;
+		private List<ushort> parentContainer;
+
+		internal FileSite(){
+			containerSet = new List<PartitionSite>();
+			variableEnabled = new List<DeviceOptions>();
+			parentContainer = new List<ushort>();
+		}
+#region properties
+		internal string BatchBuildClient {
+			get { return address; }
+			set { address = value; }
+		}
+		internal FileSite OpenEditor{
+			get { return previousAddress; }
+			set { previousAddress = value; }
+		}
+		internal bool CloseAspect{
+			get { return outputMap; }
+			set { outputMap = value; }
+		}
+		internal List<PartitionSite> ExitActivity{
+			get { return containerSet; }
+		}
+		internal List<DeviceOptions> UpdateAction{
+			get { return variableEnabled; }
+		}
+		internal List<ushort> SelectActivity{
+			get { return parentContainer; }
+		}
+#endregion		
+		/// <summary>
+		/// Appends a value to the shared table and returns false when the table already holds 65536
+		/// values, because entries index it with a ushort offset.
+		/// </summary>
+		private bool OrderStream(ushort address) {
+			if (parentContainer.Count >= 65536) {
+				return false;
+			}
+			parentContainer.Add(address);
+			return true;
+		}
+
+		/// <summary>
+		/// Records the span from address to previousAddress, with the value of the first code in
+		/// containerSet. Spans wider than 16383 are split into pieces of at most 16383 and the
+		/// value is carried forward. For example, 0..20000 becomes 0..16383 and 16383..20000 with
+		/// value +16383. The shared code 16383 falls in both pieces and maps to the same value.
+		/// Reversed bounds are ignored.
+		/// </summary>
+		internal void FreeSelection(ushort address, ushort previousAddress, OptionsOptions outputMap, ushort containerSet) {
+			if (address > previousAddress) return;
+			if (previousAddress - address > 16383) {
+				FreeSelection(address, (ushort) (address + 16383), outputMap, containerSet);
+				FreeSelection((ushort) (address + 16383), previousAddress, outputMap, (ushort) (containerSet + 16383));
+				return;
+			}
+			DeviceOptions option = new DeviceOptions();
+			option.AddDialog = address;
+			option.CloneBuilder = (ushort) (previousAddress - address);
+			option.OpenEditor = outputMap;
+			option.CloseAspect = containerSet;
+			variableEnabled.Add(option);
+		}
+		internal void EditProcess(ushort address, ushort previousAddress, ushort outputMap){
+			ushort lo = address;
+			ushort hi = previousAddress;
+			FreeSelection(lo, hi, (previousAddress - address) == 0 ? OptionsOptions.address : OptionsOptions.previousAddress, outputMap);
+		}
+		/// <summary>
+		/// Sorts the entries and then compacts them in place, with j as the write slot and k as the
+		/// read slot. Entries past j are left in the list, so lookups use BatchBuildClient ranges,
+		/// not Count, to bound matches.
+		/// </summary>
+		internal void ProcessSymbol() {
+			if (variableEnabled.Count <= 1) {
+				return;
+			}
+			// The merge logic expects entries in ascending order, and each one is compared only
+			// with the last kept entry.
+			variableEnabled.Sort(DeviceOptions.ExitActivity);
+			int j = 0;
+			DeviceOptions prevDescr = variableEnabled[j];
+			int k = 1;
+			DeviceOptions descr = variableEnabled[k];
+			while (k < variableEnabled.Count) {
+				if (descr.OpenEditor == OptionsOptions.containerSet) {
+					variableEnabled[++j] = variableEnabled[k];
+				} else if (variableEnabled[j].BatchBuildClient + 1 == variableEnabled[k].AddDialog) {
+					// Two ranges join only when the next range's value continues the previous
+					// one's run. For example, 10..12 giving 100 followed by 13..15 giving 103
+					// becomes 10..15 giving 100.
+					if ((variableEnabled[j].BatchBuildClient - variableEnabled[j].AddDialog + variableEnabled[j].CloseAspect + 1) == variableEnabled[k].CloseAspect) {
+						if ((variableEnabled[j].OpenEditor == OptionsOptions.address || variableEnabled[j].OpenEditor == OptionsOptions.previousAddress)) {
+							// Merged spans keep to the same 16383 limit that FreeSelection
+							// enforces when it splits a range.
+							if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
+								variableEnabled[j].OpenEditor = OptionsOptions.previousAddress;
+								variableEnabled[j].CloneBuilder = (ushort) (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+								k++;
+								continue;
+							}
+						}
+						if ((variableEnabled[j].OpenEditor == OptionsOptions.outputMap)) {
+							if (variableEnabled[k].OpenEditor == OptionsOptions.address) {
+								if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
+									if(OrderStream(variableEnabled[k].CloseAspect)){
+										variableEnabled[j].CloneBuilder = (ushort) (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+										k++;
+										continue;
+									}
+									else{
+										variableEnabled[++j] = variableEnabled[k];
+										k++;
+										continue;
+									}
+								}
+							}
+						}
+						if ((variableEnabled[j].OpenEditor == OptionsOptions.outputMap)) {
+							if (variableEnabled[k].OpenEditor == OptionsOptions.previousAddress) {
+								variableEnabled[++j] = variableEnabled[k];
+								k++;
+								continue;
+							}
+						}
+						variableEnabled[++j] = variableEnabled[k];
+					} else {
+						if (variableEnabled[j].OpenEditor == OptionsOptions.address) {
+							if (variableEnabled[k].OpenEditor == OptionsOptions.address) {
+								int count = parentContainer.Count;
+								// The non-short-circuit | makes sure both values are appended even
+								// when the first append fails.
+								if (!(OrderStream(variableEnabled[j].CloseAspect) | OrderStream(variableEnabled[k].CloseAspect))) {
+									variableEnabled[j].OpenEditor = OptionsOptions.outputMap;
+									variableEnabled[j].CloneBuilder = (ushort)(variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+									// Count - 2 points this entry at the first of the two values
+									// just appended, so the lookup index is code minus start plus
+									// this offset.
+									variableEnabled[j].CloseAspect = (ushort) (parentContainer.Count - 2);
+									k++;
+									continue;
+								} else{
+									variableEnabled[++j] = variableEnabled[k];
+									k++;
+									continue;
+								}
+							}
+						}
+						if ((variableEnabled[j].OpenEditor == OptionsOptions.outputMap)) {
+							if (variableEnabled[k].OpenEditor == OptionsOptions.address) {
+								if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
+									if(!OrderStream(variableEnabled[k].CloseAspect)){
+										variableEnabled[j].CloneBuilder = (ushort)(variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+										k++;
+										continue;
+									}
+									else{
+										variableEnabled[++j] = variableEnabled[k];
+										k++;
+										continue;
+									}
+								}
+							}
+						}
+						variableEnabled[++j] = variableEnabled[k];
+					}
+				} else {
+					variableEnabled[++j] = variableEnabled[k];
+				}
+
+				k++;
+			}
+		}
+		/// <summary>
+		/// Reads one code of 1 to 4 bytes starting at the given offset, growing it a byte at a time
+		/// and returning at the first length whose value falls in a declared range of that byte
+		/// length. The byte count goes to the out parameter. With no match, 0 is returned with a
+		/// length of 1, so the caller always moves forward.
+		/// </summary>
+		internal int BuildNetwork(byte[] address, int previousAddress, out int outputMap) {
+			int code = 0;
+			{
+				int i, j;
+				int key = Math.Min(address.Length - previousAddress, 4);
+				for (j = 0; j < key; j++) {
+					code = (code << 8) | address[j + previousAddress];
+					for (i = 0; i < containerSet.Count; i++) {
+						if (containerSet[i].CloseBitmap == (j + 1) && code >= containerSet[i].AddDialog && code <= containerSet[i].CloneBuilder) {
+							outputMap = j + 1;
+							return code;
+						}
+					}
+				}
+			}
+			outputMap = 1;
+			return 0;
+		}
+		/// <summary>
+		/// Binary search over the compacted entries. A hit returns either the computed value or the
+		/// table value, and -1 for entries of kind containerSet. A miss falls through to the parent
+		/// map when one is set, and otherwise gives -1.
+		/// </summary>
+		internal int SortQueue(int address) {
+			int j = 0, k = variableEnabled.Count - 1;
+			while (j <= k) {
+				int i = (j + k) >> 1;
+				if (address < variableEnabled[i].AddDialog) {
+					k = i - 1;
+				} else if (address > variableEnabled[i].BatchBuildClient) {
+					j = i + 1;
+				} else {
+					int m = address - variableEnabled[i].AddDialog + variableEnabled[i].CloseAspect;
+					if (variableEnabled[i].OpenEditor == OptionsOptions.outputMap) {
+						return parentContainer[m];
+					}
+					if (variableEnabled[i].OpenEditor == OptionsOptions.containerSet) {
+						return -1;
+					}
+					return m;
+				}
+			}
+			if (previousAddress != null) {
+				return previousAddress.SortQueue(address);
+			}
+			return -1;
+		}
+		/// <summary>
+		/// Works like SortQueue but writes results into the caller's array and returns how many it
+		/// wrote. For entries of kind containerSet, the table holds a count followed by that many
+		/// values, so the array must be large enough.
+		/// </summary>
+		internal int JoinEmulator(int address, int[] previousAddress) {
+			int i, j, k;
+			int left = 0, right = variableEnabled.Count - 1;
+			while (left <= right) {
+				int mid = (left + right) >> 1;
+				if (address < variableEnabled[mid].AddDialog) {
+					right = mid - 1;
+				} else if (address > variableEnabled[mid].BatchBuildClient) {
+					left = mid + 1;
+				} else {
+					j = address - variableEnabled[mid].AddDialog + variableEnabled[mid].CloseAspect;
+					if (variableEnabled[mid].OpenEditor == OptionsOptions.outputMap) {
+						previousAddress[0] = parentContainer[j];
+						return 1;
+					}
+					if (variableEnabled[mid].OpenEditor == OptionsOptions.containerSet) {
+						k = variableEnabled[mid].CloseAspect;
+						for (i = 0; i < parentContainer[k]; i++) {
+							previousAddress[i] = parentContainer[k + 1 + i];
+						}
+						return parentContainer[k];
+					}
+					previousAddress[0] = j;
+					return 1;
+				}
+			}
+			if(this.previousAddress != null){
+				return this.previousAddress.JoinEmulator(address, previousAddress);
+			}
+			return 0;
+		}
+		/// <summary>
+		/// Builds an identity map: every 2-byte code from 0 to 65535 maps to itself in a single
+		/// range. The second argument is stored as that range's first constructor argument.
+		/// </summary>
+		internal static FileSite ExitServer(bool address, int previousAddress) {
+			FileSite site = new FileSite();
+			site.BatchBuildClient = "Identity-" + (address ? "H" : "V");
+			site.CloseAspect = address;
+			site.ExitActivity.Add(new PartitionSite((ushort)previousAddress, (ushort)0, 65535));
+			site.EditProcess((ushort)0, (ushort)65535, (ushort)0);
+			site.ProcessSymbol();
+			return site;
+		}
+		internal static FileSite RebuildTextFile(PdfCosStream address) {
+			FileSite site = new FileSite();
+			site.CloseAspect = true;
+			byte[] buf = new byte[16384];
+			bool firstForm = false;
+			bool firstMaster = false;
+			bool firstType = false;
+			PdfBlockStream memStream = address.DecodedStream as PdfBlockStream;
+			bool exitSelect = false;
+			int operandCount = 0, j = 0;
+			// Holds value and length pairs for one mapping line: 4 slots for a single char and 6
+			// for a range.
+			ushort[] operands = new ushort[2 * 64];
+			SelectionQueue lexer = new SelectionQueue(memStream);
+			DomainManager lexerElementType = DomainManager.captionAvailable;
+			while (!exitSelect) {
+				operandCount = lexer.UpdateAction(buf, out lexerElementType);
+				// Stops on a read error or on the lexer's end marker. An unclosed section is then
+				// dropped without an error.
+				if (operandCount < 0 || lexerElementType == DomainManager.captionAvailable) {
+					exitSelect = true;
+					break;
+				}
+				string cmd = Encoding.UTF8.GetString(buf, 0, operandCount).Trim();
+				if (cmd == "begincodespacerange") {
+					firstType = true;
+					j = 0;
+					continue;
+				} else if (cmd == "endcodespacerange") {
+					firstType = false;
+					continue;
+				} else if (cmd == "begincidchar") {
+					firstForm = true;
+					j = 0;
+					continue;
+				} else if (cmd == "begincidrange") {
+					firstMaster = true;
+					j = 0;
+					continue;
+				} else if (cmd == "endcidchar") {
+					firstForm = false;
+					continue;
+				} else if (cmd == "endcidrange") {
+					firstMaster = false;
+					continue;
+				}
+				if (firstType) {
+					operands[j++] = RebuildPath(buf, operandCount);
+					// Each token is stored with its byte length, so operands[1] is the width of
+					// the code-space bound.
+					operands[j++] = (ushort)operandCount;
+					if (j == 4) {
+						site.ExitActivity.Add(new PartitionSite(operands[1], operands[0], operands[2]));
+						j = 0;
+					}
+				} else if (firstForm || firstMaster) {
+					if (lexerElementType == DomainManager.rootData) {
+						operands[j++] = RebuildPath(buf, operandCount);
+					} else {
+						// Non-hex tokens are taken as decimal values and cut to 16 bits.
+						operands[j++] = (ushort)GeneratePartition(buf, operandCount);
+					}
+					operands[j++] = (ushort)operandCount;
+					if (j == 4) {
+						if (firstForm) {
+							// A cidchar entry is a one-code range that maps to its own value.
+							site.FreeSelection(operands[0], operands[0], OptionsOptions.address, operands[2]);
+							j = 0;
+						} else if (firstMaster == false) {
+							j = 0;
+						}
+					}
+					// Only a cidrange reaches six slots. After a cidchar, j is reset at 4.
+					if (j == 6) { //firstRange
+						if (firstMaster) {
+							site.FreeSelection(operands[0], operands[2], OptionsOptions.previousAddress, operands[4]);
+						}
+						j = 0;
+					}
+				}
+			}
+			site.ProcessSymbol();
+			return site;
+		}
+		/// <summary>
+		/// Reads one token into the buffer. Leading whitespace is skipped and the first whitespace
+		/// after data ends the token. The buffer's size caps the token length, and 0 means the
+		/// stream ended first.
+		/// </summary>
+		private static int AttachMemory(Stream address, byte[] previousAddress) {
+			int j = 0;
+			int code = 0;
+			bool exitBlock = false;
+			while (j < previousAddress.Length) {
+				code = address.ReadByte();
+				if (code == -1) break; //EOF
+				if (code == 0x20 || code == 0x0A || code == 0x0D || code == 0x09) {
+					if (exitBlock == false) {
+						continue;
+					} else {
+						break;
+					}
+				}
+				previousAddress[j++] = (byte)code;
+				exitBlock = true;
+			}
+			return j;
+		}
+		/// <summary>
+		/// Hex bytes become a code. Only lengths of 1 and 2 are decoded, and any other length gives
+		/// 0.
+		/// </summary>
+		private static ushort RebuildPath(byte[] address, int previousAddress) {
+			ushort code = 0;
+			if (previousAddress == 1) {
+				code = address[0];
+			} else if (previousAddress == 2) {
+				code = (ushort) ((address[0] << 8) + address[1]);
+			}
+			return code;
+		}
+		/// <summary>
+		/// Has no digit check, so non-digit bytes still add their offset from '0'.
+		/// </summary>
+		private static int GeneratePartition(byte[] address, int previousAddress) {
+			int value = 0;
+			int multiplier = 1;
+			for (int j = previousAddress - 1; j >= 0; --j) {
+				value += (address[j] - '0') * multiplier;
+				multiplier *= 10;
+			}
+			return value;
+		}
+		/// <summary>
+		/// Dispatches on length and then on one character before the full string comparison, to cut
+		/// down on comparisons. Some names share a builder, such as both 90ms-RKSJ forms and both
+		/// GBK2K forms. Null or unknown names throw NotSupportedException.
+		/// </summary>
+		internal static FileSite QuoteOptions(string address) {
+			FileSite site = null;
+			if (address != null) {
+			switch (address.Length) {
+				case 15:
+					switch (address[4]) {
+						case 'b':
+							if (address == "/Adobe-GB1-UCS2") site = AllocateDockingPane();
+							break;
+						case 'C':
+							if (address == "/UniCNS-UTF16-H") site = ReduceForm();
+							break;
+						case 'J':
+							if (address == "/UniJIS-UTF16-H") site = OpenVector();
+							break;
+					}
+					break;
+				case 18:
+					switch (address[7]) {
+						case 'J':
+							if (address == "/Adobe-Japan1-UCS2" || address == "/Adobe-Japan2-UCS2") site = AttachProject();
+							break;
+						case 'K':
+							if (address == "/Adobe-Korea1-UCS2") site = QuoteBitmap();
+							break;
+					}
+					break;
+				case 12:
+					switch (address[4]) {
+						case 'm':
+							if (address == "/KSCms-UHC-H") site = NavigateAssembly();
+							break;
+						case 'p':
+							if (address == "/KSCpc-EUC-H") site = ConnectMenu();
+							break;
+						case 's':
+							if (address == "/90ms-RKSJ-H" || address == "/90ms-RKSJ-V") site = ConnectBuilder();
+							break;
+						case 'v':
+							if (address == "/83pv-RKSJ-H") site = SplitPciture();
+							break;
+					}
+					break;
+				case 13:
+					switch (address[4]) {
+						case 'G':
+							if (address == "/UniGB-UCS2-H") site = GenerateBuilder();
+							else if (address == "/UniGB-UCS2-V") site = ConnectDockingPane();
+							break;
+						case 'K':
+							if (address == "/UniKS-UCS2-H") site = SortGroup();
+							break;
+						case 's':
+							switch (address) {
+								case "/90msp-RKSJ-H":
+									site = AllocateAssistant();
+									break;
+							}
+							break;
+					}
+					break;
+				case 14:
+					switch (address[4]) {
+						case 'C':
+							if (address == "/UniCNS-UCS2-H") site = QuoteReference();
+							break;
+						case 'G':
+							if (address == "/UniGB-UTF16-H") site = ConnectDeployment();
+							break;
+						case 'J':
+							if (address == "/UniJIS-UCS2-H") site = OpenVector();
+							break;
+						case 'K':
+							switch (address) {
+								case "/UniKS-UTF16-H":
+									site = NavigateToolbox();
+									break;
+							}
+							break;
+					}
+					break;
+				case 10:
+					switch (address[1]) {
+						case 'G':
+							if (address == "/GBK-EUC-H") site = SearchWindow();
+							break;
+						case 'K':
+							if (address == "/KSC-EUC-H") site = ViewDockingPane();
+							break;
+					}
+					break;
+				case 8:
+					switch (address[7]) {
+						case 'H':
+							switch (address) {
+								case "/GBK2K-H":
+									site = AllocateView();
+									break;
+							}
+							break;
+						case 'V':
+							if (address == "/GBK2K-V") site = AllocateView();
+							break;
+					}
+					break;
+				case 16:
+					if (address == "/Adobe-CNS1-UCS2") site = UncheckStore();
+					break;
+				case 11:
+					if (address == "/GBKp-EUC-H") site = SearchWindow();
+					break;
+				case 17:
+					if (address == "/UniJIS-UCS2-HW-H") site = FindPage();
+					break;
+			}
+			}
+			if (site == null) throw new NotSupportedException();
+			return site;
+		}
+	}
+}

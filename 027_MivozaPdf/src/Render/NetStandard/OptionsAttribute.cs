@@ -1,0 +1,104 @@
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Paints into a gray-alpha surface of two bytes per pixel, so pixel x positions are doubled to
+    /// give byte offsets.
+    /// </summary>
+    internal class OptionsAttribute : ActionContext
+    {
+        int grayAlphaColor;
+        ActivityToken surface;
+        byte[] pixelBuffer;
+        const int BufferPixelCount = 256 * 256;
+        internal OptionsAttribute( ActivityToken surface )
+        {
+            this.surface = surface;
+            pixelBuffer = new byte[256 * 256 * 2];
+        }
+
+        internal override void SelectActivity( int color )
+        {
+            // parentWindow keeps the original ARGB value. Span fills in CloseAspect use
+            // grayAlphaColor instead.
+            parentWindow = color;
+            byte alpha = (byte)((color >> 24) & 0xff);
+            byte red = (byte)((color >> 16) & 0xff);
+            byte green = (byte)((color >> 8) & 0xff);
+            byte blue = (byte)(color & 0xff);
+            // Gray is the plain average of red, green and blue, rounded down, so it never exceeds
+            // 255. Alpha goes in bits 8-15 and gray in bits 0-7. For example, 0x80FF8000 gives
+            // (255+128+0)/3 = 127, packed as 0x807F.
+            byte gray = (byte)((red + green + blue) / 3);
+            grayAlphaColor = alpha << 8 | gray;
+        }
+
+        internal override void CloseAspect( SymbolContext scanline )
+        {
+            int y = scanline.BuildNetwork;
+            int spanCount = scanline.SortQueue();
+            int i = 1;
+            ToolbarList span;
+            byte[][] rows = surface.Bitmap;
+            for (; i <= spanCount; i++)
+            {
+                span = scanline.versionCount[i];
+                idHandle.ListMemory( rows[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 2, span.previousAddress, grayAlphaColor, scanline.uriList, span.outputMap );
+            }
+        }
+
+        internal override void ExitActivity( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
+        {
+            byte red, green, blue, alpha;
+            byte[][] rows;
+            for (int i = 0; i < count; i++)
+            {
+                alpha = (byte)((colors[colorOffset + i] >> 24) & 0xff);
+                red = (byte)((colors[colorOffset + i] >> 16) & 0xff);
+                green = (byte)((colors[colorOffset + i] >> 8) & 0xff);
+                blue = (byte)(colors[colorOffset + i] & 0xff);
+                // Each pixel is written as gray then alpha, matching the surface layout. The
+                // buffer holds at most 65536 pixels.
+                pixelBuffer[2 * i + 0] = (byte)((red + green + blue) / 3);
+                pixelBuffer[2 * i + 1] = alpha;
+            }
+            rows = surface.Bitmap;
+            idHandle.ListMemory( rows[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 2, count, pixelBuffer, colorOffset * 2, coverage, coverageOffset );
+        }
+
+        internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
+        {
+            byte[][] sourceRows = ((ActivityToken)source).Bitmap;
+            int maskOffset = sourceX;
+            int maskRowStep = 0;
+            byte[][] maskRows;
+            if (mask == null)
+            {
+                // With no mask, a single 255-filled row, reused for every line from offset 0, acts
+                // as full coverage.
+                maskOffset = 0;
+                maskRows = new byte[1][];
+                maskRows[0] = new byte[source.idHandle];
+                for (int i = 0; i < source.idHandle; i++)
+                {
+                    maskRows[0][i] = 255;
+                }
+            }
+            else
+            {
+                maskRowStep = 1;
+                // The mask must be a PdfGray8StripRenderingSurface or the cast throws.
+                maskRows = ((PdfGray8StripRenderingSurface)mask).Bitmap;
+            }
+            byte[][] destRows = surface.Bitmap;
+            for (int row = 0; row < height; row++)
+            {
+                // The source is also gray-alpha, so its start is sourceX * 2 bytes. For example,
+                // sourceX = 7 starts at byte 14.
+                idHandle.ListMemory( destRows[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 2, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX * 2, maskRows[row * maskRowStep], maskOffset );
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+using Mivoza.Pdf.Graphics;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Steps the transformed positions along a scanline in 8.8 fixed point, so the per-pixel work
+	/// stays in integers.
+	/// </summary>
+	internal class PackageToken
+	{
+		internal PackageToken(PdfMatrix matrix)
+		{
+			this.matrix = matrix;
+		}
+
+		private PackageToken(PdfMatrix matrix, double x, double y, int count) : this(matrix)
+		{
+			this.BatchBuildClient(x, y, count);
+		}
+
+		internal PdfMatrix CloneBuilder
+		{
+			get
+			{
+				return this.matrix;
+			}
+		}
+
+		/// <summary>
+		/// Transforms the start and end of a span of count pixels. Each axis then steps linearly
+		/// between them. Example: x = 2.5 maps to 640.
+		/// </summary>
+		internal void BatchBuildClient(double x, double y, int count)
+		{
+			double transformedX = x;
+			double transformedY = y;
+			this.matrix.TransformPoint(ref transformedX, ref transformedY);
+			int startX = (int)(transformedX * 256.0 + 0.5);
+			int startY = (int)(transformedY * 256.0 + 0.5);
+			transformedX = x + (double)count;
+			transformedY = y;
+			this.matrix.TransformPoint(ref transformedX, ref transformedY);
+			int endX = (int)(transformedX * 256.0 + 0.5);
+			int endY = (int)(transformedY * 256.0 + 0.5);
+			this.xStepper = new DatabaseStream(startX, endX, count);
+			this.yStepper = new DatabaseStream(startY, endY, count);
+		}
+
+		/// <summary>
+		/// Starts a new span from the current stepper position to the transformed point (x, y).
+		/// </summary>
+		internal void OpenEditor(double x, double y, int count)
+		{
+			this.matrix.TransformPoint(ref x, ref y);
+			this.xStepper = new DatabaseStream(this.xStepper.CloseAspect, (int)(x * 256.0 + 0.5), count);
+			this.yStepper = new DatabaseStream(this.yStepper.CloseAspect, (int)(y * 256.0 + 0.5), count);
+		}
+
+		/// <summary>
+		/// Advances both axes by one pixel. Callers must call it once per output pixel so that each
+		/// axis stays in step.
+		/// </summary>
+		public static PackageToken CloseAspect(PackageToken token)
+		{
+			token.xStepper = DatabaseStream.ExitActivity(token.xStepper);
+			token.yStepper = DatabaseStream.ExitActivity(token.yStepper);
+			return token;
+		}
+
+		internal void ExitActivity(ref int x, ref int y)
+		{
+			x = this.xStepper.CloseAspect;
+			y = this.yStepper.CloseAspect;
+		}
+
+		private const int FractionBits = 8;
+
+		private const int FixedPointOne = 256;
+
+		private PdfMatrix matrix;
+
+		private DatabaseStream xStepper;
+
+		private DatabaseStream yStepper;
+	}
+}

@@ -1,0 +1,684 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Builds the render command chain for one page. outputMap is a fixed head node with no
+    /// command, and containerSet is always the tail, so each recorder method appends one node and
+    /// advances the tail. Nodes are only added, never removed or reordered, and the drawing pass
+    /// follows them in exactly this order.
+    /// </summary>
+    internal class NodeSite
+    {
+        protected PdfRenderNode outputMap;
+        protected PdfRenderNode containerSet;
+        protected bool variableEnabled;
+
+        internal NodeSite()
+        {
+            this.outputMap = new PdfRenderNode(PdfRenderCommand.None);
+            this.outputMap.RenderingMatrix = new PdfMatrix();
+            this.containerSet = this.outputMap;
+
+            this.variableEnabled = false;
+        }
+
+        internal PdfRenderNode SplitPciture
+        {
+            get
+            {
+                return this.outputMap;
+            }
+        }
+
+        internal PdfRenderNode ConnectBuilder
+        {
+            get
+            {
+                return this.containerSet;
+            }
+        }
+
+        internal bool AllocateAssistant
+        {
+            get
+            {
+                return this.variableEnabled;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void CloneBuilder(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        {
+            // A save node records the stroke-side state along with the blend mode and soft mask. A
+            // restore node records the same set, taken from the state after the restore.
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
+            item.DisplayItem = state.SortGroup;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+            item.ColorSpace = state.StrokeColorSpace;
+            item.Color = state.StrokeColor;
+            item.Alpha = state.StrokeAlpha;
+            item.Pattern = state.StrokePattern;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void BatchBuildClient(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
+            item.DisplayItem = state.SortGroup;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+            item.ColorSpace = state.StrokeColorSpace;
+            item.Color = state.StrokeColor;
+            item.Alpha = state.StrokeAlpha;
+            item.Pattern = state.StrokePattern;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void OpenEditor(PdfRenderingGraphicsState state)
+        {
+            // A blend mode change records only the CTM and the new mode.
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SetBlendMode);
+            item.CTM = new PdfMatrix(state.CTM);
+            item.BlendMode = state.BlendMode;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void CloseAspect(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.StrokePath);
+
+            // OpenEditor fills the path's bounds in user space. They are widened by half the line
+            // width here, before the CTM is applied, so the stroke's outer edge stays inside the
+            // box.
+            path.OpenEditor(ref item.LLX, ref item.LLY, ref item.URX, ref item.URY);
+
+            // A LineWidth of 4 widens each side by 2, so a box of 0..10 becomes -2..12 before
+            // transformation.
+            double halfWidth = state.LineWidth / 2;
+
+            item.LLX -= halfWidth;
+            item.LLY -= halfWidth;
+            item.URX += halfWidth;
+            item.URY += halfWidth;
+
+            // Only two opposite corners are transformed. Min and max of those two points give an
+            // ordered box under scaling and flips. Under rotation or skew the other two corners
+            // can lie outside it.
+            PdfPoint p1 = state.CTM.TransformPoint(item.LLX, item.LLY);
+            PdfPoint p2 = state.CTM.TransformPoint(item.URX, item.URY);
+
+            item.LLX = Math.Min(p1.X, p2.X);
+            item.LLY = Math.Min(p1.Y, p2.Y);
+            item.URX = Math.Max(p1.X, p2.X);
+            item.URY = Math.Max(p1.Y, p2.Y);
+
+            item.DisplayItem = path;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+
+            if (flagged)
+            {
+                item.Flags = 1;
+            }
+
+            item.ColorSpace = state.StrokeColorSpace;
+            item.Color = state.StrokeColor;
+            item.Alpha = state.StrokeAlpha;
+            item.Pattern = state.StrokePattern;
+
+            item.StrokeCtx = new StrokeContext();
+            item.StrokeCtx.Ctm = renderingMatrix;
+            item.StrokeCtx.LineJoin = state.LineJoin;
+            item.StrokeCtx.LineCap = state.LineCap;
+            item.StrokeCtx.LineWidth = state.LineWidth;
+            item.StrokeCtx.MiterLimit = state.MiterLimit;
+            item.StrokeCtx.Sn = 0;
+            item.StrokeCtx.Bn = 0;
+            item.StrokeCtx.IsDot = false;
+            item.StrokeCtx.DashPattern = state.DashPattern;
+            item.StrokeCtx.DashPhase = state.DashPhase;
+            item.StrokeCtx.Toggle = false;
+            item.StrokeCtx.Offset = 0;
+            item.StrokeCtx.Phase = 0;
+
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void ExitActivity(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillPath);
+
+            path.OpenEditor(ref item.LLX, ref item.LLY, ref item.URX, ref item.URY);
+
+            PdfPoint p1 = state.CTM.TransformPoint(item.LLX, item.LLY);
+            PdfPoint p2 = state.CTM.TransformPoint(item.URX, item.URY);
+
+            item.LLX = Math.Min(p1.X, p2.X);
+            item.LLY = Math.Min(p1.Y, p2.Y);
+            item.URX = Math.Max(p1.X, p2.X);
+            item.URY = Math.Max(p1.Y, p2.Y);
+
+            item.DisplayItem = path;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+            item.ColorSpace = state.FillColorSpace;
+            item.Color = state.FillColor;
+            item.Alpha = state.FillAlpha;
+            item.Pattern = state.FillPattern;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+            // Flags bit layout for fill nodes: 1 marks the caller's flag and 2 marks the even-odd
+            // rule. Both set gives 3.
+            item.Flags = 0;
+            if (flagged)
+            {
+                item.Flags++;
+            }
+
+            if (fillMode == PdfFillMode.EvenOddRule)
+            {
+                item.Flags += 2;
+            }
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void QuoteBitmap(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+        {
+
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void UpdateAction(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+        {
+            // The clip depth is raised as soon as a clip node is recorded, so the state counts
+            // every clip that was pushed.
+            state.ClipDepth++;
+
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.ClipPath);
+            item.DisplayItem = path;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+
+            item.ColorSpace = state.FillColorSpace;
+            item.Color = state.FillColor;
+            item.Alpha = state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            item.Flags = 0;
+            if (fillMode == PdfFillMode.EvenOddRule)
+            {
+                item.Flags += 2;
+            }
+
+            if (flagged)
+            {
+                item.Flags++;
+                // The low 8 bits of DetachMenu are packed into the top byte of Flags. A DetachMenu
+                // of 0x1A3 gives 0xA3 << 24, and 0xA3 lands in bits 24 to 31, above the fill-rule
+                // bit 2 and the flag bit 1. Values above 255 lose their higher bits.
+                uint clipIndex = (uint)(state.DetachMenu & 0xFF);
+                item.Flags += clipIndex << 24;
+            }
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void SelectActivity(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        {
+            // A stroke clip counts toward ClipDepth the same way a path clip does.
+            state.ClipDepth++;
+
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.ClipStrokePath);
+            item.DisplayItem = path;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+            item.ColorSpace = state.StrokeColorSpace;
+            item.Color = state.StrokeColor;
+            item.Alpha = state.StrokeAlpha;
+
+            item.StrokeCtx = new StrokeContext();
+            item.StrokeCtx.Ctm = renderingMatrix;
+            item.StrokeCtx.LineJoin = state.LineJoin;
+            item.StrokeCtx.LineCap = state.LineCap;
+            item.StrokeCtx.LineWidth = state.LineWidth;
+            item.StrokeCtx.MiterLimit = state.MiterLimit;
+            item.StrokeCtx.Sn = 0;
+            item.StrokeCtx.Bn = 0;
+            item.StrokeCtx.IsDot = false;
+            item.StrokeCtx.DashPattern = state.DashPattern;
+            item.StrokeCtx.DashPhase = state.DashPhase;
+            item.StrokeCtx.Toggle = false;
+            item.StrokeCtx.Offset = 0;
+            item.StrokeCtx.Phase = 0;
+
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void OrderStream()
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndClip);
+            item.RenderingMatrix = new PdfMatrix();
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void FreeSelection(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged, bool useStrokeAlpha)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillShading);
+            item.DisplayItem = shading;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+            // A shading painted in place of a stroke takes the stroke alpha, and any other shading
+            // takes the fill alpha. Bit 4 in Flags carries the caller's flag for shadings.
+            item.Alpha = (useStrokeAlpha) ? state.StrokeAlpha : state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            if (flagged)
+            {
+                item.Flags += 4;
+            }
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void EditProcess(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillImage);
+            item.DisplayItem = image;
+            item.CTM = new PdfMatrix(imageMatrix);
+            // These are the unit square's four corners as x,y pairs. Images map the unit square
+            // through the image matrix, so all four corners are transformed. This gives a correct
+            // box even under rotation or skew.
+            double[] dimensions = new double[] { 0.0, 0.0, 1.0, 0.0, 1.0, 1.0, 0.0, 1.0 };
+            imageMatrix.TransformPoints(dimensions);
+            item.LLX = Math.Min(Math.Min(dimensions[0], dimensions[2]), Math.Min(dimensions[4], dimensions[6]));
+            item.LLY = Math.Min(Math.Min(dimensions[1], dimensions[3]), Math.Min(dimensions[5], dimensions[7]));
+            item.URX = Math.Max(Math.Max(dimensions[0], dimensions[2]), Math.Max(dimensions[4], dimensions[6]));
+            item.URY = Math.Max(Math.Max(dimensions[1], dimensions[3]), Math.Max(dimensions[5], dimensions[7]));
+            // For image nodes, CTM holds the image matrix and RenderingMatrix holds the current
+            // CTM. This is the reverse of how path nodes use these two fields.
+            item.RenderingMatrix = new PdfMatrix(state.CTM);
+            item.Alpha = state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+            // Bit 16 marks the node as an image fill whose bounds have been computed.
+            item.Flags = item.Flags | 16u;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void ProcessSymbol(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.ClipImageMask);
+            item.DisplayItem = image;
+            item.CTM = new PdfMatrix(imageMatrix);
+            item.RenderingMatrix = new PdfMatrix(state.CTM);
+            item.Alpha = state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void BuildNetwork(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        {
+            // The mask comes from the image's own pixel source. This cast and the chain of
+            // property reads assume the image wraps an ImageRenderingSurface that carries a mask.
+            // Any other surface type makes the cast yield null and the access throw.
+            GraphicImage maskImage = new GraphicImage(new ImageRenderingSurface((image.Image as ImageRenderingSurface).PixelProvider.Image.Mask, true));
+
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillImageWithMask);
+            // DisplayItem holds the image first and the mask second, and the drawing pass reads
+            // them in that order.
+            item.DisplayItem = new object[] { image, maskImage };
+            item.CTM = new PdfMatrix(imageMatrix);
+            item.RenderingMatrix = new PdfMatrix(state.CTM);
+            item.Alpha = state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void SortQueue(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillImageMask);
+            item.DisplayItem = image;
+            item.CTM = new PdfMatrix(imageMatrix);
+            item.RenderingMatrix = new PdfMatrix(state.CTM);
+            item.ColorSpace = state.FillColorSpace;
+            item.Color = state.FillColor;
+            item.Alpha = state.FillAlpha;
+            item.Pattern = state.FillPattern;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void JoinEmulator(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginPatternTile);
+            item.DisplayItem = pattern;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.RenderingMatrix = renderingMatrix;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void ExitServer(GraphicPattern pattern)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndPatternTile);
+            item.RenderingMatrix = new PdfMatrix();
+            item.DisplayItem = pattern;
+            item.CTM = new PdfMatrix();
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void RebuildTextFile(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool isStroke)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.RenderPattern);
+            // The pattern is taken from the stroke or fill side to match isStroke. Bit 8 in Flags
+            // records which side was used.
+            item.DisplayItem = new object[] { path, (isStroke) ? state.StrokePattern : state.FillPattern };
+            item.RenderingMatrix = renderingMatrix;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.Flags = (uint)((isStroke) ? 8 : 0);
+
+            // Only line width and miter limit are set here. The other stroke fields keep their
+            // defaults for pattern rendering.
+            item.StrokeCtx = new StrokeContext();
+            item.StrokeCtx.LineWidth = state.LineWidth;
+            item.StrokeCtx.MiterLimit = state.MiterLimit;
+            item.Alpha = (isStroke) ? state.StrokeAlpha : state.FillAlpha;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void AttachMemory(double[] bounds, PdfRenderingGraphicsState state)
+        {
+            // With no soft mask in the state, nothing is recorded. EndSoftMask follows the same
+            // rule, so a begin and its end appear together as long as RemoveContext does not
+            // change between them.
+            if (state.RemoveContext != null)
+            {
+                PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginSoftMask);
+                item.RenderingMatrix = new PdfMatrix();
+                item.DisplayItem = new object[] { state.RemoveContext, bounds };
+                item.SoftMask = state.RemoveContext;
+                item.CTM = new PdfMatrix(state.CTM);
+
+                this.containerSet.Next = item;
+                this.containerSet = item;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void RebuildPath(PdfRenderingGraphicsState state)
+        {
+            if (state.RemoveContext != null)
+            {
+                PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndSoftMask);
+                item.RenderingMatrix = new PdfMatrix();
+                item.DisplayItem = state.RemoveContext;
+                item.SoftMask = state.RemoveContext;
+                item.CTM = new PdfMatrix(state.CTM);
+
+                this.containerSet.Next = item;
+                this.containerSet = item;
+            }
+        }
+
+        /// <summary>
+        /// Unlike begin and end, this always records a node, even when RemoveContext is null.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void GeneratePartition(PdfRenderingGraphicsState state)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
+            item.RenderingMatrix = new PdfMatrix();
+            item.DisplayItem = state.RemoveContext;
+            item.SoftMask = state.RemoveContext;
+            item.CTM = new PdfMatrix(state.CTM);
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void QuoteOptions(double[] bounds, PdfRenderingGraphicsState state)
+        {
+            // A group node is recorded only when a soft mask is present or a blend mode other than
+            // Normal or Unknown is set. Otherwise grouping would change nothing. UncheckStore
+            // applies the same test, so begin and end stay paired only if the state matches at
+            // both calls.
+            bool check = false;
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginGroup);
+            item.RenderingMatrix = new PdfMatrix();
+            item.CTM = new PdfMatrix(state.CTM);
+            item.SoftMask = state.RemoveContext;
+            item.DisplayItem = bounds;
+
+            if (state.RemoveContext != null)
+            {
+                item.SoftMask = state.RemoveContext;
+                check = true;
+            }
+
+            if (state.BlendMode != PdfBlendMode.Normal)
+            {
+                if (state.BlendMode != PdfBlendMode.Unknown)
+                {
+                    item.BlendMode = state.BlendMode;
+                    check = true;
+                }
+            }
+
+            if (check)
+            {
+                this.containerSet.Next = item;
+                this.containerSet = item;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void UncheckStore(PdfRenderingGraphicsState state)
+        {
+            bool check = false;
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndGroup);
+            item.RenderingMatrix = new PdfMatrix();
+            item.SoftMask = state.RemoveContext;
+            item.CTM = new PdfMatrix(state.CTM);
+
+            if (state.RemoveContext != null)
+            {
+                item.SoftMask = state.RemoveContext;
+                check = true;
+            }
+
+            if (state.BlendMode != PdfBlendMode.Normal)
+            {
+                if (state.BlendMode != PdfBlendMode.Unknown)
+                {
+                    item.BlendMode = state.BlendMode;
+                    check = true;
+                }
+            }
+
+            if (check)
+            {
+                this.containerSet.Next = item;
+                this.containerSet = item;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void AllocateDockingPane(double[] bounds, double[] groupBounds, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup group)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginTransparencyGroup);
+            item.DisplayItem = new object[] { group, groupBounds, bounds };
+            item.RenderingMatrix = renderingMatrix;
+            item.CTM = new PdfMatrix(state.CTM);
+            item.Alpha = state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+
+            // The group's alpha, blend mode and soft mask are stored on its begin node and applied
+            // when the group is composited. They are reset here so content inside the group is not
+            // affected by them a second time. The caller's state is changed in place, so it has to
+            // be restored after the group.
+            state.FillAlpha = 1.0;
+            state.StrokeAlpha = 1.0;
+            state.BlendMode = PdfBlendMode.Normal;
+            state.RemoveContext = null;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        internal virtual void AttachProject(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
+        {
+            PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndTransparencyGroup);
+            item.DisplayItem = group;
+            // The end nodes for clips, patterns and groups carry identity matrices, since they
+            // only close the matching begin node.
+            item.RenderingMatrix = new PdfMatrix();
+            item.CTM = new PdfMatrix();
+            item.Alpha = state.FillAlpha;
+            item.BlendMode = state.BlendMode;
+            item.SoftMask = state.RemoveContext;
+
+            this.containerSet.Next = item;
+            this.containerSet = item;
+        }
+
+
+    }
+
+
+
+    /// <summary>
+    /// This is a scratch buffer with a 32-slot array for shading and triangle work.
+    /// </summary>
+    internal class ActivatorContext
+    {
+        internal double address;
+        internal double previousAddress;
+        internal double[] outputMap;
+
+        internal ActivatorContext()
+        {
+            this.outputMap = new double[32];
+        }
+    }
+
+
+
+    /// <summary>
+    /// This is a scratch record with two 32-slot arrays, used in shading and triangle work.
+    /// </summary>
+    internal class DriveResolver
+    {
+        internal int address;
+        internal int previousAddress;
+        internal int outputMap;
+        internal int containerSet;
+        internal double variableEnabled;
+        internal double parentContainer;
+        internal double idHandle;
+        internal double parentWindow;
+        internal double[] parentUrl = new double[32];
+        internal double[] uriList = new double[32];
+    }
+
+    /// <summary>
+    /// This holds four 32-slot arrays and a 4 by 4 grid of ToolboxScope, all allocated up front so
+    /// no slot is ever null.
+    /// </summary>
+    internal class PcitureAttribute
+    {
+        internal ToolboxScope[][] address;
+
+        internal double[][] previousAddress;
+
+        internal PcitureAttribute()
+        {
+            this.previousAddress = new double[4][];
+            for (int i = 0; i < 4; i++)
+                this.previousAddress[i] = new double[32];
+
+            this.address = new ToolboxScope[4][];
+            for (int a = 0; a < this.address.Length; a++)
+            {
+                this.address[a] = new ToolboxScope[4];
+
+                for (int b = 0; b < this.address[a].Length; b++)
+                {
+                    this.address[a][b] = new ToolboxScope();
+                }
+            }
+        }
+    }
+}

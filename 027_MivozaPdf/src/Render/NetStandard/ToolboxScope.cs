@@ -1,0 +1,46 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Holds a pair of doubles, each read and written through one property.
+	/// </summary>
+	internal class ToolboxScope
+	{
+
+    private double _autoHideWidth;
+    private double _listener;
+
+    internal ToolboxScope()
+    {
+    }
+
+    internal ToolboxScope(double autoHideWidth, double listener)
+    {
+      _autoHideWidth = autoHideWidth;
+      _listener = listener;
+    }
+
+    internal double ListMemory
+    {
+      get
+      {
+        return _autoHideWidth;
+      }
+      set
+      {
+        _autoHideWidth = value;
+      }
+    }
+
+    internal double CloseBitmap
+    {
+      get
+      {
+        return _listener;
+      }
+      set
+      {
+        _listener = value;
+      }
+    }
+  }
+}

@@ -1,0 +1,25 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Holds two floats and an int flag. Both constructors are private.
+	/// </summary>
+	internal class TreeNodeDesigner
+	{
+		private TreeNodeDesigner()
+		{
+		}
+
+		private TreeNodeDesigner(float x, float y, int flags = 0)
+		{
+			this.address = x;
+			this.previousAddress = y;
+			this.outputMap = flags;
+		}
+
+		internal float address;
+
+		internal float previousAddress;
+
+		internal int outputMap;
+	}
+}

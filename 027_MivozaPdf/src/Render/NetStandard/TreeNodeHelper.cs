@@ -1,0 +1,44 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    class TreeNodeHelper
+    {
+        /// <summary>
+        /// Cdecl matches the C memset calling convention.
+        /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        internal delegate IntPtr Memset(IntPtr dest, int c, int byteCount);
+        private static readonly Lazy<IntPtr> handle;
+        internal static Memset memset;
+
+        /// <summary>
+        /// Resolving memset here forces the Lazy handle, so the native library loads when this type
+        /// is first used. A failure surfaces as TypeInitializationException.
+        /// </summary>
+        static TreeNodeHelper()
+        {
+            handle     = new Lazy<IntPtr>(() => Assistant.JoinResource<TreeNodeHelper>(variable));
+            memset     = GetFunction<Memset>("memset");
+        }
+
+        private static T GetFunction<T>(string name) where T : Delegate
+        {
+            return Assistant.ListMemory<T>(handle.Value, name);
+        }
+
+        private static string variable
+        {
+            get
+            {
+                return         "";
+            }
+        }
+
+        internal static IntPtr AddDialog(IntPtr dest, int c, int byteCount)
+        {
+            return memset(dest, c, byteCount);
+        }
+    }
+}

@@ -1,0 +1,294 @@
+using System.ComponentModel;
+using System.Text;
+using Mivoza.Pdf.Graphics;
+namespace Mivoza.Pdf.Rendering.Core
+{
+	/// <summary>
+	/// Singly linked list of path items; head is the first item and headTemp the last, so appends
+	/// cost O(1). PointCount counts doubles, not coordinate pairs.
+	/// </summary>
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public class GraphicPath
+	{
+
+		/// <summary>
+		/// boundsRight/boundsBottom hold the last end point, used as the origin for relative
+		/// operations; moveToX/moveToY add a one-time offset to the next relative move.
+		/// </summary>
+		double moveToX, moveToY, boundsRight, boundsBottom;
+		GraphicPathItem head;
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public int OperatorCount;
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public int PointCount;
+
+		GraphicPathItem headTemp;
+
+		internal GraphicPath()
+		{
+			Reset();
+		}
+
+		internal GraphicPath(GraphicPathItem item)
+		{
+			this.head = item;
+			headTemp = item;
+			moveToX = moveToY = 0;
+			boundsRight = boundsBottom = 0;
+			PointCount = item.Points.Length;
+			OperatorCount = 1;
+		}
+
+		/// <summary>
+		/// Deep copy: every item's point array is cloned, so transforming the copy leaves the
+		/// source unchanged.
+		/// </summary>
+		internal GraphicPath(GraphicPath source)
+		{
+			head = new GraphicPathItem(source.head);
+			headTemp = head;
+			PointCount = head.Points.Length;
+			OperatorCount = 1;
+			GraphicPathItem i = source.head.Next;
+			while (i != null)
+			{
+				Add(new GraphicPathItem(i));
+				i = i.Next;
+			}
+		}
+
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public GraphicPathItem Start
+		{
+			get
+			{
+				return head;
+			}
+		}
+
+		internal GraphicPathItem End
+		{
+			get
+			{
+				return headTemp;
+			}
+		}
+
+		internal void GetBounds(ref double left, ref double top, ref double right, ref double bottom)
+		{
+			// Starts inverted so the first point replaces all four values; an item with no points
+			// leaves them untouched, and if no item has points the result stays inverted.
+			left = 999999;
+			top = 999999;
+			right = -999999;
+			bottom = -999999;
+			double[] points = null;
+			GraphicPathItem i = head;
+			while (i != null)
+			{
+				points = i.Points;
+				for (int j = 0; j < points.Length; j += 2)
+				{
+					if (points[j] < left) left = points[j];
+					if (points[j] > right) right = points[j];
+					if (points[j + 1] < top) top = points[j + 1];
+					if (points[j + 1] > bottom) bottom = points[j + 1];
+				}
+				i = i.Next;
+			}
+		}
+
+		/// <summary>
+		/// A fresh path always begins with a MoveTo at 0,0, so head is never null and Points holds
+		/// 2 doubles.
+		/// </summary>
+		internal void Reset()
+		{
+			head = new GraphicPathItem();
+			headTemp = head;
+			moveToX = moveToY = 0;
+			boundsRight = boundsBottom = 0;
+			head.ItemCommand = GraphicPathItemCommand.MoveTo;
+			head.Points = new double[] { 0, 0 };
+			PointCount = 2;
+			OperatorCount = 1;
+		}
+
+		/// <summary>
+		/// Links the source's items into this list instead of copying them, so later changes
+		/// through either path show in both.
+		/// </summary>
+		internal void Add(GraphicPath source)
+		{
+			headTemp.Next = source.Start;
+			headTemp = source.End;
+			PointCount += source.PointCount;
+			OperatorCount += source.OperatorCount;
+		}
+
+		internal void Add(GraphicPathItem item)
+		{
+			headTemp.Next = item;
+			headTemp = item;
+			PointCount += item.Points.Length;
+			OperatorCount++;
+		}
+
+		/// <summary>
+		/// Drops the head item only when another follows, so the path never becomes empty.
+		/// </summary>
+		internal void UnShiftPath()
+		{
+			if (head.Next != null)
+			{
+				PointCount -= head.Points.Length;
+				OperatorCount--;
+				head = head.Next;
+			}
+		}
+
+		internal void UnShiftPen(double x, double y)
+		{
+			GraphicPathItem s = new GraphicPathItem();
+			s.ItemCommand = GraphicPathItemCommand.MoveTo;
+			s.Points = new double[] { x, y };
+			s.Next = head;
+			head = s;
+			PointCount += 2;
+			OperatorCount++;
+		}
+
+		internal void AddClosePath()
+		{
+			GraphicPathItem item = new GraphicPathItem();
+			item.ItemCommand = GraphicPathItemCommand.Close;
+			item.Points = new double[0];
+			Add(item);
+		}
+
+		private void GetClipPen(out double x, out double y)
+		{
+			x = boundsRight;
+			y = boundsBottom;
+		}
+
+		internal void SetPenOffset(double x, double y)
+		{
+			this.moveToX = x;
+			this.moveToY = y;
+		}
+
+		internal void AddMovePath(double x, double y)
+		{
+			GraphicPathItem item = new GraphicPathItem();
+			item.ItemCommand = GraphicPathItemCommand.MoveTo;
+			item.Points = new double[] { x, y };
+			Add(item);
+			boundsRight = x;
+			boundsBottom = y;
+		}
+
+		internal void AddRelativeMovePath(double x, double y)
+		{
+			double startX, startY;
+			GetClipPen(out startX, out startY);
+			// The pen offset is consumed once: after a relative move it is cleared.
+			AddMovePath(moveToX + startX + x, moveToY + startY + y);
+			this.moveToX = this.moveToY = 0;
+		}
+
+		internal void AddLinePath(double x, double y)
+		{
+			GraphicPathItem item = new GraphicPathItem();
+			item.ItemCommand = GraphicPathItemCommand.LineTo;
+			item.Points = new double[] { x, y };
+			Add(item);
+			boundsRight = x;
+			boundsBottom = y;
+		}
+
+		internal void AddRelativeLinePath(double x, double y)
+		{
+			double startX, startY;
+			GetClipPen(out startX, out startY);
+			AddLinePath(startX + x, startY + y);
+		}
+
+		internal void AddCurvePath(double x1, double y1, double x2, double y2, double x3, double y3)
+		{
+			GraphicPathItem item = new GraphicPathItem();
+			item.ItemCommand = GraphicPathItemCommand.CCurve;
+			item.Points = new double[] { x1, y1, x2, y2, x3, y3 };
+			Add(item);
+			boundsRight = x3;
+			boundsBottom = y3;
+		}
+
+		/// <summary>
+		/// Each relative control point is taken from the one before it. For example, from 10,10
+		/// with offsets 1,0 2,0 3,0 the points are 11,10 13,10 16,10.
+		/// </summary>
+		internal void AddRelativeCurvePath(double x1, double y1, double x2, double y2, double x3, double y3)
+		{
+			double startX, startY;
+			GetClipPen(out startX, out startY);
+			AddCurvePath(
+				startX + x1, startY + y1,
+				startX + x1 + x2, startY + y1 + y2,
+				startX + x1 + x2 + x3, startY + y1 + y2 + y3);
+		}
+
+		/// <summary>
+		/// Raises a quadratic curve to a cubic with control points start + 2/3 (control - start)
+		/// and end + 2/3 (control - end). From 0,0 with control 3,3 to 6,0 this gives 2,2 and 4,2.
+		/// After any other command the start is taken as 0,0.
+		/// </summary>
+		internal void AddQuadraticCurvePath(double cx, double cy, double x, double y)
+		{
+			double startX = 0;
+			double startY = 0;
+			if (headTemp.ItemCommand == GraphicPathItemCommand.MoveTo || headTemp.ItemCommand == GraphicPathItemCommand.LineTo)
+			{
+				startX = headTemp.Points[0];
+				startY = headTemp.Points[1];
+			}
+			else if (headTemp.ItemCommand == GraphicPathItemCommand.CCurve)
+			{
+				startX = headTemp.Points[4];
+				startY = headTemp.Points[5];
+			}
+			AddCurvePath(
+				(startX + cx * 2) / 3, (startY + cy * 2) / 3,
+				(x + cx * 2) / 3, (y + cy * 2) / 3,
+				x, y);
+		}
+
+		/// <summary>
+		/// Transforms the points in place, so it is not idempotent: calling it twice applies the
+		/// matrix twice.
+		/// </summary>
+		internal void FillGraphicsPath(PdfMatrix ctm)
+		{
+			GraphicPathItem i = head;
+			while (i != null)
+			{
+				i.Transform(ctm);
+				i = i.Next;
+			}
+		}
+
+		public override string ToString()
+		{
+			StringBuilder sbr = new StringBuilder();
+			GraphicPathItem i = head;
+			while (i != null)
+			{
+				sbr.Append(i.ToString() + " ");
+				i = i.Next;
+			}
+			return sbr.ToString();
+		}
+
+	} // class GraphicPath
+} // namespace

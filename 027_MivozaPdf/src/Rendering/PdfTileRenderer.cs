@@ -1,0 +1,486 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Render.NetStandard;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Mivoza.Pdf.Rendering
+{
+    /// <summary>
+    /// Represents one tile in PDF rendering emulation.
+    /// </summary>
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class PdfTileRenderer
+    {
+        private int                                         address;
+
+        /// <summary>
+        /// Scaled-image cache. Each image node maps to its scaled bitmap, and that bitmap maps to
+        /// the matrix data stored with it, so one image takes two entries.
+        /// </summary>
+        private Dictionary<object, object>                  previousAddress;
+        
+        /// <summary>
+        /// Initializes a new instance of the PdfTileRenderer class.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public PdfTileRenderer() : this (false)
+        {
+        }
+
+        /// <summary>
+        /// When false, the cache is emptied right after each image lookup, so every image is scaled
+        /// again each time it is drawn.
+        /// </summary>
+        private bool                                        outputMap;
+
+        /// <summary>
+        /// Initializes a new instance of the PdfTileRenderer class.
+        /// </summary>
+        /// <param name="enableRenderingCache">Value indicating whether to enable rendering cache between tiles.</param>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public PdfTileRenderer(bool enableRenderingCache)
+        {
+            outputMap               = enableRenderingCache;
+            previousAddress         = new Dictionary<object, object>();
+        }
+
+        /// <summary>  
+        /// Initializes a new instance of the PdfTileRenderer class.
+        /// </summary>
+        /// <param name="renderingCache">Rendering cache between tiles.</param>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public PdfTileRenderer(Dictionary<object, object> renderingCache)
+        {
+            previousAddress         = renderingCache;
+        }
+
+        /// <summary>
+        /// Volatile because CancelRendering may set it from another thread while the replay loop
+        /// reads it.
+        /// </summary>
+        private volatile bool                               containerSet;
+
+        /// <summary>
+        /// Visible box as LLX, LLY, URX, URY.
+        /// </summary>
+        private double[]                                    variableEnabled;
+
+        private IGraphicRenderer                            parentContainer;
+        /// <summary>
+        /// Gets or sets graphic renderer.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public IGraphicRenderer GraphicRenderer
+        {
+            get
+            {
+                return         parentContainer;
+            }
+            set
+            {
+                parentContainer                     = value;
+            }
+        }
+        /// <summary>
+        /// Renders pdf page on given rendering surface.
+        /// </summary>
+        /// <param name="rs">Rendering surface.</param>
+        /// <param name="pageImageBounds">Bounds of rendering surface in PDF coordinates.</param>
+        /// <param name="pageBox">Page box to use for rendering.</param>
+        /// <param name="visibleBox">Visible page box to use for rendering.</param>
+        /// <param name="settings">Rendering setting which directly affect quality and speed of rendering.</param>      
+        /// <param name="renderList">Rendering list.</param>      
+        /// <param name="rotation">Number of clockwise rotations to perform when rendering a page. 0 - no rotation, 1 - rotate by 90 degree, 2 - rotate by 180 degree, 3 - rotate by 270 degree.</param>
+        /// <param name="userUnit">Page user unit which Specifies the size of default user space units, in multiples of 1/72 inch.</param>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void RenderSurface(PdfRenderingSurface rs, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, PdfRenderList renderList, int rotation, double userUnit)
+        {
+            // Order matters: the renderer must be initialised on the surface before commands are
+            // replayed, and released only afterwards.
+            BatchBuildClient(rs, pageImageBounds, pageBox, visibleBox, settings, rotation, userUnit);
+            CloseAspect(renderList.ListMemory, settings);
+            OpenEditor();
+        }
+
+        /// <summary>
+        /// Renders pdf page on given tile rendering surface.
+        /// </summary>
+        /// <param name="tileID">Id of the tile.</param>
+        /// <param name="tileSurface">Rendering surface which represents one tile.</param>
+        /// <param name="pageImageBounds">Bounds of rendering surface in PDF coordinates.</param>
+        /// <param name="pageBox">Page box to use for rendering.</param>
+        /// <param name="visibleBox">Visible page box to use for rendering.</param>
+        /// <param name="pageRotation">Number of clockwise rotations to perform when rendering a page. 0 - no rotation, 1 - rotate by 90 degree, 2 - rotate by 180 degree, 3 - rotate by 270 degree.</param>
+        /// <param name="x">X position of the tile in cast user space.</param>
+        /// <param name="y">Y position of the tile in cast user space.</param>
+        /// <param name="width">Width of the tile in cast user space.</param>
+        /// <param name="height">Height of the tile in cast user space.</param>
+        /// <param name="scale">Scale at which to render tile.</param>      
+        /// <param name="renderList">Rendering list.</param>      
+        /// <param name="threadLocalStorage">Thread local storage to allow threads sync information about ongoing job.</param>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void RenderTile(int tileID, int[] tileSurface, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, int pageRotation, PdfStandardRectangle visibleBox, int x, int y, int width, int height, double scale, PdfRenderList renderList, Dictionary<Object, Object> threadLocalStorage)
+        {            
+            address                     = tileID;
+            variableEnabled             = new double[] { visibleBox.LLX, visibleBox.LLY,visibleBox.URX,visibleBox.URY };
+            var tileBounds                          = new BoundingBox(x, y, x + width, y + height);
+
+            PdfRenderingSurface rs      = null;
+            // Without a renderer, falls back to an ARGB int surface over tileSurface and a default
+            // renderer.
+            if (parentContainer == null)
+            {
+                rs                      = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);       
+                parentContainer         = new GroupAttribute(new Dictionary<object,object>());
+            }
+            else
+            {
+                rs                      = parentContainer.CreatePreferredSurface(tileSurface, x, y, width, height);
+                // A supplied renderer always gets rotation 0 instead of pageRotation.
+                pageRotation            = 0;
+            }
+
+            // -1 sets every bit, which as an ARGB int is opaque white.
+            rs.Clear(-1);
+
+            var initialMatrix           = parentContainer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, pageRotation);
+            parentContainer.Init(rs, initialMatrix, pageImageBounds, pageBox, renderList.CloseBitmap, scale, scale, true);
+            // Passing scale * 72 as DPI makes the DPI / 72 factor in CloseAspect equal scale. A
+            // scale of 2 gives 144 DPI and a factor of 2.
+            CloseAspect(renderList.ListMemory, new PdfRendererSettings(scale * 72d, scale * 72d));
+            parentContainer.Release();         
+        }
+
+        /// <summary>
+        /// Cancel ongoing rendering.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void CancelRendering()
+        {
+            // Checked before each command in CloseAspect, so a command already under way finishes
+            // first.
+            containerSet                = true;
+        }
+
+        internal void BatchBuildClient(PdfRenderingSurface address, BoundingBox previousAddress, PdfStandardRectangle outputMap, PdfStandardRectangle containerSet, PdfRendererSettings variableEnabled, int parentContainer, double idHandle)
+        {
+            // The parameters shadow the fields. Here containerSet is the visible box, stored in
+            // the field as LLX, LLY, URX, URY.
+            this.variableEnabled        = new double[] { containerSet.LLX, containerSet.LLY, containerSet.URX, containerSet.URY };
+
+            address.Clear(variableEnabled.BackgroundColor);
+            // Text is rebuilt only when JoinEmulator is off.
+            address.RebuildTextFile      = !variableEnabled.JoinEmulator;
+
+            // Moves the bounds to the origin and keeps their size. For example, (100, 200, 700,
+            // 1000) becomes (0, 0, 600, 800). The shifted bounds go to both the surface and Init.
+            previousAddress.X2          = previousAddress.X2 - previousAddress.X1;
+            previousAddress.Y2          = previousAddress.Y2 - previousAddress.Y1;
+            previousAddress.X1          = 0;
+            previousAddress.Y1          = 0;
+            address.Bounds              = previousAddress;
+
+            if (this.parentContainer == null)
+            {
+                this.parentContainer    = new GroupAttribute(new Dictionary<object,object>());
+            }
+            var initialMatrix           = this.parentContainer.GetRenderingMatrix(outputMap.LLX, outputMap.LLY, outputMap.URX, outputMap.URY, parentContainer);
+            
+            // The scale folds in idHandle. With idHandle 2 at 144 DPI, the factor is 2 * 144 / 72
+            // = 4.
+            this.parentContainer.Init(address, initialMatrix, previousAddress, outputMap, parentContainer, idHandle * variableEnabled.DpiX / 72d, idHandle * variableEnabled.DpiY / 72d, variableEnabled.SnapRectanglesToGrid);
+        }
+
+        internal void OpenEditor()
+        {
+            // Must follow CloseAspect, and pairs with the Init call in BatchBuildClient.
+            parentContainer.Release();
+        }
+
+        /// <summary>
+        /// Replays the command list from address onward, using the settings in previousAddress and
+        /// skipping the kinds they switch off.
+        /// </summary>
+        internal void CloseAspect(PdfRenderNode address, PdfRendererSettings previousAddress)
+        {
+            PdfMatrix calcMatrix;
+            PdfMatrix mTemp             = null;
+            PdfMatrix imageMatrix       = null;
+            var scaleX                  = previousAddress.DpiX / 72d;
+            var scaleY                  = previousAddress.DpiY / 72d;
+
+            // Commands form a singly linked list, and a null node ends the replay.
+            while (address != null)
+            {
+                if (containerSet)
+                {
+                    break;
+                }
+
+                // Scales the node's matrix from points to pixels. At 144 DPI both factors are 2,
+                // so a TX of 10 becomes 20.
+                calcMatrix              = new PdfMatrix(address.RenderingMatrix);
+                calcMatrix.M11          *= scaleX;
+                calcMatrix.M12          *= scaleX;
+                calcMatrix.M21          *= scaleY;
+                calcMatrix.M22          *= scaleY;
+                calcMatrix.TX           *= scaleX;
+                calcMatrix.TY           *= scaleY;
+
+                // Commands not listed below are passed over without drawing.
+                switch (address.Command)
+                {
+                    case PdfRenderCommand.SaveGraphicsState:
+                        parentContainer.SaveGraphicsState(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.RestoreGraphicsState:
+                        parentContainer.RestoreGraphicsState(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.SetBlendMode:
+                        parentContainer.SetBlendMode(address);
+                        break;
+                    case PdfRenderCommand.StrokePath:
+                        // Flag bit 1 marks a path drawn for text, which RenderText governs. Other
+                        // paths follow RenderGraphics.
+                        if ((address.Flags & 1) == 1)
+                        {
+                            if (!previousAddress.RenderText)
+                            {                                
+                                // Advance before continue, because continue skips the advance at
+                                // the bottom of the loop.
+                                address = address.Next;
+                                continue;
+                            }
+                        }
+                        else if (!previousAddress.RenderGraphics)
+                        {
+                            address                 = address.Next;
+                            continue;
+                        }
+                        parentContainer.StrokePath(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.FillPath:
+                        if ((address.Flags & 1) == 1)
+                        {
+                            if (!previousAddress.RenderText)
+                            {                              
+                                address = address.Next;
+                                continue;
+                            }
+                        }
+                        else if (!previousAddress.RenderGraphics)
+                        {
+                            address = address.Next;
+                            continue;
+                        }
+                        parentContainer.FillPath(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.ClipPath:
+                        parentContainer.ClipPath(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.ClipStrokePath:
+                        parentContainer.ClipStrokePath(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.EndClip:
+                        parentContainer.ApplyClipPath();
+                        break;
+                    case PdfRenderCommand.FillShading:
+                        if (!previousAddress.RenderGraphics)
+                        {                           
+                            address = address.Next;
+                            continue;
+                        }
+                        parentContainer.FillShading(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.FillImage:
+                        if (!previousAddress.RenderImages)
+                        {                            
+                            address = address.Next;
+                            continue;
+                        }
+                        object bitmap1                 = null;
+                        // Locking on the node keeps two threads from scaling the same image at
+                        // once. Writes to the shared cache take the cache's own lock as well.
+                        lock (address)
+                        {
+                            if (!this.previousAddress.TryGetValue(address, out bitmap1))
+                            {
+                                mTemp                   = new PdfMatrix(calcMatrix);
+                                bitmap1                = GraphicRenderer.ScaleImage(address, calcMatrix, mTemp);
+                                lock (this.previousAddress)
+                                {
+                                    this.previousAddress[address] = bitmap1;
+                                    this.previousAddress[bitmap1] = mTemp;
+                                }
+                            }
+
+                            // Read the stored matrix before clearing. Without the cache, the
+                            // entries live only for this one draw.
+                            mTemp                       = (PdfMatrix)this.previousAddress[bitmap1];
+                            if (!outputMap)
+                            {
+                                this.previousAddress.Clear();
+                            }
+
+                            GraphicRenderer.PrepareImage((GraphicImage)bitmap1);
+                        }
+
+                        parentContainer.RenderImage(address, (GraphicImage)bitmap1, calcMatrix, mTemp);
+                        break;
+                    // Not gated by RenderImages, so the mask still clips when images are turned
+                    // off.
+                    case PdfRenderCommand.ClipImageMask:
+                        object bitmap2                 = null;
+                        lock (address)
+                        {
+                            if (!this.previousAddress.TryGetValue(address, out bitmap2))
+                            {
+                                mTemp                   = new PdfMatrix(calcMatrix);
+                                bitmap2                = GraphicRenderer.ScaleClipImageMask(address, calcMatrix, mTemp);
+                                lock (this.previousAddress)
+                                {
+                                    this.previousAddress[address] = bitmap2;
+                                    this.previousAddress[bitmap2] = mTemp;
+                                }
+                            }
+
+                            mTemp                       = (PdfMatrix)this.previousAddress[bitmap2];
+                            if (!outputMap)
+                            {
+                                this.previousAddress.Clear();
+                            }
+                        }
+                        parentContainer.RenderClipImageMask(address, (GraphicImage)bitmap2, calcMatrix, mTemp);
+                        break;
+                    case PdfRenderCommand.FillImageWithMask:
+                        if (!previousAddress.RenderImages)
+                        {
+                            address = address.Next;
+                            continue;
+                        }
+                        object bitmap3                 = null;
+                        object bitmap3Mask            = null;
+                        lock (address)
+                        {
+                            if (!this.previousAddress.TryGetValue(address, out bitmap3))
+                            {
+                                // DisplayItem holds the image and its mask as a two-element array.
+                                var para                = address.DisplayItem as object[];
+                                var bm                  = para[0] as GraphicImage;
+                                var mask                = para[1] as GraphicImage;
+                                mTemp                   = new PdfMatrix(calcMatrix);
+                                // Temporary nodes carry the image and the mask on their own, so
+                                // each goes through the plain image or mask scaler.
+                                var part                = new PdfRenderNode(address);
+                                part.Command            = PdfRenderCommand.FillImage;
+                                part.DisplayItem        = bm;
+                                bitmap3                = GraphicRenderer.ScaleImage(part, calcMatrix, mTemp);
+                                imageMatrix             = new PdfMatrix(calcMatrix);
+                                var cmd                 = new PdfRenderNode(address);
+                                cmd.Command             = PdfRenderCommand.ClipImageMask;
+                                cmd.DisplayItem         = mask;
+                                bitmap3Mask            = GraphicRenderer.ScaleClipImageMask(cmd, calcMatrix, imageMatrix);
+
+                                lock (this.previousAddress)
+                                {
+                                    this.previousAddress[address] = bitmap3;
+                                    // The cached value holds the image matrix, the mask matrix and
+                                    // the scaled mask, read back below in that order.
+                                    this.previousAddress[bitmap3] = new object[] { mTemp, imageMatrix, bitmap3Mask };
+                                }
+                            }
+
+                            var tempArray                   = (object[])this.previousAddress[bitmap3];
+                            mTemp                           = (PdfMatrix)tempArray[0];
+                            imageMatrix                     = (PdfMatrix)tempArray[1];
+                            bitmap3Mask                    = tempArray[2];
+
+                            if (!outputMap)
+                            {
+                                this.previousAddress.Clear();
+                            }
+
+                            GraphicRenderer.PrepareImage((GraphicImage)bitmap3);
+                        }
+
+                        parentContainer.RenderImageWithMask(address, (GraphicImage)bitmap3, (GraphicImage)bitmap3Mask, calcMatrix, mTemp, imageMatrix);
+                        break;
+                    case PdfRenderCommand.FillImageMask:
+                        if (!previousAddress.RenderImages)
+                        {
+                            address = address.Next;
+                            continue;
+                        }
+                        object bitmap4                 = null;
+                        lock (address)
+                        {
+                            if (!this.previousAddress.TryGetValue(address, out bitmap4))
+                            {
+                                mTemp                   = new PdfMatrix(calcMatrix);
+                                bitmap4                = GraphicRenderer.ScaleImageMask(address, calcMatrix, mTemp);
+                                lock (this.previousAddress)
+                                {
+                                    this.previousAddress[address] = bitmap4;
+                                    this.previousAddress[bitmap4] = mTemp;
+                                }
+                            }
+
+                            mTemp                       = (PdfMatrix)this.previousAddress[bitmap4];
+                            if (!outputMap)
+                            {
+                                this.previousAddress.Clear();
+                            }
+                        }
+
+                        parentContainer.RenderImageMask(address, (GraphicImage)bitmap4, calcMatrix, mTemp);
+                        break;
+                    case PdfRenderCommand.BeginPatternTile:
+                        parentContainer.BeginPatternTile(address, calcMatrix);
+                        break;
+                    case PdfRenderCommand.EndPatternTile:
+                        parentContainer.EndPatternTile(address, this.previousAddress);
+                        break;
+                    case PdfRenderCommand.RenderPattern:
+                        parentContainer.RenderPattern(address, calcMatrix, this.previousAddress);
+                        break;
+                    case PdfRenderCommand.BeginSoftMask:                    
+                        // Soft masks and groups take the bare scale factors rather than a node
+                        // matrix.
+                        parentContainer.BeginSoftMask(address, scaleX, scaleY);
+                        break;
+                    case PdfRenderCommand.EndSoftMask:
+						parentContainer.EndSoftMask(address);
+                        break;
+                    case PdfRenderCommand.SetSoftMask:
+                        parentContainer.SetSoftMask(address);
+                        break;
+                    case PdfRenderCommand.BeginTransparencyGroup:                    
+                        parentContainer.BeginTransparencyGroup(address, scaleX, scaleY);
+                        break;
+                    case PdfRenderCommand.EndTransparencyGroup:
+                        parentContainer.EndTransparencyGroup(address);
+                        break;
+                    case PdfRenderCommand.BeginGroup:
+                        parentContainer.BeginGroup(address, scaleX, scaleY);
+                        break;
+                    case PdfRenderCommand.EndGroup:                    
+                        parentContainer.EndGroup(address.SoftMask, address.BlendMode);
+                        break;
+                    case PdfRenderCommand.BeginType3Glyph:
+                        var failed                      = parentContainer.BeginType3Glyph(address, scaleX, scaleY);
+                        break;
+                    case PdfRenderCommand.EndType3Glyph:                  
+                        parentContainer.EndType3Glyph(address);
+                        break;
+                    case PdfRenderCommand.RenderType3Text:
+                        parentContainer.RenderType3Text(address, calcMatrix);
+                        break;
+                }
+                address             = address.Next;
+            }
+        }
+    }
+}
