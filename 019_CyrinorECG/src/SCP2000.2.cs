@@ -3,7 +3,7 @@ using System.Text;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using Cyrinor.ECG.SCPNative;
+using static Cyrinor.ECG.SCPNative;
 using SizeType = System.UInt32;
 
 namespace Cyrinor.ECG

@@ -176,6 +176,19 @@ namespace Cyrinor.ECG
         }
 
         /// <summary>
+        /// Print lead order stored in the PRINTLDORDER tag.
+        /// </summary>
+        public enum PRNT_LEADSORDER
+        {
+            /// <summary>
+            /// Zero means no order was given.
+            /// </summary>
+            TO_PRINT_UNSPEC = 0,
+            TO_PRINT_BY_LONGLEAD = 1,
+            TO_PRINT_BY_SHORTLEAD = 2,
+        }
+
+        /// <summary>
         /// Body Height Unit Definition
         /// </summary>
         public enum HEIGHT
@@ -319,6 +332,15 @@ namespace Cyrinor.ECG
             D_CAL = 83,
             A_CAL = 84,
             J_CAL = 85,
+            /// <summary>
+            /// Leads compared by the resting analysis whose codes the code does not give: next free values.
+            /// </summary>
+            S3_INV = 86,
+            IA = 87,
+            IANASCP = 88,
+            DB = 89,
+            MaineI = 90,
+            MaineII = 91,
         }
 
         /// <summary>
