@@ -238,11 +238,18 @@ namespace Cyrinor.ECGXmlLibrary.Utils
 			return null;
 		}
 
-		private static object PropertyToValue<T>(T property)
+		/// <summary>
+		/// A nested model expands to the content its ToXElementContent gives, as ToXml writes it.
+		/// </summary>
+		private static object PropertyToContent<T>(T property)
 		{
 			object value;
 
-			if (property.GetType().IsEnum)
+			if (property is Model model)
+			{
+				value = model.ToXElementContent();
+			}
+			else if (property.GetType().IsEnum)
 			{
 				value = ToEnum(property);
 			}
