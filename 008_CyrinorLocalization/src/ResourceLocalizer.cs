@@ -54,7 +54,7 @@ namespace Cyrinor.Localization
 
         /// <summary>
         /// Values from app settings override the built-in file name and leave the language unset;
-        /// the resource directory is the folder of this assembly.
+        /// the resource directory is the folder of the running program.
         /// </summary>
         static ResourceLocalizer()
         {
@@ -72,7 +72,7 @@ namespace Cyrinor.Localization
                 _current_language = s;
             }
 
-            _resource_dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            _resource_dir = AppContext.BaseDirectory;
         }
 
         /// <summary>
