@@ -5,7 +5,6 @@ namespace Cyrinor.plugin
     using System.ComponentModel.Composition;
     using System.Drawing;
     using System.Globalization;
-    using System.Windows.Controls;
     using Cyrinor.ECG.SCPDefs;
 
     /// <summary>
@@ -17,6 +16,8 @@ namespace Cyrinor.plugin
     {
         GET = 0x01 << 0,  // 0x001
         SEND = 0x01 << 1, // 0x002
+        ExtensionSCP = GET | SEND,  // web worklist: gets orders, sends SCP records
+        EXPORTGDT = GET | SEND,     // GDT exchange: gets requests, sends results
     }
 
     /// <summary>
@@ -31,6 +32,15 @@ namespace Cyrinor.plugin
         UncompatibleFileFormat,
         UncompatibleSettings,
         GenericError,
+
+        // Names the plug-ins use for the codes above (same values, so the host's
+        // "touchplugmanager." + code texts cover them).
+        FILE_NOT_FOUND = FileNotFound,
+        DIRECTORY_NOT_FOUND = DirectoryNotFound,
+        FILE_WRITE_PROTECTED = DirectoryDenied,
+        FILE_FORMAT = UncompatibleFileFormat,
+        GENERIC_ERROR = GenericError,
+        GENERIC = GenericError,
     }
 
     /// <summary>
@@ -302,7 +312,7 @@ namespace Cyrinor.plugin
 
         IPluginContext Context { get; }
 
-        UserControl UserControl { get; }
+        Xamarin.Forms.View UserControl { get; }
     }
 
     /// <summary>
@@ -344,6 +354,16 @@ namespace Cyrinor.plugin
             /// Plugin for DICOM connectivity
             /// </summary>
             DICOM = 1,
+
+            /// <summary>
+            /// Plugin for HTTP connectivity (web worklist server)
+            /// </summary>
+            http = 2,
+
+            /// <summary>
+            /// No connectivity
+            /// </summary>
+            NONE = 3,
         }
 
         /// <summary>Connectivity to external Systems</summary>

@@ -85,7 +85,7 @@ namespace Cyrinor.tools
   }
   public enum PROTOCOL
   {
-    Standard, DICOM
+    Standard, DICOM, http
   }
   public enum TARGET_TYPE
   {

@@ -1,105 +1,104 @@
-using System.Windows;
-using System.Windows.Controls;
+using Xamarin.Forms;
 
 namespace Cyrinor.plugin
 {
     /// <summary>
-    /// Attached properties that let PasswordBox text take part in data binding, since
-    /// PasswordBox.Password itself cannot be bound.
+    /// Attached properties that carry the bound password into the password Entry and the
+    /// typed text back, without feeding each change into the other.
     /// </summary>
     public static class PasswordHelper
     {
-        public static readonly DependencyProperty PasswordProperty = 
-            DependencyProperty.RegisterAttached(
+        public static readonly BindableProperty PasswordProperty = 
+            BindableProperty.CreateAttached(
                 "Password",
                 typeof(string),
                 typeof(PasswordHelper),
-                new FrameworkPropertyMetadata(string.Empty, OnPasswordPropertyChanged)
+                string.Empty, propertyChanged: OnPasswordPropertyChanged
             );
-        public static readonly DependencyProperty AttachProperty =
-            DependencyProperty.RegisterAttached(
+        public static readonly BindableProperty AttachProperty =
+            BindableProperty.CreateAttached(
                 "Attach", 
                 typeof(bool),
                 typeof(PasswordHelper),
-                new PropertyMetadata(false, Attach)
+                false, propertyChanged: Attach
             );
 
-        private static readonly DependencyProperty IsUpdatingProperty = 
-            DependencyProperty.RegisterAttached(
+        private static readonly BindableProperty IsUpdatingProperty = 
+            BindableProperty.CreateAttached(
 				"IsUpdating", 
                 typeof(bool),
-				typeof(PasswordHelper)
+				typeof(PasswordHelper), false
 			);
 
-        public static void SetAttach(DependencyObject dp, bool value)
+        public static void SetAttach(BindableObject dp, bool value)
         {
             dp.SetValue(AttachProperty, value);
         }
-        public static bool GetAttach(DependencyObject dp)
+        public static bool GetAttach(BindableObject dp)
         {
             return (bool)dp.GetValue(AttachProperty);
         }
-        public static string GetPassword(DependencyObject dp)
+        public static string GetPassword(BindableObject dp)
         {
             return (string)dp.GetValue(PasswordProperty);
         }
-        public static void SetPassword(DependencyObject dp, string value)
+        public static void SetPassword(BindableObject dp, string value)
         {
             dp.SetValue(PasswordProperty, value);
         }
 
-        private static bool GetIsUpdating(DependencyObject dp)
+        private static bool GetIsUpdating(BindableObject dp)
         {
             return (bool)dp.GetValue(IsUpdatingProperty);
         }
-        private static void SetIsUpdating(DependencyObject dp, bool value)
+        private static void SetIsUpdating(BindableObject dp, bool value)
         {
             dp.SetValue(IsUpdatingProperty, value);
         }
 
-        private static void OnPasswordPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnPasswordPropertyChanged(BindableObject sender, object oldValue, object newValue)
         {
-            PasswordBox passwordBox = sender as PasswordBox;
+            Entry passwordBox = sender as Entry;
             // Unhooks the handler while writing, so assigning Password does not raise
             // PasswordChanged and feed the value straight back into SetPassword.
-            passwordBox.PasswordChanged -= PasswordChanged;
+            passwordBox.TextChanged -= PasswordChanged;
 
             // IsUpdating is true when the change came from the box itself. Skipping the write then
             // leaves the box's text and caret untouched.
             if (!(bool)GetIsUpdating(passwordBox))
             {
-                passwordBox.Password = (string)e.NewValue;
+                passwordBox.Text = (string)newValue;
             }
 
-            passwordBox.PasswordChanged += PasswordChanged;
+            passwordBox.TextChanged += PasswordChanged;
         }
-        private static void Attach(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void Attach(BindableObject sender, object oldValue, object newValue)
         {
-            PasswordBox passwordBox = sender as PasswordBox;
+            Entry passwordBox = sender as Entry;
 
             if (passwordBox == null)
                 return;
 
             // Unhooks the handler when Attach goes from true to false and hooks it when it goes
             // from false to true.
-            if ((bool)e.OldValue)
+            if ((bool)oldValue)
             {
-                passwordBox.PasswordChanged -= PasswordChanged;
+                passwordBox.TextChanged -= PasswordChanged;
             }
 
-            if ((bool)e.NewValue)
+            if ((bool)newValue)
             {
-                passwordBox.PasswordChanged += PasswordChanged;
+                passwordBox.TextChanged += PasswordChanged;
             }
         }
 
-        private static void PasswordChanged(object sender, RoutedEventArgs e)
+        private static void PasswordChanged(object sender, TextChangedEventArgs e)
         {
-            PasswordBox passwordBox = sender as PasswordBox;
+            Entry passwordBox = sender as Entry;
             // The flag brackets SetPassword so that OnPasswordPropertyChanged can recognise this
             // update as coming from the box.
             SetIsUpdating(passwordBox, true);
-            SetPassword(passwordBox, passwordBox.Password);
+            SetPassword(passwordBox, passwordBox.Text);
             SetIsUpdating(passwordBox, false);
         }
     }

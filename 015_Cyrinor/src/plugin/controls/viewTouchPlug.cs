@@ -1,12 +1,11 @@
-using System.Windows;
-using System.Windows.Controls;
+using Xamarin.Forms;
 
 namespace Cyrinor.plugin.controls
 {
     /// <summary>
     /// Intercation logic for viewTouchPlug
     /// </summary>
-    public partial class viewTouchPlug : UserControl
+    public partial class viewTouchPlug : ContentView
     {
         #region CONSTANT DEFINATION
         const string CLASS_NAME = "TouchPlugWebApp";

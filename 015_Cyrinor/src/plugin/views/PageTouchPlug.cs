@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
-using System.Windows.Controls;
+using Xamarin.Forms;
 using System.Collections.Generic;
 using System.Net;
 using Cyrinor.tools;
@@ -209,10 +209,10 @@ namespace Cyrinor.plugin.views
 
                 t.Cart = Cart;
                 t.Department = dep.ToString();
-                t.Operation = operation;
+                t.Operation = (Cyrinor.tools.OPERATION)operation;
                 t.Username = Username;
                 t.Password = Password;
-                t.Protocol = _settings.Connectivity;
+                t.Protocol = (PROTOCOL)_settings.Connectivity;
 
                 if (mem != null)
                 {
@@ -275,27 +275,27 @@ namespace Cyrinor.plugin.views
         private void InitializeUserControl()
         {
             _myCntPage = new viewTouchPlug();
-            _myCntPage.DataContext = this;
+            _myCntPage.BindingContext = this;
 
             // Binding paths are FIELDS member names resolved against this class. Renaming a
             // property or an enum member breaks the binding without a compile error.
-            _myCntPage.txtUrl.SetBinding(TextBox.TextProperty, new System.Windows.Data.Binding(FIELDS.Url.ToString()));
-            _myCntPage.txtUsername.SetBinding(TextBox.TextProperty, new System.Windows.Data.Binding(FIELDS.Username.ToString()));
+            _myCntPage.txtUrl.SetBinding(Entry.TextProperty, new Binding(FIELDS.Url.ToString()));
+            _myCntPage.txtUsername.SetBinding(Entry.TextProperty, new Binding(FIELDS.Username.ToString()));
             // PasswordBox.Password is not a dependency property. This handler copies typed text
             // into Password, and the attached PasswordHelper.Password carries the stored value
             // back into the box.
-            _myCntPage.txtPassword.PasswordChanged += PasswordChanged;
-            _myCntPage.txtPassword.SetBinding(PasswordHelper.PasswordProperty, new System.Windows.Data.Binding(FIELDS.Password.ToString()));
-            _myCntPage.txtConnectivity.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding(FIELDS.Connectivity.ToString()));
+            _myCntPage.txtPassword.TextChanged += PasswordChanged;
+            _myCntPage.txtPassword.SetBinding(PasswordHelper.PasswordProperty, new Binding(FIELDS.Password.ToString()));
+            _myCntPage.txtConnectivity.SetBinding(Label.TextProperty, new Binding(FIELDS.Connectivity.ToString()));
 
             // Labels are assigned once when the control is built, not bound.
-            _myCntPage.lblUsername.Content = lblUsername;
-            _myCntPage.lblPassword.Content = lblPassword;
-            _myCntPage.lblUrl.Content = lblUrl;
-            _myCntPage.lblConnectivity.Content = lblConnectivity;
+            _myCntPage.lblUsername.Text = lblUsername;
+            _myCntPage.lblPassword.Text = lblPassword;
+            _myCntPage.lblUrl.Text = lblUrl;
+            _myCntPage.lblConnectivity.Text = lblConnectivity;
         }
 
-        public UserControl UserControl
+        public View UserControl
         {
             get
             {
@@ -470,7 +470,7 @@ namespace Cyrinor.plugin.views
         private void PasswordChanged(object sender, object e)
         {
             // Copies the plain text from the box into the settings on every keystroke.
-            this.Password = _myCntPage.txtPassword.Password;
+            this.Password = _myCntPage.txtPassword.Text;
         }
         public string Password
         {
