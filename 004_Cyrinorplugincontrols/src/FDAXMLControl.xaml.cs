@@ -1,41 +1,41 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Forms;
+using System;
+using System.IO;
+using Xamarin.Forms;
 
 namespace Cyrinor.plugin.controls
 {
     /// <summary>
     /// Logica di interazione per FDAXMLControl.xaml
     /// </summary>
-    public partial class FDAXMLControl : System.Windows.Controls.UserControl
+    public partial class FDAXMLControl : ContentView
     {
         public FDAXMLControl()
         {
             InitializeComponent();
         }
 
-        private void BrwPathFolderOut_Click(object sender, RoutedEventArgs e)
+        private void BrwPathFolderOut_Click(object sender, EventArgs e)
         {
-            using (var dialog = new FolderBrowserDialog())
+            // This host has no folder dialog: the folder is the one typed in the box.
             {
-                // On cancel, the text box and settings are left unchanged.
-                if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                // On an empty box, the text box and settings are left unchanged.
+                if (!String.IsNullOrWhiteSpace(txtPathFolderOut.Text))
                 {
                     // The settings get the normalized text, so PathFolderOut ends with a
-                    // backslash. If DataContext is not an FDAXMLPlugin, the cast throws.
-                    txtPathFolderOut.Text = CheckLastBackSlash(dialog.SelectedPath);
-                    ((Cyrinor.plugin.views.FDAXMLPlugin)DataContext).PathFolderOut = txtPathFolderOut.Text;
+                    // separator. If BindingContext is not an FDAXMLPlugin, the cast throws.
+                    txtPathFolderOut.Text = CheckLastBackSlash(txtPathFolderOut.Text);
+                    ((Cyrinor.plugin.views.FDAXMLPlugin)BindingContext).PathFolderOut = txtPathFolderOut.Text;
                 }
             }
         }
 
         private static string CheckLastBackSlash(string sPath)
         {
-            // Appends a backslash unless one is already last. A trailing slash is kept, so
-            // "D:\rec/" becomes "D:\rec/\", while a drive root "D:\" stays unchanged.
-            if (sPath.EndsWith("/") || !sPath.EndsWith(@"\"))
+            // Appends the platform's separator unless one is already last, so "/data/rec"
+            // becomes "/data/rec/", while a root "/" stays unchanged.
+            if (!sPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
             {
-                sPath += @"\";
+                sPath += Path.DirectorySeparatorChar;
             }
             return sPath;
         }
