@@ -161,7 +161,7 @@ int median_int(std::vector<int> v)
 struct Median {
     int fs = 0, len = 0, fid = 0;
     std::vector<Signal> lead;
-    int on = 0, off = 0, pon = -1, poff = -1, toff = -1; /* sample indices; -1 = not found */
+    int on = 0, off = 0, rpeak = 0, pon = -1, poff = -1, toff = -1; /* sample indices; -1 = not found */
     std::vector<double> iso;
 };
 
@@ -226,9 +226,11 @@ void find_fiducials(Median &m, int rr)
     for (int c : INDEPENDENT)
         for (int n = 0; n < len; n++)
             mag[n] += fabs(m.lead[c][n] - m.iso[c]);
-    double qrs_mag = 0;
+    m.rpeak = m.on;
     for (int n = m.on; n <= m.off; n++)
-        qrs_mag = std::max(qrs_mag, mag[n]);
+        if (mag[n] > mag[m.rpeak])
+            m.rpeak = n;
+    double qrs_mag = mag[m.rpeak];
 
     double rr_s = rr > 0 && rr != NA ? rr / 1000.0 : 1.0;
     int t_from = m.off + fs * 6 / 100;
@@ -579,7 +581,7 @@ RA_API int RASCPAnalysis(void *h, const RASamplesInput *in, int /*language*/, co
     SCPPutInteger(h, TAG_VENTR_RATE, rr != NA ? 60000 / rr : NA, 0);
     SCPPutInteger(h, TAG_QTC, qtc, 0);
     SCPPutInteger(h, TAG_QTC_FORMULA, 1, 0); /* Bazett */
-    SCPPutInteger(h, TAG_AVG_FID_SAMPLE, m.fid + 1, 0);
+    SCPPutInteger(h, TAG_AVG_FID_SAMPLE, m.rpeak + 1, 0);
     SCPPutInteger(h, TAG_AVG_LEN_MSEC, m.len * 1000 / m.fs, 0);
     SCPPutLeadMeasHd(h, (int)e.lead.size());
     for (size_t c = 0; c < e.lead.size(); c++) {

@@ -8,6 +8,7 @@
  * record CRC. Records Huffman-coded with section 2 decode without samples. */
 #include "scp2000.h"
 
+#include <algorithm>
 #include <cmath>
 #include <cstdlib>
 #include <cstring>
@@ -684,7 +685,7 @@ bool parse_samples(const uint8_t *p, size_t n, const std::vector<int> &ids, Lead
         for (int i = 0; i < len[k] / 2; i++)
             l.data[k][i] = (int16_t)s.i16();
         std::vector<int16_t> &x = l.data[k]; /* first or second differences */
-        for (int i = encoding; i < l.ns; i++)
+        for (int i = encoding; encoding && i < l.ns; i++)
             x[i] = (int16_t)(encoding == 1 ? x[i] + x[i - 1] : x[i] + 2 * x[i - 1] - x[i - 2]);
     }
     return s.ok;
@@ -1113,7 +1114,11 @@ int SCPPutInteger(void *h, int nCode, int nValue1, int nValue2)
 int SCPGetInteger(void *h, int nCode, int *pnValue1, int *pnValue2)
 {
     const Entry *e = h ? find(*rec(h), nCode) : nullptr;
+    /* an absent value is -1, or the "not calculated" code of the section-7 measurements */
     int v1 = -1, v2 = 0, ret = 0;
+    for (int t : S7_TAGS)
+        if (t == nCode && t != TAG_QRS_TYPES && t != TAG_QTC_FORMULA)
+            v1 = t >= TAG_PAXIS ? SCP_AXIS_UNDEFINED : SCP_NOT_CALCULATED;
     if (e && e->kind == K_INT) {
         v1 = e->v1;
         v2 = e->v2;
@@ -1308,8 +1313,8 @@ void SCPGetSokolowLyonParams(void *h, int *absSV1_uV, int *absRV56_uV, int *SLI_
     if (h) {
         const Record &r = *rec(h);
         const LeadMeas *v1 = meas_of(r, 3), *v5 = meas_of(r, 7), *v6 = meas_of(r, 8);
-        if (v1 && valid(v1->v[11]))
-            sv1 = abs(v1->v[11]);
+        if (v1 && valid(v1->v[11])) /* the S wave of V1, or its QS wave when there is no R */
+            sv1 = v1->v[10] == 0 && valid(v1->v[9]) ? std::max(abs(v1->v[9]), abs(v1->v[11])) : abs(v1->v[11]);
         for (const LeadMeas *m : {v5, v6})
             if (m && valid(m->v[10]) && (!valid(rv) || abs(m->v[10]) > rv))
                 rv = abs(m->v[10]);
