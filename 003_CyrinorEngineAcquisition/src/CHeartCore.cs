@@ -19,6 +19,11 @@ namespace Cyrinor.Engine.Acquisition {
         E1 = 256,
         E2 = 512,
         E3 = 1024,
+        // III, aVR, aVL and aVF are derived from I and II: no channel of their own (see ConvertToLead).
+        III = 0,
+        aVR = 0,
+        aVL = 0,
+        aVF = 0,
         ALL_CHANNEL = 2047
     }
     [Flags]
@@ -39,6 +44,7 @@ namespace Cyrinor.Engine.Acquisition {
         E1 = 4096u,
         E2 = 8192u,
         E3 = 16384u,
+        V7 = E1,
         /// <summary>
         /// aVR_NEG is bit 18, which lies outside ALL, so masking with ALL clears it.
         /// </summary>

@@ -323,7 +323,7 @@ namespace Cyrinor.Engine.Acquisition
                 // over to the next instance and into FiltersInitialize.
                 if (_ACFrequency != value)
                 {
-                    ACFilter.ACSwitchFilter(value);
+                    ACFilter.ACSwitchFilter((ACFilter.ACFreq)value);
                 }
                 _ACFrequency = value;
             }
@@ -343,7 +343,7 @@ namespace Cyrinor.Engine.Acquisition
             {
                 if (_HPFrequency != value)
                 {
-                    HPFilter.HPSwitchFilter(value);
+                    HPFilter.HPSwitchFilter((HPFilter.HPFreq)value);
                 }
                 _HPFrequency = value;
             }
@@ -583,7 +583,7 @@ namespace Cyrinor.Engine.Acquisition
         private void FiltersInitialize()
         {
             HPFilter.HPinit((short)ChannelCount, SampleResolution);
-            HPFilter.HPSwitchFilter(HPFrequency);
+            HPFilter.HPSwitchFilter((HPFilter.HPFreq)HPFrequency);
             // The AC frequency is mapped to the filter's own enum by name, so both enums must keep
             // matching member names or Enum.Parse throws.
             ACFilter.ACinit((short)ChannelCount, (ACFilter.ACFreq)Enum.Parse(typeof(ACFilter.ACFreq), ACFrequency.ToString()), SampleResolution);
