@@ -52,7 +52,7 @@ namespace Cyrinor.Engine.Acquisition
         public ushort NotifySampleMs { get; set; } = 30;
 
         public const int ELECTRODE_HISTERESYS_MS = 100;
-        ElectrodeFailHisteresys _electrodeFail = new ElectrodeFailHisteresys(100, 8);
+        ElectrodeFailHisteresys _electrodeFail = new ElectrodeFailHisteresys(ELECTRODE_HISTERESYS_MS * 500 / 1000, 8);
         bool _firstStartRT = true;
         static ACFreq _ACFrequency = ACFreq.acfreq50Hz;
         static HPFreq _HPFrequency = HPFreq.hpfreqOn;
@@ -95,7 +95,7 @@ namespace Cyrinor.Engine.Acquisition
         /// <param name="valueMs"></param>
         public void SetElectrodeFail(int valueMs = ELECTRODE_HISTERESYS_MS)
         {
-            _electrodeFail = new ElectrodeFailHisteresys(valueMs, ChannelCount);
+            _electrodeFail = new ElectrodeFailHisteresys(valueMs * SampleResolution / 1000, ChannelCount);
         }
 
         /// <summary>
@@ -393,10 +393,9 @@ namespace Cyrinor.Engine.Acquisition
                 var dt = DateTime.Now;
                 while (TaskRepeat.IsRunning)
                 {
-                    // _openTimerInSecond * 5 is compared with milliseconds, so the wait ends after
-                    // about 5 ms per second of timer plus one sleep. With a timer of 0 it gives up
+                    // The wait lasts up to 5 s per second of timer. With a timer of 0 it gives up
                     // after the first sleep.
-                    if ((DateTime.Now - dt).TotalMilliseconds > _openTimerInSecond * 5)
+                    if ((DateTime.Now - dt).TotalSeconds > _openTimerInSecond * 5)
                     {
                         //exit from while
                         _logger.Warn("time out on stop task search");
@@ -721,7 +720,7 @@ namespace Cyrinor.Engine.Acquisition
                     }
                     if (_acq.EnableWriter)
                     {
-                        CloseNBTdoc((ushort)(_iasamples - _acq.LastCallSamples), _iasamples, _writer);
+                        CloseNBTdoc(_acq.NbtSamples_count, _iasamples, _writer);
                     }
                     OnStop(true);
                 }
@@ -1084,11 +1083,7 @@ namespace Cyrinor.Engine.Acquisition
                 dict.Add(SAMPLEN_TAG.IDX.ToString(), lsample.Index);
                 dict.Add(SAMPLEN_TAG.SMP.ToString(), ch);
 
-                TagDictionary id = new TagDictionary();
-                id.Add(new TagCompound((++iCounter).ToString(), dict));
-                // The root value is replaced for each sample, so after the loop the document holds
-                // only the last entry written.
-                doc.DocumentRoot.Value = id;
+                doc.DocumentRoot.Value.Add(new TagCompound((++iCounter).ToString(), dict));
             }
         }
 

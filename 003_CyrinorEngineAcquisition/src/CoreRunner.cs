@@ -80,17 +80,14 @@ namespace Cyrinor.Engine.Acquisition
             _stopCoreRunnerThread = true;
             int waitCnt = 0;
 
-            // This polls every LOOP_TIME_MS until the loop confirms exit. After STOP_TIMEOUT_MS
-            // (about 10 polls) the thread is aborted.
+            // This polls every LOOP_TIME_MS until the loop confirms exit, for up to STOP_TIMEOUT_MS
+            // (about 10 polls).
             while (_stopReallyCoreRunnerThread == false)
             {
                 if (waitCnt >= STOP_TIMEOUT_MS && _coreRunnerThread.IsAlive)
                 {
-                    _logger.Warn("Call Abort() " + _coreRunnerThread.Name);
-
-                    // Thread.Abort throws PlatformNotSupportedException on .NET Core and later
-                    // runtimes.
-                    _coreRunnerThread.Abort();
+                    // The thread cannot be aborted on .NET; it ends after its current Run.
+                    _logger.Warn("Not stopped in time " + _coreRunnerThread.Name);
                     break;
                 }
 
@@ -127,6 +124,8 @@ namespace Cyrinor.Engine.Acquisition
                 _sleepTimeInMs /= 2;
             }
 
+            Core.Instance.OnFastGetSampleEvent += Instance_OnFastGetSampleEvent;
+            Core.Instance.OnSlowGetSampleEvent += Instance_OnSlowGetSampleEvent;
             StartCoreRunnerThread();
 
         }
@@ -143,7 +142,6 @@ namespace Cyrinor.Engine.Acquisition
         public void Stop()
         {
             stopCoreRunnerThread();
-            // These handlers are only detached here. No subscription appears in this class.
             Core.Instance.OnFastGetSampleEvent -= Instance_OnFastGetSampleEvent;
             Core.Instance.OnSlowGetSampleEvent -= Instance_OnSlowGetSampleEvent;
         }
