@@ -9,4 +9,20 @@ namespace Cyrinor.HDplus.Manager.Config
     {
         STANDARD = 0
     }
+
+    /// <summary>
+    /// Sample settings of the recorder (025's SettingsCore names the rate Sample.SAMPLE_RESOLUTION).
+    /// </summary>
+    public static class Sample
+    {
+        /// <summary>
+        /// Sample rate in Hz; HZ500/HZ1000 are the names the settings store, RES_500 the one the code uses.
+        /// </summary>
+        public enum SAMPLE_RESOLUTION : ushort
+        {
+            HZ500 = 500,
+            HZ1000 = 1000,
+            RES_500 = HZ500
+        }
+    }
 }

@@ -54,13 +54,12 @@ namespace Cyrinor.HDplus.Manager.Sample
     }
 
     /// <summary>
-    /// Sample rate in Hz; HZ500/HZ1000 are the names the settings store, RES_500 the one the code uses.
+    /// Sample rate in Hz.
     /// </summary>
     public enum SAMPLE_RESOLUTION : ushort
     {
         HZ500 = 500,
-        HZ1000 = 1000,
-        RES_500 = HZ500
+        HZ1000 = 1000
     }
 
     public struct LEAD_INFO
