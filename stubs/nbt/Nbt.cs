@@ -120,7 +120,6 @@ namespace NBT
         readonly List<Tag> _tags = new List<Tag>();
 
         public Tag this[string name] { get { return _tags.Find(t => t.Name == name); } }
-        public int Count { get { return _tags.Count; } }
 
         public void Add(Tag tag) { _tags.Add(tag); }
         public void Add(string name, int value) { _tags.Add(new TagInt(name, value)); }
