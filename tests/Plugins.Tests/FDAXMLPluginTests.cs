@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Cyrinor.ECGXmlLibrary;
 using Cyrinor.plugin;
+using Xamarin.Forms;
 
 namespace Plugins.Tests
 {
@@ -42,6 +43,21 @@ namespace Plugins.Tests
             Assert.Equal(new[] { LeadId.I, LeadId.II, LeadId.III, LeadId.aVR, LeadId.aVL, LeadId.aVF, LeadId.V1, LeadId.V2, LeadId.V3, LeadId.V4, LeadId.V5, LeadId.V6 },
                 exam.Ecg.LeadData.Lead.Select(l => l.Id.Value));
             Assert.All(exam.Ecg.LeadData.Lead, l => Assert.Equal(5000 * 2, l.WaveFormData.Length));
+        }
+    
+        [Fact]
+        public void TheFolderButtonSetsTheOutputFolderTypedInTheBox()
+        {
+            HeadlessForms.Init();
+            ITouchPlug plugin = _plugins.Plugin(PluginFolder.FDA_XML);
+            plugin.Settings = new SETTINGS();
+            View view = plugin.UserControl;
+
+            view.FindByName<Entry>("txtPathFolderOut").Text = "/data/ecg";
+            ((IButtonController)view.FindByName<Button>("brwPathFolderOut")).SendClicked();
+
+            Assert.Equal("/data/ecg" + Path.DirectorySeparatorChar, plugin.Settings.Parameters[PluginFolder.FDA_XML + ".PathFolderOut"]);
+            Assert.Equal("/data/ecg" + Path.DirectorySeparatorChar, view.FindByName<Entry>("txtPathFolderOut").Text);
         }
     }
 }

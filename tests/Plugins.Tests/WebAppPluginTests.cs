@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Cyrinor.ECG;
 using Cyrinor.plugin;
 using Cyrinor.Stubs.WebServer;
+using Xamarin.Forms;
 using TAGS = Cyrinor.ECG.SCPDefs.TAGS;
 
 namespace Plugins.Tests
@@ -109,6 +110,27 @@ namespace Plugins.Tests
             Assert.Equal("AUTHORIZATION_DENIED", get.InnerException.Message);
             Assert.Equal("AUTHORIZATION_DENIED", send.InnerException.Message.Split(':')[0]);
             Assert.Empty(Directory.GetFiles(_uploads));
+        }
+    
+        [Fact]
+        public void TheSettingsViewShowsTheSettingsAndWritesEditsBack()
+        {
+            HeadlessForms.Init();
+            ITouchPlug plugin = WebPlugin(PASSWORD);
+            SETTINGS settings = plugin.Settings;
+            settings.Connectivity = SETTINGS.CONNECTIVITY.DICOM;
+            plugin.Settings = settings;
+
+            // The settings page puts the view into a ContentView.
+            View view = new ContentView { Content = plugin.UserControl }.Content;
+
+            Assert.Equal(_url, view.FindByName<Entry>("txtUrl").Text);
+            Assert.Equal(PASSWORD, view.FindByName<Entry>("txtPassword").Text);
+            Assert.Equal("DICOM", view.FindByName<Label>("txtConnectivity").Text);
+            view.FindByName<Entry>("txtUrl").Text = "http://127.0.0.1:9/";
+            view.FindByName<Entry>("txtPassword").Text = "changed";
+            Assert.Equal("http://127.0.0.1:9/", settings.Parameters[PluginFolder.WEB_APP + ".Url"]);
+            Assert.Equal("changed", settings.Parameters[PluginFolder.WEB_APP + ".Password"]);
         }
     }
 }

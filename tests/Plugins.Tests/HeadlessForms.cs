@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Plugins.Tests
+{
+    /// <summary>
+    /// The least Xamarin.Forms needs to build and bind views without a device: everything runs on the
+    /// calling thread.
+    /// </summary>
+    internal sealed class HeadlessForms : IPlatformServices
+    {
+        private static readonly Lazy<bool> _init = new Lazy<bool>(() => { Device.PlatformServices = new HeadlessForms(); return true; });
+
+        public static void Init()
+        {
+            _ = _init.Value;
+        }
+
+        public bool IsInvokeRequired => false;
+        public OSAppTheme RequestedTheme => OSAppTheme.Unspecified;
+        public string RuntimePlatform => "Headless";
+        public void BeginInvokeOnMainThread(Action action) => action();
+        public Ticker CreateTicker() => throw new NotSupportedException();
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        public string GetHash(string input) => input.GetHashCode().ToString();
+        public string GetMD5Hash(string input) => GetHash(input);
+        public Color GetNamedColor(string name) => Color.Default;
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public void OpenUriAction(Uri uri) => throw new NotSupportedException();
+        public void QuitApplication() { }
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
+    }
+}
