@@ -1,3 +1,5 @@
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Cyrinor.plugin;
 
@@ -22,6 +24,26 @@ namespace Plugins.Tests
             Assert.True(_plugins.Plugin(PluginFolder.WEB_APP).Interface.HasFlag(INTERFACE.GET));
             Assert.True(_plugins.Plugin(PluginFolder.WEB_APP).Interface.HasFlag(INTERFACE.SEND));
             Assert.Equal(INTERFACE.SEND, _plugins.Plugin(PluginFolder.FDA_XML).Interface);
+        }
+    
+        [Fact]
+        public void AnArchiveEntryLeadingOutOfItsFolderIsNotExtracted()
+        {
+            string folder = Path.Combine(PluginFolder.Root, "escaping");
+            Directory.CreateDirectory(folder);
+            string escaped = Path.Combine(Path.GetTempPath(), "touchECG", "escaped.dll");
+            File.Delete(escaped);
+            using (ZipArchive zip = ZipFile.Open(Path.Combine(folder, "escaping.cab"), ZipArchiveMode.Create))
+            {
+                using (StreamWriter entry = new StreamWriter(zip.CreateEntry("../escaped.dll").Open())) { entry.Write("x"); }
+                using (StreamWriter entry = new StreamWriter(zip.CreateEntry("inside.txt").Open())) { entry.Write("x"); }
+            }
+
+            TouchPlugManager manager = new TouchPlugManager(folder);
+
+            Assert.Empty(manager.Plugins);
+            Assert.False(File.Exists(escaped));
+            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "touchECG", "escaping", "inside.txt")));
         }
     }
 }

@@ -97,7 +97,7 @@ namespace Plugins.Tests
         }
 
         [Fact]
-        public void AWrongPasswordIsReportedAsAuthorizationDenied()
+        public void AWrongPasswordIsReportedAsAuthorizationDeniedAndNoServerAsCannotConnect()
         {
             ITouchPlug plugin = WebPlugin("wrong");
 
@@ -110,6 +110,10 @@ namespace Plugins.Tests
             Assert.Equal("AUTHORIZATION_DENIED", get.InnerException.Message);
             Assert.Equal("AUTHORIZATION_DENIED", send.InnerException.Message.Split(':')[0]);
             Assert.Empty(Directory.GetFiles(_uploads));
+
+            plugin = WebPlugin(PASSWORD);
+            plugin.Settings.Parameters[PluginFolder.WEB_APP + ".Url"] = "http://127.0.0.1:1/";
+            Assert.Equal("CANNOT_CONNECT", Assert.Throws<PluginException>(() => plugin.Get()).InnerException.Message);
         }
     
         [Fact]
