@@ -92,18 +92,18 @@ namespace Cyrinor
 
             switch (lead)
             {
-                case SCPDefs.LEAD.DI_II:
-                    val = (ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)]);
+                case SCPDefs.LEAD.III:
+                    val = (ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)]);
                     break;
-                case SCPDefs.LEAD.LEAD_FM:
-                case SCPDefs.LEAD.LEAD_MF:
-                    val = -((ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)] + ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)]) / 2);
+                case SCPDefs.LEAD.AVR:
+                case SCPDefs.LEAD.AVR_NEG:
+                    val = -((ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] + ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)]) / 2);
                     break;
-                case SCPDefs.LEAD.LEAD_tFM:
-                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)] / 2;
+                case SCPDefs.LEAD.AVL:
+                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] / 2;
                     break;
-                case SCPDefs.LEAD.LEAD_mFt:
-                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)] / 2;
+                case SCPDefs.LEAD.AVF:
+                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] / 2;
                     break;
                 default:
                     val = ValueFilterACHP[LeadFacility.Instance.FindPosition(lead)];
@@ -128,13 +128,13 @@ namespace Cyrinor
 
             switch (lead)
             {
-                case SCPDefs.LEAD.DI:
+                case SCPDefs.LEAD.I:
                     val = ValueFilterLP[1];
                     break;
-                case SCPDefs.LEAD.DII:
+                case SCPDefs.LEAD.II:
                     val = ValueFilterLP[2];
                     break;
-                case SCPDefs.LEAD.DIII:
+                case SCPDefs.LEAD.III:
                     val = ValueFilterLP[3];
                     break;
                 case SCPDefs.LEAD.AVR:
@@ -151,18 +151,6 @@ namespace Cyrinor
                     break;
                 case SCPDefs.LEAD.V2:
                     val = ValueFilterLP[8];
-                    break;
-                case SCPDefs.LEAD.DI_II:
-                    val = (ValueFilterLP[2] - ValueFilterLP[1]);
-                    break;
-                case SCPDefs.LEAD.LEAD_FM:
-                    val = -((ValueFilterLP[1] + ValueFilterLP[2]) / 2);
-                    break;
-                case SCPDefs.LEAD.LEAD_tFM:
-                    val = ValueFilterLP[1] - ValueFilterLP[2] / 2;
-                    break;
-                case SCPDefs.LEAD.LEAD_mFt:
-                    val = ValueFilterLP[2] - ValueFilterLP[1] / 2;
                     break;
                 default:
                     break;
@@ -328,16 +316,16 @@ namespace Cyrinor
         {
             int[] val = new int[_numberOfLeads];            
 
-            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI);
-            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII);
+            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I);
+            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II);
 
             #region Position in Array
-            int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI_II);
-            int idx_LEAD_FM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_FM);
-            int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_tFM);
-            int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_mFt);
+            int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
+            int idx_LEAD_FM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
+            int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
+            int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
 
-            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DIII);
+            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
             int idx_AVR = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
             int idx_AVL = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
             int idx_AVF = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
@@ -345,14 +333,10 @@ namespace Cyrinor
             int idx_V2 = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V2);
             #endregion
 
-            val[idx_DI] = -ApplyGainTransformInPixels(ValueFilterLP[idx_DI], Gain, PixelXmm);
-            val[idx_DII] = -ApplyGainTransformInPixels(ValueFilterLP[idx_DII], Gain, PixelXmm);
-            val[idx_DIII] = -ApplyGainTransformInPixels(ValueFilterLP[idx_DIII], Gain, PixelXmm);
-            val[idx_AVR] = -ApplyGainTransformInPixels(ValueFilterLP[idx_AVR], Gain, PixelXmm);
-            val[idx_AVL] = -ApplyGainTransformInPixels(ValueFilterLP[idx_AVL], Gain, PixelXmm);
-            val[idx_AVF] = -ApplyGainTransformInPixels(ValueFilterLP[idx_AVF], Gain, PixelXmm);
-            val[idx_V1] = -ApplyGainTransformInPixels(ValueFilterLP[idx_V1], Gain, PixelXmm);
-            val[idx_V2] = -ApplyGainTransformInPixels(ValueFilterLP[idx_V2], Gain, PixelXmm);
+            // Every stored channel sits at its lead's position; the derived leads are added below
+            // when they are not stored.
+            for (int i = 0; i < ValueFilterLP.Length && i < _numberOfLeads; i++)
+                val[i] = -ApplyGainTransformInPixels(ValueFilterLP[i], Gain, PixelXmm);
 
             // With 15 leads, the three extra leads are converted as well.
             if (_numberOfLeads == 15)
@@ -364,14 +348,14 @@ namespace Cyrinor
 
             // Fail flags are indexed by the lead's position from FindPosition, so the fail array
             // must cover those positions.
-            if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)])
+            if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)])
             {
                 val[idx_DI_II] = val[idx_DI];
                 val[idx_LEAD_FM] = -val[idx_DI];
                 val[idx_LEAD_tFM] = val[idx_DI];
                 val[idx_LEAD_mFt] = val[idx_DI];
             }
-            else if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)])
+            else if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)])
             {
                 val[idx_DI_II] = val[idx_DII];
                 val[idx_LEAD_FM] = -val[idx_DII];
@@ -408,7 +392,7 @@ namespace Cyrinor
             // This must run after the derived leads are written, or the sign flip would be
             // overwritten.
             if (LeadFacility.Instance.IsCabrera) // Apply Cabrera's Sequence                
-                val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_MF)] = -val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_MF)];
+                val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR_NEG)] = -val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR_NEG)];
 
             return val;
         }
@@ -429,20 +413,20 @@ namespace Cyrinor
             DistancePx = B * PixelXmm;
             int val = 0;
 
-            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI);
-            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII);
+            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I);
+            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II);
 
             #region Position in Array            
-            int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI_II);
-            int idx_LEAD_FM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_FM);
-            int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_tFM);
-            int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_mFt);
+            int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
+            int idx_LEAD_FM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
+            int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
+            int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
 
             #endregion
 
             switch (lead)
             {
-                case SCPDefs.LEAD.DI_II:
+                case SCPDefs.LEAD.III:
                     // When derived leads are not stored, they are built from the negated DI and
                     // DII pixel values.
                     if (SampleFilterAll.Length != LeadFacility.Instance.NumOfLeads - 4)
@@ -450,8 +434,8 @@ namespace Cyrinor
                     else
                         val = (-ApplyGainTransformInPixels(SampleFilterAll[idx_DII], Gain, PixelXmm) - -ApplyGainTransformInPixels(SampleFilterAll[idx_DI], Gain, PixelXmm));
                     break;
-                case SCPDefs.LEAD.LEAD_FM:
-                case SCPDefs.LEAD.LEAD_MF:
+                case SCPDefs.LEAD.AVR:
+                case SCPDefs.LEAD.AVR_NEG:
                     if (SampleFilterAll.Length != LeadFacility.Instance.NumOfLeads - 4)
                         val = -ApplyGainTransformInPixels(SampleFilterAll[idx_LEAD_FM], Gain, PixelXmm);
                     else
@@ -460,13 +444,13 @@ namespace Cyrinor
                     if (LeadFacility.Instance.IsCabrera) // Apply Cabrera's Sequence 
                         val = -val;
                     break;
-                case SCPDefs.LEAD.LEAD_tFM:
+                case SCPDefs.LEAD.AVL:
                     if (SampleFilterAll.Length != LeadFacility.Instance.NumOfLeads - 4)
                         val = -ApplyGainTransformInPixels(SampleFilterAll[idx_LEAD_tFM], Gain, PixelXmm);
                     else
                         val = -ApplyGainTransformInPixels(SampleFilterAll[idx_DI], Gain, PixelXmm) - -ApplyGainTransformInPixels(SampleFilterAll[idx_DII], Gain, PixelXmm) / 2;
                     break;
-                case SCPDefs.LEAD.LEAD_mFt:
+                case SCPDefs.LEAD.AVF:
                     if (SampleFilterAll.Length != LeadFacility.Instance.NumOfLeads - 4)
                         val = -ApplyGainTransformInPixels(SampleFilterAll[idx_LEAD_mFt], Gain, PixelXmm);
                     else
@@ -493,16 +477,16 @@ namespace Cyrinor
             DistancePx = D * PixelXmm;
             int[] val = new int[numOfLead];
 
-            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI);
-            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII);
+            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I);
+            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II);
 
             #region Position in Array
-            int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI_II);
-            int idx_LEAD_FM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_FM);
-            int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_tFM);
-            int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_mFt);
+            int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
+            int idx_LEAD_FM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
+            int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
+            int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
 
-            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DIII);
+            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
             int idx_AVR = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
             int idx_AVL = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
             int idx_AVF = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
@@ -510,14 +494,9 @@ namespace Cyrinor
             int idx_V2 = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V2);
             #endregion
 
-            val[idx_DI] = -ApplyGainTransformInPixels(SampleFilterLP[idx_DI], Gain, PixelXmm);
-            val[idx_DII] = -ApplyGainTransformInPixels(SampleFilterLP[idx_DII], Gain, PixelXmm);            
-            val[idx_DIII] = -ApplyGainTransformInPixels(SampleFilterLP[idx_DIII], Gain, PixelXmm);
-            val[idx_AVR] = -ApplyGainTransformInPixels(SampleFilterLP[idx_AVR], Gain, PixelXmm);
-            val[idx_AVL] = -ApplyGainTransformInPixels(SampleFilterLP[idx_AVL], Gain, PixelXmm);
-            val[idx_AVF] = -ApplyGainTransformInPixels(SampleFilterLP[idx_AVF], Gain, PixelXmm);
-            val[idx_V1] = -ApplyGainTransformInPixels(SampleFilterLP[idx_V1], Gain, PixelXmm);
-            val[idx_V2] = -ApplyGainTransformInPixels(SampleFilterLP[idx_V2], Gain, PixelXmm);
+            // Every stored channel sits at its lead's position; the derived leads follow.
+            for (int i = 0; i < SampleFilterLP.Length && i < numOfLead; i++)
+                val[i] = -ApplyGainTransformInPixels(SampleFilterLP[i], Gain, PixelXmm);
 
             if (SampleFilterLP.Length != LeadFacility.Instance.NumOfLeads - 4)
             {
@@ -541,7 +520,7 @@ namespace Cyrinor
             }
 
             if (LeadFacility.Instance.IsCabrera) // Apply Cabrera's Sequence
-                val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_MF)] = -val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.LEAD_MF)];
+                val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR_NEG)] = -val[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR_NEG)];
 
             // The values are narrowed to short only at the end, so out-of-range ints wrap here.
             short[] ret = new short[numOfLead];
@@ -568,12 +547,14 @@ namespace Cyrinor
         }
 
         /// <summary>
-        /// Always eight slots and eight fail flags, whatever the lead count. The good parameter
-        /// defaults to true, so unlike new Campione(), IsGood is true.
+        /// One slot and one fail flag per recorded channel (NumOfLeads - 4), like the filtered
+        /// samples it pads. The good parameter defaults to true, so unlike new Campione(), IsGood
+        /// is true.
         /// </summary>
         public static Campione Empty()
         {
-            return new Campione(new int[8], new short[8], new short[8], 0d, 0d, 0d, 0d, false, new BitArray(8), 0, 0d);
+            int channels = LeadFacility.Instance.NumOfLeads - 4;
+            return new Campione(new int[channels], new short[channels], new short[channels], 0d, 0d, 0d, 0d, false, new BitArray(channels), 0, 0d);
         }
         #endregion
     }

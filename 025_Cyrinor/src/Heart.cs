@@ -159,7 +159,7 @@ namespace Cyrinor
             this.stopReally = false;
             this.isOnError = false;
             this.playAuto = false;
-            this.playAuto = false;
+            this.playRev = false;
             this.forceAcquisition = false;
             int waitForBonate = 0;
             this.ResetQueues();
@@ -427,6 +427,11 @@ namespace Cyrinor
             int waitForBonate = 0;
             this.ResetQueues();
 
+            // As in Beat, an automatic start stops by itself on the good-sample count.
+            if (ma.automaticBool)
+            {
+                playAuto = true;
+            }
             stopReally = false;
 
             short bufferCounter;

@@ -152,6 +152,13 @@ namespace Cyrinor
         }
         private void Add(Exam Exam, bool notifyUser, bool priority = false)
         {
+            // An archived exam queued for sending is marked TOSEND in the database too, so one
+            // that is not sent yet is queued again from the database at the next start.
+            if (Exam.IsArchived && Exam.Trasmitted != TRASMITTED.TOSEND)
+            {
+                Exam.Trasmitted = TRASMITTED.TOSEND;
+                DatabaseHelper.Update(Exam);
+            }
             PluginJob job = new PluginJob();
             job.Interface = INTERFACE.SEND;
             // The job holds a clone, so later edits to the caller's exam do not change what gets
@@ -284,7 +291,7 @@ namespace Cyrinor
                     {
                         String message = ResourceLocalizer.LocalizeString("touchplugmanager.trasmitted_count");
                         message = message + " " + countTransmitted.ToString() + " / " + countNotify.ToString();
-                        _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true, false);
 
                         var listExam = ListJobNotify.ToList();
 
@@ -407,7 +414,7 @@ namespace Cyrinor
                 message = ResourceLocalizer.LocalizeString("touchplugmanager.noconfiguration");
                 if (job.NotifyUser)
                 {
-                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
                 }
                 myLogger.Warn("plug=null");
                 RefreshPluginSettings();
@@ -446,7 +453,7 @@ namespace Cyrinor
                 }
                 if (job.NotifyUser)
                 {
-                    _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true, false);
                 }
                 RefreshPluginSettings();
                 myLogger.Error("plug.Get():" + info);
@@ -494,7 +501,7 @@ namespace Cyrinor
             message = message + " " + count.ToString() + " / " + (getCounter + dupCounter).ToString();
             if (job.NotifyUser)
             {
-                _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true);
+                _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true, false);
             }
 
             var application = SettingsCore.CommandLine.Application;
@@ -551,7 +558,7 @@ namespace Cyrinor
                 myLogger.Warn(message);
                 if (job.NotifyUser)
                 {
-                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
                 }
                 return false;
             }
@@ -561,7 +568,7 @@ namespace Cyrinor
                 if (job.NotifyUser)
                 {
                     message = ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit");
-                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
                 }
                 return false;
             }
@@ -576,7 +583,7 @@ namespace Cyrinor
                     if (job.NotifyUser)
                     {
                         message = ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit");
-                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
                     }
                     return false;
                 }
@@ -597,7 +604,7 @@ namespace Cyrinor
                 IPluginContext context = plug.Context;
                 context.scp = exam.ScpBlob;
                 var settings = plug.Settings;
-                settings.Connectivity = exam.Connectivity;
+                settings.Connectivity = (SETTINGS.CONNECTIVITY)exam.Connectivity;
                 plug.Settings = settings;
                 plug.Send(context);
                 context = null;
@@ -612,7 +619,7 @@ namespace Cyrinor
                         myLogger.Error("scp.DatabaseHelper.Update(Exam) == false:Id=" + exam.Id.ToString());
                         if (job.NotifyUser)
                         {
-                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
+                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
                         }
                     }
                     else
@@ -692,7 +699,7 @@ namespace Cyrinor
 				{
 					if (_errorCounter <= LIMIT_ERROR_COUNTER)
 					{
-						_mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true);
+						_mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true, false);
 					}                    
                 }
             }

@@ -106,8 +106,19 @@ namespace Cyrinor
             _jobs = new PrintJobQueue();
             myLogger.Debug("END");
         }
+        /// <summary>
+        /// The print document prints one queued job per page; its page handler takes the job off
+        /// the queue, so a printed job is not printed again.
+        /// </summary>
         private void Initialization()
         {            
+            _printDocument = new PrintDocument();
+            SetPrintPageSize(PaperKind.A4, _printDocument);
+            _printDocument.PrintPage += (sender, e) =>
+            {
+                _jobs.Dequeue();
+                PrintPage(sender, null);
+            };
         }
         /// <summary>
         /// Queues the job, shows the running page count, and wakes Start.
@@ -146,7 +157,7 @@ namespace Cyrinor
                     }
                     catch (ApplicationException e)
                     {
-                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, ResourceLocalizer.LocalizeString("system.printer_notfound") + ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + e.Message), true);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, ResourceLocalizer.LocalizeString("system.printer_notfound") + ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + e.Message), true, false);
                         _mainFormView.AlarmPlay(SettingsCore.Alarms);
                         myLogger.Error(e.ToString());
                         _jobs.Dequeue();
@@ -154,7 +165,7 @@ namespace Cyrinor
                     catch (Exception e)
                     {
                         string message = ResourceLocalizer.LocalizeString("system.printer_error");
-                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
                         _mainFormView.AlarmPlay(SettingsCore.Alarms);
                         myLogger.Error(e.ToString());
                     }

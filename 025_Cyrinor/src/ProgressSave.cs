@@ -63,14 +63,14 @@ namespace Cyrinor
                     {
                         if (!_mainFormView.SavePdf(_mainFormView.DatabaseExam, auto10sec, SettingsCore.PDF))
                         {
-                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
+                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
                         }
                     }
                     else
                     {
                         if (!_mainFormView.SavePdf(_mainFormView.DatabaseExam, auto10sec, SettingsCore.PDF))
                         {
-                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
+                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
                         }
                     }
                     // The PDF request is one-shot; the next signal falls back to the ECG save
@@ -85,9 +85,14 @@ namespace Cyrinor
                     exam.TimeOfAcquisition = dtNow.AddSeconds(-10);
                     exam.Type = EXAM_TYPE.ECG_10_SEC;
                     int currOnMemory = 0;
+                    List<Campione> ListCampSave = null;
+                    // The window is taken under the same lock as the count, so the filter cannot
+                    // cut the head of the buffer in between.
                     lock (_mainFormView.BufSampleACHP)
                     {
                         currOnMemory = _mainFormView.BufSampleACHP.Count();
+                        if (currOnMemory >= SettingsCore.SampleIn10Seconds)
+                            ListCampSave = _mainFormView.BufSampleACHP.GetRange(currOnMemory - SettingsCore.SampleIn10Seconds, SettingsCore.SampleIn10Seconds);
                     }
 
                     // Nothing is saved until the buffer holds at least one full ten-second window.
@@ -95,13 +100,14 @@ namespace Cyrinor
                     if (!(currOnMemory == 0 | currOnMemory < SettingsCore.SampleIn10Seconds))
                     {                        
                         //Salvo l'elettrocardiogramma
-                        List<Campione> ListCampSave = _mainFormView.BufSampleACHP.GetRange(currOnMemory - SettingsCore.SampleIn10Seconds, SettingsCore.SampleIn10Seconds);
 
                         if (SettingsCore.AutoSaveLocal)
                         {
-                            if (!_mainFormView.SaveExam(exam, ListCampSave, true))
+                            // This worker is the asynchronous saver itself, so the PDF of this
+                            // exam is made here and now rather than deferred again.
+                            if (!_mainFormView.SaveExam(exam, ListCampSave, true, false))
                             {
-                                _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
+                                _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
                                 // On a failed save, printing is skipped and the worker waits for
                                 // the next signal.
                                 continue;

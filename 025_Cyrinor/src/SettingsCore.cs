@@ -23,13 +23,10 @@ using Cyrinor.ECG;
 using Cyrinor.HDplus.Manager;
 using Cyrinor.HDplus.Manager.Config;
 using Cyrinor.HDplus.Manager.Sample;
-using Cyrinor.Image;
 using Cyrinor.Localization;
 using Cyrinor.Properties;
-using Cyrinor.context;
 using Cyrinor.database;
 using Cyrinor.PDF;
-using Cyrinor.utility;
 
 namespace Cyrinor
 {
@@ -1688,7 +1685,8 @@ namespace Cyrinor
                     key = file_key.Substring(seperator).ToUpperInvariant();
                 }
 
-                dic_content[key.ToUpperInvariant()] = (T)t_content;
+                // Keyed by the member name, as the callers look the images up.
+                dic_content[item.ToString()] = (T)t_content;
             }
 
             return dic_content;
@@ -2074,6 +2072,9 @@ namespace Cyrinor
             printGrid = (Enumeration.GRID)Enum.Parse(typeof(Enumeration.GRID), Properties.Settings.Default.PRINT_GRID.ToString());
             myLogger.Info("printGrid=" + printGrid.ToString());
 
+            PDFGrid = (Enumeration.GRID)Enum.Parse(typeof(Enumeration.GRID), Properties.Settings.Default.PDF_GRID);
+            myLogger.Info("pdfGrid=" + PDFGrid.ToString());
+
             gridColor = (Enumeration.GRID_COLOR)Enum.Parse(typeof(Enumeration.GRID_COLOR), Properties.Settings.Default.GRID_COLOR.ToString());
             myLogger.Info("gridColor=" + gridColor.ToString());
 
@@ -2202,7 +2203,9 @@ namespace Cyrinor
             runCommand = Properties.Settings.Default.RUN_COMMAND;
             myLogger.Info("runCommand=" + SettingsCore.runCommand.ToString());
 
-            Enum.TryParse<Sample.SAMPLE_RESOLUTION>(Properties.Settings.Default.SAMPLE_RESOLUTION, out SettingsCore.sampleResolution);
+            Enum.TryParse<Sample.SAMPLE_RESOLUTION>(Properties.Settings.Default.SAMPLE_RESOLUTION, out Sample.SAMPLE_RESOLUTION storedResolution);
+            // Through the setter, so the sample time and the counts kept in samples follow the stored rate.
+            SettingsCore.SampleResolution = storedResolution;
             myLogger.Info("SampleResolution=" + SettingsCore.sampleResolution.ToString());
             myLogger.Info("sampletime=" + SettingsCore.sampletime.ToString());
 
@@ -2220,6 +2223,15 @@ namespace Cyrinor
 
             SettingsCore.bootScreen = Properties.Settings.Default.BOOTSCREEN;
             myLogger.Info("bootScreen=" + SettingsCore.bootScreen.ToString());
+
+            SettingsCore.fullScreen = Properties.Settings.Default.FULLSCREEN;
+            myLogger.Info("fullScreen=" + SettingsCore.fullScreen.ToString());
+
+            SettingsCore.kiosk = Properties.Settings.Default.KIOSK;
+            myLogger.Info("kiosk=" + SettingsCore.kiosk.ToString());
+
+            SettingsCore.virtualKeyboard = Properties.Settings.Default.VIRTUAL_KEYBOARD;
+            myLogger.Info("virtualKeyboard=" + SettingsCore.virtualKeyboard.ToString());
 
             SettingsCore.noHistory = Properties.Settings.Default.NO_HISTORY;
             myLogger.Info("noHistory=" + SettingsCore.noHistory.ToString());
@@ -2295,7 +2307,7 @@ namespace Cyrinor
             setting.DepartmentIdList = DepartmentIdList;
         }
 
-        public static void OverridePluginSettings(ITouchPlug plug, bool createNew)
+        public static void OverridePluginSettings(ITouchPlug plug, bool createNew = false)
         {
 
             myLogger.Trace(LOG_BEGIN);
@@ -2454,8 +2466,8 @@ namespace Cyrinor
             }
             setting.Printer.CopiesNumber = 1;
             setting.Printer.Gain = (PrinterSettings.GAIN)((int)Gain);
-            setting.Printer.Grid = PDFGrid;
-            setting.Printer.LPFilterFreq = FilterMuscolar;
+            setting.Printer.Grid = (PrinterSettings.GRID)PDFGrid;
+            setting.Printer.LPFilterFreq = (PrinterSettings.LPFreq)FilterMuscolar;
             ECG.SCPDefs.LEAD[] rythm = { PrintRhythmLead1, PrintRhythmLead2, PrintRhythmLead3 };
             setting.Printer.RhythmLead = rythm;
 
@@ -2468,8 +2480,8 @@ namespace Cyrinor
             setting.Printer.ShowRace = DisplayRace;
             setting.Printer.ShowReportStatus = PrintRecordStatus;
             setting.Printer.Speed = (PrinterSettings.RATE_PRINT)PrintRate;
-            setting.Printer.LeadsOrder = (Enumeration.LEADS_ORDER)SettingsCore.Order;
-            setting.Printer.View = SettingsCore.PrintView;
+            setting.Printer.LeadsOrder = (PrinterSettings.LEADS_ORDER)SettingsCore.Order;
+            setting.Printer.View = (PrinterSettings.LEADS_VIEW)SettingsCore.PrintView;
             setting.Printer.ShowSecondsInTimestamp = SettingsCore.ShowSecondsInTimestamp;
             setting.Printer.RemoveEmptyFields = SettingsCore.RemoveEmptyFieldsPdf;
             return setting;

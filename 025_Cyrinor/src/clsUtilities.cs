@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 
 namespace Cyrinor
 {
@@ -301,6 +302,47 @@ namespace Cyrinor
             // it is not raised when reading fails and the method returns early.
             NotifySearch(RETURN_CODE.RESET_PLUGIN);
             return r;
+        }
+
+        /// <summary>
+        /// Search loop, run on its own thread: makes the recorder, connects it and checks its
+        /// options, every threadSleep ms until it is found or Stop is set. A recorder without the
+        /// option of this platform is disconnected and reported as HDPLUS_NOT_LICENSED.
+        /// OnSearchEvent reports the result; StopReally is set on exit.
+        /// </summary>
+        public void Start()
+        {
+            myLogger.Debug("BEGIN");
+            stopReally = false;
+            RETURN_CODE returnCode = RETURN_CODE.CANCELED;
+            while (!stop)
+            {
+                try
+                {
+                    HDplus = CreateDevice(HDplus);
+                    if (HDplus.IsConnect() || HDplus.Connect(SettingsCore.CONNECT_TIME_OUT, false, false))
+                    {
+                        if (CheckOptions())
+                        {
+                            returnCode = RETURN_CODE.OK;
+                        }
+                        else
+                        {
+                            HDplus.Disconnect();
+                            returnCode = RETURN_CODE.HDPLUS_NOT_LICENSED;
+                        }
+                        break;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    myLogger.Warn(ex);
+                }
+                Thread.Sleep(threadSleep);
+            }
+            NotifySearch(returnCode);
+            stopReally = true;
+            myLogger.Debug("END");
         }
 
         internal static Cyrinor.HDplus.Manager.IHDplus CreateDevice(Cyrinor.HDplus.Manager.IHDplus ihdplus)

@@ -1,6 +1,5 @@
 using Cyrinor.HDplus.Manager.Sample;
 using Cyrinor.Localization;
-using Cyrinor.DisplayECG;
 using Cyrinor.ECG;
 using NLog;
 using System;
@@ -239,7 +238,7 @@ namespace Cyrinor
                     isAlreadyNotifyBatteryLow = true;
                     string text = ResourceLocalizer.LocalizeString("searchhdplus.battery_low");
                     myLogger.Trace(text);
-                    ma.ShowPopUp(Enumeration.LOG_LEVEL.WARN, text, true);
+                    ma.ShowPopUp(Enumeration.LOG_LEVEL.WARN, text, true, false);
                 }
             }
             // Edge detection: AUTOEvent fires once per press. The flag re-arms only after a
@@ -288,13 +287,13 @@ namespace Cyrinor
 
             RealtimeDetect.InitializeHRLibrary((int)SettingsCore.SampleResolution);
             RealtimeDetect.ResetComputeAvgRRState();
-            RealtimeDetect.SynchQRSInit(RealtimeDetect.SENSITIVITY.MIT, true);
+            RealtimeDetect.SynchQRSInit(RealtimeDetect.SENSITIVITY.STANDARD, true);
 
             HPFilter.HPinit((short)nrOfChannels, (int)SettingsCore.SampleResolution);
             // The AC frequency is mapped between two enums by name, so both enums must share
             // member names.
             ACFilter.ACinit((short)nrOfChannels, (ACFilter.ACFreq)Enum.Parse(typeof(ACFilter.ACFreq), _filterAC.ToString()), (int)SettingsCore.SampleResolution);
-            lpFilter = new LPFilter((short)nrOfChannels, _filterMuscolar, (int)SettingsCore.SampleResolution, smoothingFilter);
+            lpFilter = new LPFilter((short)nrOfChannels, (LPFilter.LPFreq)_filterMuscolar, (int)SettingsCore.SampleResolution, smoothingFilter);
         }
 
         /// <summary>
@@ -318,7 +317,7 @@ namespace Cyrinor
                 _filterMuscolar = ma.FilterMuscolar;
                 if (lpFilter != null)
                 {
-                    lpFilter.LPSwitchFilter(_filterMuscolar);
+                    lpFilter.LPSwitchFilter((LPFilter.LPFreq)_filterMuscolar);
                 }
             }
         }
@@ -735,7 +734,7 @@ namespace Cyrinor
                     {
                         ma.LaunchOnMainThread(delegate ()
                         {
-                            ma.HeartRate = hr_out;
+                            ma.HeartRate(hr_out);
                             ma.DatabaseExam.AvgRR = rr_out;
                         });
                     }
@@ -990,12 +989,23 @@ namespace Cyrinor
                     decimationOne = 0;
                 }
             }
+            // The exam buffer holds the last 10 seconds filtered, ready for the analysis and the
+            // save once StopReally is set.
+            lock (_bufSampleFiltered)
+            {
+                ma.BufSample10s.Clear();
+                if (_bufSampleFiltered.Count >= SettingsCore.SampleIn10Seconds)
+                {
+                    ma.BufSample10s.AddRange(_bufSampleFiltered.GetRange(_bufSampleFiltered.Count - SettingsCore.SampleIn10Seconds, SettingsCore.SampleIn10Seconds));
+                }
+            }
             ma.LaunchOnMainThread(delegate ()
             {
                 ma.StopProgressHeart();
             });
             // Signals completion to callers polling StopReally, after the UI has been told to
             // stop.
+            lpFilter?.Dispose();
             lpFilter = null;
             this.stopReally = true;
         }

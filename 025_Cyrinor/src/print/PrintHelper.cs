@@ -1,6 +1,6 @@
 using Android.Print;
 using Cyrinor.database;
-using Cyrinor.PDF.PDFCore;
+using static Cyrinor.PDF.PDFCore;
 using Cyrinor.pdf;
 using Cyrinor.Localization;
 using Cyrinor.views;
@@ -41,7 +41,7 @@ namespace Cyrinor.print
                 // il valore zero presupponebbe il default del tag pdf ma non sarebbe corretto il valore deve essere calcolato
                 ReportSettings.Gain = (PrintGain)((Int32)SettingsCore.Gain);
 
-                ReportSettings.Grid = SettingsCore.PrintGrid;
+                ReportSettings.Grid = (GridSettings)SettingsCore.PrintGrid;
 
                 ReportSettings.LayoutName = PDFHelper.ParsePDFLeadView(SettingsCore.View);
 
@@ -87,7 +87,7 @@ namespace Cyrinor.print
                 // il valore zero presupponebbe il defauolt del tag pdf ma non sarebbe corretto il valore deve essere calcolato
                 ReportSettings.Gain = (PrintGain)((Int32)SettingsCore.Gain);
 
-                ReportSettings.Grid = SettingsCore.PrintGrid;
+                ReportSettings.Grid = (GridSettings)SettingsCore.PrintGrid;
 
                 ReportSettings.LayoutName = PDFHelper.ParsePDFLeadView(SettingsCore.PrintView);
 
@@ -129,7 +129,7 @@ namespace Cyrinor.print
             // At 50 mm/s the listed layouts are forced down to 25 mm/s; the view checked is the
             // display view for the reduced state and the print view otherwise, matching the source
             // of LayoutName.
-            if (ReportSettings.Speed == PrintSpeed.SPEED_50)
+            if (ReportSettings.Speed == PrintSpeed.speed50mms)
             {
                 if (Auto10sec == false)
                 {
@@ -141,7 +141,7 @@ namespace Cyrinor.print
                         (SettingsCore.PrintView == LEADS_VIEW.PRINT_V3))
                     {
                         myLogger.Debug("set to 25mm/s for compatibility with Cyrinor.PDF");
-                        ReportSettings.Speed = PrintSpeed.SPEED_25;
+                        ReportSettings.Speed = PrintSpeed.speed25mms;
                     }
                 }
                 else if (Auto10sec == true)
@@ -155,14 +155,14 @@ namespace Cyrinor.print
                         (SettingsCore.View == LEADS_VIEW.PRINT_V3))
                     {
                         myLogger.Debug("set to 25mm/s for compatibility with Cyrinor.PDF");
-                        ReportSettings.Speed = PrintSpeed.SPEED_25;
+                        ReportSettings.Speed = PrintSpeed.speed25mms;
                     }
                 }
             }
             ReportSettings.Font = SettingsCore.FontPDF;
             ReportSettings.BoldFont = SettingsCore.FontBoldPDF;
             ReportSettings.ShowReportStatus = SettingsCore.PrintRecordStatus;
-            ReportSettings.LPFilterFreq = SettingsCore.FilterMuscolar;
+            ReportSettings.LPFilterFreq = (LPPrint)SettingsCore.FilterMuscolar;
             // The casts to Int16 and UInt16 truncate the settings if they exceed those ranges.
             ReportSettings.CopiesNumber = (Int16)SettingsCore.ExtraCopies;
             ReportSettings.DpiPrintToImage = (UInt16)SettingsCore.DpiPrintToImage;
@@ -177,12 +177,12 @@ namespace Cyrinor.print
             if (exam.ScpBlob == null || exam.ScpBlob.Length <= 1)
             {
                 myLogger.Error("exam.ScpBlob == null");
-                ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("touchplugmanager.GenericError"), true);
+                ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("touchplugmanager.GenericError"), true, false);
                 return;
             }
             // The popup is shown before the background task starts, so the user sees feedback
             // while the PDF is generated.
-            ma.ShowPopUp(LOG_LEVEL.MESSAGE, ResourceLocalizer.LocalizeString("system.printing"), keyboardActive: true);
+            ma.ShowPopUp(LOG_LEVEL.MESSAGE, ResourceLocalizer.LocalizeString("system.printing"), true, false);
             Task.Run(() =>
             {
                 // The mutex serialises print jobs, so a second request waits until the previous
@@ -199,7 +199,7 @@ namespace Cyrinor.print
                     checkPrinter = true;
                     // The exception message is appended to a localization key prefix, so it must
                     // match a "ThermalPrinterError_" resource name.
-                    ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("system.printer_notfound")+ ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + ex.Message), true);
+                    ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("system.printer_notfound")+ ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + ex.Message), true, false);
                     ma.AlarmPlay(SettingsCore.Alarms);
                     myLogger.Error(ex.ToString());
                 }
@@ -218,7 +218,7 @@ namespace Cyrinor.print
                     if (!checkPrinter)
                     {
                         string errorMsg=ResourceLocalizer.LocalizeString("system.printer_error");
-                        ma.ShowPopUp(LOG_LEVEL.STATE, errorMsg, true);
+                        ma.ShowPopUp(LOG_LEVEL.STATE, errorMsg, true, false);
                         ma.AlarmPlay(SettingsCore.Alarms);
                     }
                     // The release sits in finally so a failing job never leaves later print

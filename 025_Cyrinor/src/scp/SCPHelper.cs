@@ -30,6 +30,22 @@ namespace Cyrinor.scp
 
         #endregion consts
 
+        /// <summary>
+        /// The record of an SCP blob, or null when the blob is missing or does not decode.
+        /// </summary>
+        private static SCP2000 Decode(byte[] scpBlob)
+        {
+            try
+            {
+                return SCP2000.SCPDecode(scpBlob, true);
+            }
+            catch (ObjectDisposedException e)
+            {
+                myLogger.Error(e.Message);
+                return null;
+            }
+        }
+
 #endregion member
 
         
@@ -68,7 +84,7 @@ namespace Cyrinor.scp
             // gives 500, and 1000 us gives 1000. Truncation to int drops any fraction.
             int Resolution = (int)((1000.0 / samplesLead.SamplesDuration_us) * 1000.0);
 
-            LPFilter filter = new LPFilter((short)samplesLead.LeadsCount, LpFreq, Resolution, smoothingFilter);
+            LPFilter filter = new LPFilter((short)samplesLead.LeadsCount, (LPFilter.LPFreq)LpFreq, Resolution, smoothingFilter);
 
             for (int i = 0; i < samplesLead.SamplesCount; i++)
             {
@@ -103,7 +119,7 @@ namespace Cyrinor.scp
             double posMm = 0;
             double posPixel = 0;
 
-            using (LPFilter filter = new LPFilter((short)leadsCount, LpFreq, Resolution, smoothingFilter))
+            using (LPFilter filter = new LPFilter((short)leadsCount, (LPFilter.LPFreq)LpFreq, Resolution, smoothingFilter))
             {
                 for (int i = 0; i < iCount; i++)
                 {
@@ -166,37 +182,37 @@ namespace Cyrinor.scp
                 BitArray bitArrayLeadF = latest.getLeadFail();
                 //valori di Fail passati come flag
 
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_I)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] == false || SettingsCore.LeadFailMask == true)
                 {               //se non sono in fail o se il mask è disabilitato
-                    leadI[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_I)];
+                    leadI[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_II)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadII[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_II)];
+                    leadII[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V1)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V1)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadV1[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V1)];
+                    leadV1[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V1)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V2)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V2)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadV2[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V2)];
+                    leadV2[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V2)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V3)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V3)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadV3[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V3)];
+                    leadV3[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V3)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V4)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V4)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadV4[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V4)];
+                    leadV4[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V4)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V5)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V5)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadV5[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V5)];
+                    leadV5[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V5)];
                 }
-                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V6)] == false || SettingsCore.LeadFailMask == true)
+                if (bitArrayLeadF[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V6)] == false || SettingsCore.LeadFailMask == true)
                 {
-                    leadV6[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCP2000.LEAD_V6)];
+                    leadV6[t] = _bufToSend[Enumeration.LeadFacility.Instance.FindPosition(SCPDefs.LEAD.V6)];
                 }
                 if (Enumeration.LeadFacility.Instance.NumOfLeads > 12)
                 {
@@ -215,10 +231,10 @@ namespace Cyrinor.scp
                 }
                 if (latest.Pacemaker)
                 {
-                    // Spike time uses the 1-based sample index. For example, with a sample time of
-                    // 2, the fifth sample gives 10. The result is cast to ushort, so values above
-                    // 65535 wrap around.
-                    PacemarkList.Add((ushort)((t + 1) * SettingsCore.Sampletime));
+                    // Spike time is the sample's time from the start, as ConvertToHorizontal reads
+                    // it back. For example, with a sample time of 2, the fifth sample gives 8. The
+                    // result is cast to ushort, so values above 65535 wrap around.
+                    PacemarkList.Add((ushort)(t * SettingsCore.Sampletime));
                 }
                 t++;
             }
@@ -247,7 +263,7 @@ namespace Cyrinor.scp
             myLogger.Debug("BEGIN");
             Boolean filter_HP = false;
 
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
                 if (scp_record == null)
                 {
@@ -278,7 +294,7 @@ namespace Cyrinor.scp
             myLogger.Debug("BEGIN");
             Enumeration.LPFreq LPFreq = Enumeration.LPFreq.OFF;
             bool filter_HP = false;
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
                 if (scp_record == null)
                 {
@@ -304,8 +320,8 @@ namespace Cyrinor.scp
                     SettingsCore.FilterMuscolar = exam.FilterMuscolar;
 
                 SCP2000.LeadSet rhythmLeadSet = scp_record.SCPFetchRhythmLeadsSet();
-                UInt16 SpikesWidth_us = scp_record.SCPGetSpikesWidth_us();
-                UInt16 SpikesCount = scp_record.SCPGetSpikesCount();
+                UInt16[] SpikesWidth_us = scp_record.SCPGetSpikesWidth_us();
+                int SpikesCount = scp_record.SCPGetSpikesCount();
                 int[] SpikesTime_ms = Array.ConvertAll<UInt16, int>(scp_record.SCPGetSpikesTime_ms(), val => val);
 
                 // The printout values overwrite global display settings, so opening an exam
@@ -370,7 +386,7 @@ namespace Cyrinor.scp
         public static bool Check(Exam exam)
         {
             myLogger.Debug("BEGIN");
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
                 if (scp_record == null)
                 {
@@ -426,8 +442,13 @@ namespace Cyrinor.scp
 
             int intScpValue = 0;
 
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
+                if (scp_record == null)
+                {
+                    return false;
+                }
+
                 exam.PatientId = scp_record.SCPGetString(TAGS.ID);
                 exam.Firstname = scp_record.SCPGetString(TAGS.FIRSTNAME);
                 exam.Lastname = scp_record.SCPGetString(TAGS.LASTNAME);
@@ -473,7 +494,7 @@ namespace Cyrinor.scp
                 return false;
             }
 
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
                 if (scp_record == null)
                 {
@@ -819,7 +840,7 @@ namespace Cyrinor.scp
             {
                 Update(exam, bufSampleFiltered, false);
             }
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
                 //initiaite subprocess-related variables, includes parsing pacemakers and filling in samples. Note BufferSize and/or Resolution INCREASED BY Cyrinor.DisplayECGsingle.SCPHelper.cs
                 List<Object> entry = ConvertToVertical(bufSampleFiltered);
@@ -863,13 +884,13 @@ namespace Cyrinor.scp
                 analisysInput.omitAnalysis = false;
                 analisysInput.shortInterpretation = true;
                 analisysInput._ageDays = exam.AgeDays;
-                analisysInput.SetGender(exam.Gender);
-                analisysInput.SetRace(exam.Race);
+                analisysInput.SetGender((SCPDefs.SEX)exam.Gender);
+                analisysInput.SetRace((SCPDefs.RACE)exam.Race);
 
-                RALanguage language = SettingsCore.Language;
-                if (SettingsCore.Language == RALanguage.RA_EnglishUS)
+                RALanguage language = (RALanguage)SettingsCore.Language;
+                if (SettingsCore.Language == Enumeration.LANGUAGE.en_US)
                 {
-                    language = RALanguage.RA_English;
+                    language = RALanguage.EN;
                 }
 
                 Boolean result = false;
@@ -994,8 +1015,8 @@ namespace Cyrinor.scp
                 if (exam.Type == Enumeration.EXAM_TYPE.VECTOR_CARDIOGRAM)
                     analisysInput.omitAnalysis = true;
                 analisysInput._ageDays = exam.AgeDays;
-                analisysInput.SetGender(exam.Gender);
-                analisysInput.SetRace(exam.Race);
+                analisysInput.SetGender((SCPDefs.SEX)exam.Gender);
+                analisysInput.SetRace((SCPDefs.RACE)exam.Race);
 
                 //RASpikesList parse pacemakers
                 RASpikesList raSpikesList = new RASpikesList((entry.Last<Object>() as List<UInt16>).ToArray());
@@ -1090,10 +1111,10 @@ namespace Cyrinor.scp
 
                 myLogger.Trace("RestingAnalysis.RASCPAnalysis");
 
-                RALanguage language = SettingsCore.Language;
-                if (SettingsCore.Language == RALanguage.RA_EnglishUS)
+                RALanguage language = (RALanguage)SettingsCore.Language;
+                if (SettingsCore.Language == Enumeration.LANGUAGE.en_US)
                 {
-                    language = RALanguage.RA_English;
+                    language = RALanguage.EN;
                 }
                 // All calls into the analysis library share one static lock, so interpretation,
                 // arrhythmia and lead-reversal checks never run at the same time in this process.
@@ -1175,7 +1196,11 @@ namespace Cyrinor.scp
             }
             else
             {
-                scp_record = SCP2000.SCPDecode(exam.ScpBlob, true);
+                scp_record = Decode(exam.ScpBlob);
+                if (scp_record == null)
+                {
+                    return false;
+                }
             }
 
             using (scp_record)
@@ -1469,7 +1494,7 @@ namespace Cyrinor.scp
                 return fiducialPoint;
             }
 
-            using (SCP2000 scp_record = SCP2000.SCPDecode(exam.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(exam.ScpBlob))
             {
                 if (scp_record == null)
                 {
@@ -1491,7 +1516,7 @@ namespace Cyrinor.scp
             string tagAccessionNoHIS = string.Empty;
             string tagOrderAccessionNo = string.Empty;
 
-            using (SCP2000 scp_record = SCP2000.SCPDecode(from.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(from.ScpBlob))
             {
                 if (scp_record == null)
                 {
@@ -1502,7 +1527,7 @@ namespace Cyrinor.scp
                 tagAccessionNoHIS = scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.ACCESSION_NUMBER_2_HIS);
                 tagOrderAccessionNo = scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.ACCESSION_NUMBER);
             }
-            using (SCP2000 scp_record = SCP2000.SCPDecode(to.ScpBlob, true))
+            using (SCP2000 scp_record = Decode(to.ScpBlob))
             {
                 if (scp_record == null)
                 {

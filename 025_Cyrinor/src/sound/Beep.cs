@@ -20,6 +20,7 @@ namespace Cyrinor.sound
         public Beep(double freq, uint tenthseconds)
         {
             MemoryStream stream = new MemoryStream();
+            Syntetize(stream, freq, tenthseconds);
             player = new MediaPlayer();
             player.SetDataSource(new StreamMediaDataSource(stream));
         }   
@@ -68,8 +69,8 @@ namespace Cyrinor.sound
             wav_size = (uint)(wav_sample.Length * (bitDepth / 8));
             fileSize = 4 + (8 + fmtSize) + (8 + wav_size);
 
-            // Scrive il wav
-            using (BinaryWriter writer = new BinaryWriter(audioStream))
+            // Scrive il wav; the stream stays open for the player to read
+            using (BinaryWriter writer = new BinaryWriter(audioStream, System.Text.Encoding.ASCII, true))
             {
                 // RIFF header: container per tutti i chunk
                 writer.Write(chunkID.ToCharArray());
