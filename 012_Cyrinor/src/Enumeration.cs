@@ -516,12 +516,23 @@ namespace Cyrinor
             HIDDEN = 0,
             PRINT_ONLY = 1,
             EDITABLE = 2,
+            hidden = HIDDEN,
+            None = HIDDEN,
+            NO = HIDDEN,
+            NOT_DISPLAYED = HIDDEN,
+            ReadOnly = PRINT_ONLY,
+            ReadWrite = EDITABLE,
+            Manual = EDITABLE,
+            // Value not given by the code: next free value.
+            EmpityOrWhitespace = 3,
         }
         public enum ACFreq
         {
             acfreq50Hz = 50,
             acfreq60Hz = 60,
             acfreqOff = 0,
+            F_50VAL = acfreq50Hz,
+            _50 = acfreq50Hz,
         }
         public enum AGE_TYPE
         {
@@ -530,7 +541,10 @@ namespace Cyrinor
             AGE_UNITS_MONTHS,
             AGE_UNITS_WEEKS,
             AGE_UNITS_DAYS,
-            AGE_UNITS_HOURS
+            AGE_UNITS_HOURS,
+            No = AGE_UNITS_UNSPEC,
+            Year = AGE_UNITS_YEARS,
+            YEAR = AGE_UNITS_YEARS
         }
 
         public enum APPLICATION
@@ -538,7 +552,15 @@ namespace Cyrinor
             NORMAL = 0,
             AUTO,
             SEMI,
-            WORKINGLIST
+            WORKINGLIST,
+            TOUCHECG = NORMAL,
+            // Values not given by the code (the caller application arrives as a number): next free values.
+            NONE = 4,
+            NOTHING = NONE,
+            ACQ_STFORE = 5,
+            ACQ_STFORE_AUTOSAVE = 6,
+            GestioneHolterNet = 7,
+            Wam = 8
         }
         public enum CHANNEL
         {
@@ -571,19 +593,31 @@ namespace Cyrinor
         public enum CONNECTIVITY
         {
             STANDARD = 0,
-            DICOM = 1
+            DICOM = 1,
+            OFF = STANDARD,
+            None = STANDARD,
+            Local = STANDARD,
+            ON = DICOM
         }
         public enum DISPLAY_SELECTIONMODE
         {
             NORMAL,
             CALIBER,
-            WAIT
+            WAIT,
+            // Value not given by the code: next free value.
+            ZOOM
         }
 
         public enum DISPLAY_TYPE
         {
             PIXEL = 0,
-            SECOND = 1
+            SECOND = 1,
+            Pixel = PIXEL,
+            Seconds = SECOND,
+            Static = PIXEL,
+            // Values not given by the code: next free values.
+            STANDARD = 2,
+            REVIEW = 3
         };
 
         public enum DOB_DATE_PATTERN
@@ -603,24 +637,43 @@ namespace Cyrinor
             WORKING_LIST = 5,
             SAME_PATIENT = 6,
             EXIT_REVISION = 7,
-            QUIT = 8
+            QUIT = 8,
+            Link = LINK,
+            LINKALL = LINK_ALL,
+            LinkAll = LINK_ALL,
+            ARCHIVEDELETE = DELETE,
+            WORKINGLIST_DELETE = DELETE,
+            SETTINGS = SET,
+            REVISION = EXIT_REVISION,
+            EXIT = QUIT,
+            // Value not given by the code: next free value.
+            NEW = 9
         }
         public enum EXAM_OVERALL
         {
             UNSPECIFIED = 0,
             NORMAL,
             BORDERLINE,
-            ABNORMAL
+            ABNORMAL,
+            // Value not given by the code: next free value.
+            _Revised = 4
         }
         public enum EXAM_STATUS
         {
             NONE = 0,
-            CONFIRMED
+            CONFIRMED,
+            UNCONFIRMED = NONE
         }
         public enum EXAM_TYPE
         {
             SHORT = 0,
-            LONG
+            LONG,
+            ELETTROCARDIOGRAM = SHORT,
+            NORMAL = SHORT,
+            ECG_10_SEC = SHORT,
+            HOLTER = LONG,
+            // Value not given by the code: next free value.
+            VECTOR_CARDIOGRAM = 2
         }
         public enum EXTRA_COPIES
         {
@@ -630,35 +683,60 @@ namespace Cyrinor
             THREE,
             FOUR,
             FIVE,
+            _0 = ZERO,
         }
         public enum GAIN
         {
             G_5 = 5,
             G_10 = 10,
             G_20 = 20,
+            GAIN10MM_MV = G_10,
+            _10 = G_10,
         }
         public enum GRID
         {
             EMPTY = 0,
             SEMI,
-            FULL
+            FULL,
+            SINGLE = SEMI,
+            DOUBLE = FULL,
+            All_Leads = FULL,
+            FPC = FULL,
+            // Value not given by the code: next free value.
+            _Undefined = 3
         }
         public enum GRID_COLOR
         {
             COLOR = 0,
-            BLACK_WHITE
+            BLACK_WHITE,
+            Color = COLOR,
+            COLOR_GRID_COLOR = COLOR,
+            NEW = COLOR,
+            Black = BLACK_WHITE,
+            BW_GRID_COLOR = BLACK_WHITE,
+            // Value not given by the code: next free value.
+            Pink = 2
         }
         public enum HDPLUS_POWEROFF
         {
             NONE = 0,
             FIVE = 5,
             FIFTEEN = 15,
-            THIRTY = 30
+            THIRTY = 30,
+            NEVER = NONE,
+            // Values not given by the code: next free values.
+            AUTOOFF = 31,
+            DEFAULT = 32
         }
         public enum HPFreq
         {
             hpfreqOff = 0,
-            hpfreqOn = 67
+            hpfreqOn = 67,
+            OFF = hpfreqOff,
+            FREQ_0_17 = hpfreqOn,
+            F_05 = hpfreqOn,
+            _005Hz = hpfreqOn,
+            _0_67 = hpfreqOn
         }
         /// <summary>
         /// The ordinal values must match the order of images in the image list that they index.
@@ -770,17 +848,51 @@ namespace Cyrinor
             ARRHYTHMIA_OFF,
             LINK_CLOSE,
             DELETE_REPEAT_CP,
+            BATT_0,
+            BATT_1,
+            BATT_2,
+            BATT_3,
+            BATT_4,
+            BT_CLEAN,
+            BT_CRYP,
+            HR_ALARM_OFF,
+            HR_ALARM_ON,
+            LEAD_FAIL,
+            PATIENT_1,
+            PUNTGRIGIO_LINK_BT,
+            QRS_SOUND_OFF,
+            QRS_SOUND_ON,
+            RED_HEART_0,
+            TME20,
+            USB_BT_UNCHECK,
+            USB_CLEAN,
+            USB_CRYP,
+            ic_interpretation,
+            ic_patient,
+            ic_restore,
+            ic_revision,
+            ic_time,
+            saturation_map,
         }
         public enum INTERPRETATION
         {
             OFF,
             SHORT,
-            LONG
+            LONG,
+            // Values not given by the code: next free values.
+            Comparisonstring = 3,
+            General = 4
         }
         public enum INTERPRETATION_TYPE
         {
             NONE,
-            GLASGOW
+            GLASGOW,
+            NO_AMI = NONE,
+            DANISH_MODIFIED = GLASGOW,
+            AUTOMATIC = GLASGOW,
+            // Values not given by the code: next free values.
+            MUSE = 2,
+            EXTENDED = 3
         }
         public enum LANGUAGE
         {
@@ -807,11 +919,23 @@ namespace Cyrinor
             nl_NL = 15,
             ka = 18,
             zh = 9999,
+            italian = it_IT,
+            // Value not given by the code: next free value.
+            UNSPECIFIED = 0,
         }
         public enum LEADS_ORDER
         {
             STANDARD = 0,
-            CABRERA
+            CABRERA,
+            NORMAL = STANDARD,
+            LINE = STANDARD,
+            ClinicalOrder = STANDARD,
+            FACILITY = STANDARD,
+            ASCH = CABRERA,
+            ORDERED = CABRERA,
+            CUSTOM = CABRERA,
+            // Value not given by the code: next free value.
+            _Undefined = 2
         }
         // Enumerativo per la lettura delle impostazioni relative ai formati LEADS_VIEW
         public enum LEADS_VIEW
@@ -838,14 +962,96 @@ namespace Cyrinor
             VIEW_6P6 = 48,
             VIEW_6X3 = 49,
             VIEW_1X1 = 1,
-            VIEW_12COMPLEX = 100
+            VIEW_12COMPLEX = 100,
+            // Names of the same views used by the display, the report and the settings; the numbers follow
+            // the comments of PDFHelper.ParsePDFLeadView and the layouts drawn by DisplayECGsingle.
+            THREE = VIEW_3X1_1,
+            WAVE_1_3 = VIEW_3X1_1,
+            THREE_V = VIEW_3X1_2,
+            WAVE_4_6 = VIEW_3X1_2,
+            _3 = VIEW_3X1_2,
+            THREE_V1V2 = VIEW_3X1_3,
+            WAVE_7_9 = VIEW_3X1_3,
+            _6 = VIEW_3X1_3,
+            THREE_V3V4 = VIEW_3X1_4,
+            WAVE_10_12 = VIEW_3X1_4,
+            _9 = VIEW_3X1_4,
+            THREE_V6R = VIEW_3X1_5,
+            WAVE_13_15 = VIEW_3X1_5,
+            _12 = VIEW_3X1_5,
+            STANDARD_RHYTHM = VIEW_12X1,
+            SCATTER = VIEW_12X1,
+            STANDARD_SYNCRONIZED = VIEW_15X1,
+            SINGLE_ALL_LEAD = VIEW_15X1,
+            EXTENDED_RHYTHM = VIEW_6X2,
+            WAVE_DOUBLE_COLUMN = VIEW_6X2,
+            RHYTHM = VIEW_3X1,
+            WAVE_RHYTHM = VIEW_3X1,
+            NEHB_SYNCRONIZED = VIEW_3X4P0,
+            WAVE_TRIPLE_COLUMN_PLUS = VIEW_3X4P0,
+            THREE_RANDOM_SYNCRONIZED = VIEW_3X4P1,
+            WAVE_TRIPLE_COLUMN_PLUS_II = VIEW_3X4P1,
+            _3x4Std_1 = VIEW_3X4P1,
+            THREE_NCR_SYNCRONIZED = VIEW_3X4P3,
+            WAVE_TRIPLE_COLUMN_PLUS_III = VIEW_3X4P3,
+            THREECHANNELS_3_X_4_R = VIEW_3X4P3,
+            NEHB_RHYTHM_ASTRAL = VIEW_3X5P0,
+            FOUR_COLUMN_THREE_RHYTHM_ONETWO = VIEW_3X5P0,
+            THREE_STANDARD_SYNCRONIZED = VIEW_3X5P1,
+            FOUR_COLUMN_THREE_RHYTHM_III = VIEW_3X5P1,
+            THREE_ASTRAL_SYNCRONIZED = VIEW_3X5P3,
+            FOUR_COLUMN_SIX_RHYTHM_ONETWO = VIEW_3X5P3,
+            NEHB_NOLUND = VIEW_6P6,
+            WAVE_1_6_MACRO = VIEW_6P6,
+            NEHB_RHYTHM = VIEW_6X3,
+            WAVE_TRIPLE_COLUMN = VIEW_6X3,
+            NEHB_ASTRAL = VIEW_1X1,
+            WAVE_SINGOLA = VIEW_1X1,
+            LEAD_1_TREND = VIEW_1X1,
+            DOLAND = VIEW_12COMPLEX,
+            LEADS_AVM = VIEW_12COMPLEX,
+            MEDIAN_3_X_4_R = VIEW_12COMPLEX,
+            // Values not given by the code: next free values.
+            FOUR_COLUMN_THREE_RHYTHM_ONE = 101,
+            BLANK = 102,
+            S1S2S3 = 103,
+            S3 = 104,
+            VIEW_4_1 = 105,
+            VIEW_4_1_LONG = 106,
+            VIEW_6_1 = 107,
+            VIEW_6_1_LONG = 108,
+            PRINT_MUSE_D3A3 = 109,
+            PRINT_V = 110,
+            PRINT_V2 = 111,
+            PRINT_V3 = 112,
+            ONEROW = 113,
+            THREEROWS = 114,
+            FOURROWS = 115,
+            MULTIPLE = 116,
+            TWELVEROWS = 117,
+            _Undefined = 118
+        }
+        /// <summary>
+        /// A leads view handed on unchanged to the display and button controls, which take a LEADS_VIEW.
+        /// </summary>
+        public struct VIEW
+        {
+            private readonly LEADS_VIEW view;
+            private VIEW(LEADS_VIEW view) { this.view = view; }
+            public static explicit operator VIEW(LEADS_VIEW view) { return new VIEW(view); }
+            public static implicit operator LEADS_VIEW(VIEW view) { return view.view; }
         }
         public enum LEAD_EXTRA_PRESET : byte
         {
             POSTERIOR = 0,
             RIGHT = 1,
             PEDIATRIC = 2,
-            CUSTOM = 255
+            CUSTOM = 255,
+            Preset0 = POSTERIOR,
+            _0 = POSTERIOR,
+            Preset1 = RIGHT,
+            Preset2 = PEDIATRIC,
+            Custom = CUSTOM
         }
         [Flags()]
         public enum LEAD_FAIL
@@ -872,7 +1078,24 @@ namespace Cyrinor
             Warn = 4,
             Error = 5,
             Fatal = 6,
-            Wait = 254
+            Wait = 254,
+            NONE = Off,
+            DEBUG = Debug,
+            INFO = Info,
+            NORMAL = Info,
+            Ok = Info,
+            MESSAGE = Info,
+            WARN = Warn,
+            WARNING = Warn,
+            Warning = Warn,
+            CONFIRM = Warn,
+            ERROR = Error,
+            LL_USER_ERROR = Error,
+            MANDATORY = Error,
+            STATE = Error,
+            Critical = Fatal,
+            DANGER = Fatal,
+            WAIT = Wait
         }
         public enum LPFreq
         {
@@ -881,6 +1104,13 @@ namespace Cyrinor
             lpfreq40Hz = 40,
             lpfreq25Hz = 25,
             lpfreqOff = 0,
+            OFF = lpfreqOff,
+            F_Off = lpfreqOff,
+            FREQ_25 = lpfreq25Hz,
+            _25 = lpfreq25Hz,
+            FREQ_40 = lpfreq40Hz,
+            FREQ_150 = lpfreq150Hz,
+            _300 = lpfreq300Hz,
         }
         [Flags()]
         public enum OPTION_HDPLUS
@@ -890,25 +1120,39 @@ namespace Cyrinor
             GLASGOW = 2,
             DICOM = 4,
             ANDROID = 8,
-            PRIVACY = 16
+            PRIVACY = 16,
+            WINDOWS = TC3,
+            INTERPRETATION_DANISH = GLASGOW,
+            CONNECTIVITY = DICOM
         }
         public enum OUTPUT_TYPE
         {
             DISPLAY = 0,
             PRINTER,
-            PDF
+            PDF,
+            MONITOR = DISPLAY,
+            PRINT = PRINTER,
+            print = PRINTER
         }
         public enum PATH_TYPE_OUTPUT
         {
             APPLICATION = 0,
             DOCUMENTS,
-            APP_DATA_LOCAL
+            APP_DATA_LOCAL,
+            // Values not given by the code: next free values.
+            ABSOLUTE = 3,
+            DOWNLOAD = 4,
+            DEBUG_DIR = 5,
+            PRINT = 6,
+            PATH_TEST_FILE = 7
         }
         public enum PATIENTREGISTRY_BUTTON
         {
             MAIN = 0,
             CLINICAL,
-            OTHER
+            OTHER,
+            PATIENTREGISTRY = MAIN,
+            CLINIC = CLINICAL
         }
         /// <summary>
         /// The values are stored codes. NOTKNOWN is 0 and UNSPEC is 9, so they cannot be reordered.
@@ -918,21 +1162,31 @@ namespace Cyrinor
             SEX_MALE = 1,
             SEX_FEMALE = 2,
             SEX_NOTKNOWN = 0,
-            SEX_UNSPEC = 9
+            SEX_UNSPEC = 9,
+            U = SEX_NOTKNOWN,
+            UnknownSex = SEX_NOTKNOWN,
+            // Value not given by the code: next free value.
+            _Undefined = 10
         }
         public enum PATIENT_HEIGHT
         {
             CM = 1,
             IN = 2,
             MM = 3,
-            UNSPEC = 0
+            UNSPEC = 0,
+            cm = CM,
+            Centimeters_cm = CM,
+            _Centimeter = CM,
+            No = UNSPEC
         }
         public enum PATIENT_RACE
         {
             RACE_UNSPEC = 0,
             RACE_CAUCASIAN = 1,
             RACE_BLACK,
-            RACE_ORIENTAL
+            RACE_ORIENTAL,
+            NotApplicable = RACE_UNSPEC,
+            _0 = RACE_UNSPEC
         }
         public enum PATIENT_WEIGHT
         {
@@ -940,7 +1194,11 @@ namespace Cyrinor
             KG = 1,
             OZ = 4,
             PD = 3,
-            UNSPEC = 0
+            UNSPEC = 0,
+            kg = KG,
+            Kilograms_kg = KG,
+            _Kilogram = KG,
+            No = UNSPEC
         }
         public enum PATIEN_STAT
         {
@@ -982,13 +1240,18 @@ namespace Cyrinor
             PRINTER = 0,
             BOTH = 2,
             PDF = 1,
+            Pdf = PDF,
+            Both = BOTH,
+            // Value not given by the code: next free value.
+            NONE = 3,
         }
         public enum RATE
         {
             R_5 = 5,
             R_10 = 10,
             R_25 = 25,
-            R_50 = 50
+            R_50 = 50,
+            _25 = R_25
         }
         public enum RATE_PRINT
         {
@@ -1005,7 +1268,9 @@ namespace Cyrinor
             BLUETOOTH_OFF = 10,
             HDPLUS_NOT_FOUND = 20,
             BATTERY_LOW = 30,
-            HDPLUS_NOT_LICENSED = 40
+            HDPLUS_NOT_LICENSED = 40,
+            // Value not given by the code: next free value.
+            RESET_PLUGIN = 41
         }
         public enum SCREEN
         {
@@ -1027,7 +1292,35 @@ namespace Cyrinor
             LICENSE,
             WORKING_LIST,
             QUIT,
-            BOOT
+            BOOT,
+            Main = MAIN,
+            HOME = MAIN,
+            Monitor = REALTIME,
+            ACQUISITION = REALTIME,
+            AQUISITION_SCREEN = REALTIME,
+            ECG = REALTIME,
+            ACQ_READY = REALTIME,
+            ANALYZE = ACQUIRED,
+            PATIENT_REGISTRY = PATIENT,
+            Archivio = ARCHIVE,
+            SETTING = SETTINGS,
+            REVIEW = REVISION,
+            TRACE_REVISION = REVISION,
+            MAN = MANUAL,
+            DIALOG = QUESTION_AREYOUSURE,
+            Dialog = QUESTION_AREYOUSURE,
+            CONFIRM = QUESTION_AREYOUSURE,
+            EXIT = QUIT,
+            BOOTSCREEN = BOOT,
+            // Values not given by the code: next free values.
+            NONE = 19,
+            ACQ_WAIT = 20,
+            LOCK_IDLE = 21,
+            UPDATE = 22,
+            Start = 23,
+            HOLTER_ECGSCOMPOSIZIONE = 24,
+            HOLTER_ECGSTATIC = 25,
+            HOLTER_REVIEW_REALTIME = 26
         }
         public enum SETTINGS_BUTTON
         {
@@ -1048,7 +1341,10 @@ namespace Cyrinor
         public enum TRASMITTED
         {
             NO = 0,
-            YES
+            YES,
+            Yes = YES,
+            // Value not given by the code: next free value.
+            TOSEND = 2
         }
         #endregion
     }

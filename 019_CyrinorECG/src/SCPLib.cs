@@ -47,6 +47,23 @@ namespace Cyrinor.ECG
             /// Age in Hours
             /// </summary>
             AGE_UNITS_HOURS = 5,
+            A_YEARS = AGE_UNITS_YEARS,
+            Year = AGE_UNITS_YEARS,
+            SCP_AGE_YEARS = AGE_UNITS_YEARS,
+            A_MONTHS = AGE_UNITS_MONTHS,
+            Months = AGE_UNITS_MONTHS,
+            SCP_AGE_MONTHS = AGE_UNITS_MONTHS,
+            A_WEEKS = AGE_UNITS_WEEKS,
+            Weeks = AGE_UNITS_WEEKS,
+            SCP_AGE_WEEKS = AGE_UNITS_WEEKS,
+            A_DAYS = AGE_UNITS_DAYS,
+            Days = AGE_UNITS_DAYS,
+            SCP_AGE_DAYS = AGE_UNITS_DAYS,
+            A_HOURS = AGE_UNITS_HOURS,
+            Hours = AGE_UNITS_HOURS,
+            SCP_AGE_HOURS = AGE_UNITS_HOURS,
+            A_NOT_DEFINED = AGE_UNITS_UNSPEC,
+            SCP_AGE_UNKNOWN = AGE_UNITS_UNSPEC,
         }
 
         /// <summary>
@@ -157,6 +174,13 @@ namespace Cyrinor.ECG
             /// DOB Format: YYYY
             /// </summary>
             DOB_YYYY = 2,
+            FULL = DOB_YYYYMMDD,
+            FULL_DATE = DOB_YYYYMMDD,
+            YEAR_MONTH = DOB_YYYYMM,
+            DOB_DATE_YYYYMM = DOB_YYYYMM,
+            YEAR = DOB_YYYY,
+            YEAR_ONLY = DOB_YYYY,
+            DOB_DATE_YYYY = DOB_YYYY,
         }
 
         /// <summary>
@@ -173,6 +197,25 @@ namespace Cyrinor.ECG
             FLT_NOTCH50 = 0x02,
             FLT_ARTIFACT = 0x04,
             FLT_BASELINE = 0x08,
+        }
+
+        /// <summary>
+        /// Patient gender codes, the same values as SEX.
+        /// </summary>
+        public enum GENDER
+        {
+            NOT_KNOWN = 0,
+            UNSPECIFIED = 9,
+        }
+
+        /// <summary>
+        /// Index of each axis in SCP2000.Axis (P, QRS, T).
+        /// </summary>
+        public enum AXIS
+        {
+            P = 0,
+            QRS = 1,
+            T = 2,
         }
 
         /// <summary>
@@ -200,6 +243,21 @@ namespace Cyrinor.ECG
             HEIGHT_UNITS_CM = 1,
             HEIGHT_UNITS_INCH = 2,
             HEIGHT_UNITS_MM = 3,
+            CM = HEIGHT_UNITS_CM,
+            CENTIMETERS = HEIGHT_UNITS_CM,
+            CentiMeter = HEIGHT_UNITS_CM,
+            SCP_HEIGHT_CENTIMETERS = HEIGHT_UNITS_CM,
+            INCH = HEIGHT_UNITS_INCH,
+            INCHES = HEIGHT_UNITS_INCH,
+            Inches = HEIGHT_UNITS_INCH,
+            SCP_HEIGHT_INCHES = HEIGHT_UNITS_INCH,
+            MM = HEIGHT_UNITS_MM,
+            MILLIMETERS = HEIGHT_UNITS_MM,
+            MilliMeter = HEIGHT_UNITS_MM,
+            SCP_HEIGHT_MILLIMETERS = HEIGHT_UNITS_MM,
+            NOT_SPECIFIED = HEIGHT_UNITS_UNSPEC,
+            UNSPECIFIED = HEIGHT_UNITS_UNSPEC,
+            SCP_HEIGHT_UNKNOWN = HEIGHT_UNITS_UNSPEC,
         }
 
         /// <summary>
@@ -226,6 +284,11 @@ namespace Cyrinor.ECG
             /// This allows complete access to the library functionalities.
             /// </summary>
             initSessionFull = 3,
+            MODE_ALL = initSessionFull,
+            /// <summary>
+            /// Value not given by the code: next free value.
+            /// </summary>
+            SCP2000_LITE_AMPLITUDE_MEASURES = 4,
         }
 
         /// <summary>
@@ -341,6 +404,44 @@ namespace Cyrinor.ECG
             DB = 89,
             MaineI = 90,
             MaineII = 91,
+            NONE = UNSPEC,
+            SCP_LEADS = UNSPEC,
+            UNUSED = UNSPEC,
+            DI = I,
+            DII = II,
+            DIII = III,
+            LEAD_RHYTHM_II = II,
+            LEAD_RHYTHM_V1 = V1,
+            LEAD_RHYTHM_V5 = V5,
+            aVR = AVR,
+            LEAD_aVR = AVR,
+            aVL = AVL,
+            LEAD_aVL = AVL,
+            aVF = AVF,
+            LEAD_aVF = AVF,
+            NEG_AVR = AVR_NEG,
+            aVRneg = AVR_NEG,
+            VECTOR_X = X,
+            VECTOR_Y = Y,
+            VECTOR_Z = Z,
+            /// <summary>
+            /// The limb lead that does not use the left (right) arm electrode: II (III).
+            /// </summary>
+            V_LEFT = II,
+            V_RIGHT = III,
+            /// <summary>
+            /// Values not given by the code: next free values. Campione computes DI_II, LEAD_FM, LEAD_MF,
+            /// LEAD_tFM and LEAD_mFt from DI and DII and switches on them beside DIII, AVR, AVL and AVF.
+            /// </summary>
+            DI_II = 92,
+            LEAD_FM = 93,
+            LEAD_MF = 94,
+            LEAD_tFM = 95,
+            LEAD_mFt = 96,
+            LEAD_R = 97,
+            LEAD_S = 98,
+            LEAD_M = 99,
+            Abl = 100,
         }
 
         /// <summary>
@@ -472,6 +573,15 @@ namespace Cyrinor.ECG
             RecordLength = 31,
             STRR16 = 32,
             STRR8 = 33,
+            /// <summary>
+            /// Names of the rows the GDT measurement table leaves out; QONSET is read to list the lead ids.
+            /// </summary>
+            QONSET = LeadId,
+            ST_Slope = ISeg,
+            STLevel = KSeg,
+            STLevel_Slope = QualityCode,
+            RRInterval = 29,
+            Identifier = RecordLength,
         }
 
         /// <summary>
@@ -519,6 +629,26 @@ namespace Cyrinor.ECG
             /// Manufacturer-specific Other
             /// </summary>
             RACE_MFG_OTHER = 100,
+            CAUCASIAN = RACE_CAUCASIAN,
+            Caucasian = RACE_CAUCASIAN,
+            SCP_RACE_WHITE = RACE_CAUCASIAN,
+            BLACK = RACE_BLACK,
+            Black = RACE_BLACK,
+            SCP_RACE_BLACK = RACE_BLACK,
+            ORIENTAL = RACE_ORIENTAL,
+            Oriental = RACE_ORIENTAL,
+            SCP_RACE_ASIAN = RACE_ORIENTAL,
+            UNSPECIFIED = RACE_UNSPEC,
+            Unspecified = RACE_UNSPEC,
+            NOT_ASSIGNED = RACE_UNSPEC,
+            SCP_RACE_UNKNOWN = RACE_UNSPEC,
+            AMERIND = RACE_MFG_AMERICAN_INDIAN,
+            OTHER = RACE_MFG_OTHER,
+            /// <summary>
+            /// Values not given by the code: next free values.
+            /// </summary>
+            HISPANIC = 4,
+            UNSUPPORTED = 5,
         }
 
         /// <summary>
@@ -606,7 +736,18 @@ namespace Cyrinor.ECG
             /// <summary>
             /// Sex Unspecified
             /// </summary>
-            SEX_UNSPEC = 9
+            SEX_UNSPEC = 9,
+            MALE = SEX_MALE,
+            Male = SEX_MALE,
+            SCP_SEX_MALE = SEX_MALE,
+            FEMALE = SEX_FEMALE,
+            Female = SEX_FEMALE,
+            SCP_SEX_FEMALE = SEX_FEMALE,
+            UNKNOWN = SEX_NOTKNOWN,
+            Sex_notknow = SEX_NOTKNOWN,
+            SCP_SEX_UNKNOWN = SEX_NOTKNOWN,
+            Sex_unspecified = SEX_UNSPEC,
+            SCP_SEX_NS = SEX_UNSPEC
         }
 
         /// <summary>
@@ -907,6 +1048,121 @@ namespace Cyrinor.ECG
             SOKOLOWLYON_INDEX = 400,
             MAX_ABS_RV5_RV6 = 401,
             ABS_SV1 = 402,
+            /// <summary>
+            /// Names of the same tags used by the worklist, GDT, report and exam code.
+            /// </summary>
+            LAST_NAME = LASTNAME,
+            HEADER_EXAM_LAST_NAME = LASTNAME,
+            PAT_LAST_NAME = LASTNAME,
+            SCPTAG_LAST_NAME = LASTNAME,
+            FIRST_NAME = FIRSTNAME,
+            HEADER_EXAM_FIRST_NAME = FIRSTNAME,
+            PAT_FIRST_NAME = FIRSTNAME,
+            SCPTAG_FIRST_NAME = FIRSTNAME,
+            PATIENT_ID = ID,
+            HEADER_EXAM_ID = ID,
+            SCPTAG_ID = ID,
+            GENDER = SEX,
+            PATIENT_SEX = SEX,
+            HEADER_EXAM_GENDER = SEX,
+            SCPTAG_SEX = SEX,
+            DATE_OF_BIRTH = BIRTHDATE,
+            HEADER_EXAM_BIRTH_DATE = BIRTHDATE,
+            DATE_TIME_OF_BIRTH = BIRTHDATE,
+            SCPTAG_BIRTH_DATE = BIRTHDATE,
+            ECG_DATE = EXAMHDATE,
+            ACQUISITION_DATE_TIME = EXAMHDATE,
+            SCPTAG_DATE = EXAMHDATE,
+            PATIENT_HEIGHT = HEIGHT,
+            HEADER_EXAM_HEIGHT = HEIGHT,
+            PATIENT_WEIGHT = WEIGHT,
+            HEADER_EXAM_WEIGHT = WEIGHT,
+            PATIENT_AGE = AGE,
+            HEADER_EXAM_AGE = AGE,
+            SCPTAG_AGE = AGE,
+            INTERPRETATION = INT_STATEMENT,
+            CONCLUSION_JUMBLE_CODE = INT_STATEMENT,
+            INTERPRETIVE_STATEMENTS = INT_STATEMENT,
+            PATIENT_STAT = STAT,
+            SCPTAG_STAT = STAT,
+            FILTER_HP = BASELINE_FILTER,
+            FILTER_LP = LOWPASS_FILTER,
+            DEPARTMENT_STRING = ACQ_DEPARTMENT,
+            SCPTAG_DEPARTMENT_NAME = ACQ_DEPARTMENT,
+            INSTITUTION_DESCRIPTION = ACQ_DEPARTMENT,
+            OVERREADER = OVERREADING_PHYSICIAN,
+            CONFIRMING_PHYSICIAN_DESCRIPTION = OVERREADING_PHYSICIAN,
+            TECHNICIAN_CODE = TECHNICIAN,
+            TECHNICIAN_DESCRIPTION = TECHNICIAN,
+            ROOM_NAME = ROOM,
+            COMMENT = FREETEXT,
+            AUTHOR_inDEPENDENT_INTERPRETIVE_STATEMENTS = FREETEXT,
+            MEDICAL_HISTORY = FREETEXTMEDHISTORY,
+            BLOOD_PRESSURE = BP,
+            MEASURED_BLOOD_PRESSURE = BP,
+            REASON_FOR_STUDY = INDICATION,
+            DIAGNOSTIC_QUESTIONS = INDICATION,
+            SPO2 = MAN_SPO2,
+            SP02 = MAN_SPO2,
+            ACQUISITION_DEVICE_SERIAL_NUMBER = ACQ_SERNUM,
+            ACQ_DEV_SERIAL_NUMBER = ACQ_SERNUM,
+            SERIAL_DEPT_INST = ACQ_SERNUM,
+            SOFTWARE_DETAILS = ACQ_SWID,
+            SOFT_REV = ACQ_SWID,
+            COMPANY_SOFTWARE = ACQ_MANUFACTURER,
+            MANUFACTURER_SCP = ACQ_MANUFACTURER,
+            DEPARTMENT_CODE = ACQDEV_DEP_NUM,
+            DEPARTMENT_ID = ACQDEV_DEP_NUM,
+            ORIGINAL_DEVICE_DEPARTMENT_NUMBER = ACQDEV_DEP_NUM,
+            LOCATION_CODE = ACQDEV_ID,
+            SCPTAG_E_CART_ID = ACQDEV_ID,
+            SCPTAG_LOCATION_ID = ACQDEV_ID,
+            ORIGINAL_DEVICE = ACQDEV_ID,
+            ACQUISITION_DEVICE_MODEL = ACQDEV_MODEL,
+            MODEL_DESC = ACQDEV_MODEL,
+            FILTER_AC = ACQDEV_AC_MAINS,
+            REPORT_MAINS_FREQUENCY = ANLDEV_AC_MAINS,
+            RESIDENCE = ADDRESS,
+            INSTITUTION_ADDRESS = ADDRESS,
+            TELEPHONE_NUMBER = PHONE,
+            CONFIRM = MAN_CONFIRMED,
+            CONFIRM_CODE = MAN_CONFIRMED,
+            SCPTAG_CONFIRMED = MAN_CONFIRMED,
+            OVERREAD_TIME = MAN_DATE,
+            TIME_OF_REVIEW = MAN_DATE,
+            SCPTAG_REVIEW_DATE = MAN_DATE,
+            ACCESSION_NUMBER = ACCESSIONNUMBER,
+            SCPTAG_ACCNO = ACCESSIONNUMBER,
+            REFERRING_DEPARTMENT = ACCESSIONNUMBER,
+            QUERY_ORDER = ORDERSTORE,
+            RESERVED_POINTER_SECTION = ORDERSTORE,
+            ACCESSION_NUMBER_2_HIS = VISIT_ID,
+            HOSPITAL_ID = VISIT_ID,
+            EXAMATTR_ONLINE = DIAGNOSTIC_SUMMARY,
+            REFERENCE_ID = MAN_EDITED_MEAS,
+            PATIENT_SECOND_ID = SECOND_PATIENTID,
+            DRUG_THERAPY = DRUG_1,
+            MEDS_1 = DRUG_1,
+            MEDS_2 = DRUG_2,
+            MEDS_3 = DRUG_3,
+            MEDS_4 = DRUG_4,
+            MEDS_5 = DRUG_5,
+            MEDS_6 = DRUG_6,
+            /// <summary>
+            /// Values not given by the code: next free values. The HD_ names are also the keys of the start
+            /// bundle (SettingsCore.LoadCommandLine reads them with ToString()), so each keeps a value of its own.
+            /// </summary>
+            TRANSMISSION_ID = 403,
+            ACQUISTION_UNIT_CODE = 404,
+            HD_ID = 405,
+            HD_FIRSTNAME = 406,
+            HD_LASTNAME = 407,
+            HD_SEX = 408,
+            HD_BIRTHDATE = 409,
+            HD_RACE = 410,
+            HD_WEIGHT = 411,
+            HD_HEIGHT = 412,
+            HD_TECHNICIAN = 413,
         }
 
         /// <summary>
@@ -960,6 +1216,25 @@ namespace Cyrinor.ECG
             WEIGHT_UNITS_GR = 2,
             WEIGHT_UNITS_PD = 3,
             WEIGHT_UNITS_OZ = 4,
+            KG = WEIGHT_UNITS_KG,
+            KILOGRAMS = WEIGHT_UNITS_KG,
+            Kilogram = WEIGHT_UNITS_KG,
+            SCP_WEIGHT_KILOGRAMS = WEIGHT_UNITS_KG,
+            GR = WEIGHT_UNITS_GR,
+            GRAMS = WEIGHT_UNITS_GR,
+            Gram = WEIGHT_UNITS_GR,
+            SCP_WEIGHT_GRAMS = WEIGHT_UNITS_GR,
+            PD = WEIGHT_UNITS_PD,
+            POUNDS = WEIGHT_UNITS_PD,
+            Pounds = WEIGHT_UNITS_PD,
+            SCP_WEIGHT_POUNDS = WEIGHT_UNITS_PD,
+            OZ = WEIGHT_UNITS_OZ,
+            OUNCES = WEIGHT_UNITS_OZ,
+            Ounces = WEIGHT_UNITS_OZ,
+            SCP_WEIGHT_OUNCES = WEIGHT_UNITS_OZ,
+            NOT_SPECIFIED = WEIGHT_UNITS_UNSPEC,
+            UNSPECIFIED = WEIGHT_UNITS_UNSPEC,
+            SCP_WEIGHT_UNKNOWN = WEIGHT_UNITS_UNSPEC,
         }
     }
 }

@@ -259,7 +259,7 @@ namespace Cyrinor.database
                 {
                     SCP2000.Age age = SCP2000.SCPUtilsCalcAge((DateTime)BirthDate);
                     this.age = age.value;
-                    this.ageUnit = age.type;
+                    this.ageUnit = (Enumeration.AGE_TYPE)age.type;
                 }
                 return age;
             }
@@ -299,7 +299,7 @@ namespace Cyrinor.database
                 {
                     SCP2000.Age age=SCP2000.SCPUtilsCalcAge((DateTime)BirthDate);
                     this.age = age.value;
-                    this.ageUnit = age.type;
+                    this.ageUnit = (Enumeration.AGE_TYPE)age.type;
                 }
                 return ageUnit;
             }
