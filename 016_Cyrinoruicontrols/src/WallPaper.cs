@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 
 namespace Cyrinor.uicontrols
 {
-    using Enumeration;
+    using static Cyrinor.Enumeration;
 
     /// <summary>
     /// Every field here is static, so all WallPaper instances share one grid size, one set of

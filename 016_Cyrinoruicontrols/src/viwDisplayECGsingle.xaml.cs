@@ -13,7 +13,7 @@ using Cyrinor.ECG.SCP2000;
 
 namespace Cyrinor.uicontrols
 {
-    using Enumeration;
+    using static Cyrinor.Enumeration;
 
     /// <summary>
     /// Interaction logic for viwDisplayECGsingle.xaml

@@ -1,4 +1,4 @@
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using Cyrinor.ECG;
 
 using System;

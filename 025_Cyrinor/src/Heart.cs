@@ -12,7 +12,7 @@ using NLog;
 using Xamarin.Forms;
 
 using static Cyrinor.Localization.ResourceLocalizer;
-using static Enumeration;
+using static Cyrinor.Enumeration;
 
 namespace Cyrinor
 {

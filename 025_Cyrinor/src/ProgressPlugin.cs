@@ -7,7 +7,7 @@ using Cyrinor.database;
 using System.Threading;
 using Cyrinor.plugin;
 using Cyrinor.Localization;
-using Enumeration;
+using static Cyrinor.Enumeration;
 
 namespace Cyrinor
 {

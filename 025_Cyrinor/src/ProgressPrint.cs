@@ -9,7 +9,7 @@ using NLog;
 using Cyrinor.database;
 using Cyrinor.views;
 using Cyrinor.Localization;
-using Enumeration;
+using static Cyrinor.Enumeration;
 
 using Android.Content;
 using Android.OS;

@@ -5,7 +5,7 @@ using NLog;
 using Cyrinor.views;
 using Cyrinor.database;
 using Cyrinor.Localization;
-using Enumeration;
+using static Cyrinor.Enumeration;
 
 namespace Cyrinor
 {

@@ -1,4 +1,4 @@
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,4 @@
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using System.Windows.Controls;
 using Cyrinor.views;
 

@@ -1,7 +1,7 @@
 namespace Cyrinor.controls
 {
     using Cyrinor.database;
-    using Cyrinor.Enumeration;
+    using static Cyrinor.Enumeration;
     using Cyrinor.views;
     using System.Windows;
     using System.Windows.Controls;

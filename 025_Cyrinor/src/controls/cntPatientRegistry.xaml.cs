@@ -1,4 +1,4 @@
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using Cyrinor.views;
 using System.Windows.Controls;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
 using System.IO;
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using Mono.Data.Sqlite;
 using NLog;
 

@@ -8,7 +8,7 @@ using System.Xml.Serialization;
 using Cyrinor.database;
 using Cyrinor.ECG.SCP2000;
 using Cyrinor.ECG.XMLECG;
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using Cyrinor.ECG.SCPDefs;
 using Cyrinor.Exceptions;
 using Cyrinor.Interpr;

@@ -4,7 +4,7 @@ using Cyrinor.PDF.PDFCore;
 using Cyrinor.pdf;
 using Cyrinor.Localization;
 using Cyrinor.views;
-using Enumeration;
+using static Cyrinor.Enumeration;
 using NLog;
 using System;
 using System.Configuration;

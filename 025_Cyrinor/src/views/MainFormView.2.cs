@@ -38,7 +38,7 @@ using System.Windows.Markup;
 using Android.Support.Annotation;
 using Android.Views;
 using Cyrinor.hdplus;
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using FileProvider = Android.Support.V4.Content.FileProvider;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Cyrinor.uicontrols.logger;

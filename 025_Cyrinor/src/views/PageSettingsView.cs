@@ -7,7 +7,7 @@ namespace Cyrinor.views
     using Xamarin.Forms;
 
     using Cyrinor.HDplus.Manager;
-	using Enumeration;
+	using static Cyrinor.Enumeration;
     using Cyrinor.Localization;
     using Cyrinor.ECG;
     using Cyrinor.uicontrols;

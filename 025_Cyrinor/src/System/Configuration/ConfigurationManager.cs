@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Serialization;
 using Cyrinor;
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
 using Cyrinor.ECG;
 using NLog;
 using System.IO;
