@@ -940,96 +940,97 @@ namespace Cyrinor
         // Enumerativo per la lettura delle impostazioni relative ai formati LEADS_VIEW
         public enum LEADS_VIEW
         {
+            // Other names of these views, used by the display, the report and the settings, are aliases whose
+            // numbers follow the comments of PDFHelper.ParsePDFLeadView and the layouts DisplayECGsingle draws.
+            // They are placed so that ToString() still gives the original name of each value (except
+            // VIEW_12COMPLEX, which prints as LEADS_AVM).
+            NEHB_NOLUND = VIEW_6P6,
+            NEHB_RHYTHM = VIEW_6X3,
             /// <summary>
             /// These numbers are stored in settings, so they are not ordinal. VIEW_12X1 is 120 and
             /// VIEW_1X1 is 1. Changing a value breaks settings that were already saved.
             /// </summary>
             VIEW_3X1_1 = 0,
+            VIEW_6_1 = 107, // value not given by the code: next free value
+            WAVE_7_9 = VIEW_3X1_3,
+            WAVE_RHYTHM = VIEW_3X1,
+            NEHB_SYNCRONIZED = VIEW_3X4P0,
+            THREE_STANDARD_SYNCRONIZED = VIEW_3X5P1,
             VIEW_3X1_2 = 3,
+            LEADS_AVM = VIEW_12COMPLEX,
+            PRINT_V = 110, // value not given by the code: next free value
             VIEW_3X1_3 = 6,
+            THREE_V3V4 = VIEW_3X1_4,
+            SCATTER = VIEW_12X1,
             VIEW_3X1_4 = 9,
+            WAVE_13_15 = VIEW_3X1_5,
+            THREE = VIEW_3X1_1,
+            RHYTHM = VIEW_3X1,
+            VIEW_4_1 = 105, // value not given by the code: next free value
             VIEW_3X1_5 = 12,
+            WAVE_SINGOLA = VIEW_1X1,
+            MEDIAN_3_X_4_R = VIEW_12COMPLEX,
+            WAVE_DOUBLE_COLUMN = VIEW_6X2,
+            _Undefined = 118, // value not given by the code: next free value
+            STANDARD_SYNCRONIZED = VIEW_15X1,
+            TWELVEROWS = 117, // value not given by the code: next free value
+            LEAD_1_TREND = VIEW_1X1,
+            THREE_NCR_SYNCRONIZED = VIEW_3X4P3,
+            FOUR_COLUMN_THREE_RHYTHM_ONETWO = VIEW_3X5P0,
+            WAVE_TRIPLE_COLUMN_PLUS_III = VIEW_3X4P3,
             VIEW_12X1 = 120,
+            THREE_ASTRAL_SYNCRONIZED = VIEW_3X5P3,
+            EXTENDED_RHYTHM = VIEW_6X2,
+            VIEW_4_1_LONG = 106, // value not given by the code: next free value
+            WAVE_1_6_MACRO = VIEW_6P6,
             VIEW_15X1 = 15,
+            STANDARD_RHYTHM = VIEW_12X1,
             VIEW_6X2 = 24,
             VIEW_3X1 = 31,
+            WAVE_4_6 = VIEW_3X1_2,
+            WAVE_TRIPLE_COLUMN_PLUS = VIEW_3X4P0,
+            PRINT_MUSE_D3A3 = 109, // value not given by the code: next free value
+            THREE_V6R = VIEW_3X1_5,
+            SINGLE_ALL_LEAD = VIEW_15X1,
+            PRINT_V3 = 112, // value not given by the code: next free value
             VIEW_3X4P0 = 36,
             VIEW_3X4P1 = 37,
+            DOLAND = VIEW_12COMPLEX,
+            THREE_RANDOM_SYNCRONIZED = VIEW_3X4P1,
+            THREE_V1V2 = VIEW_3X1_3,
+            MULTIPLE = 116, // value not given by the code: next free value
+            _12 = VIEW_3X1_5,
+            WAVE_TRIPLE_COLUMN = VIEW_6X3,
             VIEW_3X4P3 = 38,
             VIEW_3X5P0 = 39,
+            BLANK = 102, // value not given by the code: next free value
+            ONEROW = 113, // value not given by the code: next free value
+            _9 = VIEW_3X1_4,
+            FOURROWS = 115, // value not given by the code: next free value
+            WAVE_10_12 = VIEW_3X1_4,
+            THREEROWS = 114, // value not given by the code: next free value
+            FOUR_COLUMN_THREE_RHYTHM_ONE = 101, // value not given by the code: next free value
+            WAVE_1_3 = VIEW_3X1_1,
+            S1S2S3 = 103, // value not given by the code: next free value
+            S3 = 104, // value not given by the code: next free value
+            FOUR_COLUMN_THREE_RHYTHM_III = VIEW_3X5P1,
+            _3 = VIEW_3X1_2,
+            PRINT_V2 = 111, // value not given by the code: next free value
+            _6 = VIEW_3X1_3,
+            NEHB_RHYTHM_ASTRAL = VIEW_3X5P0,
+            FOUR_COLUMN_SIX_RHYTHM_ONETWO = VIEW_3X5P3,
             VIEW_3X5P1 = 40,
+            _3x4Std_1 = VIEW_3X4P1,
+            WAVE_TRIPLE_COLUMN_PLUS_II = VIEW_3X4P1,
             VIEW_3X5P3 = 41,
             VIEW_6P6 = 48,
             VIEW_6X3 = 49,
-            VIEW_1X1 = 1,
-            VIEW_12COMPLEX = 100,
-            // Names of the same views used by the display, the report and the settings; the numbers follow
-            // the comments of PDFHelper.ParsePDFLeadView and the layouts drawn by DisplayECGsingle.
-            THREE = VIEW_3X1_1,
-            WAVE_1_3 = VIEW_3X1_1,
-            THREE_V = VIEW_3X1_2,
-            WAVE_4_6 = VIEW_3X1_2,
-            _3 = VIEW_3X1_2,
-            THREE_V1V2 = VIEW_3X1_3,
-            WAVE_7_9 = VIEW_3X1_3,
-            _6 = VIEW_3X1_3,
-            THREE_V3V4 = VIEW_3X1_4,
-            WAVE_10_12 = VIEW_3X1_4,
-            _9 = VIEW_3X1_4,
-            THREE_V6R = VIEW_3X1_5,
-            WAVE_13_15 = VIEW_3X1_5,
-            _12 = VIEW_3X1_5,
-            STANDARD_RHYTHM = VIEW_12X1,
-            SCATTER = VIEW_12X1,
-            STANDARD_SYNCRONIZED = VIEW_15X1,
-            SINGLE_ALL_LEAD = VIEW_15X1,
-            EXTENDED_RHYTHM = VIEW_6X2,
-            WAVE_DOUBLE_COLUMN = VIEW_6X2,
-            RHYTHM = VIEW_3X1,
-            WAVE_RHYTHM = VIEW_3X1,
-            NEHB_SYNCRONIZED = VIEW_3X4P0,
-            WAVE_TRIPLE_COLUMN_PLUS = VIEW_3X4P0,
-            THREE_RANDOM_SYNCRONIZED = VIEW_3X4P1,
-            WAVE_TRIPLE_COLUMN_PLUS_II = VIEW_3X4P1,
-            _3x4Std_1 = VIEW_3X4P1,
-            THREE_NCR_SYNCRONIZED = VIEW_3X4P3,
-            WAVE_TRIPLE_COLUMN_PLUS_III = VIEW_3X4P3,
+            VIEW_6_1_LONG = 108, // value not given by the code: next free value
             THREECHANNELS_3_X_4_R = VIEW_3X4P3,
-            NEHB_RHYTHM_ASTRAL = VIEW_3X5P0,
-            FOUR_COLUMN_THREE_RHYTHM_ONETWO = VIEW_3X5P0,
-            THREE_STANDARD_SYNCRONIZED = VIEW_3X5P1,
-            FOUR_COLUMN_THREE_RHYTHM_III = VIEW_3X5P1,
-            THREE_ASTRAL_SYNCRONIZED = VIEW_3X5P3,
-            FOUR_COLUMN_SIX_RHYTHM_ONETWO = VIEW_3X5P3,
-            NEHB_NOLUND = VIEW_6P6,
-            WAVE_1_6_MACRO = VIEW_6P6,
-            NEHB_RHYTHM = VIEW_6X3,
-            WAVE_TRIPLE_COLUMN = VIEW_6X3,
+            VIEW_1X1 = 1,
             NEHB_ASTRAL = VIEW_1X1,
-            WAVE_SINGOLA = VIEW_1X1,
-            LEAD_1_TREND = VIEW_1X1,
-            DOLAND = VIEW_12COMPLEX,
-            LEADS_AVM = VIEW_12COMPLEX,
-            MEDIAN_3_X_4_R = VIEW_12COMPLEX,
-            // Values not given by the code: next free values.
-            FOUR_COLUMN_THREE_RHYTHM_ONE = 101,
-            BLANK = 102,
-            S1S2S3 = 103,
-            S3 = 104,
-            VIEW_4_1 = 105,
-            VIEW_4_1_LONG = 106,
-            VIEW_6_1 = 107,
-            VIEW_6_1_LONG = 108,
-            PRINT_MUSE_D3A3 = 109,
-            PRINT_V = 110,
-            PRINT_V2 = 111,
-            PRINT_V3 = 112,
-            ONEROW = 113,
-            THREEROWS = 114,
-            FOURROWS = 115,
-            MULTIPLE = 116,
-            TWELVEROWS = 117,
-            _Undefined = 118
+            THREE_V = VIEW_3X1_2,
+            VIEW_12COMPLEX = 100,
         }
         /// <summary>
         /// A leads view handed on unchanged to the display and button controls, which take a LEADS_VIEW.

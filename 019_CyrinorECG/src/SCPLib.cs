@@ -296,6 +296,9 @@ namespace Cyrinor.ECG
         /// </summary>
         public enum LEAD
         {
+            // Aliases are placed so that ToString() still gives the original name of each value.
+            UNUSED = UNSPEC,
+            LEAD_MF = 94, // value not given by the code: next free value
             /// <summary>
             /// The values are the numeric lead codes stored in the file and marshalled as integers;
             /// they must not be renumbered.
@@ -306,29 +309,40 @@ namespace Cyrinor.ECG
             V1 = 3,
             V2 = 4,
             V3 = 5,
+            LEAD_tFM = 95, // value not given by the code: next free value
             V4 = 6,
             V5 = 7,
+            LEAD_aVF = AVF,
             V6 = 8,
             V7 = 9,
             V2R = 10,
             V3R = 11,
             V4R = 12,
+            VECTOR_X = X,
+            VECTOR_Y = Y,
             V5R = 13,
+            VECTOR_Z = Z,
             V6R = 14,
             V7R = 15,
             X = 16,
             Y = 17,
             Z = 18,
             CC5 = 19,
+            LEAD_RHYTHM_V1 = V1,
+            LEAD_mFt = 96, // value not given by the code: next free value
             CM5 = 20,
             LEFT_ARM = 21,
             RIGHT_ARM = 22,
             LEFT_LEG = 23,
             FRANK_I = 24,
+            LEAD_RHYTHM_V5 = V5,
             FRANK_E = 25,
             FRANK_C = 26,
             FRANK_A = 27,
+            LEAD_M = 99, // value not given by the code: next free value
+            LEAD_FM = 93, // value not given by the code: next free value
             FRANK_M = 28,
+            SCP_LEADS = UNSPEC,
             FRANK_F = 29,
             FRANK_H = 30,
             /// <summary>
@@ -354,6 +368,7 @@ namespace Cyrinor.ECG
             Z_CAL = 48,
             CC5_CAL = 49,
             CM5_CAL = 50,
+            DI_II = 92, // value not given by the code: next free value
             LEFT_ARM_CAL = 51,
             RIGHT_ARM_CAL = 52,
             LEFT_LEG_CAL = 53,
@@ -369,28 +384,42 @@ namespace Cyrinor.ECG
             /// </summary>
             III = 61,
             AVR = 62,
+            LEAD_R = 97, // value not given by the code: next free value
             AVL = 63,
             AVF = 64,
+            aVL = AVL,
             AVR_NEG = 65,
             V8 = 66,
+            Abl = 100, // value not given by the code: next free value
+            LEAD_S = 98, // value not given by the code: next free value
             V9 = 67,
             V8R = 68,
             V9R = 69,
             D = 70,
             A = 71,
             J = 72,
+            LEAD_RHYTHM_II = II,
+            aVR = AVR,
             DEFIB_AL = 73,
             EXT_PACING_AP = 74,
+            LEAD_aVR = AVR,
+            DI = I,
+            NEG_AVR = AVR_NEG,
             A1 = 75,
             A2 = 76,
             A3 = 77,
+            V_LEFT = II, // the limb lead without the left arm electrode
             A4 = 78,
+            aVRneg = AVR_NEG,
             /// <summary>
             /// Calibration variants of the leads added from 66 on continue from 79.
             /// </summary>
             V8_CAL = 79,
+            V_RIGHT = III, // the limb lead without the right arm electrode
             V9_CAL = 80,
             V8R_CAL = 81,
+            LEAD_aVL = AVL,
+            DII = II,
             V9R_CAL = 82,
             D_CAL = 83,
             A_CAL = 84,
@@ -402,46 +431,11 @@ namespace Cyrinor.ECG
             IA = 87,
             IANASCP = 88,
             DB = 89,
+            NONE = UNSPEC,
             MaineI = 90,
             MaineII = 91,
-            NONE = UNSPEC,
-            SCP_LEADS = UNSPEC,
-            UNUSED = UNSPEC,
-            DI = I,
-            DII = II,
-            DIII = III,
-            LEAD_RHYTHM_II = II,
-            LEAD_RHYTHM_V1 = V1,
-            LEAD_RHYTHM_V5 = V5,
-            aVR = AVR,
-            LEAD_aVR = AVR,
-            aVL = AVL,
-            LEAD_aVL = AVL,
             aVF = AVF,
-            LEAD_aVF = AVF,
-            NEG_AVR = AVR_NEG,
-            aVRneg = AVR_NEG,
-            VECTOR_X = X,
-            VECTOR_Y = Y,
-            VECTOR_Z = Z,
-            /// <summary>
-            /// The limb lead that does not use the left (right) arm electrode: II (III).
-            /// </summary>
-            V_LEFT = II,
-            V_RIGHT = III,
-            /// <summary>
-            /// Values not given by the code: next free values. Campione computes DI_II, LEAD_FM, LEAD_MF,
-            /// LEAD_tFM and LEAD_mFt from DI and DII and switches on them beside DIII, AVR, AVL and AVF.
-            /// </summary>
-            DI_II = 92,
-            LEAD_FM = 93,
-            LEAD_MF = 94,
-            LEAD_tFM = 95,
-            LEAD_mFt = 96,
-            LEAD_R = 97,
-            LEAD_S = 98,
-            LEAD_M = 99,
-            Abl = 100,
+            DIII = III,
         }
 
         /// <summary>
