@@ -942,8 +942,7 @@ namespace Cyrinor
         {
             // Other names of these views, used by the display, the report and the settings, are aliases whose
             // numbers follow the comments of PDFHelper.ParsePDFLeadView and the layouts DisplayECGsingle draws.
-            // They are placed so that ToString() still gives the original name of each value (except
-            // VIEW_12COMPLEX, which prints as LEADS_AVM).
+            // They are placed so that ToString() still gives the original name of each value.
             NEHB_NOLUND = VIEW_6P6,
             NEHB_RHYTHM = VIEW_6X3,
             /// <summary>
@@ -957,19 +956,20 @@ namespace Cyrinor
             NEHB_SYNCRONIZED = VIEW_3X4P0,
             THREE_STANDARD_SYNCRONIZED = VIEW_3X5P1,
             VIEW_3X1_2 = 3,
-            LEADS_AVM = VIEW_12COMPLEX,
             PRINT_V = 110, // value not given by the code: next free value
             VIEW_3X1_3 = 6,
             THREE_V3V4 = VIEW_3X1_4,
             SCATTER = VIEW_12X1,
             VIEW_3X1_4 = 9,
+            LEADS_AVM = VIEW_12COMPLEX,
             WAVE_13_15 = VIEW_3X1_5,
             THREE = VIEW_3X1_1,
             RHYTHM = VIEW_3X1,
             VIEW_4_1 = 105, // value not given by the code: next free value
             VIEW_3X1_5 = 12,
             WAVE_SINGOLA = VIEW_1X1,
-            MEDIAN_3_X_4_R = VIEW_12COMPLEX,
+            VIEW_6_1_LONG = 108, // value not given by the code: next free value
+            WAVE_TRIPLE_COLUMN_PLUS_III = VIEW_3X4P3,
             WAVE_DOUBLE_COLUMN = VIEW_6X2,
             _Undefined = 118, // value not given by the code: next free value
             STANDARD_SYNCRONIZED = VIEW_15X1,
@@ -977,7 +977,6 @@ namespace Cyrinor
             LEAD_1_TREND = VIEW_1X1,
             THREE_NCR_SYNCRONIZED = VIEW_3X4P3,
             FOUR_COLUMN_THREE_RHYTHM_ONETWO = VIEW_3X5P0,
-            WAVE_TRIPLE_COLUMN_PLUS_III = VIEW_3X4P3,
             VIEW_12X1 = 120,
             THREE_ASTRAL_SYNCRONIZED = VIEW_3X5P3,
             EXTENDED_RHYTHM = VIEW_6X2,
@@ -1014,6 +1013,7 @@ namespace Cyrinor
             S1S2S3 = 103, // value not given by the code: next free value
             S3 = 104, // value not given by the code: next free value
             FOUR_COLUMN_THREE_RHYTHM_III = VIEW_3X5P1,
+            MEDIAN_3_X_4_R = VIEW_12COMPLEX,
             _3 = VIEW_3X1_2,
             PRINT_V2 = 111, // value not given by the code: next free value
             _6 = VIEW_3X1_3,
@@ -1025,7 +1025,6 @@ namespace Cyrinor
             VIEW_3X5P3 = 41,
             VIEW_6P6 = 48,
             VIEW_6X3 = 49,
-            VIEW_6_1_LONG = 108, // value not given by the code: next free value
             THREECHANNELS_3_X_4_R = VIEW_3X4P3,
             VIEW_1X1 = 1,
             NEHB_ASTRAL = VIEW_1X1,
