@@ -2,10 +2,9 @@ namespace Cyrinor.controls
 {
     using Cyrinor.views;
     using System;
-    using System.Windows;
-    using System.Windows.Controls;
+    using Xamarin.Forms;
 
-    public partial class cntPopUp : UserControl
+    public partial class cntPopUp : ContentView
     {
         /// <summary>
         /// The view is held in a static field, so every instance shares the view created by the
@@ -17,7 +16,7 @@ namespace Cyrinor.controls
         {
             this.InitializeComponent();
             myView = new PagePopUpView(this);
-            this.DataContext = myView;
+            this.BindingContext = myView;
         }
 
         /// <summary>
