@@ -6,28 +6,18 @@ namespace Cyrinor.controls
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Media;
+    using Xamarin.Forms;
 
-    public partial class cntArchive : UserControl
+    public partial class cntArchive : ContentView
     {
         /// <summary>
-        /// Static, shared by all archive instances; the last constructor wins.
+        /// The view that shows this control (it takes the control as its Content).
         /// </summary>
-        private static PageArchiveView myArchiveView;
-
-        /// <summary>
-        /// Static and shared with Touch.Hold. It is reset on each press and set by vertical
-        /// scrolling.
-        /// </summary>
-        public static bool isScrollChanged;
+        private PageArchiveView myArchiveView { get { return (PageArchiveView)Parent; } }
 
         public cntArchive()
         {
             this.InitializeComponent();
-            myArchiveView = new PageArchiveView(this);
-            DataContext = myArchiveView;
         }
 
         /// <summary>
@@ -39,11 +29,11 @@ namespace Cyrinor.controls
             set { myArchiveView.Exams = value; }
         }
 
-        private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void UserControl_SizeChanged(object sender, EventArgs e)
         {
             if (myArchiveView.MySize == System.Drawing.Size.Empty)
             {
-                myArchiveView.MySize = new System.Drawing.Size((int)e.NewSize.Width, (int)e.NewSize.Height);
+                myArchiveView.MySize = new System.Drawing.Size((int)Width, (int)Height);
             }
         }
 
@@ -67,7 +57,7 @@ namespace Cyrinor.controls
                 // Returns null, not an empty list, when nothing is selected.
                 if (myDataGrid == null || myDataGrid.SelectedItem == null)
                     return null;
-                return myDataGrid.SelectedItems.Cast<Exam>().ToList();
+                return new List<Exam>() { (Exam)myDataGrid.SelectedItem };
             }
         }
 
@@ -84,45 +74,17 @@ namespace Cyrinor.controls
             }
         }
 
-        private void SelectRow(object sender, DependencyObject dependency)
+        private void SelectRow(object sender, object row)
         {
-            // Clicks that do not land inside a row, such as on headers or empty space, yield null
-            // and leave the archive button unchanged.
-            DataGridRow row = ItemsControl.ContainerFromElement((DataGrid)sender, dependency) as DataGridRow;
+            // A cleared selection yields null and leaves the archive button unchanged.
             if (row == null)
                 return;
             myArchiveView.ENABLEArchiveButton(true, null);
         }
 
-        private void myDataGrid_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void myDataGrid_MouseUp(object sender, SelectedItemChangedEventArgs e)
         {
-            SelectRow(sender, e.OriginalSource as DependencyObject);
-        }
-
-        private void myDataGrid_TouchDown(object sender, System.Windows.Input.TouchEventArgs e)
-        {
-            SelectRow(sender, e.OriginalSource as DependencyObject);
-        }
-
-        /// <summary>
-        /// Long press toggles the selection of the pressed row
-        /// </summary>
-        private new async void PreviewMouseDown(object sender, System.Windows.Input.InputEventArgs e)
-        {
-            // Cleared before waiting, so only scrolling during this press cancels the long press.
-            isScrollChanged = false;
-            // A press held for 700 ms without release or vertical scroll toggles the row under the
-            // pointer.
-            if (await Touch.Hold((DataGrid)sender, TimeSpan.FromMilliseconds(700)))
-            {
-                DataGridRow row = GetVisualParentByType((FrameworkElement)e.OriginalSource, typeof(DataGridRow)) as DataGridRow;
-                if (row == null)
-                    return;
-                row.IsSelected = !row.IsSelected;
-                // Setting Handled after the await may not stop routing that already happened while
-                // the hold was pending.
-                e.Handled = true;
-            }
+            SelectRow(sender, e.SelectedItem);
         }
 
         public void Filter(string Filter)
@@ -130,29 +92,9 @@ namespace Cyrinor.controls
             myArchiveView.FilterString = Filter;
         }
 
-        private void myDataGrid_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void myDataGrid_MouseDoubleClick(object sender, ItemTappedEventArgs e)
         {
-            myArchiveView.myDataGrid_MouseDoubleClick(sender, e);
-        }
-
-        /// <summary>
-        /// Returns the first visual ancestor (or the object itself) of the given type
-        /// </summary>
-        public static DependencyObject GetVisualParentByType(DependencyObject startObject, Type type)
-        {
-            DependencyObject parent = startObject;
-            // The walk includes the start object itself; it returns null if no ancestor matches.
-            while (parent != null && !type.IsInstanceOfType(parent))
-            {
-                parent = VisualTreeHelper.GetParent(parent);
-            }
-            return parent;
-        }
-
-        private void myDataGrid_ScrollChanged(object sender, ScrollChangedEventArgs e)
-        {
-            // Horizontal scrolling leaves the flag false, so it does not cancel a long press.
-            isScrollChanged = e.VerticalChange != 0;
+            myArchiveView.ItemTapped(sender, e);
         }
     }
 }

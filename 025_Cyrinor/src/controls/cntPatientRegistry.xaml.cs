@@ -1,23 +1,22 @@
 using static Cyrinor.Enumeration;
 using Cyrinor.views;
-using System.Windows.Controls;
+using System;
+using Xamarin.Forms;
 
 namespace Cyrinor.controls
 {
     /// <summary>
     /// Logica di interazione per cntPatientRegistry.xaml
     /// </summary>
-    public partial class cntPatientRegistry : UserControl
+    public partial class cntPatientRegistry : ContentView
     {
         /// <summary>
-        /// Static field: the last cntPatientRegistry built owns the shared form view model.
+        /// The view that shows this control (it takes the control as its Content).
         /// </summary>
-        static PagePatientRegistryView myPagePatientRegistryView;
+        PagePatientRegistryView myPagePatientRegistryView { get { return (PagePatientRegistryView)Parent; } }
         public cntPatientRegistry()
         {
             InitializeComponent();
-            myPagePatientRegistryView = new PagePatientRegistryView(this);
-            this.DataContext = myPagePatientRegistryView;
         }
 
         public void Refresh() {  myPagePatientRegistryView.Refresh(); }
@@ -40,12 +39,12 @@ namespace Cyrinor.controls
         /// The form is laid out once, on the first size change with a real size; later resizes keep
         /// that size.
         /// </summary>
-        private void UserControl_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
+        private void UserControl_SizeChanged(object sender, EventArgs e)
         {
             if (myPagePatientRegistryView.mySize == new System.Drawing.Size(0, 0))
             {
                 // Truncating casts turn a measured 800.6 by 600.2 into 800 by 600.
-                var newSize = new System.Drawing.Size((int)e.NewSize.Width, (int)e.NewSize.Height);
+                var newSize = new System.Drawing.Size((int)Width, (int)Height);
                 myPagePatientRegistryView.mySize = newSize;
                 // Change without a tab is called only after mySize is set, so the first layout
                 // uses the measured size.

@@ -7,16 +7,13 @@ namespace Cyrinor.controls
     public partial class cntPopUp : ContentView
     {
         /// <summary>
-        /// The view is held in a static field, so every instance shares the view created by the
-        /// most recently constructed control; earlier instances forward to that newer view.
+        /// The view that shows this control (it takes the control as its Content).
         /// </summary>
-        private static PagePopUpView myView;
+        private PagePopUpView myView { get { return (PagePopUpView)Parent; } }
 
         public cntPopUp()
         {
             this.InitializeComponent();
-            myView = new PagePopUpView(this);
-            this.BindingContext = myView;
         }
 
         /// <summary>

@@ -3,21 +3,19 @@ namespace Cyrinor.controls
     using Cyrinor.database;
     using Cyrinor.views;
     using System.Collections.Generic;
-    using System.Windows;
-    using System.Windows.Controls;
+    using System;
+    using Xamarin.Forms;
 
-    public partial class cntWorkingList : UserControl
+    public partial class cntWorkingList : ContentView
     {
         /// <summary>
-        /// Static, so all working list instances share the view from the newest one.
+        /// The view that shows this control (it takes the control as its Content).
         /// </summary>
-        private static PageWorkingListView myWorkingListView;
+        private PageWorkingListView myWorkingListView { get { return (PageWorkingListView)Parent; } }
 
         public cntWorkingList()
         {
             this.InitializeComponent();
-            myWorkingListView = new PageWorkingListView(this);
-            DataContext = myWorkingListView;
         }
 
         /// <summary>
@@ -32,13 +30,13 @@ namespace Cyrinor.controls
         /// <summary>
         /// recupera seza del controllo
         /// </summary>
-        private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void UserControl_SizeChanged(object sender, EventArgs e)
         {
             // Records the first non-empty size only; later resizes are ignored.
             if (myWorkingListView.MySize == System.Drawing.Size.Empty)
             {
                 // Width and height are truncated to whole pixels by the int cast.
-                myWorkingListView.MySize = new System.Drawing.Size((int)e.NewSize.Width, (int)e.NewSize.Height);
+                myWorkingListView.MySize = new System.Drawing.Size((int)Width, (int)Height);
             }
         }
 
@@ -67,22 +65,7 @@ namespace Cyrinor.controls
             get { return myWorkingListView.SelectedItem; }
         }
 
-        private void SelectRow(object sender, DependencyObject dependency)
-        {
-            DataGridRow row = ItemsControl.ContainerFromElement((DataGrid)sender, dependency) as DataGridRow;
-        }
-
-        private void myDataGrid_MouseUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            SelectRow(sender, e.OriginalSource as DependencyObject);
-        }
-
-        private void myDataGrid_TouchDown(object sender, System.Windows.Input.TouchEventArgs e)
-        {
-            SelectRow(sender, e.OriginalSource as DependencyObject);
-        }
-
-        private void myDataGrid_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void myDataGrid_MouseDoubleClick(object sender, ItemTappedEventArgs e)
         {
             myWorkingListView.myDataGrid_MouseDoubleClick(sender, e);
         }
