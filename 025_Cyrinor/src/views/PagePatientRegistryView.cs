@@ -581,6 +581,54 @@ namespace Cyrinor.views
             Grid.SetColumn(btnOtherInfo, 2);
             myCntPatientRegistry.myGridButtons.Children.Add(btnOtherInfo);
         }
+        /// <summary>
+        /// Builds the tab buttons and every field of the three tabs (all static, so a new call
+        /// replaces the fields for every instance), fills the age unit picker and wires the focus
+        /// handlers that keep age, unit and birth date consistent.
+        /// </summary>
+        private void InitializeControl()
+        {
+            ToolButton();
+
+            txtPatientId = new Entry();
+            txtFirstname = new Entry();
+            txtLastname = new Entry();
+            rdoGender = new viwPicker { Name = "rdoGender" };
+            rdoRace = new viwPicker { Name = "rdoRace" };
+            txtAddress = new Entry();
+            txtCity = new Entry();
+            txtAge = new Entry { Keyboard = Keyboard.Numeric };
+            txtMail = new Entry { Keyboard = Keyboard.Email };
+            txtTelephone = new Entry { Keyboard = Keyboard.Telephone };
+            txtCountry = new Entry();
+            txtDepartmentId = new Entry { Keyboard = Keyboard.Numeric };
+            txtWeight = new Entry { Keyboard = Keyboard.Numeric };
+            pickWeightUM = new viwPicker { Name = "pickWeightUM" };
+            txtHeight = new Entry { Keyboard = Keyboard.Numeric };
+            rdoHeightUM = new viwPicker { Name = "rdoHeightUM" };
+            txtSystolic = new Entry { Keyboard = Keyboard.Numeric };
+            txtDystolic = new Entry { Keyboard = Keyboard.Numeric };
+            txtDrugTherapy = new Entry();
+            txtNote = new Entry();
+            txtTechnician = new Entry();
+            txtAccessionNumber = new Entry();
+            txtSPO2 = new Entry { Keyboard = Keyboard.Numeric };
+            txtIndication = new Entry();
+            txtMobile = new Entry { Keyboard = Keyboard.Telephone };
+
+            pickAgeUnit = new viwPicker { Name = "pickAgeUnit" };
+            pickAgeUnit.Add(typeof(Enumeration.AGE_TYPE));
+            dteBirthDate = new Cyrinor.uicontrols.DatePicker { Name = "dteBirthDate" };
+            btnClearBirthDate = new Cyrinor.uicontrols.Button { Text = "X" };
+            btnClearBirthDate.Clicked += btnClearBirthDate_Click;
+            lblWeightUM = new Cyrinor.uicontrols.Label();
+            lblHeightUM = new Cyrinor.uicontrols.Label();
+
+            txtAge.Unfocused += manage_LostFocus;
+            pickAgeUnit.Unfocused += manage_LostFocus;
+            dteBirthDate.Unfocused += manage_LostFocus;
+        }
+
         public void Refresh()
         {
             InitializeControl();
