@@ -6,12 +6,9 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml.Serialization;
 using Cyrinor.database;
-using Cyrinor.ECG.SCP2000;
-using Cyrinor.ECG.XMLECG;
+using static Cyrinor.ECG.SCP2000;
 using static Cyrinor.Enumeration;
 using Cyrinor.ECG.SCPDefs;
-using Cyrinor.Exceptions;
-using Cyrinor.Interpr;
 using static Cyrinor.PDF.PDFCore;
 using NLog;
 
