@@ -18,7 +18,6 @@ namespace Cyrinor.views
     using Cyrinor.HDplus.Manager;
     using Cyrinor.HDplus.Manager.Sample;
     using Cyrinor.plugin;
-    using Utils = SharedUtilities.Utils;
     using SettingsDB = plugin.SETTINGS;
     using Cyrinor.controls;
     using Cyrinor.database;

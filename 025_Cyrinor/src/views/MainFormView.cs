@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Cyrinor.controls;
 using Cyrinor.ECG;
-using Cyrinor.ECG.FileFormatContinuous;
 using Cyrinor.Localization;
 using NLog;
 using Cyrinor.database;

@@ -1,13 +1,8 @@
-using Cyrinor.controls.ScrollExtension;
 using Cyrinor.database;
-using Cyrinor.DisplayECGsingle;
-using Cyrinor.eventargs;
-using Cyrinor.HardwareSupport;
 using Cyrinor.HDplus.Manager;
 using Cyrinor.HDplus.Manager.Device;
 using Cyrinor.Localization;
 using Cyrinor.print;
-using Cyrinor.xml.touchPlug;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

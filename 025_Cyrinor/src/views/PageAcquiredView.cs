@@ -1,6 +1,5 @@
 using System;
 using Cyrinor.Localization;
-using Cyrinor.SharedUtilities;
 using Xamarin.Forms;
 using NLog;
 using Cyrinor.controls;

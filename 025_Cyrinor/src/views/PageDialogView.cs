@@ -4,6 +4,7 @@ using Cyrinor.uicontrols;
 using System;
 using static Cyrinor.Localization.ResourceLocalizer;
 using Xamarin.Forms;
+using Label = Xamarin.Forms.Label;
 using static Cyrinor.SettingsCore;
 
 namespace Cyrinor.views

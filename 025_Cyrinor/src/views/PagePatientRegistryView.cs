@@ -5,7 +5,6 @@ using NLog;
 using Cyrinor.database;
 using Cyrinor.Localization;
 using Cyrinor.scp;
-using Cyrinor.scprulesinterpreter;
 using Cyrinor.behavior;
 using Cyrinor.controls;
 using Cyrinor.uicontrols;

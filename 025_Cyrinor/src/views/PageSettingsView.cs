@@ -17,6 +17,7 @@ namespace Cyrinor.views
 
     using Size = System.Drawing.Size;
     using Color = Xamarin.Forms.Color;
+    using Button = Xamarin.Forms.Button;
 
     public partial class PageSettingsView : ContentView
 	{

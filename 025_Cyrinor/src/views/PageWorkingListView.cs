@@ -9,7 +9,6 @@ using Cyrinor.Localization;
 using System.ComponentModel;
 using Color = Xamarin.Forms.Color;
 using Size = System.Drawing.Size;
-using Cyrinor.SharedUtilities;
 using Xamarin.Forms;
 using Button = Xamarin.Forms.Button;
 
