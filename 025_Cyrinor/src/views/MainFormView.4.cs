@@ -190,6 +190,9 @@ namespace Cyrinor.views
             myWorkingList = new PageWorkingListView(new cntWorkingList());
             frmRight.Content = myButton;
 
+            // The leads shown until a recorder tells its channels: the 12 standard ones.
+            CreateLeadFacility(12);
+
             // Database: made on first start, its version record checked against this software.
             DatabaseHelper.DatabasePath = SettingsCore.DatabasePath;
             DatabaseHelper.DatabaseName = SettingsCore.DatabaseName;
@@ -513,12 +516,27 @@ namespace Cyrinor.views
             switch (e.ReturnCode)
             {
                 case SearchHDplus.RETURN_CODE.OK:
-                    LaunchOnMainThread(() => DISPLAYEvent(this, null));
+                    LaunchOnMainThread(() =>
+                    {
+                        // 8 channels give the 12 standard leads, 11 the 15 leads with the extra ones.
+                        CreateLeadFacility((byte)((hdPlus.Device.ChannelsCount ?? 8) + 4));
+                        myDatabaseExam.SetLeadsCount(Enumeration.LeadFacility.Instance.NumOfLeads);
+                        DISPLAYEvent(this, null);
+                    });
                     break;
                 case SearchHDplus.RETURN_CODE.RESET_PLUGIN:
                     LaunchOnMainThread(() => RefreshPluginSettings());
                     break;
             }
+        }
+
+        private static void CreateLeadFacility(byte numOfLeads)
+        {
+            Enumeration.LeadFacility.Create(numOfLeads,
+                new Cyrinor.ECG.SCPDefs.LEAD[] { SettingsCore.LeadExtraE1, SettingsCore.LeadExtraE2, SettingsCore.LeadExtraE3 },
+                new Cyrinor.ECG.SCPDefs.LEAD[] { SettingsCore.PrintRhythmLead1, SettingsCore.PrintRhythmLead2, SettingsCore.PrintRhythmLead3 },
+                SettingsCore.ProgressbarLead,
+                SettingsCore.Order == Enumeration.LEADS_ORDER.CABRERA);
         }
 
         private void MessageEvent(object sender, MessageEventsArgs e)
@@ -564,11 +582,11 @@ namespace Cyrinor.views
             RemoveShowedPopUp();
             SettingsCore.Screen = Enumeration.SCREEN.ACQUIRED;
             myAcquired.Exam = myDatabaseExam;
-            myGrid.RowDefinitions[0].Height = TOP_ACQUIRED_HEIGHT;
-            frmTop.HeightRequest = TOP_ACQUIRED_HEIGHT;
             frmTop.Content = myAcquired;
             frmCenter.Content = myDisplay;
             frmBottom.Content = myProgressBar;
+            myGrid.RowDefinitions[0].Height = TOP_ACQUIRED_HEIGHT;
+            frmTop.HeightRequest = TOP_ACQUIRED_HEIGHT;
             myButton.ChangeButton(SettingsCore.Screen);
             myButton.btnSaveUpdate_caption = myDatabaseExam.IsSaved;
             myButton.btnDeleteRepeat_enable = !myDatabaseExam.IsArchived;

@@ -229,7 +229,9 @@ namespace Cyrinor.views
                 case SCREEN.NONE:
                     break;
                 default:
-                    buttons.AddRange(new[] { btnId, btnExam, btnWorkingList, btnSettings, btnExit });
+                    // The main screen before the live trace: its control buttons wait for the trace
+                    // (ButtonsControl_enable).
+                    buttons.AddRange(new[] { btnAuto, btnId, btnGain, btnRate, btnMuscolar, btnGrid, btnLayout, btnArrhythmia, btnPrintRealtime, btnRev, btnExam, btnWorkingList, btnSettings, btnExit });
                     break;
             }
 
@@ -250,6 +252,11 @@ namespace Cyrinor.views
             if (screen == SCREEN.ARCHIVE)
             {
                 ButtonsArchive_enable = false;
+            }
+            if (screen != SCREEN.REALTIME && buttons.Contains(btnAuto))
+            {
+                ButtonsControl_enable = false;
+                btnRev.IsEnabled = false;
             }
             Captions();
         }
