@@ -92,9 +92,19 @@ namespace Cyrinor.controls
             myArchiveView.FilterString = Filter;
         }
 
+        /// <summary>
+        /// The row tapped last: a second tap on it is the double click that opens the exam; the
+        /// first one selects it.
+        /// </summary>
+        private object _tappedItem;
+
         private void myDataGrid_MouseDoubleClick(object sender, ItemTappedEventArgs e)
         {
-            myArchiveView.ItemTapped(sender, e);
+            if (e.Item != null && e.Item == _tappedItem)
+            {
+                myArchiveView.ItemTapped(sender, e);
+            }
+            _tappedItem = e.Item;
         }
     }
 }

@@ -65,9 +65,19 @@ namespace Cyrinor.controls
             get { return myWorkingListView.SelectedItem; }
         }
 
+        /// <summary>
+        /// The row tapped last: a second tap on it is the double click that takes the item; the
+        /// first one selects it.
+        /// </summary>
+        private object _tappedItem;
+
         private void myDataGrid_MouseDoubleClick(object sender, ItemTappedEventArgs e)
         {
-            myWorkingListView.myDataGrid_MouseDoubleClick(sender, e);
+            if (e.Item != null && e.Item == _tappedItem)
+            {
+                myWorkingListView.myDataGrid_MouseDoubleClick(sender, e);
+            }
+            _tappedItem = e.Item;
         }
     }
 }

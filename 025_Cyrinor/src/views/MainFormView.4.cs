@@ -261,6 +261,7 @@ namespace Cyrinor.views
             PageSettingsView.ENABLEButtonCheckLicenseEvent += ENABLEButtonCheckLicenseEvent;
             PagePopUpView.TICKPOPUP_CLOSEEvent += TICKPOPUP_CLOSEEvent;
             Cyrinor.controls.ProgressBar.CHANGE_RHYTMEvent += CHANGE_RHYTMEvent;
+            Cyrinor.uicontrols.DisplayECGsingle.PrintPageEvent += PrintPageEvent;
 
             PageButtonView.AUTOEvent += AUTOEvent;
             PageButtonView.FORCEEvent += FORCEEvent;
@@ -782,8 +783,10 @@ namespace Cyrinor.views
             frmTop.HeightRequest = TOP_NORMAL_HEIGHT;
             frmCenter.Content = myDisplay;
             frmBottom.Content = myProgressBar;
-            myProgressBar.Freeze = true;
             myButton.ChangeButton(SettingsCore.Screen);
+            // The overview bar shows the whole recording, still, to choose the span on.
+            AnalizeAndDisplayOnProgessBar(bufSamplesACHP);
+            myProgressBar.Freeze = true;
             ScrollPosition(PointMouse, (int)myProgressBar.myScroll.ScrollX);
             myLogger.Debug("END");
         }
@@ -1052,6 +1055,22 @@ namespace Cyrinor.views
             AlarmPlay(true);
         }
 
+        /// <summary>
+        /// A page of the realtime print trace (filter thread): queued for the printer when the
+        /// output goes to one. A page arriving with event arguments had a lead failing.
+        /// </summary>
+        public void PrintPageEvent(object page, EventArgs e)
+        {
+            if (SettingsCore.PrintManOutput == Enumeration.PRINT_MAN_OUTPUT.PDF || progressPrint == null)
+            {
+                return;
+            }
+            PrintJob job = new PrintJob();
+            job.Points = (Dictionary<int, List<System.Drawing.PointF>>)page;
+            job.isLeadFail = e != null;
+            progressPrint.AddNewJob(job);
+        }
+
         public void SetBookmark()
         {
             _lastBookMarkSet = DateTime.Now;
@@ -1092,12 +1111,17 @@ namespace Cyrinor.views
                 int shown = Math.Max(1, (int)(myDisplay.LenghtInPxForChannel * SettingsCore.DimAndTimeDisplay.campioniX1pixel));
                 int spanPx = (int)(shown / samplesPerPixelBar);
                 zone = myProgressBar.Center(pointMouse, new Point(pointMouse.X + spanPx, pointMouse.Y), horizontalOffset);
-                int deltaIdx = myProgressBar.ReviewPixelRange.DeltaIdx;
-                int from = (int)((zone[0].X + horizontalOffset) * samplesPerPixelBar) - deltaIdx - samples[0].Index;
+                // The bar shows the samples offline from its left end (AnalizeAndDisplayOnProgessBar).
+                int from = (int)((zone[0].X + horizontalOffset) * samplesPerPixelBar);
                 from = Math.Max(0, Math.Min(from, samples.Count - 1));
                 span = samples.GetRange(from, Math.Min(shown, samples.Count - from));
+                // The review range is the 10 s from the span's start (a shorter recording: up to its
+                // end), which a review save cuts into its SCP blocks; it starts after the first
+                // sample, which the last block's lookup needs before it.
+                int fromRange = Math.Max(1, Math.Min(from, samples.Count - 1));
+                int toRange = Math.Min(samples.Count - 1, fromRange + SettingsCore.SampleIn10Seconds);
                 myProgressBar.ReviewPixelRange = new Enumeration.PIXEL_RANGE(zone[0].X + horizontalOffset, zone[1].X + horizontalOffset,
-                    myProgressBar.ReviewPixelRange.DeltaPx, span.First().Index, span.Last().Index, deltaIdx);
+                    0, samples[fromRange].Index, samples[toRange].Index, 0);
             }
             PlotOffLine(span);
             LaunchOnMainThread(() => myProgressBar.ScrollingZone(zone[0], zone[1], System.Drawing.Color.FromArgb(SettingsCore.ProgressbarScrollingZoneColor)));

@@ -1,0 +1,291 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Application = Android.App.Application;
+using AndroidHost;
+using Cyrinor;
+using Cyrinor.database;
+using Cyrinor.uicontrols;
+using Cyrinor.views;
+using Xamarin.Forms;
+using Label = Xamarin.Forms.Label;
+using SCREEN = Cyrinor.Enumeration.SCREEN;
+
+namespace Screens.Tests
+{
+    /// <summary>
+    /// One test a job, in the order a user works through them on one start of the app with the demo
+    /// recorder; each begins where the one before ended.
+    /// </summary>
+    public class ScreensTests : IClassFixture<Session>
+    {
+        private readonly Session app;
+
+        public ScreensTests(Session session)
+        {
+            app = session;
+        }
+
+        private SCREEN Screen => app.Main(() => SettingsCore.Screen);
+
+        private static int Files(string folder, string pattern)
+        {
+            return Directory.Exists(folder) ? Directory.GetFiles(folder, pattern, SearchOption.AllDirectories).Length : 0;
+        }
+
+        private void WaitForHome()
+        {
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.REALTIME && app.Activity.frmCenter.Content == app.Activity.DisplayEcg, 30);
+        }
+
+        [Fact]
+        public void J00_BootScreenTakesTheDepartmentId()
+        {
+            app.Type("txtDepartmentID", "12");
+            app.Tap("btnYes");
+
+            WaitForHome();
+            Assert.Equal("12", app.Main(() => SettingsCore.DepartmentId));
+            Assert.Equal("12", Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context).GetString("DEPARTMENT_ID", null));
+        }
+
+        [Fact]
+        public void J01_HomeScreenShowsTheLiveEcgAndTheHeartRate()
+        {
+            WaitForHome();
+            app.WaitFor(() => ((Label)app.Find("lblHeart")).Text == "75", 20);
+            int samples = app.Main(() => app.Activity.BufSampleACHP.Count);
+            Thread.Sleep(1000);
+            Assert.True(app.Main(() => app.Activity.BufSampleACHP.Count) > samples);
+        }
+
+        [Fact]
+        public void J02_DisplayButtonsStepGainSpeedFilterGridAndLayout()
+        {
+            WaitForHome();
+            double gain = app.Main(() => SettingsCore.Gain);
+            int rate = app.Main(() => SettingsCore.Rate);
+            Enumeration.LPFreq filter = app.Main(() => SettingsCore.FilterMuscolar);
+            Enumeration.GRID grid = app.Main(() => SettingsCore.GridStyle);
+            Enumeration.LEADS_VIEW view = app.Main(() => SettingsCore.View);
+
+            app.Tap("btnGain");
+            app.Tap("btnRate");
+            app.Tap("btnMuscolar");
+            app.Tap("btnGrid");
+            app.Tap("btnLayout");
+
+            Assert.NotEqual(gain, app.Main(() => SettingsCore.Gain));
+            Assert.NotEqual(rate, app.Main(() => SettingsCore.Rate));
+            Assert.NotEqual(filter, app.Main(() => SettingsCore.FilterMuscolar));
+            Assert.NotEqual(grid, app.Main(() => SettingsCore.GridStyle));
+            Assert.NotEqual(view, app.Main(() => SettingsCore.View));
+        }
+
+        [Fact]
+        public void J03_NewPatientNeedsItsRequiredFields()
+        {
+            WaitForHome();
+            app.Tap("btnId");
+            app.Tap("btnNew");
+            app.Type("txtPatientId", "P-1");
+            app.Tap("btnOk");
+
+            Assert.Equal(SCREEN.UPDATE, Screen);
+            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("pagesettingsview.required_fields")), 5);
+
+            app.Type("txtFirstname", "Anna");
+            app.Type("txtLastname", "Rossi");
+            app.Main(() =>
+            {
+                ((viwPicker)app.Find("rdoGender")).SelectedIndex = 1;
+                ((Xamarin.Forms.DatePicker)app.Find("dteBirthDate")).Date = new DateTime(1970, 5, 4);
+            });
+            app.Tap("btnOk");
+
+            WaitForHome();
+            Assert.Equal("P-1", app.Main(() => app.Activity.DatabaseExam.PatientId));
+            Assert.Equal("Rossi Anna", ((Label)app.Find("lblPatient")).Text);
+        }
+
+        [Fact]
+        public void J04_AutoAcquisitionShowsTheAnalysedExam()
+        {
+            WaitForHome();
+            app.Tap("btnAuto");
+
+            Assert.Equal(SCREEN.AUTO, Screen);
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ACQUIRED, 40);
+            Exam exam = app.Main(() => app.Activity.DatabaseExam);
+            Assert.NotNull(exam.ScpBlob);
+            Assert.Equal("P-1", exam.PatientId);
+            Assert.Equal(SettingsCore.SampleIn10Seconds, app.Main(() => app.Activity.BufSample10s.Count));
+            Assert.Contains("lblHR: 75", app.Shown());
+        }
+
+        [Fact]
+        public void J05_ConfirmedReportKeepsThePhysician()
+        {
+            app.Tap("btnConfirm");
+            Assert.Equal(SCREEN.CONFIRM, Screen);
+            app.Type("txtPhysician", "Dr Verdi");
+            app.Tap("btnOk");
+
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ACQUIRED, 10);
+            Exam exam = app.Main(() => app.Activity.DatabaseExam);
+            Assert.Equal("Dr Verdi", exam.Physician);
+            Assert.Equal(Enumeration.EXAM_STATUS.CONFIRMED, exam.Confirmed);
+        }
+
+        [Fact]
+        public void J06_SaveWritesTheScpFileTheDatabaseRowAndThePdf()
+        {
+            app.Tap("btnSave");
+
+            app.WaitFor(() => Files(SettingsCore.PathScp, "*.scp") > 0 && Files(SettingsCore.PathPdf, "*.pdf") > 0, 30);
+            Exam exam = app.Main(() => app.Activity.DatabaseExam);
+            Exam stored = new Exam { Id = exam.Id };
+            Assert.True(DatabaseHelper.Load(stored));
+            Assert.Equal("P-1", stored.PatientId);
+            Assert.True(Cyrinor.scp.SCPHelper.Load(stored, true, false));
+            Assert.Equal("Dr Verdi", stored.Physician);
+        }
+
+        [Fact]
+        public void J07_PrintPutsTheReportIntoThePrinter()
+        {
+            int printed = Files(Host.Printer, "*.pdf");
+            app.Tap("btnPrint");
+
+            app.WaitFor(() => Files(Host.Printer, "*.pdf") > printed, 30);
+        }
+
+        [Fact]
+        public void J08_ArchiveFindsOpensAndPrintsAnExam()
+        {
+            app.Tap("btnExit");
+            app.Tap("btnYes");
+            WaitForHome();
+            Assert.Equal(string.Empty, app.Main(() => app.Activity.DatabaseExam.PatientId));
+
+            app.Tap("btnExam");
+            Assert.Equal(SCREEN.ARCHIVE, Screen);
+            app.Type("mySearch", "rossi");
+            Assert.Single(app.Main(() => ((ListView)app.Find("myDataGrid")).ItemsSource.Cast<object>().ToList()));
+            app.Tap("myDataGrid");
+            app.Tap("myDataGrid");
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ACQUIRED, 20);
+            Assert.Equal("P-1", app.Main(() => app.Activity.DatabaseExam.PatientId));
+
+            app.Tap("btnExit");
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ARCHIVE, 10);
+            Directory.Delete(Host.Printer, true);
+            app.Tap("myDataGrid");
+            app.Tap("btnPrint");
+            app.WaitFor(() => Files(Host.Printer, "*.pdf") > 0, 30);
+        }
+
+        [Fact]
+        public void J09_EmailPutsTheReportOfTheSelectedExamIntoTheOutbox()
+        {
+            Assert.Equal(SCREEN.ARCHIVE, Screen);
+            app.Tap("btnMail");
+
+            app.WaitFor(() => Files(Host.Outbox, "*.pdf") > 0, 30);
+        }
+
+        [Fact]
+        public void J10_ArchiveDeletesTheSelectedExam()
+        {
+            int exams = DatabaseHelper.Count("EXAM");
+            app.Tap("btnDelete");
+            Assert.Equal(SCREEN.DIALOG, Screen);
+            app.Tap("btnYes");
+
+            Assert.Equal(exams - 1, DatabaseHelper.Count("EXAM"));
+            Assert.Equal(SCREEN.ARCHIVE, Screen);
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
+        public void J11_RealtimePrintSavesTheSpanBetweenTwoPresses()
+        {
+            WaitForHome();
+            app.WaitFor(() => app.Activity.BufSampleACHP.Count > 0, 10);
+            int pdfs = Files(SettingsCore.PathPdf, "*.pdf");
+            app.Tap("btnPrintRealtime");
+            Thread.Sleep(3000);
+            app.Tap("btnPrintRealtime");
+
+            app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs, 30);
+        }
+
+        [Fact]
+        public void J12_ReviewSavesTheChosenSegment()
+        {
+            WaitForHome();
+            app.WaitFor(() => ((Xamarin.Forms.Button)app.Find("btnRev")).IsEnabled, 30);
+            app.Tap("btnRev");
+            Assert.Equal(SCREEN.REVISION, Screen);
+            int pdfs = Files(SettingsCore.PathPdf, "*.pdf");
+            app.Tap("btnSaveRevision");
+
+            app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs, 30);
+            app.Tap("btnExit");
+            Assert.Equal(SCREEN.LOCK_IDLE, Screen);
+            app.Tap("btnNo");
+            WaitForHome();
+        }
+
+        [Fact]
+        public void J13_SettingsOpenBehindThePinAndAreKeptForTheNextStart()
+        {
+            WaitForHome();
+            app.Tap("btnSettings");
+            Assert.Equal(SCREEN.SETTINGS, Screen);
+            app.Tap("btnSecurity");
+            app.Toggle("slideSecurity");
+            app.Type("txtPin", "1234");
+            app.Type("txtPinRepeat", "1234");
+            app.Tap("btnSaveSettings");
+            app.Tap("btnExit");
+            WaitForHome();
+
+            app.Tap("btnSettings");
+            Assert.Equal(SCREEN.DIALOG, Screen);
+            app.Type("txtPin", "0000");
+            app.Tap("btnYes");
+            Assert.Equal(SCREEN.DIALOG, Screen);
+            app.Type("txtPin", "1234");
+            app.Tap("btnYes");
+            Assert.Equal(SCREEN.SETTINGS, Screen);
+
+            app.Main(() => { SettingsCore.Security = false; SettingsCore.Pin = string.Empty; });
+            app.Main(() => SettingsCore.LoadAsync(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context), app.Activity.Assets));
+            app.WaitFor(() => SettingsCore.Security, 10);
+            Assert.True(SettingsCore.Security);
+            Assert.Equal("1234", SettingsCore.Pin);
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
+        public void J99_QuitReturnsTheScpAndThePdfToTheCaller()
+        {
+            WaitForHome();
+            app.Tap("btnExit");
+            app.Tap("btnYes");
+
+            app.WaitFor(() => { lock (app.Broadcasts) return app.Broadcasts.Count == 2; }, 30);
+            lock (app.Broadcasts)
+            {
+                Assert.Equal("SCP", app.Broadcasts[0].Extras.GetString("FILE_EXT"));
+                Assert.True(((byte[])app.Broadcasts[0].Extras.Get("PAYLOAD")).Length > 0);
+                Assert.Equal("PDF", app.Broadcasts[1].Extras.GetString("FILE_EXT"));
+                Assert.True(((byte[])app.Broadcasts[1].Extras.Get("PAYLOAD")).Length > 0);
+            }
+        }
+    }
+}
