@@ -34,6 +34,19 @@ namespace Screens.Tests
             return Directory.Exists(folder) ? Directory.GetFiles(folder, pattern, SearchOption.AllDirectories).Length : 0;
         }
 
+        /// <summary>
+        /// A job that starts on the main screen starts there even when the job before it stopped
+        /// half-way.
+        /// </summary>
+        private void StartAtHome()
+        {
+            if (Screen != SCREEN.REALTIME)
+            {
+                app.Main(() => app.Activity.MAINEvent(app.Activity, null));
+            }
+            WaitForHome();
+        }
+
         private void WaitForHome()
         {
             app.WaitFor(() => SettingsCore.Screen == SCREEN.REALTIME && app.Activity.frmCenter.Content == app.Activity.DisplayEcg, 30);
@@ -42,12 +55,12 @@ namespace Screens.Tests
         [Fact]
         public void J00_BootScreenTakesTheDepartmentId()
         {
-            app.Type("txtDepartmentID", "12");
+            app.Type("txtDepartmentID", "1");
             app.Tap("btnYes");
 
             WaitForHome();
-            Assert.Equal("12", app.Main(() => SettingsCore.DepartmentId));
-            Assert.Equal("12", Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context).GetString("DEPARTMENT_ID", null));
+            Assert.Equal("1", app.Main(() => SettingsCore.DepartmentId));
+            Assert.Equal("1", Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context).GetString("DEPARTMENT_ID", null));
         }
 
         [Fact]
@@ -81,6 +94,12 @@ namespace Screens.Tests
             Assert.NotEqual(filter, app.Main(() => SettingsCore.FilterMuscolar));
             Assert.NotEqual(grid, app.Main(() => SettingsCore.GridStyle));
             Assert.NotEqual(view, app.Main(() => SettingsCore.View));
+
+            // Each button goes round its values and comes back to the first.
+            while (app.Main(() => SettingsCore.Gain) != gain) app.Tap("btnGain");
+            while (app.Main(() => SettingsCore.Rate) != rate) app.Tap("btnRate");
+            while (app.Main(() => SettingsCore.FilterMuscolar) != filter) app.Tap("btnMuscolar");
+            while (app.Main(() => SettingsCore.GridStyle) != grid) app.Tap("btnGrid");
         }
 
         [Fact]
@@ -187,6 +206,15 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J08a_LinkSendsTheSelectedExamToThePlugin()
+        {
+            Assert.Equal(SCREEN.ARCHIVE, Screen);
+            app.Tap("btnLink");
+
+            app.WaitFor(() => Files(app.Uploads, "*") > 0, 30);
+        }
+
+        [Fact]
         public void J09_EmailPutsTheReportOfTheSelectedExamIntoTheOutbox()
         {
             Assert.Equal(SCREEN.ARCHIVE, Screen);
@@ -206,13 +234,48 @@ namespace Screens.Tests
             Assert.Equal(exams - 1, DatabaseHelper.Count("EXAM"));
             Assert.Equal(SCREEN.ARCHIVE, Screen);
             app.Tap("btnExit");
+        }
+
+        [Fact]
+        public void J10a_LinkAllAsksAndSendsWhatIsStillToSend()
+        {
+            StartAtHome();
+            app.Tap("btnExam");
+            app.Tap("btnLinkAll");
+            Assert.Equal(SCREEN.DIALOG, Screen);
+            app.Tap("btnYes");
+
+            Assert.Equal(SCREEN.ARCHIVE, Screen);
+            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit")), 10);
+            app.Tap("btnExit");
+        }
+
+        [Fact]
+        public void J10b_WorkingListIsFetchedAndAnItemTakenOrDeleted()
+        {
+            StartAtHome();
+            app.Tap("btnWorkingList");
+            Assert.Equal(SCREEN.WORKING_LIST, Screen);
+            app.WaitFor(() => ((ListView)app.Find("myDataGrid")).ItemsSource?.Cast<object>().Count() == 2, 30);
+
+            app.Tap("myDataGrid");
+            app.Tap("btnDelete");
+            app.Tap("btnYes");
+            app.WaitFor(() => ((ListView)app.Find("myDataGrid")).ItemsSource?.Cast<object>().Count() == 1, 10);
+
+            app.Tap("myDataGrid");
+            app.Tap("myDataGrid");
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.UPDATE, 10);
+            Assert.False(string.IsNullOrEmpty(((Entry)app.Find("txtPatientId")).Text));
+            Assert.True(((Entry)app.Find("txtPatientId")).IsReadOnly);
+            app.Tap("btnExit");
             WaitForHome();
         }
 
         [Fact]
         public void J11_RealtimePrintSavesTheSpanBetweenTwoPresses()
         {
-            WaitForHome();
+            StartAtHome();
             app.WaitFor(() => app.Activity.BufSampleACHP.Count > 0, 10);
             int pdfs = Files(SettingsCore.PathPdf, "*.pdf");
             app.Tap("btnPrintRealtime");
@@ -225,7 +288,7 @@ namespace Screens.Tests
         [Fact]
         public void J12_ReviewSavesTheChosenSegment()
         {
-            WaitForHome();
+            StartAtHome();
             app.WaitFor(() => ((Xamarin.Forms.Button)app.Find("btnRev")).IsEnabled, 30);
             app.Tap("btnRev");
             Assert.Equal(SCREEN.REVISION, Screen);
@@ -242,7 +305,7 @@ namespace Screens.Tests
         [Fact]
         public void J13_SettingsOpenBehindThePinAndAreKeptForTheNextStart()
         {
-            WaitForHome();
+            StartAtHome();
             app.Tap("btnSettings");
             Assert.Equal(SCREEN.SETTINGS, Screen);
             app.Tap("btnSecurity");
@@ -274,7 +337,7 @@ namespace Screens.Tests
         [Fact]
         public void J99_QuitReturnsTheScpAndThePdfToTheCaller()
         {
-            WaitForHome();
+            StartAtHome();
             app.Tap("btnExit");
             app.Tap("btnYes");
 

@@ -30,18 +30,41 @@ namespace Screens.Tests
     /// <summary>The app on the Android stand-in, started once from its launcher activity on the demo
     /// recorder, with the boot screen, the SCP and PDF files and the required fields switched on. The
     /// screens are used as the launcher's user uses them: by the names of their elements.</summary>
-    public class Session
+    public class Session : IDisposable
     {
-        public readonly List<Intent> Broadcasts = new List<Intent>();
+        public const string WEB_APP = "Cyrinor.TouchPlugWebApp";
 
+        public readonly List<Intent> Broadcasts = new List<Intent>();
+        public readonly string Uploads = Path.Combine(Path.GetTempPath(), "screens-tests-uploads-" + Guid.NewGuid());
+        private readonly Cyrinor.Stubs.WebServer.WorklistServer server;
+
+        /// <summary>The web plug-in is packed into the program's plug-in folder and set to get the
+        /// worklist from, and send exams to, the local worklist server.</summary>
         public Session()
         {
+            server = new Cyrinor.Stubs.WebServer.WorklistServer("cart", "secret", Path.Combine(AppContext.BaseDirectory, "worklist.json"), Uploads);
+            string url = server.StartAsync().Result;
+            string plugins = Path.Combine(AppContext.BaseDirectory, "plugins");
+            Directory.CreateDirectory(plugins);
+            string output = typeof(Session).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "WebAppPluginOutput").Value;
+            File.Delete(Path.Combine(plugins, "TouchPlugWebApp.cab"));
+            using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(plugins, "TouchPlugWebApp.cab"), System.IO.Compression.ZipArchiveMode.Create))
+                foreach (string dll in Directory.GetFiles(output, "*.dll").Where(d => !File.Exists(Path.Combine(AppContext.BaseDirectory, Path.GetFileName(d)))))
+                    System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zip, dll, Path.GetFileName(dll));
+
             Host.Boot(Path.Combine(Path.GetTempPath(), "screens-tests-" + Guid.NewGuid()), AppContext.BaseDirectory);
             Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context).Edit()
-                .PutBoolean("BOOTSCREEN", true).PutBoolean("SCP", true).PutBoolean("PDF", true).PutBoolean("REQUIRED_FIELDS", true).Apply();
+                .PutBoolean("BOOTSCREEN", true).PutBoolean("SCP", true).PutBoolean("PDF", true).PutBoolean("REQUIRED_FIELDS", true)
+                .PutString("TOUCHPLUG_GET", WEB_APP).PutString("TOUCHPLUG_SEND", WEB_APP)
+                .PutString("TOUCHPLUG_SETTINGS", string.Join("§", WEB_APP + ".Url", url, WEB_APP + ".Username", "cart", WEB_APP + ".Password", "secret")).Apply();
             Host.Broadcast += intent => { lock (Broadcasts) Broadcasts.Add(intent); };
             Host.Launch(typeof(SplashActivity), new Intent());
             WaitFor(() => SettingsCore.Screen == Enumeration.SCREEN.BOOTSCREEN, 30);
+        }
+
+        public void Dispose()
+        {
+            server.DisposeAsync().AsTask().Wait();
         }
 
         public MainFormView Activity => (MainFormView)Host.Top;

@@ -452,7 +452,13 @@ namespace Cyrinor.views
         /// </summary>
         public void ChangeLayout(LEADS_VIEW view, bool onlyValidate = false)
         {
-            LEADS_VIEW valid = ViewFacility.Instance == null ? view : ViewFacility.Instance.Convert(Views(), view);
+            LEADS_VIEW[] views = Views();
+            LEADS_VIEW valid = ViewFacility.Instance.Convert(views, view);
+            // Convert does not check all its swaps against the set again.
+            if (!views.Contains(valid))
+            {
+                valid = views[0];
+            }
             if (!onlyValidate)
             {
                 LAYOUTEvent?.Invoke((int)valid, EventArgs.Empty);
