@@ -1,56 +1,50 @@
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Input;
-using System.Windows.Media.Animation;
+using System;
+using Xamarin.Forms;
 
 namespace Cyrinor.uicontrols
 {
-    public partial class viwSlider : UserControl
+    public partial class viwSlider : ContentView
     {        
-        public event RoutedEventHandler SlideChange;
+        public event EventHandler<ToggledEventArgs> SlideChange;
+        public event EventHandler<ToggledEventArgs> Toggled;
 
         public viwSlider()
         {
             InitializeComponent();            
 
-            myCheckBox.Click += new RoutedEventHandler(MyCheckBox_Click);
+            myCheckBox.Toggled += MyCheckBox_Click;
 
         }
 
-        /// <summary>
-        /// Nullable because ToggleButton supports a third, indeterminate state.
-        /// </summary>
-        public bool? isChecked
+        public bool isChecked
         {
-            get { return this.myCheckBox.IsChecked; }
-            set { this.myCheckBox.IsChecked = value; }
+            get { return this.myCheckBox.IsToggled; }
+            set { this.myCheckBox.IsToggled = value; }
         }
 
         /// <summary>
-        /// A touch gesture flips the state directly; setting IsChecked does not raise Click, so
-        /// SlideChange is not fired for touch toggles.
+        /// A touch gesture flips the state directly.
         /// </summary>
-        private void UserControl_ManipulationStarting(object sender, ManipulationStartingEventArgs e)
+        private void UserControl_ManipulationStarting(object sender, EventArgs e)
         {
-            // A null (indeterminate) state counts as unchecked here and becomes true.
-            if (this.myCheckBox.IsChecked == true)
+            if (this.myCheckBox.IsToggled == true)
             {
-                this.myCheckBox.IsChecked = false;
+                this.myCheckBox.IsToggled = false;
             }
             else
             {
-                this.myCheckBox.IsChecked = true;
+                this.myCheckBox.IsToggled = true;
             }
         }        
 
         /// <summary>
         /// Forwards the inner button as sender, not this control.
         /// </summary>
-        private void MyCheckBox_Click(object sender, RoutedEventArgs e)
+        private void MyCheckBox_Click(object sender, ToggledEventArgs e)
         {
             if(SlideChange!= null)
                 SlideChange(sender,e);
+            Toggled?.Invoke(this, e);
         }
     }
 }

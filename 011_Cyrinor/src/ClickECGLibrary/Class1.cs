@@ -1,6 +1,5 @@
 using System.Collections.Concurrent;
 using static Cyrinor.ClickECGLibrary.TYPE;
-using Cyrinor.SharedUtilities;
 
 namespace Cyrinor.ClickECGLibrary
 {

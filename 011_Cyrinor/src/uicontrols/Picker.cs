@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System;
-using System.Windows.Controls;
 using Cyrinor.Localization;
-using System.Windows;
 using Cyrinor.ClickECGLibrary;
 using Cyrinor.plugin;
 using Cyrinor.ECG.SCPDefs;

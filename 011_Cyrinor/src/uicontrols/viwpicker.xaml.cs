@@ -1,6 +1,6 @@
 using System;
-using System.Windows.Controls;
-using System.Windows.Input;
+using System.Collections;
+using Xamarin.Forms;
 
 
 namespace Cyrinor.uicontrols
@@ -8,7 +8,7 @@ namespace Cyrinor.uicontrols
     /// <summary>
     /// Logica di interazione per viwpicker.xaml
     /// </summary>
-    public partial class viwPicker : UserControl
+    public partial class viwPicker : ContentView
     {
         /// <summary>
         /// Gate for the shared notification: it stays false until the caller sets it, so selections
@@ -26,7 +26,7 @@ namespace Cyrinor.uicontrols
             // Built after InitializeComponent because the helper receives this control and may
             // reach its named parts, which exist only from then on.
             picker = new Cyrinor.uicontrols.Picker(this);
-            myComboBox.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.myComboBox_SelectionChanged);
+            myComboBox.SelectedIndexChanged += this.myComboBox_SelectionChanged;
         }
 
         #region DEFINIZIONE PROPRIETA'
@@ -46,10 +46,10 @@ namespace Cyrinor.uicontrols
             }
         }
 
-        private void UserControl_ManipulationStarting(object sender, ManipulationStartingEventArgs e)
+        private void UserControl_ManipulationStarting(object sender, EventArgs e)
         {
             // Opens the list as soon as a touch manipulation begins, so a tap shows the choices.
-            myComboBox.IsDropDownOpen = true;
+            myComboBox.Focus();
         }
 
         #endregion
@@ -58,9 +58,15 @@ namespace Cyrinor.uicontrols
 
         public static event EventHandler WpfPicker_SelectionChanged;
 
+        /// <summary>
+        /// Raised by this picker for every change of its selection, with this picker as sender.
+        /// </summary>
+        public event EventHandler SelectedIndexChanged;
 
-        private void myComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+
+        private void myComboBox_SelectionChanged(object sender, EventArgs e)
         {
+            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
             if (!isSelectionChanged) return;
             // The event is static, so every subscriber hears changes from every picker instance;
             // the sender identifies which one changed.
@@ -75,7 +81,7 @@ namespace Cyrinor.uicontrols
         /// Returns the live collection of the inner list, not a copy, so changes through it bypass
         /// the Add and Del helpers.
         /// </summary>
-        public ItemCollection Items()
+        public IList Items()
         {
             return myComboBox.Items;
         }
@@ -89,6 +95,23 @@ namespace Cyrinor.uicontrols
             set
             {
                 picker.MinWidth = value;
+            }
+        }
+
+        /// <summary>
+        /// Tells the pickers apart in shared handlers.
+        /// </summary>
+        public string Name { get; set; }
+
+        public int SelectedIndex
+        {
+            get
+            {
+                return myComboBox.SelectedIndex;
+            }
+            set
+            {
+                myComboBox.SelectedIndex = value;
             }
         }
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Controls;
 using Cyrinor.ECG.SCPDefs;
 using Cyrinor.ClickECGLibrary;
-using Cyrinor.TouchPlugManager;
 using Cyrinor.plugin;
 using Cyrinor.Localization;
 
@@ -56,7 +54,7 @@ namespace Cyrinor.uicontrols
                 {
                     // Throws if the selected item has a null Tag; every Add path in this class
                     // sets one.
-                    return ((System.Windows.Controls.ListBoxItem)control.myListBox.SelectedItem).Tag.ToString().Trim();
+                    return ((ListBoxItem)control.myListBox.SelectedItem).Tag.ToString().Trim();
                 }
             }
         }

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
+using Xamarin.Forms;
 using Cyrinor.ClickECGLibrary;
 using Cyrinor.ECG.SCPDefs;
-using Cyrinor.TouchPlugManager;
 using Cyrinor.plugin;
 using Cyrinor.Localization;
 
@@ -14,7 +11,7 @@ namespace Cyrinor.uicontrols
     /// <summary>
     /// Interaction logic for viwRadio.xaml
     /// </summary>
-    public partial class viwRadio : UserControl
+    public partial class viwRadio : ContentView
     {
         Radio radio;
         #region PUBLIC METHODS
