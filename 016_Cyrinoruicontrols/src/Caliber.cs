@@ -1,11 +1,9 @@
-using Cyrinor.ECG.SCP2000;
+using static Cyrinor.ECG.SCP2000;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Shapes;
+using Xamarin.Forms;
+using Xamarin.Forms.Shapes;
 
 namespace Cyrinor.uicontrols
 {
@@ -13,7 +11,7 @@ namespace Cyrinor.uicontrols
     /// Caliper overlay canvas. Child 0 is kept across clears; every mark, line and label added
     /// later is removed by Clear.
     /// </summary>
-    public class Caliber: Canvas
+    public class Caliber: AbsoluteLayout
     {
         /// <summary>
         /// Reset array of points and clear all lins and rectangle drawn
@@ -25,7 +23,7 @@ namespace Cyrinor.uicontrols
             _points = new List<System.Drawing.PointF>();
             // Keeps the first child and removes the rest; with one child or none there is nothing
             // to remove.
-            if(this.Children.Count > 1) this.Children.RemoveRange(1, this.Children.Count-1);
+            while(this.Children.Count > 1) this.Children.RemoveAt(1);
         }
 
         /// <summary>
@@ -70,13 +68,12 @@ namespace Cyrinor.uicontrols
         /// <param name="y">Y to start text</param>
         /// <param name="text">Text to add in caliper</param>
         /// <param name="color">Color of the text</param>
-        private void Text(double x, double y, string text, System.Windows.Media.Color color)
+        private void Text(double x, double y, string text, Color color)
         {
-            TextBlock txt = new TextBlock();
+            Label txt = new Label();
             txt.Text = text;
-            txt.Foreground = new SolidColorBrush(color);
-            Canvas.SetLeft(txt, x);
-            Canvas.SetTop(txt, y);
+            txt.TextColor = color;
+            AbsoluteLayout.SetLayoutBounds(txt, new Xamarin.Forms.Rectangle(x, y, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
             this.Children.Add(txt);
         }
 
@@ -100,7 +97,7 @@ namespace Cyrinor.uicontrols
             s = "[ " + ms.ToString() + " ms; " + mv.ToString() + " uV ]";
             // The label is offset by 10 px so it does not cover the cross just drawn at the same
             // point.
-            Text(point.X + 10, point.Y + 10, s, Colors.Black);
+            Text(point.X + 10, point.Y + 10, s, Color.Black);
         }
 
         /// <summary>
@@ -118,33 +115,32 @@ namespace Cyrinor.uicontrols
             delta = delta - 9;
             offset = offset - 3;
             Polygon polygon = new Polygon();
-            System.Windows.Point p1 = new System.Windows.Point(delta, offset);
+            Point p1 = new Point(delta, offset);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 6, offset);
+            p1 = new Point(delta + 6, offset);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 6, offset - 6);
+            p1 = new Point(delta + 6, offset - 6);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 12, offset - 6);
+            p1 = new Point(delta + 12, offset - 6);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 12, offset);
+            p1 = new Point(delta + 12, offset);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 18, offset);
+            p1 = new Point(delta + 18, offset);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 18, offset + 6);
+            p1 = new Point(delta + 18, offset + 6);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 12, offset + 6);
+            p1 = new Point(delta + 12, offset + 6);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 12, offset + 12);
+            p1 = new Point(delta + 12, offset + 12);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 6, offset + 12);
+            p1 = new Point(delta + 6, offset + 12);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta + 6, offset + 6);
+            p1 = new Point(delta + 6, offset + 6);
             polygon.Points.Add(p1);
-            p1 = new System.Windows.Point(delta, offset + 6);
+            p1 = new Point(delta, offset + 6);
             polygon.Points.Add(p1);
-            SolidColorBrush b = new SolidColorBrush(System.Windows.Media.Colors.Orange);
-            b.Opacity = 0.2;
-            polygon.Stroke = System.Windows.Media.Brushes.Black;
+            SolidColorBrush b = new SolidColorBrush(Color.Orange.MultiplyAlpha(0.2));
+            polygon.Stroke = Brush.Black;
             polygon.Fill = b;
             polygon.StrokeThickness = 1;
             this.Children.Add(polygon);
@@ -158,8 +154,8 @@ namespace Cyrinor.uicontrols
             DoubleCollection doubleCollection = new DoubleCollection();
             doubleCollection.Add(2);
             doubleCollection.Add(2);
-            System.Windows.Shapes.Line line = new System.Windows.Shapes.Line();
-            line.Stroke = System.Windows.Media.Brushes.Black;
+            Line line = new Line();
+            line.Stroke = Brush.Black;
             line.StrokeDashArray = doubleCollection;
             line.StrokeThickness = 2;
             line.X1 = _points[0].X;
@@ -191,8 +187,8 @@ namespace Cyrinor.uicontrols
             // Despite the name, this is the pixel length of 10 mm; the marker reaches 10 mm above
             // and 10 mm below y.
             int rate = Utilities.MmXpx(10, DisplayECGsingle.Dpi);
-            System.Windows.Shapes.Line line = new System.Windows.Shapes.Line();
-            line.Stroke = System.Windows.Media.Brushes.Blue;
+            Line line = new Line();
+            line.Stroke = Brush.Blue;
             line.StrokeThickness = 1;
             line.X1 = x + p;
             line.Y1 = y + rate;

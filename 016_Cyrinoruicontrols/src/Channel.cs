@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Windows.Shapes;
+using System.Windows.Media.Imaging;
+using Xamarin.Forms;
+using Xamarin.Forms.Shapes;
 
 namespace Cyrinor.uicontrols
 {
@@ -14,7 +13,7 @@ namespace Cyrinor.uicontrols
     /// A channel should manage all events relating to drawing lead.
     /// A channel should be reusable in other solutions that must use it
     /// </summary>
-    public class Channel : Canvas
+    public class Channel : AbsoluteLayout
     {
         public bool saturation = false;
 
@@ -26,7 +25,7 @@ namespace Cyrinor.uicontrols
         /// </summary>
         public Lead lead = new Lead();
         Label label = new Label();
-        Canvas canvas = new Canvas();
+        AbsoluteLayout canvas = new AbsoluteLayout();
         Shape shape;
 
         #endregion
@@ -45,7 +44,7 @@ namespace Cyrinor.uicontrols
         {
             set
             {
-                canvas.Width = value;
+                canvas.WidthRequest = value;
                 label.Margin= new Thickness(value, 0, 0, 0);
                 // The 20 px top margin places the arrow below the label in the separator.
                 shape.Margin = new Thickness(value, 20, 0, 0);
@@ -54,7 +53,7 @@ namespace Cyrinor.uicontrols
 
         public System.Drawing.Color SeparatorColor
         {
-            set { canvas.Background = new SolidColorBrush(System.Windows.Media.Color.FromArgb(value.A, value.R, value.G,value.B));}
+            set { canvas.Background = new SolidColorBrush(Color.FromRgba(value.R, value.G, value.B, value.A));}
         }
 
         /// <summary>
@@ -82,22 +81,22 @@ namespace Cyrinor.uicontrols
             newMargin.Top = 0;
             canvas.Margin = newMargin;
             canvas.Background = new SolidColorBrush(
-        System.Windows.Media.Color.FromArgb(DisplayECGsingle.separatorColor.A, DisplayECGsingle.separatorColor.R, DisplayECGsingle.separatorColor.G, DisplayECGsingle.separatorColor.B));
-            canvas.HorizontalAlignment = HorizontalAlignment.Left;
-            canvas.VerticalAlignment = VerticalAlignment.Bottom;
+        Color.FromRgba(DisplayECGsingle.separatorColor.R, DisplayECGsingle.separatorColor.G, DisplayECGsingle.separatorColor.B, DisplayECGsingle.separatorColor.A));
+            canvas.HorizontalOptions = LayoutOptions.Start;
+            canvas.VerticalOptions = LayoutOptions.End;
             // The initial width and colour come from DisplayECGsingle; SeparatorWidth and
             // SeparatorColor can override them later.
-            canvas.Width = DisplayECGsingle.separatorWidth;
-            canvas.Height = 10;
+            canvas.WidthRequest = DisplayECGsingle.separatorWidth;
+            canvas.HeightRequest = 10;
 
             label.Content = "---";
             label.FontSize = 10;
-            label.HorizontalAlignment = HorizontalAlignment.Left;
-            label.VerticalAlignment = VerticalAlignment.Bottom;
+            label.HorizontalOptions = LayoutOptions.Start;
+            label.VerticalOptions = LayoutOptions.End;
 
             // Vertical arrow 30 px long. DrawLinkArrow rotates the head by theta + 90, so for this
             // downward line the head is turned 180 degrees.
-            shape = DrawLinkArrow(new System.Windows.Point(0, 0), new System.Windows.Point(0, 30));
+            shape = DrawLinkArrow(new Point(0, 0), new Point(0, 30));
 
             canvas.Children.Add(label);
             canvas.Children.Add(shape);
@@ -109,7 +108,7 @@ namespace Cyrinor.uicontrols
 
         /// <param name="p1">Arrow start point relative 'lead'</param>
         /// <param name="p2">Arrow end point "relative ' lead '</param>
-        private static Shape DrawLinkArrow(System.Windows.Point p1, System.Windows.Point p2)
+        private static Shape DrawLinkArrow(Point p1, Point p2)
         {
             GeometryGroup geometryGroup = new GeometryGroup();
             // Angle of the line in degrees. Together with the +90 offset below, the head is
@@ -119,10 +118,10 @@ namespace Cyrinor.uicontrols
             PathFigure pathFigure = new PathFigure();
             // The head's tip sits about 74% along the line (1 / 1.35). The connector ends there,
             // so nothing is drawn beyond the tip.
-            System.Windows.Point p = new System.Windows.Point(p1.X + (p2.X - p1.X) / 1.35, p1.Y + (p2.Y - p1.Y) / 1.35);
+            Point p = new Point(p1.X + (p2.X - p1.X) / 1.35, p1.Y + (p2.Y - p1.Y) / 1.35);
             pathFigure.StartPoint = p;
-            System.Windows.Point lpoint = new System.Windows.Point(p.X + 3, p.Y + 7);
-            System.Windows.Point rpoint = new System.Windows.Point(p.X - 3, p.Y + 7);
+            Point lpoint = new Point(p.X + 3, p.Y + 7);
+            Point rpoint = new Point(p.X - 3, p.Y + 7);
             LineSegment seg1 = new LineSegment();
             seg1.Point = lpoint;
             pathFigure.Segments.Add(seg1);
@@ -137,17 +136,36 @@ namespace Cyrinor.uicontrols
             transform.Angle = theta + 90;
             transform.CenterX = p.X;
             transform.CenterY = p.Y;
-            pathGeometry.Transform = transform;
+            // The head's points are turned by the transform itself, the geometry having no
+            // transform of its own.
+            pathFigure.StartPoint = transform.Value.Transform(pathFigure.StartPoint);
+            foreach (LineSegment segment in pathFigure.Segments) segment.Point = transform.Value.Transform(segment.Point);
             geometryGroup.Children.Add(pathGeometry);
             LineGeometry connectorGeometry = new LineGeometry();
             connectorGeometry.StartPoint = p1;
-            connectorGeometry.EndPoint = new System.Windows.Point(p.X, p.Y);
+            connectorGeometry.EndPoint = new Point(p.X, p.Y);
             geometryGroup.Children.Add(connectorGeometry);
-            System.Windows.Shapes.Path path = new System.Windows.Shapes.Path(){Data = geometryGroup,StrokeThickness = 1.0};
-            path.Fill = path.Stroke = System.Windows.Media.Brushes.Black;
+            Path path = new Path(){Data = geometryGroup,StrokeThickness = 1.0};
+            path.Fill = path.Stroke = Brush.Black;
             return path;
         }
         #endregion
+
+        /// <summary>
+        /// The size asked of the layout, as a desktop element's Width and Height: NaN asks for
+        /// none and lets the layout decide.
+        /// </summary>
+        public new double Width
+        {
+            get { return WidthRequest; }
+            set { WidthRequest = double.IsNaN(value) ? -1 : value; }
+        }
+
+        public new double Height
+        {
+            get { return HeightRequest; }
+            set { HeightRequest = double.IsNaN(value) ? -1 : value; }
+        }
 
         /// <summary>
         /// Flag to set visibility. 
@@ -213,12 +231,12 @@ namespace Cyrinor.uicontrols
         }
         public int CanvasWidth
         {
-            get { return (int)canvas.Width; }
+            get { return (int)canvas.WidthRequest; }
         }
 
         public int CanvasHeight
         {
-            get { return (int)canvas.Height; }
+            get { return (int)canvas.HeightRequest; }
             // The setter is empty; canvas height changes only through Initialize.
             set {  }
         }
@@ -281,8 +299,8 @@ namespace Cyrinor.uicontrols
                 // The trace starts after the separator so it does not draw underneath it.
                 // CanvasWidth is read before canvas.Width is reassigned below.
                 lead.Initialize(size, PointXstart + CanvasWidth, PointXend, offSet, column,rubberPixStart,rubberPixHeight);
-                canvas.Height = size.Height;
-                canvas.Width = CanvasWidth;
+                canvas.HeightRequest = size.Height;
+                canvas.WidthRequest = CanvasWidth;
             }
         }
 

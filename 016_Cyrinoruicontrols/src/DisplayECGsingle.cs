@@ -1,12 +1,12 @@
-using Cyrinor.ECG.SCP2000;
+using static Cyrinor.ECG.SCP2000;
 using Cyrinor.ECG.SCPDefs;
 using Cyrinor.Localization;
 using NLog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Xamarin.Forms;
 
 namespace Cyrinor.uicontrols
 {
@@ -448,7 +448,7 @@ namespace Cyrinor.uicontrols
                         {
                             if (aRect[m] != System.Drawing.Rectangle.Empty)
                             {
-                                System.Windows.Int32Rect iRect = new System.Windows.Int32Rect(
+                                System.Drawing.Rectangle iRect = new System.Drawing.Rectangle(
                                       aRect[m].X - 1,
                                       aRect[m].Y,
                                       aRect[m].Width,
@@ -535,10 +535,9 @@ namespace Cyrinor.uicontrols
                     int j = channels[i].lead.aNextPrint.Count - 1;
                     if (channels[i].lead.Visible && j > 0)
                     {
-                        // A deep copy is taken so that the list handed to the print handler does
-                        // not change when RemoveRange trims the channel buffer.
-                        var a = Cyrinor.ECG.SCP2000.ObjectCopier.Clone<List<System.Drawing.PointF>>(
-                                    channels[i].lead.aNextPrint.GetRange(0, j));
+                        // GetRange copies the points into a new list, so the list handed to the
+                        // print handler does not change when RemoveRange trims the channel buffer.
+                        var a = channels[i].lead.aNextPrint.GetRange(0, j);
 
                         try
                         {
@@ -1476,8 +1475,8 @@ namespace Cyrinor.uicontrols
                 else
                     size.Width = MaxSize.Width;
 
-                control.Width = size.Width;
-                control.Height = size.Height;
+                control.WidthRequest = size.Width;
+                control.HeightRequest = size.Height;
             }
 
             if (OutputType == Enumeration.OUTPUT_TYPE.PRINT)
@@ -2372,8 +2371,8 @@ namespace Cyrinor.uicontrols
                             // columns reuse them.
                             if (x % 3 == 0)
                                 control.myGrid.RowDefinitions.Add(new RowDefinition());
-                            channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                            channels[k].VerticalAlignment = VerticalAlignment.Top;
+                            channels[k].HorizontalOptions = LayoutOptions.Start;
+                            channels[k].VerticalOptions = LayoutOptions.Start;
                             channels[k].Width = Double.NaN;
                             channels[k].Height = Double.NaN;
                             channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
@@ -2417,8 +2416,8 @@ namespace Cyrinor.uicontrols
                         {
                             if (x % 2 == 0)
                                 control.myGrid.RowDefinitions.Add(new RowDefinition());
-                            channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                            channels[k].VerticalAlignment = VerticalAlignment.Top;
+                            channels[k].HorizontalOptions = LayoutOptions.Start;
+                            channels[k].VerticalOptions = LayoutOptions.Start;
                             channels[k].Width = Double.NaN;
                             channels[k].Height = Double.NaN;
                             channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
@@ -2440,8 +2439,8 @@ namespace Cyrinor.uicontrols
                     for (int i = 0; i < nrOfLeads; i++)
                     {
                         control.myGrid.RowDefinitions.Add(new RowDefinition());
-                        channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                        channels[k].VerticalAlignment = VerticalAlignment.Top;
+                        channels[k].HorizontalOptions = LayoutOptions.Start;
+                        channels[k].VerticalOptions = LayoutOptions.Start;
                         // With a custom order, lead aVR is labelled as -aVR through the code
                         // LEAD_MINUS_AVR, which is used only as the key of the localized name.
                         if (order == Enumeration.LEADS_ORDER.CUSTOM && rhythmProgressLead == LEAD.AVR)
@@ -2467,14 +2466,14 @@ namespace Cyrinor.uicontrols
                     int start = 0;
                     int end = 3;
 
-                    control.myGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = System.Windows.GridLength.Auto });
+                    control.myGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
                     for (int i = start; i < end; i++)
                     {
                         var row = new RowDefinition();
                         control.myGrid.RowDefinitions.Add(row);
 
-                        channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                        channels[k].VerticalAlignment = VerticalAlignment.Top;
+                        channels[k].HorizontalOptions = LayoutOptions.Start;
+                        channels[k].VerticalOptions = LayoutOptions.Start;
                         // The rhythm labels come from the facility's rhythm leads. Channels 0 to 2
                         // are labelled and placed, since k and i are equal in this loop.
                         if (order == Enumeration.LEADS_ORDER.CUSTOM && Enumeration.LeadFacility.Instance.RhythmLeads[i] == LEAD.AVR)
@@ -2510,14 +2509,14 @@ namespace Cyrinor.uicontrols
                     start = (int)view;
                     end = (int)view + 3;
 
-                    control.myGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = System.Windows.GridLength.Auto });
+                    control.myGrid.ColumnDefinitions.Add(new ColumnDefinition() { Width = GridLength.Auto });
                     for (int i = start; i < end; i++)
                     {
                         var row = new RowDefinition();
                         control.myGrid.RowDefinitions.Add(row);
 
-                        channels[i].HorizontalAlignment = HorizontalAlignment.Left;
-                        channels[i].VerticalAlignment = VerticalAlignment.Top;
+                        channels[i].HorizontalOptions = LayoutOptions.Start;
+                        channels[i].VerticalOptions = LayoutOptions.Start;
                         channels[i].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[i].Id.ToString().ToLowerInvariant());
 
                         SetLabelDemo(channels[i]);
@@ -2542,8 +2541,8 @@ namespace Cyrinor.uicontrols
                             // first column is filled.
                             if (x % 3 == 0 && x % 2 == 0)
                                 control.myGrid.RowDefinitions.Add(new RowDefinition());
-                            channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                            channels[k].VerticalAlignment = VerticalAlignment.Top;
+                            channels[k].HorizontalOptions = LayoutOptions.Start;
+                            channels[k].VerticalOptions = LayoutOptions.Start;
                             channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
 
                             SetLabelDemo(channels[k]);
@@ -2568,8 +2567,8 @@ namespace Cyrinor.uicontrols
                         {
                             if (x % 3 == 0 && x % 2 == 0)
                                 control.myGrid.RowDefinitions.Add(new RowDefinition());
-                            channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                            channels[k].VerticalAlignment = VerticalAlignment.Top;
+                            channels[k].HorizontalOptions = LayoutOptions.Start;
+                            channels[k].VerticalOptions = LayoutOptions.Start;
                             channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
 
                             SetLabelDemo(channels[k]);
@@ -2585,8 +2584,8 @@ namespace Cyrinor.uicontrols
                     // separator settings at creation, since the set methods only reach channels
                     // that already exist. It spans 4 columns on the last row.
                     var channel = new Channel(control);
-                    channel.HorizontalAlignment = HorizontalAlignment.Left;
-                    channel.VerticalAlignment = VerticalAlignment.Top;
+                    channel.HorizontalOptions = LayoutOptions.Start;
+                    channel.VerticalOptions = LayoutOptions.Start;
                     channel.Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Lead[iLeadsPositionPlus[0]].Id.ToString().ToLowerInvariant());
 
                     SetLabelDemo(channel);
@@ -2611,8 +2610,8 @@ namespace Cyrinor.uicontrols
                         {
                             if (x % 3 == 0 && x % 2 == 0)
                                 control.myGrid.RowDefinitions.Add(new RowDefinition());
-                            channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                            channels[k].VerticalAlignment = VerticalAlignment.Top;
+                            channels[k].HorizontalOptions = LayoutOptions.Start;
+                            channels[k].VerticalOptions = LayoutOptions.Start;
                             channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
 
                             SetLabelDemo(channels[k]);
@@ -2626,8 +2625,8 @@ namespace Cyrinor.uicontrols
                     // The three rhythm strips fill rows 3 to 5 under the three grid rows, one
                     // rhythm lead each, in the order of iLeadsPositionPlus.
                     var channel1 = new Channel(control);
-                    channel1.HorizontalAlignment = HorizontalAlignment.Left;
-                    channel1.VerticalAlignment = VerticalAlignment.Top;
+                    channel1.HorizontalOptions = LayoutOptions.Start;
+                    channel1.VerticalOptions = LayoutOptions.Start;
                     channel1.Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Lead[iLeadsPositionPlus[0]].Id.ToString().ToLowerInvariant());
 
                     SetLabelDemo(channel1);
@@ -2644,8 +2643,8 @@ namespace Cyrinor.uicontrols
                     channel2.Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Lead[iLeadsPositionPlus[1]].Id.ToString().ToLowerInvariant());
 
                     SetLabelDemo(channel2);
-                    channel2.HorizontalAlignment = HorizontalAlignment.Left;
-                    channel2.VerticalAlignment = VerticalAlignment.Top;
+                    channel2.HorizontalOptions = LayoutOptions.Start;
+                    channel2.VerticalOptions = LayoutOptions.Start;
                     channel2.ShowArrow = showArrow;
                     channel2.SeparatorWidth = separatorWidth;
                     channel2.SeparatorColor = separatorColor;
@@ -2659,8 +2658,8 @@ namespace Cyrinor.uicontrols
                     channel3.Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Lead[iLeadsPositionPlus[2]].Id.ToString().ToLowerInvariant());
 
                     SetLabelDemo(channel3);
-                    channel3.HorizontalAlignment = HorizontalAlignment.Left;
-                    channel3.VerticalAlignment = VerticalAlignment.Top;
+                    channel3.HorizontalOptions = LayoutOptions.Start;
+                    channel3.VerticalOptions = LayoutOptions.Start;
                     channel3.ShowArrow = showArrow;
                     channel3.SeparatorWidth = separatorWidth;
                     channel3.SeparatorColor = separatorColor;
@@ -2677,8 +2676,8 @@ namespace Cyrinor.uicontrols
                     for (int i = 0; i < nrOfLeads; i++)
                     {
                         control.myGrid.RowDefinitions.Add(new RowDefinition());
-                        channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                        channels[k].VerticalAlignment = VerticalAlignment.Top;
+                        channels[k].HorizontalOptions = LayoutOptions.Start;
+                        channels[k].VerticalOptions = LayoutOptions.Start;
                         channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
 
                         SetLabelDemo(channels[k]);
@@ -2698,8 +2697,8 @@ namespace Cyrinor.uicontrols
                     for (int i = 0; i < 12; i++)
                     {
                         control.myGrid.RowDefinitions.Add(new RowDefinition());
-                        channels[k].HorizontalAlignment = HorizontalAlignment.Left;
-                        channels[k].VerticalAlignment = VerticalAlignment.Top;
+                        channels[k].HorizontalOptions = LayoutOptions.Start;
+                        channels[k].VerticalOptions = LayoutOptions.Start;
                         channels[k].Name = ResourceLocalizer.LocalizeString("enumeration.lead." + Enumeration.LeadFacility.Instance.Order[k].Id.ToString().ToLowerInvariant());
 
                         SetLabelDemo(channels[k]);

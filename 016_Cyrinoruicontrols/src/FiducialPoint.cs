@@ -1,4 +1,4 @@
-using System.Windows;
+using Xamarin.Forms;
 
 namespace Cyrinor.uicontrols
 {

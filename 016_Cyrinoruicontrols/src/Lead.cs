@@ -11,6 +11,8 @@ namespace Cyrinor.uicontrols
     using Point = System.Drawing.Point;
     using Size = System.Drawing.Size;
     using Color = System.Drawing.Color;
+    using Rect = System.Drawing.RectangleF;
+    using Int32Rect = System.Drawing.Rectangle;
 
     /// <summary>
     /// One trace band on the shared static bitmap; plot colours, the disable flag and the bookmark
@@ -152,7 +154,7 @@ namespace Cyrinor.uicontrols
                 if (change)
                 {
                     // azzera il wBitmap
-                    wBitmap.FillRectangle(0, 0, (int)wBitmap.Width, (int)wBitmap.Height, Colors.Transparent);
+                    wBitmap.FillRectangle(0, 0, (int)wBitmap.Width, (int)wBitmap.Height, Color.Transparent);
                 }
                 else
                 {

@@ -7,7 +7,7 @@ using System.Xml.Serialization;
 
 namespace Cyrinor.uicontrols
 {
-    using Enumeration;
+    using static Cyrinor.Enumeration;
 
     /// <summary>
     /// Every field here is static, so all WallPaper instances share one grid size, one set of
@@ -135,7 +135,7 @@ namespace Cyrinor.uicontrols
             // A new bitmap is built on every call, and WallpaperBitmap hands out this shared
             // reference.
             wBitmap = BitmapFactory.New(size.Width, size.Height);
-            wBitmap.FillRectangle(0, 0, size.Width, size.Height, System.Windows.Media.Color.FromArgb(colorBackground.A, colorBackground.R, colorBackground.G, colorBackground.B));
+            wBitmap.FillRectangle(0, 0, size.Width, size.Height, System.Drawing.Color.FromArgb(colorBackground.A, colorBackground.R, colorBackground.G, colorBackground.B));
             short cnt;
             switch (displayGrid)
             {
@@ -145,11 +145,11 @@ namespace Cyrinor.uicontrols
                         // column. The loop includes the last whole 5 mm mark that fits the width.
                         for (int x = 0; x <= widthXmm; x += 5)
                         {
-                            wBitmap.DrawLine((int)(x / oneWidthPixelXmm), 0, (int)(x / oneWidthPixelXmm), size.Height, System.Windows.Media.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
+                            wBitmap.DrawLine((int)(x / oneWidthPixelXmm), 0, (int)(x / oneWidthPixelXmm), size.Height, System.Drawing.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
                         }
                         for (int y = 0; y <= heighXmm; y += 5)
                         {
-                            wBitmap.DrawLine(0, (int)(y / oneHeighPixelXmm), size.Width, (int)(y / oneHeighPixelXmm), System.Windows.Media.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
+                            wBitmap.DrawLine(0, (int)(y / oneHeighPixelXmm), size.Width, (int)(y / oneHeighPixelXmm), System.Drawing.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
                         }
 
                         break;
@@ -163,7 +163,7 @@ namespace Cyrinor.uicontrols
                         {
                             if ((cnt++ % 5) != 0)
                             {
-                                wBitmap.DrawLine((int)(x / oneWidthPixelXmm), 0, (int)(x / oneWidthPixelXmm), size.Height, System.Windows.Media.Color.FromArgb(colorGrid.A, colorGrid.R, colorGrid.G, colorGrid.B));
+                                wBitmap.DrawLine((int)(x / oneWidthPixelXmm), 0, (int)(x / oneWidthPixelXmm), size.Height, System.Drawing.Color.FromArgb(colorGrid.A, colorGrid.R, colorGrid.G, colorGrid.B));
                             }
                         }
                         cnt = 0;
@@ -171,7 +171,7 @@ namespace Cyrinor.uicontrols
                         {
                             if ((cnt++ % 5) != 0)
                             {
-                                wBitmap.DrawLine(0, (int)(y / oneHeighPixelXmm), size.Width, (int)(y / oneHeighPixelXmm), System.Windows.Media.Color.FromArgb(colorGrid.A, colorGrid.R, colorGrid.G, colorGrid.B));
+                                wBitmap.DrawLine(0, (int)(y / oneHeighPixelXmm), size.Width, (int)(y / oneHeighPixelXmm), System.Drawing.Color.FromArgb(colorGrid.A, colorGrid.R, colorGrid.G, colorGrid.B));
                             }
                         }
                         // Major lines are drawn after the minor ones so they sit on top. With
@@ -179,11 +179,11 @@ namespace Cyrinor.uicontrols
                         // fill the rest.
                         for (int x = 0; x <= widthXmm; x += 5)
                         {
-                            wBitmap.DrawLine((int)(x / oneWidthPixelXmm), 0, (int)(x / oneWidthPixelXmm), size.Height, System.Windows.Media.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
+                            wBitmap.DrawLine((int)(x / oneWidthPixelXmm), 0, (int)(x / oneWidthPixelXmm), size.Height, System.Drawing.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
                         }
                         for (int y = 0; y <= heighXmm; y += 5)
                         {
-                            wBitmap.DrawLine(0, (int)(y / oneHeighPixelXmm), size.Width, (int)(y / oneHeighPixelXmm), System.Windows.Media.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
+                            wBitmap.DrawLine(0, (int)(y / oneHeighPixelXmm), size.Width, (int)(y / oneHeighPixelXmm), System.Drawing.Color.FromArgb(colorGridHi.A, colorGridHi.R, colorGridHi.G, colorGridHi.B));
                         }
                         break;
                     }
@@ -198,14 +198,14 @@ namespace Cyrinor.uicontrols
 
         }
 
-        public void setGridPrint(Graphics xGraphics, RectangleF Size, Cyrinor.uicontrols.Enumeration.GRID printGrid, Cyrinor.uicontrols.Enumeration.GRID_COLOR printColor)
+        public void setGridPrint(Graphics xGraphics, RectangleF Size, GRID printGrid, GRID_COLOR printColor)
         {
             bool dashed = false;
             bool color = true;
 
             // A printer without colour support always takes the black dashed branch below,
             // whatever printColor asks for.
-            color = PrinterInfo.SupportsColor();
+            color = new PrinterSettings().SupportsColor;
 
             System.Drawing.Color pColorGrid;
             System.Drawing.Color pColorGridHi;

@@ -1,24 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using System.Windows.Shapes;
 using System.Drawing;
-using System.Windows.Media;
+using Xamarin.Forms;
 using Cyrinor.ECG.SCPDefs;
-using Cyrinor.ECG.SCP2000;
+using static Cyrinor.ECG.SCP2000;
 
 namespace Cyrinor.uicontrols
 {
-    using Enumeration;
+    using static Cyrinor.Enumeration;
 
     /// <summary>
     /// Interaction logic for viwDisplayECGsingle.xaml
     /// </summary>
-    public partial class viwDisplayECGsingle : UserControl
+    public partial class viwDisplayECGsingle : ContentView
     {
         private const string CLASS_NAME = "viewDisplayECGsingle";
 
@@ -58,20 +54,18 @@ namespace Cyrinor.uicontrols
         private bool _activityIndicatorEnable = false;
         public bool IsActivityIndicatorEnable => _activityIndicatorEnable;
         /// <summary>
-        /// Mouse.OverrideCursor applies to the whole application, not just this control. Turning
-        /// the indicator off sets Arrow instead of clearing the override, so the arrow stays
-        /// forced.
+        /// Shows or hides the busy indicator over the display.
         /// </summary>
         public void setActivityIndicator(bool value)
         {
             _activityIndicatorEnable = value;
             if (_activityIndicatorEnable)
             {
-                Mouse.OverrideCursor = Cursors.Wait;
+                myActivityIndicator.IsRunning = true;
             }
             else
             {
-                Mouse.OverrideCursor = Cursors.Arrow;
+                myActivityIndicator.IsRunning = false;
             }
         }
         public WriteableBitmap WallpaperBitmap
@@ -84,11 +78,9 @@ namespace Cyrinor.uicontrols
             }
             set
             {
-                ImageBrush ib = new ImageBrush(value);
-                // With no stretching, each bitmap pixel stays one screen pixel, so the millimetre
-                // spacing matches the DPI it was drawn for.
-                ib.Stretch = Stretch.None;
-                this.Background = ib;
+                // The image keeps the bitmap's own size, so each bitmap pixel stays one screen
+                // pixel and the millimetre spacing matches the DPI it was drawn for.
+                imgWallpaper.Source = value;
             }
         }
 
@@ -101,9 +93,9 @@ namespace Cyrinor.uicontrols
             }
             set
             {
-                // Traces go on the inner grid above the wallpaper background, so redrawing them
-                // leaves the paper pattern alone.
-                myGrid.Background = new ImageBrush(value);
+                // Traces go on their own image above the wallpaper, so redrawing them leaves the
+                // paper pattern alone.
+                imgDisplay.Source = value;
             }
         }
 
@@ -187,7 +179,7 @@ namespace Cyrinor.uicontrols
             }
         }
 
-        private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
+        private void UserControl_SizeChanged(object sender, EventArgs e)
         {
             if (DisableResize)
             {
@@ -196,7 +188,7 @@ namespace Cyrinor.uicontrols
 
             // The actual size is truncated to whole pixels. Resizes coming from layout always use
             // monitor output.
-            System.Drawing.Rectangle size = new System.Drawing.Rectangle(0, 0, (int)this.ActualWidth, (int)this.ActualHeight);
+            System.Drawing.Rectangle size = new System.Drawing.Rectangle(0, 0, (int)this.Width, (int)this.Height);
             this.displayECG.SizeToChange(size, OUTPUT_TYPE.MONITOR, true);
         }
 

@@ -7,17 +7,19 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Cyrinor.Localization;
-using System.Windows.Interop;
 
 using Cyrinor.ECG;
 
 namespace Cyrinor.controls
 {
+    using Rect = System.Drawing.RectangleF;
+    using Int32Rect = System.Drawing.Rectangle;
+
     /// <summary>
     /// Image control that draws one lead into a WriteableBitmap. Colours, offset, scroll step,
     /// decimation, lead and order are static, so every ProgressBar instance shares them.
     /// </summary>
-    public class ProgressBar : System.Windows.Controls.Image
+    public class ProgressBar : Xamarin.Forms.Image
     {
         public static event EventHandler CHANGE_RHYTMEvent;
 
@@ -35,16 +37,16 @@ namespace Cyrinor.controls
         public bool ReviewLimitIsEnabled 
         {
             get {
-                if (control.myAVGCanvas.Visibility == Visibility.Visible)
+                if (control.myAVGCanvas.IsVisible)
                     return true;
                 else
                     return false;
             }
             set {
                 if (value)
-                    control.myAVGCanvas.Visibility = Visibility.Visible;
+                    control.myAVGCanvas.IsVisible = true;
                 else
-                    control.myAVGCanvas.Visibility = Visibility.Collapsed;
+                    control.myAVGCanvas.IsVisible = false;
             }
                 
         }
@@ -172,6 +174,12 @@ namespace Cyrinor.controls
 
         public double PxFor10Seconds { get; set; }
 
+        /// <summary>
+        /// The size asked of the layout, which is also the size the bitmap is drawn to.
+        /// </summary>
+        public new double Width { get { return WidthRequest; } set { WidthRequest = value; } }
+        public new double Height { get { return HeightRequest; } set { HeightRequest = value; } }
+
         private static System.Drawing.Color colorNull = System.Drawing.Color.Transparent;
         private System.Drawing.Size size = System.Drawing.Size.Empty;
         public static double campioniPerPixel = 0;
@@ -275,7 +283,7 @@ namespace Cyrinor.controls
             }
         }
 
-        private ProgressBarWpf control;
+        private viwProgressBar control;
         private WriteableBitmap wBitmap;
 
         
@@ -283,7 +291,7 @@ namespace Cyrinor.controls
         /// <summary>
         /// Initialize variables
         /// </summary>
-        public void Initialize(ProgressBarWpf progressBarWpf)
+        public void Initialize(viwProgressBar progressBarWpf)
         {
             isReady = false;
 
@@ -296,7 +304,7 @@ namespace Cyrinor.controls
             BitmapFont.RegisterFont("calibri", 10);
 
             control = progressBarWpf;
-            control.Background = new SolidColorBrush(System.Windows.Media.Color.FromArgb((byte)colorBackground.A, (byte)colorBackground.R, (byte)colorBackground.G, (byte)colorBackground.B));
+            control.Background = new Xamarin.Forms.SolidColorBrush(Xamarin.Forms.Color.FromRgba(colorBackground.R, colorBackground.G, colorBackground.B, colorBackground.A));
 
             pPrec = new PointF(0, 0);
             pNext = new PointF(0, 0);
@@ -377,10 +385,12 @@ namespace Cyrinor.controls
                     pNext.X = (float)wBitmap.Width;
 
                 Rect r = Rect.Empty;
-                // Rect throws when the width is negative, for example when pNext lies left of
-                // pPrec. Such a zone is logged and skipped.
+                // A negative width, for example when pNext lies left of pPrec, is refused. Such a
+                // zone is logged and skipped.
                 try
                 {
+                    if (pNext.X < pPrec.X)
+                        throw new ArgumentException("The zone ends before it starts.", nameof(pNext));
                     r = new Rect((int)pPrec.X, 0, (int)(pNext.X - pPrec.X), (int)wBitmap.Height);
                 }
                 catch (Exception err)
@@ -392,12 +402,12 @@ namespace Cyrinor.controls
                 context.WriteableBitmap.FillRectangleBlend((int)r.X, (int)r.Top, (int)r.Right, (int)r.Height, color);
                 // The zone keeps growing as a union, so the next call restores the whole area it
                 // painted.
-                ScrollImageZone.Zone.Union(r);
+                ScrollImageZone.Zone = ScrollImageZone.Zone.IsEmpty ? r : Rect.Union(ScrollImageZone.Zone, r);
 
                 if (ScrollImageZone.Zone.Width > wBitmap.Width)
                     ScrollImageZone.Zone.Width = wBitmap.Width;
 
-                context.WriteableBitmap.AddDirtyRect(new System.Windows.Int32Rect((int)ScrollImageZone.Zone.Left, (int)ScrollImageZone.Zone.Top, (int)ScrollImageZone.Zone.Width, (int)ScrollImageZone.Zone.Height));
+                context.WriteableBitmap.AddDirtyRect(new Int32Rect((int)ScrollImageZone.Zone.Left, (int)ScrollImageZone.Zone.Top, (int)ScrollImageZone.Zone.Width, (int)ScrollImageZone.Zone.Height));
             }
 
             // The highlighted image is kept so that SelectZone can restore its area without losing
@@ -425,12 +435,12 @@ namespace Cyrinor.controls
 
                 // The blend always uses colorSecondBar. The color argument is not used here.
                 context.WriteableBitmap.FillRectangleBlend((int)r.Left, (int)r.Top, (int)r.Right-1, (int)r.Bottom, colorSecondBar);
-                SelectImageZone.Zone.Union(r);
+                SelectImageZone.Zone = SelectImageZone.Zone.IsEmpty ? r : Rect.Union(SelectImageZone.Zone, r);
 
                 if (SelectImageZone.Zone.Width > wBitmap.Width)
                     SelectImageZone.Zone.Width = wBitmap.Width;
 
-                context.WriteableBitmap.AddDirtyRect(new System.Windows.Int32Rect((int)SelectImageZone.Zone.Left, (int)SelectImageZone.Zone.Top, (int)SelectImageZone.Zone.Width, (int)SelectImageZone.Zone.Height));
+                context.WriteableBitmap.AddDirtyRect(new Int32Rect((int)SelectImageZone.Zone.Left, (int)SelectImageZone.Zone.Top, (int)SelectImageZone.Zone.Width, (int)SelectImageZone.Zone.Height));
             }
 
             this.Source = wBitmap;
@@ -539,27 +549,23 @@ namespace Cyrinor.controls
             context.WriteableBitmap.FillRectangle((int)wBitmap.Width - pixelToBlit, 0, (int)wBitmap.Width, (int)wBitmap.Height, colorBackground.ToArgb());
         }
 
-        public void InitializeThumbs(ProgressBarWpf progressBarWpf, double limitOffsetPx)
+        public void InitializeThumbs(viwProgressBar progressBarWpf, double limitOffsetPx)
         {
             progressBarWpf.myAVGCanvas.PxFor10Seconds = this.PxFor10Seconds;
             progressBarWpf.myAVGCanvas.OffSetStart.X = 0;
             // The right thumb starts at the limit offset, rounded to whole pixels.
             progressBarWpf.myAVGCanvas.OffSetEnd.X = (int)Math.Round(limitOffsetPx);
 
-            progressBarWpf.myAVGCanvas.Thumbs[0].Visibility = System.Windows.Visibility.Visible;
+            progressBarWpf.myAVGCanvas.Thumbs[0].IsVisible = true;
             progressBarWpf.myAVGCanvas.Thumbs[0].Name = "LEFT";
             progressBarWpf.myAVGCanvas.Thumbs[0].Height = progressBarWpf.myAVGCanvas.Height;
             progressBarWpf.myAVGCanvas.Thumbs[0].Left = 0;
             progressBarWpf.myAVGCanvas.Thumbs[0].IsEnabled = true;
-            progressBarWpf.myAVGCanvas.Thumbs[1].Visibility = System.Windows.Visibility.Visible;
+            progressBarWpf.myAVGCanvas.Thumbs[1].IsVisible = true;
             progressBarWpf.myAVGCanvas.Thumbs[1].Name = "RIGHT";
             progressBarWpf.myAVGCanvas.Thumbs[1].Height = progressBarWpf.myAVGCanvas.Height;
             progressBarWpf.myAVGCanvas.Thumbs[1].Left = progressBarWpf.myAVGCanvas.OffSetEnd.X;
             progressBarWpf.myAVGCanvas.Thumbs[1].IsEnabled = true;
-            System.Windows.Controls.Canvas.SetLeft(progressBarWpf.myAVGCanvas.Thumbs[0], progressBarWpf.myAVGCanvas.Thumbs[0].Left);
-            System.Windows.Controls.Canvas.SetTop(progressBarWpf.myAVGCanvas.Thumbs[0], progressBarWpf.myAVGCanvas.Thumbs[0].Top);
-            System.Windows.Controls.Canvas.SetLeft(progressBarWpf.myAVGCanvas.Thumbs[1], progressBarWpf.myAVGCanvas.Thumbs[1].Left);
-            System.Windows.Controls.Canvas.SetTop(progressBarWpf.myAVGCanvas.Thumbs[1], progressBarWpf.myAVGCanvas.Thumbs[1].Top);
         }
 
         /// <summary>
@@ -640,7 +646,7 @@ namespace Cyrinor.controls
 
                 // Draw last second
                 DrawNumber(context, pNext);
-                wBitmap.AddDirtyRect(new System.Windows.Int32Rect(0, 0, (int)wBitmap.Width, (int)wBitmap.Height));
+                wBitmap.AddDirtyRect(new Int32Rect(0, 0, (int)wBitmap.Width, (int)wBitmap.Height));
             }
 
             // This untouched copy is what ScrollingZone restores from when it removes old
@@ -849,7 +855,7 @@ namespace Cyrinor.controls
             this.Width  = size.Width;
             this.Height = size.Height;
             // The baseline is the vertical middle of the area above the horizontal scrollbar.
-            offset = (int)(size.Height - ProgressBarWpf.HorizontalScrollBarHeightKey) / 2;
+            offset = (int)(size.Height - viwProgressBar.HorizontalScrollBarHeightKey) / 2;
 
             this.wBitmap = BitmapFactory.New((int)this.Width, (int)this.Height);
             this.wBitmap.FillRectangle(0, 0, (int)wBitmap.Width, (int)wBitmap.Height, colorBackground.ToArgb());

@@ -1,36 +1,36 @@
-using Cyrinor.Enumeration;
+using static Cyrinor.Enumeration;
+using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
-using System.Drawing;
+using Xamarin.Forms;
 
 namespace Cyrinor.controls
 {
-	public partial class ProgressBarWpf : UserControl
+	public partial class viwProgressBar : ContentView
 	{
 		/// <summary>
-		/// These fields hold resolved sizes, not resource keys. They are read once when the type is
-		/// first used, so later changes to the system scrollbar settings are not picked up.
+		/// Sizes of the scroll bar. A Xamarin.Forms scroll bar is drawn over the content and takes
+		/// no room of its own, so they are 0.
 		/// </summary>
-		public static double HorizontalScrollBarHeightKey = (double)new StaticResourceExtension(SystemParameters.HorizontalScrollBarHeightKey).ProvideValue(null);
-		public static double HorizontalScrollBarButtonWidthKey = (double)new StaticResourceExtension(SystemParameters.HorizontalScrollBarButtonWidthKey).ProvideValue(null);
-		public static double HorizontalScrollBarThumbWidthKey = (double)new StaticResourceExtension(SystemParameters.HorizontalScrollBarThumbWidthKey).ProvideValue(null);
+		public static double HorizontalScrollBarHeightKey = 0;
+		public static double HorizontalScrollBarButtonWidthKey = 0;
+		public static double HorizontalScrollBarThumbWidthKey = 0;
 		public bool ReviewLimitIsEnabled { set { myProgressBar.ReviewLimitIsEnabled = value; } get { return myProgressBar.ReviewLimitIsEnabled; } }
 		public PIXEL_RANGE ReviewPixelRange { set { myProgressBar.ReviewPixelRange = value; } get { return myProgressBar.ReviewPixelRange; } }
         public bool Freeze { set { myProgressBar.Freeze = value; } get { return myProgressBar.Freeze; } }
-		public ScrollViewer ScrollViewer { get { return scroll; } }
+		public ScrollView ScrollViewer { get { return scroll; } }
+		public ScrollView myScroll { get { return scroll; } }
+		public bool IsReady { get { return myProgressBar.IsReady; } }
 
 		public System.Drawing.Point[] Center( System.Drawing.Point pStart, System.Drawing.Point pEnd, int horizontalOffset )
 		{
 			return myProgressBar.Center( pStart,pEnd, horizontalOffset );
 		}
 
-		public ProgressBarWpf()
+		public viwProgressBar()
 		{
 			InitializeComponent();
-			myProgressBar.Stretch = Stretch.None;
+			myProgressBar.Aspect = Aspect.Fill;
 		}
 
 		public void Initialize()
@@ -87,16 +87,15 @@ namespace Cyrinor.controls
 			return myAVGCanvas.IsThumbSelected();
 		}
 
-		private void ProgressBarWpf_SizeChanged( object sender, SizeChangedEventArgs e )
+		private void ProgressBarWpf_SizeChanged( object sender, EventArgs e )
 		{
-			// The horizontal scrollbar is always visible, so its thickness is taken off the
-			// drawing height. The vertical bar width is used as that thickness, e.g. a 300 px
-			// control with a 17 px bar gives the bar 283 px.
-			double sizeScroll = (double)new StaticResourceExtension( SystemParameters.VerticalScrollBarWidthKey ).ProvideValue( null );
+			// The horizontal scrollbar's thickness is taken off the drawing height (none here, as
+			// the bar is drawn over the content).
+			double sizeScroll = HorizontalScrollBarHeightKey;
 
 			// decremento l'altezza della dimensione della scrollBar
-			double w = this.ActualWidth;
-			double h = this.ActualHeight;
+			double w = this.Width;
+			double h = this.Height;
 			// Each size is truncated to int before subtracting, so fractional DIP sizes lose their
 			// fraction.
 			System.Drawing.Size s = new System.Drawing.Size( (int)w, (int)h - (int)sizeScroll );
@@ -105,7 +104,7 @@ namespace Cyrinor.controls
 
 		public double HorizontalOffset
 		{
-			get { return scroll.HorizontalOffset; }
+			get { return scroll.ScrollX; }
 		}
 		/// <summary>
 		/// This property is write-only: setting it scrolls the viewer, and the current position is
@@ -113,23 +112,23 @@ namespace Cyrinor.controls
 		/// </summary>
 		public double ScrollToHorizontalOffset
 		{
-			set { scroll.ScrollToHorizontalOffset( value ); }
+			set { scroll.ScrollToAsync( value, scroll.ScrollY, false ); }
 		}
 		public void ScrollToRightEnd()
 		{
-			scroll.ScrollToRightEnd();
+			scroll.ScrollToAsync( scroll.ContentSize.Width, scroll.ScrollY, false );
 		}
 		public void ScrollToLeftEnd()
 		{
-			scroll.ScrollToLeftEnd();
+			scroll.ScrollToAsync( 0, scroll.ScrollY, false );
 		}
 		public void ScrollToEnd()
 		{
-			scroll.ScrollToEnd();
+			scroll.ScrollToAsync( scroll.ScrollX, scroll.ContentSize.Height, false );
 		}
 		public void ScrollToHome()
 		{
-			scroll.ScrollToHome();
+			scroll.ScrollToAsync( scroll.ScrollX, 0, false );
 		}
 
 		public double ScrollContentSize { get { return myProgressBar.ScrollContentSize; } }
