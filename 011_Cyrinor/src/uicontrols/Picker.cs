@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System;
 using Cyrinor.Localization;
 using Cyrinor.ClickECGLibrary;
@@ -223,7 +224,7 @@ namespace Cyrinor.uicontrols
             // cleared and empty, with no default selected.
             if (type.Name == typeof(Enumeration.PRINT_MAN_OUTPUT).Name)
             {
-                foreach (Enumeration.PRINT_MAN_OUTPUT value in Enum.GetValues(typeof(Enumeration.PRINT_MAN_OUTPUT)))
+                foreach (Enumeration.PRINT_MAN_OUTPUT value in Enum.GetValues(typeof(Enumeration.PRINT_MAN_OUTPUT)).Cast<Enumeration.PRINT_MAN_OUTPUT>().Distinct())
                 {
                     // Each label is looked up under "enumeration." + lowercased type name + "." +
                     // lowercased value name. For example, LPFreq._25 is looked up as
@@ -238,7 +239,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.PATIENT_RACE).Name)
             {
-                foreach (Enumeration.PATIENT_RACE value in Enum.GetValues(typeof(Enumeration.PATIENT_RACE)))
+                foreach (Enumeration.PATIENT_RACE value in Enum.GetValues(typeof(Enumeration.PATIENT_RACE)).Cast<Enumeration.PATIENT_RACE>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.patient_race." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -250,7 +251,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.PATIENT_GENDER).Name)
             {
-                foreach (Enumeration.PATIENT_GENDER value in Enum.GetValues(typeof(Enumeration.PATIENT_GENDER)))
+                foreach (Enumeration.PATIENT_GENDER value in Enum.GetValues(typeof(Enumeration.PATIENT_GENDER)).Cast<Enumeration.PATIENT_GENDER>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.patient_gender." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -262,7 +263,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(SAMPLE_RESOLUTION).Name)
             {
-                foreach (SAMPLE_RESOLUTION value in Enum.GetValues(typeof(SAMPLE_RESOLUTION)))
+                foreach (SAMPLE_RESOLUTION value in Enum.GetValues(typeof(SAMPLE_RESOLUTION)).Cast<SAMPLE_RESOLUTION>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.sample_resolution." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -274,7 +275,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.GRID).Name)
             {
-                foreach (Enumeration.GRID value in Enum.GetValues(typeof(Enumeration.GRID)))
+                foreach (Enumeration.GRID value in Enum.GetValues(typeof(Enumeration.GRID)).Cast<Enumeration.GRID>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.grid." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -286,7 +287,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.LEADS_VIEW).Name)
             {
-                foreach (Enumeration.LEADS_VIEW value in Enum.GetValues(typeof(Enumeration.LEADS_VIEW)))
+                foreach (Enumeration.LEADS_VIEW value in Enum.GetValues(typeof(Enumeration.LEADS_VIEW)).Cast<Enumeration.LEADS_VIEW>().Distinct())
                 {
                     // The Type overload also leaves out _3x4Std_1, which the array overload still
                     // lists.
@@ -306,7 +307,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.LEADS_ORDER).Name)
             {
-                foreach (Enumeration.LEADS_ORDER value in Enum.GetValues(typeof(Enumeration.LEADS_ORDER)))
+                foreach (Enumeration.LEADS_ORDER value in Enum.GetValues(typeof(Enumeration.LEADS_ORDER)).Cast<Enumeration.LEADS_ORDER>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.leads_order." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -318,7 +319,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.ACFreq).Name)
             {
-                foreach (Enumeration.ACFreq value in Enum.GetValues(typeof(Enumeration.ACFreq)))
+                foreach (Enumeration.ACFreq value in Enum.GetValues(typeof(Enumeration.ACFreq)).Cast<Enumeration.ACFreq>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.acfreq." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -330,7 +331,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.HPFreq).Name)
             {
-                foreach (Enumeration.HPFreq value in Enum.GetValues(typeof(Enumeration.HPFreq)))
+                foreach (Enumeration.HPFreq value in Enum.GetValues(typeof(Enumeration.HPFreq)).Cast<Enumeration.HPFreq>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.hpfreq." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -342,7 +343,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.LPFreq).Name)
             {
-                foreach (Enumeration.LPFreq value in Enum.GetValues(typeof(Enumeration.LPFreq)))
+                foreach (Enumeration.LPFreq value in Enum.GetValues(typeof(Enumeration.LPFreq)).Cast<Enumeration.LPFreq>().Distinct())
                 {
                     // _300 is never offered as a low-pass choice.
                     if (value == Enumeration.LPFreq._300)
@@ -357,7 +358,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.RATE).Name)
             {
-                foreach (Enumeration.RATE value in Enum.GetValues(typeof(Enumeration.RATE)))
+                foreach (Enumeration.RATE value in Enum.GetValues(typeof(Enumeration.RATE)).Cast<Enumeration.RATE>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.rate." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -374,7 +375,7 @@ namespace Cyrinor.uicontrols
                 // Each print rate is cast to RATE by its numeric value, so every RATE_PRINT value
                 // needs a RATE member with the same number. The tag and the label key then use the
                 // RATE name, not the RATE_PRINT name.
-                foreach (Enumeration.RATE_PRINT value1 in Enum.GetValues(typeof(Enumeration.RATE_PRINT)))
+                foreach (Enumeration.RATE_PRINT value1 in Enum.GetValues(typeof(Enumeration.RATE_PRINT)).Cast<Enumeration.RATE_PRINT>().Distinct())
                 {
                     Enumeration.RATE value = (Enumeration.RATE)value1;
                     string str = ResourceLocalizer.LocalizeString("enumeration.rate." + value.ToString().ToLowerInvariant());
@@ -389,7 +390,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.GAIN).Name)
             {
-                foreach (Enumeration.GAIN value in Enum.GetValues(typeof(Enumeration.GAIN)))
+                foreach (Enumeration.GAIN value in Enum.GetValues(typeof(Enumeration.GAIN)).Cast<Enumeration.GAIN>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.gain." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -401,7 +402,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.LANGUAGE).Name)
             {
-                foreach (Enumeration.LANGUAGE value in Enum.GetValues(typeof(Enumeration.LANGUAGE)))
+                foreach (Enumeration.LANGUAGE value in Enum.GetValues(typeof(Enumeration.LANGUAGE)).Cast<Enumeration.LANGUAGE>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.language." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -413,7 +414,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.CONNECTIVITY).Name)
             {
-                foreach (Enumeration.CONNECTIVITY value in Enum.GetValues(typeof(Enumeration.CONNECTIVITY)))
+                foreach (Enumeration.CONNECTIVITY value in Enum.GetValues(typeof(Enumeration.CONNECTIVITY)).Cast<Enumeration.CONNECTIVITY>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.connectivity." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -425,7 +426,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.INTERPRETATION_TYPE).Name)
             {
-                foreach (Enumeration.INTERPRETATION_TYPE value in Enum.GetValues(typeof(Enumeration.INTERPRETATION_TYPE)))
+                foreach (Enumeration.INTERPRETATION_TYPE value in Enum.GetValues(typeof(Enumeration.INTERPRETATION_TYPE)).Cast<Enumeration.INTERPRETATION_TYPE>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.interpretation_type." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -437,7 +438,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.INTERPRETATION).Name)
             {
-                foreach (Enumeration.INTERPRETATION value in Enum.GetValues(typeof(Enumeration.INTERPRETATION)))
+                foreach (Enumeration.INTERPRETATION value in Enum.GetValues(typeof(Enumeration.INTERPRETATION)).Cast<Enumeration.INTERPRETATION>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.interpretation." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -449,7 +450,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.GRID_COLOR).Name)
             {
-                foreach (Enumeration.GRID_COLOR value in Enum.GetValues(typeof(Enumeration.GRID_COLOR)))
+                foreach (Enumeration.GRID_COLOR value in Enum.GetValues(typeof(Enumeration.GRID_COLOR)).Cast<Enumeration.GRID_COLOR>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.grid_color." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -461,7 +462,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.EXTRA_COPIES).Name)
             {
-                foreach (Enumeration.EXTRA_COPIES value in Enum.GetValues(typeof(Enumeration.EXTRA_COPIES)))
+                foreach (Enumeration.EXTRA_COPIES value in Enum.GetValues(typeof(Enumeration.EXTRA_COPIES)).Cast<Enumeration.EXTRA_COPIES>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.extra_copies." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -475,7 +476,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.EXAM_OVERALL).Name)
             {
-                foreach (Enumeration.EXAM_OVERALL value in Enum.GetValues(typeof(Enumeration.EXAM_OVERALL)))
+                foreach (Enumeration.EXAM_OVERALL value in Enum.GetValues(typeof(Enumeration.EXAM_OVERALL)).Cast<Enumeration.EXAM_OVERALL>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.exam_overall." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -487,7 +488,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.PATIENT_WEIGHT).Name)
             {
-                foreach (Enumeration.PATIENT_WEIGHT value in Enum.GetValues(typeof(Enumeration.PATIENT_WEIGHT)))
+                foreach (Enumeration.PATIENT_WEIGHT value in Enum.GetValues(typeof(Enumeration.PATIENT_WEIGHT)).Cast<Enumeration.PATIENT_WEIGHT>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.patient_weight." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -499,7 +500,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.PATIENT_HEIGHT).Name)
             {
-                foreach (Enumeration.PATIENT_HEIGHT value in Enum.GetValues(typeof(Enumeration.PATIENT_HEIGHT)))
+                foreach (Enumeration.PATIENT_HEIGHT value in Enum.GetValues(typeof(Enumeration.PATIENT_HEIGHT)).Cast<Enumeration.PATIENT_HEIGHT>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.patient_height." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -511,7 +512,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.ACCESSION_NUMBER).Name)
             {
-                foreach (Enumeration.ACCESSION_NUMBER value in Enum.GetValues(typeof(Enumeration.ACCESSION_NUMBER)))
+                foreach (Enumeration.ACCESSION_NUMBER value in Enum.GetValues(typeof(Enumeration.ACCESSION_NUMBER)).Cast<Enumeration.ACCESSION_NUMBER>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.accession_number." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -523,7 +524,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.HDPLUS_POWEROFF).Name)
             {
-                foreach (Enumeration.HDPLUS_POWEROFF value in Enum.GetValues(typeof(Enumeration.HDPLUS_POWEROFF)))
+                foreach (Enumeration.HDPLUS_POWEROFF value in Enum.GetValues(typeof(Enumeration.HDPLUS_POWEROFF)).Cast<Enumeration.HDPLUS_POWEROFF>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.hdplus_poweroff." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -535,7 +536,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.AGE_TYPE).Name)
             {
-                foreach (Enumeration.AGE_TYPE value in Enum.GetValues(typeof(Enumeration.AGE_TYPE)))
+                foreach (Enumeration.AGE_TYPE value in Enum.GetValues(typeof(Enumeration.AGE_TYPE)).Cast<Enumeration.AGE_TYPE>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.age_type." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();
@@ -547,7 +548,7 @@ namespace Cyrinor.uicontrols
             }
             else if (type.Name == typeof(Enumeration.LEAD_EXTRA_PRESET).Name)
             {
-                foreach (Enumeration.LEAD_EXTRA_PRESET value in Enum.GetValues(typeof(Enumeration.LEAD_EXTRA_PRESET)))
+                foreach (Enumeration.LEAD_EXTRA_PRESET value in Enum.GetValues(typeof(Enumeration.LEAD_EXTRA_PRESET)).Cast<Enumeration.LEAD_EXTRA_PRESET>().Distinct())
                 {
                     string str = ResourceLocalizer.LocalizeString("enumeration.lead_extra_preset." + value.ToString().ToLowerInvariant());
                     ComboBoxItem item = new ComboBoxItem();

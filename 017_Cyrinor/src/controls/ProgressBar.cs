@@ -864,6 +864,8 @@ namespace Cyrinor.controls
             resetDistance = true;
 
             this.Source = wBitmap;
+            // The bar can draw once it has a bitmap of its size.
+            isReady = true;
         }
         private bool resetDistance = false;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cyrinor.ECG.SCPDefs;
 using Cyrinor.ClickECGLibrary;
 using Cyrinor.plugin;
@@ -131,7 +132,7 @@ namespace Cyrinor.uicontrols
             control.myListBox.Items.Clear();
             if (type.Name == typeof(Enumeration.PRINT_MAN_OUTPUT).Name)
             {
-                foreach (Enumeration.PRINT_MAN_OUTPUT item in Enum.GetValues(typeof(Enumeration.PRINT_MAN_OUTPUT)))
+                foreach (Enumeration.PRINT_MAN_OUTPUT item in Enum.GetValues(typeof(Enumeration.PRINT_MAN_OUTPUT)).Cast<Enumeration.PRINT_MAN_OUTPUT>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.print_man_output." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -142,7 +143,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(SAMPLE_RESOLUTION).Name)
             {
-                foreach (SAMPLE_RESOLUTION item in Enum.GetValues(typeof(SAMPLE_RESOLUTION)))
+                foreach (SAMPLE_RESOLUTION item in Enum.GetValues(typeof(SAMPLE_RESOLUTION)).Cast<SAMPLE_RESOLUTION>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.sample_resolution." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -153,7 +154,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.PATIENT_WEIGHT).Name)
             {
-                foreach (Enumeration.PATIENT_WEIGHT item in Enum.GetValues(typeof(Enumeration.PATIENT_WEIGHT)))
+                foreach (Enumeration.PATIENT_WEIGHT item in Enum.GetValues(typeof(Enumeration.PATIENT_WEIGHT)).Cast<Enumeration.PATIENT_WEIGHT>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.patient_weight." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -165,7 +166,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.PATIENT_HEIGHT).Name)
             {
-                foreach (Enumeration.PATIENT_HEIGHT item in Enum.GetValues(typeof(Enumeration.PATIENT_HEIGHT)))
+                foreach (Enumeration.PATIENT_HEIGHT item in Enum.GetValues(typeof(Enumeration.PATIENT_HEIGHT)).Cast<Enumeration.PATIENT_HEIGHT>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.patient_height." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -176,7 +177,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.PATIENT_RACE).Name)
             {
-                foreach (Enumeration.PATIENT_RACE item in Enum.GetValues(typeof(Enumeration.PATIENT_RACE)))
+                foreach (Enumeration.PATIENT_RACE item in Enum.GetValues(typeof(Enumeration.PATIENT_RACE)).Cast<Enumeration.PATIENT_RACE>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.patient_race." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -187,7 +188,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.PATIENT_GENDER).Name)
             {
-                foreach (Enumeration.PATIENT_GENDER item in Enum.GetValues(typeof(Enumeration.PATIENT_GENDER)))
+                foreach (Enumeration.PATIENT_GENDER item in Enum.GetValues(typeof(Enumeration.PATIENT_GENDER)).Cast<Enumeration.PATIENT_GENDER>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.patient_gender." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -198,7 +199,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.GRID).Name)
             {
-                foreach (Enumeration.GRID item in Enum.GetValues(typeof(Enumeration.GRID)))
+                foreach (Enumeration.GRID item in Enum.GetValues(typeof(Enumeration.GRID)).Cast<Enumeration.GRID>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.grid." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -209,7 +210,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.LEADS_ORDER).Name)
             {
-                foreach (Enumeration.LEADS_ORDER item in Enum.GetValues(typeof(Enumeration.LEADS_ORDER)))
+                foreach (Enumeration.LEADS_ORDER item in Enum.GetValues(typeof(Enumeration.LEADS_ORDER)).Cast<Enumeration.LEADS_ORDER>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.leads_order." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -220,7 +221,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.LEADS_VIEW).Name)
             {
-                foreach (Enumeration.LEADS_VIEW item in Enum.GetValues(typeof(Enumeration.LEADS_VIEW)))
+                foreach (Enumeration.LEADS_VIEW item in Enum.GetValues(typeof(Enumeration.LEADS_VIEW)).Cast<Enumeration.LEADS_VIEW>().Distinct())
                 {
                     // These five layouts are left out of the list built from the enum type,
                     // whereas the array overload shows whatever values it is given.
@@ -240,7 +241,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.CONNECTIVITY).Name)
             {
-                foreach (Enumeration.CONNECTIVITY item in Enum.GetValues(typeof(Enumeration.CONNECTIVITY)))
+                foreach (Enumeration.CONNECTIVITY item in Enum.GetValues(typeof(Enumeration.CONNECTIVITY)).Cast<Enumeration.CONNECTIVITY>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.connectivity." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -251,7 +252,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.INTERPRETATION_TYPE).Name)
             {
-                foreach (Enumeration.INTERPRETATION_TYPE item in Enum.GetValues(typeof(Enumeration.INTERPRETATION_TYPE)))
+                foreach (Enumeration.INTERPRETATION_TYPE item in Enum.GetValues(typeof(Enumeration.INTERPRETATION_TYPE)).Cast<Enumeration.INTERPRETATION_TYPE>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.interpretation_type." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -262,7 +263,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.INTERPRETATION).Name)
             {
-                foreach (Enumeration.INTERPRETATION item in Enum.GetValues(typeof(Enumeration.INTERPRETATION)))
+                foreach (Enumeration.INTERPRETATION item in Enum.GetValues(typeof(Enumeration.INTERPRETATION)).Cast<Enumeration.INTERPRETATION>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.interpretation." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -273,7 +274,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.GRID_COLOR).Name)
             {
-                foreach (Enumeration.GRID_COLOR item in Enum.GetValues(typeof(Enumeration.GRID_COLOR)))
+                foreach (Enumeration.GRID_COLOR item in Enum.GetValues(typeof(Enumeration.GRID_COLOR)).Cast<Enumeration.GRID_COLOR>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.grid_color." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -284,7 +285,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.EXTRA_COPIES).Name)
             {
-                foreach (Enumeration.EXTRA_COPIES item in Enum.GetValues(typeof(Enumeration.EXTRA_COPIES)))
+                foreach (Enumeration.EXTRA_COPIES item in Enum.GetValues(typeof(Enumeration.EXTRA_COPIES)).Cast<Enumeration.EXTRA_COPIES>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.extra_copies." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -295,7 +296,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.EXAM_OVERALL).Name)
             {
-                foreach (Enumeration.EXAM_OVERALL item in Enum.GetValues(typeof(Enumeration.EXAM_OVERALL)))
+                foreach (Enumeration.EXAM_OVERALL item in Enum.GetValues(typeof(Enumeration.EXAM_OVERALL)).Cast<Enumeration.EXAM_OVERALL>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.exam_overall." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -306,7 +307,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.ACCESSION_NUMBER).Name)
             {
-                foreach (Enumeration.ACCESSION_NUMBER item in Enum.GetValues(typeof(Enumeration.ACCESSION_NUMBER)))
+                foreach (Enumeration.ACCESSION_NUMBER item in Enum.GetValues(typeof(Enumeration.ACCESSION_NUMBER)).Cast<Enumeration.ACCESSION_NUMBER>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.accession_number." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -317,7 +318,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(Enumeration.HDPLUS_POWEROFF).Name)
             {
-                foreach (Enumeration.HDPLUS_POWEROFF item in Enum.GetValues(typeof(Enumeration.HDPLUS_POWEROFF)))
+                foreach (Enumeration.HDPLUS_POWEROFF item in Enum.GetValues(typeof(Enumeration.HDPLUS_POWEROFF)).Cast<Enumeration.HDPLUS_POWEROFF>().Distinct())
                 {
                     string content = ResourceLocalizer.LocalizeString("enumeration.hdplus_poweroff." + item.ToString().ToLowerInvariant());
                     ListBoxItem myItem = new ListBoxItem();
@@ -328,7 +329,7 @@ namespace Cyrinor.uicontrols
             }
             if (type.Name == typeof(LEAD).Name)
             {
-                foreach (LEAD item in Enum.GetValues(typeof(LEAD)))
+                foreach (LEAD item in Enum.GetValues(typeof(LEAD)).Cast<LEAD>().Distinct())
                 {
                     // LEAD.Abl is never offered as a choice here.
                     if (item != LEAD.Abl)
