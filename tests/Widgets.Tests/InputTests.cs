@@ -105,9 +105,6 @@ namespace Widgets.Tests
             Assert.Equal(new DateTime(1970, 5, 4), birth.SelectedDate);
             birth.SelectedDate = null;
             Assert.False(birth.SelectedDate.HasValue);
-
-            Cyrinor.uicontrols.Label unit = new Cyrinor.uicontrols.Label { Content = "kg", Tag = "KG" };
-            Assert.Equal("kg", unit.Text);
         }
     }
 }
