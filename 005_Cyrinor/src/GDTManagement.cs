@@ -7,6 +7,13 @@ namespace Cyrinor
 {
     public class GDTManagement
     {
+        // Code pages 1252 and 437 come from the code pages provider, registered before the first
+        // GDT line is read or written.
+        static GDTManagement()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
+
         private int ComputeGDTLineLenght(GDTLine line)
         {
             // Length counts the 3-digit length prefix, the identifier digits, the content and the
@@ -42,8 +49,6 @@ namespace Cyrinor
         {
             GDTLine linetans = new GDTLine();
 
-            linetans.FieldType = tag;
-            
             // The whole buffer is split on CR LF, so a line break inside content cannot be
             // represented.
             string[] lines = Encoding.GetEncoding(1252).GetString(buffer,0,buffer.Length).Split(new string[] { "\r\n" }, StringSplitOptions.None);
@@ -57,13 +62,14 @@ namespace Cyrinor
                     // overwrites an earlier one, so the last occurrence wins.
                     if (line.Substring(3,4).Contains(((int)tag).ToString()))
                     {
+                        linetans.FieldType = tag;
                         linetans.Content = line.Substring(7);
                     }
                 }
             }
 
-            // FieldType is always set to the requested tag, so callers cannot tell from it whether
-            // the line was found; Content stays null when no line matched.
+            // FieldType is set to the requested tag only when a line matched; otherwise it stays
+            // GDT_NOTVALID and Content stays null.
             return linetans;
         }
     }

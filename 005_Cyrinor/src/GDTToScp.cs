@@ -107,8 +107,10 @@ namespace Cyrinor
 
                 decoder.SCPPutDateTime(SCPDefs.TAGS.HEADER_EXAM_BIRTH_DATE, dt );
 
-                // The age is derived from the birth date rather than read from the file.
-                decoder.SCPPutInteger(SCPDefs.TAGS.HEADER_EXAM_AGE, (int)(SCP2000.SCPUtilsCalcAge(dt).value), 1);
+                // The age is derived from the birth date rather than read from the file, with the
+                // unit the calculation gives (months, weeks or days for infants).
+                SCP2000.Age age = SCP2000.SCPUtilsCalcAge(dt);
+                decoder.SCPPutInteger(SCPDefs.TAGS.HEADER_EXAM_AGE, (int)(age.value), (int)age.type);
             }
 
             line = GDTM.IdentifyLineFromBuffer(buffer, GDTTAGS.PATIENT_HEIGHT);
@@ -155,8 +157,8 @@ namespace Cyrinor
         }
 
         /// <summary>
-        /// Content was already decoded as 1252 by IdentifyLineFromBuffer; this re-encodes it with
-        /// the declared code page, so characters absent from that page are replaced by the encoder.
+        /// Content was already decoded as 1252 by IdentifyLineFromBuffer; this takes its bytes back
+        /// through 1252 and decodes them with the declared code page.
         /// </summary>
         private string ConvertFromCPToUnicode(string cpString, int cptype)
         {
@@ -166,7 +168,7 @@ namespace Cyrinor
             Encoding cpEncoding = Encoding.GetEncoding(cptype);
             Encoding unicodeEncoding  = Encoding.Unicode;
 
-            Byte[] cpBytes = cpEncoding.GetBytes(cpString);
+            Byte[] cpBytes = Encoding.GetEncoding(1252).GetBytes(cpString);
             Byte[] unicodeBytes = Encoding.Convert(cpEncoding, unicodeEncoding, cpBytes);
 
             Char[] unicodeChars = new Char[unicodeEncoding.GetCharCount(unicodeBytes, 0, unicodeBytes.Length)];

@@ -245,7 +245,8 @@ namespace Cyrinor
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_71,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_71,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_72,
-                                        PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_75,
+                                        PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_72,
+                                        PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_74,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_75,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_76,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_80,
@@ -278,7 +279,7 @@ namespace Cyrinor
 
             GDTM.WriteLineInStream(out_Gdt, Gline);
 
-            for (int i = 0; i < Enum.GetValues(typeof(SCPDefs.LEADMEAS)).Length; i++)
+            for (int i = 0; i < rows.Length; i++)
             {
                 // These measures are left out of the table.
                 if (i == (int)SCPDefs.LEADMEAS.ST_Slope ||
@@ -296,7 +297,7 @@ namespace Cyrinor
                 scp_record.SCPGetLeadMeas((SCPDefs.LEADMEAS)i, 0, out result);
 
                 // 29998 is treated like the not-applicable and no-value markers.
-                if (result != SCPDefs.SCPECG_NOT_APPLICABLE && result != SCPDefs.SCPECG_NO_VALUE && result != 29998)
+                if (result != (short)SCPDefs.WAVE.SCP_WAVE_NOT_FOUND && result != (short)SCPDefs.WAVE.SCP_NOT_CALCULATED && result != 29998)
                 {
                     line = GetLocalizedString(strtolocalize[i], rows[i]).PadRight(30);
                     line += result.ToString().PadRight(7);
@@ -305,7 +306,7 @@ namespace Cyrinor
                     {
                         scp_record.SCPGetLeadMeas((SCPDefs.LEADMEAS)i, leads, out result);
 
-                        if (result != SCPDefs.SCPECG_NOT_APPLICABLE && result != SCPDefs.SCPECG_NO_VALUE && result != 29998)
+                        if (result != (short)SCPDefs.WAVE.SCP_WAVE_NOT_FOUND && result != (short)SCPDefs.WAVE.SCP_NOT_CALCULATED && result != 29998)
                             line += result.ToString().PadRight(7);
                         else
                             line += ("   *   ").PadRight(7);
@@ -488,9 +489,8 @@ namespace Cyrinor
 
             scp_record.SCPGetInteger(SCPDefs.TAGS.HEADER_EXAM_HEIGHT, out value, out unit);
             GLine.FieldType = GDTTAGS.PATIENT_HEIGHT;
-            // A height already in centimetres is never written; only converted heights with a
-            // nonzero result are.
-            if (unit != (int)SCPDefs.HEIGHT.CENTIMETERS)
+            // The height is written in centimetres, converted when needed, when the result is
+            // nonzero.
             {
                 value = ConverttoCM(value, (SCPDefs.HEIGHT)unit);
                 if (value != 0)
@@ -502,9 +502,7 @@ namespace Cyrinor
 
             scp_record.SCPGetInteger(SCPDefs.TAGS.HEADER_EXAM_WEIGHT, out value, out unit);
             GLine.FieldType = GDTTAGS.PATIENT_WEIGHT;
-            // Likewise a weight already in kilograms is never written; only converted weights with
-            // a nonzero result are.
-            if (unit != (int)SCPDefs.WEIGHT.KILOGRAMS)
+            // Likewise the weight in kilograms.
             {
                 value = ConverttoKG(value, (SCPDefs.WEIGHT)unit);
                 if (value != 0)

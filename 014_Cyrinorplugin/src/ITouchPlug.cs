@@ -152,7 +152,31 @@ namespace Cyrinor.plugin
             VIEW_6P6 = 48,
             VIEW_6X3 = 49,
             VIEW_1X1 = 1,
-            VIEW_12COMPLEX = 100
+            VIEW_12COMPLEX = 100,
+
+            // Names the GDT plug-in uses for these views: n_COL is n columns; plain, AUTO and
+            // HR_AVG_DIFF_AUTO are the layouts with 0, 1 and 3 rhythm leads; HR_AVG_DIFF_AUTO alone
+            // is the averaged complexes.
+            LEADS_1 = VIEW_1X1,
+            LEADS_12 = VIEW_12X1,
+            LEADS_4_COL = VIEW_3X4P0,
+            LEADS_4_AUTO_COL = VIEW_3X4P1,
+            HR_AVG_DIFF_AUTO_4_COL = VIEW_3X4P3,
+            LEADS_5_COL = VIEW_3X5P0,
+            LEADS_5_AUTO_COL = VIEW_3X5P1,
+            HR_AVG_DIFF_AUTO_5_COL = VIEW_3X5P3,
+            LEADS_6_COL = VIEW_6X2,
+            LEADS_6_COL_ALT = VIEW_6P6,
+            HR_AVG_DIFF_AUTO_6_COL = VIEW_6X3,
+            HR_AVG_DIFF_AUTO_15_COL = VIEW_15X1,
+            HR_AVG_DIFF_AUTO = VIEW_12COMPLEX,
+            // Values not given by the code (no such view here): next free values.
+            LEADS_1_FOUR_CH = 121,
+            LEADS_1B_F = 122,
+            LEADS_3_COL = 123,
+            LEADS_3_AUTO_COL = 124,
+            HR_AVG_DIFF_AUTO_3_COL = 125,
+            HR_AVG_DIFF_AUTO_12_COL = 126,
         }
 
         /// <summary>
@@ -161,7 +185,8 @@ namespace Cyrinor.plugin
         public enum LEADS_ORDER
         {
             STANDARD = 0,
-            CABRERA = 1
+            CABRERA = 1,
+            STANDARD_ORDER = STANDARD,
         }
 
         /// <summary>
