@@ -5,17 +5,11 @@ using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Data;
-using Cyrinor.TouchPlug.Plugin.Context;
+using Xamarin.Forms;
 using PDFCore = Cyrinor.PDF.PDFCore;
 using LeadView = Cyrinor.PDF.PDFCore.LeadView;
 using PrintSpeed = Cyrinor.PDF.PDFCore.PrintSpeed;
-using System.Windows.Markup;
-using System.Windows.Controls.Primitives;
 using Cyrinor.ECG.SCPDefs;
-using Cyrinor.WrapSCP2000;
 
 namespace Cyrinor.plugin.views
 {
@@ -114,9 +108,9 @@ namespace Cyrinor.plugin.views
                     _settings.Parameters = new Dictionary<string, string>();
 
                 }
-                // A trailing backslash is always stored, so "C:\in" is saved as "C:\in\". The
+                // A trailing separator is always stored, so "/in" is saved as "/in/". The
                 // value must not be null.
-                if (!value.EndsWith(@"\")) value = value + @"\";
+                if (!value.EndsWith(Path.DirectorySeparatorChar)) value = value + Path.DirectorySeparatorChar;
                 if (_settings.Parameters.ContainsKey(this.Name + "." + GDTPlugin.FIELDS.PathFolderIn.ToString()))
                 {
                     _settings.Parameters[this.Name + "." + GDTPlugin.FIELDS.PathFolderIn.ToString()] = value;
@@ -186,9 +180,9 @@ namespace Cyrinor.plugin.views
                 {
                     _settings.Parameters = new Dictionary<string, string>();
                 }
-                // A trailing backslash is added only when the value does not already end in one or
+                // A trailing separator is added only when the value does not already end in one or
                 // in ".GDT", so a file path entered here stays a file path.
-                if (!value.EndsWith(@"\") & !value.EndsWith(EXT_GDT, StringComparison.CurrentCultureIgnoreCase)) value = value + @"\";
+                if (!value.EndsWith(Path.DirectorySeparatorChar) & !value.EndsWith(EXT_GDT, StringComparison.CurrentCultureIgnoreCase)) value = value + Path.DirectorySeparatorChar;
                 if (_settings.Parameters.ContainsKey(this.Name + "." + GDTPlugin.FIELDS.PathFolderOut.ToString()))
                 {
                     _settings.Parameters[this.Name + "." + GDTPlugin.FIELDS.PathFolderOut.ToString()] = value;
@@ -212,7 +206,7 @@ namespace Cyrinor.plugin.views
             if (_settings.Parameters.ContainsKey(this.Name + "." + GDTPlugin.FIELDS.PathFolderIn.ToString()))
             {
                 pathFolderIn = _settings.Parameters[this.Name + "." + GDTPlugin.FIELDS.PathFolderIn.ToString()];
-                if (!pathFolderIn.EndsWith(@"\")) pathFolderIn += @"\";
+                if (!pathFolderIn.EndsWith(Path.DirectorySeparatorChar)) pathFolderIn += Path.DirectorySeparatorChar;
             }
             #endregion
             try
@@ -270,10 +264,10 @@ namespace Cyrinor.plugin.views
             {
                 pathFolderOut = _settings.Parameters[PLUGIN_NAME + "." + GDTPlugin.FIELDS.PathFolderOut.ToString()];
                 // A setting that ends in ".GDT" (any case) names one output file instead of a
-                // folder. In that mode no backslash is appended, and every recording in the list
+                // folder. In that mode no separator is appended, and every recording in the list
                 // is written to that same path.
                 if (pathFolderOut.EndsWith(EXT_GDT, StringComparison.CurrentCultureIgnoreCase)) singleFile = true;
-                if (!pathFolderOut.EndsWith(@"\") & !singleFile) pathFolderOut += @"\";
+                if (!pathFolderOut.EndsWith(Path.DirectorySeparatorChar) & !singleFile) pathFolderOut += Path.DirectorySeparatorChar;
             }
             #endregion
             #region Retreive printPDF
@@ -327,9 +321,9 @@ namespace Cyrinor.plugin.views
                             pdfSettings.ColorGrid5mm                        = _settings.Printer.ColorGrid5mm;
                             pdfSettings.CopiesNumber                        = _settings.Printer.CopiesNumber;
                             pdfSettings.FooterString                        = _settings.Printer.FooterString;
-                            pdfSettings.Gain                                = _settings.Printer.Gain;
-                            pdfSettings.Grid                                = _settings.Printer.Grid;
-                            pdfSettings.LPFilterFreq                        = _settings.Printer.LPFilterFreq;
+                            pdfSettings.Gain                                = (PDFCore.PrintGain)_settings.Printer.Gain;
+                            pdfSettings.Grid                                = (PDFCore.GridSettings)_settings.Printer.Grid;
+                            pdfSettings.LPFilterFreq                        = (PDFCore.LPPrint)_settings.Printer.LPFilterFreq;
                             // Exactly three rhythm leads are copied, so Printer.RhythmLead must
                             // hold at least three entries.
                             pdfSettings.RhythmLead                          = new LEAD?[] { _settings.Printer.RhythmLead[0], _settings.Printer.RhythmLead[1], _settings.Printer.RhythmLead[2] };
@@ -340,7 +334,7 @@ namespace Cyrinor.plugin.views
                             pdfSettings.ShowRace                            = _settings.Printer.ShowRace;
                             pdfSettings.ShowReportStatus                    = _settings.Printer.ShowReportStatus;
                             pdfSettings.LayoutName                          = ParsePDFLeadView(_settings.Printer.View);
-                            pdfSettings.Speed                               = _settings.Printer.Speed;
+                            pdfSettings.Speed                               = (PrintSpeed)_settings.Printer.Speed;
                             pdfSettings.ShowSecondsInTimestamp              = _settings.Printer.ShowSecondsInTimestamp;
                             pdfSettings.RemoveEmptyFields                   = _settings.Printer.RemoveEmptyFields;
                             // The heart-rate/average-difference views are always rendered at 25
@@ -371,7 +365,7 @@ namespace Cyrinor.plugin.views
                         // values get the same PDF path, and FileMode.Create overwrites the earlier
                         // one. It is placed in the GDT's folder, which in single-file mode is the
                         // folder of the configured file.
-                        pathPDFFile = Path.GetDirectoryName(fileNameNoExt) + @"\" + PDFCore.ParseToken(this.FilePatternOut, scp.ElementAt(i).scp) + EXT_PDF;
+                        pathPDFFile = Path.GetDirectoryName(fileNameNoExt) + Path.DirectorySeparatorChar + PDFCore.ParseToken(this.FilePatternOut, scp.ElementAt(i).scp) + EXT_PDF;
                         using (FileStream fs = new FileStream(pathPDFFile, FileMode.Create))
                             Cyrinor.PDF.PDFCore.ScpToPDF(scp.ElementAt(i).scp, fs, pdfSettings, null);
                     }
@@ -509,7 +503,7 @@ namespace Cyrinor.plugin.views
             }
         }
 
-        public UserControl UserControl
+        public View UserControl
         {
             get
             {
@@ -526,17 +520,17 @@ namespace Cyrinor.plugin.views
         private void InitializeUserControl()
         {
             _myCntPage = new GDTControl();
-            _myCntPage.DataContext = this;
+            _myCntPage.BindingContext = this;
             // Bindings use the FIELDS names as property paths, so each of these enum members must
             // keep the same name as its property on this class.
-            _myCntPage.txtPathFolderIn.SetBinding(TextBox.TextProperty, new Binding(FIELDS.PathFolderIn.ToString()));
-            _myCntPage.txtPathFolderOut.SetBinding(TextBox.TextProperty, new Binding(FIELDS.PathFolderOut.ToString()));
-            _myCntPage.txtFilePatternOut.SetBinding(TextBox.TextProperty, new Binding(FIELDS.FilePatternOut.ToString()));
-            _myCntPage.chkPDFEnabled.SetBinding(ToggleButton.IsCheckedProperty, new Binding(FIELDS.PDFEnabled.ToString()));
-            _myCntPage.lblPathFolderIn.Content = lblPathFolderIn;
-            _myCntPage.lblPathFolderOut.Content = lblPathFolderOut;
-            _myCntPage.lblFilePatternOut.Content = lblFilePatternOut;
-            _myCntPage.lblPDFEnabled.Content = lblPDFEnabled;
+            _myCntPage.txtPathFolderIn.SetBinding(Entry.TextProperty, new Binding(FIELDS.PathFolderIn.ToString()));
+            _myCntPage.txtPathFolderOut.SetBinding(Entry.TextProperty, new Binding(FIELDS.PathFolderOut.ToString()));
+            _myCntPage.txtFilePatternOut.SetBinding(Entry.TextProperty, new Binding(FIELDS.FilePatternOut.ToString()));
+            _myCntPage.chkPDFEnabled.SetBinding(CheckBox.IsCheckedProperty, new Binding(FIELDS.PDFEnabled.ToString()));
+            _myCntPage.lblPathFolderIn.Text = lblPathFolderIn;
+            _myCntPage.lblPathFolderOut.Text = lblPathFolderOut;
+            _myCntPage.lblFilePatternOut.Text = lblFilePatternOut;
+            _myCntPage.lblPDFEnabled.Text = lblPDFEnabled;
             // Sets the checkbox from the stored value directly, in addition to the binding above.
             _myCntPage.chkPDFEnabled.IsChecked = PDFEnabled;
         }
