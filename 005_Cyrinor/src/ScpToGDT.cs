@@ -246,7 +246,7 @@ namespace Cyrinor
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_71,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_72,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_72,
-                                        PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_74,
+                                        PDFCore.StringtoLocalize.STampJ20,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_75,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_76,
                                         PDFCore.StringtoLocalize.GLOBAL_LEADTIMES_80,
