@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -56,6 +57,7 @@ namespace GDT.Tests
                     { GDT + ".PathFolderOut", Path.Combine(Root, name, "out") },
                     { GDT + ".PDFEnabled", pdf.ToString() },
                 },
+                CultureInfo = new CultureInfo("en-GB"),
             };
             Directory.CreateDirectory(Path.Combine(Root, name, "in"));
             return plugin;
