@@ -1,0 +1,29 @@
+namespace Mivoza.Pdf.Graphics.FormattedContent
+{
+	/// <summary>
+	/// How the distance between the lines of a paragraph is computed.
+	/// </summary>
+	public enum PdfFormattedParagraphLineSpacing
+	{
+		/// <summary>
+		/// The line height of the font.
+		/// </summary>
+		Single,
+		/// <summary>
+		/// LineSpacing times the line height.
+		/// </summary>
+		Multiple,
+		/// <summary>
+		/// Exactly LineSpacing points.
+		/// </summary>
+		Exact,
+		/// <summary>
+		/// The line height, but at least LineSpacing points.
+		/// </summary>
+		AtLeast,
+		/// <summary>
+		/// The line height plus LineSpacing points.
+		/// </summary>
+		Custom
+	}
+}
