@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Annotations
+{
+    public class PdfAnnotationCollection
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core.Cos
+{
+    internal enum CosTokenType
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core.Cos
+{
+    public class PdfCosIndirectReference : PdfCosObject
+    {
+    }
+}

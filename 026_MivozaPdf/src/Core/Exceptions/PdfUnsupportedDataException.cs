@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core.Exceptions
+{
+    public class PdfUnsupportedDataException : System.Exception
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core.Filters
+{
+    public enum PdfFilterType
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core
+{
+    internal static class PdfDateUtils
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core
+{
+    public class PdfImageStream : PdfStream
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core
+{
+    internal class PdfMemoryStream : PdfStream
+    {
+    }
+}

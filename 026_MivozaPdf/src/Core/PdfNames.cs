@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core
+{
+    public static class PdfNames
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core
+{
+    public abstract class PdfStream : System.IO.Stream
+    {
+    }
+}

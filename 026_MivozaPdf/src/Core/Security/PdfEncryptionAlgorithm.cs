@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core.Security
+{
+    public enum PdfEncryptionAlgorithm
+    {
+    }
+}

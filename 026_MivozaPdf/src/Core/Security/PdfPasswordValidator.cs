@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Core.Security
+{
+    internal static class PdfPasswordValidator
+    {
+    }
+}

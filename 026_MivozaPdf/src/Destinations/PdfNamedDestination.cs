@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Destinations
+{
+    public class PdfNamedDestination
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.DigitalSignatures
+{
+    internal class PdfSignatureCosDictionary : Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer
+    {
+    }
+}

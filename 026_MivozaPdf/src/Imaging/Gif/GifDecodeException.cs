@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Imaging.Gif
+{
+    public class GifDecodeException : Mivoza.Pdf.Imaging.PdfImageDecodeException
+    {
+    }
+}

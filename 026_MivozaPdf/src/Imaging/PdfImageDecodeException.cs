@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Imaging
+{
+    public class PdfImageDecodeException : System.Exception
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.NetStandard
+{
+    internal class DriveSerializer : Mivoza.Pdf.Core.Encodings.PdfEncoding
+    {
+    }
+}

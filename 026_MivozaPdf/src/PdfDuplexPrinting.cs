@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf
+{
+    public enum PdfDuplexPrinting
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Utilities
+{
+    public class PdfMerger
+    {
+    }
+}
