@@ -1,6 +1,215 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Destinations
 {
+    /// <summary>
+    /// The named destinations of a document: the /Dests name tree of the catalog's /Names
+    /// dictionary (and the older /Dests dictionary of the catalog when reading). Added
+    /// destinations are written into the name tree.
+    /// </summary>
     public class PdfNamedDestinationCollection
     {
+        private readonly List<PdfNamedDestination> items = new List<PdfNamedDestination>();
+        private readonly PdfCosDictionary catalog;
+        private Dictionary<string, PdfNamedDestination> lookup;
+
+        /// <summary>
+        /// Reads the named destinations of the catalog. With fast lookup on, the name indexer uses
+        /// a dictionary instead of a linear search.
+        /// </summary>
+        internal PdfNamedDestinationCollection(PdfCosDictionary catalog, bool enableFastLookup)
+        {
+            this.catalog = catalog;
+            if (enableFastLookup)
+            {
+                lookup = new Dictionary<string, PdfNamedDestination>(StringComparer.Ordinal);
+            }
+            if (catalog == null)
+            {
+                return;
+            }
+            PdfCosDictionary names = catalog[PdfNames.Names] as PdfCosDictionary;
+            if (names != null)
+            {
+                PdfCosDictionary tree = names[PdfNames.Dests] as PdfCosDictionary;
+                if (tree != null)
+                {
+                    ReadNameTree(tree, 0);
+                }
+            }
+            PdfCosDictionary dests = catalog[PdfNames.Dests] as PdfCosDictionary;
+            if (dests != null)
+            {
+                foreach (string key in dests.Keys)
+                {
+                    AddLoaded(new PdfCosName(key), dests[key]);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets the number of named destinations.
+        /// </summary>
+        public int Count
+        {
+            get { return items.Count; }
+        }
+
+        /// <summary>
+        /// Gets the named destination at the index.
+        /// </summary>
+        public PdfNamedDestination this[int index]
+        {
+            get { return items[index]; }
+        }
+
+        /// <summary>
+        /// Gets the named destination with the name, or null.
+        /// </summary>
+        public PdfNamedDestination this[string name]
+        {
+            get
+            {
+                if (lookup != null)
+                {
+                    PdfNamedDestination result;
+                    return lookup.TryGetValue(name, out result) ? result : null;
+                }
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (items[i].Name == name)
+                    {
+                        return items[i];
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Adds a named destination and binds its name to its destination in the name tree.
+        /// </summary>
+        public void Add(PdfNamedDestination namedDestination)
+        {
+            if (namedDestination == null)
+            {
+                throw new ArgumentNullException("namedDestination");
+            }
+            items.Add(namedDestination);
+            if (lookup != null && namedDestination.Name != null)
+            {
+                lookup[namedDestination.Name] = namedDestination;
+            }
+            if (catalog != null && namedDestination.Name != null && namedDestination.Destination != null)
+            {
+                GetTree(true).ListMemory(namedDestination.Name, namedDestination.Destination.CloneBuilder);
+            }
+        }
+
+        /// <summary>
+        /// Removes a named destination and its entry in the name tree.
+        /// </summary>
+        public void Remove(PdfNamedDestination namedDestination)
+        {
+            if (items.Remove(namedDestination) && namedDestination.Name != null)
+            {
+                if (lookup != null)
+                {
+                    lookup.Remove(namedDestination.Name);
+                }
+                ServerResolver tree = GetTree(false);
+                if (tree != null)
+                {
+                    tree.CloseBitmap(namedDestination.Name);
+                }
+            }
+        }
+
+        private ServerResolver GetTree(bool create)
+        {
+            PdfCosDictionary names = catalog[PdfNames.Names] as PdfCosDictionary;
+            if (names == null)
+            {
+                if (!create)
+                {
+                    return null;
+                }
+                names = new PdfCosDictionary();
+                catalog[PdfNames.Names] = names;
+            }
+            PdfCosDictionary tree = names[PdfNames.Dests] as PdfCosDictionary;
+            if (tree == null)
+            {
+                if (!create)
+                {
+                    return null;
+                }
+                ServerResolver resolver = new ServerResolver();
+                names[PdfNames.Dests] = resolver.JoinResource;
+                return resolver;
+            }
+            return new ServerResolver(tree);
+        }
+
+        private void ReadNameTree(PdfCosDictionary node, int depth)
+        {
+            // A malformed tree that loops back on itself is cut off.
+            if (node == null || depth > 64)
+            {
+                return;
+            }
+            PdfCosArray pairs = node[PdfNames.Names] as PdfCosArray;
+            if (pairs != null)
+            {
+                for (int i = 0; i + 1 < pairs.Length; i += 2)
+                {
+                    AddLoaded(pairs[i], pairs[i + 1]);
+                }
+            }
+            PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
+            if (kids != null)
+            {
+                for (int i = 0; i < kids.Length; i++)
+                {
+                    ReadNameTree(kids[i] as PdfCosDictionary, depth + 1);
+                }
+            }
+        }
+
+        private void AddLoaded(PdfCosObject name, PdfCosObject value)
+        {
+            if (!(name is PdfCosString) && !(name is PdfCosName))
+            {
+                return;
+            }
+            // The value is the destination array, or a dictionary holding it under /D.
+            PdfCosArray array = value as PdfCosArray;
+            if (array == null && value is PdfCosDictionary dictionary)
+            {
+                array = dictionary[PdfNames.D] as PdfCosArray;
+            }
+            PdfNamedDestination namedDestination = new PdfNamedDestination();
+            namedDestination.OpenEditor = name;
+            if (array != null && array.Length > 0)
+            {
+                if (array[0] is PdfCosNumber)
+                {
+                    namedDestination.Destination = new PdfPageNumberDestination(array);
+                }
+                else
+                {
+                    namedDestination.Destination = new PdfPageDirectDestination(array);
+                }
+            }
+            items.Add(namedDestination);
+            if (lookup != null && namedDestination.Name != null)
+            {
+                lookup[namedDestination.Name] = namedDestination;
+            }
+        }
     }
 }

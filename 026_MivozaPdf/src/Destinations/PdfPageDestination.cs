@@ -1,0 +1,193 @@
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Destinations
+{
+    /// <summary>
+    /// A destination on a page with a view (the mode and its parameters of a PDF destination
+    /// array). Positions are in the page's visual coordinates (origin at the top left) when the
+    /// page is known; otherwise they are stored as given.
+    /// </summary>
+    public abstract class PdfPageDestination : PdfDestination
+    {
+        /// <summary>
+        /// A new destination shows the page with /XYZ and unchanged position and zoom.
+        /// </summary>
+        protected PdfPageDestination()
+        {
+            CloneBuilder = new PdfCosArray();
+            CloneBuilder.Add(new PdfCosNumber(0));
+            CloneBuilder.Add(new PdfCosName("/XYZ"));
+            CloneBuilder.Add(new PdfCosNull());
+            CloneBuilder.Add(new PdfCosNull());
+            CloneBuilder.Add(new PdfCosNull());
+        }
+
+        /// <summary>
+        /// The height used to turn visual coordinates into PDF ones, or 0 when no page is known.
+        /// </summary>
+        internal virtual double PageHeight
+        {
+            get { return 0; }
+        }
+
+        /// <summary>
+        /// Gets or sets how the page is shown.
+        /// </summary>
+        public PdfDestinationZoomMode ZoomMode
+        {
+            get
+            {
+                string mode = CloneBuilder.Length > 1 && CloneBuilder[1] is PdfCosName ? (CloneBuilder[1] as PdfCosName).Value : "/XYZ";
+                switch (mode)
+                {
+                    case "/Fit": return PdfDestinationZoomMode.Fit;
+                    case "/FitH": return PdfDestinationZoomMode.FitH;
+                    case "/FitV": return PdfDestinationZoomMode.FitV;
+                    case "/FitR": return PdfDestinationZoomMode.FitR;
+                    case "/FitB": return PdfDestinationZoomMode.FitB;
+                    case "/FitBH": return PdfDestinationZoomMode.FitBH;
+                    case "/FitBV": return PdfDestinationZoomMode.FitBV;
+                    default: return PdfDestinationZoomMode.XYZ;
+                }
+            }
+            set
+            {
+                if (value == ZoomMode && CloneBuilder.Length > 1)
+                {
+                    return;
+                }
+                // The parameters of the old mode do not carry over: the array is rebuilt with
+                // empty parameters for the new one.
+                PdfCosObject page = CloneBuilder.Length > 0 ? CloneBuilder[0] : new PdfCosNumber(0);
+                int parameterCount;
+                switch (value)
+                {
+                    case PdfDestinationZoomMode.XYZ: parameterCount = 3; break;
+                    case PdfDestinationZoomMode.FitR: parameterCount = 4; break;
+                    case PdfDestinationZoomMode.FitH:
+                    case PdfDestinationZoomMode.FitV:
+                    case PdfDestinationZoomMode.FitBH:
+                    case PdfDestinationZoomMode.FitBV: parameterCount = 1; break;
+                    default: parameterCount = 0; break;
+                }
+                while (CloneBuilder.Length > 0)
+                {
+                    CloneBuilder.RemoveAt(CloneBuilder.Length - 1);
+                }
+                CloneBuilder.Add(page);
+                CloneBuilder.Add(new PdfCosName("/" + value.ToString()));
+                for (int i = 0; i < parameterCount; i++)
+                {
+                    CloneBuilder.Add(new PdfCosNull());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the left edge (XYZ, FitV, FitBV, FitR).
+        /// </summary>
+        public double Left
+        {
+            get { return GetParameter(LeftIndex); }
+            set { SetParameter(LeftIndex, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the top edge (XYZ, FitH, FitBH, FitR).
+        /// </summary>
+        public double Top
+        {
+            get { return ToVisual(GetParameter(TopIndex)); }
+            set { SetParameter(TopIndex, ToVisual(value)); }
+        }
+
+        /// <summary>
+        /// Gets or sets the right edge (FitR).
+        /// </summary>
+        public double Right
+        {
+            get { return GetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 4 : -1); }
+            set { SetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 4 : -1, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the bottom edge (FitR).
+        /// </summary>
+        public double Bottom
+        {
+            get { return ToVisual(GetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 3 : -1)); }
+            set { SetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 3 : -1, ToVisual(value)); }
+        }
+
+        /// <summary>
+        /// Gets or sets the zoom factor (XYZ); 0 keeps the viewer's zoom.
+        /// </summary>
+        public double Zoom
+        {
+            get { return GetParameter(ZoomMode == PdfDestinationZoomMode.XYZ ? 4 : -1); }
+            set { SetParameter(ZoomMode == PdfDestinationZoomMode.XYZ ? 4 : -1, value); }
+        }
+
+        private int LeftIndex
+        {
+            get
+            {
+                switch (ZoomMode)
+                {
+                    case PdfDestinationZoomMode.XYZ:
+                    case PdfDestinationZoomMode.FitV:
+                    case PdfDestinationZoomMode.FitBV:
+                    case PdfDestinationZoomMode.FitR:
+                        return 2;
+                    default:
+                        return -1;
+                }
+            }
+        }
+
+        private int TopIndex
+        {
+            get
+            {
+                switch (ZoomMode)
+                {
+                    case PdfDestinationZoomMode.XYZ: return 3;
+                    case PdfDestinationZoomMode.FitH:
+                    case PdfDestinationZoomMode.FitBH: return 2;
+                    case PdfDestinationZoomMode.FitR: return 5;
+                    default: return -1;
+                }
+            }
+        }
+
+        private double ToVisual(double value)
+        {
+            double height = PageHeight;
+            return height > 0 ? height - value : value;
+        }
+
+        private double GetParameter(int index)
+        {
+            if (index < 0 || index >= CloneBuilder.Length)
+            {
+                return 0;
+            }
+            PdfCosNumber number = CloneBuilder[index] as PdfCosNumber;
+            return number != null ? number.Value : 0;
+        }
+
+        private void SetParameter(int index, double value)
+        {
+            // A parameter the current mode does not have is ignored.
+            if (index < 0)
+            {
+                return;
+            }
+            while (CloneBuilder.Length <= index)
+            {
+                CloneBuilder.Add(new PdfCosNull());
+            }
+            CloneBuilder[index] = new PdfCosNumber(value);
+        }
+    }
+}
