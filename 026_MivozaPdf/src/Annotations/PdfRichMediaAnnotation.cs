@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (content.Assets != null && content.Assets.Count > 0)
                     {
-                        if (content.Assets[0].JoinResource.CloneBuilder != null)
+                        if (content.Assets[0].JoinResource.EmbeddedFiles != null)
                         {
-                            result = content.Assets[0].JoinResource.CloneBuilder.CloseBitmap.ListMemory;
+                            result = content.Assets[0].JoinResource.EmbeddedFiles.EmbeddedFile.Data;
                         }
                     }
                 }
@@ -160,9 +160,9 @@ namespace Mivoza.Pdf.Annotations
                     {
                         if (content.Assets[0].JoinResource != null)
                         {
-                            if (content.Assets[0].JoinResource.CloneBuilder != null)
+                            if (content.Assets[0].JoinResource.EmbeddedFiles != null)
                             {
-                                result = content.Assets[0].JoinResource.CloseBitmap;
+                                result = content.Assets[0].JoinResource.FileName;
                             }
                         }
                     }
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only the file name part is stored, so "dir/movie.swf" is saved as "movie.swf".
                 // This needs content to be present and to already hold a first asset.
-                content.Assets[0].JoinResource.CloseBitmap = Path.GetFileName(value);
+                content.Assets[0].JoinResource.FileName = Path.GetFileName(value);
                 content.Assets[0].AssetName = Path.GetFileName(value);
             }
         }

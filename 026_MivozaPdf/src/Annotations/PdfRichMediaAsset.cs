@@ -21,16 +21,16 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Holds the asset's name and its data and MIME fields, which every property reads through.
         /// </summary>
-        private DomainList domainList;
+        private MediaFileSpecification domainList;
 
         /// <summary>Initializes a new instance of the <see cref="PdfRichMediaAsset"/> class.</summary>
         public PdfRichMediaAsset()
         {
-            domainList = new DomainList();
+            domainList = new MediaFileSpecification();
             // The nested objects are created here so that AssetData and MimeType can be set on a
             // new asset without null checks.
-            domainList.CloneBuilder = new ActionEventArgs();
-            domainList.CloneBuilder.CloseBitmap = new BuilderLoader();
+            domainList.EmbeddedFiles = new EmbeddedFileDictionary();
+            domainList.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
         }
 
         /// <summary>Initializes a new instance of the <see cref="PdfRichMediaAsset"/> class.</summary>
@@ -51,14 +51,14 @@ namespace Mivoza.Pdf.Annotations
         {
             // The loaded dictionary is wrapped as is, and the name comes from the key in the name
             // tree.
-            this.domainList = new DomainList(dictionary);
+            this.domainList = new MediaFileSpecification(dictionary);
             // The name goes through the setter, so a null or empty resource name throws here.
             this.AssetName = resourceName;
         }
 
         /// <summary>Gets the join resource.</summary>
         /// <value>The join resource.</value>
-        internal DomainList JoinResource
+        internal MediaFileSpecification JoinResource
         {
             get { return this.domainList; }
             set { this.domainList = value; }
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.domainList.CloseBitmap;
+                return this.domainList.FileName;
             }
             set
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
                 if (string.IsNullOrEmpty(value))
                     throw new ArgumentNullException(nameof(AssetName), "AssetName cannot be empty.");
 
-                this.domainList.CloseBitmap = value;
+                this.domainList.FileName = value;
             }
         }
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.domainList.CloneBuilder.CloseBitmap.ListMemory;
+                return this.domainList.EmbeddedFiles.EmbeddedFile.Data;
             }
             set
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
                 if (value == null)
                     throw new ArgumentNullException();
 
-                this.domainList.CloneBuilder.CloseBitmap.ListMemory = value;
+                this.domainList.EmbeddedFiles.EmbeddedFile.Data = value;
             }
         }
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.domainList.CloneBuilder.CloseBitmap.CloseBitmap;
+                return this.domainList.EmbeddedFiles.EmbeddedFile.Subtype;
             }
             set
             {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Annotations
                 if (string.IsNullOrEmpty(value))
                     throw new ArgumentNullException(nameof(MimeType), "MimeType cannot be null or empty.");
 
-                this.domainList.CloneBuilder.CloseBitmap.CloseBitmap = value;
+                this.domainList.EmbeddedFiles.EmbeddedFile.Subtype = value;
             }
         }
     }

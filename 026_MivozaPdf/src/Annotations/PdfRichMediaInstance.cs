@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
             // last one wins.
             for (int i = 0; i < assets.Count; i++)
             {
-                if (assets[i].JoinResource.ListMemory == cosAsset)
+                if (assets[i].JoinResource.CosDictionary == cosAsset)
                 {
                     this.richMediaAsset = assets[i];
                 }
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Annotations
                 // collection.
                 if (this.richMediaAsset != null)
                 {
-                    this.cosInstance[PdfNames.Asset] = this.richMediaAsset.JoinResource.ListMemory;
+                    this.cosInstance[PdfNames.Asset] = this.richMediaAsset.JoinResource.CosDictionary;
                     return;
                 }
                 this.cosInstance[PdfNames.Asset] = null;

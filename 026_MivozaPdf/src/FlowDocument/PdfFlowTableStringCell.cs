@@ -3,7 +3,6 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
-using Mivoza.Pdf.FlowDocument.Utils;
 using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.LogicalStructure;

@@ -34,15 +34,15 @@ namespace Mivoza.Pdf.Forms
             this.Type = PdfFieldType.RadioButton;
 
             //populate field dictionary with default values.
-            this._fieldDictionary[PdfNames.FT] = PdfNames.Btn;
-            this._fieldDictionary[PdfNames.T] = new PdfCosString(name);
-            this._fieldDictionary[PdfNames.V] = PdfNames.Off;
-            this._fieldDictionary[PdfNames.Kids] = new PdfCosArray();
+            this.ProcessSymbol[PdfNames.FT] = PdfNames.Btn;
+            this.ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+            this.ProcessSymbol[PdfNames.V] = PdfNames.Off;
+            this.ProcessSymbol[PdfNames.Kids] = new PdfCosArray();
             // 32768 is bit 16, which marks a button field as a radio group.
-            this._fieldDictionary[PdfNames.Ff] = new PdfCosNumber(32768); // radio button
+            this.ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(32768); // radio button
 
             //attach daughter dictionaries to this field.
-            this._daughterDictionaries = DaughterDictionariesManager.AllocateDaughterDictionaries(this._fieldDictionary);
+            this.BuildNetwork = QueueList.BatchBuildClient(this.ProcessSymbol);
 
         }
 
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.Forms
             //set field type.
             this.Type = PdfFieldType.RadioButton;
 
-            this._fieldDictionary = fieldDictionary;
+            this.ProcessSymbol = fieldDictionary;
 
             // The name and daughter dictionaries are set only when renaming; otherwise the
             // inherited ones are kept.
             if (rename)
             {
-                this._name = name;
-                this._daughterDictionaries = DaughterDictionariesManager.AllocateDaughterDictionaries(this._fieldDictionary);
+                this.name = name;
+                this.BuildNetwork = QueueList.BatchBuildClient(this.ProcessSymbol);
             }
 
             UpdateParent();
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Forms
             {
                 String stringValue = value != null ? value.ToString() : "";
 
-                this._fieldDictionary[PdfNames.DV] = new PdfCosName(stringValue);
+                this.ProcessSymbol[PdfNames.DV] = new PdfCosName(stringValue);
             }
         }
 

@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Graphics
                 measure = value;
 
                 if (measure != null)
-                    imageStream[PdfNames.Measure] = measure.CloseAspect;
+                    imageStream[PdfNames.Measure] = measure.CosMeasure;
                 else
                     imageStream[PdfNames.Measure] = null;
             }

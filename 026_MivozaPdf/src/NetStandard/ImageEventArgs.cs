@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
         #region Fields
 
         private PdfCosDictionaryContainer address;
-        private DomainList previousAddress;
+        private MediaFileSpecification previousAddress;
 
         #endregion Fields
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
             set { address[PdfNames.CT] = new PdfCosString(value); }
         }
 
-        internal DomainList CloneBuilder
+        internal MediaFileSpecification CloneBuilder
         {
             get { return previousAddress; }
             // Keeps the D entry in step with the assigned object; null removes D.
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
                 previousAddress = value;
                 if (previousAddress != null)
                 {
-                    address[PdfNames.D] = previousAddress.ListMemory;
+                    address[PdfNames.D] = previousAddress.CosDictionary;
                 }
                 else
                 {

@@ -12,14 +12,14 @@ namespace Mivoza.Pdf.Portfolios
     public class PdfPortfolioItem
     {
         public PdfPortfolioItem() {
-            BuilderLoader modified = new BuilderLoader();
+            EmbeddedFileStream modified = new EmbeddedFileStream();
 
-            ActionEventArgs arguments = new ActionEventArgs();
+            EmbeddedFileDictionary arguments = new EmbeddedFileDictionary();
 
-            arguments.CloseBitmap = modified;
+            arguments.EmbeddedFile = modified;
 
-            DomainContext = new DomainList();
-            DomainContext.CloneBuilder = arguments;
+            DomainContext = new MediaFileSpecification();
+            DomainContext.EmbeddedFiles = arguments;
 
             Name = new PdfCosString();
             DateTime now = DateTime.Now;
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Portfolios
             // name.
             Name = new PdfCosString();
 
-            DomainContext = new DomainList(context);
+            DomainContext = new MediaFileSpecification(context);
 
             PdfCosDictionary attributeDictionary = context[PdfNames.CI] as PdfCosDictionary;
             if (attributeDictionary != null)
@@ -54,9 +54,9 @@ namespace Mivoza.Pdf.Portfolios
             Payload = data;
         }
 
-        DomainList DomainContext;
+        MediaFileSpecification DomainContext;
 
-        internal DomainList AddDialog
+        internal MediaFileSpecification AddDialog
         {
             get
             {
@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Portfolios
                 byte[] data = null;
                 if (DomainContext != null)
                 {
-                    if (DomainContext.CloneBuilder != null)
+                    if (DomainContext.EmbeddedFiles != null)
                     {
-                        if (DomainContext.CloneBuilder.CloseBitmap != null)
+                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            data = DomainContext.CloneBuilder.CloseBitmap.ListMemory;
+                            data = DomainContext.EmbeddedFiles.EmbeddedFile.Data;
                         }
                     }
                 }
@@ -113,25 +113,25 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (DomainContext == null)
                 {
-                    DomainContext = new DomainList();
+                    DomainContext = new MediaFileSpecification();
                 }
 
-                if (DomainContext.CloneBuilder == null)
+                if (DomainContext.EmbeddedFiles == null)
                 {
-                    DomainContext.CloneBuilder = new ActionEventArgs();
+                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.CloneBuilder.CloseBitmap == null)
+                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.CloneBuilder.CloseBitmap = new BuilderLoader();
+                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
                 // Storing new data also sets both dates on the nested object to the current time.
-                DomainContext.CloneBuilder.CloseBitmap.ListMemory = value;
+                DomainContext.EmbeddedFiles.EmbeddedFile.Data = value;
 
-                DomainContext.CloneBuilder.CloseBitmap.AddDialog = DateTime.Now;
+                DomainContext.EmbeddedFiles.EmbeddedFile.CreationDate = DateTime.Now;
 
-                DomainContext.CloneBuilder.CloseBitmap.CloneBuilder = DateTime.Now;
+                DomainContext.EmbeddedFiles.EmbeddedFile.ModDate = DateTime.Now;
 
             }
         }
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return DomainContext.CloseBitmap;
+                return DomainContext.FileName;
             }
             set
             {
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Portfolios
                 // together.
                 if (value != FileName)
                 {
-                    DomainContext.CloseBitmap = value;
+                    DomainContext.FileName = value;
                     Name.Value = value;
                 }
             }
@@ -168,11 +168,11 @@ namespace Mivoza.Pdf.Portfolios
                 string mimeType = null;
                 if (DomainContext != null)
                 {
-                    if (DomainContext.CloneBuilder != null)
+                    if (DomainContext.EmbeddedFiles != null)
                     {
-                        if (DomainContext.CloneBuilder.CloseBitmap != null)
+                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            mimeType = DomainContext.CloneBuilder.CloseBitmap.CloseBitmap;
+                            mimeType = DomainContext.EmbeddedFiles.EmbeddedFile.Subtype;
                         }
                     }
                 }
@@ -184,23 +184,23 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (DomainContext == null)
                 {
-                    DomainContext = new DomainList();
+                    DomainContext = new MediaFileSpecification();
                 }
 
-                if (DomainContext.CloneBuilder == null)
+                if (DomainContext.EmbeddedFiles == null)
                 {
-                    DomainContext.CloneBuilder = new ActionEventArgs();
+                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.CloneBuilder.CloseBitmap == null)
+                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.CloneBuilder.CloseBitmap = new BuilderLoader();
+                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
                 // Changing the MIME type updates the modification date on the nested object.
-                DomainContext.CloneBuilder.CloseBitmap.CloseBitmap = value;
+                DomainContext.EmbeddedFiles.EmbeddedFile.Subtype = value;
 
-                DomainContext.CloneBuilder.CloseBitmap.CloneBuilder = DateTime.Now;
+                DomainContext.EmbeddedFiles.EmbeddedFile.ModDate = DateTime.Now;
 
             }
         }
@@ -212,11 +212,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return DomainContext.AddDialog;
+                return DomainContext.Description;
             }
             set
             {
-                DomainContext.AddDialog = value;
+                DomainContext.Description = value;
 
                 // Changing the description updates the modification date.
                 ModifyDate = DateTime.Now;
@@ -235,11 +235,11 @@ namespace Mivoza.Pdf.Portfolios
                 DateTime result = DateTime.MinValue;
                 if (DomainContext != null)
                 {
-                    if (DomainContext.CloneBuilder != null)
+                    if (DomainContext.EmbeddedFiles != null)
                     {
-                        if (DomainContext.CloneBuilder.CloseBitmap != null)
+                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            result = DomainContext.CloneBuilder.CloseBitmap.AddDialog;
+                            result = DomainContext.EmbeddedFiles.EmbeddedFile.CreationDate;
                         }
                     }
                 }
@@ -252,20 +252,20 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (DomainContext == null)
                 {
-                    DomainContext = new DomainList();
+                    DomainContext = new MediaFileSpecification();
                 }
 
-                if (DomainContext.CloneBuilder == null)
+                if (DomainContext.EmbeddedFiles == null)
                 {
-                    DomainContext.CloneBuilder = new ActionEventArgs();
+                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.CloneBuilder.CloseBitmap == null)
+                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.CloneBuilder.CloseBitmap = new BuilderLoader();
+                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                DomainContext.CloneBuilder.CloseBitmap.AddDialog = value;
+                DomainContext.EmbeddedFiles.EmbeddedFile.CreationDate = value;
             }
         }
 
@@ -279,11 +279,11 @@ namespace Mivoza.Pdf.Portfolios
                 DateTime result = DateTime.MinValue;
                 if (DomainContext != null)
                 {
-                    if (DomainContext.CloneBuilder != null)
+                    if (DomainContext.EmbeddedFiles != null)
                     {
-                        if (DomainContext.CloneBuilder.CloseBitmap != null)
+                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            result = DomainContext.CloneBuilder.CloseBitmap.CloneBuilder;
+                            result = DomainContext.EmbeddedFiles.EmbeddedFile.ModDate;
                         }
                     }
                 }
@@ -296,20 +296,20 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (DomainContext == null)
                 {
-                    DomainContext = new DomainList();
+                    DomainContext = new MediaFileSpecification();
                 }
 
-                if (DomainContext.CloneBuilder == null)
+                if (DomainContext.EmbeddedFiles == null)
                 {
-                    DomainContext.CloneBuilder = new ActionEventArgs();
+                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.CloneBuilder.CloseBitmap == null)
+                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.CloneBuilder.CloseBitmap = new BuilderLoader();
+                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                DomainContext.CloneBuilder.CloseBitmap.CloneBuilder = value;
+                DomainContext.EmbeddedFiles.EmbeddedFile.ModDate = value;
 
             }
         }
@@ -337,11 +337,11 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // Writes the CI entry into the item's dictionary so the attributes are
                         // saved with the file entry.
-                        DomainContext.ListMemory[PdfNames.CI] = attributes.JoinResource;
+                        DomainContext.CosDictionary[PdfNames.CI] = attributes.JoinResource;
                     }
                     else
                     {
-                        DomainContext.ListMemory[PdfNames.CI] = null;
+                        DomainContext.CosDictionary[PdfNames.CI] = null;
                     }
                 }
             }

@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Portfolios
             address.Insert(index * 2, newItem.CloneBuilder);
             // Name and value go in at 2*index and 2*index+1 to keep the pair layout aligned with
             // the item index.
-            address.Insert((index * 2) + 1, newItem.AddDialog.ListMemory);
+            address.Insert((index * 2) + 1, newItem.AddDialog.CosDictionary);
         }
 
         protected override void SetItem(int index, PdfPortfolioItem newItem)
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Portfolios
 
             // set file info
             address[index * 2] = newItem.CloneBuilder;
-            address[(index * 2) + 1] = newItem.AddDialog.ListMemory;
+            address[(index * 2) + 1] = newItem.AddDialog.CosDictionary;
         }
 
         protected override void RemoveItem(int index)

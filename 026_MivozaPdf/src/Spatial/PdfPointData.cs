@@ -1,8 +1,6 @@
 using System;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Globalization;
-using Mivoza.Pdf.Cryptography;
 using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Spatial

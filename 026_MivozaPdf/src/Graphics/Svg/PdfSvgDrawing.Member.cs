@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Text.Encoding;
 using Mivoza.Pdf.Core.Xml;
 using Mivoza.Pdf.NetStandard;
 

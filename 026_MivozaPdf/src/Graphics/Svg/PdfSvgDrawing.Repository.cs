@@ -4,7 +4,6 @@ using System.IO;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Text.Encoding;
 using Mivoza.Pdf.Core.Xml;
 using Mivoza.Pdf.NetStandard;
 

@@ -1,0 +1,171 @@
+using System;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
+
+namespace Mivoza.Pdf.Forms
+{
+    /// <summary>
+    /// Widget of a text box field; draws the field's text into the normal appearance, one line for
+    /// a single-line field and line by line from the top for a multiline one.
+    /// </summary>
+    public class PdfTextBoxWidget : PdfFieldWidget
+    {
+        public PdfTextBoxWidget()
+            : base()
+        {
+        }
+
+        internal PdfTextBoxWidget(PdfCosDictionary dictionary)
+            : base(dictionary)
+        {
+        }
+
+        internal PdfTextBoxField TextBoxField
+        {
+            get { return Field as PdfTextBoxField; }
+        }
+
+        /// <summary>
+        /// Rebuilds the normal appearance: border and background first, then the text when a font
+        /// and a value exist. The layout follows the combo box widget.
+        /// </summary>
+        internal override void EnableDialog()
+        {
+            if (InsertProcess.CloseBitmap) return;
+
+            PdfStandardRectangle rec = InsertProcess;
+            int oldRotation = Rotation;
+            double width = rec.Width;
+            double height = rec.Height;
+            // At 90 or 270 degrees the form box is drawn unrotated, so width and height swap.
+            if ((oldRotation == 90) || (oldRotation == 270) || (oldRotation == -90) || (oldRotation == -270))
+            {
+                double tmp = width;
+                width = height;
+                height = tmp;
+            }
+            NormalAppearance = new PdfAnnotationAppearance(width, height);
+            NormalAppearance.Graphics.AllocateNode();
+            PdfCosArray matrix = RebuildMemory();
+            appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+            AllocateControl(appearance);
+
+            double[] margins = OrderStore(appearance, false);
+            ProcessHelper.SortGroup(appearance.Graphics.CloseBitmap.InternalStream, margins[0], margins[1],
+                                    width - margins[0] - margins[2], height - margins[1] - margins[3], 0);
+            ProcessHelper.QuoteOptions(appearance.Graphics.CloseBitmap.InternalStream);
+
+            string text = TextBoxField != null ? TextBoxField.Text : null;
+            if (Font != null && !string.IsNullOrEmpty(text))
+            {
+                PdfCosDictionary dr = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
+                if (dr == null)
+                {
+                    dr = new PdfCosDictionary();
+                    GenerateEditor[PdfNames.DR] = dr;
+                }
+                PdfCosDictionary fonts = new PdfCosDictionary();
+                dr[PdfNames.Font] = fonts;
+                fonts[Font.ConnectDockingPane] = Font.GenerateBuilder;
+                GenerateEditor[PdfNames.DA] = new PdfCosString(RemovePlugin(Font, TextColor));
+
+                // A password field shows one asterisk per character.
+                if (TextBoxField.Password)
+                {
+                    text = new string('*', text.Length);
+                }
+
+                PdfFont aFont = appearanceFont;
+                if (aFont == null)
+                {
+                    aFont = Font;
+                    PdfTrueTypeFont ttf = aFont as PdfTrueTypeFont;
+                    if (ttf != null)
+                    {
+                        bool beyondBaseLatin1 = false;
+                        for (int i = 0; i < text.Length; i++)
+                        {
+                            if (text[i] > 255)
+                            {
+                                beyondBaseLatin1 = true;
+                                break;
+                            }
+                        }
+                        if (beyondBaseLatin1 || !ttf.ReduceForm.ExitServer(text))
+                        {
+                            aFont = ttf.NavigateAssembly();
+                        }
+                    }
+                }
+                aFont.AttachProject(text);
+
+                PdfCosDictionary aResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+                if (aResources == null)
+                {
+                    aResources = new PdfCosDictionary();
+                    appearance.ContentStreamContainer[PdfNames.Resources] = aResources;
+                }
+                PdfCosDictionary aResFonts = aResources[PdfNames.Font] as PdfCosDictionary;
+                if (aResFonts == null)
+                {
+                    aResFonts = new PdfCosDictionary();
+                    aResources[PdfNames.Font] = aResFonts;
+                }
+                aResFonts[aFont.ConnectDockingPane] = aFont.GenerateBuilder;
+
+                System.IO.Stream content = appearance.Graphics.CloseBitmap.InternalStream;
+                PathEventArgs.JoinResource(content, "/Tx BMC\nBT\n");
+                // Size 0 means auto-size; the text is then written at 10 points.
+                string aDa = RemovePlugin(aFont, TextColor);
+                if (aFont.Size == 0)
+                {
+                    aFont.Size = 10;
+                    aDa = RemovePlugin(aFont, TextColor);
+                    aFont.Size = 0;
+                }
+                PathEventArgs.JoinResource(content, aDa);
+                PathEventArgs.JoinResource(content, "\n");
+
+                double xOffset = Math.Max(margins[0] * 2, 2);
+                double lineHeight = aFont.RebuildTextFile;
+                string[] lines = TextBoxField.Multiline
+                    ? text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n')
+                    : new string[] { text.Replace("\r", " ").Replace("\n", " ") };
+                double y;
+                if (TextBoxField.Multiline)
+                {
+                    // Lines run down from the top edge.
+                    y = height - Math.Max(margins[3] * 2, 2) - lineHeight;
+                }
+                else
+                {
+                    // A single line is centered vertically; taller text than the box starts 1
+                    // point above the bottom.
+                    y = (height - lineHeight) / 2d;
+                    if (y < 0)
+                    {
+                        y = 1;
+                    }
+                }
+                PathEventArgs.ListMemory(content, new double[] { xOffset, y });
+                PathEventArgs.JoinResource(content, "Td\n");
+                for (int i = 0; i < lines.Length; i++)
+                {
+                    if (i > 0)
+                    {
+                        PathEventArgs.ListMemory(content, new double[] { 0, -lineHeight });
+                        PathEventArgs.JoinResource(content, "Td\n");
+                    }
+                    byte[] bytes = aFont.GeneratePartition(lines[i], false);
+                    content.Write(bytes, 0, bytes.Length);
+                    PathEventArgs.JoinResource(content, " Tj\n");
+                }
+                PathEventArgs.JoinResource(content, "ET\nEMC\n");
+                appearance.Graphics.CompressAndClose();
+            }
+        }
+    }
+}

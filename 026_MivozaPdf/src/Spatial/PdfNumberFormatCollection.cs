@@ -1,0 +1,29 @@
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Spatial
+{
+    /// <summary>
+    /// An array of number format dictionaries used by a measure for one kind of value (distance,
+    /// area, ...).
+    /// </summary>
+    public class PdfNumberFormatCollection
+    {
+        private readonly PdfCosArray numberFormats;
+
+        /// <summary>
+        /// Creates an empty collection.
+        /// </summary>
+        public PdfNumberFormatCollection()
+        {
+            numberFormats = new PdfCosArray();
+        }
+
+        /// <summary>
+        /// Gets the array of number format dictionaries.
+        /// </summary>
+        internal PdfCosArray JoinResource
+        {
+            get { return numberFormats; }
+        }
+    }
+}
