@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Graphics.Fonts.Otf
+{
+	public class OtfPostTable : OtfTable
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Graphics.FormattedContent
+{
+	public class PdfFormattedBlockCollection
+	{
+	}
+}

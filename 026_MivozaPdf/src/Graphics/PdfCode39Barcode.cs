@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Graphics
+{
+	public class PdfCode39Barcode : Pdf1DBarcode
+	{
+	}
+}

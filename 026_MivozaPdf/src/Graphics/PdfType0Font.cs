@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Graphics
+{
+	public class PdfType0Font : PdfFont
+	{
+	}
+}

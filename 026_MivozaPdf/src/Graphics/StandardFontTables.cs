@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.Graphics
+{
+	internal static class StandardFontTables
+	{
+	}
+}
