@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Graphics
                 // The character is encoded to a single byte first, and that byte indexes the width
                 // table for the current face.
                 byte[] symbol = DriveSerializer.RebuildPath.EditProcess(charCode.ToString());
-                return AssemblyConverter.pathToken[(int)index][symbol[0]];
+                return StandardFontTables.Widths[(int)index][symbol[0]];
             }
             else
             {
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The table value is in thousandths of the font size; e.g. a value of 718 at
                     // size 10 gives 7.18.
-                    return Size * AssemblyConverter.keywordsAvailable[(int)index] / 1000;
+                    return Size * StandardFontTables.CapHeights[(int)index] / 1000;
                 }
                 else
                 {
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Graphics
                 // Only face numbers below 12 get WinAnsiEncoding; Symbol and ZapfDingbats are left
                 // on their own built-in encoding.
                 if (fontFace < 12) fontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
-                fontDictionary[PdfNames.BaseFont] = new PdfCosName(AssemblyConverter.address[fontFace]);
+                fontDictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontTables.FontNames[fontFace]);
                 encoding = new DriveSerializer();
             }
             else
@@ -363,18 +363,18 @@ namespace Mivoza.Pdf.Graphics
             {
                 int fontFace = (int)index;
                 // The leading '/' of the base font name is dropped for the metrics name.
-                string fontName = AssemblyConverter.address[fontFace].Substring(1);
-                double[] fontWidths = AssemblyConverter.generatorCount[fontFace];
-                double fontAscent = AssemblyConverter.nextGenerator[fontFace];
-                double fontDescent = AssemblyConverter.rootContainer[fontFace];
-                double fontStemV = AssemblyConverter.urlHandle[fontFace];
-                double fontMissingWidthTable = AssemblyConverter.keywordsAvailable[fontFace];
+                string fontName = StandardFontTables.FontNames[fontFace].Substring(1);
+                double[] fontWidths = StandardFontTables.BoundingBoxes[fontFace];
+                double fontAscent = StandardFontTables.Ascents[fontFace];
+                double fontDescent = StandardFontTables.Descents[fontFace];
+                double fontStemV = StandardFontTables.XHeights[fontFace];
+                double fontMissingWidthTable = StandardFontTables.CapHeights[fontFace];
                 // Average width, maximum width, char set and x-height have no table for built-in
                 // faces and are passed as zero.
                 double fontAverageWidth = 0;
                 double fontMaxWidth = 0;
                 double fontCharSet = 0;
-                double fontCapHeight = AssemblyConverter.containerInitialized[fontFace];
+                double fontCapHeight = StandardFontTables.AverageWidths[fontFace];
                 double fontXHeight = 0;
                 fontMetrics = new PdfFontMetrics(fontName, fontAscent, fontDescent, fontAverageWidth, fontMissingWidthTable, fontStemV, fontMaxWidth, fontCharSet, fontCapHeight, fontXHeight, fontWidths);
             }
