@@ -875,7 +875,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if (_documentDefaults.EnableAutomaticTagging)
 					{
-						tocSettings.ContentsTitle.SetParentStructureElement(contentsHolderStructure);
+						tocSettings.ContentsTitle.AttachMethod(contentsHolderStructure);
 
 						// instruct flow system to calculate content height, which results in related tags to be created
 						double creationHeight = tocSettings.ContentsTitle.GetContentHeight(999999d, true);
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			if (enableTagging)
 			{
-				flowContent.SetParentStructureElement(this._parentStructureElementForContent);
+				flowContent.AttachMethod(this._parentStructureElementForContent);
 			}
 
 			bool namedDestinationCreated = false;
@@ -977,17 +977,17 @@ namespace Mivoza.Pdf.FlowDocument
 
 			PdfVisualRectangle[] listBoundsBefore = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			flowContent.PreStream();
+			flowContent.NavigateToolbox();
 			do
 			{
 				if (AvailableHeight > 0)
 				{
-					// ImplPreSection status: 1 means the rest of the content fits and is the last
+					// SortGroup status: 1 means the rest of the content fits and is the last
 					// piece, 0 means a piece fits but more remains for a new page, and any other
 					// value is treated as nothing drawn. A status of -1 is also forced when no
 					// vertical space is left, so the loop always moves to a new page instead of
 					// measuring into zero or negative height.
-					status = flowContent.ImplPreSection(_currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore, ref height);
+					status = flowContent.SortGroup(_currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore, ref height);
 				}
 				else
 				{
@@ -1059,7 +1059,7 @@ namespace Mivoza.Pdf.FlowDocument
 					}
 
 					// generate 'paint instructions'
-					flowContent.ImplPostSection(_page.Graphics, _currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore);
+					flowContent.RemoveContext(_page.Graphics, _currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore);
 
 					if (_afterContentDraw != null)
 					{

@@ -284,9 +284,9 @@ namespace Mivoza.Pdf.FlowDocument
                 newCell.Content = stringCell.Content;
                 newCell.Font = stringCell.Font;
                 newCell.HorizontalAlign = stringCell.HorizontalAlign;
-                newCell.ConnectDockingPane = stringCell.ConnectDockingPane;
+                newCell.ContinuationHorizontalAlign = stringCell.ContinuationHorizontalAlign;
                 newCell.VerticalAlign = stringCell.VerticalAlign;
-                newCell.ConnectDeployment = stringCell.ConnectDeployment;
+                newCell.ContinuationVerticalAlign = stringCell.ContinuationVerticalAlign;
                 newCell.InnerMargins = new PdfFlowContentMargins(stringCell.InnerMargins);
                 newCell.Multiline = stringCell.Multiline;
 
@@ -340,13 +340,13 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 cell.Borders = new PdfFlowContentBorders();
                 cell.Borders.Top = this.defaultCell.Borders.Top;
-                cell.Borders.CloseAspect = this.defaultCell.Borders.CloseAspect;
+                cell.Borders.TopSet = this.defaultCell.Borders.TopSet;
                 cell.Borders.Bottom = this.defaultCell.Borders.Bottom;
-                cell.Borders.UpdateAction = this.defaultCell.Borders.UpdateAction;
+                cell.Borders.BottomSet = this.defaultCell.Borders.BottomSet;
                 cell.Borders.Left = this.defaultCell.Borders.Left;
-                cell.Borders.SelectActivity = this.defaultCell.Borders.SelectActivity;
+                cell.Borders.LeftSet = this.defaultCell.Borders.LeftSet;
                 cell.Borders.Right = this.defaultCell.Borders.Right;
-                cell.Borders.ExitActivity = this.defaultCell.Borders.ExitActivity;
+                cell.Borders.RightSet = this.defaultCell.Borders.RightSet;
             }
 
             return cell;
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int i = 0; i <= this.lastRowIndex; i++)
                 {
-                    firstPart.Rows.Add(this.layoutRows[i].CloneBuilder());
+                    firstPart.Rows.Add(this.layoutRows[i].ComputeRowData());
                 }
 
                 PdfFlowTableContent secondPart = new PdfFlowTableContent(this.columns);
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 for (int i = this.lastRowIndex + 1; i < this.layoutRows.Count; i++)
                 {
-                    secondPart.Rows.Add(this.layoutRows[i].CloneBuilder());
+                    secondPart.Rows.Add(this.layoutRows[i].ComputeRowData());
                 }
 
                 result[0] = firstPart;
@@ -785,7 +785,7 @@ namespace Mivoza.Pdf.FlowDocument
                             this.parentTable.beforeCellDraw(this, cellArgs);
                         }
                         
-                        cell.ReduceForm(graphics, j, startX, startY, width, cellHeight);
+                        cell.Draw(graphics, j, startX, startY, width, cellHeight);
 
                         if (this.afterCellDraw != null)
                         {
@@ -1004,7 +1004,7 @@ namespace Mivoza.Pdf.FlowDocument
                             width += this.columnWidths[x];
                         }
 
-                        cellHeight = cell.AllocateAssistant(width);
+                        cellHeight = cell.GetCellHeight(width);
 
                         if (this.spanCells.ContainsKey(cell))
                         {
@@ -1187,12 +1187,12 @@ namespace Mivoza.Pdf.FlowDocument
                         totalHeight = availableHeight;
                     }
 
-                    PdfFlowTableCell[] cellSet = positionItem.cell.QuoteReference(positionItem.width, totalHeight);
+                    PdfFlowTableCell[] cellSet = positionItem.cell.Split(positionItem.width, totalHeight);
 
                     // If the cell produced no usable upper part and the row is not split, the span
-                    // stays whole. When the row is split, a ConnectBuilder cell stands in as the
+                    // stays whole. When the row is split, an empty clone of the cell stands in as the
                     // upper part.
-                    if (cellSet[0] == null || cellSet[0].AllocateView)
+                    if (cellSet[0] == null || cellSet[0].IsEmpty)
                     {
                         if (rowSplit == false)
                         {
@@ -1200,7 +1200,7 @@ namespace Mivoza.Pdf.FlowDocument
                             continue;
                         }
 
-                        cellSet[0] = positionItem.cell.ConnectBuilder();
+                        cellSet[0] = positionItem.cell.CreateEmptyClone();
                     }
 
                     SpanInfo newPositionItem1 = new SpanInfo();
@@ -1296,7 +1296,7 @@ namespace Mivoza.Pdf.FlowDocument
                     }
                     else
                     {
-                        PdfFlowTableRow clonedRow = this.layoutRows[positionItem.row].CloneBuilder();
+                        PdfFlowTableRow clonedRow = this.layoutRows[positionItem.row].ComputeRowData();
                         int index = this.layoutRows[positionItem.row].Cells.IndexOf(positionItem.cell);
                         this.layoutRows[positionItem.row] = clonedRow;
                         clonedRow.Cells[index] = newPositionItem1.cell;
@@ -1404,7 +1404,7 @@ namespace Mivoza.Pdf.FlowDocument
         }
 
         /// <summary>
-        /// Splits one row at availableHeight into two rows built cell by cell with QuoteReference.
+        /// Splits one row at availableHeight into two rows built cell by cell with Split.
         /// A spanning cell keeps its own cell in the first row and adds nothing to the second,
         /// because SplitSpannedCells handles spans. Returns {first, second} when any cell gave a
         /// usable upper part. Otherwise it returns {null, row}, and the row is moved whole.
@@ -1439,7 +1439,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                         if (row.Cells[hit] != null && spanInfo == null)
                         {
-                            cellSet = row.Cells[hit].QuoteReference(width, availableHeight);
+                            cellSet = row.Cells[hit].Split(width, availableHeight);
                         }
                         else
                         {
@@ -1448,7 +1448,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                         if (cellSet[0] != null)
                         {
-                            flag = flag || !cellSet[0].AllocateView;
+                            flag = flag || !cellSet[0].IsEmpty;
                         }
 
                         if (spanInfo != null)
@@ -1483,7 +1483,7 @@ namespace Mivoza.Pdf.FlowDocument
                                 if (newRow1.Cells[j].Borders.Bottom != null)
                                 {
                                     newRow1.Cells[j].Borders.Bottom = null;
-                                    newRow1.Cells[j].Borders.UpdateAction = false;
+                                    newRow1.Cells[j].Borders.BottomSet = false;
                                 }
                             }
                         }
@@ -1500,7 +1500,7 @@ namespace Mivoza.Pdf.FlowDocument
                                 if (newRow2.Cells[j].Borders.Top != null)
                                 {
                                     newRow2.Cells[j].Borders.Top = null;
-                                    newRow2.Cells[j].Borders.CloseAspect = false;
+                                    newRow2.Cells[j].Borders.TopSet = false;
                                 }
                             }
                         }
@@ -1542,26 +1542,26 @@ namespace Mivoza.Pdf.FlowDocument
 
             for (int i = 0; i < this.headerTable.Rows.Count; i++)
             {
-                this.headerTable.Rows[i].OpenEditor(this.structureElement);
+                this.headerTable.Rows[i].CreateStructTree(this.structureElement);
 
                 for (int j = 0; j < this.headerTable.Rows[i].Cells.Count; j++)
                 {
                     if (this.headerTable.Rows[i].Cells[j] != null)
                     {
-                        this.headerTable.Rows[i].Cells[j].GenerateBuilder(this.headerTable.Rows[i].StructureElement, new PdfStructureElement("TH"));
+                        this.headerTable.Rows[i].Cells[j].CreateStructTree(this.headerTable.Rows[i].StructureElement, new PdfStructureElement("TH"));
                     }
                 }
             }
 
             for (int i = 0; i < this.rows.Count; i++)
             {
-                this.rows[i].OpenEditor(this.structureElement);
+                this.rows[i].CreateStructTree(this.structureElement);
 
                 for (int j = 0; j < this.rows[i].Cells.Count; j++)
                 {
                     if (this.rows[i].Cells[j] != null)
                     {
-                        this.rows[i].Cells[j].GenerateBuilder(this.rows[i].StructureElement, new PdfStructureElement("TD"));
+                        this.rows[i].Cells[j].CreateStructTree(this.rows[i].StructureElement, new PdfStructureElement("TD"));
                     }
                 }
             }

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.FlowDocument
 			if (source.Borders != null)
 			{
 				this.Borders = new PdfFlowContentBorders(source.Borders);
-				this.BorderOptions = source.BorderOptions;
+				this.ContinuationBorders = source.ContinuationBorders;
 			}
 
 			this.HorizontalAlign = source.HorizontalAlign;
@@ -185,21 +185,21 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal override PdfFlowTableCell ComputeCellData()
+		internal override PdfFlowTableCell Clone()
 		{
 			return new PdfFlowTableFormXObjectCell(this);
 		}
 
-		internal override PdfFlowTableCell CloneContentsForOverflow()
+		internal override PdfFlowTableCell CreateEmptyClone()
 		{
 			// The overflow copy keeps the layout settings but has no content, so it draws only its
 			// borders and background.
-			PdfFlowTableFormXObjectCell clonedCell = ComputeCellData() as PdfFlowTableFormXObjectCell;
+			PdfFlowTableFormXObjectCell clonedCell = Clone() as PdfFlowTableFormXObjectCell;
 			clonedCell.m_formXObject = null;
 			return clonedCell;
 		}
 
-		internal override double GetMinHeightOnWidth(double width)
+		internal override double GetCellHeight(double width)
 		{
 			// The height is cached per width in the fields of the base class. A change to the
 			// margins or borders at the same width is not picked up.
@@ -208,16 +208,16 @@ namespace Mivoza.Pdf.FlowDocument
 				widthForCellHeight = width;
 				cellHeight = 0;
 
-				Graphics.PdfPen topBorderPen = GetTopBorderPen();
+				Graphics.PdfPen topBorderPen = GetCurrentTopBorderPen();
 				double topBorderPenHalfWidth = (topBorderPen != null) ? (topBorderPen.Width / 2d) : 0;
 
-				Graphics.PdfPen rightBorderPen = GetRightBorderPen();
+				Graphics.PdfPen rightBorderPen = GetCurrentRightBorderPen();
 				double rightBorderPenHalfWidth = (rightBorderPen != null) ? (rightBorderPen.Width / 2d) : 0;
 
-				Graphics.PdfPen bottomBorderPen = GetBottomBorderPen();
+				Graphics.PdfPen bottomBorderPen = GetCurrentBottomBorderPen();
 				double bottomBorderPenHalfWidth = (bottomBorderPen != null) ? (bottomBorderPen.Width / 2d) : 0;
 
-				Graphics.PdfPen leftBorderPen = GetLeftBorderPen();
+				Graphics.PdfPen leftBorderPen = GetCurrentLeftBorderPen();
 				double leftBorderPenHalfWidth = (leftBorderPen != null) ? (leftBorderPen.Width / 2d) : 0;
 
 				ComputeFormXObjectSize(width, leftBorderPenHalfWidth, rightBorderPenHalfWidth);
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.FlowDocument
 			// When the whole cell fits, the first part takes the content and the second part is an
 			// empty remainder. Otherwise the first part is left empty and the content moves on
 			// whole. The content itself is never divided.
-			if (GetMinHeightOnWidth(width) < remainingHeight)
+			if (GetCellHeight(width) < remainingHeight)
 			{
 				cell1 = new PdfFlowTableFormXObjectCell(this);
 				// The bottom margin of the first part and the top margin of the second part are
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.FlowDocument
 				cell2.ColSpan = this.ColSpan;
 				cell2.RowSpan = this.RowSpan;
 
-				cell2.IsEmptyAfterSplit = true;
+				cell2.IsEmpty = true;
 			}
 			else
 			{
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.FlowDocument
 				cell1.InnerMargins.Bottom = 0;
 				cell1.ColSpan = this.ColSpan;
 				cell1.RowSpan = this.RowSpan;
-				cell1.IsEmptyAfterSplit = true;
+				cell1.IsEmpty = true;
 
 				cell2 = new PdfFlowTableFormXObjectCell(this);
 				cell2.InnerMargins.Top = 0;
@@ -283,30 +283,30 @@ namespace Mivoza.Pdf.FlowDocument
 			return new PdfFlowTableCell[] { cell1, cell2 };
 		}
 
-		internal override void DrawBase(Graphics.PdfGraphics graphics, int borderType, double posX, double posY, double cellWidth, double cellHeight)
+		internal override void Draw(Graphics.PdfGraphics graphics, int borderType, double posX, double posY, double cellWidth, double cellHeight)
 		{
-			// ComputeSize runs before the pens are read and the content is placed.
-			ComputeSize(graphics, borderType, posX, posY, cellWidth, cellHeight);
+			// DrawBackground runs before the pens are read and the content is placed.
+			DrawBackground(graphics, borderType, posX, posY, cellWidth, cellHeight);
 
-			Graphics.PdfPen topBorderPen = GetTopBorderPen();
+			Graphics.PdfPen topBorderPen = GetCurrentTopBorderPen();
 			double topBorderPenHalfWidth = (topBorderPen != null) ? (topBorderPen.Width / 2d) : 0;
 
-			Graphics.PdfPen rightBorderPen = GetRightBorderPen();
+			Graphics.PdfPen rightBorderPen = GetCurrentRightBorderPen();
 			double rightBorderPenHalfWidth = (rightBorderPen != null) ? (rightBorderPen.Width / 2d) : 0;
 
-			Graphics.PdfPen bottomBorderPen = GetBottomBorderPen();
+			Graphics.PdfPen bottomBorderPen = GetCurrentBottomBorderPen();
 			double bottomBorderPenHalfWidth = (bottomBorderPen != null) ? (bottomBorderPen.Width / 2d) : 0;
 
-			Graphics.PdfPen leftBorderPen = GetLeftBorderPen();
+			Graphics.PdfPen leftBorderPen = GetCurrentLeftBorderPen();
 			double leftBorderPenHalfWidth = (leftBorderPen != null) ? (leftBorderPen.Width / 2d) : 0;
 
-			DrawBorderAndBackground(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, posX, posY, cellWidth, cellHeight);
+			DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, posX, posY, cellWidth, cellHeight);
 
 			if (m_formXObject != null)
 			{
 				double imageX = posX + InnerMargins.Left + leftBorderPenHalfWidth;
 				double imageY = posY + InnerMargins.Top + topBorderPenHalfWidth;
-				Graphics.PdfGraphicAlign horAlign = GetHorizontalAlign(borderType);
+				Graphics.PdfGraphicAlign horAlign = GetCurrentHorizontalAlign(borderType);
 				switch (horAlign)
 				{
 					case Graphics.PdfGraphicAlign.Center:
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.FlowDocument
 						break;
 				}
 
-				Graphics.PdfGraphicAlign verAlign = GetVerticalAlign(borderType);
+				Graphics.PdfGraphicAlign verAlign = GetCurrentVerticalAlign(borderType);
 				switch (verAlign)
 				{
 					case Graphics.PdfGraphicAlign.Center:

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.FlowDocument
 			if (source.Borders != null)
 			{
 				this.Borders = new PdfFlowContentBorders(source.Borders);
-				this.BorderOptions = source.BorderOptions;
+				this.ContinuationBorders = source.ContinuationBorders;
 			}
 
 			this.HorizontalAlign = source.HorizontalAlign;
@@ -180,14 +180,14 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal override PdfFlowTableCell ComputeCellData()
+		internal override PdfFlowTableCell Clone()
 		{
 			return new PdfFlowTableImageCell(this);
 		}
 
-		internal override PdfFlowTableCell CloneContentsForOverflow()
+		internal override PdfFlowTableCell CreateEmptyClone()
 		{
-			PdfFlowTableImageCell clonedCell = ComputeCellData() as PdfFlowTableImageCell;
+			PdfFlowTableImageCell clonedCell = Clone() as PdfFlowTableImageCell;
 			clonedCell.m_image = null;
 			return clonedCell;
 		}
@@ -196,23 +196,23 @@ namespace Mivoza.Pdf.FlowDocument
 		/// The result is cached per width. It is the image height plus the vertical margins plus
 		/// half of the top and bottom border pens.
 		/// </summary>
-		internal override double GetMinHeightOnWidth(double width)
+		internal override double GetCellHeight(double width)
 		{
 			if (widthForCellHeight != width)
 			{
 				widthForCellHeight = width;
 				cellHeight = 0;
 
-				Graphics.PdfPen topBorderPen = GetTopBorderPen();
+				Graphics.PdfPen topBorderPen = GetCurrentTopBorderPen();
 				double topBorderPenHalfWidth = (topBorderPen != null) ? (topBorderPen.Width / 2d) : 0;
 
-				Graphics.PdfPen rightBorderPen = GetRightBorderPen();
+				Graphics.PdfPen rightBorderPen = GetCurrentRightBorderPen();
 				double rightBorderPenHalfWidth = (rightBorderPen != null) ? (rightBorderPen.Width / 2d) : 0;
 
-				Graphics.PdfPen bottomBorderPen = GetBottomBorderPen();
+				Graphics.PdfPen bottomBorderPen = GetCurrentBottomBorderPen();
 				double bottomBorderPenHalfWidth = (bottomBorderPen != null) ? (bottomBorderPen.Width / 2d) : 0;
 
-				Graphics.PdfPen leftBorderPen = GetLeftBorderPen();
+				Graphics.PdfPen leftBorderPen = GetCurrentLeftBorderPen();
 				double leftBorderPenHalfWidth = (leftBorderPen != null) ? (leftBorderPen.Width / 2d) : 0;
 
 				ComputeImageSize(width, leftBorderPenHalfWidth, rightBorderPenHalfWidth);
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// When the whole cell fits, the image stays in the first part. Otherwise it moves
 			// whole to the second part. An image is never cut.
-			if (GetMinHeightOnWidth(width) < remainingHeight)
+			if (GetCellHeight(width) < remainingHeight)
 			{
 				cell1 = new PdfFlowTableImageCell(this);
 				cell1.InnerMargins.Bottom = 0;
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.FlowDocument
 				cell2.ColSpan = this.ColSpan;
 				cell2.RowSpan = this.RowSpan;
 
-				cell2.IsEmptyAfterSplit = true;
+				cell2.IsEmpty = true;
 			}
 			else
 			{
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.FlowDocument
 				cell1.InnerMargins.Bottom = 0;
 				cell1.ColSpan = this.ColSpan;
 				cell1.RowSpan = this.RowSpan;
-				cell1.IsEmptyAfterSplit = true;
+				cell1.IsEmpty = true;
 
 				cell2 = new PdfFlowTableImageCell(this);
 				cell2.InnerMargins.Top = 0;
@@ -272,29 +272,29 @@ namespace Mivoza.Pdf.FlowDocument
 			return new PdfFlowTableCell[] { cell1, cell2 };
 		}
 
-		internal override void DrawBase(Graphics.PdfGraphics graphics, int borderType, double posX, double posY, double cellWidth, double cellHeight)
+		internal override void Draw(Graphics.PdfGraphics graphics, int borderType, double posX, double posY, double cellWidth, double cellHeight)
 		{
-			ComputeSize(graphics, borderType, posX, posY, cellWidth, cellHeight);
+			DrawBackground(graphics, borderType, posX, posY, cellWidth, cellHeight);
 
-			Graphics.PdfPen topBorderPen = GetTopBorderPen();
+			Graphics.PdfPen topBorderPen = GetCurrentTopBorderPen();
 			double topBorderPenHalfWidth = (topBorderPen != null) ? (topBorderPen.Width / 2d) : 0;
 
-			Graphics.PdfPen rightBorderPen = GetRightBorderPen();
+			Graphics.PdfPen rightBorderPen = GetCurrentRightBorderPen();
 			double rightBorderPenHalfWidth = (rightBorderPen != null) ? (rightBorderPen.Width / 2d) : 0;
 
-			Graphics.PdfPen bottomBorderPen = GetBottomBorderPen();
+			Graphics.PdfPen bottomBorderPen = GetCurrentBottomBorderPen();
 			double bottomBorderPenHalfWidth = (bottomBorderPen != null) ? (bottomBorderPen.Width / 2d) : 0;
 
-			Graphics.PdfPen leftBorderPen = GetLeftBorderPen();
+			Graphics.PdfPen leftBorderPen = GetCurrentLeftBorderPen();
 			double leftBorderPenHalfWidth = (leftBorderPen != null) ? (leftBorderPen.Width / 2d) : 0;
 
-			DrawBorderAndBackground(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, posX, posY, cellWidth, cellHeight);
+			DrawBorders(graphics, topBorderPen, rightBorderPen, bottomBorderPen, leftBorderPen, posX, posY, cellWidth, cellHeight);
 
 			if (m_image != null)
 			{
 				double imageX = posX + InnerMargins.Left + leftBorderPenHalfWidth;
 				double imageY = posY + InnerMargins.Top + topBorderPenHalfWidth;
-				Graphics.PdfGraphicAlign horAlign = GetHorizontalAlign(borderType);
+				Graphics.PdfGraphicAlign horAlign = GetCurrentHorizontalAlign(borderType);
 				switch (horAlign)
 				{
 					case Graphics.PdfGraphicAlign.Center:
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.FlowDocument
 						break;
 				}
 
-				Graphics.PdfGraphicAlign verAlign = GetVerticalAlign(borderType);
+				Graphics.PdfGraphicAlign verAlign = GetCurrentVerticalAlign(borderType);
 				switch (verAlign)
 				{
 					case Graphics.PdfGraphicAlign.Center:

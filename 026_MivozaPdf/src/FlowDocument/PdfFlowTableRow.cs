@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.FlowDocument
 			{
 				if (m_cells[i] != null)
 				{
-					clonedRow.Cells.Add(m_cells[i].ComputeCellData());
+					clonedRow.Cells.Add(m_cells[i].Clone());
 				}
 				else
 				{

@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.FlowDocument
                 // the outer margins where the background goes, and 2 is the full box including
                 // margins.
                 PdfVisualRectangle[] bounds = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                ResetLayout();
+                NavigateToolbox();
                 // An effectively unlimited height makes everything fit, so bounds[2].Height gives
                 // the total height.
-                int validationResult = Validate(0, 0, width, 999999999, bounds, ref parentContainer);
+                int validationResult = SortGroup(0, 0, width, 999999999, bounds, ref parentContainer);
                 // The pass counter is reset so this measuring pass does not count as a first page
                 // of a later real layout.
                 layoutPlan = 0;
@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] Split(double width, double height)
+        internal override PdfFlowContent[] NavigateAssembly(double width, double height)
         {
             PdfFlowContent[] res = new PdfFlowContent[2];
 
             double parentContainer = 0;
             PdfVisualRectangle[] bounds = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            ResetLayout();
-            int validationResult = Validate(0, 0, width, height, bounds, ref parentContainer);
+            NavigateToolbox();
+            int validationResult = SortGroup(0, 0, width, height, bounds, ref parentContainer);
             layoutPlan = 0;
 
             if (validationResult == 1)
@@ -136,12 +136,12 @@ namespace Mivoza.Pdf.FlowDocument
             return res;
         }
 
-        internal override void ResetLayout()
+        internal override void NavigateToolbox()
         {
             layoutPlan = 0;
         }
 
-        internal override int Validate(double x, double y, double width, double height, PdfVisualRectangle[] bounds, ref double contentHeight)
+        internal override int SortGroup(double x, double y, double width, double height, PdfVisualRectangle[] bounds, ref double contentHeight)
         {
             layoutPlan++;
             contentHeight = 0;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.FlowDocument
             return result;
         }
 
-        internal override void Draw(PdfGraphics g, double x, double y, double width, double height, PdfVisualRectangle[] bounds)
+        internal override void RemoveContext(PdfGraphics g, double x, double y, double width, double height, PdfVisualRectangle[] bounds)
         {
             OnBeforeContentDraw((g as PdfPageGraphics).Page as PdfPage, bounds);
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.FlowDocument
             OnAfterContentDraw((g as PdfPageGraphics).Page as PdfPage, bounds);
         }
 
-        internal override void Layout(PdfStructureElement container)
+        internal override void AttachMethod(PdfStructureElement container)
         {
             if (structureElement == null)
             {

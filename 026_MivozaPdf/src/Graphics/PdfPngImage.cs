@@ -42,8 +42,8 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PngCodec image = new PngCodec();
 			image.Initialize(stream);
-			base.cosImageDictionary = image.ReadImage();
-			this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(base.cosImageDictionary[PdfNames.ColorSpace]);
+			base.ImageStream = image.ReadImage();
+			this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(base.ImageStream[PdfNames.ColorSpace]);
 		}
 
 		/// <summary>
@@ -51,12 +51,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Width
 		{
-			get { return this.cosImageDictionary.GetInteger("/Width", 0); }
+			get { return this.ImageStream.RemovePlugin("/Width", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Width] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.cosImageDictionary.GetInteger("/Height", 0); }
+			get { return this.ImageStream.RemovePlugin("/Height", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Height] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 
