@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (visualElement != null)
 				{
-					PdfPage page = graphics.TargetPage as PdfPage;
+					PdfPage page = graphics.ListMemory as PdfPage;
 					if (page != null)
 					{
 						// The bounding box is recorded only when the target is a PdfPage. It is

@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (visualElement != null)
 				{
-					PdfPage page = graphics.TargetPage as PdfPage;
+					PdfPage page = graphics.ListMemory as PdfPage;
 					if (page != null)
 					{
 						// The bounding box is expressed in standard page coordinates and added as

@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.Forms
 
             // Centered vertically: a 20 unit high form with a 10 unit font gives y = 5. A font
             // taller than the form falls back to y = 1.
-            double textPositionY = (formXObjectHeight - this.Font.Height) / 2;
+            double textPositionY = (formXObjectHeight - this.Font.AttachMemory) / 2;
 
             if (textPositionY < 0)
             {
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             // This default only holds for alignments not matched by the switch below.
-            double textPositionX = (formXObjectWidth - border[0] - 2 - border[1] - 2 - this.Font.MeasureString(caption)) / 2;
+            double textPositionX = (formXObjectWidth - border[0] - 2 - border[1] - 2 - this.Font.QuoteBitmap(caption)) / 2;
 
             switch (this.Align)
             {
@@ -541,10 +541,10 @@ namespace Mivoza.Pdf.Forms
                 case PdfStringHorizontalAlign.Center:
                     // Center ignores the borders; a 100 wide form with a 40 wide caption puts text
                     // at x = 30.
-                    textPositionX = (formXObjectWidth - this.Font.MeasureString(caption)) / 2;
+                    textPositionX = (formXObjectWidth - this.Font.QuoteBitmap(caption)) / 2;
                     break;
                 case PdfStringHorizontalAlign.Right:
-                    textPositionX = formXObjectWidth - border[2] - 2 - this.Font.MeasureString(caption);
+                    textPositionX = formXObjectWidth - border[2] - 2 - this.Font.QuoteBitmap(caption);
                     break;
             }
 
@@ -558,22 +558,22 @@ namespace Mivoza.Pdf.Forms
                     {
                         case PdfPushButtonIconLayout.IconTop:
                             {
-                                double iconYposition = (formXObjectHeight - this.Font.Height - this._iconSize.Height) / 2;
+                                double iconYposition = (formXObjectHeight - this.Font.AttachMemory - this._iconSize.Height) / 2;
 
                                 appearance.Graphics.DrawFormXObject(this._icon, (appearance.Width - this._iconSize.Width) / 2, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                 // The text baseline sits one font height plus 1 unit above the
                                 // icon top, keeping the caption clear of the icon.
-                                textPositionY = iconYposition + this._iconSize.Height + this.Font.Height + 1;
+                                textPositionY = iconYposition + this._iconSize.Height + this.Font.AttachMemory + 1;
                             }
                             break;
                         case PdfPushButtonIconLayout.IconBottom:
                             {
                                 // The icon is placed one font height plus 1 unit higher than in
                                 // the top layout, leaving room for the caption beneath it.
-                                double iconYposition = (formXObjectHeight - this.Font.Height - this._iconSize.Height) / 2 + this.Font.Height + 1;
+                                double iconYposition = (formXObjectHeight - this.Font.AttachMemory - this._iconSize.Height) / 2 + this.Font.AttachMemory + 1;
 
                                 appearance.Graphics.DrawFormXObject(this._icon, (appearance.Width - this._iconSize.Width) / 2, iconYposition, this._iconSize.Width, this._iconSize.Height);
-                                textPositionY = iconYposition - this.Font.Height;
+                                textPositionY = iconYposition - this.Font.AttachMemory;
                             }
                             break;
                         case PdfPushButtonIconLayout.IconLeft:
@@ -616,7 +616,7 @@ namespace Mivoza.Pdf.Forms
                                     case PdfStringHorizontalAlign.Left:
                                     case PdfStringHorizontalAlign.Justified:
                                         {
-                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.MeasureString(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
+                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.QuoteBitmap(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                         }
                                         break;
                                     case PdfStringHorizontalAlign.Center:
@@ -624,13 +624,13 @@ namespace Mivoza.Pdf.Forms
                                             // Centered text shifts left by half the icon width so
                                             // caption plus icon stay roughly centered.
                                             textPositionX = textPositionX - this._iconSize.Width / 2;
-                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.MeasureString(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
+                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.QuoteBitmap(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                         }
                                         break;
                                     case PdfStringHorizontalAlign.Right:
                                         {
                                             textPositionX = textPositionX - this._iconSize.Width;
-                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.MeasureString(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
+                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.QuoteBitmap(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                         }
                                         break;
                                 }

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets the font encoding.
         /// </summary>
-        internal PdfEncoding Encoding { get { return encoding; } set { encoding = value; } }
+        internal PdfEncoding ReduceForm { get { return encoding; } set { encoding = value; } }
 
         /// <summary>
         /// Gets font font metrics.
@@ -40,17 +40,17 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets PDF object which represents current font in PDF document.
         /// </summary>
-        internal PdfCosDictionary FontDict { get { return fontDict; } set { fontDict = value; } }
+        internal PdfCosDictionary GenerateBuilder { get { return fontDict; } set { fontDict = value; } }
 
         /// <summary>
         /// Gets a value indicating whether any unused glyphs from the font are to be removed(true) or not (false).
         /// </summary>
-        internal virtual bool SubsetSupported { get { return false; } }
+        internal virtual bool RebuildPath { get { return false; } }
 
         /// <summary>
         /// Gets base font name in pdf form.
         /// </summary>
-        internal string PdfBaseFontName
+        internal string ConnectDockingPane
         {
             get
             {
@@ -72,12 +72,12 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets font decription flags.
         /// </summary>
-        internal virtual double FontFlags { get { return 0; } }
+        internal virtual double AttachMemory { get { return 0; } }
 
         /// <summary>
         /// Gets the typographic ascent of the font.
         /// </summary>
-        internal virtual double Ascent { get { return 0; } }
+        internal virtual double RebuildTextFile { get { return 0; } }
 
         /// <summary>
         /// Gets or sets font size.
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("text");
             }
 
-            byte[] stringBytes = this.GetStringBytes(text, false); //will write "(string)"
+            byte[] stringBytes = this.GeneratePartition(text, false); //will write "(string)"
             byte[] result = new byte[stringBytes.Length - 2]; //remove "(" and ")"
             Array.Copy(stringBytes, 1, result, 0, result.Length);
             return result;
@@ -171,14 +171,14 @@ namespace Mivoza.Pdf.Graphics
 
         #region Internal methods
         #region General
-        internal virtual bool SpringBack { get { return false; } }
+        internal virtual bool UncheckStore { get { return false; } }
 
-        internal virtual byte[] GetStringBytes(string text, bool writeMappedBytesOnly)
+        internal virtual byte[] GeneratePartition(string text, bool writeMappedBytesOnly)
         {
             return null;
         }
 
-        internal virtual byte[] GetTextBytes(string text, double width, bool justified)
+        internal virtual byte[] QuoteOptions(string text, double width, bool justified)
         {
             int spacesCount = 0;
             for (int i = 0; i < text.Length; i++)
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Graphics
             if (spacesCount > 0)
             {
                 //((w - tw)/spaces) * 1000/size
-                ws = 1000 * (width - this.CalculateTextWidth(text)) / spacesCount / size;
+                ws = 1000 * (width - this.QuoteBitmap(text)) / spacesCount / size;
                 string spacePadding = string.Format(CultureInfo.InvariantCulture, ")-{0:0.######}( ", ws);
                 text = text.Replace(" ", spacePadding);
             }
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
             return str.ToString();
         }
 
-        internal virtual void WriteTextBytes(string text)
+        internal virtual void AttachProject(string text)
         {
         }
         #endregion
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 //get next word width
-                double nextWordWidth = this.CalculateTextWidth(nextWord);
+                double nextWordWidth = this.QuoteBitmap(nextWord);
 
                 if (isWord && ((usedWidth + nextWordWidth) > width))
                 {
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
 
                                 for (int startIndex = 0; startIndex < nextWord.Length; startIndex++)
                                 {
-                                    charWidth = CalculateTextWidth(nextWord.Substring(startIndex, 1));
+                                    charWidth = QuoteBitmap(nextWord.Substring(startIndex, 1));
                                     if ((prevResult + charWidth) > width)
                                     {
                                         break;
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="text">String whose width should be calculated.</param>
         /// <returns>Pdf text width.</returns>
-        internal virtual double CalculateTextWidth(string text)
+        internal virtual double QuoteBitmap(string text)
         {
             double textWidth = 0;
             double charSpacingWidth = 0;
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Graphics
         #endregion
 
         #region Static methods
-        internal static PdfFont FromFontDict(PdfCosDictionary fontDict)
+        internal static PdfFont SearchWindow(PdfCosDictionary fontDict)
         {
             PdfFont font = null;
             string subType = fontDict.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -439,9 +439,9 @@ namespace Mivoza.Pdf.Graphics
                     font = new PdfTrueTypeFont(fontDict, false);
                     break;
                 case "/Type0":
-                    if (Array.IndexOf(PredefinedType0FontTables.FontNames, baseFontName) > 0)
+                    if (Array.IndexOf(NetworkFactory.FontNames, baseFontName) > 0)
                     {
-                        font = new PdfPredefinedType0Font(fontDict);
+                        font = new RegistryConverter(fontDict);
                     }
                     else
                     {
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Graphics
                             }
                             else
                             {
-                                font = new PdfType0Font(fontDict);
+                                font = new NetworkDesigner(fontDict);
                             }
                         }
                     }
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
             return font;
         }
 
-        internal static PdfCosStream CreateToUnicodeStream(Dictionary<int, int[]> cmap)
+        internal static PdfCosStream AllocateView(Dictionary<int, int[]> cmap)
         {
             byte[] buff = new byte[1024];
             PdfBlockStream binaryStream = new PdfBlockStream();

@@ -3,8 +3,8 @@ using System.ComponentModel;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Filters;
-using Mivoza.Pdf.Graphics.Adjustment;
 using Mivoza.Pdf.Graphics.OptionalContent;
+using Mivoza.Pdf.NetStandard;
 using Mivoza.Pdf.LogicalStructure;
 using Mivoza.Pdf.Spatial;
 
@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.Graphics
 			resources[PdfNames.ProcSet] = procSet;
 			contentStreamContainer[PdfNames.Resources] = resources;
 			this.graphics = new PdfGraphics(this);
-			this.graphics.ContentObject = contentStreamContainer as PdfCosStream;
+			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
 			// Content starts in a fresh block stream initialized to the form's bounds.
-			this.graphics.ContentObject.InternalStream = new PdfBlockStream();
-			PdfUtils.InitializePageContent(this.graphics.ContentObject.InternalStream, 0, 0, width, height, 0);
+			this.graphics.CloseBitmap.InternalStream = new PdfBlockStream();
+			ProcessHelper.EditProcess(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
 			this.graphics = new PdfGraphics(this);
-			this.graphics.ContentObject = contentStreamContainer as PdfCosStream;
+			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
 			// An existing /Group entry is wrapped so TransparencyGroup reflects the loaded
 			// dictionary.
 			PdfCosDictionary cosTransparencyGroup = contentStreamContainer[PdfNames.Group] as PdfCosDictionary;
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.Graphics
 			resources[PdfNames.ProcSet] = procSet;
 			contentStreamContainer[PdfNames.Resources] = resources;
 			this.graphics = new PdfGraphics(this);
-			this.graphics.ContentObject = contentStreamContainer as PdfCosStream;
-			this.graphics.ContentObject.InternalStream = new PdfBlockStream();
-			PdfUtils.InitializePageContent(this.graphics.ContentObject.InternalStream, 0, 0, width, height, 0);
+			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
+			this.graphics.CloseBitmap.InternalStream = new PdfBlockStream();
+			ProcessHelper.EditProcess(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
 			PdfImageOrientation appliedOrientation = image.Orientation;
 			// Orientation is reset to TopLeft while drawing so DrawImage does not apply it a
 			// second time, and restored at the end.
@@ -141,31 +141,31 @@ namespace Mivoza.Pdf.Graphics
 		/// Writes a move up by Height and then a vertical flip, turning top-down drawing
 		/// coordinates into PDF's bottom-up space.
 		/// </summary>
-		internal override void PreparePageContentStreamWrite()
+		internal override void SearchWindow()
 		{
-			PdfUtils.WriteOperator(this.graphics.ContentObject.InternalStream, 1, 0, 0, 1, 0, this.Height);
-			PdfUtils.WriteOperator(this.graphics.ContentObject.InternalStream, 1, 0, 0, -1, 0, 0);
+			ProcessHelper.RebuildTextFile(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, 1, 0, this.Height);
+			ProcessHelper.RebuildTextFile(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, -1, 0, 0);
 		}
 
 		/// <summary>
 		/// Re-initializes content from the current BBox, so a BBox with a nonzero origin is
 		/// honored.
 		/// </summary>
-		internal override void AdjustPageContentStream()
+		internal override void AllocateView()
 		{
 			PdfCosArray cosBBox = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
 			double cropBoxLeft = cosBBox.GetElementAsNumber(0);
 			double cropBoxBottom = cosBBox.GetElementAsNumber(1);
 			double cropBoxRight = cosBBox.GetElementAsNumber(2);
 			double cropBoxTop = cosBBox.GetElementAsNumber(3);
-			PdfUtils.InitializePageContent(this.graphics.ContentObject.InternalStream, cropBoxLeft, cropBoxBottom, cropBoxRight, cropBoxTop, 0);
+			ProcessHelper.EditProcess(this.graphics.CloseBitmap.InternalStream, cropBoxLeft, cropBoxBottom, cropBoxRight, cropBoxTop, 0);
 		}
 
 		/// <summary>
 		/// Looks only in this form's /Properties resources; returns null when resources, properties
 		/// or a matching /OCG entry is missing.
 		/// </summary>
-		internal override PdfOptionalContentGroup FindOptionalContentGroupById(string id)
+		internal override PdfOptionalContentGroup OpenVector(string id)
 		{
 			PdfOptionalContentGroup optionalContentGroup = null;
 			PdfCosDictionary cosResources = ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

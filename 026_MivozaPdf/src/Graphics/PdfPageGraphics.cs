@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
             this.cosContentStream.InternalStream = new ServerSettings(true, isUnicodeStrict, showInvisibleText);
         }
 
-        internal void WriteRotationTransform(PdfStandardRectangle rect)
+        internal void BuildNetwork(PdfStandardRectangle rect)
         {
             PdfPage page = this.graphicsContainer as PdfPage;
             // Requires the container to be a PdfPage; any other container throws

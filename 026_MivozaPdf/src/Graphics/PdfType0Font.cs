@@ -1,6 +1,0 @@
-namespace Mivoza.Pdf.Graphics
-{
-	public class PdfType0Font : PdfFont
-	{
-	}
-}
