@@ -726,9 +726,9 @@ namespace Mivoza.Pdf.FlowDocument
 							}
 						}
 
-						PdfFormattedFillerTextBlock ftbPageNum = new PdfFormattedFillerTextBlock(pageNum, tocSettings.ContentsTextFont);
+						AssistantDictionary ftbPageNum = new AssistantDictionary(pageNum, tocSettings.ContentsTextFont);
 						ftbPageNum.TextColor = tocSettings.ContentsTextColor;
-						ftbPageNum.FillTextToFit = tocSettings.ContentsEntryFiller;
+						ftbPageNum.RebuildTextFile = tocSettings.ContentsEntryFiller;
 
 						PdfFormattedParagraph ftp = new PdfFormattedParagraph();
 						ftp.Blocks.Add(ftb);
@@ -854,9 +854,9 @@ namespace Mivoza.Pdf.FlowDocument
 							}
 						}
 
-						PdfFormattedFillerTextBlock ftbPageNum = new PdfFormattedFillerTextBlock(pageNum, tocSettings.ContentsTextFont);
+						AssistantDictionary ftbPageNum = new AssistantDictionary(pageNum, tocSettings.ContentsTextFont);
 						ftbPageNum.TextColor = tocSettings.ContentsTextColor;
-						ftbPageNum.FillTextToFit = tocSettings.ContentsEntryFiller;
+						ftbPageNum.RebuildTextFile = tocSettings.ContentsEntryFiller;
 						ftbPageNum.Action = actionGotoContents;
 						ftbPageNum.StructureElement = referenceElement;
 

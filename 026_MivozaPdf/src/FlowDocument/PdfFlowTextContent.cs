@@ -110,9 +110,9 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // The spacing after the last paragraph of the part on this page is dropped, so
                     // it does not add space at the page break.
-                    if (secondPart.Lines[secondPart.Lines.Count - 1].IsParagraphEnd)
+                    if (secondPart.Lines[secondPart.Lines.Count - 1].FreeSelection)
                     {
-                        secondPart.Lines[secondPart.Lines.Count - 1].Paragraph.SpacingAfter = 0;
+                        secondPart.Lines[secondPart.Lines.Count - 1].EditProcess.SpacingAfter = 0;
                     }
 
                     res[0] = new PdfFlowTextContent(secondPart);

@@ -1300,7 +1300,7 @@ namespace Mivoza.Pdf.Graphics
             double width,
             double height, double rotation)
         {
-            TextFileEditor lines = formattedContent.UpdateAction(width);
+            TextFileEditor lines = formattedContent.Wrap(width);
             // Content with no laid-out lines returns before any state is pushed, so the stream is
             // untouched.
             if (lines.AllocateNode <= 0.0) {
@@ -1340,7 +1340,7 @@ namespace Mivoza.Pdf.Graphics
 
             // This is the number of lines that fit within height. Every pass uses it so all passes
             // stop at the same line.
-            int lineCount = formattedContent.SelectActivity(height);
+            int lineCount = formattedContent.GetNumberOfLinesFittingIntoBox(height, out double fitHeight);
 
             this.BeginArtifactMarkedContent();
             this.DrawParagraphBackgrounds(lines,
@@ -1352,7 +1352,7 @@ namespace Mivoza.Pdf.Graphics
                 this.BeginStructureElement(formattedContent.StructureElement);
             }
 
-            this.DrawBlockText(lines, lineCount, formattedContent.BatchBuildClient);
+            this.DrawBlockText(lines, lineCount, formattedContent.Width);
             if (formattedContent.StructureElement != null) {
                 this.EndStructureElement();
             }
@@ -1366,7 +1366,7 @@ namespace Mivoza.Pdf.Graphics
             // Link rectangles are placed in page space as x plus block offsets and y plus
             // firstLineOffset. The rotation is not applied to them.
             this.AddBlockLinks(lines, x, y + firstLineOffset,
-                lineCount, formattedContent.BatchBuildClient, formattedContent.StructureElement);
+                lineCount, formattedContent.Width, formattedContent.StructureElement);
         }
 
         /// <summary>

@@ -1,6 +1,14 @@
+using System.Collections.ObjectModel;
+
 namespace Mivoza.Pdf.Graphics.FormattedContent
 {
-	public class PdfFormattedBlockCollection
+	/// <summary>
+	/// The blocks of a formatted paragraph or of a laid-out line.
+	/// </summary>
+	public class PdfFormattedBlockCollection : Collection<PdfFormattedBlock>
 	{
+		internal PdfFormattedBlockCollection()
+		{
+		}
 	}
 }

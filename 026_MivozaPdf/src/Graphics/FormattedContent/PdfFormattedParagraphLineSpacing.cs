@@ -18,12 +18,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// </summary>
 		Exact,
 		/// <summary>
-		/// The line height, but at least LineSpacing points.
+		/// The line height of the font, as Single.
 		/// </summary>
-		AtLeast,
+		AtLeast = Single,
 		/// <summary>
-		/// The line height plus LineSpacing points.
+		/// LineSpacing times the line height, as Multiple.
 		/// </summary>
-		Custom
+		Custom = Multiple
 	}
 }

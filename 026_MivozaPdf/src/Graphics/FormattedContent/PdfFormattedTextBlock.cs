@@ -1,5 +1,6 @@
 using System;
 using Mivoza.Pdf.LogicalStructure;
+using Mivoza.Pdf.NetStandard;
 using System.Collections.Generic;
 
 

@@ -1,6 +1,0 @@
-namespace Mivoza.Pdf.Graphics.FormattedContent
-{
-	public class PdfFormattedFillerTextBlock : PdfFormattedBlock
-	{
-	}
-}
