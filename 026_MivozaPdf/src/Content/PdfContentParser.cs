@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 
-                CosTokenType tokenType;
-                tokenLength = this.cosReader.AddDialog.UpdateAction(this.workBuffer, out tokenType);
+                PackageDictionary tokenType;
+                tokenLength = this.cosReader.Parser.UpdateAction(this.workBuffer, out tokenType);
 					
 				// A negative length marks an unreadable token. The message carries up to 32 bytes
 				// of context taken from 16 bytes before the current position.
@@ -138,30 +138,31 @@ namespace Mivoza.Pdf.Content
 				{
 					// A closing brace ends parsing just as end of stream does, and any operands
 					// read after the last operator are left unhandled.
-					case CosTokenType.Eof:
-					case CosTokenType.CloseBrace:
+					case PackageDictionary.captionAvailable:
+					case PackageDictionary.generatorCount:
 						invalidToken = true;
 						break;
 
-					case CosTokenType.ArrayStart:
-						operand = this.cosReader.BatchBuildClient(this.workBuffer, 0, 0);
+					case PackageDictionary.keywordsAvailable:
+						operand = this.cosReader.ParseArray(this.workBuffer, 0, 0);
 						this.operands.Add(operand);
 						break;
 
-					case CosTokenType.DictionaryStart:
-						operand = this.cosReader.OpenEditor(this.workBuffer, 0, 0);
+					case PackageDictionary.nextGenerator:
+						operand = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
 						this.operands.Add(operand);
 						break;
 
-					case CosTokenType.Name:
+					case PackageDictionary.lockDisposed:
 						operand = PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(this.workBuffer, 0, tokenLength));
 						this.operands.Add(operand);
 						break;
 
-					case CosTokenType.Number:
+					case PackageDictionary.address:
+					case PackageDictionary.previousAddress:
 					// Object references go into the numeric list rather than the object list, so
 					// they count toward doubleOperands[0].
-					case CosTokenType.ObjectRef:
+					case PackageDictionary.outputMap:
 						// Grows before writing so index count + 1 always exists. With the initial
 						// 257 slots, 256 numbers fit; the 257th doubles the array to 514.
 						if ((int)this.doubleOperands[0] + 1 >= this.doubleOperands.Length)
@@ -172,7 +173,7 @@ namespace Mivoza.Pdf.Content
 						this.doubleOperands[(int)this.doubleOperands[0]] = DialogToken.CloseBitmap(this.workBuffer, 0, tokenLength);
 						break;
 
-					case CosTokenType.OutputArray:	{
+					case PackageDictionary.rootData:	{
                         // The work buffer is reused for every token, so string bytes are copied
                         // out before the next read overwrites them.
                         var binArr = new byte[tokenLength];
@@ -184,7 +185,7 @@ namespace Mivoza.Pdf.Content
 						this.operands.Add(operand); }
 						break;
 
-					case CosTokenType.Operator:
+					case PackageDictionary.lastKeywords:
 						// The start of this operator is the end of the previous one, so the span
 						// from start to end covers this operator's operands and keyword.
 						this.operatorStartIndex = this.operatorEndIndex;

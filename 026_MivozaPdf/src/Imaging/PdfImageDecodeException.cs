@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Imaging
 {
-    public class PdfImageDecodeException : System.Exception
+    /// <summary>
+    /// Base class of the exceptions thrown when image data cannot be decoded.
+    /// </summary>
+    public class PdfImageDecodeException : Mivoza.Pdf.Core.Exceptions.PdfException
     {
+        public PdfImageDecodeException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfImageDecodeException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

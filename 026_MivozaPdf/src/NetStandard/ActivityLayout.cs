@@ -1,6 +1,11 @@
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ActivityLayout
+    /// <summary>
+    /// Direction of a Flate codec: address compresses, previousAddress decompresses.
+    /// </summary>
+    internal enum ActivityLayout
     {
+        address,
+        previousAddress
     }
 }

@@ -1,6 +1,10 @@
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class AssemblyEventArgs
+    /// <summary>
+    /// Compression level of a Flate codec; parentUrl is the default level.
+    /// </summary>
+    internal enum AssemblyEventArgs
     {
+        parentUrl
     }
 }

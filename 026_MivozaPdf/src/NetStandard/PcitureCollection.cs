@@ -1,6 +1,10 @@
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class PcitureCollection
+    /// <summary>
+    /// The pass-through security handler used where nothing is encrypted (the same as
+    /// NullSecurityHandler).
+    /// </summary>
+    internal class PcitureCollection : NullSecurityHandler
     {
     }
 }

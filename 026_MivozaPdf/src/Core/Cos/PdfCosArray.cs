@@ -1,6 +1,330 @@
+using System.Collections.Generic;
+using System.Text;
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
+    /// <summary>
+    /// Represents a PDF array.
+    /// </summary>
     public class PdfCosArray : PdfCosObject
     {
+        #region Members
+
+        private List<PdfCosObject> items;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new empty instance of the PdfCosArray class.
+        /// </summary>
+        public PdfCosArray()
+        {
+            pathMap = PdfCosObjectType.Array;
+            items = new List<PdfCosObject>();
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosArray class holding the given numbers.
+        /// </summary>
+        public PdfCosArray(params double[] values)
+            : this()
+        {
+            if (values != null)
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    items.Add(new PdfCosNumber(values[i]));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosArray class holding the given integers.
+        /// </summary>
+        public PdfCosArray(int[] values)
+            : this()
+        {
+            if (values != null)
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    items.Add(new PdfCosNumber(values[i]));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosArray class holding the given objects.
+        /// </summary>
+        public PdfCosArray(PdfCosObject[] values)
+            : this()
+        {
+            if (values != null)
+            {
+                items.AddRange(values);
+            }
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the element at index.
+        /// </summary>
+        public PdfCosObject this[int index]
+        {
+            get
+            {
+                return items[index];
+            }
+            set
+            {
+                items[index] = value;
+                ResolveLine();
+            }
+        }
+
+        /// <summary>
+        /// Gets the number of elements.
+        /// </summary>
+        public int Length
+        {
+            get
+            {
+                return items.Count;
+            }
+        }
+
+        /// <summary>
+        /// An array counts as changed when it or any direct element has changed.
+        /// </summary>
+        internal override bool SortGroup
+        {
+            get
+            {
+                if (base.SortGroup)
+                {
+                    return true;
+                }
+                for (int i = 0; i < items.Count; i++)
+                {
+                    if (items[i] != null && !(items[i] is ControlTable) && items[i].SortGroup)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+            set
+            {
+                base.SortGroup = value;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public void Add(PdfCosObject item)
+        {
+            items.Add(item);
+            ResolveLine();
+        }
+
+        public void AddRange(PdfCosArray array)
+        {
+            items.AddRange(array.items);
+            ResolveLine();
+        }
+
+        public void Insert(int index, PdfCosObject item)
+        {
+            items.Insert(index, item);
+            ResolveLine();
+        }
+
+        public void RemoveAt(int index)
+        {
+            items.RemoveAt(index);
+            ResolveLine();
+        }
+
+        public bool Remove(PdfCosObject item)
+        {
+            ResolveLine();
+            return items.Remove(item);
+        }
+
+        public int IndexOf(PdfCosObject item)
+        {
+            return items.IndexOf(item);
+        }
+
+        public void Clear()
+        {
+            items.Clear();
+            ResolveLine();
+        }
+
+        /// <summary>
+        /// Gets the element at index, or null when index is outside the array.
+        /// </summary>
+        internal PdfCosObject AttachMethod(int index)
+        {
+            return (index >= 0 && index < items.Count) ? items[index] : null;
+        }
+
+        /// <summary>
+        /// Sets the element at index; with grow set, a shorter array is first padded with nulls.
+        /// </summary>
+        internal void ConnectRegistry(int index, PdfCosObject value, bool grow)
+        {
+            if (grow)
+            {
+                while (items.Count <= index)
+                {
+                    items.Add(PdfCosNull.EnableImage);
+                }
+            }
+            this[index] = value;
+        }
+
+        /// <summary>
+        /// Gets a number element, or 0 when the element is not a number.
+        /// </summary>
+        public double GetElementAsNumber(int index)
+        {
+            PdfCosNumber number = AttachMethod(index) as PdfCosNumber;
+            return number != null ? number.Value : 0;
+        }
+
+        internal int DetachMenu(int index)
+        {
+            return (int)GetElementAsNumber(index);
+        }
+
+        /// <summary>
+        /// Gets a name or string element as text, or null.
+        /// </summary>
+        public string GetElementAsString(int index)
+        {
+            PdfCosObject item = AttachMethod(index);
+            if (item is PdfCosName)
+            {
+                return (item as PdfCosName).Value;
+            }
+            if (item is PdfCosString)
+            {
+                return (item as PdfCosString).Value;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Gets all elements as numbers; non-number elements give 0.
+        /// </summary>
+        public double[] GetNumberArray()
+        {
+            double[] values = new double[items.Count];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = GetElementAsNumber(i);
+            }
+            return values;
+        }
+
+        internal double[] InsertComponent()
+        {
+            return GetNumberArray();
+        }
+
+        internal double[] GetArray()
+        {
+            return GetNumberArray();
+        }
+
+        internal double[] ToArray()
+        {
+            return GetNumberArray();
+        }
+
+        /// <summary>
+        /// Gets all elements as integers; non-number elements give 0.
+        /// </summary>
+        internal int[] HideImage()
+        {
+            int[] values = new int[items.Count];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = DetachMenu(i);
+            }
+            return values;
+        }
+
+        internal int[] GetArray_i()
+        {
+            return HideImage();
+        }
+
+        public override string ToString()
+        {
+            StringBuilder text = new StringBuilder("[");
+            for (int i = 0; i < items.Count; i++)
+            {
+                text.Append(' ').Append(items[i]);
+            }
+            return text.Append(" ]").ToString();
+        }
+
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            saveContext.ExitActivity.WriteByte((byte)'[');
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (i > 0)
+                {
+                    saveContext.ExitActivity.WriteByte((byte)' ');
+                }
+                PdfCosObject.WriteValue(items[i] ?? PdfCosNull.EnableImage, saveContext, objectNumber);
+            }
+            saveContext.ExitActivity.WriteByte((byte)']');
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosArray array = objectToMatch as PdfCosArray;
+            if (array == null || array.items.Count != items.Count)
+            {
+                return false;
+            }
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (ReferenceEquals(items[i], array.items[i]))
+                {
+                    continue;
+                }
+                if (items[i] == null || array.items[i] == null || items[i] is ControlTable || array.items[i] is ControlTable || !items[i].IsLogicalMatch(array.items[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        internal override PdfCosObject OpenVector()
+        {
+            PdfCosArray copy = new PdfCosArray();
+            for (int i = 0; i < items.Count; i++)
+            {
+                copy.items.Add((items[i] == null || items[i] is ControlTable) ? items[i] : items[i].OpenVector());
+            }
+            return copy;
+        }
+
+        #endregion
     }
 }

@@ -1,6 +1,35 @@
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
+    /// <summary>
+    /// A string holding binary data (for example an indexed colour palette); it is written in
+    /// hexadecimal form.
+    /// </summary>
     public class PdfCosBinaryString : PdfCosString
     {
+        /// <summary>
+        /// Initializes a new instance of the PdfCosBinaryString class.
+        /// </summary>
+        /// <param name="data">The bytes of the string.</param>
+        public PdfCosBinaryString(byte[] data)
+            : base(data)
+        {
+        }
+
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            byte[] data = BinaryValue;
+            if (data != null)
+            {
+                data = saveContext.UpdateAction.EncryptString(data, (int)objectNumber, 0);
+            }
+            PathEventArgs.JoinResource(saveContext.ExitActivity, DialogToken.ListMemory(data));
+        }
+
+        internal override PdfCosObject OpenVector()
+        {
+            return new PdfCosBinaryString(BinaryValue);
+        }
     }
 }

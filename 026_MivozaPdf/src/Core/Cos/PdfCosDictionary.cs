@@ -1,6 +1,466 @@
+using System.Collections.Generic;
+using System.Globalization;
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
+    /// <summary>
+    /// Represents a PDF dictionary. Keys are names; setting a key to null removes it.
+    /// </summary>
     public class PdfCosDictionary : PdfCosObject
     {
+        #region Members
+
+        private Dictionary<PdfCosName, PdfCosObject> address;
+        private int visitMark;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosDictionary class.
+        /// </summary>
+        public PdfCosDictionary()
+        {
+            pathMap = PdfCosObjectType.Dictionary;
+            address = new Dictionary<PdfCosName, PdfCosObject>();
+        }
+
+        /// <summary>
+        /// The entries are copied, so the new dictionary does not share its map with the caller.
+        /// </summary>
+        internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> address)
+            : this()
+        {
+            if (address != null)
+            {
+                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+                {
+                    this.address[entry.Key] = entry.Value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Builds a dictionary from alternating keys and values.
+        /// </summary>
+        internal PdfCosDictionary(PdfCosObject[] keysAndValues)
+            : this()
+        {
+            for (int i = 0; i + 1 < keysAndValues.Length; i += 2)
+            {
+                this[keysAndValues[i] as PdfCosName] = keysAndValues[i + 1];
+            }
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets or sets the value stored under key. A missing key gives null; assigning null removes
+        /// the key.
+        /// </summary>
+        public PdfCosObject this[PdfCosName key]
+        {
+            get
+            {
+                PdfCosObject value;
+                address.TryGetValue(key, out value);
+                return value;
+            }
+            set
+            {
+                if (value == null)
+                {
+                    address.Remove(key);
+                }
+                else
+                {
+                    address[key] = value;
+                }
+                ResolveLine();
+            }
+        }
+
+        /// <summary>
+        /// Gets the keys, each with its leading slash.
+        /// </summary>
+        public string[] Keys
+        {
+            get
+            {
+                string[] keys = new string[address.Count];
+                int i = 0;
+                foreach (PdfCosName key in address.Keys)
+                {
+                    keys[i++] = key.Value;
+                }
+                return keys;
+            }
+        }
+
+        /// <summary>
+        /// Gets the number of entries.
+        /// </summary>
+        public int Count
+        {
+            get
+            {
+                return address.Count;
+            }
+        }
+
+        /// <summary>
+        /// The underlying map of entries.
+        /// </summary>
+        internal Dictionary<PdfCosName, PdfCosObject> NavigateNetwork
+        {
+            get
+            {
+                return address;
+            }
+        }
+
+        /// <summary>
+        /// A dictionary counts as changed when it or any direct value in it has changed.
+        /// </summary>
+        internal override bool SortGroup
+        {
+            get
+            {
+                if (base.SortGroup)
+                {
+                    return true;
+                }
+                foreach (PdfCosObject value in address.Values)
+                {
+                    if (!(value is ControlTable) && value.SortGroup)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+            set
+            {
+                base.SortGroup = value;
+            }
+        }
+
+        /// <summary>
+        /// Same flag as SortGroup; cleared where a change must not count as a modification.
+        /// </summary>
+        internal bool NeedUpdateKey
+        {
+            get
+            {
+                return base.SortGroup;
+            }
+            set
+            {
+                base.SortGroup = value;
+            }
+        }
+
+        #endregion
+
+        #region Value getters
+
+        /// <summary>
+        /// Gets a name or string value as text (names keep their slash), or defaultValue.
+        /// </summary>
+        public string GetKeyValueAsString(PdfCosName key, string defaultValue)
+        {
+            PdfCosObject value = this[key];
+            if (value is PdfCosName)
+            {
+                return (value as PdfCosName).Value;
+            }
+            if (value is PdfCosString)
+            {
+                return (value as PdfCosString).Value ?? defaultValue;
+            }
+            if (value is PdfCosRawString)
+            {
+                return (value as PdfCosRawString).Value;
+            }
+            return defaultValue;
+        }
+
+        internal string AllocateControl(PdfCosName key, string defaultValue)
+        {
+            return GetKeyValueAsString(key, defaultValue);
+        }
+
+        internal string GetValue(PdfCosName key, string defaultValue)
+        {
+            return GetKeyValueAsString(key, defaultValue);
+        }
+
+        /// <summary>
+        /// Gets a text string value, or null.
+        /// </summary>
+        internal string FetchText(PdfCosName key)
+        {
+            PdfCosString value = this[key] as PdfCosString;
+            return value != null ? value.Value : null;
+        }
+
+        /// <summary>
+        /// Gets a number value, or defaultValue.
+        /// </summary>
+        public double GetKeyValueAsNumber(PdfCosName key, double defaultValue)
+        {
+            PdfCosNumber value = this[key] as PdfCosNumber;
+            return value != null ? value.Value : defaultValue;
+        }
+
+        internal double EnableDialog(PdfCosName key, double defaultValue)
+        {
+            return GetKeyValueAsNumber(key, defaultValue);
+        }
+
+        internal double GetValueAsDouble(PdfCosName key, double defaultValue)
+        {
+            return GetKeyValueAsNumber(key, defaultValue);
+        }
+
+        internal double GetValue(PdfCosName key, double defaultValue)
+        {
+            return GetKeyValueAsNumber(key, defaultValue);
+        }
+
+        /// <summary>
+        /// Gets a number value truncated to an integer, or defaultValue.
+        /// </summary>
+        public int GetKeyValueAsInt(PdfCosName key, int defaultValue)
+        {
+            PdfCosNumber value = this[key] as PdfCosNumber;
+            return value != null ? (int)value.Value : defaultValue;
+        }
+
+        internal int RemovePlugin(PdfCosName key, int defaultValue)
+        {
+            return GetKeyValueAsInt(key, defaultValue);
+        }
+
+        internal int GetValue(PdfCosName key, int defaultValue)
+        {
+            return GetKeyValueAsInt(key, defaultValue);
+        }
+
+        internal long DeleteDatabase(PdfCosName key, long defaultValue)
+        {
+            PdfCosNumber value = this[key] as PdfCosNumber;
+            return value != null ? (long)value.Value : defaultValue;
+        }
+
+        /// <summary>
+        /// Gets a boolean value, or defaultValue.
+        /// </summary>
+        public bool GetKeyValueAsBool(PdfCosName key, bool defaultValue)
+        {
+            PdfCosBoolean value = this[key] as PdfCosBoolean;
+            return value != null ? value.Value : defaultValue;
+        }
+
+        public bool GetKeyValueAsBoolean(PdfCosName key, bool defaultValue)
+        {
+            return GetKeyValueAsBool(key, defaultValue);
+        }
+
+        internal bool OrderStore(PdfCosName key, bool defaultValue)
+        {
+            return GetKeyValueAsBool(key, defaultValue);
+        }
+
+        /// <summary>
+        /// Gets the bytes of a string value, or defaultValue.
+        /// </summary>
+        internal byte[] GetValue(PdfCosName key, byte[] defaultValue)
+        {
+            PdfCosString value = this[key] as PdfCosString;
+            if (value == null)
+            {
+                return defaultValue;
+            }
+            return value.BinaryValue ?? DialogToken.AllocateNode(value.Value);
+        }
+
+        /// <summary>
+        /// Gets an array value, or defaultValue.
+        /// </summary>
+        internal PdfCosArray InsertPath(PdfCosName key, PdfCosArray defaultValue)
+        {
+            return (this[key] as PdfCosArray) ?? defaultValue;
+        }
+
+        /// <summary>
+        /// Gets a dictionary value, or defaultValue.
+        /// </summary>
+        internal PdfCosDictionary EditPartition(PdfCosName key, PdfCosDictionary defaultValue)
+        {
+            return (this[key] as PdfCosDictionary) ?? defaultValue;
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Removes a key.
+        /// </summary>
+        internal void InsertProcess(PdfCosName key)
+        {
+            this[key] = null;
+        }
+
+        /// <summary>
+        /// Removes all keys.
+        /// </summary>
+        internal void AllocateView()
+        {
+            address.Clear();
+            ResolveLine();
+        }
+
+        /// <summary>
+        /// Returns a stream object with the entries of this dictionary.
+        /// </summary>
+        internal PdfCosStream SplitLine()
+        {
+            return new PdfCosStream(address);
+        }
+
+        /// <summary>
+        /// Returns an indirect-object dictionary with the entries of this dictionary.
+        /// </summary>
+        internal PdfCosDictionaryContainer ViewMenu()
+        {
+            return new PdfCosDictionaryContainer(address);
+        }
+
+        /// <summary>
+        /// Sets NeedUpdateKey on this dictionary and on the dictionaries it holds directly (the
+        /// appearance states), visiting each once for the given mark.
+        /// </summary>
+        internal void RemoveTempKeys(bool needUpdateKey, int mark)
+        {
+            if (visitMark == mark)
+            {
+                return;
+            }
+            visitMark = mark;
+            NeedUpdateKey = needUpdateKey;
+            foreach (PdfCosObject value in address.Values)
+            {
+                PdfCosDictionary dictionary = value as PdfCosDictionary;
+                if (dictionary != null)
+                {
+                    dictionary.RemoveTempKeys(needUpdateKey, mark);
+                }
+            }
+        }
+
+        public override string ToString()
+        {
+            System.Text.StringBuilder text = new System.Text.StringBuilder("<<");
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            {
+                text.Append(entry.Key.Value).Append(' ');
+                if (entry.Value is ControlTable)
+                {
+                    text.Append(string.Format(CultureInfo.InvariantCulture, "{0} 0 R", (entry.Value as ControlTable).Number));
+                }
+                else
+                {
+                    text.Append(entry.Value);
+                }
+                text.Append(' ');
+            }
+            return text.Append(">>").ToString();
+        }
+
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            PathEventArgs.JoinResource(saveContext.ExitActivity, "<<");
+            HideOptions(saveContext, objectNumber);
+            PathEventArgs.JoinResource(saveContext.ExitActivity, ">>");
+        }
+
+        /// <summary>
+        /// Writes the entries without the dictionary delimiters (as in an inline image).
+        /// </summary>
+        internal void HideOptions(ConfigDictionary saveContext)
+        {
+            HideOptions(saveContext, 0L);
+        }
+
+        /// <summary>
+        /// Writes "/Key value" for every entry. Indirect objects are written as references;
+        /// the library's own bookkeeping entries are not written.
+        /// </summary>
+        internal void HideOptions(ConfigDictionary saveContext, long objectNumber)
+        {
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            {
+                if (entry.Value == null || LineLayout.IsInternal(entry.Key))
+                {
+                    continue;
+                }
+                PathEventArgs.JoinResource(saveContext.ExitActivity, entry.Key.Value);
+                saveContext.ExitActivity.WriteByte((byte)' ');
+                PdfCosObject.WriteValue(entry.Value, saveContext, objectNumber);
+                PathEventArgs.JoinResource(saveContext.ExitActivity, "\r\n");
+            }
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosDictionary dictionary = objectToMatch as PdfCosDictionary;
+            if (dictionary == null || dictionary.address.Count != address.Count)
+            {
+                return false;
+            }
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            {
+                PdfCosObject other = dictionary[entry.Key];
+                if (other == null)
+                {
+                    return false;
+                }
+                if (ReferenceEquals(other, entry.Value))
+                {
+                    continue;
+                }
+                if (entry.Value is ControlTable || other is ControlTable || !entry.Value.IsLogicalMatch(other))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        internal override PdfCosObject OpenVector()
+        {
+            PdfCosDictionary copy = new PdfCosDictionary();
+            CopyEntriesTo(copy);
+            return copy;
+        }
+
+        /// <summary>
+        /// Copies the entries into target; direct values are copied, indirect objects shared.
+        /// </summary>
+        internal void CopyEntriesTo(PdfCosDictionary target)
+        {
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            {
+                target.address[entry.Key] = entry.Value is ControlTable ? entry.Value : entry.Value.OpenVector();
+            }
+        }
+
+        #endregion
     }
 }

@@ -1,6 +1,233 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
-    public class PdfCosDictionaryContainer : PdfCosDictionary
+    /// <summary>
+    /// A dictionary written as an indirect object ("n 0 obj ... endobj"); other objects refer to
+    /// it as "n 0 R". It is the base of PdfCosStream.
+    /// </summary>
+    public class PdfCosDictionaryContainer : PdfCosDictionary, ControlTable
     {
+        #region Members
+
+        private long objectNumber;
+        private long loadedObjectNumber;
+        private long originalObjectNumber;
+        private int sequenceNumber;
+        private int numberingContextID;
+        private int processedContextID;
+
+        /// <summary>
+        /// The id of the save context that last wrote this object.
+        /// </summary>
+        internal int saveContextID;
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosDictionaryContainer class.
+        /// </summary>
+        public PdfCosDictionaryContainer()
+        {
+            pathMap = PdfCosObjectType.Cos;
+        }
+
+        internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> address)
+            : base(address)
+        {
+            pathMap = PdfCosObjectType.Cos;
+        }
+
+        internal PdfCosDictionaryContainer(PdfCosObject[] keysAndValues)
+            : base(keysAndValues)
+        {
+            pathMap = PdfCosObjectType.Cos;
+        }
+
+        /// <summary>
+        /// Wraps the entries of a direct dictionary (they are copied into this object).
+        /// </summary>
+        internal PdfCosDictionaryContainer(PdfCosDictionary dictionary)
+            : base(dictionary != null ? dictionary.NavigateNetwork : null)
+        {
+            pathMap = PdfCosObjectType.Cos;
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The object number given for the current save.
+        /// </summary>
+        internal long ViewDockingPane
+        {
+            get
+            {
+                return objectNumber;
+            }
+            set
+            {
+                objectNumber = value;
+            }
+        }
+
+        /// <summary>
+        /// The object number under which the object was loaded; 0 for new or detached objects.
+        /// </summary>
+        internal long NavigateFile
+        {
+            get
+            {
+                return loadedObjectNumber;
+            }
+            set
+            {
+                loadedObjectNumber = value;
+            }
+        }
+
+        /// <summary>
+        /// The object number in the file the object came from; it is kept when the object is
+        /// detached.
+        /// </summary>
+        internal long OriginalObjectNumber
+        {
+            get
+            {
+                return originalObjectNumber;
+            }
+            set
+            {
+                originalObjectNumber = value;
+            }
+        }
+
+        /// <summary>
+        /// The generation number.
+        /// </summary>
+        internal int SequenceNumber
+        {
+            get
+            {
+                return sequenceNumber;
+            }
+            set
+            {
+                sequenceNumber = value;
+            }
+        }
+
+        /// <summary>
+        /// The object number (ControlTable).
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public long Number
+        {
+            get
+            {
+                return objectNumber;
+            }
+            set
+            {
+                objectNumber = value;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Gives the object a number once per save context and returns the next free number.
+        /// </summary>
+        internal long RemoveFile(ConfigDictionary saveContext, long objectNumber)
+        {
+            if (saveContext.CloseAspect != numberingContextID)
+            {
+                numberingContextID = saveContext.CloseAspect;
+                this.objectNumber = objectNumber;
+                objectNumber++;
+            }
+            return objectNumber;
+        }
+
+        /// <summary>
+        /// Writes the entries as a direct dictionary.
+        /// </summary>
+        internal void ViewDisk(ConfigDictionary saveContext, long objectNumber)
+        {
+            base.Save(saveContext, objectNumber);
+        }
+
+        public bool ProcessObject(object saveContext)
+        {
+            ConfigDictionary context = saveContext as ConfigDictionary;
+            bool notProcessed = processedContextID != context.CloseAspect;
+            processedContextID = context.CloseAspect;
+            return notProcessed;
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public long AssignObjectNumber(object saveContext, long objectNumber)
+        {
+            return RemoveFile(saveContext as ConfigDictionary, objectNumber);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
+        {
+            numberingContextID = (saveContext as ConfigDictionary).CloseAspect;
+            this.objectNumber = objectNumber;
+            return ++objectNumber;
+        }
+
+        /// <summary>
+        /// Writes the object once per save context. In an incremental save only changed or
+        /// renumbered objects are written.
+        /// </summary>
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            if (SortGroup || !saveContext.FreeSelection || NavigateFile != ViewDockingPane)
+            {
+                if (saveContext.CloseAspect != saveContextID)
+                {
+                    WriteNoCheck(saveContext, objectNumber);
+                }
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public void Write(object saveContext, long objectNumber)
+        {
+            Save(saveContext as ConfigDictionary, objectNumber);
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
+        {
+            ConfigDictionary saveContext = saveContextObj as ConfigDictionary;
+            saveContextID = saveContext.CloseAspect;
+
+            saveContext.SelectActivity[ViewDockingPane] = saveContext.ExitActivity.Position;
+            PathEventArgs.CloseBitmap(saveContext.ExitActivity, ViewDockingPane);
+            saveContext.ExitActivity.Write(rootNode, 0, activeUserData);
+            ViewDisk(saveContext, ViewDockingPane);
+            saveContext.ExitActivity.Write(lockCollection, 0, managerID);
+        }
+
+        /// <summary>
+        /// Indirect objects are shared, not copied.
+        /// </summary>
+        internal override PdfCosObject OpenVector()
+        {
+            return this;
+        }
+
+        #endregion
     }
 }

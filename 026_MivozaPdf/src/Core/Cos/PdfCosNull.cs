@@ -1,6 +1,38 @@
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
+    /// <summary>
+    /// Represents the PDF null object.
+    /// </summary>
     public class PdfCosNull : PdfCosObject
     {
+        /// <summary>
+        /// The shared null value.
+        /// </summary>
+        internal static readonly PdfCosNull EnableImage = new PdfCosNull();
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosNull class.
+        /// </summary>
+        public PdfCosNull()
+        {
+            pathMap = PdfCosObjectType.Null;
+        }
+
+        public override string ToString()
+        {
+            return "null";
+        }
+
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            PathEventArgs.JoinResource(saveContext.ExitActivity, "null");
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            return objectToMatch is PdfCosNull;
+        }
     }
 }

@@ -1,6 +1,123 @@
+using System.Text;
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
+    /// <summary>
+    /// Base class of all PDF (COS) objects.
+    /// </summary>
     public abstract class PdfCosObject
     {
+        #region Members
+
+        /// <summary>
+        /// The single-byte encoding used to turn tokens and keywords into file bytes.
+        /// </summary>
+        internal static readonly Encoding AppEncoding = Encoding.Latin1;
+
+        /// <summary>
+        /// Object header written after the object number, its length, and the object trailer.
+        /// </summary>
+        internal static readonly byte[] rootNode = AppEncoding.GetBytes("0 obj\r\n");
+        internal static readonly int activeUserData = rootNode.Length;
+        internal static readonly byte[] lockCollection = AppEncoding.GetBytes("\r\nendobj\r\n");
+        internal static readonly int managerID = lockCollection.Length;
+
+        /// <summary>
+        /// The keywords around stream data and their lengths.
+        /// </summary>
+        internal static readonly byte[] windowInstance = AppEncoding.GetBytes("\r\nstream\r\n");
+        internal static readonly int idList = windowInstance.Length;
+        internal static readonly byte[] childUrl = AppEncoding.GetBytes("\r\nendstream");
+        internal static readonly int propStoreCount = childUrl.Length;
+
+        internal PdfCosObjectType pathMap;
+        private bool modified = true;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the type of this object.
+        /// </summary>
+        public PdfCosObjectType Type
+        {
+            get
+            {
+                return pathMap;
+            }
+        }
+
+        /// <summary>
+        /// True when the object was created or changed after it was loaded; objects read by the
+        /// parser are cleared.
+        /// </summary>
+        internal virtual bool SortGroup
+        {
+            get
+            {
+                return modified;
+            }
+            set
+            {
+                modified = value;
+            }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Marks the object as changed.
+        /// </summary>
+        internal void ResolveLine()
+        {
+            SortGroup = true;
+        }
+
+        /// <summary>
+        /// Writes the object in PDF syntax to the output of the save context. objectNumber is the
+        /// number of the indirect object that holds it, which keys the string encryption.
+        /// </summary>
+        internal abstract void Save(ConfigDictionary saveContext, long objectNumber);
+
+        /// <summary>
+        /// Writes a value held by an array or dictionary: indirect objects as "n 0 R" references,
+        /// everything else in place.
+        /// </summary>
+        internal static void WriteValue(PdfCosObject value, ConfigDictionary saveContext, long objectNumber)
+        {
+            ControlTable indirectObject = value as ControlTable;
+            if (indirectObject != null)
+            {
+                PathEventArgs.CloseBitmap(saveContext.ExitActivity, indirectObject.Number);
+                PathEventArgs.JoinResource(saveContext.ExitActivity, "0 R");
+            }
+            else
+            {
+                value.Save(saveContext, objectNumber);
+            }
+        }
+
+        /// <summary>
+        /// Compares the content of two objects.
+        /// </summary>
+        protected internal virtual bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            return ReferenceEquals(this, objectToMatch);
+        }
+
+        /// <summary>
+        /// Returns a copy of the object; direct arrays and dictionaries are copied deeply, indirect
+        /// objects are shared.
+        /// </summary>
+        internal virtual PdfCosObject OpenVector()
+        {
+            return this;
+        }
+
+        #endregion
     }
 }

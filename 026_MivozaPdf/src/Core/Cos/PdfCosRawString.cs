@@ -1,6 +1,55 @@
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.Core.Cos
 {
+    /// <summary>
+    /// A value written to the file exactly as given, for example a hex string "&lt;0A1B&gt;" or a
+    /// whole array in PDF syntax. It is never encrypted.
+    /// </summary>
     public class PdfCosRawString : PdfCosObject
     {
+        private string value;
+
+        /// <summary>
+        /// Initializes a new instance of the PdfCosRawString class.
+        /// </summary>
+        /// <param name="value">The PDF syntax to write.</param>
+        public PdfCosRawString(string value)
+        {
+            pathMap = PdfCosObjectType.String;
+            this.value = value;
+        }
+
+        /// <summary>
+        /// Gets the PDF syntax.
+        /// </summary>
+        public string Value
+        {
+            get
+            {
+                return value;
+            }
+        }
+
+        public override string ToString()
+        {
+            return value;
+        }
+
+        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        {
+            PathEventArgs.JoinResource(saveContext.ExitActivity, value);
+        }
+
+        protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
+        {
+            PdfCosRawString raw = objectToMatch as PdfCosRawString;
+            return raw != null && raw.value == value;
+        }
+
+        internal override PdfCosObject OpenVector()
+        {
+            return new PdfCosRawString(value);
+        }
     }
 }

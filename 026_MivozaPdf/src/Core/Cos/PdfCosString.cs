@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 // The bytes are encrypted with this object's number, so the same text written
                 // under another number gives different output.
-                maxCleanList = saveContext.UpdateAction.UncheckStore(maxCleanList, (int)objectNumber, 0);
+                maxCleanList = saveContext.UpdateAction.EncryptString(maxCleanList, (int)objectNumber, 0);
             }
 
             UpdateProject(saveContext.ExitActivity, maxCleanList);

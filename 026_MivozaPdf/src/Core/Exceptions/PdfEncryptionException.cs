@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Core.Exceptions
 {
-    public class PdfEncryptionException : System.Exception
+    /// <summary>
+    /// Thrown when the encryption of a file is not supported or not valid.
+    /// </summary>
+    public class PdfEncryptionException : PdfException
     {
+        public PdfEncryptionException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfEncryptionException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Core.Exceptions
 {
-    public class PdfInvalidDataException : System.Exception
+    /// <summary>
+    /// Thrown when a file or object does not have the structure PDF requires.
+    /// </summary>
+    public class PdfInvalidDataException : PdfException
     {
+        public PdfInvalidDataException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfInvalidDataException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Core.Exceptions
 {
-    public class PdfInvalidFlowLayoutException : System.Exception
+    /// <summary>
+    /// Thrown when flow content cannot be laid out in the available space.
+    /// </summary>
+    public class PdfInvalidFlowLayoutException : PdfException
     {
+        public PdfInvalidFlowLayoutException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfInvalidFlowLayoutException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

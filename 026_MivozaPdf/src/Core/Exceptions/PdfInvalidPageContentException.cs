@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Core.Exceptions
 {
-    public class PdfInvalidPageContentException : System.Exception
+    /// <summary>
+    /// Thrown when a page content stream cannot be parsed.
+    /// </summary>
+    public class PdfInvalidPageContentException : PdfException
     {
+        public PdfInvalidPageContentException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfInvalidPageContentException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

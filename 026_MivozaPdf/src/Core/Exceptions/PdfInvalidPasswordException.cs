@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Core.Exceptions
 {
-    public class PdfInvalidPasswordException : System.Exception
+    /// <summary>
+    /// Thrown when an encrypted file is opened with a password that is not valid.
+    /// </summary>
+    public class PdfInvalidPasswordException : PdfException
     {
+        public PdfInvalidPasswordException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfInvalidPasswordException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

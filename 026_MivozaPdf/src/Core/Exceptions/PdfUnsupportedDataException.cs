@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Core.Exceptions
 {
-    public class PdfUnsupportedDataException : System.Exception
+    /// <summary>
+    /// Thrown for data the library does not support.
+    /// </summary>
+    public class PdfUnsupportedDataException : PdfException
     {
+        public PdfUnsupportedDataException(string message)
+            : base(message)
+        {
+        }
+
+        public PdfUnsupportedDataException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }

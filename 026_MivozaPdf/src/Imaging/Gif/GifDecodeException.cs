@@ -1,6 +1,20 @@
+using System;
+
 namespace Mivoza.Pdf.Imaging.Gif
 {
-    public class GifDecodeException : Mivoza.Pdf.Imaging.PdfImageDecodeException
+    /// <summary>
+    /// Thrown when GIF data cannot be decoded.
+    /// </summary>
+    public class GifDecodeException : PdfImageDecodeException
     {
+        public GifDecodeException(string message)
+            : base(message)
+        {
+        }
+
+        public GifDecodeException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
     }
 }
