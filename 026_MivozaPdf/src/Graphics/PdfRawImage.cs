@@ -62,14 +62,14 @@ namespace Mivoza.Pdf.Graphics
 				// With compression the data is wrapped in an encoder and the dictionary is marked
 				// /FlateDecode so readers inflate it.
 				imageStream = Filter.CreateDataEncoder(stream);
-				this.cosImageDictionary[PdfNames.Filter] = PdfNames.FlateDecode;
+				this.ImageStream[PdfNames.Filter] = PdfNames.FlateDecode;
 			}
 			else
 			{
 				// Without compression the stream is wrapped as is and no /Filter entry is written.
 				imageStream = new PdfBlockStream(stream);
 			}
-			this.cosImageDictionary.InternalStream = imageStream;
+			this.ImageStream.InternalStream = imageStream;
 		}
 
 		/// <summary>
@@ -78,12 +78,12 @@ namespace Mivoza.Pdf.Graphics
 		public override int Width
 		{
 			// Returns 0 until a width has been assigned, because raw data carries no size.
-			get { return this.cosImageDictionary.GetInteger("/Width", 0); }
+			get { return this.ImageStream.RemovePlugin("/Width", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Width] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 
@@ -92,12 +92,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.cosImageDictionary.GetInteger("/Height", 0); }
+			get { return this.ImageStream.RemovePlugin("/Height", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Height] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 	}

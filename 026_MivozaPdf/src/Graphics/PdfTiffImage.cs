@@ -4,6 +4,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Imaging.Tiff;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -97,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
 					TiffCodec tiffCodec = this.stack.WorkList[this.imageIndex];
 					if (tiffCodec.TagList.ContainsKey(TiffTags.TIFFTAG_COMPRESSION))
 					{
-						TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].Value;
+						TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].OpenEditor;
 						// Unsupported compressions throw after imageIndex has changed, leaving the
 						// index ahead of the current dictionary.
 						if (imageCompression == TiffCompression.JPEG || imageCompression == TiffCompression.JPEG2 || imageCompression == TiffCompression.PackBits)
@@ -109,8 +110,8 @@ namespace Mivoza.Pdf.Graphics
 						throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
 					// The stream is never disposed here, so the file-name constructor relies on
 					// conversion completing inside its using block.
-					base.cosImageDictionary = tiffCodec.ConvertToCosImage(false);
-					this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(base.cosImageDictionary[PdfNames.ColorSpace]);
+					base.ImageStream = tiffCodec.ConvertToCosImage(false);
+					this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(base.ImageStream[PdfNames.ColorSpace]);
 				}
 			}
 		}
@@ -120,12 +121,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Width
 		{
-			get { return this.cosImageDictionary.GetInteger("/Width", 0); }
+			get { return this.ImageStream.RemovePlugin("/Width", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Width] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 
@@ -134,12 +135,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.cosImageDictionary.GetInteger("/Height", 0); }
+			get { return this.ImageStream.RemovePlugin("/Height", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Height] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 

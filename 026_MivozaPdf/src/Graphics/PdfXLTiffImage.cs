@@ -4,6 +4,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Imaging.Tiff;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -85,14 +86,14 @@ namespace Mivoza.Pdf.Graphics
 		public override int Width
 		{
 			// Reads the image dictionary, so it returns 0 when /Width is absent.
-			get { return this.cosImageDictionary.GetInteger("/Width", 0); }
+			get { return this.ImageStream.RemovePlugin("/Width", 0); }
 			set
 			{
 				// Zero and negative sizes are rejected before the dictionary is touched, so a
 				// failed set leaves the old value.
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Width", "Width cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Width] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Width] = new PdfCosNumber(value);
 			}
 		}
 
@@ -101,12 +102,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.cosImageDictionary.GetInteger("/Height", 0); }
+			get { return this.ImageStream.RemovePlugin("/Height", 0); }
 			set
 			{
 				if (value <= 0)
 					throw new ArgumentOutOfRangeException("Height", "Height cannot be less than or equal to zero.");
-				this.cosImageDictionary[PdfNames.Height] = new PdfCosNumber(value);
+				this.ImageStream[PdfNames.Height] = new PdfCosNumber(value);
 			}
 		}
 
@@ -144,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 			// compression tag passes.
 			if (tiffCodec.TagList.ContainsKey(TiffTags.TIFFTAG_COMPRESSION))
 			{
-				TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].Value;
+				TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].OpenEditor;
 				if (imageCompression == TiffCompression.JPEG || imageCompression == TiffCompression.JPEG2 || imageCompression == TiffCompression.PackBits)
 					throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
 			}
@@ -156,10 +157,10 @@ namespace Mivoza.Pdf.Graphics
 				throw new TiffDecodeException("Invalid TIFF image, width or height is zero.");
 			// The disposeStream flag is handed to the codec, which decides whether the source
 			// stream is released after conversion.
-			base.cosImageDictionary = tiffCodec.ConvertToCosImage(disposeStream);
+			base.ImageStream = tiffCodec.ConvertToCosImage(disposeStream);
 			// Color space must be rebuilt from the new dictionary so it matches the selected
 			// frame.
-			this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(base.cosImageDictionary[PdfNames.ColorSpace]);
+			this.colorSpace = PdfColorSpace.CreateFromCosColorSpace(base.ImageStream[PdfNames.ColorSpace]);
 		}
 
 		/// <summary>

@@ -1732,10 +1732,10 @@ namespace Mivoza.Pdf.NetStandard
 				return;
 			}
 			long position = memoryStream.Position;
-			ActionStack actionStack = new ActionStack();
-			actionStack.ListMemory(memoryStream, position, false, false);
+			TiffDecoder actionStack = new TiffDecoder();
+			actionStack.Initialize(memoryStream, position, false, false);
 			DialogDictionary result = null;
-			if (actionStack.JoinResource[0].FreeSelection.TryGetValue(StubInvoker.nextGenerator, out result))
+			if (actionStack.WorkList[0].TagList.TryGetValue(StubInvoker.nextGenerator, out result))
 			{
 				captionSet = (int)result.OpenEditor;
 			}

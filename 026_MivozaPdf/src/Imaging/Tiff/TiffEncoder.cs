@@ -431,18 +431,18 @@ namespace Mivoza.Pdf.Imaging.Tiff
                     {
                         Stream outputStream = tw.BaseStream;
 
-                        TextFile texfile = new TextFile(new PcitureLoader(outputStream), "");
+                        LzwCoder texfile = new LzwCoder(new LzwOutputBuffer(outputStream), "");
 
-                        bool k = texfile.ViewDockingPane();
-                        bool l = texfile.ConnectDockingPane();
+                        bool k = texfile.AllocateHashTable();
+                        bool l = texfile.BeginEncode();
 
                         for (int i = 0; i < height; i++)
                         {
                             imageDataProvider.ReadProcessedImageLine(i, processedLine, 0, processedLine.Length);
-                            bool z = texfile.SortGroup(processedLine, 0, processedLine.Length);
+                            bool z = texfile.Encode(processedLine, 0, processedLine.Length);
                         }
 
-                        bool j = texfile.ConnectDeployment();
+                        bool j = texfile.EndEncode();
                     }
                     else
                     {

@@ -4,15 +4,15 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class ActionStack
+    internal class TiffDecoder
     {
-		List<ProcessEventArgs> address;
-        internal ActionStack()
+		List<TiffCodec> address;
+        internal TiffDecoder()
         {
-			address = new List<ProcessEventArgs>();
+			address = new List<TiffCodec>();
         }
 
-        internal List<ProcessEventArgs> JoinResource
+        internal List<TiffCodec> WorkList
         {
             get
             {
@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal void ListMemory(Stream address)
+        internal void Initialize(Stream address)
         {
-            ListMemory(address, 0L, true, true);
+            Initialize(address, 0L, true, true);
         }
 
-        internal void ListMemory(Stream address, long previousAddress, bool outputMap, bool containerSet)
+        internal void Initialize(Stream address, long previousAddress, bool outputMap, bool containerSet)
         {
             BitmapProvider bitmapProvider = null;
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
                 short entriesCount = bitmapProvider.ListMemory();
                 if (entriesCount < 0) break;
 
-                ProcessEventArgs entryReader = new ProcessEventArgs(bitmapProvider, !outputMap);
+                TiffCodec entryReader = new TiffCodec(bitmapProvider, !outputMap);
                 this.address.Add(entryReader);
 
                 while (entriesCount > 0)
@@ -60,25 +60,25 @@ namespace Mivoza.Pdf.NetStandard
                     DialogDictionary entry = CloseBitmap(bitmapProvider);
                     if (entry == null) break;
 
-                    entryReader.FreeSelection[entry.CloneBuilder] = entry;
+                    entryReader.TagList[entry.CloneBuilder] = entry;
 
                     entriesCount--;
                 }
             }
 
-            foreach (ProcessEventArgs item in this.address)
+            foreach (TiffCodec item in this.address)
             {
                 item.ConnectBuilder();
             }
 
-            foreach (ProcessEventArgs item in this.address)
+            foreach (TiffCodec item in this.address)
             {
                 item.AllocateAssistant();
             }
 
             if (outputMap)
             {
-                foreach (ProcessEventArgs item in this.address)
+                foreach (TiffCodec item in this.address)
                 {
                     item.UncheckStore();
                 }
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (containerSet)
             {
-                foreach (ProcessEventArgs item in this.address)
+                foreach (TiffCodec item in this.address)
                 {
                     item.SplitPciture();
                 }

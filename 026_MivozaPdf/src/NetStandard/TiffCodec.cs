@@ -8,7 +8,7 @@ using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ProcessEventArgs
+	internal class TiffCodec
 	{
 		#region Fields
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Constructors
 
-		internal ProcessEventArgs(BitmapProvider provider, bool readLazy)
+		internal TiffCodec(BitmapProvider provider, bool readLazy)
 		{
 			_stream = provider;
 			_readLazy = readLazy;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Properties
 
-		internal Dictionary<StubInvoker, DialogDictionary> FreeSelection
+		internal Dictionary<StubInvoker, DialogDictionary> TagList
 		{
 			get
 			{
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int ExitServer
+		internal int Width
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int RebuildTextFile
+		internal int Height
 		{
 			get
 			{
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal double AttachMemory
+		internal double XResolution
 		{
 			get
 			{
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal double RebuildPath
+		internal double YResolution
 		{
 			get
 			{
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfCosStream QuoteReference(bool cloneMode)
+		internal PdfCosStream ConvertToCosImage(bool cloneMode)
 		{
 			DialogDictionary photometricInterpretationObject = null;
 
@@ -578,8 +578,8 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			result[PdfNames.Subtype] = PdfNames.Image;
-			result[PdfNames.Width] = new PdfCosNumber(ExitServer);
-			result[PdfNames.Height] = new PdfCosNumber(RebuildTextFile);
+			result[PdfNames.Width] = new PdfCosNumber(Width);
+			result[PdfNames.Height] = new PdfCosNumber(Height);
 
 			if (_bitsPerComponent != null)
 			{
@@ -689,10 +689,10 @@ namespace Mivoza.Pdf.NetStandard
 						oStream.Position = 0;
 						if (_bitsPerComponent[0] == 1)
 						{
-							CcittEncoder encoder = new CcittEncoder(ExitServer, RebuildTextFile, oStream, (_photometricInterpretation == PathEditor.address));
+							CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, (_photometricInterpretation == PathEditor.address));
 							result.InternalStream = encoder.Encode();
 							PdfCosDictionary dictionary = new PdfCosDictionary();
-							dictionary[PdfNames.Columns] = new PdfCosNumber(ExitServer);
+							dictionary[PdfNames.Columns] = new PdfCosNumber(Width);
 							dictionary[PdfNames.K] = new PdfCosNumber(-1);
 							dictionary[PdfNames.BlackIs1] = new PdfCosBoolean(false);
 							result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.NetStandard
 				case TiffCompression.Group3Fax:
 				case TiffCompression.Group4Fax:
 					PdfCosDictionary ccittParameters = new PdfCosDictionary();
-					ccittParameters[PdfNames.Columns] = new PdfCosNumber(ExitServer);
+					ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
 					int k = (compression == TiffCompression.Group3Fax) ? 0 : ((compression == TiffCompression.CCITT1D) ? 1 : -1);
 					ccittParameters[PdfNames.K] = new PdfCosNumber(k);
 
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.NetStandard
 								rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].OpenEditor;
 							}
 
-							Toolbox builder = new Toolbox(compression, ExitServer, RebuildTextFile, height, _rawData, rowsPerStrip);
+							Toolbox builder = new Toolbox(compression, Width, Height, height, _rawData, rowsPerStrip);
 							oStream = builder.NavigateAssembly();
 						}
 						else
@@ -763,7 +763,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 
 						oStream.Position = 0;
-						CcittEncoder encoder = new CcittEncoder(ExitServer, RebuildTextFile, oStream, false);
+						CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
 						result.InternalStream = encoder.Encode();
 					}
 
@@ -790,8 +790,8 @@ namespace Mivoza.Pdf.NetStandard
 					alphaMaskStreamObject = new PdfCosStream();
 				}
 
-				alphaMaskStreamObject[PdfNames.Width] = new PdfCosNumber(ExitServer);
-				alphaMaskStreamObject[PdfNames.Height] = new PdfCosNumber(RebuildTextFile);
+				alphaMaskStreamObject[PdfNames.Width] = new PdfCosNumber(Width);
+				alphaMaskStreamObject[PdfNames.Height] = new PdfCosNumber(Height);
 				alphaMaskStreamObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 				alphaMaskStreamObject[PdfNames.Subtype] = PdfNames.Image;
 				alphaMaskStreamObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
@@ -819,7 +819,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfBlockStream result = new PdfBlockStream();
 			int sourceSize = 0;
 			int destinationSize = 0;
-			int width = ExitServer;
+			int width = Width;
 			// RGBA -> RGB + alpha
 			bool hasAlpha = false;
 			if (photometricInterpretation == PathEditor.outputMap)
@@ -1045,7 +1045,7 @@ namespace Mivoza.Pdf.NetStandard
 						maxDataIndex++;
 					}
 
-					int width = ExitServer;
+					int width = Width;
 
 					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
@@ -1133,7 +1133,7 @@ namespace Mivoza.Pdf.NetStandard
 				case TiffCompression.Group3Fax:
 				case TiffCompression.Group4Fax:
 					PdfCosDictionary ccittParameters = new PdfCosDictionary();
-					ccittParameters[PdfNames.Columns] = new PdfCosNumber(ExitServer);
+					ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
 					int k2 = (_compression == TiffCompression.Group3Fax) ? 0 : ((_compression == TiffCompression.CCITT1D) ? 1 : -1);
 					ccittParameters[PdfNames.K] = new PdfCosNumber(k2);
 
@@ -1163,8 +1163,8 @@ namespace Mivoza.Pdf.NetStandard
 					if ((_compression == TiffCompression.Group4Fax) || (_compression == TiffCompression.CCITT1D))
 					{
 						List<byte[]> dataList = new List<byte[]>();
-						int totalHeight = RebuildTextFile;
-						int currentHeight = RebuildTextFile;
+						int totalHeight = Height;
+						int currentHeight = Height;
 						for (int i = 0; i < _stripOffsets.Length; i++)
 						{
 							outputStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
@@ -1177,7 +1177,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								currentHeight = Math.Min(totalHeight, height2);
 							}
-							Toolbox fixer = new Toolbox(_compression, ExitServer, currentHeight, height2, dataList, rowsPerStrip);
+							Toolbox fixer = new Toolbox(_compression, Width, currentHeight, height2, dataList, rowsPerStrip);
 							stream3 = fixer.NavigateAssembly();
 							stream3.WriteTo(oStream);
 							totalHeight -= height2;
@@ -1206,7 +1206,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					oStream.Position = 0;
-					CcittEncoder encoder = new CcittEncoder(ExitServer, RebuildTextFile, oStream, false);
+					CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
 					oStream = (PdfBlockStream)encoder.Encode();
 					oStream = (PdfBlockStream)parameters.UpdateAction.UncheckStore(oStream, (int)streamOffset, 0);
 
@@ -1359,7 +1359,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						maxDataIndex = 4;
 					}
-					int width = ExitServer;
+					int width = Width;
 
 					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
