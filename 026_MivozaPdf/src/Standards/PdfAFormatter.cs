@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Standards
@@ -108,7 +109,7 @@ namespace Mivoza.Pdf.Standards
 
         internal override void CloseAspect(PdfFixedDocument document)
         {
-            document.XmpMetadata.SelectActivity = true;
+            document.XmpMetadata.PdfA = true;
 
             // Each format writes its part number ("1", "2" or "3") and conformance letter ("A",
             // "B" or "U"). For example, PdfA2u writes "2" and "U". A format not listed leaves both
@@ -117,44 +118,44 @@ namespace Mivoza.Pdf.Standards
             {
                 case PdfAFormat.PdfA1b:
                     {
-                        document.XmpMetadata.OrderStream = "1";
-                        document.XmpMetadata.FreeSelection = "B";
+                        document.XmpMetadata.PdfALevel = "1";
+                        document.XmpMetadata.PdfAConformance = "B";
                         break;
                     }
                 case PdfAFormat.PdfA2a:
                     {
-                        document.XmpMetadata.OrderStream = "2";
-                        document.XmpMetadata.FreeSelection = "A";
+                        document.XmpMetadata.PdfALevel = "2";
+                        document.XmpMetadata.PdfAConformance = "A";
                         break;
                     }
                 case PdfAFormat.PdfA2b:
                     {
-                        document.XmpMetadata.OrderStream = "2";
-                        document.XmpMetadata.FreeSelection = "B";
+                        document.XmpMetadata.PdfALevel = "2";
+                        document.XmpMetadata.PdfAConformance = "B";
                         break;
                     }
                 case PdfAFormat.PdfA2u:
                     {
-                        document.XmpMetadata.OrderStream = "2";
-                        document.XmpMetadata.FreeSelection = "U";
+                        document.XmpMetadata.PdfALevel = "2";
+                        document.XmpMetadata.PdfAConformance = "U";
                         break;
                     }
                 case PdfAFormat.PdfA3a:
                     {
-                        document.XmpMetadata.OrderStream = "3";
-                        document.XmpMetadata.FreeSelection = "A";
+                        document.XmpMetadata.PdfALevel = "3";
+                        document.XmpMetadata.PdfAConformance = "A";
                         break;
                     }
                 case PdfAFormat.PdfA3b:
                     {
-                        document.XmpMetadata.OrderStream = "3";
-                        document.XmpMetadata.FreeSelection = "B";
+                        document.XmpMetadata.PdfALevel = "3";
+                        document.XmpMetadata.PdfAConformance = "B";
                         break;
                     }
                 case PdfAFormat.PdfA3u:
                     {
-                        document.XmpMetadata.OrderStream = "3";
-                        document.XmpMetadata.FreeSelection = "U";
+                        document.XmpMetadata.PdfALevel = "3";
+                        document.XmpMetadata.PdfAConformance = "U";
                         break;
                     }
             }
