@@ -633,9 +633,9 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// The number block copies the formatting of the first text block, so the line must
 			// have at least one paragraph with a formatted text block first.
-			PdfFormattedTextBlock newTextBlock = new PdfFormattedTextBlock(heading.SplitLine.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
+			PdfFormattedTextBlock newTextBlock = new PdfFormattedTextBlock(heading.FormattedContent.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
 			newTextBlock.Text = heading.SplitLineNumberStart + " ";
-			heading.SplitLine.Paragraphs[0].Blocks.Insert(0, newTextBlock);
+			heading.FormattedContent.Paragraphs[0].Blocks.Insert(0, newTextBlock);
 		}
 
 		/// <summary>
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if (_flowHeadings[fhIndex].Level <= tocSettings.MaxHeadingLevelForContentsPage || tocSettings.MaxHeadingLevelForContentsPage == 0)
 					{
-						PdfFormattedTextBlock ftb = new PdfFormattedTextBlock(_flowHeadings[fhIndex].SplitLine.ToString(), tocSettings.ContentsTextFont);
+						PdfFormattedTextBlock ftb = new PdfFormattedTextBlock(_flowHeadings[fhIndex].FormattedContent.ToString(), tocSettings.ContentsTextFont);
 						ftb.TextColor = tocSettings.ContentsTextColor;
 
 						// In the first pass, page numbers only take up space; they are 1-based
@@ -825,7 +825,7 @@ namespace Mivoza.Pdf.FlowDocument
 						PdfGoToAction actionGotoContents = new PdfGoToAction();
 						actionGotoContents.Destination = destinationContents;
 
-						PdfFormattedTextBlock ftbContents = new PdfFormattedTextBlock(_flowHeadings[i].SplitLine.ToString(), tocSettings.ContentsTextFont);
+						PdfFormattedTextBlock ftbContents = new PdfFormattedTextBlock(_flowHeadings[i].FormattedContent.ToString(), tocSettings.ContentsTextFont);
 						ftbContents.TextColor = tocSettings.ContentsTextColor;
 						ftbContents.Action = actionGotoContents;
 						ftbContents.StructureElement = referenceElement;

@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Picks the header for a page. First page wins over even page; a page that is both uses
 		/// the first page header. Null is returned as is and means no header.
 		/// </summary>
-		internal PdfFlowDocumentHeader BatchBuildClient(bool isFirstPage, bool isEvenPage)
+		internal PdfFlowDocumentHeader GetHeader(bool isFirstPage, bool isEvenPage)
 		{
 			PdfFlowDocumentHeader main_header = mainHeader;
 			if (isFirstPage)
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Picks the footer for a page with the same precedence as the header lookup: first page,
 		/// then even page, then main. Null means no footer.
 		/// </summary>
-		internal PdfFlowDocumentFooter OpenEditor(bool isFirstPage, bool isEvenPage)
+		internal PdfFlowDocumentFooter GetFooter(bool isFirstPage, bool isEvenPage)
 		{
 			PdfFlowDocumentFooter main_footer = mainFooter;
 			if (isFirstPage)

@@ -27,16 +27,16 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			level = 1;
 			autoNumber = false;
-			// Empty until numbers are assigned through ConnectRegistry; HideImage indexes it by
+			// Empty until numbers are assigned through SplitLineNumbering; SplitLineNumberStart indexes it by
 			// level, so it must hold at least Level entries before AutoNumber output is built.
 			headingNumbers = new int[0];
 		}
 
 		/// <summary>
-		/// Copy constructor that builds new content from the source's SplitLine while sharing the
+		/// Copy constructor that builds new content from the source's FormattedContent while sharing the
 		/// numbers array, related heading and page by reference.
 		/// </summary>
-		internal PdfFlowHeadingContent(PdfFlowHeadingContent headingContent) : base(new PdfFormattedContent(headingContent.SplitLine))
+		internal PdfFlowHeadingContent(PdfFlowHeadingContent headingContent) : base(new PdfFormattedContent(headingContent.FormattedContent))
 		{
 			level = headingContent.level;
 			autoNumber = headingContent.autoNumber;
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal int[] ConnectRegistry
+		internal int[] SplitLineNumbering
 		{
 			get
 			{
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// example, level 3 with numbers {2, 4, 5} gives "2.4.5.". It is empty when AutoNumber is
 		/// off.
 		/// </summary>
-		internal string HideImage
+		internal string SplitLineNumberStart
 		{
 			get
 			{
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal string InsertComponent
+		internal string NamedDestinationInternal
 		{
 			get
 			{
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal PdfFlowHeadingContent EnableDevice
+		internal PdfFlowHeadingContent ParentEntry
 		{
 			get
 			{
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.FlowDocument
 			}
 		}
 
-		internal PdfPage NavigateNetwork
+		internal PdfPage HeadingPage
 		{
 			get
 			{
