@@ -1,5 +1,7 @@
+using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Annotations
 {
@@ -23,5 +25,28 @@ namespace Mivoza.Pdf.Annotations
             : base(appearanceStream)
         {
         }
+
+        /// <summary>
+        /// The rotation of the annotation the appearance is drawn for: setting it writes the
+        /// /Matrix that turns the appearance box by that many degrees.
+        /// </summary>
+        internal int RemoveFile
+        {
+            get
+            {
+                return rotation;
+            }
+            set
+            {
+                rotation = value;
+                PdfCosArray bbox = ContentStreamContainer[PdfNames.BBox] as PdfCosArray;
+                if (bbox != null)
+                {
+                    ContentStreamContainer[PdfNames.Matrix] = new PdfCosArray(ProcessHelper.ListMemory(bbox.GetNumberArray(), value));
+                }
+            }
+        }
+
+        private int rotation;
     }
 }

@@ -20,12 +20,12 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfInkAnnotation()
 		{
-			Dictionary[PdfNames.Subtype] = PdfNames.Ink;
-			Dictionary[PdfNames.InkList] = new PdfCosArray();
+			GenerateEditor[PdfNames.Subtype] = PdfNames.Ink;
+			GenerateEditor[PdfNames.InkList] = new PdfCosArray();
 			// A placeholder rectangle until Points is set and replaces it.
-			Dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// New ink annotations default to red in DeviceRGB.
-			Dictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });//red - default ink color
+			GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });//red - default ink color
 			annotationType = PdfAnnotationType.Ink;
 		}
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfPoint[][] list = null;
 
-				PdfCosArray inkList = Dictionary[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray inkList = GenerateEditor[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
 				{
 					// An empty InkList reads back as null, not as an empty array.
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value == null)
 				{
-					Dictionary[PdfNames.InkList] = null;
+					GenerateEditor[PdfNames.InkList] = null;
 					return;
 				}
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
 				bool has_points = false;
 
 				PdfCosArray ink_list = new PdfCosArray();
-				Dictionary[PdfNames.InkList] = ink_list;
+				GenerateEditor[PdfNames.InkList] = ink_list;
 
 				for (int index = 0; index < value.Length; index++)
 				{
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				if(has_points == true)
-					Dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
+					GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
 
 				EnableDialog();
 			}
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				PdfCosArray inkColor = Dictionary[PdfNames.C] as PdfCosArray;
+				PdfCosArray inkColor = GenerateEditor[PdfNames.C] as PdfCosArray;
 				if (inkColor != null)
 				{
 					double[] components = inkColor.InsertComponent();
@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
 					
 					double[] components = value.JoinEmulator;
-					Dictionary[PdfNames.C] = new PdfCosArray(components);
+					GenerateEditor[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
-					Dictionary[PdfNames.C] = null;
+					GenerateEditor[PdfNames.C] = null;
 				}
 
 				EnableDialog();
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				double width = 1.0;
 
-				PdfCosDictionary borderStyle = Dictionary[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
 					width = borderStyle.EnableDialog("/W", 1.0);
@@ -238,11 +238,11 @@ namespace Mivoza.Pdf.Annotations
 				// An unchanged width skips the write and the rebuild of the appearance.
 				if (value != InkWidth)
 				{
-					PdfCosDictionary borderStyle = Dictionary[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyle == null)
 					{
 						borderStyle = new PdfCosDictionary();
-						Dictionary[PdfNames.BS] = borderStyle;
+						GenerateEditor[PdfNames.BS] = borderStyle;
 						borderStyle[PdfNames.S] = PdfNames.S;
 					}
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Annotations
 			double maxy = -999999;
 			bool has_points = false;
 
-			PdfCosArray ink_list = Dictionary[PdfNames.InkList] as PdfCosArray;
+			PdfCosArray ink_list = GenerateEditor[PdfNames.InkList] as PdfCosArray;
 			if (ink_list != null)
 			{
 				if (ink_list.Length > 0)
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			PdfStandardRectangle rect = VisualRectangleProcess;
+			PdfStandardRectangle rect = InsertProcess;
 
 			// The rectangle is widened only if the stroke extremes fall outside it, so a larger
 			// rectangle that already contains every point is left as it is.
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Annotations
 				// Adds a 25-unit margin on every side, the same as the Points setter, so wide
 				// strokes are not clipped. Points spanning x 100..200 and y 50..80 give [75, 25,
 				// 225, 105].
-				Dictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
+				GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Annotations
 			appearanceStream.InternalStream = new PdfBlockStream();
 			NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, opacityDefinition);
 
-			PdfStandardRectangle rect = VisualRectangleProcess;
+			PdfStandardRectangle rect = InsertProcess;
 			double w = rect.Width;
 			double h = rect.Height;
 			int rotate = Rotation;
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Annotations
 				// ends.
 				NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "1 j 1 J\n");
 
-				PdfCosArray ink_list = Dictionary[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray ink_list = GenerateEditor[PdfNames.InkList] as PdfCosArray;
 				if (ink_list != null)
 				{
 					for (int index = 0; index < ink_list.Length; index++)
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Annotations
 			appearanceDictionary[PdfNames.N] = appearanceStream;
 
 			// Each call builds the normal appearance again and replaces any earlier AP entry.
-			Dictionary[PdfNames.AP] = appearanceDictionary;
+			GenerateEditor[PdfNames.AP] = appearanceDictionary;
 			appearance = new PdfAnnotationAppearance(appearanceStream);
 		}
 	}

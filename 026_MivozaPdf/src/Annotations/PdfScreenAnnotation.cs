@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfScreenAnnotation()
 		{
-			mDictionaryEditor[PdfNames.Subtype] = PdfNames.Screen;
+			GenerateEditor[PdfNames.Subtype] = PdfNames.Screen;
 			this.annotationType = PdfAnnotationType.Screen;
 
 			// A new annotation always gets a full rendition chain down to an empty embedded file
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
 			mAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
 			mAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
 
-			mDictionaryEditor[PdfNames.A] = mAction.CosAction;
+			GenerateEditor[PdfNames.A] = mAction.CosAction;
 		}
 
 		internal PdfScreenAnnotation(PdfCosDictionary dictionary)
@@ -74,17 +74,17 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return mDictionaryEditor.GetString("/T", "");
+				return GenerateEditor.AllocateControl("/T", "");
 			}
 			set
 			{
 				if (value != null)
 				{
-					mDictionaryEditor[PdfNames.T] = new PdfCosString(value);
+					GenerateEditor[PdfNames.T] = new PdfCosString(value);
 				}
 				else
 				{
-					mDictionaryEditor[PdfNames.T] = null;
+					GenerateEditor[PdfNames.T] = null;
 				}
 			}
 		}
@@ -197,17 +197,17 @@ namespace Mivoza.Pdf.Annotations
 					mMKPlaceholder = value;
 					if (mMKPlaceholder != null)
 					{
-						var ap_dictionary = mDictionaryEditor[PdfNames.MK] as PdfCosDictionary;
+						var ap_dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
 						if (ap_dictionary == null)
 						{
 							ap_dictionary = new PdfCosDictionary();
-							mDictionaryEditor[PdfNames.MK] = ap_dictionary;
+							GenerateEditor[PdfNames.MK] = ap_dictionary;
 						}
 						ap_dictionary[PdfNames.I] = mMKPlaceholder.ContentStreamContainer;
 					}
 					else
 					{
-						var ap_dictionary = mDictionaryEditor[PdfNames.MK] as PdfCosDictionary;
+						var ap_dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
 						if (ap_dictionary != null)
 						{
 							ap_dictionary[PdfNames.I] = null;
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Annotations
 							// dictionary is never kept.
 							if (ap_dictionary.Count == 0)
 							{
-								mDictionaryEditor[PdfNames.MK] = null;
+								GenerateEditor[PdfNames.MK] = null;
 							}
 						}
 					}
@@ -283,10 +283,10 @@ namespace Mivoza.Pdf.Annotations
 					double width = 0, height = 0;
 					// The size comes from Rect if set, then from VisualRectangle. If both are null
 					// the appearance is zero by zero.
-					if (Rect != null)
+					if (InsertProcess != null)
 					{
-						width = Rect.Width;
-						height = Rect.Height;
+						width = InsertProcess.Width;
+						height = InsertProcess.Height;
 					}
 					else if (VisualRectangle != null)
 					{
