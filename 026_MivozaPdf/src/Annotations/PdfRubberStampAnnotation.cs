@@ -19,13 +19,13 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The stamp starts out as a valid standard name, so the Opacity, Color and Rect
 			// setters rebuild its appearance without StampName being set first.
-			mDictionaryEditor[PdfNames.Subtype] = PdfNames.Stamp;
-			mDictionaryEditor[PdfNames.Name] = PdfNames.Draft;
+			GenerateEditor[PdfNames.Subtype] = PdfNames.Stamp;
+			GenerateEditor[PdfNames.Name] = PdfNames.Draft;
 			// The rectangle is a placeholder of one unit square; EnableDialog sizes the frame and
 			// text from the Rect in force when it runs.
-			mDictionaryEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
 			// The default color is red, given as three components in the range 0 to 1.
-			mDictionaryEditor[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0, 0 });
+			GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0, 0 });
 			annotationType = PdfAnnotationType.RubberStamp;
 		}
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The stored name keeps its leading slash; it is stripped and decoded here. When
 				// /Name is absent the fallback "/" gives an empty string.
-				return PdfNameEncoding.Decode(mDictionaryEditor.GetString("/Name", "/").Substring(1));
+				return PdfNameEncoding.Decode(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -61,12 +61,12 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Only standard names get a generated appearance. Other names are stored
 						// encoded and keep the existing appearance.
-						mDictionaryEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
+						GenerateEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
 						EnableDialog();
 					}
 					else
 					{
-						mDictionaryEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfNameEncoding.Encode(value));
+						GenerateEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfNameEncoding.Encode(value));
 					}
 				}
 			}
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray array = mDictionaryEditor[PdfNames.C] as PdfCosArray;
+				PdfCosArray array = GenerateEditor[PdfNames.C] as PdfCosArray;
 				if (array != null)
 				{
 					double[] color_components = array.ToArray();
@@ -139,12 +139,12 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
-					double[] color_components = value.ColorComponents;
-					mDictionaryEditor[PdfNames.C] = new PdfCosArray(color_components);
+					double[] color_components = value.JoinEmulator;
+					GenerateEditor[PdfNames.C] = new PdfCosArray(color_components);
 				}
 				else
 				{
-					mDictionaryEditor[PdfNames.C] = null;
+					GenerateEditor[PdfNames.C] = null;
 				}
 				// Unlike Opacity and Rect, this setter rebuilds the appearance for any name,
 				// including non-standard ones.
@@ -155,15 +155,15 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets the annotation rectangle defining the location of the annotation on the page in default user space units.
 		/// </summary>
-		internal override PdfStandardRectangle Rect
+		internal override PdfStandardRectangle InsertProcess
 		{
 			get
 			{
-				return base.Rect;
+				return base.InsertProcess;
 			}
 			set
 			{
-				base.Rect = value;
+				base.InsertProcess = value;
 				if (PdfRubberStampAnnotationName.IsValidStampName(this.StampName))
 				{
 					EnableDialog();
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Annotations
 			appearance_stream.InternalStream = new PdfBlockStream();
 			ContentStreamWriter.WriteRaw(appearance_stream.InternalStream, opacity_operator);
 
-			double[] rect = this.Rect.ToArray();
+			double[] rect = this.InsertProcess.ToArray();
 			// The bounding box keeps the rectangle's size at the origin. Abs allows corners stored
 			// in either order.
 			double[] bbox = new double[] { 0, 0, Math.Abs(rect[2] - rect[0]), Math.Abs(rect[3] - rect[1]) };
@@ -247,10 +247,10 @@ namespace Mivoza.Pdf.Annotations
 			// stream is not compressed.
 			if (this.Color != null)
 			{
-				int component_count = this.Color.CopyComponents(doubleBuffer, 0);
-				ContentBuilder.SetStrokeColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.ResourceName);
+				int component_count = this.Color.SortQueue(doubleBuffer, 0);
+				ContentBuilder.SetStrokeColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
 				ContentBuilder.SetStrokeColor(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
-				ContentBuilder.SetFillColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.ResourceName);
+				ContentBuilder.SetFillColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
 				ContentBuilder.SetFillColor(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
 				ContentBuilder.SetLineWidth(appearance_stream.InternalStream, 1);
 				// The rounded frame is inset by one unit on each side, so the one-unit stroke
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Annotations
 
 			var appearance_dictionary = new PdfCosDictionary();
 			appearance_dictionary[PdfNames.N] = appearance_stream;
-			mDictionaryEditor[PdfNames.AP] = appearance_dictionary;
+			GenerateEditor[PdfNames.AP] = appearance_dictionary;
 			appearance = new PdfAnnotationAppearance(appearance_stream);
 		}
 	}

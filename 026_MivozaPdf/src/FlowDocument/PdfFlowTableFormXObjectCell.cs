@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.FlowDocument
 						// stored as a BBox attribute in standard page coordinates.
 						Graphics.PdfStandardRectangle visualElementBBox = page.ConvertVisualRectangleToStandardRectangle(new Graphics.PdfVisualRectangle(imageX, imageY, m_cachedFormXObjectSize.Width, m_cachedFormXObjectSize.Height));
 						LogicalStructure.PdfStructureElementAttribute bboxAttribute = new LogicalStructure.PdfStructureElementAttribute();
-						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.CosObject;
+						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.JoinResource;
 						if (visualElement.Attributes == null)
 						{
 							visualElement.Attributes = new LogicalStructure.PdfStructureElementAttributeCollection();

@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.FlowDocument
 						// a BBox attribute, alongside any attributes already present.
 						Graphics.PdfStandardRectangle visualElementBBox = page.ConvertVisualRectangleToStandardRectangle(new Graphics.PdfVisualRectangle(imageX, imageY, m_cachedImageSize.Width, m_cachedImageSize.Height));
 						LogicalStructure.PdfStructureElementAttribute bboxAttribute = new LogicalStructure.PdfStructureElementAttribute();
-						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.CosObject;
+						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.JoinResource;
 						if (visualElement.Attributes == null)
 						{
 							visualElement.Attributes = new LogicalStructure.PdfStructureElementAttributeCollection();

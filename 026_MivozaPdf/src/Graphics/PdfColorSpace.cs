@@ -22,6 +22,7 @@ namespace Mivoza.Pdf.Graphics
 		internal string fillOperator = "sc";
 
 		private PdfCosObject cosObject;
+		private string resourceName;
 
 		/// <summary>
 		/// Initializes the color space over the COS object (a name or an array) that represents it.
@@ -68,16 +69,17 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>
-		/// The name of a device color space ("/DeviceRGB"); null for spaces that need a resource
-		/// entry.
+		/// The name the color space is written under: the name of a device color space
+		/// ("/DeviceRGB"), else the resource name it was read from; null when it has none.
 		/// </summary>
 		internal virtual string BuildNetwork
 		{
 			get
 			{
 				PdfCosName name = cosObject as PdfCosName;
-				return name != null ? name.Value : null;
+				return resourceName ?? (name != null ? name.Value : null);
 			}
+			set { resourceName = value; }
 		}
 
 		/// <summary>
@@ -133,7 +135,12 @@ namespace Mivoza.Pdf.Graphics
 					case "/CMYK":
 						return new PdfCmykColorSpace();
 					case "/Pattern":
-						return new PdfPatternColorSpace(array ?? new PdfCosArray { name });
+						if (array == null)
+						{
+							array = new PdfCosArray();
+							array.Add(name);
+						}
+						return new PdfPatternColorSpace(array);
 				}
 				return null;
 			}

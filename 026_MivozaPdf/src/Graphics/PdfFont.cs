@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            text = this.ConvertText(text);
+            text = this.AllocateDockingPane(text);
 
             double ws = 0;
             if (spacesCount > 0)
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Graphics
             return PdfCosObject.AppEncoding.GetBytes(text);
         }
 
-        internal virtual string ConvertText(string text)
+        internal virtual string AllocateDockingPane(string text)
         {
             StringBuilder str = new StringBuilder(text);
             str.Replace("\\", "\\\\"); //must be first

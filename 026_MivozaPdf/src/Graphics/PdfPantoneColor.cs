@@ -10,6 +10,13 @@ namespace Mivoza.Pdf.Graphics
 	/// </summary>
 	public partial class PdfPantoneColor : PdfSeparationColor
 	{
+		/// <summary>
+		/// Initializes a pantone color at full tint in its separation color space.
+		/// </summary>
+		public PdfPantoneColor(PdfSeparationColorSpace colorSpace)
+			: base(colorSpace)
+		{
+		}
 
 		/// <summary>
 		///  This is fantasy pantone golden deep color

@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
             this.array = new PdfCosArray(array);
         }
 
-        internal PdfCosArray CosArray
+        internal PdfCosArray JoinResource
         {
             get { return this.array; }
             set { this.array = value; }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
             return this.array.InsertComponent();
         }
 
-        internal bool IsEmpty
+        internal bool CloseBitmap
         {
             get
             {
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfPoint[] ClipPoints(PdfPoint[] points)
+        internal PdfPoint[] AddDialog(PdfPoint[] points)
         {
             return Mivoza.Pdf.NetStandard.ProcessHelper.CloneBuilder(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
         }

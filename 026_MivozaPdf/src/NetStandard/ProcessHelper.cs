@@ -389,14 +389,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Draws an XObject into the box at (x, y), turned by rotation about (x, y). The object's
 		/// space is scaled by scaleX, scaleY (the box size for an image, box / form size for a
-		/// form) and turned upright for the top-left coordinate system, then flipped on request.
+		/// form) and turned upright for the top-left coordinate system; a flip of -1 mirrors that axis.
 		/// </summary>
-		internal static void HideOptions(Stream stream, string name, double x, double y, double width, double height, double rotation, double scaleX, double scaleY, bool verticalFlip, bool horizontalFlip, bool isPageContent)
+		internal static void HideOptions(Stream stream, string name, double x, double y, double width, double height, double rotation, double scaleX, double scaleY, int verticalFlip, int horizontalFlip, bool isPageContent)
 		{
-			double hx = horizontalFlip ? -1 : 1;
-			double ox = horizontalFlip ? width : 0;
-			double vy = verticalFlip ? 1 : -1;
-			double oy = verticalFlip ? 0 : height;
+			double hx = horizontalFlip < 0 ? -1 : 1;
+			double ox = horizontalFlip < 0 ? width : 0;
+			double vy = verticalFlip < 0 ? 1 : -1;
+			double oy = verticalFlip < 0 ? 0 : height;
 			double angle = rotation * Math.PI / 180;
 			double cos = Math.Cos(angle);
 			double sin = Math.Sin(angle);

@@ -1,6 +1,31 @@
+using Mivoza.Pdf.Core.Cos;
+
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class VectorSettings
+	/// <summary>
+	/// Carries the font program of a font dictionary (under LineLayout.outputMap) until the
+	/// document is saved and the font is embedded. It is never written to the file.
+	/// </summary>
+	internal class VectorSettings : PdfCosObject
 	{
+		private object fontProgram;
+
+		internal VectorSettings(object fontProgram)
+		{
+			this.fontProgram = fontProgram;
+		}
+
+		/// <summary>
+		/// The font program (an OtfFont).
+		/// </summary>
+		internal object EnableDevice
+		{
+			get { return fontProgram; }
+		}
+
+		internal override void Save(ConfigDictionary saveContext, long objectNumber)
+		{
+			PathEventArgs.JoinResource(saveContext.ExitActivity, "null");
+		}
 	}
 }

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Transforms
                     // to its base colour.
                     if (colorSpace.Type == PdfColorSpaceType.Indexed)
                     {
-                        colorSpace.Init();
+                        (colorSpace as PdfIndexedColorSpace).Init();
                     }
                     if (input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace)
                     {

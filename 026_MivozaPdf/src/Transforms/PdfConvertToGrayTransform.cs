@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Transforms
                     // palettes are read as soon as color values in that space arrive.
                     if (colorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Indexed)
                     {
-                        colorSpace.Init();
+                        (colorSpace as Mivoza.Pdf.Graphics.PdfIndexedColorSpace).Init();
                     }
 
                     if (input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace)

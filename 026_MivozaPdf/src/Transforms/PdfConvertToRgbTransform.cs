@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Transforms
                     // Indexed color space should be initialized first to be able to access the lookup table.
                     if (colorSpace.Type == PdfColorSpaceType.Indexed)
                     {
-                        colorSpace.Init();
+                        (colorSpace as PdfIndexedColorSpace).Init();
                     }
 
                     if (input.Type == PdfContentStreamOperatorType.SetStrokeColorSpace)
