@@ -160,12 +160,12 @@ namespace Mivoza.Pdf.Forms
           if (Form.Fields[value] != null)
           {
             Form.Fields.BatchBuildClient(this);
-            for (int i = 0; i < Form.ExitActivity.Pages.Count; i++)
+            for (int i = 0; i < Form.Document.Pages.Count; i++)
             {
-              Form.ExitActivity.Pages[i].Fields.BatchBuildClient(this);
+              Form.Document.Pages[i].Fields.BatchBuildClient(this);
             }
           }
-          Form.SelectActivity(this);
+          Form.RemoveField(this);
         }
 
         ProcessSymbol[PdfNames.T] = new PdfCosString(value);
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Forms
         // notify form that name was changed
         if (Form != null)
         {
-          Form.UpdateAction(this, value);
+          Form.AddField(this, value);
         }
 
         name = value;

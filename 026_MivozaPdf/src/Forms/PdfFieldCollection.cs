@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Forms
 
             field.Form = m_parent;
 
-            m_parent.UpdateAction(field, field.Name);
+            m_parent.AddField(field, field.Name);
 
             if (this[field.Name] == null)
             {
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Forms
                     }
                 }
 
-                m_parent.SelectActivity(removedField);
+                m_parent.RemoveField(removedField);
             }
 
             base.RemoveItem(index);
@@ -215,11 +215,11 @@ namespace Mivoza.Pdf.Forms
             else
             {
                 // At document level the collection is emptied by clearing every page collection.
-                for (int i = 0; i < m_parent.ExitActivity.Pages.Count; i++)
+                for (int i = 0; i < m_parent.Document.Pages.Count; i++)
                 {
-                    if (m_parent.ExitActivity.Pages[i].Fields != null)
+                    if (m_parent.Document.Pages[i].Fields != null)
                     {
-                        m_parent.ExitActivity.Pages[i].Fields.Clear();
+                        m_parent.Document.Pages[i].Fields.Clear();
                     }
                 }
             }

@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Forms
             
             Core.Cos.PdfCosDictionary currentCosDictionaryNode = null;
 			Core.Cos.PdfCosArray currentCosArray = this.m_acroFormCosDictionary[Core.PdfNames.Fields] as Core.Cos.PdfCosArray;
-			List<Core.Cos.PdfCosDictionary> sortedFieldList = field.SortedFieldList;
+			List<Core.Cos.PdfCosDictionary> sortedFieldList = field.SortQueue;
 
             // Only the first entry of the sorted list is checked against the top-level /Fields
             // array; if it is already there the field is treated as linked and nothing is added.
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 
 	    internal void RemoveField(PdfField field)
 	    {
-            var sortKey = field.SortKey;
+            var sortKey = field.ProcessSymbol;
             var sortKeyParent = sortKey[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
             // Climbs from the field towards the root, unlinking it from each parent's /Kids; when
             // a parent still has other kids after the removal, the climb stops and that parent
@@ -273,13 +273,13 @@ namespace Mivoza.Pdf.Forms
                         }
                         if (annots != null)
                         {
-                            if (annots.IndexOf(field.Widgets[j].ArrayObject) != -1)
+                            if (annots.IndexOf(field.Widgets[j].GenerateEditor) != -1)
                             {
                                 index = k;
                             }
                             else
                             {
-	                            if (field.Widgets[j].ArrayObject is Core.Cos.PdfCosDictionaryContainer dictionary)
+	                            if (field.Widgets[j].GenerateEditor is Core.Cos.PdfCosDictionaryContainer dictionary)
 	                            {
 		                            Core.Cos.PdfCosIndirectReference current = null;
 		                            for (int annotIndex = 0; annotIndex < annots.Length; annotIndex++)
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Forms
             // create/update new acroform dictionary
 	        m_acroFormCosDictionary = new Core.Cos.PdfCosDictionaryContainer();
 	        m_acroFormCosDictionary[Core.PdfNames.Fields] = new Core.Cos.PdfCosArray();
-	        m_document.ViewDockingPane.CatalogCosDictionary[Core.PdfNames.AcroForm] = m_acroFormCosDictionary;
+	        m_document.ViewDockingPane.EditProcess[Core.PdfNames.AcroForm] = m_acroFormCosDictionary;
 	    }
 
 	    /// <summary>
@@ -427,18 +427,18 @@ namespace Mivoza.Pdf.Forms
 
 	    internal void ProcessFDFValues(ToolboxFactory fDFDocument)
 	    {
-  	        for (var i = 0; i < fDFDocument.Catalog.Count; i++)
+  	        for (var i = 0; i < fDFDocument.AddDialog.Count; i++)
   	        {
-				  var fDFDataset = fDFDocument.Catalog[i];
+				  var fDFDataset = fDFDocument.AddDialog[i];
 				  // Data sets whose fully qualified name matches no field are skipped.
-				  var field = m_fields[fDFDataset.FQN];
+				  var field = m_fields[fDFDataset.UpdateAction];
 				  if (field != null)
 				  {
                       // A value that fails to apply to one field is ignored, so the rest of the
                       // data set is still imported.
                       try
 				      {
-                          field.ProcessFDFValues(fDFDataset);
+                          field.OrderStream(fDFDataset);
                       }
                       catch
                       {
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         try
                         {
-                            field.ProcessXFDFValues(xfdfDatasets[i]);
+                            field.FreeSelection(xfdfDatasets[i]);
                         }
                         catch
                         {
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					try
 				    {
-                        field.ProcessXMLValues(fValues);
+                        field.EditProcess(fValues);
                     }
                     catch
                     {
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Forms
 			PathEventArgs.JoinResource(stream, "%FDF-1.2\n");
 
 			Core.Cos.PdfCosDictionaryContainer d = new Core.Cos.PdfCosDictionaryContainer();
-			long trailerDictionaryPosition = d.BuildView(context, 1L);
+			long trailerDictionaryPosition = d.RemoveFile(context, 1L);
 
 			Core.Cos.PdfCosDictionary catDictionary = new Core.Cos.PdfCosDictionary();
 			catDictionary[Core.PdfNames.F] = new Core.Cos.PdfCosString(pdfFileName);

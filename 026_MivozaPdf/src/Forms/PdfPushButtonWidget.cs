@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (appearanceStream != null)
                 {
-                    this._appearance = new PdfAnnotationAppearance(appearanceStream);
+                    this.appearance = new PdfAnnotationAppearance(appearanceStream);
                 }
 
                 PdfCosStream rolloverAppearanceStream = appearancesDictionary[PdfNames.R] as PdfCosStream;
@@ -433,11 +433,11 @@ namespace Mivoza.Pdf.Forms
 
             // The matrix is stored on the normal appearance's stream so viewers map the unrotated
             // form box onto the rotated widget rectangle.
-            this._appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
+            this.appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
             // Only the normal appearance is redrawn here. Rollover and down appearances keep
             // whatever stream was assigned or loaded.
-            ProcessFormXObject(this._appearance, "/N");
+            ProcessFormXObject(this.appearance, "/N");
         }
 
         private void ProcessFormXObject(PdfAnnotationAppearance appearance, String previousAddress)
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Forms
 
             // The appearance font takes precedence, but positions below are still measured with
             // the field font.
-            PdfFont resourceFont = _appearanceFont != null ? _appearanceFont : this.Font;
+            PdfFont resourceFont = appearanceFont != null ? appearanceFont : this.Font;
 
             // The caption is registered with the font before its resource entry is written, so the
             // glyphs it needs are included.

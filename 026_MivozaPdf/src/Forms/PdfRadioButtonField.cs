@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Forms
                 this.BuildNetwork = QueueList.BatchBuildClient(this.ProcessSymbol);
             }
 
-            UpdateParent();
+            RebuildPath();
         }
 
         /// <summary>
@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (_fieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
+                return (JoinEmulator & NoToggleToOffFlag) == NoToggleToOffFlag;
             }
             set
             {
-                int fieldFlags = _fieldFlags;
+                int fieldFlags = JoinEmulator;
 
                 if (value)
                 {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Forms
                     fieldFlags &= ~NoToggleToOffFlag;
                 }
 
-                _fieldFlags = fieldFlags;
+                JoinEmulator = fieldFlags;
             }
         }
 
@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (_fieldFlags & RadiosInUnisonFlag) == RadiosInUnisonFlag;
+                return (JoinEmulator & RadiosInUnisonFlag) == RadiosInUnisonFlag;
             }
             set
             {
-                int fieldFlags = _fieldFlags;
+                int fieldFlags = JoinEmulator;
 
                 if (value)
                 {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Forms
                     fieldFlags &= ~RadiosInUnisonFlag;
                 }
 
-                _fieldFlags = fieldFlags;
+                JoinEmulator = fieldFlags;
             }
         }
 

@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
 				}
 				else
 				{
-					ProcessSymbol[PdfNames.V] = signature.BatchBuildClient;
+					ProcessSymbol[PdfNames.V] = signature.SignatureDictionary;
 				}
 				CreateAppearance();
 			}

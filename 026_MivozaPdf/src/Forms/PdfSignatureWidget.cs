@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
 			string text2 = string.IsNullOrEmpty(SignatureField.Signature.Reason) ? "" : ("Reason: " + SignatureField.Signature.Reason);
 			string text3 = string.IsNullOrEmpty(SignatureField.Signature.Location) ? "" : ("Location: " + SignatureField.Signature.Location);
 			string text4 = "";
-			PdfCosString pdfCosString = SignatureField.Signature.BatchBuildClient[PdfNames.M] as PdfCosString;
+			PdfCosString pdfCosString = SignatureField.Signature.SignatureDictionary[PdfNames.M] as PdfCosString;
 			if (pdfCosString != null)
 			{
 				text4 = string.Format(CultureInfo.InvariantCulture, "{0}", DialogToken.BatchBuildClient(pdfCosString.Value));
