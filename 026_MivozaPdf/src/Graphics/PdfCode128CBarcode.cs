@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Mivoza.Pdf.NetStandard;
+using Codeword = Mivoza.Pdf.NetStandard.DiskAttribute;
 
 namespace Mivoza.Pdf.Graphics
 {

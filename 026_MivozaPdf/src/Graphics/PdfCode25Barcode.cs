@@ -1,4 +1,5 @@
 using Mivoza.Pdf.NetStandard;
+using Codeword = Mivoza.Pdf.NetStandard.DiskAttribute;
 
 namespace Mivoza.Pdf.Graphics
 {

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         // internal properties
-        internal PdfCosDictionary CosShadingDictionary
+        internal PdfCosDictionary BatchBuildClient
         {
             get { return _shadingCosDictionary; }
         }

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal DiskAttribute(char address, int previousAddress, byte[] outputMap)
+        internal DiskAttribute(char address, int previousAddress, params byte[] outputMap)
         {
             this.address = address;
             this.previousAddress = previousAddress;
