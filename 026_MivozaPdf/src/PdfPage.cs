@@ -168,7 +168,7 @@ namespace Mivoza.Pdf
 
             NavigateNetwork((src.Document == null || src.Document.OptionalContentProperties == null)
                 ? new PdfCosDictionary()
-                : src.Document.OptionalContentProperties.BatchBuildClient);
+                : src.Document.OptionalContentProperties.CosOCProperties);
         }
 
         internal bool InsertComponent
@@ -872,7 +872,7 @@ namespace Mivoza.Pdf
                 xmpMetadata = value;
                 if (xmpMetadata != null)
                 {
-                    contentStreamContainer[PdfNames.Metadata] = xmpMetadata.UpdateAction;
+                    contentStreamContainer[PdfNames.Metadata] = xmpMetadata.Data;
                 }
                 else
                 {

@@ -122,14 +122,14 @@ namespace Mivoza.Pdf
 
                     for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
                     {
-                        PdfOptionalContentGroup ocg = _document.OptionalContentProperties.OpenEditor.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].AddDialog);
+                        PdfOptionalContentGroup ocg = _document.OptionalContentProperties.AllGroups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].AddDialog);
 
                         // A group the document already knows for the same COS object replaces the
                         // page's own entry, so the page and the document share one instance.
                         // ListMemory is set only around that single assignment.
                         if (ocg == null)
                         {
-                            _document.OptionalContentProperties.OpenEditor.Add(newItem.OptionalContentGroups[i]);
+                            _document.OptionalContentProperties.AllGroups.Add(newItem.OptionalContentGroups[i]);
                         }
                         else
                         {

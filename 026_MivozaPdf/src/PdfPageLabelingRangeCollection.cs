@@ -1,5 +1,8 @@
 namespace Mivoza.Pdf
 {
+    /// <summary>
+    /// The page labelling ranges of a document (/PageLabels).
+    /// </summary>
     public class PdfPageLabelingRangeCollection
     {
     }

@@ -816,28 +816,28 @@ namespace Mivoza.Pdf.Content
             {
                 // With no dictionary given, it is read from the current reader position, which
                 // must follow the ID keyword.
-                imageDictionary = this.cosReader.OpenEditor(this.workBuffer, 0, 0);
+                imageDictionary = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
             }
 
-			int b = this.cosReader.CloseBitmap.Peek();
+			int b = this.cosReader.Stream.Peek();
 
 			// Skips the single white-space byte after ID, also taking CR LF and space CR LF as one
 			// separator, so the image data starts at the first data byte.
 			if (b == '\r' || b == '\n' || b == ' ')
 			{
-				this.cosReader.CloseBitmap.ReadByte();
-				int nextB = this.cosReader.CloseBitmap.Peek();
+				this.cosReader.Stream.ReadByte();
+				int nextB = this.cosReader.Stream.Peek();
 				if (nextB == '\n')
 				{
-					b = this.cosReader.CloseBitmap.ReadByte();
+					b = this.cosReader.Stream.ReadByte();
 				}
 				else if(b == ' ' && nextB == '\r')
 				{
-					this.cosReader.CloseBitmap.ReadByte();
-					nextB = this.cosReader.CloseBitmap.Peek();
+					this.cosReader.Stream.ReadByte();
+					nextB = this.cosReader.Stream.Peek();
 					if (nextB == '\n')
 					{
-						b = this.cosReader.CloseBitmap.ReadByte();
+						b = this.cosReader.Stream.ReadByte();
 					}
 				}
 			}
@@ -906,18 +906,18 @@ namespace Mivoza.Pdf.Content
                 // past the image data.
                 imageStream.InternalStream = this.cosReader.CloseBitmap;
                 imageStream.FreeNode = true;
-                long position = this.cosReader.CloseBitmap.Position;
+                long position = this.cosReader.Stream.Position;
                 image = PdfImageDecoder.Decode(imageStream, true, true, false, imageDecoderContext);
-                long position2 = this.cosReader.CloseBitmap.Position;
+                long position2 = this.cosReader.Stream.Position;
                 // If decoding consumed nothing, the position is moved forward by the decoded
                 // stream length so the EI search starts near the end of the data.
                 if(position == position2)
                 {
                     //when image can not be decoded.
-                    this.cosReader.CloseBitmap.Position += image.ImageStream.Length;
+                    this.cosReader.Stream.Position += image.ImageStream.Length;
                 }
                 						
-				b = this.cosReader.CloseBitmap.Peek();
+				b = this.cosReader.Stream.Peek();
 				// If the next byte is 'I', treating the current byte as 'E' lets the loop below
 				// read that 'I' and match EI at once.
 				if (b == 'I')
@@ -928,7 +928,7 @@ namespace Mivoza.Pdf.Content
 				else if (b == 'E')
 				{
 					lastb = ' ';
-					this.cosReader.CloseBitmap.ReadByte();
+					this.cosReader.Stream.ReadByte();
 				}
 			}
 			else
@@ -962,7 +962,7 @@ namespace Mivoza.Pdf.Content
                             break;
                     }
 
-                    this.cosReader.CloseBitmap.Position += imageHeight * lineLength;
+                    this.cosReader.Stream.Position += imageHeight * lineLength;
                     b = ' ';
                 }
             }
@@ -971,10 +971,10 @@ namespace Mivoza.Pdf.Content
 			{
 			    if (b == 'E')
 			    {
-			        b = this.cosReader.CloseBitmap.ReadByte();
+			        b = this.cosReader.Stream.ReadByte();
 			        if (b == 'I')
 			        {
-			            var peek = this.cosReader.CloseBitmap.Peek();
+			            var peek = this.cosReader.Stream.Peek();
 			            if ((ServerType.CloseBitmap(peek)) && peek != 0x00)
 			            {
 			                if ((ServerType.CloseBitmap(lastb)) || lastb == '>' || lastb == '~') break;
@@ -983,7 +983,7 @@ namespace Mivoza.Pdf.Content
 			    }
 
 			    lastb = b;
-			    b = this.cosReader.CloseBitmap.ReadByte();
+			    b = this.cosReader.Stream.ReadByte();
 			}
 
             return image;

@@ -991,7 +991,7 @@ namespace Mivoza.Pdf.Core
             }
             if (securityHandler != null)
             {
-                _encryptDictionary = securityHandler.AllocateAssistant();
+                _encryptDictionary = securityHandler.GetSecurityInfo();
                 objectNumber = _encryptDictionary.RemoveFile(writer, objectNumber);
             }
 
@@ -1183,7 +1183,7 @@ namespace Mivoza.Pdf.Core
             }
             if (securityHandler != null)
             {
-                _encryptDictionary = securityHandler.AllocateAssistant();
+                _encryptDictionary = securityHandler.GetSecurityInfo();
             }
 
             securityHandler = securityHandler ?? new PcitureCollection();

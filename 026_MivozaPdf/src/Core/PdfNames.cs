@@ -239,6 +239,7 @@ namespace Mivoza.Pdf.Core
         public static readonly PdfCosName LZWDecode = new PdfCosName("/LZWDecode");
         public static readonly PdfCosName Lab = new PdfCosName("/Lab");
         public static readonly PdfCosName Lang = new PdfCosName("/Lang");
+        public static readonly PdfCosName Last = new PdfCosName("/Last");
         public static readonly PdfCosName LastChar = new PdfCosName("/LastChar");
         public static readonly PdfCosName Launch = new PdfCosName("/Launch");
         public static readonly PdfCosName Layout = new PdfCosName("/Layout");

@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
             properties[ocg.CloneBuilder] = ocg.AddDialog;
 
 
-            page.Document.OptionalContentProperties.OpenEditor.Add(ocg);
+            page.Document.OptionalContentProperties.AllGroups.Add(ocg);
             // Adds each group to the page list once; ListMemory is on only during the add.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)
             {

@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.NetStandard
 			while (!endOfStream)
 			{
 				PackageDictionary tokenType;
-				readedBytes = actions.AddDialog.UpdateAction(contents, out tokenType);
+				readedBytes = actions.Parser.UpdateAction(contents, out tokenType);
 				if (readedBytes < 0)
 				{
 					return;
@@ -502,7 +502,7 @@ namespace Mivoza.Pdf.NetStandard
 									}
 									bytes[x++] = (byte)'>';
 								}
-								readedBytes = actions.AddDialog.UpdateAction(contents, out tokenType);
+								readedBytes = actions.Parser.UpdateAction(contents, out tokenType);
 							}
 
 							if (tokenType == PackageDictionary.urlHandle)

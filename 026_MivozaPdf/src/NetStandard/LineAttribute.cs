@@ -1,6 +1,42 @@
+using System.IO;
+
 namespace Mivoza.Pdf.NetStandard
 {
+    /// <summary>
+    /// Writes data through a Flate codec into a stream: compressed data when the mode is
+    /// ActivityLayout.address, decompressed data when it is ActivityLayout.previousAddress.
+    /// </summary>
     internal class LineAttribute
     {
+        private BufferedStreamCodec codec;
+
+        internal LineAttribute(Stream stream, ActivityLayout mode, AssemblyEventArgs level)
+        {
+            codec = new BufferedStreamCodec(stream, mode, level);
+        }
+
+        /// <summary>
+        /// Passes data through the codec.
+        /// </summary>
+        internal int OrderStream(byte[] buffer, int offset, int count)
+        {
+            return codec.Write(buffer, offset, count);
+        }
+
+        /// <summary>
+        /// Ends the data and writes what the codec still holds.
+        /// </summary>
+        internal void FreeSelection()
+        {
+            codec.FlushInternal();
+        }
+
+        /// <summary>
+        /// Releases the codec.
+        /// </summary>
+        internal void EditProcess()
+        {
+            codec.ReleaseAll();
+        }
     }
 }

@@ -1,6 +1,24 @@
+using System;
+using System.Security.Cryptography;
+
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class SelectionHelper
+    /// <summary>
+    /// SHA-384 or SHA-512, chosen by the hash size in bits.
+    /// </summary>
+    internal class SelectionHelper : DirectoryTable
     {
+        private int bits;
+
+        internal SelectionHelper(int bits)
+        {
+            this.bits = bits;
+        }
+
+        internal override byte[] RebuildPath(byte[] data, int offset, int count)
+        {
+            ReadOnlySpan<byte> span = new ReadOnlySpan<byte>(data, offset, count);
+            return bits == 384 ? SHA384.HashData(span) : SHA512.HashData(span);
+        }
     }
 }

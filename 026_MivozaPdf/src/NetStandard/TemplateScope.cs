@@ -62,8 +62,8 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     documentId = (ids[0] as PdfCosString).BinaryValue;
                 }
-                securityHandler = PdfStandardSecurityHandler.DetachMenu(encrypt, documentId, password);
-                parser.CloneBuilder = securityHandler;
+                securityHandler = PdfStandardSecurityHandler.CreateSecurityHandler(encrypt, documentId, password);
+                parser.SecurityHandler = securityHandler;
             }
         }
 
@@ -85,18 +85,18 @@ namespace Mivoza.Pdf.NetStandard
                     byte[] ownerData = null;
                     byte[] userData = null;
                     byte[] keyData = null;
-                    securityHandler = PdfStandardSecurityHandler.ConnectRegistry(encrypt,
+                    securityHandler = PdfStandardSecurityHandler.CreateSecurityProvider(encrypt,
                         documentId, password, out checkData, out checkSalt, out
                         ownerData, out userData, out keyData);
                     switch (check)
                     {
                         case 1:
-                            result = (securityHandler as PdfStandardSecurityHandler).RemoveContext(
+                            result = (securityHandler as PdfStandardSecurityHandler).IsUserPassword(
                                 checkData, checkSalt);
                             break;
                         case 2:
-                            result = (securityHandler as PdfStandardSecurityHandler).AttachMethod(
-                                checkData, checkSalt);
+                            result = (securityHandler as PdfStandardSecurityHandler).IsOwnerPassword(
+                                checkSalt, checkData);
                             break;
                     }
                 }
@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.NetStandard
                         case 'n':
                             reader.Seek(xrefEntries[i].Offset, SeekOrigin.Begin);
                             xrefEntries[i].ReferencedObject =
-                                parser.UpdateAction(buffer, true, "");
+                                parser.ResolveCosObject(buffer, true, "");
                             PdfCosStream stream = xrefEntries[i]
                                 .ReferencedObject as PdfCosStream;
                             if ((stream == null) ||
@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             reader.Seek(stream.GenerateEditor, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
-                            stream.InternalStream = parser.SelectActivity(
+                            stream.InternalStream = parser.ReadStreamData(
                                 streamLength, (int)stream.NavigateFile, (int)stream
                                 .SequenceNumber, securityHandler, buffer);
                             break;
@@ -615,7 +615,7 @@ namespace Mivoza.Pdf.NetStandard
                             case 'n':
                                 reader.Seek(xrefEntries[i].Offset, SeekOrigin.Begin);
                                 xrefEntries[i].ReferencedObject =
-                                    parser.UpdateAction(buffer, true, "");
+                                    parser.ResolveCosObject(buffer, true, "");
                                 PdfCosStream stream = xrefEntries[i]
                                     .ReferencedObject as PdfCosStream;
                                 if (stream == null)
@@ -658,7 +658,7 @@ namespace Mivoza.Pdf.NetStandard
                                             reader.Seek(objectStream.GenerateEditor, SeekOrigin
                                                 .Begin);
                                             int streamLength = (int)length.Value;
-                                            objectStream.InternalStream = parser.SelectActivity
+                                            objectStream.InternalStream = parser.ReadStreamData
                                                 (streamLength, (int)objectStream.NavigateFile,
                                                 (int)objectStream.SequenceNumber, securityHandler, buffer);
                                             pendingStreams.Remove((int)
@@ -716,7 +716,7 @@ namespace Mivoza.Pdf.NetStandard
                                 position++) {}
                             if (position == offsets.Length)
                             {
-                                streamLength = (int)(parser.CloseBitmap.Length
+                                streamLength = (int)(parser.Stream.Length
                                     - stream.GenerateEditor);
                             }
                             else
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if ((subtype != "/Image") && lengthEstimated)
                         {
-                            stream.InternalStream = parser.SelectActivity(
+                            stream.InternalStream = parser.ReadStreamData(
                                 streamLength, (int)stream.NavigateFile, (int)stream
                                 .SequenceNumber, new PcitureCollection(), buffer);
                             byte[] endStream = { (byte)'e', (byte)'n', (byte)'d', (byte)'s',
@@ -768,14 +768,14 @@ namespace Mivoza.Pdf.NetStandard
                             if ((stream.InternalStream.Length > 0L) &&
                                 !(securityHandler is PcitureCollection))
                             {
-                                stream.InternalStream = securityHandler.AllocateDockingPane(
+                                stream.InternalStream = securityHandler.DecryptData(
                                     stream.InternalStream, (int)stream
                                     .NavigateFile, (int)stream.SequenceNumber) as PdfStream;
                             }
                         }
                         else
                         {
-                            stream.InternalStream = parser.SelectActivity(
+                            stream.InternalStream = parser.ReadStreamData(
                                 streamLength, (int)stream.NavigateFile, (int)stream
                                 .SequenceNumber, securityHandler, buffer);
                         }
@@ -1724,7 +1724,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool ReadXrefTable(byte[] data, int shift)
         {
             PackageDictionary token = PackageDictionary.currentName;
-            int length = parser.AddDialog.UpdateAction(data, out
+            int length = parser.Parser.UpdateAction(data, out
                 token);
             if (token != PackageDictionary.currentName)
             {
@@ -1732,20 +1732,20 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (; ; )
             {
-                parser.AddDialog.AddDialog();
+                parser.Parser.AddDialog();
                 int next = reader.Peek();
                 if ((next < 48) || (next > 57))
                 {
                     break;
                 }
-                length = parser.AddDialog.UpdateAction(data, out
+                length = parser.Parser.UpdateAction(data, out
                     token);
                 if (token != 0)
                 {
                     return false;
                 }
                 int first = (int)DialogToken.CloseBitmap(data, 0, length);
-                length = parser.AddDialog.UpdateAction(data, out
+                length = parser.Parser.UpdateAction(data, out
                     token);
                 if (token != 0)
                 {
@@ -1760,21 +1760,21 @@ namespace Mivoza.Pdf.NetStandard
                 for (int number = first; number < first
                     + count; number++)
                 {
-                    length = parser.AddDialog.UpdateAction(data, out
+                    length = parser.Parser.UpdateAction(data, out
                         token);
                     if (token != 0)
                     {
                         return false;
                     }
                     long entryOffset = (long)DialogToken.CloseBitmap(data, 0, length);
-                    length = parser.AddDialog.UpdateAction(data, out
+                    length = parser.Parser.UpdateAction(data, out
                         token);
                     if (token != 0)
                     {
                         return false;
                     }
                     int generation = (int)DialogToken.CloseBitmap(data, 0, length);
-                    length = parser.AddDialog.UpdateAction(data, out
+                    length = parser.Parser.UpdateAction(data, out
                         token);
                     char type = (char)data[0];
                     if ((entryOffset == 0) && (generation == 65535) && (type ==
@@ -1789,17 +1789,17 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            length = parser.AddDialog.UpdateAction(data, out token);
+            length = parser.Parser.UpdateAction(data, out token);
             if (token != PackageDictionary.parentContainer)
             {
                 return false;
             }
-            length = parser.AddDialog.UpdateAction(data, out token);
+            length = parser.Parser.UpdateAction(data, out token);
             if (token != PackageDictionary.nextGenerator)
             {
                 return false;
             }
-            PdfCosDictionary trailerDictionary = parser.OpenEditor(data, 0, 0);
+            PdfCosDictionary trailerDictionary = parser.ParseDictionary(data, 0, 0);
             if (trailerDictionary == null)
             {
                 return false;
@@ -1812,7 +1812,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool RemovePlugin(byte[] data, int shift)
         {
             bool result = false;
-            PdfCosStream xrefStream = parser.UpdateAction(data, true, "") as
+            PdfCosStream xrefStream = parser.ResolveCosObject(data, true, "") as
                 PdfCosStream;
             if (xrefStream != null)
             {
@@ -1940,7 +1940,7 @@ namespace Mivoza.Pdf.NetStandard
                                 case 'n':
                                     reader.Seek(entry
                                         .Offset, SeekOrigin.Begin);
-                                    result = parser.UpdateAction(buffer, loadStream,
+                                    result = parser.ResolveCosObject(buffer, loadStream,
                                         objectType);
                                     PdfCosStream stream = result as PdfCosStream;
                                     if ((stream != null) && (stream
@@ -1959,7 +1959,7 @@ namespace Mivoza.Pdf.NetStandard
                                                 reader.Seek(stream.GenerateEditor, SeekOrigin
                                                     .Begin);
                                                 stream.InternalStream = parser.
-                                                    SelectActivity((int)length.Value, (int)
+                                                    ReadStreamData((int)length.Value, (int)
                                                     stream.NavigateFile, (int)stream
                                                     .SequenceNumber, handler, buffer);
                                             }
@@ -2022,14 +2022,14 @@ namespace Mivoza.Pdf.NetStandard
             PackageDictionary token = PackageDictionary.parentUrl;
             for (int i = 0; i < count; i++)
             {
-                int length = streamParser.AddDialog.UpdateAction(buffer, out
+                int length = streamParser.Parser.UpdateAction(buffer, out
                     token);
                 if (token == 0)
                 {
                     numbers[i] = (int)DialogToken.CloseBitmap(buffer, 0,
                         length);
                 }
-                length = streamParser.AddDialog.UpdateAction(buffer, out
+                length = streamParser.Parser.UpdateAction(buffer, out
                     token);
                 if (token == 0)
                 {
@@ -2048,7 +2048,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 data.Seek(first + offsets[j], SeekOrigin
                     .Begin);
-                PdfCosObject obj = streamParser.ExitActivity(buffer,
+                PdfCosObject obj = streamParser.ParseDirectObject(buffer,
                     numbers[j]);
                 if (xrefEntries[numbers[j]].Type == 'o')
                 {
@@ -2342,7 +2342,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 tokenPosition = reader.Position;
-                length = parser.AddDialog.UpdateAction(buffer, out
+                length = parser.Parser.UpdateAction(buffer, out
                     token);
                 if (token == 0)
                 {
@@ -2401,7 +2401,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 if (token == PackageDictionary.nextGenerator)
                 {
-                    PdfCosDictionary trailerDictionary = parser.OpenEditor(buffer, 0, 0);
+                    PdfCosDictionary trailerDictionary = parser.ParseDictionary(buffer, 0, 0);
                     if (trailerDictionary[PdfNames.Encrypt] != null)
                     {
                         encrypt = trailerDictionary[PdfNames.Encrypt];
@@ -2459,11 +2459,11 @@ namespace Mivoza.Pdf.NetStandard
             long dataStart = 0L;
             PdfCosDictionary result = null;
             PackageDictionary token;
-            parser.AddDialog.UpdateAction(buffer, out token);
+            parser.Parser.UpdateAction(buffer, out token);
             string subtype;
             if (token == PackageDictionary.nextGenerator)
             {
-                result = parser.OpenEditor(buffer, 0, 0);
+                result = parser.ParseDictionary(buffer, 0, 0);
                 if (result == null)
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
@@ -2489,18 +2489,18 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            long position = parser.CloseBitmap.Position;
-            parser.AddDialog.UpdateAction(buffer, out token);
+            long position = parser.Stream.Position;
+            parser.Parser.UpdateAction(buffer, out token);
             if ((token == 0) && (result != null))
             {
-                parser.CloseBitmap.Position = position;
+                parser.Stream.Position = position;
                 return result;
             }
             while ((token != PackageDictionary.uriList) && (token != PackageDictionary
                 .parentWindow) && (token != PackageDictionary.pathToken) && (token !=
                 PackageDictionary.captionAvailable))
             {
-                parser.AddDialog.UpdateAction(buffer, out token);
+                parser.Parser.UpdateAction(buffer, out token);
             }
             if (token == PackageDictionary.uriList)
             {
@@ -2517,7 +2517,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamLength > 0L)
                 {
                     reader.Position = dataStart + streamLength;
-                    parser.AddDialog.UpdateAction(buffer, out token);
+                    parser.Parser.UpdateAction(buffer, out token);
                     if (token != PackageDictionary.versionCount)
                     {
                         reader.Position = dataStart;

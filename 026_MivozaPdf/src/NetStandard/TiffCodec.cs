@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.NetStandard
 			switch (_compression)
 			{
 				case TiffCompression.Uncompressed:
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -909,16 +909,16 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(buffer, 0, read);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.AdobeDeflate:
@@ -929,7 +929,7 @@ namespace Mivoza.Pdf.NetStandard
 					var ms = new PdfMemoryStream(8388608);
 					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 						ms.Position = 0;
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 
@@ -1014,9 +1014,9 @@ namespace Mivoza.Pdf.NetStandard
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.LZW:
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.NetStandard
 
 					int width = Width;
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
 					{
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 					}
@@ -1125,9 +1125,9 @@ namespace Mivoza.Pdf.NetStandard
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 				case TiffCompression.CCITT1D:
 				case TiffCompression.Group3Fax:
@@ -1248,7 +1248,7 @@ namespace Mivoza.Pdf.NetStandard
 			switch (_compression)
 			{
 				case TiffCompression.Uncompressed:
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -1265,16 +1265,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							var totalwriten = stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.AdobeDeflate:
@@ -1285,7 +1285,7 @@ namespace Mivoza.Pdf.NetStandard
 					var ms = new PdfMemoryStream(8388608);
 					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 						ms.Position = 0;
@@ -1335,16 +1335,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.LZW:
@@ -1361,7 +1361,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					int width = Width;
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
 					{
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
@@ -1416,16 +1416,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.JPEG:

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.NetStandard
                             Array.Copy(buffer, strbuffer, symbolLength);
                             // A null from decryption becomes an empty string here. The dictionary
                             // path and ResolveCosObject handle null differently.
-                            strbuffer = m_SecurityHandler.AllocateDockingPane(strbuffer, (int)streamOffset, documentPermission);
+                            strbuffer = m_SecurityHandler.DecryptString(strbuffer, (int)streamOffset, documentPermission);
                             if (strbuffer == null)
                                 strbuffer = new byte[0];
 
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 byte[] strbuffer = new byte[symbolLength];
                                 Array.Copy(buffer, strbuffer, symbolLength);
-                                strbuffer = m_SecurityHandler.AllocateDockingPane(strbuffer, (int)streamOffset, documentPermission);
+                                strbuffer = m_SecurityHandler.DecryptString(strbuffer, (int)streamOffset, documentPermission);
                                 if (strbuffer != null)
                                 {
                                     value = new PdfCosString(DialogToken.JoinResource(strbuffer, 0, strbuffer.Length));
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.NetStandard
                 case PackageDictionary.rootData:
                     byte[] strbuffer = new byte[symbolLength];
                     Array.Copy(buffer, strbuffer, symbolLength);
-                    strbuffer = m_SecurityHandler.AllocateDockingPane(strbuffer, (int)integer, integer1);
+                    strbuffer = m_SecurityHandler.DecryptString(strbuffer, (int)integer, integer1);
                     if (strbuffer != null)
                     {
                         result = new PdfCosString(DialogToken.JoinResource(strbuffer, 0, strbuffer.Length));
@@ -659,7 +659,7 @@ namespace Mivoza.Pdf.NetStandard
             pdfBlockStream.Position = 0L;
             // If the handler returns a stream of another type, the cast yields null and the object
             // gets no data.
-            pdfBlockStream = securityHandler.AllocateDockingPane((Stream)pdfBlockStream, objectNumber, generationNumber) as PdfBlockStream;
+            pdfBlockStream = securityHandler.DecryptData((Stream)pdfBlockStream, objectNumber, generationNumber) as PdfBlockStream;
             return pdfBlockStream;
         }
     }

@@ -102,9 +102,9 @@ namespace Mivoza.Pdf.Utilities
             {
                 // The handler must receive the vector before QuoteReference runs and before the
                 // file is written.
-                securityHandler.OpenVector = v;
+                securityHandler.DocumentId = v;
 
-                securityHandler.QuoteReference();
+                securityHandler.Initialize();
             }
             
             // The last argument is drawn from the Random returned by RebuildTextFile, so it

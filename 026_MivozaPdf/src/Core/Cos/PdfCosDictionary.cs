@@ -276,6 +276,11 @@ namespace Mivoza.Pdf.Core.Cos
             return GetKeyValueAsBool(key, defaultValue);
         }
 
+        internal bool GetValue(PdfCosName key, bool defaultValue)
+        {
+            return GetKeyValueAsBool(key, defaultValue);
+        }
+
         /// <summary>
         /// Gets the bytes of a string value, or defaultValue.
         /// </summary>

@@ -31,13 +31,18 @@ namespace Mivoza.Pdf.Core.Cos
         #region Properties
 
         /// <summary>
-        /// Gets the name, including the leading slash.
+        /// Gets or sets the name, including the leading slash.
         /// </summary>
         public string Value
         {
             get
             {
                 return value;
+            }
+            set
+            {
+                this.value = value;
+                ResolveLine();
             }
         }
 

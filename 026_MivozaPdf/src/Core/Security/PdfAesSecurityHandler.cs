@@ -24,6 +24,8 @@ namespace Mivoza.Pdf.Core.Security
 
 		private DataEncryptor m_dataEncryptor = null;
 
+		private DataDecryptor m_dataDecryptor = new DataDecryptor();
+
 		/// <summary>
 		/// Constructs a PdfAesSecurityHandler object.
 		/// </summary>
@@ -109,7 +111,7 @@ namespace Mivoza.Pdf.Core.Security
 			if (userPassword == null)
 				userPassword = "";
 
-			string userPasswordPrepared = PdfPasswordValidator.PreparePasswordForRevision6(userPassword);
+			string userPasswordPrepared = DirectorySite.AllocateNode(userPassword);
 			byte[] userPasswordPreparedBytes = System.Text.Encoding.UTF8.GetBytes(userPasswordPrepared);
 
 			int userPasswordPreparedBytesLength = userPasswordPreparedBytes.Length;
@@ -182,7 +184,7 @@ namespace Mivoza.Pdf.Core.Security
 			if (ownerPassword == null)
 				ownerPassword = "";
 
-			string ownerPasswordPrepared = PdfPasswordValidator.PreparePasswordForRevision6(ownerPassword);
+			string ownerPasswordPrepared = DirectorySite.AllocateNode(ownerPassword);
 			byte[] ownerPasswordPreparedBytes = System.Text.Encoding.UTF8.GetBytes(ownerPasswordPrepared);
 
 			int ownerPasswordPreparedBytesLength = ownerPasswordPreparedBytes.Length;
@@ -513,7 +515,7 @@ namespace Mivoza.Pdf.Core.Security
 			if (password == null)
 				password = "";
 
-			string passwordPrepared = PdfPasswordValidator.PreparePasswordForRevision6(password);
+			string passwordPrepared = DirectorySite.AllocateNode(password);
 			byte[] passwordPreparedBytes = System.Text.Encoding.UTF8.GetBytes(passwordPrepared);
 
 			int passwordPreparedBytesLength = passwordPreparedBytes.Length;

@@ -285,12 +285,12 @@ namespace Mivoza.Pdf.Core.Security
             }
         }
 
-        internal override void GenerateEncryptionKey()
+        internal override void Initialize()
         {
-            GenerateEncryptionKey(null);
+            Initialize(null);
         }
 
-        internal virtual void GenerateEncryptionKey(byte[] encryptionKey)
+        internal virtual void Initialize(byte[] encryptionKey)
         {
             md5 = new Mivoza.Pdf.NetStandard.FileConverter();
 
@@ -607,7 +607,7 @@ namespace Mivoza.Pdf.Core.Security
             }
             else
             {
-                GenerateEncryptionKey(ownerPasswordBytes);
+                Initialize(ownerPasswordBytes);
 
                 int keyLength = (keySize == 40 && revision != 3) ? 32 : 16;
 
@@ -766,14 +766,14 @@ namespace Mivoza.Pdf.Core.Security
                 Buffer.BlockCopy(k, 0, iv, 0, 16);
                 Buffer.BlockCopy(k, 16, key, 0, 16);
 
-                ProjectTable c = new ProjectTable();
+                Aes c = new Aes();
 
-                c.OpenEditor(true, key, iv);
+                c.Setup(true, key, iv);
 
                 counter = 0;
                 while (counter < used)
                 {
-                    c.UpdateAction(k1, counter, mod, counter);
+                    c.ProcessBlock(k1, counter, mod, counter);
                     counter += 16;
                 }
 
@@ -800,17 +800,17 @@ namespace Mivoza.Pdf.Core.Security
             return k;
         }
 
-        internal override byte[] EncryptData(byte[] dataIn, int objectID, int generationNumber)
+        internal override byte[] EncryptString(byte[] dataIn, int objectID, int generationNumber)
         {
             return dataIn;
         }
 
-        internal override byte[] DecryptData(byte[] dataIn, int objectID, int generationNumber)
+        internal override byte[] DecryptString(byte[] dataIn, int objectID, int generationNumber)
         {
             return dataIn;
         }
 
-        internal override Stream EncryptData(Stream dataIn, int objectID, int generationNumber)
+        internal override Stream EncryptStream(Stream dataIn, int objectID, int generationNumber)
         {
             return null;
         }
@@ -820,7 +820,7 @@ namespace Mivoza.Pdf.Core.Security
             return null;
         }
 
-        internal override PdfCosDictionaryContainer GetEncryptionDictionary()
+        internal override PdfCosDictionaryContainer GetSecurityInfo()
         {
             PdfCosDictionaryContainer encryptionDictionary = new PdfCosDictionaryContainer()
             {                
@@ -861,7 +861,7 @@ namespace Mivoza.Pdf.Core.Security
 
             if (handler.KeySize == 256)
             {
-                (handler as Mivoza.Pdf.Core.Security.PdfAesSecurityHandler).VerifyOwnerPermissions(isUser, u, ue, o, oe, perms);
+                (handler as Mivoza.Pdf.Core.Security.PdfAesSecurityHandler).VerifyEncyptionKey(isUser, u, ue, o, oe, perms);
             }
 
             return handler;
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.Core.Security
             securityHandler.Revision = r;
             securityHandler.UserPassword = userPassword;
             securityHandler.OwnerPassword = userPassword;
-            securityHandler.DocumentID = documentID;
+            securityHandler.DocumentId = documentID;
 
             if (v == 1)
             {

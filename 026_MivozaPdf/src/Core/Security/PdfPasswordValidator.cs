@@ -1,6 +1,0 @@
-namespace Mivoza.Pdf.Core.Security
-{
-    internal static class PdfPasswordValidator
-    {
-    }
-}
