@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	internal static class MenuQueue
+	{
+	}
+}

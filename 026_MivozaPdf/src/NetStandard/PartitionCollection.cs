@@ -1,0 +1,6 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class PartitionCollection
+	{
+	}
+}
