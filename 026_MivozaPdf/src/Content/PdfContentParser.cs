@@ -904,7 +904,7 @@ namespace Mivoza.Pdf.Content
 			{
                 // The decoder reads straight from the content stream, so the reader position moves
                 // past the image data.
-                imageStream.InternalStream = this.cosReader.CloseBitmap;
+                imageStream.InternalStream = this.cosReader.Stream;
                 imageStream.FreeNode = true;
                 long position = this.cosReader.Stream.Position;
                 image = PdfImageDecoder.Decode(imageStream, true, true, false, imageDecoderContext);

@@ -354,14 +354,14 @@ namespace Mivoza.Pdf.Content
 						if (structureTree != null)
 						{
 							int structureParentsEntry = this.parentContainer.StructParents;
-							PdfNumberTree structureParentsTree = structureTree.ParentTree;
+							ActionScope structureParentsTree = structureTree.NameTree;
 							if (structureParentsTree != null)
 							{
 								// Here -1 means the container has no StructParents entry, so there
 								// is no lookup.
 								if (structureParentsEntry != -1)
 								{
-									PdfCosObject structureParentObject = structureParentsTree.GetValue(structureParentsEntry);
+									PdfCosObject structureParentObject = structureParentsTree.AddDialog(structureParentsEntry);
 
 									PdfCosDictionary structureParentObjectDict = structureParentObject as PdfCosDictionary;
 									PdfCosArray structureParentObjectArray = structureParentObject as PdfCosArray;

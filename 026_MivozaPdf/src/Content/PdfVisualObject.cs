@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Content
 
 							if(structElementDict != null)
 							{
-								rootPage.Document.AttachMethod.TryGetValue(structElementDict, out _StructureElement);
+								rootPage.Document.StructureElements.TryGetValue(structElementDict, out _StructureElement);
 							}
 						}
 					}

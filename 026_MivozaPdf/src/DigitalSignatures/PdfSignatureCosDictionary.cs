@@ -1,6 +1,91 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
 namespace Mivoza.Pdf.DigitalSignatures
 {
-    internal class PdfSignatureCosDictionary : Mivoza.Pdf.Core.Cos.PdfCosDictionaryContainer
+    /// <summary>
+    /// A signature dictionary. When it is written it records where its /Contents, /ByteRange and
+    /// /Reference values start in the output, so a signer can fill them in afterwards.
+    /// </summary>
+    internal class PdfSignatureCosDictionary : PdfCosDictionaryContainer
     {
+        private long contentsOffset = -1;
+        private long byteRangeOffset = -1;
+        private long refDataOffset = -1;
+
+        internal PdfSignatureCosDictionary()
+        {
+        }
+
+        /// <summary>
+        /// Output offset of the /Contents value, -1 before the dictionary is written.
+        /// </summary>
+        internal long ContentsOffset
+        {
+            get
+            {
+                return contentsOffset;
+            }
+        }
+
+        /// <summary>
+        /// Output offset of the /ByteRange value, -1 before the dictionary is written.
+        /// </summary>
+        internal long ByteRangeOffset
+        {
+            get
+            {
+                return byteRangeOffset;
+            }
+        }
+
+        /// <summary>
+        /// Output offset of the /Reference value, -1 when there is none.
+        /// </summary>
+        internal long RefDataOffset
+        {
+            get
+            {
+                return refDataOffset;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public override void WriteNoCheck(object saveContextObj, long objectNumber)
+        {
+            ConfigDictionary saveContext = saveContextObj as ConfigDictionary;
+            saveContextID = saveContext.CloseAspect;
+            saveContext.SelectActivity[ViewDockingPane] = saveContext.ExitActivity.Position;
+            PathEventArgs.CloseBitmap(saveContext.ExitActivity, ViewDockingPane);
+            saveContext.ExitActivity.Write(rootNode, 0, activeUserData);
+            PathEventArgs.JoinResource(saveContext.ExitActivity, "<<");
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in NavigateNetwork)
+            {
+                if (LineLayout.IsInternal(entry.Key))
+                {
+                    continue;
+                }
+                PathEventArgs.JoinResource(saveContext.ExitActivity, entry.Key.Value + " ");
+                long position = saveContext.ExitActivity.Position;
+                switch (entry.Key.Value)
+                {
+                    case "/Contents":
+                        contentsOffset = position;
+                        break;
+                    case "/ByteRange":
+                        byteRangeOffset = position;
+                        break;
+                    case "/Reference":
+                        refDataOffset = position;
+                        break;
+                }
+                PdfCosObject.WriteValue(entry.Value, saveContext, ViewDockingPane);
+                PathEventArgs.JoinResource(saveContext.ExitActivity, "\r\n");
+            }
+            PathEventArgs.JoinResource(saveContext.ExitActivity, ">>");
+            saveContext.ExitActivity.Write(lockCollection, 0, managerID);
+        }
     }
 }

@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private void OnStreamUpdated(Stream innerStream, ConfigDictionary currentState, long endState)
 		{
-			currentState.UpdateAction.ConnectBuilder(innerStream, currentState.ExitActivity, (int)endState, 0);
+			currentState.UpdateAction.EncryptStream(innerStream, currentState.ExitActivity, (int)endState, 0);
 		}
 
 		/// <summary>

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.LogicalStructure
             dictionary = elementDictionary;
             // The dictionary is registered with the document before the children are loaded, so
             // nested loading can map this dictionary to this element.
-            document.AttachMethod[elementDictionary] = this;
+            document.StructureElements[elementDictionary] = this;
 
             PdfCosDictionary pageDictionary = elementDictionary[PdfNames.Pg] as PdfCosDictionary;
             // The page is resolved by looking up the Pg dictionary in the document's pages. If it

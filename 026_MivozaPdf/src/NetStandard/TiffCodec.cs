@@ -669,8 +669,8 @@ namespace Mivoza.Pdf.NetStandard
 						LzwFilter lzwFilter = new LzwFilter(null);
 						for (int i = 0; i < _rawData.Count; i++)
 						{
-							lzwFilter.ExitActivity(null, false);
-							var decoded = lzwFilter.SelectActivity(new MemoryStream(_rawData[i]));
+							lzwFilter.LoadContext(null, false);
+							var decoded = lzwFilter.Decode(new MemoryStream(_rawData[i]));
 
 							if (_sampleFormat == 2)
 							{
@@ -1053,7 +1053,7 @@ namespace Mivoza.Pdf.NetStandard
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
 						rawDataIndex = 0;
 						dataIndex = 0;
-						lzwFilter.ExitActivity(null, true);
+						lzwFilter.LoadContext(null, true);
 						lzwFilter.BeginDecode();
 
 						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.NetStandard
 							ms2.Position = 0;
 							ms3.Position = 0;
 
-							lzwFilter.UpdateAction();
+							lzwFilter.Reset();
 							lzwFilter.Decode(ms2, ms3);
 
 							bufferT = ms3.Buffer;
@@ -1208,7 +1208,7 @@ namespace Mivoza.Pdf.NetStandard
 					oStream.Position = 0;
 					CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
 					oStream = (PdfBlockStream)encoder.Encode();
-					oStream = (PdfBlockStream)parameters.UpdateAction.UncheckStore(oStream, (int)streamOffset, 0);
+					oStream = (PdfBlockStream)parameters.UpdateAction.EncryptStream(oStream, (int)streamOffset, 0);
 
 					oStream.WriteTo(parameters.ExitActivity);
 					break;
@@ -1367,7 +1367,7 @@ namespace Mivoza.Pdf.NetStandard
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
 						rawDataIndex = 0;
 						dataIndex = 0;
-						lzwFilter.ExitActivity(null, true);
+						lzwFilter.LoadContext(null, true);
 						lzwFilter.BeginDecode();
 
 						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);

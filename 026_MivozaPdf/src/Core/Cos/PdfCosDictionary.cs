@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Core.Cos
             return value != null ? (int)value.Value : defaultValue;
         }
 
-        internal int RemovePlugin(PdfCosName key, int defaultValue)
+        internal int RemovePlugin(PdfCosName key, int defaultValue = 0)
         {
             return GetKeyValueAsInt(key, defaultValue);
         }

@@ -84,6 +84,14 @@ namespace Mivoza.Pdf.Core.Cos
         internal abstract void Save(ConfigDictionary saveContext, long objectNumber);
 
         /// <summary>
+        /// Writes the object as a direct object that is not part of an indirect object.
+        /// </summary>
+        internal void Save(ConfigDictionary saveContext)
+        {
+            Save(saveContext, 0L);
+        }
+
+        /// <summary>
         /// Writes a value held by an array or dictionary: indirect objects as "n 0 R" references,
         /// everything else in place.
         /// </summary>

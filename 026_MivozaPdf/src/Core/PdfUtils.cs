@@ -1,6 +1,0 @@
-namespace Mivoza.Pdf.Core
-{
-    internal static class PdfUtils
-    {
-    }
-}
