@@ -1,0 +1,132 @@
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Exceptions;
+using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Utilities;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The document jobs of the library: create and load, extract pages, merge, passwords.
+    /// </summary>
+    public class DocumentTests
+    {
+        /// <summary>
+        /// Saves a document whose pages have the given widths (height 500).
+        /// </summary>
+        private static string SavePages(params double[] widths)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            foreach (double width in widths)
+            {
+                PdfPage page = document.Pages.Add();
+                page.Width = width;
+                page.Height = 500;
+            }
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+            return path;
+        }
+
+        [Fact]
+        public void CreatedDocumentLoadsBackWithItsInformation()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "ECG report";
+            document.DocumentInformation.Author = "Zoë Müller";
+            document.DocumentInformation.CosDictionary["/PatientId"] = new PdfCosString("A-17 (test)");
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfTestFiles.AssertValid(path);
+            Assert.Contains("ECG report", PdfTestFiles.PdfInfo(path, null));
+            PdfFixedDocument loaded = new PdfFixedDocument(path);
+            Assert.Equal(2, loaded.Pages.Count);
+            Assert.Equal("ECG report", loaded.DocumentInformation.Title);
+            Assert.Equal("Zoë Müller", loaded.DocumentInformation.Author);
+            Assert.Equal("A-17 (test)", loaded.DocumentInformation.CosDictionary.GetKeyValueAsString("/PatientId", null));
+        }
+
+
+        [Fact]
+        public void ExtractedPageMakesANewDocument()
+        {
+            string source = SavePages(300, 400, 500);
+            PdfFixedDocument extracted = new PdfFixedDocument();
+            using (FileStream stream = File.OpenRead(source))
+            {
+                PdfFile file = new PdfFile(stream);
+                Assert.Equal(3, file.PageCount);
+                foreach (PdfPage page in file.ExtractPages(1, 1))
+                {
+                    extracted.Pages.Add(page);
+                }
+                string path = PdfTestFiles.NewPath();
+                extracted.Save(path);
+                PdfTestFiles.AssertValid(path);
+                PdfFixedDocument loaded = new PdfFixedDocument(path);
+                Assert.Single(loaded.Pages);
+                Assert.Equal(400, loaded.Pages[0].Width);
+            }
+        }
+
+        [Fact]
+        public void MergedFileHoldsThePagesOfBothFilesInOrder()
+        {
+            string first = SavePages(300, 400);
+            string second = SavePages(500);
+            string merged = PdfTestFiles.NewPath();
+
+            PdfMerger.MergeFiles(merged, new[] { first, second });
+
+            PdfTestFiles.AssertValid(merged);
+            PdfFixedDocument loaded = new PdfFixedDocument(merged);
+            Assert.Equal(3, loaded.Pages.Count);
+            Assert.Equal(300, loaded.Pages[0].Width);
+            Assert.Equal(400, loaded.Pages[1].Width);
+            Assert.Equal(500, loaded.Pages[2].Width);
+        }
+
+        public static TheoryData<string> SecurityHandlers => new TheoryData<string> { "RC4-128", "AES-128", "AES-256" };
+
+        private static PdfSecurityHandler CreateHandler(string kind)
+        {
+            PdfStandardSecurityHandler handler = kind == "RC4-128" ? (PdfStandardSecurityHandler)new PdfRc4SecurityHandler() : new PdfAesSecurityHandler();
+            if (kind == "AES-256")
+            {
+                handler.KeySize = 256;
+            }
+            handler.UserPassword = "user";
+            handler.OwnerPassword = "owner";
+            return handler;
+        }
+
+        [Theory]
+        [MemberData(nameof(SecurityHandlers))]
+        public void PasswordProtectedDocumentOpensOnlyWithThePassword(string kind)
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "Secret";
+            string path = PdfTestFiles.NewPath();
+            using (FileStream stream = File.Create(path))
+            {
+                document.Save(stream, CreateHandler(kind));
+            }
+
+            PdfTestFiles.AssertValid(path, "user");
+            Assert.Contains("Secret", PdfTestFiles.PdfInfo(path, "user"));
+            PdfFixedDocument loaded = new PdfFixedDocument(path, "user");
+            Assert.Equal("Secret", loaded.DocumentInformation.Title);
+            Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(path));
+            Assert.Throws<PdfInvalidPasswordException>(() => new PdfFixedDocument(path, "wrong"));
+        }
+
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// Temporary files and the external checker (Debian's qpdf) shared by the PDF tests.
+    /// </summary>
+    internal static class PdfTestFiles
+    {
+        internal static string NewPath()
+        {
+            return Path.Combine(Path.GetTempPath(), "pdftest-" + Guid.NewGuid().ToString("N") + ".pdf");
+        }
+
+        /// <summary>
+        /// Runs qpdf with the arguments and the file; returns its exit code and output.
+        /// </summary>
+        internal static (int ExitCode, string Output) Qpdf(string arguments, string path)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("qpdf", arguments + " \"" + path + "\"");
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return (process.ExitCode, output);
+            }
+        }
+
+        /// <summary>
+        /// Returns what Debian's pdfinfo (poppler-utils) reports for the file.
+        /// </summary>
+        internal static string PdfInfo(string path, string userPassword)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("pdfinfo", (userPassword != null ? "-upw " + userPassword + " " : "") + "\"" + path + "\"");
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>
+        /// Asserts that qpdf finds no error and no warning in the file.
+        /// </summary>
+        internal static void AssertValid(string path, string password = null)
+        {
+            var result = Qpdf(password != null ? "--check --password=" + password : "--check", path);
+            Assert.True(result.ExitCode == 0, result.Output);
+        }
+    }
+}
