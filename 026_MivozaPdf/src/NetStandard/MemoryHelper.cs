@@ -109,9 +109,9 @@ namespace Mivoza.Pdf.NetStandard
                 base.HandleOperator(op, doubleOperands, objectOperands);
                 // Inline images carry raw data after their operator, so the end position is taken
                 // from where the base parser stopped reading, not from the recorded end index.
-                operatorEndIndex = windowInstance.CloseBitmap.Position;
+                operatorEndIndex = cosReader.Stream.Position;
 
-                windowInstance.CloseBitmap.Position = operatorStartIndex;
+                cosReader.Stream.Position = operatorStartIndex;
 
                 count = operatorEndIndex - operatorStartIndex;
 
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     int bytesRead = (int)Math.Min(count, copyBuffer.Length);
 
-                    bytesRead = windowInstance.CloseBitmap.Read(copyBuffer, 0, bytesRead);
+                    bytesRead = cosReader.Stream.Read(copyBuffer, 0, bytesRead);
 
                     outputStream.Write(copyBuffer, 0, bytesRead);
 
@@ -132,11 +132,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 base.HandleOperator(op, doubleOperands, objectOperands);
 
-                windowInstance.CloseBitmap.Position = operatorStartIndex;
+                cosReader.Stream.Position = operatorStartIndex;
                 while (count > 0)
                 {
                     int bytesRead = (int)Math.Min(count, copyBuffer.Length);
-                    bytesRead = windowInstance.CloseBitmap.Read(copyBuffer, 0, bytesRead);
+                    bytesRead = cosReader.Stream.Read(copyBuffer, 0, bytesRead);
                     outputStream.Write(copyBuffer, 0, bytesRead);
                     count -= bytesRead;
                 }
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                windowInstance.CloseBitmap.Position = operatorStartIndex;
+                cosReader.Stream.Position = operatorStartIndex;
 
                 long count = operatorEndIndex - operatorStartIndex;
 
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     int bytesRead = (int)Math.Min(count, copyBuffer.Length);
 
-                    bytesRead = windowInstance.CloseBitmap.Read(copyBuffer, 0, bytesRead);
+                    bytesRead = cosReader.Stream.Read(copyBuffer, 0, bytesRead);
 
                     outputStream.Write(copyBuffer, 0, bytesRead);
 

@@ -10,11 +10,11 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Wraps the collection dictionary, which holds the view mode, sort, schema and root folder.
     /// </summary>
-    class MenuItemType
+    class PdfPortfolio
     {
         PdfCosDictionary memory;
 
-        internal MenuItemType()
+        internal PdfPortfolio()
         {
             memory = new PdfCosDictionary();
 
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 
             UpdateAction = new PdfPortfolioFolder();
         }
-        internal MenuItemType(PdfCosDictionary dictionary)
+        internal PdfPortfolio(PdfCosDictionary dictionary)
         {
             memory = dictionary;
             PdfCosDictionary sortDictionary = dictionary[PdfNames.Sort] as PdfCosDictionary;

@@ -1,0 +1,35 @@
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.Portfolios
+{
+    /// <summary>
+    /// One field of a portfolio's collection schema (a /CollectionField dictionary).
+    /// </summary>
+    public class PdfPortfolioAttributeDefinition
+    {
+        private readonly PdfCosDictionary memory;
+
+        /// <summary>
+        /// Creates an empty field definition.
+        /// </summary>
+        public PdfPortfolioAttributeDefinition()
+        {
+            memory = new PdfCosDictionary();
+            memory[PdfNames.Type] = new PdfCosName("/CollectionField");
+        }
+
+        internal PdfPortfolioAttributeDefinition(PdfCosDictionary dictionary)
+        {
+            memory = dictionary;
+        }
+
+        /// <summary>
+        /// The field dictionary.
+        /// </summary>
+        internal PdfCosDictionary ListMemory
+        {
+            get { return memory; }
+        }
+    }
+}
