@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Content
 			this.length = 1;
 		}
 
-		internal int Offset
+		internal int CloneBuilder
 		{
 			get { return this.offset; }
 			set { this.offset = value; }
 		}
 
-		internal int Length
+		internal int BatchBuildClient
 		{
 			get { return this.length; }
 			set { this.length = value; }

@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.NetStandard
 		private static OptionsResolver ConnectDockingPane()
 		{
 			OptionsResolver UnderscannedReaches = new OptionsResolver();
-			UnderscannedReaches.BatchBuildClient = "UniGB-UCS2-V";
-			UnderscannedReaches.CloseAspect = true;
-			UnderscannedReaches.ExitActivity.Add(new PartitionCollection(0, 0, 0));
+			UnderscannedReaches.Name = "UniGB-UCS2-V";
+			UnderscannedReaches.TwoBytes = true;
+			UnderscannedReaches.Ranges.Add(new PartitionCollection(0, 0, 0));
 			ushort[,] WorkCertificateDie = new ushort[,]
 			{
 				{
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.NetStandard
 				// Column 1 packs two fields: bits 2 and up give a ushort count, bits 0-1 give a
 				// CommandHelper. For example 29 gives count 7 with kind 1, and 6 gives count 1
 				// with kind 2; 0 gives count 0 with kind 0.
-				UnderscannedReaches.UpdateAction.Add(new PageToken(WorkCertificateDie[PagedLicensed, 0], (ushort)(WorkCertificateDie[PagedLicensed, 1] >> 2 & 65535), (CommandHelper)(WorkCertificateDie[PagedLicensed, 1] & 3), WorkCertificateDie[PagedLicensed, 2]));
+				UnderscannedReaches.Chars.Add(new PageToken(WorkCertificateDie[PagedLicensed, 0], (ushort)(WorkCertificateDie[PagedLicensed, 1] >> 2 & 65535), (CommandHelper)(WorkCertificateDie[PagedLicensed, 1] & 3), WorkCertificateDie[PagedLicensed, 2]));
 			}
 			// Glyph identifiers stored in SelectActivity; these need special vertical handling.
 			ushort[] BrowseLineGasket = new ushort[]
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 				597,
 				7704
 			};
-			UnderscannedReaches.SelectActivity.AddRange(BrowseLineGasket);
+			UnderscannedReaches.Chars2.AddRange(BrowseLineGasket);
 			return UnderscannedReaches;
 		}
 	}

@@ -8,9 +8,9 @@ namespace Mivoza.Pdf.NetStandard
 		private static OptionsResolver FindPage()
 		{
 			OptionsResolver r = new OptionsResolver();
-			r.BatchBuildClient = "UniJIS-UCS2-HW-H";
-			r.CloseAspect = true;
-			r.ExitActivity.Add(
+			r.Name = "UniJIS-UCS2-HW-H";
+			r.TwoBytes = true;
+			r.Ranges.Add(
 				new PartitionCollection(0x0, 0x0, 0x0) );
 
 			ushort[,] values = {
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Column 1 packs two fields: bits above the low two give the PageToken's second
 			// argument, the low two bits the CommandHelper value; e.g. 0xED yields 0x3B and 1.
 			for ( int i = 0, count = values.GetLength( 0 ); i < count; i++ )
-				r.UpdateAction.Add(
+				r.Chars.Add(
 					new PageToken(
 						values[ i, 0 ],
 						(ushort)( values[ i, 1 ] >> 2 ),
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 						values[ i, 2 ] ) );
 			
 			ushort[] values1 = { 0x0 };
-			r.SelectActivity.AddRange( values1 );
+			r.Chars2.AddRange( values1 );
 
 			return r;
 		}

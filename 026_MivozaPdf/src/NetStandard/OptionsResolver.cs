@@ -315,19 +315,19 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else if (keyword == "endcodespacerange")
                     inCodeSpaceRange = false;
-                else if (keyword == "begincidchar")
+                else if (keyword == "begincidchar" || keyword == "beginbfchar")
                 {
                     inCidChar = true;
                     numberCount = 0;
                 }
-                else if (keyword == "begincidrange")
+                else if (keyword == "begincidrange" || keyword == "beginbfrange")
                 {
                     inCidRange = true;
                     numberCount = 0;
                 }
-                else if (keyword == "endcidchar")
+                else if (keyword == "endcidchar" || keyword == "endbfchar")
                     inCidChar = false;
-                else if (keyword == "endcidrange")
+                else if (keyword == "endcidrange" || keyword == "endbfrange")
                     inCidRange = false;
                 else if (inCodeSpaceRange)
                 {

@@ -1,6 +1,43 @@
 namespace Mivoza.Pdf.NetStandard
 {
+	/// <summary>
+	/// A code space range of a CMap: codes of a given length in bytes from low to high.
+	/// </summary>
 	internal class PartitionCollection
 	{
+		private ushort codeLength;
+		private ushort low;
+		private ushort high;
+
+		internal PartitionCollection(ushort codeLength, ushort low, ushort high)
+		{
+			this.codeLength = codeLength;
+			this.low = low;
+			this.high = high;
+		}
+
+		/// <summary>
+		/// The length of the codes in bytes.
+		/// </summary>
+		internal ushort CloseBitmap
+		{
+			get { return codeLength; }
+		}
+
+		/// <summary>
+		/// The lowest code.
+		/// </summary>
+		internal ushort AddDialog
+		{
+			get { return low; }
+		}
+
+		/// <summary>
+		/// The highest code.
+		/// </summary>
+		internal ushort CloneBuilder
+		{
+			get { return high; }
+		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal VectorEventArgs() : base()
         {
-            this.normalizedCMap = OptionsResolver.QuoteOptions("/Adobe-Japan1-UCS2");
+            this.normalizedCMap = OptionsResolver.GetPredefined("/Adobe-Japan1-UCS2");
         }
 
         #region Internal and private fields and properties
@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 int bytesCount;
                 // The loop advances only by bytesCount, so each call must report a positive count.
-                int cid = normalizedCMap.BuildNetwork(bytes, i, out bytesCount);
-                int c = normalizedCMap.SortQueue(cid);
+                int cid = normalizedCMap.ReadCode(bytes, i, out bytesCount);
+                int c = normalizedCMap.GetCid(cid);
 
                 // A value of -1 means the CID has no Unicode value. The glyph is still kept with
                 // empty text so its CID is not lost.

@@ -1,6 +1,0 @@
-namespace Mivoza.Pdf.NetStandard
-{
-	internal static class DockingPaneType
-	{
-	}
-}
