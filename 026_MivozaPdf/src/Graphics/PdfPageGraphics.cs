@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
             this.cosContentStream.InternalStream = new ServerSettings(true, isUnicodeStrict, showInvisibleText);
         }
 
-        internal void WriteRotationTransform(PdfStandardRectangle rect)
+        internal void BuildNetwork(PdfStandardRectangle rect)
         {
             PdfPage page = this.graphicsContainer as PdfPage;
             // Requires the container to be a PdfPage; any other container throws
@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics
             properties[ocg.CloneBuilder] = ocg.AddDialog;
 
 
-            page.Document.OptionalContentProperties.OpenEditor.Add(ocg);
+            page.Document.OptionalContentProperties.AllGroups.Add(ocg);
             // Adds each group to the page list once; ListMemory is on only during the add.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)
             {

@@ -8,7 +8,7 @@ using Mivoza.Pdf.Imaging.Tiff;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ProcessEventArgs
+	internal class TiffCodec
 	{
 		#region Fields
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Constructors
 
-		internal ProcessEventArgs(BitmapProvider provider, bool readLazy)
+		internal TiffCodec(BitmapProvider provider, bool readLazy)
 		{
 			_stream = provider;
 			_readLazy = readLazy;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Properties
 
-		internal Dictionary<StubInvoker, DialogDictionary> FreeSelection
+		internal Dictionary<StubInvoker, DialogDictionary> TagList
 		{
 			get
 			{
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int ExitServer
+		internal int Width
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal int RebuildTextFile
+		internal int Height
 		{
 			get
 			{
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal double AttachMemory
+		internal double XResolution
 		{
 			get
 			{
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal double RebuildPath
+		internal double YResolution
 		{
 			get
 			{
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal PdfCosStream QuoteReference(bool cloneMode)
+		internal PdfCosStream ConvertToCosImage(bool cloneMode)
 		{
 			DialogDictionary photometricInterpretationObject = null;
 
@@ -578,8 +578,8 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			result[PdfNames.Subtype] = PdfNames.Image;
-			result[PdfNames.Width] = new PdfCosNumber(ExitServer);
-			result[PdfNames.Height] = new PdfCosNumber(RebuildTextFile);
+			result[PdfNames.Width] = new PdfCosNumber(Width);
+			result[PdfNames.Height] = new PdfCosNumber(Height);
 
 			if (_bitsPerComponent != null)
 			{
@@ -669,8 +669,8 @@ namespace Mivoza.Pdf.NetStandard
 						LzwFilter lzwFilter = new LzwFilter(null);
 						for (int i = 0; i < _rawData.Count; i++)
 						{
-							lzwFilter.ExitActivity(null, false);
-							var decoded = lzwFilter.SelectActivity(new MemoryStream(_rawData[i]));
+							lzwFilter.LoadContext(null, false);
+							var decoded = lzwFilter.Decode(new MemoryStream(_rawData[i]));
 
 							if (_sampleFormat == 2)
 							{
@@ -689,10 +689,10 @@ namespace Mivoza.Pdf.NetStandard
 						oStream.Position = 0;
 						if (_bitsPerComponent[0] == 1)
 						{
-							CcittEncoder encoder = new CcittEncoder(ExitServer, RebuildTextFile, oStream, (_photometricInterpretation == PathEditor.address));
+							CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, (_photometricInterpretation == PathEditor.address));
 							result.InternalStream = encoder.Encode();
 							PdfCosDictionary dictionary = new PdfCosDictionary();
-							dictionary[PdfNames.Columns] = new PdfCosNumber(ExitServer);
+							dictionary[PdfNames.Columns] = new PdfCosNumber(Width);
 							dictionary[PdfNames.K] = new PdfCosNumber(-1);
 							dictionary[PdfNames.BlackIs1] = new PdfCosBoolean(false);
 							result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.NetStandard
 				case TiffCompression.Group3Fax:
 				case TiffCompression.Group4Fax:
 					PdfCosDictionary ccittParameters = new PdfCosDictionary();
-					ccittParameters[PdfNames.Columns] = new PdfCosNumber(ExitServer);
+					ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
 					int k = (compression == TiffCompression.Group3Fax) ? 0 : ((compression == TiffCompression.CCITT1D) ? 1 : -1);
 					ccittParameters[PdfNames.K] = new PdfCosNumber(k);
 
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.NetStandard
 								rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].OpenEditor;
 							}
 
-							Toolbox builder = new Toolbox(compression, ExitServer, RebuildTextFile, height, _rawData, rowsPerStrip);
+							Toolbox builder = new Toolbox(compression, Width, Height, height, _rawData, rowsPerStrip);
 							oStream = builder.NavigateAssembly();
 						}
 						else
@@ -763,7 +763,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 
 						oStream.Position = 0;
-						CcittEncoder encoder = new CcittEncoder(ExitServer, RebuildTextFile, oStream, false);
+						CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
 						result.InternalStream = encoder.Encode();
 					}
 
@@ -790,8 +790,8 @@ namespace Mivoza.Pdf.NetStandard
 					alphaMaskStreamObject = new PdfCosStream();
 				}
 
-				alphaMaskStreamObject[PdfNames.Width] = new PdfCosNumber(ExitServer);
-				alphaMaskStreamObject[PdfNames.Height] = new PdfCosNumber(RebuildTextFile);
+				alphaMaskStreamObject[PdfNames.Width] = new PdfCosNumber(Width);
+				alphaMaskStreamObject[PdfNames.Height] = new PdfCosNumber(Height);
 				alphaMaskStreamObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 				alphaMaskStreamObject[PdfNames.Subtype] = PdfNames.Image;
 				alphaMaskStreamObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
@@ -819,7 +819,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfBlockStream result = new PdfBlockStream();
 			int sourceSize = 0;
 			int destinationSize = 0;
-			int width = ExitServer;
+			int width = Width;
 			// RGBA -> RGB + alpha
 			bool hasAlpha = false;
 			if (photometricInterpretation == PathEditor.outputMap)
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.NetStandard
 			switch (_compression)
 			{
 				case TiffCompression.Uncompressed:
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -909,16 +909,16 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(buffer, 0, read);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.AdobeDeflate:
@@ -929,7 +929,7 @@ namespace Mivoza.Pdf.NetStandard
 					var ms = new PdfMemoryStream(8388608);
 					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 						ms.Position = 0;
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 
@@ -1014,9 +1014,9 @@ namespace Mivoza.Pdf.NetStandard
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.LZW:
@@ -1045,15 +1045,15 @@ namespace Mivoza.Pdf.NetStandard
 						maxDataIndex++;
 					}
 
-					int width = ExitServer;
+					int width = Width;
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
 					{
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
 						rawDataIndex = 0;
 						dataIndex = 0;
-						lzwFilter.ExitActivity(null, true);
+						lzwFilter.LoadContext(null, true);
 						lzwFilter.BeginDecode();
 
 						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.NetStandard
 							ms2.Position = 0;
 							ms3.Position = 0;
 
-							lzwFilter.UpdateAction();
+							lzwFilter.Reset();
 							lzwFilter.Decode(ms2, ms3);
 
 							bufferT = ms3.Buffer;
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 					}
@@ -1125,15 +1125,15 @@ namespace Mivoza.Pdf.NetStandard
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 				case TiffCompression.CCITT1D:
 				case TiffCompression.Group3Fax:
 				case TiffCompression.Group4Fax:
 					PdfCosDictionary ccittParameters = new PdfCosDictionary();
-					ccittParameters[PdfNames.Columns] = new PdfCosNumber(ExitServer);
+					ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
 					int k2 = (_compression == TiffCompression.Group3Fax) ? 0 : ((_compression == TiffCompression.CCITT1D) ? 1 : -1);
 					ccittParameters[PdfNames.K] = new PdfCosNumber(k2);
 
@@ -1163,8 +1163,8 @@ namespace Mivoza.Pdf.NetStandard
 					if ((_compression == TiffCompression.Group4Fax) || (_compression == TiffCompression.CCITT1D))
 					{
 						List<byte[]> dataList = new List<byte[]>();
-						int totalHeight = RebuildTextFile;
-						int currentHeight = RebuildTextFile;
+						int totalHeight = Height;
+						int currentHeight = Height;
 						for (int i = 0; i < _stripOffsets.Length; i++)
 						{
 							outputStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
@@ -1177,7 +1177,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								currentHeight = Math.Min(totalHeight, height2);
 							}
-							Toolbox fixer = new Toolbox(_compression, ExitServer, currentHeight, height2, dataList, rowsPerStrip);
+							Toolbox fixer = new Toolbox(_compression, Width, currentHeight, height2, dataList, rowsPerStrip);
 							stream3 = fixer.NavigateAssembly();
 							stream3.WriteTo(oStream);
 							totalHeight -= height2;
@@ -1206,9 +1206,9 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					oStream.Position = 0;
-					CcittEncoder encoder = new CcittEncoder(ExitServer, RebuildTextFile, oStream, false);
+					CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
 					oStream = (PdfBlockStream)encoder.Encode();
-					oStream = (PdfBlockStream)parameters.UpdateAction.UncheckStore(oStream, (int)streamOffset, 0);
+					oStream = (PdfBlockStream)parameters.UpdateAction.EncryptStream(oStream, (int)streamOffset, 0);
 
 					oStream.WriteTo(parameters.ExitActivity);
 					break;
@@ -1248,7 +1248,7 @@ namespace Mivoza.Pdf.NetStandard
 			switch (_compression)
 			{
 				case TiffCompression.Uncompressed:
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -1265,16 +1265,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							var totalwriten = stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.AdobeDeflate:
@@ -1285,7 +1285,7 @@ namespace Mivoza.Pdf.NetStandard
 					var ms = new PdfMemoryStream(8388608);
 					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 
 						ms.Position = 0;
@@ -1335,16 +1335,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.LZW:
@@ -1359,15 +1359,15 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						maxDataIndex = 4;
 					}
-					int width = ExitServer;
+					int width = Width;
 
-					parameters.UpdateAction.AttachProject((int)streamOffset, 0);
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
 					{
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
 						rawDataIndex = 0;
 						dataIndex = 0;
-						lzwFilter.ExitActivity(null, true);
+						lzwFilter.LoadContext(null, true);
 						lzwFilter.BeginDecode();
 
 						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
@@ -1416,16 +1416,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.QuoteBitmap(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
 
-					parameters.UpdateAction.SplitPciture(parameters.ExitActivity);
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
 					break;
 
 				case TiffCompression.JPEG:
