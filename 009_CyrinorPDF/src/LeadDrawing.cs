@@ -7,8 +7,8 @@ using Mivoza.Pdf.Graphics;
 using NLog;
 using Cyrinor.PDF;
 using Cyrinor.ECG;
-using Cyrinor.ECG.SCP2000;
-using PDFCore;
+using static Cyrinor.ECG.SCP2000;
+using static Cyrinor.PDF.PDFCore;
 using Cyrinor.ECG.SCPDefs;
 using System.Linq;
 
@@ -241,7 +241,7 @@ namespace  Cyrinor.PDF
             {
                 for (int leadindex = 0; leadindex < Rhythm.LeadsCount; leadindex++)
                 {
-                    short[] filt = LPFilter.FilterLead(LpFilter.Value, SmoothingFilter
+                    short[] filt = LPFilter.FilterLead((LPFilter.LPFreq)(int)LpFilter.Value, SmoothingFilter
                         , 1000000 / Rhythm.SamplesDuration_us, Rhythm.Samples[leadindex].LeadData);
                     for (int cnt = 0; cnt < Rhythm.Samples[leadindex].LeadData.Length; cnt++)
                     {

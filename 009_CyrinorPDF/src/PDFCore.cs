@@ -1123,16 +1123,16 @@ namespace Cyrinor.PDF
             }
 
             int ageType = 0;
-            scp_record.SCPGetInteger(SCPDefs.TAGS.AGE, ref PdfData.age, ref ageType);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.AGE, out PdfData.age, out ageType);
             PdfData.ageunit = (SCPDefs.AGE_TYPE)ageType;
             int race;
             scp_record.SCPGetInteger(SCPDefs.TAGS.RACE, out race);
             PdfData.Race = (SCPDefs.RACE)race;
 
             int heightUnit = 0, weightUnit = 0;
-            scp_record.SCPGetInteger(SCPDefs.TAGS.HEIGHT, ref PdfData.height, ref heightUnit);
-            scp_record.SCPGetInteger(SCPDefs.TAGS.WEIGHT, ref PdfData.weight, ref weightUnit);
-            scp_record.SCPGetInteger(SCPDefs.TAGS.MEASURED_BLOOD_PRESSURE, ref PdfData.BPSystolic, ref PdfData.BPDiastolic);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.HEIGHT, out PdfData.height, out heightUnit);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.WEIGHT, out PdfData.weight, out weightUnit);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.MEASURED_BLOOD_PRESSURE, out PdfData.BPSystolic, out PdfData.BPDiastolic);
 
             PdfData.weightunit = (SCPDefs.WEIGHT)weightUnit;
             PdfData.heightunit = (SCPDefs.HEIGHT)heightUnit;
@@ -1177,8 +1177,8 @@ namespace Cyrinor.PDF
             PdfData.Qtcb = FormatMeasure(scp_record.QTC_Bazett);
             PdfData.Qtcf = FormatMeasure(scp_record.QTC_Fridericia);
             PdfData.Assi = FormatMeasure(scp_record.Axis[(int)SCPDefs.AXIS.P]) + "/" + FormatMeasure(scp_record.Axis[(int)SCPDefs.AXIS.QRS]) + "/" + FormatMeasure(scp_record.Axis[(int)SCPDefs.AXIS.T]);
-            PdfData.RV56 = FormatDecimalMeasure(scp_record.MaxRV5V6);
-            PdfData.Sv1 = FormatDecimalMeasure(scp_record.MaxSV1);
+            PdfData.RV56 = FormatDecimalMeasure(scp_record.MaxAbsRv5Rv6);
+            PdfData.Sv1 = FormatDecimalMeasure(scp_record.AbsSv1);
             PdfData.SokLyon = FormatDecimalMeasure(scp_record.SokolowLyonIndex);
             PdfData.Interpretation = scp_record.SCPGetString(SCPDefs.TAGS.INTERPRETIVE_STATEMENTS);
             int confirmCode;
@@ -1218,7 +1218,7 @@ namespace Cyrinor.PDF
             float hp = 0;
             int sps = 0, lp_scp = 0;
             bool m = false;
-            scp_record.SCPGetFilterInfo(ref hp, ref sps, ref lp_scp, ref m);
+            scp_record.SCPGetFilterInfo(out hp, out sps, out lp_scp, out m);
 
             // The configured low-pass value replaces the record's value only when the record's
             // flag is false and the setting is not off.
@@ -1617,7 +1617,7 @@ namespace Cyrinor.PDF
                 data = ms.GetBuffer();
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data, false))
             {
 
                 PDFCore pdf = new PDFCore();
@@ -1752,11 +1752,11 @@ namespace Cyrinor.PDF
                 {
                     PdfData.Race = SCPDefs.RACE.BLACK;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.White)
+                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Caucasian)
                 {
                     PdfData.Race = SCPDefs.RACE.CAUCASIAN;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.NativeAmerican)
+                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Indian)
                 {
                     PdfData.Race = SCPDefs.RACE.AMERIND;
                 }
@@ -1764,29 +1764,17 @@ namespace Cyrinor.PDF
                 {
                     PdfData.Race = SCPDefs.RACE.HISPANIC;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.MiddleEastern)
-                {
-                    // Categories with no SCP equivalent are folded into the closest SCP race code.
-                    // Unknown values become UNSPECIFIED.
-                    PdfData.Race = SCPDefs.RACE.CAUCASIAN;
-                }
                 else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Other)
                 {
                     PdfData.Race = SCPDefs.RACE.OTHER;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Unsupported)
-                {
-                    PdfData.Race = SCPDefs.RACE.UNSUPPORTED;
-                }
                 else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.PacificIslander)
                 {
+                    // Categories with no SCP equivalent are folded into the closest SCP race code.
+                    // Unknown values become UNSPECIFIED.
                     PdfData.Race = SCPDefs.RACE.ORIENTAL;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Latino)
-                {
-                    PdfData.Race = SCPDefs.RACE.HISPANIC;
-                }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.NotSelected)
+                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Undefined)
                 {
                     PdfData.Race = SCPDefs.RACE.UNSPECIFIED;
                 }
@@ -1799,24 +1787,24 @@ namespace Cyrinor.PDF
             if (xml_exam.Measures.Weight != null)
             {
                 PdfData.weight = (int)xml_exam.Measures.Weight.Value.Value;
-                if (xml_exam.Measures.Weight.Units == WeightUnits.G)
+                if (xml_exam.Measures.Weight.Units == WeightUnits.Grams)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.GR;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Pounds)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.ImperialStone)
                 {
-                    // Pounds and Feet have no SCP unit here and are reported as NOT_SPECIFIED.
+                    // Stones and Meters have no SCP unit here and are reported as NOT_SPECIFIED.
                     PdfData.weightunit = SCPDefs.WEIGHT.NOT_SPECIFIED;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Kg)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.Kilogram)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.KG;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Oz)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.Ounce)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.OZ;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Lb)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.Pound)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.PD;
                 }
@@ -1829,7 +1817,7 @@ namespace Cyrinor.PDF
             if (xml_exam.Measures.Height != null)
             {
                 PdfData.height = (int)xml_exam.Measures.Height.Value.Value;
-                if (xml_exam.Measures.Height.Units == HeightUnits.Cm)
+                if (xml_exam.Measures.Height.Units == HeightUnits.Centimeters)
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.CM;
                 }
@@ -1837,11 +1825,11 @@ namespace Cyrinor.PDF
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.INCH;
                 }
-                else if (xml_exam.Measures.Height.Units == HeightUnits.Feet)
+                else if (xml_exam.Measures.Height.Units == HeightUnits.Meter)
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.NOT_SPECIFIED;
                 }
-                else if (xml_exam.Measures.Height.Units == HeightUnits.Mm)
+                else if (xml_exam.Measures.Height.Units == HeightUnits.Millimeters)
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.MM;
                 }
@@ -1887,7 +1875,7 @@ namespace Cyrinor.PDF
                 foreach (EcgMeasureWithAlgorithm<Int32, Cyrinor.ECGXmlLibrary.EcgIntervalUnits, Cyrinor.ECGXmlLibrary.QTCAlgorithm> qtc in xml_exam.Annotations.Measures.QTC)
                 {
                     // Only the Fridericia QTc is used. If several are present, the last one wins.
-                    if (qtc.Algorithm == ECGXmlLibrary.QTCAlgorithm.FridericiaAlgorithm)
+                    if (qtc.Algorithm == ECGXmlLibrary.QTCAlgorithm.Fridericia)
                     {
                         qtc_value = ((EcgMeasureNoUnits<int>)qtc).Value;
                     }
@@ -1919,12 +1907,11 @@ namespace Cyrinor.PDF
             PdfData.AcquiringSN = xml_exam.ExamData.Device.Serial != null ? xml_exam.ExamData.Device.Serial : PdfData.AcquiringSN;
             PdfData.Interpretation = xml_exam.Annotations != null ? xml_exam.Annotations.Conclusion : PdfData.Interpretation;
 
-            Status? statusExam = xml_exam.Annotations != null ? xml_exam.Annotations.Status : Status.NotReviewed;
+            Status? statusExam = xml_exam.Annotations != null ? xml_exam.Annotations.Status : Status.Pending;
             if (statusExam.HasValue)
             {
-                // Reviewer data is shown only for statuses other than NotReviewed and
-                // ReviewedWithError.
-                if (statusExam != Status.NotReviewed && statusExam != Status.ReviewedWithError) // display confirm info only when exam has been reviewed and not closed with automatic status
+                // Reviewer data is shown only for statuses other than Pending and Edited.
+                if (statusExam != Status.Pending && statusExam != Status.Edited) // display confirm info only when exam has been reviewed and not closed with automatic status
                 {
                     PdfData.IsConfirmed = true;
                     PdfData.ConfirmedBy = xml_exam.Annotations.ReviewerPhysician != null ? xml_exam.Annotations.ReviewerPhysician.Prefix + " " + xml_exam.Annotations.ReviewerPhysician.FamilyName + " " + xml_exam.Annotations.ReviewerPhysician.GivenName + " " + xml_exam.Annotations.ReviewerPhysician.Suffix : string.Empty;
@@ -2003,7 +1990,7 @@ namespace Cyrinor.PDF
         /// <param name="customSettingPath">Specifies any custom path of configuration file</param>
         public static void ScpToPDF(Byte[] scp, SamplesLead[] rawBuffer, Stream out_stream, Settings settings, string customSettingPath = null)
         {
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(scp))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(scp, false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.ProcessSettings(ref settings, customSettingPath, scp_file);
@@ -2187,7 +2174,7 @@ namespace Cyrinor.PDF
              */
             foreach (var oneScp in array_scp)
             {
-                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp))
+                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp, false))
                 {
                     var rhythmSet = scpData.SCPFetchRhythmLeadsSet();
                     leadRawData.Add(rhythmSet);
@@ -2299,7 +2286,7 @@ namespace Cyrinor.PDF
             PDFCore pdf = new PDFCore();
             // The first record supplies the settings, the layout and the patient data for the
             // whole merged report.
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(test_scp))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(test_scp, false))
             {
                 // IsRestOutput false selects the multi-record layout. It also enables the 25
                 // mm/s-only checks in CheckSettingsParameters.
@@ -2313,7 +2300,7 @@ namespace Cyrinor.PDF
                 pdf.PdfData.ExamDateTime = new DateTime?[array_scp.Count];
                 for (int i = 0; i < array_scp.Count; i++)
                 {
-                    using (var temp_scp = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[i]))
+                    using (var temp_scp = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[i], false))
                     {
                         var tmp_dt = temp_scp.SCPGetDate(SCPDefs.TAGS.ACQUISITION_DATE_TIME);
                         if (tmp_dt.HasValue)
@@ -2385,7 +2372,7 @@ namespace Cyrinor.PDF
         private static void PrintFooterPagesForSplit(List<byte[]> array_scp, PdfFixedDocument document, Settings settings, string customSettingPath = null)
         {
             int i = 0;
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp.First()))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp.First(), false))
             {
                 PDFCore pdf = new PDFCore();
                 settings.IsRestOutput = false;
@@ -2437,7 +2424,7 @@ namespace Cyrinor.PDF
             if (s == null)
                 s = new Settings();
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(buffer_scp))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(buffer_scp, false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.ProcessSettings(ref s, customSettingPath, scp_file);
@@ -2574,7 +2561,7 @@ namespace Cyrinor.PDF
              */
             foreach (var oneScp in array_scp)
             {
-                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp))
+                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp, false))
                 {
                     var rhythmSet = scpData.SCPFetchRhythmLeadsSet();
                     leadRawData.Add(rhythmSet);
@@ -2668,7 +2655,7 @@ namespace Cyrinor.PDF
                 }
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[0]))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[0], false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.Print = new PDFPrint();
@@ -2750,7 +2737,7 @@ namespace Cyrinor.PDF
                 data = ms.GetBuffer();
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data, false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.Print = new PDFPrint();

@@ -176,11 +176,11 @@ namespace Cyrinor.PDF
             {
                 // XOR adds Underline when the configured style lacks it, and clears it when the
                 // style already has it.
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom1.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom1.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom1.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom1.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom1.FontHeight, tmpStyle);
             SizeF sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -195,11 +195,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom2.text;
             if(this.CustomReportXML.stringcustom2.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom2.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom2.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom2.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom2.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom2.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -211,11 +211,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom3.text;
             if (this.CustomReportXML.stringcustom3.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom3.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom3.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom3.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom3.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom3.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -227,11 +227,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom4.text;
             if (this.CustomReportXML.stringcustom4.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom4.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom4.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom4.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom4.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom4.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -243,11 +243,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom5.text;
             if (this.CustomReportXML.stringcustom5.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom5.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom5.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom5.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom5.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom5.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -259,11 +259,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom6.text;
             if (this.CustomReportXML.stringcustom6.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom6.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom6.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom6.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom6.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom6.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -295,11 +295,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom7.text + PdfData.ConfirmedDate;
             if (this.CustomReportXML.stringcustom7.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom7.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom7.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom7.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom7.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom7.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -503,11 +503,11 @@ namespace Cyrinor.PDF
                 tmpString = this.CustomReportXML.stringcustom8.text;
                 if (this.CustomReportXML.stringcustom2.underlined)
                 {
-                    tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom8.type);
+                    tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type);
                 }
                 else
                 {
-                    tmpStyle = this.CustomReportXML.stringcustom8.type;
+                    tmpStyle = (FontStyle)this.CustomReportXML.stringcustom8.type;
                 }
                 fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom8.FontHeight, tmpStyle);
                 sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -520,11 +520,11 @@ namespace Cyrinor.PDF
                 tmpString = PdfData.ConfirmedBy;
                 if (this.CustomReportXML.stringcustom2.underlined)
                 {
-                    tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom8.type);
+                    tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type);
                 }
                 else
                 {
-                    tmpStyle = this.CustomReportXML.stringcustom8.type;
+                    tmpStyle = (FontStyle)this.CustomReportXML.stringcustom8.type;
                 }
                 fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom8.FontHeight, tmpStyle);
                 sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -539,11 +539,11 @@ namespace Cyrinor.PDF
                 tmpString = this.GetLocalizedString(StringtoLocalize.notconfirmed, "Not confirmed");
                 if (this.CustomReportXML.stringcustom2.underlined)
                 {
-                    tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom8.type);
+                    tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type);
                 }
                 else
                 {
-                    tmpStyle = this.CustomReportXML.stringcustom8.type;
+                    tmpStyle = (FontStyle)this.CustomReportXML.stringcustom8.type;
                 }
                 fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom8.FontHeight, tmpStyle);
                 sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);
@@ -556,11 +556,11 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom9.text;
             if (this.CustomReportXML.stringcustom9.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ this.CustomReportXML.stringcustom9.type);
+                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom9.type);
             }
             else
             {
-                tmpStyle = this.CustomReportXML.stringcustom9.type;
+                tmpStyle = (FontStyle)this.CustomReportXML.stringcustom9.type;
             }
             fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.stringcustom9.FontHeight, tmpStyle);
             sizeTmpString = xGraphics.MeasureString(tmpString, fontTextHeader);

@@ -3,7 +3,7 @@ using System.Drawing;
 using Cyrinor.ECGXmlLibrary;
 using Cyrinor.PDF_I18N;
 using NLog;
-using PDFCore;
+using static Cyrinor.PDF.PDFCore;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;

@@ -1,6 +1,6 @@
 namespace Cyrinor.PDF
 {
-    using global::PDFCore;
+    using static Cyrinor.PDF.PDFCore;
     using NLog;
     using System;
     using System.Drawing;
@@ -35,11 +35,11 @@ namespace Cyrinor.PDF
             // stringcustom8. XOR toggles underline, so it is removed if type already has it.
             if (CustomReportXML.stringcustom2.underlined)
             {
-                newStyle = CustomReportXML.stringcustom8.type ^ FontStyle.Underline; /*EXOR Operator*/
+                newStyle = (FontStyle)CustomReportXML.stringcustom8.type ^ FontStyle.Underline; /*EXOR Operator*/
             }
             else
             {
-                newStyle = CustomReportXML.stringcustom8.type;
+                newStyle = (FontStyle)CustomReportXML.stringcustom8.type;
             }
 
             string sPageNumber = GetPageNumberString(print.DocumentPages);

@@ -5,20 +5,14 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics.FormattedContent;
 using System.Timers;
 using Cyrinor.ECG;
-using Mivoza.Pdf.Content.ContentElements.GraphicsState;
-using Cyrinor.ECG.ReconstructXML;
 using System.Linq;
-using Cyrinor.WrapSigProcFlt;
 using xm = Cyrinor.ECGXmlLibrary;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Drawing.Imaging;
-using PDFCore;
-using Cyrinor.WrapSCP2000;
+using static Cyrinor.PDF.PDFCore;
 using Mivoza.Pdf.Graphics.Text;
 using Mivoza.Pdf.Content;
-using Mivoza.Pdf.Content.ContentElements;
-using Mivoza.Pdf.Resources;
 using Cyrinor.PDF_I18N;
 using NLog;
 
@@ -418,10 +412,10 @@ namespace Cyrinor.PDF
 
             //ACQ DATE
 
-            System.Collections.ObjectModel.Collection<DateTime?> ExamDT = PdfData.ExamDateTime;
+            DateTime?[] ExamDT = PdfData.ExamDateTime;
             // Only the first timestamp in the collection is used. First() throws if the collection
-            // is empty. When the first timestamp is null, col2 gets whatever TestBlock still
-            // holds, which is the text of the last block added to col1.
+            // is empty. When the first timestamp is null, col2 gets an empty time line.
+            TestBlock = string.Empty;
             if (ExamDT.First() != null)
             {
                 var ExamDateTime = ExamDT.First();

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using Mivoza.Pdf;
-using PDFCore;
+using static Cyrinor.PDF.PDFCore;
 using NLog;
 using Mivoza.Pdf.Graphics;
 

@@ -1,6 +1,5 @@
 using Cyrinor.ECG;
 using Cyrinor.PDF;
-using Cyrinor.PDF.Windows;
 using System;
 using System.Drawing;
 using System.IO;

@@ -1,5 +1,5 @@
 using Cyrinor.PDF.UI;
-using PDFCore;
+using static Cyrinor.PDF.PDFCore;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -78,7 +78,7 @@ namespace Cyrinor.PDF
 				logger.Warn("Forced AVG to speed from " + speed.ToString() + " to 25mm/s");
 				UserSettings.Speed = PrintSpeed.speed25mms;
 			}
-			LeadPDFDrawing = new LeadDrawing(bInterpretativeBeat: false);
+			LeadPDFDrawing = new LeadDrawing(compacted: false);
 			// Pixel scale must be set from this graphics surface before PixeXlmm is read back,
 			// because the logo box and layout both depend on it.
 			LeadPDFDrawing.SetPixelDimension(graphics, UserSettings, LeadsData.Rhythm.SamplesDuration_us);
@@ -87,7 +87,7 @@ namespace Cyrinor.PDF
 			// drawing starts.
 			_ = LeadsData.Rhythm.Samples[0].LeadData.Length;
 			AutoPrintLayout autoPrintLayout = null;
-			autoPrintLayout = LeadPDFDrawing.InitializePrint(print.SizePrintPlot, LeadsData, bInterpretativeBeat: true);
+			autoPrintLayout = LeadPDFDrawing.InitializePrint(print.SizePrintPlot, LeadsData, AVGattachment: true, print.CurrentPageNumber, UserSettings.Speed);
 			RectangleF empty = RectangleF.Empty;
 			if (UserSettings.IsReportLogo.GetValueOrDefault())
 			{

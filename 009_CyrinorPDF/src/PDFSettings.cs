@@ -9,7 +9,6 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Core.Cos;
 using static Cyrinor.PDF.PDFCore;
-using SCPDefs = Cyrinor.ECG.SCPDefs;
 using System.Drawing;
 
 namespace Cyrinor.PDF

@@ -1,5 +1,5 @@
 using System;
-using PDFCore;
+using static Cyrinor.PDF.PDFCore;
 using Cyrinor.PDF.UI;
 using System.Drawing;
 
@@ -69,7 +69,7 @@ namespace Cyrinor.PDF
 			Decimation = Screen.CalculateDecimation((ushort)rate, dimension, new PointF(72f, 72f));
 		}
 
-		public Decimation Decimation { get; private set; }
+		public int? Decimation { get; private set; }
 
 		public int Rate
 		{

@@ -289,7 +289,7 @@ namespace Cyrinor.PDF
 			{
 				newValue = 0;
 				int newValue2 = 0;
-				scp_record.SCPGetInteger(SCPDefs.TAGS.SCPTAG_AGE, ref newValue, ref newValue2);
+				scp_record.SCPGetInteger(SCPDefs.TAGS.SCPTAG_AGE, out newValue, out newValue2);
 				string arg = AgeUnitEnc((SCPDefs.AGE_TYPE)newValue2);
 				// Gives the number followed by its unit letter, for example 45 years gives "45Y".
 				return string.Concat(newValue, arg);
