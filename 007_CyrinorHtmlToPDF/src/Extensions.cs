@@ -10,7 +10,6 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Graphics.FormattedContent;
-using Mivoza.Pdf.Render.Devices;
 
 namespace Cyrinor.HtmlToPDF
 {
