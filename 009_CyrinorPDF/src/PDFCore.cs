@@ -143,7 +143,10 @@ namespace Cyrinor.PDF
             NotoSans_Regular,
             NotoSans_Thin,
             DejaVuSans,
-            DejaVuSans_Bold
+            DejaVuSans_Bold,
+            // The app's default report fonts; the face is not to be had here, so they stand for the Noto Sans faces.
+            ARIAL = NotoSans_Regular,
+            ARIAL_BOLD = NotoSans_Bold
         }
 
         /// <summary>
@@ -172,18 +175,45 @@ namespace Cyrinor.PDF
 
         public enum LeadView
         {
+            // The other names callers give these layouts (the app's report settings by the numbers of its views,
+            // the GDT plug-in's printer views by their rows per column) are aliases placed so that ToString() and
+            // the XML settings still give the original name of each value.
             _12x1 = 12,
             _6x2 = 24,
+            V6Col = _6x2,
             _3x1_1 = 0,
+            R121x10 = _12x1,
+            R241x10 = _6x2,
             _3x1_2 = 3,
             _3x1_3 = 6,
+            V6avFHR = _6x2,
+            R3x10Augmented = _3x1_2,
+            V1BF = _12x1,
             _3x1_4 = 9,
             _3x4 = 36,
             _3x4P1 = 37,
+            V6 = _6x2,
+            R3x10V4V6 = _3x1_4,
+            R3x10V1V3 = _3x1_3,
             _3x4P3 = 38,
+            V4avF = _3x4P1,
             _12COMPLEX = 100,
+            R371x10 = _3x4P1,
+            R361x12 = _3x4,
+            V4 = _3x4,
             _1x1 = 1,
-            _3x1 = 31
+            R3x10Limb = _3x1_1,
+            R381x12 = _3x4P3,
+            V5 = _3x4,
+            R11x10 = _1x1,
+            V5avF = _3x4P1,
+            V3 = _3x4,
+            _3x1 = 31,
+            LF = _3x1,
+            R31x10 = _3x1,
+            L = _1x1,
+            R11Dolans = _12COMPLEX,
+            V3avF = _3x4P1
         }
 
         public delegate string LocalizationHandler(PDFCore.StringtoLocalize StringHeader);
@@ -194,7 +224,9 @@ namespace Cyrinor.PDF
         {
             RestingFull = 0,
             HROnly = 1,
-            Nothing = 2
+            Nothing = 2,
+            // The app's name for the full block of global measurements with their intervals.
+            OnlyGlobalMeasurementsWithIntervals = RestingFull
         }
 
         /// <summary>
@@ -233,7 +265,14 @@ namespace Cyrinor.PDF
             speed5mms = 5,
             speed10mms = 10,
             speed25mms = 25,
-            speed50mms = 50
+            speed50mms = 50,
+            // Names the app and the GDT plug-in give these speeds.
+            Speed_25mms = speed25mms,
+            Speed_50mms = speed50mms,
+            SPEED_25 = speed25mms,
+            SPEED_50 = speed50mms,
+            S25 = speed25mms,
+            S50 = speed50mms
         }
 
         public enum StringtoLocalize
@@ -278,7 +317,7 @@ namespace Cyrinor.PDF
             qt_qtc = 37,
             qtcb = 38,
             qtcf = 39,
-            axis = 40,
+            GLOBAL_PROGRESS_MEASURE_21 = axis,
             bp = 41,
             confirmedby = 42,
             notconfirmed = 43,
@@ -288,19 +327,19 @@ namespace Cyrinor.PDF
             Herz = 47,
             off = 48,
             department = 49,
-            Pduration = 50,
+            GLOBAL_LEADTIMES_50 = Pduration,
             PRinterval = 51,
             QRSinterval = 52,
-            QTinterval = 53,
+            GLOBAL_LEADTIMES_53 = QTinterval,
             Qduration = 54,
-            Rduration = 55,
+            GLOBAL_LEADTIMES_55 = Rduration,
             Sduration = 56,
             R1duration = 57,
             S1duration = 58,
             Qamplitude = 59,
             Ramplitude = 60,
-            Samplitude = 61,
-            R1amplitude = 62,
+            GLOBAL_LEADTIMES_61 = Samplitude,
+            GLOBAL_LEADTIMES_62 = R1amplitude,
             S1amplitude = 63,
             Jpointamplitude = 64,
             Pplusamplitude = 65,
@@ -309,7 +348,7 @@ namespace Cyrinor.PDF
             Tminusamplitude = 68,
             STslope = 69,
             Pmorph = 70,
-            Tmorph = 71,
+            GLOBAL_LEADTIMES_71 = Tmorph,
             IntrDeflection = 72,
             NotUsed3 = 73,
             STampJ20 = 74,
@@ -318,7 +357,7 @@ namespace Cyrinor.PDF
             NotUsed = 77,
             NotUsed1 = 78,
             NotUsed2 = 79,
-            STRR16 = 80,
+            GLOBAL_LEADTIMES_80 = STRR16,
             STRR8 = 81,
             page = 82,
             notes = 83,
@@ -332,7 +371,45 @@ namespace Cyrinor.PDF
             Anamnesi = 91,
             DiagnosticQuestion = 92,
             Demo = 93,
-            AvgRR = 94
+            AvgRR = 94,
+            // The names the GDT result writer gives these strings (GLOBAL_LEADTIMES_n = n, GLOBAL_PROGRESS_MEASURE_13..21 =
+            // hr..axis). The resource key is ToString(), so the names are placed for it to give the original name.
+            GLOBAL_LEADTIMES_60 = Ramplitude,
+            GLOBAL_PROGRESS_MEASURE_18 = qt_qtc,
+            GLOBAL_PROGRESS_MEASURE_14 = pr,
+            GLOBAL_PROGRESS_MEASURE_16 = ms,
+            Samplitude = 61,
+            GLOBAL_LEADTIMES_76 = STampJ80,
+            GLOBAL_LEADTIMES_81 = STRR8,
+            GLOBAL_LEADTIMES_65 = Pplusamplitude,
+            Rduration = 55,
+            GLOBAL_PROGRESS_MEASURE_19 = qtcb,
+            GLOBAL_LEADTIMES_52 = QRSinterval,
+            GLOBAL_LEADTIMES_54 = Qduration,
+            GLOBAL_LEADTIMES_68 = Tminusamplitude,
+            GLOBAL_LEADTIMES_66 = Pminusamplitude,
+            GLOBAL_LEADTIMES_67 = Tplusamplitude,
+            GLOBAL_LEADTIMES_69 = STslope,
+            GLOBAL_LEADTIMES_70 = Pmorph,
+            GLOBAL_PROGRESS_MEASURE_15 = bpm,
+            GLOBAL_LEADTIMES_72 = IntrDeflection,
+            GLOBAL_LEADTIMES_75 = STampJ60,
+            GLOBAL_LEADTIMES_56 = Sduration,
+            Pduration = 50,
+            GLOBAL_PROGRESS_MEASURE_13 = hr,
+            GLOBAL_LEADTIMES_57 = R1duration,
+            GLOBAL_LEADTIMES_59 = Qamplitude,
+            QTinterval = 53,
+            GLOBAL_LEADTIMES_63 = S1amplitude,
+            GLOBAL_LEADTIMES_64 = Jpointamplitude,
+            GLOBAL_PROGRESS_MEASURE_17 = qrs,
+            GLOBAL_LEADTIMES_58 = S1duration,
+            GLOBAL_PROGRESS_MEASURE_20 = qtcf,
+            Tmorph = 71,
+            STRR16 = 80,
+            R1amplitude = 62,
+            axis = 40,
+            GLOBAL_LEADTIMES_51 = PRinterval
         }
 
         /// <summary>
