@@ -2034,7 +2034,11 @@ namespace Cyrinor.PDF
             // Load settings in settings file
             Settings saveSettings = LoadSettings(customSettingPath);
             if (saveSettings != null)
+            {
+                // The file holds no fonts ([XmlIgnore]): its gaps are filled from the processed settings.
+                saveSettings.CopyFrom(s, true);
                 s = saveSettings;
+            }
 
             pdf.PatientDataToPdf(xml_exam, s);
 

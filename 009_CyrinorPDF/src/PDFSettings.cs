@@ -492,12 +492,15 @@ namespace Cyrinor.PDF
                 {
                     if (UserSettings.DrawRestPage.GetValueOrDefault())
                     {
-                        // The custom page was appended last. It is moved to index 0 only when lead
-                        // pages exist; otherwise it is already the first page.
-                        int lastPageIndex = pdfDocument.Pages.Count - 1;
-                        PdfPage lastPage = pdfDocument.Pages[lastPageIndex];
-                        pdfDocument.Pages.RemoveAt(lastPageIndex);
-                        pdfDocument.Pages.Insert(0, lastPage);
+                        // The custom pages were appended last (an HTML template may give several).
+                        // They are moved to the front, in their order, only when lead pages exist;
+                        // otherwise they are already the first pages.
+                        for (int customPageIndex = currentPageIndex - 1; customPageIndex < pdfDocument.Pages.Count; customPageIndex++)
+                        {
+                            PdfPage customPage = pdfDocument.Pages[customPageIndex];
+                            pdfDocument.Pages.RemoveAt(customPageIndex);
+                            pdfDocument.Pages.Insert(customPageIndex - (currentPageIndex - 1), customPage);
+                        }
                     }
                 }  
                 #endregion Move Analysis page to FIRST PAGE
