@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
 							double y = pointsArray.GetElementAsNumber(2 * i + 1);
 
 							if (Page != null)
-								points[i] = new PdfPoint(x, y).AllocateNode(Page);
+								points[i] = DriveDesigner.AllocateNode(new PdfPoint(x, y), Page);
 							else
 								points[i] = new PdfPoint(x, y);
 						}
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
 					// input length.
 					if (value[i] != null)
 					{
-						PdfPoint point = value[i].JoinResource(Page);
+						PdfPoint point = DriveDesigner.JoinResource(value[i], Page);
 
 						pointsArray.Add(new PdfCosNumber(point.X));
 						pointsArray.Add(new PdfCosNumber(point.Y));

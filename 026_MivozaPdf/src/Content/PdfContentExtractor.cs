@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int k = 0; k < imgGVisaulObj.Image.ImageCorners.Length; k++)
                     {
-                        imgGVisaulObj.Image.ImageCorners[k] = imgGVisaulObj.Image.ImageCorners[k].AllocateNode(this._page);
+                        imgGVisaulObj.Image.ImageCorners[k] = DriveDesigner.AllocateNode(imgGVisaulObj.Image.ImageCorners[k], this._page);
                     }
                 }
                 else if (collection[j].Type == PdfVisualObjectType.FormXObject)
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int k = 0; k < formGVisaulObj.FormXObjectCorners.Length; k++)
                     {
-                        formGVisaulObj.FormXObjectCorners[k] = formGVisaulObj.FormXObjectCorners[k].AllocateNode(this._page);
+                        formGVisaulObj.FormXObjectCorners[k] = DriveDesigner.AllocateNode(formGVisaulObj.FormXObjectCorners[k], this._page);
                     }
 
                     this.TransformVisualObjectCoordinates(formGVisaulObj.VisualObjects);
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Content
 
                         for (int l = 0; l < glyph.GlyphCorners.Length; l++)
                         {
-                            glyph.GlyphCorners[l] = glyph.GlyphCorners[l].AllocateNode(this._page);
+                            glyph.GlyphCorners[l] = DriveDesigner.AllocateNode(glyph.GlyphCorners[l], this._page);
                         }
                     }
 
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Content
                             {
                                 for (int m = 0; m < pathGVisaulObj.PathItems[k].Points.Length; m++)
                                 {
-                                    pathGVisaulObj.PathItems[k].Points[m] = pathGVisaulObj.PathItems[k].Points[m].AllocateNode(this._page);
+                                    pathGVisaulObj.PathItems[k].Points[m] = DriveDesigner.AllocateNode(pathGVisaulObj.PathItems[k].Points[m], this._page);
                                 }
                             }
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Content
                 {
                     for (int j = 0; j < contentParser.RebuildMemory[i].ImageCorners.Length; j++)
                     {
-                        contentParser.RebuildMemory[i].ImageCorners[j] = contentParser.RebuildMemory[i].ImageCorners[j].AllocateNode(this._page);
+                        contentParser.RebuildMemory[i].ImageCorners[j] = DriveDesigner.AllocateNode(contentParser.RebuildMemory[i].ImageCorners[j], this._page);
                     }
                 }
 
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Content
                 {
                     if (context.CloseBitmap.SortQueue.VisualExtractionBounds != null)
                     {
-                        context.CloseBitmap.SortQueue.AddDialog = DriveDesigner.CloseBitmap(context.CloseBitmap.SortQueue.VisualExtractionBounds, this._page);
+                        context.CloseBitmap.SortQueue.TextConsiderationBounds = DriveDesigner.CloseBitmap(context.CloseBitmap.SortQueue.VisualExtractionBounds, this._page);
                     }
                 }
 
@@ -511,15 +511,15 @@ namespace Mivoza.Pdf.Content
 
                         for (int l = 0; l < glyph.GlyphCorners.Length; l++)
                         {
-                            glyph.GlyphCorners[l].AllocateNode(MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
+                            DriveDesigner.AllocateNode(glyph.GlyphCorners[l], MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
 
-                            glyph.TypographicGlyphCorners[l].AllocateNode(MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
+                            DriveDesigner.AllocateNode(glyph.TypographicGlyphCorners[l], MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
                         }
                     }
 
                     // Runs after the glyph corners are mapped, so work done from the glyphs sees
                     // page coordinates.
-                    txtFragment.JoinEmulator();
+                    txtFragment.UpdateFragmentCorners();
                 }
             }
 
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Content
 
                             line.TextFragments = new PdfTextFragmentCollection(nextFrag);
 
-                            line.AddDialog(this.spaceTolerance);
+                            line.GenerateText(this.spaceTolerance);
 
                             nextLine.Add(line);
 
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Content
 
                 line.TextFragments = new PdfTextFragmentCollection(nextFrag);
 
-                line.AddDialog(this.spaceTolerance);
+                line.GenerateText(this.spaceTolerance);
 
                 nextLine.Add(line);
             }
@@ -1017,7 +1017,7 @@ namespace Mivoza.Pdf.Content
                     // and matching carries on from glyph 0 of the next fragment.
                     if (subIndexGlyph >= textFragments[fragmentIndex].Glyphs.Count)
                     {
-                        var temptxtFragment = textFragments[fragmentIndex].SortQueue(subStrIndexGlyph, subIndexGlyph - subStrIndexGlyph);
+                        var temptxtFragment = textFragments[fragmentIndex].CreateSubFragment(subStrIndexGlyph, subIndexGlyph - subStrIndexGlyph);
 
                         extractedTextFragments.Add(temptxtFragment);
 
@@ -1034,7 +1034,7 @@ namespace Mivoza.Pdf.Content
                 // there.
                 if (subStrIndexGlyph != subIndexGlyph)
                 {
-                    var temptxtFragment = textFragments[fragmentIndex].SortQueue(subStrIndexGlyph, subIndexGlyph - subStrIndexGlyph);
+                    var temptxtFragment = textFragments[fragmentIndex].CreateSubFragment(subStrIndexGlyph, subIndexGlyph - subStrIndexGlyph);
 
                     extractedTextFragments.Add(temptxtFragment);
                 }

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Content
 		{
 			// The type tag set here is how callers tell form objects apart from other
 			// PdfVisualObject kinds.
-			this.type = PdfVisualObjectType.FormXObject;
+			this._Type = PdfVisualObjectType.FormXObject;
 		}
 
 		/// <summary>

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Content
 			: base(parentContainer)
 		{
 			this.image = image;
-			this.type = PdfVisualObjectType.Image;
+			this._Type = PdfVisualObjectType.Image;
 		}
 
 		/// <summary>

@@ -341,9 +341,9 @@ namespace Mivoza.Pdf.Content
 					if (this.parentContainer != null)
 					{
 						PdfContentStreamContainer rootContainer = this.parentContainer;
-						while (rootContainer.Parent != null)
+						while (rootContainer.ConnectMenu != null)
 						{
-							rootContainer = rootContainer.Parent;
+							rootContainer = rootContainer.ConnectMenu;
 						}
 
 						// This assumes the root container is a PdfPage; any other root gives a
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Content
 						PdfStructureTree structureTree = page.Document.StructureTree;
 						if (structureTree != null)
 						{
-							int structureParentsEntry = this.parentContainer.StructParents;
+							int structureParentsEntry = this.parentContainer.ViewDockingPane;
 							ActionScope structureParentsTree = structureTree.NameTree;
 							if (structureParentsTree != null)
 							{

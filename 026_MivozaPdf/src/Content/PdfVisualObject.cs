@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Content
 
 					// Nested containers such as forms are walked up to the page, because only the
 					// page reaches the document's structure tree.
-					while(rootContainer.Parent != null)
-					rootContainer = rootContainer.Parent;
+					while(rootContainer.ConnectMenu != null)
+					rootContainer = rootContainer.ConnectMenu;
 
 					PdfPage rootPage = rootContainer as PdfPage;
 
@@ -77,8 +77,8 @@ namespace Mivoza.Pdf.Content
 					if(structureTree!= null)
 					{
 						// Minus one means the owner has no entry in the parent tree.
-						int parentStructKey = _Owner.StructParentsKey;
-						ActionScope parentTreeArrayManager = structureTree.UpdateAction;
+						int parentStructKey = _Owner.ViewDockingPane;
+						ActionScope parentTreeArrayManager = structureTree.NameTree;
 						if(parentTreeArrayManager!= null && parentStructKey!= -1)
 						{
 							PdfCosObject parentArrayOrElement = parentTreeArrayManager.AddDialog(parentStructKey);

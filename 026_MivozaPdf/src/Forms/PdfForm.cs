@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Forms
 				    // field list.
 				    if (index >= 0)
 				    {
-					    m_document.Pages[index].Fields.AddField(field);
+					    m_document.Pages[index].Fields.OpenEditor(field);
 					    field.Widgets[j].Page = m_document.Pages[index];
 				    }
 			    }
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Forms
 		    var structureElement = false;
 		    for (int i = 0; i < m_document.Pages.Count; i++)
 		    {
-			    m_document.Pages[i].FlattenFields(structureElement);
+			    m_document.Pages[i].EnableDialog(structureElement);
 		    }
 
 		    // After every page is flattened the form is reset to an empty AcroForm, so the field

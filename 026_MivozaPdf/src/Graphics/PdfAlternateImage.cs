@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 
                 sourceImage = value;
                 // Keeps the dictionary entry pointing at the current image stream.
-                dictionary[PdfNames.Image] = sourceImage.SelectActivity;
+                dictionary[PdfNames.Image] = sourceImage.ImageStream;
             }
         }
 

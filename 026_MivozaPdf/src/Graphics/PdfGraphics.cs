@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Graphics
             // TopLeft images are placed directly. Any other orientation goes through a form
             // XObject built from the image, so the orientation is handled there.
             if (image.Orientation == PdfImageOrientation.TopLeft) {
-                string imageName = this.graphicsContainer.NavigateAssembly(image.SelectActivity);
+                string imageName = this.graphicsContainer.NavigateAssembly(image.ImageStream);
                 // A flip is passed on as a -1 scale factor on that axis, and 1 leaves the axis
                 // unchanged.
                 int verticalFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip

@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Graphics
 				pointdata=value;
 
 				if (pointdata!=null)
-					imageStream[PdfNames.PtData]=pointdata.JoinResource;
+					imageStream[PdfNames.PtData]=pointdata.CosPointData;
 				else
 					imageStream[PdfNames.PtData]=null;
 			}
@@ -399,11 +399,11 @@ namespace Mivoza.Pdf.Graphics
 				pdfimage = new PdfJpeg2000Image (stream);
 
 			/* Check Png image */
-			else if (PdfPngImage.ExitServer(stream)==true)
+			else if (PdfPngImage.IsPngImage(stream)==true)
 				pdfimage = new PdfPngImage(stream);
 
 			/* Check Tiff image */
-			else if (PdfTiffImage.RebuildTextFile(stream)==true)
+			else if (PdfTiffImage.IsTiffImage(stream)==true)
 				pdfimage = new PdfTiffImage(stream);
 
 			/* Check Bmp image */

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
             // Changes the source image's color space itself; the mask uses the image's own stream
             // object.
             sourceImage.ColorSpace = new PdfGrayColorSpace();
-            maskObject = sourceImage.SelectActivity;
+            maskObject = sourceImage.ImageStream;
         }
     }
 }

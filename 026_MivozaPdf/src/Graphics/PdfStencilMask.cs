@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Graphics
 
             sourceImage.ColorSpace = new PdfGrayColorSpace();
             // Marks the source image's own stream as a mask, so that image changes too.
-            sourceImage.SelectActivity[PdfNames.ImageMask] = new PdfCosBoolean(true);
-            maskObject = sourceImage.SelectActivity;
+            sourceImage.ImageStream[PdfNames.ImageMask] = new PdfCosBoolean(true);
+            maskObject = sourceImage.ImageStream;
         }
 
         internal override PdfCosObject ListMemory()

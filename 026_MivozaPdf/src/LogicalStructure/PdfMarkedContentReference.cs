@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.LogicalStructure
             if (pg != null)
             {
                 // convert to page indno
-                var pgIndno = previousAddress.Pages.ListMemory(pg);
+                var pgIndno = previousAddress.Pages.IndexOf(pg);
                 if (pgIndno != -1)
                 {
                     outputMap = previousAddress.Pages[pgIndno];

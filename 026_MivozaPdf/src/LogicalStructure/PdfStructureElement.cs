@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.LogicalStructure
             PdfCosDictionary pageDictionary = elementDictionary[PdfNames.Pg] as PdfCosDictionary;
             // The page is resolved by looking up the Pg dictionary in the document's pages. If it
             // is not found (-1), Page stays null.
-            int pageIndex = document.Pages.ListMemory(pageDictionary);
+            int pageIndex = document.Pages.IndexOf(pageDictionary);
             if (pageIndex != -1)
             {
                 page = document.Pages[pageIndex];
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     {
                         // A collection gets this element as its owner, and every structure element
                         // already in it is reparented to this element.
-                        contentCollectionValue.ExitServer = this;
+                        contentCollectionValue.Parent = this;
 
                         for (int index = 0; index < contentCollectionValue.Count; index++)
                         {

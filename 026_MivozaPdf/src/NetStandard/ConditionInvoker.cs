@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.NetStandard
 							PdfCosDictionary groupDictionary = displayXObject[PdfNames.Group] as PdfCosDictionary;
 							if (groupDictionary != null)
 							{
-								formVisObj.TransparencyGroup = PdfGroupXObject.ListMemory(groupDictionary);
+								formVisObj.TransparencyGroup = PdfGroupXObject.Construct(groupDictionary);
 							}
 
 							formVisObj.MarkedContentIdentifier = markedContentId;
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The inline image dictionary is read from workBuffer, which here holds the data
 				// between BI and ID.
-				PdfCosDictionary cleanup = windowInstance.OpenEditor(workBuffer, 0, 0);
+				PdfCosDictionary cleanup = cosReader.ParseDictionary(workBuffer, 0, 0);
 
 				PdfVisualImage image = new PdfVisualImage();
 				image.ImageID = null;
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosName patternColor = objectOperands[0] as PdfCosName;
 
 						state.StrokePatternColorID = patternColor.Value;
-						state.StrokeColorSpace = new PdfPatternColorSpace(null);
+						state.StrokeColorSpace = new PdfPatternColorSpace((PdfPattern)null);
 						state.StrokeColorSpace.BuildNetwork = patternColor.Value;
 					}
 				}
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.NetStandard
 						PdfCosName patternColor = objectOperands[0] as PdfCosName;
 
 						state.FillPatternColorID = patternColor.Value;
-						state.FillColorSpace = new PdfPatternColorSpace(null);
+						state.FillColorSpace = new PdfPatternColorSpace((PdfPattern)null);
 						state.FillColorSpace.BuildNetwork = patternColor.Value;
 					}
 				}
@@ -706,13 +706,13 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// The text state is synchronised before each delegated text operator, so the text
 				// parser sees the current Tm, font and spacing.
-				textParser.RegisterDomain(state);
+				textParser.InitializeGraphicsState(state);
 				textParser.HandleOperator(op, doubleOperands, objectOperands);
 			}
 			else if (op == PdfContentStreamOperatorType.ShowText || op == PdfContentStreamOperatorType.ShowText2 || op == PdfContentStreamOperatorType.ShowText3 ||
 					 op == PdfContentStreamOperatorType.ShowText4)
 			{
-				textParser.RegisterDomain(state);
+				textParser.InitializeGraphicsState(state);
 				textParser.HandleOperator(op, doubleOperands, objectOperands);
 
 				// The text parser collects runs in DisableStream. They are moved out here and the
@@ -733,8 +733,8 @@ namespace Mivoza.Pdf.NetStandard
 					textObject.HorizontalScaling = state.HorizontalScaling;
 					textObject.TextLeading = state.TextLeading;
 					textObject.TextRise = state.TextRise;
-					textObject.SplitPciture = state.FontDictionary;
-					textObject.QuoteBitmap = state.FontDictionaryID;
+					textObject.Font = state.FontDictionary;
+					textObject.FontKey = state.FontDictionaryID;
 					textObject.MarkedContentIdentifier = markedContentId;
 					textObject.OptionalContentGroup = CloneView;
 					visualObjects.Add(textObject);

@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (textFragment.Glyphs[i].Text == " "/* is a space char*/)
                                 {
-                                    textFragment.Glyphs.JoinResource(i);
+                                    textFragment.Glyphs.RemoveGlyph(i);
                                 }
                             }
                         }

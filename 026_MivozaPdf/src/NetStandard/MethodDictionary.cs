@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.BeginImage)
 			{
-				PdfCosDictionary imageDict = windowInstance.OpenEditor(workBuffer, 0, 0);
+				PdfCosDictionary imageDict = cosReader.ParseDictionary(workBuffer, 0, 0);
 				PdfVisualImage image = new PdfVisualImage();
 				image.ImageID = null;
 
@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.NetStandard
 					image.DpiY = image.Height * 72 / image.DisplayHeight;
 				}
 
-				if (windowInstance.CloseBitmap.ReadByte() == (int)'\r')
+				if (cosReader.Stream.ReadByte() == (int)'\r')
 				{
-					if (windowInstance.CloseBitmap.Peek() == (int)'\n')
+					if (cosReader.Stream.Peek() == (int)'\n')
 					{
-						int b = windowInstance.CloseBitmap.ReadByte();
+						int b = cosReader.Stream.ReadByte();
 					}
 				}
 

@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Metrics are cached only when they could be built. Without them,
                         // fragments get no boxes or text.
-                        PdfFontMetrics symbolContainer = PdfFontMetrics.RebuildTextFile(previousGraphicsState.FontDictionary, context.EditProcess[previousGraphicsState.FontDictionary].JoinResource);
+                        PdfFontMetrics symbolContainer = PdfFontMetrics.FromDictionaries(previousGraphicsState.FontDictionary, context.EditProcess[previousGraphicsState.FontDictionary].JoinResource);
                         if (symbolContainer != null)
                         {
                             context.ProcessSymbol[previousGraphicsState.FontDictionary] = symbolContainer;
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.NetStandard
                             // drawn on the page.
                             processToken1.TransformedFontSize = previousGraphicsState.FontSize * transformedFontSize.Y;
                             processToken1.PostScriptFontName = previousGraphicsState.NavigateToolbox();
-                            processToken1.ProcessSymbol = previousGraphicsState.FontDictionary;
+                            processToken1.Font = previousGraphicsState.FontDictionary;
                             processToken1.Glyphs = new PdfTextGlyphCollection(glyphs);
                             processToken1.MarkedContentIdentifier = this.markedContentId;
                             pathMap.Add(processToken1);
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.NetStandard
                         generatorText.FontSize = state.FontSize;
                         generatorText.TransformedFontSize = state.FontSize * transformedFontSize.Y;
                         generatorText.PostScriptFontName = state.NavigateToolbox();
-                        generatorText.ProcessSymbol = state.FontDictionary;
+                        generatorText.Font = state.FontDictionary;
                         generatorText.Glyphs = new PdfTextGlyphCollection(glyphConfiguration);
                         generatorText.MarkedContentIdentifier = markedContentId;
                         pathMap.Add(generatorText);
@@ -478,8 +478,8 @@ namespace Mivoza.Pdf.NetStandard
             matrix.Multiply(state.Tlm);
             matrix.Translate(0, state.TextRise);
             bool acm;
-            acm = fontMetrics.SortQueue;
-            fragment.BuildNetwork = acm;
+            acm = fontMetrics.UseKernTable;
+            fragment.SVGTextMatrixCorrectionFlag = acm;
             double glyphDisplacement2 = 0;
             for (int i = 0; i < glyphs.Count; i++)
             {
@@ -487,7 +487,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfPoint[] glyphTypographicCorners = glyphs[i].TypographicGlyphCorners;
                 if (!acm)
                 {
-                    glyphDisplacement = fontMetrics.JoinEmulator(glyphs[i].CloneBuilder);
+                    glyphDisplacement = fontMetrics.CharacterToGlyphIndex(glyphs[i].CloneBuilder);
                     // Word spacing applies only to single-byte code 32 that also maps to a space.
                     // It is turned into glyph units; for example, word spacing 2 at size 12 adds
                     // 2*1000/12 ≈ 166.7.
@@ -503,26 +503,26 @@ namespace Mivoza.Pdf.NetStandard
                     // At this point the X of the first corner holds the displacement written by
                     // the array branch. Subtracting it from the running pen position gives this
                     // glyph's start.
-                    glyphDisplacements[2 * i] = glyphBindProxy - glyphCorners[0].address;
+                    glyphDisplacements[2 * i] = glyphBindProxy - glyphCorners[0].X;
                     glyphDisplacements[(2 * i) + 1] = glyphDisplacement;
 
-                    glyphCorners[0].address = (glyphBindProxy - glyphCorners[0].address) * glyphScalingFactor * state.HorizontalScaling;
-                    glyphCorners[0].previousAddress = 0;
-                    glyphCorners[1].address = glyphCorners[0].address + (glyphDisplacement * glyphScalingFactor * state.HorizontalScaling);
-                    glyphCorners[1].previousAddress = 0;
-                    glyphCorners[2].address = glyphCorners[1].address;
-                    glyphCorners[2].previousAddress = glyphAscent * glyphScalingFactor;
-                    glyphCorners[3].address = glyphCorners[0].address;
-                    glyphCorners[3].previousAddress = glyphAscent * glyphScalingFactor;
+                    glyphCorners[0].X = (glyphBindProxy - glyphCorners[0].X) * glyphScalingFactor * state.HorizontalScaling;
+                    glyphCorners[0].Y = 0;
+                    glyphCorners[1].X = glyphCorners[0].X + (glyphDisplacement * glyphScalingFactor * state.HorizontalScaling);
+                    glyphCorners[1].Y = 0;
+                    glyphCorners[2].X = glyphCorners[1].X;
+                    glyphCorners[2].Y = glyphAscent * glyphScalingFactor;
+                    glyphCorners[3].X = glyphCorners[0].X;
+                    glyphCorners[3].Y = glyphAscent * glyphScalingFactor;
 
-                    glyphTypographicCorners[0].address = glyphCorners[0].address;
-                    glyphTypographicCorners[0].previousAddress = glyphDescent * glyphScalingFactor;
-                    glyphTypographicCorners[1].address = glyphCorners[1].address;
-                    glyphTypographicCorners[1].previousAddress = glyphDescent * glyphScalingFactor;
-                    glyphTypographicCorners[2].address = glyphTypographicCorners[1].address;
-                    glyphTypographicCorners[2].previousAddress = glyphAscent * glyphScalingFactor;
-                    glyphTypographicCorners[3].address = glyphTypographicCorners[0].address;
-                    glyphTypographicCorners[3].previousAddress = glyphAscent * glyphScalingFactor;
+                    glyphTypographicCorners[0].X = glyphCorners[0].X;
+                    glyphTypographicCorners[0].Y = glyphDescent * glyphScalingFactor;
+                    glyphTypographicCorners[1].X = glyphCorners[1].X;
+                    glyphTypographicCorners[1].Y = glyphDescent * glyphScalingFactor;
+                    glyphTypographicCorners[2].X = glyphTypographicCorners[1].X;
+                    glyphTypographicCorners[2].Y = glyphAscent * glyphScalingFactor;
+                    glyphTypographicCorners[3].X = glyphTypographicCorners[0].X;
+                    glyphTypographicCorners[3].Y = glyphAscent * glyphScalingFactor;
 
                     // Character spacing is added after every glyph, in the same thousandths units
                     // as the widths.
@@ -530,31 +530,31 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    double[] displacementVector = fontMetrics.ExitServer(glyphs[i].CloneBuilder);
+                    double[] displacementVector = fontMetrics.GetSidebearings(glyphs[i].CloneBuilder);
                     glyphDisplacement = displacementVector[1] * 2;
                     glyphDisplacements[2 * i] = 0;
                     glyphDisplacements[2 * i + 1] = glyphDisplacement;
 
-                    glyphDisplacement2 = glyphCorners[0].address;
+                    glyphDisplacement2 = glyphCorners[0].X;
                     // In this branch each glyph is centred on X, and Y goes down by the running
                     // sum in setCorners.
-                    glyphCorners[0].address = -displacementVector[1] * glyphScalingFactor * state.HorizontalScaling;
-                    glyphCorners[0].previousAddress = ((-displacementVector[2]) + setCorners - glyphDisplacement2) * glyphScalingFactor;
-                    glyphCorners[1].address = glyphCorners[0].address + (glyphDisplacement * glyphScalingFactor * state.HorizontalScaling);
-                    glyphCorners[1].previousAddress = glyphCorners[0].previousAddress;
-                    glyphCorners[2].address = glyphCorners[1].address;
-                    glyphCorners[2].previousAddress = glyphCorners[1].previousAddress + (displacementVector[2] * glyphScalingFactor);
-                    glyphCorners[3].address = glyphCorners[0].address;
-                    glyphCorners[3].previousAddress = glyphCorners[0].previousAddress + (displacementVector[2] * glyphScalingFactor);
+                    glyphCorners[0].X = -displacementVector[1] * glyphScalingFactor * state.HorizontalScaling;
+                    glyphCorners[0].Y = ((-displacementVector[2]) + setCorners - glyphDisplacement2) * glyphScalingFactor;
+                    glyphCorners[1].X = glyphCorners[0].X + (glyphDisplacement * glyphScalingFactor * state.HorizontalScaling);
+                    glyphCorners[1].Y = glyphCorners[0].Y;
+                    glyphCorners[2].X = glyphCorners[1].X;
+                    glyphCorners[2].Y = glyphCorners[1].Y + (displacementVector[2] * glyphScalingFactor);
+                    glyphCorners[3].X = glyphCorners[0].X;
+                    glyphCorners[3].Y = glyphCorners[0].Y + (displacementVector[2] * glyphScalingFactor);
 
-                    glyphTypographicCorners[0].address = glyphCorners[0].address;
-                    glyphTypographicCorners[0].previousAddress = glyphCorners[0].previousAddress + ((displacementVector[0] + displacementVector[2]) * glyphScalingFactor);
-                    glyphTypographicCorners[1].address = glyphCorners[1].address;
-                    glyphTypographicCorners[1].previousAddress = glyphCorners[0].previousAddress + ((displacementVector[0] + displacementVector[2]) * glyphScalingFactor);
-                    glyphTypographicCorners[2].address = glyphTypographicCorners[1].address;
-                    glyphTypographicCorners[2].previousAddress = glyphCorners[2].previousAddress;
-                    glyphTypographicCorners[3].address = glyphTypographicCorners[0].address;
-                    glyphTypographicCorners[3].previousAddress = glyphCorners[3].previousAddress;
+                    glyphTypographicCorners[0].X = glyphCorners[0].X;
+                    glyphTypographicCorners[0].Y = glyphCorners[0].Y + ((displacementVector[0] + displacementVector[2]) * glyphScalingFactor);
+                    glyphTypographicCorners[1].X = glyphCorners[1].X;
+                    glyphTypographicCorners[1].Y = glyphCorners[0].Y + ((displacementVector[0] + displacementVector[2]) * glyphScalingFactor);
+                    glyphTypographicCorners[2].X = glyphTypographicCorners[1].X;
+                    glyphTypographicCorners[2].Y = glyphCorners[2].Y;
+                    glyphTypographicCorners[3].X = glyphTypographicCorners[0].X;
+                    glyphTypographicCorners[3].Y = glyphCorners[3].Y;
 
                     double verticalDisplacement = displacementVector[0];
                     // A zero first component falls back to the negated third one, so the pen still
@@ -586,11 +586,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (options != null)
             {
-                if (options.AddDialog != null)
+                if (options.TextConsiderationBounds != null)
                 {
                     // Clipping can remove glyphs and returns a shorter displacement array, so the
                     // gap test below sees only the kept glyphs.
-                    glyphDisplacements = ClipGlyphsToRectangle(glyphs, options.AddDialog, options.IncludePartialMatches, glyphDisplacements);
+                    glyphDisplacements = ClipGlyphsToRectangle(glyphs, options.TextConsiderationBounds, options.IncludePartialMatches, glyphDisplacements);
                 }
             }
 
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
                 newGlyph.TypographicGlyphCorners[3].Y = glyphs[index - 1].TypographicGlyphCorners[2].Y;
             }
 
-            glyphs.AllocateNode(index, newGlyph);
+            glyphs.InsertGlyph(index, newGlyph);
         }
 
         /// <summary>
@@ -722,7 +722,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    glyphs.JoinResource(j);
+                    glyphs.RemoveGlyph(j);
                 }
             }
 

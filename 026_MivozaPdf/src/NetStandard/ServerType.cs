@@ -79,6 +79,19 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
+        /// Like CloneBuilder(text); when the text is absolute its leading slash is kept as the
+        /// name's slash and the rest is escaped.
+        /// </summary>
+        internal static string CloneBuilder(string text, bool isAbsolute)
+        {
+            if (isAbsolute && text != null && text.StartsWith("/"))
+            {
+                return "/" + CloneBuilder(text.Substring(1));
+            }
+            return CloneBuilder(text);
+        }
+
+        /// <summary>
         /// Undoes CloneBuilder: #xx sequences become bytes, read as UTF-8.
         /// </summary>
         internal static string BatchBuildClient(string name)

@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Inline images are not tokenized like other operators. The dictionary is parsed
                 // here, then the raw bytes up to EI are read from the underlying stream. This
                 // branch is kept out of the generic re-emit at the end of the method.
-                PdfCosDictionary dic = this.windowInstance.OpenEditor(this.workBuffer);
+                PdfCosDictionary dic = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
 
                 if (this.layerDepth > 0)
                 {
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The first byte after ID is the single whitespace separator. A CR followed by LF
                 // is taken as one separator.
-                int b = this.windowInstance.CloseBitmap.ReadByte();
+                int b = this.cosReader.Stream.ReadByte();
 
                 if (this.layerDepth > 0)
                 {
@@ -302,9 +302,9 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (b == '\r')
                 {
-                    if (this.windowInstance.CloseBitmap.Peek() == '\n')
+                    if (this.cosReader.Stream.Peek() == '\n')
                     {
-                        b = this.windowInstance.CloseBitmap.ReadByte();
+                        b = this.cosReader.Stream.ReadByte();
 
                         if (this.layerDepth > 0)
                         {
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     while (remaining > 0)
                     {
-                        int t = this.windowInstance.CloseBitmap.Read(buff, 0, (int)Math.Min(remaining, (long)buff.Length));
+                        int t = this.cosReader.Stream.Read(buff, 0, (int)Math.Min(remaining, (long)buff.Length));
 
                         if (t <= 0)
                         {
@@ -384,7 +384,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     // With an unknown length, one byte is primed so the EI scan has a current
                     // character.
-                    b = this.windowInstance.CloseBitmap.ReadByte();
+                    b = this.cosReader.Stream.ReadByte();
 
                     if (this.layerDepth > 0)
                     {
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (b == 'E')
                     {
-                        b = this.windowInstance.CloseBitmap.ReadByte();
+                        b = this.cosReader.Stream.ReadByte();
 
                         if (this.layerDepth > 0)
                         {
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (b == 'I')
                         {
-                            if (ServerType.CloseBitmap(this.windowInstance.CloseBitmap.Peek()))
+                            if (ServerType.CloseBitmap(this.cosReader.Stream.Peek()))
                             {
                                 if (ServerType.CloseBitmap(prevChar) || prevChar == '>' || prevChar == '~')
                                 {
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     prevChar = b;
-                    b = this.windowInstance.CloseBitmap.ReadByte();
+                    b = this.cosReader.Stream.ReadByte();
 
                     if (this.layerDepth > 0)
                     {
@@ -633,7 +633,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (doubleOperands[0] > 0)
                     {
-                        PathEventArgs.ListMemory(this.contentStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        PathEventArgs.ListMemory(this.contentStream, new ArraySegment<double>(doubleOperands, 1, (int)doubleOperands[0]).ToArray());
                     }
 
                     for (int i = 0; i < objectOperands.Count; i++)
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (doubleOperands[0] > 0)
                     {
-                        PathEventArgs.ListMemory(this.contentStream, doubleOperands, 1, (int)doubleOperands[0]);
+                        PathEventArgs.ListMemory(this.contentStream, new ArraySegment<double>(doubleOperands, 1, (int)doubleOperands[0]).ToArray());
                     }
                 }
 

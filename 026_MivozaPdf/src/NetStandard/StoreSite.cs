@@ -127,14 +127,14 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inline image data is skipped byte by byte until an EI delimiter, so image bytes
                 // are not parsed as operators.
-                PdfCosDictionary imageDictionary = windowInstance.OpenEditor(workBuffer, 0, 0);
-                int hiByte = windowInstance.CloseBitmap.ReadByte();
+                PdfCosDictionary imageDictionary = cosReader.ParseDictionary(workBuffer, 0, 0);
+                int hiByte = cosReader.Stream.ReadByte();
                 // A CR LF pair after the image dictionary is consumed as one line ending.
                 if (hiByte == '\r')
                 {
-                    if (windowInstance.CloseBitmap.Peek() == '\n')
+                    if (cosReader.Stream.Peek() == '\n')
                     {
-                        hiByte = windowInstance.CloseBitmap.ReadByte();
+                        hiByte = cosReader.Stream.ReadByte();
                     }
                 }
                 int hiPrev = 0;
@@ -142,10 +142,10 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (hiByte == 'E')
                     {
-                        hiByte = windowInstance.CloseBitmap.ReadByte();
+                        hiByte = cosReader.Stream.ReadByte();
                         if (hiByte == 'I')
                         {
-                            if (ServerType.CloseBitmap(windowInstance.CloseBitmap.Peek()))
+                            if (ServerType.CloseBitmap(cosReader.Stream.Peek()))
                             {
                                 if (ServerType.CloseBitmap(hiPrev))
                                 {
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                     hiPrev = hiByte;
-                    hiByte = windowInstance.CloseBitmap.ReadByte();
+                    hiByte = cosReader.Stream.ReadByte();
                 }
             }
             else if (op == PdfContentStreamOperatorType.BeginMarkedContentPropertyList)
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.NetStandard
                     base.HandleOperator(op, doubleOperands, objectOperands);
                     // The original bytes are re-read and copied, so kept operators keep their
                     // exact source form.
-                    windowInstance.CloseBitmap.Position = this.operatorStartIndex;
+                    cosReader.Stream.Position = this.operatorStartIndex;
                     while (size > 0)
                     {
                         int count = (int)Math.Min(size, this.copyBuffer.Length);
-                        count = windowInstance.CloseBitmap.Read(this.copyBuffer, 0, count);
+                        count = cosReader.Stream.Read(this.copyBuffer, 0, count);
                         this.outputStream.Write(copyBuffer, 0, count);
                         size -= count;
                     }

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 				int bd = (outputMap != 0) ? ab / outputMap : 0;
 				if (bd != y)
 				{
-					if (bd >= containerSet.Length)
+					if (bd >= containerSet.Count)
 					{
 						throw new TiffDecodeException("Missing strip data for TIFF image");
 					}

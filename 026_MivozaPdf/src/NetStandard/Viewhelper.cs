@@ -75,15 +75,15 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inline image data is raw bytes, so it is skipped by hand until the end marker
                 // rather than tokenised.
-                PdfCosDictionary parameters = this.windowInstance.OpenEditor(this.workBuffer, 0, 0);
+                PdfCosDictionary parameters = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
 
-                int current = this.windowInstance.CloseBitmap.ReadByte();
+                int current = this.cosReader.Stream.ReadByte();
                 // A CR LF pair after the image dictionary counts as one delimiter.
                 if (current == '\r')
                 {
-                    if (this.windowInstance.CloseBitmap.Peek() == '\n')
+                    if (this.cosReader.Stream.Peek() == '\n')
                     {
-                        current = this.windowInstance.CloseBitmap.ReadByte();
+                        current = this.cosReader.Stream.ReadByte();
                     }
                 }
 
@@ -93,13 +93,13 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (current == 'E')
                     {
-                        current = this.windowInstance.CloseBitmap.ReadByte();
+                        current = this.cosReader.Stream.ReadByte();
                         if (current == 'I')
                         {
                             // EI ends the data only when both the next byte and the preceding byte
                             // pass the ServerType check, or the preceding byte is '>' or '~';
                             // otherwise the bytes are image data.
-                            if (ServerType.CloseBitmap(this.windowInstance.CloseBitmap.Peek()))
+                            if (ServerType.CloseBitmap(this.cosReader.Stream.Peek()))
                             {
                                 if (ServerType.CloseBitmap(previous) || previous == '>' || previous == '~')
                                 {
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
 
                     previous = current;
-                    current = this.windowInstance.CloseBitmap.ReadByte();
+                    current = this.cosReader.Stream.ReadByte();
                 }
 
             }

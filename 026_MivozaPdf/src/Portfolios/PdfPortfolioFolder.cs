@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Portfolios
                     if (thumbnail != null)
                     {
 
-                        memory[PdfNames.Thumb] = thumbnail.SelectActivity;
+                        memory[PdfNames.Thumb] = thumbnail.ImageStream;
                     }
                     else
                     {

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Spatial
             this.address = address;
         }
 
-        internal PdfCosDictionary JoinResource
+        internal PdfCosDictionary CosPointData
         {
             get
             {

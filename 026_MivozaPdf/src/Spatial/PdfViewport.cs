@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (outputMap != null)
                 {
-                    address[PdfNames.Measure] = outputMap.CloseAspect;
+                    address[PdfNames.Measure] = outputMap.CosMeasure;
                 }
                 else
                 {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (containerSet != null)
                 {
-                    address[PdfNames.PtData] = containerSet.JoinResource;
+                    address[PdfNames.PtData] = containerSet.CosPointData;
                 }
                 else
                 {

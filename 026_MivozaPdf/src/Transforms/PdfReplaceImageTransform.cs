@@ -98,15 +98,15 @@ namespace Mivoza.Pdf.Transforms
 						{
 							PdfReplaceImageEventArgs eargs = new PdfReplaceImageEventArgs(newBuilder, oldresult.ImageID);
 							this.replaceImageHandler(this, eargs);
-							// Nothing changes unless a handler sets CloneBuilder; without it the
+							// Nothing changes unless a handler sets UpdateImage; without it the
 							// original operator is written back as is.
-							if(eargs.CloneBuilder)
+							if(eargs.UpdateImage)
 							{
 								if(eargs.NewImage != null)
 								{
 									// The new image is stored under NewImageID, replacing any
 									// existing entry with that name.
-									XObjects[eargs.NewImageID] = eargs.NewImage.SelectActivity;
+									XObjects[eargs.NewImageID] = eargs.NewImage.ImageStream;
 									input = new PdfDisplayImageXObjectOperator(eargs.NewImageID);
 								}
 								else
