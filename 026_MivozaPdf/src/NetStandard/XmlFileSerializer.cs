@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.NetStandard
             FormToken reader = new FormToken(stream);
 
             ResourceFactory header = ReadHeader(reader);
-            PartitionEventArgs extendedMetrics = ReadExtendedMetrics(reader, header.childUrl);
-            string fontName = ReadName(reader, header.cancelList);
+            PartitionEventArgs extendedMetrics = ReadExtendedMetrics(reader, (long)header.dfExtMetricsOffset);
+            string fontName = ReadName(reader, (long)header.dfDriverInfo);
             int nameStart;
             int nameEnd;
             // An empty stored name falls back to the file name without directory or extension,
@@ -41,39 +41,39 @@ namespace Mivoza.Pdf.NetStandard
                 nameEnd = (nameEnd < nameStart) ? this.address.Length : nameEnd;
                 fontName = this.address.Substring(nameStart, nameEnd - nameStart);
             }
-            int[] widths = ReadWidths(reader, header.propStoreCount, header.containerInitialized, header.generatorCount);
+            int[] widths = ReadWidths(reader, (long)header.dfExtentTable, header.dfFirstChar, header.dfLastChar);
             SymbolSettings metrics = new SymbolSettings();
             metrics.RebuildPath = fontName;
             // Low bit of rootContainer set, or two equal header values, selects the -20 left bound
             // instead of -100.
-            metrics.AttachProject = ((header.rootContainer & 1) == 1 || header.keywordsAvailable == header.urlHandle);
-            metrics.ConnectDockingPane = header.parentWindow;
-            metrics.ReduceForm = extendedMetrics.outputMap;
-            metrics.ConnectDeployment = extendedMetrics.parentContainer;
+            metrics.AttachProject = ((header.dfPitchAndFamily & 1) == 1 || header.dfAvgWidth == header.dfMaxWidth);
+            metrics.ConnectDockingPane = header.dfAscent;
+            metrics.ReduceForm = extendedMetrics.dsTechnology;
+            metrics.ConnectDeployment = extendedMetrics.dsPassthrough;
             metrics.SplitPciture = new double[] {
                 metrics.AttachProject ? -20 : -100,
-                -(extendedMetrics.parentContainer + 5),
-                header.urlHandle + 10,
-                header.parentWindow + 5
+                -(extendedMetrics.dsPassthrough + 5),
+                header.dfMaxWidth + 10,
+                header.dfAscent + 5
             };
 
             // idHandle is read in tenths, so a stored 120 becomes 12.0.
-            metrics.AllocateDockingPane = ((float)extendedMetrics.idHandle) / 10;
+            metrics.AllocateDockingPane = ((float)extendedMetrics.dsLogPixelsX) / 10;
             metrics.AllocateView = 80;
-            metrics.GenerateBuilder = extendedMetrics.containerSet;
-            metrics.ViewDockingPane = header.containerInitialized;
-            metrics.NavigateAssembly = header.generatorCount;
+            metrics.GenerateBuilder = extendedMetrics.dsClip;
+            metrics.ViewDockingPane = header.dfFirstChar;
+            metrics.NavigateAssembly = header.dfLastChar;
             double spaceWidth = 0;
             // The loop covers firstChar..lastChar inclusive, matching the widths array length;
             // codes outside that range keep their default widths.
-            for (int charCode = header.containerInitialized; charCode <= header.generatorCount; charCode++)
+            for (int charCode = header.dfFirstChar; charCode <= header.dfLastChar; charCode++)
             {
-                metrics.OpenVector[charCode] = widths[charCode - header.containerInitialized];
+                metrics.OpenVector[charCode] = widths[charCode - header.dfFirstChar];
                 // The width of code 32 is kept separately; it stays 0 when the range does not
                 // include 32.
                 if (charCode == 32)
                 {
-                    spaceWidth = widths[charCode - header.containerInitialized];
+                    spaceWidth = widths[charCode - header.dfFirstChar];
                 }
             }
             metrics.RemoveFile = spaceWidth;
@@ -87,42 +87,42 @@ namespace Mivoza.Pdf.NetStandard
         private ResourceFactory ReadHeader(BitmapProvider reader)
         {
             ResourceFactory header = new ResourceFactory();
-            header.address = reader.CloseBitmap();
-            header.previousAddress = reader.CloneBuilder();
-            header.outputMap = reader.CloseAspect(60);
-            header.containerSet = reader.CloseBitmap();
-            header.variableEnabled = reader.CloseBitmap();
-            header.parentContainer = reader.CloseBitmap();
-            header.idHandle = reader.CloseBitmap();
-            header.parentWindow = reader.CloseBitmap();
-            header.parentUrl = reader.CloseBitmap();
-            header.uriList = reader.CloseBitmap();
-            header.versionCount = (byte)reader.BatchBuildClient();
-            header.sessionEnabled = (byte)reader.BatchBuildClient();
-            header.currentName = (byte)reader.BatchBuildClient();
-            header.lastKeywords = reader.CloseBitmap();
-            header.captionAvailable = (byte)reader.BatchBuildClient();
-            header.pathToken = reader.CloseBitmap();
-            header.nextGenerator = reader.CloseBitmap();
-            header.rootContainer = (byte)reader.BatchBuildClient();
-            header.keywordsAvailable = reader.CloseBitmap();
-            header.urlHandle = reader.CloseBitmap();
-            header.containerInitialized = (byte)reader.BatchBuildClient();
-            header.generatorCount = (byte)reader.BatchBuildClient();
-            header.lockDisposed = (byte)reader.BatchBuildClient();
-            header.rootData = (byte)reader.BatchBuildClient();
-            header.rootNode = reader.CloseBitmap();
-            header.activeUserData = reader.CloneBuilder();
-            header.lockCollection = reader.CloneBuilder();
-            header.managerID = reader.CloneBuilder();
-            header.windowInstance = reader.CloneBuilder();
-            header.idList = reader.CloseBitmap();
-            header.childUrl = reader.CloneBuilder();
-            header.propStoreCount = reader.CloneBuilder();
-            header.pathMap = reader.CloneBuilder();
-            header.dataEnabled = reader.CloneBuilder();
-            header.managerCollection = reader.CloneBuilder();
-            header.cancelList = reader.CloneBuilder();
+            header.dfVersion = reader.CloseBitmap();
+            header.dfSize = reader.CloneBuilder();
+            header.dfCopyright = reader.CloseAspect(60);
+            header.dfType = reader.CloseBitmap();
+            header.dfPoints = reader.CloseBitmap();
+            header.dfVertRes = reader.CloseBitmap();
+            header.dfHorizRes = reader.CloseBitmap();
+            header.dfAscent = reader.CloseBitmap();
+            header.dfInternalLeading = reader.CloseBitmap();
+            header.dfExternalLeading = reader.CloseBitmap();
+            header.dfItalic = (byte)reader.BatchBuildClient();
+            header.dfUnderline = (byte)reader.BatchBuildClient();
+            header.dfStrikeOut = (byte)reader.BatchBuildClient();
+            header.dfWeight = reader.CloseBitmap();
+            header.dfCharSet = (byte)reader.BatchBuildClient();
+            header.dfPixWidth = reader.CloseBitmap();
+            header.dfPixHeight = reader.CloseBitmap();
+            header.dfPitchAndFamily = (byte)reader.BatchBuildClient();
+            header.dfAvgWidth = reader.CloseBitmap();
+            header.dfMaxWidth = reader.CloseBitmap();
+            header.dfFirstChar = (byte)reader.BatchBuildClient();
+            header.dfLastChar = (byte)reader.BatchBuildClient();
+            header.dfDefaultChar = (byte)reader.BatchBuildClient();
+            header.dfBreakChar = (byte)reader.BatchBuildClient();
+            header.dfWidthBytes = reader.CloseBitmap();
+            header.dfDevice = reader.CloneBuilder();
+            header.dfFace = reader.CloneBuilder();
+            header.dfBitsPointer = reader.CloneBuilder();
+            header.dfBitsOffset = reader.CloneBuilder();
+            header.dfSizeFields = reader.CloseBitmap();
+            header.dfExtMetricsOffset = reader.CloneBuilder();
+            header.dfExtentTable = reader.CloneBuilder();
+            header.dfOriginTable = reader.CloneBuilder();
+            header.dfPairKernTable = reader.CloneBuilder();
+            header.dfTrackKernTable = reader.CloneBuilder();
+            header.dfDriverInfo = reader.CloneBuilder();
             return header;
         }
 
@@ -134,20 +134,20 @@ namespace Mivoza.Pdf.NetStandard
             reader.OpenEditor.Seek(offset, SeekOrigin.Begin);
 
             PartitionEventArgs extendedMetrics = new PartitionEventArgs();
-            extendedMetrics.address = reader.CloseBitmap();
+            extendedMetrics.dsVersion = reader.CloseBitmap();
             // Skips a fixed 12-byte block to keep the later fields aligned.
-            extendedMetrics.previousAddress = reader.CloseAspect(12);
-            extendedMetrics.outputMap = reader.CloseBitmap();
-            extendedMetrics.containerSet = reader.CloseBitmap();
-            extendedMetrics.variableEnabled = reader.CloseBitmap();
-            extendedMetrics.parentContainer = reader.CloseBitmap();
-            extendedMetrics.idHandle = reader.ListMemory();
-            extendedMetrics.parentWindow = reader.ListMemory();
-            extendedMetrics.parentUrl = reader.ListMemory();
-            extendedMetrics.uriList = reader.ListMemory();
-            extendedMetrics.versionCount = reader.ListMemory();
-            extendedMetrics.sessionEnabled = reader.ListMemory();
-            extendedMetrics.currentName = reader.ListMemory();
+            extendedMetrics.dsDriverName = reader.CloseAspect(12);
+            extendedMetrics.dsTechnology = reader.CloseBitmap();
+            extendedMetrics.dsClip = reader.CloseBitmap();
+            extendedMetrics.dsClip2 = reader.CloseBitmap();
+            extendedMetrics.dsPassthrough = reader.CloseBitmap();
+            extendedMetrics.dsLogPixelsX = reader.ListMemory();
+            extendedMetrics.dsLogPixelsY = reader.ListMemory();
+            extendedMetrics.dsLogPoints = reader.ListMemory();
+            extendedMetrics.dsBitsPerPel = reader.ListMemory();
+            extendedMetrics.dsPelsWidth = reader.ListMemory();
+            extendedMetrics.dsPelsHeight = reader.ListMemory();
+            extendedMetrics.dsPolygonalCaps = reader.ListMemory();
             return extendedMetrics;
         }
 
