@@ -319,9 +319,9 @@ namespace Mivoza.Pdf
                 PdfCosDictionary resourceProperties = resources[PdfNames.Properties] as PdfCosDictionary;
                 if (resourceProperties != null)
                 {
-                    // ListMemory stays set while the groups are added and is cleared once the loop
+                    // AllowChanges stays set while the groups are added and is cleared once the loop
                     // ends.
-                    optionalContentGroups.ListMemory = true;
+                    optionalContentGroups.AllowChanges = true;
 
                     foreach (string key in resourceProperties.Keys)
                     {
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf
                             {
                                 PdfOptionalContentGroup group =
                                     new PdfOptionalContentGroup((PdfCosDictionary) groupDictionary);
-                                optionalContentGroups.AddDialog(key, group);
+                                optionalContentGroups.AddWithReference(key, group);
 
                                 // With no ON array every group defaults to On. With an ON array, a
                                 // group not listed in it keeps its constructor default. The OFF
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf
                         }
                     }
 
-                    optionalContentGroups.ListMemory = false;
+                    optionalContentGroups.AllowChanges = false;
                 }
             }
         }

@@ -122,20 +122,20 @@ namespace Mivoza.Pdf
 
                     for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
                     {
-                        PdfOptionalContentGroup ocg = _document.OptionalContentProperties.AllGroups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].AddDialog);
+                        PdfOptionalContentGroup ocg = _document.OptionalContentProperties.AllGroups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].CosDictionary);
 
                         // A group the document already knows for the same COS object replaces the
                         // page's own entry, so the page and the document share one instance.
-                        // ListMemory is set only around that single assignment.
+                        // AllowChanges is set only around that single assignment.
                         if (ocg == null)
                         {
                             _document.OptionalContentProperties.AllGroups.Add(newItem.OptionalContentGroups[i]);
                         }
                         else
                         {
-                            newItem.OptionalContentGroups.ListMemory = true;
+                            newItem.OptionalContentGroups.AllowChanges = true;
                             newItem.OptionalContentGroups[i] = ocg;
-                            newItem.OptionalContentGroups.ListMemory = false;
+                            newItem.OptionalContentGroups.AllowChanges = false;
                         }
                     }
                 }

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Actions
 			}
 			// Groups are added after the most recent state, so order of calls decides which state
 			// each group gets.
-			pdfCosArray.Add(ocg.AddDialog);
+			pdfCosArray.Add(ocg.CosDictionary);
 		}
 	}
 }

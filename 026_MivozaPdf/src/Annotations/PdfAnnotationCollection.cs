@@ -33,7 +33,21 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfAnnotation this[int index]
         {
-            get { return items[index]; }
+            get
+            {
+                return items[index];
+            }
+            internal set
+            {
+                // The new annotation takes the place of the old one, in /Annots as well.
+                items[index] = value;
+                value.Page = page;
+                PdfCosArray annots = GetAnnots(false);
+                if (annots != null && index < annots.Length)
+                {
+                    annots[index] = value.GenerateEditor;
+                }
+            }
         }
 
         /// <summary>

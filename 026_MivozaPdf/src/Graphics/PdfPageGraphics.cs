@@ -152,19 +152,19 @@ namespace Mivoza.Pdf.Graphics
 
             // Links the group's resource name to its dictionary, so the marked-content operator
             // below can refer to it.
-            properties[ocg.CloneBuilder] = ocg.AddDialog;
+            properties[ocg.ReferenceString] = ocg.CosDictionary;
 
 
             page.Document.OptionalContentProperties.AllGroups.Add(ocg);
-            // Adds each group to the page list once; ListMemory is on only during the add.
+            // Adds each group to the page list once; AllowChanges is on only during the add.
             if (page.OptionalContentGroups.IndexOf(ocg) == -1)
             {
-                page.OptionalContentGroups.ListMemory = true;
+                page.OptionalContentGroups.AllowChanges = true;
                 page.OptionalContentGroups.Add(ocg);
-                page.OptionalContentGroups.ListMemory = false;
+                page.OptionalContentGroups.AllowChanges = false;
             }
 
-            ProcessHelper.SplitLine(this.CloseBitmap.InternalStream, ocg.CloneBuilder);
+            ProcessHelper.SplitLine(this.CloseBitmap.InternalStream, ocg.ReferenceString);
         }
 
         /// <summary>

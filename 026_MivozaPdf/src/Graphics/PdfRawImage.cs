@@ -67,7 +67,8 @@ namespace Mivoza.Pdf.Graphics
 			else
 			{
 				// Without compression the stream is wrapped as is and no /Filter entry is written.
-				imageStream = new PdfBlockStream(stream);
+				imageStream = new PdfBlockStream();
+				imageStream.AllocateAssistant(stream);
 			}
 			this.ImageStream.InternalStream = imageStream;
 		}
