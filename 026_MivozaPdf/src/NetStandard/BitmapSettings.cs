@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
 				return glyph;
 			}
 			MethodLayout lookup = this.InsertAssistant.FreeDialog.RegisterServer[lookupIndex] as MethodLayout;
-			return lookup != null ? lookup.DisposeBookmark(glyph) : glyph;
+			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
 		}
 
 		internal static BitmapSettings FindSolution(Stream address)

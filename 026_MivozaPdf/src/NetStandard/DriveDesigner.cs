@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				cropBox = page.MediaBox;
 			}
-			PdfPoint point = new PdfPoint((double)source.address, (double)source.previousAddress);
+			PdfPoint point = new PdfPoint((double)source.X, (double)source.Y);
 			AllocateNode(point, cropBox.LLX, cropBox.LLY, cropBox.URX, cropBox.URY, page.Rotation);
 			return point;
 		}
@@ -53,34 +53,34 @@ namespace Mivoza.Pdf.NetStandard
 				case 90:
 					// At 90 degrees the axes swap: visual x comes from page y and visual y from
 					// page x, both measured from the lower-left corner.
-					x = point.previousAddress - lly;
-					y = point.address - llx;
+					x = point.Y - lly;
+					y = point.X - llx;
 					break;
 
 				case -180:
 				case 180:
-					x = urx - point.address;
-					y = point.previousAddress - lly;
+					x = urx - point.X;
+					y = point.Y - lly;
 					break;
 
 				case -90:
 				case 270:
 					// At 270 degrees both axes swap and flip, measured from the upper-right
 					// corner.
-					x = ury - point.previousAddress;
-					y = urx - point.address;
+					x = ury - point.Y;
+					y = urx - point.X;
 					break;
 
 				case 0:
-					x = point.address - llx;
+					x = point.X - llx;
 					// With no rotation, visual y runs downward from the top edge, so it is ury
 					// minus page y.
-					y = ury - point.previousAddress;
+					y = ury - point.Y;
 					break;
 			}
 
-			point.address = x;
-			point.previousAddress = y;
+			point.X = x;
+			point.Y = y;
 		}
 
 

@@ -130,6 +130,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		}
 
 		/// <summary>
+		/// Fills the array with the next bytes.
+		/// </summary>
+		internal static void ExtractAssistant(Stream stream, byte[] values, ref bool isValid)
+		{
+			ReadBytes(stream, values, values.Length, ref isValid);
+		}
+
+		/// <summary>
 		/// Fills the array with big-endian uint16 values.
 		/// </summary>
 		internal static void DisposeMethod(Stream stream, ushort[] values, ref bool isValid)
