@@ -251,7 +251,8 @@ namespace Mivoza.Pdf.Core.Security
 		private void GeneratePermissions(byte[] encryptionKey)
 		{
 			byte[] permissionsData = new byte[16];
-			long permissions = this.Permissions;
+			// P is a 32-bit signed value; widening it keeps the upper 32 bits set, as /Perms requires.
+			long permissions = (int)this.Permissions;
 
 			for (int i = 0; i < 8; i++)
 			{
