@@ -457,12 +457,14 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Shows an encoded string: a literal or hex string with Tj, an array with TJ.
+		/// Shows encoded text with TJ: the fonts give one string, or strings with the kerning and
+		/// justification adjustments between them, e.g. (a)-250( b).
 		/// </summary>
 		internal static void EditPartition(Stream stream, byte[] encodedText)
 		{
+			Write(stream, "[");
 			stream.Write(encodedText, 0, encodedText.Length);
-			Write(stream, encodedText.Length > 0 && encodedText[0] == '[' ? " TJ\n" : " Tj\n");
+			Write(stream, "] TJ\n");
 		}
 
 		/// <summary>A whole text object showing one encoded string at (x, y).</summary>

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Core.Filters;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// The content stream a page graphics writes to. The page's coordinate transform is put in
+	/// The content stream a page graphics writes to. The page's coordinate transform is kept in
 	/// front of what was drawn (ConnectDockingPane); the content is compressed when the graphics
 	/// is closed (SearchWindow).
 	/// </summary>
@@ -13,6 +13,7 @@ namespace Mivoza.Pdf.NetStandard
 		private bool firstStream;
 		private bool unicodeStrict;
 		private bool showInvisibleText;
+		private int headerLength;
 
 		/// <param name="firstStream">True for the first stream of the graphics, false for one that continues it.</param>
 		/// <param name="unicodeStrict">Carried on to the streams that continue this one.</param>
@@ -33,7 +34,8 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Puts the bytes in front of the content written so far.
+		/// Puts the bytes (the page transform) in front of the content drawn so far, in place of
+		/// those put there before, as the page box changes.
 		/// </summary>
 		internal void ConnectDockingPane(byte[] buffer, int offset, int count)
 		{
@@ -41,7 +43,8 @@ namespace Mivoza.Pdf.NetStandard
 			SetLength(0);
 			Position = 0;
 			Write(buffer, offset, count);
-			Write(content, 0, content.Length);
+			Write(content, headerLength, content.Length - headerLength);
+			headerLength = count;
 		}
 
 		/// <summary>

@@ -1,0 +1,195 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The drawing jobs of the library: vector graphics, text in standard and embedded fonts,
+    /// formatted text laid out in a box; checked with Debian's poppler-utils.
+    /// </summary>
+    public class GraphicsTests
+    {
+        private const string DejaVuSans = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(tool, arguments);
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        private static string Save(PdfFixedDocument document)
+        {
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+            PdfTestFiles.AssertValid(path);
+            return path;
+        }
+
+        /// <summary>
+        /// Renders the first page at 72 dpi (one pixel per point) and returns a pixel reader.
+        /// </summary>
+        private static Func<int, int, (int R, int G, int B)> Render(string path)
+        {
+            string prefix = Path.Combine(Path.GetTempPath(), "render-" + Guid.NewGuid().ToString("N"));
+            Run("pdftoppm", "-r 72 -f 1 -l 1 -singlefile \"" + path + "\" \"" + prefix + "\"");
+            byte[] ppm = File.ReadAllBytes(prefix + ".ppm");
+            int position = 0;
+            string[] header = new string[4];
+            for (int i = 0; i < 4; i++)
+            {
+                while (char.IsWhiteSpace((char)ppm[position])) position++;
+                int start = position;
+                while (!char.IsWhiteSpace((char)ppm[position])) position++;
+                header[i] = System.Text.Encoding.ASCII.GetString(ppm, start, position - start);
+            }
+            int width = int.Parse(header[1]);
+            int data = position + 1;
+            return (x, y) => (ppm[data + 3 * (y * width + x)], ppm[data + 3 * (y * width + x) + 1], ppm[data + 3 * (y * width + x) + 2]);
+        }
+
+        /// <summary>
+        /// The text lines pdftotext finds, with their boxes (xMin, yMin, xMax, yMax) and words.
+        /// </summary>
+        private static (double[] Box, string Text)[] Lines(string path)
+        {
+            string xml = Run("pdftotext", "-bbox-layout \"" + path + "\" -");
+            return Regex.Matches(xml, "<line xMin=\"([^\"]+)\" yMin=\"([^\"]+)\" xMax=\"([^\"]+)\" yMax=\"([^\"]+)\">(.*?)</line>", RegexOptions.Singleline)
+                .Cast<Match>()
+                .Select(m => (Enumerable.Range(1, 4).Select(i => double.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray(),
+                    string.Join(" ", Regex.Matches(m.Groups[5].Value, ">([^<]+)</word>").Cast<Match>().Select(w => w.Groups[1].Value))))
+                .ToArray();
+        }
+
+        [Fact]
+        public void LinesRectanglesAndPathsAreDrawnWithPensAndBrushesInRgb()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfPen red = new PdfPen(new PdfRgbColor(255, 0, 0), 4);
+            page.Graphics.DrawLine(red, 50, 50, 300, 50);
+            page.Graphics.DrawRectangle(red, new PdfBrush(new PdfRgbColor(0, 0, 255)), 50, 100, 200, 100);
+            PdfPath triangle = new PdfPath();
+            triangle.StartSubpath(300, 100);
+            triangle.AddLineTo(400, 100);
+            triangle.AddLineTo(350, 200);
+            triangle.CloseSubpath();
+            page.Graphics.DrawPath(new PdfBrush(new PdfRgbColor(0, 255, 0)), triangle);
+
+            var pixel = Render(Save(document));
+            // Coordinates run from the top-left corner of the page, y downwards.
+            Assert.Equal((255, 0, 0), pixel(175, 50));
+            Assert.Equal((255, 0, 0), pixel(50, 150));
+            Assert.Equal((0, 0, 255), pixel(150, 150));
+            Assert.Equal((0, 255, 0), pixel(350, 150));
+            Assert.Equal((255, 255, 255), pixel(380, 180));
+            Assert.Equal((255, 255, 255), pixel(150, 742));
+        }
+
+        [Fact]
+        public void TextInAStandardFontIsWrittenWithoutEmbedding()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("Heart rate 72 bpm", new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 12), new PdfBrush(PdfRgbColor.Black), 40, 60);
+            string path = Save(document);
+
+            string fonts = Run("pdffonts", "\"" + path + "\"");
+            Assert.Matches(@"Helvetica-Bold\s+Type 1\s+WinAnsi\s+no\s+no", fonts);
+            var line = Assert.Single(Lines(path));
+            Assert.Equal("Heart rate 72 bpm", line.Text);
+            // The text starts at x and hangs from y, as wide as the standard metrics make it.
+            Assert.InRange(line.Box[0], 39.5, 40.5);
+            Assert.InRange(line.Box[1], 59, 63);
+            Assert.InRange(line.Box[2] - line.Box[0], 100, 120);
+        }
+
+        [Fact]
+        public void TextInAnEmbeddedTrueTypeFontKeepsItsLettersAndOnlyTheUsedGlyphs()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfUnicodeTrueTypeFont font;
+            using (FileStream stream = File.OpenRead(DejaVuSans))
+            {
+                font = new PdfUnicodeTrueTypeFont(stream, 14, true);
+            }
+            page.Graphics.DrawString("Grüße Привет Ωμέγα", font, new PdfBrush(PdfRgbColor.Black), 50, 100);
+            string path = Save(document);
+
+            string fonts = Run("pdffonts", "\"" + path + "\"");
+            Assert.Matches(@"[A-Z]{6}\+DejaVuSans\s+CID TrueType\s+Identity-H\s+yes\s+yes\s+yes", fonts);
+            Assert.Equal("Grüße Привет Ωμέγα", Assert.Single(Lines(path)).Text);
+            // A subset: the whole document is far smaller than the font file.
+            Assert.True(new FileInfo(path).Length < new FileInfo(DejaVuSans).Length / 5);
+        }
+
+        private static PdfFormattedContent Paragraph(string text, PdfStringHorizontalAlign align)
+        {
+            PdfFormattedParagraph paragraph = new PdfFormattedParagraph();
+            paragraph.HorizontalAlign = align;
+            paragraph.Blocks.Add(new PdfFormattedTextBlock(text, new PdfStandardFont(PdfStandardFontFace.Helvetica, 12)));
+            PdfFormattedContent content = new PdfFormattedContent();
+            content.Paragraphs.Add(paragraph);
+            return content;
+        }
+
+        private const string Sentence = "The recording shows a regular sinus rhythm with normal axis and no acute changes";
+
+        [Fact]
+        public void AFormattedParagraphWrapsInsideItsRectangleWithItsAlignment()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfFormattedContent right = Paragraph(Sentence, PdfStringHorizontalAlign.Right);
+            page.Graphics.DrawFormattedContent(right, 100, 100, 200, 300);
+            PdfFormattedContent justified = Paragraph(Sentence, PdfStringHorizontalAlign.Justified);
+            page.Graphics.DrawFormattedContent(justified, 100, 400, 200, 300);
+            var lines = Lines(Save(document));
+
+            var rightLines = lines.Where(l => l.Box[1] < 400).ToArray();
+            var justifiedLines = lines.Where(l => l.Box[1] >= 400).ToArray();
+            Assert.True(rightLines.Length >= 3);
+            Assert.Equal(Sentence, string.Join(" ", rightLines.Select(l => l.Text)));
+            Assert.Equal(Sentence, string.Join(" ", justifiedLines.Select(l => l.Text)));
+            // Right aligned: every line ends at the right edge; justified: all lines but the last
+            // fill the width, the last one is left aligned.
+            Assert.All(rightLines, l => Assert.InRange(l.Box[2], 299, 300.5));
+            Assert.All(rightLines, l => Assert.True(l.Box[0] >= 100));
+            Assert.All(justifiedLines.Take(justifiedLines.Length - 1), l => Assert.InRange(l.Box[2] - l.Box[0], 198, 200.5));
+            Assert.InRange(justifiedLines.Last().Box[0], 99.5, 100.5);
+            Assert.True(justifiedLines.Last().Box[2] < 299);
+            // Lines follow each other one line height (the font size) apart, from the top of the box.
+            Assert.InRange(rightLines[1].Box[1] - rightLines[0].Box[1], 11.5, 12.5);
+            Assert.Equal(12.0 * rightLines.Length, right.Height, 3);
+        }
+
+        [Fact]
+        public void SplittingByABoxTakesTheLinesThatFitAndKeepsTheRest()
+        {
+            PdfFormattedContent content = Paragraph(Sentence, PdfStringHorizontalAlign.Left);
+            PdfFormattedContent first = content.SplitByBox(200, 30);
+
+            Assert.Equal(24.0, first.Height, 3);
+            Assert.True(content.Height > 0);
+            PdfFormattedContent rest = content.SplitByBox(200, 1000);
+            Assert.Equal(0.0, content.Height, 3);
+            Assert.Equal(Sentence, (first.ToString() + " " + rest.ToString()).Replace("  ", " ").Trim());
+            Assert.Null(Paragraph(Sentence, PdfStringHorizontalAlign.Left).SplitByBox(200, 5));
+        }
+    }
+}
