@@ -105,9 +105,12 @@ namespace Mivoza.Pdf
             set { SetText(PdfNames.ModDate, DialogToken.CloneBuilder(value)); }
         }
 
+        /// <summary>
+        /// A missing entry reads as an empty string.
+        /// </summary>
         private string GetText(PdfCosName key)
         {
-            return cosDictionary.FetchText(key);
+            return cosDictionary.FetchText(key) ?? "";
         }
 
         private void SetText(PdfCosName key, string value)
