@@ -56,6 +56,9 @@ namespace Mivoza.Pdf
                 PdfPage page = new PdfPage(document.ViewDockingPane.SortQueue.InsertComponent[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
 
                 page.Document = document;
+                // The page's annotations are read once it knows its document, which resolves
+                // their references.
+                page.HideOptions();
 
                 page.ContentStreamContainer.SortGroup = false;
                 

@@ -1,0 +1,222 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.FlowDocument;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.FormattedContent;
+using Mivoza.Pdf.Standards;
+using Mivoza.Pdf.Transforms;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The image, flow document, PDF/A, annotation/form, extraction and transform jobs of the PDF
+    /// library, checked with poppler-utils and qpdf.
+    /// </summary>
+    public class FeatureTests
+    {
+        // An 8x8 RGBA PNG (left half red, right half blue, top half half-transparent).
+        private const string PngBase64 = "iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAYAAADED76LAAAAHklEQVR4nGP4z8DQgIwZGP6jYvoo+I+M0bj/6aAAAFLzb6EeLKuAAAAAAElFTkSuQmCC";
+
+        // A 16x16 baseline JPEG (left half red, right half blue).
+        private const string JpegBase64 = "/9j/4AAQSkZJRgABAQEASABIAAD/2wBDAAgGBgcGBQgHBwcJCQgKDBQNDAsLDBkSEw8UHRofHh0aHBwgJC4nICIsIxwcKDcpLDAxNDQ0Hyc5PTgyPC4zNDL/2wBDAQkJCQwLDBgNDRgyIRwhMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjIyMjL/wAARCAAQABADASIAAhEBAxEB/8QAHwAAAQUBAQEBAQEAAAAAAAAAAAECAwQFBgcICQoL/8QAtRAAAgEDAwIEAwUFBAQAAAF9AQIDAAQRBRIhMUEGE1FhByJxFDKBkaEII0KxwRVS0fAkM2JyggkKFhcYGRolJicoKSo0NTY3ODk6Q0RFRkdISUpTVFVWV1hZWmNkZWZnaGlqc3R1dnd4eXqDhIWGh4iJipKTlJWWl5iZmqKjpKWmp6ipqrKztLW2t7i5usLDxMXGx8jJytLT1NXW19jZ2uHi4+Tl5ufo6erx8vP09fb3+Pn6/8QAHwEAAwEBAQEBAQEBAQAAAAAAAAECAwQFBgcICQoL/8QAtREAAgECBAQDBAcFBAQAAQJ3AAECAxEEBSExBhJBUQdhcRMiMoEIFEKRobHBCSMzUvAVYnLRChYkNOEl8RcYGRomJygpKjU2Nzg5OkNERUZHSElKU1RVVldYWVpjZGVmZ2hpanN0dXZ3eHl6goOEhYaHiImKkpOUlZaXmJmaoqOkpaanqKmqsrO0tba3uLm6wsPExcbHyMnK0tPU1dbX2Nna4uPk5ebn6Onq8vP09fb3+Pn6/9oADAMBAAIRAxEAPwDi65CuvrkK+l8O/wDmJ/7c/wDbj6/jz/mH/wC3/wD20//Z";
+
+        private const string DejaVuSans = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+        private const string IccProfile = "/usr/share/color/icc/sRGB.icc";
+
+        private static string Run(string tool, string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(tool, arguments);
+            start.RedirectStandardOutput = true;
+            start.RedirectStandardError = true;
+            using (Process process = Process.Start(start))
+            {
+                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        [Fact]
+        public void PngAndJpegImagesAreDrawnOnAPage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawImage(new PdfPngImage(new MemoryStream(Convert.FromBase64String(PngBase64))), 50, 50, 80, 80);
+            page.Graphics.DrawImage(new PdfJpegImage(new MemoryStream(Convert.FromBase64String(JpegBase64))), 200, 50, 160, 160);
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfTestFiles.AssertValid(path);
+            string[] lines = Run("pdfimages", "-list \"" + path + "\"").Split('\n');
+            // page num type width height color comp bpc enc ...
+            Assert.Contains(lines, l => l.Contains(" image ") && l.Contains("8     8  rgb") && l.Contains(" image "));
+            Assert.Contains(lines, l => l.Contains(" smask ") && l.Contains("8     8  gray"));
+            Assert.Contains(lines, l => l.Contains(" image ") && l.Contains("16    16  rgb") && l.Contains(" jpeg "));
+        }
+
+        [Fact]
+        public void FlowDocumentWithHeaderParagraphAndTableRunsOverTwoPages()
+        {
+            PdfFlowDocument flow = new PdfFlowDocument(new PdfFlowDocumentDefaults());
+            PdfFlowDocumentHeader header = new PdfFlowDocumentHeader();
+            header.Content.Add(new PdfFlowTextContent(Formatted("ECG report header", 10)));
+            flow.HeadersFooters.MainHeader = header;
+
+            flow.AddContent(new PdfFlowTextContent(Formatted("Resting ECG of the patient, recorded at rest.", 12)));
+            PdfFlowTableContent table = new PdfFlowTableContent(2);
+            for (int i = 0; i < 80; i++)
+            {
+                table.Rows.Add(new PdfFlowTableRow("Lead " + i, (i * 10) + " uV"));
+            }
+            flow.AddContent(table);
+            string path = PdfTestFiles.NewPath();
+            flow.Save(path);
+
+            PdfTestFiles.AssertValid(path);
+            Assert.Contains("Pages:           2", PdfTestFiles.PdfInfo(path, null));
+            string first = Run("pdftotext", "-f 1 -l 1 -layout \"" + path + "\" -");
+            string second = Run("pdftotext", "-f 2 -l 2 -layout \"" + path + "\" -");
+            Assert.Contains("ECG report header", first);
+            Assert.Contains("Resting ECG of the patient", first);
+            Assert.Contains("Lead 0", first);
+            Assert.Contains("ECG report header", second);
+            Assert.Contains("Lead 79", second);
+            Assert.Contains("790 uV", second);
+        }
+
+        private static PdfFormattedContent Formatted(string text, double size)
+        {
+            PdfFormattedContent content = new PdfFormattedContent();
+            content.Paragraphs.Add(new PdfFormattedParagraph(text, new PdfStandardFont(PdfStandardFontFace.Helvetica, size)));
+            return content;
+        }
+
+        [Fact]
+        public void DocumentSavedAsPdfA3aHasOutputIntentAndXmpMetadata()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "ECG";
+            document.DocumentInformation.Author = "Cardiology";
+            document.XmpMetadata = new PdfXmpMetadata();
+            PdfIccColorSpace icc = new PdfIccColorSpace();
+            icc.IccProfile = File.ReadAllBytes(IccProfile);
+            PdfOutputIntent intent = new PdfOutputIntent();
+            intent.Type = PdfOutputIntentType.PdfA;
+            intent.Info = "sRGB IEC61966-2.1";
+            intent.OutputConditionIdentifier = "Custom";
+            intent.DestinationOutputProfile = icc;
+            document.OutputIntents = new PdfOutputIntentCollection();
+            document.OutputIntents.Add(intent);
+            PdfPage page = document.Pages.Add();
+            using (FileStream font = File.OpenRead(DejaVuSans))
+            {
+                page.Graphics.DrawString("Heart rate 72 bpm", new PdfUnicodeTrueTypeFont(font, 12, true), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            }
+            string path = PdfTestFiles.NewPath();
+            using (FileStream output = File.Create(path))
+            {
+                PdfAFormatter.Save(document, output, PdfAFormat.PdfA3a);
+            }
+
+            PdfTestFiles.AssertValid(path);
+            string meta = Run("pdfinfo", "-meta \"" + path + "\"");
+            Assert.Contains("<pdfaid:part>3</pdfaid:part>", meta);
+            Assert.Contains("<pdfaid:conformance>A</pdfaid:conformance>", meta);
+            Assert.Contains("ECG", meta);
+            string catalog = Run("qpdf", "--qdf --object-streams=disable \"" + path + "\" -");
+            Assert.Contains("/GTS_PDFA1", catalog);
+            Assert.Contains("/DestOutputProfile", catalog);
+            Assert.Contains("/OutputIntents", catalog);
+        }
+
+        [Fact]
+        public void LinkAnnotationAndFilledTextFieldAreReadBack()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfLinkAnnotation link = new PdfLinkAnnotation();
+            page.Annotations.Add(link);
+            link.VisualRectangle = new PdfVisualRectangle(50, 50, 200, 20);
+            link.Action = new PdfUriAction("https://example.org/ecg");
+            PdfTextBoxField field = new PdfTextBoxField("patient");
+            page.Fields.Add(field);
+            field.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 100, 200, 20);
+            field.Text = "Jane Example";
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfTestFiles.AssertValid(path);
+            PdfFixedDocument loaded = new PdfFixedDocument(path);
+            PdfLinkAnnotation loadedLink = null;
+            foreach (PdfAnnotation annotation in loaded.Pages[0].Annotations)
+            {
+                loadedLink = loadedLink ?? annotation as PdfLinkAnnotation;
+            }
+            Assert.NotNull(loadedLink);
+            Assert.Equal("https://example.org/ecg", (loadedLink.Action as PdfUriAction).URI);
+            PdfTextBoxField loadedField = loaded.Form.Fields["patient"] as PdfTextBoxField;
+            Assert.NotNull(loadedField);
+            Assert.Equal("Jane Example", loadedField.Text);
+            // The widget's appearance shows the value.
+            Assert.Contains("Jane Example", Run("pdftotext", "\"" + path + "\" -"));
+        }
+
+        [Fact]
+        public void TextIsExtractedFromAPageMadeByTheLibrary()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawString("QRS duration 96 ms", new PdfStandardFont(PdfStandardFontFace.Helvetica, 12), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 50);
+            using (FileStream font = File.OpenRead(DejaVuSans))
+            {
+                page.Graphics.DrawString("Ritmo sinusale è normale", new PdfUnicodeTrueTypeFont(font, 12, true), new PdfBrush(new PdfRgbColor(0, 0, 0)), 50, 80);
+            }
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(path);
+            string text = new PdfContentExtractor(loaded.Pages[0]).ExtractText();
+            Assert.Contains("QRS duration 96 ms", text);
+            Assert.Contains("Ritmo sinusale è normale", text);
+        }
+
+        [Fact]
+        public void PageIsConvertedToGray()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 0, 0)), 0, 0, 612, 792);
+            page.Graphics.DrawLine(new PdfPen(new PdfRgbColor(0, 0, 255), 4), 0, 400, 612, 400);
+            new PdfPageTransformer(page).ApplyTransform(new PdfConvertToGrayTransform());
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfTestFiles.AssertValid(path);
+            // The page's content streams, uncompressed.
+            string content = Run("qpdf", "--qdf --object-streams=disable \"" + path + "\" -");
+            Assert.DoesNotContain(" rg\n", content);
+            Assert.DoesNotContain(" RG\n", content);
+            Assert.DoesNotContain("/DeviceRGB", content);
+            Assert.Contains("/DeviceGray cs", content);
+            Assert.Contains("/DeviceGray CS", content);
+            // The page renders in shades of gray only: red becomes a mid gray.
+            string ppm = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 10 -singlefile \"" + path + "\" \"" + ppm + "\"");
+            byte[] image = File.ReadAllBytes(ppm + ".ppm");
+            int start = image.Length - 3 * 10;
+            Assert.InRange(image[start], 40, 80);
+            for (int i = start; i < image.Length; i += 3)
+            {
+                Assert.Equal(image[i], image[i + 1]);
+                Assert.Equal(image[i], image[i + 2]);
+            }
+        }
+    }
+}
