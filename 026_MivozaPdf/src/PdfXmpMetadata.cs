@@ -295,7 +295,10 @@ public class PdfXmpMetadata {
 				}
 			}
 			// The stream is truncated only after the tree has been built. Parsing has already read
-			// the old content through DecodedStream before this point.
+			// the old content through DecodedStream before this point. The packet is written
+			// unencoded, so a filter of the loaded stream is removed as in the Metadata setter.
+			fData[PdfNames.Filter] = null;
+			fData[PdfNames.DecodeParms] = null;
 			fData.InternalStream.SetLength(0);
 			// The xpacket header and trailer are written around the serialized XML, outside the
 			// writer. This is why OmitXmlDeclaration is set: no XML declaration may appear between
