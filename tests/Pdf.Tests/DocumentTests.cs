@@ -92,6 +92,36 @@ namespace Pdf.Tests
             Assert.Equal(500, loaded.Pages[2].Width);
         }
 
+        [Fact]
+        public void ObjectStreamsAndCrossReferenceStreamsAreWrittenAndRead()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.Title = "Compressed";
+            document.XmpMetadata = new PdfXmpMetadata();
+            string path = PdfTestFiles.NewPath();
+            using (FileStream stream = File.Create(path))
+            {
+                document.Save(stream, true);
+            }
+            PdfTestFiles.AssertValid(path);
+            Assert.Contains("/ObjStm", File.ReadAllText(path));
+
+            // qpdf rewrites the file with its own object streams and compresses the metadata.
+            string rewritten = PdfTestFiles.NewPath();
+            var result = PdfTestFiles.Qpdf("--object-streams=generate --compress-streams=y \"" + path + "\"", rewritten);
+            Assert.True(result.ExitCode == 0, result.Output);
+            PdfFixedDocument loaded = new PdfFixedDocument(rewritten);
+            Assert.Equal(2, loaded.Pages.Count);
+            Assert.Equal("Compressed", loaded.DocumentInformation.Title);
+            string resaved = PdfTestFiles.NewPath();
+            loaded.Save(resaved);
+            PdfTestFiles.AssertValid(resaved);
+            Assert.Contains("Compressed", PdfTestFiles.PdfInfo(resaved, null));
+        }
+
         public static TheoryData<string> SecurityHandlers => new TheoryData<string> { "RC4-128", "AES-128", "AES-256" };
 
         private static PdfSecurityHandler CreateHandler(string kind)
