@@ -105,17 +105,18 @@ namespace Pdf.Tests
         {
             PdfFixedDocument document = new PdfFixedDocument();
             PdfPage page = document.Pages.Add();
-            page.Graphics.DrawString("Heart rate 72 bpm", new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 12), new PdfBrush(PdfRgbColor.Black), 40, 60);
+            page.Graphics.DrawString("Heart rate 72 bpm – “normal”", new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 12), new PdfBrush(PdfRgbColor.Black), 40, 60);
             string path = Save(document);
 
             string fonts = Run("pdffonts", "\"" + path + "\"");
             Assert.Matches(@"Helvetica-Bold\s+Type 1\s+WinAnsi\s+no\s+no", fonts);
             var line = Assert.Single(Lines(path));
-            Assert.Equal("Heart rate 72 bpm", line.Text);
+            // Characters of WinAnsiEncoding beyond Latin-1 (dash, curly quotes) keep their codes.
+            Assert.Equal("Heart rate 72 bpm – “normal”", line.Text);
             // The text starts at x and hangs from y, as wide as the standard metrics make it.
             Assert.InRange(line.Box[0], 39.5, 40.5);
             Assert.InRange(line.Box[1], 59, 63);
-            Assert.InRange(line.Box[2] - line.Box[0], 100, 120);
+            Assert.InRange(line.Box[2] - line.Box[0], 150, 175);
         }
 
         [Fact]

@@ -4,9 +4,9 @@ using Mivoza.Pdf.Core.Encodings;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// A single-byte encoding with one character per code. A new instance maps each code to the
-    /// character of the same value (ISO Latin-1); SortQueue changes single codes (for example from
-    /// a font's /Differences). RebuildPath is the shared unchanged instance used for tokens.
+    /// A single-byte encoding with one character per code. A new instance is WinAnsiEncoding: the
+    /// character of the same value (ISO Latin-1) except at 0x80-0x9F; SortQueue changes single
+    /// codes (for example from a font's /Differences). RebuildPath is the shared unchanged instance.
     /// </summary>
     internal class DriveSerializer : PdfEncoding
     {
@@ -21,6 +21,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 characters[i] = (char)i;
             }
+            // WinAnsiEncoding (code page 1252) at 0x80-0x9F; the five codes it leaves undefined
+            // keep their own value.
+            "\u20AC\u0081\u201A\u0192\u201E\u2026\u2020\u2021\u02C6\u2030\u0160\u2039\u0152\u008D\u017D\u008F\u0090\u2018\u2019\u201C\u201D\u2022\u2013\u2014\u02DC\u2122\u0161\u203A\u0153\u009D\u017E\u0178"
+                .CopyTo(0, characters, 0x80, 32);
         }
 
         /// <summary>
@@ -48,7 +52,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return character;
             }
-            return Array.IndexOf(characters, character);
+            int code = Array.IndexOf(characters, character);
+            // A C1 control character replaced by WinAnsi keeps its byte, so bytes read as text
+            // are written back unchanged.
+            return code < 0 && character >= 0x80 && character < 0xA0 ? character : code;
         }
 
         internal override char[] FreeSelection(int code)
