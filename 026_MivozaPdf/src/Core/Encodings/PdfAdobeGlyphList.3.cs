@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 charName = charName.Substring(0, suffixIndex);
             }
             char unicodeValue = '\0';
-            if (glyphListCodes.TryGetValue(charName, out unicodeValue))
+            if (address.TryGetValue(charName, out unicodeValue))
             {
                 // The table's char widens to its code point, so table hits are never above 0xFFFF.
                 return unicodeValue;
@@ -62,8 +62,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
         #region Private and internal fields and properties
 
-        private static Dictionary<string, char> glyphListCodes;
-        internal static Dictionary<string, char> JoinResource => glyphListCodes;
+        internal static Dictionary<string, char> JoinResource => address;
         #endregion
     }
 }
