@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Rendering
 
                         stripSurface.BinarizationFilter.CloneBuilder(surface as PdfGray8StripRenderingSurface, stripSurface);
                         dataStream = stripSurface.AttachMemory();
-                        (dataStream as ViewTree).AllocateView = (surface.idHandle + 7) / 8;
+                        (dataStream as BlackWhiteStripSurfaceStream).RowLength = (surface.idHandle + 7) / 8;
                         surface = stripSurface;
                     }
                     else

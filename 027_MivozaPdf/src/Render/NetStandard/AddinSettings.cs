@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a shading and a rendering graphics state.
     /// </summary>
-    internal delegate void ShadingHandler(GraphicShading sh, PdfRenderingGraphicsState gs);
+    internal delegate void AddinSettings(GraphicShading sh, PdfRenderingGraphicsState gs);
 }

@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a pattern dictionary and a rendering graphics state.
     /// </summary>
-    internal delegate void PatternHandler(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
+    internal delegate void AddinTree(PdfCosDictionary cosPattern, PdfRenderingGraphicsState gs, bool isStroke);
 }

@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a rendering graphics state.
     /// </summary>
-    internal delegate void GraphicsStateCallback(PdfRenderingGraphicsState gs);
+    internal delegate void AspectContext(PdfRenderingGraphicsState gs);
 }

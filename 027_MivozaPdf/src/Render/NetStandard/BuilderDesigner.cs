@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a path, a rendering graphics state and a fill mode.
     /// </summary>
-    internal delegate void FilledPathHandler(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
+    internal delegate void BuilderDesigner(GraphicPath path, PdfRenderingGraphicsState gs, PdfFillMode fillMode, bool isTextPath);
 }

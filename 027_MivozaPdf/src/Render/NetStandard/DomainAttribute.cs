@@ -5,5 +5,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback without parameters.
     /// </summary>
-    internal delegate void ParameterlessHandler();
+    internal delegate void DomainAttribute();
 }

@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a path and a rendering graphics state.
     /// </summary>
-    internal delegate void PathHandler(GraphicPath path, PdfRenderingGraphicsState gs, bool isTextPath);
+    internal delegate void FunctionSettings(GraphicPath path, PdfRenderingGraphicsState gs, bool isTextPath);
 }

@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives an image and a rendering graphics state.
     /// </summary>
-    internal delegate void ImageHandler(GraphicImage img, PdfRenderingGraphicsState gs);
+    internal delegate void GroupToken(GraphicImage img, PdfRenderingGraphicsState gs);
 }

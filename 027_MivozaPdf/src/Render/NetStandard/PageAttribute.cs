@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a rendering graphics state.
     /// </summary>
-    internal delegate void GraphicsStateNotification(PdfRenderingGraphicsState gs);
+    internal delegate void PageAttribute(PdfRenderingGraphicsState gs);
 }

@@ -8,5 +8,5 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Callback that receives a form XObject stream and a rendering graphics state.
     /// </summary>
-    internal delegate void FormXObjectHandler(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
+    internal delegate void TemplateDesigner(PdfCosStream formXObject, PdfRenderingGraphicsState gs, bool isType3Glyph);
 }

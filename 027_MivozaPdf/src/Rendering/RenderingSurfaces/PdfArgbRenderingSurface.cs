@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override PdfBitmapAttribute AttachMemory()
+		internal override SurfaceStream AttachMemory()
 		{
 			return _baseSurface.AttachMemory();
 		}

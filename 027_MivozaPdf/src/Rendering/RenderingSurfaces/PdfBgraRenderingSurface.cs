@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override PdfBitmapAttribute AttachMemory()
+		internal override SurfaceStream AttachMemory()
 		{
 			return _baseSurface.AttachMemory();
 		}

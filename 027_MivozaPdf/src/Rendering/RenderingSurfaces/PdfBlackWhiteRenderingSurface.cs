@@ -180,9 +180,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             imageStream.Write(_bitmap, 0, _bitmap.Length);
         }
 
-        internal override PdfBitmapAttribute AttachMemory()
+        internal override SurfaceStream AttachMemory()
         {
-            return new PdfBinarySurfaceBitmap(this);
+            return new BlackWhiteSurfaceStream(this);
         }
 
         internal override bool JoinEmulator(int width, int height)

@@ -151,9 +151,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
 
         
-		internal override PaneAttribute AttachMemory ()
+		internal override SurfaceStream AttachMemory ()
 		{
-			return new ViewTree(this);
+			return new BlackWhiteStripSurfaceStream(this);
 		}
 		
         internal override void RebuildPath(System.IO.Stream stream, int[] stripOffsets, int[] stripByteCounts)

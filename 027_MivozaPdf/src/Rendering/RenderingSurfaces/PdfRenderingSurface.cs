@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         internal virtual void SortQueue(System.IO.Stream stream) {
         }
 
-        internal virtual PaneAttribute AttachMemory() {
+        internal virtual SurfaceStream AttachMemory() {
             return null;
         }
 

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override PaneAttribute AttachMemory()
+		internal override SurfaceStream AttachMemory()
 		{
 			return baseSurface.AttachMemory();
 		}

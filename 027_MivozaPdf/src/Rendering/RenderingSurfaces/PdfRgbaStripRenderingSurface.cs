@@ -261,9 +261,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// <summary>
 		/// Byte layout only: each RGBA pixel becomes a two-byte luma and alpha pair.
 		/// </summary>
-		internal GrayAlphaStripSurface ToGrayAlphaSurface()
+		internal PdfGrayAlphaStripRenderingSurface ToGrayAlphaSurface()
 		{
-			GrayAlphaStripSurface surface = new GrayAlphaStripSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
+			PdfGrayAlphaStripRenderingSurface surface = new PdfGrayAlphaStripRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			var bitmap = Bitmap as byte[][];
 			var lumaBitmap = surface.Bitmap;
 			int width = surfaceWidth;

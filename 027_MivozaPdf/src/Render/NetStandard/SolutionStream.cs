@@ -2,7 +2,7 @@ using System;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-    internal class OperandStack
+    internal class SolutionStream
     {
         private bool flag;
 
@@ -12,17 +12,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private int bottom;
 
-        internal OperandStack()
+        internal SolutionStream()
             : this(128)
         {
         }
 
-        internal OperandStack(int capacity)
+        internal SolutionStream(int capacity)
             : this(capacity, false)
         {
         }
 
-        internal OperandStack(int capacity, bool flag)
+        internal SolutionStream(int capacity, bool flag)
         {
             this.items = new double[capacity];
             top = -1;
@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.flag = flag;
         }
 
-        internal int Count => top - bottom + 1;
+        internal int AddDialog => top - bottom + 1;
 
-        internal void Push(double value)
+        internal void CloneBuilder(double value)
         {
             if (top + 1 >= items.Length)
             {
@@ -46,48 +46,48 @@ namespace Mivoza.Pdf.Render.NetStandard
             items[top] = value;
         }
 
-        internal double Peek()
+        internal double BatchBuildClient()
         {
             // An empty stack reads as 0.0 instead of throwing.
-            if (Count == 0)
+            if (AddDialog == 0)
                 return 0.0;
             return items[top];
         }
 
-        internal double Pop()
+        internal double OpenEditor()
         {
-            if (Count == 0)
+            if (AddDialog == 0)
                 return 0.0;
             var result = items[top];
             top--;
-            // Once the stack empties, both ends reset, so space freed by Dequeue is reused.
-            if (Count == 0)
-                Clear();
+            // Once the stack empties, both ends reset, so space freed by CloseAspect is reused.
+            if (AddDialog == 0)
+                ExitActivity();
             return result;
         }
 
-        internal double Dequeue()
+        internal double CloseAspect()
         {
-            if (Count == 0)
+            if (AddDialog == 0)
                 return 0.0;
             var result = items[bottom];
             bottom++;
-            if (Count == 0)
+            if (AddDialog == 0)
             {
-                Clear();
+                ExitActivity();
             }
 
             return result;
         }
 
-        internal void Clear()
+        internal void ExitActivity()
         {
             top = -1;
             bottom = 0;
         }
 
         /// <summary>
-        /// Position 0 is the bottom entry, the next one Dequeue would return.
+        /// Position 0 is the bottom entry, the next one CloseAspect would return.
         /// </summary>
         internal double this[int index] => items[index + bottom];
 
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Rotates the top count entries in place. With a, b, c (c on top), count 3 and shift 1
         /// gives c, a, b, while shift -1 gives b, c, a.
         /// </summary>
-        internal void Roll(int count, int shift)
+        internal void SelectActivity(int count, int shift)
         {
             if (count == 0 || shift == 0 || shift % count == 0)
                 return;
