@@ -202,6 +202,15 @@ namespace Mivoza.Pdf.Core.Cos
             return number != null ? number.Value : 0;
         }
 
+        /// <summary>
+        /// Gets a boolean element, or false when the element is not a boolean.
+        /// </summary>
+        public bool GetElementAsBool(int index)
+        {
+            PdfCosBoolean value = AttachMethod(index) as PdfCosBoolean;
+            return value != null && value.Value;
+        }
+
         internal int DetachMenu(int index)
         {
             return (int)GetElementAsNumber(index);
