@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (paintType == 2)
 				{
 					PdfColorSpace baseColorSpace = null;
-					PdfCosArray colorSpaceArray = patternColorSpace.CosObject as PdfCosArray;
+					PdfCosArray colorSpaceArray = patternColorSpace.RebuildPath as PdfCosArray;
 					if (colorSpaceArray != null)
 					{
 						if (colorSpaceArray.Length > 1)
