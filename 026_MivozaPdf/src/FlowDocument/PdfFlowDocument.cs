@@ -633,9 +633,9 @@ namespace Mivoza.Pdf.FlowDocument
 
 			// The number block copies the formatting of the first text block, so the line must
 			// have at least one paragraph with a formatted text block first.
-			PdfFormattedTextBlock newTextBlock = new PdfFormattedTextBlock(heading.SplitLine.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
+			PdfFormattedTextBlock newTextBlock = new PdfFormattedTextBlock(heading.FormattedContent.Paragraphs[0].Blocks[0] as PdfFormattedTextBlock);
 			newTextBlock.Text = heading.SplitLineNumberStart + " ";
-			heading.SplitLine.Paragraphs[0].Blocks.Insert(0, newTextBlock);
+			heading.FormattedContent.Paragraphs[0].Blocks.Insert(0, newTextBlock);
 		}
 
 		/// <summary>
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if (_flowHeadings[fhIndex].Level <= tocSettings.MaxHeadingLevelForContentsPage || tocSettings.MaxHeadingLevelForContentsPage == 0)
 					{
-						PdfFormattedTextBlock ftb = new PdfFormattedTextBlock(_flowHeadings[fhIndex].SplitLine.ToString(), tocSettings.ContentsTextFont);
+						PdfFormattedTextBlock ftb = new PdfFormattedTextBlock(_flowHeadings[fhIndex].FormattedContent.ToString(), tocSettings.ContentsTextFont);
 						ftb.TextColor = tocSettings.ContentsTextColor;
 
 						// In the first pass, page numbers only take up space; they are 1-based
@@ -726,9 +726,9 @@ namespace Mivoza.Pdf.FlowDocument
 							}
 						}
 
-						PdfFormattedFillerTextBlock ftbPageNum = new PdfFormattedFillerTextBlock(pageNum, tocSettings.ContentsTextFont);
+						AssistantDictionary ftbPageNum = new AssistantDictionary(pageNum, tocSettings.ContentsTextFont);
 						ftbPageNum.TextColor = tocSettings.ContentsTextColor;
-						ftbPageNum.FillTextToFit = tocSettings.ContentsEntryFiller;
+						ftbPageNum.RebuildTextFile = tocSettings.ContentsEntryFiller;
 
 						PdfFormattedParagraph ftp = new PdfFormattedParagraph();
 						ftp.Blocks.Add(ftb);
@@ -825,7 +825,7 @@ namespace Mivoza.Pdf.FlowDocument
 						PdfGoToAction actionGotoContents = new PdfGoToAction();
 						actionGotoContents.Destination = destinationContents;
 
-						PdfFormattedTextBlock ftbContents = new PdfFormattedTextBlock(_flowHeadings[i].SplitLine.ToString(), tocSettings.ContentsTextFont);
+						PdfFormattedTextBlock ftbContents = new PdfFormattedTextBlock(_flowHeadings[i].FormattedContent.ToString(), tocSettings.ContentsTextFont);
 						ftbContents.TextColor = tocSettings.ContentsTextColor;
 						ftbContents.Action = actionGotoContents;
 						ftbContents.StructureElement = referenceElement;
@@ -854,9 +854,9 @@ namespace Mivoza.Pdf.FlowDocument
 							}
 						}
 
-						PdfFormattedFillerTextBlock ftbPageNum = new PdfFormattedFillerTextBlock(pageNum, tocSettings.ContentsTextFont);
+						AssistantDictionary ftbPageNum = new AssistantDictionary(pageNum, tocSettings.ContentsTextFont);
 						ftbPageNum.TextColor = tocSettings.ContentsTextColor;
-						ftbPageNum.FillTextToFit = tocSettings.ContentsEntryFiller;
+						ftbPageNum.RebuildTextFile = tocSettings.ContentsEntryFiller;
 						ftbPageNum.Action = actionGotoContents;
 						ftbPageNum.StructureElement = referenceElement;
 
@@ -875,7 +875,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if (_documentDefaults.EnableAutomaticTagging)
 					{
-						tocSettings.ContentsTitle.SetParentStructureElement(contentsHolderStructure);
+						tocSettings.ContentsTitle.AttachMethod(contentsHolderStructure);
 
 						// instruct flow system to calculate content height, which results in related tags to be created
 						double creationHeight = tocSettings.ContentsTitle.GetContentHeight(999999d, true);
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			if (enableTagging)
 			{
-				flowContent.SetParentStructureElement(this._parentStructureElementForContent);
+				flowContent.AttachMethod(this._parentStructureElementForContent);
 			}
 
 			bool namedDestinationCreated = false;
@@ -977,17 +977,17 @@ namespace Mivoza.Pdf.FlowDocument
 
 			PdfVisualRectangle[] listBoundsBefore = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			flowContent.PreStream();
+			flowContent.NavigateToolbox();
 			do
 			{
 				if (AvailableHeight > 0)
 				{
-					// ImplPreSection status: 1 means the rest of the content fits and is the last
+					// SortGroup status: 1 means the rest of the content fits and is the last
 					// piece, 0 means a piece fits but more remains for a new page, and any other
 					// value is treated as nothing drawn. A status of -1 is also forced when no
 					// vertical space is left, so the loop always moves to a new page instead of
 					// measuring into zero or negative height.
-					status = flowContent.ImplPreSection(_currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore, ref height);
+					status = flowContent.SortGroup(_currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore, ref height);
 				}
 				else
 				{
@@ -1059,7 +1059,7 @@ namespace Mivoza.Pdf.FlowDocument
 					}
 
 					// generate 'paint instructions'
-					flowContent.ImplPostSection(_page.Graphics, _currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore);
+					flowContent.RemoveContext(_page.Graphics, _currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore);
 
 					if (_afterContentDraw != null)
 					{
