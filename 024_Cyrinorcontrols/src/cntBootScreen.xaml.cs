@@ -1,4 +1,3 @@
-using Cyrinor.views;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,6 +1,5 @@
 using System;
 
-using Cyrinor.views;
 using Cyrinor.controls;
 
 using Xamarin.Forms;
