@@ -63,7 +63,8 @@ namespace AndroidHost
         internal void Quit() => queue.CompleteAdding();
     }
 
-    /// <summary>The device: its folders, the main thread and the activity stack.</summary>
+    /// <summary>The device: its folders, the main thread and the activity stack. The app runs in the
+    /// folder it is installed in.</summary>
     public static class Host
     {
         static readonly List<Activity> stack = new();
@@ -91,6 +92,10 @@ namespace AndroidHost
             AppDir = Path.GetFullPath(appDir);
             string manifest = Path.Combine(AppDir, "AndroidManifest.xml");
             PackageName = File.Exists(manifest) ? XDocument.Load(manifest).Root.Attribute("package").Value : "app";
+            Directory.SetCurrentDirectory(AppDir);
+            // As NLog does on Android, its configuration comes from the app's assets.
+            string nlog = Path.Combine(AppDir, "assets", "NLog.config");
+            if (File.Exists(nlog)) NLog.LogManager.Configuration = new NLog.Config.XmlLoggingConfiguration(nlog);
             Failure = null;
             stopped.Reset();
             stack.Clear();

@@ -66,13 +66,15 @@ namespace Android.Content.Res
         public int SmallestScreenWidthDp { get; set; } = 800;
     }
 
-    /// <summary>The app's assets, from the assets folder of the installed app.</summary>
+    /// <summary>The app's assets, from the assets folder of the installed app (without dot files, which
+    /// aapt leaves out of a package).</summary>
     public class AssetManager
     {
         static string Full(string path) => Path.Combine(Host.AppDir, "assets", path);
 
         public string[] List(string path) => Directory.Exists(Full(path))
-            ? Directory.EnumerateFileSystemEntries(Full(path)).Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray()
+            ? Directory.EnumerateFileSystemEntries(Full(path)).Select(Path.GetFileName).Where(n => !n.StartsWith("."))
+                .OrderBy(n => n, StringComparer.Ordinal).ToArray()
             : new string[0];
 
         public Stream Open(string fileName, Access accessMode) => File.OpenRead(Full(fileName));
