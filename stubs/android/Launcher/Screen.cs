@@ -1,0 +1,148 @@
+// The launcher's input and output: finds an element on screen by its name (the x:Name of its XAML, or
+// the field or property of a control or view that holds it), taps it, types text into it or toggles it,
+// and prints what the screen shows.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Xamarin.Forms;
+
+namespace Launcher
+{
+    public static class Screen
+    {
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        /// <summary>The visible elements on screen, in tree order.</summary>
+        public static List<Element> Shown(Element root)
+        {
+            var shown = new List<Element>();
+            void Walk(Element e)
+            {
+                if (e is VisualElement v && !v.IsVisible) return;
+                shown.Add(e);
+                foreach (var child in ((IElementController)e).LogicalChildren) Walk(child);
+            }
+            if (root != null) Walk(root);
+            return shown;
+        }
+
+        /// <summary>The names under which the elements on screen hold each other.</summary>
+        static Dictionary<Element, string> Names(List<Element> shown)
+        {
+            var set = new HashSet<Element>(shown);
+            var names = new Dictionary<Element, string>();
+            foreach (var owner in shown)
+                for (var type = owner.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
+                {
+                    foreach (var f in type.GetFields(Members).Where(f => typeof(Element).IsAssignableFrom(f.FieldType)))
+                        if (f.GetValue(owner) is Element e && set.Contains(e)) names.TryAdd(e, f.Name.TrimStart('_'));
+                    foreach (var p in type.GetProperties(Members).Where(p => typeof(Element).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0 && p.GetMethod != null))
+                        if (p.GetValue(owner) is Element e && set.Contains(e)) names.TryAdd(e, p.Name.TrimStart('_'));
+                }
+            foreach (var e in shown.Where(e => !string.IsNullOrEmpty(e.StyleId) && !names.ContainsKey(e))) names[e] = e.StyleId;
+            return names;
+        }
+
+        /// <summary>The element on screen of that name (a leading underscore of an x:Name may be left
+        /// out), or else the button with that text.</summary>
+        public static Element Find(Element root, string name)
+        {
+            var shown = Shown(root);
+            name = name.TrimStart('_');
+            return Names(shown).FirstOrDefault(n => n.Value == name).Key
+                ?? shown.OfType<Button>().FirstOrDefault(b => b.Text == name);
+        }
+
+        public static void Tap(Element element, int index = 0)
+        {
+            switch (element)
+            {
+                case Button b: b.SendClicked(); return;
+                case ImageButton b: b.SendClicked(); return;
+                case ListView l: l.NotifyRowTapped(index, null); return;
+            }
+            for (Element e = element; e != null; e = e.Parent)
+            {
+                var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+                if (tap == null) continue;
+                typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, new object[] { e });
+                return;
+            }
+            throw new InvalidOperationException("nothing happens on a tap there");
+        }
+
+        public static void Type(Element element, string text)
+        {
+            switch (element)
+            {
+                case Entry e: e.Text = text; e.SendCompleted(); return;
+                case SearchBar s: s.Text = text; s.OnSearchButtonPressed(); return;
+                case Editor e: e.Text = text; e.SendCompleted(); return;
+                case Picker p:
+                    int i = p.Items.IndexOf(text);
+                    if (i < 0) i = p.ItemsSource?.Cast<object>().Select(o => o?.ToString()).ToList().IndexOf(text) ?? -1;
+                    if (i < 0) throw new InvalidOperationException("no item " + text);
+                    p.SelectedIndex = i; return;
+            }
+            throw new InvalidOperationException("no text can be typed there");
+        }
+
+        public static void Toggle(Element element)
+        {
+            switch (element)
+            {
+                case Switch s: s.IsToggled = !s.IsToggled; return;
+                case CheckBox c: c.IsChecked = !c.IsChecked; return;
+            }
+            var flag = element.GetType().GetProperties().FirstOrDefault(p => p.PropertyType == typeof(bool) && p.CanWrite
+                && new[] { "isChecked", "IsChecked", "IsToggled" }.Contains(p.Name));
+            if (flag == null) throw new InvalidOperationException("nothing toggles there");
+            flag.SetValue(element, !(bool)flag.GetValue(element));
+        }
+
+        /// <summary>Prints the texts on screen, one element a line, with the name it goes by.</summary>
+        public static void Print(Element root, TextWriter output)
+        {
+            var shown = Shown(root);
+            var names = Names(shown);
+            output.WriteLine("---- screen ----");
+            foreach (var e in shown)
+            {
+                string text = e switch
+                {
+                    Label l => l.Text ?? l.FormattedText?.ToString(),
+                    Button b => "[" + b.Text + "]",
+                    Entry t => "<" + t.Text + ">",
+                    Editor t => "<" + t.Text + ">",
+                    SearchBar s => "<" + s.Text + ">",
+                    Switch s => s.IsToggled ? "(on)" : "(off)",
+                    CheckBox c => c.IsChecked ? "(x)" : "( )",
+                    Picker p => "{" + p.SelectedItem + "}",
+                    ListView l => string.Join(" | ", (l.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Select((o, i) => i + ": " + o)),
+                    _ => null
+                };
+                if (string.IsNullOrEmpty(text)) continue;
+                output.WriteLine(names.TryGetValue(e, out var name) ? name + ": " + text : text);
+            }
+        }
+
+        /// <summary>Runs one input line on the screen: tap NAME [ROW], type NAME TEXT, toggle NAME, show.</summary>
+        public static void Run(Element root, string line, TextWriter output)
+        {
+            string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) return;
+            if (words[0] == "show") { Print(root, output); return; }
+            if (words.Length < 2) throw new InvalidOperationException("usage: tap NAME [ROW] | type NAME TEXT | toggle NAME | show | back | quit");
+            Element element = Find(root, words[1]) ?? throw new InvalidOperationException("no " + words[1] + " on screen");
+            switch (words[0])
+            {
+                case "tap": Tap(element, words.Length > 2 ? int.Parse(words[2]) : 0); break;
+                case "type": Type(element, words.Length > 2 ? words[2] : ""); break;
+                case "toggle": Toggle(element); break;
+                default: throw new InvalidOperationException("unknown command " + words[0]);
+            }
+        }
+    }
+}
