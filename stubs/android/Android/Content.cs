@@ -120,6 +120,9 @@ namespace Android.Content
             }
         }
 
+        /// <summary>A new boot reads the files again.</summary>
+        internal static void Reopen() { lock (open) open.Clear(); }
+
         internal static SharedPreferencesFile Open(string path)
         {
             lock (open)

@@ -69,7 +69,6 @@ namespace Xamarin.Forms.Platform.Android
         sealed class Renderer { }
 
         static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(object), typeof(Platform), null);
-        static readonly PropertyInfo isPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.NonPublic);
 
         public static object GetRenderer(VisualElement element) => element.GetValue(RendererProperty);
 
@@ -77,7 +76,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             foreach (var e in Tree(element).OfType<VisualElement>().Where(v => GetRenderer(v) == null))
             {
-                isPlatformEnabled.SetValue(e, true);
+                e.IsPlatformEnabled = true;
                 e.SetValue(RendererProperty, new Renderer());
             }
         }

@@ -52,7 +52,8 @@ namespace AndroidHost
             Exception error = null;
             using var done = new ManualResetEventSlim();
             Post(_ => { try { d(state); } catch (Exception ex) { error = ex; } finally { done.Set(); } }, null);
-            done.Wait();
+            while (!done.Wait(100))
+                if (queue.IsAddingCompleted) throw new InvalidOperationException("the app has stopped");
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
@@ -97,6 +98,8 @@ namespace AndroidHost
             string nlog = Path.Combine(AppDir, "assets", "NLog.config");
             if (File.Exists(nlog)) NLog.LogManager.Configuration = new NLog.Config.XmlLoggingConfiguration(nlog);
             Failure = null;
+            Main?.Quit();
+            SharedPreferencesFile.Reopen();
             stopped.Reset();
             stack.Clear();
             Main = new Looper();

@@ -99,7 +99,7 @@ namespace Android.Util
         static int Write(char level, string tag, string msg)
         {
             lock (typeof(Log))
-                File.AppendAllText(Path.Combine(Host.Root, "logcat.log"), $"{DateTime.Now:MM-dd HH:mm:ss.fff} {level}/{tag}: {msg}\n");
+                File.AppendAllText(Path.Combine(Host.Dir(), "logcat.log"), $"{DateTime.Now:MM-dd HH:mm:ss.fff} {level}/{tag}: {msg}\n");
             return 0;
         }
 

@@ -67,7 +67,7 @@ namespace Launcher
             {
                 var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
                 if (tap == null) continue;
-                typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, new object[] { e });
+                tap.SendTapped((View)e);
                 return;
             }
             throw new InvalidOperationException("nothing happens on a tap there");
