@@ -9,6 +9,7 @@ using Android.Content.PM;
 using Android.OS;
 using NLog;
 using Android.Runtime;
+using Activity = Android.App.Activity;
 
 namespace Cyrinor.views
 {
