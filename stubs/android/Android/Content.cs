@@ -66,18 +66,15 @@ namespace Android.Content
         public Intent PutExtra(string name, Bundle value) { Extras.Put(name, value); return this; }
 
         public string GetStringExtra(string name) => Extras.Get<string>(name, null);
-        public int GetIntExtra(string name, int defaultValue) => Extras.Get(name, defaultValue);
         public byte[] GetByteArrayExtra(string name) => Extras.Get<byte[]>(name, null);
         public Bundle GetBundleExtra(string name) => Extras.Get<Bundle>(name, null);
     }
 
     public interface ISharedPreferences
     {
-        bool Contains(string key);
         string GetString(string key, string defValue);
         bool GetBoolean(string key, bool defValue);
         int GetInt(string key, int defValue);
-        long GetLong(string key, long defValue);
         float GetFloat(string key, float defValue);
         ISharedPreferencesEditor Edit();
     }
@@ -87,11 +84,7 @@ namespace Android.Content
         ISharedPreferencesEditor PutString(string key, string value);
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
-        ISharedPreferencesEditor PutLong(string key, long value);
         ISharedPreferencesEditor PutFloat(string key, float value);
-        ISharedPreferencesEditor Remove(string key);
-        ISharedPreferencesEditor Clear();
-        bool Commit();
         void Apply();
     }
 
@@ -113,7 +106,6 @@ namespace Android.Content
                 {
                     "boolean" => bool.Parse(v),
                     "int" => int.Parse(v, CultureInfo.InvariantCulture),
-                    "long" => long.Parse(v, CultureInfo.InvariantCulture),
                     "float" => float.Parse(v, CultureInfo.InvariantCulture),
                     _ => e.Value
                 };
@@ -133,24 +125,21 @@ namespace Android.Content
         }
 
         T Get<T>(string key, T defValue) { lock (values) return values.TryGetValue(key, out var v) && v is T t ? t : defValue; }
-        public bool Contains(string key) { lock (values) return values.ContainsKey(key); }
         public string GetString(string key, string defValue) => Get(key, defValue);
         public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
         public int GetInt(string key, int defValue) => Get(key, defValue);
-        public long GetLong(string key, long defValue) => Get(key, defValue);
         public float GetFloat(string key, float defValue) => Get(key, defValue);
         public ISharedPreferencesEditor Edit() => new Editor(this);
 
-        void Write(Dictionary<string, object> changes, bool clear)
+        void Write(Dictionary<string, object> changes)
         {
             lock (values)
             {
-                if (clear) values.Clear();
                 foreach (var c in changes)
                     if (c.Value == null) values.Remove(c.Key); else values[c.Key] = c.Value;
                 var map = new XElement("map", values.Select(v => v.Value is string s
                     ? new XElement("string", new XAttribute("name", v.Key), s)
-                    : new XElement(v.Value switch { bool => "boolean", int => "int", long => "long", _ => "float" },
+                    : new XElement(v.Value switch { bool => "boolean", int => "int", _ => "float" },
                         new XAttribute("name", v.Key), new XAttribute("value", Convert.ToString(v.Value, CultureInfo.InvariantCulture).ToLowerInvariant()))));
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 new XDocument(map).Save(path);
@@ -161,7 +150,6 @@ namespace Android.Content
         {
             readonly SharedPreferencesFile prefs;
             readonly Dictionary<string, object> changes = new();
-            bool clear;
 
             internal Editor(SharedPreferencesFile prefs) { this.prefs = prefs; }
 
@@ -169,12 +157,8 @@ namespace Android.Content
             public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
             public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
             public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-            public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
             public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
-            public ISharedPreferencesEditor Remove(string key) => Put(key, null);
-            public ISharedPreferencesEditor Clear() { clear = true; return this; }
-            public bool Commit() { prefs.Write(changes, clear); return true; }
-            public void Apply() => Commit();
+            public void Apply() => prefs.Write(changes);
         }
     }
 }

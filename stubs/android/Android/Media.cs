@@ -22,7 +22,6 @@ namespace Android.Media
         string source;
 
         public bool Looping { get; set; }
-        public bool IsPlaying { get; private set; }
 
         /// <summary>A player for the raw resource with the given id (the id aapt gave it, see R.txt).</summary>
         public static MediaPlayer Create(Context context, int resid)
@@ -38,10 +37,9 @@ namespace Android.Media
 
         public void Start()
         {
-            IsPlaying = true;
             Android.Util.Log.Info("MediaPlayer", "play " + source + (Looping ? " (looping)" : ""));
         }
 
-        public void Stop() => IsPlaying = false;
+        public void Stop() => Android.Util.Log.Info("MediaPlayer", "stop " + source);
     }
 }

@@ -131,16 +131,13 @@ namespace Android.OS
         internal T Get<T>(string key, T defaultValue) => map.TryGetValue(key, out var v) && v is T t ? t : defaultValue;
 
         public ICollection<string> KeySet() => map.Keys;
-        public bool ContainsKey(string key) => map.ContainsKey(key);
         public object Get(string key) => map.TryGetValue(key, out var v) ? v : null;
         public void PutString(string key, string value) => Put(key, value);
         public void PutInt(string key, int value) => Put(key, value);
         public void PutBoolean(string key, bool value) => Put(key, value);
         public string GetString(string key) => Get<string>(key, null);
         public string GetString(string key, string defaultValue) => Get(key, defaultValue);
-        public int GetInt(string key) => Get(key, 0);
         public int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-        public bool GetBoolean(string key) => Get(key, false);
         public bool GetBoolean(string key, bool defaultValue) => Get(key, defaultValue);
     }
 
@@ -177,14 +174,12 @@ namespace Android.OS
 
         public static bool IsExternalStorageManager => true;
         public static string ExternalStorageState => MediaMounted;
-        public static Java.IO.File ExternalStorageDirectory => new Java.IO.File(Host.Storage);
         public static Java.IO.File GetExternalStoragePublicDirectory(string type) => new Java.IO.File(Host.Dir("storage", "emulated", "0", type));
     }
 
     public class CancellationSignal
     {
         public bool IsCanceled { get; private set; }
-        public void Cancel() => IsCanceled = true;
     }
 
     /// <summary>An open file handed to another process (here: the file the printer writes).</summary>
@@ -208,7 +203,6 @@ namespace Android.Views
     {
         public WindowManagerFlags Flags { get; private set; }
         public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
-        public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
         public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
     }
 
@@ -253,7 +247,6 @@ namespace Android.Net
     {
         readonly string text;
         Uri(string text) { this.text = text; }
-        public static Uri Parse(string uriString) => new Uri(uriString);
         public static Uri FromParts(string scheme, string ssp, string fragment) =>
             new Uri(scheme + ":" + ssp + (fragment == null ? "" : "#" + fragment));
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
@@ -294,7 +287,6 @@ namespace Java.IO
         public File(string path) { Path = path; }
         public string Path { get; }
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
-        public bool Exists() => System.IO.File.Exists(Path) || Directory.Exists(Path);
     }
 
     public class FileDescriptor
@@ -314,7 +306,6 @@ namespace Java.IO
     {
         readonly Stream stream;
         public FileOutputStream(FileDescriptor fd) { stream = System.IO.File.Create(fd.path); }
-        public FileOutputStream(string path) { stream = System.IO.File.Create(path); }
         public override void Write(byte[] buffer, int offset, int count) => stream.Write(buffer, offset, count);
         public override void Close() => stream.Dispose();
     }
