@@ -2,22 +2,18 @@ namespace Cyrinor.controls
 {
     using Cyrinor.views;
     using System;
-    using System.Windows;
-    using System.Windows.Controls;
+    using Xamarin.Forms;
 
-    public partial class cntPopUp : UserControl
+    public partial class cntPopUp : ContentView
     {
         /// <summary>
-        /// The view is held in a static field, so every instance shares the view created by the
-        /// most recently constructed control; earlier instances forward to that newer view.
+        /// The view that shows this control (it takes the control as its Content).
         /// </summary>
-        private static PagePopUpView myView;
+        private PagePopUpView myView { get { return (PagePopUpView)Parent; } }
 
         public cntPopUp()
         {
             this.InitializeComponent();
-            myView = new PagePopUpView(this);
-            this.DataContext = myView;
         }
 
         /// <summary>
