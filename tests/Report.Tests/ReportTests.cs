@@ -98,7 +98,7 @@ namespace Cyrinor.Report.Tests
                 PatientDemographics = new PatientDemographics { Key = 1, FirstName = "Ada", LastName = "Lovelace", PatientId = "P-42", Gender = GenderAttribute.Female },
                 ExamData = new ExamData
                 {
-                    DataType = DataType.SingleLead, AcquisitionDateTime = Records.Acquired, CreationDateTime = Records.Acquired, LastModifyDateTime = Records.Acquired,
+                    DataType = DataType.SingleLead, Priority = Priority.Normal, AcquisitionDateTime = Records.Acquired, CreationDateTime = Records.Acquired, LastModifyDateTime = Records.Acquired,
                     Device = new AcquiringDevice { Vendor = DeviceVendor.Cyrinor, Serial = "SN-001", Model = "HD" },
                 },
                 Ecg = new Ecg
