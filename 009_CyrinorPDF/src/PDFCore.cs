@@ -1360,9 +1360,10 @@ namespace Cyrinor.PDF
             PdfData.DiagnosticQuestion = scp_record.SCPGetString(SCPDefs.TAGS.DIAGNOSTIC_QUESTIONS);
 
             Int32 isManuallyEdited;
-            // A non-zero value of this tag is read as "measurements were edited manually".
+            // A positive value of this tag is read as "measurements were edited manually"; an absent
+            // tag reads as -1.
             scp_record.SCPGetInteger(SCPDefs.TAGS.REFERENCE_ID, out isManuallyEdited);
-            PdfData.ManuallyEditedMeasures = (isManuallyEdited != 0);
+            PdfData.ManuallyEditedMeasures = (isManuallyEdited > 0);
             scp_record.SCPGetInteger(SCPDefs.TAGS.ORIGINAL_DEVICE_DEPARTMENT_NUMBER, out PdfData.DeviceDepNum);
             PdfData.OrderStore = scp_record.SCPGetString(SCPDefs.TAGS.RESERVED_POINTER_SECTION);
             int origDev = 0;
@@ -2474,8 +2475,10 @@ namespace Cyrinor.PDF
                 PdfUnicodeTrueTypeFont fontReportCustom = new PdfUnicodeTrueTypeFont(fontRegular2, 35, true);
 
                 // The footer flag is forced back on for this pass. The caller's settings had it
-                // switched off while the chunks were rendered.
+                // switched off while the chunks were rendered. The merged page count already holds
+                // the custom report pages, so the footer must not add one for them.
                 pdf.PdfSettings.Settings.PrintFooter = true;
+                pdf.PdfSettings.Settings.ReportCustom = false;
                 foreach (var page in document.Pages)
                 {
                     var paper = new PDFPaperDimension(202, 270);

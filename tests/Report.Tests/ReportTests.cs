@@ -63,8 +63,8 @@ namespace Cyrinor.Report.Tests
         }
 
         /// <summary>
-        /// A list of records (025 PDFHelper.New(exam, List)) becomes one continuous report, its pages numbered
-        /// across the whole document, each page stamped with its time span.
+        /// A list of records (025 PDFHelper.New(exam, List)) becomes one continuous report, its pages (three of
+        /// rhythm and the custom report) numbered across the whole document.
         /// </summary>
         [Fact]
         public void ListOfRecordsGivesOneMergedReport()
@@ -74,15 +74,17 @@ namespace Cyrinor.Report.Tests
                 records.Add(Records.Analysed(acquired: Records.Acquired.AddSeconds(10 * i)));
             var settings = Records.AppSettings(PDFCore.LeadView._3x1);
             settings.ShortHeader = true;
+            settings.ReportCustom = true;
             using (var ms = new MemoryStream())
             {
-                PDFCore.ScpToPDF(records, ms, settings);
+                PDFCore.ScpToPDF(records, ms, settings, Records.ConfigFolder());
                 string file = Records.Save(ms.ToArray());
                 Assert.Contains("No syntax or stream encoding errors", Records.Run("qpdf", "--check", file));
-                string text = Records.Run("pdftotext", "-layout", file, "-");
-                Assert.Contains("Lovelace", text);
-                Assert.Contains("3/3", text);
-                Assert.DoesNotContain("4/4", text);
+                string[] pages = Records.Run("pdftotext", "-layout", file, "-").Split('\f', StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(4, pages.Length);
+                Assert.Contains("Lovelace", pages[0]);
+                for (int i = 0; i < 3; i++)
+                    Assert.Contains((i + 1) + "/4", pages[i]);
             }
         }
 
