@@ -6,7 +6,6 @@ using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
 using System.Collections.Generic;
 using System.IO;
-using Mivoza.Pdf.Rendering.Core.GlyphCaches;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Imaging.Tiff;
 using Mivoza.Pdf.Imaging.Png;

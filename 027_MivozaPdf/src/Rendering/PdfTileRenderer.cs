@@ -172,8 +172,8 @@ namespace Mivoza.Pdf.Rendering
             this.variableEnabled        = new double[] { containerSet.LLX, containerSet.LLY, containerSet.URX, containerSet.URY };
 
             address.Clear(variableEnabled.BackgroundColor);
-            // Text is rebuilt only when JoinEmulator is off.
-            address.RebuildTextFile      = !variableEnabled.JoinEmulator;
+            // Alpha is flattened onto white only when no background colour was set.
+            address.RebuildTextFile      = !variableEnabled.BackgroundColorSpecified;
 
             // Moves the bounds to the origin and keeps their size. For example, (100, 200, 700,
             // 1000) becomes (0, 0, 600, 800). The shifted bounds go to both the surface and Init.

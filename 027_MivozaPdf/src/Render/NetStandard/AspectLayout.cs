@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfRenderNode EditProcess(NodeSite address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
 		{
 			this.uriList = containerSet.FontSubstitution;
-			this.versionCount = containerSet.SortQueue;
+			this.versionCount = containerSet.RenderingSettings;
 			// The flag is set again here from "Quadrifoglio" alone. It replaces whatever
 			// OrderStream set, and it decides whether boxes are pre-transformed with the page
 			// matrix.

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Length uses whole-byte rows, (width+7)/8 each; RowLength must be set to that row
 			// size before reading, or the division below fails.
-			length = ((surface.surfaceWidth + 7) / 8) * surface.surfaceHeight;
+			length = ((surface.idHandle + 7) / 8) * surface.parentWindow;
 		}
 
 		internal int RowLength

@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
-            // The source must be an ActivityToken or the cast throws.
-            byte[][] sourceRows = ((ActivityToken)source).Bitmap;
+            // The source must be a PdfGrayAlphaStripRenderingSurface or the cast throws.
+            byte[][] sourceRows = ((PdfGrayAlphaStripRenderingSurface)source).Bitmap;
             int maskOffset = sourceX;
             int maskRowStep = 0;
             byte[][] maskRows;

@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// single-item shape to detect an empty path.
 			GraphicPathItem f = new GraphicPathItem();
 
-			f.ItemCommand = GraphicPathItem.Command.Move;
+			f.ItemCommand = GraphicPathItemCommand.MoveTo;
 
 			f.Points = new double[2];
 
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// A path that holds only its initial move has that move replaced, so consecutive
 				// moves do not leave empty subpaths.
-				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItem.Command.Move)
+				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItemCommand.MoveTo)
 				{
 					dataList.BatchBuildClient.Points = new[] {doubleOperands[1], doubleOperands[2]};
 				}
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					GraphicPathItem item = new GraphicPathItem();
 
-					item.ItemCommand = GraphicPathItem.Command.Move;
+					item.ItemCommand = GraphicPathItemCommand.MoveTo;
 
 					item.Points = new[] {doubleOperands[1], doubleOperands[2]};
 
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Line;
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2]};
 
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				GraphicPathItem item = null;
 
 				// The rectangle reuses a lone leading move in the same way as the move operator.
-				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItem.Command.Move)
+				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItemCommand.MoveTo)
 				{
 					dataList.BatchBuildClient.Points = new[] {x, y};
 				}
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					item = new GraphicPathItem();
 
-					item.ItemCommand = GraphicPathItem.Command.Move;
+					item.ItemCommand = GraphicPathItemCommand.MoveTo;
 
 					item.Points = new[] {x, y};
 
@@ -554,7 +554,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Line;
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
 
 				// The corners are taken in the order origin, +width, +width/+height, +height. For
 				// x=10, y=20, w=5, h=3 that gives (10,20), (15,20), (15,23), (10,23).
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Line;
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
 
 				item.Points = new[] {x + width, y + height};
 
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Line;
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
 
 				item.Points = new[] {x, y + height};
 
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Close;
+				item.ItemCommand = GraphicPathItemCommand.Close;
 
 				item.Points = new double[0];
 
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// so a following line continues from the corner instead of after the close.
 				item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Move;
+				item.ItemCommand = GraphicPathItemCommand.MoveTo;
 
 				item.Points = new[] {x, y};
 
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Curve;
+				item.ItemCommand = GraphicPathItemCommand.CCurve;
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]};
 
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Curve2;
+				item.ItemCommand = GraphicPathItemCommand.VCurve;
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
 
@@ -620,7 +620,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Curve3;
+				item.ItemCommand = GraphicPathItemCommand.YCurve;
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
 
@@ -630,7 +630,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Close;
+				item.ItemCommand = GraphicPathItemCommand.Close;
 
 				item.Points = new double[0];
 
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Close;
+				item.ItemCommand = GraphicPathItemCommand.Close;
 
 				item.Points = new double[0];
 
@@ -741,7 +741,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Close;
+				item.ItemCommand = GraphicPathItemCommand.Close;
 
 				item.Points = new double[0];
 
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				GraphicPathItem item = new GraphicPathItem();
 
-				item.ItemCommand = GraphicPathItem.Command.Close;
+				item.ItemCommand = GraphicPathItemCommand.Close;
 
 				item.Points = new double[0];
 
@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// a no-op.
 				if (dataList.PointCount == 2)
 				{
-					if (dataList.Start.ItemCommand == GraphicPathItem.Command.Move)
+					if (dataList.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
 					{
 						return;
 					}
@@ -833,7 +833,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (dataList.PointCount == 2)
 				{
-					if (dataList.Start.ItemCommand == GraphicPathItem.Command.Move)
+					if (dataList.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
 					{
 						return;
 					}

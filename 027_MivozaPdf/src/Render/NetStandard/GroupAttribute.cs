@@ -373,7 +373,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Gray and the listed surface types get a temporary RGBA surface for the shading. It
             // is reduced back after painting, which is what isCompatible records.
-            if (currentSurface is PdfGray8StripRenderingSurface || currentSurface is ActivityToken)
+            if (currentSurface is PdfGray8StripRenderingSurface || currentSurface is PdfGrayAlphaStripRenderingSurface)
             {
                 isCompatible = true;
                 s = new PdfRgbaStripRenderingSurface<byte>(0, 0, boundingBox.Width, boundingBox.Height);

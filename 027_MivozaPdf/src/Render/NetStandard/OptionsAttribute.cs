@@ -10,10 +10,10 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal class OptionsAttribute : ActionContext
     {
         int grayAlphaColor;
-        ActivityToken surface;
+        PdfGrayAlphaStripRenderingSurface surface;
         byte[] pixelBuffer;
         const int BufferPixelCount = 256 * 256;
-        internal OptionsAttribute( ActivityToken surface )
+        internal OptionsAttribute( PdfGrayAlphaStripRenderingSurface surface )
         {
             this.surface = surface;
             pixelBuffer = new byte[256 * 256 * 2];
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
-            byte[][] sourceRows = ((ActivityToken)source).Bitmap;
+            byte[][] sourceRows = ((PdfGrayAlphaStripRenderingSurface)source).Bitmap;
             int maskOffset = sourceX;
             int maskRowStep = 0;
             byte[][] maskRows;

@@ -15,29 +15,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 		PdfRenderingSurface surface;
 
 		internal SurfaceTiffEncoder(PdfRenderingSurface surface)
-			: base(surface.surfaceWidth, surface.surfaceHeight, null)
+			: base(surface.idHandle, surface.parentWindow, null)
 		{
 			this.surface = surface;
 		}
 
 		protected override int GetRowsPerStrip()
 		{
-			return surface.GetRowsPerStrip();
+			return surface.SplitPciture();
 		}
 
 		protected override int GetStripByteCounts()
 		{
-			return surface.GetStripByteCounts();
+			return surface.GeneratePartition();
 		}
 
 		protected void WriteRawData(Stream stream, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
-			surface.WriteRawStrips(stream, encodedBitmapSizes, bitmapSizes);
+			surface.RebuildPath(stream, encodedBitmapSizes, bitmapSizes);
 		}
 
 		protected void WriteCompressedData(Stream stream, TiffCompression compression, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
-			surface.WriteCompressedStrips(stream, compression, encodedBitmapSizes, bitmapSizes);
+			surface.QuoteOptions(stream, compression, encodedBitmapSizes, bitmapSizes);
 		}
 
 		protected override void WriteImageDataAndOffsets(BinaryWriter tw, TiffCompression tiffCompression, int stripOffsets, int offsetToStripByteCount, int offsetToNextIFD, int stripCount)

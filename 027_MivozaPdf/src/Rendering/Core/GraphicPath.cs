@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			GraphicPathItem i = source.head.Next;
 			while (i != null)
 			{
-				Add(new GraphicPathItem(i));
+				UpdateAction(new GraphicPathItem(i));
 				i = i.Next;
 			}
 		}
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal GraphicPathItem End
+		internal GraphicPathItem BatchBuildClient
 		{
 			get
 			{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal void GetBounds(ref double left, ref double top, ref double right, ref double bottom)
+		internal void OpenEditor(ref double left, ref double top, ref double right, ref double bottom)
 		{
 			// Starts inverted so the first point replaces all four values; an item with no points
 			// leaves them untouched, and if no item has points the result stays inverted.
@@ -119,15 +119,15 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// Links the source's items into this list instead of copying them, so later changes
 		/// through either path show in both.
 		/// </summary>
-		internal void Add(GraphicPath source)
+		internal void ExitActivity(GraphicPath source)
 		{
 			headTemp.Next = source.Start;
-			headTemp = source.End;
+			headTemp = source.BatchBuildClient;
 			PointCount += source.PointCount;
 			OperatorCount += source.OperatorCount;
 		}
 
-		internal void Add(GraphicPathItem item)
+		internal void UpdateAction(GraphicPathItem item)
 		{
 			headTemp.Next = item;
 			headTemp = item;
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// <summary>
 		/// Drops the head item only when another follows, so the path never becomes empty.
 		/// </summary>
-		internal void UnShiftPath()
+		internal void SelectActivity()
 		{
 			if (head.Next != null)
 			{
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal void UnShiftPen(double x, double y)
+		internal void OrderStream(double x, double y)
 		{
 			GraphicPathItem s = new GraphicPathItem();
 			s.ItemCommand = GraphicPathItemCommand.MoveTo;
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Rendering.Core
 			OperatorCount++;
 		}
 
-		internal void AddClosePath()
+		internal void FreeSelection()
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.Close;
 			item.Points = new double[0];
-			Add(item);
+			UpdateAction(item);
 		}
 
 		private void GetClipPen(out double x, out double y)
@@ -173,54 +173,54 @@ namespace Mivoza.Pdf.Rendering.Core
 			y = boundsBottom;
 		}
 
-		internal void SetPenOffset(double x, double y)
+		internal void ProcessSymbol(double x, double y)
 		{
 			this.moveToX = x;
 			this.moveToY = y;
 		}
 
-		internal void AddMovePath(double x, double y)
+		internal void BuildNetwork(double x, double y)
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.MoveTo;
 			item.Points = new double[] { x, y };
-			Add(item);
+			UpdateAction(item);
 			boundsRight = x;
 			boundsBottom = y;
 		}
 
-		internal void AddRelativeMovePath(double x, double y)
+		internal void SortQueue(double x, double y)
 		{
 			double startX, startY;
 			GetClipPen(out startX, out startY);
 			// The pen offset is consumed once: after a relative move it is cleared.
-			AddMovePath(moveToX + startX + x, moveToY + startY + y);
+			BuildNetwork(moveToX + startX + x, moveToY + startY + y);
 			this.moveToX = this.moveToY = 0;
 		}
 
-		internal void AddLinePath(double x, double y)
+		internal void JoinEmulator(double x, double y)
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.LineTo;
 			item.Points = new double[] { x, y };
-			Add(item);
+			UpdateAction(item);
 			boundsRight = x;
 			boundsBottom = y;
 		}
 
-		internal void AddRelativeLinePath(double x, double y)
+		internal void ExitServer(double x, double y)
 		{
 			double startX, startY;
 			GetClipPen(out startX, out startY);
-			AddLinePath(startX + x, startY + y);
+			JoinEmulator(startX + x, startY + y);
 		}
 
-		internal void AddCurvePath(double x1, double y1, double x2, double y2, double x3, double y3)
+		internal void RebuildTextFile(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.CCurve;
 			item.Points = new double[] { x1, y1, x2, y2, x3, y3 };
-			Add(item);
+			UpdateAction(item);
 			boundsRight = x3;
 			boundsBottom = y3;
 		}
@@ -229,11 +229,11 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// Each relative control point is taken from the one before it. For example, from 10,10
 		/// with offsets 1,0 2,0 3,0 the points are 11,10 13,10 16,10.
 		/// </summary>
-		internal void AddRelativeCurvePath(double x1, double y1, double x2, double y2, double x3, double y3)
+		internal void AttachMemory(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			double startX, startY;
 			GetClipPen(out startX, out startY);
-			AddCurvePath(
+			RebuildTextFile(
 				startX + x1, startY + y1,
 				startX + x1 + x2, startY + y1 + y2,
 				startX + x1 + x2 + x3, startY + y1 + y2 + y3);
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// and end + 2/3 (control - end). From 0,0 with control 3,3 to 6,0 this gives 2,2 and 4,2.
 		/// After any other command the start is taken as 0,0.
 		/// </summary>
-		internal void AddQuadraticCurvePath(double cx, double cy, double x, double y)
+		internal void RebuildPath(double cx, double cy, double x, double y)
 		{
 			double startX = 0;
 			double startY = 0;
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Rendering.Core
 				startX = headTemp.Points[4];
 				startY = headTemp.Points[5];
 			}
-			AddCurvePath(
+			RebuildTextFile(
 				(startX + cx * 2) / 3, (startY + cy * 2) / 3,
 				(x + cx * 2) / 3, (y + cy * 2) / 3,
 				x, y);
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// Transforms the points in place, so it is not idempotent: calling it twice applies the
 		/// matrix twice.
 		/// </summary>
-		internal void FillGraphicsPath(PdfMatrix ctm)
+		internal void GeneratePartition(PdfMatrix ctm)
 		{
 			GraphicPathItem i = head;
 			while (i != null)

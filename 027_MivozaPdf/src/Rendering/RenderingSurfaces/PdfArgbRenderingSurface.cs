@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Render.NetStandard;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 {
@@ -46,30 +47,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Work is delegated to a byte or int surface chosen by T. Any other T is rejected
 			// here, so every later typeof(T) test only has to tell byte from int.
-			_hasAlphaChannel = true;
+			hasAlphaChannel = true;
 			if (typeof(T) == typeof(byte))
 			{
-				_baseSurface = new PdfArgbByteRenderingSurface(width, height, arraySize, partSize);
-				_bitmap = ((PdfArgbByteRenderingSurface)_baseSurface).Bitmap;
+				baseSurface = new ActionProvider(width, height, arraySize, partSize);
+				_bitmap = ((ActionProvider)baseSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
 				// For T = int the caller's array, which may be null, is handed on as is. For T =
 				// byte the array argument is not used at all.
 				var intArray = (array as int[]);
-				_baseSurface = new PdfArgbIntRenderingSurface(intArray, width, height, arraySize, partSize);
-				_bitmap = ((PdfArgbIntRenderingSurface)_baseSurface).Bitmap;
+				baseSurface = new PdfArgbIntRenderingSurface(intArray, width, height, arraySize, partSize);
+				_bitmap = ((PdfArgbIntRenderingSurface)baseSurface).Bitmap;
 			}
 			else
 			{
 				throw new ArgumentOutOfRangeException("Surface type can be only byte or int");
 			}
-			_type = _baseSurface.Type;
-			_channelCount = _baseSurface.ChannelCount;
+			type = baseSurface.Type;
+			channelCount = baseSurface.AllocateDockingPane;
 			// The size is taken from the last two arguments, matching what the wrapped surface
 			// receives. The first two arguments are not the size.
-			_width = arraySize;
-			_height = partSize;
+			idHandle = arraySize;
+			parentWindow = partSize;
 		}
 
 		/// <summary>
@@ -89,8 +90,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// <value><c>true</c> if [rebuild text file]; otherwise, <c>false</c>.</value>
 		internal override bool RebuildTextFile
 		{
-			get { return _baseSurface.RebuildTextFile; }
-			set { _baseSurface.RebuildTextFile = value; }
+			get { return baseSurface.RebuildTextFile; }
+			set { baseSurface.RebuildTextFile = value; }
 		}
 
 		/// <summary>
@@ -100,27 +101,27 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
 		{
-			_width = arraySize;
-			_height = partSize;
-			_baseSurface.ProcessSymbol(width, height, arraySize, partSize);
+			idHandle = arraySize;
+			parentWindow = partSize;
+			baseSurface.ProcessSymbol(width, height, arraySize, partSize);
 			if (typeof(T) == typeof(byte))
 			{
-				_bitmap = ((PdfArgbByteRenderingSurface)_baseSurface).Bitmap;
+				_bitmap = ((ActionProvider)baseSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
-				_bitmap = ((PdfArgbIntRenderingSurface)_baseSurface).Bitmap;
+				_bitmap = ((PdfArgbIntRenderingSurface)baseSurface).Bitmap;
 			}
 		}
 
 		internal override SurfaceStream AttachMemory()
 		{
-			return _baseSurface.AttachMemory();
+			return baseSurface.AttachMemory();
 		}
 
 		internal override bool JoinEmulator(int width, int height)
 		{
-			return _baseSurface.JoinEmulator(width, height);
+			return baseSurface.JoinEmulator(width, height);
 		}
 
 		/// <summary>
@@ -131,7 +132,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override IMaskRenderingSurface ConvertToSoftMask(bool luminosity)
 		{
-			return _baseSurface.ConvertToSoftMask(luminosity);
+			return baseSurface.ConvertToSoftMask(luminosity);
 		}
 
 		internal override void RebuildPath(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)

@@ -5,6 +5,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Imaging.Tiff;
+using Mivoza.Pdf.Render.NetStandard;
 using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
@@ -24,7 +25,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // Runs after the chained constructor's ProcessSymbol. The parameterless and internal
             // constructors do not set this flag here.
-            _hasAlphaChannel = false;
+            hasAlphaChannel = false;
         }
 
         /// <summary>
@@ -42,25 +43,25 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
         {
-            _width = arraySize;
-            _height = partSize;
+            idHandle = arraySize;
+            parentWindow = partSize;
             // Three bytes per pixel, stored blue, green, red, rows tightly packed. A 10x4 surface
             // therefore takes 120 bytes.
-            _bitmap = new byte[arraySize*partSize*3];
-            _channelCount = 3;
-            _colorSpace = new PdfRgbColorSpace();
-            _type = PdfRenderingSurfaceType.BgrByte;
-            // Bounds uses the first two arguments as the origin, but the array and _width ignore
+            bitmap = new byte[arraySize*partSize*3];
+            channelCount = 3;
+            colorSpace = new PdfRgbColorSpace();
+            type = PdfRenderingSurfaceType.BgrByte;
+            // Bounds uses the first two arguments as the origin, but the array and idHandle ignore
             // it. Pixel indexes are always relative to the surface's own top-left corner.
-            Bounds = new BoundingBox(width, height, width + _width, height + _height);
-            _container = new PdfEmulatorBridge(this);
+            Bounds = new BoundingBox(width, height, width + idHandle, height + parentWindow);
+            parentContainer = new EmulatorSerializer(this);
         }
 
         internal override PdfRenderingSurface BuildNetwork()
         {
             // The new surface shares this array instead of copying it, so writes through either
             // one are seen by both. Its Bounds stay at 0x0, set by its own constructor.
-            return new PdfBgrRenderingSurface(0, 0) {_bitmap = _bitmap};
+            return new PdfBgrRenderingSurface(0, 0) {bitmap = bitmap};
         }
 
         /// <summary>
@@ -70,11 +71,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal override void FreeSelection()
         {
             byte temp;
-            for (int i = 0; i < _bitmap.Length; i += 3)
+            for (int i = 0; i < bitmap.Length; i += 3)
             {
-                temp = _bitmap[i];
-                _bitmap[i] = _bitmap[i + 2];
-                _bitmap[i + 2] = temp;
+                temp = bitmap[i];
+                bitmap[i] = bitmap[i + 2];
+                bitmap[i + 2] = temp;
             }
         }
 
@@ -103,13 +104,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                     for (int i = 0; i < width; i++)
                     {
                         // The source is offset by (x, y) within this surface. With x=2, y=1 and
-                        // _width=10, the destination pixel (0,0) reads from byte 3*(1*10+2)=36.
+                        // idHandle=10, the destination pixel (0,0) reads from byte 3*(1*10+2)=36.
                         // The rectangle must lie inside the surface.
-                        srcPixel = 3*((j + y)*_width + (i + x));
+                        srcPixel = 3*((j + y)*idHandle + (i + x));
                         destPixel = 4*(j*width + i);
-                        baseSurface.Bitmap[destPixel] = _bitmap[srcPixel];
-                        baseSurface.Bitmap[destPixel + 1] = _bitmap[srcPixel + 1];
-                        baseSurface.Bitmap[destPixel + 2] = _bitmap[srcPixel + 2];
+                        baseSurface.Bitmap[destPixel] = bitmap[srcPixel];
+                        baseSurface.Bitmap[destPixel + 1] = bitmap[srcPixel + 1];
+                        baseSurface.Bitmap[destPixel + 2] = bitmap[srcPixel + 2];
                         baseSurface.Bitmap[destPixel + 3] = 255;
                     }
                 }
@@ -128,11 +129,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public override void Clear(byte r, byte g, byte b, byte a)
         {
             // The alpha argument is ignored. Colour is stored in the reverse order, blue first.
-            for (int i = 0; i < _bitmap.Length; i += 3)
+            for (int i = 0; i < bitmap.Length; i += 3)
             {
-                _bitmap[i] = b;
-                _bitmap[i + 1] = g;
-                _bitmap[i + 2] = r;
+                bitmap[i] = b;
+                bitmap[i + 1] = g;
+                bitmap[i + 2] = r;
             }
         }
 
@@ -149,12 +150,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // Output order is R,G,B followed by a constant 255, so color needs 4 bytes from
             // colorOffset even though the method returns 3.
-            int index = (y*_width + x)*3;
-            color[colorOffset] = _bitmap[index + 2];
-            color[colorOffset + 1] = _bitmap[index + 1];
-            color[colorOffset + 2] = _bitmap[index];
+            int index = (y*idHandle + x)*3;
+            color[colorOffset] = bitmap[index + 2];
+            color[colorOffset + 1] = bitmap[index + 1];
+            color[colorOffset + 2] = bitmap[index];
             color[colorOffset + 3] = 255;
-            return _channelCount;
+            return channelCount;
         }
 
         /// <summary>
@@ -167,12 +168,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            int index = (y*_width + x)*3;
+            int index = (y*idHandle + x)*3;
             // Reads R,G,B from color and stores them reversed. A fourth byte, if present, is
             // ignored.
-            _bitmap[index] = color[colorOffset + 2];
-            _bitmap[index + 1] = color[colorOffset + 1];
-            _bitmap[index + 2] = color[colorOffset];
+            bitmap[index] = color[colorOffset + 2];
+            bitmap[index + 1] = color[colorOffset + 1];
+            bitmap[index + 2] = color[colorOffset];
         }
 
         /// <summary>
@@ -189,12 +190,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // The span is written 4 bytes per pixel, R,G,B,255, so it needs width*4 bytes from
             // spanOffset. The source advances 3 bytes per pixel, and a span running past the row
             // end continues on the next row.
-            int index = (y*_width + x)*3;
+            int index = (y*idHandle + x)*3;
             for (int i = 0; i < width; i++)
             {
-                span[spanOffset] = _bitmap[index + 2];
-                span[spanOffset + 1] = _bitmap[index + 1];
-                span[spanOffset + 2] = _bitmap[index];
+                span[spanOffset] = bitmap[index + 2];
+                span[spanOffset + 1] = bitmap[index + 1];
+                span[spanOffset + 2] = bitmap[index];
                 span[spanOffset + 3] = 255;
                 spanOffset += 4;
                 index += 3;
@@ -214,12 +215,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // The input span has a 4-byte stride. Its fourth byte is skipped, since no alpha is
             // stored.
-            int index = (y*_width + x)*3;
+            int index = (y*idHandle + x)*3;
             while (width-- > 0)
             {
-                _bitmap[index] = span[spanOffset + 2];
-                _bitmap[index + 1] = span[spanOffset + 1];
-                _bitmap[index + 2] = span[spanOffset];
+                bitmap[index] = span[spanOffset + 2];
+                bitmap[index + 1] = span[spanOffset + 1];
+                bitmap[index + 2] = span[spanOffset];
                 spanOffset += 4;
                 index += 3;
             }
@@ -228,21 +229,21 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal override void SortQueue(Stream imageStream)
         {
             // Writes the raw stored B,G,R order with no channel swap.
-            imageStream.Write(_bitmap, 0, _width*_height*3);
+            imageStream.Write(bitmap, 0, idHandle*parentWindow*3);
         }
 
         internal override bool JoinEmulator(int width, int height)
         {
             // True when a width x height image fits in the current array. For example, 10x4 needs
             // 120 bytes.
-            return width*height*3 <= _bitmap.Length;
+            return width*height*3 <= bitmap.Length;
         }
 
         internal override void ExitServer(object bitmap)
         {
             // Replaces the array without any size check. The caller must pass a byte[] sized for
             // the current bounds.
-            _bitmap = (byte[]) bitmap;
+            bitmap = (byte[]) bitmap;
         }
 
         internal override int GeneratePartition()

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Render.NetStandard;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 {
@@ -44,28 +45,28 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Work is delegated to a byte or int surface chosen by T. Any other T throws, so later
 			// typeof(T) checks only have to tell byte from int.
-			_hasAlphaChannel = true;
+			hasAlphaChannel = true;
 			if (typeof(T) == typeof(byte))
 			{
-				_baseSurface = new PdfBgraByteRenderingSurface(width, height, arraySize, partSize);
-				_bitmap = ((PdfBgraByteRenderingSurface)_baseSurface).Bitmap;
+				baseSurface = new PdfBgraByteRenderingSurface(width, height, arraySize, partSize);
+				_bitmap = ((PdfBgraByteRenderingSurface)baseSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
 				// For T = byte the array argument is ignored. For T = int it is passed through
 				// unchanged, even when null.
 				var intArray = (array as int[]);
-				_baseSurface = new PdfBgraIntRenderingSurface(intArray, width, height, arraySize, partSize);
-				_bitmap = ((PdfBgraIntRenderingSurface)_baseSurface).Bitmap;
+				baseSurface = new CommandToken(intArray, width, height, arraySize, partSize);
+				_bitmap = ((CommandToken)baseSurface).Bitmap;
 			}
 			else
 			{
 				throw new ArgumentOutOfRangeException("Surface type can be only byte or int");
 			}
-			_type = _baseSurface.Type;
-			_channelCount = _baseSurface.ChannelCount;
-			_width = arraySize;
-			_height = partSize;
+			type = baseSurface.Type;
+			channelCount = baseSurface.AllocateDockingPane;
+			idHandle = arraySize;
+			parentWindow = partSize;
 		}
 
 		/// <summary>
@@ -83,8 +84,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// <value><c>true</c> if [rebuild text file]; otherwise, <c>false</c>.</value>
 		internal override bool RebuildTextFile
 		{
-			get { return _baseSurface.RebuildTextFile; }
-			set { _baseSurface.RebuildTextFile = value; }
+			get { return baseSurface.RebuildTextFile; }
+			set { baseSurface.RebuildTextFile = value; }
 		}
 
 		/// <summary>
@@ -93,27 +94,27 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
 		{
-			_width = arraySize;
-			_height = partSize;
-			_baseSurface.ProcessSymbol(width, height, arraySize, partSize);
+			idHandle = arraySize;
+			parentWindow = partSize;
+			baseSurface.ProcessSymbol(width, height, arraySize, partSize);
 			if (typeof(T) == typeof(byte))
 			{
-				_bitmap = ((PdfBgraByteRenderingSurface)_baseSurface).Bitmap;
+				_bitmap = ((PdfBgraByteRenderingSurface)baseSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
-				_bitmap = ((PdfBgraIntRenderingSurface)_baseSurface).Bitmap;
+				_bitmap = ((CommandToken)baseSurface).Bitmap;
 			}
 		}
 
 		internal override SurfaceStream AttachMemory()
 		{
-			return _baseSurface.AttachMemory();
+			return baseSurface.AttachMemory();
 		}
 
 		internal override bool JoinEmulator(int width, int height)
 		{
-			return _baseSurface.JoinEmulator(width, height);
+			return baseSurface.JoinEmulator(width, height);
 		}
 
 		internal override void RebuildPath(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using Mivoza.Pdf.Core.Filters;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Render.NetStandard;
 using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.Imaging;
 
@@ -45,7 +46,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             ProcessSymbol(width, height, arraySize, partSize);
         }
 
-        internal override long MemorySize
+        internal override long UncheckStore
         {
             // One bit per pixel, with each row padded to a whole byte. Width 10 and height 5 give
             // 2*5=10 bytes.
@@ -73,16 +74,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
         {
-            _hasAlphaChannel = false;
+            hasAlphaChannel = false;
             _binarizationFilter = new PdfFloydSteinbergDitheringFilter();
-            _width = arraySize;
-            _height = partSize;
-            // Rows are packed 8 pixels per byte and rounded up, the same size MemorySize reports.
-            _bitmap = new byte[((arraySize + 7)/8)*partSize];
-            _channelCount = 1;
-            _colorSpace = new PdfGrayColorSpace();
-            _type = PdfRenderingSurfaceType.BlackWhite;
-            Bounds = new BoundingBox(width, height, width + _width, height + _height);
+            idHandle = arraySize;
+            parentWindow = partSize;
+            // Rows are packed 8 pixels per byte and rounded up, the same size UncheckStore reports.
+            bitmap = new byte[((arraySize + 7)/8)*partSize];
+            channelCount = 1;
+            colorSpace = new PdfGrayColorSpace();
+            type = PdfRenderingSurfaceType.BlackWhite;
+            Bounds = new BoundingBox(width, height, width + idHandle, height + parentWindow);
         }
 
         /// <summary>
@@ -116,9 +117,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // Only pure black (r, g and b all 0) clears to 0 bits; any other colour sets every
             // bit. Alpha is ignored.
             var value = (byte) ((r == 0 && b == 0 && g == 0) ? 0 : 255);
-            for (int i = 0; i < _bitmap.Length; i++)
+            for (int i = 0; i < bitmap.Length; i++)
             {
-                _bitmap[i] = value;
+                bitmap[i] = value;
             }
         }
 
@@ -177,7 +178,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal override void SortQueue(Stream imageStream)
         {
             // Writes the packed 1-bit rows, including the padding bits at the end of each row.
-            imageStream.Write(_bitmap, 0, _bitmap.Length);
+            imageStream.Write(bitmap, 0, bitmap.Length);
         }
 
         internal override SurfaceStream AttachMemory()
@@ -188,13 +189,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal override bool JoinEmulator(int width, int height)
         {
             // Uses the same padded row size as the allocation. A 10x5 image needs 10 bytes.
-            return ((width + 7)/8)*height <= _bitmap.Length;
+            return ((width + 7)/8)*height <= bitmap.Length;
         }
 
         internal override void ExitServer(object bitmap)
         {
             // Takes the array as is. It must hold the packed 1-bit rows for the current bounds.
-            _bitmap = (byte[]) bitmap;
+            bitmap = (byte[]) bitmap;
         }
 
         internal override int GeneratePartition()
