@@ -2186,9 +2186,15 @@ namespace Cyrinor.PDF
             // block below, so a list shorter than ten records skips this loop entirely.
             int divisione_intera = array_scp.Count / maximum_file;
 
+            // The custom report is printed once: with the first chunk when it goes in front, with
+            // the last chunk otherwise.
+            bool? reportCustom = settings.ReportCustom;
+            int customChunk = settings.CustomReportFirstPage == true ? 0 : (array_scp.Count - 1) / maximum_file;
+
             //split in multiple merge
             for (int k = 0; k < divisione_intera; k++)
             {
+                settings.ReportCustom = k == customChunk ? reportCustom : false;
                 temp = new List<byte[]>();
                 temp.AddRange(array_scp.GetRange(k * maximum_file, maximum_file));
                 string file = Path.GetTempFileName();
@@ -2203,6 +2209,7 @@ namespace Cyrinor.PDF
             int rest_files = array_scp.Count % maximum_file;
             if (rest_files != 0)
             {
+                settings.ReportCustom = divisione_intera == customChunk ? reportCustom : false;
                 temp = new List<byte[]>();
                 temp.AddRange(array_scp.GetRange(divisione_intera * maximum_file, rest_files));
                 string file = Path.GetTempFileName();

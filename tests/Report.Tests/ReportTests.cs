@@ -63,14 +63,14 @@ namespace Cyrinor.Report.Tests
         }
 
         /// <summary>
-        /// A list of records (025 PDFHelper.New(exam, List)) becomes one continuous report, its pages (three of
-        /// rhythm and the custom report) numbered across the whole document.
+        /// A list of records (025 PDFHelper.New(exam, List)) becomes one continuous report, its pages (eleven of
+        /// rhythm and one custom report) numbered across the whole document.
         /// </summary>
         [Fact]
         public void ListOfRecordsGivesOneMergedReport()
         {
             var records = new List<byte[]>();
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 11; i++)
                 records.Add(Records.Analysed(acquired: Records.Acquired.AddSeconds(10 * i)));
             var settings = Records.AppSettings(PDFCore.LeadView._3x1);
             settings.ShortHeader = true;
@@ -81,10 +81,12 @@ namespace Cyrinor.Report.Tests
                 string file = Records.Save(ms.ToArray());
                 Assert.Contains("No syntax or stream encoding errors", Records.Run("qpdf", "--check", file));
                 string[] pages = Records.Run("pdftotext", "-layout", file, "-").Split('\f', StringSplitOptions.RemoveEmptyEntries);
-                Assert.Equal(4, pages.Length);
+                // rendered in chunks of ten records, merged
+                Assert.Equal(12, pages.Length);
                 Assert.Contains("Lovelace", pages[0]);
-                for (int i = 0; i < 3; i++)
-                    Assert.Contains((i + 1) + "/4", pages[i]);
+                for (int i = 0; i < 11; i++)
+                    Assert.Contains((i + 1) + "/12", pages[i]);
+                Assert.Single(pages, p => p.Contains("P/QRS/T:"));
             }
         }
 
