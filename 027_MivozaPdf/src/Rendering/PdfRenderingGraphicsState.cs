@@ -46,11 +46,11 @@ namespace Mivoza.Pdf.Rendering
             _selectionEditor = other._selectionEditor;
 
             _glyphRenderModes = new List<GlyphDisplayContext>();
-            _glyphRenderModes.AddRange(other.GlyphRenderingModes);
+            _glyphRenderModes.AddRange(other.HideImage);
 
             // The matrix is copied so that changing the transform in a nested state does not
             // change the parent.
-            _deviceMatrix = new PdfMatrix(other.DeviceTransform);
+            _deviceMatrix = new PdfMatrix(other.EnableDevice);
 
             _overPrint = other._overPrint;
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Rendering
             _overPrintMode = other._overPrintMode;
         }
 
-        internal string RenderingIntent
+        internal string SortGroup
         {
             get
             {
@@ -142,49 +142,49 @@ namespace Mivoza.Pdf.Rendering
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal GraphicSoftMask SoftMask
+        internal GraphicSoftMask RemoveContext
         {
             get { return _softMask; }
             set { _softMask = value; }
         }
 
-        internal bool OverPrint
+        internal bool AttachMethod
         {
             get { return _overPrint; }
             set { _overPrint = value; }
         }
 
-        internal int OverPrintMode
+        internal int DetachMenu
         {
             get { return _overPrintMode; }
             set { _overPrintMode = value; }
         }
 
-        internal SelectionEditor SelectionEditor
+        internal SelectionEditor ConnectRegistry
         {
             get { return _selectionEditor; }
             set { _selectionEditor = value; }
         }
 
-        internal List<GlyphDisplayContext> GlyphRenderingModes
+        internal List<GlyphDisplayContext> HideImage
         {
             get { return _glyphRenderModes; }
             set { _glyphRenderModes = value; }
         }
 
-        internal GraphicPath ClipPath
+        internal GraphicPath InsertComponent
         {
             get { return _clipPath; }
             set { _clipPath = value; }
         }
 
-        internal PdfMatrix DeviceTransform
+        internal PdfMatrix EnableDevice
         {
             get { return _deviceMatrix; }
             set { _deviceMatrix = value; }
         }
 
-        internal PdfMatrix LastPathMatrix
+        internal PdfMatrix NavigateNetwork
         {
             get { return _lastMatrix; }
             set { _lastMatrix = value; }

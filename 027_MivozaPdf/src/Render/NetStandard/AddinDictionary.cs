@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Scales each component byte to the range 0..1 before the colour space converts it to RGB;
 		/// for example byte 128 becomes about 0.502.
 		/// </summary>
-		internal override void CloneBuilder(int x, int y, byte[] buffer, int offset)
+		internal override void GetPixelAt(int x, int y, byte[] buffer, int offset)
 		{
 			byte[] array = new byte[this.componentCount];
 			int position = (y * this.image.Width + x) * this.componentCount;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// componentCount + 1 bytes with a trailing 255; for 3 components, pixel j starts at offset
 		/// + 4 * j.
 		/// </summary>
-		internal override void BatchBuildClient(int x, int y, int count, byte[] buffer, int offset)
+		internal override void GetPixelsAt(int x, int y, int count, byte[] buffer, int offset)
 		{
 			byte[] array = new byte[count * this.componentCount];
 			((Stream)this.image.ImageStream).Position = (long)((y * this.image.Width + x) * this.componentCount);

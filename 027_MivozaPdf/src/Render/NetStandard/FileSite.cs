@@ -4,19 +4,20 @@ using System.IO;
 using System.Text;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.Render.NetStandard {
 	internal partial class FileSite {
 		private string address;
 		private FileSite previousAddress;
 		private bool outputMap;
-		private List<PartitionSite> containerSet;
-		private List<DeviceOptions> variableEnabled;
+		private List<PartitionCollection> containerSet;
+		private List<PageToken> variableEnabled;
 		private List<ushort> parentContainer;
 
 		internal FileSite(){
-			containerSet = new List<PartitionSite>();
-			variableEnabled = new List<DeviceOptions>();
+			containerSet = new List<PartitionCollection>();
+			variableEnabled = new List<PageToken>();
 			parentContainer = new List<ushort>();
 		}
 #region properties
@@ -32,10 +33,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			get { return outputMap; }
 			set { outputMap = value; }
 		}
-		internal List<PartitionSite> ExitActivity{
+		internal List<PartitionCollection> ExitActivity{
 			get { return containerSet; }
 		}
-		internal List<DeviceOptions> UpdateAction{
+		internal List<PageToken> UpdateAction{
 			get { return variableEnabled; }
 		}
 		internal List<ushort> SelectActivity{
@@ -61,14 +62,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// value +16383. The shared code 16383 falls in both pieces and maps to the same value.
 		/// Reversed bounds are ignored.
 		/// </summary>
-		internal void FreeSelection(ushort address, ushort previousAddress, OptionsOptions outputMap, ushort containerSet) {
+		internal void FreeSelection(ushort address, ushort previousAddress, CommandHelper outputMap, ushort containerSet) {
 			if (address > previousAddress) return;
 			if (previousAddress - address > 16383) {
 				FreeSelection(address, (ushort) (address + 16383), outputMap, containerSet);
 				FreeSelection((ushort) (address + 16383), previousAddress, outputMap, (ushort) (containerSet + 16383));
 				return;
 			}
-			DeviceOptions option = new DeviceOptions();
+			PageToken option = new PageToken();
 			option.AddDialog = address;
 			option.CloneBuilder = (ushort) (previousAddress - address);
 			option.OpenEditor = outputMap;
@@ -78,7 +79,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		internal void EditProcess(ushort address, ushort previousAddress, ushort outputMap){
 			ushort lo = address;
 			ushort hi = previousAddress;
-			FreeSelection(lo, hi, (previousAddress - address) == 0 ? OptionsOptions.address : OptionsOptions.previousAddress, outputMap);
+			FreeSelection(lo, hi, (previousAddress - address) == 0 ? CommandHelper.address : CommandHelper.previousAddress, outputMap);
 		}
 		/// <summary>
 		/// Sorts the entries and then compacts them in place, with j as the write slot and k as the
@@ -91,31 +92,31 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			}
 			// The merge logic expects entries in ascending order, and each one is compared only
 			// with the last kept entry.
-			variableEnabled.Sort(DeviceOptions.ExitActivity);
+			variableEnabled.Sort(PageToken.ExitActivity);
 			int j = 0;
-			DeviceOptions prevDescr = variableEnabled[j];
+			PageToken prevDescr = variableEnabled[j];
 			int k = 1;
-			DeviceOptions descr = variableEnabled[k];
+			PageToken descr = variableEnabled[k];
 			while (k < variableEnabled.Count) {
-				if (descr.OpenEditor == OptionsOptions.containerSet) {
+				if (descr.OpenEditor == CommandHelper.containerSet) {
 					variableEnabled[++j] = variableEnabled[k];
 				} else if (variableEnabled[j].BatchBuildClient + 1 == variableEnabled[k].AddDialog) {
 					// Two ranges join only when the next range's value continues the previous
 					// one's run. For example, 10..12 giving 100 followed by 13..15 giving 103
 					// becomes 10..15 giving 100.
 					if ((variableEnabled[j].BatchBuildClient - variableEnabled[j].AddDialog + variableEnabled[j].CloseAspect + 1) == variableEnabled[k].CloseAspect) {
-						if ((variableEnabled[j].OpenEditor == OptionsOptions.address || variableEnabled[j].OpenEditor == OptionsOptions.previousAddress)) {
+						if ((variableEnabled[j].OpenEditor == CommandHelper.address || variableEnabled[j].OpenEditor == CommandHelper.previousAddress)) {
 							// Merged spans keep to the same 16383 limit that FreeSelection
 							// enforces when it splits a range.
 							if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
-								variableEnabled[j].OpenEditor = OptionsOptions.previousAddress;
+								variableEnabled[j].OpenEditor = CommandHelper.previousAddress;
 								variableEnabled[j].CloneBuilder = (ushort) (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
 								k++;
 								continue;
 							}
 						}
-						if ((variableEnabled[j].OpenEditor == OptionsOptions.outputMap)) {
-							if (variableEnabled[k].OpenEditor == OptionsOptions.address) {
+						if ((variableEnabled[j].OpenEditor == CommandHelper.outputMap)) {
+							if (variableEnabled[k].OpenEditor == CommandHelper.address) {
 								if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
 									if(OrderStream(variableEnabled[k].CloseAspect)){
 										variableEnabled[j].CloneBuilder = (ushort) (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
@@ -130,8 +131,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
 								}
 							}
 						}
-						if ((variableEnabled[j].OpenEditor == OptionsOptions.outputMap)) {
-							if (variableEnabled[k].OpenEditor == OptionsOptions.previousAddress) {
+						if ((variableEnabled[j].OpenEditor == CommandHelper.outputMap)) {
+							if (variableEnabled[k].OpenEditor == CommandHelper.previousAddress) {
 								variableEnabled[++j] = variableEnabled[k];
 								k++;
 								continue;
@@ -139,13 +140,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						}
 						variableEnabled[++j] = variableEnabled[k];
 					} else {
-						if (variableEnabled[j].OpenEditor == OptionsOptions.address) {
-							if (variableEnabled[k].OpenEditor == OptionsOptions.address) {
+						if (variableEnabled[j].OpenEditor == CommandHelper.address) {
+							if (variableEnabled[k].OpenEditor == CommandHelper.address) {
 								int count = parentContainer.Count;
 								// The non-short-circuit | makes sure both values are appended even
 								// when the first append fails.
 								if (!(OrderStream(variableEnabled[j].CloseAspect) | OrderStream(variableEnabled[k].CloseAspect))) {
-									variableEnabled[j].OpenEditor = OptionsOptions.outputMap;
+									variableEnabled[j].OpenEditor = CommandHelper.outputMap;
 									variableEnabled[j].CloneBuilder = (ushort)(variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
 									// Count - 2 points this entry at the first of the two values
 									// just appended, so the lookup index is code minus start plus
@@ -160,8 +161,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
 								}
 							}
 						}
-						if ((variableEnabled[j].OpenEditor == OptionsOptions.outputMap)) {
-							if (variableEnabled[k].OpenEditor == OptionsOptions.address) {
+						if ((variableEnabled[j].OpenEditor == CommandHelper.outputMap)) {
+							if (variableEnabled[k].OpenEditor == CommandHelper.address) {
 								if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
 									if(!OrderStream(variableEnabled[k].CloseAspect)){
 										variableEnabled[j].CloneBuilder = (ushort)(variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
@@ -224,10 +225,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					j = i + 1;
 				} else {
 					int m = address - variableEnabled[i].AddDialog + variableEnabled[i].CloseAspect;
-					if (variableEnabled[i].OpenEditor == OptionsOptions.outputMap) {
+					if (variableEnabled[i].OpenEditor == CommandHelper.outputMap) {
 						return parentContainer[m];
 					}
-					if (variableEnabled[i].OpenEditor == OptionsOptions.containerSet) {
+					if (variableEnabled[i].OpenEditor == CommandHelper.containerSet) {
 						return -1;
 					}
 					return m;
@@ -254,11 +255,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					left = mid + 1;
 				} else {
 					j = address - variableEnabled[mid].AddDialog + variableEnabled[mid].CloseAspect;
-					if (variableEnabled[mid].OpenEditor == OptionsOptions.outputMap) {
+					if (variableEnabled[mid].OpenEditor == CommandHelper.outputMap) {
 						previousAddress[0] = parentContainer[j];
 						return 1;
 					}
-					if (variableEnabled[mid].OpenEditor == OptionsOptions.containerSet) {
+					if (variableEnabled[mid].OpenEditor == CommandHelper.containerSet) {
 						k = variableEnabled[mid].CloseAspect;
 						for (i = 0; i < parentContainer[k]; i++) {
 							previousAddress[i] = parentContainer[k + 1 + i];
@@ -282,7 +283,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			FileSite site = new FileSite();
 			site.BatchBuildClient = "Identity-" + (address ? "H" : "V");
 			site.CloseAspect = address;
-			site.ExitActivity.Add(new PartitionSite((ushort)previousAddress, (ushort)0, 65535));
+			site.ExitActivity.Add(new PartitionCollection((ushort)previousAddress, (ushort)0, 65535));
 			site.EditProcess((ushort)0, (ushort)65535, (ushort)0);
 			site.ProcessSymbol();
 			return site;
@@ -300,10 +301,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			// Holds value and length pairs for one mapping line: 4 slots for a single char and 6
 			// for a range.
 			ushort[] operands = new ushort[2 * 64];
-			SelectionQueue lexer = new SelectionQueue(memStream);
+			Tokenizer lexer = new Tokenizer(memStream);
 			DomainManager lexerElementType = DomainManager.captionAvailable;
 			while (!exitSelect) {
-				operandCount = lexer.UpdateAction(buf, out lexerElementType);
+				operandCount = lexer.ReadToken(buf, out lexerElementType);
 				// Stops on a read error or on the lexer's end marker. An unclosed section is then
 				// dropped without an error.
 				if (operandCount < 0 || lexerElementType == DomainManager.captionAvailable) {
@@ -339,7 +340,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					// the code-space bound.
 					operands[j++] = (ushort)operandCount;
 					if (j == 4) {
-						site.ExitActivity.Add(new PartitionSite(operands[1], operands[0], operands[2]));
+						site.ExitActivity.Add(new PartitionCollection(operands[1], operands[0], operands[2]));
 						j = 0;
 					}
 				} else if (firstForm || firstMaster) {
@@ -353,7 +354,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					if (j == 4) {
 						if (firstForm) {
 							// A cidchar entry is a one-code range that maps to its own value.
-							site.FreeSelection(operands[0], operands[0], OptionsOptions.address, operands[2]);
+							site.FreeSelection(operands[0], operands[0], CommandHelper.address, operands[2]);
 							j = 0;
 						} else if (firstMaster == false) {
 							j = 0;
@@ -362,7 +363,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					// Only a cidrange reaches six slots. After a cidchar, j is reset at 4.
 					if (j == 6) { //firstRange
 						if (firstMaster) {
-							site.FreeSelection(operands[0], operands[2], OptionsOptions.previousAddress, operands[4]);
+							site.FreeSelection(operands[0], operands[2], CommandHelper.previousAddress, operands[4]);
 						}
 						j = 0;
 					}

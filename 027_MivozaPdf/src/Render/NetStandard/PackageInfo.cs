@@ -148,11 +148,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			//transform coordinates to space units
 			int iFlag = SortQueue();
 
-			JoinEmulator(ref p.x, ref p.y);
+			JoinEmulator(ref p.address, ref p.previousAddress);
 
-			m.TransformPoint(ref p.x, ref p.y);
+			m.TransformPoint(ref p.address, ref p.previousAddress);
 
-			ExitServer(ref p.r, ref p.g, ref p.b);
+			ExitServer(ref p.outputMap, ref p.containerSet, ref p.variableEnabled);
 
 			// Each vertex starts on a byte boundary, so leftover bits are skipped.
 			mbFirstTimeSupport.ByteAlign();
@@ -171,11 +171,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (mbFirstTimeSupport.NoMoreData)
 					return false;
 
-				JoinEmulator(ref p[j].x, ref p[j].y);
+				JoinEmulator(ref p[j].address, ref p[j].previousAddress);
 
-				m.TransformPoint(ref p[j].x, ref p[j].y);
+				m.TransformPoint(ref p[j].address, ref p[j].previousAddress);
 
-				ExitServer(ref p[j].r, ref p[j].g, ref p[j].b);
+				ExitServer(ref p[j].outputMap, ref p[j].containerSet, ref p[j].variableEnabled);
 
 				mbFirstTimeSupport.ByteAlign();
 			}
@@ -186,10 +186,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 	internal class MenuItemStream
 	{
-		internal double x;
-		internal double y;
-		internal double r;
-		internal double g;
-		internal double b;
+		internal double address;
+		internal double previousAddress;
+		internal double outputMap;
+		internal double containerSet;
+		internal double variableEnabled;
 	}
 }

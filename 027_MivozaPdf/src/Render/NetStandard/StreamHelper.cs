@@ -36,6 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 return;
             }
+            sampler.ReduceForm();
             scanline.Reset(rasterizer.MinX, rasterizer.MaxX);
             for (int y = rasterizer.MinY; y <= rasterizer.MaxY; y++)
             {

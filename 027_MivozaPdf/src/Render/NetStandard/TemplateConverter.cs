@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Reads the 4 source bytes of pixel (x, y) from a row-major stream of width * 4 bytes per
 		/// row, then writes 255 into the byte after them.
 		/// </summary>
-		internal override void CloneBuilder(int x, int y, byte[] buffer, int offset)
+		internal override void GetPixelAt(int x, int y, byte[] buffer, int offset)
 		{
 			int position = (y * this.image.Width + x) * 4;
 			((Stream)this.image.ImageStream).Position = (long)position;
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			buffer[offset + 4] = byte.MaxValue;
 		}
 
-		internal override void BatchBuildClient(int x, int y, int count, byte[] buffer, int offset)
+		internal override void GetPixelsAt(int x, int y, int count, byte[] buffer, int offset)
 		{
 			int position = 0;
 			int pixel = 0;

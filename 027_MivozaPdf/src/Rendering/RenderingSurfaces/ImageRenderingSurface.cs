@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 			interpolate = image.Interpolate;
 
-			pixelProvider = PixelProvider.ExitActivity(image, isMask);
+			pixelProvider = PixelProvider.CreatePixelProvider(image, isMask);
 		}
 
 		private bool isMask;
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			pixelProvider.CloneBuilder(x, y, color, colorOffset);
+			pixelProvider.GetPixelAt(x, y, color, colorOffset);
 			return channelCount;
 		}
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			pixelProvider.BatchBuildClient(x, y, width, span, spanOffset);
+			pixelProvider.GetPixelsAt(x, y, width, span, spanOffset);
 		}
 
 		internal override void SortQueue(Stream stream)
@@ -140,8 +140,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		public ImageRenderingSurface Copy()
 		{
 			// Builds a new surface over a copy of the image, with the mask flag taken from the
-			// provider's OpenEditor.
-			return new ImageRenderingSurface(new PdfVisualImage(pixelProvider.Image), pixelProvider.OpenEditor);
+			// provider's IsMask.
+			return new ImageRenderingSurface(new PdfVisualImage(pixelProvider.Image), pixelProvider.IsMask);
 		}
 	}
 }
