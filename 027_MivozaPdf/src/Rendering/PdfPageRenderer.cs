@@ -530,7 +530,7 @@ namespace Mivoza.Pdf.Rendering
                     {
                         // The binarization filter copies gray pixels into the 1-bit surface, which
                         // then becomes the one that is encoded.
-                        bwSurface.BinarizationFilter.CloneBuilder(surface as PdfByteRenderingSurface, bwSurface);
+                        bwSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfByteRenderingSurface, bwSurface);
                         surface = bwSurface;
                     }
                     else
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Rendering
 
                         if (bwStripSurface != null)
                         {
-                            bwStripSurface.BinarizationFilter.CloneBuilder(surface as PdfGray8StripRenderingSurface, bwStripSurface);
+                            bwStripSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfGray8StripRenderingSurface, bwStripSurface);
                             surface = bwStripSurface;
                         }
                     }
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.Rendering
                             settings.RenderingSurface = stripSurface;
                         }
 
-                        stripSurface.BinarizationFilter.CloneBuilder(surface as PdfGray8StripRenderingSurface, stripSurface);
+                        stripSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfGray8StripRenderingSurface, stripSurface);
                         dataStream = stripSurface.AttachMemory();
                         (dataStream as BlackWhiteStripSurfaceStream).RowLength = (surface.idHandle + 7) / 8;
                         surface = stripSurface;
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Rendering
                         bwSurface.parentWindow = surface.parentWindow;
 
                         bwSurface.Bounds = new BoundingBox(0, 0, surface.idHandle, surface.parentWindow);
-                        bwSurface.BinarizationFilter.CloneBuilder(surface as PdfByteRenderingSurface, bwSurface);
+                        bwSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfByteRenderingSurface, bwSurface);
                         dataStream = bwSurface.AttachMemory();
                         surface = bwSurface;
                     }

@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Rendering
             // Order matters: the renderer must be initialised on the surface before commands are
             // replayed, and released only afterwards.
             BatchBuildClient(rs, pageImageBounds, pageBox, visibleBox, settings, rotation, userUnit);
-            CloseAspect(renderList.ListMemory, settings);
+            CloseAspect(renderList.RenderNode, settings);
             OpenEditor();
         }
 
@@ -147,10 +147,10 @@ namespace Mivoza.Pdf.Rendering
             rs.Clear(-1);
 
             var initialMatrix           = parentContainer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, pageRotation);
-            parentContainer.Init(rs, initialMatrix, pageImageBounds, pageBox, renderList.CloseBitmap, scale, scale, true);
+            parentContainer.Init(rs, initialMatrix, pageImageBounds, pageBox, renderList.RotationAngle, scale, scale, true);
             // Passing scale * 72 as DPI makes the DPI / 72 factor in CloseAspect equal scale. A
             // scale of 2 gives 144 DPI and a factor of 2.
-            CloseAspect(renderList.ListMemory, new PdfRendererSettings(scale * 72d, scale * 72d));
+            CloseAspect(renderList.RenderNode, new PdfRendererSettings(scale * 72d, scale * 72d));
             parentContainer.Release();         
         }
 

@@ -253,10 +253,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			catch (PdfInvalidPageContentException)
 			{
-				// Page content errors are rethrown under both DoNotThrowAnyException and
+				// Page content errors are rethrown under both ThrowException and
 				// ThrowExceptionForAnyErrors. Under other policies they are swallowed and nothing
 				// is recorded.
-				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.DoNotThrowAnyException || containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowException || containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 				{
 					throw;
 				}
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					catch (PdfInvalidPageContentException)
 					{
-						if (this.variableEnabled == PdfRenderingErrorHandling.DoNotThrowAnyException || this.variableEnabled == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+						if (this.variableEnabled == PdfRenderingErrorHandling.ThrowException || this.variableEnabled == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 						{
 							throw;
 						}

@@ -1263,6 +1263,55 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
+		/// <summary>
+		/// Sets the stroking colour space: a device space named directly, with its initial colour
+		/// black, or a colour space resource.
+		/// </summary>
+		private void UnregisterBitmap(PdfCosName name)
+		{
+			PdfGraphicsState state = graphicsState.Peek();
+			PdfColorSpace device = name.Value == "/Pattern" ? null : PdfColorSpace.CreateFromCosColorSpace(name);
+			if (device != null)
+			{
+				state.StrokeColorSpaceID = name.Value;
+				state.StrokeColorSpace = device;
+				state.StrokeColor = InitialColor(device);
+			}
+			else
+			{
+				HandleSetStrokeColorSpace(state, (context as PdfContentStreamContainer).ContentStreamContainer, name);
+			}
+		}
+
+		/// <summary>
+		/// Sets the non-stroking colour space, as UnregisterBitmap does for stroking.
+		/// </summary>
+		private void FindReference(PdfCosName name)
+		{
+			PdfGraphicsState state = graphicsState.Peek();
+			PdfColorSpace device = name.Value == "/Pattern" ? null : PdfColorSpace.CreateFromCosColorSpace(name);
+			if (device != null)
+			{
+				state.FillColorSpaceID = name.Value;
+				state.FillColorSpace = device;
+				state.FillColor = InitialColor(device);
+			}
+			else
+			{
+				HandleSetFillColorSpace(state, (context as PdfContentStreamContainer).ContentStreamContainer, name);
+			}
+		}
+
+		private static double[] InitialColor(PdfColorSpace colorSpace)
+		{
+			double[] color = new double[colorSpace.ColorComponentCount];
+			if (colorSpace.Type == PdfColorSpaceType.Cmyk)
+			{
+				color[3] = 1;
+			}
+			return color;
+		}
+
 		private void DisposeWindow(PdfCosName address, PdfGraphicsState previousAddress)
 		{
 			PdfCosDictionary graphicsstate = (context as PdfContentStreamContainer).GetGraphicsStateResource(address);
@@ -1357,7 +1406,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (previousAddress != null)
 				{
-					f = GraphicShading.EditProcess(previousAddress);
+					f = GraphicShading.CreateFromCosShadingDictionary(previousAddress);
 				}
 			}
 

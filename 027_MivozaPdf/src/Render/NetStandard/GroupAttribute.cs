@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (isCompatible)
             {
                 if (s is PdfRgbaStripRenderingSurface<Byte>)
-                    s = (s as PdfRgbaStripRenderingSurface<Byte>).ReduceForm();
+                    s = (s as PdfRgbaStripRenderingSurface<Byte>).ToGrayAlphaSurface();
                 else
                     s = (s as PdfRgbaByteRenderingSurface).ReduceForm();
             }
