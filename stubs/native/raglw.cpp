@@ -169,7 +169,7 @@ bool build_median(const Ecg &e, const std::vector<int> &beats, Median &m)
 {
     m.fs = e.fs;
     m.fid = e.fs * 4 / 10;
-    m.len = m.fid + e.fs * 8 / 10;
+    m.len = m.fid + e.fs * 6 / 10; // 1.0 s: the report's median cell holds 1.1 s
     std::vector<int> use;
     for (int b : beats)
         if (b - m.fid >= 0 && b - m.fid + m.len <= e.ns)
