@@ -21,6 +21,37 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.address = new byte[32];
 		}
 
+		/// <summary>
+		/// Reads the outline of a glyph, simple or composite, in units of the em. An empty glyph
+		/// (no data in the glyf table) gives an empty outline.
+		/// </summary>
+		internal GlyphDefinition ReadGlyph(int glyphIndex)
+		{
+			GlyphDefinition glyph = new GlyphDefinition();
+			uint[] offsets = previousAddress.Offsets;
+			if (glyphIndex < 0 || glyphIndex + 1 >= offsets.Length || offsets[glyphIndex] >= offsets[glyphIndex + 1])
+			{
+				return glyph;
+			}
+			Stream data = new MemoryStream(previousAddress.GlyphData);
+			data.Seek(offsets[glyphIndex], SeekOrigin.Begin);
+			short contours = PdfNumberReader.ReadShort(data, this.address);
+			if (contours < 0)
+			{
+				AddDialog(data, offsets, glyph);
+			}
+			else
+			{
+				CloseBitmap(data, offsets, glyphIndex, glyph, null);
+			}
+			double scale = 1.0 / previousAddress.ReduceLine;
+			foreach (GraphicPath path in glyph.JoinResource)
+			{
+				path.GeneratePartition(new PdfMatrix(scale, 0, 0, scale, 0, 0));
+			}
+			return glyph;
+		}
+
 		private void CloseBitmap(Stream address, uint[] previousAddress, int outputMap, GlyphDefinition containerSet, PdfMatrix variableEnabled)
 		{
 			if (outputMap < 0 || outputMap >= previousAddress.Length)

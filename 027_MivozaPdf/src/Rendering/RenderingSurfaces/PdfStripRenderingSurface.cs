@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Render.NetStandard;
 using Mivoza.Pdf.Rendering.Core;
 
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
@@ -23,6 +24,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// The underlying bitmap rows.
 		/// </summary>
 		protected object bitmap;
+
+		/// <summary>
+		/// The surface data as a stream, for the surfaces that have one.
+		/// </summary>
+		internal SurfaceStream surfaceStream;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="PdfStripRenderingSurface{T}" /> class.
@@ -82,6 +88,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				rows[i] = new T[width * pixelSize];
 			}
 			bitmap = rows;
+		}
+
+		internal override SurfaceStream AttachMemory()
+		{
+			return surfaceStream;
 		}
 
 		internal override IMaskRenderingSurface AttachProject(int left, int top, int width, int height)

@@ -1,0 +1,82 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// A loaded font program (CloseAspect) and whether it stands in for the named font because the
+    /// document does not hold that font's program (ExitActivity).
+    /// </summary>
+    internal class PartitionEditor
+    {
+        internal DatabaseQueue CloseAspect;
+
+        internal bool ExitActivity;
+
+        /// <summary>
+        /// Loads the font program of a font: from the stream when there is one (Type 1, CFF,
+        /// OpenType or TrueType, told apart by the data and the subtype), a Type 3 program, or,
+        /// when searching is allowed, the standard font or installed font of that name. The entry
+        /// holds no program when none is found.
+        /// </summary>
+        internal static PartitionEditor SortQueue(Stream stream, string subType, string fontName, int index, bool search, bool isCidFont, bool implicitEncoding)
+        {
+            PartitionEditor entry = new PartitionEditor();
+            if (subType == "/Type3")
+            {
+                entry.CloseAspect = new DeviceToken();
+            }
+            else if (stream != null)
+            {
+                entry.CloseAspect = Load(stream, subType, index, isCidFont);
+            }
+            else if (search)
+            {
+                entry.CloseAspect = DatabaseSite.Load(fontName);
+                if (entry.CloseAspect == null)
+                {
+                    Stream installed = OtfParser.BatchBuildClient(fontName, index);
+                    if (installed != null)
+                    {
+                        entry.CloseAspect = Load(installed, subType, index, isCidFont);
+                    }
+                }
+                entry.ExitActivity = entry.CloseAspect != null;
+            }
+            if (entry.CloseAspect != null)
+            {
+                string name = fontName ?? "";
+                int tag = name.IndexOf('+');
+                entry.CloseAspect.DetachVector = entry.CloseAspect.DetachVector ?? name.Substring(tag + 1).TrimStart('/');
+            }
+            return entry;
+        }
+
+        private static DatabaseQueue Load(Stream stream, string subType, int index, bool isCidFont)
+        {
+            MemoryStream data = new MemoryStream();
+            stream.CopyTo(data);
+            data.Position = 0;
+            byte[] head = new byte[4];
+            data.Read(head, 0, 4);
+            data.Position = 0;
+            if ((head[0] == '%' && head[1] == '!') || (head[0] == 0x80 && head[1] == 1))
+            {
+                MenuStream type1 = new MenuStream();
+                type1.EnableDeployment(data);
+                return type1;
+            }
+            if (head[0] == 'O' && head[1] == 'T' && head[2] == 'T' && head[3] == 'O' || subType == "/OpenType")
+            {
+                return new OptionsProvider(data, index, isCidFont);
+            }
+            if (subType == "/Type1C" || subType == "/CIDFontType0C" || head[0] == 1)
+            {
+                DockingPaneEditor cff = new DockingPaneEditor();
+                cff.EnableDeployment(data, isCidFont);
+                return cff;
+            }
+            return new SymbolScope(data, index);
+        }
+    }
+}
