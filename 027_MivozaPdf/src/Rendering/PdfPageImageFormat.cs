@@ -29,5 +29,10 @@ namespace Mivoza.Pdf.Rendering
         /// RAW data.
         /// </summary>
         Raw = 4,
+
+        /// <summary>
+        /// BMP (Windows bitmap).
+        /// </summary>
+        Bitmap = 5,
     }
 }

@@ -319,6 +319,10 @@ namespace Mivoza.Pdf.Rendering
                         EncodePng(surface, settings, stream);
                         break;
 
+                    case PdfPageImageFormat.Bitmap:
+                        EncodeBmp(surface, settings, stream);
+                        break;
+
                     case PdfPageImageFormat.Tiff:
                     case PdfPageImageFormat.TiffZipCompressed:
                     case PdfPageImageFormat.TiffLzwCompressed:
@@ -495,6 +499,10 @@ namespace Mivoza.Pdf.Rendering
                         EncodePng(surface, settings, stream);
                         break;
 
+                    case PdfPageImageFormat.Bitmap:
+                        EncodeBmp(surface, settings, stream);
+                        break;
+
                     case PdfPageImageFormat.Tiff:
                     case PdfPageImageFormat.TiffZipCompressed:
                     case PdfPageImageFormat.TiffLzwCompressed:
@@ -549,6 +557,97 @@ namespace Mivoza.Pdf.Rendering
             PngEncoder encoder = new PngEncoder(surface.idHandle, surface.parentWindow, surface, surface.UncheckStore);
             encoder.BitsPerComponent = bitsPerComponent;
             encoder.Encode(stream);
+        }
+
+        /// <summary>
+        /// Writes a BMP file. A black-and-white target gets 1 bit a pixel (palette black, white)
+        /// after the gray pixels are binarized into it, a gray surface 8 bits with a gray palette,
+        /// and anything else 24 bits.
+        /// </summary>
+        private void EncodeBmp(PdfRenderingSurface surface, PdfRendererSettings settings, Stream stream)
+        {
+            int bitsPerPixel = 24;
+
+            if (settings.RenderingSurface != null && settings.RenderingSurface.Type == PdfRenderingSurfaceType.BlackWhite)
+            {
+                bitsPerPixel = 1;
+
+                var bwSurface = settings.RenderingSurface as PdfBlackWhiteRenderingSurface;
+                if (bwSurface != null)
+                {
+                    bwSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfByteRenderingSurface, bwSurface);
+                    surface = bwSurface;
+                }
+                else
+                {
+                    var bwStripSurface = settings.RenderingSurface as PdfBlackWhiteStripRenderingSurface;
+                    bwStripSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfGray8StripRenderingSurface, bwStripSurface);
+                    surface = bwStripSurface;
+                }
+            }
+
+            int width = surface.idHandle;
+            int height = surface.parentWindow;
+            int lineBytes = (int)(surface.UncheckStore / Math.Max(1, height));
+            int channels = lineBytes / Math.Max(1, width);
+            if (bitsPerPixel != 1 && channels == 1)
+            {
+                bitsPerPixel = 8;
+            }
+            int paletteSize = bitsPerPixel == 1 ? 2 : (bitsPerPixel == 8 ? 256 : 0);
+            int rowSize = (width * bitsPerPixel + 31) / 32 * 4;
+            int dataOffset = 14 + 40 + paletteSize * 4;
+            int pixelsPerMeterX = (int)(settings.InfoDpiX / 0.0254 + 0.5);
+            int pixelsPerMeterY = (int)(settings.InfoDpiY / 0.0254 + 0.5);
+
+            BinaryWriter writer = new BinaryWriter(stream);
+            writer.Write((byte)'B');
+            writer.Write((byte)'M');
+            writer.Write(dataOffset + rowSize * height);
+            writer.Write(0);
+            writer.Write(dataOffset);
+            writer.Write(40);
+            writer.Write(width);
+            writer.Write(height);
+            writer.Write((short)1);
+            writer.Write((short)bitsPerPixel);
+            writer.Write(0);
+            writer.Write(rowSize * height);
+            writer.Write(pixelsPerMeterX);
+            writer.Write(pixelsPerMeterY);
+            writer.Write(paletteSize);
+            writer.Write(0);
+            for (int i = 0; i < paletteSize; i++)
+            {
+                byte level = (byte)(i * 255 / (paletteSize - 1));
+                writer.Write(level);
+                writer.Write(level);
+                writer.Write(level);
+                writer.Write((byte)0);
+            }
+
+            // Rows are stored bottom-up; 24-bit pixels as blue, green, red.
+            byte[] line = new byte[Math.Max(lineBytes, 1)];
+            byte[] row = new byte[rowSize];
+            for (int y = height - 1; y >= 0; y--)
+            {
+                surface.ReadProcessedImageLine(y, line, 0, lineBytes);
+                if (bitsPerPixel == 24)
+                {
+                    for (int x = 0; x < width; x++)
+                    {
+                        row[3 * x] = line[channels * x + 2];
+                        row[3 * x + 1] = line[channels * x + 1];
+                        row[3 * x + 2] = line[channels * x];
+                    }
+                }
+                else
+                {
+                    Buffer.BlockCopy(line, 0, row, 0, Math.Min(lineBytes, rowSize));
+                }
+                writer.Write(row);
+            }
+            writer.Flush();
         }
 
         /// <summary>

@@ -42,6 +42,16 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
 
         /// <summary>
+        /// The built-in encoding until the font's encoding is stored, then that encoding, which
+        /// the standard widths are looked up with.
+        /// </summary>
+        internal override string[] CloneView
+        {
+            get { return windowInstance ?? base.CloneView; }
+            set { windowInstance = value; }
+        }
+
+        /// <summary>
         /// True when the name is one of the standard fonts or another name of one.
         /// </summary>
         internal static bool ReduceAssistant(string fontName)
