@@ -1,0 +1,211 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Imaging;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+
+namespace Pdf.Tests
+{
+    /// <summary>
+    /// The rendering job of the library: a page made by the library, loaded back as the app loads
+    /// its reports, rendered to a PNG at a resolution and, as the app prints, to a black-and-white
+    /// bitmap through a threshold filter.
+    /// </summary>
+    public class RenderingTests
+    {
+        private const string DejaVuSans = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+
+        /// <summary>
+        /// A 300 x 200 point page: a horizontal and a vertical line 2 points wide, a filled
+        /// rectangle, and "HHH" in Helvetica (standard) and in DejaVu Sans (embedded).
+        /// </summary>
+        private static PdfPage MakePage()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 300;
+            page.Height = 200;
+            PdfPen pen = new PdfPen(PdfRgbColor.Black, 2);
+            page.Graphics.DrawLine(pen, 10, 20, 290, 20);
+            page.Graphics.DrawLine(pen, 20, 30, 20, 190);
+            page.Graphics.DrawRectangle(new PdfBrush(PdfRgbColor.Black), 200, 120, 60, 40);
+            page.Graphics.DrawString("HHH", new PdfStandardFont(PdfStandardFontFace.Helvetica, 24), new PdfBrush(PdfRgbColor.Black), 40, 50);
+            PdfUnicodeTrueTypeFont font;
+            using (FileStream stream = File.OpenRead(DejaVuSans))
+            {
+                font = new PdfUnicodeTrueTypeFont(stream, 24, true);
+            }
+            page.Graphics.DrawString("HHH", font, new PdfBrush(PdfRgbColor.Black), 40, 120);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            saved.Position = 0;
+            return new PdfFixedDocument(saved).Pages[0];
+        }
+
+        /// <summary>
+        /// Checks the rendered page at scale pixels per point: dark on the lines, the rectangle
+        /// and both texts, white everywhere else.
+        /// </summary>
+        private static void AssertPage(Func<int, int, bool> dark, int width, int height, double scale)
+        {
+            Func<double, int> px = v => (int)(v * scale);
+            Assert.True(dark(px(150), px(20)), "horizontal line");
+            Assert.True(dark(px(20), px(110)), "vertical line");
+            Assert.True(dark(px(230), px(140)), "rectangle");
+            // The stems of the H's: dark columns in the text boxes (24 points high, hanging from y).
+            Assert.True(CountDark(dark, px(40), px(50), px(100), px(75)) > 100 * scale * scale, "standard font text");
+            Assert.True(CountDark(dark, px(40), px(120), px(100), px(145)) > 100 * scale * scale, "embedded font text");
+            // Between the letters and around the shapes the page stays white.
+            Assert.False(dark(px(150), px(100)), "background");
+            Assert.False(dark(px(280), px(190)), "background");
+            int outside = 0;
+            for (int y = 0; y < height; y++)
+            {
+                for (int x = 0; x < width; x++)
+                {
+                    bool expected = Inside(x, y, px(8), px(17), px(292), px(23)) || Inside(x, y, px(17), px(29), px(23), px(191)) ||
+                        Inside(x, y, px(199), px(119), px(261), px(161)) || Inside(x, y, px(38), px(48), px(110), px(78)) ||
+                        Inside(x, y, px(38), px(118), px(110), px(148));
+                    if (!expected && dark(x, y))
+                    {
+                        outside++;
+                    }
+                }
+            }
+            Assert.Equal(0, outside);
+        }
+
+        private static bool Inside(int x, int y, int x1, int y1, int x2, int y2)
+        {
+            return x >= x1 && x <= x2 && y >= y1 && y <= y2;
+        }
+
+        private static int CountDark(Func<int, int, bool> dark, int x1, int y1, int x2, int y2)
+        {
+            int count = 0;
+            for (int y = y1; y < y2; y++)
+            {
+                for (int x = x1; x < x2; x++)
+                {
+                    count += dark(x, y) ? 1 : 0;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Reads a PNG of 8-bit gray, RGB or RGBA samples; returns width, height and a reader of
+        /// the first sample (gray or red) of a pixel.
+        /// </summary>
+        private static (int Width, int Height, Func<int, int, byte> Sample) ReadPng(byte[] png)
+        {
+            int width = 0, height = 0, channels = 0;
+            MemoryStream compressed = new MemoryStream();
+            for (int position = 8; position < png.Length;)
+            {
+                int length = (png[position] << 24) | (png[position + 1] << 16) | (png[position + 2] << 8) | png[position + 3];
+                string type = System.Text.Encoding.ASCII.GetString(png, position + 4, 4);
+                if (type == "IHDR")
+                {
+                    width = (png[position + 8] << 24) | (png[position + 9] << 16) | (png[position + 10] << 8) | png[position + 11];
+                    height = (png[position + 12] << 24) | (png[position + 13] << 16) | (png[position + 14] << 8) | png[position + 15];
+                    Assert.Equal(8, png[position + 16]);
+                    channels = png[position + 17] == 0 ? 1 : (png[position + 17] == 2 ? 3 : 4);
+                }
+                else if (type == "IDAT")
+                {
+                    compressed.Write(png, position + 8, length);
+                }
+                position += 12 + length;
+            }
+            compressed.Position = 0;
+            MemoryStream raw = new MemoryStream();
+            using (ZLibStream zlib = new ZLibStream(compressed, CompressionMode.Decompress))
+            {
+                zlib.CopyTo(raw);
+            }
+            byte[] data = raw.ToArray();
+            int stride = width * channels;
+            byte[] pixels = new byte[stride * height];
+            for (int y = 0; y < height; y++)
+            {
+                int filter = data[y * (stride + 1)];
+                for (int x = 0; x < stride; x++)
+                {
+                    int a = x >= channels ? pixels[y * stride + x - channels] : 0;
+                    int b = y > 0 ? pixels[(y - 1) * stride + x] : 0;
+                    int c = x >= channels && y > 0 ? pixels[(y - 1) * stride + x - channels] : 0;
+                    int p = a + b - c;
+                    int predictor = filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 :
+                        filter == 4 ? (Math.Abs(p - a) <= Math.Abs(p - b) && Math.Abs(p - a) <= Math.Abs(p - c) ? a : Math.Abs(p - b) <= Math.Abs(p - c) ? b : c) : 0;
+                    pixels[y * stride + x] = (byte)(data[y * (stride + 1) + 1 + x] + predictor);
+                }
+            }
+            return (width, height, (x, y) => pixels[y * stride + x * channels]);
+        }
+
+        [Fact]
+        public void PageRendersToPngOfThePageSizeAtTheResolution()
+        {
+            PdfPageRenderer renderer = new PdfPageRenderer(MakePage());
+            MemoryStream png = new MemoryStream();
+            PdfSize size = renderer.ConvertPageToImage(png, PdfPageImageFormat.Png, new PdfRendererSettings(144, 144));
+
+            var image = ReadPng(png.ToArray());
+            // 300 x 200 points at 144 dpi are 600 x 400 pixels.
+            Assert.Equal(600, image.Width);
+            Assert.Equal(400, image.Height);
+            Assert.Equal(600, size.Width);
+            Assert.Equal(400, size.Height);
+            Assert.Null(renderer.RenderingErrors);
+            AssertPage((x, y) => image.Sample(x, y) < 128, image.Width, image.Height, 2);
+            Assert.Equal(255, image.Sample(150, 200));
+        }
+
+        [Fact]
+        public void BlackAndWhiteBitmapHasOnlyBlackAndWhitePixels()
+        {
+            // As the app prints: a black-and-white surface of the page size with a threshold
+            // filter, written as a bitmap.
+            PdfPageRenderer renderer = new PdfPageRenderer(MakePage());
+            PdfRendererSettings settings = new PdfRendererSettings();
+            settings.DpiX = 203;
+            settings.DpiY = 203;
+            settings.SnapRectanglesToGrid = false;
+            PdfBlackWhiteRenderingSurface surface = renderer.CreateRenderingSurface<PdfBlackWhiteRenderingSurface>(settings.DpiX, settings.DpiY);
+            surface.BinarizationFilter = new PdfThresholdFilter(196);
+            settings.RenderingSurface = surface;
+            MemoryStream bmp = new MemoryStream();
+            renderer.ConvertPageToImage(bmp, PdfPageImageFormat.Bitmap, settings);
+
+            byte[] file = bmp.ToArray();
+            Assert.Equal((byte)'B', file[0]);
+            Assert.Equal((byte)'M', file[1]);
+            int dataOffset = BitConverter.ToInt32(file, 10);
+            int width = BitConverter.ToInt32(file, 18);
+            int height = BitConverter.ToInt32(file, 22);
+            Assert.Equal(1, (int)BitConverter.ToInt16(file, 28));
+            Assert.Equal(2, BitConverter.ToInt32(file, 46));
+            // The two palette entries are black and white.
+            Assert.Equal(new byte[] { 0, 0, 0 }, new[] { file[54], file[55], file[56] });
+            Assert.Equal(new byte[] { 255, 255, 255 }, new[] { file[58], file[59], file[60] });
+            // 300 x 200 points at 203 dpi.
+            Assert.Equal(846, width);
+            Assert.Equal(564, height);
+            int rowSize = (width + 31) / 32 * 4;
+            Func<int, int, bool> black = (x, y) => (file[dataOffset + (height - 1 - y) * rowSize + x / 8] & (0x80 >> (x % 8))) == 0;
+            AssertPage(black, width, height, 203.0 / 72);
+        }
+
+        [Fact]
+        public void SurfaceSmallerThanThePageIsRefused()
+        {
+            PdfPageRenderer renderer = new PdfPageRenderer(MakePage());
+            PdfRendererSettings settings = new PdfRendererSettings(72, 72, new PdfGray8RenderingSurface(100, 100));
+            Assert.Throws<ArgumentException>(() => renderer.ConvertPageToImage(settings));
+        }
+    }
+}
