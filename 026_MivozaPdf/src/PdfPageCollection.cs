@@ -56,6 +56,9 @@ namespace Mivoza.Pdf
                 PdfPage page = new PdfPage(document.ViewDockingPane.SortQueue.InsertComponent[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
 
                 page.Document = document;
+                // The page's annotations are read once it knows its document, which resolves
+                // their references.
+                page.HideOptions();
 
                 page.ContentStreamContainer.SortGroup = false;
                 
@@ -122,20 +125,20 @@ namespace Mivoza.Pdf
 
                     for (int i = 0; i < newItem.OptionalContentGroups.Count; i++)
                     {
-                        PdfOptionalContentGroup ocg = _document.OptionalContentProperties.OpenEditor.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].AddDialog);
+                        PdfOptionalContentGroup ocg = _document.OptionalContentProperties.AllGroups.GetOptionalContentGroupForCosObject(newItem.OptionalContentGroups[i].CosDictionary);
 
                         // A group the document already knows for the same COS object replaces the
                         // page's own entry, so the page and the document share one instance.
-                        // ListMemory is set only around that single assignment.
+                        // AllowChanges is set only around that single assignment.
                         if (ocg == null)
                         {
-                            _document.OptionalContentProperties.OpenEditor.Add(newItem.OptionalContentGroups[i]);
+                            _document.OptionalContentProperties.AllGroups.Add(newItem.OptionalContentGroups[i]);
                         }
                         else
                         {
-                            newItem.OptionalContentGroups.ListMemory = true;
+                            newItem.OptionalContentGroups.AllowChanges = true;
                             newItem.OptionalContentGroups[i] = ocg;
-                            newItem.OptionalContentGroups.ListMemory = false;
+                            newItem.OptionalContentGroups.AllowChanges = false;
                         }
                     }
                 }

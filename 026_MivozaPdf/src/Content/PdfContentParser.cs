@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 
-                CosTokenType tokenType;
-                tokenLength = this.cosReader.AddDialog.UpdateAction(this.workBuffer, out tokenType);
+                PackageDictionary tokenType;
+                tokenLength = this.cosReader.Parser.UpdateAction(this.workBuffer, out tokenType);
 					
 				// A negative length marks an unreadable token. The message carries up to 32 bytes
 				// of context taken from 16 bytes before the current position.
@@ -138,30 +138,31 @@ namespace Mivoza.Pdf.Content
 				{
 					// A closing brace ends parsing just as end of stream does, and any operands
 					// read after the last operator are left unhandled.
-					case CosTokenType.Eof:
-					case CosTokenType.CloseBrace:
+					case PackageDictionary.captionAvailable:
+					case PackageDictionary.generatorCount:
 						invalidToken = true;
 						break;
 
-					case CosTokenType.ArrayStart:
-						operand = this.cosReader.BatchBuildClient(this.workBuffer, 0, 0);
+					case PackageDictionary.keywordsAvailable:
+						operand = this.cosReader.ParseArray(this.workBuffer, 0, 0);
 						this.operands.Add(operand);
 						break;
 
-					case CosTokenType.DictionaryStart:
-						operand = this.cosReader.OpenEditor(this.workBuffer, 0, 0);
+					case PackageDictionary.nextGenerator:
+						operand = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
 						this.operands.Add(operand);
 						break;
 
-					case CosTokenType.Name:
+					case PackageDictionary.lockDisposed:
 						operand = PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(this.workBuffer, 0, tokenLength));
 						this.operands.Add(operand);
 						break;
 
-					case CosTokenType.Number:
+					case PackageDictionary.address:
+					case PackageDictionary.previousAddress:
 					// Object references go into the numeric list rather than the object list, so
 					// they count toward doubleOperands[0].
-					case CosTokenType.ObjectRef:
+					case PackageDictionary.outputMap:
 						// Grows before writing so index count + 1 always exists. With the initial
 						// 257 slots, 256 numbers fit; the 257th doubles the array to 514.
 						if ((int)this.doubleOperands[0] + 1 >= this.doubleOperands.Length)
@@ -172,7 +173,7 @@ namespace Mivoza.Pdf.Content
 						this.doubleOperands[(int)this.doubleOperands[0]] = DialogToken.CloseBitmap(this.workBuffer, 0, tokenLength);
 						break;
 
-					case CosTokenType.OutputArray:	{
+					case PackageDictionary.rootData:	{
                         // The work buffer is reused for every token, so string bytes are copied
                         // out before the next read overwrites them.
                         var binArr = new byte[tokenLength];
@@ -184,7 +185,7 @@ namespace Mivoza.Pdf.Content
 						this.operands.Add(operand); }
 						break;
 
-					case CosTokenType.Operator:
+					case PackageDictionary.lastKeywords:
 						// The start of this operator is the end of the previous one, so the span
 						// from start to end covers this operator's operands and keyword.
 						this.operatorStartIndex = this.operatorEndIndex;
@@ -815,28 +816,28 @@ namespace Mivoza.Pdf.Content
             {
                 // With no dictionary given, it is read from the current reader position, which
                 // must follow the ID keyword.
-                imageDictionary = this.cosReader.OpenEditor(this.workBuffer, 0, 0);
+                imageDictionary = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
             }
 
-			int b = this.cosReader.CloseBitmap.Peek();
+			int b = this.cosReader.Stream.Peek();
 
 			// Skips the single white-space byte after ID, also taking CR LF and space CR LF as one
 			// separator, so the image data starts at the first data byte.
 			if (b == '\r' || b == '\n' || b == ' ')
 			{
-				this.cosReader.CloseBitmap.ReadByte();
-				int nextB = this.cosReader.CloseBitmap.Peek();
+				this.cosReader.Stream.ReadByte();
+				int nextB = this.cosReader.Stream.Peek();
 				if (nextB == '\n')
 				{
-					b = this.cosReader.CloseBitmap.ReadByte();
+					b = this.cosReader.Stream.ReadByte();
 				}
 				else if(b == ' ' && nextB == '\r')
 				{
-					this.cosReader.CloseBitmap.ReadByte();
-					nextB = this.cosReader.CloseBitmap.Peek();
+					this.cosReader.Stream.ReadByte();
+					nextB = this.cosReader.Stream.Peek();
 					if (nextB == '\n')
 					{
-						b = this.cosReader.CloseBitmap.ReadByte();
+						b = this.cosReader.Stream.ReadByte();
 					}
 				}
 			}
@@ -903,20 +904,20 @@ namespace Mivoza.Pdf.Content
 			{
                 // The decoder reads straight from the content stream, so the reader position moves
                 // past the image data.
-                imageStream.InternalStream = this.cosReader.CloseBitmap;
+                imageStream.InternalStream = this.cosReader.Stream;
                 imageStream.FreeNode = true;
-                long position = this.cosReader.CloseBitmap.Position;
+                long position = this.cosReader.Stream.Position;
                 image = PdfImageDecoder.Decode(imageStream, true, true, false, imageDecoderContext);
-                long position2 = this.cosReader.CloseBitmap.Position;
+                long position2 = this.cosReader.Stream.Position;
                 // If decoding consumed nothing, the position is moved forward by the decoded
                 // stream length so the EI search starts near the end of the data.
                 if(position == position2)
                 {
                     //when image can not be decoded.
-                    this.cosReader.CloseBitmap.Position += image.ImageStream.Length;
+                    this.cosReader.Stream.Position += image.ImageStream.Length;
                 }
                 						
-				b = this.cosReader.CloseBitmap.Peek();
+				b = this.cosReader.Stream.Peek();
 				// If the next byte is 'I', treating the current byte as 'E' lets the loop below
 				// read that 'I' and match EI at once.
 				if (b == 'I')
@@ -927,7 +928,7 @@ namespace Mivoza.Pdf.Content
 				else if (b == 'E')
 				{
 					lastb = ' ';
-					this.cosReader.CloseBitmap.ReadByte();
+					this.cosReader.Stream.ReadByte();
 				}
 			}
 			else
@@ -961,7 +962,7 @@ namespace Mivoza.Pdf.Content
                             break;
                     }
 
-                    this.cosReader.CloseBitmap.Position += imageHeight * lineLength;
+                    this.cosReader.Stream.Position += imageHeight * lineLength;
                     b = ' ';
                 }
             }
@@ -970,10 +971,10 @@ namespace Mivoza.Pdf.Content
 			{
 			    if (b == 'E')
 			    {
-			        b = this.cosReader.CloseBitmap.ReadByte();
+			        b = this.cosReader.Stream.ReadByte();
 			        if (b == 'I')
 			        {
-			            var peek = this.cosReader.CloseBitmap.Peek();
+			            var peek = this.cosReader.Stream.Peek();
 			            if ((ServerType.CloseBitmap(peek)) && peek != 0x00)
 			            {
 			                if ((ServerType.CloseBitmap(lastb)) || lastb == '>' || lastb == '~') break;
@@ -982,7 +983,7 @@ namespace Mivoza.Pdf.Content
 			    }
 
 			    lastb = b;
-			    b = this.cosReader.CloseBitmap.ReadByte();
+			    b = this.cosReader.Stream.ReadByte();
 			}
 
             return image;

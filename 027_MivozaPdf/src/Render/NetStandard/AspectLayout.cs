@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfRenderNode EditProcess(NodeSite address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
 		{
 			this.uriList = containerSet.FontSubstitution;
-			this.versionCount = containerSet.SortQueue;
+			this.versionCount = containerSet.RenderingSettings;
 			// The flag is set again here from "Quadrifoglio" alone. It replaces whatever
 			// OrderStream set, and it decides whether boxes are pre-transformed with the page
 			// matrix.
@@ -253,10 +253,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			catch (PdfInvalidPageContentException)
 			{
-				// Page content errors are rethrown under both DoNotThrowAnyException and
+				// Page content errors are rethrown under both ThrowException and
 				// ThrowExceptionForAnyErrors. Under other policies they are swallowed and nothing
 				// is recorded.
-				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.DoNotThrowAnyException || containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowException || containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 				{
 					throw;
 				}
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					catch (PdfInvalidPageContentException)
 					{
-						if (this.variableEnabled == PdfRenderingErrorHandling.DoNotThrowAnyException || this.variableEnabled == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+						if (this.variableEnabled == PdfRenderingErrorHandling.ThrowException || this.variableEnabled == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 						{
 							throw;
 						}
@@ -901,7 +901,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (paintType == 2)
 				{
 					PdfColorSpace baseColorSpace = null;
-					PdfCosArray colorSpaceArray = patternColorSpace.CosObject as PdfCosArray;
+					PdfCosArray colorSpaceArray = patternColorSpace.RebuildPath as PdfCosArray;
 					if (colorSpaceArray != null)
 					{
 						if (colorSpaceArray.Length > 1)
