@@ -98,7 +98,10 @@ namespace Cyrinor.Report.Tests
             Assert.Matches("pdfaid:conformance(>|=\")A", meta);
             string info = Run("pdfinfo", file);
             int pages = int.Parse(System.Text.RegularExpressions.Regex.Match(info, @"Pages:\s+(\d+)").Groups[1].Value);
-            return (Run("pdftotext", "-layout", file, "-"), pages);
+            string text = Run("pdftotext", "-layout", file, "-");
+            // poppler reports no fault (such as an invalid ToUnicode map) while reading the text
+            Assert.DoesNotContain("Syntax", text);
+            return (text, pages);
         }
     }
 }

@@ -472,13 +472,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 		/// <summary>
 		/// Records each glyph index with a fixed single-entry value, overwriting any earlier entry
-		/// for that glyph.
+		/// for that glyph; a character without a glyph (-1) is skipped.
 		/// </summary>
 		internal void ReduceForm(int[] glyphIndices)
 		{
 			for (int i = 0; i < glyphIndices.Length; i++)
 			{
-				m_firstCharTable[glyphIndices[i]] = new int[1] { 0x002A };
+				if (glyphIndices[i] >= 0)
+					m_firstCharTable[glyphIndices[i]] = new int[1] { 0x002A };
 			}
 		}
 
