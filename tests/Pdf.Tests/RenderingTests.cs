@@ -200,6 +200,36 @@ namespace Pdf.Tests
             AssertPage(black, width, height, 203.0 / 72);
         }
 
+        /// <summary>
+        /// A page holding a JPEG (DCT data, left half red, right half blue) renders the decoded
+        /// image, not its compressed bytes.
+        /// </summary>
+        [Fact]
+        public void JpegImageRendersAsItsPixels()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.DrawImage(new PdfJpegImage(new MemoryStream(Convert.FromBase64String(FeatureTests.JpegBase64))), 0, 0, 100, 100);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            saved.Position = 0;
+            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            MemoryStream png = new MemoryStream();
+            renderer.ConvertPageToImage(png, PdfPageImageFormat.Png, new PdfRendererSettings(72, 72));
+
+            var image = ReadPng(png.ToArray());
+            for (int y = 10; y < 90; y += 4)
+            {
+                for (int x = 10; x < 40; x += 4)
+                {
+                    Assert.True(image.Sample(x, y) > 200, "red half at " + x + "," + y);
+                    Assert.True(image.Sample(x + 50, y) < 60, "blue half at " + (x + 50) + "," + y);
+                }
+            }
+        }
+
         [Fact]
         public void SurfaceSmallerThanThePageIsRefused()
         {

@@ -127,7 +127,8 @@ namespace Mivoza.Pdf.Core.Filters
         /// <summary>
         /// Decodes image data through its filters into an image stream of strideLength by height
         /// bytes. JBIG2 and JPEG 2000 data go to their decoders (which may change width and
-        /// height); DCT and CCITT data are left as they are.
+        /// height), DCT data to the JPEG reader when decodeJpeg is set; CCITT data are left as
+        /// they are.
         /// </summary>
         internal static PdfImageStream ListMemory(PdfStream stream, PdfCosArray filters, PdfCosArray decodeParms, bool decodeJpeg,
             bool fromCurrentPosition, bool noSMaskInData, int strideLength, ref int width, ref int height)
@@ -144,6 +145,18 @@ namespace Mivoza.Pdf.Core.Filters
                 if (name == "/JPXDecode")
                 {
                     return new Bookmark().JoinResource(data, noSMaskInData, ref width, ref height);
+                }
+                if ((name == "/DCTDecode" || name == "/DCT") && decodeJpeg)
+                {
+                    FunctionManager jpeg = new FunctionManager(data);
+                    if (!jpeg.ViewDisk(false, height))
+                    {
+                        break;
+                    }
+                    data = new PdfBlockStream();
+                    jpeg.HideOptions(data, false);
+                    data.Position = 0;
+                    continue;
                 }
                 Stream decoded = name == "/JBIG2Decode" ? new Jbig2Decoder(parms).Decode(data) : Decode(data, name, parms);
                 if (decoded == null)
