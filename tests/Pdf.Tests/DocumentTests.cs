@@ -92,6 +92,24 @@ namespace Pdf.Tests
             Assert.Equal(500, loaded.Pages[2].Width);
         }
 
+        /// <summary>Names are byte strings: a name holding a raw byte (0x80) is loaded and saved back unchanged.</summary>
+        [Fact]
+        public void NameWithARawByteIsSavedBackUnchanged()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.DocumentInformation = new PdfDocumentInformation();
+            document.DocumentInformation.CosDictionary["/Kind"] = new PdfCosName("/A\u0080B");
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+            Assert.Contains("/A\u0080B", File.ReadAllText(path, System.Text.Encoding.Latin1));
+
+            string resaved = PdfTestFiles.NewPath();
+            new PdfFixedDocument(path).Save(resaved);
+            PdfTestFiles.AssertValid(resaved);
+            Assert.Contains("/A\u0080B", File.ReadAllText(resaved, System.Text.Encoding.Latin1));
+        }
+
         [Fact]
         public void ObjectStreamsAndCrossReferenceStreamsAreWrittenAndRead()
         {

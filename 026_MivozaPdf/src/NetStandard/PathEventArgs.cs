@@ -14,7 +14,8 @@ namespace Mivoza.Pdf.NetStandard
         private static readonly string[] fillColorOperators = { null, "g\n", null, "rg\n", "k\n" };
 
         /// <summary>
-        /// Writes text as single bytes (characters above 255 become '?').
+        /// Writes text as single bytes, each the byte the token reader (DriveSerializer.RebuildPath)
+        /// reads as that character (characters without one become '?').
         /// </summary>
         internal static void JoinResource(Stream stream, string text)
         {
@@ -25,8 +26,8 @@ namespace Mivoza.Pdf.NetStandard
             byte[] bytes = new byte[text.Length];
             for (int i = 0; i < text.Length; i++)
             {
-                char c = text[i];
-                bytes[i] = c < 256 ? (byte)c : (byte)'?';
+                int code = DriveSerializer.RebuildPath.OrderStream(text[i]);
+                bytes[i] = code >= 0 ? (byte)code : (byte)'?';
             }
             stream.Write(bytes, 0, bytes.Length);
         }
