@@ -143,7 +143,10 @@ namespace Cyrinor.PDF
             NotoSans_Regular,
             NotoSans_Thin,
             DejaVuSans,
-            DejaVuSans_Bold
+            DejaVuSans_Bold,
+            // The app's default report fonts; the face is not to be had here, so they stand for the Noto Sans faces.
+            ARIAL = NotoSans_Regular,
+            ARIAL_BOLD = NotoSans_Bold
         }
 
         /// <summary>
@@ -172,18 +175,45 @@ namespace Cyrinor.PDF
 
         public enum LeadView
         {
+            // The other names callers give these layouts (the app's report settings by the numbers of its views,
+            // the GDT plug-in's printer views by their rows per column) are aliases placed so that ToString() and
+            // the XML settings still give the original name of each value.
             _12x1 = 12,
             _6x2 = 24,
+            V6Col = _6x2,
             _3x1_1 = 0,
+            R121x10 = _12x1,
+            R241x10 = _6x2,
             _3x1_2 = 3,
             _3x1_3 = 6,
+            V6avFHR = _6x2,
+            R3x10Augmented = _3x1_2,
+            V1BF = _12x1,
             _3x1_4 = 9,
             _3x4 = 36,
             _3x4P1 = 37,
+            V6 = _6x2,
+            R3x10V4V6 = _3x1_4,
+            R3x10V1V3 = _3x1_3,
             _3x4P3 = 38,
+            V4avF = _3x4P1,
             _12COMPLEX = 100,
+            R371x10 = _3x4P1,
+            R361x12 = _3x4,
+            V4 = _3x4,
             _1x1 = 1,
-            _3x1 = 31
+            R3x10Limb = _3x1_1,
+            R381x12 = _3x4P3,
+            V5 = _3x4,
+            R11x10 = _1x1,
+            V5avF = _3x4P1,
+            V3 = _3x4,
+            _3x1 = 31,
+            LF = _3x1,
+            R31x10 = _3x1,
+            L = _1x1,
+            R11Dolans = _12COMPLEX,
+            V3avF = _3x4P1
         }
 
         public delegate string LocalizationHandler(PDFCore.StringtoLocalize StringHeader);
@@ -194,7 +224,9 @@ namespace Cyrinor.PDF
         {
             RestingFull = 0,
             HROnly = 1,
-            Nothing = 2
+            Nothing = 2,
+            // The app's name for the full block of global measurements with their intervals.
+            OnlyGlobalMeasurementsWithIntervals = RestingFull
         }
 
         /// <summary>
@@ -233,7 +265,14 @@ namespace Cyrinor.PDF
             speed5mms = 5,
             speed10mms = 10,
             speed25mms = 25,
-            speed50mms = 50
+            speed50mms = 50,
+            // Names the app and the GDT plug-in give these speeds.
+            Speed_25mms = speed25mms,
+            Speed_50mms = speed50mms,
+            SPEED_25 = speed25mms,
+            SPEED_50 = speed50mms,
+            S25 = speed25mms,
+            S50 = speed50mms
         }
 
         public enum StringtoLocalize
@@ -278,7 +317,7 @@ namespace Cyrinor.PDF
             qt_qtc = 37,
             qtcb = 38,
             qtcf = 39,
-            axis = 40,
+            GLOBAL_PROGRESS_MEASURE_21 = axis,
             bp = 41,
             confirmedby = 42,
             notconfirmed = 43,
@@ -288,19 +327,19 @@ namespace Cyrinor.PDF
             Herz = 47,
             off = 48,
             department = 49,
-            Pduration = 50,
+            GLOBAL_LEADTIMES_50 = Pduration,
             PRinterval = 51,
             QRSinterval = 52,
-            QTinterval = 53,
+            GLOBAL_LEADTIMES_53 = QTinterval,
             Qduration = 54,
-            Rduration = 55,
+            GLOBAL_LEADTIMES_55 = Rduration,
             Sduration = 56,
             R1duration = 57,
             S1duration = 58,
             Qamplitude = 59,
             Ramplitude = 60,
-            Samplitude = 61,
-            R1amplitude = 62,
+            GLOBAL_LEADTIMES_61 = Samplitude,
+            GLOBAL_LEADTIMES_62 = R1amplitude,
             S1amplitude = 63,
             Jpointamplitude = 64,
             Pplusamplitude = 65,
@@ -309,7 +348,7 @@ namespace Cyrinor.PDF
             Tminusamplitude = 68,
             STslope = 69,
             Pmorph = 70,
-            Tmorph = 71,
+            GLOBAL_LEADTIMES_71 = Tmorph,
             IntrDeflection = 72,
             NotUsed3 = 73,
             STampJ20 = 74,
@@ -318,7 +357,7 @@ namespace Cyrinor.PDF
             NotUsed = 77,
             NotUsed1 = 78,
             NotUsed2 = 79,
-            STRR16 = 80,
+            GLOBAL_LEADTIMES_80 = STRR16,
             STRR8 = 81,
             page = 82,
             notes = 83,
@@ -332,7 +371,45 @@ namespace Cyrinor.PDF
             Anamnesi = 91,
             DiagnosticQuestion = 92,
             Demo = 93,
-            AvgRR = 94
+            AvgRR = 94,
+            // The names the GDT result writer gives these strings (GLOBAL_LEADTIMES_n = n, GLOBAL_PROGRESS_MEASURE_13..21 =
+            // hr..axis). The resource key is ToString(), so the names are placed for it to give the original name.
+            GLOBAL_LEADTIMES_60 = Ramplitude,
+            GLOBAL_PROGRESS_MEASURE_18 = qt_qtc,
+            GLOBAL_PROGRESS_MEASURE_14 = pr,
+            GLOBAL_PROGRESS_MEASURE_16 = ms,
+            Samplitude = 61,
+            GLOBAL_LEADTIMES_76 = STampJ80,
+            GLOBAL_LEADTIMES_81 = STRR8,
+            GLOBAL_LEADTIMES_65 = Pplusamplitude,
+            Rduration = 55,
+            GLOBAL_PROGRESS_MEASURE_19 = qtcb,
+            GLOBAL_LEADTIMES_52 = QRSinterval,
+            GLOBAL_LEADTIMES_54 = Qduration,
+            GLOBAL_LEADTIMES_68 = Tminusamplitude,
+            GLOBAL_LEADTIMES_66 = Pminusamplitude,
+            GLOBAL_LEADTIMES_67 = Tplusamplitude,
+            GLOBAL_LEADTIMES_69 = STslope,
+            GLOBAL_LEADTIMES_70 = Pmorph,
+            GLOBAL_PROGRESS_MEASURE_15 = bpm,
+            GLOBAL_LEADTIMES_72 = IntrDeflection,
+            GLOBAL_LEADTIMES_75 = STampJ60,
+            GLOBAL_LEADTIMES_56 = Sduration,
+            Pduration = 50,
+            GLOBAL_PROGRESS_MEASURE_13 = hr,
+            GLOBAL_LEADTIMES_57 = R1duration,
+            GLOBAL_LEADTIMES_59 = Qamplitude,
+            QTinterval = 53,
+            GLOBAL_LEADTIMES_63 = S1amplitude,
+            GLOBAL_LEADTIMES_64 = Jpointamplitude,
+            GLOBAL_PROGRESS_MEASURE_17 = qrs,
+            GLOBAL_LEADTIMES_58 = S1duration,
+            GLOBAL_PROGRESS_MEASURE_20 = qtcf,
+            Tmorph = 71,
+            STRR16 = 80,
+            R1amplitude = 62,
+            axis = 40,
+            GLOBAL_LEADTIMES_51 = PRinterval
         }
 
         /// <summary>
@@ -1123,16 +1200,16 @@ namespace Cyrinor.PDF
             }
 
             int ageType = 0;
-            scp_record.SCPGetInteger(SCPDefs.TAGS.AGE, ref PdfData.age, ref ageType);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.AGE, out PdfData.age, out ageType);
             PdfData.ageunit = (SCPDefs.AGE_TYPE)ageType;
             int race;
             scp_record.SCPGetInteger(SCPDefs.TAGS.RACE, out race);
             PdfData.Race = (SCPDefs.RACE)race;
 
             int heightUnit = 0, weightUnit = 0;
-            scp_record.SCPGetInteger(SCPDefs.TAGS.HEIGHT, ref PdfData.height, ref heightUnit);
-            scp_record.SCPGetInteger(SCPDefs.TAGS.WEIGHT, ref PdfData.weight, ref weightUnit);
-            scp_record.SCPGetInteger(SCPDefs.TAGS.MEASURED_BLOOD_PRESSURE, ref PdfData.BPSystolic, ref PdfData.BPDiastolic);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.HEIGHT, out PdfData.height, out heightUnit);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.WEIGHT, out PdfData.weight, out weightUnit);
+            scp_record.SCPGetInteger(SCPDefs.TAGS.MEASURED_BLOOD_PRESSURE, out PdfData.BPSystolic, out PdfData.BPDiastolic);
 
             PdfData.weightunit = (SCPDefs.WEIGHT)weightUnit;
             PdfData.heightunit = (SCPDefs.HEIGHT)heightUnit;
@@ -1177,8 +1254,8 @@ namespace Cyrinor.PDF
             PdfData.Qtcb = FormatMeasure(scp_record.QTC_Bazett);
             PdfData.Qtcf = FormatMeasure(scp_record.QTC_Fridericia);
             PdfData.Assi = FormatMeasure(scp_record.Axis[(int)SCPDefs.AXIS.P]) + "/" + FormatMeasure(scp_record.Axis[(int)SCPDefs.AXIS.QRS]) + "/" + FormatMeasure(scp_record.Axis[(int)SCPDefs.AXIS.T]);
-            PdfData.RV56 = FormatDecimalMeasure(scp_record.MaxRV5V6);
-            PdfData.Sv1 = FormatDecimalMeasure(scp_record.MaxSV1);
+            PdfData.RV56 = FormatDecimalMeasure(scp_record.MaxAbsRv5Rv6);
+            PdfData.Sv1 = FormatDecimalMeasure(scp_record.AbsSv1);
             PdfData.SokLyon = FormatDecimalMeasure(scp_record.SokolowLyonIndex);
             PdfData.Interpretation = scp_record.SCPGetString(SCPDefs.TAGS.INTERPRETIVE_STATEMENTS);
             int confirmCode;
@@ -1218,7 +1295,7 @@ namespace Cyrinor.PDF
             float hp = 0;
             int sps = 0, lp_scp = 0;
             bool m = false;
-            scp_record.SCPGetFilterInfo(ref hp, ref sps, ref lp_scp, ref m);
+            scp_record.SCPGetFilterInfo(out hp, out sps, out lp_scp, out m);
 
             // The configured low-pass value replaces the record's value only when the record's
             // flag is false and the setting is not off.
@@ -1283,9 +1360,10 @@ namespace Cyrinor.PDF
             PdfData.DiagnosticQuestion = scp_record.SCPGetString(SCPDefs.TAGS.DIAGNOSTIC_QUESTIONS);
 
             Int32 isManuallyEdited;
-            // A non-zero value of this tag is read as "measurements were edited manually".
+            // A positive value of this tag is read as "measurements were edited manually"; an absent
+            // tag reads as -1.
             scp_record.SCPGetInteger(SCPDefs.TAGS.REFERENCE_ID, out isManuallyEdited);
-            PdfData.ManuallyEditedMeasures = (isManuallyEdited != 0);
+            PdfData.ManuallyEditedMeasures = (isManuallyEdited > 0);
             scp_record.SCPGetInteger(SCPDefs.TAGS.ORIGINAL_DEVICE_DEPARTMENT_NUMBER, out PdfData.DeviceDepNum);
             PdfData.OrderStore = scp_record.SCPGetString(SCPDefs.TAGS.RESERVED_POINTER_SECTION);
             int origDev = 0;
@@ -1617,7 +1695,7 @@ namespace Cyrinor.PDF
                 data = ms.GetBuffer();
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data, false))
             {
 
                 PDFCore pdf = new PDFCore();
@@ -1752,11 +1830,11 @@ namespace Cyrinor.PDF
                 {
                     PdfData.Race = SCPDefs.RACE.BLACK;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.White)
+                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Caucasian)
                 {
                     PdfData.Race = SCPDefs.RACE.CAUCASIAN;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.NativeAmerican)
+                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Indian)
                 {
                     PdfData.Race = SCPDefs.RACE.AMERIND;
                 }
@@ -1764,29 +1842,17 @@ namespace Cyrinor.PDF
                 {
                     PdfData.Race = SCPDefs.RACE.HISPANIC;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.MiddleEastern)
-                {
-                    // Categories with no SCP equivalent are folded into the closest SCP race code.
-                    // Unknown values become UNSPECIFIED.
-                    PdfData.Race = SCPDefs.RACE.CAUCASIAN;
-                }
                 else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Other)
                 {
                     PdfData.Race = SCPDefs.RACE.OTHER;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Unsupported)
-                {
-                    PdfData.Race = SCPDefs.RACE.UNSUPPORTED;
-                }
                 else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.PacificIslander)
                 {
+                    // Categories with no SCP equivalent are folded into the closest SCP race code.
+                    // Unknown values become UNSPECIFIED.
                     PdfData.Race = SCPDefs.RACE.ORIENTAL;
                 }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Latino)
-                {
-                    PdfData.Race = SCPDefs.RACE.HISPANIC;
-                }
-                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.NotSelected)
+                else if (xml_exam.PatientDemographics.Race == ECGXmlLibrary.RaceAttribute.Undefined)
                 {
                     PdfData.Race = SCPDefs.RACE.UNSPECIFIED;
                 }
@@ -1799,24 +1865,24 @@ namespace Cyrinor.PDF
             if (xml_exam.Measures.Weight != null)
             {
                 PdfData.weight = (int)xml_exam.Measures.Weight.Value.Value;
-                if (xml_exam.Measures.Weight.Units == WeightUnits.G)
+                if (xml_exam.Measures.Weight.Units == WeightUnits.Grams)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.GR;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Pounds)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.ImperialStone)
                 {
-                    // Pounds and Feet have no SCP unit here and are reported as NOT_SPECIFIED.
+                    // Stones and Meters have no SCP unit here and are reported as NOT_SPECIFIED.
                     PdfData.weightunit = SCPDefs.WEIGHT.NOT_SPECIFIED;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Kg)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.Kilogram)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.KG;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Oz)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.Ounce)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.OZ;
                 }
-                else if (xml_exam.Measures.Weight.Units == WeightUnits.Lb)
+                else if (xml_exam.Measures.Weight.Units == WeightUnits.Pound)
                 {
                     PdfData.weightunit = SCPDefs.WEIGHT.PD;
                 }
@@ -1829,7 +1895,7 @@ namespace Cyrinor.PDF
             if (xml_exam.Measures.Height != null)
             {
                 PdfData.height = (int)xml_exam.Measures.Height.Value.Value;
-                if (xml_exam.Measures.Height.Units == HeightUnits.Cm)
+                if (xml_exam.Measures.Height.Units == HeightUnits.Centimeters)
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.CM;
                 }
@@ -1837,11 +1903,11 @@ namespace Cyrinor.PDF
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.INCH;
                 }
-                else if (xml_exam.Measures.Height.Units == HeightUnits.Feet)
+                else if (xml_exam.Measures.Height.Units == HeightUnits.Meter)
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.NOT_SPECIFIED;
                 }
-                else if (xml_exam.Measures.Height.Units == HeightUnits.Mm)
+                else if (xml_exam.Measures.Height.Units == HeightUnits.Millimeters)
                 {
                     PdfData.heightunit = SCPDefs.HEIGHT.MM;
                 }
@@ -1887,7 +1953,7 @@ namespace Cyrinor.PDF
                 foreach (EcgMeasureWithAlgorithm<Int32, Cyrinor.ECGXmlLibrary.EcgIntervalUnits, Cyrinor.ECGXmlLibrary.QTCAlgorithm> qtc in xml_exam.Annotations.Measures.QTC)
                 {
                     // Only the Fridericia QTc is used. If several are present, the last one wins.
-                    if (qtc.Algorithm == ECGXmlLibrary.QTCAlgorithm.FridericiaAlgorithm)
+                    if (qtc.Algorithm == ECGXmlLibrary.QTCAlgorithm.Fridericia)
                     {
                         qtc_value = ((EcgMeasureNoUnits<int>)qtc).Value;
                     }
@@ -1919,12 +1985,11 @@ namespace Cyrinor.PDF
             PdfData.AcquiringSN = xml_exam.ExamData.Device.Serial != null ? xml_exam.ExamData.Device.Serial : PdfData.AcquiringSN;
             PdfData.Interpretation = xml_exam.Annotations != null ? xml_exam.Annotations.Conclusion : PdfData.Interpretation;
 
-            Status? statusExam = xml_exam.Annotations != null ? xml_exam.Annotations.Status : Status.NotReviewed;
+            Status? statusExam = xml_exam.Annotations != null ? xml_exam.Annotations.Status : Status.Pending;
             if (statusExam.HasValue)
             {
-                // Reviewer data is shown only for statuses other than NotReviewed and
-                // ReviewedWithError.
-                if (statusExam != Status.NotReviewed && statusExam != Status.ReviewedWithError) // display confirm info only when exam has been reviewed and not closed with automatic status
+                // Reviewer data is shown only for statuses other than Pending and Edited.
+                if (statusExam != Status.Pending && statusExam != Status.Edited) // display confirm info only when exam has been reviewed and not closed with automatic status
                 {
                     PdfData.IsConfirmed = true;
                     PdfData.ConfirmedBy = xml_exam.Annotations.ReviewerPhysician != null ? xml_exam.Annotations.ReviewerPhysician.Prefix + " " + xml_exam.Annotations.ReviewerPhysician.FamilyName + " " + xml_exam.Annotations.ReviewerPhysician.GivenName + " " + xml_exam.Annotations.ReviewerPhysician.Suffix : string.Empty;
@@ -1970,7 +2035,11 @@ namespace Cyrinor.PDF
             // Load settings in settings file
             Settings saveSettings = LoadSettings(customSettingPath);
             if (saveSettings != null)
+            {
+                // The file holds no fonts ([XmlIgnore]): its gaps are filled from the processed settings.
+                saveSettings.CopyFrom(s, true);
                 s = saveSettings;
+            }
 
             pdf.PatientDataToPdf(xml_exam, s);
 
@@ -2003,7 +2072,7 @@ namespace Cyrinor.PDF
         /// <param name="customSettingPath">Specifies any custom path of configuration file</param>
         public static void ScpToPDF(Byte[] scp, SamplesLead[] rawBuffer, Stream out_stream, Settings settings, string customSettingPath = null)
         {
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(scp))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(scp, false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.ProcessSettings(ref settings, customSettingPath, scp_file);
@@ -2117,9 +2186,15 @@ namespace Cyrinor.PDF
             // block below, so a list shorter than ten records skips this loop entirely.
             int divisione_intera = array_scp.Count / maximum_file;
 
+            // The custom report is printed once: with the first chunk when it goes in front, with
+            // the last chunk otherwise.
+            bool? reportCustom = settings.ReportCustom;
+            int customChunk = settings.CustomReportFirstPage == true ? 0 : (array_scp.Count - 1) / maximum_file;
+
             //split in multiple merge
             for (int k = 0; k < divisione_intera; k++)
             {
+                settings.ReportCustom = k == customChunk ? reportCustom : false;
                 temp = new List<byte[]>();
                 temp.AddRange(array_scp.GetRange(k * maximum_file, maximum_file));
                 string file = Path.GetTempFileName();
@@ -2134,6 +2209,7 @@ namespace Cyrinor.PDF
             int rest_files = array_scp.Count % maximum_file;
             if (rest_files != 0)
             {
+                settings.ReportCustom = divisione_intera == customChunk ? reportCustom : false;
                 temp = new List<byte[]>();
                 temp.AddRange(array_scp.GetRange(divisione_intera * maximum_file, rest_files));
                 string file = Path.GetTempFileName();
@@ -2187,7 +2263,7 @@ namespace Cyrinor.PDF
              */
             foreach (var oneScp in array_scp)
             {
-                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp))
+                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp, false))
                 {
                     var rhythmSet = scpData.SCPFetchRhythmLeadsSet();
                     leadRawData.Add(rhythmSet);
@@ -2299,7 +2375,7 @@ namespace Cyrinor.PDF
             PDFCore pdf = new PDFCore();
             // The first record supplies the settings, the layout and the patient data for the
             // whole merged report.
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(test_scp))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(test_scp, false))
             {
                 // IsRestOutput false selects the multi-record layout. It also enables the 25
                 // mm/s-only checks in CheckSettingsParameters.
@@ -2313,7 +2389,7 @@ namespace Cyrinor.PDF
                 pdf.PdfData.ExamDateTime = new DateTime?[array_scp.Count];
                 for (int i = 0; i < array_scp.Count; i++)
                 {
-                    using (var temp_scp = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[i]))
+                    using (var temp_scp = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[i], false))
                     {
                         var tmp_dt = temp_scp.SCPGetDate(SCPDefs.TAGS.ACQUISITION_DATE_TIME);
                         if (tmp_dt.HasValue)
@@ -2385,7 +2461,7 @@ namespace Cyrinor.PDF
         private static void PrintFooterPagesForSplit(List<byte[]> array_scp, PdfFixedDocument document, Settings settings, string customSettingPath = null)
         {
             int i = 0;
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp.First()))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp.First(), false))
             {
                 PDFCore pdf = new PDFCore();
                 settings.IsRestOutput = false;
@@ -2406,8 +2482,10 @@ namespace Cyrinor.PDF
                 PdfUnicodeTrueTypeFont fontReportCustom = new PdfUnicodeTrueTypeFont(fontRegular2, 35, true);
 
                 // The footer flag is forced back on for this pass. The caller's settings had it
-                // switched off while the chunks were rendered.
+                // switched off while the chunks were rendered. The merged page count already holds
+                // the custom report pages, so the footer must not add one for them.
                 pdf.PdfSettings.Settings.PrintFooter = true;
+                pdf.PdfSettings.Settings.ReportCustom = false;
                 foreach (var page in document.Pages)
                 {
                     var paper = new PDFPaperDimension(202, 270);
@@ -2437,7 +2515,7 @@ namespace Cyrinor.PDF
             if (s == null)
                 s = new Settings();
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(buffer_scp))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(buffer_scp, false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.ProcessSettings(ref s, customSettingPath, scp_file);
@@ -2574,7 +2652,7 @@ namespace Cyrinor.PDF
              */
             foreach (var oneScp in array_scp)
             {
-                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp))
+                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp, false))
                 {
                     var rhythmSet = scpData.SCPFetchRhythmLeadsSet();
                     leadRawData.Add(rhythmSet);
@@ -2668,7 +2746,7 @@ namespace Cyrinor.PDF
                 }
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[0]))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[0], false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.Print = new PDFPrint();
@@ -2750,7 +2828,7 @@ namespace Cyrinor.PDF
                 data = ms.GetBuffer();
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data, false))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.Print = new PDFPrint();

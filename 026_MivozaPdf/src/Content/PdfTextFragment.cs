@@ -341,9 +341,9 @@ namespace Mivoza.Pdf.Content
 					if (this.parentContainer != null)
 					{
 						PdfContentStreamContainer rootContainer = this.parentContainer;
-						while (rootContainer.Parent != null)
+						while (rootContainer.ConnectMenu != null)
 						{
-							rootContainer = rootContainer.Parent;
+							rootContainer = rootContainer.ConnectMenu;
 						}
 
 						// This assumes the root container is a PdfPage; any other root gives a
@@ -353,15 +353,15 @@ namespace Mivoza.Pdf.Content
 						PdfStructureTree structureTree = page.Document.StructureTree;
 						if (structureTree != null)
 						{
-							int structureParentsEntry = this.parentContainer.StructParents;
-							PdfNumberTree structureParentsTree = structureTree.ParentTree;
+							int structureParentsEntry = this.parentContainer.ViewDockingPane;
+							ActionScope structureParentsTree = structureTree.NameTree;
 							if (structureParentsTree != null)
 							{
 								// Here -1 means the container has no StructParents entry, so there
 								// is no lookup.
 								if (structureParentsEntry != -1)
 								{
-									PdfCosObject structureParentObject = structureParentsTree.GetValue(structureParentsEntry);
+									PdfCosObject structureParentObject = structureParentsTree.AddDialog(structureParentsEntry);
 
 									PdfCosDictionary structureParentObjectDict = structureParentObject as PdfCosDictionary;
 									PdfCosArray structureParentObjectArray = structureParentObject as PdfCosArray;

@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Graphics
             // TopLeft images are placed directly. Any other orientation goes through a form
             // XObject built from the image, so the orientation is handled there.
             if (image.Orientation == PdfImageOrientation.TopLeft) {
-                string imageName = this.graphicsContainer.NavigateAssembly(image.SelectActivity);
+                string imageName = this.graphicsContainer.NavigateAssembly(image.ImageStream);
                 // A flip is passed on as a -1 scale factor on that axis, and 1 leaves the axis
                 // unchanged.
                 int verticalFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip
@@ -1300,7 +1300,7 @@ namespace Mivoza.Pdf.Graphics
             double width,
             double height, double rotation)
         {
-            TextFileEditor lines = formattedContent.UpdateAction(width);
+            TextFileEditor lines = formattedContent.Wrap(width);
             // Content with no laid-out lines returns before any state is pushed, so the stream is
             // untouched.
             if (lines.AllocateNode <= 0.0) {
@@ -1340,7 +1340,7 @@ namespace Mivoza.Pdf.Graphics
 
             // This is the number of lines that fit within height. Every pass uses it so all passes
             // stop at the same line.
-            int lineCount = formattedContent.SelectActivity(height);
+            int lineCount = formattedContent.GetNumberOfLinesFittingIntoBox(height, out double fitHeight);
 
             this.BeginArtifactMarkedContent();
             this.DrawParagraphBackgrounds(lines,
@@ -1352,7 +1352,7 @@ namespace Mivoza.Pdf.Graphics
                 this.BeginStructureElement(formattedContent.StructureElement);
             }
 
-            this.DrawBlockText(lines, lineCount, formattedContent.BatchBuildClient);
+            this.DrawBlockText(lines, lineCount, formattedContent.Width);
             if (formattedContent.StructureElement != null) {
                 this.EndStructureElement();
             }
@@ -1366,7 +1366,7 @@ namespace Mivoza.Pdf.Graphics
             // Link rectangles are placed in page space as x plus block offsets and y plus
             // firstLineOffset. The rotation is not applied to them.
             this.AddBlockLinks(lines, x, y + firstLineOffset,
-                lineCount, formattedContent.BatchBuildClient, formattedContent.StructureElement);
+                lineCount, formattedContent.Width, formattedContent.StructureElement);
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
-using Mivoza.Pdf.Core.Globalization;
-using Mivoza.Pdf.Cryptography;
 using Mivoza.Pdf.Graphics;
 
 namespace Mivoza.Pdf.Spatial
@@ -129,7 +127,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (outputMap != null)
                 {
-                    address[PdfNames.Measure] = outputMap.CloseAspect;
+                    address[PdfNames.Measure] = outputMap.CosMeasure;
                 }
                 else
                 {
@@ -155,7 +153,7 @@ namespace Mivoza.Pdf.Spatial
 
                 if (containerSet != null)
                 {
-                    address[PdfNames.PtData] = containerSet.JoinResource;
+                    address[PdfNames.PtData] = containerSet.CosPointData;
                 }
                 else
                 {

@@ -1,0 +1,1442 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Filters;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Imaging.Tiff;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class TiffCodec
+	{
+		#region Fields
+
+		private bool _readLazy;
+		private TiffCompression _compression;
+		private PathEditor _photometricInterpretation;
+		private int _sampleFormat;
+		private BitmapProvider _stream;
+		private Dictionary<StubInvoker, DialogDictionary> _streamObjects;
+		private uint[] _stripOffsets;
+		private uint[] _stripByteCounts;
+		private List<byte[]> _rawData;
+		private List<byte[]> _freeRawData;
+		private byte[] _colorMapData;
+		private uint[] _bitsPerComponent;
+		private uint[] _fillOrders;
+
+		#endregion
+
+		#region Constructors
+
+		internal TiffCodec(BitmapProvider provider, bool readLazy)
+		{
+			_stream = provider;
+			_readLazy = readLazy;
+			_streamObjects = new Dictionary<StubInvoker, DialogDictionary>();
+			_rawData = new List<byte[]>();
+			_freeRawData = new List<byte[]>();
+		}
+
+		#endregion
+
+
+		#region Properties
+
+		internal Dictionary<StubInvoker, DialogDictionary> TagList
+		{
+			get
+			{
+				return _streamObjects;
+			}
+		}
+
+		internal List<byte[]> EditProcess
+		{
+			get
+			{
+				return _rawData;
+			}
+		}
+
+		internal List<byte[]> ProcessSymbol
+		{
+			get
+			{
+				return _freeRawData;
+			}
+		}
+
+		internal byte[] BuildNetwork
+		{
+			get
+			{
+				return _colorMapData;
+			}
+			set
+			{
+				_colorMapData = value;
+			}
+		}
+
+		internal uint[] SortQueue
+		{
+			get
+			{
+				return _bitsPerComponent;
+			}
+			set
+			{
+				_bitsPerComponent = value;
+			}
+		}
+
+		internal uint[] JoinEmulator
+		{
+			get
+			{
+				return _fillOrders;
+			}
+			set
+			{
+				_fillOrders = value;
+			}
+		}
+
+		internal int Width
+		{
+			get
+			{
+				int value = -1;
+
+				if (_streamObjects.ContainsKey(StubInvoker.outputMap))
+				{
+					value = (int)_streamObjects[StubInvoker.outputMap].OpenEditor;
+				}
+
+				return value;
+			}
+		}
+
+		internal int Height
+		{
+			get
+			{
+				int value = -1;
+
+				if (_streamObjects.ContainsKey(StubInvoker.containerSet))
+				{
+					value = (int)_streamObjects[StubInvoker.containerSet].OpenEditor;
+				}
+
+				return value;
+			}
+		}
+
+		internal double XResolution
+		{
+			get
+			{
+				double value = 0.0;
+
+				if (_streamObjects.ContainsKey(StubInvoker.lockDisposed))
+				{
+					value = (int)_streamObjects[StubInvoker.lockDisposed].CloseAspect;
+				}
+
+				return value;
+			}
+		}
+
+		internal double YResolution
+		{
+			get
+			{
+				double value = 0.0;
+
+				if (_streamObjects.ContainsKey(StubInvoker.rootData))
+				{
+					value = (int)_streamObjects[StubInvoker.rootData].CloseAspect;
+				}
+
+				return value;
+			}
+		}
+
+		internal int GeneratePartition
+		{
+			get
+			{
+				int value = -1;
+
+				if (_streamObjects.ContainsKey(StubInvoker.managerLength))
+				{
+					value = (int)_streamObjects[StubInvoker.managerLength].OpenEditor;
+				}
+
+				return value;
+			}
+		}
+
+		internal int QuoteOptions
+		{
+			get
+			{
+				int value = -1;
+
+				if (_streamObjects.ContainsKey(StubInvoker.currentColor))
+				{
+					value = (int)_streamObjects[StubInvoker.currentColor].OpenEditor;
+				}
+
+				return value;
+			}
+		}
+
+		#endregion
+
+		#region Methods
+
+
+		internal void UncheckStore()
+		{
+			if (_streamObjects.ContainsKey(StubInvoker.managerInstance))
+			{
+				if (_streamObjects.ContainsKey(StubInvoker.keywordsPosition))
+				{
+					AllocateDockingPane();
+					return;
+				}
+			}
+
+			if (_streamObjects.ContainsKey(StubInvoker.pathToken) && _streamObjects.ContainsKey(StubInvoker.urlHandle))
+			{
+				QuoteBitmap();
+			}
+		}
+
+		internal void AllocateDockingPane()
+		{
+			if (_streamObjects.ContainsKey(StubInvoker.managerInstance))
+			{
+				if (_streamObjects.ContainsKey(StubInvoker.keywordsPosition))
+				{
+					var stripOffsetsStreamObject = _streamObjects[StubInvoker.pathToken];
+					if (stripOffsetsStreamObject.ExitActivity > 1 && !FitsInStream(stripOffsetsStreamObject.OpenEditor, stripOffsetsStreamObject.ExitActivity))
+					{
+						return;
+					}
+					var stripOffsets = new uint[stripOffsetsStreamObject.ExitActivity];
+
+					if (stripOffsets.Length == 1)
+					{
+						stripOffsets[0] = stripOffsetsStreamObject.OpenEditor;
+					}
+					else
+					{
+						_stream.OpenEditor.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
+						for (int i = 0; i < stripOffsets.Length; i++)
+						{
+							if (stripOffsetsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							{
+								stripOffsets[i] = _stream.CloneBuilder();
+							}
+							else
+							{
+								stripOffsets[i] = _stream.CloseBitmap();
+							}
+						}
+					}
+
+					var stripByteCountsStreamObject = _streamObjects[StubInvoker.urlHandle];
+					if (stripByteCountsStreamObject.ExitActivity > 1 && !FitsInStream(stripByteCountsStreamObject.OpenEditor, stripByteCountsStreamObject.ExitActivity))
+					{
+						return;
+					}
+					var stripByteCounts = new uint[stripByteCountsStreamObject.ExitActivity];
+
+					if (stripByteCounts.Length == 1)
+					{
+						stripByteCounts[0] = stripByteCountsStreamObject.OpenEditor;
+					}
+					else
+					{
+						_stream.OpenEditor.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
+						for (int i = 0; i < stripByteCounts.Length; i++)
+						{
+							if (stripByteCountsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							{
+								stripByteCounts[i] = _stream.CloneBuilder();
+							}
+							else
+							{
+								stripByteCounts[i] = _stream.CloseBitmap();
+							}
+						}
+					}
+
+					if (stripByteCounts.Length != stripOffsets.Length)
+					{
+						return;
+					}
+
+					for (int i = 0; i < stripOffsets.Length; i++)
+					{
+						if (!FitsInStream(stripOffsets[i], stripByteCounts[i]))
+						{
+							return;
+						}
+
+						var data = new byte[(int)stripByteCounts[i]];
+
+						_stream.OpenEditor.Seek(stripOffsets[i], SeekOrigin.Begin);
+						if (_stream.OpenEditor.Read(data, 0, data.Length) != data.Length)
+						{
+							return;
+						}
+
+						_freeRawData.Add(data);
+					}
+				}
+			}
+		}
+
+		private void AttachProject()
+		{
+			if (_streamObjects.ContainsKey(StubInvoker.pathToken))
+			{
+				if (_streamObjects.ContainsKey(StubInvoker.urlHandle))
+				{
+					var stripOffsetsStreamObject = _streamObjects[StubInvoker.pathToken];
+					if (stripOffsetsStreamObject.ExitActivity > 1 && !FitsInStream(stripOffsetsStreamObject.OpenEditor, stripOffsetsStreamObject.ExitActivity))
+					{
+						_stripOffsets = null;
+						return;
+					}
+					_stripOffsets = new uint[stripOffsetsStreamObject.ExitActivity];
+
+					if (_stripOffsets.Length == 1)
+					{
+						_stripOffsets[0] = stripOffsetsStreamObject.OpenEditor;
+					}
+					else
+					{
+						_stream.OpenEditor.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
+						for (int i = 0; i < _stripOffsets.Length; i++)
+						{
+							if (stripOffsetsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							{
+								_stripOffsets[i] = _stream.CloneBuilder();
+							}
+							else
+							{
+								_stripOffsets[i] = _stream.CloseBitmap();
+							}
+						}
+					}
+
+					var stripByteCountsStreamObject = _streamObjects[StubInvoker.urlHandle];
+					if (stripByteCountsStreamObject.ExitActivity > 1 && !FitsInStream(stripByteCountsStreamObject.OpenEditor, stripByteCountsStreamObject.ExitActivity))
+					{
+						_stripOffsets = null;
+						return;
+					}
+					_stripByteCounts = new uint[stripByteCountsStreamObject.ExitActivity];
+
+					if (_stripByteCounts.Length == 1)
+					{
+						_stripByteCounts[0] = stripByteCountsStreamObject.OpenEditor;
+					}
+					else
+					{
+						_stream.OpenEditor.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
+						for (int i = 0; i < _stripByteCounts.Length; i++)
+						{
+							if (stripByteCountsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							{
+								_stripByteCounts[i] = _stream.CloneBuilder();
+							}
+							else
+							{
+								_stripByteCounts[i] = _stream.CloseBitmap();
+							}
+						}
+					}
+
+					if (_stripByteCounts.Length != _stripOffsets.Length)
+					{
+						_stripOffsets = null;
+					}
+				}
+			}
+		}
+
+		private void QuoteBitmap()
+		{
+			AttachProject();
+
+			if (_stripOffsets != null)
+			{
+				for (int i = 0; i < _stripOffsets.Length; i++)
+				{
+					if (!FitsInStream(_stripOffsets[i], _stripByteCounts[i]))
+					{
+						return;
+					}
+
+					var data = new byte[(int)_stripByteCounts[i]];
+
+					_stream.OpenEditor.Seek(_stripOffsets[i], SeekOrigin.Begin);
+					if (_stream.OpenEditor.Read(data, 0, data.Length) != data.Length)
+					{
+						return;
+					}
+
+					_rawData.Add(data);
+				}
+			}
+		}
+
+		internal void SplitPciture()
+		{
+			if (_streamObjects.ContainsKey(StubInvoker.dataList))
+			{
+				var colorMapStreamObject = _streamObjects[StubInvoker.dataList];
+				if (!FitsInStream(colorMapStreamObject.OpenEditor, 2L * colorMapStreamObject.ExitActivity))
+				{
+					return;
+				}
+				_colorMapData = new byte[colorMapStreamObject.ExitActivity];
+				int maxI = colorMapStreamObject.ExitActivity / 3;
+				_stream.OpenEditor.Seek(colorMapStreamObject.OpenEditor, SeekOrigin.Begin);
+
+				var buffer = new byte[2];
+				for (int i = 0; i < maxI; i++)
+				{
+					int read = _stream.OpenEditor.Read(buffer, 0, 2);
+					int val = (256 * buffer[0] + buffer[1]);
+					_colorMapData[3 * i] = val > 255 ? (byte)((255 * val / 65535.0) + 0.5) : (byte)(val);
+				}
+
+				for (int i = 0; i < maxI; i++)
+				{
+					int read = _stream.OpenEditor.Read(buffer, 0, 2);
+					int val = (256 * buffer[0] + buffer[1]);
+					_colorMapData[3 * i + 1] = val > 255 ? (byte)((255 * val / 65535.0) + 0.5) : (byte)(val);
+				}
+
+				for (int i = 0; i < maxI; i++)
+				{
+					int read = _stream.OpenEditor.Read(buffer, 0, 2);
+					int val = (256 * buffer[0] + buffer[1]);
+					_colorMapData[3 * i + 2] = val > 255 ? (byte)((255 * val / 65535.0) + 0.5) : (byte)(val);
+				}
+			}
+		}
+
+		internal void ConnectBuilder()
+		{
+			if (_streamObjects.ContainsKey(StubInvoker.variableEnabled))
+			{
+				var bitsPerSampleObject = _streamObjects[StubInvoker.variableEnabled];
+
+				if (bitsPerSampleObject.ExitActivity == 1)
+				{
+					_bitsPerComponent = new uint[1];
+					_bitsPerComponent[0] = bitsPerSampleObject.OpenEditor;
+				}
+				else
+				{
+					_stream.OpenEditor.Seek(bitsPerSampleObject.OpenEditor, SeekOrigin.Begin);
+					_bitsPerComponent = new uint[bitsPerSampleObject.ExitActivity];
+
+					for (int i = 0; i < bitsPerSampleObject.ExitActivity; i++)
+					{
+						if (bitsPerSampleObject.BatchBuildClient == TemplateInfo.previousAddress)
+						{
+							_bitsPerComponent[i] = _stream.CloseBitmap();
+						}
+						else
+						{
+							_bitsPerComponent[i] = _stream.CloneBuilder();
+						}
+					}
+				}
+			}
+		}
+
+		internal void AllocateAssistant()
+		{
+			if (_streamObjects.ContainsKey(StubInvoker.childData))
+			{
+				var extraSamplesObject = _streamObjects[StubInvoker.childData];
+
+				if (extraSamplesObject.ExitActivity == 1)
+				{
+					_fillOrders = new uint[1];
+					_fillOrders[0] = extraSamplesObject.OpenEditor;
+				}
+				else
+				{
+					_stream.OpenEditor.Seek(extraSamplesObject.OpenEditor, SeekOrigin.Begin);
+					_fillOrders = new uint[extraSamplesObject.ExitActivity];
+
+					for (int i = 0; i < extraSamplesObject.ExitActivity; i++)
+					{
+						if (extraSamplesObject.BatchBuildClient == TemplateInfo.previousAddress)
+						{
+							_fillOrders[i] = _stream.CloseBitmap();
+						}
+						else
+						{
+							_fillOrders[i] = _stream.CloneBuilder();
+						}
+					}
+				}
+			}
+		}
+
+		internal PdfCosStream ConvertToCosImage(bool cloneMode)
+		{
+			DialogDictionary photometricInterpretationObject = null;
+
+			_photometricInterpretation = PathEditor.address;
+
+			if (!_streamObjects.ContainsKey(StubInvoker.idHandle))
+			{
+				throw new TiffDecodeException("Invalid TIFF frame, unknown colorspace.");
+			}
+
+			photometricInterpretationObject = _streamObjects[StubInvoker.idHandle];
+			_photometricInterpretation = (PathEditor)((int)photometricInterpretationObject.OpenEditor);
+
+			_compression = TiffCompression.Uncompressed;
+			if (_streamObjects.ContainsKey(StubInvoker.parentContainer))
+			{
+				var compressionObject = _streamObjects[StubInvoker.parentContainer];
+				_compression = (TiffCompression)((int)compressionObject.OpenEditor);
+			}
+
+			_sampleFormat = 1;
+			if (_streamObjects.ContainsKey(StubInvoker.variableHeader))
+			{
+				var sampleFormatObject = _streamObjects[StubInvoker.variableHeader];
+				_sampleFormat = (int)sampleFormatObject.OpenEditor;
+			}
+			var stream = ReduceForm(_compression, _sampleFormat, _photometricInterpretation, cloneMode);
+
+			switch (_photometricInterpretation)
+			{
+				case PathEditor.address:
+				case PathEditor.previousAddress:
+					stream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+					break;
+				case PathEditor.outputMap:
+					stream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
+					break;
+				case PathEditor.containerSet:
+					if (_colorMapData != null)
+					{
+						var paletteRGBStream = new PdfCosStream();
+						paletteRGBStream[PdfNames.Filter] = PdfNames.FlateDecode;
+						paletteRGBStream.InternalStream = Filter.ExitActivity(new MemoryStream(_colorMapData));
+
+						var indexedArray = new PdfCosArray();
+						indexedArray.Add(PdfNames.Indexed);
+						indexedArray.Add(PdfNames.DeviceRGB);
+						indexedArray.Add(new PdfCosNumber((_colorMapData.Length / 3) - 1));
+						indexedArray.Add(paletteRGBStream);
+
+						stream[PdfNames.ColorSpace] = indexedArray;
+					}
+					else
+					{
+						stream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+					}
+					break;
+				case PathEditor.parentContainer:
+					stream[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
+					break;
+			}
+			return stream;
+		}
+
+		private PdfCosStream ReduceForm(TiffCompression compression, int sampleFormat, PathEditor photometricInterpretation, bool cloneMode)
+		{
+			PdfCosStream result = null;
+
+			if (!_readLazy)
+			{
+				result = new PdfCosStream();
+			}
+			else
+			{
+
+				result = new DatabaseProvider(_stream.OpenEditor, _fillOrders != null ? false : cloneMode);
+				((DatabaseProvider)result).parentUrl += OnDecodeFinished;
+			}
+
+			result[PdfNames.Subtype] = PdfNames.Image;
+			result[PdfNames.Width] = new PdfCosNumber(Width);
+			result[PdfNames.Height] = new PdfCosNumber(Height);
+
+			if (_bitsPerComponent != null)
+			{
+				result[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerComponent[0]);
+			}
+			else
+			{
+				switch (compression)
+				{
+					case TiffCompression.Group3Fax:
+					case TiffCompression.Group4Fax:
+						result[PdfNames.BitsPerComponent] = new PdfCosNumber(1);
+						break;
+					default:
+						throw new TiffDecodeException("BitsPerComponent cannot be determined for TIFF image.");
+				}
+			}
+
+			PdfBlockStream alphaMaskStream = null;
+			if (_fillOrders != null)
+			{
+				alphaMaskStream = new PdfBlockStream();
+			}
+
+			PdfBlockStream oStream = new PdfBlockStream();
+			switch (compression)
+			{
+				case TiffCompression.Uncompressed:
+
+					if (!_readLazy)
+					{
+						if (_fillOrders != null)
+						{
+							for (int i = 0; i < _rawData.Count; i++)
+							{
+								var stream = GenerateBuilder(new MemoryStream(_rawData[i]), photometricInterpretation, alphaMaskStream);
+								stream.WriteTo(oStream);
+							}
+						}
+						else
+						{
+							for (int i = 0; i < _rawData.Count; i++)
+							{
+								oStream.Write(_rawData[i], 0, _rawData[i].Length);
+							}
+						}
+						oStream.Position = 0;
+						result.InternalStream = Filter.ExitActivity(oStream);
+					}
+
+					result[PdfNames.Filter] = PdfNames.FlateDecode;
+
+					break;
+				case TiffCompression.AdobeDeflate:
+				case TiffCompression.Zip:
+					if (!_readLazy)
+					{
+						for (int i = 0; i < _rawData.Count; i++)
+						{
+							PdfBlockStream stream = Filter.CloseAspect(new MemoryStream(_rawData[i]));
+
+							if (_fillOrders != null)
+							{
+								stream = GenerateBuilder(stream, photometricInterpretation, alphaMaskStream);
+							}
+							stream.WriteTo(oStream);
+						}
+
+						oStream.Position = 0;
+						result.InternalStream = Filter.ExitActivity(oStream);
+					}
+
+					result[PdfNames.Filter] = PdfNames.FlateDecode;
+					break;
+				case TiffCompression.LZW:
+
+					result[PdfNames.Filter] = PdfNames.FlateDecode;
+
+					if (!_readLazy)
+					{
+						var parameters = new PdfCosDictionary();
+						parameters[PdfNames.Colors] = new PdfCosNumber(_bitsPerComponent.Length);
+						parameters[PdfNames.BitsPerComponent] = new PdfCosNumber(_bitsPerComponent[0]);
+						parameters[PdfNames.Columns] = result[PdfNames.Width];
+						parameters[PdfNames.Predictor] = new PdfCosNumber(2);
+
+						LzwFilter lzwFilter = new LzwFilter(null);
+						for (int i = 0; i < _rawData.Count; i++)
+						{
+							lzwFilter.LoadContext(null, false);
+							var decoded = lzwFilter.Decode(new MemoryStream(_rawData[i]));
+
+							if (_sampleFormat == 2)
+							{
+								var temp = new PdfBlockStream();
+								Filter.UpdateAction(decoded, parameters, temp);
+								decoded = temp;
+							}
+
+							if (_fillOrders != null)
+							{
+								decoded = GenerateBuilder(decoded, photometricInterpretation, alphaMaskStream);
+							}
+
+							decoded.WriteTo(oStream);
+						}
+						oStream.Position = 0;
+						if (_bitsPerComponent[0] == 1)
+						{
+							CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, (_photometricInterpretation == PathEditor.address));
+							result.InternalStream = encoder.Encode();
+							PdfCosDictionary dictionary = new PdfCosDictionary();
+							dictionary[PdfNames.Columns] = new PdfCosNumber(Width);
+							dictionary[PdfNames.K] = new PdfCosNumber(-1);
+							dictionary[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+							result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
+							result[PdfNames.DecodeParms] = dictionary;
+						}
+						else
+						{
+							result.InternalStream = Filter.ExitActivity(oStream);
+						}
+					}
+
+					break;
+
+				case TiffCompression.CCITT1D:
+				case TiffCompression.Group3Fax:
+				case TiffCompression.Group4Fax:
+					PdfCosDictionary ccittParameters = new PdfCosDictionary();
+					ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
+					int k = (compression == TiffCompression.Group3Fax) ? 0 : ((compression == TiffCompression.CCITT1D) ? 1 : -1);
+					ccittParameters[PdfNames.K] = new PdfCosNumber(k);
+
+					if (_photometricInterpretation == PathEditor.address)
+					{
+						ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+					}
+					else
+					{
+						ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+					}
+
+					if (!_readLazy)
+					{
+						if ((compression == TiffCompression.Group4Fax) || (compression == TiffCompression.CCITT1D))
+						{
+							var height = 0;
+							var rowsPerStrip = 1;
+							if (_streamObjects.ContainsKey(StubInvoker.keywordsAvailable))
+							{
+								height = (int)_streamObjects[StubInvoker.keywordsAvailable].OpenEditor;
+							}
+
+							if (_streamObjects.ContainsKey(StubInvoker.versionCount))
+							{
+								rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].OpenEditor;
+							}
+
+							Toolbox builder = new Toolbox(compression, Width, Height, height, _rawData, rowsPerStrip);
+							oStream = builder.NavigateAssembly();
+						}
+						else
+						{
+							if (_streamObjects.ContainsKey(StubInvoker.keywordsAvailable))
+							{
+								ccittParameters[PdfNames.Rows] = new PdfCosNumber(_streamObjects[StubInvoker.keywordsAvailable].OpenEditor);
+							}
+
+							var decoder = new PluginStream(ccittParameters);
+
+							for (int i = 0; i < _rawData.Count; i++)
+							{
+								PdfBlockStream stream = new PdfBlockStream();
+								decoder.RemoveContext(new PdfMemoryStream(_rawData[i]), stream);
+								stream.WriteTo(oStream);
+								decoder.AllocateView();
+							}
+
+							ccittParameters[PdfNames.Rows] = null;
+						}
+
+						oStream.Position = 0;
+						CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
+						result.InternalStream = encoder.Encode();
+					}
+
+					result[PdfNames.Filter] = PdfNames.CCITTFaxDecode;
+					ccittParameters[PdfNames.K] = new PdfCosNumber(-1);
+					result[PdfNames.DecodeParms] = ccittParameters;
+					break;
+
+				case TiffCompression.JPEG:
+				case TiffCompression.JPEG2:
+					break;
+			}
+
+			if ((alphaMaskStream != null && alphaMaskStream.Length > 0) || (_readLazy && _fillOrders != null))
+			{
+				PdfCosStream alphaMaskStreamObject = null;
+				if (_readLazy)
+				{
+					alphaMaskStreamObject = new DatabaseProvider(_stream.OpenEditor, cloneMode);
+					((DatabaseProvider)alphaMaskStreamObject).parentUrl += OnDecodeFinishedAlphaMask;
+				}
+				else
+				{
+					alphaMaskStreamObject = new PdfCosStream();
+				}
+
+				alphaMaskStreamObject[PdfNames.Width] = new PdfCosNumber(Width);
+				alphaMaskStreamObject[PdfNames.Height] = new PdfCosNumber(Height);
+				alphaMaskStreamObject[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+				alphaMaskStreamObject[PdfNames.Subtype] = PdfNames.Image;
+				alphaMaskStreamObject[PdfNames.ColorSpace] = PdfNames.DeviceGray;
+				alphaMaskStreamObject[PdfNames.Filter] = PdfNames.FlateDecode;
+
+				if (!_readLazy)
+				{
+					alphaMaskStreamObject.InternalStream = Filter.ExitActivity(alphaMaskStream);
+				}
+
+				result[PdfNames.SMask] = alphaMaskStreamObject;
+			}
+
+			return result;
+		}
+
+		private bool FitsInStream(long offset, long size)
+		{
+			long length = _stream.OpenEditor.Length;
+			return offset >= 0 && size >= 0 && offset <= length && size <= length - offset;
+		}
+
+		private PdfBlockStream GenerateBuilder(Stream stream, PathEditor photometricInterpretation, Stream alphaStream)
+		{
+			PdfBlockStream result = new PdfBlockStream();
+			int sourceSize = 0;
+			int destinationSize = 0;
+			int width = Width;
+			// RGBA -> RGB + alpha
+			bool hasAlpha = false;
+			if (photometricInterpretation == PathEditor.outputMap)
+			{
+				sourceSize = 4 * width;
+				destinationSize = 3 * width;
+			}
+			byte[] buffer = new byte[sourceSize];
+			byte[] newBuffer = new byte[destinationSize];
+			while (stream.Read(buffer, 0, buffer.Length) > 0)
+			{
+				for (int x = 0; x < width; x++)
+				{
+					Array.Copy(buffer, 4 * x, newBuffer, 3 * x, 3);
+				}
+
+				if (alphaStream != null)
+				{
+					for (int x = 0; x < width; x++)
+					{
+						alphaStream.WriteByte(buffer[4 * x + 3]);
+						if (buffer[4 * x + 3] != 255)
+						{
+							hasAlpha = true;
+						}
+					}
+				}
+
+				result.Write(newBuffer, 0, newBuffer.Length);
+			}
+
+			if (!hasAlpha)
+			{
+				alphaStream.SetLength(0);
+			}
+
+			return result;
+		}
+
+		private void OnDecodeFinished(Stream outputStream, ConfigDictionary parameters, long streamOffset)
+		{
+			AttachProject();
+
+			if (_stripOffsets == null)
+			{
+				return;
+			}
+
+			byte[] buffer = new byte[1048576];
+			byte[] buffer2 = new byte[1048576];
+
+			MemoryStream rawDataStream;
+			byte[] dataBuffer = new byte[5242880];
+
+			rawDataStream = new MemoryStream(dataBuffer);
+
+			LineAttribute stream = new LineAttribute(rawDataStream, ActivityLayout.address, AssemblyEventArgs.parentUrl);
+			int read = 0;
+
+			switch (_compression)
+			{
+				case TiffCompression.Uncompressed:
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					for (int j = 0; j < _stripOffsets.Length; j++)
+					{
+						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
+						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+
+						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							if (_fillOrders != null)
+							{
+								int k = 0;
+								for (int i = 0; i < read; i = i + 4)
+								{
+									buffer2[k++] = buffer[i];
+									buffer2[k++] = buffer[i + 1];
+									buffer2[k++] = buffer[i + 2];
+								}
+
+								rawDataStream.Position = 0;
+								stream.OrderStream(buffer2, 0, k);
+							}
+							else
+							{
+								rawDataStream.Position = 0;
+								stream.OrderStream(buffer, 0, read);
+							}
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+					}
+
+					rawDataStream.Position = 0;
+					stream.FreeSelection();
+					stream.EditProcess();
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					break;
+
+				case TiffCompression.AdobeDeflate:
+				case TiffCompression.Zip:
+
+					byte[] bufferT = null;
+					long len = 0;
+					var ms = new PdfMemoryStream(8388608);
+					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
+
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					for (int j = 0; j < _stripOffsets.Length; j++)
+					{
+						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
+						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+
+						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							ms.Position = 0;
+							stream2.OrderStream(buffer, 0, read);
+
+							bufferT = ms.Buffer;
+							len = ms.Position;
+
+							if (_fillOrders != null)
+							{
+								int k = 0;
+								for (int i = 0; i < len; i = i + 4)
+								{
+									buffer2[k++] = bufferT[i];
+									if (i + 1 < len)
+									{
+										buffer2[k++] = bufferT[i + 1];
+									}
+									if (i + 2 < len)
+									{
+										buffer2[k++] = bufferT[i + 2];
+									}
+								}
+
+								rawDataStream.Position = 0;
+								stream.OrderStream(buffer2, 0, k);
+							}
+							else
+							{
+								rawDataStream.Position = 0;
+								stream.OrderStream(bufferT, 0, (int)len);
+							}
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+
+						ms.Position = 0;
+						stream2.FreeSelection();
+						stream2.EditProcess();
+
+						bufferT = ms.Buffer;
+						len = ms.Position;
+
+						if (len > 0)
+						{
+							if (_fillOrders != null)
+							{
+								int k = 0;
+								for (int i = 0; i < len; i = i + 4)
+								{
+									buffer2[k++] = bufferT[i];
+									if (i + 1 < len)
+									{
+										buffer2[k++] = bufferT[i + 1];
+									}
+									if (i + 2 < len)
+									{
+										buffer2[k++] = bufferT[i + 2];
+									}
+								}
+
+								rawDataStream.Position = 0;
+								stream.OrderStream(buffer2, 0, k);
+							}
+							else
+							{
+								rawDataStream.Position = 0;
+								stream.OrderStream(bufferT, 0, (int)len);
+							}
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+
+
+					}
+
+					rawDataStream.Position = 0;
+					stream.FreeSelection();
+					stream.EditProcess();
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					break;
+
+				case TiffCompression.LZW:
+					var ms2 = new MemoryStream(buffer);
+					var ms3 = new PdfMemoryStream(8388608);
+					LzwFilter lzwFilter = new LzwFilter(null, true);
+					int[] rgb = new int[4] { 0, 0, 0, 0 };
+					int rawDataIndex = 0;
+					int dataIndex = 0;
+					int maxDataIndex = 0;
+
+					switch (_photometricInterpretation)
+					{
+						case PathEditor.outputMap:
+							maxDataIndex = 3;
+							break;
+						case PathEditor.parentContainer:
+							maxDataIndex = 4;
+							break;
+						default:
+							break;
+					}
+
+					if (_fillOrders != null)
+					{
+						maxDataIndex++;
+					}
+
+					int width = Width;
+
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					for (int s = 0; s < _stripOffsets.Length; s++)
+					{
+						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
+						rawDataIndex = 0;
+						dataIndex = 0;
+						lzwFilter.LoadContext(null, true);
+						lzwFilter.BeginDecode();
+
+						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
+
+						var reader = new ImageAttribute(outputStream, _stripByteCounts[s]);
+
+						while ((read = reader.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							ms2.Position = 0;
+							ms3.Position = 0;
+
+							lzwFilter.Reset();
+							lzwFilter.Decode(ms2, ms3);
+
+							bufferT = ms3.Buffer;
+							len = ms3.Position;
+
+							// apply horizontal differencing
+							if (_sampleFormat == 2)
+							{
+								for (int i = 0; i < len; i++)
+								{
+									dataIndex = i % maxDataIndex;
+									bufferT[i] = (byte)((bufferT[i] + rgb[dataIndex]) % 256);
+									rgb[dataIndex] = bufferT[i];
+
+									rawDataIndex++;
+									rawDataIndex %= width * maxDataIndex;
+
+									if (rawDataIndex == 0)
+									{
+										rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
+										rawDataIndex = 0;
+										dataIndex = 0;
+									}
+								}
+							}
+
+							if (_fillOrders != null)
+							{
+								int k = 0;
+								for (int i = 0; i < len; i = i + 4)
+								{
+									buffer2[k++] = bufferT[i];
+									if (i + 1 < len)
+									{
+										buffer2[k++] = bufferT[i + 1];
+									}
+									if (i + 2 < len)
+									{
+										buffer2[k++] = bufferT[i + 2];
+									}
+								}
+
+								rawDataStream.Position = 0;
+								stream.OrderStream(buffer2, 0, k);
+							}
+							else
+							{
+								rawDataStream.Position = 0;
+								stream.OrderStream(bufferT, 0, (int)len);
+							}
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+
+					}
+
+					rawDataStream.Position = 0;
+					stream.FreeSelection();
+					stream.EditProcess();
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					break;
+				case TiffCompression.CCITT1D:
+				case TiffCompression.Group3Fax:
+				case TiffCompression.Group4Fax:
+					PdfCosDictionary ccittParameters = new PdfCosDictionary();
+					ccittParameters[PdfNames.Columns] = new PdfCosNumber(Width);
+					int k2 = (_compression == TiffCompression.Group3Fax) ? 0 : ((_compression == TiffCompression.CCITT1D) ? 1 : -1);
+					ccittParameters[PdfNames.K] = new PdfCosNumber(k2);
+
+					if (_photometricInterpretation == PathEditor.address)
+					{
+						ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
+					}
+					else
+					{
+						ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(false);
+					}
+
+					var height2 = 0;
+					var rowsPerStrip = 1;
+					if (_streamObjects.ContainsKey(StubInvoker.keywordsAvailable))
+					{
+						height2 = (int)_streamObjects[StubInvoker.keywordsAvailable].OpenEditor;
+					}
+
+					if (_streamObjects.ContainsKey(StubInvoker.versionCount))
+					{
+						rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].OpenEditor;
+					}
+
+					PdfBlockStream oStream = new PdfBlockStream();
+					PdfBlockStream stream3;
+					if ((_compression == TiffCompression.Group4Fax) || (_compression == TiffCompression.CCITT1D))
+					{
+						List<byte[]> dataList = new List<byte[]>();
+						int totalHeight = Height;
+						int currentHeight = Height;
+						for (int i = 0; i < _stripOffsets.Length; i++)
+						{
+							outputStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
+							long available = Math.Max(0L, outputStream.Length - _stripOffsets[i]);
+							byte[] data = new byte[Math.Min(_stripByteCounts[i], available)];
+							var read2 = outputStream.Read(data, 0, data.Length);
+							dataList.Clear();
+							dataList.Add(data);
+							if (height2 != 0)
+							{
+								currentHeight = Math.Min(totalHeight, height2);
+							}
+							Toolbox fixer = new Toolbox(_compression, Width, currentHeight, height2, dataList, rowsPerStrip);
+							stream3 = fixer.NavigateAssembly();
+							stream3.WriteTo(oStream);
+							totalHeight -= height2;
+						}
+					}
+					else
+					{
+						if (height2 != 0)
+						{
+							ccittParameters[PdfNames.Rows] = new PdfCosNumber(height2);
+						}
+
+
+						var decoder = new PluginStream(ccittParameters);
+						for (int i = 0; i < _rawData.Count; i++)
+						{
+							outputStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
+							var stripStream = new ImageAttribute(outputStream, _stripByteCounts[i]);
+							stream3 = new PdfBlockStream();
+							decoder.RemoveContext(stripStream, stream3);
+							stream3.WriteTo(oStream);
+							decoder.AllocateView();
+						}
+
+						ccittParameters[PdfNames.Rows] = null;
+					}
+
+					oStream.Position = 0;
+					CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
+					oStream = (PdfBlockStream)encoder.Encode();
+					oStream = (PdfBlockStream)parameters.UpdateAction.EncryptStream(oStream, (int)streamOffset, 0);
+
+					oStream.WriteTo(parameters.ExitActivity);
+					break;
+
+				case TiffCompression.JPEG:
+				case TiffCompression.JPEG2:
+					break;
+				default:
+					break;
+			}
+		}
+
+		private void OnDecodeFinishedAlphaMask(Stream outputStream, ConfigDictionary parameters, long streamOffset)
+		{
+			if (_stripOffsets == null)
+			{
+				AttachProject();
+			}
+
+			if (_stripOffsets == null)
+			{
+				return;
+			}
+
+			byte[] buffer = new byte[1048576];
+			byte[] buffer2 = new byte[1048576];
+			int j = 0;
+
+			MemoryStream rawDataStream;
+			byte[] dataBuffer = new byte[90000];
+
+			rawDataStream = new MemoryStream(dataBuffer);
+
+			LineAttribute stream = new LineAttribute(rawDataStream, ActivityLayout.address, AssemblyEventArgs.parentUrl);
+			int read = 0;
+
+			switch (_compression)
+			{
+				case TiffCompression.Uncompressed:
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					for (j = 0; j < _stripOffsets.Length; j++)
+					{
+						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
+						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+
+						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							int k = 0;
+							for (int i = 0; i < read; i = i + 4)
+							{
+								buffer2[k++] = buffer[i + 3];
+							}
+
+							rawDataStream.Position = 0;
+							var totalwriten = stream.OrderStream(buffer2, 0, k);
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+					}
+
+					rawDataStream.Position = 0;
+					stream.FreeSelection();
+					stream.EditProcess();
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					break;
+
+				case TiffCompression.AdobeDeflate:
+				case TiffCompression.Zip:
+
+					byte[] bufferT = null;
+					long len = 0;
+					var ms = new PdfMemoryStream(8388608);
+					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
+
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					for (j = 0; j < _stripOffsets.Length; j++)
+					{
+						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
+						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+
+						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							ms.Position = 0;
+							var totalwriten = stream2.OrderStream(buffer, 0, read);
+
+							bufferT = ms.Buffer;
+							len = ms.Position;
+
+							int k = 0;
+							for (int i = 0; i < len; i = i + 4)
+							{
+								if (i + 3 < len)
+								{
+									buffer2[k++] = bufferT[i + 3];
+								}
+							}
+
+							rawDataStream.Position = 0;
+							stream.OrderStream(buffer2, 0, k);
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+
+						ms.Position = 0;
+						stream2.FreeSelection();
+						stream2.EditProcess();
+
+						bufferT = ms.Buffer;
+						len = ms.Position;
+
+						if (len > 0)
+						{
+							int k = 0;
+							for (int i = 0; i < len; i = i + 4)
+							{
+								if (i + 3 < len)
+								{
+									buffer2[k++] = bufferT[i + 3];
+								}
+							}
+
+							rawDataStream.Position = 0;
+							stream.OrderStream(buffer2, 0, k);
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+					}
+
+					rawDataStream.Position = 0;
+					stream.FreeSelection();
+					stream.EditProcess();
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					break;
+
+				case TiffCompression.LZW:
+					var ms2 = new MemoryStream(buffer);
+					var ms3 = new PdfMemoryStream(8388608);
+					LzwFilter lzwFilter = new LzwFilter(null, true);
+					int[] rgb = new int[4] { 0, 0, 0, 0 };
+					int rawDataIndex = 0;
+					int dataIndex = 0;
+					int maxDataIndex = 3;
+					if (_fillOrders != null)
+					{
+						maxDataIndex = 4;
+					}
+					int width = Width;
+
+					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					for (int s = 0; s < _stripOffsets.Length; s++)
+					{
+						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
+						rawDataIndex = 0;
+						dataIndex = 0;
+						lzwFilter.LoadContext(null, true);
+						lzwFilter.BeginDecode();
+
+						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
+
+						var reader = new ImageAttribute(outputStream, _stripByteCounts[s]);
+
+						while ((read = reader.Read(buffer, 0, buffer.Length)) > 0)
+						{
+							ms2.Position = 0;
+							ms3.Position = 0;
+							lzwFilter.Decode(ms2, ms3);
+
+							bufferT = ms3.Buffer;
+							len = ms3.Position;
+
+							// apply horizontal differencing
+							if (_sampleFormat == 2)
+							{
+								for (int i = 0; i < len; i++)
+								{
+									dataIndex = i % maxDataIndex;
+									bufferT[i] = (byte)((bufferT[i] + rgb[dataIndex]) % 256);
+									rgb[dataIndex] = bufferT[i];
+
+									rawDataIndex++;
+									rawDataIndex %= width * maxDataIndex;
+
+									if (rawDataIndex == 0)
+									{
+										rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
+										rawDataIndex = 0;
+										dataIndex = 0;
+									}
+								}
+							}
+
+							int k = 0;
+							for (int i = 0; i < len; i = i + 4)
+							{
+								if (i + 3 < len)
+								{
+									buffer2[k++] = bufferT[i + 3];
+								}
+							}
+
+							rawDataStream.Position = 0;
+							stream.OrderStream(buffer2, 0, k);
+
+							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+						}
+					}
+
+					rawDataStream.Position = 0;
+					stream.FreeSelection();
+					stream.EditProcess();
+					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+
+					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					break;
+
+				case TiffCompression.JPEG:
+				case TiffCompression.JPEG2:
+					break;
+				default:
+					break;
+			}
+		}
+		#endregion
+
+
+	}
+}
