@@ -134,7 +134,7 @@ namespace Cyrinor
 
         public PointF ResolutionDpi { get; private set; } = PointF.Empty;
 
-        public PDF.UI.Decimation Decimation { get; private set; }
+        public int? Decimation { get; private set; }
         int rate;
         public int Rate { get { return rate; } private set { rate = value; } }
         double samplepixel, samplemm;
