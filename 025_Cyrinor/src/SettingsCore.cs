@@ -3215,6 +3215,8 @@ namespace Cyrinor
             if(status == (Enumeration.OPTION_HDPLUS)0) { return; }
 
             ACQUISITION_DEVICE ad = SettingsCore.AcquisitionDevice;
+            ad.Model = hdplus.TypeDevice.ToString();
+            ad.SerialNumber = SettingsCore.HDplusSN;
             if(SettingsCore.oSVersion.Platform == PlatformID.Unix) { ad.Android = status.HasFlag(Enumeration.OPTION_HDPLUS.ANDROID) ? true : false; }
             else { ad.Windows = status.HasFlag(Enumeration.OPTION_HDPLUS.WINDOWS) ? true : false; }
             SettingsCore.AcquisitionDevice = ad;

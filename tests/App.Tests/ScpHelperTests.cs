@@ -45,6 +45,8 @@ namespace App.Tests
             exam.BirthDate = new DateTime(1980, 1, 2);
             exam.TimeOfAcquisition = new DateTime(2024, 1, 2, 3, 4, 5);
             List<Campione> samples = TenSeconds(100);
+            SettingsCore.HDplusSN = "DEMO";
+            SettingsCore.ReadHDplusOptions(Cyrinor.HDplus.Manager.Factory.CreateHDplusVirtual((byte)8));
 
             Assert.True(SCPHelper.New(exam, samples, true));
 
@@ -54,6 +56,7 @@ namespace App.Tests
             Assert.Equal("Lovelace", back.Lastname);
             Assert.Equal(new DateTime(1980, 1, 2), back.BirthDate);
             Assert.Equal(12, back.LeadsCount);
+            Assert.Equal("DEMO", back.AcquisitionSerialNumber);
 
             List<Campione> read = SCPHelper.GetCampiones(back);
             Assert.Equal(5000, read.Count);
