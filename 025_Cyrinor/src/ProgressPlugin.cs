@@ -474,7 +474,7 @@ namespace Cyrinor
                 count++;
                 WorkingList workingList = new WorkingList();
                 workingList.ScpBlob = context.scp;
-                if (!scp.SCPHelper.Load(workingList))
+                if (!scp.SCPHelper.Load(workingList, false))
                 {
                     ret = false;
                     myLogger.Error("scp.SCPHelper.Load");

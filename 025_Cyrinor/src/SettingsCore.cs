@@ -2788,8 +2788,8 @@ namespace Cyrinor
             SettingsCore.filterAC = (Enumeration.ACFreq)Enum.Parse(typeof(Enumeration.ACFreq), Cyrinor.views.PageSettingsView.pickFilterAC.SelectedTag);
             SettingsCore.filterMuscolar = (Enumeration.LPFreq)Enum.Parse(typeof(Enumeration.LPFreq), Cyrinor.views.PageSettingsView.pickFilterMUSCOLAR.SelectedTag);
 
-            SettingsCore.gain = Utilities.ParseGAIN(double.Parse(Cyrinor.views.PageSettingsView.pickGain.SelectedValue));
-            SettingsCore.rate = (Enumeration.RATE)Enum.Parse(typeof(Enumeration.RATE), Cyrinor.views.PageSettingsView.pickRate.SelectedValue);
+            SettingsCore.gain = (Enumeration.GAIN)Enum.Parse(typeof(Enumeration.GAIN), Cyrinor.views.PageSettingsView.pickGain.SelectedTag);
+            SettingsCore.rate = (Enumeration.RATE)Enum.Parse(typeof(Enumeration.RATE), Cyrinor.views.PageSettingsView.pickRate.SelectedTag);
             SettingsCore.Language = (Enumeration.LANGUAGE)Enum.Parse(typeof(Enumeration.LANGUAGE), Cyrinor.views.PageSettingsView.pickLanguage.SelectedTag);
 
             SettingsCore.SampleResolution = (Sample.SAMPLE_RESOLUTION)Enum.Parse(typeof(Sample.SAMPLE_RESOLUTION), Cyrinor.views.PageSettingsView.rdoSampleResolution.SelectedTag);
@@ -2834,7 +2834,7 @@ namespace Cyrinor
 
             SettingsCore.interpretationType = (Enumeration.INTERPRETATION_TYPE)Enum.Parse(typeof(Enumeration.INTERPRETATION_TYPE), Cyrinor.views.PageSettingsView.lblInterpretationType.Tag.ToString());
             SettingsCore.interpretation = (Enumeration.INTERPRETATION)Enum.Parse(typeof(Enumeration.INTERPRETATION), Cyrinor.views.PageSettingsView.pickInterpretation.SelectedTag);
-            SettingsCore.printRate = (Enumeration.RATE_PRINT)Enum.Parse(typeof(Enumeration.RATE_PRINT), Cyrinor.views.PageSettingsView.pickPrintRate.SelectedValue);
+            SettingsCore.printRate = (Enumeration.RATE_PRINT)Enum.Parse(typeof(Enumeration.RATE_PRINT), Cyrinor.views.PageSettingsView.pickPrintRate.SelectedTag);
 
             SettingsCore._dimAndTimePrint.rate = SettingsCore.PrintRate;
 
@@ -2868,7 +2868,7 @@ namespace Cyrinor
             SettingsCore.connectivity = (Enumeration.CONNECTIVITY)Cyrinor.views.PageSettingsView.lblConnectivity.Tag;
 
             SettingsCore.gridColor = (Enumeration.GRID_COLOR)Enum.Parse(typeof(Enumeration.GRID_COLOR), Cyrinor.views.PageSettingsView.rdoGridColor.SelectedTag);
-            SettingsCore.printRate = (Enumeration.RATE_PRINT)Enum.Parse(typeof(Enumeration.RATE_PRINT), Cyrinor.views.PageSettingsView.pickPrintRate.SelectedValue);
+            SettingsCore.printRate = (Enumeration.RATE_PRINT)Enum.Parse(typeof(Enumeration.RATE_PRINT), Cyrinor.views.PageSettingsView.pickPrintRate.SelectedTag);
 
             SettingsCore.printRhythmLead1 = (ECG.SCPDefs.LEAD)Enum.Parse(typeof(ECG.SCPDefs.LEAD), Cyrinor.views.PageSettingsView.pickRhythmLead1.SelectedTag);
             SettingsCore.printRhythmLead2 = (ECG.SCPDefs.LEAD)Enum.Parse(typeof(ECG.SCPDefs.LEAD), Cyrinor.views.PageSettingsView.pickRhythmLead2.SelectedTag);

@@ -936,7 +936,10 @@ namespace Cyrinor
                         Distances[3] = _distancePxProgressBar;
 
 
-                        ma.ProgressBar.Start(Values, Distances, Indexes, stop);
+                        ma.LaunchOnMainThread(delegate ()
+                        {
+                            ma.ProgressBar.Start(Values, Distances, Indexes, stop);
+                        });
                     }
 
                     // Live printout: the newest LP-filtered sample, sent one at a time. The

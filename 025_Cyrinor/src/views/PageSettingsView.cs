@@ -507,8 +507,7 @@ namespace Cyrinor.views
             pickPrintView.SelectedValue = key;
 
             AddValues(pickPrintRate,typeof( Enumeration.RATE_PRINT ) );
-            // Rate pickers are selected by the plain enum name, not by localized text.
-            pickPrintRate.SelectedValue = SettingsCore.PrintRate.ToString();
+            pickPrintRate.SelectedValue = ResourceLocalizer.LocalizeString("enumeration.rate." + ((Enumeration.RATE)SettingsCore.PrintRate).ToString().ToLowerInvariant());
 
             txtHeaderLogo.Text = SettingsCore.HeaderLogoPath;
 
@@ -605,12 +604,11 @@ namespace Cyrinor.views
             pickFilterMUSCOLAR.SelectedValue = key;
 
             AddValues(pickRate, typeof(Enumeration.RATE));
-            pickRate.SelectedValue = SettingsCore.Rate.ToString();
+            pickRate.SelectedValue = ResourceLocalizer.LocalizeString("enumeration.rate." + ((Enumeration.RATE)SettingsCore.Rate).ToString().ToLowerInvariant());
 
             AddValues(pickGain, typeof(Enumeration.GAIN));
-            // The localized key is built, but the gain picker is selected by the plain enum name.
-            key = ResourceLocalizer.LocalizeString("enumeration.gain." + SettingsCore.Gain.ToString().ToLowerInvariant());
-            pickGain.SelectedValue = SettingsCore.Gain.ToString();
+            key = ResourceLocalizer.LocalizeString("enumeration.gain." + ((Enumeration.GAIN)(int)SettingsCore.Gain).ToString().ToLowerInvariant());
+            pickGain.SelectedValue = key;
 
             AddValues(pickProgressBarLead, Enumeration.LeadFacility.Instance.LeadAvailable);
             // The progress-bar lead comes from LeadFacility, not from SettingsCore.
