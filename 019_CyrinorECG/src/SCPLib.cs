@@ -321,7 +321,6 @@ namespace Cyrinor.ECG
             VECTOR_X = X,
             VECTOR_Y = Y,
             V5R = 13,
-            VECTOR_Z = Z,
             V6R = 14,
             V7R = 15,
             X = 16,
@@ -331,11 +330,13 @@ namespace Cyrinor.ECG
             LEAD_RHYTHM_V1 = V1,
             LEAD_mFt = 96, // value not given by the code: next free value
             CM5 = 20,
+            V_RIGHT = I, // value not given by the code: III lacks the right arm electrode but is not a recorded channel (I, II, V1-V6)
             LEFT_ARM = 21,
             RIGHT_ARM = 22,
             LEFT_LEG = 23,
             FRANK_I = 24,
             LEAD_RHYTHM_V5 = V5,
+            VECTOR_Z = Z,
             FRANK_E = 25,
             FRANK_C = 26,
             FRANK_A = 27,
@@ -415,7 +416,6 @@ namespace Cyrinor.ECG
             /// Calibration variants of the leads added from 66 on continue from 79.
             /// </summary>
             V8_CAL = 79,
-            V_RIGHT = III, // the limb lead without the right arm electrode
             V9_CAL = 80,
             V8R_CAL = 81,
             LEAD_aVL = AVL,
