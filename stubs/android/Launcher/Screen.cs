@@ -12,7 +12,7 @@ namespace Launcher
 {
     public static class Screen
     {
-        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         /// <summary>The visible elements on screen, in tree order.</summary>
         public static List<Element> Shown(Element root)
@@ -37,9 +37,9 @@ namespace Launcher
                 for (var type = owner.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
                 {
                     foreach (var f in type.GetFields(Members).Where(f => typeof(Element).IsAssignableFrom(f.FieldType)))
-                        if (f.GetValue(owner) is Element e && set.Contains(e)) names.TryAdd(e, f.Name.TrimStart('_'));
+                        if (f.GetValue(f.IsStatic ? null : owner) is Element e && set.Contains(e)) names.TryAdd(e, f.Name.TrimStart('_'));
                     foreach (var p in type.GetProperties(Members).Where(p => typeof(Element).IsAssignableFrom(p.PropertyType) && p.GetIndexParameters().Length == 0 && p.GetMethod != null))
-                        if (p.GetValue(owner) is Element e && set.Contains(e)) names.TryAdd(e, p.Name.TrimStart('_'));
+                        if (p.GetValue(p.GetMethod.IsStatic ? null : owner) is Element e && set.Contains(e)) names.TryAdd(e, p.Name.TrimStart('_'));
                 }
             foreach (var e in shown.Where(e => !string.IsNullOrEmpty(e.StyleId) && !names.ContainsKey(e))) names[e] = e.StyleId;
             return names;
