@@ -17,6 +17,16 @@ namespace App.Tests
         private static readonly byte[] NotARecord = { 1, 2, 3, 4, 5, 6, 7, 8 };
 
         /// <summary>
+        /// The record takes the cart's identity from the settings, so the device is booted as at
+        /// the start.
+        /// </summary>
+        public ScpHelperTests()
+        {
+            AndroidHost.Host.Boot(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "app-scp-" + Guid.NewGuid().ToString("N")), AppContext.BaseDirectory);
+            Cyrinor.Properties.Settings.SetPreferences(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context));
+        }
+
+        /// <summary>
         /// 10 s at 500 Hz of a 75-bpm beat on the 8 recorded channels, with one pacemaker mark.
         /// </summary>
         private static List<Campione> TenSeconds(int pacemakerAt)
