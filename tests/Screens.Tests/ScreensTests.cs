@@ -308,6 +308,8 @@ namespace Screens.Tests
             StartAtHome();
             app.Tap("btnSettings");
             Assert.Equal(SCREEN.SETTINGS, Screen);
+            app.Tap("btnRealtime");
+            app.Type("pickGain", "20 mm/mV");
             app.Tap("btnSecurity");
             app.Toggle("slideSecurity");
             app.Type("txtPin", "1234");
@@ -325,11 +327,11 @@ namespace Screens.Tests
             app.Tap("btnYes");
             Assert.Equal(SCREEN.SETTINGS, Screen);
 
-            app.Main(() => { SettingsCore.Security = false; SettingsCore.Pin = string.Empty; });
-            app.Main(() => SettingsCore.LoadAsync(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context), app.Activity.Assets));
-            app.WaitFor(() => SettingsCore.Security, 10);
+            app.Main(() => { SettingsCore.Security = false; SettingsCore.Pin = string.Empty; SettingsCore.Gain = 10; });
+            Assert.True(app.Main(() => SettingsCore.LoadAsync(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Application.Context), app.Activity.Assets)).Wait(10000));
             Assert.True(SettingsCore.Security);
             Assert.Equal("1234", SettingsCore.Pin);
+            Assert.Equal(20, SettingsCore.Gain);
             app.Tap("btnExit");
             WaitForHome();
         }

@@ -86,6 +86,9 @@ namespace Launcher
                     if (i < 0) throw new InvalidOperationException("no item " + text);
                     p.SelectedIndex = i; return;
             }
+            // A control that holds one entry or picker (such as the app's viwPicker) takes the text into it.
+            var inner = Shown(element).Skip(1).Where(e => e is Entry || e is Picker || e is Editor || e is SearchBar).ToList();
+            if (inner.Count == 1) { Type(inner[0], text); return; }
             throw new InvalidOperationException("no text can be typed there");
         }
 
