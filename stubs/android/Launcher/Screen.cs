@@ -122,7 +122,7 @@ namespace Launcher
                     SearchBar s => "<" + s.Text + ">",
                     Switch s => s.IsToggled ? "(on)" : "(off)",
                     CheckBox c => c.IsChecked ? "(x)" : "( )",
-                    Picker p => "{" + p.SelectedItem + "}",
+                    Picker p => "{" + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : p.SelectedItem) + "}",
                     ListView l => string.Join(" | ", (l.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Select((o, i) => i + ": " + o)),
                     _ => null
                 };
