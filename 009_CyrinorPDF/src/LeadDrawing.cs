@@ -179,9 +179,10 @@ namespace  Cyrinor.PDF
                     _logger.Warn("scp not contains VectorAVG data");
                     return;
                 }
-                // For the averaged layout GroupN is forced to 1, so the whole averaged beat goes
-                // into each channel.
-                sconta = Rhythm.Samples[0].LeadData.Length;
+                // For the averaged layout GroupN is forced to 1, so the averaged beat goes into each
+                // channel as far as it fits in the channel's cell; a longer beat (1.2 s in a 1.11 s
+                // cell at 25 mm/s) is cut at the cell's end instead of running on to a next page.
+                sconta = Math.Min(Rhythm.Samples[0].LeadData.Length, (int)((channels[0].PointXEndPdf - channels[0].PointXStartPdf) / _sampledim.Pixelmm * _sampledim.Samplemm));
             }
             else
             {

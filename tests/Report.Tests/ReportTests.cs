@@ -53,6 +53,39 @@ namespace Cyrinor.Report.Tests
             }
         }
 
+        /// <summary>
+        /// Median beats of 1.2 s (600 samples at 500 Hz, as analysers commonly store them) are longer than a
+        /// median cell (250 mm / 9 columns, 1.11 s at 25 mm/s): the medians layout 025 PDFHelper.New prints by
+        /// default (MEDIAN_3_X_4_R) and the attached median page draw them in their cell on their own page.
+        /// </summary>
+        [Theory]
+        [InlineData(PDFCore.LeadView._12COMPLEX, false, 1)]
+        [InlineData(PDFCore.LeadView._3x4, true, 2)]
+        public void MediansLongerThanTheirCellStayOnTheirPage(PDFCore.LeadView layout, bool medianPage, int pages)
+        {
+            byte[] scp;
+            using (var record = SCP2000.SCPDecode(Records.Analysed(), true))
+            {
+                SCP2000.LeadSet avg = record.SCPFetchAVGLeadsSet();
+                var longer = new SCP2000.LeadSet(avg.LeadsCount, 600, avg.SamplesDuration_us, avg.SamplesLSB_nV);
+                for (int i = 0; i < avg.LeadsCount; i++)
+                {
+                    short[] data = new short[600];
+                    Array.Copy(avg.Samples[i].LeadData, data, avg.SamplesCount);
+                    longer.Samples[i] = new SCP2000.SamplesLead(avg.Samples[i].LeadID, data);
+                }
+                record.SCPPutECG(record.SCPFetchRhythmLeadsSet(), longer);
+                scp = record.SCPEncode();
+            }
+            var settings = Records.AppSettings(layout);
+            settings.AttachMedianPage = medianPage;
+
+            var report = Report(scp, settings);
+
+            Assert.Equal(pages, report.pages);
+            Assert.Contains("Lovelace", report.text);
+        }
+
         /// <summary>50 mm/s spreads the 10 s of a 3x4 page over two pages.</summary>
         [Fact]
         public void FiftyMillimetresPerSecondGivesTwoPages()
