@@ -127,8 +127,22 @@ namespace Launcher
                     _ => null
                 };
                 if (string.IsNullOrEmpty(text)) continue;
-                output.WriteLine(names.TryGetValue(e, out var name) ? name + ": " + text : text);
+                output.WriteLine(names.TryGetValue(e, out var name) ? Unique(e, name, names) + ": " + text : text);
             }
+        }
+
+        /// <summary>A name that several elements on screen share (such as the list of each picker) is
+        /// replaced by that of the outermost named control holding that element alone.</summary>
+        static string Unique(Element element, string name, Dictionary<Element, string> names)
+        {
+            if (names.Values.Count(n => n == name) == 1) return name;
+            for (Element e = element.Parent; e != null; e = e.Parent)
+                if (names.TryGetValue(e, out var holder))
+                {
+                    if (Shown(e).Count(i => i is Label || i is Button || i is Entry || i is Editor || i is SearchBar || i is Switch || i is CheckBox || i is Picker) > 1) break;
+                    name = holder;
+                }
+            return name;
         }
 
         /// <summary>Runs one input line on the screen: tap NAME [ROW], type NAME TEXT, toggle NAME, show.</summary>
