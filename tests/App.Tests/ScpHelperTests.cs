@@ -17,13 +17,13 @@ namespace App.Tests
         private static readonly byte[] NotARecord = { 1, 2, 3, 4, 5, 6, 7, 8 };
 
         /// <summary>
-        /// The record takes the cart's identity from the settings, so the device is booted as at
-        /// the start.
+        /// The record takes the cart's identity and the sample rate from the settings, so a new
+        /// device is booted and its settings loaded as at the start.
         /// </summary>
         public ScpHelperTests()
         {
             AndroidHost.Host.Boot(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "app-scp-" + Guid.NewGuid().ToString("N")), AppContext.BaseDirectory);
-            Cyrinor.Properties.Settings.SetPreferences(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context));
+            SettingsCore.LoadAsync(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context), new Android.Content.Res.AssetManager()).Wait();
         }
 
         /// <summary>
