@@ -3246,7 +3246,7 @@ namespace Cyrinor
         {
             myLogger.Info(LOG_BEGIN);
 
-            string valueID = args.GetString(ECG.SCPDefs.TAGS.HD_ID.ToString());
+            string valueID = args.GetString(ECG.SCPDefs.TAGS.HD_ID.ToString(), string.Empty);
             string valueFNAME = args.GetString(ECG.SCPDefs.TAGS.HD_FIRSTNAME.ToString(), string.Empty);
             string valueLNAME = args.GetString(ECG.SCPDefs.TAGS.HD_LASTNAME.ToString(), string.Empty);
             int valueSEX = args.GetInt(ECG.SCPDefs.TAGS.HD_SEX.ToString(), 0);

@@ -137,15 +137,11 @@ namespace Cyrinor.views
             }
 
 
-            // Interrupt and Abort are used only when the timeout was hit and the worker never
+            // Interrupt is used only when the timeout was hit and the worker never
             // reported StopReally; a worker that stopped on its own is not disturbed.
             if (threadProgressSave != null && progressSave.StopReally == false)
                 if (lStop == true)
                     threadProgressSave.Interrupt();
-
-            if (threadProgressSave != null && progressSave.StopReally == false)
-                if (lStop == true)
-                    threadProgressSave.Abort();
 
             // Clearing all three fields lets the early-return checks at the top treat a later call
             // as "nothing to stop".
@@ -222,10 +218,6 @@ namespace Cyrinor.views
             if (threadProgressPlugin != null && progressPlugin != null && progressPlugin.StopReally == false)
                 if (lStop == true)
                     threadProgressPlugin.Interrupt();
-
-            if (threadProgressPlugin != null && progressPlugin != null && progressPlugin.StopReally == false)
-                if (lStop == true)
-                    threadProgressPlugin.Abort();
 
             threadProgressPlugin = null;
             progressPlugin = null;

@@ -1009,19 +1009,13 @@ namespace Cyrinor.views
                                   break;
                               }
                           }
-                          // Interrupt and Abort are used only after the 20 s wait has run out
+                          // Interrupt is used only after the 20 s wait has run out
                           // without the search confirming that it stopped.
                           if (threadSearchHDplus != null)
                               if (!searchHDplus.StopReally)
                                   if (WaitingPatient)
                                   {
                                       threadSearchHDplus.Interrupt();
-                                  }
-                          if (threadSearchHDplus != null)
-                              if (!searchHDplus.StopReally)
-                                  if (WaitingPatient)
-                                  {
-                                      threadSearchHDplus.Abort();
                                   }
                           // The references are cleared in every outcome, so the next search starts
                           // fresh.
@@ -1079,12 +1073,6 @@ namespace Cyrinor.views
                     if (WaitingPatient)
                     {
                         threadSearchHDplus.Interrupt();
-                    }
-            if (threadSearchHDplus != null)
-                if (!searchHDplus.StopReally)
-                    if (WaitingPatient)
-                    {
-                        threadSearchHDplus.Abort();
                     }
             threadSearchHDplus = null;
             searchHDplus = null;
