@@ -43,14 +43,6 @@ namespace Mivoza.Pdf
         }
 
         /// <summary>
-        /// Saves the document to a stream, encrypted by the security handler.
-        /// </summary>
-        public void Save(Stream stream, PdfSecurityHandler securityHandler)
-        {
-            Save(stream, securityHandler, false);
-        }
-
-        /// <summary>
         /// Saves the document to a stream, encrypted by the security handler when it is not null.
         /// </summary>
         public abstract void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression);

@@ -47,11 +47,6 @@ namespace Mivoza.Pdf
             get { return items.Count; }
         }
 
-        public PdfOutputIntent this[int index]
-        {
-            get { return items[index]; }
-        }
-
         public void Add(PdfOutputIntent outputIntent)
         {
             if (outputIntent == null)
@@ -60,14 +55,6 @@ namespace Mivoza.Pdf
             }
             items.Add(outputIntent);
             cosArray.Add(outputIntent.CosDictionary);
-        }
-
-        public void Remove(PdfOutputIntent outputIntent)
-        {
-            if (items.Remove(outputIntent))
-            {
-                cosArray.Remove(outputIntent.CosDictionary);
-            }
         }
     }
 }

@@ -165,7 +165,7 @@ namespace Pdf.Tests
             string path = PdfTestFiles.NewPath();
             using (FileStream stream = File.Create(path))
             {
-                document.Save(stream, CreateHandler(kind));
+                document.Save(stream, CreateHandler(kind), false);
             }
 
             PdfTestFiles.AssertValid(path, "user");

@@ -1,4 +1,3 @@
-using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Annotations
@@ -8,15 +7,6 @@ namespace Mivoza.Pdf.Annotations
     /// </summary>
     public class Pdf3DView
     {
-        /// <summary>
-        /// Creates an empty view.
-        /// </summary>
-        public Pdf3DView()
-        {
-            OpenEditor = new PdfCosDictionary();
-            OpenEditor[PdfNames.Type] = new PdfCosName("/3DView");
-        }
-
         internal Pdf3DView(PdfCosDictionary dictionary)
         {
             OpenEditor = dictionary;

@@ -34,14 +34,6 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal int Generation
-        {
-            get
-            {
-                return generation;
-            }
-        }
-
         internal char Type
         {
             get

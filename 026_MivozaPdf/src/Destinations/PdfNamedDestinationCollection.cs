@@ -68,29 +68,6 @@ namespace Mivoza.Pdf.Destinations
         }
 
         /// <summary>
-        /// Gets the named destination with the name, or null.
-        /// </summary>
-        public PdfNamedDestination this[string name]
-        {
-            get
-            {
-                if (lookup != null)
-                {
-                    PdfNamedDestination result;
-                    return lookup.TryGetValue(name, out result) ? result : null;
-                }
-                for (int i = 0; i < items.Count; i++)
-                {
-                    if (items[i].Name == name)
-                    {
-                        return items[i];
-                    }
-                }
-                return null;
-            }
-        }
-
-        /// <summary>
         /// Adds a named destination and binds its name to its destination in the name tree.
         /// </summary>
         public void Add(PdfNamedDestination namedDestination)
@@ -107,25 +84,6 @@ namespace Mivoza.Pdf.Destinations
             if (catalog != null && namedDestination.Name != null && namedDestination.Destination != null)
             {
                 GetTree(true).ListMemory(namedDestination.Name, namedDestination.Destination.CloneBuilder);
-            }
-        }
-
-        /// <summary>
-        /// Removes a named destination and its entry in the name tree.
-        /// </summary>
-        public void Remove(PdfNamedDestination namedDestination)
-        {
-            if (items.Remove(namedDestination) && namedDestination.Name != null)
-            {
-                if (lookup != null)
-                {
-                    lookup.Remove(namedDestination.Name);
-                }
-                ServerResolver tree = GetTree(false);
-                if (tree != null)
-                {
-                    tree.CloseBitmap(namedDestination.Name);
-                }
             }
         }
 

@@ -102,24 +102,6 @@ namespace Mivoza.Pdf.Destinations
         }
 
         /// <summary>
-        /// Gets or sets the right edge (FitR).
-        /// </summary>
-        public double Right
-        {
-            get { return GetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 4 : -1); }
-            set { SetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 4 : -1, value); }
-        }
-
-        /// <summary>
-        /// Gets or sets the bottom edge (FitR).
-        /// </summary>
-        public double Bottom
-        {
-            get { return ToVisual(GetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 3 : -1)); }
-            set { SetParameter(ZoomMode == PdfDestinationZoomMode.FitR ? 3 : -1, ToVisual(value)); }
-        }
-
-        /// <summary>
         /// Gets or sets the zoom factor (XYZ); 0 keeps the viewer's zoom.
         /// </summary>
         public double Zoom

@@ -13,11 +13,6 @@ namespace Mivoza.Pdf.Forms
     /// </summary>
     public class PdfTextBoxWidget : PdfFieldWidget
     {
-        public PdfTextBoxWidget()
-            : base()
-        {
-        }
-
         internal PdfTextBoxWidget(PdfCosDictionary dictionary)
             : base(dictionary)
         {

@@ -1,5 +1,3 @@
-using System;
-
 namespace Mivoza.Pdf.Imaging
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Mivoza.Pdf.Imaging
     {
         public PdfImageDecodeException(string message)
             : base(message)
-        {
-        }
-
-        public PdfImageDecodeException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

@@ -15,11 +15,6 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal static class ProcessHelper
 	{
-		/// <summary>
-		/// Bezier control distance for a quarter ellipse.
-		/// </summary>
-		private const double Kappa = 0.5522847498307936;
-
 		#region Writing
 
 		private static void Write(Stream stream, string text)

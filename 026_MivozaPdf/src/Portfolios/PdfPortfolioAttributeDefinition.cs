@@ -1,4 +1,3 @@
-using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 
 namespace Mivoza.Pdf.Portfolios
@@ -9,15 +8,6 @@ namespace Mivoza.Pdf.Portfolios
     public class PdfPortfolioAttributeDefinition
     {
         private readonly PdfCosDictionary memory;
-
-        /// <summary>
-        /// Creates an empty field definition.
-        /// </summary>
-        public PdfPortfolioAttributeDefinition()
-        {
-            memory = new PdfCosDictionary();
-            memory[PdfNames.Type] = new PdfCosName("/CollectionField");
-        }
 
         internal PdfPortfolioAttributeDefinition(PdfCosDictionary dictionary)
         {

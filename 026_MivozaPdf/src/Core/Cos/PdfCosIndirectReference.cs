@@ -44,17 +44,6 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        /// <summary>
-        /// Gets the generation number.
-        /// </summary>
-        public int GenerationNumber
-        {
-            get
-            {
-                return generationNumber;
-            }
-        }
-
         #endregion
 
         #region Methods

@@ -1,5 +1,3 @@
-using System;
-
 namespace Mivoza.Pdf.Core.Exceptions
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Mivoza.Pdf.Core.Exceptions
     {
         public PdfEncryptionException(string message)
             : base(message)
-        {
-        }
-
-        public PdfEncryptionException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Mivoza.Pdf.Core.Exceptions
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Mivoza.Pdf.Core.Exceptions
     {
         public PdfInvalidPageContentException(string message)
             : base(message)
-        {
-        }
-
-        public PdfInvalidPageContentException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

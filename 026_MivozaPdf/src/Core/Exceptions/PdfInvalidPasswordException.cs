@@ -1,5 +1,3 @@
-using System;
-
 namespace Mivoza.Pdf.Core.Exceptions
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Mivoza.Pdf.Core.Exceptions
     {
         public PdfInvalidPasswordException(string message)
             : base(message)
-        {
-        }
-
-        public PdfInvalidPasswordException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Mivoza.Pdf.Core.Exceptions
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Mivoza.Pdf.Core.Exceptions
     {
         public PdfUnsupportedDataException(string message)
             : base(message)
-        {
-        }
-
-        public PdfUnsupportedDataException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Mivoza.Pdf.Imaging.Gif
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Mivoza.Pdf.Imaging.Gif
     {
         public GifDecodeException(string message)
             : base(message)
-        {
-        }
-
-        public GifDecodeException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }
