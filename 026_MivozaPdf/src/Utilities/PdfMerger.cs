@@ -33,10 +33,7 @@ namespace Mivoza.Pdf.Utilities
                 }
 
                 // The inputs stay open until the save, which reads stream data loaded lazily.
-                using (FileStream output = new FileStream(outputFileName, FileMode.Create, FileAccess.ReadWrite, FileShare.Read))
-                {
-                    document.Save(output);
-                }
+                document.Save(outputFileName);
             }
             finally
             {
