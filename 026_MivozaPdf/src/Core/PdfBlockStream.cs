@@ -62,16 +62,6 @@ namespace Mivoza.Pdf.Core
             return blocks[(int)(position / BlockSize)][position % BlockSize];
         }
 
-        public override int ReadByte()
-        {
-            int value = Peek();
-            if (value != -1)
-            {
-                position++;
-            }
-            return value;
-        }
-
         public override int Read(byte[] buffer, int offset, int count)
         {
             int read = 0;
@@ -115,23 +105,6 @@ namespace Mivoza.Pdf.Core
             {
                 length = position;
             }
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            switch (origin)
-            {
-                case SeekOrigin.Begin:
-                    Position = offset;
-                    break;
-                case SeekOrigin.Current:
-                    Position = position + offset;
-                    break;
-                case SeekOrigin.End:
-                    Position = length + offset;
-                    break;
-            }
-            return position;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 namespace Mivoza.Pdf.Core
 {
@@ -79,16 +78,6 @@ namespace Mivoza.Pdf.Core
             return strips[strip][offset];
         }
 
-        public override int ReadByte()
-        {
-            int value = Peek();
-            if (value != -1)
-            {
-                position++;
-            }
-            return value;
-        }
-
         public override int Read(byte[] buffer, int offset, int count)
         {
             int read = 0;
@@ -133,23 +122,6 @@ namespace Mivoza.Pdf.Core
                 strips[strip][offset] = value;
                 position++;
             }
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            switch (origin)
-            {
-                case SeekOrigin.Begin:
-                    Position = offset;
-                    break;
-                case SeekOrigin.Current:
-                    Position = position + offset;
-                    break;
-                case SeekOrigin.End:
-                    Position = length + offset;
-                    break;
-            }
-            return position;
         }
 
         /// <summary>

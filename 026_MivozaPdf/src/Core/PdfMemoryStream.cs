@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 
 namespace Mivoza.Pdf.Core
 {
@@ -97,12 +96,6 @@ namespace Mivoza.Pdf.Core
             {
                 length = position;
             }
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            Position = origin == SeekOrigin.Begin ? offset : origin == SeekOrigin.Current ? position + offset : length + offset;
-            return position;
         }
 
         public override void SetLength(long value)

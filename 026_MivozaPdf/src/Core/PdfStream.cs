@@ -44,6 +44,36 @@ namespace Mivoza.Pdf.Core
         }
 
         /// <summary>
+        /// Reads the byte at the current position (see Peek) and moves past it; -1 at the end.
+        /// </summary>
+        public override int ReadByte()
+        {
+            int value = Peek();
+            if (value != -1)
+            {
+                Position++;
+            }
+            return value;
+        }
+
+        public override long Seek(long offset, SeekOrigin origin)
+        {
+            switch (origin)
+            {
+                case SeekOrigin.Begin:
+                    Position = offset;
+                    break;
+                case SeekOrigin.Current:
+                    Position += offset;
+                    break;
+                case SeekOrigin.End:
+                    Position = Length + offset;
+                    break;
+            }
+            return Position;
+        }
+
+        /// <summary>
         /// Returns an independent copy of the data, positioned at the current position.
         /// </summary>
         public virtual PdfStream Clone()

@@ -60,16 +60,6 @@ namespace Mivoza.Pdf.NetStandard
             return buffer[position - bufferStart];
         }
 
-        public override int ReadByte()
-        {
-            int value = Peek();
-            if (value != -1)
-            {
-                position++;
-            }
-            return value;
-        }
-
         public override int Read(byte[] destination, int offset, int count)
         {
             int read = 0;
@@ -82,23 +72,6 @@ namespace Mivoza.Pdf.NetStandard
                 position += chunk;
             }
             return read;
-        }
-
-        public override long Seek(long offset, SeekOrigin origin)
-        {
-            switch (origin)
-            {
-                case SeekOrigin.Begin:
-                    Position = offset;
-                    break;
-                case SeekOrigin.Current:
-                    Position = position + offset;
-                    break;
-                case SeekOrigin.End:
-                    Position = Length + offset;
-                    break;
-            }
-            return position;
         }
 
         public override void Write(byte[] data, int offset, int count)
