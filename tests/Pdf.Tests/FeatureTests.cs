@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Actions;
@@ -31,15 +30,7 @@ namespace Pdf.Tests
 
         private static string Run(string tool, string arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo(tool, arguments);
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
+            return PdfTestFiles.Run(tool, arguments).Output;
         }
 
         [Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -20,16 +19,7 @@ namespace Pdf.Tests
 
         private static string Run(string tool, string arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo(tool, arguments);
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
+            return PdfTestFiles.Run(tool, arguments).Output;
         }
 
         private static string Save(PdfFixedDocument document)

@@ -15,11 +15,11 @@ namespace Pdf.Tests
         }
 
         /// <summary>
-        /// Runs qpdf with the arguments and the file; returns its exit code and output.
+        /// Runs a command-line tool; returns its exit code and output (standard output, then error).
         /// </summary>
-        internal static (int ExitCode, string Output) Qpdf(string arguments, string path)
+        internal static (int ExitCode, string Output) Run(string tool, string arguments)
         {
-            ProcessStartInfo start = new ProcessStartInfo("qpdf", arguments + " \"" + path + "\"");
+            ProcessStartInfo start = new ProcessStartInfo(tool, arguments);
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
             using (Process process = Process.Start(start))
@@ -31,19 +31,19 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// Runs qpdf with the arguments and the file; returns its exit code and output.
+        /// </summary>
+        internal static (int ExitCode, string Output) Qpdf(string arguments, string path)
+        {
+            return Run("qpdf", arguments + " \"" + path + "\"");
+        }
+
+        /// <summary>
         /// Returns what Debian's pdfinfo (poppler-utils) reports for the file.
         /// </summary>
         internal static string PdfInfo(string path, string userPassword)
         {
-            ProcessStartInfo start = new ProcessStartInfo("pdfinfo", (userPassword != null ? "-upw " + userPassword + " " : "") + "\"" + path + "\"");
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
+            return Run("pdfinfo", (userPassword != null ? "-upw " + userPassword + " " : "") + "\"" + path + "\"").Output;
         }
 
         /// <summary>
