@@ -308,32 +308,7 @@ namespace Mivoza.Pdf.Core.Filters
                 int count = Math.Min(rowLength, input.Length - position - 1);
                 Array.Clear(current, 0, rowLength);
                 Array.Copy(input, position + 1, current, 0, count);
-                for (int i = 0; i < rowLength; i++)
-                {
-                    int left = i >= bytesPerPixel ? current[i - bytesPerPixel] : 0;
-                    int up = previous[i];
-                    int upLeft = i >= bytesPerPixel ? previous[i - bytesPerPixel] : 0;
-                    switch (type)
-                    {
-                        case 1:
-                            current[i] = (byte)(current[i] + left);
-                            break;
-                        case 2:
-                            current[i] = (byte)(current[i] + up);
-                            break;
-                        case 3:
-                            current[i] = (byte)(current[i] + ((left + up) >> 1));
-                            break;
-                        case 4:
-                            int estimate = left + up - upLeft;
-                            int distanceLeft = Math.Abs(estimate - left);
-                            int distanceUp = Math.Abs(estimate - up);
-                            int distanceUpLeft = Math.Abs(estimate - upLeft);
-                            int nearest = (distanceLeft <= distanceUp && distanceLeft <= distanceUpLeft) ? left : (distanceUp <= distanceUpLeft ? up : upLeft);
-                            current[i] = (byte)(current[i] + nearest);
-                            break;
-                    }
-                }
+                UnfilterRow(type, current, previous, rowLength, bytesPerPixel);
                 output.Write(current, 0, count);
                 byte[] swap = previous;
                 previous = current;
@@ -341,6 +316,40 @@ namespace Mivoza.Pdf.Core.Filters
             }
             output.Position = 0;
             return output;
+        }
+
+        /// <summary>
+        /// Undoes a PNG row filter (1 Sub, 2 Up, 3 Average, 4 Paeth) on the first length bytes of
+        /// current, given the unfiltered previous row.
+        /// </summary>
+        internal static void UnfilterRow(int type, byte[] current, byte[] previous, int length, int bytesPerPixel)
+        {
+            for (int i = 0; i < length; i++)
+            {
+                int left = i >= bytesPerPixel ? current[i - bytesPerPixel] : 0;
+                int up = previous[i];
+                int upLeft = i >= bytesPerPixel ? previous[i - bytesPerPixel] : 0;
+                switch (type)
+                {
+                    case 1:
+                        current[i] = (byte)(current[i] + left);
+                        break;
+                    case 2:
+                        current[i] = (byte)(current[i] + up);
+                        break;
+                    case 3:
+                        current[i] = (byte)(current[i] + ((left + up) >> 1));
+                        break;
+                    case 4:
+                        int estimate = left + up - upLeft;
+                        int distanceLeft = Math.Abs(estimate - left);
+                        int distanceUp = Math.Abs(estimate - up);
+                        int distanceUpLeft = Math.Abs(estimate - upLeft);
+                        int nearest = (distanceLeft <= distanceUp && distanceLeft <= distanceUpLeft) ? left : (distanceUp <= distanceUpLeft ? up : upLeft);
+                        current[i] = (byte)(current[i] + nearest);
+                        break;
+                }
+            }
         }
 
         private static PdfBlockStream AsciiHexDecode(Stream data)
