@@ -133,9 +133,8 @@ namespace GDT.Tests
         }
 
         [Fact]
-        public void TheSettingsViewEditsTheFoldersAndThePdfSwitch()
+        public void TheSettingsViewEditsTheFoldersAndThePdfSwitch() => Widgets.Tests.FormsHost.Run(() =>
         {
-            Plugins.Tests.HeadlessForms.Init();
             ITouchPlug plugin = Plugin("view");
             View view = plugin.UserControl;
 
@@ -147,6 +146,6 @@ namespace GDT.Tests
             Assert.Equal("/data/gdt/result.gdt", plugin.Settings.Parameters[GDT + ".PathFolderOut"]);
             Assert.Equal(true.ToString(), plugin.Settings.Parameters[GDT + ".PDFEnabled"]);
             Assert.Equal("Path Folder In", view.FindByName<Label>("lblPathFolderIn").Text);
-        }
+        });
     }
 }

@@ -46,9 +46,8 @@ namespace Plugins.Tests
         }
     
         [Fact]
-        public void TheFolderButtonSetsTheOutputFolderTypedInTheBox()
+        public void TheFolderButtonSetsTheOutputFolderTypedInTheBox() => Widgets.Tests.FormsHost.Run(() =>
         {
-            HeadlessForms.Init();
             ITouchPlug plugin = _plugins.Plugin(PluginFolder.FDA_XML);
             plugin.Settings = new SETTINGS();
             View view = plugin.UserControl;
@@ -58,6 +57,6 @@ namespace Plugins.Tests
 
             Assert.Equal("/data/ecg" + Path.DirectorySeparatorChar, plugin.Settings.Parameters[PluginFolder.FDA_XML + ".PathFolderOut"]);
             Assert.Equal("/data/ecg" + Path.DirectorySeparatorChar, view.FindByName<Entry>("txtPathFolderOut").Text);
-        }
+        });
     }
 }

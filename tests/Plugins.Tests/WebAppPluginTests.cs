@@ -117,9 +117,8 @@ namespace Plugins.Tests
         }
     
         [Fact]
-        public void TheSettingsViewShowsTheSettingsAndWritesEditsBack()
+        public void TheSettingsViewShowsTheSettingsAndWritesEditsBack() => Widgets.Tests.FormsHost.Run(() =>
         {
-            HeadlessForms.Init();
             ITouchPlug plugin = WebPlugin(PASSWORD);
             SETTINGS settings = plugin.Settings;
             settings.Connectivity = SETTINGS.CONNECTIVITY.DICOM;
@@ -135,6 +134,6 @@ namespace Plugins.Tests
             view.FindByName<Entry>("txtPassword").Text = "changed";
             Assert.Equal("http://127.0.0.1:9/", settings.Parameters[PluginFolder.WEB_APP + ".Url"]);
             Assert.Equal("changed", settings.Parameters[PluginFolder.WEB_APP + ".Password"]);
-        }
+        });
     }
 }

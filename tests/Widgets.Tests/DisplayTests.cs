@@ -20,7 +20,6 @@ namespace Widgets.Tests
         /// </summary>
         private static viwDisplayECGsingle CreateDisplay(float dpi)
         {
-            HeadlessForms.Init();
             LEAD[] rhythm = { LEAD.I, LEAD.II, LEAD.III };
             Enumeration.LeadFacility.Create(12, null, rhythm, LEAD.II, false);
             WallPaper.WallpaperColorBackground = System.Drawing.Color.White.ToArgb();
@@ -63,7 +62,7 @@ namespace Widgets.Tests
         }
 
         [Fact]
-        public void Plot_DrawsEachLeadInItsBand_AndTheEraseBarRunsAheadOfTheWrappedTrace()
+        public void Plot_DrawsEachLeadInItsBand_AndTheEraseBarRunsAheadOfTheWrappedTrace() => FormsHost.Run(() =>
         {
             viwDisplayECGsingle display = CreateDisplay(96);
             Assert.True(display.IsReady);
@@ -94,10 +93,10 @@ namespace Widgets.Tests
             Assert.False(Traced(channels[3], newest + Lead.RubberWidth / 2, 5));
             Assert.True(Traced(channels[3], newest + Lead.RubberWidth + 20, old));
             Assert.True(Traced(channels[9], newest + Lead.RubberWidth + 20, -(Enumeration.LeadFacility.Instance.Order[9].Position + 1) * 2));
-        }
+        });
 
         [Fact]
-        public void GridGainRateAndLayoutChanges_RedrawAsTheDisplaySays()
+        public void GridGainRateAndLayoutChanges_RedrawAsTheDisplaySays() => FormsHost.Run(() =>
         {
             // At 254 dpi one millimetre is 10 px.
             viwDisplayECGsingle display = CreateDisplay(254);
@@ -136,6 +135,6 @@ namespace Widgets.Tests
             Channel[] channels = DisplayECGsingle.channels;
             Assert.Equal(Width / 2 + channels[6].CanvasWidth, channels[6].lead.PointXStart);
             Assert.Equal(channels[0].lead.Offset, channels[6].lead.Offset);
-        }
+        });
     }
 }

@@ -10,13 +10,8 @@ namespace Widgets.Tests
 {
     public class InputTests
     {
-        public InputTests()
-        {
-            HeadlessForms.Init();
-        }
-
         [Fact]
-        public void Picker_SelectsByShownText_ReportsTheTag_AndRaisesItsEvents()
+        public void Picker_SelectsByShownText_ReportsTheTag_AndRaisesItsEvents() => FormsHost.Run(() =>
         {
             viwPicker picker = new viwPicker() { Name = "pickGain" };
             picker.Add(typeof(Enumeration.GAIN));
@@ -56,10 +51,10 @@ namespace Widgets.Tests
             Assert.Equal(("Recorder one", "HD1"), (picker.SelectedValue, picker.SelectedTag));
             picker.Del("Recorder one");
             Assert.Equal(1, picker.Count);
-        }
+        });
 
         [Fact]
-        public void Radio_PreselectsTheFirstItem_AndReportsValueTagAndIndex()
+        public void Radio_PreselectsTheFirstItem_AndReportsValueTagAndIndex() => FormsHost.Run(() =>
         {
             viwRadio radio = new viwRadio();
             radio.Add(new Dictionary<string, string> { { "A", "First" }, { "B", "Second" } });
@@ -70,10 +65,10 @@ namespace Widgets.Tests
             radio.Add(typeof(Enumeration.GRID_COLOR));
             Assert.Equal(Enum.GetValues(typeof(Enumeration.GRID_COLOR)).Cast<int>().Distinct().Count(), radio.Count);
             Assert.Equal("COLOR", radio.SelectedTag);
-        }
+        });
 
         [Fact]
-        public void Slider_ReportsItsStateAsBool_AndRaisesToggled()
+        public void Slider_ReportsItsStateAsBool_AndRaisesToggled() => FormsHost.Run(() =>
         {
             viwSlider slider = new viwSlider();
             List<bool> toggled = new List<bool>();
@@ -85,10 +80,10 @@ namespace Widgets.Tests
             tap.SendTapped(slider);
             Assert.False(slider.isChecked);
             Assert.Equal(new[] { true, false }, toggled);
-        }
+        });
 
         [Fact]
-        public void ScreenFields_CutTextToMaxLength_AndTheBirthDateMayBeEmpty()
+        public void ScreenFields_CutTextToMaxLength_AndTheBirthDateMayBeEmpty() => FormsHost.Run(() =>
         {
             Entry entry = new Entry();
             entry.Behaviors.Add(new MaxLengthValidator { MaxLength = 4 });
@@ -105,6 +100,6 @@ namespace Widgets.Tests
             Assert.Equal(new DateTime(1970, 5, 4), birth.SelectedDate);
             birth.SelectedDate = null;
             Assert.False(birth.SelectedDate.HasValue);
-        }
+        });
     }
 }

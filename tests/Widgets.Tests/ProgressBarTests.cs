@@ -13,7 +13,6 @@ namespace Widgets.Tests
         /// <summary>The overview bar as the main form builds it, laid out 800 x 100.</summary>
         private static viwProgressBar CreateBar()
         {
-            HeadlessForms.Init();
             viwProgressBar bar = new viwProgressBar();
             bar.Initialize();
             bar.PxFor10Seconds = 250;
@@ -44,7 +43,7 @@ namespace Widgets.Tests
         }
 
         [Fact]
-        public void RealtimePrint_StoresItsSpanInReviewPixelRange_AndTheThumbsFollowIt()
+        public void RealtimePrint_StoresItsSpanInReviewPixelRange_AndTheThumbsFollowIt() => FormsHost.Run(() =>
         {
             viwProgressBar bar = CreateBar();
             Assert.True(bar.IsReady);
@@ -66,10 +65,10 @@ namespace Widgets.Tests
             Assert.Equal((120.0, 300.0, 40.0, 6000, 15000, 2000), (range.FromPx, range.ToPx, range.DeltaPx, range.FromIdx, range.ToIdx, range.DeltaIdx));
             AVGCanvas canvas = Thumbs(bar);
             Assert.Equal((120.0, 300.0), (canvas.Thumbs[0].Left, canvas.Thumbs[1].Left));
-        }
+        });
 
         [Fact]
-        public void Review_ThumbsMarkTheSpan_AndADraggedThumbKeepsTenSecondsFromTheOther()
+        public void Review_ThumbsMarkTheSpan_AndADraggedThumbKeepsTenSecondsFromTheOther() => FormsHost.Run(() =>
         {
             viwProgressBar bar = CreateBar();
             short[] samples = Enumerable.Repeat((short)5, 700).ToArray();
@@ -87,6 +86,6 @@ namespace Widgets.Tests
             Assert.False(canvas.IsThumbSelected());
             Drag(canvas.Thumbs[0], 500);
             Assert.Equal(599.0 - 250, bar.ReviewPixelRange.FromPx);
-        }
+        });
     }
 }
