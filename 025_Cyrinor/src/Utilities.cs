@@ -1,20 +1,23 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using Cyrinor.database;
 using Cyrinor.ECG;
 
 namespace Cyrinor
 {
     /// <summary>
-    /// Screen metrics and unit conversions used by the settings and the SCP helper: screen size from
-    /// the display metrics the activity hands in, millimetre and decimation arithmetic for the trace,
-    /// gain parsing, and the conversion between the app's filter and layout names and the SCP
-    /// printout (SCPMFG) values.
+    /// Screen metrics and unit conversions used by the settings, the SCP helper and the main
+    /// activity: screen size and density from the display metrics the activity hands in,
+    /// millimetre and decimation arithmetic for the trace, gain parsing, the conversion between the
+    /// app's filter and layout names and the SCP printout (SCPMFG) values, and the copy of a
+    /// selection of exams that a job works on.
     /// </summary>
-    public static partial class Utilities
+    public static class Utilities
     {
         private const double MM_TO_INCH_CONVERSION_FACTOR = 25.4;
         private const float DEFAULT_DPI = 160f;
@@ -48,6 +51,32 @@ namespace Cyrinor
                 double height = Metrics.HeightPixels / ScreenDpi.Y;
                 return Math.Sqrt(width * width + height * height);
             }
+        }
+
+        /// <summary>
+        /// Smallest screen width in dp, set by the activity.
+        /// </summary>
+        public static int SmallestWidthDp { get; set; }
+
+        /// <summary>
+        /// Density of the screen (pixels per dp); the frame sizes are divided by it. 1 until the
+        /// metrics are known.
+        /// </summary>
+        public static double ScaleFactor
+        {
+            get
+            {
+                if (Metrics == null || Metrics.Density <= 0) { return 1.0; }
+                return Metrics.Density;
+            }
+        }
+
+        /// <summary>
+        /// A copy of each exam, so later changes to the selection do not reach the job.
+        /// </summary>
+        public static IList<Exam> Clone(IList<Exam> exams)
+        {
+            return exams.Select(exam => exam.Clone()).ToList();
         }
 
         /// <summary>
