@@ -43,23 +43,23 @@ namespace Cyrinor.pdf
             // Layout f default
             if (SettingsCore.View == LEADS_VIEW.STANDARD_SYNCRONIZED || SettingsCore.View == LEADS_VIEW.STANDARD_RHYTHM) // 15 o 120
             {
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._12x1;
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R121x10;
             }
             else if (SettingsCore.View == LEADS_VIEW.EXTENDED_RHYTHM
                     || SettingsCore.View == LEADS_VIEW.NEHB_RHYTHM
                     || SettingsCore.View == LEADS_VIEW.NEHB_NOLUND)
             {
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._6x2;
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R241x10;
             }
             else if (SettingsCore.View == LEADS_VIEW.NEHB_SYNCRONIZED
                     || SettingsCore.View == LEADS_VIEW.NEHB_RHYTHM_ASTRAL)
             {
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._3x4;
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R361x12;
             }
             else if (SettingsCore.View == LEADS_VIEW.THREE_RANDOM_SYNCRONIZED
                     || SettingsCore.View == LEADS_VIEW.THREE_STANDARD_SYNCRONIZED)
             {
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._3x4P1;
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R371x10;
                 // Only the first three configured rhythm leads are used; RhythmLeads must hold at
                 // least three entries or this throws.
                 pdfSettings.RhythmLead = new LEAD?[] {
@@ -71,7 +71,7 @@ namespace Cyrinor.pdf
             else if (SettingsCore.View == LEADS_VIEW.THREE_NCR_SYNCRONIZED
                     || SettingsCore.View == LEADS_VIEW.THREE_ASTRAL_SYNCRONIZED)
             {
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._3x4P3;
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R381x12;
                 pdfSettings.RhythmLead = new LEAD?[]{
                     Enumeration.LeadFacility.Instance.RhythmLeads[0],
                     Enumeration.LeadFacility.Instance.RhythmLeads[1],
@@ -82,7 +82,7 @@ namespace Cyrinor.pdf
                         SettingsCore.View == LEADS_VIEW.THREE_V3V4 || SettingsCore.View == LEADS_VIEW.RHYTHM || SettingsCore.View == LEADS_VIEW.THREE_V6R)
             {
                 // All six three-lead views share one layout; only the leads chosen below differ.
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._3x1;
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R31x10;
                 if (SettingsCore.View == LEADS_VIEW.RHYTHM)
                 {
                     pdfSettings.RhythmLead = new LEAD?[] {
@@ -136,19 +136,19 @@ namespace Cyrinor.pdf
             }
             else
             {
-                // Views not listed above, including DOLAND and NEHB_ASTRAL, use _1x1.
-                pdfSettings.LayoutName = PDF.PDFCore.LeadView._1x1;
+                // Views not listed above, including DOLAND and NEHB_ASTRAL, use R11x10.
+                pdfSettings.LayoutName = PDF.PDFCore.LeadView.R11x10;
             }
 
             // The cast keeps the raw number, so Rate must use the same values as PrintSpeed.
             pdfSettings.Speed = (PrintSpeed)SettingsCore.Rate;
             // The extended-rhythm layout is always printed at 25 mm/s here, whatever speed is
             // configured.
-            if (pdfSettings.LayoutName == Cyrinor.PDF.PDFCore.LeadView._6x2)
+            if (pdfSettings.LayoutName == Cyrinor.PDF.PDFCore.LeadView.R241x10)
             {
-                if (pdfSettings.Speed != PDF.PDFCore.PrintSpeed.speed25mms)
+                if (pdfSettings.Speed != PDF.PDFCore.PrintSpeed.Speed_25mms)
                 {
-                    pdfSettings.Speed = PDF.PDFCore.PrintSpeed.speed25mms;
+                    pdfSettings.Speed = PDF.PDFCore.PrintSpeed.Speed_25mms;
                 }
             }
 
@@ -157,9 +157,9 @@ namespace Cyrinor.pdf
             if (SettingsCore.OSVersion.Platform != PlatformID.Unix)
             {
                 // Cyrinor.PDF non supporta 50 mm/s
-                if (pdfSettings.Speed == PDF.PDFCore.PrintSpeed.speed50mms)
+                if (pdfSettings.Speed == PDF.PDFCore.PrintSpeed.Speed_50mms)
                 {
-                    pdfSettings.Speed = PDF.PDFCore.PrintSpeed.speed25mms;
+                    pdfSettings.Speed = PDF.PDFCore.PrintSpeed.Speed_25mms;
                 }
             }
             pdfSettings.Grid = (GridSettings)SettingsCore.PDFGrid;
@@ -209,7 +209,7 @@ namespace Cyrinor.pdf
             pdfSettings.CompressAndClose = true;
             pdfSettings.ShowInterp = false;
             pdfSettings.ShowReportStatus = false;
-            pdfSettings.MeasBlockContent = Cyrinor.PDF.PDFCore.MeasurementBlockContent.RestingFull;
+            pdfSettings.MeasBlockContent = Cyrinor.PDF.PDFCore.MeasurementBlockContent.OnlyGlobalMeasurementsWithIntervals;
             pdfSettings.ShowSecondsInTimestamp = true;
 
             // The date-of-birth pattern comes from the exam rather than global settings, so each
@@ -316,69 +316,69 @@ namespace Cyrinor.pdf
         {
             // Used only when the switch assigns nothing, which never happens because every branch
             // sets a value.
-            PDF.PDFCore.LeadView pdfLeadView = PDF.PDFCore.LeadView._12x1;
+            PDF.PDFCore.LeadView pdfLeadView = PDF.PDFCore.LeadView.R121x10;
 
             switch (view)
             {
                 case LEADS_VIEW.DOLAND: // 100
-                    pdfLeadView = PDF.PDFCore.LeadView._12COMPLEX;
+                    pdfLeadView = PDF.PDFCore.LeadView.R11Dolans;
                     break;
                 case LEADS_VIEW.STANDARD_SYNCRONIZED: // 15
-                    pdfLeadView = PDF.PDFCore.LeadView._12x1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R121x10;
                     break;
                 case LEADS_VIEW.STANDARD_RHYTHM: // 120
-                    pdfLeadView = PDF.PDFCore.LeadView._12x1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R121x10;
                     break;
                 case LEADS_VIEW.NEHB_ASTRAL: // 1
-                    pdfLeadView = PDF.PDFCore.LeadView._1x1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R11x10;
                     break;
                 case LEADS_VIEW.RHYTHM: // 31
-                    pdfLeadView = PDF.PDFCore.LeadView._3x1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R31x10;
                     break;
                 case LEADS_VIEW.THREE_NCR_SYNCRONIZED: // 38
-                    pdfLeadView = PDF.PDFCore.LeadView._3x4P3;
+                    pdfLeadView = PDF.PDFCore.LeadView.R381x12;
                     break;
                 case LEADS_VIEW.THREE_ASTRAL_SYNCRONIZED: // 41
-                    pdfLeadView = PDF.PDFCore.LeadView._3x4P3;
+                    pdfLeadView = PDF.PDFCore.LeadView.R381x12;
                     break;
                 case LEADS_VIEW.THREE: // 0
-                    pdfLeadView = PDF.PDFCore.LeadView._3x1_1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R3x10Limb;
                     break;
                 case LEADS_VIEW.THREE_V: // 3
-                    pdfLeadView = PDF.PDFCore.LeadView._3x1_2;
+                    pdfLeadView = PDF.PDFCore.LeadView.R3x10Augmented;
                     break;
                 case LEADS_VIEW.THREE_V1V2: // 6
-                    pdfLeadView = PDF.PDFCore.LeadView._3x1_3;
+                    pdfLeadView = PDF.PDFCore.LeadView.R3x10V1V3;
                     break;
                 case LEADS_VIEW.THREE_V3V4: // 9
-                    pdfLeadView = PDF.PDFCore.LeadView._3x1_4;
+                    pdfLeadView = PDF.PDFCore.LeadView.R3x10V4V6;
                     break;
                 // THREE_V6R shares the V4-V6 layout.
                 case LEADS_VIEW.THREE_V6R: // 12
-                    pdfLeadView = PDF.PDFCore.LeadView._3x1_4;
+                    pdfLeadView = PDF.PDFCore.LeadView.R3x10V4V6;
                     break;
                 case LEADS_VIEW.EXTENDED_RHYTHM: // 24
-                    pdfLeadView = PDF.PDFCore.LeadView._6x2;
+                    pdfLeadView = PDF.PDFCore.LeadView.R241x10;
                     break;
                 case LEADS_VIEW.THREE_RANDOM_SYNCRONIZED: // 37
-                    pdfLeadView = PDF.PDFCore.LeadView._3x4P1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R371x10;
                     break;
                 case LEADS_VIEW.NEHB_SYNCRONIZED: // 36
-                    pdfLeadView = PDF.PDFCore.LeadView._3x4;
+                    pdfLeadView = PDF.PDFCore.LeadView.R361x12;
                     break;
                 case LEADS_VIEW.NEHB_NOLUND: // 48
-                    pdfLeadView = PDF.PDFCore.LeadView._6x2;
+                    pdfLeadView = PDF.PDFCore.LeadView.R241x10;
                     break;
                 case LEADS_VIEW.THREE_STANDARD_SYNCRONIZED: // 40
-                    pdfLeadView = PDF.PDFCore.LeadView._3x4P1;
+                    pdfLeadView = PDF.PDFCore.LeadView.R371x10;
                     break;
                 case LEADS_VIEW.NEHB_RHYTHM_ASTRAL: // 39
-                    pdfLeadView = PDF.PDFCore.LeadView._3x4;
+                    pdfLeadView = PDF.PDFCore.LeadView.R361x12;
                     break;
-                // Every view not listed, including STANDARD and NEHB_RHYTHM, prints as _6x2,
-                // unlike the review mapping which gives unlisted views _1x1.
+                // Every view not listed, including STANDARD and NEHB_RHYTHM, prints as R241x10,
+                // unlike the review mapping which gives unlisted views R11x10.
                 default: // STANDARD
-                    pdfLeadView = Cyrinor.PDF.PDFCore.LeadView._6x2;
+                    pdfLeadView = Cyrinor.PDF.PDFCore.LeadView.R241x10;
                     break;
             }
             return pdfLeadView;
@@ -413,7 +413,7 @@ namespace Cyrinor.pdf
 
             // Unlike the review settings, 50 mm/s is lowered to 25 mm/s only for the views listed
             // below, on every platform; other views keep 50 mm/s.
-            if (pdfSettings.Speed == Cyrinor.PDF.PDFCore.PrintSpeed.speed50mms)
+            if (pdfSettings.Speed == Cyrinor.PDF.PDFCore.PrintSpeed.Speed_50mms)
             {
                 // Cyrinor.PDF non supporta 50 mm/s, 25
                 if (Auto10sec)
@@ -428,7 +428,7 @@ namespace Cyrinor.pdf
                             || SettingsCore.View == LEADS_VIEW.THREE_ASTRAL_SYNCRONIZED)
                     {
                         myLogger.Debug("set to 25mm/s for compatibility with Cyrinor.PDF");
-                        pdfSettings.Speed = PDF.PDFCore.PrintSpeed.speed25mms;
+                        pdfSettings.Speed = PDF.PDFCore.PrintSpeed.Speed_25mms;
                     }
                 }
                 else
@@ -441,7 +441,7 @@ namespace Cyrinor.pdf
                         || SettingsCore.PrintView == LEADS_VIEW.THREE_ASTRAL_SYNCRONIZED)
                     {
                         myLogger.Debug("set to 25mm/s for compatibility with Cyrinor.PDF");
-                        pdfSettings.Speed = PDF.PDFCore.PrintSpeed.speed25mms;
+                        pdfSettings.Speed = PDF.PDFCore.PrintSpeed.Speed_25mms;
                     }
                 }
             }

@@ -129,7 +129,7 @@ namespace Cyrinor.print
             // At 50 mm/s the listed layouts are forced down to 25 mm/s; the view checked is the
             // display view for the reduced state and the print view otherwise, matching the source
             // of LayoutName.
-            if (ReportSettings.Speed == PrintSpeed.speed50mms)
+            if (ReportSettings.Speed == PrintSpeed.SPEED_50)
             {
                 if (Auto10sec == false)
                 {
@@ -141,7 +141,7 @@ namespace Cyrinor.print
                         (SettingsCore.PrintView == LEADS_VIEW.PRINT_V3))
                     {
                         myLogger.Debug("set to 25mm/s for compatibility with Cyrinor.PDF");
-                        ReportSettings.Speed = PrintSpeed.speed25mms;
+                        ReportSettings.Speed = PrintSpeed.SPEED_25;
                     }
                 }
                 else if (Auto10sec == true)
@@ -155,7 +155,7 @@ namespace Cyrinor.print
                         (SettingsCore.View == LEADS_VIEW.PRINT_V3))
                     {
                         myLogger.Debug("set to 25mm/s for compatibility with Cyrinor.PDF");
-                        ReportSettings.Speed = PrintSpeed.speed25mms;
+                        ReportSettings.Speed = PrintSpeed.SPEED_25;
                     }
                 }
             }
