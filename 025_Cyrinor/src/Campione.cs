@@ -93,17 +93,17 @@ namespace Cyrinor
             switch (lead)
             {
                 case SCPDefs.LEAD.III:
-                    val = (ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)]);
+                    val = (ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)]);
                     break;
                 case SCPDefs.LEAD.AVR:
                 case SCPDefs.LEAD.AVR_NEG:
-                    val = -((ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] + ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)]) / 2);
+                    val = -((ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)] + ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)]) / 2);
                     break;
                 case SCPDefs.LEAD.AVL:
-                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] / 2;
+                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)] / 2;
                     break;
                 case SCPDefs.LEAD.AVF:
-                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)] / 2;
+                    val = ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)] - ValueFilterACHP[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)] / 2;
                     break;
                 default:
                     val = ValueFilterACHP[LeadFacility.Instance.FindPosition(lead)];
@@ -128,13 +128,13 @@ namespace Cyrinor
 
             switch (lead)
             {
-                case SCPDefs.LEAD.I:
+                case SCPDefs.LEAD.DI:
                     val = ValueFilterLP[1];
                     break;
-                case SCPDefs.LEAD.II:
+                case SCPDefs.LEAD.DII:
                     val = ValueFilterLP[2];
                     break;
-                case SCPDefs.LEAD.III:
+                case SCPDefs.LEAD.DIII:
                     val = ValueFilterLP[3];
                     break;
                 case SCPDefs.LEAD.AVR:
@@ -316,8 +316,8 @@ namespace Cyrinor
         {
             int[] val = new int[_numberOfLeads];            
 
-            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I);
-            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II);
+            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI);
+            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII);
 
             #region Position in Array
             int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
@@ -325,7 +325,7 @@ namespace Cyrinor
             int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
             int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
 
-            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
+            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DIII);
             int idx_AVR = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
             int idx_AVL = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
             int idx_AVF = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
@@ -348,14 +348,14 @@ namespace Cyrinor
 
             // Fail flags are indexed by the lead's position from FindPosition, so the fail array
             // must cover those positions.
-            if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I)])
+            if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI)])
             {
                 val[idx_DI_II] = val[idx_DI];
                 val[idx_LEAD_FM] = -val[idx_DI];
                 val[idx_LEAD_tFM] = val[idx_DI];
                 val[idx_LEAD_mFt] = val[idx_DI];
             }
-            else if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II)])
+            else if (_leadFail[LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII)])
             {
                 val[idx_DI_II] = val[idx_DII];
                 val[idx_LEAD_FM] = -val[idx_DII];
@@ -413,8 +413,8 @@ namespace Cyrinor
             DistancePx = B * PixelXmm;
             int val = 0;
 
-            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I);
-            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II);
+            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI);
+            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII);
 
             #region Position in Array            
             int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
@@ -477,8 +477,8 @@ namespace Cyrinor
             DistancePx = D * PixelXmm;
             int[] val = new int[numOfLead];
 
-            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.I);
-            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.II);
+            int idx_DI = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DI);
+            int idx_DII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DII);
 
             #region Position in Array
             int idx_DI_II = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
@@ -486,7 +486,7 @@ namespace Cyrinor
             int idx_LEAD_tFM = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
             int idx_LEAD_mFt = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
 
-            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.III);
+            int idx_DIII = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.DIII);
             int idx_AVR = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVR);
             int idx_AVL = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVL);
             int idx_AVF = LeadFacility.Instance.FindPosition(SCPDefs.LEAD.AVF);
