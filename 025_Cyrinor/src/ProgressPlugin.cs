@@ -291,7 +291,7 @@ namespace Cyrinor
                     {
                         String message = ResourceLocalizer.LocalizeString("touchplugmanager.trasmitted_count");
                         message = message + " " + countTransmitted.ToString() + " / " + countNotify.ToString();
-                        _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true, false);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true);
 
                         var listExam = ListJobNotify.ToList();
 
@@ -414,7 +414,7 @@ namespace Cyrinor
                 message = ResourceLocalizer.LocalizeString("touchplugmanager.noconfiguration");
                 if (job.NotifyUser)
                 {
-                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
                 }
                 myLogger.Warn("plug=null");
                 RefreshPluginSettings();
@@ -453,7 +453,7 @@ namespace Cyrinor
                 }
                 if (job.NotifyUser)
                 {
-                    _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true, false);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true);
                 }
                 RefreshPluginSettings();
                 myLogger.Error("plug.Get():" + info);
@@ -501,7 +501,7 @@ namespace Cyrinor
             message = message + " " + count.ToString() + " / " + (getCounter + dupCounter).ToString();
             if (job.NotifyUser)
             {
-                _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true, false);
+                _mainFormView.ShowPopUp(LOG_LEVEL.INFO, message, true);
             }
 
             var application = SettingsCore.CommandLine.Application;
@@ -558,7 +558,7 @@ namespace Cyrinor
                 myLogger.Warn(message);
                 if (job.NotifyUser)
                 {
-                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
                 }
                 return false;
             }
@@ -568,7 +568,7 @@ namespace Cyrinor
                 if (job.NotifyUser)
                 {
                     message = ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit");
-                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
+                    _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
                 }
                 return false;
             }
@@ -583,7 +583,7 @@ namespace Cyrinor
                     if (job.NotifyUser)
                     {
                         message = ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit");
-                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
                     }
                     return false;
                 }
@@ -619,7 +619,7 @@ namespace Cyrinor
                         myLogger.Error("scp.DatabaseHelper.Update(Exam) == false:Id=" + exam.Id.ToString());
                         if (job.NotifyUser)
                         {
-                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
+                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
                         }
                     }
                     else
@@ -699,7 +699,7 @@ namespace Cyrinor
 				{
 					if (_errorCounter <= LIMIT_ERROR_COUNTER)
 					{
-						_mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true, false);
+						_mainFormView.ShowPopUp(LOG_LEVEL.ERROR, message, true);
 					}                    
                 }
             }

@@ -157,7 +157,7 @@ namespace Cyrinor
                     }
                     catch (ApplicationException e)
                     {
-                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, ResourceLocalizer.LocalizeString("system.printer_notfound") + ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + e.Message), true, false);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, ResourceLocalizer.LocalizeString("system.printer_notfound") + ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + e.Message), true);
                         _mainFormView.AlarmPlay(SettingsCore.Alarms);
                         myLogger.Error(e.ToString());
                         _jobs.Dequeue();
@@ -165,7 +165,7 @@ namespace Cyrinor
                     catch (Exception e)
                     {
                         string message = ResourceLocalizer.LocalizeString("system.printer_error");
-                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true, false);
+                        _mainFormView.ShowPopUp(LOG_LEVEL.WARNING, message, true);
                         _mainFormView.AlarmPlay(SettingsCore.Alarms);
                         myLogger.Error(e.ToString());
                     }

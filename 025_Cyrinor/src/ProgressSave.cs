@@ -63,14 +63,14 @@ namespace Cyrinor
                     {
                         if (!_mainFormView.SavePdf(_mainFormView.DatabaseExam, auto10sec, SettingsCore.PDF))
                         {
-                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
+                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
                         }
                     }
                     else
                     {
                         if (!_mainFormView.SavePdf(_mainFormView.DatabaseExam, auto10sec, SettingsCore.PDF))
                         {
-                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
+                            _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
                         }
                     }
                     // The PDF request is one-shot; the next signal falls back to the ECG save
@@ -107,7 +107,7 @@ namespace Cyrinor
                             // exam is made here and now rather than deferred again.
                             if (!_mainFormView.SaveExam(exam, ListCampSave, true, false))
                             {
-                                _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true, false);
+                                _mainFormView.ShowPopUp(LOG_LEVEL.ERROR, ResourceLocalizer.LocalizeString("system.save_failed"), true);
                                 // On a failed save, printing is skipped and the worker waits for
                                 // the next signal.
                                 continue;

@@ -238,7 +238,7 @@ namespace Cyrinor
                     isAlreadyNotifyBatteryLow = true;
                     string text = ResourceLocalizer.LocalizeString("searchhdplus.battery_low");
                     myLogger.Trace(text);
-                    ma.ShowPopUp(Enumeration.LOG_LEVEL.WARN, text, true, false);
+                    ma.ShowPopUp(Enumeration.LOG_LEVEL.WARN, text, true);
                 }
             }
             // Edge detection: AUTOEvent fires once per press. The flag re-arms only after a

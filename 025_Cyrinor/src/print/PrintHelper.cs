@@ -177,7 +177,7 @@ namespace Cyrinor.print
             if (exam.ScpBlob == null || exam.ScpBlob.Length <= 1)
             {
                 myLogger.Error("exam.ScpBlob == null");
-                ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("touchplugmanager.GenericError"), true, false);
+                ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("touchplugmanager.GenericError"), true);
                 return;
             }
             // The popup is shown before the background task starts, so the user sees feedback
@@ -199,7 +199,7 @@ namespace Cyrinor.print
                     checkPrinter = true;
                     // The exception message is appended to a localization key prefix, so it must
                     // match a "ThermalPrinterError_" resource name.
-                    ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("system.printer_notfound")+ ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + ex.Message), true, false);
+                    ma.ShowPopUp(LOG_LEVEL.STATE, ResourceLocalizer.LocalizeString("system.printer_notfound")+ ":" + ResourceLocalizer.LocalizeString("ThermalPrinterError_" + ex.Message), true);
                     ma.AlarmPlay(SettingsCore.Alarms);
                     myLogger.Error(ex.ToString());
                 }
@@ -218,7 +218,7 @@ namespace Cyrinor.print
                     if (!checkPrinter)
                     {
                         string errorMsg=ResourceLocalizer.LocalizeString("system.printer_error");
-                        ma.ShowPopUp(LOG_LEVEL.STATE, errorMsg, true, false);
+                        ma.ShowPopUp(LOG_LEVEL.STATE, errorMsg, true);
                         ma.AlarmPlay(SettingsCore.Alarms);
                     }
                     // The release sits in finally so a failing job never leaves later print

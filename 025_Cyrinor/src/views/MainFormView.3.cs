@@ -427,7 +427,7 @@ namespace Cyrinor.views
         /// A pop-up that does not hide by itself registers its token, so the tick handler can later
         /// remove it.
         /// </summary>
-        public void ShowPopUp(Enumeration.LOG_LEVEL type, string message, bool autoHide, bool confirm)
+        public void ShowPopUp(Enumeration.LOG_LEVEL type, string message, bool autoHide, bool confirm = false)
         {
             if (myPopUp == null)
             {
