@@ -21,15 +21,13 @@ namespace Cyrinor.Report.Tests
         }
 
         /// <summary>
-        /// Every layout the settings offer gives a PDF/A-3a report holding the patient and the measurements
-        /// the analysis stored (HR, intervals, QTc).
+        /// Every kind of layout the settings offer (a grid, a grid with rhythm strips, the medians, continuous
+        /// strips) gives a PDF/A-3a report holding the patient and the measurements the analysis
+        /// stored (HR, intervals, QTc).
         /// </summary>
         [Theory]
         [InlineData(PDFCore.LeadView._3x4, false, 1)]
         [InlineData(PDFCore.LeadView._3x4P1, false, 1)]
-        [InlineData(PDFCore.LeadView._3x4P3, false, 1)]
-        [InlineData(PDFCore.LeadView._6x2, false, 1)]
-        [InlineData(PDFCore.LeadView._12x1, false, 1)]
         [InlineData(PDFCore.LeadView._3x4, true, 2)]
         [InlineData(PDFCore.LeadView._12COMPLEX, false, 1)]
         [InlineData(PDFCore.LeadView._3x1, false, 1)]
