@@ -16,9 +16,9 @@ namespace Cyrinor.Report.Tests
     {
         public static readonly DateTime Acquired = new DateTime(2024, 3, 5, 10, 20, 30);
 
-        public static byte[] Analysed(double rr = 0.8, string lastName = "Lovelace", DateTime? acquired = null)
+        public static byte[] Analysed(DateTime? acquired = null)
         {
-            short[][] leads = SyntheticEcg.Leads(SyntheticEcg.Regular(rr));
+            short[][] leads = SyntheticEcg.Leads(SyntheticEcg.Regular(0.8));
             var criteria = new RestingAnalysis.AnalysisInput();
             criteria.shortInterpretation = true;
             criteria.SetGender(SCPDefs.SEX.SEX_FEMALE);
@@ -28,7 +28,7 @@ namespace Cyrinor.Report.Tests
                 RestingAnalysis.RASCPAnalysis(scp, SyntheticEcg.AnalysisInput(leads), RestingAnalysis.RALanguage.EN, criteria);
                 scp.SCPPutString(SCPDefs.TAGS.ID, "P-42");
                 scp.SCPPutString(SCPDefs.TAGS.FIRSTNAME, "Ada");
-                scp.SCPPutString(SCPDefs.TAGS.LASTNAME, lastName);
+                scp.SCPPutString(SCPDefs.TAGS.LASTNAME, "Lovelace");
                 scp.SCPPutInteger(SCPDefs.TAGS.GENDER, (int)SCPDefs.SEX.SEX_FEMALE);
                 scp.SCPPutDateTime(SCPDefs.TAGS.EXAMHDATE, acquired ?? Acquired);
                 return scp.SCPEncode();
