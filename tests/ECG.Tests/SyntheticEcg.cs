@@ -27,10 +27,10 @@ namespace Cyrinor.ECG.Tests
         // chest lead directions in the horizontal plane, degrees from left towards anterior
         static readonly double[] ChestAngles = { 110, 90, 75, 60, 30, 0 };
 
-        public static double[] Regular(double rrSeconds, double first = 0.3)
+        public static double[] Regular(double rrSeconds)
         {
             var beats = new List<double>();
-            for (double t = first; t < Samples / (double)Rate; t += rrSeconds)
+            for (double t = 0.3; t < Samples / (double)Rate; t += rrSeconds)
                 beats.Add(t);
             return beats.ToArray();
         }
