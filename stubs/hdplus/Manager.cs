@@ -45,11 +45,8 @@ namespace Cyrinor.HDplus.Manager
     /// </summary>
     public class TTL
     {
-        public bool SignalLossSource { get; private set; }
-
         public TTL(bool signalLossSource)
         {
-            SignalLossSource = signalLossSource;
         }
     }
 

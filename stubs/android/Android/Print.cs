@@ -21,11 +21,10 @@ namespace Android.Print
 
         public class MediaSize
         {
-            public static MediaSize IsoA4 { get; } = new MediaSize(210, 297, false);
+            public static MediaSize IsoA4 { get; } = new MediaSize(210, 297);
             internal readonly int widthMm, heightMm;
-            public bool IsPortrait { get; }
-            MediaSize(int widthMm, int heightMm, bool landscape) { this.widthMm = widthMm; this.heightMm = heightMm; IsPortrait = !landscape; }
-            public MediaSize AsLandscape() => new MediaSize(widthMm, heightMm, true);
+            MediaSize(int widthMm, int heightMm) { this.widthMm = widthMm; this.heightMm = heightMm; }
+            public MediaSize AsLandscape() => new MediaSize(heightMm, widthMm);
         }
 
         public class Margins
@@ -61,14 +60,12 @@ namespace Android.Print
         internal Action<PrintDocumentInfo> finished;
         public virtual void OnLayoutFinished(PrintDocumentInfo info, bool changed) => finished?.Invoke(info);
         public virtual void OnLayoutCancelled() { }
-        public virtual void OnLayoutFailed(string error) => Android.Util.Log.Error("PrintManager", error);
     }
 
     public class WriteResultCallback
     {
         internal Action finished;
         public virtual void OnWriteFinished(PageRange[] pages) => finished?.Invoke();
-        public virtual void OnWriteCancelled() { }
         public virtual void OnWriteFailed(string error) => Android.Util.Log.Error("PrintManager", error);
     }
 

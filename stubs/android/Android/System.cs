@@ -88,7 +88,6 @@ namespace Android.Util
         public int WidthPixels { get; set; } = 1280;
         public int HeightPixels { get; set; } = 800;
         public float Density { get; set; } = 1f;
-        public float ScaledDensity { get; set; } = 1f;
         public float Xdpi { get; set; } = 160f;
         public float Ydpi { get; set; } = 160f;
     }
@@ -151,9 +150,8 @@ namespace Android.OS
 
         public class WakeLock
         {
-            public bool IsHeld { get; private set; }
-            public void Acquire() => IsHeld = true;
-            public void Release() => IsHeld = false;
+            public void Acquire() { }
+            public void Release() { }
         }
     }
 
@@ -170,7 +168,6 @@ namespace Android.OS
         public const string DirectoryDocuments = "Documents";
         public const string DirectoryDownloads = "Download";
         public const string MediaMounted = "mounted";
-        public const string MediaMountedReadOnly = "mounted_ro";
 
         public static bool IsExternalStorageManager => true;
         public static string ExternalStorageState => MediaMounted;
