@@ -1695,7 +1695,7 @@ namespace Cyrinor.PDF
                 data = ms.GetBuffer();
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data, false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data))
             {
 
                 PDFCore pdf = new PDFCore();
@@ -2072,7 +2072,7 @@ namespace Cyrinor.PDF
         /// <param name="customSettingPath">Specifies any custom path of configuration file</param>
         public static void ScpToPDF(Byte[] scp, SamplesLead[] rawBuffer, Stream out_stream, Settings settings, string customSettingPath = null)
         {
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(scp, false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(scp))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.ProcessSettings(ref settings, customSettingPath, scp_file);
@@ -2263,7 +2263,7 @@ namespace Cyrinor.PDF
              */
             foreach (var oneScp in array_scp)
             {
-                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp, false))
+                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp))
                 {
                     var rhythmSet = scpData.SCPFetchRhythmLeadsSet();
                     leadRawData.Add(rhythmSet);
@@ -2375,7 +2375,7 @@ namespace Cyrinor.PDF
             PDFCore pdf = new PDFCore();
             // The first record supplies the settings, the layout and the patient data for the
             // whole merged report.
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(test_scp, false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(test_scp))
             {
                 // IsRestOutput false selects the multi-record layout. It also enables the 25
                 // mm/s-only checks in CheckSettingsParameters.
@@ -2389,7 +2389,7 @@ namespace Cyrinor.PDF
                 pdf.PdfData.ExamDateTime = new DateTime?[array_scp.Count];
                 for (int i = 0; i < array_scp.Count; i++)
                 {
-                    using (var temp_scp = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[i], false))
+                    using (var temp_scp = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[i]))
                     {
                         var tmp_dt = temp_scp.SCPGetDate(SCPDefs.TAGS.ACQUISITION_DATE_TIME);
                         if (tmp_dt.HasValue)
@@ -2461,7 +2461,7 @@ namespace Cyrinor.PDF
         private static void PrintFooterPagesForSplit(List<byte[]> array_scp, PdfFixedDocument document, Settings settings, string customSettingPath = null)
         {
             int i = 0;
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp.First(), false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp.First()))
             {
                 PDFCore pdf = new PDFCore();
                 settings.IsRestOutput = false;
@@ -2515,7 +2515,7 @@ namespace Cyrinor.PDF
             if (s == null)
                 s = new Settings();
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(buffer_scp, false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(buffer_scp))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.ProcessSettings(ref s, customSettingPath, scp_file);
@@ -2652,7 +2652,7 @@ namespace Cyrinor.PDF
              */
             foreach (var oneScp in array_scp)
             {
-                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp, false))
+                using (var scpData = Cyrinor.ECG.SCP2000.SCPDecode(oneScp))
                 {
                     var rhythmSet = scpData.SCPFetchRhythmLeadsSet();
                     leadRawData.Add(rhythmSet);
@@ -2746,7 +2746,7 @@ namespace Cyrinor.PDF
                 }
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[0], false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(array_scp[0]))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.Print = new PDFPrint();
@@ -2828,7 +2828,7 @@ namespace Cyrinor.PDF
                 data = ms.GetBuffer();
             }
 
-            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data, false))
+            using (var scp_file = Cyrinor.ECG.SCP2000.SCPDecode(data))
             {
                 PDFCore pdf = new PDFCore();
                 pdf.Print = new PDFPrint();

@@ -481,7 +481,7 @@ namespace Cyrinor.ECG
 		/// <summary>
 		/// Create a new SCP object from a scp_record array (SCP structure in binary form)
 		/// </summary>
-		public static SCP2000 SCPDecode(byte[] scp_record, bool enforceCRC)
+		public static SCP2000 SCPDecode(byte[] scp_record, bool enforceCRC = false)
 		{
 			Int32 scp_len = 0;
 
