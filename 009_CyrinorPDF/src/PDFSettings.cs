@@ -402,6 +402,13 @@ namespace Cyrinor.PDF
             pdfDocument.DocumentInformation.CosDictionary["/" + Token.FIELDS.Department.ToString()] = new PdfCosString(PdfPatienData.Department);
             pdfDocument.DocumentInformation.CosDictionary["/" + Token.FIELDS.Modality.ToString()] = new PdfCosString("RESTING");
             pdfDocument.XmpMetadata = new PdfXmpMetadata();
+            // PDF/A-3a (level A) needs a tagged document with a structure tree and a language, as
+            // 007 sets them for its custom page.
+            pdfDocument.Language = Settings.CultureInfo.Name;
+            pdfDocument.MarkInformation = new Mivoza.Pdf.LogicalStructure.PdfMarkInformation();
+            pdfDocument.MarkInformation.IsTaggedPdf = true;
+            pdfDocument.StructureTree = new Mivoza.Pdf.LogicalStructure.PdfStructureTree();
+            pdfDocument.StructureTree.StructureElements = new Mivoza.Pdf.LogicalStructure.PdfStructureElement("Document");
             #region Lead Drawing
 
             LeadPDFDrawing = new LeadDrawing(false);

@@ -97,6 +97,8 @@ namespace Cyrinor.Report.Tests
             Assert.Matches("pdfaid:part(>|=\")3", meta);
             Assert.Matches("pdfaid:conformance(>|=\")A", meta);
             string info = Run("pdfinfo", file);
+            // level A: a tagged document with a structure tree
+            Assert.Matches(@"Tagged:\s+yes", info);
             int pages = int.Parse(System.Text.RegularExpressions.Regex.Match(info, @"Pages:\s+(\d+)").Groups[1].Value);
             string text = Run("pdftotext", "-layout", file, "-");
             // poppler reports no fault (such as an invalid ToUnicode map) while reading the text
