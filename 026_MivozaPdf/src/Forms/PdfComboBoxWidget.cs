@@ -88,48 +88,7 @@ namespace Mivoza.Pdf.Forms
         // draw text
         string text = ShowMenu.SelectedItem.Name;
 
-        // select appearance font
-        PdfFont aFont = appearanceFont;
-        if (aFont == null)
-        {
-          aFont = Font;
-          PdfTrueTypeFont ttf = aFont as PdfTrueTypeFont;
-          if (ttf != null)
-          {
-            // Codes above 255 cannot be written with a single-byte encoding, so these always
-            // switch to the font returned by NavigateAssembly.
-            bool beyondBaseLatin1 = false;
-            for (int i = 0; i < text.Length; i++)
-            {
-              if (text[i] > 255)
-              {
-                beyondBaseLatin1 = true;
-                break;
-              }
-            }
-            if (beyondBaseLatin1 || !ttf.ReduceForm.ExitServer(text))
-            {
-              aFont = ttf.NavigateAssembly();
-            }
-          }
-        }
-        // Marks the text's characters as used in the chosen font before its resource entry and
-        // bytes are produced.
-        aFont.AttachProject(text);
-
-        PdfCosDictionary aResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
-        if (aResources == null)
-        {
-          aResources = new PdfCosDictionary();
-          appearance.ContentStreamContainer[PdfNames.Resources] = aResources;
-        }
-        PdfCosDictionary aResFonts = aResources[PdfNames.Font] as PdfCosDictionary;
-        if (aResFonts == null)
-        {
-          aResFonts = new PdfCosDictionary();
-          aResources[PdfNames.Font] = aResFonts;
-        }
-        aResFonts[aFont.ConnectDockingPane] = aFont.GenerateBuilder;
+        PdfFont aFont = AppearanceTextFont(text);
 
         // write PDF code
         PdfCosArray procSet = new PdfCosArray();
@@ -138,7 +97,7 @@ namespace Mivoza.Pdf.Forms
         procSet.Add(PdfNames.ImageC);
         procSet.Add(PdfNames.ImageB);
         procSet.Add(PdfNames.ImageI);
-        aResources[PdfNames.ProcSet] = procSet;
+        ((PdfCosDictionary)appearance.ContentStreamContainer[PdfNames.Resources])[PdfNames.ProcSet] = procSet;
 
         PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\nBT\n");
 

@@ -725,6 +725,56 @@ namespace Mivoza.Pdf.Forms
                 dr[PdfNames.Font] = fontDictionary;
             }
         }
+        /// <summary>
+        /// Chooses the font the appearance text is written with and adds it to the appearance's
+        /// font resources.
+        /// </summary>
+        internal PdfFont AppearanceTextFont(string text)
+        {
+            // select appearance font
+            PdfFont aFont = appearanceFont;
+            if (aFont == null)
+            {
+                aFont = Font;
+                PdfTrueTypeFont ttf = aFont as PdfTrueTypeFont;
+                if (ttf != null)
+                {
+                    // Codes above 255 cannot be written with a single-byte encoding, so these always
+                    // switch to the font returned by NavigateAssembly.
+                    bool beyondBaseLatin1 = false;
+                    for (int i = 0; i < text.Length; i++)
+                    {
+                        if (text[i] > 255)
+                        {
+                            beyondBaseLatin1 = true;
+                            break;
+                        }
+                    }
+                    if (beyondBaseLatin1 || !ttf.ReduceForm.ExitServer(text))
+                    {
+                        aFont = ttf.NavigateAssembly();
+                    }
+                }
+            }
+            // Marks the text's characters as used in the chosen font before its resource entry and
+            // bytes are produced.
+            aFont.AttachProject(text);
+
+            PdfCosDictionary aResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
+            if (aResources == null)
+            {
+                aResources = new PdfCosDictionary();
+                appearance.ContentStreamContainer[PdfNames.Resources] = aResources;
+            }
+            PdfCosDictionary aResFonts = aResources[PdfNames.Font] as PdfCosDictionary;
+            if (aResFonts == null)
+            {
+                aResFonts = new PdfCosDictionary();
+                aResources[PdfNames.Font] = aResFonts;
+            }
+            aResFonts[aFont.ConnectDockingPane] = aFont.GenerateBuilder;
+            return aFont;
+        }
         internal virtual void AllocateControl(PdfAnnotationAppearance appearance)
         {
             PdfColor c = BackgroundColor;

@@ -56,16 +56,7 @@ namespace Mivoza.Pdf.Forms
             string text = TextBoxField != null ? TextBoxField.Text : null;
             if (Font != null && !string.IsNullOrEmpty(text))
             {
-                PdfCosDictionary dr = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
-                if (dr == null)
-                {
-                    dr = new PdfCosDictionary();
-                    GenerateEditor[PdfNames.DR] = dr;
-                }
-                PdfCosDictionary fonts = new PdfCosDictionary();
-                dr[PdfNames.Font] = fonts;
-                fonts[Font.ConnectDockingPane] = Font.GenerateBuilder;
-                GenerateEditor[PdfNames.DA] = new PdfCosString(RemovePlugin(Font, TextColor));
+                EnableImage(Font, TextColor);
 
                 // A password field shows one asterisk per character.
                 if (TextBoxField.Password)
@@ -73,43 +64,7 @@ namespace Mivoza.Pdf.Forms
                     text = new string('*', text.Length);
                 }
 
-                PdfFont aFont = appearanceFont;
-                if (aFont == null)
-                {
-                    aFont = Font;
-                    PdfTrueTypeFont ttf = aFont as PdfTrueTypeFont;
-                    if (ttf != null)
-                    {
-                        bool beyondBaseLatin1 = false;
-                        for (int i = 0; i < text.Length; i++)
-                        {
-                            if (text[i] > 255)
-                            {
-                                beyondBaseLatin1 = true;
-                                break;
-                            }
-                        }
-                        if (beyondBaseLatin1 || !ttf.ReduceForm.ExitServer(text))
-                        {
-                            aFont = ttf.NavigateAssembly();
-                        }
-                    }
-                }
-                aFont.AttachProject(text);
-
-                PdfCosDictionary aResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
-                if (aResources == null)
-                {
-                    aResources = new PdfCosDictionary();
-                    appearance.ContentStreamContainer[PdfNames.Resources] = aResources;
-                }
-                PdfCosDictionary aResFonts = aResources[PdfNames.Font] as PdfCosDictionary;
-                if (aResFonts == null)
-                {
-                    aResFonts = new PdfCosDictionary();
-                    aResources[PdfNames.Font] = aResFonts;
-                }
-                aResFonts[aFont.ConnectDockingPane] = aFont.GenerateBuilder;
+                PdfFont aFont = AppearanceTextFont(text);
 
                 System.IO.Stream content = appearance.Graphics.CloseBitmap.InternalStream;
                 PathEventArgs.JoinResource(content, "/Tx BMC\nBT\n");
