@@ -117,5 +117,14 @@ namespace Screens.Tests
             Host.Main.Send(() => Launcher.Screen.Print(Root, text));
             return text.ToString();
         }
+
+        /// <summary>The text of each page of a PDF the app made (poppler's pdftotext, as the app's user reads it).</summary>
+        public static string[] PdfPages(string file)
+        {
+            var run = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("pdftotext", "-layout \"" + file + "\" -") { RedirectStandardOutput = true });
+            string text = run.StandardOutput.ReadToEnd();
+            run.WaitForExit();
+            return text.Split('\f', StringSplitOptions.RemoveEmptyEntries);
+        }
     }
 }
