@@ -1515,28 +1515,6 @@ namespace Cyrinor.views
         /// Places the control in column 1 of the given row, matching the caption AddLabel puts in
         /// column 0. Only the exact types listed are placed, and the list argument is not read.
         /// </summary>
-        /// <summary>
-        /// Same placement as the overload below; an Entry is also aligned (right when
-        /// horizontalAlignRight, as for numbers) and the plug-in panel (a ContentView) is placed
-        /// too. smallFontSize concerns captions only.
-        /// </summary>
-        public void AddField( object objectCnt, int row, bool smallFontSize, bool horizontalAlignRight )
-        {
-            if( objectCnt.GetType() == typeof( Entry ) )
-            {
-                ((Entry)objectCnt).VerticalOptions = LayoutOptions.Center;
-                ((Entry)objectCnt).HorizontalTextAlignment = horizontalAlignRight ? TextAlignment.End : TextAlignment.Start;
-            }
-            else if( objectCnt.GetType() == typeof( ContentView ) )
-            {
-                Grid.SetRow( (ContentView)objectCnt, row );
-                Grid.SetColumn( (ContentView)objectCnt, 1 );
-                myCntSettings.myGrid.Children.Add( (ContentView)objectCnt );
-                return;
-            }
-            AddField( objectCnt, row, null );
-        }
-
         public void AddField( object objectCnt, int row, List<object> listObjects )
         {
             if( (objectCnt.GetType() == typeof( Entry )) )
@@ -1565,6 +1543,28 @@ namespace Cyrinor.views
                 Grid.SetColumn( (viwSlider)objectCnt, 1 );
                 myCntSettings.myGrid.Children.Add( (viwSlider)objectCnt );
             }
+        }
+
+        /// <summary>
+        /// Same placement as the overload above; an Entry is also aligned (right when
+        /// horizontalAlignRight, as for numbers) and the plug-in panel (a ContentView) is placed
+        /// too. smallFontSize concerns captions only.
+        /// </summary>
+        public void AddField( object objectCnt, int row, bool smallFontSize, bool horizontalAlignRight )
+        {
+            if( objectCnt.GetType() == typeof( Entry ) )
+            {
+                ((Entry)objectCnt).VerticalOptions = LayoutOptions.Center;
+                ((Entry)objectCnt).HorizontalTextAlignment = horizontalAlignRight ? TextAlignment.End : TextAlignment.Start;
+            }
+            else if( objectCnt.GetType() == typeof( ContentView ) )
+            {
+                Grid.SetRow( (ContentView)objectCnt, row );
+                Grid.SetColumn( (ContentView)objectCnt, 1 );
+                myCntSettings.myGrid.Children.Add( (ContentView)objectCnt );
+                return;
+            }
+            AddField( objectCnt, row, null );
         }
 
 
