@@ -1,72 +1,43 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
-using Cyrinor.ECG;
+using Cyrinor.database;
 using Cyrinor.ECG.Tests;
-using Cyrinor.PDF;
+using Cyrinor.scp;
 
 namespace Cyrinor.Report.Tests
 {
     /// <summary>
-    /// Analysed SCP records made by the native SCP library from the synthetic ECG, the report settings as
-    /// 025 PDFHelper.New fills them, and the poppler/qpdf checks of a written PDF.
+    /// Exams recorded as the app records them (the synthetic ECG saved with its analysis by 025
+    /// SCPHelper.New on a device booted with the app's settings), and the poppler/qpdf checks of a written PDF.
     /// </summary>
     static class Records
     {
         public static readonly DateTime Acquired = new DateTime(2024, 3, 5, 10, 20, 30);
 
-        public static byte[] Analysed(DateTime? acquired = null)
+        public static void Boot()
+        {
+            AndroidHost.Host.Boot(Path.Combine(Path.GetTempPath(), "report-tests-" + Guid.NewGuid().ToString("N")), AppContext.BaseDirectory);
+            SettingsCore.LoadAsync(Android.Preferences.PreferenceManager.GetDefaultSharedPreferences(Android.App.Application.Context), new Android.Content.Res.AssetManager()).Wait();
+            SettingsCore.ReadHDplusOptions(Cyrinor.HDplus.Manager.Factory.CreateHDplusVirtual((byte)8));
+            Enumeration.LeadFacility.Create(12, null, new[] { SCPDefs.LEAD.II, SCPDefs.LEAD.V1, SCPDefs.LEAD.V5 }, SCPDefs.LEAD.II, false);
+        }
+
+        /// <summary>10 s on the recorder's 8 channels (I, II, V1..V6), saved with the automatic interpretation.</summary>
+        public static Exam Analysed(DateTime? acquired = null)
         {
             short[][] leads = SyntheticEcg.Leads(SyntheticEcg.Regular(0.8));
-            var criteria = new RestingAnalysis.AnalysisInput();
-            criteria.shortInterpretation = true;
-            criteria.SetGender(SCPDefs.SEX.SEX_FEMALE);
-            criteria.SetRace(SCPDefs.RACE.RACE_CAUCASIAN);
-            using (var scp = new SCP2000(SCPDefs.INIT_SESSION.initSessionFull))
+            var samples = new List<Campione>();
+            for (int n = 0; n < SyntheticEcg.Samples; n++)
             {
-                RestingAnalysis.RASCPAnalysis(scp, SyntheticEcg.AnalysisInput(leads), RestingAnalysis.RALanguage.EN, criteria);
-                scp.SCPPutString(SCPDefs.TAGS.ID, "P-42");
-                scp.SCPPutString(SCPDefs.TAGS.FIRSTNAME, "Ada");
-                scp.SCPPutString(SCPDefs.TAGS.LASTNAME, "Lovelace");
-                scp.SCPPutInteger(SCPDefs.TAGS.GENDER, (int)SCPDefs.SEX.SEX_FEMALE);
-                scp.SCPPutDateTime(SCPDefs.TAGS.EXAMHDATE, acquired ?? Acquired);
-                return scp.SCPEncode();
+                short[] values = Array.ConvertAll(new[] { 0, 1, 6, 7, 8, 9, 10, 11 }, l => leads[l][n]);
+                samples.Add(new Campione(null, values, values, 0, 0, 10, 25, false, new BitArray(8), n + 1, 6.3));
             }
-        }
-
-        /// <summary>The settings 025 PDFHelper.New(exam, Auto10sec) passes, with the app's default values.</summary>
-        public static PDFCore.Settings AppSettings(PDFCore.LeadView layout)
-        {
-            var s = new PDFCore.Settings();
-            s.CultureInfo = new CultureInfo("en-GB");
-            s.LayoutName = layout;
-            s.Speed = PDFCore.PrintSpeed.Speed_25mms;
-            s.Grid = PDFCore.GridSettings.grid1mm;
-            s.Gain = PDFCore.PrintGain.gain10mm_mV;
-            s.RhythmLead = new SCPDefs.LEAD?[] { SCPDefs.LEAD.II, SCPDefs.LEAD.V1, SCPDefs.LEAD.V5 };
-            s.ShowInterp = true;
-            s.ShowAccessionNumber = true;
-            s.ShowQTcB = true;
-            s.ShowQTcF = true;
-            s.ShowRace = false;
-            s.StandardLeadOrder = true;
-            s.AttachMedianPage = false;
-            s.ShowReportStatus = true;
-            s.Font = PDFCore.FontTTF.ARIAL;
-            s.BoldFont = PDFCore.FontTTF.ARIAL_BOLD;
-            s.LPFilterFreq = PDFCore.LPPrint.LPOff;
-            s.CopiesNumber = 0;
-            s.ShowSecondsInTimestamp = false;
-            s.RemoveEmptyFields = false;
-            return s;
-        }
-
-        public static string ConfigFolder()
-        {
-            string path = Path.Combine(Path.GetTempPath(), "report-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(path);
-            return path;
+            var exam = new Exam { PatientId = "P-42", Firstname = "Ada", Lastname = "Lovelace", Gender = Enumeration.PATIENT_GENDER.SEX_FEMALE, TimeOfAcquisition = acquired ?? Acquired };
+            Assert.True(SCPHelper.New(exam, samples, true));
+            return exam;
         }
 
         public static string Save(byte[] pdf)

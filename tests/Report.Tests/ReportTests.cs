@@ -2,48 +2,54 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
+using Cyrinor.database;
 using Cyrinor.ECG;
 using Cyrinor.ECGXmlLibrary;
 using Cyrinor.ECG.Tests;
 using Cyrinor.PDF;
+using Cyrinor.pdf;
+using static Cyrinor.Enumeration;
 
 namespace Cyrinor.Report.Tests
 {
     public class ReportTests
     {
-        static (string text, int pages) Report(byte[] scp, PDFCore.Settings settings, string config = null)
+        public ReportTests()
         {
-            using (var ms = new MemoryStream())
-            {
-                PDFCore.ScpToPDF(scp, ms, settings, config ?? Records.ConfigFolder());
-                return Records.CheckPdfA3a(Records.Save(ms.ToArray()));
-            }
+            Records.Boot();
+        }
+
+        /// <summary>The report of an automatic recording, as 025 PDFHelper.New makes it from the settings.</summary>
+        static (string text, int pages) Report(Exam exam)
+        {
+            Assert.True(PDFHelper.New(exam, true));
+            return Records.CheckPdfA3a(Records.Save(exam.PdfBlob));
         }
 
         /// <summary>
-        /// Every kind of layout the settings offer (a grid, a grid with rhythm strips, the medians, continuous
+        /// Every kind of layout the views print (a grid, a grid with rhythm strips, the medians, continuous
         /// strips) gives a PDF/A-3a report holding the patient and the measurements the analysis
         /// stored (HR, intervals, QTc).
         /// </summary>
         [Theory]
-        [InlineData(PDFCore.LeadView._3x4, false, 1)]
-        [InlineData(PDFCore.LeadView._3x4P1, false, 1)]
-        [InlineData(PDFCore.LeadView._3x4, true, 2)]
-        [InlineData(PDFCore.LeadView._12COMPLEX, false, 1)]
-        [InlineData(PDFCore.LeadView._3x1, false, 1)]
-        [InlineData(PDFCore.LeadView._1x1, false, 1)]
-        public void ReportOfOneRecordInEachLayout(PDFCore.LeadView layout, bool medianPage, int pages)
+        [InlineData(LEADS_VIEW.NEHB_SYNCRONIZED, false, 1)]
+        [InlineData(LEADS_VIEW.THREE_RANDOM_SYNCRONIZED, false, 1)]
+        [InlineData(LEADS_VIEW.NEHB_SYNCRONIZED, true, 2)]
+        [InlineData(LEADS_VIEW.DOLAND, false, 1)]
+        [InlineData(LEADS_VIEW.RHYTHM, false, 1)]
+        [InlineData(LEADS_VIEW.NEHB_ASTRAL, false, 1)]
+        public void ReportOfOneRecordInEachLayout(LEADS_VIEW view, bool medianPage, int pages)
         {
-            byte[] scp = Records.Analysed();
-            var settings = Records.AppSettings(layout);
-            settings.AttachMedianPage = medianPage;
+            Exam exam = Records.Analysed();
+            SettingsCore.View = view;
+            SettingsCore.AttachMedianPage = medianPage;
 
-            var report = Report(scp, settings);
+            var report = Report(exam);
 
             Assert.Equal(pages, report.pages);
             Assert.Contains("Lovelace", report.text);
             Assert.Contains("P-42", report.text);
-            using (var record = SCP2000.SCPDecode(scp, true))
+            using (var record = SCP2000.SCPDecode(exam.ScpBlob, true))
             {
                 Assert.Matches(@"HR/AvgRR:\s+" + record.HeartRate.Value + "/" + record.RRInterval.Value, Regex.Replace(report.text, @"\s+", " "));
                 Assert.Contains(record.QRSDuration.Value.ToString(), report.text);
@@ -57,12 +63,12 @@ namespace Cyrinor.Report.Tests
         /// default (MEDIAN_3_X_4_R) and the attached median page draw them in their cell on their own page.
         /// </summary>
         [Theory]
-        [InlineData(PDFCore.LeadView._12COMPLEX, false, 1)]
-        [InlineData(PDFCore.LeadView._3x4, true, 2)]
-        public void MediansLongerThanTheirCellStayOnTheirPage(PDFCore.LeadView layout, bool medianPage, int pages)
+        [InlineData(LEADS_VIEW.DOLAND, false, 1)]
+        [InlineData(LEADS_VIEW.NEHB_SYNCRONIZED, true, 2)]
+        public void MediansLongerThanTheirCellStayOnTheirPage(LEADS_VIEW view, bool medianPage, int pages)
         {
-            byte[] scp;
-            using (var record = SCP2000.SCPDecode(Records.Analysed(), true))
+            Exam exam = Records.Analysed();
+            using (var record = SCP2000.SCPDecode(exam.ScpBlob, true))
             {
                 SCP2000.LeadSet avg = record.SCPFetchAVGLeadsSet();
                 var longer = new SCP2000.LeadSet(avg.LeadsCount, 600, avg.SamplesDuration_us, avg.SamplesLSB_nV);
@@ -73,52 +79,48 @@ namespace Cyrinor.Report.Tests
                     longer.Samples[i] = new SCP2000.SamplesLead(avg.Samples[i].LeadID, data);
                 }
                 record.SCPPutECG(record.SCPFetchRhythmLeadsSet(), longer);
-                scp = record.SCPEncode();
+                exam.ScpBlob = record.SCPEncode();
             }
-            var settings = Records.AppSettings(layout);
-            settings.AttachMedianPage = medianPage;
+            SettingsCore.View = view;
+            SettingsCore.AttachMedianPage = medianPage;
 
-            var report = Report(scp, settings);
+            var report = Report(exam);
 
             Assert.Equal(pages, report.pages);
             Assert.Contains("Lovelace", report.text);
         }
 
-        /// <summary>50 mm/s spreads the 10 s of a 3x4 page over two pages.</summary>
+        /// <summary>50 mm/s spreads the 10 s of a 12x1 page over two pages.</summary>
         [Fact]
         public void FiftyMillimetresPerSecondGivesTwoPages()
         {
-            var settings = Records.AppSettings(PDFCore.LeadView._12x1);
-            settings.Speed = PDFCore.PrintSpeed.S50;
-            Assert.Equal(2, Report(Records.Analysed(), settings).pages);
+            SettingsCore.View = LEADS_VIEW.STANDARD_SYNCRONIZED;
+            SettingsCore.Rate = (int)RATE.R_50;
+            Assert.Equal(2, Report(Records.Analysed()).pages);
         }
 
         /// <summary>
-        /// A list of records (025 PDFHelper.New(exam, List)) becomes one continuous report, its pages (eleven of
-        /// rhythm and one custom report) numbered across the whole document.
+        /// The 10-s records of a saved span (025 PDFHelper.New(exam, List), as the realtime print and the review
+        /// save make them) become one continuous report, its pages numbered across the whole document.
         /// </summary>
         [Fact]
         public void ListOfRecordsGivesOneMergedReport()
         {
             var records = new List<byte[]>();
+            Exam exam = null;
             for (int i = 0; i < 11; i++)
-                records.Add(Records.Analysed(acquired: Records.Acquired.AddSeconds(10 * i)));
-            var settings = Records.AppSettings(PDFCore.LeadView._3x1);
-            settings.ShortHeader = true;
-            settings.ReportCustom = true;
-            using (var ms = new MemoryStream())
-            {
-                PDFCore.ScpToPDF(records, ms, settings, Records.ConfigFolder());
-                string file = Records.Save(ms.ToArray());
-                Assert.Contains("No syntax or stream encoding errors", Records.Run("qpdf", "--check", file));
-                string[] pages = Records.Run("pdftotext", "-layout", file, "-").Split('\f', StringSplitOptions.RemoveEmptyEntries);
-                // rendered in chunks of ten records, merged
-                Assert.Equal(12, pages.Length);
-                Assert.Contains("Lovelace", pages[0]);
-                for (int i = 0; i < 11; i++)
-                    Assert.Contains((i + 1) + "/12", pages[i]);
-                Assert.Single(pages, p => p.Contains("P/QRS/T:"));
-            }
+                records.Add((exam = Records.Analysed(acquired: Records.Acquired.AddSeconds(10 * i))).ScpBlob);
+            SettingsCore.View = LEADS_VIEW.RHYTHM;
+
+            Assert.True(PDFHelper.New(exam, records));
+            string file = Records.Save(exam.PdfBlob);
+            Assert.Contains("No syntax or stream encoding errors", Records.Run("qpdf", "--check", file));
+            string[] pages = Records.Run("pdftotext", "-layout", file, "-").Split('\f', StringSplitOptions.RemoveEmptyEntries);
+            // rendered in chunks of ten records, merged
+            Assert.Equal(11, pages.Length);
+            Assert.Contains("Lovelace", pages[0]);
+            for (int i = 0; i < 11; i++)
+                Assert.Contains((i + 1) + "/11", pages[i]);
         }
 
         /// <summary>A single-lead exam as XML (002's format) gives its report.</summary>
@@ -154,13 +156,13 @@ namespace Cyrinor.Report.Tests
                 },
                 Measures = new Measures(),
             };
-            string config = Records.ConfigFolder();
+            string config = Directory.CreateTempSubdirectory().FullName;
             // a settings file written by an earlier report in the configuration folder
             File.WriteAllText(Path.Combine(config, PDFCore.Settings.FILE_SETTINGS_XML),
                 "<?xml version=\"1.0\"?><Settings><ShowNotes>false</ShowNotes></Settings>");
             using (var ms = new MemoryStream())
             {
-                PDFCore.XMLToPDF(System.Text.Encoding.UTF8.GetBytes(exam.ToXml()), ms, Records.AppSettings(PDFCore.LeadView._1x1), config);
+                PDFCore.XMLToPDF(System.Text.Encoding.UTF8.GetBytes(exam.ToXml()), ms, new PDFCore.Settings { CultureInfo = new System.Globalization.CultureInfo("en-GB"), LayoutName = PDFCore.LeadView._1x1 }, config);
                 var report = Records.CheckPdfA3a(Records.Save(ms.ToArray()));
                 Assert.Contains("Lovelace", report.text);
                 Assert.Matches(@"HR/AvgRR:\s+75", Regex.Replace(report.text, @"\s+", " "));
@@ -174,19 +176,20 @@ namespace Cyrinor.Report.Tests
         [Fact]
         public void CustomReportFromTheHtmlTemplate()
         {
-            byte[] scp = Records.Analysed();
-            string config = Records.ConfigFolder();
-            var settings = Records.AppSettings(PDFCore.LeadView._3x4);
-            settings.ReportCustom = true;
-            settings.CustomReportFirstPage = true;
+            Exam exam = Records.Analysed();
+            // the report settings file in the app's configuration folder (App.config's PATH_CONF)
+            string config = "conf";
+            SettingsCore.CheckPath(ref config, PATH_TYPE_OUTPUT.PRINT);
+            File.WriteAllText(Path.Combine(config, PDFCore.Settings.FILE_SETTINGS_XML),
+                "<?xml version=\"1.0\"?><Settings><ReportCustom>true</ReportCustom><CustomReportFirstPage>true</CustomReportFirstPage></Settings>");
 
-            var report = Report(scp, settings, config);
+            var report = Report(exam);
 
             Assert.True(File.Exists(Path.Combine(config, "CustomReport.html")));
             Assert.Equal(2, report.pages);
             string first = report.text.Split('\f')[0];
             Assert.Contains("Lovelace", first);
-            using (var record = SCP2000.SCPDecode(scp, true))
+            using (var record = SCP2000.SCPDecode(exam.ScpBlob, true))
                 Assert.Contains("QRS: " + record.QRSDuration.Value, first);
         }
     }
