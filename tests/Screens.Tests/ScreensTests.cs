@@ -178,6 +178,10 @@ namespace Screens.Tests
             app.Tap("btnPrint");
 
             app.WaitFor(() => Files(Host.Printer, "*.pdf") > printed, 30);
+            string[] pages = Session.PdfPages(Directory.GetFiles(Host.Printer, "*.pdf", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTime).Last());
+            Assert.Single(pages);
+            Assert.Contains("ID: P-1", pages[0]);
+            Assert.Contains("Rossi, Anna", pages[0]);
         }
 
         [Fact]
@@ -276,13 +280,24 @@ namespace Screens.Tests
         public void J11_RealtimePrintSavesTheSpanBetweenTwoPresses()
         {
             StartAtHome();
-            app.WaitFor(() => app.Activity.BufSampleACHP.Count > 0, 10);
+            // the span starts 5 s into the recording
+            app.WaitFor(() => app.Activity.BufSampleACHP.Count > 2500, 10);
             int pdfs = Files(SettingsCore.PathPdf, "*.pdf");
+            TimeSpan first = DateTime.Now.TimeOfDay;
             app.Tap("btnPrintRealtime");
             Thread.Sleep(3000);
             app.Tap("btnPrintRealtime");
+            TimeSpan second = DateTime.Now.TimeOfDay;
 
             app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs, 30);
+            string[] pages = Session.PdfPages(Directory.GetFiles(SettingsCore.PathPdf, "*.pdf", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTime).Last());
+            Assert.Single(pages);
+            Assert.Contains("Rossi, Anna", pages[0]);
+            Assert.Contains("P-1", pages[0]);
+            // the span is padded to one 10-s record: its page runs from the first press past the second
+            var span = System.Text.RegularExpressions.Regex.Match(pages[0], @"(\d\d:\d\d:\d\d)-(\d\d:\d\d:\d\d)");
+            Assert.InRange(TimeSpan.Parse(span.Groups[1].Value), first - TimeSpan.FromSeconds(2), first);
+            Assert.InRange(TimeSpan.Parse(span.Groups[2].Value), second, first + TimeSpan.FromSeconds(11));
         }
 
         [Fact]
