@@ -308,6 +308,8 @@ namespace Screens.Tests
             StartAtHome();
             app.Tap("btnSettings");
             Assert.Equal(SCREEN.SETTINGS, Screen);
+            app.Tap("btnEcg");
+            Assert.DoesNotContain("enumeration.", app.Shown());
             app.Tap("btnRealtime");
             app.Type("pickGain", "20 mm/mV");
             app.Tap("btnSecurity");
@@ -332,6 +334,8 @@ namespace Screens.Tests
             Assert.True(SettingsCore.Security);
             Assert.Equal("1234", SettingsCore.Pin);
             Assert.Equal(20, SettingsCore.Gain);
+            Assert.Equal(Session.WEB_APP, SettingsCore.TouchPlugGet);
+            Assert.Equal(Session.WEB_APP, SettingsCore.TouchPlugSend);
             app.Tap("btnExit");
             WaitForHome();
         }

@@ -700,8 +700,8 @@ namespace Cyrinor.views
                 }
             }
             AddValues(pickTouchPlugGet, plugins);
-            // Selection uses the localized text of the stored plugin name's description key. It
-            // matches the list entry only when that translation exists.
+            // Selection uses the localized text of the stored plugin name's description key, which
+            // LanguageFile.xml holds for each plug-in (004, 006, 015), so it matches the list entry.
             key = ResourceLocalizer.LocalizeString(SettingsCore.TouchPlugGet.ToLowerInvariant() + ".description");
             pickTouchPlugGet.SelectedValue = key;
 
