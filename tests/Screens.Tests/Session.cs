@@ -38,14 +38,13 @@ namespace Screens.Tests
         public readonly string Uploads = Path.Combine(Path.GetTempPath(), "screens-tests-uploads-" + Guid.NewGuid());
         private readonly Cyrinor.Stubs.WebServer.WorklistServer server;
 
-        /// <summary>The web plug-in is packed into the program's plug-in folder and set to get the
-        /// worklist from, and send exams to, the local worklist server.</summary>
+        /// <summary>The web plug-in is packed into the program's plug-in folder (the one its build
+        /// makes) and set to get the worklist from, and send exams to, the local worklist server.</summary>
         public Session()
         {
             server = new Cyrinor.Stubs.WebServer.WorklistServer("cart", "secret", Path.Combine(AppContext.BaseDirectory, "worklist.json"), Uploads);
             string url = server.StartAsync().Result;
             string plugins = Path.Combine(AppContext.BaseDirectory, "plugins");
-            Directory.CreateDirectory(plugins);
             string output = typeof(Session).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "WebAppPluginOutput").Value;
             File.Delete(Path.Combine(plugins, "TouchPlugWebApp.cab"));
             using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(plugins, "TouchPlugWebApp.cab"), System.IO.Compression.ZipArchiveMode.Create))
