@@ -310,6 +310,16 @@ namespace Cyrinor.uicontrols
             this.displayECG.ResetLeadsPointPrint();
         }
 
+        /// <summary>
+        /// A hold on the display, at its point in the display (as the platform delivers it).
+        /// </summary>
+        public static event Action<PointF> HOLDEvent;
+
+        public void SendHold(Xamarin.Forms.Point point)
+        {
+            HOLDEvent?.Invoke(new PointF((float)point.X, (float)point.Y));
+        }
+
         public void DrawPointCaliber(PointF point)
         {
             displayECG.DrawPointCaliber(point);

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Application = Android.App.Application;
 using AndroidHost;
@@ -103,6 +105,27 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J02a_TouchOnTheOverviewBarTakesTheNextRhythmLead()
+        {
+            WaitForHome();
+            string lead = ((Label)app.Find("lblLead")).Text;
+            app.Run("touch myProgressBar 100 10");
+
+            Assert.NotEqual(lead, ((Label)app.Find("lblLead")).Text);
+        }
+
+        [Fact]
+        public void J02b_TwoHoldsOnTheDisplayShowTheCaliperMeasurement()
+        {
+            WaitForHome();
+            app.Run("hold imgDisplay 100 100");
+            app.Run("hold imgDisplay 163 163");
+
+            // 63 px are 10 mm at the display's 160 dpi: 400 ms at 25 mm/s, 1000 uV at 10 mm/mV.
+            Assert.Contains("[ 400 ms; 1000 uV ]", app.Shown());
+        }
+
+        [Fact]
         public void J03_NewPatientNeedsItsRequiredFields()
         {
             WaitForHome();
@@ -116,11 +139,8 @@ namespace Screens.Tests
 
             app.Type("txtFirstname", "Anna");
             app.Type("txtLastname", "Rossi");
-            app.Main(() =>
-            {
-                ((viwPicker)app.Find("rdoGender")).SelectedIndex = 1;
-                ((Xamarin.Forms.DatePicker)app.Find("dteBirthDate")).Date = new DateTime(1970, 5, 4);
-            });
+            app.Main(() => ((viwPicker)app.Find("rdoGender")).SelectedIndex = 1);
+            app.Type("dteBirthDate", "1970-05-04");
             app.Tap("btnOk");
 
             WaitForHome();
@@ -169,6 +189,7 @@ namespace Screens.Tests
             Assert.Equal("P-1", stored.PatientId);
             Assert.True(Cyrinor.scp.SCPHelper.Load(stored, true, false));
             Assert.Equal("Dr Verdi", stored.Physician);
+            Assert.All(Directory.GetFiles(SettingsCore.PathPdf, "*.pdf"), pdf => Assert.Contains("1970", Session.PdfPages(pdf)[0]));
         }
 
         [Fact]
@@ -289,13 +310,22 @@ namespace Screens.Tests
         public void J12_ReviewSavesTheChosenSegment()
         {
             StartAtHome();
-            app.WaitFor(() => ((Xamarin.Forms.Button)app.Find("btnRev")).IsEnabled, 30);
+            app.WaitFor(() => ((Xamarin.Forms.Button)app.Find("btnRev")).IsEnabled && app.Activity.BufSampleACHP.Count > 3 * SettingsCore.SampleIn10Seconds, 60);
             app.Tap("btnRev");
             Assert.Equal(SCREEN.REVISION, Screen);
-            int pdfs = Files(SettingsCore.PathPdf, "*.pdf");
+            // A touch 10 s into the recording puts the thumbs on 10-20 s; each dragged on by 10 s, they mark 20-30 s.
+            string tenSeconds = app.Main(() => app.Activity.ProgressBar.PxFor10Seconds).ToString(CultureInfo.InvariantCulture);
+            app.Run("touch myProgressBar " + tenSeconds + " 10");
+            app.WaitFor(() => app.Activity.ProgressBar.ReviewPixelRange.FromPx > 0, 10);
+            app.Run("drag RIGHT " + tenSeconds);
+            app.Run("drag LEFT " + tenSeconds);
+            string[] pdfs = Directory.GetFiles(SettingsCore.PathPdf, "*.pdf");
             app.Tap("btnSaveRevision");
 
-            app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs, 30);
+            app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs.Length, 30);
+            string page = Session.PdfPages(Directory.GetFiles(SettingsCore.PathPdf, "*.pdf").Except(pdfs).Single())[0];
+            TimeSpan from = TimeSpan.Parse(Regex.Match(page, @"(\d\d:\d\d:\d\d)-\d\d:\d\d:\d\d").Groups[1].Value, CultureInfo.InvariantCulture);
+            Assert.InRange((from - app.Main(() => app.Activity.DatabaseExam.TimeOfAcquisition).TimeOfDay).TotalSeconds, 19, 21);
             app.Tap("btnExit");
             Assert.Equal(SCREEN.LOCK_IDLE, Screen);
             app.Tap("btnNo");

@@ -111,6 +111,9 @@ namespace Screens.Tests
 
         public void Toggle(string name) => Main(() => Launcher.Screen.Toggle(Find(name)));
 
+        /// <summary>A launcher command line (touch, hold, drag) as the launcher's user types it.</summary>
+        public void Run(string line) => Main(() => Launcher.Screen.Run(Root, line, TextWriter.Null));
+
         public string Shown()
         {
             var text = new StringWriter();

@@ -77,7 +77,10 @@ namespace Cyrinor.controls
             IsVisible = false;
         }
 
-        public string Name { get; set; }
+        /// <summary>
+        /// The name the thumb goes by on screen (LEFT, RIGHT).
+        /// </summary>
+        public string Name { get { return StyleId; } set { StyleId = value; } }
 
         public double Left
         {

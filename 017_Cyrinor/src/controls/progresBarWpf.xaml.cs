@@ -154,6 +154,16 @@ namespace Cyrinor.controls
 			myProgressBar.setDpi( dpi );
 		}
 
+		/// <summary>
+		/// A touch on the bar, at its point in the bar (as the platform delivers it).
+		/// </summary>
+		public static event EventHandler<Point> SCROLLPOSITIONEvent;
+
+		public void SendTouch( Point point )
+		{
+			SCROLLPOSITIONEvent?.Invoke( this, point );
+		}
+
 		public System.Drawing.Point ScrollPosition( System.Drawing.Point pointMouse )
 		{
 			return myProgressBar.ScrollPosition( pointMouse );

@@ -261,6 +261,8 @@ namespace Cyrinor.views
             PageSettingsView.ENABLEButtonCheckLicenseEvent += ENABLEButtonCheckLicenseEvent;
             PagePopUpView.TICKPOPUP_CLOSEEvent += TICKPOPUP_CLOSEEvent;
             Cyrinor.controls.ProgressBar.CHANGE_RHYTMEvent += CHANGE_RHYTMEvent;
+            Cyrinor.controls.viwProgressBar.SCROLLPOSITIONEvent += SCROLLPOSITIONEvent;
+            Cyrinor.uicontrols.viwDisplayECGsingle.HOLDEvent += Hold;
             Cyrinor.uicontrols.DisplayECGsingle.PrintPageEvent += PrintPageEvent;
 
             PageButtonView.AUTOEvent += AUTOEvent;
@@ -1095,7 +1097,7 @@ namespace Cyrinor.views
 
         /// <summary>
         /// Draws the samples of the span centred on the point: as many as the display holds. The
-        /// span becomes the review range that a review save takes.
+        /// thumbs move to the 10 s from the point, the review range that a review save takes.
         /// </summary>
         public void ScrollPosition(Point pointMouse, int horizontalOffset, List<Campione> samples)
         {
@@ -1115,13 +1117,10 @@ namespace Cyrinor.views
                 int from = (int)((zone[0].X + horizontalOffset) * samplesPerPixelBar);
                 from = Math.Max(0, Math.Min(from, samples.Count - 1));
                 span = samples.GetRange(from, Math.Min(shown, samples.Count - from));
-                // The review range is the 10 s from the span's start (a shorter recording: up to its
-                // end), which a review save cuts into its SCP blocks; it starts after the first
-                // sample, which the last block's lookup needs before it.
-                int fromRange = Math.Max(1, Math.Min(from, samples.Count - 1));
-                int toRange = Math.Min(samples.Count - 1, fromRange + SettingsCore.SampleIn10Seconds);
-                myProgressBar.ReviewPixelRange = new Enumeration.PIXEL_RANGE(zone[0].X + horizontalOffset, zone[1].X + horizontalOffset,
-                    0, samples[fromRange].Index, samples[toRange].Index, 0);
+                // The thumbs mark the 10 s from the point (near the end: up to the end); a review
+                // save cuts what they mark, moved or not, into its SCP blocks.
+                double fromPx = Math.Max(0, pointMouse.X + horizontalOffset);
+                myProgressBar.ReviewPixelRange = new Enumeration.PIXEL_RANGE(fromPx, Math.Min(fromPx + myProgressBar.PxFor10Seconds, myProgressBar.ScrollContentSize), 0, 0, 0, 0);
             }
             PlotOffLine(span);
             LaunchOnMainThread(() => myProgressBar.ScrollingZone(zone[0], zone[1], System.Drawing.Color.FromArgb(SettingsCore.ProgressbarScrollingZoneColor)));

@@ -1,9 +1,9 @@
 // The launcher: does Android's part in starting the app and no more. It installs the app (the folder of
 // its assembly) on the stand-in device, starts the activity marked MainLauncher with the caller's
 // bundle (--bundle KEY=TEXT, KEY:int=N, KEY:bool=B, put under CYRINOR_BUNDLE), and then reads input lines
-// (tap NAME [ROW], type NAME TEXT, toggle NAME, show, back, quit), running each on the main thread and
-// printing the screen after it. Broadcasts the app sends to its caller are printed, and their payload
-// saved in the device folder's received/.
+// (tap NAME [ROW], type NAME TEXT, toggle NAME, touch NAME X Y, hold NAME X Y, drag NAME DX [DY], show, back,
+// quit), running each on the main thread and printing the screen after it. Broadcasts the app sends to its
+// caller are printed, and their payload saved in the device folder's received/.
 //   dotnet run --project stubs/android/Launcher [-- --app PATH/Cyrinor.dll] [--device DIR] [--bundle ...]
 using System;
 using System.IO;

@@ -1,8 +1,9 @@
 // The launcher's input and output: finds an element on screen by its name (the x:Name of its XAML, or
 // the field or property of a control or view that holds it), taps it, types text into it or toggles it,
-// and prints what the screen shows.
+// touches or holds it at a point, drags it, and prints what the screen shows.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -85,11 +86,43 @@ namespace Launcher
                     if (i < 0) i = p.ItemsSource?.Cast<object>().Select(o => o?.ToString()).ToList().IndexOf(text) ?? -1;
                     if (i < 0) throw new InvalidOperationException("no item " + text);
                     p.SelectedIndex = i; return;
+                case DatePicker d: d.Date = DateTime.Parse(text); return;
             }
             // A control that holds one entry or picker (such as the app's viwPicker) takes the text into it.
             var inner = Shown(element).Skip(1).Where(e => e is Entry || e is Picker || e is Editor || e is SearchBar).ToList();
             if (inner.Count == 1) { Type(inner[0], text); return; }
             throw new InvalidOperationException("no text can be typed there");
+        }
+
+        /// <summary>A touch or a hold at X, Y of the element, delivered as Android does: to the innermost
+        /// control there that takes it (its SendTouch or SendHold), at the point in that control.</summary>
+        public static void Touch(Element element, string gesture, double x, double y)
+        {
+            string send = "Send" + char.ToUpper(gesture[0]) + gesture.Substring(1);
+            for (Element e = element; e != null; e = e.Parent)
+            {
+                var method = e.GetType().GetMethod(send, new[] { typeof(Point) });
+                if (method != null) { method.Invoke(e, new object[] { new Point(x, y) }); return; }
+                var scroll = e.Parent as ScrollView;
+                x += ((e as VisualElement)?.X ?? 0) - (scroll?.ScrollX ?? 0);
+                y += ((e as VisualElement)?.Y ?? 0) - (scroll?.ScrollY ?? 0);
+            }
+            throw new InvalidOperationException("nothing happens on a " + gesture + " there");
+        }
+
+        /// <summary>A drag of the element by DX, DY, through the pan gesture of the element or of one holding it.</summary>
+        public static void Drag(Element element, double dx, double dy)
+        {
+            for (Element e = element; e != null; e = e.Parent)
+            {
+                IPanGestureController pan = (e as View)?.GestureRecognizers.OfType<PanGestureRecognizer>().FirstOrDefault();
+                if (pan == null) continue;
+                pan.SendPanStarted(e, 1);
+                pan.SendPan(e, dx, dy, 1);
+                pan.SendPanCompleted(e, 1);
+                return;
+            }
+            throw new InvalidOperationException("nothing moves there");
         }
 
         public static void Toggle(Element element)
@@ -122,6 +155,7 @@ namespace Launcher
                     SearchBar s => "<" + s.Text + ">",
                     Switch s => s.IsToggled ? "(on)" : "(off)",
                     CheckBox c => c.IsChecked ? "(x)" : "( )",
+                    DatePicker d => "<" + d.Date.ToString(d.Format) + ">",
                     Picker p => "{" + (p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : p.SelectedItem) + "}",
                     ListView l => string.Join(" | ", (l.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>()).Select((o, i) => i + ": " + o)),
                     _ => null
@@ -145,19 +179,26 @@ namespace Launcher
             return name;
         }
 
-        /// <summary>Runs one input line on the screen: tap NAME [ROW], type NAME TEXT, toggle NAME, show.</summary>
+        /// <summary>Runs one input line on the screen: tap NAME [ROW], type NAME TEXT, toggle NAME, touch NAME X Y,
+        /// hold NAME X Y, drag NAME DX [DY], show.</summary>
         public static void Run(Element root, string line, TextWriter output)
         {
             string[] words = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return;
             if (words[0] == "show") { Print(root, output); return; }
-            if (words.Length < 2) throw new InvalidOperationException("usage: tap NAME [ROW] | type NAME TEXT | toggle NAME | show | back | quit");
+            if (words.Length < 2) throw new InvalidOperationException("usage: tap NAME [ROW] | type NAME TEXT | toggle NAME | touch NAME X Y | hold NAME X Y | drag NAME DX [DY] | show | back | quit");
             Element element = Find(root, words[1]) ?? throw new InvalidOperationException("no " + words[1] + " on screen");
             switch (words[0])
             {
                 case "tap": Tap(element, words.Length > 2 ? int.Parse(words[2]) : 0); break;
                 case "type": Type(element, words.Length > 2 ? words[2] : ""); break;
                 case "toggle": Toggle(element); break;
+                case "touch":
+                case "hold":
+                case "drag":
+                    double[] at = (words.Length > 2 ? words[2] : "").Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(w => double.Parse(w, CultureInfo.InvariantCulture)).Concat(new[] { 0.0, 0.0 }).ToArray();
+                    if (words[0] == "drag") Drag(element, at[0], at[1]); else Touch(element, words[0], at[0], at[1]);
+                    break;
                 default: throw new InvalidOperationException("unknown command " + words[0]);
             }
         }
