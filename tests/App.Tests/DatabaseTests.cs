@@ -18,7 +18,6 @@ namespace App.Tests
         {
             DatabaseHelper.DatabasePath = _folder;
             DatabaseHelper.DatabaseName = "test.db3";
-            DatabaseHelper.DatabaseLimit = 1000;
             Assert.True(DatabaseHelper.Create());
         }
 
@@ -105,21 +104,18 @@ namespace App.Tests
         }
 
         [Fact]
-        public void The_full_check_counts_against_the_database_limit()
+        public void Over_the_limit_the_oldest_exams_go_down_to_950()
         {
-            DatabaseHelper.DatabaseLimit = 4;
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < 1100; i++)
             {
                 Assert.True(DatabaseHelper.New(NewExam("L" + i, "Limit", new byte[] { 1, 2 })));
             }
-            Assert.Equal(3, DatabaseHelper.Count("EXAM"));
-            Assert.Equal(DatabaseHelper.DB_LIMIT.EMPTY, DatabaseHelper.IsFull());
-
-            Assert.True(DatabaseHelper.New(NewExam("L3", "Limit", new byte[] { 1, 2 })));
-            Assert.Equal(DatabaseHelper.DB_LIMIT.NEARFULL, DatabaseHelper.IsFull());
-
-            Assert.True(DatabaseHelper.New(NewExam("L4", "Limit", new byte[] { 1, 2 })));
             Assert.Equal(DatabaseHelper.DB_LIMIT.OVERLIMIT, DatabaseHelper.IsFull());
+
+            // As the save does on OVERLIMIT (MainFormView.CheckDatabaseIsFull).
+            Assert.True(DatabaseHelper.Delete(DatabaseHelper.Count("EXAM") - 950));
+            Assert.Equal(950, DatabaseHelper.Count("EXAM"));
+            Assert.Equal(DatabaseHelper.DB_LIMIT.NEARFULL, DatabaseHelper.IsFull());
         }
 
         [Fact]

@@ -37,7 +37,6 @@ namespace Cyrinor.database
         public const string DATABASE_NAME = "touchECG.db3";
         private static string databasePath = "database/";
         private const string DATABASE_PATH = "database/";
-        private static int databaseLimit = 1000;
         private const short SQL_ERROR = -1;
         private const short SQL_FETCH_ONE = 1;
 
@@ -60,15 +59,6 @@ namespace Cyrinor.database
         public static string DatabasePath
         {
             set { databasePath = value; }
-        }
-
-        /// <summary>
-        /// The exam count (DATABASE_LIMIT) that the DB_LIMIT bands are counted against; the bands
-        /// are the counts for a limit of 1000.
-        /// </summary>
-        public static int DatabaseLimit
-        {
-            set { databaseLimit = value; }
         }
 
         /// <summary>
@@ -565,14 +555,13 @@ namespace Cyrinor.database
         }
 
         /// <summary>
-        /// Maps the EXAM row count, scaled to a DatabaseLimit of 1000, to a band. EMPTY is 0, so
-        /// the additions do not change the limits: below 950 is EMPTY, 950 to 1049 is NEARFULL,
-        /// 1050 to 1099 is FULL, and 1100 or more is OVERLIMIT. For example, with a limit of 1000,
-        /// 1049 rows gives NEARFULL and 1050 gives FULL; with a limit of 500, 525 rows gives FULL.
+        /// Maps the EXAM row count to a band. EMPTY is 0, so the additions do not change the
+        /// limits: below 950 is EMPTY, 950 to 1049 is NEARFULL, 1050 to 1099 is FULL, and 1100 or
+        /// more is OVERLIMIT. For example, 1049 rows gives NEARFULL and 1050 gives FULL.
         /// </summary>
         public static DB_LIMIT IsFull()
         {
-            int examCounter = Count("EXAM") * 1000 / databaseLimit;
+            int examCounter = Count("EXAM");
 
             if (examCounter < (int)DB_LIMIT.EMPTY + (int)DB_LIMIT.NEARFULL)
             {

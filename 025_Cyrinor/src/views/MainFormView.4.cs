@@ -196,7 +196,6 @@ namespace Cyrinor.views
             // Database: made on first start, its version record checked against this software.
             DatabaseHelper.DatabasePath = SettingsCore.DatabasePath;
             DatabaseHelper.DatabaseName = SettingsCore.DatabaseName;
-            DatabaseHelper.DatabaseLimit = SettingsCore.DatabaseLimit;
             if (!DatabaseHelper.Create())
             {
                 myLogger.Error("DatabaseHelper.Create");
