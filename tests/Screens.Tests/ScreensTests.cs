@@ -103,6 +103,26 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J02b_ExamsListAnExamSavedSinceTheyWereOpened()
+        {
+            WaitForHome();
+            app.Tap("btnExam");
+            app.Tap("btnExit");
+            WaitForHome();
+            int exams = DatabaseHelper.Count("EXAM");
+            app.Tap("btnAuto");
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ACQUIRED && DatabaseHelper.Count("EXAM") == exams + 1, 40);
+            app.Tap("btnExit");
+            app.Tap("btnYes");
+            WaitForHome();
+
+            app.Tap("btnExam");
+            Assert.Equal(exams + 1, app.Main(() => ((ListView)app.Find("myDataGrid")).ItemsSource.Cast<object>().Count()));
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
         public void J03_NewPatientNeedsItsRequiredFields()
         {
             WaitForHome();

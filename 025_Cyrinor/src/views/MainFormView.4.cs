@@ -798,10 +798,7 @@ namespace Cyrinor.views
             myLogger.Debug("BEGIN");
             StopAll(false, false);
             SettingsCore.Screen = Enumeration.SCREEN.ARCHIVE;
-            if (listExams == null)
-            {
-                listExams = new ObservableCollection<IExam>(DatabaseHelper.SelectAll_Exams());
-            }
+            listExams = new ObservableCollection<IExam>(DatabaseHelper.SelectAll_Exams());
             myArchive = new PageArchiveView(new cntArchive());
             myArchive.Exams = listExams;
             myTop.SetMessage(Enumeration.LOG_LEVEL.NORMAL, ResourceLocalizer.LocalizeString("mainformview.search"));
