@@ -357,6 +357,25 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J13a_PluginPasswordTypedInTheSettingsIsSavedAfterAPluginJob()
+        {
+            StartAtHome();
+            app.Tap("btnSettings");
+            app.Type("txtPin", "1234");
+            app.Tap("btnYes");
+            app.Tap("btnConnectivity");
+            app.Type("pickPluginConfiguration", app.Main(() => MainFormView.myTouchPlugins.Single(p => p.Name == Session.WEB_APP).Description));
+            app.Type("txtPassword", "corrected");
+            // What the plug-in worker does after each job.
+            app.Main(() => app.Activity.RefreshPluginSettings());
+            app.Tap("btnSaveSettings");
+
+            Assert.Equal("corrected", app.Main(() => SettingsCore.TouchPlugSettings[Session.WEB_APP + ".Password"]));
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
         public void J99_QuitReturnsTheScpAndThePdfToTheCaller()
         {
             StartAtHome();

@@ -1198,24 +1198,26 @@ namespace Cyrinor.views
         #region plug-ins
 
         /// <summary>
-        /// Gives every plug-in its settings again (those stored, the caller's overrides, the
-        /// connectivity, cart and departments in force) and starts the plug-in worker when it is not
-        /// running (the settings save stops it). The worker itself calls this after each job.
+        /// Gives every plug-in the connectivity, cart and departments in force. When the plug-in
+        /// worker is not running (at start, and after the settings save, which stops it) it also
+        /// gives them their stored settings with the caller's overrides and starts the worker. The
+        /// worker itself calls this after each job; what is typed on a plug-in's settings page then
+        /// stays in its settings until the settings save stores it.
         /// </summary>
         public void RefreshPluginSettings()
         {
             myLogger.Trace("BEGIN");
-            foreach (ITouchPlug plug in myTouchPlugins)
-            {
-                plug.Settings = SettingsCore.ParseTouchPlugSetting(plug);
-                SettingsCore.OverridePluginSettings(plug, true);
-            }
             if (myDatabaseExam != null)
             {
                 SetSETTINGSPlugin();
             }
             if (progressPlugin == null)
             {
+                foreach (ITouchPlug plug in myTouchPlugins)
+                {
+                    plug.Settings = SettingsCore.ParseTouchPlugSetting(plug);
+                    SettingsCore.OverridePluginSettings(plug, true);
+                }
                 waitHandleProgressPlugin = new AutoResetEvent(false);
                 progressPlugin = new ProgressPlugin(this, SettingsCore.AutoSend);
                 threadProgressPlugin = new Thread(progressPlugin.Start) { IsBackground = true, Name = "ProgressPlugin" };
