@@ -103,6 +103,25 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J02a_WorkingListOrderShowsTheSexOfThePatient()
+        {
+            WaitForHome();
+            app.Tap("btnWorkingList");
+            app.WaitFor(() => ((ListView)app.Find("myDataGrid")).ItemsSource?.Cast<object>().Count() == 2, 30);
+            app.Tap("myDataGrid");
+            app.Tap("myDataGrid");
+
+            // The first time the patient form is shown, before it was ever laid out.
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.UPDATE, 10);
+            Assert.Contains(app.Main(() => ((viwPicker)app.Find("rdoGender")).SelectedTag), new[] { "SEX_MALE", "SEX_FEMALE" });
+            app.Tap("btnExit");
+            WaitForHome();
+            // The worklist's pop-ups are through before the next job shows its own.
+            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.received_count")), 20);
+            app.WaitFor(() => !app.Activity.frmPopUp.IsVisible, 10);
+        }
+
+        [Fact]
         public void J02b_ExamsListAnExamSavedSinceTheyWereOpened()
         {
             WaitForHome();

@@ -582,8 +582,9 @@ namespace Cyrinor.views
         }
         /// <summary>
         /// Builds the tab buttons and every field of the three tabs (all static, so a new call
-        /// replaces the fields for every instance), fills the age unit picker and wires the focus
-        /// handlers that keep age, unit and birth date consistent.
+        /// replaces the fields for every instance), fills the sex, race and age unit pickers (so
+        /// Load can select an exam's values before the page is first laid out) and wires the
+        /// focus handlers that keep age, unit and birth date consistent.
         /// </summary>
         private void InitializeControl()
         {
@@ -593,7 +594,9 @@ namespace Cyrinor.views
             txtFirstname = new Entry();
             txtLastname = new Entry();
             rdoGender = new viwPicker { Name = "rdoGender" };
+            rdoGender.Add(typeof(Enumeration.PATIENT_GENDER));
             rdoRace = new viwPicker { Name = "rdoRace" };
+            rdoRace.Add(typeof(Enumeration.PATIENT_RACE));
             txtAddress = new Entry();
             txtCity = new Entry();
             txtAge = new Entry { Keyboard = Keyboard.Numeric };
