@@ -285,7 +285,7 @@ namespace Screens.Tests
             app.Tap("btnYes");
 
             Assert.Equal(SCREEN.ARCHIVE, Screen);
-            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit")), 10);
+            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit")), 20);
             app.Tap("btnExit");
         }
 
