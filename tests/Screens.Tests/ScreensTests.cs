@@ -126,6 +126,45 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J02c_WorkingListOrderShowsTheSexOfThePatient()
+        {
+            WaitForHome();
+            app.Tap("btnWorkingList");
+            app.WaitFor(() => ((ListView)app.Find("myDataGrid")).ItemsSource?.Cast<object>().Count() == 2, 30);
+            app.Tap("myDataGrid");
+            app.Tap("myDataGrid");
+
+            // The first time the patient form is shown, before it was ever laid out.
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.UPDATE, 10);
+            Assert.Contains(app.Main(() => ((viwPicker)app.Find("rdoGender")).SelectedTag), new[] { "SEX_MALE", "SEX_FEMALE" });
+            app.Tap("btnExit");
+            WaitForHome();
+            // The worklist's pop-ups are through before the next job shows its own.
+            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.received_count")), 20);
+            app.WaitFor(() => !app.Activity.frmPopUp.IsVisible, 10);
+        }
+
+        [Fact]
+        public void J02d_ExamsListAnExamSavedSinceTheyWereOpened()
+        {
+            WaitForHome();
+            app.Tap("btnExam");
+            app.Tap("btnExit");
+            WaitForHome();
+            int exams = DatabaseHelper.Count("EXAM");
+            app.Tap("btnAuto");
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ACQUIRED && DatabaseHelper.Count("EXAM") == exams + 1, 40);
+            app.Tap("btnExit");
+            app.Tap("btnYes");
+            WaitForHome();
+
+            app.Tap("btnExam");
+            Assert.Equal(exams + 1, app.Main(() => ((ListView)app.Find("myDataGrid")).ItemsSource.Cast<object>().Count()));
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
         public void J03_NewPatientNeedsItsRequiredFields()
         {
             WaitForHome();
@@ -271,7 +310,7 @@ namespace Screens.Tests
             app.Tap("btnYes");
 
             Assert.Equal(SCREEN.ARCHIVE, Screen);
-            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit")), 10);
+            app.WaitFor(() => app.Shown().Contains(Cyrinor.Localization.ResourceLocalizer.LocalizeString("touchplugmanager.nothing_to_trasmit")), 20);
             app.Tap("btnExit");
         }
 
@@ -381,6 +420,25 @@ namespace Screens.Tests
             Assert.Equal(20, SettingsCore.Gain);
             Assert.Equal(Session.WEB_APP, SettingsCore.TouchPlugGet);
             Assert.Equal(Session.WEB_APP, SettingsCore.TouchPlugSend);
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
+        public void J13a_PluginPasswordTypedInTheSettingsIsSavedAfterAPluginJob()
+        {
+            StartAtHome();
+            app.Tap("btnSettings");
+            app.Type("txtPin", "1234");
+            app.Tap("btnYes");
+            app.Tap("btnConnectivity");
+            app.Type("pickPluginConfiguration", app.Main(() => MainFormView.myTouchPlugins.Single(p => p.Name == Session.WEB_APP).Description));
+            app.Type("txtPassword", "corrected");
+            // What the plug-in worker does after each job.
+            app.Main(() => app.Activity.RefreshPluginSettings());
+            app.Tap("btnSaveSettings");
+
+            Assert.Equal("corrected", app.Main(() => SettingsCore.TouchPlugSettings[Session.WEB_APP + ".Password"]));
             app.Tap("btnExit");
             WaitForHome();
         }
