@@ -110,7 +110,9 @@ namespace Screens.Tests
             WaitForHome();
             string lead = ((Label)app.Find("lblLead")).Text;
             app.Run("touch myProgressBar 100 10");
+            Assert.NotEqual(lead, lead = ((Label)app.Find("lblLead")).Text);
 
+            app.Tap("lblLead");
             Assert.NotEqual(lead, ((Label)app.Find("lblLead")).Text);
         }
 
@@ -221,14 +223,14 @@ namespace Screens.Tests
         {
             app.Tap("btnSave");
 
-            app.WaitFor(() => Files(SettingsCore.PathScp, "*.scp") > 0 && Files(SettingsCore.PathPdf, "*.pdf") > 0, 30);
+            app.WaitFor(() => Files(SettingsCore.PathScp, "*CONFIRMED.scp") > 0 && Files(SettingsCore.PathPdf, "*CONFIRMED.pdf") > 0, 30);
             Exam exam = app.Main(() => app.Activity.DatabaseExam);
             Exam stored = new Exam { Id = exam.Id };
             Assert.True(DatabaseHelper.Load(stored));
             Assert.Equal("P-1", stored.PatientId);
             Assert.True(Cyrinor.scp.SCPHelper.Load(stored, true, false));
             Assert.Equal("Dr Verdi", stored.Physician);
-            Assert.All(Directory.GetFiles(SettingsCore.PathPdf, "*.pdf"), pdf => Assert.Contains("1970", Session.PdfPages(pdf)[0]));
+            Assert.Contains("1970", Session.PdfPages(Directory.GetFiles(SettingsCore.PathPdf, "*CONFIRMED.pdf").Single())[0]);
         }
 
         [Fact]

@@ -31,6 +31,10 @@ namespace Cyrinor.controls
 		{
 			InitializeComponent();
 			myProgressBar.Aspect = Aspect.Fill;
+			// A tap on the lead's name takes the next rhythm lead.
+			var tapLead = new TapGestureRecognizer();
+			tapLead.Tapped += myProgressBar.ChangeLeadRhytm;
+			lblLead.GestureRecognizers.Add( tapLead );
 		}
 
 		public void Initialize()
