@@ -97,6 +97,27 @@ namespace Plugins.Tests
         }
 
         [Fact]
+        public async Task AnOrderScheduledInHoursAndMinutesIsDownloadedWithItsTime()
+        {
+            string worklist = Path.Combine(PluginFolder.Root, "worklist-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(worklist, "[ { \"AccessionNumber\": \"ACC-3001\", \"PatientID\": \"PAT-0004\", \"LastName\": \"Neri\", "
+                + "\"Birthdate\": \"19800101\", \"ScheduledDate\": \"20240612\", \"ScheduledTime\": \"0930\" } ]");
+            await using (WorklistServer server = new WorklistServer(USER, PASSWORD, worklist, _uploads))
+            {
+                ITouchPlug plugin = WebPlugin(PASSWORD);
+                plugin.Settings.Parameters[PluginFolder.WEB_APP + ".Url"] = await server.StartAsync();
+
+                IPluginContext order = Assert.Single(plugin.Get());
+
+                using (SCP2000 scp = SCP2000.SCPDecode(order.scp, false))
+                {
+                    Assert.Equal("Neri", scp.SCPGetString(TAGS.LASTNAME));
+                    Assert.Equal(new DateTime(2024, 6, 12, 9, 30, 0), scp.SCPGetDate(TAGS.EXAMHDATE));
+                }
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsReportedAsAuthorizationDeniedAndNoServerAsCannotConnect()
         {
             ITouchPlug plugin = WebPlugin("wrong");

@@ -45,8 +45,9 @@ namespace Cyrinor.scp
       if (mwlItem.Birthdate != null && mwlItem.Birthdate.Length == 8)
       {
         //get the Birthdate from the string data
-        DateTime birthdate = DateTime.ParseExact(mwlItem.Birthdate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
-        scp.SCPPutDateTime(SCPDefs.TAGS.DATE_OF_BIRTH, birthdate);
+        DateTime birthdate;
+        if (DateTime.TryParseExact(mwlItem.Birthdate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out birthdate))
+          scp.SCPPutDateTime(SCPDefs.TAGS.DATE_OF_BIRTH, birthdate);
       }
       if ((mwlItem.ExtraInfo != null) && (mwlItem.ExtraInfo.Length != 0))
       {
@@ -137,15 +138,18 @@ namespace Cyrinor.scp
       {
         if (!String.IsNullOrEmpty(mwlItem.ScheduledTime))
         {
-          // A date and time such as "20240101" plus "093000" is parsed as "yyyyMMdd HHmmss". Any
-          // other layout throws.
-          DateTime birthdate = DateTime.ParseExact(mwlItem.ScheduledDate + " " + mwlItem.ScheduledTime, "yyyyMMdd HHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None);
-          scp.SCPPutDateTime(SCPDefs.TAGS.ECG_DATE, birthdate);
+          // A date and time such as "20240101" plus "093000" is parsed as "yyyyMMdd HHmmss";
+          // fractional seconds or hours and minutes only are also accepted. Any other layout is
+          // not written.
+          DateTime birthdate;
+          if (DateTime.TryParseExact(mwlItem.ScheduledDate + " " + mwlItem.ScheduledTime, new[] { "yyyyMMdd HHmmss", "yyyyMMdd HHmmss.FFFFFF", "yyyyMMdd HHmm" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out birthdate))
+            scp.SCPPutDateTime(SCPDefs.TAGS.ECG_DATE, birthdate);
         }
         else
         {
-          DateTime birthdate = DateTime.ParseExact(mwlItem.ScheduledDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None);
-          scp.SCPPutDateTime(SCPDefs.TAGS.ECG_DATE, birthdate);
+          DateTime birthdate;
+          if (DateTime.TryParseExact(mwlItem.ScheduledDate, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out birthdate))
+            scp.SCPPutDateTime(SCPDefs.TAGS.ECG_DATE, birthdate);
         }
       }
       if (!String.IsNullOrEmpty(mwlItem.VisitId))
