@@ -301,7 +301,7 @@ namespace Cyrinor.tools
     {
       if (_token.TargetType != TARGET_TYPE.FILE_SYSTEM)
         return ERROR_CODES.INVALID_ARGS;
-      // Files are created as folder plus file name with no separator added, so the folder should
+      // Files are created by combining the folder and the file name, so the folder may or may not
       // end with a path separator.
       string sPathFolder = _token.Target.ToString();
 
@@ -360,7 +360,7 @@ namespace Cyrinor.tools
       {
 
         // File.Create overwrites any existing file with the same name.
-        fs = System.IO.File.Create(sPathFile + sPatientNameFile, 2048);
+        fs = System.IO.File.Create(Path.Combine(sPathFile, sPatientNameFile), 2048);
 
         bw = new System.IO.BinaryWriter(fs);
         if (scp_record != null)
