@@ -127,8 +127,8 @@ namespace Cyrinor.ECGXmlLibrary
             Ecg = Ecg.FromXmlElement(source.Element(XName.Get("Ecg", "")));
             Annotations = Annotations.FromXmlElement(source.Element(XName.Get("Annotations", "")));
             Measures = Measures.FromXmlElement(source.Element(XName.Get("Measures", "")));
-            // Any Original read from the document is replaced later when RecursiveSetLoaded runs
-            // after loading.
+            // An Original read from the document is kept; RecursiveSetLoaded builds one only when
+            // it is missing.
             Original = Original.FromXmlElement(source.Element(XName.Get("Original", "")));
             OrderInformation = OrderInformation.FromXmlElement(source.Element(XName.Get("OrderInformation", "")));
         }
@@ -192,11 +192,11 @@ namespace Cyrinor.ECGXmlLibrary
 
         internal override void RecursiveSetLoaded()
         {
-            // Rebuilt on every load from the loaded Annotations measures and Measures, so it
-            // refers to the same objects as those properties and any Original from the document is
-            // dropped. This runs before the base call so the new Original is marked loaded as
+            // Built on load only when the document holds no Original, from the loaded Annotations
+            // measures and Measures, so it refers to the same objects as those properties. This
+            // runs before the base call so the new Original is marked loaded as
             // well.
-            Original = new Original()
+            Original = Original ?? new Original()
             {
                 EcgMeasures = this.Annotations?.Measures,
                 Measures = this.Measures,

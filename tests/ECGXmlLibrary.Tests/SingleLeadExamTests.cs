@@ -89,6 +89,18 @@ namespace ECGXmlLibrary.Tests
         }
 
         [Fact]
+        public void OriginalStoredInTheDocumentKeepsItsValuesWhenTheMeasuresWereEdited()
+        {
+            var doc = XElement.Parse(SingleLeadExam.FromXml(NewExam().ToXml()).ToXml());
+            doc.Element("Measures").Element("SystolicBP").Value = "130";
+
+            var read = SingleLeadExam.FromXml(doc.ToString());
+
+            Assert.Equal(130, read.Measures.SystolicBP.Value);
+            Assert.Equal(120, read.Original.Measures.SystolicBP.Value);
+        }
+
+        [Fact]
         public void DocumentMissingARequiredElementIsRefused()
         {
             var doc = XElement.Parse(NewExam().ToXml());
