@@ -84,6 +84,7 @@ namespace Cyrinor.Engine.Acquisition
             // (about 10 polls).
             while (_stopReallyCoreRunnerThread == false)
             {
+                if (!_coreRunnerThread.IsAlive) break;
                 if (waitCnt >= STOP_TIMEOUT_MS && _coreRunnerThread.IsAlive)
                 {
                     // The thread cannot be aborted on .NET; it ends after its current Run.
