@@ -17,7 +17,7 @@ namespace Cyrinor.Engine.Acquisition
         readonly int[] _quadValueN = new int[] { 200, 500, 300, 300, 300, 300, 300, 300 };
         ushort _channelCount = 8;
 
-        DateTime _dtpVirtual;
+        DateTime _dtpVirtual = DateTime.Now;
         public DummySampleProducer(float samplesIn1ms, ushort channelCount)
         {
             this._samplesIn1ms = samplesIn1ms;
