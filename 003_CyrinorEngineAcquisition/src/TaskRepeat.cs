@@ -31,6 +31,8 @@ namespace Cyrinor.Engine.Acquisition
             _task = Task.Factory.StartNew(
                 () =>
                 {
+                    try
+                    {
                     while (true)
                     {
                         // Waiting happens first, so the first action runs after one pollInterval,
@@ -38,12 +40,15 @@ namespace Cyrinor.Engine.Acquisition
                         if (_tokenSource.Token.WaitCancellationRequested(pollInterval)) break;
                         action();
                     }
-                    // State is cleared only when the loop exits normally. If action throws,
-                    // IsRunning stays true.
+                    }
+                    finally
+                    {
+                    // State is cleared whenever the loop exits, including when action throws.
                     IsRunning = false;
                     _tokenSource = null;
                     _task = null;
-                }, _tokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+                    }
+                }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
     }
 }
