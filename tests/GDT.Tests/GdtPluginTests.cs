@@ -133,6 +133,21 @@ namespace GDT.Tests
         }
 
         [Fact]
+        public void RequestsBesideAFileThatIsNotARequestAreKeptUntilTheyCanBeImported()
+        {
+            ITouchPlug plugin = Plugin("stray");
+            string folder = Path.Combine(Root, "stray", "in");
+            File.WriteAllBytes(Path.Combine(folder, "request1.gdt"), GdtFile.Request(3, (3000, "4711"), (3101, "Müller")));
+            File.WriteAllText(Path.Combine(folder, "note.txt"), "not a GDT file\r\n");
+            File.WriteAllBytes(Path.Combine(folder, "request2.gdt"), GdtFile.Request(3, (3000, "4712"), (3101, "Rossi")));
+
+            Assert.Throws<PluginException>(() => plugin.Get());
+            File.Delete(Path.Combine(folder, "note.txt"));
+
+            Assert.Equal(2, plugin.Get().Count);
+        }
+
+        [Fact]
         public void TheSettingsViewEditsTheFoldersAndThePdfSwitch() => Widgets.Tests.FormsHost.Run(() =>
         {
             ITouchPlug plugin = Plugin("view");

@@ -215,20 +215,24 @@ namespace Cyrinor.plugin.views
                 // Every file in the folder is read, whatever its extension, and each one must
                 // parse as GDT or the whole import stops.
                 var filesIN = folderIN.GetFiles("*.*");
+                List<string> parsedPaths = new List<string>();
                 for (int i = 0; i < filesIN.Length; i++)
                 {                    
                     string filePathIN = pathFolderIn + filesIN[i].Name;
                     // The stream is closed before File.Delete because an open handle keeps the
-                    // file from being deleted. Each file is removed right after it is parsed, so
-                    // if a later file fails, the earlier ones are already gone and the contexts
-                    // built so far are not returned.
+                    // file from being deleted. Files are removed only after every file has been
+                    // parsed, so if a later file fails, none of them are deleted.
                     using (FileStream fs = new FileStream(filePathIN, FileMode.Open))
                     {
                         PluginContext context = new PluginContext(GDTToScp.GdtToScp(fs));
                         contexts.Add(context);
                         fs.Dispose();
-                        File.Delete(filePathIN);
+                        parsedPaths.Add(filePathIN);
                     }
+                }
+                foreach (string parsedPath in parsedPaths)
+                {
+                    File.Delete(parsedPath);
                 }
             }
             catch (GDTUncompatibleFileEx cfe)
