@@ -11,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Mivoza.Pdf;
 using Mivoza.Pdf.FlowDocument;
@@ -208,6 +209,7 @@ namespace Cyrinor.HtmlToPDF
         // inStream: Input stream of the html file to be converted.
         // outStream: Output stream of the PDF file.
         // tokenValues: Dictionary of Tokens and their values.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private static void _ConvertToPDF(Stream inStream,
             Stream outStream, Dictionary<string, string> tokenValues,
             PdfPageImageFormat? imageFormat,
@@ -1104,6 +1106,8 @@ namespace Cyrinor.HtmlToPDF
                 {
                     imageData = client.DownloadData(imageUri);
                 }
+
+                imageFormat = string.Empty;
             }
 
             // Different Image types.
