@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Cyrinor.Localization;
 
 namespace Localization.Tests
@@ -29,6 +31,30 @@ namespace Localization.Tests
 
             Assert.Equal("Settings saved", ResourceLocalizer.LocalizeString("mainformview.setting_saved"));
             Assert.Equal("en_GB", ResourceLocalizer.Language);
+        }
+
+        [Fact]
+        public void AFormWithoutItemsDoesNotStopTheFileFromLoading()
+        {
+            string own = ResourceLocalizer.ResourcePath;
+            ResourceLocalizer.ResourcePath = LanguageFolder("<Form Name=\"pagesettingsview\" /><Strings><Item Name=\"pagesettingsview.language\"><Value Language=\"en_GB\">Sprache</Value></Item></Strings>");
+            try
+            {
+                Assert.Equal("Sprache", ResourceLocalizer.LocalizeString("pagesettingsview.language"));
+            }
+            finally
+            {
+                ResourceLocalizer.ResourcePath = own;
+            }
+        }
+
+        /// <summary>A folder holding a language file that defines en_GB with the given forms and strings.</summary>
+        private static string LanguageFolder(string content)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "Localization.Tests." + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "LanguageFile.xml"), "<LanguageFile><DefinedLanguages><Item Language=\"en_GB\" /></DefinedLanguages>" + content + "</LanguageFile>");
+            return folder;
         }
 
         [Fact]

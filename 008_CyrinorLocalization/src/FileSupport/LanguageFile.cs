@@ -117,6 +117,14 @@ namespace Cyrinor.Localization.FileSupport
                     lang_file.Forms = new LocalizableObjects[0];
                 }
 
+                foreach (LocalizableObjects form in lang_file.Forms)
+                {
+                    if (form.Items == null)
+                    {
+                        form.Items = new LocalizableObjectsItem[0];
+                    }
+                }
+
                 if (lang_file.Strings == null)
                 {
                     lang_file.Strings = new LocalizableObjects();
@@ -160,7 +168,7 @@ namespace Cyrinor.Localization.FileSupport
 
         /// <summary>
         /// Each Form must have a non-null Items array, otherwise Array.Sort throws; DoDeserialize
-        /// does not supply defaults for the forms themselves.
+        /// supplies empty defaults for the forms themselves.
         /// </summary>
         private void Sort()
         {
@@ -258,12 +266,12 @@ namespace Cyrinor.Localization.FileSupport
         private string nameField;
 
         /// <summary>
-        /// Grows the array by one on each call, so adding n values costs O(n^2); it throws if
-        /// LocalizedValues is null.
+        /// Grows the array by one on each call, so adding n values costs O(n^2); if
+        /// LocalizedValues is null a new one-element array is created.
         /// </summary>
         public void Add(LocalizableObjectsItemValue item)
         {
-            Array.Resize<LocalizableObjectsItemValue>(ref valueField, valueField.Length + 1);
+            Array.Resize<LocalizableObjectsItemValue>(ref valueField, valueField == null ? 1 : valueField.Length + 1);
             valueField[valueField.Length - 1] = item;
         }
 
