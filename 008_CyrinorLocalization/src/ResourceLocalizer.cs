@@ -28,16 +28,17 @@ namespace Cyrinor.Localization
         /// Null means "not loaded yet"; setting Language or ResourcePath resets it to null so that
         /// the next access reloads and trims the file again.
         /// </summary>
-        private static LanguageFile _lang_file = null;
+        private static volatile LanguageFile _lang_file = null;
         private static string _current_language;
         private static string _resource_dir;
         private static bool _langfile_create_enabled = false;
         private static string _language_file = "LanguageFile.xml";
         /// <summary>
         /// Set while InitLocalizer is loading, so that a concurrent caller polls instead of loading
-        /// a second time; it is a plain bool with no lock.
+        /// a second time; it is claimed under _load_lock.
         /// </summary>
-        private static bool _onLoading = false;
+        private static volatile bool _onLoading = false;
+        private static readonly object _load_lock = new object();
         #region Localization debug support
 
         public LanguageFile Lang_file
@@ -96,10 +97,18 @@ namespace Cyrinor.Localization
         public static bool InitLocalizer()
         {
             string default_language;
+            bool wait_other;
 
-            if (_lang_file != null) return true;
+            if (_lang_file != null && !_onLoading) return true;
 
-            if (_onLoading)
+            lock (_load_lock)
+            {
+                if (_lang_file != null && !_onLoading) return true;
+                wait_other = _onLoading;
+                if (!wait_other) _onLoading = true;
+            }
+
+            if (wait_other)
             {
                 // Another thread is doing the same job: wait for its completion
                 int waited = 0;
@@ -117,8 +126,8 @@ namespace Cyrinor.Localization
                 else throw new ApplicationException("error on InitLocalizer");
             }
             
-            _onLoading = true;
-
+            try
+            {
             string langf = System.IO.Path.Combine(_resource_dir, _language_file);
             if (!System.IO.File.Exists(langf))
             {
@@ -199,6 +208,13 @@ namespace Cyrinor.Localization
             _onLoading = false;
 
             return true;
+            }
+            catch
+            {
+                _lang_file = null;
+                _onLoading = false;
+                throw;
+            }
         }
 
         private static string GetCurLangItemValue(LocalizableObjectsItem item)
@@ -260,7 +276,8 @@ namespace Cyrinor.Localization
         /// <returns>Image</returns>
         public static Image LoadImageFromAppearanceStore(string name)
         {
-            InitLocalizer();
+            if (!InitLocalizer() && _current_language == null)
+                return null;
 
             // Images are looked up in a subfolder named after the current language, e.g. <resource
             // dir>/en/name; if the file is missing, null is returned instead of throwing.

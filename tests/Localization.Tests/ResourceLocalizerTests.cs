@@ -48,6 +48,23 @@ namespace Localization.Tests
             }
         }
 
+        [Fact]
+        public void AFileThatFailsToLoadDoesNotBlockTheNextLoad()
+        {
+            string own = ResourceLocalizer.ResourcePath;
+            ResourceLocalizer.ResourcePath = LanguageFolder("<Strings><Item Name=\"pagesettingsview.language\" /></Strings>");
+            try
+            {
+                Assert.ThrowsAny<Exception>(() => ResourceLocalizer.LocalizeString("pagesettingsview.language"));
+            }
+            finally
+            {
+                ResourceLocalizer.ResourcePath = own;
+            }
+
+            Assert.Equal("Language", ResourceLocalizer.LocalizeString("pagesettingsview.language"));
+        }
+
         /// <summary>A folder holding a language file that defines en_GB with the given forms and strings.</summary>
         private static string LanguageFolder(string content)
         {
