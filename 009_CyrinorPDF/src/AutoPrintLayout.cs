@@ -267,9 +267,9 @@ namespace Cyrinor.PDF
         /// <returns></returns>
         public int getFixedLeadLengthSample(int r, int c, int samples_duration_ms)
         {
-            // The length is fixed at 10000 ms for every cell, whatever the column. At 2 ms per
-            // sample this gives 5000 samples.
-            return 10000 / samples_duration_ms;
+            // The 10000 ms recording is split evenly across the columns. At 2 ms per sample a
+            // single-column cell gives 5000 samples.
+            return 10000 / Groups / samples_duration_ms;
         }
 
         /// <summary>
