@@ -58,9 +58,14 @@ namespace Cyrinor.PDF
                 output.Add(input[index - decimation + 1]);
             }
             // Interior points only: block start and end are excluded, so decimation 5 yields 3
-            // points. With decimation 2 the range is empty and min/max stay at the sentinel
-            // values.
+            // points. With decimation 2 the range is empty and only the block's own points are
+            // kept.
             List<PointF> range = input.GetRange(index - decimation + 1 + 1, decimation - 2);
+            if (range.Count == 0)
+            {
+                output.Add(points[index]);
+                return output;
+            }
 
 
             output.AddRange(ParseMin(range));
