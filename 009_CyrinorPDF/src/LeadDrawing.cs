@@ -387,15 +387,14 @@ namespace  Cyrinor.PDF
 
             int nelementi = 0;
             //Delete channels rhythm null
-            for (int chCounter = 0; chCounter < yvalues.Length; chCounter++)
+            for (int chCounter = yvalues.Length - 1; chCounter >= 0; chCounter--)
             {
-                if (yvalues[chCounter] == null)
-                {
-                    nelementi++;
-                }
+                if (yvalues[chCounter] != null)
+                    break;
+                nelementi++;
             }
-            // Resize keeps the leading entries and drops the tail, so the null slots are expected
-            // after the filled ones.
+            // Resize keeps the leading entries and drops the tail, so only the trailing null
+            // slots are counted; null slots in the middle stay and are skipped below.
             Array.Resize(ref yvalues, yvalues.Length - nelementi);
 
             //Decimation plot
@@ -419,7 +418,7 @@ namespace  Cyrinor.PDF
                     // current index i and the step.
                     for (int ch = 0; ch < yvalues.Length; ch++)
                     {
-                        _yvalues[ch] = Decimation.MaxMin(yvalues[ch], i, timestep).ToArray();
+                        _yvalues[ch] = yvalues[ch] == null ? null : Decimation.MaxMin(yvalues[ch], i, timestep).ToArray();
                     }
                 }
             }
@@ -525,6 +524,8 @@ namespace  Cyrinor.PDF
                     }
 
                 }
+                if (_yvalues[idx] == null)
+                    continue;
                 channels[idx].StartDrawLines(document, _yvalues[idx]
                                                     , 0
                                                     , null
