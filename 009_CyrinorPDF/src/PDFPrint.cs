@@ -127,7 +127,7 @@ namespace Cyrinor.PDF
 
             set
             {
-                if (_currentPageNumber > DocumentPages)
+                if (value > DocumentPages)
                 {
                     throw new ApplicationException("currentPage cannot be greater than document pages");
                 }
