@@ -41,6 +41,7 @@ namespace Cyrinor.PDF
             else
             {
                 //htmlfile
+                this.CustomReportHTML?.Dispose();
                 destination = Path.Combine(XmlConfigurationPath, "CustomReport.html");
                 if (File.Exists(destination))
                 {
@@ -52,15 +53,18 @@ namespace Cyrinor.PDF
                     Stream customReportResource = Assembly.GetExecutingAssembly().GetManifestResourceStream(RES_ROOT_PATH + "CustomReport.html");
                     // CreateNew throws if the file already exists, so the default is only ever
                     // written when the existence check just above found nothing.
-                    FileStream fStreamLista = new FileStream(destination, FileMode.CreateNew);
-                    // Rewinds the resource so the whole embedded template is copied even if the
-                    // stream was read before.
-                    customReportResource.Seek(0, SeekOrigin.Begin);
-                    customReportResource.CopyTo(fStreamLista);
-                    this.CustomReportHTML = fStreamLista;
+                    using (FileStream fStreamLista = new FileStream(destination, FileMode.CreateNew))
+                    {
+                        // Rewinds the resource so the whole embedded template is copied even if the
+                        // stream was read before.
+                        customReportResource.Seek(0, SeekOrigin.Begin);
+                        customReportResource.CopyTo(fStreamLista);
+                    }
+                    customReportResource.Dispose();
+                    this.CustomReportHTML = File.OpenRead(destination);
                 }
-                // Both branches end with the stream set as the template. After CopyTo the stream
-                // sits at its end, so it must be rewound before the converter reads it.
+                // Both branches end with the stream set as the template. It is rewound before
+                // the converter reads it.
                 this.CustomReportHTML.Position = 0;
             }
         }
@@ -485,7 +489,7 @@ namespace Cyrinor.PDF
             stringbodypositiony += stringHeight;
 
             //Refert
-            tmpString = PdfData.Interpretation;
+            tmpString = PdfData.Interpretation ?? string.Empty;
             // Carriage returns become spaces while line feeds stay, so CRLF text breaks once per
             // line in DrawString.
             tmpString = tmpString.Replace('\r', ' ');
