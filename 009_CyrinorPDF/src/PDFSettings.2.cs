@@ -33,7 +33,7 @@ namespace Cyrinor.PDF
             if (File.Exists(destination))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(CustomReportSettings));
-                using (FileStream fs = new FileStream(destination, FileMode.Open))
+                using (FileStream fs = new FileStream(destination, FileMode.Open, FileAccess.Read))
                 {
                     this.CustomReportXML = (CustomReportSettings)serializer.Deserialize(fs);
                 }
@@ -115,7 +115,7 @@ namespace Cyrinor.PDF
             // ImageLogo is a path relative to the configuration folder.
             if (File.Exists(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageLogo)))
             {
-                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageLogo), FileMode.Open))
+                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageLogo), FileMode.Open, FileAccess.Read))
                 {
                     try
                     {
@@ -137,7 +137,7 @@ namespace Cyrinor.PDF
             Size imgheader = new Size();
             if (File.Exists(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageHeader.ImagePath)))
             {
-                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageHeader.ImagePath), FileMode.Open))
+                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageHeader.ImagePath), FileMode.Open, FileAccess.Read))
                 {
                     try
                     {

@@ -42,6 +42,8 @@ namespace Cyrinor.PDF
             bool fontbold_Strikethrough = fontregular.Strikethrough;
             double fontbold_StrikethroughOffset = fontregular.StrikethroughOffset;
             PdfTextRenderingMode fontbold_TextRenderingMode = fontregular.TextRenderingMode;
+            double fontboldSavedSize = fontbold.Size;
+            bool fontboldSavedUnderline = fontbold.Underline;
 
             //if logo exist
             string path = System.IO.Path.Combine(XmlConfigurationPath, CustomReportXML.ImageLogo);
@@ -50,7 +52,7 @@ namespace Cyrinor.PDF
             {
                 // The file is opened only when it exists. An image that fails to decode is logged
                 // and skipped, so the logo size stays 0 and the custom lines use the full width.
-                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open))
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
                 {
                     // The configured name is lowercased in place so the extension checks ignore
                     // case. A name with any other extension draws nothing.
@@ -104,7 +106,7 @@ namespace Cyrinor.PDF
             path = System.IO.Path.Combine(XmlConfigurationPath, CustomReportXML.ImageHeader.ImagePath);
             if (System.IO.File.Exists(path))
             {
-                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open))
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
                 {
                     CustomReportXML.ImageHeader.ImagePath = CustomReportXML.ImageHeader.ImagePath.ToLower();
                     if (CustomReportXML.ImageHeader.ImagePath.EndsWith(".jpg"))
@@ -571,6 +573,8 @@ namespace Cyrinor.PDF
             fontregular.Strikethrough = fontbold_Strikethrough;
             fontregular.StrikethroughOffset = fontbold_StrikethroughOffset;
             fontregular.TextRenderingMode = fontbold_TextRenderingMode;
+            fontbold.Size = fontboldSavedSize;
+            fontbold.Underline = fontboldSavedUnderline;
 
             // The footer for the last page is drawn after the fonts are restored.
             DrawCustomReportFooter(page, XmlConfigurationPath, size, pagenumber, fontregular);
