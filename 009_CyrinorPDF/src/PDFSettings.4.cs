@@ -64,7 +64,7 @@ namespace Cyrinor.PDF
             // A missing footer image is not an error; only the page number is drawn.
             if (File.Exists(Path.Combine(path, CustomReportXML.ImageFooter)))
             {
-                using (FileStream stream = new FileStream(Path.Combine(path, CustomReportXML.ImageFooter), FileMode.Open))
+                using (FileStream stream = new FileStream(Path.Combine(path, CustomReportXML.ImageFooter), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     // The name is lower-cased in the shared settings after the file is opened, so
                     // later extension checks match regardless of case.
@@ -99,7 +99,7 @@ namespace Cyrinor.PDF
             // nothing, and a bad file is logged and skipped.
             if (File.Exists(Path.Combine(path, CustomReportXML.ImageFooter)))
             {
-                using (FileStream stream = new FileStream(Path.Combine(path, CustomReportXML.ImageFooter), FileMode.Open))
+                using (FileStream stream = new FileStream(Path.Combine(path, CustomReportXML.ImageFooter), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     CustomReportXML.ImageFooter = CustomReportXML.ImageFooter.ToLower();
                     if (CustomReportXML.ImageFooter.EndsWith(".jpg"))
