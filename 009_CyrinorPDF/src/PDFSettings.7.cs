@@ -44,7 +44,7 @@ namespace Cyrinor.PDF
                 // With a logo, column 1 shifts right again by the logo's X, on top of the logo
                 // width already added.
                 _column1.X += sizeOfLogo.X;
-                using (FileStream fs = new FileStream(UserSettings.PathFileLogo, FileMode.Open))
+                using (FileStream fs = new FileStream(UserSettings.PathFileLogo, FileMode.Open, FileAccess.Read))
                 {
                     // The image is read from the stream while it is open; drawing after the using
                     // block would fail because the stream would already be closed.
