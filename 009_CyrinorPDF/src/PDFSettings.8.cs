@@ -256,6 +256,7 @@ namespace Cyrinor.PDF
 						// Runs inside the PrintPage event. It captures memStream and the loop
 						// index i, so it must finish within Print(), before the using block
 						// disposes the stream.
+						memStream.Position = 0L;
 						Image image = Image.FromStream(memStream);
 						if (pdfFixedDocument.Pages[i].Width > pdfFixedDocument.Pages[i].Height)
 						{
@@ -263,7 +264,7 @@ namespace Cyrinor.PDF
 						}
 						else
 						{
-							args.Graphics.DrawImage(image, num3, num4, (float)(20.2 * num2), (float)(27.0 * num2));
+							args.Graphics.DrawImage(image, num4, num3, (float)(20.2 * num2), (float)(27.0 * num2));
 						}
 					};
 					// Starts at -1, so copies = 0 still prints once and copies = n prints n + 1
