@@ -85,8 +85,8 @@ namespace Cyrinor.plugin
         }
 
         /// <summary>
-        /// An empty path still gets added to the scan list, so Directory.GetFiles receives an empty
-        /// string and throws.
+        /// An empty path adds no folder to the scan list, so only the Documents and Local
+        /// Application Data folders are read.
         /// </summary>
         public TouchPlugManager()
         {
@@ -114,7 +114,7 @@ namespace Cyrinor.plugin
             if (CheckPath(ref sPath, PATH_TYPE_OUTPUT.APP_DATA_LOCAL)) { listFileCab.Add(sPath); }
 
             // pathPlugIns: base directory
-            listFileCab.Add(pathPlugIns);
+            if (!String.IsNullOrEmpty(pathPlugIns)) { listFileCab.Add(pathPlugIns); }
 
             #endregion [ Tripla lettura dei plugins da ...]
 
@@ -126,10 +126,10 @@ namespace Cyrinor.plugin
                 // CheckPath, but pathPlugIns is not checked.
                 foreach (String sFileCab in Directory.GetFiles(sDirPlugIns, "*.cab"))
                 {
-                    // All archives share one temp root, each in a subfolder named after the
-                    // archive file, so two archives with the same file name in different folders
-                    // share extracted files.
-                    String sTempPathCab = Path.Combine(Path.GetTempPath(), "touchECG");
+                    // All archives share one temp root, with a subfolder per scanned folder and
+                    // inside it one named after the archive file, so two archives with the same
+                    // file name in different folders keep their extracted files apart.
+                    String sTempPathCab = Path.Combine(Path.GetTempPath(), "touchECG", listFileCab.IndexOf(sDirPlugIns).ToString());
 
                     DirectoryCatalog subCatalogDirectory = new DirectoryCatalog(ExtractCab(sFileCab, sTempPathCab), "*.dll");
                     AggregateCatalog subCatalog = new AggregateCatalog(subCatalogDirectory);
@@ -196,8 +196,8 @@ namespace Cyrinor.plugin
 
             foreach (var item in streamAssets)
             {
-                // Every stream archive extracts into the same relative "plugins" folder, so the
-                // DirectoryCatalog reads the DLLs of all archives extracted so far.
+                // Every stream archive extracts into its own subfolder of the relative "plugins"
+                // folder, named after its key, so the DirectoryCatalog reads only its DLLs.
                 DirectoryCatalog subCatalogDirectory = new DirectoryCatalog(ExtractCab(item), "*.dll");
                 AggregateCatalog subCatalog = new AggregateCatalog(subCatalogDirectory);
 
@@ -330,7 +330,7 @@ namespace Cyrinor.plugin
                 {
                     // Only the file name is kept, so folders inside the archive are flattened and
                     // equal names overwrite each other.
-                    sPathFinale = Path.Combine(DIR_PLUGIN + "/", Path.GetFileName(entry.FilenameInZip));
+                    sPathFinale = Path.Combine(DIR_PLUGIN + "/", item.Key, Path.GetFileName(entry.FilenameInZip));
 
                     if (!System.IO.File.Exists(sPathFinale) || new FileInfo(sPathFinale).CreationTime != entry.ModifyTime)
                     {

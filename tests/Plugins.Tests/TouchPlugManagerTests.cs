@@ -27,11 +27,35 @@ namespace Plugins.Tests
         }
     
         [Fact]
+        public void ArchivesOfOneNameInTwoScannedFoldersLoadEachTheirOwnPlugIn()
+        {
+            // the user's local application data folder is scanned too once it exists
+            string localData = Path.Combine(PluginFolder.Root, "home", ".local");
+            string userPlugins = Path.Combine(localData, "share", "touchECG", "plugins");
+            string folder = Path.Combine(PluginFolder.Root, "same");
+            Directory.CreateDirectory(userPlugins);
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(_plugins.Folder, "FDAXMLPlugin.cab"), Path.Combine(userPlugins, "Same.cab"));
+            File.Copy(Path.Combine(_plugins.Folder, "TouchPlugWebApp.cab"), Path.Combine(folder, "Same.cab"));
+            try
+            {
+                TouchPlugManager manager = new TouchPlugManager(folder);
+
+                Assert.Equal(new[] { PluginFolder.FDA_XML, PluginFolder.WEB_APP }, manager.Plugins.Select(p => p.Name).OrderBy(n => n).ToArray());
+            }
+            finally
+            {
+                Directory.Delete(localData, true);
+            }
+        }
+
+        [Fact]
         public void AnArchiveEntryLeadingOutOfItsFolderIsNotExtracted()
         {
             string folder = Path.Combine(PluginFolder.Root, "escaping");
             Directory.CreateDirectory(folder);
-            string escaped = Path.Combine(Path.GetTempPath(), "touchECG", "escaped.dll");
+            // the tests' home has no Documents or local data folder: the given folder is the first scanned
+            string escaped = Path.Combine(Path.GetTempPath(), "touchECG", "0", "escaped.dll");
             File.Delete(escaped);
             using (ZipArchive zip = ZipFile.Open(Path.Combine(folder, "escaping.cab"), ZipArchiveMode.Create))
             {
@@ -43,7 +67,7 @@ namespace Plugins.Tests
 
             Assert.Empty(manager.Plugins);
             Assert.False(File.Exists(escaped));
-            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "touchECG", "escaping", "inside.txt")));
+            Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "touchECG", "0", "escaping", "inside.txt")));
         }
     }
 }
