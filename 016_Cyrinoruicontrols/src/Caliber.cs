@@ -18,8 +18,8 @@ namespace Cyrinor.uicontrols
         /// </summary>
         public void Clear()
         {
-            // _points is static, so all Caliber instances share one point list; clearing one
-            // resets the measurement for the others.
+            // Each Caliber instance has its own point list; clearing it resets only this
+            // measurement.
             _points = new List<System.Drawing.PointF>();
             // Keeps the first child and removes the rest; with one child or none there is nothing
             // to remove.
@@ -172,9 +172,9 @@ namespace Cyrinor.uicontrols
             float t = (int)Math.Round(rate * (float)fp.Ponset.Value / 1000);
             int TPoint = Utilities.MmXpx(t, DisplayECGsingle.Dpi);
             double multiplierMS = 1 / Utilities.WidthXmm(1, DisplayECGsingle.Dpi);
-            // multiplierMS is pixels per mm, so the sample count is scaled as if it were
-            // millimetres.
-            int PonsetPoint = (int)(t * multiplierMS);
+            // multiplierMS is pixels per mm; the sample count is turned into seconds and then
+            // into millimetres through the paper speed in Rate.
+            int PonsetPoint = (int)((double)t / rate * DisplayECGsingle.Rate * multiplierMS);
 
             int XStart = channels[0].lead.PointXStart;
             int offset = channels[0].lead.Offset;
@@ -201,6 +201,6 @@ namespace Cyrinor.uicontrols
         /// <summary>
         /// Collection of points to draw the caliper
         /// </summary>
-        static List<System.Drawing.PointF> _points = new List<System.Drawing.PointF>();
+        List<System.Drawing.PointF> _points = new List<System.Drawing.PointF>();
     }
 }
