@@ -34,10 +34,10 @@ namespace Cyrinor.uicontrols
 
         public bool ShowArrow
         {
-            // Only IsEnabled is toggled, so the arrow's visibility itself does not change here.
+            // Both IsEnabled and the arrow's visibility follow the value.
             // Reading a value before the constructor would fail, since shape is null until the
             // constructor runs.
-            set { shape.IsEnabled = value; }
+            set { shape.IsEnabled = value; shape.IsVisible = value; }
         }
 
         public int SeparatorWidth
@@ -101,7 +101,7 @@ namespace Cyrinor.uicontrols
             canvas.Children.Add(label);
             canvas.Children.Add(shape);
 
-            shape.IsEnabled = DisplayECGsingle.showArrow;
+            ShowArrow = DisplayECGsingle.showArrow;
 
             this.Children.Add(canvas);
         }

@@ -96,6 +96,25 @@ namespace Widgets.Tests
         });
 
         [Fact]
+        public void ShowArrowOff_HidesTheArrowOfEveryChannel() => FormsHost.Run(() =>
+        {
+            viwDisplayECGsingle display = CreateDisplay(96);
+            System.Collections.Generic.List<Xamarin.Forms.Shapes.Shape> arrows = DisplayECGsingle.channels
+                .SelectMany(c => c.Children.OfType<AbsoluteLayout>()).SelectMany(l => l.Children.OfType<Xamarin.Forms.Shapes.Shape>()).ToList();
+            Assert.Equal(12, arrows.Count);
+            Assert.All(arrows, a => Assert.True(a.IsVisible));
+            try
+            {
+                display.setShowArrow(false);
+                Assert.All(arrows, a => Assert.False(a.IsVisible));
+            }
+            finally
+            {
+                display.setShowArrow(true);
+            }
+        });
+
+        [Fact]
         public void GridGainRateAndLayoutChanges_RedrawAsTheDisplaySays() => FormsHost.Run(() =>
         {
             // At 254 dpi one millimetre is 10 px.
