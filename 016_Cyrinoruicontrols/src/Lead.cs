@@ -66,12 +66,11 @@ namespace Cyrinor.uicontrols
                 return clear;
             }
 
-            // Writes colorSelect, not colorNull, keeping the RGB of the value with alpha forced to
-            // 0.
+            // Writes colorNull, keeping the RGB of the value with alpha forced to 0.
             set
             {
                 Color col = Color.FromArgb(value);
-                colorSelect = Color.FromArgb(0, col);
+                colorNull = Color.FromArgb(0, col);
             }
         }
 
