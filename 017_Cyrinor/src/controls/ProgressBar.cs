@@ -542,7 +542,7 @@ namespace Cyrinor.controls
         {
             // Moves the image left by pixelToBlit and fills the freed right strip with the
             // background.
-            Rect src = new Rect(pixelToBlit, 0, wBitmap.Width, wBitmap.Height);
+            Rect src = new Rect(pixelToBlit, 0, wBitmap.Width - pixelToBlit, wBitmap.Height);
             Rect dest = new Rect(0, 0, wBitmap.Width - pixelToBlit, wBitmap.Height);
 
             context.WriteableBitmap.Blit(dest, wBitmap, src, WriteableBitmapExtensions.BlendMode.None);
@@ -599,6 +599,7 @@ namespace Cyrinor.controls
                 context.WriteableBitmap.FillRectangle(0, 0, (int)wBitmap.Width, (int)wBitmap.Height, colorBackground.ToArgb());
                 pPrec = new PointF(0, offset);
                 count = 0;
+                counter_samplesInOneSecond = ONE_SECOND_IN_MS * decimation;
 
                 bool lastBook = false;
 
