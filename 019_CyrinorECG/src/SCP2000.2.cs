@@ -727,7 +727,7 @@ namespace Cyrinor.ECG
 			}
 			/// <summary>
 			/// A null value is stored as 19999. Any change marks the point as edited, and a
-			/// sentinel value also sets the invalid bit. The invalid bit is never cleared here.
+			/// sentinel value also sets the invalid bit. A valid value clears the invalid bit.
 			/// </summary>
 			static private void setFiducial(Nullable<short> v, ref short m, ref short f)
 			{
@@ -738,6 +738,8 @@ namespace Cyrinor.ECG
 				}
 				if (!SCP2000.IsValidMeasure(m))
 					f = (short) (f | 1);
+				else
+					f = (short) (f & ~1);
 			}
 
 			public MeasurePoint Ponset { get { return getFiducial(this._fpraw._Pons, this._fpraw._PonsF); } }
