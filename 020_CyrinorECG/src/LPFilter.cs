@@ -10,15 +10,15 @@ namespace Cyrinor.ECG
     public class LPFilter : IDisposable
     {
         /// <summary>
-        /// The native handle is only ever tested for validity, since ReleaseHandle frees nothing.
+        /// The native handle is released through LPDestroy when the handle is disposed or finalized.
         /// </summary>
         internal class LLHandle : SafeHandleZeroOrMinusOneIsInvalid
         {
             public LLHandle() : base(true) { }
             protected override bool ReleaseHandle()
             {
-                // Reporting success without calling LPDestroy means that disposing the filter does
-                // not free the native filter object.
+                // Frees the native filter object owned by this handle.
+                NativeMethods.LPDestroy(handle);
                 return true;
             }
         }

@@ -136,6 +136,8 @@ FLT_API void *LPCreate(short numchan, int lpfreq, int sampling_rate, int smoothi
     return new LowPass(numchan, lpfreq, sampling_rate, smoothing);
 }
 
+FLT_API void LPDestroy(void *handle) { delete static_cast<LowPass *>(handle); }
+
 FLT_API void LPSwitchFilter(void *handle, int nFilter)
 {
     if (handle)
