@@ -64,7 +64,7 @@ namespace Cyrinor.controls
 
         void GridId_MouseDown(object sender, System.EventArgs e)
         {
-            IDEvent(this, new System.EventArgs());
+            IDEvent?.Invoke(this, new System.EventArgs());
         }
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace Cyrinor.controls
 
         void GridRevision_MouseDown(object sender, System.EventArgs e)
         {
-            INTEREvent(this, new System.EventArgs());
+            INTEREvent?.Invoke(this, new System.EventArgs());
         }
 
         /// <summary>
@@ -349,7 +349,7 @@ namespace Cyrinor.controls
         public static event EventHandler EXPAND_IDEvent;
         void ExpandIdEvent(object sender, System.EventArgs e)
         {
-            EXPAND_IDEvent(this, e);
+            EXPAND_IDEvent?.Invoke(this, e);
         }
 
         public Image imgExpand
