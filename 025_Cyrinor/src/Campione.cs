@@ -53,7 +53,7 @@ namespace Cyrinor
                 if (_leadFail == null)
                     return false;
 
-                int[] i = new int[1];
+                int[] i = new int[_leadFail.Length / 32 + 1];
                 _leadFail.CopyTo(i, 0);
                 return i[0] != 0;
             }
