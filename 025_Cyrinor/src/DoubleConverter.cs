@@ -24,7 +24,7 @@ namespace Cyrinor
         {
             // Null or empty text converts 0 to the target type.
             if (value is string text && !string.IsNullOrEmpty(text))
-                return System.Convert.ChangeType(text, targetType, culture);
+                return System.Convert.ChangeType(double.Parse(text, culture) / (double)parameter, targetType, culture);
             else
                 return System.Convert.ChangeType(0, targetType, culture);
         }
