@@ -2714,7 +2714,7 @@ namespace Cyrinor
             sPath = Cyrinor.views.PageSettingsView.txtPathScp.Text.Trim();
             if(sPath == string.Empty)
             {
-                sPath = "/scp/";
+                sPath = "scp/";
                 SettingsCore.CheckPath(ref sPath, Enumeration.PATH_TYPE_OUTPUT.DOWNLOAD);
             }
             if(SettingsCore.CheckDirectory(sPath, true))
@@ -2732,7 +2732,7 @@ namespace Cyrinor
             sPath = Cyrinor.views.PageSettingsView.txtPathPdf.Text.Trim();
             if(sPath == string.Empty)
             {
-                sPath = "/pdf/";
+                sPath = "pdf/";
                 SettingsCore.CheckPath(ref sPath, Enumeration.PATH_TYPE_OUTPUT.DOWNLOAD);
             }
             if(SettingsCore.CheckDirectory(sPath, true))
@@ -2836,7 +2836,7 @@ namespace Cyrinor
             SettingsCore.interpretation = (Enumeration.INTERPRETATION)Enum.Parse(typeof(Enumeration.INTERPRETATION), Cyrinor.views.PageSettingsView.pickInterpretation.SelectedTag);
             SettingsCore.printRate = (Enumeration.RATE_PRINT)Enum.Parse(typeof(Enumeration.RATE_PRINT), Cyrinor.views.PageSettingsView.pickPrintRate.SelectedTag);
 
-            SettingsCore._dimAndTimePrint.rate = SettingsCore.PrintRate;
+            SettingsCore.DimAndTimePrint = new DIMENSIONANDTIME { rate = SettingsCore.PrintRate };
 
             if(Cyrinor.views.PageSettingsView.rdoPDFGrid.SelectedValue != string.Empty)
             {

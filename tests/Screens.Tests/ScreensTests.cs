@@ -446,6 +446,24 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J13b_EmptyOutputPathsAreSavedAsTheDocumentsFolders()
+        {
+            StartAtHome();
+            app.Tap("btnSettings");
+            app.Type("txtPin", "1234");
+            app.Tap("btnYes");
+            app.Tap("btnOther");
+            app.Type("txtPathScp", "");
+            app.Type("txtPathPdf", "");
+            app.Tap("btnSaveSettings");
+
+            Assert.StartsWith(Host.Storage, app.Main(() => SettingsCore.PathScp));
+            Assert.StartsWith(Host.Storage, app.Main(() => SettingsCore.PathPdf));
+            app.Tap("btnExit");
+            WaitForHome();
+        }
+
+        [Fact]
         public void J99_QuitReturnsTheScpAndThePdfToTheCaller()
         {
             StartAtHome();
