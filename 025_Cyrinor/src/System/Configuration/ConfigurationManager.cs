@@ -39,7 +39,6 @@ namespace System.Configuration
             {
                 // Keys are matched to the upper-cased property name. Load(string) strips
                 // underscores, so a setting named "PRINT_RATE" reaches the property PrintRate.
-                // Only the first value stored under a key is applied.
                 string[] val = AppSettings.GetValues(pI.Name.ToUpperInvariant());
                 if (val != null)
                 {
@@ -150,9 +149,8 @@ namespace System.Configuration
                         // arrays.
                         key = pNode.Attributes["name"].Value.Replace("_", "");
                         value = pNode.FirstChild.InnerXml;
-                        // Add appends another value when the key already exists; it does not
-                        // replace the old one.
-                        AppSettings.Add(key, value);
+                        // Set replaces any value already stored under the key.
+                        AppSettings.Set(key, value);
                         myLogger.Trace($"sKey={key};sValue={value}");
                     }
                 }                
