@@ -623,22 +623,26 @@ namespace Cyrinor
                         electrodeFail == ELECTRODE.OK &&
                         count % fiveSecondInSamples == 0)
                     {
+                        // count is read and the window copied when the task is queued.
+                        // The window is the previous five seconds plus the current five.
+                        // For example, with 2500-sample blocks and count = 5000, the range
+                        // is 0..4999. With count = 2500, only 0..2499 is used.
+                        int countf5 = count / fiveSecondInSamples * fiveSecondInSamples;
+                        int countp = fiveSecondInSamples;
+                        if (countf5 <= fiveSecondInSamples)
+                        {
+                            countp = 0; //prime 5 secondi, nessun prima da aggiungere
+                        }
+                        List<Campione> _bufLeadRev;
+                        lock (_bufSampleFiltered)
+                        {
+                            _bufLeadRev = _bufSampleFiltered.GetRange(countf5 - fiveSecondInSamples - countp, fiveSecondInSamples + countp);
+                        }
                         Task.Run(delegate ()
                         {
                             try
                             {
-                                // count is read again when the task runs, not when it was queued.
-                                // The window is the previous five seconds plus the current five.
-                                // For example, with 2500-sample blocks and count = 5000, the range
-                                // is 0..4999. With count = 2500, only 0..2499 is used.
-                                int countf5 = count / fiveSecondInSamples * fiveSecondInSamples;
-                                int countp = fiveSecondInSamples;
-                                if (countf5 <= fiveSecondInSamples)
-                                {
-                                    countp = 0; //prime 5 secondi, nessun prima da aggiungere
-                                }
-
-                                if (Cyrinor.scp.SCPHelper.IsLeadReverse(_bufSampleFiltered.GetRange(countf5 - fiveSecondInSamples - countp, fiveSecondInSamples + countp), _moltiply))
+                                if (Cyrinor.scp.SCPHelper.IsLeadReverse(_bufLeadRev, _moltiply))
                                 {
                                     // A positive result restarts the negative-result counter, so
                                     // checking continues.
@@ -650,7 +654,7 @@ namespace Cyrinor
                                 }
                                 else
                                 {
-                                    _countOfLeadReverse++;
+                                    System.Threading.Interlocked.Increment(ref _countOfLeadReverse);
                                 }
                             }
                             catch (Exception e)
@@ -671,19 +675,21 @@ namespace Cyrinor
                         electrodeFail == ELECTRODE.OK &&
                         count % fiveSecondInSamples == 0)
                     {
+                        int countf5 = count / fiveSecondInSamples * fiveSecondInSamples;
+                        int countp = fiveSecondInSamples;
+                        if (countf5 <= fiveSecondInSamples)
+                        {
+                            countp = 0; //prime 5 secondi, nessun prima da aggiungere
+                        }
+                        List<Campione> _buf5sec;
+                        lock (_bufSampleFiltered)
+                        {
+                            _buf5sec = _bufSampleFiltered.GetRange(countf5 - fiveSecondInSamples - countp, fiveSecondInSamples + countp);
+                        }
                         Task.Run(delegate ()
                         {
                             try
                             {
-                                int countf5 = count / fiveSecondInSamples * fiveSecondInSamples;
-                                int countp = fiveSecondInSamples;
-                                if (countf5 <= fiveSecondInSamples)
-                                {
-                                    countp = 0; //prime 5 secondi, nessun prima da aggiungere
-                                }
-
-
-                                List<Campione> _buf5sec = _bufSampleFiltered.GetRange(countf5 - fiveSecondInSamples - countp, fiveSecondInSamples + countp);
 
                                 (bool, string) isArrhtmia = Cyrinor.scp.SCPHelper.IsArrhytmiaDetection(ma.DatabaseExam.Clone(), _buf5sec, _moltiply);
                                 if (isArrhtmia.Item1)
