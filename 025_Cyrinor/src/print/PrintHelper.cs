@@ -312,6 +312,7 @@ namespace Cyrinor.print
 
             Stream input = _stream;
             Java.IO.OutputStream output = null;
+            bool writeFailed = false;
             try
             {
                 output = new Java.IO.FileOutputStream(destination.FileDescriptor);
@@ -327,15 +328,17 @@ namespace Cyrinor.print
             catch (System.Exception ex)
             {
                 myLogger.Error(ex);
+                writeFailed = true;
                 callback.OnWriteFailed(ex.ToString());
             }
             finally
             {
                 if (output != null) 
                     output.Close();
-                // OnWriteFinished is reached through finally, so it is called even after
-                // OnWriteFailed has been reported.
-                callback.OnWriteFinished(new PageRange[] { PageRange.AllPages });
+                // OnWriteFinished is reached through finally, but only when OnWriteFailed has not
+                // been reported.
+                if (!writeFailed)
+                    callback.OnWriteFinished(new PageRange[] { PageRange.AllPages });
             }
             myLogger.Trace("END");
         }
