@@ -859,6 +859,7 @@ namespace Cyrinor.views
                     // task is rethrown so that the catch below logs it and shows the generic error
                     // instead of the saved message.
                     taskResult = ComputeMultiScpToPDFAsync(TIMEOUT_MAX_MS);
+                    taskResult?.Wait();
                     if (taskResult != null && taskResult.IsFaulted)
                     {
                         isFaulted = true;
