@@ -134,10 +134,10 @@ namespace Cyrinor.views
           {
             myLogger.Error("Index not found on=" + i + 1 + ", about BufSampleACHP.Count=" +
                            BufSampleACHP.Count().ToString());
-            // When the sample is not found, the first sample's Index is used as a list position.
+            // When the sample is not found, the block starts at the first buffered sample.
             // GetRange then throws if fewer than a full block of samples remain, and the catch
             // stops the loop.
-            pos = BufSampleACHP.First().Index;
+            pos = 0;
           }
 
           data = BufSampleACHP.GetRange(pos, sampleIn10Seconds);
@@ -200,8 +200,8 @@ namespace Cyrinor.views
 
         for (int i = 0; i < first.Length; i++)
         {
-          // csDiff has four entries fewer than the lead count, and only the first 8 leads are
-          // written, so this expects between 4 and 12 leads.
+          // csDiff has four entries fewer than the lead count, and at most its first 8 entries are
+          // written, so this expects at least 4 leads.
           int[] csDiff = new int[bufDatabaseExam.LeadsCount - 4];
           short[] csM = new short[bufDatabaseExam.LeadsCount];
 
@@ -212,7 +212,7 @@ namespace Cyrinor.views
           {
             for (int j = 0; j < bufDatabaseExam.LeadsCount; j++)
             {
-              if (j < 8)
+              if (j < 8 && j < csDiff.Length)
               {
                 csDiff[j] = 100 + (j * 10);
               }
@@ -305,15 +305,19 @@ namespace Cyrinor.views
       myDisplay.setActivityIndicator(true);
       Task<bool> taskResult = null;
 
-      Task.Run(() =>
+      Task.Run(async () =>
       {
         bool fault = false;
         try
         {
-          // The returned task is not awaited. Only a fault already present at this point is
-          // detected, so a fault or timeout that happens later still leads to the "file saved"
-          // popup.
+          // The returned task is awaited, so a fault, a timeout or a false result leads to the
+          // error popup instead of the "file saved" popup.
           taskResult = ComputeMultiScpToPDFAsync(TIMEOUT_MAX_MS);
+
+          if (taskResult != null && !await taskResult)
+          {
+            fault = true;
+          }
 
           if (taskResult != null &&
               taskResult.IsFaulted)
