@@ -116,9 +116,10 @@ namespace Cyrinor.views
                 bool bResult = false;
                 try
                 {
-                    // Only a task that has already faulted when it is returned counts as a failure
-                    // here. The task is not awaited.
+                    // A task that faults, before or while it is waited on, counts as a failure
+                    // here.
                     taskResult = ComputeMultiScpToPDFAsync(TIMEOUT_MAX_MS);
+                    taskResult?.Wait();
                     if (taskResult != null && taskResult.IsFaulted)
                     {
                         // In this method bResult true means failure, the opposite of what the name
@@ -402,13 +403,6 @@ namespace Cyrinor.views
                 return;
             }
 
-            // When quitting after sending, the UI is locked before any exam is queued.
-            if (SettingsCore.QuitAfterSend)
-            {
-                myButton.ButtonsAll_enable = false;
-                IsEnabledUI = false;
-            }
-
             // Se premo il bottone "🔗" prima su " Dialog" e poi mi mette popup "Vuoi davvero trasmettere" e premo sì
             // In tutti gli altri casi tranne "Registrazione","Acquisizione","Scomposizione","Holter" significa 
             // che le informazioni si stanno prendendo dall'archivio e non dall'esame video 
@@ -477,6 +471,13 @@ namespace Cyrinor.views
                         }
                     }
                     break;
+            }
+
+            // When quitting after sending, the UI is locked before any exam is queued.
+            if (SettingsCore.QuitAfterSend && Esami.Count > 0)
+            {
+                myButton.ButtonsAll_enable = false;
+                IsEnabledUI = false;
             }
 
             bool once = false;
