@@ -13,10 +13,10 @@ namespace Cyrinor.views
         #region VARIABLES
 
         /// <summary>
-        /// Static, so the most recently constructed view replaces the control used by every
-        /// instance. Reset, Load and the expand icon of an older view all act on that last control.
+        /// The control passed to the constructor, held by this instance. Reset, Load and the
+        /// expand icon of this view act on it.
         /// </summary>
-        private static cntAcquired myCntAcquired;
+        private cntAcquired myCntAcquired;
         private bool _restore;
         private Exam myExam;
 
@@ -45,7 +45,7 @@ namespace Cyrinor.views
             cntAcquired.INTEREvent += GridRevision_MouseDown;
             cntAcquired.EXPAND_IDEvent += EXPAND_IDEventCall;
 
-            // The shared control becomes this view's content only after its icons and tap handlers
+            // The control becomes this view's content only after its icons and tap handlers
             // are set.
             this.Content = myCntAcquired;
         }
