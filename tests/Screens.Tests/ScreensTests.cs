@@ -389,6 +389,36 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J12a_ArchiveSearchedWhileSendingShowsTheExamAsSent()
+        {
+            StartAtHome();
+            app.Tap("btnId");
+            app.Tap("btnNew");
+            app.Type("txtPatientId", "P-2");
+            app.Type("txtFirstname", "Luca");
+            app.Type("txtLastname", "Verdi");
+            app.Main(() => ((viwPicker)app.Find("rdoGender")).SelectedIndex = 1);
+            app.Type("dteBirthDate", "1960-01-02");
+            app.Tap("btnOk");
+            WaitForHome();
+            int exams = DatabaseHelper.Count("EXAM");
+            app.Tap("btnAuto");
+            app.WaitFor(() => SettingsCore.Screen == SCREEN.ACQUIRED && DatabaseHelper.Count("EXAM") == exams + 1, 40);
+            app.Tap("btnExit");
+            app.Tap("btnNo");
+            WaitForHome();
+
+            app.Tap("btnExam");
+            app.Type("mySearch", "verdi");
+            app.Tap("myDataGrid");
+            app.Tap("btnLink");
+
+            ListView list = (ListView)app.Find("myDataGrid");
+            app.WaitFor(() => list.ItemsSource.Cast<Exam>().Single().Trasmitted == Enumeration.TRASMITTED.Yes, 30);
+            app.Tap("btnExit");
+        }
+
+        [Fact]
         public void J13_SettingsOpenBehindThePinAndAreKeptForTheNextStart()
         {
             StartAtHome();

@@ -318,9 +318,12 @@ namespace Cyrinor.views
 
             if (_filterString == string.Empty)
                 myCntArchive.myDataGrid.ItemsSource = _dataGridCollection;
+            else
+                Filter(_filterString);
 
-            // ItemsSource is reset just above only while no filter is set, so filtered results
-            // survive a resize; the exam stored by SelectExam is then reselected.
+            // ItemsSource is reset just above while no filter is set; otherwise the active filter
+            // is reapplied to the current collection. The exam stored by SelectExam is then
+            // reselected.
             myCntArchive.myDataGrid.SelectedItem = myExam;
             // This can only enable the buttons; nothing here disables them when there is no
             // selection.
