@@ -21,9 +21,10 @@ namespace Cyrinor.views
         {
             // Static, so the most recently constructed view's control is the one held.
             myCntBottom = control;
-            // Appends to the existing label text, so constructing twice on the same control
-            // repeats the details.
-            myCntBottom.lblLeft.Text += SettingsCore.SoftwareDetails;
+            // Appends to the existing label text only once, so constructing twice on the same control
+            // does not repeat the details.
+            if (!(myCntBottom.lblLeft.Text ?? string.Empty).EndsWith(SettingsCore.SoftwareDetails, System.StringComparison.Ordinal))
+                myCntBottom.lblLeft.Text += SettingsCore.SoftwareDetails;
             myCntBottom.lblLeft.FontSize = Device.GetNamedSize(SettingsCore.FontNamedSize, typeof(Label));
             myCntBottom.myImage.Source = (ImageSource)SettingsCore.DContentRes[Enumeration.IMAGELIST.TME20.ToString()];
             myCntBottom.lblRight.Text = SettingsCore.CompanyCopyright;
