@@ -31,8 +31,8 @@ namespace Cyrinor.views
             }
         }
         /// <summary>
-        /// Static and created once, but Initilization runs in every constructor, so each new page
-        /// adds it to the grid again and appends the enum values again.
+        /// Static and created once; Initilization runs in every constructor, but appends the enum
+        /// values only while it has no parent and adds it only to a grid that does not hold it yet.
         /// </summary>
         public static viwPicker rdoOverall = new viwPicker();
 
@@ -108,8 +108,10 @@ namespace Cyrinor.views
 
             // The picker goes in row 1, column 1 of the dialog grid; text and the other flags are
             // ignored for pickers.
-            AddField(myCntDialog.myGrid, rdoOverall, 1, 1, false, string.Empty, false);
-            AddValues(rdoOverall, typeof(Enumeration.EXAM_OVERALL));
+            if (rdoOverall.Parent == null)
+                AddValues(rdoOverall, typeof(Enumeration.EXAM_OVERALL));
+            if (rdoOverall.Parent != myCntDialog.myGrid)
+                AddField(myCntDialog.myGrid, rdoOverall, 1, 1, false, string.Empty, false);
             rdoOverall.VerticalOptions = LayoutOptions.CenterAndExpand;
 
             InitializeFields();
