@@ -34,8 +34,8 @@ namespace Cyrinor.views
                 {
                     Entry fld = (Entry)_listOfRequiredFields[i];
                     // "0" counts as empty because Load writes numbers back with ToString, so a
-                    // blank numeric field shows "0". A null Text does not count as empty here.
-                    if (fld.Text == string.Empty || fld.Text == "0")
+                    // blank numeric field shows "0". A null Text counts as empty too.
+                    if (string.IsNullOrEmpty(fld.Text) || fld.Text == "0")
                     {
                         from = _listOfRequiredFields[i];
                         break;
