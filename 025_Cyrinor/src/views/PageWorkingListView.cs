@@ -78,7 +78,7 @@ namespace Cyrinor.views
 
             if (mySize.Height != 0)
             {
-                rows = mySize.Height / 40;
+                rows = Math.Max(1, mySize.Height / 40);
 		        rowheight = mySize.Height/rows;
 		        if( rowheight<=40 || rowheight>=100) {
 	 	        	rowheight = 40;
