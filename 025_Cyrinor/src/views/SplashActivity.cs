@@ -45,6 +45,11 @@ namespace Cyrinor.views
             string sMessage = string.Empty;
 
 
+            if (grantResults.Length == 0)
+            {
+                return;
+            }
+
             if (grantResults[0] != Permission.Granted)
             {
                 if (!ShouldShowRequestPermissionRationale(Manifest.Permission.WriteExternalStorage))
