@@ -27,8 +27,7 @@ namespace Mivoza.Pdf.Actions
         {
             this.cosActions = cosActions;
 
-            // Non-dictionary entries are skipped, but i is still used as the list index; a skipped
-            // entry before the end can throw.
+            // Non-dictionary entries are skipped; actions are appended in order to the list.
             for (int i = 0; i < cosActions.Length; i++)
             {
                 var cosAction = cosActions[i] as Core.Cos.PdfCosDictionary;
@@ -39,7 +38,7 @@ namespace Mivoza.Pdf.Actions
                     // items.
                     PdfAction action = PdfAction.CreateAction(cosAction);
 
-                    base.InsertItem(i, action);
+                    base.InsertItem(this.Count, action);
                 }
             }
         }
@@ -71,7 +70,21 @@ namespace Mivoza.Pdf.Actions
         /// <param name="action">The action.</param>
         protected override void SetItem(int index, PdfAction action)
         {
+            PdfAction oldAction = this[index];
+
             base.SetItem(index, action);
+
+            int cosIndex = oldAction != null ? cosActions.IndexOf(oldAction.CosAction) : -1;
+            if (cosIndex != -1)
+            {
+                cosActions.Remove(oldAction.CosAction);
+            }
+            else
+            {
+                cosIndex = index < cosActions.Length ? index : cosActions.Length;
+            }
+
+            cosActions.Insert(cosIndex, action.CosAction);
         }
 
         /// <summary>Removes the item.</summary>

@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Spatial
 
                     // The base method is called directly so the existing array is not modified
                     // while it is being read; skipped non-dictionary entries make later list
-                    // indices lower than their array positions.
-                    base.InsertItem(i, viewport);
+                    // indices lower than their array positions, so each item is appended.
+                    base.InsertItem(this.Count, viewport);
                 }
             }
         }
