@@ -39,10 +39,12 @@ namespace Mivoza.Pdf.Actions
 				{
 					pdfCosStream.InternalStream = Filter.ExitActivity(new MemoryStream(array));
 					// The filter entry is only written on the compressed path; the short path
-					// leaves any earlier /Filter in place.
+					// starts from a fresh stream with no /Filter.
 					pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 					return;
 				}
+				pdfCosStream = new PdfCosStream();
+				base.CosAction[PdfNames.JS] = pdfCosStream;
 				pdfCosStream.InternalStream = new PdfBlockStream();
 				pdfCosStream.InternalStream.Write(array, 0, array.Length);
 			}
