@@ -56,9 +56,10 @@ namespace Mivoza.Pdf.Actions
 					}
 					return keyValueAsString;
 				}
-				// Without a file specification dictionary, only a direct /UF string is read; a
-				// plain /F string is not.
-				return base.CosAction.GetKeyValueAsString(PdfNames.UF, "");
+				// Without a file specification dictionary, a direct /F string is read, with a
+				// direct /UF string as the fallback.
+				string directName = base.CosAction.GetKeyValueAsString(PdfNames.F, "");
+				return directName == "" ? base.CosAction.GetKeyValueAsString(PdfNames.UF, "") : directName;
 			}
 			set
 			{
