@@ -196,10 +196,14 @@ namespace Mivoza.Pdf.Actions
                     // The caller's list is kept by reference, so later edits to it show through
                     // the getter but not in the dictionary.
                     fields = value;
-                    // Only an existing /Fields array is refilled. When none is present, no array
+                    // An existing /Fields array is refilled. When none is present, a new array
                     // is created here.
                     var array = CosAction[PdfNames.Fields] as PdfCosArray;
-                    if (array != null)
+                    if (array == null)
+                    {
+                        array = new PdfCosArray();
+                        CosAction[PdfNames.Fields] = array;
+                    }
                     {
                         array.Clear();
                         for (int i = 0; i < fields.Count; i++)
