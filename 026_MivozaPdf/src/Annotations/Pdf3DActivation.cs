@@ -202,8 +202,8 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public bool ShowUserInterface
         {
-            // Reads true when /NP is absent, so a dictionary loaded without /NP reports true.
-            get => JoinResource.OrderStore("/NP", true);
+            // Reads false when /NP is absent, so a dictionary loaded without /NP reports false.
+            get => JoinResource.OrderStore("/NP", false);
 
             set => JoinResource[PdfNames.NP] = new PdfCosBoolean(value);
         }
