@@ -36,9 +36,8 @@ namespace Mivoza.Pdf.Annotations
                     if (crossSectionDictionary != null)
                     {
                         Pdf3DCrossSection crossSection = new Pdf3DCrossSection(crossSectionDictionary);
-                        // Runs through InsertItem, which finds this dictionary already in /SA and
-                        // therefore does not add it a second time.
-                        this.Add(crossSection);
+                        // Added to the list only, since this dictionary is already in /SA.
+                        base.InsertItem(this.Count, crossSection);
                     }
                 }
             }
