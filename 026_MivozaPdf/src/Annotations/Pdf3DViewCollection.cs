@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Annotations
 				if (cosArray[i] is PdfCosDictionary dictionary)
 				{
 					Pdf3DView view = new Pdf3DView(dictionary);
-					this.Add(view);
+					this.Items.Add(view);
 				}
 			}
 		}
