@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Annotations
             string appearanceState = BuildDefaultAppearance(Font, TextColor);
             GenerateEditor[PdfNames.DA] = new PdfCosString(appearanceState);
 
-            string displayText = Contents;
+            string displayText = Contents ?? "";
             PdfFont usedFont = appearanceFont;
 
             // An explicit AppearanceFont takes priority. Only when it is unset is the annotation
