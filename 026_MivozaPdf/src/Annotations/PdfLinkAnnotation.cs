@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Annotations
 
                         PathEventArgs.JoinResource(stream.InternalStream, "[");
                         PathEventArgs.ListMemory((Stream)stream.InternalStream, dashPattern);
-                        PathEventArgs.JoinResource(stream.InternalStream, "] d\n");
+                        PathEventArgs.JoinResource(stream.InternalStream, "] 0 d\n");
                     }
 
                     // The rectangle is inset by half the width on each side; width 2 in a 100x20

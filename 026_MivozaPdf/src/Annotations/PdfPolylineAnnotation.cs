@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				_as.InternalStream.JoinResource("[");
 				_as.InternalStream.ListMemory(dashPattern);
-				_as.InternalStream.JoinResource("] d\n");
+				_as.InternalStream.JoinResource("] 0 d\n");
 			}
 
 			PdfCosArray pointsArray = GenerateEditor[PdfNames.Vertices] as PdfCosArray;

@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Annotations
 
                 NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "[" );
                 NetStandard.PathEventArgs.ListMemory( ds.InternalStream, borderDashPattern );
-                NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "] d\n" );
+                NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "] 0 d\n" );
             }
 
             // The rectangle is inset by half the border width so the stroke stays inside the BBox.
