@@ -86,6 +86,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 content = value;
+                GenerateEditor[PdfNames.RichMediaContent] = content == null ? null : content.CloseBitmap;
             }
         }
 
