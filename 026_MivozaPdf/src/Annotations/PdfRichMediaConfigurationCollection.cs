@@ -45,8 +45,8 @@ namespace Mivoza.Pdf.Annotations
         protected override void InsertItem(Int32 index, PdfRichMediaConfiguration newItem)
         {
             // An item that is already in the collection is silently ignored, so duplicates never
-            // enter. Its dictionary is appended at the end of the array whatever the index, so the
-            // list order and the array order can differ.
+            // enter. Its dictionary is placed at the same index in the array, so the list order and
+            // the array order stay in step.
             if (IndexOf(newItem) == -1)
             {
                 PdfCosArray ogList = owner.CloseBitmap[PdfNames.Configurations] as PdfCosArray;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
                     owner.CloseBitmap[PdfNames.Configurations] = ogList;
                 }
                 base.InsertItem(index, newItem);
-                ogList.Add(newItem.ListMemory);
+                ogList.Insert(index, newItem.ListMemory);
             }
         }
 
@@ -72,8 +72,8 @@ namespace Mivoza.Pdf.Annotations
                 ogList = new PdfCosArray();
                 owner.CloseBitmap[PdfNames.Configurations] = ogList;
             }
-            // This assumes the array index lines up with the list index. That holds only while
-            // items were added by appending.
+            // This assumes the array index lines up with the list index. That holds while the
+            // loaded array had no skipped entries.
             ogList[index] = newItem.ListMemory;
         }
 
