@@ -61,15 +61,15 @@ namespace Mivoza.Pdf.Annotations
                 // A value that matches none of the cases falls through to ExplicitDeactivation.
                 switch (condition)
                 {
-                    case "/XA":
+                    case "/XD":
                         richMediaDeactivationCondition = PdfRichMediaDeactivationCondition.ExplicitDeactivation;
                         break;
 
-                    case "/PO":
+                    case "/PC":
                         richMediaDeactivationCondition = PdfRichMediaDeactivationCondition.PageClose;
                         break;
 
-                    case "/PV":
+                    case "/PI":
                         richMediaDeactivationCondition = PdfRichMediaDeactivationCondition.PageInvisible;
                         break;
                 }
