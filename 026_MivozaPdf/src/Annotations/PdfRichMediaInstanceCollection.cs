@@ -76,9 +76,10 @@ namespace Mivoza.Pdf.Annotations
 
                 base.InsertItem(index, newItem);
 
-                // The dictionary is appended rather than inserted at index, so the array order can
-                // differ from the list order after a middle insert.
-                instances.Add(newItem.CloseBitmap);
+                // The dictionary is placed before the array entry of the next list item, so the
+                // array order follows the list order.
+                int position = index + 1 < Count ? instances.IndexOf(Items[index + 1].CloseBitmap) : -1;
+                instances.Insert(position >= 0 ? position : instances.Length, newItem.CloseBitmap);
             }
         }
 
@@ -99,9 +100,16 @@ namespace Mivoza.Pdf.Annotations
                 configuration.ListMemory[PdfNames.Instances] = uriActionsArray;
             }
 
-            // Writes at the list index, which assumes list positions and array positions still
-            // line up.
-            uriActionsArray[index] = newItem.CloseBitmap;
+            // Writes at the array position of the replaced item.
+            int position = uriActionsArray.IndexOf(item.CloseBitmap);
+            if (position >= 0)
+            {
+                uriActionsArray[position] = newItem.CloseBitmap;
+            }
+            else
+            {
+                uriActionsArray.Add(newItem.CloseBitmap);
+            }
         }
 
         /// <summary>Removes the item.</summary>
@@ -114,8 +122,8 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosArray uriActionsArray = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
 
-            // Removes by list index; if the array is missing, this line throws.
-            uriActionsArray.RemoveAt(index);
+            // Removes the array entry of the removed item; if the array is missing, this throws.
+            uriActionsArray.Remove(item.CloseBitmap);
         }
 
         /// <summary>Clears the items.</summary>
