@@ -146,9 +146,12 @@ namespace Mivoza.Pdf.Annotations
 				{
 					GenerateEditor[PdfNames.C] = null;
 				}
-				// Unlike Opacity and Rect, this setter rebuilds the appearance for any name,
-				// including non-standard ones.
-				EnableDialog();
+				// Like Opacity and Rect, this setter rebuilds the appearance only for standard
+				// names.
+				if (PdfRubberStampAnnotationName.IsValidStampName(this.StampName))
+				{
+					EnableDialog();
+				}
 			}
 		}
 
