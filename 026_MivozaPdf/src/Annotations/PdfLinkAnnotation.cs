@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 if (linkBorder != null)
                 {
                     // A new border replaces /BS and rebuilds the appearance at once; removing it
-                    // deletes /BS but keeps the previous appearance stream.
+                    // deletes /BS and rebuilds the appearance too.
                     GenerateEditor[PdfNames.BS] = linkBorder.CloseBitmap;
                     linkBorder.AddDialog = this;
                     EnableDialog();
@@ -219,6 +219,7 @@ namespace Mivoza.Pdf.Annotations
                 else
                 {
                     GenerateEditor.InsertProcess("/BS");
+                    EnableDialog();
                 }
             }
         }       

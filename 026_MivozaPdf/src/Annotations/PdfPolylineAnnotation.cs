@@ -208,14 +208,14 @@ namespace Mivoza.Pdf.Annotations
 				if (border != null)
 				{
 					GenerateEditor[PdfNames.BS] = border.CloseBitmap;
-					// The border points back at this annotation; the appearance is rebuilt only
-					// when a border is assigned, not when it is cleared.
+					// The border points back at this annotation.
 					border.AddDialog = this;
 					EnableDialog();
 				}
 				else
 				{
 					GenerateEditor.InsertProcess("/BS");
+					EnableDialog();
 				}
 			}
 		}

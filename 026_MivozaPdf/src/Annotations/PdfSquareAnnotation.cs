@@ -112,6 +112,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // A null border removes /BS entirely.
                     GenerateEditor.InsertProcess( "/BS" );
+                    EnableDialog();
                 }
             }
         }
