@@ -417,8 +417,8 @@ namespace Mivoza.Pdf.Annotations
 
                                     // The zigzag is drawn only along a horizontal bottom edge,
                                     // stepping 2 units at a time and alternating between 0 and +2
-                                    // in height. It is sized by the full form width, not by the
-                                    // length of the edge. Sloped edges get a straight line
+                                    // in height. It is sized by the length of the edge. Sloped
+                                    // edges get a straight line
                                     // instead.
                                     if (startPointY == endPointY)
                                     {
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Annotations
                                         PathEventArgs.JoinResource(contentStream, " m ");
                                         Boolean lineTopState = true;
                                         Double gap = 2;
-                                        for (Double xPointShift = 2; xPointShift < width; xPointShift += gap)
+                                        for (Double xPointShift = 2; xPointShift < endPointX - startPointX; xPointShift += gap)
                                         {
                                             PathEventArgs.ListMemory(contentStream, new[] { startPointX + xPointShift, startPointY + (lineTopState ? gap : 0) });
                                             PathEventArgs.JoinResource(contentStream, "l ");
