@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Content
                     {
                         // Consecutive streams whose CleanStub is false are concatenated. This lets
                         // a span split across streams be parsed as one unit. The run is flushed
-                        // when a stream with CleanStub true follows.
+                        // when a stream with CleanStub true follows or the array ends.
                         if (!contentStream.CleanStub)
                         {
                             if (streamStartIndex == -1)
@@ -183,6 +183,7 @@ namespace Mivoza.Pdf.Content
                                 contentArray.RemoveAt(streamStartIndex);
                             }
                             contentArray.Insert(streamStartIndex, newContentStream);
+                            index = streamStartIndex;
                             streamStartIndex = -1;
                             // The buffer and start index are reset so the next run starts fresh.
                             blockStream.SetLength(0);
@@ -204,6 +205,21 @@ namespace Mivoza.Pdf.Content
                             }
                         }
                     }
+                }
+                if (blockStream.Position > 0)
+                {
+                    blockStream.Position = 0;
+                    hMain.GenerateEditor = new PdfBlockStream();
+                    hMain.ParseContent(blockStream, true, true);
+                    ((PdfBlockStream)hMain.GenerateEditor).Position = 0;
+                    PdfCosStream newContentStream = new PdfCosStream();
+                    newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
+                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.GenerateEditor));
+                    for (; numStreams > 0; numStreams--)
+                    {
+                        contentArray.RemoveAt(streamStartIndex);
+                    }
+                    contentArray.Insert(streamStartIndex, newContentStream);
                 }
             }
         }
