@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Content
 			dpiY = source.dpiY;
 			imageID = source.imageID;
 			imageCorners = source.imageCorners;
-			actualImageStream = source.actualImageStream.Clone();
+			actualImageStream = source.actualImageStream != null ? source.actualImageStream.Clone() : null;
 			bitsPerComponent = source.bitsPerComponent;
 			colorSpace = source.colorSpace;
 			chromaKeyMask = source.chromaKeyMask;
