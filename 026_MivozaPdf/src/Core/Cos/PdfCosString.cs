@@ -197,8 +197,10 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override PdfCosObject OpenVector()
         {
-            // The copy takes only the text, so binary content is not carried over.
-            return (new PdfCosString(currentName));
+            // The copy takes the text and the binary content.
+            var copy = new PdfCosString(currentName);
+            copy.windowEnabled = windowEnabled == null ? null : (byte[])windowEnabled.Clone();
+            return (copy);
         }
     }
 }
