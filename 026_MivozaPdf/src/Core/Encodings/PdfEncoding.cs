@@ -116,6 +116,10 @@ namespace Mivoza.Pdf.Core.Encodings
 								char value = (char)PdfAdobeGlyphList.LookupGlyphCode(pdfCosName2.Value.Substring(1));
 								pdfEncoding.SortQueue(num, value.ToString());
 							}
+							if (pdfCosName2 != null)
+							{
+								num++;
+							}
 						}
 					}
 				}
