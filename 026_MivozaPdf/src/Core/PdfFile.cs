@@ -1145,6 +1145,10 @@ namespace Mivoza.Pdf.Core
                 else
                 {
                     xrefStream = CreateSectionedXrefStream(writer);
+                    if (_encryptDictionary != null)
+                    {
+                        xrefStream[PdfNames.Encrypt] = _encryptDictionary;
+                    }
                 }
 
                 xrefStream[PdfNames.Root] = _catalog;
