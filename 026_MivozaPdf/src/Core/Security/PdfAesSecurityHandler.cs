@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Core.Security
 					}
 				}
 			}
-			while (n >= buffer.Length);
+			while (n > 0);
 
 			byte[] finalBytes = cipher.Final();
 
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Core.Security
 						}
 					}
 				}
-				while (n >= buffer.Length);
+				while (n > 0);
 
 				byte[] finalBytes = cipher.Final();
 
