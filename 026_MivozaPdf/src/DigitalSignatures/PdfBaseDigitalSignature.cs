@@ -163,9 +163,9 @@ namespace Mivoza.Pdf.DigitalSignatures
                 certificate = value;
                 if (certificate != null)
                 {
-                    // Setting a certificate overwrites Name with the certificate's email name, so
+                    // Setting a certificate overwrites Name with the certificate's simple name, so
                     // a Name set earlier is lost.
-                    Name = certificate.GetNameInfo(X509NameType.EmailName, false);
+                    Name = certificate.GetNameInfo(X509NameType.SimpleName, false);
                 }
             }
         }
