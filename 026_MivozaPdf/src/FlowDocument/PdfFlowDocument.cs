@@ -774,6 +774,7 @@ namespace Mivoza.Pdf.FlowDocument
 				PdfStructureElement contentsElement = new PdfStructureElement("TOC");
 				Stack<PdfStructureElement> tocStack = new Stack<PdfStructureElement>();
 				tocStack.Push(contentsElement);
+				Stack<int> tocLevels = new Stack<int>();
 
 				pfc = new PdfFormattedContent();
 				for (int i = 0; i < _flowHeadings.Count; i++)
@@ -786,13 +787,13 @@ namespace Mivoza.Pdf.FlowDocument
 							// handle backtracking
 							if (i > 0)
 							{
-								// When the level goes back up, one nested TOC is popped for each
-								// level climbed. This assumes each deeper level was opened by the
-								// heading right before it.
+								// When the level goes back up, each nested TOC opened by an entry
+								// at the same or a deeper level is popped.
 								if (_flowHeadings[i].Level < _flowHeadings[i - 1].Level)
 								{
-									for (int j = _flowHeadings[i - 1].Level - _flowHeadings[i].Level; j > 0; j--)
+									while (tocLevels.Count > 0 && tocLevels.Peek() >= _flowHeadings[i].Level)
 									{
+										tocLevels.Pop();
 										PdfStructureElement popped = tocStack.Pop();
 									}
 								}
@@ -815,6 +816,7 @@ namespace Mivoza.Pdf.FlowDocument
 								{
 									PdfStructureElement subtreeToc = new PdfStructureElement("TOC");
 									tocStack.Push(subtreeToc);
+									tocLevels.Push(_flowHeadings[i].Level);
 									tocEntryElement.AppendChild(subtreeToc);
 								}
 							}
