@@ -172,7 +172,8 @@ namespace Mivoza.Pdf.FlowDocument
 
                 double totalHeight = 0;
                 PdfVisualRectangle[] measurementRectangles = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                NavigateToolbox();
+                // Measured as a later pass, which never reports overflow, so the sizes are set.
+                m_layoutPassCount = 1;
                 // calculate layout
                 int overflow = SortGroup(0, 0, width, 999999999, measurementRectangles, ref totalHeight);
                 // The pass counter is reset after measuring, so the next layout pass is again
