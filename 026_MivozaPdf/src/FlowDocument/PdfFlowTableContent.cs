@@ -867,6 +867,8 @@ namespace Mivoza.Pdf.FlowDocument
                             // ordinary cell.
                             if ((rowSpanEndIndex - i > 1) || (colSpanEndIndex - startCol > 1))
                             {
+                                flag = false;
+
                                 for (int k = i; k < rowSpanEndIndex && !flag; k++)
                                 {
                                     for (int l = startCol; l < colSpanEndIndex && !flag; l++)
