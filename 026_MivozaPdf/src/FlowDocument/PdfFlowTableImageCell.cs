@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.FlowDocument
 		{
 			get
 			{
-				return false;
+				return true;
 			}
 		}
 
