@@ -265,8 +265,8 @@ namespace Mivoza.Pdf.Forms
         {
             set
             {
-                // This guard tests the current stored value, not the incoming one.
-                if(exportValue == null || exportValue.Length == 0)
+                // This guard tests the incoming value.
+                if(value == null || value.Length == 0)
                 {
                     throw new ArgumentException("ExportValue cannot be null or an empty string for a check widget.");
                 }
