@@ -88,11 +88,12 @@ namespace Mivoza.Pdf.Forms
 
         protected override void SetItem(int index, PdfFieldWidget newItem)
         {
-            // The replaced widget is detached from the field, but its Kids entry and Parent are
-            // left as they were.
-            Items[index].Field = null;
-            base.SetItem(index, newItem);
-            newItem.Field = field;
+            // The new widget is inserted through the usual checks and linking, then the replaced
+            // widget is removed and unlinked from Kids and Parent.
+            if (Items[index] == newItem)
+                return;
+            InsertItem(index, newItem);
+            RemoveItem(index + 1);
         }
 
         protected override void RemoveItem(int index)
@@ -112,8 +113,9 @@ namespace Mivoza.Pdf.Forms
 
         protected override void ClearItems()
         {
-            // Clear goes straight to the base list, so widgets keep their Field, Kids entry and
-            // page.
+            // Each widget is removed in turn, so it leaves its Field, Kids entry and page.
+            while (Count > 0)
+                RemoveItem(Count - 1);
             base.ClearItems();
         }
     }
