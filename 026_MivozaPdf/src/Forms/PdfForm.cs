@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Forms
             m_fields.Clear();
             Core.Cos.PdfCosArray cosArray = m_acroFormCosDictionary[Core.PdfNames.Fields] as Core.Cos.PdfCosArray;
             
-			for (var i = 0; i < cosArray.Length; i++)
+			for (var i = 0; cosArray != null && i < cosArray.Length; i++)
 			{
 				var fdic = cosArray[i] as Core.Cos.PdfCosDictionary;
 				if (fdic != null)
@@ -320,7 +320,10 @@ namespace Mivoza.Pdf.Forms
             var random = new Random();
             // A new random value is passed on every load; it is forwarded to RemoveTempKeys on the
             // appearance dictionaries.
-            UpdateKeys(cosArray, false, processedFieldList, random.Next());
+            if (cosArray != null)
+            {
+                UpdateKeys(cosArray, false, processedFieldList, random.Next());
+            }
         }
 
 	    /// <summary>
@@ -804,10 +807,10 @@ namespace Mivoza.Pdf.Forms
                 // XML element names cannot begin with a digit, so such parts are written as a
                 // generic "field" element with the real name kept in xfdf:original, which
                 // LoadXMLValues reads back.
-                if (char.IsDigit(name[0]))
+                if (char.IsDigit(name[0]) || !IsXmlNCName(name))
                 {
                     writer.WriteStartElement("field");
-                    writer.WriteAttributeString("xfdf:original", name);
+                    writer.WriteAttributeString("xfdf", "original", "http://ns.adobe.com/xfdf/", name);
                 }
                 else
                 {
@@ -844,6 +847,19 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 writer.WriteEndElement();
+            }
+        }
+
+        private static bool IsXmlNCName(string name)
+        {
+            try
+            {
+                XmlConvert.VerifyNCName(name);
+                return true;
+            }
+            catch (XmlException)
+            {
+                return false;
             }
         }
 
