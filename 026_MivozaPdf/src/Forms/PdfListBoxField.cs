@@ -144,8 +144,8 @@ public class PdfListBoxField : PdfListField
 
         base.OrderStream(arguments);
         
-        // long.MaxValue marks a flag word as absent; only the first one present decides Sort and
-        // CommitOnSelectionChange.
+        // long.MaxValue marks a flag word as absent. FreeSelection decides alone; otherwise
+        // EditProcess sets the flags and ProcessSymbol then overrides them with each bit inverted.
         if (arguments.FreeSelection != long.MaxValue)
         {
             // Options sorted flag
@@ -159,19 +159,19 @@ public class PdfListBoxField : PdfListField
         else if (arguments.EditProcess != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.FreeSelection & 0x80000) == 0x80000;
+            Sort = (arguments.EditProcess & 0x80000) == 0x80000;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.FreeSelection & 0x04000000) == 0x04000000;
+            CommitOnSelectionChange = (arguments.EditProcess & 0x04000000) == 0x04000000;
         }
         
         if (arguments.ProcessSymbol != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.FreeSelection & 0x80000) != 0x80000;
+            Sort = (arguments.ProcessSymbol & 0x80000) != 0x80000;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.FreeSelection & 0x04000000) != 0x04000000;
+            CommitOnSelectionChange = (arguments.ProcessSymbol & 0x04000000) != 0x04000000;
         }
     }
 }
