@@ -181,6 +181,12 @@ public abstract class PdfListField : PdfField
                 }
             }
 
+            if (value == null)
+            {
+                selectedIndex = -1;
+                selectedIndexes = null;
+            }
+
             ProcessSymbol[PdfNames.I] = indices;
             ProcessSymbol[PdfNames.V] = values;
 
@@ -268,14 +274,14 @@ public abstract class PdfListField : PdfField
                 // selection is cleared in either case.
                 if (!found)
                 {
+                    SelectedIndexCore = -1;
+
                     if (edit)
                     {
                         isUnlistedValue = true;
                         
                         base.SetFieldValue(value);
                     }
-
-                    SelectedIndexCore = -1;
                 }
             }
         }
