@@ -399,6 +399,11 @@ namespace Mivoza.Pdf.Forms
                 if (iconStream != null)
                 {
                     this._icon = new PdfFormXObject(iconStream);
+
+                    if (this._iconSize == null)
+                    {
+                        this._iconSize = new PdfSize(this._icon.Width, this._icon.Height);
+                    }
                 }
             }
         }
@@ -458,10 +463,10 @@ namespace Mivoza.Pdf.Forms
 
             String caption = this.Caption;
 
-            // Without a font or caption only the background and border are drawn; the stream is
-            // left unclosed on this path.
+            // Without a font or caption only the background and border are drawn.
             if (this.Font == null || String.IsNullOrEmpty(caption))
             {
+                appearance.Graphics.CompressAndClose();
                 return;
             }
 
@@ -648,7 +653,7 @@ namespace Mivoza.Pdf.Forms
                 }
             }
 
-            // With IconOnly no text object is closed here, leaving the earlier BT open.
+            // With IconOnly no caption text is drawn; the text object is still closed below.
             if (this.IconLayout != PdfPushButtonIconLayout.IconOnly)
             {
                 PathEventArgs.ListMemory(appearance.Graphics.CloseBitmap.InternalStream, new double[] { textPositionX, textPositionY });
@@ -660,9 +665,9 @@ namespace Mivoza.Pdf.Forms
 
                 appearance.Graphics.CloseBitmap.InternalStream.Write(textBuffer, 0, textBuffer.Length);
                 PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
-
-                PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
             }
+
+            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
 
             appearance.Graphics.CompressAndClose();
         }
