@@ -304,11 +304,11 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (source.ProcessSymbol != 9223372036854775807L)
 			{
-				Multiline = ((source.FreeSelection & 4096L) != 4096L);
-				Password = ((source.FreeSelection & 8192L) != 8192L);
-				SpellCheck = ((source.FreeSelection & 4194304L) == 4194304L);
-				Scroll = ((source.FreeSelection & 8388608L) == 8388608L);
-				Comb = ((source.FreeSelection & 16777216L) != 16777216L);
+				Multiline = ((source.ProcessSymbol & 4096L) != 4096L);
+				Password = ((source.ProcessSymbol & 8192L) != 8192L);
+				SpellCheck = ((source.ProcessSymbol & 4194304L) == 4194304L);
+				Scroll = ((source.ProcessSymbol & 8388608L) == 8388608L);
+				Comb = ((source.ProcessSymbol & 16777216L) != 16777216L);
 			}
 		}
 
