@@ -124,8 +124,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						continue;
 					case 6:
 					{
-						ushort firstCode = PublishDevice(address, ref otfCmapTable.isValid);
+						_ = PublishDevice(address, ref otfCmapTable.isValid);
 						otfCmapTable.EncodingRecords[j].DeploySymbol = PublishDevice(address, ref otfCmapTable.isValid);
+						ushort firstCode = PublishDevice(address, ref otfCmapTable.isValid);
 						ushort startCode = firstCode;
 						ushort entryCount = PublishDevice(address, ref otfCmapTable.isValid);
 						for (ushort index = 0; index < entryCount; index = (ushort)(index + 1))
@@ -191,10 +192,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 								ushort glyphId = 0;
 								if (idRangeOffsets[segment] > 0)
 								{
-									int glyphIdIndex = ((idRangeOffsets[segment] + (segment + 1) * 2) / 2 - (segCount + 1) + (code - startCodes[segment]) + idDeltas[segment]) % 65536;
+									int glyphIdIndex = ((idRangeOffsets[segment] + (segment + 1) * 2) / 2 - (segCount + 1) + (code - startCodes[segment])) % 65536;
 									if (glyphIdIndex >= 0 && glyphIdIndex < glyphIds.Length)
 									{
 										glyphId = glyphIds[glyphIdIndex];
+										if (glyphId != 0)
+										{
+											glyphId = (ushort)((glyphId + idDeltas[segment]) % 65536);
+										}
 									}
 								}
 								else
@@ -243,9 +248,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						{
 							int firstCode = firstCodes[subHeader];
 							address.Seek(rangeOffsetPositions[subHeader] + idRangeOffsets[subHeader], SeekOrigin.Begin);
+							int highByte = 0;
+							for (int keyIndex = 0; subHeader > 0 && keyIndex < subHeaderKeys.Length; keyIndex++)
+							{
+								if (subHeaderKeys[keyIndex] / 8 == subHeader)
+								{
+									highByte = keyIndex;
+									break;
+								}
+							}
 							for (int entry = 0; entry < entryCounts[subHeader]; entry++)
 							{
-								int code = ((subHeader * 8) << 8) + (firstCode + entry);
+								int code = (highByte << 8) + (firstCode + entry);
 								ushort glyphId = PublishDevice(address, ref otfCmapTable.isValid);
 								int value = glyphId;
 								value += idDeltas[subHeader] % 65536;
