@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			ConditionEventArgs kernTable = this.GetFontTable((int) OtfTableTags.kern) as ConditionEventArgs;
 
-			for (int i = 0; i < kernTable.AllocateMenu.Length; i++)
+			for (int i = 0; kernTable != null && i < kernTable.AllocateMenu.Length; i++)
 			{
 				if (kernTable.AllocateMenu[i].ConnectWindow.TryGetValue(value, out returnValue))
 				{
