@@ -193,9 +193,9 @@ namespace Mivoza.Pdf.Graphics
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
         {
-            // Only color[0] is read, not color[colorOffset]. Adding 0.5 rounds, so for example 0.5
+            // The component at color[colorOffset] is read. Adding 0.5 rounds, so for example 0.5
             // gives index 128. The clamps keep the index within the table.
-            int valueIndex = (int)(color[0] * 255d + 0.5);
+            int valueIndex = (int)(color[colorOffset] * 255d + 0.5);
 
             if (valueIndex > 255)
             {
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal override void EditProcess(double[] componentValues, int componentOffset, double[] outputMap, int outputOffset)
         {
-            int valueIndex = (int)(componentValues[0] * 255d + 0.5);
+            int valueIndex = (int)(componentValues[componentOffset] * 255d + 0.5);
 
             if (valueIndex > 255)
             {
