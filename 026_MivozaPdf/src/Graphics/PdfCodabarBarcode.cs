@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
             valuesHeader['.'] = new DiskAttribute('.', 0x00, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
             valuesHeader['+'] = new DiskAttribute('+', 0x00, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
             valuesHeader['A'] = new DiskAttribute('A', 0x00, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-            valuesHeader['B'] = new DiskAttribute('B', 0x00, new byte[] { 1, 1, 1, 2, 1, 2, 2 });
+            valuesHeader['B'] = new DiskAttribute('B', 0x00, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
 
 
         }
