@@ -183,13 +183,20 @@ namespace Mivoza.Pdf.Graphics
                 string dataForChecksum = GetDataForChecksum();
                 // Pads the same way as GetDataToEncode so the pairs summed here match the pairs
                 // encoded. For example, "12345" becomes "012345", giving pairs 01, 23 and 45.
-                if (dataForChecksum.Length % 2 == 1)
+                if (dataForChecksum.Replace("\u00F0", string.Empty).Length % 2 == 1)
                 {
                     dataForChecksum = "0" + dataForChecksum;
                 }
 
+                int weight = 1;
                 for (int i = 0; i < dataForChecksum.Length; i += 2)
                 {
+                    if (dataForChecksum[i] == '\u00F0')
+                    {
+                        checksum += valuesHeader['\u00F0'].CloneBuilder * weight++;
+                        i -= 1;
+                        continue;
+                    }
                     // Each pair must be two decimal digits, or Int32.Parse throws FormatException.
                     // The result is in 0..99.
                     int value = Int32.Parse(dataForChecksum.Substring(i, 2));
@@ -201,8 +208,9 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // Weights are 1-based pair positions. For "012345", pairs 01, 23 and 45
                         // get weights 1, 2 and 3.
-                        checksum += (symbol.CloneBuilder * (i / 2 + 1));
+                        checksum += (symbol.CloneBuilder * weight);
                     }
+                    weight++;
                 }
 
                 // Keeps the result in 0..102, which is exactly the range of values the table
@@ -235,15 +243,21 @@ namespace Mivoza.Pdf.Graphics
             var dataToEncode = new StringBuilder();
 
             string evenOriginalData = originalData;
-            // A leading zero keeps the numeric value but makes the length even. For example, "123"
+            // A leading zero keeps the numeric value but makes the digit count even. For example, "123"
             // becomes "0123".
-            if (originalData.Length % 2 == 1)
+            if (originalData.Replace("\u00F0", string.Empty).Length % 2 == 1)
             {
                 evenOriginalData = "0" + evenOriginalData;
             }
 
             for (int i = 0; i < evenOriginalData.Length; i += 2)
             {
+                if (evenOriginalData[i] == '\u00F0')
+                {
+                    dataToEncode.Append('\u00F0');
+                    i -= 1;
+                    continue;
+                }
                 // Each two-digit pair becomes one character whose code is the pair's value. For
                 // example, "0123" yields '\x01' and '\x17'. A non-digit pair throws
                 // FormatException.
