@@ -146,8 +146,8 @@ namespace Mivoza.Pdf.Graphics
             // int.Parse sees the full nine-digit string, including the check digit. Leading zeros
             // only lower the value.
             int i = int.Parse(originalData);
-            // A value of zero skips the loop entirely, so the result is just the "0" prefix.
-            while (i != 0)
+            // Exactly six base-32 digits are produced, so a value of zero gives "000000".
+            for (int n = 0; n < 6; n++)
             {
                 int h = i % 32;
                 i = i / 32;
@@ -156,9 +156,9 @@ namespace Mivoza.Pdf.Graphics
                 pattern.Insert(0, this.variableHeader[h]);
 
             }
-            // The leading "0" pads the output. For example, 1,000,000 in base 32 is "0YGJ00" with
-            // the prefix.
-            return "0" + pattern;
+            // Leading zeros pad the output to six symbols. For example, 1,000,000 in base 32 is
+            // "00YJL0".
+            return pattern.ToString();
         }
 
         /// <summary>
