@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
             this.valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
             this.valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
             this.valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
-            this.valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 2, 1, 1, 1, 2 });
+            this.valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
             this.valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
             this.valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
             this.valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics
             this.valuesHeader['ÿ'] = new DiskAttribute('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
             // 'û', 'ü', 'ý' and 'þ' continue the numbering at 43-46. With 0-42 this gives the 47
             // values that a modulo-47 check result can take. They are not in allowedSymbols.
-            this.valuesHeader['û'] = new DiskAttribute('û', 43, new byte[] { 1, 2, 1, 2, 2, 0 });
+            this.valuesHeader['û'] = new DiskAttribute('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
             this.valuesHeader['ü'] = new DiskAttribute('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
             this.valuesHeader['ý'] = new DiskAttribute('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
             this.valuesHeader['þ'] = new DiskAttribute('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
