@@ -395,9 +395,9 @@ namespace Mivoza.Pdf.Graphics
                                         if (pdfAC != null)
                                         {
                                             double[] widthCodes = pdfAC.GetArray();
-                                            for (int widthIndex = 0; widthIndex < widthCodes.Length; widthIndex += 3)
+                                            for (int widthIndex = 0; widthIndex + 2 < widthCodes.Length; widthIndex += 3)
                                             {
-                                                proxyResult.RY[cid + widthIndex] = new double[] { widthCodes[widthIndex], widthCodes[widthIndex + 1], widthCodes[widthIndex + 2] };
+                                                proxyResult.RY[cid + widthIndex / 3] = new double[] { widthCodes[widthIndex], widthCodes[widthIndex + 1], widthCodes[widthIndex + 2] };
                                             }
                                             i++;
                                         }
