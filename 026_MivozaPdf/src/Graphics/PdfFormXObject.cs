@@ -110,9 +110,9 @@ namespace Mivoza.Pdf.Graphics
 				case PdfImageOrientation.BottomRight:
 					PdfSize s0 = this.graphics.DrawImage(image, width, height, width, height, 180);
 					break;
-				// BottomLeft is drawn with the same horizontal flip as TopRight.
+				// BottomLeft is drawn with a vertical flip.
 				case PdfImageOrientation.BottomLeft:
-					this.graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.HorizontalFlip);
+					this.graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.VerticalFlip);
 					break;
 				case PdfImageOrientation.LeftTop:
 					PdfSize s1 = this.graphics.DrawImage(image, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
