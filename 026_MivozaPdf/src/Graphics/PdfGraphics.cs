@@ -1831,7 +1831,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, scriptWidth, 0.0);
+                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, scriptWidth + scriptSpacing, 0.0);
 
                     scriptX = scriptX + scriptWidth + scriptSpacing;
                     j++;
