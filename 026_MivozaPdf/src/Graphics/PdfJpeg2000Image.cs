@@ -58,14 +58,13 @@ namespace Mivoza.Pdf.Graphics
 			Int32 height=0;
 			int components = 3;
 
-			// Header parsing failures are swallowed, leaving width and height at 0 and components
-			// at 3, so such data is tagged DeviceRGB with zero size.
+			// Header parsing failures propagate to the caller, so no image with an unknown size is written.
 			try
 			{
 				jpeg2000Info.AllocateNode(ImageStream.InternalStream, out width, out height, out components);
 			}
 			catch
-			{ }
+			{ throw; }
 
 
 			ImageStream.InternalStream.Position =0;
