@@ -75,10 +75,14 @@ namespace Mivoza.Pdf.Graphics
         {
           result[0] = '0';
         }
+        else if (charactersSum % 11 == 1)
+        {
+          // A remainder of 1 gives 11 - 1 = 10, which is written as the two digits '1' and '0'.
+          result = new char[] { '1', '0' };
+        }
         else
         {
-          // A remainder of 1 gives 11 - 1 = 10, producing ':' (the character after '9'), which is
-          // not in allowedSymbols.
+          // Other remainders give a single digit from '1' to '9'.
           result[0] = (char)('0' + (11 - charactersSum % 11));
         }
         return result;
