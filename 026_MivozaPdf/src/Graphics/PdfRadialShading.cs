@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Only RGB shadings are changed. The function receives the RGB space before ColorSpace
             // is replaced with gray, so it still sees the original space.
-            if (ColorSpace.Type == PdfColorSpaceType.Rgb)
+            if (ColorSpace.Type == PdfColorSpaceType.Rgb && _function != null)
             {
                 _function.CloneBuilder(ColorSpace);
                 ColorSpace = new PdfGrayColorSpace();
