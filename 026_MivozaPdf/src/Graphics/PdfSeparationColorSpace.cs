@@ -175,10 +175,10 @@ namespace Mivoza.Pdf.Graphics
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
         {
-            // The cache key is the first element of the array, which is the tint.
-            if (colors.ContainsKey(color[0]))
+            // The cache key is the element at the offset, which is the tint.
+            if (colors.ContainsKey(color[colorOffset]))
             {
-                var cachedColor = colors[color[0]];
+                var cachedColor = colors[color[colorOffset]];
                 rgb[rgbOffset] = cachedColor[0];
                 rgb[rgbOffset + 1] = cachedColor[1];
                 rgb[rgbOffset + 2] = cachedColor[2];
@@ -187,20 +187,20 @@ namespace Mivoza.Pdf.Graphics
             var currentColor = new byte[3];
             // The tint is mapped through the function to components of the alternate space, and
             // those are then converted to RGB.
-            double[] newColor = this.function.Calculate(color);
+            double[] newColor = this.function.Calculate(new double[] { color[colorOffset] });
             this.alternateColorSpace.ConvertToRgb(newColor, 0, rgb, rgbOffset);
             currentColor[0] = rgb[rgbOffset];
             currentColor[1] = rgb[rgbOffset + 1];
             currentColor[2] = rgb[rgbOffset + 2];
             // The result is stored after the first conversion. Entries stay cached, so a later
             // change of the function or alternate space does not update values already stored.
-            colors[color[0]] = currentColor;
+            colors[color[colorOffset]] = currentColor;
         }
 
         internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
         {
             // There is no caching here. Every call evaluates the tint transform.
-            double[] newColor = this.function.Calculate(address);
+            double[] newColor = this.function.Calculate(new double[] { address[previousAddress] });
             this.alternateColorSpace.EditProcess(newColor, 0, outputMap, containerSet);
         }
 
