@@ -331,6 +331,7 @@ namespace Mivoza.Pdf.Graphics
             //standard font
             if (fontFace < 100)
             {
+                coreFont = null;
                 fontDictionary = new PdfCosDictionaryContainer();
                 fontDictionary[PdfNames.Type] = PdfNames.Font;
                 fontDictionary[PdfNames.Subtype] = PdfNames.Type1;
