@@ -38,6 +38,7 @@ namespace Mivoza.Pdf.Graphics
             _width = source.Width;
             _height = source.Height;
             _rotation = source.Rotation;
+            _lineSpacingAdjustment = source.LineSpacingAdjustment;
             _forceLongWordsWrap = source.ForceLongWordsWrap;
         }
 
