@@ -105,6 +105,8 @@ namespace Mivoza.Pdf.Graphics
 			fontMetrics = font.fontMetrics;
 			encoding = font.ReduceForm;
 			enableTextCopy = font.enableTextCopy;
+			charWidths = font.charWidths;
+			baseFontName = font.baseFontName;
 			// Features are not copied, so a copy starts with default glyph features.
 			captionAvailable = new PdfTrueTypeFontFeatures();
 		}
