@@ -222,11 +222,11 @@ namespace Mivoza.Pdf.Graphics
                 double ret = 750;
                 PdfCosDictionary fdCosDict = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
 
-                ret = fdCosDict.EnableDialog("/CapHeight", -1);
+                ret = fdCosDict != null ? fdCosDict.EnableDialog("/CapHeight", -1) : -1;
 
                 if (ret < 0)
                 {
-                    ret = fdCosDict.EnableDialog("/Ascent", -1);
+                    ret = fdCosDict != null ? fdCosDict.EnableDialog("/Ascent", -1) : -1;
 
                     if (ret < 0)
                     {
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Graphics
         {
             byte[] encodedChars = DriveSerializer.RebuildPath.EditProcess(charCode.ToString());
             double ret = 0;
-            if (encodedChars[0] < afmWidthTable.Length)
+            if (afmWidthTable != null && encodedChars[0] < afmWidthTable.Length)
             {
                 ret = afmWidthTable[encodedChars[0]];
             }
