@@ -54,9 +54,9 @@ namespace Mivoza.Pdf.Graphics
         {
             string dataForChecksum = GetDataForChecksum();
 
-            // A "91" prefix matches the 21-digit form: 22 characters once the check digit is
-            // added, shown in groups of 4,4,4,4,4,2.
-            if (dataForChecksum.StartsWith("91"))
+            // A "91" prefix or the 21-digit form (22 characters once the check digit is
+            // added) is shown in groups of 4,4,4,4,4,2.
+            if (dataForChecksum.StartsWith("91") || dataForChecksum.Length == 22)
             {
                 return dataForChecksum.Substring(0, 4) + " " +
                        dataForChecksum.Substring(4, 4) + " " +
