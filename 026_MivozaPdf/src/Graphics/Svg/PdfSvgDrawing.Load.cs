@@ -71,8 +71,8 @@ namespace Mivoza.Pdf.Graphics.Svg
             bool hasViewBox = address.Attributes.TryGetValue(childUrl.GetName("viewBox"), out viewBox);
 
             // A viewBox with fewer than four numbers is ignored, so all four bounds stay at 0. The
-            // third and fourth values are stored in maxX and maxY and are used as maxX - minX and
-            // maxY - minY.
+            // third and fourth values are the width and height; the origin is added to them, so
+            // maxX - minX and maxY - minY are that width and height.
             if (viewBox != null)
             {
                 string[] viewSplit = viewBox.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -82,6 +82,8 @@ namespace Mivoza.Pdf.Graphics.Svg
                     bool isDoubleParsed = double.TryParse(viewSplit[1], NumberStyles.Float, CultureInfo.InvariantCulture, out minY);
                     bool isDoubleParsed2 = double.TryParse(viewSplit[2], NumberStyles.Float, CultureInfo.InvariantCulture, out maxX);
                     bool isDoubleParsed3 = double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
+                    maxX += minX;
+                    maxY += minY;
                 }
             }
 
@@ -143,6 +145,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                     // After this point, children draw into the inner form at viewBox units. The
                     // size handed down for percentages becomes the viewBox size.
                     container = tempStreamContainer.Graphics;
+                    container.TranslateTransform(-minX, -minY);
 
                     tempAddress = new PdfSize(tempStreamContainer.Width, tempStreamContainer.Height);
                 }
