@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 bool isDoubleParsed3 = double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
 
-                if (maxX - minX > 0 && maxY - minY > 0)
+                if (maxX > 0 && maxY > 0)
                 {
-                    double svgWidth = maxX - minX;
-                    double svgHeight = maxY - minY;
+                    double svgWidth = maxX;
+                    double svgHeight = maxY;
 
                     bool scale = true;
 
@@ -366,8 +366,10 @@ namespace Mivoza.Pdf.Graphics.Svg
                     // preserveAspectRatio is absent, "none", or empty.
                     if (scale)
                     {
-                        address.ScaleTransform(width / (maxX - minX), height / (maxY - minY));
+                        address.ScaleTransform(width / svgWidth, height / svgHeight);
                     }
+
+                    address.TranslateTransform(-minX, -minY);
                 }
             }
 
