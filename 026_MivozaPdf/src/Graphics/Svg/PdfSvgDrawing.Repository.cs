@@ -705,6 +705,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
             {
+                x = ContextStream.ProcessSymbol(previousAddress.ChildNodes[i], childUrl.GetName("x"), x);
+
+                y = ContextStream.ProcessSymbol(previousAddress.ChildNodes[i], childUrl.GetName("y"), y);
+
                 advance = OpenPartition(address, previousAddress.ChildNodes[i], x, y);
 
                 x += advance.Width;
@@ -899,9 +903,8 @@ namespace Mivoza.Pdf.Graphics.Svg
                 currentFont.Strikethrough = false;
             }
 
-            // This restore pairs with the save made when the transform parsed to a matrix. The
-            // check here is only for the attribute being present.
-            if (previousAddress.Attributes.ContainsKey(childUrl.GetName("transform")))
+            // This restore pairs with the save made when the transform parsed to a matrix.
+            if (matrix != null)
             {
                 address.RestoreGraphicsState();
             }
