@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Imaging
                             }
                         }
 
-                        if (colorSpace.Type == PdfColorSpaceType.DeviceN)
+                        if (colorSpace != null && colorSpace.Type == PdfColorSpaceType.DeviceN)
                         {
                             PdfDeviceNColorSpace deviceN = colorSpace as PdfDeviceNColorSpace;
                             int numberOfComponents = deviceN.ColorComponentCount;
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Imaging
                             }
                         }
 
-                        if (colorSpace.Type != PdfColorSpaceType.Lab)
+                        if (colorSpace != null && colorSpace.Type != PdfColorSpaceType.Lab)
                         {
                             if (colorSpace.Type == PdfColorSpaceType.IccBased ||
                                 colorSpace.Type == PdfColorSpaceType.Rgb)
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Imaging
                                                 {
                                                     for (int i = 0; i < newStrips[j].Length; i += 4)
                                                     {
-                                                        newStrips[j][i] = 255;
+                                                        newStrips[j][i + 3] = 255;
                                                     }
                                                 }
                                             }
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Imaging
                 image.Mask = maskImage;
             }
 
-            if (outputForNextGen && !isMask)
+            if (outputForNextGen && !isMask && image.ImageStream != null)
             {
                 image = ConvertForNextGen(image, decodeToBgra, context.DecodeForNextGenNativeEngine,
                     alignStrideTo4Bytes, force32BitImages);
@@ -649,10 +649,16 @@ namespace Mivoza.Pdf.Imaging
 
                             break;
                         case 4:
-                            image = ConvertRgb4ToRgb8(image, decodeToBgra, alignStrideTo4Bytes);
+                            image = ConvertRgb4ToRgb8(image, decodeToBgra && !processedMask, alignStrideTo4Bytes && !processedMask);
+
+                            if (processedMask)
+                            {
+                                image = ConvertRgbToRgba(image, decodeToBgra);
+                            }
+
                             break;
                         case 16:
-                            image = ConvertRgb16ToRgb8(image, decodeToBgra && !processedMask, alignStrideTo4Bytes);
+                            image = ConvertRgb16ToRgb8(image, decodeToBgra && !processedMask, alignStrideTo4Bytes && !processedMask);
 
                             if (processedMask)
                             {
@@ -717,11 +723,28 @@ namespace Mivoza.Pdf.Imaging
                         case 2:
                             lutTable = new byte[] { 0, 0, 0, 255, 85, 85, 85, 255, 170, 170, 170, 255, 255, 255, 255, 255 };
 
-                            image.Palette = lutTable;
-
-                            if (alignStrideTo4Bytes)
+                            if (processedMask)
                             {
-                                image = AlignIndexedStride(image);
+                                if (maskIndexed != null)
+                                {
+                                    for (int i = Math.Max(maskIndexed[0], 0); i <= maskIndexed[1] && i < 4; i++)
+                                    {
+                                        lutTable[4 * i + 3] = 0;
+                                    }
+
+                                    maskIndexed = null;
+                                }
+
+                                image = ApplyPalette2Bit(image, lutTable);
+                            }
+                            else
+                            {
+                                image.Palette = lutTable;
+
+                                if (alignStrideTo4Bytes)
+                                {
+                                    image = AlignIndexedStride(image);
+                                }
                             }
 
                             break;
@@ -732,11 +755,28 @@ namespace Mivoza.Pdf.Imaging
                                 255, 187, 187, 187, 255, 204, 204, 204, 255, 221, 221, 221, 255, 238, 238, 238, 255, 255, 255, 255, 255 };
 
 
-                            image.Palette = lutTable;
-
-                            if (alignStrideTo4Bytes)
+                            if (processedMask)
                             {
-                                image = AlignIndexedStride(image);
+                                if (maskIndexed != null)
+                                {
+                                    for (int i = Math.Max(maskIndexed[0], 0); i <= maskIndexed[1] && i < 16; i++)
+                                    {
+                                        lutTable[4 * i + 3] = 0;
+                                    }
+
+                                    maskIndexed = null;
+                                }
+
+                                image = ApplyPalette4Bit(image, lutTable);
+                            }
+                            else
+                            {
+                                image.Palette = lutTable;
+
+                                if (alignStrideTo4Bytes)
+                                {
+                                    image = AlignIndexedStride(image);
+                                }
                             }
 
                             break;
@@ -744,7 +784,7 @@ namespace Mivoza.Pdf.Imaging
                         case 16:
                             if (image.BitsPerComponent == 16)
                             {
-                                image = ConvertGray16ToGray8(image, alignStrideTo4Bytes);
+                                image = ConvertGray16ToGray8(image, false);
                             }
 
                             lutTable = new byte[1024];
@@ -893,7 +933,7 @@ namespace Mivoza.Pdf.Imaging
 
                     if (processedMask)
                     {
-                        image = ApplyPalette8Bit(image, lutTable);
+                        image = image.BitsPerComponent == 1 ? ApplyPalette1Bit(image, lutTable) : ApplyPalette8Bit(image, lutTable);
                     }
                     else
                     {
@@ -1140,6 +1180,8 @@ namespace Mivoza.Pdf.Imaging
             }
 
             imageStream.Strips[0] = rgbStrike;
+
+            image.BitsPerComponent = 8;
 
             if (decodeToBgra)
             {
