@@ -153,8 +153,8 @@ namespace Mivoza.Pdf.Imaging.Tiff
             {
                 case PhotometricInterpretations.BlackIsZero: // 1-bit black/white also uses this for us. change the compression to be compatible.
                 case PhotometricInterpretations.WhiteIsZero: // 1-bit black/white also uses this for us. change the compression to be compatible.
-                    // For 1-bit gray images the requested compression is ignored and the value 4
-                    // is written instead.
+                    // 1-bit gray data comes here already CCITT G4-encoded by the callers, so the
+                    // requested compression is ignored and the value 4 is written instead.
                     if (bitsPerComponent == 1)
                         WriteIFDEntry(tw, TiffTags.Compression, TiffTypes.Short, 4);
                     else
@@ -479,9 +479,8 @@ namespace Mivoza.Pdf.Imaging.Tiff
             else if (imageDataProvider != null)
             {
                 int pixelDataSize = GetSamplesPerPixel();
-                // This path uses one byte per sample, unlike the bit-packed row size used for
-                // compression.
-                byte[] processedLine = new byte[width * pixelDataSize];
+                // This path uses the same bit-packed row size as the compression path.
+                byte[] processedLine = new byte[(width * pixelDataSize * bitsPerComponent + 7) / 8];
 
                 for (int i = 0; i < height; i++)
                 {
@@ -506,10 +505,9 @@ namespace Mivoza.Pdf.Imaging.Tiff
             {
                 for (int i = 0; i < height; i++)
                 {
-                    // Reads start at index 1, so byte 0 of each row is never filled from the input
-                    // and keeps its initial value. A short read leaves stale bytes from the
+                    // Each row is read from index 0. A short read leaves stale bytes from the
                     // previous row, and the full row is still compressed.
-                    int readCount = input.Read(lineBuffer, 1, lineBuffer.Length - 1);
+                    int readCount = input.Read(lineBuffer, 0, lineBuffer.Length);
 
                     lineCompressStream.Write(lineBuffer, 0, lineBuffer.Length);
 
