@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </remarks>
         public int RowSpan
         {
-            // An absent RowSpan reads as 0 here, not the documented default of 1.
-            get { return CosDictionary.RemovePlugin(PdfNames.RowSpan, 0); }
-            // Zero or negative values remove the key, so a span of 0 cannot be stored explicitly.
-            // Only values of 1 or more are written.
-            set { CosDictionary[PdfNames.RowSpan] = value > 0 ? new PdfCosNumber(value) : null; }
+            // An absent RowSpan reads as the documented default of 1.
+            get { return CosDictionary.RemovePlugin(PdfNames.RowSpan, 1); }
+            // Negative values remove the key, so a span of 0 is stored explicitly.
+            // Only values of 0 or more are written.
+            set { CosDictionary[PdfNames.RowSpan] = value >= 0 ? new PdfCosNumber(value) : null; }
         }
 
         /// <summary>
@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </remarks>
         public int ColSpan
         {
-            // An absent ColSpan reads as 0 here, not the documented default of 1.
-            get { return CosDictionary.RemovePlugin(PdfNames.ColSpan, 0); }
-            // As with RowSpan, only positive spans are written, and anything else removes the key.
-            set { CosDictionary[PdfNames.ColSpan] = value > 0 ? new PdfCosNumber(value) : null; }
+            // An absent ColSpan reads as the documented default of 1.
+            get { return CosDictionary.RemovePlugin(PdfNames.ColSpan, 1); }
+            // As with RowSpan, only non-negative spans are written, and anything else removes the key.
+            set { CosDictionary[PdfNames.ColSpan] = value >= 0 ? new PdfCosNumber(value) : null; }
         }
 
         /// <summary>
