@@ -31,13 +31,13 @@ namespace Mivoza.Pdf.LogicalStructure
 
 			for (int i = 0; i < structElementCosArray.Length; i++)
 			{
-				// Children that yield null are skipped, so the list index can run ahead of the
-				// wrapper count and later inserts at i may land past Count.
+				// Children that yield null are skipped, so each child is appended at the
+				// current wrapper count rather than at the array index.
 				IPdfStructureElementContent child = PdfStructureElement.SortQueue(parent, structElementCosArray[i], document);
 				if (child != null)
 				{
 					// NOTE: Avoid double insert (this.InsertItem(index, newItem)).
-					base.InsertItem(i, child);
+					base.InsertItem(this.Count, child);
 				}
 			}
 		}
