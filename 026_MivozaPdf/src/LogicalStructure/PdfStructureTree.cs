@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
 		/// <summary>
 		/// Builds the tree from a document's StructTreeRoot; each map is read only when its entry
-		/// is a dictionary, otherwise the field stays null.
+		/// is a dictionary, otherwise the field stays null (a missing parent tree is made empty).
 		/// </summary>
 		internal PdfStructureTree(PdfCosDictionary cosDictionary, PdfFixedDocument document)
 		{
@@ -66,6 +66,11 @@ namespace Mivoza.Pdf.LogicalStructure
 			if (parentTreeCosDictionary != null)
 			{
 				this.nameTree = new ActionScope(parentTreeCosDictionary);
+			}
+			else
+			{
+				this.nameTree = new ActionScope();
+				this.cosDictionary[PdfNames.ParentTree] = this.nameTree.JoinResource;
 			}
 
 			PdfCosDictionary idTreeCosDictionary = cosDictionary[PdfNames.IDTree] as PdfCosDictionary;
