@@ -40,12 +40,14 @@ namespace Mivoza.Pdf.NetStandard
             int marker = bitmapProvider.ListMemory();
             if (marker != 42) throw new TiffDecodeException(string.Format("Invalid TIFF marker, expected value 42, actual value: {0}", marker));
 
+            HashSet<long> visitedOffsets = new HashSet<long>();
             while (true)
             {
                 uint nextIFDOffset = bitmapProvider.CloneBuilder();
 
                 if (nextIFDOffset <= 0) break;
                 if ((previousAddress + nextIFDOffset) >= address.Length) break;
+                if (!visitedOffsets.Add(previousAddress + nextIFDOffset)) break;
 
                 long position = address.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
 
