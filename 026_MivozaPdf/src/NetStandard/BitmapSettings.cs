@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
 					glyphIndex++;
 					matched++;
 				}
-				if (matched == (int)this.logDisposed.Length)
+				if (matched > 0 && matched == (int)this.logDisposed.Length)
 				{
 					matched = 0;
 					glyphIndex = i - 1;
@@ -64,18 +64,24 @@ namespace Mivoza.Pdf.NetStandard
 						if (matched == (int)this.messageLength.Length)
 						{
 							matched = 0;
+							ushort[] sequence = new ushort[(int)this.logDisposed.Length];
+							for (int s = 0; s < sequence.Length; s++)
+							{
+								sequence[s] = address[i + s];
+							}
 							while (matched < (int)this.generatorEnabled.Length)
 							{
 								ushort sequenceIndex = this.generatorEnabled[matched];
 								ushort lookupIndex = this.generatorEnabled[matched + 1];
 								if (sequenceIndex < (int)this.logDisposed.Length && i + sequenceIndex < (int)address.Length)
 								{
-									ushort glyph = address[i + sequenceIndex];
+									ushort glyph = sequence[sequenceIndex];
 									glyph = this.SubstituteGlyph(lookupIndex, glyph);
-									glyphs.Add(glyph);
+									sequence[sequenceIndex] = glyph;
 								}
 								matched = matched + 2;
 							}
+							glyphs.AddRange(sequence);
 							substituted = true;
 							i = i + (int)this.logDisposed.Length - 1;
 						}
