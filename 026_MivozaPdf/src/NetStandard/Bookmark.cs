@@ -100,6 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				catch
 				{
+					throw;
 				}
 				// The length counts every component in the codestream, including a dropped one. A
 				// 10×10 image with 4 components gives 400.
