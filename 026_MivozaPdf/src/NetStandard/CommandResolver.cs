@@ -66,8 +66,14 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						internalStream.WriteByte(tempColor);
 					}
+					else
+					{
+						internalStream.WriteByte(0);
+					}
 				}
 
+				sMask[PdfNames.Filter] = PdfNames.FlateDecode;
+				sMask[PdfNames.DecodeParms] = null;
 				sMask.InternalStream = Filter.ExitActivity(internalStream);
 				sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
 			}
