@@ -28,9 +28,10 @@ namespace Mivoza.Pdf.NetStandard
 		private int markedContentId;
 		/// <summary>
 		/// This counts the open marked-content levels since the MCID was set. When it drops back to
-		/// zero, the MCID is reset to -1.
+		/// zero, the MCID is reset to the value inherited from the parent stream.
 		/// </summary>
 		private int markedContentDepth;
+		private int inheritedMarkedContentId;
 		/// <summary>
 		/// Holds the form streams that are being parsed at this moment. It is compared by
 		/// reference, so the same form reached through a different name is still recognised.
@@ -50,6 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 			textParser = new ReferenceInfo(container, state, mcid, buffer);
 			currentPath = new List<PdfPathItem>();
 			markedContentId = mcid;
+			inheritedMarkedContentId = mcid;
 			markedContentDepth = 0;
 			optionalContentGroups = new Stack<PdfOptionalContentGroup>();
 			// The first entry must be pushed even when it is null. CloneView then returns the
@@ -161,7 +163,7 @@ namespace Mivoza.Pdf.NetStandard
 				// When no MCID is open, this reset does nothing.
 				if (markedContentDepth == 0)
 				{
-					markedContentId = -1; // end of marked content
+					markedContentId = inheritedMarkedContentId; // end of marked content
 				}
 
 				// This guard stops an unmatched EMC from throwing. A stray EMC can still pop the
@@ -856,7 +858,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfPathVisualObject obj = new PdfPathVisualObject(contentStreamContainer);
 			obj.PathItems = new PdfPathItemCollection(items);
 
-			obj.FillMode = (op == PdfContentStreamOperatorType.FillEvenOddStroke) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
+			obj.FillMode = (op == PdfContentStreamOperatorType.FillEvenOddStroke || op == PdfContentStreamOperatorType.CloseFillEvenOddStroke) ? PdfFillMode.EvenOdd : PdfFillMode.NonZeroWinding;
 
 			SetPen(state, obj);
 

@@ -32,6 +32,7 @@ namespace Mivoza.Pdf.NetStandard
             this.dataEnabled = new List<string>();
             lastOperator = PdfContentStreamOperatorType.Stroke;
             this.markedContentId = markedContentId;
+            this.inheritedMarkedContentId = markedContentId;
             this.markedContentDepth = 0;
         }
 
@@ -44,6 +45,8 @@ namespace Mivoza.Pdf.NetStandard
         private int markedContentId;
 
         private int markedContentDepth;
+
+        private int inheritedMarkedContentId = -1;
 
         internal List<PdfTextFragment> DisableStream
         {
@@ -338,11 +341,10 @@ namespace Mivoza.Pdf.NetStandard
                         this.markedContentDepth--;
                     }
 
-                    // Returning to depth 0 clears the id, including an id inherited from a parent
-                    // form.
+                    // Returning to depth 0 restores the id inherited from a parent form, or -1.
                     if (this.markedContentDepth == 0)
                     {
-                        markedContentId = -1;
+                        markedContentId = inheritedMarkedContentId;
                     }
                 }
                 else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
