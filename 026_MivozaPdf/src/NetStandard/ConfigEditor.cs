@@ -39,6 +39,9 @@ namespace Mivoza.Pdf.NetStandard
 						if (matched == (int)driveSite.UpdateView.Length)
 						{
 							ushort[] records = driveSite.ProcessServer;
+							ushort[] sequence = new ushort[(int)driveSite.UpdateView.Length + 1];
+							sequence[0] = address[i];
+							driveSite.UpdateView.CopyTo(sequence, 1);
 							matched = 0;
 							while (matched < (int)records.Length)
 							{
@@ -46,12 +49,11 @@ namespace Mivoza.Pdf.NetStandard
 								ushort lookupIndex = records[matched + 1];
 								if (sequenceIndex <= (int)driveSite.UpdateView.Length)
 								{
-									ushort glyph = (sequenceIndex == 0 ? address[i] : driveSite.UpdateView[sequenceIndex - 1]);
-									glyph = this.SubstituteGlyph(lookupIndex, glyph);
-									glyphs.Add(glyph);
+									sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 								}
 								matched = matched + 2;
 							}
+							glyphs.AddRange(sequence);
 							substituted = true;
 							i = i + (int)driveSite.UpdateView.Length;
 							break;
