@@ -528,17 +528,18 @@ namespace Mivoza.Pdf.NetStandard
 			double cx = ProcessSymbol(address, new XmlName("cx"), 0);
 			double cy = ProcessSymbol(address, new XmlName("cy"), 0);
 			double r =  ProcessSymbol(address, new XmlName("r"),  0.5);
-			double fx = ProcessSymbol(address, new XmlName("fx"), 1);
-			double fy = ProcessSymbol(address, new XmlName("fy"), 1);
+			double fx = ProcessSymbol(address, new XmlName("fx"), cx);
+			double fy = ProcessSymbol(address, new XmlName("fy"), cy);
 
 			string gradientUnits = "objectBoundingBox";
 			if (!address.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
 			if (gradientUnits == "objectBoundingBox")
 			{
-				cx = previousAddress.Left + previousAddress.Left * cx;
-				cy = previousAddress.Top + previousAddress.Top * cy;
-				r  = previousAddress.Left + previousAddress.Width * r;
-				fx = previousAddress.Top + previousAddress.Height * fx;
+				cx = previousAddress.Left + previousAddress.Width * cx;
+				cy = previousAddress.Top + previousAddress.Height * cy;
+				r  = previousAddress.Width * r;
+				fx = previousAddress.Left + previousAddress.Width * fx;
+				fy = previousAddress.Top + previousAddress.Height * fy;
 			}
 
 			//build function
