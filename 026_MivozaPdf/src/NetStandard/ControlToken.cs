@@ -433,6 +433,8 @@ namespace Mivoza.Pdf.NetStandard
                                 bytes[x++] = contents[i];
                             }
                             ParseCidRange(bytes, x);
+                            numCount = 0;
+                            x = 0;
                             continue;							
                         }
 
@@ -741,7 +743,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			for (int i = Math.Max(startPoint[0], 0); i <= Math.Min(startPoint[1], 0xFFFF); i++)
 			{
-				char charCode = (char)(x + i);
+				char charCode = (char)(x + i - startPoint[0]);
 				string str = charCode.ToString();
 				encoding.SortQueue(i, str);
 				(encoding as DockingPaneTree).AllocateDockingPane(i, size[0]);
