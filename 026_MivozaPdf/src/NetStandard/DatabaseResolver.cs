@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            fileSpec = formDictionary.AllocateControl("/F", "");
+            fileSpec = formDictionary != null ? formDictionary.AllocateControl("/F", "") : null;
 
             if (this.fileName != "")
             {
