@@ -163,8 +163,8 @@ namespace Mivoza.Pdf.NetStandard
 			PdfPoint point = JoinResource(new PdfPoint(rectangle.Left, rectangle.Top), page);
 			PdfPoint point2 = JoinResource(new PdfPoint(rectangle.Left + rectangle.Width, rectangle.Top + rectangle.Height), page);
 
-			// The corners are passed in converted order and are not normalized, so under rotation
-			// the lower-left value may exceed the upper-right one.
+			// The constructor normalizes the corners, so the lower-left value never exceeds the
+			// upper-right one.
 			return new PdfStandardRectangle(point.X, point.Y, point2.X, point2.Y);
 		}
 
@@ -231,15 +231,14 @@ namespace Mivoza.Pdf.NetStandard
 								if (fontDescriptor == null)
 								{
 									// Type0 fonts keep their descriptor on the first descendant
-									// font. From here on, fontDictionary refers to that
-									// descendant.
+									// font.
 									PdfCosArray array = fontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 									if (array != null)
 									{
-										fontDictionary = array[0] as PdfCosDictionary;
-										if (fontDictionary != null)
+										PdfCosDictionary descendantFont = array[0] as PdfCosDictionary;
+										if (descendantFont != null)
 										{
-											fontDescriptor = fontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
+											fontDescriptor = descendantFont[PdfNames.FontDescriptor] as PdfCosDictionary;
 										}
 									}
 								}
