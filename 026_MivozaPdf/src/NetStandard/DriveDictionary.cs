@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Mivoza.Pdf.Graphics.Fonts.Otf;
@@ -112,6 +113,8 @@ namespace Mivoza.Pdf.NetStandard
 							if (valueAddress == handler.UpdateView.Length)
 							{
 								var subInput = handler.ProcessServer;
+								ushort[] sequence = new ushort[handler.UpdateView.Length + 1];
+								Array.Copy(address, i, sequence, 0, sequence.Length);
 
 								valueAddress = 0;
 								for (; valueAddress + 1 < subInput.Length; valueAddress += 2)
@@ -119,13 +122,12 @@ namespace Mivoza.Pdf.NetStandard
 									ushort completeFlag = subInput[valueAddress];
 									ushort initialAddress = subInput[valueAddress + 1];
 
-									int glyphIndex = i + completeFlag;
-									if (glyphIndex >= address.Length)
+									if (completeFlag >= sequence.Length)
 									{
 										continue;
 									}
 
-									ushort changeDomain = address[glyphIndex];
+									ushort changeDomain = sequence[completeFlag];
 									var lookups = InsertAssistant.FreeDialog.RegisterServer;
 									MethodLayout lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as MethodLayout : null;
 									if (lookup != null)
@@ -133,9 +135,10 @@ namespace Mivoza.Pdf.NetStandard
 										changeDomain = (ushort)(lookup.DisposeBookmark(changeDomain));
 									}
 
-									data.Add(changeDomain);
+									sequence[completeFlag] = changeDomain;
 								}
 
+								data.AddRange(sequence);
 								isSubstituted = true;
 								i += handler.UpdateView.Length;
 								break;
