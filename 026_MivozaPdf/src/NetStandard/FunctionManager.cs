@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						if (num5 != 0)
 						{
-							containerSet[num4] += 1 << parentWindow.parentWindow;
+							containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << parentWindow.parentWindow;
 						}
 					}
 				}
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							if (num5 != 0)
 							{
-								containerSet[num4] += 1 << parentWindow.parentWindow;
+								containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << parentWindow.parentWindow;
 							}
 						}
 					}
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.NetStandard
 									}
 									if (num5 != 0)
 									{
-										containerSet[num4] += 1 << parentWindow.parentWindow;
+										containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << parentWindow.parentWindow;
 									}
 								}
 							}
@@ -979,7 +979,7 @@ namespace Mivoza.Pdf.NetStandard
 								}
 								if (num5 != 0)
 								{
-									containerSet[num4] += 1 << parentWindow.parentWindow;
+									containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << parentWindow.parentWindow;
 								}
 								num4 = managerLength[num++ % managerLength.Length];
 							}
