@@ -72,19 +72,21 @@ namespace Mivoza.Pdf.NetStandard
 				if (namesFramework == namesCollection.Length)
 				{
 					namesFramework = 0;
+					ushort[] matched = new ushort[namesCollection.Length];
+					System.Array.Copy(address, i, matched, 0, matched.Length);
 
 					for (; namesFramework + 1 < generatorEnabled.Length; namesFramework += 2)
 					{
 						ushort subCompleteFlag = generatorEnabled[namesFramework];
 						ushort subInitialAddress = generatorEnabled[namesFramework + 1];
 
-						int glyphIndex = i + subCompleteFlag;
-						if (glyphIndex >= address.Length)
+						int glyphIndex = subCompleteFlag;
+						if (glyphIndex >= matched.Length)
 						{
 							continue;
 						}
 
-						ushort itemsDomain = address[glyphIndex];
+						ushort itemsDomain = matched[glyphIndex];
 
 						var lookups = InsertAssistant.FreeDialog.RegisterServer;
 						MethodLayout lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as MethodLayout : null;
@@ -93,9 +95,10 @@ namespace Mivoza.Pdf.NetStandard
 							itemsDomain = (ushort)(lookup.DisposeBookmark(itemsDomain));
 						}
 
-						data.Add(itemsDomain);
+						matched[glyphIndex] = itemsDomain;
 					}
 
+					data.AddRange(matched);
 					isSubstituted = true;
 					i = i + namesCollection.Length - 1;
 				}
