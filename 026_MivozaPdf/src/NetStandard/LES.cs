@@ -825,9 +825,12 @@ namespace Mivoza.Pdf.NetStandard
             lookup.rootOptions = OtfTable.PublishDevice(address, ref lookup.isValid);
             lookup.namesEnabled = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort pairSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ushort[] pairSetOffsets = new ushort[pairSetCount];
+            OtfTable.DisposeMethod(address, pairSetOffsets, ref lookup.isValid);
             lookup.reasonCount = new StreamStack[pairSetCount][];
             for (int i = 0; i < pairSetCount; i++)
             {
+                address.Seek(start + pairSetOffsets[i], SeekOrigin.Begin);
                 ushort pairCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                 lookup.reasonCount[i] = new StreamStack[pairCount];
                 for (int j = 0; j < pairCount; j++)
