@@ -12,13 +12,13 @@ namespace Mivoza.Pdf.NetStandard
         internal const int address = 0;
         internal const int previousAddress = 1;
         /// <summary>
-        /// These static readonly indices are never assigned here, so each keeps the default value
-        /// of 0.
+        /// These static readonly indices select slots in the arrays; containerSet keeps the
+        /// default value of 0.
         /// </summary>
-        internal static readonly int outputMap;
+        internal static readonly int outputMap = 2;
         internal static readonly int containerSet;
-        internal static readonly int variableEnabled;
-        internal static readonly int parentContainer;
+        internal static readonly int variableEnabled = 1;
+        internal static readonly int parentContainer = 0;
         internal VectorManager[] parentWindow;
         internal ToolbarContext[] parentUrl;
 
