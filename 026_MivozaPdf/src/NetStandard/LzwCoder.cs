@@ -456,6 +456,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 WriteCode(currentPrefix);
                 currentPrefix = -1;
+
+                if (nextFreeCode + 1 > maxCode)
+                {
+                    bitCount++;
+                }
             }
 
             WriteCode(EofCode);
