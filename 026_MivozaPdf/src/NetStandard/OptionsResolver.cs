@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (chars[nextIndex].OpenEditor == CommandHelper.address)
                             {
-                                if (!(AddToCMap(chars[currentIndex].CloseAspect) | AddToCMap(chars[nextIndex].CloseAspect)))
+                                if (AddToCMap(chars[currentIndex].CloseAspect) && AddToCMap(chars[nextIndex].CloseAspect))
                                 {
                                     chars[currentIndex].OpenEditor = CommandHelper.outputMap;
                                     chars[currentIndex].CloneBuilder = (ushort)(chars[nextIndex].BatchBuildClient - chars[currentIndex].AddDialog);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (chars[nextIndex].BatchBuildClient - chars[currentIndex].AddDialog <= 16383)
                                 {
-                                    if (!AddToCMap(chars[nextIndex].CloseAspect))
+                                    if (AddToCMap(chars[nextIndex].CloseAspect))
                                         chars[currentIndex].CloneBuilder = (ushort)(chars[nextIndex].BatchBuildClient - chars[currentIndex].AddDialog);
                                     else
                                         chars[++currentIndex] = chars[nextIndex];
@@ -175,6 +175,8 @@ namespace Mivoza.Pdf.NetStandard
                 else
                     chars[++currentIndex] = chars[nextIndex];
             }
+            
+            chars.RemoveRange(currentIndex + 1, chars.Count - currentIndex - 1);
         }
         
         internal int ReadCode(byte[] charCode, int charCodeOffset, out int consumed)
