@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // Numbers after the last string are in thousandths of the font
                                 // size and subtract from the position, which is why the sign is
                                 // flipped. For example, -250 at size 12 moves right by 3.
-                                previousGraphicsState.Tlm.Translate(-setCorners * previousGraphicsState.FontSize / 1000.0, 0);
+                                previousGraphicsState.Tlm.Translate(-setCorners * previousGraphicsState.FontSize / 1000.0 * previousGraphicsState.HorizontalScaling, 0);
                             }
                         }
                         else
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Moving the line matrix here lets the next show-text operator start where this run
             // ended.
-            state.Tlm.Translate(glyphArea * glyphScalingFactor, 0);
+            state.Tlm.Translate(glyphArea * glyphScalingFactor * state.HorizontalScaling, 0);
 
             if (options != null)
             {
