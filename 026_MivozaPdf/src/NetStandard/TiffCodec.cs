@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (_streamObjects.ContainsKey(StubInvoker.keywordsPosition))
 				{
-					var stripOffsetsStreamObject = _streamObjects[StubInvoker.pathToken];
+					var stripOffsetsStreamObject = _streamObjects[StubInvoker.managerInstance];
 					if (stripOffsetsStreamObject.ExitActivity > 1 && !FitsInStream(stripOffsetsStreamObject.OpenEditor, stripOffsetsStreamObject.ExitActivity))
 					{
 						return;
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 					}
 
-					var stripByteCountsStreamObject = _streamObjects[StubInvoker.urlHandle];
+					var stripByteCountsStreamObject = _streamObjects[StubInvoker.keywordsPosition];
 					if (stripByteCountsStreamObject.ExitActivity > 1 && !FitsInStream(stripByteCountsStreamObject.OpenEditor, stripByteCountsStreamObject.ExitActivity))
 					{
 						return;
@@ -1026,7 +1026,7 @@ namespace Mivoza.Pdf.NetStandard
 					int[] rgb = new int[4] { 0, 0, 0, 0 };
 					int rawDataIndex = 0;
 					int dataIndex = 0;
-					int maxDataIndex = 0;
+					int maxDataIndex = 1;
 
 					switch (_photometricInterpretation)
 					{
@@ -1238,7 +1238,7 @@ namespace Mivoza.Pdf.NetStandard
 			int j = 0;
 
 			MemoryStream rawDataStream;
-			byte[] dataBuffer = new byte[90000];
+			byte[] dataBuffer = new byte[5242880];
 
 			rawDataStream = new MemoryStream(dataBuffer);
 
