@@ -52,6 +52,44 @@ namespace Pdf.Tests
         }
 
         [Fact]
+        public void PalettedBmpWithAVersion5HeaderKeepsItsColours()
+        {
+            // A 2x1 8-bit BMP as image editors write it: 124-byte info header, then 256 palette
+            // entries (0 red, 1 blue, as B G R 0), then the row: pixel 0, pixel 1, padding.
+            byte[] bmp = new byte[14 + 124 + 256 * 4 + 4];
+            BitConverter.GetBytes((short)0x4D42).CopyTo(bmp, 0);
+            BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+            BitConverter.GetBytes(14 + 124 + 256 * 4).CopyTo(bmp, 10);
+            BitConverter.GetBytes(124).CopyTo(bmp, 14);
+            BitConverter.GetBytes(2).CopyTo(bmp, 18);
+            BitConverter.GetBytes(1).CopyTo(bmp, 22);
+            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+            BitConverter.GetBytes((short)8).CopyTo(bmp, 28);
+            BitConverter.GetBytes(0x73524742).CopyTo(bmp, 14 + 56);
+            bmp[14 + 124 + 2] = 255;
+            bmp[14 + 124 + 4] = 255;
+            bmp[bmp.Length - 3] = 1;
+            string logo = Path.ChangeExtension(PdfTestFiles.NewPath(), ".bmp");
+            File.WriteAllBytes(logo, bmp);
+
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 200;
+            page.Height = 100;
+            page.Graphics.DrawImage(PdfImage.Load(logo), 0, 0, 200, 100);
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfTestFiles.AssertValid(path);
+            string ppm = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 72 -singlefile \"" + path + "\" \"" + ppm + "\"");
+            byte[] image = File.ReadAllBytes(ppm + ".ppm");
+            int row = image.Length - 200 * 3 * 50;
+            Assert.Equal(new byte[] { 255, 0, 0 }, image[(row + 50 * 3)..(row + 50 * 3 + 3)]);
+            Assert.Equal(new byte[] { 0, 0, 255 }, image[(row + 150 * 3)..(row + 150 * 3 + 3)]);
+        }
+
+        [Fact]
         public void FlowDocumentWithHeaderParagraphAndTableRunsOverTwoPages()
         {
             PdfFlowDocument flow = new PdfFlowDocument(new PdfFlowDocumentDefaults());

@@ -67,6 +67,8 @@ namespace Mivoza.Pdf.NetStandard
 
             // Skip some bytes
             byte[] bytes = reader.ReadBytes(0x18);
+            // Color table follows the info header, whose size is nSize
+            reader.BaseStream.Seek(14 + nSize, SeekOrigin.Begin);
             if ((this.bitDepth == 1) || (this.bitDepth == 4) || (this.bitDepth == 8))
             {
                 int colorCount = (int)Math.Pow(2.0, (double)this.bitDepth);
