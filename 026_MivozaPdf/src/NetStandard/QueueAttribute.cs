@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class QueueAttribute
     {
-        private static string[] address;
-        private static string[] previousAddress;
+        private static string[] address = new string[0];
+        private static string[] previousAddress = new string[0];
         internal static string ListMemory(string address)
         {
 
