@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Returns the widget annotation for a field. A merged field and widget, meaning one with
         /// /FT or /Kids present, is split in two. The annotation keys are moved onto a new child
-        /// widget, which is added under a new /Kids array.
+        /// widget, which is added under the field's /Kids array.
         /// </summary>
         internal static PdfCosDictionary AllocateNode(PdfCosDictionary address)
         {
@@ -40,9 +40,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             else
             {
-                // Any existing /Kids array is replaced here, not appended to.
-                kids = new PdfCosArray();
-                address[PdfNames.Kids] = kids;
+                // Any existing /Kids array is appended to; a new one is created only when absent.
+                if (kids == null)
+                {
+                    kids = new PdfCosArray();
+                    address[PdfNames.Kids] = kids;
+                }
 
                 widget = new PdfCosDictionaryContainer();
                 widget[PdfNames.Type] = PdfNames.Annot;
@@ -300,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        if (key == "/AA" || parent[PdfNames.AA] != null)
+                        if (key == "/AA" && parent[PdfNames.AA] is PdfCosDictionary)
                         {
                             var actions = (field[PdfNames.AA] as PdfCosDictionary);
                             if (actions == null)
@@ -311,7 +314,10 @@ namespace Mivoza.Pdf.NetStandard
                             var parentActions = (parent[PdfNames.AA] as PdfCosDictionary);
                             foreach (String actionKey in parentActions.Keys)
                             {
-                                actions[actionKey] = parentActions[actionKey].OpenVector();
+                                if (actions[actionKey] == null)
+                                {
+                                    actions[actionKey] = parentActions[actionKey].OpenVector();
+                                }
                             }
 
                             if (actions.Count > 0)
