@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				bool substituted = false;
 				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
-				if (coverageIndex != -1 && coverageIndex < (int)this.handlerSet.Length)
+				if (coverageIndex != -1 && coverageIndex < (int)this.handlerSet.Length && this.handlerSet[coverageIndex] != null)
 				{
 					DriveSite[] rules = this.handlerSet[coverageIndex];
 					for (int j = 0; j < (int)rules.Length; j++)

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				bool substituted = false;
 				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
-				if (coverageIndex != -1 && coverageIndex < (int)this.messageCount.Length)
+				if (coverageIndex != -1 && coverageIndex < (int)this.messageCount.Length && this.messageCount[coverageIndex] != null)
 				{
 					ImageType[] rules = this.messageCount[coverageIndex];
 					int ruleIndex = 0;
@@ -68,17 +68,19 @@ namespace Mivoza.Pdf.NetStandard
 								if (matched == (int)imageType.FindServer.Length)
 								{
 									ushort[] records = imageType.ProcessServer;
+									ushort[] sequence = new ushort[(int)imageType.UpdateView.Length + 1];
+									sequence[0] = address[i];
+									imageType.UpdateView.CopyTo(sequence, 1);
 									for (matched = 0; matched < (int)records.Length; matched = matched + 2)
 									{
 										ushort sequenceIndex = records[matched];
 										ushort lookupIndex = records[matched + 1];
 										if (sequenceIndex <= (int)imageType.UpdateView.Length)
 										{
-											ushort glyph = (sequenceIndex == 0 ? address[i] : imageType.UpdateView[sequenceIndex - 1]);
-											glyph = this.SubstituteGlyph(lookupIndex, glyph);
-											glyphs.Add(glyph);
+											sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 										}
 									}
+									glyphs.AddRange(sequence);
 									substituted = true;
 									i = i + (int)imageType.UpdateView.Length;
 									break;
