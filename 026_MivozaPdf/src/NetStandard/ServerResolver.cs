@@ -254,12 +254,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (String.CompareOrdinal(previousAddress, minLimit) < 0)
                 {
-                    (nodeLimits[0] as PdfCosString).Value = previousAddress;
+                    nodeLimits[0] = new PdfCosString(previousAddress);
                     nodeLimits.SortGroup = true;
                 }
                 if (String.CompareOrdinal(previousAddress, maxLimit) > 0)
                 {
-                    (nodeLimits[1] as PdfCosString).Value = previousAddress;
+                    nodeLimits[1] = new PdfCosString(previousAddress);
                     nodeLimits.SortGroup = true;
                 }
             }
