@@ -177,9 +177,9 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.BeginText)
             {
                 insideText = true;
-                // BT starts the text matrix from the current CTM here, so the Tm written when a
-                // layer opens mid-text already includes the CTM.
-                state.Tm = new PdfMatrix(state.CTM);
+                // BT resets the text matrix to identity. The CTM is written separately when a
+                // layer opens mid-text.
+                state.Tm = new PdfMatrix();
             }
             else if (op == PdfContentStreamOperatorType.EndText)
             {
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.NetStandard
                 int c = dic.RemovePlugin("/BPC");
                 string cs = dic.AllocateControl("/CS", "/Mask");
 
-                if ((w > 0) && (h > 0) && (c != 0))
+                if ((w > 0) && (h > 0) && (c != 0) && dic[PdfNames.F] == null && dic[PdfNames.Filter] == null)
                 {
                     if (c == 8)
                     {
