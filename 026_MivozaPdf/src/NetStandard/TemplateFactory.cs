@@ -40,15 +40,21 @@ namespace Mivoza.Pdf.NetStandard
 
 			this.Setup();
 
-			PdfCosArray cosArray = this.context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+			var contents = this.context.ContentStreamContainer[PdfNames.Contents];
+			PdfCosArray cosArray = contents as PdfCosArray;
+			PdfCosStream singleStream = contents as PdfCosStream;
 
-			// Only content arrays are parsed.
-			if (cosArray != null)
+			// Content arrays and single content streams are parsed.
+			if (cosArray != null || singleStream != null)
 			{
 				// Parse each content stream of the array in sequence.
 				EmulatorInvoker parser = new EmulatorInvoker(null, this, this.workBuffer);
 				parser.Context = this.context;
-				for (int i = 0; i < cosArray.Length; i++)
+				if (singleStream != null)
+				{
+					parser.ParseContent(singleStream.DecodedStream, false, false);
+				}
+				for (int i = 0; cosArray != null && i < cosArray.Length; i++)
 				{
 					PdfCosStream cosStream = cosArray[i] as PdfCosStream;
 					if (cosStream != null)
