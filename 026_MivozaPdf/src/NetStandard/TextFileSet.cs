@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -65,10 +66,10 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         case "FontBBox":
                             ret.SplitPciture = new double[] { 
-                                double.Parse(strArr[1]),
-                                double.Parse(strArr[2]),
-                                double.Parse(strArr[3]),
-                                double.Parse(strArr[4]) };
+                                double.Parse(strArr[1], CultureInfo.InvariantCulture),
+                                double.Parse(strArr[2], CultureInfo.InvariantCulture),
+                                double.Parse(strArr[3], CultureInfo.InvariantCulture),
+                                double.Parse(strArr[4], CultureInfo.InvariantCulture) };
                             break;
                         case "EncodingScheme":
                             ret.QuoteReference = strArr[1];
@@ -77,31 +78,31 @@ namespace Mivoza.Pdf.NetStandard
                             ret.QuoteBitmap = strArr[1];
                             break;
                         case "CapHeight":
-                            ret.ReduceForm = double.Parse(strArr[1]);
+                            ret.ReduceForm = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "XHeight":
-                            ret.GenerateBuilder = double.Parse(strArr[1]);
+                            ret.GenerateBuilder = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "Ascender":
-                            ret.ConnectDockingPane = double.Parse(strArr[1]);
+                            ret.ConnectDockingPane = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "Descender":
-                            ret.ConnectDeployment = double.Parse(strArr[1]);
+                            ret.ConnectDeployment = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "StdHW":
-                            ret.SearchWindow = double.Parse(strArr[1]);
+                            ret.SearchWindow = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "StdVW":
-                            ret.AllocateView = double.Parse(strArr[1]);
+                            ret.AllocateView = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "UnderlinePosition":
-                            ret.ConnectBuilder = double.Parse(strArr[1]);
+                            ret.ConnectBuilder = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "UnderlineThickness":
-                            ret.AllocateAssistant = double.Parse(strArr[1]);
+                            ret.AllocateAssistant = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
                         case "ItalicAngle":
-                            ret.AllocateDockingPane = double.Parse(strArr[1]);
+                            ret.AllocateDockingPane = double.Parse(strArr[1], CultureInfo.InvariantCulture);
                             break;
 
                         case "IsFixedPitch":
@@ -158,7 +159,7 @@ namespace Mivoza.Pdf.NetStandard
                             charCode = int.Parse(strArr[i + 1]);
                             break;
                         case "WX":
-                            ret.OpenVector[charCode] = double.Parse(strArr[i + 1]);
+                            ret.OpenVector[charCode] = double.Parse(strArr[i + 1], CultureInfo.InvariantCulture);
                             broken = true;
                             break;
                     }
