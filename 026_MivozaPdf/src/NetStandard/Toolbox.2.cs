@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.NetStandard
 		bool SearchPlugin(string address, int previousAddress)
 		{
 			bool ret = false;
-			while (windowInstance < this.address)
+			while (windowInstance < this.address && !ret)
 			{
 				PaneSite site;
 				if (!EnableDialog(out site, 7))
