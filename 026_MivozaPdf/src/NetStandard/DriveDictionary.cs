@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 				//подтаблица последовательностей символов, к которой есть доступ по таблице покрытия
 				int containerSet = childWindow.AllocateMemory(address[i]);
 
-				if (containerSet != -1 && containerSet < handlerSet.Length)
+				if (containerSet != -1)
 				{
 					//индекс последовательности символов в шрифте, используемый как индекс покрытия
 					int variableEnabled = wrapperToken.NavigatePackage(address[i]);

@@ -27,10 +27,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				bool substituted = false;
 				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
-				if (coverageIndex != -1 && coverageIndex < (int)this.propStoreMap.Length)
+				if (coverageIndex != -1)
 				{
 					int classIndex = this.reasonDisposed.NavigatePackage(address[i]);
-					if (classIndex != -1 && classIndex < (int)this.propStoreMap.Length)
+					if (classIndex != -1 && classIndex < (int)this.propStoreMap.Length && this.propStoreMap[classIndex] != null)
 					{
 						IconCollection[] rules = this.propStoreMap[classIndex];
 						for (int j = 0; j < (int)rules.Length; j++)
@@ -79,17 +79,18 @@ namespace Mivoza.Pdf.NetStandard
 									if (matched == (int)iconCollection.FindServer.Length)
 									{
 										ushort[] records = iconCollection.ProcessServer;
+										ushort[] sequence = new ushort[(int)iconCollection.UpdateView.Length + 1];
+										System.Array.Copy(address, i, sequence, 0, sequence.Length);
 										for (matched = 0; matched < (int)records.Length; matched = matched + 2)
 										{
 											ushort sequenceIndex = records[matched];
 											ushort lookupIndex = records[matched + 1];
 											if (sequenceIndex <= (int)iconCollection.UpdateView.Length)
 											{
-												ushort glyph = (sequenceIndex == 0 ? address[i] : iconCollection.UpdateView[sequenceIndex - 1]);
-												glyph = this.SubstituteGlyph(lookupIndex, glyph);
-												glyphs.Add(glyph);
+												sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 											}
 										}
+										glyphs.AddRange(sequence);
 										substituted = true;
 										i = i + (int)iconCollection.UpdateView.Length;
 										break;
