@@ -11,6 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		bool decodeImages;
 		List<PdfVisualImage> images;
+		List<PdfCosStream> activeForms = new List<PdfCosStream>();
 
 		internal MethodDictionary(PdfContentStreamContainer pdfDocument, byte[] workBuffer)
 			: base(pdfDocument, workBuffer)
@@ -136,7 +137,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						images.Add(image);
 					}
-					else if (xObjectSubType == "/Form")
+					else if (xObjectSubType == "/Form" && !activeForms.Exists(s => ReferenceEquals(s, xObject)))
 					{
 						PdfCosArray matrix = xObject[PdfNames.Matrix] as PdfCosArray;
 
@@ -151,7 +152,10 @@ namespace Mivoza.Pdf.NetStandard
 						xObject[PdfNames.Parent] = context as PdfCosDictionary;
 						parser.Context = xObject;
 						parser.HideMenuItem = decodeImages;
+						parser.activeForms = activeForms;
+						activeForms.Add(xObject);
 						parser.ParseContent(xObject.DecodedStream, false, true);
+						activeForms.RemoveAt(activeForms.Count - 1);
 						xObject[PdfNames.Parent] = null;
 
 						for (int i = 0; i < parser.RebuildMemory.Count; i++)

@@ -48,6 +48,8 @@ namespace Mivoza.Pdf.NetStandard
 
         private int inheritedMarkedContentId = -1;
 
+        private List<PdfCosStream> activeForms = new List<PdfCosStream>();
+
         internal List<PdfTextFragment> DisableStream
         {
             get { return this.pathMap; }
@@ -108,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (xObjectContainer != null)
                 {
-                    if (xObjectContainer.AllocateControl("/Subtype", "") == "/Form")
+                    if (xObjectContainer.AllocateControl("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, xObjectContainer)))
                     {
                         PdfCosArray formMatrixContainer = xObjectContainer[PdfNames.Matrix] as PdfCosArray;
                         PdfMatrix formMatrix;
@@ -130,7 +132,10 @@ namespace Mivoza.Pdf.NetStandard
                         context.FreeSelection = xObjectContainer;
 
                         childContainer.Context = context;
+                        childContainer.activeForms = this.activeForms;
+                        this.activeForms.Add(xObjectContainer);
                         childContainer.ParseContent(xObjectContainer.DecodedStream, true, true);
+                        this.activeForms.RemoveAt(this.activeForms.Count - 1);
                         xObjectContainer[PdfNames.Parent] = null;
                         context.FreeSelection = previousResources;
 

@@ -17,6 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool usesRgb;
         private bool usesCmyk;
         private bool usesGray;
+        private List<PdfCosStream> activeForms = new List<PdfCosStream>();
 
         internal ViewHelper(PdfContentStreamContainer container, byte[] buffer) : base(container, buffer)
         { }
@@ -54,17 +55,20 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosStream stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
                 if (stream != null)
                 {
-                    if (stream.AllocateControl("/Subtype", "") == "/Form")
+                    if (stream.AllocateControl("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, stream)))
                     {
                         // Forms are parsed recursively with a child parser sharing the work
                         // buffer; their flags are OR-ed into this one.
                         ViewHelper helper = new ViewHelper(new PdfFormXObject(stream), this.workBuffer);
+                        helper.activeForms = this.activeForms;
+                        this.activeForms.Add(stream);
                         // Parent is set only during parsing so the form can resolve resources from
                         // the enclosing context, then cleared so the stream is left unchanged.
                         stream[PdfNames.Parent] = context as PdfCosDictionary;
                         helper.Context = stream;
                         helper.ParseContent(stream.DecodedStream, false, true);
                         stream[PdfNames.Parent] = null;
+                        this.activeForms.RemoveAt(this.activeForms.Count - 1);
                         this.usesRgb |= helper.ShowPciture;
                         this.usesCmyk |= helper.SearchPlugin;
                         this.usesGray |= helper.BatchBuildRegistry;

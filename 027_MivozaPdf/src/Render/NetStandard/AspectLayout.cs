@@ -24,6 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfMatrix parentContainer;
 		private NodeSite idHandle;
 		private List<ConnectionInfo> parentWindow;
+		private List<PdfCosStream> activeForms = new List<PdfCosStream>();
 		private PdfImageDecoderContext parentUrl;
 		private PdfFontSubstitution uriList;
 		private Dictionary<long, object> versionCount;
@@ -633,6 +634,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		private void ConnectBuilder(PdfCosStream address, PdfRenderingGraphicsState previousAddress, bool outputMap)
 		{
+			// A form that draws itself, directly or through another form, is drawn only once.
+			if (this.activeForms.Exists(s => ReferenceEquals(s, address)))
+			{
+				return;
+			}
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			PdfFormXObject formXObject = new PdfFormXObject(address);
 			PdfMatrix matrix = formXObject.Matrix;
@@ -690,6 +696,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					info.ExitMenuItem = this.parentUrl;
 					this.parentWindow.Add(info);
 					this.BuildNetwork(info);
+					this.activeForms.Add(address);
 					try
 					{
 						// Form content errors follow the same policy as page content errors. After
@@ -702,6 +709,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							throw;
 						}
+					}
+					finally
+					{
+						this.activeForms.RemoveAt(this.activeForms.Count - 1);
 					}
 					info.HandleEndParsing();
 					this.SortQueue(info);
