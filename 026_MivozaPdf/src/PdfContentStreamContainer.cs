@@ -394,16 +394,18 @@ namespace Mivoza.Pdf
             PdfCosDictionary parent = contentStreamContainer;
 
             // Climbs the Parent chain until some node has a Resources dictionary. It returns null
-            // only when no ancestor has one. Nothing here guards against a cycle in the chain.
+            // only when no ancestor has one. A node that names itself as its parent ends the
+            // climb; a longer cycle in the chain is not detected here.
             while (resources == null)
             {
-                parent = parent[PdfNames.Parent] as PdfCosDictionary;
+                PdfCosDictionary next = parent[PdfNames.Parent] as PdfCosDictionary;
 
-                if (parent == null)
+                if (next == null || next == parent)
                 {
                     break;
                 }
 
+                parent = next;
                 resources = parent[PdfNames.Resources] as PdfCosDictionary;
             }
 

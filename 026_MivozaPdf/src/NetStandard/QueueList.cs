@@ -877,7 +877,7 @@ namespace Mivoza.Pdf.NetStandard
                     var inheritedResources = (node[PdfNames.Resources] as PdfCosDictionary);
                     while (inheritedResources == null)
                     {
-                        node = node[PdfNames.Parent] as PdfCosDictionary;
+                        node = node[PdfNames.Parent] != node ? node[PdfNames.Parent] as PdfCosDictionary : null;
                         if (node == null)
                         {
                             break;

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         // its own Resources is found.
                         while ((searching) && (resources == null))
                         {
-                            container = container[PdfNames.Parent] as PdfCosDictionary;
+                            container = container[PdfNames.Parent] != container ? container[PdfNames.Parent] as PdfCosDictionary : null;
                             if (container == null)
                             {
                                 searching = false;
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         // Parent is missing, and the result stays null.
                         if ((formXObject == null) && (container != null))
                         {
-                            container = container[PdfNames.Parent] as PdfCosDictionary;
+                            container = container[PdfNames.Parent] != container ? container[PdfNames.Parent] as PdfCosDictionary : null;
                             searching = container != null;
                         }
                     }
