@@ -15,6 +15,13 @@ namespace Mivoza.Pdf
 			selectActivity = false;
 			updateAction = false;
 			enablePages = true;
+			enablePageGraphics = true;
+			enablePageAnnotations = true;
+			enableDocumentOutline = true;
+			enableDocumentFormFields = true;
+			enableDocumentJavaScriptBlocks = true;
+			enableDocumentFileAttachments = true;
+			enableDocumentNamedDestinations = true;
 		}
 
 		/// <summary>
