@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
             double[] c0 = this.C0;
 
-            // A missing C0 or C1 becomes all zeros, sized to the output count.
+            // A missing C0 becomes all zeros and a missing C1 all ones, sized to the output count.
             if (c0 == null)
             {
                 c0 = new double[size];
@@ -172,6 +172,11 @@ namespace Mivoza.Pdf.PdfFunctions
             if (c1 == null)
             {
                 c1 = new double[size];
+
+                for (int k = 0; k < size; k++)
+                {
+                    c1[k] = 1D;
+                }
             }
 
             double[] range = this.Range;
