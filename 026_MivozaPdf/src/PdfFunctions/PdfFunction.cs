@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     if (f != null)
                     {
                         item = PdfFunction.CreateFromCosFunction(f);
-                        base.InsertItem(index, item);
+                        base.InsertItem(this.Count, item);
                     }
 
                 }
