@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
             for (j = 1; j < inputCount; j++)
             {
-                op[ j ] = op[ j - 1 ] * size[j];
+                op[ j ] = op[ j - 1 ] * size[j - 1];
             }
 
             for (j = 0; j < outputCount; j++)
