@@ -33,7 +33,7 @@ namespace Cyrinor.PDF
             if (File.Exists(destination))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(CustomReportSettings));
-                using (FileStream fs = new FileStream(destination, FileMode.Open))
+                using (FileStream fs = new FileStream(destination, FileMode.Open, FileAccess.Read))
                 {
                     this.CustomReportXML = (CustomReportSettings)serializer.Deserialize(fs);
                 }
@@ -41,6 +41,7 @@ namespace Cyrinor.PDF
             else
             {
                 //htmlfile
+                this.CustomReportHTML?.Dispose();
                 destination = Path.Combine(XmlConfigurationPath, "CustomReport.html");
                 if (File.Exists(destination))
                 {
@@ -52,15 +53,18 @@ namespace Cyrinor.PDF
                     Stream customReportResource = Assembly.GetExecutingAssembly().GetManifestResourceStream(RES_ROOT_PATH + "CustomReport.html");
                     // CreateNew throws if the file already exists, so the default is only ever
                     // written when the existence check just above found nothing.
-                    FileStream fStreamLista = new FileStream(destination, FileMode.CreateNew);
-                    // Rewinds the resource so the whole embedded template is copied even if the
-                    // stream was read before.
-                    customReportResource.Seek(0, SeekOrigin.Begin);
-                    customReportResource.CopyTo(fStreamLista);
-                    this.CustomReportHTML = fStreamLista;
+                    using (FileStream fStreamLista = new FileStream(destination, FileMode.CreateNew))
+                    {
+                        // Rewinds the resource so the whole embedded template is copied even if the
+                        // stream was read before.
+                        customReportResource.Seek(0, SeekOrigin.Begin);
+                        customReportResource.CopyTo(fStreamLista);
+                    }
+                    customReportResource.Dispose();
+                    this.CustomReportHTML = File.OpenRead(destination);
                 }
-                // Both branches end with the stream set as the template. After CopyTo the stream
-                // sits at its end, so it must be rewound before the converter reads it.
+                // Both branches end with the stream set as the template. It is rewound before
+                // the converter reads it.
                 this.CustomReportHTML.Position = 0;
             }
         }
@@ -111,7 +115,7 @@ namespace Cyrinor.PDF
             // ImageLogo is a path relative to the configuration folder.
             if (File.Exists(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageLogo)))
             {
-                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageLogo), FileMode.Open))
+                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageLogo), FileMode.Open, FileAccess.Read))
                 {
                     try
                     {
@@ -133,7 +137,7 @@ namespace Cyrinor.PDF
             Size imgheader = new Size();
             if (File.Exists(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageHeader.ImagePath)))
             {
-                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageHeader.ImagePath), FileMode.Open))
+                using (FileStream fStreamLista = new FileStream(Path.Combine(XmlConfigurationPath, this.CustomReportXML.ImageHeader.ImagePath), FileMode.Open, FileAccess.Read))
                 {
                     try
                     {
@@ -485,7 +489,7 @@ namespace Cyrinor.PDF
             stringbodypositiony += stringHeight;
 
             //Refert
-            tmpString = PdfData.Interpretation;
+            tmpString = PdfData.Interpretation ?? string.Empty;
             // Carriage returns become spaces while line feeds stay, so CRLF text breaks once per
             // line in DrawString.
             tmpString = tmpString.Replace('\r', ' ');

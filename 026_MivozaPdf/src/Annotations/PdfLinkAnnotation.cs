@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
                 if (linkBorder != null)
                 {
                     // A new border replaces /BS and rebuilds the appearance at once; removing it
-                    // deletes /BS but keeps the previous appearance stream.
+                    // deletes /BS and rebuilds the appearance too.
                     GenerateEditor[PdfNames.BS] = linkBorder.CloseBitmap;
                     linkBorder.AddDialog = this;
                     EnableDialog();
@@ -219,6 +219,7 @@ namespace Mivoza.Pdf.Annotations
                 else
                 {
                     GenerateEditor.InsertProcess("/BS");
+                    EnableDialog();
                 }
             }
         }       
@@ -334,7 +335,7 @@ namespace Mivoza.Pdf.Annotations
 
                         PathEventArgs.JoinResource(stream.InternalStream, "[");
                         PathEventArgs.ListMemory((Stream)stream.InternalStream, dashPattern);
-                        PathEventArgs.JoinResource(stream.InternalStream, "] d\n");
+                        PathEventArgs.JoinResource(stream.InternalStream, "] 0 d\n");
                     }
 
                     // The rectangle is inset by half the width on each side; width 2 in a 100x20

@@ -32,6 +32,7 @@ namespace Mivoza.Pdf.NetStandard
             this.dataEnabled = new List<string>();
             lastOperator = PdfContentStreamOperatorType.Stroke;
             this.markedContentId = markedContentId;
+            this.inheritedMarkedContentId = markedContentId;
             this.markedContentDepth = 0;
         }
 
@@ -44,6 +45,10 @@ namespace Mivoza.Pdf.NetStandard
         private int markedContentId;
 
         private int markedContentDepth;
+
+        private int inheritedMarkedContentId = -1;
+
+        private List<PdfCosStream> activeForms = new List<PdfCosStream>();
 
         internal List<PdfTextFragment> DisableStream
         {
@@ -105,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (xObjectContainer != null)
                 {
-                    if (xObjectContainer.AllocateControl("/Subtype", "") == "/Form")
+                    if (xObjectContainer.AllocateControl("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, xObjectContainer)))
                     {
                         PdfCosArray formMatrixContainer = xObjectContainer[PdfNames.Matrix] as PdfCosArray;
                         PdfMatrix formMatrix;
@@ -127,7 +132,10 @@ namespace Mivoza.Pdf.NetStandard
                         context.FreeSelection = xObjectContainer;
 
                         childContainer.Context = context;
+                        childContainer.activeForms = this.activeForms;
+                        this.activeForms.Add(xObjectContainer);
                         childContainer.ParseContent(xObjectContainer.DecodedStream, true, true);
+                        this.activeForms.RemoveAt(this.activeForms.Count - 1);
                         xObjectContainer[PdfNames.Parent] = null;
                         context.FreeSelection = previousResources;
 
@@ -273,7 +281,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // Numbers after the last string are in thousandths of the font
                                 // size and subtract from the position, which is why the sign is
                                 // flipped. For example, -250 at size 12 moves right by 3.
-                                previousGraphicsState.Tlm.Translate(-setCorners * previousGraphicsState.FontSize / 1000.0, 0);
+                                previousGraphicsState.Tlm.Translate(-setCorners * previousGraphicsState.FontSize / 1000.0 * previousGraphicsState.HorizontalScaling, 0);
                             }
                         }
                         else
@@ -338,11 +346,10 @@ namespace Mivoza.Pdf.NetStandard
                         this.markedContentDepth--;
                     }
 
-                    // Returning to depth 0 clears the id, including an id inherited from a parent
-                    // form.
+                    // Returning to depth 0 restores the id inherited from a parent form, or -1.
                     if (this.markedContentDepth == 0)
                     {
-                        markedContentId = -1;
+                        markedContentId = inheritedMarkedContentId;
                     }
                 }
                 else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
@@ -582,7 +589,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Moving the line matrix here lets the next show-text operator start where this run
             // ended.
-            state.Tlm.Translate(glyphArea * glyphScalingFactor, 0);
+            state.Tlm.Translate(glyphArea * glyphScalingFactor * state.HorizontalScaling, 0);
 
             if (options != null)
             {
