@@ -51,7 +51,7 @@ namespace Mivoza.Pdf
                 count = document.ViewDockingPane.SortQueue.InsertComponent.Count;
             }
 
-            for (int i = 0; i < count; i++)
+            for (int i = 0; document.ViewDockingPane.SortQueue != null && i < count; i++)
             {
                 PdfPage page = new PdfPage(document.ViewDockingPane.SortQueue.InsertComponent[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
 
