@@ -444,7 +444,7 @@ public class PdfXmpMetadata {
 
 	private void UpdatePdfUA(XmlNode address,XmlNameCache cache) {
 		SetNamespace(address, "pdfuaid", "http://www.aiim.org/pdfua/ns/id/", cache);
-		var part = SetContainer(address, "pdfuaid:part", fPdfALevel, cache);
+		var part = SetContainer(address, "pdfuaid:part", "1", cache);
 	}
 
 	private void UpdatePdfA(XmlNode address,XmlNameCache cache) {
