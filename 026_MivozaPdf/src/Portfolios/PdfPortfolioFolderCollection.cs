@@ -41,6 +41,7 @@ namespace Mivoza.Pdf.Portfolios
                 // Calls the base insert directly so that loading the existing chain does not
                 // relink dictionaries that are already linked.
                 base.InsertItem(index, subFolder);
+                subFolder.Parent = folder;
 
                 index++;
 
@@ -157,6 +158,8 @@ namespace Mivoza.Pdf.Portfolios
             foreach (PdfPortfolioFolder item in Items)
             {
                 item.Folders.Clear();
+                item.CloneBuilder[PdfNames.Next] = null;
+                item.Parent = null;
             }
 
             base.ClearItems();
