@@ -42,10 +42,12 @@ namespace Mivoza.Pdf.Portfolios
                 attributes = new PdfPortfolioItemAttributes(attributeDictionary);
             }
 
-            // These setters overwrite any dates the loaded file already had with the current time.
+            // These setters fill in any dates the loaded file does not already have with the current time.
             DateTime now = DateTime.Now;
-            CreationDate = now;
-            ModifyDate = now;
+            if (CreationDate == DateTime.MinValue)
+                CreationDate = now;
+            if (ModifyDate == DateTime.MinValue)
+                ModifyDate = now;
 
         }
 
