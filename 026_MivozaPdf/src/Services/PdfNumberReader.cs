@@ -65,9 +65,9 @@ namespace Mivoza.Pdf.Services
 		/// </summary>
 		public static double ReadFixed(Stream stream, byte[] buffer)
 		{
-			// Reads a 16.16 fixed value from an unsigned read, so the result is never negative.
+			// Reads a signed 16.16 fixed value, so the result may be negative.
 			// For example, 0x00018000 is 1.5.
-			return (float)ReadUInt(stream, buffer) / 65536f;
+			return (float)ReadInt(stream, buffer) / 65536f;
 		}
 
 		/// <summary>
