@@ -4,6 +4,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.Standards;
 using Mivoza.Pdf.Utilities;
 
 namespace Pdf.Tests
@@ -90,6 +91,19 @@ namespace Pdf.Tests
             Assert.Equal(300, loaded.Pages[0].Width);
             Assert.Equal(400, loaded.Pages[1].Width);
             Assert.Equal(500, loaded.Pages[2].Width);
+        }
+
+        /// <summary>A PDF/A save over an existing file that fails validation (no XMP metadata) leaves the file as it was.</summary>
+        [Fact]
+        public void FailedPdfASaveKeepsTheExistingFile()
+        {
+            string path = SavePages(300);
+            byte[] before = File.ReadAllBytes(path);
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+
+            Assert.Throws<PdfAAggregateException>(() => PdfAFormatter.Save(document, path, PdfAFormat.PdfA3a));
+            Assert.Equal(before, File.ReadAllBytes(path));
         }
 
         /// <summary>Names are byte strings: a name holding a raw byte (0x80) is loaded and saved back unchanged.</summary>

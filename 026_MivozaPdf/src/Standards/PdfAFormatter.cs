@@ -57,11 +57,14 @@ namespace Mivoza.Pdf.Standards
 
         public static void Save(PdfFixedDocument document, string fileName, PdfAFormat format)
         {
+            System.IO.MemoryStream buffer = new System.IO.MemoryStream();
+            Save(document, buffer, format);
+
             // FileMode.Create replaces any existing file at this path. Other processes may read it
             // while it is written.
             using (System.IO.FileStream stream = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.Read))
             {
-                Save(document, stream, format);
+                buffer.WriteTo(stream);
                 stream.Flush();
                 stream.Close();
             }
@@ -166,6 +169,8 @@ namespace Mivoza.Pdf.Standards
             // Cleared at the start of each run so that XObjects seen in an earlier validation are
             // checked again.
             m_visitedNodes.Clear();
+            m_rgbOutputProfileExists = false;
+            m_cmykOutputProfileExists = false;
 
             // Embedded file and optional content checks apply only to PDF/A-1b. The later parts
             // are not checked for them here.
