@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Transforms
       // Samples are read one pixel at a time, components bytes each, scaled to 0..1 before
       // ConvertToRgb.
       int components = image.ColorSpace.ColorComponentCount;
-      // Only 8-bit samples are converted here; other depths leave the output stream empty.
+      // Only 8-bit samples are converted here; other depths keep the original image.
       if (image.BitsPerComponent == 8)
       {
         double[] values = new double[components];
@@ -200,6 +200,10 @@ namespace Mivoza.Pdf.Transforms
           byte value = (byte)(0.21 * workBuffer[0] + 0.72 * workBuffer[1] + 0.07 * workBuffer[2] + 0.5);
           stream.WriteByte(value);
         }
+      }
+      else
+      {
+        return image.CosStream;
       }
       stream.Position = 0;
       return new PdfCosStream(image.CosStream.NavigateNetwork)
