@@ -216,6 +216,32 @@ namespace Pdf.Tests
             Assert.Contains("Ritmo sinusale è normale", text);
         }
 
+        /// <summary>A 16-bit RGB image (left red, right white) keeps its pixels when the page is converted to gray.</summary>
+        [Fact]
+        public void SixteenBitImageIsConvertedToGray()
+        {
+            PdfRawImage picture = new PdfRawImage(new MemoryStream(new byte[] { 255, 255, 0, 0, 0, 0, 255, 255, 255, 255, 255, 255 }));
+            picture.Width = 2;
+            picture.Height = 1;
+            picture.ColorSpace = new PdfRgbColorSpace();
+            picture.BitsPerComponent = 16;
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 20;
+            page.Height = 10;
+            page.Graphics.DrawImage(picture, 0, 0, 20, 10);
+            new PdfPageTransformer(page).ApplyTransform(new PdfConvertToGrayTransform());
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            string ppm = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 72 -singlefile \"" + path + "\" \"" + ppm + "\"");
+            byte[] image = File.ReadAllBytes(ppm + ".ppm");
+            int row = image.Length - 20 * 3 * 5;
+            Assert.Equal(new byte[] { 54, 54, 54 }, image[(row + 5 * 3)..(row + 5 * 3 + 3)]);
+            Assert.Equal(new byte[] { 255, 255, 255 }, image[(row + 15 * 3)..(row + 15 * 3 + 3)]);
+        }
+
         [Fact]
         public void PageIsConvertedToGray()
         {

@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Transforms
             int height =  image.Height;
             bool isRgb = image.ColorSpace.Type == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb;
 
-            if (image.BitsPerComponent == 8)
+            if ((image.BitsPerComponent == 1) || (image.BitsPerComponent == 2) || (image.BitsPerComponent == 4) || (image.BitsPerComponent == 8) || (image.BitsPerComponent == 16))
             {
                 // These checks guard the index math below. Each row holds width *
                 // colorComponentCount bytes, and colorComponents can hold only 8 converted values.
@@ -456,10 +456,12 @@ namespace Mivoza.Pdf.Transforms
                 // checked throws OverflowException if the row size does not fit in an int. As an
                 // example, a row 100 pixels wide in RGB takes 300 bytes.
                 byte[] row = new byte[checked(width * colorComponentCount)];
+                byte[] packedRow = new byte[checked((width * colorComponentCount * image.BitsPerComponent + 7) / 8)];
 
                 for (int i = 0; i < height; i++)
                 {
-                    int readBytes = image.ImageStream.Read(row, 0, row.Length);
+                    int readBytes = image.ImageStream.Read(packedRow, 0, packedRow.Length);
+                    UnpackRow(packedRow, row, image.BitsPerComponent);
 
                     for (int j = 0; j < width; j++)
                     {
@@ -528,6 +530,24 @@ namespace Mivoza.Pdf.Transforms
             }
 
             return convertedGrayImage;
+        }
+
+        private static void UnpackRow(byte[] packed, byte[] row, int bitsPerComponent)
+        {
+            int maxValue = (1 << bitsPerComponent) - 1;
+            for (int s = 0; s < row.Length; s++)
+            {
+                if (bitsPerComponent == 16)
+                {
+                    row[s] = packed[2 * s];
+                }
+                else
+                {
+                    int bitOffset = s * bitsPerComponent;
+                    int value = (packed[bitOffset >> 3] >> (8 - bitsPerComponent - (bitOffset & 7))) & maxValue;
+                    row[s] = (byte)(value * 255 / maxValue);
+                }
+            }
         }
     }
 }
