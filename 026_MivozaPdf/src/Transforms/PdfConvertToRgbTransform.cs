@@ -394,6 +394,43 @@ namespace Mivoza.Pdf.Transforms
                     value.Write(workBuffer, 0, 3);
                 }
             }
+            else
+            {
+                int bits = (int)visualImage.BitsPerComponent;
+                int width = (int)visualImage.Width;
+                int height = (int)visualImage.Height;
+                byte[] row = new byte[(width * colorComponent * bits + 7) / 8];
+                double maxValue = (1 << bits) - 1;
+                double[] components = new double[colorComponent];
+                for (int y = 0; y < height; y++)
+                {
+                    int read = 0;
+                    int count;
+                    while (read < row.Length && (count = visualImage.ImageStream.Read(row, read, row.Length - read)) > 0)
+                    {
+                        read += count;
+                    }
+                    if (read < row.Length)
+                    {
+                        break;
+                    }
+                    int bitPos = 0;
+                    for (int x = 0; x < width; x++)
+                    {
+                        for (int j = 0; j < colorComponent; j++)
+                        {
+                            int sample = 0;
+                            for (int b = 0; b < bits; b++, bitPos++)
+                            {
+                                sample = (sample << 1) | ((row[bitPos >> 3] >> (7 - (bitPos & 7))) & 1);
+                            }
+                            components[j] = sample / maxValue;
+                        }
+                        visualImage.ColorSpace.ConvertToRgb(components, 0, workBuffer, 0);
+                        value.Write(workBuffer, 0, 3);
+                    }
+                }
+            }
 
             value.Position = 0;
             PdfCosStream imageStream = new PdfCosStream();
