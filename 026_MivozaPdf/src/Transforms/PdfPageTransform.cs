@@ -57,12 +57,16 @@ namespace Mivoza.Pdf.Transforms
             Setup();
 
             PdfCosArray contents = context.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+            PdfCosStream singleContents = context.ContentStreamContainer[PdfNames.Contents] as PdfCosStream;
 
             // The container itself is the content stream.
             if (contents == null)
             {
                 contents = new PdfCosArray();
-                contents.Add(this.Context.ContentStreamContainer);
+                if (singleContents != null)
+                    contents.Add(singleContents);
+                else
+                    contents.Add(this.Context.ContentStreamContainer);
             }
 
             if (contents != null)
