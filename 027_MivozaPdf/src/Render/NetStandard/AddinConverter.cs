@@ -613,9 +613,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                             na = psa[2 * i];
                             ba = psa[2 * i + 1];
-                            // The destination gray is used without a premultiply, unlike the
-                            // lighten class.
-                            mr = na;
+                            // The destination gray is premultiplied by its alpha.
+                            mr = (byte)((na * ba + 255) >> 8);
                             byte sa = (byte)(255 - mi);
                             byte sr = (byte)(255 - ba);
 
@@ -667,7 +666,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                             na = pvs[2 * i];
                             ba = pvs[2 * i + 1];
-                            mr = na;
+                            mr = (byte)((na * ba + 255) >> 8);
                             byte sa = (byte)(255 - mi);
                             byte sr = (byte)(255 - ba);
 
