@@ -213,6 +213,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				containerSet.RenderImages = true;
 				containerSet.RenderGraphics = true;
 				int index = 0;
+				try
+				{
 				while (index < this.previousAddress.Annotations.Count)
 				{
 					if (this.sessionEnabled)
@@ -247,9 +249,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.ProcessSymbol(this.previousAddress.Annotations[index]);
 					index++;
 				}
+				}
+				finally
+				{
 				containerSet.RenderText = containerHotMap;
 				containerSet.RenderImages = containerHot;
 				containerSet.RenderGraphics = containerHotJavaObject;
+				}
 
 			}
 			catch (PdfInvalidPageContentException)
