@@ -344,11 +344,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
 				// M11 is used as the stroke scale; when it is about zero, as under a 90° rotation,
 				// M12 is used instead.
-				double scale = currentMatrix.M11;
+				double scale = Math.Abs(currentMatrix.M11);
 
 				if (scale < 0.0001)
 				{
-					scale = currentMatrix.M12;
+					scale = Math.Abs(currentMatrix.M12);
 				}
 
 				scanner.ConnectDockingPane(outline, stroke, currentMatrix, scale, false, false);
