@@ -226,8 +226,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						srcGreen = containerSet[variableEnabled + 4 * index + 1];
 						srcBlue = containerSet[variableEnabled + 4 * index + 2];
 						srcAlpha = containerSet[variableEnabled + 4 * index + 3];
-						// Here coverage scales all four source channels, and the source is used
-						// without a further premultiply by srcAlpha.
+						srcRed = (byte)((srcRed * srcAlpha + 255) >> 8);
+						srcGreen = (byte)((srcGreen * srcAlpha + 255) >> 8);
+						srcBlue = (byte)((srcBlue * srcAlpha + 255) >> 8);
+						// Here coverage scales all four channels of the premultiplied source.
 						if (parentContainer[idHandle + index] < 255) {
 							srcRed = (byte)((srcRed * parentContainer[idHandle + index] + 255) >> 8);
 							srcGreen = (byte)((srcGreen * parentContainer[idHandle + index] + 255) >> 8);
@@ -248,8 +250,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							int alphaProduct = srcAlpha * dstAlpha;
 							// The upper branch rewrites the formula in terms of (dstAlpha - d) and
 							// (srcAlpha - s) instead of the form used in AllocateNode.
-							// Coverage-scaled channels can exceed the scaled alpha, which makes
-							// (srcAlpha - s) negative, and the byte cast then wraps.
+							// Premultiplied channels stay at or below the scaled alpha, so
+							// (srcAlpha - s) is never negative.
 							dstRed = (byte)((2 * dstRed < dstAlpha ? 2 * srcRed * dstRed + srcRed * dstInverse + dstRed * srcInverse : (alphaProduct - 2 * (dstAlpha - dstRed) * (srcAlpha - srcRed) + srcRed * dstInverse + dstRed * srcInverse + 255)) >> 8);
 							dstGreen = (byte)((2 * dstGreen < dstAlpha ? 2 * srcGreen * dstGreen + srcGreen * dstInverse + dstGreen * srcInverse : (alphaProduct - 2 * (dstAlpha - dstGreen) * (srcAlpha - srcGreen) + srcGreen * dstInverse + dstGreen * srcInverse + 255)) >> 8);
 							dstBlue = (byte)((2 * dstBlue < dstAlpha ? 2 * srcBlue * dstBlue + srcBlue * dstInverse + dstBlue * srcInverse : (alphaProduct - 2 * (dstAlpha - dstBlue) * (srcAlpha - srcBlue) + srcBlue * dstInverse + dstBlue * srcInverse + 255)) >> 8);
@@ -277,6 +279,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						srcRed = (byte)((containerSet >> 16) & 0xff);
 						srcGreen = (byte)((containerSet >> 8) & 0xff);
 						srcBlue = (byte)(containerSet & 0xff);
+						srcRed = (byte)((srcRed * srcAlpha + 255) >> 8);
+						srcGreen = (byte)((srcGreen * srcAlpha + 255) >> 8);
+						srcBlue = (byte)((srcBlue * srcAlpha + 255) >> 8);
 						if (variableEnabled[parentContainer + index] < 255) {
 							srcRed = (byte)((srcRed * variableEnabled[parentContainer + index] + 255) >> 8);
 							srcGreen = (byte)((srcGreen * variableEnabled[parentContainer + index] + 255) >> 8);
@@ -316,6 +321,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					if (parentContainer[idHandle + index] != 0) {
 						srcGray = containerSet[variableEnabled + 2 * index];
 						srcAlpha = containerSet[variableEnabled + 2 * index + 1];
+						srcGray = (byte)((srcGray * srcAlpha + 255) >> 8);
 						if (parentContainer[idHandle + index] < 255) {
 							srcGray = (byte)((srcGray * parentContainer[idHandle + index] + 255) >> 8);
 							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
@@ -348,6 +354,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 8) & 0xff);
 						srcGray = (byte)(containerSet & 0xff);
+						srcGray = (byte)((srcGray * srcAlpha + 255) >> 8);
 						if (variableEnabled[parentContainer + index] < 255) {
 							srcGray = (byte)((srcGray * variableEnabled[parentContainer + index] + 255) >> 8);
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
