@@ -63,14 +63,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[2 * i + 1] = alpha;
             }
             rows = surface.Bitmap;
-            idHandle.JoinResource( rows[y - surface.Bounds.Y1], x - surface.Bounds.X1, count, pixelBuffer, colorOffset * 2, coverage, coverageOffset );
+            idHandle.JoinResource( rows[y - surface.Bounds.Y1], x - surface.Bounds.X1, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             // The source must be a PdfGrayAlphaStripRenderingSurface or the cast throws.
             byte[][] sourceRows = ((PdfGrayAlphaStripRenderingSurface)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStep = 0;
             byte[][] maskRows;
             if (mask == null)
@@ -93,9 +93,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte[][] destRows = surface.Bitmap;
             for (int row = 0; row < height; row++)
             {
-                // The destination column is in pixels, but the source start is in bytes at sourceX
-                // * 2. For example, sourceX = 5 reads from byte 10.
-                idHandle.JoinResource( destRows[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX * 2, maskRows[row * maskRowStep], maskOffset );
+                // The destination column is in pixels, but the source start is in bytes at
+                // (sourceX - X1) * 2. For example, sourceX - X1 = 5 reads from byte 10.
+                idHandle.JoinResource( destRows[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 2, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }
