@@ -96,8 +96,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
         }
 
         internal override void SortQueue(System.IO.Stream stream) {
-            // Writes Width * Height bytes, which is only half of the two-channel data.
-            stream.Write(this.bitmap, 0, idHandle * this.parentWindow);
+            // Writes Width * Height * 2 bytes, covering both channels.
+            stream.Write(this.bitmap, 0, idHandle * this.parentWindow * 2);
         }
 
         internal override bool JoinEmulator(int width, int height) {
