@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             switch (image.BitsPerComponent)
             {
                 case 1:
-                    buffer = new byte[(count + 7) / 8];
+                    buffer = new byte[(x % 8 + count + 7) / 8];
                     bytesPerLine = (image.Width + 7) / 8;
 
                     image.ImageStream.Position = y * bytesPerLine + (x / 8);
@@ -159,7 +159,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     for (int i = 0; i < count; i++)
                     {
-                        outValues[outPos] = (byte)(((buffer[i / 8] >> (7 - (i % 8))) & 1) * 255);
+                        int bit = i + x % 8;
+                        outValues[outPos] = (byte)(((buffer[bit / 8] >> (7 - (bit % 8))) & 1) * 255);
                         outValues[outPos + 1] = 255;
                         outPos += 2;
                     }
