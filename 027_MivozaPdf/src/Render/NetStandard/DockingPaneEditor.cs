@@ -139,6 +139,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PaneResolver fontDict = new PaneResolver ();
 					ParseDict (fontDict, fontDictArray [index], false);
 					fontDicts.Add (fontDict);
+					fontDictLocalSubrs.Add (null);
 					if (fontDict.lockDisposed != 0u && fontDict.rootData != 0u) {
 						stream.Seek ((long)fontDict.lockDisposed, SeekOrigin.Begin);
 						byte[] fontPrivateData = ReadBlock (stream, fontDict.rootData);
@@ -147,7 +148,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						if (fontPrivateDict.rootContainer > 0u) {
 							stream.Seek ((long)(fontDict.lockDisposed + fontPrivateDict.rootContainer), SeekOrigin.Begin);
 							List<byte[]> subrs = ReadIndex (stream);
-							fontDictLocalSubrs.Add (subrs);
+							fontDictLocalSubrs [fontDictLocalSubrs.Count - 1] = subrs;
 						}
 					}
 					index++;
@@ -874,7 +875,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override int FormatAddin (string name)
 		{
-			for (int glyph = 0; glyph < SplitConnection; glyph++) {
+			for (int glyph = 0; glyph < SplitConnection && glyph < charset.previousAddress.Length; glyph++) {
 				if (RemoveImage ((ushort)glyph) == name) {
 					return glyph;
 				}
@@ -888,7 +889,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (code >= 0 && code <= 255) {
 					int sid = ActivatorLoader.containerSet [code];
 					int glyph = 0;
-					while (glyph < SplitConnection) {
+					while (glyph < SplitConnection && glyph < charset.previousAddress.Length) {
 						if (charset.previousAddress [glyph] == sid) {
 							return glyph;
 						}
