@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xff);
 						srcBlue = (byte)(containerSet[variableEnabled + index] & 0xff);
 						// Coverage below 255 scales all four source channels. The colours are then
-						// premultiplied by the already scaled alpha, so partial coverage dims
-						// colour twice. For example, red 255, alpha 255 at coverage 128 gives red
-						// 128 and then red-pre (128 * 128 + 255) >> 8 = 64.
+						// premultiplied by the unscaled source alpha, so partial coverage dims
+						// colour once. For example, red 255, alpha 255 at coverage 128 gives red
+						// 128 and then red-pre (128 * 255 + 255) >> 8 = 128.
 						if (parentContainer[idHandle + index] < 255) {
 							srcRed = (byte)((srcRed * parentContainer[idHandle + index] + 255) >> 8);
 							srcGreen = (byte)((srcGreen * parentContainer[idHandle + index] + 255) >> 8);
@@ -33,9 +33,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						}
 						// A source alpha of zero after coverage leaves the destination untouched.
 						if (srcAlpha != 0) {
-							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
-							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
-							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
+							srcRedPre = (byte)((srcRed * ((containerSet[variableEnabled + index] >> 24) & 0xff) + 255) >> 8);
+							srcGreenPre = (byte)((srcGreen * ((containerSet[variableEnabled + index] >> 24) & 0xff) + 255) >> 8);
+							srcBluePre = (byte)((srcBlue * ((containerSet[variableEnabled + index] >> 24) & 0xff) + 255) >> 8);
 							dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xff);
 							dstRed = (byte)((address[previousAddress + index] >> 16) & 0xff);
 							dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xff);
@@ -52,8 +52,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							// Result alpha uses the same union formula as the colours, applied to
 							// the straight alphas.
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-							// The channels are stored as computed and are not un-premultiplied, so
-							// the colour written is premultiplied.
+							// The channels are un-premultiplied by the result alpha before storing,
+							// so the colour written is straight.
+							dstRed = (byte)(dstRed * 255 / dstAlpha);
+							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
+							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
 							address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
 						}
 					}
@@ -81,9 +84,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
-							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
-							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
+							srcRedPre = (byte)((srcRed * ((containerSet >> 24) & 0xff) + 255) >> 8);
+							srcGreenPre = (byte)((srcGreen * ((containerSet >> 24) & 0xff) + 255) >> 8);
+							srcBluePre = (byte)((srcBlue * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xff);
 							dstRed = (byte)((address[previousAddress + index] >> 16) & 0xff);
 							dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xff);
@@ -95,6 +98,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstGreen = (byte)(srcGreenPre + dstGreenPre - ((srcGreenPre * dstGreenPre + 255) >> 8));
 							dstBlue = (byte)(srcBluePre + dstBluePre - ((srcBluePre * dstBluePre + 255) >> 8));
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
+							dstRed = (byte)(dstRed * 255 / dstAlpha);
+							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
+							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
 							address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
 						}
 					}
@@ -122,9 +128,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
-							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
-							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
+							srcRedPre = (byte)((srcRed * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
+							srcGreenPre = (byte)((srcGreen * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
+							srcBluePre = (byte)((srcBlue * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
 							dstRed = address[previousAddress + 4 * index];
 							dstGreen = address[previousAddress + 4 * index + 1];
 							dstBlue = address[previousAddress + 4 * index + 2];
@@ -136,6 +142,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstGreen = (byte)(srcGreenPre + dstGreenPre - ((srcGreenPre * dstGreenPre + 255) >> 8));
 							dstBlue = (byte)(srcBluePre + dstBluePre - ((srcBluePre * dstBluePre + 255) >> 8));
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
+							dstRed = (byte)(dstRed * 255 / dstAlpha);
+							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
+							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
 							// The bytes are stored in the order they were read, so the channel
 							// layout of the destination is preserved.
 							address[previousAddress + 4 * index] = dstRed;
@@ -169,9 +178,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
-							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
-							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
+							srcRedPre = (byte)((srcRed * ((containerSet >> 24) & 0xff) + 255) >> 8);
+							srcGreenPre = (byte)((srcGreen * ((containerSet >> 24) & 0xff) + 255) >> 8);
+							srcBluePre = (byte)((srcBlue * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							dstRed = address[previousAddress + 4 * index];
 							dstGreen = address[previousAddress + 4 * index + 1];
 							dstBlue = address[previousAddress + 4 * index + 2];
@@ -183,6 +192,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstGreen = (byte)(srcGreenPre + dstGreenPre - ((srcGreenPre * dstGreenPre + 255) >> 8));
 							dstBlue = (byte)(srcBluePre + dstBluePre - ((srcBluePre * dstBluePre + 255) >> 8));
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
+							dstRed = (byte)(dstRed * 255 / dstAlpha);
+							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
+							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
 							address[previousAddress + 4 * index] = dstRed;
 							address[previousAddress + 4 * index + 1] = dstGreen;
 							address[previousAddress + 4 * index + 2] = dstBlue;
@@ -215,9 +227,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
-							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
-							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
+							srcRedPre = (byte)((srcRed * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
+							srcGreenPre = (byte)((srcGreen * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
+							srcBluePre = (byte)((srcBlue * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
 							dstRed = address[previousAddress + 3 * index];
 							dstGreen = address[previousAddress + 3 * index + 1];
 							dstBlue = address[previousAddress + 3 * index + 2];
@@ -260,9 +272,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
-							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
-							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
+							srcRedPre = (byte)((srcRed * ((containerSet >> 24) & 0xff) + 255) >> 8);
+							srcGreenPre = (byte)((srcGreen * ((containerSet >> 24) & 0xff) + 255) >> 8);
+							srcBluePre = (byte)((srcBlue * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							dstRed = address[previousAddress + 3 * index];
 							dstGreen = address[previousAddress + 3 * index + 1];
 							dstBlue = address[previousAddress + 3 * index + 2];
@@ -299,7 +311,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcGrayPre = (byte)((srcGray * srcAlpha + 255) >> 8);
+							srcGrayPre = (byte)((srcGray * containerSet[variableEnabled + 2 * index + 1] + 255) >> 8);
 							dstGray = address[previousAddress + index];
 							// With dstAlpha at 255 this leaves dstGray unchanged. It is kept to
 							// mirror the colour forms.
@@ -330,7 +342,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							srcGrayPre = (byte)((srcGray * srcAlpha + 255) >> 8);
+							srcGrayPre = (byte)((srcGray * ((containerSet >> 8) & 0xff) + 255) >> 8);
 							dstGray = address[previousAddress + index];
 							dstGrayPre = (byte)((dstGray * dstAlpha + 255) >> 8);
 							dstGray = (byte)(srcGrayPre + dstGrayPre - ((srcGrayPre * dstGrayPre + 255) >> 8));
