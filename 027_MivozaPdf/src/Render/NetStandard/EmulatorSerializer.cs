@@ -45,13 +45,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.previousAddress[4 * i + 2] = (byte)((containerSet[variableEnabled + i]) & 0xFF);
             }
 
-            this.idHandle.CloseBitmap(this.address.Bitmap, ((previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1)) * 3, outputMap, this.previousAddress, variableEnabled * 4, parentContainer, idHandle);
+            this.idHandle.CloseBitmap(this.address.Bitmap, ((previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1)) * 3, outputMap, this.previousAddress, 0, parentContainer, idHandle);
         }
 
         internal override void UpdateAction(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
-            int maskOffset = previousAddress;
+            int maskOffset = parentUrl;
             int maskStride = address.idHandle;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 acts as a fully
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < variableEnabled; ++i)
             {
                 // The destination uses three bytes per pixel and the source four.
-                this.idHandle.CloseBitmap(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 3, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress) * 4, mask, i * maskStride + maskOffset);
+                this.idHandle.CloseBitmap(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 3, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress - address.Bounds.X1) * 4, mask, i * maskStride + maskOffset);
             }
         }
     }
