@@ -279,7 +279,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // Device-space near-alignment is allowed within a small tolerance, so
                 // floating-point noise from the transform does not push an axis-aligned rectangle
                 // onto the general path clip.
-                isRect = Math.Abs(pt1.X - pt2.X) < 0.00001 || Math.Abs(pt1.Y - pt2.Y) < 0.0001;
+                isRect = (Math.Abs(pt1.X - pt2.X) < 0.00001 && Math.Abs(pt2.Y - pt3.Y) < 0.0001) || (Math.Abs(pt1.Y - pt2.Y) < 0.0001 && Math.Abs(pt2.X - pt3.X) < 0.00001);
 
                 if (isRect)
                 {
