@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             int[][] sourceRows = ((PdfStripRenderingSurface<int>)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStep = 0;
             byte[][] maskRows;
             if (mask == null)
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             for (int row = 0; row < height; row++)
             {
-                idHandle.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX, maskRows[row * maskRowStep], maskOffset );
+                idHandle.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX - source.Bounds.X1, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }
