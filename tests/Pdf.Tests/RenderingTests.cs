@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Rendering;
 using Mivoza.Pdf.Rendering.Imaging;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
@@ -228,6 +229,39 @@ namespace Pdf.Tests
                     Assert.True(image.Sample(x + 50, y) < 60, "blue half at " + (x + 50) + "," + y);
                 }
             }
+        }
+
+        /// <summary>
+        /// A function-based shading without a Domain entry is painted over the default domain
+        /// 0..1 on both axes (mapped here by its Matrix onto 50 x 50 points).
+        /// </summary>
+        [Fact]
+        public void FunctionShadingWithoutDomainIsPainted()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            PdfPostScriptFunction function = new PdfPostScriptFunction();
+            function.Domain = new double[] { 0, 1, 0, 1 };
+            function.Range = new double[] { 0, 1 };
+            function.PostScript = System.Text.Encoding.ASCII.GetBytes("{pop pop 0}");
+            PdfFunctionShading shading = new PdfFunctionShading();
+            shading.ColorSpace = new PdfGrayColorSpace();
+            shading.Function = function;
+            shading.Matrix = new double[] { 50, 0, 0, 50, 0, 0 };
+            page.Graphics.DrawShading(shading);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            saved.Position = 0;
+            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            MemoryStream png = new MemoryStream();
+            renderer.ConvertPageToImage(png, PdfPageImageFormat.Png, new PdfRendererSettings(72, 72));
+
+            var image = ReadPng(png.ToArray());
+            // The page graphics put the origin at the top-left, so the square is at the top-left.
+            Assert.True(image.Sample(25, 25) < 60, "inside the domain");
+            Assert.True(image.Sample(75, 75) > 200, "outside the domain");
         }
 
         [Fact]

@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 
 			PdfCosArray cosDomain = shading.CosShading[PdfNames.Domain] as PdfCosArray;
-			if (cosDomain == null || cosDomain.Length < 4)
+			if (cosDomain != null && cosDomain.Length < 4)
 				return;
 
-			double domainMinX = cosDomain.GetElementAsNumber(0);
-			double domainMaxX = cosDomain.GetElementAsNumber(1);
-			double domainMinY = cosDomain.GetElementAsNumber(2);
-			double domainMaxY = cosDomain.GetElementAsNumber(3);
+			double domainMinX = cosDomain != null ? cosDomain.GetElementAsNumber(0) : 0d;
+			double domainMaxX = cosDomain != null ? cosDomain.GetElementAsNumber(1) : 1d;
+			double domainMinY = cosDomain != null ? cosDomain.GetElementAsNumber(2) : 0d;
+			double domainMaxY = cosDomain != null ? cosDomain.GetElementAsNumber(3) : 1d;
 
 			int width = surface.Width;
 			int height = surface.Height;
@@ -111,13 +111,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 
 			PdfCosArray cosDomain = shading.CosShading[PdfNames.Domain] as PdfCosArray;
-			if (cosDomain == null || cosDomain.Length < 4)
+			if (cosDomain != null && cosDomain.Length < 4)
 				return;
 
-			double domainMinX = cosDomain.GetElementAsNumber(0);
-			double domainMaxX = cosDomain.GetElementAsNumber(1);
-			double domainMinY = cosDomain.GetElementAsNumber(2);
-			double domainMaxY = cosDomain.GetElementAsNumber(3);
+			double domainMinX = cosDomain != null ? cosDomain.GetElementAsNumber(0) : 0d;
+			double domainMaxX = cosDomain != null ? cosDomain.GetElementAsNumber(1) : 1d;
+			double domainMinY = cosDomain != null ? cosDomain.GetElementAsNumber(2) : 0d;
+			double domainMaxY = cosDomain != null ? cosDomain.GetElementAsNumber(3) : 1d;
 
 			int width = surface.Width;
 			int height = surface.Height;
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				current[i] = new MenuItemStream();
 			}
-			if (!builder.AttachMemory(current, 0, current.Length, matrix))
+			if (!builder.AttachMemory(current, 0, verticesPerRow, matrix))
 				return;
 
 			int rowNow = 0, count, countOld;
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				current[i] = new MenuItemStream();
 			}
-			if (!builder.AttachMemory(current, 0, current.Length, matrix))
+			if (!builder.AttachMemory(current, 0, verticesPerRow, matrix))
 				return;
 
 			int rowNow = 0, count, countOld;
@@ -1007,13 +1007,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 
 			PdfCosArray cosDomain = shading.CosShading[PdfNames.Domain] as PdfCosArray;
-			if (cosDomain == null || cosDomain.Length < 4)
+			if (cosDomain != null && cosDomain.Length < 4)
 				return;
 
-			double domainMinX = cosDomain.GetElementAsNumber(0);
-			double domainMaxX = cosDomain.GetElementAsNumber(1);
-			double domainMinY = cosDomain.GetElementAsNumber(2);
-			double domainMaxY = cosDomain.GetElementAsNumber(3);
+			double domainMinX = cosDomain != null ? cosDomain.GetElementAsNumber(0) : 0d;
+			double domainMaxX = cosDomain != null ? cosDomain.GetElementAsNumber(1) : 1d;
+			double domainMinY = cosDomain != null ? cosDomain.GetElementAsNumber(2) : 0d;
+			double domainMaxY = cosDomain != null ? cosDomain.GetElementAsNumber(3) : 1d;
 
 			int width = surface.Width;
 			int height = surface.Height;
@@ -1419,7 +1419,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				current[i] = new MenuItemStream();
 			}
-			if (!builder.AttachMemory(current, 0, current.Length, matrix))
+			if (!builder.AttachMemory(current, 0, verticesPerRow, matrix))
 				return;
 
 			int rowNow = 0, count, countOld;
