@@ -45,13 +45,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 4, count, pixelBuffer, colorOffset * 4, coverage, coverageOffset );
+            idHandle.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfStripRenderingSurface<byte>)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStep = 0;
             byte[][] maskRows;
             // With no mask, one row of 255s gives full coverage. A row step of 0 reuses it for
@@ -70,12 +70,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 maskRowStep = 1;
                 // The mask must be a PdfGray8StripRenderingSurface or the cast throws. Its rows
-                // are read from index 0 upward, starting at column sourceX.
+                // are read from index 0 upward, starting at column maskX.
                 maskRows = ((PdfGray8StripRenderingSurface)mask).Bitmap;
             }
             for (int row = 0; row < height; row++)
             {
-                idHandle.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 4, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX * 4, maskRows[row * maskRowStep], maskOffset );
+                idHandle.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 4, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }
