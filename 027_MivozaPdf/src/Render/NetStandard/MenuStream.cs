@@ -906,7 +906,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (index != -1)
 			{
-				var values = ReadArray(source, index + "/FontBBox".Length, sourceLength, '[', ']');
+				var bboxStart = index + "/FontBBox".Length;
+				while (bboxStart < sourceLength && (source[bboxStart] == ' ' || source[bboxStart] == '\r' || source[bboxStart] == '\n'))
+				{
+					bboxStart++;
+				}
+				var braces = bboxStart < sourceLength && source[bboxStart] == '{';
+				var values = ReadArray(source, bboxStart, sourceLength, braces ? '{' : '[', braces ? '}' : ']');
 				if (values.Length >= 4)
 					idList = new BoundingBox(values[0], values[1], values[2], values[3]);
 			}
