@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[2 * i + 1] = alpha;
             }
             rows = surface.Bitmap;
-            idHandle.ListMemory( rows[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 2, count, pixelBuffer, colorOffset * 2, coverage, coverageOffset );
+            idHandle.ListMemory( rows[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 2, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfGrayAlphaStripRenderingSurface)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStep = 0;
             byte[][] maskRows;
             if (mask == null)

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[] sourcePixels = ((PdfByteRenderingSurface)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStride = source.idHandle;
             byte[] maskPixels;
             if (mask == null)
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             else
             {
                 // The mask must be a PdfGray8RenderingSurface or the cast throws. It is stepped by
-                // source.idHandle per row and starts at sourceX, without subtracting bounds.
+                // source.idHandle per row and starts at maskX, without subtracting bounds.
                 maskPixels = ((PdfGray8RenderingSurface)mask).Bitmap;
             }
             for (int row = 0; row < height; row++)
