@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Darken blend. Unlike the burn class, partial coverage here also scales the source colour
-    /// channels, except in the grey overloads.
+    /// channels, the grey overloads included.
     /// </summary>
     internal class PackageEventArgs : ToolbarScope
     {
@@ -315,8 +315,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Grey with an alpha source onto a one-byte grey destination. Here only the alpha is
-        /// scaled by the mask, not the grey value.
+        /// Grey with an alpha source onto a one-byte grey destination. Here both the alpha and
+        /// the grey value are scaled by the mask.
         /// </summary>
         internal override void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
@@ -335,6 +335,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (parentContainer[idHandle + i] < 255)
                     {
                         destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -369,6 +370,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
