@@ -131,8 +131,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			byte[] bt = new byte[3];
 
 			// process functions to calculate color components
-			if (mPageItem.Length != 0)
-				n = mPageItem[mPageItem.Length - 1].Calculate(n);
+			if (mPageItem.Length == 1)
+				n = mPageItem[0].Calculate(n);
+			else if (mPageItem.Length > 1)
+			{
+				double[] t = n;
+				n = new double[System.Math.Max(8, mPageItem.Length)];
+				for (ip = 0; ip < mPageItem.Length; ip++)
+					n[ip] = mPageItem[ip].Calculate(t)[0];
+			}
 
 			// convert color components to rgb
 			mProductTitle.ConvertToRgb(n, 0, bt, 0);
