@@ -1073,7 +1073,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfCosArray fontBBox = fontDictionary[PdfNames.FontBBox] as PdfCosArray;
             if (fontBBox != null)
             {
-                if (fontBBox.Length == 6)
+                if (fontBBox.Length == 4)
                 {
                     type3Font.ViewPackage = NetworkSettings.JoinResource(fontBBox);
                 }
