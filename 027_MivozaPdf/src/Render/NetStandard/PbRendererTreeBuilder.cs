@@ -123,16 +123,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.URX += halfWidth;
             item.URY += halfWidth;
 
-            // Only two opposite corners are transformed. Min and max of those two points give an
-            // ordered box under scaling and flips. Under rotation or skew the other two corners
-            // can lie outside it.
+            // All four corners are transformed. Min and max of those four points give an
+            // ordered box under scaling, flips, rotation and skew.
             PdfPoint p1 = state.CTM.TransformPoint(item.LLX, item.LLY);
             PdfPoint p2 = state.CTM.TransformPoint(item.URX, item.URY);
+            PdfPoint p3 = state.CTM.TransformPoint(item.LLX, item.URY);
+            PdfPoint p4 = state.CTM.TransformPoint(item.URX, item.LLY);
 
-            item.LLX = Math.Min(p1.X, p2.X);
-            item.LLY = Math.Min(p1.Y, p2.Y);
-            item.URX = Math.Max(p1.X, p2.X);
-            item.URY = Math.Max(p1.Y, p2.Y);
+            item.LLX = Math.Min(Math.Min(p1.X, p2.X), Math.Min(p3.X, p4.X));
+            item.LLY = Math.Min(Math.Min(p1.Y, p2.Y), Math.Min(p3.Y, p4.Y));
+            item.URX = Math.Max(Math.Max(p1.X, p2.X), Math.Max(p3.X, p4.X));
+            item.URY = Math.Max(Math.Max(p1.Y, p2.Y), Math.Max(p3.Y, p4.Y));
 
             item.DisplayItem = path;
             item.CTM = new PdfMatrix(state.CTM);
