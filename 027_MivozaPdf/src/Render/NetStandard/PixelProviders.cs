@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (image.BitsPerComponent == 2)
             {
-                int bytes = (count + 3) / 4;
+                int bytes = (x % 4 + count + 3) / 4;
 
                 byte[] buffer = new byte[bytes];
 
@@ -108,9 +108,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                     for (int i = 0; i < count; i++)
                     {
                         // Two-bit values 0..3 are scaled by 85 to 0, 85, 170 and 255. The bit
-                        // position uses (i + x) so it starts mid-byte, but the byte index uses i/4
-                        // alone.
-                        outValues[outPos + 2 * i] = (byte)(((buffer[i / 4] >> (2 * (3 - ((i + x) % 4)))) & 3) * 85);
+                        // position and the byte index both use (i + x) so the run can start
+                        // mid-byte.
+                        outValues[outPos + 2 * i] = (byte)(((buffer[(i + x % 4) / 4] >> (2 * (3 - ((i + x) % 4)))) & 3) * 85);
                         outValues[outPos + 2 * i + 1] = 255;
                     }
                 }
@@ -118,13 +118,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        outValues[outPos + i] = (byte)(((buffer[i / 4] >> (2 * (3 - ((i + x) % 4)))) & 3) * 85);
+                        outValues[outPos + i] = (byte)(((buffer[(i + x % 4) / 4] >> (2 * (3 - ((i + x) % 4)))) & 3) * 85);
                     }
                 }
             }
             else if (image.BitsPerComponent == 4)
             {
-                int bytes = (count + 1) / 2;
+                int bytes = (x % 2 + count + 1) / 2;
 
                 byte[] buffer = new byte[bytes];
 
@@ -138,9 +138,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        // The high nibble comes first. It is taken from i, not x, so this assumes
-                        // the read starts on a byte boundary.
-                        outValues[outPos + 2 * i] = (byte)((buffer[i / 2] >> (4 * (1 - (i % 2)))) & 15);
+                        // The high nibble comes first. It is taken from (i + x), so the read may
+                        // start on either nibble.
+                        outValues[outPos + 2 * i] = (byte)((buffer[(i + x % 2) / 2] >> (4 * (1 - ((i + x) % 2)))) & 15);
                         // Copies the nibble into both halves to widen it to 8 bits. For example,
                         // 0xA becomes 0xAA, which is 170.
                         outValues[outPos + 2 * i] = (byte)(outValues[outPos + 2 * i] + (outValues[outPos + 2 * i] << 4));
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     for (int i = 0; i < count; i++)
                     {
-                        outValues[outPos + i] = (byte)((buffer[i / 2] >> (4 * (1 - (i % 2)))) & 15);
+                        outValues[outPos + i] = (byte)((buffer[(i + x % 2) / 2] >> (4 * (1 - ((i + x) % 2)))) & 15);
                         outValues[outPos + i] = (byte)(outValues[outPos + i] + (outValues[outPos + i] << 4));
                     }
                 }
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (image.BitsPerComponent == 1)
             {
-                int bytes = (count + 7) / 8;
+                int bytes = (x % 8 + count + 7) / 8;
 
                 byte[] buffer = new byte[bytes];
 
@@ -274,16 +274,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                 int bytesRead = image.ImageStream.Read(buffer, 0, bytes);
                 for (int count1 = 0; count1 < count; count1++)
                 {
-                    // The bit is taken from count1 only. A run that does not start on a byte
-                    // boundary therefore reads the wrong bits.
-                    outValues[outPos + 2 * count1] = (byte)((buffer[count1 / 8] >> (7 - (count1 % 8))) & 1);
+                    // The bit is taken from count1 + x, so a run may start at any bit of a
+                    // byte.
+                    outValues[outPos + 2 * count1] = (byte)((buffer[(count1 + x % 8) / 8] >> (7 - ((count1 + x) % 8))) & 1);
                     outValues[outPos + 2 * count1 + 1] = (byte)((outValues[outPos + 2 * count1] >= chromaKeyMask[0] &&
                                                                 outValues[outPos + 2 * count1] <= chromaKeyMask[1]) ? 0 : 255);
                 }
             }
             else if (image.BitsPerComponent == 2)
             {
-                int bytes = (count + 3) / 4;
+                int bytes = (x % 4 + count + 3) / 4;
 
                 byte[] buffer = new byte[bytes];
 
@@ -295,14 +295,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; i++)
                 {
-                    outValues[outPos + 2 * i] = (byte)((buffer[i / 4] >> (2 * (3 - ((i + x) % 4)))) & 3);
+                    outValues[outPos + 2 * i] = (byte)((buffer[(i + x % 4) / 4] >> (2 * (3 - ((i + x) % 4)))) & 3);
                     outValues[outPos + 2 * i + 1] = (byte)((outValues[outPos + 2 * i] >= chromaKeyMask[0] &&
                                                                 outValues[outPos + 2 * i] <= chromaKeyMask[1]) ? 0 : 255);
                 }
             }
             else if (image.BitsPerComponent == 4)
             {
-                int bytes = (count + 1) / 2;
+                int bytes = (x % 2 + count + 1) / 2;
 
                 byte[] buffer = new byte[bytes];
 
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 for (int i = 0; i < count; i++)
                 {
-                    outValues[outPos + 2 * i] = (byte)(buffer[i / 2] >> (4 * (1 - (i % 2))) & 15);
+                    outValues[outPos + 2 * i] = (byte)(buffer[(i + x % 2) / 2] >> (4 * (1 - ((i + x) % 2))) & 15);
                     outValues[outPos + 2 * i + 1] = (byte)((outValues[outPos + 2 * i] >= chromaKeyMask[0] &&
                                                                 outValues[outPos + 2 * i] <= chromaKeyMask[1]) ? 0 : 255);
                 }
