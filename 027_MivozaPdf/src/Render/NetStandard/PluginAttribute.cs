@@ -42,13 +42,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 3, count, pixelBuffer, colorOffset * 4, coverage, coverageOffset );
+            idHandle.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 3, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfStripRenderingSurface<byte>)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStep = 0;
             byte[][] maskRows;
             if (mask == null)
