@@ -6,6 +6,8 @@ using System.Text.RegularExpressions;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
 namespace Pdf.Tests
 {
@@ -181,6 +183,43 @@ namespace Pdf.Tests
             Assert.Equal(0.0, content.Height, 3);
             Assert.Equal(Sentence, (first.ToString() + " " + rest.ToString()).Replace("  ", " ").Trim());
             Assert.Null(Paragraph(Sentence, PdfStringHorizontalAlign.Left).SplitByBox(200, 5));
+        }
+
+        /// <summary>
+        /// A path of a triangle whose slanted edge is wider than 16384 pixels (a long strip
+        /// rendered at a high resolution) and a square at its right end is filled inside the two
+        /// only: the gap between the edge and the square stays white.
+        /// </summary>
+        [Fact]
+        public void AFilledPathWithAnEdgeWiderThan16384PixelsEndsAtThatEdge()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 2000;
+            page.Height = 10;
+            PdfPath triangle = new PdfPath();
+            triangle.StartSubpath(0, 0);
+            triangle.AddLineTo(2000, 10);
+            triangle.AddLineTo(0, 10);
+            triangle.CloseSubpath();
+            triangle.AddRectangle(1900, 0, 80, 10);
+            page.Graphics.DrawPath(new PdfBrush(PdfRgbColor.Black), triangle);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            saved.Position = 0;
+            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            // 2000 x 10 points at 720 dpi are 20000 x 100 pixels.
+            PdfGray8RenderingSurface surface = renderer.CreateRenderingSurface<PdfGray8RenderingSurface>(720, 720);
+            renderer.ConvertPageToImage(new PdfRendererSettings(720, 720, surface));
+
+            Assert.Equal(20000, surface.Width);
+            byte[] row = new byte[surface.Width];
+            surface.ReadProcessedImageLine(50, row, 0, row.Length);
+            // Halfway down the edge is at x = 10000: black before it, white after it up to the
+            // square at x = 19000.
+            Assert.True(row[5000] < 64, "below the edge");
+            Assert.True(row[15000] > 192, "above the edge");
+            Assert.True(row[19400] < 64, "square");
         }
     }
 }

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private void BuildNetwork()
         {
             // Empty cells are not chained, but their pool node stays used.
-            if (this.address.containerSet != 0 || this.address.outputMap != 0)
+            if (this.address != this.uriList && (this.address.containerSet != 0 || this.address.outputMap != 0))
             {
                 this.uriList.idHandle = this.address;
                 this.uriList = this.address;
@@ -240,6 +240,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 int midY = (previousAddress + containerSet) >> 1;
                 this.JoinEmulator(address, previousAddress, midX, midY);
                 this.JoinEmulator(midX, midY, outputMap, containerSet);
+                return;
             }
 
             int deltaY = containerSet - previousAddress;
@@ -447,6 +448,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (this.sessionEnabled[point.previousAddress - this.parentContainer] == null)
                 {
                     // Create segment list and add point to list of apropriate segment.
+                    point.variableEnabled = null;
                     this.sessionEnabled[point.previousAddress - this.parentContainer] = point;
                 }
                 else
