@@ -111,9 +111,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					position += offset;
 					break;
 				case SeekOrigin.End:
-					// From End the offset counts backwards, so a positive offset moves before the
+					// From End the offset is added to length, so a negative offset moves before the
 					// end; the result is then clamped to [0, length].
-					position = length - offset;
+					position = length + offset;
 					break;
 			}
 
