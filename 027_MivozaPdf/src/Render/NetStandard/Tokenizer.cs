@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal int ReadLiteralString(byte[] buffer)
 		{
 			int numBytes = 0;
-			int endPos = 0;
+			int endPos = buffer.Length;
 			int open = 1;
             int value = 0;
 			int data = 0;
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal int ReadHexString(byte[] buffer)
 		{
 			int currentIndex = 0;
-			int endPos = 0;
+			int endPos = buffer.Length;
 
 			bool found = false;
 			int value = 0;
