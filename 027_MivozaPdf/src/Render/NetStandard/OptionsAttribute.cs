@@ -95,9 +95,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte[][] destRows = surface.Bitmap;
             for (int row = 0; row < height; row++)
             {
-                // The source is also gray-alpha, so its start is sourceX * 2 bytes. For example,
-                // sourceX = 7 starts at byte 14.
-                idHandle.ListMemory( destRows[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 2, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX * 2, maskRows[row * maskRowStep], maskOffset );
+                // The source is also gray-alpha, so its start is (sourceX - X1) * 2 bytes. For
+                // example, sourceX - X1 = 7 starts at byte 14.
+                idHandle.ListMemory( destRows[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 2, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 2, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

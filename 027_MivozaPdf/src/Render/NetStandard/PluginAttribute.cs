@@ -71,9 +71,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int row = 0; row < height; row++)
             {
                 // Source rows are four bytes per pixel and the destination is three. For example,
-                // destX - X1 = 10 starts at byte 30 of the destination row, and sourceX = 10
-                // starts at byte 40 of the source row.
-                idHandle.CloseBitmap( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 3, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX * 4, maskRows[row * maskRowStep], maskOffset );
+                // destX - X1 = 10 starts at byte 30 of the destination row, and
+                // sourceX - X1 = 10 starts at byte 40 of the source row.
+                idHandle.CloseBitmap( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 3, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

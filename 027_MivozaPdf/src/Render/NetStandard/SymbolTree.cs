@@ -96,8 +96,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < variableEnabled; ++i)
             {
                 // Target rows and columns are relative to this surface's bounds, and source rows
-                // to the source bounds. Both sides use two bytes per pixel.
-                this.idHandle.ListMemory(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress) * 2, mask, i * maskStride + maskOffset);
+                // and columns to the source bounds. Both sides use two bytes per pixel.
+                this.idHandle.ListMemory(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.AllocateNode( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (x - surface.Bounds.X1)) * 4, count, pixelBuffer, colorOffset * 4, coverage, coverageOffset );
+            idHandle.AllocateNode( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (x - surface.Bounds.X1)) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Source and destination offsets use the same flat-array formula, each with its
                 // own idHandle and bounds.
-                idHandle.AllocateNode( surface.Bitmap, ((row + destY - surface.Bounds.Y1) * surface.idHandle + (destX - surface.Bounds.X1)) * 4, width, sourcePixels, ((row + sourceY - source.Bounds.Y1) * source.idHandle + sourceX) * 4, maskPixels, row * maskRowStride + maskOffset );
+                idHandle.AllocateNode( surface.Bitmap, ((row + destY - surface.Bounds.Y1) * surface.idHandle + (destX - surface.Bounds.X1)) * 4, width, sourcePixels, ((row + sourceY - source.Bounds.Y1) * source.idHandle + (sourceX - source.Bounds.X1)) * 4, maskPixels, row * maskRowStride + maskOffset );
             }
         }
     }

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The destination offset counts one byte per pixel. The source offset is doubled
                 // because source pixels take two bytes.
-                this.idHandle.JoinResource(this.address.Bitmap, (i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress) * 2, mask, i * maskStride + maskOffset);
+                this.idHandle.JoinResource(this.address.Bitmap, (i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }
