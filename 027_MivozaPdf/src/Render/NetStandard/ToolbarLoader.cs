@@ -59,13 +59,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.previousAddress[2 * i + 1] = alpha;
             }
 
-            this.idHandle.JoinResource(this.address.Bitmap, (previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1), outputMap, this.previousAddress, variableEnabled * 2, parentContainer, idHandle);
+            this.idHandle.JoinResource(this.address.Bitmap, (previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1), outputMap, this.previousAddress, 0, parentContainer, idHandle);
         }
 
         internal override void UpdateAction(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
-            int maskOffset = previousAddress;
+            int maskOffset = parentUrl;
             int maskStride = address.idHandle;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 acts as a fully
