@@ -237,6 +237,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			while (num4 < list.Count)
 			{
 				otfCompositeGlyph = list[num4];
+				numRef1 = 1.0;
+				numRef2 = 0.0;
+				num = 0.0;
+				numRef3 = 1.0;
+				num2 = 0.0;
+				num3 = 0.0;
 				if ((otfCompositeGlyph.Flags & 2u) == 2)
 				{
 					num2 = otfCompositeGlyph.Argument1;

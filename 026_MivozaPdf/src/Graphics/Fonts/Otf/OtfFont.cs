@@ -847,14 +847,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				}
 			} while ((flags & 0x20) != 0);
 
-			// These values are not reset per component. A component without its own offset or
-			// scale keeps the previous component's values.
-			double a = 1.0, b = 0.0, c = 0.0, d = 1.0, e = 0.0, f = 0.0;
-
 			int i = 0;
 			for (i = 0; i < glyphList.Count; i++)
 			{
 				compositeGlyph = glyphList[i];
+
+				// Each component starts from the identity, so one without its own offset or scale
+				// does not keep the previous component's values.
+				double a = 1.0, b = 0.0, c = 0.0, d = 1.0, e = 0.0, f = 0.0;
 
 				// Flag 2 means the arguments are x and y offsets.
 				if ((compositeGlyph.Flags & 2) == 2)
