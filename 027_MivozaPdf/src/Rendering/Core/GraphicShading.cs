@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
 
             result.Functions = functions.ToArray();
-            result.UseFunction = true;
+            result.UseFunction = false;
 
             bool extend0 = false;
             bool extend1 = false;
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Rendering.Core
                         input[0] = contexts[vertice].address;
                         input[1] = contexts[vertice].previousAddress;
 
-                        contexts[vertice].outputMap = function.Calculate(input);
+                        contexts[vertice].outputMap = result.CalculateColor(input);
 
                         point.X = contexts[vertice].address;
                         point.Y = contexts[vertice].previousAddress;
@@ -529,6 +529,7 @@ namespace Mivoza.Pdf.Rendering.Core
             ActivatorContext TempProcessContext1 = new ActivatorContext();
             ActivatorContext TempProcessContext2 = new ActivatorContext();
             ActivatorContext TempProcessContext3 = new ActivatorContext();
+            ActivatorContext spare;
 
             BitStreamReader reader = new BitStreamReader(data);
             while (reader.MoreData)
@@ -546,7 +547,9 @@ namespace Mivoza.Pdf.Rendering.Core
                 switch (edgeFlag)
                 {
                     case 0:
+                        spare = TempProcessContext0;
                         TempProcessContext0 = TempProcessContext3;
+                        TempProcessContext3 = spare;
 
                         int edgeFlags1 = reader.ReadBits(shadingInformation.previousAddress); // just read edge flags1
 
@@ -571,14 +574,18 @@ namespace Mivoza.Pdf.Rendering.Core
                         TensorProcessTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
                         break;
                     case 1:
+                        spare = TempProcessContext0;
                         TempProcessContext0 = TempProcessContext1;
                         TempProcessContext1 = TempProcessContext2;
                         TempProcessContext2 = TempProcessContext3;
+                        TempProcessContext3 = spare;
                         TensorProcessTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
                         break;
                     case 2:
+                        spare = TempProcessContext1;
                         TempProcessContext1 = TempProcessContext2;
                         TempProcessContext2 = TempProcessContext3;
+                        TempProcessContext3 = spare;
                         TensorProcessTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
                         break;
                     default:
@@ -742,10 +749,10 @@ namespace Mivoza.Pdf.Rendering.Core
             PdfCosArray decodeArray = shadingDictionary[PdfNames.Decode] as PdfCosArray;
             if (decodeArray != null)
             {
-                if (decodeArray.Length == 6)
+                if (decodeArray.Length >= 6)
                 {
                     double[] decode = NetworkSettings.JoinResource(decodeArray);
-                    int n = (decode.Length - 4) / 2;
+                    int n = Math.Min((decode.Length - 4) / 2, result.parentUrl.Length);
                     result.variableEnabled = decode[0];
                     result.parentContainer = decode[1];
                     result.idHandle = decode[2];
@@ -961,10 +968,10 @@ namespace Mivoza.Pdf.Rendering.Core
 
         internal static void SplitPictureV(PcitureAttribute p, PcitureAttribute q0, PcitureAttribute q1)
         {
-            Q0u(p.address[0], q0.address[0], q1.address[0], 4);
-            Q0u(p.address[0], q0.address[0], q1.address[0], 4);
-            Q0u(p.address[0], q0.address[0], q1.address[0], 4);
-            Q0u(p.address[0], q0.address[0], q1.address[0], 4);
+            SplitColumn(p, q0, q1, 0);
+            SplitColumn(p, q0, q1, 1);
+            SplitColumn(p, q0, q1, 2);
+            SplitColumn(p, q0, q1, 3);
 
             Array.Copy(p.previousAddress[0], q0.previousAddress[0], p.previousAddress[0].Length);
             Array.Copy(p.previousAddress[1], q0.previousAddress[1], p.previousAddress[1].Length);
@@ -975,6 +982,19 @@ namespace Mivoza.Pdf.Rendering.Core
             Array.Copy(q0.previousAddress[2], q1.previousAddress[1], q0.previousAddress[2].Length);
             Array.Copy(p.previousAddress[2], q1.previousAddress[2], p.previousAddress[2].Length);
             Array.Copy(p.previousAddress[3], q1.previousAddress[3], p.previousAddress[3].Length);
+        }
+
+        private static void SplitColumn(PcitureAttribute p, PcitureAttribute q0, PcitureAttribute q1, int j)
+        {
+            ToolboxScope[] pc = { p.address[0][j], p.address[1][j], p.address[2][j], p.address[3][j] };
+            ToolboxScope[] c0 = { q0.address[0][j], q0.address[1][j], q0.address[2][j], q0.address[3][j] };
+            ToolboxScope[] c1 = { q1.address[0][j], q1.address[1][j], q1.address[2][j], q1.address[3][j] };
+            Q0u(pc, c0, c1, 1);
+            for (int k = 0; k < 4; k++)
+            {
+                q0.address[k][j] = c0[k];
+                q1.address[k][j] = c1[k];
+            }
         }
 
         internal static void ProcessPatch(PcitureAttribute p, GraphicShading result)
