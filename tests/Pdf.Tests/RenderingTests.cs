@@ -232,6 +232,31 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A render list drawn through a black-and-white strip surface is rendered to a gray strip
+        /// surface and binarized into a 1-bit bitmap, as with direct page conversion.
+        /// </summary>
+        [Fact]
+        public void RenderListToBitmapThroughBlackAndWhiteStripSurface()
+        {
+            PdfPageRenderer renderer = new PdfPageRenderer(MakePage());
+            PdfRenderList list = renderer.ConvertPageToRenderList();
+            PdfBlackWhiteStripRenderingSurface surface = new PdfBlackWhiteStripRenderingSurface(300, 200);
+            surface.BinarizationFilter = new PdfThresholdFilter(196);
+            PdfRendererSettings settings = new PdfRendererSettings(72, 72, surface);
+            settings.SnapRectanglesToGrid = false;
+            MemoryStream bmp = new MemoryStream();
+            renderer.ConvertRenderListToImage(list, bmp, PdfPageImageFormat.Bitmap, settings);
+
+            byte[] file = bmp.ToArray();
+            int dataOffset = BitConverter.ToInt32(file, 10);
+            Assert.Equal(300, BitConverter.ToInt32(file, 18));
+            Assert.Equal(200, BitConverter.ToInt32(file, 22));
+            Assert.Equal(1, (int)BitConverter.ToInt16(file, 28));
+            int rowSize = (300 + 31) / 32 * 4;
+            AssertPage((x, y) => (file[dataOffset + (199 - y) * rowSize + x / 8] & (0x80 >> (x % 8))) == 0, 300, 200, 1);
+        }
+
+        /// <summary>
         /// A function-based shading without a Domain entry is painted over the default domain
         /// 0..1 on both axes (mapped here by its Matrix onto 50 x 50 points).
         /// </summary>

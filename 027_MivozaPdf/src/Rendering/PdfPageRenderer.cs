@@ -464,9 +464,16 @@ namespace Mivoza.Pdf.Rendering
 
                 if (surface.Type == PdfRenderingSurfaceType.BlackWhite)
                 {
-                    // Unlike ConvertPageToImage, a black-and-white strip surface is also replaced
-                    // by a plain gray surface in this method.
-                    surface = new PdfGray8RenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+                    // As in ConvertPageToImage, a black-and-white strip surface is replaced by a
+                    // gray strip surface, and any other one by a plain gray surface.
+                    if (surface is PdfBlackWhiteStripRenderingSurface)
+                    {
+                        surface = new PdfGray8StripRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+                    }
+                    else
+                    {
+                        surface = new PdfGray8RenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
+                    }
                 }
             }
             else
