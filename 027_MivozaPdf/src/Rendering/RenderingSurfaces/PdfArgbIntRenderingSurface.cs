@@ -142,9 +142,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					{
 						if (alpha == 0)
 						{
-							// Transparent pixels keep their RGB but become fully opaque, unlike
-							// the byte surfaces, which turn them white.
-							bitmap[i] = unchecked((int)0xFF000000) + (bitmap[i] & 0xFFFFFF);
+							// Transparent pixels become opaque white, like the byte surfaces.
+							bitmap[i] = unchecked((int)0xFFFFFFFF);
 						}
 						else
 						{
