@@ -195,10 +195,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 							{
 								if (a == 0)
 								{
-									// For a zero alpha in the int form, alpha is forced to 255 and
-									// the colour bits are kept, unlike the byte form, which turns
-									// the pixel white.
-									strip[i] = unchecked((int)0xff000000) + (strip[i] & 0xffffff);
+									// For a zero alpha in the int form, the pixel becomes opaque
+									// white, as in the byte form.
+									strip[i] = unchecked((int)0xffffffff);
 								}
 								else
 								{
