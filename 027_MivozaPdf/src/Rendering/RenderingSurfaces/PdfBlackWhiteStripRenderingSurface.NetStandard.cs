@@ -129,9 +129,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal override bool JoinEmulator(int width, int height)
         {
             byte[][] bmp = this.Bitmap;
-            // The row size is derived from the stored width, not the width argument, so the width
-            // parameter has no effect on the check.
-            int rowSize = ((this.idHandle + 7) / 8);
+            // The row size is derived from the requested width argument.
+            int rowSize = ((width + 7) / 8);
 
             // Bitmap is byte[height][(width + 7) / 8]
             return (bmp.Length >= height && bmp[0].Length >= rowSize);
