@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
                 // inside Bounds, or the source index runs outside the bitmap.
                 for (int i = 0; i < height; i++) {
                     for (int j = 0; j < width; j++) {
-                        resultBitmap[(2 * ((i * width) + j))] = this.bitmap[(((y - this.Bounds.Y1) + i) * idHandle) + (x - this.Bounds.X1)];
+                        resultBitmap[(2 * ((i * width) + j))] = this.bitmap[(((y - this.Bounds.Y1) + i) * idHandle) + (x - this.Bounds.X1) + j];
                         resultBitmap[(2 * ((i * width) + j)) + 1] = 255;
                     }
                 }
