@@ -455,8 +455,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             var sourceWidth = sourceBounds.Width;
             for (int currentRow = 0, rows = sourceBounds.Height; currentRow < rows; currentRow++) {
                 // Buffer.BlockCopy counts bytes, so the length is sourceWidth * 4. The offsets
-                // here, though, are given as element indices.
-                Buffer.BlockCopy(source, currentRow * sourceWidth, target, (currentRow + yOffset) * targetWidth + xOffset,sourceWidth * 4);
+                // are element indices scaled by 4 as well.
+                Buffer.BlockCopy(source, currentRow * sourceWidth * 4, target, ((currentRow + yOffset) * targetWidth + xOffset) * 4, sourceWidth * 4);
             }
         }
 
