@@ -47,5 +47,26 @@ namespace Pdf.Tests
             Assert.Equal(255, surface.Bitmap[50 * 100 + 25]);
             Assert.Equal(0, surface.Bitmap[5 * 100 + 5]);
         }
+
+        /// <summary>
+        /// A half-transparent black fill rendered on an RGBA int surface with no background
+        /// colour is flattened onto white: mid gray and opaque.
+        /// </summary>
+        [Fact]
+        public void RgbaIntFlatteningMakesPartlyTransparentPixelsOpaque()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.SetExtendedGraphicState(new PdfExtendedGraphicState { FillAlpha = 0.5 });
+            page.Graphics.DrawRectangle(new PdfBrush(PdfRgbColor.Black), 0, 0, 100, 100);
+
+            PdfRgbaIntRenderingSurface surface = new PdfRgbaIntRenderingSurface(100, 100);
+            new PdfPageRenderer(Reload(document)).ConvertPageToImage(new MemoryStream(), PdfPageImageFormat.Png, new PdfRendererSettings(72, 72, surface));
+
+            // R, G, B from the top byte down, alpha in the low byte.
+            Assert.Equal(unchecked((int)0x808080FF), surface.Bitmap[50 * 100 + 50]);
+        }
     }
 }

@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 					if (a < 255)
 					{
-						// Unlike CommandToken, alpha is also set to 255 here, but partially
-						// transparent pixels keep their original alpha after blending.
+						// As in CommandToken, transparent and partially transparent pixels
+						// become opaque after blending.
 						if (a == 0)
 							a = b = g = r = 0xFF;
 						else
@@ -87,6 +87,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 							r = (byte)((a * r + divider) >> 8);
 							g = (byte)((a * g + divider) >> 8);
 							b = (byte)((a * b + divider) >> 8);
+							a = 0xFF;
 						}
 					}
 
