@@ -59,11 +59,18 @@ namespace Mivoza.Pdf.Spatial
         }
 
         /// <summary>
-        /// Only the list is updated; the array keeps the previous viewport's dictionary.
+        /// The previous viewport's dictionary is replaced in the array at its own position.
         /// </summary>
         protected override void SetItem(int index, PdfViewport viewport)
         {
+            int position = address.IndexOf(this[index].AddDialog);
+
             base.SetItem(index, viewport);
+
+            if (position != -1)
+            {
+                address[position] = viewport.AddDialog;
+            }
         }
 
         protected override void RemoveItem(int index)
