@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Rendering;
 using Mivoza.Pdf.Rendering.Imaging;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
@@ -228,6 +229,64 @@ namespace Pdf.Tests
                     Assert.True(image.Sample(x + 50, y) < 60, "blue half at " + (x + 50) + "," + y);
                 }
             }
+        }
+
+        /// <summary>
+        /// A render list drawn through a black-and-white strip surface is rendered to a gray strip
+        /// surface and binarized into a 1-bit bitmap, as with direct page conversion.
+        /// </summary>
+        [Fact]
+        public void RenderListToBitmapThroughBlackAndWhiteStripSurface()
+        {
+            PdfPageRenderer renderer = new PdfPageRenderer(MakePage());
+            PdfRenderList list = renderer.ConvertPageToRenderList();
+            PdfBlackWhiteStripRenderingSurface surface = new PdfBlackWhiteStripRenderingSurface(300, 200);
+            surface.BinarizationFilter = new PdfThresholdFilter(196);
+            PdfRendererSettings settings = new PdfRendererSettings(72, 72, surface);
+            settings.SnapRectanglesToGrid = false;
+            MemoryStream bmp = new MemoryStream();
+            renderer.ConvertRenderListToImage(list, bmp, PdfPageImageFormat.Bitmap, settings);
+
+            byte[] file = bmp.ToArray();
+            int dataOffset = BitConverter.ToInt32(file, 10);
+            Assert.Equal(300, BitConverter.ToInt32(file, 18));
+            Assert.Equal(200, BitConverter.ToInt32(file, 22));
+            Assert.Equal(1, (int)BitConverter.ToInt16(file, 28));
+            int rowSize = (300 + 31) / 32 * 4;
+            AssertPage((x, y) => (file[dataOffset + (199 - y) * rowSize + x / 8] & (0x80 >> (x % 8))) == 0, 300, 200, 1);
+        }
+
+        /// <summary>
+        /// A function-based shading without a Domain entry is painted over the default domain
+        /// 0..1 on both axes (mapped here by its Matrix onto 50 x 50 points).
+        /// </summary>
+        [Fact]
+        public void FunctionShadingWithoutDomainIsPainted()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            PdfPostScriptFunction function = new PdfPostScriptFunction();
+            function.Domain = new double[] { 0, 1, 0, 1 };
+            function.Range = new double[] { 0, 1 };
+            function.PostScript = System.Text.Encoding.ASCII.GetBytes("{pop pop 0}");
+            PdfFunctionShading shading = new PdfFunctionShading();
+            shading.ColorSpace = new PdfGrayColorSpace();
+            shading.Function = function;
+            shading.Matrix = new double[] { 50, 0, 0, 50, 0, 0 };
+            page.Graphics.DrawShading(shading);
+            MemoryStream saved = new MemoryStream();
+            document.Save(saved);
+            saved.Position = 0;
+            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            MemoryStream png = new MemoryStream();
+            renderer.ConvertPageToImage(png, PdfPageImageFormat.Png, new PdfRendererSettings(72, 72));
+
+            var image = ReadPng(png.ToArray());
+            // The page graphics put the origin at the top-left, so the square is at the top-left.
+            Assert.True(image.Sample(25, 25) < 60, "inside the domain");
+            Assert.True(image.Sample(75, 75) > 200, "outside the domain");
         }
 
         [Fact]

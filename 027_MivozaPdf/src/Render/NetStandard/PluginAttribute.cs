@@ -42,13 +42,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 3, count, pixelBuffer, colorOffset * 4, coverage, coverageOffset );
+            idHandle.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 3, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfStripRenderingSurface<byte>)source).Bitmap;
-            int maskOffset = sourceX;
+            int maskOffset = maskX;
             int maskRowStep = 0;
             byte[][] maskRows;
             if (mask == null)
@@ -71,9 +71,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int row = 0; row < height; row++)
             {
                 // Source rows are four bytes per pixel and the destination is three. For example,
-                // destX - X1 = 10 starts at byte 30 of the destination row, and sourceX = 10
-                // starts at byte 40 of the source row.
-                idHandle.CloseBitmap( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 3, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX * 4, maskRows[row * maskRowStep], maskOffset );
+                // destX - X1 = 10 starts at byte 30 of the destination row, and
+                // sourceX - X1 = 10 starts at byte 40 of the source row.
+                idHandle.CloseBitmap( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 3, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

@@ -66,13 +66,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.previousAddress[2 * i + 1] = alpha;
             }
 
-            this.idHandle.ListMemory(this.address.Bitmap, ((previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1)) * 2, outputMap, this.previousAddress, variableEnabled * 2, parentContainer, idHandle);
+            this.idHandle.ListMemory(this.address.Bitmap, ((previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1)) * 2, outputMap, this.previousAddress, 0, parentContainer, idHandle);
         }
 
         internal override void UpdateAction(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
-            int maskOffset = previousAddress;
+            int maskOffset = parentUrl;
             int maskStride = address.idHandle;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 serves as a fully
@@ -96,8 +96,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < variableEnabled; ++i)
             {
                 // Target rows and columns are relative to this surface's bounds, and source rows
-                // to the source bounds. Both sides use two bytes per pixel.
-                this.idHandle.ListMemory(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress) * 2, mask, i * maskStride + maskOffset);
+                // and columns to the source bounds. Both sides use two bytes per pixel.
+                this.idHandle.ListMemory(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }

@@ -59,13 +59,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.previousAddress[2 * i + 1] = alpha;
             }
 
-            this.idHandle.JoinResource(this.address.Bitmap, (previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1), outputMap, this.previousAddress, variableEnabled * 2, parentContainer, idHandle);
+            this.idHandle.JoinResource(this.address.Bitmap, (previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1), outputMap, this.previousAddress, 0, parentContainer, idHandle);
         }
 
         internal override void UpdateAction(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
-            int maskOffset = previousAddress;
+            int maskOffset = parentUrl;
             int maskStride = address.idHandle;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 acts as a fully
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The destination offset counts one byte per pixel. The source offset is doubled
                 // because source pixels take two bytes.
-                this.idHandle.JoinResource(this.address.Bitmap, (i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress) * 2, mask, i * maskStride + maskOffset);
+                this.idHandle.JoinResource(this.address.Bitmap, (i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }
