@@ -204,10 +204,7 @@ namespace Pdf.Tests
             triangle.CloseSubpath();
             triangle.AddRectangle(1900, 0, 80, 10);
             page.Graphics.DrawPath(new PdfBrush(PdfRgbColor.Black), triangle);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            saved.Position = 0;
-            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            PdfPageRenderer renderer = new PdfPageRenderer(RenderingTests.Reload(document));
             // 2000 x 10 points at 720 dpi are 20000 x 100 pixels.
             PdfGray8RenderingSurface surface = renderer.CreateRenderingSurface<PdfGray8RenderingSurface>(720, 720);
             renderer.ConvertPageToImage(new PdfRendererSettings(720, 720, surface));

@@ -40,6 +40,14 @@ namespace Pdf.Tests
                 font = new PdfUnicodeTrueTypeFont(stream, 24, true);
             }
             page.Graphics.DrawString("HHH", font, new PdfBrush(PdfRgbColor.Black), 40, 120);
+            return Reload(document);
+        }
+
+        /// <summary>
+        /// Saves the document and loads its first page back, as the app loads its reports.
+        /// </summary>
+        internal static PdfPage Reload(PdfFixedDocument document)
+        {
             MemoryStream saved = new MemoryStream();
             document.Save(saved);
             saved.Position = 0;
@@ -213,10 +221,7 @@ namespace Pdf.Tests
             page.Width = 100;
             page.Height = 100;
             page.Graphics.DrawImage(new PdfJpegImage(new MemoryStream(Convert.FromBase64String(FeatureTests.JpegBase64))), 0, 0, 100, 100);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            saved.Position = 0;
-            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            PdfPageRenderer renderer = new PdfPageRenderer(Reload(document));
             MemoryStream png = new MemoryStream();
             renderer.ConvertPageToImage(png, PdfPageImageFormat.Png, new PdfRendererSettings(72, 72));
 
@@ -276,10 +281,7 @@ namespace Pdf.Tests
             shading.Function = function;
             shading.Matrix = new double[] { 50, 0, 0, 50, 0, 0 };
             page.Graphics.DrawShading(shading);
-            MemoryStream saved = new MemoryStream();
-            document.Save(saved);
-            saved.Position = 0;
-            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(saved).Pages[0]);
+            PdfPageRenderer renderer = new PdfPageRenderer(Reload(document));
             MemoryStream png = new MemoryStream();
             renderer.ConvertPageToImage(png, PdfPageImageFormat.Png, new PdfRendererSettings(72, 72));
 
@@ -295,6 +297,53 @@ namespace Pdf.Tests
             PdfPageRenderer renderer = new PdfPageRenderer(MakePage());
             PdfRendererSettings settings = new PdfRendererSettings(72, 72, new PdfGray8RenderingSurface(100, 100));
             Assert.Throws<ArgumentException>(() => renderer.ConvertPageToImage(settings));
+        }
+
+        /// <summary>
+        /// A non-isolated transparency group drawn on the 8-bit gray surface (the one the
+        /// black-and-white printing renders into) starts from a copy of the page below it, so a
+        /// black rectangle on the right half stays black.
+        /// </summary>
+        [Fact]
+        public void Gray8GroupKeepsThePageBelowIt()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.DrawRectangle(new PdfBrush(PdfRgbColor.Black), 50, 0, 50, 100);
+            PdfFormXObject form = new PdfFormXObject(100, 100);
+            form.TransparencyGroup = new PdfTransparencyGroup { Isolated = false };
+            form.Graphics.DrawRectangle(new PdfBrush(PdfRgbColor.Black), 0, 0, 10, 10);
+            page.Graphics.DrawFormXObject(form, 0, 0, 100, 100);
+
+            PdfGray8RenderingSurface surface = new PdfGray8RenderingSurface(100, 100);
+            new PdfPageRenderer(Reload(document)).ConvertPageToImage(new MemoryStream(), PdfPageImageFormat.Png, new PdfRendererSettings(72, 72, surface));
+
+            Assert.Equal(0, surface.Bitmap[50 * 100 + 75]);
+            Assert.Equal(255, surface.Bitmap[50 * 100 + 25]);
+            Assert.Equal(0, surface.Bitmap[5 * 100 + 5]);
+        }
+
+        /// <summary>
+        /// A half-transparent black fill rendered on an RGBA int surface with no background
+        /// colour is flattened onto white: mid gray and opaque.
+        /// </summary>
+        [Fact]
+        public void RgbaIntFlatteningMakesPartlyTransparentPixelsOpaque()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.SetExtendedGraphicState(new PdfExtendedGraphicState { FillAlpha = 0.5 });
+            page.Graphics.DrawRectangle(new PdfBrush(PdfRgbColor.Black), 0, 0, 100, 100);
+
+            PdfRgbaIntRenderingSurface surface = new PdfRgbaIntRenderingSurface(100, 100);
+            new PdfPageRenderer(Reload(document)).ConvertPageToImage(new MemoryStream(), PdfPageImageFormat.Png, new PdfRendererSettings(72, 72, surface));
+
+            // R, G, B from the top byte down, alpha in the low byte.
+            Assert.Equal(unchecked((int)0x808080FF), surface.Bitmap[50 * 100 + 50]);
         }
     }
 }
