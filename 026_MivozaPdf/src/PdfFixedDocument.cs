@@ -39,7 +39,7 @@ namespace Mivoza.Pdf
         private PdfDocumentFileAttachmentCollection fileAttachments;
         private PdfAction openAction;
         private Dictionary<PdfCosDictionary, PdfStructureElement> structureElements = new Dictionary<PdfCosDictionary, PdfStructureElement>();
-        private ConfigDictionary pageSaveContext;
+        private SaveContext pageSaveContext;
         private byte[] id;
         private int nextSaveId;
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf
         /// </summary>
         private void Initialize()
         {
-            BuilderScope catalog = file.EditProcess;
+            CatalogDictionary catalog = file.EditProcess;
             pages = new PdfPageCollection(this, false, true, true);
             if (file.ProcessSymbol != null)
             {
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// The save context of a page-by-page save; null when none is running.
         /// </summary>
-        internal ConfigDictionary RemoveContext
+        internal SaveContext RemoveContext
         {
             get
             {
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf
                 pages[i].RemovePlugin(saveId);
             }
 
-            BuilderScope catalog = file.EditProcess;
+            CatalogDictionary catalog = file.EditProcess;
             if (structureTree != null)
             {
                 structureTree.Save();

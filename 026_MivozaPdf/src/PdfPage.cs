@@ -1397,27 +1397,27 @@ namespace Mivoza.Pdf
                     "Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
             }
 
-            if (document.RemoveContext.OpenEditor != null)
+            if (document.RemoveContext.Formatter != null)
             {
-                document.RemoveContext.OpenEditor.OpenEditor(document, false);
+                document.RemoveContext.Formatter.OpenEditor(document, false);
             }
 
-            Dictionary<ControlTable, bool> objects =
-                document.ViewDockingPane.EditProcess.ShowMenu(contentStreamContainer);
+            Dictionary<IIndirectObject, bool> objects =
+                document.ViewDockingPane.EditProcess.CollectIndirectObjectsFrom(contentStreamContainer);
 
-            long objectStreamOffset = document.RemoveContext.OrderStream;
+            long objectStreamOffset = document.RemoveContext.NextObjectNumber;
 
-            foreach (KeyValuePair<ControlTable, bool> keyValuePair in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> keyValuePair in objects)
             {
                 objectStreamOffset = keyValuePair.Key.AssignObjectNumber(document.RemoveContext,
                     objectStreamOffset);
             }
 
-            document.RemoveContext.EditProcess(objectStreamOffset - 1L);
+            document.RemoveContext.EnsureOffsetCapacity(objectStreamOffset - 1L);
 
             PdfCosDictionaryContainer dictionaryContainer = null;
 
-            foreach (KeyValuePair<ControlTable, bool> keyValuePair in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> keyValuePair in objects)
             {
                 dictionaryContainer = keyValuePair.Key as PdfCosDictionaryContainer;
                 // Dictionaries that have the outputMap key are left out of this write pass.
@@ -1428,7 +1428,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            document.RemoveContext.OrderStream = objectStreamOffset;
+            document.RemoveContext.NextObjectNumber = objectStreamOffset;
 
             annotations = null;
             fields = null;
@@ -1473,7 +1473,7 @@ namespace Mivoza.Pdf
                     "Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
             }
 
-            List<ControlTable> objects = new List<ControlTable>();
+            List<IIndirectObject> objects = new List<IIndirectObject>();
 
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources != null)
@@ -1486,7 +1486,7 @@ namespace Mivoza.Pdf
                         PdfCosStream xObject = xObjects[key] as PdfCosStream;
                         if (xObject != null)
                         {
-                            foreach (KeyValuePair<ControlTable, bool> keyValuePair in document.ViewDockingPane.EditProcess.ShowMenu(xObject))
+                            foreach (KeyValuePair<IIndirectObject, bool> keyValuePair in document.ViewDockingPane.EditProcess.CollectIndirectObjectsFrom(xObject))
                             {
                                 objects.Add(keyValuePair.Key);
                             }
@@ -1495,20 +1495,20 @@ namespace Mivoza.Pdf
                 }
             }
 
-            long nextObjectNumber = document.RemoveContext.OrderStream;
+            long nextObjectNumber = document.RemoveContext.NextObjectNumber;
             for (int i = 0; i < objects.Count; i++)
             {
                 nextObjectNumber = objects[i].AssignObjectNumber(document.RemoveContext, nextObjectNumber);
             }
 
-            document.RemoveContext.EditProcess(nextObjectNumber - 1L);
+            document.RemoveContext.EnsureOffsetCapacity(nextObjectNumber - 1L);
 
             for (int i = 0; i < objects.Count; i++)
             {
                 objects[i].Write(document.RemoveContext, objects[i].Number);
             }
 
-            document.RemoveContext.OrderStream = nextObjectNumber;
+            document.RemoveContext.NextObjectNumber = nextObjectNumber;
 
             for (int i = 0; i < objects.Count; i++)
             {
@@ -1538,7 +1538,7 @@ namespace Mivoza.Pdf
                     "Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
             }
 
-            long nextObjectNumber = document.RemoveContext.OrderStream;
+            long nextObjectNumber = document.RemoveContext.NextObjectNumber;
 
             PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
@@ -1555,7 +1555,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            document.RemoveContext.EditProcess(nextObjectNumber - 1L);
+            document.RemoveContext.EnsureOffsetCapacity(nextObjectNumber - 1L);
 
             for (int i = 0; i < contents.Length; i++)
             {
@@ -1571,7 +1571,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            document.RemoveContext.OrderStream = nextObjectNumber;
+            document.RemoveContext.NextObjectNumber = nextObjectNumber;
         }
 
         public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Content
 
             if (pageContentArray != null)
             {
-                var contentParser = new ConditionInvoker(this._page, -1, this._maxBufferSize);
+                var contentParser = new VisualObjectContentParser(this._page, -1, this._maxBufferSize);
 
                 context.AddDialog.FreeSelection = this._page.ContentStreamContainer;
 
@@ -157,9 +157,9 @@ namespace Mivoza.Pdf.Content
 
                 contentParser.ParseContent(streamAggregated, true, true);
 
-                this.TransformVisualObjectCoordinates(contentParser.SplitDevice);
+                this.TransformVisualObjectCoordinates(contentParser.VisualObjects);
 
-                graphicElementCollection = new PdfVisualObjectCollection(contentParser.SplitDevice);
+                graphicElementCollection = new PdfVisualObjectCollection(contentParser.VisualObjects);
             }
 
             return graphicElementCollection;

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Content
 				}
 
                 PackageDictionary tokenType;
-                tokenLength = this.cosReader.Parser.UpdateAction(this.workBuffer, out tokenType);
+                tokenLength = this.cosReader.Parser.ReadToken(this.workBuffer, out tokenType);
 					
 				// A negative length marks an unreadable token. The message carries up to 32 bytes
 				// of context taken from 16 bytes before the current position.

@@ -354,14 +354,14 @@ namespace Mivoza.Pdf.Content
 						if (structureTree != null)
 						{
 							int structureParentsEntry = this.parentContainer.ViewDockingPane;
-							ActionScope structureParentsTree = structureTree.NameTree;
+							PdfNumberTree structureParentsTree = structureTree.NameTree;
 							if (structureParentsTree != null)
 							{
 								// Here -1 means the container has no StructParents entry, so there
 								// is no lookup.
 								if (structureParentsEntry != -1)
 								{
-									PdfCosObject structureParentObject = structureParentsTree.AddDialog(structureParentsEntry);
+									PdfCosObject structureParentObject = structureParentsTree.Find(structureParentsEntry);
 
 									PdfCosDictionary structureParentObjectDict = structureParentObject as PdfCosDictionary;
 									PdfCosArray structureParentObjectArray = structureParentObject as PdfCosArray;

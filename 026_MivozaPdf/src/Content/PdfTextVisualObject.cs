@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Content
 		{
 			// The bounds come from the corner points of the fragment, so they follow any rotation
 			// or skew already applied to those corners.
-			get{ return ConfigService.ListMemory( _TextFragment.FragmentCorners ); }
+			get{ return GraphicsMath.BoundingBox( _TextFragment.FragmentCorners ); }
 		}
 		internal string FontKey
 		{

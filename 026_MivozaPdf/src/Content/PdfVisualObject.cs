@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.Content
 					{
 						// Minus one means the owner has no entry in the parent tree.
 						int parentStructKey = _Owner.ViewDockingPane;
-						ActionScope parentTreeArrayManager = structureTree.NameTree;
+						PdfNumberTree parentTreeArrayManager = structureTree.NameTree;
 						if(parentTreeArrayManager!= null && parentStructKey!= -1)
 						{
-							PdfCosObject parentArrayOrElement = parentTreeArrayManager.AddDialog(parentStructKey);
+							PdfCosObject parentArrayOrElement = parentTreeArrayManager.Find(parentStructKey);
 							PdfCosDictionary structElementDict =  parentArrayOrElement as PdfCosDictionary;
 							PdfCosArray structElementArray =  parentArrayOrElement as PdfCosArray;
 							// An array entry is indexed by the marked-content id; an id out of

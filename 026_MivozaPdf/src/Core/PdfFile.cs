@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core
     {
         private Random _random;
         private long _previousXrefOffset;
-        private BuilderScope _catalog;
+        private CatalogDictionary _catalog;
         private PdfCosDictionaryContainer _documentInfo;
         private PdfCosDictionaryContainer _encryptDictionary;
         private PdfSecurityHandler _securityHandler;
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Core
             pages[PdfNames.Type] = (PdfCosObject)PdfNames.Pages;
             pages[PdfNames.Count] = new PdfCosNumber(0d);
 
-            _catalog = new BuilderScope();
+            _catalog = new CatalogDictionary();
             _catalog[PdfNames.Type] = (PdfCosObject)PdfNames.Catalog;
             _catalog[PdfNames.Version] = new PdfCosName("/1.4");
             _catalog[PdfNames.Pages] = pages;
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal BuilderScope EditProcess
+        internal CatalogDictionary EditProcess
         {
             get { return _catalog; }
         }
@@ -956,7 +956,7 @@ namespace Mivoza.Pdf.Core
         internal void UncheckStore(Stream stream, byte[] fileId, PdfSecurityHandler securityHandler, bool useObjectStreams, int writerId)
         {
             WriteHeader(stream);
-            ConfigDictionary writer = WriteObjects(stream, securityHandler, useObjectStreams, writerId);
+            SaveContext writer = WriteObjects(stream, securityHandler, useObjectStreams, writerId);
             long xrefOffset = 0L;
             if (!useObjectStreams)
             {
@@ -976,15 +976,15 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        private ConfigDictionary WriteObjects(Stream stream, PdfSecurityHandler securityHandler, bool useObjectStreams, int writerId)
+        private SaveContext WriteObjects(Stream stream, PdfSecurityHandler securityHandler, bool useObjectStreams, int writerId)
         {
             PdfSecurityHandler writerSecurityHandler = securityHandler ?? new PcitureCollection();
-            ConfigDictionary writer = new ConfigDictionary(writerId, stream, writerSecurityHandler, false);
+            SaveContext writer = new SaveContext(writerId, stream, writerSecurityHandler, false);
 
             // Object numbering starts at 1, because object 0 is the free-list head in every
             // cross-reference form written here.
             long objectNumber = 1L;
-            writer.OrderStream = objectNumber;
+            writer.NextObjectNumber = objectNumber;
             if (_documentInfo != null)
             {
                 objectNumber = _documentInfo.RemoveFile(writer, objectNumber);
@@ -995,15 +995,15 @@ namespace Mivoza.Pdf.Core
                 objectNumber = _encryptDictionary.RemoveFile(writer, objectNumber);
             }
 
-            LinkedList<ControlTable> objects = _catalog.EnableBookmark(writer);
-            foreach (ControlTable obj in objects)
+            LinkedList<IIndirectObject> objects = _catalog.CollectIndirectObjects(writer);
+            foreach (IIndirectObject obj in objects)
             {
                 objectNumber = obj.AssignObjectNumberNoCheck(writer, objectNumber);
             }
 
             // Offsets are indexed by object number from OrderStream onward, with one extra slot.
             // CreateXrefStream fills that slot with the xref stream's own offset.
-            writer.SelectActivity = new long[objectNumber - writer.OrderStream + 1L];
+            writer.Offsets = new long[objectNumber - writer.NextObjectNumber + 1L];
 
             if (_documentInfo != null)
             {
@@ -1014,17 +1014,17 @@ namespace Mivoza.Pdf.Core
                 // The /Encrypt dictionary is written through a pass-through handler, because its
                 // contents must stay readable to decrypt the rest. The writer's handler is put
                 // back afterwards.
-                PdfSecurityHandler savedHandler = writer.UpdateAction;
-                writer.UpdateAction = new PcitureCollection();
+                PdfSecurityHandler savedHandler = writer.SecurityHandler;
+                writer.SecurityHandler = new PcitureCollection();
                 _encryptDictionary.Save(writer, _encryptDictionary.ViewDockingPane);
-                writer.UpdateAction = savedHandler;
+                writer.SecurityHandler = savedHandler;
             }
 
             if (useObjectStreams)
             {
-                List<ControlTable> compressibleObjects = new List<ControlTable>();
-                List<ControlTable> directObjects = new List<ControlTable>();
-                foreach (ControlTable obj in objects)
+                List<IIndirectObject> compressibleObjects = new List<IIndirectObject>();
+                List<IIndirectObject> directObjects = new List<IIndirectObject>();
+                foreach (IIndirectObject obj in objects)
                 {
                     // Streams and the catalog stay outside object streams. Stream objects cannot
                     // be placed inside an object stream, and the catalog is kept as a plain
@@ -1046,8 +1046,8 @@ namespace Mivoza.Pdf.Core
                 // Object streams take object numbers after all the regular objects. The writer's
                 // counter is then advanced past them, so the xref stream gets the next number.
                 List<PdfCosStream> objectStreams = WriteObjectStreams(writer, compressibleObjects, ref objectNumber);
-                writer.EditProcess(objectNumber);
-                writer.OrderStream = objectNumber;
+                writer.EnsureOffsetCapacity(objectNumber);
+                writer.NextObjectNumber = objectNumber;
 
                 for (int i = 0; i < directObjects.Count; i++)
                 {
@@ -1060,7 +1060,7 @@ namespace Mivoza.Pdf.Core
             }
             else
             {
-                foreach (ControlTable obj in objects)
+                foreach (IIndirectObject obj in objects)
                 {
                     obj.WriteNoCheck(writer, obj.Number);
                 }
@@ -1069,25 +1069,25 @@ namespace Mivoza.Pdf.Core
             return writer;
         }
 
-        private long WriteXrefTable(ConfigDictionary writer)
+        private long WriteXrefTable(SaveContext writer)
         {
-            long xrefOffset = writer.ExitActivity.Position;
+            long xrefOffset = writer.Output.Position;
 
             // The classic table lists every object from 0 in one subsection. Entry 0 is the fixed
             // "65535 f" free head, and each offset is padded to 10 digits as the format requires.
-            string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", writer.SelectActivity.Length);
-            PathEventArgs.JoinResource(writer.ExitActivity, header);
-            PathEventArgs.JoinResource(writer.ExitActivity, "0000000000 65535 f\r\n");
-            for (int i = 1; i < writer.SelectActivity.Length; i++)
+            string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", writer.Offsets.Length);
+            PathEventArgs.JoinResource(writer.Output, header);
+            PathEventArgs.JoinResource(writer.Output, "0000000000 65535 f\r\n");
+            for (int i = 1; i < writer.Offsets.Length; i++)
             {
-                string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.SelectActivity[i]);
-                PathEventArgs.JoinResource(writer.ExitActivity, entry);
+                string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.Offsets[i]);
+                PathEventArgs.JoinResource(writer.Output, entry);
             }
 
             return xrefOffset;
         }
 
-        private void WriteTrailer(ConfigDictionary writer, long xrefOffset, long previousXrefOffset, byte[] fileId, bool useXrefStream)
+        private void WriteTrailer(SaveContext writer, long xrefOffset, long previousXrefOffset, byte[] fileId, bool useXrefStream)
         {
             // The file ID is rendered as two identical 16-byte hex strings. fileId must hold at
             // least 16 bytes or this throws IndexOutOfRange.
@@ -1107,9 +1107,9 @@ namespace Mivoza.Pdf.Core
             // cross-reference stream.
             if (previousXrefOffset >= 0L && !useXrefStream)
             {
-                PathEventArgs.JoinResource(writer.ExitActivity, "trailer\r\n");
+                PathEventArgs.JoinResource(writer.Output, "trailer\r\n");
                 PdfCosDictionary trailer = new PdfCosDictionary();
-                trailer[PdfNames.Size] = new PdfCosNumber((double)writer.SelectActivity.Length);
+                trailer[PdfNames.Size] = new PdfCosNumber((double)writer.Offsets.Length);
                 trailer[PdfNames.Root] = _catalog;
                 if (_documentInfo != null)
                 {
@@ -1135,7 +1135,7 @@ namespace Mivoza.Pdf.Core
                 {
                     // A full xref stream is written at the current position. Its offset replaces
                     // the one passed in, so startxref points at it.
-                    xrefOffset = writer.ExitActivity.Position;
+                    xrefOffset = writer.Output.Position;
                     xrefStream = CreateXrefStream(writer, xrefOffset);
                     if (_encryptDictionary != null)
                     {
@@ -1152,7 +1152,7 @@ namespace Mivoza.Pdf.Core
                 }
 
                 xrefStream[PdfNames.Root] = _catalog;
-                xrefStream[PdfNames.Size] = new PdfCosNumber((double)writer.SelectActivity.Length);
+                xrefStream[PdfNames.Size] = new PdfCosNumber((double)writer.Offsets.Length);
                 if (previousXrefOffset != 0L)
                 {
                     xrefStream[PdfNames.Prev] = new PdfCosNumber((double)Math.Abs(previousXrefOffset));
@@ -1160,21 +1160,21 @@ namespace Mivoza.Pdf.Core
                 xrefStream[PdfNames.ID] = idArray;
                 // Trailer data and the xref stream are written with a pass-through handler, so
                 // they are never encrypted.
-                writer.UpdateAction = new PcitureCollection();
+                writer.SecurityHandler = new PcitureCollection();
                 xrefStream.Save(writer, 0L);
             }
 
-            PathEventArgs.JoinResource(writer.ExitActivity, "\r\n");
+            PathEventArgs.JoinResource(writer.Output, "\r\n");
             if (_trailerBytes != null)
             {
-                writer.ExitActivity.Write(_trailerBytes, 0, _trailerBytes.Length);
+                writer.Output.Write(_trailerBytes, 0, _trailerBytes.Length);
             }
-            PathEventArgs.JoinResource(writer.ExitActivity, "startxref\r\n");
-            PathEventArgs.CloseBitmap(writer.ExitActivity, new long[] { xrefOffset });
-            PathEventArgs.JoinResource(writer.ExitActivity, "\r\n%%EOF\r\n");
+            PathEventArgs.JoinResource(writer.Output, "startxref\r\n");
+            PathEventArgs.CloseBitmap(writer.Output, new long[] { xrefOffset });
+            PathEventArgs.JoinResource(writer.Output, "\r\n%%EOF\r\n");
         }
 
-        internal ConfigDictionary ConnectBuilder(Stream stream, PdfSecurityHandler securityHandler, long firstObjectNumber, int writerId)
+        internal SaveContext ConnectBuilder(Stream stream, PdfSecurityHandler securityHandler, long firstObjectNumber, int writerId)
         {
             bool incremental = true;
             // A first object number of 1 means a fresh full file, which needs the header. Any
@@ -1191,17 +1191,17 @@ namespace Mivoza.Pdf.Core
             }
 
             securityHandler = securityHandler ?? new PcitureCollection();
-            ConfigDictionary writer = new ConfigDictionary(writerId, stream, securityHandler, incremental);
+            SaveContext writer = new SaveContext(writerId, stream, securityHandler, incremental);
             PdfCosDictionaryContainer pages = _catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             // Page tree objects are numbered first, in depth-first order. The writer's counter
             // then starts after the last page tree object.
             firstObjectNumber = AssignPageTreeObjectNumbers(pages, writer, firstObjectNumber);
-            writer.OrderStream = firstObjectNumber;
+            writer.NextObjectNumber = firstObjectNumber;
 
             return writer;
         }
 
-        private long AssignPageTreeObjectNumbers(PdfCosDictionaryContainer node, ConfigDictionary writer, long objectNumber)
+        private long AssignPageTreeObjectNumbers(PdfCosDictionaryContainer node, SaveContext writer, long objectNumber)
         {
             objectNumber = node.RemoveFile(writer, objectNumber);
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
@@ -1219,9 +1219,9 @@ namespace Mivoza.Pdf.Core
             return objectNumber;
         }
 
-        internal void QuoteReference(ConfigDictionary writer, byte[] fileId)
+        internal void QuoteReference(SaveContext writer, byte[] fileId)
         {
-            long objectNumber = writer.OrderStream;
+            long objectNumber = writer.NextObjectNumber;
             if (_documentInfo != null)
             {
                 objectNumber = _documentInfo.RemoveFile(writer, objectNumber);
@@ -1231,12 +1231,12 @@ namespace Mivoza.Pdf.Core
                 objectNumber = _encryptDictionary.RemoveFile(writer, objectNumber);
             }
 
-            Dictionary<ControlTable, bool> objects = _catalog.EnableBookmark();
-            foreach (KeyValuePair<ControlTable, bool> entry in objects)
+            Dictionary<IIndirectObject, bool> objects = _catalog.CollectIndirectObjects();
+            foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
                 objectNumber = entry.Key.AssignObjectNumber(writer, objectNumber);
             }
-            writer.EditProcess(objectNumber - 1L);
+            writer.EnsureOffsetCapacity(objectNumber - 1L);
 
             if (_documentInfo != null)
             {
@@ -1244,19 +1244,19 @@ namespace Mivoza.Pdf.Core
             }
             if (_encryptDictionary != null)
             {
-                PdfSecurityHandler savedHandler = writer.UpdateAction;
-                writer.UpdateAction = new PcitureCollection();
+                PdfSecurityHandler savedHandler = writer.SecurityHandler;
+                writer.SecurityHandler = new PcitureCollection();
                 _encryptDictionary.Save(writer, _encryptDictionary.ViewDockingPane);
-                writer.UpdateAction = savedHandler;
+                writer.SecurityHandler = savedHandler;
             }
 
-            foreach (KeyValuePair<ControlTable, bool> entry in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
                 entry.Key.Write(writer, entry.Key.Number);
             }
 
             long xrefOffset = 0L;
-            if (writer.FreeSelection)
+            if (writer.Incremental)
             {
                 xrefOffset = WriteIncrementalXrefTable(writer, _previousXrefOffset < 0L);
             }
@@ -1273,42 +1273,42 @@ namespace Mivoza.Pdf.Core
             // section from running onto the old "%%EOF".
             stream.Seek(0L, SeekOrigin.End);
             stream.WriteByte((byte)10);
-            ConfigDictionary writer = CreateIncrementalWriter(stream, securityHandler, firstObjectNumber);
+            SaveContext writer = CreateIncrementalWriter(stream, securityHandler, firstObjectNumber);
             long xrefOffset = WriteIncrementalXrefTable(writer, _previousXrefOffset < 0L);
             WriteTrailer(writer, xrefOffset, _previousXrefOffset, fileId, false);
         }
 
-        private ConfigDictionary CreateIncrementalWriter(Stream stream, PdfSecurityHandler securityHandler, long objectNumber)
+        private SaveContext CreateIncrementalWriter(Stream stream, PdfSecurityHandler securityHandler, long objectNumber)
         {
             Random idGenerator = new Random();
             securityHandler = securityHandler ?? new PcitureCollection();
-            ConfigDictionary writer = new ConfigDictionary(idGenerator.Next(), stream, securityHandler, true);
-            writer.OrderStream = objectNumber;
+            SaveContext writer = new SaveContext(idGenerator.Next(), stream, securityHandler, true);
+            writer.NextObjectNumber = objectNumber;
             if (_documentInfo != null)
             {
                 objectNumber = _documentInfo.RemoveFile(writer, objectNumber);
             }
 
-            Dictionary<ControlTable, bool> objects = _catalog.EnableBookmark();
-            foreach (KeyValuePair<ControlTable, bool> entry in objects)
+            Dictionary<IIndirectObject, bool> objects = _catalog.CollectIndirectObjects();
+            foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
                 objectNumber = entry.Key.AssignObjectNumber(writer, objectNumber);
             }
 
-            writer.OrderStream = objectNumber;
+            writer.NextObjectNumber = objectNumber;
             // A negative previous offset means the loaded file ended in an xref stream. In that
             // case one extra slot is reserved, apparently for the new xref stream entry.
             if (_previousXrefOffset < 0L)
             {
                 objectNumber++;
             }
-            writer.SelectActivity = new long[objectNumber];
+            writer.Offsets = new long[objectNumber];
 
             if (_documentInfo != null)
             {
                 _documentInfo.Save(writer, _documentInfo.ViewDockingPane);
             }
-            foreach (KeyValuePair<ControlTable, bool> entry in objects)
+            foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
                 entry.Key.Write(writer, entry.Key.Number);
             }
@@ -1316,33 +1316,33 @@ namespace Mivoza.Pdf.Core
             return writer;
         }
 
-        private long WriteIncrementalXrefTable(ConfigDictionary writer, bool skipTable)
+        private long WriteIncrementalXrefTable(SaveContext writer, bool skipTable)
         {
-            long xrefOffset = writer.ExitActivity.Position;
+            long xrefOffset = writer.Output.Position;
             if (!skipTable)
             {
-                PathEventArgs.JoinResource(writer.ExitActivity, "xref\n");
+                PathEventArgs.JoinResource(writer.Output, "xref\n");
                 int index = 1;
                 // Walks the offset array and writes one subsection per run of consecutive written
                 // objects. An array of 0, 500, 600, 0, 900 gives "1 2" and then "4 1".
-                while (index < writer.SelectActivity.Length)
+                while (index < writer.Offsets.Length)
                 {
-                    if (writer.SelectActivity[index] != 0L)
+                    if (writer.Offsets[index] != 0L)
                     {
                         int count = 0;
                         int j = index;
-                        while (j < writer.SelectActivity.Length && writer.SelectActivity[j] != 0L)
+                        while (j < writer.Offsets.Length && writer.Offsets[j] != 0L)
                         {
                             count++;
                             j++;
                         }
 
                         string section = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", index, count);
-                        PathEventArgs.JoinResource(writer.ExitActivity, section);
+                        PathEventArgs.JoinResource(writer.Output, section);
                         for (j = index; j < index + count; j++)
                         {
-                            string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.SelectActivity[j]);
-                            PathEventArgs.JoinResource(writer.ExitActivity, entry);
+                            string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.Offsets[j]);
+                            PathEventArgs.JoinResource(writer.Output, entry);
                         }
                         // After a run ends, index points at its terminating zero. The index++ that
                         // follows steps past that zero.
@@ -1353,9 +1353,9 @@ namespace Mivoza.Pdf.Core
 
                 // If nothing was written after "xref\n" (5 bytes), an empty "0 0" subsection is
                 // written so the table is not left without any subsection.
-                if (writer.ExitActivity.Position - xrefOffset <= 5L)
+                if (writer.Output.Position - xrefOffset <= 5L)
                 {
-                    PathEventArgs.JoinResource(writer.ExitActivity, "0 0\n");
+                    PathEventArgs.JoinResource(writer.Output, "0 0\n");
                 }
             }
             return xrefOffset;
@@ -1372,13 +1372,13 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        private PdfCosStream CreateXrefStream(ConfigDictionary writer, long xrefOffset)
+        private PdfCosStream CreateXrefStream(SaveContext writer, long xrefOffset)
         {
             // The last slot is kept for the xref stream itself, so its own offset is filled in
             // here. That offset is also the largest one and sets the field width. Offsets of 70000
             // need three bytes, so W becomes [1 3 1].
-            writer.SelectActivity[writer.SelectActivity.Length - 1] = xrefOffset;
-            long maxOffset = writer.SelectActivity[writer.SelectActivity.Length - 1];
+            writer.Offsets[writer.Offsets.Length - 1] = xrefOffset;
+            long maxOffset = writer.Offsets[writer.Offsets.Length - 1];
             int width = 0;
             for (; maxOffset > 0L; maxOffset >>= 8)
             {
@@ -1395,11 +1395,11 @@ namespace Mivoza.Pdf.Core
             data.Write(buffer, 0, width);
             data.WriteByte((byte)0);
 
-            for (int i = 1; i < writer.SelectActivity.Length; i++)
+            for (int i = 1; i < writer.Offsets.Length; i++)
             {
                 byte entryType = 1;
                 byte generation = 0;
-                long offset = writer.SelectActivity[i];
+                long offset = writer.Offsets[i];
                 // A negative entry is an object stored inside an object stream, as encoded by
                 // WriteObjectStreams. The low byte becomes the index field and the rest becomes
                 // the containing stream's number. The entry is written as type 2 instead of type
@@ -1418,7 +1418,7 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            writer.OrderStream = xrefStream.RemoveFile(writer, writer.OrderStream);
+            writer.NextObjectNumber = xrefStream.RemoveFile(writer, writer.NextObjectNumber);
             xrefStream.InternalStream = Filters.Filter.ExitActivity(data);
             xrefStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = (PdfCosObject)PdfNames.XRef;
@@ -1426,7 +1426,7 @@ namespace Mivoza.Pdf.Core
 
             PdfCosArray index = new PdfCosArray();
             index.Add(new PdfCosNumber(0d));
-            index.Add(new PdfCosNumber((double)writer.SelectActivity.Length));
+            index.Add(new PdfCosNumber((double)writer.Offsets.Length));
             xrefStream[PdfNames.Index] = index;
             if (_documentInfo != null)
             {
@@ -1436,12 +1436,12 @@ namespace Mivoza.Pdf.Core
             return xrefStream;
         }
 
-        private PdfCosStream CreateSectionedXrefStream(ConfigDictionary writer)
+        private PdfCosStream CreateSectionedXrefStream(SaveContext writer)
         {
             // The width is taken from the second-to-last entry, on the assumption that it is the
             // largest offset. A larger offset earlier in the array would be cut off by
             // WriteBigEndian.
-            long maxOffset = writer.SelectActivity[writer.SelectActivity.Length - 2];
+            long maxOffset = writer.Offsets[writer.Offsets.Length - 2];
             int width = 0;
             for (; maxOffset > 0L; maxOffset >>= 8)
             {
@@ -1453,13 +1453,13 @@ namespace Mivoza.Pdf.Core
             PdfBlockStream data = new PdfBlockStream();
 
             int start = 1;
-            while (start < writer.SelectActivity.Length)
+            while (start < writer.Offsets.Length)
             {
-                if (writer.SelectActivity[start] != 0L)
+                if (writer.Offsets[start] != 0L)
                 {
                     int count = 0;
                     int j = start;
-                    while (j < writer.SelectActivity.Length && writer.SelectActivity[j] != 0L)
+                    while (j < writer.Offsets.Length && writer.Offsets[j] != 0L)
                     {
                         count++;
                         j++;
@@ -1473,7 +1473,7 @@ namespace Mivoza.Pdf.Core
                     for (j = start; j < start + count; j++)
                     {
                         data.WriteByte((byte)1);
-                        WriteBigEndian(writer.SelectActivity[j], buffer);
+                        WriteBigEndian(writer.Offsets[j], buffer);
                         data.Write(buffer, 0, width);
                         data.WriteByte((byte)0);
                     }
@@ -1483,7 +1483,7 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            writer.OrderStream = xrefStream.RemoveFile(writer, writer.OrderStream);
+            writer.NextObjectNumber = xrefStream.RemoveFile(writer, writer.NextObjectNumber);
             xrefStream.InternalStream = Filters.Filter.ExitActivity(data);
             xrefStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = (PdfCosObject)PdfNames.XRef;
@@ -1497,12 +1497,12 @@ namespace Mivoza.Pdf.Core
             return xrefStream;
         }
 
-        private List<PdfCosStream> WriteObjectStreams(ConfigDictionary writer, List<ControlTable> objects, ref long objectNumber)
+        private List<PdfCosStream> WriteObjectStreams(SaveContext writer, List<IIndirectObject> objects, ref long objectNumber)
         {
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
             int count = 0;
             PdfBlockStream data = new PdfBlockStream();
-            ConfigDictionary dataWriter = new ConfigDictionary(_random.Next(), data, new PcitureCollection(), false);
+            SaveContext dataWriter = new SaveContext(_random.Next(), data, new PcitureCollection(), false);
             StringBuilder header = new StringBuilder();
 
             for (int i = 0; i < objects.Count; i++)
@@ -1513,7 +1513,7 @@ namespace Mivoza.Pdf.Core
                 // shifted left 8 bits and the index inside the stream fills the low byte. Object
                 // stream 12 holding its fourth object gives -((12 << 8) + 3) = -3075.
                 // CreateXrefStream undoes this encoding, so the two must change together.
-                writer.SelectActivity[objects[i].Number] = -((objectNumber << 8) + count);
+                writer.Offsets[objects[i].Number] = -((objectNumber << 8) + count);
                 count++;
 
                 // A stream is closed once it holds 256 objects, because the index must fit in the
@@ -1525,11 +1525,11 @@ namespace Mivoza.Pdf.Core
                     byte[] headerBytes = DriveSerializer.RebuildPath.EditProcess(header.ToString());
 
                     PdfBlockStream compressedData = new PdfBlockStream();
-                    ActionConverter compressor = new ActionConverter(compressedData);
-                    compressor.CloseBitmap(new MemoryStream(headerBytes));
+                    BlockEncoderWriter compressor = new BlockEncoderWriter(compressedData);
+                    compressor.Write(new MemoryStream(headerBytes));
                     data.Position = 0L;
-                    compressor.CloseBitmap(data);
-                    compressor.AddDialog();
+                    compressor.Write(data);
+                    compressor.Finish();
 
                     objectStream.InternalStream = compressedData;
                     objectStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;

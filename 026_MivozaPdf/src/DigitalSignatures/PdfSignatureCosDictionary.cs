@@ -55,20 +55,20 @@ namespace Mivoza.Pdf.DigitalSignatures
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            ConfigDictionary saveContext = saveContextObj as ConfigDictionary;
-            saveContextID = saveContext.CloseAspect;
-            saveContext.SelectActivity[ViewDockingPane] = saveContext.ExitActivity.Position;
-            PathEventArgs.CloseBitmap(saveContext.ExitActivity, ViewDockingPane);
-            saveContext.ExitActivity.Write(rootNode, 0, activeUserData);
-            PathEventArgs.JoinResource(saveContext.ExitActivity, "<<");
+            SaveContext saveContext = saveContextObj as SaveContext;
+            saveContextID = saveContext.SaveId;
+            saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
+            PathEventArgs.CloseBitmap(saveContext.Output, ViewDockingPane);
+            saveContext.Output.Write(rootNode, 0, activeUserData);
+            PathEventArgs.JoinResource(saveContext.Output, "<<");
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in NavigateNetwork)
             {
                 if (LineLayout.IsInternal(entry.Key))
                 {
                     continue;
                 }
-                PathEventArgs.JoinResource(saveContext.ExitActivity, entry.Key.Value + " ");
-                long position = saveContext.ExitActivity.Position;
+                PathEventArgs.JoinResource(saveContext.Output, entry.Key.Value + " ");
+                long position = saveContext.Output.Position;
                 switch (entry.Key.Value)
                 {
                     case "/Contents":
@@ -82,10 +82,10 @@ namespace Mivoza.Pdf.DigitalSignatures
                         break;
                 }
                 PdfCosObject.WriteValue(entry.Value, saveContext, ViewDockingPane);
-                PathEventArgs.JoinResource(saveContext.ExitActivity, "\r\n");
+                PathEventArgs.JoinResource(saveContext.Output, "\r\n");
             }
-            PathEventArgs.JoinResource(saveContext.ExitActivity, ">>");
-            saveContext.ExitActivity.Write(lockCollection, 0, managerID);
+            PathEventArgs.JoinResource(saveContext.Output, ">>");
+            saveContext.Output.Write(lockCollection, 0, managerID);
         }
     }
 }

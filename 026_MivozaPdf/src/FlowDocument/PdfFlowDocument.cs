@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 						AssistantDictionary ftbPageNum = new AssistantDictionary(pageNum, tocSettings.ContentsTextFont);
 						ftbPageNum.TextColor = tocSettings.ContentsTextColor;
-						ftbPageNum.RebuildTextFile = tocSettings.ContentsEntryFiller;
+						ftbPageNum.Character = tocSettings.ContentsEntryFiller;
 
 						PdfFormattedParagraph ftp = new PdfFormattedParagraph();
 						ftp.Blocks.Add(ftb);
@@ -858,7 +858,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 						AssistantDictionary ftbPageNum = new AssistantDictionary(pageNum, tocSettings.ContentsTextFont);
 						ftbPageNum.TextColor = tocSettings.ContentsTextColor;
-						ftbPageNum.RebuildTextFile = tocSettings.ContentsEntryFiller;
+						ftbPageNum.Character = tocSettings.ContentsEntryFiller;
 						ftbPageNum.Action = actionGotoContents;
 						ftbPageNum.StructureElement = referenceElement;
 

@@ -212,19 +212,19 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void OrderStream(DatabaseResolver resolver)
+        internal override void OrderStream(FdfField resolver)
         {
             // ReadOnly is lifted only while Value is written, so the reset still applies, and is
             // then restored.
             bool readOnly = this.ReadOnly;
             this.ReadOnly = false;
 
-            if (resolver.SelectActivity.Length > 0)
+            if (resolver.Value.Length > 0)
             {
                 // A leading slash is dropped so a name-style value such as "/Yes" matches the
                 // export value "Yes"; an empty value leaves the field as it is.
-                var startIndex = resolver.SelectActivity.StartsWith("/") ? 1 : 0;
-                this.Value = resolver.SelectActivity.Substring(startIndex);
+                var startIndex = resolver.Value.StartsWith("/") ? 1 : 0;
+                this.Value = resolver.Value.Substring(startIndex);
             }
 
             this.ReadOnly = readOnly;
@@ -232,14 +232,14 @@ namespace Mivoza.Pdf.Forms
             base.OrderStream(resolver);
         }
 
-        internal override void FreeSelection(DeploymentProvider provider)
+        internal override void FreeSelection(XfdfField provider)
         {
             bool readOnly = this.ReadOnly;
             this.ReadOnly = false;
 
             // Unlike the reset path, the value is taken as given with no check for empty text or a
             // leading slash.
-            this.Value = provider.CloneBuilder;
+            this.Value = provider.Value;
 
             this.ReadOnly = readOnly;
         }

@@ -137,12 +137,12 @@ namespace Mivoza.Pdf.Forms
     /// ReadOnly is cleared for the assignment below and then put back, so the read-only bit ends up
     /// as it was before.
     /// </summary>
-    internal override void OrderStream(DatabaseResolver resolver)
+    internal override void OrderStream(FdfField resolver)
     {
       bool tempReadOnly = ReadOnly;
       ReadOnly = false;
 
-      AttachProject = resolver.SelectActivity;
+      AttachProject = resolver.Value;
 
       ReadOnly = tempReadOnly;
 
@@ -150,28 +150,28 @@ namespace Mivoza.Pdf.Forms
 
       // long.MaxValue marks an unused mask. FreeSelection takes priority; otherwise EditProcess
       // sets flags and ProcessSymbol then overrides them with each bit's meaning inverted.
-      if (resolver.FreeSelection != long.MaxValue)
+      if (resolver.FieldFlags != long.MaxValue)
       {
-        Editable = (resolver.FreeSelection & FieldFlags.Edit) == FieldFlags.Edit;
-        Sort = (resolver.FreeSelection & FieldFlags.Sort) == FieldFlags.Sort;
-        EnableSpellCheck = !((resolver.FreeSelection & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
-        CommitOnSelectionChange = (resolver.FreeSelection & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange;
+        Editable = (resolver.FieldFlags & FieldFlags.Edit) == FieldFlags.Edit;
+        Sort = (resolver.FieldFlags & FieldFlags.Sort) == FieldFlags.Sort;
+        EnableSpellCheck = !((resolver.FieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
+        CommitOnSelectionChange = (resolver.FieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange;
       }
       else
       {
-        if (resolver.EditProcess != long.MaxValue)
+        if (resolver.SetFieldFlags != long.MaxValue)
         {
-          Editable = (resolver.EditProcess & FieldFlags.Edit) == FieldFlags.Edit;
-          Sort = (resolver.EditProcess & FieldFlags.Sort) == FieldFlags.Sort;
-          EnableSpellCheck = !((resolver.EditProcess & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
-          CommitOnSelectionChange = (resolver.EditProcess & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange;
+          Editable = (resolver.SetFieldFlags & FieldFlags.Edit) == FieldFlags.Edit;
+          Sort = (resolver.SetFieldFlags & FieldFlags.Sort) == FieldFlags.Sort;
+          EnableSpellCheck = !((resolver.SetFieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
+          CommitOnSelectionChange = (resolver.SetFieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange;
         }
-        if (resolver.ProcessSymbol != long.MaxValue)
+        if (resolver.ClearFieldFlags != long.MaxValue)
         {
-          Editable     = !((resolver.ProcessSymbol & FieldFlags.Edit) == FieldFlags.Edit);
-          Sort         = !((resolver.ProcessSymbol & FieldFlags.Sort) == FieldFlags.Sort);
-          EnableSpellCheck = (resolver.ProcessSymbol & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck;
-          CommitOnSelectionChange = !((resolver.ProcessSymbol & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange);
+          Editable     = !((resolver.ClearFieldFlags & FieldFlags.Edit) == FieldFlags.Edit);
+          Sort         = !((resolver.ClearFieldFlags & FieldFlags.Sort) == FieldFlags.Sort);
+          EnableSpellCheck = (resolver.ClearFieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck;
+          CommitOnSelectionChange = !((resolver.ClearFieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange);
         }
       }
     }

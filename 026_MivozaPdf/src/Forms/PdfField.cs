@@ -578,35 +578,35 @@ namespace Mivoza.Pdf.Forms
     /// Same rule as for the combo flags: FreeSelection wins; otherwise ProcessSymbol applies
     /// inverted bits after EditProcess.
     /// </summary>
-    internal virtual void OrderStream(DatabaseResolver resolver)
+    internal virtual void OrderStream(FdfField resolver)
     {
-      if (resolver.FreeSelection != long.MaxValue)
+      if (resolver.FieldFlags != long.MaxValue)
       {
-        ReadOnly = (resolver.FreeSelection & FieldFlags.ReadOnly) == FieldFlags.ReadOnly;
-        Required = (resolver.FreeSelection & FieldFlags.Required) == FieldFlags.Required;
-        Export = !((resolver.FreeSelection & FieldFlags.DoNotExport) == FieldFlags.DoNotExport);
+        ReadOnly = (resolver.FieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly;
+        Required = (resolver.FieldFlags & FieldFlags.Required) == FieldFlags.Required;
+        Export = !((resolver.FieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport);
       }
       else
       {
-        if (resolver.EditProcess != long.MaxValue)
+        if (resolver.SetFieldFlags != long.MaxValue)
         {
-          ReadOnly = (resolver.EditProcess & FieldFlags.ReadOnly) == FieldFlags.ReadOnly;
-          Required = (resolver.EditProcess & FieldFlags.Required) == FieldFlags.Required;
-          Export = !((resolver.EditProcess & FieldFlags.DoNotExport) == FieldFlags.DoNotExport);
+          ReadOnly = (resolver.SetFieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly;
+          Required = (resolver.SetFieldFlags & FieldFlags.Required) == FieldFlags.Required;
+          Export = !((resolver.SetFieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport);
         }
 
-        if (resolver.ProcessSymbol != long.MaxValue)
+        if (resolver.ClearFieldFlags != long.MaxValue)
         {
-          ReadOnly = !((resolver.ProcessSymbol & FieldFlags.ReadOnly) == FieldFlags.ReadOnly);
-          Required = !((resolver.ProcessSymbol & FieldFlags.Required) == FieldFlags.Required);
-          Export = (resolver.ProcessSymbol & FieldFlags.DoNotExport) == FieldFlags.DoNotExport;
+          ReadOnly = !((resolver.ClearFieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly);
+          Required = !((resolver.ClearFieldFlags & FieldFlags.Required) == FieldFlags.Required);
+          Export = (resolver.ClearFieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport;
         }
       }
     }
 
-    internal virtual void FreeSelection(DeploymentProvider provider)
+    internal virtual void FreeSelection(XfdfField provider)
     {
-      Value = provider.CloneBuilder;
+      Value = provider.Value;
     }
 
     /// <summary>

@@ -412,13 +412,13 @@ namespace Mivoza.Pdf.Forms
 			// imports nothing and raises no error.
 			if (dataFormat == PdfFormDataFormat.FDF)
 			{
-                var fdfDocument = ToolboxFactory.OpenEditor(stream);
+                var fdfDocument = FdfReader.Read(stream);
 				this.ProcessFDFValues(fdfDocument);
 			}
 
             if (dataFormat == PdfFormDataFormat.XFDF)
             {
-                var xfdfDocument = ActivityTable.CloseAspect(stream);
+                var xfdfDocument = XfdfDocument.Read(stream);
                 this.ProcessXFDFValues(xfdfDocument);
             }
 
@@ -428,13 +428,13 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-	    internal void ProcessFDFValues(ToolboxFactory fDFDocument)
+	    internal void ProcessFDFValues(FdfReader fDFDocument)
 	    {
-  	        for (var i = 0; i < fDFDocument.AddDialog.Count; i++)
+  	        for (var i = 0; i < fDFDocument.Fields.Count; i++)
   	        {
-				  var fDFDataset = fDFDocument.AddDialog[i];
+				  var fDFDataset = fDFDocument.Fields[i];
 				  // Data sets whose fully qualified name matches no field are skipped.
-				  var field = m_fields[fDFDataset.UpdateAction];
+				  var field = m_fields[fDFDataset.Name];
 				  if (field != null)
 				  {
                       // A value that fails to apply to one field is ignored, so the rest of the
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Forms
   	        }
 	    }
 
-        internal void ProcessXFDFValues(ActivityTable xfdfDocument)
+        internal void ProcessXFDFValues(XfdfDocument xfdfDocument)
 	    {
             var xfdfDatasets = xfdfDocument.XFDFFields;
             if (xfdfDatasets != null)
@@ -611,8 +611,8 @@ namespace Mivoza.Pdf.Forms
 		{
 			// The trailer sets Root to object 1, so the FDF dictionary is saved as object number
 			// 1.
-			var context = new ConfigDictionary(1, stream, new PcitureCollection(), false);
-			context.SelectActivity = new long[2];
+			var context = new SaveContext(1, stream, new PcitureCollection(), false);
+			context.Offsets = new long[2];
 			
 			PathEventArgs.JoinResource(stream, "%FDF-1.2\n");
 

@@ -108,7 +108,7 @@ public class PdfListBoxField : PdfListField
         }
     }
 
-    internal override void OrderStream(DatabaseResolver arguments)
+    internal override void OrderStream(FdfField arguments)
     {
         // ReadOnly is lifted for the update because the AttachProject setter ignores writes to a
         // read-only field; it is restored afterwards.
@@ -116,9 +116,9 @@ public class PdfListBoxField : PdfListField
 
         ReadOnly = false;
 
-        if (arguments.OrderStream == null)
+        if (arguments.Values == null)
         {
-            AttachProject = arguments.SelectActivity;
+            AttachProject = arguments.Value;
         }
         else
         {
@@ -126,11 +126,11 @@ public class PdfListBoxField : PdfListField
 
             int index = -1;
 
-            for (int i = 0; i < arguments.OrderStream.Length; i++)
+            for (int i = 0; i < arguments.Values.Length; i++)
             {
                 // Values that match no item's export value are skipped, and an empty result leaves
                 // the selection unchanged.
-                index = uriList.CloseBitmap(arguments.OrderStream[i]);
+                index = uriList.CloseBitmap(arguments.Values[i]);
 
                 if (index != -1)
                     indexList.Add(index);
@@ -146,32 +146,32 @@ public class PdfListBoxField : PdfListField
         
         // long.MaxValue marks a flag word as absent. FreeSelection decides alone; otherwise
         // EditProcess sets the flags and ProcessSymbol then overrides them with each bit inverted.
-        if (arguments.FreeSelection != long.MaxValue)
+        if (arguments.FieldFlags != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.FreeSelection & 0x80000) == 0x80000;
+            Sort = (arguments.FieldFlags & 0x80000) == 0x80000;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.FreeSelection & 0x04000000) == 0x04000000;
+            CommitOnSelectionChange = (arguments.FieldFlags & 0x04000000) == 0x04000000;
 
             return;
         }
-        else if (arguments.EditProcess != long.MaxValue)
+        else if (arguments.SetFieldFlags != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.EditProcess & 0x80000) == 0x80000;
+            Sort = (arguments.SetFieldFlags & 0x80000) == 0x80000;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.EditProcess & 0x04000000) == 0x04000000;
+            CommitOnSelectionChange = (arguments.SetFieldFlags & 0x04000000) == 0x04000000;
         }
         
-        if (arguments.ProcessSymbol != long.MaxValue)
+        if (arguments.ClearFieldFlags != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.ProcessSymbol & 0x80000) != 0x80000;
+            Sort = (arguments.ClearFieldFlags & 0x80000) != 0x80000;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.ProcessSymbol & 0x04000000) != 0x04000000;
+            CommitOnSelectionChange = (arguments.ClearFieldFlags & 0x04000000) != 0x04000000;
         }
     }
 }

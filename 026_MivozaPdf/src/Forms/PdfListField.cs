@@ -448,15 +448,15 @@ public abstract class PdfListField : PdfField
         }
     }
 
-    internal override void FreeSelection(DeploymentProvider data)
+    internal override void FreeSelection(XfdfField data)
     {
         bool readOnly = ReadOnly;
 
         ReadOnly = false;
 
-        if (data.BatchBuildClient == null)
+        if (data.Values == null)
         {
-            AttachProject = data.CloneBuilder;
+            AttachProject = data.Value;
         }
         else
         {
@@ -464,9 +464,9 @@ public abstract class PdfListField : PdfField
 
             int index = -1;
 
-            for (int i = 0; i < data.BatchBuildClient.Length; i++)
+            for (int i = 0; i < data.Values.Length; i++)
             {
-                index = uriList.CloseBitmap(data.BatchBuildClient[i]);
+                index = uriList.CloseBitmap(data.Values[i]);
                 
                 if (index != -1)
                     indexList.Add(index);

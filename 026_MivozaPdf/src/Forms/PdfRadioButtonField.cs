@@ -316,20 +316,20 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void OrderStream(DatabaseResolver source)
+        internal override void OrderStream(FdfField source)
         {
             //force value setting.
             bool readOnly = this.ReadOnly;
             // Read-only is lifted briefly so imported values can be applied, then restored.
             this.ReadOnly = false;
 
-            if (source.SelectActivity.Length > 0)
+            if (source.Value.Length > 0)
             {
                 // A leading slash from a PDF name is stripped, so "/Yes" selects the widget
                 // exporting "Yes".
-                int leadingSlash = source.SelectActivity.StartsWith("/") ? 1 : 0;
+                int leadingSlash = source.Value.StartsWith("/") ? 1 : 0;
 
-                this.SelectedValue = source.SelectActivity.Substring(leadingSlash);
+                this.SelectedValue = source.Value.Substring(leadingSlash);
             }
 
             this.ReadOnly = readOnly;
@@ -338,32 +338,32 @@ namespace Mivoza.Pdf.Forms
 
             // Int64.MaxValue marks an absent flag set. A full flag set wins and the other two are
             // skipped.
-            if (source.FreeSelection != Int64.MaxValue)
+            if (source.FieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (source.FreeSelection & NoToggleToOffFlag) == NoToggleToOffFlag;
+                this.NoToggleToOff = (source.FieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
                 return;
             }
 
-            if (source.EditProcess != Int64.MaxValue)
+            if (source.SetFieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (source.EditProcess & NoToggleToOffFlag) == NoToggleToOffFlag;
+                this.NoToggleToOff = (source.SetFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
             }
 
             // This flag set is read inverted: the bit being set turns NoToggleToOff off, and it
             // overrides the value taken just above.
-            if (source.ProcessSymbol != Int64.MaxValue)
+            if (source.ClearFieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = !((source.ProcessSymbol & NoToggleToOffFlag) == NoToggleToOffFlag);
+                this.NoToggleToOff = !((source.ClearFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag);
             }
         }
 
-        internal override void FreeSelection(DeploymentProvider controller)
+        internal override void FreeSelection(XfdfField controller)
         {
             //force value setting.
             bool readOnly = this.ReadOnly;
             // Read-only is lifted so the value can be applied, then restored.
             this.ReadOnly = false;
-            this.SelectedValue = controller.CloneBuilder;
+            this.SelectedValue = controller.Value;
             this.ReadOnly = readOnly;
         }
         #endregion

@@ -274,41 +274,41 @@ namespace Mivoza.Pdf.Forms
 			}
 		}
 
-		internal override void OrderStream(DatabaseResolver source)
+		internal override void OrderStream(FdfField source)
 		{
 			// ReadOnly is cleared for the update and restored afterward.
 			bool flag = ReadOnly;
 			ReadOnly = false;
-			Value = source.SelectActivity;
-			Text = source.SelectActivity;
+			Value = source.Value;
+			Text = source.Value;
 			ReadOnly = flag;
 			base.OrderStream(source);
 			// long.MaxValue marks flags as not given; when FreeSelection is present it takes
 			// priority and the other sources are skipped.
-			if (source.FreeSelection != 9223372036854775807L)
+			if (source.FieldFlags != 9223372036854775807L)
 			{
-				Multiline = ((source.FreeSelection & 4096L) == 4096L);
-				Password = ((source.FreeSelection & 8192L) == 8192L);
-				SpellCheck = ((source.FreeSelection & 4194304L) != 4194304L);
-				Scroll = ((source.FreeSelection & 8388608L) != 8388608L);
-				Comb = ((source.FreeSelection & 16777216L) == 16777216L);
+				Multiline = ((source.FieldFlags & 4096L) == 4096L);
+				Password = ((source.FieldFlags & 8192L) == 8192L);
+				SpellCheck = ((source.FieldFlags & 4194304L) != 4194304L);
+				Scroll = ((source.FieldFlags & 8388608L) != 8388608L);
+				Comb = ((source.FieldFlags & 16777216L) == 16777216L);
 				return;
 			}
-			if (source.EditProcess != 9223372036854775807L)
+			if (source.SetFieldFlags != 9223372036854775807L)
 			{
-				Multiline = ((source.EditProcess & 4096L) == 4096L);
-				Password = ((source.EditProcess & 8192L) == 8192L);
-				SpellCheck = ((source.EditProcess & 4194304L) != 4194304L);
-				Scroll = ((source.EditProcess & 8388608L) != 8388608L);
-				Comb = ((source.EditProcess & 16777216L) == 16777216L);
+				Multiline = ((source.SetFieldFlags & 4096L) == 4096L);
+				Password = ((source.SetFieldFlags & 8192L) == 8192L);
+				SpellCheck = ((source.SetFieldFlags & 4194304L) != 4194304L);
+				Scroll = ((source.SetFieldFlags & 8388608L) != 8388608L);
+				Comb = ((source.SetFieldFlags & 16777216L) == 16777216L);
 			}
-			if (source.ProcessSymbol != 9223372036854775807L)
+			if (source.ClearFieldFlags != 9223372036854775807L)
 			{
-				Multiline = ((source.ProcessSymbol & 4096L) != 4096L);
-				Password = ((source.ProcessSymbol & 8192L) != 8192L);
-				SpellCheck = ((source.ProcessSymbol & 4194304L) == 4194304L);
-				Scroll = ((source.ProcessSymbol & 8388608L) == 8388608L);
-				Comb = ((source.ProcessSymbol & 16777216L) != 16777216L);
+				Multiline = ((source.ClearFieldFlags & 4096L) != 4096L);
+				Password = ((source.ClearFieldFlags & 8192L) != 8192L);
+				SpellCheck = ((source.ClearFieldFlags & 4194304L) == 4194304L);
+				Scroll = ((source.ClearFieldFlags & 8388608L) == 8388608L);
+				Comb = ((source.ClearFieldFlags & 16777216L) != 16777216L);
 			}
 		}
 
@@ -316,12 +316,12 @@ namespace Mivoza.Pdf.Forms
 		/// Fills only the text value, leaving flags unchanged, again with ReadOnly lifted during
 		/// the write.
 		/// </summary>
-		internal override void FreeSelection(DeploymentProvider source)
+		internal override void FreeSelection(XfdfField source)
 		{
 			bool flag = ReadOnly;
 			ReadOnly = false;
-			Value = source.CloneBuilder;
-			Text = source.CloneBuilder;
+			Value = source.Value;
+			Text = source.Value;
 			ReadOnly = flag;
 		}
 	}

@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Graphics
                     break;
                 // ASCII and any other mode value fall through to this encoder.
                 default:
-                    editor = new ComponentScope();
+                    editor = new DataMatrixAsciiEncoder();
                     break;
             }
 

@@ -1642,14 +1642,14 @@ namespace Mivoza.Pdf.Graphics
                         double leaderWidth = width - blockX - blockWidth;
                         // A fill character of '\0' means no fill is written, but the cursor still
                         // jumps over the whole gap.
-                        if (leaderBlock.RebuildTextFile != '\0') {
+                        if (leaderBlock.Character != '\0') {
                             double fillCharWidth = textBlock.Font.QuoteBitmap(
-                                leaderBlock.RebuildTextFile.ToString());
+                                leaderBlock.Character.ToString());
                             int fillCharCount = (int)(leaderWidth / fillCharWidth);
                             if (fillCharCount > 0) {
                                 ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream,
                                     leaderWidth - (double)fillCharCount * fillCharWidth, 0.0);
-                                string fillText = "".PadLeft(fillCharCount, leaderBlock.RebuildTextFile);
+                                string fillText = "".PadLeft(fillCharCount, leaderBlock.Character);
                                 byte[] encodedFill =
                                     leaderBlock.Font.GeneratePartition(fillText, false);
                                 // The fill characters are tagged as artifacts, so they stay out of

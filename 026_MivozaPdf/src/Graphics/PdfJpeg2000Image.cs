@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 			
 			ImageStream.InternalStream.Position =0;
 
-			Bookmark jpeg2000Info= new Bookmark();
+			Jpeg2000Reader jpeg2000Info= new Jpeg2000Reader();
 			Int32 width=0;
 			Int32 height=0;
 			int components = 3;
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
 			// Header parsing failures propagate to the caller, so no image with an unknown size is written.
 			try
 			{
-				jpeg2000Info.AllocateNode(ImageStream.InternalStream, out width, out height, out components);
+				jpeg2000Info.ReadInfo(ImageStream.InternalStream, out width, out height, out components);
 			}
 			catch
 			{ throw; }

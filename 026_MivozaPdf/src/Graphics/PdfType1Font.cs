@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 int[] segmentLength = new int[3];
 
-                PdfBlockStream fontStream = AssistantSet.AllocateNode(type1Font, out segmentLength);
+                PdfBlockStream fontStream = PfbFontReader.ReadSegments(type1Font, out segmentLength);
 
                 PdfCosStream fontStreamCosObj = new PdfCosStream();
                 fontStreamCosObj.InternalStream = Filter.ExitActivity(fontStream);

@@ -379,16 +379,16 @@ namespace Mivoza.Pdf.Graphics
                         trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x4350414C))
                     {
                         SymbolFactory colorPalettes = trueTypeFont.OpenVector.RebuildTextFile[0x4350414C] as SymbolFactory;
-                        ActivatorService colorLayers = trueTypeFont.OpenVector.RebuildTextFile[0x434F4C52] as ActivatorService;
+                        OtfColrTable colorLayers = trueTypeFont.OpenVector.RebuildTextFile[0x434F4C52] as OtfColrTable;
                         DeploymentTree glyphLayers;
-                        if (colorLayers.AttachNode.TryGetValue((ushort)glyphIndex, out glyphLayers))
+                        if (colorLayers.BaseGlyphRecords.TryGetValue((ushort)glyphIndex, out glyphLayers))
                         {
                             // Glyph outlines are y-up while the glyph content is drawn y-down, so
                             // the y axis is flipped before drawing.
                             glyph.Graphics.ScaleTransform(1, -1);
                             for (int i = 0; i < glyphLayers.PublishActivator; i++)
                             {
-                                LineFactory layer = colorLayers.CopyTemplate[i + glyphLayers.LoadPath];
+                                LineFactory layer = colorLayers.LayerRecords[i + glyphLayers.LoadPath];
                                 PdfPath layerPath = trueTypeFont.OpenVector.ConnectDeployment(layer.DisconnectOutline);
                                 if (layerPath != null)
                                 {
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
                         ushort bitmapGlyphIndex;
                         colorBitmaps.ProcessPage((ushort)glyphIndex, out bitmapIndex, out bitmapGlyphIndex);
                         Memory memory;
-                        CommandStream openTypeCommandStream;
+                        OtfBigGlyphMetrics openTypeCommandStream;
                         byte[] fDataArrayBytes = bitmapGlyph.NavigateWindow(bitmapIndex, bitmapGlyphIndex, out memory, out openTypeCommandStream);
                         if (fDataArrayBytes != null)
                         {
@@ -449,11 +449,11 @@ namespace Mivoza.Pdf.Graphics
                             }
                             else if (openTypeCommandStream != null)
                             {
-                                glyphSize = openTypeCommandStream.UpdateLine;
-                                bitmapWidth = openTypeCommandStream.DisconnectOptions;
-                                bitmapHeight = openTypeCommandStream.ShowPath;
-                                bearingX = openTypeCommandStream.BatchBuildEmulator;
-                                bearingY = openTypeCommandStream.InsertMemory;
+                                glyphSize = openTypeCommandStream.HoriAdvance;
+                                bitmapWidth = openTypeCommandStream.Width;
+                                bitmapHeight = openTypeCommandStream.Height;
+                                bearingX = openTypeCommandStream.HoriBearingX;
+                                bearingY = openTypeCommandStream.HoriBearingY;
                             }
 
                             PdfPngImage image = new PdfPngImage(new MemoryStream(fDataArrayBytes));

@@ -41,10 +41,10 @@ namespace Mivoza.Pdf.Graphics
 			long openingStreamPosition = stream.Position;
 
 			/* Create cos stream */
-			DatabaseProvider xlJpegStream = new DatabaseProvider(stream, disposeStream);
+			CallbackDataStream xlJpegStream = new CallbackDataStream(stream, disposeStream);
 
 			/* Use a hook function to update metadata */
-			xlJpegStream.parentUrl += OnStreamUpdated;
+			xlJpegStream.DataWriter += OnStreamUpdated;
 			
 			/* Set created cos stream to image stream */
 			ImageStream = xlJpegStream;
@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		private void OnStreamUpdated(Stream innerStream, ConfigDictionary currentState, long endState)
+		private void OnStreamUpdated(Stream innerStream, SaveContext currentState, long endState)
 		{
-			currentState.UpdateAction.EncryptStream(innerStream, currentState.ExitActivity, (int)endState, 0);
+			currentState.SecurityHandler.EncryptStream(innerStream, currentState.Output, (int)endState, 0);
 		}
 
 		/// <summary>

@@ -547,7 +547,7 @@ namespace Mivoza.Pdf.Imaging
                     for (int i = 0; i < colorComponentCount; i++)
                     {
                         color = imageStream.Peek();
-                        color = decodeMin[i] + ConfigService.AllocateNode(color, decodeFactor[i]);
+                        color = decodeMin[i] + GraphicsMath.MultiplyDiv255(color, decodeFactor[i]);
 
                         if (color > 255)
                         {

@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.LogicalStructure
 			this.cosDictionary[PdfNames.ParentTreeNextKey] = new PdfCosNumber(0);
 			// A new tree starts with an empty parent tree and next key 0, so keys handed out by
 			// Save begin at 0.
-			this.nameTree = new ActionScope();
-			this.cosDictionary[PdfNames.ParentTree] = this.nameTree.JoinResource;
+			this.nameTree = new PdfNumberTree();
+			this.cosDictionary[PdfNames.ParentTree] = this.nameTree.RootDictionary;
 
 			this.objectMap = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 		}
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.LogicalStructure
 			PdfCosDictionary parentTreeCosDictionary = cosDictionary[PdfNames.ParentTree] as PdfCosDictionary;
 			if (parentTreeCosDictionary != null)
 			{
-				this.nameTree = new ActionScope(parentTreeCosDictionary);
+				this.nameTree = new PdfNumberTree(parentTreeCosDictionary);
 			}
 			else
 			{
-				this.nameTree = new ActionScope();
-				this.cosDictionary[PdfNames.ParentTree] = this.nameTree.JoinResource;
+				this.nameTree = new PdfNumberTree();
+				this.cosDictionary[PdfNames.ParentTree] = this.nameTree.RootDictionary;
 			}
 
 			PdfCosDictionary idTreeCosDictionary = cosDictionary[PdfNames.IDTree] as PdfCosDictionary;
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			foreach (var item in this.objectMap)
 			{
 				item.Key[PdfNames.StructParent] = new PdfCosNumber(structParentsCounter);
-				this.nameTree.ListMemory(structParentsCounter, item.Value.CosDictionary);
+				this.nameTree.Add(structParentsCounter, item.Value.CosDictionary);
 				structParentsCounter += 1;
 			}
 
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					structParentsKey = pageDictionary.RemovePlugin(PdfNames.StructParents, 0);
 				}
 
-				PdfCosArray items = this.nameTree.AddDialog(structParentsKey) as PdfCosArray;
+				PdfCosArray items = this.nameTree.Find(structParentsKey) as PdfCosArray;
 				if (items == null)
 				{
 					items = new PdfCosArray();
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					items.ConnectRegistry((int)index.Value, annotsCos[i + 1], true);
 				}
 
-				this.nameTree.ListMemory(structParentsKey, items);
+				this.nameTree.Add(structParentsKey, items);
 			}
 
 			// Process XForm XObjects.
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			}
 		}
 
-		internal ActionScope NameTree
+		internal PdfNumberTree NameTree
 		{
 			get
 			{
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
 		private PdfIdMap idTree;
 
-		private ActionScope nameTree;
+		private PdfNumberTree nameTree;
 
 		private PdfRoleMap roleMap;
 

@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.NetStandard
     {
         private ushort activeVariable;
         private ushort timerMap;
-        private uint firstUri;
-        private byte[] lastHandler;
+        private uint dataLength;
+        private byte[] data;
 
         internal ActionHelper()
         {
@@ -28,33 +28,33 @@ namespace Mivoza.Pdf.NetStandard
             set => this.timerMap = value;
         }
 
-        internal uint SelectPackage
+        internal uint DataLength
         {
-            get => this.firstUri;
-            set => this.firstUri = value;
+            get => this.dataLength;
+            set => this.dataLength = value;
         }
 
-        internal byte[] DeleteXmlFile
+        internal byte[] Data
         {
-            get => this.lastHandler;
-            set => this.lastHandler = value;
+            get => this.data;
+            set => this.data = value;
         }
 
-        internal static ActionHelper InsertServer(System.IO.Stream address, int previousAddress)
+        internal static ActionHelper Read(System.IO.Stream address, int previousAddress)
         {
             var instance = new ActionHelper();
             if (previousAddress > 0)
                 instance.IsValid = address.Position + previousAddress <= address.Length;
             instance.activeVariable = PublishDevice(address, ref instance.isValid);
             instance.timerMap = PublishDevice(address, ref instance.isValid);
-            instance.firstUri = ExitNetwork(address, ref instance.isValid);
+            instance.dataLength = ExitNetwork(address, ref instance.isValid);
             var available = System.Math.Max(0L, address.Length - address.Position);
             // A length beyond the rest of the stream marks the record invalid, and only what
             // remains is read.
-            if (instance.firstUri > available)
+            if (instance.dataLength > available)
                 instance.isValid = false;
-            instance.lastHandler = new byte[System.Math.Min(instance.firstUri, available)];
-            ExtractAssistant(address, instance.lastHandler, ref instance.isValid);
+            instance.data = new byte[System.Math.Min(instance.dataLength, available)];
+            ExtractAssistant(address, instance.data, ref instance.isValid);
             return instance;
         }
     }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
             this.character = source.character;
         }
 
-        internal char RebuildTextFile
+        internal char Character
         {
             get { return this.character; }
             set { this.character = value; }

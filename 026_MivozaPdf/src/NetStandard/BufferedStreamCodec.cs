@@ -15,41 +15,41 @@ namespace Mivoza.Pdf.NetStandard
         private const int StatusStreamEnd = 1;
         private const int StatusBufferError = -5;
 
-        private AssemblyService _codec;
+        private ZlibCodec _codec;
         private bool _endOfInput;
         private NetworkDictionary _flushMode;
-        private ActivityLayout _mode;
-        private AssemblyEventArgs _level;
+        private FlateCodecMode _mode;
+        private FlateCompressionLevel _level;
         private byte[] _buffer;
         private Stream _stream;
         private ClientSerializer _options;
         private int _bufferSize = 16384;
 
-        internal BufferedStreamCodec(Stream stream, ActivityLayout mode, AssemblyEventArgs level)
+        internal BufferedStreamCodec(Stream stream, FlateCodecMode mode, FlateCompressionLevel level)
         {
             _flushMode = NetworkDictionary.address;
             this._stream = stream;
             this._mode = mode;
             this._level = level;
-            Codec.outputMap = 0;
+            Codec.InputCount = 0;
         }
 
-        private AssemblyService Codec
+        private ZlibCodec Codec
         {
             get
             {
                 if (_codec == null)
                 {
-                    _codec = new AssemblyService();
+                    _codec = new ZlibCodec();
 
-                    if (_mode == ActivityLayout.previousAddress)
+                    if (_mode == FlateCodecMode.Decompress)
                     {
-                        _codec.BuildNetwork(true);
+                        _codec.InitInflate(true);
                     }
                     else
                     {
                         _codec.captionAvailable = this._options;
-                        _codec.RebuildTextFile(_level, true);
+                        _codec.InitDeflate(_level, true);
                     }
                 }
 
@@ -116,25 +116,25 @@ namespace Mivoza.Pdf.NetStandard
 
             int res = StatusOk;
 
-            _codec.variableEnabled = buffer;
-            _codec.parentContainer = offset;
-            _codec.idHandle = count;
-            _codec.address = this.WorkBuffer;
+            _codec.OutputBuffer = buffer;
+            _codec.OutputOffset = offset;
+            _codec.OutputCount = count;
+            _codec.InputBuffer = this.WorkBuffer;
 
             do
             {
-                if (_codec.outputMap == 0 && !_endOfInput)
+                if (_codec.InputCount == 0 && !_endOfInput)
                 {
-                    _codec.previousAddress = 0;
-                    _codec.outputMap = _stream.Read(_buffer, 0, _buffer.Length);
+                    _codec.InputOffset = 0;
+                    _codec.InputCount = _stream.Read(_buffer, 0, _buffer.Length);
 
-                    if (_codec.outputMap == 0)
+                    if (_codec.InputCount == 0)
                     {
                         _endOfInput = true;
                     }
                 }
 
-                res = _mode == 0 ? _codec.RebuildPath(this._flushMode) : _codec.SortQueue(this._flushMode);
+                res = _mode == 0 ? _codec.Deflate(this._flushMode) : _codec.Inflate(this._flushMode);
 
                 if (_endOfInput && res == StatusBufferError)
                 {
@@ -145,22 +145,22 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     return 0;
                 }
-                else if ((_endOfInput || res == StatusStreamEnd) && _codec.idHandle == count)
+                else if ((_endOfInput || res == StatusStreamEnd) && _codec.OutputCount == count)
                 {
                     break;
                 }
-            } while (_codec.idHandle > 0 && !_endOfInput && res == StatusOk);
+            } while (_codec.OutputCount > 0 && !_endOfInput && res == StatusOk);
 
-            if (_codec.idHandle > 0)
+            if (_codec.OutputCount > 0)
             {
                 if (res == StatusOk)
                 {
-                    _ = _codec.outputMap;
+                    _ = _codec.InputCount;
                 }
 
                 if ((_endOfInput) && (_mode == 0))
                 {
-                    res = _codec.RebuildPath(NetworkDictionary.variableEnabled);
+                    res = _codec.Deflate(NetworkDictionary.variableEnabled);
                     if ((res != StatusOk) && (res != StatusStreamEnd))
                     {
                         return 0;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            return count - _codec.idHandle;
+            return count - _codec.OutputCount;
         }
 
         /// <summary>
@@ -181,32 +181,32 @@ namespace Mivoza.Pdf.NetStandard
                 return 0;
             }
 
-            Codec.address = buffer;
-            _codec.previousAddress = offset;
-            _codec.outputMap = count;
+            Codec.InputBuffer = buffer;
+            _codec.InputOffset = offset;
+            _codec.InputCount = count;
 
             bool isEof = false;
 
             do
             {
-                _codec.variableEnabled = WorkBuffer;
-                _codec.parentContainer = 0;
-                _codec.idHandle = _buffer.Length;
+                _codec.OutputBuffer = WorkBuffer;
+                _codec.OutputOffset = 0;
+                _codec.OutputCount = _buffer.Length;
 
-                int res = _mode == 0 ? _codec.RebuildPath(this._flushMode) : _codec.SortQueue(this._flushMode);
+                int res = _mode == 0 ? _codec.Deflate(this._flushMode) : _codec.Inflate(this._flushMode);
 
                 if ((res != StatusOk) && (res != StatusStreamEnd))
                 {
                     return 0;
                 }
 
-                _stream.Write(_buffer, 0, _buffer.Length - _codec.idHandle);
+                _stream.Write(_buffer, 0, _buffer.Length - _codec.OutputCount);
 
-                isEof = _codec.outputMap == 0 && _codec.idHandle != 0 || _buffer.Length - _codec.idHandle == 0;
+                isEof = _codec.InputCount == 0 && _codec.OutputCount != 0 || _buffer.Length - _codec.OutputCount == 0;
 
             } while (!isEof);
 
-            return _codec.outputMap;
+            return _codec.InputCount;
         }
 
         /// <summary>
@@ -223,23 +223,23 @@ namespace Mivoza.Pdf.NetStandard
 
             do
             {
-                _codec.variableEnabled = WorkBuffer;
-                _codec.parentContainer = 0;
-                _codec.idHandle = _buffer.Length;
+                _codec.OutputBuffer = WorkBuffer;
+                _codec.OutputOffset = 0;
+                _codec.OutputCount = _buffer.Length;
 
-                int res = _mode == 0 ? _codec.RebuildPath(NetworkDictionary.variableEnabled) : _codec.SortQueue(NetworkDictionary.variableEnabled);
+                int res = _mode == 0 ? _codec.Deflate(NetworkDictionary.variableEnabled) : _codec.Inflate(NetworkDictionary.variableEnabled);
 
                 if ((res != StatusStreamEnd) && (res != StatusOk))
                 {
                     return;
                 }
 
-                if (_buffer.Length - _codec.idHandle > 0)
+                if (_buffer.Length - _codec.OutputCount > 0)
                 {
-                    _stream.Write(_buffer, 0, _buffer.Length - _codec.idHandle);
+                    _stream.Write(_buffer, 0, _buffer.Length - _codec.OutputCount);
                 }
 
-                isEof = _codec.outputMap == 0 && _codec.idHandle != 0 || _buffer.Length - _codec.idHandle == 0;
+                isEof = _codec.InputCount == 0 && _codec.OutputCount != 0 || _buffer.Length - _codec.OutputCount == 0;
 
             } while (!isEof);
         }
@@ -256,11 +256,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (_mode == 0)
             {
-                _codec.GeneratePartition();
+                _codec.EndDeflate();
             }
             else
             {
-                _ = _codec.JoinEmulator();
+                _ = _codec.EndInflate();
             }
 
             _codec = null;

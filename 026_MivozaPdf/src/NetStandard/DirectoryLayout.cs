@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Merges graphics-state (ExtGState) entries that are logically equal, across pages and nested
-    /// form XObjects; it has the same structure as BitmapStack.
+    /// form XObjects; it has the same structure as ColorSpaceMerger.
     /// </summary>
     internal class DirectoryLayout
     {

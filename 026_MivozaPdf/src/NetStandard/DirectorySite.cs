@@ -22,39 +22,39 @@ namespace Mivoza.Pdf.NetStandard {
 
             // The unassigned check runs on the raw input, before any removal or mapping, so no
             // later step can hide such a code point.
-            if (ContainsAny(builder, AddinInfo.address)) {
+            if (ContainsAny(builder, SaslPrepTables.Unassigned)) {
                 throw new ArgumentException("Password contains unassigned codepoints.");
             }
 
             // Removal changes the length, so the loop below and every later check see the
             // shortened text. An input made only of these chars comes out empty.
-            RemoveAll(builder, AddinInfo.previousAddress);
+            RemoveAll(builder, SaslPrepTables.MappedToNothing);
 
             for (var i = 0; i < builder.Length; i++) {
-                if (Array.IndexOf(AddinInfo.parentWindow, builder[i]) != -1) {
+                if (Array.IndexOf(SaslPrepTables.NonAsciiSpaces, builder[i]) != -1) {
                     builder[i] = ' ';
                 }
             }
             // ExitActivity runs on the mapped text. The prohibited and direction checks below test
             // its result, not the input.
-            builder = new StringBuilder(DeploymentStream.ExitActivity(builder.ToString()));
+            builder = new StringBuilder(UnicodeNormalizer.Normalize(builder.ToString()));
 
-            if (ContainsAny(builder, AddinInfo.parentWindow)
-                || ContainsAny(builder, AddinInfo.parentUrl)
-                || ContainsAny(builder, AddinInfo.uriList)
-                || ContainsAny(builder, AddinInfo.versionCount)
-                || ContainsAny(builder, AddinInfo.sessionEnabled)
-                || ContainsAny(builder, AddinInfo.currentName)
-                || ContainsAny(builder, AddinInfo.lastKeywords)
-                || ContainsAny(builder, AddinInfo.captionAvailable)
-                || ContainsAny(builder, AddinInfo.pathToken)) {
+            if (ContainsAny(builder, SaslPrepTables.NonAsciiSpaces)
+                || ContainsAny(builder, SaslPrepTables.ControlCharacters)
+                || ContainsAny(builder, SaslPrepTables.PrivateUse)
+                || ContainsAny(builder, SaslPrepTables.NonCharacters)
+                || ContainsAny(builder, SaslPrepTables.Surrogates)
+                || ContainsAny(builder, SaslPrepTables.InappropriateForPlainText)
+                || ContainsAny(builder, SaslPrepTables.InappropriateForCanonical)
+                || ContainsAny(builder, SaslPrepTables.DisplayPropertyChanging)
+                || ContainsAny(builder, SaslPrepTables.Tagging)) {
                 throw new ArgumentException("Password contains prohibited characters.");
             }
 
             // Each char[][] entry is either one char or an inclusive pair (first, last). Entries
             // of any other length are skipped and never match.
-            var containsLTRChars = ContainsAny(builder, AddinInfo.nextGenerator);
-            var containsRTLChars = ContainsAny(builder, AddinInfo.rootContainer);
+            var containsLTRChars = ContainsAny(builder, SaslPrepTables.RightToLeft);
+            var containsRTLChars = ContainsAny(builder, SaslPrepTables.LeftToRight);
 
             // Text that holds chars from both the nextGenerator and rootContainer sets is rejected
             // outright.
@@ -66,8 +66,8 @@ namespace Mivoza.Pdf.NetStandard {
             // nextGenerator chars. An empty result never gets here, because ContainsAny on an
             // empty builder is false, so builder[0] is not read.
             if (containsLTRChars) {
-                if (!ContainsAny(builder[0], AddinInfo.nextGenerator)
-                    || !ContainsAny(builder[builder.Length - 1], AddinInfo.nextGenerator)) {
+                if (!ContainsAny(builder[0], SaslPrepTables.RightToLeft)
+                    || !ContainsAny(builder[builder.Length - 1], SaslPrepTables.RightToLeft)) {
                     throw new ArgumentException("Password contains an invalid combination or LTR and RTL characters.");
                 }
             }

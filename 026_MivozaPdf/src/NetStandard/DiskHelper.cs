@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				case 1:
 					//Single substitution
-					return ConnectionDesigner.InsertServer(address);
+					return OtfSingleSubstitution.Read(address);
 				case 2:
 					//Multiple substitution
-					return DeploymentSettings.InsertServer(address);
+					return OtfMultipleSubstitution.Read(address);
 				case 3:
 					//Alternate substitution
 					return MethodInfo.InsertServer(address);
@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.NetStandard
 					return ImageOptions.InsertServer(address);
 				case 5:
 					//Contextual substitution
-					return ActivatorQueue.InsertServer(address, previousAddress);
+					return OtfContextSubstitution.Read(address, previousAddress);
 				case 6:
 					//Chained contexts substitution
-					return BitmapList.InsertServer(address, previousAddress);
+					return OtfChainingContextSubstitution.Read(address, previousAddress);
 				case 7:
 					//Extension substitution
 					return null;

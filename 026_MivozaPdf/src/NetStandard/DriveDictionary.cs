@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class DriveDictionary : ActivatorQueue
+	internal class DriveDictionary : OtfContextSubstitution
 	{
 		private ImageSet childWindow = null;
 		private SolutionEditor wrapperToken = null;
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			DriveDictionary sender = new DriveDictionary();
 			//версия
-			sender.pathToken = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.subtableFormat = OtfTable.PublishDevice(address, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
 			ushort removalMap = OtfTable.PublishDevice(address, ref sender.isValid);
 			//смещение определения контекста (относительное значение)
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 									}
 
 									ushort changeDomain = sequence[completeFlag];
-									var lookups = InsertAssistant.FreeDialog.RegisterServer;
+									var lookups = OwnerTable.FreeDialog.Lookups;
 									MethodLayout lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as MethodLayout : null;
 									if (lookup != null)
 									{
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data.ToArray();
 		}
 
-		public override string DisablePlugin()
+		public override string GetLookupName()
 		{
 			return "Context lookup - format 2";
 		}

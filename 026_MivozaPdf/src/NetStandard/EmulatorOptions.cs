@@ -9,7 +9,7 @@ using Mivoza.Pdf.NetStandard;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class EmulatorOptions : PdfCosObject, ControlTable
+	internal class EmulatorOptions : PdfCosObject, IIndirectObject
 	{
 		#region Public methods
 
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Mivoza.Pdf.Core.Serializable Members
 
-		internal long RemoveFile(ConfigDictionary address, long previousAddress)
+		internal long RemoveFile(SaveContext address, long previousAddress)
 		{
-			if (address.CloseAspect != this.containerSet)
+			if (address.SaveId != this.containerSet)
 			{
-				this.containerSet = address.CloseAspect;
+				this.containerSet = address.SaveId;
 				this.previousAddress = previousAddress;
 				++previousAddress;
 			}
@@ -94,9 +94,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		public bool ProcessObject(object saveContext)
 		{
-			ConfigDictionary context = saveContext as ConfigDictionary;
-			bool valRet = this.parentContainer != context.CloseAspect;
-			this.parentContainer = context.CloseAspect;
+			SaveContext context = saveContext as SaveContext;
+			bool valRet = this.parentContainer != context.SaveId;
+			this.parentContainer = context.SaveId;
 			return valRet;
 		}
 
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumber(object saveContext, long objectNumber)
 		{
-			return this.RemoveFile(saveContext as ConfigDictionary, objectNumber);
+			return this.RemoveFile(saveContext as SaveContext, objectNumber);
 		}
 
 		/// <summary>
@@ -115,24 +115,24 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
 		{
-			this.containerSet = (saveContext as ConfigDictionary).CloseAspect;
+			this.containerSet = (saveContext as SaveContext).SaveId;
 			this.previousAddress = objectNumber;
 			return ++objectNumber;
 		}
 
-		internal override void Save(ConfigDictionary saveContext, long objectNumber)
+		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			if (saveContext.CloseAspect != this.variableEnabled)
+			if (saveContext.SaveId != this.variableEnabled)
 			{
-				this.variableEnabled = saveContext.CloseAspect;
-				saveContext.SelectActivity[this.previousAddress] = saveContext.ExitActivity.Position;
-				PathEventArgs.CloseBitmap(saveContext.ExitActivity, new long[]
+				this.variableEnabled = saveContext.SaveId;
+				saveContext.Offsets[this.previousAddress] = saveContext.Output.Position;
+				PathEventArgs.CloseBitmap(saveContext.Output, new long[]
 				{
 					this.previousAddress
 				});
-				saveContext.ExitActivity.Write(PdfCosObject.rootNode, 0, PdfCosObject.activeUserData);
+				saveContext.Output.Write(PdfCosObject.rootNode, 0, PdfCosObject.activeUserData);
 				this.ConnectMenu.Save(saveContext, this.previousAddress);
-				saveContext.ExitActivity.Write(PdfCosObject.lockCollection, 0, PdfCosObject.managerID);
+				saveContext.Output.Write(PdfCosObject.lockCollection, 0, PdfCosObject.managerID);
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void Write(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as ConfigDictionary, objectNumber);
+			this.Save(saveContext as SaveContext, objectNumber);
 		}
 
 		/// <summary>
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void WriteNoCheck(object saveContext, long objectNumber)
 		{
-			this.Save(saveContext as ConfigDictionary, objectNumber);
+			this.Save(saveContext as SaveContext, objectNumber);
 		}
 
 		#endregion

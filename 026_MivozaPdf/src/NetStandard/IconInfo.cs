@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class IconInfo : ActivatorQueue
+	internal class IconInfo : OtfContextSubstitution
 	{
 		private ImageSet[] namesCollection = null;
 		private ushort[] generatorEnabled = null;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			IconInfo sender = new IconInfo();
 			//версия
-			sender.pathToken = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.subtableFormat = OtfTable.PublishDevice(address, ref sender.isValid);
 			//число групп последовательностей символов
 			ushort sessionTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
 			//число последовательностей символов во всех группах
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						ushort itemsDomain = matched[glyphIndex];
 
-						var lookups = InsertAssistant.FreeDialog.RegisterServer;
+						var lookups = OwnerTable.FreeDialog.Lookups;
 						MethodLayout lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as MethodLayout : null;
 						if (lookup != null)
 						{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data.ToArray();
 		}
 
-		public override string DisablePlugin()
+		public override string GetLookupName()
 		{
 			return "Context lookup - format 3";
 		}

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard
 		private ushort pathToken = 0;						//версия
 		private ushort activeSession = 0;					//смещение покрытия (относительное значение)
 		private ImageSet childWindow = null;				//покрытие
-		private ControlStream[][] valuesSet = null;			//последовательности лигатур
+		private OtfLigature[][] valuesSet = null;			//последовательности лигатур
 
 
 		public ImageOptions()
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ControlStream[][] ExitIcon
+		internal OtfLigature[][] ExitIcon
 		{
 			get
 			{
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 				sender.childWindow = ImageSet.InsertServer(address);
 			}
 
-			sender.valuesSet = new ControlStream[containerSet][];
+			sender.valuesSet = new OtfLigature[containerSet][];
 
 			//подтаблица последовательностей символов, содержащая индивидуальные последовательности символов
 			for (int i = 0; i < containerSet; i++)
@@ -100,13 +100,13 @@ namespace Mivoza.Pdf.NetStandard
 				ushort[] optionHandle = new ushort[variableEnabled];
 				OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
 
-				sender.valuesSet[i] = new ControlStream[variableEnabled];
+				sender.valuesSet[i] = new OtfLigature[variableEnabled];
 
 				for (int j = 0; j < variableEnabled; j++)
 				{
 					//последовательность лигатур
 					long inputAddress = address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
-					sender.valuesSet[i][j] = ControlStream.InsertServer(address);
+					sender.valuesSet[i][j] = OtfLigature.Read(address);
 				}
 			}
 
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
 					int containerSet = childWindow.AllocateMemory(address[i]);
 					if (containerSet >= 0 && containerSet < valuesSet.Length)
 					{
-						ControlStream[] instance = valuesSet[containerSet];
+						OtfLigature[] instance = valuesSet[containerSet];
 
 						bool isSubstituted = false;
 
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.NetStandard
 							//проверяем на точное совпадение лигатуру (кроме первого символов), добавляем в случае совпадения и переходим далее
 							int userMethod = 0;
 							int sessionAddress = i + 1;
-							while (sessionAddress < address.Length && userMethod < instance[j].TestDialog.Length)
+							while (sessionAddress < address.Length && userMethod < instance[j].ComponentGlyphs.Length)
 							{
-								if (address[sessionAddress] != instance[j].TestDialog[userMethod])
+								if (address[sessionAddress] != instance[j].ComponentGlyphs[userMethod])
 								{
 									break;
 								}
@@ -145,12 +145,12 @@ namespace Mivoza.Pdf.NetStandard
 								userMethod++;
 							}
 
-							if (userMethod == instance[j].TestDialog.Length)
+							if (userMethod == instance[j].ComponentGlyphs.Length)
 							{
 								//Match
 								isSubstituted = true;
 
-								data.Add(instance[j].ListAddin);
+								data.Add(instance[j].LigatureGlyph);
 								i += userMethod;
 
 								break;

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class DatabaseStack : ConnectionScope
+    internal class DatabaseStack : OtfChainingContextPositioning
     {
         private ImageSet[] category;
         private ImageSet[] logDisposed;
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public override string DisablePlugin()
+        public override string GetLookupName()
         {
             return "Chaining context lookup - format 3";
         }
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.NetStandard
                 case 5: return PcitureDesigner.InsertServer(address);
                 case 6: return PageSettings.InsertServer(address);
                 case 7: return FunctionEventArgs.InsertServer(address, previousAddress);
-                case 8: return ConnectionScope.InsertServer(address, previousAddress);
+                case 8: return OtfChainingContextPositioning.Read(address, previousAddress);
             }
 
             return null;
@@ -435,7 +435,7 @@ namespace Mivoza.Pdf.NetStandard
                         table.rootFilter[i] = FunctionEventArgs.InsertServer(address, outputMap);
                         continue;
                     case 8:
-                        table.rootFilter[i] = ConnectionScope.InsertServer(address, outputMap);
+                        table.rootFilter[i] = OtfChainingContextPositioning.Read(address, outputMap);
                         continue;
                     case 9:
                         ushort extensionType;
@@ -913,8 +913,8 @@ namespace Mivoza.Pdf.NetStandard
     internal class StreamStack : OtfTable
     {
         private ushort userDataHandle;
-        private ConditionLayout propStoreHeader;
-        private ConditionLayout variableHandle;
+        private OtfValueRecord propStoreHeader;
+        private OtfValueRecord variableHandle;
 
         public StreamStack()
         {}
@@ -930,12 +930,12 @@ namespace Mivoza.Pdf.NetStandard
 
             if (outputMap != 0)
             {
-                record.propStoreHeader = ConditionLayout.InsertServer(address);
+                record.propStoreHeader = OtfValueRecord.Read(address);
             }
 
             if (containerSet != 0)
             {
-                record.variableHandle = ConditionLayout.InsertServer(address);
+                record.variableHandle = OtfValueRecord.Read(address);
             }
 
             return record;

@@ -4,13 +4,13 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// Writes data through a Flate codec into a stream: compressed data when the mode is
-    /// ActivityLayout.address, decompressed data when it is ActivityLayout.previousAddress.
+    /// FlateCodecMode.address, decompressed data when it is FlateCodecMode.previousAddress.
     /// </summary>
     internal class LineAttribute
     {
         private BufferedStreamCodec codec;
 
-        internal LineAttribute(Stream stream, ActivityLayout mode, AssemblyEventArgs level)
+        internal LineAttribute(Stream stream, FlateCodecMode mode, FlateCompressionLevel level)
         {
             codec = new BufferedStreamCodec(stream, mode, level);
         }

@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (result != null)
             {
-                var writer = new ConfigDictionary(0, outputStream, new PcitureCollection(), false);
+                var writer = new SaveContext(0, outputStream, new PcitureCollection(), false);
 
                 result.Save(writer, 0);
 
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            var writer = new ConfigDictionary(0, outputStream, new PcitureCollection(), false);
+            var writer = new SaveContext(0, outputStream, new PcitureCollection(), false);
 
             result.Save(writer, 0);
 
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (service.EditProcess.ContainsKey(gState.FontDictionary))
                 {
-                    List<PdfTextGlyph> glyphs = service.EditProcess[gState.FontDictionary].ListMemory(rawData);
+                    List<PdfTextGlyph> glyphs = service.EditProcess[gState.FontDictionary].DecodeGlyphs(rawData);
 
                     for (int i = 0; i < glyphs.Count; i++)
                     {

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class MenuHelper : OtfTable
 	{
-		private ClientCollection keywordsInstance;
+		private OtfFeatureTag keywordsInstance;
 		private ushort managerMap = 0;														//смещение относительно начала таблицы
 		private TreeNodeScope rootGenerator = null;											//информация о слое
 
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal ClientCollection NavigateMemory
+		internal OtfFeatureTag NavigateMemory
 		{
 			get
 			{
@@ -60,15 +60,15 @@ namespace Mivoza.Pdf.NetStandard
 				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
 			}
 
-			sender.keywordsInstance = (ClientCollection)(OtfTable.ExitNetwork(address, ref sender.isValid));
+			sender.keywordsInstance = (OtfFeatureTag)(OtfTable.ExitNetwork(address, ref sender.isValid));
 			sender.managerMap = OtfTable.PublishDevice(address, ref sender.isValid);
 
 			//если таблица необходима - осуществляем переход для прочтения структуры
-			if ((sender.keywordsInstance == ClientCollection.namesCollection && containerSet.EnableVerticalGlyphs) ||
-				(sender.keywordsInstance == ClientCollection.childUri && containerSet.EnableSmallCapsForUppercase) ||
-				(sender.keywordsInstance == ClientCollection.filterMap && containerSet.EnableSmallCapsForLowercase) ||
-				(sender.keywordsInstance == ClientCollection.wrapper && containerSet.EnableOldStyleFigures) ||
-				(sender.keywordsInstance == ClientCollection.versionPosition && containerSet.EnableStandardLigatures))
+			if ((sender.keywordsInstance == OtfFeatureTag.Vert && containerSet.EnableVerticalGlyphs) ||
+				(sender.keywordsInstance == OtfFeatureTag.C2sc && containerSet.EnableSmallCapsForUppercase) ||
+				(sender.keywordsInstance == OtfFeatureTag.Smcp && containerSet.EnableSmallCapsForLowercase) ||
+				(sender.keywordsInstance == OtfFeatureTag.Onum && containerSet.EnableOldStyleFigures) ||
+				(sender.keywordsInstance == OtfFeatureTag.Liga && containerSet.EnableStandardLigatures))
 			{
 				//сохраняем позицию для возврата после действия
 				long currentAddress = address.Position;

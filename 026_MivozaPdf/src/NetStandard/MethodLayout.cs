@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.NetStandard
 					case 8:
 						break;
 					case 1:
-						sender.rootFilter[i] = ConnectionDesigner.InsertServer(address);
+						sender.rootFilter[i] = OtfSingleSubstitution.Read(address);
 						break;
 					case 2:
-						sender.rootFilter[i] = DeploymentSettings.InsertServer(address);
+						sender.rootFilter[i] = OtfMultipleSubstitution.Read(address);
 						break;
 					case 3:
 						sender.rootFilter[i] = MethodInfo.InsertServer(address);
@@ -62,10 +62,10 @@ namespace Mivoza.Pdf.NetStandard
 						sender.rootFilter[i] = ImageOptions.InsertServer(address);
 						break;
 					case 5:
-						sender.rootFilter[i] = ActivatorQueue.InsertServer(address, outputMap);
+						sender.rootFilter[i] = OtfContextSubstitution.Read(address, outputMap);
 						break;
 					case 6:
-						sender.rootFilter[i] = BitmapList.InsertServer(address, outputMap);
+						sender.rootFilter[i] = OtfChainingContextSubstitution.Read(address, outputMap);
 						break;
 					case 7:
 						ushort usedFormat;

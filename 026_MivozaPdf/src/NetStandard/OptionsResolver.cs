@@ -298,11 +298,11 @@ namespace Mivoza.Pdf.NetStandard
             var length = 0;
             var numberCount = 0;
             var number = new ushort[128];
-            var tokenizer = new AssistantTree(lexer);
+            var tokenizer = new PdfLexer(lexer);
             var tokenType = PackageDictionary.captionAvailable;
             while (!endOfFile)
             {
-                length = tokenizer.UpdateAction(bytes, out tokenType);
+                length = tokenizer.ReadToken(bytes, out tokenType);
                 if (length < 0 || tokenType == PackageDictionary.captionAvailable)
                 {
                     endOfFile = true;

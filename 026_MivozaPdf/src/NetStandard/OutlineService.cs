@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Decoders are cached per font dictionary and built only once.
                 if (!context.EditProcess.ContainsKey(previousGraphicsState.FontDictionary))
                 {
-                    context.EditProcess[previousGraphicsState.FontDictionary] = new ControlToken(previousGraphicsState.FontDictionary, context.BuildNetwork);
+                    context.EditProcess[previousGraphicsState.FontDictionary] = new FontTextDecoder(previousGraphicsState.FontDictionary, context.BuildNetwork);
                 }
 
                 if (context.SortQueue.EnableExtendedInformation)
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Metrics are cached only when they could be built. Without them,
                         // fragments get no boxes or text.
-                        PdfFontMetrics symbolContainer = PdfFontMetrics.FromDictionaries(previousGraphicsState.FontDictionary, context.EditProcess[previousGraphicsState.FontDictionary].JoinResource);
+                        PdfFontMetrics symbolContainer = PdfFontMetrics.FromDictionaries(previousGraphicsState.FontDictionary, context.EditProcess[previousGraphicsState.FontDictionary].Encoding);
                         if (symbolContainer != null)
                         {
                             context.ProcessSymbol[previousGraphicsState.FontDictionary] = symbolContainer;
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     if (context.EditProcess.ContainsKey(previousGraphicsState.FontDictionary))
                     {
-                        ControlToken processToken = context.EditProcess[previousGraphicsState.FontDictionary];
+                        FontTextDecoder processToken = context.EditProcess[previousGraphicsState.FontDictionary];
                         if (context.SortQueue.EnableExtendedInformation)
                         {
                             // The text array mixes strings and numbers. Each number shifts the
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosString objectOperand = array[i] as PdfCosString;
                                 if (objectOperand != null)
                                 {
-                                    List<PdfTextGlyph> glyphConfiguration = processToken.ListMemory(objectOperand.BinaryValue);
+                                    List<PdfTextGlyph> glyphConfiguration = processToken.DecodeGlyphs(objectOperand.BinaryValue);
                                     for (int j = 0; j < glyphConfiguration.Count; j++)
                                     {
                                         glyphConfiguration[j].GlyphCorners[0].X = glyphDisplacementAcum;
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.NetStandard
                                 PdfCosString objectOperand = array[i] as PdfCosString;
                                 if (objectOperand != null)
                                 {
-                                    var gcp = processToken.CloseBitmap(objectOperand.BinaryValue);
+                                    var gcp = processToken.DecodeText(objectOperand.BinaryValue);
                                     builder.Append(gcp);
                                 }
                             }
@@ -417,10 +417,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (serializer.EditProcess.ContainsKey(state.FontDictionary))
                 {
-                    ControlToken processToken = serializer.EditProcess[state.FontDictionary];
+                    FontTextDecoder processToken = serializer.EditProcess[state.FontDictionary];
                     if (serializer.SortQueue.EnableExtendedInformation)
                     {
-                        List<PdfTextGlyph> glyphConfiguration = processToken.ListMemory(stringValue);
+                        List<PdfTextGlyph> glyphConfiguration = processToken.DecodeGlyphs(stringValue);
                         PdfMatrix matrix = new PdfMatrix(state.CTM);
                         matrix.Multiply(state.Tm);
                         PdfPoint transformedFontSize = matrix.GetScaleFactor();
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        string value = processToken.CloseBitmap(stringValue);
+                        string value = processToken.DecodeText(stringValue);
                         dataEnabled.Add(value);
                     }
                 }

@@ -10,7 +10,7 @@ internal class PageScope : OtfTable
 
 	private ushort previousAddress;
 
-	private BuilderTree[] childUrl;
+	private OtfBitmapSize[] childUrl;
 
 	internal PageScope()
 	{
@@ -34,10 +34,10 @@ internal class PageScope : OtfTable
 			pageScope.isValid = false;
 			tableCount = (uint)Math.Max(0L, remaining);
 		}
-		pageScope.childUrl = new BuilderTree[tableCount];
+		pageScope.childUrl = new OtfBitmapSize[tableCount];
 		for (int i = 0; i < tableCount; i++)
 		{
-			pageScope.childUrl[i] = BuilderTree.InsertServer(address, 0u, (uint)position);
+			pageScope.childUrl[i] = OtfBitmapSize.Read(address, 0u, (uint)position);
 		}
 		return pageScope;
 	}
@@ -48,9 +48,9 @@ internal class PageScope : OtfTable
 		outputMap = 0;
 		for (int i = 0; i < childUrl.Length; i++)
 		{
-			if (childUrl[i].ClearStream <= address && address <= childUrl[i].SplitSolution)
+			if (childUrl[i].StartGlyphIndex <= address && address <= childUrl[i].EndGlyphIndex)
 			{
-				ResourceStack[] cleanCommand = childUrl[i].CleanCommand;
+				ResourceStack[] cleanCommand = childUrl[i].IndexSubtables;
 				for (int j = 0; j < cleanCommand.Length; j++)
 				{
 					if (cleanCommand[j].SortAddin <= address && address <= cleanCommand[j].ListToolbar)

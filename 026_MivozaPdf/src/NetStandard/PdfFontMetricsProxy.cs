@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
             set
             {
                 this.encoding = value;
-                this.halveDefaultWidth = this.encoding is AssistantScope;
+                this.halveDefaultWidth = this.encoding is TwoByteCMapEncoding;
             }
         }
 

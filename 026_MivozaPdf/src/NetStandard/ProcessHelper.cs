@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void ViewMenu(Stream stream, string tag, PdfCosDictionary properties)
 		{
 			Write(stream, tag + " ");
-			properties.Save(new ConfigDictionary(0, stream, new PcitureCollection(), false), 0);
+			properties.Save(new SaveContext(0, stream, new PcitureCollection(), false), 0);
 			Write(stream, " BDC\n");
 		}
 

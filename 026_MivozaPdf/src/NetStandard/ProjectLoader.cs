@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class ProjectLoader : ResourceResolver
     {
         private uint pathCache;
-        private CommandStream namesMap;
+        private OtfBigGlyphMetrics namesMap;
 
         internal ProjectLoader()
         {
@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             var instance = new ProjectLoader();
             instance.pathCache = ExitNetwork(address, ref instance.isValid);
-            instance.namesMap = CommandStream.InsertServer(address, 0U);
+            instance.namesMap = OtfBigGlyphMetrics.Read(address, 0U);
             return instance;
         }
 

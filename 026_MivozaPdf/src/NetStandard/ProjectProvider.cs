@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class ProjectProvider : ResourceResolver
     {
         private uint pathCache;
-        private CommandStream namesMap;
+        private OtfBigGlyphMetrics namesMap;
         private ushort[] variableSet;
 
         internal ProjectProvider()
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             var instance = new ProjectProvider();
             instance.pathCache = ExitNetwork(address, ref instance.isValid);
-            instance.namesMap = CommandStream.InsertServer(address, 0U);
+            instance.namesMap = OtfBigGlyphMetrics.Read(address, 0U);
             var size = ExitNetwork(address, ref instance.isValid);
             var available = Math.Max(0L, address.Length - address.Position) / 2;
             if (size > available)

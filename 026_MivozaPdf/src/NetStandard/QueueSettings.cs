@@ -4,7 +4,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Canonical composition pairs for the normaliser in DeploymentStream, from the runtime's
+    /// Canonical composition pairs for the normaliser in UnicodeNormalizer, from the runtime's
     /// Unicode data. Every character that composes gets an index through idHandle (page row) and
     /// parentWindow (row, offset), or -1:
     /// [0, containerSet) first characters of several pairs (row of address);

@@ -30,7 +30,7 @@ internal class QueueType : OtfTable
 		return queueType;
 	}
 
-	internal byte[] NavigateWindow(uint address, ushort previousAddress, out Memory outputMap, out CommandStream containerSet)
+	internal byte[] NavigateWindow(uint address, ushort previousAddress, out Memory outputMap, out OtfBigGlyphMetrics containerSet)
 	{
 		outputMap = null;
 		containerSet = null;
@@ -44,7 +44,7 @@ internal class QueueType : OtfTable
 			data = ReadData(ref isValid);
 			break;
 		case 18:
-			containerSet = CommandStream.InsertServer(idList, 0u);
+			containerSet = OtfBigGlyphMetrics.Read(idList, 0u);
 			data = ReadData(ref isValid);
 			break;
 		case 19:

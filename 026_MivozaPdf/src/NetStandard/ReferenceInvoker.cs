@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ReferenceInvoker : BitmapList
+	internal class ReferenceInvoker : OtfChainingContextSubstitution
 	{
 		private ImageSet childWindow;
 
@@ -98,19 +98,19 @@ namespace Mivoza.Pdf.NetStandard
 			return glyphs.ToArray();
 		}
 
-		public override string DisablePlugin()
+		public override string GetLookupName()
 		{
 			return "Chaining context lookup - format 1";
 		}
 
 		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
 		{
-			System.Collections.ICollection lookups = this.InsertAssistant.FreeDialog.RegisterServer as System.Collections.ICollection;
+			System.Collections.ICollection lookups = this.OwnerTable.FreeDialog.Lookups as System.Collections.ICollection;
 			if (lookups != null && lookupIndex >= lookups.Count)
 			{
 				return glyph;
 			}
-			MethodLayout lookup = this.InsertAssistant.FreeDialog.RegisterServer[lookupIndex] as MethodLayout;
+			MethodLayout lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as MethodLayout;
 			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
 		}
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			ReferenceInvoker referenceInvoker = new ReferenceInvoker();
-			referenceInvoker.pathToken = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+			referenceInvoker.subtableFormat = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
 			ushort coverageOffset = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
 			ushort ruleSetCount = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
 			ushort[] ruleSetOffsets = new ushort[ruleSetCount];

@@ -5,7 +5,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Canonical combining classes for the normaliser in DeploymentStream, by 256-character page:
+    /// Canonical combining classes for the normaliser in UnicodeNormalizer, by 256-character page:
     /// previousAddress gives each page's row in address, or -1 for a page without combining
     /// marks. The values are ranks that keep the order and equality of the Unicode classes; they
     /// are found by letting the runtime's normaliser reorder pairs of marks.

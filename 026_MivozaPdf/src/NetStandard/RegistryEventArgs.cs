@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class RegistryEventArgs : IconLoader
 	{
-		private ConditionLayout[] keywordsSet;
+		private OtfValueRecord[] keywordsSet;
 
 		internal RegistryEventArgs()
 		{
@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.NetStandard
 			ushort coverageOffset = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
 			registryEventArg.handlerEnabled = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
 			ushort valueCount = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
-			registryEventArg.keywordsSet = new ConditionLayout[valueCount];
+			registryEventArg.keywordsSet = new OtfValueRecord[valueCount];
 			for (ushort i = 0; i < valueCount; i = (ushort)(i + 1))
 			{
-				registryEventArg.keywordsSet[i] = ConditionLayout.InsertServer(address);
+				registryEventArg.keywordsSet[i] = OtfValueRecord.Read(address);
 			}
 			if (coverageOffset > 0)
 			{

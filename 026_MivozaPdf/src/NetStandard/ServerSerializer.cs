@@ -17,7 +17,7 @@ internal class ServerSerializer
   /// Keyed by PdfCosDictionary reference, so one cached entry is reused each time the same
   /// dictionary object appears.
   /// </summary>
-  private Dictionary<PdfCosDictionary, ControlToken> variableEnabled;
+  private Dictionary<PdfCosDictionary, FontTextDecoder> variableEnabled;
   private Dictionary<PdfCosDictionary, PdfFontMetrics> parentContainer;
   private PdfEncodingCollection idHandle;
   private PdfTextExtractionOptions parentWindow;
@@ -25,7 +25,7 @@ internal class ServerSerializer
   internal ServerSerializer(PdfCosDictionary address)
   {
     containerSet = address;
-    variableEnabled = new Dictionary<PdfCosDictionary, ControlToken>();
+    variableEnabled = new Dictionary<PdfCosDictionary, FontTextDecoder>();
     parentContainer = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
     // Extraction options start from their defaults, and the setter may replace them; the encoding
     // collection starts unset.
@@ -38,7 +38,7 @@ internal class ServerSerializer
     set => containerSet = value;
   }
 
-  internal Dictionary<PdfCosDictionary, ControlToken> EditProcess => variableEnabled;
+  internal Dictionary<PdfCosDictionary, FontTextDecoder> EditProcess => variableEnabled;
 
   internal Dictionary<PdfCosDictionary, PdfFontMetrics> ProcessSymbol => parentContainer;
 

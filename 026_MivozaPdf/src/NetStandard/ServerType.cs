@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.NetStandard
             int count = 0;
             for (int i = 0; i < name.Length; i++)
             {
-                if (name[i] == '#' && i + 2 < name.Length && AssistantTree.JoinResource(name[i + 1]) && AssistantTree.JoinResource(name[i + 2]))
+                if (name[i] == '#' && i + 2 < name.Length && PdfLexer.IsHexDigit(name[i + 1]) && PdfLexer.IsHexDigit(name[i + 2]))
                 {
-                    bytes[count++] = (byte)(AssistantTree.ListMemory(name[i + 1]) * 16 + AssistantTree.ListMemory(name[i + 2]));
+                    bytes[count++] = (byte)(PdfLexer.HexDigitValue(name[i + 1]) * 16 + PdfLexer.HexDigitValue(name[i + 2]));
                     i += 2;
                 }
                 else

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
             // After this seek the stream sits past the subtable, not after this record. The caller
             // must re-seek if it expects the stream to be back after the record.
             var num = address.Seek(outputMap + (long)instance.childKeywords, System.IO.SeekOrigin.Begin);
-            instance.wrapperMap = ActionHelper.InsertServer(address, 0);
+            instance.wrapperMap = ActionHelper.Read(address, 0);
             return instance;
         }
     }

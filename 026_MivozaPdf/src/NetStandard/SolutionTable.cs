@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.NetStandard
 		private UInt16 syncObjectInstance;
 		private UInt16 lineAvailable;
 
-		private DeploymentScope childMessage;
+		private OtfScriptList childMessage;
 		private ResourceContext currentKeywords;
-		private BuilderSite rootVersion;
+		private OtfLookupList rootVersion;
 
 		#endregion
 
@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.NetStandard
 		internal ushort SearchControl { get { return this.syncObjectInstance; } set { this.syncObjectInstance = value; } }
 		internal ushort FormatSelection { get { return this.lineAvailable; } set { this.lineAvailable = value; } }
 
-		internal DeploymentScope ShowReference { get { return this.childMessage; } set { this.childMessage = value; } }
+		internal OtfScriptList ShowReference { get { return this.childMessage; } set { this.childMessage = value; } }
 		internal ResourceContext ReduceAssembly { get { return this.currentKeywords; } set { this.currentKeywords = value; } }
-		internal BuilderSite FreeDialog { get { return this.rootVersion; } set { this.rootVersion = value; } }
+		internal OtfLookupList FreeDialog { get { return this.rootVersion; } set { this.rootVersion = value; } }
 
 		internal static SolutionTable InsertServer(Stream address, UInt32 previousAddress, PdfTrueTypeFontFeatures outputMap)
 		{
@@ -54,13 +54,13 @@ namespace Mivoza.Pdf.NetStandard
 			d.lineAvailable = OtfTable.PublishDevice(address, ref d.isValid);
 
 			long currentKeywords = address.Seek(y + d.propStoreHandle, SeekOrigin.Begin);
-			d.childMessage = DeploymentScope.InsertServer(address, 0);
+			d.childMessage = OtfScriptList.Read(address, 0);
 
 			long rootVersion = address.Seek(y + d.syncObjectInstance, SeekOrigin.Begin);
 			d.currentKeywords = ResourceContext.InsertServer(address, 0, outputMap);
 
 			long userContext = address.Seek(y + d.lineAvailable, SeekOrigin.Begin);
-			d.rootVersion = BuilderSite.InsertServer(address, 0, null, d);
+			d.rootVersion = OtfLookupList.Read(address, 0, null, d);
 
 			return d;
 		}

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Serializes COS operands and inline-image dictionaries straight into the output content
         /// stream.
         /// </summary>
-        private ConfigDictionary objectWriter;
+        private SaveContext objectWriter;
         private PdfCosDictionary xObjects;
         private PdfCosDictionary fonts;
         private PdfCosDictionary colorSpaces;
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
         internal StoreAttribute(PdfContentStreamContainer container, PdfGraphicsState initialState, byte[] buffer) : base(container, initialState, buffer)
         {
             this.contentStream = new PdfBlockStream();
-            objectWriter = new ConfigDictionary(0, this.contentStream, new PcitureCollection(), false);
+            objectWriter = new SaveContext(0, this.contentStream, new PcitureCollection(), false);
             this.layerDepth = 0;
             this.insideText = false;
             xObjects = new PdfCosDictionary();

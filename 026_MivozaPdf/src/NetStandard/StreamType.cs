@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Array of value mappings.
         /// </summary>
-        private ControlInvoker[] mappings;
+        private OtfAxisValueMap[] mappings;
 
         internal StreamType()
         {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets or sets array of value mappings.
         /// </summary>
-        internal ControlInvoker[] AllocateStub
+        internal OtfAxisValueMap[] AllocateStub
         {
             get
             {
@@ -64,10 +64,10 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             StreamType.mappingCount = OtfTable.PublishDevice(stream, ref StreamType.isValid);
-            StreamType.mappings = new ControlInvoker[StreamType.mappingCount];
+            StreamType.mappings = new OtfAxisValueMap[StreamType.mappingCount];
             for (int i = 0; i < StreamType.mappingCount; i++)
             {
-                StreamType.mappings[i] = ControlInvoker.InsertServer(stream, 0);
+                StreamType.mappings[i] = OtfAxisValueMap.Read(stream, 0);
             }
 
             return StreamType;

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class SymbolManager : IconLoader
 	{
-		private ConditionLayout parentData;
+		private OtfValueRecord parentData;
 
 		internal SymbolManager()
 		{
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 			symbolManager.pathToken = OtfTable.PublishDevice(address, ref symbolManager.isValid);
 			ushort coverageOffset = OtfTable.PublishDevice(address, ref symbolManager.isValid);
 			symbolManager.handlerEnabled = OtfTable.PublishDevice(address, ref symbolManager.isValid);
-			symbolManager.parentData = ConditionLayout.InsertServer(address);
+			symbolManager.parentData = OtfValueRecord.Read(address);
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool xrefFormatDetected;
         private bool usesXrefStreams;
         private List<PdfCosStream> trailers;
-        private BuilderScope catalog;
+        private CatalogDictionary catalog;
         private PdfCosDictionary optionalContent;
         private PdfCosDictionary acroForm;
         private PdfCosDictionaryContainer documentInfo;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
-            catalog = new BuilderScope(root);
+            catalog = new CatalogDictionary(root);
             catalog.NavigateFile = root.NavigateFile;
             catalog.OriginalObjectNumber = root.NavigateFile;
             xrefEntries[root.NavigateFile].ReferencedObject = catalog;
@@ -1123,7 +1123,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     long originalNumber = (page as PdfCosDictionaryContainer)
                         .OriginalObjectNumber;
-                    page = ActionService.AllocateNode(page);
+                    page = PageDictionaryCopier.CopyPage(page);
                     (page as PdfCosDictionaryContainer).OriginalObjectNumber =
                         originalNumber;
                     ResolveReferences(page, true, true);
@@ -1454,7 +1454,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal BuilderScope RemoveContext
+        internal CatalogDictionary RemoveContext
         {
             get
             {
@@ -1724,7 +1724,7 @@ namespace Mivoza.Pdf.NetStandard
         private bool ReadXrefTable(byte[] data, int shift)
         {
             PackageDictionary token = PackageDictionary.currentName;
-            int length = parser.Parser.UpdateAction(data, out
+            int length = parser.Parser.ReadToken(data, out
                 token);
             if (token != PackageDictionary.currentName)
             {
@@ -1732,20 +1732,20 @@ namespace Mivoza.Pdf.NetStandard
             }
             for (; ; )
             {
-                parser.Parser.AddDialog();
+                parser.Parser.SkipWhitespace();
                 int next = reader.Peek();
                 if ((next < 48) || (next > 57))
                 {
                     break;
                 }
-                length = parser.Parser.UpdateAction(data, out
+                length = parser.Parser.ReadToken(data, out
                     token);
                 if (token != 0)
                 {
                     return false;
                 }
                 int first = (int)DialogToken.CloseBitmap(data, 0, length);
-                length = parser.Parser.UpdateAction(data, out
+                length = parser.Parser.ReadToken(data, out
                     token);
                 if (token != 0)
                 {
@@ -1760,21 +1760,21 @@ namespace Mivoza.Pdf.NetStandard
                 for (int number = first; number < first
                     + count; number++)
                 {
-                    length = parser.Parser.UpdateAction(data, out
+                    length = parser.Parser.ReadToken(data, out
                         token);
                     if (token != 0)
                     {
                         return false;
                     }
                     long entryOffset = (long)DialogToken.CloseBitmap(data, 0, length);
-                    length = parser.Parser.UpdateAction(data, out
+                    length = parser.Parser.ReadToken(data, out
                         token);
                     if (token != 0)
                     {
                         return false;
                     }
                     int generation = (int)DialogToken.CloseBitmap(data, 0, length);
-                    length = parser.Parser.UpdateAction(data, out
+                    length = parser.Parser.ReadToken(data, out
                         token);
                     char type = (char)data[0];
                     if ((entryOffset == 0) && (generation == 65535) && (type ==
@@ -1789,12 +1789,12 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            length = parser.Parser.UpdateAction(data, out token);
+            length = parser.Parser.ReadToken(data, out token);
             if (token != PackageDictionary.parentContainer)
             {
                 return false;
             }
-            length = parser.Parser.UpdateAction(data, out token);
+            length = parser.Parser.ReadToken(data, out token);
             if (token != PackageDictionary.nextGenerator)
             {
                 return false;
@@ -2022,14 +2022,14 @@ namespace Mivoza.Pdf.NetStandard
             PackageDictionary token = PackageDictionary.parentUrl;
             for (int i = 0; i < count; i++)
             {
-                int length = streamParser.Parser.UpdateAction(buffer, out
+                int length = streamParser.Parser.ReadToken(buffer, out
                     token);
                 if (token == 0)
                 {
                     numbers[i] = (int)DialogToken.CloseBitmap(buffer, 0,
                         length);
                 }
-                length = streamParser.Parser.UpdateAction(buffer, out
+                length = streamParser.Parser.ReadToken(buffer, out
                     token);
                 if (token == 0)
                 {
@@ -2342,7 +2342,7 @@ namespace Mivoza.Pdf.NetStandard
             do
             {
                 tokenPosition = reader.Position;
-                length = parser.Parser.UpdateAction(buffer, out
+                length = parser.Parser.ReadToken(buffer, out
                     token);
                 if (token == 0)
                 {
@@ -2459,7 +2459,7 @@ namespace Mivoza.Pdf.NetStandard
             long dataStart = 0L;
             PdfCosDictionary result = null;
             PackageDictionary token;
-            parser.Parser.UpdateAction(buffer, out token);
+            parser.Parser.ReadToken(buffer, out token);
             string subtype;
             if (token == PackageDictionary.nextGenerator)
             {
@@ -2490,7 +2490,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
             long position = parser.Stream.Position;
-            parser.Parser.UpdateAction(buffer, out token);
+            parser.Parser.ReadToken(buffer, out token);
             if ((token == 0) && (result != null))
             {
                 parser.Stream.Position = position;
@@ -2500,7 +2500,7 @@ namespace Mivoza.Pdf.NetStandard
                 .parentWindow) && (token != PackageDictionary.pathToken) && (token !=
                 PackageDictionary.captionAvailable))
             {
-                parser.Parser.UpdateAction(buffer, out token);
+                parser.Parser.ReadToken(buffer, out token);
             }
             if (token == PackageDictionary.uriList)
             {
@@ -2517,7 +2517,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (streamLength > 0L)
                 {
                     reader.Position = dataStart + streamLength;
-                    parser.Parser.UpdateAction(buffer, out token);
+                    parser.Parser.ReadToken(buffer, out token);
                     if (token != PackageDictionary.versionCount)
                     {
                         reader.Position = dataStart;
@@ -2554,7 +2554,7 @@ namespace Mivoza.Pdf.NetStandard
             if (rootReference != null)
             {
                 PdfXrefEntry entry = HideImage[rootReference.ObjectNumber];
-                catalog = new BuilderScope(entry.ReferencedObject as PdfCosDictionary);
+                catalog = new CatalogDictionary(entry.ReferencedObject as PdfCosDictionary);
             }
         }
     }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 		private TiffCompression _compression;
 		private PathEditor _photometricInterpretation;
 		private int _sampleFormat;
-		private BitmapProvider _stream;
+		private BinaryFieldReader _stream;
 		private Dictionary<StubInvoker, DialogDictionary> _streamObjects;
 		private uint[] _stripOffsets;
 		private uint[] _stripByteCounts;
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Constructors
 
-		internal TiffCodec(BitmapProvider provider, bool readLazy)
+		internal TiffCodec(BinaryFieldReader provider, bool readLazy)
 		{
 			_stream = provider;
 			_readLazy = readLazy;
@@ -235,16 +235,16 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						_stream.OpenEditor.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
 						for (int i = 0; i < stripOffsets.Length; i++)
 						{
 							if (stripOffsetsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
 							{
-								stripOffsets[i] = _stream.CloneBuilder();
+								stripOffsets[i] = _stream.ReadUInt32();
 							}
 							else
 							{
-								stripOffsets[i] = _stream.CloseBitmap();
+								stripOffsets[i] = _stream.ReadUInt16();
 							}
 						}
 					}
@@ -262,16 +262,16 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						_stream.OpenEditor.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
 						for (int i = 0; i < stripByteCounts.Length; i++)
 						{
 							if (stripByteCountsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
 							{
-								stripByteCounts[i] = _stream.CloneBuilder();
+								stripByteCounts[i] = _stream.ReadUInt32();
 							}
 							else
 							{
-								stripByteCounts[i] = _stream.CloseBitmap();
+								stripByteCounts[i] = _stream.ReadUInt16();
 							}
 						}
 					}
@@ -290,8 +290,8 @@ namespace Mivoza.Pdf.NetStandard
 
 						var data = new byte[(int)stripByteCounts[i]];
 
-						_stream.OpenEditor.Seek(stripOffsets[i], SeekOrigin.Begin);
-						if (_stream.OpenEditor.Read(data, 0, data.Length) != data.Length)
+						_stream.BaseStream.Seek(stripOffsets[i], SeekOrigin.Begin);
+						if (_stream.BaseStream.Read(data, 0, data.Length) != data.Length)
 						{
 							return;
 						}
@@ -322,16 +322,16 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						_stream.OpenEditor.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
 						for (int i = 0; i < _stripOffsets.Length; i++)
 						{
 							if (stripOffsetsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
 							{
-								_stripOffsets[i] = _stream.CloneBuilder();
+								_stripOffsets[i] = _stream.ReadUInt32();
 							}
 							else
 							{
-								_stripOffsets[i] = _stream.CloseBitmap();
+								_stripOffsets[i] = _stream.ReadUInt16();
 							}
 						}
 					}
@@ -350,16 +350,16 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					else
 					{
-						_stream.OpenEditor.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
 						for (int i = 0; i < _stripByteCounts.Length; i++)
 						{
 							if (stripByteCountsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
 							{
-								_stripByteCounts[i] = _stream.CloneBuilder();
+								_stripByteCounts[i] = _stream.ReadUInt32();
 							}
 							else
 							{
-								_stripByteCounts[i] = _stream.CloseBitmap();
+								_stripByteCounts[i] = _stream.ReadUInt16();
 							}
 						}
 					}
@@ -387,8 +387,8 @@ namespace Mivoza.Pdf.NetStandard
 
 					var data = new byte[(int)_stripByteCounts[i]];
 
-					_stream.OpenEditor.Seek(_stripOffsets[i], SeekOrigin.Begin);
-					if (_stream.OpenEditor.Read(data, 0, data.Length) != data.Length)
+					_stream.BaseStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
+					if (_stream.BaseStream.Read(data, 0, data.Length) != data.Length)
 					{
 						return;
 					}
@@ -409,26 +409,26 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				_colorMapData = new byte[colorMapStreamObject.ExitActivity];
 				int maxI = colorMapStreamObject.ExitActivity / 3;
-				_stream.OpenEditor.Seek(colorMapStreamObject.OpenEditor, SeekOrigin.Begin);
+				_stream.BaseStream.Seek(colorMapStreamObject.OpenEditor, SeekOrigin.Begin);
 
 				var buffer = new byte[2];
 				for (int i = 0; i < maxI; i++)
 				{
-					int read = _stream.OpenEditor.Read(buffer, 0, 2);
+					int read = _stream.BaseStream.Read(buffer, 0, 2);
 					int val = (256 * buffer[0] + buffer[1]);
 					_colorMapData[3 * i] = val > 255 ? (byte)((255 * val / 65535.0) + 0.5) : (byte)(val);
 				}
 
 				for (int i = 0; i < maxI; i++)
 				{
-					int read = _stream.OpenEditor.Read(buffer, 0, 2);
+					int read = _stream.BaseStream.Read(buffer, 0, 2);
 					int val = (256 * buffer[0] + buffer[1]);
 					_colorMapData[3 * i + 1] = val > 255 ? (byte)((255 * val / 65535.0) + 0.5) : (byte)(val);
 				}
 
 				for (int i = 0; i < maxI; i++)
 				{
-					int read = _stream.OpenEditor.Read(buffer, 0, 2);
+					int read = _stream.BaseStream.Read(buffer, 0, 2);
 					int val = (256 * buffer[0] + buffer[1]);
 					_colorMapData[3 * i + 2] = val > 255 ? (byte)((255 * val / 65535.0) + 0.5) : (byte)(val);
 				}
@@ -448,18 +448,18 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					_stream.OpenEditor.Seek(bitsPerSampleObject.OpenEditor, SeekOrigin.Begin);
+					_stream.BaseStream.Seek(bitsPerSampleObject.OpenEditor, SeekOrigin.Begin);
 					_bitsPerComponent = new uint[bitsPerSampleObject.ExitActivity];
 
 					for (int i = 0; i < bitsPerSampleObject.ExitActivity; i++)
 					{
 						if (bitsPerSampleObject.BatchBuildClient == TemplateInfo.previousAddress)
 						{
-							_bitsPerComponent[i] = _stream.CloseBitmap();
+							_bitsPerComponent[i] = _stream.ReadUInt16();
 						}
 						else
 						{
-							_bitsPerComponent[i] = _stream.CloneBuilder();
+							_bitsPerComponent[i] = _stream.ReadUInt32();
 						}
 					}
 				}
@@ -479,18 +479,18 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					_stream.OpenEditor.Seek(extraSamplesObject.OpenEditor, SeekOrigin.Begin);
+					_stream.BaseStream.Seek(extraSamplesObject.OpenEditor, SeekOrigin.Begin);
 					_fillOrders = new uint[extraSamplesObject.ExitActivity];
 
 					for (int i = 0; i < extraSamplesObject.ExitActivity; i++)
 					{
 						if (extraSamplesObject.BatchBuildClient == TemplateInfo.previousAddress)
 						{
-							_fillOrders[i] = _stream.CloseBitmap();
+							_fillOrders[i] = _stream.ReadUInt16();
 						}
 						else
 						{
-							_fillOrders[i] = _stream.CloneBuilder();
+							_fillOrders[i] = _stream.ReadUInt32();
 						}
 					}
 				}
@@ -573,8 +573,8 @@ namespace Mivoza.Pdf.NetStandard
 			else
 			{
 
-				result = new DatabaseProvider(_stream.OpenEditor, _fillOrders != null ? false : cloneMode);
-				((DatabaseProvider)result).parentUrl += OnDecodeFinished;
+				result = new CallbackDataStream(_stream.BaseStream, _fillOrders != null ? false : cloneMode);
+				((CallbackDataStream)result).DataWriter += OnDecodeFinished;
 			}
 
 			result[PdfNames.Subtype] = PdfNames.Image;
@@ -782,8 +782,8 @@ namespace Mivoza.Pdf.NetStandard
 				PdfCosStream alphaMaskStreamObject = null;
 				if (_readLazy)
 				{
-					alphaMaskStreamObject = new DatabaseProvider(_stream.OpenEditor, cloneMode);
-					((DatabaseProvider)alphaMaskStreamObject).parentUrl += OnDecodeFinishedAlphaMask;
+					alphaMaskStreamObject = new CallbackDataStream(_stream.BaseStream, cloneMode);
+					((CallbackDataStream)alphaMaskStreamObject).DataWriter += OnDecodeFinishedAlphaMask;
 				}
 				else
 				{
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private bool FitsInStream(long offset, long size)
 		{
-			long length = _stream.OpenEditor.Length;
+			long length = _stream.BaseStream.Length;
 			return offset >= 0 && size >= 0 && offset <= length && size <= length - offset;
 		}
 
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		private void OnDecodeFinished(Stream outputStream, ConfigDictionary parameters, long streamOffset)
+		private void OnDecodeFinished(Stream outputStream, SaveContext parameters, long streamOffset)
 		{
 			AttachProject();
 
@@ -876,13 +876,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			rawDataStream = new MemoryStream(dataBuffer);
 
-			LineAttribute stream = new LineAttribute(rawDataStream, ActivityLayout.address, AssemblyEventArgs.parentUrl);
+			LineAttribute stream = new LineAttribute(rawDataStream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
 			int read = 0;
 
 			switch (_compression)
 			{
 				case TiffCompression.Uncompressed:
-					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -909,16 +909,16 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(buffer, 0, read);
 							}
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
-					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
 					break;
 
 				case TiffCompression.AdobeDeflate:
@@ -927,9 +927,9 @@ namespace Mivoza.Pdf.NetStandard
 					byte[] bufferT = null;
 					long len = 0;
 					var ms = new PdfMemoryStream(8388608);
-					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
+					var stream2 = new LineAttribute(ms, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
 
-					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 
 						ms.Position = 0;
@@ -1005,7 +1005,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 
 
@@ -1014,9 +1014,9 @@ namespace Mivoza.Pdf.NetStandard
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
-					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
 					break;
 
 				case TiffCompression.LZW:
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.NetStandard
 
 					int width = Width;
 
-					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
 					{
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
@@ -1117,7 +1117,7 @@ namespace Mivoza.Pdf.NetStandard
 								stream.OrderStream(bufferT, 0, (int)len);
 							}
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 
 					}
@@ -1125,9 +1125,9 @@ namespace Mivoza.Pdf.NetStandard
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
-					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
 					break;
 				case TiffCompression.CCITT1D:
 				case TiffCompression.Group3Fax:
@@ -1208,9 +1208,9 @@ namespace Mivoza.Pdf.NetStandard
 					oStream.Position = 0;
 					CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, false);
 					oStream = (PdfBlockStream)encoder.Encode();
-					oStream = (PdfBlockStream)parameters.UpdateAction.EncryptStream(oStream, (int)streamOffset, 0);
+					oStream = (PdfBlockStream)parameters.SecurityHandler.EncryptStream(oStream, (int)streamOffset, 0);
 
-					oStream.WriteTo(parameters.ExitActivity);
+					oStream.WriteTo(parameters.Output);
 					break;
 
 				case TiffCompression.JPEG:
@@ -1221,7 +1221,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private void OnDecodeFinishedAlphaMask(Stream outputStream, ConfigDictionary parameters, long streamOffset)
+		private void OnDecodeFinishedAlphaMask(Stream outputStream, SaveContext parameters, long streamOffset)
 		{
 			if (_stripOffsets == null)
 			{
@@ -1242,13 +1242,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			rawDataStream = new MemoryStream(dataBuffer);
 
-			LineAttribute stream = new LineAttribute(rawDataStream, ActivityLayout.address, AssemblyEventArgs.parentUrl);
+			LineAttribute stream = new LineAttribute(rawDataStream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
 			int read = 0;
 
 			switch (_compression)
 			{
 				case TiffCompression.Uncompressed:
-					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -1265,16 +1265,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							var totalwriten = stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
-					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
 					break;
 
 				case TiffCompression.AdobeDeflate:
@@ -1283,9 +1283,9 @@ namespace Mivoza.Pdf.NetStandard
 					byte[] bufferT = null;
 					long len = 0;
 					var ms = new PdfMemoryStream(8388608);
-					var stream2 = new LineAttribute(ms, ActivityLayout.previousAddress, AssemblyEventArgs.parentUrl);
+					var stream2 = new LineAttribute(ms, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
 
-					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
@@ -1311,7 +1311,7 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 
 						ms.Position = 0;
@@ -1335,16 +1335,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
-					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
 					break;
 
 				case TiffCompression.LZW:
@@ -1361,7 +1361,7 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					int width = Width;
 
-					parameters.UpdateAction.InitializeEncryptor((int)streamOffset, 0);
+					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (int s = 0; s < _stripOffsets.Length; s++)
 					{
 						rgb[0] = rgb[1] = rgb[2] = rgb[3] = 0;
@@ -1416,16 +1416,16 @@ namespace Mivoza.Pdf.NetStandard
 							rawDataStream.Position = 0;
 							stream.OrderStream(buffer2, 0, k);
 
-							parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
 					stream.FreeSelection();
 					stream.EditProcess();
-					parameters.UpdateAction.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.ExitActivity);
+					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
-					parameters.UpdateAction.FinalizeEncryptor(parameters.ExitActivity);
+					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
 					break;
 
 				case TiffCompression.JPEG:

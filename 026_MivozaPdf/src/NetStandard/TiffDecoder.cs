@@ -28,22 +28,22 @@ namespace Mivoza.Pdf.NetStandard
 
         internal void Initialize(Stream address, long previousAddress, bool outputMap, bool containerSet)
         {
-            BitmapProvider bitmapProvider = null;
+            BinaryFieldReader bitmapProvider = null;
 
             byte firstByte = (byte)address.ReadByte();
             byte secondByte = (byte)address.ReadByte();
 
-            if (firstByte == 0x49 && secondByte == 0x49) bitmapProvider = new FormToken(address);
-            else if (firstByte == 0x4D && secondByte == 0x4D) bitmapProvider = new AssistantConverter(address);
+            if (firstByte == 0x49 && secondByte == 0x49) bitmapProvider = new LittleEndianFieldReader(address);
+            else if (firstByte == 0x4D && secondByte == 0x4D) bitmapProvider = new BigEndianFieldReader(address);
             else throw new TiffDecodeException("Invalid TIFF marker, unknown byte order");
 
-            int marker = bitmapProvider.ListMemory();
+            int marker = bitmapProvider.ReadInt16();
             if (marker != 42) throw new TiffDecodeException(string.Format("Invalid TIFF marker, expected value 42, actual value: {0}", marker));
 
             HashSet<long> visitedOffsets = new HashSet<long>();
             while (true)
             {
-                uint nextIFDOffset = bitmapProvider.CloneBuilder();
+                uint nextIFDOffset = bitmapProvider.ReadUInt32();
 
                 if (nextIFDOffset <= 0) break;
                 if ((previousAddress + nextIFDOffset) >= address.Length) break;
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 long position = address.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
 
-                short entriesCount = bitmapProvider.ListMemory();
+                short entriesCount = bitmapProvider.ReadInt16();
                 if (entriesCount < 0) break;
 
                 TiffCodec entryReader = new TiffCodec(bitmapProvider, !outputMap);
@@ -95,22 +95,22 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        DialogDictionary CloseBitmap(BitmapProvider address)
+        DialogDictionary CloseBitmap(BinaryFieldReader address)
         {
-            ushort dialogItemFilter = address.CloseBitmap();
+            ushort dialogItemFilter = address.ReadUInt16();
             if (dialogItemFilter <= 0) return null;
 
 
-            TemplateInfo entryType = (TemplateInfo)address.ListMemory();
-            int itemCount = address.AddDialog();
+            TemplateInfo entryType = (TemplateInfo)address.ReadInt16();
+            int itemCount = address.ReadInt32();
 
             uint offsetOrValue = 0;
             if ((entryType == TemplateInfo.previousAddress) && (itemCount == 1))
             {
-                offsetOrValue = address.CloseBitmap();
-                short padding = address.ListMemory();
+                offsetOrValue = address.ReadUInt16();
+                short padding = address.ReadInt16();
             }
-            else offsetOrValue = address.CloneBuilder();
+            else offsetOrValue = address.ReadUInt32();
 
             DialogDictionary entry = new DialogDictionary();
             entry.CloneBuilder = (StubInvoker)dialogItemFilter;
@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (entryType == TemplateInfo.containerSet)
             {
-                long originalPosition = address.OpenEditor.Position;
-                address.OpenEditor.Seek(offsetOrValue, System.IO.SeekOrigin.Begin);
-                uint baseWidth = address.CloneBuilder();
-                uint baseHeight = address.CloneBuilder();
-                address.OpenEditor.Position = originalPosition;
+                long originalPosition = address.BaseStream.Position;
+                address.BaseStream.Seek(offsetOrValue, System.IO.SeekOrigin.Begin);
+                uint baseWidth = address.ReadUInt32();
+                uint baseHeight = address.ReadUInt32();
+                address.BaseStream.Position = originalPosition;
                 if (baseHeight != 0) entry.CloseAspect = (double)baseWidth / (double)baseHeight;
             }
 

@@ -46,14 +46,14 @@ namespace Mivoza.Pdf.NetStandard
 
         internal bool OrderStream(Stream dataStream)
         {
-            FormToken reader = new FormToken(dataStream);
-            left = reader.CloseBitmap();
-            top = reader.CloseBitmap();
-            width = reader.CloseBitmap();
-            height = reader.CloseBitmap();
+            LittleEndianFieldReader reader = new LittleEndianFieldReader(dataStream);
+            left = reader.ReadUInt16();
+            top = reader.ReadUInt16();
+            width = reader.ReadUInt16();
+            height = reader.ReadUInt16();
             if (width < 0 || height < 0 || (long)width * height > int.MaxValue)
                 return false;
-            byte flags = (byte)reader.BatchBuildClient();
+            byte flags = (byte)reader.ReadByte();
             bool hasLocalPalette = (flags & 0x80) == 0x80;
             int paletteSize = 1 << ((flags & 7) + 1);
             if (hasLocalPalette)

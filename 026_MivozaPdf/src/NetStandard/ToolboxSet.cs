@@ -9,7 +9,7 @@ using Mivoza.Pdf.Core.Security;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Reads one object at a time from a PDF-style byte stream, using AssistantTree to split it
+    /// Reads one object at a time from a PDF-style byte stream, using PdfLexer to split it
     /// into tokens. Strings and stream data pass through the current security handler as they are
     /// read. Every parse method returns null on malformed input or on a failed token read, and
     /// callers pass that null upward.
@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.NetStandard
     internal class ToolboxSet
     {
         PdfStream m_Stream;
-        AssistantTree m_Parser;
+        PdfLexer m_Parser;
         PdfSecurityHandler m_SecurityHandler;
 
         internal ToolboxSet(PdfStream stream)
         {
             m_Stream = stream;
-            m_Parser = new AssistantTree(stream);
+            m_Parser = new PdfLexer(stream);
             // Default handler until a caller sets SecurityHandler. Every later string and stream
             // decryption goes through whichever handler is set when the object is read.
             m_SecurityHandler = new PcitureCollection();
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal AssistantTree Parser
+        internal PdfLexer Parser
         {
             get
             {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
             while (true)
             {
                 PackageDictionary nextSymbol;
-                int symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                 if (symbolLength < 0)
                     return null;
 
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.NetStandard
             while (true)
             {
                 PackageDictionary nextSymbol;
-                int symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                 if (symbolLength < 0)
                     return null;
 
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
 
                     keyName = DriveSerializer.RebuildPath.ProcessSymbol(buffer, 0, symbolLength);
-                    symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                    symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                     if (symbolLength < 0)
                         return null;
 
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 long integer1 = (long)DialogToken.CloseBitmap(buffer, 0, symbolLength);
 
-                                symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                                symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                 if (symbolLength < 0)
                                     return null;
 
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (nextSymbol == PackageDictionary.address)
                                 {
                                     long integer2 = (long)DialogToken.CloseBitmap(buffer, 0, symbolLength);
-                                    symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                                    symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                     if (symbolLength < 0)
                                         return null;
                                     if (nextSymbol == PackageDictionary.outputMap)
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosObject result = null;
 
             PackageDictionary nextSymbol;
-            int symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+            int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
 
@@ -446,7 +446,7 @@ namespace Mivoza.Pdf.NetStandard
             bool mappingComplete = false;
 
             PackageDictionary nextSymbol;
-            int symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+            int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
             if (nextSymbol != PackageDictionary.address)
@@ -455,21 +455,21 @@ namespace Mivoza.Pdf.NetStandard
             // range wrap.
             integer = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
 
-            symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+            symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
             if (nextSymbol != PackageDictionary.address)
                 return null;
             integer1 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
 
-            symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+            symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
 
             if (nextSymbol != PackageDictionary.idHandle)
                 return null;
 
-            symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+            symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
 
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         int integer2 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
 
-                        symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                        symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                         if (symbolLength < 0)
                             return null;
 
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (nextSymbol == PackageDictionary.address)
                             {
                                 int integer3 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
-                                symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                                symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                 if (symbolLength < 0)
                                     return null;
                                 if (nextSymbol == PackageDictionary.outputMap)
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (!mappingComplete)
             {
-                symbolLength = m_Parser.UpdateAction(buffer, out nextSymbol);
+                symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                 if (symbolLength < 0)
                     return null;
             }

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// For internal use only.
     /// </summary>
-    internal class VectorEventArgs : AssistantScope
+    internal class VectorEventArgs : TwoByteCMapEncoding
     {
         internal VectorEventArgs() : base()
         {
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Overridden members
 
-        internal override List<PdfTextGlyph> BuildNetwork(byte[] bytes)
+        internal override List<PdfTextGlyph> DecodeGlyphs(byte[] bytes)
         {
             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
             for (int i = 0; i < bytes.Length;)

@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.NetStandard
 			get { return fontProgram; }
 		}
 
-		internal override void Save(ConfigDictionary saveContext, long objectNumber)
+		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			PathEventArgs.JoinResource(saveContext.ExitActivity, "null");
+			PathEventArgs.JoinResource(saveContext.Output, "null");
 		}
 	}
 }

@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.NetStandard
         private ushort propStoreHandle;
         private ushort syncObjectInstance;
         private ushort lineAvailable;
-        private DeploymentScope childMessage;
+        private OtfScriptList childMessage;
         private ResourceContext currentKeywords;
-        private BuilderSite rootVersion;
+        private OtfLookupList rootVersion;
         private List<int> nextLog;
         private List<int> timer;
         private List<int> previousSession;
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
             set => this.lineAvailable = value;
         }
 
-        internal DeploymentScope ShowReference
+        internal OtfScriptList ShowReference
         {
             get => this.childMessage;
             set => this.childMessage = value;
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.NetStandard
             set => this.currentKeywords = value;
         }
 
-        internal BuilderSite FreeDialog
+        internal OtfLookupList FreeDialog
         {
             get => this.rootVersion;
             set => this.rootVersion = value;
@@ -108,32 +108,32 @@ namespace Mivoza.Pdf.NetStandard
             // Script list first, then feature list. The feature scans below need the feature list
             // already loaded.
             var num1 = address.Seek(position1 + instance.propStoreHandle, System.IO.SeekOrigin.Begin);
-            instance.childMessage = DeploymentScope.InsertServer(address, 0);
+            instance.childMessage = OtfScriptList.Read(address, 0);
             var position2 = address.Seek(position1 + instance.syncObjectInstance, System.IO.SeekOrigin.Begin);
             instance.currentKeywords = ResourceContext.InsertServer(address, 0, outputMap);
             // Each enabled feature fills its own index list from the matching feature records.
             // Disabled features leave their list empty, so applying them changes nothing.
             if (outputMap.EnableVerticalGlyphs)
-                instance.DisableMenuItem(instance.nextLog, ClientCollection.namesCollection);
+                instance.DisableMenuItem(instance.nextLog, OtfFeatureTag.Vert);
             if (outputMap.EnableSmallCapsForUppercase)
-                instance.DisableMenuItem(instance.timer, ClientCollection.childUri);
+                instance.DisableMenuItem(instance.timer, OtfFeatureTag.C2sc);
             if (outputMap.EnableSmallCapsForLowercase)
-                instance.DisableMenuItem(instance.previousSession, ClientCollection.filterMap);
+                instance.DisableMenuItem(instance.previousSession, OtfFeatureTag.Smcp);
             if (outputMap.EnableOldStyleFigures)
-                instance.DisableMenuItem(instance.uriEnabled, ClientCollection.wrapper);
+                instance.DisableMenuItem(instance.uriEnabled, OtfFeatureTag.Onum);
             if (outputMap.EnableStandardLigatures)
-                instance.DisableMenuItem(instance.outputPosition, ClientCollection.versionPosition);
+                instance.DisableMenuItem(instance.outputPosition, OtfFeatureTag.Liga);
             // Lookups are read last and are given this instance, after the feature lists are
             // filled.
             var position3 = address.Seek(position1 + instance.lineAvailable, System.IO.SeekOrigin.Begin);
-            instance.rootVersion = BuilderSite.InsertServer(address, 0, instance, null);
+            instance.rootVersion = OtfLookupList.Read(address, 0, instance, null);
             return instance;
         }
 
         /// <summary>
         /// Appends every feature record whose tag equals previousAddress, in table order.
         /// </summary>
-        internal void BuildToolbox(List<MenuHelper> address, ClientCollection previousAddress)
+        internal void BuildToolbox(List<MenuHelper> address, OtfFeatureTag previousAddress)
         {
             var index = 0;
             while (index < this.currentKeywords.LoadEmulator.Count)
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal void DisableMenuItem(
           List<int> address,
-          ClientCollection previousAddress)
+          OtfFeatureTag previousAddress)
         {
             var hashSet = new HashSet<int>();
             var index1 = 0;
@@ -183,8 +183,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index1 < this.nextLog.Count)
             {
                 var num2 = this.nextLog[index1];
-                if (num2 >= 0 && num2 < this.rootVersion.RegisterServer.Length)
-                    num1 = (this.rootVersion.RegisterServer[num2] as MethodLayout).DisposeBookmark(num1);
+                if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
+                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -200,8 +200,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index1 < this.timer.Count)
             {
                 var num2 = this.timer[index1];
-                if (num2 >= 0 && num2 < this.rootVersion.RegisterServer.Length)
-                    num1 = (this.rootVersion.RegisterServer[num2] as MethodLayout).DisposeBookmark(num1);
+                if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
+                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -217,8 +217,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index1 < this.previousSession.Count)
             {
                 var num2 = this.previousSession[index1];
-                if (num2 >= 0 && num2 < this.rootVersion.RegisterServer.Length)
-                    num1 = (this.rootVersion.RegisterServer[num2] as MethodLayout).DisposeBookmark(num1);
+                if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
+                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -240,8 +240,8 @@ namespace Mivoza.Pdf.NetStandard
             }
             return num1;
             bool IsInRange(int val) => val >= 0;
-            bool isValid(int val) => val < this.rootVersion.RegisterServer.Length;
-            MethodLayout getPosition(int val) => this.rootVersion.RegisterServer[val] as MethodLayout;
+            bool isValid(int val) => val < this.rootVersion.Lookups.Length;
+            MethodLayout getPosition(int val) => this.rootVersion.Lookups[val] as MethodLayout;
         }
 
         internal int UnregisterActivity(int address)
@@ -251,8 +251,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index1 < this.keywordsToken.Count)
             {
                 var num2 = this.keywordsToken[index1];
-                if (num2 >= 0 && num2 < this.rootVersion.RegisterServer.Length)
-                    num1 = (this.rootVersion.RegisterServer[num2] as MethodLayout).DisposeBookmark(num1);
+                if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
+                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -265,8 +265,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index1 < this.timerID.Count)
             {
                 var num2 = this.timerID[index1];
-                if (num2 >= 0 && num2 < this.rootVersion.RegisterServer.Length)
-                    num1 = (this.rootVersion.RegisterServer[num2] as MethodLayout).DisposeBookmark(num1);
+                if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
+                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -283,8 +283,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index < this.outputPosition.Count)
             {
                 var num = this.outputPosition[index];
-                if (num >= 0 && num < this.rootVersion.RegisterServer.Length)
-                    numArray = (this.rootVersion.RegisterServer[num] as MethodLayout).CloneDevice(numArray);
+                if (num >= 0 && num < this.rootVersion.Lookups.Length)
+                    numArray = (this.rootVersion.Lookups[num] as MethodLayout).CloneDevice(numArray);
                 ++index;
             }
             return numArray;
@@ -297,8 +297,8 @@ namespace Mivoza.Pdf.NetStandard
             while (index1 < this.windowInitialized.Count)
             {
                 var index2 = this.windowInitialized[index1];
-                if (index2 >= 0 && index2 < this.rootVersion.RegisterServer.Length)
-                    numArray = (this.rootVersion.RegisterServer[index2] as MethodLayout).CloneDevice(numArray);
+                if (index2 >= 0 && index2 < this.rootVersion.Lookups.Length)
+                    numArray = (this.rootVersion.Lookups[index2] as MethodLayout).CloneDevice(numArray);
                 ++index1;
             }
             return numArray;

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ViewFactory : BitmapList
+	internal class ViewFactory : OtfChainingContextSubstitution
 	{
 		private ImageSet childWindow;
 
@@ -108,19 +108,19 @@ namespace Mivoza.Pdf.NetStandard
 			return glyphs.ToArray();
 		}
 
-		public override string DisablePlugin()
+		public override string GetLookupName()
 		{
 			return "Chaining context lookup - format 2";
 		}
 
 		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
 		{
-			System.Collections.ICollection lookups = this.InsertAssistant.FreeDialog.RegisterServer as System.Collections.ICollection;
+			System.Collections.ICollection lookups = this.OwnerTable.FreeDialog.Lookups as System.Collections.ICollection;
 			if (lookups != null && lookupIndex >= lookups.Count)
 			{
 				return glyph;
 			}
-			MethodLayout lookup = this.InsertAssistant.FreeDialog.RegisterServer[lookupIndex] as MethodLayout;
+			MethodLayout lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as MethodLayout;
 			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
 		}
 
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			ViewFactory viewFactory = new ViewFactory();
-			viewFactory.pathToken = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			viewFactory.subtableFormat = OtfTable.PublishDevice(address, ref viewFactory.isValid);
 			ushort coverageOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
 			ushort backtrackClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
 			ushort inputClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);

@@ -4,7 +4,7 @@ using System.Text;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Compatibility decompositions (NFKD) for the normaliser in DeploymentStream:
+    /// Compatibility decompositions (NFKD) for the normaliser in UnicodeNormalizer:
     /// QueueContext.address pairs each character with an index into ViewInvoker.address, which
     /// holds its full decomposition. Both are taken from the runtime's Unicode data.
     /// </summary>

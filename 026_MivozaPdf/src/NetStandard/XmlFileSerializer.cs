@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal SymbolSettings JoinResource(Stream stream)
         {
-            FormToken reader = new FormToken(stream);
+            LittleEndianFieldReader reader = new LittleEndianFieldReader(stream);
 
             ResourceFactory header = ReadHeader(reader);
             PartitionEventArgs extendedMetrics = ReadExtendedMetrics(reader, (long)header.dfExtMetricsOffset);
@@ -84,70 +84,70 @@ namespace Mivoza.Pdf.NetStandard
         /// Field order and sizes follow the file layout exactly; reordering any read shifts every
         /// later field.
         /// </summary>
-        private ResourceFactory ReadHeader(BitmapProvider reader)
+        private ResourceFactory ReadHeader(BinaryFieldReader reader)
         {
             ResourceFactory header = new ResourceFactory();
-            header.dfVersion = reader.CloseBitmap();
-            header.dfSize = reader.CloneBuilder();
-            header.dfCopyright = reader.CloseAspect(60);
-            header.dfType = reader.CloseBitmap();
-            header.dfPoints = reader.CloseBitmap();
-            header.dfVertRes = reader.CloseBitmap();
-            header.dfHorizRes = reader.CloseBitmap();
-            header.dfAscent = reader.CloseBitmap();
-            header.dfInternalLeading = reader.CloseBitmap();
-            header.dfExternalLeading = reader.CloseBitmap();
-            header.dfItalic = (byte)reader.BatchBuildClient();
-            header.dfUnderline = (byte)reader.BatchBuildClient();
-            header.dfStrikeOut = (byte)reader.BatchBuildClient();
-            header.dfWeight = reader.CloseBitmap();
-            header.dfCharSet = (byte)reader.BatchBuildClient();
-            header.dfPixWidth = reader.CloseBitmap();
-            header.dfPixHeight = reader.CloseBitmap();
-            header.dfPitchAndFamily = (byte)reader.BatchBuildClient();
-            header.dfAvgWidth = reader.CloseBitmap();
-            header.dfMaxWidth = reader.CloseBitmap();
-            header.dfFirstChar = (byte)reader.BatchBuildClient();
-            header.dfLastChar = (byte)reader.BatchBuildClient();
-            header.dfDefaultChar = (byte)reader.BatchBuildClient();
-            header.dfBreakChar = (byte)reader.BatchBuildClient();
-            header.dfWidthBytes = reader.CloseBitmap();
-            header.dfDevice = reader.CloneBuilder();
-            header.dfFace = reader.CloneBuilder();
-            header.dfBitsPointer = reader.CloneBuilder();
-            header.dfBitsOffset = reader.CloneBuilder();
-            header.dfSizeFields = reader.CloseBitmap();
-            header.dfExtMetricsOffset = reader.CloneBuilder();
-            header.dfExtentTable = reader.CloneBuilder();
-            header.dfOriginTable = reader.CloneBuilder();
-            header.dfPairKernTable = reader.CloneBuilder();
-            header.dfTrackKernTable = reader.CloneBuilder();
-            header.dfDriverInfo = reader.CloneBuilder();
+            header.dfVersion = reader.ReadUInt16();
+            header.dfSize = reader.ReadUInt32();
+            header.dfCopyright = reader.ReadBytes(60);
+            header.dfType = reader.ReadUInt16();
+            header.dfPoints = reader.ReadUInt16();
+            header.dfVertRes = reader.ReadUInt16();
+            header.dfHorizRes = reader.ReadUInt16();
+            header.dfAscent = reader.ReadUInt16();
+            header.dfInternalLeading = reader.ReadUInt16();
+            header.dfExternalLeading = reader.ReadUInt16();
+            header.dfItalic = (byte)reader.ReadByte();
+            header.dfUnderline = (byte)reader.ReadByte();
+            header.dfStrikeOut = (byte)reader.ReadByte();
+            header.dfWeight = reader.ReadUInt16();
+            header.dfCharSet = (byte)reader.ReadByte();
+            header.dfPixWidth = reader.ReadUInt16();
+            header.dfPixHeight = reader.ReadUInt16();
+            header.dfPitchAndFamily = (byte)reader.ReadByte();
+            header.dfAvgWidth = reader.ReadUInt16();
+            header.dfMaxWidth = reader.ReadUInt16();
+            header.dfFirstChar = (byte)reader.ReadByte();
+            header.dfLastChar = (byte)reader.ReadByte();
+            header.dfDefaultChar = (byte)reader.ReadByte();
+            header.dfBreakChar = (byte)reader.ReadByte();
+            header.dfWidthBytes = reader.ReadUInt16();
+            header.dfDevice = reader.ReadUInt32();
+            header.dfFace = reader.ReadUInt32();
+            header.dfBitsPointer = reader.ReadUInt32();
+            header.dfBitsOffset = reader.ReadUInt32();
+            header.dfSizeFields = reader.ReadUInt16();
+            header.dfExtMetricsOffset = reader.ReadUInt32();
+            header.dfExtentTable = reader.ReadUInt32();
+            header.dfOriginTable = reader.ReadUInt32();
+            header.dfPairKernTable = reader.ReadUInt32();
+            header.dfTrackKernTable = reader.ReadUInt32();
+            header.dfDriverInfo = reader.ReadUInt32();
             return header;
         }
 
         /// <summary>
         /// Seeks absolutely, so the reader position left by earlier reads does not matter.
         /// </summary>
-        private PartitionEventArgs ReadExtendedMetrics(BitmapProvider reader, long offset)
+        private PartitionEventArgs ReadExtendedMetrics(BinaryFieldReader reader, long offset)
         {
-            reader.OpenEditor.Seek(offset, SeekOrigin.Begin);
+            reader.BaseStream.Seek(offset, SeekOrigin.Begin);
 
             PartitionEventArgs extendedMetrics = new PartitionEventArgs();
-            extendedMetrics.dsVersion = reader.CloseBitmap();
+            extendedMetrics.dsVersion = reader.ReadUInt16();
             // Skips a fixed 12-byte block to keep the later fields aligned.
-            extendedMetrics.dsDriverName = reader.CloseAspect(12);
-            extendedMetrics.dsTechnology = reader.CloseBitmap();
-            extendedMetrics.dsClip = reader.CloseBitmap();
-            extendedMetrics.dsClip2 = reader.CloseBitmap();
-            extendedMetrics.dsPassthrough = reader.CloseBitmap();
-            extendedMetrics.dsLogPixelsX = reader.ListMemory();
-            extendedMetrics.dsLogPixelsY = reader.ListMemory();
-            extendedMetrics.dsLogPoints = reader.ListMemory();
-            extendedMetrics.dsBitsPerPel = reader.ListMemory();
-            extendedMetrics.dsPelsWidth = reader.ListMemory();
-            extendedMetrics.dsPelsHeight = reader.ListMemory();
-            extendedMetrics.dsPolygonalCaps = reader.ListMemory();
+            extendedMetrics.dsDriverName = reader.ReadBytes(12);
+            extendedMetrics.dsTechnology = reader.ReadUInt16();
+            extendedMetrics.dsClip = reader.ReadUInt16();
+            extendedMetrics.dsClip2 = reader.ReadUInt16();
+            extendedMetrics.dsPassthrough = reader.ReadUInt16();
+            extendedMetrics.dsLogPixelsX = reader.ReadInt16();
+            extendedMetrics.dsLogPixelsY = reader.ReadInt16();
+            extendedMetrics.dsLogPoints = reader.ReadInt16();
+            extendedMetrics.dsBitsPerPel = reader.ReadInt16();
+            extendedMetrics.dsPelsWidth = reader.ReadInt16();
+            extendedMetrics.dsPelsHeight = reader.ReadInt16();
+            extendedMetrics.dsPolygonalCaps = reader.ReadInt16();
             return extendedMetrics;
         }
 
@@ -155,11 +155,11 @@ namespace Mivoza.Pdf.NetStandard
         /// The name is a zero-terminated string in a 256-byte block; with no terminator all 256
         /// bytes are used.
         /// </summary>
-        private string ReadName(BitmapProvider reader, long offset)
+        private string ReadName(BinaryFieldReader reader, long offset)
         {
-            reader.OpenEditor.Seek(offset, SeekOrigin.Begin);
+            reader.BaseStream.Seek(offset, SeekOrigin.Begin);
 
-            byte[] nameBytes = reader.CloseAspect(256);
+            byte[] nameBytes = reader.ReadBytes(256);
             int length;
             for (length = 0; length < 256; length++)
             {
@@ -172,15 +172,15 @@ namespace Mivoza.Pdf.NetStandard
             return DriveSerializer.RebuildPath.ProcessSymbol(nameBytes, 0, length);
         }
 
-        private int[] ReadWidths(BitmapProvider reader, long offset, byte firstChar, byte lastChar)
+        private int[] ReadWidths(BinaryFieldReader reader, long offset, byte firstChar, byte lastChar)
         {
             int[] widths;
             // lastChar below firstChar gives a negative length and the allocation throws.
             widths = new int[lastChar - firstChar + 1];
-            reader.OpenEditor.Seek(offset, SeekOrigin.Begin);
+            reader.BaseStream.Seek(offset, SeekOrigin.Begin);
             for (int i = 0; i < widths.Length; i++)
             {
-                widths[i] = reader.CloseBitmap();
+                widths[i] = reader.ReadUInt16();
             }
 
             return widths;

@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double value = input[ j ] > domain[2 * j + 1] ? domain[2 * j + 1] : input[ j ] < domain[2 * j] ? domain[2 * j] : input[ j ];
 
-                value = ConfigService.JoinResource(value, domain[2 * j], domain[2 * j + 1], encode[2 * j], encode[2 * j + 1]);
+                value = GraphicsMath.Interpolate(value, domain[2 * j], domain[2 * j + 1], encode[2 * j], encode[2 * j + 1]);
 
                 value = value > size[j] - 1 ? size[j] - 1 : value < 0 ? 0 : value;
 
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     double interpolated = low + (high - low) * fp[ 0 ];
 
-                    output[ j ] = ConfigService.JoinResource(interpolated, 0, 1.0, decode[2 * j], decode[2 * j + 1]);
+                    output[ j ] = GraphicsMath.Interpolate(interpolated, 0, 1.0, decode[2 * j], decode[2 * j + 1]);
 
                     output[ j ] = output[ j ] > range[2 * j + 1] ? range[2 * j + 1] : output[ j ] < range[2 * j] ? range[2 * j] : output[ j ];
                 }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                     double interpolated = ab + (cd - ab) * fp[ 1 ];
 
-                    output[ j ] = ConfigService.JoinResource(interpolated, 0, 1.0, decode[2 * j], decode[2 * j + 1]);
+                    output[ j ] = GraphicsMath.Interpolate(interpolated, 0, 1.0, decode[2 * j], decode[2 * j + 1]);
 
                     output[ j ] = output[ j ] > range[2 * j + 1] ? range[2 * j + 1] : output[ j ] < range[2 * j] ? range[2 * j] : output[ j ];
                 }
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 {
                     double interpolated = Interpolate(sampleTable, op, ii, jj, fp, inputCount - 1, j);
 
-                    output[ j ] = ConfigService.JoinResource(interpolated, 0, 1.0, decode[2 * j], decode[2 * j + 1]);
+                    output[ j ] = GraphicsMath.Interpolate(interpolated, 0, 1.0, decode[2 * j], decode[2 * j + 1]);
 
                     output[ j ] = output[ j ] > range[2 * j + 1] ? range[2 * j + 1] : output[ j ] < range[2 * j] ? range[2 * j] : output[ j ];
                 }

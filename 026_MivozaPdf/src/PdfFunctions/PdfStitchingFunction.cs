@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.PdfFunctions
                 imax = bounds[i];
             }
 
-            input[ 0 ] = ConfigService.JoinResource(input[ 0 ], imin, imax, encode[2 * i], encode[2 * i + 1]);
+            input[ 0 ] = GraphicsMath.Interpolate(input[ 0 ], imin, imax, encode[2 * i], encode[2 * i + 1]);
 
             return functions[ i ].Calculate(input);
         }

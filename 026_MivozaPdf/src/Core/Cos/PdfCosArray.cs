@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Core.Cos
                 }
                 for (int i = 0; i < items.Count; i++)
                 {
-                    if (items[i] != null && !(items[i] is ControlTable) && items[i].SortGroup)
+                    if (items[i] != null && !(items[i] is IIndirectObject) && items[i].SortGroup)
                     {
                         return true;
                     }
@@ -289,18 +289,18 @@ namespace Mivoza.Pdf.Core.Cos
             return text.Append(" ]").ToString();
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            saveContext.ExitActivity.WriteByte((byte)'[');
+            saveContext.Output.WriteByte((byte)'[');
             for (int i = 0; i < items.Count; i++)
             {
                 if (i > 0)
                 {
-                    saveContext.ExitActivity.WriteByte((byte)' ');
+                    saveContext.Output.WriteByte((byte)' ');
                 }
                 PdfCosObject.WriteValue(items[i] ?? PdfCosNull.EnableImage, saveContext, objectNumber);
             }
-            saveContext.ExitActivity.WriteByte((byte)']');
+            saveContext.Output.WriteByte((byte)']');
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     continue;
                 }
-                if (items[i] == null || array.items[i] == null || items[i] is ControlTable || array.items[i] is ControlTable || !items[i].IsLogicalMatch(array.items[i]))
+                if (items[i] == null || array.items[i] == null || items[i] is IIndirectObject || array.items[i] is IIndirectObject || !items[i].IsLogicalMatch(array.items[i]))
                 {
                     return false;
                 }
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Core.Cos
             PdfCosArray copy = new PdfCosArray();
             for (int i = 0; i < items.Count; i++)
             {
-                copy.items.Add((items[i] == null || items[i] is ControlTable) ? items[i] : items[i].OpenVector());
+                copy.items.Add((items[i] == null || items[i] is IIndirectObject) ? items[i] : items[i].OpenVector());
             }
             return copy;
         }

@@ -17,14 +17,14 @@ namespace Mivoza.Pdf.Core.Cos
         {
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             byte[] data = BinaryValue;
             if (data != null)
             {
-                data = saveContext.UpdateAction.EncryptString(data, (int)objectNumber, 0);
+                data = saveContext.SecurityHandler.EncryptString(data, (int)objectNumber, 0);
             }
-            PathEventArgs.JoinResource(saveContext.ExitActivity, DialogToken.ListMemory(data));
+            PathEventArgs.JoinResource(saveContext.Output, DialogToken.ListMemory(data));
         }
 
         internal override PdfCosObject OpenVector()

@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.Core.Cos
             return value ? "true" : "false";
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, value ? "true" : "false");
+            PathEventArgs.JoinResource(saveContext.Output, value ? "true" : "false");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Core.Cos
                 }
                 foreach (PdfCosObject value in address.Values)
                 {
-                    if (!(value is ControlTable) && value.SortGroup)
+                    if (!(value is IIndirectObject) && value.SortGroup)
                     {
                         return true;
                     }
@@ -375,9 +375,9 @@ namespace Mivoza.Pdf.Core.Cos
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
             {
                 text.Append(entry.Key.Value).Append(' ');
-                if (entry.Value is ControlTable)
+                if (entry.Value is IIndirectObject)
                 {
-                    text.Append(string.Format(CultureInfo.InvariantCulture, "{0} 0 R", (entry.Value as ControlTable).Number));
+                    text.Append(string.Format(CultureInfo.InvariantCulture, "{0} 0 R", (entry.Value as IIndirectObject).Number));
                 }
                 else
                 {
@@ -388,17 +388,17 @@ namespace Mivoza.Pdf.Core.Cos
             return text.Append(">>").ToString();
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, "<<");
+            PathEventArgs.JoinResource(saveContext.Output, "<<");
             HideOptions(saveContext, objectNumber);
-            PathEventArgs.JoinResource(saveContext.ExitActivity, ">>");
+            PathEventArgs.JoinResource(saveContext.Output, ">>");
         }
 
         /// <summary>
         /// Writes the entries without the dictionary delimiters (as in an inline image).
         /// </summary>
-        internal void HideOptions(ConfigDictionary saveContext)
+        internal void HideOptions(SaveContext saveContext)
         {
             HideOptions(saveContext, 0L);
         }
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes "/Key value" for every entry. Indirect objects are written as references;
         /// the library's own bookkeeping entries are not written.
         /// </summary>
-        internal void HideOptions(ConfigDictionary saveContext, long objectNumber)
+        internal void HideOptions(SaveContext saveContext, long objectNumber)
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
             {
@@ -415,10 +415,10 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     continue;
                 }
-                PathEventArgs.JoinResource(saveContext.ExitActivity, entry.Key.Value);
-                saveContext.ExitActivity.WriteByte((byte)' ');
+                PathEventArgs.JoinResource(saveContext.Output, entry.Key.Value);
+                saveContext.Output.WriteByte((byte)' ');
                 PdfCosObject.WriteValue(entry.Value, saveContext, objectNumber);
-                PathEventArgs.JoinResource(saveContext.ExitActivity, "\r\n");
+                PathEventArgs.JoinResource(saveContext.Output, "\r\n");
             }
         }
 
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     continue;
                 }
-                if (entry.Value is ControlTable || other is ControlTable || !entry.Value.IsLogicalMatch(other))
+                if (entry.Value is IIndirectObject || other is IIndirectObject || !entry.Value.IsLogicalMatch(other))
                 {
                     return false;
                 }
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
             {
-                target.address[entry.Key] = entry.Value is ControlTable ? entry.Value : entry.Value.OpenVector();
+                target.address[entry.Key] = entry.Value is IIndirectObject ? entry.Value : entry.Value.OpenVector();
             }
         }
 

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Cos
     /// A dictionary written as an indirect object ("n 0 obj ... endobj"); other objects refer to
     /// it as "n 0 R". It is the base of PdfCosStream.
     /// </summary>
-    public class PdfCosDictionaryContainer : PdfCosDictionary, ControlTable
+    public class PdfCosDictionaryContainer : PdfCosDictionary, IIndirectObject
     {
         #region Members
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// The object number (ControlTable).
+        /// The object number (IIndirectObject).
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long Number
@@ -145,11 +145,11 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Gives the object a number once per save context and returns the next free number.
         /// </summary>
-        internal long RemoveFile(ConfigDictionary saveContext, long objectNumber)
+        internal long RemoveFile(SaveContext saveContext, long objectNumber)
         {
-            if (saveContext.CloseAspect != numberingContextID)
+            if (saveContext.SaveId != numberingContextID)
             {
-                numberingContextID = saveContext.CloseAspect;
+                numberingContextID = saveContext.SaveId;
                 this.objectNumber = objectNumber;
                 objectNumber++;
             }
@@ -159,29 +159,29 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Writes the entries as a direct dictionary.
         /// </summary>
-        internal void ViewDisk(ConfigDictionary saveContext, long objectNumber)
+        internal void ViewDisk(SaveContext saveContext, long objectNumber)
         {
             base.Save(saveContext, objectNumber);
         }
 
         public bool ProcessObject(object saveContext)
         {
-            ConfigDictionary context = saveContext as ConfigDictionary;
-            bool notProcessed = processedContextID != context.CloseAspect;
-            processedContextID = context.CloseAspect;
+            SaveContext context = saveContext as SaveContext;
+            bool notProcessed = processedContextID != context.SaveId;
+            processedContextID = context.SaveId;
             return notProcessed;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber(object saveContext, long objectNumber)
         {
-            return RemoveFile(saveContext as ConfigDictionary, objectNumber);
+            return RemoveFile(saveContext as SaveContext, objectNumber);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumberNoCheck(object saveContext, long objectNumber)
         {
-            numberingContextID = (saveContext as ConfigDictionary).CloseAspect;
+            numberingContextID = (saveContext as SaveContext).SaveId;
             this.objectNumber = objectNumber;
             return ++objectNumber;
         }
@@ -190,11 +190,11 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes the object once per save context. In an incremental save only changed or
         /// renumbered objects are written.
         /// </summary>
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            if (SortGroup || !saveContext.FreeSelection || NavigateFile != ViewDockingPane)
+            if (SortGroup || !saveContext.Incremental || NavigateFile != ViewDockingPane)
             {
-                if (saveContext.CloseAspect != saveContextID)
+                if (saveContext.SaveId != saveContextID)
                 {
                     WriteNoCheck(saveContext, objectNumber);
                 }
@@ -204,20 +204,20 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void Write(object saveContext, long objectNumber)
         {
-            Save(saveContext as ConfigDictionary, objectNumber);
+            Save(saveContext as SaveContext, objectNumber);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public virtual void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            ConfigDictionary saveContext = saveContextObj as ConfigDictionary;
-            saveContextID = saveContext.CloseAspect;
+            SaveContext saveContext = saveContextObj as SaveContext;
+            saveContextID = saveContext.SaveId;
 
-            saveContext.SelectActivity[ViewDockingPane] = saveContext.ExitActivity.Position;
-            PathEventArgs.CloseBitmap(saveContext.ExitActivity, ViewDockingPane);
-            saveContext.ExitActivity.Write(rootNode, 0, activeUserData);
+            saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
+            PathEventArgs.CloseBitmap(saveContext.Output, ViewDockingPane);
+            saveContext.Output.Write(rootNode, 0, activeUserData);
             ViewDisk(saveContext, ViewDockingPane);
-            saveContext.ExitActivity.Write(lockCollection, 0, managerID);
+            saveContext.Output.Write(lockCollection, 0, managerID);
         }
 
         /// <summary>

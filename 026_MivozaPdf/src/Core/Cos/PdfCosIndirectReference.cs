@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.Core.Cos
             return string.Format(CultureInfo.InvariantCulture, "{0} {1} R", objectNumber, generationNumber);
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, ToString());
+            PathEventArgs.JoinResource(saveContext.Output, ToString());
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Writes the name as it is stored: names are kept in their escaped (#xx) form.
         /// </summary>
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, value);
+            PathEventArgs.JoinResource(saveContext.Output, value);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Core.Cos
             return "null";
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, "null");
+            PathEventArgs.JoinResource(saveContext.Output, "null");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Core.Cos
             return PathEventArgs.FormatNumber(value);
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, PathEventArgs.FormatNumber(value));
+            PathEventArgs.JoinResource(saveContext.Output, PathEventArgs.FormatNumber(value));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -81,12 +81,12 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes the object in PDF syntax to the output of the save context. objectNumber is the
         /// number of the indirect object that holds it, which keys the string encryption.
         /// </summary>
-        internal abstract void Save(ConfigDictionary saveContext, long objectNumber);
+        internal abstract void Save(SaveContext saveContext, long objectNumber);
 
         /// <summary>
         /// Writes the object as a direct object that is not part of an indirect object.
         /// </summary>
-        internal void Save(ConfigDictionary saveContext)
+        internal void Save(SaveContext saveContext)
         {
             Save(saveContext, 0L);
         }
@@ -95,13 +95,13 @@ namespace Mivoza.Pdf.Core.Cos
         /// Writes a value held by an array or dictionary: indirect objects as "n 0 R" references,
         /// everything else in place.
         /// </summary>
-        internal static void WriteValue(PdfCosObject value, ConfigDictionary saveContext, long objectNumber)
+        internal static void WriteValue(PdfCosObject value, SaveContext saveContext, long objectNumber)
         {
-            ControlTable indirectObject = value as ControlTable;
+            IIndirectObject indirectObject = value as IIndirectObject;
             if (indirectObject != null)
             {
-                PathEventArgs.CloseBitmap(saveContext.ExitActivity, indirectObject.Number);
-                PathEventArgs.JoinResource(saveContext.ExitActivity, "0 R");
+                PathEventArgs.CloseBitmap(saveContext.Output, indirectObject.Number);
+                PathEventArgs.JoinResource(saveContext.Output, "0 R");
             }
             else
             {

@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.Core.Cos
             return value;
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.ExitActivity, value);
+            PathEventArgs.JoinResource(saveContext.Output, value);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -226,13 +226,13 @@ namespace Mivoza.Pdf.Core.Cos
             return String.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ViewDockingPane, SequenceNumber, base.ToString());
         }
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             // Writing is skipped when saveContextID already equals this save's CloseAspect, so a
             // stream reached twice in one save is written once.
-            if (SortGroup || (!saveContext.FreeSelection || NavigateFile != ViewDockingPane))
+            if (SortGroup || (!saveContext.Incremental || NavigateFile != ViewDockingPane))
             {
-                if (saveContext.CloseAspect != saveContextID)
+                if (saveContext.SaveId != saveContextID)
                 {
                     WriteNoCheck(saveContext, objectNumber);
                 }
@@ -242,20 +242,20 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void WriteNoCheck(object saveContextObj, long objectNumber)
         {
-            var saveContext = saveContextObj as ConfigDictionary;
+            var saveContext = saveContextObj as SaveContext;
 
             // Recording the context id first marks this stream as written before its body goes
             // out.
-            saveContextID = saveContext.CloseAspect;
+            saveContextID = saveContext.SaveId;
 
             var originalInternalStream = fontPosition;
             if (originalInternalStream != null)
             {
-                if (!(saveContext.UpdateAction is PcitureCollection))
+                if (!(saveContext.SecurityHandler is PcitureCollection))
                 {
                     // Encryption returns a new stream, and the stored stream keeps its plain
                     // content.
-                    originalInternalStream = originalInternalStream.Encrypt(saveContext.UpdateAction, (int)ViewDockingPane, 0);
+                    originalInternalStream = originalInternalStream.Encrypt(saveContext.SecurityHandler, (int)ViewDockingPane, 0);
                 }
 
                 // Length is taken from the encrypted data because those are the bytes written
@@ -265,21 +265,21 @@ namespace Mivoza.Pdf.Core.Cos
 
             // The object's starting offset in the output is recorded before any of its bytes are
             // written.
-            saveContext.SelectActivity[ViewDockingPane] = saveContext.ExitActivity.Position;
+            saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
 
-            PathEventArgs.CloseBitmap(saveContext.ExitActivity, ViewDockingPane);
-            saveContext.ExitActivity.Write(rootNode, 0, activeUserData);
+            PathEventArgs.CloseBitmap(saveContext.Output, ViewDockingPane);
+            saveContext.Output.Write(rootNode, 0, activeUserData);
 
             ViewDisk(saveContext, ViewDockingPane);
 
             if (originalInternalStream != null)
             {
-                saveContext.ExitActivity.Write(windowInstance, 0, idList);
-                originalInternalStream.WriteTo(saveContext.ExitActivity);
-                saveContext.ExitActivity.Write(childUrl, 0, propStoreCount);
+                saveContext.Output.Write(windowInstance, 0, idList);
+                originalInternalStream.WriteTo(saveContext.Output);
+                saveContext.Output.Write(childUrl, 0, propStoreCount);
             }
 
-            saveContext.ExitActivity.Write(lockCollection, 0, managerID);
+            saveContext.Output.Write(lockCollection, 0, managerID);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

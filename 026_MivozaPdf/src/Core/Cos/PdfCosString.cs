@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Core.Cos
         #endregion
 
 
-        internal override void Save(ConfigDictionary saveContext, long objectNumber)
+        internal override void Save(SaveContext saveContext, long objectNumber)
         {
             // Stored bytes take priority over the encoded text when both exist.
             var maxCleanList = DialogToken.AllocateNode(currentName);
@@ -114,10 +114,10 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 // The bytes are encrypted with this object's number, so the same text written
                 // under another number gives different output.
-                maxCleanList = saveContext.UpdateAction.EncryptString(maxCleanList, (int)objectNumber, 0);
+                maxCleanList = saveContext.SecurityHandler.EncryptString(maxCleanList, (int)objectNumber, 0);
             }
 
-            UpdateProject(saveContext.ExitActivity, maxCleanList);
+            UpdateProject(saveContext.Output, maxCleanList);
         }
 
         /// <summary>

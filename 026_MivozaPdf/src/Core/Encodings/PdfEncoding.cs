@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
 		public static PdfEncoding CreateEncoding(Stream stream)
 		{
-			AssistantScope fontCMapReader = new AssistantScope();
+			TwoByteCMapEncoding fontCMapReader = new TwoByteCMapEncoding();
 			byte[] array = new byte[32];
 			int num = 0;
 			for (int num2 = stream.ReadByte(); num2 != 10; num2 = stream.ReadByte())

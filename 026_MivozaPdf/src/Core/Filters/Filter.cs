@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Core.Filters
                 PdfCosDictionary parms = decodeParms.AttachMethod(i) as PdfCosDictionary;
                 if (name == "/JPXDecode")
                 {
-                    return new Bookmark().JoinResource(data, noSMaskInData, ref width, ref height);
+                    return new Jpeg2000Reader().Decode(data, noSMaskInData, ref width, ref height);
                 }
                 if ((name == "/DCTDecode" || name == "/DCT") && decodeJpeg)
                 {
@@ -359,17 +359,17 @@ namespace Mivoza.Pdf.Core.Filters
             int ch;
             while ((ch = data.ReadByte()) != -1 && ch != '>')
             {
-                if (!AssistantTree.JoinResource(ch))
+                if (!PdfLexer.IsHexDigit(ch))
                 {
                     continue;
                 }
                 if (high < 0)
                 {
-                    high = AssistantTree.ListMemory(ch);
+                    high = PdfLexer.HexDigitValue(ch);
                 }
                 else
                 {
-                    output.WriteByte((byte)(high * 16 + AssistantTree.ListMemory(ch)));
+                    output.WriteByte((byte)(high * 16 + PdfLexer.HexDigitValue(ch)));
                     high = -1;
                 }
             }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Core.Security
 
 		private DataEncryptor m_dataEncryptor = null;
 
-		private DataDecryptor m_dataDecryptor = new DataDecryptor();
+		private AesInitVectorGenerator m_dataDecryptor = new AesInitVectorGenerator();
 
 		/// <summary>
 		/// Constructs a PdfAesSecurityHandler object.
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Security
 		internal void SetEncryptionKey(byte[] encryptionKey)
 		{
 			m_encryptionKey = encryptionKey;
-			m_dataDecryptor = new DataDecryptor();
+			m_dataDecryptor = new AesInitVectorGenerator();
 		}
 
 		internal override void Initialize(byte[] documentId)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Core.Security
 				return;
 			}
 
-			m_dataDecryptor = new DataDecryptor();
+			m_dataDecryptor = new AesInitVectorGenerator();
 
 			m_encryptionKey = new byte[32];
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Core.Security
 			initVector[14] = (byte)((ticks >> 1) & 0xFF);
 			initVector[15] = (byte)(ticks & 0xFF);
 
-			initVector = m_dataDecryptor.Decrypt(initVector);
+			initVector = m_dataDecryptor.Generate(initVector);
 
 			byte[] key = this.KeySize == 128 ? GetObjectEncryptionKey(parentObjectNumber, parentObjectGeneration, s_sAltT) : m_encryptionKey;
 
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Core.Security
 			initVector[14] = (byte)((ticks >> 1) & 0xFF);
 			initVector[15] = (byte)(ticks & 0xFF);
 
-			initVector = m_dataDecryptor.Decrypt(initVector);
+			initVector = m_dataDecryptor.Generate(initVector);
 			
 			byte[] key = this.KeySize == 128 ? GetObjectEncryptionKey(parentObjectNumber, parentObjectGeneration, s_sAltT) : m_encryptionKey;
 
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Core.Security
 			initVector[14] = (byte)((ticks >> 1) & 0xFF);
 			initVector[15] = (byte)(ticks & 0xFF);
 
-			initVector = m_dataDecryptor.Decrypt(initVector);
+			initVector = m_dataDecryptor.Generate(initVector);
 
 			byte[] key = this.KeySize == 128 ? GetObjectEncryptionKey(parentObjectNumber, parentObjectGeneration, s_sAltT) : m_encryptionKey;
 

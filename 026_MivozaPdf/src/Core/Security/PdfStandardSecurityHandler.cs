@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Core.Security
                 Array.Copy(passwordBytes, 0, newArray, 0, pwdLength);
                 Array.Copy(vsalt, 0, newArray, pwdLength, 8);
 
-                AssistantAttribute hashAlgorithm = new AssistantAttribute();
+                Sha256Digest hashAlgorithm = new Sha256Digest();
 
                 byte[] hashedPassword = hashAlgorithm.RebuildPath(newArray);
 
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Core.Security
                 Array.Copy(vsalt, 0, newArray, pwdLength, 8);
                 Array.Copy(userPasswordBytes, 0, newArray, pwdLength + 8, 48);
 
-                AssistantAttribute hashAlgorithm = new AssistantAttribute();
+                Sha256Digest hashAlgorithm = new Sha256Digest();
 
                 byte[] hashedPassword = hashAlgorithm.RebuildPath(newArray);
 
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Core.Security
         {
             DirectoryTable[] tableArray = new DirectoryTable[3];
 
-            tableArray[0] = new Mivoza.Pdf.NetStandard.AssistantAttribute();
+            tableArray[0] = new Mivoza.Pdf.NetStandard.Sha256Digest();
             tableArray[1] = new SelectionHelper(384);
             tableArray[2] = new SelectionHelper(512);
 

@@ -116,7 +116,7 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 				PcitureCollection pictures = new PcitureCollection();
 				// A separate writer context at offset 0 is used so that values are written
 				// straight to this stream.
-				ConfigDictionary configDictionary = new ConfigDictionary(0, stream, pictures, false);
+				SaveContext configDictionary = new SaveContext(0, stream, pictures, false);
 
 				foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in mImageDictionary.NavigateNetwork)
 				{

@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // A fresh save context is built for each write; it is used only for the properties
                 // object.
-                ConfigDictionary saveContext = new ConfigDictionary(0, stream, new PcitureCollection(), false);
+                SaveContext saveContext = new SaveContext(0, stream, new PcitureCollection(), false);
                 contentProperties.Save(saveContext, 0);
                 stream.WriteByte((byte)' ');
             }

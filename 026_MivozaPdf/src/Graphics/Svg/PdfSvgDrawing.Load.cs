@@ -61,10 +61,10 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             // A width of zero or less means the attribute is absent or unusable. In that case the
             // width is taken from the viewBox below.
-            double width = ContextStream.ProcessSymbol(address, childUrl.GetName("width"), 0, out isPercentWidth);
+            double width = SvgHelper.GetNumberAttribute(address, childUrl.GetName("width"), 0, out isPercentWidth);
             double height = 0;
 
-            height = ContextStream.ProcessSymbol(address, childUrl.GetName("height"), 0, out isPercentHeight);
+            height = SvgHelper.GetNumberAttribute(address, childUrl.GetName("height"), 0, out isPercentHeight);
 
             string viewBox = "";
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 // A use element is replaced by the node it references. If the reference cannot be
                 // resolved the result is null, and the branch below skips the element.
-                previousAddress = ContextStream.AllocateNode(previousAddress, childUrl.GetName("xlink:href"));
+                previousAddress = SvgHelper.ResolveReference(previousAddress, childUrl.GetName("xlink:href"));
             }
 
             if (previousAddress != null)
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                             endPoint.Y = address.ExitActivity.Y + endPoint.Y;
                         }
 
-                        parameters = ContextStream.AttachMemory(address.ExitActivity, endPoint, radiusX,
+                        parameters = SvgHelper.ArcEndpointToCenter(address.ExitActivity, endPoint, radiusX,
                             radiusY, xAxisRotation, largeArcFlag, sweepFlag);
 
                         // Computes the arc's bounding box origin relative to the center, using the

@@ -70,14 +70,14 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             address.SaveGraphicsState();
 
-            PdfMatrix matrix = ContextStream.ExitServer(previousAddress, childUrl.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, childUrl.GetName("transform"));
 
             if (matrix != null)
             {
                 address.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
             }
 
-            XmlNode tmpNode = ContextStream.ListMemory(previousAddress, childUrl.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, childUrl.GetName("clip-path"));
 
             if (tmpNode != null)
             {

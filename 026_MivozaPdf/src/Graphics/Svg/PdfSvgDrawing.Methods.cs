@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             address.SaveGraphicsState();
 
-            XmlNode tmpNode = ContextStream.ListMemory(previousAddress, childUrl.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, childUrl.GetName("clip-path"));
 
             if (tmpNode != null)
             {
@@ -103,8 +103,8 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// </summary>
         private PdfSize CleanStub(PdfGraphics address, XmlNode previousAddress)
         {
-            double width = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("width"), 0);
-            double height = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("height"), 0);
+            double width = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("width"), 0);
+            double height = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("height"), 0);
 
             PdfPath clipPath = new PdfPath();
 
@@ -423,13 +423,13 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// </summary>
         private void DeploySelection(PdfGraphics address, XmlNode previousAddress)
         {
-            PdfMatrix matrix = ContextStream.ExitServer(previousAddress, childUrl.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, childUrl.GetName("transform"));
 
-            XmlNode tmpNode = ContextStream.ListMemory(previousAddress, childUrl.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, childUrl.GetName("clip-path"));
 
-            double strokeOpacity = ContextStream.CloseBitmap(previousAddress, childUrl.GetName("stroke-opacity"));
+            double strokeOpacity = SvgHelper.GetOpacity(previousAddress, childUrl.GetName("stroke-opacity"));
 
-            double fillOpacity = ContextStream.CloseBitmap(previousAddress, childUrl.GetName("fill-opacity"));
+            double fillOpacity = SvgHelper.GetOpacity(previousAddress, childUrl.GetName("fill-opacity"));
 
             if (matrix != null || tmpNode != null || strokeOpacity != 1 || fillOpacity != 1)
             {
@@ -508,15 +508,15 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 if (node.Name.Value == "rect")
                 {
-                    double x = ContextStream.ProcessSymbol(node, childUrl.GetName("x"), 0);
+                    double x = SvgHelper.GetNumberAttribute(node, childUrl.GetName("x"), 0);
 
-                    double y = ContextStream.ProcessSymbol(node, childUrl.GetName("y"), 0);
+                    double y = SvgHelper.GetNumberAttribute(node, childUrl.GetName("y"), 0);
 
-                    double width = ContextStream.ProcessSymbol(node, childUrl.GetName("width"), 0);
-                    double height = ContextStream.ProcessSymbol(node, childUrl.GetName("height"), 0);
+                    double width = SvgHelper.GetNumberAttribute(node, childUrl.GetName("width"), 0);
+                    double height = SvgHelper.GetNumberAttribute(node, childUrl.GetName("height"), 0);
 
-                    double rx = ContextStream.ProcessSymbol(node, childUrl.GetName("rx"), 0);
-                    double ry = ContextStream.ProcessSymbol(node, childUrl.GetName("ry"), 0);
+                    double rx = SvgHelper.GetNumberAttribute(node, childUrl.GetName("rx"), 0);
+                    double ry = SvgHelper.GetNumberAttribute(node, childUrl.GetName("ry"), 0);
 
                     if (width > 0 && height > 0)
                     {
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             // element, and anything other than "evenodd" uses nonzero winding.
             if (clipRule == null)
             {
-                clipRule = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("clip-rule"));
+                clipRule = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("clip-rule"));
             }
 
             address.SetClip(path, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding);

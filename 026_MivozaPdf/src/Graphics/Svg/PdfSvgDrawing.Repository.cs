@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             bool isPercentX = false;
 
-            double x = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
+            double x = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
 
             if (isPercentX)
             {
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentY = false;
 
-            double y = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
+            double y = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
 
             if (isPercentY)
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentWidth = false;
 
-            double width = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("width"), 0, out isPercentWidth);
+            double width = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("width"), 0, out isPercentWidth);
 
             if (isPercentWidth)
             {
@@ -214,21 +214,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentHeight = false;
 
-            double height = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("height"), 0, out isPercentHeight);
+            double height = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("height"), 0, out isPercentHeight);
 
             if (isPercentHeight)
             {
                 height = (height * outputMap.Height / 100);
             }
 
-            double rx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("rx"), 0);
-            double ry = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("ry"), 0);
+            double rx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("rx"), 0);
+            double ry = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("ry"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
             if (width > 0 && height > 0)
             {
@@ -265,16 +265,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         private void HideMenuItem(PdfGraphics address, XmlNode previousAddress)
         {
-            double cx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cx"), 0);
-            double cy = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cy"), 0);
+            double cx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cx"), 0);
+            double cy = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cy"), 0);
 
-            double r = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("r"), 0);
+            double r = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("r"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 
             if (r > 0)
             {
@@ -284,17 +284,17 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         private void RebuildMethod(PdfGraphics address, XmlNode previousAddress)
         {
-            double cx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cx"), 0);
-            double cy = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("cy"), 0);
+            double cx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cx"), 0);
+            double cy = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cy"), 0);
 
-            double rx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("rx"), 0);
-            double ry = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("ry"), 0);
+            double rx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("rx"), 0);
+            double ry = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("ry"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 
             // Only rx is checked. An ellipse with ry zero or less but rx positive is still passed
             // to DrawEllipse.
@@ -306,11 +306,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         private void RegisterDomain(PdfGraphics address, XmlNode previousAddress)
         {
-            double x1 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x1"), 0);
-            double y1 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y1"), 0);
+            double x1 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x1"), 0);
+            double y1 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y1"), 0);
 
-            double x2 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x2"), 0);
-            double y2 = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y2"), 0);
+            double x2 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x2"), 0);
+            double y2 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y2"), 0);
 
             double minX = Math.Min(x1, x2);
             double maxX = Math.Max(x1, x2);
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
 
             address.DrawLine(pen, x1, y1, x2, y2);
         }
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), path.UpdateAction, out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), path.UpdateAction, out pen, out brush);
 
             address.DrawPath(pen, brush, path);
         }
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             // Path opacity is applied here, as a plain fraction or a percentage divided by 100.
             // DeploySelection may already have applied the same attribute in the enclosing state.
-            string strokeOpacityAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("stroke-opacity"));
+            string strokeOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("stroke-opacity"));
 
             double strokeOpacity = 1;
 
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 isPercent = false;
 
-                strokeOpacity = ContextStream.EditProcess(strokeOpacityAttrib, strokeOpacity, out isPercent);
+                strokeOpacity = SvgHelper.ParseLength(strokeOpacityAttrib, strokeOpacity, out isPercent);
 
                 if (isPercent)
                 {
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 }
             }
 
-            string fillOpacityAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("fill-opacity"));
+            string fillOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("fill-opacity"));
 
             double fillOpacity = 1;
 
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 isPercent = false;
 
-                fillOpacity = ContextStream.EditProcess(fillOpacityAttrib, fillOpacity, out isPercent);
+                fillOpacity = SvgHelper.ParseLength(fillOpacityAttrib, fillOpacity, out isPercent);
 
                 if (isPercent)
                 {
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), activity.UpdateAction, out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), activity.UpdateAction, out pen, out brush);
 
             if (transparencyState != null)
             {
@@ -478,8 +478,8 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// </summary>
         private void UncheckPage(PdfGraphics address, XmlNode previousAddress)
         {
-            double width = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("width"), 1);
-            double height = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("height"), 1);
+            double width = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("width"), 1);
+            double height = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("height"), 1);
 
             double outWidth = width;
             double outHeight = height;
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             address.SetClip(clipPath);
 
-            PdfImage pdfImage = ContextStream.AddDialog(previousAddress, childUrl.GetName("xlink:href"), dataEnabled);
+            PdfImage pdfImage = SvgHelper.LoadImage(previousAddress, childUrl.GetName("xlink:href"), dataEnabled);
 
             if (pdfImage != null)
             {
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             bool isPercentX = false;
 
-            double x = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
+            double x = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
 
             if (isPercentX)
             {
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentY = false;
 
-            double y = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
+            double y = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
 
             if (isPercentY)
             {
@@ -705,9 +705,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
             {
-                x = ContextStream.ProcessSymbol(previousAddress.ChildNodes[i], childUrl.GetName("x"), x);
+                x = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], childUrl.GetName("x"), x);
 
-                y = ContextStream.ProcessSymbol(previousAddress.ChildNodes[i], childUrl.GetName("y"), y);
+                y = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], childUrl.GetName("y"), y);
 
                 advance = OpenPartition(address, previousAddress.ChildNodes[i], x, y);
 
@@ -723,7 +723,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// </summary>
         private PdfSize OpenPartition(PdfGraphics address, XmlNode previousAddress, double outputMap, double containerSet)
         {
-            PdfMatrix matrix = ContextStream.ExitServer(previousAddress, childUrl.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, childUrl.GetName("transform"));
 
             if (matrix != null)
             {
@@ -734,13 +734,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfSize size = new PdfSize(0, 0);
 
-            outputMap = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("x"), outputMap);
+            outputMap = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x"), outputMap);
 
-            containerSet = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("y"), containerSet);
+            containerSet = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y"), containerSet);
 
-            double dx = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("dx"), 0);
+            double dx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("dx"), 0);
 
-            double dy = ContextStream.ProcessSymbol(previousAddress, childUrl.GetName("dy"), 0);
+            double dy = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("dy"), 0);
 
             outputMap += dx;
 
@@ -748,13 +748,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             #region font attributes
 
-            string fontSizeAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("font-size"));
+            string fontSizeAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("font-size"));
 
             double fontSize = 0;
 
             if (fontSizeAttrib.Length > 0)
             {
-                fontSize = ContextStream.EditProcess(fontSizeAttrib, fontSize);
+                fontSize = SvgHelper.ParseLength(fontSizeAttrib, fontSize);
             }
 
             /* preparing the font */
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfStringHorizontalAlign hAlign = PdfStringHorizontalAlign.Left;
 
-                switch (ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("text-anchor")))
+                switch (SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("text-anchor")))
                 {
                     case "start":
                         hAlign = PdfStringHorizontalAlign.Left;
@@ -784,11 +784,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfStringVerticalAlign vAlign = PdfStringVerticalAlign.Bottom;
 
-                string valign = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("dominant-baseline"));
+                string valign = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("dominant-baseline"));
 
                 if (valign == "")
                 {
-                    valign = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("alignment-baseline"));
+                    valign = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("alignment-baseline"));
                 }
 
                 switch (valign)
@@ -811,11 +811,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                 // counts as bold, and oblique counts as italic.
                 PdfFont currentFont = managerCollection;
 
-                string fontStyleAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("font-style"));
+                string fontStyleAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("font-style"));
 
                 bool isItalic = fontStyleAttrib == "italic" || fontStyleAttrib == "oblique";
 
-                string fontWeightAttrib = ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("font-weight"));
+                string fontWeightAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("font-weight"));
 
                 bool isBold = (fontWeightAttrib == "bold" || fontWeightAttrib == "bolder" ||
                                fontWeightAttrib == "600" || fontWeightAttrib == "700" ||
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 currentFont.Size = fontSize;
 
-                switch (ContextStream.RebuildTextFile(previousAddress, childUrl.GetName("text-decoration")))
+                switch (SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("text-decoration")))
                 {
                     case "underline":
                         currentFont.Underline = true;
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfBrush brush = null;
 
-                ContextStream.SelectActivity(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.QuoteBitmap(previousAddress.Content), fontSize), out pen, out brush);
+                SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.QuoteBitmap(previousAddress.Content), fontSize), out pen, out brush);
 
                 /*draw the string */
 

@@ -44,16 +44,16 @@ namespace Mivoza.Pdf.Imaging.Gif
             {
                 throw new GifDecodeException("Invalid GIF image, the signature is missing.");
             }
-            FormToken reader = new FormToken(stream);
-            reader.CloseBitmap(); // logical screen width
-            reader.CloseBitmap(); // logical screen height
-            int flags = reader.BatchBuildClient();
-            int backgroundIndex = reader.BatchBuildClient();
-            reader.BatchBuildClient(); // pixel aspect ratio
+            LittleEndianFieldReader reader = new LittleEndianFieldReader(stream);
+            reader.ReadUInt16(); // logical screen width
+            reader.ReadUInt16(); // logical screen height
+            int flags = reader.ReadByte();
+            int backgroundIndex = reader.ReadByte();
+            reader.ReadByte(); // pixel aspect ratio
             byte[] globalPalette = null;
             if ((flags & 0x80) != 0)
             {
-                globalPalette = reader.CloseAspect(3 * (1 << ((flags & 7) + 1)));
+                globalPalette = reader.ReadBytes(3 * (1 << ((flags & 7) + 1)));
             }
 
             int transparentIndex = -1;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Imaging.Gif
                     {
                         // Graphic control extension: the transparency applies to the next image.
                         int size = stream.ReadByte();
-                        byte[] data = reader.CloseAspect(size);
+                        byte[] data = reader.ReadBytes(size);
                         if (size >= 4 && (data[0] & 1) != 0)
                         {
                             transparentIndex = data[3];

@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			set { this.m_FeatureRecordsToken = value; }
 		}
 
-		internal ConditionEventArgs QuoteOptions
+		internal OtfKernTable QuoteOptions
 		{
 			get { return this.m_LookupTableToken; }
 			set { this.m_LookupTableToken = value; }
@@ -175,11 +175,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			get
 			{
-				ContextToken nameTable = (this.GetFontTable((int) OtfTableTags.name) as ContextToken);
+				OtfNameTable nameTable = (this.GetFontTable((int) OtfTableTags.name) as OtfNameTable);
 
 				if (nameTable != null)
 				{
-					return nameTable.AddFile;
+					return nameTable.FamilyName;
 				}
 				else
 				{
@@ -218,11 +218,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			// subtable is searched in order and the first hit wins; an unknown pair yields 0.
 			uint value = (uint)((leftGlyph << 16) + (rightGlyph));
 
-			ConditionEventArgs kernTable = this.GetFontTable((int) OtfTableTags.kern) as ConditionEventArgs;
+			OtfKernTable kernTable = this.GetFontTable((int) OtfTableTags.kern) as OtfKernTable;
 
-			for (int i = 0; kernTable != null && i < kernTable.AllocateMenu.Length; i++)
+			for (int i = 0; kernTable != null && i < kernTable.Subtables.Length; i++)
 			{
-				if (kernTable.AllocateMenu[i].ConnectWindow.TryGetValue(value, out returnValue))
+				if (kernTable.Subtables[i].KerningPairs.TryGetValue(value, out returnValue))
 				{
 					return returnValue;
 				}
@@ -1083,11 +1083,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			string basefont = "Unknown";
 
-			ContextToken nameTable = (this.GetFontTable((int) OtfTableTags.name) as ContextToken);
+			OtfNameTable nameTable = (this.GetFontTable((int) OtfTableTags.name) as OtfNameTable);
 
 			if (nameTable != null)
 			{
-				basefont = nameTable.EditOutline;
+				basefont = nameTable.PostScriptName;
 			}
 
 			PdfCosDictionaryContainer fontDescriptor = isSymbolic ? this.CreateType0FontDictionary(subsetPrefix, basefont) : this.CreateTrueTypeFontDictionary(subsetPrefix, basefont);
@@ -1317,7 +1317,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		PdfTrueTypeFontFeatures m_Features;
 		VectorToken m_SubstitutionToken;
 		SolutionTable m_FeatureRecordsToken;
-		ConditionEventArgs m_LookupTableToken;
+		OtfKernTable m_LookupTableToken;
 		MemoryService m_memoryService;
 		bool m_subsetBuildFlag;
 		double[] widths = null;

@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						table = font.PostTable;
 						break;
 					case TagName:
-						table = ContextToken.InsertServer(data, length);
+						table = OtfNameTable.Read(data, length);
 						break;
 					case TagLoca:
 						table = OtfLocaTable.InsertServer(data, length, head.DeleteDialog, numGlyphs);
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						table = OtfCffTable.InsertServer(data, length);
 						break;
 					case TagKern:
-						ConditionEventArgs kern = ConditionEventArgs.InsertServer(data, length, (ushort)unitsPerEm);
+						OtfKernTable kern = OtfKernTable.Read(data, length, (ushort)unitsPerEm);
 						font.QuoteOptions = kern;
 						table = kern;
 						break;
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						table = gsub;
 						break;
 					case TagColr:
-						table = ActivatorService.InsertServer(data, length);
+						table = OtfColrTable.Read(data, length);
 						break;
 					case TagCpal:
 						table = SymbolFactory.InsertServer(data, length);

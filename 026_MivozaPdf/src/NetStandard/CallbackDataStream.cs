@@ -1,0 +1,116 @@
+#region Using directives
+
+using System.IO;
+using Mivoza.Pdf.Core;
+using System.Globalization;
+using System.ComponentModel;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.NetStandard;
+
+#endregion
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class CallbackDataStream : PdfCosStream
+	{
+		#region Ctor
+
+		internal CallbackDataStream(Stream address, bool previousAddress)
+		{
+			this.source = address;
+			this.disposeSource = previousAddress;
+			EmulatorOptions pdfCosInteger = new EmulatorOptions(new PdfCosNumber());
+			this[PdfNames.Length] = pdfCosInteger;
+		}
+
+		#endregion // Ctor
+
+		#region Internal properties
+
+		internal bool DisposeSource
+		{
+			get
+			{
+				return this.disposeSource;
+			}
+			set
+			{
+				this.disposeSource = value;
+			}
+		}
+
+		#endregion
+
+		#region Mivoza.Pdf.Core.Objects.PdfCosObject Members
+
+		/// <summary>
+		/// For internal use only.
+		/// </summary>
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ViewDockingPane, this.SequenceNumber, base.ToString());
+		}
+
+		/// <summary>
+		/// For internal use only.
+		/// </summary>
+		internal override void Save(SaveContext saveContext, long objectNumber)
+		{
+			if (this.SortGroup || !saveContext.Incremental)
+			{
+				if (saveContext.SaveId != this.saveContextID)
+				{
+					this.WriteNoCheck(saveContext, objectNumber);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Mivoza.Pdf.IPdfObject Members
+
+		/// <summary>
+		/// For internal use only.
+		/// </summary>
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		public override void WriteNoCheck(object saveContextObj, long objectNumber)
+		{
+			SaveContext context = saveContextObj as SaveContext;
+			this.saveContextID = context.SaveId;
+			context.Offsets[this.ViewDockingPane] = context.Output.Position;
+			PathEventArgs.CloseBitmap(context.Output, new long[]
+			{
+				this.ViewDockingPane
+			});
+			context.Output.Write(PdfCosObject.rootNode, 0, PdfCosObject.activeUserData);
+			this.ViewDisk(context, this.ViewDockingPane);
+			context.Output.Write(PdfCosObject.windowInstance, 0, PdfCosObject.idList);
+			long position = context.Output.Position;
+			if (this.DataWriter != null)
+			{
+				this.DataWriter.Invoke(this.source, context, this.ViewDockingPane);
+			}
+			long position2 = context.Output.Position;
+			context.Output.Write(PdfCosObject.childUrl, 0, PdfCosObject.propStoreCount);
+
+			((this[PdfNames.Length] as EmulatorOptions).ConnectMenu as PdfCosNumber).Value = position2 - position;
+
+			context.Output.Write(PdfCosObject.lockCollection, 0, PdfCosObject.managerID);
+			if (this.disposeSource)
+			{
+				source.Dispose();
+			}
+		}
+		#endregion // Mivoza.Pdf.IPdfObject Members
+
+		#region Implementation
+
+		protected Stream source;
+
+		private bool disposeSource;
+
+		internal StreamDataWriter DataWriter;
+
+		#endregion
+	}
+}

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Merges colour-space resource entries that are logically equal, across pages and nested form
+    /// XObjects.
+    /// </summary>
+    internal class ColorSpaceMerger
+    {
+        internal ColorSpaceMerger()
+        {
+        }
+
+        internal static void MergeColorSpaces(TemplateScope address)
+        {
+            // Names are generated as "Cs" plus the count only to keep the keys unique. Matching
+            // scans every stored value, so the work is quadratic in the number of distinct colour
+            // spaces.
+            var previousAddress = new Dictionary<string, PdfCosObject>();
+            var outputMap = new HashSet<PdfCosDictionaryContainer>();
+            var baseObject = address.RemoveContext[PdfNames.Pages] as PdfCosDictionary;
+            address.InsertComponent.Clear();
+            address.AllocateDockingPane(baseObject);
+            int num = 0;
+            while (num < address.InsertComponent.Count)
+            {
+                var dictionary = address.InsertComponent[num][PdfNames.Resources] as PdfCosDictionary;
+                if (dictionary != null)
+                {
+                    MergeResources(dictionary, previousAddress, outputMap);
+                }
+
+                num++;
+            }
+        }
+
+        internal static void MergeColorSpaces(PdfFixedDocument address)
+        {
+            var previousAddress = new Dictionary<string, PdfCosObject>();
+            var outputMap = new HashSet<PdfCosDictionaryContainer>();
+            int num = 0;
+            while (num < address.Pages.Count)
+            {
+                var dictionary = address.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                if (dictionary != null)
+                {
+                    MergeResources(dictionary, previousAddress, outputMap);
+                }
+
+                num++;
+            }
+        }
+
+        private static void MergeResources(PdfCosDictionary address, Dictionary<string, PdfCosObject> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        {
+            var pdfCosDictionary = address[PdfNames.ColorSpace] as PdfCosDictionary;
+            if (pdfCosDictionary != null)
+            {
+                foreach (string key in pdfCosDictionary.Keys)
+                {
+                    // Any object type is accepted here, including name-only colour spaces;
+                    // IsLogicalMatch decides whether two entries are equal.
+                    var pdfCosObject = pdfCosDictionary[key];
+                    bool flag = false;
+                    foreach (KeyValuePair<string, PdfCosObject> keyValuePair in previousAddress)
+                    {
+                        if (ListMemory(keyValuePair.Value, pdfCosObject))
+                        {
+                            // Replacement happens during enumeration of Keys and assumes that
+                            // setting an existing key does not invalidate the enumerator.
+                            pdfCosDictionary[key] = keyValuePair.Value;
+                            flag = true;
+                            break;
+                        }
+                    }
+
+                    if (!flag)
+                    {
+                        previousAddress["Cs" + previousAddress.Count.ToString()] = pdfCosObject;
+                    }
+                }
+            }
+
+            var pdfCosDictionary2 = address[PdfNames.XObject] as PdfCosDictionary;
+            if (pdfCosDictionary2 != null)
+            {
+                foreach (string key2 in pdfCosDictionary2.Keys)
+                {
+                    var pdfCosDictionaryContainer = pdfCosDictionary2[key2] as PdfCosDictionaryContainer;
+                    if (pdfCosDictionaryContainer != null)
+                    {
+                        if (pdfCosDictionaryContainer.GetKeyValueAsString(PdfNames.Subtype, "") == "/Form")
+                        {
+                            var pdfCosDictionary3 = pdfCosDictionaryContainer[PdfNames.Resources] as PdfCosDictionary;
+                            // Recorded before recursing, so cyclic form references terminate.
+                            if (!outputMap.Contains(pdfCosDictionaryContainer))
+                            {
+                                outputMap.Add(pdfCosDictionaryContainer);
+                                if (pdfCosDictionary3 != null)
+                                {
+                                    MergeResources(pdfCosDictionary3, previousAddress, outputMap);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Equality is delegated entirely to IsLogicalMatch on the stored entry.
+        /// </summary>
+        private static bool ListMemory(PdfCosObject address, PdfCosObject previousAddress)
+        {
+            return address.IsLogicalMatch(previousAddress);
+        }
+    }
+}

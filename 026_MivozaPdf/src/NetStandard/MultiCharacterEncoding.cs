@@ -1,0 +1,36 @@
+using Mivoza.Pdf.Core.Encodings;
+using System.Collections.Generic;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class MultiCharacterEncoding : DriveSerializer
+	{
+		private Dictionary<int, char[]> multiCharacterTexts;
+
+		internal MultiCharacterEncoding()
+		{
+			multiCharacterTexts = new Dictionary<int, char[]>();
+		}
+
+		internal override void SortQueue(int address, string previousAddress)
+		{
+			if (previousAddress.Length == 1)
+			{
+				base.SortQueue(address, previousAddress);
+				return;
+			}
+			multiCharacterTexts[address] = previousAddress.ToCharArray();
+		}
+
+		internal override char[] FreeSelection(int address)
+		{
+			if (multiCharacterTexts.ContainsKey(address))
+			{
+				return multiCharacterTexts[address];
+			}
+			return base.FreeSelection(address);
+		}
+	}
+}

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+internal class OtfBitmapSize : OtfTable
+{
+	private uint indexTablesSize;
+
+	private uint indexSubtableCount;
+
+	private OtfSbitLineMetrics horizontalMetrics;
+
+	private OtfSbitLineMetrics verticalMetrics;
+
+	private ushort startGlyphIndex;
+
+	private ushort endGlyphIndex;
+
+	private byte ppemX;
+
+	private byte ppemY;
+
+	private byte bitDepth;
+
+	private byte flags;
+
+	private ResourceStack[] indexSubtables;
+
+	internal ushort StartGlyphIndex => startGlyphIndex;
+
+	internal ushort EndGlyphIndex => endGlyphIndex;
+
+	internal ResourceStack[] IndexSubtables => indexSubtables;
+
+	internal OtfBitmapSize()
+	{
+	}
+
+	internal static OtfBitmapSize Read(Stream address, uint previousAddress, uint outputMap)
+	{
+		long position = address.Position;
+		OtfBitmapSize builderTree = new OtfBitmapSize();
+		if (previousAddress > 0)
+		{
+			builderTree.IsValid = position + previousAddress <= address.Length;
+		}
+		uint arrayOffset = ExitNetwork(address, ref builderTree.isValid);
+		builderTree.indexTablesSize = ExitNetwork(address, ref builderTree.isValid);
+		builderTree.indexSubtableCount = ExitNetwork(address, ref builderTree.isValid);
+		uint colorRef = ExitNetwork(address, ref builderTree.isValid);
+		builderTree.horizontalMetrics = OtfSbitLineMetrics.Read(address, 0u);
+		builderTree.verticalMetrics = OtfSbitLineMetrics.Read(address, 0u);
+		builderTree.startGlyphIndex = PublishDevice(address, ref builderTree.isValid);
+		builderTree.endGlyphIndex = PublishDevice(address, ref builderTree.isValid);
+		builderTree.ppemX = CleanMenu(address, ref builderTree.isValid);
+		builderTree.ppemY = CleanMenu(address, ref builderTree.isValid);
+		builderTree.bitDepth = CleanMenu(address, ref builderTree.isValid);
+		builderTree.flags = CleanMenu(address, ref builderTree.isValid);
+		_ = address.Seek(outputMap + arrayOffset, SeekOrigin.Begin);
+		long available = (address.Length - ((long)outputMap + arrayOffset)) / 8;
+		if (builderTree.indexSubtableCount > available)
+		{
+			builderTree.isValid = false;
+			builderTree.indexSubtableCount = (uint)Math.Max(0L, available);
+		}
+		builderTree.indexSubtables = new ResourceStack[builderTree.indexSubtableCount];
+		for (uint index = 0u; index < builderTree.indexSubtableCount; index++)
+		{
+			_ = address.Seek(outputMap + arrayOffset + index * 8, SeekOrigin.Begin);
+			builderTree.indexSubtables[index] = ResourceStack.InsertServer(address, 0u, outputMap + arrayOffset);
+		}
+		return builderTree;
+	}
+}

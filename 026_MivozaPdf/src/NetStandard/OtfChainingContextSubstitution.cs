@@ -1,0 +1,79 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfChainingContextSubstitution : ViewStream
+	{
+		protected ushort subtableFormat;
+
+		private VectorToken ownerTable;
+
+		public OtfChainingContextSubstitution()
+		{
+		}
+
+		internal ushort Format
+		{
+			get
+			{
+				return this.subtableFormat;
+			}
+			set
+			{
+				this.subtableFormat = value;
+			}
+		}
+
+		internal VectorToken OwnerTable
+		{
+			get
+			{
+				return this.ownerTable;
+			}
+			set
+			{
+				this.ownerTable = value;
+			}
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			return null;
+		}
+
+		public virtual string GetLookupName()
+		{
+			return "Chaining context lookup";
+		}
+
+		internal static OtfChainingContextSubstitution Read(Stream address, VectorToken previousAddress)
+		{
+			long position = address.Position;
+			OtfChainingContextSubstitution bitmapList = null;
+			bool isValid = true;
+			ushort format = OtfTable.PublishDevice(address, ref isValid);
+			if (isValid)
+			{
+				long newPosition = address.Seek(-2, SeekOrigin.Current);
+				if (format == 1)
+				{
+					bitmapList = ReferenceInvoker.InsertStream(address);
+				}
+				if (format == 2)
+				{
+					bitmapList = ViewFactory.GeneratePage(address);
+				}
+				if (format == 3)
+				{
+					bitmapList = OtfChainingContextSubstitutionFormat3.ReadFormat3(address);
+				}
+			}
+			if (bitmapList != null)
+			{
+				bitmapList.ownerTable = previousAddress;
+			}
+			return bitmapList;
+		}
+	}
+}

@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfChainingContextSubstitutionFormat3 : OtfChainingContextSubstitution
+	{
+		private ImageSet[] backtrackCoverages;
+
+		private ImageSet[] inputCoverages;
+
+		private ImageSet[] lookaheadCoverages;
+
+		private ushort[] substLookupRecords;
+
+		internal OtfChainingContextSubstitutionFormat3()
+		{
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			for (int i = 0; i < (int)address.Length; i++)
+			{
+				bool substituted = false;
+				int matched = 0;
+				int glyphIndex = i;
+				while (glyphIndex < (int)address.Length && matched < (int)this.inputCoverages.Length)
+				{
+					if (this.inputCoverages[matched].AllocateMemory(address[glyphIndex]) == -1)
+					{
+						break;
+					}
+					glyphIndex++;
+					matched++;
+				}
+				if (matched > 0 && matched == (int)this.inputCoverages.Length)
+				{
+					matched = 0;
+					glyphIndex = i - 1;
+					while (glyphIndex >= 0 && matched < (int)this.backtrackCoverages.Length)
+					{
+						if (this.backtrackCoverages[matched].AllocateMemory(address[glyphIndex]) == -1)
+						{
+							break;
+						}
+						glyphIndex--;
+						matched++;
+					}
+					if (matched == (int)this.backtrackCoverages.Length)
+					{
+						matched = 0;
+						glyphIndex = i + (int)this.inputCoverages.Length;
+						while (glyphIndex < (int)address.Length && matched < (int)this.lookaheadCoverages.Length)
+						{
+							if (this.lookaheadCoverages[matched].AllocateMemory(address[glyphIndex]) == -1)
+							{
+								break;
+							}
+							glyphIndex++;
+							matched++;
+						}
+						if (matched == (int)this.lookaheadCoverages.Length)
+						{
+							matched = 0;
+							ushort[] sequence = new ushort[(int)this.inputCoverages.Length];
+							for (int s = 0; s < sequence.Length; s++)
+							{
+								sequence[s] = address[i + s];
+							}
+							while (matched < (int)this.substLookupRecords.Length)
+							{
+								ushort sequenceIndex = this.substLookupRecords[matched];
+								ushort lookupIndex = this.substLookupRecords[matched + 1];
+								if (sequenceIndex < (int)this.inputCoverages.Length && i + sequenceIndex < (int)address.Length)
+								{
+									ushort glyph = sequence[sequenceIndex];
+									glyph = this.SubstituteGlyph(lookupIndex, glyph);
+									sequence[sequenceIndex] = glyph;
+								}
+								matched = matched + 2;
+							}
+							glyphs.AddRange(sequence);
+							substituted = true;
+							i = i + (int)this.inputCoverages.Length - 1;
+						}
+					}
+				}
+				if (!substituted)
+				{
+					glyphs.Add(address[i]);
+				}
+			}
+			return glyphs.ToArray();
+		}
+
+		public override string GetLookupName()
+		{
+			return "Chaining context lookup - format 3";
+		}
+
+		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+		{
+			System.Collections.ICollection lookups = this.OwnerTable.FreeDialog.Lookups as System.Collections.ICollection;
+			if (lookups != null && lookupIndex >= lookups.Count)
+			{
+				return glyph;
+			}
+			MethodLayout lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as MethodLayout;
+			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
+		}
+
+		internal static OtfChainingContextSubstitutionFormat3 ReadFormat3(Stream address)
+		{
+			long position = address.Position;
+			OtfChainingContextSubstitutionFormat3 bitmapSetting = new OtfChainingContextSubstitutionFormat3();
+			bitmapSetting.subtableFormat = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort backtrackCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort[] backtrackOffsets = new ushort[backtrackCount];
+			OtfTable.DisposeMethod(address, backtrackOffsets, ref bitmapSetting.isValid);
+			bitmapSetting.backtrackCoverages = new ImageSet[backtrackCount];
+			ushort inputCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort[] inputOffsets = new ushort[inputCount];
+			OtfTable.DisposeMethod(address, inputOffsets, ref bitmapSetting.isValid);
+			bitmapSetting.inputCoverages = new ImageSet[inputCount];
+			ushort lookaheadCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort[] lookaheadOffsets = new ushort[lookaheadCount];
+			OtfTable.DisposeMethod(address, lookaheadOffsets, ref bitmapSetting.isValid);
+			bitmapSetting.lookaheadCoverages = new ImageSet[lookaheadCount];
+			ushort recordCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			bitmapSetting.substLookupRecords = new ushort[recordCount * 2];
+			OtfTable.DisposeMethod(address, bitmapSetting.substLookupRecords, ref bitmapSetting.isValid);
+			for (int i = 0; i < (int)backtrackCount; i++)
+			{
+				if (backtrackOffsets[i] > 0)
+				{
+					address.Seek(position + (long)((ulong)backtrackOffsets[i]), SeekOrigin.Begin);
+					bitmapSetting.backtrackCoverages[i] = ImageSet.InsertServer(address);
+				}
+			}
+			for (int j = 0; j < (int)inputCount; j++)
+			{
+				if (inputOffsets[j] > 0)
+				{
+					address.Seek(position + (long)((ulong)inputOffsets[j]), SeekOrigin.Begin);
+					bitmapSetting.inputCoverages[j] = ImageSet.InsertServer(address);
+				}
+			}
+			for (int k = 0; k < (int)lookaheadCount; k++)
+			{
+				if (lookaheadOffsets[k] > 0)
+				{
+					long newPosition = address.Seek(position + (long)((ulong)lookaheadOffsets[k]), SeekOrigin.Begin);
+					bitmapSetting.lookaheadCoverages[k] = ImageSet.InsertServer(address);
+				}
+			}
+			return bitmapSetting;
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+internal class OtfColrTable : OtfTable
+{
+	private ushort version;
+
+	private Dictionary<ushort, DeploymentTree> baseGlyphRecords;
+
+	private LineFactory[] layerRecords;
+
+	internal Dictionary<ushort, DeploymentTree> BaseGlyphRecords => baseGlyphRecords;
+
+	internal LineFactory[] LayerRecords => layerRecords;
+
+	internal OtfColrTable()
+	{
+		tag = 1129270354u;
+		baseGlyphRecords = new Dictionary<ushort, DeploymentTree>();
+	}
+
+	internal static OtfColrTable Read(Stream address, uint previousAddress)
+	{
+		long position = address.Position;
+		OtfColrTable activatorService = new OtfColrTable();
+		if (previousAddress > 0)
+		{
+			activatorService.IsValid = position + previousAddress <= address.Length;
+		}
+		activatorService.version = PublishDevice(address, ref activatorService.isValid);
+		ushort recordCount = PublishDevice(address, ref activatorService.isValid);
+		uint recordsOffset = ExitNetwork(address, ref activatorService.isValid);
+		uint layersOffset = ExitNetwork(address, ref activatorService.isValid);
+		ushort layerCount = PublishDevice(address, ref activatorService.isValid);
+		_ = address.Seek(position + recordsOffset, SeekOrigin.Begin);
+		for (int i = 0; i < recordCount; i++)
+		{
+			DeploymentTree deploymentTree = DeploymentTree.InsertServer(address, 0);
+			activatorService.baseGlyphRecords[deploymentTree.DisconnectOutline] = deploymentTree;
+		}
+		activatorService.layerRecords = new LineFactory[layerCount];
+		_ = address.Seek(position + layersOffset, SeekOrigin.Begin);
+		for (int j = 0; j < layerCount; j++)
+		{
+			activatorService.layerRecords[j] = LineFactory.InsertServer(address, 0);
+		}
+		return activatorService;
+	}
+}

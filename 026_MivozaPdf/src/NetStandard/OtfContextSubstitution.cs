@@ -1,0 +1,79 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfContextSubstitution : ViewStream
+	{
+		protected ushort subtableFormat;
+
+		private VectorToken ownerTable;
+
+		public OtfContextSubstitution()
+		{
+		}
+
+		internal ushort Format
+		{
+			get
+			{
+				return this.subtableFormat;
+			}
+			set
+			{
+				this.subtableFormat = value;
+			}
+		}
+
+		internal VectorToken OwnerTable
+		{
+			get
+			{
+				return this.ownerTable;
+			}
+			set
+			{
+				this.ownerTable = value;
+			}
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			return null;
+		}
+
+		public virtual string GetLookupName()
+		{
+			return "Context lookup";
+		}
+
+		internal static OtfContextSubstitution Read(Stream address, VectorToken previousAddress)
+		{
+			long position = address.Position;
+			OtfContextSubstitution activatorQueue = null;
+			bool isValid = true;
+			ushort format = OtfTable.PublishDevice(address, ref isValid);
+			if (isValid)
+			{
+				long newPosition = address.Seek(-2, SeekOrigin.Current);
+				if (format == 1)
+				{
+					activatorQueue = OtfContextSubstitutionFormat1.ReadFormat1(address);
+				}
+				if (format == 2)
+				{
+					activatorQueue = DriveDictionary.GeneratePage(address);
+				}
+				if (format == 3)
+				{
+					activatorQueue = IconInfo.FindSolution(address);
+				}
+			}
+			if (activatorQueue != null)
+			{
+				activatorQueue.ownerTable = previousAddress;
+			}
+			return activatorQueue;
+		}
+	}
+}

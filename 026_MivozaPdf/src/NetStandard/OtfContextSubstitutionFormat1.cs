@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfContextSubstitutionFormat1 : OtfContextSubstitution
+	{
+		private ImageSet coverage;
+
+		private DriveSite[][] ruleSets;
+
+		internal OtfContextSubstitutionFormat1()
+		{
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			for (int i = 0; i < (int)address.Length; i++)
+			{
+				bool substituted = false;
+				int coverageIndex = this.coverage.AllocateMemory(address[i]);
+				if (coverageIndex != -1 && coverageIndex < (int)this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
+				{
+					DriveSite[] rules = this.ruleSets[coverageIndex];
+					for (int j = 0; j < (int)rules.Length; j++)
+					{
+						DriveSite driveSite = rules[j];
+						int matched = 0;
+						for (int k = i + 1; k < (int)address.Length && matched < (int)driveSite.UpdateView.Length; k++)
+						{
+							if (address[k] != driveSite.UpdateView[matched])
+							{
+								break;
+							}
+							matched++;
+						}
+						if (matched == (int)driveSite.UpdateView.Length)
+						{
+							ushort[] records = driveSite.ProcessServer;
+							ushort[] sequence = new ushort[(int)driveSite.UpdateView.Length + 1];
+							sequence[0] = address[i];
+							driveSite.UpdateView.CopyTo(sequence, 1);
+							matched = 0;
+							while (matched < (int)records.Length)
+							{
+								ushort sequenceIndex = records[matched];
+								ushort lookupIndex = records[matched + 1];
+								if (sequenceIndex <= (int)driveSite.UpdateView.Length)
+								{
+									sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
+								}
+								matched = matched + 2;
+							}
+							glyphs.AddRange(sequence);
+							substituted = true;
+							i = i + (int)driveSite.UpdateView.Length;
+							break;
+						}
+					}
+				}
+				if (!substituted)
+				{
+					glyphs.Add(address[i]);
+				}
+			}
+			return glyphs.ToArray();
+		}
+
+		public override string GetLookupName()
+		{
+			return "Context lookup - format 1";
+		}
+
+		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+		{
+			System.Collections.ICollection lookups = this.OwnerTable.FreeDialog.Lookups as System.Collections.ICollection;
+			if (lookups != null && lookupIndex >= lookups.Count)
+			{
+				return glyph;
+			}
+			MethodLayout lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as MethodLayout;
+			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
+		}
+
+		internal static OtfContextSubstitutionFormat1 ReadFormat1(Stream address)
+		{
+			long position = address.Position;
+			OtfContextSubstitutionFormat1 configEditor = new OtfContextSubstitutionFormat1();
+			configEditor.subtableFormat = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			ushort ruleSetCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
+			OtfTable.DisposeMethod(address, ruleSetOffsets, ref configEditor.isValid);
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				configEditor.coverage = ImageSet.InsertServer(address);
+			}
+			configEditor.ruleSets = new DriveSite[ruleSetCount][];
+			for (int i = 0; i < ruleSetCount; i++)
+			{
+				if (ruleSetOffsets[i] != 0)
+				{
+					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
+					ushort[] ruleOffsets = new ushort[ruleCount];
+					OtfTable.DisposeMethod(address, ruleOffsets, ref configEditor.isValid);
+					configEditor.ruleSets[i] = new DriveSite[ruleCount];
+					for (int j = 0; j < ruleCount; j++)
+					{
+						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						configEditor.ruleSets[i][j] = DriveSite.InsertServer(address);
+					}
+				}
+			}
+			return configEditor;
+		}
+	}
+}

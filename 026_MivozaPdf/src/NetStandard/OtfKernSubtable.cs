@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfKernSubtable : OtfTable
+	{
+		#region Private members
+
+		private UInt16 version;
+		private UInt16 length;
+		private bool horizontal;
+		private bool minimum;
+		private bool crossStream;
+		private bool overrides;
+		private byte format;
+		private Dictionary<UInt32, Int16> kerningPairs;
+
+		#endregion
+
+		internal OtfKernSubtable() : base()
+		{
+			this.kerningPairs = new Dictionary<UInt32, Int16>();
+		}
+
+		internal bool IsCrossStream { get { return this.crossStream; } }
+		internal Dictionary<UInt32, Int16> KerningPairs { get { return this.kerningPairs; } set { this.kerningPairs = value; } }
+
+		internal static OtfKernSubtable Read(Stream address, uint previousAddress, UInt16 outputMap)
+		{
+			long y = address.Position;
+
+			OtfKernSubtable d = new OtfKernSubtable();
+
+			if (previousAddress > 0)
+			{
+				d.IsValid = y + previousAddress <= address.Length;
+			}
+
+			d.version = OtfTable.PublishDevice(address, ref d.isValid);
+			d.length = OtfTable.PublishDevice(address, ref d.isValid);
+			UInt16 coverage = OtfTable.PublishDevice(address, ref d.isValid);
+			d.horizontal = (coverage & 1) == 1;
+			d.minimum = (coverage & 2) == 2;
+			d.crossStream = (coverage & 4) == 4;
+			d.overrides = (coverage & 8) == 8;
+			d.format = (byte)(coverage >> 8);
+
+			if (d.format == 0)
+			{
+				UInt16 maxPairs = (UInt16)((d.length - 6 - 8) / 6);
+				UInt16 pairCount = OtfTable.PublishDevice(address, ref d.isValid);
+				if (pairCount > maxPairs)
+				{
+					pairCount = maxPairs;
+				}
+				long position = address.Seek(6, SeekOrigin.Current);
+				for (int i = 0; i < pairCount; i++)
+				{
+					UInt16 left = OtfTable.PublishDevice(address, ref d.isValid);
+					UInt16 right = OtfTable.PublishDevice(address, ref d.isValid);
+					Int16 value = OtfTable.ConnectAddin(address, ref d.isValid);
+					value = (Int16)((value * 1000.0) / outputMap + 0.5);    //in PDF it is scaled to 1000-unit text space
+					d.KerningPairs[((UInt32)left << 16) + right] = value;
+				}
+			}
+
+			return d;
+		}
+	}
+}

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfLigature : OtfTable
+	{
+		private ushort ligatureGlyph = 0;					//лигатура
+		private ushort[] componentGlyphs = null;				//компоненты лигатуры, кроме первого (т.к. для покрытия)
+
+		public OtfLigature()
+		{
+		}
+
+		internal ushort LigatureGlyph
+		{
+			get
+			{
+				return ligatureGlyph;
+			}
+			set
+			{
+				ligatureGlyph = value;
+			}
+		}
+
+		internal ushort[] ComponentGlyphs
+		{
+			get
+			{
+				return componentGlyphs;
+			}
+			set
+			{
+				componentGlyphs = value;
+			}
+		}
+
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static OtfLigature Read(Stream address)
+		{
+			OtfLigature sender = new OtfLigature();
+
+			//ID лигатуры (в шрифте)
+			sender.ligatureGlyph = OtfTable.PublishDevice(address, ref sender.isValid);
+			//длина последовательности лигатур (вкл-ая наличие или отсутствие первого элемента)
+			ushort valueTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+
+			//Sequence = Coverage Index and Ligature Component Glyphs, but exclude the first glyph
+			sender.componentGlyphs = new ushort[valueTerminated - 1];
+			OtfTable.DisposeMethod(address, sender.componentGlyphs, ref sender.isValid);
+
+			return sender;
+		}
+	}
+
+}

@@ -1,0 +1,90 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfLookupList : OtfTable
+	{
+		private ushort lookupCount = 0;			//число списков, по числу lookup-ов на данном этапе
+		private ushort[] lookupOffsets = null;	//смещения к lookup-ам (types), от начала таблицы LookupList 
+		private LineList[] lookups = null;			//значения lookup-ов в зависимости от типа
+
+		internal OtfLookupList()
+		{
+		}
+
+		internal ushort LookupCount
+		{
+			get
+			{
+				return lookupCount;
+			}
+			set
+			{
+				lookupCount = value;
+			}
+		}
+
+		internal ushort[] LookupOffsets
+		{
+			get
+			{
+				return lookupOffsets;
+			}
+			set
+			{
+				lookupOffsets = value;
+			}
+		}
+
+		internal LineList[] Lookups
+		{
+			get
+			{
+				return lookups;
+			}
+			set
+			{
+				lookups = value;
+			}
+		}
+
+		internal static OtfLookupList Read(Stream address, int previousAddress, VectorToken outputMap, SolutionTable containerSet)
+		{
+			long previousAddress2 = address.Position;
+
+			OtfLookupList sender = new OtfLookupList();
+			if (previousAddress > 0)
+			{
+				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+			}
+
+			sender.lookupCount = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.lookupOffsets = new ushort[sender.lookupCount];
+			OtfTable.DisposeMethod(address, sender.lookupOffsets, ref sender.isValid);
+
+			sender.lookups = new LineList[sender.lookupCount];
+
+			if (outputMap != null)
+			{
+				for (int i = 0; i < sender.lookupCount; i++)
+				{
+					//смещение в LookupList для типов (records)
+					long outputAddress = address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
+					sender.lookups[i] = MethodLayout.InsertServer(address, 0, outputMap);
+				}
+			}
+			else if (containerSet != null)
+			{
+				for (int i = 0; i < sender.lookupCount; i++)
+				{
+					//смещение в Script-List для типов (records)
+					address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
+					sender.lookups[i] = PluginOptions.InsertServer(address, 0, containerSet);
+				}
+			}
+
+			return sender;
+		}
+	}
+}

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfMultipleSubstitution : ViewStream
+	{
+		private ushort format = 0;						//версия
+		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
+		private ImageSet coverage = null;				//покрытие
+		private ushort[][] sequences = null;			//последовательности субстантивных (множественных) альтернатив для каждой последовательности глифов
+
+
+		public OtfMultipleSubstitution()
+		{
+		}
+
+		internal ushort Format
+		{
+			get
+			{
+				return format;
+			}
+			set
+			{
+				format = value;
+			}
+		}
+
+		internal ushort CoverageOffset
+		{
+			get
+			{
+				return coverageOffset;
+			}
+			set
+			{
+				coverageOffset = value;
+			}
+		}
+
+		internal ImageSet Coverage
+		{
+			get
+			{
+				return coverage;
+			}
+			set
+			{
+				coverage = value;
+			}
+		}
+
+		internal ushort[][] Sequences
+		{
+			get
+			{
+				return sequences;
+			}
+			set
+			{
+				sequences = value;
+			}
+		}
+
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static OtfMultipleSubstitution Read(Stream address)
+		{
+			long previousAddress = address.Position;
+
+			OtfMultipleSubstitution sender = new OtfMultipleSubstitution();
+			//версия
+			sender.format = OtfTable.PublishDevice(address, ref sender.isValid);
+			//смещение определения кандидатов на замещение выборки (относительное значение)
+			sender.coverageOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+			//число подтаблиц последовательностей символов
+			ushort containerSet = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort[] appMap = new ushort[containerSet];
+			OtfTable.DisposeMethod(address, appMap, ref sender.isValid);
+
+			//определение кандидатов на замещение выборки
+			if (sender.coverageOffset > 0)
+			{
+				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				sender.coverage = ImageSet.InsertServer(address);
+			}
+
+			sender.sequences = new ushort[containerSet][];
+
+			//подтаблица последовательностей символов, содержащая только одну последовательность символов
+			for (int i = 0; i < containerSet; i++)
+			{
+				long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+				//число последовательностей символов в данной подтаблице
+				ushort variableEnabled = OtfTable.PublishDevice(address, ref sender.isValid);
+
+				sender.sequences[i] = new ushort[variableEnabled];
+				OtfTable.DisposeMethod(address, sender.sequences[i], ref sender.isValid);
+			}
+
+			return sender;
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			if (coverage != null)
+			{
+				List<ushort> data = new List<ushort>();
+
+				//New result sequence
+				for (int i = 0; i < address.Length; i++)
+				{
+					//определение индекса последовательности символов в покрытии входного glyph-а
+					int containerSet = coverage.AllocateMemory(address[i]);
+					if (containerSet >= 0 && containerSet < sequences.Length)
+					{
+						data.AddRange(sequences[containerSet]);
+					}
+					else
+					{
+						data.Add(address[i]);
+					}
+				}
+
+				address = data.ToArray();
+			}
+
+			return address;
+		}
+
+		public virtual string GetLookupName()
+		{
+			return "Multiple lookup";
+		}
+	}
+}

@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfSingleSubstitution : ViewStream
+	{
+		private ushort format = 0;						//версия
+		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
+		private ImageSet coverage = null;				//покрытие
+		private short deltaGlyphId = 0;					//delta glyphID for 1st subst-type
+		private ushort glyphCount = 0;				//число glyphID
+		private ushort[] substituteGlyphIds = null;				//glyphID substitutions
+
+
+		public OtfSingleSubstitution()
+		{
+		}
+
+		internal ushort Format
+		{
+			get
+			{
+				return format;
+			}
+			set
+			{
+				format = value;
+			}
+		}
+
+		internal ushort CoverageOffset
+		{
+			get
+			{
+				return coverageOffset;
+			}
+			set
+			{
+				coverageOffset = value;
+			}
+		}
+
+		internal ImageSet Coverage
+		{
+			get
+			{
+				return coverage;
+			}
+			set
+			{
+				coverage = value;
+			}
+		}
+
+		internal short DeltaGlyphId
+		{
+			get
+			{
+				return deltaGlyphId;
+			}
+			set
+			{
+				deltaGlyphId = value;
+			}
+		}
+
+		internal ushort GlyphCount
+		{
+			get
+			{
+				return glyphCount;
+			}
+			set
+			{
+				glyphCount = value;
+			}
+		}
+
+		internal ushort[] SubstituteGlyphIds
+		{
+			get
+			{
+				return substituteGlyphIds;
+			}
+			set
+			{
+				substituteGlyphIds = value;
+			}
+		}
+
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static OtfSingleSubstitution Read(Stream address)
+		{
+			long previousAddress = address.Position;
+
+			OtfSingleSubstitution sender = new OtfSingleSubstitution();
+			//версия
+			sender.format = OtfTable.PublishDevice(address, ref sender.isValid);
+			//смещение определения кандидатов на замещение выборки (относительное значение)
+			sender.coverageOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+
+			switch (sender.format)
+			{
+				case 1:
+					//отдельная подстановка
+
+					//delta для вычисления входного glyphID
+					sender.deltaGlyphId = OtfTable.ConnectAddin(address, ref sender.isValid);
+					break;
+				case 2:
+					//подстановка glyphID-индексов
+
+					//substitute array count
+					sender.glyphCount = OtfTable.PublishDevice(address, ref sender.isValid);
+
+					sender.substituteGlyphIds = new ushort[sender.glyphCount];
+					OtfTable.DisposeMethod(address, sender.substituteGlyphIds, ref sender.isValid);
+					break;
+				default:
+					sender.isValid = false;
+					break;
+			}
+
+			//определение кандидатов на замещение выборки
+			if (sender.coverageOffset > 0)
+			{
+				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				sender.coverage = ImageSet.InsertServer(address);
+			}
+
+			return sender;
+		}
+
+		internal override int DisposeBookmark(int address)
+		{
+			int data = address;
+
+			switch (format)
+			{
+				case 1:
+					//отдельная подстановка
+					data = address + deltaGlyphId;
+					break;
+				case 2:
+					//подстановка glyphID-индексов
+					if (coverage != null)
+					{
+						int containerSet = coverage.AllocateMemory(address);
+						if (containerSet >= 0 && containerSet < substituteGlyphIds.Length)
+						{
+							data = substituteGlyphIds[containerSet];
+						}
+					}
+					break;
+			}
+
+			return data;
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			for (int i = 0; i < address.Length; i++)
+			{
+				address[i] = (ushort)(DisposeBookmark(address[i]));
+			}
+
+			return address;
+		}
+
+		public virtual string GetLookupName()
+		{
+			return "Single lookup";
+		}
+	}
+}
