@@ -512,12 +512,12 @@ namespace Mivoza.Pdf
 
             // The array is created on first use and stored on this container, not on a parent
             // node.
-            PdfCosArray parentTree = contentStreamContainer[LineLayout.address] as PdfCosArray;
+            PdfCosArray parentTree = contentStreamContainer[PrivateNames.PendingStructParents] as PdfCosArray;
 
             if (parentTree == null)
             {
                 parentTree = new PdfCosArray();
-                contentStreamContainer[LineLayout.address] = parentTree;
+                contentStreamContainer[PrivateNames.PendingStructParents] = parentTree;
             }
 
             // Appends an id and element pair on each call and does not check for an existing

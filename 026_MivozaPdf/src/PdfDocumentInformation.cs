@@ -92,8 +92,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public DateTime CreationDate
         {
-            get { return DialogToken.BatchBuildClient(GetText(PdfNames.CreationDate)); }
-            set { SetText(PdfNames.CreationDate, DialogToken.CloneBuilder(value)); }
+            get { return PdfValueConverter.ParseDate(GetText(PdfNames.CreationDate)); }
+            set { SetText(PdfNames.CreationDate, PdfValueConverter.FormatDate(value)); }
         }
 
         /// <summary>
@@ -101,8 +101,8 @@ namespace Mivoza.Pdf
         /// </summary>
         public DateTime ModifyDate
         {
-            get { return DialogToken.BatchBuildClient(GetText(PdfNames.ModDate)); }
-            set { SetText(PdfNames.ModDate, DialogToken.CloneBuilder(value)); }
+            get { return PdfValueConverter.ParseDate(GetText(PdfNames.ModDate)); }
+            set { SetText(PdfNames.ModDate, PdfValueConverter.FormatDate(value)); }
         }
 
         /// <summary>

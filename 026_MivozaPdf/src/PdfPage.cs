@@ -189,7 +189,7 @@ namespace Mivoza.Pdf
 
             // The boxes and Rotate are read through BatchBuildClient, which can return a value set
             // on a parent node, not only one on the page itself.
-            PdfCosArray mediaBoxArray = DriveDesigner.BatchBuildClient(container, PdfNames.MediaBox) as PdfCosArray;
+            PdfCosArray mediaBoxArray = PageSpaceHelper.GetInheritedAttribute(container, PdfNames.MediaBox) as PdfCosArray;
             if (mediaBoxArray != null)
             {
                 if (mediaBoxArray.Length == 4)
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf
                 MediaBox = new PdfStandardRectangle(0d, 0d, 612d, 792d);
             }
 
-            PdfCosArray cropBoxArray = DriveDesigner.BatchBuildClient(container, PdfNames.CropBox) as PdfCosArray;
+            PdfCosArray cropBoxArray = PageSpaceHelper.GetInheritedAttribute(container, PdfNames.CropBox) as PdfCosArray;
             if (cropBoxArray != null)
             {
                 if (cropBoxArray.Length == 4)
@@ -242,13 +242,13 @@ namespace Mivoza.Pdf
                 }
             }
 
-            PdfCosArray artBoxArray = DriveDesigner.BatchBuildClient(container, PdfNames.ArtBox) as PdfCosArray;
+            PdfCosArray artBoxArray = PageSpaceHelper.GetInheritedAttribute(container, PdfNames.ArtBox) as PdfCosArray;
             if (artBoxArray != null && artBoxArray.Length == 4)
             {
                 artBox = new PdfStandardRectangle(artBoxArray);
             }
 
-            PdfCosArray trimBoxArray = DriveDesigner.BatchBuildClient(container, PdfNames.TrimBox) as PdfCosArray;
+            PdfCosArray trimBoxArray = PageSpaceHelper.GetInheritedAttribute(container, PdfNames.TrimBox) as PdfCosArray;
             if (trimBoxArray != null)
             {
                 if (trimBoxArray.Length == 4)
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            PdfCosArray bleedBoxArray = DriveDesigner.BatchBuildClient(container, PdfNames.BleedBox) as PdfCosArray;
+            PdfCosArray bleedBoxArray = PageSpaceHelper.GetInheritedAttribute(container, PdfNames.BleedBox) as PdfCosArray;
             if (bleedBoxArray != null)
             {
                 if (bleedBoxArray.Length == 4)
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            PdfCosNumber rotateNumber = DriveDesigner.BatchBuildClient(container, PdfNames.Rotate) as PdfCosNumber;
+            PdfCosNumber rotateNumber = PageSpaceHelper.GetInheritedAttribute(container, PdfNames.Rotate) as PdfCosNumber;
             if (rotateNumber != null)
             {
                 // The rotation is normalized the same way the Rotation getter does it: -90 becomes
@@ -717,8 +717,8 @@ namespace Mivoza.Pdf
 
                     if (contentStream != null)
                     {
-                        if (contentStream.GetKeyValueAsString(LineLayout.previousAddress, "") ==
-                            LineLayout.parentContainer.Value)
+                        if (contentStream.GetKeyValueAsString(PrivateNames.Generated, "") ==
+                            PrivateNames.FlattenedAnnotations.Value)
                         {
                             flattenStream = contentStream;
                             isNewStream = false;
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf
                 if (flattenStream == null)
                 {
                     flattenStream = new PdfCosStream();
-                    flattenStream[LineLayout.previousAddress] = LineLayout.parentContainer;
+                    flattenStream[PrivateNames.Generated] = PrivateNames.FlattenedAnnotations;
                     flattenStream.InternalStream = new PdfBlockStream();
                 }
 
@@ -780,7 +780,7 @@ namespace Mivoza.Pdf
             {
                 Dictionary<PdfCosDictionary, PdfCosDictionary> visited =
                     new Dictionary<PdfCosDictionary, PdfCosDictionary>();
-                DriveDesigner.AddDialog(registry, visited, flags);
+                PageSpaceHelper.EmbedFonts(registry, visited, flags);
             }
 
             if (annotations != null)
@@ -1159,7 +1159,7 @@ namespace Mivoza.Pdf
                 // The value is normalized into 0..359, so -90 reads as 270 and 450 reads as 90.
                 // Width, Height and the box-to-graphics setup depend on getting one of the four
                 // quarter turns back.
-                PdfCosNumber rotateNumber = DriveDesigner.BatchBuildClient(contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
+                PdfCosNumber rotateNumber = PageSpaceHelper.GetInheritedAttribute(contentStreamContainer, PdfNames.Rotate) as PdfCosNumber;
                 int rotation = (rotateNumber != null) ? (int) rotateNumber.Value : 0;
 
                 rotation = rotation % 360;
@@ -1208,7 +1208,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                PdfCosNumber userUnitNumber = DriveDesigner.BatchBuildClient(contentStreamContainer, PdfNames.UserUnit) as PdfCosNumber;
+                PdfCosNumber userUnitNumber = PageSpaceHelper.GetInheritedAttribute(contentStreamContainer, PdfNames.UserUnit) as PdfCosNumber;
                 double userUnit = (userUnitNumber != null) ? userUnitNumber.Value : 1d;
 
                 // A negative stored UserUnit reads as the default 1. A stored zero is returned as
@@ -1422,7 +1422,7 @@ namespace Mivoza.Pdf
                 dictionaryContainer = keyValuePair.Key as PdfCosDictionaryContainer;
                 // Dictionaries that have the outputMap key are left out of this write pass.
                 if (dictionaryContainer == null ||
-                    dictionaryContainer[LineLayout.outputMap] == null)
+                    dictionaryContainer[PrivateNames.FontProgram] == null)
                 {
                     keyValuePair.Key.Write(document.RemoveContext, keyValuePair.Key.Number);
                 }
@@ -1576,13 +1576,13 @@ namespace Mivoza.Pdf
 
         public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)
         {
-            return DriveDesigner.JoinResource(point, this);
+            return PageSpaceHelper.VisualToPage(point, this);
         }
 
 
         public PdfPoint ConvertStandardPointToVisualPoint(PdfPoint point)
         {
-            return DriveDesigner.AllocateNode(point, this);
+            return PageSpaceHelper.PageToVisual(point, this);
         }
 
 

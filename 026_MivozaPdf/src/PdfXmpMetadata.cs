@@ -432,14 +432,14 @@ public class PdfXmpMetadata {
 		}
 		// Both dates pass through the same conversion, so the created and modified values share
 		// one format.
-		df.Content = Mivoza.Pdf.NetStandard.DialogToken.AddDialog(docinfo.CreationDate);
+		df.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.FormatXmpDate(docinfo.CreationDate);
 		df = address.SelectSingleNode("xmp:ModifyDate");
 		if (df == null) {
 			df = new XmlNode(cache.GetName("xmp:ModifyDate"));
 			address.ChildNodes.Add(df);
 			df.ParentNode = address;
 		}
-		df.Content = Mivoza.Pdf.NetStandard.DialogToken.AddDialog(docinfo.ModifyDate);
+		df.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.FormatXmpDate(docinfo.ModifyDate);
 	}
 
 	private void UpdatePdfUA(XmlNode address,XmlNameCache cache) {

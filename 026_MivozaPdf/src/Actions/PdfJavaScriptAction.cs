@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Actions
 				// Throws if /JS is missing or not a stream, and assumes the decoded stream is a
 				// PdfBlockStream.
 				byte[] array = ((base.CosAction[PdfNames.JS] as PdfCosStream).DecodedStream as PdfBlockStream).ToArray();
-				return DialogToken.JoinResource(array, 0, array.Length);
+				return PdfValueConverter.DecodeTextString(array, 0, array.Length);
 			}
 			set
 			{

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
 			this.rootContainer[PdfNames.Type] = PdfNames.Annot;
 			// Flag value 4 is the Print bit, so new annotations print by default.
 			this.rootContainer[PdfNames.F] = new PdfCosNumber(4); //print
-			this.rootContainer[PdfNames.M] = new PdfCosString(DialogToken.CloneBuilder(DateTime.Now));
+			this.rootContainer[PdfNames.M] = new PdfCosString(PdfValueConverter.FormatDate(DateTime.Now));
 			this.rootContainer[PdfNames.NM] = new PdfCosString(Guid.NewGuid().ToString("D"));
 			this.rootContainer[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Once a page is known, the page-independent visual rectangle is converted
 						// into the stored /Rect.
-						this.InsertProcess = DriveDesigner.CloseBitmap(this.visualRectangle, this.page);
+						this.InsertProcess = PageSpaceHelper.VisualToPageRectangle(this.visualRectangle, this.page);
 					}
 
 					if (this.Rotation == 0)
@@ -327,11 +327,11 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets the creation date of the annotation.
 		/// </summary>
-		public DateTime CreationDate { get { return DialogToken.BatchBuildClient(this.rootContainer.AllocateControl("/CreationDate", "")); } set { if (value != this.CreationDate) { this.rootContainer[PdfNames.CreationDate] = new global::Mivoza.Pdf.Core.Cos.PdfCosString(DialogToken.CloneBuilder(value)); } } }
+		public DateTime CreationDate { get { return PdfValueConverter.ParseDate(this.rootContainer.AllocateControl("/CreationDate", "")); } set { if (value != this.CreationDate) { this.rootContainer[PdfNames.CreationDate] = new global::Mivoza.Pdf.Core.Cos.PdfCosString(PdfValueConverter.FormatDate(value)); } } }
 		/// <summary>
 		/// Gets or sets the date/time the annotation was most recently modified.
 		/// </summary>
-		public DateTime ModifiedDate { get { return DialogToken.BatchBuildClient(this.rootContainer.AllocateControl("/M", "")); } set { if (value != this.ModifiedDate) { this.rootContainer[PdfNames.M] = new PdfCosString(DialogToken.CloneBuilder(value)); } } }
+		public DateTime ModifiedDate { get { return PdfValueConverter.ParseDate(this.rootContainer.AllocateControl("/M", "")); } set { if (value != this.ModifiedDate) { this.rootContainer[PdfNames.M] = new PdfCosString(PdfValueConverter.FormatDate(value)); } } }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation is invisible.
@@ -432,14 +432,14 @@ namespace Mivoza.Pdf.Annotations
 				{
 					return this.visualRectangle;
 				}
-				return DriveDesigner.ListMemory(this.InsertProcess, this.Page);
+				return PageSpaceHelper.PageToVisualRectangle(this.InsertProcess, this.Page);
 			} 
 			set 
 			{ 
 				this.visualRectangle = value;
 				if (this.page != null)
 				{
-					this.InsertProcess = DriveDesigner.CloseBitmap(value, this.page);
+					this.InsertProcess = PageSpaceHelper.VisualToPageRectangle(value, this.page);
 				}
 			} 
 		}
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Annotations
 								// Reuses a content stream already marked by earlier flattening, so
 								// repeated flattening appends to one stream instead of adding a
 								// new one each time.
-								if (possiblestream.GetKeyValueAsString(LineLayout.previousAddress, "") == LineLayout.variableEnabled.Value)
+								if (possiblestream.GetKeyValueAsString(PrivateNames.Generated, "") == PrivateNames.AnnotationAppearance.Value)
 								{
 									stream = possiblestream;
 									isNewStream = false;
@@ -525,7 +525,7 @@ namespace Mivoza.Pdf.Annotations
 						{                        
 							stream = new PdfCosStream();
 														
-							stream[LineLayout.previousAddress] = LineLayout.variableEnabled;
+							stream[PrivateNames.Generated] = PrivateNames.AnnotationAppearance;
 							stream.InternalStream = new PdfBlockStream();
 						}
 
@@ -948,7 +948,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary resources = v[PdfNames.Resources] as PdfCosDictionary;
 				if (resources != null)
 				{
-					DriveDesigner.AddDialog(resources, replacements, lastIndex);
+					PageSpaceHelper.EmbedFonts(resources, replacements, lastIndex);
 				}
 			}
 			else
@@ -965,7 +965,7 @@ namespace Mivoza.Pdf.Annotations
 						PdfCosDictionary resources = y[PdfNames.Resources] as PdfCosDictionary;
 						if (resources != null)
 						{
-							DriveDesigner.AddDialog(resources, replacements, lastIndex);
+							PageSpaceHelper.EmbedFonts(resources, replacements, lastIndex);
 						}
 					}
 				}

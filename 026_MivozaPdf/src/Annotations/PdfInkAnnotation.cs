@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
 									// attached ones are converted through the page, so the same
 									// data can read back differently.
 									if(Page != null)
-										list[i][j] = DriveDesigner.AllocateNode(new PdfPoint(x, y), Page);
+										list[i][j] = PageSpaceHelper.PageToVisual(new PdfPoint(x, y), Page);
 									else
 										list[i][j] = new PdfPoint(x, y);
 								}
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Annotations
 							{
 								if (value[index][index2] != null)
 								{
-									PdfPoint point = DriveDesigner.JoinResource(value[index][index2], Page);
+									PdfPoint point = PageSpaceHelper.VisualToPage(value[index][index2], Page);
 									points.Add(new PdfCosNumber(point.X));
 									points.Add(new PdfCosNumber(point.Y));
                                     

@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Annotations
 						{
 							// L holds page coordinates. The point is converted for the page before
 							// it is returned.
-							lPoint = DriveDesigner.AllocateNode(lPoint, Page);
+							lPoint = PageSpaceHelper.PageToVisual(lPoint, Page);
 						}
 					}
 				}
@@ -431,7 +431,7 @@ namespace Mivoza.Pdf.Annotations
 					GenerateEditor[PdfNames.L] = lLine;
 				}
 
-				value = DriveDesigner.JoinResource(value, Page);
+				value = PageSpaceHelper.VisualToPage(value, Page);
 
 				lLine[0] = new PdfCosNumber(value.X);
 				lLine[1] = new PdfCosNumber(value.Y);
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Annotations
 						lPoint.Y = lLine.GetElementAsNumber(3);
 						if (Page != null)
 						{
-							lPoint = DriveDesigner.AllocateNode(lPoint, Page);
+							lPoint = PageSpaceHelper.PageToVisual(lPoint, Page);
 						}
 					}
 				}
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Annotations
 					GenerateEditor[PdfNames.L] = lLine;
 				}
 
-				value = DriveDesigner.JoinResource(value, Page);
+				value = PageSpaceHelper.VisualToPage(value, Page);
 
 				lLine[2] = new PdfCosNumber(value.X);
 				lLine[3] = new PdfCosNumber(value.Y);

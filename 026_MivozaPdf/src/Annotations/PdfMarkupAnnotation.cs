@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // New annotations are stamped with the local creation time, and the default subject is
             // the runtime class name, such as PdfPolygonAnnotation.
-            GenerateEditor[PdfNames.CreationDate] = new PdfCosString(DialogToken.CloneBuilder(DateTime.Now));
+            GenerateEditor[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatDate(DateTime.Now));
             Subject = this.GetType().Name;
         }
 

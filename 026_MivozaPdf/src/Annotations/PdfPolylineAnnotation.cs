@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
 							double y = pointsArray.GetElementAsNumber(2 * i + 1);
 
 							if (Page != null)
-								points[i] = DriveDesigner.AllocateNode(new PdfPoint(x, y), Page);
+								points[i] = PageSpaceHelper.PageToVisual(new PdfPoint(x, y), Page);
 							else
 								points[i] = new PdfPoint(x, y);
 						}
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
 					// input length.
 					if (value[i] != null)
 					{
-						PdfPoint point = DriveDesigner.JoinResource(value[i], Page);
+						PdfPoint point = PageSpaceHelper.VisualToPage(value[i], Page);
 
 						pointsArray.Add(new PdfCosNumber(point.X));
 						pointsArray.Add(new PdfCosNumber(point.Y));

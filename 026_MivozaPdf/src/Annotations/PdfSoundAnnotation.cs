@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Annotations
 
                             if( page != null )
                             {
-                                PdfStandardRectangle rect = DriveDesigner.CloseBitmap( visual, page );
+                                PdfStandardRectangle rect = PageSpaceHelper.VisualToPageRectangle( visual, page );
                                 GenerateEditor[PdfNames.Rect] = rect.JoinResource;
                             }
                         }

@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Annotations
 							// page, because the conversion needs that page.
 							if (page != null)
 							{
-								PdfStandardRectangle srect = DriveDesigner.CloseBitmap(vrect, page);
+								PdfStandardRectangle srect = PageSpaceHelper.VisualToPageRectangle(vrect, page);
 								GenerateEditor[PdfNames.Rect] = srect.JoinResource;
 							}
 						}

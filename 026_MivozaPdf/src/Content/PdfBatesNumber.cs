@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Content
             // Each write replaces this entry. Private /BatesN is the value
             // RemoveBatesNumberPieceInfo matches.
             pieceInfo["/MIVOZA.PDF:BatesNumber"] = newObjectDictionary;
-            newObjectDictionary["/LastModified"] = new PdfCosString(DialogToken.CloneBuilder(DateTime.Now));
+            newObjectDictionary["/LastModified"] = new PdfCosString(PdfValueConverter.FormatDate(DateTime.Now));
             newObjectDictionary["/Private"] = new PdfCosName("/BatesN");
             newObjectDictionary["/DocSettings"] = new PdfCosString(dialog);
 

@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int k = 0; k < imgGVisaulObj.Image.ImageCorners.Length; k++)
                     {
-                        imgGVisaulObj.Image.ImageCorners[k] = DriveDesigner.AllocateNode(imgGVisaulObj.Image.ImageCorners[k], this._page);
+                        imgGVisaulObj.Image.ImageCorners[k] = PageSpaceHelper.PageToVisual(imgGVisaulObj.Image.ImageCorners[k], this._page);
                     }
                 }
                 else if (collection[j].Type == PdfVisualObjectType.FormXObject)
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Content
 
                     for (int k = 0; k < formGVisaulObj.FormXObjectCorners.Length; k++)
                     {
-                        formGVisaulObj.FormXObjectCorners[k] = DriveDesigner.AllocateNode(formGVisaulObj.FormXObjectCorners[k], this._page);
+                        formGVisaulObj.FormXObjectCorners[k] = PageSpaceHelper.PageToVisual(formGVisaulObj.FormXObjectCorners[k], this._page);
                     }
 
                     this.TransformVisualObjectCoordinates(formGVisaulObj.VisualObjects);
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Content
 
                         for (int l = 0; l < glyph.GlyphCorners.Length; l++)
                         {
-                            glyph.GlyphCorners[l] = DriveDesigner.AllocateNode(glyph.GlyphCorners[l], this._page);
+                            glyph.GlyphCorners[l] = PageSpaceHelper.PageToVisual(glyph.GlyphCorners[l], this._page);
                         }
                     }
 
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Content
                             {
                                 for (int m = 0; m < pathGVisaulObj.PathItems[k].Points.Length; m++)
                                 {
-                                    pathGVisaulObj.PathItems[k].Points[m] = DriveDesigner.AllocateNode(pathGVisaulObj.PathItems[k].Points[m], this._page);
+                                    pathGVisaulObj.PathItems[k].Points[m] = PageSpaceHelper.PageToVisual(pathGVisaulObj.PathItems[k].Points[m], this._page);
                                 }
                             }
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Content
                 {
                     for (int j = 0; j < contentParser.RebuildMemory[i].ImageCorners.Length; j++)
                     {
-                        contentParser.RebuildMemory[i].ImageCorners[j] = DriveDesigner.AllocateNode(contentParser.RebuildMemory[i].ImageCorners[j], this._page);
+                        contentParser.RebuildMemory[i].ImageCorners[j] = PageSpaceHelper.PageToVisual(contentParser.RebuildMemory[i].ImageCorners[j], this._page);
                     }
                 }
 
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Content
                 {
                     if (context.CloseBitmap.SortQueue.VisualExtractionBounds != null)
                     {
-                        context.CloseBitmap.SortQueue.TextConsiderationBounds = DriveDesigner.CloseBitmap(context.CloseBitmap.SortQueue.VisualExtractionBounds, this._page);
+                        context.CloseBitmap.SortQueue.TextConsiderationBounds = PageSpaceHelper.VisualToPageRectangle(context.CloseBitmap.SortQueue.VisualExtractionBounds, this._page);
                     }
                 }
 
@@ -511,9 +511,9 @@ namespace Mivoza.Pdf.Content
 
                         for (int l = 0; l < glyph.GlyphCorners.Length; l++)
                         {
-                            DriveDesigner.AllocateNode(glyph.GlyphCorners[l], MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
+                            PageSpaceHelper.PageToVisual(glyph.GlyphCorners[l], MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
 
-                            DriveDesigner.AllocateNode(glyph.TypographicGlyphCorners[l], MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
+                            PageSpaceHelper.PageToVisual(glyph.TypographicGlyphCorners[l], MediaBoxLLX, MediaBoxLLY, MediaBoxURX, MediaBoxURY, pageRotation);
                         }
                     }
 

@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Content
 						break;
 
 					case PackageDictionary.lockDisposed:
-						operand = PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(this.workBuffer, 0, tokenLength));
+						operand = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(this.workBuffer, 0, tokenLength));
 						this.operands.Add(operand);
 						break;
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Content
 							Array.Resize(ref this.doubleOperands, this.doubleOperands.Length * 2);
 						}
 						this.doubleOperands[0] = this.doubleOperands[0] + 1;
-						this.doubleOperands[(int)this.doubleOperands[0]] = DialogToken.CloseBitmap(this.workBuffer, 0, tokenLength);
+						this.doubleOperands[(int)this.doubleOperands[0]] = PdfValueConverter.ParseNumber(this.workBuffer, 0, tokenLength);
 						break;
 
 					case PackageDictionary.rootData:	{

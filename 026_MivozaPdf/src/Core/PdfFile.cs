@@ -237,9 +237,9 @@ namespace Mivoza.Pdf.Core
                 // none, together with /Rotate.
                 int rotation = page.RemovePlugin(PdfNames.Rotate, 0);
 
-                PdfPoint topLeft = DriveDesigner.JoinResource(
+                PdfPoint topLeft = PageSpaceHelper.VisualToPage(
                     new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotation);
-                PdfPoint bottomRight = DriveDesigner.JoinResource(
+                PdfPoint bottomRight = PageSpaceHelper.VisualToPage(
                     new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotation);
                 PdfStandardRectangle clipBox = new PdfStandardRectangle(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
                 page[PdfNames.CropBox] = clipBox.JoinResource;
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Core
                 }
 
                 PdfCosStream annotationsStream = new PdfCosStream();
-                annotationsStream[LineLayout.previousAddress] = (PdfCosObject)LineLayout.parentContainer;
+                annotationsStream[PrivateNames.Generated] = (PdfCosObject)PrivateNames.FlattenedAnnotations;
                 annotationsStream.InternalStream = new PdfBlockStream();
 
                 bool flattened = false;
@@ -1522,7 +1522,7 @@ namespace Mivoza.Pdf.Core
                 if (count > 255 || i == objects.Count - 1)
                 {
                     PdfCosStream objectStream = new PdfCosStream();
-                    byte[] headerBytes = DriveSerializer.RebuildPath.EditProcess(header.ToString());
+                    byte[] headerBytes = SingleByteEncoding.Shared.EditProcess(header.ToString());
 
                     PdfBlockStream compressedData = new PdfBlockStream();
                     BlockEncoderWriter compressor = new BlockEncoderWriter(compressedData);

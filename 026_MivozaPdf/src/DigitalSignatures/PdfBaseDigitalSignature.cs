@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.DigitalSignatures
                 string dateString = _sigDictAsync.GetKeyValueAsString(PdfNames.M, null);
                 if (dateString != null)
                 {
-                    return DialogToken.BatchBuildClient(dateString);
+                    return PdfValueConverter.ParseDate(dateString);
                 }
                 return DateTime.MinValue;
             }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             {
                 // DateTime.MinValue is taken to mean "now", so reading an unset date and writing
                 // it back stamps the current time.
-                string sigDateStr = DialogToken.CloneBuilder(value == DateTime.MinValue ? DateTime.Now : value);
+                string sigDateStr = PdfValueConverter.FormatDate(value == DateTime.MinValue ? DateTime.Now : value);
                 _sigDictAsync[PdfNames.M] = new PdfCosString(sigDateStr);
             }
         }

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.DigitalSignatures
             PathEventArgs.JoinResource(saveContext.Output, "<<");
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in NavigateNetwork)
             {
-                if (LineLayout.IsInternal(entry.Key))
+                if (PrivateNames.IsInternal(entry.Key))
                 {
                     continue;
                 }

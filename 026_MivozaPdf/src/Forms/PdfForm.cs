@@ -625,7 +625,7 @@ namespace Mivoza.Pdf.Forms
 			Core.Cos.PdfCosArray id = new Core.Cos.PdfCosArray();
 			// The same document ID string is written as both the original and the modified entry
 			// of /ID.
-			var idStr = new Core.Cos.PdfCosRawString(DialogToken.ListMemory(m_document.ID));
+			var idStr = new Core.Cos.PdfCosRawString(PdfValueConverter.ToHexString(m_document.ID));
 			id.Add(idStr);
 			id.Add(idStr);
 			catDictionary[Core.PdfNames.ID] = id;
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Forms
 			writer.WriteEndElement();
 			writer.WriteStartElement("ids");
 			
-			var originalIDString = DialogToken.ListMemory(m_document.ID);
+			var originalIDString = PdfValueConverter.ToHexString(m_document.ID);
 			// Strips the first and last characters of the ID string before writing it as an
 			// attribute.
 			originalIDString = originalIDString.Substring(1, originalIDString.Length - 2);

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosString pdfCosString = SignatureField.Signature.SignatureDictionary[PdfNames.M] as PdfCosString;
 			if (pdfCosString != null)
 			{
-				text4 = string.Format(CultureInfo.InvariantCulture, "{0}", DialogToken.BatchBuildClient(pdfCosString.Value));
+				text4 = string.Format(CultureInfo.InvariantCulture, "{0}", PdfValueConverter.ParseDate(pdfCosString.Value));
 			}
 			double signedByWidth = pdfStandardFont.QuoteBitmap(text);
 			double reasonWidth = pdfStandardFont.QuoteBitmap(text2);

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         protected char stopSymbol;
         protected double intercharacterGapSize;
         protected String allowedSymbols;
-        internal Dictionary<char, DiskAttribute> valuesHeader;
+        internal Dictionary<char, BarcodeSymbol> valuesHeader;
 
         public Pdf1DBarcode()
         {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             startSymbol = '\0';
             stopSymbol = '\0';
             allowedSymbols = "";
-            valuesHeader = new Dictionary<char, DiskAttribute>();
+            valuesHeader = new Dictionary<char, BarcodeSymbol>();
             barWidthReduction = 0;
 
             // Called last so subclass tables and symbols override these defaults. It runs before
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
             set { this.allowedSymbols = value; }
         }
 
-        internal Dictionary<char, DiskAttribute> UncheckPage
+        internal Dictionary<char, BarcodeSymbol> UncheckPage
         {
             get { return this.valuesHeader; }
             set { this.valuesHeader = value; }
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (backgroundColor != null)
             {
-                this.keywordsCache.CloseBitmap(left, fontPosition, width, height, backgroundColor);
+                this.keywordsCache.FillBar(left, fontPosition, width, height, backgroundColor);
             }
 
             // Takes off the quiet zones so height covers only bars and text.
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfStringVerticalAlign verticalAlign = (((barcodeTextPosition == PdfBarcodeTextPosition.Top) || (barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)) ?
                     PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 
-                this.keywordsCache.AddDialog(barText, font, left, textAreaTop, barcodeWidth, height, textHeight, verticalAlign, textColor, backgroundColor);
+                this.keywordsCache.DrawText(barText, font, left, textAreaTop, barcodeWidth, height, textHeight, verticalAlign, textColor, backgroundColor);
             }
         }
 
@@ -257,23 +257,23 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal override double InsertComponent(char character, double x, double y, double barHeight, double barWidth)
         {
-            DiskAttribute symbol = valuesHeader[character];
+            BarcodeSymbol symbol = valuesHeader[character];
 
             double startX = x;
             x = left + x;
 
             if (symbol != null)
             {
-                for (int j = 0; j < symbol.BatchBuildClient.Length; j++)
+                for (int j = 0; j < symbol.RunWidths.Length; j++)
                 {
                     if (j % 2 == 0)
                     {
                         // code bar
-                        if ((symbol.BatchBuildClient[j] * barWidth) - barWidthReduction > 0)
-                            this.keywordsCache.CloseBitmap(x + barWidthReduction / 2, y, symbol.BatchBuildClient[j] * barWidth - barWidthReduction, barHeight, barColor);
+                        if ((symbol.RunWidths[j] * barWidth) - barWidthReduction > 0)
+                            this.keywordsCache.FillBar(x + barWidthReduction / 2, y, symbol.RunWidths[j] * barWidth - barWidthReduction, barHeight, barColor);
                     }
 
-                    x += (symbol.BatchBuildClient[j] * barWidth);
+                    x += (symbol.RunWidths[j] * barWidth);
                 }
             }
 
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (valuesHeader.ContainsKey(character))
             {
-                result = valuesHeader[character].CloseBitmap(1);
+                result = valuesHeader[character].GetWidth(1);
             }
 
             return result;
@@ -323,11 +323,11 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected char GetSymbolByValue(int checkValue)
         {
-            foreach (KeyValuePair<char, DiskAttribute> pair in valuesHeader)
+            foreach (KeyValuePair<char, BarcodeSymbol> pair in valuesHeader)
             {
-                if (pair.Value.CloneBuilder == checkValue)
+                if (pair.Value.Value == checkValue)
                 {
-                    return pair.Value.AddDialog;
+                    return pair.Value.Character;
                 }
             }
 

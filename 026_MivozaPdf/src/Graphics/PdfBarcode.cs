@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Graphics
         protected PdfColor barColor;
         protected PdfColor textColor;
         protected string data;
-        internal DialogList keywordsCache;
+        internal BarcodePainter keywordsCache;
         private PdfBarcodeQuietZones quietZones;
         protected double xDimension;
         protected double yDimension;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
             backgroundColor = new PdfRgbColor(255, 255, 255);
             barColor = new PdfRgbColor(0, 0, 0);
             textColor = new PdfRgbColor(0, 0, 0);
-            keywordsCache = new DialogList();
+            keywordsCache = new BarcodePainter();
             // Default module width in page units; quiet zones and bar widths are counted in
             // multiples of it.
             xDimension = 0.864;
@@ -40,8 +40,8 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfGraphics DisableStream
         {
-            get { return keywordsCache.JoinResource; }
-            set { keywordsCache.JoinResource = value; }
+            get { return keywordsCache.Graphics; }
+            set { keywordsCache.Graphics = value; }
         }
 
         internal double EnableContext
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (barIsEven)
                 {
-                    keywordsCache.CloseBitmap(left, top, bars[i] * barWidth, barHeight, barColor);
+                    keywordsCache.FillBar(left, top, bars[i] * barWidth, barHeight, barColor);
                 }
 
                 left += bars[i] * barWidth;

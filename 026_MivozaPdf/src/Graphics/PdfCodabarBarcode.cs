@@ -31,24 +31,24 @@ namespace Mivoza.Pdf.Graphics
 
             // Seven runs per symbol, bar first; value 0 everywhere because Codabar adds no check
             // digit here.
-            valuesHeader['0'] = new DiskAttribute('0', 0x00, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
-            valuesHeader['1'] = new DiskAttribute('1', 0x00, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
-            valuesHeader['2'] = new DiskAttribute('2', 0x00, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
-            valuesHeader['3'] = new DiskAttribute('3', 0x00, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
-            valuesHeader['4'] = new DiskAttribute('4', 0x00, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
-            valuesHeader['5'] = new DiskAttribute('5', 0x00, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
-            valuesHeader['6'] = new DiskAttribute('6', 0x00, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
-            valuesHeader['7'] = new DiskAttribute('7', 0x00, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
-            valuesHeader['8'] = new DiskAttribute('8', 0x00, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
-            valuesHeader['9'] = new DiskAttribute('9', 0x00, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
-            valuesHeader['-'] = new DiskAttribute('-', 0x00, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
-            valuesHeader['$'] = new DiskAttribute('$', 0x00, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
-            valuesHeader[':'] = new DiskAttribute(':', 0x00, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
-            valuesHeader['/'] = new DiskAttribute('/', 0x00, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
-            valuesHeader['.'] = new DiskAttribute('.', 0x00, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
-            valuesHeader['+'] = new DiskAttribute('+', 0x00, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
-            valuesHeader['A'] = new DiskAttribute('A', 0x00, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-            valuesHeader['B'] = new DiskAttribute('B', 0x00, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
+            valuesHeader['0'] = new BarcodeSymbol('0', 0x00, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
+            valuesHeader['1'] = new BarcodeSymbol('1', 0x00, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
+            valuesHeader['2'] = new BarcodeSymbol('2', 0x00, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
+            valuesHeader['3'] = new BarcodeSymbol('3', 0x00, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
+            valuesHeader['4'] = new BarcodeSymbol('4', 0x00, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
+            valuesHeader['5'] = new BarcodeSymbol('5', 0x00, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
+            valuesHeader['6'] = new BarcodeSymbol('6', 0x00, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
+            valuesHeader['7'] = new BarcodeSymbol('7', 0x00, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
+            valuesHeader['8'] = new BarcodeSymbol('8', 0x00, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
+            valuesHeader['9'] = new BarcodeSymbol('9', 0x00, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
+            valuesHeader['-'] = new BarcodeSymbol('-', 0x00, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
+            valuesHeader['$'] = new BarcodeSymbol('$', 0x00, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
+            valuesHeader[':'] = new BarcodeSymbol(':', 0x00, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
+            valuesHeader['/'] = new BarcodeSymbol('/', 0x00, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
+            valuesHeader['.'] = new BarcodeSymbol('.', 0x00, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
+            valuesHeader['+'] = new BarcodeSymbol('+', 0x00, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
+            valuesHeader['A'] = new BarcodeSymbol('A', 0x00, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
+            valuesHeader['B'] = new BarcodeSymbol('B', 0x00, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
 
 
         }

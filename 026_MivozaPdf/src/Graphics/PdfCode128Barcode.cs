@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.Graphics
             if (enableCheckSum)
             {
                 string data = GetDataToEncode(this.data);
-                int checkSum = this.valuesHeader[startSymbol].CloneBuilder;
+                int checkSum = this.valuesHeader[startSymbol].Value;
                 for (int index = 0; index < data.Length; index++)
                 {
                     if (this.valuesHeader.ContainsKey(data[index]))
-                        checkSum += this.valuesHeader[data[index]].CloneBuilder * (index + 1);
+                        checkSum += this.valuesHeader[data[index]].Value * (index + 1);
                 }
 
                 checkSum %= 103;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
                     this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
                     this.valuesHeader[originalData[0]] = tablePartA.UncheckPage[originalData[0]];
                     var diskAttribute = tablePartA.UncheckPage[originalData[0]];
-                    checkSum = (checkSum + diskAttribute.CloneBuilder) % 103;
+                    checkSum = (checkSum + diskAttribute.Value) % 103;
                     char symbolA = tablePartA.GetSymbolByValue(checkSum);
                     char innerA = LoadWindow((char)checkSum);
                     urlCount = innerA - checkSum;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
                 this.valuesHeader[tablePartB.idHandle] = tablePartB.UncheckPage[tablePartB.idHandle];
                 this.valuesHeader[originalData[0]] = tablePartB.UncheckPage[originalData[0]];
                 var disk = tablePartB.UncheckPage[originalData[0]];
-                checkSum = (checkSum + disk.CloneBuilder) % 103;
+                checkSum = (checkSum + disk.Value) % 103;
                 char key = tablePartB.GetSymbolByValue(checkSum);
                 char ike = LoadWindow((char)checkSum);
                 urlCount = ike - checkSum;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
                 buffer.Append(d);
                 i += 2;
                 var disk = tablePartC.UncheckPage[o];
-                checkSum += disk.CloneBuilder * step;
+                checkSum += disk.Value * step;
                 step++;
             }
             else if (tablePartB.FindWindow.IndexOf(originalData[0]) != -1 && tablePartB.FindWindow.IndexOf(originalData[1]) != -1)
@@ -180,10 +180,10 @@ namespace Mivoza.Pdf.Graphics
 
                 i += 2;
                 var disk = tablePartB.UncheckPage[originalData[0]];
-                checkSum += disk.CloneBuilder * step;
+                checkSum += disk.Value * step;
                 step++;
                 disk = tablePartB.UncheckPage[originalData[1]];
-                checkSum += disk.CloneBuilder * step;
+                checkSum += disk.Value * step;
                 step++;
             }
             else if (tablePartA.FindWindow.IndexOf(originalData[0]) != -1 && tablePartA.FindWindow.IndexOf(originalData[1]) != -1)
@@ -204,10 +204,10 @@ namespace Mivoza.Pdf.Graphics
 
                 i += 2;
                 var disk = tablePartA.UncheckPage[originalData[0]];
-                checkSum += disk.CloneBuilder * step;
+                checkSum += disk.Value * step;
                 step++;
                 disk = tablePartA.UncheckPage[originalData[1]];
-                checkSum += disk.CloneBuilder * step;
+                checkSum += disk.Value * step;
                 step++;
             }
             else if (tablePartB.FindWindow.IndexOf(originalData[0]) != -1) //B
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Graphics
                 buffer.Append(c);
                 i++;
                 var disk = tablePartB.UncheckPage[originalData[0]];
-                checkSum += disk.CloneBuilder * step;
+                checkSum += disk.Value * step;
                 step++;
             }
             else
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Graphics
                 buffer.Append(ud);
                 i++;
                 var disks = tablePartA.UncheckPage[originalData[0]];
-                checkSum += disks.CloneBuilder * step;
+                checkSum += disks.Value * step;
                 step++;
             }
 
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append('ü');
                         this.valuesHeader['ü'] = tablePartA.UncheckPage['ü'];
                         var diskAttribute = tablePartA.UncheckPage['ü'];
-                        checkSum += diskAttribute.CloneBuilder * step;
+                        checkSum += diskAttribute.Value * step;
                         step++;
                         continue;
                     }
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append(c);
                         this.valuesHeader[c] = tablePartA.UncheckPage[originalData[i]];
                         var disk = tablePartA.UncheckPage[originalData[i]];
-                        checkSum += disk.CloneBuilder * step;
+                        checkSum += disk.Value * step;
                         step++;
                         i++;
                         continue;
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Graphics
                                 buffer.Append('û');
                                 this.valuesHeader['û'] = tablePartA.UncheckPage['û'];
                                 var disk = tablePartA.UncheckPage['û'];
-                                checkSum += disk.CloneBuilder * step;
+                                checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
@@ -299,10 +299,10 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append(c);
                         this.valuesHeader[c] = tablePartB.UncheckPage[originalData[i]];
                         var disk1 = tablePartA.UncheckPage['ô'];
-                        checkSum += disk1.CloneBuilder * step;
+                        checkSum += disk1.Value * step;
                         step++;
                         var disk2 = tablePartB.UncheckPage[originalData[i]];
-                        checkSum += disk2.CloneBuilder * step;
+                        checkSum += disk2.Value * step;
                         step++;
                         i++;
                         continue;
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append('ü');
                         this.valuesHeader['ü'] = tablePartB.UncheckPage['ü'];
                         var diskAttribute = tablePartB.UncheckPage['ü'];
-                        checkSum += diskAttribute.CloneBuilder * step;
+                        checkSum += diskAttribute.Value * step;
                         step++;
                         continue;
                     }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append(c);
                         this.valuesHeader[c] = tablePartB.UncheckPage[originalData[i]];
                         var disk = tablePartB.UncheckPage[originalData[i]];
-                        checkSum += disk.CloneBuilder * step;
+                        checkSum += disk.Value * step;
                         step++;
                         i++;
                         continue;
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Graphics
                                 buffer.Append('ú');
                                 this.valuesHeader['ú'] = tablePartB.UncheckPage['ú'];
                                 var disk = tablePartB.UncheckPage['ú'];
-                                checkSum += disk.CloneBuilder * step;
+                                checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
@@ -364,10 +364,10 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append(c);
                         this.valuesHeader[c] = tablePartA.UncheckPage[originalData[i]];
                         var disk1 = tablePartB.UncheckPage['ô'];
-                        checkSum += disk1.CloneBuilder * step;
+                        checkSum += disk1.Value * step;
                         step++;
                         var disk2 = tablePartA.UncheckPage[originalData[i]];
-                        checkSum += disk2.CloneBuilder * step;
+                        checkSum += disk2.Value * step;
                         step++;
                         i++;
                         continue;
@@ -388,7 +388,7 @@ namespace Mivoza.Pdf.Graphics
                                 buffer.Append(c);
                                 i += 2;
                                 var disk = tablePartC.UncheckPage[o];
-                                checkSum += disk.CloneBuilder * step;
+                                checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Graphics
                                 buffer.Append('û');
                                 this.valuesHeader['û'] = tablePartC.UncheckPage['û'];
                                 var disk = tablePartC.UncheckPage['û'];
-                                checkSum += disk.CloneBuilder * step;
+                                checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Graphics
                                 buffer.Append('ú');
                                 this.valuesHeader['ú'] = tablePartC.UncheckPage['ú'];
                                 var disk = tablePartC.UncheckPage['ú'];
-                                checkSum += disk.CloneBuilder * step;
+                                checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Graphics
                         this.valuesHeader['û'] = tablePartC.UncheckPage['û'];
                         var disk = tablePartC.UncheckPage['û'];
 
-                        checkSum += disk.CloneBuilder * step;
+                        checkSum += disk.Value * step;
                         step++;
                     }
                     else
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Graphics
                         buffer.Append('ú');
                         this.valuesHeader['ú'] = tablePartC.UncheckPage['ú'];
                         var disk = tablePartC.UncheckPage['ú'];
-                        checkSum += disk.CloneBuilder * step;
+                        checkSum += disk.Value * step;
                         step++;
                     }
                 }

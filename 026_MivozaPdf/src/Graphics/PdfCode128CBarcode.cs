@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Mivoza.Pdf.NetStandard;
-using Codeword = Mivoza.Pdf.NetStandard.DiskAttribute;
+using Codeword = Mivoza.Pdf.NetStandard.BarcodeSymbol;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics
                 // The local shadows the field, so the field must be read through this.startSymbol.
                 var startSymbol = valuesHeader[this.startSymbol];
                 // The start symbol's CloneBuilder is added unweighted (weight 1).
-                int checksum = startSymbol.CloneBuilder;
+                int checksum = startSymbol.Value;
 
                 string dataForChecksum = GetDataForChecksum();
                 // Pads the same way as GetDataToEncode so the pairs summed here match the pairs
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (dataForChecksum[i] == '\u00F0')
                     {
-                        checksum += valuesHeader['\u00F0'].CloneBuilder * weight++;
+                        checksum += valuesHeader['\u00F0'].Value * weight++;
                         i -= 1;
                         continue;
                     }
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // Weights are 1-based pair positions. For "012345", pairs 01, 23 and 45
                         // get weights 1, 2 and 3.
-                        checksum += (symbol.CloneBuilder * weight);
+                        checksum += (symbol.Value * weight);
                     }
                     weight++;
                 }

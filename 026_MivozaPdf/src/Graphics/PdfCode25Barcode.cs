@@ -1,5 +1,5 @@
 using Mivoza.Pdf.NetStandard;
-using Codeword = Mivoza.Pdf.NetStandard.DiskAttribute;
+using Codeword = Mivoza.Pdf.NetStandard.BarcodeSymbol;
 
 namespace Mivoza.Pdf.Graphics
 {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The width depends on the current ratio, so it must agree with the advance computed
             // in InsertComponent.
-            return component.CloseBitmap(wideToNarrowRatio);
+            return component.GetWidth(wideToNarrowRatio);
         }
 
         internal override double InsertComponent(char symbol, double x, double y, double height, double narrowWidth)
@@ -149,29 +149,29 @@ namespace Mivoza.Pdf.Graphics
             if (component != null)
             {
                 // Even indexes are bars and odd indexes are spaces.
-                for (int i = 0; i < component.BatchBuildClient.Length; i++)
+                for (int i = 0; i < component.RunWidths.Length; i++)
                 {
                     if (i % 2 == 0)
                     {
-                        if (component.BatchBuildClient[i] > 1)
+                        if (component.RunWidths[i] > 1)
                         {
                             // The bar is narrowed by barWidthReduction and centred by half of it,
                             // while x still advances the full width. For narrow 1, ratio 3 and
                             // reduction 0.2, the bar is drawn 2.8 wide starting 0.1 in, and x
                             // moves 3.
-                            keywordsCache.CloseBitmap(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
+                            keywordsCache.FillBar(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
                             x += narrowWidth * wideToNarrowRatio;
                         }
                         else
                         {
-                            keywordsCache.CloseBitmap(x + barWidthReduction / 2, y, narrowWidth - barWidthReduction, height, barColor);
+                            keywordsCache.FillBar(x + barWidthReduction / 2, y, narrowWidth - barWidthReduction, height, barColor);
                             x += narrowWidth;
                         }
                     }
                     else
                     {
                         // Spaces are not drawn; only x advances.
-                        if (component.BatchBuildClient[i] > 1)
+                        if (component.RunWidths[i] > 1)
                         {
                             x += narrowWidth * wideToNarrowRatio;
                         }

@@ -46,39 +46,39 @@ namespace Mivoza.Pdf.Graphics
 
             // Only the characters in variableHeader and '*' get patterns, since GetDataToEncode
             // emits nothing else.
-            this.valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-            this.valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-            this.valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-            this.valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-            this.valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-            this.valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-            this.valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-            this.valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-            this.valuesHeader['8'] = new DiskAttribute('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-            this.valuesHeader['9'] = new DiskAttribute('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-            this.valuesHeader['B'] = new DiskAttribute('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-            this.valuesHeader['C'] = new DiskAttribute('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-            this.valuesHeader['D'] = new DiskAttribute('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-            this.valuesHeader['F'] = new DiskAttribute('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-            this.valuesHeader['G'] = new DiskAttribute('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-            this.valuesHeader['H'] = new DiskAttribute('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-            this.valuesHeader['J'] = new DiskAttribute('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-            this.valuesHeader['K'] = new DiskAttribute('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-            this.valuesHeader['L'] = new DiskAttribute('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-            this.valuesHeader['M'] = new DiskAttribute('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-            this.valuesHeader['N'] = new DiskAttribute('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-            this.valuesHeader['P'] = new DiskAttribute('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-            this.valuesHeader['Q'] = new DiskAttribute('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-            this.valuesHeader['R'] = new DiskAttribute('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-            this.valuesHeader['S'] = new DiskAttribute('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-            this.valuesHeader['T'] = new DiskAttribute('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-            this.valuesHeader['U'] = new DiskAttribute('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-            this.valuesHeader['V'] = new DiskAttribute('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-            this.valuesHeader['W'] = new DiskAttribute('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-            this.valuesHeader['X'] = new DiskAttribute('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-            this.valuesHeader['Y'] = new DiskAttribute('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-            this.valuesHeader['Z'] = new DiskAttribute('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
-            this.valuesHeader['*'] = new DiskAttribute('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+            this.valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+            this.valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+            this.valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+            this.valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+            this.valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+            this.valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+            this.valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+            this.valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+            this.valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+            this.valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+            this.valuesHeader['B'] = new BarcodeSymbol('B', 10, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+            this.valuesHeader['C'] = new BarcodeSymbol('C', 11, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+            this.valuesHeader['D'] = new BarcodeSymbol('D', 12, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+            this.valuesHeader['F'] = new BarcodeSymbol('F', 13, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+            this.valuesHeader['G'] = new BarcodeSymbol('G', 14, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+            this.valuesHeader['H'] = new BarcodeSymbol('H', 15, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+            this.valuesHeader['J'] = new BarcodeSymbol('J', 16, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+            this.valuesHeader['K'] = new BarcodeSymbol('K', 17, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+            this.valuesHeader['L'] = new BarcodeSymbol('L', 18, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+            this.valuesHeader['M'] = new BarcodeSymbol('M', 19, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+            this.valuesHeader['N'] = new BarcodeSymbol('N', 20, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+            this.valuesHeader['P'] = new BarcodeSymbol('P', 21, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+            this.valuesHeader['Q'] = new BarcodeSymbol('Q', 22, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+            this.valuesHeader['R'] = new BarcodeSymbol('R', 23, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+            this.valuesHeader['S'] = new BarcodeSymbol('S', 24, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+            this.valuesHeader['T'] = new BarcodeSymbol('T', 25, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+            this.valuesHeader['U'] = new BarcodeSymbol('U', 26, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+            this.valuesHeader['V'] = new BarcodeSymbol('V', 27, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+            this.valuesHeader['W'] = new BarcodeSymbol('W', 28, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+            this.valuesHeader['X'] = new BarcodeSymbol('X', 29, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+            this.valuesHeader['Y'] = new BarcodeSymbol('Y', 30, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+            this.valuesHeader['Z'] = new BarcodeSymbol('Z', 31, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+            this.valuesHeader['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
         }
 
         /// <summary>

@@ -37,50 +37,50 @@ namespace Mivoza.Pdf.Graphics
 
 			// 1 is a narrow element and 3 a wide one; the drawn width of a wide element comes
 			// from wideToNarrowRatio. The values are those of the modulo 43 check.
-			valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
-			valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
-			valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
-			valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
-			valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
-			valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
-			valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
-			valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
-			valuesHeader['8'] = new DiskAttribute('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
-			valuesHeader['9'] = new DiskAttribute('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
-			valuesHeader['A'] = new DiskAttribute('A', 10, new byte[] { 3, 1, 1, 1, 1, 3, 1, 1, 3 });
-			valuesHeader['B'] = new DiskAttribute('B', 11, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
-			valuesHeader['C'] = new DiskAttribute('C', 12, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
-			valuesHeader['D'] = new DiskAttribute('D', 13, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
-			valuesHeader['E'] = new DiskAttribute('E', 14, new byte[] { 3, 1, 1, 1, 3, 3, 1, 1, 1 });
-			valuesHeader['F'] = new DiskAttribute('F', 15, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
-			valuesHeader['G'] = new DiskAttribute('G', 16, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
-			valuesHeader['H'] = new DiskAttribute('H', 17, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
-			valuesHeader['I'] = new DiskAttribute('I', 18, new byte[] { 1, 1, 3, 1, 1, 3, 3, 1, 1 });
-			valuesHeader['J'] = new DiskAttribute('J', 19, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
-			valuesHeader['K'] = new DiskAttribute('K', 20, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
-			valuesHeader['L'] = new DiskAttribute('L', 21, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
-			valuesHeader['M'] = new DiskAttribute('M', 22, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
-			valuesHeader['N'] = new DiskAttribute('N', 23, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
-			valuesHeader['O'] = new DiskAttribute('O', 24, new byte[] { 3, 1, 1, 1, 3, 1, 1, 3, 1 });
-			valuesHeader['P'] = new DiskAttribute('P', 25, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
-			valuesHeader['Q'] = new DiskAttribute('Q', 26, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
-			valuesHeader['R'] = new DiskAttribute('R', 27, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
-			valuesHeader['S'] = new DiskAttribute('S', 28, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
-			valuesHeader['T'] = new DiskAttribute('T', 29, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
-			valuesHeader['U'] = new DiskAttribute('U', 30, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
-			valuesHeader['V'] = new DiskAttribute('V', 31, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
-			valuesHeader['W'] = new DiskAttribute('W', 32, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
-			valuesHeader['X'] = new DiskAttribute('X', 33, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
-			valuesHeader['Y'] = new DiskAttribute('Y', 34, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
-			valuesHeader['Z'] = new DiskAttribute('Z', 35, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
-			valuesHeader['-'] = new DiskAttribute('-', 36, new byte[] { 1, 3, 1, 1, 1, 1, 3, 1, 3 });
-			valuesHeader['.'] = new DiskAttribute('.', 37, new byte[] { 3, 3, 1, 1, 1, 1, 3, 1, 1 });
-			valuesHeader[' '] = new DiskAttribute(' ', 38, new byte[] { 1, 3, 3, 1, 1, 1, 3, 1, 1 });
-			valuesHeader['$'] = new DiskAttribute('$', 39, new byte[] { 1, 3, 1, 3, 1, 3, 1, 1, 1 });
-			valuesHeader['/'] = new DiskAttribute('/', 40, new byte[] { 1, 3, 1, 3, 1, 1, 1, 3, 1 });
-			valuesHeader['+'] = new DiskAttribute('+', 41, new byte[] { 1, 3, 1, 1, 1, 3, 1, 3, 1 });
-			valuesHeader['%'] = new DiskAttribute('%', 42, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1 });
-			valuesHeader['*'] = new DiskAttribute('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
+			valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 3, 3, 1, 3, 1, 1 });
+			valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 3, 1, 1, 3, 1, 1, 1, 1, 3 });
+			valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 3, 3, 1, 1, 1, 1, 3 });
+			valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[] { 3, 1, 3, 3, 1, 1, 1, 1, 1 });
+			valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 1, 3, 3, 1, 1, 1, 3 });
+			valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[] { 3, 1, 1, 3, 3, 1, 1, 1, 1 });
+			valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 1, 3, 3, 3, 1, 1, 1, 1 });
+			valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 3, 1, 1, 3, 1, 3 });
+			valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[] { 3, 1, 1, 3, 1, 1, 3, 1, 1 });
+			valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 1, 3, 3, 1, 1, 3, 1, 1 });
+			valuesHeader['A'] = new BarcodeSymbol('A', 10, new byte[] { 3, 1, 1, 1, 1, 3, 1, 1, 3 });
+			valuesHeader['B'] = new BarcodeSymbol('B', 11, new byte[] { 1, 1, 3, 1, 1, 3, 1, 1, 3 });
+			valuesHeader['C'] = new BarcodeSymbol('C', 12, new byte[] { 3, 1, 3, 1, 1, 3, 1, 1, 1 });
+			valuesHeader['D'] = new BarcodeSymbol('D', 13, new byte[] { 1, 1, 1, 1, 3, 3, 1, 1, 3 });
+			valuesHeader['E'] = new BarcodeSymbol('E', 14, new byte[] { 3, 1, 1, 1, 3, 3, 1, 1, 1 });
+			valuesHeader['F'] = new BarcodeSymbol('F', 15, new byte[] { 1, 1, 3, 1, 3, 3, 1, 1, 1 });
+			valuesHeader['G'] = new BarcodeSymbol('G', 16, new byte[] { 1, 1, 1, 1, 1, 3, 3, 1, 3 });
+			valuesHeader['H'] = new BarcodeSymbol('H', 17, new byte[] { 3, 1, 1, 1, 1, 3, 3, 1, 1 });
+			valuesHeader['I'] = new BarcodeSymbol('I', 18, new byte[] { 1, 1, 3, 1, 1, 3, 3, 1, 1 });
+			valuesHeader['J'] = new BarcodeSymbol('J', 19, new byte[] { 1, 1, 1, 1, 3, 3, 3, 1, 1 });
+			valuesHeader['K'] = new BarcodeSymbol('K', 20, new byte[] { 3, 1, 1, 1, 1, 1, 1, 3, 3 });
+			valuesHeader['L'] = new BarcodeSymbol('L', 21, new byte[] { 1, 1, 3, 1, 1, 1, 1, 3, 3 });
+			valuesHeader['M'] = new BarcodeSymbol('M', 22, new byte[] { 3, 1, 3, 1, 1, 1, 1, 3, 1 });
+			valuesHeader['N'] = new BarcodeSymbol('N', 23, new byte[] { 1, 1, 1, 1, 3, 1, 1, 3, 3 });
+			valuesHeader['O'] = new BarcodeSymbol('O', 24, new byte[] { 3, 1, 1, 1, 3, 1, 1, 3, 1 });
+			valuesHeader['P'] = new BarcodeSymbol('P', 25, new byte[] { 1, 1, 3, 1, 3, 1, 1, 3, 1 });
+			valuesHeader['Q'] = new BarcodeSymbol('Q', 26, new byte[] { 1, 1, 1, 1, 1, 1, 3, 3, 3 });
+			valuesHeader['R'] = new BarcodeSymbol('R', 27, new byte[] { 3, 1, 1, 1, 1, 1, 3, 3, 1 });
+			valuesHeader['S'] = new BarcodeSymbol('S', 28, new byte[] { 1, 1, 3, 1, 1, 1, 3, 3, 1 });
+			valuesHeader['T'] = new BarcodeSymbol('T', 29, new byte[] { 1, 1, 1, 1, 3, 1, 3, 3, 1 });
+			valuesHeader['U'] = new BarcodeSymbol('U', 30, new byte[] { 3, 3, 1, 1, 1, 1, 1, 1, 3 });
+			valuesHeader['V'] = new BarcodeSymbol('V', 31, new byte[] { 1, 3, 3, 1, 1, 1, 1, 1, 3 });
+			valuesHeader['W'] = new BarcodeSymbol('W', 32, new byte[] { 3, 3, 3, 1, 1, 1, 1, 1, 1 });
+			valuesHeader['X'] = new BarcodeSymbol('X', 33, new byte[] { 1, 3, 1, 1, 3, 1, 1, 1, 3 });
+			valuesHeader['Y'] = new BarcodeSymbol('Y', 34, new byte[] { 3, 3, 1, 1, 3, 1, 1, 1, 1 });
+			valuesHeader['Z'] = new BarcodeSymbol('Z', 35, new byte[] { 1, 3, 3, 1, 3, 1, 1, 1, 1 });
+			valuesHeader['-'] = new BarcodeSymbol('-', 36, new byte[] { 1, 3, 1, 1, 1, 1, 3, 1, 3 });
+			valuesHeader['.'] = new BarcodeSymbol('.', 37, new byte[] { 3, 3, 1, 1, 1, 1, 3, 1, 1 });
+			valuesHeader[' '] = new BarcodeSymbol(' ', 38, new byte[] { 1, 3, 3, 1, 1, 1, 3, 1, 1 });
+			valuesHeader['$'] = new BarcodeSymbol('$', 39, new byte[] { 1, 3, 1, 3, 1, 3, 1, 1, 1 });
+			valuesHeader['/'] = new BarcodeSymbol('/', 40, new byte[] { 1, 3, 1, 3, 1, 1, 1, 3, 1 });
+			valuesHeader['+'] = new BarcodeSymbol('+', 41, new byte[] { 1, 3, 1, 1, 1, 3, 1, 3, 1 });
+			valuesHeader['%'] = new BarcodeSymbol('%', 42, new byte[] { 1, 1, 1, 3, 1, 3, 1, 3, 1 });
+			valuesHeader['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 3, 1, 1, 3, 1, 3, 1, 1 });
 		}
 
 		protected internal override char[] GetCheckSumSymbols()
@@ -93,29 +93,29 @@ namespace Mivoza.Pdf.Graphics
 			int sum = 0;
 			for (int i = 0; i < encoded.Length; i++)
 			{
-				sum += valuesHeader[encoded[i]].CloneBuilder;
+				sum += valuesHeader[encoded[i]].Value;
 			}
 			return new char[] { GetSymbolByValue(sum % 43) };
 		}
 
 		internal override double EnableDevice(char symbol)
 		{
-			DiskAttribute component;
-			return valuesHeader.TryGetValue(symbol, out component) ? component.CloseBitmap(wideToNarrowRatio) : 0;
+			BarcodeSymbol component;
+			return valuesHeader.TryGetValue(symbol, out component) ? component.GetWidth(wideToNarrowRatio) : 0;
 		}
 
 		internal override double InsertComponent(char symbol, double x, double y, double height, double narrowWidth)
 		{
-			DiskAttribute component = valuesHeader[symbol];
+			BarcodeSymbol component = valuesHeader[symbol];
 			double startPosition = x;
 			x += left;
-			for (int i = 0; i < component.BatchBuildClient.Length; i++)
+			for (int i = 0; i < component.RunWidths.Length; i++)
 			{
-				double width = component.BatchBuildClient[i] > 1 ? narrowWidth * wideToNarrowRatio : narrowWidth;
+				double width = component.RunWidths[i] > 1 ? narrowWidth * wideToNarrowRatio : narrowWidth;
 				// Even indexes are bars, odd ones spaces.
 				if (i % 2 == 0)
 				{
-					keywordsCache.CloseBitmap(x + barWidthReduction / 2, y, width - barWidthReduction, height, barColor);
+					keywordsCache.FillBar(x + barWidthReduction / 2, y, width - barWidthReduction, height, barColor);
 				}
 				x += width;
 			}

@@ -40,59 +40,59 @@ namespace Mivoza.Pdf.Graphics
 
             // In each entry, the second argument runs 0-42 for the allowed symbols in the order of
             // allowedSymbols. The six widths of each pattern add up to 9.
-            this.valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
-            this.valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
-            this.valuesHeader['2'] = new DiskAttribute('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
-            this.valuesHeader['3'] = new DiskAttribute('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
-            this.valuesHeader['4'] = new DiskAttribute('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
-            this.valuesHeader['5'] = new DiskAttribute('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
-            this.valuesHeader['6'] = new DiskAttribute('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
-            this.valuesHeader['7'] = new DiskAttribute('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
-            this.valuesHeader['8'] = new DiskAttribute('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
-            this.valuesHeader['9'] = new DiskAttribute('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
-            this.valuesHeader['A'] = new DiskAttribute('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
-            this.valuesHeader['B'] = new DiskAttribute('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
-            this.valuesHeader['C'] = new DiskAttribute('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
-            this.valuesHeader['D'] = new DiskAttribute('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
-            this.valuesHeader['E'] = new DiskAttribute('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
-            this.valuesHeader['F'] = new DiskAttribute('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
-            this.valuesHeader['G'] = new DiskAttribute('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
-            this.valuesHeader['H'] = new DiskAttribute('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
-            this.valuesHeader['I'] = new DiskAttribute('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
-            this.valuesHeader['J'] = new DiskAttribute('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
-            this.valuesHeader['K'] = new DiskAttribute('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
-            this.valuesHeader['L'] = new DiskAttribute('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
-            this.valuesHeader['M'] = new DiskAttribute('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
-            this.valuesHeader['N'] = new DiskAttribute('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
-            this.valuesHeader['O'] = new DiskAttribute('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
-            this.valuesHeader['P'] = new DiskAttribute('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
-            this.valuesHeader['Q'] = new DiskAttribute('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
-            this.valuesHeader['R'] = new DiskAttribute('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
-            this.valuesHeader['S'] = new DiskAttribute('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
-            this.valuesHeader['T'] = new DiskAttribute('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
-            this.valuesHeader['U'] = new DiskAttribute('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
-            this.valuesHeader['V'] = new DiskAttribute('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
-            this.valuesHeader['W'] = new DiskAttribute('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
-            this.valuesHeader['X'] = new DiskAttribute('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
-            this.valuesHeader['Y'] = new DiskAttribute('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
-            this.valuesHeader['Z'] = new DiskAttribute('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
-            this.valuesHeader['-'] = new DiskAttribute('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
-            this.valuesHeader['.'] = new DiskAttribute('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
-            this.valuesHeader[' '] = new DiskAttribute(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
-            this.valuesHeader['$'] = new DiskAttribute('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
-            this.valuesHeader['/'] = new DiskAttribute('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
-            this.valuesHeader['+'] = new DiskAttribute('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
-            this.valuesHeader['%'] = new DiskAttribute('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
+            this.valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 3, 1, 1, 1, 2 });
+            this.valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1, 1, 2, 1, 3 });
+            this.valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 1, 1, 3, 1, 2 });
+            this.valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 1, 1, 4, 1, 1 });
+            this.valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 2, 1, 1, 1, 3 });
+            this.valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 1, 2, 1, 2 });
+            this.valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 1, 3, 1, 1 });
+            this.valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 1, 1, 4 });
+            this.valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[] { 1, 3, 1, 2, 1, 1 });
+            this.valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[] { 1, 4, 1, 1, 1, 1 });
+            this.valuesHeader['A'] = new BarcodeSymbol('A', 10, new byte[] { 2, 1, 1, 1, 1, 3 });
+            this.valuesHeader['B'] = new BarcodeSymbol('B', 11, new byte[] { 2, 1, 1, 2, 1, 2 });
+            this.valuesHeader['C'] = new BarcodeSymbol('C', 12, new byte[] { 2, 1, 1, 3, 1, 1 });
+            this.valuesHeader['D'] = new BarcodeSymbol('D', 13, new byte[] { 2, 2, 1, 1, 1, 2 });
+            this.valuesHeader['E'] = new BarcodeSymbol('E', 14, new byte[] { 2, 2, 1, 2, 1, 1 });
+            this.valuesHeader['F'] = new BarcodeSymbol('F', 15, new byte[] { 2, 3, 1, 1, 1, 1 });
+            this.valuesHeader['G'] = new BarcodeSymbol('G', 16, new byte[] { 1, 1, 2, 1, 1, 3 });
+            this.valuesHeader['H'] = new BarcodeSymbol('H', 17, new byte[] { 1, 1, 2, 2, 1, 2 });
+            this.valuesHeader['I'] = new BarcodeSymbol('I', 18, new byte[] { 1, 1, 2, 3, 1, 1 });
+            this.valuesHeader['J'] = new BarcodeSymbol('J', 19, new byte[] { 1, 2, 2, 1, 1, 2 });
+            this.valuesHeader['K'] = new BarcodeSymbol('K', 20, new byte[] { 1, 3, 2, 1, 1, 1 });
+            this.valuesHeader['L'] = new BarcodeSymbol('L', 21, new byte[] { 1, 1, 1, 1, 2, 3 });
+            this.valuesHeader['M'] = new BarcodeSymbol('M', 22, new byte[] { 1, 1, 1, 2, 2, 2 });
+            this.valuesHeader['N'] = new BarcodeSymbol('N', 23, new byte[] { 1, 1, 1, 3, 2, 1 });
+            this.valuesHeader['O'] = new BarcodeSymbol('O', 24, new byte[] { 1, 2, 1, 1, 2, 2 });
+            this.valuesHeader['P'] = new BarcodeSymbol('P', 25, new byte[] { 1, 3, 1, 1, 2, 1 });
+            this.valuesHeader['Q'] = new BarcodeSymbol('Q', 26, new byte[] { 2, 1, 2, 1, 1, 2 });
+            this.valuesHeader['R'] = new BarcodeSymbol('R', 27, new byte[] { 2, 1, 2, 2, 1, 1 });
+            this.valuesHeader['S'] = new BarcodeSymbol('S', 28, new byte[] { 2, 1, 1, 1, 2, 2 });
+            this.valuesHeader['T'] = new BarcodeSymbol('T', 29, new byte[] { 2, 1, 1, 2, 2, 1 });
+            this.valuesHeader['U'] = new BarcodeSymbol('U', 30, new byte[] { 2, 2, 1, 1, 2, 1 });
+            this.valuesHeader['V'] = new BarcodeSymbol('V', 31, new byte[] { 2, 2, 2, 1, 1, 1 });
+            this.valuesHeader['W'] = new BarcodeSymbol('W', 32, new byte[] { 1, 1, 2, 1, 2, 2 });
+            this.valuesHeader['X'] = new BarcodeSymbol('X', 33, new byte[] { 1, 1, 2, 2, 2, 1 });
+            this.valuesHeader['Y'] = new BarcodeSymbol('Y', 34, new byte[] { 1, 2, 2, 1, 2, 1 });
+            this.valuesHeader['Z'] = new BarcodeSymbol('Z', 35, new byte[] { 1, 2, 3, 1, 1, 1 });
+            this.valuesHeader['-'] = new BarcodeSymbol('-', 36, new byte[] { 1, 2, 1, 1, 3, 1 });
+            this.valuesHeader['.'] = new BarcodeSymbol('.', 37, new byte[] { 3, 1, 1, 1, 1, 2 });
+            this.valuesHeader[' '] = new BarcodeSymbol(' ', 38, new byte[] { 3, 1, 1, 2, 1, 1 });
+            this.valuesHeader['$'] = new BarcodeSymbol('$', 39, new byte[] { 3, 2, 1, 1, 1, 1 });
+            this.valuesHeader['/'] = new BarcodeSymbol('/', 40, new byte[] { 1, 1, 2, 1, 3, 1 });
+            this.valuesHeader['+'] = new BarcodeSymbol('+', 41, new byte[] { 1, 1, 3, 1, 2, 1 });
+            this.valuesHeader['%'] = new BarcodeSymbol('%', 42, new byte[] { 2, 1, 1, 1, 3, 1 });
             // The start and stop entries also carry 0 in the second argument, the same number as
             // '0'.
-            this.valuesHeader['*'] = new DiskAttribute('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
-            this.valuesHeader['ÿ'] = new DiskAttribute('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
+            this.valuesHeader['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 1, 1, 1, 4, 1 });
+            this.valuesHeader['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 1, 1, 1, 4, 1, 1 });
             // 'û', 'ü', 'ý' and 'þ' continue the numbering at 43-46. With 0-42 this gives the 47
             // values that a modulo-47 check result can take. They are not in allowedSymbols.
-            this.valuesHeader['û'] = new DiskAttribute('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
-            this.valuesHeader['ü'] = new DiskAttribute('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
-            this.valuesHeader['ý'] = new DiskAttribute('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
-            this.valuesHeader['þ'] = new DiskAttribute('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
+            this.valuesHeader['û'] = new BarcodeSymbol('û', 43, new byte[] { 1, 2, 1, 2, 2, 1 });
+            this.valuesHeader['ü'] = new BarcodeSymbol('ü', 44, new byte[] { 3, 1, 2, 1, 1, 1 });
+            this.valuesHeader['ý'] = new BarcodeSymbol('ý', 45, new byte[] { 3, 1, 1, 1, 2, 1 });
+            this.valuesHeader['þ'] = new BarcodeSymbol('þ', 46, new byte[] { 1, 2, 2, 2, 1, 1 });
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
                 int encodedDataLength = encodedData.Length;
                 int i;
                 int weight;
-                DiskAttribute value;
+                BarcodeSymbol value;
                 for (i = 0; i < encodedDataLength; i++)
                 {
                     // Weights count from the rightmost symbol, starting at 1 and going back to 1
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
                     value = this.valuesHeader[encodedData[i]];
                     if (value != null)
                     {
-                        accumulator += value.CloneBuilder * weight;
+                        accumulator += value.Value * weight;
                     }
                 }
 
@@ -155,10 +155,10 @@ namespace Mivoza.Pdf.Graphics
                     {
                         weight = 15;
                     }
-                    DiskAttribute valueNormal = this.valuesHeader[encodedData[k]];
+                    BarcodeSymbol valueNormal = this.valuesHeader[encodedData[k]];
                     if (valueNormal != null)
                     {
-                        accumulator += valueNormal.CloneBuilder * weight;
+                        accumulator += valueNormal.Value * weight;
                     }
                 }
                 accumulator %= 47;

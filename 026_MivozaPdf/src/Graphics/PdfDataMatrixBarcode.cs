@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Graphics
             if (version.JoinEmulator == 1)
             {
                 // Only the first ecc.Length - 1 bytes of the result are appended below.
-                byte[] ecc = ImageToken.JoinResource(paddedData, version.SortQueue, 256, propStoreCount);
+                byte[] ecc = ReedSolomon.ComputeCheckSymbols(paddedData, version.SortQueue, 256, propStoreCount);
                 updatedData = new byte[paddedData.Length + ecc.Length - 1];
                 Array.Copy(paddedData, 0, updatedData, 0, paddedData.Length);
                 Array.Copy(ecc, 0, updatedData, paddedData.Length, ecc.Length - 1);
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Graphics
                         dataLen--;
                     }
 
-                    blockEcc[n] = ImageToken.JoinResource(blockPackets[n], dataLen, eccBlockLen, 256, propStoreCount);
+                    blockEcc[n] = ReedSolomon.ComputeCheckSymbols(blockPackets[n], dataLen, eccBlockLen, 256, propStoreCount);
                 }
 
                 // The error-correction codewords are interleaved the same way, with codeword c of
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Graphics
             // The background covers the whole Width x Height, margins included, so it is painted
             // before the margin offset is applied.
             if (this.backgroundColor != null)
-                this.keywordsCache.CloseBitmap(offsetX, offsetY, this.Width, this.Height, this.backgroundColor);
+                this.keywordsCache.FillBar(offsetX, offsetY, this.Width, this.Height, this.backgroundColor);
 
             offsetX += this.EnableContext * this.xDimension;
             offsetY += this.CloseSolution * this.xDimension;
@@ -397,8 +397,8 @@ namespace Mivoza.Pdf.Graphics
                 for (int x = 0; x < version.OrderStream; x++)
                 {
                     // Solid left column and solid bottom row of the region border.
-                    this.keywordsCache.CloseBitmap(offsetX + x * cellWidth, offsetY + y * cellHeight, xSize, cellHeight, this.barColor);
-                    this.keywordsCache.CloseBitmap(offsetX + x * cellWidth, offsetY + y * cellHeight + cellHeight - oSize, cellWidth, oSize, this.barColor);
+                    this.keywordsCache.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight, xSize, cellHeight, this.barColor);
+                    this.keywordsCache.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight + cellHeight - oSize, cellWidth, oSize, this.barColor);
 
                     for (int k = 0; k < version.SelectActivity; k++)
                     {
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Graphics
                         // of the solid left column.
                         if (k % 2 == 1)
                         {
-                            this.keywordsCache.CloseBitmap(offsetX + x * cellWidth + xSize + k * xSize, offsetY + y * cellHeight, xSize, oSize, this.barColor);
+                            this.keywordsCache.FillBar(offsetX + x * cellWidth + xSize + k * xSize, offsetY + y * cellHeight, xSize, oSize, this.barColor);
                         }
                     }
 
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
                         if (k % 2 == 1)
                         {
                             // Alternating right edge, counted down from the top of the region.
-                            this.keywordsCache.CloseBitmap(offsetX + x * cellWidth + cellWidth - xSize, offsetY + y * cellHeight + k * oSize, xSize, oSize, this.barColor);
+                            this.keywordsCache.FillBar(offsetX + x * cellWidth + cellWidth - xSize, offsetY + y * cellHeight + k * oSize, xSize, oSize, this.barColor);
                         }
                     }
                 }
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Graphics
                         g_y += ((y / version.UpdateAction) * 2) * oSize;
                         if (index == 1)
                         {
-                            this.keywordsCache.CloseBitmap(g_x, g_y, xSize, oSize, this.barColor);
+                            this.keywordsCache.FillBar(g_x, g_y, xSize, oSize, this.barColor);
                         }
                         else
                         {
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Graphics
                             // Bit position 1 is the most significant bit, shifted by 8 - 1 = 7.
                             if (((byte)(correctedData[correctedDataIndex] >> (8 - bitPosition)) & 1) == 1)
                             {
-                                this.keywordsCache.CloseBitmap(g_x, g_y, xSize, oSize, this.barColor);
+                                this.keywordsCache.FillBar(g_x, g_y, xSize, oSize, this.barColor);
                             }
                         }
                     }

@@ -205,41 +205,41 @@ namespace Mivoza.Pdf.Graphics
 			fiveDigitSupplementParity[9] = new byte[5] { 0, 0, 16, 0, 16 };
 			// Patterns starting with 0 begin with a zero-width bar, so the first drawn element is
 			// a space; patterns without it begin with a bar.
-			valuesHeader['\0'] = new DiskAttribute('\0', 0, new byte[5] { 0, 3, 2, 1, 1 });
-			valuesHeader['\u0001'] = new DiskAttribute('\u0001', 1, new byte[5] { 0, 2, 2, 2, 1 });
-			valuesHeader['\u0002'] = new DiskAttribute('\u0002', 2, new byte[5] { 0, 2, 1, 2, 2 });
-			valuesHeader['\u0003'] = new DiskAttribute('\u0003', 3, new byte[5] { 0, 1, 4, 1, 1 });
-			valuesHeader['\u0004'] = new DiskAttribute('\u0004', 4, new byte[5] { 0, 1, 1, 3, 2 });
-			valuesHeader['\u0005'] = new DiskAttribute('\u0005', 5, new byte[5] { 0, 1, 2, 3, 1 });
-			valuesHeader['\u0006'] = new DiskAttribute('\u0006', 6, new byte[5] { 0, 1, 1, 1, 4 });
-			valuesHeader['\a'] = new DiskAttribute('\a', 7, new byte[5] { 0, 1, 3, 1, 2 });
-			valuesHeader['\b'] = new DiskAttribute('\b', 8, new byte[5] { 0, 1, 2, 1, 3 });
-			valuesHeader['\t'] = new DiskAttribute('\t', 9, new byte[5] { 0, 3, 1, 1, 2 });
-			valuesHeader['\u0010'] = new DiskAttribute('\u0010', 0, new byte[5] { 0, 1, 1, 2, 3 });
-			valuesHeader['\u0011'] = new DiskAttribute('\u0011', 1, new byte[5] { 0, 1, 2, 2, 2 });
-			valuesHeader['\u0012'] = new DiskAttribute('\u0012', 2, new byte[5] { 0, 2, 2, 1, 2 });
-			valuesHeader['\u0013'] = new DiskAttribute('\u0013', 3, new byte[5] { 0, 1, 1, 4, 1 });
-			valuesHeader['\u0014'] = new DiskAttribute('\u0014', 4, new byte[5] { 0, 2, 3, 1, 1 });
-			valuesHeader['\u0015'] = new DiskAttribute('\u0015', 5, new byte[5] { 0, 1, 3, 2, 1 });
-			valuesHeader['\u0016'] = new DiskAttribute('\u0016', 6, new byte[5] { 0, 4, 1, 1, 1 });
-			valuesHeader['\u0017'] = new DiskAttribute('\u0017', 7, new byte[5] { 0, 2, 1, 3, 1 });
-			valuesHeader['\u0018'] = new DiskAttribute('\u0018', 8, new byte[5] { 0, 3, 1, 2, 1 });
-			valuesHeader['\u0019'] = new DiskAttribute('\u0019', 9, new byte[5] { 0, 2, 1, 1, 3 });
-			valuesHeader['0'] = new DiskAttribute('0', 0, new byte[4] { 3, 2, 1, 1 });
-			valuesHeader['1'] = new DiskAttribute('1', 1, new byte[4] { 2, 2, 2, 1 });
-			valuesHeader['2'] = new DiskAttribute('2', 2, new byte[4] { 2, 1, 2, 2 });
-			valuesHeader['3'] = new DiskAttribute('3', 3, new byte[4] { 1, 4, 1, 1 });
-			valuesHeader['4'] = new DiskAttribute('4', 4, new byte[4] { 1, 1, 3, 2 });
-			valuesHeader['5'] = new DiskAttribute('5', 5, new byte[4] { 1, 2, 3, 1 });
-			valuesHeader['6'] = new DiskAttribute('6', 6, new byte[4] { 1, 1, 1, 4 });
-			valuesHeader['7'] = new DiskAttribute('7', 7, new byte[4] { 1, 3, 1, 2 });
-			valuesHeader['8'] = new DiskAttribute('8', 8, new byte[4] { 1, 2, 1, 3 });
-			valuesHeader['9'] = new DiskAttribute('9', 9, new byte[4] { 3, 1, 1, 2 });
-			valuesHeader['\u00F0'] = new DiskAttribute('\u00F0', 0, new byte[3] { 1, 1, 2 });
-			valuesHeader['\u00F1'] = new DiskAttribute('\u00F1', 1, new byte[3] { 0, 1, 1 });
-			valuesHeader['\u00FD'] = new DiskAttribute('\u00FD', 0, new byte[3] { 1, 1, 1 });
-			valuesHeader['\u00FE'] = new DiskAttribute('\u00FE', 0, new byte[6] { 0, 1, 1, 1, 1, 1 });
-			valuesHeader['\u00FF'] = new DiskAttribute('\u00FF', 0, new byte[3] { 1, 1, 1 });
+			valuesHeader['\0'] = new BarcodeSymbol('\0', 0, new byte[5] { 0, 3, 2, 1, 1 });
+			valuesHeader['\u0001'] = new BarcodeSymbol('\u0001', 1, new byte[5] { 0, 2, 2, 2, 1 });
+			valuesHeader['\u0002'] = new BarcodeSymbol('\u0002', 2, new byte[5] { 0, 2, 1, 2, 2 });
+			valuesHeader['\u0003'] = new BarcodeSymbol('\u0003', 3, new byte[5] { 0, 1, 4, 1, 1 });
+			valuesHeader['\u0004'] = new BarcodeSymbol('\u0004', 4, new byte[5] { 0, 1, 1, 3, 2 });
+			valuesHeader['\u0005'] = new BarcodeSymbol('\u0005', 5, new byte[5] { 0, 1, 2, 3, 1 });
+			valuesHeader['\u0006'] = new BarcodeSymbol('\u0006', 6, new byte[5] { 0, 1, 1, 1, 4 });
+			valuesHeader['\a'] = new BarcodeSymbol('\a', 7, new byte[5] { 0, 1, 3, 1, 2 });
+			valuesHeader['\b'] = new BarcodeSymbol('\b', 8, new byte[5] { 0, 1, 2, 1, 3 });
+			valuesHeader['\t'] = new BarcodeSymbol('\t', 9, new byte[5] { 0, 3, 1, 1, 2 });
+			valuesHeader['\u0010'] = new BarcodeSymbol('\u0010', 0, new byte[5] { 0, 1, 1, 2, 3 });
+			valuesHeader['\u0011'] = new BarcodeSymbol('\u0011', 1, new byte[5] { 0, 1, 2, 2, 2 });
+			valuesHeader['\u0012'] = new BarcodeSymbol('\u0012', 2, new byte[5] { 0, 2, 2, 1, 2 });
+			valuesHeader['\u0013'] = new BarcodeSymbol('\u0013', 3, new byte[5] { 0, 1, 1, 4, 1 });
+			valuesHeader['\u0014'] = new BarcodeSymbol('\u0014', 4, new byte[5] { 0, 2, 3, 1, 1 });
+			valuesHeader['\u0015'] = new BarcodeSymbol('\u0015', 5, new byte[5] { 0, 1, 3, 2, 1 });
+			valuesHeader['\u0016'] = new BarcodeSymbol('\u0016', 6, new byte[5] { 0, 4, 1, 1, 1 });
+			valuesHeader['\u0017'] = new BarcodeSymbol('\u0017', 7, new byte[5] { 0, 2, 1, 3, 1 });
+			valuesHeader['\u0018'] = new BarcodeSymbol('\u0018', 8, new byte[5] { 0, 3, 1, 2, 1 });
+			valuesHeader['\u0019'] = new BarcodeSymbol('\u0019', 9, new byte[5] { 0, 2, 1, 1, 3 });
+			valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[4] { 3, 2, 1, 1 });
+			valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[4] { 2, 2, 2, 1 });
+			valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[4] { 2, 1, 2, 2 });
+			valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[4] { 1, 4, 1, 1 });
+			valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[4] { 1, 1, 3, 2 });
+			valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[4] { 1, 2, 3, 1 });
+			valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[4] { 1, 1, 1, 4 });
+			valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[4] { 1, 3, 1, 2 });
+			valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[4] { 1, 2, 1, 3 });
+			valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[4] { 3, 1, 1, 2 });
+			valuesHeader['\u00F0'] = new BarcodeSymbol('\u00F0', 0, new byte[3] { 1, 1, 2 });
+			valuesHeader['\u00F1'] = new BarcodeSymbol('\u00F1', 1, new byte[3] { 0, 1, 1 });
+			valuesHeader['\u00FD'] = new BarcodeSymbol('\u00FD', 0, new byte[3] { 1, 1, 1 });
+			valuesHeader['\u00FE'] = new BarcodeSymbol('\u00FE', 0, new byte[6] { 0, 1, 1, 1, 1, 1 });
+			valuesHeader['\u00FF'] = new BarcodeSymbol('\u00FF', 0, new byte[3] { 1, 1, 1 });
 		}
 
 		
@@ -445,8 +445,8 @@ namespace Mivoza.Pdf.Graphics
 				string text = GetSupplementSymbols();
 				for (int i = 0; i < text.Length; i++)
 				{
-					DiskAttribute diskAttribute = valuesHeader[text[i]];
-					result += (double)diskAttribute.CloseBitmap(1.0) * xDimension;
+					BarcodeSymbol diskAttribute = valuesHeader[text[i]];
+					result += (double)diskAttribute.GetWidth(1.0) * xDimension;
 				}
 				// The gap and the right quiet zone are included, so the overall width reserves
 				// space to the right of the main code.
@@ -483,7 +483,7 @@ namespace Mivoza.Pdf.Graphics
 			double num5 = fontPosition + CloseSolution * num;
 			if (backgroundColor != null)
 			{
-				keywordsCache.CloseBitmap(left, fontPosition, num3, actualHeight, backgroundColor);
+				keywordsCache.FillBar(left, fontPosition, num3, actualHeight, backgroundColor);
 			}
 			actualHeight -= (CloseSolution + OrderDialog) * num;
 			double firstDigit = font.QuoteBitmap(GetFirstDigit());
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Graphics
 				// line with the shortened data bars.
 				double text2 = (firstDigitOnSameBaseline ? num5 : (num5 + num4 / 2.0));
 				double height3 = (firstDigitOnSameBaseline ? actualHeight : (actualHeight - num4));
-				keywordsCache.AddDialog(GetFirstDigit(), font, left + EnableContext * num, text2, firstDigit, height3, firstDigit, PdfStringHorizontalAlign.Left, wordsPosition, textColor, null);
+				keywordsCache.DrawText(GetFirstDigit(), font, left + EnableContext * num, text2, firstDigit, height3, firstDigit, PdfStringHorizontalAlign.Left, wordsPosition, textColor, null);
 			}
 			// The 3-module start guard comes before the first text group.
 			double num10 = 3.0 * num;
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Graphics
 				double num12 = (double)(digitModuleCount * groupEncodeCount) * num;
 				string text3 = text.Substring(num11, groupDisplayCount);
 				height = font.QuoteBitmap(text3);
-				keywordsCache.AddDialog(text3, font, left + EnableContext * num + firstDigit + num10, num5, num12, actualHeight, height, wordsPosition, textColor, null);
+				keywordsCache.DrawText(text3, font, left + EnableContext * num + firstDigit + num10, num5, num12, actualHeight, height, wordsPosition, textColor, null);
 				// The second group starts after the first group, the middle guard (two 3-module
 				// offsets plus one more module) and the first digit if one is drawn.
 				string text4 = text.Substring(groupDisplayCount + num11);
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Graphics
 					text4 = text4.Substring(0, text4.Length - 1);
 				}
 				height = font.QuoteBitmap(text4);
-				keywordsCache.AddDialog(text4, font, left + EnableContext * num + firstDigit + num10 + num12 + num10 + num, num5, num12, actualHeight, height, wordsPosition, textColor, null);
+				keywordsCache.DrawText(text4, font, left + EnableContext * num + firstDigit + num10 + num12 + num10 + num, num5, num12, actualHeight, height, wordsPosition, textColor, null);
 			}
 			else
 			{
@@ -556,14 +556,14 @@ namespace Mivoza.Pdf.Graphics
 				{
 					text5 = text5.Substring(0, text5.Length - 1);
 				}
-				keywordsCache.AddDialog(text5, font, left + EnableContext * num + firstDigit + 1.0 + num10, num5, height, actualHeight, height, wordsPosition, textColor, null);
+				keywordsCache.DrawText(text5, font, left + EnableContext * num + firstDigit + 1.0 + num10, num5, height, actualHeight, height, wordsPosition, textColor, null);
 			}
 			if (separateCheckDigit)
 			{
 				PdfStringVerticalAlign wordsPosition2 = ((barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 				double num13 = base.GetActualWidth() - (EnableContext + UncheckDrive) * num;
 				string text6 = text.Substring(text.Length - 1);
-				keywordsCache.AddDialog(text6, font, left + EnableContext * num + firstDigit + num13, num5 + num4 / 2.0, height2, actualHeight - num4, height2, PdfStringHorizontalAlign.Right, wordsPosition2, textColor, null);
+				keywordsCache.DrawText(text6, font, left + EnableContext * num + firstDigit + num13, num5 + num4 / 2.0, height2, actualHeight - num4, height2, PdfStringHorizontalAlign.Right, wordsPosition2, textColor, null);
 			}
 			RenderSupplement(actualHeight - (CloseSolution + OrderDialog) * num, num4);
 		}
@@ -628,22 +628,22 @@ namespace Mivoza.Pdf.Graphics
 				num = 1;
 				break;
 			}
-			DiskAttribute diskAttribute = valuesHeader[symbol];
+			BarcodeSymbol diskAttribute = valuesHeader[symbol];
 			double result = position;
 			position = left + position;
 			if (diskAttribute != null)
 			{
 				double num3 = moduleWidth * num2;
-				for (int i = 0; i < diskAttribute.BatchBuildClient.Length; i++)
+				for (int i = 0; i < diskAttribute.RunWidths.Length; i++)
 				{
-					if (i % 2 == 0 && (double)(int)diskAttribute.BatchBuildClient[i] * moduleWidth - (double)barWidthReduction > 0.0)
+					if (i % 2 == 0 && (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction > 0.0)
 					{
-						keywordsCache.CloseBitmap(position + (double)barWidthReduction / 2.0, top, (double)(int)diskAttribute.BatchBuildClient[i] * moduleWidth - (double)barWidthReduction - num3, height, barColor);
+						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top, (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction - num3, height, barColor);
 					}
-					if (diskAttribute.BatchBuildClient[i] > 0)
+					if (diskAttribute.RunWidths[i] > 0)
 					{
 						// Zero-width elements do not change position or the bar/space alternation.
-						position = position + (double)(int)diskAttribute.BatchBuildClient[i] * moduleWidth + (double)num * num3;
+						position = position + (double)(int)diskAttribute.RunWidths[i] * moduleWidth + (double)num * num3;
 						num = -num;
 					}
 				}
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					PdfStringVerticalAlign wordsPosition = ((supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || supplementTextPosition == PdfBarcodeTextPosition.Top) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 					double height = font.QuoteBitmap(supplement);
-					keywordsCache.AddDialog(supplement, font, left + Width - num4, num7, num4, num3, height, wordsPosition, textColor, null);
+					keywordsCache.DrawText(supplement, font, left + Width - num4, num7, num4, num3, height, wordsPosition, textColor, null);
 				}
 			}
 		}

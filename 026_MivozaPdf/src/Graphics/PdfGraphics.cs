@@ -974,7 +974,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
                 if (trueTypeFont != null) {
                     VectorSettings vectorSettings = font.GenerateBuilder[
-                        LineLayout.outputMap] as VectorSettings;
+                        PrivateNames.FontProgram] as VectorSettings;
                     if (vectorSettings != null) {
                         trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
                     }
@@ -1091,7 +1091,7 @@ namespace Mivoza.Pdf.Graphics
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
             if (trueTypeFont != null) {
                 VectorSettings vectorSettings = appearanceOptions.Font.GenerateBuilder[
-                    LineLayout.outputMap] as VectorSettings;
+                    PrivateNames.FontProgram] as VectorSettings;
                 if (vectorSettings != null) {
                     trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
                 }
@@ -1604,7 +1604,7 @@ namespace Mivoza.Pdf.Graphics
                         textBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
                         VectorSettings vectorSettings = textBlock.Font.GenerateBuilder[
-                            LineLayout.outputMap] as VectorSettings;
+                            PrivateNames.FontProgram] as VectorSettings;
                         if (vectorSettings != null) {
                             trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
                         }
@@ -1792,7 +1792,7 @@ namespace Mivoza.Pdf.Graphics
                         scriptBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
                         VectorSettings vectorSettings = scriptBlock.Font.GenerateBuilder[
-                            LineLayout.outputMap] as VectorSettings;
+                            PrivateNames.FontProgram] as VectorSettings;
                         if (vectorSettings != null) {
                             trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
                         }

@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.Graphics
 			ImageStream[PdfNames.Filter] = PdfNames.DCTDecode;
 
 			/* Decode image to get info about it */
-			FunctionManager decoder = new FunctionManager(ImageStream.InternalStream);
+			JpegDecoder decoder = new JpegDecoder(ImageStream.InternalStream);
 
 			// Parsing reads from the internal stream, which was reset to 0 above.
-			if (decoder.ShowPciture() == false)
+			if (decoder.ReadHeaders() == false)
 				throw new JpegDecodeException("Invalid JPEG image");
 
 			int decodeA = 0;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 
 			// When this flag is set and there are 4 components, each Decode pair becomes [1 0],
 			// inverting every channel; otherwise pairs are [0 1].
-			if (decoder.NavigateNetwork && decoder.InsertComponent == 4)
+			if (decoder.HasAdobeMarker && decoder.ComponentCount == 4)
 			{
 				decodeA = 1;
 				decodeB = 0;
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray decodeArray = new PdfCosArray();
 
 			/* Build decode array */
-			for (int count = 0; count < decoder.InsertComponent; count++)
+			for (int count = 0; count < decoder.ComponentCount; count++)
 			{
 				decodeArray.Add(new PdfCosNumber(decodeA));
 				decodeArray.Add(new PdfCosNumber(decodeB));
@@ -102,18 +102,18 @@ namespace Mivoza.Pdf.Graphics
 
 			// The decoder's orientation value is cast straight to the enum, so LogicalWidth and
 			// LogicalHeight follow it.
-			Orientation = (PdfImageOrientation)decoder.EnableDevice;
+			Orientation = (PdfImageOrientation)decoder.Orientation;
 
 			// These go through the overridden setters, which throw when the decoder reports a zero
 			// or negative size.
-			Width = decoder.ConnectRegistry;
-			Height = decoder.HideImage;
+			Width = decoder.Width;
+			Height = decoder.Height;
 
 			/* Set bits per component */
 			ImageStream[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
 
 			/* Set color space */
-			switch (decoder.InsertComponent)
+			switch (decoder.ComponentCount)
 			{
 				case 1: ColorSpace = new PdfGrayColorSpace();
 					break;
@@ -165,9 +165,9 @@ namespace Mivoza.Pdf.Graphics
             // Position is restored so the stream can be re-read from where detection began.
             long openingStreamPosition = stream.Position;
 
-            FunctionManager jpegInfo = new FunctionManager(stream);
+            JpegDecoder jpegInfo = new JpegDecoder(stream);
 
-            bool isJpeg = jpegInfo.ShowPciture();
+            bool isJpeg = jpegInfo.ReadHeaders();
 
             stream.Position = openingStreamPosition;
 

@@ -74,27 +74,27 @@ namespace Mivoza.Pdf.Graphics
 
       // Only the first pattern byte is checked in InsertComponent: any value above 1 draws a wide
       // bar and 1 draws a narrow bar.
-      valuesHeader['0'] = new DiskAttribute('0', 0, new byte[] { 3 });
-      valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 1 });
+      valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 3 });
+      valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 1 });
     }
 
     internal override double InsertComponent(char address, double startingPosition, double drawingPosition, double ultimateValue, double currentValue)
     {
-      DiskAttribute source = valuesHeader[address];
+      BarcodeSymbol source = valuesHeader[address];
       double originalLocation = startingPosition;
       // Drawing uses the left offset, but the returned width subtracts both left and the original
       // position, so it holds only the bar's own advance.
       startingPosition += left;
-      if (source.BatchBuildClient[0] > 1)
+      if (source.RunWidths[0] > 1)
       {
         // barWidthReduction is split evenly on both sides, so the bar stays centred within its
         // slot.
-        keywordsCache.CloseBitmap(startingPosition + barWidthReduction / 2, drawingPosition, currentValue * wideToNarrowRatio - barWidthReduction, ultimateValue, barColor);
+        keywordsCache.FillBar(startingPosition + barWidthReduction / 2, drawingPosition, currentValue * wideToNarrowRatio - barWidthReduction, ultimateValue, barColor);
         startingPosition += currentValue * wideToNarrowRatio;
       }
       else
       {
-        keywordsCache.CloseBitmap(startingPosition + barWidthReduction / 2, drawingPosition, currentValue - barWidthReduction, ultimateValue, barColor);
+        keywordsCache.FillBar(startingPosition + barWidthReduction / 2, drawingPosition, currentValue - barWidthReduction, ultimateValue, barColor);
         startingPosition += currentValue;
       }
       return startingPosition - left - originalLocation;

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			if (backgroundColor != null)
 			{
-				keywordsCache.CloseBitmap(left, fontPosition, num5, num3, backgroundColor);
+				keywordsCache.FillBar(left, fontPosition, num5, num3, backgroundColor);
 			}
 			double position = EnableContext * xDimension;
 			for (int i = 0; i < barcodeSymbols.Length; i++)
@@ -68,46 +68,46 @@ namespace Mivoza.Pdf.Graphics
 			if (barcodeTextPosition != 0)
 			{
 				PdfStringVerticalAlign wordsPosition = ((barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-				keywordsCache.AddDialog(text, font, left, fontPosition + CloseSolution * xDimension, Width, num3 - (CloseSolution + OrderDialog) * xDimension, num, wordsPosition, textColor, backgroundColor);
+				keywordsCache.DrawText(text, font, left, fontPosition + CloseSolution * xDimension, Width, num3 - (CloseSolution + OrderDialog) * xDimension, num, wordsPosition, textColor, backgroundColor);
 			}
 		}
 
 		
 		internal override double InsertComponent(char symbol, double position, double top, double height, double moduleWidth)
 		{
-			ConnectionHelper connectionHelper = valuesHeader[symbol] as ConnectionHelper;
+			PostalBarcodeSymbol connectionHelper = valuesHeader[symbol] as PostalBarcodeSymbol;
 			double result = position;
 			position = left + position;
 			if (connectionHelper != null)
 			{
-				for (int i = 0; i < connectionHelper.BatchBuildClient.Length; i++)
+				for (int i = 0; i < connectionHelper.RunWidths.Length; i++)
 				{
 					// Element codes pick the bar shape: 1 is the lower half, 2 is full height, 3
 					// is the top 62.5%, 0 is the middle 25%, and 6 is the bottom 62.5%.
-					if (connectionHelper.BatchBuildClient[i] == '\x0001')
+					if (connectionHelper.RunWidths[i] == '\x0001')
 					{
-						keywordsCache.CloseBitmap(position + (double)barWidthReduction / 2.0, top + height / 2.0, moduleWidth - (double)barWidthReduction, height / 2.0, barColor);
+						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top + height / 2.0, moduleWidth - (double)barWidthReduction, height / 2.0, barColor);
 					}
-					if (connectionHelper.BatchBuildClient[i] == '\x0002')
+					if (connectionHelper.RunWidths[i] == '\x0002')
 					{
-						keywordsCache.CloseBitmap(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, height, barColor);
+						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, height, barColor);
 					}
-					if (connectionHelper.BatchBuildClient[i] == '\x0003')
+					if (connectionHelper.RunWidths[i] == '\x0003')
 					{
-						keywordsCache.CloseBitmap(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
+						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
 					}
-					if (connectionHelper.BatchBuildClient[i] == '\0')
+					if (connectionHelper.RunWidths[i] == '\0')
 					{
-						keywordsCache.CloseBitmap(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.25 * height, barColor);
+						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.25 * height, barColor);
 					}
-					if (connectionHelper.BatchBuildClient[i] == '\x0006')
+					if (connectionHelper.RunWidths[i] == '\x0006')
 					{
-						keywordsCache.CloseBitmap(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
+						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
 					}
 					// Each element is one module wide and is followed by a one-module space,
 					// except after the last.
 					position += moduleWidth;
-					if (i != connectionHelper.BatchBuildClient.Length - 1)
+					if (i != connectionHelper.RunWidths.Length - 1)
 					{
 						position += moduleWidth;
 					}

@@ -40,8 +40,8 @@ namespace Mivoza.Pdf.Graphics
       string dataToEncode = GetDataToEncode(data);
       for (int i = 0; i < dataToEncode.Length; i++)
       {
-        DiskAttribute barcodeValue = valuesHeader[dataToEncode[i]];
-        totalCharCategory += barcodeValue.CloneBuilder * count;
+        BarcodeSymbol barcodeValue = valuesHeader[dataToEncode[i]];
+        totalCharCategory += barcodeValue.Value * count;
         count++;
       }
       totalCharCategory = totalCharCategory % 11;

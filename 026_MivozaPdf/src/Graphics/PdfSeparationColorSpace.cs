@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
                 Domain = new double[] { 0, 1 },
                 Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 }
             };
-            ((PdfPostScriptFunction)function).PostScript = DriveSerializer.RebuildPath.EditProcess("{dup dup dup}");
+            ((PdfPostScriptFunction)function).PostScript = SingleByteEncoding.Shared.EditProcess("{dup dup dup}");
             // The PostScript function turns one tint into four equal components for the CMYK
             // alternate space.
             PdfCosArray.Add(function.BatchBuildClient);

@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The character is encoded to a single byte first, and that byte indexes the width
                 // table for the current face.
-                byte[] symbol = DriveSerializer.RebuildPath.EditProcess(charCode.ToString());
+                byte[] symbol = SingleByteEncoding.Shared.EditProcess(charCode.ToString());
                 return StandardFontTables.Widths[(int)index][symbol[0]];
             }
             else
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Graphics
                 // on their own built-in encoding.
                 if (fontFace < 12) fontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
                 fontDictionary[PdfNames.BaseFont] = new PdfCosName(StandardFontTables.FontNames[fontFace]);
-                encoding = new DriveSerializer();
+                encoding = new SingleByteEncoding();
             }
             else
             {
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Graphics
                 // prepares the text before the parentheses are added, and the result is then
                 // encoded to bytes.
                 address = '(' + AllocateDockingPane(address) + ')';
-                return DriveSerializer.RebuildPath.EditProcess(address);
+                return SingleByteEncoding.Shared.EditProcess(address);
             }
             else
             {

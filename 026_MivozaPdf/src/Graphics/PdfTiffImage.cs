@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
 					TiffCodec tiffCodec = this.stack.WorkList[this.imageIndex];
 					if (tiffCodec.TagList.ContainsKey(TiffTags.TIFFTAG_COMPRESSION))
 					{
-						TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].OpenEditor;
+						TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].ValueOrOffset;
 						// Unsupported compressions throw after imageIndex has changed, leaving the
 						// index ahead of the current dictionary.
 						if (imageCompression == TiffCompression.JPEG || imageCompression == TiffCompression.JPEG2 || imageCompression == TiffCompression.PackBits)

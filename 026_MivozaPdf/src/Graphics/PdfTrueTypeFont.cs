@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics
 			// New fonts start subset; FindPage can turn this off only once.
 			this.subset = true;
 			this.enableTextCopy = true;
-			this.encoding = DriveSerializer.RebuildPath;
+			this.encoding = SingleByteEncoding.Shared;
 			this.baseFontName = font.UncheckStore;
 			GenerateBuilder = font.RemoveFile(embed, unicode);
 			LoadMetrics();
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				text = AllocateDockingPane(text);
 
-				buffer = DriveSerializer.RebuildPath.EditProcess(text);
+				buffer = SingleByteEncoding.Shared.EditProcess(text);
 			}
 			else if (this.font != null)
 			{
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				sb.Append(">");
-				buffer = DriveSerializer.RebuildPath.EditProcess(sb.ToString());
+				buffer = SingleByteEncoding.Shared.EditProcess(sb.ToString());
 			}
 
 			return buffer;
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 				sb.Append(">");
-				buffer = DriveSerializer.RebuildPath.EditProcess(sb.ToString());
+				buffer = SingleByteEncoding.Shared.EditProcess(sb.ToString());
 			}
 
 			return buffer;

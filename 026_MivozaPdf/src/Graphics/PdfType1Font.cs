@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             this.GenerateBuilder = this.CreateFontDictionary(afmFont, embed ? fontStream : null);
-            this.encoding = DriveSerializer.RebuildPath;
+            this.encoding = SingleByteEncoding.Shared;
             this.LoadFontMetrics();
         }
 
@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Graphics
 
         public override double GetCharWidth(char charCode)
         {
-            byte[] encodedChars = DriveSerializer.RebuildPath.EditProcess(charCode.ToString());
+            byte[] encodedChars = SingleByteEncoding.Shared.EditProcess(charCode.ToString());
             double ret = 0;
             if (afmWidthTable != null && encodedChars[0] < afmWidthTable.Length)
             {

@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] GeneratePartition(string text, bool orientationEnabled)
         {
             text = "(" + AllocateDockingPane(text) + ")";
-            return DriveSerializer.RebuildPath.EditProcess(text);
+            return SingleByteEncoding.Shared.EditProcess(text);
         }
 
         /// <summary>
@@ -380,21 +380,21 @@ namespace Mivoza.Pdf.Graphics
                     {
                         SymbolFactory colorPalettes = trueTypeFont.OpenVector.RebuildTextFile[0x4350414C] as SymbolFactory;
                         OtfColrTable colorLayers = trueTypeFont.OpenVector.RebuildTextFile[0x434F4C52] as OtfColrTable;
-                        DeploymentTree glyphLayers;
+                        ColrBaseGlyphRecord glyphLayers;
                         if (colorLayers.BaseGlyphRecords.TryGetValue((ushort)glyphIndex, out glyphLayers))
                         {
                             // Glyph outlines are y-up while the glyph content is drawn y-down, so
                             // the y axis is flipped before drawing.
                             glyph.Graphics.ScaleTransform(1, -1);
-                            for (int i = 0; i < glyphLayers.PublishActivator; i++)
+                            for (int i = 0; i < glyphLayers.LayerCount; i++)
                             {
-                                LineFactory layer = colorLayers.LayerRecords[i + glyphLayers.LoadPath];
-                                PdfPath layerPath = trueTypeFont.OpenVector.ConnectDeployment(layer.DisconnectOutline);
+                                ColrLayerRecord layer = colorLayers.LayerRecords[i + glyphLayers.FirstLayerIndex];
+                                PdfPath layerPath = trueTypeFont.OpenVector.ConnectDeployment(layer.GlyphId);
                                 if (layerPath != null)
                                 {
                                     // A palette index beyond the palette falls back to 0xFF,
                                     // opaque black.
-                                    uint color = layer.RebuildGroup < colorPalettes.FormatToolbox.Length ? colorPalettes.FormatToolbox[layer.RebuildGroup] : 0xFF;
+                                    uint color = layer.PaletteIndex < colorPalettes.FormatToolbox.Length ? colorPalettes.FormatToolbox[layer.PaletteIndex] : 0xFF;
                                     // Palette entries are unpacked with alpha in the low byte and
                                     // red in the high byte, e.g. 0xFF0000FF is opaque red.
                                     int alpha = (int)color & 0xFF;
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Graphics
                         uint bitmapIndex;
                         ushort bitmapGlyphIndex;
                         colorBitmaps.ProcessPage((ushort)glyphIndex, out bitmapIndex, out bitmapGlyphIndex);
-                        Memory memory;
+                        SmallGlyphMetrics memory;
                         OtfBigGlyphMetrics openTypeCommandStream;
                         byte[] fDataArrayBytes = bitmapGlyph.NavigateWindow(bitmapIndex, bitmapGlyphIndex, out memory, out openTypeCommandStream);
                         if (fDataArrayBytes != null)
@@ -441,11 +441,11 @@ namespace Mivoza.Pdf.Graphics
                             double bearingY = 0;
                             if (memory != null)
                             {
-                                glyphSize = memory.RemoveAssembly;
-                                bitmapWidth = memory.DisconnectOptions;
-                                bitmapHeight = memory.ShowPath;
-                                bearingX = memory.AddAssistant;
-                                bearingY = memory.BuildImage;
+                                glyphSize = memory.Advance;
+                                bitmapWidth = memory.Width;
+                                bitmapHeight = memory.Height;
+                                bearingX = memory.BearingX;
+                                bearingY = memory.BearingY;
                             }
                             else if (openTypeCommandStream != null)
                             {

@@ -47,8 +47,8 @@ namespace Mivoza.Pdf.Graphics
 
             intercharacterGapSize = 0d;
 
-            valuesHeader['1'] = new DiskAttribute('1', 1, new byte[] { 1, 1 });
-            valuesHeader['E'] = new DiskAttribute('E', 1, new byte[] { 1 });
+            valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
+            valuesHeader['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
             if (backgroundColor != null)
             {
                 // The background is painted before the bars so that it does not cover them.
-                keywordsCache.CloseBitmap(left, fontPosition, localWidth, localHeight, backgroundColor);
+                keywordsCache.FillBar(left, fontPosition, localWidth, localHeight, backgroundColor);
             }
 
             // Quiet zones are taken from the height before the text is placed, so the text area
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
             }
             for (int i = 0; i < str.Length; i++)
             {
-                keywordsCache.CloseBitmap(currentPositionX, currentPositionY, yDimension, xDimension, barColor);
+                keywordsCache.FillBar(currentPositionX, currentPositionY, yDimension, xDimension, barColor);
                 // The step is two xDimension units: one for the bar and one for the gap of the
                 // same size below it.
                 currentPositionY += 2 * xDimension;
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Graphics
                         ? PdfStringVerticalAlign.Top
                         : PdfStringVerticalAlign.Bottom;
 
-                keywordsCache.AddDialog(barcodeText, font, left,
+                keywordsCache.DrawText(barcodeText, font, left,
                     fontPosition + CloseSolution * xDimension, actualWidth,
                     localHeight, textHeight, textAlign, textColor, backgroundColor);
             }

@@ -55,20 +55,20 @@ namespace Mivoza.Pdf.Graphics
 			ImageStream[PdfNames.Filter] = PdfNames.DCTDecode;
 
 			/* Decode image to get info about it */
-			FunctionManager decoder = new FunctionManager(stream);
+			JpegDecoder decoder = new JpegDecoder(stream);
 
 			// Unlike PdfJpegImage the parse result is ignored, so a non-JPEG stream is not
 			// rejected here; the size setters still throw if the decoder gives no positive size.
-			decoder.ShowPciture();
+			decoder.ReadHeaders();
 
 			stream.Position = openingStreamPosition;
 
 			int decodeA=0;
 			int decodeB=1;
 
-			if(decoder.NavigateNetwork==true)
+			if(decoder.HasAdobeMarker==true)
 			{
-				if(decoder.InsertComponent==4)
+				if(decoder.ComponentCount==4)
 				{
 					decodeA = 1;
 					decodeB = 0;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray decodeArray = new PdfCosArray();
 
 			/* Build decode array */
-			for (int count = 0; count < decoder.InsertComponent; count++)
+			for (int count = 0; count < decoder.ComponentCount; count++)
 			{
 				decodeArray.Add(new PdfCosNumber(decodeA));
 				decodeArray.Add(new PdfCosNumber(decodeB));
@@ -86,15 +86,15 @@ namespace Mivoza.Pdf.Graphics
 
 			ImageStream[PdfNames.Decode] = decodeArray;
 
-			Orientation = (PdfImageOrientation)decoder.EnableDevice;
-			Width = decoder.ConnectRegistry;
-			Height = decoder.HideImage;
+			Orientation = (PdfImageOrientation)decoder.Orientation;
+			Width = decoder.Width;
+			Height = decoder.Height;
 			
 			/* Set bits per component */
 			ImageStream[PdfNames.BitsPerComponent]=new PdfCosNumber(8);
 			
 			/* Set color space */
-			switch(decoder.InsertComponent)
+			switch(decoder.ComponentCount)
 			{
 				case 1: ColorSpace = new PdfGrayColorSpace();
 					break;

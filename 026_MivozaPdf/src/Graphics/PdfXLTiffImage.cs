@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
 			// compression tag passes.
 			if (tiffCodec.TagList.ContainsKey(TiffTags.TIFFTAG_COMPRESSION))
 			{
-				TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].OpenEditor;
+				TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].ValueOrOffset;
 				if (imageCompression == TiffCompression.JPEG || imageCompression == TiffCompression.JPEG2 || imageCompression == TiffCompression.PackBits)
 					throw new TiffDecodeException("Unsupported compression mode in TIFF image.");
 			}

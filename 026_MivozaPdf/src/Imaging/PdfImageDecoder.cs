@@ -568,11 +568,11 @@ namespace Mivoza.Pdf.Imaging
 
             imageObject.InternalStream.Position = 0;
 
-            DriveTable reader = new DriveTable(imageObject);
+            JpegImageReader reader = new JpegImageReader(imageObject);
 
             reader.AddDialog = false;
 
-            reader.BatchBuildClient(imageObject.InternalStream, stream, true, false);
+            reader.Decode(imageObject.InternalStream, stream, true, false);
 
             return stream;
         }

@@ -156,12 +156,12 @@ namespace Mivoza.Pdf.LogicalStructure
 		private void ProcessPage(PdfCosDictionary pageDictionary, ref int structParentsCounter)
 		{
 			// Add struct parent entry to page.
-			PdfCosArray annotsCos = pageDictionary[LineLayout.address] as PdfCosArray;
+			PdfCosArray annotsCos = pageDictionary[PrivateNames.PendingStructParents] as PdfCosArray;
 			if (annotsCos != null)
 			{
 				// The pending entry is removed before it is processed, so a second Save does not
 				// add the same items again.
-				pageDictionary[LineLayout.address] = null;
+				pageDictionary[PrivateNames.PendingStructParents] = null;
 
 				int structParentsKey = -1;
 

@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.NetStandard
     internal class BlockEncoderWriter
     {
         private System.IO.Stream stream;
-        private LineAttribute encoder;
+        private FlateCodecWriter encoder;
         private byte[] buffer = new byte[16384];
 
         internal BlockEncoderWriter(System.IO.Stream stream)
         {
             this.stream = stream;
-            encoder = new LineAttribute(stream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
+            encoder = new FlateCodecWriter(stream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
         }
 
         internal void Write(System.IO.Stream source)
@@ -22,14 +22,14 @@ namespace Mivoza.Pdf.NetStandard
             // Reads until Read returns 0, so a short read does not end the loop early.
             while (count > 0)
             {
-                int index = encoder.OrderStream(buffer, 0, count);
+                int index = encoder.Write(buffer, 0, count);
                 count = source.Read(buffer, 0, buffer.Length);
             }
         }
 
         internal void Write(byte[] data, int offset, int count)
         {
-            int index = this.encoder.OrderStream(data, offset, count);
+            int index = this.encoder.Write(data, offset, count);
         }
 
         /// <summary>
@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal void Finish()
         {
-            encoder.FreeSelection();
-            encoder.EditProcess();
+            encoder.Finish();
+            encoder.Release();
             stream.Position = 0;
         }
     }

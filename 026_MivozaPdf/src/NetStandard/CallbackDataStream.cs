@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			this.source = address;
 			this.disposeSource = previousAddress;
-			EmulatorOptions pdfCosInteger = new EmulatorOptions(new PdfCosNumber());
+			IndirectObjectWrapper pdfCosInteger = new IndirectObjectWrapper(new PdfCosNumber());
 			this[PdfNames.Length] = pdfCosInteger;
 		}
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			long position2 = context.Output.Position;
 			context.Output.Write(PdfCosObject.childUrl, 0, PdfCosObject.propStoreCount);
 
-			((this[PdfNames.Length] as EmulatorOptions).ConnectMenu as PdfCosNumber).Value = position2 - position;
+			((this[PdfNames.Length] as IndirectObjectWrapper).WrappedObject as PdfCosNumber).Value = position2 - position;
 
 			context.Output.Write(PdfCosObject.lockCollection, 0, PdfCosObject.managerID);
 			if (this.disposeSource)

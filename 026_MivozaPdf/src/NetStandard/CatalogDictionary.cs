@@ -105,10 +105,10 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private static IEnumerable<IIndirectObject> DirectReferences(IIndirectObject indirectObject, bool skipParents)
         {
-            EmulatorOptions wrapper = indirectObject as EmulatorOptions;
+            IndirectObjectWrapper wrapper = indirectObject as IndirectObjectWrapper;
             if (wrapper != null)
             {
-                return References(wrapper.ConnectMenu, skipParents);
+                return References(wrapper.WrappedObject, skipParents);
             }
             return ContentReferences(indirectObject as PdfCosObject, skipParents);
         }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in dictionary.NavigateNetwork)
                 {
-                    if (LineLayout.IsInternal(entry.Key) || (skipParents && entry.Key.Value == "/Parent"))
+                    if (PrivateNames.IsInternal(entry.Key) || (skipParents && entry.Key.Value == "/Parent"))
                     {
                         continue;
                     }

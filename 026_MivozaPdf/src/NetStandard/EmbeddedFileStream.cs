@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
         internal DateTime CreationDate
         {
             get { return GetDate("/CreationDate"); }
-            set { GetParameters(true)["/CreationDate"] = new PdfCosString(DialogToken.CloneBuilder(value)); }
+            set { GetParameters(true)["/CreationDate"] = new PdfCosString(PdfValueConverter.FormatDate(value)); }
         }
 
         /// <summary>
@@ -64,14 +64,14 @@ namespace Mivoza.Pdf.NetStandard
         internal DateTime ModDate
         {
             get { return GetDate("/ModDate"); }
-            set { GetParameters(true)["/ModDate"] = new PdfCosString(DialogToken.CloneBuilder(value)); }
+            set { GetParameters(true)["/ModDate"] = new PdfCosString(PdfValueConverter.FormatDate(value)); }
         }
 
         private DateTime GetDate(string key)
         {
             PdfCosDictionary parameters = GetParameters(false);
             string date = parameters != null ? parameters.AllocateControl(key, "") : "";
-            return date.Length > 0 ? DialogToken.BatchBuildClient(date) : DateTime.MinValue;
+            return date.Length > 0 ? PdfValueConverter.ParseDate(date) : DateTime.MinValue;
         }
 
         private PdfCosDictionary GetParameters(bool create)

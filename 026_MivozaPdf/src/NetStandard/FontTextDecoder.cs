@@ -45,20 +45,20 @@ namespace Mivoza.Pdf.NetStandard
                 TwoByteCMapEncoding value = this.encoding as TwoByteCMapEncoding;
                 v.AddRange(value.DecodeGlyphs(codes));
             }
-            else if (this.encoding is DockingPaneTree)
+            else if (this.encoding is ToUnicodeEncoding)
             {
-                DockingPaneTree value = this.encoding as DockingPaneTree;
+                ToUnicodeEncoding value = this.encoding as ToUnicodeEncoding;
                 for (int i = 0; i < codes.Length; i++)
                 {
                     Mivoza.Pdf.Content.PdfTextGlyph value2 = new Mivoza.Pdf.Content.PdfTextGlyph();
-                    if (value.QuoteOptions(codes[i]))
+                    if (value.IsOneByteCode(codes[i]))
                     {
                         value2.CloneBuilder = codes[i];
                     }
                     if (i + 1 < codes.Length)
                     {
                         int v2 = codes[i] * 256 + codes[i + 1];
-                        if (value.UncheckStore(v2))
+                        if (value.IsTwoByteCode(v2))
                         {
                             i++;
                             value2.CloneBuilder = v2;
@@ -112,19 +112,19 @@ namespace Mivoza.Pdf.NetStandard
             } else
             {
                 int i = 0;
-				if (this.encoding is DockingPaneTree)
+				if (this.encoding is ToUnicodeEncoding)
 				{
-					DockingPaneTree value = this.encoding as DockingPaneTree;
+					ToUnicodeEncoding value = this.encoding as ToUnicodeEncoding;
 					for (int k = 0; k < codes.Length; k++)
 					{
-						if (value.QuoteOptions(codes[k]))
+						if (value.IsOneByteCode(codes[k]))
 						{
 							i = codes[k];
 						}
 						if (k + 1 < codes.Length)
 						{
 							int charCodeBuilder = codes[k] * 256 + codes[k + 1];
-							if (value.UncheckStore(charCodeBuilder))
+							if (value.IsTwoByteCode(charCodeBuilder))
 							{
 								k++;
 								i = charCodeBuilder;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosStream toUnicode = fontDictionary[PdfNames.ToUnicode] as PdfCosStream;
 			if (!differencesAvailable && toUnicode != null)
 			{
-				encoding = new DockingPaneTree(encoding as PartitionSerializer);
+				encoding = new ToUnicodeEncoding(encoding as PartitionSerializer);
 				ParseToUnicode(toUnicode);
 			}
 
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/StandardEncoding":
 				case "/AdobeStandardEncoding":
 					{
-						encoding = createNew == true ? new MultiCharacterEncoding() : DriveSerializer.RebuildPath;
+						encoding = createNew == true ? new MultiCharacterEncoding() : SingleByteEncoding.Shared;
 					}
 					break;
 
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.NetStandard
 
 					case PackageDictionary.lastKeywords:
 						{
-							string op = DriveSerializer.RebuildPath.ProcessSymbol(contents, 0, readedBytes);
+							string op = SingleByteEncoding.Shared.ProcessSymbol(contents, 0, readedBytes);
 							if (op == "beginbfchar")
 							{
 								beginbfcharDetected = true;
@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						string wo = new string(v.ToArray());
 						encoding.SortQueue(i, wo);
-						(encoding as DockingPaneTree).AllocateDockingPane(i, size[0]);
+						(encoding as ToUnicodeEncoding).SetCodeSize(i, size[0]);
 						lastCharCode++;
 						v[v.Count - 1] = (char)lastCharCode;
 					}
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					string wo = new string(chars[i - startPoint[0]].ToArray());
 					encoding.SortQueue(i, wo);
-					(encoding as DockingPaneTree).AllocateDockingPane(i, size[0]);
+					(encoding as ToUnicodeEncoding).SetCodeSize(i, size[0]);
 				}
 			}
 		}
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
 				char charCode = (char)(x + i - startPoint[0]);
 				string str = charCode.ToString();
 				encoding.SortQueue(i, str);
-				(encoding as DockingPaneTree).AllocateDockingPane(i, size[0]);
+				(encoding as ToUnicodeEncoding).SetCodeSize(i, size[0]);
 			}
 		}
 
@@ -810,7 +810,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				string wo = new string(chars[0].ToArray());
 				encoding.SortQueue(startPoint[0], wo);
-				(encoding as DockingPaneTree).AllocateDockingPane(startPoint[0], size[0]);
+				(encoding as ToUnicodeEncoding).SetCodeSize(startPoint[0], size[0]);
 			}
 		}
 	} 

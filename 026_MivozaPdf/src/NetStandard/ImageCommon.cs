@@ -4,65 +4,65 @@ namespace Mivoza.Pdf.NetStandard
     /// One symbol's entry: its character, its numeric value for checksums, and its run widths in
     /// modules.
     /// </summary>
-    internal class DiskAttribute
+    internal class BarcodeSymbol
     {
-        protected char address;
-        protected int previousAddress;
-        protected byte[] outputMap;
+        protected char character;
+        protected int value;
+        protected byte[] runWidths;
 
-        internal DiskAttribute()
+        internal BarcodeSymbol()
         {
 
         }
 
-        internal DiskAttribute(char address, int previousAddress, params byte[] outputMap)
+        internal BarcodeSymbol(char address, int previousAddress, params byte[] outputMap)
         {
-            this.address = address;
-            this.previousAddress = previousAddress;
-            this.outputMap = outputMap;
+            this.character = address;
+            this.value = previousAddress;
+            this.runWidths = outputMap;
         }
 
-        internal char AddDialog
+        internal char Character
         {
-            get { return this.address; }
-            set { this.address = value; }
+            get { return this.character; }
+            set { this.character = value; }
         }
 
-        internal int CloneBuilder
+        internal int Value
         {
-            get { return this.previousAddress; }
-            set { this.previousAddress = value; }
+            get { return this.value; }
+            set { this.value = value; }
         }
 
-        internal byte[] BatchBuildClient
+        internal byte[] RunWidths
         {
-            get { return this.outputMap; }
-            set { this.outputMap = value; }
+            get { return this.runWidths; }
+            set { this.runWidths = value; }
         }
 
         /// <summary>
         /// Width in modules. With ratio 1 the runs are summed. Otherwise every run over 1 counts as
         /// widthRatio, e.g. {1,2,1} at ratio 3 gives 5.
         /// </summary>
-        internal virtual double CloseBitmap(double widthRatio)
+        internal virtual double GetWidth(double widthRatio)
         {
             double result = 0.0;
             double width = 1;
 
-            if (this.outputMap != null)
+            if (this.runWidths != null)
             {
                 if (widthRatio == 1)
                 {
-                    for (int i = 0; i < this.outputMap.Length; i++)
+                    for (int i = 0; i < this.runWidths.Length; i++)
                     {
-                        result += this.outputMap[i];
+                        result += this.runWidths[i];
                     }
                 }
                 else
                 {
-                    for (int i = 0; i < this.outputMap.Length; i++)
+                    for (int i = 0; i < this.runWidths.Length; i++)
                     {
-                        if (this.outputMap[i] > 0x1)
+                        if (this.runWidths[i] > 0x1)
                         {
                             result += widthRatio * width;
                         }
@@ -77,14 +77,14 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class ConnectionHelper : DiskAttribute
+    internal class PostalBarcodeSymbol : BarcodeSymbol
     {
-        internal ConnectionHelper()
+        internal PostalBarcodeSymbol()
         {
 
         }
 
-        internal ConnectionHelper(char address, int previousAddress, byte[] outputMap) :
+        internal PostalBarcodeSymbol(char address, int previousAddress, byte[] outputMap) :
             base(address, previousAddress, outputMap)
         {
 
@@ -94,13 +94,13 @@ namespace Mivoza.Pdf.NetStandard
         /// Ignores the stored widths and counts every run as one module wide: 2·length−1, e.g. 4
         /// entries give 7.
         /// </summary>
-        internal override double CloseBitmap(double widthRatio)
+        internal override double GetWidth(double widthRatio)
         {
             double result = 0;
 
-            if (outputMap != null)
+            if (runWidths != null)
             {
-                result = 2 * this.outputMap.Length - 1;
+                result = 2 * this.runWidths.Length - 1;
             }
             return result;
         }

@@ -8,27 +8,27 @@ namespace Mivoza.Pdf.NetStandard
     /// The state of one JBIG2 decode: the global segments it refers to and the embedded stream
     /// data fed to it. The decoding is handed on to Sdcb.SimdCodecs.Jbig2.
     /// </summary>
-    internal class SolutionScope
+    internal class Jbig2DecodeContext
     {
-        internal SolutionScope(SolutionScope globals)
+        internal Jbig2DecodeContext(Jbig2DecodeContext globals)
         {
             Globals = globals;
             Data = new MemoryStream();
         }
 
-        internal SolutionScope Globals { get; private set; }
+        internal Jbig2DecodeContext Globals { get; private set; }
 
         internal MemoryStream Data { get; private set; }
 
-        internal DeviceProvider Page { get; set; }
+        internal Jbig2Page Page { get; set; }
     }
 
     /// <summary>
     /// A decoded JBIG2 page: rows of packed pixels, each row starting on a byte, 1 for black.
     /// </summary>
-    internal class DeviceProvider
+    internal class Jbig2Page
     {
-        internal byte[] containerSet;
+        internal byte[] Bits;
 
         internal int Width { get; set; }
 
@@ -38,20 +38,20 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Creates JBIG2 decoding contexts and feeds them data.
     /// </summary>
-    internal static class ClientType
+    internal static class Jbig2ContextFactory
     {
         /// <summary>
         /// A new context for embedded streams, using the global segments of another one (or none).
         /// </summary>
-        internal static SolutionScope AllocateNode(NodeCollection options, SolutionScope globals)
+        internal static Jbig2DecodeContext CreateContext(NodeCollection options, Jbig2DecodeContext globals)
         {
-            return new SolutionScope(globals);
+            return new Jbig2DecodeContext(globals);
         }
 
         /// <summary>
         /// Appends data to the context; returns 0.
         /// </summary>
-        internal static int CloseBitmap(SolutionScope context, byte[] data)
+        internal static int AddData(Jbig2DecodeContext context, byte[] data)
         {
             context.Data.Write(data, 0, data.Length);
             return 0;
@@ -61,12 +61,12 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Finishes JBIG2 decodes and hands out their pages.
     /// </summary>
-    internal static class CommandInfo
+    internal static class Jbig2PageDecoder
     {
         /// <summary>
         /// Decodes the page of the context; returns 0, or -1 when it holds no page information.
         /// </summary>
-        internal static int FreeSelection(SolutionScope context)
+        internal static int DecodePage(Jbig2DecodeContext context)
         {
             byte[] data = context.Data.ToArray();
             byte[] globals = context.Globals != null ? context.Globals.Data.ToArray() : new byte[0];
@@ -90,16 +90,16 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            context.Page = new DeviceProvider { containerSet = packed, Width = image.Width, Height = image.Height };
+            context.Page = new Jbig2Page { Bits = packed, Width = image.Width, Height = image.Height };
             return 0;
         }
 
         /// <summary>
         /// The decoded page of the context (an empty one when nothing was decoded).
         /// </summary>
-        internal static DeviceProvider BuildNetwork(SolutionScope context)
+        internal static Jbig2Page GetPage(Jbig2DecodeContext context)
         {
-            return context.Page ?? new DeviceProvider { containerSet = new byte[0] };
+            return context.Page ?? new Jbig2Page { Bits = new byte[0] };
         }
 
         /// <summary>

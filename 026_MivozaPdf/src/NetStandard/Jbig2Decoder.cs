@@ -10,19 +10,19 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class Jbig2Decoder
     {
-        private SolutionScope _jbig2Decoder;
+        private Jbig2DecodeContext _globals;
 
         internal Jbig2Decoder(PdfCosDictionary decodeParms)
         {
-            _jbig2Decoder = null;
+            _globals = null;
 
             if (decodeParms != null)
             {
                 if (decodeParms[PdfNames.JBIG2Globals] is PdfCosStream globals)
                 {
                     byte[] jbig2Globals = (globals.DecodedStream as PdfBlockStream).ToArray();
-                    _jbig2Decoder = ClientType.AllocateNode(NodeCollection.address, null);
-                    ClientType.CloseBitmap(_jbig2Decoder, jbig2Globals);
+                    _globals = Jbig2ContextFactory.CreateContext(NodeCollection.address, null);
+                    Jbig2ContextFactory.AddData(_globals, jbig2Globals);
                 }
             }
         }
@@ -38,18 +38,18 @@ namespace Mivoza.Pdf.NetStandard
         {
             byte[] inputBytes = new byte[input.Length];
             int c = input.Read(inputBytes, 0, inputBytes.Length);
-            SolutionScope _jbig2Encoder = ClientType.AllocateNode(NodeCollection.address, _jbig2Decoder);
-            int err = ClientType.CloseBitmap(_jbig2Encoder, inputBytes);
+            Jbig2DecodeContext _jbig2Encoder = Jbig2ContextFactory.CreateContext(NodeCollection.address, _globals);
+            int err = Jbig2ContextFactory.AddData(_jbig2Encoder, inputBytes);
 
-            err = CommandInfo.FreeSelection(_jbig2Encoder);
-            DeviceProvider image = CommandInfo.BuildNetwork(_jbig2Encoder);
+            err = Jbig2PageDecoder.DecodePage(_jbig2Encoder);
+            Jbig2Page image = Jbig2PageDecoder.GetPage(_jbig2Encoder);
 
-            for (int i = 0; i < image.containerSet.Length; i++)
+            for (int i = 0; i < image.Bits.Length; i++)
             {
-                image.containerSet[i] = (byte)(image.containerSet[i] ^ 0xff);
+                image.Bits[i] = (byte)(image.Bits[i] ^ 0xff);
             }
 
-            output.Write(image.containerSet, 0, image.containerSet.Length);
+            output.Write(image.Bits, 0, image.Bits.Length);
             output.Position = 0;
         }
     }

@@ -3,42 +3,42 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    internal class DatabaseStack : OtfChainingContextPositioning
+    internal class ChainContextPositioningFormat3 : OtfChainingContextPositioning
     {
-        private ImageSet[] category;
-        private ImageSet[] logDisposed;
-        private ImageSet[] messageLength;
-        private ushort[] generatorEnabled;
+        private CoverageTable[] backtrackCoverages;
+        private CoverageTable[] inputCoverages;
+        private CoverageTable[] lookaheadCoverages;
+        private ushort[] lookupRecords;
 
-        internal DatabaseStack()
+        internal ChainContextPositioningFormat3()
         {}
 
-        internal static DatabaseStack FindSolution(Stream address)
+        internal static ChainContextPositioningFormat3 Read(Stream address)
         {
             long start = address.Position;
-            DatabaseStack lookup = new DatabaseStack();
+            ChainContextPositioningFormat3 lookup = new ChainContextPositioningFormat3();
             lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort backtrackCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort[] backtrackOffsets = new ushort[backtrackCount];
             OtfTable.DisposeMethod(address, backtrackOffsets, ref lookup.isValid);
-            lookup.category = new ImageSet[backtrackCount];
+            lookup.backtrackCoverages = new CoverageTable[backtrackCount];
             ushort inputCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort[] inputOffsets = new ushort[inputCount];
             OtfTable.DisposeMethod(address, inputOffsets, ref lookup.isValid);
-            lookup.logDisposed = new ImageSet[inputCount];
+            lookup.inputCoverages = new CoverageTable[inputCount];
             ushort lookaheadCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort[] lookaheadOffsets = new ushort[lookaheadCount];
             OtfTable.DisposeMethod(address, lookaheadOffsets, ref lookup.isValid);
-            lookup.messageLength = new ImageSet[lookaheadCount];
+            lookup.lookaheadCoverages = new CoverageTable[lookaheadCount];
             ushort recordCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.generatorEnabled = new ushort[recordCount * 2];
-            OtfTable.DisposeMethod(address, lookup.generatorEnabled, ref lookup.isValid);
+            lookup.lookupRecords = new ushort[recordCount * 2];
+            OtfTable.DisposeMethod(address, lookup.lookupRecords, ref lookup.isValid);
             for (int i = 0; i < backtrackCount; i++)
             {
                 if (backtrackOffsets[i] > 0)
                 {
                     address.Seek(start + backtrackOffsets[i], SeekOrigin.Begin);
-                    lookup.category[i] = ImageSet.InsertServer(address);
+                    lookup.backtrackCoverages[i] = CoverageTable.Read(address);
                 }
             }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (inputOffsets[i] > 0)
                 {
                     address.Seek(start + inputOffsets[i], SeekOrigin.Begin);
-                    lookup.logDisposed[i] = ImageSet.InsertServer(address);
+                    lookup.inputCoverages[i] = CoverageTable.Read(address);
                 }
             }
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (lookaheadOffsets[i] > 0)
                 {
                     address.Seek(start + lookaheadOffsets[i], SeekOrigin.Begin);
-                    lookup.messageLength[i] = ImageSet.InsertServer(address);
+                    lookup.lookaheadCoverages[i] = CoverageTable.Read(address);
                 }
             }
 
@@ -69,43 +69,43 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class FunctionEventArgs : LineInvoker
+    internal class ContextPositioning : PositioningSubtable
     {
-        protected ushort pathToken;
-        SolutionTable lineCount;
+        protected ushort format;
+        SolutionTable layoutTable;
 
-        public FunctionEventArgs()
+        public ContextPositioning()
         {}
 
-        internal ushort ClearDomain
+        internal ushort Format
         {
             get
             {
-                return pathToken;
+                return format;
             }
             set
             {
-                pathToken = value;
+                format = value;
             }
         }
 
-        internal SolutionTable InsertAssistant
+        internal SolutionTable LayoutTable
         {
             get
             {
-                return lineCount;
+                return layoutTable;
             }
             set
             {
-                lineCount = value;
+                layoutTable = value;
             }
         }
 
-        internal static FunctionEventArgs InsertServer(
+        internal static ContextPositioning Read(
             Stream address, SolutionTable previousAddress)
         {
             long start = address.Position;
-            FunctionEventArgs lookup = null;
+            ContextPositioning lookup = null;
             bool valid = true;
             ushort format = OtfTable.PublishDevice(address, ref valid);
             if (valid)
@@ -114,46 +114,46 @@ namespace Mivoza.Pdf.NetStandard
                 switch (format)
                 {
                     case 1:
-                        lookup = ProjectType.InsertStream(address);
+                        lookup = ContextPositioningFormat1.Read(address);
                         break;
 
                     case 2:
-                        lookup = ToolboxSettings.GeneratePage(address);
+                        lookup = ContextPositioningFormat2.Read(address);
                         break;
 
                     case 3:
-                        lookup = DatabaseOptions.FindSolution(address);
+                        lookup = ContextPositioningFormat3.Read(address);
                         break;
                 }
             }
 
             if (lookup != null)
             {
-                lookup.lineCount = previousAddress;
+                lookup.layoutTable = previousAddress;
             }
 
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Context lookup";
         }
     }
     //Subtable: 1
-    internal class ProjectType : FunctionEventArgs
+    internal class ContextPositioningFormat1 : ContextPositioning
     {
-        ImageSet childWindow;
-        DriveSite[][] handlerSet;
+        CoverageTable coverage;
+        ContextRule[][] ruleSets;
 
-        internal ProjectType()
+        internal ContextPositioningFormat1()
         {}
 
-        internal static ProjectType InsertStream(Stream address)
+        internal static ContextPositioningFormat1 Read(Stream address)
         {
             long start = address.Position;
-            ProjectType lookup = new ProjectType();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ContextPositioningFormat1 lookup = new ContextPositioningFormat1();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort ruleSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort[] ruleSetOffsets = new ushort[ruleSetCount];
@@ -161,10 +161,10 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.childWindow = ImageSet.InsertServer(address);
+                lookup.coverage = CoverageTable.Read(address);
             }
 
-            lookup.handlerSet = new DriveSite[ruleSetCount][];
+            lookup.ruleSets = new ContextRule[ruleSetCount][];
             for (int i = 0; i < ruleSetCount; i++)
             {
                 if (ruleSetOffsets[i] != 0)
@@ -173,11 +173,11 @@ namespace Mivoza.Pdf.NetStandard
                     ushort ruleCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
                     OtfTable.DisposeMethod(address, ruleOffsets, ref lookup.isValid);
-                    lookup.handlerSet[i] = new DriveSite[ruleCount];
+                    lookup.ruleSets[i] = new ContextRule[ruleCount];
                     for (int j = 0; j < ruleCount; j++)
                     {
                         address.Seek(start + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        lookup.handlerSet[i][j] = DriveSite.InsertServer(address);
+                        lookup.ruleSets[i][j] = ContextRule.Read(address);
                     }
                 }
             }
@@ -185,26 +185,26 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public override string DisablePlugin()
+        public override string GetDescription()
         {
             return "Context lookup - format 1";
         }
     }
     //Subtable: 2
-    internal class ToolboxSettings : FunctionEventArgs
+    internal class ContextPositioningFormat2 : ContextPositioning
     {
-        ImageSet childWindow;
-        SolutionEditor wrapperToken;
-        DriveSite[][] handlerSet;
+        CoverageTable coverage;
+        SolutionEditor classDefinition;
+        ContextRule[][] classRuleSets;
 
-        internal ToolboxSettings()
+        internal ContextPositioningFormat2()
         {}
 
-        internal static ToolboxSettings GeneratePage(Stream address)
+        internal static ContextPositioningFormat2 Read(Stream address)
         {
             long start = address.Position;
-            ToolboxSettings lookup = new ToolboxSettings();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ContextPositioningFormat2 lookup = new ContextPositioningFormat2();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classDefOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
@@ -213,16 +213,16 @@ namespace Mivoza.Pdf.NetStandard
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.childWindow = ImageSet.InsertServer(address);
+                lookup.coverage = CoverageTable.Read(address);
             }
 
             if (classDefOffset > 0)
             {
                 address.Seek(start + classDefOffset, SeekOrigin.Begin);
-                lookup.wrapperToken = SolutionEditor.InsertServer(address);
+                lookup.classDefinition = SolutionEditor.InsertServer(address);
             }
 
-            lookup.handlerSet = new DriveSite[classSetCount][];
+            lookup.classRuleSets = new ContextRule[classSetCount][];
             for (int i = 0; i < classSetCount; i++)
             {
                 if (classSetOffsets[i] != 0)
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.NetStandard
                     ushort ruleCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
                     OtfTable.DisposeMethod(address, ruleOffsets, ref lookup.isValid);
-                    lookup.handlerSet[i] = new DriveSite[ruleCount];
+                    lookup.classRuleSets[i] = new ContextRule[ruleCount];
                     for (int j = 0; j < ruleCount; j++)
                     {
                         address.Seek(start + classSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        lookup.handlerSet[i][j] = DriveSite.InsertServer(address);
+                        lookup.classRuleSets[i][j] = ContextRule.Read(address);
                     }
                 }
             }
@@ -243,84 +243,84 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public override string DisablePlugin()
+        public override string GetDescription()
         {
             return "Context lookup - format 2";
         }
     }
     //Subtable: 3
-    internal class DatabaseOptions : FunctionEventArgs
+    internal class ContextPositioningFormat3 : ContextPositioning
     {
-        ImageSet[] namesCollection;
-        ushort[] generatorEnabled;
+        CoverageTable[] coverages;
+        ushort[] lookupRecords;
 
-        internal DatabaseOptions()
+        internal ContextPositioningFormat3()
         {}
 
-        internal static DatabaseOptions FindSolution(Stream address)
+        internal static ContextPositioningFormat3 Read(Stream address)
         {
             long start = address.Position;
-            DatabaseOptions lookup = new DatabaseOptions();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ContextPositioningFormat3 lookup = new ContextPositioningFormat3();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort glyphCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort recordCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort[] coverageOffsets = new ushort[glyphCount];
             OtfTable.DisposeMethod(address, coverageOffsets, ref lookup.isValid);
-            lookup.namesCollection = new ImageSet[glyphCount];
-            lookup.generatorEnabled = new ushort[recordCount * 2];
-            OtfTable.DisposeMethod(address, lookup.generatorEnabled, ref lookup.isValid);
+            lookup.coverages = new CoverageTable[glyphCount];
+            lookup.lookupRecords = new ushort[recordCount * 2];
+            OtfTable.DisposeMethod(address, lookup.lookupRecords, ref lookup.isValid);
             for (int i = 0; i < coverageOffsets.Length; i++)
             {
                 if (coverageOffsets[i] > 0)
                 {
                     address.Seek(start + coverageOffsets[i], SeekOrigin.Begin);
-                    lookup.namesCollection[i] = ImageSet.InsertServer(address);
+                    lookup.coverages[i] = CoverageTable.Read(address);
                 }
             }
 
             return lookup;
         }
 
-        public override string DisablePlugin()
+        public override string GetDescription()
         {
             return "Context lookup - format 3";
         }
     }
-    internal class PathResolver : LineInvoker
+    internal class CursivePositioning : PositioningSubtable
     {
-        protected ushort pathToken;
-        protected ImageSet childWindow;
-        protected ViewEventArgs[] timerSet;
+        protected ushort format;
+        protected CoverageTable coverage;
+        protected ViewEventArgs[] entryExitAnchors;
 
-        public PathResolver()
+        public CursivePositioning()
         {}
 
-        internal ushort ClearDomain
+        internal ushort Format
         {
             get
             {
-                return pathToken;
+                return format;
             }
             set
             {
-                pathToken = value;
+                format = value;
             }
         }
 
-        internal static PathResolver InsertServer(Stream address)
+        internal static CursivePositioning Read(Stream address)
         {
             long start = address.Position;
-            PathResolver lookup = new PathResolver();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            CursivePositioning lookup = new CursivePositioning();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort entryExitCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.timerSet = new ViewEventArgs[entryExitCount * 2];
+            lookup.entryExitAnchors = new ViewEventArgs[entryExitCount * 2];
             ushort[] anchorOffsets = new ushort[entryExitCount * 2];
             OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.childWindow = ImageSet.InsertServer(address);
+                lookup.coverage = CoverageTable.Read(address);
             }
 
             for (int i = 0; i < anchorOffsets.Length; i++)
@@ -328,24 +328,24 @@ namespace Mivoza.Pdf.NetStandard
                 if (anchorOffsets[i] != 0)
                 {
                     address.Seek(start + anchorOffsets[i], SeekOrigin.Begin);
-                    lookup.timerSet[i] = ViewEventArgs.InsertServer(address);
+                    lookup.entryExitAnchors[i] = ViewEventArgs.InsertServer(address);
                 }
             }
 
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Cursive attachment lookup - format 1";
         }
     }
-    internal class MenuItemQueue : ViewStream
+    internal class ExtensionPositioning : ViewStream
     {
-        public MenuItemQueue()
+        public ExtensionPositioning()
         {}
 
-        internal static LineInvoker InsertServer(
+        internal static PositioningSubtable Read(
             Stream address, SolutionTable previousAddress, out ushort outputMap)
         {
             long start = address.Position;
@@ -356,90 +356,90 @@ namespace Mivoza.Pdf.NetStandard
             address.Seek(start + extensionOffset, SeekOrigin.Begin);
             switch (outputMap)
             {
-                case 1: return IconLoader.InsertServer(address);
-                case 2: return DeviceInfo.InsertServer(address);
-                case 3: return PathResolver.InsertServer(address);
-                case 4: return MemoryManager.InsertServer(address);
-                case 5: return PcitureDesigner.InsertServer(address);
-                case 6: return PageSettings.InsertServer(address);
-                case 7: return FunctionEventArgs.InsertServer(address, previousAddress);
+                case 1: return SinglePositioning.Read(address);
+                case 2: return PairPositioning.Read(address);
+                case 3: return CursivePositioning.Read(address);
+                case 4: return MarkToBasePositioning.Read(address);
+                case 5: return MarkToLigaturePositioning.Read(address);
+                case 6: return MarkToMarkPositioning.Read(address);
+                case 7: return ContextPositioning.Read(address, previousAddress);
                 case 8: return OtfChainingContextPositioning.Read(address, previousAddress);
             }
 
             return null;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Extension positioning lookup";
         }
     }
-    internal class LineInvoker : OtfTable
+    internal class PositioningSubtable : OtfTable
     {
-        public LineInvoker()
+        public PositioningSubtable()
         {}
     }
 
-    internal class PluginOptions : LineList
+    internal class PositioningLookup : LookupTable
     {
-        LineInvoker[] rootFilter;
+        PositioningSubtable[] subtables;
 
-        internal PluginOptions()
+        internal PositioningLookup()
         {}
 
-        internal LineInvoker[] AllocateMenu
+        internal PositioningSubtable[] Subtables
         {
             get
             {
-                return rootFilter;
+                return subtables;
             }
         }
 
-        internal static PluginOptions InsertServer(
+        internal static PositioningLookup Read(
             Stream address, int previousAddress, SolutionTable outputMap)
         {
             long start = address.Position;
-            PluginOptions table = new PluginOptions();
+            PositioningLookup table = new PositioningLookup();
             if (previousAddress > 0)
             {
                 table.IsValid = start + previousAddress <= address.Length;
             }
 
-            LineList.PublishCommand(table, address);
-            table.rootFilter = new LineInvoker[table.parentKeywords.Length];
-            for (int i = 0; i < table.parentKeywords.Length; i++)
+            LookupTable.ReadHeader(table, address);
+            table.subtables = new PositioningSubtable[table.subtableOffsets.Length];
+            for (int i = 0; i < table.subtableOffsets.Length; i++)
             {
-                address.Seek(start + table.parentKeywords[i], SeekOrigin.Begin);
-                ushort lookupType = table.captionCollection;
+                address.Seek(start + table.subtableOffsets[i], SeekOrigin.Begin);
+                ushort lookupType = table.lookupType;
                 switch (lookupType)
                 {
                     case 1:
-                        table.rootFilter[i] = IconLoader.InsertServer(address);
+                        table.subtables[i] = SinglePositioning.Read(address);
                         continue;
                     case 2:
-                        table.rootFilter[i] = DeviceInfo.InsertServer(address);
+                        table.subtables[i] = PairPositioning.Read(address);
                         continue;
                     case 3:
-                        table.rootFilter[i] = PathResolver.InsertServer(address);
+                        table.subtables[i] = CursivePositioning.Read(address);
                         continue;
                     case 4:
-                        table.rootFilter[i] = MemoryManager.InsertServer(address);
+                        table.subtables[i] = MarkToBasePositioning.Read(address);
                         continue;
                     case 5:
-                        table.rootFilter[i] = PcitureDesigner.InsertServer(address);
+                        table.subtables[i] = MarkToLigaturePositioning.Read(address);
                         continue;
                     case 6:
-                        table.rootFilter[i] = PageSettings.InsertServer(address);
+                        table.subtables[i] = MarkToMarkPositioning.Read(address);
                         continue;
                     case 7:
-                        table.rootFilter[i] = FunctionEventArgs.InsertServer(address, outputMap);
+                        table.subtables[i] = ContextPositioning.Read(address, outputMap);
                         continue;
                     case 8:
-                        table.rootFilter[i] = OtfChainingContextPositioning.Read(address, outputMap);
+                        table.subtables[i] = OtfChainingContextPositioning.Read(address, outputMap);
                         continue;
                     case 9:
                         ushort extensionType;
-                        table.rootFilter[i] = MenuItemQueue.InsertServer(address, outputMap, out extensionType);
+                        table.subtables[i] = ExtensionPositioning.Read(address, outputMap, out extensionType);
                         continue;
                 }
             }
@@ -447,66 +447,66 @@ namespace Mivoza.Pdf.NetStandard
             return table;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Unknown lookup type";
         }
     }
-    internal class ContextContext
+    internal class PositioningLookupType
     {
-        internal const ushort address = 1;
-        internal const ushort previousAddress = 2;
-        internal const ushort outputMap = 3;
-        internal const ushort containerSet = 4;
-        internal const ushort variableEnabled = 5;
-        internal const ushort parentContainer = 6;
-        internal const ushort idHandle = 7;
-        internal const ushort parentWindow = 8;
-        internal const ushort parentUrl = 9;
+        internal const ushort Single = 1;
+        internal const ushort Pair = 2;
+        internal const ushort Cursive = 3;
+        internal const ushort MarkToBase = 4;
+        internal const ushort MarkToLigature = 5;
+        internal const ushort MarkToMark = 6;
+        internal const ushort Context = 7;
+        internal const ushort ChainedContext = 8;
+        internal const ushort Extension = 9;
 
-        public ContextContext()
+        public PositioningLookupType()
         {}
     }
 
-    internal class ToolboxService : OtfTable
+    internal class MarkArray : OtfTable
     {
-        public ToolboxService()
+        public MarkArray()
         {}
 
-        internal static PluginLoader[] InsertServer(Stream address)
+        internal static MarkRecord[] Read(Stream address)
         {
-            PluginLoader[] records = null;
+            MarkRecord[] records = null;
             bool valid = true;
             uint start = (uint)address.Position;
             ushort count = OtfTable.PublishDevice(address, ref valid);
-            records = new PluginLoader[count];
+            records = new MarkRecord[count];
             for (ushort i = 0; i < count; i++)
             {
-                records[i] = PluginLoader.InsertServer(address, start);
+                records[i] = MarkRecord.Read(address, start);
             }
 
             return records;
         }
     }
 
-    internal class PluginLoader : OtfTable
+    internal class MarkRecord : OtfTable
     {
-        private ushort dataInitialized;
-        private ViewEventArgs uriLength;
+        private ushort markClass;
+        private ViewEventArgs markAnchor;
 
-        public PluginLoader()
+        public MarkRecord()
         {}
 
-        internal static PluginLoader InsertServer(Stream address, uint previousAddress)
+        internal static MarkRecord Read(Stream address, uint previousAddress)
         {
-            PluginLoader record = new PluginLoader();
-            record.dataInitialized = OtfTable.PublishDevice(address, ref record.isValid);
+            MarkRecord record = new MarkRecord();
+            record.markClass = OtfTable.PublishDevice(address, ref record.isValid);
             ushort anchorOffset = OtfTable.PublishDevice(address, ref record.isValid);
             if (anchorOffset != 0)
             {
                 long position = address.Position;
                 address.Seek(previousAddress + anchorOffset, SeekOrigin.Begin);
-                record.uriLength = ViewEventArgs.InsertServer(address);
+                record.markAnchor = ViewEventArgs.InsertServer(address);
                 address.Position = position;
             }
 
@@ -514,34 +514,34 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class MemoryManager : LineInvoker
+    internal class MarkToBasePositioning : PositioningSubtable
     {
-        protected ushort pathToken;
-        private ImageSet childLog;
-        private ImageSet pathDisposed;
-        private PluginLoader[] queryHeader;
-        private ViewEventArgs[][] variableCount;
+        protected ushort format;
+        private CoverageTable markCoverage;
+        private CoverageTable baseCoverage;
+        private MarkRecord[] markArray;
+        private ViewEventArgs[][] baseAnchors;
 
-        public MemoryManager()
+        public MarkToBasePositioning()
         {}
 
-        internal ushort ClearDomain
+        internal ushort Format
         {
             get
             {
-                return pathToken;
+                return format;
             }
             set
             {
-                pathToken = value;
+                format = value;
             }
         }
 
-        internal static MemoryManager InsertServer(Stream address)
+        internal static MarkToBasePositioning Read(Stream address)
         {
             long start = address.Position;
-            MemoryManager lookup = new MemoryManager();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            MarkToBasePositioning lookup = new MarkToBasePositioning();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort markCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort baseCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classCount = OtfTable.PublishDevice(address, ref lookup.isValid);
@@ -550,19 +550,19 @@ namespace Mivoza.Pdf.NetStandard
             if (markCoverageOffset > 0)
             {
                 address.Seek(start + markCoverageOffset, SeekOrigin.Begin);
-                lookup.childLog = ImageSet.InsertServer(address);
+                lookup.markCoverage = CoverageTable.Read(address);
             }
 
             if (baseCoverageOffset > 0)
             {
                 address.Seek(start + baseCoverageOffset, SeekOrigin.Begin);
-                lookup.pathDisposed = ImageSet.InsertServer(address);
+                lookup.baseCoverage = CoverageTable.Read(address);
             }
 
             if (markArrayOffset > 0)
             {
                 address.Seek(start + markArrayOffset, SeekOrigin.Begin);
-                lookup.queryHeader = ToolboxService.InsertServer(address);
+                lookup.markArray = MarkArray.Read(address);
             }
 
             if (baseArrayOffset > 0)
@@ -571,16 +571,16 @@ namespace Mivoza.Pdf.NetStandard
                 ushort baseCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[baseCount * classCount];
                 OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
-                lookup.variableCount = new ViewEventArgs[baseCount][];
+                lookup.baseAnchors = new ViewEventArgs[baseCount][];
                 for (int i = 0; i < baseCount; i++)
                 {
-                    lookup.variableCount[i] = new ViewEventArgs[classCount];
+                    lookup.baseAnchors[i] = new ViewEventArgs[classCount];
                     for (int j = 0; j < classCount; j++)
                     {
                         if (anchorOffsets[i * classCount + j] != 0)
                         {
                             address.Seek(start + baseArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
-                            lookup.variableCount[i][j] = ViewEventArgs.InsertServer(address);
+                            lookup.baseAnchors[i][j] = ViewEventArgs.InsertServer(address);
                         }
                     }
                 }
@@ -589,39 +589,39 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Mark-to-Base attachment lookup - format 1";
         }
     }
-    internal class PcitureDesigner : LineInvoker
+    internal class MarkToLigaturePositioning : PositioningSubtable
     {
-        protected ushort pathToken;
-        private ImageSet childLog;
-        private ImageSet previousPropStore;
-        private PluginLoader[] queryHeader;
-        private ViewEventArgs[][][] childName;
+        protected ushort format;
+        private CoverageTable markCoverage;
+        private CoverageTable ligatureCoverage;
+        private MarkRecord[] markArray;
+        private ViewEventArgs[][][] ligatureAnchors;
 
-        public PcitureDesigner()
+        public MarkToLigaturePositioning()
         {}
 
-        internal ushort ClearDomain
+        internal ushort Format
         {
             get
             {
-                return pathToken;
+                return format;
             }
             set
             {
-                pathToken = value;
+                format = value;
             }
         }
 
-        internal static PcitureDesigner InsertServer(Stream address)
+        internal static MarkToLigaturePositioning Read(Stream address)
         {
             long start = address.Position;
-            PcitureDesigner lookup = new PcitureDesigner();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            MarkToLigaturePositioning lookup = new MarkToLigaturePositioning();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort markCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort ligatureCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classCount = OtfTable.PublishDevice(address, ref lookup.isValid);
@@ -630,19 +630,19 @@ namespace Mivoza.Pdf.NetStandard
             if (markCoverageOffset > 0)
             {
                 address.Seek(start + markCoverageOffset, SeekOrigin.Begin);
-                lookup.childLog = ImageSet.InsertServer(address);
+                lookup.markCoverage = CoverageTable.Read(address);
             }
 
             if (ligatureCoverageOffset > 0)
             {
                 address.Seek(start + ligatureCoverageOffset, SeekOrigin.Begin);
-                lookup.previousPropStore = ImageSet.InsertServer(address);
+                lookup.ligatureCoverage = CoverageTable.Read(address);
             }
 
             if (markArrayOffset > 0)
             {
                 address.Seek(start + markArrayOffset, SeekOrigin.Begin);
-                lookup.queryHeader = ToolboxService.InsertServer(address);
+                lookup.markArray = MarkArray.Read(address);
             }
 
             if (ligatureArrayOffset > 0)
@@ -651,23 +651,23 @@ namespace Mivoza.Pdf.NetStandard
                 ushort ligatureCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                 ushort[] ligatureOffsets = new ushort[ligatureCount];
                 OtfTable.DisposeMethod(address, ligatureOffsets, ref lookup.isValid);
-                lookup.childName = new ViewEventArgs[ligatureCount][][];
+                lookup.ligatureAnchors = new ViewEventArgs[ligatureCount][][];
                 for (int i = 0; i < ligatureCount; i++)
                 {
                     address.Seek(start + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
                     ushort componentCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-                    lookup.childName[i] = new ViewEventArgs[componentCount][];
+                    lookup.ligatureAnchors[i] = new ViewEventArgs[componentCount][];
                     ushort[] anchorOffsets = new ushort[componentCount * classCount];
                     OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
                     for (int j = 0; j < componentCount; j++)
                     {
-                        lookup.childName[i][j] = new ViewEventArgs[classCount];
+                        lookup.ligatureAnchors[i][j] = new ViewEventArgs[classCount];
                         for (int k = 0; k < classCount; k++)
                         {
                             if (anchorOffsets[j * classCount + k] != 0)
                             {
                                 address.Seek(start + ligatureArrayOffset + ligatureOffsets[i] + anchorOffsets[j * classCount + k], SeekOrigin.Begin);
-                                lookup.childName[i][j][k] = ViewEventArgs.InsertServer(address);
+                                lookup.ligatureAnchors[i][j][k] = ViewEventArgs.InsertServer(address);
                             }
                         }
                     }
@@ -677,39 +677,39 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Mark-to-Ligature attachment lookup - format 1";
         }
     }
-    internal class PageSettings : LineInvoker
+    internal class MarkToMarkPositioning : PositioningSubtable
     {
-        protected ushort pathToken;
-        private ImageSet log;
-        private ImageSet optionsAvailable;
-        private PluginLoader[] firstGenerator;
-        private ViewEventArgs[][] reasonHeader;
+        protected ushort format;
+        private CoverageTable mark1Coverage;
+        private CoverageTable mark2Coverage;
+        private MarkRecord[] mark1Array;
+        private ViewEventArgs[][] mark2Anchors;
 
-        public PageSettings()
+        public MarkToMarkPositioning()
         {}
 
-        internal ushort ClearDomain
+        internal ushort Format
         {
             get
             {
-                return pathToken;
+                return format;
             }
             set
             {
-                pathToken = value;
+                format = value;
             }
         }
 
-        internal static PageSettings InsertServer(Stream address)
+        internal static MarkToMarkPositioning Read(Stream address)
         {
             long start = address.Position;
-            PageSettings lookup = new PageSettings();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            MarkToMarkPositioning lookup = new MarkToMarkPositioning();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort mark1CoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort mark2CoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classCount = OtfTable.PublishDevice(address, ref lookup.isValid);
@@ -718,19 +718,19 @@ namespace Mivoza.Pdf.NetStandard
             if (mark1CoverageOffset > 0)
             {
                 address.Seek(start + mark1CoverageOffset, SeekOrigin.Begin);
-                lookup.log = ImageSet.InsertServer(address);
+                lookup.mark1Coverage = CoverageTable.Read(address);
             }
 
             if (mark2CoverageOffset > 0)
             {
                 address.Seek(start + mark2CoverageOffset, SeekOrigin.Begin);
-                lookup.optionsAvailable = ImageSet.InsertServer(address);
+                lookup.mark2Coverage = CoverageTable.Read(address);
             }
 
             if (mark1ArrayOffset > 0)
             {
                 address.Seek(start + mark1ArrayOffset, SeekOrigin.Begin);
-                lookup.firstGenerator = ToolboxService.InsertServer(address);
+                lookup.mark1Array = MarkArray.Read(address);
             }
 
             if (mark2ArrayOffset > 0)
@@ -739,16 +739,16 @@ namespace Mivoza.Pdf.NetStandard
                 ushort mark2Count = OtfTable.PublishDevice(address, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[mark2Count * classCount];
                 OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
-                lookup.reasonHeader = new ViewEventArgs[mark2Count][];
+                lookup.mark2Anchors = new ViewEventArgs[mark2Count][];
                 for (int i = 0; i < mark2Count; i++)
                 {
-                    lookup.reasonHeader[i] = new ViewEventArgs[classCount];
+                    lookup.mark2Anchors[i] = new ViewEventArgs[classCount];
                     for (int j = 0; j < classCount; j++)
                     {
                         if (anchorOffsets[i * classCount + j] != 0)
                         {
                             address.Seek(start + mark2ArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
-                            lookup.reasonHeader[i][j] = ViewEventArgs.InsertServer(address);
+                            lookup.mark2Anchors[i][j] = ViewEventArgs.InsertServer(address);
                         }
                     }
                 }
@@ -757,37 +757,37 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Mark-to-Mark attachment lookup - format 1";
         }
     }
-    internal class DeviceInfo : LineInvoker
+    internal class PairPositioning : PositioningSubtable
     {
-        protected ushort pathToken;
-        protected ushort rootOptions;
-        protected ushort namesEnabled;
-        protected ImageSet childWindow;
+        protected ushort format;
+        protected ushort valueFormat1;
+        protected ushort valueFormat2;
+        protected CoverageTable coverage;
 
-        public DeviceInfo()
+        public PairPositioning()
         {}
 
-        internal ushort ClearDomain
+        internal ushort Format
         {
             get
             {
-                return pathToken;
+                return format;
             }
             set
             {
-                pathToken = value;
+                format = value;
             }
         }
 
-        internal static DeviceInfo InsertServer(Stream address)
+        internal static PairPositioning Read(Stream address)
         {
             long start = address.Position;
-            DeviceInfo lookup = null;
+            PairPositioning lookup = null;
             bool valid = true;
             ushort format = OtfTable.PublishDevice(address, ref valid);
             if (valid)
@@ -796,11 +796,11 @@ namespace Mivoza.Pdf.NetStandard
                 switch (format)
                 {
                     case 1:
-                        lookup = BuilderLayout.InsertStream(address);
+                        lookup = PairPositioningFormat1.ReadFormat1(address);
                         break;
 
                     case 2:
-                        lookup = PathManager.GeneratePage(address);
+                        lookup = PairPositioningFormat2.ReadFormat2(address);
                         break;
                 }
             }
@@ -809,133 +809,133 @@ namespace Mivoza.Pdf.NetStandard
         }
     }
 
-    internal class BuilderLayout : DeviceInfo
+    internal class PairPositioningFormat1 : PairPositioning
     {
-        private StreamStack[][] reasonCount;
+        private PairValueRecord[][] pairSets;
 
-        internal BuilderLayout()
+        internal PairPositioningFormat1()
         {}
 
-        internal static BuilderLayout InsertStream(Stream address)
+        internal static PairPositioningFormat1 ReadFormat1(Stream address)
         {
             long start = address.Position;
-            BuilderLayout lookup = new BuilderLayout();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            PairPositioningFormat1 lookup = new PairPositioningFormat1();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.rootOptions = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.namesEnabled = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.valueFormat1 = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.valueFormat2 = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort pairSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort[] pairSetOffsets = new ushort[pairSetCount];
             OtfTable.DisposeMethod(address, pairSetOffsets, ref lookup.isValid);
-            lookup.reasonCount = new StreamStack[pairSetCount][];
+            lookup.pairSets = new PairValueRecord[pairSetCount][];
             for (int i = 0; i < pairSetCount; i++)
             {
                 address.Seek(start + pairSetOffsets[i], SeekOrigin.Begin);
                 ushort pairCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-                lookup.reasonCount[i] = new StreamStack[pairCount];
+                lookup.pairSets[i] = new PairValueRecord[pairCount];
                 for (int j = 0; j < pairCount; j++)
                 {
-                    lookup.reasonCount[i][j] = StreamStack.InsertServer(address, true, lookup.rootOptions, lookup.namesEnabled);
+                    lookup.pairSets[i][j] = PairValueRecord.Read(address, true, lookup.valueFormat1, lookup.valueFormat2);
                 }
             }
 
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.childWindow = ImageSet.InsertServer(address);
+                lookup.coverage = CoverageTable.Read(address);
             }
 
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Pair adjustment lookup - format 1";
         }
     }
-    internal class PathManager : DeviceInfo
+    internal class PairPositioningFormat2 : PairPositioning
     {
-        SolutionEditor addressAvailable;
-        SolutionEditor containerCollection;
-        private StreamStack[][] rootOutput;
+        SolutionEditor classDefinition1;
+        SolutionEditor classDefinition2;
+        private PairValueRecord[][] class1Records;
 
-        internal PathManager()
+        internal PairPositioningFormat2()
         {}
 
-        internal static PathManager GeneratePage(Stream address)
+        internal static PairPositioningFormat2 ReadFormat2(Stream address)
         {
             long start = address.Position;
-            PathManager lookup = new PathManager();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
+            PairPositioningFormat2 lookup = new PairPositioningFormat2();
+            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.rootOptions = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.namesEnabled = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.valueFormat1 = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.valueFormat2 = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classDef1Offset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort classDef2Offset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort class1Count = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort class2Count = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.rootOutput = new StreamStack[class1Count][];
+            lookup.class1Records = new PairValueRecord[class1Count][];
             for (int i = 0; i < class1Count; i++)
             {
-                lookup.rootOutput[i] = new StreamStack[class2Count];
+                lookup.class1Records[i] = new PairValueRecord[class2Count];
                 for (int j = 0; j < class2Count; j++)
                 {
-                    lookup.rootOutput[i][j] = StreamStack.InsertServer(address, false, lookup.rootOptions, lookup.namesEnabled);
+                    lookup.class1Records[i][j] = PairValueRecord.Read(address, false, lookup.valueFormat1, lookup.valueFormat2);
                 }
             }
 
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.childWindow = ImageSet.InsertServer(address);
+                lookup.coverage = CoverageTable.Read(address);
             }
 
             if (classDef1Offset > 0)
             {
                 address.Seek(start + classDef1Offset, SeekOrigin.Begin);
-                lookup.addressAvailable = SolutionEditor.InsertServer(address);
+                lookup.classDefinition1 = SolutionEditor.InsertServer(address);
             }
 
             if (classDef2Offset > 0)
             {
                 address.Seek(start + classDef2Offset, SeekOrigin.Begin);
-                lookup.containerCollection = SolutionEditor.InsertServer(address);
+                lookup.classDefinition2 = SolutionEditor.InsertServer(address);
             }
 
             return lookup;
         }
 
-        public virtual string DisablePlugin()
+        public virtual string GetDescription()
         {
             return "Pair adjustment lookup - format 2";
         }
     }
-    internal class StreamStack : OtfTable
+    internal class PairValueRecord : OtfTable
     {
-        private ushort userDataHandle;
-        private OtfValueRecord propStoreHeader;
-        private OtfValueRecord variableHandle;
+        private ushort secondGlyph;
+        private OtfValueRecord value1;
+        private OtfValueRecord value2;
 
-        public StreamStack()
+        public PairValueRecord()
         {}
 
-        internal static StreamStack InsertServer(
+        internal static PairValueRecord Read(
             Stream address, bool previousAddress, ushort outputMap, ushort containerSet)
         {
-            StreamStack record = new StreamStack();
+            PairValueRecord record = new PairValueRecord();
             if (previousAddress)
             {
-                record.userDataHandle = OtfTable.PublishDevice(address, ref record.isValid);
+                record.secondGlyph = OtfTable.PublishDevice(address, ref record.isValid);
             }
 
             if (outputMap != 0)
             {
-                record.propStoreHeader = OtfValueRecord.Read(address);
+                record.value1 = OtfValueRecord.Read(address);
             }
 
             if (containerSet != 0)
             {
-                record.variableHandle = OtfValueRecord.Read(address);
+                record.value2 = OtfValueRecord.Read(address);
             }
 
             return record;

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private ushort activeSession;
 
-		private ImageSet childWindow;
+		private CoverageTable childWindow;
 
 		private ushort[][] nameEnabled;
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ImageSet OrderForm
+		internal CoverageTable OrderForm
 		{
 			get
 			{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				for (int i = 0; i < (int)address.Length; i++)
 				{
-					int coverageIndex = this.childWindow.AllocateMemory(address[i]);
+					int coverageIndex = this.childWindow.GetCoverageIndex(address[i]);
 					if (coverageIndex < 0 || coverageIndex >= (int)this.nameEnabled.Length)
 					{
 						glyphs.Add(address[i]);
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (methodInfo.activeSession > 0)
 			{
 				address.Seek(position + (long)((ulong)methodInfo.activeSession), SeekOrigin.Begin);
-				methodInfo.childWindow = ImageSet.InsertServer(address);
+				methodInfo.childWindow = CoverageTable.Read(address);
 			}
 			methodInfo.nameEnabled = new ushort[alternateSetCount][];
 			for (int i = 0; i < (int)alternateSetCount; i++)

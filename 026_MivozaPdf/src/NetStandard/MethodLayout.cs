@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class MethodLayout : LineList
+	internal class MethodLayout : LookupTable
 	{
 		private ViewStream[] rootFilter = null;							//подтаблицы в каждом формате
 
@@ -36,15 +36,15 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			//lookupType
-			LineList.PublishCommand(sender, address);
+			LookupTable.ReadHeader(sender, address);
 
-			sender.rootFilter = new ViewStream[sender.parentKeywords.Length];
+			sender.rootFilter = new ViewStream[sender.subtableOffsets.Length];
 
-			for (int i = 0; i < sender.parentKeywords.Length; i++)
+			for (int i = 0; i < sender.subtableOffsets.Length; i++)
 			{
-				long outputAddress = address.Seek(previousAddress2 + sender.parentKeywords[i], SeekOrigin.Begin);
+				long outputAddress = address.Seek(previousAddress2 + sender.subtableOffsets[i], SeekOrigin.Begin);
 
-				ushort captionCollection = sender.captionCollection;
+				ushort captionCollection = sender.lookupType;
 				switch (captionCollection)
 				{
 					case 8:
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.NetStandard
 						sender.rootFilter[i] = MethodInfo.InsertServer(address);
 						break;
 					case 4:
-						sender.rootFilter[i] = ImageOptions.InsertServer(address);
+						sender.rootFilter[i] = LigatureSubstitution.Read(address);
 						break;
 					case 5:
 						sender.rootFilter[i] = OtfContextSubstitution.Read(address, outputMap);
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 						break;
 					case 7:
 						ushort usedFormat;
-						sender.rootFilter[i] = DiskHelper.InsertServer(address, outputMap, out usedFormat);
+						sender.rootFilter[i] = ExtensionSubstitution.Read(address, outputMap, out usedFormat);
 						break;
 				}
 			}
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			string outputMap = "Unknown lookup type";
 
-			switch (captionCollection)
+			switch (lookupType)
 			{
 				case 1:
 					outputMap = "Single";

@@ -5,7 +5,7 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class MultiCharacterEncoding : DriveSerializer
+	internal class MultiCharacterEncoding : SingleByteEncoding
 	{
 		private Dictionary<int, char[]> multiCharacterTexts;
 

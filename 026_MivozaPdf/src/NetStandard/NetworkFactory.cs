@@ -119,13 +119,13 @@ namespace Mivoza.Pdf.NetStandard
     #region "Main Class"
     class RegistryConverter : PdfFont
     {
-        private DialogService _fontIndex;
+        private CjkFontFace _fontIndex;
 
         #region "Constructors"
         internal RegistryConverter(PdfStandardFontFace fontFace, double size)
         {
             int faceIndex = (int)fontFace;
-            _fontIndex = (DialogService)(faceIndex - 100);
+            _fontIndex = (CjkFontFace)(faceIndex - 100);
 
             Size = size;
 
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
             LoadFontMetrics();
         }
 
-        internal RegistryConverter(DialogService index, double size)
+        internal RegistryConverter(CjkFontFace index, double size)
         {
             _fontIndex = index;
             Size = size;
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
         #endregion
 
         #region "Properties"
-        internal DialogService SplitPciture
+        internal CjkFontFace SplitPciture
         {
             get { return _fontIndex; }
             set
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             sb.Append(">");
 
-            return DriveSerializer.RebuildPath.EditProcess(sb.ToString());
+            return SingleByteEncoding.Shared.EditProcess(sb.ToString());
         }
 
         internal override byte[] QuoteOptions(string text, double width, bool outputMap)
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             sb.Append(">");
 
-            return DriveSerializer.RebuildPath.EditProcess(sb.ToString());
+            return SingleByteEncoding.Shared.EditProcess(sb.ToString());
         }
 
         #endregion

@@ -8,21 +8,21 @@ namespace Mivoza.Pdf.NetStandard
         #region Fields
 
         private PdfCosDictionaryContainer address;
-        private ImageEventArgs previousAddress;
+        private MediaClipDictionary previousAddress;
 
         #endregion Fields
 
         #region Constructors
 
         /// <summary>
-        /// Creates a fresh dictionary with Type Rendition and S MR, a default ImageEventArgs
+        /// Creates a fresh dictionary with Type Rendition and S MR, a default MediaClipDictionary
         /// attached as C, and CloneBuilder false.
         /// </summary>
         internal NetworkToken() : this(new PdfCosDictionaryContainer())
         {
             address[PdfNames.Type] = PdfNames.Rendition;
             address[PdfNames.S] = PdfNames.MR;
-            AddDialog = new ImageEventArgs();
+            AddDialog = new MediaClipDictionary();
             CloneBuilder = false;
         }
 
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal ImageEventArgs AddDialog
+        internal MediaClipDictionary AddDialog
         {
             get { return previousAddress; }
             set
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
                 previousAddress = value;
                 if (previousAddress != null)
                 {
-                    address[PdfNames.C] = previousAddress.ListMemory;
+                    address[PdfNames.C] = previousAddress.CosDictionary;
                 }
                 else
                 {

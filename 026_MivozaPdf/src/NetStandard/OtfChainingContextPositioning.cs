@@ -5,18 +5,18 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// A chaining context positioning lookup subtable (GPOS lookup type 8); format 3 is read by
-	/// DatabaseStack, the coverage-based formats 1 and 2 are not supported.
+	/// ChainContextPositioningFormat3, the coverage-based formats 1 and 2 are not supported.
 	/// </summary>
-	internal class OtfChainingContextPositioning : LineInvoker
+	internal class OtfChainingContextPositioning : PositioningSubtable
 	{
 		protected ushort pathToken;
 
-		internal static LineInvoker Read(Stream address, SolutionTable previousAddress)
+		internal static PositioningSubtable Read(Stream address, SolutionTable previousAddress)
 		{
 			bool valid = true;
 			ushort format = PublishDevice(address, ref valid);
 			address.Seek(-2, SeekOrigin.Current);
-			return valid && format == 3 ? DatabaseStack.FindSolution(address) : null;
+			return valid && format == 3 ? ChainContextPositioningFormat3.Read(address) : null;
 		}
 
 		public virtual string GetLookupName()

@@ -6,11 +6,11 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class OtfChainingContextSubstitutionFormat3 : OtfChainingContextSubstitution
 	{
-		private ImageSet[] backtrackCoverages;
+		private CoverageTable[] backtrackCoverages;
 
-		private ImageSet[] inputCoverages;
+		private CoverageTable[] inputCoverages;
 
-		private ImageSet[] lookaheadCoverages;
+		private CoverageTable[] lookaheadCoverages;
 
 		private ushort[] substLookupRecords;
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.NetStandard
 				int glyphIndex = i;
 				while (glyphIndex < (int)address.Length && matched < (int)this.inputCoverages.Length)
 				{
-					if (this.inputCoverages[matched].AllocateMemory(address[glyphIndex]) == -1)
+					if (this.inputCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
 					{
 						break;
 					}
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 					glyphIndex = i - 1;
 					while (glyphIndex >= 0 && matched < (int)this.backtrackCoverages.Length)
 					{
-						if (this.backtrackCoverages[matched].AllocateMemory(address[glyphIndex]) == -1)
+						if (this.backtrackCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
 						{
 							break;
 						}
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 						glyphIndex = i + (int)this.inputCoverages.Length;
 						while (glyphIndex < (int)address.Length && matched < (int)this.lookaheadCoverages.Length)
 						{
-							if (this.lookaheadCoverages[matched].AllocateMemory(address[glyphIndex]) == -1)
+							if (this.lookaheadCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
 							{
 								break;
 							}
@@ -119,15 +119,15 @@ namespace Mivoza.Pdf.NetStandard
 			ushort backtrackCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
 			ushort[] backtrackOffsets = new ushort[backtrackCount];
 			OtfTable.DisposeMethod(address, backtrackOffsets, ref bitmapSetting.isValid);
-			bitmapSetting.backtrackCoverages = new ImageSet[backtrackCount];
+			bitmapSetting.backtrackCoverages = new CoverageTable[backtrackCount];
 			ushort inputCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
 			ushort[] inputOffsets = new ushort[inputCount];
 			OtfTable.DisposeMethod(address, inputOffsets, ref bitmapSetting.isValid);
-			bitmapSetting.inputCoverages = new ImageSet[inputCount];
+			bitmapSetting.inputCoverages = new CoverageTable[inputCount];
 			ushort lookaheadCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
 			ushort[] lookaheadOffsets = new ushort[lookaheadCount];
 			OtfTable.DisposeMethod(address, lookaheadOffsets, ref bitmapSetting.isValid);
-			bitmapSetting.lookaheadCoverages = new ImageSet[lookaheadCount];
+			bitmapSetting.lookaheadCoverages = new CoverageTable[lookaheadCount];
 			ushort recordCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
 			bitmapSetting.substLookupRecords = new ushort[recordCount * 2];
 			OtfTable.DisposeMethod(address, bitmapSetting.substLookupRecords, ref bitmapSetting.isValid);
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (backtrackOffsets[i] > 0)
 				{
 					address.Seek(position + (long)((ulong)backtrackOffsets[i]), SeekOrigin.Begin);
-					bitmapSetting.backtrackCoverages[i] = ImageSet.InsertServer(address);
+					bitmapSetting.backtrackCoverages[i] = CoverageTable.Read(address);
 				}
 			}
 			for (int j = 0; j < (int)inputCount; j++)
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (inputOffsets[j] > 0)
 				{
 					address.Seek(position + (long)((ulong)inputOffsets[j]), SeekOrigin.Begin);
-					bitmapSetting.inputCoverages[j] = ImageSet.InsertServer(address);
+					bitmapSetting.inputCoverages[j] = CoverageTable.Read(address);
 				}
 			}
 			for (int k = 0; k < (int)lookaheadCount; k++)
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (lookaheadOffsets[k] > 0)
 				{
 					long newPosition = address.Seek(position + (long)((ulong)lookaheadOffsets[k]), SeekOrigin.Begin);
-					bitmapSetting.lookaheadCoverages[k] = ImageSet.InsertServer(address);
+					bitmapSetting.lookaheadCoverages[k] = CoverageTable.Read(address);
 				}
 			}
 			return bitmapSetting;

@@ -8,18 +8,18 @@ internal class OtfColrTable : OtfTable
 {
 	private ushort version;
 
-	private Dictionary<ushort, DeploymentTree> baseGlyphRecords;
+	private Dictionary<ushort, ColrBaseGlyphRecord> baseGlyphRecords;
 
-	private LineFactory[] layerRecords;
+	private ColrLayerRecord[] layerRecords;
 
-	internal Dictionary<ushort, DeploymentTree> BaseGlyphRecords => baseGlyphRecords;
+	internal Dictionary<ushort, ColrBaseGlyphRecord> BaseGlyphRecords => baseGlyphRecords;
 
-	internal LineFactory[] LayerRecords => layerRecords;
+	internal ColrLayerRecord[] LayerRecords => layerRecords;
 
 	internal OtfColrTable()
 	{
 		tag = 1129270354u;
-		baseGlyphRecords = new Dictionary<ushort, DeploymentTree>();
+		baseGlyphRecords = new Dictionary<ushort, ColrBaseGlyphRecord>();
 	}
 
 	internal static OtfColrTable Read(Stream address, uint previousAddress)
@@ -38,14 +38,14 @@ internal class OtfColrTable : OtfTable
 		_ = address.Seek(position + recordsOffset, SeekOrigin.Begin);
 		for (int i = 0; i < recordCount; i++)
 		{
-			DeploymentTree deploymentTree = DeploymentTree.InsertServer(address, 0);
-			activatorService.baseGlyphRecords[deploymentTree.DisconnectOutline] = deploymentTree;
+			ColrBaseGlyphRecord deploymentTree = ColrBaseGlyphRecord.Read(address, 0);
+			activatorService.baseGlyphRecords[deploymentTree.GlyphId] = deploymentTree;
 		}
-		activatorService.layerRecords = new LineFactory[layerCount];
+		activatorService.layerRecords = new ColrLayerRecord[layerCount];
 		_ = address.Seek(position + layersOffset, SeekOrigin.Begin);
 		for (int j = 0; j < layerCount; j++)
 		{
-			activatorService.layerRecords[j] = LineFactory.InsertServer(address, 0);
+			activatorService.layerRecords[j] = ColrLayerRecord.Read(address, 0);
 		}
 		return activatorService;
 	}

@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (format == 2)
 				{
-					activatorQueue = DriveDictionary.GeneratePage(address);
+					activatorQueue = ContextSubstitutionFormat2.Read(address);
 				}
 				if (format == 3)
 				{
-					activatorQueue = IconInfo.FindSolution(address);
+					activatorQueue = ContextSubstitutionFormat3.Read(address);
 				}
 			}
 			if (activatorQueue != null)

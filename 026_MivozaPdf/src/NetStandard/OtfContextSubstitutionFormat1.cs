@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class OtfContextSubstitutionFormat1 : OtfContextSubstitution
 	{
-		private ImageSet coverage;
+		private CoverageTable coverage;
 
-		private DriveSite[][] ruleSets;
+		private ContextRule[][] ruleSets;
 
 		internal OtfContextSubstitutionFormat1()
 		{
@@ -20,34 +20,34 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < (int)address.Length; i++)
 			{
 				bool substituted = false;
-				int coverageIndex = this.coverage.AllocateMemory(address[i]);
+				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
 				if (coverageIndex != -1 && coverageIndex < (int)this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
 				{
-					DriveSite[] rules = this.ruleSets[coverageIndex];
+					ContextRule[] rules = this.ruleSets[coverageIndex];
 					for (int j = 0; j < (int)rules.Length; j++)
 					{
-						DriveSite driveSite = rules[j];
+						ContextRule driveSite = rules[j];
 						int matched = 0;
-						for (int k = i + 1; k < (int)address.Length && matched < (int)driveSite.UpdateView.Length; k++)
+						for (int k = i + 1; k < (int)address.Length && matched < (int)driveSite.InputSequence.Length; k++)
 						{
-							if (address[k] != driveSite.UpdateView[matched])
+							if (address[k] != driveSite.InputSequence[matched])
 							{
 								break;
 							}
 							matched++;
 						}
-						if (matched == (int)driveSite.UpdateView.Length)
+						if (matched == (int)driveSite.InputSequence.Length)
 						{
-							ushort[] records = driveSite.ProcessServer;
-							ushort[] sequence = new ushort[(int)driveSite.UpdateView.Length + 1];
+							ushort[] records = driveSite.LookupRecords;
+							ushort[] sequence = new ushort[(int)driveSite.InputSequence.Length + 1];
 							sequence[0] = address[i];
-							driveSite.UpdateView.CopyTo(sequence, 1);
+							driveSite.InputSequence.CopyTo(sequence, 1);
 							matched = 0;
 							while (matched < (int)records.Length)
 							{
 								ushort sequenceIndex = records[matched];
 								ushort lookupIndex = records[matched + 1];
-								if (sequenceIndex <= (int)driveSite.UpdateView.Length)
+								if (sequenceIndex <= (int)driveSite.InputSequence.Length)
 								{
 									sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 								}
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							glyphs.AddRange(sequence);
 							substituted = true;
-							i = i + (int)driveSite.UpdateView.Length;
+							i = i + (int)driveSite.InputSequence.Length;
 							break;
 						}
 					}
@@ -96,9 +96,9 @@ namespace Mivoza.Pdf.NetStandard
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				configEditor.coverage = ImageSet.InsertServer(address);
+				configEditor.coverage = CoverageTable.Read(address);
 			}
-			configEditor.ruleSets = new DriveSite[ruleSetCount][];
+			configEditor.ruleSets = new ContextRule[ruleSetCount][];
 			for (int i = 0; i < ruleSetCount; i++)
 			{
 				if (ruleSetOffsets[i] != 0)
@@ -107,11 +107,11 @@ namespace Mivoza.Pdf.NetStandard
 					ushort ruleCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
 					OtfTable.DisposeMethod(address, ruleOffsets, ref configEditor.isValid);
-					configEditor.ruleSets[i] = new DriveSite[ruleCount];
+					configEditor.ruleSets[i] = new ContextRule[ruleCount];
 					for (int j = 0; j < ruleCount; j++)
 					{
 						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
-						configEditor.ruleSets[i][j] = DriveSite.InsertServer(address);
+						configEditor.ruleSets[i][j] = ContextRule.Read(address);
 					}
 				}
 			}

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private ushort lookupCount = 0;			//число списков, по числу lookup-ов на данном этапе
 		private ushort[] lookupOffsets = null;	//смещения к lookup-ам (types), от начала таблицы LookupList 
-		private LineList[] lookups = null;			//значения lookup-ов в зависимости от типа
+		private LookupTable[] lookups = null;			//значения lookup-ов в зависимости от типа
 
 		internal OtfLookupList()
 		{
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal LineList[] Lookups
+		internal LookupTable[] Lookups
 		{
 			get
 			{
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
 			sender.lookupOffsets = new ushort[sender.lookupCount];
 			OtfTable.DisposeMethod(address, sender.lookupOffsets, ref sender.isValid);
 
-			sender.lookups = new LineList[sender.lookupCount];
+			sender.lookups = new LookupTable[sender.lookupCount];
 
 			if (outputMap != null)
 			{
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					//смещение в Script-List для типов (records)
 					address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
-					sender.lookups[i] = PluginOptions.InsertServer(address, 0, containerSet);
+					sender.lookups[i] = PositioningLookup.Read(address, 0, containerSet);
 				}
 			}
 

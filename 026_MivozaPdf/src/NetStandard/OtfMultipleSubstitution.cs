@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private ushort format = 0;						//версия
 		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
-		private ImageSet coverage = null;				//покрытие
+		private CoverageTable coverage = null;				//покрытие
 		private ushort[][] sequences = null;			//последовательности субстантивных (множественных) альтернатив для каждой последовательности глифов
 
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ImageSet Coverage
+		internal CoverageTable Coverage
 		{
 			get
 			{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (sender.coverageOffset > 0)
 			{
 				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
-				sender.coverage = ImageSet.InsertServer(address);
+				sender.coverage = CoverageTable.Read(address);
 			}
 
 			sender.sequences = new ushort[containerSet][];
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = 0; i < address.Length; i++)
 				{
 					//определение индекса последовательности символов в покрытии входного glyph-а
-					int containerSet = coverage.AllocateMemory(address[i]);
+					int containerSet = coverage.GetCoverageIndex(address[i]);
 					if (containerSet >= 0 && containerSet < sequences.Length)
 					{
 						data.AddRange(sequences[containerSet]);

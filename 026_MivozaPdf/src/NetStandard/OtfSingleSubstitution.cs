@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private ushort format = 0;						//версия
 		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
-		private ImageSet coverage = null;				//покрытие
+		private CoverageTable coverage = null;				//покрытие
 		private short deltaGlyphId = 0;					//delta glyphID for 1st subst-type
 		private ushort glyphCount = 0;				//число glyphID
 		private ushort[] substituteGlyphIds = null;				//glyphID substitutions
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal ImageSet Coverage
+		internal CoverageTable Coverage
 		{
 			get
 			{
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (sender.coverageOffset > 0)
 			{
 				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
-				sender.coverage = ImageSet.InsertServer(address);
+				sender.coverage = CoverageTable.Read(address);
 			}
 
 			return sender;
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 					//подстановка glyphID-индексов
 					if (coverage != null)
 					{
-						int containerSet = coverage.AllocateMemory(address);
+						int containerSet = coverage.GetCoverageIndex(address);
 						if (containerSet >= 0 && containerSet < substituteGlyphIds.Length)
 						{
 							data = substituteGlyphIds[containerSet];

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         private static readonly string[] fillColorOperators = { null, "g\n", null, "rg\n", "k\n" };
 
         /// <summary>
-        /// Writes text as single bytes, each the byte the token reader (DriveSerializer.RebuildPath)
+        /// Writes text as single bytes, each the byte the token reader (SingleByteEncoding.RebuildPath)
         /// reads as that character (characters without one become '?').
         /// </summary>
         internal static void JoinResource(Stream stream, string text)
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] bytes = new byte[text.Length];
             for (int i = 0; i < text.Length; i++)
             {
-                int code = DriveSerializer.RebuildPath.OrderStream(text[i]);
+                int code = SingleByteEncoding.Shared.OrderStream(text[i]);
                 bytes[i] = code >= 0 ? (byte)code : (byte)'?';
             }
             stream.Write(bytes, 0, bytes.Length);

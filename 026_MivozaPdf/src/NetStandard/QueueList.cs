@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                mappedFont = new RegistryConverter(DialogService.currentName, address.Size);
+                                mappedFont = new RegistryConverter(CjkFontFace.HYGoThicMedium, address.Size);
                                 outputMap["Font:HanyangSystemsGothicMedium"] = mappedFont;
                             }
 
@@ -676,7 +676,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                mappedFont = new RegistryConverter(DialogService.windowInstance, address.Size);
+                                mappedFont = new RegistryConverter(CjkFontFace.STSongLight, address.Size);
                                 outputMap["Font:SinoTypeSongLight"] = mappedFont;
                             }
 
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else
                             {
-                                mappedFont = new RegistryConverter(DialogService.parentUrl, address.Size);
+                                mappedFont = new RegistryConverter(CjkFontFace.KozMinPr6NRegular, address.Size);
                                 outputMap["Font:KozMinProVIRegular"] = mappedFont;
                             }
 

@@ -30,7 +30,7 @@ internal class QueueType : OtfTable
 		return queueType;
 	}
 
-	internal byte[] NavigateWindow(uint address, ushort previousAddress, out Memory outputMap, out OtfBigGlyphMetrics containerSet)
+	internal byte[] NavigateWindow(uint address, ushort previousAddress, out SmallGlyphMetrics outputMap, out OtfBigGlyphMetrics containerSet)
 	{
 		outputMap = null;
 		containerSet = null;
@@ -40,7 +40,7 @@ internal class QueueType : OtfTable
 		switch (previousAddress)
 		{
 		case 17:
-			outputMap = Memory.InsertServer(idList, 0u);
+			outputMap = SmallGlyphMetrics.Read(idList, 0u);
 			data = ReadData(ref isValid);
 			break;
 		case 18:

@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class ReferenceInvoker : OtfChainingContextSubstitution
 	{
-		private ImageSet childWindow;
+		private CoverageTable childWindow;
 
-		private ImageType[][] messageCount;
+		private ChainContextRule[][] messageCount;
 
 		internal ReferenceInvoker()
 		{
@@ -20,69 +20,69 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < (int)address.Length; i++)
 			{
 				bool substituted = false;
-				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
+				int coverageIndex = this.childWindow.GetCoverageIndex(address[i]);
 				if (coverageIndex != -1 && coverageIndex < (int)this.messageCount.Length && this.messageCount[coverageIndex] != null)
 				{
-					ImageType[] rules = this.messageCount[coverageIndex];
+					ChainContextRule[] rules = this.messageCount[coverageIndex];
 					int ruleIndex = 0;
 					while (ruleIndex < (int)rules.Length)
 					{
-						ImageType imageType = rules[ruleIndex];
+						ChainContextRule imageType = rules[ruleIndex];
 						int matched = 0;
 						int glyphIndex = i + 1;
-						while (glyphIndex < (int)address.Length && matched < (int)imageType.UpdateView.Length)
+						while (glyphIndex < (int)address.Length && matched < (int)imageType.InputSequence.Length)
 						{
-							if (address[glyphIndex] != imageType.UpdateView[matched])
+							if (address[glyphIndex] != imageType.InputSequence[matched])
 							{
 								break;
 							}
 							glyphIndex++;
 							matched++;
 						}
-						if (matched == (int)imageType.UpdateView.Length)
+						if (matched == (int)imageType.InputSequence.Length)
 						{
 							matched = 0;
 							glyphIndex = i - 1;
-							while (glyphIndex >= 0 && matched < (int)imageType.CleanConfig.Length)
+							while (glyphIndex >= 0 && matched < (int)imageType.BacktrackSequence.Length)
 							{
-								if (address[glyphIndex] != imageType.CleanConfig[matched])
+								if (address[glyphIndex] != imageType.BacktrackSequence[matched])
 								{
 									break;
 								}
 								glyphIndex--;
 								matched++;
 							}
-							if (matched == (int)imageType.CleanConfig.Length)
+							if (matched == (int)imageType.BacktrackSequence.Length)
 							{
 								matched = 0;
-								glyphIndex = i + (int)imageType.UpdateView.Length + 1;
-								while (glyphIndex < (int)address.Length && matched < (int)imageType.FindServer.Length)
+								glyphIndex = i + (int)imageType.InputSequence.Length + 1;
+								while (glyphIndex < (int)address.Length && matched < (int)imageType.LookaheadSequence.Length)
 								{
-									if (address[glyphIndex] != imageType.FindServer[matched])
+									if (address[glyphIndex] != imageType.LookaheadSequence[matched])
 									{
 										break;
 									}
 									glyphIndex++;
 									matched++;
 								}
-								if (matched == (int)imageType.FindServer.Length)
+								if (matched == (int)imageType.LookaheadSequence.Length)
 								{
-									ushort[] records = imageType.ProcessServer;
-									ushort[] sequence = new ushort[(int)imageType.UpdateView.Length + 1];
+									ushort[] records = imageType.LookupRecords;
+									ushort[] sequence = new ushort[(int)imageType.InputSequence.Length + 1];
 									sequence[0] = address[i];
-									imageType.UpdateView.CopyTo(sequence, 1);
+									imageType.InputSequence.CopyTo(sequence, 1);
 									for (matched = 0; matched < (int)records.Length; matched = matched + 2)
 									{
 										ushort sequenceIndex = records[matched];
 										ushort lookupIndex = records[matched + 1];
-										if (sequenceIndex <= (int)imageType.UpdateView.Length)
+										if (sequenceIndex <= (int)imageType.InputSequence.Length)
 										{
 											sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 										}
 									}
 									glyphs.AddRange(sequence);
 									substituted = true;
-									i = i + (int)imageType.UpdateView.Length;
+									i = i + (int)imageType.InputSequence.Length;
 									break;
 								}
 							}
@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.NetStandard
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				referenceInvoker.childWindow = ImageSet.InsertServer(address);
+				referenceInvoker.childWindow = CoverageTable.Read(address);
 			}
-			referenceInvoker.messageCount = new ImageType[(int)ruleSetCount][];
+			referenceInvoker.messageCount = new ChainContextRule[(int)ruleSetCount][];
 			for (int i = 0; i < ruleSetCount; i++)
 			{
 				if (ruleSetOffsets[i] != 0)
@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.NetStandard
 					ushort ruleCount = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
 					OtfTable.DisposeMethod(address, ruleOffsets, ref referenceInvoker.isValid);
-					referenceInvoker.messageCount[i] = new ImageType[ruleCount];
+					referenceInvoker.messageCount[i] = new ChainContextRule[ruleCount];
 					for (int j = 0; j < ruleCount; j++)
 					{
 						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
-						referenceInvoker.messageCount[i][j] = ImageType.InsertServer(address);
+						referenceInvoker.messageCount[i][j] = ChainContextRule.Read(address);
 					}
 				}
 			}

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class RegistryEventArgs : IconLoader
+	internal class RegistryEventArgs : SinglePositioning
 	{
 		private OtfValueRecord[] keywordsSet;
 
@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			RegistryEventArgs registryEventArg = new RegistryEventArgs();
-			registryEventArg.pathToken = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.format = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
 			ushort coverageOffset = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
-			registryEventArg.handlerEnabled = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.valueFormat = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
 			ushort valueCount = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
 			registryEventArg.keywordsSet = new OtfValueRecord[valueCount];
 			for (ushort i = 0; i < valueCount; i = (ushort)(i + 1))
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				registryEventArg.childWindow = ImageSet.InsertServer(address);
+				registryEventArg.coverage = CoverageTable.Read(address);
 			}
 			return registryEventArg;
 		}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
                     resourceResolver = PathContext.InsertServer(address, previousAddress);
                     break;
                 case 4:
-                    resourceResolver = DockingPaneConverter.InsertServer(address);
+                    resourceResolver = IndexSubtableFormat4.Read(address);
                     break;
                 case 5:
                     resourceResolver = ProjectProvider.InsertServer(address);

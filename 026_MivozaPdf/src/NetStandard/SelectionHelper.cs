@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// SHA-384 or SHA-512, chosen by the hash size in bits.
     /// </summary>
-    internal class SelectionHelper : DirectoryTable
+    internal class SelectionHelper : Sha2Hash
     {
         private int bits;
 
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
             this.bits = bits;
         }
 
-        internal override byte[] RebuildPath(byte[] data, int offset, int count)
+        internal override byte[] ComputeHash(byte[] data, int offset, int count)
         {
             ReadOnlySpan<byte> span = new ReadOnlySpan<byte>(data, offset, count);
             return bits == 384 ? SHA384.HashData(span) : SHA512.HashData(span);

@@ -6,13 +6,13 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// SHA-256.
     /// </summary>
-    internal class Sha256Digest : DirectoryTable
+    internal class Sha256Digest : Sha2Hash
     {
         internal Sha256Digest()
         {
         }
 
-        internal override byte[] RebuildPath(byte[] data, int offset, int count)
+        internal override byte[] ComputeHash(byte[] data, int offset, int count)
         {
             return SHA256.HashData(new ReadOnlySpan<byte>(data, offset, count));
         }

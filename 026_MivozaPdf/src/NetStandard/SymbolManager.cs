@@ -3,7 +3,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class SymbolManager : IconLoader
+	internal class SymbolManager : SinglePositioning
 	{
 		private OtfValueRecord parentData;
 
@@ -20,14 +20,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			SymbolManager symbolManager = new SymbolManager();
-			symbolManager.pathToken = OtfTable.PublishDevice(address, ref symbolManager.isValid);
+			symbolManager.format = OtfTable.PublishDevice(address, ref symbolManager.isValid);
 			ushort coverageOffset = OtfTable.PublishDevice(address, ref symbolManager.isValid);
-			symbolManager.handlerEnabled = OtfTable.PublishDevice(address, ref symbolManager.isValid);
+			symbolManager.valueFormat = OtfTable.PublishDevice(address, ref symbolManager.isValid);
 			symbolManager.parentData = OtfValueRecord.Read(address);
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				symbolManager.childWindow = ImageSet.InsertServer(address);
+				symbolManager.coverage = CoverageTable.Read(address);
 			}
 			return symbolManager;
 		}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (cosArray != null || singleStream != null)
 			{
 				// Parse each content stream of the array in sequence.
-				EmulatorInvoker parser = new EmulatorInvoker(null, this, this.workBuffer);
+				PageTransformContentParser parser = new PageTransformContentParser(null, this, this.workBuffer);
 				parser.Context = this.context;
 				if (singleStream != null)
 				{

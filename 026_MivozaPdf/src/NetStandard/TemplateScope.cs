@@ -1364,7 +1364,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (!ReferenceEquals(resources, inherited))
                 {
-                    resources = DriveDesigner.CloneBuilder(resources, inherited);
+                    resources = PageSpaceHelper.MergeResources(resources, inherited);
                 }
             }
             else
@@ -1600,7 +1600,7 @@ namespace Mivoza.Pdf.NetStandard
             int headerOffset = ServerType.JoinResource(buffer, 0, header);
             if (headerOffset >= 0)
             {
-                version = DriveSerializer.RebuildPath.ProcessSymbol(buffer, headerOffset
+                version = SingleByteEncoding.Shared.ProcessSymbol(buffer, headerOffset
                     + 5, 3);
             }
             return headerOffset;
@@ -1633,7 +1633,7 @@ namespace Mivoza.Pdf.NetStandard
                         for (; (i < read) && (tail[i] >= 48) && (tail
                             [i] <= 57);
                             i++) {}
-                        offset = (long)DialogToken.CloseBitmap(tail, numberStart,
+                        offset = (long)PdfValueConverter.ParseNumber(tail, numberStart,
                             i - numberStart);
                         break;
                     }
@@ -1744,14 +1744,14 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     return false;
                 }
-                int first = (int)DialogToken.CloseBitmap(data, 0, length);
+                int first = (int)PdfValueConverter.ParseNumber(data, 0, length);
                 length = parser.Parser.ReadToken(data, out
                     token);
                 if (token != 0)
                 {
                     return false;
                 }
-                int count = (int)DialogToken.CloseBitmap(data, 0, length);
+                int count = (int)PdfValueConverter.ParseNumber(data, 0, length);
                 if (!IsValidXrefRange(first, count, reader.Length))
                 {
                     return false;
@@ -1766,14 +1766,14 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         return false;
                     }
-                    long entryOffset = (long)DialogToken.CloseBitmap(data, 0, length);
+                    long entryOffset = (long)PdfValueConverter.ParseNumber(data, 0, length);
                     length = parser.Parser.ReadToken(data, out
                         token);
                     if (token != 0)
                     {
                         return false;
                     }
-                    int generation = (int)DialogToken.CloseBitmap(data, 0, length);
+                    int generation = (int)PdfValueConverter.ParseNumber(data, 0, length);
                     length = parser.Parser.ReadToken(data, out
                         token);
                     char type = (char)data[0];
@@ -2026,14 +2026,14 @@ namespace Mivoza.Pdf.NetStandard
                     token);
                 if (token == 0)
                 {
-                    numbers[i] = (int)DialogToken.CloseBitmap(buffer, 0,
+                    numbers[i] = (int)PdfValueConverter.ParseNumber(buffer, 0,
                         length);
                 }
                 length = streamParser.Parser.ReadToken(buffer, out
                     token);
                 if (token == 0)
                 {
-                    offsets[i] = (int)DialogToken.CloseBitmap(buffer, 0,
+                    offsets[i] = (int)PdfValueConverter.ParseNumber(buffer, 0,
                         length);
                 }
             }
@@ -2349,7 +2349,7 @@ namespace Mivoza.Pdf.NetStandard
                     previousPosition = lastPosition;
                     previousNumber = lastNumber;
                     lastPosition = tokenPosition;
-                    lastNumber = (int)DialogToken.CloseBitmap(buffer, 0, length);
+                    lastNumber = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
                 }
                 if (token == PackageDictionary.idHandle)
                 {

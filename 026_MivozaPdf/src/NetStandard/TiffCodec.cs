@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 		private PathEditor _photometricInterpretation;
 		private int _sampleFormat;
 		private BinaryFieldReader _stream;
-		private Dictionary<StubInvoker, DialogDictionary> _streamObjects;
+		private Dictionary<StubInvoker, TiffDirectoryEntry> _streamObjects;
 		private uint[] _stripOffsets;
 		private uint[] _stripByteCounts;
 		private List<byte[]> _rawData;
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			_stream = provider;
 			_readLazy = readLazy;
-			_streamObjects = new Dictionary<StubInvoker, DialogDictionary>();
+			_streamObjects = new Dictionary<StubInvoker, TiffDirectoryEntry>();
 			_rawData = new List<byte[]>();
 			_freeRawData = new List<byte[]>();
 		}
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Properties
 
-		internal Dictionary<StubInvoker, DialogDictionary> TagList
+		internal Dictionary<StubInvoker, TiffDirectoryEntry> TagList
 		{
 			get
 			{
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (_streamObjects.ContainsKey(StubInvoker.outputMap))
 				{
-					value = (int)_streamObjects[StubInvoker.outputMap].OpenEditor;
+					value = (int)_streamObjects[StubInvoker.outputMap].ValueOrOffset;
 				}
 
 				return value;
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (_streamObjects.ContainsKey(StubInvoker.containerSet))
 				{
-					value = (int)_streamObjects[StubInvoker.containerSet].OpenEditor;
+					value = (int)_streamObjects[StubInvoker.containerSet].ValueOrOffset;
 				}
 
 				return value;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (_streamObjects.ContainsKey(StubInvoker.lockDisposed))
 				{
-					value = (int)_streamObjects[StubInvoker.lockDisposed].CloseAspect;
+					value = (int)_streamObjects[StubInvoker.lockDisposed].RationalValue;
 				}
 
 				return value;
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (_streamObjects.ContainsKey(StubInvoker.rootData))
 				{
-					value = (int)_streamObjects[StubInvoker.rootData].CloseAspect;
+					value = (int)_streamObjects[StubInvoker.rootData].RationalValue;
 				}
 
 				return value;
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (_streamObjects.ContainsKey(StubInvoker.managerLength))
 				{
-					value = (int)_streamObjects[StubInvoker.managerLength].OpenEditor;
+					value = (int)_streamObjects[StubInvoker.managerLength].ValueOrOffset;
 				}
 
 				return value;
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (_streamObjects.ContainsKey(StubInvoker.currentColor))
 				{
-					value = (int)_streamObjects[StubInvoker.currentColor].OpenEditor;
+					value = (int)_streamObjects[StubInvoker.currentColor].ValueOrOffset;
 				}
 
 				return value;
@@ -223,22 +223,22 @@ namespace Mivoza.Pdf.NetStandard
 				if (_streamObjects.ContainsKey(StubInvoker.keywordsPosition))
 				{
 					var stripOffsetsStreamObject = _streamObjects[StubInvoker.managerInstance];
-					if (stripOffsetsStreamObject.ExitActivity > 1 && !FitsInStream(stripOffsetsStreamObject.OpenEditor, stripOffsetsStreamObject.ExitActivity))
+					if (stripOffsetsStreamObject.Count > 1 && !FitsInStream(stripOffsetsStreamObject.ValueOrOffset, stripOffsetsStreamObject.Count))
 					{
 						return;
 					}
-					var stripOffsets = new uint[stripOffsetsStreamObject.ExitActivity];
+					var stripOffsets = new uint[stripOffsetsStreamObject.Count];
 
 					if (stripOffsets.Length == 1)
 					{
-						stripOffsets[0] = stripOffsetsStreamObject.OpenEditor;
+						stripOffsets[0] = stripOffsetsStreamObject.ValueOrOffset;
 					}
 					else
 					{
-						_stream.BaseStream.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripOffsetsStreamObject.ValueOrOffset, SeekOrigin.Begin);
 						for (int i = 0; i < stripOffsets.Length; i++)
 						{
-							if (stripOffsetsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							if (stripOffsetsStreamObject.FieldType == TemplateInfo.outputMap)
 							{
 								stripOffsets[i] = _stream.ReadUInt32();
 							}
@@ -250,22 +250,22 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					var stripByteCountsStreamObject = _streamObjects[StubInvoker.keywordsPosition];
-					if (stripByteCountsStreamObject.ExitActivity > 1 && !FitsInStream(stripByteCountsStreamObject.OpenEditor, stripByteCountsStreamObject.ExitActivity))
+					if (stripByteCountsStreamObject.Count > 1 && !FitsInStream(stripByteCountsStreamObject.ValueOrOffset, stripByteCountsStreamObject.Count))
 					{
 						return;
 					}
-					var stripByteCounts = new uint[stripByteCountsStreamObject.ExitActivity];
+					var stripByteCounts = new uint[stripByteCountsStreamObject.Count];
 
 					if (stripByteCounts.Length == 1)
 					{
-						stripByteCounts[0] = stripByteCountsStreamObject.OpenEditor;
+						stripByteCounts[0] = stripByteCountsStreamObject.ValueOrOffset;
 					}
 					else
 					{
-						_stream.BaseStream.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripByteCountsStreamObject.ValueOrOffset, SeekOrigin.Begin);
 						for (int i = 0; i < stripByteCounts.Length; i++)
 						{
-							if (stripByteCountsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							if (stripByteCountsStreamObject.FieldType == TemplateInfo.outputMap)
 							{
 								stripByteCounts[i] = _stream.ReadUInt32();
 							}
@@ -309,23 +309,23 @@ namespace Mivoza.Pdf.NetStandard
 				if (_streamObjects.ContainsKey(StubInvoker.urlHandle))
 				{
 					var stripOffsetsStreamObject = _streamObjects[StubInvoker.pathToken];
-					if (stripOffsetsStreamObject.ExitActivity > 1 && !FitsInStream(stripOffsetsStreamObject.OpenEditor, stripOffsetsStreamObject.ExitActivity))
+					if (stripOffsetsStreamObject.Count > 1 && !FitsInStream(stripOffsetsStreamObject.ValueOrOffset, stripOffsetsStreamObject.Count))
 					{
 						_stripOffsets = null;
 						return;
 					}
-					_stripOffsets = new uint[stripOffsetsStreamObject.ExitActivity];
+					_stripOffsets = new uint[stripOffsetsStreamObject.Count];
 
 					if (_stripOffsets.Length == 1)
 					{
-						_stripOffsets[0] = stripOffsetsStreamObject.OpenEditor;
+						_stripOffsets[0] = stripOffsetsStreamObject.ValueOrOffset;
 					}
 					else
 					{
-						_stream.BaseStream.Seek(stripOffsetsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripOffsetsStreamObject.ValueOrOffset, SeekOrigin.Begin);
 						for (int i = 0; i < _stripOffsets.Length; i++)
 						{
-							if (stripOffsetsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							if (stripOffsetsStreamObject.FieldType == TemplateInfo.outputMap)
 							{
 								_stripOffsets[i] = _stream.ReadUInt32();
 							}
@@ -337,23 +337,23 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					var stripByteCountsStreamObject = _streamObjects[StubInvoker.urlHandle];
-					if (stripByteCountsStreamObject.ExitActivity > 1 && !FitsInStream(stripByteCountsStreamObject.OpenEditor, stripByteCountsStreamObject.ExitActivity))
+					if (stripByteCountsStreamObject.Count > 1 && !FitsInStream(stripByteCountsStreamObject.ValueOrOffset, stripByteCountsStreamObject.Count))
 					{
 						_stripOffsets = null;
 						return;
 					}
-					_stripByteCounts = new uint[stripByteCountsStreamObject.ExitActivity];
+					_stripByteCounts = new uint[stripByteCountsStreamObject.Count];
 
 					if (_stripByteCounts.Length == 1)
 					{
-						_stripByteCounts[0] = stripByteCountsStreamObject.OpenEditor;
+						_stripByteCounts[0] = stripByteCountsStreamObject.ValueOrOffset;
 					}
 					else
 					{
-						_stream.BaseStream.Seek(stripByteCountsStreamObject.OpenEditor, SeekOrigin.Begin);
+						_stream.BaseStream.Seek(stripByteCountsStreamObject.ValueOrOffset, SeekOrigin.Begin);
 						for (int i = 0; i < _stripByteCounts.Length; i++)
 						{
-							if (stripByteCountsStreamObject.BatchBuildClient == TemplateInfo.outputMap)
+							if (stripByteCountsStreamObject.FieldType == TemplateInfo.outputMap)
 							{
 								_stripByteCounts[i] = _stream.ReadUInt32();
 							}
@@ -403,13 +403,13 @@ namespace Mivoza.Pdf.NetStandard
 			if (_streamObjects.ContainsKey(StubInvoker.dataList))
 			{
 				var colorMapStreamObject = _streamObjects[StubInvoker.dataList];
-				if (!FitsInStream(colorMapStreamObject.OpenEditor, 2L * colorMapStreamObject.ExitActivity))
+				if (!FitsInStream(colorMapStreamObject.ValueOrOffset, 2L * colorMapStreamObject.Count))
 				{
 					return;
 				}
-				_colorMapData = new byte[colorMapStreamObject.ExitActivity];
-				int maxI = colorMapStreamObject.ExitActivity / 3;
-				_stream.BaseStream.Seek(colorMapStreamObject.OpenEditor, SeekOrigin.Begin);
+				_colorMapData = new byte[colorMapStreamObject.Count];
+				int maxI = colorMapStreamObject.Count / 3;
+				_stream.BaseStream.Seek(colorMapStreamObject.ValueOrOffset, SeekOrigin.Begin);
 
 				var buffer = new byte[2];
 				for (int i = 0; i < maxI; i++)
@@ -441,19 +441,19 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				var bitsPerSampleObject = _streamObjects[StubInvoker.variableEnabled];
 
-				if (bitsPerSampleObject.ExitActivity == 1)
+				if (bitsPerSampleObject.Count == 1)
 				{
 					_bitsPerComponent = new uint[1];
-					_bitsPerComponent[0] = bitsPerSampleObject.OpenEditor;
+					_bitsPerComponent[0] = bitsPerSampleObject.ValueOrOffset;
 				}
 				else
 				{
-					_stream.BaseStream.Seek(bitsPerSampleObject.OpenEditor, SeekOrigin.Begin);
-					_bitsPerComponent = new uint[bitsPerSampleObject.ExitActivity];
+					_stream.BaseStream.Seek(bitsPerSampleObject.ValueOrOffset, SeekOrigin.Begin);
+					_bitsPerComponent = new uint[bitsPerSampleObject.Count];
 
-					for (int i = 0; i < bitsPerSampleObject.ExitActivity; i++)
+					for (int i = 0; i < bitsPerSampleObject.Count; i++)
 					{
-						if (bitsPerSampleObject.BatchBuildClient == TemplateInfo.previousAddress)
+						if (bitsPerSampleObject.FieldType == TemplateInfo.previousAddress)
 						{
 							_bitsPerComponent[i] = _stream.ReadUInt16();
 						}
@@ -472,19 +472,19 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				var extraSamplesObject = _streamObjects[StubInvoker.childData];
 
-				if (extraSamplesObject.ExitActivity == 1)
+				if (extraSamplesObject.Count == 1)
 				{
 					_fillOrders = new uint[1];
-					_fillOrders[0] = extraSamplesObject.OpenEditor;
+					_fillOrders[0] = extraSamplesObject.ValueOrOffset;
 				}
 				else
 				{
-					_stream.BaseStream.Seek(extraSamplesObject.OpenEditor, SeekOrigin.Begin);
-					_fillOrders = new uint[extraSamplesObject.ExitActivity];
+					_stream.BaseStream.Seek(extraSamplesObject.ValueOrOffset, SeekOrigin.Begin);
+					_fillOrders = new uint[extraSamplesObject.Count];
 
-					for (int i = 0; i < extraSamplesObject.ExitActivity; i++)
+					for (int i = 0; i < extraSamplesObject.Count; i++)
 					{
-						if (extraSamplesObject.BatchBuildClient == TemplateInfo.previousAddress)
+						if (extraSamplesObject.FieldType == TemplateInfo.previousAddress)
 						{
 							_fillOrders[i] = _stream.ReadUInt16();
 						}
@@ -499,7 +499,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal PdfCosStream ConvertToCosImage(bool cloneMode)
 		{
-			DialogDictionary photometricInterpretationObject = null;
+			TiffDirectoryEntry photometricInterpretationObject = null;
 
 			_photometricInterpretation = PathEditor.address;
 
@@ -509,20 +509,20 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			photometricInterpretationObject = _streamObjects[StubInvoker.idHandle];
-			_photometricInterpretation = (PathEditor)((int)photometricInterpretationObject.OpenEditor);
+			_photometricInterpretation = (PathEditor)((int)photometricInterpretationObject.ValueOrOffset);
 
 			_compression = TiffCompression.Uncompressed;
 			if (_streamObjects.ContainsKey(StubInvoker.parentContainer))
 			{
 				var compressionObject = _streamObjects[StubInvoker.parentContainer];
-				_compression = (TiffCompression)((int)compressionObject.OpenEditor);
+				_compression = (TiffCompression)((int)compressionObject.ValueOrOffset);
 			}
 
 			_sampleFormat = 1;
 			if (_streamObjects.ContainsKey(StubInvoker.variableHeader))
 			{
 				var sampleFormatObject = _streamObjects[StubInvoker.variableHeader];
-				_sampleFormat = (int)sampleFormatObject.OpenEditor;
+				_sampleFormat = (int)sampleFormatObject.ValueOrOffset;
 			}
 			var stream = ReduceForm(_compression, _sampleFormat, _photometricInterpretation, cloneMode);
 
@@ -731,12 +731,12 @@ namespace Mivoza.Pdf.NetStandard
 							var rowsPerStrip = 1;
 							if (_streamObjects.ContainsKey(StubInvoker.keywordsAvailable))
 							{
-								height = (int)_streamObjects[StubInvoker.keywordsAvailable].OpenEditor;
+								height = (int)_streamObjects[StubInvoker.keywordsAvailable].ValueOrOffset;
 							}
 
 							if (_streamObjects.ContainsKey(StubInvoker.versionCount))
 							{
-								rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].OpenEditor;
+								rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].ValueOrOffset;
 							}
 
 							Toolbox builder = new Toolbox(compression, Width, Height, height, _rawData, rowsPerStrip);
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							if (_streamObjects.ContainsKey(StubInvoker.keywordsAvailable))
 							{
-								ccittParameters[PdfNames.Rows] = new PdfCosNumber(_streamObjects[StubInvoker.keywordsAvailable].OpenEditor);
+								ccittParameters[PdfNames.Rows] = new PdfCosNumber(_streamObjects[StubInvoker.keywordsAvailable].ValueOrOffset);
 							}
 
 							var decoder = new PluginStream(ccittParameters);
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			rawDataStream = new MemoryStream(dataBuffer);
 
-			LineAttribute stream = new LineAttribute(rawDataStream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
+			FlateCodecWriter stream = new FlateCodecWriter(rawDataStream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
 			int read = 0;
 
 			switch (_compression)
@@ -886,7 +886,7 @@ namespace Mivoza.Pdf.NetStandard
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
-						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+						var readStream = new LimitedReadStream(outputStream, _stripByteCounts[j]);
 
 						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
 						{
@@ -901,12 +901,12 @@ namespace Mivoza.Pdf.NetStandard
 								}
 
 								rawDataStream.Position = 0;
-								stream.OrderStream(buffer2, 0, k);
+								stream.Write(buffer2, 0, k);
 							}
 							else
 							{
 								rawDataStream.Position = 0;
-								stream.OrderStream(buffer, 0, read);
+								stream.Write(buffer, 0, read);
 							}
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
@@ -914,8 +914,8 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					rawDataStream.Position = 0;
-					stream.FreeSelection();
-					stream.EditProcess();
+					stream.Finish();
+					stream.Release();
 					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
 					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
@@ -927,18 +927,18 @@ namespace Mivoza.Pdf.NetStandard
 					byte[] bufferT = null;
 					long len = 0;
 					var ms = new PdfMemoryStream(8388608);
-					var stream2 = new LineAttribute(ms, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
+					var stream2 = new FlateCodecWriter(ms, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
 
 					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (int j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
-						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+						var readStream = new LimitedReadStream(outputStream, _stripByteCounts[j]);
 
 						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
 						{
 							ms.Position = 0;
-							stream2.OrderStream(buffer, 0, read);
+							stream2.Write(buffer, 0, read);
 
 							bufferT = ms.Buffer;
 							len = ms.Position;
@@ -960,20 +960,20 @@ namespace Mivoza.Pdf.NetStandard
 								}
 
 								rawDataStream.Position = 0;
-								stream.OrderStream(buffer2, 0, k);
+								stream.Write(buffer2, 0, k);
 							}
 							else
 							{
 								rawDataStream.Position = 0;
-								stream.OrderStream(bufferT, 0, (int)len);
+								stream.Write(bufferT, 0, (int)len);
 							}
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 
 						ms.Position = 0;
-						stream2.FreeSelection();
-						stream2.EditProcess();
+						stream2.Finish();
+						stream2.Release();
 
 						bufferT = ms.Buffer;
 						len = ms.Position;
@@ -997,12 +997,12 @@ namespace Mivoza.Pdf.NetStandard
 								}
 
 								rawDataStream.Position = 0;
-								stream.OrderStream(buffer2, 0, k);
+								stream.Write(buffer2, 0, k);
 							}
 							else
 							{
 								rawDataStream.Position = 0;
-								stream.OrderStream(bufferT, 0, (int)len);
+								stream.Write(bufferT, 0, (int)len);
 							}
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
@@ -1012,8 +1012,8 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					rawDataStream.Position = 0;
-					stream.FreeSelection();
-					stream.EditProcess();
+					stream.Finish();
+					stream.Release();
 					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
 					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
@@ -1058,7 +1058,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
 
-						var reader = new ImageAttribute(outputStream, _stripByteCounts[s]);
+						var reader = new LimitedReadStream(outputStream, _stripByteCounts[s]);
 
 						while ((read = reader.Read(buffer, 0, buffer.Length)) > 0)
 						{
@@ -1109,12 +1109,12 @@ namespace Mivoza.Pdf.NetStandard
 								}
 
 								rawDataStream.Position = 0;
-								stream.OrderStream(buffer2, 0, k);
+								stream.Write(buffer2, 0, k);
 							}
 							else
 							{
 								rawDataStream.Position = 0;
-								stream.OrderStream(bufferT, 0, (int)len);
+								stream.Write(bufferT, 0, (int)len);
 							}
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
@@ -1123,8 +1123,8 @@ namespace Mivoza.Pdf.NetStandard
 					}
 
 					rawDataStream.Position = 0;
-					stream.FreeSelection();
-					stream.EditProcess();
+					stream.Finish();
+					stream.Release();
 					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
 					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
@@ -1150,12 +1150,12 @@ namespace Mivoza.Pdf.NetStandard
 					var rowsPerStrip = 1;
 					if (_streamObjects.ContainsKey(StubInvoker.keywordsAvailable))
 					{
-						height2 = (int)_streamObjects[StubInvoker.keywordsAvailable].OpenEditor;
+						height2 = (int)_streamObjects[StubInvoker.keywordsAvailable].ValueOrOffset;
 					}
 
 					if (_streamObjects.ContainsKey(StubInvoker.versionCount))
 					{
-						rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].OpenEditor;
+						rowsPerStrip = (int)_streamObjects[StubInvoker.versionCount].ValueOrOffset;
 					}
 
 					PdfBlockStream oStream = new PdfBlockStream();
@@ -1195,7 +1195,7 @@ namespace Mivoza.Pdf.NetStandard
 						for (int i = 0; i < _rawData.Count; i++)
 						{
 							outputStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
-							var stripStream = new ImageAttribute(outputStream, _stripByteCounts[i]);
+							var stripStream = new LimitedReadStream(outputStream, _stripByteCounts[i]);
 							stream3 = new PdfBlockStream();
 							decoder.RemoveContext(stripStream, stream3);
 							stream3.WriteTo(oStream);
@@ -1242,7 +1242,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			rawDataStream = new MemoryStream(dataBuffer);
 
-			LineAttribute stream = new LineAttribute(rawDataStream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
+			FlateCodecWriter stream = new FlateCodecWriter(rawDataStream, FlateCodecMode.Compress, FlateCompressionLevel.Default);
 			int read = 0;
 
 			switch (_compression)
@@ -1252,7 +1252,7 @@ namespace Mivoza.Pdf.NetStandard
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
-						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+						var readStream = new LimitedReadStream(outputStream, _stripByteCounts[j]);
 
 						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
 						{
@@ -1263,15 +1263,15 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							rawDataStream.Position = 0;
-							var totalwriten = stream.OrderStream(buffer2, 0, k);
+							var totalwriten = stream.Write(buffer2, 0, k);
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
-					stream.FreeSelection();
-					stream.EditProcess();
+					stream.Finish();
+					stream.Release();
 					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
 					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
@@ -1283,18 +1283,18 @@ namespace Mivoza.Pdf.NetStandard
 					byte[] bufferT = null;
 					long len = 0;
 					var ms = new PdfMemoryStream(8388608);
-					var stream2 = new LineAttribute(ms, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
+					var stream2 = new FlateCodecWriter(ms, FlateCodecMode.Decompress, FlateCompressionLevel.Default);
 
 					parameters.SecurityHandler.InitializeEncryptor((int)streamOffset, 0);
 					for (j = 0; j < _stripOffsets.Length; j++)
 					{
 						outputStream.Seek(_stripOffsets[j], SeekOrigin.Begin);
-						var readStream = new ImageAttribute(outputStream, _stripByteCounts[j]);
+						var readStream = new LimitedReadStream(outputStream, _stripByteCounts[j]);
 
 						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
 						{
 							ms.Position = 0;
-							var totalwriten = stream2.OrderStream(buffer, 0, read);
+							var totalwriten = stream2.Write(buffer, 0, read);
 
 							bufferT = ms.Buffer;
 							len = ms.Position;
@@ -1309,14 +1309,14 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							rawDataStream.Position = 0;
-							stream.OrderStream(buffer2, 0, k);
+							stream.Write(buffer2, 0, k);
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 
 						ms.Position = 0;
-						stream2.FreeSelection();
-						stream2.EditProcess();
+						stream2.Finish();
+						stream2.Release();
 
 						bufferT = ms.Buffer;
 						len = ms.Position;
@@ -1333,15 +1333,15 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							rawDataStream.Position = 0;
-							stream.OrderStream(buffer2, 0, k);
+							stream.Write(buffer2, 0, k);
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
-					stream.FreeSelection();
-					stream.EditProcess();
+					stream.Finish();
+					stream.Release();
 					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
 					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);
@@ -1372,7 +1372,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						outputStream.Seek(_stripOffsets[s], SeekOrigin.Begin);
 
-						var reader = new ImageAttribute(outputStream, _stripByteCounts[s]);
+						var reader = new LimitedReadStream(outputStream, _stripByteCounts[s]);
 
 						while ((read = reader.Read(buffer, 0, buffer.Length)) > 0)
 						{
@@ -1414,15 +1414,15 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							rawDataStream.Position = 0;
-							stream.OrderStream(buffer2, 0, k);
+							stream.Write(buffer2, 0, k);
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
 					}
 
 					rawDataStream.Position = 0;
-					stream.FreeSelection();
-					stream.EditProcess();
+					stream.Finish();
+					stream.Release();
 					parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 
 					parameters.SecurityHandler.FinalizeEncryptor(parameters.Output);

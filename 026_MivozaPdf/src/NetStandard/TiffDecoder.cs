@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.NetStandard
 
                 while (entriesCount > 0)
                 {
-                    DialogDictionary entry = CloseBitmap(bitmapProvider);
+                    TiffDirectoryEntry entry = CloseBitmap(bitmapProvider);
                     if (entry == null) break;
 
-                    entryReader.TagList[entry.CloneBuilder] = entry;
+                    entryReader.TagList[entry.Tag] = entry;
 
                     entriesCount--;
                 }
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        DialogDictionary CloseBitmap(BinaryFieldReader address)
+        TiffDirectoryEntry CloseBitmap(BinaryFieldReader address)
         {
             ushort dialogItemFilter = address.ReadUInt16();
             if (dialogItemFilter <= 0) return null;
@@ -112,12 +112,12 @@ namespace Mivoza.Pdf.NetStandard
             }
             else offsetOrValue = address.ReadUInt32();
 
-            DialogDictionary entry = new DialogDictionary();
-            entry.CloneBuilder = (StubInvoker)dialogItemFilter;
-            entry.BatchBuildClient = entryType;
+            TiffDirectoryEntry entry = new TiffDirectoryEntry();
+            entry.Tag = (StubInvoker)dialogItemFilter;
+            entry.FieldType = entryType;
 
-            entry.OpenEditor = offsetOrValue;
-            entry.ExitActivity = itemCount;
+            entry.ValueOrOffset = offsetOrValue;
+            entry.Count = itemCount;
 
             if (entryType == TemplateInfo.containerSet)
             {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
                 uint baseWidth = address.ReadUInt32();
                 uint baseHeight = address.ReadUInt32();
                 address.BaseStream.Position = originalPosition;
-                if (baseHeight != 0) entry.CloseAspect = (double)baseWidth / (double)baseHeight;
+                if (baseHeight != 0) entry.RationalValue = (double)baseWidth / (double)baseHeight;
             }
 
             return entry;

@@ -123,9 +123,9 @@ namespace Mivoza.Pdf.NetStandard
                     case PackageDictionary.address:
                         {
                             if (arrayItemsCount == 0)
-                                integer1 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+                                integer1 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
                             if (arrayItemsCount == 1)
-                                integer2 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+                                integer2 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
                             ++arrayItemsCount;
                             break;
                         }
@@ -161,12 +161,12 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case PackageDictionary.lockDisposed:
                         {
-                            itemsArray.Add(PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(buffer, 0, symbolLength)));
+                            itemsArray.Add(PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength)));
                             break;
                         }
                     case PackageDictionary.previousAddress:
                         {
-                            itemsArray.Add(new PdfCosNumber(DialogToken.CloseBitmap(buffer, 0, symbolLength)));
+                            itemsArray.Add(new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength)));
                             break;
                         }
                     case PackageDictionary.rootData:
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (strbuffer == null)
                                 strbuffer = new byte[0];
 
-                            PdfCosString strObj = new PdfCosString(DialogToken.JoinResource(strbuffer, 0, strbuffer.Length));
+                            PdfCosString strObj = new PdfCosString(PdfValueConverter.DecodeTextString(strbuffer, 0, strbuffer.Length));
                             strObj.BinaryValue = strbuffer;
                             itemsArray.Add(strObj);
                             break;
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (nextSymbol != PackageDictionary.lockDisposed)
                         return null;
 
-                    keyName = DriveSerializer.RebuildPath.ProcessSymbol(buffer, 0, symbolLength);
+                    keyName = SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength);
                     symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                     if (symbolLength < 0)
                         return null;
@@ -284,12 +284,12 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         case PackageDictionary.lockDisposed:
                             {
-                                value = PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(buffer, 0, symbolLength));
+                                value = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
                                 break;
                             }
                         case PackageDictionary.previousAddress:
                             {
-                                value = new PdfCosNumber(DialogToken.CloseBitmap(buffer, 0, symbolLength));
+                                value = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
                                 break;
                             }
                         case PackageDictionary.rootData:
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.NetStandard
                                 strbuffer = m_SecurityHandler.DecryptString(strbuffer, (int)streamOffset, documentPermission);
                                 if (strbuffer != null)
                                 {
-                                    value = new PdfCosString(DialogToken.JoinResource(strbuffer, 0, strbuffer.Length));
+                                    value = new PdfCosString(PdfValueConverter.DecodeTextString(strbuffer, 0, strbuffer.Length));
                                     (value as PdfCosString).BinaryValue = strbuffer;
                                 }
                                 else
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         case PackageDictionary.address:
                             {
-                                long integer1 = (long)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+                                long integer1 = (long)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
                                 symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                 if (symbolLength < 0)
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // other token rejects the dictionary.
                                 if (nextSymbol == PackageDictionary.address)
                                 {
-                                    long integer2 = (long)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+                                    long integer2 = (long)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
                                     symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                     if (symbolLength < 0)
                                         return null;
@@ -402,14 +402,14 @@ namespace Mivoza.Pdf.NetStandard
                     (result as PdfCosDictionaryContainer).OriginalObjectNumber = documentPermission;
                     break;
                 case PackageDictionary.lockDisposed:
-                    result = PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(buffer, 0, symbolLength));
+                    result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
                     break;
                 case PackageDictionary.address:
                 case PackageDictionary.previousAddress:
-                    result = new PdfCosNumber(DialogToken.CloseBitmap(buffer, 0, symbolLength));
+                    result = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
                     break;
                 case PackageDictionary.rootData:
-                    result = new PdfCosString(DialogToken.JoinResource(buffer, 0, symbolLength));
+                    result = new PdfCosString(PdfValueConverter.DecodeTextString(buffer, 0, symbolLength));
                     break;
                 case PackageDictionary.containerSet:
                     result = new PdfCosBoolean(true);
@@ -453,14 +453,14 @@ namespace Mivoza.Pdf.NetStandard
                 return null;
             // The value is narrowed to int before widening to long, so object numbers above int
             // range wrap.
-            integer = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+            integer = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
             symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
             if (nextSymbol != PackageDictionary.address)
                 return null;
-            integer1 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+            integer1 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
             symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
@@ -490,10 +490,10 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
                     break;
                 case PackageDictionary.lockDisposed:
-                    result = PdfNames.GetMatchingName("/" + DriveSerializer.RebuildPath.ProcessSymbol(buffer, 0, symbolLength));
+                    result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
                     break;
                 case PackageDictionary.previousAddress:
-                    result = new PdfCosNumber(DialogToken.CloseBitmap(buffer, 0, symbolLength));
+                    result = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
                     break;
                 case PackageDictionary.rootData:
                     byte[] strbuffer = new byte[symbolLength];
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
                     strbuffer = m_SecurityHandler.DecryptString(strbuffer, (int)integer, integer1);
                     if (strbuffer != null)
                     {
-                        result = new PdfCosString(DialogToken.JoinResource(strbuffer, 0, strbuffer.Length));
+                        result = new PdfCosString(PdfValueConverter.DecodeTextString(strbuffer, 0, strbuffer.Length));
                         (result as PdfCosString).BinaryValue = strbuffer;
                     }
                     else
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
                 case PackageDictionary.address:
                     {
-                        int integer2 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+                        int integer2 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
                         symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                         if (symbolLength < 0)
@@ -536,7 +536,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (nextSymbol == PackageDictionary.address)
                             {
-                                int integer3 = (int)DialogToken.CloseBitmap(buffer, 0, symbolLength);
+                                int integer3 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
                                 symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                 if (symbolLength < 0)
                                     return null;

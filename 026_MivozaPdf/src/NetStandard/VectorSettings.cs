@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// Carries the font program of a font dictionary (under LineLayout.outputMap) until the
+	/// Carries the font program of a font dictionary (under PrivateNames.outputMap) until the
 	/// document is saved and the font is embedded. It is never written to the file.
 	/// </summary>
 	internal class VectorSettings : PdfCosObject

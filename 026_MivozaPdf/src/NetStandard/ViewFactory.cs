@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class ViewFactory : OtfChainingContextSubstitution
 	{
-		private ImageSet childWindow;
+		private CoverageTable childWindow;
 
 		private SolutionEditor versionHeader;
 
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private SolutionEditor userData;
 
-		private IconCollection[][] propStoreMap;
+		private ChainContextClassRule[][] propStoreMap;
 
 		internal ViewFactory()
 		{
@@ -26,73 +26,73 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < (int)address.Length; i++)
 			{
 				bool substituted = false;
-				int coverageIndex = this.childWindow.AllocateMemory(address[i]);
+				int coverageIndex = this.childWindow.GetCoverageIndex(address[i]);
 				if (coverageIndex != -1)
 				{
 					int classIndex = this.reasonDisposed.NavigatePackage(address[i]);
 					if (classIndex != -1 && classIndex < (int)this.propStoreMap.Length && this.propStoreMap[classIndex] != null)
 					{
-						IconCollection[] rules = this.propStoreMap[classIndex];
+						ChainContextClassRule[] rules = this.propStoreMap[classIndex];
 						for (int j = 0; j < (int)rules.Length; j++)
 						{
-							IconCollection iconCollection = rules[j];
+							ChainContextClassRule iconCollection = rules[j];
 							int matched = 0;
 							int glyphIndex = i + 1;
-							while (glyphIndex < (int)address.Length && matched < (int)iconCollection.UpdateView.Length)
+							while (glyphIndex < (int)address.Length && matched < (int)iconCollection.InputSequence.Length)
 							{
 								classIndex = this.reasonDisposed.NavigatePackage(address[glyphIndex]);
-								if (classIndex != iconCollection.UpdateView[matched])
+								if (classIndex != iconCollection.InputSequence[matched])
 								{
 									break;
 								}
 								glyphIndex++;
 								matched++;
 							}
-							if (matched == (int)iconCollection.UpdateView.Length)
+							if (matched == (int)iconCollection.InputSequence.Length)
 							{
 								matched = 0;
 								glyphIndex = i - 1;
-								while (glyphIndex >= 0 && matched < (int)iconCollection.CleanConfig.Length)
+								while (glyphIndex >= 0 && matched < (int)iconCollection.BacktrackSequence.Length)
 								{
 									classIndex = this.versionHeader.NavigatePackage(address[glyphIndex]);
-									if (classIndex != iconCollection.CleanConfig[matched])
+									if (classIndex != iconCollection.BacktrackSequence[matched])
 									{
 										break;
 									}
 									glyphIndex--;
 									matched++;
 								}
-								if (matched == (int)iconCollection.CleanConfig.Length)
+								if (matched == (int)iconCollection.BacktrackSequence.Length)
 								{
 									matched = 0;
-									glyphIndex = i + (int)iconCollection.UpdateView.Length + 1;
-									while (glyphIndex < (int)address.Length && matched < (int)iconCollection.FindServer.Length)
+									glyphIndex = i + (int)iconCollection.InputSequence.Length + 1;
+									while (glyphIndex < (int)address.Length && matched < (int)iconCollection.LookaheadSequence.Length)
 									{
 										classIndex = this.userData.NavigatePackage(address[glyphIndex]);
-										if (classIndex != iconCollection.FindServer[matched])
+										if (classIndex != iconCollection.LookaheadSequence[matched])
 										{
 											break;
 										}
 										glyphIndex++;
 										matched++;
 									}
-									if (matched == (int)iconCollection.FindServer.Length)
+									if (matched == (int)iconCollection.LookaheadSequence.Length)
 									{
-										ushort[] records = iconCollection.ProcessServer;
-										ushort[] sequence = new ushort[(int)iconCollection.UpdateView.Length + 1];
+										ushort[] records = iconCollection.LookupRecords;
+										ushort[] sequence = new ushort[(int)iconCollection.InputSequence.Length + 1];
 										System.Array.Copy(address, i, sequence, 0, sequence.Length);
 										for (matched = 0; matched < (int)records.Length; matched = matched + 2)
 										{
 											ushort sequenceIndex = records[matched];
 											ushort lookupIndex = records[matched + 1];
-											if (sequenceIndex <= (int)iconCollection.UpdateView.Length)
+											if (sequenceIndex <= (int)iconCollection.InputSequence.Length)
 											{
 												sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 											}
 										}
 										glyphs.AddRange(sequence);
 										substituted = true;
-										i = i + (int)iconCollection.UpdateView.Length;
+										i = i + (int)iconCollection.InputSequence.Length;
 										break;
 									}
 								}
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				viewFactory.childWindow = ImageSet.InsertServer(address);
+				viewFactory.childWindow = CoverageTable.Read(address);
 			}
 			if (backtrackClassOffset > 0)
 			{
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
 				address.Seek(position + (long)((ulong)lookaheadClassOffset), SeekOrigin.Begin);
 				viewFactory.userData = SolutionEditor.InsertServer(address);
 			}
-			viewFactory.propStoreMap = new IconCollection[classSetCount][];
+			viewFactory.propStoreMap = new ChainContextClassRule[classSetCount][];
 			for (int i = 0; i < classSetCount; i++)
 			{
 				if (classSetOffsets[i] != 0)
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.NetStandard
 					ushort ruleCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
 					OtfTable.DisposeMethod(address, ruleOffsets, ref viewFactory.isValid);
-					viewFactory.propStoreMap[i] = new IconCollection[ruleCount];
+					viewFactory.propStoreMap[i] = new ChainContextClassRule[ruleCount];
 					for (ushort j = 0; j < ruleCount; j = (ushort)(j + 1))
 					{
 						address.Seek(position + (long)((ulong)classSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
-						viewFactory.propStoreMap[i][j] = IconCollection.InsertServer(address);
+						viewFactory.propStoreMap[i][j] = ChainContextClassRule.Read(address);
 					}
 				}
 			}

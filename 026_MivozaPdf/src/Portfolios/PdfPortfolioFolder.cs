@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Portfolios
               string dateText = memory.AllocateControl("/CreationDate", "");
                 if (dateText != "")
                 {
-                    result = DialogToken.BatchBuildClient(dateText);
+                    result = PdfValueConverter.ParseDate(dateText);
                 }
 
                 return result;
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                memory[PdfNames.CreationDate] = new PdfCosString(DialogToken.CloneBuilder(value));
+                memory[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatDate(value));
 
             }
         }
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 if (dateText != "")
                 {
-                    result = DialogToken.BatchBuildClient(dateText);
+                    result = PdfValueConverter.ParseDate(dateText);
                 }
 
                 return result;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                memory[PdfNames.ModDate] = new PdfCosString(DialogToken.CloneBuilder(value));
+                memory[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.FormatDate(value));
 
             }
         }

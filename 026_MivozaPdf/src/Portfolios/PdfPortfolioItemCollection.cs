@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Portfolios
         /// </summary>
         internal void AddDialog()
         {
-            var nameConverter = DriveSerializer.RebuildPath;
+            var nameConverter = SingleByteEncoding.Shared;
 
             // encode file names
             for (var i = 0; i < Count; i++)

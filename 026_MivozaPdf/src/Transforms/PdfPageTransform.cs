@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Transforms
 
             if (contents != null)
             {
-                EmulatorInvoker parser = new EmulatorInvoker(null, this, workBuffer);
+                PageTransformContentParser parser = new PageTransformContentParser(null, this, workBuffer);
                 parser.Context = context;
 
                 // Joins all content streams into a single stream.

@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 return defaultValue;
             }
-            return value.BinaryValue ?? DialogToken.AllocateNode(value.Value);
+            return value.BinaryValue ?? PdfValueConverter.EncodeTextString(value.Value);
         }
 
         /// <summary>
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
             {
-                if (entry.Value == null || LineLayout.IsInternal(entry.Key))
+                if (entry.Value == null || PrivateNames.IsInternal(entry.Key))
                 {
                     continue;
                 }

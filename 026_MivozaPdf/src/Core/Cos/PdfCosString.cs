@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Core.Cos
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
             // Stored bytes take priority over the encoded text when both exist.
-            var maxCleanList = DialogToken.AllocateNode(currentName);
+            var maxCleanList = PdfValueConverter.EncodeTextString(currentName);
             if (windowEnabled != null)
             {
                 maxCleanList = windowEnabled;

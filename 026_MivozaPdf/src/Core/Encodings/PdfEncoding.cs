@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Core.Encodings
 			{
 				array[num++] = (byte)num2;
 			}
-			fontCMapReader.SplitPciture = DriveSerializer.RebuildPath.ProcessSymbol(array, 0, num - 1);
+			fontCMapReader.SplitPciture = SingleByteEncoding.Shared.ProcessSymbol(array, 0, num - 1);
 			int num3 = 0;
 			int num4 = 0;
 			while (stream.Read(array, 0, 4) == 4)
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
 		internal static PdfEncoding AttachProject(string address)
 		{
-			PdfEncoding pdfEncoding = new DriveSerializer();
+			PdfEncoding pdfEncoding = new SingleByteEncoding();
 			switch (address)
 			{
 			case "/Identity-H":
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
 		internal static PdfEncoding QuoteBitmap(PdfCosObject address)
 		{
-			PdfEncoding pdfEncoding = new DriveSerializer();
+			PdfEncoding pdfEncoding = new SingleByteEncoding();
 			PdfCosName pdfCosName = address as PdfCosName;
 			if (pdfCosName != null)
 			{

@@ -148,13 +148,13 @@ namespace Mivoza.Pdf.Core.Filters
                 }
                 if ((name == "/DCTDecode" || name == "/DCT") && decodeJpeg)
                 {
-                    FunctionManager jpeg = new FunctionManager(data);
-                    if (!jpeg.ViewDisk(false, height))
+                    JpegDecoder jpeg = new JpegDecoder(data);
+                    if (!jpeg.BeginDecode(false, height))
                     {
                         break;
                     }
                     data = new PdfBlockStream();
-                    jpeg.HideOptions(data, false);
+                    jpeg.WritePixels(data, false);
                     data.Position = 0;
                     continue;
                 }

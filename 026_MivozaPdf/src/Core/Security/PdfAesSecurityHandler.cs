@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Core.Security
 			if (userPassword == null)
 				userPassword = "";
 
-			string userPasswordPrepared = DirectorySite.AllocateNode(userPassword);
+			string userPasswordPrepared = SaslPrep.Prepare(userPassword);
 			byte[] userPasswordPreparedBytes = System.Text.Encoding.UTF8.GetBytes(userPasswordPrepared);
 
 			int userPasswordPreparedBytesLength = userPasswordPreparedBytes.Length;
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Core.Security
 			if (ownerPassword == null)
 				ownerPassword = "";
 
-			string ownerPasswordPrepared = DirectorySite.AllocateNode(ownerPassword);
+			string ownerPasswordPrepared = SaslPrep.Prepare(ownerPassword);
 			byte[] ownerPasswordPreparedBytes = System.Text.Encoding.UTF8.GetBytes(ownerPasswordPrepared);
 
 			int ownerPasswordPreparedBytesLength = ownerPasswordPreparedBytes.Length;
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Core.Security
 			if (password == null)
 				password = "";
 
-			string passwordPrepared = DirectorySite.AllocateNode(password);
+			string passwordPrepared = SaslPrep.Prepare(password);
 			byte[] passwordPreparedBytes = System.Text.Encoding.UTF8.GetBytes(passwordPrepared);
 
 			int passwordPreparedBytesLength = passwordPreparedBytes.Length;

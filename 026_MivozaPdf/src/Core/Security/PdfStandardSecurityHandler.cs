@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Core.Security
         private long permissions;
         private byte[] userPasswordSideKey;
         private int numberOfKeyComponents;
-        internal FileConverter md5;
+        internal Md5Hash md5;
         private byte[] userPasswordBytes;
         private byte[] passwordPadding = new byte[]
         {
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Security
             set
             {
                 userPassword = value;
-                userPasswordBytes = userPassword != null ? Mivoza.Pdf.NetStandard.DriveSerializer.RebuildPath.EditProcess(userPassword) : null;
+                userPasswordBytes = userPassword != null ? Mivoza.Pdf.NetStandard.SingleByteEncoding.Shared.EditProcess(userPassword) : null;
             }
         }
 
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Core.Security
 
         internal virtual void Initialize(byte[] encryptionKey)
         {
-            md5 = new Mivoza.Pdf.NetStandard.FileConverter();
+            md5 = new Mivoza.Pdf.NetStandard.Md5Hash();
 
             GeneratePaddedPassword();
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Core.Security
                 }
             }
 
-            byte[] paddedOwnerPasswordBytes = ownerPassword != null ? Mivoza.Pdf.NetStandard.DriveSerializer.RebuildPath.EditProcess(ownerPassword) : null;
+            byte[] paddedOwnerPasswordBytes = ownerPassword != null ? Mivoza.Pdf.NetStandard.SingleByteEncoding.Shared.EditProcess(ownerPassword) : null;
 
             if (paddedOwnerPasswordBytes == null || paddedOwnerPasswordBytes.Length == 0)
             {
@@ -381,15 +381,15 @@ namespace Mivoza.Pdf.Core.Security
             }
 
 
-            byte[] mdKeyUnsized = md5.NavigateAssembly(ms.ToArray());
+            byte[] mdKeyUnsized = md5.ComputeHash(ms.ToArray());
 
             if ((keySize != 40) || (revision == 3))
             {
                 for (int i = 0; i < 50; i++)
                 {
-                    mdKeyUnsized = md5.NavigateAssembly(mdKeyUnsized, 0, numberOfHashBytes);
+                    mdKeyUnsized = md5.ComputeHash(mdKeyUnsized, 0, numberOfHashBytes);
 
-                    md5.ConnectBuilder();
+                    md5.Reset();
                 }
             }
 
@@ -400,13 +400,13 @@ namespace Mivoza.Pdf.Core.Security
         {
             if (encryptionKey == null)
             {
-                byte[] md5Data = md5.NavigateAssembly(paddedOwnerPassword);
+                byte[] md5Data = md5.ComputeHash(paddedOwnerPassword);
 
                 if ((keySize != 40) || (revision == 3))
                 {
                     for (int i = 0; i < 50; i++)
                     {
-                        md5Data = md5.NavigateAssembly(md5Data);
+                        md5Data = md5.ComputeHash(md5Data);
                     }
                 }
 
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Core.Security
                     ms.Write(documentID, 0, documentID.Length);
                 }
 
-                byte[] mdTemp = md5.NavigateAssembly(ms.ToArray());
+                byte[] mdTemp = md5.ComputeHash(ms.ToArray());
 
                 System.Array.Copy(mdTemp, 0, userKey, 0, 16);
 
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Core.Security
                 ms.Write(salt, 0, salt.Length);
             }
 
-            byte[] mdReady = md5.NavigateAssembly(ms.ToArray());
+            byte[] mdReady = md5.ComputeHash(ms.ToArray());
 
             byte[] agsiKey = new byte[numberOfKeyComponents];
 
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Core.Security
                 Array.Copy(userPasswordBytes, 32, vsalt, 0, 8);
                 Array.Copy(userPasswordBytes, 40, ksalt, 0, 8);
 
-                string normalizedPassword = DirectorySite.AllocateNode(userPassword != null ? userPassword : "");
+                string normalizedPassword = SaslPrep.Prepare(userPassword != null ? userPassword : "");
 
                 byte[] passwordBytes = Encoding.UTF8.GetBytes(normalizedPassword);
 
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 Sha256Digest hashAlgorithm = new Sha256Digest();
 
-                byte[] hashedPassword = hashAlgorithm.RebuildPath(newArray);
+                byte[] hashedPassword = hashAlgorithm.ComputeHash(newArray);
 
                 //Extra processing for revision 6
                 if (revision == 6)
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.Core.Security
                 //Key salt is in bytes 40-47;
                 Array.Copy(ownerPasswordBytes, 40, ksalt, 0, 8);
 
-                string normalizedPassword = DirectorySite.AllocateNode(ownerPassword != null ? ownerPassword : "");
+                string normalizedPassword = SaslPrep.Prepare(ownerPassword != null ? ownerPassword : "");
 
                 byte[] passwordBytes = Encoding.UTF8.GetBytes(normalizedPassword);
 
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Core.Security
 
                 Sha256Digest hashAlgorithm = new Sha256Digest();
 
-                byte[] hashedPassword = hashAlgorithm.RebuildPath(newArray);
+                byte[] hashedPassword = hashAlgorithm.ComputeHash(newArray);
 
                 if (revision == 6)
                 {
@@ -683,17 +683,17 @@ namespace Mivoza.Pdf.Core.Security
             }
             else
             {
-                md5 = new Mivoza.Pdf.NetStandard.FileConverter();
+                md5 = new Mivoza.Pdf.NetStandard.Md5Hash();
 
                 GeneratePaddedPassword();
 
-                byte[] md5Data = md5.NavigateAssembly(paddedOwnerPassword);
+                byte[] md5Data = md5.ComputeHash(paddedOwnerPassword);
 
                 if (keySize != 40 || revision == 3)
                 {
                     for (int i = 0; i < 50; i++)
                     {
-                        md5Data = md5.NavigateAssembly(md5Data);
+                        md5Data = md5.ComputeHash(md5Data);
                     }
                 }
 
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.Core.Security
 
         protected byte[] ComputeStrongHash(byte[] password, byte[] k, byte[] u)
         {
-            DirectoryTable[] tableArray = new DirectoryTable[3];
+            Sha2Hash[] tableArray = new Sha2Hash[3];
 
             tableArray[0] = new Mivoza.Pdf.NetStandard.Sha256Digest();
             tableArray[1] = new SelectionHelper(384);
@@ -787,7 +787,7 @@ namespace Mivoza.Pdf.Core.Security
                     remainder %= 3;
                 }
 
-                k = tableArray[remainder].RebuildPath(mod, 0, used);
+                k = tableArray[remainder].ComputeHash(mod, 0, used);
             }
 
             if (k.Length > 32)

@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				}
 				else if (codePoint < 256)
 				{
-					char[] chars = DriveSerializer.RebuildPath.FreeSelection(codePoint);
+					char[] chars = SingleByteEncoding.Shared.FreeSelection(codePoint);
 
 					if (cmapTable.EncodingMap.ContainsKey(chars[0]))
 					{
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 					if (chars[i] >= 0x80 && chars[i] < 0xA0)
 					{
-						value = new int[1] { DriveSerializer.RebuildPath.FreeSelection(chars[i])[0] };
+						value = new int[1] { SingleByteEncoding.Shared.FreeSelection(chars[i])[0] };
 					}
 					else
 					{
@@ -539,17 +539,17 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// </summary>
 		internal PdfBlockStream ConnectDockingPane(PdfBlockStream output)
 		{
-			DiskFactory builder = new DiskFactory(this, this.m_firstCharTable );
-			builder.BuildNetwork = this.m_subsetBuildFlag;
+			TrueTypeSubsetter builder = new TrueTypeSubsetter(this, this.m_firstCharTable );
+			builder.Subset = this.m_subsetBuildFlag;
 
-			PdfBlockStream blockStream = builder.SplitPciture();
+			PdfBlockStream blockStream = builder.WriteFontProgram();
 
-			if (builder.SortQueue != null)
+			if (builder.CidSet != null)
 			{
-				builder.SortQueue.WriteTo(output);
+				builder.CidSet.WriteTo(output);
 			}
 
-			this.m_subsetBuildFlag = builder.BuildNetwork;
+			this.m_subsetBuildFlag = builder.Subset;
 
 			return blockStream;
 		}
@@ -1164,7 +1164,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescriptor[PdfNames.FontBBox] = new PdfCosArray(bbox);
 			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.NavigateToolbox);
-			fontDescriptor[LineLayout.outputMap] = PdfCosNull.EnableImage;
+			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.EnableImage;
 
 			PdfCosDictionaryContainer pdfFontHandle = new PdfCosDictionaryContainer();
 
@@ -1183,7 +1183,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			pdfFontHandle[PdfNames.Widths] = widths;
 
 			pdfFontHandle[PdfNames.FontDescriptor] = fontDescriptor;
-			pdfFontHandle[LineLayout.outputMap] = new VectorSettings(this);
+			pdfFontHandle[PrivateNames.FontProgram] = new VectorSettings(this);
 
 			return pdfFontHandle;
 		}
@@ -1229,7 +1229,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescriptor[PdfNames.FontBBox] = new PdfCosArray(bbox);
 			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.NavigateToolbox);
-			fontDescriptor[LineLayout.outputMap] = PdfCosNull.EnableImage;
+			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.EnableImage;
 
 			PdfCosDictionary cidSystemInfo = new PdfCosDictionary();
 
@@ -1245,7 +1245,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			cidFontHandle[PdfNames.CIDSystemInfo] = cidSystemInfo;
 			cidFontHandle[PdfNames.FontDescriptor] = fontDescriptor;
 			cidFontHandle[PdfNames.W] = new PdfCosArray();
-			cidFontHandle[LineLayout.outputMap] = new VectorSettings(this);
+			cidFontHandle[PrivateNames.FontProgram] = new VectorSettings(this);
 
 			PdfCosDictionaryContainer pdfFontHandle = new PdfCosDictionaryContainer();
 
@@ -1259,7 +1259,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			descendantFonts.Add(cidFontHandle);
 
 			pdfFontHandle[PdfNames.DescendantFonts] = descendantFonts;
-			pdfFontHandle[LineLayout.outputMap] = new VectorSettings(this);
+			pdfFontHandle[PrivateNames.FontProgram] = new VectorSettings(this);
 
 			return pdfFontHandle;
 		}

@@ -1,0 +1,36 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+internal class ColrBaseGlyphRecord : OtfTable
+{
+	private ushort glyphId;
+
+	private ushort firstLayerIndex;
+
+	private ushort layerCount;
+
+	internal ushort GlyphId => glyphId;
+
+	internal ushort FirstLayerIndex => firstLayerIndex;
+
+	internal ushort LayerCount => layerCount;
+
+	internal ColrBaseGlyphRecord()
+	{
+	}
+
+	internal static ColrBaseGlyphRecord Read(Stream address, uint previousAddress)
+	{
+		ColrBaseGlyphRecord deploymentTree = new ColrBaseGlyphRecord();
+		if (previousAddress > 0)
+		{
+			deploymentTree.IsValid = address.Position + previousAddress <= address.Length;
+		}
+		deploymentTree.glyphId = PublishDevice(address, ref deploymentTree.isValid);
+		deploymentTree.firstLayerIndex = PublishDevice(address, ref deploymentTree.isValid);
+		deploymentTree.layerCount = PublishDevice(address, ref deploymentTree.isValid);
+		return deploymentTree;
+	}
+}

@@ -1,0 +1,31 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+internal class ColrLayerRecord : OtfTable
+{
+	private ushort glyphId;
+
+	private ushort paletteIndex;
+
+	internal ushort GlyphId => glyphId;
+
+	internal ushort PaletteIndex => paletteIndex;
+
+	internal ColrLayerRecord()
+	{
+	}
+
+	internal static ColrLayerRecord Read(Stream address, uint previousAddress)
+	{
+		ColrLayerRecord lineFactory = new ColrLayerRecord();
+		if (previousAddress > 0)
+		{
+			lineFactory.IsValid = address.Position + previousAddress <= address.Length;
+		}
+		lineFactory.glyphId = PublishDevice(address, ref lineFactory.isValid);
+		lineFactory.paletteIndex = PublishDevice(address, ref lineFactory.isValid);
+		return lineFactory;
+	}
+}

@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ContextSubstitutionFormat2 : OtfContextSubstitution
+	{
+		private CoverageTable coverage = null;
+		private SolutionEditor classDefinition = null;
+		private ContextRule[][] classRuleSets = null;
+
+		internal ContextSubstitutionFormat2()
+		{
+		}
+
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static ContextSubstitutionFormat2 Read(Stream address)
+		{
+			long previousAddress = address.Position;
+
+			ContextSubstitutionFormat2 sender = new ContextSubstitutionFormat2();
+			//версия
+			sender.subtableFormat = OtfTable.PublishDevice(address, ref sender.isValid);
+			//смещение определения кандидатов на замещение выборки (относительное значение)
+			ushort removalMap = OtfTable.PublishDevice(address, ref sender.isValid);
+			//смещение определения контекста (относительное значение)
+			ushort synchronizeMap = OtfTable.PublishDevice(address, ref sender.isValid);
+			//число подтаблиц последовательностей символов
+			ushort containerSet = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort[] appMap = new ushort[containerSet];
+			OtfTable.DisposeMethod(address, appMap, ref sender.isValid);
+
+			//определение кандидатов на замещение выборки
+			if (removalMap > 0)
+			{
+				long outputAddress = address.Seek(previousAddress + removalMap, SeekOrigin.Begin);
+				sender.coverage = CoverageTable.Read(address);
+			}
+
+			//определение контекста
+			if (synchronizeMap > 0)
+			{
+				long outputAddress = address.Seek(previousAddress + synchronizeMap, SeekOrigin.Begin);
+				sender.classDefinition = SolutionEditor.InsertServer(address);
+			}
+
+			sender.classRuleSets = new ContextRule[containerSet][];
+
+			//подтаблица последовательностей символов, содержащая индивидуальные последовательности символов
+			for (int i = 0; i < containerSet; i++)
+			{
+				if (appMap[i] != 0)
+				{
+					long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+					//число последовательностей символов для данного обеспечения
+					ushort variableEnabled = OtfTable.PublishDevice(address, ref sender.isValid);
+					ushort[] optionHandle = new ushort[variableEnabled];
+					OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
+
+					sender.classRuleSets[i] = new ContextRule[variableEnabled];
+
+					for (int j = 0; j < variableEnabled; j++)
+					{
+						//последовательность символов
+						long inputAddress = address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
+						sender.classRuleSets[i][j] = ContextRule.Read(address);
+					}
+				}
+			}
+
+			return sender;
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> data = new List<ushort>(address.Length);
+
+			for (int i = 0; i < address.Length; i++)
+			{
+				bool isSubstituted = false;
+
+				//подтаблица последовательностей символов, к которой есть доступ по таблице покрытия
+				int containerSet = coverage.GetCoverageIndex(address[i]);
+
+				if (containerSet != -1)
+				{
+					//индекс последовательности символов в шрифте, используемый как индекс покрытия
+					int variableEnabled = classDefinition.NavigatePackage(address[i]);
+
+					//обрабатываем только при наличии последовательности в шрифте
+					if (variableEnabled != -1 && variableEnabled < classRuleSets.Length && classRuleSets[variableEnabled] != null)
+					{
+						foreach (ContextRule handler in classRuleSets[variableEnabled])
+						{
+							int valueAddress = 0;
+							int j = i + 1;
+							while (j < address.Length && valueAddress < handler.InputSequence.Length)
+							{
+								variableEnabled = classDefinition.NavigatePackage(address[j]);
+								if (variableEnabled != handler.InputSequence[valueAddress])
+								{
+									break;
+								}
+
+								j++;
+								valueAddress++;
+							}
+
+							if (valueAddress == handler.InputSequence.Length)
+							{
+								var subInput = handler.LookupRecords;
+								ushort[] sequence = new ushort[handler.InputSequence.Length + 1];
+								Array.Copy(address, i, sequence, 0, sequence.Length);
+
+								valueAddress = 0;
+								for (; valueAddress + 1 < subInput.Length; valueAddress += 2)
+								{
+									ushort completeFlag = subInput[valueAddress];
+									ushort initialAddress = subInput[valueAddress + 1];
+
+									if (completeFlag >= sequence.Length)
+									{
+										continue;
+									}
+
+									ushort changeDomain = sequence[completeFlag];
+									var lookups = OwnerTable.FreeDialog.Lookups;
+									MethodLayout lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as MethodLayout : null;
+									if (lookup != null)
+									{
+										changeDomain = (ushort)(lookup.DisposeBookmark(changeDomain));
+									}
+
+									sequence[completeFlag] = changeDomain;
+								}
+
+								data.AddRange(sequence);
+								isSubstituted = true;
+								i += handler.InputSequence.Length;
+								break;
+							}
+						}
+					}
+				}
+
+				if (!isSubstituted)
+				{
+					data.Add(address[i]);
+				}
+			}
+
+
+			return data.ToArray();
+		}
+
+		public override string GetLookupName()
+		{
+			return "Context lookup - format 2";
+		}
+	}
+
+}

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ContextSubstitutionFormat3 : OtfContextSubstitution
+	{
+		private CoverageTable[] coverages = null;
+		private ushort[] lookupRecords = null;
+
+		internal ContextSubstitutionFormat3()
+		{
+		}
+
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static ContextSubstitutionFormat3 Read(Stream address)
+		{
+			long previousAddress = address.Position;
+
+			ContextSubstitutionFormat3 sender = new ContextSubstitutionFormat3();
+			//версия
+			sender.subtableFormat = OtfTable.PublishDevice(address, ref sender.isValid);
+			//число групп последовательностей символов
+			ushort sessionTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+			//число последовательностей символов во всех группах
+			ushort valueTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort[] optionHandle = new ushort[sessionTerminated];
+			OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
+
+			sender.coverages = new CoverageTable[sessionTerminated];
+
+			sender.lookupRecords = new ushort[valueTerminated * 2];
+			OtfTable.DisposeMethod(address, sender.lookupRecords, ref sender.isValid);
+
+			for (int i = 0; i < optionHandle.Length; i++)
+			{
+				//начало подтаблицы последовательности символов
+				if (optionHandle[i] > 0)
+				{
+					long outputAddress = address.Seek(previousAddress + optionHandle[i], SeekOrigin.Begin);
+					sender.coverages[i] = CoverageTable.Read(address);
+				}
+			}
+
+			return sender;
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> data = new List<ushort>(address.Length);
+
+			for (int i = 0; i < address.Length; i++)
+			{
+				bool isSubstituted = false;
+
+				//счетчик найденных последовательностей символов
+				int namesFramework = 0;
+
+				//Begin sequence check
+				//Check the current glyph with the sbstitution rule
+				for (int j = i; j < address.Length && namesFramework < coverages.Length; j++, namesFramework++)
+				{
+					if (coverages[namesFramework].GetCoverageIndex(address[j]) == -1)
+					{
+						break;
+					}
+				}
+
+				if (namesFramework == coverages.Length)
+				{
+					namesFramework = 0;
+					ushort[] matched = new ushort[coverages.Length];
+					System.Array.Copy(address, i, matched, 0, matched.Length);
+
+					for (; namesFramework + 1 < lookupRecords.Length; namesFramework += 2)
+					{
+						ushort subCompleteFlag = lookupRecords[namesFramework];
+						ushort subInitialAddress = lookupRecords[namesFramework + 1];
+
+						int glyphIndex = subCompleteFlag;
+						if (glyphIndex >= matched.Length)
+						{
+							continue;
+						}
+
+						ushort itemsDomain = matched[glyphIndex];
+
+						var lookups = OwnerTable.FreeDialog.Lookups;
+						MethodLayout lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as MethodLayout : null;
+						if (lookup != null)
+						{
+							itemsDomain = (ushort)(lookup.DisposeBookmark(itemsDomain));
+						}
+
+						matched[glyphIndex] = itemsDomain;
+					}
+
+					data.AddRange(matched);
+					isSubstituted = true;
+					i = i + coverages.Length - 1;
+				}
+
+				if (!isSubstituted)
+				{
+					data.Add(address[i]);
+				}
+			}
+
+			return data.ToArray();
+		}
+
+		public override string GetLookupName()
+		{
+			return "Context lookup - format 3";
+		}
+	}
+
+}

@@ -1,0 +1,62 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Table header followed by an array of entries, each with its own subtable.
+    /// </summary>
+    internal class DsigTable : OtfTable
+    {
+        private uint version;
+        private ushort signatureCount;
+        private ushort flags;
+        private SolutionAttribute[] signatureRecords;
+
+        internal DsigTable()
+        {
+            this.tag = 1146308935;
+        }
+
+        internal uint Version
+        {
+            get => this.version;
+            set => this.version = value;
+        }
+
+        internal ushort SignatureCount
+        {
+            get => this.signatureCount;
+            set => this.signatureCount = value;
+        }
+
+        internal ushort Flags
+        {
+            get => this.flags;
+            set => this.flags = value;
+        }
+
+        internal SolutionAttribute[] SignatureRecords
+        {
+            get => this.signatureRecords;
+            set => this.signatureRecords = value;
+        }
+
+        internal static DsigTable Read(System.IO.Stream address, uint previousAddress)
+        {
+            var instance = new DsigTable();
+            if (previousAddress > 0U)
+                instance.IsValid = address.Position + previousAddress <= address.Length;
+            // This position is taken after the optional length check and before the header is
+            // read. Entry offsets are relative to this start.
+            var position = address.Position;
+            instance.version = ExitNetwork(address, ref instance.isValid);
+            instance.signatureCount = PublishDevice(address, ref instance.isValid);
+            instance.flags = PublishDevice(address, ref instance.isValid);
+            // The entry count comes straight from the header; zero gives an empty array.
+            instance.signatureRecords = new SolutionAttribute[instance.signatureCount];
+            for (var index = 0; index < (int)instance.signatureCount; ++index)
+                instance.signatureRecords[index] = SolutionAttribute.InsertServer(address, 0, position);
+            return instance;
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Merges graphics-state (ExtGState) entries that are logically equal, across pages and nested
+    /// form XObjects; it has the same structure as ColorSpaceMerger.
+    /// </summary>
+    internal class ExtGStateMerger
+    {
+        internal ExtGStateMerger()
+        {
+        }
+
+        internal static void Merge(TemplateScope address)
+        {
+            // Names are generated as "Gs" plus the count for uniqueness only. Lookup is a linear
+            // scan with IsLogicalMatch, so the cost is quadratic in the number of distinct states.
+            var previousAddress = new Dictionary<string, PdfCosObject>();
+            var outputMap = new HashSet<PdfCosDictionaryContainer>();
+            var baseObject = address.RemoveContext[PdfNames.Pages] as PdfCosDictionary;
+            // Rebuilds the page list from the Pages root before scanning.
+            address.InsertComponent.Clear();
+            address.AllocateDockingPane(baseObject);
+            int num = 0;
+            while (num < address.InsertComponent.Count)
+            {
+                var dictionary = address.InsertComponent[num][PdfNames.Resources] as PdfCosDictionary;
+                if (dictionary != null)
+                {
+                    MergeResources(dictionary, previousAddress, outputMap);
+                }
+
+                num++;
+            }
+        }
+
+        internal static void Merge(PdfFixedDocument address)
+        {
+            var previousAddress = new Dictionary<string, PdfCosObject>();
+            var outputMap = new HashSet<PdfCosDictionaryContainer>();
+            int num = 0;
+            while (num < address.Pages.Count)
+            {
+                var dictionary = address.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                if (dictionary != null)
+                {
+                    MergeResources(dictionary, previousAddress, outputMap);
+                }
+
+                num++;
+            }
+        }
+
+        private static void MergeResources(PdfCosDictionary address, Dictionary<string, PdfCosObject> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        {
+            var pdfCosDictionary = address[PdfNames.ExtGState] as PdfCosDictionary;
+            if (pdfCosDictionary != null)
+            {
+                foreach (string key in pdfCosDictionary.Keys)
+                {
+                    // Entries of any object type are compared; the first stored match replaces the
+                    // entry.
+                    var pdfCosObject = pdfCosDictionary[key];
+                    bool flag = false;
+                    foreach (KeyValuePair<string, PdfCosObject> keyValuePair in previousAddress)
+                    {
+                        if (AreEqual(keyValuePair.Value, pdfCosObject))
+                        {
+                            // Modifies the ExtGState dictionary while iterating its Keys; only
+                            // existing keys are reassigned.
+                            pdfCosDictionary[key] = keyValuePair.Value;
+                            flag = true;
+                            break;
+                        }
+                    }
+
+                    if (!flag)
+                    {
+                        previousAddress["Gs" + previousAddress.Count.ToString()] = pdfCosObject;
+                    }
+                }
+            }
+
+            var pdfCosDictionary2 = address[PdfNames.XObject] as PdfCosDictionary;
+            if (pdfCosDictionary2 != null)
+            {
+                foreach (string key2 in pdfCosDictionary2.Keys)
+                {
+                    var pdfCosDictionaryContainer = pdfCosDictionary2[key2] as PdfCosDictionaryContainer;
+                    if (pdfCosDictionaryContainer != null)
+                    {
+                        if (pdfCosDictionaryContainer.GetKeyValueAsString(PdfNames.Subtype, "") == "/Form")
+                        {
+                            var pdfCosDictionary3 = pdfCosDictionaryContainer[PdfNames.Resources] as PdfCosDictionary;
+                            // Each form is visited at most once per run, which also guards against
+                            // recursive form references.
+                            if (!outputMap.Contains(pdfCosDictionaryContainer))
+                            {
+                                bool flag = outputMap.Add(pdfCosDictionaryContainer);
+                                if (pdfCosDictionary3 != null)
+                                {
+                                    MergeResources(pdfCosDictionary3, previousAddress, outputMap);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Equality is decided only by IsLogicalMatch.
+        /// </summary>
+        private static bool AreEqual(PdfCosObject address, PdfCosObject previousAddress)
+        {
+            return address.IsLogicalMatch(previousAddress);
+        }
+    }
+}

@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class LigatureSubstitution : ViewStream
+	{
+		private ushort format = 0;						//версия
+		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
+		private CoverageTable coverage = null;				//покрытие
+		private OtfLigature[][] ligatureSets = null;			//последовательности лигатур
+
+
+		public LigatureSubstitution()
+		{
+		}
+
+		internal ushort Format
+		{
+			get
+			{
+				return format;
+			}
+			set
+			{
+				format = value;
+			}
+		}
+
+		internal ushort CoverageOffset
+		{
+			get
+			{
+				return coverageOffset;
+			}
+			set
+			{
+				coverageOffset = value;
+			}
+		}
+
+		internal CoverageTable Coverage
+		{
+			get
+			{
+				return coverage;
+			}
+			set
+			{
+				coverage = value;
+			}
+		}
+
+		internal OtfLigature[][] LigatureSets
+		{
+			get
+			{
+				return ligatureSets;
+			}
+			set
+			{
+				ligatureSets = value;
+			}
+		}
+
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static LigatureSubstitution Read(Stream address)
+		{
+			long previousAddress = address.Position;
+
+			LigatureSubstitution sender = new LigatureSubstitution();
+			//версия
+			sender.format = OtfTable.PublishDevice(address, ref sender.isValid);
+			//смещение определения кандидатов на замещение выборки (относительное значение)
+			sender.coverageOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+			//число подтаблиц последовательностей символов
+			ushort containerSet = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort[] appMap = new ushort[containerSet];
+			OtfTable.DisposeMethod(address, appMap, ref sender.isValid);
+
+			//определение кандидатов на замещение выборки
+			if (sender.coverageOffset > 0)
+			{
+				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				sender.coverage = CoverageTable.Read(address);
+			}
+
+			sender.ligatureSets = new OtfLigature[containerSet][];
+
+			//подтаблица последовательностей символов, содержащая индивидуальные последовательности символов
+			for (int i = 0; i < containerSet; i++)
+			{
+				long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+
+				//число последовательностей символов в данной подтаблице
+				ushort variableEnabled = OtfTable.PublishDevice(address, ref sender.isValid);
+				ushort[] optionHandle = new ushort[variableEnabled];
+				OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
+
+				sender.ligatureSets[i] = new OtfLigature[variableEnabled];
+
+				for (int j = 0; j < variableEnabled; j++)
+				{
+					//последовательность лигатур
+					long inputAddress = address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
+					sender.ligatureSets[i][j] = OtfLigature.Read(address);
+				}
+			}
+
+			return sender;
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> data = new List<ushort>();
+			if (coverage != null)
+			{
+				//supported glyph shapes in font inside and after sequence[i]
+				for (int i = 0; i < address.Length; i++)
+				{
+					//индекс последовательности лигатур в покрытии, на основании которого начинается поиск
+					int containerSet = coverage.GetCoverageIndex(address[i]);
+					if (containerSet >= 0 && containerSet < ligatureSets.Length)
+					{
+						OtfLigature[] instance = ligatureSets[containerSet];
+
+						bool isSubstituted = false;
+
+						for (int j = 0; j < instance.Length; j++)
+						{
+							//проверяем на точное совпадение лигатуру (кроме первого символов), добавляем в случае совпадения и переходим далее
+							int userMethod = 0;
+							int sessionAddress = i + 1;
+							while (sessionAddress < address.Length && userMethod < instance[j].ComponentGlyphs.Length)
+							{
+								if (address[sessionAddress] != instance[j].ComponentGlyphs[userMethod])
+								{
+									break;
+								}
+
+								sessionAddress++;
+								userMethod++;
+							}
+
+							if (userMethod == instance[j].ComponentGlyphs.Length)
+							{
+								//Match
+								isSubstituted = true;
+
+								data.Add(instance[j].LigatureGlyph);
+								i += userMethod;
+
+								break;
+							}
+						}
+
+						if (!isSubstituted)
+						{
+							data.Add(address[i]);
+						}
+					}
+					else
+					{
+						data.Add(address[i]);
+					}
+				}
+
+				address = data.ToArray();
+			}
+
+			return address;
+		}
+
+		public virtual string GetDescription()
+		{
+			return "Ligature lookup";
+		}
+	}
+}

@@ -1,0 +1,93 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class LookupTable : OtfTable
+	{
+		protected ushort lookupType = 0;				//lookup-type
+		protected WindowEventArgs lookupFlags = 0;					//lookup-флаги
+		protected ushort subtableCount = 0;					//число последовательностей таблиц
+		protected ushort[] subtableOffsets = null;			//смещения к подтаблицам отношения от начала поиска (для данного типа)
+		protected ushort markFilteringSet = 0;					//если присутствует (если установлен MarkFilteringSet) - подтаблица условий применения
+
+		internal LookupTable()
+		{
+		}
+
+		internal ushort LookupType
+		{
+			get
+			{
+				return lookupType;
+			}
+			set
+			{
+				lookupType = value;
+			}
+		}
+
+		internal WindowEventArgs LookupFlags
+		{
+			get
+			{
+				return lookupFlags;
+			}
+			set
+			{
+				lookupFlags = value;
+			}
+		}
+
+		internal ushort SubtableCount
+		{
+			get
+			{
+				return subtableCount;
+			}
+			set
+			{
+				subtableCount = value;
+			}
+		}
+
+		internal ushort[] SubtableOffsets
+		{
+			get
+			{
+				return subtableOffsets;
+			}
+			set
+			{
+				subtableOffsets = value;
+			}
+		}
+
+		internal ushort MarkFilteringSet
+		{
+			get
+			{
+				return markFilteringSet;
+			}
+			set
+			{
+				markFilteringSet = value;
+			}
+		}
+
+		internal static void ReadHeader(LookupTable address, Stream previousAddress)
+		{
+			address.lookupType = OtfTable.PublishDevice(previousAddress, ref address.isValid);
+			address.lookupFlags = (WindowEventArgs)OtfTable.PublishDevice(previousAddress, ref address.isValid);
+			address.subtableCount = OtfTable.PublishDevice(previousAddress, ref address.isValid);
+			address.subtableOffsets = new ushort[address.subtableCount];
+			OtfTable.DisposeMethod(previousAddress, address.subtableOffsets, ref address.isValid);
+
+			//если присутствует подтаблица последовательностей таблиц - применяется только к заданным GlyphId (установлен флаг и не найден - значит игнорально)
+			if ((address.LookupFlags & WindowEventArgs.variableEnabled) == WindowEventArgs.variableEnabled)
+			{
+				address.markFilteringSet = OtfTable.PublishDevice(previousAddress, ref address.isValid);
+			}
+		}
+	}
+}

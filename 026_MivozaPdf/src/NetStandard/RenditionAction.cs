@@ -1,0 +1,79 @@
+using Mivoza.Pdf.Actions;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Rendition action that links a screen annotation (/AN) to /R and an operation number (/OP).
+	/// </summary>
+	internal class RenditionAction : PdfAction
+	{
+		protected NetworkToken rendition;
+
+		internal NetworkToken Rendition
+		{
+			get
+			{
+				return rendition;
+			}
+			set
+			{
+				rendition = value;
+				if (rendition != null)
+				{
+					base.CosAction[PdfNames.R] = rendition.ListMemory;
+				}
+				else
+				{
+					base.CosAction[PdfNames.R] = null;
+				}
+			}
+		}
+
+		internal PdfScreenAnnotation Annotation
+		{
+			set
+			{
+				// A null value throws here; there is no way to clear /AN.
+				base.CosAction[PdfNames.AN] = value.GenerateEditor;
+			}
+		}
+
+		internal int Operation
+		{
+			get
+			{
+				return base.CosAction.RemovePlugin("/OP", 0);
+			}
+			set
+			{
+				base.CosAction[PdfNames.OP] = new PdfCosNumber(value);
+			}
+		}
+
+		internal RenditionAction()
+			: this(new PdfCosDictionaryContainer())
+		{
+			base.CosAction[PdfNames.Type] = PdfNames.Action;
+			base.CosAction[PdfNames.S] = PdfNames.Rendition;
+			// A new action starts with a fresh NetworkToken under /R and operation 0.
+			Rendition = new NetworkToken();
+			Operation = 0;
+			// Clears any /Next chain.
+			base.CosAction[PdfNames.Next] = null;
+		}
+
+		internal RenditionAction(PdfCosDictionary address)
+			: base(address)
+		{
+			// /R is wrapped only when it is a dictionary container; otherwise CloseAspect stays
+			// null.
+			if (address[PdfNames.R] is PdfCosDictionaryContainer address2)
+			{
+				rendition = new NetworkToken(address2);
+			}
+		}
+	}
+}

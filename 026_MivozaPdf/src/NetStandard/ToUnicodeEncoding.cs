@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using Mivoza.Pdf.Core.Encodings;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// The encoding a font's /ToUnicode CMap gives: one- and two-byte codes mapped to text, with the
+	/// font's single-byte encoding for codes the CMap leaves out.
+	/// </summary>
+	internal class ToUnicodeEncoding : PdfEncoding
+	{
+		private PartitionSerializer baseEncoding;
+		private Dictionary<int, string> map = new Dictionary<int, string>();
+		private Dictionary<int, int> sizes = new Dictionary<int, int>();
+
+		internal ToUnicodeEncoding(PartitionSerializer baseEncoding)
+		{
+			this.baseEncoding = baseEncoding;
+		}
+
+		internal override void SortQueue(int address, string previousAddress)
+		{
+			map[address] = previousAddress;
+		}
+
+		/// <summary>
+		/// Records the length in bytes of the code (from the CMap's code space).
+		/// </summary>
+		internal void SetCodeSize(int code, int size)
+		{
+			sizes[code] = size;
+		}
+
+		private int SizeOf(int code)
+		{
+			int size;
+			if (sizes.TryGetValue(code, out size))
+			{
+				return size;
+			}
+			return map.ContainsKey(code) ? (code > 0xFF ? 2 : 1) : 0;
+		}
+
+		/// <summary>
+		/// True for a one-byte code of the CMap.
+		/// </summary>
+		internal bool IsOneByteCode(int code)
+		{
+			return SizeOf(code) == 1;
+		}
+
+		/// <summary>
+		/// True for a two-byte code of the CMap.
+		/// </summary>
+		internal bool IsTwoByteCode(int code)
+		{
+			return SizeOf(code) == 2;
+		}
+
+		internal override int OrderStream(char address)
+		{
+			foreach (KeyValuePair<int, string> pair in map)
+			{
+				if (pair.Value.Length == 1 && pair.Value[0] == address)
+				{
+					return pair.Key;
+				}
+			}
+			return baseEncoding != null ? baseEncoding.OrderStream(address) : -1;
+		}
+
+		internal override char[] FreeSelection(int address)
+		{
+			string text;
+			if (map.TryGetValue(address, out text))
+			{
+				return text.ToCharArray();
+			}
+			return baseEncoding != null && address < 256 ? baseEncoding.FreeSelection(address) : null;
+		}
+	}
+}
