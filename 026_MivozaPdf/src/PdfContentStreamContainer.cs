@@ -33,7 +33,7 @@ namespace Mivoza.Pdf
 
             // Prefix for the graphic-state keys made by RemoveContext. It is fixed for the life of
             // this container, and only the counter after it changes.
-            graphicsStatePrefix = ServerType.ExitActivity(5);
+            graphicsStatePrefix = PdfSyntaxHelper.RandomPrefix(5);
 
             graphicsStateCounter = 0;
         }

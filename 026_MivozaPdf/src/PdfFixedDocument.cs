@@ -408,7 +408,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return ServerType.UpdateAction(file.EditProcess.GetKeyValueAsString("/PageMode", ""), PdfDisplayMode.UseNone);
+                return PdfSyntaxHelper.ParseEnum(file.EditProcess.GetKeyValueAsString("/PageMode", ""), PdfDisplayMode.UseNone);
             }
             set
             {
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return ServerType.UpdateAction(file.EditProcess.GetKeyValueAsString("/PageLayout", ""), PdfPageLayout.SinglePage);
+                return PdfSyntaxHelper.ParseEnum(file.EditProcess.GetKeyValueAsString("/PageLayout", ""), PdfPageLayout.SinglePage);
             }
             set
             {

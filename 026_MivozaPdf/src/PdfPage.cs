@@ -567,7 +567,7 @@ namespace Mivoza.Pdf
                         annotation = fields.ExitActivity(annotDictionary);
                         if (annotation == null)
                         {
-                            PdfField field = QueueList.OpenEditor(annotDictionary, false);
+                            PdfField field = FormFieldHelper.CreateField(annotDictionary, false);
                             if (field.Widgets.Count > 0)
                             {
                                 annotation = field.Widgets[0];
@@ -676,13 +676,13 @@ namespace Mivoza.Pdf
                 if (annotations[i].GenerateEditor.AllocateControl("/Subtype", "") ==
                     "/Widget")
                 {
-                    PdfCosDictionary fieldDictionary = QueueList.AddDialog(annotations[i].GenerateEditor);
+                    PdfCosDictionary fieldDictionary = FormFieldHelper.CreateStandaloneField(annotations[i].GenerateEditor);
                     if (fieldDictionary != null)
                     {
                         fieldDictionary[PdfNames.AcroForm] = formDictionary;
 
                         PdfField field =
-                            QueueList.OpenEditor(fieldDictionary, true);
+                            FormFieldHelper.CreateField(fieldDictionary, true);
 
                         annotations[i] = field.Widgets[0];
 
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf
 
         internal override void SearchWindow()
         {
-            ProcessHelper.GeneratePartition(graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.RestoreState(graphics.CloseBitmap.InternalStream);
         }
 
         /// <summary>
@@ -803,11 +803,11 @@ namespace Mivoza.Pdf
         /// </summary>
         internal override void AllocateView()
         {
-            ProcessHelper.RebuildPath(graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.SaveState(graphics.CloseBitmap.InternalStream);
 
             PdfStandardRectangle visibleBox =
                 (cropBox != null) ? cropBox : mediaBox;
-            ProcessHelper.EditProcess(graphics.CloseBitmap.InternalStream, visibleBox.LLX,
+            ContentOperatorWriter.PageTransform(graphics.CloseBitmap.InternalStream, visibleBox.LLX,
                 visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
         }
 

@@ -303,7 +303,7 @@ public class PdfXmpMetadata {
 			// The xpacket header and trailer are written around the serialized XML, outside the
 			// writer. This is why OmitXmlDeclaration is set: no XML declaration may appear between
 			// the header and the root.
-			Mivoza.Pdf.NetStandard.PathEventArgs.JoinResource(fData.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteText(fData.InternalStream, "<?xpacket begin=\"\" id=\"W5M0MpCehiHzreSzNTczkc9d\"?>\r\n");
 			var settings = new System.Xml.XmlWriterSettings();
 			settings.Encoding = System.Text.Encoding.UTF8;
 			settings.Indent = true;
@@ -316,7 +316,7 @@ public class PdfXmpMetadata {
 			// The writer is flushed before the trailer is appended. Otherwise buffered XML could
 			// land after the xpacket end marker.
 			writer.Flush();
-			Mivoza.Pdf.NetStandard.PathEventArgs.JoinResource(fData.InternalStream, "\r\n<?xpacket end=\"w\"?>");
+			Mivoza.Pdf.NetStandard.PdfTokenWriter.WriteText(fData.InternalStream, "\r\n<?xpacket end=\"w\"?>");
 		} catch{
 		}
 	}

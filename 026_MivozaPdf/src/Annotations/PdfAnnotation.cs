@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Annotations
 
         internal virtual PdfCosStream NavigateFile()
         {
-            return QueueList.UpdateAction(this, this.rootContainer);
+            return FormFieldHelper.UpdateAction(this, this.rootContainer);
         }
 
 		internal virtual void EnableDialog()
@@ -883,7 +883,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
         internal void CloseSelection(System.IO.Stream stream, bool flag)
         {
-            QueueList.SelectActivity(this, this.rootContainer, stream, flag);
+            FormFieldHelper.SelectActivity(this, this.rootContainer, stream, flag);
         }
 
 		internal void HideMenuItem(int lastIndex)

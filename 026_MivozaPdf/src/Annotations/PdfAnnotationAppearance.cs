@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray bbox = ContentStreamContainer[PdfNames.BBox] as PdfCosArray;
                 if (bbox != null)
                 {
-                    ContentStreamContainer[PdfNames.Matrix] = new PdfCosArray(ProcessHelper.ListMemory(bbox.GetNumberArray(), value));
+                    ContentStreamContainer[PdfNames.Matrix] = new PdfCosArray(ContentOperatorWriter.AppearanceMatrix(bbox.GetNumberArray(), value));
                 }
             }
         }

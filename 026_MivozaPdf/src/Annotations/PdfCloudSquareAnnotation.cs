@@ -118,13 +118,13 @@ namespace Mivoza.Pdf.Annotations
             }
             var listM = new double[] { 0, 0, wr, hr };
             Resultstream[PdfNames.BBox] = new PdfCosArray(listM);
-            var action = ProcessHelper.ListMemory(listM, r);
+            var action = ContentOperatorWriter.AppearanceMatrix(listM, r);
             Resultstream[PdfNames.Matrix] = new PdfCosArray(action);
             #endregion
 
             #region dictionary
             Resultstream.InternalStream = new PdfBlockStream();
-            PathEventArgs.JoinResource(Resultstream.InternalStream, endsnippet);
+            PdfTokenWriter.WriteText(Resultstream.InternalStream, endsnippet);
 
             var graph = new PdfFormXObject(Resultstream);
             #endregion

@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                string content = QueueList.ListMemory(GenerateEditor);
+                string content = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
                 if (content != "")
                 {
                     // The default appearance string is read from the end, so the last colour
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Annotations
             string fontName = "";
             double fontSize = 0.0;
 
-            string content = QueueList.ListMemory(GenerateEditor);
+            string content = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
             if (content != "")
             {
                 // Splitting on '/' as well as spaces turns "/Courier 12 Tf" into "Courier", "12",
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The font is set only when the name resolves to a font resource. Otherwise
                 // textFont keeps its previous value.
-                PdfCosDictionary resource = QueueList.CloseBitmap(GenerateEditor, fontName);
+                PdfCosDictionary resource = FormFieldHelper.FindFont(GenerateEditor, fontName);
                 if (resource != null)
                 {
                     textFont = PdfFont.SearchWindow(resource);
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Annotations
                 extGState["/Opacity"] = gstate;
                 resources[PdfNames.ExtGState] = extGState;
 
-                PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "/Opacity gs\r\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Opacity gs\r\n");
 
             }
 
@@ -581,9 +581,9 @@ namespace Mivoza.Pdf.Annotations
             // when there is no border colour or the width is 0, and they shrink the rectangle
             // given to SortGroup.
             var offsets = DrawBorder(appearance, false);
-            ProcessHelper.SortGroup(appearance.Graphics.CloseBitmap.InternalStream, offsets[0], offsets[1],
+            ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, offsets[0], offsets[1],
                 width - offsets[0] - offsets[2], height - offsets[1] - offsets[3], 0d);
-            ProcessHelper.QuoteOptions(appearance.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
             PdfColor interiorColor = InteriorColor;
             if (interiorColor != null)
             {
@@ -658,10 +658,10 @@ namespace Mivoza.Pdf.Annotations
 
             // The text is wrapped in a /Tx marked-content section inside a single BT/ET block. The
             // font and colour operators are set once, before the lines.
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\nBT\n");
             string appearanceState2 = BuildDefaultAppearance(usedFont, TextColor);
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, appearanceState2);
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, appearanceState2);
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "\n");
 
             List<string> lines = null;
             double offs = 0.0;
@@ -689,13 +689,13 @@ namespace Mivoza.Pdf.Annotations
                 // The left inset is twice the border width, but never less than 2 points, so text
                 // does not touch the edge when there is no border.
                 rotationOffset = Math.Max(offsets[0] * 2, 2.0d);
-                PathEventArgs.ListMemory(appearance.Graphics.CloseBitmap.InternalStream,
+                PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream,
                     new[] { rotationOffset - offsetFree, xPosition });
-                PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
                 // Trailing line breaks are removed so they are not encoded as glyphs.
                 byte[] content = usedFont.GeneratePartition(lines[j2].TrimEnd(new[] { '\r', '\n' }), false);
                 appearance.Graphics.CloseBitmap.InternalStream.Write(content, 0, content.Length);
-                PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
                 offsetFree = rotationOffset;
                 // After the first line, each line moves down by 1.2 times the font size. For
                 // example, a 12 pt font gives a 14.4 pt line step.
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Annotations
                 j2++;
             }
 
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\nEMC\n");
 
             // The stream is finished only after ET/EMC is written. Anything written after this
             // point would not be part of the appearance.
@@ -725,20 +725,20 @@ namespace Mivoza.Pdf.Annotations
 
                 // The path is inset by half the border width, so the whole stroke stays inside the
                 // box. For example, with width 2 the corners are at (1,1) and (w-1,h-1).
-                ProcessHelper.FindPage(target.Graphics.CloseBitmap.InternalStream, borderWidth / 2, borderWidth / 2);
-                ProcessHelper.RemoveFile(target.Graphics.CloseBitmap.InternalStream, width - (borderWidth / 2), borderWidth / 2);
-                ProcessHelper.RemoveFile(target.Graphics.CloseBitmap.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
-                ProcessHelper.RemoveFile(target.Graphics.CloseBitmap.InternalStream, borderWidth / 2, height - (borderWidth / 2));
+                ContentOperatorWriter.MoveTo(target.Graphics.CloseBitmap.InternalStream, borderWidth / 2, borderWidth / 2);
+                ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width - (borderWidth / 2), borderWidth / 2);
+                ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
+                ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, borderWidth / 2, height - (borderWidth / 2));
 
-                ProcessHelper.OpenVector(target.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.ClosePath(target.Graphics.CloseBitmap.InternalStream);
 
-                ProcessHelper.AllocateDockingPane(target.Graphics.CloseBitmap.InternalStream, borderColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetStrokeColorSpace(target.Graphics.CloseBitmap.InternalStream, borderColor.ColorSpace.BuildNetwork);
 
                 int controlLength = borderColor.SortQueue(doubleBuffer, 0);
-                ProcessHelper.QuoteBitmap(target.Graphics.CloseBitmap.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, controlLength);
+                ContentOperatorWriter.SetStrokeColor(target.Graphics.CloseBitmap.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, controlLength);
 
-                ProcessHelper.ProcessSymbol(target.Graphics.CloseBitmap.InternalStream, borderWidth);
-                ProcessHelper.QuoteReference(target.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetLineWidth(target.Graphics.CloseBitmap.InternalStream, borderWidth);
+                ContentOperatorWriter.Stroke(target.Graphics.CloseBitmap.InternalStream);
 
                 left = top = right = bottom = borderWidth;
 
@@ -754,19 +754,19 @@ namespace Mivoza.Pdf.Annotations
 
             // The fill covers the full box. It is drawn after the border, so it paints over the
             // inner half of the stroke.
-            ProcessHelper.FindPage(target.Graphics.CloseBitmap.InternalStream, 0, 0);
-            ProcessHelper.RemoveFile(target.Graphics.CloseBitmap.InternalStream, width, 0);
-            ProcessHelper.RemoveFile(target.Graphics.CloseBitmap.InternalStream, width, height);
-            ProcessHelper.RemoveFile(target.Graphics.CloseBitmap.InternalStream, 0, height);
+            ContentOperatorWriter.MoveTo(target.Graphics.CloseBitmap.InternalStream, 0, 0);
+            ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width, 0);
+            ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width, height);
+            ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, 0, height);
 
-            ProcessHelper.OpenVector(target.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.ClosePath(target.Graphics.CloseBitmap.InternalStream);
 
-            ProcessHelper.AttachProject(target.Graphics.CloseBitmap.InternalStream, color.ColorSpace.BuildNetwork);
+            ContentOperatorWriter.SetFillColorSpace(target.Graphics.CloseBitmap.InternalStream, color.ColorSpace.BuildNetwork);
 
             int controlLength = color.SortQueue(doubleBuffer, 0);
-            ProcessHelper.ConnectBuilder(target.Graphics.CloseBitmap.InternalStream, color.ColorSpace, doubleBuffer, 0, controlLength);
+            ContentOperatorWriter.SetFillColor(target.Graphics.CloseBitmap.InternalStream, color.ColorSpace, doubleBuffer, 0, controlLength);
 
-            ProcessHelper.ReduceForm(target.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Fill(target.Graphics.CloseBitmap.InternalStream);
         }
     }
 }

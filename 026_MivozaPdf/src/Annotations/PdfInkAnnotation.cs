@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.Annotations
 			appearanceStream[PdfNames.Resources] = resources;
 
 			appearanceStream.InternalStream = new PdfBlockStream();
-			NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, opacityDefinition);
+			NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, opacityDefinition);
 
 			PdfStandardRectangle rect = InsertProcess;
 			double w = rect.Width;
@@ -390,14 +390,14 @@ namespace Mivoza.Pdf.Annotations
 				double sx = rect.Width / w;
 				double sy = rect.Height / h;
 
-				NetStandard.PathEventArgs.ListMemory(appearanceStream.InternalStream, new double[] { sy, 0, 0, sx });
-				NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "0 0 cm\n");
+				NetStandard.PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { sy, 0, 0, sx });
+				NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "0 0 cm\n");
 			}
 
 			double[] bbox = new double[] { 0, 0, w, h };
 			appearanceStream[PdfNames.BBox] = new PdfCosArray(bbox);
 			// The form matrix comes from the bounding box and the rotation.
-			double[] matrix = ProcessHelper.ListMemory(bbox, rotate);
+			double[] matrix = ContentOperatorWriter.AppearanceMatrix(bbox, rotate);
 			appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
             double border_width = InkWidth;
@@ -406,14 +406,14 @@ namespace Mivoza.Pdf.Annotations
 			if (InkColor != null && border_width > 0)
 			{
                 int length = InkColor.SortQueue(doubleBuffer, 0);
-                NetStandard.PathEventArgs.AllocateNode(appearanceStream.InternalStream, doubleBuffer, 0, length, true);
+                NetStandard.PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, length, true);
 
-				NetStandard.PathEventArgs.ListMemory(appearanceStream.InternalStream, new double[] { border_width });
-				NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "w\n");
+				NetStandard.PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { border_width });
+				NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "w\n");
 
 				// Round line joins and caps (1 j 1 J) give freehand strokes smooth corners and
 				// ends.
-				NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "1 j 1 J\n");
+				NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "1 j 1 J\n");
 
 				PdfCosArray ink_list = GenerateEditor[PdfNames.InkList] as PdfCosArray;
 				if (ink_list != null)
@@ -433,8 +433,8 @@ namespace Mivoza.Pdf.Annotations
                                 // 80) with LLX 95 and LLY 55 is drawn at (25, 25).
                                 double x0 = points[0] - rect.LLX;
                                 double y0 = points[1] - rect.LLY;
-                                NetStandard.PathEventArgs.ListMemory(appearanceStream.InternalStream, new double[] { x0, y0 });
-								NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "m\n");
+                                NetStandard.PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { x0, y0 });
+								NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "m\n");
 							}
 							
 							// Stepping by 2 reads points[pointIndex + 1], so an odd count of
@@ -443,14 +443,14 @@ namespace Mivoza.Pdf.Annotations
 							{
 								double x = points[pointIndex] - rect.LLX;
 								double y = points[pointIndex + 1] - rect.LLY;
-								NetStandard.PathEventArgs.ListMemory(appearanceStream.InternalStream, new double[] { x, y });
-								NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "l\n");
+								NetStandard.PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { x, y });
+								NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "l\n");
 							}
 
 							// A stroke is stroked only if it holds at least two points (four
 							// numbers). A single point only gets a move and is never painted.
 							if(points.Length > 3)
-								NetStandard.PathEventArgs.JoinResource(appearanceStream.InternalStream, "S\n");
+								NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "S\n");
 						}
 					}
 				}

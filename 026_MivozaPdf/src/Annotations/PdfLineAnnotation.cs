@@ -553,7 +553,7 @@ namespace Mivoza.Pdf.Annotations
 			pdfAnnotationAppearanceFormStream[PdfNames.Resources] = resourcesDictionary;
 
 			pdfAnnotationAppearanceFormStream.InternalStream = new PdfBlockStream();
-			PathEventArgs.JoinResource(pdfAnnotationAppearanceFormStream.InternalStream, lContent);
+			PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, lContent);
 
 			PdfStandardRectangle rectangle = InsertProcess;
 
@@ -572,8 +572,8 @@ namespace Mivoza.Pdf.Annotations
 				double scaleWidth = rectangle.Width / width;
 				double scaleHeight = rectangle.Height / height;
 
-				PathEventArgs.ListMemory(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { scaleHeight, 0, 0, scaleWidth });
-				PathEventArgs.JoinResource(pdfAnnotationAppearanceFormStream.InternalStream, "0 0 cm\n");
+				PdfTokenWriter.WriteNumbers(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { scaleHeight, 0, 0, scaleWidth });
+				PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, "0 0 cm\n");
 			}
 
 			double[] rectangleArray = new double[] { 0, 0, width, height };
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The form matrix is derived from the BBox and the rotation so the appearance lines up
 			// with the rotated page.
-			double[] matrix = ProcessHelper.ListMemory(rectangleArray, rotation);
+			double[] matrix = ContentOperatorWriter.AppearanceMatrix(rectangleArray, rotation);
 			pdfAnnotationAppearanceFormStream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			double width1 = LineWidth;
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Annotations
 			if (LineColor != null && width1 > 0)
 			{
 				int count = LineColor.SortQueue(doubleBuffer, 0);
-				PathEventArgs.AllocateNode(pdfAnnotationAppearanceFormStream.InternalStream, doubleBuffer, 0, count, true);
+				PdfTokenWriter.WriteColor(pdfAnnotationAppearanceFormStream.InternalStream, doubleBuffer, 0, count, true);
 				// The stroke sets 2 and the interior adds 1, so both together give 3. An interior
 				// colour alone gives 1.
 				paintId = 2;
@@ -604,14 +604,14 @@ namespace Mivoza.Pdf.Annotations
 			if (InteriorColor != null)
 			{
 				int count = InteriorColor.SortQueue(doubleBuffer, 0);
-				PathEventArgs.AllocateNode(pdfAnnotationAppearanceFormStream.InternalStream, doubleBuffer, 0, count, false);
+				PdfTokenWriter.WriteColor(pdfAnnotationAppearanceFormStream.InternalStream, doubleBuffer, 0, count, false);
 				paintId++;
 			}
 
 			if (width1 > 0)
 			{
-				PathEventArgs.ListMemory(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { width1 });
-				PathEventArgs.JoinResource(pdfAnnotationAppearanceFormStream.InternalStream, "w\n");
+				PdfTokenWriter.WriteNumbers(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { width1 });
+				PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, "w\n");
 			}
 
 			PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
@@ -636,10 +636,10 @@ namespace Mivoza.Pdf.Annotations
 					PdfPoint start = DrawStartSymbol(pdfAnnotationAppearanceFormStream.InternalStream, prevPoint, newPoint);
 					PdfPoint end = DrawEndSymbol(pdfAnnotationAppearanceFormStream.InternalStream, prevPoint, newPoint);
 
-					PathEventArgs.ListMemory(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { start.X, start.Y });
-					PathEventArgs.JoinResource(pdfAnnotationAppearanceFormStream.InternalStream, "m\n");
-					PathEventArgs.ListMemory(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { end.X, end.Y });
-					PathEventArgs.JoinResource(pdfAnnotationAppearanceFormStream.InternalStream, "l " + paintCommand[paintId] + "\n");
+					PdfTokenWriter.WriteNumbers(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { start.X, start.Y });
+					PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, "m\n");
+					PdfTokenWriter.WriteNumbers(pdfAnnotationAppearanceFormStream.InternalStream, new double[] { end.X, end.Y });
+					PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, "l " + paintCommand[paintId] + "\n");
 				}
 			}
 
@@ -751,15 +751,15 @@ namespace Mivoza.Pdf.Annotations
 			double x3 = x1 + len / 2 * Math.Sin(angle);
 			double y3 = y1 + len / 2 * Math.Cos(angle);
 
-			PathEventArgs.ListMemory(stream, new double[] { x2, y2 });
-			PathEventArgs.JoinResource(stream, "m ");
-			PathEventArgs.ListMemory(stream, new double[] { point.X, point.Y });
-			PathEventArgs.JoinResource(stream, "l ");
-			PathEventArgs.ListMemory(stream, new double[] { x3, y3 });
-			PathEventArgs.JoinResource(stream, "l ");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x2, y2 });
+			PdfTokenWriter.WriteText(stream, "m ");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { point.X, point.Y });
+			PdfTokenWriter.WriteText(stream, "l ");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { x3, y3 });
+			PdfTokenWriter.WriteText(stream, "l ");
 			if (!open)
 			{
-				PathEventArgs.JoinResource(stream, "h ");
+				PdfTokenWriter.WriteText(stream, "h ");
 			}
 
 			// A closed arrow's head is a filled triangle, so the line only has to reach its base
@@ -794,16 +794,16 @@ namespace Mivoza.Pdf.Annotations
 			// so the path is a closed circle of radius r around the line end.
 			const double alpa = 0.552299976348877;
 
-			PathEventArgs.ListMemory(stream, new double[] { point.X + r, point.Y });
-			PathEventArgs.JoinResource(stream, "m\n");
-			PathEventArgs.ListMemory(stream, new double[] { point.X + r, point.Y + r * alpa, point.X + r * alpa, point.Y + r, point.X, point.Y + r });
-			PathEventArgs.JoinResource(stream, "c\n");
-			PathEventArgs.ListMemory(stream, new double[] { point.X - r * alpa, point.Y + r, point.X - r, point.Y + r * alpa, point.X - r, point.Y });
-			PathEventArgs.JoinResource(stream, "c\n");
-			PathEventArgs.ListMemory(stream, new double[] { point.X - r, point.Y - r * alpa, point.X - r * alpa, point.Y - r, point.X, point.Y - r });
-			PathEventArgs.JoinResource(stream, "c\n");
-			PathEventArgs.ListMemory(stream, new double[] { point.X + r * alpa, point.Y - r, point.X + r, point.Y - r * alpa, point.X + r, point.Y });
-			PathEventArgs.JoinResource(stream, "c\n");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { point.X + r, point.Y });
+			PdfTokenWriter.WriteText(stream, "m\n");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { point.X + r, point.Y + r * alpa, point.X + r * alpa, point.Y + r, point.X, point.Y + r });
+			PdfTokenWriter.WriteText(stream, "c\n");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { point.X - r * alpa, point.Y + r, point.X - r, point.Y + r * alpa, point.X - r, point.Y });
+			PdfTokenWriter.WriteText(stream, "c\n");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { point.X - r, point.Y - r * alpa, point.X - r * alpa, point.Y - r, point.X, point.Y - r });
+			PdfTokenWriter.WriteText(stream, "c\n");
+			PdfTokenWriter.WriteNumbers(stream, new double[] { point.X + r * alpa, point.Y - r, point.X + r, point.Y - r * alpa, point.X + r, point.Y });
+			PdfTokenWriter.WriteText(stream, "c\n");
 
 			return new PdfPoint(x1, y1);
 		}

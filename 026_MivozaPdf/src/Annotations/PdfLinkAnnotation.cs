@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 
             stream[PdfNames.BBox] = new PdfCosArray(BBox);
 
-            double[] matrixArray = ProcessHelper.ListMemory(BBox, f);
+            double[] matrixArray = ContentOperatorWriter.AppearanceMatrix(BBox, f);
 
             stream[PdfNames.Matrix] = new PdfCosArray(matrixArray);
 
@@ -310,18 +310,18 @@ namespace Mivoza.Pdf.Annotations
             {
                 int index = border_color.SortQueue(doubleBuffer, 0);
 
-                PathEventArgs.AllocateNode(stream.InternalStream, doubleBuffer, 0, index, true);
-                PathEventArgs.ListMemory((Stream)stream.InternalStream, new double[] { border_w });
-                PathEventArgs.JoinResource(stream.InternalStream, "w\n");
+                PdfTokenWriter.WriteColor(stream.InternalStream, doubleBuffer, 0, index, true);
+                PdfTokenWriter.WriteNumbers((Stream)stream.InternalStream, new double[] { border_w });
+                PdfTokenWriter.WriteText(stream.InternalStream, "w\n");
 
                 if (style == PdfAnnotationBorderStyle.Underline)
                 {
                     // The underline is drawn half a width above the bottom so the whole stroke
                     // stays inside the box.
-                    PathEventArgs.ListMemory((Stream)stream.InternalStream, new double[] { 0, border_w / 2 });
-                    PathEventArgs.JoinResource(stream.InternalStream, " m ");
-                    PathEventArgs.ListMemory((Stream)stream.InternalStream, new double[] { w, border_w / 2 });
-                    PathEventArgs.JoinResource(stream.InternalStream, " l S\n");
+                    PdfTokenWriter.WriteNumbers((Stream)stream.InternalStream, new double[] { 0, border_w / 2 });
+                    PdfTokenWriter.WriteText(stream.InternalStream, " m ");
+                    PdfTokenWriter.WriteNumbers((Stream)stream.InternalStream, new double[] { w, border_w / 2 });
+                    PdfTokenWriter.WriteText(stream.InternalStream, " l S\n");
                 }
                 else
                 {
@@ -333,15 +333,15 @@ namespace Mivoza.Pdf.Annotations
                             dashPattern = new double[] { 3, 3 };
                         }
 
-                        PathEventArgs.JoinResource(stream.InternalStream, "[");
-                        PathEventArgs.ListMemory((Stream)stream.InternalStream, dashPattern);
-                        PathEventArgs.JoinResource(stream.InternalStream, "] 0 d\n");
+                        PdfTokenWriter.WriteText(stream.InternalStream, "[");
+                        PdfTokenWriter.WriteNumbers((Stream)stream.InternalStream, dashPattern);
+                        PdfTokenWriter.WriteText(stream.InternalStream, "] 0 d\n");
                     }
 
                     // The rectangle is inset by half the width on each side; width 2 in a 100x20
                     // box gives "1 1 98 18 re".
-                    PathEventArgs.ListMemory((Stream)stream.InternalStream, new double[] { border_w / 2, border_w / 2, w - border_w, h - border_w });
-                    PathEventArgs.JoinResource(stream.InternalStream, " re S\n");
+                    PdfTokenWriter.WriteNumbers((Stream)stream.InternalStream, new double[] { border_w / 2, border_w / 2, w - border_w, h - border_w });
+                    PdfTokenWriter.WriteText(stream.InternalStream, " re S\n");
                 }
             }
 

@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
 			double[] boundingBox = new double[] { 0.0d, 0.0d, width, height };
 			_as[PdfNames.BBox] = new PdfCosArray(boundingBox);
 
-			double[] transformationMatrix = ProcessHelper.ListMemory(boundingBox, rotation);
+			double[] transformationMatrix = ContentOperatorWriter.AppearanceMatrix(boundingBox, rotation);
 			_as[PdfNames.Matrix] = new PdfCosArray(transformationMatrix);
 
 			#endregion // Write form dimensions

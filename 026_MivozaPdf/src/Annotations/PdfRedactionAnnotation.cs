@@ -270,10 +270,10 @@ namespace Mivoza.Pdf.Annotations
                 0.0, 0.0, width, height
             };
             normalAppearance[PdfNames.BBox] = new PdfCosArray(bbox);
-            var matrix = ProcessHelper.ListMemory(bbox, rotation);
+            var matrix = ContentOperatorWriter.AppearanceMatrix(bbox, rotation);
             normalAppearance[PdfNames.Matrix] = new PdfCosArray(matrix);
             normalAppearance.InternalStream = new PdfBlockStream();
-            PathEventArgs.JoinResource(normalAppearance.InternalStream, opacityOperator);
+            PdfTokenWriter.WriteText(normalAppearance.InternalStream, opacityOperator);
             var borderWidth = BorderWidth;
             var operators = new string[]
             {
@@ -287,20 +287,20 @@ namespace Mivoza.Pdf.Annotations
             if (this.BorderColor != null && borderWidth > 0.0)
             {
                 colorCount = this.BorderColor.SortQueue(doubleBuffer, 0);
-                PathEventArgs.AllocateNode(normalAppearance.InternalStream, doubleBuffer, 0, colorCount, true);
+                PdfTokenWriter.WriteColor(normalAppearance.InternalStream, doubleBuffer, 0, colorCount, true);
                 operatorIndex = 2;
             }
             if (borderWidth > 0.0)
             {
-                PathEventArgs.ListMemory(normalAppearance.InternalStream, new double[] { borderWidth });
-                PathEventArgs.JoinResource(normalAppearance.InternalStream, "w\n");
+                PdfTokenWriter.WriteNumbers(normalAppearance.InternalStream, new double[] { borderWidth });
+                PdfTokenWriter.WriteText(normalAppearance.InternalStream, "w\n");
             }
             // The rectangle is inset by half the border width so the stroke stays inside the box.
             // A width of 2 on a 100 by 40 box draws re at 1 1 98 38.
-            PathEventArgs.ListMemory(normalAppearance.InternalStream,
+            PdfTokenWriter.WriteNumbers(normalAppearance.InternalStream,
                 new double[] { borderWidth / 2.0, borderWidth / 2.0, width - borderWidth, height - borderWidth });
-            PathEventArgs.JoinResource(normalAppearance.InternalStream, "re\n");
-            PathEventArgs.JoinResource(normalAppearance.InternalStream, operators[operatorIndex] + "\n");
+            PdfTokenWriter.WriteText(normalAppearance.InternalStream, "re\n");
+            PdfTokenWriter.WriteText(normalAppearance.InternalStream, operators[operatorIndex] + "\n");
             normalAppearance.InternalStream = Core.Filters.Filter.ExitActivity(normalAppearance.InternalStream);
             normalAppearance[PdfNames.Filter] = PdfNames.FlateDecode;
             var appearanceDictionary = new PdfCosDictionary();
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
             }
             double[] bboxCoordinates = new double[] { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(bboxCoordinates);
-            double[] mtxCoordinates = ProcessHelper.ListMemory(bboxCoordinates, rotation);
+            double[] mtxCoordinates = ContentOperatorWriter.AppearanceMatrix(bboxCoordinates, rotation);
             stream[PdfNames.Matrix] = new PdfCosArray(mtxCoordinates);
 
             stream.InternalStream = new PdfBlockStream();
@@ -357,9 +357,9 @@ namespace Mivoza.Pdf.Annotations
                 // The cm scales the overlay form to the box. A 50 by 20 form in a 100 by 40 box
                 // scales by 2 on each axis. A form with zero width or height gives an infinite
                 // factor.
-                PathEventArgs.ListMemory(stream.InternalStream, new double[] { width / overlayAppearance.Width, 0, 0, height / overlayAppearance.Height, 0, 0 });
+                PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[] { width / overlayAppearance.Width, 0, 0, height / overlayAppearance.Height, 0, 0 });
 
-                PathEventArgs.JoinResource(stream.InternalStream, " cm\n/OverlayAppearance Do");
+                PdfTokenWriter.WriteText(stream.InternalStream, " cm\n/OverlayAppearance Do");
             }
             else
             {
@@ -370,14 +370,14 @@ namespace Mivoza.Pdf.Annotations
                 if (OverlayInteriorColor != null)
                 {
                     int fillColorStart = OverlayInteriorColor.SortQueue(doubleBuffer, 0);
-                    PathEventArgs.AllocateNode(stream.InternalStream, doubleBuffer, 0, fillColorStart, false);
+                    PdfTokenWriter.WriteColor(stream.InternalStream, doubleBuffer, 0, fillColorStart, false);
                     // Goes from 0 to 1, selecting "f", so only a fill is painted and no border is
                     // drawn.
                     operatorIndex++;
                 }
-                PathEventArgs.ListMemory(stream.InternalStream, new double[] { offset / 2, offset / 2, width - offset, height - offset });
-                PathEventArgs.JoinResource(stream.InternalStream, "re\n");
-                PathEventArgs.JoinResource(stream.InternalStream, operators[operatorIndex] + "\n");
+                PdfTokenWriter.WriteNumbers(stream.InternalStream, new double[] { offset / 2, offset / 2, width - offset, height - offset });
+                PdfTokenWriter.WriteText(stream.InternalStream, "re\n");
+                PdfTokenWriter.WriteText(stream.InternalStream, operators[operatorIndex] + "\n");
             }
 
             stream.InternalStream = Core.Filters.Filter.ExitActivity(stream.InternalStream);

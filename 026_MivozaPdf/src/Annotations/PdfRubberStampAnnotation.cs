@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The stored name keeps its leading slash; it is stripped and decoded here. When
 				// /Name is absent the fallback "/" gives an empty string.
-				return ServerType.BatchBuildClient(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
+				return PdfSyntaxHelper.UnescapeName(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						GenerateEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + ServerType.CloneBuilder(value));
+						GenerateEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 			appearance_stream[PdfNames.Resources] = resources;
 			appearance_stream.InternalStream = new PdfBlockStream();
-			PathEventArgs.JoinResource(appearance_stream.InternalStream, opacity_operator);
+			PdfTokenWriter.WriteText(appearance_stream.InternalStream, opacity_operator);
 
 			double[] rect = this.InsertProcess.ToArray();
 			// The bounding box keeps the rectangle's size at the origin. Abs allows corners stored
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
 				bbox[3] = temp;
 			}
 			appearance_stream[PdfNames.BBox] = new PdfCosArray(bbox);
-			double[] matrix = ProcessHelper.ListMemory(bbox, Rotation);
+			double[] matrix = ContentOperatorWriter.AppearanceMatrix(bbox, Rotation);
 			appearance_stream[PdfNames.Matrix] = new PdfCosArray(matrix);
 
 			// With no color, only the opacity operator is written: no frame, no text, and the
@@ -251,21 +251,21 @@ namespace Mivoza.Pdf.Annotations
 			if (this.Color != null)
 			{
 				int component_count = this.Color.SortQueue(doubleBuffer, 0);
-				ProcessHelper.AllocateDockingPane(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
-				ProcessHelper.QuoteBitmap(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
-				ProcessHelper.AttachProject(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
-				ProcessHelper.ConnectBuilder(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
-				ProcessHelper.ProcessSymbol(appearance_stream.InternalStream, 1);
+				ContentOperatorWriter.SetStrokeColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
+				ContentOperatorWriter.SetStrokeColor(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
+				ContentOperatorWriter.SetFillColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
+				ContentOperatorWriter.SetFillColor(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
+				ContentOperatorWriter.SetLineWidth(appearance_stream.InternalStream, 1);
 				// The rounded frame is inset by one unit on each side, so the one-unit stroke
 				// stays inside the box.
-				ProcessHelper.RemoveContext(appearance_stream.InternalStream, 1, 1, bbox[2] - 2, bbox[3] - 2, 5, 5, 0);
-				ProcessHelper.QuoteReference(appearance_stream.InternalStream);
+				ContentOperatorWriter.RoundedRectangle(appearance_stream.InternalStream, 1, 1, bbox[2] - 2, bbox[3] - 2, 5, 5, 0);
+				ContentOperatorWriter.Stroke(appearance_stream.InternalStream);
 				// This flips the y axis and moves the origin up by 10, the font size, before the
 				// text is placed.
-				ProcessHelper.RebuildTextFile(appearance_stream.InternalStream, 1, 0, 0, -1, 0, 10);
+				ContentOperatorWriter.ConcatMatrix(appearance_stream.InternalStream, 1, 0, 0, -1, 0, 10);
 				// The text is drawn 4 units from the left and stretched to the box width minus 8,
 				// which leaves a 4-unit margin on each side, and to the full box height.
-				ProcessHelper.HideOptions(appearance_stream.InternalStream, "/StampText", 4, 0, form_xobject.Width, form_xobject.Height, 0, (bbox[2] - 8) / form_xobject.Width, bbox[3] / form_xobject.Height, 1, 1, false);
+				ContentOperatorWriter.DrawXObject(appearance_stream.InternalStream, "/StampText", 4, 0, form_xobject.Width, form_xobject.Height, 0, (bbox[2] - 8) / form_xobject.Width, bbox[3] / form_xobject.Height, 1, 1, false);
 				// The filter entry is set only after the stream has been encoded, so the two
 				// always match.
 				appearance_stream.InternalStream = Filter.FlateEncode(appearance_stream.InternalStream);

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return ServerType.BatchBuildClient( GenerateEditor.AllocateControl( "/Name", "/" ).Substring( 1 ) );
+                return PdfSyntaxHelper.UnescapeName( GenerateEditor.AllocateControl( "/Name", "/" ).Substring( 1 ) );
             }
 
             set
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
                     return;
 
                 // Names accepted by AllocateNode are written as given and the appearance is
-                // refreshed. Other names go through ServerType.CloneBuilder first, and the
+                // refreshed. Other names go through PdfSyntaxHelper.CloneBuilder first, and the
                 // appearance is not refreshed.
                 if( PdfTextAnnotationName.AllocateNode( value ) )
                 {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    GenerateEditor[PdfNames.Name] = new PdfCosName( "/" + ServerType.CloneBuilder( value ) );
+                    GenerateEditor[PdfNames.Name] = new PdfCosName( "/" + PdfSyntaxHelper.EscapeName( value ) );
                 }
             }
         }

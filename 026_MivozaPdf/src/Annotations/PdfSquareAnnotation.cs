@@ -187,11 +187,11 @@ namespace Mivoza.Pdf.Annotations
 
             // The Matrix is derived from the BBox and the rotation, so the form is turned back
             // into the rectangle.
-            double[] matrix = NetStandard.ProcessHelper.ListMemory( bbox, rot );
+            double[] matrix = NetStandard.ContentOperatorWriter.AppearanceMatrix( bbox, rot );
             ds[PdfNames.Matrix] = new PdfCosArray( matrix );
 
             ds.InternalStream = new PdfBlockStream();
-            NetStandard.PathEventArgs.JoinResource( ds.InternalStream, extState );
+            NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, extState );
 
             // The index is 2 when stroking plus 1 when filling. So 0 draws nothing, 1 is f, 2 is
             // S, and 3 is B (fill and stroke).
@@ -215,22 +215,22 @@ namespace Mivoza.Pdf.Annotations
             if( lineColor != null && borderWidth > 0 )
             {
                 int strokeWriteLength = lineColor.SortQueue( doubleBuffer, 0 );
-                NetStandard.PathEventArgs.AllocateNode( ds.InternalStream, doubleBuffer, 0, strokeWriteLength, true );
+                NetStandard.PdfTokenWriter.WriteColor( ds.InternalStream, doubleBuffer, 0, strokeWriteLength, true );
                 shapeType += 2;
             }
 
             if( InteriorColor != null )
             {
                 int fillWriteLength = InteriorColor.SortQueue( doubleBuffer, 0 );
-                NetStandard.PathEventArgs.AllocateNode( ds.InternalStream, doubleBuffer, 0, fillWriteLength, false );
+                NetStandard.PdfTokenWriter.WriteColor( ds.InternalStream, doubleBuffer, 0, fillWriteLength, false );
                 shapeType++;
             }
 
             if( borderWidth > 0 )
             {
                 // set 'w'
-                NetStandard.PathEventArgs.ListMemory( ds.InternalStream, new double[] { borderWidth } );
-                NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "w\n" );
+                NetStandard.PdfTokenWriter.WriteNumbers( ds.InternalStream, new double[] { borderWidth } );
+                NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, "w\n" );
             }
 
             // A dashed border with no pattern defaults to 3 units on and 3 off.
@@ -241,9 +241,9 @@ namespace Mivoza.Pdf.Annotations
                     borderDashPattern = new double[] { 3, 3 };
                 }
 
-                NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "[" );
-                NetStandard.PathEventArgs.ListMemory( ds.InternalStream, borderDashPattern );
-                NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "] 0 d\n" );
+                NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, "[" );
+                NetStandard.PdfTokenWriter.WriteNumbers( ds.InternalStream, borderDashPattern );
+                NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, "] 0 d\n" );
             }
 
             // The rectangle is inset by half the border width so the stroke stays inside the BBox.
@@ -253,9 +253,9 @@ namespace Mivoza.Pdf.Annotations
             double w = width - borderWidth;
             double h = height - borderWidth;
 
-            NetStandard.PathEventArgs.ListMemory( ds.InternalStream, new double[] { x, y, w, h } );
-            NetStandard.PathEventArgs.JoinResource( ds.InternalStream, "re\n" );
-            NetStandard.PathEventArgs.JoinResource( ds.InternalStream, fillOrStroke[shapeType] + "\n" );
+            NetStandard.PdfTokenWriter.WriteNumbers( ds.InternalStream, new double[] { x, y, w, h } );
+            NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, "re\n" );
+            NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, fillOrStroke[shapeType] + "\n" );
 
             // Compression happens only after every operator is written, and /Filter must match it.
             ds.InternalStream = Filter.ExitActivity( ds.InternalStream );

@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The default "/" makes Substring(1) give an empty string when no Name entry
 				// exists, not throw.
-				return ServerType.BatchBuildClient(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
+				return PdfSyntaxHelper.UnescapeName(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -206,7 +206,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						GenerateEditor[PdfNames.Name] = new PdfCosName("/" + ServerType.CloneBuilder(value));
+						GenerateEditor[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -500,19 +500,19 @@ namespace Mivoza.Pdf.Annotations
 			apStream.InternalStream = new PdfBlockStream();
 
 			/* add opacity state */
-			PathEventArgs.JoinResource(apStream.InternalStream, extGStateCorpus);
+			PdfTokenWriter.WriteText(apStream.InternalStream, extGStateCorpus);
 
 			/* add pen ( outline color )*/
 			int outCount = OutlineColor.SortQueue(doubleBuffer, 0);
 			// The outline colour is written first with the flag set to true and the interior
 			// colour after it with false. The icon fragments then use both.
-			PathEventArgs.AllocateNode(apStream.InternalStream, doubleBuffer, 0, outCount, true);
+			PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, outCount, true);
 
 			/* add interior color */
 			if (InteriorColor != null)
 			{
 				outCount = InteriorColor.SortQueue(doubleBuffer, 0);
-				PathEventArgs.AllocateNode(apStream.InternalStream, doubleBuffer, 0, outCount, false);
+				PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, outCount, false);
 			}
 
 			// An icon name matched by no case draws no shape, so the stream holds only opacity and
@@ -521,79 +521,79 @@ namespace Mivoza.Pdf.Annotations
 			{
 				case "Check":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, checkIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, checkIconContent);
 						break;
 					}
 				case "Circle":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, circleIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, circleIconContent);
 						break;
 					}
 				// Both spellings map to the same icon.
 				case "Comment":
 				case "Comments":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, commentIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, commentIconContent);
 						break;
 					}
 				case "Cross":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, crossIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, crossIconContent);
 						break;
 					}
 				case "Help":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, helpIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, helpIconContent);
 						break;
 					}
 				case "Insert":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, insertIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, insertIconContent);
 						break;
 					}
 				case "Key":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, keyIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, keyIconContent);
 						break;
 					}
 				case "NewParagraph":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, newParagraphIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, newParagraphIconContent);
 						break;
 					}
 				case "Note":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, noteIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, noteIconContent);
 						break;
 					}
 				case "Paragraph":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, paragraphIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, paragraphIconContent);
 						break;
 					}
 				case "RightArrow":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, rightArrowIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, rightArrowIconContent);
 						break;
 					}
 				case "RightPointer":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, rightPointerIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, rightPointerIconContent);
 						break;
 					}
 				case "Star":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, starIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, starIconContent);
 						break;
 					}
 				case "UpArrow":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, upArrowIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, upArrowIconContent);
 						break;
 					}
 				case "UpLeftArrow":
 					{
-						PathEventArgs.JoinResource(apStream.InternalStream, upLeftArrowIconContent);
+						PdfTokenWriter.WriteText(apStream.InternalStream, upLeftArrowIconContent);
 						break;
 					}
 			}

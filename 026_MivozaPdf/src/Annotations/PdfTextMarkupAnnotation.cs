@@ -284,12 +284,12 @@ namespace Mivoza.Pdf.Annotations
             Double[] bboxValues = new Double[] { 0, 0, width, height };
             stream[PdfNames.BBox] = new PdfCosArray(bboxValues);
 
-            Double[] matrixValues = ProcessHelper.ListMemory(bboxValues, rotation);
+            Double[] matrixValues = ContentOperatorWriter.AppearanceMatrix(bboxValues, rotation);
             stream[PdfNames.Matrix] = new PdfCosArray(matrixValues);
 
             PdfBlockStream contentStream = new PdfBlockStream();
             stream.InternalStream = contentStream;
-            PathEventArgs.JoinResource(contentStream, contentPrefix);
+            PdfTokenWriter.WriteText(contentStream, contentPrefix);
             PdfColor color = TextMarkupColor;
 
             PdfCosArray quadPoints = GenerateEditor[PdfNames.QuadPoints] as PdfCosArray;
@@ -319,62 +319,62 @@ namespace Mivoza.Pdf.Annotations
                 {
                     case PdfTextMarkupAnnotationType.Highlight:
                         {
-                            PathEventArgs.AllocateNode(contentStream, doubleBuffer, 0, fillEnd, false);
+                            PdfTokenWriter.WriteColor(contentStream, doubleBuffer, 0, fillEnd, false);
                             if (pointCount > 0)
                             {
                                 for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
                                 {
                                     Int32 baseIndex = pointIndex * 8;
                                     //"m x y l h f"
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { (points[baseIndex] - left), (points[baseIndex + 1] - bottom) });
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (points[baseIndex] - left), (points[baseIndex + 1] - bottom) });
                                     // The corners are visited as 0, 1, 3, 2 so the path runs
                                     // around the edge of the quadrilateral instead of crossing
                                     // itself.
-                                    PathEventArgs.JoinResource(contentStream, "m ");
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { (points[baseIndex + 2] - left), (points[baseIndex + 3] - bottom) });
-                                    PathEventArgs.JoinResource(contentStream, "l ");
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { (points[baseIndex + 6] - left), (points[baseIndex + 7] - bottom) });
-                                    PathEventArgs.JoinResource(contentStream, "l ");
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { (points[baseIndex + 4] - left), (points[baseIndex + 5] - bottom) });
-                                    PathEventArgs.JoinResource(contentStream, "l h f\r\n");
+                                    PdfTokenWriter.WriteText(contentStream, "m ");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (points[baseIndex + 2] - left), (points[baseIndex + 3] - bottom) });
+                                    PdfTokenWriter.WriteText(contentStream, "l ");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (points[baseIndex + 6] - left), (points[baseIndex + 7] - bottom) });
+                                    PdfTokenWriter.WriteText(contentStream, "l ");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (points[baseIndex + 4] - left), (points[baseIndex + 5] - bottom) });
+                                    PdfTokenWriter.WriteText(contentStream, "l h f\r\n");
                                 }
                             }
                             else
                             {
                                 // With no quad points the whole box is filled.
-                                PathEventArgs.JoinResource(contentStream, "0 0 ");
-                                PathEventArgs.ListMemory(contentStream, new[] { width, height });
-                                PathEventArgs.JoinResource(contentStream, "re f");
+                                PdfTokenWriter.WriteText(contentStream, "0 0 ");
+                                PdfTokenWriter.WriteNumbers(contentStream, new[] { width, height });
+                                PdfTokenWriter.WriteText(contentStream, "re f");
                             }
                             break;
                         }
                     case PdfTextMarkupAnnotationType.Underline:
                         {
-                            PathEventArgs.JoinResource(contentStream, "1 w ");
-                            PathEventArgs.AllocateNode(contentStream, doubleBuffer, 0, fillEnd, true);
+                            PdfTokenWriter.WriteText(contentStream, "1 w ");
+                            PdfTokenWriter.WriteColor(contentStream, doubleBuffer, 0, fillEnd, true);
                             if (pointCount > 0)
                             {
                                 for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
                                 {
                                     Int32 baseIndex = pointIndex * 8;
                                     //"m x y l S"
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { (points[baseIndex + 4] - left), ((points[baseIndex + 5] - bottom) + 0.5) });
-                                    PathEventArgs.JoinResource(contentStream, "m ");
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { (points[baseIndex + 6] - left), ((points[baseIndex + 7] - bottom) + 0.5) });
-                                    PathEventArgs.JoinResource(contentStream, "l S\r\n");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (points[baseIndex + 4] - left), ((points[baseIndex + 5] - bottom) + 0.5) });
+                                    PdfTokenWriter.WriteText(contentStream, "m ");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (points[baseIndex + 6] - left), ((points[baseIndex + 7] - bottom) + 0.5) });
+                                    PdfTokenWriter.WriteText(contentStream, "l S\r\n");
                                 }
                             }
                             else
                             {
-                                PathEventArgs.JoinResource(contentStream, "0 0.5 m ");
-                                PathEventArgs.ListMemory(contentStream, new[] { width });
-                                PathEventArgs.JoinResource(contentStream, "0.5 l S");
+                                PdfTokenWriter.WriteText(contentStream, "0 0.5 m ");
+                                PdfTokenWriter.WriteNumbers(contentStream, new[] { width });
+                                PdfTokenWriter.WriteText(contentStream, "0.5 l S");
                             }
                             break;
                         }
                     case PdfTextMarkupAnnotationType.StrikeOut:
                         {
-                            PathEventArgs.AllocateNode(contentStream, doubleBuffer, 0, fillEnd, true);
+                            PdfTokenWriter.WriteColor(contentStream, doubleBuffer, 0, fillEnd, true);
                             if (pointCount > 0)
                             {
                                 for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
@@ -385,25 +385,25 @@ namespace Mivoza.Pdf.Annotations
                                     Double lineStartPointY = ((points[baseIndex + 1] + points[baseIndex + 5]) / 2) - bottom;
                                     Double lineEndPointX = ((points[baseIndex + 2] + points[baseIndex + 6]) / 2) - left;
                                     Double lineEndPointY = ((points[baseIndex + 3] + points[baseIndex + 7]) / 2) - bottom;
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { lineStartPointX, lineStartPointY });
-                                    PathEventArgs.JoinResource(contentStream, "m ");
-                                    PathEventArgs.ListMemory(contentStream, new Double[] { lineEndPointX, lineEndPointY });
-                                    PathEventArgs.JoinResource(contentStream, "l S\r\n");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { lineStartPointX, lineStartPointY });
+                                    PdfTokenWriter.WriteText(contentStream, "m ");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new Double[] { lineEndPointX, lineEndPointY });
+                                    PdfTokenWriter.WriteText(contentStream, "l S\r\n");
                                 }
                             }
                             else
                             {
-                                PathEventArgs.JoinResource(contentStream, "0 ");
-                                PathEventArgs.ListMemory(contentStream, new Double[] { (height / 2) });
-                                PathEventArgs.JoinResource(contentStream, "m ");
-                                PathEventArgs.ListMemory(contentStream, new Double[] { width, (height / 2) });
-                                PathEventArgs.JoinResource(contentStream, " l S");
+                                PdfTokenWriter.WriteText(contentStream, "0 ");
+                                PdfTokenWriter.WriteNumbers(contentStream, new Double[] { (height / 2) });
+                                PdfTokenWriter.WriteText(contentStream, "m ");
+                                PdfTokenWriter.WriteNumbers(contentStream, new Double[] { width, (height / 2) });
+                                PdfTokenWriter.WriteText(contentStream, " l S");
                             }
                             break;
                         }
                     case PdfTextMarkupAnnotationType.Squiggly:
                         {
-                            PathEventArgs.AllocateNode(contentStream, doubleBuffer, 0, fillEnd, true);
+                            PdfTokenWriter.WriteColor(contentStream, doubleBuffer, 0, fillEnd, true);
                             if (pointCount > 0)
                             {
                                 for (int pointIndex = 0; pointIndex < pointCount; pointIndex++)
@@ -422,39 +422,39 @@ namespace Mivoza.Pdf.Annotations
                                     // instead.
                                     if (startPointY == endPointY)
                                     {
-                                        PathEventArgs.ListMemory(contentStream, new Double[] { startPointX, startPointY });
-                                        PathEventArgs.JoinResource(contentStream, " m ");
+                                        PdfTokenWriter.WriteNumbers(contentStream, new Double[] { startPointX, startPointY });
+                                        PdfTokenWriter.WriteText(contentStream, " m ");
                                         Boolean lineTopState = true;
                                         Double gap = 2;
                                         for (Double xPointShift = 2; xPointShift < endPointX - startPointX; xPointShift += gap)
                                         {
-                                            PathEventArgs.ListMemory(contentStream, new[] { startPointX + xPointShift, startPointY + (lineTopState ? gap : 0) });
-                                            PathEventArgs.JoinResource(contentStream, "l ");
+                                            PdfTokenWriter.WriteNumbers(contentStream, new[] { startPointX + xPointShift, startPointY + (lineTopState ? gap : 0) });
+                                            PdfTokenWriter.WriteText(contentStream, "l ");
                                             lineTopState = !lineTopState;
                                         }
-                                        PathEventArgs.JoinResource(contentStream, "S\r\n");
+                                        PdfTokenWriter.WriteText(contentStream, "S\r\n");
                                     }
                                     else
                                     {
-                                        PathEventArgs.ListMemory(contentStream, new Double[] { startPointX, startPointY });
-                                        PathEventArgs.JoinResource(contentStream, "m ");
-                                        PathEventArgs.ListMemory(contentStream, new Double[] { endPointX, endPointY });
-                                        PathEventArgs.JoinResource(contentStream, "l S\r\n");
+                                        PdfTokenWriter.WriteNumbers(contentStream, new Double[] { startPointX, startPointY });
+                                        PdfTokenWriter.WriteText(contentStream, "m ");
+                                        PdfTokenWriter.WriteNumbers(contentStream, new Double[] { endPointX, endPointY });
+                                        PdfTokenWriter.WriteText(contentStream, "l S\r\n");
                                     }
                                 }
                             }
                             else
                             {
-                                PathEventArgs.JoinResource(contentStream, "0 0 m ");
+                                PdfTokenWriter.WriteText(contentStream, "0 0 m ");
                                 Boolean lineTopState = true;
                                 Double gap = 2;
                                 for (Double xPointShift = 2; xPointShift < width; xPointShift += gap)
                                 {
-                                    PathEventArgs.ListMemory(contentStream, new[] { xPointShift, lineTopState ? gap : 0 });
-                                    PathEventArgs.JoinResource(contentStream, "l ");
+                                    PdfTokenWriter.WriteNumbers(contentStream, new[] { xPointShift, lineTopState ? gap : 0 });
+                                    PdfTokenWriter.WriteText(contentStream, "l ");
                                     lineTopState = !lineTopState;
                                 }
-                                PathEventArgs.JoinResource(contentStream, "S");
+                                PdfTokenWriter.WriteText(contentStream, "S");
                             }
                             break;
                         }

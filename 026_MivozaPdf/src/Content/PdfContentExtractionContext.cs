@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Content
         /// Working buffer of 1 MiB, allocated for every context.
         /// </summary>
         internal byte[] outputMap = new byte[1024 * 1024];
-        private ServerSerializer textExtractor;
+        private TextExtractionContext textExtractor;
         private ConfigAttribute extractionHelper;
 
         #endregion
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         public PdfContentExtractionContext()
         {
-            textExtractor = new ServerSerializer(null);
+            textExtractor = new TextExtractionContext(null);
             extractionHelper = new ConfigAttribute(null);
             TextExtractionOptions = new PdfTextExtractionOptions();
         }
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Content
         #endregion
 
         #region Properties
-        internal ServerSerializer CloseBitmap
+        internal TextExtractionContext CloseBitmap
         {
             get
             {
@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Content
         /// <returns>Returns the text Extraction Options.</returns>
         public PdfTextExtractionOptions TextExtractionOptions
         {
-            get { return this.textExtractor.SortQueue; }
-            set { this.textExtractor.SortQueue = value; }
+            get { return this.textExtractor.Options; }
+            set { this.textExtractor.Options = value; }
         }
         internal ConfigAttribute AddDialog
         {

@@ -125,9 +125,9 @@ namespace Mivoza.Pdf.Content
             {
                 var contentParser = new VisualObjectContentParser(this._page, -1, this._maxBufferSize);
 
-                context.AddDialog.FreeSelection = this._page.ContentStreamContainer;
+                context.AddDialog.Resources = this._page.ContentStreamContainer;
 
-                context.AddDialog.BuildNetwork = this._fonts;
+                context.AddDialog.Encodings = this._fonts;
 
                 context.AddDialog.JoinEmulator = includeImageData;
 
@@ -271,9 +271,9 @@ namespace Mivoza.Pdf.Content
 
             if (pageContentArray != null)
             {
-                var contentParser = new MethodDictionary(this._page, this._maxBufferSize);
+                var contentParser = new ImageExtractionParser(this._page, this._maxBufferSize);
 
-                contentParser.HideMenuItem = includeImageData;
+                contentParser.DecodeImages = includeImageData;
 
                 contentParser.Context = this._page.ContentStreamContainer;
 
@@ -291,15 +291,15 @@ namespace Mivoza.Pdf.Content
 
                 contentParser.HandleEndParsing();
 
-                for (int i = 0; i < contentParser.RebuildMemory.Count; i++)
+                for (int i = 0; i < contentParser.Images.Count; i++)
                 {
-                    for (int j = 0; j < contentParser.RebuildMemory[i].ImageCorners.Length; j++)
+                    for (int j = 0; j < contentParser.Images[i].ImageCorners.Length; j++)
                     {
-                        contentParser.RebuildMemory[i].ImageCorners[j] = PageSpaceHelper.PageToVisual(contentParser.RebuildMemory[i].ImageCorners[j], this._page);
+                        contentParser.Images[i].ImageCorners[j] = PageSpaceHelper.PageToVisual(contentParser.Images[i].ImageCorners[j], this._page);
                     }
                 }
 
-                imageCollection = new Mivoza.Pdf.Content.PdfVisualImageCollection(contentParser.RebuildMemory);
+                imageCollection = new Mivoza.Pdf.Content.PdfVisualImageCollection(contentParser.Images);
             }
 
             return imageCollection;
@@ -323,9 +323,9 @@ namespace Mivoza.Pdf.Content
 
             if (pageContentArray != null)
             {
-                var contentParser = new StoreAttribute(this._page, this._maxBufferSize);
+                var contentParser = new LayerContentExtractor(this._page, this._maxBufferSize);
 
-                contentParser.SplitEditor = ocgName;
+                contentParser.LayerName = ocgName;
 
                 contentParser.Context = this._page.ContentStreamContainer;
 
@@ -342,13 +342,13 @@ namespace Mivoza.Pdf.Content
                 contentParser.HandleEndParsing();
 
                 // A group is returned only when content was written. Otherwise the result is null.
-                if (contentParser.RebuildMethod.Length > 0)
+                if (contentParser.ContentStream.Length > 0)
                 {
-                    contentParser.RebuildMethod.Position = 0;
+                    contentParser.ContentStream.Position = 0;
 
                     var tempstream = new PdfCosStream();
 
-                    tempstream.InternalStream = contentParser.RebuildMethod.ExitActivity();
+                    tempstream.InternalStream = contentParser.ContentStream.ExitActivity();
 
                     // Marked FlateDecode, so the rebuilt content is expected to be compressed
                     // already.
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Content
                     optionalContentGroup = new PdfPageOptionalContent(new PdfCosDictionary()
                     {
                         [PdfNames.Contents] = tempstream,
-                        [PdfNames.Resources] = contentParser.TogglePlugin,
+                        [PdfNames.Resources] = contentParser.Resources,
                         [PdfNames.MediaBox] = this._page.ContentStreamContainer[PdfNames.MediaBox],
                         [PdfNames.CropBox] = this._page.ContentStreamContainer[PdfNames.CropBox],
                         [PdfNames.Rotate] = this._page.ContentStreamContainer[PdfNames.Rotate]
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Content
 
             if (context.TextExtractionOptions.EnableExtendedInformation == true)
             {
-                var extendedInformationParser = new ReferenceInfo(this._maxBufferSize);
+                var extendedInformationParser = new ColorTextContentParser(this._maxBufferSize);
 
                 textCollection = this.ExtractExtendedTextFragments(extendedInformationParser, context);
             }
@@ -424,7 +424,7 @@ namespace Mivoza.Pdf.Content
             return textCollection;
         }
 
-        private PdfTextFragmentCollection ExtractExtendedTextFragments(OutlineService extendedInformationParser, PdfContentExtractionContext context)
+        private PdfTextFragmentCollection ExtractExtendedTextFragments(TextContentParser extendedInformationParser, PdfContentExtractionContext context)
         {
             var textCollection = new PdfTextFragmentCollection(new List<PdfTextFragment>());
 
@@ -433,19 +433,19 @@ namespace Mivoza.Pdf.Content
             if (pageContentArray != null)
             {
                 // When extraction bounds are set, they are converted for this page before parsing.
-                if (context.CloseBitmap.SortQueue != null)
+                if (context.CloseBitmap.Options != null)
                 {
-                    if (context.CloseBitmap.SortQueue.VisualExtractionBounds != null)
+                    if (context.CloseBitmap.Options.VisualExtractionBounds != null)
                     {
-                        context.CloseBitmap.SortQueue.TextConsiderationBounds = PageSpaceHelper.VisualToPageRectangle(context.CloseBitmap.SortQueue.VisualExtractionBounds, this._page);
+                        context.CloseBitmap.Options.TextConsiderationBounds = PageSpaceHelper.VisualToPageRectangle(context.CloseBitmap.Options.VisualExtractionBounds, this._page);
                     }
                 }
 
-                extendedInformationParser.CloseSolution(this._page);
+                extendedInformationParser.SetContainer(this._page);
 
-                context.CloseBitmap.FreeSelection = this._page.ContentStreamContainer;
+                context.CloseBitmap.Resources = this._page.ContentStreamContainer;
 
-                context.CloseBitmap.BuildNetwork = this._fonts;
+                context.CloseBitmap.Encodings = this._fonts;
 
                 extendedInformationParser.Context = context.CloseBitmap;
 
@@ -469,21 +469,21 @@ namespace Mivoza.Pdf.Content
 
                 // With bounds set, fragments left with no glyphs are dropped. The loop runs
                 // backward so removal keeps the indexes valid.
-                if (context.CloseBitmap.SortQueue != null)
+                if (context.CloseBitmap.Options != null)
                 {
-                    if (context.CloseBitmap.SortQueue.VisualExtractionBounds != null)
+                    if (context.CloseBitmap.Options.VisualExtractionBounds != null)
                     {
-                        for (int i = extendedInformationParser.DisableStream.Count - 1; i >= 0; i--)
+                        for (int i = extendedInformationParser.Fragments.Count - 1; i >= 0; i--)
                         {
-                            if (extendedInformationParser.DisableStream[i].Glyphs.Count == 0)
+                            if (extendedInformationParser.Fragments[i].Glyphs.Count == 0)
                             {
-                                extendedInformationParser.DisableStream.RemoveAt(i);
+                                extendedInformationParser.Fragments.RemoveAt(i);
                             }
                         }
                     }
                 }
 
-                textCollection = new PdfTextFragmentCollection(extendedInformationParser.DisableStream);
+                textCollection = new PdfTextFragmentCollection(extendedInformationParser.Fragments);
 
                 // Glyph corners are mapped against the CropBox, or the MediaBox when there is no
                 // CropBox, along with the page rotation.
@@ -534,13 +534,13 @@ namespace Mivoza.Pdf.Content
 
             if (pageContentArray != null)
             {
-                var contentParser = new OutlineService(this._maxBufferSize);
+                var contentParser = new TextContentParser(this._maxBufferSize);
 
-                contentParser.CloseSolution(this._page);
+                contentParser.SetContainer(this._page);
 
-                context.CloseBitmap.FreeSelection = this._page.ContentStreamContainer;
+                context.CloseBitmap.Resources = this._page.ContentStreamContainer;
 
-                context.CloseBitmap.BuildNetwork = this._fonts;
+                context.CloseBitmap.Encodings = this._fonts;
 
                 contentParser.Context = context.CloseBitmap;
 
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.Content
 
             if (context.TextExtractionOptions.EnableExtendedInformation == true)
             {
-                var extendedInformationParser = new OutlineService(this._maxBufferSize);
+                var extendedInformationParser = new TextContentParser(this._maxBufferSize);
 
                 var textCollection = this.ExtractExtendedTextFragments(extendedInformationParser, context);
 
@@ -663,7 +663,7 @@ namespace Mivoza.Pdf.Content
 
             var nextFrag = new List<PdfTextFragment>();
 
-            var extendedInformationParser = new OutlineService(this._maxBufferSize);
+            var extendedInformationParser = new TextContentParser(this._maxBufferSize);
 
             var textCollection = this.ExtractExtendedTextFragments(extendedInformationParser, context);
 

@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Content
 					break;
 				}
 
-                PackageDictionary tokenType;
+                PdfTokenType tokenType;
                 tokenLength = this.cosReader.Parser.ReadToken(this.workBuffer, out tokenType);
 					
 				// A negative length marks an unreadable token. The message carries up to 32 bytes
@@ -138,31 +138,31 @@ namespace Mivoza.Pdf.Content
 				{
 					// A closing brace ends parsing just as end of stream does, and any operands
 					// read after the last operator are left unhandled.
-					case PackageDictionary.captionAvailable:
-					case PackageDictionary.generatorCount:
+					case PdfTokenType.EndOfFile:
+					case PdfTokenType.ProcedureEnd:
 						invalidToken = true;
 						break;
 
-					case PackageDictionary.keywordsAvailable:
+					case PdfTokenType.ArrayStart:
 						operand = this.cosReader.ParseArray(this.workBuffer, 0, 0);
 						this.operands.Add(operand);
 						break;
 
-					case PackageDictionary.nextGenerator:
+					case PdfTokenType.DictionaryStart:
 						operand = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
 						this.operands.Add(operand);
 						break;
 
-					case PackageDictionary.lockDisposed:
+					case PdfTokenType.Name:
 						operand = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(this.workBuffer, 0, tokenLength));
 						this.operands.Add(operand);
 						break;
 
-					case PackageDictionary.address:
-					case PackageDictionary.previousAddress:
+					case PdfTokenType.Integer:
+					case PdfTokenType.Real:
 					// Object references go into the numeric list rather than the object list, so
 					// they count toward doubleOperands[0].
-					case PackageDictionary.outputMap:
+					case PdfTokenType.Reference:
 						// Grows before writing so index count + 1 always exists. With the initial
 						// 257 slots, 256 numbers fit; the 257th doubles the array to 514.
 						if ((int)this.doubleOperands[0] + 1 >= this.doubleOperands.Length)
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Content
 						this.doubleOperands[(int)this.doubleOperands[0]] = PdfValueConverter.ParseNumber(this.workBuffer, 0, tokenLength);
 						break;
 
-					case PackageDictionary.rootData:	{
+					case PdfTokenType.String:	{
                         // The work buffer is reused for every token, so string bytes are copied
                         // out before the next read overwrites them.
                         var binArr = new byte[tokenLength];
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Content
 						this.operands.Add(operand); }
 						break;
 
-					case PackageDictionary.lastKeywords:
+					case PdfTokenType.Keyword:
 						// The start of this operator is the end of the previous one, so the span
 						// from start to end covers this operator's operands and keyword.
 						this.operatorStartIndex = this.operatorEndIndex;
@@ -975,9 +975,9 @@ namespace Mivoza.Pdf.Content
 			        if (b == 'I')
 			        {
 			            var peek = this.cosReader.Stream.Peek();
-			            if ((ServerType.CloseBitmap(peek)) && peek != 0x00)
+			            if ((PdfSyntaxHelper.IsWhiteSpace(peek)) && peek != 0x00)
 			            {
-			                if ((ServerType.CloseBitmap(lastb)) || lastb == '>' || lastb == '~') break;
+			                if ((PdfSyntaxHelper.IsWhiteSpace(lastb)) || lastb == '>' || lastb == '~') break;
 			            }
 			        }
 			    }

@@ -84,9 +84,9 @@ namespace Mivoza.Pdf.Core
             PdfSecurityHandler handler = parser.ViewDockingPane;
             if (handler != null)
             {
-                // PcitureCollection is the no-encryption handler used for writing elsewhere, so it
+                // PassThroughSecurityHandler is the no-encryption handler used for writing elsewhere, so it
                 // is reported as None.
-                if (handler is PcitureCollection)
+                if (handler is PassThroughSecurityHandler)
                 {
                     algorithm = PdfEncryptionAlgorithm.None;
                 }
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Core
                                 if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") != "/Widget" && (flags & 2) != 2 && (flags & 32) != 32)
                                 {
                                     annotation[PdfNames.P] = page;
-                                    QueueList.SelectActivity(null, annotation, annotationsStream.InternalStream, false);
+                                    FormFieldHelper.SelectActivity(null, annotation, annotationsStream.InternalStream, false);
                                     flattened = true;
                                     // Removing the annotation shifts the next one into the current
                                     // slot, so the index only advances when an item is kept.
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Core
                                 if (widget.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget" && (flags & 2) != 2 && (flags & 32) != 32)
                                 {
                                     widget[PdfNames.P] = page;
-                                    QueueList.SelectActivity(null, widget, annotationsStream.InternalStream, false);
+                                    FormFieldHelper.SelectActivity(null, widget, annotationsStream.InternalStream, false);
                                     flattened = true;
                                     annots.Remove(widget);
                                 }
@@ -341,12 +341,12 @@ namespace Mivoza.Pdf.Core
                     // leak into the flattened annotation appearances that follow.
                     PdfCosStream saveState = new PdfCosStream();
                     saveState.InternalStream = new PdfBlockStream();
-                    PathEventArgs.JoinResource(saveState.InternalStream, "q\r\n");
+                    PdfTokenWriter.WriteText(saveState.InternalStream, "q\r\n");
                     contents.Insert(0, saveState);
 
                     PdfCosStream restoreState = new PdfCosStream();
                     restoreState.InternalStream = new PdfBlockStream();
-                    PathEventArgs.JoinResource(restoreState.InternalStream, " Q\r\n");
+                    PdfTokenWriter.WriteText(restoreState.InternalStream, " Q\r\n");
                     contents.Add(restoreState);
 
                     contents.Add(annotationsStream);
@@ -439,8 +439,8 @@ namespace Mivoza.Pdf.Core
 
             if (contents != null)
             {
-                StoreAttribute extractor = new StoreAttribute((PdfContentStreamContainer)null, (byte[])null);
-                extractor.SplitEditor = ocgName;
+                LayerContentExtractor extractor = new LayerContentExtractor((PdfContentStreamContainer)null, (byte[])null);
+                extractor.LayerName = ocgName;
                 extractor.Context = page;
                 for (int i = 0; i < contents.Length; i++)
                 {
@@ -452,17 +452,17 @@ namespace Mivoza.Pdf.Core
                 }
                 extractor.HandleEndParsing();
 
-                if (extractor.RebuildMethod.Length > 0L)
+                if (extractor.ContentStream.Length > 0L)
                 {
-                    extractor.RebuildMethod.Position = 0L;
+                    extractor.ContentStream.Position = 0L;
                     PdfCosStream ocgStream = new PdfCosStream();
-                    ocgStream.InternalStream = Filters.Filter.ExitActivity(extractor.RebuildMethod);
+                    ocgStream.InternalStream = Filters.Filter.ExitActivity(extractor.ContentStream);
                     ocgStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
 
                     optionalContent = new PdfPageOptionalContent(new PdfCosDictionary()
                     {
                         [PdfNames.Contents] = ocgStream,
-                        [PdfNames.Resources] = extractor.TogglePlugin,
+                        [PdfNames.Resources] = extractor.Resources,
                         [PdfNames.MediaBox] = page[PdfNames.MediaBox],
                         [PdfNames.CropBox] = page[PdfNames.CropBox],
                         [PdfNames.Rotate] = page[PdfNames.Rotate]
@@ -969,7 +969,7 @@ namespace Mivoza.Pdf.Core
         {
             string version = _catalog.GetKeyValueAsString(PdfNames.Version, "/1.4");
             version = version.Substring(1);
-            PathEventArgs.AddDialog(stream, version);
+            PdfTokenWriter.WriteHeader(stream, version);
             if (_headerBytes != null)
             {
                 stream.Write(_headerBytes, 0, _headerBytes.Length);
@@ -978,7 +978,7 @@ namespace Mivoza.Pdf.Core
 
         private SaveContext WriteObjects(Stream stream, PdfSecurityHandler securityHandler, bool useObjectStreams, int writerId)
         {
-            PdfSecurityHandler writerSecurityHandler = securityHandler ?? new PcitureCollection();
+            PdfSecurityHandler writerSecurityHandler = securityHandler ?? new PassThroughSecurityHandler();
             SaveContext writer = new SaveContext(writerId, stream, writerSecurityHandler, false);
 
             // Object numbering starts at 1, because object 0 is the free-list head in every
@@ -1015,7 +1015,7 @@ namespace Mivoza.Pdf.Core
                 // contents must stay readable to decrypt the rest. The writer's handler is put
                 // back afterwards.
                 PdfSecurityHandler savedHandler = writer.SecurityHandler;
-                writer.SecurityHandler = new PcitureCollection();
+                writer.SecurityHandler = new PassThroughSecurityHandler();
                 _encryptDictionary.Save(writer, _encryptDictionary.ViewDockingPane);
                 writer.SecurityHandler = savedHandler;
             }
@@ -1076,12 +1076,12 @@ namespace Mivoza.Pdf.Core
             // The classic table lists every object from 0 in one subsection. Entry 0 is the fixed
             // "65535 f" free head, and each offset is padded to 10 digits as the format requires.
             string header = string.Format(CultureInfo.InvariantCulture, "xref\r\n0 {0}\r\n", writer.Offsets.Length);
-            PathEventArgs.JoinResource(writer.Output, header);
-            PathEventArgs.JoinResource(writer.Output, "0000000000 65535 f\r\n");
+            PdfTokenWriter.WriteText(writer.Output, header);
+            PdfTokenWriter.WriteText(writer.Output, "0000000000 65535 f\r\n");
             for (int i = 1; i < writer.Offsets.Length; i++)
             {
                 string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.Offsets[i]);
-                PathEventArgs.JoinResource(writer.Output, entry);
+                PdfTokenWriter.WriteText(writer.Output, entry);
             }
 
             return xrefOffset;
@@ -1107,7 +1107,7 @@ namespace Mivoza.Pdf.Core
             // cross-reference stream.
             if (previousXrefOffset >= 0L && !useXrefStream)
             {
-                PathEventArgs.JoinResource(writer.Output, "trailer\r\n");
+                PdfTokenWriter.WriteText(writer.Output, "trailer\r\n");
                 PdfCosDictionary trailer = new PdfCosDictionary();
                 trailer[PdfNames.Size] = new PdfCosNumber((double)writer.Offsets.Length);
                 trailer[PdfNames.Root] = _catalog;
@@ -1160,18 +1160,18 @@ namespace Mivoza.Pdf.Core
                 xrefStream[PdfNames.ID] = idArray;
                 // Trailer data and the xref stream are written with a pass-through handler, so
                 // they are never encrypted.
-                writer.SecurityHandler = new PcitureCollection();
+                writer.SecurityHandler = new PassThroughSecurityHandler();
                 xrefStream.Save(writer, 0L);
             }
 
-            PathEventArgs.JoinResource(writer.Output, "\r\n");
+            PdfTokenWriter.WriteText(writer.Output, "\r\n");
             if (_trailerBytes != null)
             {
                 writer.Output.Write(_trailerBytes, 0, _trailerBytes.Length);
             }
-            PathEventArgs.JoinResource(writer.Output, "startxref\r\n");
-            PathEventArgs.CloseBitmap(writer.Output, new long[] { xrefOffset });
-            PathEventArgs.JoinResource(writer.Output, "\r\n%%EOF\r\n");
+            PdfTokenWriter.WriteText(writer.Output, "startxref\r\n");
+            PdfTokenWriter.WriteIntegers(writer.Output, new long[] { xrefOffset });
+            PdfTokenWriter.WriteText(writer.Output, "\r\n%%EOF\r\n");
         }
 
         internal SaveContext ConnectBuilder(Stream stream, PdfSecurityHandler securityHandler, long firstObjectNumber, int writerId)
@@ -1190,7 +1190,7 @@ namespace Mivoza.Pdf.Core
                 _encryptDictionary = securityHandler.GetSecurityInfo();
             }
 
-            securityHandler = securityHandler ?? new PcitureCollection();
+            securityHandler = securityHandler ?? new PassThroughSecurityHandler();
             SaveContext writer = new SaveContext(writerId, stream, securityHandler, incremental);
             PdfCosDictionaryContainer pages = _catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
             // Page tree objects are numbered first, in depth-first order. The writer's counter
@@ -1245,7 +1245,7 @@ namespace Mivoza.Pdf.Core
             if (_encryptDictionary != null)
             {
                 PdfSecurityHandler savedHandler = writer.SecurityHandler;
-                writer.SecurityHandler = new PcitureCollection();
+                writer.SecurityHandler = new PassThroughSecurityHandler();
                 _encryptDictionary.Save(writer, _encryptDictionary.ViewDockingPane);
                 writer.SecurityHandler = savedHandler;
             }
@@ -1281,7 +1281,7 @@ namespace Mivoza.Pdf.Core
         private SaveContext CreateIncrementalWriter(Stream stream, PdfSecurityHandler securityHandler, long objectNumber)
         {
             Random idGenerator = new Random();
-            securityHandler = securityHandler ?? new PcitureCollection();
+            securityHandler = securityHandler ?? new PassThroughSecurityHandler();
             SaveContext writer = new SaveContext(idGenerator.Next(), stream, securityHandler, true);
             writer.NextObjectNumber = objectNumber;
             if (_documentInfo != null)
@@ -1321,7 +1321,7 @@ namespace Mivoza.Pdf.Core
             long xrefOffset = writer.Output.Position;
             if (!skipTable)
             {
-                PathEventArgs.JoinResource(writer.Output, "xref\n");
+                PdfTokenWriter.WriteText(writer.Output, "xref\n");
                 int index = 1;
                 // Walks the offset array and writes one subsection per run of consecutive written
                 // objects. An array of 0, 500, 600, 0, 900 gives "1 2" and then "4 1".
@@ -1338,11 +1338,11 @@ namespace Mivoza.Pdf.Core
                         }
 
                         string section = string.Format(CultureInfo.InvariantCulture, "{0} {1}\n", index, count);
-                        PathEventArgs.JoinResource(writer.Output, section);
+                        PdfTokenWriter.WriteText(writer.Output, section);
                         for (j = index; j < index + count; j++)
                         {
                             string entry = string.Format(CultureInfo.InvariantCulture, "{0:0000000000} 00000 n\r\n", writer.Offsets[j]);
-                            PathEventArgs.JoinResource(writer.Output, entry);
+                            PdfTokenWriter.WriteText(writer.Output, entry);
                         }
                         // After a run ends, index points at its terminating zero. The index++ that
                         // follows steps past that zero.
@@ -1355,7 +1355,7 @@ namespace Mivoza.Pdf.Core
                 // written so the table is not left without any subsection.
                 if (writer.Output.Position - xrefOffset <= 5L)
                 {
-                    PathEventArgs.JoinResource(writer.Output, "0 0\n");
+                    PdfTokenWriter.WriteText(writer.Output, "0 0\n");
                 }
             }
             return xrefOffset;
@@ -1502,7 +1502,7 @@ namespace Mivoza.Pdf.Core
             List<PdfCosStream> objectStreams = new List<PdfCosStream>();
             int count = 0;
             PdfBlockStream data = new PdfBlockStream();
-            SaveContext dataWriter = new SaveContext(_random.Next(), data, new PcitureCollection(), false);
+            SaveContext dataWriter = new SaveContext(_random.Next(), data, new PassThroughSecurityHandler(), false);
             StringBuilder header = new StringBuilder();
 
             for (int i = 0; i < objects.Count; i++)

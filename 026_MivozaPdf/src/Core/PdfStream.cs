@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void JoinResource(string text)
         {
-            PathEventArgs.JoinResource(this, text);
+            PdfTokenWriter.WriteText(this, text);
         }
 
         /// <summary>
@@ -125,15 +125,15 @@ namespace Mivoza.Pdf.Core
         /// </summary>
         internal void ListMemory(params double[] values)
         {
-            PathEventArgs.ListMemory(this, values);
+            PdfTokenWriter.WriteNumbers(this, values);
         }
 
         /// <summary>
-        /// Writes a colour operator for count components (see PathEventArgs.AllocateNode).
+        /// Writes a colour operator for count components (see PdfTokenWriter.AllocateNode).
         /// </summary>
         internal void AllocateNode(double[] components, int offset, int count, bool stroke)
         {
-            PathEventArgs.AllocateNode(this, components, offset, count, stroke);
+            PdfTokenWriter.WriteColor(this, components, offset, count, stroke);
         }
     }
 }

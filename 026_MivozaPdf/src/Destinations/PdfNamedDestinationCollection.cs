@@ -83,11 +83,11 @@ namespace Mivoza.Pdf.Destinations
             }
             if (catalog != null && namedDestination.Name != null && namedDestination.Destination != null)
             {
-                GetTree(true).ListMemory(namedDestination.Name, namedDestination.Destination.CloneBuilder);
+                GetTree(true).Add(namedDestination.Name, namedDestination.Destination.CloneBuilder);
             }
         }
 
-        private ServerResolver GetTree(bool create)
+        private PdfNameTree GetTree(bool create)
         {
             PdfCosDictionary names = catalog[PdfNames.Names] as PdfCosDictionary;
             if (names == null)
@@ -106,11 +106,11 @@ namespace Mivoza.Pdf.Destinations
                 {
                     return null;
                 }
-                ServerResolver resolver = new ServerResolver();
-                names[PdfNames.Dests] = resolver.JoinResource;
+                PdfNameTree resolver = new PdfNameTree();
+                names[PdfNames.Dests] = resolver.CosDictionary;
                 return resolver;
             }
-            return new ServerResolver(tree);
+            return new PdfNameTree(tree);
         }
 
         private void ReadNameTree(PdfCosDictionary node, int depth)

@@ -58,16 +58,16 @@ namespace Mivoza.Pdf.DigitalSignatures
             SaveContext saveContext = saveContextObj as SaveContext;
             saveContextID = saveContext.SaveId;
             saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
-            PathEventArgs.CloseBitmap(saveContext.Output, ViewDockingPane);
+            PdfTokenWriter.WriteIntegers(saveContext.Output, ViewDockingPane);
             saveContext.Output.Write(rootNode, 0, activeUserData);
-            PathEventArgs.JoinResource(saveContext.Output, "<<");
+            PdfTokenWriter.WriteText(saveContext.Output, "<<");
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in NavigateNetwork)
             {
                 if (PrivateNames.IsInternal(entry.Key))
                 {
                     continue;
                 }
-                PathEventArgs.JoinResource(saveContext.Output, entry.Key.Value + " ");
+                PdfTokenWriter.WriteText(saveContext.Output, entry.Key.Value + " ");
                 long position = saveContext.Output.Position;
                 switch (entry.Key.Value)
                 {
@@ -82,9 +82,9 @@ namespace Mivoza.Pdf.DigitalSignatures
                         break;
                 }
                 PdfCosObject.WriteValue(entry.Value, saveContext, ViewDockingPane);
-                PathEventArgs.JoinResource(saveContext.Output, "\r\n");
+                PdfTokenWriter.WriteText(saveContext.Output, "\r\n");
             }
-            PathEventArgs.JoinResource(saveContext.Output, ">>");
+            PdfTokenWriter.WriteText(saveContext.Output, ">>");
             saveContext.Output.Write(lockCollection, 0, managerID);
         }
     }

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.FlowDocument
                     // it does not add space at the page break.
                     if (secondPart.Lines[secondPart.Lines.Count - 1].FreeSelection)
                     {
-                        secondPart.Lines[secondPart.Lines.Count - 1].EditProcess.SpacingAfter = 0;
+                        secondPart.Lines[secondPart.Lines.Count - 1].Paragraph.SpacingAfter = 0;
                     }
 
                     res[0] = new PdfFlowTextContent(secondPart);

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             // The leading "/" is stripped before conversion. If no /Opt array
                             // applies, exportValue stays equal to this state name.
-                            exportValue = ServerType.BatchBuildClient(key.Substring(1));
+                            exportValue = PdfSyntaxHelper.UnescapeName(key.Substring(1));
 
                             // The widget's own /Opt is checked first. The parent dictionary's /Opt
                             // is used only when the widget has none.
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Forms
                 string stateName = "";
                 if (optionIndex == -1)
                 {
-                    stateName = "/" + ServerType.CloneBuilder(ExportValue);
+                    stateName = "/" + PdfSyntaxHelper.EscapeName(ExportValue);
                 }
                 else
                 {
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     // The old key must be built before exportValue is overwritten. After the
                     // assignment, the old name can no longer be recovered.
-                    string apearnceKey = ServerType.CloneBuilder(exportValue);
+                    string apearnceKey = PdfSyntaxHelper.EscapeName(exportValue);
                     apearnceKey = "/" + apearnceKey;
                     exportValue = value;
 
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Forms
                             PdfCosObject normalCosObject = normalAppearanceDictinary[apearnceKey];
                             normalAppearanceDictinary.InsertProcess(apearnceKey);
 
-                            apearnceKey = ServerType.CloneBuilder(exportValue);
+                            apearnceKey = PdfSyntaxHelper.EscapeName(exportValue);
                             apearnceKey = "/" + apearnceKey;
 
                             normalAppearanceDictinary[apearnceKey] = normalCosObject;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Forms
                         PdfCheckWidget item = Field.Widgets[i] as PdfCheckWidget;
                         if (item.ExportValue == ExportValue)
                         {
-                            item.ShowPciture = ServerType.BatchBuildClient(item.PublishOutline);
+                            item.ShowPciture = PdfSyntaxHelper.UnescapeName(item.PublishOutline);
                             // /V is set from the on-state name the matching widget just received.
                             dictionary[PdfNames.V] = new PdfCosName(item.ShowPciture);
                         }
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Forms
         private void SetAppearanceStream(string appearanceType, string stateName, PdfAnnotationAppearance stateAppearance)
         {
             stateName = stateName.Substring(1);
-            stateName = ServerType.CloneBuilder(stateName);
+            stateName = PdfSyntaxHelper.EscapeName(stateName);
             stateName = "/" + stateName;
             // /AP and the subdictionary are created on demand when a stream is stored.
             if (stateAppearance != null)
@@ -704,10 +704,10 @@ namespace Mivoza.Pdf.Forms
                 // The color is written as both the stroke and the fill color, from components
                 // written into doubleBuffer. num is the component count.
                 int num = pdfColor.SortQueue(doubleBuffer, 0);
-                ProcessHelper.AttachProject(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace.BuildNetwork);
-                ProcessHelper.ConnectBuilder(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
-                ProcessHelper.AllocateDockingPane(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace.BuildNetwork);
-                ProcessHelper.QuoteBitmap(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
+                ContentOperatorWriter.SetFillColorSpace(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetFillColor(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
+                ContentOperatorWriter.SetStrokeColorSpace(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetStrokeColor(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
                 PdfCheckStyle checkStyle = CheckStyle;
                 switch (checkStyle)
                 {
@@ -716,49 +716,49 @@ namespace Mivoza.Pdf.Forms
                             // These four transforms move the origin to the box's upper-left corner
                             // and scale the fixed path coordinates to the box. The y-axis is then
                             // flipped, because the path below is written with y growing downward.
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
                             // The divisors are the path's own extent. Changing the path means
                             // changing them too, or the mark will no longer fill the box.
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.Width / 11.83, 0.0, 0.0, pdfStandardRectangle.Height / 11.426, 0.0, 0.0);
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.Width / 11.83, 0.0, 0.0, pdfStandardRectangle.Height / 11.426, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
                             string text = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
-                            PathEventArgs.JoinResource(stateAppearance.Graphics.CloseBitmap.InternalStream, text);
+                            PdfTokenWriter.WriteText(stateAppearance.Graphics.CloseBitmap.InternalStream, text);
                             break;
                         }
                     case PdfCheckStyle.Circle:
-                        ProcessHelper.HideImage(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
-                        ProcessHelper.ReduceForm(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.Ellipse(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
+                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CloseBitmap.InternalStream);
                         break;
                     case PdfCheckStyle.Cross:
                         // The Cross draws two diagonals corner to corner with a line width of 1.
-                        ProcessHelper.ProcessSymbol(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0);
-                        ProcessHelper.NavigateToolbox(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY);
-                        ProcessHelper.NavigateToolbox(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.URY, pdfStandardRectangle.URX, pdfStandardRectangle.LLY);
-                        ProcessHelper.QuoteReference(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.SetLineWidth(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0);
+                        ContentOperatorWriter.Line(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY);
+                        ContentOperatorWriter.Line(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.URY, pdfStandardRectangle.URX, pdfStandardRectangle.LLY);
+                        ContentOperatorWriter.Stroke(stateAppearance.Graphics.CloseBitmap.InternalStream);
                         break;
                     case PdfCheckStyle.Diamond:
                         // The Diamond joins the midpoints of the box's four sides.
-                        ProcessHelper.FindPage(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
-                        ProcessHelper.RemoveFile(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.URY);
-                        ProcessHelper.RemoveFile(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.URX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
-                        ProcessHelper.RemoveFile(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.LLY);
-                        ProcessHelper.ReduceForm(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.MoveTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
+                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.URY);
+                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.URX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
+                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.LLY);
+                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CloseBitmap.InternalStream);
                         break;
                     case PdfCheckStyle.Square:
-                        ProcessHelper.SortGroup(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
-                        ProcessHelper.ReduceForm(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.Rectangle(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
+                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CloseBitmap.InternalStream);
                         break;
                     case PdfCheckStyle.Star:
                         {
                             // Same transform scheme as Check, with the divisors and offset
                             // matching the star path.
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.Width / 11.9, 0.0, 0.0, pdfStandardRectangle.Height / 11.324, 0.0, 0.0);
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
-                            ProcessHelper.RebuildTextFile(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.Width / 11.9, 0.0, 0.0, pdfStandardRectangle.Height / 11.324, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
                             string path2 = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
-                            PathEventArgs.JoinResource(stateAppearance.Graphics.CloseBitmap.InternalStream, path2);
+                            PdfTokenWriter.WriteText(stateAppearance.Graphics.CloseBitmap.InternalStream, path2);
                             break;
                         }
                 }

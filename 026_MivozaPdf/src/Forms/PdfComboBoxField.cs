@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
       ProcessSymbol[PdfNames.BS] = border;
       // The merged dictionary is built only after every field and widget key above is in place, so
       // it sees all of them.
-      BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+      BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
      
 
       // Must follow the /Subtype Widget entry; RebuildPath then creates exactly one widget from
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Forms
       if (assignName)
       {
         this.name = name;
-        BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+        BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
       }
 
       // Widgets are created from /Kids or from the dictionary itself, then the field's values are

@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Forms
 
         ProcessSymbol[PdfNames.T] = new PdfCosString(value);
         // The merged dictionary is rebuilt after /T changes so that it carries the new name.
-        mergedDictionary = QueueList.BatchBuildClient(dictionary);
+        mergedDictionary = FormFieldHelper.ExpandDottedName(dictionary);
 
         // notify form that name was changed
         if (Form != null)
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Forms
           }
         }
 
-        PdfCosDictionary merged = QueueList.AllocateNode(dictionary);
+        PdfCosDictionary merged = FormFieldHelper.GetWidget(dictionary);
         if (merged != null)
         {
           widgets[0].GenerateEditor = merged;

@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Forms
                 PdfColor retVal = null;
 
                 // The DA string is scanned from its end, so the last colour operator in it wins.
-                string da = QueueList.ListMemory(GenerateEditor);
+                string da = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
                 if (da != "")
                 {
                     char[] separators = new char[] { ' ', '\n', '\r' };
@@ -619,7 +619,7 @@ namespace Mivoza.Pdf.Forms
             string dr = "";
             double fontSize = 0;
 
-            string da = QueueList.ListMemory(GenerateEditor);
+            string da = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
             if (da != "")
             {
                 // '/' is a separator, so the font name token comes without its slash and one is
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Looks up the font resource named in DA; when it is missing the font field keeps
                 // its earlier value.
-                PdfCosDictionary fontDictionary = QueueList.CloseBitmap(GenerateEditor, dr);
+                PdfCosDictionary fontDictionary = FormFieldHelper.FindFont(GenerateEditor, dr);
                 if (fontDictionary != null)
                 {
                     font = PdfFont.SearchWindow(fontDictionary);
@@ -783,15 +783,15 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
                 // The fill covers the whole box from (0,0) to (width,height).
-                ProcessHelper.FindPage(appearance.Graphics.CloseBitmap.InternalStream, 0, 0);
-                ProcessHelper.RemoveFile(appearance.Graphics.CloseBitmap.InternalStream, width, 0);
-                ProcessHelper.RemoveFile(appearance.Graphics.CloseBitmap.InternalStream, width, height);
-                ProcessHelper.RemoveFile(appearance.Graphics.CloseBitmap.InternalStream, 0, height);
-                ProcessHelper.OpenVector(appearance.Graphics.CloseBitmap.InternalStream);
-                ProcessHelper.AttachProject(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.MoveTo(appearance.Graphics.CloseBitmap.InternalStream, 0, 0);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width, 0);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width, height);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, 0, height);
+                ContentOperatorWriter.ClosePath(appearance.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetFillColorSpace(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace.BuildNetwork);
                 int componentsCount = c.SortQueue(doubleBuffer, 0);
-                ProcessHelper.ConnectBuilder(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
-                ProcessHelper.ReduceForm(appearance.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetFillColor(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
+                ContentOperatorWriter.Fill(appearance.Graphics.CloseBitmap.InternalStream);
             }
         }
         /// <summary>
@@ -813,16 +813,16 @@ namespace Mivoza.Pdf.Forms
                 double height = appearance.Height;
                 // The stroke path sits w/2 inside the edge so a stroke of width w stays within the
                 // box; for w = 2 on 100x20 the corners are (1,1) and (99,19).
-                ProcessHelper.FindPage(appearance.Graphics.CloseBitmap.InternalStream, w / 2, w / 2);
-                ProcessHelper.RemoveFile(appearance.Graphics.CloseBitmap.InternalStream, width - (w / 2), w / 2);
-                ProcessHelper.RemoveFile(appearance.Graphics.CloseBitmap.InternalStream, width - (w / 2), height - (w / 2));
-                ProcessHelper.RemoveFile(appearance.Graphics.CloseBitmap.InternalStream, w / 2, height - (w / 2));
-                ProcessHelper.OpenVector(appearance.Graphics.CloseBitmap.InternalStream);
-                ProcessHelper.AllocateDockingPane(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.MoveTo(appearance.Graphics.CloseBitmap.InternalStream, w / 2, w / 2);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width - (w / 2), w / 2);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width - (w / 2), height - (w / 2));
+                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, w / 2, height - (w / 2));
+                ContentOperatorWriter.ClosePath(appearance.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetStrokeColorSpace(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace.BuildNetwork);
                 int componentsCount = c.SortQueue(doubleBuffer, 0);
-                ProcessHelper.QuoteBitmap(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
-                ProcessHelper.ProcessSymbol(appearance.Graphics.CloseBitmap.InternalStream, w);
-                ProcessHelper.QuoteReference(appearance.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetStrokeColor(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
+                ContentOperatorWriter.SetLineWidth(appearance.Graphics.CloseBitmap.InternalStream, w);
+                ContentOperatorWriter.Stroke(appearance.Graphics.CloseBitmap.InternalStream);
 
                 left = right = top = bottom = w;
             }

@@ -148,8 +148,8 @@ namespace Mivoza.Pdf.Forms
 			            // one terminal parent.
 			            if (sortedItemIndex + 1 == sortedFieldList.Count)
 			            {
-				            Core.Cos.PdfCosDictionary currentCopy = QueueList.AllocateNode(currentCosDictionaryNode);
-				            Core.Cos.PdfCosDictionary importCopy = QueueList.AllocateNode(sortedFieldList[sortedItemIndex]);
+				            Core.Cos.PdfCosDictionary currentCopy = FormFieldHelper.GetWidget(currentCosDictionaryNode);
+				            Core.Cos.PdfCosDictionary importCopy = FormFieldHelper.GetWidget(sortedFieldList[sortedItemIndex]);
 				            var currentKids = currentCosDictionaryNode[Core.PdfNames.Kids] as Core.Cos.PdfCosArray;
 				            var importKids = sortedFieldList[sortedItemIndex][Core.PdfNames.Kids] as Core.Cos.PdfCosArray;
 				            for (int i = 0; i < importKids.Length; i++)
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Forms
 
             if (cosArray != null)
             {
-                QueueList.CloneBuilder(cosArray, m_fields);
+                FormFieldHelper.CollectFields(cosArray, m_fields);
             }
 
   	        // For each widget, finds the first page whose /Annots array holds it, either as the
@@ -611,10 +611,10 @@ namespace Mivoza.Pdf.Forms
 		{
 			// The trailer sets Root to object 1, so the FDF dictionary is saved as object number
 			// 1.
-			var context = new SaveContext(1, stream, new PcitureCollection(), false);
+			var context = new SaveContext(1, stream, new PassThroughSecurityHandler(), false);
 			context.Offsets = new long[2];
 			
-			PathEventArgs.JoinResource(stream, "%FDF-1.2\n");
+			PdfTokenWriter.WriteText(stream, "%FDF-1.2\n");
 
 			Core.Cos.PdfCosDictionaryContainer d = new Core.Cos.PdfCosDictionaryContainer();
 			long trailerDictionaryPosition = d.RemoveFile(context, 1L);
@@ -644,7 +644,7 @@ namespace Mivoza.Pdf.Forms
 
             d[Core.PdfNames.FDF] = catDictionary;
 			d.Save(context, 1L);
-			PathEventArgs.JoinResource(stream, "trailer\n<</Root 1 0 R>>\n");
+			PdfTokenWriter.WriteText(stream, "trailer\n<</Root 1 0 R>>\n");
 			stream.Flush();
         }
 
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Forms
 					if (val.StartsWith("/"))
 					{
 						val = val.Substring(1);
-						val = ServerType.BatchBuildClient(val);
+						val = PdfSyntaxHelper.UnescapeName(val);
 					}
 
 					writer.WriteString(val);
@@ -840,7 +840,7 @@ namespace Mivoza.Pdf.Forms
                     if (val.StartsWith("/"))
                     {
 	                    val = val.Substring(1);
-	                    val = ServerType.BatchBuildClient(val);
+	                    val = PdfSyntaxHelper.UnescapeName(val);
                     }
 
                     writer.WriteString(val);

@@ -45,7 +45,7 @@ public class PdfListBoxField : PdfListField
         ProcessSymbol[PdfNames.BS] = bs;
 
         // The network is built after the dictionary is complete, so it sees every entry set above.
-        BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+        BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 
         // update form path
         RebuildPath();
@@ -79,7 +79,7 @@ public class PdfListBoxField : PdfListField
             // copy name to the member
             this.name = name;
 
-            BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+            BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
         }
 
         // update form path

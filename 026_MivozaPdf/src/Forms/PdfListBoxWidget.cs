@@ -61,10 +61,10 @@ public class PdfListBoxWidget : PdfFieldWidget
         var margin = OrderStore(appearance, false);
 
         // set border
-        ProcessHelper.SortGroup(appearance.Graphics.CloseBitmap.InternalStream, margin[0], margin[1], iwidth - margin[0] - margin[2], iheight - margin[1] - margin[3], 0);
+        ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, margin[0], margin[1], iwidth - margin[0] - margin[2], iheight - margin[1] - margin[3], 0);
 
         // set decoration
-        ProcessHelper.QuoteOptions(appearance.Graphics.CloseBitmap.InternalStream);
+        ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
 
         // Without a font only the border and decoration are drawn; no text or highlight is
         // written.
@@ -153,7 +153,7 @@ public class PdfListBoxWidget : PdfFieldWidget
         }
 
 
-        PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\n");
         
         int[] indexes = ResolveLine.SelectedIndexes;
 
@@ -178,12 +178,12 @@ public class PdfListBoxWidget : PdfFieldWidget
             }
         }
 
-        PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "BT\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "BT\n");
 
         string initial = RemovePlugin(Font, TextColor);
 
-        PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, initial);
-        PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, initial);
+        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "\n");
 
         // Despite the names, xPos holds the vertical offset and yPos the horizontal one, in the
         // order Td expects.
@@ -192,14 +192,14 @@ public class PdfListBoxWidget : PdfFieldWidget
 
         for (int i = start; i <= end; i++)
         {
-            PathEventArgs.ListMemory(appearance.Graphics.CloseBitmap.InternalStream, new double[] { yPos, xPos });
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
+            PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream, new double[] { yPos, xPos });
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
 
             byte[] val = Font.GeneratePartition(ResolveLine.Items[i].Name, false);
                 
             appearance.Graphics.CloseBitmap.InternalStream.Write(val, 0, val.Length);
                 
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
 
             // Td moves relative to the previous line, so after the first row only a one-row
             // downward step is needed.
@@ -207,9 +207,9 @@ public class PdfListBoxWidget : PdfFieldWidget
             xPos = -Font.Size * verticalMultiplier;
         }
 
-        PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
 
-        PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "EMC\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "EMC\n");
 
         appearance.Graphics.CompressAndClose();
     }

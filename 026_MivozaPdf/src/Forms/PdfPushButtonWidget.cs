@@ -458,8 +458,8 @@ namespace Mivoza.Pdf.Forms
 
             // The inner box is the appearance minus the borders; for a 100 x 20 form with 1 unit
             // borders it is 98 x 18 starting at (1, 1).
-            ProcessHelper.SortGroup(appearance.Graphics.CloseBitmap.InternalStream, border[0], border[1], formXObjectWidth - border[0] - border[2], formXObjectHeight - border[1] - border[3], 0.0);
-            ProcessHelper.QuoteOptions(appearance.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, border[0], border[1], formXObjectWidth - border[0] - border[2], formXObjectHeight - border[1] - border[3], 0.0);
+            ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
 
             String caption = this.Caption;
 
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Forms
             // one.
             resourceDictionary[PdfNames.ProcSet] = procSetArray;
 
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "BT\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "BT\n");
 
             String colorOperatorString = RemovePlugin(resourceFont, this.TextColor);
 
@@ -521,7 +521,7 @@ namespace Mivoza.Pdf.Forms
                 colorOperatorString = RemovePlugin(resourceFont, this.TextColor);
             }
 
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, colorOperatorString + "\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, colorOperatorString + "\n");
 
             // Centered vertically: a 20 unit high form with a 10 unit font gives y = 5. A font
             // taller than the form falls back to y = 1.
@@ -656,18 +656,18 @@ namespace Mivoza.Pdf.Forms
             // With IconOnly no caption text is drawn; the text object is still closed below.
             if (this.IconLayout != PdfPushButtonIconLayout.IconOnly)
             {
-                PathEventArgs.ListMemory(appearance.Graphics.CloseBitmap.InternalStream, new double[] { textPositionX, textPositionY });
-                PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream, new double[] { textPositionX, textPositionY });
+                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
 
                 // The caption is encoded by the resource font, so its bytes must match the font
                 // registered above.
                 byte[] textBuffer = resourceFont.GeneratePartition(caption, false);
 
                 appearance.Graphics.CloseBitmap.InternalStream.Write(textBuffer, 0, textBuffer.Length);
-                PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
             }
 
-            PathEventArgs.JoinResource(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
 
             appearance.Graphics.CompressAndClose();
         }

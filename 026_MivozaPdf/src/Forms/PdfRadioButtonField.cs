@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
             this.ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(32768); // radio button
 
             //attach daughter dictionaries to this field.
-            this.BuildNetwork = QueueList.BatchBuildClient(this.ProcessSymbol);
+            this.BuildNetwork = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
 
         }
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Forms
             if (rename)
             {
                 this.name = name;
-                this.BuildNetwork = QueueList.BatchBuildClient(this.ProcessSymbol);
+                this.BuildNetwork = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
             }
 
             RebuildPath();

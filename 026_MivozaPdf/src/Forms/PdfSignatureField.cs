@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
 			ProcessSymbol[PdfNames.BS] = pdfCosDictionary;
 			// The merged widget shares the field dictionary, so field and widget keys live in one
 			// object.
-			BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+			BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 			RebuildPath();
 		}
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (hasMergedWidget)
 			{
-				BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+				BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 			}
 			PdfCosDictionary pdfCosDictionary2 = ProcessSymbol[PdfNames.V] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
 			// read-only bits.
 			Scroll = true;
 			ReadOnly = false;
-			BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+			BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 			RebuildPath();
 			// Widget 0 exists only after RebuildPath, so font and colour are set after it.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10.0);
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Forms
 			if (hasMergedWidget)
 			{
 				name = fieldName;
-				BuildNetwork = QueueList.BatchBuildClient(ProcessSymbol);
+				BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 				// For a merged widget, Parent is taken from the AcroForm entry of the same
 				// dictionary.
 				BuildNetwork[PdfNames.Parent] = dictionary[PdfNames.AcroForm];

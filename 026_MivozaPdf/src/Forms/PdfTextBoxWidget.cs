@@ -49,9 +49,9 @@ namespace Mivoza.Pdf.Forms
             AllocateControl(appearance);
 
             double[] margins = OrderStore(appearance, false);
-            ProcessHelper.SortGroup(appearance.Graphics.CloseBitmap.InternalStream, margins[0], margins[1],
+            ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, margins[0], margins[1],
                                     width - margins[0] - margins[2], height - margins[1] - margins[3], 0);
-            ProcessHelper.QuoteOptions(appearance.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
 
             string text = TextBoxField != null ? TextBoxField.Text : null;
             if (Font != null && !string.IsNullOrEmpty(text))
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Forms
                 PdfFont aFont = AppearanceTextFont(text);
 
                 System.IO.Stream content = appearance.Graphics.CloseBitmap.InternalStream;
-                PathEventArgs.JoinResource(content, "/Tx BMC\nBT\n");
+                PdfTokenWriter.WriteText(content, "/Tx BMC\nBT\n");
                 // Size 0 means auto-size; the text is then written at 10 points.
                 string aDa = RemovePlugin(aFont, TextColor);
                 if (aFont.Size == 0)
@@ -76,8 +76,8 @@ namespace Mivoza.Pdf.Forms
                     aDa = RemovePlugin(aFont, TextColor);
                     aFont.Size = 0;
                 }
-                PathEventArgs.JoinResource(content, aDa);
-                PathEventArgs.JoinResource(content, "\n");
+                PdfTokenWriter.WriteText(content, aDa);
+                PdfTokenWriter.WriteText(content, "\n");
 
                 double xOffset = Math.Max(margins[0] * 2, 2);
                 double lineHeight = aFont.RebuildTextFile;
@@ -100,20 +100,20 @@ namespace Mivoza.Pdf.Forms
                         y = 1;
                     }
                 }
-                PathEventArgs.ListMemory(content, new double[] { xOffset, y });
-                PathEventArgs.JoinResource(content, "Td\n");
+                PdfTokenWriter.WriteNumbers(content, new double[] { xOffset, y });
+                PdfTokenWriter.WriteText(content, "Td\n");
                 for (int i = 0; i < lines.Length; i++)
                 {
                     if (i > 0)
                     {
-                        PathEventArgs.ListMemory(content, new double[] { 0, -lineHeight });
-                        PathEventArgs.JoinResource(content, "Td\n");
+                        PdfTokenWriter.WriteNumbers(content, new double[] { 0, -lineHeight });
+                        PdfTokenWriter.WriteText(content, "Td\n");
                     }
                     byte[] bytes = aFont.GeneratePartition(lines[i], false);
                     content.Write(bytes, 0, bytes.Length);
-                    PathEventArgs.JoinResource(content, " Tj\n");
+                    PdfTokenWriter.WriteText(content, " Tj\n");
                 }
-                PathEventArgs.JoinResource(content, "ET\nEMC\n");
+                PdfTokenWriter.WriteText(content, "ET\nEMC\n");
                 appearance.Graphics.CompressAndClose();
             }
         }

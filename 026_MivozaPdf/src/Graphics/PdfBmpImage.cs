@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Graphics
 
 		internal void LoadImage(Stream stream)
 		{
-			ProcessLayout decoder = new ProcessLayout();
+			BmpDecoder decoder = new BmpDecoder();
 
-			decoder.BatchBuildClient(stream);
+			decoder.Decode(stream);
 
-			ImageStream=decoder.OpenEditor();
+			ImageStream=decoder.CreateImageStream();
 
 			// The field is set directly because the decoder already wrote the ColorSpace entry
 			// into the stream.

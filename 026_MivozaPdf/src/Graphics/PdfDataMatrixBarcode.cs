@@ -33,36 +33,36 @@ namespace Mivoza.Pdf.Graphics
         /// is chosen. A fixed BarcodeSize is cast straight to an index here, so the order must also
         /// match that enum.
         /// </summary>
-        static NetworkProvider[] symbolVersions = new[] {   new NetworkProvider(10, 10, 1, 1, 3, 5, 1, 3),
-                                                       new NetworkProvider(12, 12, 1, 1, 5, 7, 1, 5),
-                                                       new NetworkProvider(14, 14, 1, 1, 8, 10, 1, 8),
-                                                       new NetworkProvider(16, 16, 1, 1, 12, 12, 1, 12),
-                                                       new NetworkProvider(18, 18, 1, 1, 18, 14, 1, 18),
-                                                       new NetworkProvider(20, 20, 1, 1, 22, 18, 1, 22),
-                                                       new NetworkProvider(22, 22, 1, 1, 30, 20, 1, 30),
-                                                       new NetworkProvider(24, 24, 1, 1, 36, 24, 1, 32),
-                                                       new NetworkProvider(26, 26, 1, 1, 44, 28, 1, 44),
-                                                       new NetworkProvider(32, 32, 2, 2, 62, 36, 1, 62),
-                                                       new NetworkProvider(36, 36, 2, 2, 86, 42, 1, 86),
-                                                       new NetworkProvider(40, 40, 2, 2, 114, 48, 1, 114),
-                                                       new NetworkProvider(44, 44, 2, 2, 144, 56, 1, 144),
-                                                       new NetworkProvider(48, 48, 2, 2, 174, 68, 1, 174),
-                                                       new NetworkProvider(52, 52, 2, 2, 204, 84, 2, 102),
-                                                       new NetworkProvider(64, 64, 4, 4, 280, 112, 2, 140),
-                                                       new NetworkProvider(72, 72, 4, 4, 368, 144, 4, 92),
-                                                       new NetworkProvider(80, 80, 4, 4, 456, 192, 4, 114),
-                                                       new NetworkProvider(88, 88, 4, 4, 576, 224, 4, 144),
-                                                       new NetworkProvider(96, 96, 4, 4, 696, 272, 4, 174),
-                                                       new NetworkProvider(104, 104, 4, 4, 816, 336, 6, 136),
-                                                       new NetworkProvider(120, 120, 6, 6, 1050, 408, 6, 175),
-                                                       new NetworkProvider(132, 132, 6, 6, 1304, 496, 8, 163),
-                                                       new NetworkProvider(144, 144, 6, 6, 1558, 620, 10, 156),
-                                                       new NetworkProvider(8, 18, 1, 1, 5, 7, 1, 5),
-                                                       new NetworkProvider(8, 32, 2, 1, 10, 11, 1, 10),
-                                                       new NetworkProvider(12, 26, 1, 1, 16, 14, 1, 16),
-                                                       new NetworkProvider(12, 36, 2, 1, 22, 18, 1, 22),
-                                                       new NetworkProvider(16, 36, 2, 1, 32, 24, 1, 32),
-                                                       new NetworkProvider(16, 48, 2, 1, 49, 28, 1, 49)};
+        static DataMatrixSymbol[] symbolVersions = new[] {   new DataMatrixSymbol(10, 10, 1, 1, 3, 5, 1, 3),
+                                                       new DataMatrixSymbol(12, 12, 1, 1, 5, 7, 1, 5),
+                                                       new DataMatrixSymbol(14, 14, 1, 1, 8, 10, 1, 8),
+                                                       new DataMatrixSymbol(16, 16, 1, 1, 12, 12, 1, 12),
+                                                       new DataMatrixSymbol(18, 18, 1, 1, 18, 14, 1, 18),
+                                                       new DataMatrixSymbol(20, 20, 1, 1, 22, 18, 1, 22),
+                                                       new DataMatrixSymbol(22, 22, 1, 1, 30, 20, 1, 30),
+                                                       new DataMatrixSymbol(24, 24, 1, 1, 36, 24, 1, 32),
+                                                       new DataMatrixSymbol(26, 26, 1, 1, 44, 28, 1, 44),
+                                                       new DataMatrixSymbol(32, 32, 2, 2, 62, 36, 1, 62),
+                                                       new DataMatrixSymbol(36, 36, 2, 2, 86, 42, 1, 86),
+                                                       new DataMatrixSymbol(40, 40, 2, 2, 114, 48, 1, 114),
+                                                       new DataMatrixSymbol(44, 44, 2, 2, 144, 56, 1, 144),
+                                                       new DataMatrixSymbol(48, 48, 2, 2, 174, 68, 1, 174),
+                                                       new DataMatrixSymbol(52, 52, 2, 2, 204, 84, 2, 102),
+                                                       new DataMatrixSymbol(64, 64, 4, 4, 280, 112, 2, 140),
+                                                       new DataMatrixSymbol(72, 72, 4, 4, 368, 144, 4, 92),
+                                                       new DataMatrixSymbol(80, 80, 4, 4, 456, 192, 4, 114),
+                                                       new DataMatrixSymbol(88, 88, 4, 4, 576, 224, 4, 144),
+                                                       new DataMatrixSymbol(96, 96, 4, 4, 696, 272, 4, 174),
+                                                       new DataMatrixSymbol(104, 104, 4, 4, 816, 336, 6, 136),
+                                                       new DataMatrixSymbol(120, 120, 6, 6, 1050, 408, 6, 175),
+                                                       new DataMatrixSymbol(132, 132, 6, 6, 1304, 496, 8, 163),
+                                                       new DataMatrixSymbol(144, 144, 6, 6, 1558, 620, 10, 156),
+                                                       new DataMatrixSymbol(8, 18, 1, 1, 5, 7, 1, 5),
+                                                       new DataMatrixSymbol(8, 32, 2, 1, 10, 11, 1, 10),
+                                                       new DataMatrixSymbol(12, 26, 1, 1, 16, 14, 1, 16),
+                                                       new DataMatrixSymbol(12, 36, 2, 1, 22, 18, 1, 22),
+                                                       new DataMatrixSymbol(16, 36, 2, 1, 32, 24, 1, 32),
+                                                       new DataMatrixSymbol(16, 48, 2, 1, 49, 28, 1, 49)};
         /// <summary>
         /// Gets or sets the used data matrix barcode size.
         /// </summary>
@@ -87,13 +87,13 @@ namespace Mivoza.Pdf.Graphics
 
             // Encodes the data again on each call, because the size depends on the encoded length.
             byte[] data = this.EncodeData();
-            NetworkProvider version = this.FindSymbolVersion(data);
+            DataMatrixSymbol version = this.FindSymbolVersion(data);
             if (version != null)
             {
                 // Symbol modules plus both side margins, times the module size. For example,
                 // ExitActivity 10 with margins of 1 and 1 at xDimension 0.5 gives 12 * 0.5 = 6.
                 // The result is 0 when no symbol fits, while Render throws in that case.
-                actualWidth = version.ExitActivity * this.xDimension +
+                actualWidth = version.SymbolColumns * this.xDimension +
                     (this.EnableContext + this.UncheckDrive) * this.xDimension;
             }
 
@@ -105,10 +105,10 @@ namespace Mivoza.Pdf.Graphics
             double actualHeight = 0;
 
             byte[] data = this.EncodeData();
-            NetworkProvider version = this.FindSymbolVersion(data);
+            DataMatrixSymbol version = this.FindSymbolVersion(data);
             if (version != null)
             {
-                actualHeight = version.CloseAspect * this.xDimension +
+                actualHeight = version.SymbolRows * this.xDimension +
                     (this.CloseSolution + this.OrderDialog) * this.xDimension;
             }
 
@@ -195,16 +195,16 @@ namespace Mivoza.Pdf.Graphics
             return mode;
         }
 
-        private ReferenceTable CreateEncoder(DataMatrixEncoding mode)
+        private DataMatrixEncoder CreateEncoder(DataMatrixEncoding mode)
         {
-            ReferenceTable editor = null;
+            DataMatrixEncoder editor = null;
             switch (mode)
             {
                 case DataMatrixEncoding.Base256:
                     editor = new XmlFileStack();
                     break;
                 case DataMatrixEncoding.Numeric:
-                    editor = new ProcessTree();
+                    editor = new DataMatrixNumericEncoder();
                     break;
                 // ASCII and any other mode value fall through to this encoder.
                 default:
@@ -218,21 +218,21 @@ namespace Mivoza.Pdf.Graphics
         private byte[] EncodeData()
         {
             DataMatrixEncoding mode = this.GetEncodingMode();
-            ReferenceTable editor = this.CreateEncoder(mode);
-            return editor.AllocateNode(this.GetData());
+            DataMatrixEncoder editor = this.CreateEncoder(mode);
+            return editor.Encode(this.GetData());
         }
 
         /// <summary>
         /// Returns null when the data does not fit. A fixed size never falls back to a larger
         /// symbol.
         /// </summary>
-        private NetworkProvider FindSymbolVersion(byte[] data)
+        private DataMatrixSymbol FindSymbolVersion(byte[] data)
         {
-            NetworkProvider version = null;
+            DataMatrixSymbol version = null;
             if (this.barcodeSize != DataMatrixBarcodeSize.Auto)
             {
                 version = symbolVersions[(int)this.barcodeSize];
-                if (data.Length > version.BuildNetwork)
+                if (data.Length > version.DataCodewords)
                 {
                     version = null;
                 }
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 for (int i = 0; i < symbolVersions.Length; i++)
                 {
-                    if (data.Length <= symbolVersions[i].BuildNetwork)
+                    if (data.Length <= symbolVersions[i].DataCodewords)
                     {
                         version = symbolVersions[i];
                         break;
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Graphics
         /// position. If the data already fills the capacity, the same array is returned without a
         /// copy.
         /// </summary>
-        private byte[] PadData(byte[] data, NetworkProvider version)
+        private byte[] PadData(byte[] data, DataMatrixSymbol version)
         {
             byte[] correctedData = data;
-            if (data.Length < version.BuildNetwork)
+            if (data.Length < version.DataCodewords)
             {
-                correctedData = new byte[version.BuildNetwork];
+                correctedData = new byte[version.DataCodewords];
                 Array.Copy(data, 0, correctedData, 0, data.Length);
 
                 for (int i = data.Length; i < correctedData.Length; i++)
@@ -281,15 +281,15 @@ namespace Mivoza.Pdf.Graphics
             return correctedData;
         }
 
-        private byte[] AddErrorCorrection(byte[] data, NetworkProvider version)
+        private byte[] AddErrorCorrection(byte[] data, DataMatrixSymbol version)
         {
             byte[] updatedData = null;
             byte[] paddedData = this.PadData(data, version);
 
-            if (version.JoinEmulator == 1)
+            if (version.BlockCount == 1)
             {
                 // Only the first ecc.Length - 1 bytes of the result are appended below.
-                byte[] ecc = ReedSolomon.ComputeCheckSymbols(paddedData, version.SortQueue, 256, propStoreCount);
+                byte[] ecc = ReedSolomon.ComputeCheckSymbols(paddedData, version.ErrorCodewords, 256, propStoreCount);
                 updatedData = new byte[paddedData.Length + ecc.Length - 1];
                 Array.Copy(paddedData, 0, updatedData, 0, paddedData.Length);
                 Array.Copy(ecc, 0, updatedData, paddedData.Length, ecc.Length - 1);
@@ -297,14 +297,14 @@ namespace Mivoza.Pdf.Graphics
             else
             {
                 // For this symbol, the last two blocks encode one codeword fewer than ExitServer.
-                bool specialCase = version.CloseAspect == 144 && version.ExitActivity == 144;
+                bool specialCase = version.SymbolRows == 144 && version.SymbolColumns == 144;
 
-                byte[][] blockPackets = new byte[version.JoinEmulator][];
-                byte[][] blockEcc = new byte[version.JoinEmulator][];
+                byte[][] blockPackets = new byte[version.BlockCount][];
+                byte[][] blockEcc = new byte[version.BlockCount][];
 
-                int dataBlockLen = version.ExitServer;
-                int eccBlockLen = version.SortQueue / version.JoinEmulator;
-                for (int i = 0; i < version.JoinEmulator; i++)
+                int dataBlockLen = version.DataCodewordsPerBlock;
+                int eccBlockLen = version.ErrorCodewords / version.BlockCount;
+                for (int i = 0; i < version.BlockCount; i++)
                 {
                     blockPackets[i] = new byte[dataBlockLen];
                 }
@@ -314,9 +314,9 @@ namespace Mivoza.Pdf.Graphics
                 // Slots past the padded data stay 0.
                 for (int x = 0; x < dataBlockLen; x++)
                 {
-                    for (int y = 0; y < version.JoinEmulator; y++)
+                    for (int y = 0; y < version.BlockCount; y++)
                     {
-                        int dataPos = x * version.JoinEmulator + y;
+                        int dataPos = x * version.BlockCount + y;
                         if (dataPos < paddedData.Length)
                         {
                             blockPackets[y][x] = paddedData[dataPos];
@@ -324,10 +324,10 @@ namespace Mivoza.Pdf.Graphics
                     }
                 }
 
-                for (int n = 0; n < version.JoinEmulator; n++)
+                for (int n = 0; n < version.BlockCount; n++)
                 {
                     int dataLen = blockPackets[n].Length;
-                    if (specialCase && n >= version.JoinEmulator - 2)
+                    if (specialCase && n >= version.BlockCount - 2)
                     {
                         dataLen--;
                     }
@@ -338,12 +338,12 @@ namespace Mivoza.Pdf.Graphics
                 // The error-correction codewords are interleaved the same way, with codeword c of
                 // block n at c * JoinEmulator + n. SortQueue must divide evenly by JoinEmulator,
                 // or the tail stays 0.
-                byte[] allEccBytes = new byte[version.SortQueue];
+                byte[] allEccBytes = new byte[version.ErrorCodewords];
                 for (int c = 0; c < eccBlockLen; c++)
                 {
-                    for (int n = 0; n < version.JoinEmulator; n++)
+                    for (int n = 0; n < version.BlockCount; n++)
                     {
-                        allEccBytes[c * version.JoinEmulator + n] = blockEcc[n][c];
+                        allEccBytes[c * version.BlockCount + n] = blockEcc[n][c];
                     }
                 }
 
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Graphics
         protected internal override void Render()
         {
             byte[] data = this.EncodeData();
-            NetworkProvider version = this.FindSymbolVersion(data);
+            DataMatrixSymbol version = this.FindSymbolVersion(data);
             if (version == null)
             {
                 throw new PdfBarcodeException("The data can not be encoded as a DataMatrix barcode.");
@@ -369,11 +369,11 @@ namespace Mivoza.Pdf.Graphics
 
             byte[] correctedData = this.AddErrorCorrection(data, version);
 
-            PartitionManager formater = new PartitionManager();
+            DataMatrixPlacement formater = new DataMatrixPlacement();
             // Each placement entry is 0 for no module and 1 for a fixed dark module. Otherwise it
             // is codeword * 10 + bit, with a 1-based codeword; for example, 57 means
             // correctedData[4], bit 7.
-            int[] placement = formater.ExitActivity(version.EditProcess, version.ProcessSymbol);
+            int[] placement = formater.CreatePlacement(version.MappingRows, version.MappingColumns);
 
             double xSize = this.xDimension;
             double oSize = this.xDimension;
@@ -390,17 +390,17 @@ namespace Mivoza.Pdf.Graphics
 
             // Each region is drawn with a one-module border on every side, so a cell is two
             // modules wider and taller than its data area.
-            double cellWidth = (version.SelectActivity + 2) * xSize;
-            double cellHeight = (version.UpdateAction + 2) * oSize;
-            for (int y = 0; y < version.FreeSelection; y++)
+            double cellWidth = (version.RegionColumns + 2) * xSize;
+            double cellHeight = (version.RegionRows + 2) * oSize;
+            for (int y = 0; y < version.VerticalRegions; y++)
             {
-                for (int x = 0; x < version.OrderStream; x++)
+                for (int x = 0; x < version.HorizontalRegions; x++)
                 {
                     // Solid left column and solid bottom row of the region border.
                     this.keywordsCache.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight, xSize, cellHeight, this.barColor);
                     this.keywordsCache.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight + cellHeight - oSize, cellWidth, oSize, this.barColor);
 
-                    for (int k = 0; k < version.SelectActivity; k++)
+                    for (int k = 0; k < version.RegionColumns; k++)
                     {
                         // Odd positions give the alternating top edge, starting one module right
                         // of the solid left column.
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    for (int k = 0; k < version.UpdateAction; k++)
+                    for (int k = 0; k < version.RegionRows; k++)
                     {
                         if (k % 2 == 1)
                         {
@@ -424,11 +424,11 @@ namespace Mivoza.Pdf.Graphics
             // The data origin skips the margin plus the first border module.
             offsetX = this.left + this.EnableContext * this.xDimension + xSize;
             offsetY = this.fontPosition + this.CloseSolution * this.xDimension + oSize;
-            for (int y = 0; y < version.EditProcess; y++)
+            for (int y = 0; y < version.MappingRows; y++)
             {
-                for (int x = 0; x < version.ProcessSymbol; x++)
+                for (int x = 0; x < version.MappingColumns; x++)
                 {
-                    int index = placement[y * version.ProcessSymbol + x];
+                    int index = placement[y * version.MappingColumns + x];
                     if (index != 0)
                     {
                         double g_x = offsetX + x * xSize;
@@ -436,8 +436,8 @@ namespace Mivoza.Pdf.Graphics
                         // After every SelectActivity data columns, the position jumps two modules
                         // to step over the borders between regions. For example, with
                         // SelectActivity 14, x = 14 is shifted by 2 modules.
-                        g_x += ((x / version.SelectActivity) * 2) * xSize;
-                        g_y += ((y / version.UpdateAction) * 2) * oSize;
+                        g_x += ((x / version.RegionColumns) * 2) * xSize;
+                        g_y += ((y / version.RegionRows) * 2) * oSize;
                         if (index == 1)
                         {
                             this.keywordsCache.FillBar(g_x, g_y, xSize, oSize, this.barColor);

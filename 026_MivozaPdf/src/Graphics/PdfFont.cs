@@ -439,7 +439,7 @@ namespace Mivoza.Pdf.Graphics
                     font = new PdfTrueTypeFont(fontDict, false);
                     break;
                 case "/Type0":
-                    if (Array.IndexOf(NetworkFactory.FontNames, baseFontName) > 0)
+                    if (Array.IndexOf(CjkStandardFontData.FontNames, baseFontName) > 0)
                     {
                         font = new RegistryConverter(fontDict);
                     }
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.Graphics
                             }
                             else
                             {
-                                font = new NetworkDesigner(fontDict);
+                                font = new CidDictionaryFont(fontDict);
                             }
                         }
                     }

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
 			// Content starts in a fresh block stream initialized to the form's bounds.
 			this.graphics.CloseBitmap.InternalStream = new PdfBlockStream();
-			ProcessHelper.EditProcess(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
+			ContentOperatorWriter.PageTransform(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 			this.graphics = new PdfGraphics(this);
 			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
 			this.graphics.CloseBitmap.InternalStream = new PdfBlockStream();
-			ProcessHelper.EditProcess(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
+			ContentOperatorWriter.PageTransform(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
 			PdfImageOrientation appliedOrientation = image.Orientation;
 			// Orientation is reset to TopLeft while drawing so DrawImage does not apply it a
 			// second time, and restored at the end.
@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override void SearchWindow()
 		{
-			ProcessHelper.RebuildTextFile(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, 1, 0, this.Height);
-			ProcessHelper.RebuildTextFile(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, -1, 0, 0);
+			ContentOperatorWriter.ConcatMatrix(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, 1, 0, this.Height);
+			ContentOperatorWriter.ConcatMatrix(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, -1, 0, 0);
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
 			double cropBoxBottom = cosBBox.GetElementAsNumber(1);
 			double cropBoxRight = cosBBox.GetElementAsNumber(2);
 			double cropBoxTop = cosBBox.GetElementAsNumber(3);
-			ProcessHelper.EditProcess(this.graphics.CloseBitmap.InternalStream, cropBoxLeft, cropBoxBottom, cropBoxRight, cropBoxTop, 0);
+			ContentOperatorWriter.PageTransform(this.graphics.CloseBitmap.InternalStream, cropBoxLeft, cropBoxBottom, cropBoxRight, cropBoxTop, 0);
 		}
 
 		/// <summary>

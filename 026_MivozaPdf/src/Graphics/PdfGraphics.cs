@@ -99,8 +99,8 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen,
                     this.graphicsContainer);
-                ProcessHelper.NavigateToolbox(this.cosContentStream.InternalStream, x1, y1, x2, y2);
-                ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                ContentOperatorWriter.Line(this.cosContentStream.InternalStream, x1, y1, x2, y2);
+                ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
             }
         }
 
@@ -140,14 +140,14 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ProcessHelper.SortGroup(this.cosContentStream.InternalStream, x, y, width, height, rotation);
+                ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -188,15 +188,15 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ProcessHelper.AttachMethod(this.cosContentStream.InternalStream, x, y, width, height,
+                ContentOperatorWriter.AttachMethod(this.cosContentStream.InternalStream, x, y, width, height,
                     ellipseWidth, ellipseHeight, rotation);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -234,17 +234,17 @@ namespace Mivoza.Pdf.Graphics
 
                 if (pen != null && brush != null) {
                     if (fillMode == PdfFillMode.NonZeroWinding) {
-                        ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                        ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                     } else {
-                        ProcessHelper.ConnectDeployment(this.cosContentStream.InternalStream);
+                        ContentOperatorWriter.FillStrokeEvenOdd(this.cosContentStream.InternalStream);
                     }
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
                     if (fillMode == PdfFillMode.NonZeroWinding) {
-                        ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                        ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                     } else {
-                        ProcessHelper.GenerateBuilder(this.cosContentStream.InternalStream);
+                        ContentOperatorWriter.FillEvenOdd(this.cosContentStream.InternalStream);
                     }
                 }
             }
@@ -281,14 +281,14 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ProcessHelper.HideImage(this.cosContentStream.InternalStream, x, y, width, height, rotation);
+                ContentOperatorWriter.Ellipse(this.cosContentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -330,15 +330,15 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ProcessHelper.InsertComponent(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
+                ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 0, false);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -381,15 +381,15 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ProcessHelper.InsertComponent(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
+                ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 1, false);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -444,24 +444,24 @@ namespace Mivoza.Pdf.Graphics
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
 
-                ProcessHelper.InsertComponent(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
+                ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 3, false);
 
                 // The inner arc runs backwards, from start + sweep by -sweep, so both arcs form
                 // one closed ring outline. For example, x = 0, width 100 and donutHeight 20 put
                 // the inner arc at x = 20 with width 60.
-                ProcessHelper.InsertComponent(this.cosContentStream.InternalStream, x + donutHeight,
+                ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x + donutHeight,
                     y + donutHeight,
                     width - 2.0 * donutHeight,
                     height - 2.0 * donutHeight, startAngle + sweepAngle, -sweepAngle,
                     rotation, 3, true);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -504,15 +504,15 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ProcessHelper.InsertComponent(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
+                ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 2, false);
 
                 if (pen != null && brush != null) {
-                    ProcessHelper.ConnectDockingPane(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.FillStroke(this.cosContentStream.InternalStream);
                 } else if (pen != null) {
-                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                 } else {
-                    ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                    ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                 }
             }
         }
@@ -708,8 +708,8 @@ namespace Mivoza.Pdf.Graphics
         {
             if (pen != null) {
                 this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                ProcessHelper.NavigateNetwork(this.cosContentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
-                ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                ContentOperatorWriter.Bezier(this.cosContentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
+                ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
             }
         }
 
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Graphics
                 int horizontalFlip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip
                     ? -1
                     : 1;
-                ProcessHelper.HideOptions(this.cosContentStream.InternalStream, imageName, x, y, width, height,
+                ContentOperatorWriter.DrawXObject(this.cosContentStream.InternalStream, imageName, x, y, width, height,
                     rotation, width, height, verticalFlip, horizontalFlip, false);
             } else {
                 PdfFormXObject formXObject = new PdfFormXObject(image);
@@ -870,7 +870,7 @@ namespace Mivoza.Pdf.Graphics
             int horizontalFlip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
             this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-            ProcessHelper.HideOptions(this.cosContentStream.InternalStream, maskName, x, y, width, height, rotation,
+            ContentOperatorWriter.DrawXObject(this.cosContentStream.InternalStream, maskName, x, y, width, height, rotation,
                 width, height, verticalFlip, horizontalFlip, false);
 
             return result;
@@ -1000,7 +1000,7 @@ namespace Mivoza.Pdf.Graphics
                     this.BeginStructureElement(structureElement);
                 }
 
-                ProcessHelper.ExtractSolution(this.cosContentStream.InternalStream, encodedText, fontName, font.Size,
+                ContentOperatorWriter.TextObject(this.cosContentStream.InternalStream, encodedText, fontName, font.Size,
                     renderingMode,
                     font.CharacterSpacing,
                     x,
@@ -1033,9 +1033,9 @@ namespace Mivoza.Pdf.Graphics
                         double startY = y + lineThickness;
                         double endX = startX + font.QuoteBitmap(text);
                         double endY = y + lineThickness;
-                        ProcessHelper.AllocateNode(x, y, startX,
+                        ContentOperatorWriter.RotatePoint(x, y, startX,
                             startY, rotation, out startX, out startY);
-                        ProcessHelper.AllocateNode(x, y, endX,
+                        ContentOperatorWriter.RotatePoint(x, y, endX,
                             endY, rotation, out endX, out endY);
                         this.DrawLine(decorationPen, startX, startY, endX, endY);
                     }
@@ -1055,9 +1055,9 @@ namespace Mivoza.Pdf.Graphics
                             endY -= font.StrikethroughOffset;
                         }
 
-                        ProcessHelper.AllocateNode(x, y, startX,
+                        ContentOperatorWriter.RotatePoint(x, y, startX,
                             startY, rotation, out startX, out startY);
-                        ProcessHelper.AllocateNode(x, y, endX,
+                        ContentOperatorWriter.RotatePoint(x, y, endX,
                             endY, rotation, out endX, out endY);
                         this.DrawLine(decorationPen, startX, startY, endX, endY);
                     }
@@ -1132,10 +1132,10 @@ namespace Mivoza.Pdf.Graphics
                 double previousOffsetX = 0.0;
                 double lineAdvance = 0.0;
                 double lineY = firstLineOffset;
-                ProcessHelper.ResolveConfig(this.cosContentStream.InternalStream, renderingMode,
+                ContentOperatorWriter.BeginText(this.cosContentStream.InternalStream, renderingMode,
                     appearanceOptions.Font.CharacterSpacing,
                     startX, startY, layoutOptions.Rotation);
-                ProcessHelper.DeleteDatabase(this.cosContentStream.InternalStream, fontName,
+                ContentOperatorWriter.SetFont(this.cosContentStream.InternalStream, fontName,
                     appearanceOptions.Font.Size);
                 for (int i = 0; i < lines.Count; i++) {
                     // A line ending in a break is a paragraph end. Such a line is never stretched
@@ -1166,7 +1166,7 @@ namespace Mivoza.Pdf.Graphics
                     // The move is relative, so only the change in offset is applied. For example,
                     // a centred line at offset 20 followed by one at offset 10 moves by -10. The
                     // vertical part is 0 for the first line.
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, offsetX - previousOffsetX,
+                    ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, offsetX - previousOffsetX,
                         lineAdvance);
                     byte[] encodedLine = null;
                     if (layoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Justified &&
@@ -1185,7 +1185,7 @@ namespace Mivoza.Pdf.Graphics
                             appearanceOptions.Font.UncheckStore);
                     }
 
-                    ProcessHelper.EditPartition(this.cosContentStream.InternalStream, encodedLine);
+                    ContentOperatorWriter.ShowText(this.cosContentStream.InternalStream, encodedLine);
                     // Each line records a triplet of unrotated start x, baseline y and natural
                     // width. The decoration loop reads these triplets three entries at a time.
                     lineMetrics.Add(originX + offsetX);
@@ -1199,7 +1199,7 @@ namespace Mivoza.Pdf.Graphics
                     lineY -= lineAdvance;
                 }
 
-                ProcessHelper.AllocateControl(this.cosContentStream.InternalStream);
+                ContentOperatorWriter.EndText(this.cosContentStream.InternalStream);
                 if (structureElement != null) {
                     this.EndStructureElement();
                 }
@@ -1221,9 +1221,9 @@ namespace Mivoza.Pdf.Graphics
                             double lineStartY = lineMetrics[j + 1] + lineThickness;
                             double lineEndX = lineStartX + lineMetrics[j + 2];
                             double lineEndY = lineMetrics[j + 1] + lineThickness;
-                            ProcessHelper.AllocateNode(originX, originY, lineStartX,
+                            ContentOperatorWriter.RotatePoint(originX, originY, lineStartX,
                                 lineStartY, layoutOptions.Rotation, out lineStartX, out lineStartY);
-                            ProcessHelper.AllocateNode(originX, originY, lineEndX,
+                            ContentOperatorWriter.RotatePoint(originX, originY, lineEndX,
                                 lineEndY, layoutOptions.Rotation, out lineEndX, out lineEndY);
                             this.DrawLine(decorationPen, lineStartX, lineStartY, lineEndX, lineEndY);
                         }
@@ -1235,9 +1235,9 @@ namespace Mivoza.Pdf.Graphics
                             double lineStartY = lineMetrics[j + 1] - appearanceOptions.Font.RebuildTextFile / 2.0;
                             double lineEndX = lineStartX + lineMetrics[j + 2];
                             double lineEndY = lineMetrics[j + 1] - appearanceOptions.Font.RebuildTextFile / 2.0;
-                            ProcessHelper.AllocateNode(originX, originY, lineStartX,
+                            ContentOperatorWriter.RotatePoint(originX, originY, lineStartX,
                                 lineStartY, layoutOptions.Rotation, out lineStartX, out lineStartY);
-                            ProcessHelper.AllocateNode(originX, originY, lineEndX,
+                            ContentOperatorWriter.RotatePoint(originX, originY, lineEndX,
                                 lineEndY, layoutOptions.Rotation, out lineEndX, out lineEndY);
                             this.DrawLine(decorationPen, lineStartX, lineStartY, lineEndX, lineEndY);
                         }
@@ -1300,10 +1300,10 @@ namespace Mivoza.Pdf.Graphics
             double width,
             double height, double rotation)
         {
-            TextFileEditor lines = formattedContent.Wrap(width);
+            FormattedLineCollection lines = formattedContent.Wrap(width);
             // Content with no laid-out lines returns before any state is pushed, so the stream is
             // untouched.
-            if (lines.AllocateNode <= 0.0) {
+            if (lines.TotalHeight <= 0.0) {
                 return;
             }
 
@@ -1328,14 +1328,14 @@ namespace Mivoza.Pdf.Graphics
             PdfGraphicsState item =
                 new PdfGraphicsState(this.AddDialog);
             this.graphicsState.Push(item);
-            ProcessHelper.RebuildPath(this.cosContentStream.InternalStream);
+            ContentOperatorWriter.SaveState(this.cosContentStream.InternalStream);
             // Translate to (x, y) and then rotate. The second matrix drops the origin to the first
             // baseline, so each pass below works in y offsets measured from that baseline.
             PdfMatrix pdfMatrix = new PdfMatrix(1.0, 0.0, 0.0, 1.0, x, y);
             pdfMatrix.Rotate(rotation);
-            ProcessHelper.RebuildTextFile(this.cosContentStream.InternalStream, pdfMatrix.M11, pdfMatrix.M12,
+            ContentOperatorWriter.ConcatMatrix(this.cosContentStream.InternalStream, pdfMatrix.M11, pdfMatrix.M12,
                 pdfMatrix.M21, pdfMatrix.M22, pdfMatrix.TX, pdfMatrix.TY);
-            ProcessHelper.RebuildTextFile(this.cosContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, 0.0,
+            ContentOperatorWriter.ConcatMatrix(this.cosContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, 0.0,
                 firstLineOffset);
 
             // This is the number of lines that fit within height. Every pass uses it so all passes
@@ -1361,7 +1361,7 @@ namespace Mivoza.Pdf.Graphics
             this.DrawBlockDecorations(lines, lineCount);
             this.EndMarkedContent();
 
-            ProcessHelper.GeneratePartition(this.cosContentStream.InternalStream);
+            ContentOperatorWriter.RestoreState(this.cosContentStream.InternalStream);
             this.graphicsState.Pop();
             // Link rectangles are placed in page space as x plus block offsets and y plus
             // firstLineOffset. The rotation is not applied to them.
@@ -1374,29 +1374,29 @@ namespace Mivoza.Pdf.Graphics
         /// the paragraph down to its last line, plus spacing after. The downward extent is given as
         /// a negative height.
         /// </summary>
-        private void DrawParagraphBackgrounds(TextFileEditor lines, int lineCount, double width)
+        private void DrawParagraphBackgrounds(FormattedLineCollection lines, int lineCount, double width)
         {
             double paragraphTop = 0.0;
             double lineY = 0.0;
             double firstLineHeight = 0.0;
             for (int i = 0; i < lineCount; i++) {
                 if (lines[i].OrderStream) {
-                    lineY += lines[i].EditProcess.SpacingBefore;
+                    lineY += lines[i].Paragraph.SpacingBefore;
                     // Only the first paragraph of the content adds its first line height to the
                     // rectangle. Later paragraphs start from the previous paragraph's bottom.
-                    firstLineHeight = i == 0 ? lines[i].CloseAspect : 0.0;
+                    firstLineHeight = i == 0 ? lines[i].Height : 0.0;
                 }
 
                 if (lines[i].FreeSelection) {
-                    lineY += lines[i].EditProcess.SpacingAfter;
-                    if (lines[i].EditProcess.BackgroundColor != null &&
-                        lines[i].EditProcess.BackgroundColor.Color != null) {
+                    lineY += lines[i].Paragraph.SpacingAfter;
+                    if (lines[i].Paragraph.BackgroundColor != null &&
+                        lines[i].Paragraph.BackgroundColor.Color != null) {
                         this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream,
-                            lines[i].EditProcess.BackgroundColor, this.graphicsContainer);
-                        ProcessHelper.SortGroup(this.cosContentStream.InternalStream, 0.0,
-                            lineY - lines[i].EditProcess.BackgroundBaselineOffset,
+                            lines[i].Paragraph.BackgroundColor, this.graphicsContainer);
+                        ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, 0.0,
+                            lineY - lines[i].Paragraph.BackgroundBaselineOffset,
                             width, -(lineY - paragraphTop + firstLineHeight), 0.0);
-                        ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                        ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                     }
 
                     // The next paragraph's rectangle starts where this one ended.
@@ -1404,18 +1404,18 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 if (lines[i].FreeSelection) {
-                    lineY += lines[i].CloseAspect;
+                    lineY += lines[i].Height;
                 } else {
-                    switch (lines[i].EditProcess.LineSpacingMode) {
+                    switch (lines[i].Paragraph.LineSpacingMode) {
                         case PdfFormattedParagraphLineSpacing.Single:
-                            lineY += lines[i].CloseAspect;
+                            lineY += lines[i].Height;
                             break;
                         case PdfFormattedParagraphLineSpacing.Exact:
-                            lineY += lines[i].EditProcess.LineSpacing;
+                            lineY += lines[i].Paragraph.LineSpacing;
                             break;
                         case PdfFormattedParagraphLineSpacing.Multiple:
-                            lineY += lines[i].CloseAspect *
-                                    lines[i].EditProcess.LineSpacing;
+                            lineY += lines[i].Height *
+                                    lines[i].Paragraph.LineSpacing;
                             break;
                     }
                 }
@@ -1427,7 +1427,7 @@ namespace Mivoza.Pdf.Graphics
         /// blockX and lineY advance rules. Any change to spacing or widths must be made in all of
         /// them, or backgrounds, underlines and link areas drift away from the text.
         /// </summary>
-        private void DrawBlockBackgrounds(TextFileEditor lines, int lineCount)
+        private void DrawBlockBackgrounds(FormattedLineCollection lines, int lineCount)
         {
             PdfFormattedTextBlock textBlock = null;
             PdfFormattedBlockCollection blocks = null;
@@ -1435,11 +1435,11 @@ namespace Mivoza.Pdf.Graphics
             double lineY = 0.0;
             int blockIndex = 0;
             for (int i = 0; i < lineCount; i++) {
-                blocks = lines[i].OpenEditor;
+                blocks = lines[i].Blocks;
                 blockX = lines[i].ProcessSymbol;
 
                 if (lines[i].OrderStream) {
-                    lineY += lines[i].EditProcess.SpacingBefore;
+                    lineY += lines[i].Paragraph.SpacingBefore;
                 }
 
                 blockIndex = 0;
@@ -1449,7 +1449,7 @@ namespace Mivoza.Pdf.Graphics
                     // Justified lines use the stretched block width, except on a line that ends a
                     // paragraph (FreeSelection) or one flagged with SelectActivity. Those lines
                     // use the natural width.
-                    double blockWidth = lines[i].EditProcess.HorizontalAlign !=
+                    double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
                                   lines[i].FreeSelection || lines[i].SelectActivity
                                       ? textBlock.OrderStream
@@ -1465,10 +1465,10 @@ namespace Mivoza.Pdf.Graphics
                         textBlock.BackgroundColor.Color != null) {
                         this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream,
                             textBlock.BackgroundColor, this.graphicsContainer);
-                        ProcessHelper.SortGroup(this.cosContentStream.InternalStream, blockX,
+                        ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, blockX,
                             lineY - textBlock.BackgroundBaselineOffset,
-                            blockWidth, -lines[i].CloseAspect, 0.0);
-                        ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                            blockWidth, -lines[i].Height, 0.0);
+                        ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                     }
 
                     blockX += blockWidth;
@@ -1492,10 +1492,10 @@ namespace Mivoza.Pdf.Graphics
                                 this.AddDialog.NavigateAssembly(
                                     this.cosContentStream.InternalStream,
                                     scriptBlock.BackgroundColor, this.graphicsContainer);
-                                ProcessHelper.SortGroup(this.cosContentStream.InternalStream, scriptX,
+                                ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, scriptX,
                                     -scriptOffset + lineY,
                                     scriptWidth, -scriptBlock.SelectActivity, 0.0);
-                                ProcessHelper.ReduceForm(this.cosContentStream.InternalStream);
+                                ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                             }
 
                             scriptX += scriptWidth;
@@ -1511,19 +1511,19 @@ namespace Mivoza.Pdf.Graphics
                 // line height, plus spacing after.
                 if (i < lines.Count - 1) {
                     if (lines[i].FreeSelection) {
-                        lineY += lines[i].EditProcess.SpacingAfter;
-                        lineY += lines[i + 1].CloseAspect;
+                        lineY += lines[i].Paragraph.SpacingAfter;
+                        lineY += lines[i + 1].Height;
                     } else {
-                        switch (lines[i + 1].EditProcess.LineSpacingMode) {
+                        switch (lines[i + 1].Paragraph.LineSpacingMode) {
                             case PdfFormattedParagraphLineSpacing.Single:
-                                lineY += lines[i + 1].CloseAspect;
+                                lineY += lines[i + 1].Height;
                                 break;
                             case PdfFormattedParagraphLineSpacing.Exact:
-                                lineY += lines[i + 1].EditProcess.LineSpacing;
+                                lineY += lines[i + 1].Paragraph.LineSpacing;
                                 break;
                             case PdfFormattedParagraphLineSpacing.Multiple:
-                                lineY += lines[i + 1].CloseAspect *
-                                        lines[i + 1].EditProcess.LineSpacing;
+                                lineY += lines[i + 1].Height *
+                                        lines[i + 1].Paragraph.LineSpacing;
                                 break;
                         }
                     }
@@ -1535,7 +1535,7 @@ namespace Mivoza.Pdf.Graphics
         /// Writes all line text in one text object using relative moves. Each line ends by moving
         /// back by blockX, so the next line starts again from the left edge.
         /// </summary>
-        private void DrawBlockText(TextFileEditor lines, int lineCount, double width)
+        private void DrawBlockText(FormattedLineCollection lines, int lineCount, double width)
         {
             PdfFormattedTextBlock textBlock = null;
             string text = "";
@@ -1543,31 +1543,31 @@ namespace Mivoza.Pdf.Graphics
             double blockX = 0.0;
             int blockIndex = 0;
             int renderingMode = 2;
-            ProcessHelper.ResolveConfig(this.cosContentStream.InternalStream, 2, 0.0, 0.0, 0.0, 0.0);
+            ContentOperatorWriter.BeginText(this.cosContentStream.InternalStream, 2, 0.0, 0.0, 0.0, 0.0);
             for (int i = 0; i < lineCount; i++) {
                 if (lines[i].OrderStream) {
                     // A paragraph's structure element opens on its first line unless the first
                     // block has ExitServer set. In that case it opens right after that block
                     // instead.
-                    if (lines[i].OpenEditor.Count <= 0 ||
-                        !lines[i].OpenEditor[0].ExitServer) {
-                        if (lines[i].EditProcess.StructureElement != null) {
-                            if (lines[i].EditProcess.StructureElement.
+                    if (lines[i].Blocks.Count <= 0 ||
+                        !lines[i].Blocks[0].ExitServer) {
+                        if (lines[i].Paragraph.StructureElement != null) {
+                            if (lines[i].Paragraph.StructureElement.
                                     GenerateMarkedContentSequence) {
                                 this.BeginStructureElement(
-                                    lines[i].EditProcess.StructureElement);
+                                    lines[i].Paragraph.StructureElement);
                             }
                         }
                     }
 
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, 0.0,
-                        -lines[i].EditProcess.SpacingBefore);
+                    ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, 0.0,
+                        -lines[i].Paragraph.SpacingBefore);
                 }
 
-                blocks = lines[i].OpenEditor;
+                blocks = lines[i].Blocks;
                 blockX = lines[i].ProcessSymbol;
                 if (blockX != 0.0) {
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, blockX, 0.0);
+                    ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, blockX, 0.0);
                 }
 
                 blockIndex = 0;
@@ -1596,8 +1596,8 @@ namespace Mivoza.Pdf.Graphics
                             textBlock.TextColor);
                     }
 
-                    ProcessHelper.InsertPath(this.cosContentStream.InternalStream, renderingMode);
-                    ProcessHelper.OrderStore(this.cosContentStream.InternalStream, textBlock.Font.CharacterSpacing);
+                    ContentOperatorWriter.SetTextRenderingMode(this.cosContentStream.InternalStream, renderingMode);
+                    ContentOperatorWriter.SetCharacterSpacing(this.cosContentStream.InternalStream, textBlock.Font.CharacterSpacing);
                     string fontName = this.graphicsContainer.SortGroup(textBlock.Font);
 
                     PdfTrueTypeFont trueTypeFont =
@@ -1612,13 +1612,13 @@ namespace Mivoza.Pdf.Graphics
 
                     textBlock.Font.AttachProject(text);
 
-                    ProcessHelper.DeleteDatabase(this.cosContentStream.InternalStream, fontName, textBlock.Font.Size);
+                    ContentOperatorWriter.SetFont(this.cosContentStream.InternalStream, fontName, textBlock.Font.Size);
 
                     byte[] encodedText = null;
                     double blockWidth = 0.0;
                     double blockSpacing = Math.Max((double)textBlock.GeneratePartition,
                         (double)textBlock.AttachMemory);
-                    if (lines[i].EditProcess.HorizontalAlign ==
+                    if (lines[i].Paragraph.HorizontalAlign ==
                         PdfStringHorizontalAlign.Justified &&
                         !lines[i].FreeSelection && !lines[i].SelectActivity) {
                         blockWidth = textBlock.FreeSelection;
@@ -1647,7 +1647,7 @@ namespace Mivoza.Pdf.Graphics
                                 leaderBlock.Character.ToString());
                             int fillCharCount = (int)(leaderWidth / fillCharWidth);
                             if (fillCharCount > 0) {
-                                ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream,
+                                ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream,
                                     leaderWidth - (double)fillCharCount * fillCharWidth, 0.0);
                                 string fillText = "".PadLeft(fillCharCount, leaderBlock.Character);
                                 byte[] encodedFill =
@@ -1655,13 +1655,13 @@ namespace Mivoza.Pdf.Graphics
                                 // The fill characters are tagged as artifacts, so they stay out of
                                 // the content read by assistive tools.
                                 this.BeginArtifactMarkedContent();
-                                ProcessHelper.EditPartition(this.cosContentStream.InternalStream, encodedFill);
+                                ContentOperatorWriter.ShowText(this.cosContentStream.InternalStream, encodedFill);
                                 this.EndMarkedContent();
                                 leaderWidth = (double)fillCharCount * fillCharWidth;
                             }
                         }
 
-                        ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, leaderWidth, 0.0);
+                        ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, leaderWidth, 0.0);
                         // After a leader block the cursor sits at the right edge, less the block's
                         // own width.
                         blockX = width - blockWidth;
@@ -1674,7 +1674,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ProcessHelper.EditPartition(this.cosContentStream.InternalStream, encodedText);
+                    ContentOperatorWriter.ShowText(this.cosContentStream.InternalStream, encodedText);
                     if (textBlock.StructureElement != null) {
                         if (textBlock.StructureElement.
                                 GenerateMarkedContentSequence) {
@@ -1685,17 +1685,17 @@ namespace Mivoza.Pdf.Graphics
                     // The cursor steps past the text first, then the scripts are drawn there, and
                     // then the spacing is applied. This matches the order used for backgrounds and
                     // decorations.
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, blockWidth, 0.0);
+                    ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, blockWidth, 0.0);
                     this.DrawSuperscriptsAndSubscripts(textBlock);
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, blockSpacing, 0.0);
+                    ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, blockSpacing, 0.0);
 
                     blockX = blockX + blockWidth + blockSpacing;
                     if (textBlock.ExitServer) {
-                        if (lines[i].EditProcess.StructureElement != null) {
-                            if (lines[i].EditProcess.StructureElement.
+                        if (lines[i].Paragraph.StructureElement != null) {
+                            if (lines[i].Paragraph.StructureElement.
                                     GenerateMarkedContentSequence) {
                                 this.BeginStructureElement(
-                                    lines[i].EditProcess.StructureElement);
+                                    lines[i].Paragraph.StructureElement);
                             }
                         }
                     }
@@ -1705,26 +1705,26 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1) {
                     if (lines[i].FreeSelection) {
-                        ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, 0.0,
-                            -lines[i].EditProcess.SpacingAfter);
-                        ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, -blockX,
-                            -lines[i + 1].CloseAspect);
+                        ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, 0.0,
+                            -lines[i].Paragraph.SpacingAfter);
+                        ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, -blockX,
+                            -lines[i + 1].Height);
                     } else {
-                        switch (lines[i + 1].EditProcess.LineSpacingMode) {
+                        switch (lines[i + 1].Paragraph.LineSpacingMode) {
                             case PdfFormattedParagraphLineSpacing.Single: {
-                                ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, -blockX,
-                                    -lines[i + 1].CloseAspect);
+                                ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, -blockX,
+                                    -lines[i + 1].Height);
                                 break;
                             }
                             case PdfFormattedParagraphLineSpacing.Exact: {
-                                ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, -blockX,
-                                    -lines[i + 1].EditProcess.LineSpacing);
+                                ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, -blockX,
+                                    -lines[i + 1].Paragraph.LineSpacing);
                                 break;
                             }
                             case PdfFormattedParagraphLineSpacing.Multiple: {
-                                ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, -blockX,
-                                    -lines[i + 1].CloseAspect *
-                                    lines[i + 1].EditProcess.LineSpacing);
+                                ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, -blockX,
+                                    -lines[i + 1].Height *
+                                    lines[i + 1].Paragraph.LineSpacing);
                                 break;
                             }
                         }
@@ -1734,8 +1734,8 @@ namespace Mivoza.Pdf.Graphics
                 // The paragraph's structure element closes on the line that ends the paragraph,
                 // matching the open above.
                 if (lines[i].FreeSelection) {
-                    if (lines[i].EditProcess.StructureElement != null) {
-                        if (lines[i].EditProcess.StructureElement.
+                    if (lines[i].Paragraph.StructureElement != null) {
+                        if (lines[i].Paragraph.StructureElement.
                                 GenerateMarkedContentSequence) {
                             this.EndStructureElement();
                         }
@@ -1743,7 +1743,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            ProcessHelper.AllocateControl(this.cosContentStream.InternalStream);
+            ContentOperatorWriter.EndText(this.cosContentStream.InternalStream);
         }
 
         /// <summary>
@@ -1769,7 +1769,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 scriptX = 0.0;
-                ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, scriptX, scriptOffset);
+                ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, scriptX, scriptOffset);
                 int j = 0;
                 while (j < scripts.Count) {
                     scriptBlock = scripts[j];
@@ -1785,8 +1785,8 @@ namespace Mivoza.Pdf.Graphics
                             scriptBlock.TextColor);
                     }
 
-                    ProcessHelper.InsertPath(this.cosContentStream.InternalStream, renderingMode);
-                    ProcessHelper.OrderStore(this.cosContentStream.InternalStream, scriptBlock.Font.CharacterSpacing);
+                    ContentOperatorWriter.SetTextRenderingMode(this.cosContentStream.InternalStream, renderingMode);
+                    ContentOperatorWriter.SetCharacterSpacing(this.cosContentStream.InternalStream, scriptBlock.Font.CharacterSpacing);
                     string fontName = this.graphicsContainer.SortGroup(scriptBlock.Font);
                     PdfTrueTypeFont trueTypeFont =
                         scriptBlock.Font as PdfTrueTypeFont;
@@ -1799,7 +1799,7 @@ namespace Mivoza.Pdf.Graphics
                     }
 
                     scriptBlock.Font.AttachProject(scriptBlock.Text);
-                    ProcessHelper.DeleteDatabase(this.cosContentStream.InternalStream, fontName,
+                    ContentOperatorWriter.SetFont(this.cosContentStream.InternalStream, fontName,
                         scriptBlock.Font.Size);
                     byte[] encodedText = null;
                     double scriptWidth = 0.0;
@@ -1823,7 +1823,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ProcessHelper.EditPartition(this.cosContentStream.InternalStream, encodedText);
+                    ContentOperatorWriter.ShowText(this.cosContentStream.InternalStream, encodedText);
 
                     if (structureElement != null) {
                         if (structureElement.GenerateMarkedContentSequence) {
@@ -1831,17 +1831,17 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, scriptWidth + scriptSpacing, 0.0);
+                    ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, scriptWidth + scriptSpacing, 0.0);
 
                     scriptX = scriptX + scriptWidth + scriptSpacing;
                     j++;
                 }
 
-                ProcessHelper.RemovePlugin(this.cosContentStream.InternalStream, -scriptX, -scriptOffset);
+                ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, -scriptX, -scriptOffset);
             }
         }
 
-        private void DrawBlockDecorations(TextFileEditor lines, int lineCount)
+        private void DrawBlockDecorations(FormattedLineCollection lines, int lineCount)
         {
             PdfFormattedTextBlock textBlock = null;
             PdfFormattedBlockCollection blocks = null;
@@ -1850,17 +1850,17 @@ namespace Mivoza.Pdf.Graphics
             int blockIndex = 0;
 
             for (int i = 0; i < lineCount; i++) {
-                blocks = lines[i].OpenEditor;
+                blocks = lines[i].Blocks;
                 blockX = lines[i].ProcessSymbol;
                 if (lines[i].OrderStream) {
-                    lineY += lines[i].EditProcess.SpacingBefore;
+                    lineY += lines[i].Paragraph.SpacingBefore;
                 }
 
                 blockIndex = 0;
                 while (blockIndex < blocks.Count) {
                     textBlock =
                         (PdfFormattedTextBlock)blocks[blockIndex];
-                    double blockWidth = lines[i].EditProcess.HorizontalAlign !=
+                    double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
                                   lines[i].FreeSelection || lines[i].SelectActivity
                                       ? textBlock.OrderStream
@@ -1886,9 +1886,9 @@ namespace Mivoza.Pdf.Graphics
                             this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, decorationPen,
                                 this.graphicsContainer);
                             if (textBlock.Font.Underline) {
-                                ProcessHelper.FindPage(this.cosContentStream.InternalStream, blockX,
+                                ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream, blockX,
                                     lineY + lineThickness * 1.5);
-                                ProcessHelper.RemoveFile(this.cosContentStream.InternalStream,
+                                ContentOperatorWriter.LineTo(this.cosContentStream.InternalStream,
                                     blockX + blockWidth, lineY + lineThickness * 1.5);
                             }
 
@@ -1897,13 +1897,13 @@ namespace Mivoza.Pdf.Graphics
                                     ? textBlock.Font.RebuildTextFile / 2.0
                                     : textBlock.Font.StrikethroughOffset;
 
-                                ProcessHelper.FindPage(this.cosContentStream.InternalStream, blockX,
+                                ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream, blockX,
                                     lineY - strikeOffset);
-                                ProcessHelper.RemoveFile(this.cosContentStream.InternalStream,
+                                ContentOperatorWriter.LineTo(this.cosContentStream.InternalStream,
                                     blockX + blockWidth, lineY - strikeOffset);
                             }
 
-                            ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                            ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                         }
                     }
 
@@ -1941,25 +1941,25 @@ namespace Mivoza.Pdf.Graphics
                                         this.cosContentStream.InternalStream, scriptPen,
                                         this.graphicsContainer);
                                     if (scriptBlock.Font.Underline) {
-                                        ProcessHelper.FindPage(this.cosContentStream.InternalStream, scriptX,
+                                        ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream, scriptX,
                                             -scriptOffset + lineY + scriptLineThickness * 1.5);
-                                        ProcessHelper.RemoveFile(this.cosContentStream.InternalStream,
+                                        ContentOperatorWriter.LineTo(this.cosContentStream.InternalStream,
                                             scriptX + scriptWidth,
                                             -scriptOffset + lineY + scriptLineThickness * 1.5);
                                     }
 
                                     if (scriptBlock.Font.Strikethrough) {
-                                        ProcessHelper.FindPage(this.cosContentStream.InternalStream,
+                                        ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream,
                                             scriptX,
                                             -scriptOffset + lineY -
                                             scriptBlock.Font.RebuildTextFile / 2.0);
-                                        ProcessHelper.RemoveFile(this.cosContentStream.InternalStream,
+                                        ContentOperatorWriter.LineTo(this.cosContentStream.InternalStream,
                                             scriptX + scriptWidth,
                                             -scriptOffset + lineY -
                                             scriptBlock.Font.RebuildTextFile / 2.0);
                                     }
 
-                                    ProcessHelper.QuoteReference(this.cosContentStream.InternalStream);
+                                    ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
                                 }
                             }
 
@@ -1973,21 +1973,21 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1) {
                     if (lines[i].FreeSelection) {
-                        lineY += lines[i].EditProcess.SpacingAfter;
-                        lineY += lines[i + 1].CloseAspect;
+                        lineY += lines[i].Paragraph.SpacingAfter;
+                        lineY += lines[i + 1].Height;
                     } else {
-                        switch (lines[i + 1].EditProcess.LineSpacingMode) {
+                        switch (lines[i + 1].Paragraph.LineSpacingMode) {
                             case PdfFormattedParagraphLineSpacing.Single: {
-                                lineY += lines[i + 1].CloseAspect;
+                                lineY += lines[i + 1].Height;
                                 break;
                             }
                             case PdfFormattedParagraphLineSpacing.Exact: {
-                                lineY += lines[i + 1].EditProcess.LineSpacing;
+                                lineY += lines[i + 1].Paragraph.LineSpacing;
                                 break;
                             }
                             case PdfFormattedParagraphLineSpacing.Multiple: {
-                                lineY += lines[i + 1].CloseAspect *
-                                        lines[i + 1].EditProcess.LineSpacing;
+                                lineY += lines[i + 1].Height *
+                                        lines[i + 1].Paragraph.LineSpacing;
                                 break;
                             }
                         }
@@ -2000,7 +2000,7 @@ namespace Mivoza.Pdf.Graphics
         /// Adds a borderless link annotation over each block or script that has an Action. This
         /// only happens when the container is a PdfPage, and other containers get no links.
         /// </summary>
-        private void AddBlockLinks(TextFileEditor lines, double x, double y,
+        private void AddBlockLinks(FormattedLineCollection lines, double x, double y,
             int lineCount, double width, PdfStructureElement contentStructureElement)
         {
             PdfFormattedTextBlock textBlock = null;
@@ -2009,17 +2009,17 @@ namespace Mivoza.Pdf.Graphics
             double lineY = 0.0;
             int blockIndex = 0;
             for (int i = 0; i < lineCount; i++) {
-                blocks = lines[i].OpenEditor;
+                blocks = lines[i].Blocks;
                 blockX = lines[i].ProcessSymbol;
                 if (lines[i].OrderStream) {
-                    lineY += lines[i].EditProcess.SpacingBefore;
+                    lineY += lines[i].Paragraph.SpacingBefore;
                 }
 
                 blockIndex = 0;
                 while (blockIndex < blocks.Count) {
                     textBlock =
                         (PdfFormattedTextBlock)blocks[blockIndex];
-                    double blockWidth = lines[i].EditProcess.HorizontalAlign !=
+                    double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
                                   lines[i].FreeSelection || lines[i].SelectActivity
                                       ? textBlock.OrderStream
@@ -2046,8 +2046,8 @@ namespace Mivoza.Pdf.Graphics
                             linkAnnotation.Action = textBlock.Action;
                             linkAnnotation.HighlightStyle = PdfLinkAnnotationHighlightStyle.None;
                             linkAnnotation.VisualRectangle = new PdfVisualRectangle(x + blockX,
-                                y + lineY - lines[i].CloseAspect,
-                                blockWidth, lines[i].CloseAspect);
+                                y + lineY - lines[i].Height,
+                                blockWidth, lines[i].Height);
                             linkAnnotation.Contents = textBlock.Text;
 
                             // The link's structure parent is the first non-null of: the block's
@@ -2055,7 +2055,7 @@ namespace Mivoza.Pdf.Graphics
                             // none is set the link stays untagged.
                             PdfStructureElement structureElement = textBlock.StructureElement;
                             if (structureElement == null) {
-                                structureElement = lines[i].EditProcess.StructureElement;
+                                structureElement = lines[i].Paragraph.StructureElement;
                                 if (structureElement == null) {
                                     structureElement = contentStructureElement;
                                 }
@@ -2125,7 +2125,7 @@ namespace Mivoza.Pdf.Graphics
                                         scriptStructureElement =
                                             textBlock.StructureElement;
                                         if (scriptStructureElement == null) {
-                                            scriptStructureElement = lines[i].EditProcess.StructureElement;
+                                            scriptStructureElement = lines[i].Paragraph.StructureElement;
                                             if (scriptStructureElement == null) {
                                                 scriptStructureElement = contentStructureElement;
                                             }
@@ -2161,21 +2161,21 @@ namespace Mivoza.Pdf.Graphics
 
                 if (i < lines.Count - 1) {
                     if (lines[i].FreeSelection) {
-                        lineY += lines[i].EditProcess.SpacingAfter;
-                        lineY += lines[i + 1].CloseAspect;
+                        lineY += lines[i].Paragraph.SpacingAfter;
+                        lineY += lines[i + 1].Height;
                     } else {
-                        switch (lines[i + 1].EditProcess.LineSpacingMode) {
+                        switch (lines[i + 1].Paragraph.LineSpacingMode) {
                             case PdfFormattedParagraphLineSpacing.Single: {
-                                lineY += lines[i + 1].CloseAspect;
+                                lineY += lines[i + 1].Height;
                                 break;
                             }
                             case PdfFormattedParagraphLineSpacing.Exact: {
-                                lineY += lines[i + 1].EditProcess.LineSpacing;
+                                lineY += lines[i + 1].Paragraph.LineSpacing;
                                 break;
                             }
                             case PdfFormattedParagraphLineSpacing.Multiple: {
-                                lineY += lines[i + 1].CloseAspect *
-                                        lines[i + 1].EditProcess.LineSpacing;
+                                lineY += lines[i + 1].Height *
+                                        lines[i + 1].Paragraph.LineSpacing;
                                 break;
                             }
                         }
@@ -2191,7 +2191,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             string shadingName = this.graphicsContainer.DetachMenu(shading);
-            ProcessHelper.AllocateView(this.cosContentStream.InternalStream, shadingName);
+            ContentOperatorWriter.PaintShading(this.cosContentStream.InternalStream, shadingName);
         }
 
         public void SetClip(PdfPath path)
@@ -2207,9 +2207,9 @@ namespace Mivoza.Pdf.Graphics
 
             path.CloseAspect.WriteTo(this.cosContentStream.InternalStream);
             if (fillMode == PdfFillMode.NonZeroWinding) {
-                ProcessHelper.QuoteOptions(this.cosContentStream.InternalStream);
+                ContentOperatorWriter.Clip(this.cosContentStream.InternalStream);
             } else {
-                ProcessHelper.UncheckStore(this.cosContentStream.InternalStream);
+                ContentOperatorWriter.ClipEvenOdd(this.cosContentStream.InternalStream);
             }
         }
 
@@ -2218,7 +2218,7 @@ namespace Mivoza.Pdf.Graphics
             PdfGraphicsState item =
                 new PdfGraphicsState(this.AddDialog);
             this.graphicsState.Push(item);
-            ProcessHelper.RebuildPath(this.cosContentStream.InternalStream);
+            ContentOperatorWriter.SaveState(this.cosContentStream.InternalStream);
         }
 
         /// <summary>
@@ -2231,7 +2231,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new InvalidOperationException("Invalid graphics state restore.");
             }
 
-            ProcessHelper.GeneratePartition(this.cosContentStream.InternalStream);
+            ContentOperatorWriter.RestoreState(this.cosContentStream.InternalStream);
             this.graphicsState.Pop();
         }
 
@@ -2248,12 +2248,12 @@ namespace Mivoza.Pdf.Graphics
         public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
         {
             string s = this.graphicsContainer.RemoveContext(extendedGraphicState);
-            ProcessHelper.AttachMemory(this.cosContentStream.InternalStream, s);
+            ContentOperatorWriter.SetGraphicsState(this.cosContentStream.InternalStream, s);
         }
 
         public void MultiplyTransform(double m11, double m12, double m21, double m22, double tx, double ty)
         {
-            ProcessHelper.RebuildTextFile(this.cosContentStream.InternalStream, m11, m12, m21, m22, tx, ty);
+            ContentOperatorWriter.ConcatMatrix(this.cosContentStream.InternalStream, m11, m12, m21, m22, tx, ty);
         }
 
         public void TranslateTransform(double tx, double ty)
@@ -2348,7 +2348,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            ProcessHelper.HideOptions(this.cosContentStream.InternalStream, formName, x, y, width, height,
+            ContentOperatorWriter.DrawXObject(this.cosContentStream.InternalStream, formName, x, y, width, height,
                 rotation, width / formXObject.Width, height / formXObject.Height, verticalFlip, horizontalFlip,
                 formXObject is PdfPageContent);
 
@@ -2359,12 +2359,12 @@ namespace Mivoza.Pdf.Graphics
 
         public void BeginMarkedContent(string tag)
         {
-            ProcessHelper.ViewMenu(this.cosContentStream.InternalStream, tag);
+            ContentOperatorWriter.BeginMarkedContent(this.cosContentStream.InternalStream, tag);
         }
 
         public void BeginMarkedContent(string tag, PdfCosDictionary inlineDictionary)
         {
-            ProcessHelper.ViewMenu(this.cosContentStream.InternalStream, tag, inlineDictionary);
+            ContentOperatorWriter.BeginMarkedContent(this.cosContentStream.InternalStream, tag, inlineDictionary);
         }
 
         public void BeginArtifactMarkedContent()
@@ -2377,7 +2377,7 @@ namespace Mivoza.Pdf.Graphics
 
         public void EndMarkedContent()
         {
-            ProcessHelper.NavigateFile(this.cosContentStream.InternalStream);
+            ContentOperatorWriter.EndMarkedContent(this.cosContentStream.InternalStream);
         }
 
         /// <summary>

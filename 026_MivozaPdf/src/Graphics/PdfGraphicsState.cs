@@ -611,39 +611,39 @@ namespace Mivoza.Pdf.Graphics
                         // the same space, setting a new color alone is enough.
                         if (!pen.Color.ColorSpace.Equals(strokeColorSpace))
                         {
-                            ProcessHelper.AllocateDockingPane(stream, colorSpaceName);
+                            ContentOperatorWriter.SetStrokeColorSpace(stream, colorSpaceName);
                         }
                         // The state stores the pen's array itself, not a copy.
                         strokeColor = pen.Color.JoinEmulator;
                         strokeColorSpace = pen.Color.ColorSpace;
                         if (patternName == null)
                         {
-                            ProcessHelper.QuoteBitmap(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
+                            ContentOperatorWriter.SetStrokeColor(stream, strokeColorSpace, strokeColor, 0, strokeColor.Length);
                         }
                         else if (patternPaintColor == null)
                         {
-                            ProcessHelper.SplitPciture(stream, strokeColorSpace, patternName, null, 0, 0);
+                            ContentOperatorWriter.SetStrokePattern(stream, strokeColorSpace, patternName, null, 0, 0);
                         }
                         else
                         {
-                            ProcessHelper.SplitPciture(stream, strokeColorSpace, patternName, patternPaintColor, 0, patternPaintColor.Length);
+                            ContentOperatorWriter.SetStrokePattern(stream, strokeColorSpace, patternName, patternPaintColor, 0, patternPaintColor.Length);
                         }
                     }
                 }
                 if (pen.Width != lineWidth)
                 {
                     lineWidth = pen.Width;
-                    ProcessHelper.ProcessSymbol(stream, lineWidth);
+                    ContentOperatorWriter.SetLineWidth(stream, lineWidth);
                 }
                 if (pen.LineCap != lineCap)
                 {
                     lineCap = pen.LineCap;
-                    ProcessHelper.SortQueue(stream, (int)lineCap);
+                    ContentOperatorWriter.SetLineCap(stream, (int)lineCap);
                 }
                 if (pen.LineJoin != lineJoin)
                 {
                     lineJoin = pen.LineJoin;
-                    ProcessHelper.JoinEmulator(stream, (int)lineJoin);
+                    ContentOperatorWriter.SetLineJoin(stream, (int)lineJoin);
                 }
                 // The dash pattern is compared by reference, so an equal but different array still
                 // writes the dash again. The stored copy is cloned so that later edits to the
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     dashPhase = pen.DashOffset;
                     dashPattern = (((pen.DashPattern != null) ? ((double[])pen.DashPattern.Clone()) : null));
-                    ProcessHelper.ExitServer(stream, dashPattern, dashPhase);
+                    ContentOperatorWriter.SetDash(stream, dashPattern, dashPhase);
                 }
             }
         }
@@ -702,21 +702,21 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (!brush.Color.ColorSpace.Equals(fillColorSpace))
                     {
-                        ProcessHelper.AttachProject(stream, colorSpaceName);
+                        ContentOperatorWriter.SetFillColorSpace(stream, colorSpaceName);
                     }
                     fillColor = brush.Color.JoinEmulator;
                     fillColorSpace = brush.Color.ColorSpace;
                     if (patternName == null)
                     {
-                        ProcessHelper.ConnectBuilder(stream, fillColorSpace, fillColor, 0, fillColor.Length);
+                        ContentOperatorWriter.SetFillColor(stream, fillColorSpace, fillColor, 0, fillColor.Length);
                         return;
                     }
                     if (patternPaintColor == null)
                     {
-                        ProcessHelper.AllocateAssistant(stream, fillColorSpace, patternName, null, 0, 0);
+                        ContentOperatorWriter.SetFillPattern(stream, fillColorSpace, patternName, null, 0, 0);
                         return;
                     }
-                    ProcessHelper.AllocateAssistant(stream, fillColorSpace, patternName, patternPaintColor, 0, patternPaintColor.Length);
+                    ContentOperatorWriter.SetFillPattern(stream, fillColorSpace, patternName, patternPaintColor, 0, patternPaintColor.Length);
                 }
             }
         }

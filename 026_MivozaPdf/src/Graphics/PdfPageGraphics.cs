@@ -14,9 +14,9 @@ namespace Mivoza.Pdf.Graphics
     {
         internal PdfPageGraphics(PdfPage page, bool isUnicodeStrict, bool showInvisibleText) : base(page)
         {
-            // New page graphics start a fresh ServerSettings content stream; the flags come
+            // New page graphics start a fresh PageContentStream content stream; the flags come
             // straight from the page.
-            this.cosContentStream.InternalStream = new ServerSettings(true, isUnicodeStrict, showInvisibleText);
+            this.cosContentStream.InternalStream = new PageContentStream(true, isUnicodeStrict, showInvisibleText);
         }
 
         internal void BuildNetwork(PdfStandardRectangle rect)
@@ -29,8 +29,8 @@ namespace Mivoza.Pdf.Graphics
             MemoryStream ms = new MemoryStream(128);
             // Writes the transform for the rectangle and page rotation into a buffer, then adds
             // only the used bytes (GetBuffer can be longer than Length).
-            ProcessHelper.EditProcess(ms, rect.LLX, rect.LLY, rect.URX, rect.URY, rotation);
-            (this.cosContentStream.InternalStream as ServerSettings).ConnectDockingPane(ms.GetBuffer(), 0, (int)ms.Length);
+            ContentOperatorWriter.PageTransform(ms, rect.LLX, rect.LLY, rect.URX, rect.URY, rotation);
+            (this.cosContentStream.InternalStream as PageContentStream).SetTransform(ms.GetBuffer(), 0, (int)ms.Length);
         }
 
         internal override void AllocateNode()
@@ -58,13 +58,13 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void Compress()
         {
-            // Requires the current stream to be a ServerSettings; otherwise stream1 is null and
+            // Requires the current stream to be a PageContentStream; otherwise stream1 is null and
             // throws.
-            ServerSettings stream1 = this.CloseBitmap.InternalStream as ServerSettings;
-            stream1.ConnectDeployment();
+            PageContentStream stream1 = this.CloseBitmap.InternalStream as PageContentStream;
+            stream1.PrepareContinuation();
             this.CloseBitmap[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            this.CloseBitmap.InternalStream = stream1.SearchWindow();
+            this.CloseBitmap.InternalStream = stream1.Compress();
 
             PdfCosArray array = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             // Later drawing goes into a new stream placed right after the one just compressed, so
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.CloseBitmap = new PdfCosStream();
             // The new stream carries over stream1's GenerateBuilder setting.
-            this.CloseBitmap.InternalStream = new ServerSettings(false, stream1.GenerateBuilder, false);
+            this.CloseBitmap.InternalStream = new PageContentStream(false, stream1.IsContinued, false);
             this.CloseBitmap.CleanStub = true;
             array.Insert(index + 1, this.CloseBitmap);
         }
@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override void CompressAndClose()
         {
-            ServerSettings stream1 = this.CloseBitmap.InternalStream as ServerSettings;
+            PageContentStream stream1 = this.CloseBitmap.InternalStream as PageContentStream;
 
-            // Does nothing unless the current stream is a ServerSettings.
+            // Does nothing unless the current stream is a PageContentStream.
             if (stream1 != null)
             {
                 this.cosContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                this.cosContentStream.InternalStream = stream1.SearchWindow();
+                this.cosContentStream.InternalStream = stream1.Compress();
             }
         }
 
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Graphics
             this.graphicsState.Push(state);
 
             this.CloseBitmap = new PdfCosStream();
-            this.CloseBitmap.InternalStream = new ServerSettings(true, false, false);
+            this.CloseBitmap.InternalStream = new PageContentStream(true, false, false);
             this.CloseBitmap.CleanStub = true;
 
             PdfCosArray ary = new PdfCosArray();
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
                 page.OptionalContentGroups.AllowChanges = false;
             }
 
-            ProcessHelper.SplitLine(this.CloseBitmap.InternalStream, ocg.ReferenceString);
+            ContentOperatorWriter.BeginOptionalContent(this.CloseBitmap.InternalStream, ocg.ReferenceString);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Graphics
         public void EndOptionalContentGroup()
         {
             // Closes the group opened by BeginOptionalContentGroup; calls must pair up in order.
-            ProcessHelper.NavigateFile(this.CloseBitmap.InternalStream);
+            ContentOperatorWriter.EndMarkedContent(this.CloseBitmap.InternalStream);
         }
     }
 }

@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
             subpathStart.X = x;
             subpathStart.Y = y;
 
-            ProcessHelper.FindPage(pathStream, x, y);
+            ContentOperatorWriter.MoveTo(pathStream, x, y);
 
             reflectedPoint = null;
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
             subpathStart.X = lastPoint.X;
             subpathStart.Y = lastPoint.Y;
 
-            ProcessHelper.FindPage(pathStream, lastPoint.X, lastPoint.Y);
+            ContentOperatorWriter.MoveTo(pathStream, lastPoint.X, lastPoint.Y);
 
             reflectedPoint = null;
 
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Graphics
             lastPoint.X = x;
             lastPoint.Y = y;
 
-            ProcessHelper.RemoveFile(pathStream, x, y);
+            ContentOperatorWriter.LineTo(pathStream, x, y);
 
             reflectedPoint = null;
 
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics
             lastPoint.X += dx;
             lastPoint.Y += dy;
 
-            ProcessHelper.RemoveFile(pathStream, lastPoint.X, lastPoint.Y);
+            ContentOperatorWriter.LineTo(pathStream, lastPoint.X, lastPoint.Y);
 
             reflectedPoint = null;
 
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Graphics
             // nothing.
             for (int i = 0; i < points.Length; i++)
             {
-                ProcessHelper.RemoveFile(pathStream, points[i].X, points[i].Y);
+                ContentOperatorWriter.LineTo(pathStream, points[i].X, points[i].Y);
                 this.UpdateSizings(points[i].X, points[i].Y);
             }
 
@@ -251,17 +251,17 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("points", "points cannot be null or empty.");
             }
 
-            ProcessHelper.FindPage(pathStream, points[0].X, points[0].Y);
+            ContentOperatorWriter.MoveTo(pathStream, points[0].X, points[0].Y);
             this.UpdateSizings(points[0].X, points[0].Y);
 
             for (int i = 1; i < points.Length; i++)
             {
-                ProcessHelper.RemoveFile(pathStream, points[i].X, points[i].Y);
+                ContentOperatorWriter.LineTo(pathStream, points[i].X, points[i].Y);
                 this.UpdateSizings(points[i].X, points[i].Y);
             }
 
             // The polygon is closed here, so no line back to the first vertex is needed.
-            ProcessHelper.OpenVector(pathStream);
+            ContentOperatorWriter.ClosePath(pathStream);
 
             lastPoint.X = points[points.Length - 1].X;
             lastPoint.Y = points[points.Length - 1].Y;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="sweepAngle">The angle of the arc in degrees measured clackwise along the ellipse from the start point.</param>
         public void AddArc(double left, double top, double width, double height, double startAngle, double sweepAngle)
         {
-            ProcessHelper.InsertComponent(pathStream, left, top, width, height, startAngle, sweepAngle, 0d, 0, false);
+            ContentOperatorWriter.Arc(pathStream, left, top, width, height, startAngle, sweepAngle, 0d, 0, false);
 
             // Bounds use the whole ellipse rectangle, not only the arc, so they can be larger than
             // the drawn shape.
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="fromCurrentPoint">When true, the arc is added to the path automatically as a line.</param>
         public void AddArcFromCurrentPoint(double left, double top, double width, double height, double startAngle, double sweepAngle, bool fromCurrentPoint)
         {
-            ProcessHelper.EnableDevice(pathStream, left, top, width, height, startAngle, sweepAngle, 0d, fromCurrentPoint);
+            ContentOperatorWriter.PathArc(pathStream, left, top, width, height, startAngle, sweepAngle, 0d, fromCurrentPoint);
 
             this.UpdateSizings(left, top);
             this.UpdateSizings(left + width, top + height);
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">The height of the rectangle.</param>
         public void AddRectangle(double left, double top, double width, double height)
         {
-            ProcessHelper.SortGroup(pathStream, left, top, width, height, 0d);
+            ContentOperatorWriter.Rectangle(pathStream, left, top, width, height, 0d);
 
             this.UpdateSizings(left, top);
             this.UpdateSizings(left + width, top + height);
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="ellipseHeight">The height of the ellipse that defines the rounded corners.</param>
         public void AddRoundRectangle(double left, double top, double width, double height, double ellipseWidth, double ellipseHeight)
         {
-            ProcessHelper.RemoveContext(pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0d);
+            ContentOperatorWriter.RoundedRectangle(pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0d);
 
             this.UpdateSizings(left, top);
             this.UpdateSizings(left + width, top + height);
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="y3">The y-coordinate of the ending point of the Bézier spline.</param>
         public void AddBezierTo(double x1, double y1, double x2, double y2, double x3, double y3)
         {
-            ProcessHelper.ConnectMenu(pathStream, x1, y1, x2, y2, x3, y3);
+            ContentOperatorWriter.CurveTo(pathStream, x1, y1, x2, y2, x3, y3);
 
             lastPoint.X = x3;
             lastPoint.Y = y3;
@@ -390,12 +390,12 @@ namespace Mivoza.Pdf.Graphics
             // With no previous curve, the current point stands in for the first control point.
             if (reflectedPoint != null)
             {
-                ProcessHelper.ConnectMenu(pathStream, reflectedPoint.X, reflectedPoint.Y, x2, y2, x3, y3);
+                ContentOperatorWriter.CurveTo(pathStream, reflectedPoint.X, reflectedPoint.Y, x2, y2, x3, y3);
                 this.UpdateSizings(reflectedPoint.X, reflectedPoint.Y);
             }
             else
             {
-                ProcessHelper.ConnectMenu(pathStream, lastPoint.X, lastPoint.Y, x2, y2, x3, y3);
+                ContentOperatorWriter.CurveTo(pathStream, lastPoint.X, lastPoint.Y, x2, y2, x3, y3);
                 this.UpdateSizings(lastPoint.X, lastPoint.Y);
             }
 
@@ -426,7 +426,7 @@ namespace Mivoza.Pdf.Graphics
             double secondX = (controlX * 2 + x) / 3;
             double secondY = (controlY * 2 + y) / 3;
 
-            ProcessHelper.ConnectMenu(pathStream, firstX, firstY, secondX, secondY, x, y);
+            ContentOperatorWriter.CurveTo(pathStream, firstX, firstY, secondX, secondY, x, y);
 
             lastPoint.X = x;
             lastPoint.Y = y;
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="height">The height of the ellipse.</param>
         public void AddEllipse(double left, double top, double width, double height)
         {
-            ProcessHelper.HideImage(pathStream, left, top, width, height, 0d);
+            ContentOperatorWriter.Ellipse(pathStream, left, top, width, height, 0d);
 
             this.UpdateSizings(left, top);
             this.UpdateSizings(left + width, top + height);
@@ -531,7 +531,7 @@ namespace Mivoza.Pdf.Graphics
             lastPoint.X = subpathStart.X;
             lastPoint.Y = subpathStart.Y;
 
-            ProcessHelper.OpenVector(pathStream);
+            ContentOperatorWriter.ClosePath(pathStream);
         }
 
         #endregion

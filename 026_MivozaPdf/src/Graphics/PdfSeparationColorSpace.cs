@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // Element 1 is stored as a name that starts with a slash, which is removed before
                 // the name is returned.
-                return ServerType.BatchBuildClient(this.PdfCosArray.GetElementAsString(1).Substring(1));
+                return PdfSyntaxHelper.UnescapeName(this.PdfCosArray.GetElementAsString(1).Substring(1));
             }
             set
             {
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new System.ArgumentNullException("Colorant", "Colorant cannot be null or empty.");
                 }
                 // The slash is added back, so the getter and setter stay symmetric.
-                this.PdfCosArray[1] = new PdfCosName("/" + ServerType.CloneBuilder(value));
+                this.PdfCosArray[1] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
             }
         }
 

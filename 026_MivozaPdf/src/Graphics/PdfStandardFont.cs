@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Graphics
                 // every width and metric call to it.
                 coreFont = new RegistryConverter(index, Size);
                 fontDictionary = coreFont.GenerateBuilder as PdfCosDictionaryContainer;
-                encoding = new Queue(false);
+                encoding = new IdentityEncoding(false);
             }
 
             // Metrics must be rebuilt after coreFont is set, because UpdateMetrics chooses its

@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfPoint[] AddDialog(PdfPoint[] points)
         {
-            return Mivoza.Pdf.NetStandard.ProcessHelper.CloneBuilder(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
+            return Mivoza.Pdf.NetStandard.ContentOperatorWriter.ClipPolygon(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
         }
     }
 }

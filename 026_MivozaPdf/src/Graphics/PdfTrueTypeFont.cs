@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
 					fontDescriptor = ((GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 
-				// This order is the reverse of NetworkDesigner's: /Ascent comes first, then
+				// This order is the reverse of CidDictionaryFont's: /Ascent comes first, then
 				// /CapHeight, then 750.
 				ascent = fontDescriptor.EnableDialog("/Ascent", -1);
 				if (ascent < 0)
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (fontDescriptor != null)
 			{
-				string fontName = ServerType.BatchBuildClient(fontDescriptor.AllocateControl("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.AllocateControl("/FontName", "/").Substring(1));
 
 				PdfCosArray bbox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)

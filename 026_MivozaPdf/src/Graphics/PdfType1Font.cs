@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
 
             fontDescriptorDictionary[PdfNames.Type] = PdfNames.FontDescriptor;
 
-            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName("/" + ServerType.CloneBuilder(fontMetrics.RebuildPath));
+            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.RebuildPath));
 
             fontDescriptorDictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.ReduceForm);
             fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.ConnectDockingPane);
@@ -174,8 +174,8 @@ namespace Mivoza.Pdf.Graphics
 
             mainFontDictionary[PdfNames.Type] = PdfNames.Font;
             mainFontDictionary[PdfNames.Subtype] = PdfNames.Type1;
-            mainFontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + ServerType.CloneBuilder(fontMetrics.RebuildPath));
-            mainFontDictionary[PdfNames.Name] = new PdfCosName("/" + ServerType.CloneBuilder(fontMetrics.RebuildPath));
+            mainFontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.RebuildPath));
+            mainFontDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.RebuildPath));
             mainFontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 
             mainFontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionary fontDescriptorDictionary = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptorDictionary != null)
             {
-                string fontName = ServerType.BatchBuildClient(fontDescriptorDictionary.AllocateControl("/FontName", "/").Substring(1));
+                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDictionary.AllocateControl("/FontName", "/").Substring(1));
 
                 PdfCosArray cosFontBBoxArr = fontDescriptorDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (cosFontBBoxArr == null)

@@ -424,14 +424,14 @@ namespace Mivoza.Pdf.Graphics
                     else if (trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x43424C43) &&
                         trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x43424454))
                     {
-                        PageScope colorBitmaps = trueTypeFont.OpenVector.RebuildTextFile[0x43424C43] as PageScope;
-                        QueueType bitmapGlyph = trueTypeFont.OpenVector.RebuildTextFile[0x43424454] as QueueType;
+                        OtfCblcTable colorBitmaps = trueTypeFont.OpenVector.RebuildTextFile[0x43424C43] as OtfCblcTable;
+                        OtfCbdtTable bitmapGlyph = trueTypeFont.OpenVector.RebuildTextFile[0x43424454] as OtfCbdtTable;
                         uint bitmapIndex;
                         ushort bitmapGlyphIndex;
-                        colorBitmaps.ProcessPage((ushort)glyphIndex, out bitmapIndex, out bitmapGlyphIndex);
+                        colorBitmaps.GetGlyphLocation((ushort)glyphIndex, out bitmapIndex, out bitmapGlyphIndex);
                         SmallGlyphMetrics memory;
                         OtfBigGlyphMetrics openTypeCommandStream;
-                        byte[] fDataArrayBytes = bitmapGlyph.NavigateWindow(bitmapIndex, bitmapGlyphIndex, out memory, out openTypeCommandStream);
+                        byte[] fDataArrayBytes = bitmapGlyph.GetGlyphData(bitmapIndex, bitmapGlyphIndex, out memory, out openTypeCommandStream);
                         if (fDataArrayBytes != null)
                         {
                             double glyphSize = 0;
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.Graphics
                     // 'SVG ' table.
                     else if (trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x53564720))
                     {
-                        byte[] svgGlyph = (trueTypeFont.OpenVector.RebuildTextFile[0x53564720] as PluginSettings).ChangeProcess((ushort)glyphIndex);
+                        byte[] svgGlyph = (trueTypeFont.OpenVector.RebuildTextFile[0x53564720] as OtfSvgTable).GetSvgDocument((ushort)glyphIndex);
                         if (svgGlyph != null)
                         {
                             glyph.Graphics.ScaleTransform(1, -1);

@@ -82,17 +82,17 @@ namespace Mivoza.Pdf.Graphics
             graphics.CloseBitmap.InternalStream = new PdfBlockStream();
             if (coloredGlyph)
             {
-                PathEventArgs.ListMemory(graphics.CloseBitmap.InternalStream, new double[] { size.Width });
-                PathEventArgs.JoinResource(graphics.CloseBitmap.InternalStream, " 0 d0\n");
+                PdfTokenWriter.WriteNumbers(graphics.CloseBitmap.InternalStream, new double[] { size.Width });
+                PdfTokenWriter.WriteText(graphics.CloseBitmap.InternalStream, " 0 d0\n");
             }
             else
             {
-                PathEventArgs.ListMemory(graphics.CloseBitmap.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
-                PathEventArgs.JoinResource(graphics.CloseBitmap.InternalStream, " d1\n");
+                PdfTokenWriter.WriteNumbers(graphics.CloseBitmap.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                PdfTokenWriter.WriteText(graphics.CloseBitmap.InternalStream, " d1\n");
             }
 
             // Sets the initial drawing area to the glyph size.
-            ProcessHelper.EditProcess(graphics.CloseBitmap.InternalStream, 0, 0, size.Width, size.Height, 0);
+            ContentOperatorWriter.PageTransform(graphics.CloseBitmap.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
 
         internal byte OrderStore

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 newItem = "/" + newItem;
             }
-            newItem = ServerType.CloneBuilder(newItem, true);
+            newItem = PdfSyntaxHelper.EscapeName(newItem, true);
             address.Insert(index, new PdfCosName(newItem));
         }
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 newItem = "/" + newItem;
             }
-            newItem = ServerType.CloneBuilder(newItem, true);
+            newItem = PdfSyntaxHelper.EscapeName(newItem, true);
             address[index] = new PdfCosName(newItem);
         }
 

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 name = "/" + name;
             }
-            name = ServerType.CloneBuilder(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             address[name] = attribute.CosDictionary;
         }
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 name = "/" + name;
             }
-            name = ServerType.CloneBuilder(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             // A collection is mapped through its underlying array, unlike the single-attribute
             // overload.
             address[name] = attributes.JoinResource;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 name = "/" + name;
             }
-            name = ServerType.CloneBuilder(name, true);
+            name = PdfSyntaxHelper.EscapeName(name, true);
             // Removing a name that has no mapping is left to InsertProcess.
             address.InsertProcess(name);
         }

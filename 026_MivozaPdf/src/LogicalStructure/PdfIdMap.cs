@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// a file, so the getter only finds ids that have been set here.
         /// </summary>
         private Dictionary<string, PdfStructureElement> address;
-        private ServerResolver previousAddress;
+        private PdfNameTree previousAddress;
 
         #endregion Fields
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfIdMap()
         {
-            previousAddress = new ServerResolver();
+            previousAddress = new PdfNameTree();
             address = new Dictionary<string, PdfStructureElement>();
         }
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfIdMap(PdfCosDictionary address)
         {
-            previousAddress = new ServerResolver(address);
+            previousAddress = new PdfNameTree(address);
             this.address = new Dictionary<string, PdfStructureElement>();
         }
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal properties
 
-        internal PdfCosObject ListMemory => previousAddress.JoinResource;
+        internal PdfCosObject ListMemory => previousAddress.CosDictionary;
 
         #endregion Internal properties
 
@@ -86,12 +86,12 @@ namespace Mivoza.Pdf.LogicalStructure
                 if (value != null)
                 {
                     address[identifier] = value;
-                    previousAddress.ListMemory(identifier, value.CosDictionary);
+                    previousAddress.Add(identifier, value.CosDictionary);
                 }
                 else
                 {
                     address.Remove(identifier);
-                    previousAddress.CloseBitmap(identifier);
+                    previousAddress.Remove(identifier);
                 }
             }
         }

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 var value = _container.AllocateControl("/" + structureType, null);
                 // The stored name's leading slash is dropped before conversion; a missing key
                 // yields null.
-                return value != null ? ServerType.BatchBuildClient(value.Substring(1)) : null;
+                return value != null ? PdfSyntaxHelper.UnescapeName(value.Substring(1)) : null;
             }
             set
             {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     isAbsolute = true;
                 }
                 if (value != null)
-                    _container[structureType] = new PdfCosName(prefix + ServerType.CloneBuilder(value, isAbsolute));
+                    _container[structureType] = new PdfCosName(prefix + PdfSyntaxHelper.EscapeName(value, isAbsolute));
                 else
                     _container[structureType] = null;
             }

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             // When the Type entry is missing or unrecognised the getter falls back to Layout, so
             // reading Type never signals that it was unset.
-            get { return ServerType.UpdateAction(CosDictionary.GetKeyValueAsString(PdfNames.Type, ""), PdfStandardArtifactType.Layout); }
+            get { return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Type, ""), PdfStandardArtifactType.Layout); }
             // The enum member name becomes a PDF name, so Layout is written as "/Layout".
             set { CosDictionary[PdfNames.Type] = new PdfCosName("/" + value.ToString()); }
         }
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public PdfStandardArtifactSubtype Subtype
         {
             // Falls back to Unknown when the Subtype entry is missing or not recognised.
-            get { return ServerType.UpdateAction(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, ""), PdfStandardArtifactSubtype.Unknown); }
+            get { return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Subtype, ""), PdfStandardArtifactSubtype.Unknown); }
             set { CosDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString()); }
         }
 

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // Block is passed as the fallback for a missing or unmatched entry.
-                return ServerType.UpdateAction<PdfStandardLayoutPlacement>(CosDictionary.GetKeyValueAsString(PdfNames.Placement, ""), PdfStandardLayoutPlacement.Block);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutPlacement>(CosDictionary.GetKeyValueAsString(PdfNames.Placement, ""), PdfStandardLayoutPlacement.Block);
             }
             set
             {
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // None is passed as the fallback for a missing or unmatched border style.
-                return ServerType.UpdateAction<PdfStandardLayoutBorderStyle>(CosDictionary.GetKeyValueAsString(PdfNames.BorderStyle, ""), PdfStandardLayoutBorderStyle.None);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutBorderStyle>(CosDictionary.GetKeyValueAsString(PdfNames.BorderStyle, ""), PdfStandardLayoutBorderStyle.None);
             }
             set
             {
@@ -362,7 +362,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // Start is passed as the fallback alignment.
-                return ServerType.UpdateAction<PdfStandardLayoutTextAlign>(CosDictionary.GetKeyValueAsString(PdfNames.TextAlign, ""), PdfStandardLayoutTextAlign.Start);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutTextAlign>(CosDictionary.GetKeyValueAsString(PdfNames.TextAlign, ""), PdfStandardLayoutTextAlign.Start);
             }
             set
             {
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // Before is passed as the fallback block alignment.
-                return ServerType.UpdateAction<PdfStandardLayoutBlockAlign>(CosDictionary.GetKeyValueAsString(PdfNames.BlockAlign, ""), PdfStandardLayoutBlockAlign.Before);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutBlockAlign>(CosDictionary.GetKeyValueAsString(PdfNames.BlockAlign, ""), PdfStandardLayoutBlockAlign.Before);
             }
             set
             {
@@ -464,7 +464,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // Start is passed as the fallback inline alignment.
-                return ServerType.UpdateAction<PdfStandardLayoutInlineAlign>(CosDictionary.GetKeyValueAsString(PdfNames.InlineAlign, ""), PdfStandardLayoutInlineAlign.Start);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutInlineAlign>(CosDictionary.GetKeyValueAsString(PdfNames.InlineAlign, ""), PdfStandardLayoutInlineAlign.Start);
             }
             set
             {
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.LogicalStructure
             {
                 // Uses the table-specific TBorderStyle key, kept separate from BorderStyle. None
                 // is passed as the fallback.
-                return ServerType.UpdateAction<PdfStandardLayoutBorderStyle>(CosDictionary.GetKeyValueAsString(PdfNames.TBorderStyle, ""), PdfStandardLayoutBorderStyle.None);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutBorderStyle>(CosDictionary.GetKeyValueAsString(PdfNames.TBorderStyle, ""), PdfStandardLayoutBorderStyle.None);
             }
             set
             {
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // None is passed as the fallback decoration type.
-                return ServerType.UpdateAction<PdfStandardLayoutTextDecorationType>(CosDictionary.GetKeyValueAsString(PdfNames.TextDecorationType, ""), PdfStandardLayoutTextDecorationType.None);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutTextDecorationType>(CosDictionary.GetKeyValueAsString(PdfNames.TextDecorationType, ""), PdfStandardLayoutTextDecorationType.None);
             }
             set
             {
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // Distribute is passed as the fallback ruby alignment.
-                return ServerType.UpdateAction<PdfStandardLayoutRubyAlign>(CosDictionary.GetKeyValueAsString(PdfNames.RubyAlign, ""), PdfStandardLayoutRubyAlign.Distribute);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutRubyAlign>(CosDictionary.GetKeyValueAsString(PdfNames.RubyAlign, ""), PdfStandardLayoutRubyAlign.Distribute);
             }
             set
             {
@@ -679,7 +679,7 @@ namespace Mivoza.Pdf.LogicalStructure
             get
             {
                 // Before is passed as the fallback ruby position.
-                return ServerType.UpdateAction<PdfStandardLayoutRubyPosition>(CosDictionary.GetKeyValueAsString(PdfNames.RubyPosition, ""), PdfStandardLayoutRubyPosition.Before);
+                return PdfSyntaxHelper.ParseEnum<PdfStandardLayoutRubyPosition>(CosDictionary.GetKeyValueAsString(PdfNames.RubyPosition, ""), PdfStandardLayoutRubyPosition.Before);
             }
             set
             {

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public PdfStandardListNumbering ListNumbering
         {
             // A missing key reads as an empty string, which maps to the None default.
-            get { return ServerType.UpdateAction(CosDictionary.GetKeyValueAsString(PdfNames.ListNumbering, ""), PdfStandardListNumbering.None); }
+            get { return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.ListNumbering, ""), PdfStandardListNumbering.None); }
             // Numbering is written as a name built from the enum member's name, so renaming an
             // enum member changes what is written to the file.
             set { CosDictionary[PdfNames.ListNumbering] = new PdfCosName("/" + value.ToString()); }

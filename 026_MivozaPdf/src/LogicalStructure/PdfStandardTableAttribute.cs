@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public PdfStandardTableScope Scope
         {
             // A missing key reads as an empty string, which maps to the Both default.
-            get { return ServerType.UpdateAction(CosDictionary.GetKeyValueAsString(PdfNames.Scope, ""), PdfStandardTableScope.Both); }
+            get { return PdfSyntaxHelper.ParseEnum(CosDictionary.GetKeyValueAsString(PdfNames.Scope, ""), PdfStandardTableScope.Both); }
             // Scope is written as a name built from the enum member's name.
             set { CosDictionary[PdfNames.Scope] = new PdfCosName("/" + value.ToString()); }
         }

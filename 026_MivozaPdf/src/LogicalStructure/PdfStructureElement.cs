@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     typeValue = typeValue.Substring(1);
                 }
 
-                typeValue = ServerType.BatchBuildClient(typeValue);
+                typeValue = PdfSyntaxHelper.UnescapeName(typeValue);
 
                 return typeValue;
             }
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     value = "/" + value;
                 }
 
-                value = ServerType.CloneBuilder(value, true);
+                value = PdfSyntaxHelper.EscapeName(value, true);
 
                 dictionary[PdfNames.S] = new PdfCosName(value);
             }

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private ZlibCodec _codec;
         private bool _endOfInput;
-        private NetworkDictionary _flushMode;
+        private FlushMode _flushMode;
         private FlateCodecMode _mode;
         private FlateCompressionLevel _level;
         private byte[] _buffer;
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal BufferedStreamCodec(Stream stream, FlateCodecMode mode, FlateCompressionLevel level)
         {
-            _flushMode = NetworkDictionary.address;
+            _flushMode = FlushMode.NoFlush;
             this._stream = stream;
             this._mode = mode;
             this._level = level;
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if ((_endOfInput) && (_mode == 0))
                 {
-                    res = _codec.Deflate(NetworkDictionary.variableEnabled);
+                    res = _codec.Deflate(FlushMode.Finish);
                     if ((res != StatusOk) && (res != StatusStreamEnd))
                     {
                         return 0;
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.NetStandard
                 _codec.OutputOffset = 0;
                 _codec.OutputCount = _buffer.Length;
 
-                int res = _mode == 0 ? _codec.Deflate(NetworkDictionary.variableEnabled) : _codec.Inflate(NetworkDictionary.variableEnabled);
+                int res = _mode == 0 ? _codec.Deflate(FlushMode.Finish) : _codec.Inflate(FlushMode.Finish);
 
                 if ((res != StatusStreamEnd) && (res != StatusOk))
                 {

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 			SaveContext context = saveContextObj as SaveContext;
 			this.saveContextID = context.SaveId;
 			context.Offsets[this.ViewDockingPane] = context.Output.Position;
-			PathEventArgs.CloseBitmap(context.Output, new long[]
+			PdfTokenWriter.WriteIntegers(context.Output, new long[]
 			{
 				this.ViewDockingPane
 			});

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.NetStandard
     /// Holds two internal flags alongside the dictionary passed to the base class. The flags live
     /// only in fields here and are not written into that dictionary.
     /// </summary>
-    internal class ConfigAttribute : ServerSerializer
+    internal class ConfigAttribute : TextExtractionContext
     {
         private bool joinEmulator;
 

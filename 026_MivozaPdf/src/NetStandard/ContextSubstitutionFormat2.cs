@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	internal class ContextSubstitutionFormat2 : OtfContextSubstitution
 	{
 		private CoverageTable coverage = null;
-		private SolutionEditor classDefinition = null;
+		private OtfClassDefinition classDefinition = null;
 		private ContextRule[][] classRuleSets = null;
 
 		internal ContextSubstitutionFormat2()
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (synchronizeMap > 0)
 			{
 				long outputAddress = address.Seek(previousAddress + synchronizeMap, SeekOrigin.Begin);
-				sender.classDefinition = SolutionEditor.InsertServer(address);
+				sender.classDefinition = OtfClassDefinition.Read(address);
 			}
 
 			sender.classRuleSets = new ContextRule[containerSet][];
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (containerSet != -1)
 				{
 					//индекс последовательности символов в шрифте, используемый как индекс покрытия
-					int variableEnabled = classDefinition.NavigatePackage(address[i]);
+					int variableEnabled = classDefinition.GetClass(address[i]);
 
 					//обрабатываем только при наличии последовательности в шрифте
 					if (variableEnabled != -1 && variableEnabled < classRuleSets.Length && classRuleSets[variableEnabled] != null)
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
 							int j = i + 1;
 							while (j < address.Length && valueAddress < handler.InputSequence.Length)
 							{
-								variableEnabled = classDefinition.NavigatePackage(address[j]);
+								variableEnabled = classDefinition.GetClass(address[j]);
 								if (variableEnabled != handler.InputSequence[valueAddress])
 								{
 									break;
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
 
 									ushort changeDomain = sequence[completeFlag];
 									var lookups = OwnerTable.FreeDialog.Lookups;
-									MethodLayout lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as MethodLayout : null;
+									OtfSubstitutionLookup lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as OtfSubstitutionLookup : null;
 									if (lookup != null)
 									{
 										changeDomain = (ushort)(lookup.DisposeBookmark(changeDomain));

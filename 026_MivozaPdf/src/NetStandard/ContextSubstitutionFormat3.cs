@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
 						ushort itemsDomain = matched[glyphIndex];
 
 						var lookups = OwnerTable.FreeDialog.Lookups;
-						MethodLayout lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as MethodLayout : null;
+						OtfSubstitutionLookup lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as OtfSubstitutionLookup : null;
 						if (lookup != null)
 						{
 							itemsDomain = (ushort)(lookup.DisposeBookmark(itemsDomain));

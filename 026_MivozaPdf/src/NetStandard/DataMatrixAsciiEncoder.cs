@@ -2,13 +2,13 @@ using System.IO;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    class DataMatrixAsciiEncoder : ReferenceTable
+    class DataMatrixAsciiEncoder : DataMatrixEncoder
     {
         internal DataMatrixAsciiEncoder() : base()
         {
         }
 
-        internal override byte[] AllocateNode(byte[] codewords)
+        internal override byte[] Encode(byte[] codewords)
         {
             if (codewords == null)
                 return null;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 					return OtfMultipleSubstitution.Read(address);
 				case 3:
 					//Alternate substitution
-					return MethodInfo.InsertServer(address);
+					return OtfAlternateSubstitution.Read(address);
 				case 4:
 					//Ligature substitution
 					return LigatureSubstitution.Read(address);

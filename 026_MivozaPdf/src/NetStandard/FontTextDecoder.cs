@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
         internal System.Collections.Generic.List<Mivoza.Pdf.Content.PdfTextGlyph> DecodeGlyphs(byte[] codes)
         {
             System.Collections.Generic.List<Mivoza.Pdf.Content.PdfTextGlyph> v = new System.Collections.Generic.List<Mivoza.Pdf.Content.PdfTextGlyph>();
-            if (this.encoding is PartitionSerializer)
+            if (this.encoding is CharTableEncoding)
             {
                 for (int i = 0; i < codes.Length; i++)
                 {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
                     v.Add(value2);
                 }
             }
-            else if (this.encoding is MenuTree || this.encoding is Queue)
+            else if (this.encoding is EmptyEncoding || this.encoding is IdentityEncoding)
             {
                 for (int i = 0; i < codes.Length / 2; i++)
                 {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
         internal string DecodeText(byte[] codes)
 		{
 			StringBuilder v = new StringBuilder();
-			if (this.encoding is PartitionSerializer)
+			if (this.encoding is CharTableEncoding)
 			{
 				for (int i = 0; i < codes.Length; i++)
 					v.Append(this.encoding.FreeSelection(codes[i]));
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 							v.Append(text);
 					}
 				}
-				else if (this.encoding is MenuTree || this.encoding is Queue)
+				else if (this.encoding is EmptyEncoding || this.encoding is IdentityEncoding)
 				{
 					for (int k = 0; k < codes.Length / 2; k++)
 					{
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.NetStandard
 			PdfCosStream toUnicode = fontDictionary[PdfNames.ToUnicode] as PdfCosStream;
 			if (!differencesAvailable && toUnicode != null)
 			{
-				encoding = new ToUnicodeEncoding(encoding as PartitionSerializer);
+				encoding = new ToUnicodeEncoding(encoding as CharTableEncoding);
 				ParseToUnicode(toUnicode);
 			}
 
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/UniGB-UCS2-H":
 				case "/UniKS-UCS2-H":
 					{
-						encoding = Queue.RebuildTextFile;
+						encoding = IdentityEncoding.IdentityH;
 					}
 					break;
 
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard
 				case "/UniGB-UCS2-V":
 				case "/UniKS-UCS2-V":
 					{
-						encoding = Queue.AttachMemory;
+						encoding = IdentityEncoding.IdentityV;
 					}
 					break;
 
@@ -290,13 +290,13 @@ namespace Mivoza.Pdf.NetStandard
 
 				case "/PDFDocEncoding":
 					{
-						encoding = createNew == true ? new ReferenceType() : ReferenceType.RebuildPath;
+						encoding = createNew == true ? new PdfDocEncoding() : PdfDocEncoding.Instance;
 					}
 					break;
 
 				case "/MacRomanEncoding":
 					{
-						encoding = createNew == true ? new PathList() : PathList.RebuildPath;
+						encoding = createNew == true ? new MacRomanEncoding() : MacRomanEncoding.Instance;
 					}
 					break;
 			}
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.NetStandard
 			ToolboxSet actions = new ToolboxSet(stream);
 			while (!endOfStream)
 			{
-				PackageDictionary tokenType;
+				PdfTokenType tokenType;
 				readedBytes = actions.Parser.ReadToken(contents, out tokenType);
 				if (readedBytes < 0)
 				{
@@ -414,14 +414,14 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				switch (tokenType)
 				{
-					case PackageDictionary.versionCount:
-					case PackageDictionary.captionAvailable:
+					case PdfTokenType.EndStream:
+					case PdfTokenType.EndOfFile:
 						{
 							endOfStream = true;
 							continue;
 						}
 
-                    case PackageDictionary.address:
+                    case PdfTokenType.Integer:
                         {
                             if (!begincidrangeDetected)
                             {
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.NetStandard
                             continue;							
                         }
 
-                    case PackageDictionary.rootData:
+                    case PdfTokenType.String:
 						{
 							bytes = EnsureCapacity(bytes, x + 2 * readedBytes + 2);
 							bytes[x++] = (byte)'<';
@@ -481,19 +481,19 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 
-					case PackageDictionary.keywordsAvailable:
+					case PdfTokenType.ArrayStart:
 						{
-							while (tokenType != PackageDictionary.urlHandle
-								&& tokenType != PackageDictionary.versionCount
-								&& tokenType != PackageDictionary.captionAvailable)
+							while (tokenType != PdfTokenType.ArrayEnd
+								&& tokenType != PdfTokenType.EndStream
+								&& tokenType != PdfTokenType.EndOfFile)
 							{
-								if (tokenType == PackageDictionary.keywordsAvailable)
+								if (tokenType == PdfTokenType.ArrayStart)
 								{
 									bytes = EnsureCapacity(bytes, x + readedBytes);
 									Array.Copy(contents, 0, bytes, x, readedBytes);
 									x += readedBytes;
 								}
-								else if (tokenType == PackageDictionary.rootData)
+								else if (tokenType == PdfTokenType.String)
 								{
 									bytes = EnsureCapacity(bytes, x + 2 * readedBytes + 2);
 									bytes[x++] = (byte)'<';
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.NetStandard
 								readedBytes = actions.Parser.ReadToken(contents, out tokenType);
 							}
 
-							if (tokenType == PackageDictionary.urlHandle)
+							if (tokenType == PdfTokenType.ArrayEnd)
 							{
 								bytes = EnsureCapacity(bytes, x + readedBytes);
 								Array.Copy(contents, 0, bytes, x, readedBytes);
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						break;
 
-					case PackageDictionary.lastKeywords:
+					case PdfTokenType.Keyword:
 						{
 							string op = SingleByteEncoding.Shared.ProcessSymbol(contents, 0, readedBytes);
 							if (op == "beginbfchar")

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Format 4: explicit pairs of glyph id and offset, each pair four bytes.
     /// </summary>
-    internal class IndexSubtableFormat4 : ResourceResolver
+    internal class IndexSubtableFormat4 : IndexSubtable
     {
         private Dictionary<ushort, ushort> glyphOffsets;
 
@@ -37,6 +37,6 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Ids that are not listed map to 0.
         /// </summary>
-        internal override uint ReplaceNetwork(ushort address, ushort previousAddress) => !this.glyphOffsets.ContainsKey(address) ? 0U : this.glyphOffsets[address];
+        internal override uint GetGlyphOffset(ushort address, ushort previousAddress) => !this.glyphOffsets.ContainsKey(address) ? 0U : this.glyphOffsets[address];
     }
 }

@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				this.writtenSaveId = saveContext.SaveId;
 				saveContext.Offsets[this.objectNumber] = saveContext.Output.Position;
-				PathEventArgs.CloseBitmap(saveContext.Output, new long[]
+				PdfTokenWriter.WriteIntegers(saveContext.Output, new long[]
 				{
 					this.objectNumber
 				});

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// A new context for embedded streams, using the global segments of another one (or none).
         /// </summary>
-        internal static Jbig2DecodeContext CreateContext(NodeCollection options, Jbig2DecodeContext globals)
+        internal static Jbig2DecodeContext CreateContext(Jbig2ContextOptions options, Jbig2DecodeContext globals)
         {
             return new Jbig2DecodeContext(globals);
         }

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (decodeParms[PdfNames.JBIG2Globals] is PdfCosStream globals)
                 {
                     byte[] jbig2Globals = (globals.DecodedStream as PdfBlockStream).ToArray();
-                    _globals = Jbig2ContextFactory.CreateContext(NodeCollection.address, null);
+                    _globals = Jbig2ContextFactory.CreateContext(Jbig2ContextOptions.address, null);
                     Jbig2ContextFactory.AddData(_globals, jbig2Globals);
                 }
             }
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             byte[] inputBytes = new byte[input.Length];
             int c = input.Read(inputBytes, 0, inputBytes.Length);
-            Jbig2DecodeContext _jbig2Encoder = Jbig2ContextFactory.CreateContext(NodeCollection.address, _globals);
+            Jbig2DecodeContext _jbig2Encoder = Jbig2ContextFactory.CreateContext(Jbig2ContextOptions.address, _globals);
             int err = Jbig2ContextFactory.AddData(_jbig2Encoder, inputBytes);
 
             err = Jbig2PageDecoder.DecodePage(_jbig2Encoder);

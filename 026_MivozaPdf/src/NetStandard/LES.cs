@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class ContextPositioning : PositioningSubtable
     {
         protected ushort format;
-        SolutionTable layoutTable;
+        OtfGsubTable layoutTable;
 
         public ContextPositioning()
         {}
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal SolutionTable LayoutTable
+        internal OtfGsubTable LayoutTable
         {
             get
             {
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static ContextPositioning Read(
-            Stream address, SolutionTable previousAddress)
+            Stream address, OtfGsubTable previousAddress)
         {
             long start = address.Position;
             ContextPositioning lookup = null;
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class ContextPositioningFormat2 : ContextPositioning
     {
         CoverageTable coverage;
-        SolutionEditor classDefinition;
+        OtfClassDefinition classDefinition;
         ContextRule[][] classRuleSets;
 
         internal ContextPositioningFormat2()
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.NetStandard
             if (classDefOffset > 0)
             {
                 address.Seek(start + classDefOffset, SeekOrigin.Begin);
-                lookup.classDefinition = SolutionEditor.InsertServer(address);
+                lookup.classDefinition = OtfClassDefinition.Read(address);
             }
 
             lookup.classRuleSets = new ContextRule[classSetCount][];
@@ -346,7 +346,7 @@ namespace Mivoza.Pdf.NetStandard
         {}
 
         internal static PositioningSubtable Read(
-            Stream address, SolutionTable previousAddress, out ushort outputMap)
+            Stream address, OtfGsubTable previousAddress, out ushort outputMap)
         {
             long start = address.Position;
             bool valid = true;
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static PositioningLookup Read(
-            Stream address, int previousAddress, SolutionTable outputMap)
+            Stream address, int previousAddress, OtfGsubTable outputMap)
         {
             long start = address.Position;
             PositioningLookup table = new PositioningLookup();
@@ -855,8 +855,8 @@ namespace Mivoza.Pdf.NetStandard
     }
     internal class PairPositioningFormat2 : PairPositioning
     {
-        SolutionEditor classDefinition1;
-        SolutionEditor classDefinition2;
+        OtfClassDefinition classDefinition1;
+        OtfClassDefinition classDefinition2;
         private PairValueRecord[][] class1Records;
 
         internal PairPositioningFormat2()
@@ -893,13 +893,13 @@ namespace Mivoza.Pdf.NetStandard
             if (classDef1Offset > 0)
             {
                 address.Seek(start + classDef1Offset, SeekOrigin.Begin);
-                lookup.classDefinition1 = SolutionEditor.InsertServer(address);
+                lookup.classDefinition1 = OtfClassDefinition.Read(address);
             }
 
             if (classDef2Offset > 0)
             {
                 address.Seek(start + classDef2Offset, SeekOrigin.Begin);
-                lookup.classDefinition2 = SolutionEditor.InsertServer(address);
+                lookup.classDefinition2 = OtfClassDefinition.Read(address);
             }
 
             return lookup;

@@ -26,13 +26,13 @@ internal class OtfBitmapSize : OtfTable
 
 	private byte flags;
 
-	private ResourceStack[] indexSubtables;
+	private IndexSubtableArray[] indexSubtables;
 
 	internal ushort StartGlyphIndex => startGlyphIndex;
 
 	internal ushort EndGlyphIndex => endGlyphIndex;
 
-	internal ResourceStack[] IndexSubtables => indexSubtables;
+	internal IndexSubtableArray[] IndexSubtables => indexSubtables;
 
 	internal OtfBitmapSize()
 	{
@@ -65,11 +65,11 @@ internal class OtfBitmapSize : OtfTable
 			builderTree.isValid = false;
 			builderTree.indexSubtableCount = (uint)Math.Max(0L, available);
 		}
-		builderTree.indexSubtables = new ResourceStack[builderTree.indexSubtableCount];
+		builderTree.indexSubtables = new IndexSubtableArray[builderTree.indexSubtableCount];
 		for (uint index = 0u; index < builderTree.indexSubtableCount; index++)
 		{
 			_ = address.Seek(outputMap + arrayOffset + index * 8, SeekOrigin.Begin);
-			builderTree.indexSubtables[index] = ResourceStack.InsertServer(address, 0u, outputMap + arrayOffset);
+			builderTree.indexSubtables[index] = IndexSubtableArray.Read(address, 0u, outputMap + arrayOffset);
 		}
 		return builderTree;
 	}

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		protected ushort pathToken;
 
-		internal static PositioningSubtable Read(Stream address, SolutionTable previousAddress)
+		internal static PositioningSubtable Read(Stream address, OtfGsubTable previousAddress)
 		{
 			bool valid = true;
 			ushort format = PublishDevice(address, ref valid);

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
 				long newPosition = address.Seek(-2, SeekOrigin.Current);
 				if (format == 1)
 				{
-					bitmapList = ReferenceInvoker.InsertStream(address);
+					bitmapList = ChainingContextSubstitutionFormat1.Read(address);
 				}
 				if (format == 2)
 				{

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				return glyph;
 			}
-			MethodLayout lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as MethodLayout;
+			OtfSubstitutionLookup lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as OtfSubstitutionLookup;
 			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
 		}
 

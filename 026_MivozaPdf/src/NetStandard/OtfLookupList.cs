@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static OtfLookupList Read(Stream address, int previousAddress, VectorToken outputMap, SolutionTable containerSet)
+		internal static OtfLookupList Read(Stream address, int previousAddress, VectorToken outputMap, OtfGsubTable containerSet)
 		{
 			long previousAddress2 = address.Position;
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					//смещение в LookupList для типов (records)
 					long outputAddress = address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
-					sender.lookups[i] = MethodLayout.InsertServer(address, 0, outputMap);
+					sender.lookups[i] = OtfSubstitutionLookup.Read(address, 0, outputMap);
 				}
 			}
 			else if (containerSet != null)

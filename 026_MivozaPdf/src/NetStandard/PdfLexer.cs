@@ -45,65 +45,65 @@ namespace Mivoza.Pdf.NetStandard {
         /// Maps a keyword in buffer[0..length) to its token type. The match is exact and
         /// case-sensitive, so "True" or "objx" fall through to lastKeywords, and so does length 0.
         /// </summary>
-        internal static PackageDictionary KeywordTokenType(byte[] buffer, int length) {
+        internal static PdfTokenType KeywordTokenType(byte[] buffer, int length) {
             if (length > 0) {
                 switch (buffer[0]) {
                     case (byte)'R':
                         if (length == 1 && buffer[0] == 'R') {
-                            return PackageDictionary.outputMap;
+                            return PdfTokenType.Reference;
                         }
                         break;
                     case (byte)'t':
                         if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e') {
-                            return PackageDictionary.containerSet;
+                            return PdfTokenType.True;
                         }
                         if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' && buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r') {
-                            return PackageDictionary.parentContainer;
+                            return PdfTokenType.Trailer;
                         }
                         break;
                     case (byte)'f':
                         if (length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e') {
-                            return PackageDictionary.variableEnabled;
+                            return PdfTokenType.False;
                         }
                         break;
                     case (byte)'n':
                         if (length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l') {
-                            return PackageDictionary.parentUrl;
+                            return PdfTokenType.Null;
                         }
                         break;
                     case (byte)'o':
                         if (length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j') {
-                            return PackageDictionary.idHandle;
+                            return PdfTokenType.Obj;
                         }
                         break;
                     case (byte)'e':
                         if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j') {
-                            return PackageDictionary.parentWindow;
+                            return PdfTokenType.EndObj;
                         }
                         if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' && buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm') {
-                            return PackageDictionary.versionCount;
+                            return PdfTokenType.EndStream;
                         }
                         break;
                     case (byte)'s':
                         if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm') {
-                            return PackageDictionary.uriList;
+                            return PdfTokenType.Stream;
                         }
                         if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' && buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f') {
-                            return PackageDictionary.sessionEnabled;
+                            return PdfTokenType.StartXref;
                         }
                         break;
                     case (byte)'x':
                         if (length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f') {
-                            return PackageDictionary.currentName;
+                            return PdfTokenType.Xref;
                         }
                         break;
                 }
             }
-            return PackageDictionary.lastKeywords;
+            return PdfTokenType.Keyword;
         }
 
         /// <summary>
-        /// Skips every byte ServerType.CloseBitmap accepts, then steps back one byte so the first
+        /// Skips every byte PdfSyntaxHelper.CloseBitmap accepts, then steps back one byte so the first
         /// byte it rejects is read again. At end of stream nothing was read, so there is no step
         /// back.
         /// </summary>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard {
             int ch;
             do {
                 ch = stream.ReadByte();
-                continueLoop = ServerType.CloseBitmap(ch);
+                continueLoop = PdfSyntaxHelper.IsWhiteSpace(ch);
             } while (continueLoop);
             if (ch != -1) {
                 stream.Seek(-1, System.IO.SeekOrigin.Current);
@@ -136,13 +136,13 @@ namespace Mivoza.Pdf.NetStandard {
         /// and 0 is returned. Reading stops when the buffer is full, and the rest stays in the
         /// stream.
         /// </summary>
-        internal int ReadNumber(byte[] buffer, out PackageDictionary tokenType) {
+        internal int ReadNumber(byte[] buffer, out PdfTokenType tokenType) {
             bool hasRadixPoint = false;
             bool hasData = false;
 
             var length = 0;
 
-            tokenType = PackageDictionary.address;
+            tokenType = PdfTokenType.Integer;
 
             int ch = stream.ReadByte();
             if (ch != -1) {
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.NetStandard {
                     case (byte)'.':
                         buffer[length++] = (byte)ch;
                         hasRadixPoint = true;
-                        tokenType = PackageDictionary.previousAddress;
+                        tokenType = PdfTokenType.Real;
                         break;
                     // Signs are accepted anywhere in the integer part, so "1-2" is kept as three
                     // bytes. Later parsing has to cope with that.
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.NetStandard {
                             case (byte)'.':
                                 hasRadixPoint = true;
                                 buffer[length++] = (byte)ch;
-                                tokenType = PackageDictionary.previousAddress;
+                                tokenType = PdfTokenType.Real;
                                 eolLoop = true;
                                 break;
                             case (byte)'+':
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// Skips whitespace and comments, then reads one token. valueLength is 0 for delimiter
         /// tokens. It returns -1 only for a stray ')' or a single '&gt;'.
         /// </summary>
-        internal int ReadToken(byte[] buffer, out PackageDictionary tokenType) {
+        internal int ReadToken(byte[] buffer, out PdfTokenType tokenType) {
             var valueLength = 0;
             var ch = 0;
             var hasNext = true;
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.NetStandard {
                 ch = stream.ReadByte();
                 switch (ch) {
                     case -1:
-                        tokenType = PackageDictionary.captionAvailable;
+                        tokenType = PdfTokenType.EndOfFile;
                         return valueLength;
                     case 0x00:
                     case 0x09:
@@ -636,14 +636,14 @@ namespace Mivoza.Pdf.NetStandard {
                         continue;
                     case (byte)'/':
                         valueLength = ReadName(buffer);
-                        tokenType = PackageDictionary.lockDisposed;
+                        tokenType = PdfTokenType.Name;
                         return valueLength;
                     case (byte)'(':
                         valueLength = ReadLiteralString(buffer);
-                        tokenType = PackageDictionary.rootData;
+                        tokenType = PdfTokenType.String;
                         return valueLength;
                     case (byte)')':
-                        tokenType = PackageDictionary.pathToken;
+                        tokenType = PdfTokenType.Invalid;
                         hasNext = false;
                         break;
                     // "<<" is read as one token. Otherwise the byte is pushed back and the hex
@@ -651,37 +651,37 @@ namespace Mivoza.Pdf.NetStandard {
                     case (byte)'<':
                         ch = stream.ReadByte();
                         if (ch == (byte)'<') {
-                            tokenType = PackageDictionary.nextGenerator;
+                            tokenType = PdfTokenType.DictionaryStart;
                         }
                         else {
                             stream.Seek(-1, System.IO.SeekOrigin.Current);
                             valueLength = ReadHexString(buffer);
-                            tokenType = PackageDictionary.rootData;
+                            tokenType = PdfTokenType.String;
                         }
 
                         return valueLength;
                     case (byte)'>':
                         ch = stream.ReadByte();
                         if (ch == (byte)'>') {
-                            tokenType = PackageDictionary.rootContainer;
+                            tokenType = PdfTokenType.DictionaryEnd;
                             return valueLength;
                         }
                         else {
-                            tokenType = PackageDictionary.pathToken;
+                            tokenType = PdfTokenType.Invalid;
                             hasNext = false;
                         }
                         break;
                     case (byte)'[':
-                        tokenType = PackageDictionary.keywordsAvailable;
+                        tokenType = PdfTokenType.ArrayStart;
                         return valueLength;
                     case (byte)']':
-                        tokenType = PackageDictionary.urlHandle;
+                        tokenType = PdfTokenType.ArrayEnd;
                         return valueLength;
                     case (byte)'{':
-                        tokenType = PackageDictionary.containerInitialized;
+                        tokenType = PdfTokenType.ProcedureStart;
                         return valueLength;
                     case (byte)'}':
-                        tokenType = PackageDictionary.generatorCount;
+                        tokenType = PdfTokenType.ProcedureEnd;
                         return valueLength;
                     case (byte)'.':
                     case (byte)'+':
@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.NetStandard {
                         return valueLength;
                 }
             }
-            tokenType = PackageDictionary.pathToken;
+            tokenType = PdfTokenType.Invalid;
             return -1;
         }
     }

@@ -12,19 +12,19 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     class PdfPortfolio
     {
-        PdfCosDictionary memory;
+        PdfCosDictionary collectionDictionary;
 
         internal PdfPortfolio()
         {
-            memory = new PdfCosDictionary();
+            collectionDictionary = new PdfCosDictionary();
 
-            memory[PdfNames.Type] = PdfNames.Collection;
+            collectionDictionary[PdfNames.Type] = PdfNames.Collection;
 
-            UpdateAction = new PdfPortfolioFolder();
+            RootFolder = new PdfPortfolioFolder();
         }
         internal PdfPortfolio(PdfCosDictionary dictionary)
         {
-            memory = dictionary;
+            collectionDictionary = dictionary;
             PdfCosDictionary sortDictionary = dictionary[PdfNames.Sort] as PdfCosDictionary;
             if (sortDictionary != null)
             {
@@ -46,26 +46,26 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // A dictionary with no Folders entry gets a new root folder, and the setter writes
                 // it into the dictionary.
-                UpdateAction = new PdfPortfolioFolder();
+                RootFolder = new PdfPortfolioFolder();
             }
         }
 
-        internal PdfCosDictionary CloneBuilder
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return memory;
+                return collectionDictionary;
             }
         }
 
-        internal PdfPortfolioDisplayMode BatchBuildClient
+        internal PdfPortfolioDisplayMode ViewMode
         {
             get
             {
                 PdfPortfolioDisplayMode result = PdfPortfolioDisplayMode.Details;
 
                 // A missing or unknown View value falls back to Details.
-                switch (memory.AllocateControl("/View", "/D"))
+                switch (collectionDictionary.AllocateControl("/View", "/D"))
                 {
                     case "/D":
                         result = PdfPortfolioDisplayMode.Details;
@@ -86,14 +86,14 @@ namespace Mivoza.Pdf.NetStandard
                 // Stores the first letter of the enum name, so Details, Tile and Hidden become /D,
                 // /T and /H, which the getter maps back.
                 string name = "/" + value.ToString().Substring(0, 1);
-                memory[PdfNames.View] = PdfNames.GetMatchingName(name);
+                collectionDictionary[PdfNames.View] = PdfNames.GetMatchingName(name);
             }
         }
 
 
         PdfPortfolioItem portfolioItem;
 
-        internal PdfPortfolioItem OpenEditor
+        internal PdfPortfolioItem PortfolioItem
         {
             get
             {
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfPortfolioSortInformation sortInformation;
 
-        internal PdfPortfolioSortInformation CloseAspect
+        internal PdfPortfolioSortInformation SortInformation
         {
             get
             {
@@ -123,11 +123,11 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (sortInformation != null)
                     {
-                        memory[PdfNames.Sort] = sortInformation.JoinResource;
+                        collectionDictionary[PdfNames.Sort] = sortInformation.JoinResource;
                     }
                     else
                     {
-                        memory[PdfNames.Sort] = null;
+                        collectionDictionary[PdfNames.Sort] = null;
                     }
                 }
             }
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfPortfolioAttributeDefinitions attributeDefinitions;
 
-        internal PdfPortfolioAttributeDefinitions ExitActivity
+        internal PdfPortfolioAttributeDefinitions AttributeDefinitions
         {
             get
             {
@@ -149,11 +149,11 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (attributeDefinitions != null)
                     {
-                        memory[PdfNames.Schema] = attributeDefinitions.ListMemory;
+                        collectionDictionary[PdfNames.Schema] = attributeDefinitions.ListMemory;
                     }
                     else
                     {
-                        memory[PdfNames.Schema] = null;
+                        collectionDictionary[PdfNames.Schema] = null;
                     }
                 }
             }
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.NetStandard
 
         PdfPortfolioFolder rootFolder;
 
-        internal PdfPortfolioFolder UpdateAction
+        internal PdfPortfolioFolder RootFolder
         {
             get
             {
@@ -177,11 +177,11 @@ namespace Mivoza.Pdf.NetStandard
                     rootFolder = value;
                     if (rootFolder != null)
                     {
-                        memory[PdfNames.Folders] = rootFolder.CloneBuilder;
+                        collectionDictionary[PdfNames.Folders] = rootFolder.CloneBuilder;
                     }
                     else
                     {
-                        memory[PdfNames.Folders] = null;
+                        collectionDictionary[PdfNames.Folders] = null;
                     }
                 }
             }

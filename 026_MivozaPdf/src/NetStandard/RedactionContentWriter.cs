@@ -17,14 +17,14 @@ namespace Mivoza.Pdf.NetStandard
     /// operators inside redaction areas are rebuilt with spacing, image and form XObjects are
     /// redacted in place, and every other operator is copied byte for byte from its source range.
     /// </summary>
-    class RedactionContentWriter : ReferenceInfo
+    class RedactionContentWriter : ColorTextContentParser
     {
         internal RedactionContentWriter(PdfContentStreamContainer pdfContentStreamContainer, byte[] memory)
             : base(memory)
         {
             // Runs before the output stream and copy buffer are created, so nothing it triggers
             // may write to them.
-            CloseSolution(pdfContentStreamContainer);
+            SetContainer(pdfContentStreamContainer);
 
             outputStream = new PdfBlockStream();
             copyBuffer = new byte[8 * 2048];
@@ -72,11 +72,11 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // TJ arrays are rebuilt as a whole so kerning numbers between strings can be
                 // carried into the redaction offsets.
-                RedactTextArray(graphicsState.Peek(), context as ServerSerializer, objectOperands[0] as PdfCosArray);
+                RedactTextArray(graphicsState.Peek(), context as TextExtractionContext, objectOperands[0] as PdfCosArray);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
-                var resourceDictionary = (context as ServerSerializer).FreeSelection;
+                var resourceDictionary = (context as TextExtractionContext).Resources;
 
                 var name = objectOperands[0] as PdfCosName;
 
@@ -92,15 +92,15 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (subType == "/Image")
                     {
-                        RedactImage(graphicsState.Peek(), context as SolutionStack, cosObject);
+                        RedactImage(graphicsState.Peek(), context as RedactionContext, cosObject);
 
-                        PathEventArgs.JoinResource(outputStream, name.Value + " Do\n");
+                        PdfTokenWriter.WriteText(outputStream, name.Value + " Do\n");
                     }
                     else if (subType == "/Form")
                     {
-                        RedactForm(graphicsState.Peek(), context as SolutionStack, cosObject);
+                        RedactForm(graphicsState.Peek(), context as RedactionContext, cosObject);
 
-                        PathEventArgs.JoinResource(outputStream, name.Value + " Do\n");
+                        PdfTokenWriter.WriteText(outputStream, name.Value + " Do\n");
                     }
                 }
             }
@@ -149,17 +149,17 @@ namespace Mivoza.Pdf.NetStandard
         /// Handles a single-string show operator: writes a redacted TJ array when some glyph falls
         /// in an area, otherwise copies the original operator bytes unchanged.
         /// </summary>
-        protected internal override void NavigateFile(PdfGraphicsState gState, ServerSerializer service, PdfCosString text, PdfContentStreamOperatorType op, int index)
+        protected internal override void NavigateFile(PdfGraphicsState gState, TextExtractionContext service, PdfCosString text, PdfContentStreamOperatorType op, int index)
         {
             var result = RedactTextString(gState, service, text, 0);
 
             if (result != null)
             {
-                var writer = new SaveContext(0, outputStream, new PcitureCollection(), false);
+                var writer = new SaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 
                 result.Save(writer, 0);
 
-                PathEventArgs.JoinResource(outputStream, "TJ\n");
+                PdfTokenWriter.WriteText(outputStream, "TJ\n");
             }
             else
             {
@@ -180,11 +180,11 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        void RedactTextArray(PdfGraphicsState gState, ServerSerializer service, PdfCosArray array)
+        void RedactTextArray(PdfGraphicsState gState, TextExtractionContext service, PdfCosArray array)
         {
             // Leading newline keeps the rebuilt array apart from the preceding operand bytes
             // already in the output.
-            PathEventArgs.JoinResource(outputStream, "\n");
+            PdfTokenWriter.WriteText(outputStream, "\n");
 
             PdfCosArray result = new PdfCosArray();
 
@@ -222,24 +222,24 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            var writer = new SaveContext(0, outputStream, new PcitureCollection(), false);
+            var writer = new SaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 
             result.Save(writer, 0);
 
-            PathEventArgs.JoinResource(outputStream, "TJ\n");
+            PdfTokenWriter.WriteText(outputStream, "TJ\n");
         }
 
         /// <summary>
         /// Returns null when the font is unknown, has no metrics, or no glyph falls in a text
         /// redaction area; callers then keep the original string.
         /// </summary>
-        PdfCosArray RedactTextString(PdfGraphicsState gState, ServerSerializer service, PdfCosString text, double offset)
+        PdfCosArray RedactTextString(PdfGraphicsState gState, TextExtractionContext service, PdfCosString text, double offset)
         {
             PdfCosArray result = null;
 
             byte[] rawData = text.BinaryValue;
 
-            SolutionStack solution = service as SolutionStack;
+            RedactionContext solution = service as RedactionContext;
 
             if (gState.FontDictionary != null)
             {
@@ -270,9 +270,9 @@ namespace Mivoza.Pdf.NetStandard
 
                     textFragment.Glyphs = new PdfTextGlyphCollection(glyphs);
 
-                    if (service.ProcessSymbol.ContainsKey(gState.FontDictionary))
+                    if (service.FontMetricsCache.ContainsKey(gState.FontDictionary))
                     {
-                        PdfFontMetrics fontMetricsManager = service.ProcessSymbol[gState.FontDictionary];
+                        PdfFontMetrics fontMetricsManager = service.FontMetricsCache[gState.FontDictionary];
 
                         OrderDialog(textFragment, gState, fontMetricsManager, null);
 
@@ -295,24 +295,24 @@ namespace Mivoza.Pdf.NetStandard
 
                         for (int i = 0; i < glyphs.Count; i++)
                         {
-                            for (int j = 0; j < solution.UpdateAction.Count; j++)
+                            for (int j = 0; j < solution.Rectangles.Count; j++)
                             {
-                                if ((solution.SelectActivity[j] & PdfContentRedactType.Text) != 0)
+                                if ((solution.RedactTypes[j] & PdfContentRedactType.Text) != 0)
                                 {
                                     bool clean = false;
 
                                     // Per-area flag: a true value selects one geometry test, a
                                     // false value the other.
-                                    if (solution.OrderStream[j])
+                                    if (solution.PartialFlags[j])
                                     {
-                                        if (ProcessHelper.AddDialog(solution.UpdateAction[j], glyphs[i].GlyphCorners))
+                                        if (ContentOperatorWriter.Intersects(solution.Rectangles[j], glyphs[i].GlyphCorners))
                                         {
                                             clean = true;
                                         }
                                     }
                                     else
                                     {
-                                        if (ProcessHelper.CloseBitmap(solution.UpdateAction[j], glyphs[i].GlyphCorners))
+                                        if (ContentOperatorWriter.Contains(solution.Rectangles[j], glyphs[i].GlyphCorners))
                                         {
                                             clean = true;
                                         }
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.NetStandard
             return result;
         }
 
-        void RedactImage(PdfGraphicsState gState, SolutionStack service, PdfCosStream stream)
+        void RedactImage(PdfGraphicsState gState, RedactionContext service, PdfCosStream stream)
         {
             // Unit square corners: an image XObject is drawn into the unit square mapped by the
             // CTM.
@@ -464,11 +464,11 @@ namespace Mivoza.Pdf.NetStandard
 
             PdfVisualImage imageData = null;
 
-            for (int i = 0; i < service.UpdateAction.Count; i++)
+            for (int i = 0; i < service.Rectangles.Count; i++)
             {
-                if ((service.SelectActivity[i] & PdfContentRedactType.Image) != 0)
+                if ((service.RedactTypes[i] & PdfContentRedactType.Image) != 0)
                 {
-                    PdfPoint[] found = service.UpdateAction[i].AddDialog(corners);
+                    PdfPoint[] found = service.Rectangles[i].AddDialog(corners);
 
                     if (found != null && found.Length > 0)
                     {
@@ -785,7 +785,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        void RedactForm(PdfGraphicsState gState, SolutionStack service, PdfCosStream stream)
+        void RedactForm(PdfGraphicsState gState, RedactionContext service, PdfCosStream stream)
         {
             PdfCosArray matrixArray = stream[PdfNames.Matrix] as PdfCosArray;
 
@@ -804,13 +804,13 @@ namespace Mivoza.Pdf.NetStandard
 
             // Form content is resolved against the form stream's own resources, while sharing the
             // caller's areas, types and partial flags.
-            SolutionStack formRedactionService = new SolutionStack(stream);
+            RedactionContext formRedactionService = new RedactionContext(stream);
 
-            formRedactionService.UpdateAction.AddRange(service.UpdateAction);
+            formRedactionService.Rectangles.AddRange(service.Rectangles);
 
-            formRedactionService.SelectActivity.AddRange(service.SelectActivity);
+            formRedactionService.RedactTypes.AddRange(service.RedactTypes);
 
-            formRedactionService.OrderStream.AddRange(service.OrderStream);
+            formRedactionService.PartialFlags.AddRange(service.PartialFlags);
             formRedactionResourcesHandler.Context = formRedactionService;
 
             formRedactionResourcesHandler.OutputStream = new PdfBlockStream();

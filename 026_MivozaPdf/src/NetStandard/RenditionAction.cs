@@ -10,9 +10,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class RenditionAction : PdfAction
 	{
-		protected NetworkToken rendition;
+		protected Rendition rendition;
 
-		internal NetworkToken Rendition
+		internal Rendition Rendition
 		{
 			get
 			{
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 				rendition = value;
 				if (rendition != null)
 				{
-					base.CosAction[PdfNames.R] = rendition.ListMemory;
+					base.CosAction[PdfNames.R] = rendition.CosDictionary;
 				}
 				else
 				{
@@ -58,8 +58,8 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			base.CosAction[PdfNames.Type] = PdfNames.Action;
 			base.CosAction[PdfNames.S] = PdfNames.Rendition;
-			// A new action starts with a fresh NetworkToken under /R and operation 0.
-			Rendition = new NetworkToken();
+			// A new action starts with a fresh Rendition under /R and operation 0.
+			Rendition = new Rendition();
 			Operation = 0;
 			// Clears any /Next chain.
 			base.CosAction[PdfNames.Next] = null;
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.NetStandard
 			// null.
 			if (address[PdfNames.R] is PdfCosDictionaryContainer address2)
 			{
-				rendition = new NetworkToken(address2);
+				rendition = new Rendition(address2);
 			}
 		}
 	}

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (format == 2)
 				{
-					iconLoader = RegistryEventArgs.GeneratePage(address);
+					iconLoader = SinglePositioningFormat2.Read(address);
 				}
 			}
 			return iconLoader;

@@ -145,9 +145,9 @@ namespace Mivoza.Pdf.NetStandard
                         hiByte = cosReader.Stream.ReadByte();
                         if (hiByte == 'I')
                         {
-                            if (ServerType.CloseBitmap(cosReader.Stream.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(cosReader.Stream.Peek()))
                             {
-                                if (ServerType.CloseBitmap(hiPrev))
+                                if (PdfSyntaxHelper.IsWhiteSpace(hiPrev))
                                 {
                                     break;
                                 }

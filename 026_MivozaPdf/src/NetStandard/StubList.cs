@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             double newX = x - dx;
             double newY = y + dy;
-            ProcessHelper.AllocateNode(x, y, newX, newY, angle, out x, out y);
+            ContentOperatorWriter.RotatePoint(x, y, newX, newY, angle, out x, out y);
         }
 
 

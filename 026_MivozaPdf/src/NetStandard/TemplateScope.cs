@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class TemplateScope
     {
-        private PcitureSet reader;
+        private BufferedReadStream reader;
         private ToolboxSet parser;
         private PdfSecurityHandler securityHandler;
         private string version;
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
         private int pageCount;
         internal TemplateScope(Stream stream)
         {
-            reader = new PcitureSet(stream);
+            reader = new BufferedReadStream(stream);
             parser = new ToolboxSet(reader);
             trailers = new List<PdfCosStream>();
             pages = new List<PdfCosDictionaryContainer>();
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("PDF file does not contain any trailer objects.");
             }
             PdfCosDictionary encrypt = null;
-            securityHandler = new PcitureCollection();
+            securityHandler = new PassThroughSecurityHandler();
             PdfCosIndirectReference encryptReference = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
         internal bool JoinEmulator(string password, int check)
         {
             bool result = true;
-            securityHandler = new PcitureCollection();
+            securityHandler = new PassThroughSecurityHandler();
             PdfCosIndirectReference encryptReference = trailers[0]["/Encrypt"] as PdfCosIndirectReference;
             if (encryptReference != null)
             {
@@ -733,7 +733,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             stream.InternalStream = parser.ReadStreamData(
                                 streamLength, (int)stream.NavigateFile, (int)stream
-                                .SequenceNumber, new PcitureCollection(), buffer);
+                                .SequenceNumber, new PassThroughSecurityHandler(), buffer);
                             byte[] endStream = { (byte)'e', (byte)'n', (byte)'d', (byte)'s',
                                 (byte)'t', (byte)'r', (byte)'e', (byte)'a', (byte)'m', };
                             byte[] tail = new byte[endStream.Length];
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.NetStandard
                                     stream.InternalStream.Position = end;
                                     stream.InternalStream.Read
                                         (tail, 0, tail.Length);
-                                    if (ServerType.ListMemory(endStream, 0,
+                                    if (PdfSyntaxHelper.BytesEqual(endStream, 0,
                                         tail, 0, endStream.Length))
                                     {
                                         break;
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.NetStandard
                                 stream.InternalStream.SetLength(0L);
                             }
                             if ((stream.InternalStream.Length > 0L) &&
-                                !(securityHandler is PcitureCollection))
+                                !(securityHandler is PassThroughSecurityHandler))
                             {
                                 stream.InternalStream = securityHandler.DecryptData(
                                     stream.InternalStream, (int)stream
@@ -1558,7 +1558,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             if (result)
             {
-                securityHandler = new PcitureCollection();
+                securityHandler = new PassThroughSecurityHandler();
                 PdfCosDictionaryContainer root = null;
                 PdfCosIndirectReference rootReference = trailers[0]["/Root"] as PdfCosIndirectReference;
                 if (rootReference != null)
@@ -1597,7 +1597,7 @@ namespace Mivoza.Pdf.NetStandard
             reader.Seek(0L, SeekOrigin.Begin);
             reader.Read(buffer, 0, 1024);
             byte[] header = { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-', };
-            int headerOffset = ServerType.JoinResource(buffer, 0, header);
+            int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, header);
             if (headerOffset >= 0)
             {
                 version = SingleByteEncoding.Shared.ProcessSymbol(buffer, headerOffset
@@ -1621,11 +1621,11 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = read - marker.Length;
                     i >= 0; i--)
                 {
-                    if (ServerType.ListMemory(tail, i,
+                    if (PdfSyntaxHelper.BytesEqual(tail, i,
                         marker, 0, marker.Length))
                     {
                         i += marker.Length;
-                        while ((i < read) && ServerType.CloseBitmap(tail[i]))
+                        while ((i < read) && PdfSyntaxHelper.IsWhiteSpace(tail[i]))
                         {
                             i++;
                         }
@@ -1681,7 +1681,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 reader.Seek(offset, SeekOrigin.Begin);
                 int c = reader.ReadByte();
-                while (ServerType.CloseBitmap(c))
+                while (PdfSyntaxHelper.IsWhiteSpace(c))
                 {
                     c = reader.ReadByte();
                 }
@@ -1723,10 +1723,10 @@ namespace Mivoza.Pdf.NetStandard
 
         private bool ReadXrefTable(byte[] data, int shift)
         {
-            PackageDictionary token = PackageDictionary.currentName;
+            PdfTokenType token = PdfTokenType.Xref;
             int length = parser.Parser.ReadToken(data, out
                 token);
-            if (token != PackageDictionary.currentName)
+            if (token != PdfTokenType.Xref)
             {
                 return false;
             }
@@ -1790,12 +1790,12 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
             length = parser.Parser.ReadToken(data, out token);
-            if (token != PackageDictionary.parentContainer)
+            if (token != PdfTokenType.Trailer)
             {
                 return false;
             }
             length = parser.Parser.ReadToken(data, out token);
-            if (token != PackageDictionary.nextGenerator)
+            if (token != PdfTokenType.DictionaryStart)
             {
                 return false;
             }
@@ -2019,7 +2019,7 @@ namespace Mivoza.Pdf.NetStandard
             int[] numbers = new int[count];
             int[] offsets = new int[count];
             ToolboxSet streamParser = new ToolboxSet(data);
-            PackageDictionary token = PackageDictionary.parentUrl;
+            PdfTokenType token = PdfTokenType.Null;
             for (int i = 0; i < count; i++)
             {
                 int length = streamParser.Parser.ReadToken(buffer, out
@@ -2320,7 +2320,7 @@ namespace Mivoza.Pdf.NetStandard
             reader.Read(buffer, 0, 1024);
             reader.Position = start;
             byte[] header = { (byte)'%', (byte)'P', (byte)'D', (byte)'F', (byte)'-', };
-            int headerOffset = ServerType.JoinResource(buffer, 0, header);
+            int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, header);
             if (headerOffset >= 0)
             {
                 reader.Position = start + headerOffset + 8L;
@@ -2338,7 +2338,7 @@ namespace Mivoza.Pdf.NetStandard
             long lastPosition = 0L;
             List<long[]> objects = new List<long[]>();
             int length = 0;
-            PackageDictionary token;
+            PdfTokenType token;
             do
             {
                 tokenPosition = reader.Position;
@@ -2351,7 +2351,7 @@ namespace Mivoza.Pdf.NetStandard
                     lastPosition = tokenPosition;
                     lastNumber = (int)PdfValueConverter.ParseNumber(buffer, 0, length);
                 }
-                if (token == PackageDictionary.idHandle)
+                if (token == PdfTokenType.Obj)
                 {
                     if (IsValidXrefRange(previousNumber, 1L, reader.Length))
                     {
@@ -2399,7 +2399,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
-                if (token == PackageDictionary.nextGenerator)
+                if (token == PdfTokenType.DictionaryStart)
                 {
                     PdfCosDictionary trailerDictionary = parser.ParseDictionary(buffer, 0, 0);
                     if (trailerDictionary[PdfNames.Encrypt] != null)
@@ -2431,12 +2431,12 @@ namespace Mivoza.Pdf.NetStandard
                     trailer[PdfNames.ID] = id;
                     trailers.Insert(0, trailer);
                 }
-                if (token == PackageDictionary.pathToken)
+                if (token == PdfTokenType.Invalid)
                 {
                     reader.ReadByte();
                 }
             }
-            while (token != PackageDictionary.captionAvailable);
+            while (token != PdfTokenType.EndOfFile);
             EnsureXrefCapacity(maxObjectNumber + 1);
             for (int i = 0; i < objects.Count;
                 i++)
@@ -2458,10 +2458,10 @@ namespace Mivoza.Pdf.NetStandard
             long streamLength = 0L;
             long dataStart = 0L;
             PdfCosDictionary result = null;
-            PackageDictionary token;
+            PdfTokenType token;
             parser.Parser.ReadToken(buffer, out token);
             string subtype;
-            if (token == PackageDictionary.nextGenerator)
+            if (token == PdfTokenType.DictionaryStart)
             {
                 result = parser.ParseDictionary(buffer, 0, 0);
                 if (result == null)
@@ -2496,13 +2496,13 @@ namespace Mivoza.Pdf.NetStandard
                 parser.Stream.Position = position;
                 return result;
             }
-            while ((token != PackageDictionary.uriList) && (token != PackageDictionary
-                .parentWindow) && (token != PackageDictionary.pathToken) && (token !=
-                PackageDictionary.captionAvailable))
+            while ((token != PdfTokenType.Stream) && (token != PdfTokenType
+                .EndObj) && (token != PdfTokenType.Invalid) && (token !=
+                PdfTokenType.EndOfFile))
             {
                 parser.Parser.ReadToken(buffer, out token);
             }
-            if (token == PackageDictionary.uriList)
+            if (token == PdfTokenType.Stream)
             {
                 int c = reader.ReadByte();
                 if (c == 13)
@@ -2518,7 +2518,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     reader.Position = dataStart + streamLength;
                     parser.Parser.ReadToken(buffer, out token);
-                    if (token != PackageDictionary.versionCount)
+                    if (token != PdfTokenType.EndStream)
                     {
                         reader.Position = dataStart;
                         byte[] endStream = { (byte)'e', (byte)'n', (byte)'d', (byte)'s', (byte)'t', (byte)'r',
@@ -2526,8 +2526,8 @@ namespace Mivoza.Pdf.NetStandard
                         byte[] endObject = { (byte)'e', (byte)'n', (byte)'d', (byte)'o', (byte)'b', (byte)'j', };
                         int markerLength = endObject.Length;
                         reader.Read(buffer, 0, markerLength);
-                        while (!ServerType.ListMemory(buffer, 0, endStream, 0,
-                            markerLength) && !ServerType.ListMemory(buffer, 0,
+                        while (!PdfSyntaxHelper.BytesEqual(buffer, 0, endStream, 0,
+                            markerLength) && !PdfSyntaxHelper.BytesEqual(buffer, 0,
                             endObject, 0, markerLength))
                         {
                             c = reader.ReadByte();

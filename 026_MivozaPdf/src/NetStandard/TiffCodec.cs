@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		private bool _readLazy;
 		private TiffCompression _compression;
-		private PathEditor _photometricInterpretation;
+		private TiffPhotometricInterpretation _photometricInterpretation;
 		private int _sampleFormat;
 		private BinaryFieldReader _stream;
 		private Dictionary<StubInvoker, TiffDirectoryEntry> _streamObjects;
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			TiffDirectoryEntry photometricInterpretationObject = null;
 
-			_photometricInterpretation = PathEditor.address;
+			_photometricInterpretation = TiffPhotometricInterpretation.WhiteIsZero;
 
 			if (!_streamObjects.ContainsKey(StubInvoker.idHandle))
 			{
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			photometricInterpretationObject = _streamObjects[StubInvoker.idHandle];
-			_photometricInterpretation = (PathEditor)((int)photometricInterpretationObject.ValueOrOffset);
+			_photometricInterpretation = (TiffPhotometricInterpretation)((int)photometricInterpretationObject.ValueOrOffset);
 
 			_compression = TiffCompression.Uncompressed;
 			if (_streamObjects.ContainsKey(StubInvoker.parentContainer))
@@ -528,14 +528,14 @@ namespace Mivoza.Pdf.NetStandard
 
 			switch (_photometricInterpretation)
 			{
-				case PathEditor.address:
-				case PathEditor.previousAddress:
+				case TiffPhotometricInterpretation.WhiteIsZero:
+				case TiffPhotometricInterpretation.BlackIsZero:
 					stream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 					break;
-				case PathEditor.outputMap:
+				case TiffPhotometricInterpretation.Rgb:
 					stream[PdfNames.ColorSpace] = PdfNames.DeviceRGB;
 					break;
-				case PathEditor.containerSet:
+				case TiffPhotometricInterpretation.Palette:
 					if (_colorMapData != null)
 					{
 						var paletteRGBStream = new PdfCosStream();
@@ -555,14 +555,14 @@ namespace Mivoza.Pdf.NetStandard
 						stream[PdfNames.ColorSpace] = PdfNames.DeviceGray;
 					}
 					break;
-				case PathEditor.parentContainer:
+				case TiffPhotometricInterpretation.Separated:
 					stream[PdfNames.ColorSpace] = PdfNames.DeviceCMYK;
 					break;
 			}
 			return stream;
 		}
 
-		private PdfCosStream ReduceForm(TiffCompression compression, int sampleFormat, PathEditor photometricInterpretation, bool cloneMode)
+		private PdfCosStream ReduceForm(TiffCompression compression, int sampleFormat, TiffPhotometricInterpretation photometricInterpretation, bool cloneMode)
 		{
 			PdfCosStream result = null;
 
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.NetStandard
 						oStream.Position = 0;
 						if (_bitsPerComponent[0] == 1)
 						{
-							CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, (_photometricInterpretation == PathEditor.address));
+							CcittEncoder encoder = new CcittEncoder(Width, Height, oStream, (_photometricInterpretation == TiffPhotometricInterpretation.WhiteIsZero));
 							result.InternalStream = encoder.Encode();
 							PdfCosDictionary dictionary = new PdfCosDictionary();
 							dictionary[PdfNames.Columns] = new PdfCosNumber(Width);
@@ -714,7 +714,7 @@ namespace Mivoza.Pdf.NetStandard
 					int k = (compression == TiffCompression.Group3Fax) ? 0 : ((compression == TiffCompression.CCITT1D) ? 1 : -1);
 					ccittParameters[PdfNames.K] = new PdfCosNumber(k);
 
-					if (_photometricInterpretation == PathEditor.address)
+					if (_photometricInterpretation == TiffPhotometricInterpretation.WhiteIsZero)
 					{
 						ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 					}
@@ -749,14 +749,14 @@ namespace Mivoza.Pdf.NetStandard
 								ccittParameters[PdfNames.Rows] = new PdfCosNumber(_streamObjects[StubInvoker.keywordsAvailable].ValueOrOffset);
 							}
 
-							var decoder = new PluginStream(ccittParameters);
+							var decoder = new CcittFaxDecoder(ccittParameters);
 
 							for (int i = 0; i < _rawData.Count; i++)
 							{
 								PdfBlockStream stream = new PdfBlockStream();
-								decoder.RemoveContext(new PdfMemoryStream(_rawData[i]), stream);
+								decoder.Decode(new PdfMemoryStream(_rawData[i]), stream);
 								stream.WriteTo(oStream);
-								decoder.AllocateView();
+								decoder.Reset();
 							}
 
 							ccittParameters[PdfNames.Rows] = null;
@@ -814,7 +814,7 @@ namespace Mivoza.Pdf.NetStandard
 			return offset >= 0 && size >= 0 && offset <= length && size <= length - offset;
 		}
 
-		private PdfBlockStream GenerateBuilder(Stream stream, PathEditor photometricInterpretation, Stream alphaStream)
+		private PdfBlockStream GenerateBuilder(Stream stream, TiffPhotometricInterpretation photometricInterpretation, Stream alphaStream)
 		{
 			PdfBlockStream result = new PdfBlockStream();
 			int sourceSize = 0;
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.NetStandard
 			int width = Width;
 			// RGBA -> RGB + alpha
 			bool hasAlpha = false;
-			if (photometricInterpretation == PathEditor.outputMap)
+			if (photometricInterpretation == TiffPhotometricInterpretation.Rgb)
 			{
 				sourceSize = 4 * width;
 				destinationSize = 3 * width;
@@ -1030,10 +1030,10 @@ namespace Mivoza.Pdf.NetStandard
 
 					switch (_photometricInterpretation)
 					{
-						case PathEditor.outputMap:
+						case TiffPhotometricInterpretation.Rgb:
 							maxDataIndex = 3;
 							break;
-						case PathEditor.parentContainer:
+						case TiffPhotometricInterpretation.Separated:
 							maxDataIndex = 4;
 							break;
 						default:
@@ -1137,7 +1137,7 @@ namespace Mivoza.Pdf.NetStandard
 					int k2 = (_compression == TiffCompression.Group3Fax) ? 0 : ((_compression == TiffCompression.CCITT1D) ? 1 : -1);
 					ccittParameters[PdfNames.K] = new PdfCosNumber(k2);
 
-					if (_photometricInterpretation == PathEditor.address)
+					if (_photometricInterpretation == TiffPhotometricInterpretation.WhiteIsZero)
 					{
 						ccittParameters[PdfNames.BlackIs1] = new PdfCosBoolean(true);
 					}
@@ -1191,15 +1191,15 @@ namespace Mivoza.Pdf.NetStandard
 						}
 
 
-						var decoder = new PluginStream(ccittParameters);
+						var decoder = new CcittFaxDecoder(ccittParameters);
 						for (int i = 0; i < _rawData.Count; i++)
 						{
 							outputStream.Seek(_stripOffsets[i], SeekOrigin.Begin);
 							var stripStream = new LimitedReadStream(outputStream, _stripByteCounts[i]);
 							stream3 = new PdfBlockStream();
-							decoder.RemoveContext(stripStream, stream3);
+							decoder.Decode(stripStream, stream3);
 							stream3.WriteTo(oStream);
-							decoder.AllocateView();
+							decoder.Reset();
 						}
 
 						ccittParameters[PdfNames.Rows] = null;

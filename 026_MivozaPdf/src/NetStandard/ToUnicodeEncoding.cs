@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.NetStandard
 	/// </summary>
 	internal class ToUnicodeEncoding : PdfEncoding
 	{
-		private PartitionSerializer baseEncoding;
+		private CharTableEncoding baseEncoding;
 		private Dictionary<int, string> map = new Dictionary<int, string>();
 		private Dictionary<int, int> sizes = new Dictionary<int, int>();
 
-		internal ToUnicodeEncoding(PartitionSerializer baseEncoding)
+		internal ToUnicodeEncoding(CharTableEncoding baseEncoding)
 		{
 			this.baseEncoding = baseEncoding;
 		}

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
             m_Parser = new PdfLexer(stream);
             // Default handler until a caller sets SecurityHandler. Every later string and stream
             // decryption goes through whichever handler is set when the object is read.
-            m_SecurityHandler = new PcitureCollection();
+            m_SecurityHandler = new PassThroughSecurityHandler();
         }
 
         internal PdfStream Stream
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosArray itemsArray = new PdfCosArray();
             while (true)
             {
-                PackageDictionary nextSymbol;
+                PdfTokenType nextSymbol;
                 int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                 if (symbolLength < 0)
                     return null;
@@ -90,16 +90,16 @@ namespace Mivoza.Pdf.NetStandard
                             itemsArray.Add(new PdfCosNumber(integer2));
                         arrayItemsCount = 0;
                         break;
-                    case PackageDictionary.address:
+                    case PdfTokenType.Integer:
                         break;
-                    case PackageDictionary.outputMap:
+                    case PdfTokenType.Reference:
                         break;
                 }
 
                 // A third integer in a row means the oldest cannot start a reference. It is
                 // emitted and the window shifts, so "1 2 3 R" gives 1 and then the reference 2 3
                 // R.
-                if (nextSymbol == PackageDictionary.address && arrayItemsCount == 2)
+                if (nextSymbol == PdfTokenType.Integer && arrayItemsCount == 2)
                 {
                     itemsArray.Add(new PdfCosNumber(integer1));
                     integer1 = integer2;
@@ -108,19 +108,19 @@ namespace Mivoza.Pdf.NetStandard
 
                 switch (nextSymbol)
                 {
-                    case PackageDictionary.parentContainer:
-                    case PackageDictionary.idHandle:
-                    case PackageDictionary.parentWindow:
-                    case PackageDictionary.rootContainer:
-                    case PackageDictionary.containerInitialized:
-                    case PackageDictionary.generatorCount:
+                    case PdfTokenType.Trailer:
+                    case PdfTokenType.Obj:
+                    case PdfTokenType.EndObj:
+                    case PdfTokenType.DictionaryEnd:
+                    case PdfTokenType.ProcedureStart:
+                    case PdfTokenType.ProcedureEnd:
                         return null;
-                    case PackageDictionary.urlHandle:
+                    case PdfTokenType.ArrayEnd:
                         // Arrays built by this parser are marked with SortGroup false before they
                         // are returned.
                         itemsArray.SortGroup = false;
                         return itemsArray;
-                    case PackageDictionary.address:
+                    case PdfTokenType.Integer:
                         {
                             if (arrayItemsCount == 0)
                                 integer1 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
                             ++arrayItemsCount;
                             break;
                         }
-                    case PackageDictionary.outputMap:
+                    case PdfTokenType.Reference:
                         {
                             // The reference keyword is valid only right after exactly two held
                             // integers. Otherwise the whole array is rejected.
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.NetStandard
                             arrayItemsCount = 0;
                             break;
                         }
-                    case PackageDictionary.keywordsAvailable:
+                    case PdfTokenType.ArrayStart:
                         {
                             PdfCosArray subItemsArray = ParseArray(buffer, streamOffset, documentPermission);
                             if (subItemsArray == null)
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
                             itemsArray.Add(subItemsArray);
                             break;
                         }
-                    case PackageDictionary.nextGenerator:
+                    case PdfTokenType.DictionaryStart:
                         {
                             PdfCosDictionary subDictionary = ParseDictionary(buffer, streamOffset, documentPermission);
                             if (subDictionary == null)
@@ -159,17 +159,17 @@ namespace Mivoza.Pdf.NetStandard
                             itemsArray.Add(subDictionary);
                             break;
                         }
-                    case PackageDictionary.lockDisposed:
+                    case PdfTokenType.Name:
                         {
                             itemsArray.Add(PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength)));
                             break;
                         }
-                    case PackageDictionary.previousAddress:
+                    case PdfTokenType.Real:
                         {
                             itemsArray.Add(new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength)));
                             break;
                         }
-                    case PackageDictionary.rootData:
+                    case PdfTokenType.String:
                         {
                             byte[] strbuffer = new byte[symbolLength];
                             Array.Copy(buffer, strbuffer, symbolLength);
@@ -184,17 +184,17 @@ namespace Mivoza.Pdf.NetStandard
                             itemsArray.Add(strObj);
                             break;
                         }
-                    case PackageDictionary.containerSet:
+                    case PdfTokenType.True:
                         {
                             itemsArray.Add(new PdfCosBoolean(true));
                             break;
                         }
-                    case PackageDictionary.variableEnabled:
+                    case PdfTokenType.False:
                         {
                             itemsArray.Add(new PdfCosBoolean(false));
                             break;
                         }
-                    case PackageDictionary.parentUrl:
+                    case PdfTokenType.Null:
                         {
                             itemsArray.Add(PdfCosNull.EnableImage);
                             break;
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.NetStandard
 
             while (true)
             {
-                PackageDictionary nextSymbol;
+                PdfTokenType nextSymbol;
                 int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                 if (symbolLength < 0)
                     return null;
@@ -243,21 +243,21 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     needToContinueParsing = false;
 
-                    if (nextSymbol == PackageDictionary.rootContainer)
+                    if (nextSymbol == PdfTokenType.DictionaryEnd)
                     {
                         // End of dictionary.
                         return dictionary;
                     }
                     // An inline image dictionary ends at the ID keyword and has no closing token,
                     // so meeting ID also ends the map.
-                    if (nextSymbol == PackageDictionary.lastKeywords && symbolLength == 2 && buffer[0] == 73 && buffer[1] == 68)
+                    if (nextSymbol == PdfTokenType.Keyword && symbolLength == 2 && buffer[0] == 73 && buffer[1] == 68)
                     {
                         // End of  dictionary ">>ID"
                         return dictionary;
                     }
                     // Anything other than a name in key position makes the whole dictionary
                     // invalid.
-                    if (nextSymbol != PackageDictionary.lockDisposed)
+                    if (nextSymbol != PdfTokenType.Name)
                         return null;
 
                     keyName = SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength);
@@ -268,31 +268,31 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosObject value;
                     switch (nextSymbol)
                     {
-                        case PackageDictionary.keywordsAvailable:
+                        case PdfTokenType.ArrayStart:
                             {
                                 value = ParseArray(buffer, streamOffset, documentPermission);
                                 if (value == null)
                                     return null;
                                 break;
                             }
-                        case PackageDictionary.nextGenerator:
+                        case PdfTokenType.DictionaryStart:
                             {
                                 value = ParseDictionary(buffer, streamOffset, documentPermission);
                                 if (value == null)
                                     return null;
                                 break;
                             }
-                        case PackageDictionary.lockDisposed:
+                        case PdfTokenType.Name:
                             {
                                 value = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
                                 break;
                             }
-                        case PackageDictionary.previousAddress:
+                        case PdfTokenType.Real:
                             {
                                 value = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
                                 break;
                             }
-                        case PackageDictionary.rootData:
+                        case PdfTokenType.String:
                             {
                                 byte[] strbuffer = new byte[symbolLength];
                                 Array.Copy(buffer, strbuffer, symbolLength);
@@ -306,22 +306,22 @@ namespace Mivoza.Pdf.NetStandard
                                     value = new PdfCosString();
                                 break;
                             }
-                        case PackageDictionary.containerSet:
+                        case PdfTokenType.True:
                             {
                                 value = new PdfCosBoolean(true);
                                 break;
                             }
-                        case PackageDictionary.variableEnabled:
+                        case PdfTokenType.False:
                             {
                                 value = new PdfCosBoolean(false);
                                 break;
                             }
-                        case PackageDictionary.parentUrl:
+                        case PdfTokenType.Null:
                             {
                                 value = PdfCosNull.EnableImage;
                                 break;
                             }
-                        case PackageDictionary.address:
+                        case PdfTokenType.Integer:
                             {
                                 long integer1 = (long)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // An integer followed by a closing token, a name or ID is a plain
                                 // number. The value is stored, and the token just read is handled
                                 // as the next key or terminator on the loop's next pass.
-                                if (nextSymbol == PackageDictionary.rootContainer || nextSymbol == PackageDictionary.lockDisposed || nextSymbol == PackageDictionary.lastKeywords && symbolLength == 2 && (buffer[0] == 73 && buffer[1] == 68))
+                                if (nextSymbol == PdfTokenType.DictionaryEnd || nextSymbol == PdfTokenType.Name || nextSymbol == PdfTokenType.Keyword && symbolLength == 2 && (buffer[0] == 73 && buffer[1] == 68))
                                 {
                                     PdfCosName key = PdfNames.GetMatchingName("/" + keyName);
                                     dictionary[key] = new PdfCosNumber(integer1);
@@ -341,13 +341,13 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 // Two integers must be followed by the reference keyword. Any
                                 // other token rejects the dictionary.
-                                if (nextSymbol == PackageDictionary.address)
+                                if (nextSymbol == PdfTokenType.Integer)
                                 {
                                     long integer2 = (long)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
                                     symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                     if (symbolLength < 0)
                                         return null;
-                                    if (nextSymbol == PackageDictionary.outputMap)
+                                    if (nextSymbol == PdfTokenType.Reference)
                                     {
                                         value = new PdfCosIndirectReference((int)integer1, (int)integer2);
                                         break;
@@ -381,19 +381,19 @@ namespace Mivoza.Pdf.NetStandard
         {
             PdfCosObject result = null;
 
-            PackageDictionary nextSymbol;
+            PdfTokenType nextSymbol;
             int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
 
             switch (nextSymbol)
             {
-                case PackageDictionary.keywordsAvailable:
+                case PdfTokenType.ArrayStart:
                     result = ParseArray(buffer, 0L, 0);
                     if (result == null)
                         return null;
                     break;
-                case PackageDictionary.nextGenerator:
+                case PdfTokenType.DictionaryStart:
                     Dictionary<PdfCosName, PdfCosObject> cosObjectDictionary = ResolveKeyValues(buffer, 0L, 0);
                     if (cosObjectDictionary == null)
                         return null;
@@ -401,23 +401,23 @@ namespace Mivoza.Pdf.NetStandard
                     (result as PdfCosDictionaryContainer).NavigateFile = documentPermission;
                     (result as PdfCosDictionaryContainer).OriginalObjectNumber = documentPermission;
                     break;
-                case PackageDictionary.lockDisposed:
+                case PdfTokenType.Name:
                     result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
                     break;
-                case PackageDictionary.address:
-                case PackageDictionary.previousAddress:
+                case PdfTokenType.Integer:
+                case PdfTokenType.Real:
                     result = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
                     break;
-                case PackageDictionary.rootData:
+                case PdfTokenType.String:
                     result = new PdfCosString(PdfValueConverter.DecodeTextString(buffer, 0, symbolLength));
                     break;
-                case PackageDictionary.containerSet:
+                case PdfTokenType.True:
                     result = new PdfCosBoolean(true);
                     break;
-                case PackageDictionary.variableEnabled:
+                case PdfTokenType.False:
                     result = new PdfCosBoolean(false);
                     break;
-                case PackageDictionary.parentUrl:
+                case PdfTokenType.Null:
                     result = new PdfCosNull();
                     break;
                 default:
@@ -445,11 +445,11 @@ namespace Mivoza.Pdf.NetStandard
 
             bool mappingComplete = false;
 
-            PackageDictionary nextSymbol;
+            PdfTokenType nextSymbol;
             int symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
-            if (nextSymbol != PackageDictionary.address)
+            if (nextSymbol != PdfTokenType.Integer)
                 return null;
             // The value is narrowed to int before widening to long, so object numbers above int
             // range wrap.
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.NetStandard
             symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
             if (symbolLength < 0)
                 return null;
-            if (nextSymbol != PackageDictionary.address)
+            if (nextSymbol != PdfTokenType.Integer)
                 return null;
             integer1 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.NetStandard
             if (symbolLength < 0)
                 return null;
 
-            if (nextSymbol != PackageDictionary.idHandle)
+            if (nextSymbol != PdfTokenType.Obj)
                 return null;
 
             symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
@@ -474,28 +474,28 @@ namespace Mivoza.Pdf.NetStandard
                 return null;
 
             // With arrayItem "number", only numeric values are accepted.
-            if (arrayItem == "number" && nextSymbol != PackageDictionary.previousAddress && nextSymbol != PackageDictionary.address)
+            if (arrayItem == "number" && nextSymbol != PdfTokenType.Real && nextSymbol != PdfTokenType.Integer)
                 return null;
 
             switch (nextSymbol)
             {
-                case PackageDictionary.keywordsAvailable:
+                case PdfTokenType.ArrayStart:
                     result = ParseArray(buffer, integer, integer1);
                     if (result == null)
                         return null;
                     break;
-                case PackageDictionary.nextGenerator:
+                case PdfTokenType.DictionaryStart:
                     result = ParseDictionary(buffer, integer, integer1);
                     if (result == null)
                         return null;
                     break;
-                case PackageDictionary.lockDisposed:
+                case PdfTokenType.Name:
                     result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
                     break;
-                case PackageDictionary.previousAddress:
+                case PdfTokenType.Real:
                     result = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
                     break;
-                case PackageDictionary.rootData:
+                case PdfTokenType.String:
                     byte[] strbuffer = new byte[symbolLength];
                     Array.Copy(buffer, strbuffer, symbolLength);
                     strbuffer = m_SecurityHandler.DecryptString(strbuffer, (int)integer, integer1);
@@ -507,16 +507,16 @@ namespace Mivoza.Pdf.NetStandard
                     else
                         result = PdfCosNull.EnableImage;
                     break;
-                case PackageDictionary.containerSet:
+                case PdfTokenType.True:
                     result = new PdfCosBoolean(true);
                     break;
-                case PackageDictionary.variableEnabled:
+                case PdfTokenType.False:
                     result = new PdfCosBoolean(false);
                     break;
-                case PackageDictionary.parentUrl:
+                case PdfTokenType.Null:
                     result = PdfCosNull.EnableImage;
                     break;
-                case PackageDictionary.address:
+                case PdfTokenType.Integer:
                     {
                         int integer2 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
 
@@ -527,20 +527,20 @@ namespace Mivoza.Pdf.NetStandard
                         // An integer followed by the stream or end keyword is a plain number. The
                         // lookahead token is kept, and mappingComplete stops a second token read
                         // below.
-                        if (nextSymbol == PackageDictionary.uriList || nextSymbol == PackageDictionary.parentWindow)
+                        if (nextSymbol == PdfTokenType.Stream || nextSymbol == PdfTokenType.EndObj)
                         {
                             result = new PdfCosNumber(integer2);
                             mappingComplete = true;
                         }
                         else
                         {
-                            if (nextSymbol == PackageDictionary.address)
+                            if (nextSymbol == PdfTokenType.Integer)
                             {
                                 int integer3 = (int)PdfValueConverter.ParseNumber(buffer, 0, symbolLength);
                                 symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                                 if (symbolLength < 0)
                                     return null;
-                                if (nextSymbol == PackageDictionary.outputMap)
+                                if (nextSymbol == PdfTokenType.Reference)
                                 {
                                     result = new PdfCosIndirectReference(integer2, integer3);
                                     break;
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         break;
                     }
-                case PackageDictionary.parentWindow:
+                case PdfTokenType.EndObj:
                     result = PdfCosNull.EnableImage;
                     mappingComplete = true;
                     break;
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // The stream keyword after a dictionary starts raw data. A non-dictionary value with a
             // stream is rejected.
-            if (nextSymbol == PackageDictionary.uriList)
+            if (nextSymbol == PdfTokenType.Stream)
             {
                 PdfCosDictionary streamDictionary = result as PdfCosDictionary;
                 if (streamDictionary == null)
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (num1 >= 0 & isStreamCandidate)
                     selectionBuffer = ReadStreamData(num1, (int)integer, integer1, m_SecurityHandler, buffer);
             }
-            else if (nextSymbol == PackageDictionary.parentWindow)
+            else if (nextSymbol == PdfTokenType.EndObj)
             {
                 streamOffset = 0L;
             }

@@ -121,14 +121,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             int page = c >> 8;
             int offset = c & 0xFF;
-            int row = ReferenceQueue.previousAddress[page];
+            int row = CombiningClasses.PageRows[page];
             // A negative row marks a 256-character page with no combining marks, so every
             // character on it counts as a starter.
             if (row <= -1)
             {
                 return 0;
             }
-            return ReferenceQueue.address[row, offset];
+            return CombiningClasses.Classes[row, offset];
         }
         /// <summary>
         /// Bubble sort that moves each nonzero-class mark left past marks of higher class, never
@@ -175,16 +175,16 @@ namespace Mivoza.Pdf.NetStandard
             int page = c >> 8;
             int offset = c & 0xFF;
             // Pages past the index table have no composition data.
-            if (page >= QueueSettings.idHandle.Length)
+            if (page >= CompositionPairs.PageRows.Length)
             {
                 return -1;
             }
-            int row = QueueSettings.idHandle[page];
+            int row = CompositionPairs.PageRows[page];
             if (row == -1)
             {
                 return -1;
             }
-            return QueueSettings.parentWindow[row, offset];
+            return CompositionPairs.CharIndex[row, offset];
         }
         private static int ComposePair(char first, char second)
         {
@@ -197,11 +197,11 @@ namespace Mivoza.Pdf.NetStandard
             // Indices from variableEnabled to parentContainer mark characters that combine as the
             // first of exactly one pair; the row gives the only allowed second character and the
             // result.
-            if (firstIndex >= QueueSettings.variableEnabled && firstIndex < QueueSettings.parentContainer)
+            if (firstIndex >= CompositionPairs.SingleFirstStart && firstIndex < CompositionPairs.SingleSecondStart)
             {
-                if (second == QueueSettings.previousAddress[firstIndex - QueueSettings.variableEnabled, 0])
+                if (second == CompositionPairs.SingleFirstPairs[firstIndex - CompositionPairs.SingleFirstStart, 0])
                 {
-                    return QueueSettings.previousAddress[firstIndex - QueueSettings.variableEnabled, 1];
+                    return CompositionPairs.SingleFirstPairs[firstIndex - CompositionPairs.SingleFirstStart, 1];
                 }
                 return -1;
             }
@@ -210,11 +210,11 @@ namespace Mivoza.Pdf.NetStandard
                 int secondIndex = UnicodeNormalizer.GetCompositionIndex(second);
                 // Indices from parentContainer up mark characters that combine as the second of
                 // exactly one pair.
-                if (secondIndex >= QueueSettings.parentContainer)
+                if (secondIndex >= CompositionPairs.SingleSecondStart)
                 {
-                    if (first == QueueSettings.outputMap[secondIndex - QueueSettings.parentContainer, 0])
+                    if (first == CompositionPairs.SingleSecondPairs[secondIndex - CompositionPairs.SingleSecondStart, 0])
                     {
-                        return QueueSettings.outputMap[secondIndex - QueueSettings.parentContainer, 1];
+                        return CompositionPairs.SingleSecondPairs[secondIndex - CompositionPairs.SingleSecondStart, 1];
                     }
                     return -1;
                 }
@@ -223,12 +223,12 @@ namespace Mivoza.Pdf.NetStandard
                     // General case: firstIndex picks a row of first characters and secondIndex -
                     // containerSet a column; a zero entry or a column past the row's end means no
                     // composite.
-                    if (firstIndex >= 0 && firstIndex < QueueSettings.containerSet && secondIndex >= QueueSettings.containerSet && secondIndex < QueueSettings.variableEnabled)
+                    if (firstIndex >= 0 && firstIndex < CompositionPairs.GeneralSecondStart && secondIndex >= CompositionPairs.GeneralSecondStart && secondIndex < CompositionPairs.SingleFirstStart)
                     {
-                        char[] array = QueueSettings.address[firstIndex];
-                        if (secondIndex - QueueSettings.containerSet < array.Length)
+                        char[] array = CompositionPairs.Composites[firstIndex];
+                        if (secondIndex - CompositionPairs.GeneralSecondStart < array.Length)
                         {
-                            char c = array[secondIndex - QueueSettings.containerSet];
+                            char c = array[secondIndex - CompositionPairs.GeneralSecondStart];
                             if (c == '\0')
                             {
                                 return -1;

@@ -10,13 +10,13 @@ namespace Mivoza.Pdf.NetStandard
     {
         internal VectorEventArgs() : base()
         {
-            this.normalizedCMap = OptionsResolver.GetPredefined("/Adobe-Japan1-UCS2");
+            this.normalizedCMap = CMap.GetPredefined("/Adobe-Japan1-UCS2");
         }
 
         #region Internal and private fields and properties
 
         private static VectorEventArgs rebuildPath;
-        private OptionsResolver normalizedCMap;
+        private CMap normalizedCMap;
         internal static VectorEventArgs RebuildPath
         {
             get

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			PathEventArgs.JoinResource(saveContext.Output, "null");
+			PdfTokenWriter.WriteText(saveContext.Output, "null");
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
         private ushort syncObjectInstance;
         private ushort lineAvailable;
         private OtfScriptList childMessage;
-        private ResourceContext currentKeywords;
+        private OtfFeatureList currentKeywords;
         private OtfLookupList rootVersion;
         private List<int> nextLog;
         private List<int> timer;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
             set => this.childMessage = value;
         }
 
-        internal ResourceContext ReduceAssembly
+        internal OtfFeatureList ReduceAssembly
         {
             get => this.currentKeywords;
             set => this.currentKeywords = value;
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.NetStandard
             var num1 = address.Seek(position1 + instance.propStoreHandle, System.IO.SeekOrigin.Begin);
             instance.childMessage = OtfScriptList.Read(address, 0);
             var position2 = address.Seek(position1 + instance.syncObjectInstance, System.IO.SeekOrigin.Begin);
-            instance.currentKeywords = ResourceContext.InsertServer(address, 0, outputMap);
+            instance.currentKeywords = OtfFeatureList.Read(address, 0, outputMap);
             // Each enabled feature fills its own index list from the matching feature records.
             // Disabled features leave their list empty, so applying them changes nothing.
             if (outputMap.EnableVerticalGlyphs)
@@ -133,13 +133,13 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Appends every feature record whose tag equals previousAddress, in table order.
         /// </summary>
-        internal void BuildToolbox(List<MenuHelper> address, OtfFeatureTag previousAddress)
+        internal void BuildToolbox(List<OtfFeatureRecord> address, OtfFeatureTag previousAddress)
         {
             var index = 0;
-            while (index < this.currentKeywords.LoadEmulator.Count)
+            while (index < this.currentKeywords.FeatureRecords.Count)
             {
-                if (this.currentKeywords.LoadEmulator[index].NavigateMemory == previousAddress)
-                    address.Add(this.currentKeywords.LoadEmulator[index]);
+                if (this.currentKeywords.FeatureRecords[index].FeatureTag == previousAddress)
+                    address.Add(this.currentKeywords.FeatureRecords[index]);
                 ++index;
             }
         }
@@ -154,14 +154,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             var hashSet = new HashSet<int>();
             var index1 = 0;
-            while (index1 < this.currentKeywords.LoadEmulator.Count)
+            while (index1 < this.currentKeywords.FeatureRecords.Count)
             {
-                if (this.currentKeywords.LoadEmulator[index1].NavigateMemory == previousAddress)
+                if (this.currentKeywords.FeatureRecords[index1].FeatureTag == previousAddress)
                 {
                     var index2 = 0;
-                    while (index2 < this.currentKeywords.LoadEmulator[index1].RemoveAspect.DeployWindow.Length)
+                    while (index2 < this.currentKeywords.FeatureRecords[index1].Feature.DeployWindow.Length)
                     {
-                        var num = hashSet.Add(this.currentKeywords.LoadEmulator[index1].RemoveAspect.DeployWindow[index2]) ? 1 : 0;
+                        var num = hashSet.Add(this.currentKeywords.FeatureRecords[index1].Feature.DeployWindow[index2]) ? 1 : 0;
                         ++index2;
                     }
                 }
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.nextLog[index1];
                 if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
-                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
+                    num1 = (this.rootVersion.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.timer[index1];
                 if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
-                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
+                    num1 = (this.rootVersion.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.previousSession[index1];
                 if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
-                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
+                    num1 = (this.rootVersion.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
             return num1;
             bool IsInRange(int val) => val >= 0;
             bool isValid(int val) => val < this.rootVersion.Lookups.Length;
-            MethodLayout getPosition(int val) => this.rootVersion.Lookups[val] as MethodLayout;
+            OtfSubstitutionLookup getPosition(int val) => this.rootVersion.Lookups[val] as OtfSubstitutionLookup;
         }
 
         internal int UnregisterActivity(int address)
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.keywordsToken[index1];
                 if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
-                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
+                    num1 = (this.rootVersion.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.timerID[index1];
                 if (num2 >= 0 && num2 < this.rootVersion.Lookups.Length)
-                    num1 = (this.rootVersion.Lookups[num2] as MethodLayout).DisposeBookmark(num1);
+                    num1 = (this.rootVersion.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
                 ++index1;
             }
             return num1;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num = this.outputPosition[index];
                 if (num >= 0 && num < this.rootVersion.Lookups.Length)
-                    numArray = (this.rootVersion.Lookups[num] as MethodLayout).CloneDevice(numArray);
+                    numArray = (this.rootVersion.Lookups[num] as OtfSubstitutionLookup).CloneDevice(numArray);
                 ++index;
             }
             return numArray;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var index2 = this.windowInitialized[index1];
                 if (index2 >= 0 && index2 < this.rootVersion.Lookups.Length)
-                    numArray = (this.rootVersion.Lookups[index2] as MethodLayout).CloneDevice(numArray);
+                    numArray = (this.rootVersion.Lookups[index2] as OtfSubstitutionLookup).CloneDevice(numArray);
                 ++index1;
             }
             return numArray;

@@ -8,21 +8,21 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Both sequences are kept as given, with no copies made.
         /// </summary>
-        private MethodType first;
-        private MethodType second;
+        private CodewordList first;
+        private CodewordList second;
 
-        internal VectorTree(MethodType first, MethodType second)
+        internal VectorTree(CodewordList first, CodewordList second)
         {
             this.first = first;
             this.second = second;
         }
 
-        internal MethodType ListMemory()
+        internal CodewordList ListMemory()
         {
             return this.first;
         }
 
-        internal MethodType CloseBitmap()
+        internal CodewordList CloseBitmap()
         {
             return this.second;
         }

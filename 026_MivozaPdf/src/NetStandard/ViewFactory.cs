@@ -8,11 +8,11 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private CoverageTable childWindow;
 
-		private SolutionEditor versionHeader;
+		private OtfClassDefinition versionHeader;
 
-		private SolutionEditor reasonDisposed;
+		private OtfClassDefinition reasonDisposed;
 
-		private SolutionEditor userData;
+		private OtfClassDefinition userData;
 
 		private ChainContextClassRule[][] propStoreMap;
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 				int coverageIndex = this.childWindow.GetCoverageIndex(address[i]);
 				if (coverageIndex != -1)
 				{
-					int classIndex = this.reasonDisposed.NavigatePackage(address[i]);
+					int classIndex = this.reasonDisposed.GetClass(address[i]);
 					if (classIndex != -1 && classIndex < (int)this.propStoreMap.Length && this.propStoreMap[classIndex] != null)
 					{
 						ChainContextClassRule[] rules = this.propStoreMap[classIndex];
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 							int glyphIndex = i + 1;
 							while (glyphIndex < (int)address.Length && matched < (int)iconCollection.InputSequence.Length)
 							{
-								classIndex = this.reasonDisposed.NavigatePackage(address[glyphIndex]);
+								classIndex = this.reasonDisposed.GetClass(address[glyphIndex]);
 								if (classIndex != iconCollection.InputSequence[matched])
 								{
 									break;
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 								glyphIndex = i - 1;
 								while (glyphIndex >= 0 && matched < (int)iconCollection.BacktrackSequence.Length)
 								{
-									classIndex = this.versionHeader.NavigatePackage(address[glyphIndex]);
+									classIndex = this.versionHeader.GetClass(address[glyphIndex]);
 									if (classIndex != iconCollection.BacktrackSequence[matched])
 									{
 										break;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 									glyphIndex = i + (int)iconCollection.InputSequence.Length + 1;
 									while (glyphIndex < (int)address.Length && matched < (int)iconCollection.LookaheadSequence.Length)
 									{
-										classIndex = this.userData.NavigatePackage(address[glyphIndex]);
+										classIndex = this.userData.GetClass(address[glyphIndex]);
 										if (classIndex != iconCollection.LookaheadSequence[matched])
 										{
 											break;
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				return glyph;
 			}
-			MethodLayout lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as MethodLayout;
+			OtfSubstitutionLookup lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as OtfSubstitutionLookup;
 			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
 		}
 
@@ -144,17 +144,17 @@ namespace Mivoza.Pdf.NetStandard
 			if (backtrackClassOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)backtrackClassOffset), SeekOrigin.Begin);
-				viewFactory.versionHeader = SolutionEditor.InsertServer(address);
+				viewFactory.versionHeader = OtfClassDefinition.Read(address);
 			}
 			if (inputClassOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)inputClassOffset), SeekOrigin.Begin);
-				viewFactory.reasonDisposed = SolutionEditor.InsertServer(address);
+				viewFactory.reasonDisposed = OtfClassDefinition.Read(address);
 			}
 			if (lookaheadClassOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)lookaheadClassOffset), SeekOrigin.Begin);
-				viewFactory.userData = SolutionEditor.InsertServer(address);
+				viewFactory.userData = OtfClassDefinition.Read(address);
 			}
 			viewFactory.propStoreMap = new ChainContextClassRule[classSetCount][];
 			for (int i = 0; i < classSetCount; i++)

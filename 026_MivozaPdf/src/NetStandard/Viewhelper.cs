@@ -101,11 +101,11 @@ namespace Mivoza.Pdf.NetStandard
                         if (current == 'I')
                         {
                             // EI ends the data only when both the next byte and the preceding byte
-                            // pass the ServerType check, or the preceding byte is '>' or '~';
+                            // pass the PdfSyntaxHelper check, or the preceding byte is '>' or '~';
                             // otherwise the bytes are image data.
-                            if (ServerType.CloseBitmap(this.cosReader.Stream.Peek()))
+                            if (PdfSyntaxHelper.IsWhiteSpace(this.cosReader.Stream.Peek()))
                             {
-                                if (ServerType.CloseBitmap(previous) || previous == '>' || previous == '~')
+                                if (PdfSyntaxHelper.IsWhiteSpace(previous) || previous == '>' || previous == '~')
                                 {
                                     break;
                                 }

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// from the parent stream, and it may be null.
 		/// </summary>
 		private Stack<PdfOptionalContentGroup> optionalContentGroups;
-		private ReferenceInfo textParser;
+		private ColorTextContentParser textParser;
 		private List<PdfPathItem> currentPath;
 		private List<PdfVisualObject> visualObjects;
 		/// <summary>
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 			: base(container, state, buffer)
 		{
 			visualObjects = new List<PdfVisualObject>();
-			textParser = new ReferenceInfo(container, state, mcid, buffer);
+			textParser = new ColorTextContentParser(container, state, mcid, buffer);
 			currentPath = new List<PdfPathItem>();
 			markedContentId = mcid;
 			inheritedMarkedContentId = mcid;
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.NetStandard
 				// state is in force.
 				state.ViewDockingPane = extGStateName.Value;
 
-				PdfCosDictionary extGState = PdfContentStreamContainer.HideImage((context as ConfigAttribute).FreeSelection, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
+				PdfCosDictionary extGState = PdfContentStreamContainer.HideImage((context as ConfigAttribute).Resources, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
 
 				if (extGState != null)
 				{
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfCosName inCoord = objectOperands[0] as PdfCosName;
 
-				PdfCosStream displayXObject = PdfContentStreamContainer.HideImage(pdfContainer.FreeSelection, PdfNames.XObject, inCoord) as PdfCosStream;
+				PdfCosStream displayXObject = PdfContentStreamContainer.HideImage(pdfContainer.Resources, PdfNames.XObject, inCoord) as PdfCosStream;
 
 				if (displayXObject != null)
 				{
@@ -385,14 +385,14 @@ namespace Mivoza.Pdf.NetStandard
 						// Parent links the form to the outer resources while it is parsed, and it
 						// is cleared again afterwards. This presumably lets lookups fall back to
 						// the outer resources.
-						displayXObject[PdfNames.Parent] = pdfContainer.FreeSelection;
+						displayXObject[PdfNames.Parent] = pdfContainer.Resources;
 
-						PdfCosDictionary resources = pdfContainer.FreeSelection;
+						PdfCosDictionary resources = pdfContainer.Resources;
 						// For the duration of the parse, the form's own dictionary takes the place
 						// of the resources and is restored afterwards. If parsing throws, neither
 						// this nor Parent is restored. Only activeForms is restored in the finally
 						// block.
-						pdfContainer.FreeSelection = displayXObject;
+						pdfContainer.Resources = displayXObject;
 
 						parser.Context = pdfContainer;
 						// The list is shared, not copied, so the recursion check covers the whole
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						displayXObject[PdfNames.Parent] = null;
 
-						pdfContainer.FreeSelection = resources;
+						pdfContainer.Resources = resources;
 
 						// With ExitServer set, the form's output is wrapped in one form object.
 						// Otherwise its objects are merged flat into this list.
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The colour space and data are taken from the decoded result, but the size and
 				// corners computed here are kept.
-				PdfVisualImage imReturned = HandleInlineImage(new PdfContentStreamContainer(pdfContainer.FreeSelection as PdfCosDictionaryContainer), cleanup, pdfContainer.JoinEmulator, null);
+				PdfVisualImage imReturned = HandleInlineImage(new PdfContentStreamContainer(pdfContainer.Resources as PdfCosDictionaryContainer), cleanup, pdfContainer.JoinEmulator, null);
 
 				if (imReturned != null)
 				{
@@ -558,11 +558,11 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColorSpace)
 			{
-				HandleSetStrokeColorSpace(state, pdfContainer.FreeSelection as PdfCosDictionary, objectOperands[0] as PdfCosName);
+				HandleSetStrokeColorSpace(state, pdfContainer.Resources as PdfCosDictionary, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetFillColorSpace)
 			{
-				HandleSetFillColorSpace(state, pdfContainer.FreeSelection as PdfCosDictionary, objectOperands[0] as PdfCosName);
+				HandleSetFillColorSpace(state, pdfContainer.Resources as PdfCosDictionary, objectOperands[0] as PdfCosName);
 			}
 			else if (op == PdfContentStreamOperatorType.SetStrokeColor)
 			{
@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					PdfCosName shadingName = objectOperands[0] as PdfCosName;
 
-					PdfCosDictionaryContainer shDictContainer = PdfContentStreamContainer.HideImage(pdfContainer.FreeSelection, PdfNames.Shading, shadingName) as PdfCosDictionaryContainer;
+					PdfCosDictionaryContainer shDictContainer = PdfContentStreamContainer.HideImage(pdfContainer.Resources, PdfNames.Shading, shadingName) as PdfCosDictionaryContainer;
 
 					if (shDictContainer != null)
 					{
@@ -719,9 +719,9 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The text parser collects runs in DisableStream. They are moved out here and the
 				// list is cleared, so no run is emitted twice.
-				for (int i = 0; i < textParser.DisableStream.Count; ++i)
+				for (int i = 0; i < textParser.Fragments.Count; ++i)
 				{
-					PdfTextVisualObject textObject = new PdfTextVisualObject(textParser.DisableStream[i], contentStreamContainer);
+					PdfTextVisualObject textObject = new PdfTextVisualObject(textParser.Fragments[i], contentStreamContainer);
 					textObject.RenderingMode = state.TextRenderingMode;
 					textObject.CTM = new PdfMatrix(state.CTM);
 					textObject.TextMatrix = new PdfMatrix(state.Tm);
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.NetStandard
 					visualObjects.Add(textObject);
 				}
 
-				textParser.DisableStream.Clear();
+				textParser.Fragments.Clear();
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             LittleEndianFieldReader reader = new LittleEndianFieldReader(stream);
 
-            ResourceFactory header = ReadHeader(reader);
+            PfmHeader header = ReadHeader(reader);
             PartitionEventArgs extendedMetrics = ReadExtendedMetrics(reader, (long)header.dfExtMetricsOffset);
             string fontName = ReadName(reader, (long)header.dfDriverInfo);
             int nameStart;
@@ -84,9 +84,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Field order and sizes follow the file layout exactly; reordering any read shifts every
         /// later field.
         /// </summary>
-        private ResourceFactory ReadHeader(BinaryFieldReader reader)
+        private PfmHeader ReadHeader(BinaryFieldReader reader)
         {
-            ResourceFactory header = new ResourceFactory();
+            PfmHeader header = new PfmHeader();
             header.dfVersion = reader.ReadUInt16();
             header.dfSize = reader.ReadUInt32();
             header.dfCopyright = reader.ReadBytes(60);

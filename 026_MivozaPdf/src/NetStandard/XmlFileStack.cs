@@ -2,7 +2,7 @@ using System;
 
 namespace Mivoza.Pdf.NetStandard
 {
-    class XmlFileStack : ReferenceTable
+    class XmlFileStack : DataMatrixEncoder
     {
 
         internal XmlFileStack() : base()
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
             return (byte)(value - 0x100);
         }
 
-        internal override byte[] AllocateNode(byte[] codewords)
+        internal override byte[] Encode(byte[] codewords)
         {
             if (codewords == null)
                 return null;

@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Compresses all available input; flush Finish (variableEnabled) ends the data.
         /// </summary>
-        internal int Deflate(NetworkDictionary flush)
+        internal int Deflate(FlushMode flush)
         {
             if (InputCount > 0 && !finished)
             {
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.NetStandard
                 InputOffset += InputCount;
                 InputCount = 0;
             }
-            if (flush == NetworkDictionary.variableEnabled && !finished)
+            if (flush == FlushMode.Finish && !finished)
             {
                 compressor.Dispose();
                 finished = true;
             }
-            else if (flush != NetworkDictionary.address && !finished)
+            else if (flush != FlushMode.NoFlush && !finished)
             {
                 compressor.Flush();
             }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Decompresses all available input.
         /// </summary>
-        internal int Inflate(NetworkDictionary flush)
+        internal int Inflate(FlushMode flush)
         {
             if (InputCount > 0)
             {

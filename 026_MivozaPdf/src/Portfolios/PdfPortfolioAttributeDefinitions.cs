@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // The pool is keyed by the stored name form, so a lookup must apply the same
                 // conversion and slash prefix that the setter uses.
-                key = "/" + ServerType.CloneBuilder(key);
+                key = "/" + PdfSyntaxHelper.EscapeName(key);
 
                 if (pool.ContainsKey(key))
                 {
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentException("key", "'Type' is a reserved key.");
                 }
 
-                key = "/" + ServerType.CloneBuilder(key);
+                key = "/" + PdfSyntaxHelper.EscapeName(key);
 
                 // Assigning a definition writes it into both the dictionary and the pool so they
                 // stay in step; null removes it from both.
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Portfolios
                 // conversion applied by the indexer.
                 for (int i = 0; i < keys.Length; i++)
                 {
-                    keys[i] = ServerType.BatchBuildClient(keys[i].Substring(1));
+                    keys[i] = PdfSyntaxHelper.UnescapeName(keys[i].Substring(1));
                 }
 
                 return keys;

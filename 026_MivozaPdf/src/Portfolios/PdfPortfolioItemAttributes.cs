@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 // Keys are converted and given a slash prefix, the same way as in the schema, so
                 // item and schema keys match.
-                attributeKey = "/" + ServerType.CloneBuilder(attributeKey);
+                attributeKey = "/" + PdfSyntaxHelper.EscapeName(attributeKey);
 
                 return dictionary[attributeKey];
             } 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Portfolios
                      throw new ArgumentException("attributeKey", "'Type' is a reserved key, it cannot be used as an attribute key.");
                  }
 
-                attributeKey = "/" + ServerType.CloneBuilder(attributeKey);
+                attributeKey = "/" + PdfSyntaxHelper.EscapeName(attributeKey);
 
                 // A null value removes the key rather than storing null.
                 if (value != null)
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Portfolios
                     // conversion reversed.
                     if (keys[i] != "/Type")
                     {
-                        string key = ServerType.BatchBuildClient(keys[i].Substring(1));
+                        string key = PdfSyntaxHelper.UnescapeName(keys[i].Substring(1));
                         list.Add(key);
                     }
                 }

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Portfolios
                         {
                             str = str.Substring(1);
                         }
-                        str = ServerType.BatchBuildClient(str);
+                        str = PdfSyntaxHelper.UnescapeName(str);
                         sort[i] = str;
                     }
                 }
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // The slash is added after encoding the field name, the reverse of what the
                     // getter does.
-                    var name = '/' + ServerType.CloneBuilder(value[i]);
+                    var name = '/' + PdfSyntaxHelper.EscapeName(value[i]);
                     sortFields.Add(new PdfCosName(name));
                 }
 

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 data = saveContext.SecurityHandler.EncryptString(data, (int)objectNumber, 0);
             }
-            PathEventArgs.JoinResource(saveContext.Output, PdfValueConverter.ToHexString(data));
+            PdfTokenWriter.WriteText(saveContext.Output, PdfValueConverter.ToHexString(data));
         }
 
         internal override PdfCosObject OpenVector()

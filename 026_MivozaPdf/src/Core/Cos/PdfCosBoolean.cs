@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.Output, value ? "true" : "false");
+            PdfTokenWriter.WriteText(saveContext.Output, value ? "true" : "false");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -390,9 +390,9 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.Output, "<<");
+            PdfTokenWriter.WriteText(saveContext.Output, "<<");
             HideOptions(saveContext, objectNumber);
-            PathEventArgs.JoinResource(saveContext.Output, ">>");
+            PdfTokenWriter.WriteText(saveContext.Output, ">>");
         }
 
         /// <summary>
@@ -415,10 +415,10 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     continue;
                 }
-                PathEventArgs.JoinResource(saveContext.Output, entry.Key.Value);
+                PdfTokenWriter.WriteText(saveContext.Output, entry.Key.Value);
                 saveContext.Output.WriteByte((byte)' ');
                 PdfCosObject.WriteValue(entry.Value, saveContext, objectNumber);
-                PathEventArgs.JoinResource(saveContext.Output, "\r\n");
+                PdfTokenWriter.WriteText(saveContext.Output, "\r\n");
             }
         }
 

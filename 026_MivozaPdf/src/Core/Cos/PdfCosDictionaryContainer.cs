@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Core.Cos
             saveContextID = saveContext.SaveId;
 
             saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
-            PathEventArgs.CloseBitmap(saveContext.Output, ViewDockingPane);
+            PdfTokenWriter.WriteIntegers(saveContext.Output, ViewDockingPane);
             saveContext.Output.Write(rootNode, 0, activeUserData);
             ViewDisk(saveContext, ViewDockingPane);
             saveContext.Output.Write(lockCollection, 0, managerID);

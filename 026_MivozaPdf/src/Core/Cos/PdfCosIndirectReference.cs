@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.Output, ToString());
+            PdfTokenWriter.WriteText(saveContext.Output, ToString());
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.Output, value);
+            PdfTokenWriter.WriteText(saveContext.Output, value);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

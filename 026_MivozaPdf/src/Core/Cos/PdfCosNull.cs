@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.Output, "null");
+            PdfTokenWriter.WriteText(saveContext.Output, "null");
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

@@ -58,12 +58,12 @@ namespace Mivoza.Pdf.Core.Cos
 
         public override string ToString()
         {
-            return PathEventArgs.FormatNumber(value);
+            return PdfTokenWriter.FormatNumber(value);
         }
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            PathEventArgs.JoinResource(saveContext.Output, PathEventArgs.FormatNumber(value));
+            PdfTokenWriter.WriteText(saveContext.Output, PdfTokenWriter.FormatNumber(value));
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

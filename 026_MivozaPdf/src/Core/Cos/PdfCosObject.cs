@@ -100,8 +100,8 @@ namespace Mivoza.Pdf.Core.Cos
             IIndirectObject indirectObject = value as IIndirectObject;
             if (indirectObject != null)
             {
-                PathEventArgs.CloseBitmap(saveContext.Output, indirectObject.Number);
-                PathEventArgs.JoinResource(saveContext.Output, "0 R");
+                PdfTokenWriter.WriteIntegers(saveContext.Output, indirectObject.Number);
+                PdfTokenWriter.WriteText(saveContext.Output, "0 R");
             }
             else
             {

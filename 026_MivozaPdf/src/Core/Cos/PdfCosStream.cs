@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Core.Cos
             var originalInternalStream = fontPosition;
             if (originalInternalStream != null)
             {
-                if (!(saveContext.SecurityHandler is PcitureCollection))
+                if (!(saveContext.SecurityHandler is PassThroughSecurityHandler))
                 {
                     // Encryption returns a new stream, and the stored stream keeps its plain
                     // content.
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Core.Cos
             // written.
             saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
 
-            PathEventArgs.CloseBitmap(saveContext.Output, ViewDockingPane);
+            PdfTokenWriter.WriteIntegers(saveContext.Output, ViewDockingPane);
             saveContext.Output.Write(rootNode, 0, activeUserData);
 
             ViewDisk(saveContext, ViewDockingPane);

@@ -69,13 +69,13 @@ namespace Mivoza.Pdf.Core.Encodings
 			case "/UniCNS-UTF16-H":
 			case "/UniGB-UCS2-H":
 			case "/UniGB-UTF16-H":
-				pdfEncoding = new Queue(false);
+				pdfEncoding = new IdentityEncoding(false);
 				break;
 			case "/Identity-V":
-				pdfEncoding = new Queue(true);
+				pdfEncoding = new IdentityEncoding(true);
 				break;
 			case "/MacRomanEncoding":
-				pdfEncoding = new PathList();
+				pdfEncoding = new MacRomanEncoding();
 				break;
 			}
 			return pdfEncoding;

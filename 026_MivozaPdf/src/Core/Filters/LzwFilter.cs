@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Core.Filters
 
             if (useDeprecatedDecoder)
             {
-                this._bitStreamReader = new QueueOptions();
+                this._bitStreamReader = new OldStyleLzwBitReader();
             }
             else
             {

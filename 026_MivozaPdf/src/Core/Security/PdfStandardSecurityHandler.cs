@@ -736,8 +736,8 @@ namespace Mivoza.Pdf.Core.Security
             Sha2Hash[] tableArray = new Sha2Hash[3];
 
             tableArray[0] = new Mivoza.Pdf.NetStandard.Sha256Digest();
-            tableArray[1] = new SelectionHelper(384);
-            tableArray[2] = new SelectionHelper(512);
+            tableArray[1] = new Sha384Sha512Hash(384);
+            tableArray[2] = new Sha384Sha512Hash(512);
 
             byte[] k1 = new byte[65536];
             byte[] iv = new byte[16];
@@ -838,7 +838,7 @@ namespace Mivoza.Pdf.Core.Security
         {
             if (encryptionDictionary == null)
             {
-                return new PcitureCollection();
+                return new PassThroughSecurityHandler();
             }
 
             byte[] u;

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		private PdfStructureElement structureElement;
 		private bool keepWordWrapState;
 
-		private TextFileEditor lines;
+		private FormattedLineCollection lines;
 		private List<List<PdfFormattedTextBlock>> lineSources;
 		private List<PdfFormattedParagraph> lineParagraphs;
 		private double wrapWidth;
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// The lines of the last layout.
 		/// </summary>
-		internal TextFileEditor Lines
+		internal FormattedLineCollection Lines
 		{
 			get { return Wrap(wrapWidth); }
 		}
@@ -136,14 +136,14 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// Lays the paragraphs out in lines no wider than width (0: no wrapping, lines break only
 		/// at newlines) and returns the lines.
 		/// </summary>
-		internal TextFileEditor Wrap(double width)
+		internal FormattedLineCollection Wrap(double width)
 		{
 			if (lines != null && width == wrapWidth)
 			{
 				return lines;
 			}
 			wrapWidth = width;
-			lines = new TextFileEditor();
+			lines = new FormattedLineCollection();
 			lineSources = new List<List<PdfFormattedTextBlock>>();
 			lineParagraphs = new List<PdfFormattedParagraph>();
 			List<double> available = new List<double>();
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				PdfFormattedParagraph paragraph = paragraphs[p];
 				double bulletWidth = paragraph.Bullet != null ? paragraph.Bullet.OrderStream : 0;
-				SolutionFactory line = null;
+				FormattedLine line = null;
 				List<PdfFormattedTextBlock> sources = null;
 				double lineWidth = 0;
 				double lineSpace = 0;
@@ -164,8 +164,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					if (newLine)
 					{
 						bool first = line == null;
-						line = new SolutionFactory();
-						line.EditProcess = paragraph;
+						line = new FormattedLine();
+						line.Paragraph = paragraph;
 						line.OrderStream = first;
 						sources = new List<PdfFormattedTextBlock>();
 						lines.Add(line);
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						PdfFormattedTextBlock piece = pieces[i].SortQueue(0, pieces[i].Text.Length);
 						piece.Superscript.AddRange(pieces[i].Superscript);
 						piece.Subscript.AddRange(pieces[i].Subscript);
-						line.OpenEditor.Add(piece);
+						line.Blocks.Add(piece);
 						sources.Add(pieces[i]);
 					}
 					lineWidth += wordWidth;
@@ -214,27 +214,27 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
 			for (int i = 0; i < lines.Count; i++)
 			{
-				lines[i].ExitServer();
-				lines[i].JoinEmulator();
+				lines[i].TrimTrailingWhiteSpace();
+				lines[i].MergeBlocks();
 				// The bullet goes in front of the first line after the merge, so it stays a block
 				// of its own; a copy, because laying out changes the blocks.
-				PdfFormattedTextBlock bullet = lines[i].EditProcess.Bullet as PdfFormattedTextBlock;
+				PdfFormattedTextBlock bullet = lines[i].Paragraph.Bullet as PdfFormattedTextBlock;
 				if (lines[i].OrderStream && bullet != null)
 				{
 					PdfFormattedTextBlock bulletCopy = bullet.SortQueue(0, bullet.Text.Length);
 					bulletCopy.ExitServer = true;
-					lines[i].OpenEditor.Insert(0, bulletCopy);
+					lines[i].Blocks.Insert(0, bulletCopy);
 				}
 				double used = width - available[i];
-				widest = Math.Max(widest, used + lines[i].UpdateAction);
+				widest = Math.Max(widest, used + lines[i].Width);
 			}
 			layoutWidth = width > 0 ? width : widest;
 
 			for (int i = 0; i < lines.Count; i++)
 			{
-				SolutionFactory line = lines[i];
-				PdfFormattedParagraph paragraph = line.EditProcess;
-				line.ProcessSymbol = SolutionFactory.SortQueue(line, layoutWidth);
+				FormattedLine line = lines[i];
+				PdfFormattedParagraph paragraph = line.Paragraph;
+				line.ProcessSymbol = FormattedLine.GetLeftOffset(line, layoutWidth);
 				if (paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.FreeSelection && !line.SelectActivity)
 				{
 					Justify(line, available[i] + layoutWidth - width);
@@ -246,17 +246,17 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Shares the free space of a justified line out among its blocks by their spaces.
 		/// </summary>
-		private static void Justify(SolutionFactory line, double lineSpace)
+		private static void Justify(FormattedLine line, double lineSpace)
 		{
-			double extra = lineSpace - line.UpdateAction;
+			double extra = lineSpace - line.Width;
 			int totalSpaces = 0;
-			for (int i = 0; i < line.OpenEditor.Count; i++)
+			for (int i = 0; i < line.Blocks.Count; i++)
 			{
-				totalSpaces += CountSpaces(line.OpenEditor[i]);
+				totalSpaces += CountSpaces(line.Blocks[i]);
 			}
-			for (int i = 0; i < line.OpenEditor.Count; i++)
+			for (int i = 0; i < line.Blocks.Count; i++)
 			{
-				PdfFormattedBlock block = line.OpenEditor[i];
+				PdfFormattedBlock block = line.Blocks[i];
 				block.FreeSelection = block.OrderStream + (totalSpaces > 0 && extra > 0 ? extra * CountSpaces(block) / totalSpaces : 0);
 			}
 		}
@@ -283,9 +283,9 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// height by the paragraph's line spacing (the last line of a paragraph takes its plain
 		/// line height).
 		/// </summary>
-		private static double LineAdvance(SolutionFactory line)
+		private static double LineAdvance(FormattedLine line)
 		{
-			PdfFormattedParagraph paragraph = line.EditProcess;
+			PdfFormattedParagraph paragraph = line.Paragraph;
 			double advance = 0;
 			if (line.OrderStream)
 			{
@@ -293,16 +293,16 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			}
 			if (line.FreeSelection)
 			{
-				return advance + paragraph.SpacingAfter + line.CloseAspect;
+				return advance + paragraph.SpacingAfter + line.Height;
 			}
 			switch (paragraph.LineSpacingMode)
 			{
 				case PdfFormattedParagraphLineSpacing.Exact:
 					return advance + paragraph.LineSpacing;
 				case PdfFormattedParagraphLineSpacing.Multiple:
-					return advance + line.CloseAspect * paragraph.LineSpacing;
+					return advance + line.Height * paragraph.LineSpacing;
 				default:
-					return advance + line.CloseAspect;
+					return advance + line.Height;
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// </summary>
 		internal int GetNumberOfLinesFittingIntoBox(double height, out double fitHeight)
 		{
-			TextFileEditor laidOut = Wrap(wrapWidth);
+			FormattedLineCollection laidOut = Wrap(wrapWidth);
 			fitHeight = 0;
 			int count = 0;
 			while (count < laidOut.Count)

@@ -112,8 +112,8 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 					mImageDictionary[PdfNames.ColorSpace] = mOriginalColorSpaceID;
 				}
 
-				PathEventArgs.JoinResource(stream, "BI\n");
-				PcitureCollection pictures = new PcitureCollection();
+				PdfTokenWriter.WriteText(stream, "BI\n");
+				PassThroughSecurityHandler pictures = new PassThroughSecurityHandler();
 				// A separate writer context at offset 0 is used so that values are written
 				// straight to this stream.
 				SaveContext configDictionary = new SaveContext(0, stream, pictures, false);
@@ -121,7 +121,7 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 				foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in mImageDictionary.NavigateNetwork)
 				{
 					PdfCosDictionaryContainer keyValuePair = pair.Value as PdfCosDictionaryContainer;
-					PathEventArgs.JoinResource(stream, pair.Key.Value);
+					PdfTokenWriter.WriteText(stream, pair.Key.Value);
 					stream.WriteByte(32); // 'space'
 
 					// For image dictionaries, objects can only be references in the dictionary context.
@@ -129,8 +129,8 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 					{
 						// Container values are written as indirect references, "n 0 R", never
 						// inline.
-						PathEventArgs.CloseBitmap(stream, keyValuePair.ViewDockingPane);
-						PathEventArgs.JoinResource(stream, "0 R");
+						PdfTokenWriter.WriteIntegers(stream, keyValuePair.ViewDockingPane);
+						PdfTokenWriter.WriteText(stream, "0 R");
 					}
 					else
 					{
@@ -140,14 +140,14 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 					stream.WriteByte(10); // 'newline'
 				}
 
-				PathEventArgs.JoinResource(stream, "ID\n");
+				PdfTokenWriter.WriteText(stream, "ID\n");
 				// Throws if ImageData is null, even when the dictionary is set.
 				stream.Write(mImageData, 0, mImageData.Length);
 
 				// A newline comes before EI so that the closing operator is set apart from the
 				// binary data.
 				stream.WriteByte(10); // 'newline'
-				PathEventArgs.JoinResource(stream, "EI\n");
+				PdfTokenWriter.WriteText(stream, "EI\n");
 			}
 		}
 	}

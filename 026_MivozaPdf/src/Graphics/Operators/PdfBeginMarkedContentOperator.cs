@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The name is written from its Value with a space before the code, for example a
                 // tag "Span" gives "Span BMC".
-                PathEventArgs.JoinResource(stream, contentTag.Value);
+                PdfTokenWriter.WriteText(stream, contentTag.Value);
                 stream.WriteByte((byte)' ');
             }
 

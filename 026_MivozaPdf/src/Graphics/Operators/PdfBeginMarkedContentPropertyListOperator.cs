@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // One save context is shared by both operands, so the tag and the properties are
             // written through the same COS Save path.
-            SaveContext saveContext = new SaveContext(0, stream, new PcitureCollection(), false);
+            SaveContext saveContext = new SaveContext(0, stream, new PassThroughSecurityHandler(), false);
 
             // A null operand is left out rather than written, so the output can lack operands the
             // operator expects.

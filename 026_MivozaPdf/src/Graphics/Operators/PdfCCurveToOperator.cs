@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The order of the six values must stay x1 y1 x2 y2 x3 y3; swapping them moves the
             // control points or the end point of the curve.
-            PathEventArgs.ListMemory(stream, controlX1, controlY1, controlX2, controlY2, targetX, targetY);
+            PdfTokenWriter.WriteNumbers(stream, controlX1, controlY1, controlX2, controlY2, targetX, targetY);
 
             base.ShowPciture(stream);
         }

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The written order must be M11 M12 M21 M22 DX DY; for a pure translate by 10, 20 this
             // writes "1 0 0 1 10 20 cm".
-            PathEventArgs.ListMemory(stream, scaleX, rotateSkewY, rotateSkewX, scaleY, offsetX, offsetY);
+            PdfTokenWriter.WriteNumbers(stream, scaleX, rotateSkewY, rotateSkewX, scaleY, offsetX, offsetY);
 
             base.ShowPciture(stream);
         }

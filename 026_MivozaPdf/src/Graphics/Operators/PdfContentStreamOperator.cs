@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // Writes only the code; subclasses write their operands and a space before calling
             // this.
-            PathEventArgs.JoinResource(stream, operatorCodes[operatorType]);
+            PdfTokenWriter.WriteText(stream, operatorCodes[operatorType]);
         }
             
         /// <summary>

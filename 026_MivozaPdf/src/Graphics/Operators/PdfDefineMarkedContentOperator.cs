@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The tag name is written from its Value, followed by a space and then the code,
                 // for example "Artifact MP".
-                PathEventArgs.JoinResource(stream, contentTag.Value);
+                PdfTokenWriter.WriteText(stream, contentTag.Value);
                 stream.WriteByte((byte)' ');
             }
 

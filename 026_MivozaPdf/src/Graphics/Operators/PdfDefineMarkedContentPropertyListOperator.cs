@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // Unlike the BDC operator, the tag is written from its Value directly, while the
                 // properties go through COS Save.
-                PathEventArgs.JoinResource(stream, contentTag.Value);
+                PdfTokenWriter.WriteText(stream, contentTag.Value);
                 stream.WriteByte((byte)' ');
             }
             // A null properties operand is left out, so only the tag and the code are written.
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // A fresh save context is built for each write; it is used only for the properties
                 // object.
-                SaveContext saveContext = new SaveContext(0, stream, new PcitureCollection(), false);
+                SaveContext saveContext = new SaveContext(0, stream, new PassThroughSecurityHandler(), false);
                 contentProperties.Save(saveContext, 0);
                 stream.WriteByte((byte)' ');
             }

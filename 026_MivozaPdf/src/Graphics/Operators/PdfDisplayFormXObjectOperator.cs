@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no name, nothing at all is written, not even the Do code.
             if (formXObjectId != null)
             {
-                PathEventArgs.JoinResource(stream, formXObjectId.Value);
+                PdfTokenWriter.WriteText(stream, formXObjectId.Value);
                 stream.WriteByte((byte)' ');
 
                 base.ShowPciture(stream);

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no name, nothing at all is written, not even the Do code.
             if (imageId != null)
             {
-                PathEventArgs.JoinResource(stream, imageId.Value);
+                PdfTokenWriter.WriteText(stream, imageId.Value);
                 stream.WriteByte((byte)' ');
 
                 base.ShowPciture(stream);

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         ShowPciture(Stream stream)
         {
             // Writes "x y" before the code, for example 100, 200 gives "100 200 l".
-            PathEventArgs.ListMemory(stream, targetX, targetY);
+            PdfTokenWriter.WriteNumbers(stream, targetX, targetY);
 
             base.ShowPciture(stream);
         }

@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         ShowPciture(Stream stream)
         {
             // Writes "tx ty Td", for example 0, -14 moves to the next line 14 units lower.
-            PathEventArgs.ListMemory(stream, translationX, translationY);
+            PdfTokenWriter.WriteNumbers(stream, translationX, translationY);
 
             base.ShowPciture(stream);
         }

@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // Writes "tx ty TD", for example 0, -12 moves down 12 units and sets the leading to
             // 12.
-            PathEventArgs.ListMemory(stream, translationX, translationY);
+            PdfTokenWriter.WriteNumbers(stream, translationX, translationY);
 
             base.ShowPciture(stream);
         }

@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         ShowPciture(Stream stream)
         {
             // Writes "x y m", for example 10, 20 gives "10 20 m".
-            PathEventArgs.ListMemory(stream, targetX, targetY);
+            PdfTokenWriter.WriteNumbers(stream, targetX, targetY);
 
             base.ShowPciture(stream);
         }

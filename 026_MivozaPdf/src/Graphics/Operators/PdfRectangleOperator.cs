@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The order must stay x y width height, for example "0 0 50 20 re" for a 50 by 20 box
             // at the origin.
-            PathEventArgs.ListMemory(stream, rectX, rectY, rectWidth, rectHeight);
+            PdfTokenWriter.WriteNumbers(stream, rectX, rectY, rectWidth, rectHeight);
 
             base.ShowPciture(stream);
         }

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         ShowPciture(Stream stream)
         {
             // Writes the single operand before Tc, for example 0.5 gives "0.5 Tc".
-            PathEventArgs.ListMemory(stream, spacing);
+            PdfTokenWriter.WriteNumbers(stream, spacing);
 
             base.ShowPciture(stream);
         }

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         ShowPciture(Stream stream)
         {
             // The order must stay c m y k; for example full black is written "0 0 0 1 k".
-            PathEventArgs.ListMemory(stream, cyan, magenta, yellow, key);
+            PdfTokenWriter.WriteNumbers(stream, cyan, magenta, yellow, key);
 
             base.ShowPciture(stream);
         }

@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// </summary>
         internal override void ShowPciture(System.IO.Stream stream)
         {
-            PathEventArgs.ListMemory(stream, new double[] { cyan, magenta, yellow, black });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { cyan, magenta, yellow, black });
 
             base.ShowPciture(stream);
         }

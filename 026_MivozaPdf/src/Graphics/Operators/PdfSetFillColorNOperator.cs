@@ -66,14 +66,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             // A null array writes no components. This allows a pattern-only form.
             if (colorComponents != null)
             {
-                PathEventArgs.ListMemory(stream, colorComponents);
+                PdfTokenWriter.WriteNumbers(stream, colorComponents);
             }
 
             // The pattern name follows the components and is separated from the operator by a
             // space.
             if (patternId != null)
             {
-                PathEventArgs.JoinResource(stream, patternId.Value);
+                PdfTokenWriter.WriteText(stream, patternId.Value);
                 stream.WriteByte((byte)' ');
             }
             

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // All components are written as given, with no clamping. The count has to match the
             // active colour space.
-            PathEventArgs.ListMemory(stream, colorComponents);
+            PdfTokenWriter.WriteNumbers(stream, colorComponents);
 
             base.ShowPciture(stream);
         }

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void ShowPciture(System.IO.Stream stream)
         {
-            PathEventArgs.ListMemory(stream, new double[] { flatness });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { flatness });
 
             base.ShowPciture(stream);
         }

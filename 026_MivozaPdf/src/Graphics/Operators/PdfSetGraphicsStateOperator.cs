@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // written.
             if (graphicsStateId != null)
             {
-                PathEventArgs.JoinResource(stream, graphicsStateId.Value);
+                PdfTokenWriter.WriteText(stream, graphicsStateId.Value);
                 stream.WriteByte((byte)' ');
                 base.ShowPciture(stream);
             }

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         internal override void ShowPciture(System.IO.Stream stream)
         {
-            PathEventArgs.ListMemory(stream, new double[] { gray });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { gray });
             base.ShowPciture(stream);
         }
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The operand is the numeric value of the enum, so the enum values must match the
             // numbers the format expects.
-            PathEventArgs.CloseBitmap(stream, new long[] { (int)lineCap });
+            PdfTokenWriter.WriteIntegers(stream, new long[] { (int)lineCap });
 
             base.ShowPciture(stream);
         }

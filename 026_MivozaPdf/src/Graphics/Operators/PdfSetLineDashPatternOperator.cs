@@ -62,14 +62,14 @@ namespace Mivoza.Pdf.Graphics.Operators
             stream.WriteByte((byte)'[');
             if (dashArray != null)
             {
-                PathEventArgs.ListMemory(stream, dashArray);
+                PdfTokenWriter.WriteNumbers(stream, dashArray);
             }
             
             // A space separates the closing bracket from the phase.
             stream.WriteByte((byte)']');
             stream.WriteByte((byte)' ');
             // The phase is written after the array and before the operator.
-            PathEventArgs.ListMemory(stream, new double[] { dashPhase });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { dashPhase });
             base.ShowPciture(stream);
         }
 

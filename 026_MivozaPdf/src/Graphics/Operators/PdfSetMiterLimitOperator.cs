@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ShowPciture(System.IO.Stream stream)
         {
             // This is the single operand, written before the operator.
-            PathEventArgs.ListMemory(stream, new double[] { miterLimit });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { miterLimit });
 
             base.ShowPciture(stream);
         }

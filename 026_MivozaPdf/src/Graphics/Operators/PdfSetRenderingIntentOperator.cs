@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // With no intent (default constructor), nothing is written, not even the operator.
             if (renderingIntent != null)
             {
-                PathEventArgs.JoinResource(stream, renderingIntent.Value);
+                PdfTokenWriter.WriteText(stream, renderingIntent.Value);
                 stream.WriteByte((byte)' ');
                 base.ShowPciture(stream);
             }

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ShowPciture(System.IO.Stream stream)
         {
             // The components are written in R, G, B order before the operator.
-            PathEventArgs.ListMemory(stream, new double[] { red, green, blue });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { red, green, blue });
             base.ShowPciture(stream);
         }
 

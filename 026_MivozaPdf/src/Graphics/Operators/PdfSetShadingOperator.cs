@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // Without a name, nothing is written, including the operator.
             if (shadingId != null)
             {
-                PathEventArgs.JoinResource(stream, shadingId.Value);
+                PdfTokenWriter.WriteText(stream, shadingId.Value);
                 stream.WriteByte((byte)' ');
                 base.ShowPciture(stream);
             }

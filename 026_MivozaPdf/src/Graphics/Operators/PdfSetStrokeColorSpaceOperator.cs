@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             // Without a name, nothing is written at all, including the operator.
             if (colorSpaceId != null)
             {
-                PathEventArgs.JoinResource(stream, colorSpaceId.Value);
+                PdfTokenWriter.WriteText(stream, colorSpaceId.Value);
                 stream.WriteByte((byte)' ');
 
                 // The operator is written first. The resource entry is added afterwards, so it is

@@ -98,9 +98,9 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 // The order is name, a space, then size, then the operator. For example, a font
                 // named F1 at size 12 gives the name followed by 12.
-                PathEventArgs.JoinResource(stream, fontId.Value);
+                PdfTokenWriter.WriteText(stream, fontId.Value);
                 stream.WriteByte((byte)' ');
-                PathEventArgs.ListMemory(stream, new double[] { fontSize });
+                PdfTokenWriter.WriteNumbers(stream, new double[] { fontSize });
                 
                 base.ShowPciture(stream);
 

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal override void ShowPciture(System.IO.Stream stream)
         {
             // This is the single operand, written before the operator.
-            PathEventArgs.ListMemory(stream, new double[] { textLeading });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { textLeading });
 
             base.ShowPciture(stream);
         }

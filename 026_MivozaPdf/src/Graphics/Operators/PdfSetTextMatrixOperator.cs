@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         {
             // The order must stay m11, m12, m21, m22, dx, dy, because the six operands are
             // positional. For example, 1 0 0 1 72 700 places text at (72, 700).
-            PathEventArgs.ListMemory(stream, new double[] { m11, m12, m21, m22, dx, dy });
+            PdfTokenWriter.WriteNumbers(stream, new double[] { m11, m12, m21, m22, dx, dy });
 
             base.ShowPciture(stream);
         }

@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                     contentStreamContainer[PdfNames.BBox] = array;
                     Graphics.CloseBitmap.InternalStream = new PdfBlockStream();
 
-                    ProcessHelper.EditProcess(Graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
+                    ContentOperatorWriter.PageTransform(Graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
                 }
 
                 PdfGraphics container = Graphics;
@@ -651,7 +651,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                         double startAngle = -parameters[4];
                         double sweepAngle = -parameters[5];
 
-                        convexPolygon = ProcessHelper.FreeSelection(endX, endY, width, height, startAngle, sweepAngle);
+                        convexPolygon = ContentOperatorWriter.ArcToBezier(endX, endY, width, height, startAngle, sweepAngle);
 
                         PdfMatrix matrix1 = new PdfMatrix();
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             FileSite batchSite = new FileSite();
             batchSite.BatchBuildClient = "UniJIS-UCS2-HW-H";
             batchSite.CloseAspect = true;
-            batchSite.ExitActivity.Add(new PartitionCollection(0x00, 0, 0));
+            batchSite.ExitActivity.Add(new CodeSpaceRange(0x00, 0, 0));
             // Each row holds a start code, a packed value and a glyph number.
             ushort[,] sets = new ushort[,] {{ 0x20, 0xED, 231 }, { 0x5C, 0, 8719 }, { 0x5D, 0x85, 0x124 }, { 0xA5, 0, 0x123}};
             int count = sets.GetLength(0);
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
                 // Column 1 packs two fields: value >> 2 is the second argument and the low two
                 // bits are the option flags, e.g. 0xED gives 59 with options 1, 0x85 gives 33 with
                 // options 1.
-                batchSite.UpdateAction.Add(new PageToken(sets[n, 0], (ushort)(sets[n, 1] >> 2), (CommandHelper)(sets[n, 1] & 3), sets[n, 2]));
+                batchSite.UpdateAction.Add(new CMapSegment(sets[n, 0], (ushort)(sets[n, 1] >> 2), (CommandHelper)(sets[n, 1] & 3), sets[n, 2]));
             }
 
             ushort[] gids = {0};

@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Input codes are split by byte length: two bytes up to 0xD7FF, four bytes for
 			// 0xDC00–0xDFFF, and two bytes again from 0xE000. No range covers 0xD800–0xDBFF, so
 			// codes there match none of these entries.
-			connection.ExitActivity.Add(new PartitionCollection(2, 0x0000, 0xd7ff));
-			connection.ExitActivity.Add(new PartitionCollection(4, 0xdc00, 0xdfff));
-			connection.ExitActivity.Add(new PartitionCollection(2, 0xe000, 0xffff));
+			connection.ExitActivity.Add(new CodeSpaceRange(2, 0x0000, 0xd7ff));
+			connection.ExitActivity.Add(new CodeSpaceRange(4, 0xdc00, 0xdfff));
+			connection.ExitActivity.Add(new CodeSpaceRange(2, 0xe000, 0xffff));
 
 			// Each row is { start code, packed count and kind, glyph number }. The middle column
 			// holds one less than the number of codes covered above its low two bits, and a kind
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// gives 93 and kind 1, so 94 codes are covered. 6 gives 1 and kind 2, so two codes
 				// are covered. 0 gives 0 and kind 0, so a single code is covered. A ushort shifted
 				// right by two is at most 16383, so the cast back to ushort loses nothing.
-				connection.UpdateAction.Add(new PageToken(map[i, 0], (ushort)((map[i, 1] >> 2) & 0xffff), (CommandHelper)(map[i, 1] & 0x03), map[i, 2]));
+				connection.UpdateAction.Add(new CMapSegment(map[i, 0], (ushort)((map[i, 1] >> 2) & 0xffff), (CommandHelper)(map[i, 1] & 0x03), map[i, 2]));
 			}
 
 			// Holds 113 glyph numbers, in the order the kind-2 rows count through them. It
@@ -515,8 +515,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Two-byte codes from 0x0081 through 0xA1A0 fall in neither range, so no entry in this
 			// table serves them.
-			connection.ExitActivity.Add(new PartitionCollection(1, 0x0000, 0x0080));
-			connection.ExitActivity.Add(new PartitionCollection(2, 0xa1a1, 0xfefe));
+			connection.ExitActivity.Add(new CodeSpaceRange(1, 0x0000, 0x0080));
+			connection.ExitActivity.Add(new CodeSpaceRange(2, 0xa1a1, 0xfefe));
 
 			// The row layout is the same as in ConnectMenu: start code, then the packed count and
 			// kind, then a glyph number or supple position. The first row maps codes 32–125 to
@@ -923,7 +923,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// This uses the same decode as ConnectMenu. The middle column, shifted right by
 				// two, is one less than the code count, and its low two bits give the kind.
-				connection.UpdateAction.Add(new PageToken(map[i, 0], (ushort)((map[i, 1] >> 2) & 0xffff), (CommandHelper)(map[i, 1] & 0x03), map[i, 2]));
+				connection.UpdateAction.Add(new CMapSegment(map[i, 0], (ushort)((map[i, 1] >> 2) & 0xffff), (CommandHelper)(map[i, 1] & 0x03), map[i, 2]));
 			}
 
 			// This list is identical to ConnectMenu's, and the kind-2 rows here use the same

@@ -11,13 +11,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		private string address;
 		private FileSite previousAddress;
 		private bool outputMap;
-		private List<PartitionCollection> containerSet;
-		private List<PageToken> variableEnabled;
+		private List<CodeSpaceRange> containerSet;
+		private List<CMapSegment> variableEnabled;
 		private List<ushort> parentContainer;
 
 		internal FileSite(){
-			containerSet = new List<PartitionCollection>();
-			variableEnabled = new List<PageToken>();
+			containerSet = new List<CodeSpaceRange>();
+			variableEnabled = new List<CMapSegment>();
 			parentContainer = new List<ushort>();
 		}
 #region properties
@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			get { return outputMap; }
 			set { outputMap = value; }
 		}
-		internal List<PartitionCollection> ExitActivity{
+		internal List<CodeSpaceRange> ExitActivity{
 			get { return containerSet; }
 		}
-		internal List<PageToken> UpdateAction{
+		internal List<CMapSegment> UpdateAction{
 			get { return variableEnabled; }
 		}
 		internal List<ushort> SelectActivity{
@@ -69,11 +69,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 				FreeSelection((ushort) (address + 16383), previousAddress, outputMap, (ushort) (containerSet + 16383));
 				return;
 			}
-			PageToken option = new PageToken();
-			option.AddDialog = address;
-			option.CloneBuilder = (ushort) (previousAddress - address);
-			option.OpenEditor = outputMap;
-			option.CloseAspect = containerSet;
+			CMapSegment option = new CMapSegment();
+			option.Low = address;
+			option.Span = (ushort) (previousAddress - address);
+			option.Kind = outputMap;
+			option.Cid = containerSet;
 			variableEnabled.Add(option);
 		}
 		internal void EditProcess(ushort address, ushort previousAddress, ushort outputMap){
@@ -92,34 +92,34 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			}
 			// The merge logic expects entries in ascending order, and each one is compared only
 			// with the last kept entry.
-			variableEnabled.Sort(PageToken.ExitActivity);
+			variableEnabled.Sort(CMapSegment.CompareByLow);
 			int j = 0;
-			PageToken prevDescr = variableEnabled[j];
+			CMapSegment prevDescr = variableEnabled[j];
 			int k = 1;
-			PageToken descr = variableEnabled[k];
+			CMapSegment descr = variableEnabled[k];
 			while (k < variableEnabled.Count) {
-				if (descr.OpenEditor == CommandHelper.containerSet) {
+				if (descr.Kind == CommandHelper.containerSet) {
 					variableEnabled[++j] = variableEnabled[k];
-				} else if (variableEnabled[j].BatchBuildClient + 1 == variableEnabled[k].AddDialog) {
+				} else if (variableEnabled[j].High + 1 == variableEnabled[k].Low) {
 					// Two ranges join only when the next range's value continues the previous
 					// one's run. For example, 10..12 giving 100 followed by 13..15 giving 103
 					// becomes 10..15 giving 100.
-					if ((variableEnabled[j].BatchBuildClient - variableEnabled[j].AddDialog + variableEnabled[j].CloseAspect + 1) == variableEnabled[k].CloseAspect) {
-						if ((variableEnabled[j].OpenEditor == CommandHelper.address || variableEnabled[j].OpenEditor == CommandHelper.previousAddress)) {
+					if ((variableEnabled[j].High - variableEnabled[j].Low + variableEnabled[j].Cid + 1) == variableEnabled[k].Cid) {
+						if ((variableEnabled[j].Kind == CommandHelper.address || variableEnabled[j].Kind == CommandHelper.previousAddress)) {
 							// Merged spans keep to the same 16383 limit that FreeSelection
 							// enforces when it splits a range.
-							if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
-								variableEnabled[j].OpenEditor = CommandHelper.previousAddress;
-								variableEnabled[j].CloneBuilder = (ushort) (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+							if (variableEnabled[k].High - variableEnabled[j].Low <= 16383) {
+								variableEnabled[j].Kind = CommandHelper.previousAddress;
+								variableEnabled[j].Span = (ushort) (variableEnabled[k].High - variableEnabled[j].Low);
 								k++;
 								continue;
 							}
 						}
-						if ((variableEnabled[j].OpenEditor == CommandHelper.outputMap)) {
-							if (variableEnabled[k].OpenEditor == CommandHelper.address) {
-								if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
-									if(OrderStream(variableEnabled[k].CloseAspect)){
-										variableEnabled[j].CloneBuilder = (ushort) (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+						if ((variableEnabled[j].Kind == CommandHelper.outputMap)) {
+							if (variableEnabled[k].Kind == CommandHelper.address) {
+								if (variableEnabled[k].High - variableEnabled[j].Low <= 16383) {
+									if(OrderStream(variableEnabled[k].Cid)){
+										variableEnabled[j].Span = (ushort) (variableEnabled[k].High - variableEnabled[j].Low);
 										k++;
 										continue;
 									}
@@ -131,8 +131,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
 								}
 							}
 						}
-						if ((variableEnabled[j].OpenEditor == CommandHelper.outputMap)) {
-							if (variableEnabled[k].OpenEditor == CommandHelper.previousAddress) {
+						if ((variableEnabled[j].Kind == CommandHelper.outputMap)) {
+							if (variableEnabled[k].Kind == CommandHelper.previousAddress) {
 								variableEnabled[++j] = variableEnabled[k];
 								k++;
 								continue;
@@ -140,18 +140,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						}
 						variableEnabled[++j] = variableEnabled[k];
 					} else {
-						if (variableEnabled[j].OpenEditor == CommandHelper.address) {
-							if (variableEnabled[k].OpenEditor == CommandHelper.address) {
+						if (variableEnabled[j].Kind == CommandHelper.address) {
+							if (variableEnabled[k].Kind == CommandHelper.address) {
 								int count = parentContainer.Count;
 								// The non-short-circuit | makes sure both values are appended even
 								// when the first append fails.
-								if (!(OrderStream(variableEnabled[j].CloseAspect) | OrderStream(variableEnabled[k].CloseAspect))) {
-									variableEnabled[j].OpenEditor = CommandHelper.outputMap;
-									variableEnabled[j].CloneBuilder = (ushort)(variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+								if (!(OrderStream(variableEnabled[j].Cid) | OrderStream(variableEnabled[k].Cid))) {
+									variableEnabled[j].Kind = CommandHelper.outputMap;
+									variableEnabled[j].Span = (ushort)(variableEnabled[k].High - variableEnabled[j].Low);
 									// Count - 2 points this entry at the first of the two values
 									// just appended, so the lookup index is code minus start plus
 									// this offset.
-									variableEnabled[j].CloseAspect = (ushort) (parentContainer.Count - 2);
+									variableEnabled[j].Cid = (ushort) (parentContainer.Count - 2);
 									k++;
 									continue;
 								} else{
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 								}
 							}
 						}
-						if ((variableEnabled[j].OpenEditor == CommandHelper.outputMap)) {
-							if (variableEnabled[k].OpenEditor == CommandHelper.address) {
-								if (variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog <= 16383) {
-									if(!OrderStream(variableEnabled[k].CloseAspect)){
-										variableEnabled[j].CloneBuilder = (ushort)(variableEnabled[k].BatchBuildClient - variableEnabled[j].AddDialog);
+						if ((variableEnabled[j].Kind == CommandHelper.outputMap)) {
+							if (variableEnabled[k].Kind == CommandHelper.address) {
+								if (variableEnabled[k].High - variableEnabled[j].Low <= 16383) {
+									if(!OrderStream(variableEnabled[k].Cid)){
+										variableEnabled[j].Span = (ushort)(variableEnabled[k].High - variableEnabled[j].Low);
 										k++;
 										continue;
 									}
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 				for (j = 0; j < key; j++) {
 					code = (code << 8) | address[j + previousAddress];
 					for (i = 0; i < containerSet.Count; i++) {
-						if (containerSet[i].CloseBitmap == (j + 1) && code >= containerSet[i].AddDialog && code <= containerSet[i].CloneBuilder) {
+						if (containerSet[i].CodeLength == (j + 1) && code >= containerSet[i].Low && code <= containerSet[i].High) {
 							outputMap = j + 1;
 							return code;
 						}
@@ -219,16 +219,16 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			int j = 0, k = variableEnabled.Count - 1;
 			while (j <= k) {
 				int i = (j + k) >> 1;
-				if (address < variableEnabled[i].AddDialog) {
+				if (address < variableEnabled[i].Low) {
 					k = i - 1;
-				} else if (address > variableEnabled[i].BatchBuildClient) {
+				} else if (address > variableEnabled[i].High) {
 					j = i + 1;
 				} else {
-					int m = address - variableEnabled[i].AddDialog + variableEnabled[i].CloseAspect;
-					if (variableEnabled[i].OpenEditor == CommandHelper.outputMap) {
+					int m = address - variableEnabled[i].Low + variableEnabled[i].Cid;
+					if (variableEnabled[i].Kind == CommandHelper.outputMap) {
 						return parentContainer[m];
 					}
-					if (variableEnabled[i].OpenEditor == CommandHelper.containerSet) {
+					if (variableEnabled[i].Kind == CommandHelper.containerSet) {
 						return -1;
 					}
 					return m;
@@ -249,18 +249,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			int left = 0, right = variableEnabled.Count - 1;
 			while (left <= right) {
 				int mid = (left + right) >> 1;
-				if (address < variableEnabled[mid].AddDialog) {
+				if (address < variableEnabled[mid].Low) {
 					right = mid - 1;
-				} else if (address > variableEnabled[mid].BatchBuildClient) {
+				} else if (address > variableEnabled[mid].High) {
 					left = mid + 1;
 				} else {
-					j = address - variableEnabled[mid].AddDialog + variableEnabled[mid].CloseAspect;
-					if (variableEnabled[mid].OpenEditor == CommandHelper.outputMap) {
+					j = address - variableEnabled[mid].Low + variableEnabled[mid].Cid;
+					if (variableEnabled[mid].Kind == CommandHelper.outputMap) {
 						previousAddress[0] = parentContainer[j];
 						return 1;
 					}
-					if (variableEnabled[mid].OpenEditor == CommandHelper.containerSet) {
-						k = variableEnabled[mid].CloseAspect;
+					if (variableEnabled[mid].Kind == CommandHelper.containerSet) {
+						k = variableEnabled[mid].Cid;
 						for (i = 0; i < parentContainer[k]; i++) {
 							previousAddress[i] = parentContainer[k + 1 + i];
 						}
@@ -283,7 +283,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			FileSite site = new FileSite();
 			site.BatchBuildClient = "Identity-" + (address ? "H" : "V");
 			site.CloseAspect = address;
-			site.ExitActivity.Add(new PartitionCollection((ushort)previousAddress, (ushort)0, 65535));
+			site.ExitActivity.Add(new CodeSpaceRange((ushort)previousAddress, (ushort)0, 65535));
 			site.EditProcess((ushort)0, (ushort)65535, (ushort)0);
 			site.ProcessSymbol();
 			return site;
@@ -302,12 +302,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			// for a range.
 			ushort[] operands = new ushort[2 * 64];
 			Tokenizer lexer = new Tokenizer(memStream);
-			DomainManager lexerElementType = DomainManager.captionAvailable;
+			DomainManager lexerElementType = DomainManager.EndOfFile;
 			while (!exitSelect) {
 				operandCount = lexer.ReadToken(buf, out lexerElementType);
 				// Stops on a read error or on the lexer's end marker. An unclosed section is then
 				// dropped without an error.
-				if (operandCount < 0 || lexerElementType == DomainManager.captionAvailable) {
+				if (operandCount < 0 || lexerElementType == DomainManager.EndOfFile) {
 					exitSelect = true;
 					break;
 				}
@@ -340,11 +340,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					// the code-space bound.
 					operands[j++] = (ushort)operandCount;
 					if (j == 4) {
-						site.ExitActivity.Add(new PartitionCollection(operands[1], operands[0], operands[2]));
+						site.ExitActivity.Add(new CodeSpaceRange(operands[1], operands[0], operands[2]));
 						j = 0;
 					}
 				} else if (firstForm || firstMaster) {
-					if (lexerElementType == DomainManager.rootData) {
+					if (lexerElementType == DomainManager.String) {
 						operands[j++] = RebuildPath(buf, operandCount);
 					} else {
 						// Non-hex tokens are taken as decimal values and cut to 16 bits.

@@ -64,62 +64,62 @@ namespace Mivoza.Pdf.Render.NetStandard
 					int a = buffer[0];
 					if (a == 'R' && length == 1 && buffer[0] == 'R')
 					{
-                        return DomainManager.outputMap;
+                        return DomainManager.Reference;
 					}
 					else if (a == 't')
 					{
 						 if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e')
 						{
-                            return DomainManager.containerSet;
+                            return DomainManager.True;
 						}
 						else if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' &&
 							buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r')
 						{
-                            return DomainManager.parentContainer;
+                            return DomainManager.Trailer;
 						}
 					}
 					else if (a == 'f' && length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e')
 					{
-                        return DomainManager.variableEnabled;
+                        return DomainManager.False;
 					}
 					else if (a == 'n' && length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l')
 					{
-                        return DomainManager.parentUrl;
+                        return DomainManager.Null;
 					}
 					else if (a == 'o' && length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j')
 					{
-                        return DomainManager.idHandle;
+                        return DomainManager.Obj;
 					}
 					else if (a == 'e')
 					{
 						if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j')
 						{
-                            return DomainManager.parentWindow;
+                            return DomainManager.EndObj;
 						}
 						else if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' &&
 							buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm')
 						{
-                            return DomainManager.versionCount;
+                            return DomainManager.EndStream;
 						}
 					}
 					else if (a == 's')
 					{
 						if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm')
 						{
-							return DomainManager.uriList;
+							return DomainManager.Stream;
 						}
 						else if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' &&
 							buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f')
 						{
-                            return DomainManager.sessionEnabled;
+                            return DomainManager.StartXref;
 						}
 					}
 					else if (a == 'x' && length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f')
 					{
-						return DomainManager.currentName;
+						return DomainManager.Xref;
 					}
 				}
-				return DomainManager.lastKeywords;
+				return DomainManager.Keyword;
 			}
 
 		internal void SkipWhiteSpace()
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			int currentIndex = 0;
 
-            tokenType = DomainManager.address;
+            tokenType = DomainManager.Integer;
 
 			bool dotFound = false;
 			bool numberFound = false;
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (data == '.')
 				{
 					buffer[currentIndex++] = (byte)data;
-					tokenType = DomainManager.previousAddress;
+					tokenType = DomainManager.Real;
 					dotFound = true;
 				}
 				else if (data == '+' || data == '-' || (data >= '0' && data <= '9'))
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						if (data == '.')
 						{
 							buffer[currentIndex++] = (byte)data;
-							tokenType = DomainManager.previousAddress;
+							tokenType = DomainManager.Real;
 							dotFound = true;
 							doLoop = true;
 						}
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (data)
 				{
 					case -1:
-						tokenType = DomainManager.captionAvailable;
+						tokenType = DomainManager.EndOfFile;
 						return numBytes;
 
 					case 0x00:
@@ -660,16 +660,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					case '/':
 						numBytes = this.ReadName(buffer);
-						tokenType = DomainManager.lockDisposed;
+						tokenType = DomainManager.Name;
 						return numBytes;
 
 					case '(':
 						numBytes = this.ReadLiteralString(buffer);
-						tokenType = DomainManager.rootData;
+						tokenType = DomainManager.String;
 						return numBytes;
 
 					case ')':
-						tokenType = DomainManager.pathToken;
+						tokenType = DomainManager.Invalid;
 						doTokenRead = false;
 						break;
 
@@ -677,7 +677,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						data = this.stream.ReadByte();
 						if (data == '<')
 						{
-							tokenType = DomainManager.nextGenerator;
+							tokenType = DomainManager.DictionaryStart;
 						}
 						else
 						{
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							// digit.
 							this.stream.Seek(-1, SeekOrigin.Current);
 							numBytes = this.ReadHexString(buffer);
-							tokenType = DomainManager.rootData;
+							tokenType = DomainManager.String;
 						}
 						return numBytes;
 
@@ -693,27 +693,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 						data = this.stream.ReadByte();
 						if (data == '>')
 						{
-							tokenType = DomainManager.rootContainer;
+							tokenType = DomainManager.DictionaryEnd;
 							return numBytes;
 						}
-						tokenType = DomainManager.pathToken;
+						tokenType = DomainManager.Invalid;
 						doTokenRead = false;
 						break;
 
 					case '[':
-						tokenType = DomainManager.keywordsAvailable;
+						tokenType = DomainManager.ArrayStart;
 						return numBytes;
 
 					case ']':
-						tokenType = DomainManager.urlHandle;
+						tokenType = DomainManager.ArrayEnd;
 						return numBytes;
 
 					case '{':
-						tokenType = DomainManager.containerInitialized;
+						tokenType = DomainManager.ProcedureStart;
 						return numBytes;
 
 					case '}':
-						tokenType = DomainManager.generatorCount;
+						tokenType = DomainManager.ProcedureEnd;
 						return numBytes;
 
 					case '+':
@@ -743,7 +743,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // Reached only after a lone ')' or '>', which returns -1.
-            tokenType = DomainManager.pathToken;
+            tokenType = DomainManager.Invalid;
             return - 1;
         }
     }

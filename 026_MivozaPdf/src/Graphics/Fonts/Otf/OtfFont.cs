@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal MemoryService AttachMemory
+		internal OtfGdefTable AttachMemory
 		{
 			set
 			{
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			set { this.m_SubstitutionToken = value; }
 		}
 
-		internal SolutionTable GeneratePartition
+		internal OtfGsubTable GeneratePartition
 		{
 			get { return this.m_FeatureRecordsToken; }
 			set { this.m_FeatureRecordsToken = value; }
@@ -1316,9 +1316,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		byte[] m_readBuffer;
 		PdfTrueTypeFontFeatures m_Features;
 		VectorToken m_SubstitutionToken;
-		SolutionTable m_FeatureRecordsToken;
+		OtfGsubTable m_FeatureRecordsToken;
 		OtfKernTable m_LookupTableToken;
-		MemoryService m_memoryService;
+		OtfGdefTable m_memoryService;
 		bool m_subsetBuildFlag;
 		double[] widths = null;
 	}

@@ -189,13 +189,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						table = SymbolFactory.InsertServer(data, length);
 						break;
 					case TagCblc:
-						table = PageScope.InsertServer(data, length);
+						table = OtfCblcTable.Read(data, length);
 						break;
 					case TagCbdt:
-						table = QueueType.InsertServer(data, length);
+						table = OtfCbdtTable.Read(data, length);
 						break;
 					case TagSvg:
-						table = PluginSettings.InsertServer(data, length);
+						table = OtfSvgTable.Read(data, length);
 						break;
 					default:
 						table = new OtfTable();

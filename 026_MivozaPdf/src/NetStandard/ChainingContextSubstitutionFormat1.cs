@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ChainingContextSubstitutionFormat1 : OtfChainingContextSubstitution
+	{
+		private CoverageTable coverage;
+
+		private ChainContextRule[][] ruleSets;
+
+		internal ChainingContextSubstitutionFormat1()
+		{
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			for (int i = 0; i < (int)address.Length; i++)
+			{
+				bool substituted = false;
+				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+				if (coverageIndex != -1 && coverageIndex < (int)this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
+				{
+					ChainContextRule[] rules = this.ruleSets[coverageIndex];
+					int ruleIndex = 0;
+					while (ruleIndex < (int)rules.Length)
+					{
+						ChainContextRule imageType = rules[ruleIndex];
+						int matched = 0;
+						int glyphIndex = i + 1;
+						while (glyphIndex < (int)address.Length && matched < (int)imageType.InputSequence.Length)
+						{
+							if (address[glyphIndex] != imageType.InputSequence[matched])
+							{
+								break;
+							}
+							glyphIndex++;
+							matched++;
+						}
+						if (matched == (int)imageType.InputSequence.Length)
+						{
+							matched = 0;
+							glyphIndex = i - 1;
+							while (glyphIndex >= 0 && matched < (int)imageType.BacktrackSequence.Length)
+							{
+								if (address[glyphIndex] != imageType.BacktrackSequence[matched])
+								{
+									break;
+								}
+								glyphIndex--;
+								matched++;
+							}
+							if (matched == (int)imageType.BacktrackSequence.Length)
+							{
+								matched = 0;
+								glyphIndex = i + (int)imageType.InputSequence.Length + 1;
+								while (glyphIndex < (int)address.Length && matched < (int)imageType.LookaheadSequence.Length)
+								{
+									if (address[glyphIndex] != imageType.LookaheadSequence[matched])
+									{
+										break;
+									}
+									glyphIndex++;
+									matched++;
+								}
+								if (matched == (int)imageType.LookaheadSequence.Length)
+								{
+									ushort[] records = imageType.LookupRecords;
+									ushort[] sequence = new ushort[(int)imageType.InputSequence.Length + 1];
+									sequence[0] = address[i];
+									imageType.InputSequence.CopyTo(sequence, 1);
+									for (matched = 0; matched < (int)records.Length; matched = matched + 2)
+									{
+										ushort sequenceIndex = records[matched];
+										ushort lookupIndex = records[matched + 1];
+										if (sequenceIndex <= (int)imageType.InputSequence.Length)
+										{
+											sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
+										}
+									}
+									glyphs.AddRange(sequence);
+									substituted = true;
+									i = i + (int)imageType.InputSequence.Length;
+									break;
+								}
+							}
+						}
+						ruleIndex++;
+					}
+				}
+				if (!substituted)
+				{
+					glyphs.Add(address[i]);
+				}
+			}
+			return glyphs.ToArray();
+		}
+
+		public override string GetLookupName()
+		{
+			return "Chaining context lookup - format 1";
+		}
+
+		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+		{
+			System.Collections.ICollection lookups = this.OwnerTable.FreeDialog.Lookups as System.Collections.ICollection;
+			if (lookups != null && lookupIndex >= lookups.Count)
+			{
+				return glyph;
+			}
+			OtfSubstitutionLookup lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as OtfSubstitutionLookup;
+			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
+		}
+
+		internal static ChainingContextSubstitutionFormat1 Read(Stream address)
+		{
+			long position = address.Position;
+			ChainingContextSubstitutionFormat1 referenceInvoker = new ChainingContextSubstitutionFormat1();
+			referenceInvoker.subtableFormat = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+			ushort ruleSetCount = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
+			OtfTable.DisposeMethod(address, ruleSetOffsets, ref referenceInvoker.isValid);
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				referenceInvoker.coverage = CoverageTable.Read(address);
+			}
+			referenceInvoker.ruleSets = new ChainContextRule[(int)ruleSetCount][];
+			for (int i = 0; i < ruleSetCount; i++)
+			{
+				if (ruleSetOffsets[i] != 0)
+				{
+					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+					ushort[] ruleOffsets = new ushort[ruleCount];
+					OtfTable.DisposeMethod(address, ruleOffsets, ref referenceInvoker.isValid);
+					referenceInvoker.ruleSets[i] = new ChainContextRule[ruleCount];
+					for (int j = 0; j < ruleCount; j++)
+					{
+						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						referenceInvoker.ruleSets[i][j] = ChainContextRule.Read(address);
+					}
+				}
+			}
+			return referenceInvoker;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// Values run 0 to 4 in declared order, so reordering changes them.
+	/// </summary>
+	internal enum FlushMode
+	{
+		NoFlush,
+		PartialFlush,
+		SyncFlush,
+		FullFlush,
+		Finish
+	}
+}

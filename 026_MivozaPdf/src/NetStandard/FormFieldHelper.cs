@@ -1,0 +1,982 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Static helpers that work on form field dictionaries: splitting widgets from fields,
+    /// resolving inherited entries and fonts, creating field objects, and flattening appearances.
+    /// </summary>
+    class FormFieldHelper
+    {
+        public FormFieldHelper()
+        {
+
+        }
+
+        /// <summary>
+        /// Returns the widget annotation for a field. A merged field and widget, meaning one with
+        /// /FT or /Kids present, is split in two. The annotation keys are moved onto a new child
+        /// widget, which is added under the field's /Kids array.
+        /// </summary>
+        internal static PdfCosDictionary GetWidget(PdfCosDictionary address)
+        {
+            String subtype = address.AllocateControl("/Subtype", "");
+            String fieldType = address.AllocateControl("/FT", "");
+
+            PdfCosDictionaryContainer widget = null;
+            PdfCosArray kids = address[PdfNames.Kids] as PdfCosArray;
+
+            // A bare widget, one with no /FT and no /Kids, is already a pure annotation and is
+            // returned as it is.
+            if (kids == null && (subtype == "/Widget" && fieldType == ""))
+            {
+                widget = address as PdfCosDictionaryContainer;
+
+            }
+            else
+            {
+                // Any existing /Kids array is appended to; a new one is created only when absent.
+                if (kids == null)
+                {
+                    kids = new PdfCosArray();
+                    address[PdfNames.Kids] = kids;
+                }
+
+                widget = new PdfCosDictionaryContainer();
+                widget[PdfNames.Type] = PdfNames.Annot;
+                widget[PdfNames.Subtype] = PdfNames.Widget;
+                widget[PdfNames.Parent] = address;
+                kids.Add(widget);
+
+                MoveKey("/Type", address, widget);
+                MoveKey("/Subtype", address, widget);
+                MoveKey("/Rect", address, widget);
+                MoveKey("/AP", address, widget);
+                MoveKey("/AA", address, widget);
+                MoveKey("/AS", address, widget);
+                MoveKey("/F", address, widget);
+                MoveKey("/MK", address, widget);
+                MoveKey("/BS", address, widget);
+                MoveKey("/P", address, widget);
+            }
+
+            return widget;
+        }
+
+        /// <summary>
+        /// Moves a key from one dictionary to another, so the key ends up in only one of them. A
+        /// key that is absent is left alone.
+        /// </summary>
+        private static void MoveKey(String address, PdfCosDictionary previousAddress, PdfCosDictionary outputMap)
+        {
+            PdfCosObject value = previousAddress[address];
+            if (value != null)
+            {
+                previousAddress[address] = null;
+                outputMap[address] = value;
+            }
+        }
+
+        /// <summary>
+        /// /DA is inheritable, so the nearest ancestor with a non-empty value wins. The result is
+        /// an empty string when none is found.
+        /// </summary>
+        internal static String GetDefaultAppearance(PdfCosDictionary address)
+        {
+            PdfCosDictionary parent = address[PdfNames.Parent] as PdfCosDictionary;
+
+            String defaultAppearance = address.AllocateControl("/DA", "");
+
+            while ((defaultAppearance == "" && parent != null))
+            {
+                defaultAppearance = parent.AllocateControl("/DA", "");
+                parent = parent[PdfNames.Parent] as PdfCosDictionary;
+            }
+
+            return defaultAppearance;
+        }
+
+        /// <summary>
+        /// Looks up a font resource by name. The search order is: the normal appearance resources,
+        /// then /DR up the parent chain trying the given name, then /Helv, then /Helvetica. If all
+        /// of these fail, a Type1 font dictionary is built for the Arial, Helvetica or Courier
+        /// names. The result is null for any other name.
+        /// </summary>
+        internal static PdfCosDictionary FindFont(PdfCosDictionary address, String previousAddress)
+        {
+            PdfCosDictionary font = null;
+
+            PdfCosDictionary appearance = address[PdfNames.AP] as PdfCosDictionary;
+
+            if (appearance != null)
+            {
+                PdfCosDictionary normalAppearance = appearance[PdfNames.N] as PdfCosDictionary;
+
+                if (normalAppearance != null)
+                {
+                    PdfCosDictionary resources = normalAppearance[PdfNames.Resources] as PdfCosDictionary;
+
+                    if (resources != null)
+                    {
+                        PdfCosDictionary fonts = resources[PdfNames.Font] as PdfCosDictionary;
+
+                        if (fonts != null)
+                        {
+                            font = fonts[previousAddress] as PdfCosDictionary;
+                        }
+                    }
+                }
+            }
+
+            String[] fontNames = new String[] { previousAddress, "/Helv", "/Helvetica" };
+            int nameIndex = 0;
+
+            bool inherited = false;
+
+            do
+            {
+                PdfCosDictionary current = address;
+
+                if (font == null)
+                {
+                    while (current != null)
+                    {
+
+                        PdfCosDictionary defaultResources = current[PdfNames.DR] as PdfCosDictionary;
+
+                        if (defaultResources != null)
+                        {
+
+                            PdfCosDictionary fontResources = defaultResources[PdfNames.Font] as PdfCosDictionary;
+
+                            if (fontResources != null)
+                            {
+                                font = fontResources.EditPartition(fontNames[nameIndex], null);
+                            }
+
+                        }
+
+                        // This stops on a dictionary that names itself as its parent, which would
+                        // otherwise loop forever.
+                        if (font != null || current[PdfNames.Parent] == current)
+                        {
+                            break;
+                        }
+
+                        current = current[PdfNames.Parent] as PdfCosDictionary;
+                        inherited = true;
+                    }
+
+                }
+
+                if (font != null)
+                {
+                    break;
+                }
+
+                nameIndex++;
+            }
+            while (nameIndex != fontNames.Length);
+
+            if (font == null)
+            {
+                if (previousAddress == "/Arial" || previousAddress == "/ArialMT")
+                {
+                    font = new PdfCosDictionaryContainer();
+                    font[PdfNames.Type] = PdfNames.Font;
+                    font[PdfNames.Subtype] = PdfNames.Type1;
+                    font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+                    font[PdfNames.BaseFont] = PdfNames.Helvetica;
+                }
+                else if (previousAddress == "/Helv" || previousAddress == "/Helvetica")
+                {
+                    font = new PdfCosDictionaryContainer();
+                    font[PdfNames.Type] = PdfNames.Font;
+                    font[PdfNames.Subtype] = PdfNames.Type1;
+                    font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+                    font[PdfNames.BaseFont] = PdfNames.Helvetica;
+                }
+                else if (previousAddress == "/Cour" || previousAddress == "/Courier")
+                {
+                    font = new PdfCosDictionaryContainer();
+                    font[PdfNames.Type] = PdfNames.Font;
+                    font[PdfNames.Subtype] = PdfNames.Type1;
+                    font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+                    font[PdfNames.BaseFont] = PdfNames.Courier;
+                }
+            }
+            else
+            {
+                // A font found on an ancestor's /DR is copied into this field's own /DR under the
+                // requested name, so later lookups find it locally.
+                if (inherited)
+                {
+                    PdfCosDictionary defaultResources = address[PdfNames.DR] as PdfCosDictionary;
+
+                    if (defaultResources == null)
+                    {
+                        defaultResources = new PdfCosDictionary();
+                        address[PdfNames.DR] = defaultResources;
+                    }
+
+                    PdfCosDictionary fontResources = defaultResources[PdfNames.Font] as PdfCosDictionary;
+
+                    if (fontResources == null)
+                    {
+                        fontResources = new PdfCosDictionary();
+                        defaultResources[PdfNames.Font] = fontResources;
+                    }
+
+                    fontResources[previousAddress] = font;
+                }
+            }
+
+            return font;
+        }
+
+        /// <summary>
+        /// Builds a standalone copy of a field, with /Parent removed, a dotted full name and
+        /// inherited entries merged in. It returns null when no field type is found anywhere in the
+        /// chain.
+        /// </summary>
+        internal static PdfCosDictionary CreateStandaloneField(PdfCosDictionary address)
+        {
+            if (address == null)
+            {
+                return null;
+            }
+
+            PdfCosDictionaryContainer field = new PdfCosDictionaryContainer(address);
+
+            field[PdfNames.Parent] = null;
+
+            String fullName = address.AllocateControl("/T", "");
+            String fieldType = address.AllocateControl("/FT", "");
+
+            var parent = address[PdfNames.Parent] as PdfCosDictionary;
+
+            while ((parent != null))
+            {
+                if ((fieldType == ""))
+                {
+                    fieldType = parent.AllocateControl("/FT", "");
+                }
+
+                String parentName = parent.AllocateControl("/T", "");
+
+                // A parent without /T is not part of the name hierarchy, so the walk stops there.
+                if ((parentName == ""))
+                {
+                    break;
+                }
+
+                if ((fieldType == ""))
+                {
+                    fieldType = parent.AllocateControl("/FT", "");
+                }
+
+                // Names are joined from the leaf upward. For example, a field "b" under a parent
+                // "a" becomes "a.b".
+                fullName = ((fullName != "") ? (parentName + ("." + fullName)) : parentName);
+
+                foreach (String key in parent.Keys)
+                {
+                    if (key == "/Kids")
+                    {
+                        continue;
+                    }
+                    if (key == "/Parent")
+                    {
+                        continue;
+                    }
+
+                    // Keys already set on the field take precedence. Parent values fill only the
+                    // gaps, except for /AA, whose parent actions are merged in.
+                    if (field[key] == null)
+                    {
+                        field[key] = parent[key].OpenVector();
+                    }
+                    else
+                    {
+                        if (key == "/AA" && parent[PdfNames.AA] is PdfCosDictionary)
+                        {
+                            var actions = (field[PdfNames.AA] as PdfCosDictionary);
+                            if (actions == null)
+                            {
+                                actions = new PdfCosDictionary();
+                            }
+
+                            var parentActions = (parent[PdfNames.AA] as PdfCosDictionary);
+                            foreach (String actionKey in parentActions.Keys)
+                            {
+                                if (actions[actionKey] == null)
+                                {
+                                    actions[actionKey] = parentActions[actionKey].OpenVector();
+                                }
+                            }
+
+                            if (actions.Count > 0)
+                            {
+                                field[PdfNames.AA] = actions;
+                            }
+                        }
+                    }
+                }
+
+                parent = parent[PdfNames.Parent] as PdfCosDictionary;
+            }
+
+            if ((fieldType != ""))
+            {
+                field[PdfNames.T] = new PdfCosString(fullName);
+            }
+            else
+            {
+                field = null;
+            }
+
+            return field;
+        }
+
+        /// <summary>
+        /// Walks the field tree recursively and adds a field object for each terminal field. A node
+        /// whose first kid is a widget without /T counts as terminal, because its kids are widgets
+        /// rather than child fields.
+        /// </summary>
+        internal static void CollectFields(PdfCosArray address, Forms.PdfFieldCollection previousAddress)
+        {
+
+            for (int i = 0; (i < address.Length); i++)
+            {
+
+                PdfCosDictionary fieldDictionary = address[i] as PdfCosDictionary;
+
+                if ((fieldDictionary != null))
+                {
+
+                    PdfCosArray kids = fieldDictionary[PdfNames.Kids] as PdfCosArray;
+
+                    bool hasChildFields = ((kids != null) && (kids.Length != 0));
+
+                    if (hasChildFields)
+                    {
+
+                        PdfCosDictionary firstKid = kids[0] as PdfCosDictionary;
+
+                        if ((firstKid != null))
+                        {
+
+                            String subtype = firstKid.AllocateControl("/Subtype", "");
+
+                            String name = firstKid.AllocateControl("/T", "");
+
+                            if (((subtype == "/Widget") && (name.Length == 0)))
+                            {
+                                hasChildFields = false;
+                            }
+
+                        }
+                        else
+                        {
+                            hasChildFields = false;
+                        }
+
+                    }
+
+                    if (hasChildFields)
+                    {
+
+                        CollectFields(kids, previousAddress);
+
+                    }
+                    else
+                    {
+
+                        Forms.PdfField field = CreateField(fieldDictionary, false);
+
+                        previousAddress.OpenEditor(field);
+
+                    }
+
+                }
+
+            }
+
+        }
+
+        /// <summary>
+        /// Turns a dotted /T into a chain of new parent nodes. For example, "a.b.c" keeps "c" on
+        /// the given dictionary under new parents "b" and "a". The topmost node is returned.
+        /// </summary>
+        internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary address)
+        {
+            String[] nameParts = address.AllocateControl("/T", "").Split(new char[] { '.' });
+
+            PdfCosDictionary root = address;
+
+            address[PdfNames.T] = new PdfCosString(nameParts[(nameParts.Length - 1)]);
+
+            for (int i = (nameParts.Length - 2); i >= 0; i--)
+            {
+                PdfCosDictionaryContainer parent = new PdfCosDictionaryContainer();
+
+                parent[PdfNames.T] = new PdfCosString(nameParts[i]);
+
+                root[PdfNames.Parent] = parent;
+
+                PdfCosArray kids = new PdfCosArray();
+
+                kids.Add(root);
+
+                parent[PdfNames.Kids] = kids;
+
+                root = parent;
+
+            }
+
+            return root;
+        }
+
+        /// <summary>
+        /// Creates the field object that matches /FT and /Ff. If the type cannot be resolved, the
+        /// parent's /T, /FT and /Ff are tried. An empty name is replaced by a random GUID, so the
+        /// field can still be keyed.
+        /// </summary>
+        internal static Forms.PdfField CreateField(PdfCosDictionary address, bool previousAddress)
+        {
+            String name = address.AllocateControl("/T", "");
+            String fieldType = address.AllocateControl("/FT", "");
+            int flags = address.RemovePlugin("/Ff", 0);
+
+            Forms.PdfFieldType type = GetFieldType(fieldType, flags);
+
+            if (type == Forms.PdfFieldType.Unknown)
+            {
+                if (address[PdfNames.Parent] != null)
+                {
+                    PdfCosDictionary parent = address[PdfNames.Parent] as PdfCosDictionary;
+
+                    if (parent != null)
+                    {
+                        name = parent.AllocateControl("/T", "");
+                        fieldType = parent.AllocateControl("/FT", "");
+                        flags = parent.RemovePlugin("/Ff", 0);
+                        type = GetFieldType(fieldType, flags);
+                    }
+
+                }
+
+            }
+
+            if ((name == ""))
+            {
+                Guid id = Guid.NewGuid();
+
+                name = id.ToString();
+
+            }
+
+            Forms.PdfField field = null;
+
+            switch (type)
+            {
+
+                case Forms.PdfFieldType.TextBox:
+                    field = new Forms.PdfTextBoxField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.PushButton:
+                    field = new Forms.PdfPushButtonField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.CheckBox:
+                    field = new Forms.PdfCheckBoxField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.RadioButton:
+                    field = new Forms.PdfRadioButtonField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.ComboBox:
+                    field = new Forms.PdfComboBoxField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.ListBox:
+                    field = new Forms.PdfListBoxField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.Signature:
+                    field = new Forms.PdfSignatureField(name, address, previousAddress);
+                    break;
+
+                case Forms.PdfFieldType.Unknown:
+                    field = new Forms.PdfField(name);
+                    break;
+            }
+
+            return field;
+
+        }
+
+        /// <summary>
+        /// Maps /FT and the flag bits to a field type. 65536 is the push-button bit, 32768 the
+        /// radio bit and 131072 the combo bit. When both the push-button and radio bits are set,
+        /// the result is a push button.
+        /// </summary>
+        private static Forms.PdfFieldType GetFieldType(String address, int previousAddress)
+        {
+            Forms.PdfFieldType type = Forms.PdfFieldType.Unknown;
+
+            if (address == "/Tx")
+            {
+                type = Forms.PdfFieldType.TextBox;
+            }
+            if ((address == "/Btn" && ((previousAddress & 65536) == 65536)))
+            {
+                type = Forms.PdfFieldType.PushButton;
+            }
+            if (((address == "/Btn"
+                        && ((previousAddress & 65536) != 65536)
+                        && ((previousAddress & 32768) != 32768))))
+            {
+                type = Forms.PdfFieldType.CheckBox;
+            }
+
+            if (((address == "/Btn"
+                        && ((previousAddress & 65536) != 65536)
+                        && ((previousAddress & 32768) == 32768))))
+            {
+                type = Forms.PdfFieldType.RadioButton;
+            }
+
+            if ((address == "/Ch" && ((previousAddress & 131072) == 131072)))
+            {
+                type = Forms.PdfFieldType.ComboBox;
+            }
+
+            if ((address == "/Ch" && ((previousAddress & 131072) != 131072)))
+            {
+                type = Forms.PdfFieldType.ListBox;
+            }
+
+            if ((address == "/Sig"))
+            {
+                type = Forms.PdfFieldType.Signature;
+            }
+
+            return type;
+        }
+
+        /// <summary>
+        /// Picks a font that can render the given text. Script kind 1 swaps a standard font for a
+        /// TrueType one, and kinds 2 to 4 use the matching predefined font. Results are cached in
+        /// outputMap under "Font:" keys, so each font is built only once per map.
+        /// </summary>
+        internal static Graphics.PdfFont SelectFont(Graphics.PdfFont address, String previousAddress, Dictionary<String, Object> outputMap)
+        {
+            Graphics.PdfFont mappedFont = address;
+
+            if ((String.IsNullOrEmpty(previousAddress) == false))
+            {
+
+                int fontType = StubList.AllocateNode(previousAddress);
+
+                switch (fontType)
+                {
+                    case 1:
+                        {
+                            PdfStandardFont standardFont = address as PdfStandardFont;
+                            if (standardFont != null)
+                            {
+                                String fontName = "Arial";
+                                switch (standardFont.FontFace)
+                                {
+                                    case PdfStandardFontFace.Helvetica:
+                                        fontName = "Arial";
+                                        break;
+                                    case PdfStandardFontFace.Courier:
+                                        fontName = "Courier New";
+                                        break;
+                                    case PdfStandardFontFace.TimesRoman:
+                                        fontName = "Times New Roman";
+                                        break;
+                                }
+
+                                if (outputMap.ContainsKey("Font:" + fontName))
+                                {
+                                    mappedFont = (outputMap["Font:" + fontName] as PdfTrueTypeFont);
+                                }
+                                else
+                                {
+                                    System.IO.Stream fontStream = OtfParser.BatchBuildClient(fontName, 0);
+                                    if (fontStream != null)
+                                    {
+                                        // The TrueType font is given the original font's size
+                                        // before it is cached. A cached font keeps the size it was
+                                        // first created with.
+                                        mappedFont = new PdfTrueTypeFont(fontStream, 0, 10, true, true, (PdfTrueTypeFontFeatures)null);
+                                        mappedFont.Size = address.Size;
+                                        outputMap["Font:" + fontName] = mappedFont;
+                                    }
+                                }
+                            }
+                            else
+                            {
+                                PdfTrueTypeFont trueTypeFont = address as PdfTrueTypeFont;
+                                if (trueTypeFont != null && trueTypeFont.RebuildPath == true)
+                                {
+                                    if (outputMap.ContainsKey("Font:" + trueTypeFont.ConnectDockingPane))
+                                    {
+                                        mappedFont = (outputMap["Font:" + trueTypeFont.ConnectDockingPane] as PdfTrueTypeFont);
+                                    }
+                                    else
+                                    {
+                                        mappedFont = trueTypeFont.NavigateAssembly();
+                                        outputMap["Font:" + trueTypeFont.ConnectDockingPane] = mappedFont;
+                                    }
+                                }
+                            }
+                            break;
+                        }
+
+                    case 2:
+                        {
+                            // A font whose ReduceForm is already a Queue is kept as it is.
+                            if (address.ReduceForm != null && address.ReduceForm is IdentityEncoding)
+                            {
+                                mappedFont = address;
+                            }
+                            else if (outputMap.ContainsKey("Font:HanyangSystemsGothicMedium"))
+                            {
+                                mappedFont = (outputMap["Font:HanyangSystemsGothicMedium"] as RegistryConverter);
+                            }
+                            else
+                            {
+                                mappedFont = new RegistryConverter(CjkFontFace.HYGoThicMedium, address.Size);
+                                outputMap["Font:HanyangSystemsGothicMedium"] = mappedFont;
+                            }
+
+                            break;
+                        }
+
+                    case 3:
+                        {
+                            if (address.ReduceForm != null && address.ReduceForm is IdentityEncoding)
+                            {
+                                mappedFont = address;
+                            }
+                            else if (outputMap.ContainsKey("Font:SinoTypeSongLight"))
+                            {
+                                mappedFont = (outputMap["Font:SinoTypeSongLight"] as RegistryConverter);
+                            }
+                            else
+                            {
+                                mappedFont = new RegistryConverter(CjkFontFace.STSongLight, address.Size);
+                                outputMap["Font:SinoTypeSongLight"] = mappedFont;
+                            }
+
+                            break;
+                        }
+
+                    case 4:
+                        {
+                            if (address.ReduceForm != null && address.ReduceForm is IdentityEncoding)
+                            {
+                                mappedFont = address;
+                            }
+                            else if (outputMap.ContainsKey("Font:KozMinProVIRegular"))
+                            {
+                                mappedFont = (outputMap["Font:KozMinProVIRegular"] as RegistryConverter);
+                            }
+                            else
+                            {
+                                mappedFont = new RegistryConverter(CjkFontFace.KozMinPr6NRegular, address.Size);
+                                outputMap["Font:KozMinProVIRegular"] = mappedFont;
+                            }
+
+                            break;
+                        }
+                }
+            }
+
+            return mappedFont;
+        }
+
+        internal static Core.Cos.PdfCosStream UpdateAction(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress)
+        {
+            PdfCosStream stream = null;
+
+            PdfCosDictionary appearance = previousAddress[PdfNames.AP] as PdfCosDictionary;
+
+            // When /AP is missing, the annotation is asked to build its appearance, and /AP is
+            // then read again from the same dictionary.
+            if (appearance == null)
+            {
+                if (address != null)
+                {
+                    address.EnableDialog();
+                    appearance = previousAddress[PdfNames.AP] as PdfCosDictionary;
+                }
+            }
+
+            if (appearance != null)
+            {
+                PdfCosDictionary normal = appearance[PdfNames.N] as PdfCosDictionary;
+
+                String state = previousAddress.GetKeyValueAsString(PdfNames.AS, "");
+
+                // Widgets with several states, such as check boxes, keep one stream per state
+                // under /N, and /AS chooses which one is used.
+                if (state != "")
+                {
+                    if (normal != null)
+                    {
+                        normal = normal[state] as PdfCosDictionary;
+                    }
+                }
+
+                stream = normal as PdfCosStream;
+            }
+
+            if (stream != null)
+            {
+                // The stream is marked as a Form XObject so that it can be painted with Do.
+                stream[PdfNames.Subtype] = PdfNames.Form;
+            }
+
+            return stream;
+        }
+
+        internal static void SelectActivity(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress, System.IO.Stream outputMap, bool containerSet)
+        {
+            // When containerSet is true, a text field whose value is empty is flattened only if
+            // its /MK entry has a background or border colour. Otherwise nothing would be drawn,
+            // so the method returns early.
+            if ((containerSet))
+            {
+
+                String fieldType = "";
+
+                bool inheritsFromParent = false;
+                if ((previousAddress[PdfNames.FT] != null))
+                {
+
+                    fieldType = previousAddress.GetKeyValueAsString(PdfNames.FT, "");
+
+                }
+                else
+                {
+
+                    PdfCosDictionary parent = previousAddress[PdfNames.Parent] as PdfCosDictionary;
+
+                    if ((parent != null))
+                    {
+
+                        fieldType = parent.GetKeyValueAsString(PdfNames.FT, "");
+
+                        inheritsFromParent = true;
+
+                    }
+
+                }
+
+                if ((fieldType == "/Tx"))
+                {
+
+                    String value = "";
+
+                    if ((previousAddress[PdfNames.V] != null))
+                    {
+
+                        value = previousAddress.GetKeyValueAsString(PdfNames.V, "");
+
+
+                        // When the widget has no field type of its own, an empty value on the
+                        // widget falls back to the parent's /V.
+                        if ((value == "" & inheritsFromParent))
+                        {
+
+                            value = (previousAddress[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+
+                        }
+
+                    }
+                    else if ((inheritsFromParent))
+                    {
+
+                        value = (previousAddress[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+
+                    }
+
+                    if ((value == ""))
+                    {
+
+                        PdfCosDictionary appearanceCharacteristics = previousAddress[PdfNames.MK] as PdfCosDictionary;
+
+                        if ((appearanceCharacteristics == null))
+                        {
+
+                            return;
+                        }
+
+                        PdfCosArray background = appearanceCharacteristics[PdfNames.BG] as PdfCosArray;
+
+                        PdfCosArray border = appearanceCharacteristics[PdfNames.BC] as PdfCosArray;
+
+                        if ((background == null && border == null))
+                        {
+
+                            return;
+                        }
+
+                    }
+
+                }
+
+            }
+
+            var rect = previousAddress[PdfNames.Rect] as PdfCosArray;
+
+            if ((rect == null || rect.Length != 4))
+            {
+
+                return;
+            }
+
+            double x1 = rect.GetElementAsNumber(0);
+            double y1 = rect.GetElementAsNumber(1);
+            double x2 = rect.GetElementAsNumber(2);
+            double y2 = rect.GetElementAsNumber(3);
+            // The rectangle corners may come in any order, so they are normalized. For example,
+            // [50 80 10 20] gives left 10, bottom 20, width 40, height 60.
+            double left = Math.Min(x1, x2);
+            double bottom = Math.Min(y1, y2);
+            double width = Math.Abs((x2 - x1));
+            double height = Math.Abs((y2 - y1));
+
+            PdfCosStream appearanceStream = UpdateAction(address, previousAddress);
+
+            // Degenerate rectangles, and annotations with no usable normal appearance, are skipped
+            // without drawing anything.
+            if (((appearanceStream != null) && (width > 0) && (height > 0)))
+            {
+
+                var page = previousAddress[PdfNames.P] as PdfCosDictionary;
+                var resources = page[PdfNames.Resources] as PdfCosDictionary;
+                // With no /Resources on the page, the page tree is walked up through /Parent to
+                // find inherited resources. A new dictionary is created on the page only when no
+                // ancestor has one.
+                if (resources == null)
+                {
+                    var node = page;
+                    var inheritedResources = (node[PdfNames.Resources] as PdfCosDictionary);
+                    while (inheritedResources == null)
+                    {
+                        node = node[PdfNames.Parent] != node ? node[PdfNames.Parent] as PdfCosDictionary : null;
+                        if (node == null)
+                        {
+                            break;
+                        }
+                        inheritedResources = (node[PdfNames.Resources] as PdfCosDictionary);
+                    }
+
+                    if (inheritedResources == null)
+                    {
+                        resources = new PdfCosDictionary();
+                        page[PdfNames.Resources] = resources;
+                    }
+                    else
+                    {
+                        resources = inheritedResources;
+                    }
+                }
+
+                var xObjects = resources[PdfNames.XObject] as PdfCosDictionary;
+
+                if (xObjects == null)
+                {
+                    xObjects = new PdfCosDictionary();
+                    resources[PdfNames.XObject] = xObjects;
+                }
+
+                double[] matrixValues = null;
+
+                PdfMatrix matrix = new PdfMatrix();
+
+                PdfCosArray matrixArray = appearanceStream[PdfNames.Matrix] as PdfCosArray;
+
+                if (matrixArray != null)
+                {
+                    matrixValues = matrixArray.InsertComponent();
+                    // A short Matrix array is padded with zeros up to six entries and written
+                    // back, so the PdfMatrix constructor below always has six values to read.
+                    if (matrixValues.Length < 6)
+                    {
+                        var padded = new double[6];
+                        Array.Copy(matrixValues, padded, matrixValues.Length);
+                        matrixValues = padded;
+                        appearanceStream[PdfNames.Matrix] = new PdfCosArray(matrixValues);
+                    }
+                    matrix = new PdfMatrix(matrixValues[0], matrixValues[1], matrixValues[2], matrixValues[3], matrixValues[4], matrixValues[5]);
+                }
+
+                PdfCosArray bbox = appearanceStream[PdfNames.BBox] as PdfCosArray;
+
+                // A missing BBox is replaced by a unit square, which keeps the scaling below
+                // defined.
+                if (bbox == null)
+                {
+                    bbox = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+                    appearanceStream[PdfNames.BBox] = bbox;
+                }
+
+                double[] bounds = bbox.InsertComponent();
+
+                // The BBox is mapped through the form matrix before scaling, so a rotated or
+                // offset appearance still fills the annotation rectangle.
+                bounds = matrix.TransformRectangle(bounds[0], bounds[1], bounds[2], bounds[3]);
+
+                // The scale stretches the transformed box to the rectangle. For example, a box
+                // 0..50 drawn into a width of 100 gives scaleX 2. A zero-width box gives 0 instead
+                // of dividing by zero.
+                double scaleX = ((bounds[2] == bounds[0]) ? 0 : (width / (bounds[2] - bounds[0])));
+
+                double scaleY = ((bounds[3] == bounds[1]) ? 0 : (height / (bounds[3] - bounds[1])));
+
+                // The offset moves the scaled box origin to the rectangle's lower-left corner. For
+                // example, with left 100, bounds[0] 10 and scale 2, offsetX is 80.
+                double offsetX = (left - (bounds[0] * scaleX));
+
+                double offsetY = (bottom - (bounds[1] * scaleY));
+
+                // The new drawing is appended after the existing page content, so it paints on top
+                // of it.
+                outputMap.Seek(0, System.IO.SeekOrigin.End);
+
+                PdfTokenWriter.WriteText(outputMap, "q ");
+                PdfTokenWriter.WriteNumbers(outputMap, new double[] { scaleX, 0, 0, scaleY, offsetX, offsetY });
+
+                PdfTokenWriter.WriteText(outputMap, " cm ");
+
+                int index = 1;
+
+                String xObjectName = "/An" + index.ToString();
+
+                while (xObjects[xObjectName] != null)
+                {
+                    index += 1;
+                    xObjectName = "/An" + index.ToString();
+                }
+                PdfTokenWriter.WriteText(outputMap, (xObjectName + " Do Q\n"));
+
+                xObjects[xObjectName] = appearanceStream;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,45 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Header plus mapping for one run of consecutive glyph ids, from the first id to the last.
+    /// </summary>
+    internal class IndexSubtableArray : OtfTable
+    {
+        private ushort firstGlyph;
+        private ushort lastGlyph;
+        private IndexSubtable subtable;
+
+        internal IndexSubtableArray()
+        {
+        }
+
+        internal ushort FirstGlyph => this.firstGlyph;
+
+        internal ushort LastGlyph => this.lastGlyph;
+
+        internal IndexSubtable Subtable => this.subtable;
+
+        internal static IndexSubtableArray Read(
+            System.IO.Stream address,
+            uint previousAddress,
+            uint outputMap)
+        {
+            var position = address.Position;
+            var instance = new IndexSubtableArray();
+            if (previousAddress > 0U)
+                instance.IsValid = position + previousAddress <= address.Length;
+            instance.firstGlyph = PublishDevice(address, ref instance.isValid);
+            instance.lastGlyph = PublishDevice(address, ref instance.isValid);
+            // This offset is relative to outputMap, not to where this header starts, so the caller
+            // must pass the right base.
+            var num1 = ExitNetwork(address, ref instance.isValid);
+            var num2 = address.Seek(outputMap + num1, System.IO.SeekOrigin.Begin);
+            // The count is inclusive of both ends; a first id of 10 and a last id of 14 give 5
+            // entries.
+            instance.subtable = IndexSubtable.Read(address, instance.lastGlyph - (uint)instance.firstGlyph + 1U);
+            return instance;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+    /// <summary>
+    /// Format 3: the same layout as format 1, but with 16-bit offsets.
+    /// </summary>
+    internal class IndexSubtableFormat3 : IndexSubtable
+    {
+        private ushort[] syncObjectCollection;
+
+        internal IndexSubtableFormat3()
+        {
+        }
+
+        internal static IndexSubtableFormat3 Read(System.IO.Stream address, uint previousAddress)
+        {
+            // Entries are two bytes each, so the bytes left are halved to get the cap. A request
+            // beyond that cap marks the table invalid.
+            var available = System.Math.Max(0L, address.Length - address.Position) / 2;
+            var instance = new IndexSubtableFormat3()
+            {
+                syncObjectCollection = new ushort[System.Math.Min(previousAddress, available)],
+            };
+            if (previousAddress > available)
+                instance.isValid = false;
+            DisposeMethod(address, instance.syncObjectCollection, ref instance.isValid);
+            return instance;
+        }
+
+        /// <summary>
+        /// Positions past the stored entries map to 0.
+        /// </summary>
+        internal override uint GetGlyphOffset(ushort address, ushort previousAddress) =>
+          address - previousAddress >= this.syncObjectCollection.Length ? 0U : this.syncObjectCollection[address - previousAddress];
+    }
+}

@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfAlternateSubstitution : ViewStream
+	{
+		private ushort format;
+
+		private ushort coverageOffset;
+
+		private CoverageTable coverage;
+
+		private ushort[][] alternateSets;
+
+		public OtfAlternateSubstitution()
+		{
+		}
+
+		internal ushort Format
+		{
+			get
+			{
+				return this.format;
+			}
+			set
+			{
+				this.format = value;
+			}
+		}
+
+		internal CoverageTable Coverage
+		{
+			get
+			{
+				return this.coverage;
+			}
+			set
+			{
+				this.coverage = value;
+			}
+		}
+
+		internal ushort CoverageOffset
+		{
+			get
+			{
+				return this.coverageOffset;
+			}
+			set
+			{
+				this.coverageOffset = value;
+			}
+		}
+
+		internal ushort[][] AlternateSets
+		{
+			get
+			{
+				return this.alternateSets;
+			}
+			set
+			{
+				this.alternateSets = value;
+			}
+		}
+
+		internal override ushort[] CloneDevice(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			if (this.coverage != null)
+			{
+				for (int i = 0; i < (int)address.Length; i++)
+				{
+					int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+					if (coverageIndex < 0 || coverageIndex >= (int)this.alternateSets.Length)
+					{
+						glyphs.Add(address[i]);
+					}
+					else
+					{
+						glyphs.AddRange(this.alternateSets[coverageIndex]);
+					}
+				}
+				address = glyphs.ToArray();
+			}
+			return address;
+		}
+
+		public virtual string DisablePlugin()
+		{
+			return "Alternate lookup";
+		}
+
+		internal static OtfAlternateSubstitution Read(Stream address)
+		{
+			long position = address.Position;
+			OtfAlternateSubstitution methodInfo = new OtfAlternateSubstitution();
+			methodInfo.format = OtfTable.PublishDevice(address, ref methodInfo.isValid);
+			methodInfo.coverageOffset = OtfTable.PublishDevice(address, ref methodInfo.isValid);
+			ushort alternateSetCount = OtfTable.PublishDevice(address, ref methodInfo.isValid);
+			ushort[] alternateSetOffsets = new ushort[alternateSetCount];
+			OtfTable.DisposeMethod(address, alternateSetOffsets, ref methodInfo.isValid);
+			if (methodInfo.coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)methodInfo.coverageOffset), SeekOrigin.Begin);
+				methodInfo.coverage = CoverageTable.Read(address);
+			}
+			methodInfo.alternateSets = new ushort[alternateSetCount][];
+			for (int i = 0; i < (int)alternateSetCount; i++)
+			{
+				address.Seek(position + (long)((ulong)alternateSetOffsets[i]), SeekOrigin.Begin);
+				ushort glyphCount = OtfTable.PublishDevice(address, ref methodInfo.isValid);
+				methodInfo.alternateSets[i] = new ushort[glyphCount];
+				OtfTable.DisposeMethod(address, methodInfo.alternateSets[i], ref methodInfo.isValid);
+			}
+			return methodInfo;
+		}
+	}
+}

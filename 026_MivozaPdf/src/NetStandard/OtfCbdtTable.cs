@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard;
+
+internal class OtfCbdtTable : OtfTable
+{
+	private const int windowInstance = 4;
+
+	private MemoryStream tableStream;
+
+	internal OtfCbdtTable()
+	{
+		tag = 1128416340u;
+	}
+
+	internal static OtfCbdtTable Read(Stream address, uint previousAddress)
+	{
+		long position = address.Position;
+		OtfCbdtTable queueType = new OtfCbdtTable();
+		if (previousAddress > 0)
+		{
+			queueType.IsValid = position + previousAddress <= address.Length;
+		}
+		long tableLength = Math.Min((long)previousAddress, Math.Max(0L, address.Length - position));
+		queueType.tableData = new byte[tableLength];
+		int bytesRead = address.Read(queueType.tableData, 0, (int)tableLength);
+		queueType.tableStream = new MemoryStream(queueType.tableData);
+		return queueType;
+	}
+
+	internal byte[] GetGlyphData(uint address, ushort previousAddress, out SmallGlyphMetrics outputMap, out OtfBigGlyphMetrics containerSet)
+	{
+		outputMap = null;
+		containerSet = null;
+		byte[] data = null;
+		bool isValid = true;
+		long offset = tableStream.Seek(address, SeekOrigin.Begin);
+		switch (previousAddress)
+		{
+		case 17:
+			outputMap = SmallGlyphMetrics.Read(tableStream, 0u);
+			data = ReadData(ref isValid);
+			break;
+		case 18:
+			containerSet = OtfBigGlyphMetrics.Read(tableStream, 0u);
+			data = ReadData(ref isValid);
+			break;
+		case 19:
+			data = ReadData(ref isValid);
+			break;
+		}
+		return data;
+	}
+
+	private byte[] ReadData(ref bool isValid)
+	{
+		long length = ExitNetwork(tableStream, ref isValid);
+		long remaining = Math.Max(0L, tableStream.Length - tableStream.Position);
+		byte[] data = new byte[Math.Min(length, remaining)];
+		_ = tableStream.Read(data, 0, data.Length);
+		return data;
+	}
+}

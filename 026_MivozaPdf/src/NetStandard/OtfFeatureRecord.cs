@@ -1,0 +1,96 @@
+using System.IO;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfFeatureRecord : OtfTable
+	{
+		private OtfFeatureTag featureTag;
+		private ushort featureOffset = 0;														//смещение относительно начала таблицы
+		private TreeNodeScope feature = null;											//информация о слое
+
+		internal OtfFeatureRecord()
+		{
+		}
+
+		internal OtfFeatureTag FeatureTag
+		{
+			get
+			{
+				return featureTag;
+			}
+			set
+			{
+				featureTag = value;
+			}
+		}
+
+		internal ushort FeatureOffset
+		{
+			get
+			{
+				return featureOffset;
+			}
+			set
+			{
+				featureOffset = value;
+			}
+		}
+
+		internal TreeNodeScope Feature
+		{
+			get
+			{
+				return feature;
+			}
+			set
+			{
+				feature = value;
+			}
+		}
+
+		internal static OtfFeatureRecord Read(Stream address, int previousAddress, long outputMap, PdfTrueTypeFontFeatures containerSet)
+		{
+			long previousAddress2 = address.Position;
+
+			OtfFeatureRecord sender = new OtfFeatureRecord();
+			if (previousAddress > 0)
+			{
+				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+			}
+
+			sender.featureTag = (OtfFeatureTag)(OtfTable.ExitNetwork(address, ref sender.isValid));
+			sender.featureOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+
+			//если таблица необходима - осуществляем переход для прочтения структуры
+			if ((sender.featureTag == OtfFeatureTag.Vert && containerSet.EnableVerticalGlyphs) ||
+				(sender.featureTag == OtfFeatureTag.C2sc && containerSet.EnableSmallCapsForUppercase) ||
+				(sender.featureTag == OtfFeatureTag.Smcp && containerSet.EnableSmallCapsForLowercase) ||
+				(sender.featureTag == OtfFeatureTag.Onum && containerSet.EnableOldStyleFigures) ||
+				(sender.featureTag == OtfFeatureTag.Liga && containerSet.EnableStandardLigatures))
+			{
+				//сохраняем позицию для возврата после действия
+				long currentAddress = address.Position;
+				//переход на позиуию таблицы positions in a secondary structure
+				long outputAddress = address.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
+
+				sender.feature = TreeNodeScope.InsertServer(address, 0);
+				//возврат на позицию выполнения
+				address.Position = currentAddress;
+
+			}
+			else
+			{
+				sender = null;
+			}
+
+			return sender;
+		}
+
+		public virtual string DisablePlugin()
+		{
+			return featureTag.ToString();
+		}
+	}
+}

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class OtfSubstitutionLookup : LookupTable
+	{
+		private ViewStream[] subtables = null;							//подтаблицы в каждом формате
+
+		internal OtfSubstitutionLookup()
+		{
+		}
+
+		internal ViewStream[] Subtables
+		{
+			get
+			{
+				return subtables;
+			}
+		}
+
+		/// <summary>
+		/// Альтернатива Substitution или Positioning для LookupSubTables вложенной записи
+		/// Чтение (type - в четвертой записи комментария=GSUB 1,2,3...	GPOS 1,2,3...)
+		/// </summary>
+		/// <param name="address">начало отсчета структур</param>
+		/// <param name="previousAddress">ожидаемая длина данных (при значении больше 0 - проверка по длине потока)</param>
+		internal static OtfSubstitutionLookup Read(Stream address, int previousAddress, VectorToken outputMap)
+		{
+			long previousAddress2 = address.Position;
+
+			OtfSubstitutionLookup sender = new OtfSubstitutionLookup();
+			if (previousAddress > 0)
+			{
+				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+			}
+
+			//lookupType
+			LookupTable.ReadHeader(sender, address);
+
+			sender.subtables = new ViewStream[sender.subtableOffsets.Length];
+
+			for (int i = 0; i < sender.subtableOffsets.Length; i++)
+			{
+				long outputAddress = address.Seek(previousAddress2 + sender.subtableOffsets[i], SeekOrigin.Begin);
+
+				ushort captionCollection = sender.lookupType;
+				switch (captionCollection)
+				{
+					case 8:
+						break;
+					case 1:
+						sender.subtables[i] = OtfSingleSubstitution.Read(address);
+						break;
+					case 2:
+						sender.subtables[i] = OtfMultipleSubstitution.Read(address);
+						break;
+					case 3:
+						sender.subtables[i] = OtfAlternateSubstitution.Read(address);
+						break;
+					case 4:
+						sender.subtables[i] = LigatureSubstitution.Read(address);
+						break;
+					case 5:
+						sender.subtables[i] = OtfContextSubstitution.Read(address, outputMap);
+						break;
+					case 6:
+						sender.subtables[i] = OtfChainingContextSubstitution.Read(address, outputMap);
+						break;
+					case 7:
+						ushort usedFormat;
+						sender.subtables[i] = ExtensionSubstitution.Read(address, outputMap, out usedFormat);
+						break;
+				}
+			}
+
+			return sender;
+		}
+
+		internal int DisposeBookmark(int address)
+		{
+			int outputAddress = address;
+			for (int i = 0; i < subtables.Length; i++)
+			{
+				if (subtables[i] != null)
+				{
+					outputAddress = subtables[i].DisposeBookmark(outputAddress);
+				}
+			}
+			return outputAddress;
+		}
+
+		internal ushort[] CloneDevice(ushort[] address)
+		{
+			ushort[] outputAddress = address;
+			for (int i = 0; i < subtables.Length; i++)
+			{
+				if (subtables[i] != null)
+				{
+					outputAddress = subtables[i].CloneDevice(outputAddress);
+				}
+			}
+			return outputAddress;
+		}
+
+		public virtual string DisablePlugin()
+		{
+			string outputMap = "Unknown lookup type";
+
+			switch (lookupType)
+			{
+				case 1:
+					outputMap = "Single";
+					break;
+				case 2:
+					outputMap = "Multiple";
+					break;
+				case 3:
+					outputMap = "Alternate";
+					break;
+				case 4:
+					outputMap = "Ligature";
+					break;
+				case 5:
+					outputMap = "Context";
+					break;
+				case 6:
+					outputMap = "ChainingContext";
+					break;
+				case 7:
+					outputMap = "ExtensionSubstitution";
+					break;
+				case 8:
+					outputMap = "ReverseChainingContextSingle";
+					break;
+			}
+
+			return outputMap;
+		}
+	}
+}

@@ -1,0 +1,40 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class SinglePositioningFormat2 : SinglePositioning
+	{
+		private OtfValueRecord[] valueRecords;
+
+		internal SinglePositioningFormat2()
+		{
+		}
+
+		public virtual string DisablePlugin()
+		{
+			return "Single adjustment lookup - format 2";
+		}
+
+		internal static SinglePositioningFormat2 Read(Stream address)
+		{
+			long position = address.Position;
+			SinglePositioningFormat2 registryEventArg = new SinglePositioningFormat2();
+			registryEventArg.format = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.valueFormat = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			ushort valueCount = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.valueRecords = new OtfValueRecord[valueCount];
+			for (ushort i = 0; i < valueCount; i = (ushort)(i + 1))
+			{
+				registryEventArg.valueRecords[i] = OtfValueRecord.Read(address);
+			}
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				registryEventArg.coverage = CoverageTable.Read(address);
+			}
+			return registryEventArg;
+		}
+	}
+}
