@@ -494,8 +494,8 @@ namespace Mivoza.Pdf
                     // An indirect /Annots is resolved through the document, so this path needs the
                     // document to be set.
                     annots =
-                        document.ViewDockingPane.SortQueue.AllocateControl(annotsReference,
-                            document.ViewDockingPane.SortQueue.ViewDockingPane, true, "") as PdfCosArray;
+                        document.ViewDockingPane.SortQueue.LoadObject(annotsReference,
+                            document.ViewDockingPane.SortQueue.SecurityHandler, true, "") as PdfCosArray;
                 }
             }
 
@@ -517,8 +517,8 @@ namespace Mivoza.Pdf
                     if (annotReference != null)
                     {
                         annotDictionary =
-                            document.ViewDockingPane.SortQueue.AllocateControl(annotReference,
-                                document.ViewDockingPane.SortQueue.ViewDockingPane, true, "") as PdfCosDictionary;
+                            document.ViewDockingPane.SortQueue.LoadObject(annotReference,
+                                document.ViewDockingPane.SortQueue.SecurityHandler, true, "") as PdfCosDictionary;
                     }
                 }
 

@@ -48,12 +48,12 @@ namespace Mivoza.Pdf
 
             if (document.ViewDockingPane.SortQueue != null)
             {
-                count = document.ViewDockingPane.SortQueue.InsertComponent.Count;
+                count = document.ViewDockingPane.SortQueue.Pages.Count;
             }
 
             for (int i = 0; document.ViewDockingPane.SortQueue != null && i < count; i++)
             {
-                PdfPage page = new PdfPage(document.ViewDockingPane.SortQueue.InsertComponent[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
+                PdfPage page = new PdfPage(document.ViewDockingPane.SortQueue.Pages[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
 
                 page.Document = document;
                 // The page's annotations are read once it knows its document, which resolves

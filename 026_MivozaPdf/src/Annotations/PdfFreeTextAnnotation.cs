@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Annotations
             PdfStringLayoutOptions options = new PdfStringLayoutOptions();
             options.Width = width;
 
-            lines = StubList.AddDialog(displayText, usedFont, options);
+            lines = TextLayoutHelper.SplitIntoLines(displayText, usedFont, options);
             // The first baseline sits one font size below the top of the box; if the box is
             // shorter than the font, it falls back to 1 so the text still starts inside the box.
             offs = height - usedFont.Size;

@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Content
             {
                 // One parser reads all streams, so numbers accumulate in order. The last one found
                 // is returned.
-                StoreSite hMain = new StoreSite(page, null);
+                BatesNumberParser hMain = new BatesNumberParser(page, null);
                 hMain.Context = page.ContentStreamContainer;
                 for (int i = 0; i < contentArray.Length; i++)
                 {
@@ -117,9 +117,9 @@ namespace Mivoza.Pdf.Content
                     }
                 }
                 hMain.HandleEndParsing();
-                if (hMain.UpdateProject.Count > 0)
+                if (hMain.BatesNumbers.Count > 0)
                 {
-                    hiBatesNumber = hMain.UpdateProject[hMain.UpdateProject.Count - 1];
+                    hiBatesNumber = hMain.BatesNumbers[hMain.BatesNumbers.Count - 1];
                 }
             }
             return hiBatesNumber;
@@ -140,11 +140,11 @@ namespace Mivoza.Pdf.Content
             PdfCosArray contentArray = page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             if (contentArray != null)
             {
-                StoreSite hMain = new StoreSite(page, null);
+                BatesNumberParser hMain = new BatesNumberParser(page, null);
                 hMain.Context = page.ContentStreamContainer;
                 // In remove mode the parser copies every operator to GenerateEditor except those
                 // inside a /BatesN span.
-                hMain.FreeNode = true;
+                hMain.RemoveMode = true;
 
                 PdfBlockStream blockStream = new PdfBlockStream();
                 int index = 0;
@@ -172,12 +172,12 @@ namespace Mivoza.Pdf.Content
                             // The accumulated run is replaced by a single Flate-compressed stream
                             // placed at the run's first position.
                             blockStream.Position = 0;
-                            hMain.GenerateEditor = new PdfBlockStream();
+                            hMain.OutputStream = new PdfBlockStream();
                             hMain.ParseContent(blockStream, true, true);
-                            ((PdfBlockStream)hMain.GenerateEditor).Position = 0;
+                            ((PdfBlockStream)hMain.OutputStream).Position = 0;
                             PdfCosStream newContentStream = new PdfCosStream();
                             newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.GenerateEditor));
+                            newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.OutputStream));
                             for (; numStreams > 0; numStreams--)
                             {
                                 contentArray.RemoveAt(streamStartIndex);
@@ -192,16 +192,16 @@ namespace Mivoza.Pdf.Content
                         {
                             // A standalone stream is rewritten in place. It is compressed again
                             // only if it already had a Filter.
-                            hMain.GenerateEditor = new PdfBlockStream();
+                            hMain.OutputStream = new PdfBlockStream();
                             hMain.ParseContent(contentStream.DecodedStream, true, true);
-                            ((PdfBlockStream)hMain.GenerateEditor).Position = 0;
+                            ((PdfBlockStream)hMain.OutputStream).Position = 0;
                             if (contentStream[PdfNames.Filter] != null)
                             {
-                                contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.GenerateEditor));
+                                contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.OutputStream));
                             }
                             else
                             {
-                                contentStream.InternalStream = hMain.GenerateEditor;
+                                contentStream.InternalStream = hMain.OutputStream;
                             }
                         }
                     }
@@ -209,12 +209,12 @@ namespace Mivoza.Pdf.Content
                 if (blockStream.Position > 0)
                 {
                     blockStream.Position = 0;
-                    hMain.GenerateEditor = new PdfBlockStream();
+                    hMain.OutputStream = new PdfBlockStream();
                     hMain.ParseContent(blockStream, true, true);
-                    ((PdfBlockStream)hMain.GenerateEditor).Position = 0;
+                    ((PdfBlockStream)hMain.OutputStream).Position = 0;
                     PdfCosStream newContentStream = new PdfCosStream();
                     newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.GenerateEditor));
+                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.OutputStream));
                     for (; numStreams > 0; numStreams--)
                     {
                         contentArray.RemoveAt(streamStartIndex);

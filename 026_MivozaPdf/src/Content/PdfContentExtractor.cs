@@ -812,13 +812,13 @@ namespace Mivoza.Pdf.Content
         /// <returns></returns>
         public PdfContentStreamOperatorCollection ExtractContentStreamOperators()
         {
-            var device = new TemplateFactory();
+            var device = new ContentOperatorCollector();
 
             var ptProcessor = new PdfPageTransformer(this._page);
 
             ptProcessor.ApplyTransform(device);
 
-            return device.RebuildTextFile;
+            return device.Operators;
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Content
 			PdfCosObject operand = null;
             // Each call builds a new reader over the given stream and drops it at the end, so
             // cosReader is set only while a parse is running.
-            this.cosReader = new ToolboxSet(stream);
+            this.cosReader = new PdfCosParser(stream);
 
 
 			while (!invalidToken)
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Content
 		//content stream parser
 		protected PdfContentStreamContainer contentStreamContainer;
 		protected Stack<PdfGraphicsState> graphicsState;
-	    internal ToolboxSet cosReader;
+	    internal PdfCosParser cosReader;
         private volatile bool stop;
 		protected object context;
 		protected long

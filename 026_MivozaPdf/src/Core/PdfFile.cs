@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Core
         private PdfCosDictionaryContainer _documentInfo;
         private PdfCosDictionaryContainer _encryptDictionary;
         private PdfSecurityHandler _securityHandler;
-        private TemplateScope _parser;
+        private PdfDocumentParser _parser;
         private byte[] _headerBytes;
         private byte[] _trailerBytes;
 
@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.Core
         public PdfFile(Stream stream, string password)
         {
             LoadFile(stream, password);
-            _catalog = _parser.RemoveContext;
-            _documentInfo = _parser.ConnectRegistry;
-            _securityHandler = _parser.ViewDockingPane;
+            _catalog = _parser.Catalog;
+            _documentInfo = _parser.DocumentInfo;
+            _securityHandler = _parser.SecurityHandler;
             _random = RebuildTextFile();
         }
 
@@ -67,21 +67,21 @@ namespace Mivoza.Pdf.Core
             keySize = 0;
 
             long position = stream.Position;
-            TemplateScope parser = new TemplateScope(stream);
-            bool found = parser.ViewDisk();
+            PdfDocumentParser parser = new PdfDocumentParser(stream);
+            bool found = parser.TryReadXref();
             if (!found)
             {
-                found = parser.SearchPlugin(position);
+                found = parser.RecoverXref(position);
             }
             if (found)
             {
                 // An empty password with type 0 is enough to read the encryption dictionary. The
                 // stream position is put back so callers can reuse the stream.
-                parser.JoinEmulator("", 0);
+                parser.CheckPassword("", 0);
             }
             stream.Position = position;
 
-            PdfSecurityHandler handler = parser.ViewDockingPane;
+            PdfSecurityHandler handler = parser.SecurityHandler;
             if (handler != null)
             {
                 // PassThroughSecurityHandler is the no-encryption handler used for writing elsewhere, so it
@@ -131,15 +131,15 @@ namespace Mivoza.Pdf.Core
             bool isValid = false;
 
             long position = stream.Position;
-            TemplateScope parser = new TemplateScope(stream);
-            bool found = parser.ViewDisk();
+            PdfDocumentParser parser = new PdfDocumentParser(stream);
+            bool found = parser.TryReadXref();
             if (!found)
             {
-                found = parser.SearchPlugin(position);
+                found = parser.RecoverXref(position);
             }
             if (found)
             {
-                isValid = parser.JoinEmulator(password, passwordType);
+                isValid = parser.CheckPassword(password, passwordType);
             }
             stream.Position = position;
 
@@ -148,16 +148,16 @@ namespace Mivoza.Pdf.Core
 
         public int GetCosObjectCount()
         {
-            return _parser.HideImage.Length;
+            return _parser.XrefEntries.Length;
         }
 
         public PdfCosObject GetCosObjectByNumber(uint objectNumber, bool loadStreamContent = true)
         {
             PdfCosObject cosObject = null;
 
-            if (objectNumber < _parser.HideImage.Length)
+            if (objectNumber < _parser.XrefEntries.Length)
             {
-                PdfXrefEntry entry = _parser.HideImage[(int)objectNumber];
+                PdfXrefEntry entry = _parser.XrefEntries[(int)objectNumber];
                 if (entry != null)
                 {
                     cosObject = entry.ReferencedObject;
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Core
                         // The generation is always 0 here, so only generation-0 objects can be
                         // fetched through this path.
                         PdfCosIndirectReference reference = new PdfCosIndirectReference((int)objectNumber, 0);
-                        cosObject = _parser.AllocateControl(reference, _securityHandler, loadStreamContent, "");
+                        cosObject = _parser.LoadObject(reference, _securityHandler, loadStreamContent, "");
                         entry.ReferencedObject = cosObject;
                     }
                 }
@@ -194,10 +194,10 @@ namespace Mivoza.Pdf.Core
         {
             string metadata = null;
 
-            PdfCosStream metadataStream = _parser.RemoveContext[PdfNames.Metadata] as PdfCosStream;
+            PdfCosStream metadataStream = _parser.Catalog[PdfNames.Metadata] as PdfCosStream;
             if (metadataStream == null)
             {
-                PdfCosIndirectReference reference = _parser.RemoveContext[PdfNames.Metadata] as PdfCosIndirectReference;
+                PdfCosIndirectReference reference = _parser.Catalog[PdfNames.Metadata] as PdfCosIndirectReference;
                 if (reference != null)
                 {
                     metadataStream = GetCosObjectByNumber((uint)reference.ObjectNumber, true) as PdfCosStream;
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfPageContent ExtractPageContent(int pageNumber, PdfVisualRectangle clipRectangle, bool includeAnnotations = false, bool includeFormFields = false)
         {
-            PdfCosDictionary page = _parser.RemoveFile(pageNumber);
+            PdfCosDictionary page = _parser.CopyPage(pageNumber);
 
             if (clipRectangle != null)
             {
@@ -387,12 +387,12 @@ namespace Mivoza.Pdf.Core
 
         public string[] ExtractPageOptionalContentGroupNames(int pageNumber)
         {
-            if (pageNumber < 0 || pageNumber >= _parser.EnableDevice)
+            if (pageNumber < 0 || pageNumber >= _parser.PageCount)
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary[] pages = _parser.SearchWindow(new int[] { pageNumber }, true, false);
+            PdfCosDictionary[] pages = _parser.GetPages(new int[] { pageNumber }, true, false);
             List<string> names = new List<string>();
 
             PdfCosDictionary resources = pages[0][PdfNames.Resources] as PdfCosDictionary;
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Core
         {
             PdfPageOptionalContent optionalContent = null;
 
-            PdfCosDictionary page = _parser.RemoveFile(pageNumber);
+            PdfCosDictionary page = _parser.CopyPage(pageNumber);
             PdfCosArray contents = page[PdfNames.Contents] as PdfCosArray;
             if (contents == null)
             {
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfPage ExtractPage(int pageNumber)
         {
-            if (pageNumber < 0 || pageNumber >= _parser.EnableDevice)
+            if (pageNumber < 0 || pageNumber >= _parser.PageCount)
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
@@ -484,11 +484,11 @@ namespace Mivoza.Pdf.Core
 
         public PdfPage[] ExtractPages(int fromPage, int toPage)
         {
-            if (fromPage < 0 || fromPage >= _parser.EnableDevice)
+            if (fromPage < 0 || fromPage >= _parser.PageCount)
             {
                 throw new ArgumentOutOfRangeException("fromPage");
             }
-            if (toPage < 0 || toPage >= _parser.EnableDevice)
+            if (toPage < 0 || toPage >= _parser.PageCount)
             {
                 throw new ArgumentOutOfRangeException("toPage");
             }
@@ -511,12 +511,12 @@ namespace Mivoza.Pdf.Core
 
         public PdfPageInfo ExtractPageInfo(int pageNumber)
         {
-            if (pageNumber < 0 || pageNumber >= _parser.EnableDevice)
+            if (pageNumber < 0 || pageNumber >= _parser.PageCount)
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
 
-            PdfCosDictionary[] pages = _parser.SearchWindow(new int[] { pageNumber }, false, false);
+            PdfCosDictionary[] pages = _parser.GetPages(new int[] { pageNumber }, false, false);
             PdfPageInfo pageInfo = new PdfPageInfo(pages[0]);
             PdfCosDictionary separationInfo = pages[0]["/SeparationInfo"] as PdfCosDictionary;
             if (separationInfo != null)
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Core
 
         internal PdfPage[] SelectActivity(int[] pageNumbers, bool loadAll)
         {
-            PdfCosDictionary[] pageDictionaries = _parser.SearchWindow(pageNumbers, true, loadAll);
+            PdfCosDictionary[] pageDictionaries = _parser.GetPages(pageNumbers, true, loadAll);
             PdfPage[] pages = new PdfPage[pageNumbers.Length];
             for (int i = 0; i < pages.Length; i++)
             {
@@ -547,8 +547,8 @@ namespace Mivoza.Pdf.Core
                 PdfPage page = new PdfPage(pageDictionary as PdfCosDictionaryContainer, 3, true, true);
                 page.HideOptions();
                 ConvertLinkDestinations(page);
-                page.EditPartition(_parser.DetachMenu);
-                page.NavigateNetwork(_parser.AttachMethod);
+                page.EditPartition(_parser.AcroForm);
+                page.NavigateNetwork(_parser.OptionalContent);
                 pages[i] = page;
             }
             return pages;
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Core
 
                     if (pageObjectNumber != -1L)
                     {
-                        int pageIndex = _parser.NavigateFile(pageObjectNumber);
+                        int pageIndex = _parser.GetPageIndex(pageObjectNumber);
                         // Only page objects found in the page tree are turned into page-number
                         // destinations. Unknown references stay as they are.
                         if (pageIndex >= 0)
@@ -610,7 +610,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfJavaScriptBlockCollection ExtractJavaScriptFragments()
         {
-            _parser.ReduceForm();
+            _parser.LoadJavaScript();
             return new PdfJavaScriptBlockCollection(_catalog);
         }
 
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Core
 
         public PdfNamedDestinationCollection ExtractNamedDestinations(bool enableFastLookup)
         {
-            _parser.ConnectDockingPane();
+            _parser.LoadNamedDestinations();
             PdfNamedDestinationCollection namedDestinations = new PdfNamedDestinationCollection(_catalog, enableFastLookup);
             for (int i = 0; i < namedDestinations.Count; i++)
             {
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
                     if (reference != null)
                     {
-                        int pageIndex = _parser.NavigateFile(reference.ObjectNumber);
+                        int pageIndex = _parser.GetPageIndex(reference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
                             destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
@@ -645,14 +645,14 @@ namespace Mivoza.Pdf.Core
 
         public PdfDocumentFileAttachmentCollection ExtractFileAttachments()
         {
-            _parser.GenerateBuilder(true);
+            _parser.LoadEmbeddedFiles(true);
             return new PdfDocumentFileAttachmentCollection(_catalog);
         }
 
         public PdfOutlineItemCollection ExtractOutlines()
         {
             PdfFixedDocument document = new PdfFixedDocument();
-            PdfCosDictionary outlines = _parser.QuoteReference();
+            PdfCosDictionary outlines = _parser.LoadOutlines();
             if (outlines != null)
             {
                 PdfCosDictionary first = outlines[PdfNames.First] as PdfCosDictionary;
@@ -682,7 +682,7 @@ namespace Mivoza.Pdf.Core
                     PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
                     if (reference != null)
                     {
-                        int pageIndex = _parser.NavigateFile(reference.ObjectNumber);
+                        int pageIndex = _parser.GetPageIndex(reference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
                             destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
@@ -701,7 +701,7 @@ namespace Mivoza.Pdf.Core
                             PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
                             if (reference != null)
                             {
-                                int pageIndex = _parser.NavigateFile(reference.ObjectNumber);
+                                int pageIndex = _parser.GetPageIndex(reference.ObjectNumber);
                                 if (pageIndex >= 0)
                                 {
                                     destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
@@ -739,7 +739,7 @@ namespace Mivoza.Pdf.Core
             get { return _securityHandler; }
         }
 
-        internal TemplateScope SortQueue
+        internal PdfDocumentParser SortQueue
         {
             get { return _parser; }
             set { _parser = value; }
@@ -759,7 +759,7 @@ namespace Mivoza.Pdf.Core
 
         public int PageCount
         {
-            get { return _parser.EnableDevice; }
+            get { return _parser.PageCount; }
         }
 
         internal Random RebuildTextFile()
@@ -818,18 +818,18 @@ namespace Mivoza.Pdf.Core
                 throw new PdfException("Cannot load PDF file.", ex);
             }
 
-            _catalog = _parser.RemoveContext;
-            _documentInfo = _parser.ConnectRegistry;
-            _securityHandler = _parser.ViewDockingPane;
+            _catalog = _parser.Catalog;
+            _documentInfo = _parser.DocumentInfo;
+            _securityHandler = _parser.SecurityHandler;
             _random = RebuildTextFile();
         }
 
         private void LoadFullFile(Stream stream, string password)
         {
             LoadFile(stream, password);
-            _parser.GeneratePartition();
-            _parser.SplitPciture();
-            _parser.InsertProcess();
+            _parser.LoadPages();
+            _parser.LoadAllObjectsRepairingLengths();
+            _parser.ResolveAllReferences();
         }
 
         private void LoadFile(Stream stream, string password)
@@ -837,33 +837,33 @@ namespace Mivoza.Pdf.Core
             // The header search starts at the current position, and a fallback scan begins from
             // the same place if it is not found.
             long position = stream.Position;
-            _parser = new TemplateScope(stream);
-            bool found = _parser.ViewDisk();
+            _parser = new PdfDocumentParser(stream);
+            bool found = _parser.TryReadXref();
             if (!found)
             {
-                found = _parser.SearchPlugin(position);
+                found = _parser.RecoverXref(position);
             }
             if (found)
             {
-                _parser.SortQueue(password);
-                _parser.ExitServer();
-                _parser.RebuildPath();
-                _parser.AttachMemory();
-                _parser.RebuildTextFile();
-                _parser.QuoteOptions();
-                _parser.AttachProject();
+                _parser.InitializeSecurity(password);
+                _parser.LoadCatalog();
+                _parser.LoadDocumentInfo();
+                _parser.LoadAcroForm();
+                _parser.LoadOptionalContent();
+                _parser.LoadPagesRoot();
+                _parser.LoadPageTreeFromCatalog();
             }
         }
 
         private long LoadFileWithFeatures(Stream stream, string password, PdfDocumentFeatures features)
         {
             long position = stream.Position;
-            _parser = new TemplateScope(stream);
+            _parser = new PdfDocumentParser(stream);
             long xrefOffset = 0L;
-            bool found = _parser.ViewDisk();
+            bool found = _parser.TryReadXref();
             if (!found)
             {
-                found = _parser.SearchPlugin(position);
+                found = _parser.RecoverXref(position);
             }
 
             if (found)
@@ -871,83 +871,83 @@ namespace Mivoza.Pdf.Core
                 // The xref offset is returned negated when the parser reports SortGroup. Later
                 // writers test for "< 0" to pick xref-stream handling, and use Math.Abs to get the
                 // real /Prev value.
-                xrefOffset = _parser.NavigateToolbox;
-                if (_parser.SortGroup)
+                xrefOffset = _parser.StartXrefOffset;
+                if (_parser.UsesXrefStreams)
                 {
                     xrefOffset = -xrefOffset;
                 }
 
-                _parser.SortQueue(password);
-                _parser.ExitServer();
-                _parser.RebuildPath();
+                _parser.InitializeSecurity(password);
+                _parser.LoadCatalog();
+                _parser.LoadDocumentInfo();
                 if (features.EnablePages)
                 {
-                    _parser.QuoteOptions();
-                    _parser.GeneratePartition();
+                    _parser.LoadPagesRoot();
+                    _parser.LoadPages();
                 }
 
-                foreach (string key in _parser.RemoveContext.Keys)
+                foreach (string key in _parser.Catalog.Keys)
                 {
                     switch (key)
                     {
                         case "/Pages":
                             if (features.EnablePages)
                             {
-                                _parser.AllocateAssistant(key);
+                                _parser.LoadCatalogEntry(key);
                             }
                             break;
                         case "/Outlines":
                             if (features.EnableDocumentOutline)
                             {
-                                _parser.AllocateAssistant("/Outlines");
+                                _parser.LoadCatalogEntry("/Outlines");
                             }
                             break;
                         case "/AcroForm":
                             if (features.EnableDocumentFormFields)
                             {
-                                _parser.AllocateAssistant("/AcroForm");
+                                _parser.LoadCatalogEntry("/AcroForm");
                             }
                             break;
                         case "/Names":
                             if (features.EnableDocumentJavaScriptBlocks)
                             {
-                                _parser.AllocateAssistant("/JavaScript");
+                                _parser.LoadCatalogEntry("/JavaScript");
                             }
                             if (features.EnableDocumentFileAttachments)
                             {
-                                _parser.AllocateAssistant("/EmbeddedFiles");
+                                _parser.LoadCatalogEntry("/EmbeddedFiles");
                             }
                             if (features.EnableDocumentNamedDestinations)
                             {
-                                _parser.AllocateAssistant("/Dests");
+                                _parser.LoadCatalogEntry("/Dests");
                             }
                             if (features.UpdateAction)
                             {
-                                _parser.AllocateAssistant("/Threads");
+                                _parser.LoadCatalogEntry("/Threads");
                             }
                             break;
                         case "/StructTreeRoot":
                             if (features.SelectActivity)
                             {
-                                _parser.AllocateAssistant("/StructTreeRoot");
+                                _parser.LoadCatalogEntry("/StructTreeRoot");
                             }
                             break;
                         default:
-                            _parser.AllocateAssistant(key);
+                            _parser.LoadCatalogEntry(key);
                             break;
                     }
                 }
 
                 if (features.EnablePages)
                 {
-                    for (int i = 0; i < _parser.EnableDevice; i++)
+                    for (int i = 0; i < _parser.PageCount; i++)
                     {
-                        _parser.ConnectDeployment(i, features.EnablePageAnnotations, features.EnablePageGraphics);
+                        _parser.LoadPage(i, features.EnablePageAnnotations, features.EnablePageGraphics);
                     }
                 }
 
                 // Clears the flag on the catalog after selective loading.
-                _parser.RemoveContext.SortGroup = false;
+                _parser.Catalog.SortGroup = false;
             }
 
             return xrefOffset;

@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Forms
                             var annotsIndirect = dic[Core.PdfNames.Annots] as Core.Cos.PdfCosIndirectReference;
                             if (annotsIndirect != null)
                             {
-                                annots = m_document.ViewDockingPane.SortQueue.AllocateControl(annotsIndirect, m_document.ViewDockingPane.SortQueue.ViewDockingPane, true, "") as Core.Cos.PdfCosArray;
+                                annots = m_document.ViewDockingPane.SortQueue.LoadObject(annotsIndirect, m_document.ViewDockingPane.SortQueue.SecurityHandler, true, "") as Core.Cos.PdfCosArray;
                             }
                         }
                         if (annots != null)

@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.Graphics
             switch (mode)
             {
                 case DataMatrixEncoding.Base256:
-                    editor = new XmlFileStack();
+                    editor = new Base256Encoder();
                     break;
                 case DataMatrixEncoding.Numeric:
                     editor = new DataMatrixNumericEncoder();

@@ -98,10 +98,10 @@ namespace Mivoza.Pdf.Graphics
 					if (_frameIndex<0)
 						_frameIndex=0;
 
-					ToolbarDesigner frame = decoder.OpenEditor[_frameIndex];
+					GifFrame frame = decoder.OpenEditor[_frameIndex];
 
-					int imageWidth=frame.UpdateAction;
-					int imageHeight=frame.SelectActivity ;
+					int imageWidth=frame.Width;
+					int imageHeight=frame.Height ;
 
 					// A zero width or height in the chosen frame throws, so the image stream is
 					// never replaced by an empty frame.
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 
 					// Switching frames swaps the whole image stream, so settings made on the
 					// previous frame's dictionary are not carried over.
-					ImageStream = frame.FreeSelection (false);
+					ImageStream = frame.ConvertToCosImage (false);
 					colorSpace=PdfColorSpace.CreateFromCosColorSpace(ImageStream[PdfNames.ColorSpace]);
 				}
 			}

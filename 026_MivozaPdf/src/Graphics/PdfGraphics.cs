@@ -973,10 +973,10 @@ namespace Mivoza.Pdf.Graphics
 
                 PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
                 if (trueTypeFont != null) {
-                    VectorSettings vectorSettings = font.GenerateBuilder[
-                        PrivateNames.FontProgram] as VectorSettings;
+                    PendingFontProgram vectorSettings = font.GenerateBuilder[
+                        PrivateNames.FontProgram] as PendingFontProgram;
                     if (vectorSettings != null) {
-                        trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
+                        trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
                     }
                 }
 
@@ -986,14 +986,14 @@ namespace Mivoza.Pdf.Graphics
                 // A rendering mode of -1 means it is taken from which of pen and brush are
                 // present.
                 if (renderingMode == -1) {
-                    renderingMode = StubList.JoinResource(pen, brush);
+                    renderingMode = TextLayoutHelper.GetTextRenderingMode(pen, brush);
                 }
 
                 byte[] encodedText =
                     font.GeneratePartition(text, font.UncheckStore);
                 // Alignment is resolved here by moving x and y. The decorations below therefore
                 // start from the adjusted origin.
-                StubList.ListMemory(text, font, horizontalAlign,
+                TextLayoutHelper.AlignAnchor(text, font, horizontalAlign,
                     verticalAlign, ref x, ref y, rotation);
 
                 if (structureElement != null) {
@@ -1090,10 +1090,10 @@ namespace Mivoza.Pdf.Graphics
 
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
             if (trueTypeFont != null) {
-                VectorSettings vectorSettings = appearanceOptions.Font.GenerateBuilder[
-                    PrivateNames.FontProgram] as VectorSettings;
+                PendingFontProgram vectorSettings = appearanceOptions.Font.GenerateBuilder[
+                    PrivateNames.FontProgram] as PendingFontProgram;
                 if (vectorSettings != null) {
-                    trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
+                    trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
                 }
             }
 
@@ -1103,15 +1103,15 @@ namespace Mivoza.Pdf.Graphics
 
             int renderingMode = (int)appearanceOptions.Font.TextRenderingMode;
             if (renderingMode == -1) {
-                renderingMode = StubList.JoinResource(appearanceOptions.Pen,
+                renderingMode = TextLayoutHelper.GetTextRenderingMode(appearanceOptions.Pen,
                     appearanceOptions.Brush);
             }
 
             // The text is split to the box width, and CloneBuilder then trims the lines to what
             // fits and reports how far down the first baseline sits.
-            List<string> lines = StubList.AddDialog(text, appearanceOptions.Font, layoutOptions);
+            List<string> lines = TextLayoutHelper.SplitIntoLines(text, appearanceOptions.Font, layoutOptions);
             double firstLineOffset = 0.0;
-            lines = StubList.CloneBuilder(lines, appearanceOptions, layoutOptions,
+            lines = TextLayoutHelper.FitLinesToHeight(lines, appearanceOptions, layoutOptions,
                 out firstLineOffset);
             // When no line fits, nothing is written, not even structure tags.
             if (lines.Count > 0) {
@@ -1122,7 +1122,7 @@ namespace Mivoza.Pdf.Graphics
                 double startY = layoutOptions.Y;
                 // The start point is the box origin moved down by firstLineOffset through the
                 // rotation.
-                StubList.CloseBitmap(ref startX, ref startY, 0.0,
+                TextLayoutHelper.OffsetAndRotateAnchor(ref startX, ref startY, 0.0,
                     firstLineOffset, layoutOptions.Rotation);
 
                 if (structureElement != null) {
@@ -1592,7 +1592,7 @@ namespace Mivoza.Pdf.Graphics
 
                     renderingMode = (int)textBlock.Font.TextRenderingMode;
                     if (renderingMode == -1) {
-                        renderingMode = StubList.JoinResource(null,
+                        renderingMode = TextLayoutHelper.GetTextRenderingMode(null,
                             textBlock.TextColor);
                     }
 
@@ -1603,10 +1603,10 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont =
                         textBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
-                        VectorSettings vectorSettings = textBlock.Font.GenerateBuilder[
-                            PrivateNames.FontProgram] as VectorSettings;
+                        PendingFontProgram vectorSettings = textBlock.Font.GenerateBuilder[
+                            PrivateNames.FontProgram] as PendingFontProgram;
                         if (vectorSettings != null) {
-                            trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
+                            trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
                         }
                     }
 
@@ -1781,7 +1781,7 @@ namespace Mivoza.Pdf.Graphics
 
                     renderingMode = (int)scriptBlock.Font.TextRenderingMode;
                     if (renderingMode == -1) {
-                        renderingMode = StubList.JoinResource(null,
+                        renderingMode = TextLayoutHelper.GetTextRenderingMode(null,
                             scriptBlock.TextColor);
                     }
 
@@ -1791,10 +1791,10 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont =
                         scriptBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
-                        VectorSettings vectorSettings = scriptBlock.Font.GenerateBuilder[
-                            PrivateNames.FontProgram] as VectorSettings;
+                        PendingFontProgram vectorSettings = scriptBlock.Font.GenerateBuilder[
+                            PrivateNames.FontProgram] as PendingFontProgram;
                         if (vectorSettings != null) {
-                            trueTypeFont.OpenVector = vectorSettings.EnableDevice as OtfFont;
+                            trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
                         }
                     }
 

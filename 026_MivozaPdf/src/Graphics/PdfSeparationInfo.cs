@@ -9,9 +9,9 @@ namespace Mivoza.Pdf.Graphics
 	public class PdfSeparationInfo
 	{
 		private PdfCosDictionary separationInfo;
-		private TemplateScope parser;
+		private PdfDocumentParser parser;
 
-		internal PdfSeparationInfo(PdfCosDictionary separationInfo, TemplateScope parser)
+		internal PdfSeparationInfo(PdfCosDictionary separationInfo, PdfDocumentParser parser)
 		{
 			this.separationInfo = separationInfo;
 			this.parser = parser;

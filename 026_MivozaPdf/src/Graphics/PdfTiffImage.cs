@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			this.stack = new TiffDecoder();
 			this.stack.Initialize(stream);
-			this.frameCount = stack.WorkList.Count;
+			this.frameCount = stack.Frames.Count;
 			// Setting -1 first forces the ActiveFrame setter to convert, since a requested 0 would
 			// otherwise equal the field's initial value and be skipped.
 			this.imageIndex = -1;
@@ -91,11 +91,11 @@ namespace Mivoza.Pdf.Graphics
 					// Out-of-range values are clamped, e.g. 7 in a 3-frame file selects frame 2
 					// and ActiveFrame then returns 2.
 					this.imageIndex = value;
-					if (this.imageIndex > this.stack.WorkList.Count - 1)
-						this.imageIndex = this.stack.WorkList.Count - 1;
+					if (this.imageIndex > this.stack.Frames.Count - 1)
+						this.imageIndex = this.stack.Frames.Count - 1;
 					if (this.imageIndex < 0)
 						this.imageIndex = 0;
-					TiffCodec tiffCodec = this.stack.WorkList[this.imageIndex];
+					TiffFrame tiffCodec = this.stack.Frames[this.imageIndex];
 					if (tiffCodec.TagList.ContainsKey(TiffTags.TIFFTAG_COMPRESSION))
 					{
 						TiffCompression imageCompression = (TiffCompression)(Int32)tiffCodec.TagList[TiffTags.TIFFTAG_COMPRESSION].ValueOrOffset;
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public double SourceXResolution
 		{
-			get { return this.stack.WorkList[this.imageIndex].XResolution; }
+			get { return this.stack.Frames[this.imageIndex].XResolution; }
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public double SourceYResolution
 		{
-			get { return this.stack.WorkList[this.imageIndex].YResolution; }
+			get { return this.stack.Frames[this.imageIndex].YResolution; }
 		}
 
 		internal static bool IsTiffImage(Stream stream)

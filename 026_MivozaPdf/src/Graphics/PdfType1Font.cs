@@ -20,15 +20,15 @@ namespace Mivoza.Pdf.Graphics
         {
 
             this.Size = size;
-            SymbolSettings afmFont = null;
+            Type1FontMetrics afmFont = null;
             if (isAfm)
             {
-                afmFont = TextFileSet.AllocateNode(metricsStream);
+                afmFont = AfmParser.Parse(metricsStream);
             }
             else
             {
-                XmlFileSerializer pfmParser = new XmlFileSerializer("");
-                afmFont = pfmParser.JoinResource(metricsStream);
+                PfmParser pfmParser = new PfmParser("");
+                afmFont = pfmParser.Parse(metricsStream);
             }
 
             this.GenerateBuilder = this.CreateFontDictionary(afmFont, embed ? fontStream : null);
@@ -120,20 +120,20 @@ namespace Mivoza.Pdf.Graphics
 
         #region Internal Properties and Methods
 
-        private PdfCosDictionaryContainer CreateFontDictionary(SymbolSettings fontMetrics, Stream type1Font)
+        private PdfCosDictionaryContainer CreateFontDictionary(Type1FontMetrics fontMetrics, Stream type1Font)
         {
 
             this.afmWidthTable = new double[256];
             //cache character widths for GetCharWidth method
             for (int i = 0; i < 256; i++)
             {
-                if (fontMetrics.OpenVector.ContainsKey(i))
+                if (fontMetrics.CharWidths.ContainsKey(i))
                 {
-                    this.afmWidthTable[i] = fontMetrics.OpenVector[i];
+                    this.afmWidthTable[i] = fontMetrics.CharWidths[i];
                 }
                 else
                 {
-                    this.afmWidthTable[i] = fontMetrics.RemoveFile;
+                    this.afmWidthTable[i] = fontMetrics.SpaceWidth;
                 }
             }
 
@@ -142,16 +142,16 @@ namespace Mivoza.Pdf.Graphics
 
             fontDescriptorDictionary[PdfNames.Type] = PdfNames.FontDescriptor;
 
-            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.RebuildPath));
+            fontDescriptorDictionary[PdfNames.FontName] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.FontName));
 
-            fontDescriptorDictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.ReduceForm);
-            fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.ConnectDockingPane);
-            fontDescriptorDictionary[PdfNames.Descent] = new PdfCosNumber(fontMetrics.ConnectDeployment);
-            fontDescriptorDictionary[PdfNames.ItalicAngle] = new PdfCosNumber(fontMetrics.AllocateDockingPane);
-            fontDescriptorDictionary[PdfNames.StemV] = new PdfCosNumber(fontMetrics.AllocateView);
+            fontDescriptorDictionary[PdfNames.CapHeight] = new PdfCosNumber(fontMetrics.CapHeight);
+            fontDescriptorDictionary[PdfNames.Ascent] = new PdfCosNumber(fontMetrics.Ascender);
+            fontDescriptorDictionary[PdfNames.Descent] = new PdfCosNumber(fontMetrics.Descender);
+            fontDescriptorDictionary[PdfNames.ItalicAngle] = new PdfCosNumber(fontMetrics.ItalicAngle);
+            fontDescriptorDictionary[PdfNames.StemV] = new PdfCosNumber(fontMetrics.StdVW);
 
-            fontDescriptorDictionary[PdfNames.FontBBox] = new PdfCosArray(fontMetrics.SplitPciture);
-            fontDescriptorDictionary[PdfNames.Flags] = new PdfCosNumber(fontMetrics.FindPage);
+            fontDescriptorDictionary[PdfNames.FontBBox] = new PdfCosArray(fontMetrics.FontBBox);
+            fontDescriptorDictionary[PdfNames.Flags] = new PdfCosNumber(fontMetrics.Flags);
 
             //Create embedded Font object with actual metrics
             if (type1Font != null)
@@ -174,8 +174,8 @@ namespace Mivoza.Pdf.Graphics
 
             mainFontDictionary[PdfNames.Type] = PdfNames.Font;
             mainFontDictionary[PdfNames.Subtype] = PdfNames.Type1;
-            mainFontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.RebuildPath));
-            mainFontDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.RebuildPath));
+            mainFontDictionary[PdfNames.BaseFont] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.FontName));
+            mainFontDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(fontMetrics.FontName));
             mainFontDictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
 
             mainFontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);

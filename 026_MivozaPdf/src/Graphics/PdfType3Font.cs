@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
                     if (trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x434F4C52) &&
                         trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x4350414C))
                     {
-                        SymbolFactory colorPalettes = trueTypeFont.OpenVector.RebuildTextFile[0x4350414C] as SymbolFactory;
+                        ColorPaletteTable colorPalettes = trueTypeFont.OpenVector.RebuildTextFile[0x4350414C] as ColorPaletteTable;
                         OtfColrTable colorLayers = trueTypeFont.OpenVector.RebuildTextFile[0x434F4C52] as OtfColrTable;
                         ColrBaseGlyphRecord glyphLayers;
                         if (colorLayers.BaseGlyphRecords.TryGetValue((ushort)glyphIndex, out glyphLayers))
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Graphics
                                 {
                                     // A palette index beyond the palette falls back to 0xFF,
                                     // opaque black.
-                                    uint color = layer.PaletteIndex < colorPalettes.FormatToolbox.Length ? colorPalettes.FormatToolbox[layer.PaletteIndex] : 0xFF;
+                                    uint color = layer.PaletteIndex < colorPalettes.ColorRecords.Length ? colorPalettes.ColorRecords[layer.PaletteIndex] : 0xFF;
                                     // Palette entries are unpacked with alpha in the low byte and
                                     // red in the high byte, e.g. 0xFF0000FF is opaque red.
                                     int alpha = (int)color & 0xFF;

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 			this.stack.Initialize(stream, 0, false, true);
 			// Frame count is captured once at construction; the frame cannot be changed afterwards
 			// because SetImageIndex is private.
-			currentFrameCount = stack.WorkList.Count;
+			currentFrameCount = stack.Frames.Count;
 			SetImageIndex(imageIndex, disposeStream);
 		}
 
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Uses the clamped index, so this never reads past the work list once construction
 			// succeeded.
-			get { return this.stack.WorkList[this.currentImageIndex].XResolution; }
+			get { return this.stack.Frames[this.currentImageIndex].XResolution; }
 		}
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public double SourceYResolution
 		{
-			get { return this.stack.WorkList[this.currentImageIndex].YResolution; }
+			get { return this.stack.Frames[this.currentImageIndex].YResolution; }
 		}
 
 		/// <summary>
@@ -135,12 +135,12 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		private void SetImageIndex(int imageIndex, bool disposeStream)
 		{
-			if (imageIndex > this.stack.WorkList.Count - 1)
-				imageIndex = this.stack.WorkList.Count - 1;
+			if (imageIndex > this.stack.Frames.Count - 1)
+				imageIndex = this.stack.Frames.Count - 1;
 			if (imageIndex < 0)
 				imageIndex = 0;
 			this.currentImageIndex = imageIndex;
-			TiffCodec tiffCodec = this.stack.WorkList[imageIndex];
+			TiffFrame tiffCodec = this.stack.Frames[imageIndex];
 			// JPEG, JPEG2 and PackBits frames are refused before any conversion; a frame with no
 			// compression tag passes.
 			if (tiffCodec.TagList.ContainsKey(TiffTags.TIFFTAG_COMPRESSION))

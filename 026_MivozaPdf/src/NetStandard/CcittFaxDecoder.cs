@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.NetStandard
             int height = rows > 0 ? rows : int.MaxValue / 2;
             List<byte[]> strips = new List<byte[]>();
             strips.Add(data.ToArray());
-            Toolbox decoder = new Toolbox(compression, columns, height, height, strips, 1);
+            TiffFaxDecoder decoder = new TiffFaxDecoder(compression, columns, height, height, strips, 1);
             PdfBlockStream decoded;
             try
             {
-                decoded = decoder.NavigateAssembly();
+                decoded = decoder.Decode();
             }
             catch (TiffDecodeException)
             {

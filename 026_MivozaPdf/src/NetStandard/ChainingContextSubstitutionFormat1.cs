@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			List<ushort> glyphs = new List<ushort>((int)address.Length);
 			for (int i = 0; i < (int)address.Length; i++)
@@ -105,12 +105,12 @@ namespace Mivoza.Pdf.NetStandard
 
 		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
 		{
-			System.Collections.ICollection lookups = this.OwnerTable.FreeDialog.Lookups as System.Collections.ICollection;
+			System.Collections.ICollection lookups = this.OwnerTable.LookupList.Lookups as System.Collections.ICollection;
 			if (lookups != null && lookupIndex >= lookups.Count)
 			{
 				return glyph;
 			}
-			OtfSubstitutionLookup lookup = this.OwnerTable.FreeDialog.Lookups[lookupIndex] as OtfSubstitutionLookup;
+			OtfSubstitutionLookup lookup = this.OwnerTable.LookupList.Lookups[lookupIndex] as OtfSubstitutionLookup;
 			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
 		}
 

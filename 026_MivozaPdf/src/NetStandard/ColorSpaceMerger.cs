@@ -15,20 +15,20 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static void MergeColorSpaces(TemplateScope address)
+        internal static void MergeColorSpaces(PdfDocumentParser address)
         {
             // Names are generated as "Cs" plus the count only to keep the keys unique. Matching
             // scans every stored value, so the work is quadratic in the number of distinct colour
             // spaces.
             var previousAddress = new Dictionary<string, PdfCosObject>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.RemoveContext[PdfNames.Pages] as PdfCosDictionary;
-            address.InsertComponent.Clear();
-            address.AllocateDockingPane(baseObject);
+            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            address.Pages.Clear();
+            address.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.InsertComponent.Count)
+            while (num < address.Pages.Count)
             {
-                var dictionary = address.InsertComponent[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResources(dictionary, previousAddress, outputMap);

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			List<ushort> data = new List<ushort>(address.Length);
 
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 									}
 
 									ushort changeDomain = sequence[completeFlag];
-									var lookups = OwnerTable.FreeDialog.Lookups;
+									var lookups = OwnerTable.LookupList.Lookups;
 									OtfSubstitutionLookup lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as OtfSubstitutionLookup : null;
 									if (lookup != null)
 									{

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			List<ushort> data = new List<ushort>(address.Length);
 
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						ushort itemsDomain = matched[glyphIndex];
 
-						var lookups = OwnerTable.FreeDialog.Lookups;
+						var lookups = OwnerTable.LookupList.Lookups;
 						OtfSubstitutionLookup lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as OtfSubstitutionLookup : null;
 						if (lookup != null)
 						{

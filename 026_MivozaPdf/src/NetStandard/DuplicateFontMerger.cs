@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Rebuilds the InsertComponent page list from the Pages root before scanning, so the scan
         /// always sees the current page tree rather than a stale list.
         /// </summary>
-        internal static void MergeFonts(TemplateScope address)
+        internal static void MergeFonts(PdfDocumentParser address)
         {
             // Keyed by BaseFont name, so only the first font seen under each name is ever a merge
             // target; a later font with the same name that fails the comparison is left in place
@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.NetStandard
             // Shared across all pages so a form XObject used on many pages has its resources
             // scanned only once, and form cycles cannot recurse forever.
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.RemoveContext[PdfNames.Pages] as PdfCosDictionary;
-            address.InsertComponent.Clear();
-            address.AllocateDockingPane(baseObject);
+            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            address.Pages.Clear();
+            address.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.InsertComponent.Count)
+            while (num < address.Pages.Count)
             {
-                var dictionary = address.InsertComponent[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResourceFonts(dictionary, previousAddress, outputMap);

@@ -15,20 +15,20 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static void Merge(TemplateScope address)
+        internal static void Merge(PdfDocumentParser address)
         {
             // Names are generated as "Gs" plus the count for uniqueness only. Lookup is a linear
             // scan with IsLogicalMatch, so the cost is quadratic in the number of distinct states.
             var previousAddress = new Dictionary<string, PdfCosObject>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.RemoveContext[PdfNames.Pages] as PdfCosDictionary;
+            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
             // Rebuilds the page list from the Pages root before scanning.
-            address.InsertComponent.Clear();
-            address.AllocateDockingPane(baseObject);
+            address.Pages.Clear();
+            address.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.InsertComponent.Count)
+            while (num < address.Pages.Count)
             {
-                var dictionary = address.InsertComponent[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResources(dictionary, previousAddress, outputMap);

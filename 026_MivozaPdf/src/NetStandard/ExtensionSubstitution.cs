@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class ExtensionSubstitution : ViewStream
+	internal class ExtensionSubstitution : LookupSubtable
 	{
 		public ExtensionSubstitution()
 		{
@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		/// <param name="address">поток</param>
 		/// <param name="outputMap">выходной параметр - формат таблицы - тип поиска</param>
-		internal static ViewStream Read(Stream address, VectorToken previousAddress, out ushort outputMap)
+		internal static LookupSubtable Read(Stream address, GsubTable previousAddress, out ushort outputMap)
 		{
 			long previousAddress2 = address.Position;
 

@@ -251,17 +251,17 @@ namespace Mivoza.Pdf.NetStandard
         {
             long initialPosition = stream.Position;
 
-            TemplateScope pdfFileScanner = new TemplateScope(stream);
+            PdfDocumentParser pdfFileScanner = new PdfDocumentParser(stream);
 
-            pdfFileScanner.SearchPlugin(initialPosition);
+            pdfFileScanner.RecoverXref(initialPosition);
 
-            pdfFileScanner.QuoteBitmap();
+            pdfFileScanner.LoadAllObjects();
 
-            pdfFileScanner.InsertProcess();
+            pdfFileScanner.ResolveAllReferences();
 
-            pdfFileScanner.EnableBookmark();
+            pdfFileScanner.ReloadCatalog();
 
-            PdfCosDictionary formDictionary = pdfFileScanner.RemoveContext[PdfNames.FDF] as PdfCosDictionary;
+            PdfCosDictionary formDictionary = pdfFileScanner.Catalog[PdfNames.FDF] as PdfCosDictionary;
 
             if (formDictionary != null)
             {

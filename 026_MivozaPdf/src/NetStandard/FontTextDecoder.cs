@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.NetStandard
 
 							if (registry + "-" + ordering == "Adobe-Japan1")
 							{
-								encoding = VectorEventArgs.RebuildPath;
+								encoding = Japan1CMapEncoding.Instance;
 							}
 						}
 					}
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
 			int readedBytes = 0;
 			int numCount = 0;
 
-			ToolboxSet actions = new ToolboxSet(stream);
+			PdfCosParser actions = new PdfCosParser(stream);
 			while (!endOfStream)
 			{
 				PdfTokenType tokenType;

@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.NetStandard
             if ((String.IsNullOrEmpty(previousAddress) == false))
             {
 
-                int fontType = StubList.AllocateNode(previousAddress);
+                int fontType = TextLayoutHelper.GetScriptKind(previousAddress);
 
                 switch (fontType)
                 {

@@ -8,13 +8,13 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class IndexSubtable : OtfTable
     {
-        protected TextFileCollection header;
+        protected MappingFormatHeader header;
 
         internal IndexSubtable()
         {
         }
 
-        internal TextFileCollection Header => header;
+        internal MappingFormatHeader Header => header;
 
         internal static IndexSubtable Read(
           System.IO.Stream address,
@@ -24,8 +24,8 @@ namespace Mivoza.Pdf.NetStandard
             // mapping.
             IndexSubtable resourceResolver = null;
             // Zero skips the length check here, because the header length is fixed.
-            var instance = TextFileCollection.InsertServer(address, 0U);
-            switch (instance.AddDatabase)
+            var instance = MappingFormatHeader.Read(address, 0U);
+            switch (instance.Format)
             {
                 case 1:
                     resourceResolver = IndexSubtableFormat1.Read(address, previousAddress);

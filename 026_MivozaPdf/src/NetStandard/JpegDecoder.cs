@@ -1735,7 +1735,7 @@ namespace Mivoza.Pdf.NetStandard
 			TiffDecoder actionStack = new TiffDecoder();
 			actionStack.Initialize(memoryStream, position, false, false);
 			TiffDirectoryEntry result = null;
-			if (actionStack.WorkList[0].TagList.TryGetValue(StubInvoker.nextGenerator, out result))
+			if (actionStack.Frames[0].TagList.TryGetValue(TiffTag.Orientation, out result))
 			{
 				orientation = (int)result.ValueOrOffset;
 			}

@@ -290,7 +290,7 @@ namespace Mivoza.Pdf.NetStandard
     {
         protected ushort format;
         protected CoverageTable coverage;
-        protected ViewEventArgs[] entryExitAnchors;
+        protected AnchorTable[] entryExitAnchors;
 
         public CursivePositioning()
         {}
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.NetStandard
             lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
             ushort entryExitCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.entryExitAnchors = new ViewEventArgs[entryExitCount * 2];
+            lookup.entryExitAnchors = new AnchorTable[entryExitCount * 2];
             ushort[] anchorOffsets = new ushort[entryExitCount * 2];
             OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (anchorOffsets[i] != 0)
                 {
                     address.Seek(start + anchorOffsets[i], SeekOrigin.Begin);
-                    lookup.entryExitAnchors[i] = ViewEventArgs.InsertServer(address);
+                    lookup.entryExitAnchors[i] = AnchorTable.Read(address);
                 }
             }
 
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.NetStandard
             return "Cursive attachment lookup - format 1";
         }
     }
-    internal class ExtensionPositioning : ViewStream
+    internal class ExtensionPositioning : LookupSubtable
     {
         public ExtensionPositioning()
         {}
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.NetStandard
     internal class MarkRecord : OtfTable
     {
         private ushort markClass;
-        private ViewEventArgs markAnchor;
+        private AnchorTable markAnchor;
 
         public MarkRecord()
         {}
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 long position = address.Position;
                 address.Seek(previousAddress + anchorOffset, SeekOrigin.Begin);
-                record.markAnchor = ViewEventArgs.InsertServer(address);
+                record.markAnchor = AnchorTable.Read(address);
                 address.Position = position;
             }
 
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.NetStandard
         private CoverageTable markCoverage;
         private CoverageTable baseCoverage;
         private MarkRecord[] markArray;
-        private ViewEventArgs[][] baseAnchors;
+        private AnchorTable[][] baseAnchors;
 
         public MarkToBasePositioning()
         {}
@@ -571,16 +571,16 @@ namespace Mivoza.Pdf.NetStandard
                 ushort baseCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[baseCount * classCount];
                 OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
-                lookup.baseAnchors = new ViewEventArgs[baseCount][];
+                lookup.baseAnchors = new AnchorTable[baseCount][];
                 for (int i = 0; i < baseCount; i++)
                 {
-                    lookup.baseAnchors[i] = new ViewEventArgs[classCount];
+                    lookup.baseAnchors[i] = new AnchorTable[classCount];
                     for (int j = 0; j < classCount; j++)
                     {
                         if (anchorOffsets[i * classCount + j] != 0)
                         {
                             address.Seek(start + baseArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
-                            lookup.baseAnchors[i][j] = ViewEventArgs.InsertServer(address);
+                            lookup.baseAnchors[i][j] = AnchorTable.Read(address);
                         }
                     }
                 }
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.NetStandard
         private CoverageTable markCoverage;
         private CoverageTable ligatureCoverage;
         private MarkRecord[] markArray;
-        private ViewEventArgs[][][] ligatureAnchors;
+        private AnchorTable[][][] ligatureAnchors;
 
         public MarkToLigaturePositioning()
         {}
@@ -651,23 +651,23 @@ namespace Mivoza.Pdf.NetStandard
                 ushort ligatureCount = OtfTable.PublishDevice(address, ref lookup.isValid);
                 ushort[] ligatureOffsets = new ushort[ligatureCount];
                 OtfTable.DisposeMethod(address, ligatureOffsets, ref lookup.isValid);
-                lookup.ligatureAnchors = new ViewEventArgs[ligatureCount][][];
+                lookup.ligatureAnchors = new AnchorTable[ligatureCount][][];
                 for (int i = 0; i < ligatureCount; i++)
                 {
                     address.Seek(start + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
                     ushort componentCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-                    lookup.ligatureAnchors[i] = new ViewEventArgs[componentCount][];
+                    lookup.ligatureAnchors[i] = new AnchorTable[componentCount][];
                     ushort[] anchorOffsets = new ushort[componentCount * classCount];
                     OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
                     for (int j = 0; j < componentCount; j++)
                     {
-                        lookup.ligatureAnchors[i][j] = new ViewEventArgs[classCount];
+                        lookup.ligatureAnchors[i][j] = new AnchorTable[classCount];
                         for (int k = 0; k < classCount; k++)
                         {
                             if (anchorOffsets[j * classCount + k] != 0)
                             {
                                 address.Seek(start + ligatureArrayOffset + ligatureOffsets[i] + anchorOffsets[j * classCount + k], SeekOrigin.Begin);
-                                lookup.ligatureAnchors[i][j][k] = ViewEventArgs.InsertServer(address);
+                                lookup.ligatureAnchors[i][j][k] = AnchorTable.Read(address);
                             }
                         }
                     }
@@ -688,7 +688,7 @@ namespace Mivoza.Pdf.NetStandard
         private CoverageTable mark1Coverage;
         private CoverageTable mark2Coverage;
         private MarkRecord[] mark1Array;
-        private ViewEventArgs[][] mark2Anchors;
+        private AnchorTable[][] mark2Anchors;
 
         public MarkToMarkPositioning()
         {}
@@ -739,16 +739,16 @@ namespace Mivoza.Pdf.NetStandard
                 ushort mark2Count = OtfTable.PublishDevice(address, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[mark2Count * classCount];
                 OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
-                lookup.mark2Anchors = new ViewEventArgs[mark2Count][];
+                lookup.mark2Anchors = new AnchorTable[mark2Count][];
                 for (int i = 0; i < mark2Count; i++)
                 {
-                    lookup.mark2Anchors[i] = new ViewEventArgs[classCount];
+                    lookup.mark2Anchors[i] = new AnchorTable[classCount];
                     for (int j = 0; j < classCount; j++)
                     {
                         if (anchorOffsets[i * classCount + j] != 0)
                         {
                             address.Seek(start + mark2ArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
-                            lookup.mark2Anchors[i][j] = ViewEventArgs.InsertServer(address);
+                            lookup.mark2Anchors[i][j] = AnchorTable.Read(address);
                         }
                     }
                 }

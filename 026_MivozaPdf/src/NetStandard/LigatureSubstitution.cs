@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class LigatureSubstitution : ViewStream
+	internal class LigatureSubstitution : LookupSubtable
 	{
 		private ushort format = 0;						//версия
 		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			List<ushort> data = new List<ushort>();
 			if (coverage != null)

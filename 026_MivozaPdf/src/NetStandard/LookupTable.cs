@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.NetStandard
 	internal class LookupTable : OtfTable
 	{
 		protected ushort lookupType = 0;				//lookup-type
-		protected WindowEventArgs lookupFlags = 0;					//lookup-флаги
+		protected LookupFlags lookupFlags = 0;					//lookup-флаги
 		protected ushort subtableCount = 0;					//число последовательностей таблиц
 		protected ushort[] subtableOffsets = null;			//смещения к подтаблицам отношения от начала поиска (для данного типа)
 		protected ushort markFilteringSet = 0;					//если присутствует (если установлен MarkFilteringSet) - подтаблица условий применения
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal WindowEventArgs LookupFlags
+		internal LookupFlags LookupFlags
 		{
 			get
 			{
@@ -78,13 +78,13 @@ namespace Mivoza.Pdf.NetStandard
 		internal static void ReadHeader(LookupTable address, Stream previousAddress)
 		{
 			address.lookupType = OtfTable.PublishDevice(previousAddress, ref address.isValid);
-			address.lookupFlags = (WindowEventArgs)OtfTable.PublishDevice(previousAddress, ref address.isValid);
+			address.lookupFlags = (LookupFlags)OtfTable.PublishDevice(previousAddress, ref address.isValid);
 			address.subtableCount = OtfTable.PublishDevice(previousAddress, ref address.isValid);
 			address.subtableOffsets = new ushort[address.subtableCount];
 			OtfTable.DisposeMethod(previousAddress, address.subtableOffsets, ref address.isValid);
 
 			//если присутствует подтаблица последовательностей таблиц - применяется только к заданным GlyphId (установлен флаг и не найден - значит игнорально)
-			if ((address.LookupFlags & WindowEventArgs.variableEnabled) == WindowEventArgs.variableEnabled)
+			if ((address.LookupFlags & LookupFlags.UseMarkFilteringSet) == LookupFlags.UseMarkFilteringSet)
 			{
 				address.markFilteringSet = OtfTable.PublishDevice(previousAddress, ref address.isValid);
 			}

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OtfAlternateSubstitution : ViewStream
+	internal class OtfAlternateSubstitution : LookupSubtable
 	{
 		private ushort format;
 
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			List<ushort> glyphs = new List<ushort>((int)address.Length);
 			if (this.coverage != null)

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Array of segment maps.
         /// </summary>
-        private StreamType[] segmentMaps;
+        private AxisSegmentMap[] segmentMaps;
 
         internal OtfAvarTable()
         {
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Gets or sets array of segment maps.
         /// </summary>
-        internal StreamType[] SegmentMaps
+        internal AxisSegmentMap[] SegmentMaps
         {
             get
             {
@@ -128,10 +128,10 @@ namespace Mivoza.Pdf.NetStandard
             BitmapEventArgs.reserved = OtfTable.PublishDevice(stream, ref BitmapEventArgs.isValid);
             BitmapEventArgs.segmentMapCount = OtfTable.PublishDevice(stream, ref BitmapEventArgs.isValid);
 
-            BitmapEventArgs.segmentMaps = new StreamType[BitmapEventArgs.segmentMapCount];
+            BitmapEventArgs.segmentMaps = new AxisSegmentMap[BitmapEventArgs.segmentMapCount];
             for (int i = 0; i < BitmapEventArgs.segmentMapCount; i++)
             {
-                BitmapEventArgs.segmentMaps[i] = StreamType.InsertServer(stream, 0);
+                BitmapEventArgs.segmentMaps[i] = AxisSegmentMap.Read(stream, 0);
             }
 
             return BitmapEventArgs;

@@ -3,11 +3,11 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OtfChainingContextSubstitution : ViewStream
+	internal class OtfChainingContextSubstitution : LookupSubtable
 	{
 		protected ushort subtableFormat;
 
-		private VectorToken ownerTable;
+		private GsubTable ownerTable;
 
 		public OtfChainingContextSubstitution()
 		{
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal VectorToken OwnerTable
+		internal GsubTable OwnerTable
 		{
 			get
 			{
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			return null;
 		}
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 			return "Chaining context lookup";
 		}
 
-		internal static OtfChainingContextSubstitution Read(Stream address, VectorToken previousAddress)
+		internal static OtfChainingContextSubstitution Read(Stream address, GsubTable previousAddress)
 		{
 			long position = address.Position;
 			OtfChainingContextSubstitution bitmapList = null;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (format == 2)
 				{
-					bitmapList = ViewFactory.GeneratePage(address);
+					bitmapList = ChainingContextSubstitutionFormat2.Read(address);
 				}
 				if (format == 3)
 				{

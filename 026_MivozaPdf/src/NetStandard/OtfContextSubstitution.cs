@@ -3,11 +3,11 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OtfContextSubstitution : ViewStream
+	internal class OtfContextSubstitution : LookupSubtable
 	{
 		protected ushort subtableFormat;
 
-		private VectorToken ownerTable;
+		private GsubTable ownerTable;
 
 		public OtfContextSubstitution()
 		{
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal VectorToken OwnerTable
+		internal GsubTable OwnerTable
 		{
 			get
 			{
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			return null;
 		}
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 			return "Context lookup";
 		}
 
-		internal static OtfContextSubstitution Read(Stream address, VectorToken previousAddress)
+		internal static OtfContextSubstitution Read(Stream address, GsubTable previousAddress)
 		{
 			long position = address.Position;
 			OtfContextSubstitution activatorQueue = null;

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		private OtfFeatureTag featureTag;
 		private ushort featureOffset = 0;														//смещение относительно начала таблицы
-		private TreeNodeScope feature = null;											//информация о слое
+		private FeatureTable feature = null;											//информация о слое
 
 		internal OtfFeatureRecord()
 		{
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal TreeNodeScope Feature
+		internal FeatureTable Feature
 		{
 			get
 			{
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.NetStandard
 				//переход на позиуию таблицы positions in a secondary structure
 				long outputAddress = address.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
 
-				sender.feature = TreeNodeScope.InsertServer(address, 0);
+				sender.feature = FeatureTable.Read(address, 0);
 				//возврат на позицию выполнения
 				address.Position = currentAddress;
 

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static OtfLookupList Read(Stream address, int previousAddress, VectorToken outputMap, OtfGsubTable containerSet)
+		internal static OtfLookupList Read(Stream address, int previousAddress, GsubTable outputMap, OtfGsubTable containerSet)
 		{
 			long previousAddress2 = address.Position;
 

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OtfMultipleSubstitution : ViewStream
+	internal class OtfMultipleSubstitution : LookupSubtable
 	{
 		private ushort format = 0;						//версия
 		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			if (coverage != null)
 			{

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		private UInt16 format;
 		private UInt16 count;
 		private UInt16 stringOffset;
-		private ToolbarStack[] nameRecords;
+		private NameRecord[] nameRecords;
 
 		#endregion
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal UInt16 Format { get { return this.format; } set { this.format = value; } }
 		internal UInt16 Count { get { return this.count; } set { this.count = value; } }
 		internal UInt16 StringOffset { get { return this.stringOffset; } set { this.stringOffset = value; } }
-		internal ToolbarStack[] NameRecords { get { return this.nameRecords; } set { this.nameRecords = value; } }
+		internal NameRecord[] NameRecords { get { return this.nameRecords; } set { this.nameRecords = value; } }
 
 		internal static OtfNameTable Read(Stream address, uint previousAddress)
 		{
@@ -47,17 +47,17 @@ namespace Mivoza.Pdf.NetStandard
 			d.count = OtfTable.PublishDevice(address, ref d.isValid);
 			d.stringOffset = OtfTable.PublishDevice(address, ref d.isValid);
 
-			d.nameRecords = new ToolbarStack[d.count];
+			d.nameRecords = new NameRecord[d.count];
 			for (int i = 0; i < d.count; i++)
 			{
-				d.nameRecords[i] = ToolbarStack.InsertServer(address, 0);
+				d.nameRecords[i] = NameRecord.Read(address, 0);
 			}
 			for (int i = 0; i < d.count; i++)
 			{
-				int a = d.nameRecords[i].InsertSolution;
-				UInt16 b = d.nameRecords[i].ChangeAssembly;
-				int c = d.nameRecords[i].EditTextFile;
-				int f = d.nameRecords[i].RegisterAddin;
+				int a = d.nameRecords[i].PlatformId;
+				UInt16 b = d.nameRecords[i].NameId;
+				int c = d.nameRecords[i].Length;
+				int f = d.nameRecords[i].Offset;
 				address.Seek(y + d.stringOffset + f, SeekOrigin.Begin);
 				byte[] g = new byte[c];
 				int e = address.Read(g, 0, c);

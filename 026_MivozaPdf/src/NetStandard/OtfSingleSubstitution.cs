@@ -4,7 +4,7 @@ using Mivoza.Pdf.Graphics.Fonts.Otf;
 
 namespace Mivoza.Pdf.NetStandard
 {
-	internal class OtfSingleSubstitution : ViewStream
+	internal class OtfSingleSubstitution : LookupSubtable
 	{
 		private ushort format = 0;						//версия
 		private ushort coverageOffset = 0;					//смещение покрытия (относительное значение)
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override int DisposeBookmark(int address)
+		internal override int ApplyToGlyph(int address)
 		{
 			int data = address;
 
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.NetStandard
 			return data;
 		}
 
-		internal override ushort[] CloneDevice(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
 			for (int i = 0; i < address.Length; i++)
 			{
-				address[i] = (ushort)(DisposeBookmark(address[i]));
+				address[i] = (ushort)(ApplyToGlyph(address[i]));
 			}
 
 			return address;

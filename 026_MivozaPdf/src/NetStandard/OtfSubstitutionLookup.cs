@@ -5,13 +5,13 @@ namespace Mivoza.Pdf.NetStandard
 {
 	internal class OtfSubstitutionLookup : LookupTable
 	{
-		private ViewStream[] subtables = null;							//подтаблицы в каждом формате
+		private LookupSubtable[] subtables = null;							//подтаблицы в каждом формате
 
 		internal OtfSubstitutionLookup()
 		{
 		}
 
-		internal ViewStream[] Subtables
+		internal LookupSubtable[] Subtables
 		{
 			get
 			{
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		/// <param name="address">начало отсчета структур</param>
 		/// <param name="previousAddress">ожидаемая длина данных (при значении больше 0 - проверка по длине потока)</param>
-		internal static OtfSubstitutionLookup Read(Stream address, int previousAddress, VectorToken outputMap)
+		internal static OtfSubstitutionLookup Read(Stream address, int previousAddress, GsubTable outputMap)
 		{
 			long previousAddress2 = address.Position;
 
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 			//lookupType
 			LookupTable.ReadHeader(sender, address);
 
-			sender.subtables = new ViewStream[sender.subtableOffsets.Length];
+			sender.subtables = new LookupSubtable[sender.subtableOffsets.Length];
 
 			for (int i = 0; i < sender.subtableOffsets.Length; i++)
 			{
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (subtables[i] != null)
 				{
-					outputAddress = subtables[i].DisposeBookmark(outputAddress);
+					outputAddress = subtables[i].ApplyToGlyph(outputAddress);
 				}
 			}
 			return outputAddress;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (subtables[i] != null)
 				{
-					outputAddress = subtables[i].CloneDevice(outputAddress);
+					outputAddress = subtables[i].ApplyToGlyphs(outputAddress);
 				}
 			}
 			return outputAddress;

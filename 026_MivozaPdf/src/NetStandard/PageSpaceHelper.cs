@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosDictionary fontDictionary = font[name] as PdfCosDictionary;
 					if (fontDictionary != null)
 					{
-						VectorSettings settings = fontDictionary[PrivateNames.FontProgram] as VectorSettings;
+						PendingFontProgram settings = fontDictionary[PrivateNames.FontProgram] as PendingFontProgram;
 						if (settings != null)
 						{
 							PdfCosNumber number = fontDictionary[PrivateNames.SaveId] as PdfCosNumber;
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.NetStandard
 								continue;
 							}
 
-							OtfFont otfFont = settings.EnableDevice as OtfFont;
+							OtfFont otfFont = settings.FontProgram as OtfFont;
 
 							// Identity-H fonts get a ToUnicode map so their text can be extracted.
 							if (fontDictionary.AllocateControl("/Encoding", "") == "/Identity-H")

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 				address.Seek(-2, SeekOrigin.Current);
 				if (format == 1)
 				{
-					iconLoader = SymbolManager.InsertStream(address);
+					iconLoader = SinglePositioningFormat1.Read(address);
 				}
 				if (format == 2)
 				{

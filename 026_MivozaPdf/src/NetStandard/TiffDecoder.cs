@@ -6,17 +6,17 @@ namespace Mivoza.Pdf.NetStandard
 {
     internal class TiffDecoder
     {
-		List<TiffCodec> address;
+		List<TiffFrame> frames;
         internal TiffDecoder()
         {
-			address = new List<TiffCodec>();
+			frames = new List<TiffFrame>();
         }
 
-        internal List<TiffCodec> WorkList
+        internal List<TiffFrame> Frames
         {
             get
             {
-                return address;
+                return frames;
             }
         }
 
@@ -54,12 +54,12 @@ namespace Mivoza.Pdf.NetStandard
                 short entriesCount = bitmapProvider.ReadInt16();
                 if (entriesCount < 0) break;
 
-                TiffCodec entryReader = new TiffCodec(bitmapProvider, !outputMap);
-                this.address.Add(entryReader);
+                TiffFrame entryReader = new TiffFrame(bitmapProvider, !outputMap);
+                this.frames.Add(entryReader);
 
                 while (entriesCount > 0)
                 {
-                    TiffDirectoryEntry entry = CloseBitmap(bitmapProvider);
+                    TiffDirectoryEntry entry = ReadEntry(bitmapProvider);
                     if (entry == null) break;
 
                     entryReader.TagList[entry.Tag] = entry;
@@ -68,44 +68,44 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            foreach (TiffCodec item in this.address)
+            foreach (TiffFrame item in this.frames)
             {
-                item.ConnectBuilder();
+                item.ReadBitsPerSample();
             }
 
-            foreach (TiffCodec item in this.address)
+            foreach (TiffFrame item in this.frames)
             {
-                item.AllocateAssistant();
+                item.ReadExtraSamples();
             }
 
             if (outputMap)
             {
-                foreach (TiffCodec item in this.address)
+                foreach (TiffFrame item in this.frames)
                 {
-                    item.UncheckStore();
+                    item.ReadImageData();
                 }
             }
 
             if (containerSet)
             {
-                foreach (TiffCodec item in this.address)
+                foreach (TiffFrame item in this.frames)
                 {
-                    item.SplitPciture();
+                    item.ReadColorMap();
                 }
             }
         }
 
-        TiffDirectoryEntry CloseBitmap(BinaryFieldReader address)
+        TiffDirectoryEntry ReadEntry(BinaryFieldReader address)
         {
             ushort dialogItemFilter = address.ReadUInt16();
             if (dialogItemFilter <= 0) return null;
 
 
-            TemplateInfo entryType = (TemplateInfo)address.ReadInt16();
+            TiffFieldType entryType = (TiffFieldType)address.ReadInt16();
             int itemCount = address.ReadInt32();
 
             uint offsetOrValue = 0;
-            if ((entryType == TemplateInfo.previousAddress) && (itemCount == 1))
+            if ((entryType == TiffFieldType.Short) && (itemCount == 1))
             {
                 offsetOrValue = address.ReadUInt16();
                 short padding = address.ReadInt16();
@@ -113,13 +113,13 @@ namespace Mivoza.Pdf.NetStandard
             else offsetOrValue = address.ReadUInt32();
 
             TiffDirectoryEntry entry = new TiffDirectoryEntry();
-            entry.Tag = (StubInvoker)dialogItemFilter;
+            entry.Tag = (TiffTag)dialogItemFilter;
             entry.FieldType = entryType;
 
             entry.ValueOrOffset = offsetOrValue;
             entry.Count = itemCount;
 
-            if (entryType == TemplateInfo.containerSet)
+            if (entryType == TiffFieldType.Rational)
             {
                 long originalPosition = address.BaseStream.Position;
                 address.BaseStream.Seek(offsetOrValue, System.IO.SeekOrigin.Begin);

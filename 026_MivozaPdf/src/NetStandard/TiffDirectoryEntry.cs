@@ -13,12 +13,12 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The tag.
         /// </summary>
-        internal StubInvoker Tag { get; set; }
+        internal TiffTag Tag { get; set; }
 
         /// <summary>
         /// The field type.
         /// </summary>
-        internal TemplateInfo FieldType { get; set; }
+        internal TiffFieldType FieldType { get; set; }
 
         /// <summary>
         /// The value when it fits in the entry, else the offset of the values.

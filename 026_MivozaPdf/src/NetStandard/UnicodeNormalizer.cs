@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        stringBuilder.Append(ViewInvoker.address[index]);
+                        stringBuilder.Append(CompatibilityDecompositions.Decompositions[index]);
                     }
                 }
                 i++;
@@ -91,16 +91,16 @@ namespace Mivoza.Pdf.NetStandard
             int low = 0;
             // The table holds flat key/value pairs, so the search runs over pair indices; high
             // stays exclusive and the loop stops once the range is one pair wide.
-            int high = QueueContext.address.Length / 2;
+            int high = CompatibilityDecompositionIndex.Pairs.Length / 2;
             while (true)
             {
                 int middle = (low + high) / 2;
-                int key = QueueContext.address[middle * 2];
+                int key = CompatibilityDecompositionIndex.Pairs[middle * 2];
                 if (c == key)
                 {
-                    // The value is an index into ViewInvoker.address, where the full decomposition
+                    // The value is an index into CompatibilityDecompositions.address, where the full decomposition
                     // string is kept.
-                    return QueueContext.address[middle * 2 + 1];
+                    return CompatibilityDecompositionIndex.Pairs[middle * 2 + 1];
                 }
                 if (middle == low)
                 {

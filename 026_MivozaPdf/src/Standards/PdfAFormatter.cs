@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Standards
                 }
             }
 
-            ViewHelper parser = new ViewHelper(null, null);
+            DeviceColorSpaceScanner parser = new DeviceColorSpaceScanner(null, null);
             parser.Context = page;
             // One parser is shared across all content streams of the page, and the flags are OR'd
             // after each stream. A colour use seen in any stream marks the whole page.
@@ -366,9 +366,9 @@ namespace Mivoza.Pdf.Standards
 
                 }
 
-                hasRGB = hasRGB || parser.ShowPciture;
-                hasCMYK = hasCMYK || parser.SearchPlugin;
-                hasIllegalInlineImage = hasIllegalInlineImage || parser.BatchBuildRegistry;
+                hasRGB = hasRGB || parser.UsesRgb;
+                hasCMYK = hasCMYK || parser.UsesCmyk;
+                hasIllegalInlineImage = hasIllegalInlineImage || parser.UsesGray;
             }
             parser.HandleEndParsing();
 

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				double lineWidth = 0;
 				double lineSpace = 0;
 				bool newLine = true;
-				List<StoreCollection> words = paragraph.FreeSelection;
+				List<FormattedWord> words = paragraph.FreeSelection;
 				for (int w = 0; w <= words.Count; w++)
 				{
 					if (newLine)
@@ -182,8 +182,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					{
 						break;
 					}
-					StoreCollection word = words[w];
-					List<PdfFormattedTextBlock> pieces = word.AllocateDockingPane;
+					FormattedWord word = words[w];
+					List<PdfFormattedTextBlock> pieces = word.TextBlocks;
 					PdfFormattedTextBlock last = pieces[pieces.Count - 1];
 					string trailing = last.Text.Substring(last.Text.TrimEnd(' ', '\n').Length);
 					double wordWidth = word.OrderStream;

@@ -345,11 +345,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// glued into the same word, so a word may span blocks with different styles. Every block
         /// is cast to a text block, so a block of another type gives a null reference here.
         /// </summary>
-        internal List<StoreCollection> FreeSelection
+        internal List<FormattedWord> FreeSelection
         {
             get
             {
-                List<StoreCollection> Result = new List<StoreCollection>();
+                List<FormattedWord> Result = new List<FormattedWord>();
 
                 if (blockCollection.Count > 0)
                 {
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                             {
                                 // The last word always has at least one piece, because words are
                                 // created only together with a piece.
-                                string lastValue = Result[Result.Count - 1].AllocateDockingPane[Result[Result.Count - 1].AllocateDockingPane.Count - 1].Text;
+                                string lastValue = Result[Result.Count - 1].TextBlocks[Result[Result.Count - 1].TextBlocks.Count - 1].Text;
                                 bool currentEndsWithSpace = lastValue.EndsWith(" ") || lastValue.EndsWith("\n");
 
                                 string firstValue = blocks[0].Text;
@@ -373,16 +373,16 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
                                 if (!(currentEndsWithSpace || nextStartsWithSpace))
                                 {
-                                    Result[Result.Count - 1].AllocateDockingPane.Add(blocks[0]);
+                                    Result[Result.Count - 1].TextBlocks.Add(blocks[0]);
                                     j++;
                                 }
                             }
 
                             for (; j < blocks.Count; j++)
                             {
-                                StoreCollection row = new StoreCollection();
+                                FormattedWord row = new FormattedWord();
                                 Result.Add(row);
-                                row.AllocateDockingPane.Add(blocks[j]);
+                                row.TextBlocks.Add(blocks[j]);
                             }
                         }
                     }

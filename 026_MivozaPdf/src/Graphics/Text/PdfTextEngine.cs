@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
             // Each chunk keeps its trailing spaces and line breaks; they are trimmed below only
             // for the returned line, so measured widths exclude trailing whitespace.
-            List<String> chunklets = StubList.AddDialog(s, font, slo);
+            List<String> chunklets = TextLayoutHelper.SplitIntoLines(s, font, slo);
 
             for (int i = 0; i < chunklets.Count; i++)
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics.Text
                 throw new ArgumentOutOfRangeException("width cannot be less than or equal to 0.");
 
             int linesToRender = 0;
-            var chunklets = StubList.AddDialog(s, font, slo);
+            var chunklets = TextLayoutHelper.SplitIntoLines(s, font, slo);
 
             // If every line fits, all are kept; this test counts one fewer gap than the division
             // below, so it must come first or a box that fits exactly would lose its last line.

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Imaging.Gif
     /// </summary>
     internal class GifDecoder
     {
-        private readonly List<ToolbarDesigner> frames = new List<ToolbarDesigner>();
+        private readonly List<GifFrame> frames = new List<GifFrame>();
 
         internal GifDecoder()
         {
@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Imaging.Gif
         /// <summary>
         /// The frames of the file.
         /// </summary>
-        internal List<ToolbarDesigner> OpenEditor
+        internal List<GifFrame> OpenEditor
         {
             get { return frames; }
         }
@@ -81,8 +81,8 @@ namespace Mivoza.Pdf.Imaging.Gif
                 }
                 else if (block == 0x2C)
                 {
-                    ToolbarDesigner frame = new ToolbarDesigner(backgroundIndex, transparentIndex, globalPalette);
-                    if (!frame.OrderStream(stream))
+                    GifFrame frame = new GifFrame(backgroundIndex, transparentIndex, globalPalette);
+                    if (!frame.Read(stream))
                     {
                         throw new GifDecodeException("Invalid GIF image, a frame cannot be read.");
                     }

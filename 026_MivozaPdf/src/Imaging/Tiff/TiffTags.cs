@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
         /// <summary>
         /// The Compression tag (259) in the decoder's tag list.
         /// </summary>
-        internal const StubInvoker TIFFTAG_COMPRESSION = (StubInvoker)Compression;
+        internal const TiffTag TIFFTAG_COMPRESSION = (TiffTag)Compression;
     }
 
     /// <summary>

@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal VectorToken RebuildPath
+		internal GsubTable RebuildPath
 		{
 			get { return this.m_SubstitutionToken; }
 			set { this.m_SubstitutionToken = value; }
@@ -396,28 +396,28 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				{
 					if (this.m_SubstitutionToken != null)
 					{
-						sourceChar = m_SubstitutionToken.EnableMethod(sourceChar);
+						sourceChar = m_SubstitutionToken.ApplyVerticalGlyphs(sourceChar);
 					}
 				}
 				else if (features.EnableSmallCapsForUppercase)
 				{
 					if (this.m_SubstitutionToken != null)
 					{
-						sourceChar = this.m_SubstitutionToken.CleanContext(sourceChar);
+						sourceChar = this.m_SubstitutionToken.ApplySmallCapsForUppercase(sourceChar);
 					}
 				}
 				else if (features.EnableSmallCapsForLowercase)
 				{
 					if (this.m_SubstitutionToken != null)
 					{
-						sourceChar = this.m_SubstitutionToken.GenerateActivator(sourceChar);
+						sourceChar = this.m_SubstitutionToken.ApplySmallCapsForLowercase(sourceChar);
 					}
 				}
 				else if (features.EnableOldStyleFigures)
 				{
 					if (this.m_SubstitutionToken != null)
 					{
-						sourceChar = this.m_SubstitutionToken.UpdateTextFile(sourceChar);
+						sourceChar = this.m_SubstitutionToken.ApplyOldStyleFigures(sourceChar);
 					}
 				}
 			}
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						indices[i] = (ushort) returnValue[i];
 					}
 
-					indices = this.m_SubstitutionToken.RegisterPlugin(indices);
+					indices = this.m_SubstitutionToken.ApplyStandardLigatures(indices);
 
 					// The array is replaced only when the length changed; a same-length result
 					// from RegisterPlugin is dropped and the pre-ligature glyphs are returned.
@@ -1183,7 +1183,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			pdfFontHandle[PdfNames.Widths] = widths;
 
 			pdfFontHandle[PdfNames.FontDescriptor] = fontDescriptor;
-			pdfFontHandle[PrivateNames.FontProgram] = new VectorSettings(this);
+			pdfFontHandle[PrivateNames.FontProgram] = new PendingFontProgram(this);
 
 			return pdfFontHandle;
 		}
@@ -1245,7 +1245,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			cidFontHandle[PdfNames.CIDSystemInfo] = cidSystemInfo;
 			cidFontHandle[PdfNames.FontDescriptor] = fontDescriptor;
 			cidFontHandle[PdfNames.W] = new PdfCosArray();
-			cidFontHandle[PrivateNames.FontProgram] = new VectorSettings(this);
+			cidFontHandle[PrivateNames.FontProgram] = new PendingFontProgram(this);
 
 			PdfCosDictionaryContainer pdfFontHandle = new PdfCosDictionaryContainer();
 
@@ -1259,7 +1259,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			descendantFonts.Add(cidFontHandle);
 
 			pdfFontHandle[PdfNames.DescendantFonts] = descendantFonts;
-			pdfFontHandle[PrivateNames.FontProgram] = new VectorSettings(this);
+			pdfFontHandle[PrivateNames.FontProgram] = new PendingFontProgram(this);
 
 			return pdfFontHandle;
 		}
@@ -1315,7 +1315,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		OtfPostTable m_postTable = null;
 		byte[] m_readBuffer;
 		PdfTrueTypeFontFeatures m_Features;
-		VectorToken m_SubstitutionToken;
+		GsubTable m_SubstitutionToken;
 		OtfGsubTable m_FeatureRecordsToken;
 		OtfKernTable m_LookupTableToken;
 		OtfGdefTable m_memoryService;

@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						table = kern;
 						break;
 					case TagGsub:
-						VectorToken gsub = VectorToken.InsertServer(data, length, features);
+						GsubTable gsub = GsubTable.Read(data, length, features);
 						font.RebuildPath = gsub;
 						table = gsub;
 						break;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						table = OtfColrTable.Read(data, length);
 						break;
 					case TagCpal:
-						table = SymbolFactory.InsertServer(data, length);
+						table = ColorPaletteTable.Read(data, length);
 						break;
 					case TagCblc:
 						table = OtfCblcTable.Read(data, length);

@@ -1,0 +1,27 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	/// <summary>
+	/// An OpenType anchor table: a point a glyph attaches at, in font units.
+	/// </summary>
+	internal class AnchorTable : OtfTable
+	{
+		private short x;
+		private short y;
+
+		/// <summary>
+		/// Reads an anchor table (formats 1 to 3; the contour point and device tables of formats 2
+		/// and 3 are not used).
+		/// </summary>
+		internal static AnchorTable Read(Stream address)
+		{
+			AnchorTable d = new AnchorTable();
+			PublishDevice(address, ref d.isValid);	// format
+			d.x = ConnectAddin(address, ref d.isValid);
+			d.y = ConnectAddin(address, ref d.isValid);
+			return d;
+		}
+	}
+}

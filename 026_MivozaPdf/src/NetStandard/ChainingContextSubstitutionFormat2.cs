@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class ChainingContextSubstitutionFormat2 : OtfChainingContextSubstitution
+	{
+		private CoverageTable coverage;
+
+		private OtfClassDefinition backtrackClassDef;
+
+		private OtfClassDefinition inputClassDef;
+
+		private OtfClassDefinition lookaheadClassDef;
+
+		private ChainContextClassRule[][] classRuleSets;
+
+		internal ChainingContextSubstitutionFormat2()
+		{
+		}
+
+		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		{
+			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			for (int i = 0; i < (int)address.Length; i++)
+			{
+				bool substituted = false;
+				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+				if (coverageIndex != -1)
+				{
+					int classIndex = this.inputClassDef.GetClass(address[i]);
+					if (classIndex != -1 && classIndex < (int)this.classRuleSets.Length && this.classRuleSets[classIndex] != null)
+					{
+						ChainContextClassRule[] rules = this.classRuleSets[classIndex];
+						for (int j = 0; j < (int)rules.Length; j++)
+						{
+							ChainContextClassRule iconCollection = rules[j];
+							int matched = 0;
+							int glyphIndex = i + 1;
+							while (glyphIndex < (int)address.Length && matched < (int)iconCollection.InputSequence.Length)
+							{
+								classIndex = this.inputClassDef.GetClass(address[glyphIndex]);
+								if (classIndex != iconCollection.InputSequence[matched])
+								{
+									break;
+								}
+								glyphIndex++;
+								matched++;
+							}
+							if (matched == (int)iconCollection.InputSequence.Length)
+							{
+								matched = 0;
+								glyphIndex = i - 1;
+								while (glyphIndex >= 0 && matched < (int)iconCollection.BacktrackSequence.Length)
+								{
+									classIndex = this.backtrackClassDef.GetClass(address[glyphIndex]);
+									if (classIndex != iconCollection.BacktrackSequence[matched])
+									{
+										break;
+									}
+									glyphIndex--;
+									matched++;
+								}
+								if (matched == (int)iconCollection.BacktrackSequence.Length)
+								{
+									matched = 0;
+									glyphIndex = i + (int)iconCollection.InputSequence.Length + 1;
+									while (glyphIndex < (int)address.Length && matched < (int)iconCollection.LookaheadSequence.Length)
+									{
+										classIndex = this.lookaheadClassDef.GetClass(address[glyphIndex]);
+										if (classIndex != iconCollection.LookaheadSequence[matched])
+										{
+											break;
+										}
+										glyphIndex++;
+										matched++;
+									}
+									if (matched == (int)iconCollection.LookaheadSequence.Length)
+									{
+										ushort[] records = iconCollection.LookupRecords;
+										ushort[] sequence = new ushort[(int)iconCollection.InputSequence.Length + 1];
+										System.Array.Copy(address, i, sequence, 0, sequence.Length);
+										for (matched = 0; matched < (int)records.Length; matched = matched + 2)
+										{
+											ushort sequenceIndex = records[matched];
+											ushort lookupIndex = records[matched + 1];
+											if (sequenceIndex <= (int)iconCollection.InputSequence.Length)
+											{
+												sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
+											}
+										}
+										glyphs.AddRange(sequence);
+										substituted = true;
+										i = i + (int)iconCollection.InputSequence.Length;
+										break;
+									}
+								}
+							}
+						}
+					}
+				}
+				if (!substituted)
+				{
+					glyphs.Add(address[i]);
+				}
+			}
+			return glyphs.ToArray();
+		}
+
+		public override string GetLookupName()
+		{
+			return "Chaining context lookup - format 2";
+		}
+
+		private ushort SubstituteGlyph(ushort lookupIndex, ushort glyph)
+		{
+			System.Collections.ICollection lookups = this.OwnerTable.LookupList.Lookups as System.Collections.ICollection;
+			if (lookups != null && lookupIndex >= lookups.Count)
+			{
+				return glyph;
+			}
+			OtfSubstitutionLookup lookup = this.OwnerTable.LookupList.Lookups[lookupIndex] as OtfSubstitutionLookup;
+			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
+		}
+
+		internal static ChainingContextSubstitutionFormat2 Read(Stream address)
+		{
+			long position = address.Position;
+			ChainingContextSubstitutionFormat2 viewFactory = new ChainingContextSubstitutionFormat2();
+			viewFactory.subtableFormat = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort coverageOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort backtrackClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort inputClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort lookaheadClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort classSetCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			ushort[] classSetOffsets = new ushort[classSetCount];
+			OtfTable.DisposeMethod(address, classSetOffsets, ref viewFactory.isValid);
+			if (coverageOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				viewFactory.coverage = CoverageTable.Read(address);
+			}
+			if (backtrackClassOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)backtrackClassOffset), SeekOrigin.Begin);
+				viewFactory.backtrackClassDef = OtfClassDefinition.Read(address);
+			}
+			if (inputClassOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)inputClassOffset), SeekOrigin.Begin);
+				viewFactory.inputClassDef = OtfClassDefinition.Read(address);
+			}
+			if (lookaheadClassOffset > 0)
+			{
+				address.Seek(position + (long)((ulong)lookaheadClassOffset), SeekOrigin.Begin);
+				viewFactory.lookaheadClassDef = OtfClassDefinition.Read(address);
+			}
+			viewFactory.classRuleSets = new ChainContextClassRule[classSetCount][];
+			for (int i = 0; i < classSetCount; i++)
+			{
+				if (classSetOffsets[i] != 0)
+				{
+					address.Seek(position + (long)((ulong)classSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+					ushort[] ruleOffsets = new ushort[ruleCount];
+					OtfTable.DisposeMethod(address, ruleOffsets, ref viewFactory.isValid);
+					viewFactory.classRuleSets[i] = new ChainContextClassRule[ruleCount];
+					for (ushort j = 0; j < ruleCount; j = (ushort)(j + 1))
+					{
+						address.Seek(position + (long)((ulong)classSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						viewFactory.classRuleSets[i][j] = ChainContextClassRule.Read(address);
+					}
+				}
+			}
+			return viewFactory;
+		}
+	}
+}

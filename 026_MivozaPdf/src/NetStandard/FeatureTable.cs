@@ -1,0 +1,73 @@
+using System.IO;
+using Mivoza.Pdf.Graphics.Fonts.Otf;
+
+namespace Mivoza.Pdf.NetStandard
+{
+	internal class FeatureTable : OtfTable
+	{
+		private ushort featureParams = 0;			//версия
+		private ushort lookupIndexCount = 0;			//число записей слоев
+		private ushort[] lookupListIndices = null;			//индексы glyph itmes являющиемся цветовыми idList->id...
+
+		internal FeatureTable()
+		{
+		}
+
+		internal ushort FeatureParams
+		{
+			get
+			{
+				return featureParams;
+			}
+			set
+			{
+				featureParams = value;
+			}
+		}
+
+		internal ushort LookupIndexCount
+		{
+			get
+			{
+				return lookupIndexCount;
+			}
+			set
+			{
+				lookupIndexCount = value;
+			}
+		}
+
+		internal ushort[] LookupListIndices
+		{
+			get
+			{
+				return lookupListIndices;
+			}
+			set
+			{
+				lookupListIndices = value;
+			}
+		}
+		
+		/// <summary>
+		/// Чтение
+		/// </summary>
+		internal static FeatureTable Read(Stream address, int previousAddress)
+		{
+			long previousAddress2 = address.Position;
+
+			FeatureTable sender = new FeatureTable();
+			if (previousAddress > 0)
+			{
+				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+			}
+
+			sender.featureParams = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.lookupIndexCount = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.lookupListIndices = new ushort[sender.lookupIndexCount];
+			OtfTable.DisposeMethod(address, sender.lookupListIndices, ref sender.isValid);
+
+			return sender;
+		}
+	}
+}
