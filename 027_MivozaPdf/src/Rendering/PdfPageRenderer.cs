@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Rendering
         /// Page-to-device matrix, rebuilt by each call to ComputePageBounds.
         /// </summary>
         private PdfMatrix _transform;
-        private AspectLayout _panelStream;
+        private PageContentRenderer _panelStream;
         /// <summary>
         /// Volatile because StopPageToRenderListConversion may set it from another thread while a
         /// conversion is running.
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Rendering
                 pageNumber = _page.Document.Pages.IndexOf(_page);
             }
 
-            _panelStream = new AspectLayout(_page, pageNumber, errorList);
+            _panelStream = new PageContentRenderer(_page, pageNumber, errorList);
             // Without a graphic renderer, a default capability set with a single flag is used. The
             // null check below replaces the empty dictionary picked here.
             Dictionary<string, string> capabilities = _graphicRenderer != null ? _graphicRenderer.Capabilities : new Dictionary<string, string>();
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Rendering
                 pageNumber = _page.Document.Pages.IndexOf(_page);
             }
 
-            _panelStream = new AspectLayout(_page, pageNumber, errorList);
+            _panelStream = new PageContentRenderer(_page, pageNumber, errorList);
 
             // The check comes after the layout has been created, so a stop request made before
             // this point makes the method return null.

@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Rendering
             if (parentContainer == null)
             {
                 rs                      = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);       
-                parentContainer         = new GroupAttribute(new Dictionary<object,object>());
+                parentContainer         = new SurfaceGraphicRenderer(new Dictionary<object,object>());
             }
             else
             {
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Rendering
 
             if (this.parentContainer == null)
             {
-                this.parentContainer    = new GroupAttribute(new Dictionary<object,object>());
+                this.parentContainer    = new SurfaceGraphicRenderer(new Dictionary<object,object>());
             }
             var initialMatrix           = this.parentContainer.GetRenderingMatrix(outputMap.LLX, outputMap.LLY, outputMap.URX, outputMap.URY, parentContainer);
             

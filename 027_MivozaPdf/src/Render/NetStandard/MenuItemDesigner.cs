@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Paints into a byte strip surface using four bytes per pixel. Pixel x positions are
     /// multiplied by 4 to give byte offsets in a row.
     /// </summary>
-    internal class MenuItemDesigner : ActionContext
+    internal class MenuItemDesigner : ScanlinePainter
     {
         PdfStripRenderingSurface<byte> surface;
         byte[] pixelBuffer;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             pixelBuffer = new byte[256 * 256 * 4];
         }
 
-        internal override void CloseAspect( SymbolContext scanline )
+        internal override void PaintScanline( SymbolContext scanline )
         {
             int y = scanline.BuildNetwork;
             int spanCount = scanline.SortQueue();
@@ -30,11 +30,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 1; i <= spanCount; i++)
             {
                 ToolbarList span = scanline.versionCount[i];
-                idHandle.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 4, span.previousAddress, parentWindow, scanline.uriList, span.outputMap );
+                Blender.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 4, span.previousAddress, Color, scanline.uriList, span.outputMap );
             }
         }
 
-        internal override void ExitActivity( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
+        internal override void PaintColors( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
         {
             for (int i = 0; i < count; i++)
             {
@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
+            Blender.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
-        internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
+        internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfStripRenderingSurface<byte>)source).Bitmap;
             int maskOffset = maskX;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             for (int row = 0; row < height; row++)
             {
-                idHandle.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 4, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
+                Blender.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 4, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

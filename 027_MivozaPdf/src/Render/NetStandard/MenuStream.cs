@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// Reads a Type 1 font program: clear-text header, then the eexec-encrypted section holding
 	/// Subrs and CharStrings.
 	/// </summary>
-	internal class MenuStream : DatabaseQueue
+	internal class MenuStream : FontProgram
 	{
 		private bool encodingPredefined;
 		private PdfMatrix fontMatrix;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// SetupEncodings must run before ParseHeader, which overwrites single codes of the
 			// table with entries from the font's own Encoding array.
-			keywordsAvailable = MenuLayout.previousAddress;
+			glyphLookup = MenuLayout.previousAddress;
 			SetupEncodings();
 			SetupGlyphNames();
 		}
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override string[] CloneView
+		internal override string[] EncodingVector
 		{
 			get
 			{
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override OtfEncodingRecordTable[] UncheckDrive
+		internal override OtfEncodingRecordTable[] CmapRecords
 		{
 			get
 			{
@@ -420,12 +420,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			glyphNames[251] = "germandbls";
 		}
 
-		internal override int OrderDialog(int value)
+		internal override int GetGlyphForCode(int value)
 		{
 			return value;
 		}
 
-		protected override GlyphDefinition CloseSolution(int gid)
+		protected override GlyphDefinition ReadOutline(int gid)
 		{
 			PluginToken glyphReader = new PluginToken(this);
 			return glyphReader.CloseAspect(gid);
@@ -435,13 +435,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Returns 0 when the name is absent, so a missing glyph falls back to index 0 rather than
 		/// failing.
 		/// </summary>
-		internal override int FormatAddin(string name)
+		internal override int GetGlyphForName(string name)
 		{
 			int glyphIndex = 0;
 
-			for (int i = 0; i < windowInstance.Length; i++)
+			for (int i = 0; i < encodingVector.Length; i++)
 			{
-				if (windowInstance[i] == name)
+				if (encodingVector[i] == name)
 				{
 					glyphIndex = i;
 					break;
@@ -459,9 +459,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			byte[] charStringBuffer = null;
 
-			if (index >= 0 && index < 256 && index < windowInstance.Length)
+			if (index >= 0 && index < 256 && index < encodingVector.Length)
 			{
-				string name = windowInstance[index];
+				string name = encodingVector[index];
 				if (name != null)
 				{
 					charStrings.TryGetValue(name, out charStringBuffer);
@@ -537,17 +537,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			AddSubrsSubItem(dataBuffer, dataLength);
 			AddCharString(dataBuffer, dataLength);
 
-			SplitConnection = charStrings.Count;
+			glyphCount = charStrings.Count;
 
 			if (fontMatrix == null)
 			{
-				childUrl = 1000;
+				emUnits = 1000;
 			}
 			else
 			{
 				// Units per em come from the matrix scale, rounded. For example, M11 = 0.001 gives
 				// 1/0.001 + 0.5 = 1000.5, which becomes 1000.
-				childUrl = (ushort)(1d / fontMatrix.M11 + 0.5d);
+				emUnits = (ushort)(1d / fontMatrix.M11 + 0.5d);
 			}
 
 			// Exposes one Windows Unicode (platform 3, encoding 1) record, which is also made the
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Encoding = PdfFontEncoding.Unicode,
 			} };
 
-			managerID = cmaps[0];
+			cmapRecord = cmaps[0];
 		}
 
 		/// <summary>
@@ -914,7 +914,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				var braces = bboxStart < sourceLength && source[bboxStart] == '{';
 				var values = ReadArray(source, bboxStart, sourceLength, braces ? '{' : '[', braces ? '}' : ']');
 				if (values.Length >= 4)
-					idList = new BoundingBox(values[0], values[1], values[2], values[3]);
+					fontBoundingBox = new BoundingBox(values[0], values[1], values[2], values[3]);
 			}
 
 			// The Encoding is either the keyword StandardEncoding or a count followed by "dup

@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class MethodList : AspectSite
+	internal class MethodList : BilinearPaletteSampler
 	{
 		internal MethodList(PdfVisualImage image, PackageToken mapper, byte alpha) : base(image, mapper, image.Palette, alpha)
 		{
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// An index outside the strip returns palette index 0 rather than throwing.
 		/// </summary>
-		internal override int ConnectBuilder(int x, int y)
+		internal override int GetPaletteIndex(int x, int y)
 		{
 			byte[] strip = ((PdfImageStream)this.rootData.ImageStream).Strips[0];
 			int position = y * (int)this.rootData.Width + x;

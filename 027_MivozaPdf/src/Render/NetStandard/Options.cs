@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Sampler for packed indices of 1, 2 or 4 bits; rows are padded to whole bytes.
 	/// </summary>
-	internal class Options : ComponentFactory
+	internal class Options : NearestPaletteSampler
 	{
 		internal Options(PdfVisualImage image, PackageToken mapper, byte[] palette, byte alpha) : base(image, mapper, palette, alpha)
 		{
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.bytesPerRow = ((int)image.Width + 1) / 2;
 		}
 
-		internal override int ConnectBuilder(int x, int y)
+		internal override int GetPaletteIndex(int x, int y)
 		{
 			byte[] strip = ((PdfImageStream)this.rootData.ImageStream).Strips[0];
 			int position = y * this.bytesPerRow + x / this.pixelsPerByte;

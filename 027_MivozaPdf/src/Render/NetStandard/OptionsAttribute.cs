@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Paints into a gray-alpha surface of two bytes per pixel, so pixel x positions are doubled to
     /// give byte offsets.
     /// </summary>
-    internal class OptionsAttribute : ActionContext
+    internal class OptionsAttribute : ScanlinePainter
     {
         int grayAlphaColor;
         PdfGrayAlphaStripRenderingSurface surface;
@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             pixelBuffer = new byte[256 * 256 * 2];
         }
 
-        internal override void SelectActivity( int color )
+        internal override void SetColor( int color )
         {
             // parentWindow keeps the original ARGB value. Span fills in CloseAspect use
             // grayAlphaColor instead.
-            parentWindow = color;
+            Color = color;
             byte alpha = (byte)((color >> 24) & 0xff);
             byte red = (byte)((color >> 16) & 0xff);
             byte green = (byte)((color >> 8) & 0xff);
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             grayAlphaColor = alpha << 8 | gray;
         }
 
-        internal override void CloseAspect( SymbolContext scanline )
+        internal override void PaintScanline( SymbolContext scanline )
         {
             int y = scanline.BuildNetwork;
             int spanCount = scanline.SortQueue();
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i <= spanCount; i++)
             {
                 span = scanline.versionCount[i];
-                idHandle.ListMemory( rows[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 2, span.previousAddress, grayAlphaColor, scanline.uriList, span.outputMap );
+                Blender.ListMemory( rows[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 2, span.previousAddress, grayAlphaColor, scanline.uriList, span.outputMap );
             }
         }
 
-        internal override void ExitActivity( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
+        internal override void PaintColors( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
         {
             byte red, green, blue, alpha;
             byte[][] rows;
@@ -65,10 +65,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[2 * i + 1] = alpha;
             }
             rows = surface.Bitmap;
-            idHandle.ListMemory( rows[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 2, count, pixelBuffer, 0, coverage, coverageOffset );
+            Blender.ListMemory( rows[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 2, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
-        internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
+        internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfGrayAlphaStripRenderingSurface)source).Bitmap;
             int maskOffset = maskX;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The source is also gray-alpha, so its start is (sourceX - X1) * 2 bytes. For
                 // example, sourceX - X1 = 7 starts at byte 14.
-                idHandle.ListMemory( destRows[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 2, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 2, maskRows[row * maskRowStep], maskOffset );
+                Blender.ListMemory( destRows[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 2, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 2, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// found by name (SplitQueue); one with TrueType outlines as a TrueType program, whose glyphs
     /// are found through its cmap.
     /// </summary>
-    internal class OptionsProvider : DatabaseQueue
+    internal class OptionsProvider : FontProgram
     {
         private const int TagCff = 0x43464620;
 
-        private DatabaseQueue outlines;
+        private FontProgram outlines;
 
         internal OptionsProvider(Stream stream, int index, bool isCidFont)
         {
@@ -21,23 +21,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             OtfTable cff = font.GetFontTable(TagCff);
             if (cff != null && cff.TableData != null && cff.TableData.Length > 0)
             {
-                DockingPaneEditor program = new DockingPaneEditor();
-                program.EnableDeployment(new MemoryStream(cff.TableData), isCidFont);
+                CffFontProgram program = new CffFontProgram();
+                program.Parse(new MemoryStream(cff.TableData), isCidFont);
                 outlines = program;
-                keywordsAvailable = MenuLayout.previousAddress;
+                glyphLookup = MenuLayout.previousAddress;
             }
             else
             {
                 stream.Position = 0;
                 outlines = new SymbolScope(stream, index);
-                keywordsAvailable = MenuLayout.address;
+                glyphLookup = MenuLayout.address;
             }
-            managerID = outlines.RebuildFile;
-            childUrl = outlines.ReduceLine;
+            cmapRecord = outlines.CmapRecord;
+            emUnits = outlines.UnitsPerEm;
             if (font.CmapTable != null && font.CmapTable.EncodingRecords.Length > 0)
             {
                 records = font.CmapTable.EncodingRecords;
-                managerID = records[0];
+                cmapRecord = records[0];
             }
         }
 
@@ -48,31 +48,31 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal MenuLayout SplitQueue
         {
-            get { return keywordsAvailable; }
+            get { return glyphLookup; }
         }
 
-        internal override OtfEncodingRecordTable[] UncheckDrive
+        internal override OtfEncodingRecordTable[] CmapRecords
         {
-            get { return records ?? outlines.UncheckDrive; }
+            get { return records ?? outlines.CmapRecords; }
         }
 
-        internal override string[] CloneView
+        internal override string[] EncodingVector
         {
-            get { return outlines.CloneView; }
-            set { outlines.CloneView = value; }
+            get { return outlines.EncodingVector; }
+            set { outlines.EncodingVector = value; }
         }
 
-        internal override int OrderDialog(int code)
+        internal override int GetGlyphForCode(int code)
         {
-            return outlines.OrderDialog(code);
+            return outlines.GetGlyphForCode(code);
         }
 
-        internal override int FormatAddin(string name)
+        internal override int GetGlyphForName(string name)
         {
-            return outlines.FormatAddin(name);
+            return outlines.GetGlyphForName(name);
         }
 
-        protected override GlyphDefinition CloseSolution(int glyph)
+        protected override GlyphDefinition ReadOutline(int glyph)
         {
             return outlines.RegisterOutline(glyph, null);
         }

@@ -42,8 +42,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.matrix.TransformPoint(ref transformedX, ref transformedY);
 			int endX = (int)(transformedX * 256.0 + 0.5);
 			int endY = (int)(transformedY * 256.0 + 0.5);
-			this.xStepper = new DatabaseStream(startX, endX, count);
-			this.yStepper = new DatabaseStream(startY, endY, count);
+			this.xStepper = new IntegerStepper(startX, endX, count);
+			this.yStepper = new IntegerStepper(startY, endY, count);
 		}
 
 		/// <summary>
@@ -52,8 +52,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal void OpenEditor(double x, double y, int count)
 		{
 			this.matrix.TransformPoint(ref x, ref y);
-			this.xStepper = new DatabaseStream(this.xStepper.CloseAspect, (int)(x * 256.0 + 0.5), count);
-			this.yStepper = new DatabaseStream(this.yStepper.CloseAspect, (int)(y * 256.0 + 0.5), count);
+			this.xStepper = new IntegerStepper(this.xStepper.Value, (int)(x * 256.0 + 0.5), count);
+			this.yStepper = new IntegerStepper(this.yStepper.Value, (int)(y * 256.0 + 0.5), count);
 		}
 
 		/// <summary>
@@ -62,15 +62,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		public static PackageToken CloseAspect(PackageToken token)
 		{
-			token.xStepper = DatabaseStream.ExitActivity(token.xStepper);
-			token.yStepper = DatabaseStream.ExitActivity(token.yStepper);
+			token.xStepper = IntegerStepper.Step(token.xStepper);
+			token.yStepper = IntegerStepper.Step(token.yStepper);
 			return token;
 		}
 
 		internal void ExitActivity(ref int x, ref int y)
 		{
-			x = this.xStepper.CloseAspect;
-			y = this.yStepper.CloseAspect;
+			x = this.xStepper.Value;
+			y = this.yStepper.Value;
 		}
 
 		private const int FractionBits = 8;
@@ -79,8 +79,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private PdfMatrix matrix;
 
-		private DatabaseStream xStepper;
+		private IntegerStepper xStepper;
 
-		private DatabaseStream yStepper;
+		private IntegerStepper yStepper;
 	}
 }

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Writes coverage directly into a gray mask surface and returns that surface from OrderStream.
     /// </summary>
-    internal class PageType : ActionContext
+    internal class PageType : ScanlinePainter
     {
         PdfGray8StripRenderingSurface maskSurface;
         internal PageType( PdfGray8StripRenderingSurface surface )
@@ -14,12 +14,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             maskSurface = surface;
         }
 
-        internal override IMaskRenderingSurface OrderStream()
+        internal override IMaskRenderingSurface GetMaskSurface()
         {
             return maskSurface;
         }
 
-        internal override void CloseAspect( SymbolContext scanline )
+        internal override void PaintScanline( SymbolContext scanline )
         {
             int y = scanline.BuildNetwork;
             int spanCount = scanline.SortQueue();

@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     font.AllocateDockingPane = fontSubstitution.ListMemory["/Default"].AllocateDockingPane;
                     font.AttachProject = false;
                 }
-                else if (!isCidFont && DatabaseSite.ReduceAssistant(fontName) && subType != "/TrueType")
+                else if (!isCidFont && StandardFontProgram.IsStandardFont(fontName) && subType != "/TrueType")
                 {
                     LoadStandardFont(font, baseFont, true, false);
                 }
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // descriptor Flags set earlier stay.
             if (font.AllocateDockingPane.CloseAspect != null)
             {
-                font.ExitServer = font.AllocateDockingPane.CloseAspect.CheckDockingPane;
+                font.ExitServer = font.AllocateDockingPane.CloseAspect.DescriptorFlags;
             }
         }
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private static void BuildEncoding(SelectionEditor font, PdfCosDictionary fontDictionary)
         {
             //related to font program
-            DatabaseQueue fontProgram = font.AllocateDockingPane.CloseAspect;
+            FontProgram fontProgram = font.AllocateDockingPane.CloseAspect;
 
             #region Encoding section
 
@@ -296,23 +296,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             //initially set encoding to built-in, if any
             OtfEncodingRecordTable encoding = null;
-            if (fontProgram.UncheckDrive != null)
+            if (fontProgram.CmapRecords != null)
             {
-                if (fontProgram.UncheckDrive.Length != 0)
+                if (fontProgram.CmapRecords.Length != 0)
                 {
-                    encoding = fontProgram.UncheckDrive[0];
+                    encoding = fontProgram.CmapRecords[0];
                 }
             }
 
-            MenuLayout encodingType = fontProgram.PrintAction;
-            if (fontProgram.UncheckDrive != null)
+            MenuLayout encodingType = fontProgram.GlyphLookup;
+            if (fontProgram.CmapRecords != null)
             {
                 // Every cmap record is checked and a later match replaces an earlier one, so the
                 // last matching record wins. If nothing matches, the first record chosen above
                 // stays.
-                for (code = 0; code < fontProgram.UncheckDrive.Length; code++)
+                for (code = 0; code < fontProgram.CmapRecords.Length; code++)
                 {
-                    OtfEncodingRecordTable record = fontProgram.UncheckDrive[code];
+                    OtfEncodingRecordTable record = fontProgram.CmapRecords[code];
 
                     if (encodingType == MenuLayout.previousAddress)
                     {
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (encoding != null)
             {
-                fontProgram.RebuildFile = encoding;
+                fontProgram.CmapRecord = encoding;
             }
 
             // This variable is reused. It is first the current code while reading Differences, and
@@ -439,35 +439,35 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     //create implicit encoding, for symbols and zapf dingbats
                     //this hack solves reading symbols in implicit way
-                    if (font.AttachProject && font.AllocateDockingPane.CloseAspect.PrintAction == MenuLayout.previousAddress)
+                    if (font.AttachProject && font.AllocateDockingPane.CloseAspect.GlyphLookup == MenuLayout.previousAddress)
                     {
                         // An embedded font of type previousAddress with no Encoding entry keeps
                         // its own CloneView as the vector. This code assumes the program is a
                         // MenuStream.
-                        encodingVector = (font.AllocateDockingPane.CloseAspect as MenuStream).CloneView;
+                        encodingVector = (font.AllocateDockingPane.CloseAspect as MenuStream).EncodingVector;
                     }
                     else if (!font.AttachProject && !isSymbolic)
                     {
                         encodingVector = WindowConverter.OpenEditor("/StandardEncoding");
                     }
-                    else if (font.AllocateDockingPane.CloseAspect.DetachVector == "Symbol")
+                    else if (font.AllocateDockingPane.CloseAspect.FontName == "Symbol")
                     {
                         encodingVector = WindowConverter.OpenEditor("/Symbol");
                     }
-                    else if (font.AllocateDockingPane.CloseAspect.DetachVector == "ZapfDingbats")
+                    else if (font.AllocateDockingPane.CloseAspect.FontName == "ZapfDingbats")
                     {
                         encodingVector = WindowConverter.OpenEditor("/ZapfDingbats");
                     }
                 }
             }
 
-            fontProgram.CloneView = encodingVector;
+            fontProgram.EncodingVector = encodingVector;
 
             // This gives the default value for each code. The remapping below overwrites it only
             // for codes that have a name.
             for (code = 0; code < 256; code++)
             {
-                encodingArray[code] = (ushort)fontProgram.CopyNetwork(code);
+                encodingArray[code] = (ushort)fontProgram.GetGlyphThroughCmap(code);
             }
 
             string subType = fontDictionary.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 case "/TrueType":
                     {
-                        if (fontProgram is DatabaseSite || fontProgram is DockingPaneEditor)
+                        if (fontProgram is StandardFontProgram || fontProgram is CffFontProgram)
                         {
                             encodingType = MenuLayout.previousAddress;
                         }
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 {
                     if (encodingVector[code] != null)
                     {
-                        encodingArray[code] = (ushort)fontProgram.FormatAddin(encodingVector[code]);
+                        encodingArray[code] = (ushort)fontProgram.GetGlyphForName(encodingVector[code]);
                     }
                 }
             }
@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // A non-symbolic font with a Microsoft cmap maps each name to its Unicode value
                 // through the Adobe Glyph List. Then the cmap is used with that value.
-                if (!isSymbolic && fontProgram.RebuildFile != null && fontProgram.RebuildFile.PlatformID == 3 /*microsoft*/)
+                if (!isSymbolic && fontProgram.CmapRecord != null && fontProgram.CmapRecord.PlatformID == 3 /*microsoft*/)
                 {
                     for (code = 0; code < 256; code++)
                     {
@@ -556,12 +556,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                             }
                             else
                             {
-                                encodingArray[code] = (ushort)fontProgram.CopyNetwork(codePoint);
+                                encodingArray[code] = (ushort)fontProgram.GetGlyphThroughCmap(codePoint);
                             }
                         }
                     }
                 }
-                else if (!isSymbolic && fontProgram.RebuildFile != null && fontProgram.RebuildFile.PlatformID == 1 /*mac*/)
+                else if (!isSymbolic && fontProgram.CmapRecord != null && fontProgram.CmapRecord.PlatformID == 1 /*mac*/)
                 {
                     for (code = 0; code < 256; code++)
                     {
@@ -572,30 +572,30 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // the same way, so those names are looked up by name instead.
                             if (typeOfEncodingArray <= 0)
                             {
-                                encodingArray[code] = (ushort)fontProgram.FormatAddin(encodingVector[code]);
+                                encodingArray[code] = (ushort)fontProgram.GetGlyphForName(encodingVector[code]);
                             }
                             else
                             {
-                                encodingArray[code] = (ushort)fontProgram.CopyNetwork(typeOfEncodingArray);
+                                encodingArray[code] = (ushort)fontProgram.GetGlyphThroughCmap(typeOfEncodingArray);
                             }
                         }
                     }
                 }
-                else if (fontProgram.RebuildFile == null || fontProgram.RebuildFile.Encoding != PdfFontEncoding.SymbolicTrueType)
+                else if (fontProgram.CmapRecord == null || fontProgram.CmapRecord.Encoding != PdfFontEncoding.SymbolicTrueType)
                 {
                     //create symbol encoding
                     for (code = 0; code < 256; code++)
                     {
                         if (encodingVector[code] != null)
                         {
-                            encodingArray[code] = (ushort)fontProgram.FormatAddin(encodingVector[code]);
+                            encodingArray[code] = (ushort)fontProgram.GetGlyphForName(encodingVector[code]);
                             // 0 here means the name lookup failed. The raw code is used instead,
                             // which works for some symbol fonts.
                             if (encodingArray[code] == 0)
                             {
                                 //if name not found at symbol encoding, but declared
                                 //as symbol stream use value. For some symbol fonts works
-                                encodingArray[code] = (ushort)fontProgram.CopyNetwork(code);
+                                encodingArray[code] = (ushort)fontProgram.GetGlyphThroughCmap(code);
                             }
                         }
                     }
@@ -612,11 +612,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (encodingVector[code] == null)
                     {
                         //if encoding entry is not assigned, use builtin encoding
-                        if (fontProgram.CloneView != null)
+                        if (fontProgram.EncodingVector != null)
                         {
-                            if (fontProgram.CloneView[code] != null)
+                            if (fontProgram.EncodingVector[code] != null)
                             {
-                                encodingVector[code] = fontProgram.CloneView[code];
+                                encodingVector[code] = fontProgram.EncodingVector[code];
                                 continue;
                             }
                         }
@@ -626,17 +626,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            fontProgram.CloneView = encodingVector;
+            fontProgram.EncodingVector = encodingVector;
 
             #endregion
 
 
             font.QuoteReference = encodingArray;
             // This default comes first. A named Encoding then only sets BatchBuildClient on it.
-            font.SplitPciture = FileSite.ExitServer(true, 1);
+            font.SplitPciture = CMap.CreateIdentity(true, 1);
             if (encodingName != null)
             {
-                font.SplitPciture.BatchBuildClient = encodingName.Value;
+                font.SplitPciture.Name = encodingName.Value;
             }
         }
 
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     baseFont = "/Helvetica";
                 }
 
-                font.ConnectDockingPane = DatabaseSite.CleanMemory(baseFont, font.AllocateDockingPane.CloseAspect.CloneView);
+                font.ConnectDockingPane = StandardFontProgram.GetStandardWidths(baseFont, font.AllocateDockingPane.CloseAspect.EncodingVector);
             }
         }
 
@@ -751,16 +751,16 @@ namespace Mivoza.Pdf.Render.NetStandard
                 //initially set encoding to unique maping
                 if (encoding.Value == "/Identity-H")
                 {
-                    database.SplitPciture = FileSite.ExitServer(true, 2);
+                    database.SplitPciture = CMap.CreateIdentity(true, 2);
                 }
                 else if (encoding.Value == "/Identity-V")
                 {
-                    database.SplitPciture = FileSite.ExitServer(false, 2);
+                    database.SplitPciture = CMap.CreateIdentity(false, 2);
                 }
                 else
                 {
                     // cos object reference can't be resolved because cos document can't be accessed here
-                    database.SplitPciture = FileSite.QuoteOptions(encoding.Value);
+                    database.SplitPciture = CMap.GetPredefined(encoding.Value);
                 }
             }
             else if (encodingObject is PdfCosStream)
@@ -773,31 +773,31 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (useCMap.Value == "/GB-EUC-H")
                     {
                         //compatible cmap mapping
-                        database.SplitPciture = FileSite.QuoteOptions("/GBK-EUC-H");
+                        database.SplitPciture = CMap.GetPredefined("/GBK-EUC-H");
                     }
                     else if (useCMap.Value == "/DLIdent-H")
                     {
-                        database.SplitPciture = FileSite.ExitServer(true, 2);
+                        database.SplitPciture = CMap.CreateIdentity(true, 2);
                     }
                 }
 
                 // An embedded CMap is parsed only when its CMapName has no special case.
                 if (database.SplitPciture == null)
                 {
-                    database.SplitPciture = FileSite.RebuildTextFile(encodingObject as PdfCosStream);
+                    database.SplitPciture = CMap.Parse(encodingObject as PdfCosStream);
                 }
             }
 
             string subType = cidFont.GetKeyValueAsString(PdfNames.Subtype, "");
             LoadFontProgram(database, fontDescriptor, cidFont.GetKeyValueAsString(PdfNames.BaseFont, ""), subType, true, fontSubstitution);
 
-            DatabaseQueue fontProgram = database.AllocateDockingPane.CloseAspect;
+            FontProgram fontProgram = database.AllocateDockingPane.CloseAspect;
             if (fontProgram == null)
             {
                 return null;
             }
 
-            MenuLayout encodingType = fontProgram.PrintAction;
+            MenuLayout encodingType = fontProgram.GlyphLookup;
             
             //test if font is a truetype true
             PdfCosStream CIDToGIDMap = cidFont[PdfNames.CIDToGIDMap] as PdfCosStream;
@@ -816,31 +816,31 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (!database.AttachProject)
             {
-                fontProgram.JoinPartition();
+                fontProgram.SelectUnicodeCmap();
 
                 //try substitute truetype font
                 switch (identifyer)
                 {
                     case "Adobe-CNS1":
-                        database.AllocateAssistant = FileSite.QuoteOptions("/Adobe-CNS1-UCS2");
+                        database.AllocateAssistant = CMap.GetPredefined("/Adobe-CNS1-UCS2");
                         break;
                     case "Adobe-GB1":
-                        database.AllocateAssistant = FileSite.QuoteOptions("/Adobe-GB1-UCS2");
+                        database.AllocateAssistant = CMap.GetPredefined("/Adobe-GB1-UCS2");
                         break;
                     case "Adobe-Japan1":
-                        database.AllocateAssistant = FileSite.QuoteOptions("/Adobe-Japan1-UCS2");
+                        database.AllocateAssistant = CMap.GetPredefined("/Adobe-Japan1-UCS2");
                         break;
                     case "Adobe-Japan2":
-                        database.AllocateAssistant = FileSite.QuoteOptions("/Adobe-Japan2-UCS2");
+                        database.AllocateAssistant = CMap.GetPredefined("/Adobe-Japan2-UCS2");
                         break;
                     case "Adobe-Korea1":
-                        database.AllocateAssistant = FileSite.QuoteOptions("/Adobe-Korea1-UCS2");
+                        database.AllocateAssistant = CMap.GetPredefined("/Adobe-Korea1-UCS2");
                         break;
                 }
             }
 
             // This relies on SplitPciture having been set above.
-            database.QuoteBitmap = database.SplitPciture.CloseAspect;
+            database.QuoteBitmap = database.SplitPciture.IsHorizontal;
 
             //all types but not truetype embedded font
             if (encodingType == default(MenuLayout) || encodingType == MenuLayout.outputMap)
@@ -1054,7 +1054,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 AllocateDockingPane = PartitionEditor.SortQueue(null, "/Type3", "", 0, false, false, false)
             };
             //always present
-            DeviceToken type3Font = fontSubstitution.AllocateDockingPane.CloseAspect as DeviceToken;
+            Type3FontProgram type3Font = fontSubstitution.AllocateDockingPane.CloseAspect as Type3FontProgram;
 
             //font martix
             PdfCosArray fontMatrix = fontDictionary[PdfNames.FontMatrix] as PdfCosArray;
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (fontMatrix.Length == 6)
                 {
                     double[] nums = NetworkSettings.JoinResource(fontMatrix);
-                    type3Font.DisconnectView = new PdfMatrix(nums[0], nums[1], nums[2], nums[3], nums[4], nums[5]);
+                    type3Font.FontMatrix = new PdfMatrix(nums[0], nums[1], nums[2], nums[3], nums[4], nums[5]);
                 }
             }
 
@@ -1075,28 +1075,28 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontBBox.Length == 4)
                 {
-                    type3Font.ViewPackage = NetworkSettings.JoinResource(fontBBox);
+                    type3Font.FontBBox = NetworkSettings.JoinResource(fontBBox);
                 }
             }
 
             // The bounding box is moved into text space through the font matrix. This uses the
             // program's default box when FontBBox was not read.
-            type3Font.ViewPackage = type3Font.DisconnectView.TransformRectangle(
-                type3Font.ViewPackage[0],
-                type3Font.ViewPackage[1],
-                type3Font.ViewPackage[2],
-                type3Font.ViewPackage[3]);
+            type3Font.FontBBox = type3Font.FontMatrix.TransformRectangle(
+                type3Font.FontBBox[0],
+                type3Font.FontBBox[1],
+                type3Font.FontBBox[2],
+                type3Font.FontBBox[3]);
 
             // BuildEncoding comes before ReadWidths for the same reason as in AllocateNode.
             BuildEncoding(fontSubstitution, fontDictionary);
 
-            ReadWidths(fontSubstitution, fontDictionary, type3Font.DisconnectView.M11 * 1000);
+            ReadWidths(fontSubstitution, fontDictionary, type3Font.FontMatrix.M11 * 1000);
 
             PdfCosDictionary type3glyphs = fontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
             if (type3glyphs != null)
             {
                 // Without CharProcs, no glyph procedures are loaded.
-                type3Font.SplitComponent(type3glyphs);
+                type3Font.ReadCharProcs(type3glyphs);
             }
 
             return fontSubstitution;

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class PartitionEditor
     {
-        internal DatabaseQueue CloseAspect;
+        internal FontProgram CloseAspect;
 
         internal bool ExitActivity;
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             PartitionEditor entry = new PartitionEditor();
             if (subType == "/Type3")
             {
-                entry.CloseAspect = new DeviceToken();
+                entry.CloseAspect = new Type3FontProgram();
             }
             else if (stream != null)
             {
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else if (search)
             {
-                entry.CloseAspect = DatabaseSite.Load(fontName);
+                entry.CloseAspect = StandardFontProgram.Load(fontName);
                 if (entry.CloseAspect == null)
                 {
                     Stream installed = OtfParser.BatchBuildClient(fontName, index);
@@ -47,12 +47,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 string name = fontName ?? "";
                 int tag = name.IndexOf('+');
-                entry.CloseAspect.DetachVector = entry.CloseAspect.DetachVector ?? name.Substring(tag + 1).TrimStart('/');
+                entry.CloseAspect.FontName = entry.CloseAspect.FontName ?? name.Substring(tag + 1).TrimStart('/');
             }
             return entry;
         }
 
-        private static DatabaseQueue Load(Stream stream, string subType, int index, bool isCidFont)
+        private static FontProgram Load(Stream stream, string subType, int index, bool isCidFont)
         {
             MemoryStream data = new MemoryStream();
             stream.CopyTo(data);
@@ -72,8 +72,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             if (subType == "/Type1C" || subType == "/CIDFontType0C" || head[0] == 1)
             {
-                DockingPaneEditor cff = new DockingPaneEditor();
-                cff.EnableDeployment(data, isCidFont);
+                CffFontProgram cff = new CffFontProgram();
+                cff.Parse(data, isCidFont);
                 return cff;
             }
             return new SymbolScope(data, index);

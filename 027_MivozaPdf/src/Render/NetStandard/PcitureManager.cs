@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class PcitureManager : ProcessSet
     {
-        internal PcitureManager(PdfVisualImage image, PackageToken mapper, AspectStack filter, byte[] palette, byte alpha)
+        internal PcitureManager(PdfVisualImage image, PackageToken mapper, FilterWeightTable filter, byte[] palette, byte alpha)
             : base(image, mapper, filter, palette, alpha)
         {
             this.bitsPerComponent = (int)image.BitsPerComponent;

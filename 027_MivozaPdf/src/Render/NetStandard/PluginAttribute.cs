@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// The destination uses three bytes per pixel, so x positions are multiplied by 3. Colour
     /// buffers and source rows are read at four bytes per pixel.
     /// </summary>
-    internal class PluginAttribute : ActionContext
+    internal class PluginAttribute : ScanlinePainter
     {
         PdfStripRenderingSurface<byte> surface;
         byte[] pixelBuffer;
@@ -20,18 +20,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             pixelBuffer = new byte[256 * 256 * 4];
         }
 
-        internal override void CloseAspect( SymbolContext scanline )
+        internal override void PaintScanline( SymbolContext scanline )
         {
             int y = scanline.BuildNetwork;
             int spanCount = scanline.SortQueue();
             for (int i = 1; i <= spanCount; i++)
             {
                 ToolbarList span = scanline.versionCount[i];
-                idHandle.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 3, span.previousAddress, parentWindow, scanline.uriList, span.outputMap );
+                Blender.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (span.address - surface.Bounds.X1) * 3, span.previousAddress, Color, scanline.uriList, span.outputMap );
             }
         }
 
-        internal override void ExitActivity( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
+        internal override void PaintColors( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
         {
             for (int i = 0; i < count; i++)
             {
@@ -42,10 +42,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 3, count, pixelBuffer, 0, coverage, coverageOffset );
+            Blender.CloseBitmap( surface.Bitmap[y - surface.Bounds.Y1], (x - surface.Bounds.X1) * 3, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
-        internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
+        internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[][] sourceRows = ((PdfStripRenderingSurface<byte>)source).Bitmap;
             int maskOffset = maskX;
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // Source rows are four bytes per pixel and the destination is three. For example,
                 // destX - X1 = 10 starts at byte 30 of the destination row, and
                 // sourceX - X1 = 10 starts at byte 40 of the source row.
-                idHandle.CloseBitmap( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 3, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
+                Blender.CloseBitmap( surface.Bitmap[row + destY - surface.Bounds.Y1], (destX - surface.Bounds.X1) * 3, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 4, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

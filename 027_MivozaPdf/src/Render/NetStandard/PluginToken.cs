@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         ExitActivity(buffer, 0, stack, subsr, path,this.address);
         // Program coordinates are in font units; scaling by 1/ReduceLine maps them to glyph space,
         // so 1000 units become 1.0 when ReduceLine is 1000.
-        PdfMatrix pdfMatrix = new PdfMatrix(1.0 / containerSet.ReduceLine, 0, 0, 1.0 / containerSet.ReduceLine, 0, 0);
+        PdfMatrix pdfMatrix = new PdfMatrix(1.0 / containerSet.UnitsPerEm, 0, 0, 1.0 / containerSet.UnitsPerEm, 0, 0);
         path.GeneratePartition(pdfMatrix);
         
         

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal PluginTree(PluginTree value)
 		{
-			clipState = new DockingPaneStream(value.clipState);
+			clipState = new ClipState(value.clipState);
 			blendMode = value.blendMode;
 		}
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Clipping region and soft mask.
 		/// </summary>
-		internal DockingPaneStream clipState;
+		internal ClipState clipState;
 
 		/// <summary>
 		/// Blend mode

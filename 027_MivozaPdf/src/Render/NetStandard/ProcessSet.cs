@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	internal class ProcessSet : StoreManager
 	{
-		internal ProcessSet(PdfVisualImage image, PackageToken mapper, AspectStack filter, byte[] palette, byte alpha) : base(image, mapper, filter, alpha)
+		internal ProcessSet(PdfVisualImage image, PackageToken mapper, FilterWeightTable filter, byte[] palette, byte alpha) : base(image, mapper, filter, alpha)
 		{
 			this.windowInstance = 1;
 			this.rootContainer = palette;
@@ -33,11 +33,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.lockDisposed.BatchBuildClient((double)x + this.lockCollection, (double)y + this.managerID, count);
 			int[] sum = new int[4];
 			int index = 0;
-			uint scale = this.idHandle.UpdateAction;
+			uint scale = this.idHandle.Diameter;
 			int limit = (int)(256U * scale);
 			int shiftX = (int)scale * this.parentWindow >> 1;
 			int shiftY = (int)scale * this.parentUrl >> 1;
-			short[] weights = this.idHandle.SelectActivity;
+			short[] weights = this.idHandle.Weights;
 			do
 			{
 				this.lockDisposed.ExitActivity(ref x, ref y);

@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	internal class ProjectCollection : ProcessSet
 	{
-		internal ProjectCollection(PdfVisualImage image, PackageToken mapper, AspectStack filter, byte alpha) : base(image, mapper, filter, image.Palette, alpha)
+		internal ProjectCollection(PdfVisualImage image, PackageToken mapper, FilterWeightTable filter, byte alpha) : base(image, mapper, filter, image.Palette, alpha)
 		{
 			this.windowInstance = 1;
 		}

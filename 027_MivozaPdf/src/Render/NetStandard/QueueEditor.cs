@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 	using System;
 	using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
-    internal class QueueEditor : ActionContext
+    internal class QueueEditor : ScanlinePainter
     {
         private PdfGray8RenderingSurface parentContainer;
 
@@ -12,12 +12,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.parentContainer = address;
         }
 
-        internal override IMaskRenderingSurface OrderStream()
+        internal override IMaskRenderingSurface GetMaskSurface()
         {
             return this.parentContainer;
         }
 
-        internal override void CloseAspect(SymbolContext address)
+        internal override void PaintScanline(SymbolContext address)
         {
             int row = address.BuildNetwork;
 

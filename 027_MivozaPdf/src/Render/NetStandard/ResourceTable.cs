@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class ResourceTable : PcitureManager
     {
-        internal ResourceTable(PdfVisualImage image, PackageToken mapper, AspectStack filter, byte[] palette, byte alpha)
+        internal ResourceTable(PdfVisualImage image, PackageToken mapper, FilterWeightTable filter, byte[] palette, byte alpha)
             : base(image, mapper, filter, palette, alpha)
         {
         }

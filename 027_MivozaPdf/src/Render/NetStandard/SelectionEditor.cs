@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The CMap of the string codes.
         /// </summary>
-        internal FileSite SplitPciture;
+        internal CMap SplitPciture;
 
         /// <summary>
         /// CID to Unicode CMap of a substituted CID font, or null.
         /// </summary>
-        internal FileSite AllocateAssistant;
+        internal CMap AllocateAssistant;
 
         /// <summary>
         /// Code (simple fonts) or CID (CID fonts) to glyph; null for an identity mapping.
@@ -80,8 +80,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             if (AllocateAssistant != null)
             {
-                int unicode = AllocateAssistant.SortQueue(cid);
-                return unicode < 0 ? 0 : AllocateDockingPane.CloseAspect.CopyNetwork(unicode);
+                int unicode = AllocateAssistant.Lookup(cid);
+                return unicode < 0 ? 0 : AllocateDockingPane.CloseAspect.GetGlyphThroughCmap(unicode);
             }
             return cid;
         }

@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class SelectionProvider
     {
-        private readonly DockingPaneEditor font;
+        private readonly CffFontProgram font;
         private readonly List<double> stack = new List<double>();
         private readonly double[] storage = new double[32];
         private readonly Random random = new Random(0);
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         private double y;
         private int fontDict;
 
-        internal SelectionProvider(DockingPaneEditor font)
+        internal SelectionProvider(CffFontProgram font)
         {
             this.font = font;
         }
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 path.FreeSelection();
             }
             path.SelectActivity();
-            PdfMatrix matrix = font.SplitDevice.currentName ?? new PdfMatrix(0.001, 0, 0, 0.001, 0, 0);
+            PdfMatrix matrix = font.TopDict.currentName ?? new PdfMatrix(0.001, 0, 0, 0.001, 0, 0);
             path.GeneratePartition(matrix);
             result.JoinResource.Add(path);
             return result;
@@ -51,12 +51,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private void Run(int glyph, double dx, double dy)
         {
-            byte[] charString = font.ProcessBitmap(glyph);
+            byte[] charString = font.GetCharString(glyph);
             if (charString == null)
             {
                 return;
             }
-            fontDict = font.SaveBookmark(glyph);
+            fontDict = font.GetFontDictIndex(glyph);
             stack.Clear();
             widthRead = false;
             stems = 0;
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     case 29:
                         {
                             int index = (int)Pop();
-                            byte[] subroutine = b0 == 10 ? font.RebuildLine(fontDict, index, true) : font.AttachFunction(index, true);
+                            byte[] subroutine = b0 == 10 ? font.GetLocalSubr(fontDict, index, true) : font.GetGlobalSubr(index, true);
                             if (subroutine != null && depth < 10 && Execute(subroutine, depth + 1))
                             {
                                 return true;
@@ -436,8 +436,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             int baseCode = (int)stack[stack.Count - 2];
             double ady = stack[stack.Count - 3];
             double adx = stack[stack.Count - 4];
-            int baseGlyph = font.DisableConfig(baseCode);
-            int accentGlyph = font.DisableConfig(accentCode);
+            int baseGlyph = font.GetStandardEncodingGlyph(baseCode);
+            int accentGlyph = font.GetStandardEncodingGlyph(accentCode);
             if (baseGlyph >= 0)
             {
                 Run(baseGlyph, 0, 0);

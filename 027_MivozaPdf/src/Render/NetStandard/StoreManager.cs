@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         // A device pixel is made to cover at most this many image pixels.
         private const double ScaleLimit = 20;
 
-        internal StoreManager(PdfVisualImage image, PackageToken mapper, AspectStack filter, byte alpha)
+        internal StoreManager(PdfVisualImage image, PackageToken mapper, FilterWeightTable filter, byte alpha)
             : base(image, mapper, alpha)
         {
             this.idHandle = filter;
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.versionCount = (int)(256 / scaleY + 0.5);
         }
 
-        protected AspectStack idHandle;
+        protected FilterWeightTable idHandle;
 
         protected int parentWindow;
 

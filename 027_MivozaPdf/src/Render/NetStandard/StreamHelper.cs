@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Paints the rasterized shape in the painter's colour.
         /// </summary>
-        internal void JoinResource(PartitionTree rasterizer, SymbolContext scanline, ActionContext painter, bool keepCells)
+        internal void JoinResource(PartitionTree rasterizer, SymbolContext scanline, ScanlinePainter painter, bool keepCells)
         {
             if (!rasterizer.RewindScanlines())
             {
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (rasterizer.SweepScanline(scanline, y))
                 {
-                    painter.CloseAspect(scanline);
+                    painter.PaintScanline(scanline);
                 }
             }
         }
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Paints the rasterized shape with the pixels of an image sampler.
         /// </summary>
-        internal void ListMemory(PartitionTree rasterizer, SymbolContext scanline, ActionContext painter, MenuTable sampler)
+        internal void ListMemory(PartitionTree rasterizer, SymbolContext scanline, ScanlinePainter painter, MenuTable sampler)
         {
             if (!rasterizer.RewindScanlines())
             {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         colors = new int[span.previousAddress];
                     }
                     sampler.QuoteReference(colors, 0, span.address, y, span.previousAddress);
-                    painter.ExitActivity(span.address, y, span.previousAddress, colors, 0, scanline.uriList, span.outputMap);
+                    painter.PaintColors(span.address, y, span.previousAddress, colors, 0, scanline.uriList, span.outputMap);
                 }
             }
         }

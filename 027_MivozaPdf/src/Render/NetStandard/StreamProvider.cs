@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Cell that takes cover and area until the rasteriser moves to another cell.
         /// </summary>
         private ToolbarResolver address;
-        private ConnectionTree previousAddress;
+        private RasterCellPool previousAddress;
         /// <summary>
         /// Pen position in 24.8 fixed point; shifting right by 8 gives the cell.
         /// </summary>
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Initializes a new instance of the <see cref="StreamProvider"/> class.
         /// </summary>
         /// <param name="address">Reuses vertex list.</param>
-        internal StreamProvider(ConnectionTree address)
+        internal StreamProvider(RasterCellPool address)
         {
             this.versionCount = new ToolbarResolver(32767, 32767, 0, 0);
             this.uriList = this.versionCount;
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // Start cell at (32767, 32767) with no cover or area. It is empty, so BuildNetwork
             // never commits it.
-            this.address = address.ListMemory(32767, 32767, 0, 0);
+            this.address = address.Add(32767, 32767, 0, 0);
 
             this.outputMap = 0;
             this.containerSet = 0;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (this.address.address != address || this.address.previousAddress != previousAddress)
             {
                 this.BuildNetwork();
-                this.address = this.previousAddress.ListMemory(address, previousAddress, 0, 0);
+                this.address = this.previousAddress.Add(address, previousAddress, 0, 0);
 
                 if (address < this.variableEnabled) { this.variableEnabled = address; }
                 if (address > this.idHandle) { this.idHandle = address; }
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.uriList = this.versionCount;
             this.sessionEnabled = null;
 
-            this.address = this.previousAddress.ListMemory(32767, 32767, 0, 0);
+            this.address = this.previousAddress.Add(32767, 32767, 0, 0);
             this.outputMap = 0;
             this.containerSet = 0;
             this.variableEnabled = int.MaxValue;

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         internal byte[] uriList;
         internal ToolbarList[] versionCount;
-        internal IconList parentUrl;
+        internal CoverageMask parentUrl;
         internal bool parentWindow;
 
         private int row;

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// A TrueType font program: its tables are read by the OpenType parser, codes find glyphs
     /// through its cmap, and the glyph outlines come from the glyf table.
     /// </summary>
-    internal class SymbolScope : DatabaseQueue
+    internal class SymbolScope : FontProgram
     {
         private const int TagLoca = 0x6C6F6361;
         private const int TagGlyf = 0x676C7966;
@@ -21,32 +21,32 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal SymbolScope(Stream stream, int index)
         {
-            keywordsAvailable = MenuLayout.address;
+            glyphLookup = MenuLayout.address;
             OtfFont font = new OtfStreamParser(stream, index, null).LoadFont();
             records = font.CmapTable != null ? font.CmapTable.EncodingRecords : new OtfEncodingRecordTable[0];
             if (records.Length > 0)
             {
-                managerID = records[0];
+                cmapRecord = records[0];
             }
             OtfLocaTable loca = font.GetFontTable(TagLoca) as OtfLocaTable;
             OtfTable glyf = font.GetFontTable(TagGlyf);
             offsets = loca != null && loca.Offsets != null ? loca.Offsets : new uint[0];
             glyphData = glyf != null && glyf.TableData != null ? glyf.TableData : new byte[0];
-            SplitConnection = font.MaxpTable != null ? font.MaxpTable.NumGlyphs : System.Math.Max(0, offsets.Length - 1);
+            glyphCount = font.MaxpTable != null ? font.MaxpTable.NumGlyphs : System.Math.Max(0, offsets.Length - 1);
             if (font.HeadTable != null)
             {
-                childUrl = font.HeadTable.UnitsPerEm;
-                idList = new BoundingBox(font.HeadTable.XMin, font.HeadTable.YMin, font.HeadTable.XMax, font.HeadTable.YMax);
+                emUnits = font.HeadTable.UnitsPerEm;
+                fontBoundingBox = new BoundingBox(font.HeadTable.XMin, font.HeadTable.YMin, font.HeadTable.XMax, font.HeadTable.YMax);
             }
             if (font.HheaTable != null)
             {
-                propStoreCount = font.HheaTable.Ascender;
-                pathMap = font.HheaTable.Descender;
-                dataEnabled = (short)(propStoreCount - pathMap);
+                ascender = font.HheaTable.Ascender;
+                descender = font.HheaTable.Descender;
+                lineHeight = (short)(ascender - descender);
             }
         }
 
-        internal override OtfEncodingRecordTable[] UncheckDrive
+        internal override OtfEncodingRecordTable[] CmapRecords
         {
             get { return records; }
         }
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// A TrueType program has no encoding of its own; codes go through its cmap.
         /// </summary>
-        internal override int OrderDialog(int code)
+        internal override int GetGlyphForCode(int code)
         {
             return 0;
         }
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The glyph of a name, through its Unicode value and the Unicode cmap.
         /// </summary>
-        internal override int FormatAddin(string name)
+        internal override int GetGlyphForName(string name)
         {
             int unicode = PdfAdobeGlyphList.LookupGlyphCode(name);
             if (unicode == 0)
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return 0;
         }
 
-        protected override GlyphDefinition CloseSolution(int glyph)
+        protected override GlyphDefinition ReadOutline(int glyph)
         {
             return new ToolbarToken(this).ReadGlyph(glyph);
         }

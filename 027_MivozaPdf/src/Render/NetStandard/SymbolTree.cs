@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Contains methods for computation of pixels of the image which is build by drawing lines.
     /// </summary>
-    internal class SymbolTree : ActionContext
+    internal class SymbolTree : ScanlinePainter
     {
         /// <summary>
         /// Packed fill value for the grey-with-alpha target: alpha in bits 8-15, grey in bits 0-7.
@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.previousAddress = new byte[8192 * 4];
         }
 
-        internal override void SelectActivity(int address)
+        internal override void SetColor(int address)
         {
-            parentWindow = address;
+            Color = address;
             byte alpha = (byte)((address >> 24) & 0xFF);
             byte red = (byte)((address >> 16) & 0xFF);
             byte green = (byte)((address >> 8) & 0XFF);
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.containerSet = alpha << 8 | gray;
         }
 
-        internal override void CloseAspect(SymbolContext address)
+        internal override void PaintScanline(SymbolContext address)
         {
             int row = address.BuildNetwork;
             // Spans are numbered from 1 to the count SortQueue returns. The offset is doubled
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int count = address.SortQueue(), i = 1; i <= count; i++)
             {
                 ToolbarList span = address.versionCount[i];
-                this.idHandle.ListMemory(this.address.Bitmap, ((row - this.address.Bounds.Y1) * this.address.idHandle + (span.address - this.address.Bounds.X1)) * 2, span.previousAddress, this.containerSet, address.uriList, span.outputMap);
+                this.Blender.ListMemory(this.address.Bitmap, ((row - this.address.Bounds.Y1) * this.address.idHandle + (span.address - this.address.Bounds.X1)) * 2, span.previousAddress, this.containerSet, address.uriList, span.outputMap);
             }
         }
 
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// variableEnabled, into grey/alpha pairs in the scratch row, then blends them in one call.
         /// outputMap above 16384 would run past the scratch row.
         /// </summary>
-        internal override void ExitActivity(int address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void PaintColors(int address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             for (int i = 0; i < outputMap; i++)
             {
@@ -66,10 +66,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.previousAddress[2 * i + 1] = alpha;
             }
 
-            this.idHandle.ListMemory(this.address.Bitmap, ((previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1)) * 2, outputMap, this.previousAddress, 0, parentContainer, idHandle);
+            this.Blender.ListMemory(this.address.Bitmap, ((previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1)) * 2, outputMap, this.previousAddress, 0, parentContainer, idHandle);
         }
 
-        internal override void UpdateAction(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
+        internal override void CopyRegion(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
             int maskOffset = parentUrl;
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Target rows and columns are relative to this surface's bounds, and source rows
                 // and columns to the source bounds. Both sides use two bytes per pixel.
-                this.idHandle.ListMemory(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
+                this.Blender.ListMemory(this.address.Bitmap, ((i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Targets a surface stored as one flat byte array rather than per-row arrays. Every offset is
     /// therefore (row * idHandle + column) * 4.
     /// </summary>
-    internal class ToolbarEventArgs : ActionContext
+    internal class ToolbarEventArgs : ScanlinePainter
     {
         PdfByteRenderingSurface surface;
         byte[] pixelBuffer;
@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             pixelBuffer = new byte[256 * 256 * 2];
         }
 
-        internal override void CloseAspect( SymbolContext scanline )
+        internal override void PaintScanline( SymbolContext scanline )
         {
             int y = scanline.BuildNetwork;
             int spanCount = scanline.SortQueue();
@@ -30,11 +30,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 ToolbarList span = scanline.versionCount[i];
                 // For example, row 2, column 5 and idHandle 100 give (2*100 + 5) * 4 = 820.
-                idHandle.AllocateNode( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (span.address - surface.Bounds.X1)) * 4, span.previousAddress, parentWindow, scanline.uriList, span.outputMap );
+                Blender.AllocateNode( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (span.address - surface.Bounds.X1)) * 4, span.previousAddress, Color, scanline.uriList, span.outputMap );
             }
         }
 
-        internal override void ExitActivity( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
+        internal override void PaintColors( int x, int y, int count, int[] colors, int colorOffset, byte[] coverage, int coverageOffset )
         {
             for (int i = 0; i < count; i++)
             {
@@ -43,10 +43,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            idHandle.AllocateNode( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (x - surface.Bounds.X1)) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
+            Blender.AllocateNode( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (x - surface.Bounds.X1)) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
-        internal override void UpdateAction( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
+        internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[] sourcePixels = ((PdfByteRenderingSurface)source).Bitmap;
             int maskOffset = maskX;
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Source and destination offsets use the same flat-array formula, each with its
                 // own idHandle and bounds.
-                idHandle.AllocateNode( surface.Bitmap, ((row + destY - surface.Bounds.Y1) * surface.idHandle + (destX - surface.Bounds.X1)) * 4, width, sourcePixels, ((row + sourceY - source.Bounds.Y1) * source.idHandle + (sourceX - source.Bounds.X1)) * 4, maskPixels, row * maskRowStride + maskOffset );
+                Blender.AllocateNode( surface.Bitmap, ((row + destY - surface.Bounds.Y1) * surface.idHandle + (destX - surface.Bounds.X1)) * 4, width, sourcePixels, ((row + sourceY - source.Bounds.Y1) * source.idHandle + (sourceX - source.Bounds.X1)) * 4, maskPixels, row * maskRowStride + maskOffset );
             }
         }
     }

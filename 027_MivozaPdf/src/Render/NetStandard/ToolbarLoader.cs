@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
-    internal class ToolbarLoader : ActionContext
+    internal class ToolbarLoader : ScanlinePainter
     {
         /// <summary>
         /// Packed fill value for this target: alpha in bits 8-15, grey in bits 0-7.
@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.previousAddress = new byte[8192 * 4];
         }
 
-        internal override void SelectActivity(int address)
+        internal override void SetColor(int address)
         {
-            parentWindow = address;
+            Color = address;
             byte alpha = (byte)((address >> 24) & 0xFF);
             byte red = (byte)((address >> 16) & 0xFF);
             byte green = (byte)((address >> 8) & 0XFF);
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.containerSet = alpha << 8 | gray;
         }
 
-        internal override void CloseAspect(SymbolContext address)
+        internal override void PaintScanline(SymbolContext address)
         {
             int row = address.BuildNetwork;
             for (int count = address.SortQueue(), i = 1; i <= count; i++)
@@ -40,14 +40,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 ToolbarList span = address.versionCount[i];
                 // The target offset is not doubled: here the destination is addressed one byte per
                 // pixel, while SymbolTree uses two.
-                this.idHandle.JoinResource(this.address.Bitmap, (row - this.address.Bounds.Y1) * this.address.idHandle + (span.address - this.address.Bounds.X1), span.previousAddress, this.containerSet, address.uriList, span.outputMap);
+                this.Blender.JoinResource(this.address.Bitmap, (row - this.address.Bounds.Y1) * this.address.idHandle + (span.address - this.address.Bounds.X1), span.previousAddress, this.containerSet, address.uriList, span.outputMap);
             }
         }
 
         /// <summary>
         /// outputMap must stay at or below 16384 so that its pairs fit the scratch row.
         /// </summary>
-        internal override void ExitActivity(int address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void PaintColors(int address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             for (int i = 0; i < outputMap; i++)
             {
@@ -59,10 +59,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.previousAddress[2 * i + 1] = alpha;
             }
 
-            this.idHandle.JoinResource(this.address.Bitmap, (previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1), outputMap, this.previousAddress, 0, parentContainer, idHandle);
+            this.Blender.JoinResource(this.address.Bitmap, (previousAddress - this.address.Bounds.Y1) * this.address.idHandle + (address - this.address.Bounds.X1), outputMap, this.previousAddress, 0, parentContainer, idHandle);
         }
 
-        internal override void UpdateAction(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
+        internal override void CopyRegion(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
             int maskOffset = parentUrl;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The destination offset counts one byte per pixel. The source offset is doubled
                 // because source pixels take two bytes.
-                this.idHandle.JoinResource(this.address.Bitmap, (i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
+                this.Blender.JoinResource(this.address.Bitmap, (i + idHandle - this.address.Bounds.Y1) * this.address.idHandle + (parentContainer - this.address.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }

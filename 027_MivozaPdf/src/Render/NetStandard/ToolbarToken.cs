@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				CloseBitmap(data, offsets, glyphIndex, glyph, null);
 			}
-			double scale = 1.0 / previousAddress.ReduceLine;
+			double scale = 1.0 / previousAddress.UnitsPerEm;
 			foreach (GraphicPath path in glyph.JoinResource)
 			{
 				path.GeneratePartition(new PdfMatrix(scale, 0, 0, scale, 0, 0));

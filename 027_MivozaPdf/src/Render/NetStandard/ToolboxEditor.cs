@@ -3,7 +3,7 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class ToolboxEditor : ComponentFactory
+	internal class ToolboxEditor : NearestPaletteSampler
 	{
 		internal ToolboxEditor(PdfVisualImage image, PackageToken mapper, byte alpha) : base(image, mapper, image.Palette, alpha)
 		{
@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// One byte per pixel. An index outside the strip returns 0.
 		/// </summary>
-		internal override int ConnectBuilder(int x, int y)
+		internal override int GetPaletteIndex(int x, int y)
 		{
 			byte[] strip = ((PdfImageStream)this.rootData.ImageStream).Strips[0];
 			int position = y * (int)this.rootData.Width + x;

@@ -19,13 +19,13 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         static TreeNodeHelper()
         {
-            handle     = new Lazy<IntPtr>(() => Assistant.JoinResource<TreeNodeHelper>(variable));
+            handle     = new Lazy<IntPtr>(() => NativeLibraryLoader.LoadLibrary<TreeNodeHelper>(variable));
             memset     = GetFunction<Memset>("memset");
         }
 
         private static T GetFunction<T>(string name) where T : Delegate
         {
-            return Assistant.ListMemory<T>(handle.Value, name);
+            return NativeLibraryLoader.GetFunction<T>(handle.Value, name);
         }
 
         private static string variable

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The standard encoding, used for codes that have a glyph but no name.
         /// </summary>
-        internal static readonly string[] variableEnabled = new MenuStream().CloneView;
+        internal static readonly string[] variableEnabled = new MenuStream().EncodingVector;
 
         private static Dictionary<char, string> names;
 
@@ -38,10 +38,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                     return (string[])outputMap.Clone();
                 case "/Symbol":
                 case "/ZapfDingbats":
-                    DatabaseSite font = DatabaseSite.Load(encodingName);
+                    StandardFontProgram font = StandardFontProgram.Load(encodingName);
                     if (font != null)
                     {
-                        return (string[])font.CloneView.Clone();
+                        return (string[])font.EncodingVector.Clone();
                     }
                     break;
             }

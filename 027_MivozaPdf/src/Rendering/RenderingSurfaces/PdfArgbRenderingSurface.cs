@@ -50,8 +50,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			hasAlphaChannel = true;
 			if (typeof(T) == typeof(byte))
 			{
-				baseSurface = new ActionProvider(width, height, arraySize, partSize);
-				_bitmap = ((ActionProvider)baseSurface).Bitmap;
+				baseSurface = new PdfArgbByteRenderingSurface(width, height, arraySize, partSize);
+				_bitmap = ((PdfArgbByteRenderingSurface)baseSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			baseSurface.ProcessSymbol(width, height, arraySize, partSize);
 			if (typeof(T) == typeof(byte))
 			{
-				_bitmap = ((ActionProvider)baseSurface).Bitmap;
+				_bitmap = ((PdfArgbByteRenderingSurface)baseSurface).Bitmap;
 			}
 			else if (typeof(T) == typeof(int))
 			{

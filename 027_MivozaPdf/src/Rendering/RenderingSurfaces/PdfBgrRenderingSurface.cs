@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // Bounds uses the first two arguments as the origin, but the array and idHandle ignore
             // it. Pixel indexes are always relative to the surface's own top-left corner.
             Bounds = new BoundingBox(width, height, width + idHandle, height + parentWindow);
-            parentContainer = new EmulatorSerializer(this);
+            parentContainer = new RgbBytePainter(this);
         }
 
         internal override PdfRenderingSurface BuildNetwork()

@@ -56,8 +56,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				// For T = byte the array argument is ignored. For T = int it is passed through
 				// unchanged, even when null.
 				var intArray = (array as int[]);
-				baseSurface = new CommandToken(intArray, width, height, arraySize, partSize);
-				_bitmap = ((CommandToken)baseSurface).Bitmap;
+				baseSurface = new PdfBgraIntRenderingSurface(intArray, width, height, arraySize, partSize);
+				_bitmap = ((PdfBgraIntRenderingSurface)baseSurface).Bitmap;
 			}
 			else
 			{
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else if (typeof(T) == typeof(int))
 			{
-				_bitmap = ((CommandToken)baseSurface).Bitmap;
+				_bitmap = ((PdfBgraIntRenderingSurface)baseSurface).Bitmap;
 			}
 		}
 

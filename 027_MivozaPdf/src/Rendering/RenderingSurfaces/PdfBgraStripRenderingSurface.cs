@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else
 			{
-				parentContainer = new ImageEditor(this as PdfStripRenderingSurface<int>);
+				parentContainer = new IntStripPainter(this as PdfStripRenderingSurface<int>);
 				type = PdfRenderingSurfaceType.ArgbInt;
 				pixelSize = 1;
 			}

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public override PdfRenderingSurface CreateCompatibleSurface(int x, int y, int width, int height, bool copyData) {
             // The result is a gray-plus-alpha surface with two bytes per pixel, not another Gray8
             // surface, so callers receive an alpha channel this surface does not have.
-            DatabaseInvoker result = new DatabaseInvoker(x, y, width, height);
+            PdfGrayAlphaRenderingSurface result = new PdfGrayAlphaRenderingSurface(x, y, width, height);
 
             if (copyData) {
                 byte[] resultBitmap = result.Bitmap;

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
             this.hasAlphaChannel = false;
             this.channelCount = 1;
-            this.parentContainer = new BuilderOptions(this);
+            this.parentContainer = new Gray8StripPainter(this);
         }
 
         #endregion

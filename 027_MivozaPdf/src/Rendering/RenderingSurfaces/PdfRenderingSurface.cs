@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// Width and Height are read from idHandle and parentWindow. Subclasses keep these in step
         /// with Bounds and the bitmap size.
         /// </summary>
-        internal ActionContext parentContainer;
+        internal ScanlinePainter parentContainer;
         protected PdfRenderingSurfaceType type;
         internal int idHandle;
         internal int parentWindow;
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public virtual void AdjustAlpha(byte alpha) {
         }
 
-        internal ActionContext ConnectDockingPane(int value) {
-            this.parentContainer.SelectActivity(value);
+        internal ScanlinePainter ConnectDockingPane(int value) {
+            this.parentContainer.SetColor(value);
             return parentContainer;
         }
 

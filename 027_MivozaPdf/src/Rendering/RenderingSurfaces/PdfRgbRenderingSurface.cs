@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.RgbByte;
 			Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
-			parentContainer = new EmulatorSerializer(this);
+			parentContainer = new RgbBytePainter(this);
 		}
 
 		internal override PdfRenderingSurface BuildNetwork()

@@ -178,9 +178,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			bitmap = (byte[])data;
 		}
 
-		internal DatabaseInvoker ReduceForm()
+		internal PdfGrayAlphaRenderingSurface ReduceForm()
 		{
-			var surface = new DatabaseInvoker(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
+			var surface = new PdfGrayAlphaRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			byte[] destinationBitmap = surface.Bitmap;
 
 			int oper = parentWindow * idHandle;

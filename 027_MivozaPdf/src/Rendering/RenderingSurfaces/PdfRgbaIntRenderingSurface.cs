@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 					if (a < 255)
 					{
-						// As in CommandToken, transparent and partially transparent pixels
+						// As in PdfBgraIntRenderingSurface, transparent and partially transparent pixels
 						// become opaque after blending.
 						if (a == 0)
 							a = b = g = r = 0xFF;

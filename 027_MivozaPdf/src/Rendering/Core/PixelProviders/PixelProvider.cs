@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
 				}
 				case PdfColorSpaceType.DeviceN:
 				{
-					pixelProvider = new AddinDictionary(image);
+					pixelProvider = new ColorSpacePixelProvider(image);
 					break;
 				}
                 // Lab samples are read as if they were RGB components, with no conversion.

@@ -1,0 +1,435 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Blends a source colour or source row into a destination row under a coverage mask, using the
+    /// burn-style mode. Every overload walks outputMap pixels and skips any pixel whose mask byte
+    /// is zero, so those pixels stay as they were.
+    /// </summary>
+    internal class ColorDodgeBlender : ToolbarScope
+    {
+        #region Constructors
+
+        public ColorDodgeBlender() { }
+
+        #endregion Constructors
+
+        #region Methods
+
+        /// <summary>
+        /// Source is a row of packed 32-bit pixels, alpha in the top byte, then red, green and
+        /// blue. Both rows and the mask start at their own offsets and advance one element per
+        /// pixel.
+        /// </summary>
+        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                // The stride is one element because each int holds a whole pixel.
+                index = i * 1;
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sa = (byte)((containerSet[variableEnabled + index] >> 24) & 0xFF);
+                    sr = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
+                    sg = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
+                    sb = (byte)((containerSet[variableEnabled + index]) & 0xFF);
+                    // Partial coverage scales only the source alpha, rounding up by adding 255
+                    // before the shift. For example, alpha 200 under mask 128 gives (25600 + 255)
+                    // >> 8 = 100. A full mask of 255 leaves alpha unchanged.
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        sa = (byte)(((sa * parentContainer[idHandle + i]) + 255) >> 8);
+                    }
+                    // A zero effective alpha leaves the destination untouched. This check also
+                    // guards the later divisions by sa.
+                    if (sa != 0)
+                    {
+                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
+                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
+                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
+                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        // rs is the part of the source left showing where the destination is
+                        // transparent, and rsa is the part of the destination left showing where
+                        // the source is transparent.
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        int rsri = nri * sa;
+                        int rsgi = ngi * sa;
+                        int rsbi = nbi * sa;
+                        int rarG = sr * na;
+                        int ragG = sg * na;
+                        int rabG = sb * na;
+                        int rab = sa * na;
+                        // When the source channel weighted by the destination alpha, plus the
+                        // destination channel weighted by the source alpha, reaches sa*na, the
+                        // channel is the full product term plus the two uncovered parts. Otherwise
+                        // the destination term is divided by (255 - (sr << 8) / sa). The result is
+                        // cast to byte, so any value above 255 wraps.
+                        rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / sa)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
+                        rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
+                        // The new alpha is the union of the two coverages: sa + na - sa*na/255.
+                        // For example, 128 and 128 give 128 + 128 - 64 = 192.
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        // The write uses i rather than index, which is the same value only because
+                        // the stride is one.
+                        address[previousAddress + i] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same blend with one packed colour for every pixel. The colour is unpacked again for each
+        /// pixel because the mask step overwrites sa.
+        /// </summary>
+        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 1;
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    sa = (byte)((containerSet >> 24) & 0xFF);
+                    sr = (byte)((containerSet >> 16) & 0xFF);
+                    sg = (byte)((containerSet >> 8) & 0xFF);
+                    sb = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        sa = (byte)(((sa * variableEnabled[parentContainer + i]) + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
+                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
+                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
+                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        int rsri = nri * sa;
+                        int rsgi = ngi * sa;
+                        int rsbi = nbi * sa;
+                        int rarG = sr * na;
+                        int ragG = sg * na;
+                        int rabG = sb * na;
+                        int rab = sa * na;
+                        rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / sa)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
+                        rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + i] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Byte rows hold four bytes per pixel in R, G, B, A order, in both source and destination,
+        /// so index is i * 4 for each.
+        /// </summary>
+        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 4;
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sr = containerSet[variableEnabled + index];
+                    sg = containerSet[variableEnabled + index + 1];
+                    sb = containerSet[variableEnabled + index + 2];
+                    sa = containerSet[variableEnabled + index + 3];
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        sa = (byte)((sa * parentContainer[idHandle + i] + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        na = address[previousAddress + index + 3];
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        int rsri = nri * sa;
+                        int rsgi = ngi * sa;
+                        int rsbi = nbi * sa;
+                        int rarG = sr * na;
+                        int ragG = sg * na;
+                        int rabG = sb * na;
+                        int rab = sa * na;
+                        rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / sa)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
+                        rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                        address[previousAddress + index + 3] = na;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Single packed colour in alpha-high ARGB order, blended into a destination row of four
+        /// bytes per pixel in R, G, B, A order.
+        /// </summary>
+        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 4;
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    sa = (byte)((containerSet >> 24) & 0xFF);
+                    sr = (byte)((containerSet >> 16) & 0xFF);
+                    sg = (byte)((containerSet >> 8) & 0xFF);
+                    sb = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        sa = (byte)((sa * variableEnabled[parentContainer + i] + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        na = address[previousAddress + index + 3];
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        int rsri = nri * sa;
+                        int rsgi = ngi * sa;
+                        int rsbi = nbi * sa;
+                        int rarG = sr * na;
+                        int ragG = sg * na;
+                        int rabG = sb * na;
+                        int rab = sa * na;
+                        rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / sa)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
+                        rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                        address[previousAddress + index + 3] = na;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Destination has three bytes per pixel and no alpha, so it is treated as opaque: sa is
+        /// fixed at 255, and in this overload sa stands for the destination. The source still has
+        /// four bytes per pixel, so it advances by i &lt;&lt; 2 while the destination advances by i
+        /// * 3. No alpha is written back.
+        /// </summary>
+        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            int index;
+            byte sr, sg, sb;
+            byte rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 3;
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sr = containerSet[variableEnabled + (i << 2)];
+                    sg = containerSet[variableEnabled + (i << 2) + 1];
+                    sb = containerSet[variableEnabled + (i << 2) + 2];
+                    byte destinationAlpha = containerSet[variableEnabled + (i << 2) + 3];
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        // rs is always 0 here because the opaque destination leaves none of the
+                        // source uncovered.
+                        rs = (byte)(255 - sa);
+                        rsa = (byte)(255 - destinationAlpha);
+                        int rsri = nri * destinationAlpha;
+                        int rsgi = ngi * destinationAlpha;
+                        int rsbi = nbi * destinationAlpha;
+                        int rarG = sr * sa;
+                        int ragG = sg * sa;
+                        int rabG = sb * sa;
+                        int rab = destinationAlpha * sa;
+                        rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / destinationAlpha)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
+                        rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / destinationAlpha)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Packed single colour onto a three-byte destination with no alpha. The unpacked source
+        /// alpha goes into destinationAlpha, which is the source alpha despite its name.
+        /// </summary>
+        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            int index;
+            byte sr, sg, sb;
+            byte rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 3;
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    byte destinationAlpha = (byte)((containerSet >> 24) & 0xFF);
+                    sr = (byte)((containerSet >> 16) & 0xFF);
+                    sg = (byte)((containerSet >> 8) & 0xFF);
+                    sb = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        rs = (byte)(255 - sa);
+                        rsa = (byte)(255 - destinationAlpha);
+                        int rsri = nri * destinationAlpha;
+                        int rsgi = ngi * destinationAlpha;
+                        int rsbi = nbi * destinationAlpha;
+                        int rarG = sr * sa;
+                        int ragG = sg * sa;
+                        int rabG = sb * sa;
+                        int rab = destinationAlpha * sa;
+                        rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / destinationAlpha)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
+                        rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / destinationAlpha)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Grey rows: the source has two bytes per pixel (grey, then alpha) and the destination has
+        /// one opaque grey byte per pixel.
+        /// </summary>
+        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            byte sr;
+            byte destinationAlpha;
+            byte rsa, rs;
+            byte nri, rr;
+            for (; i < outputMap; ++i)
+            {
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sr = containerSet[variableEnabled + (i << 1)];
+                    destinationAlpha = containerSet[variableEnabled + (i << 1) + 1];
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + i];
+                        rs = (byte)(255 - sa);
+                        rsa = (byte)(255 - destinationAlpha);
+                        int rsri = nri * destinationAlpha;
+                        int rararG = sr * sa;
+                        int rab = destinationAlpha * sa;
+                        rr = (byte)((((rararG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        address[previousAddress + i] = rr;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A single grey colour packed with grey in the low byte and alpha in the next byte. The
+        /// upper bytes are ignored.
+        /// </summary>
+        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            byte sr;
+            byte destinationAlpha;
+            byte rsa, rs;
+            byte nri, rr;
+            for (; i < outputMap; ++i)
+            {
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    destinationAlpha = (byte)((containerSet >> 8) & 0xFF);
+                    sr = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + i];
+                        rs = (byte)(255 - sa);
+                        rsa = (byte)(255 - destinationAlpha);
+                        int rsri = nri * destinationAlpha;
+                        int rararG = sr * sa;
+                        int rab = destinationAlpha * sa;
+                        rr = (byte)((((rararG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
+                        address[previousAddress + i] = rr;
+                    }
+                }
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,9 +1,0 @@
-namespace Mivoza.Pdf.Render.NetStandard
-{
-    using System.Diagnostics.CodeAnalysis;
-
-    /// <summary>
-    /// Callback without parameters.
-    /// </summary>
-    internal delegate void DomainAttribute();
-}

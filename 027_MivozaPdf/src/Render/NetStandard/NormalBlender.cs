@@ -1,0 +1,486 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Compositing with ordinary alpha blending. Every method walks outputMap pixels starting at
+    /// the given offsets. A mask byte of 0 leaves the destination pixel unchanged, and a source
+    /// alpha of 0 does the same.
+    /// </summary>
+    class NormalBlender : ToolbarScope
+    {
+        /// <summary>
+        /// Blends packed source pixels onto packed destination pixels. Each int holds alpha in bits
+        /// 24-31, red in 16-23, green in 8-15 and blue in 0-7.
+        /// </summary>
+        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte dstAlpha = 0;
+            byte dstRed = 0;
+            byte dstGreen = 0;
+            byte srcAlpha = 0;
+            byte srcRed = 0;
+            byte srcGreen = 0;
+            byte srcBlue = 0;
+            byte dstBlue = 0;
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            double resultAlpha = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (parentContainer[idHandle + index] != 0)
+                {
+                    // Mask and source alpha are read before any colour channel, so fully masked or
+                    // fully transparent pixels cost no further work.
+                    srcAlpha = (byte)((containerSet[variableEnabled + index] >> 24) & 0xFF);
+                    if (srcAlpha != 0)
+                    {
+                        // (a * m + 255) >> 8 approximates a * m / 255 and rounds up. For example,
+                        // a = 128 and m = 128 give 16639 >> 8 = 64, and a = m = 255 give exactly
+                        // 255.
+                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 0xFF) >> 8);
+                        // An effective alpha of 255 means the source covers the pixel fully, so
+                        // the packed source value is copied as is, alpha included.
+                        if (srcAlpha == 0xFF)
+                            address[previousAddress + index] = containerSet[variableEnabled + index];
+                        else
+                        {
+                            srcRed = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
+                            srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
+                            srcBlue = (byte)(containerSet[variableEnabled + index] & 0xFF);
+                            dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xFF);
+                            dstRed = (byte)((address[previousAddress + index] >> 16) & 0xFF);
+                            dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xFF);
+                            dstBlue = (byte)(address[previousAddress + index] & 0xFF);
+                            // The weight is the source's share of the colour, between 0 and 1.
+                            weight = srcAlpha / 255.0;
+                            // An opaque destination stays opaque, so the plain mix below is
+                            // already correct and the alpha division can be skipped.
+                            if (dstAlpha != 0xFF)
+                            {
+                                resultAlpha = dstAlpha / 255.0;
+                                // Result alpha is da + sa - da * sa. For example, da = 0.5 and sa
+                                // = 0.5 give 0.75.
+                                resultAlpha = resultAlpha + weight - resultAlpha * weight;
+                                // The cast truncates: 0.75 * 255 = 191.25 is stored as 191.
+                                dstAlpha = (byte)(resultAlpha * 255.0);
+                                // Dividing by the result alpha gives the colour share the source
+                                // has in the union. With da = 0 the weight becomes 1, so the
+                                // source colour replaces whatever was under a transparent pixel.
+                                // resultAlpha is never 0 here because the weight is above 0.
+                                weight /= resultAlpha;
+                            }
+                            inverseWeight = 1.0 - weight;
+                            dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
+                            dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
+                            dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
+                            // An alpha of 128 or more shifted into bit 31 makes the int negative.
+                            // Only the bit pattern matters.
+                            address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+                        }
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Same blend as the packed-source version, but with one solid packed colour. The colour
+        /// channels are unpacked once, outside the loop.
+        /// </summary>
+        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte dstAlpha = 0;
+            byte dstRed = 0;
+            byte dstGreen = 0;
+            byte dstBlue = 0;
+            byte srcAlpha = 0;
+            byte srcRed = (byte)((containerSet >> 16) & 255);
+            byte srcGreen = (byte)((containerSet >> 8) & 255);
+            byte srcBlue = (byte)(containerSet & 255);
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            double resultAlpha = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (variableEnabled[parentContainer + index] != 0)
+                {
+                    srcAlpha = (byte)((containerSet >> 24) & 255);
+                    if (srcAlpha != 0)
+                    {
+                        // Only the alpha is scaled by the mask. The colour channels stay as given.
+                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+                        if (srcAlpha == 255)
+                            address[previousAddress + index] = containerSet;
+                        else
+                        {
+                            dstAlpha = (byte)((address[previousAddress + index] >> 24) & 255);
+                            dstRed = (byte)((address[previousAddress + index] >> 16) & 255);
+                            dstGreen = (byte)((address[previousAddress + index] >> 8) & 255);
+                            dstBlue = (byte)(address[previousAddress + index] & 255);
+                            weight = srcAlpha / 255.0;
+                            if (dstAlpha != 255)
+                            {
+                                resultAlpha = dstAlpha / 255.0;
+                                resultAlpha = resultAlpha + weight - resultAlpha * weight;
+                                dstAlpha = (byte)(resultAlpha * 255.0);
+                                weight /= resultAlpha;
+                            }
+                            inverseWeight = 1.0 - weight;
+                            dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
+                            dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
+                            dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
+                            address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+                        }
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Blends a four-channel source onto a four-channel destination. Both are laid out R, G, B,
+        /// A at four bytes per pixel, so pixel i starts at offset + i * 4.
+        /// </summary>
+        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte dstAlpha = 0;
+            byte dstRed = 0;
+            byte dstGreen = 0;
+            byte dstBlue = 0;
+            byte srcAlpha = 0;
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            double resultAlpha = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (parentContainer[idHandle + index] != 0)
+                {
+                    srcAlpha = containerSet[variableEnabled + index * 4 + 3];
+                    if (srcAlpha != 0)
+                    {
+                        byte srcRed = containerSet[variableEnabled + index * 4];
+                        byte srcGreen = containerSet[variableEnabled + index * 4 + 1];
+                        byte srcBlue = containerSet[variableEnabled + index * 4 + 2];
+                        dstRed = address[previousAddress + index * 4];
+                        dstGreen = address[previousAddress + index * 4 + 1];
+                        dstBlue = address[previousAddress + index * 4 + 2];
+                        dstAlpha = address[previousAddress + index * 4 + 3];
+                        // Mask and alpha are combined in floating point, not with the integer
+                        // rounding used in the packed versions. There is no fast path for full
+                        // coverage. For example, m = 255 and a = 255 give a weight of exactly 1.0.
+                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        if (dstAlpha != 255)
+                        {
+                            resultAlpha = dstAlpha / 255.0;
+                            resultAlpha = resultAlpha + weight - resultAlpha * weight;
+                            dstAlpha = (byte)(resultAlpha * 255.0);
+                            // Converts the weight to the source's colour share in the union alpha,
+                            // as in the packed version.
+                            weight /= resultAlpha;
+                        }
+                        inverseWeight = 1.0 - weight;
+                        dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
+                        dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
+                        dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
+                        // Channels are written back in the same R, G, B, A order they were read.
+                        address[previousAddress + index * 4] = dstRed;
+                        address[previousAddress + index * 4 + 1] = dstGreen;
+                        address[previousAddress + index * 4 + 2] = dstBlue;
+                        address[previousAddress + index * 4 + 3] = dstAlpha;
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Solid packed colour onto a four-channel R, G, B, A buffer. The colour is unpacked from
+        /// bits 16-23, 8-15 and 0-7.
+        /// </summary>
+        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte dstAlpha = 0;
+            byte dstRed = 0;
+            byte dstGreen = 0;
+            byte dstBlue = 0;
+            byte srcAlpha = 0;
+            byte srcRed = (byte)((containerSet >> 16) & 255);
+            byte srcGreen = (byte)((containerSet >> 8) & 255);
+            byte srcBlue = (byte)(containerSet & 255);
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            double resultAlpha = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (variableEnabled[parentContainer + index] != 0)
+                {
+                    srcAlpha = (byte)((containerSet >> 24) & 255);
+                    if (srcAlpha != 0)
+                    {
+                        // The alpha is rounded up with the integer formula. At 255 the solid
+                        // colour is stored directly with alpha 255.
+                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+                        if (srcAlpha == 255)
+                        {
+                            address[previousAddress + index * 4] = srcRed;
+                            address[previousAddress + index * 4 + 1] = srcGreen;
+                            address[previousAddress + index * 4 + 2] = srcBlue;
+                            address[previousAddress + index * 4 + 3] = srcAlpha;
+                        }
+                        else
+                        {
+                            dstRed = address[previousAddress + index * 4];
+                            dstGreen = address[previousAddress + index * 4 + 1];
+                            dstBlue = address[previousAddress + index * 4 + 2];
+                            dstAlpha = address[previousAddress + index * 4 + 3];
+                            weight = srcAlpha / 255.0;
+                            if (dstAlpha != 255)
+                            {
+                                resultAlpha = dstAlpha / 255.0;
+                                resultAlpha = resultAlpha + weight - resultAlpha * weight;
+                                dstAlpha = (byte)(resultAlpha * 255.0);
+                                weight /= resultAlpha;
+                            }
+                            inverseWeight = 1.0 - weight;
+                            dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
+                            dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
+                            dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
+                            address[previousAddress + index * 4] = dstRed;
+                            address[previousAddress + index * 4 + 1] = dstGreen;
+                            address[previousAddress + index * 4 + 2] = dstBlue;
+                            address[previousAddress + index * 4 + 3] = dstAlpha;
+                        }
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Four-channel source onto a three-channel R, G, B destination. The destination has no
+        /// alpha and is treated as opaque, so the plain weighted mix is the final result.
+        /// </summary>
+        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte dstRed = 0;
+            byte dstGreen = 0;
+            byte dstBlue = 0;
+            byte srcRed = 0;
+            byte srcAlpha = 0;
+            byte srcGreen = 0;
+            byte srcBlue = 0;
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (parentContainer[idHandle + index] != 0)
+                {
+                    srcAlpha = containerSet[variableEnabled + index * 4 + 3];
+                    if (srcAlpha != 0)
+                    {
+                        srcRed = containerSet[variableEnabled + index * 4];
+                        srcGreen = containerSet[variableEnabled + index * 4 + 1];
+                        srcBlue = containerSet[variableEnabled + index * 4 + 2];
+                        // Destination pixels are three bytes apart, while source pixels are four
+                        // bytes apart.
+                        dstRed = address[previousAddress + index * 3];
+                        dstGreen = address[previousAddress + index * 3 + 1];
+                        dstBlue = address[previousAddress + index * 3 + 2];
+                        // For example, mask 255 and source alpha 128 give a weight of about 0.502.
+                        // Each channel then becomes roughly an even mix of the source and
+                        // destination.
+                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        inverseWeight = 1.0 - weight;
+                        dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
+                        dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
+                        dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
+                        address[previousAddress + index * 3] = dstRed;
+                        address[previousAddress + index * 3 + 1] = dstGreen;
+                        address[previousAddress + index * 3 + 2] = dstBlue;
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Solid packed colour onto a three-channel buffer with an opaque destination. The mask and
+        /// colour alpha are combined in floating point.
+        /// </summary>
+        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte dstRed = 0;
+            byte dstGreen = 0;
+            byte dstBlue = 0;
+            byte srcAlpha = (byte)((containerSet >> 24) & 255);
+            byte srcRed = (byte)((containerSet >> 16) & 255);
+            byte srcGreen = (byte)((containerSet >> 8) & 255);
+            byte srcBlue = (byte)(containerSet & 255);
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                // Source alpha is constant for the whole call. When it is 0, the loop writes
+                // nothing.
+                if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
+                {
+                    dstRed = address[previousAddress + index * 3];
+                    dstGreen = address[previousAddress + index * 3 + 1];
+                    dstBlue = address[previousAddress + index * 3 + 2];
+                    weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
+                    inverseWeight = 1.0 - weight;
+                    dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
+                    dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
+                    dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
+                    address[previousAddress + index * 3] = dstRed;
+                    address[previousAddress + index * 3 + 1] = dstGreen;
+                    address[previousAddress + index * 3 + 2] = dstBlue;
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Gray-with-alpha source, two bytes per pixel (gray then alpha), onto a one-byte plain
+        /// gray destination. The destination has no alpha and is treated as opaque.
+        /// </summary>
+        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte dstGray = 0;
+            byte srcAlpha = 0;
+            byte srcGray = 0;
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (parentContainer[idHandle + index] != 0)
+                {
+                    srcAlpha = containerSet[variableEnabled + index * 2 + 1];
+                    if (srcAlpha != 0)
+                    {
+                        // The source gray is at even offsets and its alpha is at the following odd
+                        // offset.
+                        srcGray = containerSet[variableEnabled + index * 2];
+                        dstGray = address[previousAddress + index];
+                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        inverseWeight = 1.0 - weight;
+                        dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
+                        address[previousAddress + index] = dstGray;
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Solid gray colour onto a plain gray buffer. The value carries gray in bits 0-7 and alpha
+        /// in bits 8-15, and higher bits are ignored.
+        /// </summary>
+        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte dstGray = 0;
+            byte srcAlpha = (byte)((containerSet >> 8) & 255);
+            byte srcGray = (byte)(containerSet & 255);
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
+                {
+                    dstGray = address[previousAddress + index];
+                    weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
+                    inverseWeight = 1.0 - weight;
+                    dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
+                    address[previousAddress + index] = dstGray;
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Gray-with-alpha source onto a gray-with-alpha destination, both laid out as gray then
+        /// alpha. The alpha is updated with the same union formula used for colour.
+        /// </summary>
+        internal override void ListMemory(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte dstAlpha = 0;
+            byte dstGray = 0;
+            byte srcAlpha = 0;
+            byte srcGray = 0;
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            double resultAlpha = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (parentContainer[idHandle + index] != 0)
+                {
+                    srcAlpha = containerSet[variableEnabled + index * 2 + 1];
+                    if (srcAlpha != 0)
+                    {
+                        srcGray = containerSet[variableEnabled + index * 2];
+                        dstGray = address[previousAddress + index * 2];
+                        dstAlpha = address[previousAddress + index * 2 + 1];
+                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        // Only a non-opaque destination changes its alpha and rescales the weight.
+                        if (dstAlpha != 255)
+                        {
+                            resultAlpha = dstAlpha / 255.0;
+                            resultAlpha = resultAlpha + weight - resultAlpha * weight;
+                            dstAlpha = (byte)(resultAlpha * 255.0);
+                            weight /= resultAlpha;
+                        }
+                        inverseWeight = 1.0 - weight;
+                        dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
+                        address[previousAddress + index * 2] = dstGray;
+                        address[previousAddress + index * 2 + 1] = dstAlpha;
+                    }
+                }
+                index++;
+            }
+        }
+
+        /// <summary>
+        /// Solid gray colour (gray in bits 0-7, alpha in 8-15) onto a gray-with-alpha buffer.
+        /// </summary>
+        internal override void ListMemory(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte dstAlpha = 0;
+            byte dstGray = 0;
+            byte srcAlpha = (byte)((containerSet >> 8) & 255);
+            byte srcGray = (byte)(containerSet & 255);
+            double weight = 0.0;
+            double inverseWeight = 0.0;
+            double resultAlpha = 0.0;
+            int index = 0;
+            while (index < outputMap)
+            {
+                if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
+                {
+                    dstGray = address[previousAddress + index * 2];
+                    dstAlpha = address[previousAddress + index * 2 + 1];
+                    weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
+                    if (dstAlpha != 255)
+                    {
+                        resultAlpha = dstAlpha / 255.0;
+                        resultAlpha = resultAlpha + weight - resultAlpha * weight;
+                        dstAlpha = (byte)(resultAlpha * 255.0);
+                        weight /= resultAlpha;
+                    }
+                    inverseWeight = 1.0 - weight;
+                    dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
+                    address[previousAddress + index * 2] = dstGray;
+                    address[previousAddress + index * 2 + 1] = dstAlpha;
+                }
+                index++;
+            }
+        }
+    }
+}

@@ -1,0 +1,1141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mivoza.Pdf.Annotations;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Core.Exceptions;
+using Mivoza.Pdf.Forms;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Imaging;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	internal class PageContentRenderer
+	{
+		private bool address;
+		private PdfPage previousAddress;
+		private int outputMap;
+		private List<PdfRenderingError> containerSet;
+		private PdfRenderingErrorHandling variableEnabled;
+		private PdfMatrix parentContainer;
+		private NodeSite idHandle;
+		private List<RenderingContentParser> parentWindow;
+		private List<PdfCosStream> activeForms = new List<PdfCosStream>();
+		private PdfImageDecoderContext parentUrl;
+		private PdfFontSubstitution uriList;
+		private Dictionary<long, object> versionCount;
+		private bool sessionEnabled;
+		internal PageContentRenderer(PdfPage address, int previousAddress, List<PdfRenderingError> outputMap)
+		{
+			this.previousAddress = address;
+			this.parentWindow = new List<RenderingContentParser>();
+			this.sessionEnabled = false;
+			this.address = false;
+			this.outputMap = previousAddress;
+			this.containerSet = outputMap;
+		}
+
+		internal PdfRenderNode OrderStream(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		{
+			// Falls back to MediaBox when the page has no CropBox. The box is then rebuilt through
+			// BoundingBox, so later code sees the form that BoundingBox gives it.
+			PdfStandardRectangle pageBox = this.previousAddress.CropBox;
+			if (pageBox == null)
+			{
+				pageBox = this.previousAddress.MediaBox;
+			}
+			var bounds = new BoundingBox(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY);
+			pageBox = new PdfStandardRectangle(bounds.X1, bounds.Y1, bounds.X2, bounds.Y2);
+			this.parentContainer = new PdfMatrix();
+			double scaleX = 1, scaleY = 1;
+			// The page matrix is built in three steps. First it moves the crop box's top-left
+			// corner to the origin, then it flips Y, then it applies the page rotation. For a box
+			// of 0,0,612,792, the point (0,792) maps to (0,0) and (0,0) maps to (0,792).
+			this.parentContainer.Translate(-pageBox.LLX, -pageBox.URY);
+			this.parentContainer.Multiply(PdfMatrix.ScaledMatrix(scaleX, -scaleY), true);
+			this.parentContainer.Multiply(PdfMatrix.RotatedMatrix(this.previousAddress.Rotation), true);
+
+			// With either of these keys set, and a tile renderer present, the tile renderer
+			// supplies its own matrix instead of the one built above. The surface bounds are also
+			// moved to start at 0,0.
+			if (variableEnabled.ContainsKey("Quadrifoglio") || variableEnabled.ContainsKey("Experimental"))
+			{
+				this.address = true;
+				if (containerSet.RenderingSurface != null)
+				{
+					containerSet.RenderingSurface.BaseSurface.Bounds = new BoundingBox(0, 0, containerSet.RenderingSurface.BaseSurface.Bounds.Width, containerSet.RenderingSurface.BaseSurface.Bounds.Height);
+				}
+				if (address != null)
+				{
+					this.parentContainer = address.GraphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, this.previousAddress.Rotation);
+				}
+			}
+			PdfRenderNode response = null;
+			// Once FreeSelection has run, no parsing starts and the result is null.
+			if (!this.sessionEnabled)
+			{
+				response = this.EditProcess(address, previousAddress, outputMap, containerSet, variableEnabled);
+			}
+			return response;
+		}
+
+		/// <summary>
+		/// Sets the stop flag before stopping each parser, so loops that check the flag exit even
+		/// if a new parser is added meanwhile. Parsers stopped here are the ones currently listed
+		/// in parentWindow.
+		/// </summary>
+		internal void FreeSelection()
+		{
+			this.sessionEnabled = true;
+			int index = 0;
+			while (index < this.parentWindow.Count)
+			{
+				this.parentWindow[index].Stop();
+				index++;
+			}
+		}
+
+		private PdfRenderNode EditProcess(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		{
+			if (address != null)
+			{
+				// This writes into the caller's dictionary. The next overload reads the key back
+				// to switch buffered image decoding on.
+				variableEnabled["UseBuffer"] = "true";
+				this.idHandle = new TileForwardingTreeBuilder(address, containerSet);
+			}
+			else
+			{
+				this.idHandle = new NodeSite();
+			}
+			return this.EditProcess(this.idHandle, previousAddress, outputMap, containerSet, variableEnabled);
+		}
+
+		private PdfRenderNode EditProcess(NodeSite address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		{
+			this.uriList = containerSet.FontSubstitution;
+			this.versionCount = containerSet.RenderingSettings;
+			// The flag is set again here from "Quadrifoglio" alone. It replaces whatever
+			// OrderStream set, and it decides whether boxes are pre-transformed with the page
+			// matrix.
+			this.address = variableEnabled.ContainsKey("Quadrifoglio");
+			this.variableEnabled = containerSet.ErrorHandling;
+
+			PdfStandardRectangle pageBox = this.previousAddress.CropBox;
+			if (pageBox == null)
+			{
+				pageBox = this.previousAddress.MediaBox;
+			}
+
+			this.parentUrl = new PdfImageDecoderContext();
+			this.parentUrl.UseBuffer = variableEnabled.ContainsKey("UseBuffer");
+			this.parentUrl.DecodeForRendering = variableEnabled.ContainsKey("FastJpegHandling");
+			this.parentUrl.DecodeForNextGenEngine = variableEnabled.ContainsKey("Quadrifoglio");
+			this.parentUrl.DecodeForNextGenNativeEngine = variableEnabled.ContainsKey("NativeQuadrifoglio");
+            this.parentUrl.DecodeToBgra = variableEnabled.ContainsKey("DecodeToBgra");
+            this.parentUrl.AlignStrideTo4Bytes = variableEnabled.ContainsKey("AlignStrideTo4Bytes");
+            this.parentUrl.Force32BitImages = variableEnabled.ContainsKey("Force32BitImages");
+
+            PdfStream stream = null;
+			// Contents may be a single stream or an array of streams. An array is joined into one
+			// buffer before parsing.
+			PdfCosArray contentArray = this.previousAddress.CosDictionary[PdfNames.Contents] as PdfCosArray;
+			if (contentArray != null)
+			{
+				stream = new PdfBlockStream();
+				int index = 0;
+				while (index < contentArray.Length)
+				{
+					// The stop flag is checked between streams, so a stop returns whatever has
+					// been built so far.
+					if (this.sessionEnabled)
+					{
+						return address.SplitPciture;
+					}
+					PdfCosStream point = contentArray[index] as PdfCosStream;
+					if (point != null)
+					{
+						point.DecodedStream.WriteTo(stream);
+						// A space separates joined streams. Without it, the last token of one
+						// stream and the first token of the next would run together.
+						stream.WriteByte((byte) ' ');
+					}
+					index++;
+				}
+			}
+			else
+			{
+				PdfCosStream point = this.previousAddress.CosDictionary[PdfNames.Contents] as PdfCosStream;
+				
+				if (point != null)
+				{
+					stream = point.DecodedStream;
+				}
+			}
+
+			if (this.sessionEnabled)
+			{
+				return address.SplitPciture;
+			}
+			try
+			{
+				if (stream != null)
+				{
+					// The parser reads from the current position, so the stream must be rewound
+					// first. A joined buffer is left at its end after writing.
+					stream.Position = 0;
+
+					RenderingContentParser info = new RenderingContentParser(this.versionCount, this.outputMap, this.containerSet, null);
+					info.categoryInitialized = this.uriList;
+					info.ExitMenuItem = this.parentUrl;
+					info.Context = this.previousAddress;
+					info.PublishTextFile = this.variableEnabled;
+					// The parser is listed while it runs so that FreeSelection can stop it. It is
+					// removed after the handlers are detached.
+					this.parentWindow.Add(info);
+					this.BuildNetwork(info);
+					info.ParseContent(stream, true, true);
+					this.SortQueue(info);
+					bool deleted = this.parentWindow.Remove(info);
+				}
+
+				// Annotation appearances are always drawn with text, images and graphics on,
+				// whatever the caller chose. The caller's three values are put back after the
+				// loop.
+				bool containerHotMap = containerSet.RenderText;
+				bool containerHot = containerSet.RenderImages;
+				bool containerHotJavaObject = containerSet.RenderGraphics;
+				containerSet.RenderText = true;
+				containerSet.RenderImages = true;
+				containerSet.RenderGraphics = true;
+				int index = 0;
+				try
+				{
+				while (index < this.previousAddress.Annotations.Count)
+				{
+					if (this.sessionEnabled)
+					{
+						return address.SplitPciture;
+					}
+					// A widget is skipped when it is marked invisible or when form fields are
+					// turned off. Any other annotation is skipped when annotations are turned off
+					// or when it is flagged Hidden or Invisible.
+					if (this.previousAddress.Annotations[index].Type == PdfAnnotationType.Widget)
+					{
+						if ((this.previousAddress.Annotations[index] as PdfFieldWidget).Visibility == PdfFieldWidgetVisibility.Invisible)
+						{
+							index++;
+							continue;
+						}
+						if (!containerSet.RenderFormFields)
+						{
+							index++;
+							continue;
+						}
+					}
+					else
+					{
+						if (!containerSet.RenderAnnotations || this.previousAddress.Annotations[index].Hidden || this.previousAddress.Annotations[index].Invisible)
+						{
+							index++;
+							continue;
+						}
+					}
+
+					this.ProcessSymbol(this.previousAddress.Annotations[index]);
+					index++;
+				}
+				}
+				finally
+				{
+				containerSet.RenderText = containerHotMap;
+				containerSet.RenderImages = containerHot;
+				containerSet.RenderGraphics = containerHotJavaObject;
+				}
+
+			}
+			catch (PdfInvalidPageContentException)
+			{
+				// Page content errors are rethrown under both ThrowException and
+				// ThrowExceptionForAnyErrors. Under other policies they are swallowed and nothing
+				// is recorded.
+				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowException || containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				{
+					throw;
+				}
+			}
+			catch (PdfInvalidDataException)
+			{
+				// Data errors are rethrown only under ThrowExceptionForAnyErrors. Otherwise they
+				// are dropped without being recorded.
+				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				{
+					throw;
+				}
+			}
+			catch (Exception ex)
+			{
+				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				{
+					throw;
+				}
+				// Any other error is recorded as a generic error against this page index, and
+				// rendering returns what was built so far.
+				PdfRenderingError error = new PdfRenderingError(this.outputMap, PdfRenderingErrorType.GenericError, ex.Message);
+				this.containerSet.Add(error);
+			}
+			return address.SplitPciture;
+		}
+
+		/// <summary>
+		/// Draws one annotation's normal appearance as a form, mapped onto the annotation's Rect.
+		/// </summary>
+		private void ProcessSymbol(PdfAnnotation address)
+		{
+			PdfCosStream stream = null;
+			PdfCheckWidget widget = address as PdfCheckWidget;
+			if (widget != null)
+			{
+				// A check box uses the appearance for its current state. A widget never gets a
+				// generated appearance.
+				PdfAnnotationAppearance appearance = widget.Checked ? widget.CheckedStateNormalAppearance : widget.UncheckedStateNormalAppearance;
+				if (appearance != null)
+				{
+					stream = appearance.CosDictionary as PdfCosStream;
+				}
+			}
+			else if (address.NormalAppearance != null)
+			{
+				stream = address.NormalAppearance.CosDictionary as PdfCosStream;
+			}
+			if (stream == null && widget == null)
+			{
+				if (address.VisualRectangle != null)
+				{
+					PdfVisualRectangle visualRect = address.VisualRectangle;
+					// An appearance is generated only for a non-widget with a positive width and
+					// height.
+					if (visualRect.Width > 0)
+					{
+						if (visualRect.Height > 0)
+						{
+							address.CreateAppearance(true);
+							if (address.NormalAppearance != null)
+							{
+								stream = address.NormalAppearance.CosDictionary as PdfCosStream;
+							}
+						}
+
+					}
+				}
+			}
+			if (stream != null)
+			{
+				PdfCosArray rect = address.CosDictionary[PdfNames.Rect] as PdfCosArray;
+				if (rect != null)
+				{
+					double left = rect.GetElementAsNumber(0);
+					double bottom = rect.GetElementAsNumber(1);
+					double right = rect.GetElementAsNumber(2);
+					double top = rect.GetElementAsNumber(3);
+					// Rect corners may come in any order, so they are sorted before width and
+					// height are taken.
+					if (right < left)
+					{
+						double swap = right;
+						right = left;
+						left = swap;
+					}
+					if (top < bottom)
+					{
+						double swap = top;
+						top = bottom;
+						bottom = swap;
+					}
+					double width = right - left;
+					double height = top - bottom;
+					PdfCosArray bboxArray = (stream[PdfNames.BBox] as PdfCosArray);
+					// Zero-sized rects, and rects 65535 or more on a side, are not drawn.
+					if (bboxArray != null && width != 0 && height != 0 && width < 65535 && height < 65535)
+					{
+						double[] bbox = new double[]
+						{
+							bboxArray.GetElementAsNumber(0),
+							bboxArray.GetElementAsNumber(1),
+							bboxArray.GetElementAsNumber(2),
+							bboxArray.GetElementAsNumber(3)
+						};
+						if (bbox[2] < bbox[0])
+						{
+							double swap = bbox[2];
+							bbox[2] = bbox[0];
+							bbox[0] = swap;
+						}
+						if (bbox[3] < bbox[1])
+						{
+							double swap = bbox[3];
+							bbox[3] = bbox[1];
+							bbox[1] = swap;
+						}
+						PdfCosArray matrixArray = (stream[PdfNames.Matrix] as PdfCosArray);
+						// The BBox is passed through the appearance's Matrix, or the identity if
+						// there is none, before it is fitted to the Rect.
+						BoxMatrixHelper.TransformBox((matrixArray != null) ? BoxMatrixHelper.MatrixFromArray(matrixArray) : new PdfMatrix(), bbox);
+						// This scales and moves the box onto the Rect. For a Rect of
+						// 100,200,300,250 and a box of 0,0,100,25: A=2, D=2, E=100, F=200. A box
+						// with zero width or height gets a scale of 0 on that axis.
+						double matrixA = (bbox[2] == bbox[0]) ? 0 : (width / (bbox[2] - bbox[0]));
+						double matrixD = (bbox[3] == bbox[1]) ? 0 : (height / (bbox[3] - bbox[1]));
+						double matrixE = (left - (bbox[0] * matrixA));
+						double matrixF = (bottom - (bbox[1] * matrixD));
+						var state = new PdfRenderingGraphicsState();
+						state.CTM = new PdfMatrix(matrixA, 0, 0, matrixD, matrixE, matrixF);
+						this.ConnectBuilder(stream, state, false);
+					}
+				}
+			}
+		}
+
+		private void BuildNetwork(RenderingContentParser address)
+		{
+			// Every handler added here must be removed in SortQueue. Removal matches on the same
+			// method and target, so the two lists must stay in step.
+			address.SaveState += new PageAttribute(this.JoinEmulator);
+			address.RestoreState += new MemoryProvider(this.ExitServer);
+			address.BlendModeChanged += new BlendModeHandler(this.RebuildTextFile);
+			address.StrokePath += new StrokePathHandler(this.AttachMemory);
+			address.FillPath += new FillPathHandler(this.RebuildPath);
+			address.FillStrokePath += new StreamSite(this.GeneratePartition);
+			address.ClipPath += new ClipPathHandler(this.QuoteOptions);
+			address.PopClip += new PopClipHandler(this.UncheckStore);
+			address.PaintShading += new ShadingHandler(this.AllocateDockingPane);
+			address.AlphaChanged += new ProjectLayout(this.AllocateAssistant);
+			address.userDataDisposed += new ImageHandler(this.AttachProject);
+			address.variableSet += new ImageHandler(this.QuoteBitmap);
+			address.windowSet += new ImageHandler(this.SplitPciture);
+			address.DrawForm += new TemplateDesigner(this.ConnectBuilder);
+			address.SetPattern += new PatternHandler(this.ConnectDockingPane);
+			address.ShowText += new ShowTextHandler(this.ConnectDeployment);
+		}
+
+		private void SortQueue(RenderingContentParser address)
+		{
+			address.SaveState -= new PageAttribute(this.JoinEmulator);
+			address.RestoreState -= new MemoryProvider(this.ExitServer);
+			address.BlendModeChanged -= new BlendModeHandler(this.RebuildTextFile);
+			address.StrokePath -= new StrokePathHandler(this.AttachMemory);
+			address.FillPath -= new FillPathHandler(this.RebuildPath);
+			address.FillStrokePath -= new StreamSite(this.GeneratePartition);
+			address.ClipPath -= new ClipPathHandler(this.QuoteOptions);
+			address.PopClip -= new PopClipHandler(this.UncheckStore);
+			address.PaintShading -= new ShadingHandler(this.AllocateDockingPane);
+			address.AlphaChanged -= new ProjectLayout(this.AllocateAssistant);
+			address.userDataDisposed -= new ImageHandler(this.AttachProject);
+			address.variableSet -= new ImageHandler(this.QuoteBitmap);
+			address.windowSet -= new ImageHandler(this.SplitPciture);
+			address.DrawForm -= new TemplateDesigner(this.ConnectBuilder);
+			address.SetPattern -= new PatternHandler(this.ConnectDockingPane);
+			address.ShowText -= new ShowTextHandler(this.ConnectDeployment);
+		}
+
+		/// <summary>
+		/// The state's CTM is copied before the page matrix is applied, so the state itself is left
+		/// unchanged.
+		/// </summary>
+		private void JoinEmulator(PdfRenderingGraphicsState address)
+		{
+			PdfMatrix ctm = new PdfMatrix(address.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			this.idHandle.CloneBuilder(address, ctm);
+		}
+
+		private void ExitServer(PdfRenderingGraphicsState address)
+		{
+			PdfMatrix ctm = new PdfMatrix(address.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			this.idHandle.BatchBuildClient(address, ctm);
+		}
+
+		private void RebuildTextFile(PdfRenderingGraphicsState address)
+		{
+			this.idHandle.OpenEditor(address);
+		}
+
+		private void AttachMemory(GraphicPath address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			// With no stroke colour space nothing is stroked. A Pattern colour space without a
+			// pattern object falls through to a plain stroke.
+			if (previousAddress.StrokeColorSpace != null)
+			{
+				if (previousAddress.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+				{
+					if (previousAddress.StrokePattern != null)
+					{
+						if (previousAddress.StrokePattern.Shading != null)
+						{
+							// A shaded pattern is painted as save, clip to the path, paint the
+							// shading, pop, and restore. ClipDepth is lowered by one between the
+							// pop and the restore.
+							this.idHandle.CloneBuilder(previousAddress, ctm);
+							this.idHandle.SelectActivity(address, previousAddress, ctm);
+							this.idHandle.FreeSelection(previousAddress.StrokePattern.Shading, previousAddress, this.parentContainer, false, true);
+							this.idHandle.OrderStream();
+							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
+							this.idHandle.BatchBuildClient(previousAddress, ctm);
+							return;
+						}
+						// A tiling pattern follows the same order, but the tile fills the clipped
+						// path instead of a shading.
+						this.idHandle.CloneBuilder(previousAddress, ctm);
+						this.idHandle.SelectActivity(address, previousAddress, ctm);
+						this.idHandle.RebuildTextFile(address, previousAddress, this.parentContainer, true);
+						this.idHandle.OrderStream();
+						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
+						this.idHandle.BatchBuildClient(previousAddress, ctm);
+						return;
+					}
+				}
+				this.idHandle.CloseAspect(address, previousAddress, ctm, outputMap);
+			}
+		}
+
+		private void RebuildPath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			// Fill follows the same rules as the stroke in AttachMemory, but uses the fill
+			// pattern, the fill mode and the flag.
+			if (previousAddress.FillColorSpace != null)
+			{
+				if (previousAddress.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+				{
+					if (previousAddress.FillPattern != null)
+					{
+						if (previousAddress.FillPattern.Shading != null)
+						{
+							this.idHandle.CloneBuilder(previousAddress, ctm);
+							this.idHandle.UpdateAction(address, previousAddress, ctm, outputMap, containerSet);
+							this.idHandle.FreeSelection(previousAddress.FillPattern.Shading, previousAddress, this.parentContainer, containerSet, false);
+							this.idHandle.OrderStream();
+							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
+							this.idHandle.BatchBuildClient(previousAddress, ctm);
+							return;
+						}
+						this.idHandle.CloneBuilder(previousAddress, ctm);
+						this.idHandle.UpdateAction(address, previousAddress, ctm, outputMap, containerSet);
+						this.idHandle.RebuildTextFile(address, previousAddress, this.parentContainer, containerSet);
+						this.idHandle.OrderStream();
+						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
+						this.idHandle.BatchBuildClient(previousAddress, ctm);
+						return;
+					}
+				}
+				this.idHandle.ExitActivity(address, previousAddress, ctm, outputMap, containerSet);
+			}
+		}
+
+		private void GeneratePartition(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		{
+			// The fill is drawn before the stroke so that the stroke lies on top.
+			this.RebuildPath(address, previousAddress, outputMap, containerSet);
+			this.AttachMemory(address, previousAddress, containerSet);
+		}
+
+		private void QuoteOptions(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			// The path is prepared before it is used as a clip.
+			address.FreeSelection();
+			this.idHandle.UpdateAction(address, previousAddress, ctm, outputMap, containerSet);
+		}
+
+		private void UncheckStore()
+		{
+			this.idHandle.OrderStream();
+		}
+
+		private void AllocateDockingPane(GraphicShading address, PdfRenderingGraphicsState previousAddress)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			this.idHandle.FreeSelection(address, previousAddress, ctm, true, false);
+		}
+
+		/// <summary>
+		/// The callee receives the untransformed copy, while the state's own CTM is temporarily
+		/// multiplied by the page matrix. Its six fields are written back afterwards, so the state
+		/// object keeps its original values.
+		/// </summary>
+		private void AttachProject(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix stateCtm = previousAddress.CTM;
+			double m11 = stateCtm.M11;
+			double m12 = stateCtm.M12;
+			double m21 = stateCtm.M21;
+			double m22 = stateCtm.M22;
+			double tx = stateCtm.TX;
+			double ty = stateCtm.TY;
+			stateCtm.Multiply(this.parentContainer, true);
+			this.idHandle.EditProcess(address, previousAddress, ctm);
+			stateCtm.M11 = m11;
+			stateCtm.M12 = m12;
+			stateCtm.M21 = m21;
+			stateCtm.M22 = m22;
+			stateCtm.TX = tx;
+			stateCtm.TY = ty;
+		}
+
+		private void QuoteBitmap(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix stateCtm = previousAddress.CTM;
+			double m11 = stateCtm.M11;
+			double m12 = stateCtm.M12;
+			double m21 = stateCtm.M21;
+			double m22 = stateCtm.M22;
+			double tx = stateCtm.TX;
+			double ty = stateCtm.TY;
+			stateCtm.Multiply(this.parentContainer, true);
+			this.idHandle.BuildNetwork(address, previousAddress, ctm);
+			stateCtm.M11 = m11;
+			stateCtm.M12 = m12;
+			stateCtm.M21 = m21;
+			stateCtm.M22 = m22;
+			stateCtm.TX = tx;
+			stateCtm.TY = ty;
+		}
+
+		private void SplitPciture(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix stateCtm = previousAddress.CTM;
+			double m11 = stateCtm.M11;
+			double m12 = stateCtm.M12;
+			double m21 = stateCtm.M21;
+			double m22 = stateCtm.M22;
+			double tx = stateCtm.TX;
+			double ty = stateCtm.TY;
+			stateCtm.Multiply(this.parentContainer, true);
+			this.idHandle.SortQueue(address, previousAddress, ctm);
+			stateCtm.M11 = m11;
+			stateCtm.M12 = m12;
+			stateCtm.M21 = m21;
+			stateCtm.M22 = m22;
+			stateCtm.TX = tx;
+			stateCtm.TY = ty;
+		}
+
+		/// <summary>
+		/// Draws a form XObject. The order of steps is: open the blend or mask group, open the
+		/// transparency group, save, clip to BBox, parse, restore, then close the transparency
+		/// group before the blend or mask group.
+		/// </summary>
+		private void ConnectBuilder(PdfCosStream address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		{
+			// A form that draws itself, directly or through another form, is drawn only once.
+			if (this.activeForms.Exists(s => ReferenceEquals(s, address)))
+			{
+				return;
+			}
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfFormXObject formXObject = new PdfFormXObject(address);
+			PdfMatrix matrix = formXObject.Matrix;
+			if (matrix != null)
+			{
+				// The form Matrix is applied before the caller's CTM.
+				ctm.Multiply(matrix, false);
+			}
+			PdfRenderingGraphicsState formState = new PdfRenderingGraphicsState(previousAddress);
+			formState.AttachMethod = true;
+			formState.CTM = ctm;
+			formState.SortGroup = "FormXObjectGS";
+			PdfCosArray bboxArray = (address[PdfNames.BBox] as PdfCosArray);
+			if (bboxArray != null)
+			{
+				double[] bbox = NetworkSettings.JoinResource(bboxArray);
+				// A BBox with exactly these inverted corners is treated as empty and the form is
+				// skipped.
+				if (bbox[0] == 32768.0 && bbox[1] == 32768.0 && bbox[2] == -32768.0 && bbox[3] == -32768.0)
+				{
+					return;
+				}
+				if (bbox.Length >= 4)
+				{
+					GraphicPath path = this.QuoteReference(bbox);
+					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.RemoveContext != null)
+					{
+						// When the flag is off, the box is moved by the CTM here. The page matrix
+						// is then applied in FindPage or AllocateView.
+						if (!this.address)
+						{
+							BoxMatrixHelper.TransformBox(ctm, bbox);
+						}
+						this.FindPage(bbox, formState);
+					}
+					PdfTransparencyGroup group = formXObject.TransparencyGroup as PdfTransparencyGroup;
+					if (group != null)
+					{
+						if (previousAddress.BlendMode == PdfBlendMode.Normal)
+						{
+							if (!this.address)
+							{
+								BoxMatrixHelper.TransformBox(ctm, bbox);
+							}
+						}
+						this.AllocateView(bbox, formState, group);
+					}
+					this.JoinEmulator(formState);
+					ctm = formState.CTM;
+					this.QuoteOptions(path, formState, PdfFillMode.Winding, false);
+					RenderingContentParser info = new RenderingContentParser(formState, this.versionCount, this.outputMap, this.containerSet, null);
+					info.PublishTextFile = this.variableEnabled;
+					info.categoryInitialized = this.uriList;
+					info.Context = new PdfFormXObject(address);
+					info.ExitMenuItem = this.parentUrl;
+					this.parentWindow.Add(info);
+					this.BuildNetwork(info);
+					this.activeForms.Add(address);
+					try
+					{
+						// Form content errors follow the same policy as page content errors. After
+						// a swallowed error, parsing is still ended and the state is restored.
+						info.ParseContent(address.DecodedStream, true, false);
+					}
+					catch (PdfInvalidPageContentException)
+					{
+						if (this.variableEnabled == PdfRenderingErrorHandling.ThrowException || this.variableEnabled == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+						{
+							throw;
+						}
+					}
+					finally
+					{
+						this.activeForms.RemoveAt(this.activeForms.Count - 1);
+					}
+					info.HandleEndParsing();
+					this.SortQueue(info);
+					bool deleted = this.parentWindow.Remove(info);
+					this.UncheckStore();
+					this.ExitServer(formState);
+
+					if (group != null)
+					{
+						this.OpenVector(previousAddress, group);
+					}
+					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.RemoveContext != null)
+					{
+						this.RemoveFile(previousAddress);
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Applies a soft mask before its content. The mask form is rendered inside its own bounds
+		/// with normal blending and full alpha.
+		/// </summary>
+		private void AllocateAssistant(PdfRenderingGraphicsState address)
+		{
+			if (address.RemoveContext != null)
+			{
+				double[] bbox = NetworkSettings.JoinResource(address.RemoveContext.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				PdfMatrix maskMatrix = new PdfMatrix(address.CTM);
+				PdfMatrix savedCtm = address.CTM;
+				if (address.RemoveContext.Mask.Matrix != null)
+				{
+					maskMatrix.Multiply(address.RemoveContext.Mask.Matrix, false);
+				}
+				if (!this.address)
+				{
+					// When the flag is off, the mask box is moved by the mask matrix and then by
+					// the page matrix. When it is on, the state's CTM carries the mask matrix, and
+					// it is put back right after.
+					BoxMatrixHelper.TransformBox(maskMatrix, bbox);
+					BoxMatrixHelper.TransformBox(this.parentContainer, bbox);
+				}
+				else
+				{
+					address.CTM = maskMatrix;
+				}
+				this.idHandle.AttachMemory(bbox, address);
+				address.CTM = savedCtm;
+				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(address);
+				maskState.RemoveContext = null;
+				maskState.BlendMode = PdfBlendMode.Normal;
+				maskState.FillAlpha = 1;
+				maskState.StrokeAlpha = 1;
+				PdfGroupXObject group = address.RemoveContext.Mask.TransparencyGroup;
+				// The mask's group is detached while the mask form is drawn, so ConnectBuilder
+				// does not open a second transparency group for it. It is reattached afterwards.
+				address.RemoveContext.Mask.TransparencyGroup = null;
+				this.ConnectBuilder(address.RemoveContext.Mask.CosDictionary as PdfCosStream, maskState, false);
+				address.RemoveContext.Mask.TransparencyGroup = group;
+				this.idHandle.RebuildPath(address);
+			}
+			this.idHandle.GeneratePartition(address);
+		}
+
+		/// <summary>
+		/// Builds a closed rectangle path from a box laid out as x0,y0,x1,y1. It visits the corners
+		/// in the order (x0,y0), (x1,y0), (x1,y1), (x0,y1).
+		/// </summary>
+		private GraphicPath QuoteReference(double[] address)
+		{
+			GraphicPathItem moveTo = new GraphicPathItem();
+			moveTo.ItemCommand = 1;
+			moveTo.Points = new double[]
+			{
+				address[0],
+				address[1]
+			};
+			GraphicPath path = new GraphicPath(moveTo);
+			GraphicPathItem firstLine = new GraphicPathItem();
+			firstLine.ItemCommand = 2;
+			firstLine.Points = new double[]
+			{
+				address[2],
+				address[1]
+			};
+			path.UpdateAction(firstLine);
+			GraphicPathItem secondLine = new GraphicPathItem();
+			secondLine.ItemCommand = 2;
+			secondLine.Points = new double[]
+			{
+				address[2],
+				address[3]
+			};
+			path.UpdateAction(secondLine);
+			GraphicPathItem thirdLine = new GraphicPathItem();
+			thirdLine.ItemCommand = 2;
+			thirdLine.Points = new double[]
+			{
+				address[0],
+				address[3]
+			};
+			path.UpdateAction(thirdLine);
+			GraphicPathItem close = new GraphicPathItem();
+			close.ItemCommand = 6;
+			close.Points = new double[0];
+			path.UpdateAction(close);
+			return path;
+		}
+
+		private void ReduceForm(GraphicPattern address, PdfRenderingGraphicsState previousAddress)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			this.idHandle.JoinEmulator(address, previousAddress, ctm);
+		}
+
+		private void GenerateBuilder(GraphicPattern address)
+		{
+			this.idHandle.ExitServer(address);
+		}
+
+		private void ConnectDockingPane(PdfCosDictionary address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		{
+			// Only tiling patterns are handled; a missing PatternType counts as tiling. PaintType
+			// 1 means coloured and any other value uncoloured, though only 2 takes the base colour
+			// below.
+			if ((int)address.GetKeyValueAsNumber(PdfNames.PatternType, 1) == 1)
+			{
+				PdfTilingPattern tilingPattern = null;
+				int paintType = (int)address.GetKeyValueAsNumber(PdfNames.PaintType, 1);
+				if (paintType == 1)
+				{
+					tilingPattern = new PdfColoredTilingPattern(1, 1);
+				}
+				else
+				{
+					tilingPattern = new PdfUncoloredTilingPattern(1, 1);
+				}
+				tilingPattern.PatternContainer = new PdfFormXObject(address as PdfCosStream);
+				GraphicPattern pattern = new GraphicPattern();
+				pattern.XStep = address.GetKeyValueAsNumber(PdfNames.XStep, 0);
+				pattern.YStep = address.GetKeyValueAsNumber(PdfNames.YStep, 0);
+				// The pattern matrix defaults to identity when Matrix is absent.
+				double[] position = new double[]
+				{
+					1.0,
+					0.0,
+					0.0,
+					1.0,
+					0.0,
+					0.0
+				};
+				PdfCosArray point = (address[PdfNames.Matrix] as PdfCosArray);
+				if (point != null)
+				{
+					position = NetworkSettings.JoinResource(point);
+				}
+				pattern.Matrix = new PdfMatrix(position[0], position[1], position[2], position[3], position[4], position[5]);
+				PdfRenderingGraphicsState resource = new PdfRenderingGraphicsState();
+				resource.CTM = new PdfMatrix(pattern.Matrix);
+				PdfCosArray label = (address[PdfNames.BBox] as PdfCosArray);
+				if (label != null)
+				{
+					double[] bbox = NetworkSettings.JoinResource(label);
+					if (bbox.Length >= 4)
+					{
+						pattern.Bbox = bbox;
+						this.ReduceForm(pattern, resource);
+						// This parser is not placed in parentWindow, so FreeSelection does not
+						// reach it.
+						RenderingContentParser info = new RenderingContentParser(resource, this.versionCount, this.outputMap, this.containerSet, null);
+						info.Context = tilingPattern.PatternContainer;
+						info.ExitMenuItem = this.parentUrl;
+						this.BuildNetwork(info);
+						info.ParseContent((address as PdfCosStream).DecodedStream, true, true);
+						this.SortQueue(info);
+						this.GenerateBuilder(pattern);
+					}
+				}
+				double[] color;
+				PdfPatternColorSpace patternColorSpace;
+				if (outputMap)
+				{
+					color = previousAddress.StrokeColor;
+					previousAddress.StrokePattern = pattern;
+					patternColorSpace = (previousAddress.StrokeColorSpace as PdfPatternColorSpace);
+				}
+				else
+				{
+					color = previousAddress.FillColor;
+					previousAddress.FillPattern = pattern;
+					patternColorSpace = (previousAddress.FillColorSpace as PdfPatternColorSpace);
+				}
+				// An uncoloured pattern takes its colour from the current colour components in the
+				// base space. Only the three device spaces are recognised; any other base leaves
+				// ArgbFill unset.
+				if (paintType == 2)
+				{
+					PdfColorSpace baseColorSpace = null;
+					PdfCosArray colorSpaceArray = patternColorSpace.RebuildPath as PdfCosArray;
+					if (colorSpaceArray != null)
+					{
+						if (colorSpaceArray.Length > 1)
+						{
+							PdfCosName baseName = colorSpaceArray[1] as PdfCosName;
+							if (baseName != null)
+							{
+								string name = baseName.Value;
+								if (name == "/DeviceRGB")
+								{
+									baseColorSpace = new PdfRgbColorSpace();
+								}
+								else if (name == "/DeviceCMYK")
+								{
+									baseColorSpace = new PdfCmykColorSpace();
+								}
+								else if (name == "/DeviceGray")
+								{
+									baseColorSpace = new PdfGrayColorSpace();
+								}
+								if (baseColorSpace != null)
+								{
+									byte[] rgb = new byte[3];
+									baseColorSpace.ConvertToRgb(color, 0, rgb, 0);
+									// Packs the colour with full alpha. For example, rgb 255,0,0
+									// gives 0xFFFF0000.
+									pattern.ArgbFill = -16777216 + (rgb[0] << 16) + (rgb[1] << 8) + rgb[2];
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		private void ConnectDeployment(PdfRenderingGraphicsState address)
+		{
+			PdfMatrix graphicsAffected = new PdfMatrix(address.CTM);
+			graphicsAffected.Multiply(this.parentContainer, true);
+			// Fonts that match this type are drawn glyph by glyph as forms. All others are built
+			// from vector outlines into one path.
+			if (address.ConnectRegistry.AllocateDockingPane.CloseAspect.GlyphLookup == MenuLayout.variableEnabled)
+			{
+				this.SearchWindow(address);
+			}
+			else
+			{
+				PdfMatrix glyphMatrix = null;
+				GraphicPath textPath = new GraphicPath();
+				int index = 0;
+				while (index < address.HideImage.Count)
+				{
+					// Each glyph's outline is moved to its own position before it is merged into
+					// the text path.
+					glyphMatrix = new PdfMatrix(address.EnableDevice);
+					glyphMatrix.TX = address.HideImage[index].X;
+					glyphMatrix.TY = address.HideImage[index].Y;
+					if (address.HideImage[index].VectorGlyph != null)
+					{
+						int pathIndex = 0;
+						while (pathIndex < address.HideImage[index].VectorGlyph.JoinResource.Count)
+						{
+							GraphicPath glyphPath = new GraphicPath(address.HideImage[index].VectorGlyph.JoinResource[pathIndex]);
+							glyphPath.GeneratePartition(glyphMatrix);
+							glyphPath.OrderStream(glyphMatrix.TX, glyphMatrix.TY);
+							glyphPath.FreeSelection();
+							textPath.ExitActivity(glyphPath);
+							pathIndex++;
+						}
+					}
+					index++;
+				}
+				textPath.SelectActivity();
+				// A clip collected by earlier clip-only text is applied before any text that
+				// paints, and is then cleared.
+				if (address.TextRenderingMode != PdfTextRenderingMode.AddTextToClipingPath)
+				{
+					if (address.InsertComponent != null)
+					{
+						this.QuoteOptions(address.InsertComponent, address, PdfFillMode.Winding, false);
+						address.InsertComponent = null;
+					}
+				}
+				switch (address.TextRenderingMode)
+				{
+					case PdfTextRenderingMode.FillText:
+						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
+						return;
+					case PdfTextRenderingMode.StrokeText:
+						this.AttachMemory(textPath, address, true);
+						return;
+					case PdfTextRenderingMode.FillThenStrokeText:
+						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
+						this.AttachMemory(textPath, address, true);
+						return;
+					case PdfTextRenderingMode.FillTextAndAddToClipingPath:
+						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
+						this.QuoteOptions(textPath, address, PdfFillMode.Winding, true);
+						return;
+					case PdfTextRenderingMode.StrokeTextAndAddToClipingPath:
+						this.AttachMemory(textPath, address, true);
+						this.QuoteOptions(textPath, address, PdfFillMode.Winding, true);
+						return;
+					case PdfTextRenderingMode.FillThenStrokeTextAndAddToClipingPath:
+						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
+						this.AttachMemory(textPath, address, true);
+						this.QuoteOptions(textPath, address, PdfFillMode.Winding, true);
+						return;
+					// Clip-only text is not applied yet. It accumulates in InsertComponent until
+					// the next painting text operation.
+					case PdfTextRenderingMode.AddTextToClipingPath:
+						if (address.InsertComponent != null)
+						{
+							address.InsertComponent.ExitActivity(textPath);
+							return;
+						}
+						address.InsertComponent = textPath;
+						return;
+					default:
+						return;
+				}
+			}
+		}
+
+		private void SearchWindow(PdfRenderingGraphicsState address)
+		{
+			PdfMatrix ctm = new PdfMatrix(address.CTM);
+			PdfMatrix glyphMatrix = null;
+			Type3FontProgram font = address.ConnectRegistry.AllocateDockingPane.CloseAspect as Type3FontProgram;
+			// A glyph with no Resources borrows the page's Resources.
+			if (address.FontDictionary[PdfNames.Resources] == null)
+			{
+				address.FontDictionary[PdfNames.Resources] = this.previousAddress.CosDictionary[PdfNames.Resources];
+			}
+			// The state is copied so that setting stroke colour from fill colour affects only
+			// these glyphs.
+			address = new PdfRenderingGraphicsState(address);
+			address.StrokeColor = address.FillColor;
+			address.StrokeColorSpace = address.FillColorSpace;
+			double[] configuration = new double[3];
+			int index = 0;
+			while (index < address.HideImage.Count)
+			{
+				glyphMatrix = new PdfMatrix(address.EnableDevice);
+				glyphMatrix.TX = address.HideImage[index].X;
+				glyphMatrix.TY = address.HideImage[index].Y;
+				address.CTM = new PdfMatrix(ctm);
+				address.CTM.Multiply(glyphMatrix);
+				PdfMatrix fontMatrix = font.FontMatrix;
+				PdfStream decodedStream = font.GetCharProc(address.HideImage[index].GlyphIndex);
+				if (decodedStream != null)
+				{
+					address.ConnectRegistry.AllocateView(address.HideImage[index].GlyphIndex, configuration);
+					// A zero value is replaced by 10, so the glyph box is at least plus or minus
+					// 100. A value of 500 gives a box of plus or minus 5000.
+					if (configuration[2] == 0.0)
+					{
+						configuration[2] = 10.0;
+					}
+					decodedStream.Position = 0L;
+					byte[] data = new byte[decodedStream.Length];
+					int read = decodedStream.Read(data, 0, data.Length);
+					PdfCosStream glyphStream = new PdfCosStream();
+					glyphStream.Stream = data;
+					PdfCosArray bbox = new PdfCosArray();
+					bbox.Add(new PdfCosNumber(-configuration[2] * 10.0));
+					bbox.Add(new PdfCosNumber(-configuration[2] * 10.0));
+					bbox.Add(new PdfCosNumber(configuration[2] * 10.0));
+					bbox.Add(new PdfCosNumber(configuration[2] * 10.0));
+					glyphStream[PdfNames.BBox] = bbox;
+					PdfCosArray matrix = new PdfCosArray();
+					matrix.Add(new PdfCosNumber(fontMatrix.M11));
+					matrix.Add(new PdfCosNumber(fontMatrix.M12));
+					matrix.Add(new PdfCosNumber(fontMatrix.M21));
+					matrix.Add(new PdfCosNumber(fontMatrix.M22));
+					matrix.Add(new PdfCosNumber(fontMatrix.TX));
+					matrix.Add(new PdfCosNumber(fontMatrix.TY));
+					glyphStream[PdfNames.Matrix] = matrix;
+					glyphStream[PdfNames.Resources] = address.FontDictionary[PdfNames.Resources];
+					// Each glyph is drawn as a form carrying the font matrix and the glyph
+					// position in its CTM.
+					this.ConnectBuilder(glyphStream, address, true);
+				}
+				index++;
+			}
+		}
+
+		/// <summary>
+		/// The group receives both the original box and the box moved by the page matrix only.
+		/// </summary>
+		private void AllocateView(double[] address, PdfRenderingGraphicsState previousAddress, PdfTransparencyGroup outputMap)
+		{
+			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			ctm.Multiply(this.parentContainer, true);
+			double[] transformedBox = new double[address.Length];
+			Array.Copy(address, transformedBox, address.Length);
+			BoxMatrixHelper.TransformBox(this.parentContainer, transformedBox);
+			this.idHandle.AllocateDockingPane(address, transformedBox, previousAddress, ctm, outputMap);
+		}
+
+		private void OpenVector(PdfRenderingGraphicsState address, PdfTransparencyGroup previousAddress)
+		{
+			this.idHandle.AttachProject(address, previousAddress);
+		}
+
+		private void FindPage(double[] address, PdfRenderingGraphicsState previousAddress)
+		{
+			double[] transformedBox = new double[address.Length];
+			Array.Copy(address, transformedBox, address.Length);
+			BoxMatrixHelper.TransformBox(this.parentContainer, transformedBox);
+			this.idHandle.QuoteOptions(transformedBox, previousAddress);
+		}
+
+		private void RemoveFile(PdfRenderingGraphicsState address)
+		{
+			this.idHandle.UncheckStore(address);
+		}
+
+	}
+}

@@ -1,0 +1,74 @@
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Vertex list creation for anti-aliased rastarization.
+    /// </summary>
+    internal class RasterCellPool
+    {
+        // Head of vertex list.
+        private ToolbarResolver head;
+
+        // End of vertex list.
+        private ToolbarResolver tail;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RasterCellPool"/> class.
+        /// </summary>
+        internal RasterCellPool()
+        {
+            this.Reset();
+        }
+        /// <summary>
+        /// Add point to the list.
+        /// </summary>
+        /// <param name="address">X position of a point.</param>
+        /// <param name="previousAddress">Y position of a point.</param>
+        /// <param name="outputMap">Initial cover value.</param>
+        /// <param name="containerSet">Initial area value.</param>
+        /// <returns><see cref="ToolbarResolver"/> class instance.</returns>
+        internal ToolbarResolver Add(int address, int previousAddress, int outputMap, int containerSet)
+        {
+            // Reuse Points in list.
+            ToolbarResolver vertexTimestamp = this.tail.parentContainer;
+
+            // Reuse Points from the list or create new one.
+            if (vertexTimestamp == null)
+            {
+                // The pool is used up, so a new node is allocated and linked after the tail; it
+                // can then be reused after the next CloseBitmap.
+                vertexTimestamp = new ToolbarResolver(address, previousAddress, outputMap, containerSet);
+                this.tail.parentContainer = vertexTimestamp;
+            }
+            else
+            {
+                // Update point in list.
+                vertexTimestamp.address = address;
+                vertexTimestamp.previousAddress = previousAddress;
+                vertexTimestamp.outputMap = outputMap;
+                vertexTimestamp.containerSet = containerSet;
+                // Clearing both links is required: RebuildPath makes a cell the head of a row list
+                // without resetting its row link.
+                vertexTimestamp.variableEnabled = null;
+                vertexTimestamp.idHandle = null;
+            }
+
+            // Update the end of the list.
+            this.tail = this.tail.parentContainer;
+            return vertexTimestamp;
+        }
+
+        internal void Rewind()
+        {
+            // Rewinds the tail to the head, so later ListMemory calls reuse existing nodes and
+            // overwrite cells handed out earlier.
+            tail = head;
+        }
+
+        internal void Reset()
+        {
+            // Drops the whole pool and starts from a new sentinel at (32767, 32767) with zero
+            // cover and area.
+            head = tail = new ToolbarResolver(32767, 32767, 0, 0);
+        }
+    }
+}

@@ -1,0 +1,1745 @@
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Core.Cos;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Operators;
+using Mivoza.Pdf.Graphics.Text;
+using Mivoza.Pdf.Imaging;
+using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
+using Mivoza.Pdf.Rendering.Core.Fonts;
+using Mivoza.Pdf.Rendering.RenderingSurfaces;
+using System;
+using System.Collections.Generic;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	internal partial class RenderingContentParser : PdfContentParser
+	{
+		private int urlCount;
+
+		private List<PdfRenderingError> variableHeader;
+
+		private string lastUserData;
+
+		private double[] nameToken;
+
+		private GraphicPath dataList;
+
+		private GraphicPath previousId;
+
+		private PdfFillMode managerLength;
+
+		private int currentColor;
+
+		private int managerInstance;
+
+		protected PdfImageDecoderContext keywordsPosition;
+
+		private PdfRenderingErrorHandling captionSet;
+
+		internal PdfFontSubstitution categoryInitialized;
+
+		internal StrokePathHandler StrokePath;
+
+		internal FillPathHandler FillPath;
+
+		internal StreamSite FillStrokePath;
+
+		internal ClipPathHandler ClipPath;
+
+		internal PopClipHandler PopClip;
+
+		internal PageAttribute SaveState;
+
+		internal MemoryProvider RestoreState;
+
+		internal ShadingHandler PaintShading;
+
+		internal ProjectLayout AlphaChanged;
+
+		internal BlendModeHandler BlendModeChanged;
+
+		internal ImageHandler userDataDisposed;
+
+		internal ImageHandler variableSet;
+
+		internal ImageHandler windowSet;
+
+		internal TemplateDesigner DrawForm;
+
+		internal PatternHandler SetPattern;
+
+		internal ShowTextHandler ShowText;
+
+		private Dictionary<string, object> uriAvailable;
+
+		private Dictionary<long, object> dataCount;
+
+		internal int DeploySelection
+		{
+			get { return currentColor; }
+
+			set { currentColor = value; }
+		}
+
+		internal int OrderSelection
+		{
+			get { return managerInstance; }
+
+			set { managerInstance = value; }
+		}
+
+		internal PdfImageDecoderContext ExitMenuItem
+		{
+			get { return keywordsPosition; }
+
+			set { keywordsPosition = value; }
+		}
+
+		internal PdfRenderingErrorHandling PublishTextFile
+		{
+			get { return captionSet; }
+
+			set { captionSet = value; }
+		}
+
+		internal RenderingContentParser(Dictionary<long, object> address, int previousAddress, List<PdfRenderingError> outputMap, byte[] containerSet) : base(null, containerSet)
+		{
+			// Each parser gets a unique identifier string.
+			lastUserData = Guid.NewGuid().ToString();
+
+			// The base parser's initial state is swapped for a rendering state, because later code
+			// casts the top of the stack to PdfRenderingGraphicsState.
+			PdfGraphicsState getcolor = graphicsState.Pop();
+
+			graphicsState.Push(new PdfRenderingGraphicsState());
+
+			IncreaseDisk();
+
+			uriAvailable = new Dictionary<string, object>();
+
+			// This object-number cache is shared with the caller and may already hold fonts loaded
+			// for other streams, so fonts are reused across pages and forms.
+			dataCount = address;
+
+			// This is a scratch buffer for glyph metrics. DisableConfig reads indices 2 to 4 after
+			// each metrics call, so it must hold at least 5 values.
+			nameToken = new double[64];
+
+			currentColor = 0;
+
+			managerInstance = 0;
+
+			// By default, page content errors are recorded and then thrown, ending the parse.
+			captionSet = PdfRenderingErrorHandling.IgnorePageContentErrors;
+
+			urlCount = previousAddress;
+
+			variableHeader = outputMap;
+		}
+
+		internal RenderingContentParser(PdfRenderingGraphicsState address, Dictionary<long, object> previousAddress, int outputMap, List<PdfRenderingError> containerSet, byte[] variableEnabled) : base(null,  address, variableEnabled)
+		{
+			lastUserData = Guid.NewGuid().ToString();
+
+			PdfGraphicsState getcolor = graphicsState.Pop();
+
+			// A nested parser copies the caller's state, so drawing continues with the inherited
+			// CTM, colours and clip.
+			graphicsState.Push(new PdfRenderingGraphicsState(address));
+
+			IncreaseDisk();
+
+			uriAvailable = new Dictionary<string, object>();
+
+			dataCount = previousAddress;
+
+			nameToken = new double[64];
+
+			// The starting clip depth and text-object counter come from the inherited state.
+			// HandleEndParsing then closes only clips opened by this stream, and the text counter
+			// keeps increasing across nested streams.
+			currentColor = address.ClipDepth;
+
+			managerInstance = address.DetachMenu;
+
+			captionSet = PdfRenderingErrorHandling.IgnorePageContentErrors;
+
+			urlCount = outputMap;
+
+			variableHeader = containerSet;
+		}
+
+		private void IncreaseDisk()
+		{
+			// A new path starts as one move to (0,0). Clip1 and the move operators depend on this
+			// single-item shape to detect an empty path.
+			GraphicPathItem f = new GraphicPathItem();
+
+			f.ItemCommand = GraphicPathItemCommand.MoveTo;
+
+			f.Points = new double[2];
+
+			dataList = new GraphicPath(f);
+		}
+
+		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
+		{
+			// The message reads doubleOperands[0], so the operand array must hold at least one
+			// element even when the operator is invalid.
+			if (!IsValidOperator(op, doubleOperands, objectOperands))
+			{
+				string message = string.Format("Invalid page content. Incorrect operator definition. Op: {0}; Double operands: {1}; Object operands: {2}", op, doubleOperands[0], objectOperands.Count);
+
+				// With the two throw policies the exception is raised before anything is recorded.
+				// With the two ignore policies the error is recorded first and then thrown. With
+				// the continue policies the error is only recorded.
+				if (captionSet == PdfRenderingErrorHandling.ThrowException || captionSet == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				{
+					throw new Core.Exceptions.PdfInvalidPageContentException(message);
+				}
+
+				PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.InvalidPageContentOperator, message);
+
+				variableHeader.Add(renderingerror);
+
+				if (captionSet == PdfRenderingErrorHandling.IgnorePageContentErrors || captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+				{
+					throw new Core.Exceptions.PdfInvalidPageContentException(renderingerror.Message);
+				}
+			}
+			else if ((int) op == 113 || (int) op == 29041)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				// The pushed state is a copy of the current one, so changes made until the
+				// matching restore do not reach the saved state.
+				graphicsState.Push(new PdfRenderingGraphicsState(state as PdfRenderingGraphicsState));
+
+				SaveState.Invoke(graphicsState.Peek() as PdfRenderingGraphicsState);
+			}
+			else if ((int) op == 81)
+			{
+				// A pending clip is dropped on restore, so a clip operator whose path is never
+				// painted or ended does not apply to the outer state.
+				previousId = null;
+
+				// The bottom state is the one installed by the constructor and is never popped, so
+				// unbalanced restores are reported instead of emptying the stack.
+				if (graphicsState.Count > 1)
+				{
+					PdfGraphicsState state = graphicsState.Peek();
+
+					int clipdepth = state.ClipDepth;
+
+					PdfGraphicsState graphics = graphicsState.Pop();
+
+					state = graphicsState.Peek();
+
+					// Each clip opened inside the popped state is released once per level of
+					// difference, so after the restore the backend's clip stack matches the
+					// restored state.
+					while (clipdepth > state.ClipDepth)
+					{
+						PopClip.Invoke();
+
+						clipdepth--;
+					}
+
+					RestoreState.Invoke(state as PdfRenderingGraphicsState);
+				}
+				else
+				{
+					if (captionSet == PdfRenderingErrorHandling.ThrowException || captionSet == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+					{
+						throw new Core.Exceptions.PdfInvalidPageContentException("Invalid page content. Too many restore graphics state operations");
+					}
+
+					PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
+
+					variableHeader.Add(renderingerror);
+
+					if (captionSet == PdfRenderingErrorHandling.IgnorePageContentErrors || captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+					{
+						throw new Core.Exceptions.PdfInvalidPageContentException(renderingerror.Message);
+					}
+				}
+			}
+			else if ((int) op == 26483)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				DisposeWindow(name, graphicsState.Peek());
+			}
+			else if ((int) op == 17235)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				UnregisterBitmap(name);
+			}
+			else if ((int) op == 25459)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				FindReference(name);
+			}
+			else if ((int) op == 21315)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.StrokeColorSpace.ColorComponentCount];
+
+				// Copying starts at index 1 because operands are stored from index 1 here. The
+				// number of values copied is the component count of the current colour space, so
+				// the operands must supply at least that many.
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.StrokeColor = colorcomponents;
+			}
+			else if ((int) op == 5456718)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				if (state.StrokeColorSpace != null)
+				{
+					if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+					{
+						// For pattern colour spaces the final name operand identifies the pattern,
+						// and any numeric operands are the colour used by an uncoloured tiling
+						// pattern.
+						state.StrokeColorSpaceID = objectOperands[0].ToString();
+
+						PdfCosDictionary usepattern = (context as PdfContentStreamContainer).GetPatternResource(objectOperands[0] as PdfCosName);
+
+						if (usepattern != null)
+						{
+							int patterntype = (int) usepattern.GetKeyValueAsNumber(PdfNames.PatternType, 0);
+
+							if (patterntype == 1)
+							{
+								// Paint type 2 marks an uncoloured tiling pattern whose colour is
+								// given in the operands. A fixed four values are copied, so fewer
+								// operands would overrun the array.
+								if ((int) usepattern.GetKeyValueAsNumber(PdfNames.PaintType, 1) == 2)
+								{
+									double[] colorcomponents = new double[4];
+
+									Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+									state.StrokeColor = colorcomponents;
+								}
+
+								// The last argument selects stroking (true) or filling (false) for
+								// the same tiling handler.
+								SetPattern.Invoke(usepattern, state as PdfRenderingGraphicsState, true);
+							}
+							else if (patterntype == 2)
+							{
+								((PdfRenderingGraphicsState) state).StrokePattern = new GraphicPattern();
+
+								((PdfRenderingGraphicsState) state).StrokePattern.Shading = SaveBookmark(state, usepattern);
+							}
+						}
+					}
+					else
+					{
+						double[] colorcomponents = new double[state.StrokeColorSpace.ColorComponentCount];
+
+						Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+						state.StrokeColor = colorcomponents;
+					}
+				}
+			}
+			else if ((int) op == 29539)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.FillColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.FillColor = colorcomponents;
+			}
+			else if ((int) op == 7562094)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				if (state.FillColorSpace != null)
+				{
+					if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+					{
+						state.FillColorSpaceID = objectOperands[0].ToString();
+
+						PdfCosDictionary pattern = (context as PdfContentStreamContainer).GetPatternResource(objectOperands[0] as PdfCosName);
+
+						if (pattern != null)
+						{
+							int patterntype = (int) pattern.GetKeyValueAsNumber(PdfNames.PatternType, 0);
+
+							if (patterntype == 1)
+							{
+								if ((int) pattern.GetKeyValueAsNumber(PdfNames.PaintType, 1) == 2)
+								{
+									double[] colorcomponents = new double[4];
+
+									Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+									state.FillColor = colorcomponents;
+								}
+
+								SetPattern.Invoke(pattern, state as PdfRenderingGraphicsState, false);
+							}
+							else if (patterntype == 2)
+							{
+								((PdfRenderingGraphicsState) state).FillPattern = new GraphicPattern();
+
+								((PdfRenderingGraphicsState) state).FillPattern.Shading = SaveBookmark(state, pattern);
+							}
+						}
+					}
+					else
+					{
+						double[] colorcomponents = new double[state.FillColorSpace.ColorComponentCount];
+
+						Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+						state.FillColor = colorcomponents;
+					}
+				}
+			}
+			else if ((int) op == 21063)
+			{
+				// The colour space is set first so that the component count below comes from
+				// DeviceRGB: 3 values.
+				UnregisterBitmap(PdfNames.DeviceRGB);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.StrokeColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.StrokeColor = colorcomponents;
+			}
+			else if ((int) op == 29287)
+			{
+				FindReference(PdfNames.DeviceRGB);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.FillColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.FillColor = colorcomponents;
+			}
+			else if (op == PdfContentStreamOperatorType.StrokingColorCMYK)
+			{
+				// DeviceCMYK gives 4 components.
+				UnregisterBitmap(PdfNames.DeviceCMYK);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.StrokeColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.StrokeColor = colorcomponents;
+			}
+			else if (op == PdfContentStreamOperatorType.NonStrokingColorCMYK)
+			{
+				FindReference(PdfNames.DeviceCMYK);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.FillColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.FillColor = colorcomponents;
+			}
+			else if (op == PdfContentStreamOperatorType.StrokingColorGray)
+			{
+				// DeviceGray gives a single component.
+				UnregisterBitmap(PdfNames.DeviceGray);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.StrokeColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.StrokeColor = colorcomponents;
+			}
+			else if (op == PdfContentStreamOperatorType.NonStrokingColorGray)
+			{
+				FindReference(PdfNames.DeviceGray);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				double[] colorcomponents = new double[state.FillColorSpace.ColorComponentCount];
+
+				Array.Copy(doubleOperands, 1, colorcomponents, 0, colorcomponents.Length);
+
+				state.FillColor = colorcomponents;
+			}
+			else if ((int) op == 25453)
+			{
+				PdfMatrix m = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+
+				PdfGraphicsState state = graphicsState.Peek();
+
+				// The new matrix is combined with the existing CTM in place, so the change
+				// persists until the state is restored.
+				state.CTM.Multiply(m, false);
+			}
+			else if (op == PdfContentStreamOperatorType.MoveTo)
+			{
+				// A path that holds only its initial move has that move replaced, so consecutive
+				// moves do not leave empty subpaths.
+				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItemCommand.MoveTo)
+				{
+					dataList.BatchBuildClient.Points = new[] {doubleOperands[1], doubleOperands[2]};
+				}
+				else
+				{
+					GraphicPathItem item = new GraphicPathItem();
+
+					item.ItemCommand = GraphicPathItemCommand.MoveTo;
+
+					item.Points = new[] {doubleOperands[1], doubleOperands[2]};
+
+					dataList.UpdateAction(item);
+				}
+			}
+			else if (op == PdfContentStreamOperatorType.LineTo)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
+
+				item.Points = new[] {doubleOperands[1], doubleOperands[2]};
+
+				dataList.UpdateAction(item);
+			}
+			else if ((int) op == 29285)
+			{
+				double x = doubleOperands[1];
+
+				double y = doubleOperands[2];
+
+				double width = doubleOperands[3];
+
+				double height = doubleOperands[4];
+
+				GraphicPathItem item = null;
+
+				// The rectangle reuses a lone leading move in the same way as the move operator.
+				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItemCommand.MoveTo)
+				{
+					dataList.BatchBuildClient.Points = new[] {x, y};
+				}
+				else
+				{
+					item = new GraphicPathItem();
+
+					item.ItemCommand = GraphicPathItemCommand.MoveTo;
+
+					item.Points = new[] {x, y};
+
+					dataList.UpdateAction(item);
+				}
+
+				item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
+
+				// The corners are taken in the order origin, +width, +width/+height, +height. For
+				// x=10, y=20, w=5, h=3 that gives (10,20), (15,20), (15,23), (10,23).
+				item.Points = new[] {x + width, y};
+
+				dataList.UpdateAction(item);
+
+				item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
+
+				item.Points = new[] {x + width, y + height};
+
+				dataList.UpdateAction(item);
+
+				item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.LineTo;
+
+				item.Points = new[] {x, y + height};
+
+				dataList.UpdateAction(item);
+
+				item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.Close;
+
+				item.Points = new double[0];
+
+				dataList.UpdateAction(item);
+
+				// After the close, a move back to the rectangle origin starts a new subpath there,
+				// so a following line continues from the corner instead of after the close.
+				item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.MoveTo;
+
+				item.Points = new[] {x, y};
+
+				dataList.UpdateAction(item);
+			}
+			else if (op == PdfContentStreamOperatorType.CurveTo)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.CCurve;
+
+				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]};
+
+				dataList.UpdateAction(item);
+			}
+			else if (op == PdfContentStreamOperatorType.CurveTo2)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.VCurve;
+
+				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
+
+				dataList.UpdateAction(item);
+			}
+			else if (op == PdfContentStreamOperatorType.CurveTo3)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.YCurve;
+
+				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
+
+				dataList.UpdateAction(item);
+			}
+			else if (op == PdfContentStreamOperatorType.ClosePath)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.Close;
+
+				item.Points = new double[0];
+
+				dataList.UpdateAction(item);
+			}
+			else if (op == PdfContentStreamOperatorType.EndPath)
+			{
+				if (previousId != null)
+				{
+					// The end-path operator paints nothing but still applies a pending clip, then
+					// starts a fresh path.
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if (op == PdfContentStreamOperatorType.SetLineWidth)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.LineWidth = doubleOperands[1];
+			}
+			else if (op == PdfContentStreamOperatorType.SetLineJoin)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.LineJoin = (PdfLineJoin) doubleOperands[1];
+			}
+			else if (op == PdfContentStreamOperatorType.SetLineCap)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.LineCap = (PdfLineCap) doubleOperands[1];
+			}
+			else if (op == PdfContentStreamOperatorType.SetDashPattern)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.DashPhase = doubleOperands[1];
+
+				state.DashPattern = NetworkSettings.JoinResource(objectOperands[0] as PdfCosArray);
+			}
+			else if (op == PdfContentStreamOperatorType.StrokePath)
+			{
+				// Painting comes first and the clip second, so the path is drawn under the old
+				// clip and the new clip affects only later operations.
+				StrokePath.Invoke(dataList,  (PdfRenderingGraphicsState) graphicsState.Peek(), false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if (op == PdfContentStreamOperatorType.CloseStrokePath)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.Close;
+
+				item.Points = new double[0];
+
+				dataList.UpdateAction(item);
+
+				StrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if (op == PdfContentStreamOperatorType.FillPath1 || op == PdfContentStreamOperatorType.FillPath2)
+			{
+				FillPath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if ((int) op == 26154)
+			{
+				FillPath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if (op == PdfContentStreamOperatorType.CloseFillStrokePath)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.Close;
+
+				item.Points = new double[0];
+
+				dataList.UpdateAction(item);
+
+				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if ((int) op == 25130)
+			{
+				GraphicPathItem item = new GraphicPathItem();
+
+				item.ItemCommand = GraphicPathItemCommand.Close;
+
+				item.Points = new double[0];
+
+				dataList.UpdateAction(item);
+
+				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if (op == PdfContentStreamOperatorType.FillStrokePath1)
+			{
+				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId,
+
+						(PdfRenderingGraphicsState) graphicsState.Peek(),
+
+						managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if ((int) op == 16938)
+			{
+				FillStrokePath.Invoke(dataList,  (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
+
+				if (previousId != null)
+				{
+					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+
+					previousId = null;
+				}
+
+				IncreaseDisk();
+			}
+			else if (op == PdfContentStreamOperatorType.Clip1)
+			{
+				// A path of one move and nothing else encloses no area and leaves the pending clip
+				// unchanged. IncreaseDisk always creates such a path, so clipping an empty path is
+				// a no-op.
+				if (dataList.PointCount == 2)
+				{
+					if (dataList.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+					{
+						return;
+					}
+				}
+
+				// The clip is only recorded here. It is applied after the following paint or
+				// end-path operator has used the path, which is why every painting branch checks
+				// previousId afterwards.
+				previousId = dataList;
+
+				managerLength = PdfFillMode.NormalWinding;
+			}
+			else if ((int) op == 22314)
+			{
+				if (dataList.PointCount == 2)
+				{
+					if (dataList.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+					{
+						return;
+					}
+				}
+
+				previousId = dataList;
+
+				managerLength = PdfFillMode.EvenOdd;
+			}
+			else if ((int) op == 29544)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				GraphicShading shading = SaveBookmark(graphicsState.Peek(), name);
+
+				PaintShading.Invoke(shading, (PdfRenderingGraphicsState) graphicsState.Peek());
+			}
+			else if ((int) op == 17519)
+			{
+				PdfCosName xobjectresourcename = objectOperands[0] as PdfCosName;
+
+				PdfCosObject resource = (context as PdfContentStreamContainer).GetXObjectResource( xobjectresourcename);
+
+				if (resource != null)
+				{
+					PdfCosStream stream = resource as PdfCosStream;
+
+					if (stream == null)
+					{
+						switch (captionSet)
+						{
+							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+							case PdfRenderingErrorHandling.ThrowException:
+							case PdfRenderingErrorHandling.IgnorePageContentErrors:
+							case PdfRenderingErrorHandling.IgnoreAllErrors:
+								PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.InvalidObjectType, string.Format("XObject {0} is not a stream object", xobjectresourcename.Value));
+
+								variableHeader.Add(renderingerror);
+
+								// Only IgnoreAllErrors throws after recording. ThrowException and
+								// the continue policies record and go on, so a non-stream XObject
+								// is skipped.
+								if(captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+								{
+									throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
+								}
+								break;
+							case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+								throw new Core.Exceptions.PdfInvalidDataException("XObject " + xobjectresourcename.Value + " is not a stream object");
+						}
+
+						return;
+					}
+					else if (stream.InternalStream == null || stream.InternalStream.Length == 0)
+					{
+						// Empty stream data is recorded, but unless the policy throws, processing
+						// still continues to the subtype check.
+						switch (captionSet)
+						{
+							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+							case PdfRenderingErrorHandling.ThrowException:
+							case PdfRenderingErrorHandling.IgnorePageContentErrors:
+							case PdfRenderingErrorHandling.IgnoreAllErrors:
+								PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingImageData, string.Format("Missing data for XObject {0}", xobjectresourcename.Value));
+
+								variableHeader.Add(renderingerror);
+
+								if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+								{
+									throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
+								}
+								break;
+							case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+								throw new Core.Exceptions.PdfInvalidDataException("Missing data for XObject " + xobjectresourcename.Value);
+						}
+					}
+
+					PdfCosName resourceType = stream[PdfNames.Subtype] as PdfCosName;
+
+					if (resourceType != null)
+					{
+						if (resourceType.Value == "/Image")
+						{
+							PdfVisualImage decodedimage = PdfImageDecoder.Decode(stream, true, true, false, keywordsPosition);
+
+							if (decodedimage != null)
+							{
+								if (decodedimage.ImageStream != null)
+								{
+									if (decodedimage.IsImageMask)
+									{
+										windowSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, true)), (PdfRenderingGraphicsState) graphicsState.Peek());
+
+										return;
+									}
+
+									// Soft-masked images go down the unmasked path when the
+									// decoder context targets the newer engine, and the mask is
+									// then carried inside the decoded image.
+									if (decodedimage.Mask == null || (decodedimage.Mask != null && keywordsPosition.DecodeForNextGenEngine))
+									{
+										userDataDisposed.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+
+										return;
+									}
+									else if (decodedimage.Mask.ImageStream != null)
+									{
+										variableSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+
+										return;
+									}
+
+									// An image whose mask has no data is dropped without any error
+									// record.
+									return;
+								}
+							}
+
+							switch (captionSet)
+							{
+								case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+								case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+								case PdfRenderingErrorHandling.ThrowException:
+								case PdfRenderingErrorHandling.IgnorePageContentErrors:
+								case PdfRenderingErrorHandling.IgnoreAllErrors:
+									PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingImageData, string.Format("Data for XObject {0} could not be decoded", xobjectresourcename.Value));
+
+									variableHeader.Add(renderingerror);
+
+									if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+									{
+										throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
+									}
+									break;
+								case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+									throw new Core.Exceptions.PdfInvalidDataException("Data for XObject " + xobjectresourcename.Value + " could not be decoded");
+							}
+						}
+						else if (resourceType.Value == "/Form")
+						{
+							// During drawing the form is given its container as Parent, presumably
+							// so resource lookups can fall back to it. The link is removed
+							// afterwards, so the shared stream object is not left pointing at this
+							// page.
+							stream[PdfNames.Parent] = (context as PdfContentStreamContainer).ContentStreamContainer;
+
+							DrawForm.Invoke(stream, graphicsState.Peek() as PdfRenderingGraphicsState, false);
+
+							stream[PdfNames.Parent] = null;
+						}
+					}
+				}
+				else
+				{
+					switch (captionSet)
+					{
+						case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+						case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+						case PdfRenderingErrorHandling.ThrowException:
+						case PdfRenderingErrorHandling.IgnorePageContentErrors:
+						case PdfRenderingErrorHandling.IgnoreAllErrors:
+							PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingObject, string.Format("XObject {0} could not be found", xobjectresourcename.Value));
+
+							variableHeader.Add(renderingerror);
+
+							if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+							{
+								throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
+							}
+							break;
+						case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+							throw new Core.Exceptions.PdfInvalidDataException("XObject " + xobjectresourcename.Value + " could not be found");
+					}
+				}
+			}
+			else if ((int) op == 16969)
+			{
+				PdfVisualImage decodedimage = HandleInlineImage(context as PdfContentStreamContainer, null, true, keywordsPosition);
+				if (decodedimage != null)
+				{
+					if (decodedimage.ImageStream != null)
+					{
+						if (decodedimage.IsImageMask)
+						{
+							windowSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, true)), (PdfRenderingGraphicsState) graphicsState.Peek());
+
+							return;
+						}
+						else if (decodedimage.Mask == null)
+						{
+							userDataDisposed.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+
+							return;
+						}
+						else
+						{
+							variableSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+
+							return;
+						}
+					}
+				}
+
+				switch (captionSet)
+				{
+					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+					case PdfRenderingErrorHandling.ThrowException:
+					case PdfRenderingErrorHandling.IgnorePageContentErrors:
+					case PdfRenderingErrorHandling.IgnoreAllErrors:
+						PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
+
+						variableHeader.Add(renderingerror);
+
+						if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+						{
+							throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
+						}
+						break;
+					case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+						throw new Core.Exceptions.PdfInvalidDataException("Data for inline image could not be decoded");
+				}
+			}
+			else if ((int) op == 16980)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				// Each text object gets a new sequence number, and the text and line matrices are
+				// reset to identity.
+				state.DetachMenu = ++managerInstance;
+
+				state.Tm = new PdfMatrix();
+
+				// Tm and Tlm hold the same instance here, but every later text-positioning
+				// operator replaces Tm with a copy, so the shared reference does not outlive the
+				// next move.
+				state.Tlm = state.Tm;
+
+				state.NavigateNetwork = new PdfMatrix();
+			}
+			else if ((int) op == 17748)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				// Text clipping collected while the text object was open is applied as one winding
+				// clip when the text object ends.
+				if (state.InsertComponent != null)
+				{
+					ClipPath.Invoke(state.InsertComponent, state, PdfFillMode.NormalWinding, true);
+				}
+			}
+			else if ((int) op == 21613)
+			{
+				PdfMatrix tm = new PdfMatrix(doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]);
+
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				state.Tm = tm;
+
+				state.Tlm = tm;
+
+				// This matrix is the running glyph position and is advanced per glyph. Tm keeps
+				// the position where the line started.
+				state.NavigateNetwork = new PdfMatrix(tm);
+			}
+			else if ((int) op == 21618)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.TextRenderingMode = (PdfTextRenderingMode) doubleOperands[1];
+			}
+			else if ((int) op == 21626)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				// The operand is a percentage, so 100 becomes a factor of 1.0 and 50 becomes 0.5.
+				state.HorizontalScaling = doubleOperands[1] / 100;
+			}
+			else if ((int) op == 21619)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.TextRise = doubleOperands[1];
+			}
+			else if ((int) op == 21603)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.CharacterSpacing = doubleOperands[1];
+			}
+			else if ((int) op == 21623)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.WordSpacing = doubleOperands[1];
+			}
+			else if ((int) op == 21580)
+			{
+				PdfGraphicsState state = graphicsState.Peek();
+
+				state.TextLeading = doubleOperands[1];
+			}
+			else if ((int) op == 21604)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				state.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
+
+				state.Tm = new PdfMatrix(state.Tlm);
+
+				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+			}
+			else if ((int) op == 21572)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				// This operator also sets the leading to the negated vertical offset. A move of
+				// (0,-14) leaves a leading of 14.
+				state.TextLeading = -doubleOperands[2];
+
+				state.Tlm.Translate(doubleOperands[1], doubleOperands[2]);
+
+				state.Tm = new PdfMatrix(state.Tlm);
+
+				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+			}
+			else if ((int) op == 21546)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				// Moving to the next line lowers the line origin by the leading. With a leading of
+				// 14, Tlm.TY drops by 14.
+				state.Tlm.Translate(0, -state.TextLeading);
+
+				state.Tm = new PdfMatrix(state.Tlm);
+
+				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+			}
+			else if ((int) op == 21606)
+			{
+				PdfCosName name = objectOperands[0] as PdfCosName;
+
+				double fontsize = doubleOperands[1];
+
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				state.ConnectRegistry = ProcessBitmap(state, name);
+
+				state.FontSize = fontsize;
+			}
+			else if ((int) op == 21610 || (int) op == 21578)
+			{
+				AttachFunction(objectOperands[0]);
+			}
+			else if (op == PdfContentStreamOperatorType.NextLineStringDisplay)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				state.Tlm.Translate(0, -state.TextLeading);
+
+				state.Tm = new PdfMatrix(state.Tlm);
+
+				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+
+				AttachFunction(objectOperands[0]);
+			}
+			else if (op == PdfContentStreamOperatorType.NextLineStringDisplayMinor)
+			{
+				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
+
+				// Word and character spacing are set before the line move and string display, so
+				// they already apply to this string.
+				state.WordSpacing = doubleOperands[1];
+
+				state.CharacterSpacing = doubleOperands[2];
+
+				state.Tlm.Translate(0, -state.TextLeading);
+
+				state.Tm = new PdfMatrix(state.Tlm);
+
+				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+
+				AttachFunction(objectOperands[0]);
+			}
+			else if (!Enum.IsDefined(typeof(PdfContentStreamOperatorType), op))
+			{
+				string message = "Invalid token in page content stream";
+
+				switch (captionSet)
+				{
+					case PdfRenderingErrorHandling.ThrowException:
+					case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+						throw new Core.Exceptions.PdfInvalidPageContentException(message);
+					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+					case PdfRenderingErrorHandling.IgnorePageContentErrors:
+					case PdfRenderingErrorHandling.IgnoreAllErrors:
+						PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.InvalidPageContentToken, message);
+
+						variableHeader.Add(renderingerror);
+
+						// Unlike the other XObject and font errors, both IgnorePageContentErrors
+						// and IgnoreAllErrors throw here after recording.
+						if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors || captionSet == PdfRenderingErrorHandling.IgnorePageContentErrors)
+						{
+							throw new Core.Exceptions.PdfInvalidPageContentException(message);
+						}
+						break;
+				}
+			}
+		}
+
+		public override void HandleEndParsing()
+		{
+			int clipdepth = graphicsState.Peek().ClipDepth;
+
+			// Every clip level opened beyond the depth this parser started with is closed once per
+			// level, so clips pushed by the stream never reach the caller. Starting at 0 for a
+			// page, or at the inherited ClipDepth for a nested stream.
+			while (clipdepth > currentColor)
+			{
+				PopClip.Invoke();
+
+				clipdepth--;
+			}
+		}
+
+		/// <summary>
+		/// Sets the stroking colour space: a device space named directly, with its initial colour
+		/// black, or a colour space resource.
+		/// </summary>
+		private void UnregisterBitmap(PdfCosName name)
+		{
+			PdfGraphicsState state = graphicsState.Peek();
+			PdfColorSpace device = name.Value == "/Pattern" ? null : PdfColorSpace.CreateFromCosColorSpace(name);
+			if (device != null)
+			{
+				state.StrokeColorSpaceID = name.Value;
+				state.StrokeColorSpace = device;
+				state.StrokeColor = InitialColor(device);
+			}
+			else
+			{
+				HandleSetStrokeColorSpace(state, (context as PdfContentStreamContainer).ContentStreamContainer, name);
+			}
+		}
+
+		/// <summary>
+		/// Sets the non-stroking colour space, as UnregisterBitmap does for stroking.
+		/// </summary>
+		private void FindReference(PdfCosName name)
+		{
+			PdfGraphicsState state = graphicsState.Peek();
+			PdfColorSpace device = name.Value == "/Pattern" ? null : PdfColorSpace.CreateFromCosColorSpace(name);
+			if (device != null)
+			{
+				state.FillColorSpaceID = name.Value;
+				state.FillColorSpace = device;
+				state.FillColor = InitialColor(device);
+			}
+			else
+			{
+				HandleSetFillColorSpace(state, (context as PdfContentStreamContainer).ContentStreamContainer, name);
+			}
+		}
+
+		private static double[] InitialColor(PdfColorSpace colorSpace)
+		{
+			double[] color = new double[colorSpace.ColorComponentCount];
+			if (colorSpace.Type == PdfColorSpaceType.Cmyk)
+			{
+				color[3] = 1;
+			}
+			return color;
+		}
+
+		private void DisposeWindow(PdfCosName address, PdfGraphicsState previousAddress)
+		{
+			PdfCosDictionary graphicsstate = (context as PdfContentStreamContainer).GetGraphicsStateResource(address);
+
+			if (graphicsstate != null)
+			{
+				// Missing keys keep the current values, so an ExtGState only overrides what it
+				// names.
+				previousAddress.FillAlpha = graphicsstate.GetKeyValueAsNumber(PdfNames.ca, previousAddress.FillAlpha);
+
+				previousAddress.StrokeAlpha = graphicsstate.GetKeyValueAsNumber(PdfNames.CA, previousAddress.StrokeAlpha);
+
+				PdfCosDictionary smask = graphicsstate[PdfNames.SMask] as PdfCosDictionary;
+
+				if (smask != null)
+				{
+					((PdfRenderingGraphicsState) previousAddress).RemoveContext = GraphicSoftMask.CloseAspect(smask);
+				}
+				else
+				{
+					PdfCosName name = graphicsstate[PdfNames.SMask] as PdfCosName;
+
+					if (name != null)
+					{
+						// A /None soft mask clears any mask inherited in this state. Other name
+						// values leave the mask unchanged.
+						if (name.Value == "/None")
+						{
+							((PdfRenderingGraphicsState) previousAddress).RemoveContext = null;
+						}
+					}
+				}
+
+				// The alpha and soft-mask handler is notified before the blend mode is parsed, so
+				// a bad blend mode cannot block alpha updates.
+				AlphaChanged.Invoke(previousAddress as PdfRenderingGraphicsState);
+
+				try
+				{
+					string blendmode = graphicsstate.GetKeyValueAsString(PdfNames.BM, "/Normal");
+
+					// /Compatible is handled as /Normal.
+					if (blendmode == "/Compatible")
+					{
+						blendmode = "/Normal";
+					}
+
+					// Substring(1) removes the leading slash before the case-insensitive enum
+					// lookup. An unknown blend mode throws, and the empty catch then skips only
+					// the blend update.
+					previousAddress.BlendMode = (PdfBlendMode) Enum.Parse(typeof(PdfBlendMode), blendmode.Substring(1), true);
+
+					BlendModeChanged.Invoke(previousAddress as PdfRenderingGraphicsState);
+				}
+				catch
+				{
+				}
+			}
+		}
+
+		private GraphicShading SaveBookmark(PdfGraphicsState address, PdfCosName previousAddress)
+		{
+			PdfCosDictionary shadingdictionary = (context as PdfContentStreamContainer).GetShadingResource(previousAddress);
+
+			return SaveBookmark(address, shadingdictionary);
+		}
+
+		private GraphicShading SaveBookmark(PdfGraphicsState address, PdfCosDictionary previousAddress)
+		{
+			GraphicShading f = null;
+
+			PdfMatrix item = null;
+
+			if (previousAddress != null)
+			{
+				// A pattern dictionary is unwrapped to its shading. The pattern Matrix becomes
+				// both the shading matrix and its CTM, so the current CTM is not applied to it.
+				if (previousAddress[PdfNames.PatternType] != null)
+				{
+					PdfCosArray registryKeys = previousAddress[PdfNames.Matrix] as PdfCosArray;
+
+					if (registryKeys != null)
+					{
+						double[] settingvalues = NetworkSettings.JoinResource(registryKeys);
+
+						// The matrix array must hold at least six numbers.
+						item = new PdfMatrix(settingvalues[0], settingvalues[1], settingvalues[2], settingvalues[3], settingvalues[4], settingvalues[5]);
+					}
+
+					previousAddress = previousAddress[PdfNames.Shading] as PdfCosDictionary;
+				}
+
+				if (previousAddress != null)
+				{
+					f = GraphicShading.CreateFromCosShadingDictionary(previousAddress);
+				}
+			}
+
+			if (f != null)
+			{
+				if (item != null)
+				{
+					f.Matrix = item;
+
+					f.CTM = item;
+				}
+				else
+				{
+					f.Matrix = new PdfMatrix();
+
+					// A plain shading has no matrix of its own and uses a snapshot of the current
+					// CTM.
+					f.CTM = new PdfMatrix(address.CTM);
+				}
+			}
+
+			return f;
+		}
+
+		private SelectionEditor ProcessBitmap(PdfGraphicsState address, PdfCosName previousAddress)
+		{
+			SelectionEditor result = null;
+
+			// The cache key is scoped to the resource name, so two streams that use one name in
+			// the same parser share an entry.
+			string fontresourcename = "F:" + previousAddress.Value;
+
+			long resourceobjectnumber = 0;
+
+			PdfCosDictionary fontdictionary = (context as PdfContentStreamContainer).GetFontResource(previousAddress);
+
+			if (fontdictionary == null)
+			{
+				string message = string.Format("Font {0} cannot be found", previousAddress.Value);
+
+				switch (captionSet)
+				{
+					case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
+						throw new Core.Exceptions.PdfInvalidPageContentException(message);
+					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
+					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
+					case PdfRenderingErrorHandling.ThrowException:
+					case PdfRenderingErrorHandling.IgnorePageContentErrors:
+					case PdfRenderingErrorHandling.IgnoreAllErrors:
+						PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingObject, message);
+
+						variableHeader.Add(renderingerror);
+
+						if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+						{
+							throw new Core.Exceptions.PdfInvalidPageContentException(message);
+						}
+						break;
+				}
+
+				// A missing font is replaced by a standard Helvetica Type1 dictionary with WinAnsi
+				// encoding, so text is still drawn when the policy does not throw.
+				fontdictionary = new PdfCosDictionaryContainer();
+
+				fontdictionary[PdfNames.Type] = PdfNames.Font;
+
+				fontdictionary[PdfNames.Subtype] = PdfNames.Type1;
+
+				fontdictionary[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
+
+				fontdictionary[PdfNames.BaseFont] = new PdfCosName("/Helvetica");
+			}
+			else
+			{
+				PdfCosDictionaryContainer dictionaryContainer = fontdictionary as PdfCosDictionaryContainer;
+
+				if (dictionaryContainer != null)
+				{
+					// Object number 0 means no backing indirect object, and such fonts are cached
+					// only by name.
+					resourceobjectnumber = dictionaryContainer.OriginalObjectNumber;
+				}
+			}
+
+			address.FontDictionary = fontdictionary;
+
+			// The name cache is checked first, then the cross-stream object cache. A new font is
+			// stored in both, and null results are not cached, so they are retried.
+			if (uriAvailable.ContainsKey(fontresourcename))
+			{
+				result = (SelectionEditor) uriAvailable[fontresourcename];
+			}
+			else if (resourceobjectnumber != 0 && dataCount.ContainsKey(resourceobjectnumber))
+			{
+				result = (SelectionEditor) dataCount[resourceobjectnumber];
+			}
+			else
+			{
+				PdfCosName type = fontdictionary[PdfNames.Subtype] as PdfCosName;
+
+				PdfCosObject descendantfonts = fontdictionary[PdfNames.DescendantFonts];
+
+				PdfCosObject charprocs = fontdictionary[PdfNames.CharProcs];
+
+				if (type != null)
+				{
+					if (type.Value == "/Type0")
+					{
+						result = PaneCollection.JoinResource(fontdictionary, categoryInitialized);
+					}
+					else if (type.Value == "/Type1")
+					{
+						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+					}
+					else if (type.Value == "/MMType1")
+					{
+						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+					}
+					else if (type.Value == "/TrueType")
+					{
+						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+					}
+					else if (type.Value == "/Type3")
+					{
+						result = PaneCollection.ExitActivity(fontdictionary);
+					}
+					else
+					{
+						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+					}
+				}
+				else if (charprocs != null)
+				{
+					result = PaneCollection.ExitActivity(fontdictionary);
+				}
+				else if (descendantfonts != null)
+				{
+					result = PaneCollection.JoinResource(fontdictionary, categoryInitialized);
+				}
+				else
+				{
+					result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+				}
+
+				if (result != null)
+				{
+					uriAvailable[fontresourcename] = result;
+
+					if (resourceobjectnumber != 0)
+					{
+						dataCount[resourceobjectnumber] = result;
+					}
+				}
+			}
+
+			return result;
+		}
+
+		private void AttachFunction(PdfCosObject address)
+		{
+			PdfRenderingGraphicsState state = graphicsState.Peek() as PdfRenderingGraphicsState;
+
+			// Without a loaded font, text operators draw nothing and the glyph position stays
+			// where it is.
+			if (state.ConnectRegistry == null)
+			{
+				return;
+			}
+
+			// Each string display starts a new glyph list, which is then handed to the text
+			// handler.
+			state.HideImage = new List<GlyphDisplayContext>();
+
+			if (address.Type == PdfCosObjectType.Array)
+			{
+				PdfCosArray displayarray = address as PdfCosArray;
+
+				for (int i = 0; i < displayarray.Length; i++)
+				{
+					if (displayarray[i].Type == PdfCosObjectType.String)
+					{
+						RebuildLine(state, displayarray[i] as PdfCosString);
+					}
+					else if (displayarray[i].Type == PdfCosObjectType.Number)
+					{
+						// Array numbers are adjustments in thousandths of text space, subtracted
+						// from the position. For -250 at size 12 the position moves +3.
+						RemoveImage(state, -((PdfCosNumber) displayarray[i]).Value * state.FontSize * 0.001);
+					}
+				}
+			}
+			else if (address.Type == PdfCosObjectType.String)
+			{
+				PdfCosString singledisplay = address as PdfCosString;
+
+				RebuildLine(state, singledisplay);
+			}
+
+			ShowText.Invoke(state);
+		}
+
+		private void RebuildLine(PdfRenderingGraphicsState address, PdfCosString previousAddress)
+		{
+			byte[] data = previousAddress.BinaryValue;
+
+			int nextPos = 0;
+
+			int charcode = 0, currentsize = 0, wordindex = -1;
+
+			while (nextPos < data.Length)
+			{
+				// The code length depends on the font encoding, so nextPos moves by currentsize
+				// and not by one byte.
+				charcode = address.ConnectRegistry.SplitPciture.ReadCode(data, nextPos, out currentsize);
+
+				wordindex = address.ConnectRegistry.SplitPciture.Lookup(charcode);
+
+				if (wordindex >= 0)
+				{
+					DisableConfig(address, wordindex);
+				}
+
+				// Word spacing applies only to single-byte code 32 and not to 32 inside multi-byte
+				// codes.
+				if (charcode == 32 && currentsize == 1)
+				{
+					RemoveImage(address, address.WordSpacing);
+				}
+
+				nextPos += currentsize;
+			}
+		}
+
+		private void RemoveImage(PdfRenderingGraphicsState address, double previousAddress)
+		{
+			// Horizontal fonts advance along x, scaled by horizontal scaling. Vertical fonts
+			// advance along y with no scaling.
+			if (address.ConnectRegistry.QuoteBitmap)
+			{
+				address.NavigateNetwork.Translate(previousAddress * address.HorizontalScaling, 0);
+			}
+			else
+			{
+				address.NavigateNetwork.Translate(0, previousAddress);
+			}
+		}
+
+		private void DisableConfig(PdfRenderingGraphicsState address, int previousAddress)
+		{
+			PdfMatrix textmatrix = new PdfMatrix(address.FontSize * address.HorizontalScaling, 0, 0, address.FontSize, 0, address.TextRise);
+
+			int glyphindex = address.ConnectRegistry.RemoveFile(previousAddress);
+
+			PdfMatrix matriximage = null;
+
+			// For vertical writing the origin is shifted by the glyph position vector taken from
+			// metrics indices 3 and 4 in thousandths. Index 3 = 500 at size 10 shifts x by -5. The
+			// unshifted matrix is kept and restored afterwards.
+			if (!address.ConnectRegistry.QuoteBitmap)
+			{
+				matriximage = new PdfMatrix(address.NavigateNetwork);
+
+				address.ConnectRegistry.OpenVector(previousAddress, nameToken);
+
+				double x = nameToken[3] * 0.001;
+				double y = nameToken[4] * 0.001;
+
+				double x2 = x * address.FontSize;
+				double y2 = y * address.FontSize;
+
+				address.NavigateNetwork.Translate(-x2, -y2);
+			}
+
+			PdfMatrix newctm = new PdfMatrix(address.NavigateNetwork);
+
+			newctm.Multiply(textmatrix);
+
+			// The first glyph's combined matrix, without translation, becomes the shared glyph
+			// transform for this string.
+			if (address.HideImage.Count == 0)
+			{
+				address.EnableDevice = new PdfMatrix(newctm);
+
+				address.EnableDevice.TX = 0;
+
+				address.EnableDevice.TY = 0;
+			}
+
+			GlyphDisplayContext positionedglyph = new GlyphDisplayContext();
+
+			positionedglyph.GlyphIndex = glyphindex;
+
+			positionedglyph.X = newctm.TX;
+
+			positionedglyph.Y = newctm.TY;
+
+			address.HideImage.Add(positionedglyph);
+
+			if (address.ConnectRegistry.AllocateDockingPane.CloseAspect.GlyphLookup != MenuLayout.variableEnabled)
+			{
+				// The outline is skipped for a WinAnsi space that maps to glyph 0, since it would
+				// draw nothing.
+				if (!(previousAddress == 32 && glyphindex == 0 && address.ConnectRegistry.SplitPciture.Name == "/WinAnsiEncoding"))
+				{
+					GlyphDefinition glyphdef = address.ConnectRegistry.AllocateDockingPane.CloseAspect.RegisterOutline(glyphindex, address.ConnectRegistry);
+
+					positionedglyph.VectorGlyph = glyphdef;
+				}
+			}
+
+			if (address.ConnectRegistry.QuoteBitmap)
+			{
+				address.ConnectRegistry.AllocateView(previousAddress, nameToken);
+
+				// The advance is width/1000 × size plus character spacing. A width of 600 at size
+				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
+				double glyphwidth = nameToken[2] * 0.001 * address.FontSize + address.CharacterSpacing;
+
+				address.NavigateNetwork.Translate(glyphwidth * address.HorizontalScaling, 0);
+			}
+			else
+			{
+				address.ConnectRegistry.OpenVector(previousAddress, nameToken);
+
+				double glyphheight = nameToken[2] * 0.001 * address.FontSize + address.CharacterSpacing;
+
+				// The position is reset to the unshifted matrix before the vertical advance, so
+				// the origin shift does not accumulate.
+				address.NavigateNetwork = matriximage;
+
+				address.NavigateNetwork.Translate(0, glyphheight);
+			}
+
+		}
+	}
+}
