@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Rendering
     public class PdfFontSubstitution
     {
         private Dictionary<string, Stream> mappings = new Dictionary<string, Stream>();
-        private Dictionary<string, SelectionEditor> loaded = new Dictionary<string, SelectionEditor>();
+        private Dictionary<string, RenderFont> loaded = new Dictionary<string, RenderFont>();
 
         /// <summary>
         /// Font program streams (TrueType, OpenType, Type 1 or CFF) by font name.
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Rendering
         /// <summary>
         /// Fonts already loaded from the mappings, by key.
         /// </summary>
-        internal Dictionary<string, SelectionEditor> ListMemory
+        internal Dictionary<string, RenderFont> ListMemory
         {
             get { return loaded; }
         }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering
         private GraphicSoftMask _softMask;
         private bool _overPrint;
         private int _overPrintMode;
-        private SelectionEditor _selectionEditor;
+        private RenderFont _selectionEditor;
         private List<GlyphDisplayContext> _glyphRenderModes;
         private GraphicPath _clipPath;
         private PdfMatrix _deviceMatrix;
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Rendering
             set { _overPrintMode = value; }
         }
 
-        internal SelectionEditor ConnectRegistry
+        internal RenderFont ConnectRegistry
         {
             get { return _selectionEditor; }
             set { _selectionEditor = value; }

@@ -2,11 +2,11 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class BilinearPaletteSampler : MenuTable
+	internal class BilinearPaletteSampler : ImageSampler
 	{
-		internal BilinearPaletteSampler(PdfVisualImage image, PackageToken mapper, byte[] palette, byte alpha) : base(image, mapper, alpha)
+		internal BilinearPaletteSampler(PdfVisualImage image, SpanMapper mapper, byte[] palette, byte alpha) : base(image, mapper, alpha)
 		{
-			this.windowInstance = 1;
+			this.bytesPerPixel = 1;
 			this.palette = palette;
 		}
 
@@ -19,19 +19,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampling of a palette image. The four neighbour weights add up to 256 * 256 =
 		/// 65536, so each sum shifted right by 16 gives a byte.
 		/// </summary>
-		internal override void QuoteReference(int[] pixels, int offset, int x, int y, int count)
+		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
-			this.lockDisposed.BatchBuildClient((double)x + this.lockCollection, (double)y + this.managerID, count);
-			int width = (int)this.rootData.Width;
-			int height = (int)this.rootData.Height;
+			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
+			int width = (int)this.image.Width;
+			int height = (int)this.image.Height;
 			int[] sum = new int[4];
 			do
 			{
 				int fractionX = 0;
 				int fractionY = 0;
-				this.lockDisposed.ExitActivity(ref fractionX, ref fractionY);
-				fractionX -= this.rootNode;
-				fractionY -= this.activeUserData;
+				this.mapper.GetPosition(ref fractionX, ref fractionY);
+				fractionX -= this.fixedCentreOffsetX;
+				fractionY -= this.fixedCentreOffsetY;
 				int left = fractionX >> 8;
 				int top = fractionY >> 8;
 				// 32768 is half of 65536 and rounds the >> 16 at the end.
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.rootData.Height - row - 1)));
+				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
 				// Example: fractionX = 64 and fractionY = 0 give weights 192 * 256 for the left
 				// neighbour and 64 * 256 for the right one.
 				int weight = (256 - fractionX) * (256 - fractionY);
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.rootData.Height - row - 1)));
+				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
 				weight = fractionX * (256 - fractionY);
 				sum[0] += weight * (int)this.palette[4 * index];
 				sum[1] += weight * (int)this.palette[4 * index + 1];
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.rootData.Height - row - 1)));
+				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
 				weight = (256 - fractionX) * fractionY;
 				sum[0] += weight * (int)this.palette[4 * index];
 				sum[1] += weight * (int)this.palette[4 * index + 1];
@@ -114,16 +114,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.rootData.Height - row - 1)));
+				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
 				weight = fractionX * fractionY;
 				sum[0] += weight * (int)this.palette[4 * index];
 				sum[1] += weight * (int)this.palette[4 * index + 1];
 				sum[2] += weight * (int)this.palette[4 * index + 2];
 				sum[3] += weight * (int)this.palette[4 * index + 3];
 				// Alpha is combined with the global alpha idList before it is packed into ARGB.
-				pixels[offset] = 255 + (sum[3] >> 16) * (int)this.idList >> 8 << 24 | sum[0] >> 16 << 16 | sum[1] >> 16 << 8 | sum[2] >> 16;
+				pixels[offset] = 255 + (sum[3] >> 16) * (int)this.alpha >> 8 << 24 | sum[0] >> 16 << 16 | sum[1] >> 16 << 8 | sum[2] >> 16;
 				offset++;
-				this.lockDisposed = PackageToken.CloseAspect(this.lockDisposed);
+				this.mapper = SpanMapper.Advance(this.mapper);
 				count--;
 			}
 			while (count > 0);

@@ -3,31 +3,31 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class BilinearRgbSampler : MenuTable
+	internal class BilinearRgbSampler : ImageSampler
 	{
-		internal BilinearRgbSampler(PdfVisualImage image, PackageToken mapper, byte alpha) : base(image, mapper, alpha)
+		internal BilinearRgbSampler(PdfVisualImage image, SpanMapper mapper, byte alpha) : base(image, mapper, alpha)
 		{
-			this.windowInstance = 3;
+			this.bytesPerPixel = 3;
 		}
 
 		/// <summary>
 		/// Bilinear sampling of 3-byte RGB data. The output alpha is always the global alpha
 		/// idList.
 		/// </summary>
-		internal override void QuoteReference(int[] pixels, int offset, int x, int y, int count)
+		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
-			this.lockDisposed.BatchBuildClient((double)x + this.lockCollection, (double)y + this.managerID, count);
-			byte[] data = ((PdfImageStream)this.rootData.ImageStream).Strips[0];
-			int width = (int)this.rootData.Width;
-			int height = (int)this.rootData.Height;
+			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
+			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
+			int width = (int)this.image.Width;
+			int height = (int)this.image.Height;
 			int[] sum = new int[3];
 			do
 			{
 				int fractionX = 0;
 				int fractionY = 0;
-				this.lockDisposed.ExitActivity(ref fractionX, ref fractionY);
-				fractionX -= this.rootNode;
-				fractionY -= this.activeUserData;
+				this.mapper.GetPosition(ref fractionX, ref fractionY);
+				fractionX -= this.fixedCentreOffsetX;
+				fractionY -= this.fixedCentreOffsetY;
 				int left = fractionX >> 8;
 				int top = fractionY >> 8;
 				// 32768 rounds the final >> 16, because the four weights add up to 65536.
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// The row is flipped and then multiplied by 3 bytes per pixel. For example, row 0
 				// of a 10 × 5 image, column 2, starts at byte (4 * 10 + 2) * 3 = 126.
-				int index = BilinearRgbSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 3);
+				int index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				int weight = (256 - fractionX) * (256 - fractionY);
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 3);
+				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				weight = fractionX * (256 - fractionY);
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 3);
+				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				weight = (256 - fractionX) * fractionY;
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
@@ -105,14 +105,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 3);
+				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				weight = fractionX * fractionY;
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
 				sum[2] += weight * (int)data[index];
-				pixels[offset] = (int)this.idList << 24 | sum[0] >> 16 << 16 | sum[1] >> 16 << 8 | sum[2] >> 16;
+				pixels[offset] = (int)this.alpha << 24 | sum[0] >> 16 << 16 | sum[1] >> 16 << 8 | sum[2] >> 16;
 				offset++;
-				this.lockDisposed = PackageToken.CloseAspect(this.lockDisposed);
+				this.mapper = SpanMapper.Advance(this.mapper);
 				count--;
 			}
 			while (count > 0);

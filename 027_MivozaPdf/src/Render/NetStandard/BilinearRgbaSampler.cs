@@ -3,11 +3,11 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class BilinearRgbaSampler : MenuTable
+	internal class BilinearRgbaSampler : ImageSampler
 	{
-		internal BilinearRgbaSampler(PdfVisualImage image, PackageToken mapper, byte alpha, MenuTable mask) : base(image, mapper, alpha)
+		internal BilinearRgbaSampler(PdfVisualImage image, SpanMapper mapper, byte alpha, ImageSampler mask) : base(image, mapper, alpha)
 		{
-			this.windowInstance = 4;
+			this.bytesPerPixel = 4;
 			this.maskSampler = mask;
 		}
 
@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Bilinear sampling of 4-byte RGBA data. A neighbour with zero alpha adds white colour and
 		/// no alpha, so transparent pixels do not darken the blend.
 		/// </summary>
-		internal override void QuoteReference(int[] pixels, int offset, int x, int y, int count)
+		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
-			this.lockDisposed.BatchBuildClient((double)x + this.lockCollection, (double)y + this.managerID, count);
-			byte[] data = ((PdfImageStream)this.rootData.ImageStream).Strips[0];
-			int width = (int)this.rootData.Width;
-			int height = (int)this.rootData.Height;
+			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
+			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
+			int width = (int)this.image.Width;
+			int height = (int)this.image.Height;
 			int[] sum = new int[4];
 			int[] maskPixels = new int[count];
 			int start = offset;
@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// because the loop changes x, y and offset.
 			if (this.maskSampler != null)
 			{
-				this.maskSampler.QuoteReference(maskPixels, 0, x, y, count);
+				this.maskSampler.SampleSpan(maskPixels, 0, x, y, count);
 			}
 			do
 			{
 				int fractionX = 0;
 				int fractionY = 0;
-				this.lockDisposed.ExitActivity(ref fractionX, ref fractionY);
-				fractionX -= this.rootNode;
-				fractionY -= this.activeUserData;
+				this.mapper.GetPosition(ref fractionX, ref fractionY);
+				fractionX -= this.fixedCentreOffsetX;
+				fractionY -= this.fixedCentreOffsetY;
 				int left = fractionX >> 8;
 				int top = fractionY >> 8;
 				sum[0] = (sum[1] = (sum[2] = (sum[3] = 32768)));
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// The offset is clamped so that the 4-byte read stays inside the data even for a
 				// short strip.
-				int index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 4);
+				int index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				int weight = (256 - fractionX) * (256 - fractionY);
 				if (data[index + 3] == 0)
 				{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 4);
+				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				weight = fractionX * (256 - fractionY);
 				if (data[index + 3] == 0)
 				{
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 4);
+				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				weight = (256 - fractionX) * fractionY;
 				if (data[index + 3] == 0)
 				{
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 4);
+				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				weight = fractionX * fractionY;
 				if (data[index + 3] == 0)
 				{
@@ -160,9 +160,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// Example: when the summed alpha is 255 and idList is 128, alpha becomes 255 * 128
 				// / 255 = 128.
-				pixels[offset] = (sum[3] >> 16) * (int)this.idList / 255 << 24 | sum[0] >> 16 << 16 | sum[1] >> 16 << 8 | sum[2] >> 16;
+				pixels[offset] = (sum[3] >> 16) * (int)this.alpha / 255 << 24 | sum[0] >> 16 << 16 | sum[1] >> 16 << 8 | sum[2] >> 16;
 				offset++;
-				this.lockDisposed = PackageToken.CloseAspect(this.lockDisposed);
+				this.mapper = SpanMapper.Advance(this.mapper);
 				count--;
 			}
 			while (count > 0);
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				for (int i = 0; i < maskPixels.Length; i++)
 				{
-					pixels[start + i] = ((pixels[start + i] & 16777215) + ((maskPixels[i] & 255) * (int)this.idList + 255 >> 8 << 24));
+					pixels[start + i] = ((pixels[start + i] & 16777215) + ((maskPixels[i] & 255) * (int)this.alpha + 255 >> 8 << 24));
 				}
 			}
 		}
@@ -193,6 +193,6 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return index;
 		}
 
-		private MenuTable maskSampler;
+		private ImageSampler maskSampler;
 	}
 }

@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         private int[] fontDictSelect;
 
-        private PaneResolver topDict;
+        private CffTopDict topDict;
 
-        private List<PaneResolver> fontDicts;
+        private List<CffTopDict> fontDicts;
 
         private CffPrivateDict privateDict;
 
@@ -49,15 +49,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal CffFontProgram()
 		{
 			buffer = new byte[1024];
-			glyphLookup = MenuLayout.outputMap;
-			topDict = new PaneResolver();
+			glyphLookup = GlyphMapping.BuiltInEncoding;
+			topDict = new CffTopDict();
 			privateDict = new CffPrivateDict();
-            fontDicts = new List<PaneResolver>();
+            fontDicts = new List<CffTopDict>();
 			privateDicts = new List<CffPrivateDict>();
 			fontDictLocalSubrs = new List<List<byte[]>>();
 		}
 
-		internal PaneResolver TopDict {
+		internal CffTopDict TopDict {
 			get {
 				return topDict;
 			}
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-        internal List<PaneResolver> FontDicts
+        internal List<CffTopDict> FontDicts
         {
 			get {
 				return fontDicts;
@@ -122,93 +122,93 @@ namespace Mivoza.Pdf.Render.NetStandard
 			globalSubrs = ReadIndex (stream);
 			ParseDict (topDict, topDictIndex [0], false);
 			OtfEncodingRecordTable encodingRecord;
-			if (topDict.lockCollection == 65535u) {
-				if (topDict.lockDisposed != 0u && topDict.rootData != 0u) {
-					stream.Seek ((long)topDict.lockDisposed, SeekOrigin.Begin);
-					byte[] privateData = ReadBlock (stream, topDict.rootData);
+			if (topDict.Registry == 65535u) {
+				if (topDict.PrivateOffset != 0u && topDict.PrivateSize != 0u) {
+					stream.Seek ((long)topDict.PrivateOffset, SeekOrigin.Begin);
+					byte[] privateData = ReadBlock (stream, topDict.PrivateSize);
 					ParseDict (privateDict, privateData, true);
 				}
 			}
-			stream.Seek ((long)topDict.generatorCount, SeekOrigin.Begin);
+			stream.Seek ((long)topDict.CharStringsOffset, SeekOrigin.Begin);
 			charStrings = ReadIndex (stream);
-			if (topDict.lockCollection != 65535u) {
-				stream.Seek ((long)topDict.managerCollection, SeekOrigin.Begin);
+			if (topDict.Registry != 65535u) {
+				stream.Seek ((long)topDict.FdArrayOffset, SeekOrigin.Begin);
                 fontDictArray = ReadIndex(stream);
 				int index = 0;
                 while (index < fontDictArray.Count) {
-					PaneResolver fontDict = new PaneResolver ();
+					CffTopDict fontDict = new CffTopDict ();
 					ParseDict (fontDict, fontDictArray [index], false);
 					fontDicts.Add (fontDict);
 					fontDictLocalSubrs.Add (null);
-					if (fontDict.lockDisposed != 0u && fontDict.rootData != 0u) {
-						stream.Seek ((long)fontDict.lockDisposed, SeekOrigin.Begin);
-						byte[] fontPrivateData = ReadBlock (stream, fontDict.rootData);
+					if (fontDict.PrivateOffset != 0u && fontDict.PrivateSize != 0u) {
+						stream.Seek ((long)fontDict.PrivateOffset, SeekOrigin.Begin);
+						byte[] fontPrivateData = ReadBlock (stream, fontDict.PrivateSize);
 						CffPrivateDict fontPrivateDict = new CffPrivateDict ();
 						ParseDict (fontPrivateDict, fontPrivateData, true);
 						if (fontPrivateDict.SubrsOffset > 0u) {
-							stream.Seek ((long)(fontDict.lockDisposed + fontPrivateDict.SubrsOffset), SeekOrigin.Begin);
+							stream.Seek ((long)(fontDict.PrivateOffset + fontPrivateDict.SubrsOffset), SeekOrigin.Begin);
 							List<byte[]> subrs = ReadIndex (stream);
 							fontDictLocalSubrs [fontDictLocalSubrs.Count - 1] = subrs;
 						}
 					}
 					index++;
 				}
-				stream.Seek ((long)topDict.cancelList, SeekOrigin.Begin);
+				stream.Seek ((long)topDict.FdSelectOffset, SeekOrigin.Begin);
 				ReadFontDictSelect (stream);
 			}
-			if (topDict.lockDisposed != 0u && topDict.rootData != 0u) {
-				stream.Seek ((long)topDict.lockDisposed, SeekOrigin.Begin);
-				byte[] topPrivateData = ReadBlock (stream, topDict.rootData);
+			if (topDict.PrivateOffset != 0u && topDict.PrivateSize != 0u) {
+				stream.Seek ((long)topDict.PrivateOffset, SeekOrigin.Begin);
+				byte[] topPrivateData = ReadBlock (stream, topDict.PrivateSize);
 				CffPrivateDict topPrivateDict = new CffPrivateDict ();
 				ParseDict (topPrivateDict, topPrivateData, true);
 				if (topPrivateDict.SubrsOffset > 0u) {
-					stream.Seek ((long)(topDict.lockDisposed + topPrivateDict.SubrsOffset), SeekOrigin.Begin);
+					stream.Seek ((long)(topDict.PrivateOffset + topPrivateDict.SubrsOffset), SeekOrigin.Begin);
 					localSubrs = ReadIndex (stream);
 				}
 			}
 			glyphCount = charStrings.Count;
 			if (glyphCount > 0) {
-				if (topDict.urlHandle > 2u) {
-					stream.Seek ((long)topDict.urlHandle, SeekOrigin.Begin);
+				if (topDict.CharsetOffset > 2u) {
+					stream.Seek ((long)topDict.CharsetOffset, SeekOrigin.Begin);
 				}
-				bool buildReverseCharset = !(topDict.lockCollection == 65535u) & isCompositeFont;
-				ReadCharset (stream, (int)topDict.urlHandle, buildReverseCharset);
-				if (topDict.lockCollection == 65535u) {
-					if (topDict.containerInitialized > 1u) {
-						stream.Seek ((long)topDict.containerInitialized, SeekOrigin.Begin);
+				bool buildReverseCharset = !(topDict.Registry == 65535u) & isCompositeFont;
+				ReadCharset (stream, (int)topDict.CharsetOffset, buildReverseCharset);
+				if (topDict.Registry == 65535u) {
+					if (topDict.EncodingOffset > 1u) {
+						stream.Seek ((long)topDict.EncodingOffset, SeekOrigin.Begin);
 					}
-					ReadEncoding (stream, (int)topDict.containerInitialized);
+					ReadEncoding (stream, (int)topDict.EncodingOffset);
 				}
 			}
-			if ((object)topDict.currentName == null) {
-				PaneResolver dict = topDict;
+			if ((object)topDict.FontMatrix == null) {
+				CffTopDict dict = topDict;
 				int unitsPerEm;
 				if (!isCompositeFont) {
 					unitsPerEm = emUnits;
 				} else {
 					unitsPerEm = 1000;
 				}
-				dict.captionAvailable = (uint)unitsPerEm;
-				topDict.currentName = new Mivoza.Pdf.Graphics.PdfMatrix (1d / topDict.captionAvailable, 0d, 0d, 1d / topDict.captionAvailable, 0d, 0d);
+				dict.UnitsPerEm = (uint)unitsPerEm;
+				topDict.FontMatrix = new Mivoza.Pdf.Graphics.PdfMatrix (1d / topDict.UnitsPerEm, 0d, 0d, 1d / topDict.UnitsPerEm, 0d, 0d);
 			} else {
-				topDict.captionAvailable = (uint)(1d / topDict.currentName.M11 + 0.5);
+				topDict.UnitsPerEm = (uint)(1d / topDict.FontMatrix.M11 + 0.5);
 			}
-			if (topDict.lockCollection != 65535u) {
+			if (topDict.Registry != 65535u) {
 				glyphCount = (int)charset.MaxSid + 1;
 			} else {
 				glyphCount = charStrings.Count;
 			}
 			fontBoundingBox = new Mivoza.Pdf.Rendering.Core.BoundingBox ();
-			emUnits = (ushort)topDict.captionAvailable;
+			emUnits = (ushort)topDict.UnitsPerEm;
 			ascender = (short)fontBoundingBox.Y2;
 			descender = (short)fontBoundingBox.Y1;
 			lineHeight = (short)(emUnits * 12 / 10);
 			if (lineHeight < ascender - descender) {
 				lineHeight = (short)(ascender - descender);
 			}
-			underlinePosition = (short)topDict.parentUrl;
-			underlineThickness = (short)topDict.uriList;
-			if (isCompositeFont && topDict.lockCollection != 65535u) {
+			underlinePosition = (short)topDict.UnderlinePosition;
+			underlineThickness = (short)topDict.UnderlineThickness;
+			if (isCompositeFont && topDict.Registry != 65535u) {
 				return;
 			}
 			encodingRecords = new OtfEncodingRecordTable[2];
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (isPrivate) {
 						ApplyPrivateDictOperator (dict as CffPrivateDict, operands, b0, b1);
 					} else {
-						ApplyTopDictOperator (dict as PaneResolver, operands, b0, b1);
+						ApplyTopDictOperator (dict as CffTopDict, operands, b0, b1);
 					}
 					if (b0 == 12) {
 						i++;
@@ -366,69 +366,69 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ApplyTopDictOperator (PaneResolver dict, Stack<double> operands, int op, int escapedOp)
+		private void ApplyTopDictOperator (CffTopDict dict, Stack<double> operands, int op, int escapedOp)
 		{
 			switch (op) {
 			default:
 				return;
 			case 0:
-				dict.address = (uint)PopOperand (operands);
+				dict.Version = (uint)PopOperand (operands);
 				return;
 			case 1:
-				dict.previousAddress = (uint)PopOperand (operands);
+				dict.Notice = (uint)PopOperand (operands);
 				return;
 			case 2:
-				dict.containerSet = (uint)PopOperand (operands);
+				dict.FullName = (uint)PopOperand (operands);
 				return;
 			case 3:
-				dict.variableEnabled = (uint)PopOperand (operands);
+				dict.FamilyName = (uint)PopOperand (operands);
 				return;
 			case 4:
-				dict.parentContainer = (uint)PopOperand (operands);
+				dict.Weight = (uint)PopOperand (operands);
 				return;
 			case 5:
-				dict.rootContainer = PopOperands (operands);
+				dict.FontBBox = PopOperands (operands);
 				return;
 			case 12:
 				switch (escapedOp) {
 				default:
 					return;
 				case 0:
-					dict.outputMap = (uint)PopOperand (operands);
+					dict.Copyright = (uint)PopOperand (operands);
 					return;
 				case 1:
-					dict.idHandle = !(PopOperand (operands) == 0d);
+					dict.IsFixedPitch = !(PopOperand (operands) == 0d);
 					return;
 				case 2:
-					dict.parentWindow = PopOperand (operands);
+					dict.ItalicAngle = PopOperand (operands);
 					return;
 				case 3:
-					dict.parentUrl = PopOperand (operands);
+					dict.UnderlinePosition = PopOperand (operands);
 					return;
 				case 4:
-					dict.uriList = PopOperand (operands);
+					dict.UnderlineThickness = PopOperand (operands);
 					return;
 				case 5:
-					dict.versionCount = (int)PopOperand (operands);
+					dict.PaintType = (int)PopOperand (operands);
 					return;
 				case 6:
-					dict.sessionEnabled = (int)PopOperand (operands);
+					dict.CharstringType = (int)PopOperand (operands);
 					return;
 				case 7:
 					double[] matrix = PopOperands (operands);
 					if (matrix.Length >= 6) {
-						dict.currentName = new Mivoza.Pdf.Graphics.PdfMatrix (matrix [0], matrix [1], matrix [2], matrix [3], matrix [4], matrix [5]);
-						dict.lastKeywords = true;
+						dict.FontMatrix = new Mivoza.Pdf.Graphics.PdfMatrix (matrix [0], matrix [1], matrix [2], matrix [3], matrix [4], matrix [5]);
+						dict.HasFontMatrix = true;
 					}
 					return;
 				case 8:
-					dict.keywordsAvailable = PopOperand (operands);
+					dict.StrokeWidth = PopOperand (operands);
 					return;
 				case 20:
-					dict.rootNode = (int)PopOperand (operands);
+					dict.SyntheticBase = (int)PopOperand (operands);
 					return;
 				case 21:
-					dict.activeUserData = (uint)PopOperand (operands);
+					dict.PostScript = (uint)PopOperand (operands);
 					return;
 				case 22:
 					operands.Clear ();
@@ -437,53 +437,53 @@ namespace Mivoza.Pdf.Render.NetStandard
 					operands.Clear ();
 					return;
 				case 30:
-					dict.windowInstance = (int)PopOperand (operands);
-					dict.managerID = (uint)PopOperand (operands);
-					dict.lockCollection = (uint)PopOperand (operands);
+					dict.Supplement = (int)PopOperand (operands);
+					dict.Ordering = (uint)PopOperand (operands);
+					dict.Registry = (uint)PopOperand (operands);
 					return;
 				case 31:
-					dict.idList = (int)PopOperand (operands);
+					dict.CidFontVersion = (int)PopOperand (operands);
 					return;
 				case 32:
-					dict.childUrl = (int)PopOperand (operands);
+					dict.CidFontRevision = (int)PopOperand (operands);
 					return;
 				case 33:
-					dict.propStoreCount = (int)PopOperand (operands);
+					dict.CidFontType = (int)PopOperand (operands);
 					return;
 				case 34:
-					dict.pathMap = (uint)PopOperand (operands);
+					dict.CidCount = (uint)PopOperand (operands);
 					return;
 				case 35:
 					operands.Clear ();
 					return;
 				case 36:
-					dict.managerCollection = (uint)PopOperand (operands);
+					dict.FdArrayOffset = (uint)PopOperand (operands);
 					return;
 				case 37:
-					dict.cancelList = (uint)PopOperand (operands);
+					dict.FdSelectOffset = (uint)PopOperand (operands);
 					return;
 				case 38:
-					dict.keywordsCache = (uint)PopOperand (operands);
+					dict.FontName = (uint)PopOperand (operands);
 					return;
 				}
 			case 13:
-				dict.nextGenerator = (uint)PopOperand (operands);
+				dict.UniqueId = (uint)PopOperand (operands);
 				return;
 			case 14:
 				operands.Clear ();
 				return;
 			case 15:
-				dict.urlHandle = (uint)PopOperand (operands);
+				dict.CharsetOffset = (uint)PopOperand (operands);
 				return;
 			case 16:
-				dict.containerInitialized = (uint)PopOperand (operands);
+				dict.EncodingOffset = (uint)PopOperand (operands);
 				return;
 			case 17:
-				dict.generatorCount = (uint)PopOperand (operands);
+				dict.CharStringsOffset = (uint)PopOperand (operands);
 				return;
 			case 18:
-				dict.lockDisposed = (uint)PopOperand (operands);
-				dict.rootData = (uint)PopOperand (operands);
+				dict.PrivateOffset = (uint)PopOperand (operands);
+				dict.PrivateSize = (uint)PopOperand (operands);
 				return;
 			}
 		}
@@ -760,8 +760,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		protected override GlyphDefinition ReadOutline (int glyph)
 		{
-			SelectionProvider provider = new SelectionProvider (this);
-			return provider.CloseBitmap (glyph);
+			Type2CharStringInterpreter provider = new Type2CharStringInterpreter (this);
+			return provider.GetOutline (glyph);
 		}
 
 		internal int GetFontDictIndex (int glyph)

@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// burn-style mode. Every overload walks outputMap pixels and skips any pixel whose mask byte
     /// is zero, so those pixels stay as they were.
     /// </summary>
-    internal class ColorDodgeBlender : ToolbarScope
+    internal class ColorDodgeBlender : Blender
     {
         #region Constructors
 
@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// blue. Both rows and the mask start at their own offsets and advance one element per
         /// pixel.
         /// </summary>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             int i = 0;
             int index;
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same blend with one packed colour for every pixel. The colour is unpacked again for each
         /// pixel because the mask step overwrites sa.
         /// </summary>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             int i = 0;
             int index;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Byte rows hold four bytes per pixel in R, G, B, A order, in both source and destination,
         /// so index is i * 4 for each.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             int i = 0;
             int index;
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Single packed colour in alpha-high ARGB order, blended into a destination row of four
         /// bytes per pixel in R, G, B, A order.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             int i = 0;
             int index;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// four bytes per pixel, so it advances by i &lt;&lt; 2 while the destination advances by i
         /// * 3. No alpha is written back.
         /// </summary>
-        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed single colour onto a three-byte destination with no alpha. The unpacked source
         /// alpha goes into destinationAlpha, which is the source alpha despite its name.
         /// </summary>
-        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Grey rows: the source has two bytes per pixel (grey, then alpha) and the destination has
         /// one opaque grey byte per pixel.
         /// </summary>
-        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// A single grey colour packed with grey in the low byte and alpha in the next byte. The
         /// upper bytes are ignored.
         /// </summary>
-        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte sa = 0xFF;
             int i = 0;

@@ -7,11 +7,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// smaller of the two, each side weighted by the other's alpha. Overloads cover packed ARGB
     /// ints and 4-byte pixels, with a per-pixel source or one solid colour.
     /// </summary>
-    internal class DifferenceBlender : ToolbarScope
+    internal class DifferenceBlender : Blender
     {
         public DifferenceBlender() { }
 
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
             int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             {
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same as the per-pixel overload, with one solid ARGB colour in containerSet for every
         /// pixel.
         /// </summary>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
             int containerSet, byte[] variableEnabled, int parentContainer)
         {
             {
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// In byte buffers a pixel is 4 bytes: the three colour bytes at offsets 0 to 2 and alpha
         /// at offset 3, in both the source and the destination.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
             byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             {
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid-colour variant for byte buffers. The colour arrives as a packed ARGB int, but the
         /// result is written in the 4-byte layout.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
             int containerSet, byte[] variableEnabled, int parentContainer)
         {
             {

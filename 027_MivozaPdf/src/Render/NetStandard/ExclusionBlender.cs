@@ -5,11 +5,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// each kept where the other is transparent. All terms are scaled by 255 and divided back with
     /// a &gt;&gt; 8.
     /// </summary>
-    internal class ExclusionBlender : ToolbarScope
+    internal class ExclusionBlender : Blender
     {
         public ExclusionBlender() { }
 
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
             int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             {
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Exclusion with one solid ARGB colour applied under a per-pixel mask.
         /// </summary>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
             int containerSet, byte[] variableEnabled, int parentContainer)
         {
             {
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Exclusion on 4-byte pixels. dd holds the source alpha taken from byte 3.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
             byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Exclusion of a packed solid colour into a 4-byte buffer.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, 
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
             int containerSet, byte[] variableEnabled, int parentContainer)
         {
             {

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Fills the table from the filter; with normalize the weights at each sub-pixel position
         /// add up to exactly 16384.
         /// </summary>
-        internal void Build(StoreToken filter, bool normalize)
+        internal void Build(TentFilter filter, bool normalize)
         {
             diameter = (uint)Math.Ceiling(filter.Radius) * 2;
             weights = new short[diameter * SubpixelScale];

@@ -1,6 +1,6 @@
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class FlaggedVertex : NetworkEditor
+	internal class FlaggedVertex : PolylinePoint
 	{
 		/// <summary>
 		/// flags is kept as given in variableEnabled.

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// How codes find glyphs.
         /// </summary>
-        protected MenuLayout glyphLookup;
+        protected GlyphMapping glyphLookup;
 
         /// <summary>
         /// Number of glyphs.
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// </summary>
         internal int DescriptorFlags;
 
-        internal MenuLayout GlyphLookup
+        internal GlyphMapping GlyphLookup
         {
             get { return glyphLookup; }
         }
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// The outline of a glyph, read on first use.
         /// </summary>
-        internal GlyphDefinition RegisterOutline(int glyph, SelectionEditor font)
+        internal GlyphDefinition RegisterOutline(int glyph, RenderFont font)
         {
             GlyphDefinition outline;
             lock (outlines)

@@ -31,19 +31,19 @@ namespace Mivoza.Pdf.Render.NetStandard
             grayAlphaColor = alpha << 8 | gray;
         }
 
-        internal override void PaintScanline( SymbolContext scanline )
+        internal override void PaintScanline( Scanline scanline )
         {
-            int y = scanline.BuildNetwork;
-            int spanCount = scanline.SortQueue();
+            int y = scanline.Row;
+            int spanCount = scanline.SpanCount();
             int i = 1;
-            ToolbarList span;
+            CoverageSpan span;
             byte[][] rows = surface.Bitmap;
             for (; i <= spanCount; i++)
             {
-                span = scanline.versionCount[i];
+                span = scanline.Spans[i];
                 // The destination column is not scaled, unlike the gray-alpha painter, which
                 // doubles it.
-                Blender.JoinResource( rows[y - surface.Bounds.Y1], span.address - surface.Bounds.X1, span.previousAddress, grayAlphaColor, scanline.uriList, span.outputMap );
+                Blender.BlendGray( rows[y - surface.Bounds.Y1], span.X - surface.Bounds.X1, span.Length, grayAlphaColor, scanline.Coverage, span.CoverageOffset );
             }
         }
 
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[2 * i + 1] = alpha;
             }
             rows = surface.Bitmap;
-            Blender.JoinResource( rows[y - surface.Bounds.Y1], x - surface.Bounds.X1, count, pixelBuffer, 0, coverage, coverageOffset );
+            Blender.BlendGray( rows[y - surface.Bounds.Y1], x - surface.Bounds.X1, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The destination column is in pixels, but the source start is in bytes at
                 // (sourceX - X1) * 2. For example, sourceX - X1 = 5 reads from byte 10.
-                Blender.JoinResource( destRows[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 2, maskRows[row * maskRowStep], maskOffset );
+                Blender.BlendGray( destRows[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], (sourceX - source.Bounds.X1) * 2, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

@@ -15,14 +15,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.surface = surface;
         }
 
-        internal override void PaintScanline( SymbolContext scanline )
+        internal override void PaintScanline( Scanline scanline )
         {
-            int y = scanline.BuildNetwork;
-            int spanCount = scanline.SortQueue();
+            int y = scanline.Row;
+            int spanCount = scanline.SpanCount();
             for (int i = 1; i <= spanCount; i++)
             {
-                ToolbarList span = scanline.versionCount[i];
-                Blender.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], span.address - surface.Bounds.X1, span.previousAddress, Color, scanline.uriList, span.outputMap );
+                CoverageSpan span = scanline.Spans[i];
+                Blender.BlendFourChannel( surface.Bitmap[y - surface.Bounds.Y1], span.X - surface.Bounds.X1, span.Length, Color, scanline.Coverage, span.CoverageOffset );
             }
         }
 
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // The caller's colours and colorOffset go straight to the row. No staging buffer is
             // used.
-            Blender.AllocateNode( surface.Bitmap[y - surface.Bounds.Y1], x - surface.Bounds.X1, count, colors, colorOffset, coverage, coverageOffset );
+            Blender.BlendFourChannel( surface.Bitmap[y - surface.Bounds.Y1], x - surface.Bounds.X1, count, colors, colorOffset, coverage, coverageOffset );
         }
 
         internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             for (int row = 0; row < height; row++)
             {
-                Blender.AllocateNode( surface.Bitmap[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX - source.Bounds.X1, maskRows[row * maskRowStep], maskOffset );
+                Blender.BlendFourChannel( surface.Bitmap[row + destY - surface.Bounds.Y1], destX - surface.Bounds.X1, width, sourceRows[row + sourceY - source.Bounds.Y1], sourceX - source.Bounds.X1, maskRows[row * maskRowStep], maskOffset );
             }
         }
     }

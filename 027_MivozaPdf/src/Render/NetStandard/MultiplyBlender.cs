@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Blends pixels using the multiply blend mode.
     /// </summary>
-    internal unsafe class MultiplyBlender : ToolbarScope
+    internal unsafe class MultiplyBlender : Blender
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="MultiplyBlender"/> class.
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
         /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet,
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet,
             int variableEnabled, byte[] parentContainer, int idHandle)
         {
             // Pins the buffers for pointer access. The caller must keep every offset plus
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="containerSet">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet,
             byte[] variableEnabled, int parentContainer)
         {
             // The color channels are extracted once before the loop because they are the same for
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
         /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
             int variableEnabled, byte[] parentContainer, int idHandle)
         {
             // Four-byte buffers store red, green, blue, alpha in that order.
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="containerSet">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet,
             byte[] variableEnabled, int parentContainer)
         {
             // The packed color is split once; destination writes use the byte order red, green,
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
         /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
             int variableEnabled, byte[] parentContainer, int idHandle)
         {
             // The destination is opaque three-byte, so its alpha is treated as 255 and no alpha is
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="containerSet">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet,
             byte[] variableEnabled, int parentContainer)
         {
             // The destination is opaque, so the alpha is fixed at 255 and only three color bytes
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
         /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
             int variableEnabled, byte[] parentContainer, int idHandle)
         {
             // The destination is opaque gray, one byte per pixel.
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="containerSet">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet,
             byte[] variableEnabled, int parentContainer)
         {
             const byte ba = 255; //Total alpha
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
         /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void ListMemory(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
+        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
             int variableEnabled, byte[] parentContainer, int idHandle)
         {
             // The destination is gray and alpha, two bytes per pixel, and both are updated.
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="containerSet">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void ListMemory(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet,
             byte[] variableEnabled, int parentContainer)
         {
             byte ba, na, mr, mg, mi;

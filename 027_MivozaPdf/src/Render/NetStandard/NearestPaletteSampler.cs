@@ -2,11 +2,11 @@ using Mivoza.Pdf.Content;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class NearestPaletteSampler : MenuTable
+	internal class NearestPaletteSampler : ImageSampler
 	{
-		internal NearestPaletteSampler(PdfVisualImage image, PackageToken mapper, byte[] palette, byte alpha) : base(image, mapper, alpha)
+		internal NearestPaletteSampler(PdfVisualImage image, SpanMapper mapper, byte[] palette, byte alpha) : base(image, mapper, alpha)
 		{
-			this.windowInstance = 1;
+			this.bytesPerPixel = 1;
 			this.palette = palette;
 		}
 
@@ -19,16 +19,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Nearest-neighbour palette sampling. The integer part of the 8.8 position selects the
 		/// pixel, and it is clamped to the image.
 		/// </summary>
-		internal override void QuoteReference(int[] pixels, int offset, int x, int y, int count)
+		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
-			this.lockDisposed.BatchBuildClient((double)x + this.lockCollection, (double)y + this.managerID, count);
-			int width = (int)this.rootData.Width;
-			int height = (int)this.rootData.Height;
+			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
+			int width = (int)this.image.Width;
+			int height = (int)this.image.Height;
 			do
 			{
 				int fixedX = 0;
 				int fixedY = 0;
-				this.lockDisposed.ExitActivity(ref fixedX, ref fixedY);
+				this.mapper.GetPosition(ref fixedX, ref fixedY);
 				int column = fixedX >> 8;
 				int row = fixedY >> 8;
 				if (column < 0)
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 					row = height - 1;
 				}
 				// The row is flipped because the stored rows run top-down.
-				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.rootData.Height - row - 1)));
+				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
 				// Palette entries are 4 bytes, packed here as ARGB with the fourth byte as alpha.
 				pixels[offset] = (int)this.palette[4 * index + 3] << 24 | (int)this.palette[4 * index] << 16 | (int)this.palette[4 * index + 1] << 8 | (int)this.palette[4 * index + 2];
 				offset++;
-				this.lockDisposed = PackageToken.CloseAspect(this.lockDisposed);
+				this.mapper = SpanMapper.Advance(this.mapper);
 				count--;
 			}
 			while (count > 0);

@@ -3,28 +3,28 @@ using Mivoza.Pdf.Core;
 
 namespace Mivoza.Pdf.Render.NetStandard
 {
-	internal class NearestRgbaSampler : MenuTable
+	internal class NearestRgbaSampler : ImageSampler
 	{
-		internal NearestRgbaSampler(PdfVisualImage image, PackageToken mapper, byte alpha) : base(image, mapper, alpha)
+		internal NearestRgbaSampler(PdfVisualImage image, SpanMapper mapper, byte alpha) : base(image, mapper, alpha)
 		{
-			this.windowInstance = 4;
+			this.bytesPerPixel = 4;
 		}
 
 		/// <summary>
 		/// Nearest-neighbour sampling of 4-byte data. The fourth byte becomes alpha, and the global
 		/// alpha is not applied.
 		/// </summary>
-		internal override void QuoteReference(int[] pixels, int offset, int x, int y, int count)
+		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
-			this.lockDisposed.BatchBuildClient((double)x + this.lockCollection, (double)y + this.managerID, count);
-			byte[] data = ((PdfImageStream)this.rootData.ImageStream).Strips[0];
-			int width = (int)this.rootData.Width;
-			int height = (int)this.rootData.Height;
+			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
+			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
+			int width = (int)this.image.Width;
+			int height = (int)this.image.Height;
 			do
 			{
 				int fixedX = 0;
 				int fixedY = 0;
-				this.lockDisposed.ExitActivity(ref fixedX, ref fixedY);
+				this.mapper.GetPosition(ref fixedX, ref fixedY);
 				int column = fixedX >> 8;
 				int row = fixedY >> 8;
 				if (column < 0)
@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// Example: row 0 of an image with height 5 and width 10 at column 3 reads byte (4
 				// * 10 + 3) * 4 = 172.
-				int index = NearestRgbaSampler.LimitIndex(data, ((int)(this.rootData.Height - row - 1) * width + column) * this.windowInstance, 4);
+				int index = NearestRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				pixels[offset] = (int)data[index + 3] << 24 | (int)data[index] << 16 | (int)data[index + 1] << 8 | (int)data[index + 2];
 				offset++;
-				this.lockDisposed = PackageToken.CloseAspect(this.lockDisposed);
+				this.mapper = SpanMapper.Advance(this.mapper);
 				count--;
 			}
 			while (count > 0);

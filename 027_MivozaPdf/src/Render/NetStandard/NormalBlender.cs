@@ -5,13 +5,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// the given offsets. A mask byte of 0 leaves the destination pixel unchanged, and a source
     /// alpha of 0 does the same.
     /// </summary>
-    class NormalBlender : ToolbarScope
+    class NormalBlender : Blender
     {
         /// <summary>
         /// Blends packed source pixels onto packed destination pixels. Each int holds alpha in bits
         /// 24-31, red in 16-23, green in 8-15 and blue in 0-7.
         /// </summary>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same blend as the packed-source version, but with one solid packed colour. The colour
         /// channels are unpacked once, outside the loop.
         /// </summary>
-        internal override void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Blends a four-channel source onto a four-channel destination. Both are laid out R, G, B,
         /// A at four bytes per pixel, so pixel i starts at offset + i * 4.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a four-channel R, G, B, A buffer. The colour is unpacked from
         /// bits 16-23, 8-15 and 0-7.
         /// </summary>
-        internal override void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Four-channel source onto a three-channel R, G, B destination. The destination has no
         /// alpha and is treated as opaque, so the plain weighted mix is the final result.
         /// </summary>
-        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte dstRed = 0;
             byte dstGreen = 0;
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a three-channel buffer with an opaque destination. The mask and
         /// colour alpha are combined in floating point.
         /// </summary>
-        internal override void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstRed = 0;
             byte dstGreen = 0;
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source, two bytes per pixel (gray then alpha), onto a one-byte plain
         /// gray destination. The destination has no alpha and is treated as opaque.
         /// </summary>
-        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte dstGray = 0;
             byte srcAlpha = 0;
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour onto a plain gray buffer. The value carries gray in bits 0-7 and alpha
         /// in bits 8-15, and higher bits are ignored.
         /// </summary>
-        internal override void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstGray = 0;
             byte srcAlpha = (byte)((containerSet >> 8) & 255);
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source onto a gray-with-alpha destination, both laid out as gray then
         /// alpha. The alpha is updated with the same union formula used for colour.
         /// </summary>
-        internal override void ListMemory(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid gray colour (gray in bits 0-7, alpha in 8-15) onto a gray-with-alpha buffer.
         /// </summary>
-        internal override void ListMemory(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;

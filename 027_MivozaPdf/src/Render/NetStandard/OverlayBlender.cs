@@ -5,7 +5,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 	/// destination alpha. Every overload walks outputMap pixels from the given start offsets and
 	/// never reads or writes outside that span.
 	/// </summary>
-	internal class OverlayBlender : ToolbarScope {
+	internal class OverlayBlender : Blender {
 		public OverlayBlender () {
 		}
 
@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// then red, green and blue. Both buffers and the mask are indexed one entry per pixel, so
 		/// each needs at least outputMap entries past its offset.
 		/// </summary>
-		override internal void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// The same blend as the packed overload, but with one solid ARGB colour applied at every
 		/// pixel. Only the mask varies across the span.
 		/// </summary>
-		override internal void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// destination. The mask stays one byte per pixel, so the mask index is not multiplied by
 		/// 4.
 		/// </summary>
-		override internal void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// One solid packed ARGB colour composited onto an RGBA byte destination. The source is
 		/// read in packed order while the destination is written in R, G, B, A byte order.
 		/// </summary>
-		override internal void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// destination is treated as fully opaque, so dstAlpha stays at 255 and the result alpha is
 		/// never stored.
 		/// </summary>
-		override internal void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, srcAlpha, srcRed, srcGreen, srcBlue;
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an RGB destination. It uses the same opaque-destination
 		/// rule and the same formula as the buffer overload above.
 		/// </summary>
-		override internal void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, srcAlpha, srcRed, srcGreen, srcBlue;
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// that is treated as opaque. The source index steps by 2 while the destination and mask
 		/// indices step by 1.
 		/// </summary>
-		override internal void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, srcAlpha, srcGray;
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid gray-alpha colour held in the low 16 bits of containerSet: alpha in bits 8 to 15,
 		/// gray in bits 0 to 7. Higher bits are ignored.
 		/// </summary>
-		override internal void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, srcAlpha, srcGray;

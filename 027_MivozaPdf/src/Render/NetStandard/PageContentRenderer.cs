@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private List<PdfRenderingError> containerSet;
 		private PdfRenderingErrorHandling variableEnabled;
 		private PdfMatrix parentContainer;
-		private NodeSite idHandle;
+		private RenderNodeRecorder idHandle;
 		private List<RenderingContentParser> parentWindow;
 		private List<PdfCosStream> activeForms = new List<PdfCosStream>();
 		private PdfImageDecoderContext parentUrl;
@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				this.idHandle = new NodeSite();
+				this.idHandle = new RenderNodeRecorder();
 			}
 			return this.EditProcess(this.idHandle, previousAddress, outputMap, containerSet, variableEnabled);
 		}
 
-		private PdfRenderNode EditProcess(NodeSite address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		private PdfRenderNode EditProcess(RenderNodeRecorder address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
 		{
 			this.uriList = containerSet.FontSubstitution;
 			this.versionCount = containerSet.RenderingSettings;
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// been built so far.
 					if (this.sessionEnabled)
 					{
-						return address.SplitPciture;
+						return address.Head;
 					}
 					PdfCosStream point = contentArray[index] as PdfCosStream;
 					if (point != null)
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (this.sessionEnabled)
 			{
-				return address.SplitPciture;
+				return address.Head;
 			}
 			try
 			{
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (this.sessionEnabled)
 					{
-						return address.SplitPciture;
+						return address.Head;
 					}
 					// A widget is skipped when it is marked invisible or when form fields are
 					// turned off. Any other annotation is skipped when annotations are turned off
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfRenderingError error = new PdfRenderingError(this.outputMap, PdfRenderingErrorType.GenericError, ex.Message);
 				this.containerSet.Add(error);
 			}
-			return address.SplitPciture;
+			return address.Head;
 		}
 
 		/// <summary>
@@ -404,40 +404,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Every handler added here must be removed in SortQueue. Removal matches on the same
 			// method and target, so the two lists must stay in step.
-			address.SaveState += new PageAttribute(this.JoinEmulator);
-			address.RestoreState += new MemoryProvider(this.ExitServer);
+			address.SaveState += new SaveStateHandler(this.JoinEmulator);
+			address.RestoreState += new RestoreStateHandler(this.ExitServer);
 			address.BlendModeChanged += new BlendModeHandler(this.RebuildTextFile);
 			address.StrokePath += new StrokePathHandler(this.AttachMemory);
 			address.FillPath += new FillPathHandler(this.RebuildPath);
-			address.FillStrokePath += new StreamSite(this.GeneratePartition);
+			address.FillStrokePath += new FillStrokePathHandler(this.GeneratePartition);
 			address.ClipPath += new ClipPathHandler(this.QuoteOptions);
 			address.PopClip += new PopClipHandler(this.UncheckStore);
 			address.PaintShading += new ShadingHandler(this.AllocateDockingPane);
-			address.AlphaChanged += new ProjectLayout(this.AllocateAssistant);
+			address.AlphaChanged += new AlphaSoftMaskHandler(this.AllocateAssistant);
 			address.userDataDisposed += new ImageHandler(this.AttachProject);
 			address.variableSet += new ImageHandler(this.QuoteBitmap);
 			address.windowSet += new ImageHandler(this.SplitPciture);
-			address.DrawForm += new TemplateDesigner(this.ConnectBuilder);
+			address.DrawForm += new FormXObjectHandler(this.ConnectBuilder);
 			address.SetPattern += new PatternHandler(this.ConnectDockingPane);
 			address.ShowText += new ShowTextHandler(this.ConnectDeployment);
 		}
 
 		private void SortQueue(RenderingContentParser address)
 		{
-			address.SaveState -= new PageAttribute(this.JoinEmulator);
-			address.RestoreState -= new MemoryProvider(this.ExitServer);
+			address.SaveState -= new SaveStateHandler(this.JoinEmulator);
+			address.RestoreState -= new RestoreStateHandler(this.ExitServer);
 			address.BlendModeChanged -= new BlendModeHandler(this.RebuildTextFile);
 			address.StrokePath -= new StrokePathHandler(this.AttachMemory);
 			address.FillPath -= new FillPathHandler(this.RebuildPath);
-			address.FillStrokePath -= new StreamSite(this.GeneratePartition);
+			address.FillStrokePath -= new FillStrokePathHandler(this.GeneratePartition);
 			address.ClipPath -= new ClipPathHandler(this.QuoteOptions);
 			address.PopClip -= new PopClipHandler(this.UncheckStore);
 			address.PaintShading -= new ShadingHandler(this.AllocateDockingPane);
-			address.AlphaChanged -= new ProjectLayout(this.AllocateAssistant);
+			address.AlphaChanged -= new AlphaSoftMaskHandler(this.AllocateAssistant);
 			address.userDataDisposed -= new ImageHandler(this.AttachProject);
 			address.variableSet -= new ImageHandler(this.QuoteBitmap);
 			address.windowSet -= new ImageHandler(this.SplitPciture);
-			address.DrawForm -= new TemplateDesigner(this.ConnectBuilder);
+			address.DrawForm -= new FormXObjectHandler(this.ConnectBuilder);
 			address.SetPattern -= new PatternHandler(this.ConnectDockingPane);
 			address.ShowText -= new ShowTextHandler(this.ConnectDeployment);
 		}
@@ -450,19 +450,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
 			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.CloneBuilder(address, ctm);
+			this.idHandle.SaveGraphicsState(address, ctm);
 		}
 
 		private void ExitServer(PdfRenderingGraphicsState address)
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
 			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.BatchBuildClient(address, ctm);
+			this.idHandle.RestoreGraphicsState(address, ctm);
 		}
 
 		private void RebuildTextFile(PdfRenderingGraphicsState address)
 		{
-			this.idHandle.OpenEditor(address);
+			this.idHandle.SetBlendMode(address);
 		}
 
 		private void AttachMemory(GraphicPath address, PdfRenderingGraphicsState previousAddress, bool outputMap)
@@ -482,26 +482,26 @@ namespace Mivoza.Pdf.Render.NetStandard
 							// A shaded pattern is painted as save, clip to the path, paint the
 							// shading, pop, and restore. ClipDepth is lowered by one between the
 							// pop and the restore.
-							this.idHandle.CloneBuilder(previousAddress, ctm);
-							this.idHandle.SelectActivity(address, previousAddress, ctm);
-							this.idHandle.FreeSelection(previousAddress.StrokePattern.Shading, previousAddress, this.parentContainer, false, true);
-							this.idHandle.OrderStream();
+							this.idHandle.SaveGraphicsState(previousAddress, ctm);
+							this.idHandle.ClipStrokePath(address, previousAddress, ctm);
+							this.idHandle.FillShading(previousAddress.StrokePattern.Shading, previousAddress, this.parentContainer, false, true);
+							this.idHandle.EndClip();
 							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-							this.idHandle.BatchBuildClient(previousAddress, ctm);
+							this.idHandle.RestoreGraphicsState(previousAddress, ctm);
 							return;
 						}
 						// A tiling pattern follows the same order, but the tile fills the clipped
 						// path instead of a shading.
-						this.idHandle.CloneBuilder(previousAddress, ctm);
-						this.idHandle.SelectActivity(address, previousAddress, ctm);
-						this.idHandle.RebuildTextFile(address, previousAddress, this.parentContainer, true);
-						this.idHandle.OrderStream();
+						this.idHandle.SaveGraphicsState(previousAddress, ctm);
+						this.idHandle.ClipStrokePath(address, previousAddress, ctm);
+						this.idHandle.RenderPattern(address, previousAddress, this.parentContainer, true);
+						this.idHandle.EndClip();
 						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-						this.idHandle.BatchBuildClient(previousAddress, ctm);
+						this.idHandle.RestoreGraphicsState(previousAddress, ctm);
 						return;
 					}
 				}
-				this.idHandle.CloseAspect(address, previousAddress, ctm, outputMap);
+				this.idHandle.StrokePath(address, previousAddress, ctm, outputMap);
 			}
 		}
 
@@ -519,24 +519,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (previousAddress.FillPattern.Shading != null)
 						{
-							this.idHandle.CloneBuilder(previousAddress, ctm);
-							this.idHandle.UpdateAction(address, previousAddress, ctm, outputMap, containerSet);
-							this.idHandle.FreeSelection(previousAddress.FillPattern.Shading, previousAddress, this.parentContainer, containerSet, false);
-							this.idHandle.OrderStream();
+							this.idHandle.SaveGraphicsState(previousAddress, ctm);
+							this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
+							this.idHandle.FillShading(previousAddress.FillPattern.Shading, previousAddress, this.parentContainer, containerSet, false);
+							this.idHandle.EndClip();
 							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-							this.idHandle.BatchBuildClient(previousAddress, ctm);
+							this.idHandle.RestoreGraphicsState(previousAddress, ctm);
 							return;
 						}
-						this.idHandle.CloneBuilder(previousAddress, ctm);
-						this.idHandle.UpdateAction(address, previousAddress, ctm, outputMap, containerSet);
-						this.idHandle.RebuildTextFile(address, previousAddress, this.parentContainer, containerSet);
-						this.idHandle.OrderStream();
+						this.idHandle.SaveGraphicsState(previousAddress, ctm);
+						this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
+						this.idHandle.RenderPattern(address, previousAddress, this.parentContainer, containerSet);
+						this.idHandle.EndClip();
 						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-						this.idHandle.BatchBuildClient(previousAddress, ctm);
+						this.idHandle.RestoreGraphicsState(previousAddress, ctm);
 						return;
 					}
 				}
-				this.idHandle.ExitActivity(address, previousAddress, ctm, outputMap, containerSet);
+				this.idHandle.FillPath(address, previousAddress, ctm, outputMap, containerSet);
 			}
 		}
 
@@ -553,19 +553,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ctm.Multiply(this.parentContainer, true);
 			// The path is prepared before it is used as a clip.
 			address.FreeSelection();
-			this.idHandle.UpdateAction(address, previousAddress, ctm, outputMap, containerSet);
+			this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
 		}
 
 		private void UncheckStore()
 		{
-			this.idHandle.OrderStream();
+			this.idHandle.EndClip();
 		}
 
 		private void AllocateDockingPane(GraphicShading address, PdfRenderingGraphicsState previousAddress)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.FreeSelection(address, previousAddress, ctm, true, false);
+			this.idHandle.FillShading(address, previousAddress, ctm, true, false);
 		}
 
 		/// <summary>
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.parentContainer, true);
-			this.idHandle.EditProcess(address, previousAddress, ctm);
+			this.idHandle.FillImage(address, previousAddress, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.parentContainer, true);
-			this.idHandle.BuildNetwork(address, previousAddress, ctm);
+			this.idHandle.FillImageWithMask(address, previousAddress, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.parentContainer, true);
-			this.idHandle.SortQueue(address, previousAddress, ctm);
+			this.idHandle.FillImageMask(address, previousAddress, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfCosArray bboxArray = (address[PdfNames.BBox] as PdfCosArray);
 			if (bboxArray != null)
 			{
-				double[] bbox = NetworkSettings.JoinResource(bboxArray);
+				double[] bbox = NumberArrayReader.ToNumbers(bboxArray);
 				// A BBox with exactly these inverted corners is treated as empty and the form is
 				// skipped.
 				if (bbox[0] == 32768.0 && bbox[1] == 32768.0 && bbox[2] == -32768.0 && bbox[3] == -32768.0)
@@ -746,7 +746,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			if (address.RemoveContext != null)
 			{
-				double[] bbox = NetworkSettings.JoinResource(address.RemoveContext.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				double[] bbox = NumberArrayReader.ToNumbers(address.RemoveContext.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 				PdfMatrix maskMatrix = new PdfMatrix(address.CTM);
 				PdfMatrix savedCtm = address.CTM;
 				if (address.RemoveContext.Mask.Matrix != null)
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					address.CTM = maskMatrix;
 				}
-				this.idHandle.AttachMemory(bbox, address);
+				this.idHandle.BeginSoftMask(bbox, address);
 				address.CTM = savedCtm;
 				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(address);
 				maskState.RemoveContext = null;
@@ -778,9 +778,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				address.RemoveContext.Mask.TransparencyGroup = null;
 				this.ConnectBuilder(address.RemoveContext.Mask.CosDictionary as PdfCosStream, maskState, false);
 				address.RemoveContext.Mask.TransparencyGroup = group;
-				this.idHandle.RebuildPath(address);
+				this.idHandle.EndSoftMask(address);
 			}
-			this.idHandle.GeneratePartition(address);
+			this.idHandle.SetSoftMask(address);
 		}
 
 		/// <summary>
@@ -832,12 +832,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.JoinEmulator(address, previousAddress, ctm);
+			this.idHandle.BeginPatternTile(address, previousAddress, ctm);
 		}
 
 		private void GenerateBuilder(GraphicPattern address)
 		{
-			this.idHandle.ExitServer(address);
+			this.idHandle.EndPatternTile(address);
 		}
 
 		private void ConnectDockingPane(PdfCosDictionary address, PdfRenderingGraphicsState previousAddress, bool outputMap)
@@ -874,7 +874,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfCosArray point = (address[PdfNames.Matrix] as PdfCosArray);
 				if (point != null)
 				{
-					position = NetworkSettings.JoinResource(point);
+					position = NumberArrayReader.ToNumbers(point);
 				}
 				pattern.Matrix = new PdfMatrix(position[0], position[1], position[2], position[3], position[4], position[5]);
 				PdfRenderingGraphicsState resource = new PdfRenderingGraphicsState();
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfCosArray label = (address[PdfNames.BBox] as PdfCosArray);
 				if (label != null)
 				{
-					double[] bbox = NetworkSettings.JoinResource(label);
+					double[] bbox = NumberArrayReader.ToNumbers(label);
 					if (bbox.Length >= 4)
 					{
 						pattern.Bbox = bbox;
@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			graphicsAffected.Multiply(this.parentContainer, true);
 			// Fonts that match this type are drawn glyph by glyph as forms. All others are built
 			// from vector outlines into one path.
-			if (address.ConnectRegistry.AllocateDockingPane.CloseAspect.GlyphLookup == MenuLayout.variableEnabled)
+			if (address.ConnectRegistry.Program.Program.GlyphLookup == GlyphMapping.GlyphProcedure)
 			{
 				this.SearchWindow(address);
 			}
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
 			PdfMatrix glyphMatrix = null;
-			Type3FontProgram font = address.ConnectRegistry.AllocateDockingPane.CloseAspect as Type3FontProgram;
+			Type3FontProgram font = address.ConnectRegistry.Program.Program as Type3FontProgram;
 			// A glyph with no Resources borrows the page's Resources.
 			if (address.FontDictionary[PdfNames.Resources] == null)
 			{
@@ -1071,7 +1071,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfStream decodedStream = font.GetCharProc(address.HideImage[index].GlyphIndex);
 				if (decodedStream != null)
 				{
-					address.ConnectRegistry.AllocateView(address.HideImage[index].GlyphIndex, configuration);
+					address.ConnectRegistry.GetWidth(address.HideImage[index].GlyphIndex, configuration);
 					// A zero value is replaced by 10, so the glyph box is at least plus or minus
 					// 100. A value of 500 gives a box of plus or minus 5000.
 					if (configuration[2] == 0.0)
@@ -1116,12 +1116,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] transformedBox = new double[address.Length];
 			Array.Copy(address, transformedBox, address.Length);
 			BoxMatrixHelper.TransformBox(this.parentContainer, transformedBox);
-			this.idHandle.AllocateDockingPane(address, transformedBox, previousAddress, ctm, outputMap);
+			this.idHandle.BeginTransparencyGroup(address, transformedBox, previousAddress, ctm, outputMap);
 		}
 
 		private void OpenVector(PdfRenderingGraphicsState address, PdfTransparencyGroup previousAddress)
 		{
-			this.idHandle.AttachProject(address, previousAddress);
+			this.idHandle.EndTransparencyGroup(address, previousAddress);
 		}
 
 		private void FindPage(double[] address, PdfRenderingGraphicsState previousAddress)
@@ -1129,12 +1129,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double[] transformedBox = new double[address.Length];
 			Array.Copy(address, transformedBox, address.Length);
 			BoxMatrixHelper.TransformBox(this.parentContainer, transformedBox);
-			this.idHandle.QuoteOptions(transformedBox, previousAddress);
+			this.idHandle.BeginGroup(transformedBox, previousAddress);
 		}
 
 		private void RemoveFile(PdfRenderingGraphicsState address)
 		{
-			this.idHandle.UncheckStore(address);
+			this.idHandle.EndGroup(address);
 		}
 
 	}

@@ -15,34 +15,34 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// advances the tail. Nodes are only added, never removed or reordered, and the drawing pass
     /// follows them in exactly this order.
     /// </summary>
-    internal class NodeSite
+    internal class RenderNodeRecorder
     {
-        protected PdfRenderNode outputMap;
-        protected PdfRenderNode containerSet;
+        protected PdfRenderNode head;
+        protected PdfRenderNode tail;
         protected bool variableEnabled;
 
-        internal NodeSite()
+        internal RenderNodeRecorder()
         {
-            this.outputMap = new PdfRenderNode(PdfRenderCommand.None);
-            this.outputMap.RenderingMatrix = new PdfMatrix();
-            this.containerSet = this.outputMap;
+            this.head = new PdfRenderNode(PdfRenderCommand.None);
+            this.head.RenderingMatrix = new PdfMatrix();
+            this.tail = this.head;
 
             this.variableEnabled = false;
         }
 
-        internal PdfRenderNode SplitPciture
+        internal PdfRenderNode Head
         {
             get
             {
-                return this.outputMap;
+                return this.head;
             }
         }
 
-        internal PdfRenderNode ConnectBuilder
+        internal PdfRenderNode Tail
         {
             get
             {
-                return this.containerSet;
+                return this.tail;
             }
         }
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void CloneBuilder(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        internal virtual void SaveGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
         {
             // A save node records the stroke-side state along with the blend mode and soft mask. A
             // restore node records the same set, taken from the state after the restore.
@@ -70,12 +70,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void BatchBuildClient(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        internal virtual void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
             item.DisplayItem = state.SortGroup;
@@ -88,24 +88,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void OpenEditor(PdfRenderingGraphicsState state)
+        internal virtual void SetBlendMode(PdfRenderingGraphicsState state)
         {
             // A blend mode change records only the CTM and the new mode.
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SetBlendMode);
             item.CTM = new PdfMatrix(state.CTM);
             item.BlendMode = state.BlendMode;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void CloseAspect(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged)
+        internal virtual void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.StrokePath);
 
@@ -167,12 +167,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void ExitActivity(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+        internal virtual void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillPath);
 
@@ -208,8 +208,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 item.Flags += 2;
             }
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void UpdateAction(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
+        internal virtual void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool flagged)
         {
             // The clip depth is raised as soon as a clip node is recorded, so the state counts
             // every clip that was pushed.
@@ -252,12 +252,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                 item.Flags += clipIndex << 24;
             }
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void SelectActivity(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        internal virtual void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
         {
             // A stroke clip counts toward ClipDepth the same way a path clip does.
             state.ClipDepth++;
@@ -288,22 +288,22 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void OrderStream()
+        internal virtual void EndClip()
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndClip);
             item.RenderingMatrix = new PdfMatrix();
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void FreeSelection(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged, bool useStrokeAlpha)
+        internal virtual void FillShading(GraphicShading shading, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool flagged, bool useStrokeAlpha)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillShading);
             item.DisplayItem = shading;
@@ -320,12 +320,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                 item.Flags += 4;
             }
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void EditProcess(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        internal virtual void FillImage(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillImage);
             item.DisplayItem = image;
@@ -348,12 +348,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             // Bit 16 marks the node as an image fill whose bounds have been computed.
             item.Flags = item.Flags | 16u;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void ProcessSymbol(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        internal virtual void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.ClipImageMask);
             item.DisplayItem = image;
@@ -363,12 +363,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void BuildNetwork(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        internal virtual void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
         {
             // The mask comes from the image's own pixel source. This cast and the chain of
             // property reads assume the image wraps an ImageRenderingSurface that carries a mask.
@@ -385,13 +385,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
 
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void SortQueue(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
+        internal virtual void FillImageMask(GraphicImage image, PdfRenderingGraphicsState state, PdfMatrix imageMatrix)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillImageMask);
             item.DisplayItem = image;
@@ -404,12 +404,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void JoinEmulator(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+        internal virtual void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginPatternTile);
             item.DisplayItem = pattern;
@@ -417,24 +417,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.RenderingMatrix = renderingMatrix;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void ExitServer(GraphicPattern pattern)
+        internal virtual void EndPatternTile(GraphicPattern pattern)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndPatternTile);
             item.RenderingMatrix = new PdfMatrix();
             item.DisplayItem = pattern;
             item.CTM = new PdfMatrix();
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void RebuildTextFile(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool isStroke)
+        internal virtual void RenderPattern(GraphicPath path, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, bool isStroke)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.RenderPattern);
             // The pattern is taken from the stroke or fill side to match isStroke. Bit 8 in Flags
@@ -452,12 +452,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.Alpha = (isStroke) ? state.StrokeAlpha : state.FillAlpha;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void AttachMemory(double[] bounds, PdfRenderingGraphicsState state)
+        internal virtual void BeginSoftMask(double[] bounds, PdfRenderingGraphicsState state)
         {
             // With no soft mask in the state, nothing is recorded. EndSoftMask follows the same
             // rule, so a begin and its end appear together as long as RemoveContext does not
@@ -470,13 +470,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                 item.SoftMask = state.RemoveContext;
                 item.CTM = new PdfMatrix(state.CTM);
 
-                this.containerSet.Next = item;
-                this.containerSet = item;
+                this.tail.Next = item;
+                this.tail = item;
             }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void RebuildPath(PdfRenderingGraphicsState state)
+        internal virtual void EndSoftMask(PdfRenderingGraphicsState state)
         {
             if (state.RemoveContext != null)
             {
@@ -486,8 +486,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 item.SoftMask = state.RemoveContext;
                 item.CTM = new PdfMatrix(state.CTM);
 
-                this.containerSet.Next = item;
-                this.containerSet = item;
+                this.tail.Next = item;
+                this.tail = item;
             }
         }
 
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Unlike begin and end, this always records a node, even when RemoveContext is null.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void GeneratePartition(PdfRenderingGraphicsState state)
+        internal virtual void SetSoftMask(PdfRenderingGraphicsState state)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
             item.RenderingMatrix = new PdfMatrix();
@@ -503,12 +503,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.SoftMask = state.RemoveContext;
             item.CTM = new PdfMatrix(state.CTM);
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void QuoteOptions(double[] bounds, PdfRenderingGraphicsState state)
+        internal virtual void BeginGroup(double[] bounds, PdfRenderingGraphicsState state)
         {
             // A group node is recorded only when a soft mask is present or a blend mode other than
             // Normal or Unknown is set. Otherwise grouping would change nothing. UncheckStore
@@ -538,13 +538,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (check)
             {
-                this.containerSet.Next = item;
-                this.containerSet = item;
+                this.tail.Next = item;
+                this.tail = item;
             }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void UncheckStore(PdfRenderingGraphicsState state)
+        internal virtual void EndGroup(PdfRenderingGraphicsState state)
         {
             bool check = false;
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndGroup);
@@ -569,13 +569,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (check)
             {
-                this.containerSet.Next = item;
-                this.containerSet = item;
+                this.tail.Next = item;
+                this.tail = item;
             }
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void AllocateDockingPane(double[] bounds, double[] groupBounds, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup group)
+        internal virtual void BeginTransparencyGroup(double[] bounds, double[] groupBounds, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup group)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginTransparencyGroup);
             item.DisplayItem = new object[] { group, groupBounds, bounds };
@@ -585,8 +585,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
 
             // The group's alpha, blend mode and soft mask are stored on its begin node and applied
             // when the group is composited. They are reset here so content inside the group is not
@@ -599,7 +599,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal virtual void AttachProject(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
+        internal virtual void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndTransparencyGroup);
             item.DisplayItem = group;
@@ -611,8 +611,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.BlendMode = state.BlendMode;
             item.SoftMask = state.RemoveContext;
 
-            this.containerSet.Next = item;
-            this.containerSet = item;
+            this.tail.Next = item;
+            this.tail = item;
         }
 
 

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             this.hasAlphaChannel = true;
             this.channelCount = 1;
-            this.parentContainer = new OptionsAttribute(this);
+            this.parentContainer = new GrayAlphaStripPainter(this);
         }
 
         #endregion

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             this.colorSpace = new PdfGrayColorSpace();
             this.type = PdfRenderingSurfaceType.Gray8;
             this.Bounds = new BoundingBox(x, y, (x + this.idHandle), (y + this.parentWindow));
-            this.parentContainer = new SymbolTree(this);
+            this.parentContainer = new GrayAlphaPainter(this);
         }
 
         /// <summary>

@@ -6,10 +6,10 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal class RasterCellPool
     {
         // Head of vertex list.
-        private ToolbarResolver head;
+        private RasterCell head;
 
         // End of vertex list.
-        private ToolbarResolver tail;
+        private RasterCell tail;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="RasterCellPool"/> class.
@@ -25,35 +25,35 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="previousAddress">Y position of a point.</param>
         /// <param name="outputMap">Initial cover value.</param>
         /// <param name="containerSet">Initial area value.</param>
-        /// <returns><see cref="ToolbarResolver"/> class instance.</returns>
-        internal ToolbarResolver Add(int address, int previousAddress, int outputMap, int containerSet)
+        /// <returns><see cref="RasterCell"/> class instance.</returns>
+        internal RasterCell Add(int address, int previousAddress, int outputMap, int containerSet)
         {
             // Reuse Points in list.
-            ToolbarResolver vertexTimestamp = this.tail.parentContainer;
+            RasterCell vertexTimestamp = this.tail.NextFree;
 
             // Reuse Points from the list or create new one.
             if (vertexTimestamp == null)
             {
                 // The pool is used up, so a new node is allocated and linked after the tail; it
                 // can then be reused after the next CloseBitmap.
-                vertexTimestamp = new ToolbarResolver(address, previousAddress, outputMap, containerSet);
-                this.tail.parentContainer = vertexTimestamp;
+                vertexTimestamp = new RasterCell(address, previousAddress, outputMap, containerSet);
+                this.tail.NextFree = vertexTimestamp;
             }
             else
             {
                 // Update point in list.
-                vertexTimestamp.address = address;
-                vertexTimestamp.previousAddress = previousAddress;
-                vertexTimestamp.outputMap = outputMap;
-                vertexTimestamp.containerSet = containerSet;
+                vertexTimestamp.X = address;
+                vertexTimestamp.Y = previousAddress;
+                vertexTimestamp.Cover = outputMap;
+                vertexTimestamp.Area = containerSet;
                 // Clearing both links is required: RebuildPath makes a cell the head of a row list
                 // without resetting its row link.
-                vertexTimestamp.variableEnabled = null;
-                vertexTimestamp.idHandle = null;
+                vertexTimestamp.NextInRow = null;
+                vertexTimestamp.NextCommitted = null;
             }
 
             // Update the end of the list.
-            this.tail = this.tail.parentContainer;
+            this.tail = this.tail.NextFree;
             return vertexTimestamp;
         }
 
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Drops the whole pool and starts from a new sentinel at (32767, 32767) with zero
             // cover and area.
-            head = tail = new ToolbarResolver(32767, 32767, 0, 0);
+            head = tail = new RasterCell(32767, 32767, 0, 0);
         }
     }
 }

@@ -44,19 +44,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal FillPathHandler FillPath;
 
-		internal StreamSite FillStrokePath;
+		internal FillStrokePathHandler FillStrokePath;
 
 		internal ClipPathHandler ClipPath;
 
 		internal PopClipHandler PopClip;
 
-		internal PageAttribute SaveState;
+		internal SaveStateHandler SaveState;
 
-		internal MemoryProvider RestoreState;
+		internal RestoreStateHandler RestoreState;
 
 		internal ShadingHandler PaintShading;
 
-		internal ProjectLayout AlphaChanged;
+		internal AlphaSoftMaskHandler AlphaChanged;
 
 		internal BlendModeHandler BlendModeChanged;
 
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal ImageHandler windowSet;
 
-		internal TemplateDesigner DrawForm;
+		internal FormXObjectHandler DrawForm;
 
 		internal PatternHandler SetPattern;
 
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.DashPhase = doubleOperands[1];
 
-				state.DashPattern = NetworkSettings.JoinResource(objectOperands[0] as PdfCosArray);
+				state.DashPattern = NumberArrayReader.ToNumbers(objectOperands[0] as PdfCosArray);
 			}
 			else if (op == PdfContentStreamOperatorType.StrokePath)
 			{
@@ -1395,7 +1395,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					if (registryKeys != null)
 					{
-						double[] settingvalues = NetworkSettings.JoinResource(registryKeys);
+						double[] settingvalues = NumberArrayReader.ToNumbers(registryKeys);
 
 						// The matrix array must hold at least six numbers.
 						item = new PdfMatrix(settingvalues[0], settingvalues[1], settingvalues[2], settingvalues[3], settingvalues[4], settingvalues[5]);
@@ -1431,9 +1431,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return f;
 		}
 
-		private SelectionEditor ProcessBitmap(PdfGraphicsState address, PdfCosName previousAddress)
+		private RenderFont ProcessBitmap(PdfGraphicsState address, PdfCosName previousAddress)
 		{
-			SelectionEditor result = null;
+			RenderFont result = null;
 
 			// The cache key is scoped to the resource name, so two streams that use one name in
 			// the same parser share an entry.
@@ -1497,11 +1497,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// stored in both, and null results are not cached, so they are retried.
 			if (uriAvailable.ContainsKey(fontresourcename))
 			{
-				result = (SelectionEditor) uriAvailable[fontresourcename];
+				result = (RenderFont) uriAvailable[fontresourcename];
 			}
 			else if (resourceobjectnumber != 0 && dataCount.ContainsKey(resourceobjectnumber))
 			{
-				result = (SelectionEditor) dataCount[resourceobjectnumber];
+				result = (RenderFont) dataCount[resourceobjectnumber];
 			}
 			else
 			{
@@ -1515,40 +1515,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (type.Value == "/Type0")
 					{
-						result = PaneCollection.JoinResource(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadType0Font(fontdictionary, categoryInitialized);
 					}
 					else if (type.Value == "/Type1")
 					{
-						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
 					}
 					else if (type.Value == "/MMType1")
 					{
-						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
 					}
 					else if (type.Value == "/TrueType")
 					{
-						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
 					}
 					else if (type.Value == "/Type3")
 					{
-						result = PaneCollection.ExitActivity(fontdictionary);
+						result = FontLoader.LoadType3Font(fontdictionary);
 					}
 					else
 					{
-						result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
 					}
 				}
 				else if (charprocs != null)
 				{
-					result = PaneCollection.ExitActivity(fontdictionary);
+					result = FontLoader.LoadType3Font(fontdictionary);
 				}
 				else if (descendantfonts != null)
 				{
-					result = PaneCollection.JoinResource(fontdictionary, categoryInitialized);
+					result = FontLoader.LoadType0Font(fontdictionary, categoryInitialized);
 				}
 				else
 				{
-					result = PaneCollection.AllocateNode(fontdictionary, categoryInitialized);
+					result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
 				}
 
 				if (result != null)
@@ -1620,9 +1620,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The code length depends on the font encoding, so nextPos moves by currentsize
 				// and not by one byte.
-				charcode = address.ConnectRegistry.SplitPciture.ReadCode(data, nextPos, out currentsize);
+				charcode = address.ConnectRegistry.CodeCMap.ReadCode(data, nextPos, out currentsize);
 
-				wordindex = address.ConnectRegistry.SplitPciture.Lookup(charcode);
+				wordindex = address.ConnectRegistry.CodeCMap.Lookup(charcode);
 
 				if (wordindex >= 0)
 				{
@@ -1644,7 +1644,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Horizontal fonts advance along x, scaled by horizontal scaling. Vertical fonts
 			// advance along y with no scaling.
-			if (address.ConnectRegistry.QuoteBitmap)
+			if (address.ConnectRegistry.IsHorizontal)
 			{
 				address.NavigateNetwork.Translate(previousAddress * address.HorizontalScaling, 0);
 			}
@@ -1658,18 +1658,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix textmatrix = new PdfMatrix(address.FontSize * address.HorizontalScaling, 0, 0, address.FontSize, 0, address.TextRise);
 
-			int glyphindex = address.ConnectRegistry.RemoveFile(previousAddress);
+			int glyphindex = address.ConnectRegistry.GlyphOf(previousAddress);
 
 			PdfMatrix matriximage = null;
 
 			// For vertical writing the origin is shifted by the glyph position vector taken from
 			// metrics indices 3 and 4 in thousandths. Index 3 = 500 at size 10 shifts x by -5. The
 			// unshifted matrix is kept and restored afterwards.
-			if (!address.ConnectRegistry.QuoteBitmap)
+			if (!address.ConnectRegistry.IsHorizontal)
 			{
 				matriximage = new PdfMatrix(address.NavigateNetwork);
 
-				address.ConnectRegistry.OpenVector(previousAddress, nameToken);
+				address.ConnectRegistry.GetVerticalMetrics(previousAddress, nameToken);
 
 				double x = nameToken[3] * 0.001;
 				double y = nameToken[4] * 0.001;
@@ -1705,21 +1705,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			address.HideImage.Add(positionedglyph);
 
-			if (address.ConnectRegistry.AllocateDockingPane.CloseAspect.GlyphLookup != MenuLayout.variableEnabled)
+			if (address.ConnectRegistry.Program.Program.GlyphLookup != GlyphMapping.GlyphProcedure)
 			{
 				// The outline is skipped for a WinAnsi space that maps to glyph 0, since it would
 				// draw nothing.
-				if (!(previousAddress == 32 && glyphindex == 0 && address.ConnectRegistry.SplitPciture.Name == "/WinAnsiEncoding"))
+				if (!(previousAddress == 32 && glyphindex == 0 && address.ConnectRegistry.CodeCMap.Name == "/WinAnsiEncoding"))
 				{
-					GlyphDefinition glyphdef = address.ConnectRegistry.AllocateDockingPane.CloseAspect.RegisterOutline(glyphindex, address.ConnectRegistry);
+					GlyphDefinition glyphdef = address.ConnectRegistry.Program.Program.RegisterOutline(glyphindex, address.ConnectRegistry);
 
 					positionedglyph.VectorGlyph = glyphdef;
 				}
 			}
 
-			if (address.ConnectRegistry.QuoteBitmap)
+			if (address.ConnectRegistry.IsHorizontal)
 			{
-				address.ConnectRegistry.AllocateView(previousAddress, nameToken);
+				address.ConnectRegistry.GetWidth(previousAddress, nameToken);
 
 				// The advance is width/1000 × size plus character spacing. A width of 600 at size
 				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
@@ -1729,7 +1729,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				address.ConnectRegistry.OpenVector(previousAddress, nameToken);
+				address.ConnectRegistry.GetVerticalMetrics(previousAddress, nameToken);
 
 				double glyphheight = nameToken[2] * 0.001 * address.FontSize + address.CharacterSpacing;
 

@@ -18,15 +18,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.pixelBuffer = new byte[8192 * 8];
         }
 
-        internal override void PaintScanline(SymbolContext address)
+        internal override void PaintScanline(Scanline address)
         {
-            int row = address.BuildNetwork;
-            for (int count = address.SortQueue(), i = 1; i <= count; i++)
+            int row = address.Row;
+            for (int count = address.SpanCount(), i = 1; i <= count; i++)
             {
-                ToolbarList span = address.versionCount[i];
+                CoverageSpan span = address.Spans[i];
                 // The target has three bytes per pixel, so the offset is scaled by 3. The colour
                 // goes through as the packed int in parentWindow, with no grey conversion.
-                this.Blender.CloseBitmap(this.surface.Bitmap, ((row - this.surface.Bounds.Y1) * this.surface.idHandle + (span.address - this.surface.Bounds.X1)) * 3, span.previousAddress, this.Color, address.uriList, span.outputMap);
+                this.Blender.BlendThreeChannel(this.surface.Bitmap, ((row - this.surface.Bounds.Y1) * this.surface.idHandle + (span.X - this.surface.Bounds.X1)) * 3, span.Length, this.Color, address.Coverage, span.CoverageOffset);
             }
         }
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.pixelBuffer[4 * i + 2] = (byte)((containerSet[variableEnabled + i]) & 0xFF);
             }
 
-            this.Blender.CloseBitmap(this.surface.Bitmap, ((previousAddress - this.surface.Bounds.Y1) * this.surface.idHandle + (address - this.surface.Bounds.X1)) * 3, outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
+            this.Blender.BlendThreeChannel(this.surface.Bitmap, ((previousAddress - this.surface.Bounds.Y1) * this.surface.idHandle + (address - this.surface.Bounds.X1)) * 3, outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
         }
 
         internal override void CopyRegion(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < variableEnabled; ++i)
             {
                 // The destination uses three bytes per pixel and the source four.
-                this.Blender.CloseBitmap(this.surface.Bitmap, ((i + idHandle - this.surface.Bounds.Y1) * this.surface.idHandle + (parentContainer - this.surface.Bounds.X1)) * 3, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress - address.Bounds.X1) * 4, mask, i * maskStride + maskOffset);
+                this.Blender.BlendThreeChannel(this.surface.Bitmap, ((i + idHandle - this.surface.Bounds.Y1) * this.surface.idHandle + (parentContainer - this.surface.Bounds.X1)) * 3, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress - address.Bounds.X1) * 4, mask, i * maskStride + maskOffset);
             }
         }
     }

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Blender of the current blend mode; the drawing context sets it before each paint.
         /// </summary>
-        internal ToolbarScope Blender;
+        internal Blender Blender;
 
         /// <summary>
         /// Solid ARGB colour of the spans.
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Paints every span of the scanline with parentWindow, weighted by the span coverage.
         /// </summary>
-        internal abstract void PaintScanline(SymbolContext scanline);
+        internal abstract void PaintScanline(Scanline scanline);
 
         /// <summary>
         /// Paints count ARGB colours at (x, y), weighted by the coverage.

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 	/// Screen compositing, computed as s + d - s * d / 255 on premultiplied channels. It never
 	/// makes a channel darker than either input, and a zero input leaves the other unchanged.
 	/// </summary>
-	internal class ScreenBlender : ToolbarScope {
+	internal class ScreenBlender : Blender {
 		public ScreenBlender () {
 		}
 
@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Packed ARGB source onto packed ARGB destination, one int per pixel in each buffer and
 		/// one mask byte per pixel.
 		/// </summary>
-		override internal void AllocateNode(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// <summary>
 		/// Solid packed ARGB colour at every covered pixel, using the same screen steps as above.
 		/// </summary>
-		override internal void AllocateNode(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// <summary>
 		/// RGBA byte buffers in R, G, B, A order with a stride of 4. The mask uses a stride of 1.
 		/// </summary>
-		override internal void AllocateNode(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an RGBA byte destination, converting between the packed
 		/// and byte channel orders.
 		/// </summary>
-		override internal void AllocateNode(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// RGB destination with a stride of 3 and no alpha. dstAlpha is fixed at 255, so
 		/// premultiplying the destination returns the same value: (d * 255 + 255) &gt;&gt; 8 = d.
 		/// </summary>
-		override internal void CloseBitmap(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an opaque RGB destination, using the same steps as the
 		/// buffer overload.
 		/// </summary>
-		override internal void CloseBitmap(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Gray-alpha source (gray then alpha, stride 2) screened onto a one-byte gray destination
 		/// that is treated as opaque.
 		/// </summary>
-		override internal void JoinResource(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, dstGrayPre, srcAlpha, srcGray, srcGrayPre;
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid gray-alpha colour taken from the low 16 bits of containerSet, with alpha in the
 		/// high byte of those bits.
 		/// </summary>
-		override internal void JoinResource(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, dstGrayPre, srcAlpha, srcGray, srcGrayPre;

@@ -620,23 +620,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal static void FillFreeFormShading(GraphicShading shading, PdfStripRenderingSurface<int> surface, PdfMatrix matrix, int opacity)
 		{
-			PackageInfo builder = new PackageInfo();
-			if (!builder.BuildNetwork(shading))
+			MeshShadingReader builder = new MeshShadingReader();
+			if (!builder.Open(shading))
 				return;
 
-			var previous = new[] { new MenuItemStream(), new MenuItemStream(), new MenuItemStream() };
+			var previous = new[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
-			while (!builder.ProcessSymbol)
+			while (!builder.IsAtEnd)
 			{
-				var current = new MenuItemStream();
-				int point = builder.RebuildTextFile(current, matrix);
+				var current = new MeshVertex();
+				int point = builder.ReadVertex(current, matrix);
 
 				if (point == 0)
 				{
 					previous[0] = current;
 					for (int i = 1; i < 3; i++)
 					{
-						int tmpPoint = builder.RebuildTextFile(previous[i], matrix);
+						int tmpPoint = builder.ReadVertex(previous[i], matrix);
 					}
 				}
 				else
@@ -655,23 +655,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal static void FillFreeFormShading(GraphicShading shading, PdfStripRenderingSurface<byte> surface, PdfMatrix matrix, int opacity)
 		{
-			PackageInfo builder = new PackageInfo();
-			if (!builder.BuildNetwork(shading))
+			MeshShadingReader builder = new MeshShadingReader();
+			if (!builder.Open(shading))
 				return;
 
-			var previous = new[] { new MenuItemStream(), new MenuItemStream(), new MenuItemStream() };
+			var previous = new[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
-			while (!builder.ProcessSymbol)
+			while (!builder.IsAtEnd)
 			{
-				var current = new MenuItemStream();
-				int point = builder.RebuildTextFile(current, matrix);
+				var current = new MeshVertex();
+				int point = builder.ReadVertex(current, matrix);
 
 				if (point == 0)
 				{
 					previous[0] = current;
 					for (int i = 1; i < 3; i++)
 					{
-						int tmpPoint = builder.RebuildTextFile(previous[i], matrix);
+						int tmpPoint = builder.ReadVertex(previous[i], matrix);
 					}
 				}
 				else
@@ -694,16 +694,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (verticesPerRow < 2 || verticesPerRow > int.MaxValue / 2)
 				return;
 
-			PackageInfo builder = new PackageInfo();
-			if (!builder.BuildNetwork(shading))
+			MeshShadingReader builder = new MeshShadingReader();
+			if (!builder.Open(shading))
 				return;
 
-			var current = new MenuItemStream[verticesPerRow * 2];
+			var current = new MeshVertex[verticesPerRow * 2];
 			for (int i = 0; i < current.Length; i++)
 			{
-				current[i] = new MenuItemStream();
+				current[i] = new MeshVertex();
 			}
-			if (!builder.AttachMemory(current, 0, verticesPerRow, matrix))
+			if (!builder.ReadVertices(current, 0, verticesPerRow, matrix))
 				return;
 
 			int rowNow = 0, count, countOld;
@@ -711,10 +711,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				count = rowNow * verticesPerRow;
 				countOld = (1 - rowNow) * verticesPerRow;
-				if (!builder.AttachMemory(current, countOld, verticesPerRow, matrix))
+				if (!builder.ReadVertices(current, countOld, verticesPerRow, matrix))
 					return;
 
-				var triangle = new MenuItemStream[3];
+				var triangle = new MeshVertex[3];
 
 				for (int i = 1; i < verticesPerRow; i++)
 				{
@@ -738,16 +738,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (verticesPerRow < 2 || verticesPerRow > int.MaxValue / 2)
 				return;
 
-			PackageInfo builder = new PackageInfo();
-			if (!builder.BuildNetwork(shading))
+			MeshShadingReader builder = new MeshShadingReader();
+			if (!builder.Open(shading))
 				return;
 
-			var current = new MenuItemStream[verticesPerRow * 2];
+			var current = new MeshVertex[verticesPerRow * 2];
 			for (int i = 0; i < current.Length; i++)
 			{
-				current[i] = new MenuItemStream();
+				current[i] = new MeshVertex();
 			}
-			if (!builder.AttachMemory(current, 0, verticesPerRow, matrix))
+			if (!builder.ReadVertices(current, 0, verticesPerRow, matrix))
 				return;
 
 			int rowNow = 0, count, countOld;
@@ -755,10 +755,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				count = rowNow * verticesPerRow;
 				countOld = (1 - rowNow) * verticesPerRow;
-				if (!builder.AttachMemory(current, countOld, verticesPerRow, matrix))
+				if (!builder.ReadVertices(current, countOld, verticesPerRow, matrix))
 					return;
 
-				var triangle = new MenuItemStream[3];
+				var triangle = new MeshVertex[3];
 
 				for (int i = 1; i < verticesPerRow; i++)
 				{
@@ -776,13 +776,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private static void FillTriangle(PdfStripRenderingSurface<int> surface, int opacity, MenuItemStream[] vertices)
+		private static void FillTriangle(PdfStripRenderingSurface<int> surface, int opacity, MeshVertex[] vertices)
 		{
-			double minY = vertices[0].previousAddress, maxY = vertices[0].previousAddress;
+			double minY = vertices[0].Y, maxY = vertices[0].Y;
 			for (int i = 1; i < 3; i++)
 			{
-				if (minY > vertices[i].previousAddress) minY = vertices[i].previousAddress;
-				if (maxY < vertices[i].previousAddress) maxY = vertices[i].previousAddress;
+				if (minY > vertices[i].Y) minY = vertices[i].Y;
+				if (maxY < vertices[i].Y) maxY = vertices[i].Y;
 			}
 			if (minY == maxY)
 				return;
@@ -824,14 +824,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				model = 0;
 				for (int count = 0; count < 3; count++)
 				{
-					MenuItemStream vert1 = vertices[count];
-					MenuItemStream vert2 = vertices[(count + 1) % 3];
+					MeshVertex vert1 = vertices[count];
+					MeshVertex vert2 = vertices[(count + 1) % 3];
 
-					if (IntersectScanline(y, vert1.address, vert1.previousAddress, vert2.address, vert2.previousAddress, ref modelArray[model]))
+					if (IntersectScanline(y, vert1.X, vert1.Y, vert2.X, vert2.Y, ref modelArray[model]))
 					{
-						rModelArray[model] = vert1.outputMap + (vert2.outputMap - vert1.outputMap) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
-						gModelArray[model] = vert1.containerSet + (vert2.containerSet - vert1.containerSet) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
-						bModelArray[model] = vert1.variableEnabled + (vert2.variableEnabled - vert1.variableEnabled) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
+						rModelArray[model] = vert1.R + (vert2.R - vert1.R) * (y - vert1.Y) / (vert2.Y - vert1.Y);
+						gModelArray[model] = vert1.G + (vert2.G - vert1.G) * (y - vert1.Y) / (vert2.Y - vert1.Y);
+						bModelArray[model] = vert1.B + (vert2.B - vert1.B) * (y - vert1.Y) / (vert2.Y - vert1.Y);
 
 						model++;
 					}
@@ -888,13 +888,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private static void FillTriangle(PdfStripRenderingSurface<byte> surface, int opacity, MenuItemStream[] vertices)
+		private static void FillTriangle(PdfStripRenderingSurface<byte> surface, int opacity, MeshVertex[] vertices)
 		{
-			double minY = vertices[0].previousAddress, maxY = vertices[0].previousAddress;
+			double minY = vertices[0].Y, maxY = vertices[0].Y;
 			for (int i = 1; i < 3; i++)
 			{
-				if (minY > vertices[i].previousAddress) minY = vertices[i].previousAddress;
-				if (maxY < vertices[i].previousAddress) maxY = vertices[i].previousAddress;
+				if (minY > vertices[i].Y) minY = vertices[i].Y;
+				if (maxY < vertices[i].Y) maxY = vertices[i].Y;
 			}
 			if (minY == maxY)
 				return;
@@ -936,14 +936,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				model = 0;
 				for (int count = 0; count < 3; count++)
 				{
-					MenuItemStream vert1 = vertices[count];
-					MenuItemStream vert2 = vertices[(count + 1) % 3];
+					MeshVertex vert1 = vertices[count];
+					MeshVertex vert2 = vertices[(count + 1) % 3];
 
-					if (IntersectScanline(y, vert1.address, vert1.previousAddress, vert2.address, vert2.previousAddress, ref modelArray[model]))
+					if (IntersectScanline(y, vert1.X, vert1.Y, vert2.X, vert2.Y, ref modelArray[model]))
 					{
-						rModelArray[model] = vert1.outputMap + (vert2.outputMap - vert1.outputMap) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
-						gModelArray[model] = vert1.containerSet + (vert2.containerSet - vert1.containerSet) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
-						bModelArray[model] = vert1.variableEnabled + (vert2.variableEnabled - vert1.variableEnabled) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
+						rModelArray[model] = vert1.R + (vert2.R - vert1.R) * (y - vert1.Y) / (vert2.Y - vert1.Y);
+						gModelArray[model] = vert1.G + (vert2.G - vert1.G) * (y - vert1.Y) / (vert2.Y - vert1.Y);
+						bModelArray[model] = vert1.B + (vert2.B - vert1.B) * (y - vert1.Y) / (vert2.Y - vert1.Y);
 
 						model++;
 					}
@@ -1371,23 +1371,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal static void FillFreeFormShading(GraphicShading shading, PdfRenderingSurface surface, PdfMatrix matrix, int opacity)
 		{
-			PackageInfo builder = new PackageInfo();
-			if (!builder.BuildNetwork(shading))
+			MeshShadingReader builder = new MeshShadingReader();
+			if (!builder.Open(shading))
 				return;
 
-			var previous = new[] { new MenuItemStream(), new MenuItemStream(), new MenuItemStream() };
+			var previous = new[] { new MeshVertex(), new MeshVertex(), new MeshVertex() };
 
-			while (!builder.ProcessSymbol)
+			while (!builder.IsAtEnd)
 			{
-				var current = new MenuItemStream();
-				int point = builder.RebuildTextFile(current, matrix);
+				var current = new MeshVertex();
+				int point = builder.ReadVertex(current, matrix);
 
 				if (point == 0)
 				{
 					previous[0] = current;
 					for (int i = 1; i < 3; i++)
 					{
-						int tmpPoint = builder.RebuildTextFile(previous[i], matrix);
+						int tmpPoint = builder.ReadVertex(previous[i], matrix);
 					}
 				}
 				else
@@ -1410,16 +1410,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (verticesPerRow < 2 || verticesPerRow > int.MaxValue / 2)
 				return;
 
-			PackageInfo builder = new PackageInfo();
-			if (!builder.BuildNetwork(shading))
+			MeshShadingReader builder = new MeshShadingReader();
+			if (!builder.Open(shading))
 				return;
 
-			var current = new MenuItemStream[verticesPerRow * 2];
+			var current = new MeshVertex[verticesPerRow * 2];
 			for (int i = 0; i < current.Length; i++)
 			{
-				current[i] = new MenuItemStream();
+				current[i] = new MeshVertex();
 			}
-			if (!builder.AttachMemory(current, 0, verticesPerRow, matrix))
+			if (!builder.ReadVertices(current, 0, verticesPerRow, matrix))
 				return;
 
 			int rowNow = 0, count, countOld;
@@ -1427,10 +1427,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				count = rowNow * verticesPerRow;
 				countOld = (1 - rowNow) * verticesPerRow;
-				if (!builder.AttachMemory(current, countOld, verticesPerRow, matrix))
+				if (!builder.ReadVertices(current, countOld, verticesPerRow, matrix))
 					return;
 
-				var triangle = new MenuItemStream[3];
+				var triangle = new MeshVertex[3];
 
 				for (int i = 1; i < verticesPerRow; i++)
 				{
@@ -1448,13 +1448,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private static void FillTriangle(PdfRenderingSurface surface, int opacity, MenuItemStream[] vertices)
+		private static void FillTriangle(PdfRenderingSurface surface, int opacity, MeshVertex[] vertices)
 		{
-			double minY = vertices[0].previousAddress, maxY = vertices[0].previousAddress;
+			double minY = vertices[0].Y, maxY = vertices[0].Y;
 			for (int i = 1; i < 3; i++)
 			{
-				if (minY > vertices[i].previousAddress) minY = vertices[i].previousAddress;
-				if (maxY < vertices[i].previousAddress) maxY = vertices[i].previousAddress;
+				if (minY > vertices[i].Y) minY = vertices[i].Y;
+				if (maxY < vertices[i].Y) maxY = vertices[i].Y;
 			}
 			if (minY == maxY)
 				return;
@@ -1514,14 +1514,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int model = 0;
 				for (int count = 0; count < 3; count++)
 				{
-					MenuItemStream vert1 = vertices[count];
-					MenuItemStream vert2 = vertices[(count + 1) % 3];
+					MeshVertex vert1 = vertices[count];
+					MeshVertex vert2 = vertices[(count + 1) % 3];
 
-					if (IntersectScanline(y, vert1.address, vert1.previousAddress, vert2.address, vert2.previousAddress, ref modelArray[model]))
+					if (IntersectScanline(y, vert1.X, vert1.Y, vert2.X, vert2.Y, ref modelArray[model]))
 					{
-						rModelArray[model] = vert1.outputMap + (vert2.outputMap - vert1.outputMap) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
-						gModelArray[model] = vert1.containerSet + (vert2.containerSet - vert1.containerSet) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
-						bModelArray[model] = vert1.variableEnabled + (vert2.variableEnabled - vert1.variableEnabled) * (y - vert1.previousAddress) / (vert2.previousAddress - vert1.previousAddress);
+						rModelArray[model] = vert1.R + (vert2.R - vert1.R) * (y - vert1.Y) / (vert2.Y - vert1.Y);
+						gModelArray[model] = vert1.G + (vert2.G - vert1.G) * (y - vert1.Y) / (vert2.Y - vert1.Y);
+						bModelArray[model] = vert1.B + (vert2.B - vert1.B) * (y - vert1.Y) / (vert2.Y - vert1.Y);
 
 						model++;
 					}

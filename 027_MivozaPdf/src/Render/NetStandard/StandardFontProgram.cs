@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Type 1 font of Debian's fonts-urw-base35, read from the installed font folders. The widths
     /// come from the standard font metrics.
     /// </summary>
-    internal class StandardFontProgram : MenuStream
+    internal class StandardFontProgram : Type1FontProgram
     {
         private static readonly string[] StandardNames = new string[]
         {
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return null;
             }
             StandardFontProgram program = new StandardFontProgram();
-            program.EnableDeployment(new MemoryStream(data));
+            program.ReadProgram(new MemoryStream(data));
             program.FontName = StandardNames[index];
             program.DescriptorFlags = index >= 12 ? 4 : 32;
             return program;

@@ -17,9 +17,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfMatrix currentMatrix;
 		private PdfMatrix baseMatrix;
 		private PdfMatrix patternMatrix;
-		private Stack<PluginTree> stateStack;
-		private ToolbarScope[] blenders;
-		private SymbolContext paintOptions;
+		private Stack<DrawingState> stateStack;
+		private Blender[] blenders;
+		private Scanline paintOptions;
 		private CoverageMask softMask;
 		private RasterCellPool rasterizer;
 		private PdfRenderingSurface surface;
@@ -32,10 +32,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			currentMatrix = new PdfMatrix();
 			baseMatrix = new PdfMatrix();
 			patternMatrix = new PdfMatrix();
-			paintOptions = new SymbolContext();
+			paintOptions = new Scanline();
 			rasterizer = new RasterCellPool();
 			softMask = new CoverageMask();
-			stateStack = new Stack<PluginTree>();
+			stateStack = new Stack<DrawingState>();
 
 			// The bottom state starts clipped to the whole surface, so every operation has a clip
 			// box even before any clip is set.
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             clipState.SurfaceBox = new BoundingBox(renderingSurface.Bounds);
             clipState.ClipBox = new BoundingBox(renderingSurface.Bounds);
 
-            PluginTree info = new PluginTree();
+            DrawingState info = new DrawingState();
             info.clipState = clipState;
             
             // This first entry is never popped, because RebuildPath always leaves at least one
@@ -52,18 +52,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The index into this table is the integer value of PdfBlendMode, so the enum order
 			// must match these slots; slots 12 to 15 reuse slot 0's operator type.
-			blenders = new ToolbarScope[16];
+			blenders = new Blender[16];
 
             blenders[0] = new NormalBlender();
             blenders[1] = new MultiplyBlender();
             blenders[2] = new ScreenBlender();
             blenders[3] = new OverlayBlender();
-            blenders[4] = new PackageEventArgs();
-            blenders[5] = new TextFileConverter();
+            blenders[4] = new DarkenBlender();
+            blenders[5] = new LightenBlender();
             blenders[6] = new ColorDodgeBlender();
-            blenders[7] = new ProjectList();
-            blenders[8] = new StubDesigner();
-            blenders[9] = new SymbolEditor();
+            blenders[7] = new ColorBurnBlender();
+            blenders[8] = new HardLightBlender();
+            blenders[9] = new SoftLightBlender();
             blenders[10] = new DifferenceBlender();
             blenders[11] = new ExclusionBlender();
             blenders[12] = new NormalBlender();
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void SortQueue(ref int x, ref int y, ref int width, ref int height)
 		{
-			PluginTree info = stateStack.Peek();
+			DrawingState info = stateStack.Peek();
 
             x = info.clipState.ClipBox.X1;
             y = info.clipState.ClipBox.Y1;
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void ExitServer(string name)
 		{
-            PluginTree info = new PluginTree(stateStack.Peek());
+            DrawingState info = new DrawingState(stateStack.Peek());
 
             info.name = name;
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				if (name != null)
 				{
-					PluginTree info;
+					DrawingState info;
 
 					do
 					{
@@ -216,17 +216,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 				expansion = 1;
         	}
 
-        	RegistryDictionary outline = new RegistryDictionary(expansion);
+        	FlattenedPath outline = new FlattenedPath(expansion);
             
-            outline.AttachMemory(path.Start, new PdfMatrix(), false);
+            outline.AddPath(path.Start, new PdfMatrix(), false);
 
-			PluginTree info = stateStack.Peek();
+			DrawingState info = stateStack.Peek();
 
-			PartitionTree scanner = new PartitionTree(this.rasterizer);
+			ScanlineRasterizer scanner = new ScanlineRasterizer(this.rasterizer);
 
-            scanner.JoinEmulator(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
+            scanner.SetClipBox(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
 
-            scanner.ConnectDockingPane(outline, stroke, this.currentMatrix, 1, false, antialias);
+            scanner.AddStroke(outline, stroke, this.currentMatrix, 1, false, antialias);
 
             // The color bytes are read as R, G, B, A and packed as ARGB; for example {255, 0, 0,
             // 128} gives 0x80FF0000.
@@ -244,17 +244,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
                 softMask.SetMask(info.clipState.PaintMask, info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.Width, info.clipState.ClipBox.Height);
 
-                paintOptions.parentUrl = softMask;
+                paintOptions.SoftMask = softMask;
 			}
 
 			else
 			{
-				paintOptions.parentUrl = null;
+				paintOptions.SoftMask = null;
 			}
 
-			StreamHelper painter = new StreamHelper();
+			ScanlineSweeper painter = new ScanlineSweeper();
 
-			painter.JoinResource(scanner, paintOptions, renderer, false);
+			painter.PaintSolid(scanner, paintOptions, renderer, false);
     	}
 
 
@@ -262,19 +262,19 @@ namespace Mivoza.Pdf.Render.NetStandard
     	{
 			rasterizer.Rewind();
 
-        	RegistryDictionary outline = new RegistryDictionary(1);
+        	FlattenedPath outline = new FlattenedPath(1);
 
-			outline.AttachMemory(path.Start, currentMatrix, true);
+			outline.AddPath(path.Start, currentMatrix, true);
 
-			PluginTree info = stateStack.Peek();
+			DrawingState info = stateStack.Peek();
 
-            PartitionTree scanner = new PartitionTree(this.rasterizer);
+            ScanlineRasterizer scanner = new ScanlineRasterizer(this.rasterizer);
 
-			scanner.JoinEmulator(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
+			scanner.SetClipBox(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
 
-			scanner.AttachProject(outline, 0);
+			scanner.AddPath(outline, 0);
 
-			scanner.BuildNetwork(fillMode);
+			scanner.SetFillMode(fillMode);
 
 			int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The antialias flag is set only for this paint and cleared again afterwards, because
 			// paintOptions is shared by every draw call.
-			paintOptions.parentWindow = antialias;
+			paintOptions.NoAntialiasing = antialias;
 	
 			renderer.Blender = blenders[(int)info.blendMode];
 
@@ -290,19 +290,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				softMask.SetMask(info.clipState.PaintMask, info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.Width, info.clipState.ClipBox.Height);
 
-				paintOptions.parentUrl = softMask;
+				paintOptions.SoftMask = softMask;
 			}
 
 			else
 			{
-				paintOptions.parentUrl = null;
+				paintOptions.SoftMask = null;
 			}
 
-			StreamHelper painter = new StreamHelper();
+			ScanlineSweeper painter = new ScanlineSweeper();
 
-			painter.JoinResource(scanner, paintOptions, renderer, false);
+			painter.PaintSolid(scanner, paintOptions, renderer, false);
 
-			paintOptions.parentWindow = false;
+			paintOptions.NoAntialiasing = false;
     	}
 
 
@@ -314,30 +314,30 @@ namespace Mivoza.Pdf.Render.NetStandard
     	{
 			rasterizer.Rewind();
 
-        	RegistryDictionary outline = new RegistryDictionary(1);
+        	FlattenedPath outline = new FlattenedPath(1);
 
             if (stroke != null)
             {
-                outline.AttachMemory(path.Start, new PdfMatrix(), false);
+                outline.AddPath(path.Start, new PdfMatrix(), false);
             }
             else
             {
-				outline.AttachMemory(path.Start, currentMatrix, true);
+				outline.AddPath(path.Start, currentMatrix, true);
             }
 
-        	PluginTree info = stateStack.Peek();
+        	DrawingState info = stateStack.Peek();
 
-            PartitionTree scanner = new PartitionTree(this.rasterizer);
+            ScanlineRasterizer scanner = new ScanlineRasterizer(this.rasterizer);
 
             // A state that allows it, combined with allowUnbounded, rasterizes against a huge box
             // rather than the current clip, so the new clip can extend past it.
             if (info.clipState.AddsToPrevious && allowUnbounded)
             {
-				scanner.JoinEmulator(-999999, -999999, 999999, 999999);
+				scanner.SetClipBox(-999999, -999999, 999999, 999999);
             }
             else
             {
-				scanner.JoinEmulator(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
+				scanner.SetClipBox(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
             }
 
             if (stroke != null)
@@ -351,21 +351,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 					scale = Math.Abs(currentMatrix.M12);
 				}
 
-				scanner.ConnectDockingPane(outline, stroke, currentMatrix, scale, false, false);
+				scanner.AddStroke(outline, stroke, currentMatrix, scale, false, false);
             }
             else
             {
-				scanner.AttachProject(outline, 0);
+				scanner.AddPath(outline, 0);
 
-            	scanner.BuildNetwork(fillMode);
+            	scanner.SetFillMode(fillMode);
             }
 
 			IMaskRenderingSurface clipMask = null;
 
             // The rasterized bounds are exclusive at the top edge, hence the +1; with no coverage
             // the box stays empty.
-            BoundingBox box = scanner.pathToken.FreeSelection
-				? new BoundingBox(scanner.pathToken.variableEnabled, scanner.pathToken.parentContainer, scanner.pathToken.idHandle + 1, scanner.pathToken.parentWindow + 1)
+            BoundingBox box = scanner.Cells.HasCells
+				? new BoundingBox(scanner.Cells.MinX, scanner.Cells.MinY, scanner.Cells.MaxX + 1, scanner.Cells.MaxY + 1)
 				: new BoundingBox();
 
         	if (!(info.clipState.AddsToPrevious && allowUnbounded))
@@ -393,17 +393,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					softMask.SetMask(info.clipState.PaintMask, info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.Width, info.clipState.ClipBox.Height);
 
-					paintOptions.parentUrl = softMask;
+					paintOptions.SoftMask = softMask;
 				}
 
 				else
 				{
-					paintOptions.parentUrl = null;
+					paintOptions.SoftMask = null;
 				}
 
-				StreamHelper painter = new StreamHelper();
+				ScanlineSweeper painter = new ScanlineSweeper();
 
-				painter.JoinResource(scanner, paintOptions, renderer, false);
+				painter.PaintSolid(scanner, paintOptions, renderer, false);
         	}
 
 			info.clipState.SetClip(clipMask, box, allowUnbounded);
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void AllocateDockingPane(int x, int y, int width, int height)
     	{
-        	PluginTree info = stateStack.Peek();
+        	DrawingState info = stateStack.Peek();
 	
 			BoundingBox area = new BoundingBox(x, y, width + x, height + y);
 
@@ -443,30 +443,30 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Draws an image as a unit square mapped by the current matrix. Each brush receives the
 		/// inverse of the matrix, scaled to pixel size, so device pixels map back to image pixels.
 		/// </summary>
-		internal void QuoteBitmap(MenuTable imageBrush, MenuTable maskBrush, bool antialias)
+		internal void QuoteBitmap(ImageSampler imageBrush, ImageSampler maskBrush, bool antialias)
 		{
 			PdfMatrix imageMatrix = new PdfMatrix(this.currentMatrix);
 
 			// Scaling by 1/width and 1/height first makes the inverse map device space to pixel
 			// coordinates; for example, a 200×100 image sends device points to the range 0..200 by
 			// 0..100.
-			imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1d / imageBrush.ConnectDockingPane.Width, 1d / imageBrush.ConnectDockingPane.Height));
+			imageMatrix.Multiply(PdfMatrix.ScaledMatrix(1d / imageBrush.Image.Width, 1d / imageBrush.Image.Height));
 
 			imageMatrix.Invert();
 
-			imageBrush.GenerateBuilder = new PackageToken(imageMatrix);
+			imageBrush.Mapper = new SpanMapper(imageMatrix);
 
 			if (maskBrush != null)
 			{
 				PdfMatrix maskMatrix = new PdfMatrix(this.currentMatrix);
 
-				maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1d / maskBrush.ConnectDockingPane.Width, 1d / maskBrush.ConnectDockingPane.Height));
+				maskMatrix.Multiply(PdfMatrix.ScaledMatrix(1d / maskBrush.Image.Width, 1d / maskBrush.Image.Height));
 
 				maskMatrix.Invert();
 
-				maskBrush.GenerateBuilder = new PackageToken(maskMatrix);
+				maskBrush.Mapper = new SpanMapper(maskMatrix);
 
-				maskBrush.ReduceForm();
+				maskBrush.PrepareSampling();
 			}
 
 			rasterizer.Rewind();
@@ -479,17 +479,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 			unitSquare.JoinEmulator(0, 1);
 			unitSquare.FreeSelection();
 
-			RegistryDictionary outline = new RegistryDictionary(1);
+			FlattenedPath outline = new FlattenedPath(1);
 
-			outline.AttachMemory(unitSquare.Start, this.currentMatrix, false);
+			outline.AddPath(unitSquare.Start, this.currentMatrix, false);
 
-			PluginTree info = stateStack.Peek();
+			DrawingState info = stateStack.Peek();
 
-			PartitionTree scanner = new PartitionTree(this.rasterizer);
+			ScanlineRasterizer scanner = new ScanlineRasterizer(this.rasterizer);
 
-			scanner.JoinEmulator(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
+			scanner.SetClipBox(info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.X2, info.clipState.ClipBox.Y2);
 
-			scanner.AttachProject(outline, 0);
+			scanner.AddPath(outline, 0);
 
 			ScanlinePainter renderer = surface.ConnectDockingPane(0);
 
@@ -499,21 +499,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				softMask.SetMask(info.clipState.PaintMask, info.clipState.ClipBox.X1, info.clipState.ClipBox.Y1, info.clipState.ClipBox.Width, info.clipState.ClipBox.Height);
 
-				paintOptions.parentUrl = softMask;
+				paintOptions.SoftMask = softMask;
 			}
 
 			else
 			{
-				paintOptions.parentUrl = null;
+				paintOptions.SoftMask = null;
 			}
 
-			StreamHelper painter = new StreamHelper();
+			ScanlineSweeper painter = new ScanlineSweeper();
 
-			paintOptions.parentWindow = antialias;
+			paintOptions.NoAntialiasing = antialias;
 
-			painter.ListMemory(scanner, paintOptions, renderer, imageBrush);
+			painter.PaintImage(scanner, paintOptions, renderer, imageBrush);
 
-			paintOptions.parentWindow = false;
+			paintOptions.NoAntialiasing = false;
 		}
 
 
@@ -539,7 +539,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			GetDeviceImageSize(out width, out height);
 
-			MenuTable brush;
+			ImageSampler brush;
 
 			// When the image is drawn no larger than its source, or Interpolate is set, the first
 			// brush type is chosen; an enlarged image uses the other type.
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			else
         	{
-				brush = new ProcessAttribute(image, null, (byte)((alpha * 255) + 0.5));
+				brush = new RgbNearestSampler(image, null, (byte)((alpha * 255) + 0.5));
         	}
 
             QuoteBitmap(brush, null, antialias);
@@ -564,8 +564,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			GetDeviceImageSize(out width, out height);
 
-			MenuTable brush;
-			MenuTable maskBrush = null;
+			ImageSampler brush;
+			ImageSampler maskBrush = null;
 
 			if (image.Mask != null)
 			{
@@ -580,14 +580,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							FilterWeightTable filter = new FilterWeightTable();
 
-							filter.Build(new StoreToken(), true);
+							filter.Build(new TentFilter(), true);
 
-							maskBrush = new PcitureManager(image.Mask, null, filter, lookupTable, (byte)((alpha * 255) + 0.5));
+							maskBrush = new PackedIndexFilteredSampler(image.Mask, null, filter, lookupTable, (byte)((alpha * 255) + 0.5));
 						}
 
 						else
 						{
-							maskBrush = new Options(image.Mask, null, lookupTable, (byte)((alpha * 255) + 0.5));
+							maskBrush = new PackedIndexNearestSampler(image.Mask, null, lookupTable, (byte)((alpha * 255) + 0.5));
 						}
 
 						break;
@@ -598,14 +598,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							FilterWeightTable filter = new FilterWeightTable();
 
-							filter.Build(new StoreToken(), true);
+							filter.Build(new TentFilter(), true);
 
-							maskBrush = new ProjectCollection(image.Mask, null, filter, (byte)((alpha * 255) + 0.5));
+							maskBrush = new Indexed8FilteredSampler(image.Mask, null, filter, (byte)((alpha * 255) + 0.5));
 						}
 
 						else
 						{
-							maskBrush = new ToolboxEditor(image.Mask, null, (byte)((alpha * 255) + 0.5));
+							maskBrush = new Indexed8NearestSampler(image.Mask, null, (byte)((alpha * 255) + 0.5));
 						}
 
 						break;
@@ -627,20 +627,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			GetDeviceImageSize(out width, out height);
 
-			MenuTable brush;
+			ImageSampler brush;
 
 			if (width <= image.Width && height <= image.Height || image.Interpolate)
 			{
 				FilterWeightTable filter = new FilterWeightTable();
 
-				filter.Build(new StoreToken(), true);
+				filter.Build(new TentFilter(), true);
 
-				brush = new ProjectCollection(image, null, filter, (byte)((alpha * 255) + 0.5));
+				brush = new Indexed8FilteredSampler(image, null, filter, (byte)((alpha * 255) + 0.5));
         	}
 
 			else
 			{
-				brush = new ToolboxEditor(image, null, (byte)((alpha * 255) + 0.5));
+				brush = new Indexed8NearestSampler(image, null, (byte)((alpha * 255) + 0.5));
 			}
 
             QuoteBitmap(brush, null, antialias);
@@ -654,20 +654,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			GetDeviceImageSize(out width, out height);
 
-			MenuTable brush;
+			ImageSampler brush;
 
         	if (width <= image.Width && height <= image.Height || image.Interpolate)
 			{
 				FilterWeightTable filter = new FilterWeightTable();
 
-				filter.Build(new StoreToken(), true);
+				filter.Build(new TentFilter(), true);
 
-				brush = new PcitureManager(image, null, filter, lookupTable, (byte)((alpha * 255) + 0.5));
+				brush = new PackedIndexFilteredSampler(image, null, filter, lookupTable, (byte)((alpha * 255) + 0.5));
         	}
         
         	else
 			{
-				brush = new Options(image, null, lookupTable, (byte)((alpha * 255) + 0.5));
+				brush = new PackedIndexNearestSampler(image, null, lookupTable, (byte)((alpha * 255) + 0.5));
 			}
 
             QuoteBitmap(brush, null, antialias);
@@ -681,20 +681,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			GetDeviceImageSize(out width, out height);
 
-			MenuTable brush;
+			ImageSampler brush;
 
 			if (width <= image.Width && height <= image.Height || image.Interpolate)
 			{
 				FilterWeightTable filter = new FilterWeightTable();
 
-				filter.Build(new StoreToken(), true);
+				filter.Build(new TentFilter(), true);
 
-                brush = new ResourceTable(image, null, filter, lookupTable, (byte)((alpha * 255) + 0.5));
+                brush = new BlackWhiteFilteredSampler(image, null, filter, lookupTable, (byte)((alpha * 255) + 0.5));
 			}
 			
 			else
 			{
-				brush = new Options(image, null, lookupTable, (byte)((alpha * 255) + 0.5));
+				brush = new PackedIndexNearestSampler(image, null, lookupTable, (byte)((alpha * 255) + 0.5));
 			}
 
             QuoteBitmap(brush, null, antialias);
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			ScanlinePainter renderer = surface.ConnectDockingPane(0);
 
-			PluginTree info = stateStack.Peek();
+			DrawingState info = stateStack.Peek();
 
 			renderer.Blender = blenders[(int)info.blendMode];
 
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void ConnectDeployment(GraphicPattern pattern, double alpha)
 		{
-			PluginTree info = stateStack.Peek();
+			DrawingState info = stateStack.Peek();
 
 			// An empty clip box would create a zero-sized surface, so nothing is drawn.
 			if (info.clipState.ClipBox.Width == 0 || info.clipState.ClipBox.Height == 0)

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
   /// class record the operation first, then hands the current container set to the tile renderer
   /// and resets it to the output map, so the next operation starts from the output map.
   /// </summary>
-  internal class TileForwardingTreeBuilder : NodeSite
+  internal class TileForwardingTreeBuilder : RenderNodeRecorder
   {
     #region Private Fields
 
@@ -38,211 +38,211 @@ namespace Mivoza.Pdf.Render.NetStandard
     #region Internal Methods
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void CloneBuilder(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
+    internal override void SaveGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
     {
-      base.CloneBuilder(state, renderingMatrix);
+      base.SaveGraphicsState(state, renderingMatrix);
       // Must follow the base call, which fills containerSet for this operation; handing it over
       // earlier would pass the previous, already flushed set.
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
+      viewportMetaData.CloseAspect(tail, targetFormat);
       // Resetting here keeps the same container set from being handed over twice by a later
       // operation.
-      containerSet = outputMap;
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void BatchBuildClient(PdfRenderingGraphicsState state, PdfMatrix batch)
+    internal override void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix batch)
     {
-      base.BatchBuildClient(state, batch);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.RestoreGraphicsState(state, batch);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void OpenEditor(PdfRenderingGraphicsState state)
+    internal override void SetBlendMode(PdfRenderingGraphicsState state)
     {
-      base.OpenEditor(state);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.SetBlendMode(state);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void CloseAspect(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured)
+    internal override void StrokePath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured)
     {
-      base.CloseAspect(path, graphicsState, renderingMatrix, isCurrentCaptured);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.StrokePath(path, graphicsState, renderingMatrix, isCurrentCaptured);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void ExitActivity(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool evenOdd)
+    internal override void FillPath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool evenOdd)
     {
-      base.ExitActivity(path, graphicsState, renderingMatrix, fillMode, evenOdd);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.FillPath(path, graphicsState, renderingMatrix, fillMode, evenOdd);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void UpdateAction(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool evenOdd)
+    internal override void ClipPath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool evenOdd)
     {
-      base.UpdateAction(path, graphicsState, renderingMatrix, fillMode, evenOdd);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.ClipPath(path, graphicsState, renderingMatrix, fillMode, evenOdd);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SelectActivity(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
+    internal override void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
-      base.SelectActivity(path, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.ClipStrokePath(path, graphicsState, renderingMatrix);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void OrderStream()
+    internal override void EndClip()
     {
-      base.OrderStream();
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.EndClip();
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void FreeSelection(GraphicShading shading, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured, bool isAnnotState)
+    internal override void FillShading(GraphicShading shading, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured, bool isAnnotState)
     {
-      base.FreeSelection(shading, graphicsState, renderingMatrix, isCurrentCaptured, isAnnotState);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.FillShading(shading, graphicsState, renderingMatrix, isCurrentCaptured, isAnnotState);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void EditProcess(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
+    internal override void FillImage(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
-      base.EditProcess(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.FillImage(image, graphicsState, renderingMatrix);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void ProcessSymbol(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
+    internal override void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
-      base.ProcessSymbol(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.ClipImageMask(image, graphicsState, renderingMatrix);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void BuildNetwork(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
+    internal override void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
-      base.BuildNetwork(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.FillImageWithMask(image, graphicsState, renderingMatrix);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void SortQueue(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
+    internal override void FillImageMask(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
-      base.SortQueue(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.FillImageMask(image, graphicsState, renderingMatrix);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void JoinEmulator(GraphicPattern pattern, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
+    internal override void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
-      base.JoinEmulator(pattern, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.BeginPatternTile(pattern, graphicsState, renderingMatrix);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void ExitServer(GraphicPattern pattern)
+    internal override void EndPatternTile(GraphicPattern pattern)
     {
-      base.ExitServer(pattern);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.EndPatternTile(pattern);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void RebuildTextFile(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured)
+    internal override void RenderPattern(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured)
     {
-      base.RebuildTextFile(path, graphicsState, renderingMatrix, isCurrentCaptured);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.RenderPattern(path, graphicsState, renderingMatrix, isCurrentCaptured);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void AttachMemory(double[] bbox, PdfRenderingGraphicsState graphicsState)
+    internal override void BeginSoftMask(double[] bbox, PdfRenderingGraphicsState graphicsState)
     {
       // With no RemoveContext the base call is skipped entirely, so nothing is recorded and
       // nothing is handed to the tile renderer.
       if (graphicsState.RemoveContext != null)
       {
-        base.AttachMemory(bbox, graphicsState);
-        viewportMetaData.CloseAspect(containerSet, targetFormat);
-        containerSet = outputMap;
+        base.BeginSoftMask(bbox, graphicsState);
+        viewportMetaData.CloseAspect(tail, targetFormat);
+        tail = head;
       }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void RebuildPath(PdfRenderingGraphicsState state)
+    internal override void EndSoftMask(PdfRenderingGraphicsState state)
     {
       // Same guard as AttachMemory: without a RemoveContext this call is a no-op.
       if (state.RemoveContext != null)
       {
-        base.RebuildPath(state);
-        viewportMetaData.CloseAspect(containerSet, targetFormat);
-        containerSet = outputMap;
+        base.EndSoftMask(state);
+        viewportMetaData.CloseAspect(tail, targetFormat);
+        tail = head;
       }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void GeneratePartition(PdfRenderingGraphicsState state)
+    internal override void SetSoftMask(PdfRenderingGraphicsState state)
     {
-      base.GeneratePartition(state);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.SetSoftMask(state);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void QuoteOptions(double[] bbox, PdfRenderingGraphicsState state)
+    internal override void BeginGroup(double[] bbox, PdfRenderingGraphicsState state)
     {
-      base.QuoteOptions(bbox, state);
+      base.BeginGroup(bbox, state);
       // Unlike the other overrides, this one hands over only when the base call left containerSet
       // pointing somewhere other than the output map, so nothing is handed over when it already
       // equals the output map.
-      if (!ReferenceEquals(containerSet, outputMap))
+      if (!ReferenceEquals(tail, head))
       {
-        viewportMetaData.CloseAspect(containerSet, targetFormat);
-        containerSet = outputMap;
+        viewportMetaData.CloseAspect(tail, targetFormat);
+        tail = head;
       }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void UncheckStore(PdfRenderingGraphicsState state)
+    internal override void EndGroup(PdfRenderingGraphicsState state)
     {
-      base.UncheckStore(state);
+      base.EndGroup(state);
       // Same reference check as QuoteOptions: an unchanged container set is not handed to the tile
       // renderer.
-      if (!ReferenceEquals(containerSet, outputMap))
+      if (!ReferenceEquals(tail, head))
       {
-        viewportMetaData.CloseAspect(containerSet, targetFormat);
-        containerSet = outputMap;
+        viewportMetaData.CloseAspect(tail, targetFormat);
+        tail = head;
       }
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void AllocateDockingPane(double[] bbox, double[] mask, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup transparencyGroup)
+    internal override void BeginTransparencyGroup(double[] bbox, double[] mask, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup transparencyGroup)
     {
-      base.AllocateDockingPane(bbox, mask, state, renderingMatrix, transparencyGroup);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.BeginTransparencyGroup(bbox, mask, state, renderingMatrix, transparencyGroup);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     [EditorBrowsable(EditorBrowsableState.Never)]
-    internal override void AttachProject(PdfRenderingGraphicsState graphicsState, PdfTransparencyGroup transparencyGroup)
+    internal override void EndTransparencyGroup(PdfRenderingGraphicsState graphicsState, PdfTransparencyGroup transparencyGroup)
     {
-      base.AttachProject(graphicsState, transparencyGroup);
-      viewportMetaData.CloseAspect(containerSet, targetFormat);
-      containerSet = outputMap;
+      base.EndTransparencyGroup(graphicsState, transparencyGroup);
+      viewportMetaData.CloseAspect(tail, targetFormat);
+      tail = head;
     }
 
     #endregion Internal Methods

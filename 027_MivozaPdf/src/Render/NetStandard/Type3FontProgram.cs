@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal Type3FontProgram()
       {
 
-      glyphLookup = MenuLayout.variableEnabled;
+      glyphLookup = GlyphMapping.GlyphProcedure;
 
       fontMatrix = new PdfMatrix();
       

@@ -203,13 +203,13 @@ namespace Mivoza.Pdf.Rendering.Core
             if (background != null)
             {
                 result.UseBackground = true;
-                result.Background = NetworkSettings.JoinResource(background);
+                result.Background = NumberArrayReader.ToNumbers(background);
             }
 
             PdfCosArray bbox = shadingDictionary[PdfNames.BBox] as PdfCosArray;
             if (bbox != null)
             {
-                result.Bbox = NetworkSettings.JoinResource(bbox);
+                result.Bbox = NumberArrayReader.ToNumbers(bbox);
             }
 
             PdfCosDictionary function = shadingDictionary[PdfNames.Function] as PdfCosDictionary;
@@ -300,7 +300,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (decode.Length == 4)
                 {
-                    double[] domain = NetworkSettings.JoinResource(decode);
+                    double[] domain = NumberArrayReader.ToNumbers(decode);
                     x0 = domain[0];
                     x1 = domain[1];
                     y0 = domain[2];
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (pdfMatix.Length == 6)
                 {
-                    double[] m = NetworkSettings.JoinResource(pdfMatix);
+                    double[] m = NumberArrayReader.ToNumbers(pdfMatix);
                     matrix = new PdfMatrix(m[0], m[1], m[2], m[3], m[4], m[5]);
                 }
             }
@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (coords.Length == 4)
                 {
-                    double[] coordinates = NetworkSettings.JoinResource(coords);
+                    double[] coordinates = NumberArrayReader.ToNumbers(coords);
                     x0 = coordinates[0];
                     y0 = coordinates[1];
                     x1 = coordinates[2];
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (decode.Length == 2)
                 {
-                    double[] domain = NetworkSettings.JoinResource(decode);
+                    double[] domain = NumberArrayReader.ToNumbers(decode);
                     t0 = domain[0];
                     t1 = domain[1];
                 }
@@ -451,7 +451,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (coords.Length == 6)
                 {
-                    double[] coordinates = NetworkSettings.JoinResource(coords);
+                    double[] coordinates = NumberArrayReader.ToNumbers(coords);
                     x0 = coordinates[0];
                     y0 = coordinates[1];
                     r0 = coordinates[2];
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (decode.Length == 2)
                 {
-                    double[] domain = NetworkSettings.JoinResource(decode);
+                    double[] domain = NumberArrayReader.ToNumbers(decode);
                     t0 = domain[0];
                     t1 = domain[1];
                 }
@@ -751,7 +751,7 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 if (decodeArray.Length >= 6)
                 {
-                    double[] decode = NetworkSettings.JoinResource(decodeArray);
+                    double[] decode = NumberArrayReader.ToNumbers(decodeArray);
                     int n = Math.Min((decode.Length - 4) / 2, result.parentUrl.Length);
                     result.variableEnabled = decode[0];
                     result.parentContainer = decode[1];

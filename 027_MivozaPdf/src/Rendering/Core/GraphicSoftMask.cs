@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 PdfCosArray backdropArray = softMaskDictionary[PdfNames.BC] as PdfCosArray;
                 if (backdropArray != null)
                 {
-                    softMask.BackdropColor = NetworkSettings.JoinResource( backdropArray );
+                    softMask.BackdropColor = NumberArrayReader.ToNumbers( backdropArray );
                 }
                 else
                 {

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				// With a byte T each pixel takes four array elements; with an int T one element
 				// holds a whole packed pixel. pixelSize records this, and JoinEmulator and the
 				// copy offsets depend on it.
-				parentContainer = new MenuItemDesigner(this as PdfStripRenderingSurface<byte>);
+				parentContainer = new FourByteStripPainter(this as PdfStripRenderingSurface<byte>);
 				type = PdfRenderingSurfaceType.ArgbByte;
 				pixelSize = 4;
 			}

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             this.hasAlphaChannel = false;
             this.channelCount = 3;
-            this.parentContainer = new PluginAttribute(this);
+            this.parentContainer = new ThreeByteStripPainter(this);
         }
 
         internal override void ProcessSymbol(int x, int y, int width, int height)

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				// The type is reported as Argb even for this BGRA layout; the byte order
 				// difference is handled in OrderStream and the writers.
-				parentContainer = new MenuItemDesigner(this as PdfStripRenderingSurface<byte>);
+				parentContainer = new FourByteStripPainter(this as PdfStripRenderingSurface<byte>);
 				type = PdfRenderingSurfaceType.ArgbByte;
 				pixelSize = 4;
 			}

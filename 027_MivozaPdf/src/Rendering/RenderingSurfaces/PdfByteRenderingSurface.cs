@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal PdfByteRenderingSurface()
         {
-            parentContainer                 = new ToolbarEventArgs(this);
+            parentContainer                 = new FourBytePainter(this);
         }
 
         /// <summary>

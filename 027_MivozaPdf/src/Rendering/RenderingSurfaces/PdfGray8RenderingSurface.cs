@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             this.colorSpace = new PdfGrayColorSpace();
             this.type = PdfRenderingSurfaceType.Gray8;
             this.Bounds = new BoundingBox(x, y, (x + this.idHandle), (y + this.parentWindow));
-            this.parentContainer = new ToolbarLoader(this);
+            this.parentContainer = new Gray8Painter(this);
         }
 
         internal override void OrderStream() {
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         }
 
         public object GetMaskRenderer() {
-            return new QueueEditor(this);
+            return new Gray8MaskPainter(this);
         }
         #endregion
 

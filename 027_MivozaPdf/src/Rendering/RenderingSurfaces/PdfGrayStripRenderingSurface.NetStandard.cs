@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         public object GetMaskRenderer()
         {
-            return new PageType(this);
+            return new Gray8StripMaskPainter(this);
         }
 
 

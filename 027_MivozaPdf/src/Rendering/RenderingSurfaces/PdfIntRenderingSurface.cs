@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         protected int[]                        bitmap;
         internal PdfIntRenderingSurface()
         {
-            parentContainer                     = new PartitionAttribute(this);
+            parentContainer                     = new IntPainter(this);
         }
 
         /// <summary>

@@ -55,27 +55,27 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// Groups surface types by memory layout. Any type not listed throws, so a new surface type
         /// must be added here.
         /// </summary>
-        internal OutlineInfo GenerateBuilder {
+        internal SurfaceMemoryLayout GenerateBuilder {
             get {
-                OutlineInfo result = OutlineInfo.outputMap;
+                SurfaceMemoryLayout result = SurfaceMemoryLayout.ByteChannels;
                 switch (this.type) {
                     case PdfRenderingSurfaceType.ArgbInt:
                     case PdfRenderingSurfaceType.RgbaInt:
                     case PdfRenderingSurfaceType.BgraInt: {
-                        result = OutlineInfo.address;
+                        result = SurfaceMemoryLayout.PackedInt;
                     }
                         break;
                     case PdfRenderingSurfaceType.ArgbByte:
                     case PdfRenderingSurfaceType.RgbaByte:
                     case PdfRenderingSurfaceType.BgraByte: {
-                        result = OutlineInfo.previousAddress;
+                        result = SurfaceMemoryLayout.FourBytes;
                     }
                         break;
                     case PdfRenderingSurfaceType.Gray8:
                     case PdfRenderingSurfaceType.RgbByte:
                     case PdfRenderingSurfaceType.BgrByte:
                     case PdfRenderingSurfaceType.BlackWhite: {
-                        result = OutlineInfo.outputMap;
+                        result = SurfaceMemoryLayout.ByteChannels;
                     }
                         break;
                     default: {

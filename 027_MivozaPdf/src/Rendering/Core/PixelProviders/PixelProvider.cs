@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Rendering.Core.PixelProviders
 				}
 				case PdfColorSpaceType.DeviceCmyk:
 				{
-					pixelProvider = new TemplateConverter(image);
+					pixelProvider = new CmykPixelProvider(image);
 					break;
 				}
 				case PdfColorSpaceType.DeviceGray:

@@ -1,0 +1,389 @@
+using System;
+using System.Linq;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Darken blend. Unlike the burn class, partial coverage here also scales the source colour
+    /// channels, the grey overloads included.
+    /// </summary>
+    internal class DarkenBlender : Blender
+    {
+        #region Constructors
+
+        public DarkenBlender() { }
+
+        #endregion Constructors
+
+        #region Methods
+
+        /// <summary>
+        /// Packed 32-bit ARGB source row onto a packed destination row.
+        /// </summary>
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap,
+            int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 1;
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sa = (byte)((containerSet[variableEnabled + index] >> 24) & 0xFF);
+                    sr = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
+                    sg = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
+                    sb = (byte)((containerSet[variableEnabled + index]) & 0xFF);
+                    // Colour channels are scaled along with alpha. This keeps them proportional to
+                    // the reduced coverage before the min against the destination.
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        sa = (byte)(((sa * parentContainer[idHandle + i]) + 255) >> 8);
+                        sr = (byte)(((sr * parentContainer[idHandle + i]) + 255) >> 8);
+                        sg = (byte)(((sg * parentContainer[idHandle + i]) + 255) >> 8);
+                        sb = (byte)(((sb * parentContainer[idHandle + i]) + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
+                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
+                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
+                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        // Darken takes the smaller of the two cross-weighted channels and adds the
+                        // uncovered parts. The >> 8 binds after the addition, so the whole sum is
+                        // divided. For example, with both alphas at 255 the uncovered terms are 0,
+                        // and min(100*255, 200*255) >> 8 gives 99.
+                        rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
+                        rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + index] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Single packed ARGB colour; it is rescaled from the original for each pixel.
+        /// </summary>
+        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 1;
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    sa = (byte)((containerSet >> 24) & 0xFF);
+                    sr = (byte)((containerSet >> 16) & 0xFF);
+                    sg = (byte)((containerSet >> 8) & 0xFF);
+                    sb = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        sa = (byte)(((sa * variableEnabled[parentContainer + i]) + 255) >> 8);
+                        sr = (byte)(((sr * variableEnabled[parentContainer + i]) + 255) >> 8);
+                        sg = (byte)(((sg * variableEnabled[parentContainer + i]) + 255) >> 8);
+                        sb = (byte)(((sb * variableEnabled[parentContainer + i]) + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
+                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
+                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
+                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
+                        rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + index] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Four bytes per pixel in R, G, B, A order on both sides.
+        /// </summary>
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 4;
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sr = containerSet[variableEnabled + index];
+                    sg = containerSet[variableEnabled + index + 1];
+                    sb = containerSet[variableEnabled + index + 2];
+                    sa = containerSet[variableEnabled + index + 3];
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        sa = (byte)((sa * parentContainer[idHandle + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
+                        sg = (byte)((sg * parentContainer[idHandle + i] + 255) >> 8);
+                        sb = (byte)((sb * parentContainer[idHandle + i] + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        na = address[previousAddress + index + 3];
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
+                        rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                        address[previousAddress + index + 3] = na;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Packed ARGB colour onto a destination of four bytes per pixel in R, G, B, A order.
+        /// </summary>
+        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            int i = 0;
+            int index;
+            byte sa;
+            byte sr, sg, sb;
+            byte na, rsa, rs;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 4;
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    sa = (byte)((containerSet >> 24) & 0xFF);
+                    sr = (byte)((containerSet >> 16) & 0xFF);
+                    sg = (byte)((containerSet >> 8) & 0xFF);
+                    sb = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        sa = (byte)((sa * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sg = (byte)((sg * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sb = (byte)((sb * variableEnabled[parentContainer + i] + 255) >> 8);
+                    }
+                    if (sa != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        na = address[previousAddress + index + 3];
+                        rs = (byte)(255 - na);
+                        rsa = (byte)(255 - sa);
+                        rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
+                        rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
+                        na = (byte)(sa + na - (((sa * na) + 255) >> 8));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                        address[previousAddress + index + 3] = na;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opaque destination with three bytes per pixel: sa is 255, so rs is 0 and only the
+        /// destination keeps its uncovered part. The source advances four bytes per pixel.
+        /// </summary>
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            int index;
+            byte sr, sg, sb;
+            byte rs, destinationAlpha;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 3;
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sr = containerSet[variableEnabled + (i << 2)];
+                    sg = containerSet[variableEnabled + (i << 2) + 1];
+                    sb = containerSet[variableEnabled + (i << 2) + 2];
+                    destinationAlpha = containerSet[variableEnabled + (i << 2) + 3];
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
+                        sg = (byte)((sg * parentContainer[idHandle + i] + 255) >> 8);
+                        sb = (byte)((sb * parentContainer[idHandle + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        rs = (byte)(255 - sa);
+                        var rsa = (byte)(255 - destinationAlpha);
+                        rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        rg = (byte)((Math.Min(sg * sa, ngi * destinationAlpha) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
+                        rb = (byte)((Math.Min(sb * sa, nbi * destinationAlpha) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Packed colour onto a three-byte opaque destination. destinationAlpha holds the source
+        /// alpha after the mask.
+        /// </summary>
+        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            int index;
+            byte sr, sg, sb;
+            byte rs, destinationAlpha;
+            byte nri, rr;
+            byte nbi, rb;
+            byte ngi, rg;
+            for (; i < outputMap; ++i)
+            {
+                index = i * 3;
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    destinationAlpha = (byte)((containerSet >> 24) & 0xFF);
+                    sr = (byte)((containerSet >> 16) & 0xFF);
+                    sg = (byte)((containerSet >> 8) & 0xFF);
+                    sb = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sg = (byte)((sg * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sb = (byte)((sb * variableEnabled[parentContainer + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + index];
+                        ngi = address[previousAddress + index + 1];
+                        nbi = address[previousAddress + index + 2];
+                        rs = (byte)(255 - sa);
+                        var rsa = (byte)(255 - destinationAlpha);
+                        rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        rg = (byte)((Math.Min(sg * sa, ngi * destinationAlpha) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
+                        rb = (byte)((Math.Min(sb * sa, nbi * destinationAlpha) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
+                        address[previousAddress + index] = rr;
+                        address[previousAddress + index + 1] = rg;
+                        address[previousAddress + index + 2] = rb;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Grey with an alpha source onto a one-byte grey destination. Here both the alpha and
+        /// the grey value are scaled by the mask.
+        /// </summary>
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            byte sr;
+            byte destinationAlpha;
+            byte rs;
+            byte nri, rr;
+            for (; i < outputMap; ++i)
+            {
+                if (parentContainer[idHandle + i] != 0)
+                {
+                    sr = containerSet[variableEnabled + (i << 1)];
+                    destinationAlpha = containerSet[variableEnabled + (i << 1) + 1];
+                    if (parentContainer[idHandle + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + i];
+                        rs = (byte)(255 - sa);
+                        var rsa = (byte)(255 - destinationAlpha);
+                        rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        address[previousAddress + i] = rr;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A grey colour packed with grey in the low byte and alpha in the next byte. The upper
+        /// bytes are ignored.
+        /// </summary>
+        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        {
+            byte sa = 0xFF;
+            int i = 0;
+            byte sr;
+            byte destinationAlpha;
+            byte rs;
+            byte nri, rr;
+            for (; i < outputMap; ++i)
+            {
+                if (variableEnabled[parentContainer + i] != 0)
+                {
+                    destinationAlpha = (byte)((containerSet >> 8) & 0xFF);
+                    sr = (byte)((containerSet) & 0xFF);
+                    if (variableEnabled[parentContainer + i] < 255)
+                    {
+                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
+                    }
+                    if (destinationAlpha != 0)
+                    {
+                        nri = address[previousAddress + i];
+                        rs = (byte)(255 - sa);
+                        var rsa = (byte)(255 - destinationAlpha);
+                        rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
+                        address[previousAddress + i] = rr;
+                    }
+                }
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,27 @@
+using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	internal class Indexed8NearestSampler : NearestPaletteSampler
+	{
+		internal Indexed8NearestSampler(PdfVisualImage image, SpanMapper mapper, byte alpha) : base(image, mapper, image.Palette, alpha)
+		{
+			this.bytesPerPixel = 1;
+		}
+
+		/// <summary>
+		/// One byte per pixel. An index outside the strip returns 0.
+		/// </summary>
+		internal override int GetPaletteIndex(int x, int y)
+		{
+			byte[] strip = ((PdfImageStream)this.image.ImageStream).Strips[0];
+			int position = y * (int)this.image.Width + x;
+			if (position < 0 || position >= strip.Length)
+			{
+				return 0;
+			}
+			return (int)strip[position];
+		}
+	}
+}

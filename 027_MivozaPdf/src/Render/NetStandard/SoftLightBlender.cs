@@ -1,0 +1,378 @@
+using System;
+
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Rendering.Core;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+	/// <summary>
+	/// Blender that applies the soft light blend mode.
+	/// </summary>
+	internal class SoftLightBlender : Blender
+	{
+		/// <summary>
+		/// Creates soft light blender.
+		/// </summary>
+		public SoftLightBlender()
+		{
+		}
+
+		internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+		{
+			// Each overload walks outputMap pixels; a zero mask byte leaves the pixel untouched,
+			// so only covered pixels are ever read or written.
+			for (int j = 0; j < outputMap; j++)
+			{
+				if (parentContainer[idHandle + j] != 0)
+				{
+					// Source colors here are packed ARGB ints, alpha in the top byte, one per
+					// pixel.
+					byte k = (byte)((containerSet[variableEnabled + j] >> 24) & 0xff);
+					// Next color
+					byte r2 = (byte)((containerSet[variableEnabled + j] >> 16) & 0xff);
+					byte g2 = (byte)((containerSet[variableEnabled + j] >> 8) & 0xff);
+					byte b2 = (byte)(containerSet[variableEnabled + j] & 0xff);
+					// Dividing by 65025 (255 * 255) scales the channel by both itself and the mask
+					// to 0..1, e.g. r2 = 255 with mask 128 gives about 0.502.
+					double r2d = (r2 * parentContainer[idHandle + j]) / 65025.0;
+					double g2d = (g2 * parentContainer[idHandle + j]) / 65025.0;
+					double b2d = (b2 * parentContainer[idHandle + j]) / 65025.0;
+					double a2 = (k * parentContainer[idHandle + j]) / 65025.0;
+
+					// A fully transparent source contributes nothing, so the stored pixel is kept
+					// as is.
+					if (a2 > 0)
+					{
+						// Stored color
+						byte a;
+						byte r;
+						byte g;
+						byte b;
+
+						a = (byte)((address[previousAddress + j] >> 24) & 0xff);
+						r = (byte)((address[previousAddress + j] >> 16) & 0xff);
+						g = (byte)((address[previousAddress + j] >> 8) & 0xff);
+						b = (byte)(address[previousAddress + j] & 0xff);
+
+						double rd = r / 255.0;
+						double gd = g / 255.0;
+						double bd = b / 255.0;
+
+						// Destination alpha 0 is treated as 1 so the rd / ad divisions below never
+						// divide by zero.
+						int aInt = a == 0 ? 1 : a;
+
+						double ad = aInt / 255.0;
+
+						// multiply alpha from brush color with alpha from texture and alpha from image
+						if (parentContainer[idHandle + j] < 255)
+							k = (byte)((k * parentContainer[idHandle + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+
+						// setup return color
+
+						if (2 * r2d < a2)
+							rd = (rd * (a2 + (1d - rd / ad) * (2d * r2d - a2)) + r2d * (1d - ad) + (rd * (1d - a2)));
+						else if ((8d * rd) <= ad)
+							rd = (rd * (a2 + (1d - rd / ad) * (2d * r2d - a2) * (3d - 8d * rd / ad)) + r2d * (1d - ad) + (rd * (1d - a2)));
+						else
+							rd = (rd * a2 + ((Math.Sqrt(rd / ad) * ad) - rd) * (2d * r2d - a2) + r2d * (1d - ad) + (rd * (1d - a2)));
+
+						// Same three-case formula as red, applied to green.
+						if (2 * g2d < a2)
+							gd = (gd * (a2 + (1d - gd / ad) * (2d * g2d - a2)) + g2d * (1d - ad) + (gd * (1d - a2)));
+						else if ((8d * gd) <= ad)
+							gd = (gd * (a2 + (1d - gd / ad) * (2d * g2d - a2) * (3d - 8d * gd / ad)) + g2d * (1d - ad) + (gd * (1d - a2)));
+						else
+							gd = (gd * a2 + ((Math.Sqrt(gd / ad) * ad) - gd) * (2d * g2d - a2) + g2d * (1d - ad) + (gd * (1d - a2)));
+
+						// Same three-case formula as red, applied to blue.
+						if (2 * b2d < a2)
+							bd = (bd * (a2 + (1d - bd / ad) * (2d * b2d - a2)) + b2d * (1d - ad) + (bd * (1d - a2)));
+						else if ((8d * bd) <= ad)
+							bd = (bd * (a2 + (1d - bd / ad) * (2d * b2d - a2) * (3d - 8d * bd / ad)) + b2d * (1d - ad) + (bd * (1d - a2)));
+						else
+							bd = (bd * a2 + ((Math.Sqrt(bd / ad) * ad) - bd) * (2d * b2d - a2) + b2d * (1d - ad) + (bd * (1d - a2)));
+
+						// Adding 0.5 before the byte cast rounds to nearest; a result outside 0..1
+						// is not clamped before the cast.
+						r = (byte)(((rd) * 255) + 0.5d);
+						g = (byte)(((gd) * 255) + 0.5d);
+						b = (byte)(((bd) * 255) + 0.5d);
+
+						// pre multiply
+						a = (byte)(k + a - ((k * a + 255) >> 8));
+
+
+						// The result is written back as packed ARGB in the same layout it was
+						// read.
+						address[previousAddress + j] = (a << 24) + (r << 16) + (g << 8) + b;
+
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Solid color variant: containerSet is a single packed ARGB value used for every pixel in
+		/// the span.
+		/// </summary>
+		internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+		{
+			byte r;
+			byte g;
+			byte b;
+			byte a;
+
+			// Unpacked once outside the loop since the color does not change per pixel.
+			byte a2s = (byte)((containerSet >> 24) & 0xff);
+			byte r2s = (byte)((containerSet >> 16) & 0xff);
+			byte g2s = (byte)((containerSet >> 8) & 0xff);
+			byte b2s = (byte)(containerSet & 0xff);
+
+			for (int j = 0; j < outputMap; j++)
+			{
+				if (variableEnabled[parentContainer + j] != 0)
+				{
+					// Per-pixel copies keep a2 rescaling below from compounding across iterations.
+					byte r2 = r2s;
+					byte g2 = g2s;
+					byte b2 = b2s;
+					byte a2 = a2s;
+
+					double r2d = (r2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double g2d = (g2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double b2d = (b2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double a2d = (a2 * variableEnabled[parentContainer + j]) / 65025.0;
+
+					if (a2d > 0)
+					{
+
+						// read current color
+						a = (byte)((address[previousAddress + j] >> 24) & 0xff);
+						r = (byte)((address[previousAddress + j] >> 16) & 0xff);
+						g = (byte)((address[previousAddress + j] >> 8) & 0xff);
+						b = (byte)(address[previousAddress + j] & 0xff);
+
+						double rd = r / 255.0;
+						double gd = g / 255.0;
+						double bd = b / 255.0;
+
+						int aInt = a == 0 ? 1 : a;
+
+						double ad = aInt / 255.0;
+
+						// multiply alpha from brush color with alpha from texture and alpha from image
+						if (variableEnabled[parentContainer + j] < 255)
+							a2 = (byte)((a2 * variableEnabled[parentContainer + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+
+
+
+						if (2 * r2d < a2d)
+							rd = (rd * (a2d + (1d - rd / ad) * (2d * r2d - a2d)) + r2d * (1d - ad) + (rd * (1d - a2d)));
+						else if ((8d * rd) <= ad)
+							rd = (rd * (a2d + (1d - rd / ad) * (2d * r2d - a2d) * (3d - 8d * rd / ad)) + r2d * (1d - ad) + (rd * (1d - a2d)));
+						else
+							rd = (rd * a2d + ((Math.Sqrt(rd / ad) * ad) - rd) * (2d * r2d - a2d) + r2d * (1d - ad) + (rd * (1d - a2d)));
+
+						if (2 * g2d < a2d)
+							gd = (gd * (a2d + (1d - gd / ad) * (2d * g2d - a2d)) + g2d * (1d - ad) + (gd * (1d - a2d)));
+						else if ((8d * gd) <= ad)
+							gd = (gd * (a2d + (1d - gd / ad) * (2d * g2d - a2d) * (3d - 8d * gd / ad)) + g2d * (1d - ad) + (gd * (1d - a2d)));
+						else
+							gd = (gd * a2d + ((Math.Sqrt(gd / ad) * ad) - gd) * (2d * g2d - a2d) + g2d * (1d - ad) + (gd * (1d - a2d)));
+
+						if (2 * b2d < a2d)
+							bd = (bd * (a2d + (1d - bd / ad) * (2d * b2d - a2d)) + b2d * (1d - ad) + (bd * (1d - a2d)));
+						else if ((8d * bd) <= ad)
+							bd = (bd * (a2d + (1d - bd / ad) * (2d * b2d - a2d) * (3d - 8d * bd / ad)) + b2d * (1d - ad) + (bd * (1d - a2d)));
+						else
+							bd = (bd * a2d + ((Math.Sqrt(bd / ad) * ad) - bd) * (2d * b2d - a2d) + b2d * (1d - ad) + (bd * (1d - a2d)));
+
+						r = (byte)(((rd) * 255) + 0.5d);
+						g = (byte)(((gd) * 255) + 0.5d);
+						b = (byte)(((bd) * 255) + 0.5d);
+
+						// pre multiply
+						a = (byte)(a2 + a - ((a2 * a + 255) >> 8));
+
+
+						address[previousAddress + j] = (a << 24) + (r << 16) + (g << 8) + b;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Byte buffer variant: both source and destination store four bytes per pixel in R, G, B,
+		/// A order, so offsets step by j * 4.
+		/// </summary>
+		internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+		{
+			for (int j = 0; j < outputMap; j++)
+			{
+				if (parentContainer[idHandle + j] != 0)
+				{
+					byte r2 = containerSet[variableEnabled + (j * 4)];
+					byte g2 = containerSet[variableEnabled + (j * 4) + 1];
+					byte b2 = containerSet[variableEnabled + (j * 4) + 2];
+					byte a2 = containerSet[variableEnabled + (j * 4) + 3];
+
+					double r2d = (r2 * parentContainer[idHandle + j]) / 65025.0;
+					double g2d = (g2 * parentContainer[idHandle + j]) / 65025.0;
+					double b2d = (b2 * parentContainer[idHandle + j]) / 65025.0;
+					double a2d = (a2 * parentContainer[idHandle + j]) / 65025.0;
+
+					if (a2d > 0)
+					{
+						// Stored color
+						byte r;
+						byte g;
+						byte b;
+						byte a;
+
+						r = address[previousAddress + (j * 4)];
+						g = address[previousAddress + (j * 4) + 1];
+						b = address[previousAddress + (j * 4) + 2];
+						a = address[previousAddress + (j * 4) + 3];
+
+						double rd = r / 255.0;
+						double gd = g / 255.0;
+						double bd = b / 255.0;
+
+						// Zero alpha is raised to 1 to keep rd / ad finite.
+						int aInt = a == 0 ? 1 : a;
+
+						double ad = aInt / 255.0;
+
+						// multiply alpha from brush color with alpha from texture and alpha from image
+						if (parentContainer[idHandle + j] < 255)
+							a2 = (byte)((a2 * parentContainer[idHandle + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+
+						// setup return color
+
+						if (2 * r2d < a2d)
+							rd = (rd * (a2d + (1d - rd / ad) * (2d * r2d - a2d)) + r2d * (1d - ad) + (rd * (1d - a2d)));
+						else if ((8d * rd) <= ad)
+							rd = (rd * (a2d + (1d - rd / ad) * (2d * r2d - a2d) * (3d - 8d * rd / ad)) + r2d * (1d - ad) + (rd * (1d - a2d)));
+						else
+							rd = (rd * a2d + ((Math.Sqrt(rd / ad) * ad) - rd) * (2d * r2d - a2d) + r2d * (1d - ad) + (rd * (1d - a2d)));
+
+						if (2 * g2d < a2d)
+							gd = (gd * (a2d + (1d - gd / ad) * (2d * g2d - a2d)) + g2d * (1d - ad) + (gd * (1d - a2d)));
+						else if ((8d * gd) <= ad)
+							gd = (gd * (a2d + (1d - gd / ad) * (2d * g2d - a2d) * (3d - 8d * gd / ad)) + g2d * (1d - ad) + (gd * (1d - a2d)));
+						else
+							gd = (gd * a2d + ((Math.Sqrt(gd / ad) * ad) - gd) * (2d * g2d - a2d) + g2d * (1d - ad) + (gd * (1d - a2d)));
+
+						if (2 * b2d < a2d)
+							bd = (bd * (a2d + (1d - bd / ad) * (2d * b2d - a2d)) + b2d * (1d - ad) + (bd * (1d - a2d)));
+						else if ((8d * bd) <= ad)
+							bd = (bd * (a2d + (1d - bd / ad) * (2d * b2d - a2d) * (3d - 8d * bd / ad)) + b2d * (1d - ad) + (bd * (1d - a2d)));
+						else
+							bd = (bd * a2d + ((Math.Sqrt(bd / ad) * ad) - bd) * (2d * b2d - a2d) + b2d * (1d - ad) + (bd * (1d - a2d)));
+
+						r = (byte)(((rd) * 255) + 0.5d);
+						g = (byte)(((gd) * 255) + 0.5d);
+						b = (byte)(((bd) * 255) + 0.5d);
+
+						// pre multiply 
+						a = (byte)(a2 + a - ((a2 * a + 255) >> 8));
+
+						// Channels are written back in the same R, G, B, A byte order they were
+						// read.
+						address[previousAddress + (j * 4)] = r;
+						address[previousAddress + (j * 4) + 1] = g;
+						address[previousAddress + (j * 4) + 2] = b;
+						address[previousAddress + (j * 4) + 3] = a;
+
+
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// Solid color variant on a byte buffer; the packed ARGB color is unpacked once.
+		/// </summary>
+		internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+		{
+			byte r;
+			byte g;
+			byte b;
+			byte a;
+
+			byte a2 = (byte)((containerSet >> 24) & 0xff);
+			byte r2 = (byte)((containerSet >> 16) & 0xff);
+			byte g2 = (byte)((containerSet >> 8) & 0xff);
+			byte b2 = (byte)(containerSet & 0xff);
+
+			for (int j = 0; j < outputMap; j++)
+			{
+				if (variableEnabled[parentContainer + j] != 0)
+				{
+					double r2d = (r2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double g2d = (g2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double b2d = (b2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double a2d = (a2 * variableEnabled[parentContainer + j]) / 65025.0;
+
+					if (a2d > 0)
+					{
+
+						// read current color
+						r = address[previousAddress + (j * 4)];
+						g = address[previousAddress + (j * 4) + 1];
+						b = address[previousAddress + (j * 4) + 2];
+						a = address[previousAddress + (j * 4) + 3];
+
+						double rd = r / 255.0;
+						double gd = g / 255.0;
+						double bd = b / 255.0;
+
+						int aInt = a == 0 ? 1 : a;
+
+						double ad = aInt / 255.0;
+
+						// multiply alpha from brush color with alpha from texture and alpha from image
+						byte a2m = a2;
+						if (variableEnabled[parentContainer + j] < 255)
+							a2m = (byte)((a2m * variableEnabled[parentContainer + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+
+
+						if (2 * r2d < a2d)
+							rd = (rd * (a2d + (1d - rd / ad) * (2d * r2d - a2d)) + r2d * (1d - ad) + (rd * (1d - a2d)));
+						else if ((8d * rd) <= ad)
+							rd = (rd * (a2d + (1d - rd / ad) * (2d * r2d - a2d) * (3d - 8d * rd / ad)) + r2d * (1d - ad) + (rd * (1d - a2d)));
+						else
+							rd = (rd * a2d + ((Math.Sqrt(rd / ad) * ad) - rd) * (2d * r2d - a2d) + r2d * (1d - ad) + (rd * (1d - a2d)));
+
+						if (2 * g2d < a2d)
+							gd = (gd * (a2d + (1d - gd / ad) * (2d * g2d - a2d)) + g2d * (1d - ad) + (gd * (1d - a2d)));
+						else if ((8d * gd) <= ad)
+							gd = (gd * (a2d + (1d - gd / ad) * (2d * g2d - a2d) * (3d - 8d * gd / ad)) + g2d * (1d - ad) + (gd * (1d - a2d)));
+						else
+							gd = (gd * a2d + ((Math.Sqrt(gd / ad) * ad) - gd) * (2d * g2d - a2d) + g2d * (1d - ad) + (gd * (1d - a2d)));
+
+						if (2 * b2d < a2d)
+							bd = (bd * (a2d + (1d - bd / ad) * (2d * b2d - a2d)) + b2d * (1d - ad) + (bd * (1d - a2d)));
+						else if ((8d * bd) <= ad)
+							bd = (bd * (a2d + (1d - bd / ad) * (2d * b2d - a2d) * (3d - 8d * bd / ad)) + b2d * (1d - ad) + (bd * (1d - a2d)));
+						else
+							bd = (bd * a2d + ((Math.Sqrt(bd / ad) * ad) - bd) * (2d * b2d - a2d) + b2d * (1d - ad) + (bd * (1d - a2d)));
+
+						r = (byte)(((rd) * 255) + 0.5d);
+						g = (byte)(((gd) * 255) + 0.5d);
+						b = (byte)(((bd) * 255) + 0.5d);
+
+						// pre multiply
+						a = (byte)(a2m + a - ((a2m * a + 255) >> 8));
+
+						address[previousAddress + (j * 4)] = r;
+						address[previousAddress + (j * 4) + 1] = g;
+						address[previousAddress + (j * 4) + 2] = b;
+						address[previousAddress + (j * 4) + 3] = a;
+					}
+				}
+			}
+		}
+	}
+}

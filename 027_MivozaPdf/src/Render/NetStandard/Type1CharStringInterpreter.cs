@@ -1,0 +1,1053 @@
+using System;
+using System.Collections.Generic;
+using Mivoza.Pdf;
+using Mivoza.Pdf.Core;
+using Mivoza.Pdf.Graphics;
+using Mivoza.Pdf.Graphics.Fonts;
+using Mivoza.Pdf.Rendering.Core;
+using GlyphDefinitionType = Mivoza.Pdf.Rendering.Core.Fonts.GlyphDefinition;
+
+namespace Mivoza.Pdf.Render.NetStandard
+{
+    /// <summary>
+    /// Runs a glyph outline program from the Type1FontProgram against an operand stack and builds a path;
+    /// one instance keeps state across nested subroutine and accent calls.
+    /// </summary>
+    class Type1CharStringInterpreter
+  {
+    /// <summary>
+    /// Subroutine indices currently being executed; an index already present is not entered again,
+    /// which stops direct or mutual recursion.
+    /// </summary>
+    Dictionary<int, int> activeSubrs;
+    /// <summary>
+    /// Nesting depth of accent composition; AllocateView refuses to go deeper than seven levels.
+    /// </summary>
+    int accentDepth = 0;
+    byte[] outputMap;
+
+    Type1FontProgram font;
+    /// <summary>
+    /// Sixty-four storage slots read and written by index; out-of-range indices are ignored rather
+    /// than throwing.
+    /// </summary>
+    double[] storage;
+
+    /// <summary>
+    /// True while flex points are being collected; moveto operators then record points into
+    /// idHandle instead of moving the pen.
+    /// </summary>
+    bool inFlex = false;
+    /// <summary>
+    /// Holds the seven flex points; ConnectMenu draws them only once all seven slots have been
+    /// filled.
+    /// </summary>
+    PdfPoint[] flexPoints;
+    int flexIndex = 0;
+
+
+    internal Type1CharStringInterpreter(Type1FontProgram address)
+    {
+
+      font = address;
+      outputMap = new byte[32];
+      storage = new double[64];
+      flexPoints = new PdfPoint[7];
+      this.activeSubrs = new Dictionary<int,int>();
+
+    }
+
+    /// <summary>
+    /// Returns an empty definition for codes of 256 or more, or when the stream yields no program
+    /// bytes.
+    /// </summary>
+    internal GlyphDefinitionType GetOutline(int address)
+    {
+			
+      GlyphDefinitionType glyphDefinitionType = new GlyphDefinitionType();
+      if (address >= 256)
+        return glyphDefinitionType;
+      byte[] buffer = font.CharStringForCode(address);
+      if (buffer != null)
+      {
+        // Per-glyph state must be reset here, because a program that aborted mid-flex or
+        // mid-subroutine would otherwise leak into the next glyph.
+        this.activeSubrs.Clear();
+        accentDepth = 0;
+        inFlex = false;
+        flexIndex = 0;
+        var cmd = new GraphicPathItem() { ItemCommand = 1, Points = new double[] { 0, 0 } };
+        GraphicPath path = new GraphicPath(cmd);
+        
+        OperandStack stack = new OperandStack();
+        OperandStack subsr = new OperandStack();
+        Execute(buffer, 0, stack, subsr, path,this.activeSubrs);
+        // Program coordinates are in font units; scaling by 1/ReduceLine maps them to glyph space,
+        // so 1000 units become 1.0 when ReduceLine is 1000.
+        PdfMatrix pdfMatrix = new PdfMatrix(1.0 / font.UnitsPerEm, 0, 0, 1.0 / font.UnitsPerEm, 0, 0);
+        path.GeneratePartition(pdfMatrix);
+        
+        
+        glyphDefinitionType.JoinResource.Add(path);
+      }
+      return glyphDefinitionType;
+    }
+
+    /// <summary>
+    /// Decodes one program; bytes below 32 are operators and higher bytes are operand encodings. A
+    /// truncated operand or escape at the end clears the stack, and for the short forms it also
+    /// stops execution.
+    /// </summary>
+    private void Execute(byte[] address, int previousAddress, OperandStack outputMap, OperandStack containerSet, GraphicPath variableEnabled, Dictionary<int,int> parentContainer)
+    {
+      bool reset = true;
+      int num = 0;
+      double operand;
+      for (int i = 0; i < address.Length; i++)
+      {
+        num = address[i];
+				if (num >= 32 && num <= 246)
+        {
+          // Single-byte operand: 32 maps to -107 and 246 maps to 107.
+          operand = num - 139;
+          outputMap.Push(operand);
+          continue;
+        }
+        else if (num >= 247 && num <= 250)
+        {
+          if (i + 1 < address.Length)
+          {
+            int num3 = address[i + 1];
+            // Two-byte positive operand in the range 108 to 1131; for example 247 followed by 0
+            // gives 108, and 250 followed by 255 gives 1131.
+            operand = ((num - 247) * 256) + num3 + 108;
+            outputMap.Push(operand);
+            i++;
+            continue;
+          }
+          else
+          {
+            outputMap.Clear();
+            return;
+          }
+        }
+        else if (num >= 251 && num <= 254)
+        {
+          if (i + 1 < address.Length)
+          {
+            int num4 = address[i + 1];
+            // Two-byte negative operand in the range -108 to -1131; for example 251 followed by 0
+            // gives -108.
+            operand = ((-(num - 251) * 256) - num4) - 108;
+            outputMap.Push(operand);
+            i++;
+            continue;
+          }
+          else
+          {
+            outputMap.Clear();
+            return;
+          }
+        }
+        switch (num)
+        {        
+          case 2:
+            break;
+          case 15:
+            break;
+          case 16:
+            break;
+          case 17:
+            break;
+          case 1:
+            HStem(outputMap);
+            break;
+          case 3:
+            VStem(outputMap);
+            break;
+          case 4:
+            VMoveTo(outputMap, variableEnabled, ref reset);
+            break;
+          case 5:
+            RLineTo(outputMap, variableEnabled);
+            break;
+          case 6:
+            HLineTo(outputMap, variableEnabled);
+            break;
+          case 7:
+            VLineTo(outputMap, variableEnabled);
+            break;
+          case 8:
+            RRCurveTo(outputMap, variableEnabled);
+            break;
+          case 9:
+            ClosePath(outputMap, variableEnabled);
+            break;
+          case 19:
+            break;
+          case 20:
+            break;
+          case 23:
+            break;
+          case 24:
+            break;
+          case 25:
+            break;
+          case 26:
+            break;
+          case 27:
+            break;
+          case 28:
+            if (i + 2 < address.Length)
+            {
+              // The cast to short sign-extends the 16-bit value, so 0xFF 0xFF gives -1 and not
+              // 65535.
+              operand = (short)((address[i + 1] << 8) + address[i + 2]);
+              outputMap.Push(operand);
+              i += 2;
+            }
+            else
+            {
+              outputMap.Clear();
+            }
+            break;
+          case 29:
+            break;
+          case 10:
+            CallSubr(previousAddress, outputMap, containerSet, variableEnabled, parentContainer);
+            break;
+
+          case 11:
+            Return();
+            break;
+
+          case 12:
+            if (i + 1 < address.Length)
+            {
+              switch (address[i + 1])
+              {         
+
+                case 1:
+                  VStem3(outputMap);
+                  break;
+                case 2:
+                  HStem3(outputMap);
+                  break;
+                case 6:
+                  Seac(outputMap, containerSet, variableEnabled, parentContainer);
+                  break;
+                case 7:
+                  Sbw(outputMap, variableEnabled);
+                  break;
+                case 12:
+                  Div(outputMap);
+                  break;
+                case 16:
+                  CallOtherSubr(outputMap, containerSet, variableEnabled);
+                  break;
+                case 17:
+                  PopOtherSubrResult(outputMap,containerSet);
+                  break;
+                case 33:
+                  SetCurrentPoint(outputMap, variableEnabled);
+                  break;
+
+                default:
+                  break;
+              }
+              // Skips the escape's second byte whether or not the escape is recognized, so unknown
+              // escapes still keep the decoder aligned.
+              i++;
+            }
+            else
+            {
+              outputMap.Clear();
+            }
+            break;
+          case 13:
+            Hsbw(outputMap, variableEnabled);
+            break;
+          case 14:
+            EndChar(outputMap, variableEnabled);
+            break;         
+          case 18:
+            HStem(outputMap);
+            break;
+          case 21:
+            RMoveTo(outputMap, variableEnabled, ref reset);
+            break;
+          case 22:
+            HMoveTo(outputMap, variableEnabled, ref reset);
+            break;
+          case 30:
+            VHCurveTo(outputMap, variableEnabled);
+            break;
+					case 255:
+						if (i + 4 < address.Length)
+							operand = (address[i + 1] << 24) + (address[i + 2] << 16) + (address[i + 3] << 8) + address[i + 4];
+						else
+						{
+							outputMap.Clear();
+							break;
+						}
+						outputMap.Push(operand);
+						i += 4;
+						break;
+					default:
+            if (num == 31)
+              HVCurveTo(outputMap, variableEnabled);
+            break;
+        }
+      }
+    }
+
+    /// <summary>
+    /// Hint operators only consume their operands, because hints have no effect on the outline.
+    /// </summary>
+    private void HStem(OperandStack address)
+    {
+      double offset = address.Pop();
+      address.Pop();
+      address.Clear();
+    }
+
+    private void HStem3(OperandStack address)
+    {
+      double Point1X = address.Pop();
+      double Point1Y = address.Pop();
+      double offset = address.Pop();
+      double index = address.Pop();
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      address.Clear();
+    }
+
+    private void VStem(OperandStack address)
+    {
+      double offset = address.Pop();
+      address.Pop();
+      address.Clear();
+    }
+
+
+    private void VStem3(OperandStack address)
+    {
+      address.Pop();
+      double offset = address.Pop();
+      address.Pop();
+      double index = address.Pop();
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      address.Clear();
+    }
+
+    /// <summary>
+    /// Returns the hint mask length in bytes, with one byte per eight hints rounded up; 9 hints
+    /// need 2 bytes and 0 hints need 0 bytes.
+    /// </summary>
+    private int HintMask(OperandStack address, ref int previousAddress, ref bool outputMap)
+    {
+      int result = 0;
+      if (address.Count > 0)
+      {
+        VStem(address);
+      }
+      if (previousAddress > 0)
+      {
+        result = ((previousAddress - 1) / 8) + 1;
+      }
+      address.Clear();
+      return result;
+
+    }
+
+    private int CntrMask(OperandStack address, ref int previousAddress, ref bool outputMap)
+    {
+      int result = 0;
+      if (address.Count > 0)
+      {
+        VStem(address);
+      }
+      if (previousAddress > 0)
+      {
+        result = ((previousAddress - 1) / 8) + 1;
+      }
+      address.Clear();
+      return result;
+    }
+
+    private void SetCurrentPoint(OperandStack address, GraphicPath previousAddress)
+    {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      address.Clear();
+    }
+
+    private void Hsbw(OperandStack address, GraphicPath previousAddress)
+    {
+      double sourceIndex = address.Pop();
+      double destinationIndex = address.Pop();
+      previousAddress.ProcessSymbol(destinationIndex, 0);
+      address.Clear();
+    }
+
+    private void Sbw(OperandStack address, GraphicPath previousAddress)
+    {
+      double Point3X = address.Pop();
+      double Point3Y = address.Pop();
+      double sourceIndex = address.Pop();
+      double destinationIndex = address.Pop();
+      previousAddress.ProcessSymbol(destinationIndex, sourceIndex);
+      address.Clear();
+    }
+
+    /// <summary>
+    /// rmoveto: inside a flex the point is stored in the current slot rather than moved to. The
+    /// values are popped y first and then x.
+    /// </summary>
+    private void RMoveTo(OperandStack address, GraphicPath previousAddress, ref bool outputMap)
+    {
+      double valueY = address.Pop();
+      double value = address.Pop();
+      if (inFlex && flexIndex >= 0 && flexIndex < 7)
+      {
+        flexPoints[flexIndex] = new PdfPoint();
+        flexPoints[flexIndex].X = value;
+        flexPoints[flexIndex].Y = valueY;
+      }
+      else
+      {
+        previousAddress.SortQueue(value, valueY);
+      }
+
+      address.Clear();
+    }
+
+    private void HMoveTo(OperandStack address, GraphicPath previousAddress, ref bool outputMap)
+    {
+      double sourceIndex = address.Pop();
+      if (inFlex && flexIndex >= 0 && flexIndex < 7)
+      {
+        flexPoints[flexIndex] = new PdfPoint();
+        flexPoints[flexIndex].X = (float)sourceIndex;
+        flexPoints[flexIndex].Y = 0;
+      }
+      else
+      {
+        previousAddress.SortQueue(sourceIndex, 0);
+      }
+
+      address.Clear();
+    }
+
+    /// <summary>
+    /// vmoveto: only a vertical offset is taken, and the horizontal one is fixed at 0.
+    /// </summary>
+    private void VMoveTo(OperandStack address, GraphicPath previousAddress, ref bool outputMap)
+    {
+      double sourceIndex = address.Pop();
+      if (inFlex && flexIndex >= 0 && flexIndex < 7)
+      {
+        flexPoints[flexIndex] = new PdfPoint();
+        flexPoints[flexIndex].X = 0;
+        flexPoints[flexIndex].Y = sourceIndex;
+      }
+      else
+      {
+        previousAddress.SortQueue(0, sourceIndex);
+      }
+
+      address.Clear();
+    }
+
+    private void RLineTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      previousAddress.ExitServer(sourceIndex, destinationIndex);
+      address.Clear();
+    }
+
+    private void HLineTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double sourceIndex = address.Pop();
+      previousAddress.ExitServer(sourceIndex, 0);
+      address.Clear();
+    }
+
+    /// <summary>
+    /// Unlike its siblings, this handler leaves the stack uncleared.
+    /// </summary>
+    private void VLineTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double sourceIndex = address.Pop();
+      previousAddress.ExitServer(0, sourceIndex);
+    }
+
+    /// <summary>
+    /// Operands are popped last-first, so the path receives them in reverse of their push order.
+    /// </summary>
+    private void RRCurveTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double Point1X = address.Pop();
+      double Point1Y = address.Pop();
+      double Point2X = address.Pop();
+      double Point2Y = address.Pop();
+      double Point3X = address.Pop();
+      double Point3Y = address.Pop();
+      previousAddress.AttachMemory(Point3Y, Point3X, Point2Y, Point2X, Point1Y, Point1X);
+      address.Clear();
+    }
+
+    /// <summary>
+    /// Reads operands from the bottom of the stack in push order, unlike the popping handlers.
+    /// </summary>
+    private void RCurveLine(OperandStack address, GraphicPath previousAddress)
+    {
+      while (address.Count >= 8)
+      {
+        double Point1X = address.PopBottom();
+        double Point1Y = address.PopBottom();
+        double Point2X = address.PopBottom();
+        double Point2Y = address.PopBottom();
+        double Point3X = address.PopBottom();
+        double Point3Y = address.PopBottom();
+        previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      }
+      double sourceIndex = address.PopBottom();
+      double destinationIndex = address.PopBottom();
+      previousAddress.ExitServer(sourceIndex, destinationIndex);
+      address.Clear();
+    }
+
+    private void RLineCurve(OperandStack address, GraphicPath previousAddress)
+    {
+      while (address.Count >= 8)
+      {
+        double sourceIndex = address.PopBottom();
+        double destinationIndex = address.PopBottom();
+        previousAddress.ExitServer(sourceIndex, destinationIndex);
+      }
+      double index = address.PopBottom();
+      double offset = address.PopBottom();
+      double Point1X = address.PopBottom();
+      double Point1Y = address.PopBottom();
+      double Point2X = address.PopBottom();
+      double Point2Y = address.PopBottom();
+      previousAddress.AttachMemory(index, offset, Point1X, Point1Y, Point2X, Point2Y);
+      address.Clear();
+    }
+
+    /// <summary>
+    /// An odd operand count means the first value is an extra leading offset; it applies only to
+    /// the first curve and is reset to 0 afterwards.
+    /// </summary>
+    private void VVCurveTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double value = 0;
+      if (address.Count % 2 == 1)
+      {
+        value = address.PopBottom();
+      }
+      while (address.Count >= 4)
+      {
+        double Point1Y = address.PopBottom();
+        double Point2X = address.PopBottom();
+        double Point2Y = address.PopBottom();
+        double Point3Y = address.PopBottom();
+        previousAddress.AttachMemory(value, Point1Y, Point2X, Point2Y, 0, Point3Y);
+        value = 0;
+      }
+      address.Clear();
+    }
+
+    private void HHCurveTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double value = 0;
+      if (address.Count % 2 == 1)
+      {
+        value = address.PopBottom();
+      }
+      while (address.Count >= 4)
+      {
+        double Point1X = address.PopBottom();
+        double Point2X = address.PopBottom();
+        double Point2Y = address.PopBottom();
+        double Point3X = address.PopBottom();
+        previousAddress.AttachMemory(Point1X, value, Point2X, Point2Y, Point3X, 0);
+        value = 0;
+      }
+      address.Clear();
+    }
+
+    private void VHCurveTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double sourceIndex = address.Pop();
+      double destinationIndex = address.Pop();
+      double index = address.Pop();
+      double offset = address.Pop();
+      previousAddress.AttachMemory(0, offset, index, destinationIndex, sourceIndex, 0);
+      address.Clear();
+    }
+
+    private void HVCurveTo(OperandStack address, GraphicPath previousAddress)
+    {
+      double sourceIndex = address.Pop();
+      double destinationIndex = address.Pop();
+      double index = address.Pop();
+      double offset = address.Pop();
+      previousAddress.AttachMemory(offset, 0, index, destinationIndex, 0, sourceIndex);
+	
+      address.Clear();
+    }
+
+    private void Flex(OperandStack address, GraphicPath previousAddress)
+      {
+      double Point1X = address.PopBottom();
+      double Point1Y = address.PopBottom();
+      double Point2X = address.PopBottom();
+      double Point2Y = address.PopBottom();
+      double Point3X = address.PopBottom();
+      double Point3Y = address.PopBottom();
+      previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      Point1X = address.PopBottom();
+      Point1Y = address.PopBottom();
+      Point2X = address.PopBottom();
+      Point2Y = address.PopBottom();
+      Point3X = address.PopBottom();
+      Point3Y = address.PopBottom();
+      previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      address.Clear();
+      }
+
+    private void HFlex(OperandStack address, GraphicPath previousAddress)
+      {
+      double Point1X = address.PopBottom();
+      double Point1Y = address.PopBottom();
+      double Point2X = address.PopBottom();
+      double Point2Y = address.PopBottom();
+      double Point3X = address.PopBottom();
+      double Point3Y = address.PopBottom();
+      double Point3X2 = address.PopBottom();
+      previousAddress.AttachMemory(Point1X, 0, Point1Y, Point2X, Point2Y, 0);
+      previousAddress.AttachMemory(Point3X, 0, Point3Y, 0, Point3X2, 0);
+      address.Clear();
+      }
+
+    /// <summary>
+    /// Curve endpoint direction follows the dominant total offset: if the x sums exceed the y sums,
+    /// the last value is taken as an x offset, otherwise as a y offset.
+    /// </summary>
+    private void Flex1(OperandStack address, GraphicPath previousAddress)
+      {
+      double value1 = address.PopBottom();
+      double value2 = address.PopBottom();
+      double value3 = address.PopBottom();
+      double value4 = address.PopBottom();
+      double value5 = address.PopBottom();
+      double value6 = address.PopBottom();
+      double value7 = address.PopBottom();
+      double value8 = address.PopBottom();
+      double value9 = address.PopBottom();
+      double value10 = address.PopBottom();
+      double sum1 = value1 + value3 + value5 + value7 + value9;
+      double sum2 = value2 + value4 + value6 + value8 + value10;
+      double value11 = address.PopBottom();
+      double Point3X = 0;
+      double Point3Y = 0;
+      if (Math.Abs(sum1) > Math.Abs(sum2))
+        Point3X = value11;
+      else
+        Point3Y = value11;
+      previousAddress.AttachMemory(value1, value2, value3, value4, value5, value6);
+      previousAddress.AttachMemory(value7, value8, value9, value10, Point3X, Point3Y);
+      address.Clear();
+      }
+
+    private void HFlex1(OperandStack address, GraphicPath previousAddress)
+      {
+      double Point1X = address.PopBottom();
+      double Point1Y = address.PopBottom();
+      double Point2X = address.PopBottom();
+      double Point2Y = address.PopBottom();
+      double Point3X = address.PopBottom();
+      double Point3Y = address.PopBottom();
+      double value1 = address.PopBottom();
+      double value2 = address.PopBottom();
+      double value3 = address.PopBottom();
+      previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, 0);
+      previousAddress.AttachMemory(Point3Y, 0, value1, value2, value3, 0);
+      address.Clear();
+      }
+
+    private void ClosePath(OperandStack address, GraphicPath previousAddress)
+      {
+      previousAddress.FreeSelection();
+      }
+
+    private void EndChar(OperandStack address, GraphicPath previousAddress)
+      {
+      previousAddress.FreeSelection();
+      }
+
+    /// <summary>
+    /// seac-style accent: draws the base glyph, shifts by the accent offset, then draws the accent.
+    /// The depth counter is always restored, except on the early return where it is left
+    /// incremented.
+    /// </summary>
+    private void Seac(OperandStack address, OperandStack previousAddress, GraphicPath outputMap, Dictionary<int, int> containerSet)
+    {
+
+
+			this.accentDepth++;
+      if (this.accentDepth >= 8)
+        return;
+
+			byte[] address1;
+			byte[] address2;
+			double index;
+			double result;
+
+			// A missing base or accent program means nothing is drawn.
+			PopSeacArguments(address, out address1, out address2, out index, out result);
+      if (address1 != null)
+      {
+        if (address2 != null)
+        {
+          Execute(address2, 0, address, previousAddress, outputMap, containerSet);
+          outputMap.BuildNetwork(index, result);
+          Execute(address1, 0, address, previousAddress, outputMap, containerSet);
+        }
+      }
+      this.accentDepth--;
+    }
+
+    /// <summary>
+    /// Uses the last four stack values; any extra operands below them are discarded from the bottom
+    /// first.
+    /// </summary>
+    private void PopSeacArguments(OperandStack address, out byte[] value1, out byte[] value2, out double value3, out double value4)
+    {
+      int num2;
+			int num1;
+      value4 = value3 = 0;
+      value2 = value1 = null;
+      if (address.Count >= 4)
+        {
+        while (address.Count >= 5)
+          {
+          address.PopBottom();
+          }
+        value3 = address.PopBottom();
+        value4 = address.PopBottom();
+        num2 = (int)address.PopBottom();
+        num1 = (int)address.PopBottom();
+        value2 = this.font.BuiltInCharStringForCode(num2);          
+        value1 = this.font.BuiltInCharStringForCode(num1);
+        }
+      }
+
+    private void Return()
+    {
+    }
+
+    /// <summary>
+    /// Calls a subroutine by popped index. The index is marked before the call and removed
+    /// afterwards, so the same subroutine may run again later but not while it is still active.
+    /// </summary>
+    private void CallSubr(int address, OperandStack previousAddress, OperandStack outputMap, GraphicPath containerSet, Dictionary<int, int> variableEnabled)
+    {
+			int subr_index = (int)previousAddress.Pop();
+      if (variableEnabled.ContainsKey(subr_index))
+        return;
+			
+			variableEnabled[subr_index] = subr_index;
+			byte[] subr = this.font.Subr(subr_index);
+			if (subr != null)
+			{
+				Execute(subr, address, previousAddress, outputMap, containerSet, variableEnabled);
+			}
+
+			bool removed = variableEnabled.Remove(subr_index);
+		}
+
+    /// <summary>
+    /// OtherSubr dispatcher. 1 starts flex, 2 advances the flex slot, and 0 ends flex by emitting
+    /// two curves from the seven collected points and then pushes two values back for the following
+    /// pop operators.
+    /// </summary>
+    private void CallOtherSubr(OperandStack address, OperandStack previousAddress, GraphicPath outputMap)
+    {
+      int operand = (int)address.Pop();
+      double count = address.Pop();
+
+			switch (operand)
+			{
+				case 0:
+					int y = (int)address.Pop();
+					int x = (int)address.Pop();
+					double height = address.Pop();
+					if (flexIndex == 7)
+					{
+						var x1 = flexPoints[0].X;
+						var y1 = flexPoints[0].Y;
+
+						// The second flex point is made relative to the first point's coordinates.
+						var x2 = x1 + flexPoints[1].X;
+						var y2 = y1 + flexPoints[1].Y;
+						var x3 = flexPoints[2].X;
+						var y3 = flexPoints[2].Y;
+						var x4 = flexPoints[3].X;
+						var y4 = flexPoints[3].Y;
+						outputMap.AttachMemory(x2, y2, x3, y3, x4, y4);
+
+						x2 = flexPoints[4].X;
+						y2 = flexPoints[4].Y;
+						x3 = flexPoints[5].X;
+						y3 = flexPoints[5].Y;
+						x4 = flexPoints[6].X;
+						y4 = flexPoints[6].Y;
+						outputMap.AttachMemory(x2, y2, x3, y3, x4, y4);
+					}
+					inFlex = false;
+					flexIndex = 0;
+
+					previousAddress.Push(y);
+					previousAddress.Push(x);
+					break;
+				case 1:
+					inFlex = true;
+					flexIndex = 0;
+					break;
+				case 2:
+					flexIndex++;
+					break;
+				case 3:
+					previousAddress.Push(3);
+					break;
+				default:
+					break;
+			}
+		}
+
+    /// <summary>
+    /// Moves one value from the subroutine result stack to the operand stack, pushing 0 when that
+    /// stack is empty.
+    /// </summary>
+    private void PopOtherSubrResult(OperandStack address, OperandStack previousAddress)
+    {
+      if (previousAddress.Count > 0)
+      {
+        double value = previousAddress.Pop();
+        address.Push(value);
+      }
+      else
+      {
+        address.Push(0);
+      }
+
+    }
+
+    private void And(OperandStack address)
+    {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      if ((sourceIndex != 0) && (destinationIndex != 0))
+      {
+        address.Push(1);
+      }
+      else
+      {
+        address.Push(0);
+      }
+
+    }
+
+    private void Or(OperandStack address)
+    {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      if ((sourceIndex != 0) || (destinationIndex != 0))
+      {
+        address.Push(1);
+      }
+      else
+      {
+        address.Push(0);
+      }
+
+    }
+
+    private void Not(OperandStack address)
+    {
+      double offset = address.Pop();
+      if (offset == 0)
+      {
+        address.Push(1);
+      }
+      else
+      {
+        address.Push(0);
+      }
+
+    }
+
+    private void Eq(OperandStack address)
+    {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      if (sourceIndex == destinationIndex)
+      {
+        address.Push(1);
+      }
+      else
+      {
+        address.Push(0);
+      }
+    }
+
+    private void IfElse(OperandStack address)
+    {
+      double destinationIndex = address.Pop();
+			double sourceIndex = address.Pop();
+			double sss = address.Pop();
+			double ddd = address.Pop();
+			if (sourceIndex <= destinationIndex)
+			{
+        address.Push(ddd);
+      }
+      else
+      {
+        address.Push(sss);
+      }
+    }
+
+    private void Put(OperandStack address)
+    {
+      int index = (int)address.Pop();
+      double value = address.Pop();
+      if (index >= 0 && index < storage.Length)
+      {
+        storage[index] = value;
+      }
+    }
+
+    private void Get(OperandStack address)
+    {
+      int index = (int)address.Pop();
+      if (index >= 0 && index < storage.Length)
+      {
+        address.Push(storage[index]);
+      }
+    }
+
+    /// <summary>
+    /// Returns a value in (0,1], with 0 replaced by 1 so that the result is never zero.
+    /// </summary>
+    private void RandomValue(OperandStack address)
+    {
+      double interim = (float)new Random().NextDouble();
+      if (interim == 0)
+        interim = 1;
+
+      address.Push(interim);
+    }
+
+    private void Sqrt(OperandStack address)
+      {
+      double value = address.Pop();
+      if (value < 0)
+        value = 0;
+      address.Push((float)Math.Sqrt(value));
+      }
+
+    private void Drop(OperandStack address)
+      {
+      address.Pop();
+      }
+
+    private void Abs(OperandStack address)
+      {
+      double value = address.Pop();
+      address.Push(Math.Abs(value));
+      }
+
+    private void Add(OperandStack address)
+      {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      address.Push(sourceIndex + destinationIndex);
+      }
+
+    private void Exch(OperandStack address)
+      {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      address.Push(destinationIndex);
+      address.Push(sourceIndex);
+      }
+
+    private void Sub(OperandStack address)
+      {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      address.Push(sourceIndex - destinationIndex);
+      }
+
+    /// <summary>
+    /// Division by zero yields 0 rather than infinity.
+    /// </summary>
+    private void Div(OperandStack address)
+      {
+      double destinationIndex = address.Pop();
+      double sourceIndex = address.Pop();
+      if (destinationIndex == 0)
+        {
+        address.Push(0);
+        }
+      else
+        {
+        address.Push(sourceIndex / destinationIndex);
+        }
+      }
+
+    private void Neg(OperandStack address)
+      {
+      double value = address.Pop();
+      address.Push(-value);
+      }
+
+    private void Mul(OperandStack address)
+      {
+      double value1 = address.Pop();
+      double value2 = address.Pop();
+      address.Push(value2 * value1);
+      }
+
+    /// <summary>
+    /// Index copy: an out-of-range index falls back to 0, which duplicates the top of the stack.
+    /// </summary>
+    private void Index(OperandStack address)
+      {
+      int index = (int)address.Pop();
+      if (index < 0 || index >= address.Count)
+        index = 0;
+      address.Push(address[address.Count - index - 1]);
+      }
+
+    private void Roll(OperandStack address)
+      {
+      int shift = (int)address.Pop();
+      int count = (int)address.Pop();
+      if (count > 0)
+        address.Roll(count, shift);
+      }
+
+    private void Dup(OperandStack address)
+      {
+      address.Push(address.Peek());
+      }
+  }
+
+
+}
