@@ -54,7 +54,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// Holds another container linked to this one. This class only stores and returns it.
         /// </summary>
-        internal PdfContentStreamContainer ConnectMenu
+        internal PdfContentStreamContainer LinkedContainer
         {
             get
             {
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal int ViewDockingPane
+        internal int StructureParent
         {
             get
             {
@@ -74,32 +74,32 @@ namespace Mivoza.Pdf
 
                 // Reads StructParent first and falls back to StructParents. Both use -1 as the
                 // default, so -1 means neither key is present.
-                structureParent = contentStreamContainer.RemovePlugin(PdfNames.StructParent, -1);
+                structureParent = contentStreamContainer.GetInt(PdfNames.StructParent, -1);
                 if (structureParent == -1)
                 {
-                    structureParent = contentStreamContainer.RemovePlugin(PdfNames.StructParents, -1);
+                    structureParent = contentStreamContainer.GetInt(PdfNames.StructParents, -1);
                 }
 
                 return structureParent;
             }
         }
 
-        internal virtual void SearchWindow()
+        internal virtual void EndGraphics()
         {
 
         }
 
-        internal virtual void AllocateView()
+        internal virtual void BeginGraphics()
         {
 
         }
 
-        internal string NavigateAssembly([NotNull] PdfCosDictionary xObject)
+        internal string AddXObjectResource([NotNull] PdfCosDictionary xObject)
         {
             // The lookup may return a Resources dictionary inherited from a parent node. New
             // entries are then written into that shared dictionary and are seen by its siblings. A
             // dictionary is created on this node only when no ancestor has one.
-            PdfCosDictionary resources = ConnectRegistry();
+            PdfCosDictionary resources = GetResources();
 
             if (resources == null)
             {
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf
             // Reuses an existing key when the same object is already registered, so repeated draws
             // of one XObject share one entry. The match is by reference (==), not by content, so
             // an equal but separate dictionary gets a new key.
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> currentPair in xObjectDict.NavigateNetwork)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> currentPair in xObjectDict.Entries)
             {
                 if (currentPair.Value == xObject)
                 {
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf
             return xObjectId;
         }
 
-        internal string NavigateToolbox([NotNull] PdfColorSpace colorSpace)
+        internal string AddColorSpaceResource([NotNull] PdfColorSpace colorSpace)
         {
             // Device RGB, CMYK and gray spaces are referenced by name directly and need no entry
             // in the resources dictionary.
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf
                 return colorSpace.BuildNetwork;
             }
 
-            PdfCosDictionary resources = ConnectRegistry();
+            PdfCosDictionary resources = GetResources();
 
             if (resources == null)
             {
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf
 
             string colorSpaceId = "";
 
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> currentPair in colorSpaceDict.NavigateNetwork)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> currentPair in colorSpaceDict.Entries)
             {
                 // Matches on the underlying COS object by reference, so two color space wrappers
                 // over the same object share one key.
@@ -206,9 +206,9 @@ namespace Mivoza.Pdf
             return colorSpaceId;
         }
 
-        internal string SortGroup([NotNull] PdfFont font)
+        internal string AddFontResource([NotNull] PdfFont font)
         {
-            PdfCosDictionary resources = ConnectRegistry();
+            PdfCosDictionary resources = GetResources();
 
             if (resources == null)
             {
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf
 
             string fontId = "";
 
-            foreach (var currentPair in fontDict.NavigateNetwork)
+            foreach (var currentPair in fontDict.Entries)
             {
                 if (currentPair.Value == font.GenerateBuilder)
                 {
@@ -253,9 +253,9 @@ namespace Mivoza.Pdf
             return fontId;
         }
 
-        internal string RemoveContext([NotNull] PdfExtendedGraphicState graphicState)
+        internal string AddGraphicsStateResource([NotNull] PdfExtendedGraphicState graphicState)
         {
-            PdfCosDictionary resources = ConnectRegistry();
+            PdfCosDictionary resources = GetResources();
 
             if (resources == null)
             {
@@ -284,9 +284,9 @@ namespace Mivoza.Pdf
             return extGStateId;
         }
 
-        internal string AttachMethod([NotNull] PdfPattern pattern)
+        internal string AddPatternResource([NotNull] PdfPattern pattern)
         {
-            PdfCosDictionary resources = ConnectRegistry();
+            PdfCosDictionary resources = GetResources();
 
             if (resources == null)
             {
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf
 
             string patternId = "";
 
-            foreach (var currentPair in patternsDict.NavigateNetwork)
+            foreach (var currentPair in patternsDict.Entries)
             {
                 if (currentPair.Value == pattern.ListMemory)
                 {
@@ -331,9 +331,9 @@ namespace Mivoza.Pdf
             return patternId;
         }
 
-        internal string DetachMenu([NotNull] PdfShading shading)
+        internal string AddShadingResource([NotNull] PdfShading shading)
         {
-            PdfCosDictionary resources = ConnectRegistry();
+            PdfCosDictionary resources = GetResources();
 
             if (resources == null)
             {
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf
 
             string shadingId = "";
 
-            foreach (var currentPair in shadingsDict.NavigateNetwork)
+            foreach (var currentPair in shadingsDict.Entries)
             {
                 if (currentPair.Value == shading.BatchBuildClient)
                 {
@@ -382,12 +382,12 @@ namespace Mivoza.Pdf
         /// The base class has no optional content and returns null. Derived containers may resolve
         /// the name.
         /// </summary>
-        internal virtual PdfOptionalContentGroup OpenVector([NotNull] string name)
+        internal virtual PdfOptionalContentGroup GetOptionalContentGroup([NotNull] string name)
         {
             return null;
         }
 
-        internal PdfCosDictionary ConnectRegistry()
+        internal PdfCosDictionary GetResources()
         {
             PdfCosDictionary resources = contentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf
             return resources;
         }
 
-        internal static PdfCosObject HideImage([NotNull] PdfCosDictionary container, [NotNull] PdfCosName resourceType, [NotNull] PdfCosName resourceName)
+        internal static PdfCosObject FindResource([NotNull] PdfCosDictionary container, [NotNull] PdfCosName resourceType, [NotNull] PdfCosName resourceName)
         {
             PdfCosObject resource = null;
             PdfCosDictionary resources = null;
@@ -464,37 +464,37 @@ namespace Mivoza.Pdf
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfCosDictionary GetGraphicsStateResource([NotNull] PdfCosName gsID)
         {
-            return HideImage(contentStreamContainer, PdfNames.ExtGState, gsID) as PdfCosDictionary;
+            return FindResource(contentStreamContainer, PdfNames.ExtGState, gsID) as PdfCosDictionary;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfCosObject GetXObjectResource([NotNull] PdfCosName xObjectID)
         {
-            return HideImage(contentStreamContainer, PdfNames.XObject, xObjectID);
+            return FindResource(contentStreamContainer, PdfNames.XObject, xObjectID);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfCosDictionary GetFontResource([NotNull] PdfCosName fontID)
         {
-            return HideImage(contentStreamContainer, PdfNames.Font, fontID) as PdfCosDictionary;
+            return FindResource(contentStreamContainer, PdfNames.Font, fontID) as PdfCosDictionary;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfCosObject GetColorSpaceResource([NotNull] PdfCosName colorSpaceID)
         {
-            return HideImage(contentStreamContainer, PdfNames.ColorSpace, colorSpaceID);
+            return FindResource(contentStreamContainer, PdfNames.ColorSpace, colorSpaceID);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfCosDictionary GetPatternResource([NotNull] PdfCosName patternID)
         {
-            return HideImage(contentStreamContainer, PdfNames.Pattern, patternID) as PdfCosDictionary;
+            return FindResource(contentStreamContainer, PdfNames.Pattern, patternID) as PdfCosDictionary;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfCosDictionary GetShadingResource([NotNull] PdfCosName shadingID)
         {
-            return HideImage(contentStreamContainer, PdfNames.Shading, shadingID) as PdfCosDictionary;
+            return FindResource(contentStreamContainer, PdfNames.Shading, shadingID) as PdfCosDictionary;
         }
 
         public void MapMarkedContentIdentifierToStructureElement(int markedContentIdentifier, [NotNull] PdfStructureElement structureElement)

@@ -12,8 +12,8 @@ namespace Mivoza.Pdf
 		/// </summary>
 		public PdfDocumentFeatures()
 		{
-			selectActivity = false;
-			updateAction = false;
+			enableDocumentStructureTree = false;
+			enableDocumentThreads = false;
 			enablePages = true;
 			enablePageGraphics = true;
 			enablePageAnnotations = true;
@@ -35,8 +35,8 @@ namespace Mivoza.Pdf
 			enableDocumentFileAttachments = enable;
 			enableDocumentFormFields = enable;
 			enableDocumentJavaScriptBlocks = enable;
-			selectActivity = enable;
-			updateAction = enable;
+			enableDocumentStructureTree = enable;
+			enableDocumentThreads = enable;
 			enablePageAnnotations = enable;
 			enablePageGraphics = enable;
 
@@ -57,8 +57,8 @@ namespace Mivoza.Pdf
 		private bool enableDocumentJavaScriptBlocks;
 		private bool enableDocumentFileAttachments;
 		private bool enableDocumentNamedDestinations;
-		private bool updateAction;
-		private bool selectActivity;
+		private bool enableDocumentThreads;
+		private bool enableDocumentStructureTree;
 
 		#region Properties
 
@@ -186,30 +186,30 @@ namespace Mivoza.Pdf
 		/// Internal, so code outside this assembly cannot read or change it through this type; only
 		/// the internal constructor or internal code sets it.
 		/// </summary>
-		internal bool UpdateAction
+		internal bool EnableDocumentThreads
 		{
 			get
 			{
-				return updateAction;
+				return enableDocumentThreads;
 			}
 			set
 			{
-				updateAction = value;
+				enableDocumentThreads = value;
 			}
 		}
 
 		/// <summary>
 		/// Internal like UpdateAction; the public constructor sets it to false.
 		/// </summary>
-		internal bool SelectActivity
+		internal bool EnableDocumentStructureTree
 		{
 			get
 			{
-				return selectActivity;
+				return enableDocumentStructureTree;
 			}
 			set
 			{
-				selectActivity = value;
+				enableDocumentStructureTree = value;
 			}
 		}
 

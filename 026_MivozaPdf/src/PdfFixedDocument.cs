@@ -96,11 +96,11 @@ namespace Mivoza.Pdf
         /// </summary>
         private void Initialize()
         {
-            CatalogDictionary catalog = file.EditProcess;
+            CatalogDictionary catalog = file.Catalog;
             pages = new PdfPageCollection(this, false, true, true);
-            if (file.ProcessSymbol != null)
+            if (file.DocumentInfo != null)
             {
-                documentInformation = new PdfDocumentInformation(file.ProcessSymbol);
+                documentInformation = new PdfDocumentInformation(file.DocumentInfo);
             }
             PdfCosStream metadata = catalog[PdfNames.Metadata] as PdfCosStream;
             if (metadata != null)
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf
             openAction = PdfAction.CreateAction(catalog[PdfNames.OpenAction] as PdfCosDictionary);
 
             outline = new PdfOutlineItemCollection();
-            outline.AddDialog = this;
+            outline.Owner = this;
             PdfCosDictionary outlines = catalog["/Outlines"] as PdfCosDictionary;
             if (outlines != null)
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf
             }
 
             form = new PdfForm(this, catalog);
-            if (file.SortQueue != null)
+            if (file.Parser != null)
             {
                 form.OrderForm();
             }
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf
             {
                 if (namedDestinations == null)
                 {
-                    namedDestinations = new PdfNamedDestinationCollection(file.EditProcess, false);
+                    namedDestinations = new PdfNamedDestinationCollection(file.Catalog, false);
                 }
                 return namedDestinations;
             }
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf
             {
                 if (javaScriptBlocks == null)
                 {
-                    javaScriptBlocks = new PdfJavaScriptBlockCollection(file.EditProcess);
+                    javaScriptBlocks = new PdfJavaScriptBlockCollection(file.Catalog);
                 }
                 return javaScriptBlocks;
             }
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf
             {
                 if (fileAttachments == null)
                 {
-                    fileAttachments = new PdfDocumentFileAttachmentCollection(file.EditProcess);
+                    fileAttachments = new PdfDocumentFileAttachmentCollection(file.Catalog);
                 }
                 return fileAttachments;
             }
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf
         {
             get
             {
-                switch (file.EditProcess.GetKeyValueAsString(PdfNames.Version, ""))
+                switch (file.Catalog.GetKeyValueAsString(PdfNames.Version, ""))
                 {
                     case "/1.0": return PdfVersion.Version10;
                     case "/1.1": return PdfVersion.Version11;
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf
                 if (value != PdfVersion.Unknown)
                 {
                     string digits = value.ToString().Substring("Version".Length);
-                    file.EditProcess[PdfNames.Version] = new PdfCosName("/" + digits[0] + "." + digits[1]);
+                    file.Catalog[PdfNames.Version] = new PdfCosName("/" + digits[0] + "." + digits[1]);
                 }
             }
         }
@@ -408,11 +408,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return PdfSyntaxHelper.ParseEnum(file.EditProcess.GetKeyValueAsString("/PageMode", ""), PdfDisplayMode.UseNone);
+                return PdfSyntaxHelper.ParseEnum(file.Catalog.GetKeyValueAsString("/PageMode", ""), PdfDisplayMode.UseNone);
             }
             set
             {
-                file.EditProcess["/PageMode"] = new PdfCosName("/" + value);
+                file.Catalog["/PageMode"] = new PdfCosName("/" + value);
             }
         }
 
@@ -423,11 +423,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return PdfSyntaxHelper.ParseEnum(file.EditProcess.GetKeyValueAsString("/PageLayout", ""), PdfPageLayout.SinglePage);
+                return PdfSyntaxHelper.ParseEnum(file.Catalog.GetKeyValueAsString("/PageLayout", ""), PdfPageLayout.SinglePage);
             }
             set
             {
-                file.EditProcess["/PageLayout"] = new PdfCosName("/" + value);
+                file.Catalog["/PageLayout"] = new PdfCosName("/" + value);
             }
         }
 
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf
             set
             {
                 openAction = value;
-                file.EditProcess[PdfNames.OpenAction] = value != null ? value.CosAction : null;
+                file.Catalog[PdfNames.OpenAction] = value != null ? value.CosAction : null;
             }
         }
 
@@ -484,11 +484,11 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return file.EditProcess.FetchText(PdfNames.Lang);
+                return file.Catalog.FetchText(PdfNames.Lang);
             }
             set
             {
-                file.EditProcess[PdfNames.Lang] = value != null ? new PdfCosString(value) : null;
+                file.Catalog[PdfNames.Lang] = value != null ? new PdfCosString(value) : null;
             }
         }
 
@@ -499,14 +499,14 @@ namespace Mivoza.Pdf
         {
             get
             {
-                return file.EditProcess;
+                return file.Catalog;
             }
         }
 
         /// <summary>
         /// The underlying file.
         /// </summary>
-        internal PdfFile ViewDockingPane
+        internal PdfFile File
         {
             get
             {
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// The save context of a page-by-page save; null when none is running.
         /// </summary>
-        internal SaveContext RemoveContext
+        internal SaveContext PageSaveContext
         {
             get
             {
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf
         /// The save id the next save uses, so that work done by ConnectRegistry with that id
         /// (such as font embedding) is not repeated; 0 lets the save choose one.
         /// </summary>
-        internal int ConnectMenu
+        internal int NextSaveId
         {
             get
             {
@@ -573,14 +573,14 @@ namespace Mivoza.Pdf
 
         private PdfJavaScriptAction GetAdditionalAction(string key)
         {
-            PdfCosDictionary additionalActions = file.EditProcess[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActions = file.Catalog[PdfNames.AA] as PdfCosDictionary;
             PdfCosDictionary action = additionalActions != null ? additionalActions[key] as PdfCosDictionary : null;
             return PdfAction.CreateAction(action) as PdfJavaScriptAction;
         }
 
         private void SetAdditionalAction(string key, PdfJavaScriptAction action)
         {
-            PdfCosDictionary additionalActions = file.EditProcess[PdfNames.AA] as PdfCosDictionary;
+            PdfCosDictionary additionalActions = file.Catalog[PdfNames.AA] as PdfCosDictionary;
             if (additionalActions == null)
             {
                 if (action == null)
@@ -588,7 +588,7 @@ namespace Mivoza.Pdf
                     return;
                 }
                 additionalActions = new PdfCosDictionary();
-                file.EditProcess[PdfNames.AA] = additionalActions;
+                file.Catalog[PdfNames.AA] = additionalActions;
             }
             additionalActions[key] = action != null ? action.CosAction : null;
         }
@@ -597,27 +597,27 @@ namespace Mivoza.Pdf
         /// Prepares the document for a save with the given id: the pages embed their fonts, the
         /// structure tree gets its parent tree, and the catalog gets the document-level parts.
         /// </summary>
-        internal void ConnectRegistry(int saveId)
+        internal void PrepareSave(int saveId)
         {
             for (int i = 0; i < pages.Count; i++)
             {
-                pages[i].RemovePlugin(saveId);
+                pages[i].EmbedFonts(saveId);
             }
 
-            CatalogDictionary catalog = file.EditProcess;
+            CatalogDictionary catalog = file.Catalog;
             if (structureTree != null)
             {
                 structureTree.Save();
             }
             catalog[PdfNames.StructTreeRoot] = structureTree != null ? structureTree.CosDictionary : null;
             catalog[PdfNames.OCProperties] = optionalContentProperties != null ? optionalContentProperties.CosOCProperties : null;
-            catalog["/MarkInfo"] = markInformation != null ? markInformation.JoinResource : null;
+            catalog["/MarkInfo"] = markInformation != null ? markInformation.CosDictionary : null;
             catalog["/ViewerPreferences"] = viewerPreferences != null ? viewerPreferences.CosDictionary : null;
             catalog[PdfNames.OutputIntents] = (outputIntents != null && outputIntents.Count > 0) ? outputIntents.CosArray : null;
             if (versionExtension != null)
             {
                 PdfCosDictionary extensions = new PdfCosDictionary();
-                extensions[versionExtension.ExtensionDeveloperID] = versionExtension.ListMemory;
+                extensions[versionExtension.ExtensionDeveloperID] = versionExtension.CosDictionary;
                 catalog["/Extensions"] = extensions;
             }
 
@@ -637,7 +637,7 @@ namespace Mivoza.Pdf
                 catalog["/Outlines"] = null;
             }
 
-            file.ProcessSymbol = documentInformation != null ? documentInformation.Container : null;
+            file.DocumentInfo = documentInformation != null ? documentInformation.Container : null;
             if (xmpMetadata != null)
             {
                 xmpMetadata.Update(documentInformation ?? new PdfDocumentInformation());
@@ -650,16 +650,16 @@ namespace Mivoza.Pdf
         /// </summary>
         public override void Save(Stream stream, PdfSecurityHandler securityHandler, bool enableObjectCompression)
         {
-            int saveId = nextSaveId != 0 ? nextSaveId : file.RebuildTextFile().Next(1, int.MaxValue);
+            int saveId = nextSaveId != 0 ? nextSaveId : file.CreateRandom().Next(1, int.MaxValue);
             nextSaveId = 0;
-            ConnectRegistry(saveId);
+            PrepareSave(saveId);
 
             if (securityHandler != null)
             {
                 securityHandler.DocumentId = ID;
                 securityHandler.Initialize();
             }
-            file.UncheckStore(stream, ID, securityHandler, enableObjectCompression, saveId);
+            file.WriteFullFile(stream, ID, securityHandler, enableObjectCompression, saveId);
         }
 
         #endregion

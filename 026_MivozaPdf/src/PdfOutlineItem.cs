@@ -23,7 +23,7 @@ namespace Mivoza.Pdf
         {
             cosDictionary = new PdfCosDictionaryContainer();
             items = new PdfOutlineItemCollection();
-            items.AddDialog = this;
+            items.Owner = this;
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf
             else if (node[PdfNames.Dest] is PdfCosString || node[PdfNames.Dest] is PdfCosName)
             {
                 PdfNamedDestination namedDestination = new PdfNamedDestination();
-                namedDestination.OpenEditor = node[PdfNames.Dest];
+                namedDestination.NameObject = node[PdfNames.Dest];
                 destination = namedDestination;
             }
 
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf
             cosDictionary[PdfNames.Next] = next;
             cosDictionary[PdfNames.A] = action != null ? action.CosAction : null;
             PdfNamedDestination namedDestination = destination as PdfNamedDestination;
-            cosDictionary[PdfNames.Dest] = namedDestination != null ? namedDestination.OpenEditor : (destination != null ? destination.CloneBuilder : null);
+            cosDictionary[PdfNames.Dest] = namedDestination != null ? namedDestination.NameObject : (destination != null ? destination.DestinationArray : null);
             int count = items.Build(cosDictionary);
             cosDictionary[PdfNames.Count] = count > 0 ? new PdfCosNumber(count) : null;
             return count + 1;

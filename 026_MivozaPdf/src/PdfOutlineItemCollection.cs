@@ -12,7 +12,7 @@ namespace Mivoza.Pdf
         /// <summary>
         /// The owner: the document or the parent outline item.
         /// </summary>
-        internal object AddDialog { get; set; }
+        internal object Owner { get; set; }
 
         /// <summary>
         /// Links the items under parent (/First, /Last and the items' own links) and returns the

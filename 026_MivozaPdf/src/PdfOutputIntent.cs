@@ -50,7 +50,7 @@ namespace Mivoza.Pdf
         /// </summary>
         public string Info
         {
-            get { return cosDictionary.AllocateControl("/Info", null); }
+            get { return cosDictionary.GetString("/Info", null); }
             set { cosDictionary["/Info"] = value != null ? new PdfCosString(value) : null; }
         }
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf
         /// </summary>
         public string OutputConditionIdentifier
         {
-            get { return cosDictionary.AllocateControl("/OutputConditionIdentifier", null); }
+            get { return cosDictionary.GetString("/OutputConditionIdentifier", null); }
             set { cosDictionary["/OutputConditionIdentifier"] = value != null ? new PdfCosString(value) : null; }
         }
 

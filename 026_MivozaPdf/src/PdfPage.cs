@@ -45,11 +45,11 @@ namespace Mivoza.Pdf
             : base(container)
         {
             ReadPageBoxes(ContentStreamContainer);
-            ExtractSolution();
+            ReadAdditionalActions();
 
             if (graphicsFlags > 0)
             {
-                ViewDisk(graphicsFlags);
+                CreateGraphicsStreams(graphicsFlags);
             }
 
             if (hasAnnotations)
@@ -118,9 +118,9 @@ namespace Mivoza.Pdf
 
             contentStreamContainer = new PdfCosDictionaryContainer();
 
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in src.ContentStreamContainer.NavigateNetwork)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> keyValuePair in src.ContentStreamContainer.Entries)
             {
-                contentStreamContainer[keyValuePair.Key] = keyValuePair.Value.OpenVector();
+                contentStreamContainer[keyValuePair.Key] = keyValuePair.Value.Clone();
             }
 
             if (contentStreamContainer[PdfNames.MediaBox] == null && src.MediaBox != null)
@@ -139,9 +139,9 @@ namespace Mivoza.Pdf
             }
 
             ReadPageBoxes(ContentStreamContainer);
-            ExtractSolution();
+            ReadAdditionalActions();
             // The copy gets both an underlay and an overlay stream around the copied content.
-            ViewDisk(3);
+            CreateGraphicsStreams(3);
             annotations = new PdfAnnotationCollection(this);
             fields = new PdfFieldCollection(null);
             fields.AddDialog = this;
@@ -160,13 +160,13 @@ namespace Mivoza.Pdf
 
             optionalContentGroups = new PdfOptionalContentGroupCollection();
 
-            HideOptions();
+            LoadAnnotations();
 
             // When the source has no document, empty form and optional-content dictionaries are
             // used, so fields and groups are still rebuilt for the copy.
-            EditPartition((src.Document != null) ? src.Document.Form.CosDictionary : new PdfCosDictionary());
+            LoadFields((src.Document != null) ? src.Document.Form.CosDictionary : new PdfCosDictionary());
 
-            NavigateNetwork((src.Document == null || src.Document.OptionalContentProperties == null)
+            LoadOptionalContentGroups((src.Document == null || src.Document.OptionalContentProperties == null)
                 ? new PdfCosDictionary()
                 : src.Document.OptionalContentProperties.CosOCProperties);
         }
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal void NavigateNetwork(PdfCosDictionary properties)
+        internal void LoadOptionalContentGroups(PdfCosDictionary properties)
         {
             PdfCosArray onArray = null;
             PdfCosArray offArray = null;
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf
         /// stream inserted at index 0. When both bits are set, graphics ends up pointing to the
         /// overlay because that branch runs second.
         /// </summary>
-        internal void ViewDisk(int graphicsFlags)
+        internal void CreateGraphicsStreams(int graphicsFlags)
         {
             PdfCosArray contents = null;
             if (ContentStreamContainer[PdfNames.Contents] == null)
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf
         /// are not typed /Annot are treated as field nodes: their direct Kids are spliced into the
         /// array in their place, and the node itself is removed.
         /// </summary>
-        internal void HideOptions()
+        internal void LoadAnnotations()
         {
             PdfCosArray annots = ContentStreamContainer[PdfNames.Annots] as PdfCosArray;
             if (annots == null)
@@ -494,8 +494,8 @@ namespace Mivoza.Pdf
                     // An indirect /Annots is resolved through the document, so this path needs the
                     // document to be set.
                     annots =
-                        document.ViewDockingPane.SortQueue.LoadObject(annotsReference,
-                            document.ViewDockingPane.SortQueue.SecurityHandler, true, "") as PdfCosArray;
+                        document.File.Parser.LoadObject(annotsReference,
+                            document.File.Parser.SecurityHandler, true, "") as PdfCosArray;
                 }
             }
 
@@ -517,8 +517,8 @@ namespace Mivoza.Pdf
                     if (annotReference != null)
                     {
                         annotDictionary =
-                            document.ViewDockingPane.SortQueue.LoadObject(annotReference,
-                                document.ViewDockingPane.SortQueue.SecurityHandler, true, "") as PdfCosDictionary;
+                            document.File.Parser.LoadObject(annotReference,
+                                document.File.Parser.SecurityHandler, true, "") as PdfCosDictionary;
                     }
                 }
 
@@ -581,7 +581,7 @@ namespace Mivoza.Pdf
                     }
 
                     annotations.Add(annotation);
-                    annotDictionary.SortGroup = false;
+                    annotDictionary.IsModified = false;
                 }
             }
 
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal void ExtractSolution()
+        internal void ReadAdditionalActions()
         {
             PdfCosDictionary additionalActions = contentStreamContainer[PdfNames.AA] as PdfCosDictionary;
             if (additionalActions != null)
@@ -631,7 +631,7 @@ namespace Mivoza.Pdf
         /// Setting a null action removes its key, and removes the whole /AA dictionary once it is
         /// empty, so no empty entry is left behind.
         /// </summary>
-        internal void InsertPath(string key, PdfAction action)
+        internal void SetAdditionalAction(string key, PdfAction action)
         {
             PdfCosDictionary additionalActions;
             if (action != null)
@@ -665,7 +665,7 @@ namespace Mivoza.Pdf
         /// and swaps the collection entry for the field's first widget so the annotation and the
         /// field share one object.
         /// </summary>
-        internal void EditPartition(PdfCosDictionary formDictionary)
+        internal void LoadFields(PdfCosDictionary formDictionary)
         {
             // CloseBitmap is set on the field collection while fields are added and cleared
             // afterward.
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf
 
             for (int i = 0; i < annotations.Count; i++)
             {
-                if (annotations[i].GenerateEditor.AllocateControl("/Subtype", "") ==
+                if (annotations[i].GenerateEditor.GetString("/Subtype", "") ==
                     "/Widget")
                 {
                     PdfCosDictionary fieldDictionary = FormFieldHelper.CreateStandaloneField(annotations[i].GenerateEditor);
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf
         /// already exists is reused, so flattening twice appends to the same stream instead of
         /// adding a second one.
         /// </summary>
-        internal void EnableDialog(bool option)
+        internal void FlattenFields(bool option)
         {
             PdfCosStream flattenStream = null;
             bool isNewStream = true;
@@ -773,9 +773,9 @@ namespace Mivoza.Pdf
         /// The flags are passed to the page's resources, which are walked with a visited map so
         /// that shared dictionaries are handled once, and then to every annotation.
         /// </summary>
-        internal void RemovePlugin(int flags)
+        internal void EmbedFonts(int flags)
         {
-            PdfCosDictionary registry = ConnectRegistry();
+            PdfCosDictionary registry = GetResources();
             if (registry != null)
             {
                 Dictionary<PdfCosDictionary, PdfCosDictionary> visited =
@@ -792,7 +792,7 @@ namespace Mivoza.Pdf
             }
         }
 
-        internal override void SearchWindow()
+        internal override void EndGraphics()
         {
             ContentOperatorWriter.RestoreState(graphics.CloseBitmap.InternalStream);
         }
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf
         /// The graphics stream is finished against the visible box, which is the crop box or,
         /// without one, the media box, and the current rotation.
         /// </summary>
-        internal override void AllocateView()
+        internal override void BeginGraphics()
         {
             ContentOperatorWriter.SaveState(graphics.CloseBitmap.InternalStream);
 
@@ -811,7 +811,7 @@ namespace Mivoza.Pdf
                 visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
         }
 
-        internal override PdfOptionalContentGroup OpenVector(string name)
+        internal override PdfOptionalContentGroup GetOptionalContentGroup(string name)
         {
             return OptionalContentGroups[name];
         }
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.InsertProcess("/CropBox");
+                    ContentStreamContainer.RemoveKey("/CropBox");
                     cropBox = value;
                 }
                 else if (cropBox != value)
@@ -981,7 +981,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.InsertProcess("/ArtBox");
+                    ContentStreamContainer.RemoveKey("/ArtBox");
                     artBox = value;
                 }
                 else if (artBox != value)
@@ -1000,7 +1000,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.InsertProcess("/TrimBox");
+                    ContentStreamContainer.RemoveKey("/TrimBox");
                     trimBox = value;
                 }
                 else if (trimBox != value)
@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf
             {
                 if (value == null)
                 {
-                    ContentStreamContainer.InsertProcess("/BleedBox");
+                    ContentStreamContainer.RemoveKey("/BleedBox");
                     bleedBox = value;
                 }
                 else if (bleedBox != value)
@@ -1241,7 +1241,7 @@ namespace Mivoza.Pdf
                 viewports = value;
                 if (viewports != null)
                 {
-                    CosDictionary[PdfNames.VP] = viewports.JoinResource;
+                    CosDictionary[PdfNames.VP] = viewports.CosArray;
                 }
                 else
                 {
@@ -1324,7 +1324,7 @@ namespace Mivoza.Pdf
             set
             {
                 openAction = value;
-                InsertPath("/O", openAction);
+                SetAdditionalAction("/O", openAction);
             }
         }
 
@@ -1335,7 +1335,7 @@ namespace Mivoza.Pdf
             set
             {
                 closeAction = value;
-                InsertPath("/C", closeAction);
+                SetAdditionalAction("/C", closeAction);
             }
         }
 
@@ -1344,7 +1344,7 @@ namespace Mivoza.Pdf
         /// streams so tokens at the boundaries do not run together. Every entry in Contents is
         /// expected to be a direct stream.
         /// </summary>
-        internal void AllocateControl()
+        internal void MergeContentStreams()
         {
             PdfCosArray contents = CosDictionary[PdfNames.Contents] as PdfCosArray;
             if (contents != null)
@@ -1360,7 +1360,7 @@ namespace Mivoza.Pdf
                 }
 
                 PdfCosStream mergedStream = new PdfCosStream();
-                mergedStream.InternalStream = Filter.ExitActivity(buffer);
+                mergedStream.InternalStream = Filter.Compress(buffer);
                 mergedStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
                 CosDictionary[PdfNames.Contents] = mergedStream;
@@ -1391,29 +1391,29 @@ namespace Mivoza.Pdf
                     "The page must be included in a document before it can be saved.");
             }
 
-            if (document.RemoveContext == null)
+            if (document.PageSaveContext == null)
             {
                 throw new InvalidOperationException(
                     "Save procedure must be initiated using PdfDocument.BeginSave before saving the page.");
             }
 
-            if (document.RemoveContext.Formatter != null)
+            if (document.PageSaveContext.Formatter != null)
             {
-                document.RemoveContext.Formatter.OpenEditor(document, false);
+                document.PageSaveContext.Formatter.Validate(document, false);
             }
 
             Dictionary<IIndirectObject, bool> objects =
-                document.ViewDockingPane.EditProcess.CollectIndirectObjectsFrom(contentStreamContainer);
+                document.File.Catalog.CollectIndirectObjectsFrom(contentStreamContainer);
 
-            long objectStreamOffset = document.RemoveContext.NextObjectNumber;
+            long objectStreamOffset = document.PageSaveContext.NextObjectNumber;
 
             foreach (KeyValuePair<IIndirectObject, bool> keyValuePair in objects)
             {
-                objectStreamOffset = keyValuePair.Key.AssignObjectNumber(document.RemoveContext,
+                objectStreamOffset = keyValuePair.Key.AssignObjectNumber(document.PageSaveContext,
                     objectStreamOffset);
             }
 
-            document.RemoveContext.EnsureOffsetCapacity(objectStreamOffset - 1L);
+            document.PageSaveContext.EnsureOffsetCapacity(objectStreamOffset - 1L);
 
             PdfCosDictionaryContainer dictionaryContainer = null;
 
@@ -1424,11 +1424,11 @@ namespace Mivoza.Pdf
                 if (dictionaryContainer == null ||
                     dictionaryContainer[PrivateNames.FontProgram] == null)
                 {
-                    keyValuePair.Key.Write(document.RemoveContext, keyValuePair.Key.Number);
+                    keyValuePair.Key.Write(document.PageSaveContext, keyValuePair.Key.Number);
                 }
             }
 
-            document.RemoveContext.NextObjectNumber = objectStreamOffset;
+            document.PageSaveContext.NextObjectNumber = objectStreamOffset;
 
             annotations = null;
             fields = null;
@@ -1441,7 +1441,7 @@ namespace Mivoza.Pdf
             // After saving, the page dictionary is cleared except for Parent, Resources and Type,
             // and image XObjects are dropped from the resources. The collections and graphics
             // become null, so the page cannot be edited after Save.
-            contentStreamContainer.AllocateView();
+            contentStreamContainer.RemoveAllKeys();
             contentStreamContainer[PdfNames.Parent] = parent;
             contentStreamContainer[PdfNames.Resources] = resources;
             contentStreamContainer[PdfNames.Type] = PdfNames.Page;
@@ -1467,7 +1467,7 @@ namespace Mivoza.Pdf
                     "The page must be included in a document before images can be saved.");
             }
 
-            if (document.RemoveContext == null)
+            if (document.PageSaveContext == null)
             {
                 throw new InvalidOperationException(
                     "Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
@@ -1486,7 +1486,7 @@ namespace Mivoza.Pdf
                         PdfCosStream xObject = xObjects[key] as PdfCosStream;
                         if (xObject != null)
                         {
-                            foreach (KeyValuePair<IIndirectObject, bool> keyValuePair in document.ViewDockingPane.EditProcess.CollectIndirectObjectsFrom(xObject))
+                            foreach (KeyValuePair<IIndirectObject, bool> keyValuePair in document.File.Catalog.CollectIndirectObjectsFrom(xObject))
                             {
                                 objects.Add(keyValuePair.Key);
                             }
@@ -1495,20 +1495,20 @@ namespace Mivoza.Pdf
                 }
             }
 
-            long nextObjectNumber = document.RemoveContext.NextObjectNumber;
+            long nextObjectNumber = document.PageSaveContext.NextObjectNumber;
             for (int i = 0; i < objects.Count; i++)
             {
-                nextObjectNumber = objects[i].AssignObjectNumber(document.RemoveContext, nextObjectNumber);
+                nextObjectNumber = objects[i].AssignObjectNumber(document.PageSaveContext, nextObjectNumber);
             }
 
-            document.RemoveContext.EnsureOffsetCapacity(nextObjectNumber - 1L);
+            document.PageSaveContext.EnsureOffsetCapacity(nextObjectNumber - 1L);
 
             for (int i = 0; i < objects.Count; i++)
             {
-                objects[i].Write(document.RemoveContext, objects[i].Number);
+                objects[i].Write(document.PageSaveContext, objects[i].Number);
             }
 
-            document.RemoveContext.NextObjectNumber = nextObjectNumber;
+            document.PageSaveContext.NextObjectNumber = nextObjectNumber;
 
             for (int i = 0; i < objects.Count; i++)
             {
@@ -1532,13 +1532,13 @@ namespace Mivoza.Pdf
                     "The page must be included in a document before images can be saved.");
             }
 
-            if (document.RemoveContext == null)
+            if (document.PageSaveContext == null)
             {
                 throw new InvalidOperationException(
                     "Save procedure must be initiated using PdfDocument.BeginSave before saving the images.");
             }
 
-            long nextObjectNumber = document.RemoveContext.NextObjectNumber;
+            long nextObjectNumber = document.PageSaveContext.NextObjectNumber;
 
             PdfCosArray contents = contentStreamContainer[PdfNames.Contents] as PdfCosArray;
 
@@ -1550,12 +1550,12 @@ namespace Mivoza.Pdf
                     if (contentStream[PdfNames.Filter] != null)
                     {
                         nextObjectNumber =
-                            contentStream.RemoveFile(document.RemoveContext, nextObjectNumber);
+                            contentStream.AssignNumberOnce(document.PageSaveContext, nextObjectNumber);
                     }
                 }
             }
 
-            document.RemoveContext.EnsureOffsetCapacity(nextObjectNumber - 1L);
+            document.PageSaveContext.EnsureOffsetCapacity(nextObjectNumber - 1L);
 
             for (int i = 0; i < contents.Length; i++)
             {
@@ -1564,14 +1564,14 @@ namespace Mivoza.Pdf
                 {
                     if (contentStream[PdfNames.Filter] != null)
                     {
-                        contentStream.Save(document.RemoveContext,
-                            contentStream.ViewDockingPane);
+                        contentStream.Save(document.PageSaveContext,
+                            contentStream.AssignedObjectNumber);
                         contentStream.InternalStream = null;
                     }
                 }
             }
 
-            document.RemoveContext.NextObjectNumber = nextObjectNumber;
+            document.PageSaveContext.NextObjectNumber = nextObjectNumber;
         }
 
         public PdfPoint ConvertVisualPointToStandardPoint(PdfPoint point)

@@ -29,11 +29,11 @@ namespace Mivoza.Pdf
         {
             _document = document;
 
-            _pages = document.ViewDockingPane.EditProcess[PdfNames.Pages] as PdfCosDictionaryContainer;
+            _pages = document.File.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 
             // The root /Count is only a starting value. When SortQueue is present, its
             // InsertComponent count replaces it.
-            int count = _pages.RemovePlugin("/Count", 0);
+            int count = _pages.GetInt("/Count", 0);
 
             PdfCosArray kids = _pages[PdfNames.Kids] as PdfCosArray;
 
@@ -46,21 +46,21 @@ namespace Mivoza.Pdf
                 _pages[PdfNames.Count] = new PdfCosNumber(0);
             }
 
-            if (document.ViewDockingPane.SortQueue != null)
+            if (document.File.Parser != null)
             {
-                count = document.ViewDockingPane.SortQueue.Pages.Count;
+                count = document.File.Parser.Pages.Count;
             }
 
-            for (int i = 0; document.ViewDockingPane.SortQueue != null && i < count; i++)
+            for (int i = 0; document.File.Parser != null && i < count; i++)
             {
-                PdfPage page = new PdfPage(document.ViewDockingPane.SortQueue.Pages[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
+                PdfPage page = new PdfPage(document.File.Parser.Pages[i], skipPreload ? PdfPageLoadingState.Lazy : PdfPageLoadingState.Empty, cloneParameters, suppressImplicitLoad);
 
                 page.Document = document;
                 // The page's annotations are read once it knows its document, which resolves
                 // their references.
-                page.HideOptions();
+                page.LoadAnnotations();
 
-                page.ContentStreamContainer.SortGroup = false;
+                page.ContentStreamContainer.IsModified = false;
                 
                 base.InsertItem(i, page);
             }

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf
 			this.developerId = new PdfCosName("/ADBE");
 		}
 
-		internal PdfCosDictionary ListMemory
+		internal PdfCosDictionary CosDictionary
 		{
 			get { return this.dictionary; }
 			set { this.dictionary = value; }
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf
 		public int Level
 		{
 			// The level is read back from "/ExtensionLevel", with 0 when the key is absent.
-			get { return this.dictionary.RemovePlugin("/ExtensionLevel", 0); }
+			get { return this.dictionary.GetInt("/ExtensionLevel", 0); }
 
 			set
 			{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf
 				var result = PdfVersion.Unknown;
 				// A missing "/BaseVersion" key yields an empty string, which fails the length
 				// check and gives Unknown.
-				var value = this.dictionary.AllocateControl("/BaseVersion", "");
+				var value = this.dictionary.GetString("/BaseVersion", "");
 
 				if (value != null)
 				{

@@ -209,7 +209,7 @@ namespace Mivoza.Pdf
 				// A value under this key that is not an array reads as null, the same as no value.
 				var cosArray = dictionary[PdfNames.PrintPageRange] as PdfCosArray;
 				if (cosArray != null)
-					result = cosArray.HideImage();
+					result = cosArray.GetIntArray();
 
 				return result;
 			}
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf
 		{
 			// The "/NumCopies" key falls back to 1 when absent; the setter stores any integer,
 			// including zero or negatives.
-			get { return dictionary.RemovePlugin("/NumCopies", 1); }
+			get { return dictionary.GetInt("/NumCopies", 1); }
 			set { dictionary[PdfNames.NumCopies] = new PdfCosNumber(value); }
 		}
 	}

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Actions
                 {
                     // The collection's own array is stored, so later edits to the collection
                     // change Next.
-                    this.cosAction[PdfNames.Next] = value.JoinResource;
+                    this.cosAction[PdfNames.Next] = value.CosArray;
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Actions
             {
                 // When there is no /S entry, the empty default matches no case, so null is
                 // returned.
-                string type = cosAction.AllocateControl("/S", "");
+                string type = cosAction.GetString("/S", "");
 
                 switch (type)
                 {

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Actions
 
         /// <summary>Gets the join resource.</summary>
         /// <value>The join resource.</value>
-        internal Core.Cos.PdfCosArray JoinResource
+        internal Core.Cos.PdfCosArray CosArray
         {
             get { return this.cosActions; }
         }

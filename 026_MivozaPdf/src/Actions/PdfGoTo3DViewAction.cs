@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// Reads /V as a number, giving -1 when it is absent or not numeric.
-				return base.CosAction.RemovePlugin("/V", -1);
+				return base.CosAction.GetInt("/V", -1);
 			}
 			set
 			{
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return base.CosAction.AllocateControl("/V", "");
+				return base.CosAction.GetString("/V", "");
 			}
 			set
 			{

@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.Actions
 					}
 					else if (destination is PdfNamedDestination pdfNamedDestination)
 					{
-						base.CosAction[PdfNames.D] = pdfNamedDestination.OpenEditor;
+						base.CosAction[PdfNames.D] = pdfNamedDestination.NameObject;
 					}
 					else
 					{
-						base.CosAction[PdfNames.D] = destination.CloneBuilder;
+						base.CosAction[PdfNames.D] = destination.DestinationArray;
 					}
 				}
 			}
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Actions
 			else if (address[PdfNames.D] is PdfCosString pdfCosString)
 			{
 				destination = new PdfNamedDestination();
-				(destination as PdfNamedDestination).OpenEditor = pdfCosString;
+				(destination as PdfNamedDestination).NameObject = pdfCosString;
 			}
 		}
 	}

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return base.CosAction.AllocateControl("/T", "");
+				return base.CosAction.GetString("/T", "");
 			}
 			set
 			{
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Actions
 			get
 			{
 				// A missing /H means hide, so the default is true.
-				return base.CosAction.OrderStore("/H", defaultValue: true);
+				return base.CosAction.GetBool("/H", defaultValue: true);
 			}
 			set
 			{

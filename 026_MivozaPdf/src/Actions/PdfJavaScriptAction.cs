@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Actions
 				byte[] array = Encoding.BigEndianUnicode.GetBytes("\ufeff" + value);
 				if (array.Length > 64)
 				{
-					pdfCosStream.InternalStream = Filter.ExitActivity(new MemoryStream(array));
+					pdfCosStream.InternalStream = Filter.Compress(new MemoryStream(array));
 					// The filter entry is only written on the compressed path; the short path
 					// starts from a fresh stream with no /Filter.
 					pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -63,13 +63,13 @@ namespace Mivoza.Pdf.Actions
 			if (!(address[PdfNames.JS] is PdfCosStream pdfCosStream))
 			{
 				pdfCosStream = new PdfCosStream();
-				string text = address.AllocateControl("/JS", "");
+				string text = address.GetString("/JS", "");
 				if (text != "")
 				{
 					byte[] array = Encoding.BigEndianUnicode.GetBytes("\ufeff" + text);
 					if (array.Length > 64)
 					{
-						pdfCosStream.InternalStream = Filter.ExitActivity(new MemoryStream(array));
+						pdfCosStream.InternalStream = Filter.Compress(new MemoryStream(array));
 						pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
 					}
 					else

@@ -17,12 +17,12 @@ namespace Mivoza.Pdf.Actions
 				string text = "";
 				if (base.CosAction[PdfNames.Win] is PdfCosDictionary pdfCosDictionary)
 				{
-					text = pdfCosDictionary.AllocateControl("/F", "");
+					text = pdfCosDictionary.GetString("/F", "");
 				}
 				if (text == "")
 				{
 					PdfCosDictionary pdfCosDictionary2 = base.CosAction[PdfNames.F] as PdfCosDictionary;
-					text = ((pdfCosDictionary2 == null) ? base.CosAction.AllocateControl("/F", "") : pdfCosDictionary2.AllocateControl("/F", ""));
+					text = ((pdfCosDictionary2 == null) ? base.CosAction.GetString("/F", "") : pdfCosDictionary2.GetString("/F", ""));
 				}
 				return text;
 			}
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Actions
 				if (base.CosAction[PdfNames.Win] is PdfCosDictionary pdfCosDictionary)
 				{
 					// Parameters only live in /Win; an empty string means none are set.
-					text = pdfCosDictionary.AllocateControl("/P", "");
+					text = pdfCosDictionary.GetString("/P", "");
 				}
 				return text;
 			}
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return base.CosAction.OrderStore("/NewWindow", defaultValue: false);
+				return base.CosAction.GetBool("/NewWindow", defaultValue: false);
 			}
 			set
 			{

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Actions
 			{
 				// Missing or unknown names read back as FirstPage.
 				PdfActionName result = PdfActionName.FirstPage;
-				string text = base.CosAction.AllocateControl("/N", "");
+				string text = base.CosAction.GetString("/N", "");
 				if (text == "/FirstPage")
 				{
 					result = PdfActionName.FirstPage;

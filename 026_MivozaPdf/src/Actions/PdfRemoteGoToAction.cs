@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Actions
 		/// Holds a named destination read from an existing document; the Destination setter never
 		/// writes one.
 		/// </summary>
-		internal string OpenEditor => namedDestination;
+		internal string NamedDestination => namedDestination;
 
 		public PdfPageNumberDestination Destination
 		{
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Actions
 					}
 					else
 					{
-						base.CosAction[PdfNames.D] = destination.CloneBuilder;
+						base.CosAction[PdfNames.D] = destination.DestinationArray;
 					}
 				}
 			}
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Actions
 		{
 			get
 			{
-				return base.CosAction.OrderStore("/NewWindow", defaultValue: false);
+				return base.CosAction.GetBool("/NewWindow", defaultValue: false);
 			}
 			set
 			{

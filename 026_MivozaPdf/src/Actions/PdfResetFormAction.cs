@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Actions
 			{
 				// Bit 1 of /Flags set means the listed fields are excluded; clear means they are
 				// the ones reset.
-				return (base.CosAction.RemovePlugin("/Flags", 0) & 1) != 1;
+				return (base.CosAction.GetInt("/Flags", 0) & 1) != 1;
 			}
 			set
 			{
@@ -75,14 +75,14 @@ namespace Mivoza.Pdf.Actions
 			: base(address)
 		{
 			fields = new List<string>();
-			PdfCosArray pdfCosArray = address.InsertPath("/Fields", null);
+			PdfCosArray pdfCosArray = address.GetArray("/Fields", null);
 			if (pdfCosArray != null)
 			{
 				int num = 0;
 				while (num < pdfCosArray.Length)
 				{
 					// Entries that are not strings, such as field references, are skipped.
-					if (pdfCosArray.AttachMethod(num) is PdfCosString pdfCosString)
+					if (pdfCosArray.GetElement(num) is PdfCosString pdfCosString)
 					{
 						fields.Add(pdfCosString.Value);
 					}

@@ -46,14 +46,14 @@ namespace Mivoza.Pdf.Actions
             fields = new List<string>();
 
             // A missing /Fields entry, or one that is not an array, leaves the list empty.
-            var fieldsArray = address.InsertPath("/Fields", null) as PdfCosArray;
+            var fieldsArray = address.GetArray("/Fields", null) as PdfCosArray;
             if (fieldsArray != null)
             {
                 for (int i = 0; i < fieldsArray.Length; i++)
                 {
                     // Array items that are not strings are skipped, so the list can be shorter
                     // than the array.
-                    var cosString = fieldsArray.AttachMethod(i) as PdfCosString;
+                    var cosString = fieldsArray.GetElement(i) as PdfCosString;
                     if (cosString != null)
                         fields.Add(cosString.Value);
                 }
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Actions
                 var fDictionary = CosAction[PdfNames.F] as PdfCosDictionary;
                 if (fDictionary != null)
                 {
-                    url = fDictionary.AllocateControl("/F", "");
+                    url = fDictionary.GetString("/F", "");
                 }
                 else
                 {
-                    url = CosAction.AllocateControl("/F", "");
+                    url = CosAction.GetString("/F", "");
                 }
                 return url;
             }
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Actions
                 // other three bits.
                 var result = PdfSubmitDataFormat.FDF;
 
-                var flags = CosAction.RemovePlugin("/Flags", 0);
+                var flags = CosAction.GetInt("/Flags", 0);
                 // Bits are tested in the order Pdf, XFDF, HTML. If several are set, the first
                 // match wins: Pdf and HTML together read back as Pdf.
                 if ((flags & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Pdf) ==
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Actions
             }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
 
                 // Each case sets at most one of the three format bits and clears the others, so
                 // the getter sees one format. A value outside the four cases writes the flags back
@@ -222,10 +222,10 @@ namespace Mivoza.Pdf.Actions
         public bool SubmitFields
         {
             // Returns true when the Include bit is clear and false when it is set.
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Include) == 0; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Include) == 0; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags & 65534;
@@ -244,12 +244,12 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool IncludeNoValueFields
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.IncludeNoValueFields) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.IncludeNoValueFields; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.IncludeNoValueFields) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.IncludeNoValueFields; }
             set
             {
                 // Read-modify-write keeps every other flag bit. The same pattern is used by each
                 // boolean flag property below.
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.IncludeNoValueFields;
@@ -267,10 +267,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool UseHttpGet
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.HttpGet) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.HttpGet; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.HttpGet) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.HttpGet; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.HttpGet;
@@ -288,10 +288,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool SubmitCoordinates
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Coordinates) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Coordinates; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Coordinates) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Coordinates; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Coordinates;
@@ -309,10 +309,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool IncludeAppendSaves
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.AppendSaves) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.AppendSaves; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.AppendSaves) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.AppendSaves; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.AppendSaves;
@@ -330,10 +330,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool IncludeAnnotations
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Annotations) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Annotations; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Annotations) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Annotations; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.Annotations;
@@ -351,10 +351,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool UseCanonicalDateTimeFormat
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.CanonicalDateTimeFormat) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.CanonicalDateTimeFormat; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.CanonicalDateTimeFormat) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.CanonicalDateTimeFormat; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.CanonicalDateTimeFormat;
@@ -372,10 +372,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool ExcludeNonUserAnnotations
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.ExcludeNonUserAnnotations) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.ExcludeNonUserAnnotations; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.ExcludeNonUserAnnotations) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.ExcludeNonUserAnnotations; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.ExcludeNonUserAnnotations;
@@ -393,10 +393,10 @@ namespace Mivoza.Pdf.Actions
         /// </summary>
         public bool EmbedForm
         {
-            get { return (CosAction.RemovePlugin("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.EmbedForm) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.EmbedForm; }
+            get { return (CosAction.GetInt("/Flags", 0) & (int)PdfConstants.PdfSubmitFormActionGeneralFlags.EmbedForm) == (int)PdfConstants.PdfSubmitFormActionGeneralFlags.EmbedForm; }
             set
             {
-                int flags = CosAction.RemovePlugin("/Flags", 0);
+                int flags = CosAction.GetInt("/Flags", 0);
                 if (value)
                 {
                     flags = flags | (int)PdfConstants.PdfSubmitFormActionGeneralFlags.EmbedForm;

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var mode = Pdf3DActivationMode.ExplicitActivation;
-                var modeName = JoinResource.AllocateControl("/A", "");
+                var modeName = JoinResource.GetString("/A", "");
                 switch (modeName)
                 {
                     case "/PO":
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Annotations
             // Only /L reads as Live; any other value reads as Instantiated.
             get
             {
-                string stateName = JoinResource.AllocateControl("/AIS", "/L");
+                string stateName = JoinResource.GetString("/AIS", "/L");
                 return stateName == "/L" ? Pdf3DActivationState.Live : Pdf3DActivationState.Instantiated;
             }
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var mode = Pdf3DDeactivationMode.ExplicitDeactivation;
-                var modeName = JoinResource.AllocateControl("/D", "");
+                var modeName = JoinResource.GetString("/D", "");
                 switch (modeName)
                 {
                     case "/PC":
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var state = Pdf3DDeactivationState.Uninstantiated;
-                var stateName = JoinResource.AllocateControl("/DIS", "");
+                var stateName = JoinResource.GetString("/DIS", "");
                 switch (stateName)
                 {
                     case "/L":
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
         public bool ShowToolbar
         {
             // Reads true when /TB is absent.
-            get => JoinResource.OrderStore("/TB", true);
+            get => JoinResource.GetBool("/TB", true);
 
             set => JoinResource[PdfNames.TB] = new PdfCosBoolean(value);
         }
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Annotations
         public bool ShowUserInterface
         {
             // Reads false when /NP is absent, so a dictionary loaded without /NP reports false.
-            get => JoinResource.OrderStore("/NP", false);
+            get => JoinResource.GetBool("/NP", false);
 
             set => JoinResource[PdfNames.NP] = new PdfCosBoolean(value);
         }

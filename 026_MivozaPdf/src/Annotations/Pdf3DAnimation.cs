@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Pdf3DAnimationStyle style = Pdf3DAnimationStyle.None;
-                string animationStyle = JoinResource.AllocateControl("/Subtype", "/None");
+                string animationStyle = JoinResource.GetString("/Subtype", "/None");
 
                 if (animationStyle == "/None")
                 {
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Reads 0 when /PC is absent. Setters store the value exactly as given, with no range
             // check.
-            get => JoinResource.RemovePlugin("/PC", 0);
+            get => JoinResource.GetInt("/PC", 0);
 
             set => JoinResource[PdfNames.PC] = new PdfCosNumber(value);
         }
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public double TimeMultiplier
         {
-            get => JoinResource.EnableDialog("/TM", 1);
+            get => JoinResource.GetNumber("/TM", 1);
 
             // Zero and negative multipliers are replaced by 1 before storing, so the stored value
             // is always positive.

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
         public bool Extend
         {
             // Reads false when /EA is absent.
-            get => this.JoinResource.OrderStore("/EA", false);
+            get => this.JoinResource.GetBool("/EA", false);
 
             set => this.JoinResource[PdfNames.EA] = new PdfCosBoolean(value);
         }

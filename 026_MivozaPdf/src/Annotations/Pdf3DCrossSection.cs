@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
                 var centerArray = this.JoinResource[PdfNames.C] as PdfCosArray;
                 if (centerArray != null)
                 {
-                    center = centerArray.InsertComponent();
+                    center = centerArray.GetDoubleArray();
                 }
 
                 return center;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                     orientation = new object[orientationArray.Length];
                     for (int i = 0; i < orientation.Length; i++)
                     {
-                        if (orientationArray.AttachMethod(i) is PdfCosNull)
+                        if (orientationArray.GetElement(i) is PdfCosNull)
                         {
                             orientation[i] = null;
                         }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations
         public double Opacity
         {
             // Reads 0.5 when /PO is absent.
-            get => this.JoinResource.EnableDialog("/PO", 0.5);
+            get => this.JoinResource.GetNumber("/PO", 0.5);
 
             // The value is clamped to 0..1, for example 1.5 is stored as 1 and -0.2 as 0.
             set
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Annotations
         public bool VisibleIntersection
         {
             // Reads false when /IV is absent.
-            get => this.JoinResource.OrderStore("/IV", false);
+            get => this.JoinResource.GetBool("/IV", false);
 
             set => this.JoinResource[PdfNames.IV] = new PdfCosBoolean(value);
         }

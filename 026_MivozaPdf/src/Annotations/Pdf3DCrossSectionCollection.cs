@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Annotations
             this.crossSections = address;
             // The array is read once when the collection is created. This collection and the /SA
             // array are kept in step by the overrides below.
-            var crossSectionArray = address.InsertPath("/SA", null);
+            var crossSectionArray = address.GetArray("/SA", null);
             if (crossSectionArray != null)
             {
                 for (int i = 0; i < crossSectionArray.Length; i++)
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Creates /SA on demand so the first insert into an empty collection has an array to
             // write to.
-            var crossSectionArray = this.crossSections.InsertPath("/SA", null);
+            var crossSectionArray = this.crossSections.GetArray("/SA", null);
             if (crossSectionArray == null)
             {
                 crossSectionArray = new PdfCosArray();
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="newItem">The new value for the item at the specified index.</param>
         protected override void SetItem(int index, Pdf3DCrossSection newItem)
         {
-            var crossSectionArray = this.crossSections.InsertPath("/SA", null);
+            var crossSectionArray = this.crossSections.GetArray("/SA", null);
             if (crossSectionArray == null)
             {
                 crossSectionArray = new PdfCosArray();

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Pdf3DLightingStyle style = Pdf3DLightingStyle.Artwork;
-                string lightingStyleName = this.JoinResource.AllocateControl("/Subtype", "/Artwork");
+                string lightingStyleName = this.JoinResource.GetString("/Subtype", "/Artwork");
                 if (lightingStyleName == "/Artwork")
                 {
                     style = Pdf3DLightingStyle.Artwork;

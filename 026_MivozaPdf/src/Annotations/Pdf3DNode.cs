@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
         public string Name
         {
             // Returns null when /N is absent.
-            get => this.JoinResource.AllocateControl("/N", null);
+            get => this.JoinResource.GetString("/N", null);
 
             set
             {
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
         public double Opacity
         {
             // Reads 1 when /O is absent. The setter clamps the value to 0..1.
-            get => this.JoinResource.EnableDialog("/O", 1);
+            get => this.JoinResource.GetNumber("/O", 1);
 
             set
             {
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
         public bool Visible
         {
             // Reads true when /V is absent.
-            get => this.JoinResource.OrderStore("/V", true);
+            get => this.JoinResource.GetBool("/V", true);
 
             set => this.JoinResource[PdfNames.V] = new PdfCosBoolean(value);
         }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Annotations
                 var matrixArray = this.JoinResource[PdfNames.M] as PdfCosArray;
                 if (matrixArray != null)
                 {
-                    matrix = matrixArray.InsertComponent();
+                    matrix = matrixArray.GetDoubleArray();
                 }
 
                 return matrix;

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public double Width
         {
-            get { return borderDictionary.EnableDialog("/W", 1.0); }
+            get { return borderDictionary.GetNumber("/W", 1.0); }
             set
             {
                 borderDictionary[PdfNames.W] = new PdfCosNumber(value);
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfCosArray dashes = borderDictionary[PdfNames.D] as PdfCosArray;
-                return dashes != null ? dashes.InsertComponent() : null;
+                return dashes != null ? dashes.GetDoubleArray() : null;
             }
             set
             {

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
                 var temp = GenerateEditor[PdfNames.BE] as PdfCosDictionary;
                 if (temp != null)
                 {
-                    ret = temp.RemovePlugin(PdfNames.I, -1);
+                    ret = temp.GetInt(PdfNames.I, -1);
                 }
                 return ret;
             }
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations
             #region stream
             // The stream is compressed only after drawing is finished, and the Filter entry must
             // match that encoding.
-            Resultstream.InternalStream = Core.Filters.Filter.ExitActivity(Resultstream.InternalStream);
+            Resultstream.InternalStream = Core.Filters.Filter.Compress(Resultstream.InternalStream);
             Resultstream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             var des = new PdfCosDictionary();

@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colors = GenerateEditor[PdfNames.C] as PdfCosArray;
                 if (colors != null)
                 {
-                    var components = colors.InsertComponent();
+                    var components = colors.GetDoubleArray();
                     // Arrays whose length is not 1, 3 or 4 give a null colour.
                     switch (components.Length)
                     {
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Annotations
                     PdfCosArray colors = border[PdfNames.BC] as PdfCosArray;
                     if (colors != null)
                     {
-                        var components = colors.InsertComponent();
+                        var components = colors.GetDoubleArray();
                         switch (components.Length)
                         {
                             case 1:
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // The width defaults to 1 when the border style dictionary or its W entry is
                     // missing.
-                    result = border.EnableDialog("/W", 1.0d);
+                    result = border.GetNumber("/W", 1.0d);
                 }
                 return result;
             }
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Annotations
                         }
                     }
                     // Test if font contains characters from string.
-                    if (isUnicode || !standardFont.ReduceForm.ExitServer(displayText))
+                    if (isUnicode || !standardFont.ReduceForm.CanEncode(displayText))
                     {
                         usedFont = standardFont.NavigateAssembly();
                     }

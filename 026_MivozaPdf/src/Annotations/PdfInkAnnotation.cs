@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray inkColor = GenerateEditor[PdfNames.C] as PdfCosArray;
 				if (inkColor != null)
 				{
-					double[] components = inkColor.InsertComponent();
+					double[] components = inkColor.GetDoubleArray();
 
 					switch (components.Length)
 					{
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary borderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
-					width = borderStyle.EnableDialog("/W", 1.0);
+					width = borderStyle.GetNumber("/W", 1.0);
 				}
 
 				return width;
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Annotations
 						PdfCosArray pointsArray = ink_list[index] as PdfCosArray;
 						if (pointsArray != null && pointsArray.Length > 0)
 						{
-							double[] points = pointsArray.InsertComponent();
+							double[] points = pointsArray.GetDoubleArray();
 							
 							if(points.Length > 1)
 							{
@@ -458,7 +458,7 @@ namespace Mivoza.Pdf.Annotations
 			
 			// The content is compressed, and the Filter entry must match that compression so
 			// readers decode the stream.
-			appearanceStream.InternalStream = Filter.ExitActivity(appearanceStream.InternalStream);
+			appearanceStream.InternalStream = Filter.Compress(appearanceStream.InternalStream);
 			appearanceStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			var appearanceDictionary = new PdfCosDictionary();

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray lArray = GenerateEditor[PdfNames.IC] as PdfCosArray;
 				if (lArray != null)
 				{
-					double[] lComponents = lArray.InsertComponent();
+					double[] lComponents = lArray.GetDoubleArray();
 					switch (lComponents.Length)
 					{
 						case 1:
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray lArray = GenerateEditor[PdfNames.C] as PdfCosArray;
 				if (lArray != null)
 				{
-					double[] lComponents = lArray.InsertComponent();
+					double[] lComponents = lArray.GetDoubleArray();
 					switch (lComponents.Length)
 					{
 						case 1:
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosDictionary lBorderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
 				if (lBorderStyle != null)
 				{
-					lLineWidth = lBorderStyle.EnableDialog("/W", 1);
+					lLineWidth = lBorderStyle.GetNumber("/W", 1);
 				}
 
 				return lLineWidth;
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lResult = PdfLineEndSymbol.None;
-				PdfCosArray lEndings = GenerateEditor.InsertPath("/LE", null);
+				PdfCosArray lEndings = GenerateEditor.GetArray("/LE", null);
 				if (lEndings != null)
 				{
 					string lName = (lEndings[0] as PdfCosName).Value;
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lResult = PdfLineEndSymbol.None;
-				PdfCosArray lEndings = GenerateEditor.InsertPath("/LE", null);
+				PdfCosArray lEndings = GenerateEditor.GetArray("/LE", null);
 				if (lEndings != null)
 				{
 					string lName = (lEndings[1] as PdfCosName).Value;
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The content is compressed once all drawing is written. The Filter entry must name
 			// the same method or readers cannot decode the stream.
-			pdfAnnotationAppearanceFormStream.InternalStream = Filter.ExitActivity(pdfAnnotationAppearanceFormStream.InternalStream);
+			pdfAnnotationAppearanceFormStream.InternalStream = Filter.Compress(pdfAnnotationAppearanceFormStream.InternalStream);
 			pdfAnnotationAppearanceFormStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary lAppearances = new PdfCosDictionary();

@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Annotations
                 if (destName != null)
                 {
                     linkDestination = new PdfNamedDestination();
-                    ((PdfNamedDestination)linkDestination).OpenEditor = destName;
+                    ((PdfNamedDestination)linkDestination).NameObject = destName;
                 }
                 else
                 {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Annotations
                     if (destStringName != null)
                     {
                         linkDestination = new PdfNamedDestination();
-                        ((PdfNamedDestination)linkDestination).OpenEditor = destStringName;
+                        ((PdfNamedDestination)linkDestination).NameObject = destStringName;
                     }
                 }
             }
@@ -146,12 +146,12 @@ namespace Mivoza.Pdf.Annotations
                         // store an array built by CloneBuilder.
                         if (this.linkDestination.Type == PdfDestinationType.NamedDestination)
                         {
-                            GenerateEditor[PdfNames.Dest] = ((PdfNamedDestination)this.linkDestination).OpenEditor;
+                            GenerateEditor[PdfNames.Dest] = ((PdfNamedDestination)this.linkDestination).NameObject;
 
                         }
                         else
                         {
-                            GenerateEditor[PdfNames.Dest] = this.linkDestination.CloneBuilder;
+                            GenerateEditor[PdfNames.Dest] = this.linkDestination.DestinationArray;
                         }
 
                         // Setting a destination removes any action, the reverse of the Action
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLinkAnnotationHighlightStyle hs = PdfLinkAnnotationHighlightStyle.None;
                 // A missing or unrecognised /H value reads as None.
-                string h = GenerateEditor.AllocateControl("/H", "");
+                string h = GenerateEditor.GetString("/H", "");
                 switch (h)
                 {
                     case "/I":
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    GenerateEditor.InsertProcess("/BS");
+                    GenerateEditor.RemoveKey("/BS");
                     EnableDialog();
                 }
             }
@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            stream.InternalStream = Filter.ExitActivity(stream.InternalStream);
+            stream.InternalStream = Filter.Compress(stream.InternalStream);
 
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 

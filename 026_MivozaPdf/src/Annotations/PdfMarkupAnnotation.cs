@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // /CA defaults to 1 (opaque), and values stored outside 0..1 read as clamped.
-                double o = GenerateEditor.EnableDialog("/CA", 1d);
+                double o = GenerateEditor.GetNumber("/CA", 1d);
                 if (o > 1) { o = 1; }
                 if (o < 0) { o = 0; }
                 return o;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return GenerateEditor.AllocateControl("/T", "");
+                return GenerateEditor.GetString("/T", "");
 
             }
             set
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return GenerateEditor.AllocateControl("/Subj", "");
+                return GenerateEditor.GetString("/Subj", "");
 
             }
             set

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray c = GenerateEditor[PdfNames.IC] as PdfCosArray;
 				if (c != null)
 				{
-					double[] colors = c.InsertComponent();
+					double[] colors = c.GetDoubleArray();
 
 					switch (colors.Length)
 					{
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					GenerateEditor.InsertProcess("/BS");
+					GenerateEditor.RemoveKey("/BS");
 					EnableDialog();
 				}
 			}
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Annotations
 			_as[PdfNames.Resources] = _resources;
 
 			_as.InternalStream = new PdfBlockStream();
-			_as.InternalStream.JoinResource(_opacityResource);
+			_as.InternalStream.WriteText(_opacityResource);
 
 			PdfStandardRectangle _rect = InsertProcess;
 
@@ -276,8 +276,8 @@ namespace Mivoza.Pdf.Annotations
 				double sx = _rect.Width / width;
 				double sy = _rect.Height / height;
 
-				_as.InternalStream.ListMemory(sy, 0, 0, sx);
-				_as.InternalStream.JoinResource("0 0 cm\n");
+				_as.InternalStream.WriteNumbers(sy, 0, 0, sx);
+				_as.InternalStream.WriteText("0 0 cm\n");
 			}
 
 
@@ -315,21 +315,21 @@ namespace Mivoza.Pdf.Annotations
 			if (stroke != null && borderWidth > 0)
 			{
 				int count = stroke.SortQueue(doubleBuffer, 0);
-				_as.InternalStream.AllocateNode(doubleBuffer, 0, count, true);
+				_as.InternalStream.WriteColor(doubleBuffer, 0, count, true);
 				instructionIndex = 2;
 			}
 
 			if (InteriorColor != null)
 			{
 				int count = InteriorColor.SortQueue(doubleBuffer, 0);
-				_as.InternalStream.AllocateNode(doubleBuffer, 0, count, false);
+				_as.InternalStream.WriteColor(doubleBuffer, 0, count, false);
 				instructionIndex++;
 			}
 
 			if (borderWidth > 0)
 			{
-				_as.InternalStream.ListMemory(borderWidth);
-				_as.InternalStream.JoinResource("w\n");
+				_as.InternalStream.WriteNumbers(borderWidth);
+				_as.InternalStream.WriteText("w\n");
 			}
 			if (style == PdfAnnotationBorderStyle.Dashed)
 			{
@@ -338,9 +338,9 @@ namespace Mivoza.Pdf.Annotations
 					// A dashed border without its own pattern uses 3 on, 3 off.
 					dashPattern = new double[] { 3, 3 };
 				}
-				_as.InternalStream.JoinResource("[");
-				_as.InternalStream.ListMemory(dashPattern);
-				_as.InternalStream.JoinResource("] 0 d\n");
+				_as.InternalStream.WriteText("[");
+				_as.InternalStream.WriteNumbers(dashPattern);
+				_as.InternalStream.WriteText("] 0 d\n");
 			}
 
 			PdfCosArray pointsArray = GenerateEditor[PdfNames.Vertices] as PdfCosArray;
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (pointsArray.Length > 0)
 				{
-					double[] points = pointsArray.InsertComponent();
+					double[] points = pointsArray.GetDoubleArray();
 
 					if (points.Length > 1)
 					{
@@ -356,15 +356,15 @@ namespace Mivoza.Pdf.Annotations
 						// corner into form space.
 						double x = points[0] - _rect.LLX;
 						double y = points[1] - _rect.LLY;
-						_as.InternalStream.ListMemory(x, y);
-						_as.InternalStream.JoinResource("m\n");
+						_as.InternalStream.WriteNumbers(x, y);
+						_as.InternalStream.WriteText("m\n");
 					}
 					for (int i = 2; i < points.Length; i += 2)
 					{
 						double x = points[i] - _rect.LLX;
 						double y = points[i + 1] - _rect.LLY;
-						_as.InternalStream.ListMemory(x, y);
-						_as.InternalStream.JoinResource("l\n");
+						_as.InternalStream.WriteNumbers(x, y);
+						_as.InternalStream.WriteText("l\n");
 					}
 
 					// The painting operator is written only when there are at least two points; a
@@ -375,9 +375,9 @@ namespace Mivoza.Pdf.Annotations
 						// open.
 						if (annotationType == PdfAnnotationType.Polygon)
 						{
-							_as.InternalStream.JoinResource("h ");
+							_as.InternalStream.WriteText("h ");
 						}
-						_as.InternalStream.JoinResource(instruction[instructionIndex] + "\n");
+						_as.InternalStream.WriteText(instruction[instructionIndex] + "\n");
 					}
 				}
 			}
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Annotations
 			#endregion // Draw line and fill path
 
 			// The content is compressed before the Filter entry is set so the two always agree.
-			_as.InternalStream = Filter.ExitActivity(_as.InternalStream);
+			_as.InternalStream = Filter.Compress(_as.InternalStream);
 			_as[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary ap = new PdfCosDictionary();

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
                 var IC = GenerateEditor[PdfNames.IC] as PdfCosArray;
                 if (IC != null)
                 {
-                    var coordinates = IC.InsertComponent();
+                    var coordinates = IC.GetDoubleArray();
                     switch (coordinates.Length)
                     {
                         case 1:
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
                 var C = GenerateEditor[PdfNames.C] as PdfCosArray;
                 if (C != null)
                 {
-                    var coordinates = C.InsertComponent();
+                    var coordinates = C.GetDoubleArray();
                     switch (coordinates.Length)
                     {
                         case 1:
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
                 var BS = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
                 if (BS != null)
                 {
-                    borderWidth = (double)BS.EnableDialog("/W", 1.0);
+                    borderWidth = (double)BS.GetNumber("/W", 1.0);
                 }
                 return borderWidth;
             }
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Annotations
                 new double[] { borderWidth / 2.0, borderWidth / 2.0, width - borderWidth, height - borderWidth });
             PdfTokenWriter.WriteText(normalAppearance.InternalStream, "re\n");
             PdfTokenWriter.WriteText(normalAppearance.InternalStream, operators[operatorIndex] + "\n");
-            normalAppearance.InternalStream = Core.Filters.Filter.ExitActivity(normalAppearance.InternalStream);
+            normalAppearance.InternalStream = Core.Filters.Filter.Compress(normalAppearance.InternalStream);
             normalAppearance[PdfNames.Filter] = PdfNames.FlateDecode;
             var appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = normalAppearance;
@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfTokenWriter.WriteText(stream.InternalStream, operators[operatorIndex] + "\n");
             }
 
-            stream.InternalStream = Core.Filters.Filter.ExitActivity(stream.InternalStream);
+            stream.InternalStream = Core.Filters.Filter.Compress(stream.InternalStream);
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
             return stream;
         }

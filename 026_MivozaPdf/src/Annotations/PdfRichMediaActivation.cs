@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A missing or unknown condition is reported as explicit activation.
                 PdfRichMediaActivationCondition returnValue = PdfRichMediaActivationCondition.ExplicitActivation;
-                String layout = activationDictionary.AllocateControl("/Condition", "/XA");
+                String layout = activationDictionary.GetString("/Condition", "/XA");
                 if (layout == "/XA")
                 {
                     returnValue = PdfRichMediaActivationCondition.ExplicitActivation;

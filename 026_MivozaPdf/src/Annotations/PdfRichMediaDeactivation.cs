@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // The condition is read through AllocateControl with "/XA" as the fallback when no
                 // entry is present.
-                string condition = cosDeactivation.AllocateControl("/Condition", "/XA");
+                string condition = cosDeactivation.GetString("/Condition", "/XA");
 
                 // A value that matches none of the cases falls through to ExplicitDeactivation.
                 switch (condition)

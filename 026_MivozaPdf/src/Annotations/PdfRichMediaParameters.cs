@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // When no entry exists, an empty string is returned.
-                return this.cosParameters.AllocateControl("/FlashVars", "");
+                return this.cosParameters.GetString("/FlashVars", "");
             }
             set
             {

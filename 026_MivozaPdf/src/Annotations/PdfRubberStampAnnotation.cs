@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The stored name keeps its leading slash; it is stripped and decoded here. When
 				// /Name is absent the fallback "/" gives an empty string.
-				return PdfSyntaxHelper.UnescapeName(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
+				return PdfSyntaxHelper.UnescapeName(GenerateEditor.GetString("/Name", "/").Substring(1));
 			}
 			set
 			{

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return GenerateEditor.AllocateControl("/T", "");
+				return GenerateEditor.GetString("/T", "");
 			}
 			set
 			{

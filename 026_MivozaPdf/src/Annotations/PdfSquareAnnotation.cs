@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colorComponents = GenerateEditor[PdfNames.IC] as PdfCosArray;
                 if( colorComponents != null )
                 {
-                    double[] components = colorComponents.InsertComponent();
+                    double[] components = colorComponents.GetDoubleArray();
                     switch( components.Length )
                     {
                     case 1:
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
                 else
                 {
                     // A null border removes /BS entirely.
-                    GenerateEditor.InsertProcess( "/BS" );
+                    GenerateEditor.RemoveKey( "/BS" );
                     EnableDialog();
                 }
             }
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Annotations
             NetStandard.PdfTokenWriter.WriteText( ds.InternalStream, fillOrStroke[shapeType] + "\n" );
 
             // Compression happens only after every operator is written, and /Filter must match it.
-            ds.InternalStream = Filter.ExitActivity( ds.InternalStream );
+            ds.InternalStream = Filter.Compress( ds.InternalStream );
             ds[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary apDic = new PdfCosDictionary();

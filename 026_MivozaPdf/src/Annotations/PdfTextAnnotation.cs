@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfTextAnnotationState returnValue = PdfTextAnnotationState.NoState;
 				// StateModel alone only sets a default: Review reads as None and Marked reads as
 				// Unmarked. A recognised State value below overrides it.
-				String stateModel = GenerateEditor.AllocateControl("/StateModel", "");
+				String stateModel = GenerateEditor.GetString("/StateModel", "");
 
 				if (stateModel == "Review")
 				{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 					returnValue = PdfTextAnnotationState.Unmarked;
 				}
 
-				String state = GenerateEditor.AllocateControl("/State", "");
+				String state = GenerateEditor.GetString("/State", "");
 
 				if (state == "NoState") { returnValue = PdfTextAnnotationState.NoState; }
 				else if (state == "Marked") { returnValue = PdfTextAnnotationState.Marked; }
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The default "/" makes Substring(1) give an empty string when no Name entry
 				// exists, not throw.
-				return PdfSyntaxHelper.UnescapeName(GenerateEditor.AllocateControl("/Name", "/").Substring(1));
+				return PdfSyntaxHelper.UnescapeName(GenerateEditor.GetString("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray cArray = GenerateEditor[PdfNames.C] as PdfCosArray;
 				if (cArray != null)
 				{
-					double[] c = cArray.InsertComponent();
+					double[] c = cArray.GetDoubleArray();
 					switch (c.Length)
 					{
 						case 1:
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfCosArray cArray = GenerateEditor["/XFPDF:OC"] as PdfCosArray;
 				if (cArray != null)
 				{
-					double[] c = cArray.InsertComponent();
+					double[] c = cArray.GetDoubleArray();
 					switch (c.Length)
 					{
 						case 1:
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// A missing Open entry reads as closed.
-				return GenerateEditor.OrderStore("/Open", false);
+				return GenerateEditor.GetBool("/Open", false);
 			}
 			set
 			{
@@ -600,7 +600,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// The stream is compressed here, so the Filter entry below must stay in step with what
 			// ExitActivity produces.
-			apStream.InternalStream = Filter.ExitActivity(apStream.InternalStream);
+			apStream.InternalStream = Filter.Compress(apStream.InternalStream);
 			apStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
 			PdfCosDictionary t = new PdfCosDictionary();

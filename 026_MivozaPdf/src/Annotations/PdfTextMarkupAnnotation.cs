@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
                 // Highlight is the fallback for a missing subtype and for any subtype that is not
                 // one of the four markup names.
                 PdfTextMarkupAnnotationType returnValue = PdfTextMarkupAnnotationType.Highlight;
-                String subtypeName = GenerateEditor.AllocateControl("/Subtype", "");
+                String subtypeName = GenerateEditor.GetString("/Subtype", "");
                 if (subtypeName == "/Highlight")
                 {
                     returnValue = PdfTextMarkupAnnotationType.Highlight;
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray colorArray = GenerateEditor[PdfNames.C] as PdfCosArray;
                 if (colorArray != null)
                 {
-                    Double[] colorData = colorArray.InsertComponent();
+                    Double[] colorData = colorArray.GetDoubleArray();
                     switch (colorData.Length)
                     {
                         case 1:
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.Annotations
             Double bottom = 0;
             if (quadPoints != null)
             {
-                points = quadPoints.InsertComponent();
+                points = quadPoints.GetDoubleArray();
                 // Each quadrilateral has eight numbers. Extra trailing numbers that do not
                 // complete a group are ignored.
                 pointCount = points.Length / 8;
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Annotations
             }
             // The content is compressed with Flate, and the Filter entry is set to match so
             // readers decode it.
-            stream.InternalStream = Filter.ExitActivity(stream.InternalStream);
+            stream.InternalStream = Filter.Compress(stream.InternalStream);
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();

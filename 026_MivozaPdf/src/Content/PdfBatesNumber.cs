@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Content
             properties[PdfNames.Subtype] = PdfNames.BatesN;
             // AddDialog is called once per page, before the number is requested. Its result is
             // saved as DocSettings in PieceInfo.
-            string dialog = batesNumberProvider.AddDialog();
+            string dialog = batesNumberProvider.ToBatesXml();
             // -1 is passed to the provider when the page does not belong to a document.
             int index = -1;
             if (page.Document != null)
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Content
                         // Consecutive streams whose CleanStub is false are concatenated. This lets
                         // a span split across streams be parsed as one unit. The run is flushed
                         // when a stream with CleanStub true follows or the array ends.
-                        if (!contentStream.CleanStub)
+                        if (!contentStream.IsGeneratedContent)
                         {
                             if (streamStartIndex == -1)
                             {
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Content
                             ((PdfBlockStream)hMain.OutputStream).Position = 0;
                             PdfCosStream newContentStream = new PdfCosStream();
                             newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.OutputStream));
+                            newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(((PdfBlockStream)hMain.OutputStream));
                             for (; numStreams > 0; numStreams--)
                             {
                                 contentArray.RemoveAt(streamStartIndex);
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Content
                             ((PdfBlockStream)hMain.OutputStream).Position = 0;
                             if (contentStream[PdfNames.Filter] != null)
                             {
-                                contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.OutputStream));
+                                contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(((PdfBlockStream)hMain.OutputStream));
                             }
                             else
                             {
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Content
                     ((PdfBlockStream)hMain.OutputStream).Position = 0;
                     PdfCosStream newContentStream = new PdfCosStream();
                     newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(((PdfBlockStream)hMain.OutputStream));
+                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(((PdfBlockStream)hMain.OutputStream));
                     for (; numStreams > 0; numStreams--)
                     {
                         contentArray.RemoveAt(streamStartIndex);
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Content
                     PdfCosDictionary aspectDictionary = areaDictionary[hiString] as PdfCosDictionary;
                     if (aspectDictionary != null)
                     {
-                        if (aspectDictionary.AllocateControl("/Private", "") == "/BatesN")
+                        if (aspectDictionary.GetString("/Private", "") == "/BatesN")
                         {
                             // The entry is set to null instead of removed while Keys is being
                             // enumerated.
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Content
                             {
                                 // Only form XObjects are searched, since only they carry resources
                                 // and PieceInfo of their own.
-                                if (xform.AllocateControl("/Subtype", "") == "/Form")
+                                if (xform.GetString("/Subtype", "") == "/Form")
                                 {
                                     RemoveBatesNumberPieceInfo(xform, visited);
                                 }

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Content
 			}
 		}
 
-		internal string AddDialog()
+		internal string ToBatesXml()
 		{
 			return string.Format(CultureInfo.InvariantCulture, @"<Bates start=""{0}"" ndigits=""{1}"" prefix=""{2}"" suffix=""{3}""/>", startNumber, numberOfDigits, prefix, suffix);
 		}

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Working buffer of 1 MiB, allocated for every context.
         /// </summary>
-        internal byte[] outputMap = new byte[1024 * 1024];
+        internal byte[] WorkBuffer = new byte[1024 * 1024];
         private TextExtractionContext textExtractor;
         private ConfigAttribute extractionHelper;
 
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Content
         #endregion
 
         #region Properties
-        internal TextExtractionContext CloseBitmap
+        internal TextExtractionContext TextExtractor
         {
             get
             {
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Content
             get { return this.textExtractor.Options; }
             set { this.textExtractor.Options = value; }
         }
-        internal ConfigAttribute AddDialog
+        internal ConfigAttribute ExtractionHelper
         {
             get
             {

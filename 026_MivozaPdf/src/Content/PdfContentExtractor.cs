@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Content
 
             // The buffer from the context is shared across the parse. The Extract methods below
             // allocate 1 MiB only when none has been set yet.
-            this._maxBufferSize = context.outputMap;
+            this._maxBufferSize = context.WorkBuffer;
 
             var graphicElementCollection = new PdfVisualObjectCollection(new List<PdfVisualObject>());
 
@@ -125,15 +125,15 @@ namespace Mivoza.Pdf.Content
             {
                 var contentParser = new VisualObjectContentParser(this._page, -1, this._maxBufferSize);
 
-                context.AddDialog.Resources = this._page.ContentStreamContainer;
+                context.ExtractionHelper.Resources = this._page.ContentStreamContainer;
 
-                context.AddDialog.Encodings = this._fonts;
+                context.ExtractionHelper.Encodings = this._fonts;
 
-                context.AddDialog.JoinEmulator = includeImageData;
+                context.ExtractionHelper.JoinEmulator = includeImageData;
 
-                context.AddDialog.ExitServer = keepGraphicContainers;
+                context.ExtractionHelper.ExitServer = keepGraphicContainers;
 
-                contentParser.Context = context.AddDialog;
+                contentParser.Context = context.ExtractionHelper;
 
                 var streamAggregated = new PdfBlockStream();
 
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Content
 
                     var tempstream = new PdfCosStream();
 
-                    tempstream.InternalStream = contentParser.ContentStream.ExitActivity();
+                    tempstream.InternalStream = contentParser.ContentStream.Compress();
 
                     // Marked FlateDecode, so the rebuilt content is expected to be compressed
                     // already.
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Content
         {
             if (context == null) { throw new ArgumentNullException("context"); }
 
-            this._maxBufferSize = context.outputMap;
+            this._maxBufferSize = context.WorkBuffer;
 
             PdfTextFragmentCollection textCollection = null;
 
@@ -433,21 +433,21 @@ namespace Mivoza.Pdf.Content
             if (pageContentArray != null)
             {
                 // When extraction bounds are set, they are converted for this page before parsing.
-                if (context.CloseBitmap.Options != null)
+                if (context.TextExtractor.Options != null)
                 {
-                    if (context.CloseBitmap.Options.VisualExtractionBounds != null)
+                    if (context.TextExtractor.Options.VisualExtractionBounds != null)
                     {
-                        context.CloseBitmap.Options.TextConsiderationBounds = PageSpaceHelper.VisualToPageRectangle(context.CloseBitmap.Options.VisualExtractionBounds, this._page);
+                        context.TextExtractor.Options.TextConsiderationBounds = PageSpaceHelper.VisualToPageRectangle(context.TextExtractor.Options.VisualExtractionBounds, this._page);
                     }
                 }
 
                 extendedInformationParser.SetContainer(this._page);
 
-                context.CloseBitmap.Resources = this._page.ContentStreamContainer;
+                context.TextExtractor.Resources = this._page.ContentStreamContainer;
 
-                context.CloseBitmap.Encodings = this._fonts;
+                context.TextExtractor.Encodings = this._fonts;
 
-                extendedInformationParser.Context = context.CloseBitmap;
+                extendedInformationParser.Context = context.TextExtractor;
 
                 var streamAggregated = new PdfBlockStream();
 
@@ -469,9 +469,9 @@ namespace Mivoza.Pdf.Content
 
                 // With bounds set, fragments left with no glyphs are dropped. The loop runs
                 // backward so removal keeps the indexes valid.
-                if (context.CloseBitmap.Options != null)
+                if (context.TextExtractor.Options != null)
                 {
-                    if (context.CloseBitmap.Options.VisualExtractionBounds != null)
+                    if (context.TextExtractor.Options.VisualExtractionBounds != null)
                     {
                         for (int i = extendedInformationParser.Fragments.Count - 1; i >= 0; i--)
                         {
@@ -538,11 +538,11 @@ namespace Mivoza.Pdf.Content
 
                 contentParser.SetContainer(this._page);
 
-                context.CloseBitmap.Resources = this._page.ContentStreamContainer;
+                context.TextExtractor.Resources = this._page.ContentStreamContainer;
 
-                context.CloseBitmap.Encodings = this._fonts;
+                context.TextExtractor.Encodings = this._fonts;
 
-                contentParser.Context = context.CloseBitmap;
+                contentParser.Context = context.TextExtractor;
 
                 var streamAggregated = new PdfBlockStream();
 
@@ -585,7 +585,7 @@ namespace Mivoza.Pdf.Content
         {
             if (context == null) { throw new ArgumentNullException("context"); }
 
-            this._maxBufferSize = context.outputMap;
+            this._maxBufferSize = context.WorkBuffer;
 
             var strBlder = new StringBuilder();
 
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Content
         {
             if (context == null) { throw new ArgumentNullException("context"); }
 
-            this._maxBufferSize = context.outputMap;
+            this._maxBufferSize = context.WorkBuffer;
 
             var temp = context.TextExtractionOptions.EnableExtendedInformation;
 
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.Content
         {
             if (context == null) { throw new ArgumentNullException("context"); }
 
-            this._maxBufferSize = context.outputMap;
+            this._maxBufferSize = context.WorkBuffer;
 
             var tmp1 = context.TextExtractionOptions.EnableExtendedInformation;
 
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Content
             // An empty pattern is rejected; IndexOf would return 0 for it.
             if (text == null || text.Length == 0) { throw new ArgumentException("text cannot be null or empty"); }
 
-            this._maxBufferSize = context.outputMap;
+            this._maxBufferSize = context.WorkBuffer;
 
             var searchResults = new List<PdfTextSearchResult>();
 

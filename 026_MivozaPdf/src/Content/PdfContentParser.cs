@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Content
 						break;
 
 					case PdfTokenType.Name:
-						operand = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(this.workBuffer, 0, tokenLength));
+						operand = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.Decode(this.workBuffer, 0, tokenLength));
 						this.operands.Add(operand);
 						break;
 
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Content
 			// The ID is first set to the resource name and is replaced below only for device color
 			// spaces. Indexed, ICC and pattern spaces keep the resource name.
 			gs.StrokeColorSpaceID = colorSpaceID.Value;
-			PdfCosObject colorSpaceCos = PdfContentStreamContainer.HideImage(container, PdfNames.ColorSpace, colorSpaceID);
+			PdfCosObject colorSpaceCos = PdfContentStreamContainer.FindResource(container, PdfNames.ColorSpace, colorSpaceID);
 			
 			if (colorSpaceCos != null)
 			{
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Content
 		{
 			// Same steps as HandleSetStrokeColorSpace, applied to the fill fields.
 			gs.FillColorSpaceID = colorSpaceID.Value;
-			PdfCosObject colorSpaceCos = PdfContentStreamContainer.HideImage(container, PdfNames.ColorSpace, colorSpaceID);
+			PdfCosObject colorSpaceCos = PdfContentStreamContainer.FindResource(container, PdfNames.ColorSpace, colorSpaceID);
 						
 			if (colorSpaceCos != null)
 			{
@@ -843,7 +843,7 @@ namespace Mivoza.Pdf.Content
 			}
             
             //change short names to normal
-            PdfCosStream imageStream = imageDictionary.SplitLine();
+            PdfCosStream imageStream = imageDictionary.ToStream();
             // Abbreviated inline image keys are renamed to their full names so the decoder and the
             // size math below see the standard keys.
             if(imageStream[PdfNames.CS] != null)
@@ -905,7 +905,7 @@ namespace Mivoza.Pdf.Content
                 // The decoder reads straight from the content stream, so the reader position moves
                 // past the image data.
                 imageStream.InternalStream = this.cosReader.Stream;
-                imageStream.FreeNode = true;
+                imageStream.DecodeFromCurrentPosition = true;
                 long position = this.cosReader.Stream.Position;
                 image = PdfImageDecoder.Decode(imageStream, true, true, false, imageDecoderContext);
                 long position2 = this.cosReader.Stream.Position;
@@ -938,9 +938,9 @@ namespace Mivoza.Pdf.Content
                 {
                     // Without a filter the raw size is height × bytes per row. Missing keys count
                     // as 0, which skips nothing.
-                    int imageWidth = imageStream.RemovePlugin(PdfNames.Width, 0);
-                    int imageHeight = imageStream.RemovePlugin(PdfNames.Height, 0);
-                    int bpc = imageStream.RemovePlugin(PdfNames.BitsPerComponent, 0);
+                    int imageWidth = imageStream.GetInt(PdfNames.Width, 0);
+                    int imageHeight = imageStream.GetInt(PdfNames.Height, 0);
+                    int bpc = imageStream.GetInt(PdfNames.BitsPerComponent, 0);
                     int cc = 1;
                     if (imageStream[PdfNames.ColorSpace] != null)
                     {

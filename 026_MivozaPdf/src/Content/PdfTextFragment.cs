@@ -341,9 +341,9 @@ namespace Mivoza.Pdf.Content
 					if (this.parentContainer != null)
 					{
 						PdfContentStreamContainer rootContainer = this.parentContainer;
-						while (rootContainer.ConnectMenu != null)
+						while (rootContainer.LinkedContainer != null)
 						{
-							rootContainer = rootContainer.ConnectMenu;
+							rootContainer = rootContainer.LinkedContainer;
 						}
 
 						// This assumes the root container is a PdfPage; any other root gives a
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Content
 						PdfStructureTree structureTree = page.Document.StructureTree;
 						if (structureTree != null)
 						{
-							int structureParentsEntry = this.parentContainer.ViewDockingPane;
+							int structureParentsEntry = this.parentContainer.StructureParent;
 							PdfNumberTree structureParentsTree = structureTree.NameTree;
 							if (structureParentsTree != null)
 							{

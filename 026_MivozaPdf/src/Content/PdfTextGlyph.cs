@@ -21,13 +21,13 @@ namespace Mivoza.Pdf.Content
 			this.length = 1;
 		}
 
-		internal int CloneBuilder
+		internal int Offset
 		{
 			get { return this.offset; }
 			set { this.offset = value; }
 		}
 
-		internal int BatchBuildClient
+		internal int Length
 		{
 			get { return this.length; }
 			set { this.length = value; }

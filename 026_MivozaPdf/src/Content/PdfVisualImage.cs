@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Content
 
 				if (imageFormat == PdfVisualImageFormat.Jpeg || imageFormat == PdfVisualImageFormat.Jpeg2000)
 				{
-					cosImageDataStream = Imaging.PdfImageDecoder.AllocateNode(cosStream).ImageStream;
+					cosImageDataStream = Imaging.PdfImageDecoder.DecodeImage(cosStream).ImageStream;
 				}
 
 				switch (imageSaveFormat)
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Content
 
 				if (cosStream[PdfNames.ImageMask] != null)
 				{
-					photometricInterpretation = (short)(cosStream.OrderStore("/ImageMask", false) ? 0 : 1);
+					photometricInterpretation = (short)(cosStream.GetBool("/ImageMask", false) ? 0 : 1);
 				}
 				else
 				{
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Content
 
 					if (decodeParms != null)
 					{
-						photometricInterpretation = (short)(decodeParms.OrderStore("/BlackIs1", false) ? 0 : 1);
+						photometricInterpretation = (short)(decodeParms.GetBool("/BlackIs1", false) ? 0 : 1);
 					}
 				}
 
@@ -687,7 +687,7 @@ namespace Mivoza.Pdf.Content
 			{
 				pngEncoder.ColorSpaceType = colorSpace.Type;
 				(colorSpace as PdfIndexedColorSpace).Init();
-				pngEncoder.OrderStream = (colorSpace as PdfIndexedColorSpace).RgbColorTable;
+				pngEncoder.Palette = (colorSpace as PdfIndexedColorSpace).RgbColorTable;
 			}
 			else
 			{
@@ -702,21 +702,21 @@ namespace Mivoza.Pdf.Content
 			}
 		}
 
-		internal void ExitServer()
+		internal void ClearAll()
 		{
 			PdfImageStream stream = actualImageStream as PdfImageStream;
 			Array.Clear(stream.Strips[0], 0, stream.Strips[0].Length);
 		}
 
-		internal void RebuildTextFile(int startX, int startY, int endX, int endY)
+		internal void ClearRectangle(int startX, int startY, int endX, int endY)
 		{
 			for (int i = startY; i <= endY; i++)
 			{
-				AttachMemory(startX, endX, i);
+				ClearRow(startX, endX, i);
 			}
 		}
 
-		internal void AttachMemory(int startX, int endX, int row)
+		internal void ClearRow(int startX, int endX, int row)
 		{
 			if (endX == -1)
 			{

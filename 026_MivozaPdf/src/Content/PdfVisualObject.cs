@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Content
 
 					// Nested containers such as forms are walked up to the page, because only the
 					// page reaches the document's structure tree.
-					while(rootContainer.ConnectMenu != null)
-					rootContainer = rootContainer.ConnectMenu;
+					while(rootContainer.LinkedContainer != null)
+					rootContainer = rootContainer.LinkedContainer;
 
 					PdfPage rootPage = rootContainer as PdfPage;
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Content
 					if(structureTree!= null)
 					{
 						// Minus one means the owner has no entry in the parent tree.
-						int parentStructKey = _Owner.ViewDockingPane;
+						int parentStructKey = _Owner.StructureParent;
 						PdfNumberTree parentTreeArrayManager = structureTree.NameTree;
 						if(parentTreeArrayManager!= null && parentStructKey!= -1)
 						{

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Content
         /// <summary>
         /// Internal string with no use in this class; it is never shown through the public members.
         /// </summary>
-        private string addDialog;
+        private string extGStateName;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfVisualObjectGraphicsState"/> class.
@@ -58,11 +58,11 @@ namespace Mivoza.Pdf.Content
             internal set => clippingPath = value;
         }
 
-        internal string AddDialog
+        internal string ExtGStateName
         {
-            get => addDialog;
+            get => extGStateName;
 
-            set => addDialog = value;
+            set => extGStateName = value;
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Starts reading from stream.
         /// </summary>
-        internal void CloseBitmap(Stream stream)
+        internal void Open(Stream stream)
         {
             this.stream = stream;
             Init();

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Appends the rest of source, from its current position, at the current position.
         /// </summary>
-        internal void AllocateAssistant(Stream source)
+        internal void AppendFrom(Stream source)
         {
             source.CopyTo(this);
         }
@@ -183,11 +183,11 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Returns the whole content Flate-compressed in a new stream.
         /// </summary>
-        internal PdfBlockStream ExitActivity()
+        internal PdfBlockStream Compress()
         {
             long position = this.position;
             this.position = 0;
-            PdfBlockStream compressed = Filter.ExitActivity(this);
+            PdfBlockStream compressed = Filter.Compress(this);
             this.position = position;
             return compressed;
         }

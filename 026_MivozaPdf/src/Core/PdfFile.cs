@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Core
             _catalog = _parser.Catalog;
             _documentInfo = _parser.DocumentInfo;
             _securityHandler = _parser.SecurityHandler;
-            _random = RebuildTextFile();
+            _random = CreateRandom();
         }
 
         internal PdfFile()
@@ -53,12 +53,12 @@ namespace Mivoza.Pdf.Core
             _catalog[PdfNames.Type] = (PdfCosObject)PdfNames.Catalog;
             _catalog[PdfNames.Version] = new PdfCosName("/1.4");
             _catalog[PdfNames.Pages] = pages;
-            _random = RebuildTextFile();
+            _random = CreateRandom();
         }
 
         internal PdfFile(Stream stream, string password, PdfDocumentFeatures features)
         {
-            AttachMemory(stream, password, features);
+            Load(stream, password, features);
         }
 
         public static PdfEncryptionAlgorithm GetPdfFileEncryptionAlgorithm(Stream stream, out int keySize)
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Core
                     // A stream whose content was not loaded (CheckDrive) is reparsed only when
                     // content is requested. Objects that were never loaded are always parsed and
                     // cached back into the entry.
-                    bool reloadStream = (cosStream != null ? cosStream.CheckDrive : false) & loadStreamContent;
+                    bool reloadStream = (cosStream != null ? cosStream.ContentNotLoaded : false) & loadStreamContent;
                     if ((cosObject == null) | reloadStream)
                     {
                         // The generation is always 0 here, so only generation-0 objects can be
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Core
                 // The clip rectangle is in visual (rotated, top-left) coordinates. Its two corners
                 // are converted into page space using the crop box, or the media box if there is
                 // none, together with /Rotate.
-                int rotation = page.RemovePlugin(PdfNames.Rotate, 0);
+                int rotation = page.GetInt(PdfNames.Rotate, 0);
 
                 PdfPoint topLeft = PageSpaceHelper.VisualToPage(
                     new PdfPoint(clipRectangle.Left, clipRectangle.Top), left, bottom, right, top, rotation);
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Core
                             PdfCosDictionary annotation = annots[index] as PdfCosDictionary;
                             if (annotation != null)
                             {
-                                int flags = annotation.RemovePlugin(PdfNames.F, 0);
+                                int flags = annotation.GetInt(PdfNames.F, 0);
                                 // Flag bits 2 (Hidden) and 32 (NoView) exclude an annotation.
                                 // Widgets are left for the form-field pass.
                                 if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") != "/Widget" && (flags & 2) != 2 && (flags & 32) != 32)
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Core
                             PdfCosDictionary widget = annots[index] as PdfCosDictionary;
                             if (widget != null)
                             {
-                                int flags = widget.RemovePlugin(PdfNames.F, 0);
+                                int flags = widget.GetInt(PdfNames.F, 0);
                                 if (widget.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget" && (flags & 2) != 2 && (flags & 32) != 32)
                                 {
                                     widget[PdfNames.P] = page;
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Core
                 {
                     extractor.ContentStream.Position = 0L;
                     PdfCosStream ocgStream = new PdfCosStream();
-                    ocgStream.InternalStream = Filters.Filter.ExitActivity(extractor.ContentStream);
+                    ocgStream.InternalStream = Filters.Filter.Compress(extractor.ContentStream);
                     ocgStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
 
                     optionalContent = new PdfPageOptionalContent(new PdfCosDictionary()
@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Core
             {
                 throw new ArgumentOutOfRangeException("pageNumber");
             }
-            return SelectActivity(new int[] { pageNumber }, false)[0];
+            return LoadPages(new int[] { pageNumber }, false)[0];
         }
 
         public PdfPage[] ExtractPages(int fromPage, int toPage)
@@ -506,7 +506,7 @@ namespace Mivoza.Pdf.Core
             {
                 pageNumbers[i] = fromPage + i;
             }
-            return SelectActivity(pageNumbers, false);
+            return LoadPages(pageNumbers, false);
         }
 
         public PdfPageInfo ExtractPageInfo(int pageNumber)
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Core
             return pageInfo;
         }
 
-        internal PdfPage[] SelectActivity(int[] pageNumbers, bool loadAll)
+        internal PdfPage[] LoadPages(int[] pageNumbers, bool loadAll)
         {
             PdfCosDictionary[] pageDictionaries = _parser.GetPages(pageNumbers, true, loadAll);
             PdfPage[] pages = new PdfPage[pageNumbers.Length];
@@ -545,10 +545,10 @@ namespace Mivoza.Pdf.Core
                 }
 
                 PdfPage page = new PdfPage(pageDictionary as PdfCosDictionaryContainer, 3, true, true);
-                page.HideOptions();
+                page.LoadAnnotations();
                 ConvertLinkDestinations(page);
-                page.EditPartition(_parser.AcroForm);
-                page.NavigateNetwork(_parser.OptionalContent);
+                page.LoadFields(_parser.AcroForm);
+                page.LoadOptionalContentGroups(_parser.OptionalContent);
                 pages[i] = page;
             }
             return pages;
@@ -579,14 +579,14 @@ namespace Mivoza.Pdf.Core
                     // -1 means no page object was found. The destination then keeps its object
                     // reference.
                     long pageObjectNumber = -1L;
-                    PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference reference = destination.DestinationArray[0] as PdfCosIndirectReference;
                     if (reference != null)
                     {
                         pageObjectNumber = reference.ObjectNumber;
                     }
                     else
                     {
-                        PdfCosDictionaryContainer pageContainer = destination.CloneBuilder[0] as PdfCosDictionaryContainer;
+                        PdfCosDictionaryContainer pageContainer = destination.DestinationArray[0] as PdfCosDictionaryContainer;
                         if (pageContainer != null)
                         {
                             pageObjectNumber = pageContainer.OriginalObjectNumber;
@@ -600,8 +600,8 @@ namespace Mivoza.Pdf.Core
                         // destinations. Unknown references stay as they are.
                         if (pageIndex >= 0)
                         {
-                            destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
-                            link.Destination = new PdfPageNumberDestination(destination.CloneBuilder);
+                            destination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            link.Destination = new PdfPageNumberDestination(destination.DestinationArray);
                         }
                     }
                 }
@@ -628,14 +628,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination destination = namedDestinations[i].Destination as PdfPageDirectDestination;
                 if (destination != null)
                 {
-                    PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference reference = destination.DestinationArray[0] as PdfCosIndirectReference;
                     if (reference != null)
                     {
                         int pageIndex = _parser.GetPageIndex(reference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
-                            namedDestinations[i].Destination = new PdfPageNumberDestination(destination.CloneBuilder);
+                            destination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            namedDestinations[i].Destination = new PdfPageNumberDestination(destination.DestinationArray);
                         }
                     }
                 }
@@ -661,7 +661,7 @@ namespace Mivoza.Pdf.Core
 
             PdfOutlineItemCollection outline = document.Outline;
             // The outline is detached from the temporary document that was used to build it.
-            outline.AddDialog = null;
+            outline.Owner = null;
             return outline;
         }
 
@@ -679,14 +679,14 @@ namespace Mivoza.Pdf.Core
                 PdfPageDirectDestination destination = item.Destination as PdfPageDirectDestination;
                 if (destination != null)
                 {
-                    PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
+                    PdfCosIndirectReference reference = destination.DestinationArray[0] as PdfCosIndirectReference;
                     if (reference != null)
                     {
                         int pageIndex = _parser.GetPageIndex(reference.ObjectNumber);
                         if (pageIndex >= 0)
                         {
-                            destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
-                            item.Destination = new PdfPageNumberDestination(destination.CloneBuilder);
+                            destination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                            item.Destination = new PdfPageNumberDestination(destination.DestinationArray);
                         }
                     }
                 }
@@ -698,14 +698,14 @@ namespace Mivoza.Pdf.Core
                         destination = goToAction.Destination as PdfPageDirectDestination;
                         if (destination != null)
                         {
-                            PdfCosIndirectReference reference = destination.CloneBuilder[0] as PdfCosIndirectReference;
+                            PdfCosIndirectReference reference = destination.DestinationArray[0] as PdfCosIndirectReference;
                             if (reference != null)
                             {
                                 int pageIndex = _parser.GetPageIndex(reference.ObjectNumber);
                                 if (pageIndex >= 0)
                                 {
-                                    destination.CloneBuilder[0] = new PdfCosNumber((double)pageIndex);
-                                    goToAction.Destination = new PdfPageNumberDestination(destination.CloneBuilder);
+                                    destination.DestinationArray[0] = new PdfCosNumber((double)pageIndex);
+                                    goToAction.Destination = new PdfPageNumberDestination(destination.DestinationArray);
                                 }
                             }
                         }
@@ -717,18 +717,18 @@ namespace Mivoza.Pdf.Core
             }
         }
 
-        internal CatalogDictionary EditProcess
+        internal CatalogDictionary Catalog
         {
             get { return _catalog; }
         }
 
-        internal PdfCosDictionaryContainer ProcessSymbol
+        internal PdfCosDictionaryContainer DocumentInfo
         {
             get { return _documentInfo; }
             set { _documentInfo = value; }
         }
 
-        internal PdfCosDictionaryContainer BuildNetwork
+        internal PdfCosDictionaryContainer EncryptDictionary
         {
             get { return _encryptDictionary; }
             set { _encryptDictionary = value; }
@@ -739,19 +739,19 @@ namespace Mivoza.Pdf.Core
             get { return _securityHandler; }
         }
 
-        internal PdfDocumentParser SortQueue
+        internal PdfDocumentParser Parser
         {
             get { return _parser; }
             set { _parser = value; }
         }
 
-        internal byte[] JoinEmulator
+        internal byte[] HeaderBytes
         {
             get { return _headerBytes; }
             set { _headerBytes = value; }
         }
 
-        internal byte[] ExitServer
+        internal byte[] TrailerBytes
         {
             get { return _trailerBytes; }
             set { _trailerBytes = value; }
@@ -762,7 +762,7 @@ namespace Mivoza.Pdf.Core
             get { return _parser.PageCount; }
         }
 
-        internal Random RebuildTextFile()
+        internal Random CreateRandom()
         {
             byte[] guidBytes = Guid.NewGuid().ToByteArray();
             // The seed mixes the clock with the non-zero GUID bytes. Zero bytes are skipped
@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Core
             return new Random(low + high);
         }
 
-        internal void AttachMemory(Stream stream, string password, PdfDocumentFeatures features)
+        internal void Load(Stream stream, string password, PdfDocumentFeatures features)
         {
             // A null or empty stream is rejected before any parsing is attempted.
             if (stream == null || stream.Length == 0L)
@@ -821,7 +821,7 @@ namespace Mivoza.Pdf.Core
             _catalog = _parser.Catalog;
             _documentInfo = _parser.DocumentInfo;
             _securityHandler = _parser.SecurityHandler;
-            _random = RebuildTextFile();
+            _random = CreateRandom();
         }
 
         private void LoadFullFile(Stream stream, string password)
@@ -921,13 +921,13 @@ namespace Mivoza.Pdf.Core
                             {
                                 _parser.LoadCatalogEntry("/Dests");
                             }
-                            if (features.UpdateAction)
+                            if (features.EnableDocumentThreads)
                             {
                                 _parser.LoadCatalogEntry("/Threads");
                             }
                             break;
                         case "/StructTreeRoot":
-                            if (features.SelectActivity)
+                            if (features.EnableDocumentStructureTree)
                             {
                                 _parser.LoadCatalogEntry("/StructTreeRoot");
                             }
@@ -947,13 +947,13 @@ namespace Mivoza.Pdf.Core
                 }
 
                 // Clears the flag on the catalog after selective loading.
-                _parser.Catalog.SortGroup = false;
+                _parser.Catalog.IsModified = false;
             }
 
             return xrefOffset;
         }
 
-        internal void UncheckStore(Stream stream, byte[] fileId, PdfSecurityHandler securityHandler, bool useObjectStreams, int writerId)
+        internal void WriteFullFile(Stream stream, byte[] fileId, PdfSecurityHandler securityHandler, bool useObjectStreams, int writerId)
         {
             WriteHeader(stream);
             SaveContext writer = WriteObjects(stream, securityHandler, useObjectStreams, writerId);
@@ -987,12 +987,12 @@ namespace Mivoza.Pdf.Core
             writer.NextObjectNumber = objectNumber;
             if (_documentInfo != null)
             {
-                objectNumber = _documentInfo.RemoveFile(writer, objectNumber);
+                objectNumber = _documentInfo.AssignNumberOnce(writer, objectNumber);
             }
             if (securityHandler != null)
             {
                 _encryptDictionary = securityHandler.GetSecurityInfo();
-                objectNumber = _encryptDictionary.RemoveFile(writer, objectNumber);
+                objectNumber = _encryptDictionary.AssignNumberOnce(writer, objectNumber);
             }
 
             LinkedList<IIndirectObject> objects = _catalog.CollectIndirectObjects(writer);
@@ -1007,7 +1007,7 @@ namespace Mivoza.Pdf.Core
 
             if (_documentInfo != null)
             {
-                _documentInfo.Save(writer, _documentInfo.ViewDockingPane);
+                _documentInfo.Save(writer, _documentInfo.AssignedObjectNumber);
             }
             if (_encryptDictionary != null)
             {
@@ -1016,7 +1016,7 @@ namespace Mivoza.Pdf.Core
                 // back afterwards.
                 PdfSecurityHandler savedHandler = writer.SecurityHandler;
                 writer.SecurityHandler = new PassThroughSecurityHandler();
-                _encryptDictionary.Save(writer, _encryptDictionary.ViewDockingPane);
+                _encryptDictionary.Save(writer, _encryptDictionary.AssignedObjectNumber);
                 writer.SecurityHandler = savedHandler;
             }
 
@@ -1174,7 +1174,7 @@ namespace Mivoza.Pdf.Core
             PdfTokenWriter.WriteText(writer.Output, "\r\n%%EOF\r\n");
         }
 
-        internal SaveContext ConnectBuilder(Stream stream, PdfSecurityHandler securityHandler, long firstObjectNumber, int writerId)
+        internal SaveContext CreateWriter(Stream stream, PdfSecurityHandler securityHandler, long firstObjectNumber, int writerId)
         {
             bool incremental = true;
             // A first object number of 1 means a fresh full file, which needs the header. Any
@@ -1203,7 +1203,7 @@ namespace Mivoza.Pdf.Core
 
         private long AssignPageTreeObjectNumbers(PdfCosDictionaryContainer node, SaveContext writer, long objectNumber)
         {
-            objectNumber = node.RemoveFile(writer, objectNumber);
+            objectNumber = node.AssignNumberOnce(writer, objectNumber);
             PdfCosArray kids = node[PdfNames.Kids] as PdfCosArray;
             if (kids != null)
             {
@@ -1219,16 +1219,16 @@ namespace Mivoza.Pdf.Core
             return objectNumber;
         }
 
-        internal void QuoteReference(SaveContext writer, byte[] fileId)
+        internal void WriteIncrementalObjects(SaveContext writer, byte[] fileId)
         {
             long objectNumber = writer.NextObjectNumber;
             if (_documentInfo != null)
             {
-                objectNumber = _documentInfo.RemoveFile(writer, objectNumber);
+                objectNumber = _documentInfo.AssignNumberOnce(writer, objectNumber);
             }
             if (_encryptDictionary != null)
             {
-                objectNumber = _encryptDictionary.RemoveFile(writer, objectNumber);
+                objectNumber = _encryptDictionary.AssignNumberOnce(writer, objectNumber);
             }
 
             Dictionary<IIndirectObject, bool> objects = _catalog.CollectIndirectObjects();
@@ -1240,13 +1240,13 @@ namespace Mivoza.Pdf.Core
 
             if (_documentInfo != null)
             {
-                _documentInfo.Save(writer, _documentInfo.ViewDockingPane);
+                _documentInfo.Save(writer, _documentInfo.AssignedObjectNumber);
             }
             if (_encryptDictionary != null)
             {
                 PdfSecurityHandler savedHandler = writer.SecurityHandler;
                 writer.SecurityHandler = new PassThroughSecurityHandler();
-                _encryptDictionary.Save(writer, _encryptDictionary.ViewDockingPane);
+                _encryptDictionary.Save(writer, _encryptDictionary.AssignedObjectNumber);
                 writer.SecurityHandler = savedHandler;
             }
 
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.Core
             WriteTrailer(writer, xrefOffset, _previousXrefOffset, fileId, false);
         }
 
-        internal void ReduceForm(Stream stream, byte[] fileId, PdfSecurityHandler securityHandler, long firstObjectNumber)
+        internal void AppendIncrementalUpdate(Stream stream, byte[] fileId, PdfSecurityHandler securityHandler, long firstObjectNumber)
         {
             // Incremental data is appended after the existing bytes. The line feed keeps the new
             // section from running onto the old "%%EOF".
@@ -1286,7 +1286,7 @@ namespace Mivoza.Pdf.Core
             writer.NextObjectNumber = objectNumber;
             if (_documentInfo != null)
             {
-                objectNumber = _documentInfo.RemoveFile(writer, objectNumber);
+                objectNumber = _documentInfo.AssignNumberOnce(writer, objectNumber);
             }
 
             Dictionary<IIndirectObject, bool> objects = _catalog.CollectIndirectObjects();
@@ -1306,7 +1306,7 @@ namespace Mivoza.Pdf.Core
 
             if (_documentInfo != null)
             {
-                _documentInfo.Save(writer, _documentInfo.ViewDockingPane);
+                _documentInfo.Save(writer, _documentInfo.AssignedObjectNumber);
             }
             foreach (KeyValuePair<IIndirectObject, bool> entry in objects)
             {
@@ -1418,8 +1418,8 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            writer.NextObjectNumber = xrefStream.RemoveFile(writer, writer.NextObjectNumber);
-            xrefStream.InternalStream = Filters.Filter.ExitActivity(data);
+            writer.NextObjectNumber = xrefStream.AssignNumberOnce(writer, writer.NextObjectNumber);
+            xrefStream.InternalStream = Filters.Filter.Compress(data);
             xrefStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = (PdfCosObject)PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });
@@ -1483,8 +1483,8 @@ namespace Mivoza.Pdf.Core
             }
 
             PdfCosStream xrefStream = new PdfCosStream();
-            writer.NextObjectNumber = xrefStream.RemoveFile(writer, writer.NextObjectNumber);
-            xrefStream.InternalStream = Filters.Filter.ExitActivity(data);
+            writer.NextObjectNumber = xrefStream.AssignNumberOnce(writer, writer.NextObjectNumber);
+            xrefStream.InternalStream = Filters.Filter.Compress(data);
             xrefStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
             xrefStream[PdfNames.Type] = (PdfCosObject)PdfNames.XRef;
             xrefStream[PdfNames.W] = new PdfCosArray(new double[] { 1d, width, 1d });
@@ -1508,7 +1508,7 @@ namespace Mivoza.Pdf.Core
             for (int i = 0; i < objects.Count; i++)
             {
                 header.AppendFormat("{0} {1} ", objects[i].Number, data.Position);
-                (objects[i] as PdfCosDictionaryContainer).ViewDisk(dataWriter, 0L);
+                (objects[i] as PdfCosDictionaryContainer).SaveAsDirect(dataWriter, 0L);
                 // Marks the entry as compressed by storing it negated: the object stream number is
                 // shifted left 8 bits and the index inside the stream fills the low byte. Object
                 // stream 12 holding its fourth object gives -((12 << 8) + 3) = -3075.
@@ -1522,7 +1522,7 @@ namespace Mivoza.Pdf.Core
                 if (count > 255 || i == objects.Count - 1)
                 {
                     PdfCosStream objectStream = new PdfCosStream();
-                    byte[] headerBytes = SingleByteEncoding.Shared.EditProcess(header.ToString());
+                    byte[] headerBytes = SingleByteEncoding.Shared.Encode(header.ToString());
 
                     PdfBlockStream compressedData = new PdfBlockStream();
                     BlockEncoderWriter compressor = new BlockEncoderWriter(compressedData);

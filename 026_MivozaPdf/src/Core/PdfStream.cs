@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Writes text (content-stream syntax) at the current position.
         /// </summary>
-        internal void JoinResource(string text)
+        internal void WriteText(string text)
         {
             PdfTokenWriter.WriteText(this, text);
         }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Writes numbers, each followed by a space.
         /// </summary>
-        internal void ListMemory(params double[] values)
+        internal void WriteNumbers(params double[] values)
         {
             PdfTokenWriter.WriteNumbers(this, values);
         }
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Core
         /// <summary>
         /// Writes a colour operator for count components (see PdfTokenWriter.AllocateNode).
         /// </summary>
-        internal void AllocateNode(double[] components, int offset, int count, bool stroke)
+        internal void WriteColor(double[] components, int offset, int count, bool stroke)
         {
             PdfTokenWriter.WriteColor(this, components, offset, count, stroke);
         }

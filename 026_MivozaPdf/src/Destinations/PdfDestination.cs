@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// The destination array ([page /Mode params...]) written under /Dest or /D.
         /// </summary>
-        internal PdfCosArray CloneBuilder { get; set; }
+        internal PdfCosArray DestinationArray { get; set; }
 
         /// <summary>
         /// Gets the kind of the destination.

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// The name object written under /Dest or /D: a string, or a name in older files.
         /// </summary>
-        internal PdfCosObject OpenEditor { get; set; }
+        internal PdfCosObject NameObject { get; set; }
 
         /// <summary>
         /// Gets or sets the name.
@@ -30,11 +30,11 @@ namespace Mivoza.Pdf.Destinations
         {
             get
             {
-                if (OpenEditor is PdfCosString cosString)
+                if (NameObject is PdfCosString cosString)
                 {
                     return cosString.Value;
                 }
-                if (OpenEditor is PdfCosName cosName)
+                if (NameObject is PdfCosName cosName)
                 {
                     return cosName.Value.TrimStart('/');
                 }
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Destinations
             }
             set
             {
-                OpenEditor = value != null ? new PdfCosString(value) : null;
+                NameObject = value != null ? new PdfCosString(value) : null;
             }
         }
 

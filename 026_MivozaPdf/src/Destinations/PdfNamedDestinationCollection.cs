@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Destinations
             }
             if (catalog != null && namedDestination.Name != null && namedDestination.Destination != null)
             {
-                GetTree(true).Add(namedDestination.Name, namedDestination.Destination.CloneBuilder);
+                GetTree(true).Add(namedDestination.Name, namedDestination.Destination.DestinationArray);
             }
         }
 
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Destinations
                 array = dictionary[PdfNames.D] as PdfCosArray;
             }
             PdfNamedDestination namedDestination = new PdfNamedDestination();
-            namedDestination.OpenEditor = name;
+            namedDestination.NameObject = name;
             if (array != null && array.Length > 0)
             {
                 if (array[0] is PdfCosNumber)

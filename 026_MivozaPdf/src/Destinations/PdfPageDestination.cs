@@ -14,12 +14,12 @@ namespace Mivoza.Pdf.Destinations
         /// </summary>
         protected PdfPageDestination()
         {
-            CloneBuilder = new PdfCosArray();
-            CloneBuilder.Add(new PdfCosNumber(0));
-            CloneBuilder.Add(new PdfCosName("/XYZ"));
-            CloneBuilder.Add(new PdfCosNull());
-            CloneBuilder.Add(new PdfCosNull());
-            CloneBuilder.Add(new PdfCosNull());
+            DestinationArray = new PdfCosArray();
+            DestinationArray.Add(new PdfCosNumber(0));
+            DestinationArray.Add(new PdfCosName("/XYZ"));
+            DestinationArray.Add(new PdfCosNull());
+            DestinationArray.Add(new PdfCosNull());
+            DestinationArray.Add(new PdfCosNull());
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Destinations
         {
             get
             {
-                string mode = CloneBuilder.Length > 1 && CloneBuilder[1] is PdfCosName ? (CloneBuilder[1] as PdfCosName).Value : "/XYZ";
+                string mode = DestinationArray.Length > 1 && DestinationArray[1] is PdfCosName ? (DestinationArray[1] as PdfCosName).Value : "/XYZ";
                 switch (mode)
                 {
                     case "/Fit": return PdfDestinationZoomMode.Fit;
@@ -52,13 +52,13 @@ namespace Mivoza.Pdf.Destinations
             }
             set
             {
-                if (value == ZoomMode && CloneBuilder.Length > 1)
+                if (value == ZoomMode && DestinationArray.Length > 1)
                 {
                     return;
                 }
                 // The parameters of the old mode do not carry over: the array is rebuilt with
                 // empty parameters for the new one.
-                PdfCosObject page = CloneBuilder.Length > 0 ? CloneBuilder[0] : new PdfCosNumber(0);
+                PdfCosObject page = DestinationArray.Length > 0 ? DestinationArray[0] : new PdfCosNumber(0);
                 int parameterCount;
                 switch (value)
                 {
@@ -70,15 +70,15 @@ namespace Mivoza.Pdf.Destinations
                     case PdfDestinationZoomMode.FitBV: parameterCount = 1; break;
                     default: parameterCount = 0; break;
                 }
-                while (CloneBuilder.Length > 0)
+                while (DestinationArray.Length > 0)
                 {
-                    CloneBuilder.RemoveAt(CloneBuilder.Length - 1);
+                    DestinationArray.RemoveAt(DestinationArray.Length - 1);
                 }
-                CloneBuilder.Add(page);
-                CloneBuilder.Add(new PdfCosName("/" + value.ToString()));
+                DestinationArray.Add(page);
+                DestinationArray.Add(new PdfCosName("/" + value.ToString()));
                 for (int i = 0; i < parameterCount; i++)
                 {
-                    CloneBuilder.Add(new PdfCosNull());
+                    DestinationArray.Add(new PdfCosNull());
                 }
             }
         }
@@ -150,11 +150,11 @@ namespace Mivoza.Pdf.Destinations
 
         private double GetParameter(int index)
         {
-            if (index < 0 || index >= CloneBuilder.Length)
+            if (index < 0 || index >= DestinationArray.Length)
             {
                 return 0;
             }
-            PdfCosNumber number = CloneBuilder[index] as PdfCosNumber;
+            PdfCosNumber number = DestinationArray[index] as PdfCosNumber;
             return number != null ? number.Value : 0;
         }
 
@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Destinations
             {
                 return;
             }
-            while (CloneBuilder.Length <= index)
+            while (DestinationArray.Length <= index)
             {
-                CloneBuilder.Add(new PdfCosNull());
+                DestinationArray.Add(new PdfCosNull());
             }
-            CloneBuilder[index] = new PdfCosNumber(value);
+            DestinationArray[index] = new PdfCosNumber(value);
         }
     }
 }

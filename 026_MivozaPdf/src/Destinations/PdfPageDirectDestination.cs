@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Destinations
         /// </summary>
         internal PdfPageDirectDestination(PdfCosArray address)
         {
-            this.CloneBuilder = address;
+            this.DestinationArray = address;
             this.type = PdfDestinationType.PageDirectDestination;
         }
 
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Destinations
             {
                 // Positions set later are taken in this page's visual coordinates.
                 page = value;
-                CloneBuilder[0] = page != null ? (PdfCosObject)page.ContentStreamContainer : new PdfCosNull();
+                DestinationArray[0] = page != null ? (PdfCosObject)page.ContentStreamContainer : new PdfCosNull();
             }
         }
 

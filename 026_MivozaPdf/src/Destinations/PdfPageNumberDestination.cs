@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Destinations
         /// <param name="address">The destination array.</param>
         internal PdfPageNumberDestination(PdfCosArray address)
         {
-            this.CloneBuilder = address;
+            this.DestinationArray = address;
             this.type = PdfDestinationType.PageNumberDestination;
         }
 
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Destinations
             {
                 // Slot 0 of the destination array holds the page number; the cast truncates any
                 // fractional value.
-                return (int)(this.CloneBuilder[0] as PdfCosNumber).Value;
+                return (int)(this.DestinationArray[0] as PdfCosNumber).Value;
             }
             set
             {
@@ -46,13 +46,13 @@ namespace Mivoza.Pdf.Destinations
                     throw new ArgumentOutOfRangeException("PageNumber", "PageNumber cannot be less than 0.");
                 }
 
-                PdfCosNumber pageNumber = this.CloneBuilder[0] as PdfCosNumber;
+                PdfCosNumber pageNumber = this.DestinationArray[0] as PdfCosNumber;
                 // When slot 0 holds no number object, one is created and stored there before the
                 // value is assigned.
                 if (pageNumber == null)
                 {
                     pageNumber = new PdfCosNumber();
-                    this.CloneBuilder[0] = pageNumber;
+                    this.DestinationArray[0] = pageNumber;
                 }
 
                 // Writing through the existing object updates the destination array in place.

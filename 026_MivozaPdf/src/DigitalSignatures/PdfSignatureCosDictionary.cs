@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.DigitalSignatures
         {
             SaveContext saveContext = saveContextObj as SaveContext;
             saveContextID = saveContext.SaveId;
-            saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
-            PdfTokenWriter.WriteIntegers(saveContext.Output, ViewDockingPane);
-            saveContext.Output.Write(rootNode, 0, activeUserData);
+            saveContext.Offsets[AssignedObjectNumber] = saveContext.Output.Position;
+            PdfTokenWriter.WriteIntegers(saveContext.Output, AssignedObjectNumber);
+            saveContext.Output.Write(ObjectHeader, 0, ObjectHeaderLength);
             PdfTokenWriter.WriteText(saveContext.Output, "<<");
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in NavigateNetwork)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in Entries)
             {
                 if (PrivateNames.IsInternal(entry.Key))
                 {
@@ -81,11 +81,11 @@ namespace Mivoza.Pdf.DigitalSignatures
                         refDataOffset = position;
                         break;
                 }
-                PdfCosObject.WriteValue(entry.Value, saveContext, ViewDockingPane);
+                PdfCosObject.WriteValue(entry.Value, saveContext, AssignedObjectNumber);
                 PdfTokenWriter.WriteText(saveContext.Output, "\r\n");
             }
             PdfTokenWriter.WriteText(saveContext.Output, ">>");
-            saveContext.Output.Write(lockCollection, 0, managerID);
+            saveContext.Output.Write(ObjectTrailer, 0, ObjectTrailerLength);
         }
     }
 }

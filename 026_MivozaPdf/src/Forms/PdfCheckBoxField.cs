@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary normalAppearanceSubDictionary = new PdfCosDictionary();
             // Yes is the only on state made here, so export value matching against this widget
             // compares with "Yes".
-            normalAppearanceSubDictionary[PdfNames.Yes] = PdfCosNull.EnableImage;
+            normalAppearanceSubDictionary[PdfNames.Yes] = PdfCosNull.Instance;
 
             PdfCosDictionary normalAppearance = new PdfCosDictionary();
             normalAppearance[PdfNames.N] = normalAppearanceSubDictionary;

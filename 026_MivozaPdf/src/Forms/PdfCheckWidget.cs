@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // A widget with no /AS entry reads as unchecked ("/Off").
-                return GenerateEditor.AllocateControl("/AS", "/Off");
+                return GenerateEditor.GetString("/AS", "/Off");
             }
             set
             {
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Forms
                     GenerateEditor[PdfNames.AS] = new PdfCosName(value);
                     // /V is mirrored only when the widget dictionary already holds a non-empty /V.
                     // It is never added here.
-                    if (GenerateEditor.AllocateControl("/V", "") != "")
+                    if (GenerateEditor.GetString("/V", "") != "")
                     {
                         GenerateEditor[PdfNames.V] = new PdfCosName(value);
                     }
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
                 if (dictionary != null)
                 {
-                    string text = dictionary.AllocateControl("/CA", "");
+                    string text = dictionary.GetString("/CA", "");
                     if (text == "4")
                     {
                         useFillPattern = PdfCheckStyle.Check;
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Forms
                             // The stream is read before its key is removed. It is then stored
                             // under the new name, which may be null if the old key had no entry.
                             PdfCosObject normalCosObject = normalAppearanceDictinary[apearnceKey];
-                            normalAppearanceDictinary.InsertProcess(apearnceKey);
+                            normalAppearanceDictinary.RemoveKey(apearnceKey);
 
                             apearnceKey = PdfSyntaxHelper.EscapeName(exportValue);
                             apearnceKey = "/" + apearnceKey;
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Forms
                 // If the field dictionary has no /T, it is treated as merged with a widget, and
                 // the named parent holds the field value /V.
                 PdfCosDictionary dictionary = Field.ProcessSymbol;
-                if (dictionary.AllocateControl("/T", "") == "")
+                if (dictionary.GetString("/T", "") == "")
                 {
                     dictionary = dictionary[PdfNames.Parent] as PdfCosDictionary;
                 }
@@ -370,7 +370,7 @@ namespace Mivoza.Pdf.Forms
                         {
                             // /V is cleared only when it names this widget's current state. A
                             // value pointing at another on-state is left unchanged.
-                            if (dictionary.AllocateControl("/V", "") == item2.ShowPciture)
+                            if (dictionary.GetString("/V", "") == item2.ShowPciture)
                             {
                                 dictionary[PdfNames.V] = PdfNames.Off;
                             }
@@ -535,10 +535,10 @@ namespace Mivoza.Pdf.Forms
                     if (dictionary4 != null)
                     {
                         // On removal, a subdictionary left empty is dropped from /AP as well.
-                        dictionary4.InsertProcess(stateName);
+                        dictionary4.RemoveKey(stateName);
                         if (dictionary4.Count == 0)
                         {
-                            dictionary3.InsertProcess(appearanceType);
+                            dictionary3.RemoveKey(appearanceType);
                         }
                     }
                 }
@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Forms
                             {
                                 uncheckedNormalAppearance = new PdfAnnotationAppearance(stream);
                                 // SortGroup is turned off on every stream loaded here.
-                                uncheckedNormalAppearance.ContentStreamContainer.SortGroup = false;
+                                uncheckedNormalAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Forms
                             if (stream2 != null)
                             {
                                 appearance = new PdfAnnotationAppearance(stream2);
-                                appearance.ContentStreamContainer.SortGroup = false;
+                                appearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Forms
                             if (stream3 != null)
                             {
                                 uncheckedRolloverAppearance = new PdfAnnotationAppearance(stream3);
-                                uncheckedRolloverAppearance.ContentStreamContainer.SortGroup = false;
+                                uncheckedRolloverAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.Forms
                             if (stream4 != null)
                             {
                                 checkedRolloverAppearance = new PdfAnnotationAppearance(stream4);
-                                checkedRolloverAppearance.ContentStreamContainer.SortGroup = false;
+                                checkedRolloverAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.Forms
                             if (stream5 != null)
                             {
                                 uncheckedDownAppearance = new PdfAnnotationAppearance(stream5);
-                                uncheckedDownAppearance.ContentStreamContainer.SortGroup = false;
+                                uncheckedDownAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                         else
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.Forms
                             if (stream6 != null)
                             {
                                 checkedDownAppearance = new PdfAnnotationAppearance(stream6);
-                                checkedDownAppearance.ContentStreamContainer.SortGroup = false;
+                                checkedDownAppearance.ContentStreamContainer.IsModified = false;
                             }
                         }
                     }

@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Forms
         bool first = true;
         while (true)
         {
-          string t = dic.AllocateControl("/T", "");
+          string t = dic.GetString("/T", "");
           if (t == "" && !first) break;
           if (s != "") s = t + "." + s;
           else s = t;
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
     internal int JoinEmulator
     {
       // A missing /Ff counts as 0, so every flag reads as cleared.
-      get { return dictionary.RemovePlugin("/Ff", 0); }
+      get { return dictionary.GetInt("/Ff", 0); }
       set { dictionary[PdfNames.Ff] = new PdfCosNumber((double)value); }
     }
 
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Forms
     {
       get
       {
-        return dictionary.AllocateControl("/TU", null);
+        return dictionary.GetString("/TU", null);
       }
       set
       {
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Forms
     {
       get
       {
-        return dictionary.AllocateControl("/TM", null);
+        return dictionary.GetString("/TM", null);
       }
       set
       {
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.Forms
 
     protected virtual object GetFieldValue()
     {
-      return dictionary.AllocateControl("/V", "");
+      return dictionary.GetString("/V", "");
     }
 
     protected virtual void SetFieldValue(object value)
@@ -364,7 +364,7 @@ namespace Mivoza.Pdf.Forms
 
     protected virtual object GetFieldDefaultValue()
     {
-      return dictionary.AllocateControl("/DV", "");
+      return dictionary.GetString("/DV", "");
     }
 
     protected virtual void SetFieldDefaultValue(object value)
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Forms
     internal void RebuildTextFile()
     {
       // check if is widget annotation
-      if (dictionary.AllocateControl("/Subtype", "") == "/Widget")
+      if (dictionary.GetString("/Subtype", "") == "/Widget")
       {
         // find insertion index
         int index = -1;
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Forms
     {
       PdfFieldWidget widget;
       // check is widget
-      if (dictionary.AllocateControl("/Subtype", "") == "/Widget")
+      if (dictionary.GetString("/Subtype", "") == "/Widget")
       {
         // create widget
         widget = CreateWidget(dictionary);

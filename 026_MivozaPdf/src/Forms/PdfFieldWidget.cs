@@ -117,10 +117,10 @@ namespace Mivoza.Pdf.Forms
                 {
                     // A missing BC entry returns null from the getter rather than a default
                     // colour.
-                    PdfCosArray bc = mk.InsertPath("/BC", null);
+                    PdfCosArray bc = mk.GetArray("/BC", null);
                     if (bc != null)
                     {
-                        double[] components = bc.InsertComponent();
+                        double[] components = bc.GetDoubleArray();
                         // Only 1, 3 or 4 components map to a colour; any other count gives null.
                         switch (components.Length)
                         {
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary bs = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
-                    retVal = bs.EnableDialog("/W", 1);
+                    retVal = bs.GetNumber("/W", 1);
                 }
 
                 return retVal;
@@ -229,10 +229,10 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
                 if (mk != null)
                 {
-                    PdfCosArray bg = mk.InsertPath("/BG", null);
+                    PdfCosArray bg = mk.GetArray("/BG", null);
                     if (bg != null)
                     {
-                        double[] components = bg.InsertComponent();
+                        double[] components = bg.GetDoubleArray();
                         switch (components.Length)
                         {
                             case 1: retVal = new PdfGrayColor(components[0]); break;
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Forms
                 if (mk != null)
                 {
                     // A missing MK or R entry reads as 0.
-                    retVal = mk.RemovePlugin("/R", 0);
+                    retVal = mk.GetInt("/R", 0);
                 }
 
                 return retVal;
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Forms
                             break;
                         }
                     }
-                    if (beyondBaseLatin1 || !ttf.ReduceForm.ExitServer(text))
+                    if (beyondBaseLatin1 || !ttf.ReduceForm.CanEncode(text))
                     {
                         aFont = ttf.NavigateAssembly();
                     }

@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Forms
                             var annotsIndirect = dic[Core.PdfNames.Annots] as Core.Cos.PdfCosIndirectReference;
                             if (annotsIndirect != null)
                             {
-                                annots = m_document.ViewDockingPane.SortQueue.LoadObject(annotsIndirect, m_document.ViewDockingPane.SortQueue.SecurityHandler, true, "") as Core.Cos.PdfCosArray;
+                                annots = m_document.File.Parser.LoadObject(annotsIndirect, m_document.File.Parser.SecurityHandler, true, "") as Core.Cos.PdfCosArray;
                             }
                         }
                         if (annots != null)
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Forms
 			                            current = annots[annotIndex] as Core.Cos.PdfCosIndirectReference;
 			                            if (current != null)
 			                            {
-				                            if (current.ObjectNumber == dictionary.NavigateFile)
+				                            if (current.ObjectNumber == dictionary.LoadedObjectNumber)
 				                            {
 					                            index = k;
 				                            }
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Forms
             // create/update new acroform dictionary
 	        m_acroFormCosDictionary = new Core.Cos.PdfCosDictionaryContainer();
 	        m_acroFormCosDictionary[Core.PdfNames.Fields] = new Core.Cos.PdfCosArray();
-	        m_document.ViewDockingPane.EditProcess[Core.PdfNames.AcroForm] = m_acroFormCosDictionary;
+	        m_document.File.Catalog[Core.PdfNames.AcroForm] = m_acroFormCosDictionary;
 	    }
 
 	    /// <summary>
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Forms
 			PdfTokenWriter.WriteText(stream, "%FDF-1.2\n");
 
 			Core.Cos.PdfCosDictionaryContainer d = new Core.Cos.PdfCosDictionaryContainer();
-			long trailerDictionaryPosition = d.RemoveFile(context, 1L);
+			long trailerDictionaryPosition = d.AssignNumberOnce(context, 1L);
 
 			Core.Cos.PdfCosDictionary catDictionary = new Core.Cos.PdfCosDictionary();
 			catDictionary[Core.PdfNames.F] = new Core.Cos.PdfCosString(pdfFileName);
@@ -872,7 +872,7 @@ namespace Mivoza.Pdf.Forms
 		    var structureElement = false;
 		    for (int i = 0; i < m_document.Pages.Count; i++)
 		    {
-			    m_document.Pages[i].EnableDialog(structureElement);
+			    m_document.Pages[i].FlattenFields(structureElement);
 		    }
 
 		    // After every page is flattened the form is reset to an empty AcroForm, so the field

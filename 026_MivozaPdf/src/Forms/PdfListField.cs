@@ -327,7 +327,7 @@ public abstract class PdfListField : PdfField
         if (array != null)
         {
             check = false;
-            indices.AddRange(array.HideImage());
+            indices.AddRange(array.GetIntArray());
         }
 
         if (indices.Count != values.Count)
@@ -347,19 +347,19 @@ public abstract class PdfListField : PdfField
             {
                 PdfListItem item = null;
                 
-                PdfCosArray optArray = array.AttachMethod(i) as PdfCosArray;
+                PdfCosArray optArray = array.GetElement(i) as PdfCosArray;
                 
                 if (optArray != null)
                 {
                     string exportValue = null;
                     string displayValue = null;
 
-                    PdfCosString ex_opt_item = optArray.AttachMethod(0) as PdfCosString;
+                    PdfCosString ex_opt_item = optArray.GetElement(0) as PdfCosString;
                     
                     if (ex_opt_item != null)
                         exportValue = ex_opt_item.Value;
 
-                    PdfCosString disp_opt_item = optArray.AttachMethod(1) as PdfCosString;
+                    PdfCosString disp_opt_item = optArray.GetElement(1) as PdfCosString;
                     if (disp_opt_item != null)
                         displayValue = disp_opt_item.Value;
 
@@ -376,7 +376,7 @@ public abstract class PdfListField : PdfField
                 {
                     // A bare string option is rewritten as a [value, value] pair, so Opt always
                     // holds pairs.
-                    PdfCosString optItem = array.AttachMethod(i) as PdfCosString;
+                    PdfCosString optItem = array.GetElement(i) as PdfCosString;
 
                     if (optItem != null)
                     {

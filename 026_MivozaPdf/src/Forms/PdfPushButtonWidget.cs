@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Forms
                 PdfPushButtonHighlightMode highlightMode = PdfPushButtonHighlightMode.None;
 
                 // A missing or unknown /H entry reads as None.
-                string mode = this.CosDictionary.AllocateControl("/H", "");
+                string mode = this.CosDictionary.GetString("/H", "");
 
                 switch (mode)
                 {
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Forms
 
                 if (appearanceContainer != null)
                 {
-                    caption = appearanceContainer.AllocateControl("/CA", "");
+                    caption = appearanceContainer.GetString("/CA", "");
                 }
 
                 return caption;
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     // The /TP number is cast straight to the enum, so the enum values must match
                     // the stored numbers.
-                    iconLayout = (PdfPushButtonIconLayout)appearanceContainer.RemovePlugin("/TP", 0);
+                    iconLayout = (PdfPushButtonIconLayout)appearanceContainer.GetInt("/TP", 0);
                 }
 
                 return iconLayout;
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // A missing /Q reads as 1.
-                return (PdfStringHorizontalAlign)this.CosDictionary.RemovePlugin("/Q", 1);
+                return (PdfStringHorizontalAlign)this.CosDictionary.GetInt("/Q", 1);
             }
             set
             {

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Forms
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			// The normal appearance dictionary starts with an on-state entry named Yes next to the
 			// Off state set above.
-			pdfCosDictionary[PdfNames.Yes] = PdfCosNull.EnableImage;
+			pdfCosDictionary[PdfNames.Yes] = PdfCosNull.Instance;
 			PdfCosDictionary pdfCosDictionary2 = new PdfCosDictionary();
 			pdfCosDictionary2[PdfNames.N] = pdfCosDictionary;
 			GenerateEditor[PdfNames.AP] = pdfCosDictionary2;

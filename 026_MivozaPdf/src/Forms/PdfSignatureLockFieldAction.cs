@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				PdfSignatureLockType result = PdfSignatureLockType.All;
 				// A missing Action reads as /All; an unknown value also gives All.
-				string text = dictionary.AllocateControl("/Action", "/All");
+				string text = dictionary.GetString("/Action", "/All");
 				if (text == "/All")
 				{
 					result = PdfSignatureLockType.All;

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return ProcessSymbol.AllocateControl("/V", null);
+				return ProcessSymbol.GetString("/V", null);
 			}
 			set
 			{
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing MaxLen reads as 0; the setter writes only when the value changes.
-				return ProcessSymbol.RemovePlugin("/MaxLen", 0);
+				return ProcessSymbol.GetInt("/MaxLen", 0);
 			}
 			set
 			{

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics
             if (data != null)
             {
                 // Text is converted to bytes on every call, not cached.
-                return SingleByteEncoding.Shared.EditProcess(data);
+                return SingleByteEncoding.Shared.Encode(data);
             }
             return null;
         }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return dictionary.OrderStore("/DefaultForPrinting", false);
+                return dictionary.GetBool("/DefaultForPrinting", false);
             }
 
             set

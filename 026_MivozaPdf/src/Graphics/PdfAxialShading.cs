@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
                 // The field and the /Function entry are updated together, so Function matches what
                 // is written to the dictionary.
                 _function = value;
-                BatchBuildClient[PdfNames.Function] = _function.BatchBuildClient;
+                BatchBuildClient[PdfNames.Function] = _function.CosDictionary;
             }
         }
         private PdfFunction _function;
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.InsertComponent();
+                    double[] values = coords.GetDoubleArray();
                     result = new PdfPoint(values[0], values[1]);
                 }
                 return result;
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.InsertComponent();
+                    double[] values = coords.GetDoubleArray();
                     result = new PdfPoint(values[2], values[3]);
                 }
                 return result;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray domain = BatchBuildClient[PdfNames.Domain] as PdfCosArray;
                 if (domain != null)
                 {
-                    result = domain.InsertComponent();
+                    result = domain.GetDoubleArray();
                 }
                 return result;
             }
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics
                 // Default - false
                 bool result = false;
 
-                PdfCosArray extend = BatchBuildClient.InsertPath("/Extend", null) as PdfCosArray;
+                PdfCosArray extend = BatchBuildClient.GetArray("/Extend", null) as PdfCosArray;
                 if (extend != null)
                 {
                     // Fewer than two entries, or a first entry that is not a boolean, reads as the
@@ -422,7 +422,7 @@ namespace Mivoza.Pdf.Graphics
             // is replaced with gray, so it still sees the original space.
             if (ColorSpace.Type == PdfColorSpaceType.Rgb && _function != null)
             {
-                _function.CloneBuilder(ColorSpace);
+                _function.ConvertToGray(ColorSpace);
                 ColorSpace = new PdfGrayColorSpace();
             }
         }

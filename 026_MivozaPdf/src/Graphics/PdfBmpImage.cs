@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Width", 0);
+				return ImageStream.GetInt("/Width", 0);
 			}
 			set
 			{
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Height", 0);
+				return ImageStream.GetInt("/Height", 0);
 			}
 			set
 			{

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (cosArray != null)
                 {
-                    array = cosArray.InsertComponent();
+                    array = cosArray.GetDoubleArray();
                 }
 
                 return array;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (cosArray != null)
                 {
-                    array = cosArray.InsertComponent();
+                    array = cosArray.GetDoubleArray();
                 }
 
                 return array;
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
         public double Gamma
         {
             // Falls back to 1.0 when the dictionary has no Gamma entry.
-            get { return (JoinEmulator[1] as PdfCosDictionary).EnableDialog("/Gamma", 1.0); }
+            get { return (JoinEmulator[1] as PdfCosDictionary).GetNumber("/Gamma", 1.0); }
             set { (JoinEmulator[1] as PdfCosDictionary)[PdfNames.Gamma] = new PdfCosNumber(value); }
         }
 

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public double FillAlpha
 		{
-			get { return cosDictionary.EnableDialog("/ca", 1.0); }
+			get { return cosDictionary.GetNumber("/ca", 1.0); }
 			set { cosDictionary[PdfNames.ca] = new PdfCosNumber(value); }
 		}
 
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public double StrokeAlpha
 		{
-			get { return cosDictionary.EnableDialog("/CA", 1.0); }
+			get { return cosDictionary.GetNumber("/CA", 1.0); }
 			set { cosDictionary[PdfNames.CA] = new PdfCosNumber(value); }
 		}
 

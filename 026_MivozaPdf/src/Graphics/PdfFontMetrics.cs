@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Graphics
                                 Dictionary<char, int> SFS_Dict = StandardFontTables.GetGlyphWidths(standardFontIndex);
                                 for (int i = 0; i < 256; i++)
                                 {
-                                    char[] decoded = encoding.FreeSelection(i);
+                                    char[] decoded = encoding.GetCharacters(i);
                                     if (decoded != null && decoded.Length != 0)
                                     {
                                         if (SFS_Dict.ContainsKey(decoded[0]))
@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                         else //fail safe
                         {
-                            if (encoding.ConnectBuilder)
+                            if (encoding.IsVertical)
                             {
                                 proxyResult.RY = new Dictionary<int, double[]>();
                             }

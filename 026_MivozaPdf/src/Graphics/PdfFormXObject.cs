@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Writes a move up by Height and then a vertical flip, turning top-down drawing
 		/// coordinates into PDF's bottom-up space.
 		/// </summary>
-		internal override void SearchWindow()
+		internal override void EndGraphics()
 		{
 			ContentOperatorWriter.ConcatMatrix(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, 1, 0, this.Height);
 			ContentOperatorWriter.ConcatMatrix(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, -1, 0, 0);
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Re-initializes content from the current BBox, so a BBox with a nonzero origin is
 		/// honored.
 		/// </summary>
-		internal override void AllocateView()
+		internal override void BeginGraphics()
 		{
 			PdfCosArray cosBBox = contentStreamContainer[PdfNames.BBox] as PdfCosArray;
 			double cropBoxLeft = cosBBox.GetElementAsNumber(0);
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Looks only in this form's /Properties resources; returns null when resources, properties
 		/// or a matching /OCG entry is missing.
 		/// </summary>
-		internal override PdfOptionalContentGroup OpenVector(string id)
+		internal override PdfOptionalContentGroup GetOptionalContentGroup(string id)
 		{
 			PdfOptionalContentGroup optionalContentGroup = null;
 			PdfCosDictionary cosResources = ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;

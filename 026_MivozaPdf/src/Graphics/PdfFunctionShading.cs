@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The field and the /Function entry are updated together, so the getter matches
                 // what is written to the dictionary.
-                BatchBuildClient[PdfNames.Function] = _function.BatchBuildClient; 
+                BatchBuildClient[PdfNames.Function] = _function.CosDictionary; 
             }
         }
         private PdfFunction _function;
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray domain = BatchBuildClient[PdfNames.Domain] as PdfCosArray;
                 if (domain != null)
                 {
-                    result = domain.InsertComponent();
+                    result = domain.GetDoubleArray();
                 }
                 return result;
             }
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray matrix = BatchBuildClient[PdfNames.Matrix] as PdfCosArray;
                 if (matrix != null)
                 {
-                    result = matrix.InsertComponent();
+                    result = matrix.GetDoubleArray();
                 }
                 return result;
             }

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 			decoder = new GifDecoder();
 			decoder.Decode(stream); // decode a raster image
 
-			_numberOfFrames=decoder.OpenEditor.Count; // get the number of frames
+			_numberOfFrames=decoder.Frames.Count; // get the number of frames
 			// -1 guarantees the first ActiveFrame assignment differs and so always decodes a
 			// frame, even for index 0.
 			_frameIndex =-1;
@@ -92,13 +92,13 @@ namespace Mivoza.Pdf.Graphics
 
 					// Out-of-range indexes are clamped rather than rejected: with 3 frames, 7
 					// becomes 2 and -4 becomes 0.
-					if (_frameIndex > decoder.OpenEditor.Count - 1)
-						_frameIndex = decoder.OpenEditor.Count - 1;
+					if (_frameIndex > decoder.Frames.Count - 1)
+						_frameIndex = decoder.Frames.Count - 1;
 
 					if (_frameIndex<0)
 						_frameIndex=0;
 
-					GifFrame frame = decoder.OpenEditor[_frameIndex];
+					GifFrame frame = decoder.Frames[_frameIndex];
 
 					int imageWidth=frame.Width;
 					int imageHeight=frame.Height ;
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Width", 0);
+				return ImageStream.GetInt("/Width", 0);
 			}
 			set
 			{
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Height", 0);
+				return ImageStream.GetInt("/Height", 0);
 			}
 			set
 			{
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Graphics
 			long position=stream.Position;
 
 			/* Check stream */
-			bool flag=GifDecoder.CloseAspect(stream);
+			bool flag=GifDecoder.IsGifImage(stream);
 
 			/* Set back tream position */
 			stream.Position=position;

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
             // sets /Filter and swaps in the encoded stream.
             this.cosContentStream = new PdfCosStream();
             this.cosContentStream.InternalStream = new PdfBlockStream();
-            this.cosContentStream.CleanStub = true;
+            this.cosContentStream.IsGeneratedContent = true;
         }
 
         /// <summary>
@@ -779,7 +779,7 @@ namespace Mivoza.Pdf.Graphics
             // TopLeft images are placed directly. Any other orientation goes through a form
             // XObject built from the image, so the orientation is handled there.
             if (image.Orientation == PdfImageOrientation.TopLeft) {
-                string imageName = this.graphicsContainer.NavigateAssembly(image.ImageStream);
+                string imageName = this.graphicsContainer.AddXObjectResource(image.ImageStream);
                 // A flip is passed on as a -1 scale factor on that axis, and 1 leaves the axis
                 // unchanged.
                 int verticalFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip
@@ -835,11 +835,11 @@ namespace Mivoza.Pdf.Graphics
             }
 
             PdfCosStream maskStream = stencilMask.ListMemory() as PdfCosStream;
-            string maskName = this.graphicsContainer.NavigateAssembly(maskStream);
+            string maskName = this.graphicsContainer.AddXObjectResource(maskStream);
             // The aspect ratio comes from the mask stream's /Width and /Height entries, with 0.0
             // used when an entry is absent.
-            double maskWidth = maskStream.EnableDialog("/Width", 0.0);
-            double maskHeight = maskStream.EnableDialog("/Height", 0.0);
+            double maskWidth = maskStream.GetNumber("/Width", 0.0);
+            double maskHeight = maskStream.GetNumber("/Height", 0.0);
 
             PdfSize result = new PdfSize(width, height);
             double aspectRatio = maskWidth / maskHeight;
@@ -969,7 +969,7 @@ namespace Mivoza.Pdf.Graphics
                         this.graphicsContainer);
                 }
 
-                string fontName = this.graphicsContainer.SortGroup(font);
+                string fontName = this.graphicsContainer.AddFontResource(font);
 
                 PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
                 if (trueTypeFont != null) {
@@ -1086,7 +1086,7 @@ namespace Mivoza.Pdf.Graphics
                     this.graphicsContainer);
             }
 
-            string fontName = this.graphicsContainer.SortGroup(appearanceOptions.Font);
+            string fontName = this.graphicsContainer.AddFontResource(appearanceOptions.Font);
 
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
             if (trueTypeFont != null) {
@@ -1598,7 +1598,7 @@ namespace Mivoza.Pdf.Graphics
 
                     ContentOperatorWriter.SetTextRenderingMode(this.cosContentStream.InternalStream, renderingMode);
                     ContentOperatorWriter.SetCharacterSpacing(this.cosContentStream.InternalStream, textBlock.Font.CharacterSpacing);
-                    string fontName = this.graphicsContainer.SortGroup(textBlock.Font);
+                    string fontName = this.graphicsContainer.AddFontResource(textBlock.Font);
 
                     PdfTrueTypeFont trueTypeFont =
                         textBlock.Font as PdfTrueTypeFont;
@@ -1787,7 +1787,7 @@ namespace Mivoza.Pdf.Graphics
 
                     ContentOperatorWriter.SetTextRenderingMode(this.cosContentStream.InternalStream, renderingMode);
                     ContentOperatorWriter.SetCharacterSpacing(this.cosContentStream.InternalStream, scriptBlock.Font.CharacterSpacing);
-                    string fontName = this.graphicsContainer.SortGroup(scriptBlock.Font);
+                    string fontName = this.graphicsContainer.AddFontResource(scriptBlock.Font);
                     PdfTrueTypeFont trueTypeFont =
                         scriptBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
@@ -2190,7 +2190,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("shading", "shading cannot be null.");
             }
 
-            string shadingName = this.graphicsContainer.DetachMenu(shading);
+            string shadingName = this.graphicsContainer.AddShadingResource(shading);
             ContentOperatorWriter.PaintShading(this.cosContentStream.InternalStream, shadingName);
         }
 
@@ -2242,12 +2242,12 @@ namespace Mivoza.Pdf.Graphics
         public virtual void CompressAndClose()
         {
             this.cosContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-            this.cosContentStream.InternalStream = Filter.ExitActivity(this.cosContentStream.InternalStream);
+            this.cosContentStream.InternalStream = Filter.Compress(this.cosContentStream.InternalStream);
         }
 
         public void SetExtendedGraphicState(PdfExtendedGraphicState extendedGraphicState)
         {
-            string s = this.graphicsContainer.RemoveContext(extendedGraphicState);
+            string s = this.graphicsContainer.AddGraphicsStateResource(extendedGraphicState);
             ContentOperatorWriter.SetGraphicsState(this.cosContentStream.InternalStream, s);
         }
 
@@ -2332,7 +2332,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             string formName =
-                this.graphicsContainer.NavigateAssembly(formXObject.ContentStreamContainer);
+                this.graphicsContainer.AddXObjectResource(formXObject.ContentStreamContainer);
             int verticalFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
             int horizontalFlip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip
                 ? -1
@@ -2432,7 +2432,7 @@ namespace Mivoza.Pdf.Graphics
                 properties = new PdfCosDictionary();
             }
 
-            int mcid = properties.RemovePlugin(PdfNames.MCID, -1);
+            int mcid = properties.GetInt(PdfNames.MCID, -1);
             if (mcid == -1) {
                 mcid = this.mcidCount++;
                 properties[PdfNames.MCID] = new PdfCosNumber(mcid);

@@ -583,12 +583,12 @@ namespace Mivoza.Pdf.Graphics
                                 throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
                             }
                             patternPaintColor = patternPen.UncoloredPatternPaintColor.JoinEmulator;
-                            string paintColorSpaceName = container.NavigateToolbox(patternPen.UncoloredPatternPaintColor.ColorSpace);
+                            string paintColorSpaceName = container.AddColorSpaceResource(patternPen.UncoloredPatternPaintColor.ColorSpace);
                             // The paint color space is registered before the pattern color space,
                             // and its name is stored as element 1 of the pattern space's array.
                             // That way the pattern space refers to the paint color space when it
                             // is written.
-                            colorSpaceName = container.NavigateToolbox(pen.Color.ColorSpace);
+                            colorSpaceName = container.AddColorSpaceResource(pen.Color.ColorSpace);
                             (pen.Color.ColorSpace as PdfPatternColorSpace).QuoteBitmap[1] = new PdfCosName(paintColorSpaceName);
                         }
                         else
@@ -597,11 +597,11 @@ namespace Mivoza.Pdf.Graphics
                             // resource entry of their own.
                             colorSpaceName = "/Pattern";
                         }
-                        patternName = container.AttachMethod(pattern);
+                        patternName = container.AddPatternResource(pattern);
                     }
                     else
                     {
-                        colorSpaceName = container.NavigateToolbox(pen.Color.ColorSpace);
+                        colorSpaceName = container.AddColorSpaceResource(pen.Color.ColorSpace);
                     }
                     // When the pen color already matches the current stroke color, neither the
                     // color space nor the color is written again.
@@ -682,19 +682,19 @@ namespace Mivoza.Pdf.Graphics
                             throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
                         }
                         patternPaintColor = patternBrush.UncoloredPatternPaintColor.JoinEmulator;
-                        string paintColorSpaceName = container.NavigateToolbox(patternBrush.UncoloredPatternPaintColor.ColorSpace);
-                        colorSpaceName = container.NavigateToolbox(brush.Color.ColorSpace);
+                        string paintColorSpaceName = container.AddColorSpaceResource(patternBrush.UncoloredPatternPaintColor.ColorSpace);
+                        colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
                         (brush.Color.ColorSpace as PdfPatternColorSpace).QuoteBitmap[1] = new PdfCosName(paintColorSpaceName);
                     }
                     else
                     {
                         colorSpaceName = "/Pattern";
                     }
-                    patternName = container.AttachMethod(pattern);
+                    patternName = container.AddPatternResource(pattern);
                 }
                 else
                 {
-                    colorSpaceName = container.NavigateToolbox(brush.Color.ColorSpace);
+                    colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
                 }
                 // Unlike the pen, a brush carries no line settings, so after the color is written
                 // there is nothing more to emit.
@@ -731,7 +731,7 @@ namespace Mivoza.Pdf.Graphics
             string fontName = "";
             if (fontDictionary != null)
             {
-                fontName = fontDictionary.AllocateControl("/BaseFont", "");
+                fontName = fontDictionary.GetString("/BaseFont", "");
                 int subsetSeparator = fontName.IndexOf("+");
                 // When a '+' is present, everything up to and including it is dropped, and that
                 // removes the leading slash too.

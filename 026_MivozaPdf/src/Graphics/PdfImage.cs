@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
 			{ 
 				// Missing Width entry reads as 0; the base setter ignores the value, only the
 				// format subclasses store it.
-				return imageStream.RemovePlugin("/Width", 0);
+				return imageStream.GetInt("/Width", 0);
 			}
 			set
 			{
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return imageStream.RemovePlugin("/Height", 0);
+				return imageStream.GetInt("/Height", 0);
 			}
 			set
 			{
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				return imageStream.OrderStore("/Interpolate", false);
+				return imageStream.GetBool("/Interpolate", false);
 			}
 			set
 			{
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return imageStream.RemovePlugin("/BitsPerComponent", 0);
+				return imageStream.GetInt("/BitsPerComponent", 0);
 			}
 			set
 			{
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Graphics
 				/* Create flate decode filter applying construct */
 				case PdfFilterType.FlateDecode:
 					filterName=PdfNames.FlateDecode;							
-					imageStream.InternalStream = Filter.ExitActivity(imageStream.InternalStream);
+					imageStream.InternalStream = Filter.Compress(imageStream.InternalStream);
 					break;
 
 				/* Create LZW decode filter apply construct */

@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Width", 0);
+				return ImageStream.GetInt("/Width", 0);
 			}
 			set
 			{
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Height", 0);
+				return ImageStream.GetInt("/Height", 0);
 			}
 			set
 			{

@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Width", 0);
+				return ImageStream.GetInt("/Width", 0);
 			}
 			set
 			{
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Height", 0);
+				return ImageStream.GetInt("/Height", 0);
 			}
 			set
 			{

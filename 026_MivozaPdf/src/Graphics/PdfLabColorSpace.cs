@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray components = (AttachProject[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray;
                 if (components != null)
                 {
-                    value = components.InsertComponent();
+                    value = components.GetDoubleArray();
                 }
                 return value;
             }
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray components = (AttachProject[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray;
                 if (components != null)
                 {
-                    value = components.InsertComponent();
+                    value = components.GetDoubleArray();
                 }
                 return value;
             }
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray components = (AttachProject[1] as PdfCosDictionary)[PdfNames.Range] as PdfCosArray;
                 if (components != null)
                 {
-                    value = components.InsertComponent();
+                    value = components.GetDoubleArray();
                 }
                 return value;
             }

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics
                     formStream.InternalStream.WriteByte(32);
                 }
 
-                formStream.InternalStream = Core.Filters.Filter.ExitActivity(formStream.InternalStream);
+                formStream.InternalStream = Core.Filters.Filter.Compress(formStream.InternalStream);
                 formStream[PdfNames.Filter] = PdfNames.FlateDecode;
             }
             else
@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Rotate may be negative; after the modulo, -90 and 270 give the same result. Values
             // that are not multiples of 90 match no case and leave matrix null.
-            int rotateValue = pageDictionary.RemovePlugin("/Rotate", 0);
+            int rotateValue = pageDictionary.GetInt("/Rotate", 0);
             rotateValue %= 360;
 
             switch (rotateValue)
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The size comes from the entries written in LoadPage, so it is the displayed size
                 // after rotation, not the raw box size.
-                return contentStreamContainer.EnableDialog("/XFSPDF:SourceWidth", 0);
+                return contentStreamContainer.GetNumber("/XFSPDF:SourceWidth", 0);
             }
         }
 
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return contentStreamContainer.EnableDialog("/XFSPDF:SourceHeight", 0);
+                return contentStreamContainer.GetNumber("/XFSPDF:SourceHeight", 0);
             }
         }
 

@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.CloseBitmap = new PdfCosStream();
             this.CloseBitmap.InternalStream = new PdfBlockStream();
-            this.CloseBitmap.CleanStub = true;
+            this.CloseBitmap.IsGeneratedContent = true;
             array.Add(this.CloseBitmap);
             
         }
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Graphics
             this.CloseBitmap = new PdfCosStream();
             // The new stream carries over stream1's GenerateBuilder setting.
             this.CloseBitmap.InternalStream = new PageContentStream(false, stream1.IsContinued, false);
-            this.CloseBitmap.CleanStub = true;
+            this.CloseBitmap.IsGeneratedContent = true;
             array.Insert(index + 1, this.CloseBitmap);
         }
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
 
             this.CloseBitmap = new PdfCosStream();
             this.CloseBitmap.InternalStream = new PageContentStream(true, false, false);
-            this.CloseBitmap.CleanStub = true;
+            this.CloseBitmap.IsGeneratedContent = true;
 
             PdfCosArray ary = new PdfCosArray();
             // Replaces Contents and Resources outright, dropping the page's existing content and

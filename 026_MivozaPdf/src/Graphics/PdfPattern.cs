@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
         internal static PdfPattern CloseBitmap(PdfCosDictionary patternDictionary)
         {
             PdfPattern pattern = null;
-            int patternType = patternDictionary.RemovePlugin(PdfNames.PatternType, 0);
+            int patternType = patternDictionary.GetInt(PdfNames.PatternType, 0);
 
             switch (patternType)
             {
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
                     // passed to the form object.
                     PdfFormXObject formXObject = new PdfFormXObject(patternDictionary as PdfCosStream);
 
-                    int paintType = patternDictionary.RemovePlugin(PdfNames.PaintType, 0);
+                    int paintType = patternDictionary.GetInt(PdfNames.PaintType, 0);
 
                     switch (paintType)
                     {

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Width
 		{
-			get { return this.ImageStream.RemovePlugin("/Width", 0); }
+			get { return this.ImageStream.GetInt("/Width", 0); }
 			set
 			{
 				if (value <= 0)
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.ImageStream.RemovePlugin("/Height", 0); }
+			get { return this.ImageStream.GetInt("/Height", 0); }
 			set
 			{
 				if (value <= 0)

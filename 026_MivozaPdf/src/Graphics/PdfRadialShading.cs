@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The field and the /Function entry are updated together, so Function matches what
                 // is written to the dictionary.
-                BatchBuildClient[PdfNames.Function] = _function.BatchBuildClient;
+                BatchBuildClient[PdfNames.Function] = _function.CosDictionary;
             }
         }
         private PdfFunction _function;
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.InsertComponent();
+                    double[] values = coords.GetDoubleArray();
                     result = new PdfPoint(values[0], values[1]);
                 }
                 return result;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    result = coords.InsertComponent()[2];
+                    result = coords.GetDoubleArray()[2];
                 }
                 return result;
             }
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
-                    double[] values = coords.InsertComponent();
+                    double[] values = coords.GetDoubleArray();
                     // Elements 3 and 4 hold the end centre. Element 5 holds its radius.
                     result = new PdfPoint(values[3], values[4]);
                 }
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // This returns 0 when /Coords is missing, whereas the centre getters return
                     // null in that case.
-                    result = coords.InsertComponent()[5];
+                    result = coords.GetDoubleArray()[5];
                 }
                 return result;
             }
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray domain = BatchBuildClient[PdfNames.Domain] as PdfCosArray;
                 if (domain != null)
                 {
-                    result = domain.InsertComponent();
+                    result = domain.GetDoubleArray();
                 }
                 return result;
             }
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.Graphics
             // is replaced with gray, so it still sees the original space.
             if (ColorSpace.Type == PdfColorSpaceType.Rgb && _function != null)
             {
-                _function.CloneBuilder(ColorSpace);
+                _function.ConvertToGray(ColorSpace);
                 ColorSpace = new PdfGrayColorSpace();
             }
         }

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Without compression the stream is wrapped as is and no /Filter entry is written.
 				imageStream = new PdfBlockStream();
-				imageStream.AllocateAssistant(stream);
+				imageStream.AppendFrom(stream);
 			}
 			this.ImageStream.InternalStream = imageStream;
 		}
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
 		public override int Width
 		{
 			// Returns 0 until a width has been assigned, because raw data carries no size.
-			get { return this.ImageStream.RemovePlugin("/Width", 0); }
+			get { return this.ImageStream.GetInt("/Width", 0); }
 			set
 			{
 				if (value <= 0)
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.ImageStream.RemovePlugin("/Height", 0); }
+			get { return this.ImageStream.GetInt("/Height", 0); }
 			set
 			{
 				if (value <= 0)

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Element 2 of the array holds the alternate color space and element 3 holds the tint
             // transform.
-            var pdfCosColorSpace = this.PdfCosArray.AttachMethod(2);
+            var pdfCosColorSpace = this.PdfCosArray.GetElement(2);
             this.alternateColorSpace = PdfColorSpace.CreateFromCosColorSpace(pdfCosColorSpace);
             var functionCosDictionary = this.PdfCosArray[3] as PdfCosDictionary;
             // If element 3 is not a dictionary, the function stays null and must be set through
@@ -56,10 +56,10 @@ namespace Mivoza.Pdf.Graphics
                 Domain = new double[] { 0, 1 },
                 Range = new double[] { 0, 1, 0, 1, 0, 1, 0, 1 }
             };
-            ((PdfPostScriptFunction)function).PostScript = SingleByteEncoding.Shared.EditProcess("{dup dup dup}");
+            ((PdfPostScriptFunction)function).PostScript = SingleByteEncoding.Shared.Encode("{dup dup dup}");
             // The PostScript function turns one tint into four equal components for the CMYK
             // alternate space.
-            PdfCosArray.Add(function.BatchBuildClient);
+            PdfCosArray.Add(function.CosDictionary);
             this.type = PdfColorSpaceType.Separation;
             this.strokeOperator = "SCN";
             this.fillOperator = "scn";
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
                 this.function = value;
                 // The array entry is replaced as well, so the written color space matches the new
                 // function.
-                this.PdfCosArray[3] = this.function.BatchBuildClient;
+                this.PdfCosArray[3] = this.function.CosDictionary;
             }
         }
 

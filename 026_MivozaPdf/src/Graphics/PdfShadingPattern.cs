@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (cosArray != null)
                 {
-                    matrix = new PdfMatrix(cosArray.InsertComponent()); 
+                    matrix = new PdfMatrix(cosArray.GetDoubleArray()); 
                 }
 
                 return matrix;

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfStandardFont(PdfCosDictionary handler)
         {
             GenerateBuilder = handler;
-            string fontFace = handler.AllocateControl("/BaseFont", null);
+            string fontFace = handler.GetString("/BaseFont", null);
             if (fontFace == "/Helvetica") index = PdfStandardFontFace.Helvetica;
             else if (fontFace == "/Helvetica-Bold") index = PdfStandardFontFace.HelveticaBold;
             else if (fontFace == "/Helvetica-Oblique") index = PdfStandardFontFace.HelveticaItalic;
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The character is encoded to a single byte first, and that byte indexes the width
                 // table for the current face.
-                byte[] symbol = SingleByteEncoding.Shared.EditProcess(charCode.ToString());
+                byte[] symbol = SingleByteEncoding.Shared.Encode(charCode.ToString());
                 return StandardFontTables.Widths[(int)index][symbol[0]];
             }
             else
@@ -393,7 +393,7 @@ namespace Mivoza.Pdf.Graphics
                 // prepares the text before the parentheses are added, and the result is then
                 // encoded to bytes.
                 address = '(' + AllocateDockingPane(address) + ')';
-                return SingleByteEncoding.Shared.EditProcess(address);
+                return SingleByteEncoding.Shared.Encode(address);
             }
             else
             {

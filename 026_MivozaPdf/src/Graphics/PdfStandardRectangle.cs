@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Swaps whole COS elements so the wrapped array itself becomes normalized, with
             // lower-left before upper-right.
-            double[] pos = array.InsertComponent();
+            double[] pos = array.GetDoubleArray();
             // normalize rectancle llx < urx && lly < ury
             if (pos[0] > pos[2])
             {
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal double[] ToArray()
         {
-            return this.array.InsertComponent();
+            return this.array.GetDoubleArray();
         }
 
         internal bool CloseBitmap

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing XStep reads as 0.
-                return patternContainer.ContentStreamContainer.EnableDialog("/XStep", 0);
+                return patternContainer.ContentStreamContainer.GetNumber("/XStep", 0);
             }
             set
             {
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // A missing YStep reads as 0.
-                return patternContainer.ContentStreamContainer.EnableDialog("/YStep", 0);
+                return patternContainer.ContentStreamContainer.GetNumber("/YStep", 0);
             }
             set
             {
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (cosArray != null)
                 {
-                    matrix = new PdfMatrix(cosArray.InsertComponent()); 
+                    matrix = new PdfMatrix(cosArray.GetDoubleArray()); 
                 }
 
                 return matrix;

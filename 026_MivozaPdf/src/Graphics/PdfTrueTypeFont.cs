@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					baseFontName = dictionary.AllocateControl("/BaseFont", "/").Substring(1);
+					baseFontName = dictionary.GetString("/BaseFont", "/").Substring(1);
 
 					int i = baseFontName.IndexOf("+");
 					if (i != -1)
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 			}
 			string encoding = encodingName != null ? encodingName.Value : "";
-			this.encoding = PdfEncoding.AttachProject(encoding);
+			this.encoding = PdfEncoding.CreateFromName(encoding);
 
 			enableTextCopy = true;
 			LoadMetrics();
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Graphics
 
 					if (!this.subset)
 					{
-						string fontName = GenerateBuilder.AllocateControl("/BaseFont", "");
+						string fontName = GenerateBuilder.GetString("/BaseFont", "");
 						int index = fontName.IndexOf("+");
 						if (index >= 0)
 						{
@@ -171,10 +171,10 @@ namespace Mivoza.Pdf.Graphics
 
 				// This order is the reverse of CidDictionaryFont's: /Ascent comes first, then
 				// /CapHeight, then 750.
-				ascent = fontDescriptor.EnableDialog("/Ascent", -1);
+				ascent = fontDescriptor.GetNumber("/Ascent", -1);
 				if (ascent < 0)
 				{
-					ascent = fontDescriptor.EnableDialog("/CapHeight", -1);
+					ascent = fontDescriptor.GetNumber("/CapHeight", -1);
 					if (ascent < 0)
 					{
 						ascent = 750;
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Simple TrueType fonts use single-byte codes; any other subtype is treated as a CID font
 		/// with two-byte glyph ids.
 		/// </summary>
-		internal override bool RebuildPath => GenerateBuilder.AllocateControl("/Subtype", "") == "/TrueType";
+		internal override bool RebuildPath => GenerateBuilder.GetString("/Subtype", "") == "/TrueType";
 
 		/// <summary>
 		/// Gets the font name.
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (fontDescriptor != null)
 			{
-				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.AllocateControl("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.GetString("/FontName", "/").Substring(1));
 
 				PdfCosArray bbox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
@@ -292,17 +292,17 @@ namespace Mivoza.Pdf.Graphics
 					bbox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
 				}
 
-				double ascent = fontDescriptor.EnableDialog("/Ascent", 0);
-				double descent = fontDescriptor.EnableDialog("/Descent", 0);
-				double leading = fontDescriptor.EnableDialog("/Leading", 0);
-				double capHeight = fontDescriptor.EnableDialog("/CapHeight", 0);
-				double xHeight = fontDescriptor.EnableDialog("/XHeight", 0);
-				double stemV = fontDescriptor.EnableDialog("/StemV", 0);
-				double stemH = fontDescriptor.EnableDialog("/StemH", 0);
-				double avgWidth = fontDescriptor.EnableDialog("/AvgWidth", 0);
-				double maxWidth = fontDescriptor.EnableDialog("/MaxWidth", 0);
+				double ascent = fontDescriptor.GetNumber("/Ascent", 0);
+				double descent = fontDescriptor.GetNumber("/Descent", 0);
+				double leading = fontDescriptor.GetNumber("/Leading", 0);
+				double capHeight = fontDescriptor.GetNumber("/CapHeight", 0);
+				double xHeight = fontDescriptor.GetNumber("/XHeight", 0);
+				double stemV = fontDescriptor.GetNumber("/StemV", 0);
+				double stemH = fontDescriptor.GetNumber("/StemH", 0);
+				double avgWidth = fontDescriptor.GetNumber("/AvgWidth", 0);
+				double maxWidth = fontDescriptor.GetNumber("/MaxWidth", 0);
 
-				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.InsertComponent());
+				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.GetDoubleArray());
 			}
 		}
 
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Each entry of /Widths covers one code, starting at /FirstChar, and is stored as
 				// a range of a single code.
-				int firstChar = GenerateBuilder.RemovePlugin("/FirstChar", 0);
+				int firstChar = GenerateBuilder.GetInt("/FirstChar", 0);
 
 				for (int i = 0; i < widths.Length; i++)
 				{
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				text = AllocateDockingPane(text);
 
-				buffer = SingleByteEncoding.Shared.EditProcess(text);
+				buffer = SingleByteEncoding.Shared.Encode(text);
 			}
 			else if (this.font != null)
 			{
@@ -527,7 +527,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			else
 			{
-				buffer = encoding.EditProcess(text);
+				buffer = encoding.Encode(text);
 			}
 
 			return buffer;
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Graphics
 				//Non-Unicode symbol handling.
 				text = "(" + AllocateDockingPane(text) + ")";
 
-				buffer = encoding.EditProcess(text);
+				buffer = encoding.Encode(text);
 			}
 			else
 			{
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 				else
 				{
-					buffer = encoding.EditProcess(text);
+					buffer = encoding.Encode(text);
 					for (int i = 0; i < buffer.Length; i++)
 					{
 						sb.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}", buffer[i]);
@@ -592,7 +592,7 @@ namespace Mivoza.Pdf.Graphics
 				}
 
 				sb.Append(">");
-				buffer = SingleByteEncoding.Shared.EditProcess(sb.ToString());
+				buffer = SingleByteEncoding.Shared.Encode(sb.ToString());
 			}
 
 			return buffer;
@@ -692,7 +692,7 @@ namespace Mivoza.Pdf.Graphics
 
 
 				sb.Append(">");
-				buffer = SingleByteEncoding.Shared.EditProcess(sb.ToString());
+				buffer = SingleByteEncoding.Shared.Encode(sb.ToString());
 			}
 
 			return buffer;
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Graphics
 						for (int k = 0; k < widths.Length; k++)
 						{
 							double firstCode = widths.GetElementAsNumber(k);
-							PdfCosNumber secondElement = widths.AttachMethod(k + 1) as PdfCosNumber;
+							PdfCosNumber secondElement = widths.GetElement(k + 1) as PdfCosNumber;
 							if (secondElement != null)
 							{
 								double lastCode = secondElement.Value;

@@ -49,9 +49,9 @@ namespace Mivoza.Pdf.Graphics
             if (widthsCosArray != null)
             {
                 //get font supported character widths
-                double[] widthArray = widthsCosArray.InsertComponent();
-                int firstChar = cosFontDictionary.RemovePlugin("/FirstChar", 0);
-                int lastChar = cosFontDictionary.RemovePlugin("/LastChar", 255);
+                double[] widthArray = widthsCosArray.GetDoubleArray();
+                int firstChar = cosFontDictionary.GetInt("/FirstChar", 0);
+                int lastChar = cosFontDictionary.GetInt("/LastChar", 255);
 
                 this.afmWidthTable = new double[256];
 
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             //populate encoding differences
-            this.encoding = PdfEncoding.QuoteBitmap(cosFontDictionary[PdfNames.Encoding]);
+            this.encoding = PdfEncoding.CreateFromCosObject(cosFontDictionary[PdfNames.Encoding]);
             this.LoadFontMetrics();
         }
 
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfBlockStream fontStream = PfbFontReader.ReadSegments(type1Font, out segmentLength);
 
                 PdfCosStream fontStreamCosObj = new PdfCosStream();
-                fontStreamCosObj.InternalStream = Filter.ExitActivity(fontStream);
+                fontStreamCosObj.InternalStream = Filter.Compress(fontStream);
                 fontStream.Dispose();
                 fontStream = null;
 
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosDictionary fontDescriptorDictionary = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptorDictionary != null)
             {
-                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDictionary.AllocateControl("/FontName", "/").Substring(1));
+                string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDictionary.GetString("/FontName", "/").Substring(1));
 
                 PdfCosArray cosFontBBoxArr = fontDescriptorDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (cosFontBBoxArr == null)
@@ -202,16 +202,16 @@ namespace Mivoza.Pdf.Graphics
                     cosFontBBoxArr = new PdfCosArray(new double[4]);
                 }
 
-                double ascent = fontDescriptorDictionary.EnableDialog("/Ascent", 0);
-                double descent = fontDescriptorDictionary.EnableDialog("/Descent", 0);
-                double leading = fontDescriptorDictionary.EnableDialog("/Leading", 0);
-                double capHeight = fontDescriptorDictionary.EnableDialog("/CapHeight", 0);
-                double xHeight = fontDescriptorDictionary.EnableDialog("/XHeight", 0);
-                double stemV = fontDescriptorDictionary.EnableDialog("/StemV", 0);
-                double stemH = fontDescriptorDictionary.EnableDialog("/StemH", 0);
-                double avgWidth = fontDescriptorDictionary.EnableDialog("/AvgWidth", 0);
-                double maxWidth = fontDescriptorDictionary.EnableDialog("/MaxWidth", 0);
-                this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, cosFontBBoxArr.InsertComponent());
+                double ascent = fontDescriptorDictionary.GetNumber("/Ascent", 0);
+                double descent = fontDescriptorDictionary.GetNumber("/Descent", 0);
+                double leading = fontDescriptorDictionary.GetNumber("/Leading", 0);
+                double capHeight = fontDescriptorDictionary.GetNumber("/CapHeight", 0);
+                double xHeight = fontDescriptorDictionary.GetNumber("/XHeight", 0);
+                double stemV = fontDescriptorDictionary.GetNumber("/StemV", 0);
+                double stemH = fontDescriptorDictionary.GetNumber("/StemH", 0);
+                double avgWidth = fontDescriptorDictionary.GetNumber("/AvgWidth", 0);
+                double maxWidth = fontDescriptorDictionary.GetNumber("/MaxWidth", 0);
+                this.fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, cosFontBBoxArr.GetDoubleArray());
             }
         }
 
@@ -222,11 +222,11 @@ namespace Mivoza.Pdf.Graphics
                 double ret = 750;
                 PdfCosDictionary fdCosDict = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
 
-                ret = fdCosDict != null ? fdCosDict.EnableDialog("/CapHeight", -1) : -1;
+                ret = fdCosDict != null ? fdCosDict.GetNumber("/CapHeight", -1) : -1;
 
                 if (ret < 0)
                 {
-                    ret = fdCosDict != null ? fdCosDict.EnableDialog("/Ascent", -1) : -1;
+                    ret = fdCosDict != null ? fdCosDict.GetNumber("/Ascent", -1) : -1;
 
                     if (ret < 0)
                     {
@@ -257,12 +257,12 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] GeneratePartition(string str, bool previousKeywordPosition)
         {
             str = "(" + AllocateDockingPane(str) + ")";
-            return this.encoding.EditProcess(str);
+            return this.encoding.Encode(str);
         }
 
         public override double GetCharWidth(char charCode)
         {
-            byte[] encodedChars = SingleByteEncoding.Shared.EditProcess(charCode.ToString());
+            byte[] encodedChars = SingleByteEncoding.Shared.Encode(charCode.ToString());
             double ret = 0;
             if (afmWidthTable != null && encodedChars[0] < afmWidthTable.Length)
             {

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)GenerateBuilder.RemovePlugin(PdfNames.FirstChar, 0);
+                return (byte)GenerateBuilder.GetInt(PdfNames.FirstChar, 0);
             }
 
             set
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)GenerateBuilder.RemovePlugin(PdfNames.LastChar, 255);
+                return (byte)GenerateBuilder.GetInt(PdfNames.LastChar, 255);
             }
 
             set
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfCosArray widthsArray = GenerateBuilder[PdfNames.Widths] as PdfCosArray;
                 if (widthsArray != null)
                 {
-                    widths = widthsArray.InsertComponent();
+                    widths = widthsArray.GetDoubleArray();
                 }
 
                 return widths;
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     if (matrixArray.Length >= 6)
                     {
-                        matrix = new PdfMatrix(matrixArray.InsertComponent());
+                        matrix = new PdfMatrix(matrixArray.GetDoubleArray());
                     }
                 }
 
@@ -295,7 +295,7 @@ namespace Mivoza.Pdf.Graphics
         internal override byte[] GeneratePartition(string text, bool orientationEnabled)
         {
             text = "(" + AllocateDockingPane(text) + ")";
-            return SingleByteEncoding.Shared.EditProcess(text);
+            return SingleByteEncoding.Shared.Encode(text);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
             base.RemoveItem(index);
             string glyphId = string.Format("/{0:x02}", glyphToBeRemoved.OrderStore);
             // The key is removed even when another glyph in the list has the same code.
-            charProcs.InsertProcess(glyphId);
+            charProcs.RemoveKey(glyphId);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
         protected override void ClearItems()
         {
             base.ClearItems();
-            charProcs.NavigateNetwork.Clear();
+            charProcs.Entries.Clear();
         }
     }
 }

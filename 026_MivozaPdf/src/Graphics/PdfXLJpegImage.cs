@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Width", 0);
+				return ImageStream.GetInt("/Width", 0);
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get 	
 			{ 
-				return ImageStream.RemovePlugin("/Height", 0);
+				return ImageStream.GetInt("/Height", 0);
 			}
 			set
 			{

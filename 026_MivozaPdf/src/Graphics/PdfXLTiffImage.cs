@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Graphics
 		public override int Width
 		{
 			// Reads the image dictionary, so it returns 0 when /Width is absent.
-			get { return this.ImageStream.RemovePlugin("/Width", 0); }
+			get { return this.ImageStream.GetInt("/Width", 0); }
 			set
 			{
 				// Zero and negative sizes are rejected before the dictionary is touched, so a
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		public override int Height
 		{
-			get { return this.ImageStream.RemovePlugin("/Height", 0); }
+			get { return this.ImageStream.GetInt("/Height", 0); }
 			set
 			{
 				if (value <= 0)

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Imaging
 
         }
 
-        internal static PdfVisualImage AllocateNode(PdfCosStream imageObject)
+        internal static PdfVisualImage DecodeImage(PdfCosStream imageObject)
         {
             return Decode(imageObject,
                 decodeJpeg: true, decodeMask: false, isMask: false, context: null);
@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Imaging
             bool alignStrideTo4Bytes = (context != null && context.AlignStrideTo4Bytes) ? outputForNextGen : false;
             bool force32BitImages = context != null && context.Force32BitImages;
 
-            int width = imageObject.RemovePlugin(PdfNames.Width, 0);
-            int height = imageObject.RemovePlugin(PdfNames.Height, 0);
-            int bitsPerComponent = imageObject.RemovePlugin(PdfNames.BitsPerComponent, 8);
+            int width = imageObject.GetInt(PdfNames.Width, 0);
+            int height = imageObject.GetInt(PdfNames.Height, 0);
+            int bitsPerComponent = imageObject.GetInt(PdfNames.BitsPerComponent, 8);
             int colorComponentCount = 0;
             bool isImageMask = imageObject.GetKeyValueAsBool(PdfNames.ImageMask, false);
 
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (containsJPX)
             {
-                smaskInData = imageObject.RemovePlugin("/SMaskInData", 0);
+                smaskInData = imageObject.GetInt("/SMaskInData", 0);
             }
 
             if (!decodeJpeg)
@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Imaging
         {
             PdfStream stream = imageObject.InternalStream.Clone();
 
-            if (imageObject.FreeNode == false)
+            if (imageObject.DecodeFromCurrentPosition == false)
             {
                 stream.Position = 0;
             }
@@ -419,18 +419,18 @@ namespace Mivoza.Pdf.Imaging
             PdfCosArray filters = new PdfCosArray();
             PdfCosArray decodeParams = new PdfCosArray();
 
-            Filter.AllocateNode(imageObject, filters, decodeParams);
+            Filter.CollectFilters(imageObject, filters, decodeParams);
 
-            if (imageObject.FreeNode)
+            if (imageObject.DecodeFromCurrentPosition)
             {
                 stream.Position = imageObject.InternalStream.Position;
             }
 
-            PdfImageStream imageStream = Filter.ListMemory(stream, filters, decodeParams, decodeJpeg, imageObject.FreeNode, 
+            PdfImageStream imageStream = Filter.DecodeImage(stream, filters, decodeParams, decodeJpeg, imageObject.DecodeFromCurrentPosition, 
                 noSMaskInData, strideLength,
                 ref width, ref height);
 
-            if (imageObject.FreeNode)
+            if (imageObject.DecodeFromCurrentPosition)
             {
                 imageObject.InternalStream.Position = stream.Position;
             }
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (decodeArray != null)
             {
-                double[] deoode = decodeArray.InsertComponent();
+                double[] deoode = decodeArray.GetDoubleArray();
                 int count = Math.Min(colorComponentCount * 2, deoode.Length);
 
                 for (int i = 0; i < count; i++)
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Imaging
 
             if (maskArray != null)
             {
-                int[] array = maskArray.HideImage();
+                int[] array = maskArray.GetIntArray();
                 int count = Math.Min(array.Length, colorComponentCount * 2);
 
                 chromaKeyMask = new int[colorComponentCount * 2];
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Imaging
 
         private static bool CanDecodeJpegForRendering(PdfCosStream imageObject)
         {
-            int bitsPerComponent = imageObject.RemovePlugin(PdfNames.BitsPerComponent, 0);
+            int bitsPerComponent = imageObject.GetInt(PdfNames.BitsPerComponent, 0);
             string colorSpace = imageObject.GetKeyValueAsString(PdfNames.ColorSpace, "");
             PdfCosArray filterArray = imageObject[PdfNames.Filter] as PdfCosArray;
             PdfCosArray decodeArray = imageObject[PdfNames.Decode] as PdfCosArray;

@@ -17,8 +17,8 @@ namespace Mivoza.Pdf.LogicalStructure
         /// Exactly one of the two fields is in use: the array, or a single name read from the file.
         /// The first change turns the single name into an array.
         /// </summary>
-        private PdfCosArray address;
-        private PdfCosName previousAddress;
+        private PdfCosArray classArray;
+        private PdfCosName className;
 
         #endregion Fields
 
@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfAttributeClassCollection()
         {
-            address = new PdfCosArray();
+            classArray = new PdfCosArray();
         }
 
         #endregion Constructors
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfAttributeClassCollection(PdfCosArray address)
         {
-            this.address = address;
+            this.classArray = address;
             for (var i = 0; i < address.Length; i++)
             {
                 var name = address[i] as PdfCosName;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfAttributeClassCollection(PdfCosName address)
         {
-            previousAddress = address;
+            className = address;
             base.InsertItem(0, address.Value);
         }
 
@@ -65,16 +65,16 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal properties
 
-        internal PdfCosObject ListMemory
+        internal PdfCosObject CosObject
         {
             get
             {
-                if (address == null)
+                if (classArray == null)
                 {
-                    return previousAddress;
+                    return className;
                 }
 
-                return address;
+                return classArray;
             }
         }
 
@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.LogicalStructure
 
         private void EnsureArray()
         {
-            if (address == null)
+            if (classArray == null)
             {
-                address = new PdfCosArray();
-                if (previousAddress != null)
+                classArray = new PdfCosArray();
+                if (className != null)
                 {
-                    address.Add(previousAddress);
-                    previousAddress = null;
+                    classArray.Add(className);
+                    className = null;
                 }
             }
         }
@@ -107,13 +107,13 @@ namespace Mivoza.Pdf.LogicalStructure
                 throw new ArgumentNullException("Attribute class name cannot be null or empty.");
             }
 
-            if (address == null)
+            if (classArray == null)
             {
-                if (previousAddress != null)
+                if (className != null)
                 {
-                    address = new PdfCosArray();
-                    address.Add(previousAddress);
-                    previousAddress = null;
+                    classArray = new PdfCosArray();
+                    classArray.Add(className);
+                    className = null;
                 }
             }
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 newItem = "/" + newItem;
             }
             newItem = PdfSyntaxHelper.EscapeName(newItem, true);
-            address.Insert(index, new PdfCosName(newItem));
+            classArray.Insert(index, new PdfCosName(newItem));
         }
 
         protected override void SetItem(int index, string newItem)
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 newItem = "/" + newItem;
             }
             newItem = PdfSyntaxHelper.EscapeName(newItem, true);
-            address[index] = new PdfCosName(newItem);
+            classArray[index] = new PdfCosName(newItem);
         }
 
         protected override void RemoveItem(int index)
@@ -154,14 +154,14 @@ namespace Mivoza.Pdf.LogicalStructure
             // work on.
             EnsureArray();
             base.RemoveItem(index);
-            address.RemoveAt(index);
+            classArray.RemoveAt(index);
         }
 
         protected override void ClearItems()
         {
             EnsureArray();
             base.ClearItems();
-            address.Clear();
+            classArray.Clear();
         }
 
         #endregion Protected overriden functions

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.LogicalStructure
     {
         #region Fields
 
-        private PdfCosDictionary address;
+        private PdfCosDictionary cosDictionary;
 
         #endregion Fields
 
@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfAttributeClassMap()
         {
-            address = new PdfCosDictionaryContainer();
+            cosDictionary = new PdfCosDictionaryContainer();
         }
 
         #endregion Constructors
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfAttributeClassMap(PdfCosDictionary address)
         {
-            this.address = address;
+            this.cosDictionary = address;
         }
 
         #endregion Internal constructors
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// <summary>
         /// Gets underlying Cos dictionary, that holds attribute class map.
         /// </summary>
-        public PdfCosDictionary CosDictionary => address;
+        public PdfCosDictionary CosDictionary => cosDictionary;
 
         #endregion Public properties
 
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
             name = PdfSyntaxHelper.EscapeName(name, true);
-            address[name] = attribute.CosDictionary;
+            cosDictionary[name] = attribute.CosDictionary;
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.LogicalStructure
             name = PdfSyntaxHelper.EscapeName(name, true);
             // A collection is mapped through its underlying array, unlike the single-attribute
             // overload.
-            address[name] = attributes.JoinResource;
+            cosDictionary[name] = attributes.CosArray;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             name = PdfSyntaxHelper.EscapeName(name, true);
             // Removing a name that has no mapping is left to InsertProcess.
-            address.InsertProcess(name);
+            cosDictionary.RemoveKey(name);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public string[] GetNames()
         {
             // Each key has its first character cut off, which drops the leading slash.
-            var names = address.Keys;
+            var names = cosDictionary.Keys;
 
             for (var i = 0; i < names.Length; i++)
             {

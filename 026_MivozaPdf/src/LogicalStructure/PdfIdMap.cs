@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.LogicalStructure
         /// A cache of elements assigned through this instance. It starts empty even when read from
         /// a file, so the getter only finds ids that have been set here.
         /// </summary>
-        private Dictionary<string, PdfStructureElement> address;
-        private PdfNameTree previousAddress;
+        private Dictionary<string, PdfStructureElement> elements;
+        private PdfNameTree idTree;
 
         #endregion Fields
 
@@ -28,8 +28,8 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfIdMap()
         {
-            previousAddress = new PdfNameTree();
-            address = new Dictionary<string, PdfStructureElement>();
+            idTree = new PdfNameTree();
+            elements = new Dictionary<string, PdfStructureElement>();
         }
 
         #endregion Constructors
@@ -38,15 +38,15 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfIdMap(PdfCosDictionary address)
         {
-            previousAddress = new PdfNameTree(address);
-            this.address = new Dictionary<string, PdfStructureElement>();
+            idTree = new PdfNameTree(address);
+            this.elements = new Dictionary<string, PdfStructureElement>();
         }
 
         #endregion Internal constructors
 
         #region Internal properties
 
-        internal PdfCosObject ListMemory => previousAddress.CosDictionary;
+        internal PdfCosObject CosObject => idTree.CosDictionary;
 
         #endregion Internal properties
 
@@ -67,9 +67,9 @@ namespace Mivoza.Pdf.LogicalStructure
                 }
 
                 PdfStructureElement elem = null;
-                if (address.ContainsKey(identifier))
+                if (elements.ContainsKey(identifier))
                 {
-                    elem = address[identifier];
+                    elem = elements[identifier];
                 }
 
                 return elem;
@@ -85,13 +85,13 @@ namespace Mivoza.Pdf.LogicalStructure
                 // A null value removes the id from both the cache and the underlying object.
                 if (value != null)
                 {
-                    address[identifier] = value;
-                    previousAddress.Add(identifier, value.CosDictionary);
+                    elements[identifier] = value;
+                    idTree.Add(identifier, value.CosDictionary);
                 }
                 else
                 {
-                    address.Remove(identifier);
-                    previousAddress.Remove(identifier);
+                    elements.Remove(identifier);
+                    idTree.Remove(identifier);
                 }
             }
         }

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.LogicalStructure
     {
         #region Fields
 
-        private PdfCosDictionary address;
+        private PdfCosDictionary cosDictionary;
 
         #endregion Fields
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfMarkInformation()
         {
-            address = new PdfCosDictionary();
+            cosDictionary = new PdfCosDictionary();
         }
 
         #endregion Constructors
@@ -30,14 +30,14 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfMarkInformation(PdfCosDictionary address)
         {
-            this.address = address;
+            this.cosDictionary = address;
         }
 
         #endregion Internal constructors
 
         #region Internal properties
 
-        internal PdfCosDictionary JoinResource => address;
+        internal PdfCosDictionary CosDictionary => cosDictionary;
 
         #endregion Internal properties
 
@@ -50,8 +50,8 @@ namespace Mivoza.Pdf.LogicalStructure
         {
             // Each flag reads as false when its key is missing; the setters always write an
             // explicit boolean.
-            get { return address.GetKeyValueAsBool(PdfNames.Marked, false); }
-            set { address[PdfNames.Marked] = new PdfCosBoolean(value); }
+            get { return cosDictionary.GetKeyValueAsBool(PdfNames.Marked, false); }
+            set { cosDictionary[PdfNames.Marked] = new PdfCosBoolean(value); }
         }
 
         /// <summary>
@@ -59,8 +59,8 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public bool HasUserProperties
         {
-            get { return address.GetKeyValueAsBool(PdfNames.UserProperties, false); }
-            set { address[PdfNames.UserProperties] = new PdfCosBoolean(value); }
+            get { return cosDictionary.GetKeyValueAsBool(PdfNames.UserProperties, false); }
+            set { cosDictionary[PdfNames.UserProperties] = new PdfCosBoolean(value); }
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public bool HasTagSuspects
         {
-            get { return address.GetKeyValueAsBool(PdfNames.Suspects, false); }
-            set { address[PdfNames.Suspects] = new PdfCosBoolean(value); }
+            get { return cosDictionary.GetKeyValueAsBool(PdfNames.Suspects, false); }
+            set { cosDictionary[PdfNames.Suspects] = new PdfCosBoolean(value); }
         }
 
         #endregion Public properties

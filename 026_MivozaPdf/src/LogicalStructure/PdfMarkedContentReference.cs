@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.LogicalStructure
     {
         #region Fields
 
-        private PdfCosDictionary previousAddress;
-        private PdfPage outputMap;
-        private PdfFormXObject containerSet;
+        private PdfCosDictionary cosDictionary;
+        private PdfPage page;
+        private PdfFormXObject formXObject;
 
         #endregion Fields
 
@@ -24,8 +24,8 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfMarkedContentReference()
         {
-            previousAddress = new PdfCosDictionaryContainer();
-            previousAddress[PdfNames.Type] = PdfNames.MCR;
+            cosDictionary = new PdfCosDictionaryContainer();
+            cosDictionary[PdfNames.Type] = PdfNames.MCR;
         }
 
         #endregion Constructors
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         internal PdfMarkedContentReference(PdfCosDictionary address, PdfFixedDocument previousAddress)
         {
-            this.previousAddress = address;
+            this.cosDictionary = address;
 
             // look up page if any
             var pg = address[PdfNames.Pg] as PdfCosDictionary;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 var pgIndno = previousAddress.Pages.IndexOf(pg);
                 if (pgIndno != -1)
                 {
-                    outputMap = previousAddress.Pages[pgIndno];
+                    page = previousAddress.Pages[pgIndno];
                 }
             }
         }
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// <summary>
         /// Gets underlying cos object.
         /// </summary>
-        public PdfCosObject CosContent => previousAddress;
+        public PdfCosObject CosContent => cosDictionary;
 
         #endregion IPdfStructureElementContent Members
 
@@ -71,13 +71,13 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfPage Page
         {
-            get { return outputMap; }
+            get { return page; }
             set
             {
-                outputMap = value;
+                page = value;
                 // Setting null removes Pg, and setting a page stores its dictionary so the two
                 // stay in step.
-                previousAddress[PdfNames.Pg] = (outputMap != null) ? outputMap.CosDictionary : null;
+                cosDictionary[PdfNames.Pg] = (page != null) ? page.CosDictionary : null;
             }
         }
 
@@ -86,11 +86,11 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </summary>
         public PdfFormXObject Stream
         {
-            get { return containerSet; }
+            get { return formXObject; }
             set
             {
-                containerSet = value;
-                previousAddress[PdfNames.Stm] = (containerSet != null) ? containerSet.CosDictionary : null;
+                formXObject = value;
+                cosDictionary[PdfNames.Stm] = (formXObject != null) ? formXObject.CosDictionary : null;
             }
         }
 
@@ -100,8 +100,8 @@ namespace Mivoza.Pdf.LogicalStructure
         public int Identifier
         {
             // An MCID that is missing reads as 0.
-            get { return previousAddress.RemovePlugin(PdfNames.MCID, 0); }
-            set { previousAddress[PdfNames.MCID] = new PdfCosNumber(value); }
+            get { return cosDictionary.GetInt(PdfNames.MCID, 0); }
+            set { cosDictionary[PdfNames.MCID] = new PdfCosNumber(value); }
         }
 
         #endregion Public properties

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.LogicalStructure
     {
         #region Fields
 
-        private PdfCosNumber address;
+        private PdfCosNumber cosNumber;
 
         #endregion Fields
 
@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public PdfMarkedContentSequenceIdentifier()
         {
             // With no id given, the identifier is whatever the default PdfCosNumber holds.
-            address = new PdfCosNumber();
+            cosNumber = new PdfCosNumber();
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// <param name="id">Marked content sequence id.</param>
         public PdfMarkedContentSequenceIdentifier(int id)
         {
-            address = new PdfCosNumber(id);
+            cosNumber = new PdfCosNumber(id);
         }
 
         #endregion Constructors
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
         internal PdfMarkedContentSequenceIdentifier(PdfCosNumber address)
         {
-            this.address = address;
+            this.cosNumber = address;
         }
 
         #endregion Internal constructors
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// <summary>
         /// Gets underlying cos object.
         /// </summary>
-        public PdfCosObject CosContent => address;
+        public PdfCosObject CosContent => cosNumber;
 
         #endregion IPdfStructureElementContent Members
 
@@ -61,8 +61,8 @@ namespace Mivoza.Pdf.LogicalStructure
         public int Identifier
         {
             // A fractional value in the number is truncated by the int cast.
-            get { return (int)address.Value; }
-            set { address.Value = value; }
+            get { return (int)cosNumber.Value; }
+            set { cosNumber.Value = value; }
         }
 
         #endregion Public properties

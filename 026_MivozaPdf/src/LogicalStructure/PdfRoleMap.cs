@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// Gets the COS dictionary of this instance.
         /// </summary>
         /// <value>The COS dictionary of this instance.</value>
-        internal PdfCosDictionary JoinResource { get { return _container; } }
+        internal PdfCosDictionary CosDictionary { get { return _container; } }
 
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
                 // Prepends the slash itself, so a caller passing "/Chapter" would look up
                 // "//Chapter" rather than "Chapter".
-                var value = _container.AllocateControl("/" + structureType, null);
+                var value = _container.GetString("/" + structureType, null);
                 // The stored name's leading slash is dropped before conversion; a missing key
                 // yields null.
                 return value != null ? PdfSyntaxHelper.UnescapeName(value.Substring(1)) : null;

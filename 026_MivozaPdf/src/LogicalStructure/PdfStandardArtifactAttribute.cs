@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     {
                         // The four components are taken in x, y, x, y order to build the
                         // rectangle.
-                        var xyxyComponents = bBoxRes.InsertComponent();
+                        var xyxyComponents = bBoxRes.GetDoubleArray();
                         boundingBox = new PdfStandardRectangle(xyxyComponents);
                     }
                 return boundingBox;

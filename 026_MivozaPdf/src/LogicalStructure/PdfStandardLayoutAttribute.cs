@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 {
                     if (colorAttr.Length == 3)
                     {
-                        double[] joinedColor = colorAttr.InsertComponent();
+                        double[] joinedColor = colorAttr.GetDoubleArray();
                         // Components are expected in the 0..1 range and scaled to bytes with
                         // rounding. For example, 0.5 gives 255 * 0.5 + 0.5 = 128 and 1.0 gives
                         // 255. Arrays whose length is not exactly three give null.
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 {
                     if (colorAttr.Length == 3)
                     {
-                        double[] joinedColor = colorAttr.InsertComponent();
+                        double[] joinedColor = colorAttr.GetDoubleArray();
                         color = new PdfRgbColor((byte)(255 * joinedColor[0] + 0.5), (byte)(255 * joinedColor[1] + 0.5), (byte)(255 * joinedColor[2] + 0.5));
                     }
                 }
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 // returns null.
                 if (colorAttr != null && colorAttr.Length == 3)
                 {
-                    double[] joinedColor = colorAttr.InsertComponent();
+                    double[] joinedColor = colorAttr.GetDoubleArray();
                     color = new PdfRgbColor((byte)(255 * joinedColor[0] + 0.5), (byte)(255 * joinedColor[1] + 0.5), (byte)(255 * joinedColor[2] + 0.5));
                 }
                 return color;
@@ -379,8 +379,8 @@ namespace Mivoza.Pdf.LogicalStructure
                 // Only a four-element array becomes a rectangle. Anything else returns null.
                 if (rectangleAttr != null && rectangleAttr.Length == 4)
                 {
-                    double[] b = rectangleAttr.InsertComponent();
-                    rectangle = new PdfStandardRectangle(rectangleAttr.InsertComponent());
+                    double[] b = rectangleAttr.GetDoubleArray();
+                    rectangle = new PdfStandardRectangle(rectangleAttr.GetDoubleArray());
                 }
                 return rectangle;
             }
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 {
                     if (colorAttr.Length == 3)
                     {
-                        double[] joinedColor = colorAttr.InsertComponent();
+                        double[] joinedColor = colorAttr.GetDoubleArray();
                         color = new PdfRgbColor((byte)(255 * joinedColor[0] + 0.5), (byte)(255 * joinedColor[1] + 0.5), (byte)(255 * joinedColor[2] + 0.5));
                     }
                 }
@@ -771,7 +771,7 @@ namespace Mivoza.Pdf.LogicalStructure
                     var colonWidthAttr = CosDictionary[PdfNames.ColumnWidths] as PdfCosArray;
                     if (colonWidthAttr != null)
                     {
-                        v = colonWidthAttr.InsertComponent();
+                        v = colonWidthAttr.GetDoubleArray();
                     }
                 }
                 return v;

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.LogicalStructure
             // The Headers array is created and attached up front, so additions to the collection
             // appear in the dictionary without a separate assignment.
             headers = new PdfStringCollection();
-            CosDictionary[PdfNames.Headers] = headers.JoinResource;
+            CosDictionary[PdfNames.Headers] = headers.CosArray;
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public int RowSpan
         {
             // An absent RowSpan reads as the documented default of 1.
-            get { return CosDictionary.RemovePlugin(PdfNames.RowSpan, 1); }
+            get { return CosDictionary.GetInt(PdfNames.RowSpan, 1); }
             // Negative values remove the key, so a span of 0 is stored explicitly.
             // Only values of 0 or more are written.
             set { CosDictionary[PdfNames.RowSpan] = value >= 0 ? new PdfCosNumber(value) : null; }
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.LogicalStructure
         public int ColSpan
         {
             // An absent ColSpan reads as the documented default of 1.
-            get { return CosDictionary.RemovePlugin(PdfNames.ColSpan, 1); }
+            get { return CosDictionary.GetInt(PdfNames.ColSpan, 1); }
             // As with RowSpan, only non-negative spans are written, and anything else removes the key.
             set { CosDictionary[PdfNames.ColSpan] = value >= 0 ? new PdfCosNumber(value) : null; }
         }

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// Sets the raw P value directly and clears the managed parent, so Parent reads null even
         /// while P points to a parent dictionary.
         /// </summary>
-        internal PdfCosObject ProcessSymbol
+        internal PdfCosObject RawParent
         {
             get { return dictionary[PdfNames.P]; }
             set
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 references = value;
-                dictionary[PdfNames.Ref] = references == null ? null : references.JoinEmulator;
+                dictionary[PdfNames.Ref] = references == null ? null : references.CosArray;
             }
         }
 
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 attributes = value;
-                dictionary[PdfNames.A] = attributes == null ? null : attributes.JoinResource;
+                dictionary[PdfNames.A] = attributes == null ? null : attributes.CosArray;
             }
         }
 
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 classNames = value;
-                dictionary[PdfNames.C] = classNames == null ? null : classNames.ListMemory;
+                dictionary[PdfNames.C] = classNames == null ? null : classNames.CosObject;
             }
         }
 
@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// </value>
         public int Revision
         {
-            get { return dictionary.RemovePlugin(PdfNames.R, 0); }
+            get { return dictionary.GetInt(PdfNames.R, 0); }
             // Negative values remove R. Zero is written and also matches the default read back.
             set { dictionary[PdfNames.R] = value < 0 ? null : new PdfCosNumber(value); }
         }
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             else
             {
-                children = SortQueue(this, elementDictionary[PdfNames.K], document);
+                children = CreateContent(this, elementDictionary[PdfNames.K], document);
             }
         }
 
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// dictionary becomes a reference, and any other dictionary becomes a child element. Any
         /// other value returns null.
         /// </summary>
-        internal static IPdfStructureElementContent SortQueue(PdfStructureElement parentElement, PdfCosObject content, PdfFixedDocument document)
+        internal static IPdfStructureElementContent CreateContent(PdfStructureElement parentElement, PdfCosObject content, PdfFixedDocument document)
         {
             IPdfStructureElementContent tagValue = null;
 

@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.LogicalStructure
             this.array = array;
         }
 
-        internal PdfCosObject JoinResource
+        internal PdfCosObject CosArray
         {
             get { return array; }
         }

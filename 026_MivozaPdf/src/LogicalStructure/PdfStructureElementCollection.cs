@@ -37,12 +37,12 @@ namespace Mivoza.Pdf.LogicalStructure
             }
         }
 
-        internal PdfCosObject JoinEmulator
+        internal PdfCosObject CosArray
         {
             get { return array; }
         }
 
-        internal PdfCosObject ProcessSymbol
+        internal PdfCosObject ParentObject
         {
             get { return parentObject; }
             set
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.LogicalStructure
             if (parentObject != null)
             {
                 // Setting P this way clears the element's managed Parent.
-                newItem.ProcessSymbol = parentObject;
+                newItem.RawParent = parentObject;
             }
 
             // The managed list is updated first, and then the dictionary goes into the array at
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
             if (parentObject != null)
             {
-                newItem.ProcessSymbol = parentObject;
+                newItem.RawParent = parentObject;
             }
 
             array[index] = newItem.CosDictionary;

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			{
 				// Children that yield null are skipped, so each child is appended at the
 				// current wrapper count rather than at the array index.
-				IPdfStructureElementContent child = PdfStructureElement.SortQueue(parent, structElementCosArray[i], document);
+				IPdfStructureElementContent child = PdfStructureElement.CreateContent(parent, structElementCosArray[i], document);
 				if (child != null)
 				{
 					// NOTE: Avoid double insert (this.InsertItem(index, newItem)).

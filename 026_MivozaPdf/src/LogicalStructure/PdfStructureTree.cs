@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				}
 				else
 				{
-					structParentsKey = pageDictionary.RemovePlugin(PdfNames.StructParents, 0);
+					structParentsKey = pageDictionary.GetInt(PdfNames.StructParents, 0);
 				}
 
 				PdfCosArray items = this.nameTree.Find(structParentsKey) as PdfCosArray;
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				for (int i = 0; i < annotsCos.Length; i += 2)
 				{
 					PdfCosNumber index = annotsCos[i] as PdfCosNumber;
-					items.ConnectRegistry((int)index.Value, annotsCos[i + 1], true);
+					items.SetElement((int)index.Value, annotsCos[i + 1], true);
 				}
 
 				this.nameTree.Add(structParentsKey, items);
@@ -264,21 +264,21 @@ namespace Mivoza.Pdf.LogicalStructure
 					if (structSingleElement != null)
 					{
 						this.cosDictionary[PdfNames.K] = structSingleElement.CosDictionary;
-						structSingleElement.ProcessSymbol = this.cosDictionary;
+						structSingleElement.RawParent = this.cosDictionary;
 					}
 					else
 					{
 						PdfStructureElementCollection structElements = value as PdfStructureElementCollection;
 						if (structElements != null)
 						{
-							this.cosDictionary[PdfNames.K] = structElements.JoinEmulator;
-							structElements.ProcessSymbol = this.cosDictionary;
+							this.cosDictionary[PdfNames.K] = structElements.CosArray;
+							structElements.ParentObject = this.cosDictionary;
 
 							// Each top-level element of a collection is linked to the root as
 							// well, not only the collection itself.
 							for (int i = 0; i < structElements.Count; i++)
 							{
-								structElements[i].ProcessSymbol = this.cosDictionary;
+								structElements[i].RawParent = this.cosDictionary;
 							}
 						}
 					}
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.LogicalStructure
 				this.idTree = value;
 				// The map object and the dictionary entry are set together so the written file
 				// matches what the getter returns.
-				this.cosDictionary[PdfNames.IDTree] = (value == null) ? null : value.ListMemory;
+				this.cosDictionary[PdfNames.IDTree] = (value == null) ? null : value.CosObject;
 			}
 		}
 
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			get
 			{
 				// Reads the stored next key with 0 as the fallback when the entry is missing.
-				return this.cosDictionary.RemovePlugin(PdfNames.ParentTreeNextKey, 0);
+				return this.cosDictionary.GetInt(PdfNames.ParentTreeNextKey, 0);
 			}
 
 			set
@@ -342,7 +342,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			set
 			{
 				this.roleMap = value;
-				this.cosDictionary[PdfNames.RoleMap] = (value == null) ? null : value.JoinResource;
+				this.cosDictionary[PdfNames.RoleMap] = (value == null) ? null : value.CosDictionary;
 			}
 		}
 

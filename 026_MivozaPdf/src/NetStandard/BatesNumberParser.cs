@@ -88,12 +88,12 @@ namespace Mivoza.Pdf.NetStandard
             if (op == PdfContentStreamOperatorType.DisplayXObject)
             {
                 PdfCosName name = objectOperands[0] as PdfCosName;
-                PdfCosStream xform = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
+                PdfCosStream xform = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
                 // activeForms is shared with nested parsers, so a form that draws itself, directly
                 // or indirectly, is not parsed again.
                 if (xform != null && !this.activeForms.Contains(xform))
                 {
-                    if (xform.AllocateControl("/Subtype", "") == "/Form")
+                    if (xform.GetString("/Subtype", "") == "/Form")
                     {
                         BatesNumberParser hiParser = new BatesNumberParser(contentStreamContainer, workBuffer);
                         hiParser.activeForms = this.activeForms;
@@ -169,9 +169,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (objectOperands.Count > 1)
                 {
                     PdfCosDictionary hiDict = objectOperands[1] as PdfCosDictionary;
-                    if (hiDict != null && hiDict.AllocateControl("/Subtype", "") == "/BatesN")
+                    if (hiDict != null && hiDict.GetString("/Subtype", "") == "/BatesN")
                     {
-                        string batesNumberText = hiDict.AllocateControl("/Contents", "");
+                        string batesNumberText = hiDict.GetString("/Contents", "");
                         // Markers with an empty Contents are ignored.
                         if (batesNumberText != "")
                         {
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.NetStandard
                     PdfCosDictionary areaDictionary = objectOperands[1] as PdfCosDictionary;
                     if (areaDictionary != null)
                     {
-                        if (areaDictionary.AllocateControl("/Subtype", "") == "/BatesN")
+                        if (areaDictionary.GetString("/Subtype", "") == "/BatesN")
                         {
                             markedContentDepth++;
                             batesStartIndex = this.operatorStartIndex;

@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.NetStandard
                     break;
             }
             stream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
-            stream.InternalStream = Filter.ExitActivity(imageStorage);
+            stream.InternalStream = Filter.Compress(imageStorage);
             if (alphaStorage != null)
             {
                 PdfCosStream alphaStream = new PdfCosStream();
@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.NetStandard
                 alphaStream[PdfNames.Subtype] = (PdfCosObject)PdfNames.Image;
                 alphaStream[PdfNames.ColorSpace] = (PdfCosObject)PdfNames.DeviceGray;
                 alphaStream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
-                alphaStream.InternalStream = Filter.ExitActivity(alphaStorage);
+                alphaStream.InternalStream = Filter.Compress(alphaStorage);
                 stream[PdfNames.SMask] = (PdfCosObject)alphaStream;
             }
 

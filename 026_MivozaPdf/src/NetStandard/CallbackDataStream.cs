@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.ViewDockingPane, this.SequenceNumber, base.ToString());
+			return string.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", this.AssignedObjectNumber, this.SequenceNumber, base.ToString());
 		}
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal override void Save(SaveContext saveContext, long objectNumber)
 		{
-			if (this.SortGroup || !saveContext.Incremental)
+			if (this.IsModified || !saveContext.Incremental)
 			{
 				if (saveContext.SaveId != this.saveContextID)
 				{
@@ -77,25 +77,25 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			SaveContext context = saveContextObj as SaveContext;
 			this.saveContextID = context.SaveId;
-			context.Offsets[this.ViewDockingPane] = context.Output.Position;
+			context.Offsets[this.AssignedObjectNumber] = context.Output.Position;
 			PdfTokenWriter.WriteIntegers(context.Output, new long[]
 			{
-				this.ViewDockingPane
+				this.AssignedObjectNumber
 			});
-			context.Output.Write(PdfCosObject.rootNode, 0, PdfCosObject.activeUserData);
-			this.ViewDisk(context, this.ViewDockingPane);
-			context.Output.Write(PdfCosObject.windowInstance, 0, PdfCosObject.idList);
+			context.Output.Write(PdfCosObject.ObjectHeader, 0, PdfCosObject.ObjectHeaderLength);
+			this.SaveAsDirect(context, this.AssignedObjectNumber);
+			context.Output.Write(PdfCosObject.StreamKeyword, 0, PdfCosObject.StreamKeywordLength);
 			long position = context.Output.Position;
 			if (this.DataWriter != null)
 			{
-				this.DataWriter.Invoke(this.source, context, this.ViewDockingPane);
+				this.DataWriter.Invoke(this.source, context, this.AssignedObjectNumber);
 			}
 			long position2 = context.Output.Position;
-			context.Output.Write(PdfCosObject.childUrl, 0, PdfCosObject.propStoreCount);
+			context.Output.Write(PdfCosObject.EndStreamKeyword, 0, PdfCosObject.EndStreamKeywordLength);
 
 			((this[PdfNames.Length] as IndirectObjectWrapper).WrappedObject as PdfCosNumber).Value = position2 - position;
 
-			context.Output.Write(PdfCosObject.lockCollection, 0, PdfCosObject.managerID);
+			context.Output.Write(PdfCosObject.ObjectTrailer, 0, PdfCosObject.ObjectTrailerLength);
 			if (this.disposeSource)
 			{
 				source.Dispose();

@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.NetStandard
             PdfCosDictionary dictionary = value as PdfCosDictionary;
             if (dictionary != null)
             {
-                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in dictionary.NavigateNetwork)
+                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in dictionary.Entries)
                 {
                     if (PrivateNames.IsInternal(entry.Key) || (skipParents && entry.Key.Value == "/Parent"))
                     {

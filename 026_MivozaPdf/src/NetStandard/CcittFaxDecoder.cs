@@ -19,9 +19,9 @@ namespace Mivoza.Pdf.NetStandard
 
         internal CcittFaxDecoder(PdfCosDictionary parameters)
         {
-            k = parameters != null ? parameters.RemovePlugin("/K", 0) : 0;
-            columns = parameters != null ? parameters.RemovePlugin("/Columns", 1728) : 1728;
-            rows = parameters != null ? parameters.RemovePlugin("/Rows", 0) : 0;
+            k = parameters != null ? parameters.GetInt("/K", 0) : 0;
+            columns = parameters != null ? parameters.GetInt("/Columns", 1728) : 1728;
+            rows = parameters != null ? parameters.GetInt("/Rows", 0) : 0;
             blackIs1 = parameters != null && parameters.GetKeyValueAsBool("/BlackIs1", false);
         }
 

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.NetStandard
 			byteTable = new byte[256];
 		}
 
-		internal override void SortQueue(int address, string previousAddress)
+		internal override void AddMapping(int address, string previousAddress)
 		{
 			int num = Array.IndexOf<byte>(byteTable, (byte)address);
 			if (num != -1)
@@ -27,12 +27,12 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override int OrderStream(char address)
+		internal override int GetCode(char address)
 		{
 			return charTable.IndexOf(address);
 		}
 
-		internal override char[] FreeSelection(int address)
+		internal override char[] GetCharacters(int address)
 		{
 			int num = Array.IndexOf<byte>(byteTable, (byte)address);
 			return new char[]
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 			};
 		}
 
-		internal override byte[] EditProcess(string address)
+		internal override byte[] Encode(string address)
 		{
 			if (address == null)
 			{
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 			return array;
 		}
 
-		internal override int EditProcess(string address, byte[] previousAddress, int outputMap)
+		internal override int Encode(string address, byte[] previousAddress, int outputMap)
 		{
 			if (string.IsNullOrEmpty(address))
 			{
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 			return num;
 		}
 
-		internal override string ProcessSymbol(byte[] address, int previousAddress, int outputMap)
+		internal override string Decode(byte[] address, int previousAddress, int outputMap)
 		{
 			if (address == null)
 			{
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 			return new string(array);
 		}
 
-		internal override bool ExitServer(string address)
+		internal override bool CanEncode(string address)
 		{
 			if (address != null)
 			{

@@ -47,10 +47,10 @@ namespace Mivoza.Pdf.NetStandard
 
 				// /CapHeight is tried before /Ascent, and -1 marks a missing entry; a stored
 				// negative value also falls through to the next choice.
-				ascent = fontDescriptor.EnableDialog("/CapHeight", -1);
+				ascent = fontDescriptor.GetNumber("/CapHeight", -1);
 				if (ascent < 0)
 				{
-					ascent = fontDescriptor.EnableDialog("/Ascent", -1);
+					ascent = fontDescriptor.GetNumber("/Ascent", -1);
 					if (ascent < 0)
 					{
 						ascent = 750;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					// /DW is the width for codes not listed in /W; 1000 is used when the entry is
 					// absent.
-					defaultWidth = descFont.RemovePlugin(Pdf.Core.PdfNames.DW, 1000);
+					defaultWidth = descFont.GetInt(Pdf.Core.PdfNames.DW, 1000);
 
 					PdfCosArray widths = descFont[PdfNames.W] as PdfCosArray;
 					if (widths != null)
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				// "/FontName" defaults to "/" so that Substring(1) yields an empty name instead of
 				// throwing.
-				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.AllocateControl("/FontName", "/").Substring(1));
+				string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptor.GetString("/FontName", "/").Substring(1));
 
 				PdfCosArray bbox = fontDescriptor[PdfNames.FontBBox] as PdfCosArray;
 				if (bbox == null)
@@ -150,18 +150,18 @@ namespace Mivoza.Pdf.NetStandard
 					bbox = new PdfCosArray(new double[] { 0, 0, 0, 0 });
 				}
 
-				double ascent = fontDescriptor.EnableDialog("/Ascent", 0);
-				double descent = fontDescriptor.EnableDialog("/Descent", 0);
-				double leading = fontDescriptor.EnableDialog("/Leading", 0);
-				double capHeight = fontDescriptor.EnableDialog("/CapHeight", 0);
-				double xHeight = fontDescriptor.EnableDialog("/XHeight", 0);
-				double stemV = fontDescriptor.EnableDialog("/StemV", 0);
-				double stemH = fontDescriptor.EnableDialog("/StemH", 0);
-				double avgWidth = fontDescriptor.EnableDialog("/AvgWidth", 0);
-				double maxWidth = fontDescriptor.EnableDialog("/MaxWidth", 0);
+				double ascent = fontDescriptor.GetNumber("/Ascent", 0);
+				double descent = fontDescriptor.GetNumber("/Descent", 0);
+				double leading = fontDescriptor.GetNumber("/Leading", 0);
+				double capHeight = fontDescriptor.GetNumber("/CapHeight", 0);
+				double xHeight = fontDescriptor.GetNumber("/XHeight", 0);
+				double stemV = fontDescriptor.GetNumber("/StemV", 0);
+				double stemH = fontDescriptor.GetNumber("/StemH", 0);
+				double avgWidth = fontDescriptor.GetNumber("/AvgWidth", 0);
+				double maxWidth = fontDescriptor.GetNumber("/MaxWidth", 0);
 
 
-				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.InsertComponent());
+				fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH, avgWidth, maxWidth, bbox.GetDoubleArray());
 			}
 		}
 		#endregion Private Methods
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Two bytes are reserved for the opening and closing parentheses around the encoded
 			// text.
 			byte[] buffer = new byte[(AllocateDockingPane(text).Length) * (2) + (2)];
-			int count = IdentityEncoding.IdentityH.EditProcess(text, buffer, 1);
+			int count = IdentityEncoding.IdentityH.Encode(text, buffer, 1);
 			// 40 and 41 are the ASCII codes of "(" and ")", which delimit a PDF literal string.
 			buffer[0] = (byte)40;	//(
 			buffer[buffer.Length - 1] = 41;	//)

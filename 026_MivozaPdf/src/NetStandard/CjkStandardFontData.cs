@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.NetStandard
         private void LoadFontMetrics()
         {
             PdfCosDictionary descriptor = ((GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
-            string fontName = PdfSyntaxHelper.UnescapeName(descriptor.AllocateControl("/FontName", "/").Substring(1));
+            string fontName = PdfSyntaxHelper.UnescapeName(descriptor.GetString("/FontName", "/").Substring(1));
 
             PdfCosArray fontBBox = descriptor[PdfNames.FontBBox] as PdfCosArray;
             if (fontBBox == null)
@@ -269,18 +269,18 @@ namespace Mivoza.Pdf.NetStandard
                 fontBBox = new PdfCosArray(new double[] { 0, 0, 1000, 1000 });
             }
 
-            double ascent = descriptor.EnableDialog("/Ascent", 0);
-            double descent = descriptor.EnableDialog("/Descent", 0);
-            double leading = descriptor.EnableDialog("/Leading", 0);
-            double capHeight = descriptor.EnableDialog("/CapHeight", 0);
-            double xHeight = descriptor.EnableDialog("/XHeight", 0);
-            double stemV = descriptor.EnableDialog("/StemV", 0);
-            double stemH = descriptor.EnableDialog("/StemH", 0);
-            double avgWidth = descriptor.EnableDialog("/AvgWidth", 0);
-            double maxWidth = descriptor.EnableDialog("/MaxWidth", 0);
+            double ascent = descriptor.GetNumber("/Ascent", 0);
+            double descent = descriptor.GetNumber("/Descent", 0);
+            double leading = descriptor.GetNumber("/Leading", 0);
+            double capHeight = descriptor.GetNumber("/CapHeight", 0);
+            double xHeight = descriptor.GetNumber("/XHeight", 0);
+            double stemV = descriptor.GetNumber("/StemV", 0);
+            double stemH = descriptor.GetNumber("/StemH", 0);
+            double avgWidth = descriptor.GetNumber("/AvgWidth", 0);
+            double maxWidth = descriptor.GetNumber("/MaxWidth", 0);
 
             fontMetrics = new PdfFontMetrics(fontName, ascent, descent, leading, capHeight, xHeight, stemV, stemH,
-                avgWidth, maxWidth, fontBBox.InsertComponent());
+                avgWidth, maxWidth, fontBBox.GetDoubleArray());
         }
 
         #endregion
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             sb.Append(">");
 
-            return SingleByteEncoding.Shared.EditProcess(sb.ToString());
+            return SingleByteEncoding.Shared.Encode(sb.ToString());
         }
 
         internal override byte[] QuoteOptions(string text, double width, bool outputMap)
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             sb.Append(">");
 
-            return SingleByteEncoding.Shared.EditProcess(sb.ToString());
+            return SingleByteEncoding.Shared.Encode(sb.ToString());
         }
 
         #endregion

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>Parses all content streams of the current container.</summary>
-		internal override void CloseAspect()
+		internal override void TransformContent()
 		{
 			this.transformedStreams.Push(new PdfBlockStream());
 			this.outputOperators = new List<PdfContentStreamOperator>();

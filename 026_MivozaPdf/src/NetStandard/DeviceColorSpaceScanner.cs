@@ -52,10 +52,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosName name = objectOperands[0] as PdfCosName;
 
-                PdfCosStream stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
+                PdfCosStream stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
                 if (stream != null)
                 {
-                    if (stream.AllocateControl("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, stream)))
+                    if (stream.GetString("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, stream)))
                     {
                         // Forms are parsed recursively with a child parser sharing the work
                         // buffer; their flags are OR-ed into this one.

@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Length is read with -1 as the default, so two streams that both lack Length
                 // compare equal.
-                if (pdfCosDictionary3 != null && pdfCosDictionary4 != null && pdfCosDictionary3.RemovePlugin(PdfNames.Length, -1) != pdfCosDictionary4.RemovePlugin(PdfNames.Length, -1))
+                if (pdfCosDictionary3 != null && pdfCosDictionary4 != null && pdfCosDictionary3.GetInt(PdfNames.Length, -1) != pdfCosDictionary4.GetInt(PdfNames.Length, -1))
                 {
                     return false;
                 }
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
                     return false;
                 }
 
-                if (pdfCosDictionary5 != null && pdfCosDictionary6 != null && pdfCosDictionary5.RemovePlugin(PdfNames.Length, -1) != pdfCosDictionary6.RemovePlugin(PdfNames.Length, -1))
+                if (pdfCosDictionary5 != null && pdfCosDictionary6 != null && pdfCosDictionary5.GetInt(PdfNames.Length, -1) != pdfCosDictionary6.GetInt(PdfNames.Length, -1))
                 {
                     return false;
                 }
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.NetStandard
                     return false;
                 }
 
-                if (pdfCosDictionary7 != null && pdfCosDictionary8 != null && pdfCosDictionary7.RemovePlugin(PdfNames.Length, -1) != pdfCosDictionary8.RemovePlugin(PdfNames.Length, -1))
+                if (pdfCosDictionary7 != null && pdfCosDictionary8 != null && pdfCosDictionary7.GetInt(PdfNames.Length, -1) != pdfCosDictionary8.GetInt(PdfNames.Length, -1))
                 {
                     return false;
                 }

@@ -116,22 +116,22 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         private static bool AreImagesEqual(PdfCosStream address, PdfCosStream previousAddress)
         {
-            int num = address.RemovePlugin(PdfNames.Width, 0);
-            int num2 = previousAddress.RemovePlugin(PdfNames.Width, 0);
+            int num = address.GetInt(PdfNames.Width, 0);
+            int num2 = previousAddress.GetInt(PdfNames.Width, 0);
             if (num != num2 || (num == num2 && num == 0))
             {
                 return false;
             }
 
-            int num3 = address.RemovePlugin(PdfNames.Height, 0);
-            int num4 = previousAddress.RemovePlugin(PdfNames.Height, 0);
+            int num3 = address.GetInt(PdfNames.Height, 0);
+            int num4 = previousAddress.GetInt(PdfNames.Height, 0);
             if (num3 != num4 || (num3 == num4 && num3 == 0))
             {
                 return false;
             }
 
-            int num5 = address.RemovePlugin(PdfNames.BitsPerComponent, 0);
-            int num6 = previousAddress.RemovePlugin(PdfNames.BitsPerComponent, 0);
+            int num5 = address.GetInt(PdfNames.BitsPerComponent, 0);
+            int num6 = previousAddress.GetInt(PdfNames.BitsPerComponent, 0);
             if (num5 != num6 || (num5 == num6 && num5 == 0))
             {
                 return false;
@@ -152,8 +152,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            int num7 = address.RemovePlugin(PdfNames.Length, 0);
-            int num8 = previousAddress.RemovePlugin(PdfNames.Length, 0);
+            int num7 = address.GetInt(PdfNames.Length, 0);
+            int num8 = previousAddress.GetInt(PdfNames.Length, 0);
             // A zero or missing Length on both sides blocks the match, so images of unknown size
             // are never merged.
             if (num7 != num8 || (num7 == num8 && num7 == 0))

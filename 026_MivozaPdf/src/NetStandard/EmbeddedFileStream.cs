@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
         private DateTime GetDate(string key)
         {
             PdfCosDictionary parameters = GetParameters(false);
-            string date = parameters != null ? parameters.AllocateControl(key, "") : "";
+            string date = parameters != null ? parameters.GetString(key, "") : "";
             return date.Length > 0 ? PdfValueConverter.ParseDate(date) : DateTime.MinValue;
         }
 

@@ -10,31 +10,31 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override void SortQueue(int address, string previousAddress)
+		internal override void AddMapping(int address, string previousAddress)
 		{
 		}
 
-		internal override int OrderStream(char address)
+		internal override int GetCode(char address)
 		{
 			return -1;
 		}
 
-		internal override char[] FreeSelection(int address)
+		internal override char[] GetCharacters(int address)
 		{
 			return null;
 		}
 
-		internal override byte[] EditProcess(string address)
+		internal override byte[] Encode(string address)
 		{
 			return null;
 		}
 
-		internal override int EditProcess(string address, byte[] previousAddress, int outputMap)
+		internal override int Encode(string address, byte[] previousAddress, int outputMap)
 		{
 			return 0;
 		}
 
-		internal override string ProcessSymbol(byte[] address, int previousAddress, int outputMap)
+		internal override string Decode(byte[] address, int previousAddress, int outputMap)
 		{
 			return null;
 		}

@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            fileSpec = formDictionary != null ? formDictionary.AllocateControl("/F", "") : null;
+            fileSpec = formDictionary != null ? formDictionary.GetString("/F", "") : null;
 
             if (this.fileName != "")
             {
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosDictionary fieldDictionary = fieldsArray[i] as PdfCosDictionary;
 
-                string name = fieldDictionary.AllocateControl("/T", "");
+                string name = fieldDictionary.GetString("/T", "");
 
                 if (parentName != "")
                 {
@@ -328,17 +328,17 @@ namespace Mivoza.Pdf.NetStandard
                         desc.Value = fieldDictionary.GetKeyValueAsString(PdfNames.V, "");
                     }
 
-                    desc.FieldFlags = fieldDictionary.DeleteDatabase(PdfNames.Ff, Int64.MaxValue);
+                    desc.FieldFlags = fieldDictionary.GetLong(PdfNames.Ff, Int64.MaxValue);
 
-                    desc.SetFieldFlags = fieldDictionary.DeleteDatabase(PdfNames.SetFf, Int64.MaxValue);
+                    desc.SetFieldFlags = fieldDictionary.GetLong(PdfNames.SetFf, Int64.MaxValue);
 
-                    desc.ClearFieldFlags = fieldDictionary.DeleteDatabase(PdfNames.ClrFf, Int64.MaxValue);
+                    desc.ClearFieldFlags = fieldDictionary.GetLong(PdfNames.ClrFf, Int64.MaxValue);
 
-                    desc.Flags = fieldDictionary.DeleteDatabase(PdfNames.F, Int64.MaxValue);
+                    desc.Flags = fieldDictionary.GetLong(PdfNames.F, Int64.MaxValue);
 
-                    desc.SetFlags = fieldDictionary.DeleteDatabase(PdfNames.SetF, Int64.MaxValue);
+                    desc.SetFlags = fieldDictionary.GetLong(PdfNames.SetF, Int64.MaxValue);
 
-                    desc.ClearFlags = fieldDictionary.DeleteDatabase(PdfNames.ClrF, Int64.MaxValue);
+                    desc.ClearFlags = fieldDictionary.GetLong(PdfNames.ClrF, Int64.MaxValue);
 
                     fieldList.Add(desc);
                 }

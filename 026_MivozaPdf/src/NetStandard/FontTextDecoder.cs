@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = 0; i < codes.Length; i++)
                 {
                     Mivoza.Pdf.Content.PdfTextGlyph value = new Mivoza.Pdf.Content.PdfTextGlyph();
-                    value.CloneBuilder = codes[i];
-                    value.Text = new string(this.encoding.FreeSelection(codes[i]));
+                    value.Offset = codes[i];
+                    value.Text = new string(this.encoding.GetCharacters(codes[i]));
                     v.Add(value);
                 }
             }
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
                     Mivoza.Pdf.Content.PdfTextGlyph value2 = new Mivoza.Pdf.Content.PdfTextGlyph();
                     if (value.IsOneByteCode(codes[i]))
                     {
-                        value2.CloneBuilder = codes[i];
+                        value2.Offset = codes[i];
                     }
                     if (i + 1 < codes.Length)
                     {
@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.NetStandard
                         if (value.IsTwoByteCode(v2))
                         {
                             i++;
-                            value2.CloneBuilder = v2;
-                            value2.BatchBuildClient = 2;
+                            value2.Offset = v2;
+                            value2.Length = 2;
                         }
                     }
-                    char[] v3 = this.encoding.FreeSelection(value2.CloneBuilder);
+                    char[] v3 = this.encoding.GetCharacters(value2.Offset);
                     if (v3 != null)
                     {
                         value2.Text = new string(v3);
@@ -78,9 +78,9 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = 0; i < codes.Length / 2; i++)
                 {
                     Mivoza.Pdf.Content.PdfTextGlyph value = new Mivoza.Pdf.Content.PdfTextGlyph();
-                    value.BatchBuildClient = 2;
-                    value.CloneBuilder = codes[2 * i] * 256 + codes[2 * i + 1];
-                    value.Text = new string(this.encoding.FreeSelection(value.CloneBuilder));
+                    value.Length = 2;
+                    value.Offset = codes[2 * i] * 256 + codes[2 * i + 1];
+                    value.Text = new string(this.encoding.GetCharacters(value.Offset));
                     v.Add(value);
                 }
             }
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
                 for (int i = 0; i < codes.Length; i++)
                 {
                     Mivoza.Pdf.Content.PdfTextGlyph value = new Mivoza.Pdf.Content.PdfTextGlyph();
-                    value.CloneBuilder = codes[i];
+                    value.Offset = codes[i];
                     value.Text = ((char)codes[i]).ToString();
                     v.Add(value);
                 }
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (this.encoding is CharTableEncoding)
 			{
 				for (int i = 0; i < codes.Length; i++)
-					v.Append(this.encoding.FreeSelection(codes[i]));
+					v.Append(this.encoding.GetCharacters(codes[i]));
 			}
             else if (this.encoding is TwoByteCMapEncoding)
             {
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.NetStandard
 								i = charCodeBuilder;
 							}
 						}
-						char[] text = this.encoding.FreeSelection(i);
+						char[] text = this.encoding.GetCharacters(i);
 						if (text != null)
 							v.Append(text);
 					}
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
 					for (int k = 0; k < codes.Length / 2; k++)
 					{
 						i = codes[2 * k] * 256 + codes[2 * k + 1];
-						v.Append(this.encoding.FreeSelection(i));
+						v.Append(this.encoding.GetCharacters(i));
 					}
 				}
 				else
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						for (int i = 0; i < encodings.Count; i++)
 						{
-							if (encodingName == encodings[i].SplitPciture)
+							if (encodingName == encodings[i].EncodingName)
 							{
 								encoding = encodings[i];
 								break;
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.NetStandard
 						char charValue;
 						if (PdfAdobeGlyphList.JoinResource.TryGetValue(symbolName, out charValue))
 						{
-							encoding.SortQueue(difPosition, charValue.ToString());
+							encoding.AddMapping(difPosition, charValue.ToString());
 						}
 						else
 						{
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.NetStandard
 									int charCode;
 									if (Int32.TryParse(symbolName, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out charCode))
 									{
-										encoding.SortQueue(difPosition, ((char)charCode).ToString());
+										encoding.AddMapping(difPosition, ((char)charCode).ToString());
 									}
 								}
 							}
@@ -360,12 +360,12 @@ namespace Mivoza.Pdf.NetStandard
 										{
 											if (charCode < 0xD800 || charCode > 0xDFFF)
 											{
-												encoding.SortQueue(difPosition, ((char)charCode).ToString());
+												encoding.AddMapping(difPosition, ((char)charCode).ToString());
 											}
 										}
 										else if (charCode <= 0x10FFFF)
 										{
-											encoding.SortQueue(difPosition, Char.ConvertFromUtf32(charCode));
+											encoding.AddMapping(difPosition, Char.ConvertFromUtf32(charCode));
 										}
 									}
 								}
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.NetStandard
 
 					case PdfTokenType.Keyword:
 						{
-							string op = SingleByteEncoding.Shared.ProcessSymbol(contents, 0, readedBytes);
+							string op = SingleByteEncoding.Shared.Decode(contents, 0, readedBytes);
 							if (op == "beginbfchar")
 							{
 								beginbfcharDetected = true;
@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.NetStandard
 					for (int i = Math.Max(startPoint[0], 0); i <= Math.Min(startPoint[1], 0xFFFF); i++)
 					{
 						string wo = new string(v.ToArray());
-						encoding.SortQueue(i, wo);
+						encoding.AddMapping(i, wo);
 						(encoding as ToUnicodeEncoding).SetCodeSize(i, size[0]);
 						lastCharCode++;
 						v[v.Count - 1] = (char)lastCharCode;
@@ -668,7 +668,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = Math.Max(startPoint[0], 0); i <= Math.Min(startPoint[1], 0xFFFF) && (long)i - startPoint[0] < chars.Count; i++)
 				{
 					string wo = new string(chars[i - startPoint[0]].ToArray());
-					encoding.SortQueue(i, wo);
+					encoding.AddMapping(i, wo);
 					(encoding as ToUnicodeEncoding).SetCodeSize(i, size[0]);
 				}
 			}
@@ -745,7 +745,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				char charCode = (char)(x + i - startPoint[0]);
 				string str = charCode.ToString();
-				encoding.SortQueue(i, str);
+				encoding.AddMapping(i, str);
 				(encoding as ToUnicodeEncoding).SetCodeSize(i, size[0]);
 			}
 		}
@@ -809,7 +809,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (chars.Count == 1)
 			{
 				string wo = new string(chars[0].ToArray());
-				encoding.SortQueue(startPoint[0], wo);
+				encoding.AddMapping(startPoint[0], wo);
 				(encoding as ToUnicodeEncoding).SetCodeSize(startPoint[0], size[0]);
 			}
 		}

@@ -25,8 +25,8 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosDictionary GetWidget(PdfCosDictionary address)
         {
-            String subtype = address.AllocateControl("/Subtype", "");
-            String fieldType = address.AllocateControl("/FT", "");
+            String subtype = address.GetString("/Subtype", "");
+            String fieldType = address.GetString("/FT", "");
 
             PdfCosDictionaryContainer widget = null;
             PdfCosArray kids = address[PdfNames.Kids] as PdfCosArray;
@@ -90,11 +90,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             PdfCosDictionary parent = address[PdfNames.Parent] as PdfCosDictionary;
 
-            String defaultAppearance = address.AllocateControl("/DA", "");
+            String defaultAppearance = address.GetString("/DA", "");
 
             while ((defaultAppearance == "" && parent != null))
             {
-                defaultAppearance = parent.AllocateControl("/DA", "");
+                defaultAppearance = parent.GetString("/DA", "");
                 parent = parent[PdfNames.Parent] as PdfCosDictionary;
             }
 
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (fontResources != null)
                             {
-                                font = fontResources.EditPartition(fontNames[nameIndex], null);
+                                font = fontResources.GetDictionary(fontNames[nameIndex], null);
                             }
 
                         }
@@ -255,8 +255,8 @@ namespace Mivoza.Pdf.NetStandard
 
             field[PdfNames.Parent] = null;
 
-            String fullName = address.AllocateControl("/T", "");
-            String fieldType = address.AllocateControl("/FT", "");
+            String fullName = address.GetString("/T", "");
+            String fieldType = address.GetString("/FT", "");
 
             var parent = address[PdfNames.Parent] as PdfCosDictionary;
 
@@ -264,10 +264,10 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if ((fieldType == ""))
                 {
-                    fieldType = parent.AllocateControl("/FT", "");
+                    fieldType = parent.GetString("/FT", "");
                 }
 
-                String parentName = parent.AllocateControl("/T", "");
+                String parentName = parent.GetString("/T", "");
 
                 // A parent without /T is not part of the name hierarchy, so the walk stops there.
                 if ((parentName == ""))
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if ((fieldType == ""))
                 {
-                    fieldType = parent.AllocateControl("/FT", "");
+                    fieldType = parent.GetString("/FT", "");
                 }
 
                 // Names are joined from the leaf upward. For example, a field "b" under a parent
@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.NetStandard
                     // gaps, except for /AA, whose parent actions are merged in.
                     if (field[key] == null)
                     {
-                        field[key] = parent[key].OpenVector();
+                        field[key] = parent[key].Clone();
                     }
                     else
                     {
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 if (actions[actionKey] == null)
                                 {
-                                    actions[actionKey] = parentActions[actionKey].OpenVector();
+                                    actions[actionKey] = parentActions[actionKey].Clone();
                                 }
                             }
 
@@ -371,9 +371,9 @@ namespace Mivoza.Pdf.NetStandard
                         if ((firstKid != null))
                         {
 
-                            String subtype = firstKid.AllocateControl("/Subtype", "");
+                            String subtype = firstKid.GetString("/Subtype", "");
 
-                            String name = firstKid.AllocateControl("/T", "");
+                            String name = firstKid.GetString("/T", "");
 
                             if (((subtype == "/Widget") && (name.Length == 0)))
                             {
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary address)
         {
-            String[] nameParts = address.AllocateControl("/T", "").Split(new char[] { '.' });
+            String[] nameParts = address.GetString("/T", "").Split(new char[] { '.' });
 
             PdfCosDictionary root = address;
 
@@ -449,9 +449,9 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static Forms.PdfField CreateField(PdfCosDictionary address, bool previousAddress)
         {
-            String name = address.AllocateControl("/T", "");
-            String fieldType = address.AllocateControl("/FT", "");
-            int flags = address.RemovePlugin("/Ff", 0);
+            String name = address.GetString("/T", "");
+            String fieldType = address.GetString("/FT", "");
+            int flags = address.GetInt("/Ff", 0);
 
             Forms.PdfFieldType type = GetFieldType(fieldType, flags);
 
@@ -463,9 +463,9 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (parent != null)
                     {
-                        name = parent.AllocateControl("/T", "");
-                        fieldType = parent.AllocateControl("/FT", "");
-                        flags = parent.RemovePlugin("/Ff", 0);
+                        name = parent.GetString("/T", "");
+                        fieldType = parent.GetString("/FT", "");
+                        flags = parent.GetInt("/Ff", 0);
                         type = GetFieldType(fieldType, flags);
                     }
 
@@ -912,7 +912,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (matrixArray != null)
                 {
-                    matrixValues = matrixArray.InsertComponent();
+                    matrixValues = matrixArray.GetDoubleArray();
                     // A short Matrix array is padded with zeros up to six entries and written
                     // back, so the PdfMatrix constructor below always has six values to read.
                     if (matrixValues.Length < 6)
@@ -935,7 +935,7 @@ namespace Mivoza.Pdf.NetStandard
                     appearanceStream[PdfNames.BBox] = bbox;
                 }
 
-                double[] bounds = bbox.InsertComponent();
+                double[] bounds = bbox.GetDoubleArray();
 
                 // The BBox is mapped through the form matrix before scaling, so a rotated or
                 // offset appearance still fills the annotation rectangle.

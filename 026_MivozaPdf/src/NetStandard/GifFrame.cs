@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
             dictionary[PdfNames.Width] = (PdfCosObject)new PdfCosNumber(Width);
             dictionary[PdfNames.Height] = (PdfCosObject)new PdfCosNumber(Height);
             dictionary[PdfNames.BitsPerComponent] = (PdfCosObject)new PdfCosNumber(8);
-            dictionary.InternalStream = Filter.ExitActivity(GetDecompresedMemoryStream());
+            dictionary.InternalStream = Filter.Compress(GetDecompresedMemoryStream());
 
             if (transparentIndex != -1)
             {
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Filter] = (PdfCosObject)PdfNames.FlateDecode;
-            stream.InternalStream = Filter.ExitActivity(new MemoryStream(palette));
+            stream.InternalStream = Filter.Compress(new MemoryStream(palette));
             PdfCosArray array = new PdfCosArray();
             array.Add(PdfNames.Indexed);
             array.Add(PdfNames.DeviceRGB);

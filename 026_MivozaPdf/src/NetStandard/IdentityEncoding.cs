@@ -23,18 +23,18 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Overridden members
 
-        internal override int OrderStream(char c)
+        internal override int GetCode(char c)
         {
             return -1;
         }
 
-        internal override char[] FreeSelection(int glyphCode)
+        internal override char[] GetCharacters(int glyphCode)
         {
             // The cast keeps only the low 16 bits of the glyph code.
             return new char[] { (char)glyphCode };
         }
 
-        internal override byte[] EditProcess(string text)
+        internal override byte[] Encode(string text)
         {
             byte[] buffer = null;
             if (text != null)
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Each UTF-16 unit takes two bytes. Null text yields a null buffer and empty text
                 // yields an empty one.
                 buffer = new byte[text.Length * 2];
-                EditProcess(text, buffer, 0);
+                Encode(text, buffer, 0);
             }
             return buffer;
         }
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// The buffer must have room for two bytes per character, starting at offset.
         /// </summary>
-        internal override int EditProcess(string text, byte[] buffer, int offset)
+        internal override int Encode(string text, byte[] buffer, int offset)
         {
             int bytesLength = 0;
             if (text != null)
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
             return bytesLength;
         }
 
-        internal override string ProcessSymbol(byte[] bytes, int index, int count)
+        internal override string Decode(byte[] bytes, int index, int count)
         {
             return default(string);
         }

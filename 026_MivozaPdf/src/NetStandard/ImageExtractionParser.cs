@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.NetStandard
 			else if (op == PdfContentStreamOperatorType.DisplayXObject)
 			{
 				PdfCosName name = objectOperands[0] as PdfCosName;
-				PdfCosStream xObject = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
+				PdfCosStream xObject = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
 
 				if (xObject != null)
 				{
 					PdfGraphicsState g = graphicsState.Peek();
-					string xObjectSubType = xObject.AllocateControl("/Subtype", "");
+					string xObjectSubType = xObject.GetString("/Subtype", "");
 
 					if (xObjectSubType == "/Image")
 					{
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
 						else
 						{
 							image = new PdfVisualImage();
-							image.BitsPerComponent = xObject.RemovePlugin(PdfNames.BitsPerComponent, 0);
+							image.BitsPerComponent = xObject.GetInt(PdfNames.BitsPerComponent, 0);
 							PdfCosObject csName = xObject[PdfNames.ColorSpace];
 
 							if (csName != null)
@@ -107,8 +107,8 @@ namespace Mivoza.Pdf.NetStandard
 
 						g.CTM.TransformPoints(corners);
 						image.ImageCorners = corners;
-						image.Width = xObject.RemovePlugin("/Width", 0);
-						image.Height = xObject.RemovePlugin("/Height", 0);
+						image.Width = xObject.GetInt("/Width", 0);
+						image.Height = xObject.GetInt("/Height", 0);
 
 						if (image.DisplayWidth != 0)
 						{
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						if (matrix != null)
 						{
-							PdfMatrix m = new PdfMatrix(matrix.InsertComponent());
+							PdfMatrix m = new PdfMatrix(matrix.GetDoubleArray());
 							g = new PdfGraphicsState(g);
 							g.CTM.Multiply(m);
 						}
@@ -181,18 +181,18 @@ namespace Mivoza.Pdf.NetStandard
 
 				graphicsState.Peek().CTM.TransformPoints(corners);
 				image.ImageCorners = corners;
-				image.Width = imageDict.RemovePlugin("/Width", 0);
+				image.Width = imageDict.GetInt("/Width", 0);
 
 				if (image.Width == 0)
 				{
-					image.Width = imageDict.RemovePlugin("/W", 0);
+					image.Width = imageDict.GetInt("/W", 0);
 				}
 
-				image.Height = imageDict.RemovePlugin("/Height", 0);
+				image.Height = imageDict.GetInt("/Height", 0);
 
 				if (image.Height == 0)
 				{
-					image.Height = imageDict.RemovePlugin("/H", 0);
+					image.Height = imageDict.GetInt("/H", 0);
 				}
 
 				if (image.DisplayWidth != 0)
@@ -235,11 +235,11 @@ namespace Mivoza.Pdf.NetStandard
 						image.ColorSpace = PdfColorSpace.CreateFromCosColorSpace(csName);
 					}
 
-					image.BitsPerComponent = imageDict.RemovePlugin(PdfNames.BitsPerComponent, 0);
+					image.BitsPerComponent = imageDict.GetInt(PdfNames.BitsPerComponent, 0);
 
 					if (image.BitsPerComponent == 0)
 					{
-						image.BitsPerComponent = imageDict.RemovePlugin("/BPC", 0);
+						image.BitsPerComponent = imageDict.GetInt("/BPC", 0);
 					}
 				}
 

@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		static internal void ApplyOpacity(PdfCosStream image, double alpha)
 		{
-			int width = image.RemovePlugin("/Width", 0);
-			int height = image.RemovePlugin("/Height", 0);
+			int width = image.GetInt("/Width", 0);
+			int height = image.GetInt("/Height", 0);
 
 			PdfCosStream sMask = image[PdfNames.SMask] as PdfCosStream;
 			if (sMask == null)
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.NetStandard
 				// The bytes are compressed before being stored, which is why the filter is set to
 				// FlateDecode. Length is taken from the stored stream, not from the raw byte
 				// count.
-				sMask.InternalStream = Filter.ExitActivity(smaskImage);
+				sMask.InternalStream = Filter.Compress(smaskImage);
 				sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
 
 				image[PdfNames.SMask] = sMask;
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				sMask[PdfNames.Filter] = PdfNames.FlateDecode;
 				sMask[PdfNames.DecodeParms] = null;
-				sMask.InternalStream = Filter.ExitActivity(internalStream);
+				sMask.InternalStream = Filter.Compress(internalStream);
 				sMask[PdfNames.Length] = new PdfCosNumber(sMask.Stream.Length);
 			}
 		}

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal IndirectObjectWrapper(PdfCosObject address)
 		{
-			this.pathMap = PdfCosObjectType.CosContainer;
+			this.ObjectType = PdfCosObjectType.CosContainer;
 			this.wrappedObject = address;
 		}
 
@@ -130,9 +130,9 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					this.objectNumber
 				});
-				saveContext.Output.Write(PdfCosObject.rootNode, 0, PdfCosObject.activeUserData);
+				saveContext.Output.Write(PdfCosObject.ObjectHeader, 0, PdfCosObject.ObjectHeaderLength);
 				this.WrappedObject.Save(saveContext, this.objectNumber);
-				saveContext.Output.Write(PdfCosObject.lockCollection, 0, PdfCosObject.managerID);
+				saveContext.Output.Write(PdfCosObject.ObjectTrailer, 0, PdfCosObject.ObjectTrailerLength);
 			}
 		}
 

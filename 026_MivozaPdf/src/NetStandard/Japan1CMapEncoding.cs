@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
                 // empty text so its CID is not lost.
                 string text = c == -1 ? "" : ((char)c).ToString();
 
-                glyphs.Add(new PdfTextGlyph() { CloneBuilder = cid, Text = text });
+                glyphs.Add(new PdfTextGlyph() { Offset = cid, Text = text });
                 i += bytesCount;
             }
             return glyphs;

@@ -17,10 +17,10 @@ namespace Mivoza.Pdf.NetStandard
             // With a null dictionary the CMYK flag stays false and height stays 0.
             if (this.imageDictionary != null)
             {
-                string colorSpaceName = this.imageDictionary.AllocateControl("/ColorSpace", "");
+                string colorSpaceName = this.imageDictionary.GetString("/ColorSpace", "");
                 isCmyk = IsCmykColorSpace(this.imageDictionary);
                 // Height falls back to -1 when the dictionary has no Height entry.
-                height = this.imageDictionary.RemovePlugin(Mivoza.Pdf.Core.PdfNames.Height, -1);
+                height = this.imageDictionary.GetInt(Mivoza.Pdf.Core.PdfNames.Height, -1);
             }
         }
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
                                 // length one reaches array[1].
                                 Mivoza.Pdf.Core.Cos.PdfCosStream profile = (object)array[1] as Mivoza.Pdf.Core.Cos.PdfCosStream;
                                 if (profile != null) {
-                                    result = profile.RemovePlugin(Mivoza.Pdf.Core.PdfNames.N, 0) == 4;
+                                    result = profile.GetInt(Mivoza.Pdf.Core.PdfNames.N, 0) == 4;
                                 }
                             }
                         }

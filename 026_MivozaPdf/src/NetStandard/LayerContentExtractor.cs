@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.NetStandard
                     // XObjects are registered only inside the layer. Fonts, ExtGStates and colour
                     // spaces are registered at any depth, because the state emitted at layer start
                     // may refer to them.
-                    PdfCosStream stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
+                    PdfCosStream stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.XObject, name) as PdfCosStream;
 
                     if (stream != null)
                     {
@@ -208,7 +208,7 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.SetTextFontAndSize)
             {
                 PdfCosName name = objectOperands[0] as PdfCosName;                
-                PdfCosDictionary stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.Font, name) as PdfCosDictionary;
+                PdfCosDictionary stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.Font, name) as PdfCosDictionary;
 
                 if (stream != null)
                 {
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.SetGraphicsState)
             {
                 PdfCosName name = objectOperands[0] as PdfCosName;
-                PdfCosDictionary stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.ExtGState, name) as PdfCosDictionary;
+                PdfCosDictionary stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.ExtGState, name) as PdfCosDictionary;
 
                 if (stream != null)
                 {
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.NetStandard
                 // /ColorSpace.
                 if (name.Value != "/DeviceRGB" && name.Value != "/DeviceCMYK" && name.Value != "/DeviceGray")
                 {
-                    PdfCosObject stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.ColorSpace, name);
+                    PdfCosObject stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.ColorSpace, name);
 
                     if (stream != null)
                     {
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (name.Value != "/DeviceRGB" && name.Value != "/DeviceCMYK" && name.Value != "/DeviceGray")
                 {
-                    PdfCosObject stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.ColorSpace, name);
+                    PdfCosObject stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.ColorSpace, name);
 
                     if (stream != null)
                     {
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (this.layerDepth > 0)
                 {
                     PdfCosName name = objectOperands[0] as PdfCosName;
-                    PdfCosDictionary stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.Shading, name) as PdfCosDictionary;
+                    PdfCosDictionary stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.Shading, name) as PdfCosDictionary;
 
                     if (stream != null)
                     {
@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (this.layerDepth > 0)
                 {
                     PdfTokenWriter.WriteText(this.contentStream, "\nBI\n");
-                    dic.HideOptions(objectWriter);
+                    dic.WriteEntries(objectWriter);
                     PdfTokenWriter.WriteText(this.contentStream, "\nID");
                 }
 
@@ -318,10 +318,10 @@ namespace Mivoza.Pdf.NetStandard
                 // (10+7)/8*4 = 8 bytes. Reading that many bytes first keeps an "EI" inside the
                 // image data from ending the image early.
                 long length = 0;
-                int w = dic.RemovePlugin(PdfNames.W);
-                int h = dic.RemovePlugin(PdfNames.H);
-                int c = dic.RemovePlugin("/BPC");
-                string cs = dic.AllocateControl("/CS", "/Mask");
+                int w = dic.GetInt(PdfNames.W);
+                int h = dic.GetInt(PdfNames.H);
+                int c = dic.GetInt("/BPC");
+                string cs = dic.GetString("/CS", "/Mask");
 
                 if ((w > 0) && (h > 0) && (c != 0) && dic[PdfNames.F] == null && dic[PdfNames.Filter] == null)
                 {
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (objectOperands.Count > 0)
                 {
                     PdfCosName name = objectOperands[0] as PdfCosName;
-                    PdfCosDictionary stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.Pattern, name) as PdfCosDictionary;
+                    PdfCosDictionary stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.Pattern, name) as PdfCosDictionary;
 
                     if (stream != null)
                     {
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (objectOperands.Count > 0)
                 {
                     PdfCosName name = objectOperands[0] as PdfCosName;
-                    PdfCosDictionary stream = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.Pattern, name) as PdfCosDictionary;
+                    PdfCosDictionary stream = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.Pattern, name) as PdfCosDictionary;
 
                     if (stream != null)
                     {
@@ -513,12 +513,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (propertiesName != null)
                 {
-                    properties = PdfContentStreamContainer.HideImage(context as PdfCosDictionary, PdfNames.Properties, propertiesName) as PdfCosDictionary;
+                    properties = PdfContentStreamContainer.FindResource(context as PdfCosDictionary, PdfNames.Properties, propertiesName) as PdfCosDictionary;
                 }
 
                 if ((pn.Value == "/OC") && (properties != null))
                 {
-                    string editorName = properties.AllocateControl("/Name", string.Empty);
+                    string editorName = properties.GetString("/Name", string.Empty);
 
                     if (editorName == this.layerName)
                     {

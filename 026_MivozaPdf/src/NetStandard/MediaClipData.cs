@@ -46,13 +46,13 @@ namespace Mivoza.Pdf.NetStandard
 
         internal string Name
         {
-            get { return CosDictionary.AllocateControl("/N", ""); }
+            get { return CosDictionary.GetString("/N", ""); }
             set { CosDictionary[PdfNames.N] = value != null ? new PdfCosString(value) : null; }
         }
 
         internal string ContentType
         {
-            get { return CosDictionary.AllocateControl("/CT", null); }
+            get { return CosDictionary.GetString("/CT", null); }
             set { CosDictionary["/CT"] = value != null ? new PdfCosString(value) : null; }
         }
     }

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal string Name
         {
-            get { return dictionary.AllocateControl("/N", ""); }
+            get { return dictionary.GetString("/N", ""); }
             set { dictionary[PdfNames.N] = new PdfCosString(value); }
         }
 
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.NetStandard
 
         public string ContentType
         {
-            get { return dictionary.AllocateControl("/CT", ""); }
+            get { return dictionary.GetString("/CT", ""); }
             set { dictionary[PdfNames.CT] = new PdfCosString(value); }
         }
 

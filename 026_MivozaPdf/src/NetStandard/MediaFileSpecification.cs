@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal string Description
         {
-            get { return CosDictionary.AllocateControl("/Desc", ""); }
+            get { return CosDictionary.GetString("/Desc", ""); }
             set { CosDictionary["/Desc"] = value != null ? new PdfCosString(value) : null; }
         }
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal string FileName
         {
-            get { return CosDictionary.AllocateControl("/UF", CosDictionary.AllocateControl("/F", "")); }
+            get { return CosDictionary.GetString("/UF", CosDictionary.GetString("/F", "")); }
             set
             {
                 CosDictionary[PdfNames.F] = value != null ? new PdfCosString(value) : null;

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal string Name
         {
-            get { return CosDictionary.AllocateControl("/N", ""); }
+            get { return CosDictionary.GetString("/N", ""); }
             set { CosDictionary[PdfNames.N] = value != null ? new PdfCosString(value) : null; }
         }
 
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfCosDictionary bestEffort = GetPlayParameters(false);
                 PdfCosDictionary duration = bestEffort != null ? bestEffort["/D"] as PdfCosDictionary : null;
                 PdfCosDictionary timeSpan = duration != null ? duration["/T"] as PdfCosDictionary : null;
-                return timeSpan != null ? timeSpan.EnableDialog("/V", -1) : -1;
+                return timeSpan != null ? timeSpan.GetNumber("/V", -1) : -1;
             }
             set
             {

@@ -14,23 +14,23 @@ namespace Mivoza.Pdf.NetStandard
 			multiCharacterTexts = new Dictionary<int, char[]>();
 		}
 
-		internal override void SortQueue(int address, string previousAddress)
+		internal override void AddMapping(int address, string previousAddress)
 		{
 			if (previousAddress.Length == 1)
 			{
-				base.SortQueue(address, previousAddress);
+				base.AddMapping(address, previousAddress);
 				return;
 			}
 			multiCharacterTexts[address] = previousAddress.ToCharArray();
 		}
 
-		internal override char[] FreeSelection(int address)
+		internal override char[] GetCharacters(int address)
 		{
 			if (multiCharacterTexts.ContainsKey(address))
 			{
 				return multiCharacterTexts[address];
 			}
-			return base.FreeSelection(address);
+			return base.GetCharacters(address);
 		}
 	}
 }

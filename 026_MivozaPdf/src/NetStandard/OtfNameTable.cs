@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.NetStandard
 				address.Seek(y + d.stringOffset + f, SeekOrigin.Begin);
 				byte[] g = new byte[c];
 				int e = address.Read(g, 0, c);
-				string str = a == 0 || a == 3 ? (c % 2 == 0 ? Encoding.BigEndianUnicode.GetString(g, 0, g.Length) : SingleByteEncoding.Shared.ProcessSymbol(g, 0, g.Length)) : SingleByteEncoding.Shared.ProcessSymbol(g, 0, g.Length);
+				string str = a == 0 || a == 3 ? (c % 2 == 0 ? Encoding.BigEndianUnicode.GetString(g, 0, g.Length) : SingleByteEncoding.Shared.Decode(g, 0, g.Length)) : SingleByteEncoding.Shared.Decode(g, 0, g.Length);
 				if (b == 1 && d.familyName == "Unknown")
 				{
 					d.familyName = str;

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal PdfStream Compress()
 		{
 			Position = 0;
-			return Filter.ExitActivity(this);
+			return Filter.Compress(this);
 		}
 	}
 }

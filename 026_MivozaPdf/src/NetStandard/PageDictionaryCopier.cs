@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
             // copied.
             PdfCosDictionary copyAddress = address is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
 
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address.NavigateNetwork)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address.Entries)
             {
                 copyAddress[(PdfCosName)entry.Key] = entry.Value;
             }

@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
 							OtfFont otfFont = settings.FontProgram as OtfFont;
 
 							// Identity-H fonts get a ToUnicode map so their text can be extracted.
-							if (fontDictionary.AllocateControl("/Encoding", "") == "/Identity-H")
+							if (fontDictionary.GetString("/Encoding", "") == "/Identity-H")
 							{
 								fontDictionary["/ToUnicode"] = otfFont.FindPage();
 							}
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.NetStandard
 
 								bool isSubset = otfFont.AllocateDockingPane;
 
-								string baseFont = fontDictionary.AllocateControl("/BaseFont", "");
+								string baseFont = fontDictionary.GetString("/BaseFont", "");
 								// A subset name has a six-letter tag plus '+', and the leading '/'
 								// makes eight characters to drop. The tag is removed when the font
 								// is embedded in full.
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.NetStandard
 									fontDescriptor[PdfNames.FontName] = new PdfCosName(baseFont);
 
 									PdfCosStream fontFile = new PdfCosStream();
-									fontFile.InternalStream = Filter.ExitActivity(fontData);
+									fontFile.InternalStream = Filter.Compress(fontData);
 									fontFile[PdfNames.Filter] = PdfNames.FlateDecode;
 									fontFile[PdfNames.Length1] = new PdfCosNumber(fontData.Length);
 									fontDescriptor[PdfNames.FontFile2] = fontFile;
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
 									if (cidSetData.Length > 0L)
 									{
 										PdfCosStream cidSet = new PdfCosStream();
-										cidSet.InternalStream = Filter.ExitActivity(cidSetData);
+										cidSet.InternalStream = Filter.Compress(cidSetData);
 										cidSet[PdfNames.Filter] = PdfNames.FlateDecode;
 										fontDescriptor[PdfNames.CIDSet] = cidSet;
 									}
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.NetStandard
 					xObjectName = PdfNames.GetMatchingName(keys[i]);
 
 					PdfCosDictionary formObject = xObject[xObjectName] as PdfCosDictionary;
-					if (formObject != null && formObject.AllocateControl("/Subtype", "") == "/Form")
+					if (formObject != null && formObject.GetString("/Subtype", "") == "/Form")
 					{
 						PdfCosDictionary formResources = formObject[PdfNames.Resources] as PdfCosDictionary;
 						if (formResources != null)

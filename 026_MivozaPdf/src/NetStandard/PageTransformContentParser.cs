@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 contentOperator = new SourceOperator(op, SourceText());
             }
-            transform.AttachMemory(contentOperator);
+            transform.ProcessOperator(contentOperator);
         }
 
         private PdfContentStreamOperator CreateOperator(PdfContentStreamOperatorType op, double[] d, List<PdfCosObject> o)
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Forms and images are told apart by the XObject's subtype.
                         PdfContentStreamContainer container = context as PdfContentStreamContainer;
-                        PdfCosStream xObject = name != null && container != null ? PdfContentStreamContainer.HideImage(container.ContentStreamContainer, PdfNames.XObject, name) as PdfCosStream : null;
+                        PdfCosStream xObject = name != null && container != null ? PdfContentStreamContainer.FindResource(container.ContentStreamContainer, PdfNames.XObject, name) as PdfCosStream : null;
                         if (xObject != null && xObject.GetKeyValueAsString(PdfNames.Subtype, "") == "/Form")
                         {
                             return new PdfDisplayFormXObjectOperator(name);

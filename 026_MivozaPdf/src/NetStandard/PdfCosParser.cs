@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.NetStandard
                     case PdfTokenType.ArrayEnd:
                         // Arrays built by this parser are marked with SortGroup false before they
                         // are returned.
-                        itemsArray.SortGroup = false;
+                        itemsArray.IsModified = false;
                         return itemsArray;
                     case PdfTokenType.Integer:
                         {
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case PdfTokenType.Name:
                         {
-                            itemsArray.Add(PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength)));
+                            itemsArray.Add(PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.Decode(buffer, 0, symbolLength)));
                             break;
                         }
                     case PdfTokenType.Real:
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     case PdfTokenType.Null:
                         {
-                            itemsArray.Add(PdfCosNull.EnableImage);
+                            itemsArray.Add(PdfCosNull.Instance);
                             break;
                         }
                     default:
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (nextSymbol != PdfTokenType.Name)
                         return null;
 
-                    keyName = SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength);
+                    keyName = SingleByteEncoding.Shared.Decode(buffer, 0, symbolLength);
                     symbolLength = m_Parser.ReadToken(buffer, out nextSymbol);
                     if (symbolLength < 0)
                         return null;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         case PdfTokenType.Name:
                             {
-                                value = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
+                                value = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.Decode(buffer, 0, symbolLength));
                                 break;
                             }
                         case PdfTokenType.Real:
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         case PdfTokenType.Null:
                             {
-                                value = PdfCosNull.EnableImage;
+                                value = PdfCosNull.Instance;
                                 break;
                             }
                         case PdfTokenType.Integer:
@@ -398,11 +398,11 @@ namespace Mivoza.Pdf.NetStandard
                     if (cosObjectDictionary == null)
                         return null;
                     result = new PdfCosDictionaryContainer(cosObjectDictionary);
-                    (result as PdfCosDictionaryContainer).NavigateFile = documentPermission;
+                    (result as PdfCosDictionaryContainer).LoadedObjectNumber = documentPermission;
                     (result as PdfCosDictionaryContainer).OriginalObjectNumber = documentPermission;
                     break;
                 case PdfTokenType.Name:
-                    result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
+                    result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.Decode(buffer, 0, symbolLength));
                     break;
                 case PdfTokenType.Integer:
                 case PdfTokenType.Real:
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.NetStandard
                         return null;
                     break;
                 case PdfTokenType.Name:
-                    result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.ProcessSymbol(buffer, 0, symbolLength));
+                    result = PdfNames.GetMatchingName("/" + SingleByteEncoding.Shared.Decode(buffer, 0, symbolLength));
                     break;
                 case PdfTokenType.Real:
                     result = new PdfCosNumber(PdfValueConverter.ParseNumber(buffer, 0, symbolLength));
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
                         (result as PdfCosString).BinaryValue = strbuffer;
                     }
                     else
-                        result = PdfCosNull.EnableImage;
+                        result = PdfCosNull.Instance;
                     break;
                 case PdfTokenType.True:
                     result = new PdfCosBoolean(true);
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.NetStandard
                     result = new PdfCosBoolean(false);
                     break;
                 case PdfTokenType.Null:
-                    result = PdfCosNull.EnableImage;
+                    result = PdfCosNull.Instance;
                     break;
                 case PdfTokenType.Integer:
                     {
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     }
                 case PdfTokenType.EndObj:
-                    result = PdfCosNull.EnableImage;
+                    result = PdfCosNull.Instance;
                     mappingComplete = true;
                     break;
                 default:
@@ -590,7 +590,7 @@ namespace Mivoza.Pdf.NetStandard
                 streamOffset = m_Stream.Position;
                 // /Length must be a direct integer. When it is missing, -1 skips the read, but the
                 // object still becomes a stream with null data, because streamOffset is positive.
-                int num1 = streamDictionary.RemovePlugin("/Length", -1);
+                int num1 = streamDictionary.GetInt("/Length", -1);
                 // A non-candidate keeps its data offset but its bytes are not read now. CheckDrive
                 // records this.
                 if (num1 >= 0 & isStreamCandidate)
@@ -612,14 +612,14 @@ namespace Mivoza.Pdf.NetStandard
                 // A positive streamOffset is the only marker that a stream keyword was seen.
                 if (streamOffset > 0L)
                 {
-                    s = (result as PdfCosDictionary).SplitLine();
+                    s = (result as PdfCosDictionary).ToStream();
                     (s as PdfCosStream).InternalStream = selectionBuffer;
-                    (s as PdfCosStream).GenerateEditor = streamOffset;
-                    (s as PdfCosStream).CheckDrive = !isStreamCandidate;
+                    (s as PdfCosStream).DataOffset = streamOffset;
+                    (s as PdfCosStream).ContentNotLoaded = !isStreamCandidate;
                 }
                 else
-                    s = (result as PdfCosDictionary).ViewMenu();
-                s.NavigateFile = integer;
+                    s = (result as PdfCosDictionary).ToIndirectDictionary();
+                s.LoadedObjectNumber = integer;
                 s.OriginalObjectNumber = integer;
                 s.SequenceNumber = integer1;
                 result = s;

@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.NetStandard
                 throw new PdfInvalidDataException("Root object is missing in Pdf file.");
             }
             catalog = new CatalogDictionary(root);
-            catalog.NavigateFile = root.NavigateFile;
-            catalog.OriginalObjectNumber = root.NavigateFile;
-            xrefEntries[root.NavigateFile].ReferencedObject = catalog;
+            catalog.LoadedObjectNumber = root.LoadedObjectNumber;
+            catalog.OriginalObjectNumber = root.LoadedObjectNumber;
+            xrefEntries[root.LoadedObjectNumber].ReferencedObject = catalog;
         }
 
         internal void LoadOptionalContent()
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 pagesRoot = new PdfCosDictionaryContainer(pagesObject
                     as PdfCosDictionary);
-                pagesRoot.NavigateFile = pagesReference.ObjectNumber;
+                pagesRoot.LoadedObjectNumber = pagesReference.ObjectNumber;
                 pagesRoot.OriginalObjectNumber = pagesReference.ObjectNumber;
             }
             else
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.NetStandard
                     pagesRoot["/Count"] = count;
                 }
             }
-            pageCount = pagesRoot.RemovePlugin("/Count", 0);
+            pageCount = pagesRoot.GetInt("/Count", 0);
             return pagesRoot;
         }
 
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            node["/Visited"] = PdfCosNull.EnableImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node["/Kids"] as PdfCosArray;
             PdfCosIndirectReference kidsReference;
             if (kids == null)
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.NetStandard
                     kids = LoadObject(kidsReference, securityHandler) as PdfCosArray;
                 }
             }
-            int count = node.RemovePlugin("/Count", 0);
+            int count = node.GetInt("/Count", 0);
             if (kids != null)
             {
                 if (kids.Length != count)
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.NetStandard
                             }
                         }
                     }
-                    kids.SortGroup = false;
+                    kids.IsModified = false;
                 }
                 else
                 {
@@ -374,8 +374,8 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
             }
-            node.InsertProcess("/Visited");
-            node.SortGroup = false;
+            node.RemoveKey("/Visited");
+            node.IsModified = false;
         }
 
         internal void ResolvePageTree(PdfCosDictionary node)
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.NetStandard
                 return;
             }
             bool replaced = false;
-            node["/Visited"] = PdfCosNull.EnableImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node["/Kids"] as PdfCosArray;
             PdfCosIndirectReference kidsReference;
             if (kids == null)
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary parent = node;
                         while (ancestor != null)
                         {
-                            int count = ancestor.RemovePlugin("/Count", 0);
+                            int count = ancestor.GetInt("/Count", 0);
                             if (count != 0)
                             {
                                 count--;
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                     }
                 }
-                kids.SortGroup = false;
+                kids.IsModified = false;
             }
             else
             {
@@ -469,7 +469,7 @@ namespace Mivoza.Pdf.NetStandard
                             if (position != -1)
                             {
                                 siblings[position] = page;
-                                page.InsertProcess("/Visited");
+                                page.RemoveKey("/Visited");
                                 replaced = true;
                             }
                         }
@@ -481,8 +481,8 @@ namespace Mivoza.Pdf.NetStandard
                     pageObjectNumbers.Add(page.OriginalObjectNumber);
                 }
             }
-            node.InsertProcess("/Visited");
-            node.SortGroup = replaced;
+            node.RemoveKey("/Visited");
+            node.IsModified = replaced;
         }
 
         internal void LoadPageTreeFromCatalog()
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return;
             }
-            node["/Visited"] = PdfCosNull.EnableImage;
+            node["/Visited"] = PdfCosNull.Instance;
             PdfCosArray kids = node["/Kids"] as PdfCosArray;
             if (kids == null)
             {
@@ -530,14 +530,14 @@ namespace Mivoza.Pdf.NetStandard
                         ResolvePageTree(kid);
                     }
                 }
-                kids.SortGroup = false;
+                kids.IsModified = false;
             }
             else
             {
                 pageObjectNumbers.Add((node as PdfCosDictionaryContainer).OriginalObjectNumber);
             }
-            node.InsertProcess("/Visited");
-            node.SortGroup = false;
+            node.RemoveKey("/Visited");
+            node.IsModified = false;
         }
 
         internal void LoadAllObjects()
@@ -556,7 +556,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosStream stream = xrefEntries[i]
                                 .ReferencedObject as PdfCosStream;
                             if ((stream == null) ||
-                                (stream.GenerateEditor <= 0L) ||
+                                (stream.DataOffset <= 0L) ||
                                 (stream.InternalStream != null))
                             {
                                 continue;
@@ -571,15 +571,15 @@ namespace Mivoza.Pdf.NetStandard
                                 securityHandler) as PdfCosNumber;
                             if (length == null)
                             {
-                                int width = stream.RemovePlugin("/Width", 0);
-                                int height = stream.RemovePlugin("/Height", 0);
+                                int width = stream.GetInt("/Width", 0);
+                                int height = stream.GetInt("/Height", 0);
                                 length = new PdfCosNumber((double)(width * height
                                     * 3));
                             }
-                            reader.Seek(stream.GenerateEditor, SeekOrigin.Begin);
+                            reader.Seek(stream.DataOffset, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
                             stream.InternalStream = parser.ReadStreamData(
-                                streamLength, (int)stream.NavigateFile, (int)stream
+                                streamLength, (int)stream.LoadedObjectNumber, (int)stream
                                 .SequenceNumber, securityHandler, buffer);
                             break;
                         case 'o':
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.NetStandard
                             LoadObjectStream(objectStream, i);
                             break;
                         case 'f':
-                            xrefEntries[i].ReferencedObject = PdfCosNull.EnableImage;
+                            xrefEntries[i].ReferencedObject = PdfCosNull.Instance;
                             break;
                     }
                 }
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     continue;
                                 }
-                                if (stream.GenerateEditor <= 0L)
+                                if (stream.DataOffset <= 0L)
                                 {
                                     continue;
                                 }
@@ -655,11 +655,11 @@ namespace Mivoza.Pdf.NetStandard
                                             securityHandler) as PdfCosNumber;
                                         if (length != null)
                                         {
-                                            reader.Seek(objectStream.GenerateEditor, SeekOrigin
+                                            reader.Seek(objectStream.DataOffset, SeekOrigin
                                                 .Begin);
                                             int streamLength = (int)length.Value;
                                             objectStream.InternalStream = parser.ReadStreamData
-                                                (streamLength, (int)objectStream.NavigateFile,
+                                                (streamLength, (int)objectStream.LoadedObjectNumber,
                                                 (int)objectStream.SequenceNumber, securityHandler, buffer);
                                             pendingStreams.Remove((int)
                                                 objectStream.OriginalObjectNumber);
@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.NetStandard
                                 LoadObjectStream(objectStream, i);
                                 continue;
                             case 'f':
-                                xrefEntries[i].ReferencedObject = PdfCosNull.EnableImage;
+                                xrefEntries[i].ReferencedObject = PdfCosNull.Instance;
                                 break;
                         }
                     }
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
                 foreach (KeyValuePair<int, PdfCosStream> pending in pendingStreams)
                 {
                     PdfCosStream stream = pending.Value;
-                    string subtype = stream.AllocateControl("/Subtype", "");
+                    string subtype = stream.GetString("/Subtype", "");
                     PdfCosNumber length = null;
                     PdfCosIndirectReference lengthReference = stream["/Length"] as
                         PdfCosIndirectReference;
@@ -702,7 +702,7 @@ namespace Mivoza.Pdf.NetStandard
                         length = new PdfCosNumber(0d);
                     }
                     bool lengthEstimated = false;
-                    reader.Seek(stream.GenerateEditor, SeekOrigin
+                    reader.Seek(stream.DataOffset, SeekOrigin
                         .Begin);
                     int streamLength = (int)length.Value;
                     if (streamLength < 3)
@@ -717,12 +717,12 @@ namespace Mivoza.Pdf.NetStandard
                             if (position == offsets.Length)
                             {
                                 streamLength = (int)(parser.Stream.Length
-                                    - stream.GenerateEditor);
+                                    - stream.DataOffset);
                             }
                             else
                             {
                                 streamLength = (int)(offsets[position]
-                                    - stream.GenerateEditor);
+                                    - stream.DataOffset);
                             }
                             lengthEstimated = true;
                         }
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.NetStandard
                         if ((subtype != "/Image") && lengthEstimated)
                         {
                             stream.InternalStream = parser.ReadStreamData(
-                                streamLength, (int)stream.NavigateFile, (int)stream
+                                streamLength, (int)stream.LoadedObjectNumber, (int)stream
                                 .SequenceNumber, new PassThroughSecurityHandler(), buffer);
                             byte[] endStream = { (byte)'e', (byte)'n', (byte)'d', (byte)'s',
                                 (byte)'t', (byte)'r', (byte)'e', (byte)'a', (byte)'m', };
@@ -770,13 +770,13 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 stream.InternalStream = securityHandler.DecryptData(
                                     stream.InternalStream, (int)stream
-                                    .NavigateFile, (int)stream.SequenceNumber) as PdfStream;
+                                    .LoadedObjectNumber, (int)stream.SequenceNumber) as PdfStream;
                             }
                         }
                         else
                         {
                             stream.InternalStream = parser.ReadStreamData(
-                                streamLength, (int)stream.NavigateFile, (int)stream
+                                streamLength, (int)stream.LoadedObjectNumber, (int)stream
                                 .SequenceNumber, securityHandler, buffer);
                         }
                     }
@@ -1070,7 +1070,7 @@ namespace Mivoza.Pdf.NetStandard
                             resources["/Properties"] = LoadObject(propertiesReference,
                                 securityHandler);
                         }
-                        resources.SortGroup = false;
+                        resources.IsModified = false;
                         continue;
                     default:
                         PdfCosObject value = page[key];
@@ -1083,7 +1083,7 @@ namespace Mivoza.Pdf.NetStandard
                         continue;
                 }
             }
-            page.SortGroup = false;
+            page.IsModified = false;
             return page;
         }
 
@@ -1375,7 +1375,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (resources.Type == PdfCosObjectType.Cos)
                 {
-                    resources = new PdfCosDictionary(resources.NavigateNetwork);
+                    resources = new PdfCosDictionary(resources.Entries);
                 }
                 page["/Resources"] = resources;
             }
@@ -1600,7 +1600,7 @@ namespace Mivoza.Pdf.NetStandard
             int headerOffset = PdfSyntaxHelper.IndexOf(buffer, 0, header);
             if (headerOffset >= 0)
             {
-                version = SingleByteEncoding.Shared.ProcessSymbol(buffer, headerOffset
+                version = SingleByteEncoding.Shared.Decode(buffer, headerOffset
                     + 5, 3);
             }
             return headerOffset;
@@ -1647,7 +1647,7 @@ namespace Mivoza.Pdf.NetStandard
             if (ReadXrefSection(data, offset, headerOffset))
             {
                 PdfCosStream trailer = trailers[trailers.Count - 1];
-                long xrefStreamOffset = (long)trailer.EnableDialog("/XRefStm", -1d);
+                long xrefStreamOffset = (long)trailer.GetNumber("/XRefStm", -1d);
                 if (xrefStreamOffset > 0L)
                 {
                     if (!ReadXrefChain(data, xrefStreamOffset, headerOffset))
@@ -1655,7 +1655,7 @@ namespace Mivoza.Pdf.NetStandard
                         return false;
                     }
                 }
-                long previousOffset = (long)trailer.EnableDialog("/Prev", -1d);
+                long previousOffset = (long)trailer.GetNumber("/Prev", -1d);
                 if (previousOffset > 0L)
                 {
                     if ((previousOffset == offset) || (previousOffset >=
@@ -1804,7 +1804,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 return false;
             }
-            PdfCosStream trailer = trailerDictionary.SplitLine();
+            PdfCosStream trailer = trailerDictionary.ToStream();
             trailers.Add(trailer);
             return true;
         }
@@ -1817,23 +1817,23 @@ namespace Mivoza.Pdf.NetStandard
             if (xrefStream != null)
             {
                 trailers.Add(xrefStream);
-                int size = xrefStream.RemovePlugin("/Size", 0);
+                int size = xrefStream.GetInt("/Size", 0);
                 if (!IsValidXrefRange(0L, size, reader.Length) ||
-                    !IsValidXrefRange(xrefStream.NavigateFile, 1L, reader.Length))
+                    !IsValidXrefRange(xrefStream.LoadedObjectNumber, 1L, reader.Length))
                 {
                     return false;
                 }
                 EnsureXrefCapacity(size);
-                if (xrefStream.NavigateFile >= xrefEntries.Length)
+                if (xrefStream.LoadedObjectNumber >= xrefEntries.Length)
                 {
-                    EnsureXrefCapacity(xrefStream.NavigateFile + 1L);
+                    EnsureXrefCapacity(xrefStream.LoadedObjectNumber + 1L);
                 }
                 PdfCosArray widths = xrefStream["/W"] as PdfCosArray;
                 if (widths != null)
                 {
-                    int typeWidth = widths.DetachMenu(0);
-                    int offsetWidth = widths.DetachMenu(1);
-                    int generationWidth = widths.DetachMenu(2);
+                    int typeWidth = widths.GetElementAsInt(0);
+                    int offsetWidth = widths.GetElementAsInt(1);
+                    int generationWidth = widths.GetElementAsInt(2);
                     PdfBlockStream entries = xrefStream.DecodedStream as PdfBlockStream;
                     PdfCosArray index = xrefStream["/Index"] as PdfCosArray;
                     if (index == null)
@@ -1846,8 +1846,8 @@ namespace Mivoza.Pdf.NetStandard
                         for (int i = 0; i < index.Length;
                             i = i + 2)
                         {
-                            int first = index.DetachMenu(i);
-                            int count = index.DetachMenu(i + 1);
+                            int first = index.GetElementAsInt(i);
+                            int count = index.GetElementAsInt(i + 1);
                             result = ReadXrefStreamEntries(entries, first, count,
                                 typeWidth, offsetWidth, generationWidth, shift);
                         }
@@ -1932,7 +1932,7 @@ namespace Mivoza.Pdf.NetStandard
                         result = entry.ReferencedObject;
                         PdfCosStream cachedStream = result as PdfCosStream;
                         bool reload = (cachedStream != null && cachedStream
-                            .CheckDrive) & loadStream;
+                            .ContentNotLoaded) & loadStream;
                         if (result == null || reload)
                         {
                             switch (entry.Type)
@@ -1944,7 +1944,7 @@ namespace Mivoza.Pdf.NetStandard
                                         objectType);
                                     PdfCosStream stream = result as PdfCosStream;
                                     if ((stream != null) && (stream
-                                        .GenerateEditor > 0L) && (stream.InternalStream ==
+                                        .DataOffset > 0L) && (stream.InternalStream ==
                                         null) && loadStream)
                                     {
                                         PdfCosIndirectReference lengthReference = stream
@@ -1956,11 +1956,11 @@ namespace Mivoza.Pdf.NetStandard
                                                 as PdfCosNumber;
                                             if (length != null)
                                             {
-                                                reader.Seek(stream.GenerateEditor, SeekOrigin
+                                                reader.Seek(stream.DataOffset, SeekOrigin
                                                     .Begin);
                                                 stream.InternalStream = parser.
                                                     ReadStreamData((int)length.Value, (int)
-                                                    stream.NavigateFile, (int)stream
+                                                    stream.LoadedObjectNumber, (int)stream
                                                     .SequenceNumber, handler, buffer);
                                             }
                                         }
@@ -1980,7 +1980,7 @@ namespace Mivoza.Pdf.NetStandard
                                         {
                                             PdfCosDictionaryContainer container = new
                                                 PdfCosDictionaryContainer(dictionary);
-                                            container.NavigateFile = objectNumber;
+                                            container.LoadedObjectNumber = objectNumber;
                                             container.OriginalObjectNumber = objectNumber;
                                             xrefEntries[objectNumber].ReferencedObject =
                                                 container;
@@ -1989,7 +1989,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     break;
                                 case 'f':
-                                    result = PdfCosNull.EnableImage;
+                                    result = PdfCosNull.Instance;
                                     break;
                             }
                             entry.ReferencedObject = result;
@@ -2008,8 +2008,8 @@ namespace Mivoza.Pdf.NetStandard
 
         private void LoadObjectStream(PdfCosStream objectStream, int index)
         {
-            int count = objectStream.RemovePlugin("/N", 0);
-            int first = objectStream.RemovePlugin("/First", 0);
+            int count = objectStream.GetInt("/N", 0);
+            int first = objectStream.GetInt("/First", 0);
             PdfBlockStream data = objectStream.DecodedStream as PdfBlockStream;
             if ((count < 0) || ((data != null) && (count > data.Length)))
             {
@@ -2052,7 +2052,7 @@ namespace Mivoza.Pdf.NetStandard
                     numbers[j]);
                 if (xrefEntries[numbers[j]].Type == 'o')
                 {
-                    if (xrefEntries[numbers[j]].Offset == objectStream.NavigateFile)
+                    if (xrefEntries[numbers[j]].Offset == objectStream.LoadedObjectNumber)
                     {
                         xrefEntries[numbers[j]].ReferencedObject =
                             obj;
@@ -2104,7 +2104,7 @@ namespace Mivoza.Pdf.NetStandard
                             as PdfCosIndirectReference, securityHandler);
                         if (resolved == null)
                         {
-                            resolved = PdfCosNull.EnableImage;
+                            resolved = PdfCosNull.Instance;
                         }
                         dictionary[key] = resolved;
                         break;
@@ -2129,7 +2129,7 @@ namespace Mivoza.Pdf.NetStandard
                             PdfCosIndirectReference, securityHandler);
                         if (resolved == null)
                         {
-                            resolved = PdfCosNull.EnableImage;
+                            resolved = PdfCosNull.Instance;
                         }
                         array[i] = resolved;
                         break;
@@ -2162,14 +2162,14 @@ namespace Mivoza.Pdf.NetStandard
         private PdfCosDictionary FindPageInTree(PdfCosDictionary node, int pageNumber, ref
             int current)
         {
-            if ((node.AllocateControl("/Type", "") == "/Page") || (node["/Kids"] == null))
+            if ((node.GetString("/Type", "") == "/Page") || (node["/Kids"] == null))
             {
                 if (pageNumber == current)
                 {
                     return node;
                 }
             }
-            int count = node.RemovePlugin("/Count", 1);
+            int count = node.GetInt("/Count", 1);
             if ((pageNumber >= current) && (pageNumber < (current + count)))
             {
                 PdfCosArray kids = node["/Kids"] as PdfCosArray;
@@ -2228,8 +2228,8 @@ namespace Mivoza.Pdf.NetStandard
                     case PdfCosObjectType.Dictionary:
                         if ((current.Type == PdfCosObjectType.Cos) && detach)
                         {
-                            (current as PdfCosDictionaryContainer).NavigateFile = 0L;
-                            (current as PdfCosDictionaryContainer).SortGroup = true;
+                            (current as PdfCosDictionaryContainer).LoadedObjectNumber = 0L;
+                            (current as PdfCosDictionaryContainer).IsModified = true;
                         }
                         PdfCosDictionary dictionary = current as PdfCosDictionary;
                         string[] keys = dictionary.Keys;
@@ -2253,7 +2253,7 @@ namespace Mivoza.Pdf.NetStandard
                                     {
                                         type = PdfCosObjectType.Dictionary;
                                         string typeName = (current as PdfCosDictionary)
-                                            .AllocateControl("/Type", "");
+                                            .GetString("/Type", "");
                                         if ((typeName == "/Page") || (typeName ==
                                             "/Pages"))
                                         {
@@ -2270,7 +2270,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pending.Push(current);
                             }
                         }
-                        dictionary.SortGroup = false;
+                        dictionary.IsModified = false;
                         break;
                     case PdfCosObjectType.Array:
                         PdfCosArray array = current as PdfCosArray;
@@ -2287,7 +2287,7 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     if (current.Type == PdfCosObjectType.Cos)
                                     {
-                                        if ((current as PdfCosDictionary).AllocateControl
+                                        if ((current as PdfCosDictionary).GetString
                                             ("/Type", "") != "/Page")
                                         {
                                             array[j] = current;
@@ -2307,7 +2307,7 @@ namespace Mivoza.Pdf.NetStandard
                                 pending.Push(current);
                             }
                         }
-                        array.SortGroup = false;
+                        array.IsModified = false;
                         break;
                 }
             }
@@ -2468,7 +2468,7 @@ namespace Mivoza.Pdf.NetStandard
                 {
                     throw new PdfInvalidDataException("Cannot parse dictionary.");
                 }
-                if (result.AllocateControl("/Type", "") == "/XRef")
+                if (result.GetString("/Type", "") == "/XRef")
                 {
                     if (result[PdfNames.Encrypt] != null)
                     {
@@ -2479,8 +2479,8 @@ namespace Mivoza.Pdf.NetStandard
                         id = result[PdfNames.ID];
                     }
                 }
-                subtype = result.AllocateControl("/Subtype", "");
-                streamLength = result.RemovePlugin("/Length", 0);
+                subtype = result.GetString("/Subtype", "");
+                streamLength = result.GetInt("/Length", 0);
                 if (streamLength == 0L)
                 {
                     if ((result["/Length"] is PdfCosIndirectReference) || (subtype == "/Image"))

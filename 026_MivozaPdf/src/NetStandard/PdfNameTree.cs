@@ -255,12 +255,12 @@ namespace Mivoza.Pdf.NetStandard
                 if (String.CompareOrdinal(previousAddress, minLimit) < 0)
                 {
                     nodeLimits[0] = new PdfCosString(previousAddress);
-                    nodeLimits.SortGroup = true;
+                    nodeLimits.IsModified = true;
                 }
                 if (String.CompareOrdinal(previousAddress, maxLimit) > 0)
                 {
                     nodeLimits[1] = new PdfCosString(previousAddress);
-                    nodeLimits.SortGroup = true;
+                    nodeLimits.IsModified = true;
                 }
             }
         }

@@ -213,12 +213,12 @@ namespace Mivoza.Pdf.NetStandard
 				if (key < hLowLimit)
                 {
 					(hiLimits[0] as PdfCosNumber).Value = key;
-					hiLimits.SortGroup = true;
+					hiLimits.IsModified = true;
 				}
 				if (key > hHighLimit)
                 {
 					(hiLimits[1] as PdfCosNumber).Value = key;
-					hiLimits.SortGroup = true;
+					hiLimits.IsModified = true;
 				}
 			}
 		}

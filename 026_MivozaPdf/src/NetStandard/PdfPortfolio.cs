@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.NetStandard
                 PdfPortfolioDisplayMode result = PdfPortfolioDisplayMode.Details;
 
                 // A missing or unknown View value falls back to Details.
-                switch (collectionDictionary.AllocateControl("/View", "/D"))
+                switch (collectionDictionary.GetString("/View", "/D"))
                 {
                     case "/D":
                         result = PdfPortfolioDisplayMode.Details;
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (sortInformation != null)
                     {
-                        collectionDictionary[PdfNames.Sort] = sortInformation.JoinResource;
+                        collectionDictionary[PdfNames.Sort] = sortInformation.CosDictionary;
                     }
                     else
                     {
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (attributeDefinitions != null)
                     {
-                        collectionDictionary[PdfNames.Schema] = attributeDefinitions.ListMemory;
+                        collectionDictionary[PdfNames.Schema] = attributeDefinitions.CosDictionary;
                     }
                     else
                     {
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
                     rootFolder = value;
                     if (rootFolder != null)
                     {
-                        collectionDictionary[PdfNames.Folders] = rootFolder.CloneBuilder;
+                        collectionDictionary[PdfNames.Folders] = rootFolder.CosDictionary;
                     }
                     else
                     {

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
             byte[] bytes = new byte[text.Length];
             for (int i = 0; i < text.Length; i++)
             {
-                int code = SingleByteEncoding.Shared.OrderStream(text[i]);
+                int code = SingleByteEncoding.Shared.GetCode(text[i]);
                 bytes[i] = code >= 0 ? (byte)code : (byte)'?';
             }
             stream.Write(bytes, 0, bytes.Length);

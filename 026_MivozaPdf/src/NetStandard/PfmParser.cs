@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            return SingleByteEncoding.Shared.ProcessSymbol(nameBytes, 0, length);
+            return SingleByteEncoding.Shared.Decode(nameBytes, 0, length);
         }
 
         private int[] ReadWidths(BinaryFieldReader reader, long offset, byte firstChar, byte lastChar)

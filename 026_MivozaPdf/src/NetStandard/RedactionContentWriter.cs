@@ -82,13 +82,13 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The XObject is redacted in place in the resource dictionary; only the "Do" call
                 // is written back, so the same name now draws the edited object.
-                var cosObject = PdfContentStreamContainer.HideImage(resourceDictionary, PdfNames.XObject, name) as PdfCosStream;
+                var cosObject = PdfContentStreamContainer.FindResource(resourceDictionary, PdfNames.XObject, name) as PdfCosStream;
 
                 // A name that does not resolve, or resolves to something other than a stream,
                 // writes nothing, so that "Do" is dropped from the output.
                 if (cosObject != null)
                 {
-                    string subType = cosObject.AllocateControl("/Subtype", "");
+                    string subType = cosObject.GetString("/Subtype", "");
 
                     if (subType == "/Image")
                     {
@@ -280,7 +280,7 @@ namespace Mivoza.Pdf.NetStandard
                         // to be visited.
                         for (int i = textFragment.Glyphs.Count - 1; i >= 0; i--)
                         {
-                            if (textFragment.Glyphs[i].CloneBuilder == 0)
+                            if (textFragment.Glyphs[i].Offset == 0)
                             {
                                 if (textFragment.Glyphs[i].Text == " "/* is a space char*/)
                                 {
@@ -378,11 +378,11 @@ namespace Mivoza.Pdf.NetStandard
                                 {
                                     // Re-serialises each kept glyph's code big-endian over its
                                     // byte count, e.g. code 0x0102 with 2 bytes gives 01 02.
-                                    int shift = (glyphs[j].BatchBuildClient - 1) * 8;
+                                    int shift = (glyphs[j].Length - 1) * 8;
 
-                                    for (int k = 0; k < glyphs[j].BatchBuildClient; k++)
+                                    for (int k = 0; k < glyphs[j].Length; k++)
                                     {
-                                        bytes.Add((byte)((glyphs[j].CloneBuilder >> shift) & 0xFF));
+                                        bytes.Add((byte)((glyphs[j].Offset >> shift) & 0xFF));
 
                                         shift -= 8;
                                     }
@@ -425,11 +425,11 @@ namespace Mivoza.Pdf.NetStandard
                             // string.
                             for (int j = nextIndex; j < glyphs.Count; j++)
                             {
-                                int shift = (glyphs[j].BatchBuildClient - 1) * 8;
+                                int shift = (glyphs[j].Length - 1) * 8;
 
-                                for (int k = 0; k < glyphs[j].BatchBuildClient; k++)
+                                for (int k = 0; k < glyphs[j].Length; k++)
                                 {
-                                    bytes.Add((byte)((glyphs[j].CloneBuilder >> shift) & 0xFF));
+                                    bytes.Add((byte)((glyphs[j].Offset >> shift) & 0xFF));
 
                                     shift -= 8;
                                 }
@@ -480,7 +480,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // Decoded once, on the first area that hits, and shared by every later
                             // area for this image.
-                            imageData = PdfImageDecoder.AllocateNode(stream);
+                            imageData = PdfImageDecoder.DecodeImage(stream);
                         }
 
                         int y_min = imageData.Height - 1;
@@ -533,11 +533,11 @@ namespace Mivoza.Pdf.NetStandard
                             // An area covering every pixel clears the whole image.
                             if (x_min == 0 && x_max == imageData.Width - 1 && y_min == 0 && y_max == imageData.Height - 1)
                             {
-                                imageData.ExitServer();
+                                imageData.ClearAll();
                             }
                             else
                             {
-                                imageData.RebuildTextFile(x_min, y_min, x_max, y_max);
+                                imageData.ClearRectangle(x_min, y_min, x_max, y_max);
                             }
                         }
                         else
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.NetStandard
                                 if (rows[k] != null)
                                 {
                                     // A row crossed by only one edge keeps -1 as its second X.
-                                    imageData.AttachMemory(rows[k][0], rows[k][1], k + y_min);
+                                    imageData.ClearRow(rows[k][0], rows[k][1], k + y_min);
                                 }
                             }
                         }
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.NetStandard
                 // CCITT.
                 if (imageData.IsImageMask || (imageData.BitsPerComponent * imageData.ColorSpace.ColorComponentCount == 1))
                 {
-                    string s = stream.AllocateControl("/Filter", "");
+                    string s = stream.GetString("/Filter", "");
 
                     if (s.IndexOf("CCITT") != -1 || s.IndexOf("CCF") != -1)
                     {
@@ -616,7 +616,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 // Any other image is written back Flate-compressed, and existing decode parameters
                 // are dropped as they no longer apply.
-                stream.InternalStream = Filter.ExitActivity(imageData.ImageStream);
+                stream.InternalStream = Filter.Compress(imageData.ImageStream);
 
                 stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
@@ -791,7 +791,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (matrixArray != null)
             {
-                PdfMatrix formMat = new PdfMatrix(matrixArray.InsertComponent());
+                PdfMatrix formMat = new PdfMatrix(matrixArray.GetDoubleArray());
 
                 // Copies the state before applying the form matrix so the caller's CTM is left
                 // unchanged.
@@ -822,7 +822,7 @@ namespace Mivoza.Pdf.NetStandard
 
             stream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            stream.InternalStream = Filter.ExitActivity(formRedactionResourcesHandler.OutputStream);
+            stream.InternalStream = Filter.Compress(formRedactionResourcesHandler.OutputStream);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal string Name
         {
-            get { return dictionary.AllocateControl("/N", ""); }
+            get { return dictionary.GetString("/N", ""); }
             // A null value removes N instead of writing an empty string.
             set
             {
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
                     var aps = ps[PdfNames.BE] as PdfCosDictionary;
                     if (aps != null)
                     {
-                        balance = aps.OrderStore("/C", false);
+                        balance = aps.GetBool("/C", false);
                     }
                 }
 
@@ -140,13 +140,13 @@ namespace Mivoza.Pdf.NetStandard
                         var d = bClient[PdfNames.D] as PdfCosDictionary;
                         if (d != null)
                         {
-                            var s = d.AllocateControl("/S", "");
+                            var s = d.GetString("/S", "");
                             if (s == "/T")
                             {
                                 var t = d[PdfNames.T] as PdfCosDictionary;
                                 if (t != null)
                                 {
-                                    duration = t.EnableDialog("/V", -1.0);
+                                    duration = t.GetNumber("/V", -1.0);
                                 }
                             }
                             else if (s == "/F")
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.NetStandard
                     else if (value == -1)
                     {
                         d = null;
-                        bClient.InsertProcess("/D");
+                        bClient.RemoveKey("/D");
                     }
 
                     if (d != null)

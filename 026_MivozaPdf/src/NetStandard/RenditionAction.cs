@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			get
 			{
-				return base.CosAction.RemovePlugin("/OP", 0);
+				return base.CosAction.GetInt("/OP", 0);
 			}
 			set
 			{

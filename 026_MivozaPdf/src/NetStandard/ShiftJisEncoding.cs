@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard
 				if (address[i] < 128)
 				{
 					pdfTextGlyph = new PdfTextGlyph();
-					pdfTextGlyph.CloneBuilder = address[i];
+					pdfTextGlyph.Offset = address[i];
 					pdfTextGlyph.Text = ((char)address[i]).ToString();
 				}
 				else if ((address[i] >= 129 && address[i] <= 132) || (address[i] >= 135 && address[i] <= 159) || (address[i] >= 224 && address[i] <= 234))
@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.NetStandard
 						if (ShiftJisEncoding.doubleByteCodes.TryGetValue(code, out unicode))
 						{
 							pdfTextGlyph = new PdfTextGlyph();
-							pdfTextGlyph.CloneBuilder = code;
-							pdfTextGlyph.BatchBuildClient = 2;
+							pdfTextGlyph.Offset = code;
+							pdfTextGlyph.Length = 2;
 							pdfTextGlyph.Text = ((char)unicode).ToString();
 						}
 					}
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 				else if (address[i] >= 161 && address[i] <= 223)
 				{
 					pdfTextGlyph = new PdfTextGlyph();
-					pdfTextGlyph.CloneBuilder = address[i];
+					pdfTextGlyph.Offset = address[i];
 					pdfTextGlyph.Text = ((char)halfWidthKatakana[address[i] - 161]).ToString();
 				}
 				if (pdfTextGlyph != null)

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override void SortQueue(int code, string text)
+        internal override void AddMapping(int code, string text)
         {
             if (code >= 0 && code < 256 && !string.IsNullOrEmpty(text))
             {
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override int OrderStream(char character)
+        internal override int GetCode(char character)
         {
             if (character < 256 && characters[character] == character)
             {
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.NetStandard
             return code < 0 && character >= 0x80 && character < 0xA0 ? character : code;
         }
 
-        internal override char[] FreeSelection(int code)
+        internal override char[] GetCharacters(int code)
         {
             return new char[] { characters[code & 0xFF] };
         }
@@ -66,18 +66,18 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Encodes text; characters without a code become a space.
         /// </summary>
-        internal override byte[] EditProcess(string text)
+        internal override byte[] Encode(string text)
         {
             if (text == null)
             {
                 return null;
             }
             byte[] bytes = new byte[text.Length];
-            EditProcess(text, bytes, 0);
+            Encode(text, bytes, 0);
             return bytes;
         }
 
-        internal override int EditProcess(string text, byte[] buffer, int offset)
+        internal override int Encode(string text, byte[] buffer, int offset)
         {
             if (string.IsNullOrEmpty(text))
             {
@@ -86,13 +86,13 @@ namespace Mivoza.Pdf.NetStandard
             int count = Math.Min(text.Length, buffer.Length - offset);
             for (int i = 0; i < count; i++)
             {
-                int code = OrderStream(text[i]);
+                int code = GetCode(text[i]);
                 buffer[offset + i] = code >= 0 ? (byte)code : (byte)' ';
             }
             return count;
         }
 
-        internal override string ProcessSymbol(byte[] bytes, int offset, int count)
+        internal override string Decode(byte[] bytes, int offset, int count)
         {
             if (bytes == null)
             {

@@ -106,17 +106,17 @@ namespace Mivoza.Pdf.NetStandard
 
                 PdfCosName name = objectOperands[0] as PdfCosName;
 
-                PdfCosStream xObjectContainer = PdfContentStreamContainer.HideImage(previousResources, PdfNames.XObject, name) as PdfCosStream;
+                PdfCosStream xObjectContainer = PdfContentStreamContainer.FindResource(previousResources, PdfNames.XObject, name) as PdfCosStream;
 
                 if (xObjectContainer != null)
                 {
-                    if (xObjectContainer.AllocateControl("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, xObjectContainer)))
+                    if (xObjectContainer.GetString("/Subtype", "") == "/Form" && !this.activeForms.Exists(s => ReferenceEquals(s, xObjectContainer)))
                     {
                         PdfCosArray formMatrixContainer = xObjectContainer[PdfNames.Matrix] as PdfCosArray;
                         PdfMatrix formMatrix;
                         if (formMatrixContainer != null)
                         {
-                            formMatrix = new PdfMatrix(formMatrixContainer.InsertComponent());
+                            formMatrix = new PdfMatrix(formMatrixContainer.GetDoubleArray());
                             previousGraphicsState = new PdfGraphicsState(previousGraphicsState);
                             previousGraphicsState.CTM.Multiply(formMatrix);
                         }
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.NetStandard
                 previousGraphicsState.FontSize = doubleOperands[1];
                 PdfCosName fontControlSelection = objectOperands[0] as PdfCosName;
                 previousGraphicsState.FontDictionaryID = fontControlSelection != null ? fontControlSelection.Value : "";
-                previousGraphicsState.FontDictionary = PdfContentStreamContainer.HideImage(context.Resources, PdfNames.Font, fontControlSelection) as PdfCosDictionary;
+                previousGraphicsState.FontDictionary = PdfContentStreamContainer.FindResource(context.Resources, PdfNames.Font, fontControlSelection) as PdfCosDictionary;
 
                 // When the named font cannot be resolved, a standard Helvetica dictionary is used
                 // so that text can still be decoded.
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfCosDictionary propertyCollection = objectOperands[1] as PdfCosDictionary;
                         if (propertyCollection != null)
                         {
-                            int mcid = propertyCollection.RemovePlugin(PdfNames.MCID, -1);
+                            int mcid = propertyCollection.GetInt(PdfNames.MCID, -1);
                             // The first MCID seen is kept. Nested property lists do not replace it
                             // while one is active, and an id passed in from a parent form also
                             // stays.
@@ -494,11 +494,11 @@ namespace Mivoza.Pdf.NetStandard
                 PdfPoint[] glyphTypographicCorners = glyphs[i].TypographicGlyphCorners;
                 if (!acm)
                 {
-                    glyphDisplacement = fontMetrics.CharacterToGlyphIndex(glyphs[i].CloneBuilder);
+                    glyphDisplacement = fontMetrics.CharacterToGlyphIndex(glyphs[i].Offset);
                     // Word spacing applies only to single-byte code 32 that also maps to a space.
                     // It is turned into glyph units; for example, word spacing 2 at size 12 adds
                     // 2*1000/12 ≈ 166.7.
-                    if (glyphs[i].CloneBuilder == 32)
+                    if (glyphs[i].Offset == 32)
                     {
                         // heuristic
                         if (glyphs[i].Text == " ")
@@ -537,7 +537,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    double[] displacementVector = fontMetrics.GetSidebearings(glyphs[i].CloneBuilder);
+                    double[] displacementVector = fontMetrics.GetSidebearings(glyphs[i].Offset);
                     glyphDisplacement = displacementVector[1] * 2;
                     glyphDisplacements[2 * i] = 0;
                     glyphDisplacements[2 * i + 1] = glyphDisplacement;
@@ -648,8 +648,8 @@ namespace Mivoza.Pdf.NetStandard
         {
             PdfTextGlyph newGlyph = new PdfTextGlyph();
             newGlyph.Text = " ";
-            newGlyph.CloneBuilder = 0;
-            newGlyph.BatchBuildClient = 1;
+            newGlyph.Offset = 0;
+            newGlyph.Length = 1;
 
             newGlyph.GlyphCorners = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() };
             // With no previous glyph, the space spans from X 0 up to the first glyph's left edge.

@@ -540,7 +540,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						var paletteRGBStream = new PdfCosStream();
 						paletteRGBStream[PdfNames.Filter] = PdfNames.FlateDecode;
-						paletteRGBStream.InternalStream = Filter.ExitActivity(new MemoryStream(_colorMapData));
+						paletteRGBStream.InternalStream = Filter.Compress(new MemoryStream(_colorMapData));
 
 						var indexedArray = new PdfCosArray();
 						indexedArray.Add(PdfNames.Indexed);
@@ -627,7 +627,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 						}
 						oStream.Position = 0;
-						result.InternalStream = Filter.ExitActivity(oStream);
+						result.InternalStream = Filter.Compress(oStream);
 					}
 
 					result[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -639,7 +639,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						for (int i = 0; i < _rawData.Count; i++)
 						{
-							PdfBlockStream stream = Filter.CloseAspect(new MemoryStream(_rawData[i]));
+							PdfBlockStream stream = Filter.Inflate(new MemoryStream(_rawData[i]));
 
 							if (_extraSamples != null)
 							{
@@ -649,7 +649,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 
 						oStream.Position = 0;
-						result.InternalStream = Filter.ExitActivity(oStream);
+						result.InternalStream = Filter.Compress(oStream);
 					}
 
 					result[PdfNames.Filter] = PdfNames.FlateDecode;
@@ -675,7 +675,7 @@ namespace Mivoza.Pdf.NetStandard
 							if (_sampleFormat == 2)
 							{
 								var temp = new PdfBlockStream();
-								Filter.UpdateAction(decoded, parameters, temp);
+								Filter.UndoPredictor(decoded, parameters, temp);
 								decoded = temp;
 							}
 
@@ -700,7 +700,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						else
 						{
-							result.InternalStream = Filter.ExitActivity(oStream);
+							result.InternalStream = Filter.Compress(oStream);
 						}
 					}
 
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (!_readLazy)
 				{
-					alphaMaskStreamObject.InternalStream = Filter.ExitActivity(alphaMaskStream);
+					alphaMaskStreamObject.InternalStream = Filter.Compress(alphaMaskStream);
 				}
 
 				result[PdfNames.SMask] = alphaMaskStreamObject;

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 			this.baseEncoding = baseEncoding;
 		}
 
-		internal override void SortQueue(int address, string previousAddress)
+		internal override void AddMapping(int address, string previousAddress)
 		{
 			map[address] = previousAddress;
 		}
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 			return SizeOf(code) == 2;
 		}
 
-		internal override int OrderStream(char address)
+		internal override int GetCode(char address)
 		{
 			foreach (KeyValuePair<int, string> pair in map)
 			{
@@ -66,17 +66,17 @@ namespace Mivoza.Pdf.NetStandard
 					return pair.Key;
 				}
 			}
-			return baseEncoding != null ? baseEncoding.OrderStream(address) : -1;
+			return baseEncoding != null ? baseEncoding.GetCode(address) : -1;
 		}
 
-		internal override char[] FreeSelection(int address)
+		internal override char[] GetCharacters(int address)
 		{
 			string text;
 			if (map.TryGetValue(address, out text))
 			{
 				return text.ToCharArray();
 			}
-			return baseEncoding != null && address < 256 ? baseEncoding.FreeSelection(address) : null;
+			return baseEncoding != null && address < 256 ? baseEncoding.GetCharacters(address) : null;
 		}
 	}
 }

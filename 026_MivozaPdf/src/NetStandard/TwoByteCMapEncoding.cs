@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override void SortQueue(int address, string previousAddress)
+		internal override void AddMapping(int address, string previousAddress)
 		{
 			map[address] = previousAddress;
 			if (!string.IsNullOrEmpty(previousAddress) && !reverse.ContainsKey(previousAddress[0]))
@@ -26,35 +26,35 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override int OrderStream(char address)
+		internal override int GetCode(char address)
 		{
 			int code;
 			return reverse.TryGetValue(address, out code) ? code : -1;
 		}
 
-		internal override char[] FreeSelection(int address)
+		internal override char[] GetCharacters(int address)
 		{
 			string text;
 			return map.TryGetValue(address, out text) ? text.ToCharArray() : null;
 		}
 
-		internal override byte[] EditProcess(string address)
+		internal override byte[] Encode(string address)
 		{
 			if (address == null)
 			{
 				return null;
 			}
 			byte[] bytes = new byte[2 * address.Length];
-			EditProcess(address, bytes, 0);
+			Encode(address, bytes, 0);
 			return bytes;
 		}
 
-		internal override int EditProcess(string address, byte[] previousAddress, int outputMap)
+		internal override int Encode(string address, byte[] previousAddress, int outputMap)
 		{
 			int count = 0;
 			for (int i = 0; i < address.Length && outputMap + 2 * i + 1 < previousAddress.Length; i++)
 			{
-				int code = OrderStream(address[i]);
+				int code = GetCode(address[i]);
 				previousAddress[outputMap + 2 * i] = (byte)(code >> 8);
 				previousAddress[outputMap + 2 * i + 1] = (byte)code;
 				count += 2;
@@ -71,8 +71,8 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i + 1 < address.Length; i += 2)
 			{
 				int code = address[i] * 256 + address[i + 1];
-				char[] text = FreeSelection(code);
-				glyphs.Add(new PdfTextGlyph() { CloneBuilder = code, BatchBuildClient = 2, Text = text != null ? new string(text) : "" });
+				char[] text = GetCharacters(code);
+				glyphs.Add(new PdfTextGlyph() { Offset = code, Length = 2, Text = text != null ? new string(text) : "" });
 			}
 			return glyphs;
 		}
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
 			StringBuilder text = new StringBuilder();
 			for (int i = 0; i + 1 < address.Length; i += 2)
 			{
-				text.Append(FreeSelection(address[i] * 256 + address[i + 1]));
+				text.Append(GetCharacters(address[i] * 256 + address[i + 1]));
 			}
 			return text.ToString();
 		}

@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
 					PdfCosDictionary properties = objectOperands[1] as PdfCosDictionary;
 					if (properties != null)
 					{
-						int mcid = properties.RemovePlugin(PdfNames.MCID, -1);
+						int mcid = properties.GetInt(PdfNames.MCID, -1);
 
 						// Only the first MCID takes effect. A nested BDC with its own MCID, or the
 						// MCID passed down from a parent stream, is not overwritten.
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						string groupName = propertiesName.Value;
 
-						group = contentStreamContainer.OpenVector(groupName);
+						group = contentStreamContainer.GetOptionalContentGroup(groupName);
 					}
 				}
 
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.NetStandard
 				// state is in force.
 				state.ViewDockingPane = extGStateName.Value;
 
-				PdfCosDictionary extGState = PdfContentStreamContainer.HideImage((context as ConfigAttribute).Resources, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
+				PdfCosDictionary extGState = PdfContentStreamContainer.FindResource((context as ConfigAttribute).Resources, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
 
 				if (extGState != null)
 				{
@@ -302,11 +302,11 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				PdfCosName inCoord = objectOperands[0] as PdfCosName;
 
-				PdfCosStream displayXObject = PdfContentStreamContainer.HideImage(pdfContainer.Resources, PdfNames.XObject, inCoord) as PdfCosStream;
+				PdfCosStream displayXObject = PdfContentStreamContainer.FindResource(pdfContainer.Resources, PdfNames.XObject, inCoord) as PdfCosStream;
 
 				if (displayXObject != null)
 				{
-					string subtype = displayXObject.AllocateControl("/Subtype", "");
+					string subtype = displayXObject.GetString("/Subtype", "");
 
 					if (subtype == "/Image")
 					{
@@ -332,8 +332,8 @@ namespace Mivoza.Pdf.NetStandard
 
 						image.ImageCorners = corners;
 
-						image.Width = displayXObject.RemovePlugin(PdfNames.Width, 0);
-						image.Height = displayXObject.RemovePlugin(PdfNames.Height, 0);
+						image.Width = displayXObject.GetInt(PdfNames.Width, 0);
+						image.Height = displayXObject.GetInt(PdfNames.Height, 0);
 
 						if (image.DisplayWidth != 0)
 						{
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.NetStandard
 							image.DpiY = image.Height*72/image.DisplayHeight;
 						}
 
-						image.BitsPerComponent = displayXObject.RemovePlugin(PdfNames.BitsPerComponent, 0);
+						image.BitsPerComponent = displayXObject.GetInt(PdfNames.BitsPerComponent, 0);
 
 						if (displayXObject[PdfNames.ColorSpace] != null)
 						{
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.NetStandard
 						imageObject.GraphicsState.ClippingPath = state.ConnectMenu;
 						imageObject.GraphicsState.FillAlpha = state.FillAlpha;
 						imageObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-						imageObject.GraphicsState.AddDialog = state.ViewDockingPane;
+						imageObject.GraphicsState.ExtGStateName = state.ViewDockingPane;
 						imageObject.MarkedContentIdentifier = markedContentId;
 						imageObject.OptionalContentGroup = CurrentOptionalContentGroup;
 						visualObjects.Add(imageObject);
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						if (matrixArray != null)
 						{
-							PdfMatrix matrix = new PdfMatrix(matrixArray.InsertComponent());
+							PdfMatrix matrix = new PdfMatrix(matrixArray.GetDoubleArray());
 
 							// The state is copied before /Matrix is applied, so the matrix does
 							// not leak into the caller's CTM on the graphics stack.
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.NetStandard
 
 							if (bbox != null)
 							{
-								double[] bboxValues = bbox.InsertComponent();
+								double[] bboxValues = bbox.GetDoubleArray();
 
 								// Min and Max normalise a BBox whose corners are given in any
 								// order. For example, [100 50 0 0] becomes left 0, bottom 0, right
@@ -459,7 +459,7 @@ namespace Mivoza.Pdf.NetStandard
 							formVisObj.GraphicsState.FillAlpha = state.FillAlpha;
 							formVisObj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
 							formVisObj.GraphicsState.ClippingPath = state.ConnectMenu;
-							formVisObj.GraphicsState.AddDialog = state.ViewDockingPane;
+							formVisObj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 							formVisObj.FormXObjectCorners = formCorners;
 							// Width and Height come from the BBox in form space, not on the page.
 							// With no BBox they are 0 and the corners are null.
@@ -508,19 +508,19 @@ namespace Mivoza.Pdf.NetStandard
 
 				image.ImageCorners = locA;
 
-				image.Width = cleanup.RemovePlugin("/Width", 0);
+				image.Width = cleanup.GetInt("/Width", 0);
 
 				// Abbreviated keys are allowed in inline images, so /W and /H are tried when the
 				// full key is missing or 0.
 				if (image.Width == 0)
 				{
-					image.Width = cleanup.RemovePlugin("/W", 0);
+					image.Width = cleanup.GetInt("/W", 0);
 				}
 
-				image.Height = cleanup.RemovePlugin("/Height", 0);
+				image.Height = cleanup.GetInt("/Height", 0);
 				if (image.Height == 0)
 				{
-					image.Height = cleanup.RemovePlugin("/H", 0);
+					image.Height = cleanup.GetInt("/H", 0);
 				}
 
 				if (image.DisplayWidth != 0)
@@ -550,7 +550,7 @@ namespace Mivoza.Pdf.NetStandard
 				inlineImageObject.GraphicsState.ClippingPath = state.ConnectMenu;
 				inlineImageObject.GraphicsState.FillAlpha = state.FillAlpha;
 				inlineImageObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-				inlineImageObject.GraphicsState.AddDialog = state.ViewDockingPane;
+				inlineImageObject.GraphicsState.ExtGStateName = state.ViewDockingPane;
 				inlineImageObject.MarkedContentIdentifier = markedContentId;
 				inlineImageObject.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					PdfCosName shadingName = objectOperands[0] as PdfCosName;
 
-					PdfCosDictionaryContainer shDictContainer = PdfContentStreamContainer.HideImage(pdfContainer.Resources, PdfNames.Shading, shadingName) as PdfCosDictionaryContainer;
+					PdfCosDictionaryContainer shDictContainer = PdfContentStreamContainer.FindResource(pdfContainer.Resources, PdfNames.Shading, shadingName) as PdfCosDictionaryContainer;
 
 					if (shDictContainer != null)
 					{
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.NetStandard
 						shadObj.GraphicsState.ClippingPath = state.ConnectMenu;
 						shadObj.GraphicsState.FillAlpha = state.FillAlpha;
 						shadObj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-						shadObj.GraphicsState.AddDialog = state.ViewDockingPane;
+						shadObj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 						shadObj.MarkedContentIdentifier = markedContentId;
 						shadObj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -729,7 +729,7 @@ namespace Mivoza.Pdf.NetStandard
 					textObject.GraphicsState.ClippingPath = state.ConnectMenu;
 					textObject.GraphicsState.FillAlpha = state.FillAlpha;
 					textObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-					textObject.GraphicsState.AddDialog = state.ViewDockingPane;
+					textObject.GraphicsState.ExtGStateName = state.ViewDockingPane;
 					textObject.CharacterSpacing = state.CharacterSpacing;
 					textObject.WordSpacing = state.WordSpacing;
 					textObject.HorizontalScaling = state.HorizontalScaling;
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.NetStandard
 			obj.GraphicsState.ClippingPath = state.ConnectMenu;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.AddDialog = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.NetStandard
 			obj.GraphicsState.ClippingPath = state.ConnectMenu;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.AddDialog = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.NetStandard
 			obj.GraphicsState.ClippingPath = state.ConnectMenu;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.AddDialog = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -904,7 +904,7 @@ namespace Mivoza.Pdf.NetStandard
 			obj.GraphicsState.ClippingPath = state.ConnectMenu;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.AddDialog = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -953,7 +953,7 @@ namespace Mivoza.Pdf.NetStandard
 			obj.GraphicsState.ClippingPath = state.ConnectMenu;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.AddDialog = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 

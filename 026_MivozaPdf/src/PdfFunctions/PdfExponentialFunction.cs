@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.PdfFunctions
 		{
             // Exponential functions are written as FunctionType 2. The stored dictionary is
             // recognised by this value when it is read back.
-            this.BatchBuildClient[PdfNames.FunctionType] = new PdfCosNumber(2);
+            this.CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 		}
         /// <summary>
         /// The flag is never read. This overload fills in defaults for one input and four outputs,
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.PdfFunctions
             this.Exponent = 1;
             this.C0 = new double[4];
 
-            this.BatchBuildClient[PdfNames.FunctionType] = new PdfCosNumber(2);
+            this.CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
         }
         public PdfExponentialFunction(double[] c0, double[] c1, int exponent)
         {
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.PdfFunctions
             this.C1 = c1;
             this.Exponent = exponent;
 
-            this.BatchBuildClient[PdfNames.FunctionType] = new PdfCosNumber(2);
+            this.CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(2);
 
         }
 
@@ -53,11 +53,11 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray c0 = this.BatchBuildClient[PdfNames.C0] as PdfCosArray;
+                PdfCosArray c0 = this.CosDictionary[PdfNames.C0] as PdfCosArray;
 
                 if (c0 != null)
                 {
-                    result = c0.InsertComponent();
+                    result = c0.GetDoubleArray();
                 }
 
                 return result;
@@ -67,11 +67,11 @@ namespace Mivoza.Pdf.PdfFunctions
                 // Passing null removes the entry from the dictionary.
                 if (value != null)
                 {                    
-                    this.BatchBuildClient[PdfNames.C0] = new PdfCosArray(value);
+                    this.CosDictionary[PdfNames.C0] = new PdfCosArray(value);
                 }
                 else
                 {
-                    this.BatchBuildClient[PdfNames.C0] = null;
+                    this.CosDictionary[PdfNames.C0] = null;
                 }
             }
         }
@@ -84,11 +84,11 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray c1 = this.BatchBuildClient[PdfNames.C1] as PdfCosArray;
+                PdfCosArray c1 = this.CosDictionary[PdfNames.C1] as PdfCosArray;
 
                 if (c1 != null)
                 {
-                    result = c1.InsertComponent();
+                    result = c1.GetDoubleArray();
                 }
 
                 return result;
@@ -97,11 +97,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    this.BatchBuildClient[PdfNames.C1] = new PdfCosArray(value);
+                    this.CosDictionary[PdfNames.C1] = new PdfCosArray(value);
                 }
                 else
                 {
-                    this.BatchBuildClient[PdfNames.C1] = null;
+                    this.CosDictionary[PdfNames.C1] = null;
                 }
             }
         }
@@ -111,19 +111,19 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 // Reads /N directly and gives 0 when it is missing.
-                return this.BatchBuildClient.EnableDialog("/N", 0D);
+                return this.CosDictionary.GetNumber("/N", 0D);
             }
             set
             {
-                this.BatchBuildClient[PdfNames.N] = new PdfCosNumber(value);
+                this.CosDictionary[PdfNames.N] = new PdfCosNumber(value);
             }
         }
 
-        internal override int AddDialog
+        internal override int OutputCount
         {
             get
             {
-                int result = base.AddDialog;
+                int result = base.OutputCount;
 
                 // When Range is absent, the output count falls back to the length of C0, then C1,
                 // and finally 1.
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             double[] result = null;
 
-            int size = this.AddDialog;
+            int size = this.OutputCount;
 
             double[] c0 = this.C0;
 

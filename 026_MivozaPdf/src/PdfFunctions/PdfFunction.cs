@@ -19,31 +19,31 @@ namespace Mivoza.Pdf.PdfFunctions
     /// </summary>
     public abstract class PdfFunction
     {
-        private PdfCosDictionary address;
+        private PdfCosDictionary cosDictionary;
 
         internal PdfFunction(PdfCosDictionary address)
         {
-            this.address = address;
+            this.cosDictionary = address;
         }
 
         public PdfFunction()
         {
-            this.address = new PdfCosDictionaryContainer();
+            this.cosDictionary = new PdfCosDictionaryContainer();
         }
 
-        internal PdfCosDictionary BatchBuildClient
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return this.address;
+                return this.cosDictionary;
             }
             set
             {
-                this.address = value;
+                this.cosDictionary = value;
             }
         }
 
-        internal int OpenEditor
+        internal int InputCount
         {
             get
             {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.PdfFunctions
             }
         }
 
-        internal virtual int AddDialog
+        internal virtual int OutputCount
         {
             get
             {             
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray domain = this.BatchBuildClient[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domain = this.CosDictionary[PdfNames.Domain] as PdfCosArray;
 
                 if (domain != null)
                 {
-                    result = domain.InsertComponent();
+                    result = domain.GetDoubleArray();
                 }
 
                 return result;
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.PdfFunctions
                     throw new ArgumentNullException("Domain");
                 }
 
-                this.BatchBuildClient[PdfNames.Domain] = new PdfCosArray(value);
+                this.CosDictionary[PdfNames.Domain] = new PdfCosArray(value);
             }
         }
 
@@ -105,11 +105,11 @@ namespace Mivoza.Pdf.PdfFunctions
             get
             {
                 double[] result = null;
-                PdfCosArray range = this.BatchBuildClient[PdfNames.Range] as PdfCosArray;
+                PdfCosArray range = this.CosDictionary[PdfNames.Range] as PdfCosArray;
 
                 if (range != null)
                 {
-                    result = range.InsertComponent();
+                    result = range.GetDoubleArray();
                 }
 
                 return result;
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    this.BatchBuildClient[PdfNames.Range] = new PdfCosArray(value);
+                    this.CosDictionary[PdfNames.Range] = new PdfCosArray(value);
                 }
                 else
                 {
-                    this.BatchBuildClient[PdfNames.Range] = null;
+                    this.CosDictionary[PdfNames.Range] = null;
                 }
             }
         }
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             PdfFunction result = null;
 
-            int functionType = cosFunction.RemovePlugin("/FunctionType", -1);
+            int functionType = cosFunction.GetInt("/FunctionType", -1);
 
             switch (functionType)
             {
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
         #region Methods
 
-        internal virtual void CloneBuilder(PdfColorSpace address)
+        internal virtual void ConvertToGray(PdfColorSpace address)
         {
         }
 
@@ -173,11 +173,11 @@ namespace Mivoza.Pdf.PdfFunctions
 
     public class PdfFunctionCollection : Collection<PdfFunction>
     {
-        private PdfCosArray address;
+        private PdfCosArray cosArray;
 
         internal PdfFunctionCollection(PdfCosArray address)
         {
-            this.address = address;
+            this.cosArray = address;
 
             int index = 0;
             PdfCosDictionary f;
@@ -189,11 +189,11 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 if (tmp == null)
                 {
-                    PdfCosDictionary reference = address.AttachMethod(index) as PdfCosDictionary;
+                    PdfCosDictionary reference = address.GetElement(index) as PdfCosDictionary;
 
                     if (reference != null)
                     {
-                        tmp = reference.ViewMenu();
+                        tmp = reference.ToIndirectDictionary();
                     }
                 }
 
@@ -217,29 +217,29 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             base.InsertItem(index, newItem);
 
-            if (address.IndexOf(newItem.BatchBuildClient) == -1)
+            if (cosArray.IndexOf(newItem.CosDictionary) == -1)
             {
-                this.address.Insert(index, newItem.BatchBuildClient);
+                this.cosArray.Insert(index, newItem.CosDictionary);
             }
         }
 
         protected override void SetItem(int index, PdfFunction newItem)
         {
             base.SetItem(index, newItem);
-            this.address[index] = newItem.BatchBuildClient;
+            this.cosArray[index] = newItem.CosDictionary;
         }
 
         protected override void RemoveItem(int index)
         {
             PdfFunction removed = this[index];
             base.RemoveItem(index);
-            this.address.Remove(removed.BatchBuildClient);
+            this.cosArray.Remove(removed.CosDictionary);
         }
 
         protected override void ClearItems()
         {
             base.ClearItems();
-            this.address.Clear();
+            this.cosArray.Clear();
         }
     }
 }

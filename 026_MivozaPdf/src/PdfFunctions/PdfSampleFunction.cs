@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.PdfFunctions
         public PdfSampleFunction()
         {
 
-            BatchBuildClient[PdfNames.FunctionType] = new PdfCosNumber(0);
+            CosDictionary[PdfNames.FunctionType] = new PdfCosNumber(0);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                PdfCosStream pdfCosStream = BatchBuildClient as PdfCosStream;
+                PdfCosStream pdfCosStream = CosDictionary as PdfCosStream;
 
                 byte[] retVal = pdfCosStream.Stream;
 
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 #endregion
 
-                PdfCosStream pdfCosStream = BatchBuildClient as PdfCosStream;
+                PdfCosStream pdfCosStream = CosDictionary as PdfCosStream;
 
                 pdfCosStream.Stream = value;
             }
@@ -97,11 +97,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 int[] retVal = null;
 
-                PdfCosArray pdfCosArray = BatchBuildClient[PdfNames.Size] as PdfCosArray;
+                PdfCosArray pdfCosArray = CosDictionary[PdfNames.Size] as PdfCosArray;
 
                 if (pdfCosArray != null)
                 {
-                    retVal = pdfCosArray.HideImage();
+                    retVal = pdfCosArray.GetIntArray();
                 }
 
                 return retVal;
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 #endregion
 
-                BatchBuildClient[PdfNames.Size] = new PdfCosArray(value);
+                CosDictionary[PdfNames.Size] = new PdfCosArray(value);
             }
         }
 
@@ -130,9 +130,9 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] retVal = null;
 
-                if (BatchBuildClient[PdfNames.Encode] is PdfCosArray pdfCosArray)
+                if (CosDictionary[PdfNames.Encode] is PdfCosArray pdfCosArray)
                 {
-                    retVal = pdfCosArray.InsertComponent();
+                    retVal = pdfCosArray.GetDoubleArray();
                 }
 
                 return retVal;
@@ -141,11 +141,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    BatchBuildClient[PdfNames.Encode] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Encode] = new PdfCosArray(value);
                 }
                 else
                 {
-                    BatchBuildClient[PdfNames.Encode] = null;
+                    CosDictionary[PdfNames.Encode] = null;
                 }
             }
         }
@@ -159,9 +159,9 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] retVal = null;
 
-                if (BatchBuildClient[PdfNames.Decode] is PdfCosArray pdfCosArray)
+                if (CosDictionary[PdfNames.Decode] is PdfCosArray pdfCosArray)
                 {
-                    retVal = pdfCosArray.InsertComponent();
+                    retVal = pdfCosArray.GetDoubleArray();
                 }
 
                 return retVal;
@@ -170,11 +170,11 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 if (value != null)
                 {
-                    BatchBuildClient[PdfNames.Decode] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Decode] = new PdfCosArray(value);
                 }
                 else
                 {
-                    BatchBuildClient[PdfNames.Decode] = null;
+                    CosDictionary[PdfNames.Decode] = null;
                 }
             }
         }
@@ -186,11 +186,11 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return BatchBuildClient.RemovePlugin("/BitsPerSample", 0);
+                return CosDictionary.GetInt("/BitsPerSample", 0);
             }
             set
             {
-                BatchBuildClient[PdfNames.BitsPerSample] = new PdfCosNumber(value);
+                CosDictionary[PdfNames.BitsPerSample] = new PdfCosNumber(value);
             }
         }
 
@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             get
             {
-                return (PdfFunctionInterpolationMode)BatchBuildClient.RemovePlugin("/Order", 1);
+                return (PdfFunctionInterpolationMode)CosDictionary.GetInt("/Order", 1);
             }
             set
             {
-                BatchBuildClient[PdfNames.Order] = new PdfCosNumber((int)value);
+                CosDictionary[PdfNames.Order] = new PdfCosNumber((int)value);
             }
         }
 
@@ -232,9 +232,9 @@ namespace Mivoza.Pdf.PdfFunctions
 
             int[] size = Size;
 
-            int inputCount = this.OpenEditor;
+            int inputCount = this.InputCount;
 
-            int outputCount = this.AddDialog;
+            int outputCount = this.OutputCount;
 
             double[] output = new double[outputCount];
 
@@ -383,11 +383,11 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             int i = 0;
 
-            PdfCosStream pdfCosStream = BatchBuildClient as PdfCosStream;
+            PdfCosStream pdfCosStream = CosDictionary as PdfCosStream;
 
-            int outputCount = this.AddDialog;
+            int outputCount = this.OutputCount;
 
-            int inputCount = this.OpenEditor;
+            int inputCount = this.InputCount;
 
             int[] size = Size;
 
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.PdfFunctions
             }
         }
 
-        internal override void CloneBuilder(PdfColorSpace colorSpace)
+        internal override void ConvertToGray(PdfColorSpace colorSpace)
         {
             if (colorSpace.Type == PdfColorSpaceType.Rgb)
 

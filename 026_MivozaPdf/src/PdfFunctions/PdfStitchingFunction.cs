@@ -22,13 +22,13 @@ namespace Mivoza.Pdf.PdfFunctions
         /// <param name="pDictionary">An instance of  the underlying pdf dictionary.</param>
         internal PdfStitchingFunction(PdfCosDictionary pDictionary) : base(pDictionary)
         {
-            var functionArray = BatchBuildClient[ PdfNames.Functions ] as PdfCosArray;
+            var functionArray = CosDictionary[ PdfNames.Functions ] as PdfCosArray;
 
             if (functionArray == null)
             {
                 functionArray = new PdfCosArray();
 
-                BatchBuildClient[ PdfNames.Functions ] = functionArray;
+                CosDictionary[ PdfNames.Functions ] = functionArray;
             }
 
             functions = new PdfFunctionCollection(functionArray);
@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.PdfFunctions
         {
             var functionArray = new PdfCosArray();
 
-            BatchBuildClient[ PdfNames.Functions ] = functionArray;
+            CosDictionary[ PdfNames.Functions ] = functionArray;
 
             functions = new PdfFunctionCollection(functionArray);
 
-            BatchBuildClient[ PdfNames.FunctionType ] = new PdfCosNumber(3);
+            CosDictionary[ PdfNames.FunctionType ] = new PdfCosNumber(3);
         }
 
         /// <summary>
@@ -68,9 +68,9 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] retVal = null;
 
-                if (BatchBuildClient[ PdfNames.Bounds ] is PdfCosArray pdfCosArray)
+                if (CosDictionary[ PdfNames.Bounds ] is PdfCosArray pdfCosArray)
                 {
-                    retVal = pdfCosArray.InsertComponent();
+                    retVal = pdfCosArray.GetDoubleArray();
                 }
 
                 return retVal;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 #endregion
 
-                BatchBuildClient[ PdfNames.Bounds ] = new PdfCosArray(value);
+                CosDictionary[ PdfNames.Bounds ] = new PdfCosArray(value);
             }
         }
         /// <summary>
@@ -98,9 +98,9 @@ namespace Mivoza.Pdf.PdfFunctions
             {
                 double[] retVal = null;
 
-                if (BatchBuildClient[ PdfNames.Encode ] is PdfCosArray pdfCosArray)
+                if (CosDictionary[ PdfNames.Encode ] is PdfCosArray pdfCosArray)
                 {
-                    retVal = pdfCosArray.InsertComponent();
+                    retVal = pdfCosArray.GetDoubleArray();
                 }
 
                 return retVal;
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
                 #endregion
 
-                BatchBuildClient[ PdfNames.Encode ] = new PdfCosArray(value);
+                CosDictionary[ PdfNames.Encode ] = new PdfCosArray(value);
             }
         }
 
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.PdfFunctions
             return functions[ i ].Calculate(input);
         }
 
-        internal override void CloneBuilder(PdfColorSpace colorSpace)
+        internal override void ConvertToGray(PdfColorSpace colorSpace)
         {
             if (colorSpace.Type == PdfColorSpaceType.Rgb)
             {
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
             for (int i = 0; i < functions.Count; i++)
             {
-                functions[ i ].CloneBuilder(colorSpace);
+                functions[ i ].ConvertToGray(colorSpace);
             }
         }
     }

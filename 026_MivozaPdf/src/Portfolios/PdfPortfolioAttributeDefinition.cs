@@ -7,19 +7,19 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolioAttributeDefinition
     {
-        private readonly PdfCosDictionary memory;
+        private readonly PdfCosDictionary cosDictionary;
 
         internal PdfPortfolioAttributeDefinition(PdfCosDictionary dictionary)
         {
-            memory = dictionary;
+            cosDictionary = dictionary;
         }
 
         /// <summary>
         /// The field dictionary.
         /// </summary>
-        internal PdfCosDictionary ListMemory
+        internal PdfCosDictionary CosDictionary
         {
-            get { return memory; }
+            get { return cosDictionary; }
         }
     }
 }

@@ -15,15 +15,15 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolioAttributeDefinitions
     {
-        PdfCosDictionary memory;
+        PdfCosDictionary cosDictionary;
 
         Dictionary<string, PdfPortfolioAttributeDefinition> pool;
 
         public PdfPortfolioAttributeDefinitions()
         {
-            memory = new PdfCosDictionary();
+            cosDictionary = new PdfCosDictionary();
 
-            memory[PdfNames.Type] = PdfNames.CollectionSchema;
+            cosDictionary[PdfNames.Type] = PdfNames.CollectionSchema;
             pool = new Dictionary<string, PdfPortfolioAttributeDefinition>();
 
         }
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Portfolios
         /// </summary>
         internal PdfPortfolioAttributeDefinitions(PdfCosDictionary dictionary)
         {
-            memory = dictionary;
+            cosDictionary = dictionary;
 
             pool = new Dictionary<string, PdfPortfolioAttributeDefinition>();
             foreach (string key in dictionary.Keys)
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.Portfolios
             }
         }
 
-        internal PdfCosDictionary ListMemory
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return memory;
+                return cosDictionary;
             }
         }
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Portfolios
                 // stay in step; null removes it from both.
                 if (value != null)
                 {
-                   memory[key] = value.ListMemory;
+                   cosDictionary[key] = value.CosDictionary;
                    pool[key] = value;
                 }
                 else
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Portfolios
                         bool result = pool.Remove(key);
                     }
 
-                   memory.InsertProcess(key);
+                   cosDictionary.RemoveKey(key);
 
                 }
             }

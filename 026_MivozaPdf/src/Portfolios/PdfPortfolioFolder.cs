@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Portfolios
     /// </summary>
     public class PdfPortfolioFolder
     {
-        PdfCosDictionary memory;
+        PdfCosDictionary cosDictionary;
 
 
         PdfPortfolioFolder parentFolder;
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Portfolios
         public PdfPortfolioFolder()
             : this(new PdfCosDictionaryContainer())
         {
-            memory[PdfNames.Type] = PdfNames.Folder;
+            cosDictionary[PdfNames.Type] = PdfNames.Folder;
 
             CreationDate = DateTime.Now;
             ModifyDate = DateTime.Now;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             // The collection constructor reads the existing Child/Next chain, so the dictionary
             // must be assigned first.
-            memory = dictionary;
+            cosDictionary = dictionary;
 
             subFolders = new PdfPortfolioFolderCollection(this);
         }
@@ -61,30 +61,30 @@ namespace Mivoza.Pdf.Portfolios
         /// <summary>
         /// Gets or sets cos dictionary maintained by this folder.
         /// </summary>
-        internal PdfCosDictionary CloneBuilder
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return memory;
+                return cosDictionary;
             }
             set
             {
-                memory = value;
+                cosDictionary = value;
             }
         }
 
         /// <summary>
         /// Gets or sets folder id.
         /// </summary>
-        internal int BatchBuildClient
+        internal int Id
         {
             get
             {
-              return memory.RemovePlugin("/ID", -1);
+              return cosDictionary.GetInt("/ID", -1);
             }
             set
             {
-               memory[PdfNames.ID] = new PdfCosNumber(value);
+               cosDictionary[PdfNames.ID] = new PdfCosNumber(value);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return memory.AllocateControl("/Name", "");
+                return cosDictionary.GetString("/Name", "");
 
             }
             set
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Portfolios
                 }
 
 
-                memory[PdfNames.Name] = new PdfCosString(value);
+                cosDictionary[PdfNames.Name] = new PdfCosString(value);
             }
         }
 
@@ -122,17 +122,17 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-              return memory.AllocateControl("/Desc", "");
+              return cosDictionary.GetString("/Desc", "");
             }
             set
             {
                 if (value != null)
                 {
-                 memory[PdfNames.Desc] = new PdfCosString(value);
+                 cosDictionary[PdfNames.Desc] = new PdfCosString(value);
                 }
                 else
                 {
-                 memory[PdfNames.Desc] = null;
+                 cosDictionary[PdfNames.Desc] = null;
                 }
             }
         }
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Portfolios
                 // A missing date entry reads as DateTime.MinValue instead of throwing.
                 DateTime result = DateTime.MinValue;
 
-              string dateText = memory.AllocateControl("/CreationDate", "");
+              string dateText = cosDictionary.GetString("/CreationDate", "");
                 if (dateText != "")
                 {
                     result = PdfValueConverter.ParseDate(dateText);
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                memory[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatDate(value));
+                cosDictionary[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatDate(value));
 
             }
         }
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 DateTime result = DateTime.MinValue;
 
-                string dateText = memory.AllocateControl("/ModDate", "");
+                string dateText = cosDictionary.GetString("/ModDate", "");
 
                 if (dateText != "")
                 {
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                memory[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.FormatDate(value));
+                cosDictionary[PdfNames.ModDate] = new PdfCosString(PdfValueConverter.FormatDate(value));
 
             }
         }
@@ -211,11 +211,11 @@ namespace Mivoza.Pdf.Portfolios
 
                     if (parentFolder != null)
                     {
-                        memory[PdfNames.Parent] = parentFolder.CloneBuilder;
+                        cosDictionary[PdfNames.Parent] = parentFolder.CosDictionary;
                     }
                     else
                     {
-                        memory[PdfNames.Parent] = null;
+                        cosDictionary[PdfNames.Parent] = null;
                     }
                 }
             }
@@ -252,12 +252,12 @@ namespace Mivoza.Pdf.Portfolios
 
                     if (attributes != null)
                     {
-                        memory[PdfNames.CI] = attributes.JoinResource;
+                        cosDictionary[PdfNames.CI] = attributes.CosDictionary;
                     }
                     else
                     {
 
-                        memory[PdfNames.CI] = null;
+                        cosDictionary[PdfNames.CI] = null;
                     }
                 }
             }
@@ -282,12 +282,12 @@ namespace Mivoza.Pdf.Portfolios
                     if (thumbnail != null)
                     {
 
-                        memory[PdfNames.Thumb] = thumbnail.ImageStream;
+                        cosDictionary[PdfNames.Thumb] = thumbnail.ImageStream;
                     }
                     else
                     {
 
-                        memory[PdfNames.Thumb] = null;
+                        cosDictionary[PdfNames.Thumb] = null;
                     }
                 }
             }
@@ -299,18 +299,18 @@ namespace Mivoza.Pdf.Portfolios
         /// Returns the largest ID in this subtree, or -1 when no folder has one; for example IDs 0,
         /// 3 and 1 give 3.
         /// </summary>
-        internal int OpenEditor()
+        internal int GetMaxId()
         {
             int index = -1;
 
-            if (index < BatchBuildClient)
+            if (index < Id)
             {
-                index = BatchBuildClient;
+                index = Id;
             }
 
             for (int i = 0; i < subFolders.Count; i++)
             {
-                int childIndex = subFolders[i].OpenEditor();
+                int childIndex = subFolders[i].GetMaxId();
                 if (index < childIndex)
                 {
                     index = childIndex;
@@ -325,25 +325,25 @@ namespace Mivoza.Pdf.Portfolios
         /// Numbers this folder and then its descendants depth-first; starting from 0 with one child
         /// that has two subfolders gives IDs 0, 1, 2, 3 and leaves nextId at 4.
         /// </summary>
-        internal void CloseAspect(ref int nextId)
+        internal void AssignIds(ref int nextId)
         {
-            BatchBuildClient = nextId;
+            Id = nextId;
             nextId++;
 
             for (int i = 0; i < subFolders.Count; i++)
             {
-                subFolders[i].CloseAspect(ref nextId);
+                subFolders[i].AssignIds(ref nextId);
             }
         }
 
         /// <summary>
         /// Depth-first search for the folder with the given ID; returns null when none matches.
         /// </summary>
-        internal PdfPortfolioFolder ExitActivity(int id)
+        internal PdfPortfolioFolder FindFolder(int id)
         {
             PdfPortfolioFolder getFolder = null;
 
-            if (BatchBuildClient == id)
+            if (Id == id)
             {
                 getFolder = this;
             }
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Portfolios
             {
                 for (int i = 0; i < subFolders.Count; i++)
                 {
-                    getFolder = subFolders[i].ExitActivity(id);
+                    getFolder = subFolders[i].FindFolder(id);
                     if (getFolder != null)
                     {
                         break;

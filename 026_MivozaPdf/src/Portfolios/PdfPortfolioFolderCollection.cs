@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.Portfolios
 
             int index = 0;
 
-            PdfCosDictionary childContext = ((PdfCosObject)parentFolder.CloneBuilder[PdfNames.Child]) as PdfCosDictionary;
+            PdfCosDictionary childContext = ((PdfCosObject)parentFolder.CosDictionary[PdfNames.Child]) as PdfCosDictionary;
 
             // The visited set stops the walk when a Next chain loops back to an earlier folder or
             // to the parent, so a cyclic file cannot loop forever.
             HashSet<PdfCosDictionary> visited = new HashSet<PdfCosDictionary>();
-            if (parentFolder.CloneBuilder != null)
+            if (parentFolder.CosDictionary != null)
             {
-                visited.Add(parentFolder.CloneBuilder);
+                visited.Add(parentFolder.CosDictionary);
             }
 
             while (childContext != null && visited.Add(childContext))
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Portfolios
             }
         }
 
-        internal PdfPortfolio ListMemory
+        internal PdfPortfolio Portfolio
         {
             get
             {
@@ -98,13 +98,13 @@ namespace Mivoza.Pdf.Portfolios
             PdfPortfolioFolder origItem = Items[index];
             // The replaced folder is unlinked from its predecessor and its own Next is cleared
             // before the new folder takes its slot.
-            PdfCosDictionary previousFolder = FindPreviousFolder(origItem.CloneBuilder);
+            PdfCosDictionary previousFolder = FindPreviousFolder(origItem.CosDictionary);
             if (previousFolder != null)
             {
                 previousFolder[PdfNames.Next] = null;
             }
 
-            origItem.CloneBuilder[PdfNames.Next] = null;
+            origItem.CosDictionary[PdfNames.Next] = null;
             origItem.Parent = null;
 
             base.SetItem(index, newItem);
@@ -121,29 +121,29 @@ namespace Mivoza.Pdf.Portfolios
 
             // The item is already out of Items here, but the chain is still intact, so the search
             // walks the dictionaries to find its predecessor.
-            PdfCosDictionary previousFolder = FindPreviousFolder(item.CloneBuilder);
+            PdfCosDictionary previousFolder = FindPreviousFolder(item.CosDictionary);
             if (previousFolder != null)
             {
                 previousFolder[PdfNames.Next] = null;
             }
 
-            PdfCosDictionary nextFolder = item.CloneBuilder[PdfNames.Next] as PdfCosDictionary;
+            PdfCosDictionary nextFolder = item.CosDictionary[PdfNames.Next] as PdfCosDictionary;
             if (previousFolder != null && nextFolder != null)
             {
                 previousFolder[PdfNames.Next] = nextFolder;
             }
 
-            item.CloneBuilder[PdfNames.Next] = null;
+            item.CosDictionary[PdfNames.Next] = null;
 
             // When the first folder is removed, the parent's Child entry moves to the new first
             // item, or is cleared when the list is empty.
             if (index == 0)
             {
-                folder.CloneBuilder[PdfNames.Child] = null;
+                folder.CosDictionary[PdfNames.Child] = null;
 
                 if (Count > 0)
                 {
-                    folder.CloneBuilder[PdfNames.Child] = Items[0].CloneBuilder;
+                    folder.CosDictionary[PdfNames.Child] = Items[0].CosDictionary;
                 }
             }
 
@@ -152,13 +152,13 @@ namespace Mivoza.Pdf.Portfolios
 
         protected override void ClearItems()
         {
-            folder.CloneBuilder[PdfNames.Child] = null;
+            folder.CosDictionary[PdfNames.Child] = null;
 
             // Clears descendants recursively so their sibling links are removed as well.
             foreach (PdfPortfolioFolder item in Items)
             {
                 item.Folders.Clear();
-                item.CloneBuilder[PdfNames.Next] = null;
+                item.CosDictionary[PdfNames.Next] = null;
                 item.Parent = null;
             }
 
@@ -173,24 +173,24 @@ namespace Mivoza.Pdf.Portfolios
             {
                 if (Count > 1)
                 {
-                    newItem.CloneBuilder[PdfNames.Next] = Items[1].CloneBuilder;
+                    newItem.CosDictionary[PdfNames.Next] = Items[1].CosDictionary;
                 }
 
-                this.folder.CloneBuilder[PdfNames.Child] = newItem.CloneBuilder;
+                this.folder.CosDictionary[PdfNames.Child] = newItem.CosDictionary;
             }
             else if (index == Count - 1)
             {
-                newItem.CloneBuilder[PdfNames.Next] = null;
+                newItem.CosDictionary[PdfNames.Next] = null;
 
                 if (Count > 1)
                 {
-                    Items[index - 1].CloneBuilder[PdfNames.Next] = newItem.CloneBuilder;
+                    Items[index - 1].CosDictionary[PdfNames.Next] = newItem.CosDictionary;
                 }
             }
             else
             {
-                Items[index - 1].CloneBuilder[PdfNames.Next] = newItem.CloneBuilder;
-                newItem.CloneBuilder[PdfNames.Next] = Items[index + 1].CloneBuilder;
+                Items[index - 1].CosDictionary[PdfNames.Next] = newItem.CosDictionary;
+                newItem.CosDictionary[PdfNames.Next] = Items[index + 1].CosDictionary;
 
 
             }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             PdfCosDictionary result = null;
 
-            PdfCosDictionary currentFolder = ((PdfCosObject)this.folder.CloneBuilder[PdfNames.Child]) as PdfCosDictionary;
+            PdfCosDictionary currentFolder = ((PdfCosObject)this.folder.CosDictionary[PdfNames.Child]) as PdfCosDictionary;
 
             while (currentFolder != null && currentFolder != folderDictionary)
             {

@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Portfolios
 
             arguments.EmbeddedFile = modified;
 
-            DomainContext = new MediaFileSpecification();
-            DomainContext.EmbeddedFiles = arguments;
+            fileSpecification = new MediaFileSpecification();
+            fileSpecification.EmbeddedFiles = arguments;
 
             Name = new PdfCosString();
             DateTime now = DateTime.Now;
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Portfolios
             // name.
             Name = new PdfCosString();
 
-            DomainContext = new MediaFileSpecification(context);
+            fileSpecification = new MediaFileSpecification(context);
 
             PdfCosDictionary attributeDictionary = context[PdfNames.CI] as PdfCosDictionary;
             if (attributeDictionary != null)
@@ -56,23 +56,23 @@ namespace Mivoza.Pdf.Portfolios
             Payload = data;
         }
 
-        MediaFileSpecification DomainContext;
+        MediaFileSpecification fileSpecification;
 
-        internal MediaFileSpecification AddDialog
+        internal MediaFileSpecification FileSpecification
         {
             get
             {
-                return DomainContext;
+                return fileSpecification;
             }
             set
             {
-                DomainContext = value;
+                fileSpecification = value;
             }
         }
 
         PdfCosString Name;
 
-        internal PdfCosString CloneBuilder
+        internal PdfCosString NameString
         {
             get
             {
@@ -92,13 +92,13 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 byte[] data = null;
-                if (DomainContext != null)
+                if (fileSpecification != null)
                 {
-                    if (DomainContext.EmbeddedFiles != null)
+                    if (fileSpecification.EmbeddedFiles != null)
                     {
-                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
+                        if (fileSpecification.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            data = DomainContext.EmbeddedFiles.EmbeddedFile.Data;
+                            data = fileSpecification.EmbeddedFiles.EmbeddedFile.Data;
                         }
                     }
                 }
@@ -113,27 +113,27 @@ namespace Mivoza.Pdf.Portfolios
                     throw new ArgumentNullException("Data");
                 }
 
-                if (DomainContext == null)
+                if (fileSpecification == null)
                 {
-                    DomainContext = new MediaFileSpecification();
+                    fileSpecification = new MediaFileSpecification();
                 }
 
-                if (DomainContext.EmbeddedFiles == null)
+                if (fileSpecification.EmbeddedFiles == null)
                 {
-                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
+                    fileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
+                if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
+                    fileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
                 // Storing new data also sets both dates on the nested object to the current time.
-                DomainContext.EmbeddedFiles.EmbeddedFile.Data = value;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
 
-                DomainContext.EmbeddedFiles.EmbeddedFile.CreationDate = DateTime.Now;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate = DateTime.Now;
 
-                DomainContext.EmbeddedFiles.EmbeddedFile.ModDate = DateTime.Now;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.ModDate = DateTime.Now;
 
             }
         }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return DomainContext.FileName;
+                return fileSpecification.FileName;
             }
             set
             {
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Portfolios
                 // together.
                 if (value != FileName)
                 {
-                    DomainContext.FileName = value;
+                    fileSpecification.FileName = value;
                     Name.Value = value;
                 }
             }
@@ -168,13 +168,13 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 string mimeType = null;
-                if (DomainContext != null)
+                if (fileSpecification != null)
                 {
-                    if (DomainContext.EmbeddedFiles != null)
+                    if (fileSpecification.EmbeddedFiles != null)
                     {
-                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
+                        if (fileSpecification.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            mimeType = DomainContext.EmbeddedFiles.EmbeddedFile.Subtype;
+                            mimeType = fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
                         }
                     }
                 }
@@ -184,25 +184,25 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                if (DomainContext == null)
+                if (fileSpecification == null)
                 {
-                    DomainContext = new MediaFileSpecification();
+                    fileSpecification = new MediaFileSpecification();
                 }
 
-                if (DomainContext.EmbeddedFiles == null)
+                if (fileSpecification.EmbeddedFiles == null)
                 {
-                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
+                    fileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
+                if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
+                    fileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
                 // Changing the MIME type updates the modification date on the nested object.
-                DomainContext.EmbeddedFiles.EmbeddedFile.Subtype = value;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
 
-                DomainContext.EmbeddedFiles.EmbeddedFile.ModDate = DateTime.Now;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.ModDate = DateTime.Now;
 
             }
         }
@@ -214,11 +214,11 @@ namespace Mivoza.Pdf.Portfolios
         {
             get
             {
-                return DomainContext.Description;
+                return fileSpecification.Description;
             }
             set
             {
-                DomainContext.Description = value;
+                fileSpecification.Description = value;
 
                 // Changing the description updates the modification date.
                 ModifyDate = DateTime.Now;
@@ -235,13 +235,13 @@ namespace Mivoza.Pdf.Portfolios
                 // Returns MinValue when the nested data object does not exist, instead of creating
                 // it.
                 DateTime result = DateTime.MinValue;
-                if (DomainContext != null)
+                if (fileSpecification != null)
                 {
-                    if (DomainContext.EmbeddedFiles != null)
+                    if (fileSpecification.EmbeddedFiles != null)
                     {
-                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
+                        if (fileSpecification.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            result = DomainContext.EmbeddedFiles.EmbeddedFile.CreationDate;
+                            result = fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate;
                         }
                     }
                 }
@@ -252,22 +252,22 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                if (DomainContext == null)
+                if (fileSpecification == null)
                 {
-                    DomainContext = new MediaFileSpecification();
+                    fileSpecification = new MediaFileSpecification();
                 }
 
-                if (DomainContext.EmbeddedFiles == null)
+                if (fileSpecification.EmbeddedFiles == null)
                 {
-                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
+                    fileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
+                if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
+                    fileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                DomainContext.EmbeddedFiles.EmbeddedFile.CreationDate = value;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.CreationDate = value;
             }
         }
 
@@ -279,13 +279,13 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 DateTime result = DateTime.MinValue;
-                if (DomainContext != null)
+                if (fileSpecification != null)
                 {
-                    if (DomainContext.EmbeddedFiles != null)
+                    if (fileSpecification.EmbeddedFiles != null)
                     {
-                        if (DomainContext.EmbeddedFiles.EmbeddedFile != null)
+                        if (fileSpecification.EmbeddedFiles.EmbeddedFile != null)
                         {
-                            result = DomainContext.EmbeddedFiles.EmbeddedFile.ModDate;
+                            result = fileSpecification.EmbeddedFiles.EmbeddedFile.ModDate;
                         }
                     }
                 }
@@ -296,22 +296,22 @@ namespace Mivoza.Pdf.Portfolios
             set
             {
 
-                if (DomainContext == null)
+                if (fileSpecification == null)
                 {
-                    DomainContext = new MediaFileSpecification();
+                    fileSpecification = new MediaFileSpecification();
                 }
 
-                if (DomainContext.EmbeddedFiles == null)
+                if (fileSpecification.EmbeddedFiles == null)
                 {
-                    DomainContext.EmbeddedFiles = new EmbeddedFileDictionary();
+                    fileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
                 }
 
-                if (DomainContext.EmbeddedFiles.EmbeddedFile == null)
+                if (fileSpecification.EmbeddedFiles.EmbeddedFile == null)
                 {
-                    DomainContext.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
+                    fileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
                 }
 
-                DomainContext.EmbeddedFiles.EmbeddedFile.ModDate = value;
+                fileSpecification.EmbeddedFiles.EmbeddedFile.ModDate = value;
 
             }
         }
@@ -339,11 +339,11 @@ namespace Mivoza.Pdf.Portfolios
                     {
                         // Writes the CI entry into the item's dictionary so the attributes are
                         // saved with the file entry.
-                        DomainContext.CosDictionary[PdfNames.CI] = attributes.JoinResource;
+                        fileSpecification.CosDictionary[PdfNames.CI] = attributes.CosDictionary;
                     }
                     else
                     {
-                        DomainContext.CosDictionary[PdfNames.CI] = null;
+                        fileSpecification.CosDictionary[PdfNames.CI] = null;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Portfolios
             this.dictionary = dictionary;
         }
 
-        internal PdfCosDictionary JoinResource
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Portfolios
                 }
                 else
                 {
-                    dictionary.InsertProcess(attributeKey);
+                    dictionary.RemoveKey(attributeKey);
                 }
             
             } 

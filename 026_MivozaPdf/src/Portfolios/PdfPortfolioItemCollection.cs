@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Portfolios
         /// Flat list of name/value pairs: even slots hold the file name string, odd slots the file
         /// dictionary, so item k lives at slots 2k and 2k+1.
         /// </summary>
-        private PdfCosArray address;
+        private PdfCosArray cosArray;
 
         #endregion Fields
 
@@ -35,20 +35,20 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     // Only the name tree under Names/EmbeddedFiles is read; any other structure
                     // leaves the list empty.
-                    this.address = FlattenNameTree(emdeddedFilesCollection);
+                    this.cosArray = FlattenNameTree(emdeddedFilesCollection);
                 }
             }
 
-            if (this.address == null)
+            if (this.cosArray == null)
             {
-                this.address = new PdfCosArray();
+                this.cosArray = new PdfCosArray();
             }
 
             // Each pair becomes one item, e.g. slots 4 and 5 become item 2; base.InsertItem is
             // used so the overridden insert does not add the pair to the array a second time.
-            for (var i = 0; i < this.address.Length; i += 2)
+            for (var i = 0; i < this.cosArray.Length; i += 2)
             {
-                var file = new PdfPortfolioItem(this.address[i + 1] as PdfCosDictionary) {CloneBuilder = this.address[i] as PdfCosString};
+                var file = new PdfPortfolioItem(this.cosArray[i + 1] as PdfCosDictionary) {NameString = this.cosArray[i] as PdfCosString};
                 base.InsertItem(i / 2, file);
             }
         }
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Portfolios
 
         #region Internal properties
 
-        internal PdfCosArray JoinResource => address;
+        internal PdfCosArray CosArray => cosArray;
 
         #endregion Internal properties
 
@@ -141,18 +141,18 @@ namespace Mivoza.Pdf.Portfolios
             base.InsertItem(index, newItem);
 
             // if name is empty manually set
-            if (string.IsNullOrEmpty(newItem.CloneBuilder.Value))
+            if (string.IsNullOrEmpty(newItem.NameString.Value))
             {
                 // An empty name is replaced with a value built from the current ticks and the
                 // count, so the entry still has a non-empty key.
-                newItem.CloneBuilder.Value = DateTime.Now.Ticks + Count.ToString();
+                newItem.NameString.Value = DateTime.Now.Ticks + Count.ToString();
             }
 
             // insert file info
-            address.Insert(index * 2, newItem.CloneBuilder);
+            cosArray.Insert(index * 2, newItem.NameString);
             // Name and value go in at 2*index and 2*index+1 to keep the pair layout aligned with
             // the item index.
-            address.Insert((index * 2) + 1, newItem.AddDialog.CosDictionary);
+            cosArray.Insert((index * 2) + 1, newItem.FileSpecification.CosDictionary);
         }
 
         protected override void SetItem(int index, PdfPortfolioItem newItem)
@@ -160,8 +160,8 @@ namespace Mivoza.Pdf.Portfolios
             base.SetItem(index, newItem);
 
             // set file info
-            address[index * 2] = newItem.CloneBuilder;
-            address[(index * 2) + 1] = newItem.AddDialog.CosDictionary;
+            cosArray[index * 2] = newItem.NameString;
+            cosArray[(index * 2) + 1] = newItem.FileSpecification.CosDictionary;
         }
 
         protected override void RemoveItem(int index)
@@ -169,14 +169,14 @@ namespace Mivoza.Pdf.Portfolios
             base.RemoveItem(index);
 
             // remove file info
-            address.RemoveAt((index * 2) + 1);
-            address.RemoveAt(index * 2);
+            cosArray.RemoveAt((index * 2) + 1);
+            cosArray.RemoveAt(index * 2);
         }
 
         protected override void ClearItems()
         {
             // clear file list
-            address.Clear();
+            cosArray.Clear();
 
             base.ClearItems();
         }
@@ -188,14 +188,14 @@ namespace Mivoza.Pdf.Portfolios
         /// <summary>
         /// Encodes every file name and then sorts the items by ordinal name comparison.
         /// </summary>
-        internal void AddDialog()
+        internal void EncodeAndSortNames()
         {
             var nameConverter = SingleByteEncoding.Shared;
 
             // encode file names
             for (var i = 0; i < Count; i++)
             {
-                this[i].CloneBuilder.Value = nameConverter.ProcessSymbol(nameConverter.EditProcess(this[i].CloneBuilder.Value));
+                this[i].NameString.Value = nameConverter.Decode(nameConverter.Encode(this[i].NameString.Value));
             }
 
             // sort file names
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Portfolios
                 for (var i = 0; i < Count - 1; i++)
                 {
                     // Ordinal comparison orders names by character code and ignores culture.
-                    if (string.CompareOrdinal(this[i].CloneBuilder.Value, this[i + 1].CloneBuilder.Value) > 0)
+                    if (string.CompareOrdinal(this[i].NameString.Value, this[i + 1].NameString.Value) > 0)
                     {
                         // swap items
                         var tmp = this[i];
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Portfolios
                 for (var i = 0; i < Count; i++)
                 {
                     // Exact, case-sensitive match; the first item with that name is returned.
-                    if (this[i].CloneBuilder.Value == name)
+                    if (this[i].NameString.Value == name)
                     {
                         mail = this[i];
                         break;

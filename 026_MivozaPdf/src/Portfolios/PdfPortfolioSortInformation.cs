@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Portfolios
     {
         #region Fields
 
-        private PdfCosDictionary address;
+        private PdfCosDictionary cosDictionary;
 
         #endregion Fields
 
@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.Portfolios
         /// </summary>
         public PdfPortfolioSortInformation()
         {
-            address = new PdfCosDictionary();
-            address[PdfNames.Type] = PdfNames.CollectionSort;
+            cosDictionary = new PdfCosDictionary();
+            cosDictionary[PdfNames.Type] = PdfNames.CollectionSort;
         }
 
         #endregion Constructors
@@ -33,14 +33,14 @@ namespace Mivoza.Pdf.Portfolios
 
         internal PdfPortfolioSortInformation(PdfCosDictionary address)
         {
-            this.address = address;
+            this.cosDictionary = address;
         }
 
         #endregion Internal constructors
 
         #region Internal properties
 
-        internal PdfCosDictionary JoinResource => address;
+        internal PdfCosDictionary CosDictionary => cosDictionary;
 
         #endregion Internal properties
 
@@ -56,10 +56,10 @@ namespace Mivoza.Pdf.Portfolios
             get
             {
                 bool[] ascending = null;
-                var asc = address[PdfNames.A] as PdfCosArray;
+                var asc = cosDictionary[PdfNames.A] as PdfCosArray;
                 if (asc == null)
                 {
-                    var boolean = address[PdfNames.A] as PdfCosBoolean;
+                    var boolean = cosDictionary[PdfNames.A] as PdfCosBoolean;
                     if (boolean != null)
                     {
                         asc = new PdfCosArray();
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Portfolios
                 // A null or empty array removes the A entry instead of writing an empty array.
                 if (value == null || value.Length == 0)
                 {
-                    address[PdfNames.A] = null;
+                    cosDictionary[PdfNames.A] = null;
                     return;
                 }
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Portfolios
                     asc.Add(new PdfCosBoolean(value[i]));
                 }
 
-                address[PdfNames.A] = asc;
+                cosDictionary[PdfNames.A] = asc;
             }
         }
 
@@ -117,10 +117,10 @@ namespace Mivoza.Pdf.Portfolios
                 string[] sort = null;
                 // S may be one name or an array of names; both are returned as an array of
                 // strings.
-                var sortFields = address[PdfNames.S] as PdfCosArray;
+                var sortFields = cosDictionary[PdfNames.S] as PdfCosArray;
                 if (sortFields == null)
                 {
-                    var sortField = address[PdfNames.S] as PdfCosName;
+                    var sortField = cosDictionary[PdfNames.S] as PdfCosName;
                     if (sortField != null)
                     {
                         sortFields = new PdfCosArray();
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Portfolios
                     sortFields.Add(new PdfCosName(name));
                 }
 
-                address[PdfNames.S] = sortFields;
+                cosDictionary[PdfNames.S] = sortFields;
             }
         }
 

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Spatial
         /// Wraps a loaded measure dictionary in the class its /Subtype names, or returns null for a
         /// subtype this library has no class for.
         /// </summary>
-        internal static PdfMeasure ExitActivity(PdfCosDictionary measureDictionary)
+        internal static PdfMeasure Create(PdfCosDictionary measureDictionary)
         {
             switch (measureDictionary.GetKeyValueAsString(PdfNames.Subtype, "/RL"))
             {

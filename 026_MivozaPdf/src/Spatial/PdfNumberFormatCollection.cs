@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Spatial
         /// <summary>
         /// Gets the array of number format dictionaries.
         /// </summary>
-        internal PdfCosArray JoinResource
+        internal PdfCosArray CosArray
         {
             get { return numberFormats; }
         }

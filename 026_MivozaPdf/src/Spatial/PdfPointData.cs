@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Spatial
     /// </summary>
     public class PdfPointData
     {
-        private PdfCosDictionary address;
+        private PdfCosDictionary cosDictionary;
 
         /// <summary>
         /// New instances start as a point cloud dictionary; the internal constructor instead reuses
@@ -18,21 +18,21 @@ namespace Mivoza.Pdf.Spatial
         /// </summary>
         public PdfPointData()
         {
-            address = new PdfCosDictionaryContainer();
-            address[PdfNames.Type] = PdfNames.PtData;
-            address[PdfNames.Subtype] = PdfNames.Cloud;  
+            cosDictionary = new PdfCosDictionaryContainer();
+            cosDictionary[PdfNames.Type] = PdfNames.PtData;
+            cosDictionary[PdfNames.Subtype] = PdfNames.Cloud;  
         }
 
         internal PdfPointData(PdfCosDictionary address)
         {
-            this.address = address;
+            this.cosDictionary = address;
         }
 
         internal PdfCosDictionary CosPointData
         {
             get
             {
-                return address;
+                return cosDictionary;
             }
         }
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Spatial
                 // Null, not an empty array, is returned when the dictionary has no Names array.
                 PdfPointDataType[] points = null;
 
-                PdfCosArray array = address[PdfNames.Names] as PdfCosArray;
+                PdfCosArray array = cosDictionary[PdfNames.Names] as PdfCosArray;
                 if (array != null)
                 {
                     points = new PdfPointDataType[array.Length];
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Spatial
                     }
                 }
 
-                address[PdfNames.Names] = array;
+                cosDictionary[PdfNames.Names] = array;
             }
         }
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Spatial
                 // the result at its original index.
                 double[][] coordinatesValues = null;
 
-                PdfCosArray array = address[PdfNames.XPTS] as PdfCosArray;
+                PdfCosArray array = cosDictionary[PdfNames.XPTS] as PdfCosArray;
                 if (array != null)
                 {
                     coordinatesValues = new double[array.Length][];
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Spatial
                         PdfCosArray coordinates = array[i] as PdfCosArray;
                         if (coordinates != null)
                         {
-                            coordinatesValues[i] = coordinates.InsertComponent();
+                            coordinatesValues[i] = coordinates.GetDoubleArray();
                         }
                     }
                 }
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Spatial
 
                 // The new array is stored before it is filled, so XPTS is replaced even if the
                 // input is empty.
-                address[PdfNames.XPTS] = array;
+                cosDictionary[PdfNames.XPTS] = array;
 
                 for (int i = 0; i < value.Length; i++)
                 {

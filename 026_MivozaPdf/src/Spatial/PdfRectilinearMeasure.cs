@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.Spatial
     /// </summary>
     public class PdfRectilinearMeasure : PdfMeasure
     {
-        private PdfNumberFormatCollection outputMap;
-        private PdfNumberFormatCollection containerSet;
-        private PdfNumberFormatCollection variableEnabled;
-        private PdfNumberFormatCollection parentContainer;
-        private PdfNumberFormatCollection idHandle;
-        private PdfNumberFormatCollection parentWindow;
+        private PdfNumberFormatCollection x;
+        private PdfNumberFormatCollection y;
+        private PdfNumberFormatCollection distance;
+        private PdfNumberFormatCollection area;
+        private PdfNumberFormatCollection angle;
+        private PdfNumberFormatCollection slope;
 
         public PdfRectilinearMeasure()
         {
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return cosMeasure.AllocateControl("/R", null);
+                return cosMeasure.GetString("/R", null);
             }
             set
             {
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return outputMap;
+                return x;
             }
             set
             {
@@ -65,9 +65,9 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException("X");
                 }
 
-                outputMap = value;
+                x = value;
 
-                cosMeasure[PdfNames.X] = outputMap.JoinResource;
+                cosMeasure[PdfNames.X] = x.CosArray;
             }
         }
   
@@ -75,15 +75,15 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return containerSet;
+                return y;
             }
             set
             {
-                containerSet = value;
+                y = value;
 
-                if (containerSet != null)
+                if (y != null)
                 {
-                    cosMeasure[PdfNames.Y] = containerSet.JoinResource;
+                    cosMeasure[PdfNames.Y] = y.CosArray;
                 }
                 else
                 {
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return variableEnabled;
+                return distance;
             }
             set
             {
@@ -106,9 +106,9 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException("Distance");
                 }
 
-                variableEnabled = value;
+                distance = value;
 
-                cosMeasure[PdfNames.D] = variableEnabled.JoinResource;
+                cosMeasure[PdfNames.D] = distance.CosArray;
             }
         }
 
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return parentContainer;
+                return area;
             }
             set
             {
@@ -126,9 +126,9 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException("Area");
                 }
 
-                parentContainer = value;
+                area = value;
 
-                cosMeasure[PdfNames.A] = parentContainer.JoinResource;
+                cosMeasure[PdfNames.A] = area.CosArray;
             }
         }
 
@@ -136,15 +136,15 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return idHandle;
+                return angle;
             }
             set
             {
-                idHandle = value;
+                angle = value;
 
-                if (idHandle != null)
+                if (angle != null)
                 {
-                    cosMeasure[PdfNames.T] = idHandle.JoinResource;
+                    cosMeasure[PdfNames.T] = angle.CosArray;
                 }
                 else
                 {
@@ -157,15 +157,15 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return parentWindow;
+                return slope;
             }
             set
             {
-                parentWindow = value;
+                slope = value;
 
-                if (parentWindow != null)
+                if (slope != null)
                 {
-                    cosMeasure[PdfNames.S] = parentWindow.JoinResource;
+                    cosMeasure[PdfNames.S] = slope.CosArray;
                 }
                 else
                 {
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Spatial
                 PdfCosArray array = cosMeasure[PdfNames.O] as PdfCosArray;
                 if (array != null)
                 {
-                    double[] values = array.InsertComponent();
+                    double[] values = array.GetDoubleArray();
 
                     if (values.Length == 2)
                     {
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Spatial
             get
             {
                 // Reads 0 when the entry is absent.
-                return cosMeasure.EnableDialog("/CXY", 0d);
+                return cosMeasure.GetNumber("/CXY", 0d);
             }
             set
             {

@@ -11,15 +11,15 @@ namespace Mivoza.Pdf.Spatial
     /// </summary>
     public class PdfViewport
     {
-        private PdfCosDictionary address;
-        private PdfStandardRectangle previousAddress;
-        private PdfMeasure outputMap;
-        private PdfPointData containerSet;
+        private PdfCosDictionary cosDictionary;
+        private PdfStandardRectangle bounds;
+        private PdfMeasure measure;
+        private PdfPointData pointData;
 
         public PdfViewport()
         {
-            address = new PdfCosDictionaryContainer();
-            address[PdfNames.Type] = PdfNames.Viewport;
+            cosDictionary = new PdfCosDictionaryContainer();
+            cosDictionary[PdfNames.Type] = PdfNames.Viewport;
             // Setting through the property writes an empty BBox so a new viewport always carries
             // bounds.
             Bounds = new PdfStandardRectangle(0,0,0,0);
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Spatial
 
         internal PdfViewport(PdfCosDictionary address)
         {
-            this.address = address;
+            this.cosDictionary = address;
 
             // Wrappers are built once here; later direct edits to the dictionary are not reflected
             // in these fields.
@@ -35,29 +35,29 @@ namespace Mivoza.Pdf.Spatial
             if (array != null)
             {
                 // The rectangle shares the existing BBox array rather than copying it.
-                previousAddress = new PdfStandardRectangle();
-                previousAddress.JoinResource = array;
+                bounds = new PdfStandardRectangle();
+                bounds.JoinResource = array;
             }
 
             PdfCosDictionary measureAddress = address[PdfNames.Measure] as PdfCosDictionary;
             if (measureAddress != null)
             {
                 // The factory picks the measure subclass from the stored dictionary.
-                outputMap = PdfMeasure.ExitActivity(measureAddress);
+                measure = PdfMeasure.Create(measureAddress);
             }
 
             PdfCosDictionary pointAddress = address[PdfNames.PtData] as PdfCosDictionary;
             if (pointAddress != null)
             {
-                containerSet = new PdfPointData(pointAddress);
+                pointData = new PdfPointData(pointAddress);
             }
         }
 
-        internal PdfCosDictionary AddDialog
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
-                return address;
+                return cosDictionary;
             }
         }
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return previousAddress;
+                return bounds;
             }
             set
             {
@@ -79,11 +79,11 @@ namespace Mivoza.Pdf.Spatial
                     throw new ArgumentNullException("Bounds");
                 }
 
-                previousAddress = value;
+                bounds = value;
 
                 // The rectangle's own array is stored, so later changes to that rectangle show up
                 // in the dictionary.
-                address[PdfNames.BBox] = value.JoinResource;
+                cosDictionary[PdfNames.BBox] = value.JoinResource;
             }
         }
 
@@ -95,18 +95,18 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return address.AllocateControl("/Name", null);
+                return cosDictionary.GetString("/Name", null);
             }
             set
             {
                 // Null removes the Name entry instead of writing an empty string.
                 if (value != null)
                 {
-                    address[PdfNames.Name] = new PdfCosString(value);
+                    cosDictionary[PdfNames.Name] = new PdfCosString(value);
                 }
                 else
                 {
-                    address[PdfNames.Name] = null;
+                    cosDictionary[PdfNames.Name] = null;
                 }
             }
         }
@@ -119,19 +119,19 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return outputMap;
+                return measure;
             }
             set
             {
-                outputMap = value;
+                measure = value;
 
-                if (outputMap != null)
+                if (measure != null)
                 {
-                    address[PdfNames.Measure] = outputMap.CosMeasure;
+                    cosDictionary[PdfNames.Measure] = measure.CosMeasure;
                 }
                 else
                 {
-                    address[PdfNames.Measure] = null;
+                    cosDictionary[PdfNames.Measure] = null;
                 }
             }
         }
@@ -145,19 +145,19 @@ namespace Mivoza.Pdf.Spatial
         {
             get
             {
-                return containerSet;
+                return pointData;
             }
             set
             {
-                containerSet = value;
+                pointData = value;
 
-                if (containerSet != null)
+                if (pointData != null)
                 {
-                    address[PdfNames.PtData] = containerSet.CosPointData;
+                    cosDictionary[PdfNames.PtData] = pointData.CosPointData;
                 }
                 else
                 {
-                    address[PdfNames.PtData] = null;
+                    cosDictionary[PdfNames.PtData] = null;
                 }
             }
         }

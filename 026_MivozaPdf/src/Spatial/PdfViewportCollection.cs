@@ -11,16 +11,16 @@ namespace Mivoza.Pdf.Spatial
     /// </summary>
     public class PdfViewportCollection : Collection<PdfViewport>
     {
-        private PdfCosArray address;
+        private PdfCosArray cosArray;
 
         public PdfViewportCollection()
         {
-            address = new PdfCosArray();
+            cosArray = new PdfCosArray();
         }
 
         internal PdfViewportCollection(PdfCosArray address)
         {
-            this.address = address;
+            this.cosArray = address;
 
             for (int i = 0; i < address.Length; i++)
             {
@@ -38,11 +38,11 @@ namespace Mivoza.Pdf.Spatial
             }
         }
 
-        internal PdfCosArray JoinResource
+        internal PdfCosArray CosArray
         {
             get
             {
-                return address;
+                return cosArray;
             }
         }
 
@@ -52,9 +52,9 @@ namespace Mivoza.Pdf.Spatial
 
             // The dictionary is inserted only once, so adding a viewport already in the array does
             // not duplicate it.
-            if (address.IndexOf(newViewport.AddDialog) == -1)
+            if (cosArray.IndexOf(newViewport.CosDictionary) == -1)
             {
-                address.Insert(index, newViewport.AddDialog);
+                cosArray.Insert(index, newViewport.CosDictionary);
             }
         }
 
@@ -63,13 +63,13 @@ namespace Mivoza.Pdf.Spatial
         /// </summary>
         protected override void SetItem(int index, PdfViewport viewport)
         {
-            int position = address.IndexOf(this[index].AddDialog);
+            int position = cosArray.IndexOf(this[index].CosDictionary);
 
             base.SetItem(index, viewport);
 
             if (position != -1)
             {
-                address[position] = viewport.AddDialog;
+                cosArray[position] = viewport.CosDictionary;
             }
         }
 
@@ -81,14 +81,14 @@ namespace Mivoza.Pdf.Spatial
 
             // Removal is by dictionary identity, not index, so it still works when list and array
             // indices differ.
-            address.Remove(viewport.AddDialog);
+            cosArray.Remove(viewport.CosDictionary);
         }
 
         protected override void ClearItems()
         {
             base.ClearItems();
 
-            address.Clear();
+            cosArray.Clear();
         }
     }
 }

@@ -74,10 +74,10 @@ namespace Mivoza.Pdf.Standards
         {
             // The same value is handed to ConnectRegistry before validation and assigned to
             // ConnectMenu after the metadata step. Both calls must receive this one value.
-            int mcid = document.ViewDockingPane.RebuildTextFile().Next();
+            int mcid = document.File.CreateRandom().Next();
 
             PdfAFormatter formatter = new PdfAFormatter(format);
-            document.ConnectRegistry(mcid);
+            document.PrepareSave(mcid);
             formatter.ValidateDocument(document.CosDictionary, true);
 
             // All violations are reported together in one exception. Nothing is written to the
@@ -89,14 +89,14 @@ namespace Mivoza.Pdf.Standards
 
             // The PDF/A part and conformance are written to the metadata only after validation has
             // passed.
-            formatter.CloseAspect(document);
+            formatter.WriteIdentification(document);
 
-            document.ConnectMenu = mcid;
+            document.NextSaveId = mcid;
 
             document.Save(stream);
         }
 
-        internal override void OpenEditor(PdfFixedDocument document, bool checkTrueTypeFonts)
+        internal override void Validate(PdfFixedDocument document, bool checkTrueTypeFonts)
         {
             // Clears errors left from an earlier run so that only this document's violations are
             // reported.
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Standards
             }
         }
 
-        internal override void CloseAspect(PdfFixedDocument document)
+        internal override void WriteIdentification(PdfFixedDocument document)
         {
             document.XmpMetadata.PdfA = true;
 
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Standards
 
             if (openAction != null)
             {
-                string openActionTypeStr = openAction.AllocateControl("/S", "");
+                string openActionTypeStr = openAction.GetString("/S", "");
 
                 if (IsProhibitedAction(openActionTypeStr))
                 {
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Standards
 
             if (acroForm != null)
             {
-                if (acroForm.OrderStore("/NeedAppearances", false))
+                if (acroForm.GetBool("/NeedAppearances", false))
                 {
                     m_pdfAExceptions.Add(new PdfAException(PdfAError.DocumentAcroFormNeedAppearancesKeyIsNotAllowed, string.Format("Document: The /NeedAppearances key in document's AcroForm cannot be set to true in a {0} document.", pdfAVersion)));
                 }
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Standards
 
                     if (intent != null)
                     {
-                        if (intent.AllocateControl("/S", "") == "/GTS_PDFA1")
+                        if (intent.GetString("/S", "") == "/GTS_PDFA1")
                         {
                             PdfCosStream destOutputProfile = intent[PdfNames.DestOutputProfile] as PdfCosStream;
 
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Standards
                                 // An output profile with /N 3 counts as RGB and one with /N 4 as
                                 // CMYK. Any other component count, such as 1, sets neither flag.
                                 // Only intents whose /S equals "/GTS_PDFA1" are looked at.
-                                int N = destOutputProfile.RemovePlugin("/N", 0);
+                                int N = destOutputProfile.GetInt("/N", 0);
 
                                 if (N == 3)
                                 {
@@ -387,14 +387,14 @@ namespace Mivoza.Pdf.Standards
 
         private void CheckPageAnnotations(PdfCosDictionary page, int pageNumber, bool checkTrueTypeFonts, PdfAFormat pdfaFormat, string pdfAVersion)
         {
-            PdfCosArray annotations = page.InsertPath("/Annots", null);
+            PdfCosArray annotations = page.GetArray("/Annots", null);
 
             if (annotations != null)
             {
                 for (int i = 0; i < annotations.Length; i++)
                 {
                     PdfCosDictionary annotation = annotations[i] as PdfCosDictionary;
-                    string subTypeStr = annotation.AllocateControl("/Subtype", "");
+                    string subTypeStr = annotation.GetString("/Subtype", "");
 
                     CheckPageAnnotation(annotation, pageNumber, i, checkTrueTypeFonts, pdfaFormat, pdfAVersion);
 
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Standards
 
         private void CheckPageAnnotation(PdfCosDictionary annotation, int pageNumber, int annotationNumber, bool checkTrueTypeFonts, PdfAFormat pdfaFormat, string pdfAVersion)
         {
-            string annotationType = annotation.AllocateControl("/Subtype", "");
+            string annotationType = annotation.GetString("/Subtype", "");
 
             // A whitelist: any subtype not listed, including an empty one from a missing /Subtype,
             // is reported.
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Standards
 
             if (action != null)
             {
-                string actionTypeStr = action.AllocateControl("/S", "");
+                string actionTypeStr = action.GetString("/S", "");
 
                 if (IsProhibitedAction(actionTypeStr))
                 {
@@ -452,7 +452,7 @@ namespace Mivoza.Pdf.Standards
 
             // Annotation opacity is limited only for PDF/A-1b. A missing /CA is read as 1 and
             // passes.
-            if ((pdfaFormat == PdfAFormat.PdfA1b) && (annotation.EnableDialog("/CA", 1d) < 1))
+            if ((pdfaFormat == PdfAFormat.PdfA1b) && (annotation.GetNumber("/CA", 1d) < 1))
             {
                 m_pdfAExceptions.Add(new PdfAException(PdfAError.AnnotationOpacityIsNotAllowed, string.Format("Page {0} Annotation {1}: Annotation opacity cannot be less than 1 in a {2} document.", pageNumber, annotationNumber, pdfAVersion)));
             }
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Standards
             }
             else
             {
-                int annotationFlags = annotation.RemovePlugin("/F", 0);
+                int annotationFlags = annotation.GetInt("/F", 0);
 
                 if ((annotationFlags & (int)PdfAnnotationFlags.Invisible) == (int)PdfAnnotationFlags.Invisible)
                 {
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf.Standards
                 if (pdfaFormat == PdfAFormat.PdfA1b)
                     CheckStreamDictionary(xobject, siblingsInfo + " " + xobjectName, pdfAVersion);
 
-                string xobjectType = xobject.AllocateControl("/Subtype", "");
+                string xobjectType = xobject.GetString("/Subtype", "");
 
                 if (xobjectType == "/Image")
                 {
@@ -727,7 +727,7 @@ namespace Mivoza.Pdf.Standards
         private void CheckStreamDictionary(PdfCosStream stream, string siblingsInfo, string pdfAVersion)
         {
             // A missing /SMask, or one equal to /None, passes. Any other value is flagged.
-            if (stream.AllocateControl("/SMask", "/None") != "/None")
+            if (stream.GetString("/SMask", "/None") != "/None")
             {
                 m_pdfAExceptions.Add(new PdfAException(PdfAError.XObjectSoftMaskIsNotAllowed, siblingsInfo + " XObject Resource: XObject softmask is not allowed in a " + pdfAVersion + " document."));
             }
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Standards
 
             if (group != null)
             {
-                if (group.AllocateControl("/S", "") == "/Transparency")
+                if (group.GetString("/S", "") == "/Transparency")
                 {
                     m_pdfAExceptions.Add(new PdfAException(PdfAError.XObjectTransparencyGroupIsNotAllowed, siblingsInfo + " XObject Resource: XObject transparency group is not allowed in a " + pdfAVersion + " document."));
                 }
@@ -755,14 +755,14 @@ namespace Mivoza.Pdf.Standards
                 m_pdfAExceptions.Add(new PdfAException(PdfAError.ImageOPIKeyIsNotAllowed, siblingsInfo + " XObject Resource: /OPI key in image XObject is not allowed in a " + pdfAVersion + " document."));
             }
 
-            if (stream.OrderStore("/Interpolate", false))
+            if (stream.GetBool("/Interpolate", false))
             {
                 m_pdfAExceptions.Add(new PdfAException(PdfAError.ImageInterpolateKeyIsNotAllowed, siblingsInfo + " XObject Resource: /Interpolate key in image XObject is not allowed in a " + pdfAVersion + " document."));
             }
 
             // A missing /Intent is read as /RelativeColorimetric and passes. Only a present value
             // outside the four standard intents is flagged.
-            string imageRenderingIntent = stream.AllocateControl("/Intent", "/RelativeColorimetric");
+            string imageRenderingIntent = stream.GetString("/Intent", "/RelativeColorimetric");
             switch (imageRenderingIntent)
             {
                 case "/RelativeColorimetric":
@@ -847,7 +847,7 @@ namespace Mivoza.Pdf.Standards
             bool isFontFile2 = (fontDescriptor[PdfNames.FontFile2] as PdfCosStream) != null;
             bool isFontFile3 = (fontDescriptor[PdfNames.FontFile3] as PdfCosStream) != null;
 
-            string subType = font.AllocateControl("/Subtype", "");
+            string subType = font.GetString("/Subtype", "");
 
             // A Type1 font counts as embedded with either a FontFile or a FontFile3 stream.
             if ((subType == "/Type1") && (!isFontFile3 && !isFontFile))
@@ -886,13 +886,13 @@ namespace Mivoza.Pdf.Standards
             }
 
             // /TR2 passes when absent or when set to /Default. Any other value is flagged.
-            if (extendedGraphicsState.AllocateControl("/TR2", "/Default") != "/Default")
+            if (extendedGraphicsState.GetString("/TR2", "/Default") != "/Default")
             {
                 m_pdfAExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateTR2KeyIsNotAllowed, siblingsInfo + " Extended Graphic State Resource: /TR2 key with a value other than \"Default\" is not allowed in an extended graphic state in a " + pdfAVersion + " document."));
             }
 
             // Uses the same four allowed rendering intents as images. A missing /RI passes.
-            string RI = extendedGraphicsState.AllocateControl("/RI", "/RelativeColorimetric");
+            string RI = extendedGraphicsState.GetString("/RI", "/RelativeColorimetric");
             switch (RI)
             {
                 case "/RelativeColorimetric":
@@ -913,14 +913,14 @@ namespace Mivoza.Pdf.Standards
             // PDF/A-1b.
             if (pdfaFormat == PdfAFormat.PdfA1b)
             {
-                if (extendedGraphicsState.AllocateControl("/SMask", "/None") != "/None")
+                if (extendedGraphicsState.GetString("/SMask", "/None") != "/None")
                 {
                     m_pdfAExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateSoftMaskIsNotAllowed, siblingsInfo + " Extended Graphic State Resource: Softmask is not allowed in an extended graphic state in a " + pdfAVersion + " document."));
                 }
 
                 // Only /Normal and /Compatible blend modes are accepted. A missing /BM is read as
                 // /Normal.
-                string BM = extendedGraphicsState.AllocateControl("/BM", "/Normal");
+                string BM = extendedGraphicsState.GetString("/BM", "/Normal");
                 switch (BM)
                 {
                     case "/Normal":
@@ -935,7 +935,7 @@ namespace Mivoza.Pdf.Standards
                         }
                 }
 
-                double CA = extendedGraphicsState.EnableDialog("/CA", 1d);
+                double CA = extendedGraphicsState.GetNumber("/CA", 1d);
 
                 // Any stroke alpha other than exactly 1 is flagged, in either direction. For
                 // example, 0.5 and 1.5 are both rejected. A missing /CA is read as 1 and passes.
@@ -944,7 +944,7 @@ namespace Mivoza.Pdf.Standards
                     m_pdfAExceptions.Add(new PdfAException(PdfAError.ExtendedGraphicStateAlphaChannelIsNotAllowed, siblingsInfo + " Extended Graphic State Resource: Stroke alpha with a value less than 1 is not allowed in an extended graphic state in a " + pdfAVersion + " document."));
                 }
 
-                CA = extendedGraphicsState.EnableDialog("/ca", 1d);
+                CA = extendedGraphicsState.GetNumber("/ca", 1d);
 
                 // The same rule applies to fill alpha (/ca), which is a different key from /CA.
                 if ((CA < 1f) || (CA > 1f))
@@ -963,7 +963,7 @@ namespace Mivoza.Pdf.Standards
             {
                 // Only array-valued colour spaces are inspected. A plain name entry, such as /CS0
                 // mapped to /DeviceRGB, is passed over.
-                PdfCosArray colorSpace = colorSpaces.InsertPath(resourceKey, null);
+                PdfCosArray colorSpace = colorSpaces.GetArray(resourceKey, null);
 
                 if (colorSpace != null)
                 {
@@ -1041,7 +1041,7 @@ namespace Mivoza.Pdf.Standards
                 // A missing /PatternType is read as 1 (tiling), whose resources are walked
                 // recursively. Type 2 has its graphics state and shading checked. Other values are
                 // ignored.
-                int patternType = pattern.RemovePlugin("/PatternType", 1);
+                int patternType = pattern.GetInt("/PatternType", 1);
 
                 switch (patternType)
                 {

@@ -9,11 +9,11 @@ namespace Mivoza.Pdf.Standards
         /// <summary>
         /// Checks the document and throws when it does not conform.
         /// </summary>
-        internal abstract void OpenEditor(PdfFixedDocument document, bool checkTrueTypeFonts);
+        internal abstract void Validate(PdfFixedDocument document, bool checkTrueTypeFonts);
 
         /// <summary>
         /// Writes the standard's identification into the document (its XMP metadata).
         /// </summary>
-        internal abstract void CloseAspect(PdfFixedDocument document);
+        internal abstract void WriteIdentification(PdfFixedDocument document);
     }
 }

@@ -42,14 +42,14 @@ namespace Mivoza.Pdf.Transforms
             PdfCosStream imageXObject = xObject[displayImageOperator.ImageID] as PdfCosStream;
             if (imageXObject != null)
             {
-              string colorSpaceName = imageXObject.AllocateControl("/ColorSpace", "");
+              string colorSpaceName = imageXObject.GetString("/ColorSpace", "");
               if (colorSpaceName != "")
               {
                 // Only images with a /ColorSpace entry that is not already /DeviceGray are
                 // replaced; images without one, such as masks, stay untouched.
                 if (colorSpaceName != "/DeviceGray")
                 {
-                  PdfVisualImage image = PdfImageDecoder.AllocateNode(imageXObject);
+                  PdfVisualImage image = PdfImageDecoder.DecodeImage(imageXObject);
                   PdfCosStream newImageXObject = ConvertImage(image);
                   // The entry is replaced in the shared XObject dictionary, so every later use of
                   // this name on the page sees the gray image.
@@ -73,10 +73,10 @@ namespace Mivoza.Pdf.Transforms
       }
       else if (image.ColorSpace.Type == PdfColorSpaceType.CalGray)
       {
-        result = new PdfCosStream(image.CosStream.NavigateNetwork);
+        result = new PdfCosStream(image.CosStream.Entries);
         result[PdfNames.Filter] = PdfNames.FlateDecode;
         result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
-        result.InternalStream = Filter.ExitActivity(image.ImageStream);
+        result.InternalStream = Filter.Compress(image.ImageStream);
       }
       else if (image.ColorSpace.Type == PdfColorSpaceType.Indexed)
       {
@@ -147,12 +147,12 @@ namespace Mivoza.Pdf.Transforms
       // Rewind so the filter reads the gray samples from the start.
       stream.Position = 0;
       // Output is always 8 bits per component, even when the source was 4 bits.
-      return new PdfCosStream(image.CosStream.NavigateNetwork)
+      return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
         [PdfNames.ColorSpace] = PdfNames.DeviceGray,
         [PdfNames.BitsPerComponent] = new PdfCosNumber(8),
-        InternalStream = Filter.ExitActivity(stream)
+        InternalStream = Filter.Compress(stream)
       };
     }
 
@@ -172,11 +172,11 @@ namespace Mivoza.Pdf.Transforms
       colorSpace.ColorTable = gray;
       // Sample indices are reused unchanged; only the palette becomes gray, so the image data is
       // copied as is.
-      return new PdfCosStream(image.CosStream.NavigateNetwork)
+      return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
         [PdfNames.ColorSpace] = colorSpace.RebuildPath,
-        InternalStream = Filter.ExitActivity(image.ImageStream)
+        InternalStream = Filter.Compress(image.ImageStream)
       };
     }
 
@@ -206,12 +206,12 @@ namespace Mivoza.Pdf.Transforms
         return image.CosStream;
       }
       stream.Position = 0;
-      return new PdfCosStream(image.CosStream.NavigateNetwork)
+      return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
         [PdfNames.ColorSpace] = PdfNames.DeviceGray,
         [PdfNames.BitsPerComponent] = new PdfCosNumber(8),
-        InternalStream = Filter.ExitActivity(stream)
+        InternalStream = Filter.Compress(stream)
       };
     }
   }

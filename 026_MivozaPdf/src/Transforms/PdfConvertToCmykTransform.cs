@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Transforms
                             // The inline bytes are wrapped in a temporary stream that reuses the
                             // inline dictionary, so ConvertImageToCmyk can read them like an
                             // XObject.
-                            PdfCosStream inlineImageStream = new PdfCosStream(imageDataOperator.ImageDictionary.NavigateNetwork);
+                            PdfCosStream inlineImageStream = new PdfCosStream(imageDataOperator.ImageDictionary.Entries);
                             inlineImageStream.InternalStream = new PdfBlockStream();
                             inlineImageStream.InternalStream.Write(imageDataOperator.ImageData, 0, imageDataOperator.ImageData.Length);
                             // The data is not compressed because it is written back raw into the
@@ -421,7 +421,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage image = PdfImageDecoder.AllocateNode(imageStream);
+                PdfVisualImage image = PdfImageDecoder.DecodeImage(imageStream);
                 imageStream = CreateCmykImage(image, compress);
                 // The mask is copied onto the new stream. Without this the rebuilt image would
                 // lose its transparency.
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Transforms
                 if (compress)
                 {
                     pdfCosStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    pdfCosStream.InternalStream = Filter.ExitActivity(pdfBlockStream);
+                    pdfCosStream.InternalStream = Filter.Compress(pdfBlockStream);
                 }
                 else
                 {
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Transforms
             double[] cmyk = new double[4];
             // The matte components come from the array and are converted the same way as colour
             // operands. If the space is none of Rgb, Cmyk or Gray, the result is all zero.
-            double[] matteComponents = matte.InsertComponent();
+            double[] matteComponents = matte.GetDoubleArray();
             colorSpace.EditProcess(matteComponents, 0, colorComponents, 0);
             if (colorSpace.FreeSelection == PdfColorSpaceType.Rgb)
             {

@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Transforms
                         // as raw bytes.
                         if (beginImageDataOperator.ImageData != null)
                         {
-                            PdfCosStream tempImageStream = new PdfCosStream(beginImageDataOperator.ImageDictionary.NavigateNetwork);
+                            PdfCosStream tempImageStream = new PdfCosStream(beginImageDataOperator.ImageDictionary.Entries);
                             tempImageStream.InternalStream = new PdfBlockStream();
 
                             tempImageStream.InternalStream.Write(beginImageDataOperator.ImageData, 0, beginImageDataOperator.ImageData.Length);
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage visualImage = Mivoza.Pdf.Imaging.PdfImageDecoder.AllocateNode(imageStream);
+                PdfVisualImage visualImage = Mivoza.Pdf.Imaging.PdfImageDecoder.DecodeImage(imageStream);
                 imageStream = this.ConvertToGrayImage(visualImage, compress);
             }
 
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Transforms
             if (compress)
             {
                 convertedGrayImage[PdfNames.Filter] = PdfNames.FlateDecode;
-                convertedGrayImage.InternalStream = Mivoza.Pdf.Core.Filters.Filter.ExitActivity(imageStream);
+                convertedGrayImage.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(imageStream);
             }
             else
             {

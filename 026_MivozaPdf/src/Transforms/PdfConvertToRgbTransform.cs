@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Transforms
                 {
                     if (op.ImageData != null)
                     {
-                        PdfCosStream tempImage = new PdfCosStream(op.ImageDictionary.NavigateNetwork);
+                        PdfCosStream tempImage = new PdfCosStream(op.ImageDictionary.Entries);
                         tempImage.InternalStream = new PdfBlockStream();
                         tempImage.InternalStream.Write(op.ImageData, 0, op.ImageData.Length);
 
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                PdfVisualImage visualImage = PdfImageDecoder.AllocateNode(image);
+                PdfVisualImage visualImage = PdfImageDecoder.DecodeImage(image);
                 image = CreateRgbImage(visualImage, compress);
             }
 
@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Transforms
             if (compress == true)
             {
                 imageStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                imageStream.InternalStream = Filter.ExitActivity(value);
+                imageStream.InternalStream = Filter.Compress(value);
             }
             else
             {

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Parses and transforms the content of the current context.
         /// </summary>
-        internal virtual void CloseAspect()
+        internal virtual void TransformContent()
         {
             transformedStreams.Push(new PdfBlockStream());
             outputOperators = new List<PdfContentStreamOperator>();
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Transforms
                     PdfCosStream contentCosStream = contents[i] as PdfCosStream;
                     if (contentCosStream != null)
                     {
-                        contentStream.AllocateAssistant(contentCosStream.DecodedStream);
+                        contentStream.AppendFrom(contentCosStream.DecodedStream);
                         contentStream.WriteByte((byte)' ');
                     }
                 }
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Transforms
             if (updatedFile.Length > 16)
             {
                 // Only compress content of significant length.
-                updatedFile = Filter.ExitActivity(updatedFile);
+                updatedFile = Filter.Compress(updatedFile);
                 filter = PdfNames.FlateDecode;
             }
 
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Transforms
                 tempStream.InternalStream = updatedFile;
                 context.ContentStreamContainer[PdfNames.Contents] = tempStream;
 
-                workPage.ViewDisk(3);
+                workPage.CreateGraphicsStreams(3);
             }
             else
             {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Transforms
         /// <summary>
         /// Transforms a parsed operator and writes the result to the current output stream.
         /// </summary>
-        internal void AttachMemory(PdfContentStreamOperator operator_)
+        internal void ProcessOperator(PdfContentStreamOperator operator_)
         {
             operator_.Context = context;
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Transforms
                 outputOperators.Clear();
                 PdfContentStreamContainer tempContext = context;
                 context = displayOperator.FormXObject;
-                CloseAspect();
+                TransformContent();
                 context = tempContext;
             }
 
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Transforms
 
                             PdfContentStreamContainer tempContext = context;
                             context = tilingPattern.PatternContainer;
-                            CloseAspect();
+                            TransformContent();
                             context = tempContext;
                         }
                     }
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Transforms
 
                             PdfContentStreamContainer tempContext = context;
                             context = tilingPattern.PatternContainer;
-                            CloseAspect();
+                            TransformContent();
                             context = tempContext;
                         }
                         else

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Transforms
         public void ApplyTransform(PdfPageTransform pageTransform)
         {
             pageTransform.Context = this.currentPage;
-            pageTransform.CloseAspect();
+            pageTransform.TransformContent();
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Transforms
 
 						// The old image is decoded only when DecodeOldImage is set and the XObject
 						// stream exists; otherwise handlers receive null.
-						PdfVisualImage newBuilder = XObject != null ? this.decodeOldImage ? PdfImageDecoder.AllocateNode(XObject) : null : null;
+						PdfVisualImage newBuilder = XObject != null ? this.decodeOldImage ? PdfImageDecoder.DecodeImage(XObject) : null : null;
 
 						if (this.replaceImageHandler != null)
 						{

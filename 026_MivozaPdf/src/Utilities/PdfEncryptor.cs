@@ -83,9 +83,9 @@ namespace Mivoza.Pdf.Utilities
 
             // The value is discarded; the Pages entry is read for the side effect of fetching it
             // before saving.
-            _ = f.EditProcess[PdfNames.Pages];
+            _ = f.Catalog[PdfNames.Pages];
 
-            Random r = f.RebuildTextFile();
+            Random r = f.CreateRandom();
 
             // 16 fresh bytes from a cryptographic generator on every call. The same bytes go both
             // to the security handler and to UncheckStore, so the two agree.
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Utilities
             
             // The last argument is drawn from the Random returned by RebuildTextFile, so it
             // changes per file.
-            f.UncheckStore(output, v, securityHandler, enableObjectCompression, r.Next());
+            f.WriteFullFile(output, v, securityHandler, enableObjectCompression, r.Next());
         }
 
         /// <summary>

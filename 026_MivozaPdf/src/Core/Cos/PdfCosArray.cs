@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosArray()
         {
-            pathMap = PdfCosObjectType.Array;
+            ObjectType = PdfCosObjectType.Array;
             items = new List<PdfCosObject>();
         }
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Core.Cos
             set
             {
                 items[index] = value;
-                ResolveLine();
+                MarkModified();
             }
         }
 
@@ -102,17 +102,17 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// An array counts as changed when it or any direct element has changed.
         /// </summary>
-        internal override bool SortGroup
+        internal override bool IsModified
         {
             get
             {
-                if (base.SortGroup)
+                if (base.IsModified)
                 {
                     return true;
                 }
                 for (int i = 0; i < items.Count; i++)
                 {
-                    if (items[i] != null && !(items[i] is IIndirectObject) && items[i].SortGroup)
+                    if (items[i] != null && !(items[i] is IIndirectObject) && items[i].IsModified)
                     {
                         return true;
                     }
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
             set
             {
-                base.SortGroup = value;
+                base.IsModified = value;
             }
         }
 
@@ -132,30 +132,30 @@ namespace Mivoza.Pdf.Core.Cos
         public void Add(PdfCosObject item)
         {
             items.Add(item);
-            ResolveLine();
+            MarkModified();
         }
 
         public void AddRange(PdfCosArray array)
         {
             items.AddRange(array.items);
-            ResolveLine();
+            MarkModified();
         }
 
         public void Insert(int index, PdfCosObject item)
         {
             items.Insert(index, item);
-            ResolveLine();
+            MarkModified();
         }
 
         public void RemoveAt(int index)
         {
             items.RemoveAt(index);
-            ResolveLine();
+            MarkModified();
         }
 
         public bool Remove(PdfCosObject item)
         {
-            ResolveLine();
+            MarkModified();
             return items.Remove(item);
         }
 
@@ -167,13 +167,13 @@ namespace Mivoza.Pdf.Core.Cos
         public void Clear()
         {
             items.Clear();
-            ResolveLine();
+            MarkModified();
         }
 
         /// <summary>
         /// Gets the element at index, or null when index is outside the array.
         /// </summary>
-        internal PdfCosObject AttachMethod(int index)
+        internal PdfCosObject GetElement(int index)
         {
             return (index >= 0 && index < items.Count) ? items[index] : null;
         }
@@ -181,13 +181,13 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Sets the element at index; with grow set, a shorter array is first padded with nulls.
         /// </summary>
-        internal void ConnectRegistry(int index, PdfCosObject value, bool grow)
+        internal void SetElement(int index, PdfCosObject value, bool grow)
         {
             if (grow)
             {
                 while (items.Count <= index)
                 {
-                    items.Add(PdfCosNull.EnableImage);
+                    items.Add(PdfCosNull.Instance);
                 }
             }
             this[index] = value;
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public double GetElementAsNumber(int index)
         {
-            PdfCosNumber number = AttachMethod(index) as PdfCosNumber;
+            PdfCosNumber number = GetElement(index) as PdfCosNumber;
             return number != null ? number.Value : 0;
         }
 
@@ -207,11 +207,11 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public bool GetElementAsBool(int index)
         {
-            PdfCosBoolean value = AttachMethod(index) as PdfCosBoolean;
+            PdfCosBoolean value = GetElement(index) as PdfCosBoolean;
             return value != null && value.Value;
         }
 
-        internal int DetachMenu(int index)
+        internal int GetElementAsInt(int index)
         {
             return (int)GetElementAsNumber(index);
         }
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public string GetElementAsString(int index)
         {
-            PdfCosObject item = AttachMethod(index);
+            PdfCosObject item = GetElement(index);
             if (item is PdfCosName)
             {
                 return (item as PdfCosName).Value;
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Core.Cos
             return values;
         }
 
-        internal double[] InsertComponent()
+        internal double[] GetDoubleArray()
         {
             return GetNumberArray();
         }
@@ -264,19 +264,19 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Gets all elements as integers; non-number elements give 0.
         /// </summary>
-        internal int[] HideImage()
+        internal int[] GetIntArray()
         {
             int[] values = new int[items.Count];
             for (int i = 0; i < values.Length; i++)
             {
-                values[i] = DetachMenu(i);
+                values[i] = GetElementAsInt(i);
             }
             return values;
         }
 
         internal int[] GetArray_i()
         {
-            return HideImage();
+            return GetIntArray();
         }
 
         public override string ToString()
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     saveContext.Output.WriteByte((byte)' ');
                 }
-                PdfCosObject.WriteValue(items[i] ?? PdfCosNull.EnableImage, saveContext, objectNumber);
+                PdfCosObject.WriteValue(items[i] ?? PdfCosNull.Instance, saveContext, objectNumber);
             }
             saveContext.Output.WriteByte((byte)']');
         }
@@ -324,12 +324,12 @@ namespace Mivoza.Pdf.Core.Cos
             return true;
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             PdfCosArray copy = new PdfCosArray();
             for (int i = 0; i < items.Count; i++)
             {
-                copy.items.Add((items[i] == null || items[i] is IIndirectObject) ? items[i] : items[i].OpenVector());
+                copy.items.Add((items[i] == null || items[i] is IIndirectObject) ? items[i] : items[i].Clone());
             }
             return copy;
         }

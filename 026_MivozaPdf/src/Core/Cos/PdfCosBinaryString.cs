@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Cos
             PdfTokenWriter.WriteText(saveContext.Output, PdfValueConverter.ToHexString(data));
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             return new PdfCosBinaryString(BinaryValue);
         }

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosBoolean(bool value)
         {
-            pathMap = PdfCosObjectType.Boolean;
+            ObjectType = PdfCosObjectType.Boolean;
             this.value = value;
         }
 
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Core.Cos
             set
             {
                 this.value = value;
-                ResolveLine();
+                MarkModified();
             }
         }
 
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Core.Cos
             return boolean != null && boolean.value == value;
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             return new PdfCosBoolean(value);
         }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Core.Cos
     {
         #region Members
 
-        private Dictionary<PdfCosName, PdfCosObject> address;
+        private Dictionary<PdfCosName, PdfCosObject> entries;
         private int visitMark;
 
         #endregion
@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosDictionary()
         {
-            pathMap = PdfCosObjectType.Dictionary;
-            address = new Dictionary<PdfCosName, PdfCosObject>();
+            ObjectType = PdfCosObjectType.Dictionary;
+            entries = new Dictionary<PdfCosName, PdfCosObject>();
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
                 {
-                    this.address[entry.Key] = entry.Value;
+                    this.entries[entry.Key] = entry.Value;
                 }
             }
         }
@@ -67,20 +67,20 @@ namespace Mivoza.Pdf.Core.Cos
             get
             {
                 PdfCosObject value;
-                address.TryGetValue(key, out value);
+                entries.TryGetValue(key, out value);
                 return value;
             }
             set
             {
                 if (value == null)
                 {
-                    address.Remove(key);
+                    entries.Remove(key);
                 }
                 else
                 {
-                    address[key] = value;
+                    entries[key] = value;
                 }
-                ResolveLine();
+                MarkModified();
             }
         }
 
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                string[] keys = new string[address.Count];
+                string[] keys = new string[entries.Count];
                 int i = 0;
-                foreach (PdfCosName key in address.Keys)
+                foreach (PdfCosName key in entries.Keys)
                 {
                     keys[i++] = key.Value;
                 }
@@ -108,35 +108,35 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                return address.Count;
+                return entries.Count;
             }
         }
 
         /// <summary>
         /// The underlying map of entries.
         /// </summary>
-        internal Dictionary<PdfCosName, PdfCosObject> NavigateNetwork
+        internal Dictionary<PdfCosName, PdfCosObject> Entries
         {
             get
             {
-                return address;
+                return entries;
             }
         }
 
         /// <summary>
         /// A dictionary counts as changed when it or any direct value in it has changed.
         /// </summary>
-        internal override bool SortGroup
+        internal override bool IsModified
         {
             get
             {
-                if (base.SortGroup)
+                if (base.IsModified)
                 {
                     return true;
                 }
-                foreach (PdfCosObject value in address.Values)
+                foreach (PdfCosObject value in entries.Values)
                 {
-                    if (!(value is IIndirectObject) && value.SortGroup)
+                    if (!(value is IIndirectObject) && value.IsModified)
                     {
                         return true;
                     }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
             set
             {
-                base.SortGroup = value;
+                base.IsModified = value;
             }
         }
 
@@ -156,11 +156,11 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                return base.SortGroup;
+                return base.IsModified;
             }
             set
             {
-                base.SortGroup = value;
+                base.IsModified = value;
             }
         }
 
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Core.Cos
             return defaultValue;
         }
 
-        internal string AllocateControl(PdfCosName key, string defaultValue)
+        internal string GetString(PdfCosName key, string defaultValue)
         {
             return GetKeyValueAsString(key, defaultValue);
         }
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Core.Cos
             return value != null ? value.Value : defaultValue;
         }
 
-        internal double EnableDialog(PdfCosName key, double defaultValue)
+        internal double GetNumber(PdfCosName key, double defaultValue)
         {
             return GetKeyValueAsNumber(key, defaultValue);
         }
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Core.Cos
             return value != null ? (int)value.Value : defaultValue;
         }
 
-        internal int RemovePlugin(PdfCosName key, int defaultValue = 0)
+        internal int GetInt(PdfCosName key, int defaultValue = 0)
         {
             return GetKeyValueAsInt(key, defaultValue);
         }
@@ -251,7 +251,7 @@ namespace Mivoza.Pdf.Core.Cos
             return GetKeyValueAsInt(key, defaultValue);
         }
 
-        internal long DeleteDatabase(PdfCosName key, long defaultValue)
+        internal long GetLong(PdfCosName key, long defaultValue)
         {
             PdfCosNumber value = this[key] as PdfCosNumber;
             return value != null ? (long)value.Value : defaultValue;
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Core.Cos
             return GetKeyValueAsBool(key, defaultValue);
         }
 
-        internal bool OrderStore(PdfCosName key, bool defaultValue)
+        internal bool GetBool(PdfCosName key, bool defaultValue)
         {
             return GetKeyValueAsBool(key, defaultValue);
         }
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Gets an array value, or defaultValue.
         /// </summary>
-        internal PdfCosArray InsertPath(PdfCosName key, PdfCosArray defaultValue)
+        internal PdfCosArray GetArray(PdfCosName key, PdfCosArray defaultValue)
         {
             return (this[key] as PdfCosArray) ?? defaultValue;
         }
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Gets a dictionary value, or defaultValue.
         /// </summary>
-        internal PdfCosDictionary EditPartition(PdfCosName key, PdfCosDictionary defaultValue)
+        internal PdfCosDictionary GetDictionary(PdfCosName key, PdfCosDictionary defaultValue)
         {
             return (this[key] as PdfCosDictionary) ?? defaultValue;
         }
@@ -317,7 +317,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Removes a key.
         /// </summary>
-        internal void InsertProcess(PdfCosName key)
+        internal void RemoveKey(PdfCosName key)
         {
             this[key] = null;
         }
@@ -325,26 +325,26 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Removes all keys.
         /// </summary>
-        internal void AllocateView()
+        internal void RemoveAllKeys()
         {
-            address.Clear();
-            ResolveLine();
+            entries.Clear();
+            MarkModified();
         }
 
         /// <summary>
         /// Returns a stream object with the entries of this dictionary.
         /// </summary>
-        internal PdfCosStream SplitLine()
+        internal PdfCosStream ToStream()
         {
-            return new PdfCosStream(address);
+            return new PdfCosStream(entries);
         }
 
         /// <summary>
         /// Returns an indirect-object dictionary with the entries of this dictionary.
         /// </summary>
-        internal PdfCosDictionaryContainer ViewMenu()
+        internal PdfCosDictionaryContainer ToIndirectDictionary()
         {
-            return new PdfCosDictionaryContainer(address);
+            return new PdfCosDictionaryContainer(entries);
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
             visitMark = mark;
             NeedUpdateKey = needUpdateKey;
-            foreach (PdfCosObject value in address.Values)
+            foreach (PdfCosObject value in entries.Values)
             {
                 PdfCosDictionary dictionary = value as PdfCosDictionary;
                 if (dictionary != null)
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Core.Cos
         public override string ToString()
         {
             System.Text.StringBuilder text = new System.Text.StringBuilder("<<");
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in entries)
             {
                 text.Append(entry.Key.Value).Append(' ');
                 if (entry.Value is IIndirectObject)
@@ -391,25 +391,25 @@ namespace Mivoza.Pdf.Core.Cos
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
             PdfTokenWriter.WriteText(saveContext.Output, "<<");
-            HideOptions(saveContext, objectNumber);
+            WriteEntries(saveContext, objectNumber);
             PdfTokenWriter.WriteText(saveContext.Output, ">>");
         }
 
         /// <summary>
         /// Writes the entries without the dictionary delimiters (as in an inline image).
         /// </summary>
-        internal void HideOptions(SaveContext saveContext)
+        internal void WriteEntries(SaveContext saveContext)
         {
-            HideOptions(saveContext, 0L);
+            WriteEntries(saveContext, 0L);
         }
 
         /// <summary>
         /// Writes "/Key value" for every entry. Indirect objects are written as references;
         /// the library's own bookkeeping entries are not written.
         /// </summary>
-        internal void HideOptions(SaveContext saveContext, long objectNumber)
+        internal void WriteEntries(SaveContext saveContext, long objectNumber)
         {
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in entries)
             {
                 if (entry.Value == null || PrivateNames.IsInternal(entry.Key))
                 {
@@ -425,11 +425,11 @@ namespace Mivoza.Pdf.Core.Cos
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)
         {
             PdfCosDictionary dictionary = objectToMatch as PdfCosDictionary;
-            if (dictionary == null || dictionary.address.Count != address.Count)
+            if (dictionary == null || dictionary.entries.Count != entries.Count)
             {
                 return false;
             }
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in entries)
             {
                 PdfCosObject other = dictionary[entry.Key];
                 if (other == null)
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.Core.Cos
             return true;
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             PdfCosDictionary copy = new PdfCosDictionary();
             CopyEntriesTo(copy);
@@ -460,9 +460,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal void CopyEntriesTo(PdfCosDictionary target)
         {
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in entries)
             {
-                target.address[entry.Key] = entry.Value is IIndirectObject ? entry.Value : entry.Value.OpenVector();
+                target.entries[entry.Key] = entry.Value is IIndirectObject ? entry.Value : entry.Value.Clone();
             }
         }
 

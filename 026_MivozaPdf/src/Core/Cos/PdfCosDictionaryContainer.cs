@@ -33,28 +33,28 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosDictionaryContainer()
         {
-            pathMap = PdfCosObjectType.Cos;
+            ObjectType = PdfCosObjectType.Cos;
         }
 
         internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> address)
             : base(address)
         {
-            pathMap = PdfCosObjectType.Cos;
+            ObjectType = PdfCosObjectType.Cos;
         }
 
         internal PdfCosDictionaryContainer(PdfCosObject[] keysAndValues)
             : base(keysAndValues)
         {
-            pathMap = PdfCosObjectType.Cos;
+            ObjectType = PdfCosObjectType.Cos;
         }
 
         /// <summary>
         /// Wraps the entries of a direct dictionary (they are copied into this object).
         /// </summary>
         internal PdfCosDictionaryContainer(PdfCosDictionary dictionary)
-            : base(dictionary != null ? dictionary.NavigateNetwork : null)
+            : base(dictionary != null ? dictionary.Entries : null)
         {
-            pathMap = PdfCosObjectType.Cos;
+            ObjectType = PdfCosObjectType.Cos;
         }
 
         #endregion
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The object number given for the current save.
         /// </summary>
-        internal long ViewDockingPane
+        internal long AssignedObjectNumber
         {
             get
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The object number under which the object was loaded; 0 for new or detached objects.
         /// </summary>
-        internal long NavigateFile
+        internal long LoadedObjectNumber
         {
             get
             {
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Gives the object a number once per save context and returns the next free number.
         /// </summary>
-        internal long RemoveFile(SaveContext saveContext, long objectNumber)
+        internal long AssignNumberOnce(SaveContext saveContext, long objectNumber)
         {
             if (saveContext.SaveId != numberingContextID)
             {
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Writes the entries as a direct dictionary.
         /// </summary>
-        internal void ViewDisk(SaveContext saveContext, long objectNumber)
+        internal void SaveAsDirect(SaveContext saveContext, long objectNumber)
         {
             base.Save(saveContext, objectNumber);
         }
@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Core.Cos
         [EditorBrowsable(EditorBrowsableState.Never)]
         public long AssignObjectNumber(object saveContext, long objectNumber)
         {
-            return RemoveFile(saveContext as SaveContext, objectNumber);
+            return AssignNumberOnce(saveContext as SaveContext, objectNumber);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            if (SortGroup || !saveContext.Incremental || NavigateFile != ViewDockingPane)
+            if (IsModified || !saveContext.Incremental || LoadedObjectNumber != AssignedObjectNumber)
             {
                 if (saveContext.SaveId != saveContextID)
                 {
@@ -213,17 +213,17 @@ namespace Mivoza.Pdf.Core.Cos
             SaveContext saveContext = saveContextObj as SaveContext;
             saveContextID = saveContext.SaveId;
 
-            saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
-            PdfTokenWriter.WriteIntegers(saveContext.Output, ViewDockingPane);
-            saveContext.Output.Write(rootNode, 0, activeUserData);
-            ViewDisk(saveContext, ViewDockingPane);
-            saveContext.Output.Write(lockCollection, 0, managerID);
+            saveContext.Offsets[AssignedObjectNumber] = saveContext.Output.Position;
+            PdfTokenWriter.WriteIntegers(saveContext.Output, AssignedObjectNumber);
+            saveContext.Output.Write(ObjectHeader, 0, ObjectHeaderLength);
+            SaveAsDirect(saveContext, AssignedObjectNumber);
+            saveContext.Output.Write(ObjectTrailer, 0, ObjectTrailerLength);
         }
 
         /// <summary>
         /// Indirect objects are shared, not copied.
         /// </summary>
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             return this;
         }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="generationNumber">The generation number.</param>
         public PdfCosIndirectReference(int objectNumber, int generationNumber)
         {
-            pathMap = PdfCosObjectType.IndirectReference;
+            ObjectType = PdfCosObjectType.IndirectReference;
             this.objectNumber = objectNumber;
             this.generationNumber = generationNumber;
         }
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core.Cos
             return reference != null && reference.objectNumber == objectNumber && reference.generationNumber == generationNumber;
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             return new PdfCosIndirectReference(objectNumber, generationNumber);
         }

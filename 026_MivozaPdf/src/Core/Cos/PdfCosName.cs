@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="value">The name, including the leading slash.</param>
         public PdfCosName(string value)
         {
-            pathMap = PdfCosObjectType.Name;
+            ObjectType = PdfCosObjectType.Name;
             this.value = value;
         }
 
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Core.Cos
             set
             {
                 this.value = value;
-                ResolveLine();
+                MarkModified();
             }
         }
 

@@ -10,14 +10,14 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The shared null value.
         /// </summary>
-        internal static readonly PdfCosNull EnableImage = new PdfCosNull();
+        internal static readonly PdfCosNull Instance = new PdfCosNull();
 
         /// <summary>
         /// Initializes a new instance of the PdfCosNull class.
         /// </summary>
         public PdfCosNull()
         {
-            pathMap = PdfCosObjectType.Null;
+            ObjectType = PdfCosObjectType.Null;
         }
 
         public override string ToString()

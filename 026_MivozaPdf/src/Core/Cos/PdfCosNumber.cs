@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosNumber()
         {
-            pathMap = PdfCosObjectType.Number;
+            ObjectType = PdfCosObjectType.Number;
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Core.Cos
             set
             {
                 this.value = value;
-                ResolveLine();
+                MarkModified();
             }
         }
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Core.Cos
             return number != null && number.value == value;
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             return new PdfCosNumber(value);
         }

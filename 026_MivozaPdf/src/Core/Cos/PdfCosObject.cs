@@ -18,20 +18,20 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Object header written after the object number, its length, and the object trailer.
         /// </summary>
-        internal static readonly byte[] rootNode = AppEncoding.GetBytes("0 obj\r\n");
-        internal static readonly int activeUserData = rootNode.Length;
-        internal static readonly byte[] lockCollection = AppEncoding.GetBytes("\r\nendobj\r\n");
-        internal static readonly int managerID = lockCollection.Length;
+        internal static readonly byte[] ObjectHeader = AppEncoding.GetBytes("0 obj\r\n");
+        internal static readonly int ObjectHeaderLength = ObjectHeader.Length;
+        internal static readonly byte[] ObjectTrailer = AppEncoding.GetBytes("\r\nendobj\r\n");
+        internal static readonly int ObjectTrailerLength = ObjectTrailer.Length;
 
         /// <summary>
         /// The keywords around stream data and their lengths.
         /// </summary>
-        internal static readonly byte[] windowInstance = AppEncoding.GetBytes("\r\nstream\r\n");
-        internal static readonly int idList = windowInstance.Length;
-        internal static readonly byte[] childUrl = AppEncoding.GetBytes("\r\nendstream");
-        internal static readonly int propStoreCount = childUrl.Length;
+        internal static readonly byte[] StreamKeyword = AppEncoding.GetBytes("\r\nstream\r\n");
+        internal static readonly int StreamKeywordLength = StreamKeyword.Length;
+        internal static readonly byte[] EndStreamKeyword = AppEncoding.GetBytes("\r\nendstream");
+        internal static readonly int EndStreamKeywordLength = EndStreamKeyword.Length;
 
-        internal PdfCosObjectType pathMap;
+        internal PdfCosObjectType ObjectType;
         private bool modified = true;
 
         #endregion
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                return pathMap;
+                return ObjectType;
             }
         }
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// True when the object was created or changed after it was loaded; objects read by the
         /// parser are cleared.
         /// </summary>
-        internal virtual bool SortGroup
+        internal virtual bool IsModified
         {
             get
             {
@@ -72,9 +72,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// Marks the object as changed.
         /// </summary>
-        internal void ResolveLine()
+        internal void MarkModified()
         {
-            SortGroup = true;
+            IsModified = true;
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// Returns a copy of the object; direct arrays and dictionaries are copied deeply, indirect
         /// objects are shared.
         /// </summary>
-        internal virtual PdfCosObject OpenVector()
+        internal virtual PdfCosObject Clone()
         {
             return this;
         }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <param name="value">The PDF syntax to write.</param>
         public PdfCosRawString(string value)
         {
-            pathMap = PdfCosObjectType.String;
+            ObjectType = PdfCosObjectType.String;
             this.value = value;
         }
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Core.Cos
             return raw != null && raw.value == value;
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             return new PdfCosRawString(value);
         }

@@ -15,11 +15,11 @@ namespace Mivoza.Pdf.Core.Cos
     {
         #region Members
 
-        private bool dataEnabled = false;
-        private bool managerCollection = false;
-        private bool cancelList = false;
-        private long keywordsCache = 0;
-        private PdfStream fontPosition;
+        private bool contentNotLoaded = false;
+        private bool isGeneratedContent = false;
+        private bool decodeFromCurrentPosition = false;
+        private long dataOffset = 0;
+        private PdfStream internalStream;
 
         #endregion
 
@@ -41,51 +41,51 @@ namespace Mivoza.Pdf.Core.Cos
 
         #region Properties
 
-        internal bool CheckDrive
+        internal bool ContentNotLoaded
         {
             get
             {
-                return dataEnabled;
+                return contentNotLoaded;
             }
             set
             {
-                dataEnabled = value;
+                contentNotLoaded = value;
             }
         }
 
-        internal bool CleanStub
+        internal bool IsGeneratedContent
         {
             get
             {
-                return managerCollection;
+                return isGeneratedContent;
             }
             set
             {
-                managerCollection = value;
+                isGeneratedContent = value;
             }
         }
 
-        internal bool FreeNode
+        internal bool DecodeFromCurrentPosition
         {
             get
             {
-                return cancelList;
+                return decodeFromCurrentPosition;
             }
             set
             {
-                cancelList = value;
+                decodeFromCurrentPosition = value;
             }
         }
 
-        internal long GenerateEditor
+        internal long DataOffset
         {
             get
             {
-                return keywordsCache;
+                return dataOffset;
             }
             set
             {
-                keywordsCache = value;
+                dataOffset = value;
             }
         }
 
@@ -98,11 +98,11 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                return fontPosition;
+                return internalStream;
             }
             set
             {
-                fontPosition = value;
+                internalStream = value;
             }
         }
 
@@ -113,14 +113,14 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                if (fontPosition == null)
+                if (internalStream == null)
                 {
                     return (null);
                 }
 
-                var @stream = fontPosition.Clone();
+                var @stream = internalStream.Clone();
 
-                if (!cancelList)
+                if (!decodeFromCurrentPosition)
                 {
                     @stream.Position = 0;
                 }
@@ -128,22 +128,22 @@ namespace Mivoza.Pdf.Core.Cos
                 var filters = new PdfCosArray();
                 var decodeParms = new PdfCosArray();
 
-                Filter.AllocateNode(this, filters, decodeParms);
+                Filter.CollectFilters(this, filters, decodeParms);
 
-                if (cancelList)
+                if (decodeFromCurrentPosition)
                 {
                     // When cancelList is set, decoding continues from the live stream's current
                     // position instead of the start of the clone.
-                    @stream.Position = fontPosition.Position;
+                    @stream.Position = internalStream.Position;
                 }
 
                 // The clone is decoded, so the stored stream's position is left alone unless
                 // cancelList copies it back below.
-                var result = Filter.JoinResource(@stream, filters, decodeParms, cancelList);
+                var result = Filter.DecodeStream(@stream, filters, decodeParms, decodeFromCurrentPosition);
 
-                if (cancelList)
+                if (decodeFromCurrentPosition)
                 {
-                    fontPosition.Position = @stream.Position;
+                    internalStream.Position = @stream.Position;
                 }
 
                 return (result);
@@ -157,13 +157,13 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                if (fontPosition == null)
+                if (internalStream == null)
                 {
                     return (null);
                 }
                 // Throws if the stored stream is not a PdfBlockStream, for example one assigned
                 // through InternalStream.
-                return ((fontPosition as PdfBlockStream).ToArray());
+                return ((internalStream as PdfBlockStream).ToArray());
             }
             set
             {
@@ -173,11 +173,11 @@ namespace Mivoza.Pdf.Core.Cos
                     // caller's array do not reach the stored data.
                     var emptyStream = new PdfBlockStream();
                     emptyStream.Write(value, 0, value.Length);
-                    fontPosition = emptyStream;
+                    internalStream = emptyStream;
                 }
                 else
                 {
-                    fontPosition = null;
+                    internalStream = null;
                 }
             }
         }
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Core.Cos
             {
                 case PdfFilterType.FlateDecode:
                     this[PdfNames.Filter] = PdfNames.FlateDecode;
-                    InternalStream = Filter.ExitActivity(sourceStream);
+                    InternalStream = Filter.Compress(sourceStream);
                     break;
 
                 case PdfFilterType.LZWDecode:
@@ -223,14 +223,14 @@ namespace Mivoza.Pdf.Core.Cos
         /// <returns>A String that represents the current PdfCosStream.</returns>
         public override string ToString()
         {
-            return String.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", ViewDockingPane, SequenceNumber, base.ToString());
+            return String.Format(CultureInfo.InvariantCulture, "{0} {1} obj\r\n{2}\r\nstream\r\n...\r\nendstream\r\nendobj", AssignedObjectNumber, SequenceNumber, base.ToString());
         }
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
             // Writing is skipped when saveContextID already equals this save's CloseAspect, so a
             // stream reached twice in one save is written once.
-            if (SortGroup || (!saveContext.Incremental || NavigateFile != ViewDockingPane))
+            if (IsModified || (!saveContext.Incremental || LoadedObjectNumber != AssignedObjectNumber))
             {
                 if (saveContext.SaveId != saveContextID)
                 {
@@ -248,14 +248,14 @@ namespace Mivoza.Pdf.Core.Cos
             // out.
             saveContextID = saveContext.SaveId;
 
-            var originalInternalStream = fontPosition;
+            var originalInternalStream = internalStream;
             if (originalInternalStream != null)
             {
                 if (!(saveContext.SecurityHandler is PassThroughSecurityHandler))
                 {
                     // Encryption returns a new stream, and the stored stream keeps its plain
                     // content.
-                    originalInternalStream = originalInternalStream.Encrypt(saveContext.SecurityHandler, (int)ViewDockingPane, 0);
+                    originalInternalStream = originalInternalStream.Encrypt(saveContext.SecurityHandler, (int)AssignedObjectNumber, 0);
                 }
 
                 // Length is taken from the encrypted data because those are the bytes written
@@ -265,21 +265,21 @@ namespace Mivoza.Pdf.Core.Cos
 
             // The object's starting offset in the output is recorded before any of its bytes are
             // written.
-            saveContext.Offsets[ViewDockingPane] = saveContext.Output.Position;
+            saveContext.Offsets[AssignedObjectNumber] = saveContext.Output.Position;
 
-            PdfTokenWriter.WriteIntegers(saveContext.Output, ViewDockingPane);
-            saveContext.Output.Write(rootNode, 0, activeUserData);
+            PdfTokenWriter.WriteIntegers(saveContext.Output, AssignedObjectNumber);
+            saveContext.Output.Write(ObjectHeader, 0, ObjectHeaderLength);
 
-            ViewDisk(saveContext, ViewDockingPane);
+            SaveAsDirect(saveContext, AssignedObjectNumber);
 
             if (originalInternalStream != null)
             {
-                saveContext.Output.Write(windowInstance, 0, idList);
+                saveContext.Output.Write(StreamKeyword, 0, StreamKeywordLength);
                 originalInternalStream.WriteTo(saveContext.Output);
-                saveContext.Output.Write(childUrl, 0, propStoreCount);
+                saveContext.Output.Write(EndStreamKeyword, 0, EndStreamKeywordLength);
             }
 
-            saveContext.Output.Write(lockCollection, 0, managerID);
+            saveContext.Output.Write(ObjectTrailer, 0, ObjectTrailerLength);
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

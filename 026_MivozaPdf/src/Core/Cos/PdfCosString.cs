@@ -12,8 +12,8 @@ namespace Mivoza.Pdf.Core.Cos
     {
         #region Members
 
-        private string currentName;
-        private byte[] windowEnabled;
+        private string stringValue;
+        private byte[] binaryValue;
 
         #endregion
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// </summary>
         public PdfCosString()
         {
-            pathMap = PdfCosObjectType.String;
+            ObjectType = PdfCosObjectType.String;
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Core.Cos
         public PdfCosString(string value)
             : this()
         {
-            currentName = value;
+            stringValue = value;
         }
 
         #endregion
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Core.Cos
         internal PdfCosString(byte[] address)
             : this()
         {
-            windowEnabled = address;
+            binaryValue = address;
         }
 
         #endregion
@@ -58,15 +58,15 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                return currentName;
+                return stringValue;
             }
             set
             {
-                currentName = value;
+                stringValue = value;
                 // Clearing the binary form makes Save encode the new text instead of writing
                 // outdated bytes.
-                windowEnabled = null;
-                ResolveLine();
+                binaryValue = null;
+                MarkModified();
             }
         }
 
@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.Core.Cos
         {
             get
             {
-                return windowEnabled;
+                return binaryValue;
             }
             internal set
             {
-                windowEnabled = value;
+                binaryValue = value;
             }
         }
 
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// <returns>A string that represents the current string value.</returns>
         public override string ToString()
         {
-            return currentName;
+            return stringValue;
         }
         #endregion
 
@@ -104,10 +104,10 @@ namespace Mivoza.Pdf.Core.Cos
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
             // Stored bytes take priority over the encoded text when both exist.
-            var maxCleanList = PdfValueConverter.EncodeTextString(currentName);
-            if (windowEnabled != null)
+            var maxCleanList = PdfValueConverter.EncodeTextString(stringValue);
+            if (binaryValue != null)
             {
-                maxCleanList = windowEnabled;
+                maxCleanList = binaryValue;
             }
 
             if (maxCleanList != null)
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Core.Cos
                 maxCleanList = saveContext.SecurityHandler.EncryptString(maxCleanList, (int)objectNumber, 0);
             }
 
-            UpdateProject(saveContext.Output, maxCleanList);
+            WriteLiteral(saveContext.Output, maxCleanList);
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Core.Cos
         /// both parentheses are escaped, and all other bytes pass through unchanged. For example,
         /// a(b becomes (a\(b). A null array writes ().
         /// </summary>
-        internal void UpdateProject(Stream address, byte[] previousAddress)
+        internal void WriteLiteral(Stream address, byte[] previousAddress)
         {
             address.WriteByte((byte)'(');
 
@@ -195,11 +195,11 @@ namespace Mivoza.Pdf.Core.Cos
             return (objectToMatchString.Value == Value);
         }
 
-        internal override PdfCosObject OpenVector()
+        internal override PdfCosObject Clone()
         {
             // The copy takes the text and the binary content.
-            var copy = new PdfCosString(currentName);
-            copy.windowEnabled = windowEnabled == null ? null : (byte[])windowEnabled.Clone();
+            var copy = new PdfCosString(stringValue);
+            copy.binaryValue = binaryValue == null ? null : (byte[])binaryValue.Clone();
             return (copy);
         }
     }

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Core.Cos
             }
         }
 
-        internal PdfCosObject JoinResource
+        internal PdfCosObject CosArray
         {
             get
             {
@@ -56,14 +56,14 @@ namespace Mivoza.Pdf.Core.Cos
             base.InsertItem(index, newItem);
             // A null item is stored as a COS null object so that list and array indices stay
             // aligned.
-            PdfCosObject hiCosItem = newItem == null ? PdfCosNull.EnableImage : new PdfCosString(newItem);
+            PdfCosObject hiCosItem = newItem == null ? PdfCosNull.Instance : new PdfCosString(newItem);
             this.cosArray.Insert(index, hiCosItem);
         }
 
         protected override void SetItem(int index, string newItem)
         {
             base.SetItem(index, newItem);
-            PdfCosObject hiCosItem = newItem == null ? PdfCosNull.EnableImage : new PdfCosString(newItem);
+            PdfCosObject hiCosItem = newItem == null ? PdfCosNull.Instance : new PdfCosString(newItem);
             this.cosArray[index] = hiCosItem;
         }
 

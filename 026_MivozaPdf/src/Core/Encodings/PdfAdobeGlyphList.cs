@@ -9,6 +9,6 @@ namespace Mivoza.Pdf.Core.Encodings
         /// <summary>
         /// Static and shared by all instances; each value holds one UTF-16 code unit.
         /// </summary>
-        private static Dictionary<string, char> address;
+        private static Dictionary<string, char> glyphTable;
     }
 }

@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Core.Encodings
 {
 	public class PdfEncoding
 	{
-		private string parentUrl;
+		private string encodingName;
 
 		protected bool isVertical;
 
@@ -43,19 +43,19 @@ namespace Mivoza.Pdf.Core.Encodings
 			{
 				array[num++] = (byte)num2;
 			}
-			fontCMapReader.SplitPciture = SingleByteEncoding.Shared.ProcessSymbol(array, 0, num - 1);
+			fontCMapReader.EncodingName = SingleByteEncoding.Shared.Decode(array, 0, num - 1);
 			int num3 = 0;
 			int num4 = 0;
 			while (stream.Read(array, 0, 4) == 4)
 			{
 				num3 = (int)array[0] * 256 + (int)array[1];
 				num4 = (int)array[2] * 256 + (int)array[3];
-				fontCMapReader.SortQueue(num3, ((char)num4).ToString());
+				fontCMapReader.AddMapping(num3, ((char)num4).ToString());
 			}
 			return fontCMapReader;
 		}
 
-		internal static PdfEncoding AttachProject(string address)
+		internal static PdfEncoding CreateFromName(string address)
 		{
 			PdfEncoding pdfEncoding = new SingleByteEncoding();
 			switch (address)
@@ -81,13 +81,13 @@ namespace Mivoza.Pdf.Core.Encodings
 			return pdfEncoding;
 		}
 
-		internal static PdfEncoding QuoteBitmap(PdfCosObject address)
+		internal static PdfEncoding CreateFromCosObject(PdfCosObject address)
 		{
 			PdfEncoding pdfEncoding = new SingleByteEncoding();
 			PdfCosName pdfCosName = address as PdfCosName;
 			if (pdfCosName != null)
 			{
-				pdfEncoding = PdfEncoding.AttachProject(pdfCosName.Value);
+				pdfEncoding = PdfEncoding.CreateFromName(pdfCosName.Value);
 			}
 			else
 			{
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Core.Encodings
 					pdfCosName = (pdfCosDictionary[PdfNames.BaseEncoding] as PdfCosName);
 					if (pdfCosName != null)
 					{
-						pdfEncoding = PdfEncoding.AttachProject(pdfCosName.Value);
+						pdfEncoding = PdfEncoding.CreateFromName(pdfCosName.Value);
 					}
 					PdfCosArray pdfCosArray = pdfCosDictionary[PdfNames.Differences] as PdfCosArray;
 					if (pdfCosArray != null)
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Core.Encodings
 							if (pdfCosName2 != null && pdfCosName2.Value.Length > 1)
 							{
 								char value = (char)PdfAdobeGlyphList.LookupGlyphCode(pdfCosName2.Value.Substring(1));
-								pdfEncoding.SortQueue(num, value.ToString());
+								pdfEncoding.AddMapping(num, value.ToString());
 							}
 							if (pdfCosName2 != null)
 							{
@@ -127,19 +127,19 @@ namespace Mivoza.Pdf.Core.Encodings
 			return pdfEncoding;
 		}
 
-		internal string SplitPciture
+		internal string EncodingName
 		{
 			get
 			{
-				return parentUrl;
+				return encodingName;
 			}
 			set
 			{
-				parentUrl = value;
+				encodingName = value;
 			}
 		}
 
-		internal bool ConnectBuilder
+		internal bool IsVertical
 		{
 			get
 			{
@@ -147,50 +147,50 @@ namespace Mivoza.Pdf.Core.Encodings
 			}
 		}
 
-		internal virtual void SortQueue(int address, string previousAddress)
+		internal virtual void AddMapping(int address, string previousAddress)
 		{
 		}
 
-		internal virtual int OrderStream(char address)
+		internal virtual int GetCode(char address)
 		{
 			return -1;
 		}
 
-		internal virtual char[] FreeSelection(int address)
+		internal virtual char[] GetCharacters(int address)
 		{
 			return null;
 		}
 
-		internal virtual byte[] EditProcess(string address)
+		internal virtual byte[] Encode(string address)
 		{
 			return null;
 		}
 
-		internal virtual int EditProcess(string address, byte[] previousAddress, int outputMap)
+		internal virtual int Encode(string address, byte[] previousAddress, int outputMap)
 		{
 			return 0;
 		}
 
-		internal string ProcessSymbol(byte[] address)
+		internal string Decode(byte[] address)
 		{
 			if (address == null)
 			{
 				return null;
 			}
-			return this.ProcessSymbol(address, 0, address.Length);
+			return this.Decode(address, 0, address.Length);
 		}
 
-		internal virtual string ProcessSymbol(byte[] address, int previousAddress, int outputMap)
+		internal virtual string Decode(byte[] address, int previousAddress, int outputMap)
 		{
 			return null;
 		}
 
-		internal virtual bool ExitServer(string address)
+		internal virtual bool CanEncode(string address)
 		{
 			return true;
 		}
 
-		internal static bool AllocateAssistant(string address)
+		internal static bool HasNonLatin1Characters(string address)
 		{
 			if (address == null)
 			{

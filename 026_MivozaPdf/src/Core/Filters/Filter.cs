@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// Returns the whole content of input (read from its start when it can seek) compressed
         /// with Flate.
         /// </summary>
-        internal static PdfBlockStream ExitActivity(Stream input)
+        internal static PdfBlockStream Compress(Stream input)
         {
             PdfBlockStream output = new PdfBlockStream();
             FlateEncode(input, output);
@@ -28,17 +28,17 @@ namespace Mivoza.Pdf.Core.Filters
 
         internal static PdfBlockStream FlateEncode(PdfStream input)
         {
-            return ExitActivity(input);
+            return Compress(input);
         }
 
         internal static PdfBlockStream Encode(Stream input)
         {
-            return ExitActivity(input);
+            return Compress(input);
         }
 
         internal static PdfBlockStream CreateDataEncoder(Stream input)
         {
-            return ExitActivity(input);
+            return Compress(input);
         }
 
         /// <summary>
@@ -67,14 +67,14 @@ namespace Mivoza.Pdf.Core.Filters
         /// Collects the filter names and their parameters of a stream dictionary into two
         /// parallel arrays (a missing parameter dictionary is a PdfCosNull).
         /// </summary>
-        internal static void AllocateNode(PdfCosDictionary streamDictionary, PdfCosArray filters, PdfCosArray decodeParms)
+        internal static void CollectFilters(PdfCosDictionary streamDictionary, PdfCosArray filters, PdfCosArray decodeParms)
         {
             PdfCosObject filter = streamDictionary[PdfNames.Filter];
             PdfCosObject parms = streamDictionary[PdfNames.DecodeParms] ?? streamDictionary[PdfNames.DP];
             if (filter is PdfCosName)
             {
                 filters.Add(filter);
-                decodeParms.Add(parms is PdfCosArray ? (parms as PdfCosArray).AttachMethod(0) ?? PdfCosNull.EnableImage : parms ?? PdfCosNull.EnableImage);
+                decodeParms.Add(parms is PdfCosArray ? (parms as PdfCosArray).GetElement(0) ?? PdfCosNull.Instance : parms ?? PdfCosNull.Instance);
             }
             else if (filter is PdfCosArray)
             {
@@ -83,8 +83,8 @@ namespace Mivoza.Pdf.Core.Filters
                 for (int i = 0; i < filterArray.Length; i++)
                 {
                     filters.Add(filterArray[i]);
-                    PdfCosObject parm = parmsArray != null ? parmsArray.AttachMethod(i) : (i == 0 ? parms : null);
-                    decodeParms.Add(parm ?? PdfCosNull.EnableImage);
+                    PdfCosObject parm = parmsArray != null ? parmsArray.GetElement(i) : (i == 0 ? parms : null);
+                    decodeParms.Add(parm ?? PdfCosNull.Instance);
                 }
             }
         }
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// current position when fromCurrentPosition is set. Decoding stops before a filter the
         /// library does not decode here (image codecs), leaving that data encoded.
         /// </summary>
-        internal static PdfStream JoinResource(PdfStream stream, PdfCosArray filters, PdfCosArray decodeParms, bool fromCurrentPosition)
+        internal static PdfStream DecodeStream(PdfStream stream, PdfCosArray filters, PdfCosArray decodeParms, bool fromCurrentPosition)
         {
             if (!fromCurrentPosition)
             {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Core.Filters
             Stream data = stream;
             for (int i = 0; i < filters.Length; i++)
             {
-                Stream decoded = Decode(data, filters.GetElementAsString(i), decodeParms.AttachMethod(i) as PdfCosDictionary);
+                Stream decoded = Decode(data, filters.GetElementAsString(i), decodeParms.GetElement(i) as PdfCosDictionary);
                 if (decoded == null)
                 {
                     break;
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// height), DCT data to the JPEG reader when decodeJpeg is set; CCITT data are left as
         /// they are.
         /// </summary>
-        internal static PdfImageStream ListMemory(PdfStream stream, PdfCosArray filters, PdfCosArray decodeParms, bool decodeJpeg,
+        internal static PdfImageStream DecodeImage(PdfStream stream, PdfCosArray filters, PdfCosArray decodeParms, bool decodeJpeg,
             bool fromCurrentPosition, bool noSMaskInData, int strideLength, ref int width, ref int height)
         {
             if (!fromCurrentPosition)
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Core.Filters
             for (int i = 0; i < filters.Length; i++)
             {
                 string name = filters.GetElementAsString(i);
-                PdfCosDictionary parms = decodeParms.AttachMethod(i) as PdfCosDictionary;
+                PdfCosDictionary parms = decodeParms.GetElement(i) as PdfCosDictionary;
                 if (name == "/JPXDecode")
                 {
                     return new Jpeg2000Reader().Decode(data, noSMaskInData, ref width, ref height);
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// <summary>
         /// Inflates Flate data read from the current position.
         /// </summary>
-        internal static PdfBlockStream CloseAspect(Stream data)
+        internal static PdfBlockStream Inflate(Stream data)
         {
             return FlateDecode(data);
         }
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Core.Filters
         /// Undoes the predictor named by parms on the whole of data and writes the result to
         /// output.
         /// </summary>
-        internal static void UpdateAction(PdfBlockStream data, PdfCosDictionary parms, Stream output)
+        internal static void UndoPredictor(PdfBlockStream data, PdfCosDictionary parms, Stream output)
         {
             PdfBlockStream predicted = Predict(data, parms);
             predicted.WriteTo(output);
@@ -270,14 +270,14 @@ namespace Mivoza.Pdf.Core.Filters
         /// </summary>
         private static PdfBlockStream Predict(PdfBlockStream data, PdfCosDictionary parms)
         {
-            int predictor = parms != null ? parms.RemovePlugin("/Predictor", 1) : 1;
+            int predictor = parms != null ? parms.GetInt("/Predictor", 1) : 1;
             if (predictor < 2)
             {
                 return data;
             }
-            int colors = parms.RemovePlugin("/Colors", 1);
-            int bits = parms.RemovePlugin("/BitsPerComponent", 8);
-            int columns = parms.RemovePlugin("/Columns", 1);
+            int colors = parms.GetInt("/Colors", 1);
+            int bits = parms.GetInt("/BitsPerComponent", 8);
+            int columns = parms.GetInt("/Columns", 1);
             int bytesPerPixel = Math.Max(1, (colors * bits + 7) / 8);
             int rowLength = (colors * bits * columns + 7) / 8;
             byte[] input = data.ToArray();

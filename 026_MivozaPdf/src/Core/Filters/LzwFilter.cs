@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Core.Filters
             }
 
             _lzwFilterBase.EndOfData = false;
-            _lzwFilterBase.EarlyChange = decodeParms == null ? 1 : decodeParms.RemovePlugin("/EarlyChange", 1); // default early change is "1"
+            _lzwFilterBase.EarlyChange = decodeParms == null ? 1 : decodeParms.GetInt("/EarlyChange", 1); // default early change is "1"
 
             for (int i = 0; i < 256; i++)
             {
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Core.Filters
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
         public void Decode(Stream stream, Stream decodedStream)
         {
-            _bitStreamReader.CloseBitmap(stream);
+            _bitStreamReader.Open(stream);
 
             while (true)
             {

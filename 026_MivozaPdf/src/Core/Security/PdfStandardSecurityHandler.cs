@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Core.Security
             set
             {
                 userPassword = value;
-                userPasswordBytes = userPassword != null ? Mivoza.Pdf.NetStandard.SingleByteEncoding.Shared.EditProcess(userPassword) : null;
+                userPasswordBytes = userPassword != null ? Mivoza.Pdf.NetStandard.SingleByteEncoding.Shared.Encode(userPassword) : null;
             }
         }
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Core.Security
                 }
             }
 
-            byte[] paddedOwnerPasswordBytes = ownerPassword != null ? Mivoza.Pdf.NetStandard.SingleByteEncoding.Shared.EditProcess(ownerPassword) : null;
+            byte[] paddedOwnerPasswordBytes = ownerPassword != null ? Mivoza.Pdf.NetStandard.SingleByteEncoding.Shared.Encode(ownerPassword) : null;
 
             if (paddedOwnerPasswordBytes == null || paddedOwnerPasswordBytes.Length == 0)
             {

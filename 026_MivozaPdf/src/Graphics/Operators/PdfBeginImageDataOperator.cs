@@ -118,7 +118,7 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 				// straight to this stream.
 				SaveContext configDictionary = new SaveContext(0, stream, pictures, false);
 
-				foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in mImageDictionary.NavigateNetwork)
+				foreach (KeyValuePair<PdfCosName, PdfCosObject> pair in mImageDictionary.Entries)
 				{
 					PdfCosDictionaryContainer keyValuePair = pair.Value as PdfCosDictionaryContainer;
 					PdfTokenWriter.WriteText(stream, pair.Key.Value);
@@ -129,7 +129,7 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 					{
 						// Container values are written as indirect references, "n 0 R", never
 						// inline.
-						PdfTokenWriter.WriteIntegers(stream, keyValuePair.ViewDockingPane);
+						PdfTokenWriter.WriteIntegers(stream, keyValuePair.AssignedObjectNumber);
 						PdfTokenWriter.WriteText(stream, "0 R");
 					}
 					else

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 {
                     if (imageStream != null)
                     {
-                        visualImage = PdfImageDecoder.AllocateNode(imageStream);
+                        visualImage = PdfImageDecoder.DecodeImage(imageStream);
                     }
                 }
 

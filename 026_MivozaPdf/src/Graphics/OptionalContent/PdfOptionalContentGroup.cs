@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 			get
 			{
 				// Returns null when the dictionary has no Name entry.
-				return mCosOCGDictionary.AllocateControl("/Name", null);
+				return mCosOCGDictionary.GetString("/Name", null);
 			}
 			set
 			{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 					PdfCosDictionary cosView = cosUsageDictionary[PdfNames.View] as PdfCosDictionary;
 					if (cosView != null)
 					{
-						string viewState = cosView.AllocateControl("/ViewState", String.Empty);
+						string viewState = cosView.GetString("/ViewState", String.Empty);
 						if (viewState == "/ON")
 						{
 							result = PdfOptionalContentGroupVisibilityState.AlwaysVisible;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 					PdfCosDictionary cosPrint = cosUsageDictionary[PdfNames.Print] as PdfCosDictionary;
 					if (cosPrint != null)
 					{
-						string printState = cosPrint.AllocateControl("/PrintState", String.Empty);
+						string printState = cosPrint.GetString("/PrintState", String.Empty);
 						if (printState == "/ON")
 						{
 							result = PdfOptionalContentGroupPrintState.AlwaysPrint;
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 					PdfCosDictionary cosExport = cosUsageDictionary[PdfNames.Export] as PdfCosDictionary;
 					if (cosExport != null)
 					{
-						string printState = cosExport.AllocateControl("/ExportState", String.Empty);
+						string printState = cosExport.GetString("/ExportState", String.Empty);
 						if (printState == "/ON")
 						{
 							result = PdfOptionalContentGroupExportState.AlwaysExport;

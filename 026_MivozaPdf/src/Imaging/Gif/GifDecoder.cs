@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Imaging.Gif
         /// <summary>
         /// The frames of the file.
         /// </summary>
-        internal List<GifFrame> OpenEditor
+        internal List<GifFrame> Frames
         {
             get { return frames; }
         }
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Imaging.Gif
         /// <summary>
         /// True when the stream starts with a GIF signature (the position is moved).
         /// </summary>
-        internal static bool CloseAspect(Stream stream)
+        internal static bool IsGifImage(Stream stream)
         {
             byte[] header = new byte[6];
             if (stream.Read(header, 0, 6) != 6)
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Imaging.Gif
 
         internal void Decode(Stream stream)
         {
-            if (!CloseAspect(stream))
+            if (!IsGifImage(stream))
             {
                 throw new GifDecodeException("Invalid GIF image, the signature is missing.");
             }

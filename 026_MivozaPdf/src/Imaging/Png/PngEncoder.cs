@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Imaging.Png
         /// <summary>
         /// The RGB palette (3 bytes an entry) of an indexed image.
         /// </summary>
-        internal byte[] OrderStream
+        internal byte[] Palette
         {
             get { return palette; }
             set { palette = value; }

@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				}
 				else if (codePoint < 256)
 				{
-					char[] chars = SingleByteEncoding.Shared.FreeSelection(codePoint);
+					char[] chars = SingleByteEncoding.Shared.GetCharacters(codePoint);
 
 					if (cmapTable.EncodingMap.ContainsKey(chars[0]))
 					{
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 					if (chars[i] >= 0x80 && chars[i] < 0xA0)
 					{
-						value = new int[1] { SingleByteEncoding.Shared.FreeSelection(chars[i])[0] };
+						value = new int[1] { SingleByteEncoding.Shared.GetCharacters(chars[i])[0] };
 					}
 					else
 					{
@@ -1164,7 +1164,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescriptor[PdfNames.FontBBox] = new PdfCosArray(bbox);
 			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.NavigateToolbox);
-			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.EnableImage;
+			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.Instance;
 
 			PdfCosDictionaryContainer pdfFontHandle = new PdfCosDictionaryContainer();
 
@@ -1229,7 +1229,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescriptor[PdfNames.FontBBox] = new PdfCosArray(bbox);
 			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.NavigateToolbox);
-			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.EnableImage;
+			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.Instance;
 
 			PdfCosDictionary cidSystemInfo = new PdfCosDictionary();
 

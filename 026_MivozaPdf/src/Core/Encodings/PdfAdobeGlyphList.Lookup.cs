@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 charName = charName.Substring(0, suffixIndex);
             }
             char unicodeValue = '\0';
-            if (address.TryGetValue(charName, out unicodeValue))
+            if (glyphTable.TryGetValue(charName, out unicodeValue))
             {
                 // The table's char widens to its code point, so table hits are never above 0xFFFF.
                 return unicodeValue;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
         #region Private and internal fields and properties
 
-        internal static Dictionary<string, char> JoinResource => address;
+        internal static Dictionary<string, char> JoinResource => glyphTable;
         #endregion
     }
 }
