@@ -228,7 +228,7 @@ namespace Mivoza.Pdf
 
             foreach (var currentPair in fontDict.Entries)
             {
-                if (currentPair.Value == font.GenerateBuilder)
+                if (currentPair.Value == font.FontDictionary)
                 {
                     fontId = currentPair.Key.Value;
                     break;
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf
                     fontId = String.Format("/F{0}", fontCounter);
                 }
 
-                fontDict[fontId] = font.GenerateBuilder;
+                fontDict[fontId] = font.FontDictionary;
             }
 
             return fontId;
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf
             // counter only grows. For example, the third call returns "/GS" + prefix + "2".
             string extGStateId = "/GS" + graphicsStatePrefix + graphicsStateCounter;
 
-            extGStateDict[extGStateId] = graphicState.JoinResource;
+            extGStateDict[extGStateId] = graphicState.CosDictionary;
 
             graphicsStateCounter++;
 

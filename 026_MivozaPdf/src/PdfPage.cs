@@ -92,7 +92,7 @@ namespace Mivoza.Pdf
 
             PdfCosArray contents = new PdfCosArray();
             ContentStreamContainer[PdfNames.Contents] = contents;
-            contents.Add(overGraphics.CloseBitmap);
+            contents.Add(overGraphics.CosContentStream);
 
             MediaBox = new PdfStandardRectangle(0.0, 0.0, 612.0, 792.0);
             overGraphics.BuildNetwork((cropBox == null) ? mediaBox : cropBox);
@@ -125,12 +125,12 @@ namespace Mivoza.Pdf
 
             if (contentStreamContainer[PdfNames.MediaBox] == null && src.MediaBox != null)
             {
-                contentStreamContainer[PdfNames.MediaBox] = src.MediaBox.JoinResource;
+                contentStreamContainer[PdfNames.MediaBox] = src.MediaBox.CosArray;
             }
 
             if (contentStreamContainer[PdfNames.CropBox] == null && src.CropBox != null)
             {
-                contentStreamContainer[PdfNames.CropBox] = src.CropBox.JoinResource;
+                contentStreamContainer[PdfNames.CropBox] = src.CropBox.CosArray;
             }
 
             if (contentStreamContainer[PdfNames.Rotate] == null)
@@ -449,16 +449,16 @@ namespace Mivoza.Pdf
             if ((graphicsFlags & 2) == 2)
             {
                 underGraphics = new PdfPageGraphics(this, true, false);
-                underGraphics.AddDialog.StrokeColorSpace = null;
-                underGraphics.AddDialog.FillColorSpace = null;
+                underGraphics.CurrentState.StrokeColorSpace = null;
+                underGraphics.CurrentState.FillColorSpace = null;
                 graphics = underGraphics;
             }
 
             if ((graphicsFlags & 1) == 1)
             {
                 overGraphics = new PdfPageGraphics(this, false, true);
-                overGraphics.AddDialog.StrokeColorSpace = null;
-                overGraphics.AddDialog.FillColorSpace = null;
+                overGraphics.CurrentState.StrokeColorSpace = null;
+                overGraphics.CurrentState.FillColorSpace = null;
                 graphics = overGraphics;
             }
 
@@ -466,13 +466,13 @@ namespace Mivoza.Pdf
             // is then set up with the crop box, or with the media box when no crop box is set.
             if ((graphicsFlags & 2) == 2)
             {
-                contents.Insert(0, underGraphics.CloseBitmap);
+                contents.Insert(0, underGraphics.CosContentStream);
                 underGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
             }
 
             if ((graphicsFlags & 1) == 1)
             {
-                contents.Add(overGraphics.CloseBitmap);
+                contents.Add(overGraphics.CosContentStream);
                 overGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
             }
         }
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf
         {
             // CloseBitmap is set on the field collection while fields are added and cleared
             // afterward.
-            fields.CloseBitmap = true;
+            fields.MakingAcroForm = true;
 
             for (int i = 0; i < annotations.Count; i++)
             {
@@ -691,7 +691,7 @@ namespace Mivoza.Pdf
                 }
             }
 
-            fields.CloseBitmap = false;
+            fields.MakingAcroForm = false;
         }
 
         /// <summary>
@@ -794,7 +794,7 @@ namespace Mivoza.Pdf
 
         internal override void EndGraphics()
         {
-            ContentOperatorWriter.RestoreState(graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.RestoreState(graphics.CosContentStream.InternalStream);
         }
 
         /// <summary>
@@ -803,11 +803,11 @@ namespace Mivoza.Pdf
         /// </summary>
         internal override void BeginGraphics()
         {
-            ContentOperatorWriter.SaveState(graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.SaveState(graphics.CosContentStream.InternalStream);
 
             PdfStandardRectangle visibleBox =
                 (cropBox != null) ? cropBox : mediaBox;
-            ContentOperatorWriter.PageTransform(graphics.CloseBitmap.InternalStream, visibleBox.LLX,
+            ContentOperatorWriter.PageTransform(graphics.CosContentStream.InternalStream, visibleBox.LLX,
                 visibleBox.LLY, visibleBox.URX, visibleBox.URY, Rotation);
         }
 
@@ -926,7 +926,7 @@ namespace Mivoza.Pdf
                 if (mediaBox != value)
                 {
                     mediaBox = value;
-                    ContentStreamContainer[PdfNames.MediaBox] = mediaBox.JoinResource;
+                    ContentStreamContainer[PdfNames.MediaBox] = mediaBox.CosArray;
                 }
 
                 if (cropBox == null)
@@ -958,7 +958,7 @@ namespace Mivoza.Pdf
                 else if (cropBox != value)
                 {
                     cropBox = value;
-                    ContentStreamContainer[PdfNames.CropBox] = cropBox.JoinResource;
+                    ContentStreamContainer[PdfNames.CropBox] = cropBox.CosArray;
                 }
 
                 if (underGraphics != null)
@@ -987,7 +987,7 @@ namespace Mivoza.Pdf
                 else if (artBox != value)
                 {
                     artBox = value;
-                    ContentStreamContainer[PdfNames.ArtBox] = artBox.JoinResource;
+                    ContentStreamContainer[PdfNames.ArtBox] = artBox.CosArray;
                 }
             }
         }
@@ -1006,7 +1006,7 @@ namespace Mivoza.Pdf
                 else if (trimBox != value)
                 {
                     trimBox = value;
-                    ContentStreamContainer[PdfNames.TrimBox] = trimBox.JoinResource;
+                    ContentStreamContainer[PdfNames.TrimBox] = trimBox.CosArray;
                 }
             }
         }
@@ -1025,7 +1025,7 @@ namespace Mivoza.Pdf
                 else if (bleedBox != value)
                 {
                     bleedBox = value;
-                    ContentStreamContainer[PdfNames.BleedBox] = bleedBox.JoinResource;
+                    ContentStreamContainer[PdfNames.BleedBox] = bleedBox.CosArray;
                 }
             }
         }

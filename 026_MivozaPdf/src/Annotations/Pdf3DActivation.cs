@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var mode = Pdf3DActivationMode.ExplicitActivation;
-                var modeName = JoinResource.GetString("/A", "");
+                var modeName = CosDictionary.GetString("/A", "");
                 switch (modeName)
                 {
                     case "/PO":
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
                         break;
                 }
 
-                JoinResource[PdfNames.A] = PdfNames.GetMatchingName(modeName);
+                CosDictionary[PdfNames.A] = PdfNames.GetMatchingName(modeName);
             }
         }
 
@@ -88,14 +88,14 @@ namespace Mivoza.Pdf.Annotations
             // Only /L reads as Live; any other value reads as Instantiated.
             get
             {
-                string stateName = JoinResource.GetString("/AIS", "/L");
+                string stateName = CosDictionary.GetString("/AIS", "/L");
                 return stateName == "/L" ? Pdf3DActivationState.Live : Pdf3DActivationState.Instantiated;
             }
 
             set
             {
                 string stateName = value == Pdf3DActivationState.Live ? "/L" : "/I";
-                JoinResource[PdfNames.AIS] = PdfNames.GetMatchingName(stateName);
+                CosDictionary[PdfNames.AIS] = PdfNames.GetMatchingName(stateName);
             }
         }
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var mode = Pdf3DDeactivationMode.ExplicitDeactivation;
-                var modeName = JoinResource.GetString("/D", "");
+                var modeName = CosDictionary.GetString("/D", "");
                 switch (modeName)
                 {
                     case "/PC":
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
                         break;
                 }
 
-                JoinResource[PdfNames.D] = PdfNames.GetMatchingName(modeName);
+                CosDictionary[PdfNames.D] = PdfNames.GetMatchingName(modeName);
             }
         }
 
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var state = Pdf3DDeactivationState.Uninstantiated;
-                var stateName = JoinResource.GetString("/DIS", "");
+                var stateName = CosDictionary.GetString("/DIS", "");
                 switch (stateName)
                 {
                     case "/L":
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Annotations
                         break;
                 }
 
-                JoinResource[PdfNames.DIS] = PdfNames.GetMatchingName(stateName);
+                CosDictionary[PdfNames.DIS] = PdfNames.GetMatchingName(stateName);
             }
         }
 
@@ -192,9 +192,9 @@ namespace Mivoza.Pdf.Annotations
         public bool ShowToolbar
         {
             // Reads true when /TB is absent.
-            get => JoinResource.GetBool("/TB", true);
+            get => CosDictionary.GetBool("/TB", true);
 
-            set => JoinResource[PdfNames.TB] = new PdfCosBoolean(value);
+            set => CosDictionary[PdfNames.TB] = new PdfCosBoolean(value);
         }
 
         /// <summary>
@@ -203,9 +203,9 @@ namespace Mivoza.Pdf.Annotations
         public bool ShowUserInterface
         {
             // Reads false when /NP is absent, so a dictionary loaded without /NP reports false.
-            get => JoinResource.GetBool("/NP", false);
+            get => CosDictionary.GetBool("/NP", false);
 
-            set => JoinResource[PdfNames.NP] = new PdfCosBoolean(value);
+            set => CosDictionary[PdfNames.NP] = new PdfCosBoolean(value);
         }
     }
 }

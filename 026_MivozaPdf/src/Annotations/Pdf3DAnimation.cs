@@ -15,10 +15,10 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DAnimation()
         {
             // A new style starts with an explicit type, subtype None and a time multiplier of 1.
-            this.JoinResource = new PdfCosDictionaryContainer();
-            this.JoinResource[PdfNames.Type] = PdfNames._3DAnimationStyle;
-            this.JoinResource[PdfNames.Subtype] = PdfNames.None;
-            this.JoinResource[PdfNames.TM] = new PdfCosNumber(1);
+            this.CosDictionary = new PdfCosDictionaryContainer();
+            this.CosDictionary[PdfNames.Type] = PdfNames._3DAnimationStyle;
+            this.CosDictionary[PdfNames.Subtype] = PdfNames.None;
+            this.CosDictionary[PdfNames.TM] = new PdfCosNumber(1);
         }
 
         /// <summary>
@@ -27,13 +27,13 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="address">The address.</param>
         internal Pdf3DAnimation(PdfCosDictionary address)
         {
-            JoinResource = address;
+            CosDictionary = address;
         }
 
         /// <summary>
         /// Gets or sets the 3D animation configuration resource.
         /// </summary>
-        internal PdfCosDictionary JoinResource { get; set; }
+        internal PdfCosDictionary CosDictionary { get; set; }
 
         /// <summary>
         /// Gets or sets the 3D artwork animation style.
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Pdf3DAnimationStyle style = Pdf3DAnimationStyle.None;
-                string animationStyle = JoinResource.GetString("/Subtype", "/None");
+                string animationStyle = CosDictionary.GetString("/Subtype", "/None");
 
                 if (animationStyle == "/None")
                 {
@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The enum member name is written with a leading slash, for example Linear becomes
             // /Linear. Renaming an enum member changes the stored name.
-            set => JoinResource[PdfNames.Subtype] = new PdfCosName("/" + value);
+            set => CosDictionary[PdfNames.Subtype] = new PdfCosName("/" + value);
         }
 
         /// <summary>
@@ -74,9 +74,9 @@ namespace Mivoza.Pdf.Annotations
         {
             // Reads 0 when /PC is absent. Setters store the value exactly as given, with no range
             // check.
-            get => JoinResource.GetInt("/PC", 0);
+            get => CosDictionary.GetInt("/PC", 0);
 
-            set => JoinResource[PdfNames.PC] = new PdfCosNumber(value);
+            set => CosDictionary[PdfNames.PC] = new PdfCosNumber(value);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public double TimeMultiplier
         {
-            get => JoinResource.GetNumber("/TM", 1);
+            get => CosDictionary.GetNumber("/TM", 1);
 
             // Zero and negative multipliers are replaced by 1 before storing, so the stored value
             // is always positive.
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
                     value = 1;
                 }
 
-                JoinResource[PdfNames.TM] = new PdfCosNumber(value);
+                CosDictionary[PdfNames.TM] = new PdfCosNumber(value);
             }
         }
     }

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Annotations
                 stream = value;
                 if (stream != null)
                 {
-                    this.GenerateEditor[PdfNames._3DD] = stream.CloneBuilder;
+                    this.GenerateEditor[PdfNames._3DD] = stream.CosDictionary;
                 }
                 else
                 {
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Annotations
                 activation = value;
                 if (activation != null)
                 {
-                    this.GenerateEditor[PdfNames._3DA] = activation.JoinResource;
+                    this.GenerateEditor[PdfNames._3DA] = activation.CosDictionary;
                 }
                 else
                 {

@@ -17,14 +17,14 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new background is created with the DeviceRGB colour space, Extend off, and a /C
             // array built from white (1, 1, 1) with a name inserted at the front.
-            this.JoinResource = new PdfCosDictionaryContainer();
-            this.JoinResource[PdfNames.Subtype] = PdfNames.SC;
-            this.JoinResource[PdfNames.Type] = PdfNames._3DBG;
-            this.JoinResource[PdfNames.CS] = PdfNames.DeviceRGB;
-            this.JoinResource[PdfNames.EA] = new PdfCosBoolean(false);
+            this.CosDictionary = new PdfCosDictionaryContainer();
+            this.CosDictionary[PdfNames.Subtype] = PdfNames.SC;
+            this.CosDictionary[PdfNames.Type] = PdfNames._3DBG;
+            this.CosDictionary[PdfNames.CS] = PdfNames.DeviceRGB;
+            this.CosDictionary[PdfNames.EA] = new PdfCosBoolean(false);
             var colorArray = new PdfCosArray(new double[] { 1, 1, 1 });
             colorArray.Insert(0, PdfNames.DeviceRGB);
-            this.JoinResource[PdfNames.C] = colorArray;
+            this.CosDictionary[PdfNames.C] = colorArray;
         }
 
         /// <summary>
@@ -33,13 +33,13 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="address">The address.</param>
         internal Pdf3DBackground(PdfCosDictionary address)
         {
-            this.JoinResource = address;
+            this.CosDictionary = address;
         }
 
         /// <summary>
         /// Gets or sets the background resource.
         /// </summary>
-        internal PdfCosDictionary JoinResource { get; set; }
+        internal PdfCosDictionary CosDictionary { get; set; }
 
         /// <summary>
         /// Gets or sets the color of the background.
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor color = null;
-                var colorArray = this.JoinResource[PdfNames.C] as PdfCosArray;
+                var colorArray = this.CosDictionary[PdfNames.C] as PdfCosArray;
                 if (colorArray != null)
                 {
                     if (colorArray.Length == 3)
@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.R / 255.0));
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
-                    this.JoinResource[PdfNames.C] = colorArray;
+                    this.CosDictionary[PdfNames.C] = colorArray;
                 }
                 else
                 {
-                    this.JoinResource[PdfNames.C] = null;
+                    this.CosDictionary[PdfNames.C] = null;
                 }
             }
         }
@@ -93,9 +93,9 @@ namespace Mivoza.Pdf.Annotations
         public bool Extend
         {
             // Reads false when /EA is absent.
-            get => this.JoinResource.GetBool("/EA", false);
+            get => this.CosDictionary.GetBool("/EA", false);
 
-            set => this.JoinResource[PdfNames.EA] = new PdfCosBoolean(value);
+            set => this.CosDictionary[PdfNames.EA] = new PdfCosBoolean(value);
         }
     }
 }

@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DCrossSection()
         {
             // A new cross section starts with opacity 0.5 and intersections hidden.
-            this.JoinResource = new PdfCosDictionaryContainer();
-            this.JoinResource[PdfNames.PO] = new PdfCosNumber(0.5);
-            this.JoinResource[PdfNames.IV] = new PdfCosBoolean(false);
+            this.CosDictionary = new PdfCosDictionaryContainer();
+            this.CosDictionary[PdfNames.PO] = new PdfCosNumber(0.5);
+            this.CosDictionary[PdfNames.IV] = new PdfCosBoolean(false);
         }
 
         /// <summary>
@@ -27,13 +27,13 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="address">The address.</param>
         internal Pdf3DCrossSection(PdfCosDictionary address)
         {
-            this.JoinResource = address;
+            this.CosDictionary = address;
         }
 
         /// <summary>
         /// Gets or sets the cross section resource.
         /// </summary>
-        internal PdfCosDictionary JoinResource { get; set; }
+        internal PdfCosDictionary CosDictionary { get; set; }
 
         /// <summary>
         /// Gets or sets the center of rotation.
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double[] center = null;
-                var centerArray = this.JoinResource[PdfNames.C] as PdfCosArray;
+                var centerArray = this.CosDictionary[PdfNames.C] as PdfCosArray;
                 if (centerArray != null)
                 {
                     center = centerArray.GetDoubleArray();
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     var centerArray = new PdfCosArray(value);
-                    this.JoinResource[PdfNames.C] = centerArray;
+                    this.CosDictionary[PdfNames.C] = centerArray;
                 }
                 else
                 {
-                    this.JoinResource[PdfNames.C] = null;
+                    this.CosDictionary[PdfNames.C] = null;
                 }
             }
         }
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 object[] orientation = null;
-                var orientationArray = this.JoinResource[PdfNames.O] as PdfCosArray;
+                var orientationArray = this.CosDictionary[PdfNames.O] as PdfCosArray;
                 if (orientationArray != null)
                 {
                     orientation = new object[orientationArray.Length];
@@ -129,11 +129,11 @@ namespace Mivoza.Pdf.Annotations
                         }
                     }
 
-                    this.JoinResource[PdfNames.O] = orientationArray;
+                    this.CosDictionary[PdfNames.O] = orientationArray;
                 }
                 else
                 {
-                    this.JoinResource[PdfNames.O] = null;
+                    this.CosDictionary[PdfNames.O] = null;
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Annotations
         public double Opacity
         {
             // Reads 0.5 when /PO is absent.
-            get => this.JoinResource.GetNumber("/PO", 0.5);
+            get => this.CosDictionary.GetNumber("/PO", 0.5);
 
             // The value is clamped to 0..1, for example 1.5 is stored as 1 and -0.2 as 0.
             set
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
                     value = 1;
                 }
 
-                this.JoinResource[PdfNames.PO] = new PdfCosNumber(value);
+                this.CosDictionary[PdfNames.PO] = new PdfCosNumber(value);
             }
         }
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor color = null;
-                var colorArray = this.JoinResource[PdfNames.PC] as PdfCosArray;
+                var colorArray = this.CosDictionary[PdfNames.PC] as PdfCosArray;
                 if (colorArray != null)
                 {
                     if (colorArray.Length == 4)
@@ -199,11 +199,11 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.R / 255.0));
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
-                    this.JoinResource[PdfNames.PC] = colorArray;
+                    this.CosDictionary[PdfNames.PC] = colorArray;
                 }
                 else
                 {
-                    this.JoinResource[PdfNames.PC] = null;
+                    this.CosDictionary[PdfNames.PC] = null;
                 }
             }
         }
@@ -214,9 +214,9 @@ namespace Mivoza.Pdf.Annotations
         public bool VisibleIntersection
         {
             // Reads false when /IV is absent.
-            get => this.JoinResource.GetBool("/IV", false);
+            get => this.CosDictionary.GetBool("/IV", false);
 
-            set => this.JoinResource[PdfNames.IV] = new PdfCosBoolean(value);
+            set => this.CosDictionary[PdfNames.IV] = new PdfCosBoolean(value);
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor color = null;
-                var colorArray = this.JoinResource[PdfNames.IC] as PdfCosArray;
+                var colorArray = this.CosDictionary[PdfNames.IC] as PdfCosArray;
                 if (colorArray != null)
                 {
                     if (colorArray.Length == 4)
@@ -252,11 +252,11 @@ namespace Mivoza.Pdf.Annotations
                     colorArray.Add(new PdfCosNumber(value.R / 255.0));
                     colorArray.Add(new PdfCosNumber(value.G / 255.0));
                     colorArray.Add(new PdfCosNumber(value.B / 255.0));
-                    this.JoinResource[PdfNames.IC] = colorArray;
+                    this.CosDictionary[PdfNames.IC] = colorArray;
                 }
                 else
                 {
-                    this.JoinResource[PdfNames.IC] = null;
+                    this.CosDictionary[PdfNames.IC] = null;
                 }
             }
         }

@@ -61,10 +61,10 @@ namespace Mivoza.Pdf.Annotations
 
             // A cross section whose dictionary is already in /SA is silently ignored, so
             // duplicates never appear in either the list or the array.
-            if (crossSectionArray.IndexOf(newItem.JoinResource) == -1)
+            if (crossSectionArray.IndexOf(newItem.CosDictionary) == -1)
             {
                 base.InsertItem(index, newItem);
-                crossSectionArray.Insert(index, newItem.JoinResource);
+                crossSectionArray.Insert(index, newItem.CosDictionary);
             }
         }
 
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The list is updated first, so an invalid index throws before /SA is changed.
             base.SetItem(index, newItem);
-            crossSectionArray[index] = newItem.JoinResource;
+            crossSectionArray[index] = newItem.CosDictionary;
         }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Annotations
             var crossSectionArray = this.crossSections[PdfNames.SA] as PdfCosArray;
             if (crossSectionArray != null)
             {
-                crossSectionArray.Remove(removedItem.JoinResource);
+                crossSectionArray.Remove(removedItem.CosDictionary);
                 // An empty /SA is removed rather than kept as an empty array.
                 if (crossSectionArray.Length == 0)
                 {

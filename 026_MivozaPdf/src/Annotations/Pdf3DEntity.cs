@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Base for 3D objects whose settings are stored in a single dictionary. A new instance
             // gets a fresh, empty one.
-            this.JoinResource = new PdfCosDictionaryContainer();
+            this.CosDictionary = new PdfCosDictionaryContainer();
         }
 
         /// <summary>
@@ -23,12 +23,12 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="address">The address.</param>
         internal Pdf3DEntity(PdfCosDictionary address)
         {
-            this.JoinResource = address;
+            this.CosDictionary = address;
         }
 
         /// <summary>
         /// Gets or sets the <see cref="Pdf3DEntity"/> resource.
         /// </summary>
-        internal PdfCosDictionary JoinResource { get; set; }
+        internal PdfCosDictionary CosDictionary { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DLightingScheme()
         {
             // A new scheme starts with the Artwork style written explicitly.
-            this.JoinResource = new PdfCosDictionary();
+            this.CosDictionary = new PdfCosDictionary();
             this.Style = Pdf3DLightingStyle.Artwork;
         }
 
@@ -24,13 +24,13 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="address">The address.</param>
         internal Pdf3DLightingScheme(PdfCosDictionary address)
         {
-            this.JoinResource = address;
+            this.CosDictionary = address;
         }
 
         /// <summary>
         /// Gets or sets the lighting resource.
         /// </summary>
-        internal PdfCosDictionary JoinResource { get; set; }
+        internal PdfCosDictionary CosDictionary { get; set; }
 
         /// <summary>
         /// Gets or sets the 3D artwork lighting style.
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 Pdf3DLightingStyle style = Pdf3DLightingStyle.Artwork;
-                string lightingStyleName = this.JoinResource.GetString("/Subtype", "/Artwork");
+                string lightingStyleName = this.CosDictionary.GetString("/Subtype", "/Artwork");
                 if (lightingStyleName == "/Artwork")
                 {
                     style = Pdf3DLightingStyle.Artwork;
@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The enum member name is stored with a leading slash, for example Headlamp becomes
             // /Headlamp.
-            set => this.JoinResource[PdfNames.Subtype] = new PdfCosName("/" + value);
+            set => this.CosDictionary[PdfNames.Subtype] = new PdfCosName("/" + value);
         }
     }
 }

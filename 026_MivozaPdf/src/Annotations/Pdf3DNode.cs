@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public Pdf3DNode()
         {
-            this.JoinResource = new PdfCosDictionaryContainer();
+            this.CosDictionary = new PdfCosDictionaryContainer();
             // The setter clamps values to 0..1, so 100 is stored as 1.
             this.Opacity = 100;
         }
@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.Annotations
         /// <param name="address">The address.</param>
         internal Pdf3DNode(PdfCosDictionary address)
         {
-            this.JoinResource = address;
+            this.CosDictionary = address;
         }
 
         /// <summary>
         /// Gets or sets the node resource.
         /// </summary>
-        internal PdfCosDictionary JoinResource { get; set; }
+        internal PdfCosDictionary CosDictionary { get; set; }
 
         /// <summary>
         /// Gets or sets the node name.
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
         public string Name
         {
             // Returns null when /N is absent.
-            get => this.JoinResource.GetString("/N", null);
+            get => this.CosDictionary.GetString("/N", null);
 
             set
             {
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException("Name", "Name cannot be null or empty.");
                 }
 
-                this.JoinResource[PdfNames.N] = new PdfCosString(value);
+                this.CosDictionary[PdfNames.N] = new PdfCosString(value);
             }
         }
 
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
         public double Opacity
         {
             // Reads 1 when /O is absent. The setter clamps the value to 0..1.
-            get => this.JoinResource.GetNumber("/O", 1);
+            get => this.CosDictionary.GetNumber("/O", 1);
 
             set
             {
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
                     value = 1;
                 }
 
-                this.JoinResource[PdfNames.O] = new PdfCosNumber(value);
+                this.CosDictionary[PdfNames.O] = new PdfCosNumber(value);
             }
         }
 
@@ -84,9 +84,9 @@ namespace Mivoza.Pdf.Annotations
         public bool Visible
         {
             // Reads true when /V is absent.
-            get => this.JoinResource.GetBool("/V", true);
+            get => this.CosDictionary.GetBool("/V", true);
 
-            set => this.JoinResource[PdfNames.V] = new PdfCosBoolean(value);
+            set => this.CosDictionary[PdfNames.V] = new PdfCosBoolean(value);
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double[] matrix = null;
-                var matrixArray = this.JoinResource[PdfNames.M] as PdfCosArray;
+                var matrixArray = this.CosDictionary[PdfNames.M] as PdfCosArray;
                 if (matrixArray != null)
                 {
                     matrix = matrixArray.GetDoubleArray();
@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     var matrixArray = new PdfCosArray(value);
-                    this.JoinResource[PdfNames.M] = matrixArray;
+                    this.CosDictionary[PdfNames.M] = matrixArray;
                 }
                 else
                 {
-                    this.JoinResource[PdfNames.M] = null;
+                    this.CosDictionary[PdfNames.M] = null;
                 }
             }
         }

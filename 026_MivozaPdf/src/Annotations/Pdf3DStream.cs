@@ -9,12 +9,12 @@ namespace Mivoza.Pdf.Annotations
     {
         internal Pdf3DStream(PdfCosDictionary stream)
         {
-            CloneBuilder = stream;
+            CosDictionary = stream;
         }
 
         /// <summary>
         /// The 3D stream dictionary.
         /// </summary>
-        internal PdfCosDictionary CloneBuilder { get; private set; }
+        internal PdfCosDictionary CosDictionary { get; private set; }
     }
 }

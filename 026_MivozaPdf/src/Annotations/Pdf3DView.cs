@@ -9,12 +9,12 @@ namespace Mivoza.Pdf.Annotations
     {
         internal Pdf3DView(PdfCosDictionary dictionary)
         {
-            OpenEditor = dictionary;
+            CosDictionary = dictionary;
         }
 
         /// <summary>
         /// The view dictionary.
         /// </summary>
-        internal PdfCosDictionary OpenEditor { get; private set; }
+        internal PdfCosDictionary CosDictionary { get; private set; }
     }
 }

@@ -36,10 +36,10 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A view whose dictionary is already in the array is ignored, so adding a duplicate
 			// silently does nothing.
-			if (this.cosArray.IndexOf(newItem.OpenEditor) == -1)
+			if (this.cosArray.IndexOf(newItem.CosDictionary) == -1)
 			{
 				base.InsertItem(index, newItem);
-				this.cosArray.Insert(index, newItem.OpenEditor);
+				this.cosArray.Insert(index, newItem.CosDictionary);
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 		protected override void SetItem(int index, Pdf3DView newItem)
 		{
 			base.SetItem(index, newItem);
-			this.cosArray[index] = newItem.OpenEditor;
+			this.cosArray[index] = newItem.CosDictionary;
 		}
 
 		/// <inheritdoc/>
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
 		{
 			Pdf3DView removedItem = this[index];
 			base.RemoveItem(index);
-			this.cosArray.Remove(removedItem.OpenEditor);
+			this.cosArray.Remove(removedItem.CosDictionary);
 		}
 
 		/// <inheritdoc/>

@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Keeps the appearance in step with the new rotation, since the stored /Rotate
 					// alone does not change an existing appearance.
-					this.appearance.RemoveFile = value;
+					this.appearance.Rotation = value;
 				}
 			}
 		}
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Annotations
 					value.URY = temp;
 				}
 
-				rootContainer[PdfNames.Rect] = value.JoinResource;
+				rootContainer[PdfNames.Rect] = value.CosArray;
 			}
 
 		}

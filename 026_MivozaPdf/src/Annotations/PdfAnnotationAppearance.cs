@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Annotations
         /// The rotation of the annotation the appearance is drawn for: setting it writes the
         /// /Matrix that turns the appearance box by that many degrees.
         /// </summary>
-        internal int RemoveFile
+        internal int Rotation
         {
             get
             {

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// The /BS dictionary.
         /// </summary>
-        internal PdfCosDictionary CloseBitmap
+        internal PdfCosDictionary CosDictionary
         {
             get { return borderDictionary; }
         }
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// The annotation the border belongs to.
         /// </summary>
-        internal PdfAnnotation AddDialog
+        internal PdfAnnotation Annotation
         {
             get { return annotation; }
             set { annotation = value; }

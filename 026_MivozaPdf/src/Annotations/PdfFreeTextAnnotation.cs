@@ -436,7 +436,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosDictionary resource = FormFieldHelper.FindFont(GenerateEditor, fontName);
                 if (resource != null)
                 {
-                    textFont = PdfFont.SearchWindow(resource);
+                    textFont = PdfFont.CreateFromFontDictionary(resource);
                     if (textFont != null)
                     {
                         textFont.Size = fontSize;
@@ -461,8 +461,8 @@ namespace Mivoza.Pdf.Annotations
                 // A new Font dictionary replaces any existing one, so the default resources only
                 // ever list the current font.
                 PdfCosDictionary fonts = new PdfCosDictionary();
-                fonts[font.ConnectDockingPane] =
-                    font.GenerateBuilder;
+                fonts[font.BaseFontNameWithoutSubsetTag] =
+                    font.FontDictionary;
 
                 defaultResources[PdfNames.Font] = fonts;
             }
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Annotations
                 // Numbers are written with invariant culture and up to six decimals, so the
                 // operators stay valid in every locale. For example, 12.5 is written as "12.5",
                 // never "12,5".
-                fontPart = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.ConnectDockingPane,
+                fontPart = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", font.BaseFontNameWithoutSubsetTag,
                     font.Size);
             }
             string colorPart = "";
@@ -516,7 +516,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // When the rectangle reports this state, no appearance is generated and the existing
             // one is kept.
-            if (InsertProcess.CloseBitmap)
+            if (InsertProcess.IsEmpty)
             {
                 return;
             }
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Annotations
                 extGState["/Opacity"] = gstate;
                 resources[PdfNames.ExtGState] = extGState;
 
-                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Opacity gs\r\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "/Opacity gs\r\n");
 
             }
 
@@ -581,9 +581,9 @@ namespace Mivoza.Pdf.Annotations
             // when there is no border colour or the width is 0, and they shrink the rectangle
             // given to SortGroup.
             var offsets = DrawBorder(appearance, false);
-            ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, offsets[0], offsets[1],
+            ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, offsets[0], offsets[1],
                 width - offsets[0] - offsets[2], height - offsets[1] - offsets[3], 0d);
-            ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
             PdfColor interiorColor = InteriorColor;
             if (interiorColor != null)
             {
@@ -603,8 +603,8 @@ namespace Mivoza.Pdf.Annotations
             }
             PdfCosDictionary fonts = new PdfCosDictionary();
             defaultResources[PdfNames.Font] = fonts;
-            fonts[Font.ConnectDockingPane] =
-                Font.GenerateBuilder;
+            fonts[Font.BaseFontNameWithoutSubsetTag] =
+                Font.FontDictionary;
             // The DA string is rewritten from the current font and text colour, so it always
             // matches what is drawn.
             string appearanceState = BuildDefaultAppearance(Font, TextColor);
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Annotations
                         }
                     }
                     // Test if font contains characters from string.
-                    if (isUnicode || !standardFont.ReduceForm.CanEncode(displayText))
+                    if (isUnicode || !standardFont.Encoding.CanEncode(displayText))
                     {
                         usedFont = standardFont.NavigateAssembly();
                     }
@@ -643,7 +643,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The font is given the text before it is written, so the glyphs used are known when
             // the font resource is output.
-            usedFont.AttachProject(displayText);
+            usedFont.AddToSubset(displayText);
 
             PdfCosDictionary fonts2 = resources[PdfNames.Font] as PdfCosDictionary;
             if (fonts2 == null)
@@ -653,15 +653,15 @@ namespace Mivoza.Pdf.Annotations
             }
             // The font used for drawing must be registered in the appearance resources under the
             // same name that the DA string in the stream refers to.
-            fonts2[usedFont.ConnectDockingPane] = usedFont.GenerateBuilder;
+            fonts2[usedFont.BaseFontNameWithoutSubsetTag] = usedFont.FontDictionary;
 
 
             // The text is wrapped in a /Tx marked-content section inside a single BT/ET block. The
             // font and colour operators are set once, before the lines.
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\nBT\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "/Tx BMC\nBT\n");
             string appearanceState2 = BuildDefaultAppearance(usedFont, TextColor);
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, appearanceState2);
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, appearanceState2);
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "\n");
 
             List<string> lines = null;
             double offs = 0.0;
@@ -689,13 +689,13 @@ namespace Mivoza.Pdf.Annotations
                 // The left inset is twice the border width, but never less than 2 points, so text
                 // does not touch the edge when there is no border.
                 rotationOffset = Math.Max(offsets[0] * 2, 2.0d);
-                PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream,
+                PdfTokenWriter.WriteNumbers(appearance.Graphics.CosContentStream.InternalStream,
                     new[] { rotationOffset - offsetFree, xPosition });
-                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
+                PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "Td\n");
                 // Trailing line breaks are removed so they are not encoded as glyphs.
-                byte[] content = usedFont.GeneratePartition(lines[j2].TrimEnd(new[] { '\r', '\n' }), false);
-                appearance.Graphics.CloseBitmap.InternalStream.Write(content, 0, content.Length);
-                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
+                byte[] content = usedFont.EncodeStringOperand(lines[j2].TrimEnd(new[] { '\r', '\n' }), false);
+                appearance.Graphics.CosContentStream.InternalStream.Write(content, 0, content.Length);
+                PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, " Tj\n");
                 offsetFree = rotationOffset;
                 // After the first line, each line moves down by 1.2 times the font size. For
                 // example, a 12 pt font gives a 14.4 pt line step.
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Annotations
                 j2++;
             }
 
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\nEMC\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "ET\nEMC\n");
 
             // The stream is finished only after ET/EMC is written. Anything written after this
             // point would not be part of the appearance.
@@ -725,20 +725,20 @@ namespace Mivoza.Pdf.Annotations
 
                 // The path is inset by half the border width, so the whole stroke stays inside the
                 // box. For example, with width 2 the corners are at (1,1) and (w-1,h-1).
-                ContentOperatorWriter.MoveTo(target.Graphics.CloseBitmap.InternalStream, borderWidth / 2, borderWidth / 2);
-                ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width - (borderWidth / 2), borderWidth / 2);
-                ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
-                ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, borderWidth / 2, height - (borderWidth / 2));
+                ContentOperatorWriter.MoveTo(target.Graphics.CosContentStream.InternalStream, borderWidth / 2, borderWidth / 2);
+                ContentOperatorWriter.LineTo(target.Graphics.CosContentStream.InternalStream, width - (borderWidth / 2), borderWidth / 2);
+                ContentOperatorWriter.LineTo(target.Graphics.CosContentStream.InternalStream, width - (borderWidth / 2), height - (borderWidth / 2));
+                ContentOperatorWriter.LineTo(target.Graphics.CosContentStream.InternalStream, borderWidth / 2, height - (borderWidth / 2));
 
-                ContentOperatorWriter.ClosePath(target.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.ClosePath(target.Graphics.CosContentStream.InternalStream);
 
-                ContentOperatorWriter.SetStrokeColorSpace(target.Graphics.CloseBitmap.InternalStream, borderColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetStrokeColorSpace(target.Graphics.CosContentStream.InternalStream, borderColor.ColorSpace.BuildNetwork);
 
                 int controlLength = borderColor.SortQueue(doubleBuffer, 0);
-                ContentOperatorWriter.SetStrokeColor(target.Graphics.CloseBitmap.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, controlLength);
+                ContentOperatorWriter.SetStrokeColor(target.Graphics.CosContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, controlLength);
 
-                ContentOperatorWriter.SetLineWidth(target.Graphics.CloseBitmap.InternalStream, borderWidth);
-                ContentOperatorWriter.Stroke(target.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetLineWidth(target.Graphics.CosContentStream.InternalStream, borderWidth);
+                ContentOperatorWriter.Stroke(target.Graphics.CosContentStream.InternalStream);
 
                 left = top = right = bottom = borderWidth;
 
@@ -754,19 +754,19 @@ namespace Mivoza.Pdf.Annotations
 
             // The fill covers the full box. It is drawn after the border, so it paints over the
             // inner half of the stroke.
-            ContentOperatorWriter.MoveTo(target.Graphics.CloseBitmap.InternalStream, 0, 0);
-            ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width, 0);
-            ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, width, height);
-            ContentOperatorWriter.LineTo(target.Graphics.CloseBitmap.InternalStream, 0, height);
+            ContentOperatorWriter.MoveTo(target.Graphics.CosContentStream.InternalStream, 0, 0);
+            ContentOperatorWriter.LineTo(target.Graphics.CosContentStream.InternalStream, width, 0);
+            ContentOperatorWriter.LineTo(target.Graphics.CosContentStream.InternalStream, width, height);
+            ContentOperatorWriter.LineTo(target.Graphics.CosContentStream.InternalStream, 0, height);
 
-            ContentOperatorWriter.ClosePath(target.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.ClosePath(target.Graphics.CosContentStream.InternalStream);
 
-            ContentOperatorWriter.SetFillColorSpace(target.Graphics.CloseBitmap.InternalStream, color.ColorSpace.BuildNetwork);
+            ContentOperatorWriter.SetFillColorSpace(target.Graphics.CosContentStream.InternalStream, color.ColorSpace.BuildNetwork);
 
             int controlLength = color.SortQueue(doubleBuffer, 0);
-            ContentOperatorWriter.SetFillColor(target.Graphics.CloseBitmap.InternalStream, color.ColorSpace, doubleBuffer, 0, controlLength);
+            ContentOperatorWriter.SetFillColor(target.Graphics.CosContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, controlLength);
 
-            ContentOperatorWriter.Fill(target.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Fill(target.Graphics.CosContentStream.InternalStream);
         }
     }
 }

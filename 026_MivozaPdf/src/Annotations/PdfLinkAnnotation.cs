@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 linkBorder = new PdfAnnotationBorder(border);
                 // The border keeps a reference back to this annotation.
-                linkBorder.AddDialog = this;
+                linkBorder.Annotation = this;
             }
 
             annotationType = PdfAnnotationType.Link;
@@ -212,8 +212,8 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // A new border replaces /BS and rebuilds the appearance at once; removing it
                     // deletes /BS and rebuilds the appearance too.
-                    GenerateEditor[PdfNames.BS] = linkBorder.CloseBitmap;
-                    linkBorder.AddDialog = this;
+                    GenerateEditor[PdfNames.BS] = linkBorder.CosDictionary;
+                    linkBorder.Annotation = this;
                     EnableDialog();
                 }
                 else

@@ -207,9 +207,9 @@ namespace Mivoza.Pdf.Annotations
 				border = value;
 				if (border != null)
 				{
-					GenerateEditor[PdfNames.BS] = border.CloseBitmap;
+					GenerateEditor[PdfNames.BS] = border.CosDictionary;
 					// The border points back at this annotation.
-					border.AddDialog = this;
+					border.Annotation = this;
 					EnableDialog();
 				}
 				else

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Annotations
             this.activationDictionary = activationDictionary;
         }
 
-        internal PdfCosDictionary ListMemory
+        internal PdfCosDictionary CosDictionary
         {
             get
             {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Annotations
                 configuration = value;
                 // Null removes the Configuration entry. Otherwise the entry holds the
                 // configuration's own dictionary, so later edits to it show up here.
-                activationDictionary[PdfNames.Configuration] = (configuration != null) ? configuration.ListMemory : null;
+                activationDictionary[PdfNames.Configuration] = (configuration != null) ? configuration.CosDictionary : null;
             }
         }
     }

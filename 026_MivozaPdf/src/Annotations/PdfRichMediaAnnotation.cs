@@ -22,9 +22,9 @@ namespace Mivoza.Pdf.Annotations
             GenerateEditor[PdfNames.Subtype] = PdfNames.RichMedia;
             annotationType = PdfAnnotationType.RichMedia;
             content = new PdfRichMediaContent();
-            GenerateEditor[PdfNames.RichMediaContent] = content.CloseBitmap;
+            GenerateEditor[PdfNames.RichMediaContent] = content.CosDictionary;
             settings = new PdfRichMediaSettings();
-            GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+            GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Annotations
             else
             {
                 settings = new PdfRichMediaSettings();
-                GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+                GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
             }
 
             var richMediaContent = GenerateEditor[PdfNames.RichMediaContent] as PdfCosDictionary;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 settings = value;
-                GenerateEditor[PdfNames.RichMediaSettings] = settings == null ? null : settings.CloseBitmap;
+                GenerateEditor[PdfNames.RichMediaSettings] = settings == null ? null : settings.CosDictionary;
             }
         }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 content = value;
-                GenerateEditor[PdfNames.RichMediaContent] = content == null ? null : content.CloseBitmap;
+                GenerateEditor[PdfNames.RichMediaContent] = content == null ? null : content.CosDictionary;
             }
         }
 
@@ -103,9 +103,9 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (content.Assets != null && content.Assets.Count > 0)
                     {
-                        if (content.Assets[0].JoinResource.EmbeddedFiles != null)
+                        if (content.Assets[0].FileSpecification.EmbeddedFiles != null)
                         {
-                            result = content.Assets[0].JoinResource.EmbeddedFiles.EmbeddedFile.Data;
+                            result = content.Assets[0].FileSpecification.EmbeddedFiles.EmbeddedFile.Data;
                         }
                     }
                 }
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
                 if (content == null)
                 {
                     content = new PdfRichMediaContent();
-                    GenerateEditor[PdfNames.RichMediaContent] = content.CloseBitmap;
+                    GenerateEditor[PdfNames.RichMediaContent] = content.CosDictionary;
                 }
 
                 PdfRichMediaAsset dataAsset = new PdfRichMediaAsset("FlashData", value);
@@ -159,11 +159,11 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (content.Assets.Count > 0)
                     {
-                        if (content.Assets[0].JoinResource != null)
+                        if (content.Assets[0].FileSpecification != null)
                         {
-                            if (content.Assets[0].JoinResource.EmbeddedFiles != null)
+                            if (content.Assets[0].FileSpecification.EmbeddedFiles != null)
                             {
-                                result = content.Assets[0].JoinResource.FileName;
+                                result = content.Assets[0].FileSpecification.FileName;
                             }
                         }
                     }
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Annotations
 
                 // Only the file name part is stored, so "dir/movie.swf" is saved as "movie.swf".
                 // This needs content to be present and to already hold a first asset.
-                content.Assets[0].JoinResource.FileName = Path.GetFileName(value);
+                content.Assets[0].FileSpecification.FileName = Path.GetFileName(value);
                 content.Assets[0].AssetName = Path.GetFileName(value);
             }
         }
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
                 }
                 settings.MediaActivation.ActivationCondition = value;
             }
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CloseBitmap;
+                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
                 }
                 settings.MediaDeactivation.DeactivationCondition = value;
             }

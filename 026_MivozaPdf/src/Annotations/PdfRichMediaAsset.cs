@@ -21,16 +21,16 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Holds the asset's name and its data and MIME fields, which every property reads through.
         /// </summary>
-        private MediaFileSpecification domainList;
+        private MediaFileSpecification fileSpecification;
 
         /// <summary>Initializes a new instance of the <see cref="PdfRichMediaAsset"/> class.</summary>
         public PdfRichMediaAsset()
         {
-            domainList = new MediaFileSpecification();
+            fileSpecification = new MediaFileSpecification();
             // The nested objects are created here so that AssetData and MimeType can be set on a
             // new asset without null checks.
-            domainList.EmbeddedFiles = new EmbeddedFileDictionary();
-            domainList.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
+            fileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
+            fileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
         }
 
         /// <summary>Initializes a new instance of the <see cref="PdfRichMediaAsset"/> class.</summary>
@@ -51,17 +51,17 @@ namespace Mivoza.Pdf.Annotations
         {
             // The loaded dictionary is wrapped as is, and the name comes from the key in the name
             // tree.
-            this.domainList = new MediaFileSpecification(dictionary);
+            this.fileSpecification = new MediaFileSpecification(dictionary);
             // The name goes through the setter, so a null or empty resource name throws here.
             this.AssetName = resourceName;
         }
 
         /// <summary>Gets the join resource.</summary>
         /// <value>The join resource.</value>
-        internal MediaFileSpecification JoinResource
+        internal MediaFileSpecification FileSpecification
         {
-            get { return this.domainList; }
-            set { this.domainList = value; }
+            get { return this.fileSpecification; }
+            set { this.fileSpecification = value; }
         }
 
         /// <summary>Gets or sets the name of the asset name.</summary>
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.domainList.FileName;
+                return this.fileSpecification.FileName;
             }
             set
             {
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Annotations
                 if (string.IsNullOrEmpty(value))
                     throw new ArgumentNullException(nameof(AssetName), "AssetName cannot be empty.");
 
-                this.domainList.FileName = value;
+                this.fileSpecification.FileName = value;
             }
         }
 
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.domainList.EmbeddedFiles.EmbeddedFile.Data;
+                return this.fileSpecification.EmbeddedFiles.EmbeddedFile.Data;
             }
             set
             {
@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.Annotations
                 if (value == null)
                     throw new ArgumentNullException();
 
-                this.domainList.EmbeddedFiles.EmbeddedFile.Data = value;
+                this.fileSpecification.EmbeddedFiles.EmbeddedFile.Data = value;
             }
         }
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return this.domainList.EmbeddedFiles.EmbeddedFile.Subtype;
+                return this.fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype;
             }
             set
             {
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Annotations
                 if (string.IsNullOrEmpty(value))
                     throw new ArgumentNullException(nameof(MimeType), "MimeType cannot be null or empty.");
 
-                this.domainList.EmbeddedFiles.EmbeddedFile.Subtype = value;
+                this.fileSpecification.EmbeddedFiles.EmbeddedFile.Subtype = value;
             }
         }
     }

@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>Gets the cos rich media assets.</summary>
         /// <value>The cos rich media assets.</value>
-        internal PdfCosDictionary JoinResource
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.cosRichMediaAssets; }
         }
@@ -84,12 +84,12 @@ namespace Mivoza.Pdf.Annotations
             PdfCosArray cosNames = cosRichMediaAssets[PdfNames.Names] as PdfCosArray;
 
             // An asset whose dictionary is already in the array is silently not added.
-            if (cosNames.IndexOf(newItem.JoinResource.CosDictionary) == -1)
+            if (cosNames.IndexOf(newItem.FileSpecification.CosDictionary) == -1)
             {
                 // List index i maps to array slots 2i and 2i+1. For example, index 1 goes to slots
                 // 2 and 3.
                 cosNames.Insert(2 * index, new PdfCosString(newItem.AssetName));
-                cosNames.Insert((2 * index) + 1, newItem.JoinResource.CosDictionary);
+                cosNames.Insert((2 * index) + 1, newItem.FileSpecification.CosDictionary);
                 base.InsertItem(index, newItem);
             }
         }
@@ -103,10 +103,10 @@ namespace Mivoza.Pdf.Annotations
 
             // Replacing with an asset that is already present does nothing, and the list stays
             // unchanged.
-            if (cosNames.IndexOf(newItem.JoinResource.CosDictionary) == -1)
+            if (cosNames.IndexOf(newItem.FileSpecification.CosDictionary) == -1)
             {
                 cosNames[2 * index] = new PdfCosString(newItem.AssetName);
-                cosNames[(2 * index) + 1] = newItem.JoinResource.CosDictionary;
+                cosNames[(2 * index) + 1] = newItem.FileSpecification.CosDictionary;
                 base.SetItem(index, newItem);
             }
         }

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>Gets or sets the list memory.</summary>
         /// <value>The list memory.</value>
-        internal PdfCosDictionary ListMemory
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.cosConfiguration; }
             // Replacing the dictionary does not rebuild Instances, which still points to the

@@ -20,11 +20,11 @@ namespace Mivoza.Pdf.Annotations
         internal PdfRichMediaConfigurationCollection(PdfRichMediaContent owner, PdfRichMediaAssetCollection assets)
         {
             this.owner = owner;
-            PdfCosArray ogList = owner.CloseBitmap[PdfNames.Configurations] as PdfCosArray;
+            PdfCosArray ogList = owner.CosDictionary[PdfNames.Configurations] as PdfCosArray;
             if (ogList == null)
             {
                 ogList = new PdfCosArray();
-                owner.CloseBitmap[PdfNames.Configurations] = ogList;
+                owner.CosDictionary[PdfNames.Configurations] = ogList;
             }
             Int32 index = 0;
             for (Int32 i = 0; i < ogList.Length; i++)
@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.Annotations
             // the array order stay in step.
             if (IndexOf(newItem) == -1)
             {
-                PdfCosArray ogList = owner.CloseBitmap[PdfNames.Configurations] as PdfCosArray;
+                PdfCosArray ogList = owner.CosDictionary[PdfNames.Configurations] as PdfCosArray;
                 if (ogList == null)
                 {
                     ogList = new PdfCosArray();
-                    owner.CloseBitmap[PdfNames.Configurations] = ogList;
+                    owner.CosDictionary[PdfNames.Configurations] = ogList;
                 }
                 base.InsertItem(index, newItem);
-                ogList.Insert(index, newItem.ListMemory);
+                ogList.Insert(index, newItem.CosDictionary);
             }
         }
 
@@ -66,15 +66,15 @@ namespace Mivoza.Pdf.Annotations
         protected override void SetItem(Int32 index, PdfRichMediaConfiguration newItem)
         {
             base.SetItem(index, newItem);
-            PdfCosArray ogList = owner.CloseBitmap[PdfNames.Configurations] as PdfCosArray;
+            PdfCosArray ogList = owner.CosDictionary[PdfNames.Configurations] as PdfCosArray;
             if (ogList == null)
             {
                 ogList = new PdfCosArray();
-                owner.CloseBitmap[PdfNames.Configurations] = ogList;
+                owner.CosDictionary[PdfNames.Configurations] = ogList;
             }
             // This assumes the array index lines up with the list index. That holds while the
             // loaded array had no skipped entries.
-            ogList[index] = newItem.ListMemory;
+            ogList[index] = newItem.CosDictionary;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Annotations
         protected override void RemoveItem(Int32 index)
         {
             base.RemoveItem(index);
-            PdfCosArray ogList = owner.CloseBitmap[PdfNames.Configurations] as PdfCosArray;
+            PdfCosArray ogList = owner.CosDictionary[PdfNames.Configurations] as PdfCosArray;
             if (ogList != null)
             {
                 // The same index is removed from the array, which relies on the two staying
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // Clearing removes the Configurations key altogether. A later insert creates a fresh
             // array.
-            owner.CloseBitmap[PdfNames.Configurations] = null;
+            owner.CosDictionary[PdfNames.Configurations] = null;
             base.ClearItems();
         }
     }

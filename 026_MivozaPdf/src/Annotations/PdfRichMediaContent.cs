@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>Gets or sets the list memory.</summary>
         /// <value>The list memory.</value>
-        internal PdfCosDictionary CloseBitmap
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.cosRichMediaContent; }
             set { this.cosRichMediaContent = value; }
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Annotations
                 // Setting null removes the Assets entry.
                 if (assets != null)
                 {
-                    this.cosRichMediaContent[PdfNames.Assets] = this.assets.JoinResource;
+                    this.cosRichMediaContent[PdfNames.Assets] = this.assets.CosDictionary;
                     return;
                 }
                 this.cosRichMediaContent[PdfNames.Assets] = null;

@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>Gets the join resource.</summary>
         /// <value>The join resource.</value>
-        internal PdfCosDictionary JoinResource
+        internal PdfCosDictionary CosDictionary
         {
             get { return cosDeactivation; }
         }

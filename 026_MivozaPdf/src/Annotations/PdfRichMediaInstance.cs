@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Annotations
             // last one wins.
             for (int i = 0; i < assets.Count; i++)
             {
-                if (assets[i].JoinResource.CosDictionary == cosAsset)
+                if (assets[i].FileSpecification.CosDictionary == cosAsset)
                 {
                     this.richMediaAsset = assets[i];
                 }
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>Gets or sets the list memory.</summary>
         /// <value>The list memory.</value>
-        internal PdfCosDictionary CloseBitmap
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.cosInstance; }
             set { this.cosInstance = value; }
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations
                 // Setting null removes the Params entry from the dictionary.
                 if (richMediaParameters != null)
                 {
-                    cosInstance[PdfNames.Params] = this.richMediaParameters.JoinResource;
+                    cosInstance[PdfNames.Params] = this.richMediaParameters.CosDictionary;
                     return;
                 }
                 cosInstance[PdfNames.Params] = null;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Annotations
                 // collection.
                 if (this.richMediaAsset != null)
                 {
-                    this.cosInstance[PdfNames.Asset] = this.richMediaAsset.JoinResource.CosDictionary;
+                    this.cosInstance[PdfNames.Asset] = this.richMediaAsset.FileSpecification.CosDictionary;
                     return;
                 }
                 this.cosInstance[PdfNames.Asset] = null;

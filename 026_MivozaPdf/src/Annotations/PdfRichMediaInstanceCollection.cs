@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.Annotations
 
             // When no Instances array exists, an empty one is created and stored, so the
             // collection always has backing storage.
-            PdfCosArray instances = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+            PdfCosArray instances = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
 
             if (instances == null)
             {
                 instances = new PdfCosArray();
-                configuration.ListMemory[PdfNames.Instances] = instances;
+                configuration.CosDictionary[PdfNames.Instances] = instances;
             }
             else
             {
@@ -67,19 +67,19 @@ namespace Mivoza.Pdf.Annotations
             // array free of duplicates.
             if (IndexOf(newItem) == -1)
             {
-                PdfCosArray instances = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+                PdfCosArray instances = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
                 if (instances == null)
                 {
                     instances = new PdfCosArray();
-                    configuration.ListMemory[PdfNames.Instances] = instances;
+                    configuration.CosDictionary[PdfNames.Instances] = instances;
                 }
 
                 base.InsertItem(index, newItem);
 
                 // The dictionary is placed before the array entry of the next list item, so the
                 // array order follows the list order.
-                int position = index + 1 < Count ? instances.IndexOf(Items[index + 1].CloseBitmap) : -1;
-                instances.Insert(position >= 0 ? position : instances.Length, newItem.CloseBitmap);
+                int position = index + 1 < Count ? instances.IndexOf(Items[index + 1].CosDictionary) : -1;
+                instances.Insert(position >= 0 ? position : instances.Length, newItem.CosDictionary);
             }
         }
 
@@ -92,23 +92,23 @@ namespace Mivoza.Pdf.Annotations
 
             base.SetItem(index, newItem);
 
-            PdfCosArray uriActionsArray = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+            PdfCosArray uriActionsArray = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
 
             if (uriActionsArray == null)
             {
                 uriActionsArray = new PdfCosArray();
-                configuration.ListMemory[PdfNames.Instances] = uriActionsArray;
+                configuration.CosDictionary[PdfNames.Instances] = uriActionsArray;
             }
 
             // Writes at the array position of the replaced item.
-            int position = uriActionsArray.IndexOf(item.CloseBitmap);
+            int position = uriActionsArray.IndexOf(item.CosDictionary);
             if (position >= 0)
             {
-                uriActionsArray[position] = newItem.CloseBitmap;
+                uriActionsArray[position] = newItem.CosDictionary;
             }
             else
             {
-                uriActionsArray.Add(newItem.CloseBitmap);
+                uriActionsArray.Add(newItem.CosDictionary);
             }
         }
 
@@ -120,17 +120,17 @@ namespace Mivoza.Pdf.Annotations
 
             base.RemoveItem(index);
 
-            PdfCosArray uriActionsArray = configuration.ListMemory[PdfNames.Instances] as PdfCosArray;
+            PdfCosArray uriActionsArray = configuration.CosDictionary[PdfNames.Instances] as PdfCosArray;
 
             // Removes the array entry of the removed item; if the array is missing, this throws.
-            uriActionsArray.Remove(item.CloseBitmap);
+            uriActionsArray.Remove(item.CosDictionary);
         }
 
         /// <summary>Clears the items.</summary>
         protected override void ClearItems()
         {
             // Drops the whole Instances entry; the next insert recreates it.
-            configuration.ListMemory[PdfNames.Instances] = null;
+            configuration.CosDictionary[PdfNames.Instances] = null;
 
             base.ClearItems();
         }

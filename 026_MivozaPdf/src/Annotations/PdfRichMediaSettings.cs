@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>Gets or sets the list memory.</summary>
         /// <value>The list memory.</value>
-        internal PdfCosDictionary CloseBitmap
+        internal PdfCosDictionary CosDictionary
         {
             get { return this.cosRichMediaSettings; }
             set { this.cosRichMediaSettings = value; }
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 this.richMediaActivation = value;
                 // Null removes the entry, because the null-conditional passes null through.
-                this.cosRichMediaSettings[PdfNames.Activation] = this.richMediaActivation?.ListMemory;
+                this.cosRichMediaSettings[PdfNames.Activation] = this.richMediaActivation?.CosDictionary;
             }
         }
 
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 this.richMediaDeactivation = value;
                 // Deactivation is exposed through JoinResource, while activation uses ListMemory.
-                this.cosRichMediaSettings[PdfNames.Deactivation] = this.richMediaDeactivation?.JoinResource;
+                this.cosRichMediaSettings[PdfNames.Deactivation] = this.richMediaDeactivation?.CosDictionary;
             }
         }
     }

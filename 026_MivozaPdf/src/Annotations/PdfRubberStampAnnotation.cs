@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
 			var font = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10);
 			// The text form is exactly as wide as the string and one font size tall. It is scaled
 			// into the frame later.
-			var form_xobject = new PdfFormXObject(font.QuoteBitmap(stamp_name), font.Size);
+			var form_xobject = new PdfFormXObject(font.GetTextWidth(stamp_name), font.Size);
 			var options = new PdfStringAppearanceOptions();
 			options.Font = font;
 			options.Brush = new PdfBrush(this.Color);

@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Annotations
                             if( page != null )
                             {
                                 PdfStandardRectangle rect = PageSpaceHelper.VisualToPageRectangle( visual, page );
-                                GenerateEditor[PdfNames.Rect] = rect.JoinResource;
+                                GenerateEditor[PdfNames.Rect] = rect.CosArray;
                             }
                         }
                     }

@@ -103,9 +103,9 @@ namespace Mivoza.Pdf.Annotations
 
                 if( border != null )
                 {
-                    GenerateEditor[PdfNames.BS] = border.CloseBitmap;
+                    GenerateEditor[PdfNames.BS] = border.CosDictionary;
                     // The border keeps a back reference to this annotation.
-                    border.AddDialog = this;
+                    border.Annotation = this;
                     EnableDialog();
                 }
                 else

@@ -386,7 +386,7 @@ namespace Mivoza.Pdf.Annotations
 							if (page != null)
 							{
 								PdfStandardRectangle srect = PageSpaceHelper.VisualToPageRectangle(vrect, page);
-								GenerateEditor[PdfNames.Rect] = srect.JoinResource;
+								GenerateEditor[PdfNames.Rect] = srect.CosArray;
 							}
 						}
 					}

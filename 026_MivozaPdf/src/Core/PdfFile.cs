@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Core
                 PdfPoint bottomRight = PageSpaceHelper.VisualToPage(
                     new PdfPoint(clipRectangle.Left + clipRectangle.Width, clipRectangle.Top + clipRectangle.Height), left, bottom, right, top, rotation);
                 PdfStandardRectangle clipBox = new PdfStandardRectangle(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
-                page[PdfNames.CropBox] = clipBox.JoinResource;
+                page[PdfNames.CropBox] = clipBox.CosArray;
             }
 
             if (includeAnnotations | includeFormFields)

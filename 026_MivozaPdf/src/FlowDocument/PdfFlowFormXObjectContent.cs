@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
             // This assumes the graphics object is a PdfPageGraphics. With any other graphics the
             // cast yields null and the following member access throws.
-            OnBeforeContentDraw((graph as PdfPageGraphics).ListMemory as PdfPage, measurementRectangles);
+            OnBeforeContentDraw((graph as PdfPageGraphics).GraphicsContainer as PdfPage, measurementRectangles);
 
             // The background fills the inner bounds and is marked as an artifact, so it stays
             // outside the logical structure.
@@ -433,8 +433,8 @@ namespace Mivoza.Pdf.FlowDocument
 
                 if (co != null)
                 {
-                    (graph.ListMemory as PdfPage).Document.StructureTree.MapObjectReference(m_formXObject, this.structureElement);
-                    co.Page = graph.ListMemory as PdfPage;
+                    (graph.GraphicsContainer as PdfPage).Document.StructureTree.MapObjectReference(m_formXObject, this.structureElement);
+                    co.Page = graph.GraphicsContainer as PdfPage;
                 }
             }
 
@@ -448,7 +448,7 @@ namespace Mivoza.Pdf.FlowDocument
                     graph.EndStructureElement();
             }
 
-            OnAfterContentDraw((graph as PdfPageGraphics).ListMemory as PdfPage, measurementRectangles);
+            OnAfterContentDraw((graph as PdfPageGraphics).GraphicsContainer as PdfPage, measurementRectangles);
         }
 
         /// <summary>

@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.FlowDocument
 		internal override void RemoveContext(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] renderVisuals)
 		{
 			// Assumes page graphics; with other graphics the casts give null.
-			OnBeforeContentDraw((graphics as PdfPageGraphics).ListMemory as PdfPage, renderVisuals);
+			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, renderVisuals);
 			if (Background != null)
 			{
 				// The background is drawn as an artifact, so screen readers skip it.
@@ -370,8 +370,8 @@ namespace Mivoza.Pdf.FlowDocument
 				PdfObjectReference objectReference = structureElement.Children as PdfObjectReference;
 				if (objectReference != null)
 				{
-					(graphics.ListMemory as PdfPage).Document.StructureTree.MapObjectReference(Image, structureElement);
-					objectReference.Page = graphics.ListMemory as PdfPage;
+					(graphics.GraphicsContainer as PdfPage).Document.StructureTree.MapObjectReference(Image, structureElement);
+					objectReference.Page = graphics.GraphicsContainer as PdfPage;
 				}
 			}
 			PdfSize img_size = graphics.DrawImage(Image, renderVisuals[0].Left, renderVisuals[0].Top, renderVisuals[0].Width, renderVisuals[0].Height);
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.FlowDocument
 					graphics.EndStructureElement();
 				}
 			}
-			OnAfterContentDraw((graphics as PdfPageGraphics).ListMemory as PdfPage, renderVisuals);
+			OnAfterContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, renderVisuals);
 		}
 
 		/// <summary>

@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.FlowDocument
         {
         }
 
-        internal PdfFlowTableContent ViewDisk
+        internal PdfFlowTableContent ParentTable
         {
             get { return this.parentTable; }
         }
@@ -210,12 +210,12 @@ namespace Mivoza.Pdf.FlowDocument
             internal set { this.columns = value; }
         }
 
-        internal double[] HideOptions
+        internal double[] ColumnWidths
         {
             get { return this.columnWidths; }
         }
 
-        internal PdfFlowTableContent ExtractSolution
+        internal PdfFlowTableContent HeaderTable
         {
             get { return this.headerTable; }
         }
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// </summary>
         internal override void RemoveContext(PdfGraphics graphics, double left, double top, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds)
         {
-            PdfPage page = (graphics as PdfPageGraphics).ListMemory as PdfPage;
+            PdfPage page = (graphics as PdfPageGraphics).GraphicsContainer as PdfPage;
 
             OnBeforeContentDraw(page, bounds);
 
@@ -808,7 +808,7 @@ namespace Mivoza.Pdf.FlowDocument
                 startY += height;
             }
 
-            OnAfterContentDraw(((graphics as PdfPageGraphics).ListMemory as PdfPage), bounds);
+            OnAfterContentDraw(((graphics as PdfPageGraphics).GraphicsContainer as PdfPage), bounds);
         }
 
         /// <summary>

@@ -359,14 +359,14 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (visualElement != null)
 				{
-					PdfPage page = graphics.ListMemory as PdfPage;
+					PdfPage page = graphics.GraphicsContainer as PdfPage;
 					if (page != null)
 					{
 						// The bounding box is recorded only when the target is a PdfPage. It is
 						// stored as a BBox attribute in standard page coordinates.
 						Graphics.PdfStandardRectangle visualElementBBox = page.ConvertVisualRectangleToStandardRectangle(new Graphics.PdfVisualRectangle(imageX, imageY, m_cachedFormXObjectSize.Width, m_cachedFormXObjectSize.Height));
 						LogicalStructure.PdfStructureElementAttribute bboxAttribute = new LogicalStructure.PdfStructureElementAttribute();
-						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.JoinResource;
+						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.CosArray;
 						if (visualElement.Attributes == null)
 						{
 							visualElement.Attributes = new LogicalStructure.PdfStructureElementAttributeCollection();

@@ -345,14 +345,14 @@ namespace Mivoza.Pdf.FlowDocument
 
 				if (visualElement != null)
 				{
-					PdfPage page = graphics.ListMemory as PdfPage;
+					PdfPage page = graphics.GraphicsContainer as PdfPage;
 					if (page != null)
 					{
 						// The bounding box is expressed in standard page coordinates and added as
 						// a BBox attribute, alongside any attributes already present.
 						Graphics.PdfStandardRectangle visualElementBBox = page.ConvertVisualRectangleToStandardRectangle(new Graphics.PdfVisualRectangle(imageX, imageY, m_cachedImageSize.Width, m_cachedImageSize.Height));
 						LogicalStructure.PdfStructureElementAttribute bboxAttribute = new LogicalStructure.PdfStructureElementAttribute();
-						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.JoinResource;
+						bboxAttribute.CosDictionary[Core.PdfNames.BBox] = visualElementBBox.CosArray;
 						if (visualElement.Attributes == null)
 						{
 							visualElement.Attributes = new LogicalStructure.PdfStructureElementAttributeCollection();

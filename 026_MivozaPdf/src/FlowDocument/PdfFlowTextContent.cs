@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.FlowDocument
 
         internal override void RemoveContext(PdfGraphics g, double x, double y, double width, double height, PdfVisualRectangle[] bounds)
         {
-            OnBeforeContentDraw((g as PdfPageGraphics).ListMemory as PdfPage, bounds);
+            OnBeforeContentDraw((g as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
             PdfFormattedContent content = null;
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.FlowDocument
                 g.DrawFormattedContent(content, bounds[0].Left, bounds[0].Top);
             }
 
-            OnAfterContentDraw((g as PdfPageGraphics).ListMemory as PdfPage, bounds);
+            OnAfterContentDraw((g as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
         }
 
         internal override void AttachMethod(PdfStructureElement container)

@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Forms
 
             // BuildNetwork must be set before RebuildPath, which builds Widgets from
             // ProcessSymbol; without it Widgets[0] below would not exist.
-            BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+            MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 
             RebuildPath();
                         
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Forms
             {
                 this.name = fieldName;
 
-                BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+                MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
             }
 
             RebuildPath();

@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.Forms
         internal override void EnableDialog()
         {
             // Nothing is generated when the widget rectangle reports CloseBitmap.
-            if (InsertProcess.CloseBitmap)
+            if (InsertProcess.IsEmpty)
             {
                 return;
             }
@@ -704,10 +704,10 @@ namespace Mivoza.Pdf.Forms
                 // The color is written as both the stroke and the fill color, from components
                 // written into doubleBuffer. num is the component count.
                 int num = pdfColor.SortQueue(doubleBuffer, 0);
-                ContentOperatorWriter.SetFillColorSpace(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace.BuildNetwork);
-                ContentOperatorWriter.SetFillColor(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
-                ContentOperatorWriter.SetStrokeColorSpace(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace.BuildNetwork);
-                ContentOperatorWriter.SetStrokeColor(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
+                ContentOperatorWriter.SetFillColorSpace(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetFillColor(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
+                ContentOperatorWriter.SetStrokeColorSpace(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetStrokeColor(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
                 PdfCheckStyle checkStyle = CheckStyle;
                 switch (checkStyle)
                 {
@@ -716,49 +716,49 @@ namespace Mivoza.Pdf.Forms
                             // These four transforms move the origin to the box's upper-left corner
                             // and scale the fixed path coordinates to the box. The y-axis is then
                             // flipped, because the path below is written with y growing downward.
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
                             // The divisors are the path's own extent. Changing the path means
                             // changing them too, or the mark will no longer fill the box.
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.Width / 11.83, 0.0, 0.0, pdfStandardRectangle.Height / 11.426, 0.0, 0.0);
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.Width / 11.83, 0.0, 0.0, pdfStandardRectangle.Height / 11.426, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.3007813, 1.4000387);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
                             string text = "12.867188 1.4000387 m 13.130859 1.85707 l 11.414063 3.0699606 9.8232422 4.6051168 8.3583984 6.4625387 c 6.8935547 8.3199606 5.8359375 10.139297 5.1855469 11.920547 c 4.7988281 12.175429 l 4.4648438 12.392226 4.1777344 12.609023 3.9375 12.82582 c 3.8964844 12.614882 3.7822266 12.275039 3.5947266 11.806289 c 3.3925781 11.305312 l 2.953125 10.221328 2.5825195 9.4640036 2.2807617 9.0333395 c 1.9790039 8.6026754 1.6523438 8.3697653 1.3007813 8.334609 c 1.7753906 7.9010153 2.1884766 7.6842184 2.5400391 7.6842184 c 3.0263672 7.6842184 3.5595703 8.3375387 4.1396484 9.6441793 c 4.4560547 10.347304 l 5.4931641 8.4898825 6.7456055 6.778945 8.2133789 5.2144918 c 9.6811523 3.6500387 11.232422 2.3785543 12.867188 1.4000387 c f ";
-                            PdfTokenWriter.WriteText(stateAppearance.Graphics.CloseBitmap.InternalStream, text);
+                            PdfTokenWriter.WriteText(stateAppearance.Graphics.CosContentStream.InternalStream, text);
                             break;
                         }
                     case PdfCheckStyle.Circle:
-                        ContentOperatorWriter.Ellipse(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
-                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.Ellipse(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
+                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CosContentStream.InternalStream);
                         break;
                     case PdfCheckStyle.Cross:
                         // The Cross draws two diagonals corner to corner with a line width of 1.
-                        ContentOperatorWriter.SetLineWidth(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0);
-                        ContentOperatorWriter.Line(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY);
-                        ContentOperatorWriter.Line(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.URY, pdfStandardRectangle.URX, pdfStandardRectangle.LLY);
-                        ContentOperatorWriter.Stroke(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.SetLineWidth(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0);
+                        ContentOperatorWriter.Line(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.URX, pdfStandardRectangle.URY);
+                        ContentOperatorWriter.Line(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.URY, pdfStandardRectangle.URX, pdfStandardRectangle.LLY);
+                        ContentOperatorWriter.Stroke(stateAppearance.Graphics.CosContentStream.InternalStream);
                         break;
                     case PdfCheckStyle.Diamond:
                         // The Diamond joins the midpoints of the box's four sides.
-                        ContentOperatorWriter.MoveTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
-                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.URY);
-                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.URX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
-                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.LLY);
-                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.MoveTo(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
+                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.URY);
+                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.URX, pdfStandardRectangle.LLY + pdfStandardRectangle.Height / 2.0);
+                        ContentOperatorWriter.LineTo(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX + pdfStandardRectangle.Width / 2.0, pdfStandardRectangle.LLY);
+                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CosContentStream.InternalStream);
                         break;
                     case PdfCheckStyle.Square:
-                        ContentOperatorWriter.Rectangle(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
-                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CloseBitmap.InternalStream);
+                        ContentOperatorWriter.Rectangle(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.LLX, pdfStandardRectangle.LLY, pdfStandardRectangle.Width, pdfStandardRectangle.Height, 0.0);
+                        ContentOperatorWriter.Fill(stateAppearance.Graphics.CosContentStream.InternalStream);
                         break;
                     case PdfCheckStyle.Star:
                         {
                             // Same transform scheme as Check, with the divisors and offset
                             // matching the star path.
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, pdfStandardRectangle.Width / 11.9, 0.0, 0.0, pdfStandardRectangle.Height / 11.324, 0.0, 0.0);
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
-                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CloseBitmap.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, pdfStandardRectangle.LLX, pdfStandardRectangle.URY);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, pdfStandardRectangle.Width / 11.9, 0.0, 0.0, pdfStandardRectangle.Height / 11.324, 0.0, 0.0);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0, 0.0, 0.0, 1.0, -1.7688802, 3.052578);
+                            ContentOperatorWriter.ConcatMatrix(stateAppearance.Graphics.CosContentStream.InternalStream, 1.0, 0.0, 0.0, -1.0, 0.0, 0.0);
                             string path2 = "7.71875 3.052578 m 9.1236982 7.3774481 l 13.66862 7.3774481 l 9.9954424 10.051928 l 11.400391 14.376797 l 7.71875 11.702318 l 4.0371094 14.376797 l 5.4420571 10.051928 l 1.7688802 7.3774481 l 6.3138022 7.3774481 l f";
-                            PdfTokenWriter.WriteText(stateAppearance.Graphics.CloseBitmap.InternalStream, path2);
+                            PdfTokenWriter.WriteText(stateAppearance.Graphics.CosContentStream.InternalStream, path2);
                             break;
                         }
                 }

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
       ProcessSymbol[PdfNames.BS] = border;
       // The merged dictionary is built only after every field and widget key above is in place, so
       // it sees all of them.
-      BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+      MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
      
 
       // Must follow the /Subtype Widget entry; RebuildPath then creates exactly one widget from
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Forms
       if (assignName)
       {
         this.name = name;
-        BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+        MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
       }
 
       // Widgets are created from /Kids or from the dictionary itself, then the field's values are
@@ -91,11 +91,11 @@ namespace Mivoza.Pdf.Forms
     {
       get 
       {
-        return (JoinEmulator & FieldFlags.Edit) == FieldFlags.Edit;
+        return (Flags & FieldFlags.Edit) == FieldFlags.Edit;
       }
       set
       {
-        int ff = JoinEmulator;
+        int ff = Flags;
         if(value)
         {
           ff = ff | FieldFlags.Edit;
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Forms
         {
           ff = ff & ~FieldFlags.Edit;
         }
-        JoinEmulator = ff;
+        Flags = ff;
         // Keeps the cached edit state in step with the flag just written.
         edit = Editable;
       }
@@ -116,11 +116,11 @@ namespace Mivoza.Pdf.Forms
       {
         // The stored flag is a negative one: a set DoNotSpellCheck bit means spell checking is
         // off.
-        return !((JoinEmulator & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
+        return !((Flags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
       }
       set
       {
-        int ff = JoinEmulator;
+        int ff = Flags;
         if (value)
         {
           ff = ff & ~FieldFlags.DoNotSpellCheck;
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Forms
         {
           ff = ff | FieldFlags.DoNotSpellCheck;
         }
-        JoinEmulator = ff;
+        Flags = ff;
       }
     }
 

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
     /// </summary>
     internal override void EnableDialog()
     {
-      if (InsertProcess.CloseBitmap) return;
+      if (InsertProcess.IsEmpty) return;
 
       // create normal appearance
       PdfStandardRectangle rec = InsertProcess;
@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.Forms
       double[] margins = OrderStore(appearance, false);
       // Clip region is the box minus the margins, left, bottom, right, top; e.g. width 100 with
       // margins 2 and 2 gives 96.
-      ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, margins[0], margins[1],
+      ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, margins[0], margins[1],
                               width - margins[0] - margins[2], height - margins[1] - margins[3], 0);
-      ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
+      ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
 
       // do not generate text if no selection
       if (Font != null && ShowMenu.SelectedIndex != -1)
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Forms
         dr[PdfNames.Font] = fonts;
 
         // write default appearance
-        fonts[Font.ConnectDockingPane] = Font.GenerateBuilder;
+        fonts[Font.BaseFontNameWithoutSubsetTag] = Font.FontDictionary;
         string da = RemovePlugin(Font, TextColor);
         GenerateEditor[PdfNames.DA] = new PdfCosString(da);
 
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
         procSet.Add(PdfNames.ImageI);
         ((PdfCosDictionary)appearance.ContentStreamContainer[PdfNames.Resources])[PdfNames.ProcSet] = procSet;
 
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\nBT\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "/Tx BMC\nBT\n");
 
         string aDa = RemovePlugin(aFont, TextColor);
         // Size 0 means auto-size. The /DA string is built at 10 points and the font is then put
@@ -110,12 +110,12 @@ namespace Mivoza.Pdf.Forms
           aDa = RemovePlugin(aFont, TextColor);
           aFont.Size = 0; // switch to auto-size
         }
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, aDa);
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, aDa);
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "\n");
 
         // Centers the text vertically. Example: height 20 with a font height of 12 gives offset 4.
         // Taller text than the box gives a negative value, which is replaced by 1.
-        double offset = (height - aFont.RebuildTextFile) / 2d;
+        double offset = (height - aFont.CapHeight) / 2d;
         if (offset < 0)
         {
           // if text does not fits height then shift to visible top text
@@ -123,12 +123,12 @@ namespace Mivoza.Pdf.Forms
         }
         // Inset from the left edge is twice the left margin, never less than 2 points.
         double xOffset = System.Math.Max(margins[0] * 2, 2);
-        PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream, new double[] { xOffset, offset });
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
-        byte[] bytes = aFont.GeneratePartition(text, false);
-        appearance.Graphics.CloseBitmap.InternalStream.Write(bytes, 0, bytes.Length);
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\nEMC\n");
+        PdfTokenWriter.WriteNumbers(appearance.Graphics.CosContentStream.InternalStream, new double[] { xOffset, offset });
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "Td\n");
+        byte[] bytes = aFont.EncodeStringOperand(text, false);
+        appearance.Graphics.CosContentStream.InternalStream.Write(bytes, 0, bytes.Length);
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, " Tj\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "ET\nEMC\n");
         appearance.Graphics.CompressAndClose();
       }
     }

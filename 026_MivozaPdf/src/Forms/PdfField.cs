@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
       }
     }
 
-    internal PdfCosDictionary BuildNetwork
+    internal PdfCosDictionary MergedDictionary
     {
       get
       {
@@ -101,14 +101,14 @@ namespace Mivoza.Pdf.Forms
       }
     }
 
-    internal int JoinEmulator
+    internal int Flags
     {
       // A missing /Ff counts as 0, so every flag reads as cleared.
       get { return dictionary.GetInt("/Ff", 0); }
       set { dictionary[PdfNames.Ff] = new PdfCosNumber((double)value); }
     }
 
-    internal bool ExitServer
+    internal bool UpdateInProgress
     {
       get
       {
@@ -241,10 +241,10 @@ namespace Mivoza.Pdf.Forms
 
     public bool ReadOnly
     {
-      get { return (this.JoinEmulator & FieldFlags.ReadOnly) == FieldFlags.ReadOnly; }
+      get { return (this.Flags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly; }
       set
       {
-        int ff = this.JoinEmulator;
+        int ff = this.Flags;
         if (value)
         {
           ff = ff | FieldFlags.ReadOnly;
@@ -253,16 +253,16 @@ namespace Mivoza.Pdf.Forms
         {
           ff = ff & ~FieldFlags.ReadOnly;
         }
-        this.JoinEmulator = ff;
+        this.Flags = ff;
       }
     }
 
     public bool Required
     {
-      get { return (this.JoinEmulator & FieldFlags.Required) == FieldFlags.Required; }
+      get { return (this.Flags & FieldFlags.Required) == FieldFlags.Required; }
       set
       {
-        int ff = this.JoinEmulator;
+        int ff = this.Flags;
         if (value)
         {
           ff = ff | FieldFlags.Required;
@@ -271,16 +271,16 @@ namespace Mivoza.Pdf.Forms
         {
           ff = ff & ~FieldFlags.Required;
         }
-        this.JoinEmulator = ff;
+        this.Flags = ff;
       }
     }
 
     public bool Export
     {
-      get { return !((this.JoinEmulator & FieldFlags.DoNotExport) == FieldFlags.DoNotExport); }
+      get { return !((this.Flags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport); }
       set
       {
-        int ff = this.JoinEmulator;
+        int ff = this.Flags;
         if (value)
         {
           ff = ff & ~FieldFlags.DoNotExport;
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
         {
           ff = ff | FieldFlags.DoNotExport;
         }
-        this.JoinEmulator = ff;
+        this.Flags = ff;
       }
     }
 

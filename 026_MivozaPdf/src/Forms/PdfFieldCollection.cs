@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal bool CloseBitmap
+        internal bool MakingAcroForm
         {
             get
             {

@@ -648,7 +648,7 @@ namespace Mivoza.Pdf.Forms
                 PdfCosDictionary fontDictionary = FormFieldHelper.FindFont(GenerateEditor, dr);
                 if (fontDictionary != null)
                 {
-                    font = PdfFont.SearchWindow(fontDictionary);
+                    font = PdfFont.CreateFromFontDictionary(fontDictionary);
                     if (font != null)
                         font.Size = fontSize;
                 }
@@ -674,7 +674,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Sizes print with up to six decimals in invariant culture, so 12.5 gives "12.5 Tf
                 // " whatever the current locale.
-                daString = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", textFont.ConnectDockingPane, textFont.Size);
+                daString = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.######} Tf ", textFont.BaseFontNameWithoutSubsetTag, textFont.Size);
             }
 
             string fcstring = "";
@@ -718,7 +718,7 @@ namespace Mivoza.Pdf.Forms
                 }
 
                 PdfCosDictionary fontDictionary = new PdfCosDictionary();
-                fontDictionary[textFont.ConnectDockingPane] = textFont.GenerateBuilder;
+                fontDictionary[textFont.BaseFontNameWithoutSubsetTag] = textFont.FontDictionary;
 
                 // The Font resource dictionary is replaced with one holding only this font,
                 // dropping other font entries.
@@ -750,7 +750,7 @@ namespace Mivoza.Pdf.Forms
                             break;
                         }
                     }
-                    if (beyondBaseLatin1 || !ttf.ReduceForm.CanEncode(text))
+                    if (beyondBaseLatin1 || !ttf.Encoding.CanEncode(text))
                     {
                         aFont = ttf.NavigateAssembly();
                     }
@@ -758,7 +758,7 @@ namespace Mivoza.Pdf.Forms
             }
             // Marks the text's characters as used in the chosen font before its resource entry and
             // bytes are produced.
-            aFont.AttachProject(text);
+            aFont.AddToSubset(text);
 
             PdfCosDictionary aResources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (aResources == null)
@@ -772,7 +772,7 @@ namespace Mivoza.Pdf.Forms
                 aResFonts = new PdfCosDictionary();
                 aResources[PdfNames.Font] = aResFonts;
             }
-            aResFonts[aFont.ConnectDockingPane] = aFont.GenerateBuilder;
+            aResFonts[aFont.BaseFontNameWithoutSubsetTag] = aFont.FontDictionary;
             return aFont;
         }
         internal virtual void AllocateControl(PdfAnnotationAppearance appearance)
@@ -783,15 +783,15 @@ namespace Mivoza.Pdf.Forms
                 double width = appearance.Width;
                 double height = appearance.Height;
                 // The fill covers the whole box from (0,0) to (width,height).
-                ContentOperatorWriter.MoveTo(appearance.Graphics.CloseBitmap.InternalStream, 0, 0);
-                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width, 0);
-                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width, height);
-                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, 0, height);
-                ContentOperatorWriter.ClosePath(appearance.Graphics.CloseBitmap.InternalStream);
-                ContentOperatorWriter.SetFillColorSpace(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.MoveTo(appearance.Graphics.CosContentStream.InternalStream, 0, 0);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, width, 0);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, width, height);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, 0, height);
+                ContentOperatorWriter.ClosePath(appearance.Graphics.CosContentStream.InternalStream);
+                ContentOperatorWriter.SetFillColorSpace(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace.BuildNetwork);
                 int componentsCount = c.SortQueue(doubleBuffer, 0);
-                ContentOperatorWriter.SetFillColor(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
-                ContentOperatorWriter.Fill(appearance.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetFillColor(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
+                ContentOperatorWriter.Fill(appearance.Graphics.CosContentStream.InternalStream);
             }
         }
         /// <summary>
@@ -813,16 +813,16 @@ namespace Mivoza.Pdf.Forms
                 double height = appearance.Height;
                 // The stroke path sits w/2 inside the edge so a stroke of width w stays within the
                 // box; for w = 2 on 100x20 the corners are (1,1) and (99,19).
-                ContentOperatorWriter.MoveTo(appearance.Graphics.CloseBitmap.InternalStream, w / 2, w / 2);
-                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width - (w / 2), w / 2);
-                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, width - (w / 2), height - (w / 2));
-                ContentOperatorWriter.LineTo(appearance.Graphics.CloseBitmap.InternalStream, w / 2, height - (w / 2));
-                ContentOperatorWriter.ClosePath(appearance.Graphics.CloseBitmap.InternalStream);
-                ContentOperatorWriter.SetStrokeColorSpace(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.MoveTo(appearance.Graphics.CosContentStream.InternalStream, w / 2, w / 2);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, width - (w / 2), w / 2);
+                ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, width - (w / 2), height - (w / 2));
+                ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, w / 2, height - (w / 2));
+                ContentOperatorWriter.ClosePath(appearance.Graphics.CosContentStream.InternalStream);
+                ContentOperatorWriter.SetStrokeColorSpace(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace.BuildNetwork);
                 int componentsCount = c.SortQueue(doubleBuffer, 0);
-                ContentOperatorWriter.SetStrokeColor(appearance.Graphics.CloseBitmap.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
-                ContentOperatorWriter.SetLineWidth(appearance.Graphics.CloseBitmap.InternalStream, w);
-                ContentOperatorWriter.Stroke(appearance.Graphics.CloseBitmap.InternalStream);
+                ContentOperatorWriter.SetStrokeColor(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
+                ContentOperatorWriter.SetLineWidth(appearance.Graphics.CosContentStream.InternalStream, w);
+                ContentOperatorWriter.Stroke(appearance.Graphics.CosContentStream.InternalStream);
 
                 left = right = top = bottom = w;
             }

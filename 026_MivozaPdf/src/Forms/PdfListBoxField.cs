@@ -45,7 +45,7 @@ public class PdfListBoxField : PdfListField
         ProcessSymbol[PdfNames.BS] = bs;
 
         // The network is built after the dictionary is complete, so it sees every entry set above.
-        BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+        MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 
         // update form path
         RebuildPath();
@@ -79,7 +79,7 @@ public class PdfListBoxField : PdfListField
             // copy name to the member
             this.name = name;
 
-            BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+            MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
         }
 
         // update form path
@@ -94,17 +94,17 @@ public class PdfListBoxField : PdfListField
     public bool MultiSelect
     {
         // Bit 22 of the field flags (value 1 << 21) holds multiple selection.
-        get { return (JoinEmulator & 1 << 21) == 1 << 21; }
+        get { return (Flags & 1 << 21) == 1 << 21; }
         set
         {
-            int flags = JoinEmulator;
+            int flags = Flags;
 
             if (value)
                 flags |= 1 << 21;
             else
                 flags &= ~(1 << 21);
 
-            JoinEmulator = flags;
+            Flags = flags;
         }
     }
 

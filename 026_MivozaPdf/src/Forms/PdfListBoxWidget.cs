@@ -30,7 +30,7 @@ public class PdfListBoxWidget : PdfFieldWidget
     internal override void EnableDialog()
     {
         // An empty rectangle leaves the appearance unchanged.
-        if (InsertProcess.CloseBitmap)
+        if (InsertProcess.IsEmpty)
             return;
 
         PdfStandardRectangle bounds = InsertProcess;
@@ -61,10 +61,10 @@ public class PdfListBoxWidget : PdfFieldWidget
         var margin = OrderStore(appearance, false);
 
         // set border
-        ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, margin[0], margin[1], iwidth - margin[0] - margin[2], iheight - margin[1] - margin[3], 0);
+        ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, margin[0], margin[1], iwidth - margin[0] - margin[2], iheight - margin[1] - margin[3], 0);
 
         // set decoration
-        ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
+        ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
 
         // Without a font only the border and decoration are drawn; no text or highlight is
         // written.
@@ -82,7 +82,7 @@ public class PdfListBoxWidget : PdfFieldWidget
         // The DR font dictionary is replaced, so it holds only the current font.
         PdfCosDictionary del = new PdfCosDictionary();
         dr[PdfNames.Font] = del;
-        del[Font.ConnectDockingPane] = Font.GenerateBuilder;
+        del[Font.BaseFontNameWithoutSubsetTag] = Font.FontDictionary;
 
         string initialValue = RemovePlugin(Font, TextColor);
         GenerateEditor[PdfNames.DA] = new PdfCosString(initialValue);
@@ -103,7 +103,7 @@ public class PdfListBoxWidget : PdfFieldWidget
             resources[PdfNames.Font] = fonts;
         }
 
-        fonts[Font.ConnectDockingPane] = Font.GenerateBuilder;
+        fonts[Font.BaseFontNameWithoutSubsetTag] = Font.FontDictionary;
 
         PdfCosArray procSet = new PdfCosArray();
         procSet.Add(PdfNames.PDF);
@@ -153,7 +153,7 @@ public class PdfListBoxWidget : PdfFieldWidget
         }
 
 
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "/Tx BMC\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "/Tx BMC\n");
         
         int[] indexes = ResolveLine.SelectedIndexes;
 
@@ -178,12 +178,12 @@ public class PdfListBoxWidget : PdfFieldWidget
             }
         }
 
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "BT\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "BT\n");
 
         string initial = RemovePlugin(Font, TextColor);
 
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, initial);
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, initial);
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "\n");
 
         // Despite the names, xPos holds the vertical offset and yPos the horizontal one, in the
         // order Td expects.
@@ -192,14 +192,14 @@ public class PdfListBoxWidget : PdfFieldWidget
 
         for (int i = start; i <= end; i++)
         {
-            PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream, new double[] { yPos, xPos });
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
+            PdfTokenWriter.WriteNumbers(appearance.Graphics.CosContentStream.InternalStream, new double[] { yPos, xPos });
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "Td\n");
 
-            byte[] val = Font.GeneratePartition(ResolveLine.Items[i].Name, false);
+            byte[] val = Font.EncodeStringOperand(ResolveLine.Items[i].Name, false);
                 
-            appearance.Graphics.CloseBitmap.InternalStream.Write(val, 0, val.Length);
+            appearance.Graphics.CosContentStream.InternalStream.Write(val, 0, val.Length);
                 
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, " Tj\n");
 
             // Td moves relative to the previous line, so after the first row only a one-row
             // downward step is needed.
@@ -207,9 +207,9 @@ public class PdfListBoxWidget : PdfFieldWidget
             xPos = -Font.Size * verticalMultiplier;
         }
 
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "ET\n");
 
-        PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "EMC\n");
+        PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "EMC\n");
 
         appearance.Graphics.CompressAndClose();
     }

@@ -42,17 +42,17 @@ public abstract class PdfListField : PdfField
     /// </summary>
     public bool Sort
     {
-        get { return (JoinEmulator & 1 << 19) == 1 << 19; }
+        get { return (Flags & 1 << 19) == 1 << 19; }
         set
         {
-            int flags = JoinEmulator;
+            int flags = Flags;
 
             if (value)
                 flags |= 1 << 19;
             else
                 flags &= ~(1 << 19);
 
-            JoinEmulator = flags;
+            Flags = flags;
         }
     }
 
@@ -61,17 +61,17 @@ public abstract class PdfListField : PdfField
     /// </summary>
     public bool CommitOnSelectionChange
     {
-        get { return (JoinEmulator & 1 << 26) == 1 << 26; }
+        get { return (Flags & 1 << 26) == 1 << 26; }
         set
         {
-            int flags = JoinEmulator;
+            int flags = Flags;
 
             if (value)
                 flags |= 1 << 26;
             else
                 flags &= ~(1 << 26);
 
-            JoinEmulator = flags;
+            Flags = flags;
         }
     }
 
@@ -334,10 +334,10 @@ public abstract class PdfListField : PdfField
             indices.Clear();
 
         // Bit 19 (1 << 18) marks the field as editable, which allows values outside the list.
-        edit = (JoinEmulator & 1 << 18) == 1 << 18;
+        edit = (Flags & 1 << 18) == 1 << 18;
 
         // Loading turns off Opt syncing so that items read from Opt are not written back into it.
-        uriList.ListMemory = true;
+        uriList.IsLoading = true;
 
         array = ProcessSymbol[PdfNames.Opt] as PdfCosArray;
         
@@ -424,7 +424,7 @@ public abstract class PdfListField : PdfField
             selectedIndexes = selected.ToArray();
         }
 
-        uriList.ListMemory = false;
+        uriList.IsLoading = false;
     }
 
     protected override void SetFieldValue(object value)

@@ -16,7 +16,7 @@ public class PdfListItemCollection : Collection<PdfListItem>
         this.field = field;
     }
 
-    internal bool ListMemory
+    internal bool IsLoading
     {
         get { return isLoading; }
         set { isLoading = value; }

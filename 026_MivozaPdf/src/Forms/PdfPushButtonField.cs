@@ -34,7 +34,7 @@ public class PdfPushButtonField : PdfField
         bs[PdfNames.W] = new PdfCosNumber(1);
         ProcessSymbol[PdfNames.BS] = bs;
 
-        BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+        MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 
         // update form path
         RebuildPath();
@@ -58,7 +58,7 @@ public class PdfPushButtonField : PdfField
             // copy name to the member
             this.name = name;
 
-            BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+            MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
         }
 
         // update form path

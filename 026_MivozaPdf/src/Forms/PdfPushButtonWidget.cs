@@ -411,7 +411,7 @@ namespace Mivoza.Pdf.Forms
         internal override void EnableDialog()
         {
             // An empty display rectangle has no area to draw into, so no appearance is built.
-            if (InsertProcess.CloseBitmap)
+            if (InsertProcess.IsEmpty)
             {
                 return;
             }
@@ -458,8 +458,8 @@ namespace Mivoza.Pdf.Forms
 
             // The inner box is the appearance minus the borders; for a 100 x 20 form with 1 unit
             // borders it is 98 x 18 starting at (1, 1).
-            ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, border[0], border[1], formXObjectWidth - border[0] - border[2], formXObjectHeight - border[1] - border[3], 0.0);
-            ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, border[0], border[1], formXObjectWidth - border[0] - border[2], formXObjectHeight - border[1] - border[3], 0.0);
+            ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
 
             String caption = this.Caption;
 
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Forms
 
             // The caption is registered with the font before its resource entry is written, so the
             // glyphs it needs are included.
-            resourceFont.AttachProject(caption);
+            resourceFont.AddToSubset(caption);
 
             PdfCosDictionary resourceDictionary = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -496,7 +496,7 @@ namespace Mivoza.Pdf.Forms
 
             // The font is registered under its resource name, which must match the name the text
             // operators select.
-            fontDictionary[resourceFont.ConnectDockingPane] = resourceFont.GenerateBuilder;
+            fontDictionary[resourceFont.BaseFontNameWithoutSubsetTag] = resourceFont.FontDictionary;
 
             PdfCosArray procSetArray = new PdfCosArray();
             procSetArray.Add(PdfNames.PDF);
@@ -509,7 +509,7 @@ namespace Mivoza.Pdf.Forms
             // one.
             resourceDictionary[PdfNames.ProcSet] = procSetArray;
 
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "BT\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "BT\n");
 
             String colorOperatorString = RemovePlugin(resourceFont, this.TextColor);
 
@@ -521,11 +521,11 @@ namespace Mivoza.Pdf.Forms
                 colorOperatorString = RemovePlugin(resourceFont, this.TextColor);
             }
 
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, colorOperatorString + "\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, colorOperatorString + "\n");
 
             // Centered vertically: a 20 unit high form with a 10 unit font gives y = 5. A font
             // taller than the form falls back to y = 1.
-            double textPositionY = (formXObjectHeight - this.Font.AttachMemory) / 2;
+            double textPositionY = (formXObjectHeight - this.Font.LineHeight) / 2;
 
             if (textPositionY < 0)
             {
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Forms
             }
 
             // This default only holds for alignments not matched by the switch below.
-            double textPositionX = (formXObjectWidth - border[0] - 2 - border[1] - 2 - this.Font.QuoteBitmap(caption)) / 2;
+            double textPositionX = (formXObjectWidth - border[0] - 2 - border[1] - 2 - this.Font.GetTextWidth(caption)) / 2;
 
             switch (this.Align)
             {
@@ -546,10 +546,10 @@ namespace Mivoza.Pdf.Forms
                 case PdfStringHorizontalAlign.Center:
                     // Center ignores the borders; a 100 wide form with a 40 wide caption puts text
                     // at x = 30.
-                    textPositionX = (formXObjectWidth - this.Font.QuoteBitmap(caption)) / 2;
+                    textPositionX = (formXObjectWidth - this.Font.GetTextWidth(caption)) / 2;
                     break;
                 case PdfStringHorizontalAlign.Right:
-                    textPositionX = formXObjectWidth - border[2] - 2 - this.Font.QuoteBitmap(caption);
+                    textPositionX = formXObjectWidth - border[2] - 2 - this.Font.GetTextWidth(caption);
                     break;
             }
 
@@ -563,22 +563,22 @@ namespace Mivoza.Pdf.Forms
                     {
                         case PdfPushButtonIconLayout.IconTop:
                             {
-                                double iconYposition = (formXObjectHeight - this.Font.AttachMemory - this._iconSize.Height) / 2;
+                                double iconYposition = (formXObjectHeight - this.Font.LineHeight - this._iconSize.Height) / 2;
 
                                 appearance.Graphics.DrawFormXObject(this._icon, (appearance.Width - this._iconSize.Width) / 2, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                 // The text baseline sits one font height plus 1 unit above the
                                 // icon top, keeping the caption clear of the icon.
-                                textPositionY = iconYposition + this._iconSize.Height + this.Font.AttachMemory + 1;
+                                textPositionY = iconYposition + this._iconSize.Height + this.Font.LineHeight + 1;
                             }
                             break;
                         case PdfPushButtonIconLayout.IconBottom:
                             {
                                 // The icon is placed one font height plus 1 unit higher than in
                                 // the top layout, leaving room for the caption beneath it.
-                                double iconYposition = (formXObjectHeight - this.Font.AttachMemory - this._iconSize.Height) / 2 + this.Font.AttachMemory + 1;
+                                double iconYposition = (formXObjectHeight - this.Font.LineHeight - this._iconSize.Height) / 2 + this.Font.LineHeight + 1;
 
                                 appearance.Graphics.DrawFormXObject(this._icon, (appearance.Width - this._iconSize.Width) / 2, iconYposition, this._iconSize.Width, this._iconSize.Height);
-                                textPositionY = iconYposition - this.Font.AttachMemory;
+                                textPositionY = iconYposition - this.Font.LineHeight;
                             }
                             break;
                         case PdfPushButtonIconLayout.IconLeft:
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.Forms
                                     case PdfStringHorizontalAlign.Left:
                                     case PdfStringHorizontalAlign.Justified:
                                         {
-                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.QuoteBitmap(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
+                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.GetTextWidth(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                         }
                                         break;
                                     case PdfStringHorizontalAlign.Center:
@@ -629,13 +629,13 @@ namespace Mivoza.Pdf.Forms
                                             // Centered text shifts left by half the icon width so
                                             // caption plus icon stay roughly centered.
                                             textPositionX = textPositionX - this._iconSize.Width / 2;
-                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.QuoteBitmap(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
+                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.GetTextWidth(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                         }
                                         break;
                                     case PdfStringHorizontalAlign.Right:
                                         {
                                             textPositionX = textPositionX - this._iconSize.Width;
-                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.QuoteBitmap(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
+                                            appearance.Graphics.DrawFormXObject(this._icon, textPositionX + this.Font.GetTextWidth(caption) + 1, iconYposition, this._iconSize.Width, this._iconSize.Height);
                                         }
                                         break;
                                 }
@@ -656,18 +656,18 @@ namespace Mivoza.Pdf.Forms
             // With IconOnly no caption text is drawn; the text object is still closed below.
             if (this.IconLayout != PdfPushButtonIconLayout.IconOnly)
             {
-                PdfTokenWriter.WriteNumbers(appearance.Graphics.CloseBitmap.InternalStream, new double[] { textPositionX, textPositionY });
-                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "Td\n");
+                PdfTokenWriter.WriteNumbers(appearance.Graphics.CosContentStream.InternalStream, new double[] { textPositionX, textPositionY });
+                PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "Td\n");
 
                 // The caption is encoded by the resource font, so its bytes must match the font
                 // registered above.
-                byte[] textBuffer = resourceFont.GeneratePartition(caption, false);
+                byte[] textBuffer = resourceFont.EncodeStringOperand(caption, false);
 
-                appearance.Graphics.CloseBitmap.InternalStream.Write(textBuffer, 0, textBuffer.Length);
-                PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, " Tj\n");
+                appearance.Graphics.CosContentStream.InternalStream.Write(textBuffer, 0, textBuffer.Length);
+                PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, " Tj\n");
             }
 
-            PdfTokenWriter.WriteText(appearance.Graphics.CloseBitmap.InternalStream, "ET\n");
+            PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "ET\n");
 
             appearance.Graphics.CompressAndClose();
         }

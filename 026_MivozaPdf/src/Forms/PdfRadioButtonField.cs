@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Forms
             this.ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(32768); // radio button
 
             //attach daughter dictionaries to this field.
-            this.BuildNetwork = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
+            this.MergedDictionary = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
 
         }
 
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Forms
             if (rename)
             {
                 this.name = name;
-                this.BuildNetwork = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
+                this.MergedDictionary = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
             }
 
             RebuildPath();
@@ -76,11 +76,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (JoinEmulator & NoToggleToOffFlag) == NoToggleToOffFlag;
+                return (Flags & NoToggleToOffFlag) == NoToggleToOffFlag;
             }
             set
             {
-                int fieldFlags = JoinEmulator;
+                int fieldFlags = Flags;
 
                 if (value)
                 {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Forms
                     fieldFlags &= ~NoToggleToOffFlag;
                 }
 
-                JoinEmulator = fieldFlags;
+                Flags = fieldFlags;
             }
         }
 
@@ -103,11 +103,11 @@ namespace Mivoza.Pdf.Forms
         {
             get
             {
-                return (JoinEmulator & RadiosInUnisonFlag) == RadiosInUnisonFlag;
+                return (Flags & RadiosInUnisonFlag) == RadiosInUnisonFlag;
             }
             set
             {
-                int fieldFlags = JoinEmulator;
+                int fieldFlags = Flags;
 
                 if (value)
                 {
@@ -118,7 +118,7 @@ namespace Mivoza.Pdf.Forms
                     fieldFlags &= ~RadiosInUnisonFlag;
                 }
 
-                JoinEmulator = fieldFlags;
+                Flags = fieldFlags;
             }
         }
 

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Forms
 			ProcessSymbol[PdfNames.BS] = pdfCosDictionary;
 			// The merged widget shares the field dictionary, so field and widget keys live in one
 			// object.
-			BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+			MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 			RebuildPath();
 		}
 
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			}
 			if (hasMergedWidget)
 			{
-				BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+				MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 			}
 			PdfCosDictionary pdfCosDictionary2 = ProcessSymbol[PdfNames.V] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Forms
 					ProcessSymbol[PdfNames.Lock] = null;
 					return;
 				}
-				ProcessSymbol[PdfNames.Lock] = lockFieldAction.JoinResource;
+				ProcessSymbol[PdfNames.Lock] = lockFieldAction.CosDictionary;
 			}
 		}
 

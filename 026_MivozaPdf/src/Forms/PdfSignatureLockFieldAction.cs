@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Forms
 			this.dictionary = dictionary;
 		}
 
-		internal PdfCosDictionary JoinResource
+		internal PdfCosDictionary CosDictionary
 		{
 			get
 			{

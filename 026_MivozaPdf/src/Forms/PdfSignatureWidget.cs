@@ -68,10 +68,10 @@ namespace Mivoza.Pdf.Forms
 			{
 				text4 = string.Format(CultureInfo.InvariantCulture, "{0}", PdfValueConverter.ParseDate(pdfCosString.Value));
 			}
-			double signedByWidth = pdfStandardFont.QuoteBitmap(text);
-			double reasonWidth = pdfStandardFont.QuoteBitmap(text2);
-			double locationWidth = pdfStandardFont.QuoteBitmap(text3);
-			double dateWidth = pdfStandardFont.QuoteBitmap(text4);
+			double signedByWidth = pdfStandardFont.GetTextWidth(text);
+			double reasonWidth = pdfStandardFont.GetTextWidth(text2);
+			double locationWidth = pdfStandardFont.GetTextWidth(text3);
+			double dateWidth = pdfStandardFont.GetTextWidth(text4);
 			// The text form is as wide as the longest line plus a 1-point margin each side; height
 			// 40 fits four 10-point lines.
 			double textWidth = Math.Max(Math.Max(Math.Max(signedByWidth, reasonWidth), locationWidth), dateWidth) + 2.0;

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
 			// read-only bits.
 			Scroll = true;
 			ReadOnly = false;
-			BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+			MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 			RebuildPath();
 			// Widget 0 exists only after RebuildPath, so font and colour are set after it.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10.0);
@@ -49,10 +49,10 @@ namespace Mivoza.Pdf.Forms
 			if (hasMergedWidget)
 			{
 				name = fieldName;
-				BuildNetwork = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+				MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
 				// For a merged widget, Parent is taken from the AcroForm entry of the same
 				// dictionary.
-				BuildNetwork[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
+				MergedDictionary[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
 			}
 			RebuildPath();
 		}
@@ -73,11 +73,11 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// Bit 4096 is Multiline. Setting it clears Password and Comb.
-				return (JoinEmulator & 4096) == 4096;
+				return (Flags & 4096) == 4096;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num |= 4096;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					num &= -4097;
 				}
-				JoinEmulator = num;
+				Flags = num;
 				if (Multiline)
 				{
 					Password = false;
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Forms
 			{
 				// Scroll and SpellCheck are stored inverted: bit 8388608 means do not scroll and
 				// 4194304 means do not spell check, so a clear bit reads true.
-				return (JoinEmulator & 8388608) != 8388608;
+				return (Flags & 8388608) != 8388608;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num &= -8388609;
@@ -113,18 +113,18 @@ namespace Mivoza.Pdf.Forms
 				{
 					num |= 8388608;
 				}
-				JoinEmulator = num;
+				Flags = num;
 			}
 		}
 		public bool SpellCheck
 		{
 			get
 			{
-				return (JoinEmulator & 4194304) != 4194304;
+				return (Flags & 4194304) != 4194304;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num &= -4194305;
@@ -133,18 +133,18 @@ namespace Mivoza.Pdf.Forms
 				{
 					num |= 4194304;
 				}
-				JoinEmulator = num;
+				Flags = num;
 			}
 		}
 		public bool Password
 		{
 			get
 			{
-				return (JoinEmulator & 8192) == 8192;
+				return (Flags & 8192) == 8192;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num |= 8192;
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					num &= -8193;
 				}
-				JoinEmulator = num;
+				Flags = num;
 				// Password (8192) excludes Multiline and Comb.
 				if (Password)
 				{
@@ -166,11 +166,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (JoinEmulator & 16777216) == 16777216;
+				return (Flags & 16777216) == 16777216;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num |= 16777216;
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					num &= -16777217;
 				}
-				JoinEmulator = num;
+				Flags = num;
 				// Comb (16777216) excludes Multiline and Password.
 				if (value)
 				{
@@ -192,11 +192,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (JoinEmulator & 1048576) == 1048576;
+				return (Flags & 1048576) == 1048576;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num |= 1048576;
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					num &= -1048577;
 				}
-				JoinEmulator = num;
+				Flags = num;
 				// File select (1048576) turns off spell check, password and multiline and forces
 				// scrolling on.
 				if (FileSelect)
@@ -221,11 +221,11 @@ namespace Mivoza.Pdf.Forms
 		{
 			get
 			{
-				return (JoinEmulator & 33554432) == 33554432;
+				return (Flags & 33554432) == 33554432;
 			}
 			set
 			{
-				int num = JoinEmulator;
+				int num = Flags;
 				if (value)
 				{
 					num |= 33554432;
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					num &= -33554433;
 				}
-				JoinEmulator = num;
+				Flags = num;
 			}
 		}
 		public int MaxLength

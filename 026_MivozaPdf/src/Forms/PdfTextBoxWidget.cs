@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         internal override void EnableDialog()
         {
-            if (InsertProcess.CloseBitmap) return;
+            if (InsertProcess.IsEmpty) return;
 
             PdfStandardRectangle rec = InsertProcess;
             int oldRotation = Rotation;
@@ -49,9 +49,9 @@ namespace Mivoza.Pdf.Forms
             AllocateControl(appearance);
 
             double[] margins = OrderStore(appearance, false);
-            ContentOperatorWriter.Rectangle(appearance.Graphics.CloseBitmap.InternalStream, margins[0], margins[1],
+            ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, margins[0], margins[1],
                                     width - margins[0] - margins[2], height - margins[1] - margins[3], 0);
-            ContentOperatorWriter.Clip(appearance.Graphics.CloseBitmap.InternalStream);
+            ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
 
             string text = TextBoxField != null ? TextBoxField.Text : null;
             if (Font != null && !string.IsNullOrEmpty(text))
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 
                 PdfFont aFont = AppearanceTextFont(text);
 
-                System.IO.Stream content = appearance.Graphics.CloseBitmap.InternalStream;
+                System.IO.Stream content = appearance.Graphics.CosContentStream.InternalStream;
                 PdfTokenWriter.WriteText(content, "/Tx BMC\nBT\n");
                 // Size 0 means auto-size; the text is then written at 10 points.
                 string aDa = RemovePlugin(aFont, TextColor);
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Forms
                 PdfTokenWriter.WriteText(content, "\n");
 
                 double xOffset = Math.Max(margins[0] * 2, 2);
-                double lineHeight = aFont.RebuildTextFile;
+                double lineHeight = aFont.CapHeight;
                 string[] lines = TextBoxField.Multiline
                     ? text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n')
                     : new string[] { text.Replace("\r", " ").Replace("\n", " ") };
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Forms
                         PdfTokenWriter.WriteNumbers(content, new double[] { 0, -lineHeight });
                         PdfTokenWriter.WriteText(content, "Td\n");
                     }
-                    byte[] bytes = aFont.GeneratePartition(lines[i], false);
+                    byte[] bytes = aFont.EncodeStringOperand(lines[i], false);
                     content.Write(bytes, 0, bytes.Length);
                     PdfTokenWriter.WriteText(content, " Tj\n");
                 }

@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics
             set { showCheckSum = value; }
         }
 
-        internal int[] CloneView
+        internal int[] RequiredLength
         {
             get { return requiredLength; }
             set { requiredLength = value; }
@@ -100,13 +100,13 @@ namespace Mivoza.Pdf.Graphics
             set { stopSymbol = value; }
         }
 
-        internal double SplitDevice
+        internal double IntercharacterGapSize
         {
             get { return intercharacterGapSize; }
             set { intercharacterGapSize = value; }
         }
 
-        internal string FindWindow
+        internal string AllowedSymbols
         {
             get { return this.allowedSymbols; }
             set { this.allowedSymbols = value; }
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textHeight = font.QuoteBitmap(barText);
+                textHeight = font.GetTextWidth(barText);
                 textPadding = font.Size;
             }
 
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
                 double ret = InsertComponent(strToEncode[i], nextX, qbarTopMargin, barHeight, xDimension);
                 // Each symbol is followed by the inter-character gap, which is also added after
                 // the last one. GetBarcodeWidth leaves that final gap out.
-                nextX = nextX + ret + SplitDevice * xDimension;
+                nextX = nextX + ret + IntercharacterGapSize * xDimension;
             }
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)

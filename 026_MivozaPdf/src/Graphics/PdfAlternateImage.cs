@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics
             Image = image;
         }
 
-        internal PdfCosDictionary ListMemory
+        internal PdfCosDictionary CosDictionary
         {
             get
             {

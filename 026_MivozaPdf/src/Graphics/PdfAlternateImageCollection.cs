@@ -14,22 +14,22 @@ namespace Mivoza.Pdf.Graphics
 		/// Parallel array of each image's ListMemory, kept in the same order as the collection; it
 		/// is what the image dictionary's Alternates entry points to.
 		/// </summary>
-		private PdfCosArray joinList;
+		private PdfCosArray cosArray;
 
 		public PdfAlternateImageCollection()
 		{
 			/* Create Alternate images array */
-			joinList = new PdfCosArray();
+			cosArray = new PdfCosArray();
 		}
 
 		/// <summary>
 		/// Gets an alternate image collection join resource.
 		/// </summary>
-		internal PdfCosArray JoinResource
+		internal PdfCosArray CosArray
 		{
 			get 	
 			{ 
-				return joinList;
+				return cosArray;
 			}
 		}
 
@@ -41,13 +41,13 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// An image whose ListMemory is already in the join array is silently skipped, so
 			// duplicates never enter either list and both lists stay index-aligned.
-			if (joinList.IndexOf(alternateImage.ListMemory)==-1)
+			if (cosArray.IndexOf(alternateImage.CosDictionary)==-1)
 			{
 				/* Insert an alternate image */
 				base.InsertItem(index,alternateImage);
 				
 				/* Insert appropriate join object reference */
-				joinList.Insert(index,alternateImage.ListMemory);
+				cosArray.Insert(index,alternateImage.CosDictionary);
 			}
 		}
 
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
 			base.SetItem(index,alternateImage);
 
 			/* Set appropriate join object reference */
-			joinList[index] = alternateImage.ListMemory;
+			cosArray[index] = alternateImage.CosDictionary;
 		}
 
 		/// <summary>
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
 			base.RemoveItem(index);
 
 			/* Remove appropriate join object reference */
-			joinList.Remove(alternateImage.ListMemory);
+			cosArray.Remove(alternateImage.CosDictionary);
 		}
 
 		/// <summary>
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Graphics
 			base.ClearItems();
 
 			/* Clear a join object list */
-			joinList.Clear();
+			cosArray.Clear();
 		}
 	}
 }

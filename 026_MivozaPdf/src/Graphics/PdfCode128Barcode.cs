@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (originalData.Length == 1)
             {
-                if (tablePartA.FindWindow.IndexOf(originalData[0]) != -1)
+                if (tablePartA.AllowedSymbols.IndexOf(originalData[0]) != -1)
                 {
                     //start table A
                     checkSum = 103;
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
                 checkSum += disk.Value * step;
                 step++;
             }
-            else if (tablePartB.FindWindow.IndexOf(originalData[0]) != -1 && tablePartB.FindWindow.IndexOf(originalData[1]) != -1)
+            else if (tablePartB.AllowedSymbols.IndexOf(originalData[0]) != -1 && tablePartB.AllowedSymbols.IndexOf(originalData[1]) != -1)
             {
                 chart = "B";
                 //start table B
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics
                 checkSum += disk.Value * step;
                 step++;
             }
-            else if (tablePartA.FindWindow.IndexOf(originalData[0]) != -1 && tablePartA.FindWindow.IndexOf(originalData[1]) != -1)
+            else if (tablePartA.AllowedSymbols.IndexOf(originalData[0]) != -1 && tablePartA.AllowedSymbols.IndexOf(originalData[1]) != -1)
             {
                 chart = "A";
                 //start table A
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
                 checkSum += disk.Value * step;
                 step++;
             }
-            else if (tablePartB.FindWindow.IndexOf(originalData[0]) != -1) //B
+            else if (tablePartB.AllowedSymbols.IndexOf(originalData[0]) != -1) //B
             {
                 chart = "B";
                 //start table B
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
                         continue;
                     }
 
-                    if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                    if (tablePartA.AllowedSymbols.IndexOf(originalData[i]) != -1)
                     {
                         char c = LoadWindow(originalData[i]);
                         buffer.Append(c);
@@ -278,11 +278,11 @@ namespace Mivoza.Pdf.Graphics
                         i++;
                         continue;
                     }
-                    else if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                    else if (tablePartB.AllowedSymbols.IndexOf(originalData[i]) != -1)
                     {
                         if (i + 1 < originalData.Length)
                         {
-                            if (tablePartB.FindWindow.IndexOf(originalData[i + 1]) != -1)
+                            if (tablePartB.AllowedSymbols.IndexOf(originalData[i + 1]) != -1)
                             {
                                 chart = "B";
                                 buffer.Append('û');
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Graphics
                         continue;
                     }
 
-                    if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                    if (tablePartB.AllowedSymbols.IndexOf(originalData[i]) != -1)
                     {
                         char c = LoadWindow(originalData[i]);
                         buffer.Append(c);
@@ -343,11 +343,11 @@ namespace Mivoza.Pdf.Graphics
                         i++;
                         continue;
                     }
-                    else if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                    else if (tablePartA.AllowedSymbols.IndexOf(originalData[i]) != -1)
                     {
                         if (i + 1 < originalData.Length)
                         {
-                            if (tablePartA.FindWindow.IndexOf(originalData[i + 1]) != -1)
+                            if (tablePartA.AllowedSymbols.IndexOf(originalData[i + 1]) != -1)
                             {
                                 chart = "A";
                                 buffer.Append('ú');
@@ -397,9 +397,9 @@ namespace Mivoza.Pdf.Graphics
 
                     if (i + 1 < originalData.Length)
                     {
-                        if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                        if (tablePartB.AllowedSymbols.IndexOf(originalData[i]) != -1)
                         {
-                            if (tablePartB.FindWindow.IndexOf(originalData[i + 1]) != -1)
+                            if (tablePartB.AllowedSymbols.IndexOf(originalData[i + 1]) != -1)
                             {
                                 chart = "B";
                                 buffer.Append('û');
@@ -414,9 +414,9 @@ namespace Mivoza.Pdf.Graphics
 
                     if (i + 1 < originalData.Length)
                     {
-                        if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                        if (tablePartA.AllowedSymbols.IndexOf(originalData[i]) != -1)
                         {
-                            if (tablePartA.FindWindow.IndexOf(originalData[i]) != -1)
+                            if (tablePartA.AllowedSymbols.IndexOf(originalData[i]) != -1)
                             {
                                 chart = "A";
                                 buffer.Append('ú');
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
 
-                    if (tablePartB.FindWindow.IndexOf(originalData[i]) != -1)
+                    if (tablePartB.AllowedSymbols.IndexOf(originalData[i]) != -1)
                     {
                         chart = "B";
                         buffer.Append('û');

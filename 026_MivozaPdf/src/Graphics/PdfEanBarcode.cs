@@ -263,16 +263,16 @@ namespace Mivoza.Pdf.Graphics
 				string text = GetFirstDigit();
 				if (text.Length > 0)
 				{
-					result += font.QuoteBitmap(text);
+					result += font.GetTextWidth(text);
 				}
 				if (separateCheckDigit)
 				{
 					char[] checkSumSymbols = GetCheckSumSymbols();
-					result += font.QuoteBitmap(new string(checkSumSymbols));
+					result += font.GetTextWidth(new string(checkSumSymbols));
 				}
 				else if (text.Length > 0)
 				{
-					result += font.QuoteBitmap(text);
+					result += font.GetTextWidth(text);
 				}
 			}
 			result += GetSupplementWidth();
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
 			double height = 0.0;
 			double num4 = 0.0;
 			string text = GetBarcodeText();
-			height = font.QuoteBitmap(text);
+			height = font.GetTextWidth(text);
 			num4 = font.Size;
 			// Text that is not embedded goes through the base renderer, so only the embedded
 			// layout is handled below.
@@ -486,12 +486,12 @@ namespace Mivoza.Pdf.Graphics
 				keywordsCache.FillBar(left, fontPosition, num3, actualHeight, backgroundColor);
 			}
 			actualHeight -= (CloseSolution + OrderDialog) * num;
-			double firstDigit = font.QuoteBitmap(GetFirstDigit());
+			double firstDigit = font.GetTextWidth(GetFirstDigit());
 			double height2 = 0.0;
 			if (separateCheckDigit)
 			{
 				char[] checkSumSymbols;
-				height2 = font.QuoteBitmap(new string(checkSumSymbols = GetCheckSumSymbols()));
+				height2 = font.GetTextWidth(new string(checkSumSymbols = GetCheckSumSymbols()));
 			}
 			double num6 = firstDigit + EnableContext * num;
 			for (int i = 0; i < barcodeSymbols.Length; i++)
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Graphics
 				int num11 = ((firstDigit > 0.0) ? 1 : 0);
 				double num12 = (double)(digitModuleCount * groupEncodeCount) * num;
 				string text3 = text.Substring(num11, groupDisplayCount);
-				height = font.QuoteBitmap(text3);
+				height = font.GetTextWidth(text3);
 				keywordsCache.DrawText(text3, font, left + EnableContext * num + firstDigit + num10, num5, num12, actualHeight, height, wordsPosition, textColor, null);
 				// The second group starts after the first group, the middle guard (two 3-module
 				// offsets plus one more module) and the first digit if one is drawn.
@@ -541,7 +541,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					text4 = text4.Substring(0, text4.Length - 1);
 				}
-				height = font.QuoteBitmap(text4);
+				height = font.GetTextWidth(text4);
 				keywordsCache.DrawText(text4, font, left + EnableContext * num + firstDigit + num10 + num12 + num10 + num, num5, num12, actualHeight, height, wordsPosition, textColor, null);
 			}
 			else
@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.Graphics
 				if (supplementTextPosition != 0)
 				{
 					PdfStringVerticalAlign wordsPosition = ((supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || supplementTextPosition == PdfBarcodeTextPosition.Top) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-					double height = font.QuoteBitmap(supplement);
+					double height = font.GetTextWidth(supplement);
 					keywordsCache.DrawText(supplement, font, left + Width - num4, num7, num4, num3, height, wordsPosition, textColor, null);
 				}
 			}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The dictionary written to the resources.
 		/// </summary>
-		internal PdfCosDictionary JoinResource
+		internal PdfCosDictionary CosDictionary
 		{
 			get { return cosDictionary; }
 		}

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets the font encoding.
         /// </summary>
-        internal PdfEncoding ReduceForm { get { return encoding; } set { encoding = value; } }
+        internal PdfEncoding Encoding { get { return encoding; } set { encoding = value; } }
 
         /// <summary>
         /// Gets font font metrics.
@@ -40,17 +40,17 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets or sets PDF object which represents current font in PDF document.
         /// </summary>
-        internal PdfCosDictionary GenerateBuilder { get { return fontDict; } set { fontDict = value; } }
+        internal PdfCosDictionary FontDictionary { get { return fontDict; } set { fontDict = value; } }
 
         /// <summary>
         /// Gets a value indicating whether any unused glyphs from the font are to be removed(true) or not (false).
         /// </summary>
-        internal virtual bool RebuildPath { get { return false; } }
+        internal virtual bool IsSimpleFont { get { return false; } }
 
         /// <summary>
         /// Gets base font name in pdf form.
         /// </summary>
-        internal string ConnectDockingPane
+        internal string BaseFontNameWithoutSubsetTag
         {
             get
             {
@@ -72,12 +72,12 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets font decription flags.
         /// </summary>
-        internal virtual double AttachMemory { get { return 0; } }
+        internal virtual double LineHeight { get { return 0; } }
 
         /// <summary>
         /// Gets the typographic ascent of the font.
         /// </summary>
-        internal virtual double RebuildTextFile { get { return 0; } }
+        internal virtual double CapHeight { get { return 0; } }
 
         /// <summary>
         /// Gets or sets font size.
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
         #endregion
 
         #region Internal fields
-        protected string label = "";
+        protected string subsetTag = "";
         private double characterSpacing = 0;
         protected PdfEncoding encoding;
         protected PdfFontMetrics fontMetrics;
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics
             int letterCode4 = random.Next(26) + offset;
             int letterCode5 = random.Next(26) + offset;
             int letterCode6 = random.Next(26) + offset;
-            this.label = String.Format(CultureInfo.InvariantCulture, "/{0}{1}{2}{3}{4}{5}+", (char)letterCode1, (char)letterCode2, (char)letterCode3, (char)letterCode4, (char)letterCode5, (char)letterCode6);
+            this.subsetTag = String.Format(CultureInfo.InvariantCulture, "/{0}{1}{2}{3}{4}{5}+", (char)letterCode1, (char)letterCode2, (char)letterCode3, (char)letterCode4, (char)letterCode5, (char)letterCode6);
         }
         #endregion
 
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("text");
             }
 
-            byte[] stringBytes = this.GeneratePartition(text, false); //will write "(string)"
+            byte[] stringBytes = this.EncodeStringOperand(text, false); //will write "(string)"
             byte[] result = new byte[stringBytes.Length - 2]; //remove "(" and ")"
             Array.Copy(stringBytes, 1, result, 0, result.Length);
             return result;
@@ -173,12 +173,12 @@ namespace Mivoza.Pdf.Graphics
         #region General
         internal virtual bool UncheckStore { get { return false; } }
 
-        internal virtual byte[] GeneratePartition(string text, bool writeMappedBytesOnly)
+        internal virtual byte[] EncodeStringOperand(string text, bool writeMappedBytesOnly)
         {
             return null;
         }
 
-        internal virtual byte[] QuoteOptions(string text, double width, bool justified)
+        internal virtual byte[] EncodeJustifiedStringOperand(string text, double width, bool justified)
         {
             int spacesCount = 0;
             for (int i = 0; i < text.Length; i++)
@@ -189,13 +189,13 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            text = this.AllocateDockingPane(text);
+            text = this.EscapeString(text);
 
             double ws = 0;
             if (spacesCount > 0)
             {
                 //((w - tw)/spaces) * 1000/size
-                ws = 1000 * (width - this.QuoteBitmap(text)) / spacesCount / size;
+                ws = 1000 * (width - this.GetTextWidth(text)) / spacesCount / size;
                 string spacePadding = string.Format(CultureInfo.InvariantCulture, ")-{0:0.######}( ", ws);
                 text = text.Replace(" ", spacePadding);
             }
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Graphics
             return PdfCosObject.AppEncoding.GetBytes(text);
         }
 
-        internal virtual string AllocateDockingPane(string text)
+        internal virtual string EscapeString(string text)
         {
             StringBuilder str = new StringBuilder(text);
             str.Replace("\\", "\\\\"); //must be first
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics
             return str.ToString();
         }
 
-        internal virtual void AttachProject(string text)
+        internal virtual void AddToSubset(string text)
         {
         }
         #endregion
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 //get next word width
-                double nextWordWidth = this.QuoteBitmap(nextWord);
+                double nextWordWidth = this.GetTextWidth(nextWord);
 
                 if (isWord && ((usedWidth + nextWordWidth) > width))
                 {
@@ -326,7 +326,7 @@ namespace Mivoza.Pdf.Graphics
 
                                 for (int startIndex = 0; startIndex < nextWord.Length; startIndex++)
                                 {
-                                    charWidth = QuoteBitmap(nextWord.Substring(startIndex, 1));
+                                    charWidth = GetTextWidth(nextWord.Substring(startIndex, 1));
                                     if ((prevResult + charWidth) > width)
                                     {
                                         break;
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         /// <param name="text">String whose width should be calculated.</param>
         /// <returns>Pdf text width.</returns>
-        internal virtual double QuoteBitmap(string text)
+        internal virtual double GetTextWidth(string text)
         {
             double textWidth = 0;
             double charSpacingWidth = 0;
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Graphics
         #endregion
 
         #region Static methods
-        internal static PdfFont SearchWindow(PdfCosDictionary fontDict)
+        internal static PdfFont CreateFromFontDictionary(PdfCosDictionary fontDict)
         {
             PdfFont font = null;
             string subType = fontDict.GetKeyValueAsString(PdfNames.Subtype, "");
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Graphics
             return font;
         }
 
-        internal static PdfCosStream AllocateView(Dictionary<int, int[]> cmap)
+        internal static PdfCosStream CreateToUnicodeCMap(Dictionary<int, int[]> cmap)
         {
             byte[] buff = new byte[1024];
             PdfBlockStream binaryStream = new PdfBlockStream();

@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.Graphics
 			resources[PdfNames.ProcSet] = procSet;
 			contentStreamContainer[PdfNames.Resources] = resources;
 			this.graphics = new PdfGraphics(this);
-			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
+			this.graphics.CosContentStream = contentStreamContainer as PdfCosStream;
 			// Content starts in a fresh block stream initialized to the form's bounds.
-			this.graphics.CloseBitmap.InternalStream = new PdfBlockStream();
-			ContentOperatorWriter.PageTransform(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
+			this.graphics.CosContentStream.InternalStream = new PdfBlockStream();
+			ContentOperatorWriter.PageTransform(this.graphics.CosContentStream.InternalStream, 0, 0, width, height, 0);
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			contentStreamContainer[PdfNames.Subtype] = PdfNames.Form;
 			this.graphics = new PdfGraphics(this);
-			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
+			this.graphics.CosContentStream = contentStreamContainer as PdfCosStream;
 			// An existing /Group entry is wrapped so TransparencyGroup reflects the loaded
 			// dictionary.
 			PdfCosDictionary cosTransparencyGroup = contentStreamContainer[PdfNames.Group] as PdfCosDictionary;
@@ -91,9 +91,9 @@ namespace Mivoza.Pdf.Graphics
 			resources[PdfNames.ProcSet] = procSet;
 			contentStreamContainer[PdfNames.Resources] = resources;
 			this.graphics = new PdfGraphics(this);
-			this.graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
-			this.graphics.CloseBitmap.InternalStream = new PdfBlockStream();
-			ContentOperatorWriter.PageTransform(this.graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
+			this.graphics.CosContentStream = contentStreamContainer as PdfCosStream;
+			this.graphics.CosContentStream.InternalStream = new PdfBlockStream();
+			ContentOperatorWriter.PageTransform(this.graphics.CosContentStream.InternalStream, 0, 0, width, height, 0);
 			PdfImageOrientation appliedOrientation = image.Orientation;
 			// Orientation is reset to TopLeft while drawing so DrawImage does not apply it a
 			// second time, and restored at the end.
@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal override void EndGraphics()
 		{
-			ContentOperatorWriter.ConcatMatrix(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, 1, 0, this.Height);
-			ContentOperatorWriter.ConcatMatrix(this.graphics.CloseBitmap.InternalStream, 1, 0, 0, -1, 0, 0);
+			ContentOperatorWriter.ConcatMatrix(this.graphics.CosContentStream.InternalStream, 1, 0, 0, 1, 0, this.Height);
+			ContentOperatorWriter.ConcatMatrix(this.graphics.CosContentStream.InternalStream, 1, 0, 0, -1, 0, 0);
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics
 			double cropBoxBottom = cosBBox.GetElementAsNumber(1);
 			double cropBoxRight = cosBBox.GetElementAsNumber(2);
 			double cropBoxTop = cosBBox.GetElementAsNumber(3);
-			ContentOperatorWriter.PageTransform(this.graphics.CloseBitmap.InternalStream, cropBoxLeft, cropBoxBottom, cropBoxRight, cropBoxTop, 0);
+			ContentOperatorWriter.PageTransform(this.graphics.CosContentStream.InternalStream, cropBoxLeft, cropBoxBottom, cropBoxRight, cropBoxTop, 0);
 		}
 
 		/// <summary>

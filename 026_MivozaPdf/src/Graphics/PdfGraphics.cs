@@ -53,24 +53,24 @@ namespace Mivoza.Pdf.Graphics
         /// Exposes the MCID counter. Anything that sets it must keep it above every MCID already
         /// written, or marked content ids will collide.
         /// </summary>
-        internal int JoinResource
+        internal int McidCount
         {
             get { return this.mcidCount; }
             set { this.mcidCount = value; }
         }
 
-        internal PdfContentStreamContainer ListMemory
+        internal PdfContentStreamContainer GraphicsContainer
         {
             get { return this.graphicsContainer; }
         }
 
-        internal PdfCosStream CloseBitmap
+        internal PdfCosStream CosContentStream
         {
             get { return this.cosContentStream; }
             set { this.cosContentStream = value; }
         }
 
-        internal PdfGraphicsState AddDialog
+        internal PdfGraphicsState CurrentState
         {
             get { return this.graphicsState.Peek(); }
         }
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawLine(PdfPen pen, double x1, double y1, double x2, double y2)
         {
             if (pen != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen,
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen,
                     this.graphicsContainer);
                 ContentOperatorWriter.Line(this.cosContentStream.InternalStream, x1, y1, x2, y2);
                 ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
@@ -138,8 +138,8 @@ namespace Mivoza.Pdf.Graphics
             double rotation)
         {
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null) {
@@ -186,8 +186,8 @@ namespace Mivoza.Pdf.Graphics
             double ellipseWidth, double ellipseHeight, double rotation)
         {
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.AttachMethod(this.cosContentStream.InternalStream, x, y, width, height,
                     ellipseWidth, ellipseHeight, rotation);
 
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.Graphics
             }
 
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                path.CloseAspect.WriteTo(this.cosContentStream.InternalStream);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                path.PathStream.WriteTo(this.cosContentStream.InternalStream);
 
                 if (pen != null && brush != null) {
                     if (fillMode == PdfFillMode.NonZeroWinding) {
@@ -279,8 +279,8 @@ namespace Mivoza.Pdf.Graphics
             double rotation)
         {
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Ellipse(this.cosContentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null) {
@@ -328,8 +328,8 @@ namespace Mivoza.Pdf.Graphics
             double sweepAngle, double rotation)
         {
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 0, false);
 
@@ -379,8 +379,8 @@ namespace Mivoza.Pdf.Graphics
             double sweepAngle, double rotation)
         {
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 1, false);
 
@@ -441,8 +441,8 @@ namespace Mivoza.Pdf.Graphics
             } else if (donutHeight >= height / 2.0) {
                 this.DrawPie(pen, brush, x, y, width, height, startAngle, sweepAngle, rotation);
             } else if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
 
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 3, false);
@@ -502,8 +502,8 @@ namespace Mivoza.Pdf.Graphics
             double sweepAngle, double rotation)
         {
             if (pen != null || brush != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 2, false);
 
@@ -585,8 +585,8 @@ namespace Mivoza.Pdf.Graphics
                     extension = 90.0;
                 }
 
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
 
                 List<CloudPoint> points = new List<CloudPoint>();
 
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.Graphics
             double x4, double y4)
         {
             if (pen != null) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 ContentOperatorWriter.Bezier(this.cosContentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
                 ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
             }
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Graphics
             int verticalFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
             int horizontalFlip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
-            this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+            this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
             ContentOperatorWriter.DrawXObject(this.cosContentStream.InternalStream, maskName, x, y, width, height, rotation,
                 width, height, verticalFlip, horizontalFlip, false);
 
@@ -963,9 +963,9 @@ namespace Mivoza.Pdf.Graphics
                 // Pen and brush are applied only when at least one is set. Otherwise the colours
                 // already in the stream are kept.
                 if (pen != null || brush != null) {
-                    this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, pen,
+                    this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen,
                         this.graphicsContainer);
-                    this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, brush,
+                    this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush,
                         this.graphicsContainer);
                 }
 
@@ -973,14 +973,14 @@ namespace Mivoza.Pdf.Graphics
 
                 PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
                 if (trueTypeFont != null) {
-                    PendingFontProgram vectorSettings = font.GenerateBuilder[
+                    PendingFontProgram vectorSettings = font.FontDictionary[
                         PrivateNames.FontProgram] as PendingFontProgram;
                     if (vectorSettings != null) {
-                        trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
+                        trueTypeFont.Font = vectorSettings.FontProgram as OtfFont;
                     }
                 }
 
-                font.AttachProject(text);
+                font.AddToSubset(text);
 
                 int renderingMode = (int)font.TextRenderingMode;
                 // A rendering mode of -1 means it is taken from which of pen and brush are
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 byte[] encodedText =
-                    font.GeneratePartition(text, font.UncheckStore);
+                    font.EncodeStringOperand(text, font.UncheckStore);
                 // Alignment is resolved here by moving x and y. The decorations below therefore
                 // start from the adjusted origin.
                 TextLayoutHelper.AlignAnchor(text, font, horizontalAlign,
@@ -1017,8 +1017,8 @@ namespace Mivoza.Pdf.Graphics
                         this.BeginArtifactMarkedContent();
                     }
 
-                    double iWidth = font.QuoteBitmap("i");
-                    double mWidth = font.QuoteBitmap("m");
+                    double iWidth = font.GetTextWidth("i");
+                    double mWidth = font.GetTextWidth("m");
                     // Equal widths for "i" and "m" indicate a fixed-pitch font, which gets a
                     // thinner line. For example, an "i" width of 3 gives 1 (proportional) or 0.3
                     // (fixed pitch), and the pen then uses 75% of that.
@@ -1031,7 +1031,7 @@ namespace Mivoza.Pdf.Graphics
                         // then passed through the rotation about (x, y) so the line follows
                         // rotated text.
                         double startY = y + lineThickness;
-                        double endX = startX + font.QuoteBitmap(text);
+                        double endX = startX + font.GetTextWidth(text);
                         double endY = y + lineThickness;
                         ContentOperatorWriter.RotatePoint(x, y, startX,
                             startY, rotation, out startX, out startY);
@@ -1042,14 +1042,14 @@ namespace Mivoza.Pdf.Graphics
 
                     if (font.Strikethrough) {
                         double startX = x;
-                        double endX = startX + font.QuoteBitmap(text);
+                        double endX = startX + font.GetTextWidth(text);
                         double startY = y;
                         double endY = y;
                         // A StrikethroughOffset of zero means no offset was given. The line then
                         // goes at half of RebuildTextFile, less the line thickness.
                         if (font.StrikethroughOffset == 0.0) {
-                            startY -= font.RebuildTextFile / 2.0 - lineThickness;
-                            endY -= font.RebuildTextFile / 2.0 - lineThickness;
+                            startY -= font.CapHeight / 2.0 - lineThickness;
+                            endY -= font.CapHeight / 2.0 - lineThickness;
                         } else {
                             startY -= font.StrikethroughOffset;
                             endY -= font.StrikethroughOffset;
@@ -1080,9 +1080,9 @@ namespace Mivoza.Pdf.Graphics
                 (appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) ||
                 (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null);
             if (hasColor) {
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, appearanceOptions.Pen,
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, appearanceOptions.Pen,
                     this.graphicsContainer);
-                this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, appearanceOptions.Brush,
+                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, appearanceOptions.Brush,
                     this.graphicsContainer);
             }
 
@@ -1090,15 +1090,15 @@ namespace Mivoza.Pdf.Graphics
 
             PdfTrueTypeFont trueTypeFont = appearanceOptions.Font as PdfTrueTypeFont;
             if (trueTypeFont != null) {
-                PendingFontProgram vectorSettings = appearanceOptions.Font.GenerateBuilder[
+                PendingFontProgram vectorSettings = appearanceOptions.Font.FontDictionary[
                     PrivateNames.FontProgram] as PendingFontProgram;
                 if (vectorSettings != null) {
-                    trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
+                    trueTypeFont.Font = vectorSettings.FontProgram as OtfFont;
                 }
             }
 
             if (appearanceOptions.Font != null) {
-                appearanceOptions.Font.AttachProject(text);
+                appearanceOptions.Font.AddToSubset(text);
             }
 
             int renderingMode = (int)appearanceOptions.Font.TextRenderingMode;
@@ -1148,7 +1148,7 @@ namespace Mivoza.Pdf.Graphics
                         ' '
                     });
                     double offsetX = 0.0;
-                    double lineWidth = appearanceOptions.Font.QuoteBitmap(line);
+                    double lineWidth = appearanceOptions.Font.GetTextWidth(line);
                     if (layoutOptions.HorizontalAlign == PdfStringHorizontalAlign.Left) {
                         offsetX = 0.0;
                     }
@@ -1174,14 +1174,14 @@ namespace Mivoza.Pdf.Graphics
                         // In justified text the last line is set at natural width, and every other
                         // line is stretched to the box width.
                         if (i != lines.Count - 1) {
-                            encodedLine = appearanceOptions.Font.QuoteOptions(line, layoutOptions.Width,
+                            encodedLine = appearanceOptions.Font.EncodeJustifiedStringOperand(line, layoutOptions.Width,
                                 appearanceOptions.Font.UncheckStore);
                         } else {
-                            encodedLine = appearanceOptions.Font.GeneratePartition(line,
+                            encodedLine = appearanceOptions.Font.EncodeStringOperand(line,
                                 appearanceOptions.Font.UncheckStore);
                         }
                     } else {
-                        encodedLine = appearanceOptions.Font.GeneratePartition(line,
+                        encodedLine = appearanceOptions.Font.EncodeStringOperand(line,
                             appearanceOptions.Font.UncheckStore);
                     }
 
@@ -1194,7 +1194,7 @@ namespace Mivoza.Pdf.Graphics
                     // The next line moves down by the font line height plus the spacing
                     // adjustment. The negative sign is there because the text moves toward lower
                     // y.
-                    lineAdvance = -(appearanceOptions.Font.AttachMemory + layoutOptions.LineSpacingAdjustment);
+                    lineAdvance = -(appearanceOptions.Font.LineHeight + layoutOptions.LineSpacingAdjustment);
                     previousOffsetX = offsetX;
                     lineY -= lineAdvance;
                 }
@@ -1209,8 +1209,8 @@ namespace Mivoza.Pdf.Graphics
                         this.BeginArtifactMarkedContent();
                     }
 
-                    double iWidth = appearanceOptions.Font.QuoteBitmap("i");
-                    double mWidth = appearanceOptions.Font.QuoteBitmap("m");
+                    double iWidth = appearanceOptions.Font.GetTextWidth("i");
+                    double mWidth = appearanceOptions.Font.GetTextWidth("m");
                     double lineThickness = iWidth == mWidth ? iWidth / 10.0 : iWidth / 3.0;
                     // Unlike single-line text, box decorations use the full line thickness rather
                     // than 75% of it. They also require a brush Color.
@@ -1232,9 +1232,9 @@ namespace Mivoza.Pdf.Graphics
                             double lineStartX = lineMetrics[j];
                             // In boxes the strikethrough always uses half of RebuildTextFile, and
                             // StrikethroughOffset is not consulted.
-                            double lineStartY = lineMetrics[j + 1] - appearanceOptions.Font.RebuildTextFile / 2.0;
+                            double lineStartY = lineMetrics[j + 1] - appearanceOptions.Font.CapHeight / 2.0;
                             double lineEndX = lineStartX + lineMetrics[j + 2];
-                            double lineEndY = lineMetrics[j + 1] - appearanceOptions.Font.RebuildTextFile / 2.0;
+                            double lineEndY = lineMetrics[j + 1] - appearanceOptions.Font.CapHeight / 2.0;
                             ContentOperatorWriter.RotatePoint(originX, originY, lineStartX,
                                 lineStartY, layoutOptions.Rotation, out lineStartX, out lineStartY);
                             ContentOperatorWriter.RotatePoint(originX, originY, lineEndX,
@@ -1326,7 +1326,7 @@ namespace Mivoza.Pdf.Graphics
             // Pushing a copy of the current state mirrors the save in the stream. The matching Pop
             // comes after GeneratePartition.
             PdfGraphicsState item =
-                new PdfGraphicsState(this.AddDialog);
+                new PdfGraphicsState(this.CurrentState);
             this.graphicsState.Push(item);
             ContentOperatorWriter.SaveState(this.cosContentStream.InternalStream);
             // Translate to (x, y) and then rotate. The second matrix drops the origin to the first
@@ -1391,7 +1391,7 @@ namespace Mivoza.Pdf.Graphics
                     lineY += lines[i].Paragraph.SpacingAfter;
                     if (lines[i].Paragraph.BackgroundColor != null &&
                         lines[i].Paragraph.BackgroundColor.Color != null) {
-                        this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
                             lines[i].Paragraph.BackgroundColor, this.graphicsContainer);
                         ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, 0.0,
                             lineY - lines[i].Paragraph.BackgroundBaselineOffset,
@@ -1463,7 +1463,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (textBlock.BackgroundColor != null &&
                         textBlock.BackgroundColor.Color != null) {
-                        this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
                             textBlock.BackgroundColor, this.graphicsContainer);
                         ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, blockX,
                             lineY - textBlock.BackgroundBaselineOffset,
@@ -1489,7 +1489,7 @@ namespace Mivoza.Pdf.Graphics
                             double scriptWidth = scriptBlock.OrderStream;
                             if (scriptBlock.BackgroundColor != null &&
                                 scriptBlock.BackgroundColor.Color != null) {
-                                this.AddDialog.NavigateAssembly(
+                                this.CurrentState.NavigateAssembly(
                                     this.cosContentStream.InternalStream,
                                     scriptBlock.BackgroundColor, this.graphicsContainer);
                                 ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, scriptX,
@@ -1586,7 +1586,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (textBlock.TextColor != null &&
                         textBlock.TextColor.Color != null) {
-                        this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
                             textBlock.TextColor, this.graphicsContainer);
                     }
 
@@ -1603,14 +1603,14 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont =
                         textBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
-                        PendingFontProgram vectorSettings = textBlock.Font.GenerateBuilder[
+                        PendingFontProgram vectorSettings = textBlock.Font.FontDictionary[
                             PrivateNames.FontProgram] as PendingFontProgram;
                         if (vectorSettings != null) {
-                            trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
+                            trueTypeFont.Font = vectorSettings.FontProgram as OtfFont;
                         }
                     }
 
-                    textBlock.Font.AttachProject(text);
+                    textBlock.Font.AddToSubset(text);
 
                     ContentOperatorWriter.SetFont(this.cosContentStream.InternalStream, fontName, textBlock.Font.Size);
 
@@ -1622,11 +1622,11 @@ namespace Mivoza.Pdf.Graphics
                         PdfStringHorizontalAlign.Justified &&
                         !lines[i].FreeSelection && !lines[i].SelectActivity) {
                         blockWidth = textBlock.FreeSelection;
-                        encodedText = textBlock.Font.QuoteOptions(text, blockWidth,
+                        encodedText = textBlock.Font.EncodeJustifiedStringOperand(text, blockWidth,
                             textBlock.Font.UncheckStore);
                     } else {
                         blockWidth = textBlock.OrderStream;
-                        encodedText = textBlock.Font.GeneratePartition(text,
+                        encodedText = textBlock.Font.EncodeStringOperand(text,
                             textBlock.Font.UncheckStore);
                     }
 
@@ -1643,7 +1643,7 @@ namespace Mivoza.Pdf.Graphics
                         // A fill character of '\0' means no fill is written, but the cursor still
                         // jumps over the whole gap.
                         if (leaderBlock.Character != '\0') {
-                            double fillCharWidth = textBlock.Font.QuoteBitmap(
+                            double fillCharWidth = textBlock.Font.GetTextWidth(
                                 leaderBlock.Character.ToString());
                             int fillCharCount = (int)(leaderWidth / fillCharWidth);
                             if (fillCharCount > 0) {
@@ -1651,7 +1651,7 @@ namespace Mivoza.Pdf.Graphics
                                     leaderWidth - (double)fillCharCount * fillCharWidth, 0.0);
                                 string fillText = "".PadLeft(fillCharCount, leaderBlock.Character);
                                 byte[] encodedFill =
-                                    leaderBlock.Font.GeneratePartition(fillText, false);
+                                    leaderBlock.Font.EncodeStringOperand(fillText, false);
                                 // The fill characters are tagged as artifacts, so they stay out of
                                 // the content read by assistive tools.
                                 this.BeginArtifactMarkedContent();
@@ -1775,7 +1775,7 @@ namespace Mivoza.Pdf.Graphics
                     scriptBlock = scripts[j];
                     if (scriptBlock.TextColor != null &&
                         scriptBlock.TextColor.Color != null) {
-                        this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
                             scriptBlock.TextColor, this.graphicsContainer);
                     }
 
@@ -1791,14 +1791,14 @@ namespace Mivoza.Pdf.Graphics
                     PdfTrueTypeFont trueTypeFont =
                         scriptBlock.Font as PdfTrueTypeFont;
                     if (trueTypeFont != null) {
-                        PendingFontProgram vectorSettings = scriptBlock.Font.GenerateBuilder[
+                        PendingFontProgram vectorSettings = scriptBlock.Font.FontDictionary[
                             PrivateNames.FontProgram] as PendingFontProgram;
                         if (vectorSettings != null) {
-                            trueTypeFont.OpenVector = vectorSettings.FontProgram as OtfFont;
+                            trueTypeFont.Font = vectorSettings.FontProgram as OtfFont;
                         }
                     }
 
-                    scriptBlock.Font.AttachProject(scriptBlock.Text);
+                    scriptBlock.Font.AddToSubset(scriptBlock.Text);
                     ContentOperatorWriter.SetFont(this.cosContentStream.InternalStream, fontName,
                         scriptBlock.Font.Size);
                     byte[] encodedText = null;
@@ -1806,7 +1806,7 @@ namespace Mivoza.Pdf.Graphics
                     double scriptSpacing = Math.Max((double)scriptBlock.GeneratePartition,
                         (double)scriptBlock.AttachMemory);
                     scriptWidth = scriptBlock.OrderStream;
-                    encodedText = scriptBlock.Font.GeneratePartition(scriptBlock.Text,
+                    encodedText = scriptBlock.Font.EncodeStringOperand(scriptBlock.Text,
                         scriptBlock.Font.UncheckStore);
                     scriptWidth -= scriptSpacing;
                     // A script block without its own structure element is tagged with its parent
@@ -1874,8 +1874,8 @@ namespace Mivoza.Pdf.Graphics
                         textBlock.TextColor.Color != null) {
                         if (textBlock.Font.Underline ||
                             textBlock.Font.Strikethrough) {
-                            double iWidth = textBlock.Font.QuoteBitmap("i");
-                            double mWidth = textBlock.Font.QuoteBitmap("m");
+                            double iWidth = textBlock.Font.GetTextWidth("i");
+                            double mWidth = textBlock.Font.GetTextWidth("m");
                             double lineThickness = iWidth == mWidth ? iWidth / 10.0 : iWidth / 3.0;
                             PdfPen decorationPen = new PdfPen(textBlock.TextColor.Color,
                                 lineThickness * 0.75);
@@ -1883,7 +1883,7 @@ namespace Mivoza.Pdf.Graphics
                             // The decoration pen is set once per block, and underline and
                             // strikethrough share it, so the single stroke below draws both
                             // segments.
-                            this.AddDialog.NavigateAssembly(this.cosContentStream.InternalStream, decorationPen,
+                            this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, decorationPen,
                                 this.graphicsContainer);
                             if (textBlock.Font.Underline) {
                                 ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream, blockX,
@@ -1894,7 +1894,7 @@ namespace Mivoza.Pdf.Graphics
 
                             if (textBlock.Font.Strikethrough) {
                                 double strikeOffset = textBlock.Font.StrikethroughOffset == 0.0
-                                    ? textBlock.Font.RebuildTextFile / 2.0
+                                    ? textBlock.Font.CapHeight / 2.0
                                     : textBlock.Font.StrikethroughOffset;
 
                                 ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream, blockX,
@@ -1929,15 +1929,15 @@ namespace Mivoza.Pdf.Graphics
                                 scriptBlock.TextColor.Color != null) {
                                 if (scriptBlock.Font.Underline ||
                                     scriptBlock.Font.Strikethrough) {
-                                    double scriptIWidth = scriptBlock.Font.QuoteBitmap("i");
-                                    double scriptMWidth = scriptBlock.Font.QuoteBitmap("m");
+                                    double scriptIWidth = scriptBlock.Font.GetTextWidth("i");
+                                    double scriptMWidth = scriptBlock.Font.GetTextWidth("m");
                                     double scriptLineThickness = scriptIWidth == scriptMWidth
                                         ? scriptIWidth / 10.0
                                         : scriptIWidth / 3.0;
                                     PdfPen scriptPen = new PdfPen(
                                         scriptBlock.TextColor.Color, scriptLineThickness * 0.75);
 
-                                    this.AddDialog.NavigateAssembly(
+                                    this.CurrentState.NavigateAssembly(
                                         this.cosContentStream.InternalStream, scriptPen,
                                         this.graphicsContainer);
                                     if (scriptBlock.Font.Underline) {
@@ -1952,11 +1952,11 @@ namespace Mivoza.Pdf.Graphics
                                         ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream,
                                             scriptX,
                                             -scriptOffset + lineY -
-                                            scriptBlock.Font.RebuildTextFile / 2.0);
+                                            scriptBlock.Font.CapHeight / 2.0);
                                         ContentOperatorWriter.LineTo(this.cosContentStream.InternalStream,
                                             scriptX + scriptWidth,
                                             -scriptOffset + lineY -
-                                            scriptBlock.Font.RebuildTextFile / 2.0);
+                                            scriptBlock.Font.CapHeight / 2.0);
                                     }
 
                                     ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
@@ -2205,7 +2205,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentNullException("path", "path cannot be null.");
             }
 
-            path.CloseAspect.WriteTo(this.cosContentStream.InternalStream);
+            path.PathStream.WriteTo(this.cosContentStream.InternalStream);
             if (fillMode == PdfFillMode.NonZeroWinding) {
                 ContentOperatorWriter.Clip(this.cosContentStream.InternalStream);
             } else {
@@ -2216,7 +2216,7 @@ namespace Mivoza.Pdf.Graphics
         public void SaveGraphicsState()
         {
             PdfGraphicsState item =
-                new PdfGraphicsState(this.AddDialog);
+                new PdfGraphicsState(this.CurrentState);
             this.graphicsState.Push(item);
             ContentOperatorWriter.SaveState(this.cosContentStream.InternalStream);
         }

@@ -165,11 +165,11 @@ namespace Mivoza.Pdf.Graphics
             blendMode = source.BlendMode;
             // The label is read through its internal property, so the copy keeps the same label as
             // the source.
-            stateLabel = source.ViewDockingPane;
+            stateLabel = source.StateLabel;
             pathVisualObject = source.pathVisualObject;
         }
 
-        internal PdfPathVisualObject ConnectMenu
+        internal PdfPathVisualObject PathVisualObject
         {
             get
             {
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal string ViewDockingPane
+        internal string StateLabel
         {
             get
             {

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Graphics
             double height = Height;
             PdfGraphics graphics = ((color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
             graphics.AllocateNode();
-            graphics.ListMemory.BeginGraphics();
+            graphics.GraphicsContainer.BeginGraphics();
             if (backgroundBrush != null)
             {
                 graphics.DrawRectangle(backgroundBrush, 0.0, 0.0, width, height);

@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Graphics
 				if (altimages == null)
 					imageStream[PdfNames.Alternates] = null;
 				else
-					imageStream[PdfNames.Alternates] = altimages.JoinResource;
+					imageStream[PdfNames.Alternates] = altimages.CosArray;
 			}
 		}
 

@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The palette converted to RGB components in the 0..1 range; filled by Init.
 		/// </summary>
-		internal double[] AllocateDockingPane
+		internal double[] RgbPalette
 		{
 			get { return rgbPalette; }
 		}

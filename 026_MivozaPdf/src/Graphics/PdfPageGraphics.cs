@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray array = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             array.Clear();
 
-            this.CloseBitmap = new PdfCosStream();
-            this.CloseBitmap.InternalStream = new PdfBlockStream();
-            this.CloseBitmap.IsGeneratedContent = true;
-            array.Add(this.CloseBitmap);
+            this.CosContentStream = new PdfCosStream();
+            this.CosContentStream.InternalStream = new PdfBlockStream();
+            this.CosContentStream.IsGeneratedContent = true;
+            array.Add(this.CosContentStream);
             
         }
 
@@ -60,22 +60,22 @@ namespace Mivoza.Pdf.Graphics
         {
             // Requires the current stream to be a PageContentStream; otherwise stream1 is null and
             // throws.
-            PageContentStream stream1 = this.CloseBitmap.InternalStream as PageContentStream;
+            PageContentStream stream1 = this.CosContentStream.InternalStream as PageContentStream;
             stream1.PrepareContinuation();
-            this.CloseBitmap[PdfNames.Filter] = PdfNames.FlateDecode;
+            this.CosContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-            this.CloseBitmap.InternalStream = stream1.Compress();
+            this.CosContentStream.InternalStream = stream1.Compress();
 
             PdfCosArray array = this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
             // Later drawing goes into a new stream placed right after the one just compressed, so
             // the drawing order stays the same.
-            int index = array.IndexOf(this.CloseBitmap);
+            int index = array.IndexOf(this.CosContentStream);
 
-            this.CloseBitmap = new PdfCosStream();
+            this.CosContentStream = new PdfCosStream();
             // The new stream carries over stream1's GenerateBuilder setting.
-            this.CloseBitmap.InternalStream = new PageContentStream(false, stream1.IsContinued, false);
-            this.CloseBitmap.IsGeneratedContent = true;
-            array.Insert(index + 1, this.CloseBitmap);
+            this.CosContentStream.InternalStream = new PageContentStream(false, stream1.IsContinued, false);
+            this.CosContentStream.IsGeneratedContent = true;
+            array.Insert(index + 1, this.CosContentStream);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public override void CompressAndClose()
         {
-            PageContentStream stream1 = this.CloseBitmap.InternalStream as PageContentStream;
+            PageContentStream stream1 = this.CosContentStream.InternalStream as PageContentStream;
 
             // Does nothing unless the current stream is a PageContentStream.
             if (stream1 != null)
@@ -112,15 +112,15 @@ namespace Mivoza.Pdf.Graphics
             this.mcidCount = 0;
             this.graphicsState.Push(state);
 
-            this.CloseBitmap = new PdfCosStream();
-            this.CloseBitmap.InternalStream = new PageContentStream(true, false, false);
-            this.CloseBitmap.IsGeneratedContent = true;
+            this.CosContentStream = new PdfCosStream();
+            this.CosContentStream.InternalStream = new PageContentStream(true, false, false);
+            this.CosContentStream.IsGeneratedContent = true;
 
             PdfCosArray ary = new PdfCosArray();
             // Replaces Contents and Resources outright, dropping the page's existing content and
             // resources.
             this.graphicsContainer.ContentStreamContainer[PdfNames.Contents] = ary;
-            ary.Add(this.CloseBitmap);
+            ary.Add(this.CosContentStream);
             this.graphicsContainer.ContentStreamContainer[PdfNames.Resources] = new PdfCosDictionary();
         }
 
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Graphics
                 page.OptionalContentGroups.AllowChanges = false;
             }
 
-            ContentOperatorWriter.BeginOptionalContent(this.CloseBitmap.InternalStream, ocg.ReferenceString);
+            ContentOperatorWriter.BeginOptionalContent(this.CosContentStream.InternalStream, ocg.ReferenceString);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Graphics
         public void EndOptionalContentGroup()
         {
             // Closes the group opened by BeginOptionalContentGroup; calls must pair up in order.
-            ContentOperatorWriter.EndMarkedContent(this.CloseBitmap.InternalStream);
+            ContentOperatorWriter.EndMarkedContent(this.CosContentStream.InternalStream);
         }
     }
 }

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
         #endregion
         #region PathBounds, PathStream, LastPoint
 
-        internal PdfBlockStream CloseAspect
+        internal PdfBlockStream PathStream
         {
             get
             {
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfPoint ExitActivity
+        internal PdfPoint LastPoint
         {
             get
             {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfVisualRectangle UpdateAction
+        internal PdfVisualRectangle PathBounds
         {
             get
             {
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
         /// Grows the tracked extent to include (x, y). Control points are included too, so bounds
         /// can be looser than the drawn curve.
         /// </summary>
-        private void UpdateSizings(double x, double y)
+        private void UpdateBounds(double x, double y)
         {
             if (x < this.minX)
             {
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Copies only the drawing commands; the bounds and current point of this path do not
             // change.
-            path.CloseAspect.WriteTo(pathStream);
+            path.PathStream.WriteTo(pathStream);
         }
 
         #endregion
@@ -149,14 +149,14 @@ namespace Mivoza.Pdf.Graphics
 
             reflectedPoint = null;
 
-            this.UpdateSizings(x, y);
+            this.UpdateBounds(x, y);
         }
 
         /// <summary>
         /// Relative move: the offset is added to the current point, which then also becomes the
         /// start of the subpath.
         /// </summary>
-        internal void OrderStream(double dx, double dy)
+        internal void StartSubpathRelative(double dx, double dy)
         {
             lastPoint.X += dx;
             lastPoint.Y += dy;
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Graphics
 
             reflectedPoint = null;
 
-            this.UpdateSizings(lastPoint.X, lastPoint.Y);
+            this.UpdateBounds(lastPoint.X, lastPoint.Y);
         }
 
         #endregion
@@ -188,10 +188,10 @@ namespace Mivoza.Pdf.Graphics
 
             reflectedPoint = null;
 
-            this.UpdateSizings(lastPoint.X, lastPoint.Y);
+            this.UpdateBounds(lastPoint.X, lastPoint.Y);
         }
 
-        internal void FreeSelection(double dx, double dy)
+        internal void AddLineToRelative(double dx, double dy)
         {
             lastPoint.X += dx;
             lastPoint.Y += dy;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics
 
             reflectedPoint = null;
 
-            this.UpdateSizings(lastPoint.X, lastPoint.Y);
+            this.UpdateBounds(lastPoint.X, lastPoint.Y);
         }
 
         #endregion
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Graphics
             for (int i = 0; i < points.Length; i++)
             {
                 ContentOperatorWriter.LineTo(pathStream, points[i].X, points[i].Y);
-                this.UpdateSizings(points[i].X, points[i].Y);
+                this.UpdateBounds(points[i].X, points[i].Y);
             }
 
             lastPoint.X = points[points.Length - 1].X;
@@ -252,12 +252,12 @@ namespace Mivoza.Pdf.Graphics
             }
 
             ContentOperatorWriter.MoveTo(pathStream, points[0].X, points[0].Y);
-            this.UpdateSizings(points[0].X, points[0].Y);
+            this.UpdateBounds(points[0].X, points[0].Y);
 
             for (int i = 1; i < points.Length; i++)
             {
                 ContentOperatorWriter.LineTo(pathStream, points[i].X, points[i].Y);
-                this.UpdateSizings(points[i].X, points[i].Y);
+                this.UpdateBounds(points[i].X, points[i].Y);
             }
 
             // The polygon is closed here, so no line back to the first vertex is needed.
@@ -288,8 +288,8 @@ namespace Mivoza.Pdf.Graphics
 
             // Bounds use the whole ellipse rectangle, not only the arc, so they can be larger than
             // the drawn shape.
-            this.UpdateSizings(left, top);
-            this.UpdateSizings(left + width, top + height);
+            this.UpdateBounds(left, top);
+            this.UpdateBounds(left + width, top + height);
         }
 
         /// <summary>
@@ -306,8 +306,8 @@ namespace Mivoza.Pdf.Graphics
         {
             ContentOperatorWriter.PathArc(pathStream, left, top, width, height, startAngle, sweepAngle, 0d, fromCurrentPoint);
 
-            this.UpdateSizings(left, top);
-            this.UpdateSizings(left + width, top + height);
+            this.UpdateBounds(left, top);
+            this.UpdateBounds(left + width, top + height);
         }
 
         #endregion
@@ -324,8 +324,8 @@ namespace Mivoza.Pdf.Graphics
         {
             ContentOperatorWriter.Rectangle(pathStream, left, top, width, height, 0d);
 
-            this.UpdateSizings(left, top);
-            this.UpdateSizings(left + width, top + height);
+            this.UpdateBounds(left, top);
+            this.UpdateBounds(left + width, top + height);
         }
 
         #endregion
@@ -344,8 +344,8 @@ namespace Mivoza.Pdf.Graphics
         {
             ContentOperatorWriter.RoundedRectangle(pathStream, left, top, width, height, ellipseWidth, ellipseHeight, 0d);
 
-            this.UpdateSizings(left, top);
-            this.UpdateSizings(left + width, top + height);
+            this.UpdateBounds(left, top);
+            this.UpdateBounds(left + width, top + height);
         }
 
         #endregion
@@ -372,12 +372,12 @@ namespace Mivoza.Pdf.Graphics
             // this gives 8, the first control point for a smooth follow-on curve.
             reflectedPoint = new PdfPoint(x3 + (x3 - x2), y3 + (y3 - y2));
 
-            this.UpdateSizings(x1, y1);
-            this.UpdateSizings(x2, y2);
-            this.UpdateSizings(x3, y3);
+            this.UpdateBounds(x1, y1);
+            this.UpdateBounds(x2, y2);
+            this.UpdateBounds(x3, y3);
         }
 
-        internal void EditProcess(double dx1, double dy1, double dx2, double dy2, double dx3, double dy3)
+        internal void AddBezierToRelative(double dx1, double dy1, double dx2, double dy2, double dx3, double dy3)
         {
             this.AddBezierTo(lastPoint.X + dx1, lastPoint.Y + dy1, lastPoint.X + dx2, lastPoint.Y + dy2, lastPoint.X + dx3, lastPoint.Y + dy3);
         }
@@ -385,22 +385,22 @@ namespace Mivoza.Pdf.Graphics
         #endregion
         #region AddReflectedBezierTo()
 
-        internal void ProcessSymbol(double x2, double y2, double x3, double y3)
+        internal void AddReflectedBezierTo(double x2, double y2, double x3, double y3)
         {
             // With no previous curve, the current point stands in for the first control point.
             if (reflectedPoint != null)
             {
                 ContentOperatorWriter.CurveTo(pathStream, reflectedPoint.X, reflectedPoint.Y, x2, y2, x3, y3);
-                this.UpdateSizings(reflectedPoint.X, reflectedPoint.Y);
+                this.UpdateBounds(reflectedPoint.X, reflectedPoint.Y);
             }
             else
             {
                 ContentOperatorWriter.CurveTo(pathStream, lastPoint.X, lastPoint.Y, x2, y2, x3, y3);
-                this.UpdateSizings(lastPoint.X, lastPoint.Y);
+                this.UpdateBounds(lastPoint.X, lastPoint.Y);
             }
 
-            this.UpdateSizings(x2, y2);
-            this.UpdateSizings(x3, y3);
+            this.UpdateBounds(x2, y2);
+            this.UpdateBounds(x3, y3);
 
             lastPoint.X = x3;
             lastPoint.Y = y3;
@@ -408,15 +408,15 @@ namespace Mivoza.Pdf.Graphics
             reflectedPoint = new PdfPoint(x3 + (x3 - x2), y3 + (y3 - y2));
         }
 
-        internal void BuildNetwork(double dx2, double dy2, double dx3, double dy3)
+        internal void AddReflectedBezierToRelative(double dx2, double dy2, double dx3, double dy3)
         {
-            this.ProcessSymbol(lastPoint.X + dx2, lastPoint.Y + dy2, lastPoint.X + dx3, lastPoint.Y + dy3);
+            this.AddReflectedBezierTo(lastPoint.X + dx2, lastPoint.Y + dy2, lastPoint.X + dx3, lastPoint.Y + dy3);
         }
 
         #endregion
         #region AddQuadraticBezierTo()
 
-        internal void SortQueue(double controlX, double controlY, double x, double y)
+        internal void AddQuadraticBezierTo(double controlX, double controlY, double x, double y)
         {
             // Raises a quadratic curve to a cubic one: each cubic control point lies two thirds of
             // the way from an end point toward the quadratic control point.
@@ -431,38 +431,38 @@ namespace Mivoza.Pdf.Graphics
             lastPoint.X = x;
             lastPoint.Y = y;
 
-            this.UpdateSizings(firstX, firstY);
-            this.UpdateSizings(secondX, secondY);
-            this.UpdateSizings(x, y);
+            this.UpdateBounds(firstX, firstY);
+            this.UpdateBounds(secondX, secondY);
+            this.UpdateBounds(x, y);
 
             // The mirror is taken through the quadratic control point, so a following smooth
             // quadratic continues the same tangent.
             reflectedPoint = new PdfPoint(x + (x - controlX), y + (y - controlY));
         }
 
-        internal void JoinEmulator(double dControlX, double dControlY, double dx, double dy)
+        internal void AddQuadraticBezierToRelative(double dControlX, double dControlY, double dx, double dy)
         {
-            this.SortQueue(lastPoint.X + dControlX, lastPoint.Y + dControlY, lastPoint.X + dx, lastPoint.Y + dy);
+            this.AddQuadraticBezierTo(lastPoint.X + dControlX, lastPoint.Y + dControlY, lastPoint.X + dx, lastPoint.Y + dy);
         }
 
         #endregion
         #region AddQuadraticReflectedBezierTo()
 
-        internal void ExitServer(double x, double y)
+        internal void AddQuadraticReflectedBezierTo(double x, double y)
         {
             if (reflectedPoint != null)
             {
-                this.SortQueue(reflectedPoint.X, reflectedPoint.Y, x, y);
+                this.AddQuadraticBezierTo(reflectedPoint.X, reflectedPoint.Y, x, y);
             }
             else
             {
-                this.SortQueue(lastPoint.X, lastPoint.Y, x, y);
+                this.AddQuadraticBezierTo(lastPoint.X, lastPoint.Y, x, y);
             }
         }
 
-        internal void RebuildTextFile(double dx, double dy)
+        internal void AddQuadraticReflectedBezierToRelative(double dx, double dy)
         {
-            this.ExitServer(lastPoint.X + dx, lastPoint.Y + dy);
+            this.AddQuadraticReflectedBezierTo(lastPoint.X + dx, lastPoint.Y + dy);
         }
 
         #endregion
@@ -513,8 +513,8 @@ namespace Mivoza.Pdf.Graphics
         {
             ContentOperatorWriter.Ellipse(pathStream, left, top, width, height, 0d);
 
-            this.UpdateSizings(left, top);
-            this.UpdateSizings(left + width, top + height);
+            this.UpdateBounds(left, top);
+            this.UpdateBounds(left + width, top + height);
         }
 
         #endregion

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Graphics
         /// Builds a pattern from a dictionary by PatternType, then by PaintType. Unknown types and
         /// a shading pattern without a Shading dictionary return null.
         /// </summary>
-        internal static PdfPattern CloseBitmap(PdfCosDictionary patternDictionary)
+        internal static PdfPattern CreateFromCosDictionary(PdfCosDictionary patternDictionary)
         {
             PdfPattern pattern = null;
             int patternType = patternDictionary.GetInt(PdfNames.PatternType, 0);

@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics
 			string text = GetBarcodeText();
 			if (barcodeTextPosition != 0)
 			{
-				num = font.QuoteBitmap(text);
+				num = font.GetTextWidth(text);
 				num2 = font.Size;
 				num4 = num4 - num2 - 1.0;
 				if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)

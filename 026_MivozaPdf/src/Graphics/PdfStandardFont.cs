@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         internal PdfStandardFont(PdfCosDictionary handler)
         {
-            GenerateBuilder = handler;
+            FontDictionary = handler;
             string fontFace = handler.GetString("/BaseFont", null);
             if (fontFace == "/Helvetica") index = PdfStandardFontFace.Helvetica;
             else if (fontFace == "/Helvetica-Bold") index = PdfStandardFontFace.HelveticaBold;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
             index = fontFace;
             Underline = false;
             Strikethrough = false;
-            GenerateBuilder = CreateFontDictionary();
+            FontDictionary = CreateFontDictionary();
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
             Bold = font.Bold;
             Underline = font.Underline;
             Strikethrough = font.Strikethrough;
-            GenerateBuilder = CreateFontDictionary();
+            FontDictionary = CreateFontDictionary();
         }
 
         public PdfStandardFontFace FontFace
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
                 if (index != value)
                 {
                     index = value;
-                    GenerateBuilder = CreateFontDictionary();
+                    FontDictionary = CreateFontDictionary();
                 }
             }
         }
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double RebuildTextFile
+        internal override double CapHeight
         {
             get
             {
@@ -286,12 +286,12 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    return coreFont.RebuildTextFile;
+                    return coreFont.CapHeight;
                 }
             }
         }
 
-        internal override double AttachMemory
+        internal override double LineHeight
         {
             get
             {
@@ -302,12 +302,12 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    return coreFont.AttachMemory;
+                    return coreFont.LineHeight;
                 }
             }
         }
 
-        internal override bool RebuildPath
+        internal override bool IsSimpleFont
         {
             get
             {
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Graphics
                 }
                 else
                 {
-                    return coreFont.RebuildPath;
+                    return coreFont.IsSimpleFont;
                 }
             }
         }
@@ -347,7 +347,7 @@ namespace Mivoza.Pdf.Graphics
                 // the dictionary, metrics and encoding; coreFont being non-null is what routes
                 // every width and metric call to it.
                 coreFont = new RegistryConverter(index, Size);
-                fontDictionary = coreFont.GenerateBuilder as PdfCosDictionaryContainer;
+                fontDictionary = coreFont.FontDictionary as PdfCosDictionaryContainer;
                 encoding = new IdentityEncoding(false);
             }
 
@@ -385,21 +385,21 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] GeneratePartition(string address, bool previousAddress)
+        internal override byte[] EncodeStringOperand(string address, bool previousAddress)
         {
             if (coreFont == null)
             {
                 // Built-in faces write text as a parenthesized string literal; AllocateDockingPane
                 // prepares the text before the parentheses are added, and the result is then
                 // encoded to bytes.
-                address = '(' + AllocateDockingPane(address) + ')';
+                address = '(' + EscapeString(address) + ')';
                 return SingleByteEncoding.Shared.Encode(address);
             }
             else
             {
                 // previousAddress is only used by the RegistryConverter path; built-in faces
                 // ignore it.
-                return coreFont.GeneratePartition(address, previousAddress);
+                return coreFont.EncodeStringOperand(address, previousAddress);
             }
         }
     }

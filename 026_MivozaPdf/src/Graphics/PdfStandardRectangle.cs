@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
             this.array = new PdfCosArray(array);
         }
 
-        internal PdfCosArray JoinResource
+        internal PdfCosArray CosArray
         {
             get { return this.array; }
             set { this.array = value; }
@@ -267,7 +267,7 @@ namespace Mivoza.Pdf.Graphics
             return this.array.GetDoubleArray();
         }
 
-        internal bool CloseBitmap
+        internal bool IsEmpty
         {
             get
             {

@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfCosDictionary dictionary, bool unicode)
 		{
 			captionAvailable = new PdfTrueTypeFontFeatures();
-			GenerateBuilder = dictionary;
+			FontDictionary = dictionary;
 
-			PdfCosDictionary fontDescriptor = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+			PdfCosDictionary fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (fontDescriptor != null)
 			{
 				PdfCosStream fileStream = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
 					OtfStreamParser fp = new OtfStreamParser(fileStream.DecodedStream, 0, null);
 					this.font = fp.LoadFont();
 
-					baseFontName = font.UncheckStore;
+					baseFontName = font.FontName;
 				}
 				else
 				{
@@ -100,10 +100,10 @@ namespace Mivoza.Pdf.Graphics
 		internal PdfTrueTypeFont(PdfTrueTypeFont font)
 		{
 			Size = font.Size;
-			this.font = font.OpenVector;
-			GenerateBuilder = font.GenerateBuilder;
+			this.font = font.Font;
+			FontDictionary = font.FontDictionary;
 			fontMetrics = font.fontMetrics;
-			encoding = font.ReduceForm;
+			encoding = font.Encoding;
 			enableTextCopy = font.enableTextCopy;
 			charWidths = font.charWidths;
 			baseFontName = font.baseFontName;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Internal Properties
 
-		internal OtfFont OpenVector
+		internal OtfFont Font
 		{
 			get { return this.font; }
 			set { this.font = value; }
@@ -133,11 +133,11 @@ namespace Mivoza.Pdf.Graphics
 				if (this.subset)
 				{
 					this.subset = value;
-					font.AllocateDockingPane = subset;
+					font.SubsetBuildFlag = subset;
 
 					if (!this.subset)
 					{
-						string fontName = GenerateBuilder.GetString("/BaseFont", "");
+						string fontName = FontDictionary.GetString("/BaseFont", "");
 						int index = fontName.IndexOf("+");
 						if (index >= 0)
 						{
@@ -146,27 +146,27 @@ namespace Mivoza.Pdf.Graphics
 							fontName = "/" + fontName.Substring(index + 1);
 						}
 
-						GenerateBuilder[PdfNames.BaseFont] = new PdfCosName(fontName);
-						GenerateBuilder[PdfNames.Name] = new PdfCosName(fontName);
+						FontDictionary[PdfNames.BaseFont] = new PdfCosName(fontName);
+						FontDictionary[PdfNames.Name] = new PdfCosName(fontName);
 					}
 				}
 			}
 		}
 
-		internal override double RebuildTextFile
+		internal override double CapHeight
 		{
 			get
 			{
 				double ascent = 750;
 				PdfCosDictionary fontDescriptor = null;
 
-				if (RebuildPath)
+				if (IsSimpleFont)
 				{
-					fontDescriptor = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+					fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 				else
 				{
-					fontDescriptor = ((GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
+					fontDescriptor = ((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
 				}
 
 				// This order is the reverse of CidDictionaryFont's: /Ascent comes first, then
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override double AttachMemory
+		internal override double LineHeight
 		{
 			get
 			{
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Simple TrueType fonts use single-byte codes; any other subtype is treated as a CID font
 		/// with two-byte glyph ids.
 		/// </summary>
-		internal override bool RebuildPath => GenerateBuilder.GetString("/Subtype", "") == "/TrueType";
+		internal override bool IsSimpleFont => FontDictionary.GetString("/Subtype", "") == "/TrueType";
 
 		/// <summary>
 		/// Gets the font name.
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 			this.captionAvailable = features;
 
-			int[] tables = OtfParser.address;
+			int[] tables = OtfParser.DefaultTableTags;
 			if (captionAvailable != null)
 			{
 				int[] userTables = captionAvailable.BatchBuildClient();
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			OtfStreamParser fp = new OtfStreamParser(stream, index, tables);
-			font = fp.AddDialog(captionAvailable, variable);
+			font = fp.LoadFont(captionAvailable, variable);
 
 			InitializeFont(embed, variable);
 		}
@@ -258,8 +258,8 @@ namespace Mivoza.Pdf.Graphics
 			this.subset = true;
 			this.enableTextCopy = true;
 			this.encoding = SingleByteEncoding.Shared;
-			this.baseFontName = font.UncheckStore;
-			GenerateBuilder = font.RemoveFile(embed, unicode);
+			this.baseFontName = font.FontName;
+			FontDictionary = font.CreateFontDictionary(embed, unicode);
 			LoadMetrics();
 		}
 
@@ -268,10 +268,10 @@ namespace Mivoza.Pdf.Graphics
 		{
 			LoadWidths();
 
-			PdfCosDictionary fontDescriptor = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+			PdfCosDictionary fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 			if (fontDescriptor == null)
 			{
-				PdfCosArray descendantFonts = GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendantFonts != null)
 				{
 					PdfCosDictionary descFont = descendantFonts[0] as PdfCosDictionary;
@@ -312,10 +312,10 @@ namespace Mivoza.Pdf.Graphics
 			PdfCosArray w = null;
 			PdfCosNumber dw = null;
 
-			PdfCosArray widths = GenerateBuilder[PdfNames.Widths] as PdfCosArray;
+			PdfCosArray widths = FontDictionary[PdfNames.Widths] as PdfCosArray;
 			if (widths == null)
 			{
-				PdfCosArray descendantFonts = GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray;
+				PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 				if (descendantFonts != null)
 				{
 					PdfCosDictionary descFont = descendantFonts[0] as PdfCosDictionary;
@@ -331,7 +331,7 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Each entry of /Widths covers one code, starting at /FirstChar, and is stored as
 				// a range of a single code.
-				int firstChar = GenerateBuilder.GetInt("/FirstChar", 0);
+				int firstChar = FontDictionary.GetInt("/FirstChar", 0);
 
 				for (int i = 0; i < widths.Length; i++)
 				{
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Graphics
 
 			if (this.font == null)
 			{
-				PdfCosDictionary fontDescriptor = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+				PdfCosDictionary fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 				if (fontDescriptor != null)
 				{
 					PdfCosStream fileStream = fontDescriptor[PdfNames.FontFile2] as PdfCosStream;
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						// With no embedded program, the font is looked up by name via
 						// ConnectDockingPane.
-						Stream s = OtfParser.BatchBuildClient(ConnectDockingPane, 0);
+						Stream s = OtfParser.BatchBuildClient(BaseFontNameWithoutSubsetTag, 0);
 						if (s != null)
 						{
 							OtfStreamParser so = new OtfStreamParser(s);
@@ -430,9 +430,9 @@ namespace Mivoza.Pdf.Graphics
 			{
 				// Builds a new font with a fresh embedded Unicode dictionary; this instance is
 				// returned as-is if no font program can be found.
-				font = new PdfTrueTypeFont(GenerateBuilder, false);
+				font = new PdfTrueTypeFont(FontDictionary, false);
 				font.font = this.font;
-				font.GenerateBuilder = this.font.RemoveFile(true, true);
+				font.FontDictionary = this.font.CreateFontDictionary(true, true);
 				font.Size = Size;
 				font.LoadMetrics();
 			}
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Graphics
 			return font;
 		}
 
-		internal override double QuoteBitmap(string text)
+		internal override double GetTextWidth(string text)
 		{
 			if (UncheckStore)
 			{
@@ -455,18 +455,18 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						int charIndex = font.ConnectBuilder(text[0], this.captionAvailable);
-						l_height = font.QuoteBitmap(charIndex);
+						int charIndex = font.GetGlyphIndex(text[0], this.captionAvailable);
+						l_height = font.GetGlyphWidth(charIndex);
 
 						for (int i = 1; i < text.Length; i++)
 						{
-							int newCharIndex = font.ConnectBuilder(text[i], this.captionAvailable);
-							int cwidth = font.QuoteBitmap(newCharIndex);
+							int newCharIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
+							int cwidth = font.GetGlyphWidth(newCharIndex);
 							l_height += cwidth;
 
 							// Kerning is added between each pair of adjacent glyphs, in font
 							// units.
-							short kerning = font.AttachProject(charIndex, newCharIndex);
+							short kerning = font.GetKerning(charIndex, newCharIndex);
 							l_height += kerning;
 
 							charIndex = newCharIndex;
@@ -488,7 +488,7 @@ namespace Mivoza.Pdf.Graphics
 
 				return l_height * Size / 1000.0 + italicAngle;
 			}
-			return base.QuoteBitmap(text);
+			return base.GetTextWidth(text);
 		}
 
 		#endregion Public Methods
@@ -503,9 +503,9 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			byte[] buffer = null;
-			if (RebuildPath)
+			if (IsSimpleFont)
 			{
-				text = AllocateDockingPane(text);
+				text = EscapeString(text);
 
 				buffer = SingleByteEncoding.Shared.Encode(text);
 			}
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Graphics
 
 				for (int i = 0; i < text.Length; i++)
 				{
-					int gid = font.ConnectBuilder(text[i], this.captionAvailable);
+					int gid = font.GetGlyphIndex(text[i], this.captionAvailable);
 					if (gid >= 0)
 					{
 						buffer[2 * i] = (byte)((gid >> 8) & (0xFF));
@@ -533,13 +533,13 @@ namespace Mivoza.Pdf.Graphics
 			return buffer;
 		}
 
-		internal override byte[] GeneratePartition(string text, bool unicode)
+		internal override byte[] EncodeStringOperand(string text, bool unicode)
 		{
 			byte[] buffer = null;
-			if (RebuildPath)
+			if (IsSimpleFont)
 			{
 				//Non-Unicode symbol handling.
-				text = "(" + AllocateDockingPane(text) + ")";
+				text = "(" + EscapeString(text) + ")";
 
 				buffer = encoding.Encode(text);
 			}
@@ -548,8 +548,8 @@ namespace Mivoza.Pdf.Graphics
 				StringBuilder sb = new StringBuilder("<");
 				if (this.font != null)
 				{
-					int[] gids = font.GenerateBuilder(text);
-					int[] gids1 = font.QuoteReference(gids, this.captionAvailable);
+					int[] gids = font.ToCodePoints(text);
+					int[] gids1 = font.GetGlyphIndices(gids, this.captionAvailable);
 
 					if (unicode && gids1.Length > 1)
 					{
@@ -559,7 +559,7 @@ namespace Mivoza.Pdf.Graphics
 						for (int i = 1; i < gids1.Length; i++)
 						{
 							int current = gids1[i];
-							short kerning = font.AttachProject(previous, current);
+							short kerning = font.GetKerning(previous, current);
 							if (kerning != 0)
 							{
 								// A TJ number is subtracted from the position, so kerning is
@@ -598,12 +598,12 @@ namespace Mivoza.Pdf.Graphics
 			return buffer;
 		}
 
-		internal override byte[] QuoteOptions(string text, double justifyWidth, bool unicode)
+		internal override byte[] EncodeJustifiedStringOperand(string text, double justifyWidth, bool unicode)
 		{
 			byte[] buffer = null;
-			if (RebuildPath)
+			if (IsSimpleFont)
 			{
-				buffer = base.QuoteOptions(text, justifyWidth, false);
+				buffer = base.EncodeJustifiedStringOperand(text, justifyWidth, false);
 			}
 			else
 			{
@@ -622,7 +622,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// Spreads the spare width over the spaces in thousandths of text space; for
 					// example, 20 pt spare, 4 spaces and size 10 give 500.
-					double wordSpacing = 1000.0 * (justifyWidth - QuoteBitmap(text)) / spaceCount / Size;
+					double wordSpacing = 1000.0 * (justifyWidth - GetTextWidth(text)) / spaceCount / Size;
 					// Emitted as a negative TJ adjustment, which widens the gap at each space.
 					justW = string.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", wordSpacing);
 				}
@@ -633,13 +633,13 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (text.Length > 1)
 					{
-						int charIndex = font.ConnectBuilder(text[0], this.captionAvailable);
+						int charIndex = font.GetGlyphIndex(text[0], this.captionAvailable);
 						sb.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", ((charIndex >> 8) & 0xFF), ((charIndex) & 0xFF));
 						for (int i = 1; i < text.Length; i++)
 						{
-							int newCharIndex = font.ConnectBuilder(text[i], this.captionAvailable);
+							int newCharIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
 
-							short kerning = font.AttachProject(charIndex, newCharIndex);
+							short kerning = font.GetKerning(charIndex, newCharIndex);
 							if (kerning != 0)
 							{
 								sb.AppendFormat(CultureInfo.InvariantCulture, ">{0:0.####}<", -kerning);
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Graphics
 							{
 								sb.Append(justW);
 							}
-							int charIndex = font.ConnectBuilder(text[i], this.captionAvailable);
+							int charIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
 							//Glyph not found - print empty symbol.
 							if (charIndex == -1)
 							{
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							sb.Append(justW);
 						}
-						int charIndex = font.ConnectBuilder(text[i], this.captionAvailable);
+						int charIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
 						//Glyph not found - print empty symbol.
 						if (charIndex == -1)
 						{
@@ -700,11 +700,11 @@ namespace Mivoza.Pdf.Graphics
 
 		internal void NavigateToolbox(int[] gids)
 		{
-			this.font.ReduceForm(gids);
+			this.font.AddUsedGlyphs(gids);
 
-			if (!RebuildPath)
+			if (!IsSimpleFont)
 			{
-				PdfCosDictionary cidFontDictionary = (GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary;
+				PdfCosDictionary cidFontDictionary = (FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary;
 				PdfCosArray widths = cidFontDictionary[PdfNames.W] as PdfCosArray;
 				for (int i = 0; i < gids.Length; i++)
 				{
@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.Graphics
 
 						if (!foundWidth)
 						{
-							double width = this.font.QuoteBitmap(gid);
+							double width = this.font.GetGlyphWidth(gid);
 
 							PdfCosArray inner = new PdfCosArray(new double[] { width });
 							// A glyph that is not yet listed is added as a one-element array entry
@@ -765,12 +765,12 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override void AttachProject(string text)
+		internal override void AddToSubset(string text)
 		{
 			if (this.font != null)
 			{
-				int[] gids = this.font.GenerateBuilder(text);
-				int[] mappedGids = this.font.QuoteReference(gids, this.captionAvailable);
+				int[] gids = this.font.ToCodePoints(text);
+				int[] mappedGids = this.font.GetGlyphIndices(gids, this.captionAvailable);
 				NavigateToolbox(mappedGids);
 
 				//Prepare ToUnicode CMap - need to keep original text.
@@ -778,7 +778,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// Keeps the original text so the ToUnicode map lets text be copied out of the
 					// PDF.
-					this.font.ReduceForm(text, this.captionAvailable);
+					this.font.AddUsedGlyphs(text, this.captionAvailable);
 				}
 			}
 		}
@@ -788,7 +788,7 @@ namespace Mivoza.Pdf.Graphics
 			UInt16 width = 0;
 			if (this.font != null)
 			{
-				width = (UInt16)font.QuoteBitmap((gid));
+				width = (UInt16)font.GetGlyphWidth((gid));
 			}
 
 			return width;
@@ -816,7 +816,7 @@ namespace Mivoza.Pdf.Graphics
 			int width = 0;
 			if (this.font != null)
 			{
-				width = this.font.SplitPciture(glyph);
+				width = this.font.GetGlyphAdvanceWidth(glyph);
 			}
 			return width;
 		}
@@ -828,7 +828,7 @@ namespace Mivoza.Pdf.Graphics
 		public void UpdateCharsSubset(char[] chars)
 		{
 			string text = new string(chars);
-			AttachProject(text);
+			AddToSubset(text);
 		}
 
 		/// <summary>
@@ -845,8 +845,8 @@ namespace Mivoza.Pdf.Graphics
 			double width = 0;
 			if (this.font != null)
 			{
-				int glyphIndex = font.ConnectBuilder((char)charCode, this.captionAvailable);
-				width = font.QuoteBitmap(glyphIndex);
+				int glyphIndex = font.GetGlyphIndex((char)charCode, this.captionAvailable);
+				width = font.GetGlyphWidth(glyphIndex);
 			}
 			else
 			{
@@ -881,11 +881,11 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfPath path = null;
 
-			int g = this.font.AllocateAssistant(codePoint, captionAvailable);
+			int g = this.font.GetGlyphIndexForCodePoint(codePoint, captionAvailable);
 			// -1 means the code point has no glyph, so null is returned.
 			if (g != -1)
 			{
-				path = font.ConnectDeployment(g);
+				path = font.GetGlyphPath(g);
 			}
 
 			return path;

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
                 afmFont = pfmParser.Parse(metricsStream);
             }
 
-            this.GenerateBuilder = this.CreateFontDictionary(afmFont, embed ? fontStream : null);
+            this.FontDictionary = this.CreateFontDictionary(afmFont, embed ? fontStream : null);
             this.encoding = SingleByteEncoding.Shared;
             this.LoadFontMetrics();
         }
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
         /// <param name="cosFontDictionary">A font dictionary object.</param>
         internal PdfType1Font(PdfCosDictionary cosFontDictionary)
         {
-            this.GenerateBuilder = cosFontDictionary;
+            this.FontDictionary = cosFontDictionary;
 
             PdfCosArray widthsCosArray = cosFontDictionary[PdfNames.Widths] as PdfCosArray;
             if (widthsCosArray != null)
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics
 
         private void LoadFontMetrics()
         {
-            PdfCosDictionary fontDescriptorDictionary = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptorDictionary = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptorDictionary != null)
             {
                 string fontName = PdfSyntaxHelper.UnescapeName(fontDescriptorDictionary.GetString("/FontName", "/").Substring(1));
@@ -215,12 +215,12 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double RebuildTextFile
+        internal override double CapHeight
         {
             get
             {
                 double ret = 750;
-                PdfCosDictionary fdCosDict = GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+                PdfCosDictionary fdCosDict = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
 
                 ret = fdCosDict != null ? fdCosDict.GetNumber("/CapHeight", -1) : -1;
 
@@ -238,7 +238,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double AttachMemory
+        internal override double LineHeight
         {
             get
             {
@@ -246,7 +246,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override bool RebuildPath
+        internal override bool IsSimpleFont
         {
             get
             {
@@ -254,9 +254,9 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] GeneratePartition(string str, bool previousKeywordPosition)
+        internal override byte[] EncodeStringOperand(string str, bool previousKeywordPosition)
         {
-            str = "(" + AllocateDockingPane(str) + ")";
+            str = "(" + EscapeString(str) + ")";
             return this.encoding.Encode(str);
         }
 

@@ -38,17 +38,17 @@ namespace Mivoza.Pdf.Graphics
 
             // Defaults cover codes 0..255 with zero widths, an empty bbox and an identity matrix,
             // so every code has an entry.
-            GenerateBuilder = new PdfCosDictionaryContainer();
-            GenerateBuilder[PdfNames.Name] = new PdfCosName("/" + name);
-            GenerateBuilder[PdfNames.Type] = PdfNames.Font;
-            GenerateBuilder[PdfNames.Subtype] = PdfNames.Type3;
-            GenerateBuilder[PdfNames.FirstChar] = new PdfCosNumber(0);
-            GenerateBuilder[PdfNames.LastChar] = new PdfCosNumber(255);
-            GenerateBuilder[PdfNames.Widths] = new PdfCosArray(new double[256]);
+            FontDictionary = new PdfCosDictionaryContainer();
+            FontDictionary[PdfNames.Name] = new PdfCosName("/" + name);
+            FontDictionary[PdfNames.Type] = PdfNames.Font;
+            FontDictionary[PdfNames.Subtype] = PdfNames.Type3;
+            FontDictionary[PdfNames.FirstChar] = new PdfCosNumber(0);
+            FontDictionary[PdfNames.LastChar] = new PdfCosNumber(255);
+            FontDictionary[PdfNames.Widths] = new PdfCosArray(new double[256]);
             FontBBox = new PdfStandardRectangle(0, 0, 0, 0);
             FontMatrix = new PdfMatrix(1, 0, 0, 1, 0, 0);
-            GenerateBuilder[PdfNames.Encoding] = DetachMenu();
-            GenerateBuilder[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
+            FontDictionary[PdfNames.Encoding] = DetachMenu();
+            FontDictionary[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
             glyphCollection = new PdfType3GlyphCollection(this);
         }
 
@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Graphics
             }
 
             trueTypeFont = font;
-            GenerateBuilder[PdfNames.Name] = font.GenerateBuilder[PdfNames.Name];
+            FontDictionary[PdfNames.Name] = font.FontDictionary[PdfNames.Name];
             // Composite TrueType fonts keep the descriptor under the first descendant font, so
             // that is tried when the top-level one is missing.
-            PdfCosDictionary fontDescriptorDictionary = font.GenerateBuilder[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary fontDescriptorDictionary = font.FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
             if (fontDescriptorDictionary == null)
             {
-                PdfCosArray descendantFonts = font.GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray;
+                PdfCosArray descendantFonts = font.FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
                 if (descendantFonts != null)
                 {
                     PdfCosDictionary descendantFont = descendantFonts[0] as PdfCosDictionary;
@@ -84,14 +84,14 @@ namespace Mivoza.Pdf.Graphics
 
             if (fontDescriptorDictionary != null)
             {
-                GenerateBuilder[PdfNames.FontBBox] = fontDescriptorDictionary[PdfNames.FontBBox];
+                FontDictionary[PdfNames.FontBBox] = fontDescriptorDictionary[PdfNames.FontBBox];
             }
 
             // TrueType glyph space is 1000 units per em, so a 0.001 scale maps it to text space.
             FontMatrix = new PdfMatrix(0.001, 0, 0, 0.001, 0, 0);
         }
 
-        internal PdfTrueTypeFont AttachMethod
+        internal PdfTrueTypeFont TrueTypeFont
         {
             get
             {
@@ -117,12 +117,12 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)GenerateBuilder.GetInt(PdfNames.FirstChar, 0);
+                return (byte)FontDictionary.GetInt(PdfNames.FirstChar, 0);
             }
 
             set
             {
-                GenerateBuilder[PdfNames.FirstChar] = new PdfCosNumber(value);
+                FontDictionary[PdfNames.FirstChar] = new PdfCosNumber(value);
             }
         }
 
@@ -133,12 +133,12 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return (byte)GenerateBuilder.GetInt(PdfNames.LastChar, 255);
+                return (byte)FontDictionary.GetInt(PdfNames.LastChar, 255);
             }
 
             set
             {
-                GenerateBuilder[PdfNames.LastChar] = new PdfCosNumber(value);
+                FontDictionary[PdfNames.LastChar] = new PdfCosNumber(value);
             }
         }
 
@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] widths = null;
-                PdfCosArray widthsArray = GenerateBuilder[PdfNames.Widths] as PdfCosArray;
+                PdfCosArray widthsArray = FontDictionary[PdfNames.Widths] as PdfCosArray;
                 if (widthsArray != null)
                 {
                     widths = widthsArray.GetDoubleArray();
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("Widths");
                 }
 
-                GenerateBuilder[PdfNames.Widths] = new PdfCosArray(value);
+                FontDictionary[PdfNames.Widths] = new PdfCosArray(value);
             }
         }
 
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfStandardRectangle pdfRect = null;
-                PdfCosArray bbox = GenerateBuilder[PdfNames.FontBBox] as PdfCosArray;
+                PdfCosArray bbox = FontDictionary[PdfNames.FontBBox] as PdfCosArray;
                 if (bbox != null)
                 {
                     if (bbox.Length >= 4)
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("FontBBox");
                 }
 
-                GenerateBuilder[PdfNames.FontBBox] = value.JoinResource;
+                FontDictionary[PdfNames.FontBBox] = value.CosArray;
             }
         }
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfMatrix matrix = null;
-                PdfCosArray matrixArray = GenerateBuilder[PdfNames.FontMatrix] as PdfCosArray;
+                PdfCosArray matrixArray = FontDictionary[PdfNames.FontMatrix] as PdfCosArray;
                 if (matrixArray != null)
                 {
                     if (matrixArray.Length >= 6)
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("FontMatrix");
                 }
 
-                GenerateBuilder[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
+                FontDictionary[PdfNames.FontMatrix] = new PdfCosArray(new double[] { value.M11, value.M12, value.M21, value.M22, value.TX, value.TY });
             }
         }
 
@@ -262,13 +262,13 @@ namespace Mivoza.Pdf.Graphics
             Dictionary<int, int[]> charCodesMap = new Dictionary<int, int[]>();
             for (int i = 0; i < glyphCollection.Count; i++)
             {
-                charCodesMap[glyphCollection[i].OrderStore] = new int[] { glyphCollection[i].InsertProcess };
+                charCodesMap[glyphCollection[i].GlyphCode] = new int[] { glyphCollection[i].UnicodeCodePoint };
             }
 
-            return PdfFont.AllocateView(charCodesMap);
+            return PdfFont.CreateToUnicodeCMap(charCodesMap);
         }
 
-        internal override bool RebuildPath
+        internal override bool IsSimpleFont
         {
             get
             {
@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double RebuildTextFile
+        internal override double CapHeight
         {
             get
             {
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override double AttachMemory
+        internal override double LineHeight
         {
             get
             {
@@ -292,9 +292,9 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] GeneratePartition(string text, bool orientationEnabled)
+        internal override byte[] EncodeStringOperand(string text, bool orientationEnabled)
         {
-            text = "(" + AllocateDockingPane(text) + ")";
+            text = "(" + EscapeString(text) + ")";
             return SingleByteEncoding.Shared.Encode(text);
         }
 
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Graphics
         public void EnableTextCopy()
         {
             PdfCosStream stream = ConnectRegistry();
-            GenerateBuilder[PdfNames.ToUnicode] = stream;
+            FontDictionary[PdfNames.ToUnicode] = stream;
         }
 
         /// <summary>
@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Without a TrueType source font trueTypeFont is null and this line throws
             // NullReferenceException.
-            int glyphIndex = trueTypeFont.OpenVector.AllocateAssistant(codePoint, trueTypeFont.captionAvailable);
+            int glyphIndex = trueTypeFont.Font.GetGlyphIndexForCodePoint(codePoint, trueTypeFont.captionAvailable);
             if (glyphIndex != -1)
             {
                 double width = trueTypeFont.SortGroup(glyphIndex);
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Graphics
                 // widths array.
                 if (glyphIndexInFont >= 0 && characterCode <= LastChar)
                 {
-                    PdfCosArray widthsArray = GenerateBuilder[PdfNames.Widths] as PdfCosArray;
+                    PdfCosArray widthsArray = FontDictionary[PdfNames.Widths] as PdfCosArray;
                     if (glyphIndexInFont < widthsArray.Length)
                     {
                         widthsArray[glyphIndexInFont] = new PdfCosNumber(width);
@@ -375,11 +375,11 @@ namespace Mivoza.Pdf.Graphics
                 if (coloredGlyph)
                 {
                     // 'COLR' and 'CPAL' tables.
-                    if (trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x434F4C52) &&
-                        trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x4350414C))
+                    if (trueTypeFont.Font.Tables.ContainsKey(0x434F4C52) &&
+                        trueTypeFont.Font.Tables.ContainsKey(0x4350414C))
                     {
-                        ColorPaletteTable colorPalettes = trueTypeFont.OpenVector.RebuildTextFile[0x4350414C] as ColorPaletteTable;
-                        OtfColrTable colorLayers = trueTypeFont.OpenVector.RebuildTextFile[0x434F4C52] as OtfColrTable;
+                        ColorPaletteTable colorPalettes = trueTypeFont.Font.Tables[0x4350414C] as ColorPaletteTable;
+                        OtfColrTable colorLayers = trueTypeFont.Font.Tables[0x434F4C52] as OtfColrTable;
                         ColrBaseGlyphRecord glyphLayers;
                         if (colorLayers.BaseGlyphRecords.TryGetValue((ushort)glyphIndex, out glyphLayers))
                         {
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Graphics
                             for (int i = 0; i < glyphLayers.LayerCount; i++)
                             {
                                 ColrLayerRecord layer = colorLayers.LayerRecords[i + glyphLayers.FirstLayerIndex];
-                                PdfPath layerPath = trueTypeFont.OpenVector.ConnectDeployment(layer.GlyphId);
+                                PdfPath layerPath = trueTypeFont.Font.GetGlyphPath(layer.GlyphId);
                                 if (layerPath != null)
                                 {
                                     // A palette index beyond the palette falls back to 0xFF,
@@ -421,11 +421,11 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
                     // 'CBLC' and 'CBDT' tables.
-                    else if (trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x43424C43) &&
-                        trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x43424454))
+                    else if (trueTypeFont.Font.Tables.ContainsKey(0x43424C43) &&
+                        trueTypeFont.Font.Tables.ContainsKey(0x43424454))
                     {
-                        OtfCblcTable colorBitmaps = trueTypeFont.OpenVector.RebuildTextFile[0x43424C43] as OtfCblcTable;
-                        OtfCbdtTable bitmapGlyph = trueTypeFont.OpenVector.RebuildTextFile[0x43424454] as OtfCbdtTable;
+                        OtfCblcTable colorBitmaps = trueTypeFont.Font.Tables[0x43424C43] as OtfCblcTable;
+                        OtfCbdtTable bitmapGlyph = trueTypeFont.Font.Tables[0x43424454] as OtfCbdtTable;
                         uint bitmapIndex;
                         ushort bitmapGlyphIndex;
                         colorBitmaps.GetGlyphLocation((ushort)glyphIndex, out bitmapIndex, out bitmapGlyphIndex);
@@ -459,11 +459,11 @@ namespace Mivoza.Pdf.Graphics
                             PdfPngImage image = new PdfPngImage(new MemoryStream(fDataArrayBytes));
                             // Bitmap glyphs share the font's Resources dictionary, which is
                             // created on first use.
-                            PdfCosDictionary resources = GenerateBuilder[PdfNames.Resources] as PdfCosDictionary;
+                            PdfCosDictionary resources = FontDictionary[PdfNames.Resources] as PdfCosDictionary;
                             if (resources == null)
                             {
                                 resources = new PdfCosDictionary();
-                                GenerateBuilder[PdfNames.Resources] = resources;
+                                FontDictionary[PdfNames.Resources] = resources;
                             }
 
                             glyph.ContentStreamContainer[PdfNames.Resources] = resources;
@@ -488,9 +488,9 @@ namespace Mivoza.Pdf.Graphics
                         }
                     }
                     // 'SVG ' table.
-                    else if (trueTypeFont.OpenVector.RebuildTextFile.ContainsKey(0x53564720))
+                    else if (trueTypeFont.Font.Tables.ContainsKey(0x53564720))
                     {
-                        byte[] svgGlyph = (trueTypeFont.OpenVector.RebuildTextFile[0x53564720] as OtfSvgTable).GetSvgDocument((ushort)glyphIndex);
+                        byte[] svgGlyph = (trueTypeFont.Font.Tables[0x53564720] as OtfSvgTable).GetSvgDocument((ushort)glyphIndex);
                         if (svgGlyph != null)
                         {
                             glyph.Graphics.ScaleTransform(1, -1);
@@ -498,8 +498,8 @@ namespace Mivoza.Pdf.Graphics
                             svgDrawing.PublishOutline(glyphIndex);
                             // Rewinds the SVG content so the whole stream is copied into the glyph
                             // content.
-                            svgDrawing.Graphics.CloseBitmap.InternalStream.Position = 0;
-                            svgDrawing.Graphics.CloseBitmap.InternalStream.WriteTo(glyph.Graphics.CloseBitmap.InternalStream);
+                            svgDrawing.Graphics.CosContentStream.InternalStream.Position = 0;
+                            svgDrawing.Graphics.CosContentStream.InternalStream.WriteTo(glyph.Graphics.CosContentStream.InternalStream);
                             handled = true;
                         }
                     }
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (!handled)
                 {
-                    PdfPath path = trueTypeFont.OpenVector.ConnectDeployment(glyphIndex);
+                    PdfPath path = trueTypeFont.Font.GetGlyphPath(glyphIndex);
                     if (path != null)
                     {
                         glyph.Graphics.ScaleTransform(1, -1);

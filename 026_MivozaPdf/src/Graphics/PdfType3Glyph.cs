@@ -78,24 +78,24 @@ namespace Mivoza.Pdf.Graphics
             }
 
             graphics = new PdfGraphics(this);
-            graphics.CloseBitmap = contentStreamContainer as PdfCosStream;
-            graphics.CloseBitmap.InternalStream = new PdfBlockStream();
+            graphics.CosContentStream = contentStreamContainer as PdfCosStream;
+            graphics.CosContentStream.InternalStream = new PdfBlockStream();
             if (coloredGlyph)
             {
-                PdfTokenWriter.WriteNumbers(graphics.CloseBitmap.InternalStream, new double[] { size.Width });
-                PdfTokenWriter.WriteText(graphics.CloseBitmap.InternalStream, " 0 d0\n");
+                PdfTokenWriter.WriteNumbers(graphics.CosContentStream.InternalStream, new double[] { size.Width });
+                PdfTokenWriter.WriteText(graphics.CosContentStream.InternalStream, " 0 d0\n");
             }
             else
             {
-                PdfTokenWriter.WriteNumbers(graphics.CloseBitmap.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
-                PdfTokenWriter.WriteText(graphics.CloseBitmap.InternalStream, " d1\n");
+                PdfTokenWriter.WriteNumbers(graphics.CosContentStream.InternalStream, new double[] { size.Width, 0, bbox.LLX, bbox.LLY, bbox.URX, bbox.URY });
+                PdfTokenWriter.WriteText(graphics.CosContentStream.InternalStream, " d1\n");
             }
 
             // Sets the initial drawing area to the glyph size.
-            ContentOperatorWriter.PageTransform(graphics.CloseBitmap.InternalStream, 0, 0, size.Width, size.Height, 0);
+            ContentOperatorWriter.PageTransform(graphics.CosContentStream.InternalStream, 0, 0, size.Width, size.Height, 0);
         }
 
-        internal byte OrderStore
+        internal byte GlyphCode
         {
             get
             {
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal int InsertProcess
+        internal int UnicodeCodePoint
         {
             get
             {

@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Graphics
         internal PdfType3GlyphCollection(PdfType3Font font)
         {
             this.font = font;
-            charProcs = font.GenerateBuilder[PdfNames.CharProcs] as PdfCosDictionary;
+            charProcs = font.FontDictionary[PdfNames.CharProcs] as PdfCosDictionary;
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics
             base.InsertItem(index, newItem);
             // Glyphs with the same code share a key, so the last inserted one replaces the earlier
             // stream in CharProcs.
-            string glyphId = string.Format("/{0:x02}", newItem.OrderStore);
+            string glyphId = string.Format("/{0:x02}", newItem.GlyphCode);
             charProcs[glyphId] = newItem.ContentStreamContainer;
         }
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics
         protected override void SetItem(int index, PdfType3Glyph newItem)
         {
             base.SetItem(index, newItem);
-            string glyphId = string.Format("/{0:x02}", newItem.OrderStore);
+            string glyphId = string.Format("/{0:x02}", newItem.GlyphCode);
             charProcs[glyphId] = newItem.ContentStreamContainer;
         }
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
             // The glyph is read before removal so its key can still be built.
             PdfType3Glyph glyphToBeRemoved = this[index];
             base.RemoveItem(index);
-            string glyphId = string.Format("/{0:x02}", glyphToBeRemoved.OrderStore);
+            string glyphId = string.Format("/{0:x02}", glyphToBeRemoved.GlyphCode);
             // The key is removed even when another glyph in the list has the same code.
             charProcs.RemoveKey(glyphId);
         }

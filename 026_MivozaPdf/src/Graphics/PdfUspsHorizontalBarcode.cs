@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                textHeight = font.QuoteBitmap(barcodeText);
+                textHeight = font.GetTextWidth(barcodeText);
                 textYOffset = font.Size;
             }
 

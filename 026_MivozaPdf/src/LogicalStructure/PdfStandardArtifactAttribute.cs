@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 // Assigning null removes the BBox entry.
-                CosDictionary[PdfNames.BBox] = value == null ? null : value.JoinResource;
+                CosDictionary[PdfNames.BBox] = value == null ? null : value.CosArray;
             }
         }
         #endregion

@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 // Null clears the entry. Otherwise the rectangle's own array form is stored.
-                CosDictionary[PdfNames.BBox] = value == null ? null : value.JoinResource;
+                CosDictionary[PdfNames.BBox] = value == null ? null : value.CosArray;
             }
         }
         

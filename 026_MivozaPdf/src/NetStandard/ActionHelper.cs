@@ -45,16 +45,16 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new ActionHelper();
             if (previousAddress > 0)
                 instance.IsValid = address.Position + previousAddress <= address.Length;
-            instance.activeVariable = PublishDevice(address, ref instance.isValid);
-            instance.timerMap = PublishDevice(address, ref instance.isValid);
-            instance.dataLength = ExitNetwork(address, ref instance.isValid);
+            instance.activeVariable = ReadUInt16(address, ref instance.isValid);
+            instance.timerMap = ReadUInt16(address, ref instance.isValid);
+            instance.dataLength = ReadUInt32(address, ref instance.isValid);
             var available = System.Math.Max(0L, address.Length - address.Position);
             // A length beyond the rest of the stream marks the record invalid, and only what
             // remains is read.
             if (instance.dataLength > available)
                 instance.isValid = false;
             instance.data = new byte[System.Math.Min(instance.dataLength, available)];
-            ExtractAssistant(address, instance.data, ref instance.isValid);
+            ReadByteArray(address, instance.data, ref instance.isValid);
             return instance;
         }
     }

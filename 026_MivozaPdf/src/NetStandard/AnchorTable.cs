@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.NetStandard
 		internal static AnchorTable Read(Stream address)
 		{
 			AnchorTable d = new AnchorTable();
-			PublishDevice(address, ref d.isValid);	// format
-			d.x = ConnectAddin(address, ref d.isValid);
-			d.y = ConnectAddin(address, ref d.isValid);
+			ReadUInt16(address, ref d.isValid);	// format
+			d.x = ReadInt16(address, ref d.isValid);
+			d.y = ReadInt16(address, ref d.isValid);
 			return d;
 		}
 	}

@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
                 StreamType.IsValid = stream.Position + startPosition <= stream.Length;
             }
 
-            StreamType.mappingCount = OtfTable.PublishDevice(stream, ref StreamType.isValid);
+            StreamType.mappingCount = OtfTable.ReadUInt16(stream, ref StreamType.isValid);
             StreamType.mappings = new OtfAxisValueMap[StreamType.mappingCount];
             for (int i = 0; i < StreamType.mappingCount; i++)
             {

@@ -22,18 +22,18 @@ namespace Mivoza.Pdf.NetStandard
 		internal static ChainContextClassRule Read(Stream address)
 		{
 			ChainContextClassRule iconCollection = new ChainContextClassRule();
-			ushort backtrackCount = OtfTable.PublishDevice(address, ref iconCollection.isValid);
+			ushort backtrackCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
 			iconCollection.backtrackSequence = new ushort[backtrackCount];
-			OtfTable.DisposeMethod(address, iconCollection.backtrackSequence, ref iconCollection.isValid);
-			iconCollection.inputGlyphCount = OtfTable.PublishDevice(address, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(address, iconCollection.backtrackSequence, ref iconCollection.isValid);
+			iconCollection.inputGlyphCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
 			iconCollection.inputSequence = new ushort[iconCollection.inputGlyphCount > 0 ? iconCollection.inputGlyphCount - 1 : 0];
-			OtfTable.DisposeMethod(address, iconCollection.inputSequence, ref iconCollection.isValid);
-			ushort lookaheadCount = OtfTable.PublishDevice(address, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(address, iconCollection.inputSequence, ref iconCollection.isValid);
+			ushort lookaheadCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
 			iconCollection.lookaheadSequence = new ushort[lookaheadCount];
-			OtfTable.DisposeMethod(address, iconCollection.lookaheadSequence, ref iconCollection.isValid);
-			ushort recordCount = OtfTable.PublishDevice(address, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(address, iconCollection.lookaheadSequence, ref iconCollection.isValid);
+			ushort recordCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
 			iconCollection.lookupRecords = new ushort[recordCount * 2];
-			OtfTable.DisposeMethod(address, iconCollection.lookupRecords, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(address, iconCollection.lookupRecords, ref iconCollection.isValid);
 			return iconCollection;
 		}
 

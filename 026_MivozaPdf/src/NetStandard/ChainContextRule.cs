@@ -22,18 +22,18 @@ namespace Mivoza.Pdf.NetStandard
 		internal static ChainContextRule Read(Stream address)
 		{
 			ChainContextRule imageType = new ChainContextRule();
-			ushort backtrackCount = OtfTable.PublishDevice(address, ref imageType.isValid);
+			ushort backtrackCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
 			imageType.backtrackSequence = new ushort[backtrackCount];
-			OtfTable.DisposeMethod(address, imageType.backtrackSequence, ref imageType.isValid);
-			imageType.inputGlyphCount = OtfTable.PublishDevice(address, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(address, imageType.backtrackSequence, ref imageType.isValid);
+			imageType.inputGlyphCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
 			imageType.inputSequence = new ushort[imageType.inputGlyphCount > 0 ? imageType.inputGlyphCount - 1 : 0];
-			OtfTable.DisposeMethod(address, imageType.inputSequence, ref imageType.isValid);
-			ushort lookaheadCount = OtfTable.PublishDevice(address, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(address, imageType.inputSequence, ref imageType.isValid);
+			ushort lookaheadCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
 			imageType.lookaheadSequence = new ushort[lookaheadCount];
-			OtfTable.DisposeMethod(address, imageType.lookaheadSequence, ref imageType.isValid);
-			ushort recordCount = OtfTable.PublishDevice(address, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(address, imageType.lookaheadSequence, ref imageType.isValid);
+			ushort recordCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
 			imageType.lookupRecords = new ushort[recordCount * 2];
-			OtfTable.DisposeMethod(address, imageType.lookupRecords, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(address, imageType.lookupRecords, ref imageType.isValid);
 			return imageType;
 		}
 

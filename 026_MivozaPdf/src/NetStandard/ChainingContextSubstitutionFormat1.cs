@@ -118,11 +118,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			ChainingContextSubstitutionFormat1 referenceInvoker = new ChainingContextSubstitutionFormat1();
-			referenceInvoker.subtableFormat = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
-			ushort coverageOffset = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
-			ushort ruleSetCount = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+			referenceInvoker.subtableFormat = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
+			ushort ruleSetCount = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
 			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
-			OtfTable.DisposeMethod(address, ruleSetOffsets, ref referenceInvoker.isValid);
+			OtfTable.ReadUInt16Array(address, ruleSetOffsets, ref referenceInvoker.isValid);
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.NetStandard
 				if (ruleSetOffsets[i] != 0)
 				{
 					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
-					ushort ruleCount = OtfTable.PublishDevice(address, ref referenceInvoker.isValid);
+					ushort ruleCount = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
-					OtfTable.DisposeMethod(address, ruleOffsets, ref referenceInvoker.isValid);
+					OtfTable.ReadUInt16Array(address, ruleOffsets, ref referenceInvoker.isValid);
 					referenceInvoker.ruleSets[i] = new ChainContextRule[ruleCount];
 					for (int j = 0; j < ruleCount; j++)
 					{

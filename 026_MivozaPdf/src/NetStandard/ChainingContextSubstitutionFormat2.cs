@@ -128,14 +128,14 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			ChainingContextSubstitutionFormat2 viewFactory = new ChainingContextSubstitutionFormat2();
-			viewFactory.subtableFormat = OtfTable.PublishDevice(address, ref viewFactory.isValid);
-			ushort coverageOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
-			ushort backtrackClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
-			ushort inputClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
-			ushort lookaheadClassOffset = OtfTable.PublishDevice(address, ref viewFactory.isValid);
-			ushort classSetCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+			viewFactory.subtableFormat = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+			ushort backtrackClassOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+			ushort inputClassOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+			ushort lookaheadClassOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+			ushort classSetCount = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
 			ushort[] classSetOffsets = new ushort[classSetCount];
-			OtfTable.DisposeMethod(address, classSetOffsets, ref viewFactory.isValid);
+			OtfTable.ReadUInt16Array(address, classSetOffsets, ref viewFactory.isValid);
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
@@ -162,9 +162,9 @@ namespace Mivoza.Pdf.NetStandard
 				if (classSetOffsets[i] != 0)
 				{
 					address.Seek(position + (long)((ulong)classSetOffsets[i]), SeekOrigin.Begin);
-					ushort ruleCount = OtfTable.PublishDevice(address, ref viewFactory.isValid);
+					ushort ruleCount = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
-					OtfTable.DisposeMethod(address, ruleOffsets, ref viewFactory.isValid);
+					OtfTable.ReadUInt16Array(address, ruleOffsets, ref viewFactory.isValid);
 					viewFactory.classRuleSets[i] = new ChainContextClassRule[ruleCount];
 					for (ushort j = 0; j < ruleCount; j = (ushort)(j + 1))
 					{

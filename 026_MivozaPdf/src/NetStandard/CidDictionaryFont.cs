@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal CidDictionaryFont(PdfCosDictionary dictionary)
 		{
-			GenerateBuilder = dictionary;
+			FontDictionary = dictionary;
 			this.charWidths = new Dictionary<int, int>();
 			this.defaultWidth = 1000;
 			LoadMetrics();
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Internal Properties
 
-		internal override double RebuildTextFile
+		internal override double CapHeight
 		{
 			get
 			{
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// Assumes a /DescendantFonts array whose first entry has a /FontDescriptor; a font
 				// dictionary without one throws here.
-				fontDescriptor = ((GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
+				fontDescriptor = ((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
 				
 
 				// /CapHeight is tried before /Ascent, and -1 marks a missing entry; a stored
@@ -66,9 +66,9 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The line height is simply the font size, with no ascent or descent added.
 		/// </summary>
-		internal override double AttachMemory => Size;
+		internal override double LineHeight => Size;
 
-		internal override bool RebuildPath => false;
+		internal override bool IsSimpleFont => false;
 
 		#endregion Internal Properties
 
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			PdfCosDictionary fontDescriptor = null;
 
-			PdfCosArray descendantFonts = GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray;
+			PdfCosArray descendantFonts = FontDictionary[PdfNames.DescendantFonts] as PdfCosArray;
 			if (descendantFonts != null)
 			{
 				PdfCosDictionary descFont = descendantFonts[0] as PdfCosDictionary;
@@ -167,11 +167,11 @@ namespace Mivoza.Pdf.NetStandard
 		#endregion Private Methods
 
 
-		internal override byte[] GeneratePartition(string text, bool unicode)
+		internal override byte[] EncodeStringOperand(string text, bool unicode)
 		{
 			// Two bytes are reserved for the opening and closing parentheses around the encoded
 			// text.
-			byte[] buffer = new byte[(AllocateDockingPane(text).Length) * (2) + (2)];
+			byte[] buffer = new byte[(EscapeString(text).Length) * (2) + (2)];
 			int count = IdentityEncoding.IdentityH.Encode(text, buffer, 1);
 			// 40 and 41 are the ASCII codes of "(" and ")", which delimit a PDF literal string.
 			buffer[0] = (byte)40;	//(

@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
 
             Size = size;
 
-            this.GenerateBuilder = BuildFontDictionary();
+            this.FontDictionary = BuildFontDictionary();
             LoadFontMetrics();
         }
 
@@ -138,13 +138,13 @@ namespace Mivoza.Pdf.NetStandard
             _fontIndex = index;
             Size = size;
 
-            this.GenerateBuilder = BuildFontDictionary();
+            this.FontDictionary = BuildFontDictionary();
             LoadFontMetrics();
         }
 
         internal RegistryConverter(PdfCosDictionary dictionary)
         {
-            this.GenerateBuilder = dictionary;
+            this.FontDictionary = dictionary;
             LoadFontMetrics();
         }
         #endregion
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (value != _fontIndex)
                 {
                     _fontIndex = value;
-                    this.GenerateBuilder = BuildFontDictionary();
+                    this.FontDictionary = BuildFontDictionary();
                 }
             }
         }
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.NetStandard
 
         private void LoadFontMetrics()
         {
-            PdfCosDictionary descriptor = ((GenerateBuilder[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
+            PdfCosDictionary descriptor = ((FontDictionary[PdfNames.DescendantFonts] as PdfCosArray)[0] as PdfCosDictionary)[PdfNames.FontDescriptor] as PdfCosDictionary;
             string fontName = PdfSyntaxHelper.UnescapeName(descriptor.GetString("/FontName", "/").Substring(1));
 
             PdfCosArray fontBBox = descriptor[PdfNames.FontBBox] as PdfCosArray;
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.NetStandard
         #endregion
 
         #region "PdfFont Members"
-        internal override double RebuildTextFile
+        internal override double CapHeight
         {
             get
             {
@@ -295,12 +295,12 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal override double AttachMemory
+        internal override double LineHeight
         {
             get { return this.Size; }
         }
 
-        internal override bool RebuildPath
+        internal override bool IsSimpleFont
         {
             get { return false; }
         }
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.NetStandard
             return retVal;
         }
 
-        internal override byte[] GeneratePartition(string text, bool outputMap)
+        internal override byte[] EncodeStringOperand(string text, bool outputMap)
         {
             StringBuilder sb = new StringBuilder("<");
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.NetStandard
             return SingleByteEncoding.Shared.Encode(sb.ToString());
         }
 
-        internal override byte[] QuoteOptions(string text, double width, bool outputMap)
+        internal override byte[] EncodeJustifiedStringOperand(string text, double width, bool outputMap)
         {
             int ixspaces = 0;
             for (int i = 0; i < text.Length; ++i)
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.NetStandard
             string xSpacing = "";
             if (ixspaces > 0)
             {
-                double dxSpacing = 1000.0 * (width - QuoteBitmap(text)) / ixspaces / this.Size;
+                double dxSpacing = 1000.0 * (width - GetTextWidth(text)) / ixspaces / this.Size;
                 xSpacing = String.Format(CultureInfo.InvariantCulture, ">-{0:0.######}<", dxSpacing);
             }
             StringBuilder sb = new StringBuilder("<");

@@ -28,16 +28,16 @@ internal class ColorPaletteTable : OtfTable
 		{
 			symbolFactory.IsValid = position + previousAddress <= address.Length;
 		}
-		symbolFactory.version = PublishDevice(address, ref symbolFactory.isValid);
-		symbolFactory.paletteEntryCount = PublishDevice(address, ref symbolFactory.isValid);
-		ushort indexCount = PublishDevice(address, ref symbolFactory.isValid);
+		symbolFactory.version = ReadUInt16(address, ref symbolFactory.isValid);
+		symbolFactory.paletteEntryCount = ReadUInt16(address, ref symbolFactory.isValid);
+		ushort indexCount = ReadUInt16(address, ref symbolFactory.isValid);
 		symbolFactory.colorRecordIndices = new ushort[indexCount];
-		ushort valueCount = PublishDevice(address, ref symbolFactory.isValid);
+		ushort valueCount = ReadUInt16(address, ref symbolFactory.isValid);
 		symbolFactory.colorRecords = new uint[valueCount];
-		uint valuesOffset = ExitNetwork(address, ref symbolFactory.isValid);
-		DisposeMethod(address, symbolFactory.colorRecordIndices, ref symbolFactory.isValid);
+		uint valuesOffset = ReadUInt32(address, ref symbolFactory.isValid);
+		ReadUInt16Array(address, symbolFactory.colorRecordIndices, ref symbolFactory.isValid);
 		_ = address.Seek(position + valuesOffset, SeekOrigin.Begin);
-		SaveDirectory(address, symbolFactory.colorRecords, ref symbolFactory.isValid);
+		ReadUInt32Array(address, symbolFactory.colorRecords, ref symbolFactory.isValid);
 		return symbolFactory;
 	}
 

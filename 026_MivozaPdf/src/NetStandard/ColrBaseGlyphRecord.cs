@@ -28,9 +28,9 @@ internal class ColrBaseGlyphRecord : OtfTable
 		{
 			deploymentTree.IsValid = address.Position + previousAddress <= address.Length;
 		}
-		deploymentTree.glyphId = PublishDevice(address, ref deploymentTree.isValid);
-		deploymentTree.firstLayerIndex = PublishDevice(address, ref deploymentTree.isValid);
-		deploymentTree.layerCount = PublishDevice(address, ref deploymentTree.isValid);
+		deploymentTree.glyphId = ReadUInt16(address, ref deploymentTree.isValid);
+		deploymentTree.firstLayerIndex = ReadUInt16(address, ref deploymentTree.isValid);
+		deploymentTree.layerCount = ReadUInt16(address, ref deploymentTree.isValid);
 		return deploymentTree;
 	}
 }

@@ -24,8 +24,8 @@ internal class ColrLayerRecord : OtfTable
 		{
 			lineFactory.IsValid = address.Position + previousAddress <= address.Length;
 		}
-		lineFactory.glyphId = PublishDevice(address, ref lineFactory.isValid);
-		lineFactory.paletteIndex = PublishDevice(address, ref lineFactory.isValid);
+		lineFactory.glyphId = ReadUInt16(address, ref lineFactory.isValid);
+		lineFactory.paletteIndex = ReadUInt16(address, ref lineFactory.isValid);
 		return lineFactory;
 	}
 }

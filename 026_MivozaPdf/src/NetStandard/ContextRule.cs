@@ -38,17 +38,17 @@ namespace Mivoza.Pdf.NetStandard
 			ContextRule sender = new ContextRule();
 
 			//число элементов в последовательности символов (включая SubstLookupRecord)
-			sender.glyphCount = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.glyphCount = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//число записей подстановки пар последовательности-подстановка
-			ushort valueTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort valueTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 			//последовательность символов для ввода
 			sender.inputSequence = new ushort[sender.glyphCount - 1];
-			OtfTable.DisposeMethod(address, sender.inputSequence, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, sender.inputSequence, ref sender.isValid);
 
 			//массив записей подстановки
 			sender.lookupRecords = new ushort[valueTerminated * 2];
-			OtfTable.DisposeMethod(address, sender.lookupRecords, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, sender.lookupRecords, ref sender.isValid);
 
 			return sender;
 		}

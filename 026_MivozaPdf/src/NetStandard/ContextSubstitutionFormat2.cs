@@ -24,15 +24,15 @@ namespace Mivoza.Pdf.NetStandard
 
 			ContextSubstitutionFormat2 sender = new ContextSubstitutionFormat2();
 			//версия
-			sender.subtableFormat = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.subtableFormat = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			ushort removalMap = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort removalMap = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//смещение определения контекста (относительное значение)
-			ushort synchronizeMap = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort synchronizeMap = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//число подтаблиц последовательностей символов
-			ushort containerSet = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort containerSet = OtfTable.ReadUInt16(address, ref sender.isValid);
 			ushort[] appMap = new ushort[containerSet];
-			OtfTable.DisposeMethod(address, appMap, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, appMap, ref sender.isValid);
 
 			//определение кандидатов на замещение выборки
 			if (removalMap > 0)
@@ -57,9 +57,9 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 					//число последовательностей символов для данного обеспечения
-					ushort variableEnabled = OtfTable.PublishDevice(address, ref sender.isValid);
+					ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
 					ushort[] optionHandle = new ushort[variableEnabled];
-					OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
+					OtfTable.ReadUInt16Array(address, optionHandle, ref sender.isValid);
 
 					sender.classRuleSets[i] = new ContextRule[variableEnabled];
 

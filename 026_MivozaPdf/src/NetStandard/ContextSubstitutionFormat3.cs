@@ -22,18 +22,18 @@ namespace Mivoza.Pdf.NetStandard
 
 			ContextSubstitutionFormat3 sender = new ContextSubstitutionFormat3();
 			//версия
-			sender.subtableFormat = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.subtableFormat = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//число групп последовательностей символов
-			ushort sessionTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort sessionTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//число последовательностей символов во всех группах
-			ushort valueTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort valueTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
 			ushort[] optionHandle = new ushort[sessionTerminated];
-			OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, optionHandle, ref sender.isValid);
 
 			sender.coverages = new CoverageTable[sessionTerminated];
 
 			sender.lookupRecords = new ushort[valueTerminated * 2];
-			OtfTable.DisposeMethod(address, sender.lookupRecords, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, sender.lookupRecords, ref sender.isValid);
 
 			for (int i = 0; i < optionHandle.Length; i++)
 			{

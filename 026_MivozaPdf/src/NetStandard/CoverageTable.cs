@@ -17,22 +17,22 @@ namespace Mivoza.Pdf.NetStandard
 		internal static CoverageTable Read(Stream address)
 		{
 			CoverageTable d = new CoverageTable();
-			ushort format = PublishDevice(address, ref d.isValid);
-			ushort count = PublishDevice(address, ref d.isValid);
+			ushort format = ReadUInt16(address, ref d.isValid);
+			ushort count = ReadUInt16(address, ref d.isValid);
 			if (format == 1)
 			{
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					d.coverage[PublishDevice(address, ref d.isValid)] = i;
+					d.coverage[ReadUInt16(address, ref d.isValid)] = i;
 				}
 			}
 			else if (format == 2)
 			{
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					ushort startGlyph = PublishDevice(address, ref d.isValid);
-					ushort endGlyph = PublishDevice(address, ref d.isValid);
-					ushort startIndex = PublishDevice(address, ref d.isValid);
+					ushort startGlyph = ReadUInt16(address, ref d.isValid);
+					ushort endGlyph = ReadUInt16(address, ref d.isValid);
+					ushort startIndex = ReadUInt16(address, ref d.isValid);
 					for (int g = startGlyph; g <= endGlyph && d.isValid; g++)
 					{
 						d.coverage[g] = startIndex + g - startGlyph;

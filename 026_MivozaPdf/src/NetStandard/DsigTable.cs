@@ -49,9 +49,9 @@ namespace Mivoza.Pdf.NetStandard
             // This position is taken after the optional length check and before the header is
             // read. Entry offsets are relative to this start.
             var position = address.Position;
-            instance.version = ExitNetwork(address, ref instance.isValid);
-            instance.signatureCount = PublishDevice(address, ref instance.isValid);
-            instance.flags = PublishDevice(address, ref instance.isValid);
+            instance.version = ReadUInt32(address, ref instance.isValid);
+            instance.signatureCount = ReadUInt16(address, ref instance.isValid);
+            instance.flags = ReadUInt16(address, ref instance.isValid);
             // The entry count comes straight from the header; zero gives an empty array.
             instance.signatureRecords = new SolutionAttribute[instance.signatureCount];
             for (var index = 0; index < (int)instance.signatureCount; ++index)

@@ -22,11 +22,11 @@ namespace Mivoza.Pdf.NetStandard
 			//запускается в том контексте, когда известно, что здесь должны храниться нужные таблицы
 			bool isValid = true;
 			//формат
-			OtfTable.PublishDevice(address, ref isValid);
+			OtfTable.ReadUInt16(address, ref isValid);
 			//тип поиска
-			outputMap = OtfTable.PublishDevice(address, ref isValid);
+			outputMap = OtfTable.ReadUInt16(address, ref isValid);
 			//смещение структур (начало отсчета information)
-			uint containerSet = OtfTable.ExitNetwork(address, ref isValid);
+			uint containerSet = OtfTable.ReadUInt32(address, ref isValid);
 
 			//переход к началу расчета таблицы lookup-а
 			long outputAddress = address.Seek(previousAddress2 + containerSet, SeekOrigin.Begin);

@@ -62,10 +62,10 @@ namespace Mivoza.Pdf.NetStandard
 				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
 			}
 
-			sender.featureParams = OtfTable.PublishDevice(address, ref sender.isValid);
-			sender.lookupIndexCount = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.featureParams = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.lookupIndexCount = OtfTable.ReadUInt16(address, ref sender.isValid);
 			sender.lookupListIndices = new ushort[sender.lookupIndexCount];
-			OtfTable.DisposeMethod(address, sender.lookupListIndices, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, sender.lookupListIndices, ref sender.isValid);
 
 			return sender;
 		}

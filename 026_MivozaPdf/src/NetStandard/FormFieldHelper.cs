@@ -628,16 +628,16 @@ namespace Mivoza.Pdf.NetStandard
                             else
                             {
                                 PdfTrueTypeFont trueTypeFont = address as PdfTrueTypeFont;
-                                if (trueTypeFont != null && trueTypeFont.RebuildPath == true)
+                                if (trueTypeFont != null && trueTypeFont.IsSimpleFont == true)
                                 {
-                                    if (outputMap.ContainsKey("Font:" + trueTypeFont.ConnectDockingPane))
+                                    if (outputMap.ContainsKey("Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag))
                                     {
-                                        mappedFont = (outputMap["Font:" + trueTypeFont.ConnectDockingPane] as PdfTrueTypeFont);
+                                        mappedFont = (outputMap["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] as PdfTrueTypeFont);
                                     }
                                     else
                                     {
                                         mappedFont = trueTypeFont.NavigateAssembly();
-                                        outputMap["Font:" + trueTypeFont.ConnectDockingPane] = mappedFont;
+                                        outputMap["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] = mappedFont;
                                     }
                                 }
                             }
@@ -647,7 +647,7 @@ namespace Mivoza.Pdf.NetStandard
                     case 2:
                         {
                             // A font whose ReduceForm is already a Queue is kept as it is.
-                            if (address.ReduceForm != null && address.ReduceForm is IdentityEncoding)
+                            if (address.Encoding != null && address.Encoding is IdentityEncoding)
                             {
                                 mappedFont = address;
                             }
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     case 3:
                         {
-                            if (address.ReduceForm != null && address.ReduceForm is IdentityEncoding)
+                            if (address.Encoding != null && address.Encoding is IdentityEncoding)
                             {
                                 mappedFont = address;
                             }
@@ -685,7 +685,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     case 4:
                         {
-                            if (address.ReduceForm != null && address.ReduceForm is IdentityEncoding)
+                            if (address.Encoding != null && address.Encoding is IdentityEncoding)
                             {
                                 mappedFont = address;
                             }

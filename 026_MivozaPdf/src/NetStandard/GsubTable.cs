@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new GsubTable();
             if (previousAddress > 0U)
                 instance.IsValid = position1 + previousAddress <= address.Length;
-            instance.majorVersion = PublishDevice(address, ref instance.isValid);
-            instance.minorVersion = PublishDevice(address, ref instance.isValid);
-            instance.scriptListOffset = PublishDevice(address, ref instance.isValid);
-            instance.featureListOffset = PublishDevice(address, ref instance.isValid);
-            instance.lookupListOffset = PublishDevice(address, ref instance.isValid);
+            instance.majorVersion = ReadUInt16(address, ref instance.isValid);
+            instance.minorVersion = ReadUInt16(address, ref instance.isValid);
+            instance.scriptListOffset = ReadUInt16(address, ref instance.isValid);
+            instance.featureListOffset = ReadUInt16(address, ref instance.isValid);
+            instance.lookupListOffset = ReadUInt16(address, ref instance.isValid);
             // Script list first, then feature list. The feature scans below need the feature list
             // already loaded.
             var num1 = address.Seek(position1 + instance.scriptListOffset, System.IO.SeekOrigin.Begin);

@@ -30,11 +30,11 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new IndexSubtableArray();
             if (previousAddress > 0U)
                 instance.IsValid = position + previousAddress <= address.Length;
-            instance.firstGlyph = PublishDevice(address, ref instance.isValid);
-            instance.lastGlyph = PublishDevice(address, ref instance.isValid);
+            instance.firstGlyph = ReadUInt16(address, ref instance.isValid);
+            instance.lastGlyph = ReadUInt16(address, ref instance.isValid);
             // This offset is relative to outputMap, not to where this header starts, so the caller
             // must pass the right base.
-            var num1 = ExitNetwork(address, ref instance.isValid);
+            var num1 = ReadUInt32(address, ref instance.isValid);
             var num2 = address.Seek(outputMap + num1, System.IO.SeekOrigin.Begin);
             // The count is inclusive of both ends; a first id of 10 and a last id of 14 give 5
             // entries.

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
             };
             if (previousAddress > available)
                 instance.isValid = false;
-            SaveDirectory(address, instance.offsets, ref instance.isValid);
+            ReadUInt32Array(address, instance.offsets, ref instance.isValid);
             return instance;
         }
 

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
         internal static IndexSubtableFormat2 Read(System.IO.Stream address)
         {
             var instance = new IndexSubtableFormat2();
-            instance.imageSize = ExitNetwork(address, ref instance.isValid);
+            instance.imageSize = ReadUInt32(address, ref instance.isValid);
             instance.namesMap = OtfBigGlyphMetrics.Read(address, 0U);
             return instance;
         }

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
             };
             if (previousAddress > available)
                 instance.isValid = false;
-            DisposeMethod(address, instance.syncObjectCollection, ref instance.isValid);
+            ReadUInt16Array(address, instance.syncObjectCollection, ref instance.isValid);
             return instance;
         }
 

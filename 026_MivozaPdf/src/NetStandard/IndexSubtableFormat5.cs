@@ -20,16 +20,16 @@ namespace Mivoza.Pdf.NetStandard
         internal static IndexSubtableFormat5 Read(System.IO.Stream address)
         {
             var instance = new IndexSubtableFormat5();
-            instance.imageSize = ExitNetwork(address, ref instance.isValid);
+            instance.imageSize = ReadUInt32(address, ref instance.isValid);
             instance.namesMap = OtfBigGlyphMetrics.Read(address, 0U);
-            var size = ExitNetwork(address, ref instance.isValid);
+            var size = ReadUInt32(address, ref instance.isValid);
             var available = Math.Max(0L, address.Length - address.Position) / 2;
             if (size > available)
                 instance.isValid = false;
             // The list is capped to what the stream can still hold, and an oversized count marks
             // the table invalid.
             instance.glyphIds = new ushort[Math.Min(size, available)];
-            DisposeMethod(address, instance.glyphIds, ref instance.isValid);
+            ReadUInt16Array(address, instance.glyphIds, ref instance.isValid);
             return instance;
         }
 

@@ -17,22 +17,22 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             ChainContextPositioningFormat3 lookup = new ChainContextPositioningFormat3();
-            lookup.pathToken = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort backtrackCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.pathToken = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort backtrackCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] backtrackOffsets = new ushort[backtrackCount];
-            OtfTable.DisposeMethod(address, backtrackOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, backtrackOffsets, ref lookup.isValid);
             lookup.backtrackCoverages = new CoverageTable[backtrackCount];
-            ushort inputCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ushort inputCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] inputOffsets = new ushort[inputCount];
-            OtfTable.DisposeMethod(address, inputOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, inputOffsets, ref lookup.isValid);
             lookup.inputCoverages = new CoverageTable[inputCount];
-            ushort lookaheadCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ushort lookaheadCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] lookaheadOffsets = new ushort[lookaheadCount];
-            OtfTable.DisposeMethod(address, lookaheadOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, lookaheadOffsets, ref lookup.isValid);
             lookup.lookaheadCoverages = new CoverageTable[lookaheadCount];
-            ushort recordCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            ushort recordCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             lookup.lookupRecords = new ushort[recordCount * 2];
-            OtfTable.DisposeMethod(address, lookup.lookupRecords, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, lookup.lookupRecords, ref lookup.isValid);
             for (int i = 0; i < backtrackCount; i++)
             {
                 if (backtrackOffsets[i] > 0)
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
             long start = address.Position;
             ContextPositioning lookup = null;
             bool valid = true;
-            ushort format = OtfTable.PublishDevice(address, ref valid);
+            ushort format = OtfTable.ReadUInt16(address, ref valid);
             if (valid)
             {
                 address.Seek(-2, SeekOrigin.Current);
@@ -153,11 +153,11 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             ContextPositioningFormat1 lookup = new ContextPositioningFormat1();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort ruleSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort ruleSetCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] ruleSetOffsets = new ushort[ruleSetCount];
-            OtfTable.DisposeMethod(address, ruleSetOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, ruleSetOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
@@ -170,9 +170,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (ruleSetOffsets[i] != 0)
                 {
                     address.Seek(start + ruleSetOffsets[i], SeekOrigin.Begin);
-                    ushort ruleCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+                    ushort ruleCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
-                    OtfTable.DisposeMethod(address, ruleOffsets, ref lookup.isValid);
+                    OtfTable.ReadUInt16Array(address, ruleOffsets, ref lookup.isValid);
                     lookup.ruleSets[i] = new ContextRule[ruleCount];
                     for (int j = 0; j < ruleCount; j++)
                     {
@@ -204,12 +204,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             ContextPositioningFormat2 lookup = new ContextPositioningFormat2();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classDefOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classDefOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classSetCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] classSetOffsets = new ushort[classSetCount];
-            OtfTable.DisposeMethod(address, classSetOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, classSetOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
@@ -228,9 +228,9 @@ namespace Mivoza.Pdf.NetStandard
                 if (classSetOffsets[i] != 0)
                 {
                     address.Seek(start + classSetOffsets[i], SeekOrigin.Begin);
-                    ushort ruleCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+                    ushort ruleCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
-                    OtfTable.DisposeMethod(address, ruleOffsets, ref lookup.isValid);
+                    OtfTable.ReadUInt16Array(address, ruleOffsets, ref lookup.isValid);
                     lookup.classRuleSets[i] = new ContextRule[ruleCount];
                     for (int j = 0; j < ruleCount; j++)
                     {
@@ -261,14 +261,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             ContextPositioningFormat3 lookup = new ContextPositioningFormat3();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort glyphCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort recordCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort glyphCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort recordCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] coverageOffsets = new ushort[glyphCount];
-            OtfTable.DisposeMethod(address, coverageOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, coverageOffsets, ref lookup.isValid);
             lookup.coverages = new CoverageTable[glyphCount];
             lookup.lookupRecords = new ushort[recordCount * 2];
-            OtfTable.DisposeMethod(address, lookup.lookupRecords, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, lookup.lookupRecords, ref lookup.isValid);
             for (int i = 0; i < coverageOffsets.Length; i++)
             {
                 if (coverageOffsets[i] > 0)
@@ -311,12 +311,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             CursivePositioning lookup = new CursivePositioning();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort entryExitCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort entryExitCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             lookup.entryExitAnchors = new AnchorTable[entryExitCount * 2];
             ushort[] anchorOffsets = new ushort[entryExitCount * 2];
-            OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
                 address.Seek(start + coverageOffset, SeekOrigin.Begin);
@@ -350,9 +350,9 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             bool valid = true;
-            ushort format = OtfTable.PublishDevice(address, ref valid);
-            outputMap = OtfTable.PublishDevice(address, ref valid);
-            uint extensionOffset = OtfTable.ExitNetwork(address, ref valid);
+            ushort format = OtfTable.ReadUInt16(address, ref valid);
+            outputMap = OtfTable.ReadUInt16(address, ref valid);
+            uint extensionOffset = OtfTable.ReadUInt32(address, ref valid);
             address.Seek(start + extensionOffset, SeekOrigin.Begin);
             switch (outputMap)
             {
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.NetStandard
             MarkRecord[] records = null;
             bool valid = true;
             uint start = (uint)address.Position;
-            ushort count = OtfTable.PublishDevice(address, ref valid);
+            ushort count = OtfTable.ReadUInt16(address, ref valid);
             records = new MarkRecord[count];
             for (ushort i = 0; i < count; i++)
             {
@@ -500,8 +500,8 @@ namespace Mivoza.Pdf.NetStandard
         internal static MarkRecord Read(Stream address, uint previousAddress)
         {
             MarkRecord record = new MarkRecord();
-            record.markClass = OtfTable.PublishDevice(address, ref record.isValid);
-            ushort anchorOffset = OtfTable.PublishDevice(address, ref record.isValid);
+            record.markClass = OtfTable.ReadUInt16(address, ref record.isValid);
+            ushort anchorOffset = OtfTable.ReadUInt16(address, ref record.isValid);
             if (anchorOffset != 0)
             {
                 long position = address.Position;
@@ -541,12 +541,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             MarkToBasePositioning lookup = new MarkToBasePositioning();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort markCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort baseCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort markArrayOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort baseArrayOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort markCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort baseCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort markArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort baseArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
             if (markCoverageOffset > 0)
             {
                 address.Seek(start + markCoverageOffset, SeekOrigin.Begin);
@@ -568,9 +568,9 @@ namespace Mivoza.Pdf.NetStandard
             if (baseArrayOffset > 0)
             {
                 address.Seek(start + baseArrayOffset, SeekOrigin.Begin);
-                ushort baseCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+                ushort baseCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[baseCount * classCount];
-                OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
+                OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
                 lookup.baseAnchors = new AnchorTable[baseCount][];
                 for (int i = 0; i < baseCount; i++)
                 {
@@ -621,12 +621,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             MarkToLigaturePositioning lookup = new MarkToLigaturePositioning();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort markCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort ligatureCoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort markArrayOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort ligatureArrayOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort markCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort ligatureCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort markArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort ligatureArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
             if (markCoverageOffset > 0)
             {
                 address.Seek(start + markCoverageOffset, SeekOrigin.Begin);
@@ -648,17 +648,17 @@ namespace Mivoza.Pdf.NetStandard
             if (ligatureArrayOffset > 0)
             {
                 address.Seek(start + ligatureArrayOffset, SeekOrigin.Begin);
-                ushort ligatureCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+                ushort ligatureCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
                 ushort[] ligatureOffsets = new ushort[ligatureCount];
-                OtfTable.DisposeMethod(address, ligatureOffsets, ref lookup.isValid);
+                OtfTable.ReadUInt16Array(address, ligatureOffsets, ref lookup.isValid);
                 lookup.ligatureAnchors = new AnchorTable[ligatureCount][][];
                 for (int i = 0; i < ligatureCount; i++)
                 {
                     address.Seek(start + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
-                    ushort componentCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+                    ushort componentCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
                     lookup.ligatureAnchors[i] = new AnchorTable[componentCount][];
                     ushort[] anchorOffsets = new ushort[componentCount * classCount];
-                    OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
+                    OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
                     for (int j = 0; j < componentCount; j++)
                     {
                         lookup.ligatureAnchors[i][j] = new AnchorTable[classCount];
@@ -709,12 +709,12 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             MarkToMarkPositioning lookup = new MarkToMarkPositioning();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort mark1CoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort mark2CoverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classCount = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort mark1ArrayOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort mark2ArrayOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort mark1CoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort mark2CoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort mark1ArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort mark2ArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
             if (mark1CoverageOffset > 0)
             {
                 address.Seek(start + mark1CoverageOffset, SeekOrigin.Begin);
@@ -736,9 +736,9 @@ namespace Mivoza.Pdf.NetStandard
             if (mark2ArrayOffset > 0)
             {
                 address.Seek(start + mark2ArrayOffset, SeekOrigin.Begin);
-                ushort mark2Count = OtfTable.PublishDevice(address, ref lookup.isValid);
+                ushort mark2Count = OtfTable.ReadUInt16(address, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[mark2Count * classCount];
-                OtfTable.DisposeMethod(address, anchorOffsets, ref lookup.isValid);
+                OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
                 lookup.mark2Anchors = new AnchorTable[mark2Count][];
                 for (int i = 0; i < mark2Count; i++)
                 {
@@ -789,7 +789,7 @@ namespace Mivoza.Pdf.NetStandard
             long start = address.Position;
             PairPositioning lookup = null;
             bool valid = true;
-            ushort format = OtfTable.PublishDevice(address, ref valid);
+            ushort format = OtfTable.ReadUInt16(address, ref valid);
             if (valid)
             {
                 address.Seek(-2, SeekOrigin.Current);
@@ -820,18 +820,18 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             PairPositioningFormat1 lookup = new PairPositioningFormat1();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.valueFormat1 = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.valueFormat2 = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort pairSetCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.valueFormat1 = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.valueFormat2 = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort pairSetCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
             ushort[] pairSetOffsets = new ushort[pairSetCount];
-            OtfTable.DisposeMethod(address, pairSetOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(address, pairSetOffsets, ref lookup.isValid);
             lookup.pairSets = new PairValueRecord[pairSetCount][];
             for (int i = 0; i < pairSetCount; i++)
             {
                 address.Seek(start + pairSetOffsets[i], SeekOrigin.Begin);
-                ushort pairCount = OtfTable.PublishDevice(address, ref lookup.isValid);
+                ushort pairCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
                 lookup.pairSets[i] = new PairValueRecord[pairCount];
                 for (int j = 0; j < pairCount; j++)
                 {
@@ -866,14 +866,14 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             PairPositioningFormat2 lookup = new PairPositioningFormat2();
-            lookup.format = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.valueFormat1 = OtfTable.PublishDevice(address, ref lookup.isValid);
-            lookup.valueFormat2 = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classDef1Offset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort classDef2Offset = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort class1Count = OtfTable.PublishDevice(address, ref lookup.isValid);
-            ushort class2Count = OtfTable.PublishDevice(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.valueFormat1 = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.valueFormat2 = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classDef1Offset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort classDef2Offset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort class1Count = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort class2Count = OtfTable.ReadUInt16(address, ref lookup.isValid);
             lookup.class1Records = new PairValueRecord[class1Count][];
             for (int i = 0; i < class1Count; i++)
             {
@@ -925,7 +925,7 @@ namespace Mivoza.Pdf.NetStandard
             PairValueRecord record = new PairValueRecord();
             if (previousAddress)
             {
-                record.secondGlyph = OtfTable.PublishDevice(address, ref record.isValid);
+                record.secondGlyph = OtfTable.ReadUInt16(address, ref record.isValid);
             }
 
             if (outputMap != 0)

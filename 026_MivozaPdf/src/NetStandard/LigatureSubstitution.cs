@@ -73,13 +73,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			LigatureSubstitution sender = new LigatureSubstitution();
 			//версия
-			sender.format = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.format = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			sender.coverageOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.coverageOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//число подтаблиц последовательностей символов
-			ushort containerSet = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort containerSet = OtfTable.ReadUInt16(address, ref sender.isValid);
 			ushort[] appMap = new ushort[containerSet];
-			OtfTable.DisposeMethod(address, appMap, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, appMap, ref sender.isValid);
 
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
@@ -96,9 +96,9 @@ namespace Mivoza.Pdf.NetStandard
 				long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 
 				//число последовательностей символов в данной подтаблице
-				ushort variableEnabled = OtfTable.PublishDevice(address, ref sender.isValid);
+				ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
 				ushort[] optionHandle = new ushort[variableEnabled];
-				OtfTable.DisposeMethod(address, optionHandle, ref sender.isValid);
+				OtfTable.ReadUInt16Array(address, optionHandle, ref sender.isValid);
 
 				sender.ligatureSets[i] = new OtfLigature[variableEnabled];
 

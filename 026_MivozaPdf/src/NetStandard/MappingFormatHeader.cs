@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new MappingFormatHeader();
             if (previousAddress > 0U)
                 instance.IsValid = position + previousAddress <= address.Length;
-            instance.childData = PublishDevice(address, ref instance.isValid);
-            instance.urlPosition = PublishDevice(address, ref instance.isValid);
-            instance.parentSyncObject = ExitNetwork(address, ref instance.isValid);
+            instance.childData = ReadUInt16(address, ref instance.isValid);
+            instance.urlPosition = ReadUInt16(address, ref instance.isValid);
+            instance.parentSyncObject = ReadUInt32(address, ref instance.isValid);
             return instance;
         }
     }

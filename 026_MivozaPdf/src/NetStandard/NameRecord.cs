@@ -39,12 +39,12 @@ namespace Mivoza.Pdf.NetStandard
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.platformId = OtfTable.PublishDevice(address, ref d.isValid);
-			d.encodingId = OtfTable.PublishDevice(address, ref d.isValid);
-			d.languageId = OtfTable.PublishDevice(address, ref d.isValid);
-			d.nameId = OtfTable.PublishDevice(address, ref d.isValid);
-			d.length = OtfTable.PublishDevice(address, ref d.isValid);
-			d.offset = OtfTable.PublishDevice(address, ref d.isValid);
+			d.platformId = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.encodingId = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.languageId = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.nameId = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.length = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.offset = OtfTable.ReadUInt16(address, ref d.isValid);
 
 			return d;
 		}

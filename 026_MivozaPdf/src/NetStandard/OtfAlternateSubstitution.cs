@@ -97,11 +97,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			OtfAlternateSubstitution methodInfo = new OtfAlternateSubstitution();
-			methodInfo.format = OtfTable.PublishDevice(address, ref methodInfo.isValid);
-			methodInfo.coverageOffset = OtfTable.PublishDevice(address, ref methodInfo.isValid);
-			ushort alternateSetCount = OtfTable.PublishDevice(address, ref methodInfo.isValid);
+			methodInfo.format = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
+			methodInfo.coverageOffset = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
+			ushort alternateSetCount = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
 			ushort[] alternateSetOffsets = new ushort[alternateSetCount];
-			OtfTable.DisposeMethod(address, alternateSetOffsets, ref methodInfo.isValid);
+			OtfTable.ReadUInt16Array(address, alternateSetOffsets, ref methodInfo.isValid);
 			if (methodInfo.coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)methodInfo.coverageOffset), SeekOrigin.Begin);
@@ -111,9 +111,9 @@ namespace Mivoza.Pdf.NetStandard
 			for (int i = 0; i < (int)alternateSetCount; i++)
 			{
 				address.Seek(position + (long)((ulong)alternateSetOffsets[i]), SeekOrigin.Begin);
-				ushort glyphCount = OtfTable.PublishDevice(address, ref methodInfo.isValid);
+				ushort glyphCount = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
 				methodInfo.alternateSets[i] = new ushort[glyphCount];
-				OtfTable.DisposeMethod(address, methodInfo.alternateSets[i], ref methodInfo.isValid);
+				OtfTable.ReadUInt16Array(address, methodInfo.alternateSets[i], ref methodInfo.isValid);
 			}
 			return methodInfo;
 		}

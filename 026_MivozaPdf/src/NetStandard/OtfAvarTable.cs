@@ -123,10 +123,10 @@ namespace Mivoza.Pdf.NetStandard
                 BitmapEventArgs.IsValid = stream.Position + startPosition <= stream.Length;
             }
 
-            BitmapEventArgs.majorVersion = OtfTable.PublishDevice(stream, ref BitmapEventArgs.isValid);
-            BitmapEventArgs.minorVersion = OtfTable.PublishDevice(stream, ref BitmapEventArgs.isValid);
-            BitmapEventArgs.reserved = OtfTable.PublishDevice(stream, ref BitmapEventArgs.isValid);
-            BitmapEventArgs.segmentMapCount = OtfTable.PublishDevice(stream, ref BitmapEventArgs.isValid);
+            BitmapEventArgs.majorVersion = OtfTable.ReadUInt16(stream, ref BitmapEventArgs.isValid);
+            BitmapEventArgs.minorVersion = OtfTable.ReadUInt16(stream, ref BitmapEventArgs.isValid);
+            BitmapEventArgs.reserved = OtfTable.ReadUInt16(stream, ref BitmapEventArgs.isValid);
+            BitmapEventArgs.segmentMapCount = OtfTable.ReadUInt16(stream, ref BitmapEventArgs.isValid);
 
             BitmapEventArgs.segmentMaps = new AxisSegmentMap[BitmapEventArgs.segmentMapCount];
             for (int i = 0; i < BitmapEventArgs.segmentMapCount; i++)

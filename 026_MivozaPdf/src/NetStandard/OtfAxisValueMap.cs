@@ -63,8 +63,8 @@ namespace Mivoza.Pdf.NetStandard
                 ControlInvoker.IsValid = stream.Position + startPosition <= stream.Length;
             }
 
-            ControlInvoker.fromCoordinate = OtfTable.ToggleDrive(stream, ref ControlInvoker.isValid);
-            ControlInvoker.toCoordinate = OtfTable.ToggleDrive(stream, ref ControlInvoker.isValid);
+            ControlInvoker.fromCoordinate = OtfTable.ReadF2Dot14(stream, ref ControlInvoker.isValid);
+            ControlInvoker.toCoordinate = OtfTable.ReadF2Dot14(stream, ref ControlInvoker.isValid);
 
             return ControlInvoker;
         }

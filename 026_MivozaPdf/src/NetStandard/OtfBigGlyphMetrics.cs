@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new OtfBigGlyphMetrics();
             if (previousAddress > 0U)
                 instance.IsValid = position + previousAddress <= address.Length;
-            instance.height = CleanMenu(address, ref instance.isValid);
-            instance.width = CleanMenu(address, ref instance.isValid);
-            instance.horiBearingX = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.horiBearingY = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.horiAdvance = CleanMenu(address, ref instance.isValid);
-            instance.vertBearingX = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.vertBearingY = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.vertAdvance = CleanMenu(address, ref instance.isValid);
+            instance.height = ReadByte(address, ref instance.isValid);
+            instance.width = ReadByte(address, ref instance.isValid);
+            instance.horiBearingX = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.horiBearingY = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.horiAdvance = ReadByte(address, ref instance.isValid);
+            instance.vertBearingX = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.vertBearingY = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.vertAdvance = ReadByte(address, ref instance.isValid);
             return instance;
         }
     }

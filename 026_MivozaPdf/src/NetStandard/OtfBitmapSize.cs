@@ -46,18 +46,18 @@ internal class OtfBitmapSize : OtfTable
 		{
 			builderTree.IsValid = position + previousAddress <= address.Length;
 		}
-		uint arrayOffset = ExitNetwork(address, ref builderTree.isValid);
-		builderTree.indexTablesSize = ExitNetwork(address, ref builderTree.isValid);
-		builderTree.indexSubtableCount = ExitNetwork(address, ref builderTree.isValid);
-		uint colorRef = ExitNetwork(address, ref builderTree.isValid);
+		uint arrayOffset = ReadUInt32(address, ref builderTree.isValid);
+		builderTree.indexTablesSize = ReadUInt32(address, ref builderTree.isValid);
+		builderTree.indexSubtableCount = ReadUInt32(address, ref builderTree.isValid);
+		uint colorRef = ReadUInt32(address, ref builderTree.isValid);
 		builderTree.horizontalMetrics = OtfSbitLineMetrics.Read(address, 0u);
 		builderTree.verticalMetrics = OtfSbitLineMetrics.Read(address, 0u);
-		builderTree.startGlyphIndex = PublishDevice(address, ref builderTree.isValid);
-		builderTree.endGlyphIndex = PublishDevice(address, ref builderTree.isValid);
-		builderTree.ppemX = CleanMenu(address, ref builderTree.isValid);
-		builderTree.ppemY = CleanMenu(address, ref builderTree.isValid);
-		builderTree.bitDepth = CleanMenu(address, ref builderTree.isValid);
-		builderTree.flags = CleanMenu(address, ref builderTree.isValid);
+		builderTree.startGlyphIndex = ReadUInt16(address, ref builderTree.isValid);
+		builderTree.endGlyphIndex = ReadUInt16(address, ref builderTree.isValid);
+		builderTree.ppemX = ReadByte(address, ref builderTree.isValid);
+		builderTree.ppemY = ReadByte(address, ref builderTree.isValid);
+		builderTree.bitDepth = ReadByte(address, ref builderTree.isValid);
+		builderTree.flags = ReadByte(address, ref builderTree.isValid);
 		_ = address.Seek(outputMap + arrayOffset, SeekOrigin.Begin);
 		long available = (address.Length - ((long)outputMap + arrayOffset)) / 8;
 		if (builderTree.indexSubtableCount > available)

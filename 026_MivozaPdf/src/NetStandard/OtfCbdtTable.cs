@@ -56,7 +56,7 @@ internal class OtfCbdtTable : OtfTable
 
 	private byte[] ReadData(ref bool isValid)
 	{
-		long length = ExitNetwork(tableStream, ref isValid);
+		long length = ReadUInt32(tableStream, ref isValid);
 		long remaining = Math.Max(0L, tableStream.Length - tableStream.Position);
 		byte[] data = new byte[Math.Min(length, remaining)];
 		_ = tableStream.Read(data, 0, data.Length);

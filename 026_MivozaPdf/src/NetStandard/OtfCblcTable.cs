@@ -25,9 +25,9 @@ internal class OtfCblcTable : OtfTable
 		{
 			pageScope.IsValid = position + previousAddress <= address.Length;
 		}
-		pageScope.majorVersion = PublishDevice(address, ref pageScope.isValid);
-		pageScope.minorVersion = PublishDevice(address, ref pageScope.isValid);
-		uint tableCount = ExitNetwork(address, ref pageScope.isValid);
+		pageScope.majorVersion = ReadUInt16(address, ref pageScope.isValid);
+		pageScope.minorVersion = ReadUInt16(address, ref pageScope.isValid);
+		uint tableCount = ReadUInt32(address, ref pageScope.isValid);
 		long remaining = address.Length - address.Position;
 		if (tableCount > remaining)
 		{

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal static PositioningSubtable Read(Stream address, OtfGsubTable previousAddress)
 		{
 			bool valid = true;
-			ushort format = PublishDevice(address, ref valid);
+			ushort format = ReadUInt16(address, ref valid);
 			address.Seek(-2, SeekOrigin.Current);
 			return valid && format == 3 ? ChainContextPositioningFormat3.Read(address) : null;
 		}

@@ -115,22 +115,22 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			OtfChainingContextSubstitutionFormat3 bitmapSetting = new OtfChainingContextSubstitutionFormat3();
-			bitmapSetting.subtableFormat = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
-			ushort backtrackCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			bitmapSetting.subtableFormat = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
+			ushort backtrackCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
 			ushort[] backtrackOffsets = new ushort[backtrackCount];
-			OtfTable.DisposeMethod(address, backtrackOffsets, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(address, backtrackOffsets, ref bitmapSetting.isValid);
 			bitmapSetting.backtrackCoverages = new CoverageTable[backtrackCount];
-			ushort inputCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort inputCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
 			ushort[] inputOffsets = new ushort[inputCount];
-			OtfTable.DisposeMethod(address, inputOffsets, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(address, inputOffsets, ref bitmapSetting.isValid);
 			bitmapSetting.inputCoverages = new CoverageTable[inputCount];
-			ushort lookaheadCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort lookaheadCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
 			ushort[] lookaheadOffsets = new ushort[lookaheadCount];
-			OtfTable.DisposeMethod(address, lookaheadOffsets, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(address, lookaheadOffsets, ref bitmapSetting.isValid);
 			bitmapSetting.lookaheadCoverages = new CoverageTable[lookaheadCount];
-			ushort recordCount = OtfTable.PublishDevice(address, ref bitmapSetting.isValid);
+			ushort recordCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
 			bitmapSetting.substLookupRecords = new ushort[recordCount * 2];
-			OtfTable.DisposeMethod(address, bitmapSetting.substLookupRecords, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(address, bitmapSetting.substLookupRecords, ref bitmapSetting.isValid);
 			for (int i = 0; i < (int)backtrackCount; i++)
 			{
 				if (backtrackOffsets[i] > 0)

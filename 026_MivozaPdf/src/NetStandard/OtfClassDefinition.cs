@@ -17,24 +17,24 @@ namespace Mivoza.Pdf.NetStandard
 		internal static OtfClassDefinition Read(Stream address)
 		{
 			OtfClassDefinition d = new OtfClassDefinition();
-			ushort format = PublishDevice(address, ref d.isValid);
+			ushort format = ReadUInt16(address, ref d.isValid);
 			if (format == 1)
 			{
-				ushort startGlyph = PublishDevice(address, ref d.isValid);
-				ushort count = PublishDevice(address, ref d.isValid);
+				ushort startGlyph = ReadUInt16(address, ref d.isValid);
+				ushort count = ReadUInt16(address, ref d.isValid);
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					d.classes[startGlyph + i] = PublishDevice(address, ref d.isValid);
+					d.classes[startGlyph + i] = ReadUInt16(address, ref d.isValid);
 				}
 			}
 			else if (format == 2)
 			{
-				ushort count = PublishDevice(address, ref d.isValid);
+				ushort count = ReadUInt16(address, ref d.isValid);
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					ushort startGlyph = PublishDevice(address, ref d.isValid);
-					ushort endGlyph = PublishDevice(address, ref d.isValid);
-					ushort glyphClass = PublishDevice(address, ref d.isValid);
+					ushort startGlyph = ReadUInt16(address, ref d.isValid);
+					ushort endGlyph = ReadUInt16(address, ref d.isValid);
+					ushort glyphClass = ReadUInt16(address, ref d.isValid);
 					for (int g = startGlyph; g <= endGlyph && d.isValid; g++)
 					{
 						d.classes[g] = glyphClass;

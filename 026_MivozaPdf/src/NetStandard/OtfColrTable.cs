@@ -30,11 +30,11 @@ internal class OtfColrTable : OtfTable
 		{
 			activatorService.IsValid = position + previousAddress <= address.Length;
 		}
-		activatorService.version = PublishDevice(address, ref activatorService.isValid);
-		ushort recordCount = PublishDevice(address, ref activatorService.isValid);
-		uint recordsOffset = ExitNetwork(address, ref activatorService.isValid);
-		uint layersOffset = ExitNetwork(address, ref activatorService.isValid);
-		ushort layerCount = PublishDevice(address, ref activatorService.isValid);
+		activatorService.version = ReadUInt16(address, ref activatorService.isValid);
+		ushort recordCount = ReadUInt16(address, ref activatorService.isValid);
+		uint recordsOffset = ReadUInt32(address, ref activatorService.isValid);
+		uint layersOffset = ReadUInt32(address, ref activatorService.isValid);
+		ushort layerCount = ReadUInt16(address, ref activatorService.isValid);
 		_ = address.Seek(position + recordsOffset, SeekOrigin.Begin);
 		for (int i = 0; i < recordCount; i++)
 		{

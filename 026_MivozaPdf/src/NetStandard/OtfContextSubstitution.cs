@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.NetStandard
 			long position = address.Position;
 			OtfContextSubstitution activatorQueue = null;
 			bool isValid = true;
-			ushort format = OtfTable.PublishDevice(address, ref isValid);
+			ushort format = OtfTable.ReadUInt16(address, ref isValid);
 			if (isValid)
 			{
 				long newPosition = address.Seek(-2, SeekOrigin.Current);

@@ -88,11 +88,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			OtfContextSubstitutionFormat1 configEditor = new OtfContextSubstitutionFormat1();
-			configEditor.subtableFormat = OtfTable.PublishDevice(address, ref configEditor.isValid);
-			ushort coverageOffset = OtfTable.PublishDevice(address, ref configEditor.isValid);
-			ushort ruleSetCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
+			configEditor.subtableFormat = OtfTable.ReadUInt16(address, ref configEditor.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(address, ref configEditor.isValid);
+			ushort ruleSetCount = OtfTable.ReadUInt16(address, ref configEditor.isValid);
 			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
-			OtfTable.DisposeMethod(address, ruleSetOffsets, ref configEditor.isValid);
+			OtfTable.ReadUInt16Array(address, ruleSetOffsets, ref configEditor.isValid);
 			if (coverageOffset > 0)
 			{
 				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.NetStandard
 				if (ruleSetOffsets[i] != 0)
 				{
 					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
-					ushort ruleCount = OtfTable.PublishDevice(address, ref configEditor.isValid);
+					ushort ruleCount = OtfTable.ReadUInt16(address, ref configEditor.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
-					OtfTable.DisposeMethod(address, ruleOffsets, ref configEditor.isValid);
+					OtfTable.ReadUInt16Array(address, ruleOffsets, ref configEditor.isValid);
 					configEditor.ruleSets[i] = new ContextRule[ruleCount];
 					for (int j = 0; j < ruleCount; j++)
 					{

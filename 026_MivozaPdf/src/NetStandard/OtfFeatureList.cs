@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
 			}
 
-			sender.featureCount = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.featureCount = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 			sender.featureRecords = new List<OtfFeatureRecord>();
 			for (int i = 0; i < sender.featureCount; i++)

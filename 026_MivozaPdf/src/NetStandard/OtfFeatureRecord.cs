@@ -60,8 +60,8 @@ namespace Mivoza.Pdf.NetStandard
 				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
 			}
 
-			sender.featureTag = (OtfFeatureTag)(OtfTable.ExitNetwork(address, ref sender.isValid));
-			sender.featureOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.featureTag = (OtfFeatureTag)(OtfTable.ReadUInt32(address, ref sender.isValid));
+			sender.featureOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 			//если таблица необходима - осуществляем переход для прочтения структуры
 			if ((sender.featureTag == OtfFeatureTag.Vert && containerSet.EnableVerticalGlyphs) ||

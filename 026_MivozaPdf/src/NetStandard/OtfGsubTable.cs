@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.NetStandard
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.majorVersion = OtfTable.PublishDevice(address, ref d.isValid);
-			d.minorVersion = OtfTable.PublishDevice(address, ref d.isValid);
-			d.scriptListOffset = OtfTable.PublishDevice(address, ref d.isValid);
-			d.featureListOffset = OtfTable.PublishDevice(address, ref d.isValid);
-			d.lookupListOffset = OtfTable.PublishDevice(address, ref d.isValid);
+			d.majorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.minorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.scriptListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.featureListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.lookupListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
 
 			long currentKeywords = address.Seek(y + d.scriptListOffset, SeekOrigin.Begin);
 			d.scriptList = OtfScriptList.Read(address, 0);

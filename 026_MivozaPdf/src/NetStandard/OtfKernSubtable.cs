@@ -39,9 +39,9 @@ namespace Mivoza.Pdf.NetStandard
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.version = OtfTable.PublishDevice(address, ref d.isValid);
-			d.length = OtfTable.PublishDevice(address, ref d.isValid);
-			UInt16 coverage = OtfTable.PublishDevice(address, ref d.isValid);
+			d.version = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.length = OtfTable.ReadUInt16(address, ref d.isValid);
+			UInt16 coverage = OtfTable.ReadUInt16(address, ref d.isValid);
 			d.horizontal = (coverage & 1) == 1;
 			d.minimum = (coverage & 2) == 2;
 			d.crossStream = (coverage & 4) == 4;
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.NetStandard
 			if (d.format == 0)
 			{
 				UInt16 maxPairs = (UInt16)((d.length - 6 - 8) / 6);
-				UInt16 pairCount = OtfTable.PublishDevice(address, ref d.isValid);
+				UInt16 pairCount = OtfTable.ReadUInt16(address, ref d.isValid);
 				if (pairCount > maxPairs)
 				{
 					pairCount = maxPairs;
@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.NetStandard
 				long position = address.Seek(6, SeekOrigin.Current);
 				for (int i = 0; i < pairCount; i++)
 				{
-					UInt16 left = OtfTable.PublishDevice(address, ref d.isValid);
-					UInt16 right = OtfTable.PublishDevice(address, ref d.isValid);
-					Int16 value = OtfTable.ConnectAddin(address, ref d.isValid);
+					UInt16 left = OtfTable.ReadUInt16(address, ref d.isValid);
+					UInt16 right = OtfTable.ReadUInt16(address, ref d.isValid);
+					Int16 value = OtfTable.ReadInt16(address, ref d.isValid);
 					value = (Int16)((value * 1000.0) / outputMap + 0.5);    //in PDF it is scaled to 1000-unit text space
 					d.KerningPairs[((UInt32)left << 16) + right] = value;
 				}

@@ -33,8 +33,8 @@ namespace Mivoza.Pdf.NetStandard
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.version = OtfTable.PublishDevice(address, ref d.isValid);
-			UInt16 lookupCount = OtfTable.PublishDevice(address, ref d.isValid);
+			d.version = OtfTable.ReadUInt16(address, ref d.isValid);
+			UInt16 lookupCount = OtfTable.ReadUInt16(address, ref d.isValid);
 			d.subtables = new OtfKernSubtable[lookupCount];
 			for (int i = 0; i < lookupCount; i++)
 			{

@@ -45,13 +45,13 @@ namespace Mivoza.Pdf.NetStandard
 			OtfLigature sender = new OtfLigature();
 
 			//ID лигатуры (в шрифте)
-			sender.ligatureGlyph = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.ligatureGlyph = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//длина последовательности лигатур (вкл-ая наличие или отсутствие первого элемента)
-			ushort valueTerminated = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort valueTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 			//Sequence = Coverage Index and Ligature Component Glyphs, but exclude the first glyph
 			sender.componentGlyphs = new ushort[valueTerminated - 1];
-			OtfTable.DisposeMethod(address, sender.componentGlyphs, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, sender.componentGlyphs, ref sender.isValid);
 
 			return sender;
 		}

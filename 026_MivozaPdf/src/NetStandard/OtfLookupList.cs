@@ -59,9 +59,9 @@ namespace Mivoza.Pdf.NetStandard
 				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
 			}
 
-			sender.lookupCount = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.lookupCount = OtfTable.ReadUInt16(address, ref sender.isValid);
 			sender.lookupOffsets = new ushort[sender.lookupCount];
-			OtfTable.DisposeMethod(address, sender.lookupOffsets, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, sender.lookupOffsets, ref sender.isValid);
 
 			sender.lookups = new LookupTable[sender.lookupCount];
 

@@ -73,13 +73,13 @@ namespace Mivoza.Pdf.NetStandard
 
 			OtfMultipleSubstitution sender = new OtfMultipleSubstitution();
 			//версия
-			sender.format = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.format = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			sender.coverageOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.coverageOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//число подтаблиц последовательностей символов
-			ushort containerSet = OtfTable.PublishDevice(address, ref sender.isValid);
+			ushort containerSet = OtfTable.ReadUInt16(address, ref sender.isValid);
 			ushort[] appMap = new ushort[containerSet];
-			OtfTable.DisposeMethod(address, appMap, ref sender.isValid);
+			OtfTable.ReadUInt16Array(address, appMap, ref sender.isValid);
 
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
@@ -95,10 +95,10 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 				//число последовательностей символов в данной подтаблице
-				ushort variableEnabled = OtfTable.PublishDevice(address, ref sender.isValid);
+				ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 				sender.sequences[i] = new ushort[variableEnabled];
-				OtfTable.DisposeMethod(address, sender.sequences[i], ref sender.isValid);
+				OtfTable.ReadUInt16Array(address, sender.sequences[i], ref sender.isValid);
 			}
 
 			return sender;

@@ -43,9 +43,9 @@ namespace Mivoza.Pdf.NetStandard
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.format = OtfTable.PublishDevice(address, ref d.isValid);
-			d.count = OtfTable.PublishDevice(address, ref d.isValid);
-			d.stringOffset = OtfTable.PublishDevice(address, ref d.isValid);
+			d.format = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.count = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.stringOffset = OtfTable.ReadUInt16(address, ref d.isValid);
 
 			d.nameRecords = new NameRecord[d.count];
 			for (int i = 0; i < d.count; i++)

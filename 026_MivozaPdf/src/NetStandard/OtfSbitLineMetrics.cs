@@ -32,20 +32,20 @@ namespace Mivoza.Pdf.NetStandard
             // read, and each reader reports a short stream through isValid.
             if (previousAddress > 0U)
                 instance.IsValid = num + previousAddress <= address.Length;
-            instance.ascender = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.descender = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.widthMax = CleanMenu(address, ref instance.isValid);
-            instance.caretSlopeNumerator = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.caretSlopeDenominator = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.caretOffset = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.minOriginSB = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.minAdvanceSB = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.maxBeforeBL = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.minAfterBL = (sbyte)CleanMenu(address, ref instance.isValid);
+            instance.ascender = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.descender = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.widthMax = ReadByte(address, ref instance.isValid);
+            instance.caretSlopeNumerator = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.caretSlopeDenominator = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.caretOffset = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.minOriginSB = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.minAdvanceSB = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.maxBeforeBL = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.minAfterBL = (sbyte)ReadByte(address, ref instance.isValid);
             // These two reads keep the stream position at the end of the block for the next
             // reader.
-            CleanMenu(address, ref instance.isValid);
-            CleanMenu(address, ref instance.isValid);
+            ReadByte(address, ref instance.isValid);
+            ReadByte(address, ref instance.isValid);
             return instance;
         }
     }

@@ -23,13 +23,13 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				d.IsValid = start + previousAddress <= address.Length;
 			}
-			ushort count = PublishDevice(address, ref d.isValid);
+			ushort count = ReadUInt16(address, ref d.isValid);
 			d.scriptTags = new uint[count];
 			d.scriptOffsets = new ushort[count];
 			for (int i = 0; i < count && d.isValid; i++)
 			{
-				d.scriptTags[i] = ExitNetwork(address, ref d.isValid);
-				d.scriptOffsets[i] = PublishDevice(address, ref d.isValid);
+				d.scriptTags[i] = ReadUInt32(address, ref d.isValid);
+				d.scriptOffsets[i] = ReadUInt16(address, ref d.isValid);
 			}
 			return d;
 		}

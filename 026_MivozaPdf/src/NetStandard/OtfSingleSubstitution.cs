@@ -99,9 +99,9 @@ namespace Mivoza.Pdf.NetStandard
 
 			OtfSingleSubstitution sender = new OtfSingleSubstitution();
 			//версия
-			sender.format = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.format = OtfTable.ReadUInt16(address, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			sender.coverageOffset = OtfTable.PublishDevice(address, ref sender.isValid);
+			sender.coverageOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 			switch (sender.format)
 			{
@@ -109,16 +109,16 @@ namespace Mivoza.Pdf.NetStandard
 					//отдельная подстановка
 
 					//delta для вычисления входного glyphID
-					sender.deltaGlyphId = OtfTable.ConnectAddin(address, ref sender.isValid);
+					sender.deltaGlyphId = OtfTable.ReadInt16(address, ref sender.isValid);
 					break;
 				case 2:
 					//подстановка glyphID-индексов
 
 					//substitute array count
-					sender.glyphCount = OtfTable.PublishDevice(address, ref sender.isValid);
+					sender.glyphCount = OtfTable.ReadUInt16(address, ref sender.isValid);
 
 					sender.substituteGlyphIds = new ushort[sender.glyphCount];
-					OtfTable.DisposeMethod(address, sender.substituteGlyphIds, ref sender.isValid);
+					OtfTable.ReadUInt16Array(address, sender.substituteGlyphIds, ref sender.isValid);
 					break;
 				default:
 					sender.isValid = false;

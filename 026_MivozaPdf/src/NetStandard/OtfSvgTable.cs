@@ -23,8 +23,8 @@ namespace Mivoza.Pdf.NetStandard
 			d.tableData = new byte[previousAddress];
 			d.isValid = address.Read(d.tableData, 0, d.tableData.Length) == d.tableData.Length;
 			MemoryStream table = new MemoryStream(d.tableData);
-			OtfTable.PublishDevice(table, ref d.isValid);	// version
-			d.documentListOffset = OtfTable.ExitNetwork(table, ref d.isValid);
+			OtfTable.ReadUInt16(table, ref d.isValid);	// version
+			d.documentListOffset = OtfTable.ReadUInt32(table, ref d.isValid);
 			return d;
 		}
 
@@ -36,13 +36,13 @@ namespace Mivoza.Pdf.NetStandard
 			bool valid = true;
 			MemoryStream table = new MemoryStream(tableData);
 			table.Position = documentListOffset;
-			ushort count = OtfTable.PublishDevice(table, ref valid);
+			ushort count = OtfTable.ReadUInt16(table, ref valid);
 			for (int i = 0; i < count && valid; i++)
 			{
-				ushort startGlyph = OtfTable.PublishDevice(table, ref valid);
-				ushort endGlyph = OtfTable.PublishDevice(table, ref valid);
-				uint offset = OtfTable.ExitNetwork(table, ref valid);
-				uint length = OtfTable.ExitNetwork(table, ref valid);
+				ushort startGlyph = OtfTable.ReadUInt16(table, ref valid);
+				ushort endGlyph = OtfTable.ReadUInt16(table, ref valid);
+				uint offset = OtfTable.ReadUInt32(table, ref valid);
+				uint length = OtfTable.ReadUInt32(table, ref valid);
 				if (glyphId < startGlyph || glyphId > endGlyph)
 				{
 					continue;

@@ -20,14 +20,14 @@ namespace Mivoza.Pdf.NetStandard
 		internal static OtfValueRecord Read(Stream address)
 		{
 			OtfValueRecord conditionLayout = new OtfValueRecord();
-			conditionLayout.xPlacement = OtfTable.ConnectAddin(address, ref conditionLayout.isValid);
-			conditionLayout.yPlacement = OtfTable.ConnectAddin(address, ref conditionLayout.isValid);
-			conditionLayout.xAdvance = OtfTable.ConnectAddin(address, ref conditionLayout.isValid);
-			conditionLayout.yAdvance = OtfTable.ConnectAddin(address, ref conditionLayout.isValid);
-			OtfTable.PublishDevice(address, ref conditionLayout.isValid);
-			ushort yPlacementDevice = OtfTable.PublishDevice(address, ref conditionLayout.isValid);
-			ushort xAdvanceDevice = OtfTable.PublishDevice(address, ref conditionLayout.isValid);
-			ushort yAdvanceDevice = OtfTable.PublishDevice(address, ref conditionLayout.isValid);
+			conditionLayout.xPlacement = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
+			conditionLayout.yPlacement = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
+			conditionLayout.xAdvance = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
+			conditionLayout.yAdvance = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			ushort yPlacementDevice = OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			ushort xAdvanceDevice = OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			ushort yAdvanceDevice = OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
 			return conditionLayout;
 		}
 	}

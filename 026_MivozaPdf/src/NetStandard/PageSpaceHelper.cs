@@ -207,15 +207,15 @@ namespace Mivoza.Pdf.NetStandard
 							// Identity-H fonts get a ToUnicode map so their text can be extracted.
 							if (fontDictionary.GetString("/Encoding", "") == "/Identity-H")
 							{
-								fontDictionary["/ToUnicode"] = otfFont.FindPage();
+								fontDictionary["/ToUnicode"] = otfFont.CreateToUnicodeStream();
 							}
 
-							if (otfFont.JoinEmulator)
+							if (otfFont.Embedded)
 							{
 								PdfBlockStream cidSetData = new PdfBlockStream();
-								PdfBlockStream fontData = otfFont.ConnectDockingPane(cidSetData);
+								PdfBlockStream fontData = otfFont.CreateSubsetFontStream(cidSetData);
 
-								bool isSubset = otfFont.AllocateDockingPane;
+								bool isSubset = otfFont.SubsetBuildFlag;
 
 								string baseFont = fontDictionary.GetString("/BaseFont", "");
 								// A subset name has a six-letter tag plus '+', and the leading '/'

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 			long position = address.Position;
 			SinglePositioning iconLoader = null;
 			bool isValid = true;
-			ushort format = OtfTable.PublishDevice(address, ref isValid);
+			ushort format = OtfTable.ReadUInt16(address, ref isValid);
 			if (isValid)
 			{
 				address.Seek(-2, SeekOrigin.Current);

@@ -20,9 +20,9 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			SinglePositioningFormat1 symbolManager = new SinglePositioningFormat1();
-			symbolManager.format = OtfTable.PublishDevice(address, ref symbolManager.isValid);
-			ushort coverageOffset = OtfTable.PublishDevice(address, ref symbolManager.isValid);
-			symbolManager.valueFormat = OtfTable.PublishDevice(address, ref symbolManager.isValid);
+			symbolManager.format = OtfTable.ReadUInt16(address, ref symbolManager.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(address, ref symbolManager.isValid);
+			symbolManager.valueFormat = OtfTable.ReadUInt16(address, ref symbolManager.isValid);
 			symbolManager.valueRecord = OtfValueRecord.Read(address);
 			if (coverageOffset > 0)
 			{

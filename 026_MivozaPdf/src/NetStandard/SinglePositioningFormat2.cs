@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			long position = address.Position;
 			SinglePositioningFormat2 registryEventArg = new SinglePositioningFormat2();
-			registryEventArg.format = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
-			ushort coverageOffset = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
-			registryEventArg.valueFormat = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
-			ushort valueCount = OtfTable.PublishDevice(address, ref registryEventArg.isValid);
+			registryEventArg.format = OtfTable.ReadUInt16(address, ref registryEventArg.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(address, ref registryEventArg.isValid);
+			registryEventArg.valueFormat = OtfTable.ReadUInt16(address, ref registryEventArg.isValid);
+			ushort valueCount = OtfTable.ReadUInt16(address, ref registryEventArg.isValid);
 			registryEventArg.valueRecords = new OtfValueRecord[valueCount];
 			for (ushort i = 0; i < valueCount; i = (ushort)(i + 1))
 			{

@@ -34,11 +34,11 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new SmallGlyphMetrics();
             if (previousAddress > 0U)
                 instance.IsValid = position + (long)previousAddress <= address.Length;
-            instance.height = CleanMenu(address, ref instance.isValid);
-            instance.width = CleanMenu(address, ref instance.isValid);
-            instance.bearingX = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.bearingY = (sbyte)CleanMenu(address, ref instance.isValid);
-            instance.advance = CleanMenu(address, ref instance.isValid);
+            instance.height = ReadByte(address, ref instance.isValid);
+            instance.width = ReadByte(address, ref instance.isValid);
+            instance.bearingX = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.bearingY = (sbyte)ReadByte(address, ref instance.isValid);
+            instance.advance = ReadByte(address, ref instance.isValid);
             return instance;
         }
     }

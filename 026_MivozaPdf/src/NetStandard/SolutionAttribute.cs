@@ -48,9 +48,9 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new SolutionAttribute();
             if (previousAddress > 0)
                 instance.IsValid = address.Position + previousAddress <= address.Length;
-            instance.pathToken = ExitNetwork(address, ref instance.isValid);
-            instance.nextColor = ExitNetwork(address, ref instance.isValid);
-            instance.childKeywords = ExitNetwork(address, ref instance.isValid);
+            instance.pathToken = ReadUInt32(address, ref instance.isValid);
+            instance.nextColor = ReadUInt32(address, ref instance.isValid);
+            instance.childKeywords = ReadUInt32(address, ref instance.isValid);
             // After this seek the stream sits past the subtable, not after this record. The caller
             // must re-seek if it expects the stream to be back after the record.
             var num = address.Seek(outputMap + (long)instance.childKeywords, System.IO.SeekOrigin.Begin);

@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void AlignAnchor(string text, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
-            AlignAnchor(font.QuoteBitmap(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
+            AlignAnchor(font.GetTextWidth(text), font, horizontalAlign, verticalAlign, ref x, ref y, angle);
         }
 
 
@@ -95,11 +95,11 @@ namespace Mivoza.Pdf.NetStandard
             double dy = 0.0;
             if (verticalAlign == PdfStringVerticalAlign.Top)
             {
-                dy = font.RebuildTextFile;
+                dy = font.CapHeight;
             }
             if (verticalAlign == PdfStringVerticalAlign.Middle)
             {
-                dy = font.RebuildTextFile / 2.0;
+                dy = font.CapHeight / 2.0;
             }
             if (verticalAlign == PdfStringVerticalAlign.Bottom)
             {
@@ -172,12 +172,12 @@ namespace Mivoza.Pdf.NetStandard
         internal static List<string> FitLinesToHeight(List<string> lines, PdfStringAppearanceOptions appearance, PdfStringLayoutOptions layout, out double firstBaseline)
         {
             firstBaseline = double.NaN;
-            double lineHeight = appearance.Font.AttachMemory;
+            double lineHeight = appearance.Font.LineHeight;
             bool noHeightLimit = layout.Height <= 0.0;
             List<string> list = new List<string>();
             if (layout.VerticalAlign == PdfStringVerticalAlign.Top)
             {
-                firstBaseline = appearance.Font.RebuildTextFile;
+                firstBaseline = appearance.Font.CapHeight;
                 double usedHeight = 0.0;
                 for (int j = 0; j < lines.Count; j++)
                 {
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // From the second line on, the step between lines includes the line
                             // spacing adjustment.
-                            lineHeight = appearance.Font.AttachMemory + layout.LineSpacingAdjustment;
+                            lineHeight = appearance.Font.LineHeight + layout.LineSpacingAdjustment;
                         }
                     }
                 }
@@ -207,14 +207,14 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Block height is the first line's RebuildTextFile plus one spaced line height for
                 // each further line. For example, 10 + 2 * (12 + 2) = 38.
-                double textHeight = appearance.Font.RebuildTextFile + ((lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment));
+                double textHeight = appearance.Font.CapHeight + ((lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment));
                 double offset = (layout.Height - textHeight) / 2.0;
                 double step = lineHeight;
                 for (int k = 0; k < lines.Count; k++)
                 {
                     if (k == 0)
                     {
-                        step = appearance.Font.RebuildTextFile;
+                        step = appearance.Font.CapHeight;
                     }
                     else
                     {
@@ -224,17 +224,17 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (double.IsNaN(firstBaseline))
                         {
-                            firstBaseline = offset + appearance.Font.RebuildTextFile;
+                            firstBaseline = offset + appearance.Font.CapHeight;
                         }
                         list.Add(lines[k]);
                     }
                     else
                     {
-                        if ((offset + lineHeight) > appearance.Font.RebuildTextFile)
+                        if ((offset + lineHeight) > appearance.Font.CapHeight)
                         {
                             if (double.IsNaN(firstBaseline))
                             {
-                                firstBaseline = offset + appearance.Font.RebuildTextFile;
+                                firstBaseline = offset + appearance.Font.CapHeight;
                             }
                             if ((offset + step) > layout.Height)
                             {
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.NetStandard
                         offset += step;
                         if (k > 0)
                         {
-                            lineHeight = appearance.Font.AttachMemory + layout.LineSpacingAdjustment;
+                            lineHeight = appearance.Font.LineHeight + layout.LineSpacingAdjustment;
                         }
                     }
                 }
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                     else
                     {
-                        if ((height - appearance.Font.RebuildTextFile) > 0.0)
+                        if ((height - appearance.Font.CapHeight) > 0.0)
                         {
                             list.Insert(0, lines[i]);
                             height -= lineHeight;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
                         }
                         if (i > 0)
                         {
-                            lineHeight = appearance.Font.AttachMemory + layout.LineSpacingAdjustment;
+                            lineHeight = appearance.Font.LineHeight + layout.LineSpacingAdjustment;
                         }
                     }
                 }

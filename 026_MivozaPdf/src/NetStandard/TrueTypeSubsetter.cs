@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// </summary>
 		internal PdfBlockStream WriteFontProgram()
 		{
-			Dictionary<int, OtfTable> tables = font.RebuildTextFile;
+			Dictionary<int, OtfTable> tables = font.Tables;
 			OtfTable glyf, loca;
 			tables.TryGetValue(TagGlyf, out glyf);
 			tables.TryGetValue(TagLoca, out loca);

@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The ExtGState name is copied onto every visual object that is created while this
 				// state is in force.
-				state.ViewDockingPane = extGStateName.Value;
+				state.StateLabel = extGStateName.Value;
 
 				PdfCosDictionary extGState = PdfContentStreamContainer.FindResource((context as ConfigAttribute).Resources, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
 
@@ -358,10 +358,10 @@ namespace Mivoza.Pdf.NetStandard
 						PdfVisualObject imageObject = new PdfImageVisualObject(image, contentStreamContainer);
 						imageObject.CTM = new PdfMatrix(state.CTM);
 						imageObject.GraphicsState = new PdfVisualObjectGraphicsState();
-						imageObject.GraphicsState.ClippingPath = state.ConnectMenu;
+						imageObject.GraphicsState.ClippingPath = state.PathVisualObject;
 						imageObject.GraphicsState.FillAlpha = state.FillAlpha;
 						imageObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-						imageObject.GraphicsState.ExtGStateName = state.ViewDockingPane;
+						imageObject.GraphicsState.ExtGStateName = state.StateLabel;
 						imageObject.MarkedContentIdentifier = markedContentId;
 						imageObject.OptionalContentGroup = CurrentOptionalContentGroup;
 						visualObjects.Add(imageObject);
@@ -458,8 +458,8 @@ namespace Mivoza.Pdf.NetStandard
 							formVisObj.GraphicsState = new PdfVisualObjectGraphicsState();
 							formVisObj.GraphicsState.FillAlpha = state.FillAlpha;
 							formVisObj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-							formVisObj.GraphicsState.ClippingPath = state.ConnectMenu;
-							formVisObj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+							formVisObj.GraphicsState.ClippingPath = state.PathVisualObject;
+							formVisObj.GraphicsState.ExtGStateName = state.StateLabel;
 							formVisObj.FormXObjectCorners = formCorners;
 							// Width and Height come from the BBox in form space, not on the page.
 							// With no BBox they are 0 and the corners are null.
@@ -547,10 +547,10 @@ namespace Mivoza.Pdf.NetStandard
 				PdfVisualObject inlineImageObject = new PdfImageVisualObject(image, contentStreamContainer);
 				inlineImageObject.CTM = new PdfMatrix(state.CTM);
 				inlineImageObject.GraphicsState = new PdfVisualObjectGraphicsState();
-				inlineImageObject.GraphicsState.ClippingPath = state.ConnectMenu;
+				inlineImageObject.GraphicsState.ClippingPath = state.PathVisualObject;
 				inlineImageObject.GraphicsState.FillAlpha = state.FillAlpha;
 				inlineImageObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-				inlineImageObject.GraphicsState.ExtGStateName = state.ViewDockingPane;
+				inlineImageObject.GraphicsState.ExtGStateName = state.StateLabel;
 				inlineImageObject.MarkedContentIdentifier = markedContentId;
 				inlineImageObject.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -649,10 +649,10 @@ namespace Mivoza.Pdf.NetStandard
 						shadObj.ShadingID = shadingName.Value;
 						shadObj.CTM = new PdfMatrix(state.CTM);
 						shadObj.GraphicsState = new PdfVisualObjectGraphicsState();
-						shadObj.GraphicsState.ClippingPath = state.ConnectMenu;
+						shadObj.GraphicsState.ClippingPath = state.PathVisualObject;
 						shadObj.GraphicsState.FillAlpha = state.FillAlpha;
 						shadObj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-						shadObj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+						shadObj.GraphicsState.ExtGStateName = state.StateLabel;
 						shadObj.MarkedContentIdentifier = markedContentId;
 						shadObj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -726,10 +726,10 @@ namespace Mivoza.Pdf.NetStandard
 					textObject.CTM = new PdfMatrix(state.CTM);
 					textObject.TextMatrix = new PdfMatrix(state.Tm);
 					textObject.GraphicsState = new PdfVisualObjectGraphicsState();
-					textObject.GraphicsState.ClippingPath = state.ConnectMenu;
+					textObject.GraphicsState.ClippingPath = state.PathVisualObject;
 					textObject.GraphicsState.FillAlpha = state.FillAlpha;
 					textObject.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-					textObject.GraphicsState.ExtGStateName = state.ViewDockingPane;
+					textObject.GraphicsState.ExtGStateName = state.StateLabel;
 					textObject.CharacterSpacing = state.CharacterSpacing;
 					textObject.WordSpacing = state.WordSpacing;
 					textObject.HorizontalScaling = state.HorizontalScaling;
@@ -804,10 +804,10 @@ namespace Mivoza.Pdf.NetStandard
 
 			obj.CTM = new PdfMatrix(state.CTM);
 			obj.GraphicsState = new PdfVisualObjectGraphicsState();
-			obj.GraphicsState.ClippingPath = state.ConnectMenu;
+			obj.GraphicsState.ClippingPath = state.PathVisualObject;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.StateLabel;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -839,10 +839,10 @@ namespace Mivoza.Pdf.NetStandard
 
 			obj.CTM = new PdfMatrix(state.CTM);
 			obj.GraphicsState = new PdfVisualObjectGraphicsState();
-			obj.GraphicsState.ClippingPath = state.ConnectMenu;
+			obj.GraphicsState.ClippingPath = state.PathVisualObject;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.StateLabel;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -873,10 +873,10 @@ namespace Mivoza.Pdf.NetStandard
 
 			obj.CTM = new PdfMatrix(state.CTM);
 			obj.GraphicsState = new PdfVisualObjectGraphicsState();
-			obj.GraphicsState.ClippingPath = state.ConnectMenu;
+			obj.GraphicsState.ClippingPath = state.PathVisualObject;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.StateLabel;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -901,10 +901,10 @@ namespace Mivoza.Pdf.NetStandard
 			obj.IsClippingPath = true;
 			obj.CTM = new PdfMatrix(state.CTM);
 			obj.GraphicsState = new PdfVisualObjectGraphicsState();
-			obj.GraphicsState.ClippingPath = state.ConnectMenu;
+			obj.GraphicsState.ClippingPath = state.PathVisualObject;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.StateLabel;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 
@@ -912,7 +912,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// The new clip replaces the previous one rather than intersecting with it. It is
 			// undone only by Q restoring an earlier state.
-			state.ConnectMenu = obj;
+			state.PathVisualObject = obj;
 		}
 
 		/// <summary>
@@ -950,10 +950,10 @@ namespace Mivoza.Pdf.NetStandard
 
 			obj.CTM = new PdfMatrix(state.CTM);
 			obj.GraphicsState = new PdfVisualObjectGraphicsState();
-			obj.GraphicsState.ClippingPath = state.ConnectMenu;
+			obj.GraphicsState.ClippingPath = state.PathVisualObject;
 			obj.GraphicsState.FillAlpha = state.FillAlpha;
 			obj.GraphicsState.StrokeAlpha = state.StrokeAlpha;
-			obj.GraphicsState.ExtGStateName = state.ViewDockingPane;
+			obj.GraphicsState.ExtGStateName = state.StateLabel;
 			obj.MarkedContentIdentifier = markedContentId;
 			obj.OptionalContentGroup = CurrentOptionalContentGroup;
 

@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Spatial
             {
                 // The rectangle shares the existing BBox array rather than copying it.
                 bounds = new PdfStandardRectangle();
-                bounds.JoinResource = array;
+                bounds.CosArray = array;
             }
 
             PdfCosDictionary measureAddress = address[PdfNames.Measure] as PdfCosDictionary;
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Spatial
 
                 // The rectangle's own array is stored, so later changes to that rectangle show up
                 // in the dictionary.
-                cosDictionary[PdfNames.BBox] = value.JoinResource;
+                cosDictionary[PdfNames.BBox] = value.CosArray;
             }
         }
 

@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Transforms
                     if (indexedColorSpace.BaseColorSpace.FreeSelection != PdfColorSpaceType.Cmyk)
                     {
                         indexedColorSpace.Init();
-                        double[] rgbPalette = indexedColorSpace.AllocateDockingPane;
+                        double[] rgbPalette = indexedColorSpace.RgbPalette;
                         // Three values make one palette entry, and each entry becomes four bytes.
                         // For example, 768 values give 256 entries and a 1024-byte colorTable.
                         int colorCount = rgbPalette.Length / 3;

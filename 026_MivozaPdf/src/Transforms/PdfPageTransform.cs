@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Transforms
                     // The operator was used to add TilingPattern.
                     if (setStrokeColorOperator.PatternID != null)
                     {
-                        PdfTilingPattern tilingPattern = PdfPattern.CloseBitmap(context.GetPatternResource(setStrokeColorOperator.PatternID)) as
+                        PdfTilingPattern tilingPattern = PdfPattern.CreateFromCosDictionary(context.GetPatternResource(setStrokeColorOperator.PatternID)) as
                             PdfTilingPattern;
 
                         if (tilingPattern != null)
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Transforms
                     // The operator was used to add TilingPattern.
                     if (setFillColorOperator.PatternID != null)
                     {
-                        PdfPattern pattern = PdfPattern.CloseBitmap(context.GetPatternResource(setFillColorOperator.PatternID));
+                        PdfPattern pattern = PdfPattern.CreateFromCosDictionary(context.GetPatternResource(setFillColorOperator.PatternID));
                         PdfTilingPattern tilingPattern = pattern as PdfTilingPattern;
                         if (tilingPattern != null)
                         {

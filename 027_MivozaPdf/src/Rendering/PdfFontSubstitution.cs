@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Rendering
         /// <summary>
         /// Fonts already loaded from the mappings, by key.
         /// </summary>
-        internal Dictionary<string, RenderFont> ListMemory
+        internal Dictionary<string, RenderFont> Loaded
         {
             get { return loaded; }
         }

@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Rendering
                 }
             }
 
-            PngEncoder encoder = new PngEncoder(surface.idHandle, surface.parentWindow, surface, surface.UncheckStore);
+            PngEncoder encoder = new PngEncoder(surface.idHandle, surface.parentWindow, surface, surface.BitmapSize);
             encoder.BitsPerComponent = bitsPerComponent;
             encoder.Encode(stream);
         }
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Rendering
 
             int width = surface.idHandle;
             int height = surface.parentWindow;
-            int lineBytes = (int)(surface.UncheckStore / Math.Max(1, height));
+            int lineBytes = (int)(surface.BitmapSize / Math.Max(1, height));
             int channels = lineBytes / Math.Max(1, width);
             if (bitsPerPixel != 1 && channels == 1)
             {
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.Rendering
             }
             else
             {
-                encoder2 = new TiffEncoder(surface.Width, surface.Height, surface, surface.UncheckStore);
+                encoder2 = new TiffEncoder(surface.Width, surface.Height, surface, surface.BitmapSize);
             }
 
             // The DPI tags come from the information resolution, which can differ from the

@@ -46,11 +46,11 @@ namespace Mivoza.Pdf.Rendering
             _selectionEditor = other._selectionEditor;
 
             _glyphRenderModes = new List<GlyphDisplayContext>();
-            _glyphRenderModes.AddRange(other.HideImage);
+            _glyphRenderModes.AddRange(other.GlyphRenderModes);
 
             // The matrix is copied so that changing the transform in a nested state does not
             // change the parent.
-            _deviceMatrix = new PdfMatrix(other.EnableDevice);
+            _deviceMatrix = new PdfMatrix(other.DeviceMatrix);
 
             _overPrint = other._overPrint;
 
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Rendering
             _overPrintMode = other._overPrintMode;
         }
 
-        internal string SortGroup
+        internal string RenderingIntent
         {
             get
             {
@@ -142,19 +142,19 @@ namespace Mivoza.Pdf.Rendering
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal GraphicSoftMask RemoveContext
+        internal GraphicSoftMask SoftMask
         {
             get { return _softMask; }
             set { _softMask = value; }
         }
 
-        internal bool AttachMethod
+        internal bool OverPrint
         {
             get { return _overPrint; }
             set { _overPrint = value; }
         }
 
-        internal int DetachMenu
+        internal int OverPrintMode
         {
             get { return _overPrintMode; }
             set { _overPrintMode = value; }
@@ -166,25 +166,25 @@ namespace Mivoza.Pdf.Rendering
             set { _selectionEditor = value; }
         }
 
-        internal List<GlyphDisplayContext> HideImage
+        internal List<GlyphDisplayContext> GlyphRenderModes
         {
             get { return _glyphRenderModes; }
             set { _glyphRenderModes = value; }
         }
 
-        internal GraphicPath InsertComponent
+        internal GraphicPath ClipPath
         {
             get { return _clipPath; }
             set { _clipPath = value; }
         }
 
-        internal PdfMatrix EnableDevice
+        internal PdfMatrix DeviceMatrix
         {
             get { return _deviceMatrix; }
             set { _deviceMatrix = value; }
         }
 
-        internal PdfMatrix NavigateNetwork
+        internal PdfMatrix LastMatrix
         {
             get { return _lastMatrix; }
             set { _lastMatrix = value; }

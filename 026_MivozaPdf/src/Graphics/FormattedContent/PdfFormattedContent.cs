@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					PdfFormattedTextBlock last = pieces[pieces.Count - 1];
 					string trailing = last.Text.Substring(last.Text.TrimEnd(' ', '\n').Length);
 					double wordWidth = word.OrderStream;
-					double trailingWidth = last.Font != null ? last.Font.QuoteBitmap(trailing.Replace("\n", "")) : 0;
+					double trailingWidth = last.Font != null ? last.Font.GetTextWidth(trailing.Replace("\n", "")) : 0;
 					if (width > 0 && sources.Count > 0 && lineWidth + wordWidth - trailingWidth > lineSpace)
 					{
 						newLine = true;

@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 {
                     return 0f;
                 }
-                return font.AttachMemory;
+                return font.LineHeight;
             }
         }
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 {
                     return 0f;
                 }
-                return font.RebuildTextFile;
+                return font.CapHeight;
             }
         }
 
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 double totalHeight = 0f;
                 if (font != null && text != null)
                 {
-                    totalHeight = font.QuoteBitmap(text);
+                    totalHeight = font.GetTextWidth(text);
                 }
                 totalHeight += Math.Max(AttachMemory, GeneratePartition);
                 return totalHeight;

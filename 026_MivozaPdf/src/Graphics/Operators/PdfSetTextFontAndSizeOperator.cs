@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         }
 
                         // An existing entry under the same name is replaced.
-                        fonts[fontId] = font.GenerateBuilder;
+                        fonts[fontId] = font.FontDictionary;
                     }
                 }
             }

@@ -120,9 +120,9 @@ namespace Mivoza.Pdf.Graphics.Svg
                 {
                     PdfCosArray array = new PdfCosArray(new double[] { 0, 0, width, height });
                     contentStreamContainer[PdfNames.BBox] = array;
-                    Graphics.CloseBitmap.InternalStream = new PdfBlockStream();
+                    Graphics.CosContentStream.InternalStream = new PdfBlockStream();
 
-                    ContentOperatorWriter.PageTransform(Graphics.CloseBitmap.InternalStream, 0, 0, width, height, 0);
+                    ContentOperatorWriter.PageTransform(Graphics.CosContentStream.InternalStream, 0, 0, width, height, 0);
                 }
 
                 PdfGraphics container = Graphics;
@@ -492,12 +492,12 @@ namespace Mivoza.Pdf.Graphics.Svg
                 case 'm':
                     for (int i = 0; i < containerSet - 1; i += containerSet)
                     {
-                        address.OrderStream(outputMap[i], outputMap[i + 1]);
+                        address.StartSubpathRelative(outputMap[i], outputMap[i + 1]);
                     }
 
                     for (int i = 2; i < containerSet - 1; i += 2)
                     {
-                        address.FreeSelection(outputMap[i], outputMap[i + 1]);
+                        address.AddLineToRelative(outputMap[i], outputMap[i + 1]);
                     }
 
                     break;
@@ -511,14 +511,14 @@ namespace Mivoza.Pdf.Graphics.Svg
                 case 'l':
                     for (int i = 0; i < containerSet - 1; i += 2)
                     {
-                        address.FreeSelection(outputMap[i], outputMap[i + 1]);
+                        address.AddLineToRelative(outputMap[i], outputMap[i + 1]);
                     }
 
                     break;
                 case 'H':
                     for (int i = 0; i < containerSet; i++)
                     {
-                        address.AddLineTo(outputMap[i], address.ExitActivity.Y);
+                        address.AddLineTo(outputMap[i], address.LastPoint.Y);
                     }
 
                     break;
@@ -526,21 +526,21 @@ namespace Mivoza.Pdf.Graphics.Svg
                     for (int i = 0; i < containerSet; i++)
                     {
                         // A relative horizontal line moves only along x, so the y offset is 0.
-                        address.FreeSelection(outputMap[i], 0);
+                        address.AddLineToRelative(outputMap[i], 0);
                     }
 
                     break;
                 case 'V':
                     for (int i = 0; i < containerSet; i++)
                     {
-                        address.AddLineTo(address.ExitActivity.X, outputMap[i]);
+                        address.AddLineTo(address.LastPoint.X, outputMap[i]);
                     }
 
                     break;
                 case 'v':
                     for (int i = 0; i < containerSet; i++)
                     {
-                        address.FreeSelection(0, outputMap[i]);
+                        address.AddLineToRelative(0, outputMap[i]);
                     }
 
                     break;
@@ -554,49 +554,49 @@ namespace Mivoza.Pdf.Graphics.Svg
                 case 'c':
                     for (int i = 0; i < containerSet - 5; i += 6)
                     {
-                        address.EditProcess(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3], outputMap[i + 4], outputMap[i + 5]);
+                        address.AddBezierToRelative(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3], outputMap[i + 4], outputMap[i + 5]);
                     }
 
                     break;
                 case 'S':
                     for (int i = 0; i < containerSet - 3; i += 4)
                     {
-                        address.ProcessSymbol(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        address.AddReflectedBezierTo(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
                     }
 
                     break;
                 case 's':
                     for (int i = 0; i < containerSet - 3; i += 4)
                     {
-                        address.BuildNetwork(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        address.AddReflectedBezierToRelative(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
                     }
 
                     break;
                 case 'Q':
                     for (int i = 0; i < containerSet - 3; i += 4)
                     {
-                        address.SortQueue(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        address.AddQuadraticBezierTo(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
                     }
 
                     break;
                 case 'q':
                     for (int i = 0; i < containerSet - 3; i += 4)
                     {
-                        address.JoinEmulator(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        address.AddQuadraticBezierToRelative(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
                     }
 
                     break;
                 case 'T':
                     for (int i = 0; i < containerSet - 1; i += 2)
                     {
-                        address.ExitServer(outputMap[i], outputMap[i + 1]);
+                        address.AddQuadraticReflectedBezierTo(outputMap[i], outputMap[i + 1]);
                     }
 
                     break;
                 case 't':
                     for (int i = 0; i < containerSet - 1; i += 2)
                     {
-                        address.RebuildTextFile(outputMap[i], outputMap[i + 1]);
+                        address.AddQuadraticReflectedBezierToRelative(outputMap[i], outputMap[i + 1]);
                     }
 
                     break;
@@ -634,11 +634,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                         if (previousAddress == 'a')
                         {
                             // A relative arc endpoint is offset from the current point.
-                            endPoint.X = address.ExitActivity.X + endPoint.X;
-                            endPoint.Y = address.ExitActivity.Y + endPoint.Y;
+                            endPoint.X = address.LastPoint.X + endPoint.X;
+                            endPoint.Y = address.LastPoint.Y + endPoint.Y;
                         }
 
-                        parameters = SvgHelper.ArcEndpointToCenter(address.ExitActivity, endPoint, radiusX,
+                        parameters = SvgHelper.ArcEndpointToCenter(address.LastPoint, endPoint, radiusX,
                             radiusY, xAxisRotation, largeArcFlag, sweepFlag);
 
                         // Computes the arc's bounding box origin relative to the center, using the

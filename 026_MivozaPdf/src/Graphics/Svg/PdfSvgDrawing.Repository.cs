@@ -380,7 +380,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), path.UpdateAction, out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), path.PathBounds, out pen, out brush);
 
             address.DrawPath(pen, brush, path);
         }
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), activity.UpdateAction, out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), activity.PathBounds, out pen, out brush);
 
             if (transparencyState != null)
             {
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfBrush brush = null;
 
-                SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.QuoteBitmap(previousAddress.Content), fontSize), out pen, out brush);
+                SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.GetTextWidth(previousAddress.Content), fontSize), out pen, out brush);
 
                 /*draw the string */
 
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 // other.
                 address.DrawString(previousAddress.Content + " ", appearanceOptions, layoutOptions);
 
-                double tWidth = currentFont.QuoteBitmap(previousAddress.Content + " ");
+                double tWidth = currentFont.GetTextWidth(previousAddress.Content + " ");
 
                 size.Width = dx + tWidth;
 

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Graphics.Text
             if (font == null)
                 throw new ArgumentNullException("font cannot be null.");
 
-            return new PdfSize() { Width = font.QuoteBitmap(s), Height = font.AttachMemory };
+            return new PdfSize() { Width = font.GetTextWidth(s), Height = font.LineHeight };
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Text
                 string trimmedBuilder = chunklets[i].TrimEnd(' ', '\r', '\n', '\t');
                 // Every line's rectangle starts at the origin with the font height; callers place
                 // the lines themselves.
-                PdfTextLine line = new PdfTextLine(trimmedBuilder, new PdfVisualRectangle(0, 0, font.QuoteBitmap(trimmedBuilder), font.AttachMemory));
+                PdfTextLine line = new PdfTextLine(trimmedBuilder, new PdfVisualRectangle(0, 0, font.GetTextWidth(trimmedBuilder), font.LineHeight));
                 foundLines.Add(line);
             }
 
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Graphics.Text
             // Spacing goes only between lines, so n lines add n - 1 gaps. For 3 lines, height 12
             // and adjustment 2: 3 * 12 + 2 * 2 = 40. An empty result gives 0 lines and a height of
             // minus one adjustment.
-            return (textLineCollection.Count * font.AttachMemory) + ((textLineCollection.Count - 1) * slo.LineSpacingAdjustment);
+            return (textLineCollection.Count * font.LineHeight) + ((textLineCollection.Count - 1) * slo.LineSpacingAdjustment);
         }
 
         /// <summary>
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics.Text
 
             // If every line fits, all are kept; this test counts one fewer gap than the division
             // below, so it must come first or a box that fits exactly would lose its last line.
-            if (((chunklets.Count * font.AttachMemory) + ((chunklets.Count - 1) * slo.LineSpacingAdjustment)) <= slo.Height)
+            if (((chunklets.Count * font.LineHeight) + ((chunklets.Count - 1) * slo.LineSpacingAdjustment)) <= slo.Height)
             {
                 linesToRender = chunklets.Count;
             }
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics.Text
                 // Dividing by height plus spacing counts a gap after each line and truncates
                 // towards zero. With height 30, font 12 and adjustment 2: 30 / 14 = 2 lines. A box
                 // shorter than one line yields an empty string.
-                linesToRender = Math.Min((int)(slo.Height / (font.AttachMemory + slo.LineSpacingAdjustment)), chunklets.Count);
+                linesToRender = Math.Min((int)(slo.Height / (font.LineHeight + slo.LineSpacingAdjustment)), chunklets.Count);
             }
 
             var builder = new StringBuilder();

@@ -152,26 +152,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             // with the same key share its AllocateDockingPane and do not load again.
             if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey("/Default;forcesubstitution"))
             {
-                if (!fontSubstitution.ListMemory.ContainsKey("/Default;forcesubstitution"))
+                if (!fontSubstitution.Loaded.ContainsKey("/Default;forcesubstitution"))
                 {
                     LoadEmbeddedFont(font, fontName, subType, fontSubstitution.Mappings["/Default;forcesubstitution"], false, isCidFont);
-                    fontSubstitution.ListMemory["/Default;forcesubstitution"] = font;
+                    fontSubstitution.Loaded["/Default;forcesubstitution"] = font;
                 }
 
-                font.Program = fontSubstitution.ListMemory["/Default;forcesubstitution"].Program;
+                font.Program = fontSubstitution.Loaded["/Default;forcesubstitution"].Program;
                 // A substituted font never counts as embedded, even when the document carries a
                 // font file.
                 font.IsEmbedded = false;
             }
             else if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey(baseFont + ";forcesubstitution"))
             {
-                if (!fontSubstitution.ListMemory.ContainsKey(baseFont + ";forcesubstitution"))
+                if (!fontSubstitution.Loaded.ContainsKey(baseFont + ";forcesubstitution"))
                 {
                     LoadEmbeddedFont(font, fontName, subType, fontSubstitution.Mappings[baseFont + ";forcesubstitution"], false, isCidFont);
-                    fontSubstitution.ListMemory[baseFont + ";forcesubstitution"] = font;
+                    fontSubstitution.Loaded[baseFont + ";forcesubstitution"] = font;
                 }
 
-                font.Program = fontSubstitution.ListMemory[baseFont + ";forcesubstitution"].Program;
+                font.Program = fontSubstitution.Loaded[baseFont + ";forcesubstitution"].Program;
                 font.IsEmbedded = false;
             }
             else if (fontFileAny != null)
@@ -182,24 +182,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey(baseFont))
                 {
-                    if (!fontSubstitution.ListMemory.ContainsKey(baseFont))
+                    if (!fontSubstitution.Loaded.ContainsKey(baseFont))
                     {
                         LoadEmbeddedFont(font, fontName, subType, fontSubstitution.Mappings[baseFont], false, isCidFont);
-                        fontSubstitution.ListMemory[baseFont] = font;
+                        fontSubstitution.Loaded[baseFont] = font;
                     }
 
-                    font.Program = fontSubstitution.ListMemory[baseFont].Program;
+                    font.Program = fontSubstitution.Loaded[baseFont].Program;
                     font.IsEmbedded = false;
                 }
                 else if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey("/Default"))
                 {
-                    if (!fontSubstitution.ListMemory.ContainsKey("/Default"))
+                    if (!fontSubstitution.Loaded.ContainsKey("/Default"))
                     {
                         LoadEmbeddedFont(font, fontName, subType, fontSubstitution.Mappings["/Default"], false, isCidFont);
-                        fontSubstitution.ListMemory["/Default"] = font;
+                        fontSubstitution.Loaded["/Default"] = font;
                     }
 
-                    font.Program = fontSubstitution.ListMemory["/Default"].Program;
+                    font.Program = fontSubstitution.Loaded["/Default"].Program;
                     font.IsEmbedded = false;
                 }
                 else if (!isCidFont && StandardFontProgram.IsStandardFont(fontName) && subType != "/TrueType")

@@ -552,7 +552,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			ctm.Multiply(this.parentContainer, true);
 			// The path is prepared before it is used as a clip.
-			address.FreeSelection();
+			address.ClosePath();
 			this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
 		}
 
@@ -654,9 +654,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				ctm.Multiply(matrix, false);
 			}
 			PdfRenderingGraphicsState formState = new PdfRenderingGraphicsState(previousAddress);
-			formState.AttachMethod = true;
+			formState.OverPrint = true;
 			formState.CTM = ctm;
-			formState.SortGroup = "FormXObjectGS";
+			formState.RenderingIntent = "FormXObjectGS";
 			PdfCosArray bboxArray = (address[PdfNames.BBox] as PdfCosArray);
 			if (bboxArray != null)
 			{
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (bbox.Length >= 4)
 				{
 					GraphicPath path = this.QuoteReference(bbox);
-					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.RemoveContext != null)
+					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
 					{
 						// When the flag is off, the box is moved by the CTM here. The page matrix
 						// is then applied in FindPage or AllocateView.
@@ -730,7 +730,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						this.OpenVector(previousAddress, group);
 					}
-					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.RemoveContext != null)
+					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
 					{
 						this.RemoveFile(previousAddress);
 					}
@@ -744,14 +744,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		private void AllocateAssistant(PdfRenderingGraphicsState address)
 		{
-			if (address.RemoveContext != null)
+			if (address.SoftMask != null)
 			{
-				double[] bbox = NumberArrayReader.ToNumbers(address.RemoveContext.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				double[] bbox = NumberArrayReader.ToNumbers(address.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
 				PdfMatrix maskMatrix = new PdfMatrix(address.CTM);
 				PdfMatrix savedCtm = address.CTM;
-				if (address.RemoveContext.Mask.Matrix != null)
+				if (address.SoftMask.Mask.Matrix != null)
 				{
-					maskMatrix.Multiply(address.RemoveContext.Mask.Matrix, false);
+					maskMatrix.Multiply(address.SoftMask.Mask.Matrix, false);
 				}
 				if (!this.address)
 				{
@@ -768,16 +768,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 				this.idHandle.BeginSoftMask(bbox, address);
 				address.CTM = savedCtm;
 				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(address);
-				maskState.RemoveContext = null;
+				maskState.SoftMask = null;
 				maskState.BlendMode = PdfBlendMode.Normal;
 				maskState.FillAlpha = 1;
 				maskState.StrokeAlpha = 1;
-				PdfGroupXObject group = address.RemoveContext.Mask.TransparencyGroup;
+				PdfGroupXObject group = address.SoftMask.Mask.TransparencyGroup;
 				// The mask's group is detached while the mask form is drawn, so ConnectBuilder
 				// does not open a second transparency group for it. It is reattached afterwards.
-				address.RemoveContext.Mask.TransparencyGroup = null;
-				this.ConnectBuilder(address.RemoveContext.Mask.CosDictionary as PdfCosStream, maskState, false);
-				address.RemoveContext.Mask.TransparencyGroup = group;
+				address.SoftMask.Mask.TransparencyGroup = null;
+				this.ConnectBuilder(address.SoftMask.Mask.CosDictionary as PdfCosStream, maskState, false);
+				address.SoftMask.Mask.TransparencyGroup = group;
 				this.idHandle.EndSoftMask(address);
 			}
 			this.idHandle.SetSoftMask(address);
@@ -804,7 +804,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				address[2],
 				address[1]
 			};
-			path.UpdateAction(firstLine);
+			path.AddItem(firstLine);
 			GraphicPathItem secondLine = new GraphicPathItem();
 			secondLine.ItemCommand = 2;
 			secondLine.Points = new double[]
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				address[2],
 				address[3]
 			};
-			path.UpdateAction(secondLine);
+			path.AddItem(secondLine);
 			GraphicPathItem thirdLine = new GraphicPathItem();
 			thirdLine.ItemCommand = 2;
 			thirdLine.Points = new double[]
@@ -820,11 +820,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				address[0],
 				address[3]
 			};
-			path.UpdateAction(thirdLine);
+			path.AddItem(thirdLine);
 			GraphicPathItem close = new GraphicPathItem();
 			close.ItemCommand = 6;
 			close.Points = new double[0];
-			path.UpdateAction(close);
+			path.AddItem(close);
 			return path;
 		}
 
@@ -969,37 +969,37 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfMatrix glyphMatrix = null;
 				GraphicPath textPath = new GraphicPath();
 				int index = 0;
-				while (index < address.HideImage.Count)
+				while (index < address.GlyphRenderModes.Count)
 				{
 					// Each glyph's outline is moved to its own position before it is merged into
 					// the text path.
-					glyphMatrix = new PdfMatrix(address.EnableDevice);
-					glyphMatrix.TX = address.HideImage[index].X;
-					glyphMatrix.TY = address.HideImage[index].Y;
-					if (address.HideImage[index].VectorGlyph != null)
+					glyphMatrix = new PdfMatrix(address.DeviceMatrix);
+					glyphMatrix.TX = address.GlyphRenderModes[index].X;
+					glyphMatrix.TY = address.GlyphRenderModes[index].Y;
+					if (address.GlyphRenderModes[index].VectorGlyph != null)
 					{
 						int pathIndex = 0;
-						while (pathIndex < address.HideImage[index].VectorGlyph.JoinResource.Count)
+						while (pathIndex < address.GlyphRenderModes[index].VectorGlyph.JoinResource.Count)
 						{
-							GraphicPath glyphPath = new GraphicPath(address.HideImage[index].VectorGlyph.JoinResource[pathIndex]);
-							glyphPath.GeneratePartition(glyphMatrix);
-							glyphPath.OrderStream(glyphMatrix.TX, glyphMatrix.TY);
-							glyphPath.FreeSelection();
-							textPath.ExitActivity(glyphPath);
+							GraphicPath glyphPath = new GraphicPath(address.GlyphRenderModes[index].VectorGlyph.JoinResource[pathIndex]);
+							glyphPath.Transform(glyphMatrix);
+							glyphPath.PrependMoveTo(glyphMatrix.TX, glyphMatrix.TY);
+							glyphPath.ClosePath();
+							textPath.Append(glyphPath);
 							pathIndex++;
 						}
 					}
 					index++;
 				}
-				textPath.SelectActivity();
+				textPath.RemoveFirst();
 				// A clip collected by earlier clip-only text is applied before any text that
 				// paints, and is then cleared.
 				if (address.TextRenderingMode != PdfTextRenderingMode.AddTextToClipingPath)
 				{
-					if (address.InsertComponent != null)
+					if (address.ClipPath != null)
 					{
-						this.QuoteOptions(address.InsertComponent, address, PdfFillMode.Winding, false);
-						address.InsertComponent = null;
+						this.QuoteOptions(address.ClipPath, address, PdfFillMode.Winding, false);
+						address.ClipPath = null;
 					}
 				}
 				switch (address.TextRenderingMode)
@@ -1030,12 +1030,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// Clip-only text is not applied yet. It accumulates in InsertComponent until
 					// the next painting text operation.
 					case PdfTextRenderingMode.AddTextToClipingPath:
-						if (address.InsertComponent != null)
+						if (address.ClipPath != null)
 						{
-							address.InsertComponent.ExitActivity(textPath);
+							address.ClipPath.Append(textPath);
 							return;
 						}
-						address.InsertComponent = textPath;
+						address.ClipPath = textPath;
 						return;
 					default:
 						return;
@@ -1060,18 +1060,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 			address.StrokeColorSpace = address.FillColorSpace;
 			double[] configuration = new double[3];
 			int index = 0;
-			while (index < address.HideImage.Count)
+			while (index < address.GlyphRenderModes.Count)
 			{
-				glyphMatrix = new PdfMatrix(address.EnableDevice);
-				glyphMatrix.TX = address.HideImage[index].X;
-				glyphMatrix.TY = address.HideImage[index].Y;
+				glyphMatrix = new PdfMatrix(address.DeviceMatrix);
+				glyphMatrix.TX = address.GlyphRenderModes[index].X;
+				glyphMatrix.TY = address.GlyphRenderModes[index].Y;
 				address.CTM = new PdfMatrix(ctm);
 				address.CTM.Multiply(glyphMatrix);
 				PdfMatrix fontMatrix = font.FontMatrix;
-				PdfStream decodedStream = font.GetCharProc(address.HideImage[index].GlyphIndex);
+				PdfStream decodedStream = font.GetCharProc(address.GlyphRenderModes[index].GlyphIndex);
 				if (decodedStream != null)
 				{
-					address.ConnectRegistry.GetWidth(address.HideImage[index].GlyphIndex, configuration);
+					address.ConnectRegistry.GetWidth(address.GlyphRenderModes[index].GlyphIndex, configuration);
 					// A zero value is replaced by 10, so the glyph box is at least plus or minus
 					// 100. A value of 500 gives a box of plus or minus 5000.
 					if (configuration[2] == 0.0)

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // A save node records the stroke-side state along with the blend mode and soft mask. A
             // restore node records the same set, taken from the state after the restore.
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SaveGraphicsState);
-            item.DisplayItem = state.SortGroup;
+            item.DisplayItem = state.RenderingIntent;
             item.CTM = new PdfMatrix(state.CTM);
             item.RenderingMatrix = renderingMatrix;
             item.ColorSpace = state.StrokeColorSpace;
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.Alpha = state.StrokeAlpha;
             item.Pattern = state.StrokePattern;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal virtual void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix renderingMatrix)
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.RestoreGraphicsState);
-            item.DisplayItem = state.SortGroup;
+            item.DisplayItem = state.RenderingIntent;
             item.CTM = new PdfMatrix(state.CTM);
             item.RenderingMatrix = renderingMatrix;
             item.ColorSpace = state.StrokeColorSpace;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.Alpha = state.StrokeAlpha;
             item.Pattern = state.StrokePattern;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // OpenEditor fills the path's bounds in user space. They are widened by half the line
             // width here, before the CTM is applied, so the stroke's outer edge stays inside the
             // box.
-            path.OpenEditor(ref item.LLX, ref item.LLY, ref item.URX, ref item.URY);
+            path.GetBounds(ref item.LLX, ref item.LLY, ref item.URX, ref item.URY);
 
             // A LineWidth of 4 widens each side by 2, so a box of 0..10 becomes -2..12 before
             // transformation.
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.StrokeCtx.Phase = 0;
 
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.FillPath);
 
-            path.OpenEditor(ref item.LLX, ref item.LLY, ref item.URX, ref item.URY);
+            path.GetBounds(ref item.LLX, ref item.LLY, ref item.URX, ref item.URY);
 
             PdfPoint p1 = state.CTM.TransformPoint(item.LLX, item.LLY);
             PdfPoint p2 = state.CTM.TransformPoint(item.URX, item.URY);
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.Alpha = state.FillAlpha;
             item.Pattern = state.FillPattern;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
             // Flags bit layout for fill nodes: 1 marks the caller's flag and 2 marks the even-odd
             // rule. Both set gives 3.
             item.Flags = 0;
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.Color = state.FillColor;
             item.Alpha = state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             item.Flags = 0;
             if (fillMode == PdfFillMode.EvenOddRule)
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // The low 8 bits of DetachMenu are packed into the top byte of Flags. A DetachMenu
                 // of 0x1A3 gives 0xA3 << 24, and 0xA3 lands in bits 24 to 31, above the fill-rule
                 // bit 2 and the flag bit 1. Values above 255 lose their higher bits.
-                uint clipIndex = (uint)(state.DetachMenu & 0xFF);
+                uint clipIndex = (uint)(state.OverPrintMode & 0xFF);
                 item.Flags += clipIndex << 24;
             }
 
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.StrokeCtx.Phase = 0;
 
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // takes the fill alpha. Bit 4 in Flags carries the caller's flag for shadings.
             item.Alpha = (useStrokeAlpha) ? state.StrokeAlpha : state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             if (flagged)
             {
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.RenderingMatrix = new PdfMatrix(state.CTM);
             item.Alpha = state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
             // Bit 16 marks the node as an image fill whose bounds have been computed.
             item.Flags = item.Flags | 16u;
 
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.RenderingMatrix = new PdfMatrix(state.CTM);
             item.Alpha = state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.RenderingMatrix = new PdfMatrix(state.CTM);
             item.Alpha = state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.Alpha = state.FillAlpha;
             item.Pattern = state.FillPattern;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.DisplayItem = pattern;
             item.CTM = new PdfMatrix(state.CTM);
             item.RenderingMatrix = renderingMatrix;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.StrokeCtx.LineWidth = state.LineWidth;
             item.StrokeCtx.MiterLimit = state.MiterLimit;
             item.Alpha = (isStroke) ? state.StrokeAlpha : state.FillAlpha;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -462,12 +462,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             // With no soft mask in the state, nothing is recorded. EndSoftMask follows the same
             // rule, so a begin and its end appear together as long as RemoveContext does not
             // change between them.
-            if (state.RemoveContext != null)
+            if (state.SoftMask != null)
             {
                 PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginSoftMask);
                 item.RenderingMatrix = new PdfMatrix();
-                item.DisplayItem = new object[] { state.RemoveContext, bounds };
-                item.SoftMask = state.RemoveContext;
+                item.DisplayItem = new object[] { state.SoftMask, bounds };
+                item.SoftMask = state.SoftMask;
                 item.CTM = new PdfMatrix(state.CTM);
 
                 this.tail.Next = item;
@@ -478,12 +478,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal virtual void EndSoftMask(PdfRenderingGraphicsState state)
         {
-            if (state.RemoveContext != null)
+            if (state.SoftMask != null)
             {
                 PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndSoftMask);
                 item.RenderingMatrix = new PdfMatrix();
-                item.DisplayItem = state.RemoveContext;
-                item.SoftMask = state.RemoveContext;
+                item.DisplayItem = state.SoftMask;
+                item.SoftMask = state.SoftMask;
                 item.CTM = new PdfMatrix(state.CTM);
 
                 this.tail.Next = item;
@@ -499,8 +499,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.SetSoftMask);
             item.RenderingMatrix = new PdfMatrix();
-            item.DisplayItem = state.RemoveContext;
-            item.SoftMask = state.RemoveContext;
+            item.DisplayItem = state.SoftMask;
+            item.SoftMask = state.SoftMask;
             item.CTM = new PdfMatrix(state.CTM);
 
             this.tail.Next = item;
@@ -518,12 +518,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.BeginGroup);
             item.RenderingMatrix = new PdfMatrix();
             item.CTM = new PdfMatrix(state.CTM);
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
             item.DisplayItem = bounds;
 
-            if (state.RemoveContext != null)
+            if (state.SoftMask != null)
             {
-                item.SoftMask = state.RemoveContext;
+                item.SoftMask = state.SoftMask;
                 check = true;
             }
 
@@ -549,12 +549,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             bool check = false;
             PdfRenderNode item = new PdfRenderNode(PdfRenderCommand.EndGroup);
             item.RenderingMatrix = new PdfMatrix();
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
             item.CTM = new PdfMatrix(state.CTM);
 
-            if (state.RemoveContext != null)
+            if (state.SoftMask != null)
             {
-                item.SoftMask = state.RemoveContext;
+                item.SoftMask = state.SoftMask;
                 check = true;
             }
 
@@ -583,7 +583,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.CTM = new PdfMatrix(state.CTM);
             item.Alpha = state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;
@@ -595,7 +595,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             state.FillAlpha = 1.0;
             state.StrokeAlpha = 1.0;
             state.BlendMode = PdfBlendMode.Normal;
-            state.RemoveContext = null;
+            state.SoftMask = null;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -609,7 +609,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             item.CTM = new PdfMatrix();
             item.Alpha = state.FillAlpha;
             item.BlendMode = state.BlendMode;
-            item.SoftMask = state.RemoveContext;
+            item.SoftMask = state.SoftMask;
 
             this.tail.Next = item;
             this.tail = item;

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// keeps increasing across nested streams.
 			currentColor = address.ClipDepth;
 
-			managerInstance = address.DetachMenu;
+			managerInstance = address.OverPrintMode;
 
 			captionSet = PdfRenderingErrorHandling.IgnorePageContentErrors;
 
@@ -499,9 +499,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// A path that holds only its initial move has that move replaced, so consecutive
 				// moves do not leave empty subpaths.
-				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItemCommand.MoveTo)
+				if (dataList.End.ItemCommand == GraphicPathItemCommand.MoveTo)
 				{
-					dataList.BatchBuildClient.Points = new[] {doubleOperands[1], doubleOperands[2]};
+					dataList.End.Points = new[] {doubleOperands[1], doubleOperands[2]};
 				}
 				else
 				{
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					item.Points = new[] {doubleOperands[1], doubleOperands[2]};
 
-					dataList.UpdateAction(item);
+					dataList.AddItem(item);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.LineTo)
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2]};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 			}
 			else if ((int) op == 29285)
 			{
@@ -537,9 +537,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				GraphicPathItem item = null;
 
 				// The rectangle reuses a lone leading move in the same way as the move operator.
-				if (dataList.BatchBuildClient.ItemCommand == GraphicPathItemCommand.MoveTo)
+				if (dataList.End.ItemCommand == GraphicPathItemCommand.MoveTo)
 				{
-					dataList.BatchBuildClient.Points = new[] {x, y};
+					dataList.End.Points = new[] {x, y};
 				}
 				else
 				{
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					item.Points = new[] {x, y};
 
-					dataList.UpdateAction(item);
+					dataList.AddItem(item);
 				}
 
 				item = new GraphicPathItem();
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// x=10, y=20, w=5, h=3 that gives (10,20), (15,20), (15,23), (10,23).
 				item.Points = new[] {x + width, y};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				item = new GraphicPathItem();
 
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {x + width, y + height};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				item = new GraphicPathItem();
 
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {x, y + height};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				item = new GraphicPathItem();
 
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				// After the close, a move back to the rectangle origin starts a new subpath there,
 				// so a following line continues from the corner instead of after the close.
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {x, y};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.CurveTo)
 			{
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.CurveTo2)
 			{
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.CurveTo3)
 			{
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.ClosePath)
 			{
@@ -634,7 +634,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.EndPath)
 			{
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				StrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), false);
 
@@ -745,7 +745,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
 
@@ -766,7 +766,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.UpdateAction(item);
+				dataList.AddItem(item);
 
 				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
 
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// Each text object gets a new sequence number, and the text and line matrices are
 				// reset to identity.
-				state.DetachMenu = ++managerInstance;
+				state.OverPrintMode = ++managerInstance;
 
 				state.Tm = new PdfMatrix();
 
@@ -1074,7 +1074,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// next move.
 				state.Tlm = state.Tm;
 
-				state.NavigateNetwork = new PdfMatrix();
+				state.LastMatrix = new PdfMatrix();
 			}
 			else if ((int) op == 17748)
 			{
@@ -1082,9 +1082,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// Text clipping collected while the text object was open is applied as one winding
 				// clip when the text object ends.
-				if (state.InsertComponent != null)
+				if (state.ClipPath != null)
 				{
-					ClipPath.Invoke(state.InsertComponent, state, PdfFillMode.NormalWinding, true);
+					ClipPath.Invoke(state.ClipPath, state, PdfFillMode.NormalWinding, true);
 				}
 			}
 			else if ((int) op == 21613)
@@ -1099,7 +1099,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// This matrix is the running glyph position and is advanced per glyph. Tm keeps
 				// the position where the line started.
-				state.NavigateNetwork = new PdfMatrix(tm);
+				state.LastMatrix = new PdfMatrix(tm);
 			}
 			else if ((int) op == 21618)
 			{
@@ -1146,7 +1146,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.Tm = new PdfMatrix(state.Tlm);
 
-				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+				state.LastMatrix = new PdfMatrix(state.Tlm);
 			}
 			else if ((int) op == 21572)
 			{
@@ -1160,7 +1160,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.Tm = new PdfMatrix(state.Tlm);
 
-				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+				state.LastMatrix = new PdfMatrix(state.Tlm);
 			}
 			else if ((int) op == 21546)
 			{
@@ -1172,7 +1172,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.Tm = new PdfMatrix(state.Tlm);
 
-				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+				state.LastMatrix = new PdfMatrix(state.Tlm);
 			}
 			else if ((int) op == 21606)
 			{
@@ -1198,7 +1198,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.Tm = new PdfMatrix(state.Tlm);
 
-				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+				state.LastMatrix = new PdfMatrix(state.Tlm);
 
 				AttachFunction(objectOperands[0]);
 			}
@@ -1216,7 +1216,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.Tm = new PdfMatrix(state.Tlm);
 
-				state.NavigateNetwork = new PdfMatrix(state.Tlm);
+				state.LastMatrix = new PdfMatrix(state.Tlm);
 
 				AttachFunction(objectOperands[0]);
 			}
@@ -1328,7 +1328,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (smask != null)
 				{
-					((PdfRenderingGraphicsState) previousAddress).RemoveContext = GraphicSoftMask.CloseAspect(smask);
+					((PdfRenderingGraphicsState) previousAddress).SoftMask = GraphicSoftMask.CloseAspect(smask);
 				}
 				else
 				{
@@ -1340,7 +1340,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// values leave the mask unchanged.
 						if (name.Value == "/None")
 						{
-							((PdfRenderingGraphicsState) previousAddress).RemoveContext = null;
+							((PdfRenderingGraphicsState) previousAddress).SoftMask = null;
 						}
 					}
 				}
@@ -1578,7 +1578,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Each string display starts a new glyph list, which is then handed to the text
 			// handler.
-			state.HideImage = new List<GlyphDisplayContext>();
+			state.GlyphRenderModes = new List<GlyphDisplayContext>();
 
 			if (address.Type == PdfCosObjectType.Array)
 			{
@@ -1646,11 +1646,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// advance along y with no scaling.
 			if (address.ConnectRegistry.IsHorizontal)
 			{
-				address.NavigateNetwork.Translate(previousAddress * address.HorizontalScaling, 0);
+				address.LastMatrix.Translate(previousAddress * address.HorizontalScaling, 0);
 			}
 			else
 			{
-				address.NavigateNetwork.Translate(0, previousAddress);
+				address.LastMatrix.Translate(0, previousAddress);
 			}
 		}
 
@@ -1667,7 +1667,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// unshifted matrix is kept and restored afterwards.
 			if (!address.ConnectRegistry.IsHorizontal)
 			{
-				matriximage = new PdfMatrix(address.NavigateNetwork);
+				matriximage = new PdfMatrix(address.LastMatrix);
 
 				address.ConnectRegistry.GetVerticalMetrics(previousAddress, nameToken);
 
@@ -1677,22 +1677,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 				double x2 = x * address.FontSize;
 				double y2 = y * address.FontSize;
 
-				address.NavigateNetwork.Translate(-x2, -y2);
+				address.LastMatrix.Translate(-x2, -y2);
 			}
 
-			PdfMatrix newctm = new PdfMatrix(address.NavigateNetwork);
+			PdfMatrix newctm = new PdfMatrix(address.LastMatrix);
 
 			newctm.Multiply(textmatrix);
 
 			// The first glyph's combined matrix, without translation, becomes the shared glyph
 			// transform for this string.
-			if (address.HideImage.Count == 0)
+			if (address.GlyphRenderModes.Count == 0)
 			{
-				address.EnableDevice = new PdfMatrix(newctm);
+				address.DeviceMatrix = new PdfMatrix(newctm);
 
-				address.EnableDevice.TX = 0;
+				address.DeviceMatrix.TX = 0;
 
-				address.EnableDevice.TY = 0;
+				address.DeviceMatrix.TY = 0;
 			}
 
 			GlyphDisplayContext positionedglyph = new GlyphDisplayContext();
@@ -1703,7 +1703,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			positionedglyph.Y = newctm.TY;
 
-			address.HideImage.Add(positionedglyph);
+			address.GlyphRenderModes.Add(positionedglyph);
 
 			if (address.ConnectRegistry.Program.Program.GlyphLookup != GlyphMapping.GlyphProcedure)
 			{
@@ -1725,7 +1725,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
 				double glyphwidth = nameToken[2] * 0.001 * address.FontSize + address.CharacterSpacing;
 
-				address.NavigateNetwork.Translate(glyphwidth * address.HorizontalScaling, 0);
+				address.LastMatrix.Translate(glyphwidth * address.HorizontalScaling, 0);
 			}
 			else
 			{
@@ -1735,9 +1735,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// The position is reset to the unshifted matrix before the vertical advance, so
 				// the origin shift does not accumulate.
-				address.NavigateNetwork = matriximage;
+				address.LastMatrix = matriximage;
 
-				address.NavigateNetwork.Translate(0, glyphheight);
+				address.LastMatrix.Translate(0, glyphheight);
 			}
 
 		}

@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// mask and the empty box.
 			if (box.X2 > box.X1 && box.Y2 > box.Y1)
         	{
-				clipMask = surface.AttachProject(box.X1, box.Y1, box.Width, box.Height);
+				clipMask = surface.CreateMaskSurface(box.X1, box.Y1, box.Width, box.Height);
 
 				ScanlinePainter renderer = clipMask.GetMaskRenderer() as ScanlinePainter;
 
@@ -473,11 +473,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			GraphicPath unitSquare = new GraphicPath();
 
-			unitSquare.BuildNetwork(0, 0);
-			unitSquare.JoinEmulator(1, 0);
-			unitSquare.JoinEmulator(1, 1);
-			unitSquare.JoinEmulator(0, 1);
-			unitSquare.FreeSelection();
+			unitSquare.MoveTo(0, 0);
+			unitSquare.LineTo(1, 0);
+			unitSquare.LineTo(1, 1);
+			unitSquare.LineTo(0, 1);
+			unitSquare.ClosePath();
 
 			FlattenedPath outline = new FlattenedPath(1);
 

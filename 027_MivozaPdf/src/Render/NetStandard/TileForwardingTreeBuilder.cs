@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
       // With no RemoveContext the base call is skipped entirely, so nothing is recorded and
       // nothing is handed to the tile renderer.
-      if (graphicsState.RemoveContext != null)
+      if (graphicsState.SoftMask != null)
       {
         base.BeginSoftMask(bbox, graphicsState);
         viewportMetaData.CloseAspect(tail, targetFormat);
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void EndSoftMask(PdfRenderingGraphicsState state)
     {
       // Same guard as AttachMemory: without a RemoveContext this call is a no-op.
-      if (state.RemoveContext != null)
+      if (state.SoftMask != null)
       {
         base.EndSoftMask(state);
         viewportMetaData.CloseAspect(tail, targetFormat);

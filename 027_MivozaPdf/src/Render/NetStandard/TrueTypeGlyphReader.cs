@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double scale = 1.0 / font.UnitsPerEm;
 			foreach (GraphicPath path in glyph.JoinResource)
 			{
-				path.GeneratePartition(new PdfMatrix(scale, 0, 0, scale, 0, 0));
+				path.Transform(new PdfMatrix(scale, 0, 0, scale, 0, 0));
 			}
 			return glyph;
 		}
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					break;
 				}
 				}
-				graphicPath.BuildNetwork(x, y);
+				graphicPath.MoveTo(x, y);
 				while (num < num6)
 				{
 					num = checked(num + 1);
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					switch (b)
 					{
 					case 1:
-						graphicPath.JoinEmulator(previousAddress[num].X, previousAddress[num].Y);
+						graphicPath.LineTo(previousAddress[num].X, previousAddress[num].Y);
 						break;
 					case 0:
 					{
@@ -339,7 +339,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							double y2 = previousAddress[num].Y;
 							if (b == 1)
 							{
-								graphicPath.RebuildPath(num4, num5, x2, y2);
+								graphicPath.QuadraticCurveTo(num4, num5, x2, y2);
 								flag2 = true;
 								break;
 							}
@@ -349,13 +349,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 							}
 							double num7 = (num4 + x2) / 2.0;
 							double num8 = (num5 + y2) / 2.0;
-							graphicPath.RebuildPath(num4, num5, num7, num8);
+							graphicPath.QuadraticCurveTo(num4, num5, num7, num8);
 							num4 = x2;
 							num5 = y2;
 						}
 						if (!flag2)
 						{
-							graphicPath.RebuildPath(num4, num5, x, y);
+							graphicPath.QuadraticCurveTo(num4, num5, x, y);
 							flag = false;
 						}
 						break;
@@ -375,11 +375,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 						{
 							double x5 = previousAddress[num].X;
 							double y5 = previousAddress[num].Y;
-							graphicPath.RebuildTextFile(x3, y3, x4, y4, x5, y5);
+							graphicPath.CurveTo(x3, y3, x4, y4, x5, y5);
 						}
 						else
 						{
-							graphicPath.RebuildTextFile(x3, y3, x4, y4, x, y);
+							graphicPath.CurveTo(x3, y3, x4, y4, x, y);
 							flag = false;
 						}
 						break;
@@ -388,12 +388,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				if (flag)
 				{
-					graphicPath.JoinEmulator(x, y);
+					graphicPath.LineTo(x, y);
 				}
 				num = checked(address[i] + 1);
 			}
-			graphicPath.FreeSelection();
-			graphicPath.SelectActivity();
+			graphicPath.ClosePath();
+			graphicPath.RemoveFirst();
 			return graphicPath;
 		}
 	}

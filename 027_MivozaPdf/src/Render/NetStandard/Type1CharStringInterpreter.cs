@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         // Program coordinates are in font units; scaling by 1/ReduceLine maps them to glyph space,
         // so 1000 units become 1.0 when ReduceLine is 1000.
         PdfMatrix pdfMatrix = new PdfMatrix(1.0 / font.UnitsPerEm, 0, 0, 1.0 / font.UnitsPerEm, 0, 0);
-        path.GeneratePartition(pdfMatrix);
+        path.Transform(pdfMatrix);
         
         
         glyphDefinitionType.JoinResource.Add(path);
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
       double sourceIndex = address.Pop();
       double destinationIndex = address.Pop();
-      previousAddress.ProcessSymbol(destinationIndex, 0);
+      previousAddress.SetMoveToOffset(destinationIndex, 0);
       address.Clear();
     }
 
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       double Point3Y = address.Pop();
       double sourceIndex = address.Pop();
       double destinationIndex = address.Pop();
-      previousAddress.ProcessSymbol(destinationIndex, sourceIndex);
+      previousAddress.SetMoveToOffset(destinationIndex, sourceIndex);
       address.Clear();
     }
 
@@ -417,7 +417,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
       else
       {
-        previousAddress.SortQueue(value, valueY);
+        previousAddress.MoveToRelative(value, valueY);
       }
 
       address.Clear();
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
       else
       {
-        previousAddress.SortQueue(sourceIndex, 0);
+        previousAddress.MoveToRelative(sourceIndex, 0);
       }
 
       address.Clear();
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
       else
       {
-        previousAddress.SortQueue(0, sourceIndex);
+        previousAddress.MoveToRelative(0, sourceIndex);
       }
 
       address.Clear();
@@ -464,14 +464,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
       double destinationIndex = address.Pop();
       double sourceIndex = address.Pop();
-      previousAddress.ExitServer(sourceIndex, destinationIndex);
+      previousAddress.LineToRelative(sourceIndex, destinationIndex);
       address.Clear();
     }
 
     private void HLineTo(OperandStack address, GraphicPath previousAddress)
     {
       double sourceIndex = address.Pop();
-      previousAddress.ExitServer(sourceIndex, 0);
+      previousAddress.LineToRelative(sourceIndex, 0);
       address.Clear();
     }
 
@@ -481,7 +481,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     private void VLineTo(OperandStack address, GraphicPath previousAddress)
     {
       double sourceIndex = address.Pop();
-      previousAddress.ExitServer(0, sourceIndex);
+      previousAddress.LineToRelative(0, sourceIndex);
     }
 
     /// <summary>
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       double Point2Y = address.Pop();
       double Point3X = address.Pop();
       double Point3Y = address.Pop();
-      previousAddress.AttachMemory(Point3Y, Point3X, Point2Y, Point2X, Point1Y, Point1X);
+      previousAddress.CurveToRelative(Point3Y, Point3X, Point2Y, Point2X, Point1Y, Point1X);
       address.Clear();
     }
 
@@ -512,11 +512,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         double Point2Y = address.PopBottom();
         double Point3X = address.PopBottom();
         double Point3Y = address.PopBottom();
-        previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+        previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
       }
       double sourceIndex = address.PopBottom();
       double destinationIndex = address.PopBottom();
-      previousAddress.ExitServer(sourceIndex, destinationIndex);
+      previousAddress.LineToRelative(sourceIndex, destinationIndex);
       address.Clear();
     }
 
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       {
         double sourceIndex = address.PopBottom();
         double destinationIndex = address.PopBottom();
-        previousAddress.ExitServer(sourceIndex, destinationIndex);
+        previousAddress.LineToRelative(sourceIndex, destinationIndex);
       }
       double index = address.PopBottom();
       double offset = address.PopBottom();
@@ -534,7 +534,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       double Point1Y = address.PopBottom();
       double Point2X = address.PopBottom();
       double Point2Y = address.PopBottom();
-      previousAddress.AttachMemory(index, offset, Point1X, Point1Y, Point2X, Point2Y);
+      previousAddress.CurveToRelative(index, offset, Point1X, Point1Y, Point2X, Point2Y);
       address.Clear();
     }
 
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         double Point2X = address.PopBottom();
         double Point2Y = address.PopBottom();
         double Point3Y = address.PopBottom();
-        previousAddress.AttachMemory(value, Point1Y, Point2X, Point2Y, 0, Point3Y);
+        previousAddress.CurveToRelative(value, Point1Y, Point2X, Point2Y, 0, Point3Y);
         value = 0;
       }
       address.Clear();
@@ -574,7 +574,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         double Point2X = address.PopBottom();
         double Point2Y = address.PopBottom();
         double Point3X = address.PopBottom();
-        previousAddress.AttachMemory(Point1X, value, Point2X, Point2Y, Point3X, 0);
+        previousAddress.CurveToRelative(Point1X, value, Point2X, Point2Y, Point3X, 0);
         value = 0;
       }
       address.Clear();
@@ -586,7 +586,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       double destinationIndex = address.Pop();
       double index = address.Pop();
       double offset = address.Pop();
-      previousAddress.AttachMemory(0, offset, index, destinationIndex, sourceIndex, 0);
+      previousAddress.CurveToRelative(0, offset, index, destinationIndex, sourceIndex, 0);
       address.Clear();
     }
 
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       double destinationIndex = address.Pop();
       double index = address.Pop();
       double offset = address.Pop();
-      previousAddress.AttachMemory(offset, 0, index, destinationIndex, 0, sourceIndex);
+      previousAddress.CurveToRelative(offset, 0, index, destinationIndex, 0, sourceIndex);
 	
       address.Clear();
     }
@@ -609,14 +609,14 @@ namespace Mivoza.Pdf.Render.NetStandard
       double Point2Y = address.PopBottom();
       double Point3X = address.PopBottom();
       double Point3Y = address.PopBottom();
-      previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
       Point1X = address.PopBottom();
       Point1Y = address.PopBottom();
       Point2X = address.PopBottom();
       Point2Y = address.PopBottom();
       Point3X = address.PopBottom();
       Point3Y = address.PopBottom();
-      previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
       address.Clear();
       }
 
@@ -629,8 +629,8 @@ namespace Mivoza.Pdf.Render.NetStandard
       double Point3X = address.PopBottom();
       double Point3Y = address.PopBottom();
       double Point3X2 = address.PopBottom();
-      previousAddress.AttachMemory(Point1X, 0, Point1Y, Point2X, Point2Y, 0);
-      previousAddress.AttachMemory(Point3X, 0, Point3Y, 0, Point3X2, 0);
+      previousAddress.CurveToRelative(Point1X, 0, Point1Y, Point2X, Point2Y, 0);
+      previousAddress.CurveToRelative(Point3X, 0, Point3Y, 0, Point3X2, 0);
       address.Clear();
       }
 
@@ -659,8 +659,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         Point3X = value11;
       else
         Point3Y = value11;
-      previousAddress.AttachMemory(value1, value2, value3, value4, value5, value6);
-      previousAddress.AttachMemory(value7, value8, value9, value10, Point3X, Point3Y);
+      previousAddress.CurveToRelative(value1, value2, value3, value4, value5, value6);
+      previousAddress.CurveToRelative(value7, value8, value9, value10, Point3X, Point3Y);
       address.Clear();
       }
 
@@ -675,19 +675,19 @@ namespace Mivoza.Pdf.Render.NetStandard
       double value1 = address.PopBottom();
       double value2 = address.PopBottom();
       double value3 = address.PopBottom();
-      previousAddress.AttachMemory(Point1X, Point1Y, Point2X, Point2Y, Point3X, 0);
-      previousAddress.AttachMemory(Point3Y, 0, value1, value2, value3, 0);
+      previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, 0);
+      previousAddress.CurveToRelative(Point3Y, 0, value1, value2, value3, 0);
       address.Clear();
       }
 
     private void ClosePath(OperandStack address, GraphicPath previousAddress)
       {
-      previousAddress.FreeSelection();
+      previousAddress.ClosePath();
       }
 
     private void EndChar(OperandStack address, GraphicPath previousAddress)
       {
-      previousAddress.FreeSelection();
+      previousAddress.ClosePath();
       }
 
     /// <summary>
@@ -715,7 +715,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         if (address2 != null)
         {
           Execute(address2, 0, address, previousAddress, outputMap, containerSet);
-          outputMap.BuildNetwork(index, result);
+          outputMap.MoveTo(index, result);
           Execute(address1, 0, address, previousAddress, outputMap, containerSet);
         }
       }
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						var y3 = flexPoints[2].Y;
 						var x4 = flexPoints[3].X;
 						var y4 = flexPoints[3].Y;
-						outputMap.AttachMemory(x2, y2, x3, y3, x4, y4);
+						outputMap.CurveToRelative(x2, y2, x3, y3, x4, y4);
 
 						x2 = flexPoints[4].X;
 						y2 = flexPoints[4].Y;
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						y3 = flexPoints[5].Y;
 						x4 = flexPoints[6].X;
 						y4 = flexPoints[6].Y;
-						outputMap.AttachMemory(x2, y2, x3, y3, x4, y4);
+						outputMap.CurveToRelative(x2, y2, x3, y3, x4, y4);
 					}
 					inFlex = false;
 					flexIndex = 0;

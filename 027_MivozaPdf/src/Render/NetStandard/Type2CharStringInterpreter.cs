@@ -40,11 +40,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             Run(glyph, 0, 0);
             if (open)
             {
-                path.FreeSelection();
+                path.ClosePath();
             }
-            path.SelectActivity();
+            path.RemoveFirst();
             PdfMatrix matrix = font.TopDict.FontMatrix ?? new PdfMatrix(0.001, 0, 0, 0.001, 0, 0);
-            path.GeneratePartition(matrix);
+            path.Transform(matrix);
             result.JoinResource.Add(path);
             return result;
         }
@@ -489,11 +489,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             if (open)
             {
-                path.FreeSelection();
+                path.ClosePath();
             }
             x = nx;
             y = ny;
-            path.BuildNetwork(x, y);
+            path.MoveTo(x, y);
             open = true;
         }
 
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             x = nx;
             y = ny;
-            path.JoinEmulator(x, y);
+            path.LineTo(x, y);
         }
 
         /// <summary>
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double x2 = x1 + dx2, y2 = y1 + dy2;
             x = x2 + dx3;
             y = y2 + dy3;
-            path.RebuildTextFile(x1, y1, x2, y2, x, y);
+            path.CurveTo(x1, y1, x2, y2, x, y);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public int PointCount;
 
-		GraphicPathItem headTemp;
+		GraphicPathItem tail;
 
 		internal GraphicPath()
 		{
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal GraphicPath(GraphicPathItem item)
 		{
 			this.head = item;
-			headTemp = item;
+			tail = item;
 			moveToX = moveToY = 0;
 			boundsRight = boundsBottom = 0;
 			PointCount = item.Points.Length;
@@ -47,13 +47,13 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal GraphicPath(GraphicPath source)
 		{
 			head = new GraphicPathItem(source.head);
-			headTemp = head;
+			tail = head;
 			PointCount = head.Points.Length;
 			OperatorCount = 1;
 			GraphicPathItem i = source.head.Next;
 			while (i != null)
 			{
-				UpdateAction(new GraphicPathItem(i));
+				AddItem(new GraphicPathItem(i));
 				i = i.Next;
 			}
 		}
@@ -67,15 +67,15 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal GraphicPathItem BatchBuildClient
+		internal GraphicPathItem End
 		{
 			get
 			{
-				return headTemp;
+				return tail;
 			}
 		}
 
-		internal void OpenEditor(ref double left, ref double top, ref double right, ref double bottom)
+		internal void GetBounds(ref double left, ref double top, ref double right, ref double bottom)
 		{
 			// Starts inverted so the first point replaces all four values; an item with no points
 			// leaves them untouched, and if no item has points the result stays inverted.
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		internal void Reset()
 		{
 			head = new GraphicPathItem();
-			headTemp = head;
+			tail = head;
 			moveToX = moveToY = 0;
 			boundsRight = boundsBottom = 0;
 			head.ItemCommand = GraphicPathItemCommand.MoveTo;
@@ -119,18 +119,18 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// Links the source's items into this list instead of copying them, so later changes
 		/// through either path show in both.
 		/// </summary>
-		internal void ExitActivity(GraphicPath source)
+		internal void Append(GraphicPath source)
 		{
-			headTemp.Next = source.Start;
-			headTemp = source.BatchBuildClient;
+			tail.Next = source.Start;
+			tail = source.End;
 			PointCount += source.PointCount;
 			OperatorCount += source.OperatorCount;
 		}
 
-		internal void UpdateAction(GraphicPathItem item)
+		internal void AddItem(GraphicPathItem item)
 		{
-			headTemp.Next = item;
-			headTemp = item;
+			tail.Next = item;
+			tail = item;
 			PointCount += item.Points.Length;
 			OperatorCount++;
 		}
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// <summary>
 		/// Drops the head item only when another follows, so the path never becomes empty.
 		/// </summary>
-		internal void SelectActivity()
+		internal void RemoveFirst()
 		{
 			if (head.Next != null)
 			{
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			}
 		}
 
-		internal void OrderStream(double x, double y)
+		internal void PrependMoveTo(double x, double y)
 		{
 			GraphicPathItem s = new GraphicPathItem();
 			s.ItemCommand = GraphicPathItemCommand.MoveTo;
@@ -159,68 +159,68 @@ namespace Mivoza.Pdf.Rendering.Core
 			OperatorCount++;
 		}
 
-		internal void FreeSelection()
+		internal void ClosePath()
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.Close;
 			item.Points = new double[0];
-			UpdateAction(item);
+			AddItem(item);
 		}
 
-		private void GetClipPen(out double x, out double y)
+		private void GetCurrentPoint(out double x, out double y)
 		{
 			x = boundsRight;
 			y = boundsBottom;
 		}
 
-		internal void ProcessSymbol(double x, double y)
+		internal void SetMoveToOffset(double x, double y)
 		{
 			this.moveToX = x;
 			this.moveToY = y;
 		}
 
-		internal void BuildNetwork(double x, double y)
+		internal void MoveTo(double x, double y)
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.MoveTo;
 			item.Points = new double[] { x, y };
-			UpdateAction(item);
+			AddItem(item);
 			boundsRight = x;
 			boundsBottom = y;
 		}
 
-		internal void SortQueue(double x, double y)
+		internal void MoveToRelative(double x, double y)
 		{
 			double startX, startY;
-			GetClipPen(out startX, out startY);
+			GetCurrentPoint(out startX, out startY);
 			// The pen offset is consumed once: after a relative move it is cleared.
-			BuildNetwork(moveToX + startX + x, moveToY + startY + y);
+			MoveTo(moveToX + startX + x, moveToY + startY + y);
 			this.moveToX = this.moveToY = 0;
 		}
 
-		internal void JoinEmulator(double x, double y)
+		internal void LineTo(double x, double y)
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.LineTo;
 			item.Points = new double[] { x, y };
-			UpdateAction(item);
+			AddItem(item);
 			boundsRight = x;
 			boundsBottom = y;
 		}
 
-		internal void ExitServer(double x, double y)
+		internal void LineToRelative(double x, double y)
 		{
 			double startX, startY;
-			GetClipPen(out startX, out startY);
-			JoinEmulator(startX + x, startY + y);
+			GetCurrentPoint(out startX, out startY);
+			LineTo(startX + x, startY + y);
 		}
 
-		internal void RebuildTextFile(double x1, double y1, double x2, double y2, double x3, double y3)
+		internal void CurveTo(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			GraphicPathItem item = new GraphicPathItem();
 			item.ItemCommand = GraphicPathItemCommand.CCurve;
 			item.Points = new double[] { x1, y1, x2, y2, x3, y3 };
-			UpdateAction(item);
+			AddItem(item);
 			boundsRight = x3;
 			boundsBottom = y3;
 		}
@@ -229,11 +229,11 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// Each relative control point is taken from the one before it. For example, from 10,10
 		/// with offsets 1,0 2,0 3,0 the points are 11,10 13,10 16,10.
 		/// </summary>
-		internal void AttachMemory(double x1, double y1, double x2, double y2, double x3, double y3)
+		internal void CurveToRelative(double x1, double y1, double x2, double y2, double x3, double y3)
 		{
 			double startX, startY;
-			GetClipPen(out startX, out startY);
-			RebuildTextFile(
+			GetCurrentPoint(out startX, out startY);
+			CurveTo(
 				startX + x1, startY + y1,
 				startX + x1 + x2, startY + y1 + y2,
 				startX + x1 + x2 + x3, startY + y1 + y2 + y3);
@@ -244,21 +244,21 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// and end + 2/3 (control - end). From 0,0 with control 3,3 to 6,0 this gives 2,2 and 4,2.
 		/// After any other command the start is taken as 0,0.
 		/// </summary>
-		internal void RebuildPath(double cx, double cy, double x, double y)
+		internal void QuadraticCurveTo(double cx, double cy, double x, double y)
 		{
 			double startX = 0;
 			double startY = 0;
-			if (headTemp.ItemCommand == GraphicPathItemCommand.MoveTo || headTemp.ItemCommand == GraphicPathItemCommand.LineTo)
+			if (tail.ItemCommand == GraphicPathItemCommand.MoveTo || tail.ItemCommand == GraphicPathItemCommand.LineTo)
 			{
-				startX = headTemp.Points[0];
-				startY = headTemp.Points[1];
+				startX = tail.Points[0];
+				startY = tail.Points[1];
 			}
-			else if (headTemp.ItemCommand == GraphicPathItemCommand.CCurve)
+			else if (tail.ItemCommand == GraphicPathItemCommand.CCurve)
 			{
-				startX = headTemp.Points[4];
-				startY = headTemp.Points[5];
+				startX = tail.Points[4];
+				startY = tail.Points[5];
 			}
-			RebuildTextFile(
+			CurveTo(
 				(startX + cx * 2) / 3, (startY + cy * 2) / 3,
 				(x + cx * 2) / 3, (y + cy * 2) / 3,
 				x, y);
@@ -268,7 +268,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// Transforms the points in place, so it is not idempotent: calling it twice applies the
 		/// matrix twice.
 		/// </summary>
-		internal void GeneratePartition(PdfMatrix ctm)
+		internal void Transform(PdfMatrix ctm)
 		{
 			GraphicPathItem i = head;
 			while (i != null)

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				throw new ArgumentOutOfRangeException("Surface type can be only byte or int");
 			}
 			type = baseSurface.Type;
-			channelCount = baseSurface.AllocateDockingPane;
+			channelCount = baseSurface.ChannelCount;
 			// The size is taken from the last two arguments, matching what the wrapped surface
 			// receives. The first two arguments are not the size.
 			idHandle = arraySize;

@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				throw new ArgumentOutOfRangeException("Surface type can be only byte or int");
 			}
 			type = baseSurface.Type;
-			channelCount = baseSurface.AllocateDockingPane;
+			channelCount = baseSurface.ChannelCount;
 			idHandle = arraySize;
 			parentWindow = partSize;
 		}

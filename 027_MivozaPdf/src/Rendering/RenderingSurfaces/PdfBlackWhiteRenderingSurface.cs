@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             ProcessSymbol(width, height, arraySize, partSize);
         }
 
-        internal override long UncheckStore
+        internal override long BitmapSize
         {
             // One bit per pixel, with each row padded to a whole byte. Width 10 and height 5 give
             // 2*5=10 bytes.

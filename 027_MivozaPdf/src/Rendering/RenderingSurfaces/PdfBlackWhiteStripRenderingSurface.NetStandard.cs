@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         /// <exclude />
         [EditorBrowsable(EditorBrowsableState.Never)]
-        internal override long UncheckStore
+        internal override long BitmapSize
         {
             // The byte size rounds each row up to whole bytes. For example, a width of 10 and
             // height of 4 give 2 * 4 = 8 bytes.

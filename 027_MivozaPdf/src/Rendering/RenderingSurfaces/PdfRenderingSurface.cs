@@ -128,17 +128,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// Gets or sets channel count.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public virtual int AllocateDockingPane {
+        public virtual int ChannelCount {
             get { return this.channelCount; }
             internal set {
                 this.channelCount = value;
             }
         }
 
-        internal virtual Int64 UncheckStore {
+        internal virtual Int64 BitmapSize {
             // Computed in int before it is widened to Int64, so a very large surface can overflow
             // before the widening.
-            get { return this.Bounds.Width * this.Bounds.Height * this.AllocateDockingPane; }
+            get { return this.Bounds.Width * this.Bounds.Height * this.ChannelCount; }
         }
 
         internal virtual bool RebuildTextFile {
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public virtual void ConvertFromBgra() {
         }
 
-        internal virtual IMaskRenderingSurface AttachProject(int x, int y, int width, int height) {
+        internal virtual IMaskRenderingSurface CreateMaskSurface(int x, int y, int width, int height) {
             return new PdfGray8RenderingSurface(x, y, width, height);
         }
 
@@ -410,7 +410,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// current bounds. The old pixels are copied to their place in the new buffer. The new area
         /// is zero, except when a subclass's ExitServer does something more with it.
         /// </summary>
-        internal void ConnectDeployment(BoundingBox bounds) {
+        internal void EnlargeToInclude(BoundingBox bounds) {
             var result = BoundingBox.Union(this.Bounds, bounds);
             if (!BoundingBox.AreEqual(result, this.Bounds)) {
                 var byteSurface = this as PdfByteRenderingSurface;

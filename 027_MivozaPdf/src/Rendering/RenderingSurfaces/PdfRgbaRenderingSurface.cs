@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			
 			// The channel count is taken from the wrapped surface, so this wrapper always reports
 			// what that surface reports.
-			channelCount = baseSurface.AllocateDockingPane;
+			channelCount = baseSurface.ChannelCount;
 			idHandle = width;
 			parentWindow = height;
 		}

@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return surfaceStream;
 		}
 
-		internal override IMaskRenderingSurface AttachProject(int left, int top, int width, int height)
+		internal override IMaskRenderingSurface CreateMaskSurface(int left, int top, int width, int height)
 		{
 			return new PdfGray8StripRenderingSurface(left, top, width, height);
 		}

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
     {
         internal OtfCffTable() => this.tag = 1128678944;
 
-        internal static OtfCffTable InsertServer(System.IO.Stream address, uint previousAddress)
+        internal static OtfCffTable Read(System.IO.Stream address, uint previousAddress)
         {
             var position = address.Position;
             var instance = new OtfCffTable();

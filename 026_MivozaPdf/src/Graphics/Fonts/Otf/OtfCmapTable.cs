@@ -7,38 +7,38 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class OtfCmapTable : OtfTable
 	{
-		private ushort uriList;
+		private ushort version;
 
-		private ushort versionCount;
+		private ushort encodingRecordCount;
 
-		private OtfEncodingRecordTable[] sessionEnabled;
+		private OtfEncodingRecordTable[] encodingRecords;
 
 		internal OtfCmapTable()
 		{
 			tag = 1668112752u;
 		}
 
-		internal ushort UpdateSymbol
+		internal ushort Version
 		{
 			get
 			{
-				return uriList;
+				return version;
 			}
 			set
 			{
-				uriList = value;
+				version = value;
 			}
 		}
 
-		internal ushort LoadMenu
+		internal ushort EncodingRecordCount
 		{
 			get
 			{
-				return versionCount;
+				return encodingRecordCount;
 			}
 			set
 			{
-				versionCount = value;
+				encodingRecordCount = value;
 			}
 		}
 
@@ -47,47 +47,47 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			get
 			{
-				return sessionEnabled;
+				return encodingRecords;
 			}
 			set
 			{
-				sessionEnabled = value;
+				encodingRecords = value;
 			}
 		}
 
-		internal OtfEncodingRecordTable TestDisk(ushort address, ushort previousAddress)
+		internal OtfEncodingRecordTable FindEncodingRecord(ushort address, ushort previousAddress)
 		{
-			for (int i = 0; i < sessionEnabled.Length; i++)
+			for (int i = 0; i < encodingRecords.Length; i++)
 			{
-				if (sessionEnabled[i].PlatformID == address && sessionEnabled[i].EncodingID == previousAddress)
+				if (encodingRecords[i].PlatformID == address && encodingRecords[i].EncodingID == previousAddress)
 				{
-					return sessionEnabled[i];
+					return encodingRecords[i];
 				}
 			}
 			return null;
 		}
 
-		internal OtfEncodingRecordTable SplitForm(ushort[] address)
+		internal OtfEncodingRecordTable FindOtherEncodingRecord(ushort[] address)
 		{
-			for (int i = 0; i < sessionEnabled.Length; i++)
+			for (int i = 0; i < encodingRecords.Length; i++)
 			{
 				bool found = false;
 				for (int j = 0; j < address.Length; j += 2)
 				{
-					if (sessionEnabled[i].PlatformID == address[j] && sessionEnabled[i].EncodingID == address[j + 1])
+					if (encodingRecords[i].PlatformID == address[j] && encodingRecords[i].EncodingID == address[j + 1])
 					{
 						found = true;
 					}
 				}
 				if (!found)
 				{
-					return sessionEnabled[i];
+					return encodingRecords[i];
 				}
 			}
 			return null;
 		}
 
-		internal static OtfCmapTable InsertServer(Stream address, uint previousAddress)
+		internal static OtfCmapTable Read(Stream address, uint previousAddress)
 		{
 			long position = address.Position;
 			long tableStart = position;
@@ -96,67 +96,67 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			{
 				otfCmapTable.IsValid = tableStart + previousAddress <= address.Length;
 			}
-			otfCmapTable.uriList = PublishDevice(address, ref otfCmapTable.isValid);
-			otfCmapTable.versionCount = PublishDevice(address, ref otfCmapTable.isValid);
-			otfCmapTable.sessionEnabled = new OtfEncodingRecordTable[otfCmapTable.versionCount];
-			for (int i = 0; i < otfCmapTable.versionCount; i++)
+			otfCmapTable.version = ReadUInt16(address, ref otfCmapTable.isValid);
+			otfCmapTable.encodingRecordCount = ReadUInt16(address, ref otfCmapTable.isValid);
+			otfCmapTable.encodingRecords = new OtfEncodingRecordTable[otfCmapTable.encodingRecordCount];
+			for (int i = 0; i < otfCmapTable.encodingRecordCount; i++)
 			{
-				otfCmapTable.sessionEnabled[i] = OtfEncodingRecordTable.InsertServer(address, 0);
+				otfCmapTable.encodingRecords[i] = OtfEncodingRecordTable.Read(address, 0);
 			}
-			for (int j = 0; j < otfCmapTable.versionCount; j++)
+			for (int j = 0; j < otfCmapTable.encodingRecordCount; j++)
 			{
-				if (otfCmapTable.EncodingRecords[j].UpdateDockingPane >= 0 && otfCmapTable.EncodingRecords[j].UpdateDockingPane < address.Length)
+				if (otfCmapTable.EncodingRecords[j].Offset >= 0 && otfCmapTable.EncodingRecords[j].Offset < address.Length)
 				{
-					address.Seek(tableStart + otfCmapTable.EncodingRecords[j].UpdateDockingPane, SeekOrigin.Begin);
-					otfCmapTable.EncodingRecords[j].ClearDomain = PublishDevice(address, ref otfCmapTable.isValid);
-					_ = otfCmapTable.EncodingRecords[j].ClearDomain;
-					switch (otfCmapTable.EncodingRecords[j].ClearDomain)
+					address.Seek(tableStart + otfCmapTable.EncodingRecords[j].Offset, SeekOrigin.Begin);
+					otfCmapTable.EncodingRecords[j].Format = ReadUInt16(address, ref otfCmapTable.isValid);
+					_ = otfCmapTable.EncodingRecords[j].Format;
+					switch (otfCmapTable.EncodingRecords[j].Format)
 					{
 					case 0:
-						_ = PublishDevice(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].DeploySymbol = PublishDevice(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(address, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
 						for (ushort code = 0; code < 256; code = (ushort)(code + 1))
 						{
-							otfCmapTable.EncodingRecords[j].EncodingMap[code] = CleanMenu(address, ref otfCmapTable.isValid);
+							otfCmapTable.EncodingRecords[j].EncodingMap[code] = ReadByte(address, ref otfCmapTable.isValid);
 						}
 						break;
 					default:
 						continue;
 					case 6:
 					{
-						_ = PublishDevice(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].DeploySymbol = PublishDevice(address, ref otfCmapTable.isValid);
-						ushort firstCode = PublishDevice(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(address, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
+						ushort firstCode = ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort startCode = firstCode;
-						ushort entryCount = PublishDevice(address, ref otfCmapTable.isValid);
+						ushort entryCount = ReadUInt16(address, ref otfCmapTable.isValid);
 						for (ushort index = 0; index < entryCount; index = (ushort)(index + 1))
 						{
-							otfCmapTable.EncodingRecords[j].EncodingMap[(ushort)(index + startCode)] = PublishDevice(address, ref otfCmapTable.isValid);
+							otfCmapTable.EncodingRecords[j].EncodingMap[(ushort)(index + startCode)] = ReadUInt16(address, ref otfCmapTable.isValid);
 						}
 						break;
 					}
 					case 4:
 					{
-						int length = PublishDevice(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].DeploySymbol = PublishDevice(address, ref otfCmapTable.isValid);
-						ushort segCountX2 = PublishDevice(address, ref otfCmapTable.isValid);
+						int length = ReadUInt16(address, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
+						ushort segCountX2 = ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort segCount = (ushort)(segCountX2 / 2);
-						ushort searchRange = PublishDevice(address, ref otfCmapTable.isValid);
-						ushort entrySelector = PublishDevice(address, ref otfCmapTable.isValid);
-						ushort rangeShift = PublishDevice(address, ref otfCmapTable.isValid);
+						ushort searchRange = ReadUInt16(address, ref otfCmapTable.isValid);
+						ushort entrySelector = ReadUInt16(address, ref otfCmapTable.isValid);
+						ushort rangeShift = ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort[] startCodes = new ushort[segCount];
 						ushort[] endCodes = new ushort[segCount];
 						int[] idDeltas = new int[segCount];
 						ushort[] idRangeOffsets = new ushort[segCount];
 						for (int k = 0; k < segCount; k++)
 						{
-							endCodes[k] = PublishDevice(address, ref otfCmapTable.isValid);
+							endCodes[k] = ReadUInt16(address, ref otfCmapTable.isValid);
 						}
-						ushort reservedPad = PublishDevice(address, ref otfCmapTable.isValid);
+						ushort reservedPad = ReadUInt16(address, ref otfCmapTable.isValid);
 						int codeCount = 0;
 						for (int l = 0; l < segCount; l++)
 						{
-							startCodes[l] = PublishDevice(address, ref otfCmapTable.isValid);
+							startCodes[l] = ReadUInt16(address, ref otfCmapTable.isValid);
 							if (endCodes[l] != ushort.MaxValue)
 							{
 								codeCount += endCodes[l] - startCodes[l] + 1;
@@ -164,11 +164,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						}
 						for (int m = 0; m < segCount; m++)
 						{
-							idDeltas[m] = ConnectAddin(address, ref otfCmapTable.isValid);
+							idDeltas[m] = ReadInt16(address, ref otfCmapTable.isValid);
 						}
 						for (int n = 0; n < segCount; n++)
 						{
-							idRangeOffsets[n] = PublishDevice(address, ref otfCmapTable.isValid);
+							idRangeOffsets[n] = ReadUInt16(address, ref otfCmapTable.isValid);
 						}
 						length -= 8 * segCount + 16;
 						if (length <= 0)
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						ushort[] glyphIds = new ushort[length / 2];
 						for (int glyphIndex = 0; glyphIndex < glyphIds.Length; glyphIndex++)
 						{
-							glyphIds[glyphIndex] = PublishDevice(address, ref otfCmapTable.isValid);
+							glyphIds[glyphIndex] = ReadUInt16(address, ref otfCmapTable.isValid);
 						}
 						uint mappedCount = 0u;
 						for (int segment = 0; segment < segCount; segment++)
@@ -222,13 +222,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					}
 					case 2:
 					{
-						_ = PublishDevice(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].DeploySymbol = PublishDevice(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(address, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort[] subHeaderKeys = new ushort[256];
 						int maxSubHeader = 0;
 						for (int keyIndex = 0; keyIndex < subHeaderKeys.Length; keyIndex++)
 						{
-							subHeaderKeys[keyIndex] = PublishDevice(address, ref otfCmapTable.isValid);
+							subHeaderKeys[keyIndex] = ReadUInt16(address, ref otfCmapTable.isValid);
 							maxSubHeader = Math.Max(maxSubHeader, subHeaderKeys[keyIndex] / 8);
 						}
 						ushort[] firstCodes = new ushort[maxSubHeader + 1];
@@ -238,11 +238,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						long[] rangeOffsetPositions = new long[maxSubHeader + 1];
 						for (int subHeader = 0; subHeader <= maxSubHeader; subHeader++)
 						{
-							firstCodes[subHeader] = PublishDevice(address, ref otfCmapTable.isValid);
-							entryCounts[subHeader] = PublishDevice(address, ref otfCmapTable.isValid);
-							idDeltas[subHeader] = ConnectAddin(address, ref otfCmapTable.isValid);
+							firstCodes[subHeader] = ReadUInt16(address, ref otfCmapTable.isValid);
+							entryCounts[subHeader] = ReadUInt16(address, ref otfCmapTable.isValid);
+							idDeltas[subHeader] = ReadInt16(address, ref otfCmapTable.isValid);
 							rangeOffsetPositions[subHeader] = address.Position;
-							idRangeOffsets[subHeader] = PublishDevice(address, ref otfCmapTable.isValid);
+							idRangeOffsets[subHeader] = ReadUInt16(address, ref otfCmapTable.isValid);
 						}
 						for (int subHeader = 0; subHeader <= maxSubHeader; subHeader++)
 						{
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 							for (int entry = 0; entry < entryCounts[subHeader]; entry++)
 							{
 								int code = (highByte << 8) + (firstCode + entry);
-								ushort glyphId = PublishDevice(address, ref otfCmapTable.isValid);
+								ushort glyphId = ReadUInt16(address, ref otfCmapTable.isValid);
 								int value = glyphId;
 								value += idDeltas[subHeader] % 65536;
 								otfCmapTable.EncodingRecords[j].EncodingMap[(ushort)code] = value;
@@ -277,18 +277,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						break;
 					case 12:
 					{
-						_ = PublishDevice(address, ref otfCmapTable.isValid);
-						uint length = ExitNetwork(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(address, ref otfCmapTable.isValid);
+						uint length = ReadUInt32(address, ref otfCmapTable.isValid);
 						if (length > 0)
 						{
-							_ = ExitNetwork(address, ref otfCmapTable.isValid);
-							uint groupCount = ExitNetwork(address, ref otfCmapTable.isValid);
+							_ = ReadUInt32(address, ref otfCmapTable.isValid);
+							uint groupCount = ReadUInt32(address, ref otfCmapTable.isValid);
 							for (uint group = 0u; group < groupCount; group++)
 							{
-								uint startChar = ExitNetwork(address, ref otfCmapTable.isValid);
-								uint endChar = ExitNetwork(address, ref otfCmapTable.isValid);
+								uint startChar = ReadUInt32(address, ref otfCmapTable.isValid);
+								uint endChar = ReadUInt32(address, ref otfCmapTable.isValid);
 								int endCode = (int)endChar;
-								int glyphId = (int)ExitNetwork(address, ref otfCmapTable.isValid);
+								int glyphId = (int)ReadUInt32(address, ref otfCmapTable.isValid);
 								for (int charCode = (int)startChar; charCode <= endCode; charCode++)
 								{
 									otfCmapTable.EncodingRecords[j].EncodingMap[charCode] = glyphId;
@@ -307,25 +307,25 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class OtfEncodingRecordTable : OtfTable
 	{
-		private ushort currentName;
+		private ushort platformID;
 
-		private ushort lastKeywords;
+		private ushort encodingID;
 
-		private uint captionAvailable;
+		private uint offset;
 
-		private ushort pathToken;
+		private ushort format;
 
-		private ushort nextGenerator;
+		private ushort language;
 
-		private Core.Encodings.PdfFontEncoding rootContainer;
+		private Core.Encodings.PdfFontEncoding encoding;
 
-		private System.Collections.Generic.Dictionary<int, int> keywordsAvailable;
+		private System.Collections.Generic.Dictionary<int, int> encodingMap;
 
 		// Create new instance of OtfEncodingRecordTable class.
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public OtfEncodingRecordTable()
 		{
-			keywordsAvailable = new System.Collections.Generic.Dictionary<int, int>();
+			encodingMap = new System.Collections.Generic.Dictionary<int, int>();
 		}
 
 		// Platform ID for the encoding.
@@ -334,11 +334,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			get
 			{
-				return currentName;
+				return platformID;
 			}
 			set
 			{
-				currentName = value;
+				platformID = value;
 			}
 		}
 
@@ -348,47 +348,47 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			get
 			{
-				return lastKeywords;
+				return encodingID;
 			}
 			set
 			{
-				lastKeywords = value;
+				encodingID = value;
 			}
 		}
 
-		internal uint UpdateDockingPane
+		internal uint Offset
 		{
 			get
 			{
-				return captionAvailable;
+				return offset;
 			}
 			set
 			{
-				captionAvailable = value;
+				offset = value;
 			}
 		}
 
-		internal ushort ClearDomain
+		internal ushort Format
 		{
 			get
 			{
-				return pathToken;
+				return format;
 			}
 			set
 			{
-				pathToken = value;
+				format = value;
 			}
 		}
 
-		internal ushort DeploySymbol
+		internal ushort Language
 		{
 			get
 			{
-				return nextGenerator;
+				return language;
 			}
 			set
 			{
-				nextGenerator = value;
+				language = value;
 			}
 		}
 
@@ -398,11 +398,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			get
 			{
-				return rootContainer;
+				return encoding;
 			}
 			set
 			{
-				rootContainer = value;
+				encoding = value;
 			}
 		}
 
@@ -412,15 +412,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			get
 			{
-				return keywordsAvailable;
+				return encodingMap;
 			}
 			set
 			{
-				keywordsAvailable = value;
+				encodingMap = value;
 			}
 		}
 
-		internal static OtfEncodingRecordTable InsertServer(Stream address, int previousAddress)
+		internal static OtfEncodingRecordTable Read(Stream address, int previousAddress)
 		{
 			long position = address.Position;
 			OtfEncodingRecordTable otfEncodingRecordTable = new OtfEncodingRecordTable();
@@ -428,14 +428,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			{
 				otfEncodingRecordTable.IsValid = position + previousAddress <= address.Length;
 			}
-			otfEncodingRecordTable.currentName = PublishDevice(address, ref otfEncodingRecordTable.isValid);
-			otfEncodingRecordTable.lastKeywords = PublishDevice(address, ref otfEncodingRecordTable.isValid);
-			otfEncodingRecordTable.captionAvailable = ExitNetwork(address, ref otfEncodingRecordTable.isValid);
-			otfEncodingRecordTable.Encoding = ReducePlugin(otfEncodingRecordTable.currentName, otfEncodingRecordTable.lastKeywords);
+			otfEncodingRecordTable.platformID = ReadUInt16(address, ref otfEncodingRecordTable.isValid);
+			otfEncodingRecordTable.encodingID = ReadUInt16(address, ref otfEncodingRecordTable.isValid);
+			otfEncodingRecordTable.offset = ReadUInt32(address, ref otfEncodingRecordTable.isValid);
+			otfEncodingRecordTable.Encoding = GetEncoding(otfEncodingRecordTable.platformID, otfEncodingRecordTable.encodingID);
 			return otfEncodingRecordTable;
 		}
 
-		internal static Core.Encodings.PdfFontEncoding ReducePlugin(int address, int previousAddress)
+		internal static Core.Encodings.PdfFontEncoding GetEncoding(int address, int previousAddress)
 		{
 			if (address == 2 && previousAddress == -1)
 			{

@@ -23,11 +23,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			this.m_Tables = new Dictionary<int, OtfTable>();
 			this.m_readBuffer = new byte[32];
 			this.m_subsetBuildFlag = true;
-			this.m_firstCharTable = new Dictionary<int, int[]>();
-			this.m_firstCharTable[0] = new int[1];
+			this.m_usedGlyphs = new Dictionary<int, int[]>();
+			this.m_usedGlyphs[0] = new int[1];
 		}
 
-		internal bool JoinEmulator
+		internal bool Embedded
 		{
 			get
 			{
@@ -35,13 +35,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal PdfTrueTypeFontFeatures ExitServer
+		internal PdfTrueTypeFontFeatures Features
 		{
 			get { return this.m_Features; }
 			set { this.m_Features = value; }
 		}
 
-		internal Dictionary<int, OtfTable> RebuildTextFile
+		internal Dictionary<int, OtfTable> Tables
 		{
 			get { return this.m_Tables; }
 			set { this.m_Tables = value; }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal OtfGdefTable AttachMemory
+		internal OtfGdefTable MemoryService
 		{
 			set
 			{
@@ -153,25 +153,25 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal GsubTable RebuildPath
+		internal GsubTable SubstitutionToken
 		{
 			get { return this.m_SubstitutionToken; }
 			set { this.m_SubstitutionToken = value; }
 		}
 
-		internal OtfGsubTable GeneratePartition
+		internal OtfGsubTable FeatureRecordsToken
 		{
 			get { return this.m_FeatureRecordsToken; }
 			set { this.m_FeatureRecordsToken = value; }
 		}
 
-		internal OtfKernTable QuoteOptions
+		internal OtfKernTable LookupTableToken
 		{
 			get { return this.m_LookupTableToken; }
 			set { this.m_LookupTableToken = value; }
 		}
 
-		internal string UncheckStore
+		internal string FontName
 		{
 			get
 			{
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal bool AllocateDockingPane
+		internal bool SubsetBuildFlag
 		{
 			get
 			{
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return table;
 		}
 
-		internal short AttachProject(int leftGlyph, int rightGlyph)
+		internal short GetKerning(int leftGlyph, int rightGlyph)
 		{
 			short returnValue = 0;
 
@@ -236,18 +236,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// 750. An index past the end of the widths array reuses the last entry, as trailing glyphs
 		/// in hmtx share the final advance. An empty array also gives 750.
 		/// </summary>
-		internal int QuoteBitmap(int glyphIndex)
+		internal int GetGlyphWidth(int glyphIndex)
 		{
 			if (glyphIndex == -1)
 			{
 				return 750;
 			}
 
-			if (glyphIndex >= this.m_hmtxTable.BatchBuildMenu.Length)
+			if (glyphIndex >= this.m_hmtxTable.ScaledAdvanceWidths.Length)
 			{
-				if (this.m_hmtxTable.BatchBuildMenu.Length > 0)
+				if (this.m_hmtxTable.ScaledAdvanceWidths.Length > 0)
 				{
-					return this.m_hmtxTable.BatchBuildMenu[this.m_hmtxTable.BatchBuildMenu.Length - 1];
+					return this.m_hmtxTable.ScaledAdvanceWidths[this.m_hmtxTable.ScaledAdvanceWidths.Length - 1];
 				}
 				else
 				{
@@ -255,25 +255,25 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				}
 			}
 
-			return this.m_hmtxTable.BatchBuildMenu[glyphIndex];
+			return this.m_hmtxTable.ScaledAdvanceWidths[glyphIndex];
 		}
 
 		/// <summary>
 		/// Same lookup shape as QuoteBitmap, on the second hmtx array, with 1536 for -1 or an empty
 		/// array.
 		/// </summary>
-		internal ushort SplitPciture(int glyphIndex)
+		internal ushort GetGlyphAdvanceWidth(int glyphIndex)
 		{
 			if (glyphIndex == -1)
 			{
 				return 1536;
 			}
 
-			if (glyphIndex >= this.m_hmtxTable.UpdateToolbar.Length)
+			if (glyphIndex >= this.m_hmtxTable.AdvanceWidths.Length)
 			{
-				if (this.m_hmtxTable.UpdateToolbar.Length > 0)
+				if (this.m_hmtxTable.AdvanceWidths.Length > 0)
 				{
-					return this.m_hmtxTable.UpdateToolbar[this.m_hmtxTable.UpdateToolbar.Length - 1];
+					return this.m_hmtxTable.AdvanceWidths[this.m_hmtxTable.AdvanceWidths.Length - 1];
 				}
 				else
 				{
@@ -281,12 +281,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				}
 			}
 
-			return this.m_hmtxTable.UpdateToolbar[glyphIndex];
+			return this.m_hmtxTable.AdvanceWidths[glyphIndex];
 		}
 
-		internal int ConnectBuilder(char character, PdfTrueTypeFontFeatures features)
+		internal int GetGlyphIndex(char character, PdfTrueTypeFontFeatures features)
 		{
-			return this.AllocateAssistant(character, features);
+			return this.GetGlyphIndexForCodePoint(character, features);
 		}
 
 		/// <summary>
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// in a fixed order: (3,1), (3,0), (1,0), (0,3), (3,10), then whatever SplitForm picks from
 		/// that same list. The first one that contains the code point wins.
 		/// </summary>
-		internal int AllocateAssistant(int codePoint, PdfTrueTypeFontFeatures features)
+		internal int GetGlyphIndexForCodePoint(int codePoint, PdfTrueTypeFontFeatures features)
 		{
 			int sourceChar = -1;
 
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				return sourceChar;
 			}
 
-			OtfEncodingRecordTable cmapTable = this.m_cmapTable.TestDisk(3, 1);
+			OtfEncodingRecordTable cmapTable = this.m_cmapTable.FindEncodingRecord(3, 1);
 
 			if (cmapTable != null)
 			{
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (sourceChar == -1)
 			{
-				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.TestDisk(3, 0);
+				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.FindEncodingRecord(3, 0);
 
 				if (cmapTable2 != null)
 				{
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (sourceChar == -1)
 			{
-				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.TestDisk(1, 0);
+				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.FindEncodingRecord(1, 0);
 
 				if (cmapTable2 != null)
 				{
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (sourceChar == -1)
 			{
-				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.TestDisk(0, 3);
+				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.FindEncodingRecord(0, 3);
 
 				if (cmapTable2 != null)
 				{
@@ -363,7 +363,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (sourceChar == -1)
 			{
-				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.TestDisk(3, 10);
+				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.FindEncodingRecord(3, 10);
 
 				if (cmapTable2 != null)
 				{
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (sourceChar == -1)
 			{
-				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.SplitForm(new ushort[] { 3, 1, 3, 0, 1, 0, 0, 3, 3, 10 });
+				OtfEncodingRecordTable cmapTable2 = this.m_cmapTable.FindOtherEncodingRecord(new ushort[] { 3, 1, 3, 0, 1, 0, 0, 3, 3, 10 });
 
 				if (cmapTable2 != null)
 				{
@@ -430,13 +430,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// run. The result can then be shorter than the input, so callers must not assume one glyph
 		/// per code point.
 		/// </summary>
-		internal int[] QuoteReference(int[] codePoints, PdfTrueTypeFontFeatures features)
+		internal int[] GetGlyphIndices(int[] codePoints, PdfTrueTypeFontFeatures features)
 		{
 			int[] returnValue = new int[codePoints.Length];
 
 			for (int i = 0; i < codePoints.Length; i++)
 			{
-				returnValue[i] = this.AllocateAssistant(codePoints[i], features);
+				returnValue[i] = this.GetGlyphIndexForCodePoint(codePoints[i], features);
 			}
 
 			if (features.EnableStandardLigatures)
@@ -474,12 +474,12 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// Records each glyph index with a fixed single-entry value, overwriting any earlier entry
 		/// for that glyph; a character without a glyph (-1) is skipped.
 		/// </summary>
-		internal void ReduceForm(int[] glyphIndices)
+		internal void AddUsedGlyphs(int[] glyphIndices)
 		{
 			for (int i = 0; i < glyphIndices.Length; i++)
 			{
 				if (glyphIndices[i] >= 0)
-					m_firstCharTable[glyphIndices[i]] = new int[1] { 0x002A };
+					m_usedGlyphs[glyphIndices[i]] = new int[1] { 0x002A };
 			}
 		}
 
@@ -489,13 +489,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// unchanged. When several codes reach the same glyph, the last one wins. Unmapped codes
 		/// are skipped.
 		/// </summary>
-		internal void ReduceForm(string text, PdfTrueTypeFontFeatures features)
+		internal void AddUsedGlyphs(string text, PdfTrueTypeFontFeatures features)
 		{
-			int[] chars = GenerateBuilder(text);
+			int[] chars = ToCodePoints(text);
 
 			for (int i = 0; i < chars.Length; i++)
 			{
-				int sourceChar = this.AllocateAssistant(chars[i], features);
+				int sourceChar = this.GetGlyphIndexForCodePoint(chars[i], features);
 
 				if (sourceChar >= 0)
 				{
@@ -510,7 +510,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						value = new int[1] { chars[i] };
 					}
 
-					this.m_firstCharTable[sourceChar] = value;
+					this.m_usedGlyphs[sourceChar] = value;
 				}
 			}
 		}
@@ -520,7 +520,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// char gives 2 ints, not 3. Encoding.UTF32 is little-endian, and BlockCopy reads the bytes
 		/// in host order, so the ints come out right on little-endian hosts.
 		/// </summary>
-		internal int[] GenerateBuilder(string text)
+		internal int[] ToCodePoints(string text)
 		{
 			byte[] data = System.Text.Encoding.UTF32.GetBytes(text);
 
@@ -531,15 +531,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return result;
 		}
 
-		Dictionary<int, int[]> m_firstCharTable;
+		Dictionary<int, int[]> m_usedGlyphs;
 
 		/// <summary>
 		/// The subset flag is handed to the builder and read back afterwards, because building may
 		/// change it. Later calls then see the updated value.
 		/// </summary>
-		internal PdfBlockStream ConnectDockingPane(PdfBlockStream output)
+		internal PdfBlockStream CreateSubsetFontStream(PdfBlockStream output)
 		{
-			TrueTypeSubsetter builder = new TrueTypeSubsetter(this, this.m_firstCharTable );
+			TrueTypeSubsetter builder = new TrueTypeSubsetter(this, this.m_usedGlyphs );
 			builder.Subset = this.m_subsetBuildFlag;
 
 			PdfBlockStream blockStream = builder.WriteFontProgram();
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// more offset than there are glyphs, hence the `Length - 1` bound. Any read error ends the
 		/// read and returns whatever path was built so far.
 		/// </summary>
-		internal PdfPath ConnectDeployment(int glyphIndex)
+		internal PdfPath GetGlyphPath(int glyphIndex)
 		{
 			PdfPath path = null;
 
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 							if (flag1 == 1)
 							{
-								containerSet.SortQueue(x3 * 1000 / 2048, y3 * 1000 / 2048, xValue2 * 1000 / 2048, yValue2 * 1000 / 2048);
+								containerSet.AddQuadraticBezierTo(x3 * 1000 / 2048, y3 * 1000 / 2048, xValue2 * 1000 / 2048, yValue2 * 1000 / 2048);
 								flag = true;
 								break;
 							}
@@ -977,7 +977,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 								double xValue3 = (x3 + xValue2) / 2;
 								double yValue3 = (y3 + yValue2) / 2;
 
-								containerSet.SortQueue(x3 * 1000 / 2048, y3 * 1000 / 2048, xValue3 * 1000 / 2048, yValue3 * 1000 / 2048);
+								containerSet.AddQuadraticBezierTo(x3 * 1000 / 2048, y3 * 1000 / 2048, xValue3 * 1000 / 2048, yValue3 * 1000 / 2048);
 								x3 = xValue2;
 								y3 = yValue2;
 							}
@@ -994,7 +994,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 						// Off-curve points run to the contour end, so the last curve closes back
 						// to the start point and no closing line is added.
-						containerSet.SortQueue(x3 * 1000 / 2048, y3 * 1000 / 2048, x0 * 1000 / 2048, y0 * 1000 / 2048);
+						containerSet.AddQuadraticBezierTo(x3 * 1000 / 2048, y3 * 1000 / 2048, x0 * 1000 / 2048, y0 * 1000 / 2048);
 
 						state = false;
 
@@ -1046,9 +1046,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return containerSet;
 		}
 
-		internal PdfCosStream FindPage()
+		internal PdfCosStream CreateToUnicodeStream()
 		{
-			return PdfFont.AllocateView(this.m_firstCharTable);
+			return PdfFont.CreateToUnicodeCMap(this.m_usedGlyphs);
 		}
 
 		/// <summary>
@@ -1056,7 +1056,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// PDF subset tag: six random letters A–Z plus '+', for example "/ABCDEF+". A non-embedded
 		/// font gets only the "/" prefix.
 		/// </summary>
-		internal PdfCosDictionaryContainer RemoveFile(bool embedded, bool isSymbolic)
+		internal PdfCosDictionaryContainer CreateFontDictionary(bool embedded, bool isSymbolic)
 		{
 			Guid guid = Guid.NewGuid();
 			byte[] bytes = guid.ToByteArray();
@@ -1103,7 +1103,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// CreateTrueTypeFontDictionary. A code with no glyph takes the width of the space glyph,
 		/// or 0 if space is missing too.
 		/// </summary>
-		internal void ConnectMenu()
+		internal void LoadWidths()
 		{
 			PdfTrueTypeFontFeatures features = new PdfTrueTypeFontFeatures();
 
@@ -1111,16 +1111,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			for (int i = 0; i < 256; i++)
 			{
-				int glyphIndex = this.ConnectBuilder((char) i, features);
+				int glyphIndex = this.GetGlyphIndex((char) i, features);
 
 				if (glyphIndex != -1)
 				{
-					this.widths[i] = this.QuoteBitmap(glyphIndex);
+					this.widths[i] = this.GetGlyphWidth(glyphIndex);
 				}
 				else
 				{
-					glyphIndex = this.ConnectBuilder(' ', features);
-					this.widths[i] = glyphIndex != -1 ? this.QuoteBitmap(glyphIndex) : 0;
+					glyphIndex = this.GetGlyphIndex(' ', features);
+					this.widths[i] = glyphIndex != -1 ? this.GetGlyphWidth(glyphIndex) : 0;
 				}
 			}
 		}
@@ -1133,13 +1133,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			fontDescriptor[PdfNames.FontName] = new PdfCosName(subsetPrefix + baseFont);
 			// Font units become 1000-unit glyph space: a value of 1434 with 2048 units per em
 			// gives 700.
-			fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber((int) (this.m_os2Table.CopyStore * 1000 / (double) this.m_headTable.UnitsPerEm));
+			fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber((int) (this.m_os2Table.CapHeight * 1000 / (double) this.m_headTable.UnitsPerEm));
 			int ascender = (int) (this.m_os2Table.STypoAscender * 1000 / (double) this.m_headTable.UnitsPerEm);
 
 			// A zero typographic ascender falls back to the cap height.
 			if (ascender == 0)
 			{
-				ascender = (int) (this.m_os2Table.CopyStore * 1000 / (double) this.m_headTable.UnitsPerEm);
+				ascender = (int) (this.m_os2Table.CapHeight * 1000 / (double) this.m_headTable.UnitsPerEm);
 			}
 
 			fontDescriptor[PdfNames.Ascent] = new PdfCosNumber(ascender);
@@ -1150,7 +1150,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (this.m_postTable != null)
 			{
-				fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(this.m_postTable.TestReference);
+				fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(this.m_postTable.ItalicAngle);
 			}
 			else
 			{
@@ -1163,7 +1163,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				this.m_headTable.YMax * 1000.0 / this.m_headTable.UnitsPerEm};
 
 			fontDescriptor[PdfNames.FontBBox] = new PdfCosArray(bbox);
-			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.NavigateToolbox);
+			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.Flags);
 			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.Instance;
 
 			PdfCosDictionaryContainer pdfFontHandle = new PdfCosDictionaryContainer();
@@ -1198,13 +1198,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			fontDescriptor[PdfNames.Type] = PdfNames.FontDescriptor;
 			fontDescriptor[PdfNames.FontName] = new PdfCosName(subsetPrefix + baseFont);
-			fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber((int) ((this.m_os2Table.CopyStore * 1000) / (double) this.m_headTable.UnitsPerEm));
+			fontDescriptor[PdfNames.CapHeight] = new PdfCosNumber((int) ((this.m_os2Table.CapHeight * 1000) / (double) this.m_headTable.UnitsPerEm));
 
 			int ascender = (int) ((this.m_os2Table.STypoAscender * 1000) / (double) this.m_headTable.UnitsPerEm);
 
 			if (ascender == 0)
 			{
-				ascender = (int) (this.m_os2Table.CopyStore * 1000 / (double) this.m_headTable.UnitsPerEm);
+				ascender = (int) (this.m_os2Table.CapHeight * 1000 / (double) this.m_headTable.UnitsPerEm);
 			}
 
 
@@ -1215,7 +1215,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (this.m_postTable != null)
 			{
-				fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(this.m_postTable.TestReference);
+				fontDescriptor[PdfNames.ItalicAngle] = new PdfCosNumber(this.m_postTable.ItalicAngle);
 			}
 			else
 			{
@@ -1228,7 +1228,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				this.m_headTable.YMax * 1000.0 / this.m_headTable.UnitsPerEm};
 
 			fontDescriptor[PdfNames.FontBBox] = new PdfCosArray(bbox);
-			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.NavigateToolbox);
+			fontDescriptor[PdfNames.Flags] = new PdfCosNumber(this.Flags);
 			fontDescriptor[PrivateNames.FontProgram] = PdfCosNull.Instance;
 
 			PdfCosDictionary cidSystemInfo = new PdfCosDictionary();
@@ -1270,7 +1270,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// the two is always set. Bit 1 of the head value sets Italic (1 &lt;&lt; 6), and bit 0
 		/// sets ForceBold (1 &lt;&lt; 18). For example, symbolic and italic gives 4 | 64 = 68.
 		/// </summary>
-		internal int NavigateToolbox
+		internal int Flags
 		{
 			get
 			{
@@ -1278,22 +1278,22 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 				if (this.m_postTable != null)
 				{
-					if (this.m_postTable.BuildTextFile != 0)
+					if (this.m_postTable.IsFixedPitch != 0)
 					{
 						value |= 0x01;
 					}
 				}
 
-				bool isSymbolic = this.m_cmapTable != null && this.m_cmapTable.TestDisk(3, 0) != null;
+				bool isSymbolic = this.m_cmapTable != null && this.m_cmapTable.FindEncodingRecord(3, 0) != null;
 
 				value |= isSymbolic ? 4 : 32;
 
-				if ((this.m_headTable.DetachDockingPane & 2) == 2)
+				if ((this.m_headTable.MacStyle & 2) == 2)
 				{
 					value |= 1 << 6;
 				}
 
-				if ((this.m_headTable.DetachDockingPane & 1) == 1)
+				if ((this.m_headTable.MacStyle & 1) == 1)
 				{
 					value |= 1 << 18;
 				}

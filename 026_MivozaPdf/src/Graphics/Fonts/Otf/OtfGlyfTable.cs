@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set => this.categoryAvailable = value;
         }
 
-        internal static OtfGlyfTable InsertServer(System.IO.Stream address, uint previousAddress)
+        internal static OtfGlyfTable Read(System.IO.Stream address, uint previousAddress)
         {
             var position = address.Position;
             var instance = new OtfGlyfTable();

@@ -12,25 +12,25 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	{
 		#region Private members
 
-		private UInt16 address;
-		private UInt16 previousAddress;
-		private Double childQuery;
-		private UInt32 userDataInitialized;
-		private UInt32 keywordsList;
-		private UInt16 urlCount;
-		private UInt16 pathAvailable;
+		private UInt16 majorVersion;
+		private UInt16 minorVersion;
+		private Double fontRevision;
+		private UInt32 checkSumAdjustment;
+		private UInt32 magicNumber;
+		private UInt16 flags;
+		private UInt16 unitsPerEm;
 
-		private Double firstFont;
-		private Double valuesMap;
-		private Int16 sessionList;
-		private Int16 previousMessage;
-		private Int16 parentAddress;
-		private Int16 lockHandle;
-		private UInt16 sessionLength;
-		private UInt16 firstCancel;
-		private Int16 rootCategory;
-		private Int16 fontInstance;
-		private Int16 currentData;
+		private Double created;
+		private Double modified;
+		private Int16 xMin;
+		private Int16 yMin;
+		private Int16 xMax;
+		private Int16 yMax;
+		private UInt16 macStyle;
+		private UInt16 lowestRecPPEM;
+		private Int16 fontDirectionHint;
+		private Int16 indexToLocFormat;
+		private Int16 glyphDataFormat;
 
 
 		#endregion
@@ -40,56 +40,56 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			this.tag = 0x68656164;	// "head"
 		}
 
-		internal UInt16 AttachProcess { get { return this.address; } set { this.address = value; } }
-		internal UInt16 JoinNetwork { get { return this.previousAddress; } set { this.previousAddress = value; } }
-		internal Double ReduceSelection { get { return this.childQuery; } set { this.childQuery = value; } }
-		internal UInt32 DeletePath { get { return this.userDataInitialized; } set { this.userDataInitialized = value; } }
-		internal UInt32 DisposeAssistant { get { return this.keywordsList; } set { this.keywordsList = value; } }
-		internal UInt16 ToggleAspect { get { return this.urlCount; } set { this.urlCount = value; } }
+		internal UInt16 MajorVersion { get { return this.majorVersion; } set { this.majorVersion = value; } }
+		internal UInt16 MinorVersion { get { return this.minorVersion; } set { this.minorVersion = value; } }
+		internal Double FontRevision { get { return this.fontRevision; } set { this.fontRevision = value; } }
+		internal UInt32 CheckSumAdjustment { get { return this.checkSumAdjustment; } set { this.checkSumAdjustment = value; } }
+		internal UInt32 MagicNumber { get { return this.magicNumber; } set { this.magicNumber = value; } }
+		internal UInt16 Flags { get { return this.flags; } set { this.flags = value; } }
 
 		/// <summary>
 		/// Defines number of unit per EM.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public UInt16 UnitsPerEm { get { return this.pathAvailable; } set { this.pathAvailable = value; } }
+		public UInt16 UnitsPerEm { get { return this.unitsPerEm; } set { this.unitsPerEm = value; } }
 
-		internal Double JoinAddin { get { return this.firstFont; } set { this.firstFont = value; } }
-		internal Double ToggleIcon { get { return this.valuesMap; } set { this.valuesMap = value; } }
+		internal Double Created { get { return this.created; } set { this.created = value; } }
+		internal Double Modified { get { return this.modified; } set { this.modified = value; } }
 
 		/// <summary>
 		/// Defines the glyph bounding box minimum X value.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 XMin { get { return this.sessionList; } set { this.sessionList = value; } }
+		public Int16 XMin { get { return this.xMin; } set { this.xMin = value; } }
 
 
 		/// <summary>
 		/// Defines the glyph bounding box minimum Y value
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 YMin { get { return this.previousMessage; } set { this.previousMessage = value; } }
+		public Int16 YMin { get { return this.yMin; } set { this.yMin = value; } }
 
 
 		/// <summary>
 		/// Defines the glyph bounding box maximum X value.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 XMax { get { return this.parentAddress; } set { this.parentAddress = value; } }
+		public Int16 XMax { get { return this.xMax; } set { this.xMax = value; } }
 
 
 		/// <summary>
 		/// Defines the glyph bounding box maximum Y value.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 YMax { get { return this.lockHandle; } set { this.lockHandle = value; } }
+		public Int16 YMax { get { return this.yMax; } set { this.yMax = value; } }
 
-		internal UInt16 DetachDockingPane { get { return this.sessionLength; } set { this.sessionLength = value; } }
-		internal UInt16 JoinGroup { get { return this.firstCancel; } set { this.firstCancel = value; } }
-		internal Int16 DeployXmlFile { get { return this.rootCategory; } set { this.rootCategory = value; } }
-		internal Int16 DeleteDialog { get { return this.fontInstance; } set { this.fontInstance = value; } }
-		internal Int16 ConnectImage { get { return this.currentData; } set { this.currentData = value; } }
+		internal UInt16 MacStyle { get { return this.macStyle; } set { this.macStyle = value; } }
+		internal UInt16 LowestRecPPEM { get { return this.lowestRecPPEM; } set { this.lowestRecPPEM = value; } }
+		internal Int16 FontDirectionHint { get { return this.fontDirectionHint; } set { this.fontDirectionHint = value; } }
+		internal Int16 IndexToLocFormat { get { return this.indexToLocFormat; } set { this.indexToLocFormat = value; } }
+		internal Int16 GlyphDataFormat { get { return this.glyphDataFormat; } set { this.glyphDataFormat = value; } }
 
-		internal static OtfHeadTable InsertServer(Stream address, uint previousAddress)
+		internal static OtfHeadTable Read(Stream address, uint previousAddress)
 		{
 			long y = address.Position;
 			
@@ -100,26 +100,26 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.address = OtfTable.PublishDevice(address, ref d.isValid);
-			d.previousAddress = OtfTable.PublishDevice(address, ref d.isValid);
-			d.childQuery = OtfTable.CopyComponent(address, ref d.isValid);
-			d.userDataInitialized = OtfTable.ExitNetwork(address, ref d.isValid);
-			d.keywordsList = OtfTable.ExitNetwork(address, ref d.isValid);
-			d.urlCount = OtfTable.PublishDevice(address, ref d.isValid);
-			d.pathAvailable = OtfTable.PublishDevice(address, ref d.isValid);
-			UInt32 firstFont = OtfTable.ExitNetwork(address, ref d.isValid);
-			UInt32 valuesMap = OtfTable.ExitNetwork(address, ref d.isValid);
-			UInt32 sessionList = OtfTable.ExitNetwork(address, ref d.isValid);
-			UInt32 previousMessage = OtfTable.ExitNetwork(address, ref d.isValid);
-			d.sessionList = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.previousMessage = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.parentAddress = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.lockHandle = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.sessionLength = OtfTable.PublishDevice(address, ref d.isValid);
-			d.firstCancel = OtfTable.PublishDevice(address, ref d.isValid);
-			d.rootCategory = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.fontInstance = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.currentData = OtfTable.ConnectAddin(address, ref d.isValid);
+			d.majorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.minorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.fontRevision = OtfTable.ReadFixed(address, ref d.isValid);
+			d.checkSumAdjustment = OtfTable.ReadUInt32(address, ref d.isValid);
+			d.magicNumber = OtfTable.ReadUInt32(address, ref d.isValid);
+			d.flags = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.unitsPerEm = OtfTable.ReadUInt16(address, ref d.isValid);
+			UInt32 firstFont = OtfTable.ReadUInt32(address, ref d.isValid);
+			UInt32 valuesMap = OtfTable.ReadUInt32(address, ref d.isValid);
+			UInt32 sessionList = OtfTable.ReadUInt32(address, ref d.isValid);
+			UInt32 previousMessage = OtfTable.ReadUInt32(address, ref d.isValid);
+			d.xMin = OtfTable.ReadInt16(address, ref d.isValid);
+			d.yMin = OtfTable.ReadInt16(address, ref d.isValid);
+			d.xMax = OtfTable.ReadInt16(address, ref d.isValid);
+			d.yMax = OtfTable.ReadInt16(address, ref d.isValid);
+			d.macStyle = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.lowestRecPPEM = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.fontDirectionHint = OtfTable.ReadInt16(address, ref d.isValid);
+			d.indexToLocFormat = OtfTable.ReadInt16(address, ref d.isValid);
+			d.glyphDataFormat = OtfTable.ReadInt16(address, ref d.isValid);
 
 			return d;
 		}

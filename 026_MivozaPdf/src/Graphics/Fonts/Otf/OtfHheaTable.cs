@@ -12,26 +12,26 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	{
 		#region Private members
 
-		private int pathAvailable;
+		private int unitsPerEm;
 
-		private UInt16 address;
-		private UInt16 previousAddress;
-		private Int16 lastUserData;
-		private Int16 nameToken;
-		private Int16 uriCount;
-		private UInt16 sessionCount;
-		private Int16 linePosition;
-		private Int16 namesSet;
-		private Int16 timerCache;
-		private Int16 childUri;
-		private Int16 lastCaption;
-		private Int16 currentColor;
-		private Int16 activeVariable;
-		private Int16 timerMap;
-		private Int16 addressCount;
-		private Int16 propStoreCache;
-		private Int16 lockList;
-		private UInt16 lastLog;
+		private UInt16 majorVersion;
+		private UInt16 minorVersion;
+		private Int16 ascender;
+		private Int16 descender;
+		private Int16 lineGap;
+		private UInt16 advanceWidthMax;
+		private Int16 minLeftSideBearing;
+		private Int16 minRightSideBearing;
+		private Int16 xMaxExtent;
+		private Int16 caretSlopeRise;
+		private Int16 caretSlopeRun;
+		private Int16 caretOffset;
+		private Int16 reserved1;
+		private Int16 reserved2;
+		private Int16 reserved3;
+		private Int16 reserved4;
+		private Int16 metricDataFormat;
+		private UInt16 numberOfHMetrics;
 
 		#endregion
 
@@ -39,60 +39,60 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			this.tag = 0x68686561;  // "hhea"
 
-			this.pathAvailable = address;
+			this.unitsPerEm = address;
 		}
 
-		internal ushort AttachProcess { get { return this.address; } set { this.address = value; } }
-		internal ushort JoinNetwork { get { return this.previousAddress; } set { this.previousAddress = value; } }
+		internal ushort MajorVersion { get { return this.majorVersion; } set { this.majorVersion = value; } }
+		internal ushort MinorVersion { get { return this.minorVersion; } set { this.minorVersion = value; } }
 
 		/// <summary>
 		/// Ascender value. Indicates distance above the baseline for the highest ascender.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 Ascender { get { return this.lastUserData; } set { this.lastUserData = value; } }
-		internal int QuoteControl { get { return (this.lastUserData * 1000 / pathAvailable); } }
+		public Int16 Ascender { get { return this.ascender; } set { this.ascender = value; } }
+		internal int ScaledAscender { get { return (this.ascender * 1000 / unitsPerEm); } }
 
 		/// <summary>
 		/// Descender value. Indicates distance below baseline for the lowest descender.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 Descender { get { return this.nameToken; } set { this.nameToken = value; } }
-		internal int DisposeContext { get { return (this.nameToken * 1000) / pathAvailable; } }
+		public Int16 Descender { get { return this.descender; } set { this.descender = value; } }
+		internal int ScaledDescender { get { return (this.descender * 1000) / unitsPerEm; } }
 
 		/// <summary>
 		/// Line gap value.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public Int16 LineGap { get { return this.uriCount; } set { this.uriCount = value; } }
-		internal int DisconnectMenuItem { get { return (this.uriCount * 1000) / pathAvailable; } }
+		public Int16 LineGap { get { return this.lineGap; } set { this.lineGap = value; } }
+		internal int ScaledLineGap { get { return (this.lineGap * 1000) / unitsPerEm; } }
 
 		/// <summary>
 		/// Maximum advanced width value.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public UInt16 AdvanceWidthMax { get { return this.sessionCount; } set { this.sessionCount = value; } }
-		internal int ConnectStream { get { return (this.sessionCount * 1000) / pathAvailable; } }
+		public UInt16 AdvanceWidthMax { get { return this.advanceWidthMax; } set { this.advanceWidthMax = value; } }
+		internal int ScaledAdvanceWidthMax { get { return (this.advanceWidthMax * 1000) / unitsPerEm; } }
 
-		internal Int16 SelectRegistry { get { return this.linePosition; } set { this.linePosition = value; } }
-		internal int ClearMemory { get { return (this.linePosition * 1000) / pathAvailable; } }
+		internal Int16 MinLeftSideBearing { get { return this.minLeftSideBearing; } set { this.minLeftSideBearing = value; } }
+		internal int ScaledMinLeftSideBearing { get { return (this.minLeftSideBearing * 1000) / unitsPerEm; } }
 
-		internal Int16 ExtractImage { get { return this.namesSet; } set { this.namesSet = value; } }
-		internal int AddConnection { get { return (this.namesSet * 1000) / pathAvailable; } }
+		internal Int16 MinRightSideBearing { get { return this.minRightSideBearing; } set { this.minRightSideBearing = value; } }
+		internal int ScaledMinRightSideBearing { get { return (this.minRightSideBearing * 1000) / unitsPerEm; } }
 
-		internal Int16 CloneTextFile { get { return this.timerCache; } set { this.timerCache = value; } }
-		internal int ToggleMemory { get { return (this.timerCache * 1000) / pathAvailable; } }
+		internal Int16 XMaxExtent { get { return this.xMaxExtent; } set { this.xMaxExtent = value; } }
+		internal int ScaledXMaxExtent { get { return (this.xMaxExtent * 1000) / unitsPerEm; } }
 
-		internal Int16 ClearPciture { get { return this.childUri; } set { this.childUri = value; } }
-		internal Int16 BatchBuildMemory { get { return this.lastCaption; } set { this.lastCaption = value; } }
-		internal Int16 SaveCondition { get { return this.currentColor; } set { this.currentColor = value; } }
-		internal Int16 RemoveMethod { get { return this.activeVariable; } set { this.activeVariable = value; } }
-		internal Int16 PublishForm { get { return this.timerMap; } set { this.timerMap = value; } }
-		internal Int16 BuildConfig { get { return this.addressCount; } set { this.addressCount = value; } }
-		internal Int16 ReplaceEditor { get { return this.propStoreCache; } set { this.propStoreCache = value; } }
-		internal Int16 ChangeBookmark { get { return this.lockList; } set { this.lockList = value; } }
-		internal UInt16 OrderEditor { get { return this.lastLog; } set { this.lastLog = value; } }
+		internal Int16 CaretSlopeRise { get { return this.caretSlopeRise; } set { this.caretSlopeRise = value; } }
+		internal Int16 CaretSlopeRun { get { return this.caretSlopeRun; } set { this.caretSlopeRun = value; } }
+		internal Int16 CaretOffset { get { return this.caretOffset; } set { this.caretOffset = value; } }
+		internal Int16 Reserved1 { get { return this.reserved1; } set { this.reserved1 = value; } }
+		internal Int16 Reserved2 { get { return this.reserved2; } set { this.reserved2 = value; } }
+		internal Int16 Reserved3 { get { return this.reserved3; } set { this.reserved3 = value; } }
+		internal Int16 Reserved4 { get { return this.reserved4; } set { this.reserved4 = value; } }
+		internal Int16 MetricDataFormat { get { return this.metricDataFormat; } set { this.metricDataFormat = value; } }
+		internal UInt16 NumberOfHMetrics { get { return this.numberOfHMetrics; } set { this.numberOfHMetrics = value; } }
 
-		internal static OtfHheaTable InsertServer(Stream address, uint previousAddress, int outputMap)
+		internal static OtfHheaTable Read(Stream address, uint previousAddress, int outputMap)
 		{
 			long y = address.Position;
 
@@ -103,24 +103,24 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.address = PublishDevice(address, ref d.isValid);
-			d.previousAddress = PublishDevice(address, ref d.isValid);
-			d.lastUserData = ConnectAddin(address, ref d.isValid);
-			d.nameToken = ConnectAddin(address, ref d.isValid);
-			d.uriCount = ConnectAddin(address, ref d.isValid);
-			d.sessionCount = PublishDevice(address, ref d.isValid);
-			d.linePosition = ConnectAddin(address, ref d.isValid);
-			d.namesSet = ConnectAddin(address, ref d.isValid);
-			d.timerCache = ConnectAddin(address, ref d.isValid);
-			d.childUri = ConnectAddin(address, ref d.isValid);
-			d.lastCaption = ConnectAddin(address, ref d.isValid);
-			d.currentColor = ConnectAddin(address, ref d.isValid);
-			d.activeVariable = ConnectAddin(address, ref d.isValid);
-			d.timerMap = ConnectAddin(address, ref d.isValid);
-			d.addressCount = ConnectAddin(address, ref d.isValid);
-			d.propStoreCache = ConnectAddin(address, ref d.isValid);
-			d.lockList = ConnectAddin(address, ref d.isValid);
-			d.lastLog = PublishDevice(address, ref d.isValid);
+			d.majorVersion = ReadUInt16(address, ref d.isValid);
+			d.minorVersion = ReadUInt16(address, ref d.isValid);
+			d.ascender = ReadInt16(address, ref d.isValid);
+			d.descender = ReadInt16(address, ref d.isValid);
+			d.lineGap = ReadInt16(address, ref d.isValid);
+			d.advanceWidthMax = ReadUInt16(address, ref d.isValid);
+			d.minLeftSideBearing = ReadInt16(address, ref d.isValid);
+			d.minRightSideBearing = ReadInt16(address, ref d.isValid);
+			d.xMaxExtent = ReadInt16(address, ref d.isValid);
+			d.caretSlopeRise = ReadInt16(address, ref d.isValid);
+			d.caretSlopeRun = ReadInt16(address, ref d.isValid);
+			d.caretOffset = ReadInt16(address, ref d.isValid);
+			d.reserved1 = ReadInt16(address, ref d.isValid);
+			d.reserved2 = ReadInt16(address, ref d.isValid);
+			d.reserved3 = ReadInt16(address, ref d.isValid);
+			d.reserved4 = ReadInt16(address, ref d.isValid);
+			d.metricDataFormat = ReadInt16(address, ref d.isValid);
+			d.numberOfHMetrics = ReadUInt16(address, ref d.isValid);
 
 			return d;
 		}

@@ -10,18 +10,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class OtfHmtxTable : OtfTable
 	{
-		private UInt16[] filterCount;
-		private UInt16[] captionID;
+		private UInt16[] scaledAdvanceWidths;
+		private UInt16[] advanceWidths;
 
 		internal OtfHmtxTable() : base()
 		{
 			this.tag = 0x686D7478;  // "hmtx"
 		}
 
-		internal UInt16[] BatchBuildMenu { get { return this.filterCount; } set { this.filterCount = value; } }
-		internal UInt16[] UpdateToolbar { get { return this.captionID; } set { this.captionID = value; } }
+		internal UInt16[] ScaledAdvanceWidths { get { return this.scaledAdvanceWidths; } set { this.scaledAdvanceWidths = value; } }
+		internal UInt16[] AdvanceWidths { get { return this.advanceWidths; } set { this.advanceWidths = value; } }
 
-		internal static OtfHmtxTable InsertServer(Stream address, uint previousAddress, int outputMap, int containerSet)
+		internal static OtfHmtxTable Read(Stream address, uint previousAddress, int outputMap, int containerSet)
 		{
 			long y = address.Position;
 			
@@ -32,14 +32,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.filterCount = new UInt16[outputMap];
-			d.captionID = new UInt16[outputMap];
+			d.scaledAdvanceWidths = new UInt16[outputMap];
+			d.advanceWidths = new UInt16[outputMap];
 
 			for (int j = 0; j < outputMap; j++)
 			{
-				d.captionID[j] = OtfTable.PublishDevice(address, ref d.isValid);
-				d.filterCount[j] = (UInt16)((d.captionID[j] * 1000.0) / containerSet + 0.5);    //in PDF it is scaled to 1000-unit text space
-				Int16 leftSideBearing = OtfTable.ConnectAddin(address, ref d.isValid);
+				d.advanceWidths[j] = OtfTable.ReadUInt16(address, ref d.isValid);
+				d.scaledAdvanceWidths[j] = (UInt16)((d.advanceWidths[j] * 1000.0) / containerSet + 0.5);    //in PDF it is scaled to 1000-unit text space
+				Int16 leftSideBearing = OtfTable.ReadInt16(address, ref d.isValid);
 			}
 
 			return d;

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class OtfLocaTable : OtfTable
 	{
-		private UInt32[] valuesEnabled;
+		private UInt32[] offsets;
 
 		internal OtfLocaTable(): base()
 		{
@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// The offsets.
 		/// </value>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public UInt32[] Offsets { get { return this.valuesEnabled; } set { this.valuesEnabled = value; } }
+		public UInt32[] Offsets { get { return this.offsets; } set { this.offsets = value; } }
 
-		internal static OtfLocaTable InsertServer(Stream address, uint previousAddress, int outputMap, int containerSet)
+		internal static OtfLocaTable Read(Stream address, uint previousAddress, int outputMap, int containerSet)
 		{
 			long y = address.Position;
 			
@@ -38,23 +38,23 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.valuesEnabled = new UInt32[containerSet + 1];
+			d.offsets = new UInt32[containerSet + 1];
 
 			switch (outputMap)
 			{
 				case 0:
-					UInt16[] width = new UInt16[Math.Min(d.valuesEnabled.Length, previousAddress / 2)];
-					d.isValid = d.isValid && (d.valuesEnabled.Length == width.Length);
-					OtfTable.DisposeMethod(address, width, ref d.isValid);
+					UInt16[] width = new UInt16[Math.Min(d.offsets.Length, previousAddress / 2)];
+					d.isValid = d.isValid && (d.offsets.Length == width.Length);
+					OtfTable.ReadUInt16Array(address, width, ref d.isValid);
 					for (int i = 0; i < width.Length; i++)
 					{
-						d.valuesEnabled[i] = width[i] * 2U;
+						d.offsets[i] = width[i] * 2U;
 					}
 					break;
 				case 1:
 				case 256:
 					bool y1 = d.isValid;
-					OtfTable.SaveDirectory(address, d.valuesEnabled, ref d.isValid);
+					OtfTable.ReadUInt32Array(address, d.offsets, ref d.isValid);
 					if (y1 && !d.isValid)
 					{
 						d.isValid = true;

@@ -10,23 +10,23 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public class OtfMaxpTable : OtfTable
 	{
-		private UInt32 uriList;
-		private UInt16 categoryAvailable;
+		private UInt32 version;
+		private UInt16 numGlyphs;
 
 		internal OtfMaxpTable() : base()
 		{
 			this.tag = 0x6D617870;  // "maxp"
 		}
 
-		internal UInt32 UpdateSymbol { get { return this.uriList; } set { this.uriList = value; } }
+		internal UInt32 Version { get { return this.version; } set { this.version = value; } }
 
 		/// <summary>
 		/// number of glyphs in the font 
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public UInt16 NumGlyphs { get { return this.categoryAvailable; } set { this.categoryAvailable = value; } }
+		public UInt16 NumGlyphs { get { return this.numGlyphs; } set { this.numGlyphs = value; } }
 
-		internal static OtfMaxpTable InsertServer(Stream address, uint previousAddress)
+		internal static OtfMaxpTable Read(Stream address, uint previousAddress)
 		{
 			long y = address.Position;
 			
@@ -37,8 +37,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				d.IsValid = y + previousAddress <= address.Length;
 			}
 
-			d.uriList = OtfTable.ExitNetwork(address, ref d.isValid);
-			d.categoryAvailable = OtfTable.PublishDevice(address, ref d.isValid);
+			d.version = OtfTable.ReadUInt32(address, ref d.isValid);
+			d.numGlyphs = OtfTable.ReadUInt16(address, ref d.isValid);
 
 			return d;
 		}

@@ -29,9 +29,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// sCapHeight (version 2 and later); for older tables the typographic ascender.
 		/// </summary>
-		internal short CopyStore { get { return this.capHeight; } }
+		internal short CapHeight { get { return this.capHeight; } }
 
-		internal static OtfOS2Table InsertServer(Stream address, uint previousAddress)
+		internal static OtfOS2Table Read(Stream address, uint previousAddress)
 		{
 			long start = address.Position;
 			OtfOS2Table d = new OtfOS2Table();
@@ -39,19 +39,19 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			{
 				d.IsValid = start + previousAddress <= address.Length;
 			}
-			ushort version = OtfTable.PublishDevice(address, ref d.isValid);
+			ushort version = OtfTable.ReadUInt16(address, ref d.isValid);
 			// xAvgCharWidth to sFamilyClass (15 int16), panose (10), ulUnicodeRange1-4 (16),
 			// achVendID (4), fsSelection, usFirstCharIndex, usLastCharIndex (6).
 			address.Seek(start + 68, SeekOrigin.Begin);
-			d.typoAscender = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.typoDescender = OtfTable.ConnectAddin(address, ref d.isValid);
-			d.typoLineGap = OtfTable.ConnectAddin(address, ref d.isValid);
+			d.typoAscender = OtfTable.ReadInt16(address, ref d.isValid);
+			d.typoDescender = OtfTable.ReadInt16(address, ref d.isValid);
+			d.typoLineGap = OtfTable.ReadInt16(address, ref d.isValid);
 			d.capHeight = d.typoAscender;
 			if (version >= 2 && previousAddress >= 90)
 			{
 				// usWinAscent, usWinDescent, ulCodePageRange1-2, sxHeight, then sCapHeight.
 				address.Seek(start + 88, SeekOrigin.Begin);
-				d.capHeight = OtfTable.ConnectAddin(address, ref d.isValid);
+				d.capHeight = OtfTable.ReadInt16(address, ref d.isValid);
 			}
 			return d;
 		}

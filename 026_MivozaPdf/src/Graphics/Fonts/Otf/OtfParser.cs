@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// name, loca, glyf, kern, CFF, and the hinting tables cvt, fpgm, prep that go into an
 		/// embedded subset unchanged.
 		/// </summary>
-		internal static readonly int[] address = new int[]
+		internal static readonly int[] DefaultTableTags = new int[]
 		{
 			0x68656164, 0x68686561, 0x6D617870, 0x4F532F32, 0x686D7478, 0x636D6170, 0x706F7374,
 			0x6E616D65, 0x6C6F6361, 0x676C7966, 0x6B65726E, 0x43464620, 0x63767420, 0x6670676D,

@@ -21,14 +21,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// The italic angle in degrees.
 		/// </summary>
-		internal double TestReference { get { return this.italicAngle; } }
+		internal double ItalicAngle { get { return this.italicAngle; } }
 
 		/// <summary>
 		/// Nonzero for a monospaced font.
 		/// </summary>
-		internal uint BuildTextFile { get { return this.isFixedPitch; } }
+		internal uint IsFixedPitch { get { return this.isFixedPitch; } }
 
-		internal static OtfPostTable InsertServer(Stream address, uint previousAddress)
+		internal static OtfPostTable Read(Stream address, uint previousAddress)
 		{
 			long start = address.Position;
 			OtfPostTable d = new OtfPostTable();
@@ -36,11 +36,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			{
 				d.IsValid = start + previousAddress <= address.Length;
 			}
-			OtfTable.ExitNetwork(address, ref d.isValid);	// version
-			d.italicAngle = OtfTable.CopyComponent(address, ref d.isValid);
-			OtfTable.ConnectAddin(address, ref d.isValid);	// underlinePosition
-			OtfTable.ConnectAddin(address, ref d.isValid);	// underlineThickness
-			d.isFixedPitch = OtfTable.ExitNetwork(address, ref d.isValid);
+			OtfTable.ReadUInt32(address, ref d.isValid);	// version
+			d.italicAngle = OtfTable.ReadFixed(address, ref d.isValid);
+			OtfTable.ReadInt16(address, ref d.isValid);	// underlinePosition
+			OtfTable.ReadInt16(address, ref d.isValid);	// underlineThickness
+			d.isFixedPitch = OtfTable.ReadUInt32(address, ref d.isValid);
 			return d;
 		}
 	}

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		{
 			this.stream = stream;
 			this.index = index;
-			this.tables = tables ?? OtfParser.address;
+			this.tables = tables ?? OtfParser.DefaultTableTags;
 		}
 
 		/// <summary>
@@ -55,14 +55,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// </summary>
 		internal OtfFont LoadFont()
 		{
-			return AddDialog(new PdfTrueTypeFontFeatures(), false);
+			return LoadFont(new PdfTrueTypeFontFeatures(), false);
 		}
 
 		/// <summary>
 		/// Reads the font for the given features; a font for single-byte (ANSI) use also gets its
 		/// 256 character widths.
 		/// </summary>
-		internal OtfFont AddDialog(PdfTrueTypeFontFeatures features, bool unicode)
+		internal OtfFont LoadFont(PdfTrueTypeFontFeatures features, bool unicode)
 		{
 			if (features == null)
 			{
@@ -78,32 +78,32 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			data.Position = 0;
 
 			bool valid = true;
-			uint version = OtfTable.ExitNetwork(data, ref valid);
+			uint version = OtfTable.ReadUInt32(data, ref valid);
 			if (version == 0x74746366)	// "ttcf"
 			{
-				OtfTable.ExitNetwork(data, ref valid);
-				uint numFonts = OtfTable.ExitNetwork(data, ref valid);
+				OtfTable.ReadUInt32(data, ref valid);
+				uint numFonts = OtfTable.ReadUInt32(data, ref valid);
 				if (index < 0 || index >= numFonts)
 				{
 					throw new ArgumentOutOfRangeException("index", "The font collection has no font with this index.");
 				}
 				data.Seek(12 + 4 * index, SeekOrigin.Begin);
-				data.Seek(OtfTable.ExitNetwork(data, ref valid), SeekOrigin.Begin);
-				version = OtfTable.ExitNetwork(data, ref valid);
+				data.Seek(OtfTable.ReadUInt32(data, ref valid), SeekOrigin.Begin);
+				version = OtfTable.ReadUInt32(data, ref valid);
 			}
 			if (version != 0x00010000 && version != 0x4F54544F && version != 0x74727565)	// 1.0, "OTTO", "true"
 			{
 				throw new InvalidDataException("The stream is not a TrueType or OpenType font.");
 			}
-			ushort numTables = OtfTable.PublishDevice(data, ref valid);
+			ushort numTables = OtfTable.ReadUInt16(data, ref valid);
 			data.Seek(6, SeekOrigin.Current);
 			Dictionary<int, uint[]> directory = new Dictionary<int, uint[]>();
 			for (int i = 0; i < numTables && valid; i++)
 			{
-				int tag = (int)OtfTable.ExitNetwork(data, ref valid);
-				OtfTable.ExitNetwork(data, ref valid);	// checksum
-				uint offset = OtfTable.ExitNetwork(data, ref valid);
-				uint length = OtfTable.ExitNetwork(data, ref valid);
+				int tag = (int)OtfTable.ReadUInt32(data, ref valid);
+				OtfTable.ReadUInt32(data, ref valid);	// checksum
+				uint offset = OtfTable.ReadUInt32(data, ref valid);
+				uint length = OtfTable.ReadUInt32(data, ref valid);
 				if (offset + (long)length <= data.Length)
 				{
 					directory[tag] = new uint[] { offset, length };
@@ -112,11 +112,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			List<int> wanted = new List<int>(tables);
 			OtfFont font = new OtfFont();
-			font.ExitServer = features;
+			font.Features = features;
 
 			// The tables others depend on come first: head (units, loca format), maxp (glyph
 			// count), hhea (number of metrics).
-			OtfHeadTable head = Read(data, directory, TagHead) ? OtfHeadTable.InsertServer(data, directory[TagHead][1]) : null;
+			OtfHeadTable head = Read(data, directory, TagHead) ? OtfHeadTable.Read(data, directory[TagHead][1]) : null;
 			if (head == null)
 			{
 				throw new InvalidDataException("The font has no head table.");
@@ -125,18 +125,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			Add(font, head, data, directory, TagHead);
 			font.HeadTable = head;
 
-			OtfMaxpTable maxp = Read(data, directory, TagMaxp) ? OtfMaxpTable.InsertServer(data, directory[TagMaxp][1]) : null;
+			OtfMaxpTable maxp = Read(data, directory, TagMaxp) ? OtfMaxpTable.Read(data, directory[TagMaxp][1]) : null;
 			Add(font, maxp, data, directory, TagMaxp);
 			font.MaxpTable = maxp;
 			int numGlyphs = maxp != null ? maxp.NumGlyphs : 0;
 
-			OtfHheaTable hhea = Read(data, directory, TagHhea) ? OtfHheaTable.InsertServer(data, directory[TagHhea][1], unitsPerEm) : null;
+			OtfHheaTable hhea = Read(data, directory, TagHhea) ? OtfHheaTable.Read(data, directory[TagHhea][1], unitsPerEm) : null;
 			Add(font, hhea, data, directory, TagHhea);
 			font.HheaTable = hhea;
 
 			foreach (int tag in wanted)
 			{
-				if (tag == TagHead || tag == TagMaxp || tag == TagHhea || font.RebuildTextFile.ContainsKey(tag) || !Read(data, directory, tag))
+				if (tag == TagHead || tag == TagMaxp || tag == TagHhea || font.Tables.ContainsKey(tag) || !Read(data, directory, tag))
 				{
 					continue;
 				}
@@ -145,41 +145,41 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				switch (tag)
 				{
 					case TagOS2:
-						font.Os2Table = OtfOS2Table.InsertServer(data, length);
+						font.Os2Table = OtfOS2Table.Read(data, length);
 						table = font.Os2Table;
 						break;
 					case TagHmtx:
-						font.HmtxTable = OtfHmtxTable.InsertServer(data, length, hhea != null ? hhea.OrderEditor : 0, unitsPerEm);
+						font.HmtxTable = OtfHmtxTable.Read(data, length, hhea != null ? hhea.NumberOfHMetrics : 0, unitsPerEm);
 						table = font.HmtxTable;
 						break;
 					case TagCmap:
-						font.CmapTable = OtfCmapTable.InsertServer(data, length);
+						font.CmapTable = OtfCmapTable.Read(data, length);
 						table = font.CmapTable;
 						break;
 					case TagPost:
-						font.PostTable = OtfPostTable.InsertServer(data, length);
+						font.PostTable = OtfPostTable.Read(data, length);
 						table = font.PostTable;
 						break;
 					case TagName:
 						table = OtfNameTable.Read(data, length);
 						break;
 					case TagLoca:
-						table = OtfLocaTable.InsertServer(data, length, head.DeleteDialog, numGlyphs);
+						table = OtfLocaTable.Read(data, length, head.IndexToLocFormat, numGlyphs);
 						break;
 					case TagGlyf:
-						table = OtfGlyfTable.InsertServer(data, length);
+						table = OtfGlyfTable.Read(data, length);
 						break;
 					case TagCff:
-						table = OtfCffTable.InsertServer(data, length);
+						table = OtfCffTable.Read(data, length);
 						break;
 					case TagKern:
 						OtfKernTable kern = OtfKernTable.Read(data, length, (ushort)unitsPerEm);
-						font.QuoteOptions = kern;
+						font.LookupTableToken = kern;
 						table = kern;
 						break;
 					case TagGsub:
 						GsubTable gsub = GsubTable.Read(data, length, features);
-						font.RebuildPath = gsub;
+						font.SubstitutionToken = gsub;
 						table = gsub;
 						break;
 					case TagColr:
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			if (!unicode)
 			{
-				font.ConnectMenu();
+				font.LoadWidths();
 			}
 			return font;
 		}
@@ -242,7 +242,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				data.Seek(entry[0], SeekOrigin.Begin);
 				data.Read(table.tableData, 0, table.tableData.Length);
 			}
-			font.RebuildTextFile[tag] = table;
+			font.Tables[tag] = table;
 		}
 	}
 }

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// Reads a uint8.
 		/// </summary>
-		internal static byte CleanMenu(Stream stream, ref bool isValid)
+		internal static byte ReadByte(Stream stream, ref bool isValid)
 		{
 			int value = stream.ReadByte();
 			if (value < 0)
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// Reads a big-endian uint16.
 		/// </summary>
-		internal static ushort PublishDevice(Stream stream, ref bool isValid)
+		internal static ushort ReadUInt16(Stream stream, ref bool isValid)
 		{
 			byte[] buffer = new byte[2];
 			if (!ReadBytes(stream, buffer, 2, ref isValid))
@@ -95,15 +95,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// Reads a big-endian int16.
 		/// </summary>
-		internal static short ConnectAddin(Stream stream, ref bool isValid)
+		internal static short ReadInt16(Stream stream, ref bool isValid)
 		{
-			return (short)PublishDevice(stream, ref isValid);
+			return (short)ReadUInt16(stream, ref isValid);
 		}
 
 		/// <summary>
 		/// Reads a big-endian uint32.
 		/// </summary>
-		internal static uint ExitNetwork(Stream stream, ref bool isValid)
+		internal static uint ReadUInt32(Stream stream, ref bool isValid)
 		{
 			byte[] buffer = new byte[4];
 			if (!ReadBytes(stream, buffer, 4, ref isValid))
@@ -116,23 +116,23 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// Reads a 16.16 fixed-point number.
 		/// </summary>
-		internal static double CopyComponent(Stream stream, ref bool isValid)
+		internal static double ReadFixed(Stream stream, ref bool isValid)
 		{
-			return (int)ExitNetwork(stream, ref isValid) / 65536.0;
+			return (int)ReadUInt32(stream, ref isValid) / 65536.0;
 		}
 
 		/// <summary>
 		/// Reads a 2.14 fixed-point number.
 		/// </summary>
-		internal static double ToggleDrive(Stream stream, ref bool isValid)
+		internal static double ReadF2Dot14(Stream stream, ref bool isValid)
 		{
-			return ConnectAddin(stream, ref isValid) / 16384.0;
+			return ReadInt16(stream, ref isValid) / 16384.0;
 		}
 
 		/// <summary>
 		/// Fills the array with the next bytes.
 		/// </summary>
-		internal static void ExtractAssistant(Stream stream, byte[] values, ref bool isValid)
+		internal static void ReadByteArray(Stream stream, byte[] values, ref bool isValid)
 		{
 			ReadBytes(stream, values, values.Length, ref isValid);
 		}
@@ -140,22 +140,22 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// <summary>
 		/// Fills the array with big-endian uint16 values.
 		/// </summary>
-		internal static void DisposeMethod(Stream stream, ushort[] values, ref bool isValid)
+		internal static void ReadUInt16Array(Stream stream, ushort[] values, ref bool isValid)
 		{
 			for (int i = 0; i < values.Length && isValid; i++)
 			{
-				values[i] = PublishDevice(stream, ref isValid);
+				values[i] = ReadUInt16(stream, ref isValid);
 			}
 		}
 
 		/// <summary>
 		/// Fills the array with big-endian uint32 values.
 		/// </summary>
-		internal static void SaveDirectory(Stream stream, uint[] values, ref bool isValid)
+		internal static void ReadUInt32Array(Stream stream, uint[] values, ref bool isValid)
 		{
 			for (int i = 0; i < values.Length && isValid; i++)
 			{
-				values[i] = ExitNetwork(stream, ref isValid);
+				values[i] = ReadUInt32(stream, ref isValid);
 			}
 		}
 	}
