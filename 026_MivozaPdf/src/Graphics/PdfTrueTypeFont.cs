@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Graphics
 					{
 						// With no embedded program, the font is looked up by name via
 						// ConnectDockingPane.
-						Stream s = OtfParser.BatchBuildClient(BaseFontNameWithoutSubsetTag, 0);
+						Stream s = OtfParser.FindSystemFontStream(BaseFontNameWithoutSubsetTag, 0);
 						if (s != null)
 						{
 							OtfStreamParser so = new OtfStreamParser(s);

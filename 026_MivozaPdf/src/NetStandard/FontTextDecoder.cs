@@ -330,7 +330,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 
 						char charValue;
-						if (PdfAdobeGlyphList.JoinResource.TryGetValue(symbolName, out charValue))
+						if (PdfAdobeGlyphList.GlyphTable.TryGetValue(symbolName, out charValue))
 						{
 							encoding.AddMapping(difPosition, charValue.ToString());
 						}

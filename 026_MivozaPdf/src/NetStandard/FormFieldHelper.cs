@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.NetStandard
                                 }
                                 else
                                 {
-                                    System.IO.Stream fontStream = OtfParser.BatchBuildClient(fontName, 0);
+                                    System.IO.Stream fontStream = OtfParser.FindSystemFontStream(fontName, 0);
                                     if (fontStream != null)
                                     {
                                         // The TrueType font is given the original font's size

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Core.Encodings
 
         #region Private and internal fields and properties
 
-        internal static Dictionary<string, char> JoinResource => glyphTable;
+        internal static Dictionary<string, char> GlyphTable => glyphTable;
         #endregion
     }
 }

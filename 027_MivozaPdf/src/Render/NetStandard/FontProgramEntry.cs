@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 entry.Program = StandardFontProgram.Load(fontName);
                 if (entry.Program == null)
                 {
-                    Stream installed = OtfParser.BatchBuildClient(fontName, index);
+                    Stream installed = OtfParser.FindSystemFontStream(fontName, index);
                     if (installed != null)
                     {
                         entry.Program = Load(installed, subType, index, isCidFont);

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (names == null)
                 {
                     Dictionary<char, string> map = new Dictionary<char, string>();
-                    foreach (KeyValuePair<string, char> entry in PdfAdobeGlyphList.JoinResource)
+                    foreach (KeyValuePair<string, char> entry in PdfAdobeGlyphList.GlyphTable)
                     {
                         string known;
                         if (!map.TryGetValue(entry.Value, out known) || entry.Key.Length < known.Length || entry.Key.Length == known.Length && string.CompareOrdinal(entry.Key, known) < 0)

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// Opens an installed TrueType or OpenType font whose file name matches the font name
 		/// ("/Arial,Bold" matches ArialBold.ttf or Arial-Bold.ttf); null when there is none.
 		/// </summary>
-		internal static Stream BatchBuildClient(string fontName, int index)
+		internal static Stream FindSystemFontStream(string fontName, int index)
 		{
 			string wanted = Normalize(fontName);
 			if (wanted.Length == 0)
