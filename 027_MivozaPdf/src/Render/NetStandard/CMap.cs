@@ -302,12 +302,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			// for a range.
 			ushort[] operands = new ushort[2 * 64];
 			Tokenizer lexer = new Tokenizer(memStream);
-			DomainManager lexerElementType = DomainManager.EndOfFile;
+			PdfTokenType lexerElementType = PdfTokenType.EndOfFile;
 			while (!exitSelect) {
 				operandCount = lexer.ReadToken(buf, out lexerElementType);
 				// Stops on a read error or on the lexer's end marker. An unclosed section is then
 				// dropped without an error.
-				if (operandCount < 0 || lexerElementType == DomainManager.EndOfFile) {
+				if (operandCount < 0 || lexerElementType == PdfTokenType.EndOfFile) {
 					exitSelect = true;
 					break;
 				}
@@ -344,7 +344,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						j = 0;
 					}
 				} else if (firstForm || firstMaster) {
-					if (lexerElementType == DomainManager.String) {
+					if (lexerElementType == PdfTokenType.String) {
 						operands[j++] = RebuildPath(buf, operandCount);
 					} else {
 						// Non-hex tokens are taken as decimal values and cut to 16 bits.

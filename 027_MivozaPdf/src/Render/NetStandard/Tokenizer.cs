@@ -1,5 +1,6 @@
 using System.IO;
 using Mivoza.Pdf.Core;
+using Mivoza.Pdf.NetStandard;
 using System;
 namespace Mivoza.Pdf.Render.NetStandard
 {
@@ -56,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Matches the whole buffer against fixed PDF keywords; any other word returns
         /// lastKeywords.
         /// </summary>
-        internal static DomainManager GetKeywordType(byte[] buffer, int length)
+        internal static PdfTokenType GetKeywordType(byte[] buffer, int length)
 		{
 		
 				if (length > 0)
@@ -64,62 +65,62 @@ namespace Mivoza.Pdf.Render.NetStandard
 					int a = buffer[0];
 					if (a == 'R' && length == 1 && buffer[0] == 'R')
 					{
-                        return DomainManager.Reference;
+                        return PdfTokenType.Reference;
 					}
 					else if (a == 't')
 					{
 						 if (length == 4 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'u' && buffer[3] == 'e')
 						{
-                            return DomainManager.True;
+                            return PdfTokenType.True;
 						}
 						else if (length == 7 && buffer[0] == 't' && buffer[1] == 'r' && buffer[2] == 'a' && buffer[3] == 'i' &&
 							buffer[4] == 'l' && buffer[5] == 'e' && buffer[6] == 'r')
 						{
-                            return DomainManager.Trailer;
+                            return PdfTokenType.Trailer;
 						}
 					}
 					else if (a == 'f' && length == 5 && buffer[0] == 'f' && buffer[1] == 'a' && buffer[2] == 'l' && buffer[3] == 's' && buffer[4] == 'e')
 					{
-                        return DomainManager.False;
+                        return PdfTokenType.False;
 					}
 					else if (a == 'n' && length == 4 && buffer[0] == 'n' && buffer[1] == 'u' && buffer[2] == 'l' && buffer[3] == 'l')
 					{
-                        return DomainManager.Null;
+                        return PdfTokenType.Null;
 					}
 					else if (a == 'o' && length == 3 && buffer[0] == 'o' && buffer[1] == 'b' && buffer[2] == 'j')
 					{
-                        return DomainManager.Obj;
+                        return PdfTokenType.Obj;
 					}
 					else if (a == 'e')
 					{
 						if (length == 6 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 'o' && buffer[4] == 'b' && buffer[5] == 'j')
 						{
-                            return DomainManager.EndObj;
+                            return PdfTokenType.EndObj;
 						}
 						else if (length == 9 && buffer[0] == 'e' && buffer[1] == 'n' && buffer[2] == 'd' && buffer[3] == 's' &&
 							buffer[4] == 't' && buffer[5] == 'r' && buffer[6] == 'e' && buffer[7] == 'a' && buffer[8] == 'm')
 						{
-                            return DomainManager.EndStream;
+                            return PdfTokenType.EndStream;
 						}
 					}
 					else if (a == 's')
 					{
 						if (length == 6 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'r' && buffer[3] == 'e' && buffer[4] == 'a' && buffer[5] == 'm')
 						{
-							return DomainManager.Stream;
+							return PdfTokenType.Stream;
 						}
 						else if (length == 9 && buffer[0] == 's' && buffer[1] == 't' && buffer[2] == 'a' && buffer[3] == 'r' &&
 							buffer[4] == 't' && buffer[5] == 'x' && buffer[6] == 'r' && buffer[7] == 'e' && buffer[8] == 'f')
 						{
-                            return DomainManager.StartXref;
+                            return PdfTokenType.StartXref;
 						}
 					}
 					else if (a == 'x' && length == 4 && buffer[0] == 'x' && buffer[1] == 'r' && buffer[2] == 'e' && buffer[3] == 'f')
 					{
-						return DomainManager.Xref;
+						return PdfTokenType.Xref;
 					}
 				}
-				return DomainManager.Keyword;
+				return PdfTokenType.Keyword;
 			}
 
 		internal void SkipWhiteSpace()
@@ -155,11 +156,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Reads an integer or real into buffer and returns its length; tokenType becomes
         /// previousAddress once a dot is seen. Signs are kept anywhere in the integer part.
         /// </summary>
-        internal int ReadNumber(byte[] buffer, out DomainManager tokenType)
+        internal int ReadNumber(byte[] buffer, out PdfTokenType tokenType)
 		{
 			int currentIndex = 0;
 
-            tokenType = DomainManager.Integer;
+            tokenType = PdfTokenType.Integer;
 
 			bool dotFound = false;
 			bool numberFound = false;
@@ -170,7 +171,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (data == '.')
 				{
 					buffer[currentIndex++] = (byte)data;
-					tokenType = DomainManager.Real;
+					tokenType = PdfTokenType.Real;
 					dotFound = true;
 				}
 				else if (data == '+' || data == '-' || (data >= '0' && data <= '9'))
@@ -197,7 +198,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						if (data == '.')
 						{
 							buffer[currentIndex++] = (byte)data;
-							tokenType = DomainManager.Real;
+							tokenType = PdfTokenType.Real;
 							dotFound = true;
 							doLoop = true;
 						}
@@ -628,7 +629,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Skips whitespace and comments, then dispatches on the first significant byte and sets
         /// tokenType to match.
         /// </summary>
-        internal int ReadToken(byte[] buffer, out DomainManager tokenType)
+        internal int ReadToken(byte[] buffer, out PdfTokenType tokenType)
 		{
 			// Start of token has been read in; i.e. non-alphanumeric character, ignoring comments
 			int numBytes = 0;
@@ -642,7 +643,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				switch (data)
 				{
 					case -1:
-						tokenType = DomainManager.EndOfFile;
+						tokenType = PdfTokenType.EndOfFile;
 						return numBytes;
 
 					case 0x00:
@@ -660,16 +661,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					case '/':
 						numBytes = this.ReadName(buffer);
-						tokenType = DomainManager.Name;
+						tokenType = PdfTokenType.Name;
 						return numBytes;
 
 					case '(':
 						numBytes = this.ReadLiteralString(buffer);
-						tokenType = DomainManager.String;
+						tokenType = PdfTokenType.String;
 						return numBytes;
 
 					case ')':
-						tokenType = DomainManager.Invalid;
+						tokenType = PdfTokenType.Invalid;
 						doTokenRead = false;
 						break;
 
@@ -677,7 +678,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						data = this.stream.ReadByte();
 						if (data == '<')
 						{
-							tokenType = DomainManager.DictionaryStart;
+							tokenType = PdfTokenType.DictionaryStart;
 						}
 						else
 						{
@@ -685,7 +686,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							// digit.
 							this.stream.Seek(-1, SeekOrigin.Current);
 							numBytes = this.ReadHexString(buffer);
-							tokenType = DomainManager.String;
+							tokenType = PdfTokenType.String;
 						}
 						return numBytes;
 
@@ -693,27 +694,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 						data = this.stream.ReadByte();
 						if (data == '>')
 						{
-							tokenType = DomainManager.DictionaryEnd;
+							tokenType = PdfTokenType.DictionaryEnd;
 							return numBytes;
 						}
-						tokenType = DomainManager.Invalid;
+						tokenType = PdfTokenType.Invalid;
 						doTokenRead = false;
 						break;
 
 					case '[':
-						tokenType = DomainManager.ArrayStart;
+						tokenType = PdfTokenType.ArrayStart;
 						return numBytes;
 
 					case ']':
-						tokenType = DomainManager.ArrayEnd;
+						tokenType = PdfTokenType.ArrayEnd;
 						return numBytes;
 
 					case '{':
-						tokenType = DomainManager.ProcedureStart;
+						tokenType = PdfTokenType.ProcedureStart;
 						return numBytes;
 
 					case '}':
-						tokenType = DomainManager.ProcedureEnd;
+						tokenType = PdfTokenType.ProcedureEnd;
 						return numBytes;
 
 					case '+':
@@ -743,7 +744,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // Reached only after a lone ')' or '>', which returns -1.
-            tokenType = DomainManager.Invalid;
+            tokenType = PdfTokenType.Invalid;
             return - 1;
         }
     }
