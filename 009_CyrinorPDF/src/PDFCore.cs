@@ -2179,7 +2179,7 @@ namespace Cyrinor.PDF
             // Records are rendered in chunks of at most ten per intermediate PDF. For example, 23
             // records give two full chunks of 10 and a remainder chunk of 3, which are merged
             // afterwards.
-            int maximum_file = (int)300 / 30;
+            int maximum_file = 300 / 30;
 
             List<byte[]> temp = new List<byte[]>();
             // This is the number of full chunks. Any leftover records are handled by the remainder
@@ -2992,7 +2992,7 @@ namespace Cyrinor.PDF
             PrivateFontCollection collection = new PrivateFontCollection();
             fixed (Byte* pFontData = fr)
             {
-                collection.AddMemoryFont((System.IntPtr)pFontData, (int)fr.Length);
+                collection.AddMemoryFont((System.IntPtr)pFontData, fr.Length);
             }
             return new Font(collection.Families[0], size, style);
         }
@@ -3101,7 +3101,7 @@ namespace Cyrinor.PDF
             Print.CurrentPageNumber++;
 
             // The job is dequeued only after PrintSCPToPrint has seen it at the head of the queue.
-            switch ((PDFPrint.PRINT_JOB_TYPE)Print.PrintQueue.Dequeue())
+            switch (Print.PrintQueue.Dequeue())
             {
                 case PDFPrint.PRINT_JOB_TYPE.REPORT:
                     PdfSettings.PrintCustomReport(e.Graphics, PdfData, Print, fontHeader);

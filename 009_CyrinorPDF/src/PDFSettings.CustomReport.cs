@@ -180,7 +180,7 @@ namespace Cyrinor.PDF
             {
                 // XOR adds Underline when the configured style lacks it, and clears it when the
                 // style already has it.
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom1.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom1.type;
             }
             else
             {
@@ -199,7 +199,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom2.text;
             if(this.CustomReportXML.stringcustom2.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom2.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom2.type;
             }
             else
             {
@@ -215,7 +215,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom3.text;
             if (this.CustomReportXML.stringcustom3.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom3.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom3.type;
             }
             else
             {
@@ -231,7 +231,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom4.text;
             if (this.CustomReportXML.stringcustom4.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom4.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom4.type;
             }
             else
             {
@@ -247,7 +247,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom5.text;
             if (this.CustomReportXML.stringcustom5.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom5.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom5.type;
             }
             else
             {
@@ -263,7 +263,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom6.text;
             if (this.CustomReportXML.stringcustom6.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom6.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom6.type;
             }
             else
             {
@@ -299,7 +299,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom7.text + PdfData.ConfirmedDate;
             if (this.CustomReportXML.stringcustom7.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom7.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom7.type;
             }
             else
             {
@@ -507,7 +507,7 @@ namespace Cyrinor.PDF
                 tmpString = this.CustomReportXML.stringcustom8.text;
                 if (this.CustomReportXML.stringcustom2.underlined)
                 {
-                    tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type);
+                    tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type;
                 }
                 else
                 {
@@ -524,7 +524,7 @@ namespace Cyrinor.PDF
                 tmpString = PdfData.ConfirmedBy;
                 if (this.CustomReportXML.stringcustom2.underlined)
                 {
-                    tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type);
+                    tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type;
                 }
                 else
                 {
@@ -543,7 +543,7 @@ namespace Cyrinor.PDF
                 tmpString = this.GetLocalizedString(StringtoLocalize.notconfirmed, "Not confirmed");
                 if (this.CustomReportXML.stringcustom2.underlined)
                 {
-                    tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type);
+                    tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom8.type;
                 }
                 else
                 {
@@ -560,7 +560,7 @@ namespace Cyrinor.PDF
             tmpString = this.CustomReportXML.stringcustom9.text;
             if (this.CustomReportXML.stringcustom9.underlined)
             {
-                tmpStyle = (FontStyle)(FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom9.type);
+                tmpStyle = FontStyle.Underline ^ (FontStyle)this.CustomReportXML.stringcustom9.type;
             }
             else
             {

@@ -104,7 +104,7 @@ namespace Cyrinor.PDF
             int? dPage;
             // The printed number is the page index plus FirstPageNumber minus 1, e.g. index 0 with
             // FirstPageNumber 3 prints "Page 3".
-            dPage = (int?)pagenumber + (int?)(UserSettings.FirstPageNumber - 1);
+            dPage = (int?)pagenumber + (UserSettings.FirstPageNumber - 1);
 
             return String.Format("{0} {1}", GetLocalizedString(StringtoLocalize.page, "Page"), dPage);
         }

@@ -139,10 +139,10 @@ namespace Cyrinor.PDF
             // Centres the report box horizontally. The right margin is the remainder, so odd
             // differences still fill the page exactly. With 195 mm ≈ 552.8 pt on a 595 pt page,
             // each side gets about 21 pt.
-            MarginsLeft = ((float)paperSize.Width - (float)paperDimension.PixelSize.Width) / 2;
-            MarginsRight = (float)paperSize.Width - (float)paperDimension.PixelSize.Width - (float)MarginsLeft;
-            MarginsTop = ((float)paperSize.Height - (float)paperDimension.PixelSize.Height) / 2;
-            MarginsBottom = (float)paperSize.Height - (float)paperDimension.PixelSize.Height - (float)MarginsTop;
+            MarginsLeft = ((float)paperSize.Width - paperDimension.PixelSize.Width) / 2;
+            MarginsRight = (float)paperSize.Width - paperDimension.PixelSize.Width - MarginsLeft;
+            MarginsTop = ((float)paperSize.Height - paperDimension.PixelSize.Height) / 2;
+            MarginsBottom = (float)paperSize.Height - paperDimension.PixelSize.Height - MarginsTop;
 
             return new RectangleF(MarginsLeft, MarginsTop, paperDimension.PixelSize.Width, paperDimension.PixelSize.Height);
             #endregion               
@@ -570,18 +570,18 @@ namespace Cyrinor.PDF
             layoutoption.X = page.Width / 2;
             // The distance from the bottom edge mirrors the box's top offset, raised by one font
             // height.
-            layoutoption.Y = page.Height - size.Y - (int)fontSize;
+            layoutoption.Y = page.Height - size.Y - fontSize;
             PdfPage fPage = page.Document.Pages[0];
             page.Graphics.DrawString(textToprint, StringOption, layoutoption);
 
             // pageNumber is zero-based; the printed value is one-based, as in "1/3".
-            textToprint = GetPageNumberString(pageNumber + 1) + "/" + ((int)pageTotal).ToString();
+            textToprint = GetPageNumberString(pageNumber + 1) + "/" + pageTotal.ToString();
             layoutoption = new PdfStringLayoutOptions();
             layoutoption.HorizontalAlign = PdfStringHorizontalAlign.Right;
             // The page number ends 8 mm in from the right edge.
             PDFPaperDimension drawDimension = new PDFPaperDimension(8, 1);
             layoutoption.X = page.Width - drawDimension.PixelSize.Width;
-            layoutoption.Y = page.Height - size.Y - (int)fontSize;
+            layoutoption.Y = page.Height - size.Y - fontSize;
             page.Graphics.DrawString(textToprint, StringOption, layoutoption); 
         }
         #endregion Print Footer
