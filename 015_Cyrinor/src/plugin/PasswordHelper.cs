@@ -65,7 +65,7 @@ namespace Cyrinor.plugin
 
             // IsUpdating is true when the change came from the box itself. Skipping the write then
             // leaves the box's text and caret untouched.
-            if (!(bool)GetIsUpdating(passwordBox))
+            if (!GetIsUpdating(passwordBox))
             {
                 passwordBox.Text = (string)newValue;
             }
