@@ -1576,7 +1576,7 @@ namespace Cyrinor.uicontrols
                     pointXEnd = size.Width;
                     sizeLead.Height = size.Height / 3;
                     sizeLead.Width = size.Width;
-                    pointYStart = ((int)sizeLead.Height / 2) + size.Y;
+                    pointYStart = (sizeLead.Height / 2) + size.Y;
                     yBordoInferiore = size.Height;
                     intervalo = size.Y;
                     for (int j = 0; j < 3; j++)

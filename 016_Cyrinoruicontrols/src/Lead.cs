@@ -533,7 +533,7 @@ namespace Cyrinor.uicontrols
                 // width 50 gives 20 at the end and 30 at the start.
                 if (wX + RubberWidth > pointXEnd)
                 {
-                    BiteNull = pointXEnd - (Int32)wX;
+                    BiteNull = pointXEnd - wX;
                     wX = pointXEnd;
                     if (DisplayECGsingle.Antialias)
                     {
