@@ -17,7 +17,7 @@ namespace Cyrinor.uicontrols
         viwRadio control;
         public Radio(viwRadio page)
         {
-            control = (viwRadio)page;
+            control = page;
         }
         public int TabIndex
         {
