@@ -989,7 +989,7 @@ namespace Cyrinor
             {
                 try
                 {
-                    softwareName = ((AssemblyTitleAttribute)((AssemblyTitleAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyTitleAttribute), true))[0]).Title;
+                    softwareName = ((AssemblyTitleAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyTitleAttribute), true))[0].Title;
                 }
                 catch(Exception ex)
                 {
@@ -1009,7 +1009,7 @@ namespace Cyrinor
             {
                 try
                 {
-                    companySoftware = ((AssemblyCompanyAttribute)((AssemblyCompanyAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyCompanyAttribute), true))[0]).Company;
+                    companySoftware = ((AssemblyCompanyAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyCompanyAttribute), true))[0].Company;
                 }
                 catch(Exception ex)
                 {
@@ -1029,7 +1029,7 @@ namespace Cyrinor
             {
                 try
                 {
-                    companyCopyright = ((AssemblyCopyrightAttribute)((AssemblyCopyrightAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyCopyrightAttribute), true))[0]).Copyright;
+                    companyCopyright = ((AssemblyCopyrightAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyCopyrightAttribute), true))[0].Copyright;
                 }
                 catch(Exception ex)
                 {
@@ -1086,7 +1086,7 @@ namespace Cyrinor
             {
                 try
                 {
-                    versionSoftware = ((AssemblyFileVersionAttribute)((AssemblyFileVersionAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true))[0]).Version;
+                    versionSoftware = ((AssemblyFileVersionAttribute[])Assembly.GetCallingAssembly().GetCustomAttributes(typeof(AssemblyFileVersionAttribute), true))[0].Version;
                 }
                 catch(Exception ex)
                 {

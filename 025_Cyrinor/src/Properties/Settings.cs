@@ -146,7 +146,7 @@ namespace Cyrinor.Properties {
                 // Numeric settings such as this one are stored as strings, so 50 is kept as "50".
                 // Callers must parse the text, and any text can be written, so the range is not
                 // enforced here.
-                return  prefs.GetString("FILTER_AC", ((int)50).ToString());
+                return  prefs.GetString("FILTER_AC", 50.ToString());
             }
             set {
                 prefs.Edit().PutString("FILTER_AC", value).Apply();
@@ -165,7 +165,7 @@ namespace Cyrinor.Properties {
         public string FILTER_MUSCOLAR {
             get {
                 // Default is "0", stored as text like the other numeric string settings.
-                return  prefs.GetString("FILTER_MUSCOLAR", ((int)0).ToString());
+                return  prefs.GetString("FILTER_MUSCOLAR", 0.ToString());
             }
             set {
                 prefs.Edit().PutString("FILTER_MUSCOLAR", value).Apply();
@@ -258,7 +258,7 @@ namespace Cyrinor.Properties {
         }
         public string PROGRESSBAR_LEAD {
             get {
-                return  prefs.GetString("PROGRESSBAR_LEAD", ((int)3).ToString());
+                return  prefs.GetString("PROGRESSBAR_LEAD", 3.ToString());
             }
             set {
                 prefs.Edit().PutString("PROGRESSBAR_LEAD", value).Apply();
@@ -266,7 +266,7 @@ namespace Cyrinor.Properties {
         }
         public string PRINT_RATE {
             get {
-                return  prefs.GetString("PRINT_RATE", ((int)25).ToString());
+                return  prefs.GetString("PRINT_RATE", 25.ToString());
             }
             set {
                 prefs.Edit().PutString("PRINT_RATE", value).Apply();
@@ -389,7 +389,7 @@ namespace Cyrinor.Properties {
         }
         public string RATE {
             get {
-                return  prefs.GetString("RATE", ((int)25).ToString());
+                return  prefs.GetString("RATE", 25.ToString());
             }
             set {
                 prefs.Edit().PutString("RATE", value).Apply();

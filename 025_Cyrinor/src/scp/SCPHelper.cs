@@ -729,7 +729,7 @@ namespace Cyrinor.scp
                     exam.Confirmed = (Enumeration.EXAM_STATUS)intScpValue;
                 }
                 { //ManagmentExam.overall
-                    scp_record.SCPGetInteger((SCPDefs.TAGS)SCPDefs.TAGS.EXAMATTR_ONLINE, out intScpValue);
+                    scp_record.SCPGetInteger(SCPDefs.TAGS.EXAMATTR_ONLINE, out intScpValue);
                     exam.Overall = (Enumeration.EXAM_OVERALL)intScpValue;
                 }
                 { //ManagmentExam.conclusion
@@ -738,9 +738,9 @@ namespace Cyrinor.scp
 
                 /////QUERY ORDER(ORDERSTORE) TAGS.VISIT_ID to be spowned in tab of examDetail
                 /////CORD_ID_ACCESSION_NO to be spowned in tab of examDetail
-                string stringOrderTag = scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.QUERY_ORDER);
-                stringOrderTag = stringOrderTag + "|" + scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.ACCESSION_NUMBER_2_HIS);
-                stringOrderTag = stringOrderTag + "|" + scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.ACCESSION_NUMBER);
+                string stringOrderTag = scp_record.SCPGetString(SCPDefs.TAGS.QUERY_ORDER);
+                stringOrderTag = stringOrderTag + "|" + scp_record.SCPGetString(SCPDefs.TAGS.ACCESSION_NUMBER_2_HIS);
+                stringOrderTag = stringOrderTag + "|" + scp_record.SCPGetString(SCPDefs.TAGS.ACCESSION_NUMBER);
                 myLogger.Debug("ORDERSTORE|VISIT_ID|ACCESSIONNUMBER=" + stringOrderTag);
 
                 //////how many channels on scp, do I have extraleads?
@@ -1326,7 +1326,7 @@ namespace Cyrinor.scp
                     // ora come ora non stampata, vedi exam edit vedi generatepdf.
                     // Poi il master li gestirà allo stesso modo
                     // DA NON DIMENTICARE BEACUSE HERE!!! YOU WOULD AUTOMATICALLY THEN ALWAYS  GENERATE PDF IN LP25 (as defined in the Exam edit window!) AND NOT CONSIDERING THE FILTER IN SETTINGS
-                    exam.PrintOutInfo.SetLPFilt((UInt16)Utilities.ConvertFromSCPMFG(SettingsCore.FilterMuscolar), exam.PrintOutInfo.LPFlt_Type);
+                    exam.PrintOutInfo.SetLPFilt(Utilities.ConvertFromSCPMFG(SettingsCore.FilterMuscolar), exam.PrintOutInfo.LPFlt_Type);
                 }
                 {
                     // Only confirmed exams keep gain, layout, rhythm leads, order and speed on the
@@ -1523,9 +1523,9 @@ namespace Cyrinor.scp
                     return;
                 }
 
-                tagOrderCTX = scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.QUERY_ORDER);
-                tagAccessionNoHIS = scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.ACCESSION_NUMBER_2_HIS);
-                tagOrderAccessionNo = scp_record.SCPGetString((SCPDefs.TAGS)SCPDefs.TAGS.ACCESSION_NUMBER);
+                tagOrderCTX = scp_record.SCPGetString(SCPDefs.TAGS.QUERY_ORDER);
+                tagAccessionNoHIS = scp_record.SCPGetString(SCPDefs.TAGS.ACCESSION_NUMBER_2_HIS);
+                tagOrderAccessionNo = scp_record.SCPGetString(SCPDefs.TAGS.ACCESSION_NUMBER);
             }
             using (SCP2000 scp_record = Decode(to.ScpBlob))
             {

@@ -467,9 +467,9 @@ namespace Cyrinor.views
       myLogger.Debug("BEGIN");
       // The first Delete call already removes the exam. The second call's result decides which log
       // line is written.
-      if (DatabaseHelper.Delete((Exam)myDatabaseExam))
+      if (DatabaseHelper.Delete(myDatabaseExam))
       {
-        bool deleted = DatabaseHelper.Delete((Exam)myDatabaseExam);
+        bool deleted = DatabaseHelper.Delete(myDatabaseExam);
         string exam = "Id=" + myDatabaseExam.Id + ";FullName=" + myDatabaseExam.FullName + ";TimeOfAcquisition=" +
                       myDatabaseExam.TimeOfAcquisition;
 
@@ -522,9 +522,9 @@ namespace Cyrinor.views
             myLoggerPrivacy.Info(exam.TimeOfAcquisition + "|" + exam.PatientId + "|" + exam.FullName);
             // An exam is removed from the grid only if its database delete succeeded, so a failed
             // delete leaves it visible.
-            if (DatabaseHelper.Delete((Exam)exam))
+            if (DatabaseHelper.Delete(exam))
             {
-              if (!myArchive.Exams.Remove((Exam)exam))
+              if (!myArchive.Exams.Remove(exam))
               {
                 myLogger.Warn("Cannot delete from datagrid");
               }
