@@ -341,7 +341,7 @@ namespace Cyrinor.HtmlToPDF
 
             PdfFixedDocument dest = _document.GetFixedDocument();
 
-            PDFPaperDimension pagesize = new PDFPaperDimension(210, 297);
+            PDFPaperDimension pagesize = new PDFPaperDimension(PDFPaperDimension.A4_WIDTH_MM, PDFPaperDimension.A4_HEIGHT_MM);
 
             dest.Pages[0].Height = pagesize.PixelSize.Height;
             dest.Pages[0].Width = pagesize.PixelSize.Width;
@@ -942,7 +942,7 @@ namespace Cyrinor.HtmlToPDF
         {
             _logger.Trace("Init");
 
-            PDFPaperDimension paperDimension = new PDFPaperDimension(202, 270);
+            PDFPaperDimension paperDimension = new PDFPaperDimension(PDFPaperDimension.CUSTOM_WIDTH_MM, PDFPaperDimension.CUSTOM_HEIGHT_MM);
 
             _document = new PdfFlowDocument(new PdfFlowDocumentDefaults()
             {
