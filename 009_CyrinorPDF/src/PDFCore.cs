@@ -2488,9 +2488,9 @@ namespace Cyrinor.PDF
                 pdf.PdfSettings.Settings.ReportCustom = false;
                 foreach (var page in document.Pages)
                 {
-                    var paper = new PDFPaperDimension(202, 270);
+                    var paper = new PDFPaperDimension(PDFSettings.CUSTOM_WIDTH_MM, PDFSettings.CUSTOM_HEIGHT_MM);
 
-                    var paperRect = new PDFPaperDimension(196, 255);
+                    var paperRect = new PDFPaperDimension(PDFSettings.DRAW_SIZE_WIDTH_MM, PDFSettings.DRAW_SIZE_HEIGHT_MM);
                     RectangleF pageRect = pdf.PdfSettings.SetHeaderPrintPageSize(paper, paperRect);
                     // The page index runs from 0 over every page of the merged document, and the
                     // total is the merged page count.

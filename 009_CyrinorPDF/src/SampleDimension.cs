@@ -47,7 +47,7 @@ namespace Cyrinor.PDF
 			// Speed and Gain are read with .Value, so a null setting throws.
 			rate = (int)UserSettings.Speed.Value;
 			oneSampleXOneMs = SampleTime / 1000.0;
-			pixelmm = 1.0 / (25.4 / (double)PrinterResX);
+			pixelmm = 1.0 / (MM_TO_INCH_CONVERSION_FACTOR / (double)PrinterResX);
 			samplemm = 1000.0 / oneSampleXOneMs / (double)rate;
 			samplepixel = samplemm / pixelmm;
 			// Gain is in mm per mV, so this gives the pixel height of 1 mV, for example 10 mm/mV *
