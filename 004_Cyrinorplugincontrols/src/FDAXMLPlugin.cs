@@ -197,7 +197,7 @@ namespace Cyrinor.plugin.views
                     throw new InvalidDataException("empty SCP record");
                 }
 
-                int value, unit;
+                int value;
                 SingleLeadExam exam = new SingleLeadExam();
 
                 // The record carries no database key.
