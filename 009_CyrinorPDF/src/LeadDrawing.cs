@@ -255,7 +255,6 @@ namespace  Cyrinor.PDF
             for (int channel = 0; channel < Layout.LeadCount; channel++)
             {
                 int yptr = 0;
-                int ptr = 0;
                 int _xptr = 0;
 
                 //seleziona quale colonna del layout processare

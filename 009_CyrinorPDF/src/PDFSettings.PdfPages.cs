@@ -138,7 +138,6 @@ namespace Cyrinor.PDF
             RectangleF secondRect = new RectangleF(printerSize.X + firstRect.Width, firstRect.Y, printerSize.Width / 2, printerSize.Height);
 
             float height = 0;
-            SizeF heightfont = new SizeF();
 
             string outString = string.Empty;
 
