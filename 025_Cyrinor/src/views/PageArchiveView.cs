@@ -125,14 +125,12 @@ namespace Cyrinor.views
             if (mySize == System.Drawing.Size.Empty)
                 return;
             //some misure 
-            string s = string.Empty;
             int maxcol = 10;
             int maxrow = 15;
 
             double alt = 0;
             if (mySize.Height != 0)
                 alt = (mySize.Height - 100) / maxrow;
-            double larg = (mySize.Width - 50) / maxcol;
             //
 
             // puliamo la griglia

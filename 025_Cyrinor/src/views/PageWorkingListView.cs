@@ -69,7 +69,6 @@ namespace Cyrinor.views
         }
         
         public void  Refresh() {
-			String sHeight = String.Empty;
 			
 			double  rowheight = 1;
 		    int width=5;
