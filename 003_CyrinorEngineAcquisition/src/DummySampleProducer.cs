@@ -98,8 +98,7 @@ namespace Cyrinor.Engine.Acquisition
                     buffLeadSample = _quadValueN;
             } 
 
-            RawSample raw = new RawSample(index, buffLeadSample, LEAD_INFO.Empty, PACE_MAKER.Empty, false, 0, IMPEDANCE_INFO.Empty, 0, SAMPLE_TYPE.SYNC);
-            return raw;
+            return new RawSample(index, buffLeadSample, LEAD_INFO.Empty, PACE_MAKER.Empty, false, 0, IMPEDANCE_INFO.Empty, 0, SAMPLE_TYPE.SYNC);
         }
     }
 
