@@ -62,9 +62,7 @@ namespace Cyrinor
 
             gdtscp.ProcessPatientBlock(buffer_gdt, decoder);
 
-            byte[] scp_out = decoder.SCPEncode();
-
-            return scp_out;
+            return decoder.SCPEncode();
         }
 
         private void ProcessPatientBlock(byte[] buffer , SCP2000 decoder)
