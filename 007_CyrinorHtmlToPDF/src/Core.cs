@@ -921,20 +921,14 @@ namespace Cyrinor.HtmlToPDF
         private static List<PdfFlowTableRow> Body(
             HtmlNode header)
         {
-            List<PdfFlowTableRow> rows =
-                new List<PdfFlowTableRow>();
-
-            return rows;
+            return new List<PdfFlowTableRow>();
         }
 
         // Not yet implemented.
         private static List<PdfFlowTableRow> Footer(
             HtmlNode header)
         {
-            List<PdfFlowTableRow> rows =
-                new List<PdfFlowTableRow>();
-
-            return rows;
+            return new List<PdfFlowTableRow>();
         }
 
         // initilize internal PDF objects.
