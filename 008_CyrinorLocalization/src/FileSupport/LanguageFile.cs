@@ -207,9 +207,7 @@ namespace Cyrinor.Localization.FileSupport
 
                 ser.Serialize(w, this);
 
-                byte[] ret = ms.ToArray();
-
-                return ret;
+                return ms.ToArray();
             }
         }
 
