@@ -838,8 +838,7 @@ namespace Cyrinor.controls
 
         public System.Drawing.Point ScrollPosition(System.Drawing.Point pointMouse)
         {
-            System.Drawing.Point p = new System.Drawing.Point(pointMouse.X, 0);
-            return p;
+            return new System.Drawing.Point(pointMouse.X, 0);
         }
 
         public void SizeChanged(System.Drawing.Size size)
