@@ -417,8 +417,7 @@ namespace Cyrinor
             byte[] bytes = new byte[2];
             bits.CopyTo(bytes, 0);
             //Convert byte[] to short
-            short i = (short)BitConverter.ToUInt16(bytes, 0);
-            return i;
+            return (short)BitConverter.ToUInt16(bytes, 0);
         }
 
         [ObfuscationAttribute(Feature = "msil encryption, control flow", Exclude = true)]

@@ -44,9 +44,7 @@ namespace Cyrinor.views
         		if( myCntWorkingList.myDataGrid.SelectedItem==null) {
         			return null;
         		}
-        		Exam exam =(Exam) myCntWorkingList.myDataGrid.SelectedItem;
-
-        		return exam;
+        		return (Exam) myCntWorkingList.myDataGrid.SelectedItem;
         	}
         }
 
