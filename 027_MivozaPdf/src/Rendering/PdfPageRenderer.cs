@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Rendering
 
             // The scale passed here uses the same userUnit*dpi/72 factor as ComputePageBounds, so
             // the drawn content lines up with the surface bounds.
-            PdfRenderNode renderNode = _panelStream.OrderStream(pageRenderer, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings, capabilities);
+            PdfRenderNode renderNode = _panelStream.RenderPage(pageRenderer, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings, capabilities);
 
             // Rendering has to finish before the encoding step, which reads the surface pixels.
             pageRenderer.OpenEditor();
@@ -403,7 +403,7 @@ namespace Mivoza.Pdf.Rendering
 
             // A scale of zero and no tile renderer are passed because the list is independent of
             // resolution; the resolution is applied when the list is drawn later.
-            PdfRenderList list = new PdfRenderList(_panelStream.OrderStream(null, 0, 0, settings, capabilities));
+            PdfRenderList list = new PdfRenderList(_panelStream.RenderPage(null, 0, 0, settings, capabilities));
             // The rotation is stored with the list so that it can be drawn later without the page.
             list.RotationAngle = _page.Rotation;
 
@@ -429,7 +429,7 @@ namespace Mivoza.Pdf.Rendering
 
             if (_panelStream != null)
             {
-                _panelStream.FreeSelection();
+                _panelStream.Stop();
             }
         }
 

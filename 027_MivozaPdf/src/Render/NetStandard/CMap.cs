@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					continue;
 				}
 				if (firstType) {
-					operands[j++] = RebuildPath(buf, operandCount);
+					operands[j++] = ParseHexCode(buf, operandCount);
 					// Each token is stored with its byte length, so operands[1] is the width of
 					// the code-space bound.
 					operands[j++] = (ushort)operandCount;
@@ -345,10 +345,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					}
 				} else if (firstForm || firstMaster) {
 					if (lexerElementType == PdfTokenType.String) {
-						operands[j++] = RebuildPath(buf, operandCount);
+						operands[j++] = ParseHexCode(buf, operandCount);
 					} else {
 						// Non-hex tokens are taken as decimal values and cut to 16 bits.
-						operands[j++] = (ushort)GeneratePartition(buf, operandCount);
+						operands[j++] = (ushort)ParseDecimal(buf, operandCount);
 					}
 					operands[j++] = (ushort)operandCount;
 					if (j == 4) {
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// after data ends the token. The buffer's size caps the token length, and 0 means the
 		/// stream ended first.
 		/// </summary>
-		private static int AttachMemory(Stream address, byte[] previousAddress) {
+		private static int ReadToken(Stream address, byte[] previousAddress) {
 			int j = 0;
 			int code = 0;
 			bool exitBlock = false;
@@ -400,7 +400,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Hex bytes become a code. Only lengths of 1 and 2 are decoded, and any other length gives
 		/// 0.
 		/// </summary>
-		private static ushort RebuildPath(byte[] address, int previousAddress) {
+		private static ushort ParseHexCode(byte[] address, int previousAddress) {
 			ushort code = 0;
 			if (previousAddress == 1) {
 				code = address[0];
@@ -412,7 +412,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// <summary>
 		/// Has no digit check, so non-digit bytes still add their offset from '0'.
 		/// </summary>
-		private static int GeneratePartition(byte[] address, int previousAddress) {
+		private static int ParseDecimal(byte[] address, int previousAddress) {
 			int value = 0;
 			int multiplier = 1;
 			for (int j = previousAddress - 1; j >= 0; --j) {

@@ -16,69 +16,69 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	internal class PageContentRenderer
 	{
-		private bool address;
-		private PdfPage previousAddress;
-		private int outputMap;
-		private List<PdfRenderingError> containerSet;
-		private PdfRenderingErrorHandling variableEnabled;
-		private PdfMatrix parentContainer;
-		private RenderNodeRecorder idHandle;
-		private List<RenderingContentParser> parentWindow;
+		private bool nextGenEngine;
+		private PdfPage page;
+		private int pageIndex;
+		private List<PdfRenderingError> renderingErrors;
+		private PdfRenderingErrorHandling errorHandling;
+		private PdfMatrix pageMatrix;
+		private RenderNodeRecorder recorder;
+		private List<RenderingContentParser> activeParsers;
 		private List<PdfCosStream> activeForms = new List<PdfCosStream>();
-		private PdfImageDecoderContext parentUrl;
-		private PdfFontSubstitution uriList;
-		private Dictionary<long, object> versionCount;
-		private bool sessionEnabled;
+		private PdfImageDecoderContext imageDecoderContext;
+		private PdfFontSubstitution fontSubstitution;
+		private Dictionary<long, object> sharedFontCache;
+		private bool stopRequested;
 		internal PageContentRenderer(PdfPage address, int previousAddress, List<PdfRenderingError> outputMap)
 		{
-			this.previousAddress = address;
-			this.parentWindow = new List<RenderingContentParser>();
-			this.sessionEnabled = false;
-			this.address = false;
-			this.outputMap = previousAddress;
-			this.containerSet = outputMap;
+			this.page = address;
+			this.activeParsers = new List<RenderingContentParser>();
+			this.stopRequested = false;
+			this.nextGenEngine = false;
+			this.pageIndex = previousAddress;
+			this.renderingErrors = outputMap;
 		}
 
-		internal PdfRenderNode OrderStream(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		internal PdfRenderNode RenderPage(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
 		{
 			// Falls back to MediaBox when the page has no CropBox. The box is then rebuilt through
 			// BoundingBox, so later code sees the form that BoundingBox gives it.
-			PdfStandardRectangle pageBox = this.previousAddress.CropBox;
+			PdfStandardRectangle pageBox = this.page.CropBox;
 			if (pageBox == null)
 			{
-				pageBox = this.previousAddress.MediaBox;
+				pageBox = this.page.MediaBox;
 			}
 			var bounds = new BoundingBox(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY);
 			pageBox = new PdfStandardRectangle(bounds.X1, bounds.Y1, bounds.X2, bounds.Y2);
-			this.parentContainer = new PdfMatrix();
+			this.pageMatrix = new PdfMatrix();
 			double scaleX = 1, scaleY = 1;
 			// The page matrix is built in three steps. First it moves the crop box's top-left
 			// corner to the origin, then it flips Y, then it applies the page rotation. For a box
 			// of 0,0,612,792, the point (0,792) maps to (0,0) and (0,0) maps to (0,792).
-			this.parentContainer.Translate(-pageBox.LLX, -pageBox.URY);
-			this.parentContainer.Multiply(PdfMatrix.ScaledMatrix(scaleX, -scaleY), true);
-			this.parentContainer.Multiply(PdfMatrix.RotatedMatrix(this.previousAddress.Rotation), true);
+			this.pageMatrix.Translate(-pageBox.LLX, -pageBox.URY);
+			this.pageMatrix.Multiply(PdfMatrix.ScaledMatrix(scaleX, -scaleY), true);
+			this.pageMatrix.Multiply(PdfMatrix.RotatedMatrix(this.page.Rotation), true);
 
 			// With either of these keys set, and a tile renderer present, the tile renderer
 			// supplies its own matrix instead of the one built above. The surface bounds are also
 			// moved to start at 0,0.
 			if (variableEnabled.ContainsKey("Quadrifoglio") || variableEnabled.ContainsKey("Experimental"))
 			{
-				this.address = true;
+				this.nextGenEngine = true;
 				if (containerSet.RenderingSurface != null)
 				{
 					containerSet.RenderingSurface.BaseSurface.Bounds = new BoundingBox(0, 0, containerSet.RenderingSurface.BaseSurface.Bounds.Width, containerSet.RenderingSurface.BaseSurface.Bounds.Height);
 				}
 				if (address != null)
 				{
-					this.parentContainer = address.GraphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, this.previousAddress.Rotation);
+					this.pageMatrix = address.GraphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, this.page.Rotation);
 				}
 			}
 			PdfRenderNode response = null;
 			// Once FreeSelection has run, no parsing starts and the result is null.
-			if (!this.sessionEnabled)
+			if (!this.stopRequested)
 			{
-				response = this.EditProcess(address, previousAddress, outputMap, containerSet, variableEnabled);
+				response = this.RecordPage(address, previousAddress, outputMap, containerSet, variableEnabled);
 			}
 			return response;
 		}
@@ -88,62 +88,62 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// if a new parser is added meanwhile. Parsers stopped here are the ones currently listed
 		/// in parentWindow.
 		/// </summary>
-		internal void FreeSelection()
+		internal void Stop()
 		{
-			this.sessionEnabled = true;
+			this.stopRequested = true;
 			int index = 0;
-			while (index < this.parentWindow.Count)
+			while (index < this.activeParsers.Count)
 			{
-				this.parentWindow[index].Stop();
+				this.activeParsers[index].Stop();
 				index++;
 			}
 		}
 
-		private PdfRenderNode EditProcess(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		private PdfRenderNode RecordPage(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
 		{
 			if (address != null)
 			{
 				// This writes into the caller's dictionary. The next overload reads the key back
 				// to switch buffered image decoding on.
 				variableEnabled["UseBuffer"] = "true";
-				this.idHandle = new TileForwardingTreeBuilder(address, containerSet);
+				this.recorder = new TileForwardingTreeBuilder(address, containerSet);
 			}
 			else
 			{
-				this.idHandle = new RenderNodeRecorder();
+				this.recorder = new RenderNodeRecorder();
 			}
-			return this.EditProcess(this.idHandle, previousAddress, outputMap, containerSet, variableEnabled);
+			return this.RecordPage(this.recorder, previousAddress, outputMap, containerSet, variableEnabled);
 		}
 
-		private PdfRenderNode EditProcess(RenderNodeRecorder address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		private PdfRenderNode RecordPage(RenderNodeRecorder address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
 		{
-			this.uriList = containerSet.FontSubstitution;
-			this.versionCount = containerSet.RenderingSettings;
+			this.fontSubstitution = containerSet.FontSubstitution;
+			this.sharedFontCache = containerSet.RenderingSettings;
 			// The flag is set again here from "Quadrifoglio" alone. It replaces whatever
 			// OrderStream set, and it decides whether boxes are pre-transformed with the page
 			// matrix.
-			this.address = variableEnabled.ContainsKey("Quadrifoglio");
-			this.variableEnabled = containerSet.ErrorHandling;
+			this.nextGenEngine = variableEnabled.ContainsKey("Quadrifoglio");
+			this.errorHandling = containerSet.ErrorHandling;
 
-			PdfStandardRectangle pageBox = this.previousAddress.CropBox;
+			PdfStandardRectangle pageBox = this.page.CropBox;
 			if (pageBox == null)
 			{
-				pageBox = this.previousAddress.MediaBox;
+				pageBox = this.page.MediaBox;
 			}
 
-			this.parentUrl = new PdfImageDecoderContext();
-			this.parentUrl.UseBuffer = variableEnabled.ContainsKey("UseBuffer");
-			this.parentUrl.DecodeForRendering = variableEnabled.ContainsKey("FastJpegHandling");
-			this.parentUrl.DecodeForNextGenEngine = variableEnabled.ContainsKey("Quadrifoglio");
-			this.parentUrl.DecodeForNextGenNativeEngine = variableEnabled.ContainsKey("NativeQuadrifoglio");
-            this.parentUrl.DecodeToBgra = variableEnabled.ContainsKey("DecodeToBgra");
-            this.parentUrl.AlignStrideTo4Bytes = variableEnabled.ContainsKey("AlignStrideTo4Bytes");
-            this.parentUrl.Force32BitImages = variableEnabled.ContainsKey("Force32BitImages");
+			this.imageDecoderContext = new PdfImageDecoderContext();
+			this.imageDecoderContext.UseBuffer = variableEnabled.ContainsKey("UseBuffer");
+			this.imageDecoderContext.DecodeForRendering = variableEnabled.ContainsKey("FastJpegHandling");
+			this.imageDecoderContext.DecodeForNextGenEngine = variableEnabled.ContainsKey("Quadrifoglio");
+			this.imageDecoderContext.DecodeForNextGenNativeEngine = variableEnabled.ContainsKey("NativeQuadrifoglio");
+            this.imageDecoderContext.DecodeToBgra = variableEnabled.ContainsKey("DecodeToBgra");
+            this.imageDecoderContext.AlignStrideTo4Bytes = variableEnabled.ContainsKey("AlignStrideTo4Bytes");
+            this.imageDecoderContext.Force32BitImages = variableEnabled.ContainsKey("Force32BitImages");
 
             PdfStream stream = null;
 			// Contents may be a single stream or an array of streams. An array is joined into one
 			// buffer before parsing.
-			PdfCosArray contentArray = this.previousAddress.CosDictionary[PdfNames.Contents] as PdfCosArray;
+			PdfCosArray contentArray = this.page.CosDictionary[PdfNames.Contents] as PdfCosArray;
 			if (contentArray != null)
 			{
 				stream = new PdfBlockStream();
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					// The stop flag is checked between streams, so a stop returns whatever has
 					// been built so far.
-					if (this.sessionEnabled)
+					if (this.stopRequested)
 					{
 						return address.Head;
 					}
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				PdfCosStream point = this.previousAddress.CosDictionary[PdfNames.Contents] as PdfCosStream;
+				PdfCosStream point = this.page.CosDictionary[PdfNames.Contents] as PdfCosStream;
 				
 				if (point != null)
 				{
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			if (this.sessionEnabled)
+			if (this.stopRequested)
 			{
 				return address.Head;
 			}
@@ -189,18 +189,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// first. A joined buffer is left at its end after writing.
 					stream.Position = 0;
 
-					RenderingContentParser info = new RenderingContentParser(this.versionCount, this.outputMap, this.containerSet, null);
-					info.categoryInitialized = this.uriList;
-					info.ExitMenuItem = this.parentUrl;
-					info.Context = this.previousAddress;
-					info.PublishTextFile = this.variableEnabled;
+					RenderingContentParser info = new RenderingContentParser(this.sharedFontCache, this.pageIndex, this.renderingErrors, null);
+					info.FontSubstitution = this.fontSubstitution;
+					info.ImageDecoderContext = this.imageDecoderContext;
+					info.Context = this.page;
+					info.ErrorHandling = this.errorHandling;
 					// The parser is listed while it runs so that FreeSelection can stop it. It is
 					// removed after the handlers are detached.
-					this.parentWindow.Add(info);
-					this.BuildNetwork(info);
+					this.activeParsers.Add(info);
+					this.AttachHandlers(info);
 					info.ParseContent(stream, true, true);
-					this.SortQueue(info);
-					bool deleted = this.parentWindow.Remove(info);
+					this.DetachHandlers(info);
+					bool deleted = this.activeParsers.Remove(info);
 				}
 
 				// Annotation appearances are always drawn with text, images and graphics on,
@@ -215,18 +215,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 				int index = 0;
 				try
 				{
-				while (index < this.previousAddress.Annotations.Count)
+				while (index < this.page.Annotations.Count)
 				{
-					if (this.sessionEnabled)
+					if (this.stopRequested)
 					{
 						return address.Head;
 					}
 					// A widget is skipped when it is marked invisible or when form fields are
 					// turned off. Any other annotation is skipped when annotations are turned off
 					// or when it is flagged Hidden or Invisible.
-					if (this.previousAddress.Annotations[index].Type == PdfAnnotationType.Widget)
+					if (this.page.Annotations[index].Type == PdfAnnotationType.Widget)
 					{
-						if ((this.previousAddress.Annotations[index] as PdfFieldWidget).Visibility == PdfFieldWidgetVisibility.Invisible)
+						if ((this.page.Annotations[index] as PdfFieldWidget).Visibility == PdfFieldWidgetVisibility.Invisible)
 						{
 							index++;
 							continue;
@@ -239,14 +239,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else
 					{
-						if (!containerSet.RenderAnnotations || this.previousAddress.Annotations[index].Hidden || this.previousAddress.Annotations[index].Invisible)
+						if (!containerSet.RenderAnnotations || this.page.Annotations[index].Hidden || this.page.Annotations[index].Invisible)
 						{
 							index++;
 							continue;
 						}
 					}
 
-					this.ProcessSymbol(this.previousAddress.Annotations[index]);
+					this.DrawAnnotation(this.page.Annotations[index]);
 					index++;
 				}
 				}
@@ -285,8 +285,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// Any other error is recorded as a generic error against this page index, and
 				// rendering returns what was built so far.
-				PdfRenderingError error = new PdfRenderingError(this.outputMap, PdfRenderingErrorType.GenericError, ex.Message);
-				this.containerSet.Add(error);
+				PdfRenderingError error = new PdfRenderingError(this.pageIndex, PdfRenderingErrorType.GenericError, ex.Message);
+				this.renderingErrors.Add(error);
 			}
 			return address.Head;
 		}
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Draws one annotation's normal appearance as a form, mapped onto the annotation's Rect.
 		/// </summary>
-		private void ProcessSymbol(PdfAnnotation address)
+		private void DrawAnnotation(PdfAnnotation address)
 		{
 			PdfCosStream stream = null;
 			PdfCheckWidget widget = address as PdfCheckWidget;
@@ -394,81 +394,81 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double matrixF = (bottom - (bbox[1] * matrixD));
 						var state = new PdfRenderingGraphicsState();
 						state.CTM = new PdfMatrix(matrixA, 0, 0, matrixD, matrixE, matrixF);
-						this.ConnectBuilder(stream, state, false);
+						this.DrawForm(stream, state, false);
 					}
 				}
 			}
 		}
 
-		private void BuildNetwork(RenderingContentParser address)
+		private void AttachHandlers(RenderingContentParser address)
 		{
 			// Every handler added here must be removed in SortQueue. Removal matches on the same
 			// method and target, so the two lists must stay in step.
-			address.SaveState += new SaveStateHandler(this.JoinEmulator);
-			address.RestoreState += new RestoreStateHandler(this.ExitServer);
-			address.BlendModeChanged += new BlendModeHandler(this.RebuildTextFile);
-			address.StrokePath += new StrokePathHandler(this.AttachMemory);
-			address.FillPath += new FillPathHandler(this.RebuildPath);
-			address.FillStrokePath += new FillStrokePathHandler(this.GeneratePartition);
-			address.ClipPath += new ClipPathHandler(this.QuoteOptions);
-			address.PopClip += new PopClipHandler(this.UncheckStore);
-			address.PaintShading += new ShadingHandler(this.AllocateDockingPane);
-			address.AlphaChanged += new AlphaSoftMaskHandler(this.AllocateAssistant);
-			address.userDataDisposed += new ImageHandler(this.AttachProject);
-			address.variableSet += new ImageHandler(this.QuoteBitmap);
-			address.windowSet += new ImageHandler(this.SplitPciture);
-			address.DrawForm += new FormXObjectHandler(this.ConnectBuilder);
-			address.SetPattern += new PatternHandler(this.ConnectDockingPane);
-			address.ShowText += new ShowTextHandler(this.ConnectDeployment);
+			address.SaveState += new SaveStateHandler(this.SaveState);
+			address.RestoreState += new RestoreStateHandler(this.RestoreState);
+			address.BlendModeChanged += new BlendModeHandler(this.SetBlendMode);
+			address.StrokePath += new StrokePathHandler(this.StrokePath);
+			address.FillPath += new FillPathHandler(this.FillPath);
+			address.FillStrokePath += new FillStrokePathHandler(this.FillStrokePath);
+			address.ClipPath += new ClipPathHandler(this.ClipPath);
+			address.PopClip += new PopClipHandler(this.PopClip);
+			address.PaintShading += new ShadingHandler(this.PaintShading);
+			address.AlphaChanged += new AlphaSoftMaskHandler(this.ApplySoftMask);
+			address.DrawImage += new ImageHandler(this.DrawImage);
+			address.DrawMaskedImage += new ImageHandler(this.DrawMaskedImage);
+			address.DrawImageMask += new ImageHandler(this.DrawImageMask);
+			address.DrawForm += new FormXObjectHandler(this.DrawForm);
+			address.SetPattern += new PatternHandler(this.SetTilingPattern);
+			address.ShowText += new ShowTextHandler(this.ShowText);
 		}
 
-		private void SortQueue(RenderingContentParser address)
+		private void DetachHandlers(RenderingContentParser address)
 		{
-			address.SaveState -= new SaveStateHandler(this.JoinEmulator);
-			address.RestoreState -= new RestoreStateHandler(this.ExitServer);
-			address.BlendModeChanged -= new BlendModeHandler(this.RebuildTextFile);
-			address.StrokePath -= new StrokePathHandler(this.AttachMemory);
-			address.FillPath -= new FillPathHandler(this.RebuildPath);
-			address.FillStrokePath -= new FillStrokePathHandler(this.GeneratePartition);
-			address.ClipPath -= new ClipPathHandler(this.QuoteOptions);
-			address.PopClip -= new PopClipHandler(this.UncheckStore);
-			address.PaintShading -= new ShadingHandler(this.AllocateDockingPane);
-			address.AlphaChanged -= new AlphaSoftMaskHandler(this.AllocateAssistant);
-			address.userDataDisposed -= new ImageHandler(this.AttachProject);
-			address.variableSet -= new ImageHandler(this.QuoteBitmap);
-			address.windowSet -= new ImageHandler(this.SplitPciture);
-			address.DrawForm -= new FormXObjectHandler(this.ConnectBuilder);
-			address.SetPattern -= new PatternHandler(this.ConnectDockingPane);
-			address.ShowText -= new ShowTextHandler(this.ConnectDeployment);
+			address.SaveState -= new SaveStateHandler(this.SaveState);
+			address.RestoreState -= new RestoreStateHandler(this.RestoreState);
+			address.BlendModeChanged -= new BlendModeHandler(this.SetBlendMode);
+			address.StrokePath -= new StrokePathHandler(this.StrokePath);
+			address.FillPath -= new FillPathHandler(this.FillPath);
+			address.FillStrokePath -= new FillStrokePathHandler(this.FillStrokePath);
+			address.ClipPath -= new ClipPathHandler(this.ClipPath);
+			address.PopClip -= new PopClipHandler(this.PopClip);
+			address.PaintShading -= new ShadingHandler(this.PaintShading);
+			address.AlphaChanged -= new AlphaSoftMaskHandler(this.ApplySoftMask);
+			address.DrawImage -= new ImageHandler(this.DrawImage);
+			address.DrawMaskedImage -= new ImageHandler(this.DrawMaskedImage);
+			address.DrawImageMask -= new ImageHandler(this.DrawImageMask);
+			address.DrawForm -= new FormXObjectHandler(this.DrawForm);
+			address.SetPattern -= new PatternHandler(this.SetTilingPattern);
+			address.ShowText -= new ShowTextHandler(this.ShowText);
 		}
 
 		/// <summary>
 		/// The state's CTM is copied before the page matrix is applied, so the state itself is left
 		/// unchanged.
 		/// </summary>
-		private void JoinEmulator(PdfRenderingGraphicsState address)
+		private void SaveState(PdfRenderingGraphicsState address)
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
-			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.SaveGraphicsState(address, ctm);
+			ctm.Multiply(this.pageMatrix, true);
+			this.recorder.SaveGraphicsState(address, ctm);
 		}
 
-		private void ExitServer(PdfRenderingGraphicsState address)
+		private void RestoreState(PdfRenderingGraphicsState address)
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
-			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.RestoreGraphicsState(address, ctm);
+			ctm.Multiply(this.pageMatrix, true);
+			this.recorder.RestoreGraphicsState(address, ctm);
 		}
 
-		private void RebuildTextFile(PdfRenderingGraphicsState address)
+		private void SetBlendMode(PdfRenderingGraphicsState address)
 		{
-			this.idHandle.SetBlendMode(address);
+			this.recorder.SetBlendMode(address);
 		}
 
-		private void AttachMemory(GraphicPath address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		private void StrokePath(GraphicPath address, PdfRenderingGraphicsState previousAddress, bool outputMap)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			ctm.Multiply(this.parentContainer, true);
+			ctm.Multiply(this.pageMatrix, true);
 			// With no stroke colour space nothing is stroked. A Pattern colour space without a
 			// pattern object falls through to a plain stroke.
 			if (previousAddress.StrokeColorSpace != null)
@@ -482,33 +482,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 							// A shaded pattern is painted as save, clip to the path, paint the
 							// shading, pop, and restore. ClipDepth is lowered by one between the
 							// pop and the restore.
-							this.idHandle.SaveGraphicsState(previousAddress, ctm);
-							this.idHandle.ClipStrokePath(address, previousAddress, ctm);
-							this.idHandle.FillShading(previousAddress.StrokePattern.Shading, previousAddress, this.parentContainer, false, true);
-							this.idHandle.EndClip();
+							this.recorder.SaveGraphicsState(previousAddress, ctm);
+							this.recorder.ClipStrokePath(address, previousAddress, ctm);
+							this.recorder.FillShading(previousAddress.StrokePattern.Shading, previousAddress, this.pageMatrix, false, true);
+							this.recorder.EndClip();
 							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-							this.idHandle.RestoreGraphicsState(previousAddress, ctm);
+							this.recorder.RestoreGraphicsState(previousAddress, ctm);
 							return;
 						}
 						// A tiling pattern follows the same order, but the tile fills the clipped
 						// path instead of a shading.
-						this.idHandle.SaveGraphicsState(previousAddress, ctm);
-						this.idHandle.ClipStrokePath(address, previousAddress, ctm);
-						this.idHandle.RenderPattern(address, previousAddress, this.parentContainer, true);
-						this.idHandle.EndClip();
+						this.recorder.SaveGraphicsState(previousAddress, ctm);
+						this.recorder.ClipStrokePath(address, previousAddress, ctm);
+						this.recorder.RenderPattern(address, previousAddress, this.pageMatrix, true);
+						this.recorder.EndClip();
 						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-						this.idHandle.RestoreGraphicsState(previousAddress, ctm);
+						this.recorder.RestoreGraphicsState(previousAddress, ctm);
 						return;
 					}
 				}
-				this.idHandle.StrokePath(address, previousAddress, ctm, outputMap);
+				this.recorder.StrokePath(address, previousAddress, ctm, outputMap);
 			}
 		}
 
-		private void RebuildPath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		private void FillPath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			ctm.Multiply(this.parentContainer, true);
+			ctm.Multiply(this.pageMatrix, true);
 			// Fill follows the same rules as the stroke in AttachMemory, but uses the fill
 			// pattern, the fill mode and the flag.
 			if (previousAddress.FillColorSpace != null)
@@ -519,53 +519,53 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (previousAddress.FillPattern.Shading != null)
 						{
-							this.idHandle.SaveGraphicsState(previousAddress, ctm);
-							this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
-							this.idHandle.FillShading(previousAddress.FillPattern.Shading, previousAddress, this.parentContainer, containerSet, false);
-							this.idHandle.EndClip();
+							this.recorder.SaveGraphicsState(previousAddress, ctm);
+							this.recorder.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
+							this.recorder.FillShading(previousAddress.FillPattern.Shading, previousAddress, this.pageMatrix, containerSet, false);
+							this.recorder.EndClip();
 							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-							this.idHandle.RestoreGraphicsState(previousAddress, ctm);
+							this.recorder.RestoreGraphicsState(previousAddress, ctm);
 							return;
 						}
-						this.idHandle.SaveGraphicsState(previousAddress, ctm);
-						this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
-						this.idHandle.RenderPattern(address, previousAddress, this.parentContainer, containerSet);
-						this.idHandle.EndClip();
+						this.recorder.SaveGraphicsState(previousAddress, ctm);
+						this.recorder.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
+						this.recorder.RenderPattern(address, previousAddress, this.pageMatrix, containerSet);
+						this.recorder.EndClip();
 						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-						this.idHandle.RestoreGraphicsState(previousAddress, ctm);
+						this.recorder.RestoreGraphicsState(previousAddress, ctm);
 						return;
 					}
 				}
-				this.idHandle.FillPath(address, previousAddress, ctm, outputMap, containerSet);
+				this.recorder.FillPath(address, previousAddress, ctm, outputMap, containerSet);
 			}
 		}
 
-		private void GeneratePartition(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		private void FillStrokePath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
 		{
 			// The fill is drawn before the stroke so that the stroke lies on top.
-			this.RebuildPath(address, previousAddress, outputMap, containerSet);
-			this.AttachMemory(address, previousAddress, containerSet);
+			this.FillPath(address, previousAddress, outputMap, containerSet);
+			this.StrokePath(address, previousAddress, containerSet);
 		}
 
-		private void QuoteOptions(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		private void ClipPath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			ctm.Multiply(this.parentContainer, true);
+			ctm.Multiply(this.pageMatrix, true);
 			// The path is prepared before it is used as a clip.
 			address.ClosePath();
-			this.idHandle.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
+			this.recorder.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
 		}
 
-		private void UncheckStore()
+		private void PopClip()
 		{
-			this.idHandle.EndClip();
+			this.recorder.EndClip();
 		}
 
-		private void AllocateDockingPane(GraphicShading address, PdfRenderingGraphicsState previousAddress)
+		private void PaintShading(GraphicShading address, PdfRenderingGraphicsState previousAddress)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.FillShading(address, previousAddress, ctm, true, false);
+			ctm.Multiply(this.pageMatrix, true);
+			this.recorder.FillShading(address, previousAddress, ctm, true, false);
 		}
 
 		/// <summary>
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// multiplied by the page matrix. Its six fields are written back afterwards, so the state
 		/// object keeps its original values.
 		/// </summary>
-		private void AttachProject(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		private void DrawImage(GraphicImage address, PdfRenderingGraphicsState previousAddress)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			PdfMatrix stateCtm = previousAddress.CTM;
@@ -583,8 +583,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double m22 = stateCtm.M22;
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
-			stateCtm.Multiply(this.parentContainer, true);
-			this.idHandle.FillImage(address, previousAddress, ctm);
+			stateCtm.Multiply(this.pageMatrix, true);
+			this.recorder.FillImage(address, previousAddress, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stateCtm.TY = ty;
 		}
 
-		private void QuoteBitmap(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		private void DrawMaskedImage(GraphicImage address, PdfRenderingGraphicsState previousAddress)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			PdfMatrix stateCtm = previousAddress.CTM;
@@ -603,8 +603,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double m22 = stateCtm.M22;
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
-			stateCtm.Multiply(this.parentContainer, true);
-			this.idHandle.FillImageWithMask(address, previousAddress, ctm);
+			stateCtm.Multiply(this.pageMatrix, true);
+			this.recorder.FillImageWithMask(address, previousAddress, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stateCtm.TY = ty;
 		}
 
-		private void SplitPciture(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		private void DrawImageMask(GraphicImage address, PdfRenderingGraphicsState previousAddress)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
 			PdfMatrix stateCtm = previousAddress.CTM;
@@ -623,8 +623,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double m22 = stateCtm.M22;
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
-			stateCtm.Multiply(this.parentContainer, true);
-			this.idHandle.FillImageMask(address, previousAddress, ctm);
+			stateCtm.Multiply(this.pageMatrix, true);
+			this.recorder.FillImageMask(address, previousAddress, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// transparency group, save, clip to BBox, parse, restore, then close the transparency
 		/// group before the blend or mask group.
 		/// </summary>
-		private void ConnectBuilder(PdfCosStream address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		private void DrawForm(PdfCosStream address, PdfRenderingGraphicsState previousAddress, bool outputMap)
 		{
 			// A form that draws itself, directly or through another form, is drawn only once.
 			if (this.activeForms.Exists(s => ReferenceEquals(s, address)))
@@ -669,39 +669,39 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				if (bbox.Length >= 4)
 				{
-					GraphicPath path = this.QuoteReference(bbox);
+					GraphicPath path = this.BuildBoxPath(bbox);
 					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
 					{
 						// When the flag is off, the box is moved by the CTM here. The page matrix
 						// is then applied in FindPage or AllocateView.
-						if (!this.address)
+						if (!this.nextGenEngine)
 						{
 							BoxMatrixHelper.TransformBox(ctm, bbox);
 						}
-						this.FindPage(bbox, formState);
+						this.BeginGroup(bbox, formState);
 					}
 					PdfTransparencyGroup group = formXObject.TransparencyGroup as PdfTransparencyGroup;
 					if (group != null)
 					{
 						if (previousAddress.BlendMode == PdfBlendMode.Normal)
 						{
-							if (!this.address)
+							if (!this.nextGenEngine)
 							{
 								BoxMatrixHelper.TransformBox(ctm, bbox);
 							}
 						}
-						this.AllocateView(bbox, formState, group);
+						this.BeginTransparencyGroup(bbox, formState, group);
 					}
-					this.JoinEmulator(formState);
+					this.SaveState(formState);
 					ctm = formState.CTM;
-					this.QuoteOptions(path, formState, PdfFillMode.Winding, false);
-					RenderingContentParser info = new RenderingContentParser(formState, this.versionCount, this.outputMap, this.containerSet, null);
-					info.PublishTextFile = this.variableEnabled;
-					info.categoryInitialized = this.uriList;
+					this.ClipPath(path, formState, PdfFillMode.Winding, false);
+					RenderingContentParser info = new RenderingContentParser(formState, this.sharedFontCache, this.pageIndex, this.renderingErrors, null);
+					info.ErrorHandling = this.errorHandling;
+					info.FontSubstitution = this.fontSubstitution;
 					info.Context = new PdfFormXObject(address);
-					info.ExitMenuItem = this.parentUrl;
-					this.parentWindow.Add(info);
-					this.BuildNetwork(info);
+					info.ImageDecoderContext = this.imageDecoderContext;
+					this.activeParsers.Add(info);
+					this.AttachHandlers(info);
 					this.activeForms.Add(address);
 					try
 					{
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					catch (PdfInvalidPageContentException)
 					{
-						if (this.variableEnabled == PdfRenderingErrorHandling.ThrowException || this.variableEnabled == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+						if (this.errorHandling == PdfRenderingErrorHandling.ThrowException || this.errorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 						{
 							throw;
 						}
@@ -721,18 +721,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 						this.activeForms.RemoveAt(this.activeForms.Count - 1);
 					}
 					info.HandleEndParsing();
-					this.SortQueue(info);
-					bool deleted = this.parentWindow.Remove(info);
-					this.UncheckStore();
-					this.ExitServer(formState);
+					this.DetachHandlers(info);
+					bool deleted = this.activeParsers.Remove(info);
+					this.PopClip();
+					this.RestoreState(formState);
 
 					if (group != null)
 					{
-						this.OpenVector(previousAddress, group);
+						this.EndTransparencyGroup(previousAddress, group);
 					}
 					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
 					{
-						this.RemoveFile(previousAddress);
+						this.EndGroup(previousAddress);
 					}
 				}
 			}
@@ -742,7 +742,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Applies a soft mask before its content. The mask form is rendered inside its own bounds
 		/// with normal blending and full alpha.
 		/// </summary>
-		private void AllocateAssistant(PdfRenderingGraphicsState address)
+		private void ApplySoftMask(PdfRenderingGraphicsState address)
 		{
 			if (address.SoftMask != null)
 			{
@@ -753,19 +753,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					maskMatrix.Multiply(address.SoftMask.Mask.Matrix, false);
 				}
-				if (!this.address)
+				if (!this.nextGenEngine)
 				{
 					// When the flag is off, the mask box is moved by the mask matrix and then by
 					// the page matrix. When it is on, the state's CTM carries the mask matrix, and
 					// it is put back right after.
 					BoxMatrixHelper.TransformBox(maskMatrix, bbox);
-					BoxMatrixHelper.TransformBox(this.parentContainer, bbox);
+					BoxMatrixHelper.TransformBox(this.pageMatrix, bbox);
 				}
 				else
 				{
 					address.CTM = maskMatrix;
 				}
-				this.idHandle.BeginSoftMask(bbox, address);
+				this.recorder.BeginSoftMask(bbox, address);
 				address.CTM = savedCtm;
 				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(address);
 				maskState.SoftMask = null;
@@ -776,18 +776,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// The mask's group is detached while the mask form is drawn, so ConnectBuilder
 				// does not open a second transparency group for it. It is reattached afterwards.
 				address.SoftMask.Mask.TransparencyGroup = null;
-				this.ConnectBuilder(address.SoftMask.Mask.CosDictionary as PdfCosStream, maskState, false);
+				this.DrawForm(address.SoftMask.Mask.CosDictionary as PdfCosStream, maskState, false);
 				address.SoftMask.Mask.TransparencyGroup = group;
-				this.idHandle.EndSoftMask(address);
+				this.recorder.EndSoftMask(address);
 			}
-			this.idHandle.SetSoftMask(address);
+			this.recorder.SetSoftMask(address);
 		}
 
 		/// <summary>
 		/// Builds a closed rectangle path from a box laid out as x0,y0,x1,y1. It visits the corners
 		/// in the order (x0,y0), (x1,y0), (x1,y1), (x0,y1).
 		/// </summary>
-		private GraphicPath QuoteReference(double[] address)
+		private GraphicPath BuildBoxPath(double[] address)
 		{
 			GraphicPathItem moveTo = new GraphicPathItem();
 			moveTo.ItemCommand = 1;
@@ -828,19 +828,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return path;
 		}
 
-		private void ReduceForm(GraphicPattern address, PdfRenderingGraphicsState previousAddress)
+		private void BeginPatternTile(GraphicPattern address, PdfRenderingGraphicsState previousAddress)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			ctm.Multiply(this.parentContainer, true);
-			this.idHandle.BeginPatternTile(address, previousAddress, ctm);
+			ctm.Multiply(this.pageMatrix, true);
+			this.recorder.BeginPatternTile(address, previousAddress, ctm);
 		}
 
-		private void GenerateBuilder(GraphicPattern address)
+		private void EndPatternTile(GraphicPattern address)
 		{
-			this.idHandle.EndPatternTile(address);
+			this.recorder.EndPatternTile(address);
 		}
 
-		private void ConnectDockingPane(PdfCosDictionary address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		private void SetTilingPattern(PdfCosDictionary address, PdfRenderingGraphicsState previousAddress, bool outputMap)
 		{
 			// Only tiling patterns are handled; a missing PatternType counts as tiling. PaintType
 			// 1 means coloured and any other value uncoloured, though only 2 takes the base colour
@@ -886,16 +886,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (bbox.Length >= 4)
 					{
 						pattern.Bbox = bbox;
-						this.ReduceForm(pattern, resource);
+						this.BeginPatternTile(pattern, resource);
 						// This parser is not placed in parentWindow, so FreeSelection does not
 						// reach it.
-						RenderingContentParser info = new RenderingContentParser(resource, this.versionCount, this.outputMap, this.containerSet, null);
+						RenderingContentParser info = new RenderingContentParser(resource, this.sharedFontCache, this.pageIndex, this.renderingErrors, null);
 						info.Context = tilingPattern.PatternContainer;
-						info.ExitMenuItem = this.parentUrl;
-						this.BuildNetwork(info);
+						info.ImageDecoderContext = this.imageDecoderContext;
+						this.AttachHandlers(info);
 						info.ParseContent((address as PdfCosStream).DecodedStream, true, true);
-						this.SortQueue(info);
-						this.GenerateBuilder(pattern);
+						this.DetachHandlers(info);
+						this.EndPatternTile(pattern);
 					}
 				}
 				double[] color;
@@ -954,15 +954,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ConnectDeployment(PdfRenderingGraphicsState address)
+		private void ShowText(PdfRenderingGraphicsState address)
 		{
 			PdfMatrix graphicsAffected = new PdfMatrix(address.CTM);
-			graphicsAffected.Multiply(this.parentContainer, true);
+			graphicsAffected.Multiply(this.pageMatrix, true);
 			// Fonts that match this type are drawn glyph by glyph as forms. All others are built
 			// from vector outlines into one path.
 			if (address.ConnectRegistry.Program.Program.GlyphLookup == GlyphMapping.GlyphProcedure)
 			{
-				this.SearchWindow(address);
+				this.ShowType3Text(address);
 			}
 			else
 			{
@@ -998,34 +998,34 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (address.ClipPath != null)
 					{
-						this.QuoteOptions(address.ClipPath, address, PdfFillMode.Winding, false);
+						this.ClipPath(address.ClipPath, address, PdfFillMode.Winding, false);
 						address.ClipPath = null;
 					}
 				}
 				switch (address.TextRenderingMode)
 				{
 					case PdfTextRenderingMode.FillText:
-						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
+						this.FillPath(textPath, address, PdfFillMode.Winding, true);
 						return;
 					case PdfTextRenderingMode.StrokeText:
-						this.AttachMemory(textPath, address, true);
+						this.StrokePath(textPath, address, true);
 						return;
 					case PdfTextRenderingMode.FillThenStrokeText:
-						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
-						this.AttachMemory(textPath, address, true);
+						this.FillPath(textPath, address, PdfFillMode.Winding, true);
+						this.StrokePath(textPath, address, true);
 						return;
 					case PdfTextRenderingMode.FillTextAndAddToClipingPath:
-						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
-						this.QuoteOptions(textPath, address, PdfFillMode.Winding, true);
+						this.FillPath(textPath, address, PdfFillMode.Winding, true);
+						this.ClipPath(textPath, address, PdfFillMode.Winding, true);
 						return;
 					case PdfTextRenderingMode.StrokeTextAndAddToClipingPath:
-						this.AttachMemory(textPath, address, true);
-						this.QuoteOptions(textPath, address, PdfFillMode.Winding, true);
+						this.StrokePath(textPath, address, true);
+						this.ClipPath(textPath, address, PdfFillMode.Winding, true);
 						return;
 					case PdfTextRenderingMode.FillThenStrokeTextAndAddToClipingPath:
-						this.RebuildPath(textPath, address, PdfFillMode.Winding, true);
-						this.AttachMemory(textPath, address, true);
-						this.QuoteOptions(textPath, address, PdfFillMode.Winding, true);
+						this.FillPath(textPath, address, PdfFillMode.Winding, true);
+						this.StrokePath(textPath, address, true);
+						this.ClipPath(textPath, address, PdfFillMode.Winding, true);
 						return;
 					// Clip-only text is not applied yet. It accumulates in InsertComponent until
 					// the next painting text operation.
@@ -1043,7 +1043,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void SearchWindow(PdfRenderingGraphicsState address)
+		private void ShowType3Text(PdfRenderingGraphicsState address)
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
 			PdfMatrix glyphMatrix = null;
@@ -1051,7 +1051,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// A glyph with no Resources borrows the page's Resources.
 			if (address.FontDictionary[PdfNames.Resources] == null)
 			{
-				address.FontDictionary[PdfNames.Resources] = this.previousAddress.CosDictionary[PdfNames.Resources];
+				address.FontDictionary[PdfNames.Resources] = this.page.CosDictionary[PdfNames.Resources];
 			}
 			// The state is copied so that setting stroke colour from fill colour affects only
 			// these glyphs.
@@ -1100,7 +1100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					glyphStream[PdfNames.Resources] = address.FontDictionary[PdfNames.Resources];
 					// Each glyph is drawn as a form carrying the font matrix and the glyph
 					// position in its CTM.
-					this.ConnectBuilder(glyphStream, address, true);
+					this.DrawForm(glyphStream, address, true);
 				}
 				index++;
 			}
@@ -1109,32 +1109,32 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The group receives both the original box and the box moved by the page matrix only.
 		/// </summary>
-		private void AllocateView(double[] address, PdfRenderingGraphicsState previousAddress, PdfTransparencyGroup outputMap)
+		private void BeginTransparencyGroup(double[] address, PdfRenderingGraphicsState previousAddress, PdfTransparencyGroup outputMap)
 		{
 			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			ctm.Multiply(this.parentContainer, true);
+			ctm.Multiply(this.pageMatrix, true);
 			double[] transformedBox = new double[address.Length];
 			Array.Copy(address, transformedBox, address.Length);
-			BoxMatrixHelper.TransformBox(this.parentContainer, transformedBox);
-			this.idHandle.BeginTransparencyGroup(address, transformedBox, previousAddress, ctm, outputMap);
+			BoxMatrixHelper.TransformBox(this.pageMatrix, transformedBox);
+			this.recorder.BeginTransparencyGroup(address, transformedBox, previousAddress, ctm, outputMap);
 		}
 
-		private void OpenVector(PdfRenderingGraphicsState address, PdfTransparencyGroup previousAddress)
+		private void EndTransparencyGroup(PdfRenderingGraphicsState address, PdfTransparencyGroup previousAddress)
 		{
-			this.idHandle.EndTransparencyGroup(address, previousAddress);
+			this.recorder.EndTransparencyGroup(address, previousAddress);
 		}
 
-		private void FindPage(double[] address, PdfRenderingGraphicsState previousAddress)
+		private void BeginGroup(double[] address, PdfRenderingGraphicsState previousAddress)
 		{
 			double[] transformedBox = new double[address.Length];
 			Array.Copy(address, transformedBox, address.Length);
-			BoxMatrixHelper.TransformBox(this.parentContainer, transformedBox);
-			this.idHandle.BeginGroup(transformedBox, previousAddress);
+			BoxMatrixHelper.TransformBox(this.pageMatrix, transformedBox);
+			this.recorder.BeginGroup(transformedBox, previousAddress);
 		}
 
-		private void RemoveFile(PdfRenderingGraphicsState address)
+		private void EndGroup(PdfRenderingGraphicsState address)
 		{
-			this.idHandle.EndGroup(address);
+			this.recorder.EndGroup(address);
 		}
 
 	}

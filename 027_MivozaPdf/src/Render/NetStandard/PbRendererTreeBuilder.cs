@@ -623,13 +623,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// This is a scratch buffer with a 32-slot array for shading and triangle work.
     /// </summary>
-    internal class ActivatorContext
+    internal class ShadingVertex
     {
         internal double address;
         internal double previousAddress;
         internal double[] outputMap;
 
-        internal ActivatorContext()
+        internal ShadingVertex()
         {
             this.outputMap = new double[32];
         }
@@ -640,7 +640,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// This is a scratch record with two 32-slot arrays, used in shading and triangle work.
     /// </summary>
-    internal class DriveResolver
+    internal class MeshShadingParameters
     {
         internal int address;
         internal int previousAddress;
@@ -655,29 +655,29 @@ namespace Mivoza.Pdf.Render.NetStandard
     }
 
     /// <summary>
-    /// This holds four 32-slot arrays and a 4 by 4 grid of ToolboxScope, all allocated up front so
+    /// This holds four 32-slot arrays and a 4 by 4 grid of ControlPoint, all allocated up front so
     /// no slot is ever null.
     /// </summary>
-    internal class PcitureAttribute
+    internal class TensorPatch
     {
-        internal ToolboxScope[][] address;
+        internal ControlPoint[][] address;
 
         internal double[][] previousAddress;
 
-        internal PcitureAttribute()
+        internal TensorPatch()
         {
             this.previousAddress = new double[4][];
             for (int i = 0; i < 4; i++)
                 this.previousAddress[i] = new double[32];
 
-            this.address = new ToolboxScope[4][];
+            this.address = new ControlPoint[4][];
             for (int a = 0; a < this.address.Length; a++)
             {
-                this.address[a] = new ToolboxScope[4];
+                this.address[a] = new ControlPoint[4];
 
                 for (int b = 0; b < this.address[a].Length; b++)
                 {
-                    this.address[a][b] = new ToolboxScope();
+                    this.address[a][b] = new ControlPoint();
                 }
             }
         }

@@ -16,29 +16,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	internal partial class RenderingContentParser : PdfContentParser
 	{
-		private int urlCount;
+		private int pageIndex;
 
-		private List<PdfRenderingError> variableHeader;
+		private List<PdfRenderingError> renderingErrors;
 
-		private string lastUserData;
+		private string parserId;
 
-		private double[] nameToken;
+		private double[] glyphMetrics;
 
-		private GraphicPath dataList;
+		private GraphicPath currentPath;
 
-		private GraphicPath previousId;
+		private GraphicPath pendingClipPath;
 
-		private PdfFillMode managerLength;
+		private PdfFillMode pendingClipFillMode;
 
-		private int currentColor;
+		private int initialClipDepth;
 
-		private int managerInstance;
+		private int textObjectCount;
 
-		protected PdfImageDecoderContext keywordsPosition;
+		protected PdfImageDecoderContext imageDecoderContext;
 
-		private PdfRenderingErrorHandling captionSet;
+		private PdfRenderingErrorHandling errorHandling;
 
-		internal PdfFontSubstitution categoryInitialized;
+		internal PdfFontSubstitution FontSubstitution;
 
 		internal StrokePathHandler StrokePath;
 
@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal BlendModeHandler BlendModeChanged;
 
-		internal ImageHandler userDataDisposed;
+		internal ImageHandler DrawImage;
 
-		internal ImageHandler variableSet;
+		internal ImageHandler DrawMaskedImage;
 
-		internal ImageHandler windowSet;
+		internal ImageHandler DrawImageMask;
 
 		internal FormXObjectHandler DrawForm;
 
@@ -72,42 +72,42 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal ShowTextHandler ShowText;
 
-		private Dictionary<string, object> uriAvailable;
+		private Dictionary<string, object> localFontCache;
 
-		private Dictionary<long, object> dataCount;
+		private Dictionary<long, object> sharedFontCache;
 
-		internal int DeploySelection
+		internal int InitialClipDepth
 		{
-			get { return currentColor; }
+			get { return initialClipDepth; }
 
-			set { currentColor = value; }
+			set { initialClipDepth = value; }
 		}
 
-		internal int OrderSelection
+		internal int TextObjectCount
 		{
-			get { return managerInstance; }
+			get { return textObjectCount; }
 
-			set { managerInstance = value; }
+			set { textObjectCount = value; }
 		}
 
-		internal PdfImageDecoderContext ExitMenuItem
+		internal PdfImageDecoderContext ImageDecoderContext
 		{
-			get { return keywordsPosition; }
+			get { return imageDecoderContext; }
 
-			set { keywordsPosition = value; }
+			set { imageDecoderContext = value; }
 		}
 
-		internal PdfRenderingErrorHandling PublishTextFile
+		internal PdfRenderingErrorHandling ErrorHandling
 		{
-			get { return captionSet; }
+			get { return errorHandling; }
 
-			set { captionSet = value; }
+			set { errorHandling = value; }
 		}
 
 		internal RenderingContentParser(Dictionary<long, object> address, int previousAddress, List<PdfRenderingError> outputMap, byte[] containerSet) : base(null, containerSet)
 		{
 			// Each parser gets a unique identifier string.
-			lastUserData = Guid.NewGuid().ToString();
+			parserId = Guid.NewGuid().ToString();
 
 			// The base parser's initial state is swapped for a rendering state, because later code
 			// casts the top of the stack to PdfRenderingGraphicsState.
@@ -115,33 +115,33 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			graphicsState.Push(new PdfRenderingGraphicsState());
 
-			IncreaseDisk();
+			ResetPath();
 
-			uriAvailable = new Dictionary<string, object>();
+			localFontCache = new Dictionary<string, object>();
 
 			// This object-number cache is shared with the caller and may already hold fonts loaded
 			// for other streams, so fonts are reused across pages and forms.
-			dataCount = address;
+			sharedFontCache = address;
 
 			// This is a scratch buffer for glyph metrics. DisableConfig reads indices 2 to 4 after
 			// each metrics call, so it must hold at least 5 values.
-			nameToken = new double[64];
+			glyphMetrics = new double[64];
 
-			currentColor = 0;
+			initialClipDepth = 0;
 
-			managerInstance = 0;
+			textObjectCount = 0;
 
 			// By default, page content errors are recorded and then thrown, ending the parse.
-			captionSet = PdfRenderingErrorHandling.IgnorePageContentErrors;
+			errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
 
-			urlCount = previousAddress;
+			pageIndex = previousAddress;
 
-			variableHeader = outputMap;
+			renderingErrors = outputMap;
 		}
 
 		internal RenderingContentParser(PdfRenderingGraphicsState address, Dictionary<long, object> previousAddress, int outputMap, List<PdfRenderingError> containerSet, byte[] variableEnabled) : base(null,  address, variableEnabled)
 		{
-			lastUserData = Guid.NewGuid().ToString();
+			parserId = Guid.NewGuid().ToString();
 
 			PdfGraphicsState getcolor = graphicsState.Pop();
 
@@ -149,29 +149,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// CTM, colours and clip.
 			graphicsState.Push(new PdfRenderingGraphicsState(address));
 
-			IncreaseDisk();
+			ResetPath();
 
-			uriAvailable = new Dictionary<string, object>();
+			localFontCache = new Dictionary<string, object>();
 
-			dataCount = previousAddress;
+			sharedFontCache = previousAddress;
 
-			nameToken = new double[64];
+			glyphMetrics = new double[64];
 
 			// The starting clip depth and text-object counter come from the inherited state.
 			// HandleEndParsing then closes only clips opened by this stream, and the text counter
 			// keeps increasing across nested streams.
-			currentColor = address.ClipDepth;
+			initialClipDepth = address.ClipDepth;
 
-			managerInstance = address.OverPrintMode;
+			textObjectCount = address.OverPrintMode;
 
-			captionSet = PdfRenderingErrorHandling.IgnorePageContentErrors;
+			errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
 
-			urlCount = outputMap;
+			pageIndex = outputMap;
 
-			variableHeader = containerSet;
+			renderingErrors = containerSet;
 		}
 
-		private void IncreaseDisk()
+		private void ResetPath()
 		{
 			// A new path starts as one move to (0,0). Clip1 and the move operators depend on this
 			// single-item shape to detect an empty path.
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			f.Points = new double[2];
 
-			dataList = new GraphicPath(f);
+			currentPath = new GraphicPath(f);
 		}
 
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
@@ -195,16 +195,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// With the two throw policies the exception is raised before anything is recorded.
 				// With the two ignore policies the error is recorded first and then thrown. With
 				// the continue policies the error is only recorded.
-				if (captionSet == PdfRenderingErrorHandling.ThrowException || captionSet == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				if (errorHandling == PdfRenderingErrorHandling.ThrowException || errorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 				{
 					throw new Core.Exceptions.PdfInvalidPageContentException(message);
 				}
 
-				PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.InvalidPageContentOperator, message);
+				PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidPageContentOperator, message);
 
-				variableHeader.Add(renderingerror);
+				renderingErrors.Add(renderingerror);
 
-				if (captionSet == PdfRenderingErrorHandling.IgnorePageContentErrors || captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+				if (errorHandling == PdfRenderingErrorHandling.IgnorePageContentErrors || errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 				{
 					throw new Core.Exceptions.PdfInvalidPageContentException(renderingerror.Message);
 				}
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// A pending clip is dropped on restore, so a clip operator whose path is never
 				// painted or ended does not apply to the outer state.
-				previousId = null;
+				pendingClipPath = null;
 
 				// The bottom state is the one installed by the constructor and is never popped, so
 				// unbalanced restores are reported instead of emptying the stack.
@@ -251,16 +251,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else
 				{
-					if (captionSet == PdfRenderingErrorHandling.ThrowException || captionSet == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+					if (errorHandling == PdfRenderingErrorHandling.ThrowException || errorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 					{
 						throw new Core.Exceptions.PdfInvalidPageContentException("Invalid page content. Too many restore graphics state operations");
 					}
 
-					PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
+					PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.TooManyGraphicsStateRestores, "Invalid page content. Too many restore graphics state operations");
 
-					variableHeader.Add(renderingerror);
+					renderingErrors.Add(renderingerror);
 
-					if (captionSet == PdfRenderingErrorHandling.IgnorePageContentErrors || captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+					if (errorHandling == PdfRenderingErrorHandling.IgnorePageContentErrors || errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 					{
 						throw new Core.Exceptions.PdfInvalidPageContentException(renderingerror.Message);
 					}
@@ -270,19 +270,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfCosName name = objectOperands[0] as PdfCosName;
 
-				DisposeWindow(name, graphicsState.Peek());
+				ApplyExtGState(name, graphicsState.Peek());
 			}
 			else if ((int) op == 17235)
 			{
 				PdfCosName name = objectOperands[0] as PdfCosName;
 
-				UnregisterBitmap(name);
+				SetStrokeColorSpace(name);
 			}
 			else if ((int) op == 25459)
 			{
 				PdfCosName name = objectOperands[0] as PdfCosName;
 
-				FindReference(name);
+				SetFillColorSpace(name);
 			}
 			else if ((int) op == 21315)
 			{
@@ -338,7 +338,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 								((PdfRenderingGraphicsState) state).StrokePattern = new GraphicPattern();
 
-								((PdfRenderingGraphicsState) state).StrokePattern.Shading = SaveBookmark(state, usepattern);
+								((PdfRenderingGraphicsState) state).StrokePattern.Shading = LoadShading(state, usepattern);
 							}
 						}
 					}
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							{
 								((PdfRenderingGraphicsState) state).FillPattern = new GraphicPattern();
 
-								((PdfRenderingGraphicsState) state).FillPattern.Shading = SaveBookmark(state, pattern);
+								((PdfRenderingGraphicsState) state).FillPattern.Shading = LoadShading(state, pattern);
 							}
 						}
 					}
@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The colour space is set first so that the component count below comes from
 				// DeviceRGB: 3 values.
-				UnregisterBitmap(PdfNames.DeviceRGB);
+				SetStrokeColorSpace(PdfNames.DeviceRGB);
 
 				PdfGraphicsState state = graphicsState.Peek();
 
@@ -425,7 +425,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if ((int) op == 29287)
 			{
-				FindReference(PdfNames.DeviceRGB);
+				SetFillColorSpace(PdfNames.DeviceRGB);
 
 				PdfGraphicsState state = graphicsState.Peek();
 
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.StrokingColorCMYK)
 			{
 				// DeviceCMYK gives 4 components.
-				UnregisterBitmap(PdfNames.DeviceCMYK);
+				SetStrokeColorSpace(PdfNames.DeviceCMYK);
 
 				PdfGraphicsState state = graphicsState.Peek();
 
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.NonStrokingColorCMYK)
 			{
-				FindReference(PdfNames.DeviceCMYK);
+				SetFillColorSpace(PdfNames.DeviceCMYK);
 
 				PdfGraphicsState state = graphicsState.Peek();
 
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.StrokingColorGray)
 			{
 				// DeviceGray gives a single component.
-				UnregisterBitmap(PdfNames.DeviceGray);
+				SetStrokeColorSpace(PdfNames.DeviceGray);
 
 				PdfGraphicsState state = graphicsState.Peek();
 
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.NonStrokingColorGray)
 			{
-				FindReference(PdfNames.DeviceGray);
+				SetFillColorSpace(PdfNames.DeviceGray);
 
 				PdfGraphicsState state = graphicsState.Peek();
 
@@ -499,9 +499,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// A path that holds only its initial move has that move replaced, so consecutive
 				// moves do not leave empty subpaths.
-				if (dataList.End.ItemCommand == GraphicPathItemCommand.MoveTo)
+				if (currentPath.End.ItemCommand == GraphicPathItemCommand.MoveTo)
 				{
-					dataList.End.Points = new[] {doubleOperands[1], doubleOperands[2]};
+					currentPath.End.Points = new[] {doubleOperands[1], doubleOperands[2]};
 				}
 				else
 				{
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					item.Points = new[] {doubleOperands[1], doubleOperands[2]};
 
-					dataList.AddItem(item);
+					currentPath.AddItem(item);
 				}
 			}
 			else if (op == PdfContentStreamOperatorType.LineTo)
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2]};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 			}
 			else if ((int) op == 29285)
 			{
@@ -537,9 +537,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				GraphicPathItem item = null;
 
 				// The rectangle reuses a lone leading move in the same way as the move operator.
-				if (dataList.End.ItemCommand == GraphicPathItemCommand.MoveTo)
+				if (currentPath.End.ItemCommand == GraphicPathItemCommand.MoveTo)
 				{
-					dataList.End.Points = new[] {x, y};
+					currentPath.End.Points = new[] {x, y};
 				}
 				else
 				{
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					item.Points = new[] {x, y};
 
-					dataList.AddItem(item);
+					currentPath.AddItem(item);
 				}
 
 				item = new GraphicPathItem();
@@ -560,7 +560,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// x=10, y=20, w=5, h=3 that gives (10,20), (15,20), (15,23), (10,23).
 				item.Points = new[] {x + width, y};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
 				item = new GraphicPathItem();
 
@@ -568,7 +568,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {x + width, y + height};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
 				item = new GraphicPathItem();
 
@@ -576,7 +576,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {x, y + height};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
 				item = new GraphicPathItem();
 
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
 				// After the close, a move back to the rectangle origin starts a new subpath there,
 				// so a following line continues from the corner instead of after the close.
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {x, y};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.CurveTo)
 			{
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4], doubleOperands[5], doubleOperands[6]};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.CurveTo2)
 			{
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.CurveTo3)
 			{
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new[] {doubleOperands[1], doubleOperands[2], doubleOperands[3], doubleOperands[4]};
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.ClosePath)
 			{
@@ -634,20 +634,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 			}
 			else if (op == PdfContentStreamOperatorType.EndPath)
 			{
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
 					// The end-path operator paints nothing but still applies a pending clip, then
 					// starts a fresh path.
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if (op == PdfContentStreamOperatorType.SetLineWidth)
 			{
@@ -679,16 +679,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Painting comes first and the clip second, so the path is drawn under the old
 				// clip and the new clip affects only later operations.
-				StrokePath.Invoke(dataList,  (PdfRenderingGraphicsState) graphicsState.Peek(), false);
+				StrokePath.Invoke(currentPath,  (PdfRenderingGraphicsState) graphicsState.Peek(), false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseStrokePath)
 			{
@@ -698,44 +698,44 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
-				StrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), false);
+				StrokePath.Invoke(currentPath, (PdfRenderingGraphicsState) graphicsState.Peek(), false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillPath1 || op == PdfContentStreamOperatorType.FillPath2)
 			{
-				FillPath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
+				FillPath.Invoke(currentPath, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if ((int) op == 26154)
 			{
-				FillPath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
+				FillPath.Invoke(currentPath, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if (op == PdfContentStreamOperatorType.CloseFillStrokePath)
 			{
@@ -745,18 +745,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
-				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
+				FillStrokePath.Invoke(currentPath, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if ((int) op == 25130)
 			{
@@ -766,57 +766,57 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				item.Points = new double[0];
 
-				dataList.AddItem(item);
+				currentPath.AddItem(item);
 
-				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
+				FillStrokePath.Invoke(currentPath, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if (op == PdfContentStreamOperatorType.FillStrokePath1)
 			{
-				FillStrokePath.Invoke(dataList, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
+				FillStrokePath.Invoke(currentPath, (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.NormalWinding,false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId,
+					ClipPath.Invoke(pendingClipPath,
 
 						(PdfRenderingGraphicsState) graphicsState.Peek(),
 
-						managerLength, false);
+						pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if ((int) op == 16938)
 			{
-				FillStrokePath.Invoke(dataList,  (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
+				FillStrokePath.Invoke(currentPath,  (PdfRenderingGraphicsState) graphicsState.Peek(), PdfFillMode.EvenOdd,false);
 
-				if (previousId != null)
+				if (pendingClipPath != null)
 				{
-					ClipPath.Invoke(previousId, (PdfRenderingGraphicsState) graphicsState.Peek(), managerLength, false);
+					ClipPath.Invoke(pendingClipPath, (PdfRenderingGraphicsState) graphicsState.Peek(), pendingClipFillMode, false);
 
-					previousId = null;
+					pendingClipPath = null;
 				}
 
-				IncreaseDisk();
+				ResetPath();
 			}
 			else if (op == PdfContentStreamOperatorType.Clip1)
 			{
 				// A path of one move and nothing else encloses no area and leaves the pending clip
 				// unchanged. IncreaseDisk always creates such a path, so clipping an empty path is
 				// a no-op.
-				if (dataList.PointCount == 2)
+				if (currentPath.PointCount == 2)
 				{
-					if (dataList.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+					if (currentPath.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
 					{
 						return;
 					}
@@ -825,29 +825,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// The clip is only recorded here. It is applied after the following paint or
 				// end-path operator has used the path, which is why every painting branch checks
 				// previousId afterwards.
-				previousId = dataList;
+				pendingClipPath = currentPath;
 
-				managerLength = PdfFillMode.NormalWinding;
+				pendingClipFillMode = PdfFillMode.NormalWinding;
 			}
 			else if ((int) op == 22314)
 			{
-				if (dataList.PointCount == 2)
+				if (currentPath.PointCount == 2)
 				{
-					if (dataList.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
+					if (currentPath.Start.ItemCommand == GraphicPathItemCommand.MoveTo)
 					{
 						return;
 					}
 				}
 
-				previousId = dataList;
+				pendingClipPath = currentPath;
 
-				managerLength = PdfFillMode.EvenOdd;
+				pendingClipFillMode = PdfFillMode.EvenOdd;
 			}
 			else if ((int) op == 29544)
 			{
 				PdfCosName name = objectOperands[0] as PdfCosName;
 
-				GraphicShading shading = SaveBookmark(graphicsState.Peek(), name);
+				GraphicShading shading = LoadShading(graphicsState.Peek(), name);
 
 				PaintShading.Invoke(shading, (PdfRenderingGraphicsState) graphicsState.Peek());
 			}
@@ -863,21 +863,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					if (stream == null)
 					{
-						switch (captionSet)
+						switch (errorHandling)
 						{
 							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 							case PdfRenderingErrorHandling.ThrowException:
 							case PdfRenderingErrorHandling.IgnorePageContentErrors:
 							case PdfRenderingErrorHandling.IgnoreAllErrors:
-								PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.InvalidObjectType, string.Format("XObject {0} is not a stream object", xobjectresourcename.Value));
+								PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidObjectType, string.Format("XObject {0} is not a stream object", xobjectresourcename.Value));
 
-								variableHeader.Add(renderingerror);
+								renderingErrors.Add(renderingerror);
 
 								// Only IgnoreAllErrors throws after recording. ThrowException and
 								// the continue policies record and go on, so a non-stream XObject
 								// is skipped.
-								if(captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+								if(errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 								{
 									throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
 								}
@@ -892,18 +892,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						// Empty stream data is recorded, but unless the policy throws, processing
 						// still continues to the subtype check.
-						switch (captionSet)
+						switch (errorHandling)
 						{
 							case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 							case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 							case PdfRenderingErrorHandling.ThrowException:
 							case PdfRenderingErrorHandling.IgnorePageContentErrors:
 							case PdfRenderingErrorHandling.IgnoreAllErrors:
-								PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingImageData, string.Format("Missing data for XObject {0}", xobjectresourcename.Value));
+								PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, string.Format("Missing data for XObject {0}", xobjectresourcename.Value));
 
-								variableHeader.Add(renderingerror);
+								renderingErrors.Add(renderingerror);
 
-								if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+								if (errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 								{
 									throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
 								}
@@ -919,7 +919,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 						if (resourceType.Value == "/Image")
 						{
-							PdfVisualImage decodedimage = PdfImageDecoder.Decode(stream, true, true, false, keywordsPosition);
+							PdfVisualImage decodedimage = PdfImageDecoder.Decode(stream, true, true, false, imageDecoderContext);
 
 							if (decodedimage != null)
 							{
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 								{
 									if (decodedimage.IsImageMask)
 									{
-										windowSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, true)), (PdfRenderingGraphicsState) graphicsState.Peek());
+										DrawImageMask.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, true)), (PdfRenderingGraphicsState) graphicsState.Peek());
 
 										return;
 									}
@@ -935,15 +935,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 									// Soft-masked images go down the unmasked path when the
 									// decoder context targets the newer engine, and the mask is
 									// then carried inside the decoded image.
-									if (decodedimage.Mask == null || (decodedimage.Mask != null && keywordsPosition.DecodeForNextGenEngine))
+									if (decodedimage.Mask == null || (decodedimage.Mask != null && imageDecoderContext.DecodeForNextGenEngine))
 									{
-										userDataDisposed.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+										DrawImage.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
 
 										return;
 									}
 									else if (decodedimage.Mask.ImageStream != null)
 									{
-										variableSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+										DrawMaskedImage.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
 
 										return;
 									}
@@ -954,18 +954,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 								}
 							}
 
-							switch (captionSet)
+							switch (errorHandling)
 							{
 								case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 								case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 								case PdfRenderingErrorHandling.ThrowException:
 								case PdfRenderingErrorHandling.IgnorePageContentErrors:
 								case PdfRenderingErrorHandling.IgnoreAllErrors:
-									PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingImageData, string.Format("Data for XObject {0} could not be decoded", xobjectresourcename.Value));
+									PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, string.Format("Data for XObject {0} could not be decoded", xobjectresourcename.Value));
 
-									variableHeader.Add(renderingerror);
+									renderingErrors.Add(renderingerror);
 
-									if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+									if (errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 									{
 										throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
 									}
@@ -990,18 +990,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else
 				{
-					switch (captionSet)
+					switch (errorHandling)
 					{
 						case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 						case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 						case PdfRenderingErrorHandling.ThrowException:
 						case PdfRenderingErrorHandling.IgnorePageContentErrors:
 						case PdfRenderingErrorHandling.IgnoreAllErrors:
-							PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingObject, string.Format("XObject {0} could not be found", xobjectresourcename.Value));
+							PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingObject, string.Format("XObject {0} could not be found", xobjectresourcename.Value));
 
-							variableHeader.Add(renderingerror);
+							renderingErrors.Add(renderingerror);
 
-							if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+							if (errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 							{
 								throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
 							}
@@ -1013,44 +1013,44 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if ((int) op == 16969)
 			{
-				PdfVisualImage decodedimage = HandleInlineImage(context as PdfContentStreamContainer, null, true, keywordsPosition);
+				PdfVisualImage decodedimage = HandleInlineImage(context as PdfContentStreamContainer, null, true, imageDecoderContext);
 				if (decodedimage != null)
 				{
 					if (decodedimage.ImageStream != null)
 					{
 						if (decodedimage.IsImageMask)
 						{
-							windowSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, true)), (PdfRenderingGraphicsState) graphicsState.Peek());
+							DrawImageMask.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, true)), (PdfRenderingGraphicsState) graphicsState.Peek());
 
 							return;
 						}
 						else if (decodedimage.Mask == null)
 						{
-							userDataDisposed.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+							DrawImage.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
 
 							return;
 						}
 						else
 						{
-							variableSet.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
+							DrawMaskedImage.Invoke(new GraphicImage(new ImageRenderingSurface(decodedimage, false)), (PdfRenderingGraphicsState) graphicsState.Peek());
 
 							return;
 						}
 					}
 				}
 
-				switch (captionSet)
+				switch (errorHandling)
 				{
 					case PdfRenderingErrorHandling.IgnorePageContentErrorsAndContinue:
 					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 					case PdfRenderingErrorHandling.ThrowException:
 					case PdfRenderingErrorHandling.IgnorePageContentErrors:
 					case PdfRenderingErrorHandling.IgnoreAllErrors:
-						PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
+						PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingImageData, "Data for inline image could not be decoded");
 
-						variableHeader.Add(renderingerror);
+						renderingErrors.Add(renderingerror);
 
-						if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+						if (errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 						{
 							throw new Core.Exceptions.PdfInvalidDataException(renderingerror.Message);
 						}
@@ -1065,7 +1065,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				// Each text object gets a new sequence number, and the text and line matrices are
 				// reset to identity.
-				state.OverPrintMode = ++managerInstance;
+				state.OverPrintMode = ++textObjectCount;
 
 				state.Tm = new PdfMatrix();
 
@@ -1182,13 +1182,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
 
-				state.ConnectRegistry = ProcessBitmap(state, name);
+				state.ConnectRegistry = LoadFont(state, name);
 
 				state.FontSize = fontsize;
 			}
 			else if ((int) op == 21610 || (int) op == 21578)
 			{
-				AttachFunction(objectOperands[0]);
+				ShowTextOperand(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.NextLineStringDisplay)
 			{
@@ -1200,7 +1200,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.LastMatrix = new PdfMatrix(state.Tlm);
 
-				AttachFunction(objectOperands[0]);
+				ShowTextOperand(objectOperands[0]);
 			}
 			else if (op == PdfContentStreamOperatorType.NextLineStringDisplayMinor)
 			{
@@ -1218,13 +1218,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				state.LastMatrix = new PdfMatrix(state.Tlm);
 
-				AttachFunction(objectOperands[0]);
+				ShowTextOperand(objectOperands[0]);
 			}
 			else if (!Enum.IsDefined(typeof(PdfContentStreamOperatorType), op))
 			{
 				string message = "Invalid token in page content stream";
 
-				switch (captionSet)
+				switch (errorHandling)
 				{
 					case PdfRenderingErrorHandling.ThrowException:
 					case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
@@ -1233,13 +1233,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case PdfRenderingErrorHandling.IgnoreAllErrorsAndContinue:
 					case PdfRenderingErrorHandling.IgnorePageContentErrors:
 					case PdfRenderingErrorHandling.IgnoreAllErrors:
-						PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.InvalidPageContentToken, message);
+						PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.InvalidPageContentToken, message);
 
-						variableHeader.Add(renderingerror);
+						renderingErrors.Add(renderingerror);
 
 						// Unlike the other XObject and font errors, both IgnorePageContentErrors
 						// and IgnoreAllErrors throw here after recording.
-						if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors || captionSet == PdfRenderingErrorHandling.IgnorePageContentErrors)
+						if (errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors || errorHandling == PdfRenderingErrorHandling.IgnorePageContentErrors)
 						{
 							throw new Core.Exceptions.PdfInvalidPageContentException(message);
 						}
@@ -1255,7 +1255,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// Every clip level opened beyond the depth this parser started with is closed once per
 			// level, so clips pushed by the stream never reach the caller. Starting at 0 for a
 			// page, or at the inherited ClipDepth for a nested stream.
-			while (clipdepth > currentColor)
+			while (clipdepth > initialClipDepth)
 			{
 				PopClip.Invoke();
 
@@ -1267,7 +1267,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Sets the stroking colour space: a device space named directly, with its initial colour
 		/// black, or a colour space resource.
 		/// </summary>
-		private void UnregisterBitmap(PdfCosName name)
+		private void SetStrokeColorSpace(PdfCosName name)
 		{
 			PdfGraphicsState state = graphicsState.Peek();
 			PdfColorSpace device = name.Value == "/Pattern" ? null : PdfColorSpace.CreateFromCosColorSpace(name);
@@ -1286,7 +1286,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Sets the non-stroking colour space, as UnregisterBitmap does for stroking.
 		/// </summary>
-		private void FindReference(PdfCosName name)
+		private void SetFillColorSpace(PdfCosName name)
 		{
 			PdfGraphicsState state = graphicsState.Peek();
 			PdfColorSpace device = name.Value == "/Pattern" ? null : PdfColorSpace.CreateFromCosColorSpace(name);
@@ -1312,7 +1312,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return color;
 		}
 
-		private void DisposeWindow(PdfCosName address, PdfGraphicsState previousAddress)
+		private void ApplyExtGState(PdfCosName address, PdfGraphicsState previousAddress)
 		{
 			PdfCosDictionary graphicsstate = (context as PdfContentStreamContainer).GetGraphicsStateResource(address);
 
@@ -1372,14 +1372,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private GraphicShading SaveBookmark(PdfGraphicsState address, PdfCosName previousAddress)
+		private GraphicShading LoadShading(PdfGraphicsState address, PdfCosName previousAddress)
 		{
 			PdfCosDictionary shadingdictionary = (context as PdfContentStreamContainer).GetShadingResource(previousAddress);
 
-			return SaveBookmark(address, shadingdictionary);
+			return LoadShading(address, shadingdictionary);
 		}
 
-		private GraphicShading SaveBookmark(PdfGraphicsState address, PdfCosDictionary previousAddress)
+		private GraphicShading LoadShading(PdfGraphicsState address, PdfCosDictionary previousAddress)
 		{
 			GraphicShading f = null;
 
@@ -1431,7 +1431,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return f;
 		}
 
-		private RenderFont ProcessBitmap(PdfGraphicsState address, PdfCosName previousAddress)
+		private RenderFont LoadFont(PdfGraphicsState address, PdfCosName previousAddress)
 		{
 			RenderFont result = null;
 
@@ -1447,7 +1447,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				string message = string.Format("Font {0} cannot be found", previousAddress.Value);
 
-				switch (captionSet)
+				switch (errorHandling)
 				{
 					case PdfRenderingErrorHandling.ThrowExceptionForAnyErrors:
 						throw new Core.Exceptions.PdfInvalidPageContentException(message);
@@ -1456,11 +1456,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case PdfRenderingErrorHandling.ThrowException:
 					case PdfRenderingErrorHandling.IgnorePageContentErrors:
 					case PdfRenderingErrorHandling.IgnoreAllErrors:
-						PdfRenderingError renderingerror = new PdfRenderingError(urlCount, PdfRenderingErrorType.MissingObject, message);
+						PdfRenderingError renderingerror = new PdfRenderingError(pageIndex, PdfRenderingErrorType.MissingObject, message);
 
-						variableHeader.Add(renderingerror);
+						renderingErrors.Add(renderingerror);
 
-						if (captionSet == PdfRenderingErrorHandling.IgnoreAllErrors)
+						if (errorHandling == PdfRenderingErrorHandling.IgnoreAllErrors)
 						{
 							throw new Core.Exceptions.PdfInvalidPageContentException(message);
 						}
@@ -1495,13 +1495,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The name cache is checked first, then the cross-stream object cache. A new font is
 			// stored in both, and null results are not cached, so they are retried.
-			if (uriAvailable.ContainsKey(fontresourcename))
+			if (localFontCache.ContainsKey(fontresourcename))
 			{
-				result = (RenderFont) uriAvailable[fontresourcename];
+				result = (RenderFont) localFontCache[fontresourcename];
 			}
-			else if (resourceobjectnumber != 0 && dataCount.ContainsKey(resourceobjectnumber))
+			else if (resourceobjectnumber != 0 && sharedFontCache.ContainsKey(resourceobjectnumber))
 			{
-				result = (RenderFont) dataCount[resourceobjectnumber];
+				result = (RenderFont) sharedFontCache[resourceobjectnumber];
 			}
 			else
 			{
@@ -1515,19 +1515,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (type.Value == "/Type0")
 					{
-						result = FontLoader.LoadType0Font(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadType0Font(fontdictionary, FontSubstitution);
 					}
 					else if (type.Value == "/Type1")
 					{
-						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, FontSubstitution);
 					}
 					else if (type.Value == "/MMType1")
 					{
-						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, FontSubstitution);
 					}
 					else if (type.Value == "/TrueType")
 					{
-						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, FontSubstitution);
 					}
 					else if (type.Value == "/Type3")
 					{
@@ -1535,7 +1535,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else
 					{
-						result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
+						result = FontLoader.LoadSimpleFont(fontdictionary, FontSubstitution);
 					}
 				}
 				else if (charprocs != null)
@@ -1544,20 +1544,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else if (descendantfonts != null)
 				{
-					result = FontLoader.LoadType0Font(fontdictionary, categoryInitialized);
+					result = FontLoader.LoadType0Font(fontdictionary, FontSubstitution);
 				}
 				else
 				{
-					result = FontLoader.LoadSimpleFont(fontdictionary, categoryInitialized);
+					result = FontLoader.LoadSimpleFont(fontdictionary, FontSubstitution);
 				}
 
 				if (result != null)
 				{
-					uriAvailable[fontresourcename] = result;
+					localFontCache[fontresourcename] = result;
 
 					if (resourceobjectnumber != 0)
 					{
-						dataCount[resourceobjectnumber] = result;
+						sharedFontCache[resourceobjectnumber] = result;
 					}
 				}
 			}
@@ -1565,7 +1565,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return result;
 		}
 
-		private void AttachFunction(PdfCosObject address)
+		private void ShowTextOperand(PdfCosObject address)
 		{
 			PdfRenderingGraphicsState state = graphicsState.Peek() as PdfRenderingGraphicsState;
 
@@ -1588,13 +1588,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					if (displayarray[i].Type == PdfCosObjectType.String)
 					{
-						RebuildLine(state, displayarray[i] as PdfCosString);
+						AddStringGlyphs(state, displayarray[i] as PdfCosString);
 					}
 					else if (displayarray[i].Type == PdfCosObjectType.Number)
 					{
 						// Array numbers are adjustments in thousandths of text space, subtracted
 						// from the position. For -250 at size 12 the position moves +3.
-						RemoveImage(state, -((PdfCosNumber) displayarray[i]).Value * state.FontSize * 0.001);
+						AdvanceTextPosition(state, -((PdfCosNumber) displayarray[i]).Value * state.FontSize * 0.001);
 					}
 				}
 			}
@@ -1602,13 +1602,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				PdfCosString singledisplay = address as PdfCosString;
 
-				RebuildLine(state, singledisplay);
+				AddStringGlyphs(state, singledisplay);
 			}
 
 			ShowText.Invoke(state);
 		}
 
-		private void RebuildLine(PdfRenderingGraphicsState address, PdfCosString previousAddress)
+		private void AddStringGlyphs(PdfRenderingGraphicsState address, PdfCosString previousAddress)
 		{
 			byte[] data = previousAddress.BinaryValue;
 
@@ -1626,21 +1626,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (wordindex >= 0)
 				{
-					DisableConfig(address, wordindex);
+					AddGlyph(address, wordindex);
 				}
 
 				// Word spacing applies only to single-byte code 32 and not to 32 inside multi-byte
 				// codes.
 				if (charcode == 32 && currentsize == 1)
 				{
-					RemoveImage(address, address.WordSpacing);
+					AdvanceTextPosition(address, address.WordSpacing);
 				}
 
 				nextPos += currentsize;
 			}
 		}
 
-		private void RemoveImage(PdfRenderingGraphicsState address, double previousAddress)
+		private void AdvanceTextPosition(PdfRenderingGraphicsState address, double previousAddress)
 		{
 			// Horizontal fonts advance along x, scaled by horizontal scaling. Vertical fonts
 			// advance along y with no scaling.
@@ -1654,7 +1654,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void DisableConfig(PdfRenderingGraphicsState address, int previousAddress)
+		private void AddGlyph(PdfRenderingGraphicsState address, int previousAddress)
 		{
 			PdfMatrix textmatrix = new PdfMatrix(address.FontSize * address.HorizontalScaling, 0, 0, address.FontSize, 0, address.TextRise);
 
@@ -1669,10 +1669,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				matriximage = new PdfMatrix(address.LastMatrix);
 
-				address.ConnectRegistry.GetVerticalMetrics(previousAddress, nameToken);
+				address.ConnectRegistry.GetVerticalMetrics(previousAddress, glyphMetrics);
 
-				double x = nameToken[3] * 0.001;
-				double y = nameToken[4] * 0.001;
+				double x = glyphMetrics[3] * 0.001;
+				double y = glyphMetrics[4] * 0.001;
 
 				double x2 = x * address.FontSize;
 				double y2 = y * address.FontSize;
@@ -1719,19 +1719,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (address.ConnectRegistry.IsHorizontal)
 			{
-				address.ConnectRegistry.GetWidth(previousAddress, nameToken);
+				address.ConnectRegistry.GetWidth(previousAddress, glyphMetrics);
 
 				// The advance is width/1000 × size plus character spacing. A width of 600 at size
 				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
-				double glyphwidth = nameToken[2] * 0.001 * address.FontSize + address.CharacterSpacing;
+				double glyphwidth = glyphMetrics[2] * 0.001 * address.FontSize + address.CharacterSpacing;
 
 				address.LastMatrix.Translate(glyphwidth * address.HorizontalScaling, 0);
 			}
 			else
 			{
-				address.ConnectRegistry.GetVerticalMetrics(previousAddress, nameToken);
+				address.ConnectRegistry.GetVerticalMetrics(previousAddress, glyphMetrics);
 
-				double glyphheight = nameToken[2] * 0.001 * address.FontSize + address.CharacterSpacing;
+				double glyphheight = glyphMetrics[2] * 0.001 * address.FontSize + address.CharacterSpacing;
 
 				// The position is reset to the unshifted matrix before the vertical advance, so
 				// the origin shift does not accumulate.

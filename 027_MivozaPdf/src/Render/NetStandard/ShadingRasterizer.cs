@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	internal class ShadingRasterizer
 	{
-		internal const int address = 256;
+		internal const int ShadingSteps = 256;
 
 		public ShadingRasterizer()
 		{
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			var bitmap = surface.Bitmap;
 
-			const int cnstShadingSteps = ShadingRasterizer.address;
+			const int cnstShadingSteps = ShadingRasterizer.ShadingSteps;
 
 			const int blue = 2;
 			const int green = 1;
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			var bitmap = surface.Bitmap;
 
-			const int cnstShadingSteps = ShadingRasterizer.address;
+			const int cnstShadingSteps = ShadingRasterizer.ShadingSteps;
 
 			const int blue = 0;
 			const int green = 1;
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			const int red = 0;
 			const int alpha = 3;
 
-			const int cnstShadingSteps = ShadingRasterizer.address;
+			const int cnstShadingSteps = ShadingRasterizer.ShadingSteps;
 
 			double[] values = new double[1];
 			double[] rgbValues;
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			const int red = 2;
 			const int alpha = 3;
 
-			const int cnstShadingSteps = ShadingRasterizer.address;
+			const int cnstShadingSteps = ShadingRasterizer.ShadingSteps;
 
 			double[] values = new double[1];
 			double[] rgbValues;
@@ -1145,7 +1145,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (bitmap != null)
 			{
 
-				const int cnstShadingSteps = ShadingRasterizer.address;
+				const int cnstShadingSteps = ShadingRasterizer.ShadingSteps;
 
 				double[] values = new double[1];
 				double[] rgbValues;
@@ -1272,7 +1272,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			if (bitmap != null)
 			{
 
-				const int cnstShadingSteps = ShadingRasterizer.address;
+				const int cnstShadingSteps = ShadingRasterizer.ShadingSteps;
 
 				double[] values = new double[1];
 				double[] rgbValues;

@@ -75,20 +75,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Internal properties
 
-		internal object UpdateAction
+		internal object Tag
 		{
 			get { return tag; }
 			set { tag = value; }
 		}
 
 
-		internal PdfMatrix SelectActivity
+		internal PdfMatrix BaseMatrix
 		{
 			get { return baseMatrix; }
 		}
 
 
-		internal PdfRenderingSurface OrderStream
+		internal PdfRenderingSurface Surface
 		{
 			get { return surface; }
 		}
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region Internal methods
 
-		internal IMaskRenderingSurface FreeSelection()
+		internal IMaskRenderingSurface GetPaintMask()
 		{
 			return stateStack.Peek().clipState.PaintMask;
 		}
@@ -107,20 +107,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The current transform is always rebuilt from baseMatrix times the given matrix, so any
 		/// earlier current transform is discarded.
 		/// </summary>
-		internal void EditProcess(PdfMatrix matrix)
+		internal void SetCurrentMatrix(PdfMatrix matrix)
 		{
 			currentMatrix = new PdfMatrix(baseMatrix);
 			currentMatrix.Multiply(matrix);
 		}
 
 
-		internal void ProcessSymbol(PdfMatrix matrix)
+		internal void SetBaseMatrix(PdfMatrix matrix)
 		{
 			baseMatrix = new PdfMatrix(matrix);
 		}
 
 
-		internal void BuildNetwork(PdfMatrix matrix)
+		internal void SetPatternMatrix(PdfMatrix matrix)
 		{
             patternMatrix = new PdfMatrix(matrix);
 		}
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Returns the clip box of the top state as origin plus size, not as two corners.
 		/// </summary>
-		internal void SortQueue(ref int x, ref int y, ref int width, ref int height)
+		internal void GetClipBox(ref int x, ref int y, ref int width, ref int height)
 		{
 			DrawingState info = stateStack.Peek();
 
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             height = info.clipState.ClipBox.Height;
 		}
 
-		internal void JoinEmulator(byte component1, byte component2, byte component3, byte component4)
+		internal void Clear(byte component1, byte component2, byte component3, byte component4)
 		{
 			surface.Clear(component1, component2, component3, component4);
 		}
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Pushes a copy of the top state that carries the given name, so RebuildPath can later pop
 		/// back down to this entry.
 		/// </summary>
-		internal void ExitServer(string name)
+		internal void PushState(string name)
 		{
             DrawingState info = new DrawingState(stateStack.Peek());
 
@@ -159,13 +159,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 
-		internal void RebuildTextFile(PdfBlendMode blendMode)
+		internal void SetBlendMode(PdfBlendMode blendMode)
 		{
 			stateStack.Peek().blendMode = blendMode;
 		}
 
 
-		internal PdfBlendMode AttachMemory()
+		internal PdfBlendMode GetBlendMode()
 		{
 			return stateStack.Peek().blendMode;
 		}
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// with only the bottom state left. Without a name, it pops one entry. It never pops the
 		/// bottom state.
 		/// </summary>
-		internal void RebuildPath(string name)
+		internal void PopState(string name)
 		{
 			if (stateStack.Count > 1)
 			{
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Strokes the path in device space: the outline is built without a transform and the
 		/// current matrix goes to the stroker instead, so line widths scale with it.
 		/// </summary>
-		internal void GeneratePartition(GraphicPath path, StrokeContext stroke, bool antialias, byte[] color)
+		internal void StrokePath(GraphicPath path, StrokeContext stroke, bool antialias, byte[] color)
     	{
 			rasterizer.Rewind();
 
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     	}
 
 
-		internal void QuoteOptions(GraphicPath path, PdfFillMode fillMode, bool antialias, byte[] color)
+		internal void FillPath(GraphicPath path, PdfFillMode fillMode, bool antialias, byte[] color)
     	{
 			rasterizer.Rewind();
 
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Builds a clip mask from a path, either filled or stroked, and stores it in the top state
 		/// together with its bounds.
 		/// </summary>
-		internal void UncheckStore(GraphicPath path, StrokeContext stroke, PdfFillMode fillMode, bool allowUnbounded)
+		internal void ClipPath(GraphicPath path, StrokeContext stroke, PdfFillMode fillMode, bool allowUnbounded)
     	{
 			rasterizer.Rewind();
 
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Rectangular clip: the new area is the intersection with the current clip, and any
 		/// existing mask is cut to it rather than re-rasterized.
 		/// </summary>
-		internal void AllocateDockingPane(int x, int y, int width, int height)
+		internal void ClipRectangle(int x, int y, int width, int height)
     	{
         	DrawingState info = stateStack.Peek();
 	
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     	}
 
 
-		internal void AttachProject(IMaskRenderingSurface mask)
+		internal void SetSoftMask(IMaskRenderingSurface mask)
 		{
 			stateStack.Peek().clipState.SetSoftMask(mask);
 		}
@@ -443,7 +443,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Draws an image as a unit square mapped by the current matrix. Each brush receives the
 		/// inverse of the matrix, scaled to pixel size, so device pixels map back to image pixels.
 		/// </summary>
-		internal void QuoteBitmap(ImageSampler imageBrush, ImageSampler maskBrush, bool antialias)
+		internal void DrawImage(ImageSampler imageBrush, ImageSampler maskBrush, bool antialias)
 		{
 			PdfMatrix imageMatrix = new PdfMatrix(this.currentMatrix);
 
@@ -532,7 +532,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         	height = (int)(Math.Sqrt((corner.X - right.X) * (corner.X - right.X) + (corner.Y - right.Y) * (corner.Y - right.Y)) + 0.5);
         }
 
-		internal void ConnectBuilder(PdfVisualImage image, double alpha, bool antialias)
+		internal void DrawRgbImage(PdfVisualImage image, double alpha, bool antialias)
     	{
 			int width;
 			int height;
@@ -553,11 +553,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				brush = new RgbNearestSampler(image, null, (byte)((alpha * 255) + 0.5));
         	}
 
-            QuoteBitmap(brush, null, antialias);
+            DrawImage(brush, null, antialias);
 		}
 
 
-		internal void AllocateAssistant(PdfVisualImage image, double alpha, bool antialias)
+		internal void DrawRgbaImage(PdfVisualImage image, double alpha, bool antialias)
     	{
 			int width;
 			int height;
@@ -616,11 +616,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// nor 8; in that case the image is drawn unmasked.
 			brush = new BilinearRgbaSampler(image, null, (byte)((alpha * 255) + 0.5), maskBrush);
 
-            QuoteBitmap(brush, maskBrush, antialias);
+            DrawImage(brush, maskBrush, antialias);
 		}
 
 
-		internal void QuoteReference(PdfVisualImage image, double alpha, bool antialias)
+		internal void DrawIndexed8Image(PdfVisualImage image, double alpha, bool antialias)
     	{
 			int width;
 			int height;
@@ -643,11 +643,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				brush = new Indexed8NearestSampler(image, null, (byte)((alpha * 255) + 0.5));
 			}
 
-            QuoteBitmap(brush, null, antialias);
+            DrawImage(brush, null, antialias);
 		}
 
 
-		internal void ReduceForm(PdfVisualImage image, byte[] lookupTable, double alpha, bool antialias)
+		internal void DrawPackedIndexImage(PdfVisualImage image, byte[] lookupTable, double alpha, bool antialias)
     	{
 			int width;
 			int height;
@@ -670,11 +670,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				brush = new PackedIndexNearestSampler(image, null, lookupTable, (byte)((alpha * 255) + 0.5));
 			}
 
-            QuoteBitmap(brush, null, antialias);
+            DrawImage(brush, null, antialias);
 		}
 
 
-		internal void GenerateBuilder(PdfVisualImage image, byte[] lookupTable, double alpha, bool antialias)
+		internal void DrawBlackWhiteImage(PdfVisualImage image, byte[] lookupTable, double alpha, bool antialias)
 		{
 			int width;
 			int height;
@@ -697,13 +697,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 				brush = new PackedIndexNearestSampler(image, null, lookupTable, (byte)((alpha * 255) + 0.5));
 			}
 
-            QuoteBitmap(brush, null, antialias);
+            DrawImage(brush, null, antialias);
 		}
 
 
-		internal void ConnectDockingPane(PdfRenderingSurface source, int destinationX, int destinationY)
+		internal void CopySurface(PdfRenderingSurface source, int destinationX, int destinationY)
 		{
-			ConnectDockingPane(source, source.Bounds.X1, source.Bounds.Y1, source.idHandle, source.parentWindow, destinationX, destinationY, null, 0);
+			CopySurface(source, source.Bounds.X1, source.Bounds.Y1, source.idHandle, source.parentWindow, destinationX, destinationY, null, 0);
 		}
 
 
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Copies a region of the source surface onto this surface, using the blend mode of the top
 		/// state.
 		/// </summary>
-		internal void ConnectDockingPane(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destinationX, int destinationY, IMaskRenderingSurface mask, int mode)
+		internal void CopySurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destinationX, int destinationY, IMaskRenderingSurface mask, int mode)
 		{
 			ScanlinePainter renderer = surface.ConnectDockingPane(0);
 
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// temporary surface the size of the clip box, and that surface is then drawn once through
 		/// the soft mask.
 		/// </summary>
-		internal void ConnectDeployment(GraphicPattern pattern, double alpha)
+		internal void FillWithPattern(GraphicPattern pattern, double alpha)
 		{
 			DrawingState info = stateStack.Peek();
 
@@ -927,7 +927,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									copyHeight = clipBox.Height - targetY;
 								}
 
-								tiledContext.ConnectDockingPane(tile, sourceX, sourceY, copyWidth, copyHeight, targetX, targetY, null, 0);
+								tiledContext.CopySurface(tile, sourceX, sourceY, copyWidth, copyHeight, targetX, targetY, null, 0);
 							}
 						}
 					}
@@ -988,7 +988,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 									copyHeight = clipBox.Height - targetY;
 								}
 
-								tiledContext.ConnectDockingPane(tile, sourceX, sourceY, copyWidth, copyHeight, targetX, targetY, null, 0);
+								tiledContext.CopySurface(tile, sourceX, sourceY, copyWidth, copyHeight, targetX, targetY, null, 0);
 							}
 						}
 					}
@@ -1002,7 +1002,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				mask.Adjust((byte)(255 * alpha + 0.5));
 			}
 
-			ConnectDockingPane(tiledSurface, 0, 0, tiledSurface.idHandle, tiledSurface.parentWindow, clipBox.X1, clipBox.Y1, mask, 0);
+			CopySurface(tiledSurface, 0, 0, tiledSurface.idHandle, tiledSurface.parentWindow, clipBox.X1, clipBox.Y1, mask, 0);
 		}
 
 

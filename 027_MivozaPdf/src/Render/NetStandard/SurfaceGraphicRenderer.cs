@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             currentSurface = renderingSurface;
 
             currentContext = new SurfaceDrawingContext(renderingSurface);
-            currentContext.AllocateDockingPane(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
+            currentContext.ClipRectangle(renderingSurface.Bounds.X1, renderingSurface.Bounds.Y1, renderingSurface.Bounds.Width, renderingSurface.Bounds.Height);
 
             currentMatrix = new PdfMatrix(renderingMatrix);
             // The resolution scale is applied to the rendering matrix, and the result is kept as
@@ -129,8 +129,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             currentMatrix.Multiply(PdfMatrix.ScaledMatrix(sx, sy), true);
             pageMatrix = new PdfMatrix(currentMatrix);
 
-            currentContext.ProcessSymbol(currentMatrix);
-            currentContext.BuildNetwork(pageMatrix);
+            currentContext.SetBaseMatrix(currentMatrix);
+            currentContext.SetPatternMatrix(pageMatrix);
 
             snapToGrid = snapRectanglesToGrid;
             pageRotation = rotation;
@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SaveGraphicsState(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            currentContext.ExitServer(node.DisplayItem as string);
+            currentContext.PushState(node.DisplayItem as string);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void RestoreGraphicsState(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            currentContext.RebuildPath(node.DisplayItem as string);
+            currentContext.PopState(node.DisplayItem as string);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetBlendMode(PdfRenderNode node)
         {
-            currentContext.RebuildTextFile(node.BlendMode);
+            currentContext.SetBlendMode(node.BlendMode);
         }
 
         /// <summary>
@@ -196,17 +196,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             // and byte 3 is the alpha; it is overwritten for each node.
             node.ColorSpace.ConvertToRgb(node.Color, 0, colorBuffer, 0);
             colorBuffer[3] = (byte)(node.Alpha * 255);
-            currentContext.EditProcess(node.CTM);
+            currentContext.SetCurrentMatrix(node.CTM);
             // Bit 0 of Flags is passed as a boolean to the stroke call, while bit 1 chooses
             // even-odd filling in FillPath and ClipPath.
-            currentContext.GeneratePartition(node.DisplayItem as GraphicPath, node.StrokeCtx, ((node.Flags & 1) == 1), colorBuffer);
+            currentContext.StrokePath(node.DisplayItem as GraphicPath, node.StrokeCtx, ((node.Flags & 1) == 1), colorBuffer);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void ClipStrokePath(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
-            currentContext.EditProcess(node.CTM);
-            currentContext.UncheckStore(node.DisplayItem as GraphicPath, node.StrokeCtx, PdfFillMode.Winding, false);
+            currentContext.SetCurrentMatrix(node.CTM);
+            currentContext.ClipPath(node.DisplayItem as GraphicPath, node.StrokeCtx, PdfFillMode.Winding, false);
         }
 
         /// <summary>
@@ -244,8 +244,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            currentContext.EditProcess(node.CTM);
-            currentContext.QuoteOptions(node.DisplayItem as GraphicPath, (node.Flags & 2) == 2 ? PdfFillMode.EvenOdd : PdfFillMode.Winding, isCrisp, colorBuffer);
+            currentContext.SetCurrentMatrix(node.CTM);
+            currentContext.FillPath(node.DisplayItem as GraphicPath, (node.Flags & 2) == 2 ? PdfFillMode.EvenOdd : PdfFillMode.Winding, isCrisp, colorBuffer);
         }
 
         /// <summary>
@@ -300,14 +300,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 var h = (int)(ury - lly + 0.5);
                 if (h == 0)
                     h = 1;
-                currentContext.AllocateDockingPane((int)(llx + 0.5), (int)(lly + 0.5), w, h);
+                currentContext.ClipRectangle((int)(llx + 0.5), (int)(lly + 0.5), w, h);
             }
             else
             {
                 // The context needs the node CTM before the general path clip, because the path
                 // coordinates are in user space.
-                currentContext.EditProcess(node.CTM);
-                currentContext.UncheckStore(node.DisplayItem as GraphicPath, null, (node.Flags & 2) == 2 ? PdfFillMode.EvenOdd : PdfFillMode.Winding, clipMode != 0);
+                currentContext.SetCurrentMatrix(node.CTM);
+                currentContext.ClipPath(node.DisplayItem as GraphicPath, null, (node.Flags & 2) == 2 ? PdfFillMode.EvenOdd : PdfFillMode.Winding, clipMode != 0);
             }
         }
 
@@ -337,7 +337,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The query fills in the current clip as x, y, width and height. An empty clip means
             // nothing can be painted, so the method returns early.
-            currentContext.SortQueue(ref x, ref y, ref width, ref height);
+            currentContext.GetClipBox(ref x, ref y, ref width, ref height);
             if (width == 0 || height == 0)
                 return;
             var clippingShadingBbox = new BoundingBox(x, y, x + width, y + height);
@@ -477,8 +477,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     s = (s as PdfRgbaByteRenderingSurface).ReduceForm();
             }
             // create mask, if required.
-            var mask = currentContext.FreeSelection();
-            currentContext.ConnectDockingPane(s, 0, 0, s.idHandle, s.parentWindow, clippingShadingBbox.X1, clippingShadingBbox.Y1, mask, 0);
+            var mask = currentContext.GetPaintMask();
+            currentContext.CopySurface(s, 0, 0, s.idHandle, s.parentWindow, clippingShadingBbox.X1, clippingShadingBbox.Y1, mask, 0);
         }
 
         /// <summary>
@@ -501,25 +501,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             var surface = img.Image as ImageRenderingSurface;
 
             var stream = surface.PixelProvider.Image.ImageStream as PdfImageStream;
-            currentContext.EditProcess(node.CTM);
+            currentContext.SetCurrentMatrix(node.CTM);
 
             // A first strip holding exactly 4 bytes per pixel is treated as ready RGBA data. Other
             // layouts branch on the palette and the bit depth.
             if (stream.Strips[0].Length == (surface.Width * surface.Height * 4))
             {
-                currentContext.AllocateAssistant(surface.PixelProvider.Image, node.Alpha, decode);
+                currentContext.DrawRgbaImage(surface.PixelProvider.Image, node.Alpha, decode);
             }
             else
             {
                 if (surface.PixelProvider.Image.Palette == null)
                 {
-                    currentContext.ConnectBuilder(surface.PixelProvider.Image, node.Alpha, decode);
+                    currentContext.DrawRgbImage(surface.PixelProvider.Image, node.Alpha, decode);
                 }
                 else
                 {
                     if (surface.PixelProvider.Image.BitsPerComponent == 8)
                     {
-                        currentContext.QuoteReference(surface.PixelProvider.Image, node.Alpha, decode);
+                        currentContext.DrawIndexed8Image(surface.PixelProvider.Image, node.Alpha, decode);
                     }
                     else
                     {
@@ -533,13 +533,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                                 // A 1-bit palette of black then white takes a dedicated path. Any
                                 // other two-entry palette goes through the general palette path.
                                 if (palette[0] == 0 && palette[1] == 0 && palette[2] == 0 && palette[3] == 0xff && palette[4] == 0xff && palette[5] == 0xff && palette[6] == 0xff && palette[7] == 0xff)
-                                    currentContext.GenerateBuilder(surface.PixelProvider.Image, surface.PixelProvider.Image.Palette, node.Alpha, false);
+                                    currentContext.DrawBlackWhiteImage(surface.PixelProvider.Image, surface.PixelProvider.Image.Palette, node.Alpha, false);
                                 else
-                                    currentContext.ReduceForm(surface.PixelProvider.Image, surface.PixelProvider.Image.Palette, node.Alpha, false);
+                                    currentContext.DrawPackedIndexImage(surface.PixelProvider.Image, surface.PixelProvider.Image.Palette, node.Alpha, false);
                                 break;
                             case 2:
                             case 4:
-                                currentContext.ReduceForm(surface.PixelProvider.Image, surface.PixelProvider.Image.Palette, node.Alpha, false);
+                                currentContext.DrawPackedIndexImage(surface.PixelProvider.Image, surface.PixelProvider.Image.Palette, node.Alpha, false);
                                 break;
                         }
 
@@ -595,16 +595,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             var palette = new byte[8];
             palette[0] = 255; palette[1] = 255; palette[2] = 255; palette[3] = 0;
             palette[4] = colorBuffer[0]; palette[5] = colorBuffer[1]; palette[6] = colorBuffer[2]; palette[7] = 255;
-            currentContext.EditProcess(node.CTM);
+            currentContext.SetCurrentMatrix(node.CTM);
             var surface = img.Image as ImageRenderingSurface;
-            currentContext.ReduceForm(surface.PixelProvider.Image, palette, node.Alpha, false);
+            currentContext.DrawPackedIndexImage(surface.PixelProvider.Image, palette, node.Alpha, false);
         }
 
         /// <summary>
         /// Apply the transformation matrix
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public void EditProcess(PdfRenderNode address, PdfMatrix previousAddress)
+        public void ApplyTransform(PdfRenderNode address, PdfMatrix previousAddress)
         {
         }
 
@@ -667,12 +667,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             currentContext = new SurfaceDrawingContext(currentSurface);
 
 
-            currentContext.AllocateDockingPane(0, 0, w, h);
-            currentContext.BuildNetwork(pageMatrix);
-            currentContext.ProcessSymbol(tl);
+            currentContext.ClipRectangle(0, 0, w, h);
+            currentContext.SetPatternMatrix(pageMatrix);
+            currentContext.SetBaseMatrix(tl);
             // The tile starts fully transparent, so the areas the pattern does not paint let the
             // backdrop show.
-            currentContext.JoinEmulator(0xFF, 0xFF, 0xFF, 0x00);
+            currentContext.Clear(0xFF, 0xFF, 0xFF, 0x00);
 
             // Drawing inside the tile uses the tile matrix until EndPatternTile restores the saved
             // one.
@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             currentSurface = surfaceStack.Pop();
             currentContext = contextStack.Pop();
             // The matrix comes back from the restored context rather than from a saved field.
-            currentMatrix = currentContext.SelectActivity;
+            currentMatrix = currentContext.BaseMatrix;
         }
 
         /// <summary>
@@ -735,7 +735,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (pattern == null || pattern.Tile == null)
                 return;
 
-            currentContext.ConnectDeployment(pattern, node.Alpha);
+            currentContext.FillWithPattern(pattern, node.Alpha);
         }
 
         /// <summary>
@@ -783,7 +783,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             var bb = new BoundingBox(lftX, lftY, rgtX, rgtY);
             var clipBB = new BoundingBox();
-            currentContext.SortQueue(ref clipBB.X1, ref clipBB.Y1, ref clipBB.X2, ref clipBB.Y2);
+            currentContext.GetClipBox(ref clipBB.X1, ref clipBB.Y1, ref clipBB.X2, ref clipBB.Y2);
             // The clip query returns a width and height. Adding the origin turns them into
             // far-corner coordinates before the intersection.
             clipBB.X2 += clipBB.X1;
@@ -809,9 +809,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // (bb.X1, bb.Y1) becomes (0, 0) on the mask surface.
                 currentMatrix.TX -= bb.X1;
                 currentMatrix.TY -= bb.Y1;
-                currentContext.ProcessSymbol(currentMatrix);
-                currentContext.BuildNetwork(currentMatrix);
-                currentContext.AllocateDockingPane(0, 0, bb.Width, bb.Height);
+                currentContext.SetBaseMatrix(currentMatrix);
+                currentContext.SetPatternMatrix(currentMatrix);
+                currentContext.ClipRectangle(0, 0, bb.Width, bb.Height);
 
                 softMask.SoftMaskSurface = surface;
                 softMask.SoftMaskBounds = bb;
@@ -832,7 +832,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 var rgb = new byte[3];
                 colorSpace.ConvertToRgb(softMask.BackdropColor, 0, rgb, 0);
-                currentContext.JoinEmulator(rgb[0], rgb[1], rgb[2], 0xff);
+                currentContext.Clear(rgb[0], rgb[1], rgb[2], 0xff);
             }
         }
 
@@ -874,7 +874,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (softMask.TransferFunction != null)
                 {
                     var bb = new BoundingBox();
-                    bookmarkBackup.SortQueue(ref bb.X1, ref bb.Y1, ref bb.X2, ref bb.Y2);
+                    bookmarkBackup.GetClipBox(ref bb.X1, ref bb.Y1, ref bb.X2, ref bb.Y2);
                     bb.X2 += bb.X1;
                     bb.Y2 += bb.Y1;
                     mask = mask.Expand(bb);
@@ -891,7 +891,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             currentContext = bookmarkBackup;
             currentSurface = renderingSurfaceBackup;
-            currentMatrix = currentContext.SelectActivity;
+            currentMatrix = currentContext.BaseMatrix;
         }
 
         /// <summary>
@@ -917,7 +917,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 }
             }
 
-            currentContext.AttachProject(mask);
+            currentContext.SetSoftMask(mask);
         }
 
         /// <summary>
@@ -997,7 +997,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             var bb = new BoundingBox(lftX, lftY, rgtX, rgtY);
             var clipBB = new BoundingBox();
-            currentContext.SortQueue(ref clipBB.X1, ref clipBB.Y1, ref clipBB.X2, ref clipBB.Y2);
+            currentContext.GetClipBox(ref clipBB.X1, ref clipBB.Y1, ref clipBB.X2, ref clipBB.Y2);
             clipBB.X2 += clipBB.X1;
             clipBB.Y2 += clipBB.Y1;
             bb = BoundingBox.Intersect(bb, clipBB);
@@ -1011,20 +1011,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             else
             {
                 // initialize surface
-                currentSurface = currentSurface.CreateCompatibleSurface(bb.X1, bb.Y1, bb.Width, bb.Height, !tg.Isolated && currentContext.AttachMemory() == PdfBlendMode.Normal);
+                currentSurface = currentSurface.CreateCompatibleSurface(bb.X1, bb.Y1, bb.Width, bb.Height, !tg.Isolated && currentContext.GetBlendMode() == PdfBlendMode.Normal);
                 // After creation the surface is moved back to the origin, so drawing coordinates
                 // are local while bb keeps the page position.
                 currentSurface.SetLocation(0, 0);
                 currentContext = new SurfaceDrawingContext(currentSurface);
                 currentMatrix.TX -= bb.X1;
                 currentMatrix.TY -= bb.Y1;
-                currentContext.ProcessSymbol(currentMatrix);
-                currentContext.BuildNetwork(pageMatrix);
-                currentContext.AllocateDockingPane(0, 0, bb.Width, bb.Height);
+                currentContext.SetBaseMatrix(currentMatrix);
+                currentContext.SetPatternMatrix(pageMatrix);
+                currentContext.ClipRectangle(0, 0, bb.Width, bb.Height);
             }
             // The area is stored on the group context, so EndTransparencyGroup can find where to
             // composite after the stack pops.
-            currentContext.UpdateAction = bb;
+            currentContext.Tag = bb;
         }
 
         /// <summary>
@@ -1034,14 +1034,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         public void EndTransparencyGroup(PdfRenderNode node)
         {
             var o = node.DisplayItem;
-            var bb = currentContext.UpdateAction as BoundingBox;
+            var bb = currentContext.Tag as BoundingBox;
             var bookmarkBackup = contextStack.Pop();
             var renderingSurfaceBackup = surfaceStack.Pop();
 
             IMaskRenderingSurface surfaceMask = null;
             // The parent's soft mask is cut to the group's area before the group is composited
             // through it.
-            var current = bookmarkBackup.FreeSelection();
+            var current = bookmarkBackup.GetPaintMask();
             if (current != null)
             {
                 surfaceMask = current.Extract(bb);
@@ -1055,11 +1055,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The group is composited onto the parent at its original device position, bb.X1 and
             // bb.Y1.
-            bookmarkBackup.ConnectDockingPane(currentSurface, 0, 0, currentSurface.idHandle, currentSurface.parentWindow, bb.X1, bb.Y1, surfaceMask, 0);
+            bookmarkBackup.CopySurface(currentSurface, 0, 0, currentSurface.idHandle, currentSurface.parentWindow, bb.X1, bb.Y1, surfaceMask, 0);
 
             currentContext = bookmarkBackup;
             currentSurface = renderingSurfaceBackup;
-            currentMatrix = currentContext.SelectActivity;
+            currentMatrix = currentContext.BaseMatrix;
         }
 
         public void RenderType3Text(PdfRenderNode node, PdfMatrix renderingMatrix)

@@ -287,7 +287,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
         private static void ProcessFunctionBasedShading(PdfCosDictionary shadingDictionary, GraphicShading result, PdfFunction function)
         {
-            ActivatorContext[] contexts = new ActivatorContext[] { new ActivatorContext(), new ActivatorContext(), new ActivatorContext(), new ActivatorContext()};
+            ShadingVertex[] contexts = new ShadingVertex[] { new ShadingVertex(), new ShadingVertex(), new ShadingVertex(), new ShadingVertex()};
 
             double x0 = 0;
             double y0 = 0;
@@ -421,14 +421,14 @@ namespace Mivoza.Pdf.Rendering.Core
             result.Extend[0] = extend0;
             result.Extend[1] = extend1;
 
-            ActivatorContext TempProcessContext0 = new ActivatorContext();
+            ShadingVertex TempProcessContext0 = new ShadingVertex();
 
             TempProcessContext0.address = x0;
             TempProcessContext0.previousAddress = y0;
             TempProcessContext0.outputMap[0] = 0;
             AddContextToShadingResult(result, TempProcessContext0);
 
-            ActivatorContext TempProcessContext1 = new ActivatorContext();
+            ShadingVertex TempProcessContext1 = new ShadingVertex();
 
             TempProcessContext1.address = x1;
             TempProcessContext1.previousAddress = y1;
@@ -495,14 +495,14 @@ namespace Mivoza.Pdf.Rendering.Core
             result.Extend[0] = extend0;
             result.Extend[1] = extend1;
 
-            ActivatorContext TempProcessContext0 = new ActivatorContext();
+            ShadingVertex TempProcessContext0 = new ShadingVertex();
 
             TempProcessContext0.address = x0;
             TempProcessContext0.previousAddress = y0;
             TempProcessContext0.outputMap[0] = r0;
             AddContextToShadingResult(result, TempProcessContext0);
 
-            ActivatorContext TempProcessContext1 = new ActivatorContext();
+            ShadingVertex TempProcessContext1 = new ShadingVertex();
 
             TempProcessContext1.address = x1;
             TempProcessContext1.previousAddress = y1;
@@ -512,7 +512,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
         internal static void ProcessFreeFormGourSharing(PdfCosDictionary shadingDictionary, GraphicShading result, List<PdfFunction> functions, Stream data)
         {
-            DriveResolver shadingInformation = GetShadingInformationFromCosDictionary(shadingDictionary);
+            MeshShadingParameters shadingInformation = GetShadingInformationFromCosDictionary(shadingDictionary);
 
             int cc;
             if (functions.Count > 0)
@@ -525,11 +525,11 @@ namespace Mivoza.Pdf.Rendering.Core
                 cc = result.ColorSpace.ColorComponentCount;
             }
 
-            ActivatorContext TempProcessContext0 = new ActivatorContext();
-            ActivatorContext TempProcessContext1 = new ActivatorContext();
-            ActivatorContext TempProcessContext2 = new ActivatorContext();
-            ActivatorContext TempProcessContext3 = new ActivatorContext();
-            ActivatorContext spare;
+            ShadingVertex TempProcessContext0 = new ShadingVertex();
+            ShadingVertex TempProcessContext1 = new ShadingVertex();
+            ShadingVertex TempProcessContext2 = new ShadingVertex();
+            ShadingVertex TempProcessContext3 = new ShadingVertex();
+            ShadingVertex spare;
 
             BitStreamReader reader = new BitStreamReader(data);
             while (reader.MoreData)
@@ -596,7 +596,7 @@ namespace Mivoza.Pdf.Rendering.Core
 
         internal static void ProcessLatticeShading(PdfCosDictionary shadingDictionary, GraphicShading result, List<PdfFunction> functions, Stream data)
         {
-            DriveResolver shadingInformation = GetShadingInformationFromCosDictionary(shadingDictionary);
+            MeshShadingParameters shadingInformation = GetShadingInformationFromCosDictionary(shadingDictionary);
 
             int cc;
             if (functions.Count > 0)
@@ -615,14 +615,14 @@ namespace Mivoza.Pdf.Rendering.Core
                 return;
             }
 
-            ActivatorContext[] cell0 = new ActivatorContext[shadingInformation.address];
-            ActivatorContext[] cell1 = new ActivatorContext[shadingInformation.address];
+            ShadingVertex[] cell0 = new ShadingVertex[shadingInformation.address];
+            ShadingVertex[] cell1 = new ShadingVertex[shadingInformation.address];
 
             int index;
             for (index = 0; index < shadingInformation.address; index++)
             {
-                cell0[index] = new ActivatorContext();
-                cell1[index] = new ActivatorContext();
+                cell0[index] = new ShadingVertex();
+                cell1[index] = new ShadingVertex();
             }
 
             bool first = true;
@@ -649,27 +649,27 @@ namespace Mivoza.Pdf.Rendering.Core
                     }
                 }
 
-                ActivatorContext[] temp = cell1;
+                ShadingVertex[] temp = cell1;
                 cell1 = cell0;
                 cell0 = temp;
                 first = false;
             }
         }
 
-        private static void TensorProcessPatch(GraphicShading graphicShading, ActivatorContext p00, ActivatorContext p10, ActivatorContext p11, ActivatorContext p01)
+        private static void TensorProcessPatch(GraphicShading graphicShading, ShadingVertex p00, ShadingVertex p10, ShadingVertex p11, ShadingVertex p01)
         {
             TensorProcessTriangle(graphicShading, p00, p10, p01);
             TensorProcessTriangle(graphicShading, p10, p01, p11);
         }
 
-        private static void TensorProcessTriangle(GraphicShading result, ActivatorContext p0, ActivatorContext p1, ActivatorContext p2)
+        private static void TensorProcessTriangle(GraphicShading result, ShadingVertex p0, ShadingVertex p1, ShadingVertex p2)
         {
             AddContextToShadingResult(result, p0);
             AddContextToShadingResult(result, p1);
             AddContextToShadingResult(result, p2);
         }
 
-        private static void AddContextToShadingResult(GraphicShading result, ActivatorContext p)
+        private static void AddContextToShadingResult(GraphicShading result, ShadingVertex p)
         {
             int cc = result.UseFunction ? 1 : result.ColorSpace.ColorComponentCount;
 
@@ -729,10 +729,10 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal static DriveResolver GetShadingInformationFromCosDictionary(PdfCosDictionary shadingDictionary)
+        internal static MeshShadingParameters GetShadingInformationFromCosDictionary(PdfCosDictionary shadingDictionary)
         {
             int i;
-            DriveResolver result = new DriveResolver();
+            MeshShadingParameters result = new MeshShadingParameters();
             result.variableEnabled = result.idHandle = 0.0;
             result.parentContainer = result.parentWindow = 1.0;
             for (i = 0; i < result.parentUrl.Length; i++)
@@ -806,9 +806,9 @@ namespace Mivoza.Pdf.Rendering.Core
             return x + (reader.ReadBits(bits) * (y - x) * max);
         }
 
-        internal static PcitureAttribute GetPicturePatchFromEdgeFlag(int edgeFlag, ToolboxScope[] temp)
+        internal static TensorPatch GetPicturePatchFromEdgeFlag(int edgeFlag, ControlPoint[] temp)
         {
-            PcitureAttribute result = new PcitureAttribute();
+            TensorPatch result = new TensorPatch();
 
             if (edgeFlag == 6)
             {
@@ -852,9 +852,9 @@ namespace Mivoza.Pdf.Rendering.Core
             return result;
         }
 
-        internal static ToolboxScope GetTempProcessPatchFrom4Points(ToolboxScope p0, ToolboxScope p1, ToolboxScope p2, ToolboxScope p3, ToolboxScope p4, ToolboxScope p5, ToolboxScope p6, ToolboxScope p7)
+        internal static ControlPoint GetTempProcessPatchFrom4Points(ControlPoint p0, ControlPoint p1, ControlPoint p2, ControlPoint p3, ControlPoint p4, ControlPoint p5, ControlPoint p6, ControlPoint p7)
         {
-            ToolboxScope result = new ToolboxScope();
+            ControlPoint result = new ControlPoint();
             result.ListMemory = -4.0 * p0.ListMemory;
             result.ListMemory += 6.0 * (p1.ListMemory + p2.ListMemory);
             result.ListMemory += -2.0 * (p3.ListMemory + p4.ListMemory);
@@ -870,10 +870,10 @@ namespace Mivoza.Pdf.Rendering.Core
             return result;
         }
 
-        internal static void TensorProcessPatchRecursive(GraphicShading result, PcitureAttribute patch, int level, int verticalLevel)
+        internal static void TensorProcessPatchRecursive(GraphicShading result, TensorPatch patch, int level, int verticalLevel)
         {
-            PcitureAttribute p0 = new PcitureAttribute();
-            PcitureAttribute p1 = new PcitureAttribute();
+            TensorPatch p0 = new TensorPatch();
+            TensorPatch p1 = new TensorPatch();
 
             SplitPicture(patch, p0, p1);
 
@@ -890,7 +890,7 @@ namespace Mivoza.Pdf.Rendering.Core
             TensorProcessPatchRecursive(result, p1, level, verticalLevel);
         }
 
-        internal static void SplitPicture(PcitureAttribute p, PcitureAttribute q0, PcitureAttribute q1)
+        internal static void SplitPicture(TensorPatch p, TensorPatch q0, TensorPatch q1)
         {
             Q0u(p.address[0], q0.address[0], q1.address[0], 1);
             Q0u(p.address[1], q0.address[1], q1.address[1], 1);
@@ -916,7 +916,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal static void Q0u(ToolboxScope[] p, ToolboxScope[] q0, ToolboxScope[] q1, int i)
+        internal static void Q0u(ControlPoint[] p, ControlPoint[] q0, ControlPoint[] q1, int i)
         {
             double x = (p[i].ListMemory + p[i + i].ListMemory) * 0.5;
             double y = (p[i].CloseBitmap + p[i + i].CloseBitmap) * 0.5;
@@ -946,10 +946,10 @@ namespace Mivoza.Pdf.Rendering.Core
             q1[i + i + i].CloseBitmap = p[i + i + i].CloseBitmap;
         }
 
-        internal static void TensorProcessPatchRecursiveV(PcitureAttribute patch, GraphicShading result, int level)
+        internal static void TensorProcessPatchRecursiveV(TensorPatch patch, GraphicShading result, int level)
         {
-            PcitureAttribute p0 = new PcitureAttribute();
-            PcitureAttribute p1 = new PcitureAttribute();
+            TensorPatch p0 = new TensorPatch();
+            TensorPatch p1 = new TensorPatch();
 
             SplitPictureV(patch, p0, p1);
 
@@ -966,7 +966,7 @@ namespace Mivoza.Pdf.Rendering.Core
             TensorProcessPatchRecursiveV(p1, result, level);
         }
 
-        internal static void SplitPictureV(PcitureAttribute p, PcitureAttribute q0, PcitureAttribute q1)
+        internal static void SplitPictureV(TensorPatch p, TensorPatch q0, TensorPatch q1)
         {
             SplitColumn(p, q0, q1, 0);
             SplitColumn(p, q0, q1, 1);
@@ -984,11 +984,11 @@ namespace Mivoza.Pdf.Rendering.Core
             Array.Copy(p.previousAddress[3], q1.previousAddress[3], p.previousAddress[3].Length);
         }
 
-        private static void SplitColumn(PcitureAttribute p, PcitureAttribute q0, PcitureAttribute q1, int j)
+        private static void SplitColumn(TensorPatch p, TensorPatch q0, TensorPatch q1, int j)
         {
-            ToolboxScope[] pc = { p.address[0][j], p.address[1][j], p.address[2][j], p.address[3][j] };
-            ToolboxScope[] c0 = { q0.address[0][j], q0.address[1][j], q0.address[2][j], q0.address[3][j] };
-            ToolboxScope[] c1 = { q1.address[0][j], q1.address[1][j], q1.address[2][j], q1.address[3][j] };
+            ControlPoint[] pc = { p.address[0][j], p.address[1][j], p.address[2][j], p.address[3][j] };
+            ControlPoint[] c0 = { q0.address[0][j], q0.address[1][j], q0.address[2][j], q0.address[3][j] };
+            ControlPoint[] c1 = { q1.address[0][j], q1.address[1][j], q1.address[2][j], q1.address[3][j] };
             Q0u(pc, c0, c1, 1);
             for (int k = 0; k < 4; k++)
             {
@@ -997,12 +997,12 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal static void ProcessPatch(PcitureAttribute p, GraphicShading result)
+        internal static void ProcessPatch(TensorPatch p, GraphicShading result)
         {
-            ActivatorContext temp0 = new ActivatorContext();
-            ActivatorContext temp1 = new ActivatorContext();
-            ActivatorContext temp2 = new ActivatorContext();
-            ActivatorContext temp3 = new ActivatorContext();
+            ShadingVertex temp0 = new ShadingVertex();
+            ShadingVertex temp1 = new ShadingVertex();
+            ShadingVertex temp2 = new ShadingVertex();
+            ShadingVertex temp3 = new ShadingVertex();
 
             temp0.address = p.address[0][0].ListMemory;
             temp0.previousAddress = p.address[0][0].CloseBitmap;

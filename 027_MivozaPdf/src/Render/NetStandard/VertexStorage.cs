@@ -3,9 +3,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Base class whose virtual members do nothing or return 0.
 	/// </summary>
-	internal class RegistryLoader
+	internal class VertexStorage
 	{
-		public RegistryLoader()
+		public VertexStorage()
 		{
 		}
 

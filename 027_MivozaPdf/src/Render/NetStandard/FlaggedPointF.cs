@@ -3,13 +3,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Holds two floats and an int flag. Both constructors are private.
 	/// </summary>
-	internal class TreeNodeDesigner
+	internal class FlaggedPointF
 	{
-		private TreeNodeDesigner()
+		private FlaggedPointF()
 		{
 		}
 
-		private TreeNodeDesigner(float x, float y, int flags = 0)
+		private FlaggedPointF(float x, float y, int flags = 0)
 		{
 			this.address = x;
 			this.previousAddress = y;

@@ -3,17 +3,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 	/// <summary>
 	/// Holds a pair of doubles, each read and written through one property.
 	/// </summary>
-	internal class ToolboxScope
+	internal class ControlPoint
 	{
 
     private double _autoHideWidth;
     private double _listener;
 
-    internal ToolboxScope()
+    internal ControlPoint()
     {
     }
 
-    internal ToolboxScope(double autoHideWidth, double listener)
+    internal ControlPoint(double autoHideWidth, double listener)
     {
       _autoHideWidth = autoHideWidth;
       _listener = listener;
