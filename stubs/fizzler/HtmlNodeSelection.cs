@@ -1,6 +1,6 @@
 // Stand-in for Fizzler (Fizzler.Systems.HtmlAgilityPack), the CSS-selector extensions of HtmlAgilityPack that
-// 007_CyrinorHtmlToPDF uses to find the body, header, footer, rows and cells of a report template. Fizzler is not
-// served by a package registry; this replacement has only the two members 007 calls and handles the selectors it
+// Cyrinor.HtmlToPDF uses to find the body, header, footer, rows and cells of a report template. Fizzler is not
+// served by a package registry; this replacement has only the two members Cyrinor.HtmlToPDF calls and handles the selectors it
 // passes (a bare element name such as "body" or "td"), handing the search on to HtmlAgilityPack.
 using System;
 using System.Collections.Generic;

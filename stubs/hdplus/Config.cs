@@ -1,5 +1,5 @@
 // Stand-in for the configuration types of the ECG recorder's manager library (Cyrinor.HDplus.Manager.Config),
-// which is not available here: only what 003_CyrinorEngineAcquisition and 025_Cyrinor reach.
+// which is not available here: only what Cyrinor.Engine.Acquisition and Cyrinor reach.
 namespace Cyrinor.HDplus.Manager.Config
 {
     /// <summary>
@@ -11,7 +11,7 @@ namespace Cyrinor.HDplus.Manager.Config
     }
 
     /// <summary>
-    /// Sample settings of the recorder (025's SettingsCore names the rate Sample.SAMPLE_RESOLUTION).
+    /// Sample settings of the recorder (Cyrinor's SettingsCore names the rate Sample.SAMPLE_RESOLUTION).
     /// </summary>
     public static class Sample
     {

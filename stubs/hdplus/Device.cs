@@ -1,6 +1,6 @@
 // Stand-in for the device types of the ECG recorder's manager library (Cyrinor.HDplus.Manager.Device),
-// which is not available here: the interfaces with the members that 003_CyrinorEngineAcquisition and
-// 025_Cyrinor call, and the virtual (demo) recorder's device, which streams a synthetic ECG in real time.
+// which is not available here: the interfaces with the members that Cyrinor.Engine.Acquisition and
+// Cyrinor call, and the virtual (demo) recorder's device, which streams a synthetic ECG in real time.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,5 +1,5 @@
 // Stand-in for the ECG recorder's manager library (Cyrinor.HDplus.Manager), which is not available here:
-// only the members that 003_CyrinorEngineAcquisition and 025_Cyrinor call. The factory makes the virtual
+// only the members that Cyrinor.Engine.Acquisition and Cyrinor call. The factory makes the virtual
 // (demo) recorder; no real recorder can be reached, so the others never connect.
 using System;
 using System.Collections.Generic;
@@ -10,7 +10,7 @@ using Cyrinor.HDplus.Manager.Device;
 namespace Cyrinor.HDplus.Manager
 {
     /// <summary>
-    /// Kind of recorder and link. 003 and 025 name the same kinds differently; both names are kept on one
+    /// Kind of recorder and link. Cyrinor.Engine.Acquisition and Cyrinor name the same kinds differently; both names are kept on one
     /// value.
     /// </summary>
     public enum TypeDevice

@@ -1,11 +1,11 @@
 // Stand-in for the sample types of the ECG recorder's manager library (Cyrinor.HDplus.Manager.Sample),
-// which is not available here: only the members that 003_CyrinorEngineAcquisition and 025_Cyrinor use.
+// which is not available here: only the members that Cyrinor.Engine.Acquisition and Cyrinor use.
 namespace Cyrinor.HDplus.Manager.Sample
 {
     /// <summary>
     /// Electrode-fail bits of a sample. Bit i is slot i of the acquisition engine's hysteresis: ERR_ALL,
     /// ERR_CM, the two limb electrodes, then one bit per chest electrode (V1..V6) and extra electrode.
-    /// 003 and 025 name the same bits differently; both names are kept on one value.
+    /// Cyrinor.Engine.Acquisition and Cyrinor name the same bits differently; both names are kept on one value.
     /// </summary>
     [System.Flags]
     public enum ELECTRODE : ushort
@@ -43,7 +43,7 @@ namespace Cyrinor.HDplus.Manager.Sample
     }
 
     /// <summary>
-    /// Kind of a sample; SYNC, a normal sample, is 0 (025 counts any other value as a lost packet).
+    /// Kind of a sample; SYNC, a normal sample, is 0 (Cyrinor counts any other value as a lost packet).
     /// </summary>
     public enum SAMPLE_TYPE : byte
     {

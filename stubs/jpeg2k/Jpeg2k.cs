@@ -1,5 +1,5 @@
-// Stand-in for the BitMiracle.Jpeg2k JPEG 2000 component that 026_MivozaPdf calls
-// (026_MivozaPdf/src/NetStandard/Bookmark.cs); that component is not served by any registry.
+// Stand-in for the BitMiracle.Jpeg2k JPEG 2000 component that Mivoza.Pdf calls
+// (Mivoza.Pdf/src/NetStandard/Jpeg2000Reader.cs); that component is not served by any registry.
 // Only the members the library calls are here. Decoding hands on to the served
 // Sdcb.SimdCodecs.Jpeg2000 package. The component's licence registration stays in force: this
 // stand-in holds no licence keys and refuses every key it is given.

@@ -1,5 +1,5 @@
 /* Stand-in for libRaGlw.so, the outside resting-ECG analysis and interpretation engine that
- * 018_CyrinorECG (RestingAnalysis.cs) P/Invokes. It is not the original engine: RASCPAnalysis stores
+ * Cyrinor.ECG.RestingAnalysis (RestingAnalysis.cs) P/Invokes. It is not the original engine: RASCPAnalysis stores
  * the 12 (or 15) leads in the SCP record (III, aVR, aVL, aVF derived when not given), the pacemaker
  * spikes, and unless the analysis is omitted it detects the QRS complexes, builds the median beats,
  * finds the fiducial points and computes intervals, axes, heart rate and per-lead measurements from the

@@ -1,4 +1,4 @@
-/* Stand-in for libSCP2000.so, the outside SCP-ECG record library that 019_CyrinorECG P/Invokes.
+/* Stand-in for libSCP2000.so, the outside SCP-ECG record library that Cyrinor.ECG.SCP P/Invokes.
  * A record holds tags (two integers, a text or a byte buffer per SCPDefs.TAGS number), the rhythm and
  * median lead sets, pacemaker spikes and the per-lead measurement table. It encodes to and decodes from
  * an SCP-ECG byte record: section 0 (pointers), 1 (header tags: the standard SCP-ECG tags where a value

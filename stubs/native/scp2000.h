@@ -1,8 +1,8 @@
 /* Stand-in for the header of the SCP2000 SCP-ECG record library (libSCP2000.so), the outside native
- * library that 019_CyrinorECG P/Invokes (NativeMethods.cs). It declares the exports the C# code calls,
+ * library that Cyrinor.ECG.SCP P/Invokes (NativeMethods.cs). It declares the exports the C# code calls,
  * with the layouts of SCPNative.LeadSetRAW and SCPNative.FiducialPointsRAW, and the exports the
  * RaGlw stand-in uses to write its results into a record. Tag numbers are those of SCPDefs.TAGS
- * (019_CyrinorECG/src/SCPLib.cs). */
+ * (Cyrinor.ECG.SCP/src/SCPLib.cs). */
 #ifndef SCP2000_H
 #define SCP2000_H
 

@@ -1,4 +1,4 @@
-/* Stand-in for libSigProcFlt.so, the outside ECG filter library that 020_CyrinorECG P/Invokes, with the
+/* Stand-in for libSigProcFlt.so, the outside ECG filter library that Cyrinor.ECG.Filters P/Invokes, with the
  * calls the code makes: the AC mains notch (50/60 Hz, process-wide state), the baseline high-pass
  * (int input with its DC offset, 16-bit output, process-wide state; 0.67 Hz when on, as after HPinit,
  * 0.05 Hz when off)

@@ -1,5 +1,5 @@
-/* Stand-in for libSigProcHR.so, the outside real-time heart-rate library that 021_CyrinorECG P/Invokes
- * (as 025_Cyrinor/src/filter.cs calls it once per sample). FastQRSDetector sums the 10 ms slopes of the
+/* Stand-in for libSigProcHR.so, the outside real-time heart-rate library that Cyrinor.ECG.HeartRate P/Invokes
+ * (as Cyrinor/src/filter.cs calls it once per sample). FastQRSDetector sums the 10 ms slopes of the
  * 8 channels not flagged in the lead-fail mask, integrates them over 80 ms and reports a beat when the
  * result passes an adaptive threshold between the signal and noise levels (lower for a higher
  * sensitivity), with a 200 ms refractory time and blanking after a pacemaker spike. ComputeAvgRR

@@ -1,4 +1,4 @@
-// Small replacement for the NBT (named binary tag) library that 003_CyrinorEngineAcquisition's disk cache
+// Small replacement for the NBT (named binary tag) library that Cyrinor.Engine.Acquisition's disk cache
 // uses: the members it calls, plus Load to read a saved document back. Tags are written in the NBT binary
 // layout (big-endian, uncompressed): a named root compound holding int, int-array and compound tags.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the web worklist server that the web plug-in (015_Cyrinor, through 001's Rest.cs) talks to,
+// Stand-in for the web worklist server that the web plug-in (Cyrinor.Plugin.WebApp, through Cyrinor.Tools's Rest.cs) talks to,
 // another program that is not part of this tree. A small local HTTP server on 127.0.0.1 answering the two
 // calls the client makes:
 //   POST <url>orders  JSON {Department, AcquiringDeviceID, Modality} -> 200 and a JSON array of orders

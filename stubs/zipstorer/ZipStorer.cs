@@ -1,4 +1,4 @@
-// Stand-in for ZipStorer, the small zip-archive library that 014_Cyrinorplugin's TouchPlugManager uses to
+// Stand-in for ZipStorer, the small zip-archive library that Cyrinor.Plugin's TouchPlugManager uses to
 // unpack plug-in archives (*.cab, which are zip files). That library is not served by a package registry;
 // this replacement has only the members TouchPlugManager calls and hands the work on to
 // System.IO.Compression.ZipArchive.

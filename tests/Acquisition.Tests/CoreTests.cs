@@ -13,7 +13,7 @@ using NBT;
 namespace Acquisition.Tests
 {
     /// <summary>
-    /// 003's Core and CoreRunner (singletons, so these run one after another) on the virtual recorder.
+    /// Cyrinor.Engine.Acquisition's Core and CoreRunner (singletons, so these run one after another) on the virtual recorder.
     /// </summary>
     public class CoreTests
     {

@@ -25,7 +25,7 @@ namespace Cyrinor.ECG.Tests
                 RestingAnalysis.RASCPAnalysis(scp, SyntheticEcg.AnalysisInput(leads), RestingAnalysis.RALanguage.EN, Criteria());
                 blob = scp.SCPEncode();
             }
-            // as 025 saves and loads the exam: everything read back from the encoded record
+            // as Cyrinor saves and loads the exam: everything read back from the encoded record
             using (var scp = SCP2000.SCPDecode(blob, true))
             {
                 SCP2000.LeadSet rhythm = scp.SCPFetchRhythmLeadsSet();
@@ -95,7 +95,7 @@ namespace Cyrinor.ECG.Tests
                 double[] beats = SyntheticEcg.Regular(0.8).Where(t => t < 4 || t > 7).ToArray();
                 var pause = SyntheticEcg.AnalysisInput(SyntheticEcg.Leads(beats));
                 Assert.True(RestingAnalysis.RASCPArrhythmiaDetection(scp, pause, RestingAnalysis.RALanguage.EN, Criteria()));
-                // 025 shows the first statement without "***"
+                // Cyrinor shows the first statement without "***"
                 Assert.StartsWith("Pause", scp.SCPGetString(SCPDefs.TAGS.INT_STATEMENT).Split('\n').First(l => !l.Contains("***")));
             }
         }

@@ -95,7 +95,7 @@ namespace Cyrinor.ECG.Tests
         {
             using (var scp = new SCP2000(SCPDefs.INIT_SESSION.initSessionFull))
             {
-                // 025 SCPHelper.Load skips WEIGHT/HEIGHT/BP/SPO2 on -1, Update reads FILTER_LP's second
+                // Cyrinor SCPHelper.Load skips WEIGHT/HEIGHT/BP/SPO2 on -1, Update reads FILTER_LP's second
                 // value as "already filtered"
                 Assert.Equal(0, scp.SCPGetInteger(SCPDefs.TAGS.WEIGHT, out int weight, out int unit));
                 Assert.Equal(-1, weight);
@@ -106,7 +106,7 @@ namespace Cyrinor.ECG.Tests
                 Assert.Equal(0, scp.SCPFetchRhythmLeadsSet().LeadsCount);
                 Assert.False(scp.QTC_Bazett.Valid);
 
-                // an empty text is stored (025 saves an empty manual conclusion this way)
+                // an empty text is stored (Cyrinor saves an empty manual conclusion this way)
                 Assert.NotEqual(0, scp.SCPPutString(SCPDefs.TAGS.INT_STATEMENT, string.Empty));
             }
         }

@@ -71,7 +71,7 @@ namespace Cyrinor.ECG.Tests
             SCPDefs.LEAD.V1, SCPDefs.LEAD.V2, SCPDefs.LEAD.V3, SCPDefs.LEAD.V4, SCPDefs.LEAD.V5, SCPDefs.LEAD.V6,
         };
 
-        /// <summary>The analysis input as 025 SCPHelper fills it: I, II and V1..V6, the rest derived.</summary>
+        /// <summary>The analysis input as Cyrinor SCPHelper fills it: I, II and V1..V6, the rest derived.</summary>
         public static RestingAnalysis.RASamplesInput AnalysisInput(short[][] leads, int nleads = 12)
         {
             var input = new RestingAnalysis.RASamplesInput(nleads, Samples);

@@ -56,8 +56,8 @@ namespace GDT.Tests
         }
 
         /// <summary>
-        /// A recorded 12-lead exam as 025 SCPHelper.New saves it: patient data, then the samples
-        /// analysed by 018 RestingAnalysis into the same record.
+        /// A recorded 12-lead exam as Cyrinor SCPHelper.New saves it: patient data, then the samples
+        /// analysed by Cyrinor.ECG.RestingAnalysis RestingAnalysis into the same record.
         /// </summary>
         public static byte[] AnalysedRecord()
         {

@@ -13,7 +13,7 @@ using Xamarin.Forms;
 namespace GDT.Tests
 {
     /// <summary>
-    /// The GDT plug-in (006) packed as the program expects (a *.cab zip of the assemblies the host
+    /// The GDT plug-in (Cyrinor.Plugin.GDT) packed as the program expects (a *.cab zip of the assemblies the host
     /// lacks) in a plug-in folder and loaded through TouchPlugManager, then used as the program
     /// uses it: settings, Get for the requests in its input folder, Send for a sent exam.
     /// </summary>

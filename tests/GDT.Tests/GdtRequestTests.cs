@@ -5,7 +5,7 @@ using Cyrinor.ECG;
 
 namespace GDT.Tests
 {
-    /// <summary>A GDT exam request (record 6302) read by 005 GDTToScp into the SCP record of a new exam.</summary>
+    /// <summary>A GDT exam request (record 6302) read by Cyrinor.GDT GDTToScp into the SCP record of a new exam.</summary>
     public class GdtRequestTests
     {
         private static SCP2000 Read(byte[] request)

@@ -6,7 +6,7 @@ using Cyrinor.ECG;
 
 namespace GDT.Tests
 {
-    /// <summary>An analysed exam written by 005 ScpToGDT as a GDT result file (record 6310).</summary>
+    /// <summary>An analysed exam written by Cyrinor.GDT ScpToGDT as a GDT result file (record 6310).</summary>
     public class GdtResultTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Cyrinor.scp;
 namespace Cyrinor.Report.Tests
 {
     /// <summary>
-    /// Exams recorded as the app records them (the synthetic ECG saved with its analysis by 025
+    /// Exams recorded as the app records them (the synthetic ECG saved with its analysis by Cyrinor
     /// SCPHelper.New on a device booted with the app's settings), and the poppler/qpdf checks of a written PDF.
     /// </summary>
     static class Records

@@ -19,7 +19,7 @@ namespace Cyrinor.Report.Tests
             Records.Boot();
         }
 
-        /// <summary>The report of an automatic recording, as 025 PDFHelper.New makes it from the settings.</summary>
+        /// <summary>The report of an automatic recording, as Cyrinor PDFHelper.New makes it from the settings.</summary>
         static (string text, int pages) Report(Exam exam)
         {
             Assert.True(PDFHelper.New(exam, true));
@@ -59,7 +59,7 @@ namespace Cyrinor.Report.Tests
 
         /// <summary>
         /// Median beats of 1.2 s (600 samples at 500 Hz, as analysers commonly store them) are longer than a
-        /// median cell (250 mm / 9 columns, 1.11 s at 25 mm/s): the medians layout 025 PDFHelper.New prints by
+        /// median cell (250 mm / 9 columns, 1.11 s at 25 mm/s): the medians layout Cyrinor PDFHelper.New prints by
         /// default (MEDIAN_3_X_4_R) and the attached median page draw them in their cell on their own page.
         /// </summary>
         [Theory]
@@ -100,7 +100,7 @@ namespace Cyrinor.Report.Tests
         }
 
         /// <summary>
-        /// The 10-s records of a saved span (025 PDFHelper.New(exam, List), as the realtime print and the review
+        /// The 10-s records of a saved span (Cyrinor PDFHelper.New(exam, List), as the realtime print and the review
         /// save make them) become one continuous report, its pages numbered across the whole document.
         /// </summary>
         [Fact]
@@ -123,7 +123,7 @@ namespace Cyrinor.Report.Tests
                 Assert.Contains((i + 1) + "/11", pages[i]);
         }
 
-        /// <summary>A single-lead exam as XML (002's format) gives its report.</summary>
+        /// <summary>A single-lead exam as XML (Cyrinor.ECGXmlLibrary's format) gives its report.</summary>
         [Fact]
         public void XmlExamGivesItsReport()
         {

@@ -6,8 +6,8 @@ using Cyrinor.ECG.SCPDefs;
 namespace Cyrinor.Vocabulary.Tests
 {
     /// <summary>
-    /// The parts name the same SCP tags and codes differently (worklist 001, GDT 005, report 009,
-    /// exam 025); each name must reach the same field of the record.
+    /// The parts name the same SCP tags and codes differently (worklist Cyrinor.Tools, GDT Cyrinor.GDT, report Cyrinor.PDF,
+    /// exam Cyrinor); each name must reach the same field of the record.
     /// </summary>
     public class NamingSetsTests
     {
@@ -17,7 +17,7 @@ namespace Cyrinor.Vocabulary.Tests
             byte[] blob;
             using (var scp = new SCP2000(INIT_SESSION.initSessionFull))
             {
-                // as the GDT import (005 GDTToScp) and the worklist (001 SCPHelper) write them
+                // as the GDT import (Cyrinor.GDT GDTToScp) and the worklist (Cyrinor.Tools SCPHelper) write them
                 scp.SCPPutString(TAGS.HEADER_EXAM_LAST_NAME, "Rossi");
                 scp.SCPPutString(TAGS.FIRST_NAME, "Anna");
                 scp.SCPPutString(TAGS.HEADER_EXAM_ID, "P-7");
@@ -36,7 +36,7 @@ namespace Cyrinor.Vocabulary.Tests
 
             using (var scp = SCP2000.SCPDecode(blob, true))
             {
-                // as the exam (025), the GDT export (005) and the report (009) read them
+                // as the exam (Cyrinor), the GDT export (Cyrinor.GDT) and the report (Cyrinor.PDF) read them
                 Assert.Equal("Rossi", scp.SCPGetString(TAGS.LASTNAME));
                 Assert.Equal("Rossi", scp.SCPGetString(TAGS.PAT_LAST_NAME));
                 Assert.Equal("Anna", scp.SCPGetString(TAGS.SCPTAG_FIRST_NAME));

@@ -24,7 +24,7 @@ namespace Launcher
         public static int Main(string[] args)
         {
             string root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../../.."));
-            string app = Path.Combine(root, "025_Cyrinor/bin/Debug/net10.0/Cyrinor.dll");
+            string app = Path.Combine(root, "Cyrinor/bin/Debug/net10.0/Cyrinor.dll");
             string device = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "android-device");
             var bundle = new Bundle();
             bool hasBundle = false;
