@@ -156,7 +156,7 @@ namespace Mivoza.Pdf
             // in the resources dictionary.
             if (colorSpace.Type == PdfColorSpaceType.Rgb || colorSpace.Type == PdfColorSpaceType.Cmyk || colorSpace.Type == PdfColorSpaceType.Gray)
             {
-                return colorSpace.BuildNetwork;
+                return colorSpace.Name;
             }
 
             PdfCosDictionary resources = GetResources();
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf
             {
                 // Matches on the underlying COS object by reference, so two color space wrappers
                 // over the same object share one key.
-                if (currentPair.Value == colorSpace.RebuildPath)
+                if (currentPair.Value == colorSpace.CosColorSpace)
                 {
                     colorSpaceId = currentPair.Key.Value;
                     break;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf
                     colorSpaceId = String.Format("/CS{0}", colorSpaceCounter);
                 }
 
-                colorSpaceDict[colorSpaceId] = colorSpace.RebuildPath;
+                colorSpaceDict[colorSpaceId] = colorSpace.CosColorSpace;
             }
 
             return colorSpaceId;

@@ -73,7 +73,7 @@ namespace Mivoza.Pdf
             set
             {
                 destinationOutputProfile = value;
-                PdfCosArray iccArray = value != null ? value.RebuildPath as PdfCosArray : null;
+                PdfCosArray iccArray = value != null ? value.CosColorSpace as PdfCosArray : null;
                 cosDictionary["/DestOutputProfile"] = iccArray != null && iccArray.Length > 1 ? iccArray[1] : null;
             }
         }

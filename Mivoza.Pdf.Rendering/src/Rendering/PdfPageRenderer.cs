@@ -264,27 +264,27 @@ namespace Mivoza.Pdf.Rendering
 
             // JoinEmulator must accept the page size in pixels. A surface that is too small is
             // rejected rather than having the page clipped.
-            if (!surface.JoinEmulator(bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1))
+            if (!surface.CanHold(bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1))
             {
                 throw new ArgumentException("Rendering surface is too small for the page.");
             }
 
             surface.Bounds = new BoundingBox(bounds);
-            surface.idHandle = bounds.X2 - bounds.X1;
-            surface.parentWindow = bounds.Y2 - bounds.Y1;
+            surface.PixelWidth = bounds.X2 - bounds.X1;
+            surface.PixelHeight = bounds.Y2 - bounds.Y1;
 
             // If an intermediate gray surface was swapped in, the caller's surface still gets the
             // page geometry, so that the encoders can size the binarized output from it.
             if (settings.RenderingSurface != null && settings.RenderingSurface != surface)
             {
                 settings.RenderingSurface.Bounds = new BoundingBox(bounds);
-                settings.RenderingSurface.idHandle = bounds.X2 - bounds.X1;
-                settings.RenderingSurface.parentWindow = bounds.Y2 - bounds.Y1;
+                settings.RenderingSurface.PixelWidth = bounds.X2 - bounds.X1;
+                settings.RenderingSurface.PixelHeight = bounds.Y2 - bounds.Y1;
             }
 
             PdfTileRenderer pageRenderer = new PdfTileRenderer(settings.EnableRenderingCache);
             pageRenderer.GraphicRenderer = _graphicRenderer;
-            pageRenderer.BatchBuildClient(surface, bounds, viewport, viewport, settings, _page.Rotation, userUnit);
+            pageRenderer.BeginRender(surface, bounds, viewport, viewport, settings, _page.Rotation, userUnit);
 
             List<PdfRenderingError> errorList = new List<PdfRenderingError>();
             int pageNumber = -1;
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Rendering
             PdfRenderNode renderNode = _panelStream.RenderPage(pageRenderer, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings, capabilities);
 
             // Rendering has to finish before the encoding step, which reads the surface pixels.
-            pageRenderer.OpenEditor();
+            pageRenderer.EndRender();
 
             if (stream != null)
             {
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Rendering
 
                     default:
                         // Raw and any other format write the surface data unencoded.
-                        surface.SortQueue(stream);
+                        surface.WriteRawPixels(stream);
                         break;
                 }
             }
@@ -483,14 +483,14 @@ namespace Mivoza.Pdf.Rendering
                 surface = new PdfRgbaByteRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             }
 
-            if (!surface.JoinEmulator(bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1))
+            if (!surface.CanHold(bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1))
             {
                 throw new ArgumentException("Rendering surface is too small for the page.");
             }
 
             surface.Bounds = new BoundingBox(bounds);
-            surface.idHandle = bounds.X2 - bounds.X1;
-            surface.parentWindow = bounds.Y2 - bounds.Y1;
+            surface.PixelWidth = bounds.X2 - bounds.X1;
+            surface.PixelHeight = bounds.Y2 - bounds.Y1;
 
             PdfTileRenderer pageRenderer = new PdfTileRenderer();
             pageRenderer.GraphicRenderer = _graphicRenderer;
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Rendering
                         break;
 
                     default:
-                        surface.SortQueue(stream);
+                        surface.WriteRawPixels(stream);
                         break;
                 }
             }
@@ -561,7 +561,7 @@ namespace Mivoza.Pdf.Rendering
                 }
             }
 
-            PngEncoder encoder = new PngEncoder(surface.idHandle, surface.parentWindow, surface, surface.BitmapSize);
+            PngEncoder encoder = new PngEncoder(surface.PixelWidth, surface.PixelHeight, surface, surface.BitmapSize);
             encoder.BitsPerComponent = bitsPerComponent;
             encoder.Encode(stream);
         }
@@ -593,8 +593,8 @@ namespace Mivoza.Pdf.Rendering
                 }
             }
 
-            int width = surface.idHandle;
-            int height = surface.parentWindow;
+            int width = surface.PixelWidth;
+            int height = surface.PixelHeight;
             int lineBytes = (int)(surface.BitmapSize / Math.Max(1, height));
             int channels = lineBytes / Math.Max(1, width);
             if (bitsPerPixel != 1 && channels == 1)
@@ -688,39 +688,39 @@ namespace Mivoza.Pdf.Rendering
                     {
                         // A strip surface that cannot hold the page is replaced, and the caller's
                         // settings are updated so the replacement is reused next time.
-                        if (!stripSurface.JoinEmulator(surface.idHandle, surface.parentWindow))
+                        if (!stripSurface.CanHold(surface.PixelWidth, surface.PixelHeight))
                         {
-                            stripSurface = new PdfBlackWhiteStripRenderingSurface(surface.idHandle, surface.parentWindow);
+                            stripSurface = new PdfBlackWhiteStripRenderingSurface(surface.PixelWidth, surface.PixelHeight);
                             settings.RenderingSurface = stripSurface;
                         }
 
                         stripSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfGray8StripRenderingSurface, stripSurface);
-                        dataStream = stripSurface.AttachMemory();
-                        (dataStream as BlackWhiteStripSurfaceStream).RowLength = (surface.idHandle + 7) / 8;
+                        dataStream = stripSurface.GetSurfaceStream();
+                        (dataStream as BlackWhiteStripSurfaceStream).RowLength = (surface.PixelWidth + 7) / 8;
                         surface = stripSurface;
                     }
                     else
                     {
                         var bwSurface = settings.RenderingSurface as PdfBlackWhiteRenderingSurface;
 
-                        if (!bwSurface.JoinEmulator(surface.idHandle, surface.parentWindow))
+                        if (!bwSurface.CanHold(surface.PixelWidth, surface.PixelHeight))
                         {
-                            bwSurface = new PdfBlackWhiteRenderingSurface(surface.idHandle, surface.parentWindow);
+                            bwSurface = new PdfBlackWhiteRenderingSurface(surface.PixelWidth, surface.PixelHeight);
                             settings.RenderingSurface = bwSurface;
                         }
 
                         // The size and bounds are set explicitly, so the binarizer writes into a
                         // page-sized area that starts at the origin.
-                        bwSurface.idHandle = surface.idHandle;
-                        bwSurface.parentWindow = surface.parentWindow;
+                        bwSurface.PixelWidth = surface.PixelWidth;
+                        bwSurface.PixelHeight = surface.PixelHeight;
 
-                        bwSurface.Bounds = new BoundingBox(0, 0, surface.idHandle, surface.parentWindow);
+                        bwSurface.Bounds = new BoundingBox(0, 0, surface.PixelWidth, surface.PixelHeight);
                         bwSurface.BinarizationFilter.BinarizeToBitonalBitmap(surface as PdfByteRenderingSurface, bwSurface);
-                        dataStream = bwSurface.AttachMemory();
+                        dataStream = bwSurface.GetSurfaceStream();
                         surface = bwSurface;
                     }
 
-                    CcittEncoder encoder = new CcittEncoder(surface.idHandle, surface.parentWindow, dataStream, true);
+                    CcittEncoder encoder = new CcittEncoder(surface.PixelWidth, surface.PixelHeight, dataStream, true);
                     codecStream = encoder.Encode();
 
                     // The compression flags are cleared because the data is already CCITT-encoded.

@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.Rendering
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class PdfTileRenderer
     {
-        private int                                         address;
+        private int                                         tileId;
 
         /// <summary>
         /// Scaled-image cache. Each image node maps to its scaled bitmap, and that bitmap maps to
         /// the matrix data stored with it, so one image takes two entries.
         /// </summary>
-        private Dictionary<object, object>                  previousAddress;
+        private Dictionary<object, object>                  imageCache;
         
         /// <summary>
         /// Initializes a new instance of the PdfTileRenderer class.
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering
         /// When false, the cache is emptied right after each image lookup, so every image is scaled
         /// again each time it is drawn.
         /// </summary>
-        private bool                                        outputMap;
+        private bool                                        keepImageCache;
 
         /// <summary>
         /// Initializes a new instance of the PdfTileRenderer class.
@@ -43,8 +43,8 @@ namespace Mivoza.Pdf.Rendering
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfTileRenderer(bool enableRenderingCache)
         {
-            outputMap               = enableRenderingCache;
-            previousAddress         = new Dictionary<object, object>();
+            keepImageCache               = enableRenderingCache;
+            imageCache         = new Dictionary<object, object>();
         }
 
         /// <summary>  
@@ -54,21 +54,21 @@ namespace Mivoza.Pdf.Rendering
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfTileRenderer(Dictionary<object, object> renderingCache)
         {
-            previousAddress         = renderingCache;
+            imageCache         = renderingCache;
         }
 
         /// <summary>
         /// Volatile because CancelRendering may set it from another thread while the replay loop
         /// reads it.
         /// </summary>
-        private volatile bool                               containerSet;
+        private volatile bool                               cancelRequested;
 
         /// <summary>
         /// Visible box as LLX, LLY, URX, URY.
         /// </summary>
-        private double[]                                    variableEnabled;
+        private double[]                                    visibleArea;
 
-        private IGraphicRenderer                            parentContainer;
+        private IGraphicRenderer                            graphicRenderer;
         /// <summary>
         /// Gets or sets graphic renderer.
         /// </summary>
@@ -77,11 +77,11 @@ namespace Mivoza.Pdf.Rendering
         {
             get
             {
-                return         parentContainer;
+                return         graphicRenderer;
             }
             set
             {
-                parentContainer                     = value;
+                graphicRenderer                     = value;
             }
         }
         /// <summary>
@@ -100,9 +100,9 @@ namespace Mivoza.Pdf.Rendering
         {
             // Order matters: the renderer must be initialised on the surface before commands are
             // replayed, and released only afterwards.
-            BatchBuildClient(rs, pageImageBounds, pageBox, visibleBox, settings, rotation, userUnit);
-            CloseAspect(renderList.RenderNode, settings);
-            OpenEditor();
+            BeginRender(rs, pageImageBounds, pageBox, visibleBox, settings, rotation, userUnit);
+            RenderCommands(renderList.RenderNode, settings);
+            EndRender();
         }
 
         /// <summary>
@@ -124,21 +124,21 @@ namespace Mivoza.Pdf.Rendering
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void RenderTile(int tileID, int[] tileSurface, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, int pageRotation, PdfStandardRectangle visibleBox, int x, int y, int width, int height, double scale, PdfRenderList renderList, Dictionary<Object, Object> threadLocalStorage)
         {            
-            address                     = tileID;
-            variableEnabled             = new double[] { visibleBox.LLX, visibleBox.LLY,visibleBox.URX,visibleBox.URY };
+            tileId                     = tileID;
+            visibleArea             = new double[] { visibleBox.LLX, visibleBox.LLY,visibleBox.URX,visibleBox.URY };
             var tileBounds                          = new BoundingBox(x, y, x + width, y + height);
 
             PdfRenderingSurface rs      = null;
             // Without a renderer, falls back to an ARGB int surface over tileSurface and a default
             // renderer.
-            if (parentContainer == null)
+            if (graphicRenderer == null)
             {
                 rs                      = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);       
-                parentContainer         = new SurfaceGraphicRenderer(new Dictionary<object,object>());
+                graphicRenderer         = new SurfaceGraphicRenderer(new Dictionary<object,object>());
             }
             else
             {
-                rs                      = parentContainer.CreatePreferredSurface(tileSurface, x, y, width, height);
+                rs                      = graphicRenderer.CreatePreferredSurface(tileSurface, x, y, width, height);
                 // A supplied renderer always gets rotation 0 instead of pageRotation.
                 pageRotation            = 0;
             }
@@ -146,12 +146,12 @@ namespace Mivoza.Pdf.Rendering
             // -1 sets every bit, which as an ARGB int is opaque white.
             rs.Clear(-1);
 
-            var initialMatrix           = parentContainer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, pageRotation);
-            parentContainer.Init(rs, initialMatrix, pageImageBounds, pageBox, renderList.RotationAngle, scale, scale, true);
+            var initialMatrix           = graphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, pageRotation);
+            graphicRenderer.Init(rs, initialMatrix, pageImageBounds, pageBox, renderList.RotationAngle, scale, scale, true);
             // Passing scale * 72 as DPI makes the DPI / 72 factor in CloseAspect equal scale. A
             // scale of 2 gives 144 DPI and a factor of 2.
-            CloseAspect(renderList.RenderNode, new PdfRendererSettings(scale * 72d, scale * 72d));
-            parentContainer.Release();         
+            RenderCommands(renderList.RenderNode, new PdfRendererSettings(scale * 72d, scale * 72d));
+            graphicRenderer.Release();         
         }
 
         /// <summary>
@@ -162,18 +162,18 @@ namespace Mivoza.Pdf.Rendering
         {
             // Checked before each command in CloseAspect, so a command already under way finishes
             // first.
-            containerSet                = true;
+            cancelRequested                = true;
         }
 
-        internal void BatchBuildClient(PdfRenderingSurface address, BoundingBox previousAddress, PdfStandardRectangle outputMap, PdfStandardRectangle containerSet, PdfRendererSettings variableEnabled, int parentContainer, double idHandle)
+        internal void BeginRender(PdfRenderingSurface address, BoundingBox previousAddress, PdfStandardRectangle outputMap, PdfStandardRectangle containerSet, PdfRendererSettings variableEnabled, int parentContainer, double idHandle)
         {
             // The parameters shadow the fields. Here containerSet is the visible box, stored in
             // the field as LLX, LLY, URX, URY.
-            this.variableEnabled        = new double[] { containerSet.LLX, containerSet.LLY, containerSet.URX, containerSet.URY };
+            this.visibleArea        = new double[] { containerSet.LLX, containerSet.LLY, containerSet.URX, containerSet.URY };
 
             address.Clear(variableEnabled.BackgroundColor);
             // Alpha is flattened onto white only when no background colour was set.
-            address.RebuildTextFile      = !variableEnabled.BackgroundColorSpecified;
+            address.FlattenOntoWhite      = !variableEnabled.BackgroundColorSpecified;
 
             // Moves the bounds to the origin and keeps their size. For example, (100, 200, 700,
             // 1000) becomes (0, 0, 600, 800). The shifted bounds go to both the surface and Init.
@@ -183,28 +183,28 @@ namespace Mivoza.Pdf.Rendering
             previousAddress.Y1          = 0;
             address.Bounds              = previousAddress;
 
-            if (this.parentContainer == null)
+            if (this.graphicRenderer == null)
             {
-                this.parentContainer    = new SurfaceGraphicRenderer(new Dictionary<object,object>());
+                this.graphicRenderer    = new SurfaceGraphicRenderer(new Dictionary<object,object>());
             }
-            var initialMatrix           = this.parentContainer.GetRenderingMatrix(outputMap.LLX, outputMap.LLY, outputMap.URX, outputMap.URY, parentContainer);
+            var initialMatrix           = this.graphicRenderer.GetRenderingMatrix(outputMap.LLX, outputMap.LLY, outputMap.URX, outputMap.URY, parentContainer);
             
             // The scale folds in idHandle. With idHandle 2 at 144 DPI, the factor is 2 * 144 / 72
             // = 4.
-            this.parentContainer.Init(address, initialMatrix, previousAddress, outputMap, parentContainer, idHandle * variableEnabled.DpiX / 72d, idHandle * variableEnabled.DpiY / 72d, variableEnabled.SnapRectanglesToGrid);
+            this.graphicRenderer.Init(address, initialMatrix, previousAddress, outputMap, parentContainer, idHandle * variableEnabled.DpiX / 72d, idHandle * variableEnabled.DpiY / 72d, variableEnabled.SnapRectanglesToGrid);
         }
 
-        internal void OpenEditor()
+        internal void EndRender()
         {
             // Must follow CloseAspect, and pairs with the Init call in BatchBuildClient.
-            parentContainer.Release();
+            graphicRenderer.Release();
         }
 
         /// <summary>
         /// Replays the command list from address onward, using the settings in previousAddress and
         /// skipping the kinds they switch off.
         /// </summary>
-        internal void CloseAspect(PdfRenderNode address, PdfRendererSettings previousAddress)
+        internal void RenderCommands(PdfRenderNode address, PdfRendererSettings previousAddress)
         {
             PdfMatrix calcMatrix;
             PdfMatrix mTemp             = null;
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Rendering
             // Commands form a singly linked list, and a null node ends the replay.
             while (address != null)
             {
-                if (containerSet)
+                if (cancelRequested)
                 {
                     break;
                 }
@@ -234,13 +234,13 @@ namespace Mivoza.Pdf.Rendering
                 switch (address.Command)
                 {
                     case PdfRenderCommand.SaveGraphicsState:
-                        parentContainer.SaveGraphicsState(address, calcMatrix);
+                        graphicRenderer.SaveGraphicsState(address, calcMatrix);
                         break;
                     case PdfRenderCommand.RestoreGraphicsState:
-                        parentContainer.RestoreGraphicsState(address, calcMatrix);
+                        graphicRenderer.RestoreGraphicsState(address, calcMatrix);
                         break;
                     case PdfRenderCommand.SetBlendMode:
-                        parentContainer.SetBlendMode(address);
+                        graphicRenderer.SetBlendMode(address);
                         break;
                     case PdfRenderCommand.StrokePath:
                         // Flag bit 1 marks a path drawn for text, which RenderText governs. Other
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Rendering
                             address                 = address.Next;
                             continue;
                         }
-                        parentContainer.StrokePath(address, calcMatrix);
+                        graphicRenderer.StrokePath(address, calcMatrix);
                         break;
                     case PdfRenderCommand.FillPath:
                         if ((address.Flags & 1) == 1)
@@ -276,16 +276,16 @@ namespace Mivoza.Pdf.Rendering
                             address = address.Next;
                             continue;
                         }
-                        parentContainer.FillPath(address, calcMatrix);
+                        graphicRenderer.FillPath(address, calcMatrix);
                         break;
                     case PdfRenderCommand.ClipPath:
-                        parentContainer.ClipPath(address, calcMatrix);
+                        graphicRenderer.ClipPath(address, calcMatrix);
                         break;
                     case PdfRenderCommand.ClipStrokePath:
-                        parentContainer.ClipStrokePath(address, calcMatrix);
+                        graphicRenderer.ClipStrokePath(address, calcMatrix);
                         break;
                     case PdfRenderCommand.EndClip:
-                        parentContainer.ApplyClipPath();
+                        graphicRenderer.ApplyClipPath();
                         break;
                     case PdfRenderCommand.FillShading:
                         if (!previousAddress.RenderGraphics)
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Rendering
                             address = address.Next;
                             continue;
                         }
-                        parentContainer.FillShading(address, calcMatrix);
+                        graphicRenderer.FillShading(address, calcMatrix);
                         break;
                     case PdfRenderCommand.FillImage:
                         if (!previousAddress.RenderImages)
@@ -306,29 +306,29 @@ namespace Mivoza.Pdf.Rendering
                         // once. Writes to the shared cache take the cache's own lock as well.
                         lock (address)
                         {
-                            if (!this.previousAddress.TryGetValue(address, out bitmap1))
+                            if (!this.imageCache.TryGetValue(address, out bitmap1))
                             {
                                 mTemp                   = new PdfMatrix(calcMatrix);
                                 bitmap1                = GraphicRenderer.ScaleImage(address, calcMatrix, mTemp);
-                                lock (this.previousAddress)
+                                lock (this.imageCache)
                                 {
-                                    this.previousAddress[address] = bitmap1;
-                                    this.previousAddress[bitmap1] = mTemp;
+                                    this.imageCache[address] = bitmap1;
+                                    this.imageCache[bitmap1] = mTemp;
                                 }
                             }
 
                             // Read the stored matrix before clearing. Without the cache, the
                             // entries live only for this one draw.
-                            mTemp                       = (PdfMatrix)this.previousAddress[bitmap1];
-                            if (!outputMap)
+                            mTemp                       = (PdfMatrix)this.imageCache[bitmap1];
+                            if (!keepImageCache)
                             {
-                                this.previousAddress.Clear();
+                                this.imageCache.Clear();
                             }
 
                             GraphicRenderer.PrepareImage((GraphicImage)bitmap1);
                         }
 
-                        parentContainer.RenderImage(address, (GraphicImage)bitmap1, calcMatrix, mTemp);
+                        graphicRenderer.RenderImage(address, (GraphicImage)bitmap1, calcMatrix, mTemp);
                         break;
                     // Not gated by RenderImages, so the mask still clips when images are turned
                     // off.
@@ -336,24 +336,24 @@ namespace Mivoza.Pdf.Rendering
                         object bitmap2                 = null;
                         lock (address)
                         {
-                            if (!this.previousAddress.TryGetValue(address, out bitmap2))
+                            if (!this.imageCache.TryGetValue(address, out bitmap2))
                             {
                                 mTemp                   = new PdfMatrix(calcMatrix);
                                 bitmap2                = GraphicRenderer.ScaleClipImageMask(address, calcMatrix, mTemp);
-                                lock (this.previousAddress)
+                                lock (this.imageCache)
                                 {
-                                    this.previousAddress[address] = bitmap2;
-                                    this.previousAddress[bitmap2] = mTemp;
+                                    this.imageCache[address] = bitmap2;
+                                    this.imageCache[bitmap2] = mTemp;
                                 }
                             }
 
-                            mTemp                       = (PdfMatrix)this.previousAddress[bitmap2];
-                            if (!outputMap)
+                            mTemp                       = (PdfMatrix)this.imageCache[bitmap2];
+                            if (!keepImageCache)
                             {
-                                this.previousAddress.Clear();
+                                this.imageCache.Clear();
                             }
                         }
-                        parentContainer.RenderClipImageMask(address, (GraphicImage)bitmap2, calcMatrix, mTemp);
+                        graphicRenderer.RenderClipImageMask(address, (GraphicImage)bitmap2, calcMatrix, mTemp);
                         break;
                     case PdfRenderCommand.FillImageWithMask:
                         if (!previousAddress.RenderImages)
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Rendering
                         object bitmap3Mask            = null;
                         lock (address)
                         {
-                            if (!this.previousAddress.TryGetValue(address, out bitmap3))
+                            if (!this.imageCache.TryGetValue(address, out bitmap3))
                             {
                                 // DisplayItem holds the image and its mask as a two-element array.
                                 var para                = address.DisplayItem as object[];
@@ -384,29 +384,29 @@ namespace Mivoza.Pdf.Rendering
                                 cmd.DisplayItem         = mask;
                                 bitmap3Mask            = GraphicRenderer.ScaleClipImageMask(cmd, calcMatrix, imageMatrix);
 
-                                lock (this.previousAddress)
+                                lock (this.imageCache)
                                 {
-                                    this.previousAddress[address] = bitmap3;
+                                    this.imageCache[address] = bitmap3;
                                     // The cached value holds the image matrix, the mask matrix and
                                     // the scaled mask, read back below in that order.
-                                    this.previousAddress[bitmap3] = new object[] { mTemp, imageMatrix, bitmap3Mask };
+                                    this.imageCache[bitmap3] = new object[] { mTemp, imageMatrix, bitmap3Mask };
                                 }
                             }
 
-                            var tempArray                   = (object[])this.previousAddress[bitmap3];
+                            var tempArray                   = (object[])this.imageCache[bitmap3];
                             mTemp                           = (PdfMatrix)tempArray[0];
                             imageMatrix                     = (PdfMatrix)tempArray[1];
                             bitmap3Mask                    = tempArray[2];
 
-                            if (!outputMap)
+                            if (!keepImageCache)
                             {
-                                this.previousAddress.Clear();
+                                this.imageCache.Clear();
                             }
 
                             GraphicRenderer.PrepareImage((GraphicImage)bitmap3);
                         }
 
-                        parentContainer.RenderImageWithMask(address, (GraphicImage)bitmap3, (GraphicImage)bitmap3Mask, calcMatrix, mTemp, imageMatrix);
+                        graphicRenderer.RenderImageWithMask(address, (GraphicImage)bitmap3, (GraphicImage)bitmap3Mask, calcMatrix, mTemp, imageMatrix);
                         break;
                     case PdfRenderCommand.FillImageMask:
                         if (!previousAddress.RenderImages)
@@ -417,66 +417,66 @@ namespace Mivoza.Pdf.Rendering
                         object bitmap4                 = null;
                         lock (address)
                         {
-                            if (!this.previousAddress.TryGetValue(address, out bitmap4))
+                            if (!this.imageCache.TryGetValue(address, out bitmap4))
                             {
                                 mTemp                   = new PdfMatrix(calcMatrix);
                                 bitmap4                = GraphicRenderer.ScaleImageMask(address, calcMatrix, mTemp);
-                                lock (this.previousAddress)
+                                lock (this.imageCache)
                                 {
-                                    this.previousAddress[address] = bitmap4;
-                                    this.previousAddress[bitmap4] = mTemp;
+                                    this.imageCache[address] = bitmap4;
+                                    this.imageCache[bitmap4] = mTemp;
                                 }
                             }
 
-                            mTemp                       = (PdfMatrix)this.previousAddress[bitmap4];
-                            if (!outputMap)
+                            mTemp                       = (PdfMatrix)this.imageCache[bitmap4];
+                            if (!keepImageCache)
                             {
-                                this.previousAddress.Clear();
+                                this.imageCache.Clear();
                             }
                         }
 
-                        parentContainer.RenderImageMask(address, (GraphicImage)bitmap4, calcMatrix, mTemp);
+                        graphicRenderer.RenderImageMask(address, (GraphicImage)bitmap4, calcMatrix, mTemp);
                         break;
                     case PdfRenderCommand.BeginPatternTile:
-                        parentContainer.BeginPatternTile(address, calcMatrix);
+                        graphicRenderer.BeginPatternTile(address, calcMatrix);
                         break;
                     case PdfRenderCommand.EndPatternTile:
-                        parentContainer.EndPatternTile(address, this.previousAddress);
+                        graphicRenderer.EndPatternTile(address, this.imageCache);
                         break;
                     case PdfRenderCommand.RenderPattern:
-                        parentContainer.RenderPattern(address, calcMatrix, this.previousAddress);
+                        graphicRenderer.RenderPattern(address, calcMatrix, this.imageCache);
                         break;
                     case PdfRenderCommand.BeginSoftMask:                    
                         // Soft masks and groups take the bare scale factors rather than a node
                         // matrix.
-                        parentContainer.BeginSoftMask(address, scaleX, scaleY);
+                        graphicRenderer.BeginSoftMask(address, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndSoftMask:
-						parentContainer.EndSoftMask(address);
+						graphicRenderer.EndSoftMask(address);
                         break;
                     case PdfRenderCommand.SetSoftMask:
-                        parentContainer.SetSoftMask(address);
+                        graphicRenderer.SetSoftMask(address);
                         break;
                     case PdfRenderCommand.BeginTransparencyGroup:                    
-                        parentContainer.BeginTransparencyGroup(address, scaleX, scaleY);
+                        graphicRenderer.BeginTransparencyGroup(address, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndTransparencyGroup:
-                        parentContainer.EndTransparencyGroup(address);
+                        graphicRenderer.EndTransparencyGroup(address);
                         break;
                     case PdfRenderCommand.BeginGroup:
-                        parentContainer.BeginGroup(address, scaleX, scaleY);
+                        graphicRenderer.BeginGroup(address, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndGroup:                    
-                        parentContainer.EndGroup(address.SoftMask, address.BlendMode);
+                        graphicRenderer.EndGroup(address.SoftMask, address.BlendMode);
                         break;
                     case PdfRenderCommand.BeginType3Glyph:
-                        var failed                      = parentContainer.BeginType3Glyph(address, scaleX, scaleY);
+                        var failed                      = graphicRenderer.BeginType3Glyph(address, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndType3Glyph:                  
-                        parentContainer.EndType3Glyph(address);
+                        graphicRenderer.EndType3Glyph(address);
                         break;
                     case PdfRenderCommand.RenderType3Text:
-                        parentContainer.RenderType3Text(address, calcMatrix);
+                        graphicRenderer.RenderType3Text(address, calcMatrix);
                         break;
                 }
                 address             = address.Next;

@@ -734,7 +734,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
 				}
 
-				double[] color = borderColor.JoinEmulator;
+				double[] color = borderColor.Components;
 
 				this.GenerateEditor[PdfNames.C] = new PdfCosArray(color);
 			}

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
-                    var components = value.JoinEmulator;
+                    var components = value.Components;
                     GenerateEditor[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
-                    var components = value.JoinEmulator;
+                    var components = value.Components;
                     border[PdfNames.BC] = new PdfCosArray(components);
                 }
                 else
@@ -482,7 +482,7 @@ namespace Mivoza.Pdf.Annotations
             string colorPart = "";
             if (color != null)
             {
-                double[] components = color.JoinEmulator;
+                double[] components = color.Components;
                 switch (components.Length)
                 {
                     case 1:
@@ -732,9 +732,9 @@ namespace Mivoza.Pdf.Annotations
 
                 ContentOperatorWriter.ClosePath(target.Graphics.CosContentStream.InternalStream);
 
-                ContentOperatorWriter.SetStrokeColorSpace(target.Graphics.CosContentStream.InternalStream, borderColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetStrokeColorSpace(target.Graphics.CosContentStream.InternalStream, borderColor.ColorSpace.Name);
 
-                int controlLength = borderColor.SortQueue(doubleBuffer, 0);
+                int controlLength = borderColor.WriteComponents(doubleBuffer, 0);
                 ContentOperatorWriter.SetStrokeColor(target.Graphics.CosContentStream.InternalStream, borderColor.ColorSpace, doubleBuffer, 0, controlLength);
 
                 ContentOperatorWriter.SetLineWidth(target.Graphics.CosContentStream.InternalStream, borderWidth);
@@ -761,9 +761,9 @@ namespace Mivoza.Pdf.Annotations
 
             ContentOperatorWriter.ClosePath(target.Graphics.CosContentStream.InternalStream);
 
-            ContentOperatorWriter.SetFillColorSpace(target.Graphics.CosContentStream.InternalStream, color.ColorSpace.BuildNetwork);
+            ContentOperatorWriter.SetFillColorSpace(target.Graphics.CosContentStream.InternalStream, color.ColorSpace.Name);
 
-            int controlLength = color.SortQueue(doubleBuffer, 0);
+            int controlLength = color.WriteComponents(doubleBuffer, 0);
             ContentOperatorWriter.SetFillColor(target.Graphics.CosContentStream.InternalStream, color.ColorSpace, doubleBuffer, 0, controlLength);
 
             ContentOperatorWriter.Fill(target.Graphics.CosContentStream.InternalStream);

@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Annotations
 					if(value.ColorSpace.Type != PdfColorSpaceType.Gray && value.ColorSpace.Type != PdfColorSpaceType.Rgb && value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
 						throw new ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
 					
-					double[] components = value.JoinEmulator;
+					double[] components = value.Components;
 					GenerateEditor[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
@@ -405,7 +405,7 @@ namespace Mivoza.Pdf.Annotations
 			// strokes.
 			if (InkColor != null && border_width > 0)
 			{
-                int length = InkColor.SortQueue(doubleBuffer, 0);
+                int length = InkColor.WriteComponents(doubleBuffer, 0);
                 NetStandard.PdfTokenWriter.WriteColor(appearanceStream.InternalStream, doubleBuffer, 0, length, true);
 
 				NetStandard.PdfTokenWriter.WriteNumbers(appearanceStream.InternalStream, new double[] { border_width });

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
 							throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 						}
 
-						double[] lComponents = value.JoinEmulator;
+						double[] lComponents = value.Components;
 						GenerateEditor[PdfNames.IC] = new PdfCosArray(lComponents);
 					}
 					else
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("LineColor", "LineColor must be Gray, RGB or CMYK.");
 					}
 
-					double[] lComponents = value.JoinEmulator;
+					double[] lComponents = value.Components;
 					GenerateEditor[PdfNames.C] = new PdfCosArray(lComponents);
 				}
 				else
@@ -594,7 +594,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (LineColor != null && width1 > 0)
 			{
-				int count = LineColor.SortQueue(doubleBuffer, 0);
+				int count = LineColor.WriteComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteColor(pdfAnnotationAppearanceFormStream.InternalStream, doubleBuffer, 0, count, true);
 				// The stroke sets 2 and the interior adds 1, so both together give 3. An interior
 				// colour alone gives 1.
@@ -603,7 +603,7 @@ namespace Mivoza.Pdf.Annotations
 
 			if (InteriorColor != null)
 			{
-				int count = InteriorColor.SortQueue(doubleBuffer, 0);
+				int count = InteriorColor.WriteComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteColor(pdfAnnotationAppearanceFormStream.InternalStream, doubleBuffer, 0, count, false);
 				paintId++;
 			}

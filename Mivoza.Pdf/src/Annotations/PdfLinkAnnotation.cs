@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Annotations
             // With no color or a zero width the stream is left empty, so the link draws nothing.
             if (border_color != null && border_w > 0)
             {
-                int index = border_color.SortQueue(doubleBuffer, 0);
+                int index = border_color.WriteComponents(doubleBuffer, 0);
 
                 PdfTokenWriter.WriteColor(stream.InternalStream, doubleBuffer, 0, index, true);
                 PdfTokenWriter.WriteNumbers((Stream)stream.InternalStream, new double[] { border_w });

@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Annotations
 						{
 							throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 						}
-						double[] components = value.JoinEmulator;
+						double[] components = value.Components;
 						GenerateEditor[PdfNames.IC] = new PdfCosArray(components);
 					}
 					else
@@ -314,14 +314,14 @@ namespace Mivoza.Pdf.Annotations
 			// width gives fill only or nothing.
 			if (stroke != null && borderWidth > 0)
 			{
-				int count = stroke.SortQueue(doubleBuffer, 0);
+				int count = stroke.WriteComponents(doubleBuffer, 0);
 				_as.InternalStream.WriteColor(doubleBuffer, 0, count, true);
 				instructionIndex = 2;
 			}
 
 			if (InteriorColor != null)
 			{
-				int count = InteriorColor.SortQueue(doubleBuffer, 0);
+				int count = InteriorColor.WriteComponents(doubleBuffer, 0);
 				_as.InternalStream.WriteColor(doubleBuffer, 0, count, false);
 				instructionIndex++;
 			}

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        var array = value.JoinEmulator;
+                        var array = value.Components;
                         GenerateEditor[PdfNames.IC] = new PdfCosArray(array);
                     }
                     else
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
-                    var array = value.JoinEmulator;
+                    var array = value.Components;
                     GenerateEditor[PdfNames.C] = new PdfCosArray(array);
                 }
                 else
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
             int colorCount;
             if (this.BorderColor != null && borderWidth > 0.0)
             {
-                colorCount = this.BorderColor.SortQueue(doubleBuffer, 0);
+                colorCount = this.BorderColor.WriteComponents(doubleBuffer, 0);
                 PdfTokenWriter.WriteColor(normalAppearance.InternalStream, doubleBuffer, 0, colorCount, true);
                 operatorIndex = 2;
             }
@@ -369,7 +369,7 @@ namespace Mivoza.Pdf.Annotations
 
                 if (OverlayInteriorColor != null)
                 {
-                    int fillColorStart = OverlayInteriorColor.SortQueue(doubleBuffer, 0);
+                    int fillColorStart = OverlayInteriorColor.WriteComponents(doubleBuffer, 0);
                     PdfTokenWriter.WriteColor(stream.InternalStream, doubleBuffer, 0, fillColorStart, false);
                     // Goes from 0 to 1, selecting "f", so only a fill is painted and no border is
                     // drawn.

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						throw new ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
-					double[] color_components = value.JoinEmulator;
+					double[] color_components = value.Components;
 					GenerateEditor[PdfNames.C] = new PdfCosArray(color_components);
 				}
 				else
@@ -250,10 +250,10 @@ namespace Mivoza.Pdf.Annotations
 			// stream is not compressed.
 			if (this.Color != null)
 			{
-				int component_count = this.Color.SortQueue(doubleBuffer, 0);
-				ContentOperatorWriter.SetStrokeColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
+				int component_count = this.Color.WriteComponents(doubleBuffer, 0);
+				ContentOperatorWriter.SetStrokeColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.Name);
 				ContentOperatorWriter.SetStrokeColor(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
-				ContentOperatorWriter.SetFillColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.BuildNetwork);
+				ContentOperatorWriter.SetFillColorSpace(appearance_stream.InternalStream, this.Color.ColorSpace.Name);
 				ContentOperatorWriter.SetFillColor(appearance_stream.InternalStream, this.Color.ColorSpace, doubleBuffer, 0, component_count);
 				ContentOperatorWriter.SetLineWidth(appearance_stream.InternalStream, 1);
 				// The rounded frame is inset by one unit on each side, so the one-unit stroke

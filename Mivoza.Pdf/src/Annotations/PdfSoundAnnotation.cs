@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException( "InteriorColor", "InteriorColor must be Gray, RGB or CMYK." );
                     }
 
-                    double[] components = value.JoinEmulator;
+                    double[] components = value.Components;
                     GenerateEditor[PdfNames.C] = new PdfCosArray( components );
                 }
                 else
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentOutOfRangeException( "OutlineColor", "OutlineColor must be Gray, RGB or CMYK." );
                 }
 
-                double[] components = value.JoinEmulator;
+                double[] components = value.Components;
                 GenerateEditor["/XFPDF:OC"] = new PdfCosArray( components );
 
                 EnableDialog();

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
                             throw new System.ArgumentOutOfRangeException( "InteriorColor", "InteriorColor must be Gray, RGB or CMYK." );
                         }
 
-                        double[] components = value.JoinEmulator;
+                        double[] components = value.Components;
                         GenerateEditor[PdfNames.IC] = new PdfCosArray( components );
                     }
                     else
@@ -214,14 +214,14 @@ namespace Mivoza.Pdf.Annotations
             // true marks it as the stroke colour, and false (below) marks the fill colour.
             if( lineColor != null && borderWidth > 0 )
             {
-                int strokeWriteLength = lineColor.SortQueue( doubleBuffer, 0 );
+                int strokeWriteLength = lineColor.WriteComponents( doubleBuffer, 0 );
                 NetStandard.PdfTokenWriter.WriteColor( ds.InternalStream, doubleBuffer, 0, strokeWriteLength, true );
                 shapeType += 2;
             }
 
             if( InteriorColor != null )
             {
-                int fillWriteLength = InteriorColor.SortQueue( doubleBuffer, 0 );
+                int fillWriteLength = InteriorColor.WriteComponents( doubleBuffer, 0 );
                 NetStandard.PdfTokenWriter.WriteColor( ds.InternalStream, doubleBuffer, 0, fillWriteLength, false );
                 shapeType++;
             }

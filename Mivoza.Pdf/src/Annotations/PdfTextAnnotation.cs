@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Annotations
 					}
 					else
 					{
-						double[] components = value.JoinEmulator;
+						double[] components = value.Components;
 						GenerateEditor[PdfNames.C] = new PdfCosArray(components);
 					}
 				}
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 				else
 				{
-					double[] components = value.JoinEmulator;
+					double[] components = value.Components;
 					GenerateEditor["/XFPDF:OC"] = new PdfCosArray(components);
 				}
 				// The appearance is rebuilt so the new outline shows at once.
@@ -503,7 +503,7 @@ namespace Mivoza.Pdf.Annotations
 			PdfTokenWriter.WriteText(apStream.InternalStream, extGStateCorpus);
 
 			/* add pen ( outline color )*/
-			int outCount = OutlineColor.SortQueue(doubleBuffer, 0);
+			int outCount = OutlineColor.WriteComponents(doubleBuffer, 0);
 			// The outline colour is written first with the flag set to true and the interior
 			// colour after it with false. The icon fragments then use both.
 			PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, outCount, true);
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.Annotations
 			/* add interior color */
 			if (InteriorColor != null)
 			{
-				outCount = InteriorColor.SortQueue(doubleBuffer, 0);
+				outCount = InteriorColor.WriteComponents(doubleBuffer, 0);
 				PdfTokenWriter.WriteColor(apStream.InternalStream, doubleBuffer, 0, outCount, false);
 			}
 

@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         throw new ArgumentOutOfRangeException("TextMarkupColor", "TextMarkupColor must be Gray, RGB or CMYK.");
                     }
-                    Double[] colorData = value.JoinEmulator;
+                    Double[] colorData = value.Components;
                     GenerateEditor[PdfNames.C] = new PdfCosArray(colorData);
                 }
                 else
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.Annotations
             if (color != null)
             {
                 // save color to temporaryDouble[]
-                Int32 fillEnd = color.SortQueue(doubleBuffer, 0);
+                Int32 fillEnd = color.WriteComponents(doubleBuffer, 0);
 
                 switch (TextMarkupType)
                 {

@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Content
 						this.operatorStartIndex = this.operatorEndIndex;
 						this.operatorEndIndex = stream.Position;
 
-						PdfContentStreamOperatorType op = PdfContentStreamOperator.EnableBookmark(this.workBuffer, tokenLength);
+						PdfContentStreamOperatorType op = PdfContentStreamOperator.GetOperatorTypeFromBytes(this.workBuffer, tokenLength);
 						// Both operand lists are cleared right after this call, so an override
 						// that needs the values later must copy them.
 						this.HandleOperator(op, this.doubleOperands, this.operands);
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Content
 
 				if(gs.StrokeColorSpace != null)				
 				{
-                    gs.StrokeColorSpace.BuildNetwork = colorSpaceID.Value;
+                    gs.StrokeColorSpace.Name = colorSpaceID.Value;
 
 					switch(gs.StrokeColorSpace.Type)
 					{
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Content
 			{
 				gs.StrokePatternColorID = "/Pattern";
 				gs.StrokeColorSpace = new PdfPatternColorSpace((PdfPattern)null);
-                gs.StrokeColorSpace.BuildNetwork = colorSpaceID.Value;
+                gs.StrokeColorSpace.Name = colorSpaceID.Value;
 			}
 		}
 
@@ -504,7 +504,7 @@ namespace Mivoza.Pdf.Content
 				
 				if(gs.FillColorSpace != null)				
 				{			
-                    gs.FillColorSpace.BuildNetwork = colorSpaceID.Value;
+                    gs.FillColorSpace.Name = colorSpaceID.Value;
 
 					switch(gs.FillColorSpace.Type)
 					{
@@ -551,7 +551,7 @@ namespace Mivoza.Pdf.Content
 			{
 				gs.FillPatternColorID = "/Pattern";
 				gs.FillColorSpace = new PdfPatternColorSpace((PdfPattern)null);
-                gs.FillColorSpace.BuildNetwork = colorSpaceID.Value;
+                gs.FillColorSpace.Name = colorSpaceID.Value;
 			}
 		}
 		

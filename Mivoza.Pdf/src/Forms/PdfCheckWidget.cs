@@ -703,10 +703,10 @@ namespace Mivoza.Pdf.Forms
             {
                 // The color is written as both the stroke and the fill color, from components
                 // written into doubleBuffer. num is the component count.
-                int num = pdfColor.SortQueue(doubleBuffer, 0);
-                ContentOperatorWriter.SetFillColorSpace(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace.BuildNetwork);
+                int num = pdfColor.WriteComponents(doubleBuffer, 0);
+                ContentOperatorWriter.SetFillColorSpace(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace.Name);
                 ContentOperatorWriter.SetFillColor(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
-                ContentOperatorWriter.SetStrokeColorSpace(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace.BuildNetwork);
+                ContentOperatorWriter.SetStrokeColorSpace(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace.Name);
                 ContentOperatorWriter.SetStrokeColor(stateAppearance.Graphics.CosContentStream.InternalStream, pdfColor.ColorSpace, doubleBuffer, 0, num);
                 PdfCheckStyle checkStyle = CheckStyle;
                 switch (checkStyle)

@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Forms
                     }
                     // The array is rebuilt from the colour's own components on every set; no
                     // earlier entry is kept.
-                    PdfCosArray bc = new PdfCosArray(value.JoinEmulator);
+                    PdfCosArray bc = new PdfCosArray(value.Components);
                     mk[PdfNames.BC] = bc;
                 }
                 else
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Forms
                         mk = new PdfCosDictionary();
                         GenerateEditor[PdfNames.MK] = mk;
                     }
-                    PdfCosArray bg = new PdfCosArray(value.JoinEmulator);
+                    PdfCosArray bg = new PdfCosArray(value.Components);
                     mk[PdfNames.BG] = bg;
                 }
                 else
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The component count picks the operator: 1 gives g, 3 gives rg, 4 gives k; other
                 // counts write no colour.
-                switch (textColor.SortQueue(doubleBuffer, 0))
+                switch (textColor.WriteComponents(doubleBuffer, 0))
                 {
                     case 1:
                         fcstring = string.Format(CultureInfo.InvariantCulture, "{0:0.######} g ", doubleBuffer[0]);
@@ -788,8 +788,8 @@ namespace Mivoza.Pdf.Forms
                 ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, width, height);
                 ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, 0, height);
                 ContentOperatorWriter.ClosePath(appearance.Graphics.CosContentStream.InternalStream);
-                ContentOperatorWriter.SetFillColorSpace(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace.BuildNetwork);
-                int componentsCount = c.SortQueue(doubleBuffer, 0);
+                ContentOperatorWriter.SetFillColorSpace(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace.Name);
+                int componentsCount = c.WriteComponents(doubleBuffer, 0);
                 ContentOperatorWriter.SetFillColor(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
                 ContentOperatorWriter.Fill(appearance.Graphics.CosContentStream.InternalStream);
             }
@@ -818,8 +818,8 @@ namespace Mivoza.Pdf.Forms
                 ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, width - (w / 2), height - (w / 2));
                 ContentOperatorWriter.LineTo(appearance.Graphics.CosContentStream.InternalStream, w / 2, height - (w / 2));
                 ContentOperatorWriter.ClosePath(appearance.Graphics.CosContentStream.InternalStream);
-                ContentOperatorWriter.SetStrokeColorSpace(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace.BuildNetwork);
-                int componentsCount = c.SortQueue(doubleBuffer, 0);
+                ContentOperatorWriter.SetStrokeColorSpace(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace.Name);
+                int componentsCount = c.WriteComponents(doubleBuffer, 0);
                 ContentOperatorWriter.SetStrokeColor(appearance.Graphics.CosContentStream.InternalStream, c.ColorSpace, doubleBuffer, 0, componentsCount);
                 ContentOperatorWriter.SetLineWidth(appearance.Graphics.CosContentStream.InternalStream, w);
                 ContentOperatorWriter.Stroke(appearance.Graphics.CosContentStream.InternalStream);

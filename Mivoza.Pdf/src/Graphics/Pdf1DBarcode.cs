@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
         protected char stopSymbol;
         protected double intercharacterGapSize;
         protected String allowedSymbols;
-        internal Dictionary<char, BarcodeSymbol> valuesHeader;
+        internal Dictionary<char, BarcodeSymbol> SymbolTable;
 
         public Pdf1DBarcode()
         {
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             startSymbol = '\0';
             stopSymbol = '\0';
             allowedSymbols = "";
-            valuesHeader = new Dictionary<char, BarcodeSymbol>();
+            SymbolTable = new Dictionary<char, BarcodeSymbol>();
             barWidthReduction = 0;
 
             // Called last so subclass tables and symbols override these defaults. It runs before
@@ -88,13 +88,13 @@ namespace Mivoza.Pdf.Graphics
             set { requiredLength = value; }
         }
 
-        internal char parentContainer
+        internal char StartSymbol
         {
             get { return startSymbol; }
             set { startSymbol = value; }
         }
 
-        internal char idHandle
+        internal char StopSymbol
         {
             get { return stopSymbol; }
             set { stopSymbol = value; }
@@ -112,10 +112,10 @@ namespace Mivoza.Pdf.Graphics
             set { this.allowedSymbols = value; }
         }
 
-        internal Dictionary<char, BarcodeSymbol> UncheckPage
+        internal Dictionary<char, BarcodeSymbol> Symbols
         {
-            get { return this.valuesHeader; }
-            set { this.valuesHeader = value; }
+            get { return this.SymbolTable; }
+            set { this.SymbolTable = value; }
         }
 
         protected override void Initialize()
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Bar height plus top and bottom quiet zones, plus one font size when the caption sits
             // outside the bars.
-            double result = yDimension + (CloseSolution + OrderDialog) * xDimension;
+            double result = yDimension + (QuietZoneTop + QuietZoneBottom) * xDimension;
 
             if ((barcodeTextPosition == PdfBarcodeTextPosition.Top) || (barcodeTextPosition == PdfBarcodeTextPosition.Bottom))
             {
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics
 
             // Bars start below the top quiet zone; a caption on top pushes them further down
             // later.
-            double qbarTopMargin = fontPosition + CloseSolution * xDimension;
+            double qbarTopMargin = Top + QuietZoneTop * xDimension;
 
             String barText = GetBarcodeText();
 
@@ -208,11 +208,11 @@ namespace Mivoza.Pdf.Graphics
 
             if (backgroundColor != null)
             {
-                this.keywordsCache.FillBar(left, fontPosition, width, height, backgroundColor);
+                this.Painter.FillBar(left, Top, width, height, backgroundColor);
             }
 
             // Takes off the quiet zones so height covers only bars and text.
-            height -= (CloseSolution + OrderDialog) * xDimension;
+            height -= (QuietZoneTop + QuietZoneBottom) * xDimension;
 
             double barHeight = height;
 
@@ -230,11 +230,11 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            double nextX = EnableContext * xDimension;
+            double nextX = QuietZoneLeft * xDimension;
 
             for (int i = 0; i < strToEncode.Length; i++)
             {
-                double ret = InsertComponent(strToEncode[i], nextX, qbarTopMargin, barHeight, xDimension);
+                double ret = RenderSymbol(strToEncode[i], nextX, qbarTopMargin, barHeight, xDimension);
                 // Each symbol is followed by the inter-character gap, which is also added after
                 // the last one. GetBarcodeWidth leaves that final gap out.
                 nextX = nextX + ret + IntercharacterGapSize * xDimension;
@@ -242,11 +242,11 @@ namespace Mivoza.Pdf.Graphics
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
-                double textAreaTop = fontPosition + CloseSolution * xDimension;
+                double textAreaTop = Top + QuietZoneTop * xDimension;
                 PdfStringVerticalAlign verticalAlign = (((barcodeTextPosition == PdfBarcodeTextPosition.Top) || (barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)) ?
                     PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 
-                this.keywordsCache.DrawText(barText, font, left, textAreaTop, barcodeWidth, height, textHeight, verticalAlign, textColor, backgroundColor);
+                this.Painter.DrawText(barText, font, left, textAreaTop, barcodeWidth, height, textHeight, verticalAlign, textColor, backgroundColor);
             }
         }
 
@@ -255,9 +255,9 @@ namespace Mivoza.Pdf.Graphics
         /// barWidthReduction and kept centred, and is skipped once it would be zero or less. Throws
         /// if the character has no table entry.
         /// </summary>
-        internal override double InsertComponent(char character, double x, double y, double barHeight, double barWidth)
+        internal override double RenderSymbol(char character, double x, double y, double barHeight, double barWidth)
         {
-            BarcodeSymbol symbol = valuesHeader[character];
+            BarcodeSymbol symbol = SymbolTable[character];
 
             double startX = x;
             x = left + x;
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
                     {
                         // code bar
                         if ((symbol.RunWidths[j] * barWidth) - barWidthReduction > 0)
-                            this.keywordsCache.FillBar(x + barWidthReduction / 2, y, symbol.RunWidths[j] * barWidth - barWidthReduction, barHeight, barColor);
+                            this.Painter.FillBar(x + barWidthReduction / 2, y, symbol.RunWidths[j] * barWidth - barWidthReduction, barHeight, barColor);
                     }
 
                     x += (symbol.RunWidths[j] * barWidth);
@@ -281,13 +281,13 @@ namespace Mivoza.Pdf.Graphics
             return (x - left - startX);
         }
 
-        internal virtual double EnableDevice(char character)
+        internal virtual double GetSymbolWidth(char character)
         {
             double result = 0;
 
-            if (valuesHeader.ContainsKey(character))
+            if (SymbolTable.ContainsKey(character))
             {
-                result = valuesHeader[character].GetWidth(1);
+                result = SymbolTable[character].GetWidth(1);
             }
 
             return result;
@@ -299,12 +299,12 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected internal virtual double GetBarcodeWidth()
         {
-            double result = EnableContext;
+            double result = QuietZoneLeft;
             string strToEncode = GetBarcodeSymbols();
 
             for (int i = 0; i < strToEncode.Length; i++)
             {
-                result += EnableDevice((char)strToEncode[i]);
+                result += GetSymbolWidth((char)strToEncode[i]);
 
                 if (i != strToEncode.Length - 1)
                 {
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Graphics
                 }
             }
 
-            result += UncheckDrive;
+            result += QuietZoneRight;
 
             return result;
         }
@@ -323,7 +323,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         protected char GetSymbolByValue(int checkValue)
         {
-            foreach (KeyValuePair<char, BarcodeSymbol> pair in valuesHeader)
+            foreach (KeyValuePair<char, BarcodeSymbol> pair in SymbolTable)
             {
                 if (pair.Value.Value == checkValue)
                 {

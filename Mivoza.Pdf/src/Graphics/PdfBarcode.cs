@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.Graphics
     public abstract class PdfBarcode
     {
         protected double left;
-        internal double fontPosition;
+        internal double Top;
         protected PdfColor backgroundColor;
         protected PdfColor barColor;
         protected PdfColor textColor;
         protected string data;
-        internal BarcodePainter keywordsCache;
+        internal BarcodePainter Painter;
         private PdfBarcodeQuietZones quietZones;
         protected double xDimension;
         protected double yDimension;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
             backgroundColor = new PdfRgbColor(255, 255, 255);
             barColor = new PdfRgbColor(0, 0, 0);
             textColor = new PdfRgbColor(0, 0, 0);
-            keywordsCache = new BarcodePainter();
+            Painter = new BarcodePainter();
             // Default module width in page units; quiet zones and bar widths are counted in
             // multiples of it.
             xDimension = 0.864;
@@ -38,42 +38,42 @@ namespace Mivoza.Pdf.Graphics
             quietZones.Left = quietZones.Right = quietZones.Top = quietZones.Bottom = 3;
         }
 
-        internal PdfGraphics DisableStream
+        internal PdfGraphics Graphics
         {
-            get { return keywordsCache.Graphics; }
-            set { keywordsCache.Graphics = value; }
+            get { return Painter.Graphics; }
+            set { Painter.Graphics = value; }
         }
 
-        internal double EnableContext
+        internal double QuietZoneLeft
         {
             get { return quietZones.Left; }
         }
 
-        internal double UncheckDrive
+        internal double QuietZoneRight
         {
             get { return quietZones.Right; }
         }
 
-        internal double CloseSolution
+        internal double QuietZoneTop
         {
             get { return quietZones.Top; }
         }
 
-        internal double OrderDialog
+        internal double QuietZoneBottom
         {
             get { return quietZones.Bottom; }
         }
 
-        internal double FormatAddin
+        internal double X
         {
             get { return left; }
             set { left = value; }
         }
 
-        internal double RebuildFile
+        internal double Y
         {
-            get { return fontPosition; }
-            set { fontPosition = value; }
+            get { return Top; }
+            set { Top = value; }
         }
 
         public double Width
@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Graphics
         {
         }
 
-        internal virtual double InsertComponent(char character, double x, double y, double barHeight, double barWidth)
+        internal virtual double RenderSymbol(char character, double x, double y, double barHeight, double barWidth)
         {
             return 0;
         }
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (barIsEven)
                 {
-                    keywordsCache.FillBar(left, top, bars[i] * barWidth, barHeight, barColor);
+                    Painter.FillBar(left, top, bars[i] * barWidth, barHeight, barColor);
                 }
 
                 left += bars[i] * barWidth;

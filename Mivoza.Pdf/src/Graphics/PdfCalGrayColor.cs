@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfCalGrayColor(ColorSpace as PdfCalGrayColorSpace) { Gray = Gray };
         }
 
-        internal override int SortQueue(double[] componentValues, int componentOffset)
+        internal override int WriteComponents(double[] componentValues, int componentOffset)
         {
             componentValues[componentOffset] = _gray;
 

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfCosArray JoinEmulator
         {
-            get { return RebuildPath as PdfCosArray; }
+            get { return CosColorSpace as PdfCosArray; }
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics
             get { return 1; }
         }
 
-        internal override PdfColorSpaceType FreeSelection
+        internal override PdfColorSpaceType DeviceType
         {
             get { return PdfColorSpaceType.Gray; }
         }
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
             rgb[rgbOffset + 2] = (byte)(GrayTable[valueIndex] & 0xFF);
         }
 
-        internal override void EditProcess(double[] componentValues, int componentOffset, double[] outputMap, int outputOffset)
+        internal override void ConvertToDevice(double[] componentValues, int componentOffset, double[] outputMap, int outputOffset)
         {
             int valueIndex = (int)(componentValues[componentOffset] * 255d + 0.5);
 
@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Graphics
                                      + (PdfCalGrayColorSpace.GrayTable[valueIndex] & 0xFF)) / 3 / 255d;
         }
 
-        internal override PdfColor ProcessSymbol(double[] componentValue)
+        internal override PdfColor CreateColor(double[] componentValue)
         {
             // The Gray setter throws when componentValue[0] is outside 0 to 1.
             return new PdfCalGrayColor(this) { Gray = componentValue[0] };

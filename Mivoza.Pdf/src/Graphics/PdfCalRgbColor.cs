@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Graphics
             return new PdfCalRgbColor(ColorSpace as PdfCalRgbColorSpace) { Red = Red, Green = Green, Blue = Blue };
         }
 
-        internal override int SortQueue(double[] componentValues, int componentOffset)
+        internal override int WriteComponents(double[] componentValues, int componentOffset)
         {
             componentValues[componentOffset] = _red;
             componentValues[componentOffset + 1] = _green;

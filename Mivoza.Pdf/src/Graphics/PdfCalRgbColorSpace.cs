@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private PdfCosArray CosArray
 		{
-			get { return RebuildPath as PdfCosArray; }
+			get { return CosColorSpace as PdfCosArray; }
 		}
 
 		private double[] GetParameter(PdfCosName key, double[] defaultValue)
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return 3; }
 		}
 
-		internal override PdfColorSpaceType FreeSelection
+		internal override PdfColorSpaceType DeviceType
 		{
 			get { return PdfColorSpaceType.Rgb; }
 		}
@@ -58,13 +58,13 @@ namespace Mivoza.Pdf.Graphics
 		public override void ConvertToRgb(double[] color, int colorOffset, byte[] rgb, int rgbOffset)
 		{
 			double[] output = new double[3];
-			EditProcess(color, colorOffset, output, 0);
+			ConvertToDevice(color, colorOffset, output, 0);
 			rgb[rgbOffset] = (byte)(output[0] * 255.0 + 0.5);
 			rgb[rgbOffset + 1] = (byte)(output[1] * 255.0 + 0.5);
 			rgb[rgbOffset + 2] = (byte)(output[2] * 255.0 + 0.5);
 		}
 
-		internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
 		{
 			double[] gamma = GetParameter(PdfNames.Gamma, new double[] { 1, 1, 1 });
 			double[] m = GetParameter(PdfNames.Matrix, new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 });
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 		}
 
-		internal override PdfColor ProcessSymbol(double[] address)
+		internal override PdfColor CreateColor(double[] address)
 		{
 			return new PdfCalRgbColor(this) { Red = address[0], Green = address[1], Blue = address[2] };
 		}

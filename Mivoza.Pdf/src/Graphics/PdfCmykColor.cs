@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfCmykColor(cyan, magenta, yellow, black);
 		}
 
-		internal override int SortQueue(double[] address, int previousAddress)
+		internal override int WriteComponents(double[] address, int previousAddress)
 		{
 			address[previousAddress] = cyan;
 			address[previousAddress + 1] = magenta;

@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 			return (int)PdfColorSpaceType.Cmyk;
 		}
 
-		internal override string BuildNetwork
+		internal override string Name
 		{
 			get { return "/DeviceCMYK"; }
 		}
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = (byte)(b * 255.0 + 0.5);
 		}
 
-		internal override PdfColor ProcessSymbol(double[] address)
+		internal override PdfColor CreateColor(double[] address)
 		{
 			if (address == null || address.Length != 4)
 			{

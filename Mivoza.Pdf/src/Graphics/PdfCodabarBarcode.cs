@@ -31,24 +31,24 @@ namespace Mivoza.Pdf.Graphics
 
             // Seven runs per symbol, bar first; value 0 everywhere because Codabar adds no check
             // digit here.
-            valuesHeader['0'] = new BarcodeSymbol('0', 0x00, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
-            valuesHeader['1'] = new BarcodeSymbol('1', 0x00, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
-            valuesHeader['2'] = new BarcodeSymbol('2', 0x00, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
-            valuesHeader['3'] = new BarcodeSymbol('3', 0x00, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
-            valuesHeader['4'] = new BarcodeSymbol('4', 0x00, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
-            valuesHeader['5'] = new BarcodeSymbol('5', 0x00, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
-            valuesHeader['6'] = new BarcodeSymbol('6', 0x00, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
-            valuesHeader['7'] = new BarcodeSymbol('7', 0x00, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
-            valuesHeader['8'] = new BarcodeSymbol('8', 0x00, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
-            valuesHeader['9'] = new BarcodeSymbol('9', 0x00, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
-            valuesHeader['-'] = new BarcodeSymbol('-', 0x00, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
-            valuesHeader['$'] = new BarcodeSymbol('$', 0x00, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
-            valuesHeader[':'] = new BarcodeSymbol(':', 0x00, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
-            valuesHeader['/'] = new BarcodeSymbol('/', 0x00, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
-            valuesHeader['.'] = new BarcodeSymbol('.', 0x00, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
-            valuesHeader['+'] = new BarcodeSymbol('+', 0x00, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
-            valuesHeader['A'] = new BarcodeSymbol('A', 0x00, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
-            valuesHeader['B'] = new BarcodeSymbol('B', 0x00, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
+            SymbolTable['0'] = new BarcodeSymbol('0', 0x00, new byte[] { 1, 1, 1, 1, 1, 2, 2 });
+            SymbolTable['1'] = new BarcodeSymbol('1', 0x00, new byte[] { 1, 1, 1, 1, 2, 2, 1 });
+            SymbolTable['2'] = new BarcodeSymbol('2', 0x00, new byte[] { 1, 1, 1, 2, 1, 1, 2 });
+            SymbolTable['3'] = new BarcodeSymbol('3', 0x00, new byte[] { 2, 2, 1, 1, 1, 1, 1 });
+            SymbolTable['4'] = new BarcodeSymbol('4', 0x00, new byte[] { 1, 1, 2, 1, 1, 2, 1 });
+            SymbolTable['5'] = new BarcodeSymbol('5', 0x00, new byte[] { 2, 1, 1, 1, 1, 2, 1 });
+            SymbolTable['6'] = new BarcodeSymbol('6', 0x00, new byte[] { 1, 2, 1, 1, 1, 1, 2 });
+            SymbolTable['7'] = new BarcodeSymbol('7', 0x00, new byte[] { 1, 2, 1, 1, 2, 1, 1 });
+            SymbolTable['8'] = new BarcodeSymbol('8', 0x00, new byte[] { 1, 2, 2, 1, 1, 1, 1 });
+            SymbolTable['9'] = new BarcodeSymbol('9', 0x00, new byte[] { 2, 1, 1, 2, 1, 1, 1 });
+            SymbolTable['-'] = new BarcodeSymbol('-', 0x00, new byte[] { 1, 1, 1, 2, 2, 1, 1 });
+            SymbolTable['$'] = new BarcodeSymbol('$', 0x00, new byte[] { 1, 1, 2, 2, 1, 1, 1 });
+            SymbolTable[':'] = new BarcodeSymbol(':', 0x00, new byte[] { 2, 1, 1, 1, 2, 1, 2 });
+            SymbolTable['/'] = new BarcodeSymbol('/', 0x00, new byte[] { 2, 1, 2, 1, 1, 1, 2 });
+            SymbolTable['.'] = new BarcodeSymbol('.', 0x00, new byte[] { 2, 1, 2, 1, 2, 1, 1 });
+            SymbolTable['+'] = new BarcodeSymbol('+', 0x00, new byte[] { 1, 1, 2, 1, 2, 1, 2 });
+            SymbolTable['A'] = new BarcodeSymbol('A', 0x00, new byte[] { 1, 1, 2, 2, 1, 2, 1 });
+            SymbolTable['B'] = new BarcodeSymbol('B', 0x00, new byte[] { 1, 2, 1, 2, 1, 1, 2 });
 
 
         }

@@ -26,21 +26,21 @@ namespace Mivoza.Pdf.Graphics
             allowedSymbols = "0123456789-";
             enableCheckSum = true;
 
-            valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 1, 2 });
-            valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 1, 1, 1, 2 });
-            valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 1, 2 });
-            valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 1 });
-            valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 2, 1, 2 });
-            valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 1 });
-            valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 1 });
-            valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 2, 2 });
-            valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1 });
-            valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[] { 2, 1, 1, 1, 1 });
+            SymbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 1, 1, 1, 2 });
+            SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 2, 1, 1, 1, 2 });
+            SymbolTable['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 1, 2 });
+            SymbolTable['3'] = new BarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 1 });
+            SymbolTable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 1, 2, 1, 2 });
+            SymbolTable['5'] = new BarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 1 });
+            SymbolTable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 1 });
+            SymbolTable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 1, 1, 2, 2 });
+            SymbolTable['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1 });
+            SymbolTable['9'] = new BarcodeSymbol('9', 9, new byte[] { 2, 1, 1, 1, 1 });
             // '-' carries value 10, so it doubles as the check symbol for remainder 10.
-            valuesHeader['-'] = new BarcodeSymbol('-', 10, new byte[] { 1, 1, 2, 1, 1 });
+            SymbolTable['-'] = new BarcodeSymbol('-', 10, new byte[] { 1, 1, 2, 1, 1 });
             // Value 0 shares '0's value, but GetSymbolByValue relies on dictionary order to return
             // '0' for it.
-            valuesHeader['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 1, 2, 2, 1 });
+            SymbolTable['*'] = new BarcodeSymbol('*', 0, new byte[] { 1, 1, 2, 2, 1 });
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Graphics
                         multiplier = 10;
                     }
 
-                    BarcodeSymbol symbol = valuesHeader[dataWithCheckSum[position]];
+                    BarcodeSymbol symbol = SymbolTable[dataWithCheckSum[position]];
 
                     if (symbol != null)
                     {
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
                             multiplier = 9;
                         }
 
-                        BarcodeSymbol symbol = valuesHeader[dataWithCheckSum[position]];
+                        BarcodeSymbol symbol = SymbolTable[dataWithCheckSum[position]];
 
                         if (symbol != null)
                         {

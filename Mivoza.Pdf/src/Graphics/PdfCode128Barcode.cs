@@ -61,11 +61,11 @@ namespace Mivoza.Pdf.Graphics
             if (enableCheckSum)
             {
                 string data = GetDataToEncode(this.data);
-                int checkSum = this.valuesHeader[startSymbol].Value;
+                int checkSum = this.SymbolTable[startSymbol].Value;
                 for (int index = 0; index < data.Length; index++)
                 {
-                    if (this.valuesHeader.ContainsKey(data[index]))
-                        checkSum += this.valuesHeader[data[index]].Value * (index + 1);
+                    if (this.SymbolTable.ContainsKey(data[index]))
+                        checkSum += this.SymbolTable[data[index]].Value * (index + 1);
                 }
 
                 checkSum %= 103;
@@ -93,15 +93,15 @@ namespace Mivoza.Pdf.Graphics
             PdfCode128ABarcode tablePartA = new PdfCode128ABarcode();
             PdfCode128BBarcode tablePartB = new PdfCode128BBarcode();
             PdfCode128CBarcode tablePartC = new PdfCode128CBarcode();
-            valuesHeader.Clear();
+            SymbolTable.Clear();
 
             if (string.IsNullOrEmpty(originalData))
             {
-                this.startSymbol = tablePartA.parentContainer;
-                this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
-                this.stopSymbol = tablePartA.idHandle;
-                this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
-                this.valuesHeader['\0'] = tablePartA.UncheckPage['\0'];
+                this.startSymbol = tablePartA.StartSymbol;
+                this.SymbolTable[tablePartA.StartSymbol] = tablePartA.Symbols[tablePartA.StartSymbol];
+                this.stopSymbol = tablePartA.StopSymbol;
+                this.SymbolTable[tablePartA.StopSymbol] = tablePartA.Symbols[tablePartA.StopSymbol];
+                this.SymbolTable['\0'] = tablePartA.Symbols['\0'];
 
                 return "";
             }
@@ -112,32 +112,32 @@ namespace Mivoza.Pdf.Graphics
                 {
                     //start table A
                     checkSum = 103;
-                    this.startSymbol = tablePartA.parentContainer;
-                    this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
-                    this.stopSymbol = tablePartA.idHandle;
-                    this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
-                    this.valuesHeader[originalData[0]] = tablePartA.UncheckPage[originalData[0]];
-                    var diskAttribute = tablePartA.UncheckPage[originalData[0]];
+                    this.startSymbol = tablePartA.StartSymbol;
+                    this.SymbolTable[tablePartA.StartSymbol] = tablePartA.Symbols[tablePartA.StartSymbol];
+                    this.stopSymbol = tablePartA.StopSymbol;
+                    this.SymbolTable[tablePartA.StopSymbol] = tablePartA.Symbols[tablePartA.StopSymbol];
+                    this.SymbolTable[originalData[0]] = tablePartA.Symbols[originalData[0]];
+                    var diskAttribute = tablePartA.Symbols[originalData[0]];
                     checkSum = (checkSum + diskAttribute.Value) % 103;
                     char symbolA = tablePartA.GetSymbolByValue(checkSum);
                     char innerA = LoadWindow((char)checkSum);
                     urlCount = innerA - checkSum;
-                    this.valuesHeader[innerA] = tablePartA.UncheckPage[symbolA];
+                    this.SymbolTable[innerA] = tablePartA.Symbols[symbolA];
                     return originalData;
                 }
                 //start table B
                 checkSum = 104;
-                this.startSymbol = tablePartB.parentContainer;
-                this.valuesHeader[tablePartB.parentContainer] = tablePartB.UncheckPage[tablePartB.parentContainer];
-                this.stopSymbol = tablePartB.idHandle;
-                this.valuesHeader[tablePartB.idHandle] = tablePartB.UncheckPage[tablePartB.idHandle];
-                this.valuesHeader[originalData[0]] = tablePartB.UncheckPage[originalData[0]];
-                var disk = tablePartB.UncheckPage[originalData[0]];
+                this.startSymbol = tablePartB.StartSymbol;
+                this.SymbolTable[tablePartB.StartSymbol] = tablePartB.Symbols[tablePartB.StartSymbol];
+                this.stopSymbol = tablePartB.StopSymbol;
+                this.SymbolTable[tablePartB.StopSymbol] = tablePartB.Symbols[tablePartB.StopSymbol];
+                this.SymbolTable[originalData[0]] = tablePartB.Symbols[originalData[0]];
+                var disk = tablePartB.Symbols[originalData[0]];
                 checkSum = (checkSum + disk.Value) % 103;
                 char key = tablePartB.GetSymbolByValue(checkSum);
                 char ike = LoadWindow((char)checkSum);
                 urlCount = ike - checkSum;
-                this.valuesHeader[ike] = tablePartB.UncheckPage[key];
+                this.SymbolTable[ike] = tablePartB.Symbols[key];
                 return originalData;
             }
 
@@ -151,14 +151,14 @@ namespace Mivoza.Pdf.Graphics
                 chart = "C";
                 //start table C
                 checkSum = 105;
-                this.startSymbol = tablePartC.parentContainer;
-                this.valuesHeader[tablePartC.parentContainer] = tablePartC.UncheckPage[tablePartC.parentContainer];
+                this.startSymbol = tablePartC.StartSymbol;
+                this.SymbolTable[tablePartC.StartSymbol] = tablePartC.Symbols[tablePartC.StartSymbol];
                 var o = (char)((originalData[0] - 48) * 10 + (originalData[1] - 48));
                 char d = LoadWindow(o);
-                this.valuesHeader[d] = tablePartC.UncheckPage[o];
+                this.SymbolTable[d] = tablePartC.Symbols[o];
                 buffer.Append(d);
                 i += 2;
-                var disk = tablePartC.UncheckPage[o];
+                var disk = tablePartC.Symbols[o];
                 checkSum += disk.Value * step;
                 step++;
             }
@@ -167,22 +167,22 @@ namespace Mivoza.Pdf.Graphics
                 chart = "B";
                 //start table B
                 checkSum = 104;
-                this.startSymbol = tablePartB.parentContainer;
-                this.valuesHeader[tablePartB.parentContainer] = tablePartB.UncheckPage[tablePartB.parentContainer];
+                this.startSymbol = tablePartB.StartSymbol;
+                this.SymbolTable[tablePartB.StartSymbol] = tablePartB.Symbols[tablePartB.StartSymbol];
 
                 char c = LoadWindow(originalData[0]);
-                this.valuesHeader[c] = tablePartB.UncheckPage[originalData[0]];
+                this.SymbolTable[c] = tablePartB.Symbols[originalData[0]];
                 buffer.Append(c);
 
                 c = LoadWindow(originalData[1]);
-                this.valuesHeader[c] = tablePartB.UncheckPage[originalData[1]];
+                this.SymbolTable[c] = tablePartB.Symbols[originalData[1]];
                 buffer.Append(c);
 
                 i += 2;
-                var disk = tablePartB.UncheckPage[originalData[0]];
+                var disk = tablePartB.Symbols[originalData[0]];
                 checkSum += disk.Value * step;
                 step++;
-                disk = tablePartB.UncheckPage[originalData[1]];
+                disk = tablePartB.Symbols[originalData[1]];
                 checkSum += disk.Value * step;
                 step++;
             }
@@ -191,22 +191,22 @@ namespace Mivoza.Pdf.Graphics
                 chart = "A";
                 //start table A
                 checkSum = 103;
-                this.startSymbol = tablePartA.parentContainer;
-                this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
+                this.startSymbol = tablePartA.StartSymbol;
+                this.SymbolTable[tablePartA.StartSymbol] = tablePartA.Symbols[tablePartA.StartSymbol];
 
                 char c = LoadWindow(originalData[0]);
-                this.valuesHeader[c] = tablePartA.UncheckPage[originalData[0]];
+                this.SymbolTable[c] = tablePartA.Symbols[originalData[0]];
                 buffer.Append(c);
 
                 c = LoadWindow(originalData[1]);
-                this.valuesHeader[c] = tablePartA.UncheckPage[originalData[1]];
+                this.SymbolTable[c] = tablePartA.Symbols[originalData[1]];
                 buffer.Append(c);
 
                 i += 2;
-                var disk = tablePartA.UncheckPage[originalData[0]];
+                var disk = tablePartA.Symbols[originalData[0]];
                 checkSum += disk.Value * step;
                 step++;
-                disk = tablePartA.UncheckPage[originalData[1]];
+                disk = tablePartA.Symbols[originalData[1]];
                 checkSum += disk.Value * step;
                 step++;
             }
@@ -215,13 +215,13 @@ namespace Mivoza.Pdf.Graphics
                 chart = "B";
                 //start table B
                 checkSum = 104;
-                this.startSymbol = tablePartB.parentContainer;
-                this.valuesHeader[tablePartB.parentContainer] = tablePartB.UncheckPage[tablePartB.parentContainer];
+                this.startSymbol = tablePartB.StartSymbol;
+                this.SymbolTable[tablePartB.StartSymbol] = tablePartB.Symbols[tablePartB.StartSymbol];
                 char c = LoadWindow(originalData[0]);
-                this.valuesHeader[c] = tablePartB.UncheckPage[originalData[0]];
+                this.SymbolTable[c] = tablePartB.Symbols[originalData[0]];
                 buffer.Append(c);
                 i++;
-                var disk = tablePartB.UncheckPage[originalData[0]];
+                var disk = tablePartB.Symbols[originalData[0]];
                 checkSum += disk.Value * step;
                 step++;
             }
@@ -231,13 +231,13 @@ namespace Mivoza.Pdf.Graphics
                 chart = "A";
                 //start table A
                 checkSum = 103;
-                this.startSymbol = tablePartA.parentContainer;
-                this.valuesHeader[tablePartA.parentContainer] = tablePartA.UncheckPage[tablePartA.parentContainer];
+                this.startSymbol = tablePartA.StartSymbol;
+                this.SymbolTable[tablePartA.StartSymbol] = tablePartA.Symbols[tablePartA.StartSymbol];
                 char ud = LoadWindow(originalData[0]);
-                this.valuesHeader[ud] = tablePartA.UncheckPage[originalData[0]];
+                this.SymbolTable[ud] = tablePartA.Symbols[originalData[0]];
                 buffer.Append(ud);
                 i++;
-                var disks = tablePartA.UncheckPage[originalData[0]];
+                var disks = tablePartA.Symbols[originalData[0]];
                 checkSum += disks.Value * step;
                 step++;
             }
@@ -260,8 +260,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         chart = "C";
                         buffer.Append('ü');
-                        this.valuesHeader['ü'] = tablePartA.UncheckPage['ü'];
-                        var diskAttribute = tablePartA.UncheckPage['ü'];
+                        this.SymbolTable['ü'] = tablePartA.Symbols['ü'];
+                        var diskAttribute = tablePartA.Symbols['ü'];
                         checkSum += diskAttribute.Value * step;
                         step++;
                         continue;
@@ -271,8 +271,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char c = LoadWindow(originalData[i]);
                         buffer.Append(c);
-                        this.valuesHeader[c] = tablePartA.UncheckPage[originalData[i]];
-                        var disk = tablePartA.UncheckPage[originalData[i]];
+                        this.SymbolTable[c] = tablePartA.Symbols[originalData[i]];
+                        var disk = tablePartA.Symbols[originalData[i]];
                         checkSum += disk.Value * step;
                         step++;
                         i++;
@@ -286,22 +286,22 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 chart = "B";
                                 buffer.Append('û');
-                                this.valuesHeader['û'] = tablePartA.UncheckPage['û'];
-                                var disk = tablePartA.UncheckPage['û'];
+                                this.SymbolTable['û'] = tablePartA.Symbols['û'];
+                                var disk = tablePartA.Symbols['û'];
                                 checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
                         }
                         buffer.Append('ô');
-                        this.valuesHeader['ô'] = tablePartA.UncheckPage['ô'];
+                        this.SymbolTable['ô'] = tablePartA.Symbols['ô'];
                         char c = LoadWindow(originalData[i]);
                         buffer.Append(c);
-                        this.valuesHeader[c] = tablePartB.UncheckPage[originalData[i]];
-                        var disk1 = tablePartA.UncheckPage['ô'];
+                        this.SymbolTable[c] = tablePartB.Symbols[originalData[i]];
+                        var disk1 = tablePartA.Symbols['ô'];
                         checkSum += disk1.Value * step;
                         step++;
-                        var disk2 = tablePartB.UncheckPage[originalData[i]];
+                        var disk2 = tablePartB.Symbols[originalData[i]];
                         checkSum += disk2.Value * step;
                         step++;
                         i++;
@@ -325,8 +325,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         chart = "C";
                         buffer.Append('ü');
-                        this.valuesHeader['ü'] = tablePartB.UncheckPage['ü'];
-                        var diskAttribute = tablePartB.UncheckPage['ü'];
+                        this.SymbolTable['ü'] = tablePartB.Symbols['ü'];
+                        var diskAttribute = tablePartB.Symbols['ü'];
                         checkSum += diskAttribute.Value * step;
                         step++;
                         continue;
@@ -336,8 +336,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         char c = LoadWindow(originalData[i]);
                         buffer.Append(c);
-                        this.valuesHeader[c] = tablePartB.UncheckPage[originalData[i]];
-                        var disk = tablePartB.UncheckPage[originalData[i]];
+                        this.SymbolTable[c] = tablePartB.Symbols[originalData[i]];
+                        var disk = tablePartB.Symbols[originalData[i]];
                         checkSum += disk.Value * step;
                         step++;
                         i++;
@@ -351,22 +351,22 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 chart = "A";
                                 buffer.Append('ú');
-                                this.valuesHeader['ú'] = tablePartB.UncheckPage['ú'];
-                                var disk = tablePartB.UncheckPage['ú'];
+                                this.SymbolTable['ú'] = tablePartB.Symbols['ú'];
+                                var disk = tablePartB.Symbols['ú'];
                                 checkSum += disk.Value * step;
                                 step++;
                                 continue;
                             }
                         }
                         buffer.Append('ô');
-                        this.valuesHeader['ô'] = tablePartB.UncheckPage['ô'];
+                        this.SymbolTable['ô'] = tablePartB.Symbols['ô'];
                         char c = LoadWindow(originalData[i]);
                         buffer.Append(c);
-                        this.valuesHeader[c] = tablePartA.UncheckPage[originalData[i]];
-                        var disk1 = tablePartB.UncheckPage['ô'];
+                        this.SymbolTable[c] = tablePartA.Symbols[originalData[i]];
+                        var disk1 = tablePartB.Symbols['ô'];
                         checkSum += disk1.Value * step;
                         step++;
-                        var disk2 = tablePartA.UncheckPage[originalData[i]];
+                        var disk2 = tablePartA.Symbols[originalData[i]];
                         checkSum += disk2.Value * step;
                         step++;
                         i++;
@@ -384,10 +384,10 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 var o = (char)((originalData[i] - 48) * 10 + (originalData[i + 1] - 48));
                                 char c = LoadWindow(o);
-                                this.valuesHeader[c] = tablePartC.UncheckPage[o];
+                                this.SymbolTable[c] = tablePartC.Symbols[o];
                                 buffer.Append(c);
                                 i += 2;
-                                var disk = tablePartC.UncheckPage[o];
+                                var disk = tablePartC.Symbols[o];
                                 checkSum += disk.Value * step;
                                 step++;
                                 continue;
@@ -403,8 +403,8 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 chart = "B";
                                 buffer.Append('û');
-                                this.valuesHeader['û'] = tablePartC.UncheckPage['û'];
-                                var disk = tablePartC.UncheckPage['û'];
+                                this.SymbolTable['û'] = tablePartC.Symbols['û'];
+                                var disk = tablePartC.Symbols['û'];
                                 checkSum += disk.Value * step;
                                 step++;
                                 continue;
@@ -420,8 +420,8 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 chart = "A";
                                 buffer.Append('ú');
-                                this.valuesHeader['ú'] = tablePartC.UncheckPage['ú'];
-                                var disk = tablePartC.UncheckPage['ú'];
+                                this.SymbolTable['ú'] = tablePartC.Symbols['ú'];
+                                var disk = tablePartC.Symbols['ú'];
                                 checkSum += disk.Value * step;
                                 step++;
                                 continue;
@@ -433,8 +433,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         chart = "B";
                         buffer.Append('û');
-                        this.valuesHeader['û'] = tablePartC.UncheckPage['û'];
-                        var disk = tablePartC.UncheckPage['û'];
+                        this.SymbolTable['û'] = tablePartC.Symbols['û'];
+                        var disk = tablePartC.Symbols['û'];
 
                         checkSum += disk.Value * step;
                         step++;
@@ -443,8 +443,8 @@ namespace Mivoza.Pdf.Graphics
                     {
                         chart = "A";
                         buffer.Append('ú');
-                        this.valuesHeader['ú'] = tablePartC.UncheckPage['ú'];
-                        var disk = tablePartC.UncheckPage['ú'];
+                        this.SymbolTable['ú'] = tablePartC.Symbols['ú'];
+                        var disk = tablePartC.Symbols['ú'];
                         checkSum += disk.Value * step;
                         step++;
                     }
@@ -455,16 +455,16 @@ namespace Mivoza.Pdf.Graphics
             char symbol = tablePartA.GetSymbolByValue(checkSum);
             char inner = LoadWindow((char)checkSum);
             urlCount = inner - checkSum;
-            this.valuesHeader[inner] = tablePartA.UncheckPage[symbol];
+            this.SymbolTable[inner] = tablePartA.Symbols[symbol];
             //print end table
-            this.stopSymbol = tablePartA.idHandle;
-            this.valuesHeader[tablePartA.idHandle] = tablePartA.UncheckPage[tablePartA.idHandle];
+            this.stopSymbol = tablePartA.StopSymbol;
+            this.SymbolTable[tablePartA.StopSymbol] = tablePartA.Symbols[tablePartA.StopSymbol];
             return buffer.ToString();
         }
 
         private char LoadWindow(char address)
         {
-            while (this.valuesHeader.ContainsKey(address))
+            while (this.SymbolTable.ContainsKey(address))
             {
                 address += (char)256;
             }

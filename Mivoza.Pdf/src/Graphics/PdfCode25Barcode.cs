@@ -62,23 +62,23 @@ namespace Mivoza.Pdf.Graphics
             wideToNarrowRatio = 3;
 
             // Symbols
-            valuesHeader['0'] = new Codeword('0', 0, new byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
+            SymbolTable['0'] = new Codeword('0', 0, new byte[] { 1, 1, 1, 1, 3, 1, 3, 1, 1 });
             // Each digit has nine elements with 1 meaning narrow and 3 meaning wide. Drawing only
             // tests for values above 1, so the real wide width comes from wideToNarrowRatio, not
             // from the 3.
-            valuesHeader['1'] = new Codeword('1', 1, new byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
-            valuesHeader['2'] = new Codeword('2', 2, new byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
-            valuesHeader['3'] = new Codeword('3', 3, new byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
-            valuesHeader['4'] = new Codeword('4', 4, new byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
-            valuesHeader['5'] = new Codeword('5', 5, new byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
-            valuesHeader['6'] = new Codeword('6', 6, new byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
-            valuesHeader['7'] = new Codeword('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
-            valuesHeader['8'] = new Codeword('8', 8, new byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
-            valuesHeader['9'] = new Codeword('9', 9, new byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
+            SymbolTable['1'] = new Codeword('1', 1, new byte[] { 3, 1, 1, 1, 1, 1, 1, 1, 3 });
+            SymbolTable['2'] = new Codeword('2', 2, new byte[] { 1, 1, 3, 1, 1, 1, 1, 1, 3 });
+            SymbolTable['3'] = new Codeword('3', 3, new byte[] { 3, 1, 3, 1, 1, 1, 1, 1, 1 });
+            SymbolTable['4'] = new Codeword('4', 4, new byte[] { 1, 1, 1, 1, 3, 1, 1, 1, 3 });
+            SymbolTable['5'] = new Codeword('5', 5, new byte[] { 3, 1, 1, 1, 3, 1, 1, 1, 1 });
+            SymbolTable['6'] = new Codeword('6', 6, new byte[] { 1, 1, 3, 1, 3, 1, 1, 1, 1 });
+            SymbolTable['7'] = new Codeword('7', 7, new byte[] { 1, 1, 1, 1, 1, 1, 3, 1, 3 });
+            SymbolTable['8'] = new Codeword('8', 8, new byte[] { 3, 1, 1, 1, 1, 1, 3, 1, 1 });
+            SymbolTable['9'] = new Codeword('9', 9, new byte[] { 1, 1, 3, 1, 1, 1, 3, 1, 1 });
             // Start and stop patterns have five elements and value 0. The checksum never reads
             // them.
-            valuesHeader['\xFE'] = new Codeword('\xFE', 0, new byte[] { 3, 1, 3, 1, 1 });
-            valuesHeader['\xFF'] = new Codeword('\xFF', 0, new byte[] { 3, 1, 1, 1, 3 });
+            SymbolTable['\xFE'] = new Codeword('\xFE', 0, new byte[] { 3, 1, 3, 1, 1 });
+            SymbolTable['\xFF'] = new Codeword('\xFF', 0, new byte[] { 3, 1, 1, 1, 3 });
         }
 
         /// <summary>
@@ -124,9 +124,9 @@ namespace Mivoza.Pdf.Graphics
             return null;
         }
 
-        internal override double EnableDevice(char symbol)
+        internal override double GetSymbolWidth(char symbol)
         {
-            Codeword component = valuesHeader[symbol];
+            Codeword component = SymbolTable[symbol];
             // A symbol missing from the table takes no width.
             if (component == null)
             {
@@ -138,9 +138,9 @@ namespace Mivoza.Pdf.Graphics
             return component.GetWidth(wideToNarrowRatio);
         }
 
-        internal override double InsertComponent(char symbol, double x, double y, double height, double narrowWidth)
+        internal override double RenderSymbol(char symbol, double x, double y, double height, double narrowWidth)
         {
-            Codeword component = valuesHeader[symbol];
+            Codeword component = SymbolTable[symbol];
             double startPosition = x;
             // Drawing is offset by left, but the return value excludes both left and the start
             // position.
@@ -159,12 +159,12 @@ namespace Mivoza.Pdf.Graphics
                             // while x still advances the full width. For narrow 1, ratio 3 and
                             // reduction 0.2, the bar is drawn 2.8 wide starting 0.1 in, and x
                             // moves 3.
-                            keywordsCache.FillBar(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
+                            Painter.FillBar(x + barWidthReduction / 2, y, narrowWidth * wideToNarrowRatio - barWidthReduction, height, barColor);
                             x += narrowWidth * wideToNarrowRatio;
                         }
                         else
                         {
-                            keywordsCache.FillBar(x + barWidthReduction / 2, y, narrowWidth - barWidthReduction, height, barColor);
+                            Painter.FillBar(x + barWidthReduction / 2, y, narrowWidth - barWidthReduction, height, barColor);
                             x += narrowWidth;
                         }
                     }

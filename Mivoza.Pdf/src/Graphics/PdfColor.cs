@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 		public virtual PdfRgbColor ToRgbColor()
 		{
 			byte[] rgb = new byte[3];
-			colorSpace.ConvertToRgb(JoinEmulator, 0, rgb, 0);
+			colorSpace.ConvertToRgb(Components, 0, rgb, 0);
 			return new PdfRgbColor(rgb[0], rgb[1], rgb[2]);
 		}
 
@@ -44,17 +44,17 @@ namespace Mivoza.Pdf.Graphics
 		/// Writes the component values, in the 0..1 range of the content stream operators, into the
 		/// buffer at the offset and returns how many were written.
 		/// </summary>
-		internal abstract int SortQueue(double[] address, int previousAddress);
+		internal abstract int WriteComponents(double[] address, int previousAddress);
 
 		/// <summary>
 		/// The component values of this color, a new array on every call.
 		/// </summary>
-		internal double[] JoinEmulator
+		internal double[] Components
 		{
 			get
 			{
 				double[] buffer = new double[32];
-				int count = SortQueue(buffer, 0);
+				int count = WriteComponents(buffer, 0);
 				Array.Resize(ref buffer, count);
 				return buffer;
 			}
@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.Graphics
 		/// True when the given component values are those of this color. A color without
 		/// components (a pattern color) never matches, so it is always written.
 		/// </summary>
-		internal bool ExitServer(double[] address)
+		internal bool HasComponents(double[] address)
 		{
 			if (address == null)
 			{
 				return false;
 			}
-			double[] components = JoinEmulator;
+			double[] components = Components;
 			if (components.Length == 0 || components.Length != address.Length)
 			{
 				return false;

@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 if (endColor != null)
                 {
-                    double[] minComponents = startColor.JoinEmulator;
+                    double[] minComponents = startColor.Components;
                     if (startColor.ColorSpace.Type == PdfColorSpaceType.Rgb)
                     {
                         // RGB components become 0..255 integers with rounding, e.g. 0.5 becomes
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
                         minComponents = new double[] { (int)(minComponents[0] * 255 + 0.5), (int)(minComponents[1] * 255 + 0.5), (int)(minComponents[2] * 255 + 0.5) };
                     }
 
-                    double[] maxComponents = endColor.JoinEmulator;
+                    double[] maxComponents = endColor.Components;
                     if (endColor.ColorSpace.Type == PdfColorSpaceType.Rgb)
                     {
                         maxComponents = new double[] { (int)(maxComponents[0] * 255 + 0.5), (int)(maxComponents[1] * 255 + 0.5), (int)(maxComponents[2] * 255 + 0.5) };

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The COS object (name or array) written for this color space.
 		/// </summary>
-		internal PdfCosObject RebuildPath
+		internal PdfCosObject CosColorSpace
 		{
 			get { return cosObject; }
 			set { cosObject = value; }
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
 		/// The name the color space is written under: the name of a device color space
 		/// ("/DeviceRGB"), else the resource name it was read from; null when it has none.
 		/// </summary>
-		internal virtual string BuildNetwork
+		internal virtual string Name
 		{
 			get
 			{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// The device family that EditProcess converts to.
 		/// </summary>
-		internal virtual PdfColorSpaceType FreeSelection
+		internal virtual PdfColorSpaceType DeviceType
 		{
 			get { return type; }
 		}
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Converts the components of a color in this space to the components of the device space
 		/// that FreeSelection names.
 		/// </summary>
-		internal virtual void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal virtual void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
 		{
 			for (int i = 0; i < ColorComponentCount; i++)
 			{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Creates a color of this space from its component values.
 		/// </summary>
-		internal abstract PdfColor ProcessSymbol(double[] address);
+		internal abstract PdfColor CreateColor(double[] address);
 
 		/// <summary>
 		/// Creates the color space that a COS color space object (a name or an array) describes.

@@ -43,20 +43,20 @@ namespace Mivoza.Pdf.Graphics
 
             // Each digit has five element widths, two of them wide and three narrow; with a ratio
             // of 2, a wide element is twice a narrow one.
-            valuesHeader['0'] = new BarcodeSymbol('0', 00, new byte[] { 2, 2, 1, 1, 1 });
-            valuesHeader['1'] = new BarcodeSymbol('1', 01, new byte[] { 1, 1, 1, 2, 2 });
-            valuesHeader['2'] = new BarcodeSymbol('2', 02, new byte[] { 1, 1, 2, 1, 2 });
-            valuesHeader['3'] = new BarcodeSymbol('3', 03, new byte[] { 1, 1, 2, 2, 1 });
-            valuesHeader['4'] = new BarcodeSymbol('4', 04, new byte[] { 1, 2, 1, 1, 2 });
-            valuesHeader['5'] = new BarcodeSymbol('5', 05, new byte[] { 1, 2, 1, 2, 1 });
-            valuesHeader['6'] = new BarcodeSymbol('6', 06, new byte[] { 1, 2, 2, 1, 1 });
-            valuesHeader['7'] = new BarcodeSymbol('7', 07, new byte[] { 2, 1, 1, 1, 2 });
-            valuesHeader['8'] = new BarcodeSymbol('8', 08, new byte[] { 2, 1, 1, 2, 1 });
-            valuesHeader['9'] = new BarcodeSymbol('9', 09, new byte[] { 2, 1, 2, 1, 1 });
+            SymbolTable['0'] = new BarcodeSymbol('0', 00, new byte[] { 2, 2, 1, 1, 1 });
+            SymbolTable['1'] = new BarcodeSymbol('1', 01, new byte[] { 1, 1, 1, 2, 2 });
+            SymbolTable['2'] = new BarcodeSymbol('2', 02, new byte[] { 1, 1, 2, 1, 2 });
+            SymbolTable['3'] = new BarcodeSymbol('3', 03, new byte[] { 1, 1, 2, 2, 1 });
+            SymbolTable['4'] = new BarcodeSymbol('4', 04, new byte[] { 1, 2, 1, 1, 2 });
+            SymbolTable['5'] = new BarcodeSymbol('5', 05, new byte[] { 1, 2, 1, 2, 1 });
+            SymbolTable['6'] = new BarcodeSymbol('6', 06, new byte[] { 1, 2, 2, 1, 1 });
+            SymbolTable['7'] = new BarcodeSymbol('7', 07, new byte[] { 2, 1, 1, 1, 2 });
+            SymbolTable['8'] = new BarcodeSymbol('8', 08, new byte[] { 2, 1, 1, 2, 1 });
+            SymbolTable['9'] = new BarcodeSymbol('9', 09, new byte[] { 2, 1, 2, 1, 1 });
             // Start and stop patterns have only three elements and value 0, so they add nothing to
             // any check value computed from these values.
-            valuesHeader['\xFE'] = new BarcodeSymbol('\xFE', 00, new byte[] { 2, 1, 2 });
-            valuesHeader['\xFF'] = new BarcodeSymbol('\xFF', 00, new byte[] { 1, 2, 2 });
+            SymbolTable['\xFE'] = new BarcodeSymbol('\xFE', 00, new byte[] { 2, 1, 2 });
+            SymbolTable['\xFF'] = new BarcodeSymbol('\xFF', 00, new byte[] { 1, 2, 2 });
         }
     }
 }

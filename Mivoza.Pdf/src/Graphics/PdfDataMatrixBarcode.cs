@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
                 // ExitActivity 10 with margins of 1 and 1 at xDimension 0.5 gives 12 * 0.5 = 6.
                 // The result is 0 when no symbol fits, while Render throws in that case.
                 actualWidth = version.SymbolColumns * this.xDimension +
-                    (this.EnableContext + this.UncheckDrive) * this.xDimension;
+                    (this.QuietZoneLeft + this.QuietZoneRight) * this.xDimension;
             }
 
             return actualWidth;
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
             if (version != null)
             {
                 actualHeight = version.SymbolRows * this.xDimension +
-                    (this.CloseSolution + this.OrderDialog) * this.xDimension;
+                    (this.QuietZoneTop + this.QuietZoneBottom) * this.xDimension;
             }
 
             return actualHeight;
@@ -378,15 +378,15 @@ namespace Mivoza.Pdf.Graphics
             double xSize = this.xDimension;
             double oSize = this.xDimension;
             double offsetX = this.left;
-            double offsetY = this.fontPosition;
+            double offsetY = this.Top;
 
             // The background covers the whole Width x Height, margins included, so it is painted
             // before the margin offset is applied.
             if (this.backgroundColor != null)
-                this.keywordsCache.FillBar(offsetX, offsetY, this.Width, this.Height, this.backgroundColor);
+                this.Painter.FillBar(offsetX, offsetY, this.Width, this.Height, this.backgroundColor);
 
-            offsetX += this.EnableContext * this.xDimension;
-            offsetY += this.CloseSolution * this.xDimension;
+            offsetX += this.QuietZoneLeft * this.xDimension;
+            offsetY += this.QuietZoneTop * this.xDimension;
 
             // Each region is drawn with a one-module border on every side, so a cell is two
             // modules wider and taller than its data area.
@@ -397,8 +397,8 @@ namespace Mivoza.Pdf.Graphics
                 for (int x = 0; x < version.HorizontalRegions; x++)
                 {
                     // Solid left column and solid bottom row of the region border.
-                    this.keywordsCache.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight, xSize, cellHeight, this.barColor);
-                    this.keywordsCache.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight + cellHeight - oSize, cellWidth, oSize, this.barColor);
+                    this.Painter.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight, xSize, cellHeight, this.barColor);
+                    this.Painter.FillBar(offsetX + x * cellWidth, offsetY + y * cellHeight + cellHeight - oSize, cellWidth, oSize, this.barColor);
 
                     for (int k = 0; k < version.RegionColumns; k++)
                     {
@@ -406,7 +406,7 @@ namespace Mivoza.Pdf.Graphics
                         // of the solid left column.
                         if (k % 2 == 1)
                         {
-                            this.keywordsCache.FillBar(offsetX + x * cellWidth + xSize + k * xSize, offsetY + y * cellHeight, xSize, oSize, this.barColor);
+                            this.Painter.FillBar(offsetX + x * cellWidth + xSize + k * xSize, offsetY + y * cellHeight, xSize, oSize, this.barColor);
                         }
                     }
 
@@ -415,15 +415,15 @@ namespace Mivoza.Pdf.Graphics
                         if (k % 2 == 1)
                         {
                             // Alternating right edge, counted down from the top of the region.
-                            this.keywordsCache.FillBar(offsetX + x * cellWidth + cellWidth - xSize, offsetY + y * cellHeight + k * oSize, xSize, oSize, this.barColor);
+                            this.Painter.FillBar(offsetX + x * cellWidth + cellWidth - xSize, offsetY + y * cellHeight + k * oSize, xSize, oSize, this.barColor);
                         }
                     }
                 }
             }
 
             // The data origin skips the margin plus the first border module.
-            offsetX = this.left + this.EnableContext * this.xDimension + xSize;
-            offsetY = this.fontPosition + this.CloseSolution * this.xDimension + oSize;
+            offsetX = this.left + this.QuietZoneLeft * this.xDimension + xSize;
+            offsetY = this.Top + this.QuietZoneTop * this.xDimension + oSize;
             for (int y = 0; y < version.MappingRows; y++)
             {
                 for (int x = 0; x < version.MappingColumns; x++)
@@ -440,7 +440,7 @@ namespace Mivoza.Pdf.Graphics
                         g_y += ((y / version.RegionRows) * 2) * oSize;
                         if (index == 1)
                         {
-                            this.keywordsCache.FillBar(g_x, g_y, xSize, oSize, this.barColor);
+                            this.Painter.FillBar(g_x, g_y, xSize, oSize, this.barColor);
                         }
                         else
                         {
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.Graphics
                             // Bit position 1 is the most significant bit, shifted by 8 - 1 = 7.
                             if (((byte)(correctedData[correctedDataIndex] >> (8 - bitPosition)) & 1) == 1)
                             {
-                                this.keywordsCache.FillBar(g_x, g_y, xSize, oSize, this.barColor);
+                                this.Painter.FillBar(g_x, g_y, xSize, oSize, this.barColor);
                             }
                         }
                     }

@@ -31,14 +31,14 @@ namespace Mivoza.Pdf.Graphics
 		{
 			get
 			{
-				PdfCosArray names = (RebuildPath as PdfCosArray)[1] as PdfCosArray;
+				PdfCosArray names = (CosColorSpace as PdfCosArray)[1] as PdfCosArray;
 				return names != null ? names.Length : 0;
 			}
 		}
 
-		internal override PdfColorSpaceType FreeSelection
+		internal override PdfColorSpaceType DeviceType
 		{
-			get { return alternateColorSpace.FreeSelection; }
+			get { return alternateColorSpace.DeviceType; }
 		}
 
 		private double[] ToAlternate(double[] color, int colorOffset)
@@ -54,14 +54,14 @@ namespace Mivoza.Pdf.Graphics
 			alternateColorSpace.ConvertToRgb(ToAlternate(color, colorOffset), 0, rgb, rgbOffset);
 		}
 
-		internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
 		{
-			alternateColorSpace.EditProcess(ToAlternate(address, previousAddress), 0, outputMap, containerSet);
+			alternateColorSpace.ConvertToDevice(ToAlternate(address, previousAddress), 0, outputMap, containerSet);
 		}
 
-		internal override PdfColor ProcessSymbol(double[] address)
+		internal override PdfColor CreateColor(double[] address)
 		{
-			return alternateColorSpace.ProcessSymbol(ToAlternate(address, 0));
+			return alternateColorSpace.CreateColor(ToAlternate(address, 0));
 		}
 	}
 }

@@ -205,41 +205,41 @@ namespace Mivoza.Pdf.Graphics
 			fiveDigitSupplementParity[9] = new byte[5] { 0, 0, 16, 0, 16 };
 			// Patterns starting with 0 begin with a zero-width bar, so the first drawn element is
 			// a space; patterns without it begin with a bar.
-			valuesHeader['\0'] = new BarcodeSymbol('\0', 0, new byte[5] { 0, 3, 2, 1, 1 });
-			valuesHeader['\u0001'] = new BarcodeSymbol('\u0001', 1, new byte[5] { 0, 2, 2, 2, 1 });
-			valuesHeader['\u0002'] = new BarcodeSymbol('\u0002', 2, new byte[5] { 0, 2, 1, 2, 2 });
-			valuesHeader['\u0003'] = new BarcodeSymbol('\u0003', 3, new byte[5] { 0, 1, 4, 1, 1 });
-			valuesHeader['\u0004'] = new BarcodeSymbol('\u0004', 4, new byte[5] { 0, 1, 1, 3, 2 });
-			valuesHeader['\u0005'] = new BarcodeSymbol('\u0005', 5, new byte[5] { 0, 1, 2, 3, 1 });
-			valuesHeader['\u0006'] = new BarcodeSymbol('\u0006', 6, new byte[5] { 0, 1, 1, 1, 4 });
-			valuesHeader['\a'] = new BarcodeSymbol('\a', 7, new byte[5] { 0, 1, 3, 1, 2 });
-			valuesHeader['\b'] = new BarcodeSymbol('\b', 8, new byte[5] { 0, 1, 2, 1, 3 });
-			valuesHeader['\t'] = new BarcodeSymbol('\t', 9, new byte[5] { 0, 3, 1, 1, 2 });
-			valuesHeader['\u0010'] = new BarcodeSymbol('\u0010', 0, new byte[5] { 0, 1, 1, 2, 3 });
-			valuesHeader['\u0011'] = new BarcodeSymbol('\u0011', 1, new byte[5] { 0, 1, 2, 2, 2 });
-			valuesHeader['\u0012'] = new BarcodeSymbol('\u0012', 2, new byte[5] { 0, 2, 2, 1, 2 });
-			valuesHeader['\u0013'] = new BarcodeSymbol('\u0013', 3, new byte[5] { 0, 1, 1, 4, 1 });
-			valuesHeader['\u0014'] = new BarcodeSymbol('\u0014', 4, new byte[5] { 0, 2, 3, 1, 1 });
-			valuesHeader['\u0015'] = new BarcodeSymbol('\u0015', 5, new byte[5] { 0, 1, 3, 2, 1 });
-			valuesHeader['\u0016'] = new BarcodeSymbol('\u0016', 6, new byte[5] { 0, 4, 1, 1, 1 });
-			valuesHeader['\u0017'] = new BarcodeSymbol('\u0017', 7, new byte[5] { 0, 2, 1, 3, 1 });
-			valuesHeader['\u0018'] = new BarcodeSymbol('\u0018', 8, new byte[5] { 0, 3, 1, 2, 1 });
-			valuesHeader['\u0019'] = new BarcodeSymbol('\u0019', 9, new byte[5] { 0, 2, 1, 1, 3 });
-			valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[4] { 3, 2, 1, 1 });
-			valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[4] { 2, 2, 2, 1 });
-			valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[4] { 2, 1, 2, 2 });
-			valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[4] { 1, 4, 1, 1 });
-			valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[4] { 1, 1, 3, 2 });
-			valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[4] { 1, 2, 3, 1 });
-			valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[4] { 1, 1, 1, 4 });
-			valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[4] { 1, 3, 1, 2 });
-			valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[4] { 1, 2, 1, 3 });
-			valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[4] { 3, 1, 1, 2 });
-			valuesHeader['\u00F0'] = new BarcodeSymbol('\u00F0', 0, new byte[3] { 1, 1, 2 });
-			valuesHeader['\u00F1'] = new BarcodeSymbol('\u00F1', 1, new byte[3] { 0, 1, 1 });
-			valuesHeader['\u00FD'] = new BarcodeSymbol('\u00FD', 0, new byte[3] { 1, 1, 1 });
-			valuesHeader['\u00FE'] = new BarcodeSymbol('\u00FE', 0, new byte[6] { 0, 1, 1, 1, 1, 1 });
-			valuesHeader['\u00FF'] = new BarcodeSymbol('\u00FF', 0, new byte[3] { 1, 1, 1 });
+			SymbolTable['\0'] = new BarcodeSymbol('\0', 0, new byte[5] { 0, 3, 2, 1, 1 });
+			SymbolTable['\u0001'] = new BarcodeSymbol('\u0001', 1, new byte[5] { 0, 2, 2, 2, 1 });
+			SymbolTable['\u0002'] = new BarcodeSymbol('\u0002', 2, new byte[5] { 0, 2, 1, 2, 2 });
+			SymbolTable['\u0003'] = new BarcodeSymbol('\u0003', 3, new byte[5] { 0, 1, 4, 1, 1 });
+			SymbolTable['\u0004'] = new BarcodeSymbol('\u0004', 4, new byte[5] { 0, 1, 1, 3, 2 });
+			SymbolTable['\u0005'] = new BarcodeSymbol('\u0005', 5, new byte[5] { 0, 1, 2, 3, 1 });
+			SymbolTable['\u0006'] = new BarcodeSymbol('\u0006', 6, new byte[5] { 0, 1, 1, 1, 4 });
+			SymbolTable['\a'] = new BarcodeSymbol('\a', 7, new byte[5] { 0, 1, 3, 1, 2 });
+			SymbolTable['\b'] = new BarcodeSymbol('\b', 8, new byte[5] { 0, 1, 2, 1, 3 });
+			SymbolTable['\t'] = new BarcodeSymbol('\t', 9, new byte[5] { 0, 3, 1, 1, 2 });
+			SymbolTable['\u0010'] = new BarcodeSymbol('\u0010', 0, new byte[5] { 0, 1, 1, 2, 3 });
+			SymbolTable['\u0011'] = new BarcodeSymbol('\u0011', 1, new byte[5] { 0, 1, 2, 2, 2 });
+			SymbolTable['\u0012'] = new BarcodeSymbol('\u0012', 2, new byte[5] { 0, 2, 2, 1, 2 });
+			SymbolTable['\u0013'] = new BarcodeSymbol('\u0013', 3, new byte[5] { 0, 1, 1, 4, 1 });
+			SymbolTable['\u0014'] = new BarcodeSymbol('\u0014', 4, new byte[5] { 0, 2, 3, 1, 1 });
+			SymbolTable['\u0015'] = new BarcodeSymbol('\u0015', 5, new byte[5] { 0, 1, 3, 2, 1 });
+			SymbolTable['\u0016'] = new BarcodeSymbol('\u0016', 6, new byte[5] { 0, 4, 1, 1, 1 });
+			SymbolTable['\u0017'] = new BarcodeSymbol('\u0017', 7, new byte[5] { 0, 2, 1, 3, 1 });
+			SymbolTable['\u0018'] = new BarcodeSymbol('\u0018', 8, new byte[5] { 0, 3, 1, 2, 1 });
+			SymbolTable['\u0019'] = new BarcodeSymbol('\u0019', 9, new byte[5] { 0, 2, 1, 1, 3 });
+			SymbolTable['0'] = new BarcodeSymbol('0', 0, new byte[4] { 3, 2, 1, 1 });
+			SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[4] { 2, 2, 2, 1 });
+			SymbolTable['2'] = new BarcodeSymbol('2', 2, new byte[4] { 2, 1, 2, 2 });
+			SymbolTable['3'] = new BarcodeSymbol('3', 3, new byte[4] { 1, 4, 1, 1 });
+			SymbolTable['4'] = new BarcodeSymbol('4', 4, new byte[4] { 1, 1, 3, 2 });
+			SymbolTable['5'] = new BarcodeSymbol('5', 5, new byte[4] { 1, 2, 3, 1 });
+			SymbolTable['6'] = new BarcodeSymbol('6', 6, new byte[4] { 1, 1, 1, 4 });
+			SymbolTable['7'] = new BarcodeSymbol('7', 7, new byte[4] { 1, 3, 1, 2 });
+			SymbolTable['8'] = new BarcodeSymbol('8', 8, new byte[4] { 1, 2, 1, 3 });
+			SymbolTable['9'] = new BarcodeSymbol('9', 9, new byte[4] { 3, 1, 1, 2 });
+			SymbolTable['\u00F0'] = new BarcodeSymbol('\u00F0', 0, new byte[3] { 1, 1, 2 });
+			SymbolTable['\u00F1'] = new BarcodeSymbol('\u00F1', 1, new byte[3] { 0, 1, 1 });
+			SymbolTable['\u00FD'] = new BarcodeSymbol('\u00FD', 0, new byte[3] { 1, 1, 1 });
+			SymbolTable['\u00FE'] = new BarcodeSymbol('\u00FE', 0, new byte[6] { 0, 1, 1, 1, 1, 1 });
+			SymbolTable['\u00FF'] = new BarcodeSymbol('\u00FF', 0, new byte[3] { 1, 1, 1 });
 		}
 
 		
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			// Height is the bar height plus the two quiet zones; text adds a full font size
 			// outside, or half a font size when embedded.
-			double num = yDimension + (CloseSolution + OrderDialog) * xDimension;
+			double num = yDimension + (QuietZoneTop + QuietZoneBottom) * xDimension;
 			if (barcodeTextPosition != 0)
 			{
 				double num2 = font.Size;
@@ -445,12 +445,12 @@ namespace Mivoza.Pdf.Graphics
 				string text = GetSupplementSymbols();
 				for (int i = 0; i < text.Length; i++)
 				{
-					BarcodeSymbol diskAttribute = valuesHeader[text[i]];
+					BarcodeSymbol diskAttribute = SymbolTable[text[i]];
 					result += (double)diskAttribute.GetWidth(1.0) * xDimension;
 				}
 				// The gap and the right quiet zone are included, so the overall width reserves
 				// space to the right of the main code.
-				result = result + supplementGap * xDimension + (double)UncheckDrive * xDimension;
+				result = result + supplementGap * xDimension + (double)QuietZoneRight * xDimension;
 			}
 			return result;
 		}
@@ -472,7 +472,7 @@ namespace Mivoza.Pdf.Graphics
 			if (barcodeTextPosition != PdfBarcodeTextPosition.TopEmbedded && barcodeTextPosition != PdfBarcodeTextPosition.BottomEmbedded)
 			{
 				base.Render();
-				RenderSupplement(actualHeight - (CloseSolution + OrderDialog) * num, num4);
+				RenderSupplement(actualHeight - (QuietZoneTop + QuietZoneBottom) * num, num4);
 				return;
 			}
 			string barcodeSymbols = GetBarcodeSymbols();
@@ -480,12 +480,12 @@ namespace Mivoza.Pdf.Graphics
 			{
 				return;
 			}
-			double num5 = fontPosition + CloseSolution * num;
+			double num5 = Top + QuietZoneTop * num;
 			if (backgroundColor != null)
 			{
-				keywordsCache.FillBar(left, fontPosition, num3, actualHeight, backgroundColor);
+				Painter.FillBar(left, Top, num3, actualHeight, backgroundColor);
 			}
-			actualHeight -= (CloseSolution + OrderDialog) * num;
+			actualHeight -= (QuietZoneTop + QuietZoneBottom) * num;
 			double firstDigit = font.GetTextWidth(GetFirstDigit());
 			double height2 = 0.0;
 			if (separateCheckDigit)
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Graphics
 				char[] checkSumSymbols;
 				height2 = font.GetTextWidth(new string(checkSumSymbols = GetCheckSumSymbols()));
 			}
-			double num6 = firstDigit + EnableContext * num;
+			double num6 = firstDigit + QuietZoneLeft * num;
 			for (int i = 0; i < barcodeSymbols.Length; i++)
 			{
 				double num7 = 0.0;
@@ -513,7 +513,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					num8 = num7 + num4 / 2.0;
 				}
-				double num9 = InsertComponent(barcodeSymbols[i], num6, num5 + num8, num2 - num7, num);
+				double num9 = RenderSymbol(barcodeSymbols[i], num6, num5 + num8, num2 - num7, num);
 				num6 += num9;
 			}
 			PdfStringVerticalAlign wordsPosition = ((barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
@@ -523,7 +523,7 @@ namespace Mivoza.Pdf.Graphics
 				// line with the shortened data bars.
 				double text2 = (firstDigitOnSameBaseline ? num5 : (num5 + num4 / 2.0));
 				double height3 = (firstDigitOnSameBaseline ? actualHeight : (actualHeight - num4));
-				keywordsCache.DrawText(GetFirstDigit(), font, left + EnableContext * num, text2, firstDigit, height3, firstDigit, PdfStringHorizontalAlign.Left, wordsPosition, textColor, null);
+				Painter.DrawText(GetFirstDigit(), font, left + QuietZoneLeft * num, text2, firstDigit, height3, firstDigit, PdfStringHorizontalAlign.Left, wordsPosition, textColor, null);
 			}
 			// The 3-module start guard comes before the first text group.
 			double num10 = 3.0 * num;
@@ -533,7 +533,7 @@ namespace Mivoza.Pdf.Graphics
 				double num12 = (double)(digitModuleCount * groupEncodeCount) * num;
 				string text3 = text.Substring(num11, groupDisplayCount);
 				height = font.GetTextWidth(text3);
-				keywordsCache.DrawText(text3, font, left + EnableContext * num + firstDigit + num10, num5, num12, actualHeight, height, wordsPosition, textColor, null);
+				Painter.DrawText(text3, font, left + QuietZoneLeft * num + firstDigit + num10, num5, num12, actualHeight, height, wordsPosition, textColor, null);
 				// The second group starts after the first group, the middle guard (two 3-module
 				// offsets plus one more module) and the first digit if one is drawn.
 				string text4 = text.Substring(groupDisplayCount + num11);
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Graphics
 					text4 = text4.Substring(0, text4.Length - 1);
 				}
 				height = font.GetTextWidth(text4);
-				keywordsCache.DrawText(text4, font, left + EnableContext * num + firstDigit + num10 + num12 + num10 + num, num5, num12, actualHeight, height, wordsPosition, textColor, null);
+				Painter.DrawText(text4, font, left + QuietZoneLeft * num + firstDigit + num10 + num12 + num10 + num, num5, num12, actualHeight, height, wordsPosition, textColor, null);
 			}
 			else
 			{
@@ -556,16 +556,16 @@ namespace Mivoza.Pdf.Graphics
 				{
 					text5 = text5.Substring(0, text5.Length - 1);
 				}
-				keywordsCache.DrawText(text5, font, left + EnableContext * num + firstDigit + 1.0 + num10, num5, height, actualHeight, height, wordsPosition, textColor, null);
+				Painter.DrawText(text5, font, left + QuietZoneLeft * num + firstDigit + 1.0 + num10, num5, height, actualHeight, height, wordsPosition, textColor, null);
 			}
 			if (separateCheckDigit)
 			{
 				PdfStringVerticalAlign wordsPosition2 = ((barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-				double num13 = base.GetActualWidth() - (EnableContext + UncheckDrive) * num;
+				double num13 = base.GetActualWidth() - (QuietZoneLeft + QuietZoneRight) * num;
 				string text6 = text.Substring(text.Length - 1);
-				keywordsCache.DrawText(text6, font, left + EnableContext * num + firstDigit + num13, num5 + num4 / 2.0, height2, actualHeight - num4, height2, PdfStringHorizontalAlign.Right, wordsPosition2, textColor, null);
+				Painter.DrawText(text6, font, left + QuietZoneLeft * num + firstDigit + num13, num5 + num4 / 2.0, height2, actualHeight - num4, height2, PdfStringHorizontalAlign.Right, wordsPosition2, textColor, null);
 			}
-			RenderSupplement(actualHeight - (CloseSolution + OrderDialog) * num, num4);
+			RenderSupplement(actualHeight - (QuietZoneTop + QuietZoneBottom) * num, num4);
 		}
 
 		
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Graphics
 		/// The bar-width adjustment thickens or thins bars for these symbols; num picks which side
 		/// of each bar gains or loses the shift.
 		/// </summary>
-		internal override double InsertComponent(char symbol, double position, double top, double height, double moduleWidth)
+		internal override double RenderSymbol(char symbol, double position, double top, double height, double moduleWidth)
 		{
 			int num = 1;
 			double num2 = 0.0;
@@ -628,7 +628,7 @@ namespace Mivoza.Pdf.Graphics
 				num = 1;
 				break;
 			}
-			BarcodeSymbol diskAttribute = valuesHeader[symbol];
+			BarcodeSymbol diskAttribute = SymbolTable[symbol];
 			double result = position;
 			position = left + position;
 			if (diskAttribute != null)
@@ -638,7 +638,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (i % 2 == 0 && (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction > 0.0)
 					{
-						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top, (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction - num3, height, barColor);
+						Painter.FillBar(position + (double)barWidthReduction / 2.0, top, (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction - num3, height, barColor);
 					}
 					if (diskAttribute.RunWidths[i] > 0)
 					{
@@ -669,7 +669,7 @@ namespace Mivoza.Pdf.Graphics
 				double num6 = 0.0;
 				// The supplement, with its text, is centred vertically against the main bar
 				// height.
-				double num7 = fontPosition + CloseSolution * num + (barcodeHeight - num3) / 2.0;
+				double num7 = Top + QuietZoneTop * num + (barcodeHeight - num3) / 2.0;
 				double num8 = num7;
 				if (supplementTextPosition == PdfBarcodeTextPosition.Top || supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded)
 				{
@@ -678,14 +678,14 @@ namespace Mivoza.Pdf.Graphics
 				string text = GetSupplementSymbols();
 				for (int i = 0; i < text.Length; i++)
 				{
-					num6 = InsertComponent(text[i], num5, num8, num2, num);
+					num6 = RenderSymbol(text[i], num5, num8, num2, num);
 					num5 += num6;
 				}
 				if (supplementTextPosition != 0)
 				{
 					PdfStringVerticalAlign wordsPosition = ((supplementTextPosition == PdfBarcodeTextPosition.TopEmbedded || supplementTextPosition == PdfBarcodeTextPosition.Top) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
 					double height = font.GetTextWidth(supplement);
-					keywordsCache.DrawText(supplement, font, left + Width - num4, num7, num4, num3, height, wordsPosition, textColor, null);
+					Painter.DrawText(supplement, font, left + Width - num4, num7, num4, num3, height, wordsPosition, textColor, null);
 				}
 			}
 		}

@@ -2283,9 +2283,9 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void DrawBarcode(PdfBarcode barcode, double x, double y)
         {
-            barcode.FormatAddin = x;
-            barcode.RebuildFile = y;
-            barcode.DisableStream = this;
+            barcode.X = x;
+            barcode.Y = y;
+            barcode.Graphics = this;
             barcode.Render();
         }
 

@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.Graphics
                             {
                                 throw new ArgumentException("The pattern pen uses an uncolored pattern but it does not specify a color for painting the pattern.");
                             }
-                            patternPaintColor = patternPen.UncoloredPatternPaintColor.JoinEmulator;
+                            patternPaintColor = patternPen.UncoloredPatternPaintColor.Components;
                             string paintColorSpaceName = container.AddColorSpaceResource(patternPen.UncoloredPatternPaintColor.ColorSpace);
                             // The paint color space is registered before the pattern color space,
                             // and its name is stored as element 1 of the pattern space's array.
@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.Graphics
                     }
                     // When the pen color already matches the current stroke color, neither the
                     // color space nor the color is written again.
-                    if (!pen.Color.ExitServer(strokeColor))
+                    if (!pen.Color.HasComponents(strokeColor))
                     {
                         // The color space operator is emitted only on a change of space. Within
                         // the same space, setting a new color alone is enough.
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Graphics
                             ContentOperatorWriter.SetStrokeColorSpace(stream, colorSpaceName);
                         }
                         // The state stores the pen's array itself, not a copy.
-                        strokeColor = pen.Color.JoinEmulator;
+                        strokeColor = pen.Color.Components;
                         strokeColorSpace = pen.Color.ColorSpace;
                         if (patternName == null)
                         {
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             throw new ArgumentException("The pattern brush uses an uncolored pattern but it does not specify a color for painting the pattern.");
                         }
-                        patternPaintColor = patternBrush.UncoloredPatternPaintColor.JoinEmulator;
+                        patternPaintColor = patternBrush.UncoloredPatternPaintColor.Components;
                         string paintColorSpaceName = container.AddColorSpaceResource(patternBrush.UncoloredPatternPaintColor.ColorSpace);
                         colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
                         (brush.Color.ColorSpace as PdfPatternColorSpace).QuoteBitmap[1] = new PdfCosName(paintColorSpaceName);
@@ -698,13 +698,13 @@ namespace Mivoza.Pdf.Graphics
                 }
                 // Unlike the pen, a brush carries no line settings, so after the color is written
                 // there is nothing more to emit.
-                if (!brush.Color.ExitServer(fillColor))
+                if (!brush.Color.HasComponents(fillColor))
                 {
                     if (!brush.Color.ColorSpace.Equals(fillColorSpace))
                     {
                         ContentOperatorWriter.SetFillColorSpace(stream, colorSpaceName);
                     }
-                    fillColor = brush.Color.JoinEmulator;
+                    fillColor = brush.Color.Components;
                     fillColorSpace = brush.Color.ColorSpace;
                     if (patternName == null)
                     {

@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfGrayColor(gray);
 		}
 
-		internal override int SortQueue(double[] address, int previousAddress)
+		internal override int WriteComponents(double[] address, int previousAddress)
 		{
 			address[previousAddress] = gray;
 			return 1;

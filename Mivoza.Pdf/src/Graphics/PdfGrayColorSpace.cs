@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Graphics
 			return (int)PdfColorSpaceType.Gray;
 		}
 
-		internal override string BuildNetwork
+		internal override string Name
 		{
 			get { return "/DeviceGray"; }
 		}
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = value;
 		}
 
-		internal override PdfColor ProcessSymbol(double[] address)
+		internal override PdfColor CreateColor(double[] address)
 		{
 			return new PdfGrayColor(address != null && address.Length > 0 ? address[0] : 0);
 		}

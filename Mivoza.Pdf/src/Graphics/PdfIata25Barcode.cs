@@ -28,18 +28,18 @@ namespace Mivoza.Pdf.Graphics
 			// Each digit has nine elements in which a 2 marks a wide element, with wide set to
 			// twice narrow.
 			wideToNarrowRatio = 2.0;
-			valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[9] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
-			valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[9] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
-			valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[9] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
-			valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[9] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
-			valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[9] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
-			valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[9] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
-			valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[9] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
-			valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[9] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
-			valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[9] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
-			valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[9] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
-			valuesHeader['\u00FE'] = new BarcodeSymbol('\u00FE', 0, new byte[3] { 1, 1, 1 });
-			valuesHeader['\u00FF'] = new BarcodeSymbol('\u00FF', 0, new byte[3] { 2, 1, 1 });
+			SymbolTable['0'] = new BarcodeSymbol('0', 0, new byte[9] { 1, 1, 1, 1, 2, 1, 2, 1, 1 });
+			SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[9] { 2, 1, 1, 1, 1, 1, 1, 1, 2 });
+			SymbolTable['2'] = new BarcodeSymbol('2', 2, new byte[9] { 1, 1, 2, 1, 1, 1, 1, 1, 2 });
+			SymbolTable['3'] = new BarcodeSymbol('3', 3, new byte[9] { 2, 1, 2, 1, 1, 1, 1, 1, 1 });
+			SymbolTable['4'] = new BarcodeSymbol('4', 4, new byte[9] { 1, 1, 1, 1, 2, 1, 1, 1, 2 });
+			SymbolTable['5'] = new BarcodeSymbol('5', 5, new byte[9] { 2, 1, 1, 1, 2, 1, 1, 1, 1 });
+			SymbolTable['6'] = new BarcodeSymbol('6', 6, new byte[9] { 1, 1, 2, 1, 2, 1, 1, 1, 1 });
+			SymbolTable['7'] = new BarcodeSymbol('7', 7, new byte[9] { 1, 1, 1, 1, 1, 1, 2, 1, 2 });
+			SymbolTable['8'] = new BarcodeSymbol('8', 8, new byte[9] { 2, 1, 1, 1, 1, 1, 2, 1, 1 });
+			SymbolTable['9'] = new BarcodeSymbol('9', 9, new byte[9] { 1, 1, 2, 1, 1, 1, 2, 1, 1 });
+			SymbolTable['\u00FE'] = new BarcodeSymbol('\u00FE', 0, new byte[3] { 1, 1, 1 });
+			SymbolTable['\u00FF'] = new BarcodeSymbol('\u00FF', 0, new byte[3] { 2, 1, 1 });
 		}
 	}
 }

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private PdfCosArray ProfileArray
 		{
-			get { return RebuildPath as PdfCosArray; }
+			get { return CosColorSpace as PdfCosArray; }
 		}
 
 		private PdfCosStream ProfileStream
@@ -119,9 +119,9 @@ namespace Mivoza.Pdf.Graphics
 			get { return ColorComponents; }
 		}
 
-		internal override PdfColorSpaceType FreeSelection
+		internal override PdfColorSpaceType DeviceType
 		{
-			get { return AlternateColorSpace.FreeSelection; }
+			get { return AlternateColorSpace.DeviceType; }
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -130,14 +130,14 @@ namespace Mivoza.Pdf.Graphics
 			AlternateColorSpace.ConvertToRgb(color, colorOffset, rgb, rgbOffset);
 		}
 
-		internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
 		{
-			AlternateColorSpace.EditProcess(address, previousAddress, outputMap, containerSet);
+			AlternateColorSpace.ConvertToDevice(address, previousAddress, outputMap, containerSet);
 		}
 
-		internal override PdfColor ProcessSymbol(double[] address)
+		internal override PdfColor CreateColor(double[] address)
 		{
-			return AlternateColorSpace.ProcessSymbol(address);
+			return AlternateColorSpace.CreateColor(address);
 		}
 	}
 }

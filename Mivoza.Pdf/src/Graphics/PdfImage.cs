@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
 				colorSpace = value;
 
 				if (colorSpace != null)
-					ImageStream[PdfNames.ColorSpace] = colorSpace.RebuildPath;
+					ImageStream[PdfNames.ColorSpace] = colorSpace.CosColorSpace;
 				else
 					ImageStream[PdfNames.ColorSpace]=null;
 			}

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			CosObject.Add(PdfNames.Indexed);
 			baseColorSpace = new PdfRgbColorSpace();
-			CosObject.Add(baseColorSpace.RebuildPath);
+			CosObject.Add(baseColorSpace.CosColorSpace);
 			CosObject.Add(new PdfCosNumber(0));
 			CosObject.Add(new PdfCosBinaryString(new byte[0]));
 			this.type = PdfColorSpaceType.Indexed;
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		internal PdfCosArray CosObject
 		{
-			get { return RebuildPath as PdfCosArray; }
+			get { return CosColorSpace as PdfCosArray; }
 		}
 
 		/// <summary>
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Graphics
 			set
 			{
 				baseColorSpace = value;
-				CosObject[1] = value.RebuildPath;
+				CosObject[1] = value.CosColorSpace;
 				rgbColorTable = null;
 			}
 		}
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics
 			get { return 1; }
 		}
 
-		internal override PdfColorSpaceType FreeSelection
+		internal override PdfColorSpaceType DeviceType
 		{
 			get { return PdfColorSpaceType.Rgb; }
 		}
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = rgbColorTable[3 * index + 2];
 		}
 
-		internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
 		{
 			byte[] rgb = new byte[3];
 			ConvertToRgb(address, previousAddress, rgb, 0);
@@ -179,7 +179,7 @@ namespace Mivoza.Pdf.Graphics
 			outputMap[containerSet + 2] = rgb[2] / 255.0;
 		}
 
-		internal override PdfColor ProcessSymbol(double[] address)
+		internal override PdfColor CreateColor(double[] address)
 		{
 			byte[] rgb = new byte[3];
 			ConvertToRgb(address, 0, rgb, 0);

@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfLabColor(ColorSpace as PdfLabColorSpace) { L = l, A = a, B = b };
 		}
 
-		internal override int SortQueue(double[] address, int previousAddress)
+		internal override int WriteComponents(double[] address, int previousAddress)
 		{
 			address[previousAddress] = l;
 			address[previousAddress + 1] = a;

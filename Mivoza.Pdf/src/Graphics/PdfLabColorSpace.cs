@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Graphics
 
         internal PdfCosArray AttachProject
         {
-            get { return RebuildPath as PdfCosArray; }
+            get { return CosColorSpace as PdfCosArray; }
         }
 
         public double[] WhitePoint
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
             get { return 3; }
         }
 
-        internal override PdfColorSpaceType FreeSelection
+        internal override PdfColorSpaceType DeviceType
         {
             get { return PdfColorSpaceType.Rgb; }
         }
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
         /// Same conversion as ConvertToRgb, but it writes clamped 0..1 doubles instead of bytes;
         /// any change to one should be made to the other.
         /// </summary>
-        internal override void EditProcess(double[] color, int colorOffset, double[] output, int outputOffset)
+        internal override void ConvertToDevice(double[] color, int colorOffset, double[] output, int outputOffset)
         {
             var l = color[colorOffset];
             var a = color[colorOffset + 1];
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Graphics
             output[outputOffset + 2] = Math.Sqrt(blue < 0.0 ? 0.0 : blue > 1.0 ? 1.0 : blue);
         }
 
-        internal override PdfColor ProcessSymbol(double[] components)
+        internal override PdfColor CreateColor(double[] components)
         {
             // Components must hold at least three values, in L, a, b order.
             return new PdfLabColor(this) { L = components[0], A = components[1], B = components[2] };

@@ -35,19 +35,19 @@ namespace Mivoza.Pdf.Graphics
 
       // Each digit is four bit pairs, 1,2 for one value and 2,1 for the other, read from the most
       // significant bit; '5' is 0101, so 1,2,2,1,1,2,2,1.
-      valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
-      valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
-      valuesHeader['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
-      valuesHeader['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
-      valuesHeader['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
-      valuesHeader['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
-      valuesHeader['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
-      valuesHeader['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
-      valuesHeader['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
-      valuesHeader['9'] = new BarcodeSymbol('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
+      SymbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 1, 2, 1, 2, 1, 2, 1, 2 });
+      SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 2, 1, 2, 1, 2, 2, 1 });
+      SymbolTable['2'] = new BarcodeSymbol('2', 2, new byte[] { 1, 2, 1, 2, 2, 1, 1, 2 });
+      SymbolTable['3'] = new BarcodeSymbol('3', 3, new byte[] { 1, 2, 1, 2, 2, 1, 2, 1 });
+      SymbolTable['4'] = new BarcodeSymbol('4', 4, new byte[] { 1, 2, 2, 1, 1, 2, 1, 2 });
+      SymbolTable['5'] = new BarcodeSymbol('5', 5, new byte[] { 1, 2, 2, 1, 1, 2, 2, 1 });
+      SymbolTable['6'] = new BarcodeSymbol('6', 6, new byte[] { 1, 2, 2, 1, 2, 1, 1, 2 });
+      SymbolTable['7'] = new BarcodeSymbol('7', 7, new byte[] { 1, 2, 2, 1, 2, 1, 2, 1 });
+      SymbolTable['8'] = new BarcodeSymbol('8', 8, new byte[] { 2, 1, 1, 2, 1, 2, 1, 2 });
+      SymbolTable['9'] = new BarcodeSymbol('9', 9, new byte[] { 2, 1, 1, 2, 1, 2, 2, 1 });
 
-      valuesHeader['þ'] = new BarcodeSymbol('þ', 0, new byte[] { 2, 1 });
-      valuesHeader['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 2, 1 });
+      SymbolTable['þ'] = new BarcodeSymbol('þ', 0, new byte[] { 2, 1 });
+      SymbolTable['ÿ'] = new BarcodeSymbol('ÿ', 0, new byte[] { 1, 2, 1 });
     }
 
     protected internal override char[] GetCheckSumSymbols()

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		/// <param name="values">The color values.</param>
 		/// <param name="index">The values index.</param>
-        internal override int SortQueue(double[] values, int index)
+        internal override int WriteComponents(double[] values, int index)
         {
             // Pattern colors carry no component values to order by, so every one reports the same
             // key.

@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 // Yields null when the stored data is not an array.
-                return this.RebuildPath as PdfCosArray;
+                return this.CosColorSpace as PdfCosArray;
             }
         }
 
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Graphics
 		/// </summary>
 		/// <param name="values">Not for public use.</param>
 		/// <returns>PdfPatternColor object</returns>
-		internal override PdfColor ProcessSymbol(double[] values)
+		internal override PdfColor CreateColor(double[] values)
 		{
 			// The values are ignored, since a pattern color takes its look from the pattern in
 			// this space.

@@ -74,13 +74,13 @@ namespace Mivoza.Pdf.Graphics
 
       // Only the first pattern byte is checked in InsertComponent: any value above 1 draws a wide
       // bar and 1 draws a narrow bar.
-      valuesHeader['0'] = new BarcodeSymbol('0', 0, new byte[] { 3 });
-      valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 1 });
+      SymbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 3 });
+      SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1 });
     }
 
-    internal override double InsertComponent(char address, double startingPosition, double drawingPosition, double ultimateValue, double currentValue)
+    internal override double RenderSymbol(char address, double startingPosition, double drawingPosition, double ultimateValue, double currentValue)
     {
-      BarcodeSymbol source = valuesHeader[address];
+      BarcodeSymbol source = SymbolTable[address];
       double originalLocation = startingPosition;
       // Drawing uses the left offset, but the returned width subtracts both left and the original
       // position, so it holds only the bar's own advance.
@@ -89,12 +89,12 @@ namespace Mivoza.Pdf.Graphics
       {
         // barWidthReduction is split evenly on both sides, so the bar stays centred within its
         // slot.
-        keywordsCache.FillBar(startingPosition + barWidthReduction / 2, drawingPosition, currentValue * wideToNarrowRatio - barWidthReduction, ultimateValue, barColor);
+        Painter.FillBar(startingPosition + barWidthReduction / 2, drawingPosition, currentValue * wideToNarrowRatio - barWidthReduction, ultimateValue, barColor);
         startingPosition += currentValue * wideToNarrowRatio;
       }
       else
       {
-        keywordsCache.FillBar(startingPosition + barWidthReduction / 2, drawingPosition, currentValue - barWidthReduction, ultimateValue, barColor);
+        Painter.FillBar(startingPosition + barWidthReduction / 2, drawingPosition, currentValue - barWidthReduction, ultimateValue, barColor);
         startingPosition += currentValue;
       }
       return startingPosition - left - originalLocation;

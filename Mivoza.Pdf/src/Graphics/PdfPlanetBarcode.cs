@@ -35,18 +35,18 @@ namespace Mivoza.Pdf.Graphics
 
       // PLANET uses the inverse of POSTNET: each digit has three 2s and two 1s, where POSTNET has
       // two 2s and three 1s.
-      valuesHeader['0'] = new PostalBarcodeSymbol('0', 0, new byte[] { 1, 1, 2, 2, 2 });
-      valuesHeader['1'] = new PostalBarcodeSymbol('1', 1, new byte[] { 2, 2, 2, 1, 1 });
-      valuesHeader['2'] = new PostalBarcodeSymbol('2', 2, new byte[] { 2, 2, 1, 2, 1 });
-      valuesHeader['3'] = new PostalBarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 2 });
-      valuesHeader['4'] = new PostalBarcodeSymbol('4', 4, new byte[] { 2, 1, 2, 2, 1 });
-      valuesHeader['5'] = new PostalBarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 2 });
-      valuesHeader['6'] = new PostalBarcodeSymbol('6', 6, new byte[] { 2, 1, 1, 2, 2 });
-      valuesHeader['7'] = new PostalBarcodeSymbol('7', 7, new byte[] { 1, 2, 2, 2, 1 });
-      valuesHeader['8'] = new PostalBarcodeSymbol('8', 8, new byte[] { 1, 2, 2, 1, 2 });
-      valuesHeader['9'] = new PostalBarcodeSymbol('9', 9, new byte[] { 1, 2, 1, 2, 2 });
+      SymbolTable['0'] = new PostalBarcodeSymbol('0', 0, new byte[] { 1, 1, 2, 2, 2 });
+      SymbolTable['1'] = new PostalBarcodeSymbol('1', 1, new byte[] { 2, 2, 2, 1, 1 });
+      SymbolTable['2'] = new PostalBarcodeSymbol('2', 2, new byte[] { 2, 2, 1, 2, 1 });
+      SymbolTable['3'] = new PostalBarcodeSymbol('3', 3, new byte[] { 2, 2, 1, 1, 2 });
+      SymbolTable['4'] = new PostalBarcodeSymbol('4', 4, new byte[] { 2, 1, 2, 2, 1 });
+      SymbolTable['5'] = new PostalBarcodeSymbol('5', 5, new byte[] { 2, 1, 2, 1, 2 });
+      SymbolTable['6'] = new PostalBarcodeSymbol('6', 6, new byte[] { 2, 1, 1, 2, 2 });
+      SymbolTable['7'] = new PostalBarcodeSymbol('7', 7, new byte[] { 1, 2, 2, 2, 1 });
+      SymbolTable['8'] = new PostalBarcodeSymbol('8', 8, new byte[] { 1, 2, 2, 1, 2 });
+      SymbolTable['9'] = new PostalBarcodeSymbol('9', 9, new byte[] { 1, 2, 1, 2, 2 });
 
-      valuesHeader['*'] = new PostalBarcodeSymbol('*', 0, new byte[] { 2 });
+      SymbolTable['*'] = new PostalBarcodeSymbol('*', 0, new byte[] { 2 });
     }
 
     protected internal override char[] GetCheckSumSymbols()

@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.Graphics
 			double num = 0.0;
 			double num2 = 0.0;
 			double num3 = Height;
-			double num4 = num3 - (CloseSolution + OrderDialog) * xDimension;
+			double num4 = num3 - (QuietZoneTop + QuietZoneBottom) * xDimension;
 			double num5 = Width;
-			double num6 = fontPosition + CloseSolution * xDimension;
+			double num6 = Top + QuietZoneTop * xDimension;
 			string text = GetBarcodeText();
 			if (barcodeTextPosition != 0)
 			{
@@ -51,31 +51,31 @@ namespace Mivoza.Pdf.Graphics
 				num4 = num4 - num2 - 1.0;
 				if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded)
 				{
-					num6 = fontPosition + num2 + 1.0;
+					num6 = Top + num2 + 1.0;
 				}
 			}
 			if (backgroundColor != null)
 			{
-				keywordsCache.FillBar(left, fontPosition, num5, num3, backgroundColor);
+				Painter.FillBar(left, Top, num5, num3, backgroundColor);
 			}
-			double position = EnableContext * xDimension;
+			double position = QuietZoneLeft * xDimension;
 			for (int i = 0; i < barcodeSymbols.Length; i++)
 			{
 				char symbol = barcodeSymbols[i];
-				double num7 = InsertComponent(symbol, position, num6, num4, xDimension);
+				double num7 = RenderSymbol(symbol, position, num6, num4, xDimension);
 				position = position + num7 + intercharacterGapSize * xDimension;
 			}
 			if (barcodeTextPosition != 0)
 			{
 				PdfStringVerticalAlign wordsPosition = ((barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.TopEmbedded) ? PdfStringVerticalAlign.Top : PdfStringVerticalAlign.Bottom);
-				keywordsCache.DrawText(text, font, left, fontPosition + CloseSolution * xDimension, Width, num3 - (CloseSolution + OrderDialog) * xDimension, num, wordsPosition, textColor, backgroundColor);
+				Painter.DrawText(text, font, left, Top + QuietZoneTop * xDimension, Width, num3 - (QuietZoneTop + QuietZoneBottom) * xDimension, num, wordsPosition, textColor, backgroundColor);
 			}
 		}
 
 		
-		internal override double InsertComponent(char symbol, double position, double top, double height, double moduleWidth)
+		internal override double RenderSymbol(char symbol, double position, double top, double height, double moduleWidth)
 		{
-			PostalBarcodeSymbol connectionHelper = valuesHeader[symbol] as PostalBarcodeSymbol;
+			PostalBarcodeSymbol connectionHelper = SymbolTable[symbol] as PostalBarcodeSymbol;
 			double result = position;
 			position = left + position;
 			if (connectionHelper != null)
@@ -86,23 +86,23 @@ namespace Mivoza.Pdf.Graphics
 					// is the top 62.5%, 0 is the middle 25%, and 6 is the bottom 62.5%.
 					if (connectionHelper.RunWidths[i] == '\x0001')
 					{
-						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top + height / 2.0, moduleWidth - (double)barWidthReduction, height / 2.0, barColor);
+						Painter.FillBar(position + (double)barWidthReduction / 2.0, top + height / 2.0, moduleWidth - (double)barWidthReduction, height / 2.0, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\x0002')
 					{
-						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, height, barColor);
+						Painter.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, height, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\x0003')
 					{
-						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
+						Painter.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\0')
 					{
-						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.25 * height, barColor);
+						Painter.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.25 * height, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\x0006')
 					{
-						keywordsCache.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
+						Painter.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
 					}
 					// Each element is one module wide and is followed by a one-module space,
 					// except after the last.

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
       string dataToEncode = GetDataToEncode(data);
       for (int i = 0; i < dataToEncode.Length; i++)
       {
-        BarcodeSymbol barcodeValue = valuesHeader[dataToEncode[i]];
+        BarcodeSymbol barcodeValue = SymbolTable[dataToEncode[i]];
         totalCharCategory += barcodeValue.Value * count;
         count++;
       }

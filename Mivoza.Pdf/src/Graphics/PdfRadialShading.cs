@@ -61,8 +61,8 @@ namespace Mivoza.Pdf.Graphics
                 PdfExponentialFunction exponentialFunction = _function as PdfExponentialFunction;
                 if (exponentialFunction != null)
                 {
-                    _startColor = ColorSpace.ProcessSymbol(exponentialFunction.C0);
-                    _endColor = ColorSpace.ProcessSymbol(exponentialFunction.C1);
+                    _startColor = ColorSpace.CreateColor(exponentialFunction.C0);
+                    _endColor = ColorSpace.CreateColor(exponentialFunction.C1);
                 }
             }
         }
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new ArgumentException("StartColor can be set only when the shading function is a PdfExponentialFunction object.");
                 }
-                exponentialFunction.C0 = _startColor.JoinEmulator;
+                exponentialFunction.C0 = _startColor.Components;
             }
         }
         private PdfColor _startColor;
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     throw new ArgumentException("EndColor can be set only when the shading function is a PdfExponentialFunction object.");
                 }
-                exponentialFunction.C1 = _endColor.JoinEmulator;
+                exponentialFunction.C1 = _endColor.Components;
             }
         }
         private PdfColor _endColor;

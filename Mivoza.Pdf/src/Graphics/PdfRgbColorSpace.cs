@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// The name written for this color space is fixed, because it has no parameters.
         /// </summary>
-        internal override string BuildNetwork
+        internal override string Name
         {
             get
             {
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override PdfColorSpaceType FreeSelection
+        internal override PdfColorSpaceType DeviceType
         {
             get
             {
@@ -98,14 +98,14 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// RGB components are already in the output form, so the three values are copied unchanged.
         /// </summary>
-        internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+        internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
         {
             outputMap[containerSet] = address[previousAddress];
             outputMap[containerSet + 1] = address[previousAddress + 1];
             outputMap[containerSet + 2] = address[previousAddress + 2];
         }
 
-        internal override PdfColor ProcessSymbol(double[] address)
+        internal override PdfColor CreateColor(double[] address)
         {
             // Input that is null or does not have exactly three values gives the default color
             // with all components 0, instead of throwing.

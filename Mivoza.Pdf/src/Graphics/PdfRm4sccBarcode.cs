@@ -49,47 +49,47 @@ namespace Mivoza.Pdf.Graphics
 
       // The value packs the row in the high byte and the column in the low byte. For example,
       // 0x101 means row 1, column 1.
-      valuesHeader['0'] = new PostalBarcodeSymbol('0', 0x101, new byte[] { 0, 0, 2, 2 });
-      valuesHeader['1'] = new PostalBarcodeSymbol('1', 0x102, new byte[] { 0, 6, 3, 2 });
-      valuesHeader['2'] = new PostalBarcodeSymbol('2', 0x103, new byte[] { 0, 6, 2, 3 });
-      valuesHeader['3'] = new PostalBarcodeSymbol('3', 0x104, new byte[] { 6, 0, 3, 2 });
-      valuesHeader['4'] = new PostalBarcodeSymbol('4', 0x105, new byte[] { 6, 0, 2, 3 });
-      valuesHeader['5'] = new PostalBarcodeSymbol('5', 0x100, new byte[] { 6, 6, 3, 3 });
-      valuesHeader['6'] = new PostalBarcodeSymbol('6', 0x201, new byte[] { 0, 3, 6, 2 });
-      valuesHeader['7'] = new PostalBarcodeSymbol('7', 0x202, new byte[] { 0, 2, 0, 2 });
-      valuesHeader['8'] = new PostalBarcodeSymbol('8', 0x203, new byte[] { 0, 2, 6, 3 });
-      valuesHeader['9'] = new PostalBarcodeSymbol('9', 0x204, new byte[] { 6, 3, 0, 2 });
-      valuesHeader['A'] = new PostalBarcodeSymbol('A', 0x205, new byte[] { 6, 3, 6, 3 });
-      valuesHeader['B'] = new PostalBarcodeSymbol('B', 0x200, new byte[] { 6, 2, 0, 3 });
-      valuesHeader['C'] = new PostalBarcodeSymbol('C', 0x301, new byte[] { 0, 3, 2, 6 });
-      valuesHeader['D'] = new PostalBarcodeSymbol('D', 0x302, new byte[] { 0, 2, 3, 6 });
-      valuesHeader['E'] = new PostalBarcodeSymbol('E', 0x303, new byte[] { 0, 2, 2, 0 });
-      valuesHeader['F'] = new PostalBarcodeSymbol('F', 0x304, new byte[] { 6, 3, 3, 6 });
-      valuesHeader['G'] = new PostalBarcodeSymbol('G', 0x305, new byte[] { 6, 3, 2, 0 });
-      valuesHeader['H'] = new PostalBarcodeSymbol('H', 0x300, new byte[] { 6, 2, 3, 0 });
-      valuesHeader['I'] = new PostalBarcodeSymbol('I', 0x401, new byte[] { 3, 0, 6, 2 });
-      valuesHeader['J'] = new PostalBarcodeSymbol('J', 0x402, new byte[] { 3, 6, 0, 2 });
-      valuesHeader['K'] = new PostalBarcodeSymbol('K', 0x403, new byte[] { 3, 6, 6, 3 });
-      valuesHeader['L'] = new PostalBarcodeSymbol('L', 0x404, new byte[] { 2, 0, 0, 2 });
-      valuesHeader['M'] = new PostalBarcodeSymbol('M', 0x405, new byte[] { 2, 0, 6, 3 });
-      valuesHeader['N'] = new PostalBarcodeSymbol('N', 0x400, new byte[] { 2, 6, 0, 3 });
-      valuesHeader['O'] = new PostalBarcodeSymbol('O', 0x501, new byte[] { 3, 0, 2, 6 });
-      valuesHeader['P'] = new PostalBarcodeSymbol('P', 0x502, new byte[] { 3, 6, 3, 6 });
-      valuesHeader['Q'] = new PostalBarcodeSymbol('Q', 0x503, new byte[] { 3, 6, 2, 0 });
-      valuesHeader['R'] = new PostalBarcodeSymbol('R', 0x504, new byte[] { 2, 0, 3, 6 });
-      valuesHeader['S'] = new PostalBarcodeSymbol('S', 0x505, new byte[] { 2, 0, 2, 0 });
-      valuesHeader['T'] = new PostalBarcodeSymbol('T', 0x500, new byte[] { 2, 6, 3, 0 });
-      valuesHeader['U'] = new PostalBarcodeSymbol('U', 0x1, new byte[] { 3, 3, 6, 6 });
-      valuesHeader['V'] = new PostalBarcodeSymbol('V', 0x2, new byte[] { 3, 2, 0, 6 });
-      valuesHeader['W'] = new PostalBarcodeSymbol('W', 0x3, new byte[] { 3, 2, 6, 0 });
-      valuesHeader['X'] = new PostalBarcodeSymbol('X', 0x4, new byte[] { 2, 3, 0, 6 });
-      valuesHeader['Y'] = new PostalBarcodeSymbol('Y', 0x5, new byte[] { 2, 3, 6, 0 });
-      valuesHeader['Z'] = new PostalBarcodeSymbol('Z', 0x0, new byte[] { 2, 2, 0, 0 });
+      SymbolTable['0'] = new PostalBarcodeSymbol('0', 0x101, new byte[] { 0, 0, 2, 2 });
+      SymbolTable['1'] = new PostalBarcodeSymbol('1', 0x102, new byte[] { 0, 6, 3, 2 });
+      SymbolTable['2'] = new PostalBarcodeSymbol('2', 0x103, new byte[] { 0, 6, 2, 3 });
+      SymbolTable['3'] = new PostalBarcodeSymbol('3', 0x104, new byte[] { 6, 0, 3, 2 });
+      SymbolTable['4'] = new PostalBarcodeSymbol('4', 0x105, new byte[] { 6, 0, 2, 3 });
+      SymbolTable['5'] = new PostalBarcodeSymbol('5', 0x100, new byte[] { 6, 6, 3, 3 });
+      SymbolTable['6'] = new PostalBarcodeSymbol('6', 0x201, new byte[] { 0, 3, 6, 2 });
+      SymbolTable['7'] = new PostalBarcodeSymbol('7', 0x202, new byte[] { 0, 2, 0, 2 });
+      SymbolTable['8'] = new PostalBarcodeSymbol('8', 0x203, new byte[] { 0, 2, 6, 3 });
+      SymbolTable['9'] = new PostalBarcodeSymbol('9', 0x204, new byte[] { 6, 3, 0, 2 });
+      SymbolTable['A'] = new PostalBarcodeSymbol('A', 0x205, new byte[] { 6, 3, 6, 3 });
+      SymbolTable['B'] = new PostalBarcodeSymbol('B', 0x200, new byte[] { 6, 2, 0, 3 });
+      SymbolTable['C'] = new PostalBarcodeSymbol('C', 0x301, new byte[] { 0, 3, 2, 6 });
+      SymbolTable['D'] = new PostalBarcodeSymbol('D', 0x302, new byte[] { 0, 2, 3, 6 });
+      SymbolTable['E'] = new PostalBarcodeSymbol('E', 0x303, new byte[] { 0, 2, 2, 0 });
+      SymbolTable['F'] = new PostalBarcodeSymbol('F', 0x304, new byte[] { 6, 3, 3, 6 });
+      SymbolTable['G'] = new PostalBarcodeSymbol('G', 0x305, new byte[] { 6, 3, 2, 0 });
+      SymbolTable['H'] = new PostalBarcodeSymbol('H', 0x300, new byte[] { 6, 2, 3, 0 });
+      SymbolTable['I'] = new PostalBarcodeSymbol('I', 0x401, new byte[] { 3, 0, 6, 2 });
+      SymbolTable['J'] = new PostalBarcodeSymbol('J', 0x402, new byte[] { 3, 6, 0, 2 });
+      SymbolTable['K'] = new PostalBarcodeSymbol('K', 0x403, new byte[] { 3, 6, 6, 3 });
+      SymbolTable['L'] = new PostalBarcodeSymbol('L', 0x404, new byte[] { 2, 0, 0, 2 });
+      SymbolTable['M'] = new PostalBarcodeSymbol('M', 0x405, new byte[] { 2, 0, 6, 3 });
+      SymbolTable['N'] = new PostalBarcodeSymbol('N', 0x400, new byte[] { 2, 6, 0, 3 });
+      SymbolTable['O'] = new PostalBarcodeSymbol('O', 0x501, new byte[] { 3, 0, 2, 6 });
+      SymbolTable['P'] = new PostalBarcodeSymbol('P', 0x502, new byte[] { 3, 6, 3, 6 });
+      SymbolTable['Q'] = new PostalBarcodeSymbol('Q', 0x503, new byte[] { 3, 6, 2, 0 });
+      SymbolTable['R'] = new PostalBarcodeSymbol('R', 0x504, new byte[] { 2, 0, 3, 6 });
+      SymbolTable['S'] = new PostalBarcodeSymbol('S', 0x505, new byte[] { 2, 0, 2, 0 });
+      SymbolTable['T'] = new PostalBarcodeSymbol('T', 0x500, new byte[] { 2, 6, 3, 0 });
+      SymbolTable['U'] = new PostalBarcodeSymbol('U', 0x1, new byte[] { 3, 3, 6, 6 });
+      SymbolTable['V'] = new PostalBarcodeSymbol('V', 0x2, new byte[] { 3, 2, 0, 6 });
+      SymbolTable['W'] = new PostalBarcodeSymbol('W', 0x3, new byte[] { 3, 2, 6, 0 });
+      SymbolTable['X'] = new PostalBarcodeSymbol('X', 0x4, new byte[] { 2, 3, 0, 6 });
+      SymbolTable['Y'] = new PostalBarcodeSymbol('Y', 0x5, new byte[] { 2, 3, 6, 0 });
+      SymbolTable['Z'] = new PostalBarcodeSymbol('Z', 0x0, new byte[] { 2, 2, 0, 0 });
 
       // Start and stop use value 0x0, but they are never in data, so they never add to the check
       // sums.
-      valuesHeader['('] = new PostalBarcodeSymbol('(', 0x0, new byte[] { 3 });
-      valuesHeader[')'] = new PostalBarcodeSymbol(')', 0x0, new byte[] { 2 });
+      SymbolTable['('] = new PostalBarcodeSymbol('(', 0x0, new byte[] { 3 });
+      SymbolTable[')'] = new PostalBarcodeSymbol(')', 0x0, new byte[] { 2 });
     }
 
     protected internal override char[] GetCheckSumSymbols()
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Graphics
         {
           // The cast assumes every data character maps to a PostalBarcodeSymbol; a character not in
           // the table throws KeyNotFoundException.
-          PostalBarcodeSymbol bc = (PostalBarcodeSymbol)valuesHeader[data[i]];
+          PostalBarcodeSymbol bc = (PostalBarcodeSymbol)SymbolTable[data[i]];
 
           // Sums stay small for normal data lengths, far from overflow before the % 6.
           totalCategorySum += bc.Value >> 8;

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics
         /// A separation color has a single component, the tint, so one slot is written and 1 is
         /// returned.
         /// </summary>
-        internal override int SortQueue(double[] address, int previousAddress)
+        internal override int WriteComponents(double[] address, int previousAddress)
         {
             address[previousAddress] = this.tint;
             return 1;

@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Graphics
             PdfCosArray.Add(PdfNames.Separation);
             PdfCosArray.Add(PdfNames.All);
             alternateColorSpace = new PdfCmykColorSpace();
-            PdfCosArray.Add(alternateColorSpace.RebuildPath);
+            PdfCosArray.Add(alternateColorSpace.CosColorSpace);
             function = new PdfPostScriptFunction
             {
                 Domain = new double[] { 0, 1 },
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
         {
             get
             {
-                return this.RebuildPath as PdfCosArray;
+                return this.CosColorSpace as PdfCosArray;
             }
         }
 
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Graphics
                 this.alternateColorSpace = value;
                 // This keeps the written array in step with the alternate space that conversions
                 // use.
-                this.PdfCosArray[2] = this.alternateColorSpace.RebuildPath;
+                this.PdfCosArray[2] = this.alternateColorSpace.CosColorSpace;
             }
         }
 
@@ -157,11 +157,11 @@ namespace Mivoza.Pdf.Graphics
         /// The reported type comes from the alternate space, because that is where colors are
         /// converted.
         /// </summary>
-        internal override PdfColorSpaceType FreeSelection
+        internal override PdfColorSpaceType DeviceType
         {
             get
             {
-                return this.alternateColorSpace.FreeSelection;
+                return this.alternateColorSpace.DeviceType;
             }
         }
 
@@ -197,14 +197,14 @@ namespace Mivoza.Pdf.Graphics
             colors[color[colorOffset]] = currentColor;
         }
 
-        internal override void EditProcess(double[] address, int previousAddress, double[] outputMap, int containerSet)
+        internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
         {
             // There is no caching here. Every call evaluates the tint transform.
             double[] newColor = this.function.Calculate(new double[] { address[previousAddress] });
-            this.alternateColorSpace.EditProcess(newColor, 0, outputMap, containerSet);
+            this.alternateColorSpace.ConvertToDevice(newColor, 0, outputMap, containerSet);
         }
 
-        internal override PdfColor ProcessSymbol(double[] address)
+        internal override PdfColor CreateColor(double[] address)
         {
             // The tint setter clamps the first value into 0.0-1.0.
             return new PdfSeparationColor(this) { Tint = address[0] };

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The wrapper and the dictionary entry are updated together; the dictionary is
                 // what gets written out.
-                _shadingCosDictionary["/ColorSpace"] = privateConstColorSpace.RebuildPath;
+                _shadingCosDictionary["/ColorSpace"] = privateConstColorSpace.CosColorSpace;
             }
         }
 

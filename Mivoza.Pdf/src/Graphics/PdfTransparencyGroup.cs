@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Graphics
 
                 if (colorSpace != null)
                 {
-                    cosGroup[PdfNames.CS] = colorSpace.RebuildPath;
+                    cosGroup[PdfNames.CS] = colorSpace.CosColorSpace;
                 }
                 else
                 {

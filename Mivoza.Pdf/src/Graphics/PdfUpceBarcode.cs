@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.Graphics
             parityPatterns[19] = new byte[] { 0, 16, 16, 0, 16, 0 };
 
             // Extra symbol kept under char 255 with its own bar pattern.
-            valuesHeader[(char)255] = new BarcodeSymbol((char)255, 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
+            SymbolTable[(char)255] = new BarcodeSymbol((char)255, 0, new byte[] { 0, 1, 1, 1, 1, 1, 1 });
         }
 
         /// <summary>

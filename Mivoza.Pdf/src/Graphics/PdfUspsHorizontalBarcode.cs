@@ -47,8 +47,8 @@ namespace Mivoza.Pdf.Graphics
 
             intercharacterGapSize = 0d;
 
-            valuesHeader['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
-            valuesHeader['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
+            SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1, 1 });
+            SymbolTable['E'] = new BarcodeSymbol('E', 1, new byte[] { 1 });
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Graphics
         {
             // Bars lie horizontally, so the width is the bar length plus the left and right quiet
             // zones. With no font and quiet zones of 1, that is 72 + 2 * 9 = 90.
-            double res = (yDimension + (CloseSolution + OrderDialog) * xDimension);
+            double res = (yDimension + (QuietZoneTop + QuietZoneBottom) * xDimension);
 
             if (barcodeTextPosition == PdfBarcodeTextPosition.Top || barcodeTextPosition == PdfBarcodeTextPosition.Bottom)
             {
@@ -100,8 +100,8 @@ namespace Mivoza.Pdf.Graphics
             double textYOffset = 0;
 
             // Bars start after the left quiet zone, measured in xDimension units.
-            double currentPositionX = left + EnableContext * xDimension;
-            double currentPositionY = fontPosition + CloseSolution * xDimension;
+            double currentPositionX = left + QuietZoneLeft * xDimension;
+            double currentPositionY = Top + QuietZoneTop * xDimension;
 
             double localWidth = Width;
             double localHeight = Height;
@@ -118,12 +118,12 @@ namespace Mivoza.Pdf.Graphics
             if (backgroundColor != null)
             {
                 // The background is painted before the bars so that it does not cover them.
-                keywordsCache.FillBar(left, fontPosition, localWidth, localHeight, backgroundColor);
+                Painter.FillBar(left, Top, localWidth, localHeight, backgroundColor);
             }
 
             // Quiet zones are taken from the height before the text is placed, so the text area
             // excludes them.
-            localHeight -= (CloseSolution + OrderDialog) * xDimension;
+            localHeight -= (QuietZoneTop + QuietZoneBottom) * xDimension;
 
             if (barcodeTextPosition != PdfBarcodeTextPosition.None)
             {
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Graphics
             }
             for (int i = 0; i < str.Length; i++)
             {
-                keywordsCache.FillBar(currentPositionX, currentPositionY, yDimension, xDimension, barColor);
+                Painter.FillBar(currentPositionX, currentPositionY, yDimension, xDimension, barColor);
                 // The step is two xDimension units: one for the bar and one for the gap of the
                 // same size below it.
                 currentPositionY += 2 * xDimension;
@@ -148,8 +148,8 @@ namespace Mivoza.Pdf.Graphics
                         ? PdfStringVerticalAlign.Top
                         : PdfStringVerticalAlign.Bottom;
 
-                keywordsCache.DrawText(barcodeText, font, left,
-                    fontPosition + CloseSolution * xDimension, actualWidth,
+                Painter.DrawText(barcodeText, font, left,
+                    Top + QuietZoneTop * xDimension, actualWidth,
                     localHeight, textHeight, textAlign, textColor, backgroundColor);
             }
         }

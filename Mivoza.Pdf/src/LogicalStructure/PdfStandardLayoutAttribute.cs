@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.LogicalStructure
             set
             {
                 // Assigning null puts null into the entry instead of an array.
-                CosDictionary[PdfNames.BackgroundColor] = value == null ? null : new PdfCosArray(value.JoinEmulator);
+                CosDictionary[PdfNames.BackgroundColor] = value == null ? null : new PdfCosArray(value.Components);
             }
         }
         
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             set
             {
-                CosDictionary[PdfNames.BorderColor] = value == null ? null : new PdfCosArray(value.JoinEmulator);
+                CosDictionary[PdfNames.BorderColor] = value == null ? null : new PdfCosArray(value.Components);
             }
         }
         
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             set
             {
-                CosDictionary[PdfNames.Color] = value == null ? null : new PdfCosArray(value.JoinEmulator);
+                CosDictionary[PdfNames.Color] = value == null ? null : new PdfCosArray(value.Components);
             }
         }
         
@@ -621,7 +621,7 @@ namespace Mivoza.Pdf.LogicalStructure
             }
             set
             {
-                CosDictionary[PdfNames.TextDecorationColor] = value == null ? null : new PdfCosArray(value.JoinEmulator);
+                CosDictionary[PdfNames.TextDecorationColor] = value == null ? null : new PdfCosArray(value.Components);
             }
         }
         

@@ -98,7 +98,7 @@ namespace Mivoza.Pdf.NetStandard
 			return glyphs.ToArray();
 		}
 
-		public override string GetLookupName()
+		public override string GetDescription()
 		{
 			return "Chaining context lookup - format 1";
 		}
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.NetStandard
 				return glyph;
 			}
 			OtfSubstitutionLookup lookup = this.OwnerTable.LookupList.Lookups[lookupIndex] as OtfSubstitutionLookup;
-			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
+			return lookup != null ? (ushort)lookup.ApplyToGlyph(glyph) : glyph;
 		}
 
 		internal static ChainingContextSubstitutionFormat1 Read(Stream address)

@@ -83,18 +83,18 @@ internal class ColorTextContentParser : TextContentParser
       // Pattern colour spaces need a pattern brush, so the converted colour is cast to
       // PdfPatternColor; a failed cast would pass null into the brush.
       if (previousAddress.FillColorSpace.Type == PdfColorSpaceType.Pattern)
-        address.Brush = new PdfPatternBrush(previousAddress.FillColorSpace.ProcessSymbol(previousAddress.FillColor) as PdfPatternColor);
+        address.Brush = new PdfPatternBrush(previousAddress.FillColorSpace.CreateColor(previousAddress.FillColor) as PdfPatternColor);
       else
-        address.Brush = new PdfBrush(previousAddress.FillColorSpace.ProcessSymbol(previousAddress.FillColor));
+        address.Brush = new PdfBrush(previousAddress.FillColorSpace.CreateColor(previousAddress.FillColor));
     }
     // Outline settings follow the same rule for the stroking modes, using the stroke colour space
     // and stroke colour.
     if ((previousAddress.TextRenderingMode == PdfTextRenderingMode.StrokeText || previousAddress.TextRenderingMode == PdfTextRenderingMode.StrokeAndClipText || (previousAddress.TextRenderingMode == PdfTextRenderingMode.FillStrokeText || previousAddress.TextRenderingMode == PdfTextRenderingMode.FillStrokeAndClipText)) && previousAddress.StrokeColorSpace != null && previousAddress.StrokeColor != null)
     {
       if (previousAddress.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
-        address.Pen = new PdfPatternPen(previousAddress.StrokeColorSpace.ProcessSymbol(previousAddress.StrokeColor) as PdfPatternColor, previousAddress.LineWidth);
+        address.Pen = new PdfPatternPen(previousAddress.StrokeColorSpace.CreateColor(previousAddress.StrokeColor) as PdfPatternColor, previousAddress.LineWidth);
       else
-        address.Pen = new PdfPen(previousAddress.StrokeColorSpace.ProcessSymbol(previousAddress.StrokeColor), previousAddress.LineWidth);
+        address.Pen = new PdfPen(previousAddress.StrokeColorSpace.CreateColor(previousAddress.StrokeColor), previousAddress.LineWidth);
       // Cap and join are copied after the pen is built, so both the pattern and plain pen branches
       // carry the current line style.
       address.Pen.LineCap = previousAddress.LineCap;

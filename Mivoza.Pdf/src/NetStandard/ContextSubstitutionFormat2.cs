@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.NetStandard
 									OtfSubstitutionLookup lookup = (lookups != null && initialAddress < lookups.Length) ? lookups[initialAddress] as OtfSubstitutionLookup : null;
 									if (lookup != null)
 									{
-										changeDomain = (ushort)(lookup.DisposeBookmark(changeDomain));
+										changeDomain = (ushort)(lookup.ApplyToGlyph(changeDomain));
 									}
 
 									sequence[completeFlag] = changeDomain;
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data.ToArray();
 		}
 
-		public override string GetLookupName()
+		public override string GetDescription()
 		{
 			return "Context lookup - format 2";
 		}

@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 						OtfSubstitutionLookup lookup = (lookups != null && subInitialAddress < lookups.Length) ? lookups[subInitialAddress] as OtfSubstitutionLookup : null;
 						if (lookup != null)
 						{
-							itemsDomain = (ushort)(lookup.DisposeBookmark(itemsDomain));
+							itemsDomain = (ushort)(lookup.ApplyToGlyph(itemsDomain));
 						}
 
 						matched[glyphIndex] = itemsDomain;
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
 			return data.ToArray();
 		}
 
-		public override string GetLookupName()
+		public override string GetDescription()
 		{
 			return "Context lookup - format 3";
 		}

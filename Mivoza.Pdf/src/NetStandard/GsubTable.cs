@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.verticalGlyphLookups[index1];
                 if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
-                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
+                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).ApplyToGlyph(num1);
                 ++index1;
             }
             return num1;
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.smallCapsForUppercaseLookups[index1];
                 if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
-                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
+                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).ApplyToGlyph(num1);
                 ++index1;
             }
             return num1;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.smallCapsForLowercaseLookups[index1];
                 if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
-                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
+                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).ApplyToGlyph(num1);
                 ++index1;
             }
             return num1;
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.oldStyleFigureLookups[index1];
                 if (IsInRange(num2) && isValid(num2))
-                    num1 = getPosition(num2).DisposeBookmark(num1);
+                    num1 = getPosition(num2).ApplyToGlyph(num1);
                 ++index1;
             }
             return num1;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.keywordsToken[index1];
                 if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
-                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
+                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).ApplyToGlyph(num1);
                 ++index1;
             }
             return num1;
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num2 = this.timerID[index1];
                 if (num2 >= 0 && num2 < this.lookupList.Lookups.Length)
-                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).DisposeBookmark(num1);
+                    num1 = (this.lookupList.Lookups[num2] as OtfSubstitutionLookup).ApplyToGlyph(num1);
                 ++index1;
             }
             return num1;
@@ -284,7 +284,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var num = this.standardLigatureLookups[index];
                 if (num >= 0 && num < this.lookupList.Lookups.Length)
-                    numArray = (this.lookupList.Lookups[num] as OtfSubstitutionLookup).CloneDevice(numArray);
+                    numArray = (this.lookupList.Lookups[num] as OtfSubstitutionLookup).ApplyToGlyphs(numArray);
                 ++index;
             }
             return numArray;
@@ -298,7 +298,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 var index2 = this.windowInitialized[index1];
                 if (index2 >= 0 && index2 < this.lookupList.Lookups.Length)
-                    numArray = (this.lookupList.Lookups[index2] as OtfSubstitutionLookup).CloneDevice(numArray);
+                    numArray = (this.lookupList.Lookups[index2] as OtfSubstitutionLookup).ApplyToGlyphs(numArray);
                 ++index1;
             }
             return numArray;

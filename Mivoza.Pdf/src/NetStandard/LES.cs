@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.NetStandard
             return lookup;
         }
 
-        public override string GetLookupName()
+        public override string GetDescription()
         {
             return "Chaining context lookup - format 3";
         }

@@ -656,7 +656,7 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                string opString = PdfContentStreamOperator.BatchBuildRegistry(op);
+                string opString = PdfContentStreamOperator.GetOpCode(op);
                 PdfTokenWriter.WriteText(this.contentStream, opString + "\n");
             }
         }

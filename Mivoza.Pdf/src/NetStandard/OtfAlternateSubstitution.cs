@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 			return address;
 		}
 
-		public virtual string DisablePlugin()
+		public virtual string GetDescription()
 		{
 			return "Alternate lookup";
 		}

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
 			return valid && format == 3 ? ChainContextPositioningFormat3.Read(address) : null;
 		}
 
-		public virtual string GetLookupName()
+		public virtual string GetDescription()
 		{
 			return "Chaining context lookup";
 		}

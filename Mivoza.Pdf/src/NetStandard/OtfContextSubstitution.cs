@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 			return null;
 		}
 
-		public virtual string GetLookupName()
+		public virtual string GetDescription()
 		{
 			return "Context lookup";
 		}

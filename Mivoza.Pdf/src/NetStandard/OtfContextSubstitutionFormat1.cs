@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 			return glyphs.ToArray();
 		}
 
-		public override string GetLookupName()
+		public override string GetDescription()
 		{
 			return "Context lookup - format 1";
 		}
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
 				return glyph;
 			}
 			OtfSubstitutionLookup lookup = this.OwnerTable.LookupList.Lookups[lookupIndex] as OtfSubstitutionLookup;
-			return lookup != null ? (ushort)lookup.DisposeBookmark(glyph) : glyph;
+			return lookup != null ? (ushort)lookup.ApplyToGlyph(glyph) : glyph;
 		}
 
 		internal static OtfContextSubstitutionFormat1 ReadFormat1(Stream address)

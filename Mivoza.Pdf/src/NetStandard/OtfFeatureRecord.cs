@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		public virtual string DisablePlugin()
+		public virtual string GetDescription()
 		{
 			return featureTag.ToString();
 		}

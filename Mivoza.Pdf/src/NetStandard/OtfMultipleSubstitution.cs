@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.NetStandard
 			return address;
 		}
 
-		public virtual string GetLookupName()
+		public virtual string GetDescription()
 		{
 			return "Multiple lookup";
 		}

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.NetStandard
 			return address;
 		}
 
-		public virtual string GetLookupName()
+		public virtual string GetDescription()
 		{
 			return "Single lookup";
 		}

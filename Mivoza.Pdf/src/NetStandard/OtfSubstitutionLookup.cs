@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal int DisposeBookmark(int address)
+		internal int ApplyToGlyph(int address)
 		{
 			int outputAddress = address;
 			for (int i = 0; i < subtables.Length; i++)
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.NetStandard
 			return outputAddress;
 		}
 
-		internal ushort[] CloneDevice(ushort[] address)
+		internal ushort[] ApplyToGlyphs(ushort[] address)
 		{
 			ushort[] outputAddress = address;
 			for (int i = 0; i < subtables.Length; i++)
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.NetStandard
 			return outputAddress;
 		}
 
-		public virtual string DisablePlugin()
+		public virtual string GetDescription()
 		{
 			string outputMap = "Unknown lookup type";
 

@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.NetStandard
                 this.text = text;
             }
 
-            internal override void ShowPciture(Stream stream)
+            internal override void Write(Stream stream)
             {
                 stream.Write(text, 0, text.Length);
             }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		public virtual string DisablePlugin()
+		public virtual string GetDescription()
 		{
 			return "Single adjustment lookup - format 2";
 		}

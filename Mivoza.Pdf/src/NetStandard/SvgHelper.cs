@@ -622,8 +622,8 @@ namespace Mivoza.Pdf.NetStandard
 				PdfExponentialFunction fc = new PdfExponentialFunction();
 				fc.Exponent = 1;
 				fc.Domain = new double[] { 0, 1 };
-				fc.C0 = colors[0].JoinEmulator;
-				fc.C1 = colors[1].JoinEmulator;
+				fc.C0 = colors[0].Components;
+				fc.C1 = colors[1].Components;
 
 				f = fc;
 			}
@@ -642,8 +642,8 @@ namespace Mivoza.Pdf.NetStandard
 					PdfExponentialFunction ff = new PdfExponentialFunction();
 					ff.Exponent = 1;
 					ff.Domain = new double[] { 0, 1 };
-					ff.C0 = colors[i].JoinEmulator;
-					ff.C1 = colors[i+1].JoinEmulator;
+					ff.C0 = colors[i].Components;
+					ff.C1 = colors[i+1].Components;
 					fc.Functions.Add(ff);
 
 					encode.Add(0);

@@ -582,7 +582,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						state.StrokePatternColorID = patternColor.Value;
 						state.StrokeColorSpace = new PdfPatternColorSpace((PdfPattern)null);
-						state.StrokeColorSpace.BuildNetwork = patternColor.Value;
+						state.StrokeColorSpace.Name = patternColor.Value;
 					}
 				}
 			}
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						state.FillPatternColorID = patternColor.Value;
 						state.FillColorSpace = new PdfPatternColorSpace((PdfPattern)null);
-						state.FillColorSpace.BuildNetwork = patternColor.Value;
+						state.FillColorSpace.Name = patternColor.Value;
 					}
 				}
 			}
@@ -754,11 +754,11 @@ namespace Mivoza.Pdf.NetStandard
 		{
 			if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				obj.Pen = new PdfPatternPen(state.StrokeColorSpace.ProcessSymbol(state.StrokeColor) as PdfPatternColor, state.LineWidth);
+				obj.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
 			}
 			else
 			{
-				obj.Pen = new PdfPen(state.StrokeColorSpace.ProcessSymbol(state.StrokeColor), state.LineWidth);
+				obj.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
 			}
 
 			obj.Pen.LineCap = state.LineCap;
@@ -830,11 +830,11 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				obj.Brush = new PdfPatternBrush(state.FillColorSpace.ProcessSymbol(state.FillColor) as PdfPatternColor);
+				obj.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
 			}
 			else
 			{
-				obj.Brush = new PdfBrush(state.FillColorSpace.ProcessSymbol(state.FillColor));
+				obj.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
 			}
 
 			obj.CTM = new PdfMatrix(state.CTM);
@@ -864,11 +864,11 @@ namespace Mivoza.Pdf.NetStandard
 
 			if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 			{
-				obj.Brush = new PdfPatternBrush(state.FillColorSpace.ProcessSymbol(state.FillColor) as PdfPatternColor);
+				obj.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
 			}
 			else
 			{
-				obj.Brush = new PdfBrush(state.FillColorSpace.ProcessSymbol(state.FillColor));
+				obj.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
 			}
 
 			obj.CTM = new PdfMatrix(state.CTM);

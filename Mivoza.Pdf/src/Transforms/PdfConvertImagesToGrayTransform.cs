@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Transforms
       return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
-        [PdfNames.ColorSpace] = colorSpace.RebuildPath,
+        [PdfNames.ColorSpace] = colorSpace.CosColorSpace,
         InternalStream = Filter.Compress(image.ImageStream)
       };
     }

@@ -177,19 +177,19 @@ namespace Mivoza.Pdf.Transforms
                 // EditProcess maps the operands into colorComponents, and FreeSelection tells
                 // which family those values are in. If FreeSelection is none of Rgb, Cmyk or Gray,
                 // cmyk stays all zero and the result is no ink.
-                strokeColorSpaces[strokeColorSpaces.Count - 1].EditProcess(strokeColorOperator.ColorComponents, 0, colorComponents, 0);
-                if (strokeColorSpaces[strokeColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Rgb)
+                strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDevice(strokeColorOperator.ColorComponents, 0, colorComponents, 0);
+                if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                 {
                     PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                 }
-                else if (strokeColorSpaces[strokeColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Cmyk)
+                else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                 {
                     for (int index = 0; index < cmyk.Length; index++)
                     {
                         cmyk[index] = colorComponents[index];
                     }
                 }
-                else if (strokeColorSpaces[strokeColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Gray)
+                else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Gray)
                 {
                     // Gray uses the K channel only: K = 1 - gray. For example, gray 0.25 gives K
                     // 0.75 with C, M and Y at 0.
@@ -201,19 +201,19 @@ namespace Mivoza.Pdf.Transforms
             {
                 double[] cmyk = new double[4];
                 PdfSetFillColorOperator fillColorOperator = input as PdfSetFillColorOperator;
-                fillColorSpaces[fillColorSpaces.Count - 1].EditProcess(fillColorOperator.ColorComponents, 0, colorComponents, 0);
-                if (fillColorSpaces[fillColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Rgb)
+                fillColorSpaces[fillColorSpaces.Count - 1].ConvertToDevice(fillColorOperator.ColorComponents, 0, colorComponents, 0);
+                if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                 {
                     PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                 }
-                else if (fillColorSpaces[fillColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Cmyk)
+                else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                 {
                     for (int index = 0; index < cmyk.Length; index++)
                     {
                         cmyk[index] = colorComponents[index];
                     }
                 }
-                else if (fillColorSpaces[fillColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Gray)
+                else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Gray)
                 {
                     cmyk[3] = 1.0 - colorComponents[0];
                 }
@@ -228,19 +228,19 @@ namespace Mivoza.Pdf.Transforms
                 // the space now in force is DeviceCMYK.
                 if (strokeColorSpaces[strokeColorSpaces.Count - 1].Type != PdfColorSpaceType.Pattern)
                 {
-                    strokeColorSpaces[strokeColorSpaces.Count - 1].EditProcess(strokeColorNOperator.ColorComponents, 0, colorComponents, 0);
-                    if (strokeColorSpaces[strokeColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Rgb)
+                    strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDevice(strokeColorNOperator.ColorComponents, 0, colorComponents, 0);
+                    if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                     {
                         PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
-                    else if (strokeColorSpaces[strokeColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Cmyk)
+                    else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                     {
                         for (int index = 0; index < cmyk.Length; index++)
                         {
                             cmyk[index] = colorComponents[index];
                         }
                     }
-                    else if (strokeColorSpaces[strokeColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Gray)
+                    else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Gray)
                     {
                         cmyk[3] = 1.0 - colorComponents[0];
                     }
@@ -253,19 +253,19 @@ namespace Mivoza.Pdf.Transforms
                 PdfSetFillColorNOperator fillColorNOperator = input as PdfSetFillColorNOperator;
                 if (fillColorSpaces[fillColorSpaces.Count - 1].Type != PdfColorSpaceType.Pattern)
                 {
-                    fillColorSpaces[fillColorSpaces.Count - 1].EditProcess(fillColorNOperator.ColorComponents, 0, colorComponents, 0);
-                    if (fillColorSpaces[fillColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Rgb)
+                    fillColorSpaces[fillColorSpaces.Count - 1].ConvertToDevice(fillColorNOperator.ColorComponents, 0, colorComponents, 0);
+                    if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                     {
                         PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
-                    else if (fillColorSpaces[fillColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Cmyk)
+                    else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                     {
                         for (int index = 0; index < cmyk.Length; index++)
                         {
                             cmyk[index] = colorComponents[index];
                         }
                     }
-                    else if (fillColorSpaces[fillColorSpaces.Count - 1].FreeSelection == PdfColorSpaceType.Gray)
+                    else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Gray)
                     {
                         cmyk[3] = 1.0 - colorComponents[0];
                     }
@@ -391,9 +391,9 @@ namespace Mivoza.Pdf.Transforms
                 // An Indexed image with a Gray or Cmyk base is left unchanged. Any other base has
                 // its palette rebuilt from the values returned by AllocateDockingPane, read as RGB
                 // triples.
-                if (indexedColorSpace.BaseColorSpace.FreeSelection != PdfColorSpaceType.Gray)
+                if (indexedColorSpace.BaseColorSpace.DeviceType != PdfColorSpaceType.Gray)
                 {
-                    if (indexedColorSpace.BaseColorSpace.FreeSelection != PdfColorSpaceType.Cmyk)
+                    if (indexedColorSpace.BaseColorSpace.DeviceType != PdfColorSpaceType.Cmyk)
                     {
                         indexedColorSpace.Init();
                         double[] rgbPalette = indexedColorSpace.RgbPalette;
@@ -463,19 +463,19 @@ namespace Mivoza.Pdf.Transforms
                         // Bytes are scaled to the 0 to 1 range, so 255 gives 1.0 and 0 gives 0.0.
                         pixelComponents[i] = (double)(int)buffer[i] / 255.0;
                     }
-                    image.ColorSpace.EditProcess(pixelComponents, 0, colorComponents, 0);
-                    if (image.ColorSpace.FreeSelection == PdfColorSpaceType.Rgb)
+                    image.ColorSpace.ConvertToDevice(pixelComponents, 0, colorComponents, 0);
+                    if (image.ColorSpace.DeviceType == PdfColorSpaceType.Rgb)
                     {
                         PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
-                    else if (image.ColorSpace.FreeSelection == PdfColorSpaceType.Cmyk)
+                    else if (image.ColorSpace.DeviceType == PdfColorSpaceType.Cmyk)
                     {
                         for (int j = 0; j < cmyk.Length; j++)
                         {
                             cmyk[j] = colorComponents[j];
                         }
                     }
-                    else if (image.ColorSpace.FreeSelection == PdfColorSpaceType.Gray)
+                    else if (image.ColorSpace.DeviceType == PdfColorSpaceType.Gray)
                     {
                         // C, M and Y are cleared here because cmyk is reused across pixels, and a
                         // gray pixel must not keep the inks of the pixel before it.
@@ -523,19 +523,19 @@ namespace Mivoza.Pdf.Transforms
             // The matte components come from the array and are converted the same way as colour
             // operands. If the space is none of Rgb, Cmyk or Gray, the result is all zero.
             double[] matteComponents = matte.GetDoubleArray();
-            colorSpace.EditProcess(matteComponents, 0, colorComponents, 0);
-            if (colorSpace.FreeSelection == PdfColorSpaceType.Rgb)
+            colorSpace.ConvertToDevice(matteComponents, 0, colorComponents, 0);
+            if (colorSpace.DeviceType == PdfColorSpaceType.Rgb)
             {
                 PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
             }
-            else if (colorSpace.FreeSelection == PdfColorSpaceType.Cmyk)
+            else if (colorSpace.DeviceType == PdfColorSpaceType.Cmyk)
             {
                 for (int i = 0; i < cmyk.Length; i++)
                 {
                     cmyk[i] = colorComponents[i];
                 }
             }
-            else if (colorSpace.FreeSelection == PdfColorSpaceType.Gray)
+            else if (colorSpace.DeviceType == PdfColorSpaceType.Gray)
             {
                 cmyk[0] = (cmyk[1] = (cmyk[2] = 0.0));
                 cmyk[3] = 1.0 - colorComponents[0];

@@ -157,17 +157,17 @@ namespace Mivoza.Pdf.Transforms
                 // Components are converted into the shared colorComponents buffer, which holds up
                 // to 8 values. The branches below read only as many values as the resulting space
                 // provides.
-                colorSpace.EditProcess(setStrokeColorOperator.ColorComponents, 0, colorComponents, 0);
+                colorSpace.ConvertToDevice(setStrokeColorOperator.ColorComponents, 0, colorComponents, 0);
                 double[] grayComponent = new double[1];
 
-                if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
+                if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
                 {
                     // Luminance weights 0.21, 0.72 and 0.07 sum to 1.0, so components in 0..1 give
                     // gray in 0..1. For example, pure red (1, 0, 0) gives 0.21 and pure green
                     // gives 0.72.
                     grayComponent[0] = 0.21 * colorComponents[0] + 0.72 * colorComponents[1] + 0.07 * colorComponents[2];
                 }
-                else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
+                else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
                 {
                     // CMYK is first mapped to RGB so that every space uses the same luminance
                     // weights.
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Transforms
 
                     grayComponent[0] = 0.21 * r + 0.72 * g + 0.07 * b;
                 }
-                else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
+                else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
                 {
                     grayComponent[0] = colorComponents[0];
                 }
@@ -188,21 +188,21 @@ namespace Mivoza.Pdf.Transforms
                 PdfSetFillColorOperator setFillColorOperator = input as PdfSetFillColorOperator;
 
                 Mivoza.Pdf.Graphics.PdfColorSpace colorSpace = fillColorSpaces[fillColorSpaces.Count - 1];
-                colorSpace.EditProcess(setFillColorOperator.ColorComponents, 0, colorComponents, 0);
+                colorSpace.ConvertToDevice(setFillColorOperator.ColorComponents, 0, colorComponents, 0);
                 double[] grayComponent = new double[1];
 
-                if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
+                if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
                 {
                     grayComponent[0] = 0.21 * colorComponents[0] + 0.72 * colorComponents[1] + 0.07 * colorComponents[2];
                 }
-                else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
+                else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
                 {
                     double r = 0, g = 0, b = 0;
                     Mivoza.Pdf.Graphics.PdfColorUtility.ConvertCmykToRgb(colorComponents, 0, ref r, ref g, ref b);
 
                     grayComponent[0] = 0.21 * r + 0.72 * g + 0.07 * b;
                 }
-                else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
+                else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
                 {
                     grayComponent[0] = colorComponents[0];
                 }
@@ -219,21 +219,21 @@ namespace Mivoza.Pdf.Transforms
                 // through unchanged.
                 if (colorSpace.Type != Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
                 {
-                    colorSpace.EditProcess(setStrokeColorNOperator.ColorComponents, 0, colorComponents, 0);
+                    colorSpace.ConvertToDevice(setStrokeColorNOperator.ColorComponents, 0, colorComponents, 0);
                     double[] grayComponent = new double[1];
 
-                    if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
+                    if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
                     {
                         grayComponent[0] = 0.21 * colorComponents[0] + 0.72 * colorComponents[1] + 0.07 * colorComponents[2];
                     }
-                    else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
+                    else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
                     {
                         double r = 0, g = 0, b = 0;
                         Mivoza.Pdf.Graphics.PdfColorUtility.ConvertCmykToRgb(colorComponents, 0, ref r, ref g, ref b);
 
                         grayComponent[0] = 0.21 * r + 0.72 * g + 0.07 * b;
                     }
-                    else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
+                    else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
                     {
                         grayComponent[0] = colorComponents[0];
                     }
@@ -251,21 +251,21 @@ namespace Mivoza.Pdf.Transforms
 
                 if (colorSpace.Type != Mivoza.Pdf.Graphics.PdfColorSpaceType.Pattern)
                 {
-                    colorSpace.EditProcess(setFillColorNOperator.ColorComponents, 0, colorComponents, 0);
+                    colorSpace.ConvertToDevice(setFillColorNOperator.ColorComponents, 0, colorComponents, 0);
                     double[] grayComponent = new double[1];
 
-                    if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
+                    if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
                     {
                         grayComponent[0] = 0.21 * colorComponents[0] + 0.72 * colorComponents[1] + 0.07 * colorComponents[2];
                     }
-                    else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
+                    else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
                     {
                         double r = 0, g = 0, b = 0;
                         Mivoza.Pdf.Graphics.PdfColorUtility.ConvertCmykToRgb(colorComponents, 0, ref r, ref g, ref b);
 
                         grayComponent[0] = 0.21 * r + 0.72 * g + 0.07 * b;
                     }
-                    else if (colorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
+                    else if (colorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
                     {
                         grayComponent[0] = colorComponents[0];
                     }
@@ -401,7 +401,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 Mivoza.Pdf.Graphics.PdfIndexedColorSpace indexedColorSpace = colorSpace as Mivoza.Pdf.Graphics.PdfIndexedColorSpace;
                 // Palettes whose base is already gray are not touched.
-                if (indexedColorSpace.BaseColorSpace.FreeSelection != Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
+                if (indexedColorSpace.BaseColorSpace.DeviceType != Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
                 {
                     indexedColorSpace.Init();
                     byte[] colorTable = indexedColorSpace.RgbColorTable;
@@ -483,18 +483,18 @@ namespace Mivoza.Pdf.Transforms
                                 inputValues[k] = row[j * colorComponentCount + k] / 255.0;
                             }
 
-                            image.ColorSpace.EditProcess(inputValues, 0, colorComponents, 0);
+                            image.ColorSpace.ConvertToDevice(inputValues, 0, colorComponents, 0);
 
-                            if (image.ColorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
+                            if (image.ColorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Rgb)
                             {
                                 grayValue = 0.21 * colorComponents[0] + 0.72 * colorComponents[1] + 0.07 * colorComponents[2];
                             }
-                            else if (image.ColorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
+                            else if (image.ColorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Cmyk)
                             {
                                 Mivoza.Pdf.Graphics.PdfColorUtility.ConvertCmykToRgb(colorComponents, 0, ref rValue, ref gValue, ref bValue);
                                 grayValue = 0.21 * rValue + 0.72 * gValue + 0.07 * bValue;
                             }
-                            else if (image.ColorSpace.FreeSelection == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
+                            else if (image.ColorSpace.DeviceType == Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray)
                             {
                                 grayValue = colorComponents[0];
                             }

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Transforms
             PdfBlockStream updatedContentsStream=transformedStreams.Peek();
             for (int i = 0; i < outputOperators.Count; i++)
             {
-                outputOperators[i].ShowPciture(updatedContentsStream);
+                outputOperators[i].Write(updatedContentsStream);
 
                 updatedContentsStream.WriteByte((byte)'\n');
             }

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Length uses whole-byte rows, (width+7)/8 each; RowLength must be set to that row
 			// size before reading, or the division below fails.
-			length = ((surface.idHandle + 7) / 8) * surface.parentWindow;
+			length = ((surface.PixelWidth + 7) / 8) * surface.PixelHeight;
 		}
 
 		internal int RowLength

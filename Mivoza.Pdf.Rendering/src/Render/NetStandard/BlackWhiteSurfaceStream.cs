@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			: base(surface)
 		{
 			// Each row is padded to whole bytes: width 10 gives 2 bytes per row.
-			length = ((surface.idHandle + 7) / 8) * surface.parentWindow;
+			length = ((surface.PixelWidth + 7) / 8) * surface.PixelHeight;
 		}
 
 		public override int Read(byte[] buffer, int offset, int count)

@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 CoverageSpan span = scanline.Spans[i];
                 // For example, row 2, column 5 and idHandle 100 give (2*100 + 5) * 4 = 820.
-                Blender.BlendFourChannel( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (span.X - surface.Bounds.X1)) * 4, span.Length, Color, scanline.Coverage, span.CoverageOffset );
+                Blender.BlendFourChannel( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.PixelWidth + (span.X - surface.Bounds.X1)) * 4, span.Length, Color, scanline.Coverage, span.CoverageOffset );
             }
         }
 
@@ -43,14 +43,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 pixelBuffer[4 * i + 1] = (byte)((colors[colorOffset + i] >> 8) & 0xff);
                 pixelBuffer[4 * i + 2] = (byte)(colors[colorOffset + i] & 0xff);
             }
-            Blender.BlendFourChannel( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.idHandle + (x - surface.Bounds.X1)) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
+            Blender.BlendFourChannel( surface.Bitmap, ((y - surface.Bounds.Y1) * surface.PixelWidth + (x - surface.Bounds.X1)) * 4, count, pixelBuffer, 0, coverage, coverageOffset );
         }
 
         internal override void CopyRegion( PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destX, int destY, IMaskRenderingSurface mask, int maskX )
         {
             byte[] sourcePixels = ((PdfByteRenderingSurface)source).Bitmap;
             int maskOffset = maskX;
-            int maskRowStride = source.idHandle;
+            int maskRowStride = source.PixelWidth;
             byte[] maskPixels;
             if (mask == null)
             {
@@ -58,8 +58,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // With no mask, stride 0 and offset 0 make every line read the same 255-filled
                 // row.
                 maskRowStride = 0;
-                maskPixels = new byte[source.idHandle];
-                for (int i = 0; i < source.idHandle; i++)
+                maskPixels = new byte[source.PixelWidth];
+                for (int i = 0; i < source.PixelWidth; i++)
                 {
                     maskPixels[i] = 255;
                 }
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Source and destination offsets use the same flat-array formula, each with its
                 // own idHandle and bounds.
-                Blender.BlendFourChannel( surface.Bitmap, ((row + destY - surface.Bounds.Y1) * surface.idHandle + (destX - surface.Bounds.X1)) * 4, width, sourcePixels, ((row + sourceY - source.Bounds.Y1) * source.idHandle + (sourceX - source.Bounds.X1)) * 4, maskPixels, row * maskRowStride + maskOffset );
+                Blender.BlendFourChannel( surface.Bitmap, ((row + destY - surface.Bounds.Y1) * surface.PixelWidth + (destX - surface.Bounds.X1)) * 4, width, sourcePixels, ((row + sourceY - source.Bounds.Y1) * source.PixelWidth + (sourceX - source.Bounds.X1)) * 4, maskPixels, row * maskRowStride + maskOffset );
             }
         }
     }

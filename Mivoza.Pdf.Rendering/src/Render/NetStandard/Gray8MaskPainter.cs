@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 CoverageSpan span = address.Spans[i];
                 // Coverage bytes are copied one per pixel from uriList, starting at
                 // span.outputMap, span.previousAddress bytes long. Spans are numbered from 1.
-                System.Buffer.BlockCopy(address.Coverage, span.CoverageOffset, this.maskSurface.Bitmap, (row - this.maskSurface.Bounds.Y1) * this.maskSurface.idHandle + span.X - this.maskSurface.Bounds.X1, span.Length);
+                System.Buffer.BlockCopy(address.Coverage, span.CoverageOffset, this.maskSurface.Bitmap, (row - this.maskSurface.Bounds.Y1) * this.maskSurface.PixelWidth + span.X - this.maskSurface.Bounds.X1, span.Length);
             }
         }
     }

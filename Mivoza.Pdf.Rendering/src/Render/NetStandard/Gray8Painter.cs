@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 CoverageSpan span = address.Spans[i];
                 // The target offset is not doubled: here the destination is addressed one byte per
                 // pixel, while GrayAlphaPainter uses two.
-                this.Blender.BlendGray(this.surface.Bitmap, (row - this.surface.Bounds.Y1) * this.surface.idHandle + (span.X - this.surface.Bounds.X1), span.Length, this.grayAlphaColor, address.Coverage, span.CoverageOffset);
+                this.Blender.BlendGray(this.surface.Bitmap, (row - this.surface.Bounds.Y1) * this.surface.PixelWidth + (span.X - this.surface.Bounds.X1), span.Length, this.grayAlphaColor, address.Coverage, span.CoverageOffset);
             }
         }
 
@@ -59,14 +59,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.pixelBuffer[2 * i + 1] = alpha;
             }
 
-            this.Blender.BlendGray(this.surface.Bitmap, (previousAddress - this.surface.Bounds.Y1) * this.surface.idHandle + (address - this.surface.Bounds.X1), outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
+            this.Blender.BlendGray(this.surface.Bitmap, (previousAddress - this.surface.Bounds.Y1) * this.surface.PixelWidth + (address - this.surface.Bounds.X1), outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
         }
 
         internal override void CopyRegion(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
             int maskOffset = parentUrl;
-            int maskStride = address.idHandle;
+            int maskStride = address.PixelWidth;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 acts as a fully
             // opaque mask for every row.
@@ -75,8 +75,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 parentUrl = 0;
                 maskOffset = 0;
                 maskStride = 0;
-                mask = new byte[address.idHandle];
-                for (int i = 0; i < address.idHandle; ++i)
+                mask = new byte[address.PixelWidth];
+                for (int i = 0; i < address.PixelWidth; ++i)
                 {
                     mask[i] = 0xFF;
                 }
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The destination offset counts one byte per pixel. The source offset is doubled
                 // because source pixels take two bytes.
-                this.Blender.BlendGray(this.surface.Bitmap, (i + idHandle - this.surface.Bounds.Y1) * this.surface.idHandle + (parentContainer - this.surface.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
+                this.Blender.BlendGray(this.surface.Bitmap, (i + idHandle - this.surface.Bounds.Y1) * this.surface.PixelWidth + (parentContainer - this.surface.Bounds.X1), containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.PixelWidth + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int count = address.SpanCount(), i = 1; i <= count; i++)
             {
                 CoverageSpan span = address.Spans[i];
-                this.Blender.BlendGrayAlpha(this.surface.Bitmap, ((row - this.surface.Bounds.Y1) * this.surface.idHandle + (span.X - this.surface.Bounds.X1)) * 2, span.Length, this.grayAlphaColor, address.Coverage, span.CoverageOffset);
+                this.Blender.BlendGrayAlpha(this.surface.Bitmap, ((row - this.surface.Bounds.Y1) * this.surface.PixelWidth + (span.X - this.surface.Bounds.X1)) * 2, span.Length, this.grayAlphaColor, address.Coverage, span.CoverageOffset);
             }
         }
 
@@ -66,14 +66,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.pixelBuffer[2 * i + 1] = alpha;
             }
 
-            this.Blender.BlendGrayAlpha(this.surface.Bitmap, ((previousAddress - this.surface.Bounds.Y1) * this.surface.idHandle + (address - this.surface.Bounds.X1)) * 2, outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
+            this.Blender.BlendGrayAlpha(this.surface.Bitmap, ((previousAddress - this.surface.Bounds.Y1) * this.surface.PixelWidth + (address - this.surface.Bounds.X1)) * 2, outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
         }
 
         internal override void CopyRegion(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
             int maskOffset = parentUrl;
-            int maskStride = address.idHandle;
+            int maskStride = address.PixelWidth;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 serves as a fully
             // opaque mask, so every row reads the same bytes.
@@ -82,8 +82,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 parentUrl = 0;
                 maskOffset = 0;
                 maskStride = 0;
-                mask = new byte[address.idHandle];
-                for (int i = 0; i < address.idHandle; ++i)
+                mask = new byte[address.PixelWidth];
+                for (int i = 0; i < address.PixelWidth; ++i)
                 {
                     mask[i] = 0xFF;
                 }
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Target rows and columns are relative to this surface's bounds, and source rows
                 // and columns to the source bounds. Both sides use two bytes per pixel.
-                this.Blender.BlendGrayAlpha(this.surface.Bitmap, ((i + idHandle - this.surface.Bounds.Y1) * this.surface.idHandle + (parentContainer - this.surface.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
+                this.Blender.BlendGrayAlpha(this.surface.Bitmap, ((i + idHandle - this.surface.Bounds.Y1) * this.surface.PixelWidth + (parentContainer - this.surface.Bounds.X1)) * 2, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.PixelWidth + (previousAddress - address.Bounds.X1)) * 2, mask, i * maskStride + maskOffset);
             }
         }
     }

@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (paintType == 2)
 				{
 					PdfColorSpace baseColorSpace = null;
-					PdfCosArray colorSpaceArray = patternColorSpace.RebuildPath as PdfCosArray;
+					PdfCosArray colorSpaceArray = patternColorSpace.CosColorSpace as PdfCosArray;
 					if (colorSpaceArray != null)
 					{
 						if (colorSpaceArray.Length > 1)

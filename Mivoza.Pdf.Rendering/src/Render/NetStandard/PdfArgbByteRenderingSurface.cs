@@ -19,19 +19,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal PdfArgbByteRenderingSurface()
         {
-            ProcessSymbol(0, 0, 0, 0);
+            AllocateBitmap(0, 0, 0, 0);
         }
 
         internal PdfArgbByteRenderingSurface(int x, int y, int width, int height)
         {
-            ProcessSymbol(x, y, width, height);
+            AllocateBitmap(x, y, width, height);
         }
 
-        internal override void ProcessSymbol(int x, int y, int width, int height)
+        internal override void AllocateBitmap(int x, int y, int width, int height)
         {
             hasAlphaChannel = true;
-            idHandle = width;
-            parentWindow = height;
+            PixelWidth = width;
+            PixelHeight = height;
             // Four bytes per pixel with no row padding, so pixel (x, y) starts at byte (y *
             // idHandle + x) * 4.
             bitmap = new byte[width * height * 4];
@@ -40,10 +40,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             type = Rendering.RenderingSurfaces.PdfRenderingSurfaceType.ArgbByte;
             // Bounds are offset by (x, y) but the array is always indexed from zero, so callers
             // subtract Bounds.X1 and Bounds.Y1 themselves.
-            Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
+            Bounds = new BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
         }
 
-        internal override Rendering.RenderingSurfaces.PdfRenderingSurface BuildNetwork()
+        internal override Rendering.RenderingSurfaces.PdfRenderingSurface CreateSharedBitmapSurface()
         {
             // The new surface shares this bitmap array rather than copying it, and its Bounds stay
             // zero by zero.
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 bitmap[i] = buffer;
             }
 
-            if (RebuildTextFile)
+            if (FlattenOntoWhite)
             {
                 byte rValue;
                 byte gValue;
@@ -122,7 +122,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // The source offset assumes the requested rectangle lies inside Bounds; no
                     // range check is made here.
                     Array.Copy(
-                        bitmap, ((y - Bounds.Y1 + i) * idHandle + (x - Bounds.X1)) * 4, renderingSurface.bitmap,
+                        bitmap, ((y - Bounds.Y1 + i) * PixelWidth + (x - Bounds.X1)) * 4, renderingSurface.bitmap,
                         i * width * 4, width * 4);
                 }
             }
@@ -142,17 +142,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override void SortQueue(Stream stream)
+        internal override void WriteRawPixels(Stream stream)
         {
             int number = 0;
 
-            byte[] bgra = new byte[idHandle * 4];
+            byte[] bgra = new byte[PixelWidth * 4];
 
-            for (int i = 0; i < parentWindow; i++)
+            for (int i = 0; i < PixelHeight; i++)
             {
-                number = i * idHandle * 4;
+                number = i * PixelWidth * 4;
 
-                for (int j = 0; j < idHandle; j++)
+                for (int j = 0; j < PixelWidth; j++)
                 {
                     // Each output pixel takes bytes 1, 2, 3 and then byte 0 of the stored pixel,
                     // so a byte at offset 0 ends up last.
@@ -168,14 +168,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             // True when a width by height image fits in the current array, which may be larger
             // than needed.
             return width * height * 4 <= bitmap.Length;
         }
 
-        internal override void ExitServer(object data)
+        internal override void ReplaceBitmap(object data)
         {
             bitmap = (byte[])data;
         }

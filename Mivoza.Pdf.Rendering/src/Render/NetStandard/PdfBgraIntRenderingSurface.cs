@@ -19,18 +19,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 		internal PdfBgraIntRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 		internal PdfBgraIntRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 		internal PdfBgraIntRenderingSurface(int[] bitmap, int x, int y, int width, int height)
 		{
 			Initialize(bitmap, x, y, width, height);
 		}
 		#endregion
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
 			Initialize(null, x, y, width, height);
 		}
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void Initialize(int[] bitmap, int x, int y, int width, int height)
 		{
-			hasAlphaChannel = true; idHandle = width; parentWindow = height; this.bitmap = bitmap;
+			hasAlphaChannel = true; PixelWidth = width; PixelHeight = height; this.bitmap = bitmap;
 
 			if (bitmap == null)
 			{
@@ -50,10 +50,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			channelCount = 4; colorSpace = new Graphics.PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.BgraInt;
-			Bounds = new Rendering.Core.BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new Rendering.Core.BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			// The new surface shares this pixel array, so writes through either one are seen by
 			// both.
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Blends onto white: alpha 0 becomes pure white, and for partial alpha each channel
 			// becomes (a*c + (256-a)*255) >> 8. Example: a=128, c=0 gives (0 + 32640) >> 8 = 127.
-			if (RebuildTextFile)
+			if (FlattenOntoWhite)
 			{
 				for (int i = 0; i < bitmap.Length; i++)
 				{
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// The region is given in page coordinates, so it is shifted by the surface
 					// origin before indexing. It must lie inside this surface or Array.Copy
 					// throws.
-					Array.Copy(bitmap, (y - Bounds.Y1 + h) * idHandle + x - Bounds.X1, cmdToken.bitmap, h * width, width);
+					Array.Copy(bitmap, (y - Bounds.Y1 + h) * PixelWidth + x - Bounds.X1, cmdToken.bitmap, h * width, width);
 				}
 			}
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Reads the layout written by EditProcess, with B in the top byte, and returns the
 			// bytes in R, G, B, A order.
-			int pixel = bitmap[y * idHandle + x];
+			int pixel = bitmap[y * PixelWidth + x];
 
 			color[colorOffset] = (byte)((pixel >> 8) & 0xFF);
 			color[colorOffset + 1] = (byte)((pixel >> 16) & 0xFF);
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			int pixel = (color[colorOffset + 2] << 24) + (color[colorOffset + 1] << 16) + (color[colorOffset] << 8) + (color[colorOffset + 3]);
 
-			bitmap[y * idHandle + x] = pixel;
+			bitmap[y * PixelWidth + x] = pixel;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		#region sorteqe
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			// Writes 8192 pixels per chunk, staging them in a 32 KB byte buffer so the whole image
 			// is never copied at once.
@@ -227,13 +227,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			// Says whether the current array can hold the requested size without reallocating.
 			return width * height <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (int[])data;
 		}

@@ -33,20 +33,20 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             if (bitmap == null)
             { 
-            ProcessSymbol(x, y, width, height);
+            AllocateBitmap(x, y, width, height);
             }
 
             this.hasAlphaChannel = true;
             this.channelCount = 1;
-            this.parentContainer = new GrayAlphaStripPainter(this);
+            this.Painter = new GrayAlphaStripPainter(this);
         }
 
         #endregion
         #region Methods
 
-        internal override void ProcessSymbol (int x, int y, int width, int height)
+        internal override void AllocateBitmap (int x, int y, int width, int height)
         {
-            base.ProcessSymbol(x, y, width, height);
+            base.AllocateBitmap(x, y, width, height);
         }
         
 
@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
        
-        internal override void OrderStream()
+        internal override void FinishRendering()
         {
         }
 
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             byte[][] bmp = this.Bitmap;
 

@@ -18,25 +18,25 @@ namespace Mivoza.Pdf.Render.NetStandard {
         }
 
         internal PdfGrayAlphaRenderingSurface() {
-            this.ProcessSymbol(0, 0, 0, 0);
+            this.AllocateBitmap(0, 0, 0, 0);
         }
 
         internal PdfGrayAlphaRenderingSurface(int x, int y, int width, int height) {
-            this.ProcessSymbol(x, y, width, height);
+            this.AllocateBitmap(x, y, width, height);
         }
 
         /// <summary>
         /// Two bytes per pixel, gray then alpha, so each row spans Width * 2 bytes.
         /// </summary>
-        internal override void ProcessSymbol(int x, int y, int width, int height) {
-            idHandle = width;
-            parentWindow = height;
+        internal override void AllocateBitmap(int x, int y, int width, int height) {
+            PixelWidth = width;
+            PixelHeight = height;
             bitmap = new byte[(width * height) * 2];
             this.channelCount = 2;
             this.colorSpace = new PdfGrayColorSpace();
             this.type = PdfRenderingSurfaceType.Gray8;
-            this.Bounds = new BoundingBox(x, y, (x + this.idHandle), (y + this.parentWindow));
-            this.parentContainer = new GrayAlphaPainter(this);
+            this.Bounds = new BoundingBox(x, y, (x + this.PixelWidth), (y + this.PixelHeight));
+            this.Painter = new GrayAlphaPainter(this);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             Byte blue = (Byte)(argb & 0xFF);
             Byte luminosity = (Byte)((red + green + blue) / 3);
 
-            var length = this.idHandle * this.parentWindow * 2;
+            var length = this.PixelWidth * this.PixelHeight * 2;
             for (var index = 0; index < length; index += 2) {
                 if (this.bitmap[index + 1] != 0) {
                     this.bitmap[index] = luminosity;
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             }
         }
 
-        internal override void OrderStream() {
+        internal override void FinishRendering() {
         }
 
         /// <internalonly/>
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
             // times 2. The rectangle must lie inside Bounds.
             if (copyData) {
                 for (int i = 0; i < height; i++) {
-                    Array.Copy(this.bitmap, (((((y - this.Bounds.Y1) + i) * this.idHandle) + (x - this.Bounds.X1)) * 2), result.bitmap, i * width * 2, width * 2);
+                    Array.Copy(this.bitmap, (((((y - this.Bounds.Y1) + i) * this.PixelWidth) + (x - this.Bounds.X1)) * 2), result.bitmap, i * width * 2, width * 2);
                 }
             }
 
@@ -88,19 +88,19 @@ namespace Mivoza.Pdf.Render.NetStandard {
             }
         }
 
-        internal override PdfRenderingSurface BuildNetwork() {
+        internal override PdfRenderingSurface CreateSharedBitmapSurface() {
             // Shares this bitmap array with the new surface instead of copying it.
             return new PdfGrayAlphaRenderingSurface(0, 0) {
                 bitmap = this.bitmap
             };
         }
 
-        internal override void SortQueue(System.IO.Stream stream) {
+        internal override void WriteRawPixels(System.IO.Stream stream) {
             // Writes Width * Height * 2 bytes, covering both channels.
-            stream.Write(this.bitmap, 0, idHandle * this.parentWindow * 2);
+            stream.Write(this.bitmap, 0, PixelWidth * this.PixelHeight * 2);
         }
 
-        internal override bool JoinEmulator(int width, int height) {
+        internal override bool CanHold(int width, int height) {
             return ((width * height * 2) <= this.bitmap.Length);
         }
 

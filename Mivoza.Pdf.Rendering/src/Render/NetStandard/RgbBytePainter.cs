@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 CoverageSpan span = address.Spans[i];
                 // The target has three bytes per pixel, so the offset is scaled by 3. The colour
                 // goes through as the packed int in parentWindow, with no grey conversion.
-                this.Blender.BlendThreeChannel(this.surface.Bitmap, ((row - this.surface.Bounds.Y1) * this.surface.idHandle + (span.X - this.surface.Bounds.X1)) * 3, span.Length, this.Color, address.Coverage, span.CoverageOffset);
+                this.Blender.BlendThreeChannel(this.surface.Bitmap, ((row - this.surface.Bounds.Y1) * this.surface.PixelWidth + (span.X - this.surface.Bounds.X1)) * 3, span.Length, this.Color, address.Coverage, span.CoverageOffset);
             }
         }
 
@@ -45,14 +45,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.pixelBuffer[4 * i + 2] = (byte)((containerSet[variableEnabled + i]) & 0xFF);
             }
 
-            this.Blender.BlendThreeChannel(this.surface.Bitmap, ((previousAddress - this.surface.Bounds.Y1) * this.surface.idHandle + (address - this.surface.Bounds.X1)) * 3, outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
+            this.Blender.BlendThreeChannel(this.surface.Bitmap, ((previousAddress - this.surface.Bounds.Y1) * this.surface.PixelWidth + (address - this.surface.Bounds.X1)) * 3, outputMap, this.pixelBuffer, 0, parentContainer, idHandle);
         }
 
         internal override void CopyRegion(PdfRenderingSurface address, int previousAddress, int outputMap, int containerSet, int variableEnabled, int parentContainer, int idHandle, IMaskRenderingSurface parentWindow, int parentUrl)
         {
             byte[] sourceBitmap = ((PdfByteRenderingSurface)address).Bitmap;
             int maskOffset = parentUrl;
-            int maskStride = address.idHandle;
+            int maskStride = address.PixelWidth;
             byte[] mask;
             // Without a mask, one row of 0xFF bytes with stride and offset 0 acts as a fully
             // opaque mask for every row.
@@ -61,8 +61,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 parentUrl = 0;
                 maskOffset = 0;
                 maskStride = 0;
-                mask = new byte[address.idHandle];
-                for (int i = 0; i < address.idHandle; ++i)
+                mask = new byte[address.PixelWidth];
+                for (int i = 0; i < address.PixelWidth; ++i)
                 {
                     mask[i] = 0xFF;
                 }
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int i = 0; i < variableEnabled; ++i)
             {
                 // The destination uses three bytes per pixel and the source four.
-                this.Blender.BlendThreeChannel(this.surface.Bitmap, ((i + idHandle - this.surface.Bounds.Y1) * this.surface.idHandle + (parentContainer - this.surface.Bounds.X1)) * 3, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.idHandle + previousAddress - address.Bounds.X1) * 4, mask, i * maskStride + maskOffset);
+                this.Blender.BlendThreeChannel(this.surface.Bitmap, ((i + idHandle - this.surface.Bounds.Y1) * this.surface.PixelWidth + (parentContainer - this.surface.Bounds.X1)) * 3, containerSet, sourceBitmap, ((i + outputMap - address.Bounds.Y1) * address.PixelWidth + previousAddress - address.Bounds.X1) * 4, mask, i * maskStride + maskOffset);
             }
         }
     }

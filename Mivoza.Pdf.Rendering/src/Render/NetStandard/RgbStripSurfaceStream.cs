@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             : base(surface)
         {
             this.bytesPerPixel = bytesPerPixel;
-            length = (long)surface.idHandle * bytesPerPixel * surface.parentWindow;
+            length = (long)surface.PixelWidth * bytesPerPixel * surface.PixelHeight;
         }
 
         /// <summary>
@@ -30,14 +30,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             get
             {
-                length = (long)surface.idHandle * bytesPerPixel * surface.parentWindow;
+                length = (long)surface.PixelWidth * bytesPerPixel * surface.PixelHeight;
                 return length;
             }
         }
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            int rowLength = surface.idHandle * bytesPerPixel;
+            int rowLength = surface.PixelWidth * bytesPerPixel;
             if (Length == 0 || position >= length)
             {
                 return 0;

@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             // 128} gives 0x80FF0000.
             int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
 
-			ScanlinePainter renderer = surface.ConnectDockingPane(argb);
+			ScanlinePainter renderer = surface.GetPainter(argb);
 
         	// The blend mode and soft mask are taken from the top state at draw time, so a later
         	// state change does not affect pixels already drawn.
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			int argb = (color[3] << 24) + (color[0] << 16) + (color[1] << 8) + color[2];
 
-			ScanlinePainter renderer = surface.ConnectDockingPane(argb);
+			ScanlinePainter renderer = surface.GetPainter(argb);
 
 			// The antialias flag is set only for this paint and cleared again afterwards, because
 			// paintOptions is shared by every draw call.
@@ -491,7 +491,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			scanner.AddPath(outline, 0);
 
-			ScanlinePainter renderer = surface.ConnectDockingPane(0);
+			ScanlinePainter renderer = surface.GetPainter(0);
 
 			renderer.Blender = blenders[(int)info.blendMode];
 
@@ -703,7 +703,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal void CopySurface(PdfRenderingSurface source, int destinationX, int destinationY)
 		{
-			CopySurface(source, source.Bounds.X1, source.Bounds.Y1, source.idHandle, source.parentWindow, destinationX, destinationY, null, 0);
+			CopySurface(source, source.Bounds.X1, source.Bounds.Y1, source.PixelWidth, source.PixelHeight, destinationX, destinationY, null, 0);
 		}
 
 
@@ -713,7 +713,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// </summary>
 		internal void CopySurface(PdfRenderingSurface source, int sourceX, int sourceY, int width, int height, int destinationX, int destinationY, IMaskRenderingSurface mask, int mode)
 		{
-			ScanlinePainter renderer = surface.ConnectDockingPane(0);
+			ScanlinePainter renderer = surface.GetPainter(0);
 
 			DrawingState info = stateStack.Peek();
 
@@ -946,23 +946,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						destinationX = (int)(x + offsetX + 0.5) - clipBox.X1;
 
-						if (destinationX + pattern.Tile.idHandle >= 0 && destinationX < clipBox.Width)
+						if (destinationX + pattern.Tile.PixelWidth >= 0 && destinationX < clipBox.Width)
 						{
 							destinationY = (int)(y + offsetY + 0.5) - clipBox.Y1;
 
-							if (destinationY + pattern.Tile.parentWindow >= 0 && destinationY < clipBox.Height)
+							if (destinationY + pattern.Tile.PixelHeight >= 0 && destinationY < clipBox.Height)
 							{
 								if (destinationX < 0)
 								{
 									sourceX = -destinationX;
 									targetX = 0;
-									copyWidth = pattern.Tile.idHandle + destinationX;
+									copyWidth = pattern.Tile.PixelWidth + destinationX;
 								}
 								else
 								{
 									sourceX = 0;
 									targetX = destinationX;
-									copyWidth = pattern.Tile.idHandle;
+									copyWidth = pattern.Tile.PixelWidth;
 								}
 
 								if (targetX + copyWidth > clipBox.Width)
@@ -974,13 +974,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 								{
 									sourceY = -destinationY;
 									targetY = 0;
-									copyHeight = pattern.Tile.parentWindow - sourceY;
+									copyHeight = pattern.Tile.PixelHeight - sourceY;
 								}
 								else
 								{
 									sourceY = 0;
 									targetY = destinationY;
-									copyHeight = pattern.Tile.parentWindow;
+									copyHeight = pattern.Tile.PixelHeight;
 								}
 
 								if (targetY + copyHeight > clipBox.Height)
@@ -1002,7 +1002,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				mask.Adjust((byte)(255 * alpha + 0.5));
 			}
 
-			CopySurface(tiledSurface, 0, 0, tiledSurface.idHandle, tiledSurface.parentWindow, clipBox.X1, clipBox.Y1, mask, 0);
+			CopySurface(tiledSurface, 0, 0, tiledSurface.PixelWidth, tiledSurface.PixelHeight, clipBox.X1, clipBox.Y1, mask, 0);
 		}
 
 

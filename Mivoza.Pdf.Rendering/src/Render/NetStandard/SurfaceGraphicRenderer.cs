@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void Release()
         {
-            currentSurface.OrderStream();
+            currentSurface.FinishRendering();
         }
 
         /// <summary>
@@ -478,7 +478,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             // create mask, if required.
             var mask = currentContext.GetPaintMask();
-            currentContext.CopySurface(s, 0, 0, s.idHandle, s.parentWindow, clippingShadingBbox.X1, clippingShadingBbox.Y1, mask, 0);
+            currentContext.CopySurface(s, 0, 0, s.PixelWidth, s.PixelHeight, clippingShadingBbox.X1, clippingShadingBbox.Y1, mask, 0);
         }
 
         /// <summary>
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-                var surface = currentSurface.QuoteBitmap(0, 0, bb.Width, bb.Height);
+                var surface = currentSurface.CreateArgbSurface(0, 0, bb.Width, bb.Height);
 
                 currentSurface = surface;
                 currentContext = new SurfaceDrawingContext(currentSurface);
@@ -1055,7 +1055,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             // The group is composited onto the parent at its original device position, bb.X1 and
             // bb.Y1.
-            bookmarkBackup.CopySurface(currentSurface, 0, 0, currentSurface.idHandle, currentSurface.parentWindow, bb.X1, bb.Y1, surfaceMask, 0);
+            bookmarkBackup.CopySurface(currentSurface, 0, 0, currentSurface.PixelWidth, currentSurface.PixelHeight, bb.X1, bb.Y1, surfaceMask, 0);
 
             currentContext = bookmarkBackup;
             currentSurface = renderingSurfaceBackup;

@@ -15,29 +15,29 @@ namespace Mivoza.Pdf.Render.NetStandard
 		PdfRenderingSurface surface;
 
 		internal SurfaceTiffEncoder(PdfRenderingSurface surface)
-			: base(surface.idHandle, surface.parentWindow, null)
+			: base(surface.PixelWidth, surface.PixelHeight, null)
 		{
 			this.surface = surface;
 		}
 
 		protected override int GetRowsPerStrip()
 		{
-			return surface.SplitPciture();
+			return surface.GetRowsPerStrip();
 		}
 
 		protected override int GetStripByteCounts()
 		{
-			return surface.GeneratePartition();
+			return surface.GetStripByteCount();
 		}
 
 		protected void WriteRawData(Stream stream, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
-			surface.RebuildPath(stream, encodedBitmapSizes, bitmapSizes);
+			surface.WriteStrips(stream, encodedBitmapSizes, bitmapSizes);
 		}
 
 		protected void WriteCompressedData(Stream stream, TiffCompression compression, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
-			surface.QuoteOptions(stream, compression, encodedBitmapSizes, bitmapSizes);
+			surface.WriteCompressedStrips(stream, compression, encodedBitmapSizes, bitmapSizes);
 		}
 
 		protected override void WriteImageDataAndOffsets(BinaryWriter tw, TiffCompression tiffCompression, int stripOffsets, int offsetToStripByteCount, int offsetToNextIFD, int stripCount)

@@ -57,8 +57,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                 // full coverage.
                 maskOffset = 0;
                 maskRows = new byte[1][];
-                maskRows[0] = new byte[source.idHandle];
-                for (int i = 0; i < source.idHandle; i++)
+                maskRows[0] = new byte[source.PixelWidth];
+                for (int i = 0; i < source.PixelWidth; i++)
                 {
                     maskRows[0][i] = 255;
                 }

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       base.SaveGraphicsState(state, renderingMatrix);
       // Must follow the base call, which fills containerSet for this operation; handing it over
       // earlier would pass the previous, already flushed set.
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       // Resetting here keeps the same container set from being handed over twice by a later
       // operation.
       tail = head;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void RestoreGraphicsState(PdfRenderingGraphicsState state, PdfMatrix batch)
     {
       base.RestoreGraphicsState(state, batch);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void SetBlendMode(PdfRenderingGraphicsState state)
     {
       base.SetBlendMode(state);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void StrokePath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured)
     {
       base.StrokePath(path, graphicsState, renderingMatrix, isCurrentCaptured);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void FillPath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool evenOdd)
     {
       base.FillPath(path, graphicsState, renderingMatrix, fillMode, evenOdd);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void ClipPath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, PdfFillMode fillMode, bool evenOdd)
     {
       base.ClipPath(path, graphicsState, renderingMatrix, fillMode, evenOdd);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void ClipStrokePath(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
       base.ClipStrokePath(path, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void EndClip()
     {
       base.EndClip();
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void FillShading(GraphicShading shading, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured, bool isAnnotState)
     {
       base.FillShading(shading, graphicsState, renderingMatrix, isCurrentCaptured, isAnnotState);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void FillImage(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
       base.FillImage(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void ClipImageMask(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
       base.ClipImageMask(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void FillImageWithMask(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
       base.FillImageWithMask(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void FillImageMask(GraphicImage image, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
       base.FillImageMask(image, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix)
     {
       base.BeginPatternTile(pattern, graphicsState, renderingMatrix);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void EndPatternTile(GraphicPattern pattern)
     {
       base.EndPatternTile(pattern);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -165,7 +165,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void RenderPattern(GraphicPath path, PdfRenderingGraphicsState graphicsState, PdfMatrix renderingMatrix, bool isCurrentCaptured)
     {
       base.RenderPattern(path, graphicsState, renderingMatrix, isCurrentCaptured);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       if (graphicsState.SoftMask != null)
       {
         base.BeginSoftMask(bbox, graphicsState);
-        viewportMetaData.CloseAspect(tail, targetFormat);
+        viewportMetaData.RenderCommands(tail, targetFormat);
         tail = head;
       }
     }
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       if (state.SoftMask != null)
       {
         base.EndSoftMask(state);
-        viewportMetaData.CloseAspect(tail, targetFormat);
+        viewportMetaData.RenderCommands(tail, targetFormat);
         tail = head;
       }
     }
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void SetSoftMask(PdfRenderingGraphicsState state)
     {
       base.SetSoftMask(state);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       // equals the output map.
       if (!ReferenceEquals(tail, head))
       {
-        viewportMetaData.CloseAspect(tail, targetFormat);
+        viewportMetaData.RenderCommands(tail, targetFormat);
         tail = head;
       }
     }
@@ -224,7 +224,7 @@ namespace Mivoza.Pdf.Render.NetStandard
       // renderer.
       if (!ReferenceEquals(tail, head))
       {
-        viewportMetaData.CloseAspect(tail, targetFormat);
+        viewportMetaData.RenderCommands(tail, targetFormat);
         tail = head;
       }
     }
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void BeginTransparencyGroup(double[] bbox, double[] mask, PdfRenderingGraphicsState state, PdfMatrix renderingMatrix, PdfTransparencyGroup transparencyGroup)
     {
       base.BeginTransparencyGroup(bbox, mask, state, renderingMatrix, transparencyGroup);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     internal override void EndTransparencyGroup(PdfRenderingGraphicsState graphicsState, PdfTransparencyGroup transparencyGroup)
     {
       base.EndTransparencyGroup(graphicsState, transparencyGroup);
-      viewportMetaData.CloseAspect(tail, targetFormat);
+      viewportMetaData.RenderCommands(tail, targetFormat);
       tail = head;
     }
 

@@ -275,7 +275,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
             else if (shadingType == 4)
             {
-                ProcessFreeFormGourSharing(shadingDictionary, result, functions, dataStream);
+                ProcessFreeFormGouraudShading(shadingDictionary, result, functions, dataStream);
             }
             else if (shadingType == 5)
             {
@@ -361,7 +361,7 @@ namespace Mivoza.Pdf.Rendering.Core
                         contexts[vertice].previousAddress = point.Y;
                     }
 
-                    TensorProcessPatch(result, contexts[0], contexts[1], contexts[2], contexts[3]);
+                    AddQuad(result, contexts[0], contexts[1], contexts[2], contexts[3]);
                 }
             }
         }
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 }
             }
 
-            GeneratePartition(result, functions, t0, t1);
+            SampleFunctions(result, functions, t0, t1);
 
             result.Type = 0;
             result.Extend[0] = extend0;
@@ -426,14 +426,14 @@ namespace Mivoza.Pdf.Rendering.Core
             TempProcessContext0.address = x0;
             TempProcessContext0.previousAddress = y0;
             TempProcessContext0.outputMap[0] = 0;
-            AddContextToShadingResult(result, TempProcessContext0);
+            AddVertex(result, TempProcessContext0);
 
             ShadingVertex TempProcessContext1 = new ShadingVertex();
 
             TempProcessContext1.address = x1;
             TempProcessContext1.previousAddress = y1;
             TempProcessContext1.outputMap[0] = 0;
-            AddContextToShadingResult(result, TempProcessContext1);
+            AddVertex(result, TempProcessContext1);
         }
 
         internal static void ProcessRadialShading(PdfCosDictionary shadingDictionary, GraphicShading result, List<PdfFunction> functions)
@@ -489,7 +489,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 }
             }
 
-            GeneratePartition(result, functions, t0, t1);
+            SampleFunctions(result, functions, t0, t1);
 
             result.Type = 1;
             result.Extend[0] = extend0;
@@ -500,17 +500,17 @@ namespace Mivoza.Pdf.Rendering.Core
             TempProcessContext0.address = x0;
             TempProcessContext0.previousAddress = y0;
             TempProcessContext0.outputMap[0] = r0;
-            AddContextToShadingResult(result, TempProcessContext0);
+            AddVertex(result, TempProcessContext0);
 
             ShadingVertex TempProcessContext1 = new ShadingVertex();
 
             TempProcessContext1.address = x1;
             TempProcessContext1.previousAddress = y1;
             TempProcessContext1.outputMap[0] = r1;
-            AddContextToShadingResult(result, TempProcessContext1);
+            AddVertex(result, TempProcessContext1);
         }
 
-        internal static void ProcessFreeFormGourSharing(PdfCosDictionary shadingDictionary, GraphicShading result, List<PdfFunction> functions, Stream data)
+        internal static void ProcessFreeFormGouraudShading(PdfCosDictionary shadingDictionary, GraphicShading result, List<PdfFunction> functions, Stream data)
         {
             MeshShadingParameters shadingInformation = GetShadingInformationFromCosDictionary(shadingDictionary);
 
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 cc = 1;
-                GeneratePartition(result, functions, shadingInformation.parentUrl[0], shadingInformation.uriList[0]);
+                SampleFunctions(result, functions, shadingInformation.parentUrl[0], shadingInformation.uriList[0]);
             }
             else
             {
@@ -536,12 +536,12 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 int edgeFlag = reader.ReadBits(shadingInformation.previousAddress);
 
-                TempProcessContext3.address = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                TempProcessContext3.previousAddress = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                TempProcessContext3.address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
+                TempProcessContext3.previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
 
                 for (int i = 0; i < cc; i++)
                 {
-                    TempProcessContext3.outputMap[i] = ConvertFromStructureToNetwork(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                    TempProcessContext3.outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
                 }
 
                 switch (edgeFlag)
@@ -553,25 +553,25 @@ namespace Mivoza.Pdf.Rendering.Core
 
                         int edgeFlags1 = reader.ReadBits(shadingInformation.previousAddress); // just read edge flags1
 
-                        TempProcessContext1.address = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                        TempProcessContext1.previousAddress = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                        TempProcessContext1.address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
+                        TempProcessContext1.previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
 
                         for (int i = 0; i < cc; i++)
                         {
-                            TempProcessContext1.outputMap[i] = ConvertFromStructureToNetwork(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                            TempProcessContext1.outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
                         }
 
                         int edgeFlags2 = reader.ReadBits(shadingInformation.previousAddress);  // just read edge flags2
 
-                        TempProcessContext2.address = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                        TempProcessContext2.previousAddress = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                        TempProcessContext2.address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
+                        TempProcessContext2.previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
 
                         for (int i = 0; i < cc; i++)
                         {
-                            TempProcessContext2.outputMap[i] = ConvertFromStructureToNetwork(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                            TempProcessContext2.outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
                         }
 
-                        TensorProcessTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
+                        AddTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
                         break;
                     case 1:
                         spare = TempProcessContext0;
@@ -579,14 +579,14 @@ namespace Mivoza.Pdf.Rendering.Core
                         TempProcessContext1 = TempProcessContext2;
                         TempProcessContext2 = TempProcessContext3;
                         TempProcessContext3 = spare;
-                        TensorProcessTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
+                        AddTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
                         break;
                     case 2:
                         spare = TempProcessContext1;
                         TempProcessContext1 = TempProcessContext2;
                         TempProcessContext2 = TempProcessContext3;
                         TempProcessContext3 = spare;
-                        TensorProcessTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
+                        AddTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
                         break;
                     default:
                         continue;
@@ -602,7 +602,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 cc = 1;
-                GeneratePartition(result, functions, shadingInformation.parentUrl[0], shadingInformation.uriList[0]);
+                SampleFunctions(result, functions, shadingInformation.parentUrl[0], shadingInformation.uriList[0]);
             }
             else
             {
@@ -632,12 +632,12 @@ namespace Mivoza.Pdf.Rendering.Core
             {
                 for (index = 0; index < shadingInformation.address; index++)
                 {
-                    cell0[index].address = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                    cell0[index].previousAddress = ConvertFromStructureToNetwork(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                    cell0[index].address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
+                    cell0[index].previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
 
                     for (int i = 0; i < cc; i++)
                     {
-                        cell0[index].outputMap[i] = ConvertFromStructureToNetwork(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                        cell0[index].outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
                     }
                 }
 
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Rendering.Core
                 {
                     for (index = 0; index < shadingInformation.address - 1; index++)
                     {
-                        TensorProcessPatch(result, cell1[index], cell1[index + 1], cell0[index + 1], cell0[index]);
+                        AddQuad(result, cell1[index], cell1[index + 1], cell0[index + 1], cell0[index]);
                     }
                 }
 
@@ -656,20 +656,20 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        private static void TensorProcessPatch(GraphicShading graphicShading, ShadingVertex p00, ShadingVertex p10, ShadingVertex p11, ShadingVertex p01)
+        private static void AddQuad(GraphicShading graphicShading, ShadingVertex p00, ShadingVertex p10, ShadingVertex p11, ShadingVertex p01)
         {
-            TensorProcessTriangle(graphicShading, p00, p10, p01);
-            TensorProcessTriangle(graphicShading, p10, p01, p11);
+            AddTriangle(graphicShading, p00, p10, p01);
+            AddTriangle(graphicShading, p10, p01, p11);
         }
 
-        private static void TensorProcessTriangle(GraphicShading result, ShadingVertex p0, ShadingVertex p1, ShadingVertex p2)
+        private static void AddTriangle(GraphicShading result, ShadingVertex p0, ShadingVertex p1, ShadingVertex p2)
         {
-            AddContextToShadingResult(result, p0);
-            AddContextToShadingResult(result, p1);
-            AddContextToShadingResult(result, p2);
+            AddVertex(result, p0);
+            AddVertex(result, p1);
+            AddVertex(result, p2);
         }
 
-        private static void AddContextToShadingResult(GraphicShading result, ShadingVertex p)
+        private static void AddVertex(GraphicShading result, ShadingVertex p)
         {
             int cc = result.UseFunction ? 1 : result.ColorSpace.ColorComponentCount;
 
@@ -682,20 +682,20 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal static void GeneratePartition(GraphicShading graphicShading, List<PdfFunction> functions, double t0, double t1)
+        internal static void SampleFunctions(GraphicShading graphicShading, List<PdfFunction> functions, double t0, double t1)
         {
             graphicShading.UseFunction = true;
 
             if (functions.Count == 1)
             {
-                QuickAndDirtyScheme(graphicShading, functions[0], t0, t1);
+                SampleFunction(graphicShading, functions[0], t0, t1);
                 return;
             }
 
-            TensorSplitPartition(graphicShading, functions, t0, t1);
+            SampleComponentFunctions(graphicShading, functions, t0, t1);
         }
 
-        internal static void QuickAndDirtyScheme(GraphicShading graphicShading, PdfFunction function, double t0, double t1)
+        internal static void SampleFunction(GraphicShading graphicShading, PdfFunction function, double t0, double t1)
         {
             int i;
             double[] input = new double[1];
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.Rendering.Core
             }
         }
 
-        internal static void TensorSplitPartition(GraphicShading graphicShading, List<PdfFunction> functions, double t0, double t1)
+        internal static void SampleComponentFunctions(GraphicShading graphicShading, List<PdfFunction> functions, double t0, double t1)
         {
             int j;
             int count;
@@ -800,13 +800,13 @@ namespace Mivoza.Pdf.Rendering.Core
             return result;
         }
 
-        internal static double ConvertFromStructureToNetwork(BitStreamReader reader, int bits, double x, double y)
+        internal static double ReadDecodedValue(BitStreamReader reader, int bits, double x, double y)
         {
             double max = 1.0 / (Math.Pow(2.0, bits) - 1.0);
             return x + (reader.ReadBits(bits) * (y - x) * max);
         }
 
-        internal static TensorPatch GetPicturePatchFromEdgeFlag(int edgeFlag, ControlPoint[] temp)
+        internal static TensorPatch GetPatchFromEdgeFlag(int edgeFlag, ControlPoint[] temp)
         {
             TensorPatch result = new TensorPatch();
 
@@ -824,10 +824,10 @@ namespace Mivoza.Pdf.Rendering.Core
                 result.address[3][0] = temp[9];
                 result.address[2][0] = temp[10];
                 result.address[1][0] = temp[11];
-                result.address[1][1] = GetTempProcessPatchFrom4Points(result.address[0][0], result.address[0][1], result.address[1][0], result.address[0][3], result.address[3][0], result.address[3][1], result.address[1][3], result.address[3][3]);
-                result.address[1][2] = GetTempProcessPatchFrom4Points(result.address[0][3], result.address[0][2], result.address[1][3], result.address[0][0], result.address[3][3], result.address[3][2], result.address[1][0], result.address[3][0]);
-                result.address[2][1] = GetTempProcessPatchFrom4Points(result.address[3][0], result.address[3][1], result.address[2][0], result.address[3][3], result.address[0][0], result.address[0][1], result.address[2][3], result.address[0][3]);
-                result.address[2][2] = GetTempProcessPatchFrom4Points(result.address[3][3], result.address[3][2], result.address[2][3], result.address[3][0], result.address[0][3], result.address[0][2], result.address[2][0], result.address[0][0]);
+                result.address[1][1] = GetInteriorControlPoint(result.address[0][0], result.address[0][1], result.address[1][0], result.address[0][3], result.address[3][0], result.address[3][1], result.address[1][3], result.address[3][3]);
+                result.address[1][2] = GetInteriorControlPoint(result.address[0][3], result.address[0][2], result.address[1][3], result.address[0][0], result.address[3][3], result.address[3][2], result.address[1][0], result.address[3][0]);
+                result.address[2][1] = GetInteriorControlPoint(result.address[3][0], result.address[3][1], result.address[2][0], result.address[3][3], result.address[0][0], result.address[0][1], result.address[2][3], result.address[0][3]);
+                result.address[2][2] = GetInteriorControlPoint(result.address[3][3], result.address[3][2], result.address[2][3], result.address[3][0], result.address[0][3], result.address[0][2], result.address[2][0], result.address[0][0]);
             }
             else if (edgeFlag == 7)
             {
@@ -852,7 +852,7 @@ namespace Mivoza.Pdf.Rendering.Core
             return result;
         }
 
-        internal static ControlPoint GetTempProcessPatchFrom4Points(ControlPoint p0, ControlPoint p1, ControlPoint p2, ControlPoint p3, ControlPoint p4, ControlPoint p5, ControlPoint p6, ControlPoint p7)
+        internal static ControlPoint GetInteriorControlPoint(ControlPoint p0, ControlPoint p1, ControlPoint p2, ControlPoint p3, ControlPoint p4, ControlPoint p5, ControlPoint p6, ControlPoint p7)
         {
             ControlPoint result = new ControlPoint();
             result.ListMemory = -4.0 * p0.ListMemory;
@@ -870,27 +870,27 @@ namespace Mivoza.Pdf.Rendering.Core
             return result;
         }
 
-        internal static void TensorProcessPatchRecursive(GraphicShading result, TensorPatch patch, int level, int verticalLevel)
+        internal static void SubdividePatch(GraphicShading result, TensorPatch patch, int level, int verticalLevel)
         {
             TensorPatch p0 = new TensorPatch();
             TensorPatch p1 = new TensorPatch();
 
-            SplitPicture(patch, p0, p1);
+            SplitPatch(patch, p0, p1);
 
             level--;
 
             if (level == 0)
             {
-                TensorProcessPatchRecursiveV(p0, result, verticalLevel);
-                TensorProcessPatchRecursiveV(p1, result, verticalLevel);
+                SubdividePatchV(p0, result, verticalLevel);
+                SubdividePatchV(p1, result, verticalLevel);
                 return;
             }
 
-            TensorProcessPatchRecursive(result, p0, level, verticalLevel);
-            TensorProcessPatchRecursive(result, p1, level, verticalLevel);
+            SubdividePatch(result, p0, level, verticalLevel);
+            SubdividePatch(result, p1, level, verticalLevel);
         }
 
-        internal static void SplitPicture(TensorPatch p, TensorPatch q0, TensorPatch q1)
+        internal static void SplitPatch(TensorPatch p, TensorPatch q0, TensorPatch q1)
         {
             Q0u(p.address[0], q0.address[0], q1.address[0], 1);
             Q0u(p.address[1], q0.address[1], q1.address[1], 1);
@@ -946,12 +946,12 @@ namespace Mivoza.Pdf.Rendering.Core
             q1[i + i + i].CloseBitmap = p[i + i + i].CloseBitmap;
         }
 
-        internal static void TensorProcessPatchRecursiveV(TensorPatch patch, GraphicShading result, int level)
+        internal static void SubdividePatchV(TensorPatch patch, GraphicShading result, int level)
         {
             TensorPatch p0 = new TensorPatch();
             TensorPatch p1 = new TensorPatch();
 
-            SplitPictureV(patch, p0, p1);
+            SplitPatchV(patch, p0, p1);
 
             level--;
 
@@ -962,11 +962,11 @@ namespace Mivoza.Pdf.Rendering.Core
                 return;
             }
 
-            TensorProcessPatchRecursiveV(p0, result, level);
-            TensorProcessPatchRecursiveV(p1, result, level);
+            SubdividePatchV(p0, result, level);
+            SubdividePatchV(p1, result, level);
         }
 
-        internal static void SplitPictureV(TensorPatch p, TensorPatch q0, TensorPatch q1)
+        internal static void SplitPatchV(TensorPatch p, TensorPatch q0, TensorPatch q1)
         {
             SplitColumn(p, q0, q1, 0);
             SplitColumn(p, q0, q1, 1);
@@ -1020,7 +1020,7 @@ namespace Mivoza.Pdf.Rendering.Core
             temp3.previousAddress = p.address[3][0].CloseBitmap;
             Array.Copy(p.previousAddress[3], temp3.outputMap, temp3.outputMap.Length);
 
-            TensorProcessPatch(result, temp0, temp1, temp2, temp3);
+            AddQuad(result, temp0, temp1, temp2, temp3);
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

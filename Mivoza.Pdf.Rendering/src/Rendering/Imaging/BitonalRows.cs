@@ -16,14 +16,14 @@ namespace Mivoza.Pdf.Rendering.Imaging
 
         internal static void Convert(PdfByteRenderingSurface source, PdfBlackWhiteRenderingSurface destination, RowFilter filter)
         {
-            int width = Math.Min(source.idHandle, destination.idHandle);
-            int height = Math.Min(source.parentWindow, destination.parentWindow);
-            int rowBytes = (destination.idHandle + 7) / 8;
+            int width = Math.Min(source.PixelWidth, destination.PixelWidth);
+            int height = Math.Min(source.PixelHeight, destination.PixelHeight);
+            int rowBytes = (destination.PixelWidth + 7) / 8;
             byte[] gray = new byte[width];
             byte[] bits = new byte[rowBytes];
             for (int y = 0; y < height; y++)
             {
-                Buffer.BlockCopy(source.Bitmap, y * source.idHandle, gray, 0, width);
+                Buffer.BlockCopy(source.Bitmap, y * source.PixelWidth, gray, 0, width);
                 Array.Clear(bits, 0, rowBytes);
                 filter(y, gray, width, bits);
                 Buffer.BlockCopy(bits, 0, destination.Bitmap, y * rowBytes, rowBytes);
@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Rendering.Imaging
 
         internal static void Convert(PdfGray8StripRenderingSurface source, PdfBlackWhiteStripRenderingSurface destination, RowFilter filter)
         {
-            int width = Math.Min(source.idHandle, destination.idHandle);
-            int height = Math.Min(source.parentWindow, destination.parentWindow);
+            int width = Math.Min(source.PixelWidth, destination.PixelWidth);
+            int height = Math.Min(source.PixelHeight, destination.PixelHeight);
             byte[] gray = new byte[width];
             for (int y = 0; y < height; y++)
             {

@@ -33,8 +33,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					colorSpace = ((image.ColorSpace) as PdfIccColorSpace).AlternateColorSpace;
 				}
 			}
-			idHandle = image.Width;
-			parentWindow = image.Height;
+			PixelWidth = image.Width;
+			PixelHeight = image.Height;
 			// With no colour space one channel is assumed; a non-mask image gets one more channel,
 			// for alpha.
 			channelCount = colorSpace != null ? colorSpace.ColorComponentCount : 1;
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				channelCount++;
 			}
-			Bounds = new BoundingBox(0, 0, idHandle, parentWindow);
+			Bounds = new BoundingBox(0, 0, PixelWidth, PixelHeight);
 
 			interpolate = image.Interpolate;
 
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			get { return interpolate; }
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			return new ImageRenderingSurface(pixelProvider.Image, isMask);
 		}
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			pixelProvider.GetPixelsAt(x, y, width, span, spanOffset);
 		}
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			// Writes the image's own encoded stream, not decoded pixels.
 			pixelProvider.Image.ImageStream.WriteTo(stream);

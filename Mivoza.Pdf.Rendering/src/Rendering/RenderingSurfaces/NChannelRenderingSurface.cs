@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public NChannelRenderingSurface(int x, int y, int width, int height, int channelCount)
 		{
-			this.idHandle = width;
-			this.parentWindow = height;
+			this.PixelWidth = width;
+			this.PixelHeight = height;
 			
 			this.bitmap = new byte[width * height * channelCount];
 
@@ -49,10 +49,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				this.colorSpace = new PdfGrayColorSpace();
 			}
 
-			this.Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
+			this.Bounds = new BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			// The clone shares the bitmap array but records zero size and a channel count of 1.
 			return new NChannelRenderingSurface(0, 0, 1) { bitmap = bitmap };
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					// Copies whole rows of width * channelCount bytes, assuming the rectangle lies
 					// inside Bounds.
-					Array.Copy(this.bitmap, ((y - this.Bounds.Y1 + i) * this.idHandle + (x - this.Bounds.X1)) * this.channelCount, renderingSurface.bitmap, i * width * this.channelCount, width * this.channelCount);
+					Array.Copy(this.bitmap, ((y - this.Bounds.Y1 + i) * this.PixelWidth + (x - this.Bounds.X1)) * this.channelCount, renderingSurface.bitmap, i * width * this.channelCount, width * this.channelCount);
 				}
 			}
 
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
 			// Channels are copied in storage order with no reordering.
-			int start = (y * idHandle + x) * channelCount;
+			int start = (y * PixelWidth + x) * channelCount;
 			Array.Copy(bitmap, start, color, colorOffset, this.channelCount);
 
 			return channelCount;
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int start = (y * idHandle + x) * channelCount;
+			int start = (y * PixelWidth + x) * channelCount;
 			Array.Copy(color, colorOffset, bitmap, start, channelCount);
 		}
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int start = (y * idHandle + x) * channelCount;
+			int start = (y * PixelWidth + x) * channelCount;
 			Array.Copy(bitmap, start, span, spanOffset, width * channelCount);
 		}
 
@@ -163,22 +163,22 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int start = (y * idHandle + x) * channelCount;
+			int start = (y * PixelWidth + x) * channelCount;
 			Array.Copy(span, spanOffset, bitmap, start, width * channelCount);
 		}
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			// Writes the raw interleaved bytes exactly as stored.
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			return width * height * channelCount <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}

@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfArgbIntRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 
 		internal PdfArgbIntRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		#region public
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
 			ConnectBuilder(new int[width * height], x, y, width, height);
 		}
@@ -66,8 +66,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal void ConnectBuilder(int[] pixels, int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 			bitmap = pixels;
 
 			if (pixels == null)
@@ -78,10 +78,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			channelCount = 4;
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.ArgbInt;
-			Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			return new PdfArgbIntRenderingSurface(0, 0) { bitmap = bitmap };
 		}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// <param name="argb">Color in 32-bit integer.</param>
 		public override void SetColorForOpaquePixelsInNativeFormat(int argb)
 		{
-			for (int i = 0; i < idHandle * parentWindow; i++)
+			for (int i = 0; i < PixelWidth * PixelHeight; i++)
 			{
 				// Only pixels whose alpha is above zero are recoloured; their alpha is kept and
 				// the argb alpha is ignored.
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void EditProcess()
 		{
-			if (RebuildTextFile)
+			if (FlattenOntoWhite)
 			{
 				byte rValue;
 				byte gValue;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					for (int i = 0; i < height; i++)
 					{
-						Array.Copy(bitmap, ((y - Bounds.Y1 + i) * idHandle + (x - Bounds.X1)), renderingSurface.bitmap, i * width, width);
+						Array.Copy(bitmap, ((y - Bounds.Y1 + i) * PixelWidth + (x - Bounds.X1)), renderingSurface.bitmap, i * width, width);
 					}
 				}
 			}
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int i = bitmap[y * idHandle + x];
+			int i = bitmap[y * PixelWidth + x];
 
 			// Bytes go out as R, G, B, A.
 			color[colorOffset] = (byte)((i >> 16) & 0xFF);
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Expects bytes R, G, B, A at colorOffset, the same order GetPixel writes.
 			int value = (color[colorOffset + 3] << 24) + (color[colorOffset] << 16) + (color[colorOffset + 1] << 8) + color[colorOffset + 2];
-			bitmap[y * idHandle + x] = value;
+			bitmap[y * PixelWidth + x] = value;
 		}
 
 		/// <summary>
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			for (int i = 0; i < width; i++)
 			{
-				int pixel = bitmap[y * idHandle + x + i];
+				int pixel = bitmap[y * PixelWidth + x + i];
 
 				span[spanOffset] = (byte)((pixel >> 16) & 0xFF);
 				span[spanOffset + 1] = (byte)((pixel >> 8) & 0xFF);
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		#endregion
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			// Streams in batches of at most 8192 pixels, written as R, G, B, A bytes, so the
 			// buffer is 32 KiB at most.
@@ -334,12 +334,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			return width * height <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (int[])data;
 		}

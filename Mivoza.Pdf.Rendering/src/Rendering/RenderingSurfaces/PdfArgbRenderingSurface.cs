@@ -69,8 +69,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			channelCount = baseSurface.ChannelCount;
 			// The size is taken from the last two arguments, matching what the wrapped surface
 			// receives. The first two arguments are not the size.
-			idHandle = arraySize;
-			parentWindow = partSize;
+			PixelWidth = arraySize;
+			PixelHeight = partSize;
 		}
 
 		/// <summary>
@@ -88,10 +88,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// Gets or sets a value indicating whether [rebuild text file].
 		/// </summary>
 		/// <value><c>true</c> if [rebuild text file]; otherwise, <c>false</c>.</value>
-		internal override bool RebuildTextFile
+		internal override bool FlattenOntoWhite
 		{
-			get { return baseSurface.RebuildTextFile; }
-			set { baseSurface.RebuildTextFile = value; }
+			get { return baseSurface.FlattenOntoWhite; }
+			set { baseSurface.FlattenOntoWhite = value; }
 		}
 
 		/// <summary>
@@ -99,11 +99,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// refreshed after the call and not before it. Otherwise Bitmap would keep returning the
 		/// old buffer.
 		/// </summary>
-		internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
+		internal override void AllocateBitmap(int width, int height, int arraySize, int partSize)
 		{
-			idHandle = arraySize;
-			parentWindow = partSize;
-			baseSurface.ProcessSymbol(width, height, arraySize, partSize);
+			PixelWidth = arraySize;
+			PixelHeight = partSize;
+			baseSurface.AllocateBitmap(width, height, arraySize, partSize);
 			if (typeof(T) == typeof(byte))
 			{
 				_bitmap = ((PdfArgbByteRenderingSurface)baseSurface).Bitmap;
@@ -114,14 +114,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override SurfaceStream AttachMemory()
+		internal override SurfaceStream GetSurfaceStream()
 		{
-			return baseSurface.AttachMemory();
+			return baseSurface.GetSurfaceStream();
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
-			return baseSurface.JoinEmulator(width, height);
+			return baseSurface.CanHold(width, height);
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return baseSurface.ConvertToSoftMask(luminosity);
 		}
 
-		internal override void RebuildPath(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
+		internal override void WriteStrips(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
 		{
 			// Despite its name, this local holds the row width in pixels, and bitmapHeight holds
 			// the row count. Each row is width*4 bytes, so a width of 100 gives a 400-byte row.

@@ -44,13 +44,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				// With a byte T each pixel takes four array elements; with an int T one element
 				// holds a whole packed pixel. pixelSize records this, and JoinEmulator and the
 				// copy offsets depend on it.
-				parentContainer = new FourByteStripPainter(this as PdfStripRenderingSurface<byte>);
+				Painter = new FourByteStripPainter(this as PdfStripRenderingSurface<byte>);
 				type = PdfRenderingSurfaceType.ArgbByte;
 				pixelSize = 4;
 			}
 			else
 			{
-				parentContainer = new IntStripPainter(this as PdfStripRenderingSurface<int>);
+				Painter = new IntStripPainter(this as PdfStripRenderingSurface<int>);
 				type = PdfRenderingSurfaceType.ArgbInt;
 				pixelSize = 1;
 			}
@@ -59,16 +59,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// is null.
 			if (data == null)
 			{
-				ProcessSymbol(x, y, width, height);
+				AllocateBitmap(x, y, width, height);
 			}
 
 			hasAlphaChannel = true;
 			channelCount = 4;
 		}
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{            
-			base.ProcessSymbol(x, y, width, height);            
+			base.AllocateBitmap(x, y, width, height);            
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void OrderStream()
+		internal override void FinishRendering()
 		{
 			if (typeof(T) == typeof(byte))
 			{
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					}
 				}
 
-				if (RebuildTextFile)
+				if (FlattenOntoWhite)
 				{
 					byte b, g, r, a;
 					int temp1;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else
 			{
-				if (RebuildTextFile)
+				if (FlattenOntoWhite)
 				{
 					byte b, g, r, a;
 					int temp2;
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			T[][] strips = Bitmap;
 			// Every strip is assumed to have the same length, because only the first strip's width
@@ -289,9 +289,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 				if (luminosity)
 				{
-					for (int i = 0; i < parentWindow; i++)
+					for (int i = 0; i < PixelHeight; i++)
 					{
-						for (int j = 0; j < idHandle; j++)
+						for (int j = 0; j < PixelWidth; j++)
 						{
 							// Luminosity here is the plain average of the three colour bytes with
 							// no weighting. For example, (30+60+90)/3 = 60.
@@ -301,9 +301,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				}
 				else
 				{
-					for (int i = 0; i < parentWindow; i++)
+					for (int i = 0; i < PixelHeight; i++)
 					{
-						for (int j = 0; j < idHandle; j++)
+						for (int j = 0; j < PixelWidth; j++)
 						{
 							gray8[i][j] = (byte)(argb32[i][j] >> 24 & 0xff);
 						}
@@ -318,9 +318,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void RebuildPath(Stream stream, int[] offsets, int[] lengths)
+		internal override void WriteStrips(Stream stream, int[] offsets, int[] lengths)
 		{
-			int length = idHandle * 4;
+			int length = PixelWidth * 4;
 
 			byte[] buffer = new byte[length];
 
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				byte[][] bits = Bitmap as byte[][];
 
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					Buffer.BlockCopy(bits[i], 0, buffer, 0, length);
 
@@ -352,7 +352,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				int[][] bits = Bitmap as int[][];
 
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					Buffer.BlockCopy(bits[i], 0, buffer, 0, length);
 

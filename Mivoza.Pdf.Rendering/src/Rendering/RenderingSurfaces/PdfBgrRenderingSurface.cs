@@ -33,18 +33,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfBgrRenderingSurface()
         {
-            ProcessSymbol(0, 0, 0, 0);
+            AllocateBitmap(0, 0, 0, 0);
         }
 
         internal PdfBgrRenderingSurface(int width, int height, int arraySize, int partSize)
         {
-            ProcessSymbol(width, height, arraySize, partSize);
+            AllocateBitmap(width, height, arraySize, partSize);
         }
 
-        internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
+        internal override void AllocateBitmap(int width, int height, int arraySize, int partSize)
         {
-            idHandle = arraySize;
-            parentWindow = partSize;
+            PixelWidth = arraySize;
+            PixelHeight = partSize;
             // Three bytes per pixel, stored blue, green, red, rows tightly packed. A 10x4 surface
             // therefore takes 120 bytes.
             bitmap = new byte[arraySize*partSize*3];
@@ -53,11 +53,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             type = PdfRenderingSurfaceType.BgrByte;
             // Bounds uses the first two arguments as the origin, but the array and idHandle ignore
             // it. Pixel indexes are always relative to the surface's own top-left corner.
-            Bounds = new BoundingBox(width, height, width + idHandle, height + parentWindow);
-            parentContainer = new RgbBytePainter(this);
+            Bounds = new BoundingBox(width, height, width + PixelWidth, height + PixelHeight);
+            Painter = new RgbBytePainter(this);
         }
 
-        internal override PdfRenderingSurface BuildNetwork()
+        internal override PdfRenderingSurface CreateSharedBitmapSurface()
         {
             // The new surface shares this array instead of copying it, so writes through either
             // one are seen by both. Its Bounds stay at 0x0, set by its own constructor.
@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                         // The source is offset by (x, y) within this surface. With x=2, y=1 and
                         // idHandle=10, the destination pixel (0,0) reads from byte 3*(1*10+2)=36.
                         // The rectangle must lie inside the surface.
-                        srcPixel = 3*((j + y)*idHandle + (i + x));
+                        srcPixel = 3*((j + y)*PixelWidth + (i + x));
                         destPixel = 4*(j*width + i);
                         baseSurface.Bitmap[destPixel] = bitmap[srcPixel];
                         baseSurface.Bitmap[destPixel + 1] = bitmap[srcPixel + 1];
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // Output order is R,G,B followed by a constant 255, so color needs 4 bytes from
             // colorOffset even though the method returns 3.
-            int index = (y*idHandle + x)*3;
+            int index = (y*PixelWidth + x)*3;
             color[colorOffset] = bitmap[index + 2];
             color[colorOffset + 1] = bitmap[index + 1];
             color[colorOffset + 2] = bitmap[index];
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override void SetPixel(int x, int y, byte[] color, int colorOffset)
         {
-            int index = (y*idHandle + x)*3;
+            int index = (y*PixelWidth + x)*3;
             // Reads R,G,B from color and stores them reversed. A fourth byte, if present, is
             // ignored.
             bitmap[index] = color[colorOffset + 2];
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // The span is written 4 bytes per pixel, R,G,B,255, so it needs width*4 bytes from
             // spanOffset. The source advances 3 bytes per pixel, and a span running past the row
             // end continues on the next row.
-            int index = (y*idHandle + x)*3;
+            int index = (y*PixelWidth + x)*3;
             for (int i = 0; i < width; i++)
             {
                 span[spanOffset] = bitmap[index + 2];
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
             // The input span has a 4-byte stride. Its fourth byte is skipped, since no alpha is
             // stored.
-            int index = (y*idHandle + x)*3;
+            int index = (y*PixelWidth + x)*3;
             while (width-- > 0)
             {
                 bitmap[index] = span[spanOffset + 2];
@@ -226,27 +226,27 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void SortQueue(Stream imageStream)
+        internal override void WriteRawPixels(Stream imageStream)
         {
             // Writes the raw stored B,G,R order with no channel swap.
-            imageStream.Write(bitmap, 0, idHandle*parentWindow*3);
+            imageStream.Write(bitmap, 0, PixelWidth*PixelHeight*3);
         }
 
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             // True when a width x height image fits in the current array. For example, 10x4 needs
             // 120 bytes.
             return width*height*3 <= bitmap.Length;
         }
 
-        internal override void ExitServer(object bitmap)
+        internal override void ReplaceBitmap(object bitmap)
         {
             // Replaces the array without any size check. The caller must pass a byte[] sized for
             // the current bounds.
             bitmap = (byte[]) bitmap;
         }
 
-        internal override int GeneratePartition()
+        internal override int GetStripByteCount()
         {
             return Bounds.Height*Bounds.Width*3;
         }
@@ -255,7 +255,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// Each row is swapped to R,G,B in a scratch buffer, leaving the bitmap untouched. This
         /// differs from QuoteOptions, which swaps in place.
         /// </summary>
-        internal override void RebuildPath(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
+        internal override void WriteStrips(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
         {
             int bitmapHeight = Bounds.Height;
             int buffSize = Bounds.Width*3;
@@ -277,7 +277,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void QuoteOptions(Stream imageStream, TiffCompression compression, int[] decodeArray,
+        internal override void WriteCompressedStrips(Stream imageStream, TiffCompression compression, int[] decodeArray,
                                              int[] smaskDecodeArray)
         {
             // The channels are swapped to R,G,B in the live bitmap before encoding and swapped

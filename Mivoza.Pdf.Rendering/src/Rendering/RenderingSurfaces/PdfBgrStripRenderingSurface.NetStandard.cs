@@ -43,17 +43,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             // be allocated.
             if (bitmap == null)
             { 
-            ProcessSymbol(x, y, width, height);
+            AllocateBitmap(x, y, width, height);
             }
 
             this.hasAlphaChannel = false;
             this.channelCount = 3;
-            this.parentContainer = new ThreeByteStripPainter(this);
+            this.Painter = new ThreeByteStripPainter(this);
         }
 
-        internal override void ProcessSymbol(int x, int y, int width, int height)
+        internal override void AllocateBitmap(int x, int y, int width, int height)
         {
-            base.ProcessSymbol(x, y, width, height);
+            base.AllocateBitmap(x, y, width, height);
         }
 
         
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void OrderStream()
+        internal override void FinishRendering()
         {
             byte temp;
 
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// without reallocating. Only the first row's length is checked, which assumes all rows are
         /// the same length.
         /// </summary>
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             byte[][] bmp = this.Bitmap;
 
@@ -143,16 +143,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return rSurface;
         }
 
-        internal override void RebuildPath(Stream stream, int[] stripOffsets, int[] stripByteCounts)
+        internal override void WriteStrips(Stream stream, int[] stripOffsets, int[] stripByteCounts)
         {
             // Each strip is one uncompressed row, so strip counts equal the row count. For
             // example, a width of 100 gives 300 bytes per strip.
-            int rowSize = this.idHandle * 3;
+            int rowSize = this.PixelWidth * 3;
             byte temp;
             byte[] imageRectStart = new byte[rowSize];
             byte[][] bmp = this.Bitmap;
 
-            for (int iy = 0; iy < this.parentWindow; iy++)
+            for (int iy = 0; iy < this.PixelHeight; iy++)
             {
                 // The row is copied into a scratch buffer before swapping, so the surface itself
                 // stays in BGR order.
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void QuoteOptions(System.IO.Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts)
+        internal override void WriteCompressedStrips(System.IO.Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts)
         {
             int width_a = (this.Bounds.Width) * 3;
             int height_a = this.Bounds.Height;

@@ -30,30 +30,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfBgraByteRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 
 		internal PdfBgraByteRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 
 		#endregion
 
 		#region public
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 			bitmap = new byte[width * height * 4];
 			channelCount = 4;
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.BgraByte;
-			Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			return new PdfBgraByteRenderingSurface(0, 0) { bitmap = bitmap };
 		}
@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// Builds the colour in stored B, G, R order; the argb alpha byte is dropped.
 			byte[] cbuff = new byte[3] { (byte)(argb & 255), (byte)((argb >> 8) & 255), (byte)((argb >> 16) & 255) };
 
-			for (int i = 0; i < (idHandle * parentWindow * 4); i += 4)
+			for (int i = 0; i < (PixelWidth * PixelHeight * 4); i += 4)
 			{
 				// Alpha is at offset 3, and only pixels with non-zero alpha change.
 				if (bitmap[i + 3] != 0)
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		public override void ConvertFromBgra()
 		{
-			if (RebuildTextFile)
+			if (FlattenOntoWhite)
 			{
 				byte rValue;
 				byte gValue;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void FreeSelection()
 		{
-			if (RebuildTextFile)
+			if (FlattenOntoWhite)
 			{
 				byte rValue;
 				byte gValue;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				for (int i = 0; i < height; i++)
 				{
-					Array.Copy(bitmap, ((y - Bounds.Y1 + i) * idHandle + (x - Bounds.X1)) * 4, renderingSurface.bitmap, i * width * 4, width * 4);
+					Array.Copy(bitmap, ((y - Bounds.Y1 + i) * PixelWidth + (x - Bounds.X1)) * 4, renderingSurface.bitmap, i * width * 4, width * 4);
 				}
 			}
 
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int start = 4 * (y * idHandle + x);
+			int start = 4 * (y * PixelWidth + x);
 
 			// Reorders stored B, G, R, A into R, G, B, A.
 			color[colorOffset] = bitmap[start + 2];
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int start = 4 * (y * idHandle + x);
+			int start = 4 * (y * PixelWidth + x);
 
 			bitmap[start] = color[colorOffset + 2];
 			bitmap[start + 1] = color[colorOffset + 1];
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int start = 4 * (y * idHandle + x);
+			int start = 4 * (y * PixelWidth + x);
 
 			for (int i = 0; i < width; i++)
 			{
@@ -314,7 +314,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int start = 4 * (y * idHandle + x);
+			int start = 4 * (y * PixelWidth + x);
 
 			while (width-- > 0)
 			{
@@ -328,17 +328,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			int number = 0;
 
-			byte[] bgra = new byte[idHandle * 4];
+			byte[] bgra = new byte[PixelWidth * 4];
 
-			for (int i = 0; i < parentWindow; i++)
+			for (int i = 0; i < PixelHeight; i++)
 			{
-				number = i * idHandle * 4;
+				number = i * PixelWidth * 4;
 
-				for (int j = 0; j < idHandle; j++)
+				for (int j = 0; j < PixelWidth; j++)
 				{
 					// Writes R, G, B, A bytes to the stream, one row at a time.
 					bgra[j * 4] = bitmap[number + 2];
@@ -377,14 +377,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return surface;
         }
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			// True when a width by height image fits in the current array, which may be larger
 			// than needed.
 			return width * height * 4 <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}

@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			type = baseSurface.Type;
 			channelCount = baseSurface.ChannelCount;
-			idHandle = arraySize;
-			parentWindow = partSize;
+			PixelWidth = arraySize;
+			PixelHeight = partSize;
 		}
 
 		/// <summary>
@@ -82,21 +82,21 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// Gets or sets a value indicating whether [rebuild text file].
 		/// </summary>
 		/// <value><c>true</c> if [rebuild text file]; otherwise, <c>false</c>.</value>
-		internal override bool RebuildTextFile
+		internal override bool FlattenOntoWhite
 		{
-			get { return baseSurface.RebuildTextFile; }
-			set { baseSurface.RebuildTextFile = value; }
+			get { return baseSurface.FlattenOntoWhite; }
+			set { baseSurface.FlattenOntoWhite = value; }
 		}
 
 		/// <summary>
 		/// The wrapped surface may replace its array, so _bitmap has to be re-read afterwards to
 		/// keep Bitmap current.
 		/// </summary>
-		internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
+		internal override void AllocateBitmap(int width, int height, int arraySize, int partSize)
 		{
-			idHandle = arraySize;
-			parentWindow = partSize;
-			baseSurface.ProcessSymbol(width, height, arraySize, partSize);
+			PixelWidth = arraySize;
+			PixelHeight = partSize;
+			baseSurface.AllocateBitmap(width, height, arraySize, partSize);
 			if (typeof(T) == typeof(byte))
 			{
 				_bitmap = ((PdfBgraByteRenderingSurface)baseSurface).Bitmap;
@@ -107,17 +107,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override SurfaceStream AttachMemory()
+		internal override SurfaceStream GetSurfaceStream()
 		{
-			return baseSurface.AttachMemory();
+			return baseSurface.GetSurfaceStream();
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
-			return baseSurface.JoinEmulator(width, height);
+			return baseSurface.CanHold(width, height);
 		}
 
-		internal override void RebuildPath(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
+		internal override void WriteStrips(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
 		{
 			// This local actually holds the row width in pixels, and each output row is width*4
 			// bytes. The bitmap is copied row by row into a scratch buffer and is never changed.

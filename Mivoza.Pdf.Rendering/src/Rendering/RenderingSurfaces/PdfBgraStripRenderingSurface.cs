@@ -43,29 +43,29 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				// The type is reported as Argb even for this BGRA layout; the byte order
 				// difference is handled in OrderStream and the writers.
-				parentContainer = new FourByteStripPainter(this as PdfStripRenderingSurface<byte>);
+				Painter = new FourByteStripPainter(this as PdfStripRenderingSurface<byte>);
 				type = PdfRenderingSurfaceType.ArgbByte;
 				pixelSize = 4;
 			}
 			else
 			{
-				parentContainer = new IntStripPainter(this as PdfStripRenderingSurface<int>);
+				Painter = new IntStripPainter(this as PdfStripRenderingSurface<int>);
 				type = PdfRenderingSurfaceType.ArgbInt;
 				pixelSize = 1;
 			}
 
 			if (data == null)
 			{
-				ProcessSymbol(x, y, width, height);
+				AllocateBitmap(x, y, width, height);
 			}
 
 			hasAlphaChannel = true;
 			channelCount = 4;
 		}
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{            
-			base.ProcessSymbol(x, y, width, height);            
+			base.AllocateBitmap(x, y, width, height);            
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void OrderStream()
+		internal override void FinishRendering()
 		{
 			if (typeof(T) == typeof(byte))
 			{
@@ -113,7 +113,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 				var bitmap = Bitmap as byte[][];
 
-				if (RebuildTextFile)
+				if (FlattenOntoWhite)
 				{
 					byte b, g, r, a;
 					int temp1;
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 			else
 			{
-				if (RebuildTextFile)
+				if (FlattenOntoWhite)
 				{
 					byte b, g, r, a;
 					int temp2;
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			T[][] strips = Bitmap;
 			// Only the first strip is checked, so all strips are assumed to be the same length.
@@ -289,10 +289,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return surface;
 		}
 
-		internal override void RebuildPath(Stream stream, int[] offsets, int[] lengths)
+		internal override void WriteStrips(Stream stream, int[] offsets, int[] lengths)
 		{
 
-			int length = idHandle * 4;
+			int length = PixelWidth * 4;
 			byte temp;
 
 			byte[] buffer = new byte[length];
@@ -301,7 +301,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				var bits = Bitmap as byte[][];
 
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					Buffer.BlockCopy(bits[i], 0, buffer, 0, length);
 
@@ -321,7 +321,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				var bits = Bitmap as int[][];
 
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					Buffer.BlockCopy(bits[i], 0, buffer, 0, length);
 

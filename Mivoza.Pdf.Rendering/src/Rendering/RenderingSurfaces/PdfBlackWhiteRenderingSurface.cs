@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// </summary>
         public PdfBlackWhiteRenderingSurface()
         {
-            ProcessSymbol(0, 0, 0, 0);
+            AllocateBitmap(0, 0, 0, 0);
         }
 
         internal PdfBlackWhiteRenderingSurface(int width, int height, int arraySize, int partSize)
         {
-            ProcessSymbol(width, height, arraySize, partSize);
+            AllocateBitmap(width, height, arraySize, partSize);
         }
 
         internal override long BitmapSize
@@ -72,18 +72,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override void ProcessSymbol(int width, int height, int arraySize, int partSize)
+        internal override void AllocateBitmap(int width, int height, int arraySize, int partSize)
         {
             hasAlphaChannel = false;
             _binarizationFilter = new PdfFloydSteinbergDitheringFilter();
-            idHandle = arraySize;
-            parentWindow = partSize;
+            PixelWidth = arraySize;
+            PixelHeight = partSize;
             // Rows are packed 8 pixels per byte and rounded up, the same size UncheckStore reports.
             bitmap = new byte[((arraySize + 7)/8)*partSize];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.BlackWhite;
-            Bounds = new BoundingBox(width, height, width + idHandle, height + parentWindow);
+            Bounds = new BoundingBox(width, height, width + PixelWidth, height + PixelHeight);
         }
 
         /// <summary>
@@ -175,35 +175,35 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         {
         }
 
-        internal override void SortQueue(Stream imageStream)
+        internal override void WriteRawPixels(Stream imageStream)
         {
             // Writes the packed 1-bit rows, including the padding bits at the end of each row.
             imageStream.Write(bitmap, 0, bitmap.Length);
         }
 
-        internal override SurfaceStream AttachMemory()
+        internal override SurfaceStream GetSurfaceStream()
         {
             return new BlackWhiteSurfaceStream(this);
         }
 
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             // Uses the same padded row size as the allocation. A 10x5 image needs 10 bytes.
             return ((width + 7)/8)*height <= bitmap.Length;
         }
 
-        internal override void ExitServer(object bitmap)
+        internal override void ReplaceBitmap(object bitmap)
         {
             // Takes the array as is. It must hold the packed 1-bit rows for the current bounds.
             bitmap = (byte[]) bitmap;
         }
 
-        internal override int GeneratePartition()
+        internal override int GetStripByteCount()
         {
             return 0;
         }
 
-        internal override void RebuildPath(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
+        internal override void WriteStrips(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
         {
             var stream = new MemoryStream(Bitmap);
             // The packed rows are CCITT-encoded using the surface's width and height. The decode

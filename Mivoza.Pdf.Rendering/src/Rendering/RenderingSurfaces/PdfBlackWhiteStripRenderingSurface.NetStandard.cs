@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
             if (bitmap == null)
             {
-            ProcessSymbol(x, y, width, height);
+            AllocateBitmap(x, y, width, height);
             }
             
             hasAlphaChannel = false;
@@ -84,14 +84,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         #region Methods
 
-		internal override void ProcessSymbol (int x, int y, int width, int height)
+		internal override void AllocateBitmap (int x, int y, int width, int height)
         {
             this.hasAlphaChannel = false;
             // Each reallocation resets the filter to Floyd–Steinberg, discarding any filter
             // assigned earlier.
             this.binarizationFilter = new PdfFloydSteinbergDitheringFilter();
-            this.idHandle = width;
-            this.parentWindow = height;
+            this.PixelWidth = width;
+            this.PixelHeight = height;
             int rowSize = ((width + 7) / 8);
             // Each byte contains 8 bit pixels
             byte[][] bits = new byte[height][];
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             this.channelCount = 1;
             this.colorSpace = new PdfGrayColorSpace();
             type = PdfRenderingSurfaceType.BlackWhite;
-            this.Bounds = new BoundingBox(x, y, x + this.idHandle, y + this.parentWindow);
+            this.Bounds = new BoundingBox(x, y, x + this.PixelWidth, y + this.PixelHeight);
         }
 
         /// <exclude />
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             }
         }
 
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             byte[][] bmp = this.Bitmap;
             // The row size is derived from the requested width argument.
@@ -139,26 +139,26 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         #endregion
         #region Code
 
-        internal override void SortQueue(Stream stream)
+        internal override void WriteRawPixels(Stream stream)
         {
            byte[][] bmp = this.Bitmap;
-           int rowSize = ((this.idHandle + 7) / 8);
-           for (int i = 0; i < this.parentWindow; i++)
+           int rowSize = ((this.PixelWidth + 7) / 8);
+           for (int i = 0; i < this.PixelHeight; i++)
            {
                 stream.Write(bmp[i], 0, rowSize);
            }
         }
 
         
-		internal override SurfaceStream AttachMemory ()
+		internal override SurfaceStream GetSurfaceStream ()
 		{
 			return new BlackWhiteStripSurfaceStream(this);
 		}
 		
-        internal override void RebuildPath(System.IO.Stream stream, int[] stripOffsets, int[] stripByteCounts)
+        internal override void WriteStrips(System.IO.Stream stream, int[] stripOffsets, int[] stripByteCounts)
         {
             byte[][] bmp = this.Bitmap;
-            for (int iy = 0; iy < parentWindow; iy++)
+            for (int iy = 0; iy < PixelHeight; iy++)
             {
                 stripOffsets[iy] = (int)stream.Position;
 
@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
                 // Each row is CCITT-encoded as its own strip, with the encoder told the pixel
                 // width rather than the byte count.
-                PdfBlockStream temp = new CcittEncoder(this.idHandle, 1, ms, true).Encode() as PdfBlockStream;
+                PdfBlockStream temp = new CcittEncoder(this.PixelWidth, 1, ms, true).Encode() as PdfBlockStream;
 
                 stripByteCounts[iy] = (int)temp.Length;
                 temp.WriteTo(stream);

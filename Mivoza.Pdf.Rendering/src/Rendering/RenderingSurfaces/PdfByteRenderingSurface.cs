@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         internal PdfByteRenderingSurface()
         {
-            parentContainer                 = new FourBytePainter(this);
+            Painter                 = new FourBytePainter(this);
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             var tcolor        = new byte[] { (byte)(argb >> 16 & 0xff), (byte)(argb >> 8 & 0xff), (byte)(argb & 0xff)};
             // Four bytes per pixel, with byte 3 of each pixel holding alpha. Pixels with alpha 0
             // are left unchanged.
-            for (var xy = 0; xy < idHandle * parentWindow * 4; xy += 4)
+            for (var xy = 0; xy < PixelWidth * PixelHeight * 4; xy += 4)
             {
                 if (bitmap[xy + 3] != 0)
                 {                   
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 bitmap[i + 3] = (byte)((0xff + bitmap[i + 3] * alpha) >> 8);
             }
         }
-        internal override void OrderStream()
+        internal override void FinishRendering()
         {
             FreeSelection();
         }

@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public PdfGray8RenderingSurface() {
             // Starts the surface with zero size at the origin, so the bitmap is an empty array
             // until SetSize or a sized constructor allocates it.
-            this.ProcessSymbol(0, 0, 0, 0);
+            this.AllocateBitmap(0, 0, 0, 0);
         }
 
         /// <summary> 
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         }
 
         internal PdfGray8RenderingSurface(int x, int y, int width, int height) {
-            this.ProcessSymbol(x, y, width, height);
+            this.AllocateBitmap(x, y, width, height);
         }
 
         /// <summary>
@@ -42,18 +42,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// no padding. Bounds are half-open: a 4x3 surface at (10, 20) gets bounds (10, 20, 14,
         /// 23).
         /// </summary>
-        internal override void ProcessSymbol(int x, int y, int width, int height) {
-            idHandle = width;
-            parentWindow = height;
+        internal override void AllocateBitmap(int x, int y, int width, int height) {
+            PixelWidth = width;
+            PixelHeight = height;
             bitmap = new byte[width * height];
             this.channelCount = 1;
             this.colorSpace = new PdfGrayColorSpace();
             this.type = PdfRenderingSurfaceType.Gray8;
-            this.Bounds = new BoundingBox(x, y, (x + this.idHandle), (y + this.parentWindow));
-            this.parentContainer = new Gray8Painter(this);
+            this.Bounds = new BoundingBox(x, y, (x + this.PixelWidth), (y + this.PixelHeight));
+            this.Painter = new Gray8Painter(this);
         }
 
-        internal override void OrderStream() {
+        internal override void FinishRendering() {
         }
 
         /// <internalonly/>
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
                 // inside Bounds, or the source index runs outside the bitmap.
                 for (int i = 0; i < height; i++) {
                     for (int j = 0; j < width; j++) {
-                        resultBitmap[(2 * ((i * width) + j))] = this.bitmap[(((y - this.Bounds.Y1) + i) * idHandle) + (x - this.Bounds.X1) + j];
+                        resultBitmap[(2 * ((i * width) + j))] = this.bitmap[(((y - this.Bounds.Y1) + i) * PixelWidth) + (x - this.Bounds.X1) + j];
                         resultBitmap[(2 * ((i * width) + j)) + 1] = 255;
                     }
                 }
@@ -93,13 +93,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             }
         }
 
-        internal override bool JoinEmulator(int width, int height) {
+        internal override bool CanHold(int width, int height) {
             // The buffer can be reused as long as it holds at least width * height bytes, even if
             // it is larger than the current size.
             return (this.bitmap.Length >= (width * height));
         }
 
-        internal override PdfRenderingSurface BuildNetwork() {
+        internal override PdfRenderingSurface CreateSharedBitmapSurface() {
             // The new surface shares this bitmap array rather than copying it, so writes through
             // either surface show in both. ShallowClone fills in the bounds and other fields
             // afterwards.
@@ -108,10 +108,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             };
         }
 
-        internal override void SortQueue(System.IO.Stream stream) {
+        internal override void WriteRawPixels(System.IO.Stream stream) {
             // Writes exactly Width * Height bytes, so any extra capacity in a reused buffer is
             // left out of the output.
-            stream.Write(this.bitmap, 0, (idHandle* this.parentWindow));
+            stream.Write(this.bitmap, 0, (PixelWidth* this.PixelHeight));
         }
 
         #region IMaskRenderingSurface Members
@@ -184,7 +184,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
 
             int width = this.Bounds.Width, height = this.Bounds.Height, targetOffset;
             for (int currentRow = 0; currentRow < height; currentRow++) {
-                targetOffset = ((this.Bounds.Y1 - result.Bounds.Y1) * result.idHandle) + (this.Bounds.X1 - result.Bounds.X1) + currentRow * result.idHandle;
+                targetOffset = ((this.Bounds.Y1 - result.Bounds.Y1) * result.PixelWidth) + (this.Bounds.X1 - result.Bounds.X1) + currentRow * result.PixelWidth;
                 Buffer.BlockCopy(this.bitmap, currentRow * width, result.Bitmap, targetOffset, width);
             }
 
@@ -357,18 +357,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// <summary>
         /// TIFF export uses a single strip of Height * Width bytes at one byte per pixel.
         /// </summary>
-        internal override int GeneratePartition() {
+        internal override int GetStripByteCount() {
             return this.Bounds.Height * this.Bounds.Width;
         }
 
-        internal override void RebuildPath(Stream stream, int[] stripOffsets, int[] stripByteCounts) {
+        internal override void WriteStrips(Stream stream, int[] stripOffsets, int[] stripByteCounts) {
             var width = this.Bounds.Width;
             var height = this.Bounds.Height;
             var data = this.Bitmap;
             stream.Write(data, 0, width * height);
         }
 
-        internal override void QuoteOptions(Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts) {
+        internal override void WriteCompressedStrips(Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts) {
             var width = this.Bounds.Width;
             var height = this.Bounds.Height;
             var data = this.Bitmap;

@@ -41,19 +41,19 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             this.pixelSize = 1;
             if (bitmap == null)
             { 
-            ProcessSymbol(x, y, width, height);
+            AllocateBitmap(x, y, width, height);
             }
             this.hasAlphaChannel = false;
             this.channelCount = 1;
-            this.parentContainer = new Gray8StripPainter(this);
+            this.Painter = new Gray8StripPainter(this);
         }
 
         #endregion
         #region Methods
 
-        internal override void ProcessSymbol (int x, int y, int width, int height)
+        internal override void AllocateBitmap (int x, int y, int width, int height)
         {
-            base.ProcessSymbol(x, y, width, height);
+            base.AllocateBitmap(x, y, width, height);
         }
         
         #endregion
@@ -85,11 +85,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         #endregion
 
-        internal override void OrderStream()
+        internal override void FinishRendering()
         {
         }
 
-        internal override bool JoinEmulator(int width, int height)
+        internal override bool CanHold(int width, int height)
         {
             byte[][] bmp = this.Bitmap;
 
@@ -128,13 +128,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             return createSurface;
         }
         
-        internal override void SortQueue(Stream stream)
+        internal override void WriteRawPixels(Stream stream)
         {
             byte[][] bmp = this.Bitmap;
 
-            int rowSize = this.idHandle;
+            int rowSize = this.PixelWidth;
 
-            for (int i = 0; i < this.parentWindow; i++)
+            for (int i = 0; i < this.PixelHeight; i++)
             {
                 stream.Write(bmp[i], 0, rowSize);
             }
@@ -226,9 +226,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             byte[][] s_bitmap = this.Bitmap;
             byte[][] d_bitmap = mainMask.Bitmap;
 
-            for (int iy = 0; iy < this.parentWindow; iy++)
+            for (int iy = 0; iy < this.PixelHeight; iy++)
             {
-                Buffer.BlockCopy(s_bitmap[iy], 0, d_bitmap[iy], 0, this.idHandle);
+                Buffer.BlockCopy(s_bitmap[iy], 0, d_bitmap[iy], 0, this.PixelWidth);
             }
 
             return this.Merge(topMask, mainMask, mergeBounds);
@@ -378,9 +378,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             if (alpha != 255)
             {
                 byte[][] mask = this.Bitmap;
-                for (int iy_d = 0; iy_d < this.parentWindow; iy_d++)
+                for (int iy_d = 0; iy_d < this.PixelHeight; iy_d++)
                 {
-                    for (int ix_d = 0; ix_d < this.idHandle; ix_d++)
+                    for (int ix_d = 0; ix_d < this.PixelWidth; ix_d++)
                     {
                         mask[iy_d][ix_d] = (byte)(((255) + mask[iy_d][ix_d] * alpha) >> 8);
                     }
@@ -399,9 +399,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             double[] transferOutArray;
             byte[][] bitmap = this.Bitmap;
 
-            for (int iy = 0; iy < this.parentWindow; iy++)
+            for (int iy = 0; iy < this.PixelHeight; iy++)
             {
-                for (int ix = 0; ix < this.idHandle; ix++)
+                for (int ix = 0; ix < this.PixelWidth; ix++)
                 {
                     if (mapping.ContainsKey(bitmap[iy][ix]))
                     {
@@ -431,12 +431,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
 
 
-		internal override void RebuildPath (Stream stream, int[] stripOffsets, int[] stripByteCounts)
+		internal override void WriteStrips (Stream stream, int[] stripOffsets, int[] stripByteCounts)
 		{
-			int rowSize = this.idHandle;
+			int rowSize = this.PixelWidth;
 			byte[][] bmp = this.Bitmap;
 
-			for (int iy = 0; iy < this.parentWindow; iy++)
+			for (int iy = 0; iy < this.PixelHeight; iy++)
 			{
 				stripOffsets[iy] = (int) stream.Position;
 				stream.Write (bmp[iy], 0, rowSize);
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-        internal override void QuoteOptions(System.IO.Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts)
+        internal override void WriteCompressedStrips(System.IO.Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts)
         {
             int width_a = this.Bounds.Width;
             int height_a = this.Bounds.Height;

@@ -21,25 +21,25 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfGrayscaleByteRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 
 		internal PdfGrayscaleByteRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
 			// channelCount is 2 even though storage is one byte per pixel, matching the gray+alpha
 			// exchange format.
-			idHandle = width; parentWindow = height; bitmap = new byte[width * height]; channelCount = 2;
+			PixelWidth = width; PixelHeight = height; bitmap = new byte[width * height]; channelCount = 2;
 			colorSpace = new Graphics.PdfGrayColorSpace();
 			type = PdfRenderingSurfaceType.Gray8;
-			Bounds = new Core.BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new Core.BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			return new PdfGrayscaleByteRenderingSurface(0, 0) { bitmap = bitmap };
 		}
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				{
 					for (int w = 0; w < width; w++)
 					{
-						surface.Bitmap[(h * width + w) * 2] = bitmap[(y - Bounds.Y1 + h) * idHandle + (x - Bounds.X1 + w)];
+						surface.Bitmap[(h * width + w) * 2] = bitmap[(y - Bounds.Y1 + h) * PixelWidth + (x - Bounds.X1 + w)];
 						surface.Bitmap[(h * width + w) * 2 + 1] = 255;
 					}
 				}
@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			color[colorOffset] = bitmap[y * idHandle + x];
+			color[colorOffset] = bitmap[y * PixelWidth + x];
 			color[colorOffset + 1] = 255;
 			return channelCount;
 		}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			bitmap[y * idHandle + x] = color[colorOffset];
+			bitmap[y * PixelWidth + x] = color[colorOffset];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			for (int i = 0; i < width; i++)
 			{
-				span[spanOffset] = bitmap[y * idHandle + x + i];
+				span[spanOffset] = bitmap[y * PixelWidth + x + i];
 				span[spanOffset + 1] = 255;
 				spanOffset += 2;
 			}
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			for (int i = 0; i < width; i++)
 			{
-				bitmap[y * idHandle + x + i] = span[spanOffset];
+				bitmap[y * PixelWidth + x + i] = span[spanOffset];
 				// Only the gray byte of each pair is kept; the incoming alpha is dropped.
 				spanOffset += 2;
 			}
@@ -121,17 +121,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		#region sorteqe
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
-			stream.Write(bitmap, 0, idHandle * parentWindow);
+			stream.Write(bitmap, 0, PixelWidth * PixelHeight);
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			return width * height <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         protected int[]                        bitmap;
         internal PdfIntRenderingSurface()
         {
-            parentContainer                     = new IntPainter(this);
+            Painter                     = new IntPainter(this);
         }
 
         /// <summary>
@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// <param name="argb">The color information.</param>
         public override void SetColorForOpaquePixels(int argb)
         {           
-            for (var xy = 0; xy < idHandle * parentWindow; xy++)
+            for (var xy = 0; xy < PixelWidth * PixelHeight; xy++)
             {
                 // The top byte is alpha, so fully transparent pixels are skipped.
                 if ((bitmap[xy] & 0xff000000) != 0)
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
                 bitmap[i]       = ((a << 24) + (bitmap[i] & 0xffffff));
             }
         }
-        internal override void OrderStream()
+        internal override void FinishRendering()
         {
             EditProcess();
         }

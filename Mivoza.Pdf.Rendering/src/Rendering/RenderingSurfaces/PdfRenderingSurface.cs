@@ -17,15 +17,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// Width and Height are read from idHandle and parentWindow. Subclasses keep these in step
         /// with Bounds and the bitmap size.
         /// </summary>
-        internal ScanlinePainter parentContainer;
+        internal ScanlinePainter Painter;
         protected PdfRenderingSurfaceType type;
-        internal int idHandle;
-        internal int parentWindow;
+        internal int PixelWidth;
+        internal int PixelHeight;
         protected int channelCount;
         /// <internalonly/>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public BoundingBox Bounds;
-        private bool isTextFile;
+        private bool flattenOntoWhite;
         private bool isKnockout;
         protected PdfRenderingSurface baseSurface;
         protected PdfColorSpace colorSpace;
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// Groups surface types by memory layout. Any type not listed throws, so a new surface type
         /// must be added here.
         /// </summary>
-        internal SurfaceMemoryLayout GenerateBuilder {
+        internal SurfaceMemoryLayout MemoryLayout {
             get {
                 SurfaceMemoryLayout result = SurfaceMemoryLayout.ByteChannels;
                 switch (this.type) {
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// </summary>
         public int Width {
             get {
-                return this.idHandle;
+                return this.PixelWidth;
             }
         }
 
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// </summary>
         public int Height {
             get {
-                return this.parentWindow;
+                return this.PixelHeight;
             }
         }
 
@@ -141,10 +141,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             get { return this.Bounds.Width * this.Bounds.Height * this.ChannelCount; }
         }
 
-        internal virtual bool RebuildTextFile {
-            get { return this.isTextFile; }
+        internal virtual bool FlattenOntoWhite {
+            get { return this.flattenOntoWhite; }
             set {
-                this.isTextFile = value;
+                this.flattenOntoWhite = value;
             }
         }
 
@@ -223,7 +223,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public void SetSize(int width, int height) {
             // Allocates a new buffer and moves the surface back to the origin, which discards both
             // the existing pixels and the location.
-            this.ProcessSymbol(0, 0, width, height);
+            this.AllocateBitmap(0, 0, width, height);
         }
 
         /// <internalonly/>
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
 
         }
 
-        internal virtual void ProcessSymbol(int x, int y, int width, int height) {
+        internal virtual void AllocateBitmap(int x, int y, int width, int height) {
         }
 
         /// <summary>
@@ -260,12 +260,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public virtual void AdjustAlpha(byte alpha) {
         }
 
-        internal ScanlinePainter ConnectDockingPane(int value) {
-            this.parentContainer.SetColor(value);
-            return parentContainer;
+        internal ScanlinePainter GetPainter(int value) {
+            this.Painter.SetColor(value);
+            return Painter;
         }
 
-        internal virtual void OrderStream() {
+        internal virtual void FinishRendering() {
         }
 
         /// <summary>
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             return new PdfGray8RenderingSurface(x, y, width, height);
         }
 
-        internal virtual PdfRenderingSurface QuoteBitmap(int x, int y, int width, int height) {
+        internal virtual PdfRenderingSurface CreateArgbSurface(int x, int y, int width, int height) {
             return new PdfArgbIntRenderingSurface(x, y, width, height);
         }
 
@@ -287,13 +287,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public PdfRenderingSurface ShallowClone() {
             // BuildNetwork gives a surface that shares the pixel array. Everything else is copied
             // field by field, so a new field added to this class must be added here too.
-            PdfRenderingSurface result = this.BuildNetwork();
+            PdfRenderingSurface result = this.CreateSharedBitmapSurface();
             result.Bounds.X1 = this.Bounds.X1;
             result.Bounds.Y1 = this.Bounds.Y1;
             result.Bounds.X2 = this.Bounds.X2;
             result.Bounds.Y2 = this.Bounds.Y2;
-            result.idHandle = this.idHandle;
-            result.parentWindow = this.parentWindow;
+            result.PixelWidth = this.PixelWidth;
+            result.PixelHeight = this.PixelHeight;
             result.type = this.type;
             result.channelCount = this.channelCount;
             result.colorSpace = this.colorSpace;
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             return result;
         }
 
-        internal virtual PdfRenderingSurface BuildNetwork() {
+        internal virtual PdfRenderingSurface CreateSharedBitmapSurface() {
             throw new NotImplementedException();
         }
 
@@ -361,47 +361,47 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         public int GetNthPixel(int pixelIndex, byte[] color, int colorOffset) {
             // Turns a flat pixel index into a column and row using Width; for example index 23 at
             // width 10 is (3, 2). A width of 0 throws on division.
-            var x = pixelIndex % this.idHandle;
-            var y = pixelIndex / this.idHandle;
+            var x = pixelIndex % this.PixelWidth;
+            var y = pixelIndex / this.PixelWidth;
             return GetPixel(x, y, color, colorOffset);
         }
 
         /// <internalonly/>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void GetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset) {
-            var x = pixelIndex % this.idHandle;
-            var y = pixelIndex / this.idHandle;
+            var x = pixelIndex % this.PixelWidth;
+            var y = pixelIndex / this.PixelWidth;
             GetSpan(x, y, width, color, colorOffset);
         }
 
         /// <internalonly/>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixel(int pixelIndex, byte[] color, int colorOffset) {
-            var x = pixelIndex % this.idHandle;
-            var y = pixelIndex / this.idHandle;
+            var x = pixelIndex % this.PixelWidth;
+            var y = pixelIndex / this.PixelWidth;
             SetPixel(x, y, color, colorOffset);
         }
 
         /// <internalonly/>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void SetNthPixels(int pixelIndex, int width, byte[] color, int colorOffset) {
-            var x = pixelIndex % this.idHandle;
-            var y = pixelIndex / this.idHandle;
+            var x = pixelIndex % this.PixelWidth;
+            var y = pixelIndex / this.PixelWidth;
             SetSpan(x, y, width, color, colorOffset);
         }
 
-        internal virtual void SortQueue(System.IO.Stream stream) {
+        internal virtual void WriteRawPixels(System.IO.Stream stream) {
         }
 
-        internal virtual SurfaceStream AttachMemory() {
+        internal virtual SurfaceStream GetSurfaceStream() {
             return null;
         }
 
-        internal virtual bool JoinEmulator(int width, int height) {
+        internal virtual bool CanHold(int width, int height) {
             throw new NotImplementedException();
         }
 
-        internal virtual void ExitServer(Object bitmap) {
+        internal virtual void ReplaceBitmap(Object bitmap) {
 
         }
 
@@ -429,10 +429,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
 
                 // The new bitmap is handed over before Bounds, Width and Height change, so the old
                 // bounds still apply while the subclass takes it.
-                this.ExitServer(newBitmap);
+                this.ReplaceBitmap(newBitmap);
                 this.Bounds = result;
-                this.idHandle = result.Width;
-                this.parentWindow = result.Height;
+                this.PixelWidth = result.Width;
+                this.PixelHeight = result.Height;
             }
         }
 
@@ -470,20 +470,20 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             throw new NotImplementedException();
         }
 
-        internal virtual int SplitPciture() {
+        internal virtual int GetRowsPerStrip() {
             return this.Bounds.Height;
         }
 
-        internal virtual int GeneratePartition() {
+        internal virtual int GetStripByteCount() {
             // By default each TIFF strip takes four bytes per pixel.
             return this.Bounds.Height * this.Bounds.Width * 4;
         }
 
-        internal virtual void RebuildPath(Stream stream, int[] stripOffsets, int[] stripByteCounts) {
+        internal virtual void WriteStrips(Stream stream, int[] stripOffsets, int[] stripByteCounts) {
 
         }
 
-        internal virtual void QuoteOptions(Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts) {
+        internal virtual void WriteCompressedStrips(Stream stream, TiffCompression compression, int[] stripOffsets, int[] stripByteCounts) {
 
         }
 
@@ -500,7 +500,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
             // removed. The file name records width, height and channel count so the raw dump can
             // be read back.
             var fs = System.IO.File.OpenWrite(string.Format("{0}_W{1}_H{2}_CC{3}.raw", name, this.Width, this.Height, this.channelCount));
-            this.SortQueue(fs);
+            this.WriteRawPixels(fs);
             fs.Flush();
             fs.Close();
         }

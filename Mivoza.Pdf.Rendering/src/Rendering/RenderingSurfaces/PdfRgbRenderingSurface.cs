@@ -30,18 +30,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		public PdfRgbRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 
 		internal PdfRgbRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 
 			// There are three bytes per pixel and no alpha; a width of 0 or height of 0 gives an
 			// empty array.
@@ -49,18 +49,18 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			channelCount = 3;
 			colorSpace = new PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.RgbByte;
-			Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
-			parentContainer = new RgbBytePainter(this);
+			Bounds = new BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
+			Painter = new RgbBytePainter(this);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			// The copy shares this bitmap array rather than cloning it, so writes through either
 			// surface are seen by both.
 			return new PdfRgbRenderingSurface(0, 0) { bitmap = bitmap };
 		}
 
-		internal override int GeneratePartition()
+		internal override int GetStripByteCount()
 		{
 			return Bounds.Height * Bounds.Width * 3;
 		}
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 						// The source index uses the full surface width (idHandle) and adds x and
 						// y, while the target index is local to the new width. For example, with
 						// idHandle 100, x=10, y=2, i=0, l=0, j = 3 * 210 = 630.
-						j = 3 * ((i + y) * idHandle + (l + x));
+						j = 3 * ((i + y) * PixelWidth + (l + x));
 						k = 4 * (i * width + l);
 
 						result.Bitmap[k] = bitmap[j];
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int offset = 3 * (y * idHandle + x);
+			int offset = 3 * (y * PixelWidth + x);
 			Array.Copy(bitmap, offset, color, colorOffset, 3);
 			// Callers receive four bytes per pixel, so the missing alpha is filled with 255. The
 			// color buffer therefore needs colorOffset + 4 bytes.
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int offset = 3 * (y * idHandle + x);
+			int offset = 3 * (y * PixelWidth + x);
 			Array.Copy(color, colorOffset, bitmap, offset, 3);
 		}
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int position = 3 * (y * idHandle + x);
+			int position = 3 * (y * PixelWidth + x);
 
 			for (int i = 0; i < width; i++)
 			{
@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int position = 3 * (y * idHandle + x);
+			int position = 3 * (y * PixelWidth + x);
 
 			for (int i = 0; i < width; i++)
 			{
@@ -210,24 +210,24 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
-			stream.Write(bitmap, 0, idHandle * parentWindow * 3);
+			stream.Write(bitmap, 0, PixelWidth * PixelHeight * 3);
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			// The surface can be reused for the given size only when the existing array already
 			// has enough bytes.
 			return width * height * 3 <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}
 
-		internal override void RebuildPath(Stream stream, int[] offsets, int[] lengths)
+		internal override void WriteStrips(Stream stream, int[] offsets, int[] lengths)
 		{
 			int length = Bounds.Width * 3;
 			int height = Bounds.Height;
@@ -236,7 +236,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			stream.Write(bitmap, 0, length * height);
 		}
 
-		internal override void QuoteOptions(Stream stream, TiffCompression compression, int[] offsets, int[] lengths)
+		internal override void WriteCompressedStrips(Stream stream, TiffCompression compression, int[] offsets, int[] lengths)
 		{
 			byte[] bitmap = Bitmap;
 

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 			if (value == null)
 			{
-				ProcessSymbol(x, y, width, height);
+				AllocateBitmap(x, y, width, height);
 			}
 
 			hasAlphaChannel = false;
@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			surfaceStream = new RgbStripSurfaceStream(this);
 		}
 
-		internal override void ProcessSymbol(int left, int top, int width, int height)
+		internal override void AllocateBitmap(int left, int top, int width, int height)
 		{
-			base.ProcessSymbol(left, top, width, height);
+			base.AllocateBitmap(left, top, width, height);
 		}
 
 		/// <summary>
@@ -85,9 +85,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void OrderStream() { }
+		internal override void FinishRendering() { }
 
-		internal override bool JoinEmulator(int dataWidth, int dataHeight)
+		internal override bool CanHold(int dataWidth, int dataHeight)
 		{
 			var bitmap = Bitmap;
 			return !(bitmap.Length < dataHeight || bitmap[0].Length < (dataWidth * pixelSize));
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return surface;
 		}
 
-		internal override void RebuildPath(Stream stream, int[] encodedBitmapSizes, int[] bitmapSizes)
+		internal override void WriteStrips(Stream stream, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
 			int width = Bounds.Width * 3;
 			int height = Bounds.Height;
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override void QuoteOptions(Stream stream, TiffCompression compression, int[] encodedBitmapSizes, int[] bitmapSizes)
+		internal override void WriteCompressedStrips(Stream stream, TiffCompression compression, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
 			int height = Bounds.Height;
 			var bitmap = Bitmap;

@@ -17,23 +17,23 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfRgbaByteRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 
 		internal PdfRgbaByteRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
-			hasAlphaChannel = true; idHandle = width; parentWindow = height; bitmap = new byte[width * height * 4]; channelCount = 4;
+			hasAlphaChannel = true; PixelWidth = width; PixelHeight = height; bitmap = new byte[width * height * 4]; channelCount = 4;
 			colorSpace = new Graphics.PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.RgbaByte;
-			Bounds = new Core.BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new Core.BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			return new PdfRgbaByteRenderingSurface(0, 0) { bitmap = bitmap };
 		}
@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// Blends in place onto white with (a*c + (256-a)*255) >> 8; fully opaque pixels are
 			// left unchanged, and fully transparent ones become opaque white.
-			if (RebuildTextFile)
+			if (FlattenOntoWhite)
 			{
 				int result;
 				byte r, g, b, a;
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				for (int h = 0; h < height; h++)
 				{
 					// Offsets are in pixels times four, because each pixel spans four bytes.
-					Array.Copy(bitmap, ((y - Bounds.Y1 + h) * idHandle + (x - Bounds.X1)) * 4, surface.bitmap, h * width * 4, width * 4);
+					Array.Copy(bitmap, ((y - Bounds.Y1 + h) * PixelWidth + (x - Bounds.X1)) * 4, surface.bitmap, h * width * 4, width * 4);
 				}
 			}
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int offset = 4 * (y * idHandle + x);
+			int offset = 4 * (y * PixelWidth + x);
 			Array.Copy(bitmap, offset, color, colorOffset, 4);
 			return channelCount;
 		}
@@ -119,30 +119,30 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int offset = 4 * (y * idHandle + x);
+			int offset = 4 * (y * PixelWidth + x);
 			Array.Copy(color, colorOffset, bitmap, offset, 4);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int offset = 4 * (y * idHandle + x);
+			int offset = 4 * (y * PixelWidth + x);
 			Array.Copy(bitmap, offset, span, spanOffset, 4 * width);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			int offset = 4 * (y * idHandle + x);
+			int offset = 4 * (y * PixelWidth + x);
 			Array.Copy(span, spanOffset, bitmap, offset, 4 * width);
 		}
 		#endregion
 
 		#region sorteqe
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
-			stream.Write(bitmap, 0, idHandle * parentWindow * 4);
+			stream.Write(bitmap, 0, PixelWidth * PixelHeight * 4);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -168,12 +168,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			return width * height * 4 <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (byte[])data;
 		}
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			var surface = new PdfGrayAlphaRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			byte[] destinationBitmap = surface.Bitmap;
 
-			int oper = parentWindow * idHandle;
+			int oper = PixelHeight * PixelWidth;
 
 			// Luminance uses the weights 0.299, 0.587 and 0.114, and the cast truncates. Alpha is
 			// copied into the second byte of each output pair.

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		public PdfRgbaIntRenderingSurface()
 		{
-			ProcessSymbol(0, 0, 0, 0);
+			AllocateBitmap(0, 0, 0, 0);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -31,12 +31,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal PdfRgbaIntRenderingSurface(int x, int y, int width, int height)
 		{
-			ProcessSymbol(x, y, width, height);
+			AllocateBitmap(x, y, width, height);
 		}
 
 		#endregion
 
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
 			// ProcessSymbol always allocates a fresh zeroed array.
 			ConnectBuilder(new int[width * height], x, y, width, height);
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal void ConnectBuilder(int[] bitmap, int x, int y, int width, int height)
 		{
-			hasAlphaChannel = true; idHandle = width; parentWindow = height; this.bitmap = bitmap;
+			hasAlphaChannel = true; PixelWidth = width; PixelHeight = height; this.bitmap = bitmap;
 
 			if (bitmap == null)
 			{
@@ -53,10 +53,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 			channelCount = 4; colorSpace = new Graphics.PdfRgbColorSpace();
 			type = PdfRenderingSurfaceType.RgbaInt;
-			Bounds = new Core.BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new Core.BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			return new PdfRgbaIntRenderingSurface(0, 0) { bitmap = bitmap };
 		}
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			byte r, g, b, a;
 
-			if (RebuildTextFile)
+			if (FlattenOntoWhite)
 			{
 				for (int i = 0; i < bitmap.Length; i++)
 				{
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				for (int h = 0; h < height; h++)
 				{
-					Array.Copy(bitmap, (y - Bounds.Y1 + h) * idHandle + x - Bounds.X1, surface.bitmap, h * width, width);
+					Array.Copy(bitmap, (y - Bounds.Y1 + h) * PixelWidth + x - Bounds.X1, surface.bitmap, h * width, width);
 				}
 			}
 
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			int pixel = bitmap[y * idHandle + x];
+			int pixel = bitmap[y * PixelWidth + x];
 
 			// Unpacks low byte first, so the byte order matches the int layout in memory on
 			// little-endian hosts.
@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			int pixel = (color[colorOffset + 3] << 24) + (color[colorOffset + 2] << 16) + (color[colorOffset + 1] << 8) +color[colorOffset];
 
-			bitmap[y * idHandle + x] = pixel;
+			bitmap[y * PixelWidth + x] = pixel;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			int pixel = 0;
 			for (int i = 0; i < width; i++)
 			{
-				pixel = bitmap[y * idHandle + x + i];
+				pixel = bitmap[y * PixelWidth + x + i];
 
 				span[spanOffset] = (byte)(pixel & 0xFF);
 				span[spanOffset + 1] = (byte)((pixel >> 8) & 0xFF);
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			while (width-- > 0)
 			{
 				pixel = (span[spanOffset + 3] << 24) + (span[spanOffset + 2] << 16) + (span[spanOffset + 1] << 8) + span[spanOffset];
-				bitmap[y * idHandle + x + i] = pixel;
+				bitmap[y * PixelWidth + x + i] = pixel;
 				i++;
 				spanOffset += 4;
 			}
@@ -195,7 +195,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		#region sorteqe
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			// Chunks of 8192 pixels, serialized as four bytes each, low byte first.
 			const int limit = 8192;
@@ -226,12 +226,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			return width * height <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			bitmap = (int[])data;
 		}

@@ -68,8 +68,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// The channel count is taken from the wrapped surface, so this wrapper always reports
 			// what that surface reports.
 			channelCount = baseSurface.ChannelCount;
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 		}
 
 		/// <summary>
@@ -83,15 +83,15 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool RebuildTextFile
+		internal override bool FlattenOntoWhite
 		{
 			get
 			{
-				return baseSurface.RebuildTextFile;
+				return baseSurface.FlattenOntoWhite;
 			}
 			set
 			{
-				baseSurface.RebuildTextFile = value;
+				baseSurface.FlattenOntoWhite = value;
 			}
 		}
 
@@ -99,12 +99,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// The cached bitmap reference is refreshed after the base surface is resized, because
 		/// resizing may replace its array and Bitmap would otherwise keep returning the old one.
 		/// </summary>
-		internal override void ProcessSymbol(int x, int y, int width, int height)
+		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 
-			baseSurface.ProcessSymbol(x, y, width, height);
+			baseSurface.AllocateBitmap(x, y, width, height);
 
 			if (typeof(T) == typeof(byte))
 			{
@@ -116,17 +116,17 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override SurfaceStream AttachMemory()
+		internal override SurfaceStream GetSurfaceStream()
 		{
-			return baseSurface.AttachMemory();
+			return baseSurface.GetSurfaceStream();
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
-			return baseSurface.JoinEmulator(width, height);
+			return baseSurface.CanHold(width, height);
 		}
 
-		internal override void RebuildPath(Stream stream, int[] offsets, int[] lengths)
+		internal override void WriteStrips(Stream stream, int[] offsets, int[] lengths)
 		{
 			int width = Bounds.Width;
 			int height = Bounds.Height;

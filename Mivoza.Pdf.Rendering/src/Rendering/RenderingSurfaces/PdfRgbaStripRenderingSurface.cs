@@ -61,16 +61,16 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			// supplied buffer is used as given.
 			if (value == null)
 			{
-				ProcessSymbol(x, y, width, height);
+				AllocateBitmap(x, y, width, height);
 			}
 
 			hasAlphaChannel = true;
 			channelCount = 4;
 		}
 
-		internal override void ProcessSymbol(int left, int top, int width, int height)
+		internal override void AllocateBitmap(int left, int top, int width, int height)
 		{
-			base.ProcessSymbol(left, top, width, height);
+			base.AllocateBitmap(left, top, width, height);
 		}
 
 		/// <summary>
@@ -117,11 +117,11 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// Flattening blends each partly transparent pixel onto white and makes it opaque; the int
 		/// branch also repacks every pixel from ARGB to RGBA order whether or not it flattens.
 		/// </summary>
-		internal override void OrderStream()
+		internal override void FinishRendering()
 		{
 			if (typeof(T) == typeof(byte))
 			{
-				if (RebuildTextFile)
+				if (FlattenOntoWhite)
 				{
 					foreach (byte[] row in Bitmap as byte[][])
 					{
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 				int f;
 				int[][] bitmap = Bitmap as int[][];
 
-				if (RebuildTextFile)
+				if (FlattenOntoWhite)
 				{
 					for (int i = 0; i < bitmap.Length; i++)
 					{
@@ -220,7 +220,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			}
 		}
 
-		internal override bool JoinEmulator(int dataWidth, int dataHeight)
+		internal override bool CanHold(int dataWidth, int dataHeight)
 		{
 			T[][] bitmap = Bitmap;
 			// Reads only the first row's length, so a surface with zero rows fails here on
@@ -266,8 +266,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			PdfGrayAlphaStripRenderingSurface surface = new PdfGrayAlphaStripRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			var bitmap = Bitmap as byte[][];
 			var lumaBitmap = surface.Bitmap;
-			int width = idHandle;
-			int height = parentWindow;
+			int width = PixelWidth;
+			int height = PixelHeight;
 
 			for (int i = 0; i < height; i++)
 			{
@@ -287,31 +287,31 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// Each row is one strip; encodedBitmapSizes receives the stream offset of the strip and
 		/// bitmapSizes its byte length.
 		/// </summary>
-		internal override void RebuildPath(Stream stream, int[] encodedBitmapSizes, int[] bitmapSizes)
+		internal override void WriteStrips(Stream stream, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
 			if (typeof(T) == typeof(byte))
 			{
 
 				var data = Bitmap as byte[][];
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					encodedBitmapSizes[i] = (int)stream.Position;
-					stream.Write(data[i], 0, idHandle * 4);
-					bitmapSizes[i] = idHandle * 4;
+					stream.Write(data[i], 0, PixelWidth * 4);
+					bitmapSizes[i] = PixelWidth * 4;
 				}
 			}
 			else
 			{
 				var bitmap = Bitmap as int[][];
-				byte[] rowBytes = new byte[idHandle * 4];
+				byte[] rowBytes = new byte[PixelWidth * 4];
 				byte temp;
 
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					// BlockCopy copies the ints in memory order, which on little-endian hardware
 					// puts each pixel as B,G,R,A; the two swaps below reorder that to A,R,G,B as
 					// written.
-					Buffer.BlockCopy(bitmap[i], 0, rowBytes, 0, idHandle * 4);
+					Buffer.BlockCopy(bitmap[i], 0, rowBytes, 0, PixelWidth * 4);
 
 					for (int j = 0; j < rowBytes.Length; j += 4)
 					{
@@ -326,13 +326,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 					}
 
 					encodedBitmapSizes[i] = (int)stream.Position;
-					stream.Write(rowBytes, 0, idHandle * 4);
-					bitmapSizes[i] = idHandle * 4;
+					stream.Write(rowBytes, 0, PixelWidth * 4);
+					bitmapSizes[i] = PixelWidth * 4;
 				}
 			}
 		}
 
-		internal override void QuoteOptions(Stream stream, TiffCompression compression, int[] encodedBitmapSizes, int[] bitmapSizes)
+		internal override void WriteCompressedStrips(Stream stream, TiffCompression compression, int[] encodedBitmapSizes, int[] bitmapSizes)
 		{
 			int width = Bounds.Width * 4;
 			int height = Bounds.Height;

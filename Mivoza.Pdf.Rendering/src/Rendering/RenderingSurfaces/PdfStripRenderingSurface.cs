@@ -56,14 +56,14 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		internal PdfStripRenderingSurface(T[][] value, int x, int y, int width, int height)
 		{
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 			// The colour space is always RGB for strip surfaces, whatever the channel layout.
 			colorSpace = new PdfRgbColorSpace();
 
 			// Bounds covers [x, x+width) by [y, y+height); with value null the rows are left
 			// unallocated until a subclass calls CreateBuffer.
-			Bounds = new BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 			bitmap = value;
 		}
 
@@ -74,12 +74,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			get { return bitmap as T[][]; }
 		}
 
-		internal override void ProcessSymbol(int left, int top, int width, int height)
+		internal override void AllocateBitmap(int left, int top, int width, int height)
 		{
-			idHandle = width;
-			parentWindow = height;
+			PixelWidth = width;
+			PixelHeight = height;
 			colorSpace = new PdfRgbColorSpace();
-			Bounds = new BoundingBox(left, top, left + idHandle, top + parentWindow);
+			Bounds = new BoundingBox(left, top, left + PixelWidth, top + PixelHeight);
 			var rows = new T[height][];
 			for (var i = 0; i < height; i++)
 			{
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			bitmap = rows;
 		}
 
-		internal override SurfaceStream AttachMemory()
+		internal override SurfaceStream GetSurfaceStream()
 		{
 			return surfaceStream;
 		}
@@ -100,24 +100,24 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfGray8StripRenderingSurface(left, top, width, height);
 		}
 
-		internal override PdfRenderingSurface QuoteBitmap(int left, int top, int width, int height)
+		internal override PdfRenderingSurface CreateArgbSurface(int left, int top, int width, int height)
 		{
 			return new PdfArgbStripRenderingSurface<int>(left, top, width, height);
 		}
 
-		internal override int SplitPciture()
+		internal override int GetRowsPerStrip()
 		{
 			// Every row forms its own TIFF strip, which the strip writers rely on by indexing
 			// sizes per row.
 			return 1;
 		}
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			if (typeof(T) == typeof(byte))
 			{
 				var bitmap = this.bitmap as byte[][];
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					stream.Write(bitmap[i], 0, bitmap[i].Length);
 				}
@@ -125,8 +125,8 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			else
 			{
 				var bitmap = this.bitmap as int[][];
-				var temp = new byte[idHandle * 4];
-				for (int i = 0; i < parentWindow; i++)
+				var temp = new byte[PixelWidth * 4];
+				for (int i = 0; i < PixelHeight; i++)
 				{
 					Buffer.BlockCopy(bitmap[i], 0, temp, 0, temp.Length);
 					stream.Write(temp, 0, temp.Length);
@@ -140,9 +140,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			if (typeof(T) == typeof(byte))
 			{
 				var bitmap = this.bitmap as byte[][];
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
-					for (int j = 0; j < idHandle; j++)
+					for (int j = 0; j < PixelWidth; j++)
 					{
 						// Scales alpha by the given factor: (255 + a*alpha) >> 8, e.g. a=200,
 						// alpha=128 gives (255 + 25600) >> 8 = 100; 255 and 255 stay 255.
@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			else
 			{
 				var bitmap = this.bitmap as int[][];
-				for (int i = 0; i < parentWindow; i++)
+				for (int i = 0; i < PixelHeight; i++)
 				{
-					for (int j = 0; j < idHandle; j++)
+					for (int j = 0; j < PixelWidth; j++)
 					{
 						byte alphaChannel = (byte)(bitmap[i][j] >> 24);
 						alphaChannel = (byte)((0xFF + ((alphaChannel * alpha))) >> 8);

@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		public SingleChannelRenderingSurface(int x, int y, int width, int height)
 		{
 			// No type value is assigned here, unlike the other surfaces.
-			idHandle = width; parentWindow = height; bitmap = new byte[width * height]; channelCount = 1;
+			PixelWidth = width; PixelHeight = height; bitmap = new byte[width * height]; channelCount = 1;
 			colorSpace = new Graphics.PdfGrayColorSpace();
-			Bounds = new Core.BoundingBox(x, y, x + idHandle, y + parentWindow);
+			Bounds = new Core.BoundingBox(x, y, x + PixelWidth, y + PixelHeight);
 		}
 
-		internal override PdfRenderingSurface BuildNetwork()
+		internal override PdfRenderingSurface CreateSharedBitmapSurface()
 		{
 			// Shares the same byte array as this surface, with no copy made.
 			return new SingleChannelRenderingSurface(0, 0) { bitmap = bitmap };
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			{
 				for (int h = 0; h < height; h++)
 				{
-					Array.Copy(bitmap, (y - Bounds.Y1 + h) * idHandle + x - Bounds.X1, surface.bitmap, h * width, width);
+					Array.Copy(bitmap, (y - Bounds.Y1 + h) * PixelWidth + x - Bounds.X1, surface.bitmap, h * width, width);
 				}
 			}
 
@@ -63,42 +63,42 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			color[colorOffset] = bitmap[y * idHandle + x];
+			color[colorOffset] = bitmap[y * PixelWidth + x];
 			return channelCount;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			bitmap[y * idHandle + x] = color[colorOffset];
+			bitmap[y * PixelWidth + x] = color[colorOffset];
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void GetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			Array.Copy(bitmap, y * idHandle + x, span, spanOffset, width);
+			Array.Copy(bitmap, y * PixelWidth + x, span, spanOffset, width);
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override void SetSpan(int x, int y, int width, byte[] span, int spanOffset)
 		{
-			Array.Copy(span, spanOffset, bitmap, y * idHandle + x, width);
+			Array.Copy(span, spanOffset, bitmap, y * PixelWidth + x, width);
 		}
 
-		internal override void SortQueue(Stream stream)
+		internal override void WriteRawPixels(Stream stream)
 		{
 			// Writes the whole array, which may be larger than width * height if a bigger buffer
 			// was attached through ExitServer.
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
 
-		internal override bool JoinEmulator(int width, int height)
+		internal override bool CanHold(int width, int height)
 		{
 			// True when the existing buffer is large enough for the requested size.
 			return width * height <= bitmap.Length;
 		}
 
-		internal override void ExitServer(object data)
+		internal override void ReplaceBitmap(object data)
 		{
 			// Attaches the given array directly, with no copy or size check; a value that is not a
 			// byte[] throws InvalidCastException.

@@ -101,7 +101,7 @@ public class PdfBeginImageDataOperator : PdfContentStreamOperator
 		/// <summary>
 		/// Writes an inline image as BI, then key/value lines, then ID, the raw data and EI.
 		/// </summary>
-		internal override void ShowPciture(Stream stream)
+		internal override void Write(Stream stream)
 		{
 			if(mImageDictionary != null)
 			{

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // One save context is shared by both operands, so the tag and the properties are
             // written through the same COS Save path.
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             }
 
             // The operator code always comes last, after each operand and its trailing space.
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -135,13 +135,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // The order of the six values must stay x1 y1 x2 y2 x3 y3; swapping them moves the
             // control points or the end point of the curve.
             PdfTokenWriter.WriteNumbers(stream, controlX1, controlY1, controlX2, controlY2, targetX, targetY);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

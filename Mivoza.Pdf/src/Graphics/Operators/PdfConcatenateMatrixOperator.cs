@@ -135,13 +135,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // The written order must be M11 M12 M21 M22 DX DY; for a pure translate by 10, 20 this
             // writes "1 0 0 1 10 20 cm".
             PdfTokenWriter.WriteNumbers(stream, scaleX, rotateSkewY, rotateSkewX, scaleY, offsetX, offsetY);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         virtual 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // Writes only the code; subclasses write their operands and a space before calling
             // this.
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         static 
         PdfContentStreamOperatorType
-        SearchPlugin(String code)
+        GetOperatorType(String code)
         {
             Int32 result = 0;
             Int32 multiplier = 1;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         static 
         String
-        BatchBuildRegistry(PdfContentStreamOperatorType type)
+        GetOpCode(PdfContentStreamOperatorType type)
         {
             return operatorCodes[type];
         }
@@ -221,7 +221,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         static 
         PdfContentStreamOperatorType
-        EnableBookmark(Byte[] previousBuffer, Int32 bufferLength)
+        GetOperatorTypeFromBytes(Byte[] previousBuffer, Int32 bufferLength)
         {
             Int32 result = 0;
             Int32 multiplier = 1;

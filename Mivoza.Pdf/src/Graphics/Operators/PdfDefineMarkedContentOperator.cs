@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // With no tag, only the MP code is written, without an operand.
             if (contentTag != null)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte((byte)' ');
             }
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             if (contentTag != null)
             {
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte((byte)' ');
             }
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -155,7 +155,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // With no name, nothing at all is written, not even the Do code.
             if (formXObjectId != null)
@@ -163,7 +163,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 PdfTokenWriter.WriteText(stream, formXObjectId.Value);
                 stream.WriteByte((byte)' ');
 
-                base.ShowPciture(stream);
+                base.Write(stream);
             }
         }
 

@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // With no name, nothing at all is written, not even the Do code.
             if (imageId != null)
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 PdfTokenWriter.WriteText(stream, imageId.Value);
                 stream.WriteByte((byte)' ');
 
-                base.ShowPciture(stream);
+                base.Write(stream);
             }
         }
 

@@ -80,12 +80,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // Writes "x y" before the code, for example 100, 200 gives "100 200 l".
             PdfTokenWriter.WriteNumbers(stream, targetX, targetY);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

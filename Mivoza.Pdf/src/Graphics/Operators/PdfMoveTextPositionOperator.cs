@@ -81,12 +81,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // Writes "tx ty Td", for example 0, -14 moves to the next line 14 units lower.
             PdfTokenWriter.WriteNumbers(stream, translationX, translationY);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

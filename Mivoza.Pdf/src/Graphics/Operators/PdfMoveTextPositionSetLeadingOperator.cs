@@ -81,13 +81,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // Writes "tx ty TD", for example 0, -12 moves down 12 units and sets the leading to
             // 12.
             PdfTokenWriter.WriteNumbers(stream, translationX, translationY);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -80,12 +80,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // Writes "x y m", for example 10, 20 gives "10 20 m".
             PdfTokenWriter.WriteNumbers(stream, targetX, targetY);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -108,13 +108,13 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // The order must stay x y width height, for example "0 0 50 20 re" for a 50 by 20 box
             // at the origin.
             PdfTokenWriter.WriteNumbers(stream, rectX, rectY, rectWidth, rectHeight);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

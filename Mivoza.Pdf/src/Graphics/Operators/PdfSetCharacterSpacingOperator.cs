@@ -68,12 +68,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // Writes the single operand before Tc, for example 0.5 gives "0.5 Tc".
             PdfTokenWriter.WriteNumbers(stream, spacing);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

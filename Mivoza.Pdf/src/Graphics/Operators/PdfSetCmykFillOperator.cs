@@ -113,12 +113,12 @@ namespace Mivoza.Pdf.Graphics.Operators
         internal 
         override 
         void
-        ShowPciture(Stream stream)
+        Write(Stream stream)
         {
             // The order must stay c m y k; for example full black is written "0 0 0 1 k".
             PdfTokenWriter.WriteNumbers(stream, cyan, magenta, yellow, key);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion

@@ -92,11 +92,11 @@ namespace Mivoza.Pdf.Graphics.Operators
         /// The components are written in C, M, Y, K order before the base call. Content-stream
         /// operands come before their operator.
         /// </summary>
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             PdfTokenWriter.WriteNumbers(stream, new double[] { cyan, magenta, yellow, black });
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // A null array writes no components. This allows a pattern-only form.
             if (colorComponents != null)
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte((byte)' ');
             }
             
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods

@@ -51,13 +51,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // All components are written as given, with no clamping. The count has to match the
             // active colour space.
             PdfTokenWriter.WriteNumbers(stream, colorComponents);
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods

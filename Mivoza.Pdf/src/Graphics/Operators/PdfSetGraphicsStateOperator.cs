@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // When the name is null (default constructor), neither the name nor the operator is
             // written.
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             {
                 PdfTokenWriter.WriteText(stream, graphicsStateId.Value);
                 stream.WriteByte((byte)' ');
-                base.ShowPciture(stream);
+                base.Write(stream);
             }
         }
 

@@ -42,13 +42,13 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // The operand is the numeric value of the enum, so the enum values must match the
             // numbers the format expects.
             PdfTokenWriter.WriteIntegers(stream, new long[] { (int)lineCap });
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods

@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // The brackets are always written. A null array gives "[]", an empty pattern.
             stream.WriteByte((byte)'[');
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.Operators
             stream.WriteByte((byte)' ');
             // The phase is written after the array and before the operator.
             PdfTokenWriter.WriteNumbers(stream, new double[] { dashPhase });
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods

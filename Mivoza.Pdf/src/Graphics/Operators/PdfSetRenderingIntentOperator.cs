@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // With no intent (default constructor), nothing is written, not even the operator.
             if (renderingIntent != null)
             {
                 PdfTokenWriter.WriteText(stream, renderingIntent.Value);
                 stream.WriteByte((byte)' ');
-                base.ShowPciture(stream);
+                base.Write(stream);
             }
         }
 

@@ -71,12 +71,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // The components are written in R, G, B order before the operator.
             PdfTokenWriter.WriteNumbers(stream, new double[] { red, green, blue });
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods

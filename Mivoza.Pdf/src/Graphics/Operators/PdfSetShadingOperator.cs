@@ -77,14 +77,14 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // Without a name, nothing is written, including the operator.
             if (shadingId != null)
             {
                 PdfTokenWriter.WriteText(stream, shadingId.Value);
                 stream.WriteByte((byte)' ');
-                base.ShowPciture(stream);
+                base.Write(stream);
             }
         }
 

@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // Without a name, nothing is written at all, including the operator.
             if (colorSpaceId != null)
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
                 // The operator is written first. The resource entry is added afterwards, so it is
                 // added only when the operator has been written.
-                base.ShowPciture(stream);
+                base.Write(stream);
 
                 if (colorSpaceChanged && colorSpace != null)
                 {
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                         }
 
                         // An existing entry under the same name is replaced.
-                        colorSpaces[colorSpaceId] = colorSpace.RebuildPath;
+                        colorSpaces[colorSpaceId] = colorSpace.CosColorSpace;
                     }
                 }
             }

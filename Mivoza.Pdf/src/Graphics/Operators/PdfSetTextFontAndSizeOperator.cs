@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // Without a font name, neither the size nor the operator is written.
             if (fontId != null)
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 stream.WriteByte((byte)' ');
                 PdfTokenWriter.WriteNumbers(stream, new double[] { fontSize });
                 
-                base.ShowPciture(stream);
+                base.Write(stream);
 
                 // Registration happens only after the operator has been written, and only when a
                 // new font was assigned and a context exists.

@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.Graphics.Operators
 
         #region Internal Methods
 
-        internal override void ShowPciture(System.IO.Stream stream)
+        internal override void Write(System.IO.Stream stream)
         {
             // This is the single operand, written before the operator.
             PdfTokenWriter.WriteNumbers(stream, new double[] { textLeading });
 
-            base.ShowPciture(stream);
+            base.Write(stream);
         }
 
         #endregion //Internal Methods
