@@ -577,7 +577,7 @@ namespace Mivoza.Pdf
 
                     if (annotation == null)
                     {
-                        annotation = PdfAnnotation.UpdateProject(annotDictionary);
+                        annotation = PdfAnnotation.CreateAnnotation(annotDictionary);
                     }
 
                     annotations.Add(annotation);
@@ -593,11 +593,11 @@ namespace Mivoza.Pdf
                 {
                     PdfPopupAnnotation popup = annotations[i] as PdfPopupAnnotation;
 
-                    if (popup.GenerateEditor[PdfNames.Parent] != null)
+                    if (popup.AnnotationDictionary[PdfNames.Parent] != null)
                     {
                         for (int j = 0; j < annotations.Count; j++)
                         {
-                            if (popup.GenerateEditor[PdfNames.Parent] == annotations[j].GenerateEditor)
+                            if (popup.AnnotationDictionary[PdfNames.Parent] == annotations[j].AnnotationDictionary)
                             {
                                 popup.Parent = annotations[j];
                                 break;
@@ -673,10 +673,10 @@ namespace Mivoza.Pdf
 
             for (int i = 0; i < annotations.Count; i++)
             {
-                if (annotations[i].GenerateEditor.GetString("/Subtype", "") ==
+                if (annotations[i].AnnotationDictionary.GetString("/Subtype", "") ==
                     "/Widget")
                 {
-                    PdfCosDictionary fieldDictionary = FormFieldHelper.CreateStandaloneField(annotations[i].GenerateEditor);
+                    PdfCosDictionary fieldDictionary = FormFieldHelper.CreateStandaloneField(annotations[i].AnnotationDictionary);
                     if (fieldDictionary != null)
                     {
                         fieldDictionary[PdfNames.AcroForm] = formDictionary;
@@ -745,7 +745,7 @@ namespace Mivoza.Pdf
                         if (widget.Visibility == PdfFieldWidgetVisibility.Visible ||
                             widget.Visibility == PdfFieldWidgetVisibility.Hidden)
                         {
-                            widget.CloseSelection(flattenStream.InternalStream, option);
+                            widget.WriteAppearance(flattenStream.InternalStream, option);
 
                             hasFlattened = true;
                         }
@@ -787,7 +787,7 @@ namespace Mivoza.Pdf
             {
                 for (int i = 0; i < annotations.Count; i++)
                 {
-                    annotations[i].HideMenuItem(flags);
+                    annotations[i].EmbedFonts(flags);
                 }
             }
         }

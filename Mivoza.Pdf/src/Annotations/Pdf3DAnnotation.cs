@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DAnnotation()
         {
             // Marks the dictionary as a 3D annotation. Stream and activation start unset.
-            this.GenerateEditor[PdfNames.Subtype] = PdfNames._3D;
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames._3D;
             this.annotationType = PdfAnnotationType._3D;
         }
 
@@ -35,14 +35,14 @@ namespace Mivoza.Pdf.Annotations
         internal Pdf3DAnnotation(PdfCosDictionary address) : base(address)
         {
             // Wraps /3DD only when it is a dictionary. Any other kind of value leaves Stream null.
-            PdfCosDictionary stream = this.GenerateEditor[PdfNames._3DD] as PdfCosDictionary;
+            PdfCosDictionary stream = this.AnnotationDictionary[PdfNames._3DD] as PdfCosDictionary;
             if (stream != null)
             {
                 this.stream = new Pdf3DStream(stream);
             }
 
             // Wraps /3DA only when it is a dictionary. Otherwise Activation stays null.
-            PdfCosDictionary activation = this.GenerateEditor[PdfNames._3DA] as PdfCosDictionary;
+            PdfCosDictionary activation = this.AnnotationDictionary[PdfNames._3DA] as PdfCosDictionary;
             if (activation != null)
             {
                 this.activation = new Pdf3DActivation(activation);
@@ -64,11 +64,11 @@ namespace Mivoza.Pdf.Annotations
                 stream = value;
                 if (stream != null)
                 {
-                    this.GenerateEditor[PdfNames._3DD] = stream.CosDictionary;
+                    this.AnnotationDictionary[PdfNames._3DD] = stream.CosDictionary;
                 }
                 else
                 {
-                    this.GenerateEditor[PdfNames._3DD] = null;
+                    this.AnnotationDictionary[PdfNames._3DD] = null;
                 }
             }
         }
@@ -87,11 +87,11 @@ namespace Mivoza.Pdf.Annotations
                 activation = value;
                 if (activation != null)
                 {
-                    this.GenerateEditor[PdfNames._3DA] = activation.CosDictionary;
+                    this.AnnotationDictionary[PdfNames._3DA] = activation.CosDictionary;
                 }
                 else
                 {
-                    this.GenerateEditor[PdfNames._3DA] = null;
+                    this.AnnotationDictionary[PdfNames._3DA] = null;
                 }
             }
         }

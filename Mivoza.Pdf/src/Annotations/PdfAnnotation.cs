@@ -44,8 +44,8 @@ namespace Mivoza.Pdf.Annotations
 			this.doubleBuffer = new double[32];
 
 			//set up appearance and additional actions.
-			this.EditPartition();
-			this.DeleteDatabase();
+			this.LoadAppearance();
+			this.LoadAdditionalActions();
 		}
 
 		///<summary>
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// gets or sets the PdfCosDictionary that this PdfAnnotation is based on.
 		/// </summary>
-		internal PdfCosDictionary GenerateEditor
+		internal PdfCosDictionary AnnotationDictionary
 		{
 			get
 			{
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.mouseEnterAction = value;
-				this.DeleteVector("/E", this.mouseEnterAction);
+				this.SetAdditionalAction("/E", this.mouseEnterAction);
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.mouseLeaveAction = value;
-				this.DeleteVector("/X", this.mouseLeaveAction);
+				this.SetAdditionalAction("/X", this.mouseLeaveAction);
 			}
 		}
 
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.mouseDownAction = value;
-				this.DeleteVector("/D", this.mouseDownAction);
+				this.SetAdditionalAction("/D", this.mouseDownAction);
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.mouseUpAction = value;
-				this.DeleteVector("/U", this.mouseUpAction);
+				this.SetAdditionalAction("/U", this.mouseUpAction);
 				// A mouse-up action lives in /AA /U, so the plain /A entry is cleared to avoid two
 				// competing actions; /A is read back as mouse-up when loading.
 				this.rootContainer[PdfNames.A] = null;
@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.pageOpenAction = value;
-				this.DeleteVector("/PO", this.pageOpenAction);
+				this.SetAdditionalAction("/PO", this.pageOpenAction);
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.pageCloseAction = value;
-				this.DeleteVector("/PC", this.pageCloseAction);
+				this.SetAdditionalAction("/PC", this.pageCloseAction);
 			}
 		}
 
@@ -194,7 +194,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.pageVisibleAction = value;
-				this.DeleteVector("/PV", this.pageVisibleAction);
+				this.SetAdditionalAction("/PV", this.pageVisibleAction);
 			}
 		}
 
@@ -210,7 +210,7 @@ namespace Mivoza.Pdf.Annotations
 			set
 			{
 				this.pageInvisibleAction = value;
-				this.DeleteVector("/PI", this.pageInvisibleAction);
+				this.SetAdditionalAction("/PI", this.pageInvisibleAction);
 			}
 		}
 		
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Once a page is known, the page-independent visual rectangle is converted
 						// into the stored /Rect.
-						this.InsertProcess = PageSpaceHelper.VisualToPageRectangle(this.visualRectangle, this.page);
+						this.PageRectangle = PageSpaceHelper.VisualToPageRectangle(this.visualRectangle, this.page);
 					}
 
 					if (this.Rotation == 0)
@@ -266,11 +266,11 @@ namespace Mivoza.Pdf.Annotations
 				popup = value;
 				if (popup == null)
 				{
-					GenerateEditor[PdfNames.Popup] = null;
+					AnnotationDictionary[PdfNames.Popup] = null;
 				}
 				else
 				{
-					GenerateEditor[PdfNames.Popup] = popup.GenerateEditor;
+					AnnotationDictionary[PdfNames.Popup] = popup.AnnotationDictionary;
 					popup.FormatAddin(this);
 				}
 			}
@@ -336,48 +336,48 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation is invisible.
 		/// </summary>
-		public bool Invisible { get { return this.GetFlag(1); } set { this.TogglePlugin(1, value); } }
+		public bool Invisible { get { return this.GetFlag(1); } set { this.SetFlag(1, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation is hidden.
 		/// </summary>
-		public bool Hidden { get { return this.GetFlag(2); } set { this.TogglePlugin(2, value); } }
+		public bool Hidden { get { return this.GetFlag(2); } set { this.SetFlag(2, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation is printable.
 		/// </summary>
-		public bool Print { get { return this.GetFlag(4); } set { this.TogglePlugin(4, value); } }
+		public bool Print { get { return this.GetFlag(4); } set { this.SetFlag(4, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation maintains a fixed size.
 		/// </summary>
-		public bool NoZoom { get { return this.GetFlag(8); } set { this.TogglePlugin(8, value); } }
+		public bool NoZoom { get { return this.GetFlag(8); } set { this.SetFlag(8, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation maintains a fixed orientation.
 		/// </summary>
-		public bool NoRotate { get { return this.GetFlag(16); } set { this.TogglePlugin(16, value); } }
+		public bool NoRotate { get { return this.GetFlag(16); } set { this.SetFlag(16, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation is not visible.
 		/// </summary>
-		public bool NoView { get { return this.GetFlag(32); } set { this.TogglePlugin(32, value); } }
+		public bool NoView { get { return this.GetFlag(32); } set { this.SetFlag(32, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation is read-only.
 		/// </summary>
-		public bool ReadOnly { get { return this.GetFlag(64); } set { this.TogglePlugin(64, value); } }
+		public bool ReadOnly { get { return this.GetFlag(64); } set { this.SetFlag(64, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation can be deleted.
 		/// </summary>
-		public bool Locked { get { return this.GetFlag(128); } set { this.TogglePlugin(128, value); } }
+		public bool Locked { get { return this.GetFlag(128); } set { this.SetFlag(128, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the NoView flag of the annotation is toggled.
 		/// </summary>
-		public bool ToggleNoView { get { return this.GetFlag(256); } set { this.TogglePlugin(256, value); } }
+		public bool ToggleNoView { get { return this.GetFlag(256); } set { this.SetFlag(256, value); } }
 		/// <summary>
 		/// Gets or sets a value indicating whether the annotation can be modified.
 		/// </summary>
-		public bool LockedContents { get { return this.GetFlag(512); } set { this.TogglePlugin(512, value); } }
+		public bool LockedContents { get { return this.GetFlag(512); } set { this.SetFlag(512, value); } }
 
 		///<summary>
 		///Gets or sets the annotation's bounding rectangle.
 		///</summary>
-		internal virtual PdfStandardRectangle InsertProcess
+		internal virtual PdfStandardRectangle PageRectangle
 		{
 			get
 			{
@@ -432,14 +432,14 @@ namespace Mivoza.Pdf.Annotations
 				{
 					return this.visualRectangle;
 				}
-				return PageSpaceHelper.PageToVisualRectangle(this.InsertProcess, this.Page);
+				return PageSpaceHelper.PageToVisualRectangle(this.PageRectangle, this.Page);
 			} 
 			set 
 			{ 
 				this.visualRectangle = value;
 				if (this.page != null)
 				{
-					this.InsertProcess = PageSpaceHelper.VisualToPageRectangle(value, this.page);
+					this.PageRectangle = PageSpaceHelper.VisualToPageRectangle(value, this.page);
 				}
 			} 
 		}
@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Annotations
 							stream[PdfNames.Filter] = null;
 						}
 
-                        this.CloseSelection(stream.InternalStream, false);
+                        this.WriteAppearance(stream.InternalStream, false);
 						
 						if (structureElement != null)
 						{
@@ -572,7 +572,7 @@ namespace Mivoza.Pdf.Annotations
 			// Builds an appearance only when none exists, unless the caller asks to replace it.
 			if ((this.rootContainer[PdfNames.AP] as PdfCosDictionary == null) || overrideExisting)
 			{
-				this.EnableDialog();
+				this.BuildAppearance();
 			}
 		}
 
@@ -580,7 +580,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Picks the annotation class from /Subtype; unknown or missing subtypes give a plain
 		/// PdfAnnotation.
 		/// </summary>
-		internal static PdfAnnotation UpdateProject(PdfCosDictionary dictionary)
+		internal static PdfAnnotation CreateAnnotation(PdfCosDictionary dictionary)
 		{
 			//the annotation must be created from the dictionary.
 			PdfAnnotation annotation = null;
@@ -711,7 +711,7 @@ namespace Mivoza.Pdf.Annotations
 			return annotation;
 		}
 
-		internal virtual void ViewMenu(PdfColor borderColor)
+		internal virtual void SetBorderColor(PdfColor borderColor)
 		{
 			if (borderColor != null)
 			{
@@ -736,21 +736,21 @@ namespace Mivoza.Pdf.Annotations
 
 				double[] color = borderColor.Components;
 
-				this.GenerateEditor[PdfNames.C] = new PdfCosArray(color);
+				this.AnnotationDictionary[PdfNames.C] = new PdfCosArray(color);
 			}
 			else
 			{
-				this.GenerateEditor[PdfNames.C] = null;
+				this.AnnotationDictionary[PdfNames.C] = null;
 			}
 
-			this.EnableDialog();
+			this.BuildAppearance();
 		}
 
-		internal virtual PdfColor SplitLine()
+		internal virtual PdfColor GetBorderColor()
 		{
 			PdfColor color = null;
 
-			PdfCosArray colorArray = this.GenerateEditor[PdfNames.C] as PdfCosArray;
+			PdfCosArray colorArray = this.AnnotationDictionary[PdfNames.C] as PdfCosArray;
 			if (colorArray != null)
 			{
 				double[] rgb = colorArray.GetDoubleArray();
@@ -780,16 +780,16 @@ namespace Mivoza.Pdf.Annotations
 			return color;
 		}
 
-        internal virtual PdfCosStream NavigateFile()
+        internal virtual PdfCosStream GetNormalAppearanceStream()
         {
             return FormFieldHelper.UpdateAction(this, this.rootContainer);
         }
 
-		internal virtual void EnableDialog()
+		internal virtual void BuildAppearance()
 		{
 		}
 
-		internal virtual void EditPartition()
+		internal virtual void LoadAppearance()
 		{
 			PdfCosDictionary tempdic = this.rootContainer[PdfNames.AP] as PdfCosDictionary;
 			if (tempdic != null)
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal virtual void DeleteDatabase()
+		internal virtual void LoadAdditionalActions()
 		{			
 			PdfCosDictionary AdditionalActionDictionary = this.rootContainer[PdfNames.AA] as PdfCosDictionary;
 			if (AdditionalActionDictionary != null)
@@ -846,7 +846,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Removes the additional action if it exists, and adds the additional action if an action is specified.
 		/// </summary>
-		internal void DeleteVector(string actionKey, PdfAction action)
+		internal void SetAdditionalAction(string actionKey, PdfAction action)
 		{
 			PdfCosDictionary aa;
 
@@ -881,12 +881,12 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Draws the annotations appearance.
 		/// </summary>
-        internal void CloseSelection(System.IO.Stream stream, bool flag)
+        internal void WriteAppearance(System.IO.Stream stream, bool flag)
         {
             FormFieldHelper.SelectActivity(this, this.rootContainer, stream, flag);
         }
 
-		internal void HideMenuItem(int lastIndex)
+		internal void EmbedFonts(int lastIndex)
 		{
 			PdfCosDictionary AP = this.rootContainer[PdfNames.AP] as PdfCosDictionary;
 			if (AP != null)
@@ -897,13 +897,13 @@ namespace Mivoza.Pdf.Annotations
 					PdfCosDictionary appearanceEntry = AP[name] as PdfCosDictionary;
 					if (appearanceEntry != null)
 					{
-						ClearDataProperty(appearanceEntry, lastIndex);
+						EmbedAppearanceFonts(appearanceEntry, lastIndex);
 					}
 				}
 			}
 		}
 
-		internal PdfCosArray RebuildMemory()
+		internal PdfCosArray GetRotationMatrix()
 		{
 			PdfCosArray BBox = new PdfCosArray(new double[] { 1, 0, 0, 1, 0, 0 });
 
@@ -916,19 +916,19 @@ namespace Mivoza.Pdf.Annotations
 				case -270:
 				case 90:
 				{
-					BBox = new PdfCosArray(new double[] { 0, 1, -1, 0, this.InsertProcess.Width, 0 });
+					BBox = new PdfCosArray(new double[] { 0, 1, -1, 0, this.PageRectangle.Width, 0 });
 					break;
 				}
 				case -180:
 				case 180:
 				{
-					BBox = new PdfCosArray(new double[] { -1, 0, 0, -1, this.InsertProcess.Width, this.InsertProcess.Height });
+					BBox = new PdfCosArray(new double[] { -1, 0, 0, -1, this.PageRectangle.Width, this.PageRectangle.Height });
 					break;
 				}
 				case -90:
 				case 270:
 				{
-					BBox = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, this.InsertProcess.Height });
+					BBox = new PdfCosArray(new double[] { 0, -1, 1, 0, 0, this.PageRectangle.Height });
 					break;
 				}
 			}
@@ -937,7 +937,7 @@ namespace Mivoza.Pdf.Annotations
 		}
 
 
-		private void ClearDataProperty(PdfCosDictionary v, int lastIndex)
+		private void EmbedAppearanceFonts(PdfCosDictionary v, int lastIndex)
 		{
 			Dictionary<PdfCosDictionary, PdfCosDictionary> replacements = new Dictionary<PdfCosDictionary, PdfCosDictionary>();
 
@@ -987,7 +987,7 @@ namespace Mivoza.Pdf.Annotations
 			return ((flags & flag) == flag);
 		}
 
-		internal void TogglePlugin(int flagToToggle, bool value)
+		internal void SetFlag(int flagToToggle, bool value)
 		{
 			PdfCosNumber flagsNumber = this.rootContainer[PdfNames.F] as PdfCosNumber;
 			if (flagsNumber == null)

@@ -113,12 +113,12 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfColor Color
         {
-            get { return annotation != null ? annotation.SplitLine() : null; }
+            get { return annotation != null ? annotation.GetBorderColor() : null; }
             set
             {
                 if (annotation != null)
                 {
-                    annotation.ViewMenu(value);
+                    annotation.SetBorderColor(value);
                 }
             }
         }
@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.Annotations
         {
             if (annotation != null)
             {
-                annotation.EnableDialog();
+                annotation.BuildAppearance();
             }
         }
     }

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfCosArray annots = GetAnnots(false);
                 if (annots != null && index < annots.Length)
                 {
-                    annots[index] = value.GenerateEditor;
+                    annots[index] = value.AnnotationDictionary;
                 }
             }
         }
@@ -71,10 +71,10 @@ namespace Mivoza.Pdf.Annotations
             annotation.Page = page;
             PdfCosArray annots = GetAnnots(true);
             // Annotations read from the file are already in /Annots and stay where they are.
-            if (annots != null && annots.IndexOf(annotation.GenerateEditor) < 0)
+            if (annots != null && annots.IndexOf(annotation.AnnotationDictionary) < 0)
             {
-                annotation.GenerateEditor[PdfNames.P] = page.ContentStreamContainer;
-                annots.Insert(Math.Min(index, annots.Length), annotation.GenerateEditor);
+                annotation.AnnotationDictionary[PdfNames.P] = page.ContentStreamContainer;
+                annots.Insert(Math.Min(index, annots.Length), annotation.AnnotationDictionary);
             }
         }
 
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosArray annots = GetAnnots(false);
             if (annots != null)
             {
-                int position = annots.IndexOf(annotation.GenerateEditor);
+                int position = annots.IndexOf(annotation.AnnotationDictionary);
                 if (position >= 0)
                 {
                     annots.RemoveAt(position);
@@ -133,11 +133,11 @@ namespace Mivoza.Pdf.Annotations
             PdfCosArray annots = GetAnnots(false);
             if (annots != null)
             {
-                int position = annots.IndexOf(annotation.GenerateEditor);
+                int position = annots.IndexOf(annotation.AnnotationDictionary);
                 if (position >= 0)
                 {
                     annots.RemoveAt(position);
-                    annots.Insert(Math.Min(newIndex, annots.Length), annotation.GenerateEditor);
+                    annots.Insert(Math.Min(newIndex, annots.Length), annotation.AnnotationDictionary);
                 }
             }
         }

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.Annotations
             var dictionary = new PdfCosDictionary();
             dictionary[PdfNames.S] = PdfNames.C;
             dictionary[PdfNames.I] = new PdfCosNumber(2);
-            GenerateEditor[PdfNames.BE] = dictionary;
+            AnnotationDictionary[PdfNames.BE] = dictionary;
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // This returns -1 when the BE dictionary is absent.
                 var ret = -1;
-                var temp = GenerateEditor[PdfNames.BE] as PdfCosDictionary;
+                var temp = AnnotationDictionary[PdfNames.BE] as PdfCosDictionary;
                 if (temp != null)
                 {
                     ret = temp.GetInt(PdfNames.I, -1);
@@ -59,23 +59,23 @@ namespace Mivoza.Pdf.Annotations
                 {
                     value = 2;
                 }
-                var temp = GenerateEditor[PdfNames.BE] as PdfCosDictionary;
+                var temp = AnnotationDictionary[PdfNames.BE] as PdfCosDictionary;
                 // If there is no BE dictionary, one is created with cloudy style C before the
                 // intensity is stored.
                 if (temp == null)
                 {
                     temp = new PdfCosDictionary();
                     temp[PdfNames.S] = PdfNames.C;
-                    GenerateEditor[PdfNames.BE] = temp;
+                    AnnotationDictionary[PdfNames.BE] = temp;
                 }
                 temp[PdfNames.I] = new PdfCosNumber(value);
                 // The appearance stream is rebuilt after every change, so the rendered cloud
                 // follows the new intensity.
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             var Resultstream = new PdfCosStream();
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Annotations
             #endregion
 
             #region sizes
-            var size = InsertProcess;
+            var size = PageRectangle;
             var wr = size.Width;
             var hr = size.Height;
             var r = Rotation;
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.Annotations
             }
 
             PdfPen pen = null;
-            var o = SplitLine();
+            var o = GetBorderColor();
             // No pen is made when the colour is missing or the width is 0. Without a border the
             // width stays 0, so the cloud is only filled.
             if ((o != null) && (w > 0))
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Annotations
 
             var des = new PdfCosDictionary();
             des[PdfNames.N] = Resultstream;
-            GenerateEditor[PdfNames.AP] = des;
+            AnnotationDictionary[PdfNames.AP] = des;
             #endregion
 
             appearance = new PdfAnnotationAppearance(Resultstream);

@@ -21,10 +21,10 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         public PdfFreeTextAnnotation()
         {
-            GenerateEditor[PdfNames.Subtype] = PdfNames.FreeText;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.FreeText;
             // The DA string is set before Font is assigned, because the Font setter reads
             // TextColor from the DA string to keep black as the text colour.
-            GenerateEditor[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString("/Courier 12 Tf 0 0 0 rg");
             BorderColor = new PdfRgbColor(0, 0, 0);
             BorderWidth = 1;
             Font = new PdfStandardFont(PdfStandardFontFace.Courier, 12);
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
         internal PdfFreeTextAnnotation(PdfCosDictionary address) : base(address)
         {
             annotationType = PdfAnnotationType.FreeText;
-            EditPartition();
+            LoadAppearance();
         }
 
         /// <summary>
@@ -59,14 +59,14 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value != null)
                     {
-                        GenerateEditor[PdfNames.Contents] = new PdfCosString(value);
+                        AnnotationDictionary[PdfNames.Contents] = new PdfCosString(value);
                     }
                     else
                     {
-                        GenerateEditor[PdfNames.Contents] = null;
+                        AnnotationDictionary[PdfNames.Contents] = null;
                     }
 
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                PdfCosArray colors = GenerateEditor[PdfNames.C] as PdfCosArray;
+                PdfCosArray colors = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (colors != null)
                 {
                     var components = colors.GetDoubleArray();
@@ -140,13 +140,13 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
                     }
                     var components = value.Components;
-                    GenerateEditor[PdfNames.C] = new PdfCosArray(components);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
                 }
                 else
                 {
-                    GenerateEditor[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -159,7 +159,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                PdfCosDictionary border = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary border = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (border != null)
                 {
                     PdfCosArray colors = border[PdfNames.BC] as PdfCosArray;
@@ -191,11 +191,11 @@ namespace Mivoza.Pdf.Annotations
             }
             set
             {
-                PdfCosDictionary border = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary border = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (border == null)
                 {
                     border = new PdfCosDictionary();
-                    GenerateEditor[PdfNames.BS] = border;
+                    AnnotationDictionary[PdfNames.BS] = border;
                     // A new border style dictionary is created with style S, which is written
                     // before any colour or width is stored in it.
                     border[PdfNames.S] = PdfNames.S;
@@ -214,7 +214,7 @@ namespace Mivoza.Pdf.Annotations
                 {
                     border[PdfNames.BC] = null;
                 }
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -227,7 +227,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 double result = 1;
-                PdfCosDictionary border = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary border = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (border != null)
                 {
                     // The width defaults to 1 when the border style dictionary or its W entry is
@@ -246,15 +246,15 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else if (value != BorderWidth)
                 {
-                    PdfCosDictionary border = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary border = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (border == null)
                     {
                         border = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.BS] = border;
+                        AnnotationDictionary[PdfNames.BS] = border;
                         border[PdfNames.S] = PdfNames.S;
                     }
                     border[PdfNames.W] = new PdfCosNumber(value);
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 textFont = value;
                 UpdateDefaultAppearance(textFont, TextColor);
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                string content = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
+                string content = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
                 if (content != "")
                 {
                     // The default appearance string is read from the end, so the last colour
@@ -385,31 +385,31 @@ namespace Mivoza.Pdf.Annotations
                 // reads back as null.
                 UpdateDefaultAppearance(textFont,
                     value);
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
-        internal override PdfStandardRectangle InsertProcess
+        internal override PdfStandardRectangle PageRectangle
         {
             get
             {
-                return base.InsertProcess;
+                return base.PageRectangle;
             }
             set
             {
-                base.InsertProcess = value;
-                EnableDialog();
+                base.PageRectangle = value;
+                BuildAppearance();
             }
         }
 
-        internal override void EditPartition()
+        internal override void LoadAppearance()
         {
-            base.EditPartition();
+            base.LoadAppearance();
 
             string fontName = "";
             double fontSize = 0.0;
 
-            string content = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
+            string content = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
             if (content != "")
             {
                 // Splitting on '/' as well as spaces turns "/Courier 12 Tf" into "Courier", "12",
@@ -433,7 +433,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // The font is set only when the name resolves to a font resource. Otherwise
                 // textFont keeps its previous value.
-                PdfCosDictionary resource = FormFieldHelper.FindFont(GenerateEditor, fontName);
+                PdfCosDictionary resource = FormFieldHelper.FindFont(AnnotationDictionary, fontName);
                 if (resource != null)
                 {
                     textFont = PdfFont.CreateFromFontDictionary(resource);
@@ -448,15 +448,15 @@ namespace Mivoza.Pdf.Annotations
         private void UpdateDefaultAppearance(PdfFont font, PdfColor color)
         {
             string appearanceState = BuildDefaultAppearance(font, color);
-            GenerateEditor[PdfNames.DA] = new PdfCosString(appearanceState);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(appearanceState);
 
             if (font != null)
             {
-                PdfCosDictionary defaultResources = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary defaultResources = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (defaultResources == null)
                 {
                     defaultResources = new PdfCosDictionary();
-                    GenerateEditor[PdfNames.DR] = defaultResources;
+                    AnnotationDictionary[PdfNames.DR] = defaultResources;
                 }
                 // A new Font dictionary replaces any existing one, so the default resources only
                 // ever list the current font.
@@ -512,15 +512,15 @@ namespace Mivoza.Pdf.Annotations
             return fontPart + colorPart;
         }
 
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             // When the rectangle reports this state, no appearance is generated and the existing
             // one is kept.
-            if (InsertProcess.IsEmpty)
+            if (PageRectangle.IsEmpty)
             {
                 return;
             }
-            PdfStandardRectangle rectangle = InsertProcess;
+            PdfStandardRectangle rectangle = PageRectangle;
             int rotation = Rotation;
             double width = rectangle.Width;
             double height = rectangle.Height;
@@ -544,7 +544,7 @@ namespace Mivoza.Pdf.Annotations
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.AllocateNode();
 
-            PdfCosArray matrix = RebuildMemory();
+            PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
             if (resources == null)
@@ -595,11 +595,11 @@ namespace Mivoza.Pdf.Annotations
             {
                 return;
             }
-            PdfCosDictionary defaultResources = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
+            PdfCosDictionary defaultResources = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
             if (defaultResources == null)
             {
                 defaultResources = new PdfCosDictionary();
-                GenerateEditor[PdfNames.DR] = defaultResources;
+                AnnotationDictionary[PdfNames.DR] = defaultResources;
             }
             PdfCosDictionary fonts = new PdfCosDictionary();
             defaultResources[PdfNames.Font] = fonts;
@@ -608,7 +608,7 @@ namespace Mivoza.Pdf.Annotations
             // The DA string is rewritten from the current font and text colour, so it always
             // matches what is drawn.
             string appearanceState = BuildDefaultAppearance(Font, TextColor);
-            GenerateEditor[PdfNames.DA] = new PdfCosString(appearanceState);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(appearanceState);
 
             string displayText = Contents ?? "";
             PdfFont usedFont = appearanceFont;

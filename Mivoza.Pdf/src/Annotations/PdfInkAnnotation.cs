@@ -20,12 +20,12 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfInkAnnotation()
 		{
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Ink;
-			GenerateEditor[PdfNames.InkList] = new PdfCosArray();
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Ink;
+			AnnotationDictionary[PdfNames.InkList] = new PdfCosArray();
 			// A placeholder rectangle until Points is set and replaces it.
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 			// New ink annotations default to red in DeviceRGB.
-			GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });//red - default ink color
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });//red - default ink color
 			annotationType = PdfAnnotationType.Ink;
 		}
 
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfPoint[][] list = null;
 
-				PdfCosArray inkList = GenerateEditor[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray inkList = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (inkList != null)
 				{
 					// An empty InkList reads back as null, not as an empty array.
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value == null)
 				{
-					GenerateEditor[PdfNames.InkList] = null;
+					AnnotationDictionary[PdfNames.InkList] = null;
 					return;
 				}
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Annotations
 				bool has_points = false;
 
 				PdfCosArray ink_list = new PdfCosArray();
-				GenerateEditor[PdfNames.InkList] = ink_list;
+				AnnotationDictionary[PdfNames.InkList] = ink_list;
 
 				for (int index = 0; index < value.Length; index++)
 				{
@@ -154,9 +154,9 @@ namespace Mivoza.Pdf.Annotations
 				}
 
 				if(has_points == true)
-					GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
+					AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
 
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				PdfCosArray inkColor = GenerateEditor[PdfNames.C] as PdfCosArray;
+				PdfCosArray inkColor = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (inkColor != null)
 				{
 					double[] components = inkColor.GetDoubleArray();
@@ -201,14 +201,14 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("InkColor", "InkColor must be Gray, RGB or CMYK.");
 					
 					double[] components = value.Components;
-					GenerateEditor[PdfNames.C] = new PdfCosArray(components);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 				}
 				else
 				{
-					GenerateEditor[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				double width = 1.0;
 
-				PdfCosDictionary borderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (borderStyle != null)
 				{
 					width = borderStyle.GetNumber("/W", 1.0);
@@ -238,18 +238,18 @@ namespace Mivoza.Pdf.Annotations
 				// An unchanged width skips the write and the rebuild of the appearance.
 				if (value != InkWidth)
 				{
-					PdfCosDictionary borderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary borderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (borderStyle == null)
 					{
 						borderStyle = new PdfCosDictionary();
-						GenerateEditor[PdfNames.BS] = borderStyle;
+						AnnotationDictionary[PdfNames.BS] = borderStyle;
 						borderStyle[PdfNames.S] = PdfNames.S;
 					}
 
 					// Width 0 is accepted, and the appearance then draws no strokes.
 					borderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Annotations
 			double maxy = -999999;
 			bool has_points = false;
 
-			PdfCosArray ink_list = GenerateEditor[PdfNames.InkList] as PdfCosArray;
+			PdfCosArray ink_list = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 			if (ink_list != null)
 			{
 				if (ink_list.Length > 0)
@@ -324,7 +324,7 @@ namespace Mivoza.Pdf.Annotations
 				}
 			}
 
-			PdfStandardRectangle rect = InsertProcess;
+			PdfStandardRectangle rect = PageRectangle;
 
 			// The rectangle is widened only if the stroke extremes fall outside it, so a larger
 			// rectangle that already contains every point is left as it is.
@@ -333,11 +333,11 @@ namespace Mivoza.Pdf.Annotations
 				// Adds a 25-unit margin on every side, the same as the Points setter, so wide
 				// strokes are not clipped. Points spanning x 100..200 and y 50..80 give [75, 25,
 				// 225, 105].
-				GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { minx - 25, miny - 25, maxx + 25, maxy + 25 });
 			}
 		}
 
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 			PdfCosStream appearanceStream = new PdfCosStream();
 
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.Annotations
 			appearanceStream.InternalStream = new PdfBlockStream();
 			NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, opacityDefinition);
 
-			PdfStandardRectangle rect = InsertProcess;
+			PdfStandardRectangle rect = PageRectangle;
 			double w = rect.Width;
 			double h = rect.Height;
 			int rotate = Rotation;
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Annotations
 				// ends.
 				NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "1 j 1 J\n");
 
-				PdfCosArray ink_list = GenerateEditor[PdfNames.InkList] as PdfCosArray;
+				PdfCosArray ink_list = AnnotationDictionary[PdfNames.InkList] as PdfCosArray;
 				if (ink_list != null)
 				{
 					for (int index = 0; index < ink_list.Length; index++)
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Annotations
 			appearanceDictionary[PdfNames.N] = appearanceStream;
 
 			// Each call builds the normal appearance again and replaces any earlier AP entry.
-			GenerateEditor[PdfNames.AP] = appearanceDictionary;
+			AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
 			appearance = new PdfAnnotationAppearance(appearanceStream);
 		}
 	}

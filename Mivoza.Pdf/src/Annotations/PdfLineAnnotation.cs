@@ -14,14 +14,14 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// A new annotation starts as a red line from 0,0 to 1,1, and its appearance is built
 			// at once so it can be shown before any property is set.
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Line;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Line;
 
-			GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-			GenerateEditor[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+			AnnotationDictionary[PdfNames.L] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
 
 			annotationType = PdfAnnotationType.Line;
-			EnableDialog();
+			BuildAppearance();
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor lColor = null;
-				PdfCosArray lArray = GenerateEditor[PdfNames.IC] as PdfCosArray;
+				PdfCosArray lArray = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (lArray != null)
 				{
 					double[] lComponents = lArray.GetDoubleArray();
@@ -97,14 +97,14 @@ namespace Mivoza.Pdf.Annotations
 						}
 
 						double[] lComponents = value.Components;
-						GenerateEditor[PdfNames.IC] = new PdfCosArray(lComponents);
+						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(lComponents);
 					}
 					else
 					{
-						GenerateEditor[PdfNames.IC] = null;
+						AnnotationDictionary[PdfNames.IC] = null;
 					}
 
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor lColor = null;
-				PdfCosArray lArray = GenerateEditor[PdfNames.C] as PdfCosArray;
+				PdfCosArray lArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (lArray != null)
 				{
 					double[] lComponents = lArray.GetDoubleArray();
@@ -165,14 +165,14 @@ namespace Mivoza.Pdf.Annotations
 					}
 
 					double[] lComponents = value.Components;
-					GenerateEditor[PdfNames.C] = new PdfCosArray(lComponents);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(lComponents);
 				}
 				else
 				{
-					GenerateEditor[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				double lLineWidth = 1;
-				PdfCosDictionary lBorderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+				PdfCosDictionary lBorderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 				if (lBorderStyle != null)
 				{
 					lLineWidth = lBorderStyle.GetNumber("/W", 1);
@@ -199,11 +199,11 @@ namespace Mivoza.Pdf.Annotations
 
 				if (value != LineWidth)
 				{
-					PdfCosDictionary lBorderStyle = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+					PdfCosDictionary lBorderStyle = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
 					if (lBorderStyle == null)
 					{
 						lBorderStyle = new PdfCosDictionary();
-						GenerateEditor[PdfNames.BS] = lBorderStyle;
+						AnnotationDictionary[PdfNames.BS] = lBorderStyle;
 						// A newly created border style is given a style name so that the W written
 						// below belongs to a complete dictionary.
 						lBorderStyle[PdfNames.S] = PdfNames.S;
@@ -211,7 +211,7 @@ namespace Mivoza.Pdf.Annotations
 
 					lBorderStyle[PdfNames.W] = new PdfCosNumber(value);
 
-					PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
+					PdfCosArray lLine = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 					if (lLine != null)
 					{
 						if (lLine.Length == 4)
@@ -228,14 +228,14 @@ namespace Mivoza.Pdf.Annotations
 							// circles, which are at most five widths long, stay inside. For
 							// example, line (10,20)-(110,60) with width 2 gives Rect [0, 10, 120,
 							// 70].
-							GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(lX1, lX2) - 5 * lWidth,
+							AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(lX1, lX2) - 5 * lWidth,
 								Math.Min(lY1, lY2) - 5 * lWidth,
 								Math.Max(lX1, lX2) + 5 * lWidth,
 								Math.Max(lY1, lY2) + 5 * lWidth });
 						}
 					}
 
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lResult = PdfLineEndSymbol.None;
-				PdfCosArray lEndings = GenerateEditor.GetArray("/LE", null);
+				PdfCosArray lEndings = AnnotationDictionary.GetArray("/LE", null);
 				if (lEndings != null)
 				{
 					string lName = (lEndings[0] as PdfCosName).Value;
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (value != StartLineSymbol)
 				{
-					PdfCosArray lEndings = GenerateEditor[PdfNames.LE] as PdfCosArray;
+					PdfCosArray lEndings = AnnotationDictionary[PdfNames.LE] as PdfCosArray;
 					if (lEndings == null)
 					{
 						// LE always holds two names, start then end. A missing array is created
@@ -293,14 +293,14 @@ namespace Mivoza.Pdf.Annotations
 						lEndings = new PdfCosArray();
 						lEndings.Add(new PdfCosName("/None"));
 						lEndings.Add(new PdfCosName("/None"));
-						GenerateEditor[PdfNames.LE] = lEndings;
+						AnnotationDictionary[PdfNames.LE] = lEndings;
 					}
 
 					// The enum name becomes the PDF name, so enum members must match the names the
 					// getters switch on.
 					lEndings[0] = new PdfCosName("/" + value.ToString());
 
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -310,7 +310,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfLineEndSymbol lResult = PdfLineEndSymbol.None;
-				PdfCosArray lEndings = GenerateEditor.GetArray("/LE", null);
+				PdfCosArray lEndings = AnnotationDictionary.GetArray("/LE", null);
 				if (lEndings != null)
 				{
 					string lName = (lEndings[1] as PdfCosName).Value;
@@ -350,18 +350,18 @@ namespace Mivoza.Pdf.Annotations
 			{
 				if (value != EndLineSymbol)
 				{
-					PdfCosArray lEndings = GenerateEditor[PdfNames.LE] as PdfCosArray;
+					PdfCosArray lEndings = AnnotationDictionary[PdfNames.LE] as PdfCosArray;
 					if (lEndings == null)
 					{
 						lEndings = new PdfCosArray();
 						lEndings.Add(new PdfCosName("/None"));
 						lEndings.Add(new PdfCosName("/None"));
-						GenerateEditor[PdfNames.LE] = lEndings;
+						AnnotationDictionary[PdfNames.LE] = lEndings;
 					}
 
 					lEndings[1] = new PdfCosName("/" + value.ToString());
 
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -385,7 +385,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfPoint lPoint = null;
-				PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
+				PdfCosArray lLine = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 				if (lLine != null)
 				{
 					if (lLine.Length == 4)
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("StartPoint");
 				}
 
-				PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
+				PdfCosArray lLine = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 				// A missing or malformed L is replaced by the default line 0,0 to 1,1 before one
 				// end is overwritten.
 				if (lLine == null || lLine.Length != 4)
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Annotations
 					lLine.Add(new PdfCosNumber(0));
 					lLine.Add(new PdfCosNumber(1));
 					lLine.Add(new PdfCosNumber(1));
-					GenerateEditor[PdfNames.L] = lLine;
+					AnnotationDictionary[PdfNames.L] = lLine;
 				}
 
 				value = PageSpaceHelper.VisualToPage(value, Page);
@@ -442,12 +442,12 @@ namespace Mivoza.Pdf.Annotations
 				double lWidth = LineWidth;
 
 				// Rect is recomputed with the same five-width padding used by LineWidth.
-				GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, lOtherX) - 5 * lWidth,
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, lOtherX) - 5 * lWidth,
 					Math.Min(value.Y, lOtherY) - 5 * lWidth,
 					Math.Max(value.X, lOtherX) + 5 * lWidth,
 					Math.Max(value.Y, lOtherY) + 5 * lWidth });
 
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -456,7 +456,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfPoint lPoint = null;
-				PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
+				PdfCosArray lLine = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 				if (lLine != null)
 				{
 					if (lLine.Length == 4)
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Annotations
 					throw new ArgumentNullException("EndPoint");
 				}
 
-				PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
+				PdfCosArray lLine = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 				if (lLine == null || lLine.Length != 4)
 				{
 					lLine = new PdfCosArray();
@@ -493,7 +493,7 @@ namespace Mivoza.Pdf.Annotations
 					lLine.Add(new PdfCosNumber(0));
 					lLine.Add(new PdfCosNumber(1));
 					lLine.Add(new PdfCosNumber(1));
-					GenerateEditor[PdfNames.L] = lLine;
+					AnnotationDictionary[PdfNames.L] = lLine;
 				}
 
 				value = PageSpaceHelper.VisualToPage(value, Page);
@@ -506,16 +506,16 @@ namespace Mivoza.Pdf.Annotations
 
 				double lWidth = LineWidth;
 
-				GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, lOtherX) - 5 * lWidth,
+				AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { Math.Min(value.X, lOtherX) - 5 * lWidth,
 					Math.Min(value.Y, lOtherY) - 5 * lWidth,
 					Math.Max(value.X, lOtherX) + 5 * lWidth,
 					Math.Max(value.Y, lOtherY) + 5 * lWidth });
 
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 			PdfCosStream pdfAnnotationAppearanceFormStream = new PdfCosStream();
 			pdfAnnotationAppearanceFormStream[PdfNames.Type] = PdfNames.XObject;
@@ -555,7 +555,7 @@ namespace Mivoza.Pdf.Annotations
 			pdfAnnotationAppearanceFormStream.InternalStream = new PdfBlockStream();
 			PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, lContent);
 
-			PdfStandardRectangle rectangle = InsertProcess;
+			PdfStandardRectangle rectangle = PageRectangle;
 
 			double width = rectangle.Width;
 			double height = rectangle.Height;
@@ -614,7 +614,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfTokenWriter.WriteText(pdfAnnotationAppearanceFormStream.InternalStream, "w\n");
 			}
 
-			PdfCosArray lLine = GenerateEditor[PdfNames.L] as PdfCosArray;
+			PdfCosArray lLine = AnnotationDictionary[PdfNames.L] as PdfCosArray;
 
 			if (lLine != null)
 			{
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Annotations
 
 			// A new normal appearance replaces any previous one on every call, so each setter
 			// leaves the stored drawing in step with its own entries.
-			GenerateEditor[PdfNames.AP] = lAppearances;
+			AnnotationDictionary[PdfNames.AP] = lAppearances;
 
 			appearance = new PdfAnnotationAppearance(pdfAnnotationAppearanceFormStream);
 		}

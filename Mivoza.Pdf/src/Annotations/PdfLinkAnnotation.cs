@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Annotations
         {
             // A new link starts with invert highlighting and a 1x1 rectangle at the origin, so the
             // dictionary is never missing /H or /Rect.
-            this.GenerateEditor[PdfNames.Subtype] = PdfNames.Link;
-            this.GenerateEditor[PdfNames.H] = PdfNames.I;
-            this.GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            this.AnnotationDictionary[PdfNames.Subtype] = PdfNames.Link;
+            this.AnnotationDictionary[PdfNames.H] = PdfNames.I;
+            this.AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             this.annotationType = PdfAnnotationType.Link;
         }
 
@@ -37,13 +37,13 @@ namespace Mivoza.Pdf.Annotations
         /// </summary>
         internal PdfLinkAnnotation(PdfCosDictionary address) : base(address)
         {
-            PdfCosDictionary action = GenerateEditor[PdfNames.A] as PdfCosDictionary;
+            PdfCosDictionary action = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;
             if (action != null)
             {
                 linkAction = Actions.PdfAction.CreateAction(action);
             }
 
-            PdfCosArray destinationArray = GenerateEditor[PdfNames.Dest] as PdfCosArray;
+            PdfCosArray destinationArray = AnnotationDictionary[PdfNames.Dest] as PdfCosArray;
             if (destinationArray != null)
             {
                 // A number as the first element means the page is given by index, not by a page
@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // A named destination may be stored as a string or as a name; both forms are kept
                 // as the name object itself.
-                PdfCosString destName = GenerateEditor[PdfNames.Dest] as PdfCosString;
+                PdfCosString destName = AnnotationDictionary[PdfNames.Dest] as PdfCosString;
                 if (destName != null)
                 {
                     linkDestination = new PdfNamedDestination();
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    PdfCosName destStringName = GenerateEditor[PdfNames.Dest] as PdfCosName;
+                    PdfCosName destStringName = AnnotationDictionary[PdfNames.Dest] as PdfCosName;
                     if (destStringName != null)
                     {
                         linkDestination = new PdfNamedDestination();
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            PdfCosDictionary border = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+            PdfCosDictionary border = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
             if (border != null)
             {
                 linkBorder = new PdfAnnotationBorder(border);
@@ -109,14 +109,14 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Setting an action removes any destination, both in the dictionary and in
                         // the cached field.
-                        GenerateEditor[PdfNames.A] = this.linkAction.CosAction;
-                        GenerateEditor[PdfNames.Dest] = null;
+                        AnnotationDictionary[PdfNames.A] = this.linkAction.CosAction;
+                        AnnotationDictionary[PdfNames.Dest] = null;
                         linkDestination = null;
                     }
                     else
                     {
                         // Clearing the action leaves any existing /Dest untouched.
-                        GenerateEditor[PdfNames.A] = null;
+                        AnnotationDictionary[PdfNames.A] = null;
                     }
                 }
             }
@@ -138,7 +138,7 @@ namespace Mivoza.Pdf.Annotations
                     this.linkDestination = value;
                     if (this.linkDestination == null)
                     {
-                        GenerateEditor[PdfNames.Dest] = null;
+                        AnnotationDictionary[PdfNames.Dest] = null;
                     }
                     else
                     {
@@ -146,17 +146,17 @@ namespace Mivoza.Pdf.Annotations
                         // store an array built by CloneBuilder.
                         if (this.linkDestination.Type == PdfDestinationType.NamedDestination)
                         {
-                            GenerateEditor[PdfNames.Dest] = ((PdfNamedDestination)this.linkDestination).NameObject;
+                            AnnotationDictionary[PdfNames.Dest] = ((PdfNamedDestination)this.linkDestination).NameObject;
 
                         }
                         else
                         {
-                            GenerateEditor[PdfNames.Dest] = this.linkDestination.DestinationArray;
+                            AnnotationDictionary[PdfNames.Dest] = this.linkDestination.DestinationArray;
                         }
 
                         // Setting a destination removes any action, the reverse of the Action
                         // setter.
-                        GenerateEditor[PdfNames.A] = null;
+                        AnnotationDictionary[PdfNames.A] = null;
                         linkAction = null;
                     }
 
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfLinkAnnotationHighlightStyle hs = PdfLinkAnnotationHighlightStyle.None;
                 // A missing or unrecognised /H value reads as None.
-                string h = GenerateEditor.GetString("/H", "");
+                string h = AnnotationDictionary.GetString("/H", "");
                 switch (h)
                 {
                     case "/I":
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Writes the first letter of the enum name, so Invert, Outline and Push become /I,
                 // /O and /P; None becomes /N.
-                GenerateEditor[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
+                AnnotationDictionary[PdfNames.H] = new PdfCosName("/" + value.ToString().Substring(0, 1));
             }
         }
 
@@ -212,30 +212,30 @@ namespace Mivoza.Pdf.Annotations
                 {
                     // A new border replaces /BS and rebuilds the appearance at once; removing it
                     // deletes /BS and rebuilds the appearance too.
-                    GenerateEditor[PdfNames.BS] = linkBorder.CosDictionary;
+                    AnnotationDictionary[PdfNames.BS] = linkBorder.CosDictionary;
                     linkBorder.Annotation = this;
-                    EnableDialog();
+                    BuildAppearance();
                 }
                 else
                 {
-                    GenerateEditor.RemoveKey("/BS");
-                    EnableDialog();
+                    AnnotationDictionary.RemoveKey("/BS");
+                    BuildAppearance();
                 }
             }
         }       
 
-        internal override PdfStandardRectangle InsertProcess
+        internal override PdfStandardRectangle PageRectangle
         {
             get
             {
-                return base.InsertProcess;
+                return base.PageRectangle;
             }
             set
             {
                 // Changing the rectangle rebuilds the appearance so the drawn border follows the
                 // new size.
-                base.InsertProcess = value;
-                EnableDialog();
+                base.PageRectangle = value;
+                BuildAppearance();
             }
         }
 
@@ -243,7 +243,7 @@ namespace Mivoza.Pdf.Annotations
         /// Rebuilds the normal appearance (/AP /N) as a Flate-compressed form XObject holding only
         /// the border stroke.
         /// </summary>
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;
@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.Annotations
 
             stream[PdfNames.Resources] = resources;
 
-            PdfStandardRectangle i = InsertProcess;
+            PdfStandardRectangle i = PageRectangle;
             double w = i.Width;
             double h = i.Height;
             int f = this.Rotation;
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // With no /BS dictionary, the width comes from the third element of /Border; a
                 // shorter array gives no border.
-                PdfCosArray border = GenerateEditor[PdfNames.Border] as PdfCosArray;
+                PdfCosArray border = AnnotationDictionary[PdfNames.Border] as PdfCosArray;
                 if (border != null)
                 {
                     if (border.Length >= 3)
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.Annotations
                     }
                 }
             }
-            PdfColor border_color = SplitLine();
+            PdfColor border_color = GetBorderColor();
             
             // With no color or a zero width the stream is left empty, so the link draws nothing.
             if (border_color != null && border_w > 0)
@@ -351,7 +351,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary appearances = new PdfCosDictionary();
             appearances[PdfNames.N] = stream;
-            GenerateEditor[PdfNames.AP] = appearances;
+            AnnotationDictionary[PdfNames.AP] = appearances;
             appearance = new PdfAnnotationAppearance(stream);
         }
     }

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Annotations
         {
             // New annotations are stamped with the local creation time, and the default subject is
             // the runtime class name, such as PdfPolygonAnnotation.
-            GenerateEditor[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatDate(DateTime.Now));
+            AnnotationDictionary[PdfNames.CreationDate] = new PdfCosString(PdfValueConverter.FormatDate(DateTime.Now));
             Subject = this.GetType().Name;
         }
 
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 // /CA defaults to 1 (opaque), and values stored outside 0..1 read as clamped.
-                double o = GenerateEditor.GetNumber("/CA", 1d);
+                double o = AnnotationDictionary.GetNumber("/CA", 1d);
                 if (o > 1) { o = 1; }
                 if (o < 0) { o = 0; }
                 return o;
@@ -44,9 +44,9 @@ namespace Mivoza.Pdf.Annotations
                 {
                     if (value > 1) { value = 1; }
                     if (value < 0) { value = 0; }
-                    GenerateEditor[PdfNames.CA] = new PdfCosNumber(value);
+                    AnnotationDictionary[PdfNames.CA] = new PdfCosNumber(value);
                     // Opacity changes the rendering, so the appearance is rebuilt.
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -57,14 +57,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return GenerateEditor.GetString("/T", "");
+                return AnnotationDictionary.GetString("/T", "");
 
             }
             set
             {
                 if (value != Author)
                 {
-                    GenerateEditor[PdfNames.T] = new PdfCosString(value);
+                    AnnotationDictionary[PdfNames.T] = new PdfCosString(value);
                 }
             }
         }
@@ -75,14 +75,14 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return GenerateEditor.GetString("/Subj", "");
+                return AnnotationDictionary.GetString("/Subj", "");
 
             }
             set
             {
                 if (value != Subject)
                 {
-                    GenerateEditor[PdfNames.Subj] = new PdfCosString(value);
+                    AnnotationDictionary[PdfNames.Subj] = new PdfCosString(value);
                 }
             }
         }
@@ -110,22 +110,22 @@ namespace Mivoza.Pdf.Annotations
                     {
                         // Clearing the parent removes the reply type too, so no /RT remains
                         // without an /IRT.
-                        GenerateEditor[PdfNames.IRT] = null;
-                        GenerateEditor[PdfNames.RT] = null;
+                        AnnotationDictionary[PdfNames.IRT] = null;
+                        AnnotationDictionary[PdfNames.RT] = null;
                     }
                     else
                     {
-                        GenerateEditor[PdfNames.IRT] = value.GenerateEditor;
+                        AnnotationDictionary[PdfNames.IRT] = value.AnnotationDictionary;
                         // A reply is hidden, /RT defaults to /R, and when it has no rectangle it
                         // shares the parent's /Rect array.
                         Hidden = true;
-                        if (GenerateEditor[PdfNames.RT] == null)
+                        if (AnnotationDictionary[PdfNames.RT] == null)
                         {
-                            GenerateEditor[PdfNames.RT] = PdfNames.R;
+                            AnnotationDictionary[PdfNames.RT] = PdfNames.R;
                         }
-                        if (GenerateEditor[PdfNames.Rect] == null)
+                        if (AnnotationDictionary[PdfNames.Rect] == null)
                         {
-                            GenerateEditor[PdfNames.Rect] = inReplyToAnnotation.GenerateEditor[PdfNames.Rect];
+                            AnnotationDictionary[PdfNames.Rect] = inReplyToAnnotation.AnnotationDictionary[PdfNames.Rect];
                         }
                     }
                 }

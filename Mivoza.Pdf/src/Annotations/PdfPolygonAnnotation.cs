@@ -10,13 +10,13 @@ namespace Mivoza.Pdf.Annotations
     {
         public PdfPolygonAnnotation()
         {
-            GenerateEditor[PdfNames.Subtype] = PdfNames.Polygon;
-            GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Polygon;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // New polygons start red with a 1x1 rectangle, and the appearance is built at once so
             // the annotation is never left without one.
-            GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 0, 0 });
             annotationType = PdfAnnotationType.Polygon;
-            EnableDialog();
+            BuildAppearance();
         }
 
         internal PdfPolygonAnnotation(PdfCosDictionary address) : base(address)

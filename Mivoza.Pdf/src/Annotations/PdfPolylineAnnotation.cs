@@ -22,11 +22,11 @@ namespace Mivoza.Pdf.Annotations
 
 		public PdfPolylineAnnotation() : base()
 		{
-			GenerateEditor[PdfNames.Subtype] = PdfNames.PolyLine;
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
-			GenerateEditor[PdfNames.C] = new PdfCosArray(1.0d, 0.0d, 0.0d);
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.PolyLine;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(0, 0, 1, 1);
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(1.0d, 0.0d, 0.0d);
 			annotationType = PdfAnnotationType.Polyline;
-			EnableDialog();
+			BuildAppearance();
 		}
 
 		internal PdfPolylineAnnotation(PdfCosDictionary address) : base(address)
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 				// Returns null, not an empty array, when there is no vertex array or it is empty.
 				PdfPoint[] points = null;
 
-				PdfCosArray pointsArray = GenerateEditor[PdfNames.Vertices] as PdfCosArray;
+				PdfCosArray pointsArray = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
 
 				if (pointsArray != null)
 				{
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// A null value removes the vertices but leaves the rectangle and appearance as
 					// they were.
-					GenerateEditor[PdfNames.Vertices] = null;
+					AnnotationDictionary[PdfNames.Vertices] = null;
 					return;
 				}
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.Annotations
 				double y2 = -999999;
 				bool pointsAdded = false;
 				PdfCosArray pointsArray = new PdfCosArray();
-				GenerateEditor[PdfNames.Vertices] = pointsArray;
+				AnnotationDictionary[PdfNames.Vertices] = pointsArray;
 				for (int i = 0; i < value.Length; i++)
 				{
 					// Null entries are skipped, so the vertex array can be shorter than twice the
@@ -122,9 +122,9 @@ namespace Mivoza.Pdf.Annotations
 					// The rectangle is the vertex bounding box grown by 25 on every side; points
 					// (10,20) and (110,70) give [-15 -5 135 95]. With no non-null points the
 					// previous rectangle is kept.
-					GenerateEditor[PdfNames.Rect] = new PdfCosArray(x1 - 25, y1 - 25, x2 + 25, y2 + 25);
+					AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(x1 - 25, y1 - 25, x2 + 25, y2 + 25);
 				}
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				PdfColor color = null;
 
-				PdfCosArray c = GenerateEditor[PdfNames.IC] as PdfCosArray;
+				PdfCosArray c = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
 				if (c != null)
 				{
 					double[] colors = c.GetDoubleArray();
@@ -185,13 +185,13 @@ namespace Mivoza.Pdf.Annotations
 							throw new ArgumentOutOfRangeException("InteriorColor", "InteriorColor must be Gray, RGB or CMYK.");
 						}
 						double[] components = value.Components;
-						GenerateEditor[PdfNames.IC] = new PdfCosArray(components);
+						AnnotationDictionary[PdfNames.IC] = new PdfCosArray(components);
 					}
 					else
 					{
-						GenerateEditor[PdfNames.IC] = null;
+						AnnotationDictionary[PdfNames.IC] = null;
 					}
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -207,15 +207,15 @@ namespace Mivoza.Pdf.Annotations
 				border = value;
 				if (border != null)
 				{
-					GenerateEditor[PdfNames.BS] = border.CosDictionary;
+					AnnotationDictionary[PdfNames.BS] = border.CosDictionary;
 					// The border points back at this annotation.
 					border.Annotation = this;
-					EnableDialog();
+					BuildAppearance();
 				}
 				else
 				{
-					GenerateEditor.RemoveKey("/BS");
-					EnableDialog();
+					AnnotationDictionary.RemoveKey("/BS");
+					BuildAppearance();
 				}
 			}
 		}
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Rebuilds the normal appearance stream from opacity, rotation, border, stroke and
 		/// interior colours and the vertices, and replaces any existing appearance entry.
 		/// </summary>
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 			PdfCosStream _as = new PdfCosStream();
 			_as[PdfNames.Type] = PdfNames.XObject;
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 			_as.InternalStream = new PdfBlockStream();
 			_as.InternalStream.WriteText(_opacityResource);
 
-			PdfStandardRectangle _rect = InsertProcess;
+			PdfStandardRectangle _rect = PageRectangle;
 
 			double width = _rect.Width;
 			double height = _rect.Height;
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Annotations
 				dashPattern = border.DashPattern;
 			}
 
-			PdfColor stroke = SplitLine();
+			PdfColor stroke = GetBorderColor();
 			// Stroking needs both a line colour and a positive border width; a colour with zero
 			// width gives fill only or nothing.
 			if (stroke != null && borderWidth > 0)
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Annotations
 				_as.InternalStream.WriteText("] 0 d\n");
 			}
 
-			PdfCosArray pointsArray = GenerateEditor[PdfNames.Vertices] as PdfCosArray;
+			PdfCosArray pointsArray = AnnotationDictionary[PdfNames.Vertices] as PdfCosArray;
 			if (pointsArray != null)
 			{
 				if (pointsArray.Length > 0)
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfCosDictionary ap = new PdfCosDictionary();
 			ap[PdfNames.N] = _as;
-			GenerateEditor[PdfNames.AP] = ap;
+			AnnotationDictionary[PdfNames.AP] = ap;
 			appearance = new PdfAnnotationAppearance(_as);
 		}
 

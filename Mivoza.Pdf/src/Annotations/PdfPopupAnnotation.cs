@@ -15,8 +15,8 @@ namespace Mivoza.Pdf.Annotations
 
 		public PdfPopupAnnotation()
 		{
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Popup;
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(0, 0, 20, 20);
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Popup;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(0, 0, 20, 20);
 			annotationType = PdfAnnotationType.Popup;
 		}
 
@@ -62,14 +62,14 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		internal void OrderDialog()
 		{
-			GenerateEditor[PdfNames.Parent] = null;
+			AnnotationDictionary[PdfNames.Parent] = null;
 			valuesHeader = null;
 		}
 
 		internal void FormatAddin(PdfAnnotation address)
 		{
 			// Writes the parent's dictionary as the Parent entry, so the address must not be null.
-			GenerateEditor[PdfNames.Parent] = address.GenerateEditor;
+			AnnotationDictionary[PdfNames.Parent] = address.AnnotationDictionary;
 			valuesHeader = address;
 		}
 

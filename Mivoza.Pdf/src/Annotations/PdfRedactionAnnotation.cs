@@ -16,12 +16,12 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRedactionAnnotation()
         {
-            GenerateEditor[PdfNames.Subtype] = PdfNames.Redact;
-            GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-            GenerateEditor[PdfNames.C] = new PdfCosArray(new double[3]);
-            GenerateEditor[PdfNames.IC] = new PdfCosArray(new double[3]);
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Redact;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[3]);
+            AnnotationDictionary[PdfNames.IC] = new PdfCosArray(new double[3]);
             annotationType = PdfAnnotationType.Redaction;
-            EnableDialog();
+            BuildAppearance();
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfRgbColor result = null;
-                var IC = GenerateEditor[PdfNames.IC] as PdfCosArray;
+                var IC = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if (IC != null)
                 {
                     var coordinates = IC.GetDoubleArray();
@@ -81,13 +81,13 @@ namespace Mivoza.Pdf.Annotations
                     if (value != null)
                     {
                         var array = value.Components;
-                        GenerateEditor[PdfNames.IC] = new PdfCosArray(array);
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray(array);
                     }
                     else
                     {
-                        GenerateEditor[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor result = null;
-                var C = GenerateEditor[PdfNames.C] as PdfCosArray;
+                var C = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (C != null)
                 {
                     var coordinates = C.GetDoubleArray();
@@ -135,13 +135,13 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
                     }
                     var array = value.Components;
-                    GenerateEditor[PdfNames.C] = new PdfCosArray(array);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(array);
                 }
                 else
                 {
-                    GenerateEditor[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -153,7 +153,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 var borderWidth = 1.0;
-                var BS = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                var BS = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (BS != null)
                 {
                     borderWidth = (double)BS.GetNumber("/W", 1.0);
@@ -171,15 +171,15 @@ namespace Mivoza.Pdf.Annotations
 
                 if (value != BorderWidth)
                 {
-                    var BS = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                    var BS = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (BS == null)
                     {
                         BS = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.BS] = BS;
+                        AnnotationDictionary[PdfNames.BS] = BS;
                         BS[PdfNames.S] = PdfNames.S;
                     }
                     BS[PdfNames.W] = new PdfCosNumber(value);
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -199,26 +199,26 @@ namespace Mivoza.Pdf.Annotations
                 overlayAppearance = value;
                 if (overlayAppearance != null)
                 {
-                    GenerateEditor[PdfNames.RO] = overlayAppearance.ContentStreamContainer;
+                    AnnotationDictionary[PdfNames.RO] = overlayAppearance.ContentStreamContainer;
                 }
                 else
                 {
-                    GenerateEditor[PdfNames.RO] = null;
+                    AnnotationDictionary[PdfNames.RO] = null;
                 }
             }
         }
 
-        internal override PdfStandardRectangle InsertProcess
+        internal override PdfStandardRectangle PageRectangle
         {
             get 
             { 
-                return base.InsertProcess; 
+                return base.PageRectangle; 
             }
             // A changed rectangle changes the box, so the appearance is rebuilt.
             set
             {
-                base.InsertProcess = value;
-                EnableDialog();
+                base.PageRectangle = value;
+                BuildAppearance();
             }
         }
 
@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Annotations
         /// rollover and down appearances on one shared stream from RebuildFile. Both streams are
         /// written Flate-compressed.
         /// </summary>
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             var normalAppearance = new PdfCosStream();
             normalAppearance[PdfNames.Type] = PdfNames.XObject;
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Annotations
                 opacityOperator = "/Opacity gs\r\n";
             }
             normalAppearance[PdfNames.Resources] = resources;
-            var insertProcess = this.InsertProcess;
+            var insertProcess = this.PageRectangle;
             var width = insertProcess.Width;
             var height = insertProcess.Height;
             var rotation = this.Rotation;
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Annotations
             var formStream = RebuildFile();
             appearanceDictionary[PdfNames.R] = formStream;
             appearanceDictionary[PdfNames.D] = formStream;
-            GenerateEditor[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             appearance = new PdfAnnotationAppearance(normalAppearance);
         }
 
@@ -332,7 +332,7 @@ namespace Mivoza.Pdf.Annotations
 
             stream[PdfNames.Resources] = resources;
 
-            PdfStandardRectangle rectangle = this.InsertProcess;
+            PdfStandardRectangle rectangle = this.PageRectangle;
             double width = rectangle.Width;
             double height = rectangle.Height;
             int rotation = Rotation;

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Annotations
             set
             {
                 annotation = value;
-                CosAction[PdfNames.AN] = value != null ? value.GenerateEditor : null;
+                CosAction[PdfNames.AN] = value != null ? value.AnnotationDictionary : null;
             }
         }
     }

@@ -19,12 +19,12 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfRichMediaAnnotation()
         {
-            GenerateEditor[PdfNames.Subtype] = PdfNames.RichMedia;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.RichMedia;
             annotationType = PdfAnnotationType.RichMedia;
             content = new PdfRichMediaContent();
-            GenerateEditor[PdfNames.RichMediaContent] = content.CosDictionary;
+            AnnotationDictionary[PdfNames.RichMediaContent] = content.CosDictionary;
             settings = new PdfRichMediaSettings();
-            GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
+            AnnotationDictionary[PdfNames.RichMediaSettings] = settings.CosDictionary;
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
             : base(address)
         {
             annotationType = PdfAnnotationType.RichMedia;
-            var richMediaSettings = GenerateEditor[PdfNames.RichMediaSettings] as PdfCosDictionary;
+            var richMediaSettings = AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;
             if (richMediaSettings != null)
             {
                 settings = new PdfRichMediaSettings(richMediaSettings);
@@ -43,16 +43,16 @@ namespace Mivoza.Pdf.Annotations
             else
             {
                 settings = new PdfRichMediaSettings();
-                GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = settings.CosDictionary;
             }
 
-            var richMediaContent = GenerateEditor[PdfNames.RichMediaContent] as PdfCosDictionary;
+            var richMediaContent = AnnotationDictionary[PdfNames.RichMediaContent] as PdfCosDictionary;
             if (richMediaContent != null)
             {
                 content = new PdfRichMediaContent(richMediaContent);
             }
 
-            var mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+            var mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
             if (mk != null)
             {
                 var placeholder = mk[PdfNames.I] as PdfCosStream;
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 settings = value;
-                GenerateEditor[PdfNames.RichMediaSettings] = settings == null ? null : settings.CosDictionary;
+                AnnotationDictionary[PdfNames.RichMediaSettings] = settings == null ? null : settings.CosDictionary;
             }
         }
 
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 content = value;
-                GenerateEditor[PdfNames.RichMediaContent] = content == null ? null : content.CosDictionary;
+                AnnotationDictionary[PdfNames.RichMediaContent] = content == null ? null : content.CosDictionary;
             }
         }
 
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Annotations
                 if (content == null)
                 {
                     content = new PdfRichMediaContent();
-                    GenerateEditor[PdfNames.RichMediaContent] = content.CosDictionary;
+                    AnnotationDictionary[PdfNames.RichMediaContent] = content.CosDictionary;
                 }
 
                 PdfRichMediaAsset dataAsset = new PdfRichMediaAsset("FlashData", value);
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.CosDictionary;
                 }
                 settings.MediaActivation.ActivationCondition = value;
             }
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Annotations
                 if (settings == null)
                 {
                     settings = new PdfRichMediaSettings();
-                    GenerateEditor[PdfNames.RichMediaSettings] = settings.CosDictionary;
+                    AnnotationDictionary[PdfNames.RichMediaSettings] = settings.CosDictionary;
                 }
                 settings.MediaDeactivation.DeactivationCondition = value;
             }
@@ -248,17 +248,17 @@ namespace Mivoza.Pdf.Annotations
                     placeholder = value;
                     if (placeholder != null)
                     {
-                        var mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                        var mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (mk == null)
                         {
                             mk = new PdfCosDictionary();
-                            GenerateEditor[PdfNames.MK] = mk;
+                            AnnotationDictionary[PdfNames.MK] = mk;
                         }
                         mk[PdfNames.I] = placeholder.ContentStreamContainer;
                     }
                     else
                     {
-                        var mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                        var mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                         if (mk != null)
                         {
                             mk[PdfNames.I] = null;
@@ -266,19 +266,19 @@ namespace Mivoza.Pdf.Annotations
                             // empty MK is written.
                             if (mk.Count == 0)
                             {
-                                GenerateEditor[PdfNames.MK] = null;
+                                AnnotationDictionary[PdfNames.MK] = null;
                             }
                         }
                     }
                     // Setting a placeholder switches back to a generated appearance, replacing one
                     // loaded from the file.
                     isStandardAppearance = true;
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
 
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             if (isStandardAppearance)
             {
@@ -288,10 +288,10 @@ namespace Mivoza.Pdf.Annotations
                     double height = 0;
                     // Sizing uses the annotation rectangle first, then the visual rectangle, and 0
                     // by 0 when neither is present.
-                    if (InsertProcess != null)
+                    if (PageRectangle != null)
                     {
-                        width = InsertProcess.Width;
-                        height = InsertProcess.Height;
+                        width = PageRectangle.Width;
+                        height = PageRectangle.Height;
                     }
                     else if (VisualRectangle != null)
                     {
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 // Only the matrix of the kept appearance is refreshed, so its content follows the
                 // current rotation without being redrawn.
-                PdfCosArray matrix = RebuildMemory();
+                PdfCosArray matrix = GetRotationMatrix();
                 appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             }
         }

@@ -19,13 +19,13 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// The stamp starts out as a valid standard name, so the Opacity, Color and Rect
 			// setters rebuild its appearance without StampName being set first.
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Stamp;
-			GenerateEditor[PdfNames.Name] = PdfNames.Draft;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Stamp;
+			AnnotationDictionary[PdfNames.Name] = PdfNames.Draft;
 			// The rectangle is a placeholder of one unit square; EnableDialog sizes the frame and
 			// text from the Rect in force when it runs.
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
 			// The default color is red, given as three components in the range 0 to 1.
-			GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0, 0 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1.0, 0, 0 });
 			annotationType = PdfAnnotationType.RubberStamp;
 		}
 
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The stored name keeps its leading slash; it is stripped and decoded here. When
 				// /Name is absent the fallback "/" gives an empty string.
-				return PdfSyntaxHelper.UnescapeName(GenerateEditor.GetString("/Name", "/").Substring(1));
+				return PdfSyntaxHelper.UnescapeName(AnnotationDictionary.GetString("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -61,12 +61,12 @@ namespace Mivoza.Pdf.Annotations
 					{
 						// Only standard names get a generated appearance. Other names are stored
 						// encoded and keep the existing appearance.
-						GenerateEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
-						EnableDialog();
+						AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + value);
+						BuildAppearance();
 					}
 					else
 					{
-						GenerateEditor[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
+						AnnotationDictionary[PdfNames.Name] = PdfNames.GetMatchingName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Annotations
 					// opacity into a graphics state.
 					if (PdfRubberStampAnnotationName.IsValidStampName(this.StampName))
 					{
-						EnableDialog();
+						BuildAppearance();
 					}
 				}
 			}
@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				PdfColor color = null;
-				PdfCosArray array = GenerateEditor[PdfNames.C] as PdfCosArray;
+				PdfCosArray array = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (array != null)
 				{
 					double[] color_components = array.ToArray();
@@ -140,17 +140,17 @@ namespace Mivoza.Pdf.Annotations
 						throw new ArgumentOutOfRangeException("Color", "Color must be Gray, RGB or CMYK.");
 					}
 					double[] color_components = value.Components;
-					GenerateEditor[PdfNames.C] = new PdfCosArray(color_components);
+					AnnotationDictionary[PdfNames.C] = new PdfCosArray(color_components);
 				}
 				else
 				{
-					GenerateEditor[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 				// Like Opacity and Rect, this setter rebuilds the appearance only for standard
 				// names.
 				if (PdfRubberStampAnnotationName.IsValidStampName(this.StampName))
 				{
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -158,23 +158,23 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Gets or sets the annotation rectangle defining the location of the annotation on the page in default user space units.
 		/// </summary>
-		internal override PdfStandardRectangle InsertProcess
+		internal override PdfStandardRectangle PageRectangle
 		{
 			get
 			{
-				return base.InsertProcess;
+				return base.PageRectangle;
 			}
 			set
 			{
-				base.InsertProcess = value;
+				base.PageRectangle = value;
 				if (PdfRubberStampAnnotationName.IsValidStampName(this.StampName))
 				{
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
 
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 
 			isStandardAppearance = true;
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.Annotations
 			appearance_stream.InternalStream = new PdfBlockStream();
 			PdfTokenWriter.WriteText(appearance_stream.InternalStream, opacity_operator);
 
-			double[] rect = this.InsertProcess.ToArray();
+			double[] rect = this.PageRectangle.ToArray();
 			// The bounding box keeps the rectangle's size at the origin. Abs allows corners stored
 			// in either order.
 			double[] bbox = new double[] { 0, 0, Math.Abs(rect[2] - rect[0]), Math.Abs(rect[3] - rect[1]) };
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 
 			var appearance_dictionary = new PdfCosDictionary();
 			appearance_dictionary[PdfNames.N] = appearance_stream;
-			GenerateEditor[PdfNames.AP] = appearance_dictionary;
+			AnnotationDictionary[PdfNames.AP] = appearance_dictionary;
 			appearance = new PdfAnnotationAppearance(appearance_stream);
 		}
 	}

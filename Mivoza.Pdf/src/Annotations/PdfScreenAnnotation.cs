@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
 		public PdfScreenAnnotation()
 		{
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Screen;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Screen;
 			this.annotationType = PdfAnnotationType.Screen;
 
 			// A new annotation always gets a full rendition chain down to an empty embedded file
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.Annotations
 			mAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles = new EmbeddedFileDictionary();
 			mAction.Rendition.MediaClip.FileSpecification.EmbeddedFiles.EmbeddedFile = new EmbeddedFileStream();
 
-			GenerateEditor[PdfNames.A] = mAction.CosAction;
+			AnnotationDictionary[PdfNames.A] = mAction.CosAction;
 		}
 
 		internal PdfScreenAnnotation(PdfCosDictionary dictionary)
@@ -74,17 +74,17 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return GenerateEditor.GetString("/T", "");
+				return AnnotationDictionary.GetString("/T", "");
 			}
 			set
 			{
 				if (value != null)
 				{
-					GenerateEditor[PdfNames.T] = new PdfCosString(value);
+					AnnotationDictionary[PdfNames.T] = new PdfCosString(value);
 				}
 				else
 				{
-					GenerateEditor[PdfNames.T] = null;
+					AnnotationDictionary[PdfNames.T] = null;
 				}
 			}
 		}
@@ -197,17 +197,17 @@ namespace Mivoza.Pdf.Annotations
 					mMKPlaceholder = value;
 					if (mMKPlaceholder != null)
 					{
-						var ap_dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+						var ap_dictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 						if (ap_dictionary == null)
 						{
 							ap_dictionary = new PdfCosDictionary();
-							GenerateEditor[PdfNames.MK] = ap_dictionary;
+							AnnotationDictionary[PdfNames.MK] = ap_dictionary;
 						}
 						ap_dictionary[PdfNames.I] = mMKPlaceholder.ContentStreamContainer;
 					}
 					else
 					{
-						var ap_dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+						var ap_dictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
 						if (ap_dictionary != null)
 						{
 							ap_dictionary[PdfNames.I] = null;
@@ -215,14 +215,14 @@ namespace Mivoza.Pdf.Annotations
 							// dictionary is never kept.
 							if (ap_dictionary.Count == 0)
 							{
-								GenerateEditor[PdfNames.MK] = null;
+								AnnotationDictionary[PdfNames.MK] = null;
 							}
 						}
 					}
 					// Changing the placeholder switches to a generated appearance, replacing any
 					// appearance that was loaded.
 					isStandardAppearance = true;
-					EnableDialog();
+					BuildAppearance();
 				}
 			}
 		}
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 		}
 
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 			if (isStandardAppearance)
 			{
@@ -283,10 +283,10 @@ namespace Mivoza.Pdf.Annotations
 					double width = 0, height = 0;
 					// The size comes from Rect if set, then from VisualRectangle. If both are null
 					// the appearance is zero by zero.
-					if (InsertProcess != null)
+					if (PageRectangle != null)
 					{
-						width = InsertProcess.Width;
-						height = InsertProcess.Height;
+						width = PageRectangle.Width;
+						height = PageRectangle.Height;
 					}
 					else if (VisualRectangle != null)
 					{
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 			else
 			{
-				appearance.ContentStreamContainer[PdfNames.Matrix] = RebuildMemory();
+				appearance.ContentStreamContainer[PdfNames.Matrix] = GetRotationMatrix();
 			}
 		}
 	}

@@ -17,15 +17,15 @@ namespace Mivoza.Pdf.Annotations
     {
         public PdfSoundAnnotation()
         {
-            GenerateEditor[PdfNames.Subtype] = PdfNames.Sound;
-            GenerateEditor[PdfNames.Name] = PdfNames.Note;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Sound;
+            AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
             // The default rectangle is a 20 x 20 box at the origin. /C is three zeros, which is
             // black in RGB.
-            GenerateEditor[PdfNames.Rect] = new PdfCosArray( new double[] { 0, 0, 20, 20 } );
-            GenerateEditor[PdfNames.C] = new PdfCosArray( new double[ 3 ] );
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray( new double[] { 0, 0, 20, 20 } );
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray( new double[ 3 ] );
 
             soundStream = new PdfCosStream();
-            GenerateEditor[PdfNames.Sound] = soundStream;
+            AnnotationDictionary[PdfNames.Sound] = soundStream;
             // /Type is set through the held reference after the stream is attached. Later writes
             // through soundStream go to the stream that the annotation now refers to.
             soundStream[PdfNames.Type] = PdfNames.Sound;
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
             NoRotate = true;
             Print = true;
 
-            EnableDialog();
+            BuildAppearance();
         }
 
         internal PdfSoundAnnotation( PdfCosDictionary dictionary )
@@ -45,11 +45,11 @@ namespace Mivoza.Pdf.Annotations
 
             // If /Sound is missing or is not a stream, a new empty stream is attached. After this
             // soundStream is never null, so the getters below need no null checks.
-            soundStream = GenerateEditor[PdfNames.Sound] as PdfCosStream;
+            soundStream = AnnotationDictionary[PdfNames.Sound] as PdfCosStream;
             if( soundStream == null )
             {
                 soundStream = new PdfCosStream();
-                GenerateEditor[PdfNames.Sound] = soundStream;
+                AnnotationDictionary[PdfNames.Sound] = soundStream;
             }
 
             // /Type is forced to /Sound even on loaded streams.
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Annotations
         {
             get
             {
-                return PdfSyntaxHelper.UnescapeName( GenerateEditor.GetString( "/Name", "/" ).Substring( 1 ) );
+                return PdfSyntaxHelper.UnescapeName( AnnotationDictionary.GetString( "/Name", "/" ).Substring( 1 ) );
             }
 
             set
@@ -79,12 +79,12 @@ namespace Mivoza.Pdf.Annotations
                 // appearance is not refreshed.
                 if( PdfTextAnnotationName.AllocateNode( value ) )
                 {
-                    GenerateEditor[PdfNames.Name] = new PdfCosName( "/" + value );
-                    EnableDialog();
+                    AnnotationDictionary[PdfNames.Name] = new PdfCosName( "/" + value );
+                    BuildAppearance();
                 }
                 else
                 {
-                    GenerateEditor[PdfNames.Name] = new PdfCosName( "/" + PdfSyntaxHelper.EscapeName( value ) );
+                    AnnotationDictionary[PdfNames.Name] = new PdfCosName( "/" + PdfSyntaxHelper.EscapeName( value ) );
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor result = null;
 
-                PdfCosArray colorComponents = GenerateEditor[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorComponents = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if( colorComponents != null )
                 {
                     double[] components = colorComponents.GetDoubleArray();
@@ -137,15 +137,15 @@ namespace Mivoza.Pdf.Annotations
                     }
 
                     double[] components = value.Components;
-                    GenerateEditor[PdfNames.C] = new PdfCosArray( components );
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray( components );
                 }
                 else
                 {
                     // After null is stored, /C is no longer an array, so the getter returns null.
-                    GenerateEditor[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
 
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -157,7 +157,7 @@ namespace Mivoza.Pdf.Annotations
                 PdfColor result = new PdfRgbColor( 0, 0, 0 );
 
                 // The outline colour lives under the non-standard key "/XFPDF:OC", not under /C.
-                PdfCosArray colorComponents = GenerateEditor["/XFPDF:OC"] as PdfCosArray;
+                PdfCosArray colorComponents = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
                 if( colorComponents != null )
                 {
                     double[] components = colorComponents.GetDoubleArray();
@@ -194,9 +194,9 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 double[] components = value.Components;
-                GenerateEditor["/XFPDF:OC"] = new PdfCosArray( components );
+                AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray( components );
 
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Annotations
                     {
                         PdfCosDictionary apStream = new PdfCosDictionary();
                         apStream[PdfNames.N] = appearance.ContentStreamContainer;
-                        GenerateEditor[PdfNames.AP] = apStream;
+                        AnnotationDictionary[PdfNames.AP] = apStream;
                         // This marks the appearance as supplied by the caller rather than
                         // generated.
                         isStandardAppearance = false;
@@ -233,14 +233,14 @@ namespace Mivoza.Pdf.Annotations
                             if( page != null )
                             {
                                 PdfStandardRectangle rect = PageSpaceHelper.VisualToPageRectangle( visual, page );
-                                GenerateEditor[PdfNames.Rect] = rect.CosArray;
+                                AnnotationDictionary[PdfNames.Rect] = rect.CosArray;
                             }
                         }
                     }
                     else
                     {
                         // A null appearance drops /AP.
-                        GenerateEditor[PdfNames.AP] = null;
+                        AnnotationDictionary[PdfNames.AP] = null;
                     }
                 }
             }

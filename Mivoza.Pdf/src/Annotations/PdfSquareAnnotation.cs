@@ -16,13 +16,13 @@ namespace Mivoza.Pdf.Annotations
 
         public PdfSquareAnnotation()
         {
-            GenerateEditor[PdfNames.Subtype] = PdfNames.Square;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Square;
             // The default is a 1 x 1 rectangle with red (1, 0, 0) as /C.
-            GenerateEditor[PdfNames.Rect] = new PdfCosArray( new double[] { 0, 0, 1, 1 } );
-            GenerateEditor[PdfNames.C] = new PdfCosArray( new double[] { 1, 0, 0 } );
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray( new double[] { 0, 0, 1, 1 } );
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray( new double[] { 1, 0, 0 } );
             annotationType = PdfAnnotationType.Square;
 
-            EnableDialog();
+            BuildAppearance();
         }
 
         internal PdfSquareAnnotation( PdfCosDictionary dictionary )
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfColor result = null;
 
-                PdfCosArray colorComponents = GenerateEditor[PdfNames.IC] as PdfCosArray;
+                PdfCosArray colorComponents = AnnotationDictionary[PdfNames.IC] as PdfCosArray;
                 if( colorComponents != null )
                 {
                     double[] components = colorComponents.GetDoubleArray();
@@ -78,14 +78,14 @@ namespace Mivoza.Pdf.Annotations
                         }
 
                         double[] components = value.Components;
-                        GenerateEditor[PdfNames.IC] = new PdfCosArray( components );
+                        AnnotationDictionary[PdfNames.IC] = new PdfCosArray( components );
                     }
                     else
                     {
-                        GenerateEditor[PdfNames.IC] = null;
+                        AnnotationDictionary[PdfNames.IC] = null;
                     }
 
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -103,32 +103,32 @@ namespace Mivoza.Pdf.Annotations
 
                 if( border != null )
                 {
-                    GenerateEditor[PdfNames.BS] = border.CosDictionary;
+                    AnnotationDictionary[PdfNames.BS] = border.CosDictionary;
                     // The border keeps a back reference to this annotation.
                     border.Annotation = this;
-                    EnableDialog();
+                    BuildAppearance();
                 }
                 else
                 {
                     // A null border removes /BS entirely.
-                    GenerateEditor.RemoveKey( "/BS" );
-                    EnableDialog();
+                    AnnotationDictionary.RemoveKey( "/BS" );
+                    BuildAppearance();
                 }
             }
         }
 
-        internal override PdfStandardRectangle InsertProcess
+        internal override PdfStandardRectangle PageRectangle
         {
             get
             {
-                return base.InsertProcess;
+                return base.PageRectangle;
             }
 
             set
             {
-                base.InsertProcess = value;
+                base.PageRectangle = value;
                 // Any change to the rectangle rebuilds the appearance to the new size.
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Annotations
         /// Builds a Form XObject: resources, BBox and Matrix, then the content operators, then
         /// compression, and finally installs it as /N of /AP.
         /// </summary>
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             PdfCosStream ds = new PdfCosStream();
             ds[PdfNames.Type] = PdfNames.XObject;
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Annotations
 
             ds[PdfNames.Resources] = res;
 
-            PdfStandardRectangle irect = InsertProcess;
+            PdfStandardRectangle irect = PageRectangle;
 
             double width = irect.Width;
             double height = irect.Height;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Annotations
                 borderDashPattern = border.DashPattern;
             }
 
-            PdfColor lineColor = SplitLine();
+            PdfColor lineColor = GetBorderColor();
             // A stroke colour is emitted only when the border is wider than 0. The final argument
             // true marks it as the stroke colour, and false (below) marks the fill colour.
             if( lineColor != null && borderWidth > 0 )
@@ -264,7 +264,7 @@ namespace Mivoza.Pdf.Annotations
             PdfCosDictionary apDic = new PdfCosDictionary();
             apDic[PdfNames.N] = ds;
 
-            GenerateEditor[PdfNames.AP] = apDic;
+            AnnotationDictionary[PdfNames.AP] = apDic;
 
             // The appearance field is replaced on every rebuild.
             appearance = new PdfAnnotationAppearance( ds );

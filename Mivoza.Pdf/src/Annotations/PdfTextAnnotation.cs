@@ -21,17 +21,17 @@ namespace Mivoza.Pdf.Annotations
 		{
 			// Defaults are the Note icon, a 20 by 20 Rect and a white C array. They are set before
 			// EnableDialog, which reads them.
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Text;
-			GenerateEditor[PdfNames.Name] = PdfNames.Note;
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
-			GenerateEditor[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Text;
+			AnnotationDictionary[PdfNames.Name] = PdfNames.Note;
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 20, 20 });
+			AnnotationDictionary[PdfNames.C] = new PdfCosArray(new double[] { 1, 1, 1 });
 			annotationType = PdfAnnotationType.Text;
 			// NoZoom and NoRotate keep the icon at a fixed size and upright.
 			NoZoom = true;
 			NoRotate = true;
 			base.Print = true;
 			// Builds the initial appearance from the defaults above.
-			EnableDialog();
+			BuildAppearance();
 		}
 
 		/// <summary>
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
 			annotationType = PdfAnnotationType.Text;
 
 			/* check the width and height */
-			PdfStandardRectangle vrect = InsertProcess;
+			PdfStandardRectangle vrect = PageRectangle;
 
 			// If either side is under 20, the width is set to 20 and the bottom is moved so the
 			// top edge stays fixed. For example, URY 700 gives LLY 680.
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfTextAnnotationState returnValue = PdfTextAnnotationState.NoState;
 				// StateModel alone only sets a default: Review reads as None and Marked reads as
 				// Unmarked. A recognised State value below overrides it.
-				String stateModel = GenerateEditor.GetString("/StateModel", "");
+				String stateModel = AnnotationDictionary.GetString("/StateModel", "");
 
 				if (stateModel == "Review")
 				{
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Annotations
 					returnValue = PdfTextAnnotationState.Unmarked;
 				}
 
-				String state = GenerateEditor.GetString("/State", "");
+				String state = AnnotationDictionary.GetString("/State", "");
 
 				if (state == "NoState") { returnValue = PdfTextAnnotationState.NoState; }
 				else if (state == "Marked") { returnValue = PdfTextAnnotationState.Marked; }
@@ -152,24 +152,24 @@ namespace Mivoza.Pdf.Annotations
 					if (value == PdfTextAnnotationState.NoState)
 					{
 						// NoState is kept by removing both entries, not by writing a value.
-						GenerateEditor[PdfNames.State] = null;
-						GenerateEditor[PdfNames.StateModel] = null;
+						AnnotationDictionary[PdfNames.State] = null;
+						AnnotationDictionary[PdfNames.StateModel] = null;
 					}
 					else
 					{
 						// The enum name is stored as the state string, so the enum names must
 						// match the strings the getter compares against.
-						GenerateEditor[PdfNames.State] = new PdfCosString(value.ToString());
+						AnnotationDictionary[PdfNames.State] = new PdfCosString(value.ToString());
 
 						// Marked and Unmarked belong to the Marked model. Every other state is
 						// written under Review.
 						if (value == PdfTextAnnotationState.Marked || value == PdfTextAnnotationState.Unmarked)
 						{
-							GenerateEditor[PdfNames.StateModel] = new PdfCosString("Marked");
+							AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Marked");
 						}
 						else
 						{
-							GenerateEditor[PdfNames.StateModel] = new PdfCosString("Review");
+							AnnotationDictionary[PdfNames.StateModel] = new PdfCosString("Review");
 						}
 					}
 				}
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Annotations
 			{
 				// The default "/" makes Substring(1) give an empty string when no Name entry
 				// exists, not throw.
-				return PdfSyntaxHelper.UnescapeName(GenerateEditor.GetString("/Name", "/").Substring(1));
+				return PdfSyntaxHelper.UnescapeName(AnnotationDictionary.GetString("/Name", "/").Substring(1));
 			}
 			set
 			{
@@ -201,12 +201,12 @@ namespace Mivoza.Pdf.Annotations
 					// stored after CloneBuilder and leave the current appearance as it is.
 					if (PdfTextAnnotationName.AllocateNode(value))
 					{
-						GenerateEditor[PdfNames.Name] = new PdfCosName("/" + value);
-						EnableDialog();
+						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
+						BuildAppearance();
 					}
 					else
 					{
-						GenerateEditor[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
+						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + PdfSyntaxHelper.EscapeName(value));
 					}
 				}
 			}
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfColor returnValue = null;
 				// The fill colour is read from the C entry. An array length other than 1, 3 or 4
 				// yields null.
-				PdfCosArray cArray = GenerateEditor[PdfNames.C] as PdfCosArray;
+				PdfCosArray cArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
 				if (cArray != null)
 				{
 					double[] c = cArray.GetDoubleArray();
@@ -263,16 +263,16 @@ namespace Mivoza.Pdf.Annotations
 					else
 					{
 						double[] components = value.Components;
-						GenerateEditor[PdfNames.C] = new PdfCosArray(components);
+						AnnotationDictionary[PdfNames.C] = new PdfCosArray(components);
 					}
 				}
 				else
 				{
 					// A null value removes C, so InteriorColor then reads as null.
-					GenerateEditor[PdfNames.C] = null;
+					AnnotationDictionary[PdfNames.C] = null;
 				}
 				// The appearance is rebuilt so the new fill shows at once.
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Annotations
 				PdfColor returnValue = new PdfRgbColor(0, 0, 0);
 				// The outline colour is kept under the "/XFPDF:OC" entry. When it is absent or has
 				// an unread length, it reads as black.
-				PdfCosArray cArray = GenerateEditor["/XFPDF:OC"] as PdfCosArray;
+				PdfCosArray cArray = AnnotationDictionary["/XFPDF:OC"] as PdfCosArray;
 				if (cArray != null)
 				{
 					double[] c = cArray.GetDoubleArray();
@@ -328,10 +328,10 @@ namespace Mivoza.Pdf.Annotations
 				else
 				{
 					double[] components = value.Components;
-					GenerateEditor["/XFPDF:OC"] = new PdfCosArray(components);
+					AnnotationDictionary["/XFPDF:OC"] = new PdfCosArray(components);
 				}
 				// The appearance is rebuilt so the new outline shows at once.
-				EnableDialog();
+				BuildAppearance();
 			}
 		}
 
@@ -343,11 +343,11 @@ namespace Mivoza.Pdf.Annotations
 			get
 			{
 				// A missing Open entry reads as closed.
-				return GenerateEditor.GetBool("/Open", false);
+				return AnnotationDictionary.GetBool("/Open", false);
 			}
 			set
 			{
-				GenerateEditor[PdfNames.Open] = new PdfCosBoolean(value);
+				AnnotationDictionary[PdfNames.Open] = new PdfCosBoolean(value);
 			}
 		}
 
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Annotations
 						/* set AP in annotation dict */
 						PdfCosDictionary ap = new PdfCosDictionary();
 						ap[PdfNames.N] = appearance.ContentStreamContainer;
-						GenerateEditor[PdfNames.AP] = ap;
+						AnnotationDictionary[PdfNames.AP] = ap;
 						// Marks the appearance as supplied by the caller, not generated here.
 						isStandardAppearance = false;
 						/* update rect */
@@ -386,14 +386,14 @@ namespace Mivoza.Pdf.Annotations
 							if (page != null)
 							{
 								PdfStandardRectangle srect = PageSpaceHelper.VisualToPageRectangle(vrect, page);
-								GenerateEditor[PdfNames.Rect] = srect.CosArray;
+								AnnotationDictionary[PdfNames.Rect] = srect.CosArray;
 							}
 						}
 					}
 					else
 					{
 						// Clearing the appearance removes AP but leaves Rect unchanged.
-						GenerateEditor[PdfNames.AP] = null;
+						AnnotationDictionary[PdfNames.AP] = null;
 					}
 				}
 			}
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Rebuilds the normal appearance stream from the current opacity, colours and icon name,
 		/// and replaces AP with it.
 		/// </summary>
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 			PdfCosStream apStream = new PdfCosStream();
 			apStream[PdfNames.Type] = PdfNames.XObject;
@@ -605,7 +605,7 @@ namespace Mivoza.Pdf.Annotations
 
 			PdfCosDictionary t = new PdfCosDictionary();
 			t[PdfNames.N] = apStream;
-			GenerateEditor[PdfNames.AP] = t;
+			AnnotationDictionary[PdfNames.AP] = t;
 			// The cached appearance is replaced on every rebuild, so a custom NormalAppearance is
 			// overwritten by any later change that calls EnableDialog.
 			appearance = new PdfAnnotationAppearance(apStream);

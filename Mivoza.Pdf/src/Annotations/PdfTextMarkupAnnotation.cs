@@ -19,11 +19,11 @@ namespace Mivoza.Pdf.Annotations
             // A new annotation starts as a highlight with a unit rectangle and a yellow RGB colour
             // (1, 1, 0). The appearance is then built at once, so the annotation draws even before
             // any quad points are set.
-            GenerateEditor[PdfNames.Subtype] = PdfNames.Highlight;
-            GenerateEditor[PdfNames.Rect] = new PdfCosArray(new Double[] { 0, 0, 1, 1 });
-            GenerateEditor[PdfNames.C] = new PdfCosArray(new Double[] { 1, 1, 0 });
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Highlight;
+            AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new Double[] { 0, 0, 1, 1 });
+            AnnotationDictionary[PdfNames.C] = new PdfCosArray(new Double[] { 1, 1, 0 });
             annotationType = PdfAnnotationType.TextMarkup;
-            EnableDialog();
+            BuildAppearance();
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Annotations
                 // Highlight is the fallback for a missing subtype and for any subtype that is not
                 // one of the four markup names.
                 PdfTextMarkupAnnotationType returnValue = PdfTextMarkupAnnotationType.Highlight;
-                String subtypeName = GenerateEditor.GetString("/Subtype", "");
+                String subtypeName = AnnotationDictionary.GetString("/Subtype", "");
                 if (subtypeName == "/Highlight")
                 {
                     returnValue = PdfTextMarkupAnnotationType.Highlight;
@@ -72,27 +72,27 @@ namespace Mivoza.Pdf.Annotations
                     // The enum member name becomes the PDF name, for example StrikeOut becomes
                     // /StrikeOut, which the getter then reads back. Enum members must therefore
                     // keep these exact spellings.
-                    GenerateEditor[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
-                    EnableDialog();
+                    AnnotationDictionary[PdfNames.Subtype] = new PdfCosName("/" + value.ToString());
+                    BuildAppearance();
                 }
             }
         }
 
-        internal override PdfStandardRectangle InsertProcess
+        internal override PdfStandardRectangle PageRectangle
         {
             get
             {
-                return base.InsertProcess;
+                return base.PageRectangle;
             }
             set
             {
-                base.InsertProcess = value;
+                base.PageRectangle = value;
                 // Stores one quadrilateral covering the whole rectangle, in the order upper-left,
                 // upper-right, lower-left, lower-right. For LLX=10, LLY=20, URX=110, URY=40 this
                 // gives [10 40 110 40 10 20 110 20]. This is the same point order the appearance
                 // code reads.
-                GenerateEditor[PdfNames.QuadPoints] = new PdfCosArray(new Double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
-                EnableDialog();
+                AnnotationDictionary[PdfNames.QuadPoints] = new PdfCosArray(new Double[] { value.LLX, value.URY, value.URX, value.URY, value.LLX, value.LLY, value.URX, value.LLY });
+                BuildAppearance();
             }
         }
 
@@ -103,7 +103,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfPoint[] returnValue = null;
-                PdfCosArray quadPointsArray = GenerateEditor[PdfNames.QuadPoints] as PdfCosArray;
+                PdfCosArray quadPointsArray = AnnotationDictionary[PdfNames.QuadPoints] as PdfCosArray;
                 if (quadPointsArray != null)
                 {
                     // Each pair of numbers makes one point, so eight numbers give the four corners
@@ -171,11 +171,11 @@ namespace Mivoza.Pdf.Annotations
                     elements.Add(new PdfCosNumber(currentPoint.X));
                     elements.Add(new PdfCosNumber(currentPoint.Y));
                 }
-                GenerateEditor[PdfNames.QuadPoints] = elements;
+                AnnotationDictionary[PdfNames.QuadPoints] = elements;
                 // Rect is recomputed as the bounding box of all the converted points, so the
                 // annotation rectangle always encloses every quadrilateral.
-                GenerateEditor[PdfNames.Rect] = new PdfCosArray(new Double[] { left, bottom, right, top });
-                EnableDialog();
+                AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new Double[] { left, bottom, right, top });
+                BuildAppearance();
             }
         }
 
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Annotations
             get
             {
                 PdfColor returnValue = null;
-                PdfCosArray colorArray = GenerateEditor[PdfNames.C] as PdfCosArray;
+                PdfCosArray colorArray = AnnotationDictionary[PdfNames.C] as PdfCosArray;
                 if (colorArray != null)
                 {
                     Double[] colorData = colorArray.GetDoubleArray();
@@ -226,17 +226,17 @@ namespace Mivoza.Pdf.Annotations
                         throw new ArgumentOutOfRangeException("TextMarkupColor", "TextMarkupColor must be Gray, RGB or CMYK.");
                     }
                     Double[] colorData = value.Components;
-                    GenerateEditor[PdfNames.C] = new PdfCosArray(colorData);
+                    AnnotationDictionary[PdfNames.C] = new PdfCosArray(colorData);
                 }
                 else
                 {
-                    GenerateEditor[PdfNames.C] = null;
+                    AnnotationDictionary[PdfNames.C] = null;
                 }
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
-        override internal void EnableDialog()
+        override internal void BuildAppearance()
         {
             // Rebuilds the normal appearance as a Form XObject from the current subtype, colour,
             // opacity and quad points. Every setter that changes one of these must call it
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Annotations
             stream[PdfNames.Resources] = formResourcesDictionary;
 
             // We need to take rotation into account
-            PdfStandardRectangle bounds = InsertProcess;
+            PdfStandardRectangle bounds = PageRectangle;
             Double width = bounds.Width;
             Double height = bounds.Height;
             Int32 rotation = Rotation;
@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Annotations
             PdfTokenWriter.WriteText(contentStream, contentPrefix);
             PdfColor color = TextMarkupColor;
 
-            PdfCosArray quadPoints = GenerateEditor[PdfNames.QuadPoints] as PdfCosArray;
+            PdfCosArray quadPoints = AnnotationDictionary[PdfNames.QuadPoints] as PdfCosArray;
             Double[] points = null;
             Int32 pointCount = 0;
             Double left = 0;
@@ -305,7 +305,7 @@ namespace Mivoza.Pdf.Annotations
                 pointCount = points.Length / 8;
                 // Points are made relative to the lower-left corner of Rect, because the form BBox
                 // starts at 0,0.
-                PdfStandardRectangle annotationRectangle = InsertProcess;
+                PdfStandardRectangle annotationRectangle = PageRectangle;
                 left = annotationRectangle.LLX;
                 bottom = annotationRectangle.LLY;
             }
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.Annotations
 
             PdfCosDictionary appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = stream;
-            GenerateEditor[PdfNames.AP] = appearanceDictionary;
+            AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
             // The cached appearance object is replaced so it stays in step with the new /AP entry.
             appearance = new PdfAnnotationAppearance(stream);
         }

@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// When overridden in a derived class, gets how content should be left aligned.
         /// </summary>
         /// <returns><see cref="PdfGraphicAlign"/> member value.</returns>
-        internal virtual PdfGraphicAlign DetachMenu()
+        internal virtual PdfGraphicAlign GetHorizontalAlign()
         {
             // The base implementation always returns Near alignment.
             return PdfGraphicAlign.Near;
@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// When overridden in a derived class, resets content for recalculation.
         /// </summary>
-        internal virtual void NavigateToolbox()
+        internal virtual void ResetLayout()
         {
         }
 
@@ -248,7 +248,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <b>0</b> if all content entirely fits on the new page.
         /// <b>-1</b> if content partially overflow to the new page.
         /// </returns>
-        internal virtual int SortGroup(double left, double top, double width, double height, PdfVisualRectangle[] bounds, ref double usedHeight)
+        internal virtual int LayoutContent(double left, double top, double width, double height, PdfVisualRectangle[] bounds, ref double usedHeight)
         {
             // The base content always reports that it fits on the current page and leaves the
             // bounds and usedHeight untouched.
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <param name="containerOffset">A <see langword="double"/> value that is the total offset of the content parts on the current page.</param>
         /// <param name="contentOffset">A <see langword="double"/> value that is the offset of the content.</param>
         /// <param name="measurementRectangles">Content drawing, inner and outer bounds.</param>
-        internal virtual void RemoveContext(PdfGraphics graphics, double containerWidth, double containerHeight, double containerOffset, double contentOffset, PdfVisualRectangle[] measurementRectangles)
+        internal virtual void DrawContent(PdfGraphics graphics, double containerWidth, double containerHeight, double containerOffset, double contentOffset, PdfVisualRectangle[] measurementRectangles)
         {
         }
 
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Element with index 0 may contain objects that should be drawn on current page.
         /// Element with index 1 may contain objects that should be drawn on new page.
         /// </returns>
-        internal virtual PdfFlowContent[] NavigateAssembly(double containerWidth, double containerHeight)
+        internal virtual PdfFlowContent[] SplitContent(double containerWidth, double containerHeight)
         {
             // The base implementation returns null instead of a two-element array. Callers must
             // handle this for content that does not override it.
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// When overridden in a derived class, attach content logical structure elements to logical structure tree.
         /// </summary>
         /// <param name="parent">Parent element to which child elements should be attached.</param>
-        internal virtual void AttachMethod(PdfStructureElement parent)
+        internal virtual void AttachStructureElements(PdfStructureElement parent)
         {
         }
         #endregion

@@ -877,7 +877,7 @@ namespace Mivoza.Pdf.FlowDocument
 				{
 					if (_documentDefaults.EnableAutomaticTagging)
 					{
-						tocSettings.ContentsTitle.AttachMethod(contentsHolderStructure);
+						tocSettings.ContentsTitle.AttachStructureElements(contentsHolderStructure);
 
 						// instruct flow system to calculate content height, which results in related tags to be created
 						double creationHeight = tocSettings.ContentsTitle.GetContentHeight(999999d, true);
@@ -968,7 +968,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			if (enableTagging)
 			{
-				flowContent.AttachMethod(this._parentStructureElementForContent);
+				flowContent.AttachStructureElements(this._parentStructureElementForContent);
 			}
 
 			bool namedDestinationCreated = false;
@@ -979,7 +979,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 			PdfVisualRectangle[] listBoundsBefore = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-			flowContent.NavigateToolbox();
+			flowContent.ResetLayout();
 			do
 			{
 				if (AvailableHeight > 0)
@@ -989,7 +989,7 @@ namespace Mivoza.Pdf.FlowDocument
 					// value is treated as nothing drawn. A status of -1 is also forced when no
 					// vertical space is left, so the loop always moves to a new page instead of
 					// measuring into zero or negative height.
-					status = flowContent.SortGroup(_currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore, ref height);
+					status = flowContent.LayoutContent(_currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore, ref height);
 				}
 				else
 				{
@@ -1061,7 +1061,7 @@ namespace Mivoza.Pdf.FlowDocument
 					}
 
 					// generate 'paint instructions'
-					flowContent.RemoveContext(_page.Graphics, _currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore);
+					flowContent.DrawContent(_page.Graphics, _currentPageDefaults.Margins.Left, _y, AvailableWidth, AvailableHeight, listBoundsBefore);
 
 					if (_afterContentDraw != null)
 					{

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // Measured as a later pass, which never reports overflow, so the sizes are set.
                 m_layoutPassCount = 1;
                 // calculate layout
-                int overflow = SortGroup(0, 0, width, 999999999, measurementRectangles, ref totalHeight);
+                int overflow = LayoutContent(0, 0, width, 999999999, measurementRectangles, ref totalHeight);
                 // The pass counter is reset after measuring, so the next layout pass is again
                 // treated as the first and can report overflow.
                 m_layoutPassCount = 0;
@@ -197,15 +197,15 @@ namespace Mivoza.Pdf.FlowDocument
         /// Element with index 0 may contain objects that should be drawn on current page.
         /// Element with index 1 may contain objects that should be drawn on new page.
         /// </returns>
-        internal override PdfFlowContent[] NavigateAssembly(double containerWidth, double containerHeight)
+        internal override PdfFlowContent[] SplitContent(double containerWidth, double containerHeight)
         {
             PdfFlowContent[] results = new PdfFlowContent[2];
 
             double bottomUsed = 0;
             PdfVisualRectangle[] measurementRectangles = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            NavigateToolbox();
+            ResetLayout();
             // sort out layout and check for overflow
-            int overflow = SortGroup(0, 0, containerWidth, containerHeight, measurementRectangles, ref bottomUsed);
+            int overflow = LayoutContent(0, 0, containerWidth, containerHeight, measurementRectangles, ref bottomUsed);
             m_layoutPassCount = 0;
             // if no overflow
             if (overflow == 1)
@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <summary>
         /// When overridden in a derived class, resets content for recalculation.
         /// </summary>
-        internal override void NavigateToolbox()
+        internal override void ResetLayout()
         {
             m_layoutPassCount = 0;
         }
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <b>0</b> if all content entirely fits on the new page.
         /// <b>-1</b> if content partially overflow to the new page.
         /// </returns>
-        internal override int SortGroup(double left, double top, double width, double height, PdfVisualRectangle[] bounds, ref double usedHeight)
+        internal override int LayoutContent(double left, double top, double width, double height, PdfVisualRectangle[] bounds, ref double usedHeight)
         {
             PdfPoint drawLocation = new PdfPoint();
             PdfSize drawSize = new PdfSize();
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// <param name="containerOffset">A <see langword="double"/> value that is the total offset of the content parts on the current page.</param>
         /// <param name="contentOffset">A <see langword="double"/> value that is the offset of the content.</param>
         /// <param name="measurementRectangles">Content drawing, inner and outer bounds.</param>
-        internal override void RemoveContext(PdfGraphics graph, double containerWidth, double containerHeight, double containerOffset, double contentOffset, PdfVisualRectangle[] measurementRectangles)
+        internal override void DrawContent(PdfGraphics graph, double containerWidth, double containerHeight, double containerOffset, double contentOffset, PdfVisualRectangle[] measurementRectangles)
         {
             // This assumes the graphics object is a PdfPageGraphics. With any other graphics the
             // cast yields null and the following member access throws.
@@ -455,7 +455,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// When overridden in a derived class, attach content logical structure elements to logical structure tree.
         /// </summary>
         /// <param name="parent">Parent element to which child elements should be attached.</param>
-        internal override void AttachMethod(PdfStructureElement parent)
+        internal override void AttachStructureElements(PdfStructureElement parent)
         {
             // The element is chosen in this order: one already set on the content, then the form's
             // own element, then a new "Figure" element.

@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// that already has its own element is attached whole; otherwise each of its blocks is
 		/// attached, as Link when the block has an action and as Span when it does not.
 		/// </summary>
-		internal override void AttachMethod(PdfStructureElement parentElement)
+		internal override void AttachStructureElements(PdfStructureElement parentElement)
 		{
 			// Keeps an element that was assigned earlier, so a later change to Level does not
 			// rename it.

@@ -159,10 +159,10 @@ namespace Mivoza.Pdf.FlowDocument
 					new PdfVisualRectangle(),
 					new PdfVisualRectangle()
 				};
-				NavigateToolbox();
+				ResetLayout();
 				// A very large height lets the full image height be measured without the height
 				// check failing.
-				int format_content = SortGroup(0, 0, width, 999999999, render_visuals, ref format_page_number);
+				int format_content = LayoutContent(0, 0, width, 999999999, render_visuals, ref format_page_number);
 				// Reset so the next real layout counts as a first pass again.
 				layoutPassCount = 0;
 				// Index 2 is the outer box including both margin sets, which is the full space the
@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return contentHeight;
 		}
 
-		internal override PdfGraphicAlign DetachMenu()
+		internal override PdfGraphicAlign GetHorizontalAlign()
 		{
 			return alignH;
 		}
@@ -181,7 +181,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Returns the image as fitting content in slot 0, or moves it whole to slot 1 when it does
 		/// not fit; an image is never split.
 		/// </summary>
-		internal override PdfFlowContent[] NavigateAssembly(double availableWidth, double availableHeight)
+		internal override PdfFlowContent[] SplitContent(double availableWidth, double availableHeight)
 		{
 			PdfFlowContent[] split_contents = new PdfFlowContent[2];
 			double format_page_number = 0;
@@ -191,8 +191,8 @@ namespace Mivoza.Pdf.FlowDocument
 				new PdfVisualRectangle(),
 				new PdfVisualRectangle()
 			};
-			NavigateToolbox();
-			int format_content = SortGroup(0, 0, availableWidth, availableHeight, render_visuals, ref format_page_number);
+			ResetLayout();
+			int format_content = LayoutContent(0, 0, availableWidth, availableHeight, render_visuals, ref format_page_number);
 			layoutPassCount = 0;
 			if (format_content == 1)
 			{
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return split_contents;
 		}
 
-		internal override void NavigateToolbox()
+		internal override void ResetLayout()
 		{
 			layoutPassCount = 0;
 		}
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Fills renderVisuals with the image box (0), the box with inner margins (1) and the box
 		/// with both margins (2), and returns 1 when it fits or -1 on a first pass that overflows.
 		/// </summary>
-		internal override int SortGroup(double startX, double startY, double availableWidth, double availableHeight, PdfVisualRectangle[] renderVisuals, ref double contentHeight)
+		internal override int LayoutContent(double startX, double startY, double availableWidth, double availableHeight, PdfVisualRectangle[] renderVisuals, ref double contentHeight)
 		{
 			PdfPoint node_location = default(PdfPoint);
 			PdfSize image_renderSize = default(PdfSize);
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.FlowDocument
 			return layoutResult;
 		}
 
-		internal override void RemoveContext(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] renderVisuals)
+		internal override void DrawContent(PdfGraphics graphics, double x, double y, double width, double height, PdfVisualRectangle[] renderVisuals)
 		{
 			// Assumes page graphics; with other graphics the casts give null.
 			OnBeforeContentDraw((graphics as PdfPageGraphics).GraphicsContainer as PdfPage, renderVisuals);
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// Prefers an element already set, then the image's own element, and finally a new Figure.
 		/// An image element that differs from the one chosen is nested under it.
 		/// </summary>
-		internal override void AttachMethod(PdfStructureElement parentElement)
+		internal override void AttachStructureElements(PdfStructureElement parentElement)
 		{
 			if (structureElement == null)
 			{

@@ -128,11 +128,11 @@ namespace Mivoza.Pdf.FlowDocument
                 }
                 PdfVisualRectangle[] bounds = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
                 double usedHeight = 0;
-                item.NavigateToolbox();
-                int status = item.SortGroup(left, top, contentWidth, bottom - top, bounds, ref usedHeight);
+                item.ResetLayout();
+                int status = item.LayoutContent(left, top, contentWidth, bottom - top, bounds, ref usedHeight);
                 if (status == 0 || status == 1)
                 {
-                    item.RemoveContext(g, left, top, contentWidth, bottom - top, bounds);
+                    item.DrawContent(g, left, top, contentWidth, bottom - top, bounds);
                     top += usedHeight;
                 }
             }
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (content[i] != null)
                 {
-                    content[i].AttachMethod(structureElement);
+                    content[i].AttachStructureElements(structureElement);
                 }
             }
         }

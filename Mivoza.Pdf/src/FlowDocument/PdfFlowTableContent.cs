@@ -364,9 +364,9 @@ namespace Mivoza.Pdf.FlowDocument
                 double parentHeight = 0;
                 PdfVisualRectangle[] final = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-                this.NavigateToolbox();
+                this.ResetLayout();
 
-                int availableSpace = SortGroup(0, 0, width, 999999999, final, ref parentHeight);
+                int availableSpace = LayoutContent(0, 0, width, 999999999, final, ref parentHeight);
 
                 this.contentHeight = final[2].Height;
             }
@@ -381,15 +381,15 @@ namespace Mivoza.Pdf.FlowDocument
         /// its top margins, so no gap appears at the break. Both parts share this table's structure
         /// element.
         /// </summary>
-        internal override PdfFlowContent[] NavigateAssembly(double width, double height)
+        internal override PdfFlowContent[] SplitContent(double width, double height)
         {
             PdfFlowContent[] result = new PdfFlowContent[2];
             double parentHeight = 0.0;
             PdfVisualRectangle[] final = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
 
-            this.NavigateToolbox();
+            this.ResetLayout();
 
-            int availableSpace = this.SortGroup(0, 0, width, height, final, ref parentHeight);
+            int availableSpace = this.LayoutContent(0, 0, width, height, final, ref parentHeight);
 
             if (availableSpace == -1)
             {
@@ -463,7 +463,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// copy of rows, so inserting split rows never changes the user's collection. Row heights
         /// start at each row's MinHeight.
         /// </summary>
-        internal override void NavigateToolbox()
+        internal override void ResetLayout()
         {
             if (this.headerTable != null)
             {
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     this.headerTable.Background = this.Background;
                     this.headerTable.Border = this.border;
-                    this.headerTable.NavigateToolbox();
+                    this.headerTable.ResetLayout();
                 }
             }
 
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// On success bounds[0] is the cell area, bounds[1] adds the inner margins and bounds[2]
         /// adds the outer margins as well.
         /// </summary>
-        internal override int SortGroup(double left, double top, double width, double height, PdfVisualRectangle[] bounds, ref double usedHeight)
+        internal override int LayoutContent(double left, double top, double width, double height, PdfVisualRectangle[] bounds, ref double usedHeight)
         {
             double headerHeight = 0;
 
@@ -511,7 +511,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (this.headerTable.Rows.Count > 0)
                 {
-                    this.headerTable.NavigateToolbox();
+                    this.headerTable.ResetLayout();
 
                     this.headerTable.OuterMargins = new PdfFlowContentMargins(this.OuterMargins);
                     this.headerTable.OuterMargins.Bottom = 0;
@@ -529,7 +529,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                     // If even the header does not fit, nothing is placed. The failure count lets
                     // the next attempt detect a row that can never fit.
-                    if (this.headerTable.SortGroup(left, top, width, height, bounds, ref usedHeight) != 1)
+                    if (this.headerTable.LayoutContent(left, top, width, height, bounds, ref usedHeight) != 1)
                     {
                         this.failedLayoutCount++;
                         return -1;
@@ -709,7 +709,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// only the rows placed by the last layout pass. Each cell raises this table's draw events
         /// and, for a header table, the owning table's events.
         /// </summary>
-        internal override void RemoveContext(PdfGraphics graphics, double left, double top, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds)
+        internal override void DrawContent(PdfGraphics graphics, double left, double top, double availableWidth, double availableHeight, PdfVisualRectangle[] bounds)
         {
             PdfPage page = (graphics as PdfPageGraphics).GraphicsContainer as PdfPage;
 
@@ -736,7 +736,7 @@ namespace Mivoza.Pdf.FlowDocument
             {
                 if (this.headerTable.Rows.Count > 0)
                 {
-                    this.headerTable.RemoveContext(graphics, left, top, availableWidth, availableHeight, bounds);
+                    this.headerTable.DrawContent(graphics, left, top, availableWidth, availableHeight, bounds);
                     // The header's own margins are subtracted, leaving only the height of its
                     // rows, because bounds[0].Top already excludes the outer table's margins.
                     headerHeight = this.headerTable.GetContentHeight(availableWidth, true);
@@ -1533,7 +1533,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Tags the table as Table. Header cells are tagged TH and body cells TD, under the
         /// structure elements of their rows.
         /// </summary>
-        internal override void AttachMethod(PdfStructureElement parent)
+        internal override void AttachStructureElements(PdfStructureElement parent)
         {
             if (this.structureElement == null)
             {

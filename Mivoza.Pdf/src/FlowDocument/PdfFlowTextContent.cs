@@ -72,10 +72,10 @@ namespace Mivoza.Pdf.FlowDocument
                 // the outer margins where the background goes, and 2 is the full box including
                 // margins.
                 PdfVisualRectangle[] bounds = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-                NavigateToolbox();
+                ResetLayout();
                 // An effectively unlimited height makes everything fit, so bounds[2].Height gives
                 // the total height.
-                int validationResult = SortGroup(0, 0, width, 999999999, bounds, ref parentContainer);
+                int validationResult = LayoutContent(0, 0, width, 999999999, bounds, ref parentContainer);
                 // The pass counter is reset so this measuring pass does not count as a first page
                 // of a later real layout.
                 layoutPlan = 0;
@@ -85,14 +85,14 @@ namespace Mivoza.Pdf.FlowDocument
             return contentHeight;
         }
 
-        internal override PdfFlowContent[] NavigateAssembly(double width, double height)
+        internal override PdfFlowContent[] SplitContent(double width, double height)
         {
             PdfFlowContent[] res = new PdfFlowContent[2];
 
             double parentContainer = 0;
             PdfVisualRectangle[] bounds = new PdfVisualRectangle[3] { new PdfVisualRectangle(), new PdfVisualRectangle(), new PdfVisualRectangle() };
-            NavigateToolbox();
-            int validationResult = SortGroup(0, 0, width, height, bounds, ref parentContainer);
+            ResetLayout();
+            int validationResult = LayoutContent(0, 0, width, height, bounds, ref parentContainer);
             layoutPlan = 0;
 
             if (validationResult == 1)
@@ -136,12 +136,12 @@ namespace Mivoza.Pdf.FlowDocument
             return res;
         }
 
-        internal override void NavigateToolbox()
+        internal override void ResetLayout()
         {
             layoutPlan = 0;
         }
 
-        internal override int SortGroup(double x, double y, double width, double height, PdfVisualRectangle[] bounds, ref double contentHeight)
+        internal override int LayoutContent(double x, double y, double width, double height, PdfVisualRectangle[] bounds, ref double contentHeight)
         {
             layoutPlan++;
             contentHeight = 0;
@@ -252,7 +252,7 @@ namespace Mivoza.Pdf.FlowDocument
             return result;
         }
 
-        internal override void RemoveContext(PdfGraphics g, double x, double y, double width, double height, PdfVisualRectangle[] bounds)
+        internal override void DrawContent(PdfGraphics g, double x, double y, double width, double height, PdfVisualRectangle[] bounds)
         {
             OnBeforeContentDraw((g as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
 
@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.FlowDocument
             OnAfterContentDraw((g as PdfPageGraphics).GraphicsContainer as PdfPage, bounds);
         }
 
-        internal override void AttachMethod(PdfStructureElement container)
+        internal override void AttachStructureElements(PdfStructureElement container)
         {
             if (structureElement == null)
             {

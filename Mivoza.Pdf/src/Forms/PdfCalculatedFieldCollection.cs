@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 base.InsertItem(index, newItem);
 
-                calcArray.Insert(index, newItem.ProcessSymbol);
+                calcArray.Insert(index, newItem.FieldDictionary);
             }
         }
 
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Forms
                 form.CosDictionary[PdfNames.CO] = calcArray;
             }
 
-            calcArray[index] = newItem.ProcessSymbol;
+            calcArray[index] = newItem.FieldDictionary;
         }
 
         /// <summary>

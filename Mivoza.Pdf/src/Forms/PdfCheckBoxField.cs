@@ -32,33 +32,33 @@ namespace Mivoza.Pdf.Forms
         public PdfCheckBoxField(string name)
             : base(name)
         {
-            AttachMemory(name);
+            ValidateName(name);
 
             Type = PdfFieldType.CheckBox;
 
             // The field and its first widget share one dictionary, so field keys (FT, T, V) sit
             // beside the widget annotation keys (Type, Subtype, Rect, AS).
-            this.ProcessSymbol[PdfNames.FT] = PdfNames.Btn;
-            this.ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
-            this.ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
-            this.ProcessSymbol[PdfNames.H] = PdfNames.I;
+            this.FieldDictionary[PdfNames.FT] = PdfNames.Btn;
+            this.FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+            this.FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+            this.FieldDictionary[PdfNames.H] = PdfNames.I;
             // AS and V both start at Off so a new field is unchecked and its appearance state
             // matches its value.
-            this.ProcessSymbol[PdfNames.AS] = PdfNames.Off;
-            this.ProcessSymbol[PdfNames.V] = PdfNames.Off;
+            this.FieldDictionary[PdfNames.AS] = PdfNames.Off;
+            this.FieldDictionary[PdfNames.V] = PdfNames.Off;
             // The one-point rectangle is only a placeholder, later replaced by the widget size and
             // Location.
-            this.ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+            this.FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
             // A flag value of 4 sets the Print bit, so the box also shows when printed.
-            this.ProcessSymbol[PdfNames.F] = new PdfCosNumber(4);
+            this.FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
 
-            this.ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+            this.FieldDictionary[PdfNames.T] = new PdfCosString(name);
 
             // A solid border one point wide.
             PdfCosDictionary mk = new PdfCosDictionary();
             mk[PdfNames.S] = PdfNames.S;
             mk[PdfNames.W] = new PdfCosNumber(1);
-            this.ProcessSymbol[PdfNames.BS] = mk;
+            this.FieldDictionary[PdfNames.BS] = mk;
 
             PdfCosDictionary normalAppearanceSubDictionary = new PdfCosDictionary();
             // Yes is the only on state made here, so export value matching against this widget
@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.Forms
             PdfCosDictionary normalAppearance = new PdfCosDictionary();
             normalAppearance[PdfNames.N] = normalAppearanceSubDictionary;
 
-            this.ProcessSymbol[PdfNames.AP] = normalAppearance;
+            this.FieldDictionary[PdfNames.AP] = normalAppearance;
 
             // BuildNetwork must be set before RebuildPath, which builds Widgets from
             // ProcessSymbol; without it Widgets[0] below would not exist.
-            MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+            MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 
-            RebuildPath();
+            CreateWidgets();
                         
             // Both appearances start as 1x1 like the placeholder rectangle, and the font and color
             // are set on the widget rather than on the field.
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Forms
 
             // A loaded dictionary is used as it stands, with no defaults added, so an existing
             // document keeps its keys.
-            this.ProcessSymbol = fieldDictionary;
+            this.FieldDictionary = fieldDictionary;
 
             // BuildNetwork and the name are set only when assignName is true; otherwise the state
             // the base constructor left is kept.
@@ -100,10 +100,10 @@ namespace Mivoza.Pdf.Forms
             {
                 this.name = fieldName;
 
-                MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+                MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
             }
 
-            RebuildPath();
+            CreateWidgets();
         }
         
         /// <summary>
@@ -208,11 +208,11 @@ namespace Mivoza.Pdf.Forms
                 // Null is stored as an empty name rather than removing DV.
                 string dv = value != null ? value.ToString() : "";
 
-                this.ProcessSymbol[PdfNames.DV] = new PdfCosName(dv);
+                this.FieldDictionary[PdfNames.DV] = new PdfCosName(dv);
             }
         }
 
-        internal override void OrderStream(FdfField resolver)
+        internal override void ImportFdf(FdfField resolver)
         {
             // ReadOnly is lifted only while Value is written, so the reset still applies, and is
             // then restored.
@@ -229,10 +229,10 @@ namespace Mivoza.Pdf.Forms
 
             this.ReadOnly = readOnly;
 
-            base.OrderStream(resolver);
+            base.ImportFdf(resolver);
         }
 
-        internal override void FreeSelection(XfdfField provider)
+        internal override void ImportXfdf(XfdfField provider)
         {
             bool readOnly = this.ReadOnly;
             this.ReadOnly = false;

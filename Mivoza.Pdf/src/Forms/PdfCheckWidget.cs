@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Forms
             exportValue = "Yes";
             optionIndex = -1;
 
-            PdfCosDictionary apearnceDictionary = GenerateEditor[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary apearnceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
             if (apearnceDictionary != null)
             {
                 PdfCosDictionary normapAppearanceDictinary = apearnceDictionary[PdfNames.N] as PdfCosDictionary;
@@ -77,10 +77,10 @@ namespace Mivoza.Pdf.Forms
 
                             // The widget's own /Opt is checked first. The parent dictionary's /Opt
                             // is used only when the widget has none.
-                            exportOptions = GenerateEditor[PdfNames.Opt] as PdfCosArray;
+                            exportOptions = AnnotationDictionary[PdfNames.Opt] as PdfCosArray;
                             if (exportOptions == null)
                             {
-                                PdfCosDictionary form = GenerateEditor[PdfNames.Parent] as PdfCosDictionary;
+                                PdfCosDictionary form = AnnotationDictionary[PdfNames.Parent] as PdfCosDictionary;
                                 if (form != null)
                                 {
                                     exportOptions = form[PdfNames.Opt] as PdfCosArray;
@@ -139,19 +139,19 @@ namespace Mivoza.Pdf.Forms
             get
             {
                 // A widget with no /AS entry reads as unchecked ("/Off").
-                return GenerateEditor.GetString("/AS", "/Off");
+                return AnnotationDictionary.GetString("/AS", "/Off");
             }
             set
             {
                 // Writing the same state again is skipped, so neither /AS nor /V is rewritten.
                 if (value != ShowPciture)
                 {
-                    GenerateEditor[PdfNames.AS] = new PdfCosName(value);
+                    AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
                     // /V is mirrored only when the widget dictionary already holds a non-empty /V.
                     // It is never added here.
-                    if (GenerateEditor.GetString("/V", "") != "")
+                    if (AnnotationDictionary.GetString("/V", "") != "")
                     {
-                        GenerateEditor[PdfNames.V] = new PdfCosName(value);
+                        AnnotationDictionary[PdfNames.V] = new PdfCosName(value);
                     }
                 }
             }
@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Forms
                 // When /MK or /CA is missing, or /CA holds a code not listed below, the style is
                 // Unknown.
                 PdfCheckStyle useFillPattern = PdfCheckStyle.Unknown;
-                PdfCosDictionary dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     string text = dictionary.GetString("/CA", "");
@@ -204,11 +204,11 @@ namespace Mivoza.Pdf.Forms
                 // removes /CA instead.
                 if (value != PdfCheckStyle.Unknown)
                 {
-                    PdfCosDictionary dictionary = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (dictionary == null)
                     {
                         dictionary = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.MK] = dictionary;
+                        AnnotationDictionary[PdfNames.MK] = dictionary;
                     }
                     // "4" (Check) is the fallback for any style value not matched below.
                     string text = "4";
@@ -240,7 +240,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary dictionary2 = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary dictionary2 = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (dictionary2 != null)
                     {
                         dictionary2[PdfNames.CA] = null;
@@ -248,13 +248,13 @@ namespace Mivoza.Pdf.Forms
                         // written.
                         if (dictionary2.Count == 0)
                         {
-                            GenerateEditor[PdfNames.MK] = null;
+                            AnnotationDictionary[PdfNames.MK] = null;
                         }
                     }
                 }
                 // Appearances are regenerated after every change, including a reset to Unknown, so
                 // the drawn mark follows the style.
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
                     apearnceKey = "/" + apearnceKey;
                     exportValue = value;
 
-                    PdfCosDictionary apearnceDictionary = GenerateEditor[PdfNames.AP] as PdfCosDictionary;
+                    PdfCosDictionary apearnceDictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                     if (apearnceDictionary != null)
                     {
                         PdfCosDictionary normalAppearanceDictinary = apearnceDictionary[PdfNames.N] as PdfCosDictionary;
@@ -333,7 +333,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // If the field dictionary has no /T, it is treated as merged with a widget, and
                 // the named parent holds the field value /V.
-                PdfCosDictionary dictionary = Field.ProcessSymbol;
+                PdfCosDictionary dictionary = Field.FieldDictionary;
                 if (dictionary.GetString("/T", "") == "")
                 {
                     dictionary = dictionary[PdfNames.Parent] as PdfCosDictionary;
@@ -512,11 +512,11 @@ namespace Mivoza.Pdf.Forms
             // /AP and the subdictionary are created on demand when a stream is stored.
             if (stateAppearance != null)
             {
-                PdfCosDictionary dictionary = GenerateEditor[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 if (dictionary == null)
                 {
                     dictionary = new PdfCosDictionary();
-                    GenerateEditor[PdfNames.AP] = dictionary;
+                    AnnotationDictionary[PdfNames.AP] = dictionary;
                 }
                 PdfCosDictionary dictionary2 = dictionary[appearanceType] as PdfCosDictionary;
                 if (dictionary2 == null)
@@ -528,7 +528,7 @@ namespace Mivoza.Pdf.Forms
             }
             else
             {
-                PdfCosDictionary dictionary3 = GenerateEditor[PdfNames.AP] as PdfCosDictionary;
+                PdfCosDictionary dictionary3 = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
                 if (dictionary3 != null)
                 {
                     PdfCosDictionary dictionary4 = dictionary3[appearanceType] as PdfCosDictionary;
@@ -550,9 +550,9 @@ namespace Mivoza.Pdf.Forms
         /// "/Off" counts as the checked state. If several such keys exist, the last one enumerated
         /// wins.
         /// </summary>
-        internal override void EditPartition()
+        internal override void LoadAppearance()
         {
-            PdfCosDictionary dictionary = GenerateEditor[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary dictionary = AnnotationDictionary[PdfNames.AP] as PdfCosDictionary;
             if (dictionary != null)
             {
                 PdfCosDictionary dictionary2 = dictionary[PdfNames.N] as PdfCosDictionary;
@@ -639,14 +639,14 @@ namespace Mivoza.Pdf.Forms
         /// Rebuilds only the normal (/N) checked and unchecked appearances. Rollover and down
         /// appearances are left as they are.
         /// </summary>
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             // Nothing is generated when the widget rectangle reports CloseBitmap.
-            if (InsertProcess.IsEmpty)
+            if (PageRectangle.IsEmpty)
             {
                 return;
             }
-            PdfStandardRectangle widgetRectangle = InsertProcess;
+            PdfStandardRectangle widgetRectangle = PageRectangle;
             int rotation = Rotation;
             double num = widgetRectangle.Width;
             double num2 = widgetRectangle.Height;
@@ -664,7 +664,7 @@ namespace Mivoza.Pdf.Forms
             CheckedStateNormalAppearance = new PdfAnnotationAppearance(num, num2);
             CheckedStateNormalAppearance.Graphics.AllocateNode();
             // One matrix array is shared by both the checked and the unchecked stream.
-            PdfCosArray matrix = RebuildMemory();
+            PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             DrawAppearance(appearance, "/N", true);
             UncheckedStateNormalAppearance = new PdfAnnotationAppearance(num, num2);
@@ -680,11 +680,11 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         private void DrawAppearance(PdfAnnotationAppearance stateAppearance, string appearanceType, bool drawCheckMark)
         {
-            AllocateControl(stateAppearance);
+            DrawBackground(stateAppearance);
 
             // The returned margins are indexed as left, bottom, right and top by DrawCheckMark.
             // The second argument is true only for the down (/D) appearance.
-            double[] array = OrderStore(stateAppearance, appearanceType == "/D");
+            double[] array = DrawBorder(stateAppearance, appearanceType == "/D");
             if (drawCheckMark)
             {
                 DrawCheckMark(stateAppearance, array);
@@ -770,9 +770,9 @@ namespace Mivoza.Pdf.Forms
         /// string, a size of 0 means automatic sizing. The /CA codes above are characters in that
         /// font.
         /// </summary>
-        internal override string RemovePlugin(PdfFont font, PdfColor color)
+        internal override string BuildDefaultAppearance(PdfFont font, PdfColor color)
         {
-            string text = base.RemovePlugin(font, color);
+            string text = base.BuildDefaultAppearance(font, color);
             if (font == null)
             {
                 text = "/ZapfDingbats 0 Tf " + text;

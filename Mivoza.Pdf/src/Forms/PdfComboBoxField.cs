@@ -18,36 +18,36 @@ namespace Mivoza.Pdf.Forms
     {
       // Rejects a null or empty name, or one with a blank part between dots, before any dictionary
       // is built.
-      AttachMemory(name);
+      ValidateName(name);
       Type = PdfFieldType.ComboBox;
 
       // Field type and the Combo flag are written before the widget keys so that this one
       // dictionary serves as both field and widget annotation.
-      ProcessSymbol[PdfNames.FT] = PdfNames.Ch;
-      ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(FieldFlags.Combo);
+      FieldDictionary[PdfNames.FT] = PdfNames.Ch;
+      FieldDictionary[PdfNames.Ff] = new PdfCosNumber(FieldFlags.Combo);
 
       // init merge dictionary
-      ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
-      ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
+      FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+      FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
       // Placeholder 1x1 rectangle; the widget needs a /Rect to be a valid annotation until a real
       // position is given.
-      ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
-      ProcessSymbol[PdfNames.F] = new PdfCosNumber((double)Annotations.PdfAnnotationFlags.Print);
-      ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+      FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+      FieldDictionary[PdfNames.F] = new PdfCosNumber((double)Annotations.PdfAnnotationFlags.Print);
+      FieldDictionary[PdfNames.T] = new PdfCosString(name);
       // An empty option list is always present, so later readers of /Opt never see null.
-      ProcessSymbol[PdfNames.Opt] = new PdfCosArray();
+      FieldDictionary[PdfNames.Opt] = new PdfCosArray();
       PdfCosDictionary border = new PdfCosDictionary();
       border[PdfNames.S] = PdfNames.S;
       border[PdfNames.W] = new PdfCosNumber(1);
-      ProcessSymbol[PdfNames.BS] = border;
+      FieldDictionary[PdfNames.BS] = border;
       // The merged dictionary is built only after every field and widget key above is in place, so
       // it sees all of them.
-      MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+      MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
      
 
       // Must follow the /Subtype Widget entry; RebuildPath then creates exactly one widget from
       // this dictionary, which makes Widgets[0] valid below.
-      RebuildPath();
+      CreateWidgets();
 
       // set default values
       Widgets[0].Font= new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
@@ -74,16 +74,16 @@ namespace Mivoza.Pdf.Forms
       }
       // Assigning ProcessSymbol also rebuilds the dotted name and loads the additional actions, so
       // it must come before the explicit name override.
-      ProcessSymbol = dictionary;
+      FieldDictionary = dictionary;
       if (assignName)
       {
         this.name = name;
-        MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+        MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
       }
 
       // Widgets are created from /Kids or from the dictionary itself, then the field's values are
       // loaded.
-      RebuildPath();
+      CreateWidgets();
       PopulateField();
     }
 
@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Forms
     /// ReadOnly is cleared for the assignment below and then put back, so the read-only bit ends up
     /// as it was before.
     /// </summary>
-    internal override void OrderStream(FdfField resolver)
+    internal override void ImportFdf(FdfField resolver)
     {
       bool tempReadOnly = ReadOnly;
       ReadOnly = false;
@@ -146,7 +146,7 @@ namespace Mivoza.Pdf.Forms
 
       ReadOnly = tempReadOnly;
 
-      base.OrderStream(resolver);
+      base.ImportFdf(resolver);
 
       // long.MaxValue marks an unused mask. FreeSelection takes priority; otherwise EditProcess
       // sets flags and ProcessSymbol then overrides them with each bit's meaning inverted.

@@ -35,12 +35,12 @@ namespace Mivoza.Pdf.Forms
     /// Rebuilds the normal appearance: border and background first, then the selected text when a
     /// font and a selection exist.
     /// </summary>
-    internal override void EnableDialog()
+    internal override void BuildAppearance()
     {
-      if (InsertProcess.IsEmpty) return;
+      if (PageRectangle.IsEmpty) return;
 
       // create normal appearance
-      PdfStandardRectangle rec = InsertProcess;
+      PdfStandardRectangle rec = PageRectangle;
       int oldRotation = Rotation;
       double width = rec.Width;
       double height = rec.Height;
@@ -54,11 +54,11 @@ namespace Mivoza.Pdf.Forms
       }
       NormalAppearance = new PdfAnnotationAppearance(width, height);
       NormalAppearance.Graphics.AllocateNode();
-      PdfCosArray matrix = RebuildMemory();
+      PdfCosArray matrix = GetRotationMatrix();
       appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
-      AllocateControl(appearance);
+      DrawBackground(appearance);
 
-      double[] margins = OrderStore(appearance, false);
+      double[] margins = DrawBorder(appearance, false);
       // Clip region is the box minus the margins, left, bottom, right, top; e.g. width 100 with
       // margins 2 and 2 gives 96.
       ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, margins[0], margins[1],
@@ -69,11 +69,11 @@ namespace Mivoza.Pdf.Forms
       if (Font != null && ShowMenu.SelectedIndex != -1)
       {
         // allocate default appearance resource containers
-        PdfCosDictionary dr = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
+        PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
         if (dr == null)
         {
           dr = new PdfCosDictionary();
-          GenerateEditor[PdfNames.DR] = dr;
+          AnnotationDictionary[PdfNames.DR] = dr;
         }
         // Any font entries already in /DR are replaced by a fresh dictionary that holds only the
         // current font.
@@ -82,8 +82,8 @@ namespace Mivoza.Pdf.Forms
 
         // write default appearance
         fonts[Font.BaseFontNameWithoutSubsetTag] = Font.FontDictionary;
-        string da = RemovePlugin(Font, TextColor);
-        GenerateEditor[PdfNames.DA] = new PdfCosString(da);
+        string da = BuildDefaultAppearance(Font, TextColor);
+        AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
         // draw text
         string text = ShowMenu.SelectedItem.Name;
@@ -101,13 +101,13 @@ namespace Mivoza.Pdf.Forms
 
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "/Tx BMC\nBT\n");
 
-        string aDa = RemovePlugin(aFont, TextColor);
+        string aDa = BuildDefaultAppearance(aFont, TextColor);
         // Size 0 means auto-size. The /DA string is built at 10 points and the font is then put
         // back to 0, so the stored size is unchanged.
         if (aFont.Size == 0)
         {
           aFont.Size = 10; // do not need to correct because text is displayed without clipping
-          aDa = RemovePlugin(aFont, TextColor);
+          aDa = BuildDefaultAppearance(aFont, TextColor);
           aFont.Size = 0; // switch to auto-size
         }
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, aDa);

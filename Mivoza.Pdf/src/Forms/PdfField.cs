@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Forms
       dictionary = new PdfCosDictionaryContainer();
     }
 
-    internal PdfCosDictionary ProcessSymbol
+    internal PdfCosDictionary FieldDictionary
     {
       get
       {
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Forms
     /// Chain from the topmost parent that has no /Fields array down to this dictionary. The first
     /// parent holding /Fields stops the walk and is left out.
     /// </summary>
-    internal List<PdfCosDictionary> SortQueue
+    internal List<PdfCosDictionary> AncestorChain
     {
       get
       {
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Forms
       // the form and from every page before the rename is recorded.
       set
       {
-        AttachMemory(value);
+        ValidateName(value);
 
         // notify form that name is changing
         if (Form != null)
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.Forms
           Form.RemoveField(this);
         }
 
-        ProcessSymbol[PdfNames.T] = new PdfCosString(value);
+        FieldDictionary[PdfNames.T] = new PdfCosString(value);
         // The merged dictionary is rebuilt after /T changes so that it carries the new name.
         mergedDictionary = FormFieldHelper.ExpandDottedName(dictionary);
 
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Forms
     /// and also its entry in the page's /Annots at the same index. When the widget is not found on
     /// its page, only the widget is updated.
     /// </summary>
-    internal void RebuildTextFile()
+    internal void SeparateWidget()
     {
       // check if is widget annotation
       if (dictionary.GetString("/Subtype", "") == "/Widget")
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.Forms
         PdfCosDictionary merged = FormFieldHelper.GetWidget(dictionary);
         if (merged != null)
         {
-          widgets[0].GenerateEditor = merged;
+          widgets[0].AnnotationDictionary = merged;
           if (index != -1)
           {
             (widgets[0].Page.ContentStreamContainer[PdfNames.Annots] as PdfCosArray)[index] = merged;
@@ -428,7 +428,7 @@ namespace Mivoza.Pdf.Forms
     /// Throws for a null or empty name, and for names like "a..b" or "a. .b" whose parts are blank
     /// after trimming.
     /// </summary>
-    internal void AttachMemory(string name)
+    internal void ValidateName(string name)
     {
       if (string.IsNullOrEmpty(name))
       {
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Forms
       }
     }
 
-    internal void RebuildPath()
+    internal void CreateWidgets()
     {
       PdfFieldWidget widget;
       // check is widget
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Forms
 
     private void LoadActions()
     {
-      PdfCosDictionary aa = this.ProcessSymbol[PdfNames.AA] as PdfCosDictionary;
+      PdfCosDictionary aa = this.FieldDictionary[PdfNames.AA] as PdfCosDictionary;
       if (aa != null)
       {
         PdfCosDictionary c = aa[PdfNames.C] as PdfCosDictionary;
@@ -551,23 +551,23 @@ namespace Mivoza.Pdf.Forms
     {
       if (action != null)
       {
-        PdfCosDictionary aa = ProcessSymbol[PdfNames.AA] as PdfCosDictionary;
+        PdfCosDictionary aa = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
         if (aa == null)
         {
           aa = new PdfCosDictionary();
-          ProcessSymbol[PdfNames.AA] = aa;
+          FieldDictionary[PdfNames.AA] = aa;
         }
         aa[key] = action.CosAction;
       }
       else
       {
-        PdfCosDictionary aa = ProcessSymbol[PdfNames.AA] as PdfCosDictionary;
+        PdfCosDictionary aa = FieldDictionary[PdfNames.AA] as PdfCosDictionary;
         if (aa != null)
         {
           aa[key] = null;
           if (aa.Count == 0)
           {
-            ProcessSymbol[PdfNames.AA] = null;
+            FieldDictionary[PdfNames.AA] = null;
           }
         }
       }
@@ -578,7 +578,7 @@ namespace Mivoza.Pdf.Forms
     /// Same rule as for the combo flags: FreeSelection wins; otherwise ProcessSymbol applies
     /// inverted bits after EditProcess.
     /// </summary>
-    internal virtual void OrderStream(FdfField resolver)
+    internal virtual void ImportFdf(FdfField resolver)
     {
       if (resolver.FieldFlags != long.MaxValue)
       {
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Forms
       }
     }
 
-    internal virtual void FreeSelection(XfdfField provider)
+    internal virtual void ImportXfdf(XfdfField provider)
     {
       Value = provider.Value;
     }
@@ -612,7 +612,7 @@ namespace Mivoza.Pdf.Forms
     /// <summary>
     /// Only the first entry is used; an empty array throws.
     /// </summary>
-    internal virtual void EditProcess(string[] values)
+    internal virtual void ImportXmlValues(string[] values)
     {
       Value = values[0];
     }

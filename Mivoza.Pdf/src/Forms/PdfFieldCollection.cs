@@ -111,8 +111,8 @@ namespace Mivoza.Pdf.Forms
             // field object is never stored here.
             if (this[newItem.Name] != null)
             {
-                newItem.RebuildTextFile();
-                this[newItem.Name].RebuildTextFile();
+                newItem.SeparateWidget();
+                this[newItem.Name].SeparateWidget();
 
                 for (int i = 0; i < newItem.Widgets.Count; i++)
                 {
@@ -133,8 +133,8 @@ namespace Mivoza.Pdf.Forms
 
                 if (documentField != null)
                 {
-                    newItem.RebuildTextFile();
-                    documentField.RebuildTextFile();
+                    newItem.SeparateWidget();
+                    documentField.SeparateWidget();
 
                     for (int i = 0; i < newItem.Widgets.Count; i++)
                     {
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Forms
 
                 for (int j = 0; j < widgets.Count; j++)
                 {
-                    if (widgets[j].GenerateEditor == item)
+                    if (widgets[j].AnnotationDictionary == item)
                     {
                         return widgets[j];
                     }

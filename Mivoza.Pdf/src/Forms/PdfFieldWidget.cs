@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.Forms
         {
             // A new widget starts with a border style dictionary of style S and width 1, so
             // BorderWidth reads 1 before any set.
-            GenerateEditor[PdfNames.Subtype] = PdfNames.Widget;
+            AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
             PdfCosDictionary dictionary = new PdfCosDictionary();
             dictionary[PdfNames.S] = PdfNames.S;
             dictionary[PdfNames.W] = new PdfCosNumber(1);
-            GenerateEditor[PdfNames.BS] = dictionary;
+            AnnotationDictionary[PdfNames.BS] = dictionary;
             annotationType = PdfAnnotationType.Widget;
         }
 
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
             annotationType = PdfAnnotationType.Widget;
             // Reloads the focus and blur actions from an existing AA dictionary, so Focus and Blur
             // reflect the loaded file.
-            DeleteDatabase();
+            LoadAdditionalActions();
         }
         /// <summary><para>
         /// Returns field, or null.
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Forms
                 focusAction = value;
                 // Setting null passes null under the same key, so the stored entry follows the
                 // property.
-                DeleteVector("/Fo", focusAction);
+                SetAdditionalAction("/Fo", focusAction);
             }
         }
         /// <summary><para>
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 blurAction = value;
-                DeleteVector("/Bl", blurAction);
+                SetAdditionalAction("/Bl", blurAction);
             }
         }
         /// <summary><para>
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor retVal = null;
 
-                PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (mk != null)
                 {
                     // A missing BC entry returns null from the getter rather than a default
@@ -142,11 +142,11 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (value.ColorSpace.Type != PdfColorSpaceType.Gray && value.ColorSpace.Type != PdfColorSpaceType.Rgb && value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BorderColor", "BorderColor must be Gray, RGB or CMYK.");
-                    PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mk == null)
                     {
                         mk = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.MK] = mk;
+                        AnnotationDictionary[PdfNames.MK] = mk;
                     }
                     // The array is rebuilt from the colour's own components on every set; no
                     // earlier entry is kept.
@@ -155,18 +155,18 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mk != null)
                     {
                         mk[PdfNames.BC] = null;
                         // An MK dictionary left empty is dropped from the widget rather than
                         // written out empty.
                         if (mk.Count == 0)
-                            GenerateEditor[PdfNames.MK] = null;
+                            AnnotationDictionary[PdfNames.MK] = null;
                     }
                 }
                 // Runs after every set, including a set to null.
-                EnableDialog();
+                BuildAppearance();
             }
         }
         /// <summary><para>
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Forms
                 // The default of 1 applies when BS or its W entry is absent.
                 double retVal = 1;
 
-                PdfCosDictionary bs = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (bs != null)
                 {
                     retVal = bs.GetNumber("/W", 1);
@@ -200,17 +200,17 @@ namespace Mivoza.Pdf.Forms
                 // width.
                 if (value != BorderWidth)
                 {
-                    PdfCosDictionary bs = GenerateEditor[PdfNames.BS] as PdfCosDictionary;
+                    PdfCosDictionary bs = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                     if (bs == null)
                     {
                         bs = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.BS] = bs;
+                        AnnotationDictionary[PdfNames.BS] = bs;
                         // A newly made BS dictionary gets style S before its width, in the same
                         // order as the constructor.
                         bs[PdfNames.S] = PdfNames.S;
                     }
                     bs[PdfNames.W] = new PdfCosNumber(value);
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Forms
             {
                 PdfColor retVal = null;
 
-                PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (mk != null)
                 {
                     PdfCosArray bg = mk.GetArray("/BG", null);
@@ -251,26 +251,26 @@ namespace Mivoza.Pdf.Forms
                 {
                     if (value.ColorSpace.Type != PdfColorSpaceType.Gray && value.ColorSpace.Type != PdfColorSpaceType.Rgb && value.ColorSpace.Type != PdfColorSpaceType.Cmyk)
                         throw new ArgumentOutOfRangeException("BackgroundColor", "BackgroundColor must be Gray, RGB or CMYK.");
-                    PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mk == null)
                     {
                         mk = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.MK] = mk;
+                        AnnotationDictionary[PdfNames.MK] = mk;
                     }
                     PdfCosArray bg = new PdfCosArray(value.Components);
                     mk[PdfNames.BG] = bg;
                 }
                 else
                 {
-                    PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mk != null)
                     {
                         mk[PdfNames.BG] = null;
                         if (mk.Count == 0)
-                            GenerateEditor[PdfNames.MK] = null;
+                            AnnotationDictionary[PdfNames.MK] = null;
                     }
                 }
-                EnableDialog();
+                BuildAppearance();
             }
         }
         /// <summary><para>
@@ -286,7 +286,7 @@ namespace Mivoza.Pdf.Forms
                 PdfColor retVal = null;
 
                 // The DA string is scanned from its end, so the last colour operator in it wins.
-                string da = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
+                string da = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
                 if (da != "")
                 {
                     char[] separators = new char[] { ' ', '\n', '\r' };
@@ -356,8 +356,8 @@ namespace Mivoza.Pdf.Forms
 
                 // The text colour lives only in the DA string, so DA is rebuilt from the current
                 // font and the new colour.
-                EnableImage(font, value);
-                EnableDialog();
+                SetDefaultAppearance(font, value);
+                BuildAppearance();
             }
         }
         /// <summary><para>
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf.Forms
             {
                 int retVal = 0;
 
-                PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                 if (mk != null)
                 {
                     // A missing MK or R entry reads as 0.
@@ -389,14 +389,14 @@ namespace Mivoza.Pdf.Forms
                     throw new ArgumentOutOfRangeException("Rotation");
                 if (value != Rotation)
                 {
-                    PdfCosDictionary mk = GenerateEditor[PdfNames.MK] as PdfCosDictionary;
+                    PdfCosDictionary mk = AnnotationDictionary[PdfNames.MK] as PdfCosDictionary;
                     if (mk == null)
                     {
                         mk = new PdfCosDictionary();
-                        GenerateEditor[PdfNames.MK] = mk;
+                        AnnotationDictionary[PdfNames.MK] = mk;
                     }
                     mk[PdfNames.R] = new PdfCosNumber(value);
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -432,8 +432,8 @@ namespace Mivoza.Pdf.Forms
 
                 // The current TextColor is read back from DA first, so changing the font keeps the
                 // colour.
-                EnableImage(font, TextColor);
-                EnableDialog();
+                SetDefaultAppearance(font, TextColor);
+                BuildAppearance();
             }
         }
         /// <summary><para>
@@ -514,7 +514,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // The enum value is written straight into the F flags, replacing every other flag
                 // bit.
-                GenerateEditor[PdfNames.F] = new PdfCosNumber((int)value);
+                AnnotationDictionary[PdfNames.F] = new PdfCosNumber((int)value);
             }
         }
         /// <summary><para>
@@ -613,13 +613,13 @@ namespace Mivoza.Pdf.Forms
             // The widget ends detached from any page.
             page = null;
         }
-        internal override void EditPartition()
+        internal override void LoadAppearance()
         {
-            base.EditPartition();
+            base.LoadAppearance();
             string dr = "";
             double fontSize = 0;
 
-            string da = FormFieldHelper.GetDefaultAppearance(GenerateEditor);
+            string da = FormFieldHelper.GetDefaultAppearance(AnnotationDictionary);
             if (da != "")
             {
                 // '/' is a separator, so the font name token comes without its slash and one is
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.Forms
             {
                 // Looks up the font resource named in DA; when it is missing the font field keeps
                 // its earlier value.
-                PdfCosDictionary fontDictionary = FormFieldHelper.FindFont(GenerateEditor, dr);
+                PdfCosDictionary fontDictionary = FormFieldHelper.FindFont(AnnotationDictionary, dr);
                 if (fontDictionary != null)
                 {
                     font = PdfFont.CreateFromFontDictionary(fontDictionary);
@@ -654,10 +654,10 @@ namespace Mivoza.Pdf.Forms
                 }
             }
         }
-        internal override void DeleteDatabase()
+        internal override void LoadAdditionalActions()
         {
-            base.DeleteDatabase();
-            PdfCosDictionary aa = GenerateEditor[PdfNames.AA] as PdfCosDictionary;
+            base.LoadAdditionalActions();
+            PdfCosDictionary aa = AnnotationDictionary[PdfNames.AA] as PdfCosDictionary;
             if (aa != null)
             {
                 // The focus action is read from the AA dictionary key Fo and the blur action from
@@ -666,7 +666,7 @@ namespace Mivoza.Pdf.Forms
                 InitAdditionalAction(aa, "/Bl", ref blurAction);
             }
         }
-        internal virtual string RemovePlugin(PdfFont textFont, PdfColor textColor)
+        internal virtual string BuildDefaultAppearance(PdfFont textFont, PdfColor textColor)
         {
             string daString = "";
 
@@ -701,20 +701,20 @@ namespace Mivoza.Pdf.Forms
             // string.
             return daString + fcstring;
         }
-        internal void EnableImage(PdfFont textFont, PdfColor textColor)
+        internal void SetDefaultAppearance(PdfFont textFont, PdfColor textColor)
         {
-            string daString = RemovePlugin(textFont, textColor);
+            string daString = BuildDefaultAppearance(textFont, textColor);
 
             // DA is always replaced, even by an empty string when both arguments are null.
-            GenerateEditor[PdfNames.DA] = new PdfCosString(daString);
+            AnnotationDictionary[PdfNames.DA] = new PdfCosString(daString);
 
             if (textFont != null)
             {
-                PdfCosDictionary dr = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
+                PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
                 if (dr == null)
                 {
                     dr = new PdfCosDictionary();
-                    GenerateEditor[PdfNames.DR] = dr;
+                    AnnotationDictionary[PdfNames.DR] = dr;
                 }
 
                 PdfCosDictionary fontDictionary = new PdfCosDictionary();
@@ -775,7 +775,7 @@ namespace Mivoza.Pdf.Forms
             aResFonts[aFont.BaseFontNameWithoutSubsetTag] = aFont.FontDictionary;
             return aFont;
         }
-        internal virtual void AllocateControl(PdfAnnotationAppearance appearance)
+        internal virtual void DrawBackground(PdfAnnotationAppearance appearance)
         {
             PdfColor c = BackgroundColor;
             if (c != null)
@@ -798,7 +798,7 @@ namespace Mivoza.Pdf.Forms
         /// Returns the insets left, bottom, right and top, all w when a border is drawn and 0
         /// otherwise.
         /// </summary>
-        internal virtual double[] OrderStore(PdfAnnotationAppearance appearance, bool flag)
+        internal virtual double[] DrawBorder(PdfAnnotationAppearance appearance, bool flag)
         {
             PdfColor c = BorderColor;
             double w = BorderWidth;

@@ -50,13 +50,13 @@ namespace Mivoza.Pdf.Forms
                     throw new ArgumentException("A PdfRadioButtonItem can be added only to a PdfRadioButtonListField.");
                 // Radio buttons are linked into Kids before the general check below, only if Kids
                 // already exists.
-                PdfCosArray kids = field.ProcessSymbol[PdfNames.Kids] as PdfCosArray;
+                PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
                 if (kids != null)
                 {
-                    if (kids.IndexOf(newItem.GenerateEditor) == -1)
+                    if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
-                        kids.Add(newItem.GenerateEditor);
-                        newItem.GenerateEditor[PdfNames.Parent] = field.ProcessSymbol;
+                        kids.Add(newItem.AnnotationDictionary);
+                        newItem.AnnotationDictionary[PdfNames.Parent] = field.FieldDictionary;
                     }
                 }
             }
@@ -64,17 +64,17 @@ namespace Mivoza.Pdf.Forms
             if (IndexOf(newItem) == -1)
             {
                 // A widget sharing the field's own dictionary is not added as its own kid.
-                if (newItem.GenerateEditor != field.ProcessSymbol)
+                if (newItem.AnnotationDictionary != field.FieldDictionary)
                 {
                     // RebuildTextFile runs before Kids is read; the next line uses Kids without a
                     // null check.
-                    field.RebuildTextFile();
+                    field.SeparateWidget();
 
-                    PdfCosArray kids = field.ProcessSymbol[PdfNames.Kids] as PdfCosArray;
-                    if (kids.IndexOf(newItem.GenerateEditor) == -1)
+                    PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
+                    if (kids.IndexOf(newItem.AnnotationDictionary) == -1)
                     {
-                        kids.Add(newItem.GenerateEditor);
-                        newItem.GenerateEditor[PdfNames.Parent] = field.ProcessSymbol;
+                        kids.Add(newItem.AnnotationDictionary);
+                        newItem.AnnotationDictionary[PdfNames.Parent] = field.FieldDictionary;
                     }
                 }
 
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Forms
         {
             PdfFieldWidget item = Items[index];
             // RebuildTextFile runs while item.Field is still set, before it is cleared.
-            item.Field.RebuildTextFile();
+            item.Field.SeparateWidget();
             item.Field = null;
-            PdfCosArray kids = field.ProcessSymbol[PdfNames.Kids] as PdfCosArray;
-            kids.Remove(item.GenerateEditor);
-            item.GenerateEditor[PdfNames.Parent] = null;
+            PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;
+            kids.Remove(item.AnnotationDictionary);
+            item.AnnotationDictionary[PdfNames.Parent] = null;
             // A removed widget also leaves its page's annotation list.
             if (item.Page != null)
                 item.Page.Annotations.Remove(item);

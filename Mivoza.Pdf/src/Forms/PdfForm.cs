@@ -102,8 +102,8 @@ namespace Mivoza.Pdf.Forms
 		    {
                 var existingField = m_fields[oldFullName];
 
-                existingField.RebuildTextFile();
-			    field.RebuildTextFile();
+                existingField.SeparateWidget();
+			    field.SeparateWidget();
                 for (int i = 0; i < field.Widgets.Count; i++)
                 {
                     field.Widgets[i].Field = null;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Forms
             
             Core.Cos.PdfCosDictionary currentCosDictionaryNode = null;
 			Core.Cos.PdfCosArray currentCosArray = this.m_acroFormCosDictionary[Core.PdfNames.Fields] as Core.Cos.PdfCosArray;
-			List<Core.Cos.PdfCosDictionary> sortedFieldList = field.SortQueue;
+			List<Core.Cos.PdfCosDictionary> sortedFieldList = field.AncestorChain;
 
             // Only the first entry of the sorted list is checked against the top-level /Fields
             // array; if it is already there the field is treated as linked and nothing is added.
@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Forms
 
 	    internal void RemoveField(PdfField field)
 	    {
-            var sortKey = field.ProcessSymbol;
+            var sortKey = field.FieldDictionary;
             var sortKeyParent = sortKey[Core.PdfNames.Parent] as Core.Cos.PdfCosDictionary;
             // Climbs from the field towards the root, unlinking it from each parent's /Kids; when
             // a parent still has other kids after the removal, the climb stops and that parent
@@ -273,13 +273,13 @@ namespace Mivoza.Pdf.Forms
                         }
                         if (annots != null)
                         {
-                            if (annots.IndexOf(field.Widgets[j].GenerateEditor) != -1)
+                            if (annots.IndexOf(field.Widgets[j].AnnotationDictionary) != -1)
                             {
                                 index = k;
                             }
                             else
                             {
-	                            if (field.Widgets[j].GenerateEditor is Core.Cos.PdfCosDictionaryContainer dictionary)
+	                            if (field.Widgets[j].AnnotationDictionary is Core.Cos.PdfCosDictionaryContainer dictionary)
 	                            {
 		                            Core.Cos.PdfCosIndirectReference current = null;
 		                            for (int annotIndex = 0; annotIndex < annots.Length; annotIndex++)
@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Forms
                       // data set is still imported.
                       try
 				      {
-                          field.OrderStream(fDFDataset);
+                          field.ImportFdf(fDFDataset);
                       }
                       catch
                       {
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Forms
                     {
                         try
                         {
-                            field.FreeSelection(xfdfDatasets[i]);
+                            field.ImportXfdf(xfdfDatasets[i]);
                         }
                         catch
                         {
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.Forms
 				{
 					try
 				    {
-                        field.EditProcess(fValues);
+                        field.ImportXmlValues(fValues);
                     }
                     catch
                     {

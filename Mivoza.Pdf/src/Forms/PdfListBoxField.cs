@@ -20,35 +20,35 @@ public class PdfListBoxField : PdfListField
     {
         // Unlike the loading constructor, this one builds a fresh field dictionary, so every entry
         // below is written here.
-        AttachMemory(name);
+        ValidateName(name);
 
         // field type is list box
         Type = PdfFieldType.ListBox;
 
         // set field type
-        ProcessSymbol[PdfNames.FT] = PdfNames.Ch;
+        FieldDictionary[PdfNames.FT] = PdfNames.Ch;
 
         // set annotation dictionary fields
-        ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
-        ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
+        FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+        FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
         // A placeholder 1x1 rectangle; the widget's real bounds are expected to be set later.
-        ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+        FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
         // Annotation flag 4 is the PDF Print flag, so the widget is printed.
-        ProcessSymbol[PdfNames.F] = new PdfCosNumber(4);
-        ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+        FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+        FieldDictionary[PdfNames.T] = new PdfCosString(name);
         // Starts with an empty option list so that adding items can insert into Opt without a null
         // check.
-        ProcessSymbol[PdfNames.Opt] = new PdfCosArray();
+        FieldDictionary[PdfNames.Opt] = new PdfCosArray();
         PdfCosDictionary bs = new PdfCosDictionary();
         bs[PdfNames.S] = PdfNames.S;
         bs[PdfNames.W] = new PdfCosNumber(1);
-        ProcessSymbol[PdfNames.BS] = bs;
+        FieldDictionary[PdfNames.BS] = bs;
 
         // The network is built after the dictionary is complete, so it sees every entry set above.
-        MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+        MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 
         // update form path
-        RebuildPath();
+        CreateWidgets();
 
         // set default appearance
         Widgets[0].Font = new Graphics.PdfStandardFont(Graphics.PdfStandardFontFace.Helvetica, 10);
@@ -70,7 +70,7 @@ public class PdfListBoxField : PdfListField
             dictionary[PdfNames.Opt] = array;
         }
 
-        ProcessSymbol = dictionary;
+        FieldDictionary = dictionary;
 
         // Only an attached field copies the name and builds the network; a detached one just wraps
         // the dictionary.
@@ -79,11 +79,11 @@ public class PdfListBoxField : PdfListField
             // copy name to the member
             this.name = name;
 
-            MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+            MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
         }
 
         // update form path
-        RebuildPath();
+        CreateWidgets();
 
         PopulateField();
     }
@@ -108,7 +108,7 @@ public class PdfListBoxField : PdfListField
         }
     }
 
-    internal override void OrderStream(FdfField arguments)
+    internal override void ImportFdf(FdfField arguments)
     {
         // ReadOnly is lifted for the update because the AttachProject setter ignores writes to a
         // read-only field; it is restored afterwards.
@@ -142,7 +142,7 @@ public class PdfListBoxField : PdfListField
 
         ReadOnly = readOnly;
 
-        base.OrderStream(arguments);
+        base.ImportFdf(arguments);
         
         // long.MaxValue marks a flag word as absent. FreeSelection decides alone; otherwise
         // EditProcess sets the flags and ProcessSymbol then overrides them with each bit inverted.

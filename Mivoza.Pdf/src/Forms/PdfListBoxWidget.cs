@@ -27,13 +27,13 @@ public class PdfListBoxWidget : PdfFieldWidget
         get { return Field as PdfListBoxField; }
     }
 
-    internal override void EnableDialog()
+    internal override void BuildAppearance()
     {
         // An empty rectangle leaves the appearance unchanged.
-        if (InsertProcess.IsEmpty)
+        if (PageRectangle.IsEmpty)
             return;
 
-        PdfStandardRectangle bounds = InsertProcess;
+        PdfStandardRectangle bounds = PageRectangle;
 
         int rotation = Rotation;
 
@@ -52,13 +52,13 @@ public class PdfListBoxWidget : PdfFieldWidget
         NormalAppearance = new PdfAnnotationAppearance(iwidth, iheight);
         NormalAppearance.Graphics.AllocateNode();
 
-        PdfCosArray matrix = RebuildMemory();
+        PdfCosArray matrix = GetRotationMatrix();
 
         appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
 
-        AllocateControl(appearance);
+        DrawBackground(appearance);
 
-        var margin = OrderStore(appearance, false);
+        var margin = DrawBorder(appearance, false);
 
         // set border
         ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, margin[0], margin[1], iwidth - margin[0] - margin[2], iheight - margin[1] - margin[3], 0);
@@ -71,12 +71,12 @@ public class PdfListBoxWidget : PdfFieldWidget
         if (Font == null)
             return;
 
-        PdfCosDictionary dr = GenerateEditor[PdfNames.DR] as PdfCosDictionary;
+        PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 
         if (dr == null)
         {
             dr = new PdfCosDictionary();
-            GenerateEditor[PdfNames.DR] = dr;
+            AnnotationDictionary[PdfNames.DR] = dr;
         }
 
         // The DR font dictionary is replaced, so it holds only the current font.
@@ -84,8 +84,8 @@ public class PdfListBoxWidget : PdfFieldWidget
         dr[PdfNames.Font] = del;
         del[Font.BaseFontNameWithoutSubsetTag] = Font.FontDictionary;
 
-        string initialValue = RemovePlugin(Font, TextColor);
-        GenerateEditor[PdfNames.DA] = new PdfCosString(initialValue);
+        string initialValue = BuildDefaultAppearance(Font, TextColor);
+        AnnotationDictionary[PdfNames.DA] = new PdfCosString(initialValue);
 
         PdfCosDictionary resources = appearance.ContentStreamContainer[PdfNames.Resources] as PdfCosDictionary;
 
@@ -180,7 +180,7 @@ public class PdfListBoxWidget : PdfFieldWidget
 
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "BT\n");
 
-        string initial = RemovePlugin(Font, TextColor);
+        string initial = BuildDefaultAppearance(Font, TextColor);
 
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, initial);
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "\n");

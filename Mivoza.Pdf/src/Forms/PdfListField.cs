@@ -97,7 +97,7 @@ public abstract class PdfListField : PdfField
                 // update appearance
                 for (int i = 0; i < Widgets.Count; i++)
                 {
-                    Widgets[i].EnableDialog();
+                    Widgets[i].BuildAppearance();
                 }
             }
         }
@@ -125,7 +125,7 @@ public abstract class PdfListField : PdfField
             if (selectedIndex >= 0)
                 array = new PdfCosArray(new double[] { selectedIndex });
 
-            ProcessSymbol[PdfNames.I] = array;
+            FieldDictionary[PdfNames.I] = array;
         }
     }
 
@@ -187,12 +187,12 @@ public abstract class PdfListField : PdfField
                 selectedIndexes = null;
             }
 
-            ProcessSymbol[PdfNames.I] = indices;
-            ProcessSymbol[PdfNames.V] = values;
+            FieldDictionary[PdfNames.I] = indices;
+            FieldDictionary[PdfNames.V] = values;
 
             for (int i = 0; i < Widgets.Count; i++)
             {
-                Widgets[i].EnableDialog();
+                Widgets[i].BuildAppearance();
             }
         }
     }
@@ -300,7 +300,7 @@ public abstract class PdfListField : PdfField
 
         // V may be a single string, used for a single selection, or an array of strings for
         // several.
-        PdfCosString element = ProcessSymbol[PdfNames.V] as PdfCosString;
+        PdfCosString element = FieldDictionary[PdfNames.V] as PdfCosString;
 
         if (element != null)
         {
@@ -308,7 +308,7 @@ public abstract class PdfListField : PdfField
             values.Add(selectedValue);
         }
 
-        PdfCosArray array = ProcessSymbol[PdfNames.V] as PdfCosArray;
+        PdfCosArray array = FieldDictionary[PdfNames.V] as PdfCosArray;
 
         if (array != null)
         {
@@ -322,7 +322,7 @@ public abstract class PdfListField : PdfField
             }
         }
 
-        array = ProcessSymbol[PdfNames.I] as PdfCosArray;
+        array = FieldDictionary[PdfNames.I] as PdfCosArray;
 
         if (array != null)
         {
@@ -339,7 +339,7 @@ public abstract class PdfListField : PdfField
         // Loading turns off Opt syncing so that items read from Opt are not written back into it.
         uriList.IsLoading = true;
 
-        array = ProcessSymbol[PdfNames.Opt] as PdfCosArray;
+        array = FieldDictionary[PdfNames.Opt] as PdfCosArray;
         
         if (array != null)
         {
@@ -448,7 +448,7 @@ public abstract class PdfListField : PdfField
         }
     }
 
-    internal override void FreeSelection(XfdfField data)
+    internal override void ImportXfdf(XfdfField data)
     {
         bool readOnly = ReadOnly;
 
@@ -479,7 +479,7 @@ public abstract class PdfListField : PdfField
         ReadOnly = readOnly;
     }
 
-    internal override void EditProcess(string[] values)
+    internal override void ImportXmlValues(string[] values)
     {
         bool readOnly = ReadOnly;
 

@@ -28,7 +28,7 @@ public class PdfListItemCollection : Collection<PdfListItem>
         if (!isLoading)
         {
             // retrieve array of export values
-            PdfCosArray array = field.ProcessSymbol[PdfNames.Opt] as PdfCosArray;
+            PdfCosArray array = field.FieldDictionary[PdfNames.Opt] as PdfCosArray;
             
             // create array for the new object
             PdfCosArray display = new PdfCosArray();
@@ -49,7 +49,7 @@ public class PdfListItemCollection : Collection<PdfListItem>
         if (!isLoading)
         {
             // retrieve array of export values
-            PdfCosArray array = field.ProcessSymbol[PdfNames.Opt] as PdfCosArray;
+            PdfCosArray array = field.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 
             // create array for the new object
             PdfCosArray display = new PdfCosArray();
@@ -69,7 +69,7 @@ public class PdfListItemCollection : Collection<PdfListItem>
         if (!isLoading)
         {
             // retrieve array of export values
-            PdfCosArray array = field.ProcessSymbol[PdfNames.Opt] as PdfCosArray;
+            PdfCosArray array = field.FieldDictionary[PdfNames.Opt] as PdfCosArray;
             
             // remove selected index
             array.RemoveAt(index);
@@ -85,7 +85,7 @@ public class PdfListItemCollection : Collection<PdfListItem>
     protected override void ClearItems()
     {
         // retrieve array of export values
-        PdfCosArray array = field.ProcessSymbol[PdfNames.Opt] as PdfCosArray;
+        PdfCosArray array = field.FieldDictionary[PdfNames.Opt] as PdfCosArray;
 
         // clear the array
         array.Clear();

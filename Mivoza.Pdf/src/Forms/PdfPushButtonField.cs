@@ -10,34 +10,34 @@ public class PdfPushButtonField : PdfField
     public PdfPushButtonField(string name)
         : base(name)
     {
-        AttachMemory(name);
+        ValidateName(name);
 
         // field type is push button
         Type = PdfFieldType.PushButton;
 
         // insert field type
-        ProcessSymbol[PdfNames.FT] = PdfNames.Btn;
+        FieldDictionary[PdfNames.FT] = PdfNames.Btn;
 
         // field is push button
-        ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(1 << 16);
+        FieldDictionary[PdfNames.Ff] = new PdfCosNumber(1 << 16);
 
         // set annotation dictionary fields
-        ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
-        ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
-        ProcessSymbol[PdfNames.H] = PdfNames.I;
-        ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
+        FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+        FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+        FieldDictionary[PdfNames.H] = PdfNames.I;
+        FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0, 0, 1, 1 });
         // Annotation flag 4 is the PDF Print flag.
-        ProcessSymbol[PdfNames.F] = new PdfCosNumber(4);
-        ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+        FieldDictionary[PdfNames.F] = new PdfCosNumber(4);
+        FieldDictionary[PdfNames.T] = new PdfCosString(name);
         PdfCosDictionary bs = new PdfCosDictionary();
         bs[PdfNames.S] = PdfNames.S;
         bs[PdfNames.W] = new PdfCosNumber(1);
-        ProcessSymbol[PdfNames.BS] = bs;
+        FieldDictionary[PdfNames.BS] = bs;
 
-        MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+        MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 
         // update form path
-        RebuildPath();
+        CreateWidgets();
 
         // set default appearance
         Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10);
@@ -51,18 +51,18 @@ public class PdfPushButtonField : PdfField
         Type = PdfFieldType.PushButton;
 
         // A loaded push button keeps its dictionary as is; no defaults or font are applied.
-        ProcessSymbol = dictionary;
+        FieldDictionary = dictionary;
 
         if (attach)
         {
             // copy name to the member
             this.name = name;
 
-            MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+            MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
         }
 
         // update form path
-        RebuildPath();
+        CreateWidgets();
     }
 
     #region Public Properties

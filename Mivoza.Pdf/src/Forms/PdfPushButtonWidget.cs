@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Forms
 
                 // Every caption change rebuilds the normal appearance, even when the value is
                 // unchanged.
-                EnableDialog();
+                BuildAppearance();
             }
         }
 
@@ -269,7 +269,7 @@ namespace Mivoza.Pdf.Forms
                         }
                     }
 
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -289,7 +289,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     _iconSize = value;
 
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -329,7 +329,7 @@ namespace Mivoza.Pdf.Forms
                     }
 
                     appearanceContainer[PdfNames.TP] = new PdfCosNumber((double)value);
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.Forms
                 {
                     this.CosDictionary[PdfNames.Q] = new PdfCosNumber((double)value);
 
-                    EnableDialog();
+                    BuildAppearance();
                 }
             }
         }
@@ -359,10 +359,10 @@ namespace Mivoza.Pdf.Forms
         /// Cached appearances and icon are rebuilt from the stored streams; entries that are not
         /// streams are skipped and leave the cached values untouched.
         /// </summary>
-        internal override void EditPartition()
+        internal override void LoadAppearance()
         {
             // Calling base partition methods.
-            base.EditPartition();
+            base.LoadAppearance();
 
             PdfCosDictionary appearancesDictionary = this.CosDictionary[PdfNames.AP] as PdfCosDictionary;
 
@@ -408,15 +408,15 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
             // An empty display rectangle has no area to draw into, so no appearance is built.
-            if (InsertProcess.IsEmpty)
+            if (PageRectangle.IsEmpty)
             {
                 return;
             }
 
-            PdfStandardRectangle displayRectangle = InsertProcess;
+            PdfStandardRectangle displayRectangle = PageRectangle;
             int rotation = this.Rotation;
             double appearanceWidth = displayRectangle.Width;
             double appearanceHeight = displayRectangle.Height;
@@ -434,7 +434,7 @@ namespace Mivoza.Pdf.Forms
             this.NormalAppearance = new PdfAnnotationAppearance(appearanceWidth, appearanceHeight);
             this.NormalAppearance.Graphics.AllocateNode();
 
-            PdfCosArray matrix = RebuildMemory();
+            PdfCosArray matrix = GetRotationMatrix();
 
             // The matrix is stored on the normal appearance's stream so viewers map the unrotated
             // form box onto the rotated widget rectangle.
@@ -450,11 +450,11 @@ namespace Mivoza.Pdf.Forms
             double formXObjectWidth = appearance.Width;
             double formXObjectHeight = appearance.Height;
 
-            AllocateControl(appearance);
+            DrawBackground(appearance);
 
             // Passing true only for the down state lets the border be drawn pressed; the four
             // returned values are the left, bottom, right and top insets used below.
-            double[] border = OrderStore(appearance, previousAddress == "/D");
+            double[] border = DrawBorder(appearance, previousAddress == "/D");
 
             // The inner box is the appearance minus the borders; for a 100 x 20 form with 1 unit
             // borders it is 98 x 18 starting at (1, 1).
@@ -511,14 +511,14 @@ namespace Mivoza.Pdf.Forms
 
             PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "BT\n");
 
-            String colorOperatorString = RemovePlugin(resourceFont, this.TextColor);
+            String colorOperatorString = BuildDefaultAppearance(resourceFont, this.TextColor);
 
             // A font size of 0 means auto size; 10 is used instead and the font and color
             // operators are rebuilt with it.
             if (resourceFont.Size == 0)
             {
                 resourceFont.Size = 10;
-                colorOperatorString = RemovePlugin(resourceFont, this.TextColor);
+                colorOperatorString = BuildDefaultAppearance(resourceFont, this.TextColor);
             }
 
             PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, colorOperatorString + "\n");

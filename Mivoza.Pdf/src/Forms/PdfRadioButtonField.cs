@@ -28,21 +28,21 @@ namespace Mivoza.Pdf.Forms
             : base(name)
         {
             //attach field dictionary to this field.
-            AttachMemory(name);
+            ValidateName(name);
 
             //set field type.
             this.Type = PdfFieldType.RadioButton;
 
             //populate field dictionary with default values.
-            this.ProcessSymbol[PdfNames.FT] = PdfNames.Btn;
-            this.ProcessSymbol[PdfNames.T] = new PdfCosString(name);
-            this.ProcessSymbol[PdfNames.V] = PdfNames.Off;
-            this.ProcessSymbol[PdfNames.Kids] = new PdfCosArray();
+            this.FieldDictionary[PdfNames.FT] = PdfNames.Btn;
+            this.FieldDictionary[PdfNames.T] = new PdfCosString(name);
+            this.FieldDictionary[PdfNames.V] = PdfNames.Off;
+            this.FieldDictionary[PdfNames.Kids] = new PdfCosArray();
             // 32768 is bit 16, which marks a button field as a radio group.
-            this.ProcessSymbol[PdfNames.Ff] = new PdfCosNumber(32768); // radio button
+            this.FieldDictionary[PdfNames.Ff] = new PdfCosNumber(32768); // radio button
 
             //attach daughter dictionaries to this field.
-            this.MergedDictionary = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
+            this.MergedDictionary = FormFieldHelper.ExpandDottedName(this.FieldDictionary);
 
         }
 
@@ -50,22 +50,22 @@ namespace Mivoza.Pdf.Forms
             : base(name)
         {
             //attach field dictionary to this field.
-            AttachMemory(name);
+            ValidateName(name);
 
             //set field type.
             this.Type = PdfFieldType.RadioButton;
 
-            this.ProcessSymbol = fieldDictionary;
+            this.FieldDictionary = fieldDictionary;
 
             // The name and daughter dictionaries are set only when renaming; otherwise the
             // inherited ones are kept.
             if (rename)
             {
                 this.name = name;
-                this.MergedDictionary = FormFieldHelper.ExpandDottedName(this.ProcessSymbol);
+                this.MergedDictionary = FormFieldHelper.ExpandDottedName(this.FieldDictionary);
             }
 
-            RebuildPath();
+            CreateWidgets();
         }
 
         /// <summary>
@@ -312,11 +312,11 @@ namespace Mivoza.Pdf.Forms
             {
                 String stringValue = value != null ? value.ToString() : "";
 
-                this.ProcessSymbol[PdfNames.DV] = new PdfCosName(stringValue);
+                this.FieldDictionary[PdfNames.DV] = new PdfCosName(stringValue);
             }
         }
 
-        internal override void OrderStream(FdfField source)
+        internal override void ImportFdf(FdfField source)
         {
             //force value setting.
             bool readOnly = this.ReadOnly;
@@ -334,7 +334,7 @@ namespace Mivoza.Pdf.Forms
 
             this.ReadOnly = readOnly;
 
-            base.OrderStream(source);
+            base.ImportFdf(source);
 
             // Int64.MaxValue marks an absent flag set. A full flag set wins and the other two are
             // skipped.
@@ -357,7 +357,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal override void FreeSelection(XfdfField controller)
+        internal override void ImportXfdf(XfdfField controller)
         {
             //force value setting.
             bool readOnly = this.ReadOnly;

@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.Forms
 	{
 		public PdfRadioButtonWidget()
 		{
-			GenerateEditor[PdfNames.Type] = PdfNames.Annot;
-			GenerateEditor[PdfNames.Subtype] = PdfNames.Widget;
-			GenerateEditor[PdfNames.H] = PdfNames.I;
-			GenerateEditor[PdfNames.AS] = PdfNames.Off;
+			AnnotationDictionary[PdfNames.Type] = PdfNames.Annot;
+			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			AnnotationDictionary[PdfNames.H] = PdfNames.I;
+			AnnotationDictionary[PdfNames.AS] = PdfNames.Off;
 			// A 1x1 placeholder rectangle; callers are expected to set the real bounds later.
-			GenerateEditor[PdfNames.Rect] = new PdfCosArray(new double[]
+			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[]
 			{
 				0.0,
 				0.0,
@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.Forms
 				1.0
 			});
 			// Annotation flags value 4 is the Print bit, so the widget is printed with the page.
-			GenerateEditor[PdfNames.F] = new PdfCosNumber(4.0);
+			AnnotationDictionary[PdfNames.F] = new PdfCosNumber(4.0);
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			// The normal appearance dictionary starts with an on-state entry named Yes next to the
 			// Off state set above.
 			pdfCosDictionary[PdfNames.Yes] = PdfCosNull.Instance;
 			PdfCosDictionary pdfCosDictionary2 = new PdfCosDictionary();
 			pdfCosDictionary2[PdfNames.N] = pdfCosDictionary;
-			GenerateEditor[PdfNames.AP] = pdfCosDictionary2;
+			AnnotationDictionary[PdfNames.AP] = pdfCosDictionary2;
 			// ZapfDingbats at size 1 matches the 1x1 placeholder appearances.
 			Font = new PdfStandardFont(PdfStandardFontFace.ZapfDingbats, 1.0);
 			TextColor = new PdfRgbColor(0, 0, 0);
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Forms
 		/// Fills the background only when BackgroundColor is set; with no background nothing is
 		/// drawn.
 		/// </summary>
-		internal override void AllocateControl(PdfAnnotationAppearance appearance)
+		internal override void DrawBackground(PdfAnnotationAppearance appearance)
 		{
 			PdfColor backgroundColor = BackgroundColor;
 			if (backgroundColor != null)
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 		/// Draws the border and returns the insets as left, top, right, bottom. With no border
 		/// colour and zero width all four stay 0.
 		/// </summary>
-		internal override double[] OrderStore(PdfAnnotationAppearance appearance, bool state)
+		internal override double[] DrawBorder(PdfAnnotationAppearance appearance, bool state)
 		{
 			PdfColor borderColor = BorderColor;
 			double width = BorderWidth;

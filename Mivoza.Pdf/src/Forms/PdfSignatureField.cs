@@ -17,45 +17,45 @@ namespace Mivoza.Pdf.Forms
 	{
 		public PdfSignatureField(string name) : base(name)
 		{
-			AttachMemory(name);
+			ValidateName(name);
 			Type = PdfFieldType.Signature;
-			ProcessSymbol[PdfNames.FT] = PdfNames.Sig;
-			ProcessSymbol[PdfNames.T] = new PdfCosString(name);
-			ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
-			ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
-			ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[]
+			FieldDictionary[PdfNames.FT] = PdfNames.Sig;
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[]
 			{
 				0.0,
 				0.0,
 				1.0,
 				1.0
 			});
-			ProcessSymbol[PdfNames.F] = new PdfCosNumber(4.0);
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4.0);
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			pdfCosDictionary[PdfNames.S] = PdfNames.S;
 			pdfCosDictionary[PdfNames.W] = new PdfCosNumber(1.0);
-			ProcessSymbol[PdfNames.BS] = pdfCosDictionary;
+			FieldDictionary[PdfNames.BS] = pdfCosDictionary;
 			// The merged widget shares the field dictionary, so field and widget keys live in one
 			// object.
-			MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
-			RebuildPath();
+			MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
+			CreateWidgets();
 		}
 
 		internal PdfSignatureField(string fieldName, PdfCosDictionary dictionary, bool hasMergedWidget) : base(fieldName)
 		{
 			Type = PdfFieldType.Signature;
-			ProcessSymbol = dictionary;
+			FieldDictionary = dictionary;
 			// A Lock entry that is not a dictionary is ignored and LockFieldAction stays null.
-			PdfCosDictionary pdfCosDictionary = ProcessSymbol[PdfNames.Lock] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary = FieldDictionary[PdfNames.Lock] as PdfCosDictionary;
 			if (pdfCosDictionary != null)
 			{
 				lockFieldAction = new PdfSignatureLockFieldAction(pdfCosDictionary);
 			}
 			if (hasMergedWidget)
 			{
-				MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+				MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 			}
-			PdfCosDictionary pdfCosDictionary2 = ProcessSymbol[PdfNames.V] as PdfCosDictionary;
+			PdfCosDictionary pdfCosDictionary2 = FieldDictionary[PdfNames.V] as PdfCosDictionary;
 			if (pdfCosDictionary2 != null)
 			{
 				string keyValueAsString = pdfCosDictionary2.GetKeyValueAsString(PdfNames.SubFilter, "");
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
 					signature = new PdfComputedDigitalSignature(pdfCosDictionary2);
 				}
 			}
-			RebuildPath();
+			CreateWidgets();
 		}
 
 		public PdfBaseDigitalSignature Signature
@@ -82,11 +82,11 @@ namespace Mivoza.Pdf.Forms
 				// visible text follows the value.
 				if (signature == null)
 				{
-					ProcessSymbol[PdfNames.V] = null;
+					FieldDictionary[PdfNames.V] = null;
 				}
 				else
 				{
-					ProcessSymbol[PdfNames.V] = signature.SignatureDictionary;
+					FieldDictionary[PdfNames.V] = signature.SignatureDictionary;
 				}
 				CreateAppearance();
 			}
@@ -102,10 +102,10 @@ namespace Mivoza.Pdf.Forms
 				lockFieldAction = value;
 				if (lockFieldAction == null)
 				{
-					ProcessSymbol[PdfNames.Lock] = null;
+					FieldDictionary[PdfNames.Lock] = null;
 					return;
 				}
-				ProcessSymbol[PdfNames.Lock] = lockFieldAction.CosDictionary;
+				FieldDictionary[PdfNames.Lock] = lockFieldAction.CosDictionary;
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Forms
 				pdfSignatureWidget.NormalAppearance = null;
 				return;
 			}
-			pdfSignatureWidget.EnableDialog();
+			pdfSignatureWidget.BuildAppearance();
 		}
 
 		private PdfBaseDigitalSignature signature;

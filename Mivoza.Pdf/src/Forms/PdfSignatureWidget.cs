@@ -29,13 +29,13 @@ namespace Mivoza.Pdf.Forms
 		/// Builds the visible signature: up to four Helvetica 10 lines (signer, reason, location,
 		/// date), scaled into the widget box.
 		/// </summary>
-		internal override void EnableDialog()
+		internal override void BuildAppearance()
 		{
 			if (SignatureField.Signature == null)
 			{
 				return;
 			}
-			PdfStandardRectangle rectangle = InsertProcess;
+			PdfStandardRectangle rectangle = PageRectangle;
 			int rotation = Rotation;
 			double width = rectangle.Width;
 			double height = rectangle.Height;
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
 			{
 				return;
 			}
-			PdfCosArray pdfCosArray = RebuildMemory();
+			PdfCosArray pdfCosArray = GetRotationMatrix();
 			appearance.ContentStreamContainer[PdfNames.Matrix] = pdfCosArray;
 			PdfStandardFont pdfStandardFont = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10.0);
 			PdfBrush pdfBrush = new PdfBrush((TextColor != null) ? TextColor : new PdfRgbColor(0, 0, 0));

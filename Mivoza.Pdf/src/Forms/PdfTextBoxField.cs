@@ -14,30 +14,30 @@ namespace Mivoza.Pdf.Forms
 	{
 		public PdfTextBoxField(string name) : base(name)
 		{
-			AttachMemory(name);
+			ValidateName(name);
 			Type = PdfFieldType.TextBox;
-			ProcessSymbol[PdfNames.FT] = PdfNames.Tx;
-			ProcessSymbol[PdfNames.Type] = PdfNames.Annot;
-			ProcessSymbol[PdfNames.Subtype] = PdfNames.Widget;
-			ProcessSymbol[PdfNames.Rect] = new PdfCosArray(new double[]
+			FieldDictionary[PdfNames.FT] = PdfNames.Tx;
+			FieldDictionary[PdfNames.Type] = PdfNames.Annot;
+			FieldDictionary[PdfNames.Subtype] = PdfNames.Widget;
+			FieldDictionary[PdfNames.Rect] = new PdfCosArray(new double[]
 			{
 				0.0,
 				0.0,
 				1.0,
 				1.0
 			});
-			ProcessSymbol[PdfNames.F] = new PdfCosNumber(4.0);
-			ProcessSymbol[PdfNames.T] = new PdfCosString(name);
+			FieldDictionary[PdfNames.F] = new PdfCosNumber(4.0);
+			FieldDictionary[PdfNames.T] = new PdfCosString(name);
 			PdfCosDictionary pdfCosDictionary = new PdfCosDictionary();
 			pdfCosDictionary[PdfNames.S] = PdfNames.S;
 			pdfCosDictionary[PdfNames.W] = new PdfCosNumber(1.0);
-			ProcessSymbol[PdfNames.BS] = pdfCosDictionary;
+			FieldDictionary[PdfNames.BS] = pdfCosDictionary;
 			// New fields start scrollable and editable, which clears the do-not-scroll and
 			// read-only bits.
 			Scroll = true;
 			ReadOnly = false;
-			MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
-			RebuildPath();
+			MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
+			CreateWidgets();
 			// Widget 0 exists only after RebuildPath, so font and colour are set after it.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10.0);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
@@ -45,23 +45,23 @@ namespace Mivoza.Pdf.Forms
 		internal PdfTextBoxField(string fieldName, PdfCosDictionary dictionary, bool hasMergedWidget) : base(fieldName)
 		{
 			Type = PdfFieldType.TextBox;
-			ProcessSymbol = dictionary;
+			FieldDictionary = dictionary;
 			if (hasMergedWidget)
 			{
 				name = fieldName;
-				MergedDictionary = FormFieldHelper.ExpandDottedName(ProcessSymbol);
+				MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 				// For a merged widget, Parent is taken from the AcroForm entry of the same
 				// dictionary.
 				MergedDictionary[PdfNames.Parent] = dictionary[PdfNames.AcroForm];
 			}
-			RebuildPath();
+			CreateWidgets();
 		}
 
 		public string Text
 		{
 			get
 			{
-				return ProcessSymbol.GetString("/V", null);
+				return FieldDictionary.GetString("/V", null);
 			}
 			set
 			{
@@ -242,13 +242,13 @@ namespace Mivoza.Pdf.Forms
 			get
 			{
 				// A missing MaxLen reads as 0; the setter writes only when the value changes.
-				return ProcessSymbol.GetInt("/MaxLen", 0);
+				return FieldDictionary.GetInt("/MaxLen", 0);
 			}
 			set
 			{
 				if (MaxLength != value)
 				{
-					ProcessSymbol[PdfNames.MaxLen] = new PdfCosNumber((double)value);
+					FieldDictionary[PdfNames.MaxLen] = new PdfCosNumber((double)value);
 				}
 			}
 		}
@@ -261,20 +261,20 @@ namespace Mivoza.Pdf.Forms
 			{
 				if (value != null)
 				{
-					ProcessSymbol[PdfNames.V] = new PdfCosString(value.ToString());
+					FieldDictionary[PdfNames.V] = new PdfCosString(value.ToString());
 				}
 				else
 				{
-					ProcessSymbol[PdfNames.V] = null;
+					FieldDictionary[PdfNames.V] = null;
 				}
 				for (int i = 0; i < Widgets.Count; i++)
 				{
-					Widgets[i].EnableDialog();
+					Widgets[i].BuildAppearance();
 				}
 			}
 		}
 
-		internal override void OrderStream(FdfField source)
+		internal override void ImportFdf(FdfField source)
 		{
 			// ReadOnly is cleared for the update and restored afterward.
 			bool flag = ReadOnly;
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Forms
 			Value = source.Value;
 			Text = source.Value;
 			ReadOnly = flag;
-			base.OrderStream(source);
+			base.ImportFdf(source);
 			// long.MaxValue marks flags as not given; when FreeSelection is present it takes
 			// priority and the other sources are skipped.
 			if (source.FieldFlags != 9223372036854775807L)
@@ -316,7 +316,7 @@ namespace Mivoza.Pdf.Forms
 		/// Fills only the text value, leaving flags unchanged, again with ReadOnly lifted during
 		/// the write.
 		/// </summary>
-		internal override void FreeSelection(XfdfField source)
+		internal override void ImportXfdf(XfdfField source)
 		{
 			bool flag = ReadOnly;
 			ReadOnly = false;

@@ -27,11 +27,11 @@ namespace Mivoza.Pdf.Forms
         /// Rebuilds the normal appearance: border and background first, then the text when a font
         /// and a value exist. The layout follows the combo box widget.
         /// </summary>
-        internal override void EnableDialog()
+        internal override void BuildAppearance()
         {
-            if (InsertProcess.IsEmpty) return;
+            if (PageRectangle.IsEmpty) return;
 
-            PdfStandardRectangle rec = InsertProcess;
+            PdfStandardRectangle rec = PageRectangle;
             int oldRotation = Rotation;
             double width = rec.Width;
             double height = rec.Height;
@@ -44,11 +44,11 @@ namespace Mivoza.Pdf.Forms
             }
             NormalAppearance = new PdfAnnotationAppearance(width, height);
             NormalAppearance.Graphics.AllocateNode();
-            PdfCosArray matrix = RebuildMemory();
+            PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
-            AllocateControl(appearance);
+            DrawBackground(appearance);
 
-            double[] margins = OrderStore(appearance, false);
+            double[] margins = DrawBorder(appearance, false);
             ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, margins[0], margins[1],
                                     width - margins[0] - margins[2], height - margins[1] - margins[3], 0);
             ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Forms
             string text = TextBoxField != null ? TextBoxField.Text : null;
             if (Font != null && !string.IsNullOrEmpty(text))
             {
-                EnableImage(Font, TextColor);
+                SetDefaultAppearance(Font, TextColor);
 
                 // A password field shows one asterisk per character.
                 if (TextBoxField.Password)
@@ -69,11 +69,11 @@ namespace Mivoza.Pdf.Forms
                 System.IO.Stream content = appearance.Graphics.CosContentStream.InternalStream;
                 PdfTokenWriter.WriteText(content, "/Tx BMC\nBT\n");
                 // Size 0 means auto-size; the text is then written at 10 points.
-                string aDa = RemovePlugin(aFont, TextColor);
+                string aDa = BuildDefaultAppearance(aFont, TextColor);
                 if (aFont.Size == 0)
                 {
                     aFont.Size = 10;
-                    aDa = RemovePlugin(aFont, TextColor);
+                    aDa = BuildDefaultAppearance(aFont, TextColor);
                     aFont.Size = 0;
                 }
                 PdfTokenWriter.WriteText(content, aDa);

@@ -1452,13 +1452,13 @@ namespace Mivoza.Pdf.Graphics
                     double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
                                   lines[i].FreeSelection || lines[i].SelectActivity
-                                      ? textBlock.OrderStream
-                                      : textBlock.FreeSelection;
+                                      ? textBlock.Width
+                                      : textBlock.JustifiedWidth;
                     // The block's trailing spacing is taken from its width. Superscripts and
                     // subscripts sit in the gap before that spacing is added back.
                     double blockSpacing =
-                        Math.Max((double)textBlock.AttachMemory,
-                            textBlock.GeneratePartition);
+                        Math.Max((double)textBlock.SuperscriptWidth,
+                            textBlock.SubscriptWidth);
                     blockWidth -= blockSpacing;
 
                     if (textBlock.BackgroundColor != null &&
@@ -1477,16 +1477,16 @@ namespace Mivoza.Pdf.Graphics
                         List<PdfFormattedTextBlock> scripts = null;
                         if (j == 0) {
                             scripts = textBlock.Superscript;
-                            scriptOffset = textBlock.RebuildPath;
+                            scriptOffset = textBlock.SuperscriptOffset;
                         } else {
                             scripts = textBlock.Subscript;
-                            scriptOffset = textBlock.QuoteOptions;
+                            scriptOffset = textBlock.SubscriptOffset;
                         }
 
                         double scriptX = blockX;
                         for (int k = 0; k < scripts.Count; k++) {
                             PdfFormattedTextBlock scriptBlock = scripts[k];
-                            double scriptWidth = scriptBlock.OrderStream;
+                            double scriptWidth = scriptBlock.Width;
                             if (scriptBlock.BackgroundColor != null &&
                                 scriptBlock.BackgroundColor.Color != null) {
                                 this.CurrentState.NavigateAssembly(
@@ -1494,7 +1494,7 @@ namespace Mivoza.Pdf.Graphics
                                     scriptBlock.BackgroundColor, this.graphicsContainer);
                                 ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, scriptX,
                                     -scriptOffset + lineY,
-                                    scriptWidth, -scriptBlock.SelectActivity, 0.0);
+                                    scriptWidth, -scriptBlock.HeightAboveBaseline, 0.0);
                                 ContentOperatorWriter.Fill(this.cosContentStream.InternalStream);
                             }
 
@@ -1550,7 +1550,7 @@ namespace Mivoza.Pdf.Graphics
                     // block has ExitServer set. In that case it opens right after that block
                     // instead.
                     if (lines[i].Blocks.Count <= 0 ||
-                        !lines[i].Blocks[0].ExitServer) {
+                        !lines[i].Blocks[0].IsBullet) {
                         if (lines[i].Paragraph.StructureElement != null) {
                             if (lines[i].Paragraph.StructureElement.
                                     GenerateMarkedContentSequence) {
@@ -1616,16 +1616,16 @@ namespace Mivoza.Pdf.Graphics
 
                     byte[] encodedText = null;
                     double blockWidth = 0.0;
-                    double blockSpacing = Math.Max((double)textBlock.GeneratePartition,
-                        (double)textBlock.AttachMemory);
+                    double blockSpacing = Math.Max((double)textBlock.SubscriptWidth,
+                        (double)textBlock.SuperscriptWidth);
                     if (lines[i].Paragraph.HorizontalAlign ==
                         PdfStringHorizontalAlign.Justified &&
                         !lines[i].FreeSelection && !lines[i].SelectActivity) {
-                        blockWidth = textBlock.FreeSelection;
+                        blockWidth = textBlock.JustifiedWidth;
                         encodedText = textBlock.Font.EncodeJustifiedStringOperand(text, blockWidth,
                             textBlock.Font.UncheckStore);
                     } else {
-                        blockWidth = textBlock.OrderStream;
+                        blockWidth = textBlock.Width;
                         encodedText = textBlock.Font.EncodeStringOperand(text,
                             textBlock.Font.UncheckStore);
                     }
@@ -1690,7 +1690,7 @@ namespace Mivoza.Pdf.Graphics
                     ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, blockSpacing, 0.0);
 
                     blockX = blockX + blockWidth + blockSpacing;
-                    if (textBlock.ExitServer) {
+                    if (textBlock.IsBullet) {
                         if (lines[i].Paragraph.StructureElement != null) {
                             if (lines[i].Paragraph.StructureElement.
                                     GenerateMarkedContentSequence) {
@@ -1762,10 +1762,10 @@ namespace Mivoza.Pdf.Graphics
                 List<PdfFormattedTextBlock> scripts = null;
                 if (i == 0) {
                     scripts = textBlock.Superscript;
-                    scriptOffset = textBlock.RebuildPath;
+                    scriptOffset = textBlock.SuperscriptOffset;
                 } else {
                     scripts = textBlock.Subscript;
-                    scriptOffset = textBlock.QuoteOptions;
+                    scriptOffset = textBlock.SubscriptOffset;
                 }
 
                 scriptX = 0.0;
@@ -1803,9 +1803,9 @@ namespace Mivoza.Pdf.Graphics
                         scriptBlock.Font.Size);
                     byte[] encodedText = null;
                     double scriptWidth = 0.0;
-                    double scriptSpacing = Math.Max((double)scriptBlock.GeneratePartition,
-                        (double)scriptBlock.AttachMemory);
-                    scriptWidth = scriptBlock.OrderStream;
+                    double scriptSpacing = Math.Max((double)scriptBlock.SubscriptWidth,
+                        (double)scriptBlock.SuperscriptWidth);
+                    scriptWidth = scriptBlock.Width;
                     encodedText = scriptBlock.Font.EncodeStringOperand(scriptBlock.Text,
                         scriptBlock.Font.UncheckStore);
                     scriptWidth -= scriptSpacing;
@@ -1863,11 +1863,11 @@ namespace Mivoza.Pdf.Graphics
                     double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
                                   lines[i].FreeSelection || lines[i].SelectActivity
-                                      ? textBlock.OrderStream
-                                      : textBlock.FreeSelection;
+                                      ? textBlock.Width
+                                      : textBlock.JustifiedWidth;
                     double blockSpacing =
-                        Math.Max((double)textBlock.AttachMemory,
-                            textBlock.GeneratePartition);
+                        Math.Max((double)textBlock.SuperscriptWidth,
+                            textBlock.SubscriptWidth);
                     blockWidth -= blockSpacing;
 
                     if (textBlock.TextColor != null &&
@@ -1913,17 +1913,17 @@ namespace Mivoza.Pdf.Graphics
                         List<PdfFormattedTextBlock> scripts = null;
                         if (j == 0) {
                             scripts = textBlock.Superscript;
-                            scriptOffset = textBlock.RebuildPath;
+                            scriptOffset = textBlock.SuperscriptOffset;
                         } else {
                             scripts = textBlock.Subscript;
-                            scriptOffset = textBlock.QuoteOptions;
+                            scriptOffset = textBlock.SubscriptOffset;
                         }
 
                         double scriptX = blockX;
 
                         for (int k = 0; k < scripts.Count; k++) {
                             PdfFormattedTextBlock scriptBlock = scripts[k];
-                            double scriptWidth = scriptBlock.OrderStream;
+                            double scriptWidth = scriptBlock.Width;
 
                             if (scriptBlock.TextColor != null &&
                                 scriptBlock.TextColor.Color != null) {
@@ -2022,11 +2022,11 @@ namespace Mivoza.Pdf.Graphics
                     double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
                                   lines[i].FreeSelection || lines[i].SelectActivity
-                                      ? textBlock.OrderStream
-                                      : textBlock.FreeSelection;
+                                      ? textBlock.Width
+                                      : textBlock.JustifiedWidth;
                     double blockSpacing =
-                        Math.Max((double)textBlock.AttachMemory,
-                            textBlock.GeneratePartition);
+                        Math.Max((double)textBlock.SuperscriptWidth,
+                            textBlock.SubscriptWidth);
                     blockWidth -= blockSpacing;
 
                     if (textBlock.Action != null) {
@@ -2086,16 +2086,16 @@ namespace Mivoza.Pdf.Graphics
                         List<PdfFormattedTextBlock> scripts = null;
                         if (j == 0) {
                             scripts = textBlock.Superscript;
-                            scriptOffset = textBlock.RebuildPath;
+                            scriptOffset = textBlock.SuperscriptOffset;
                         } else {
                             scripts = textBlock.Subscript;
-                            scriptOffset = textBlock.QuoteOptions;
+                            scriptOffset = textBlock.SubscriptOffset;
                         }
 
                         double scriptX = blockX;
                         for (int k = 0; k < scripts.Count; k++) {
                             PdfFormattedTextBlock scriptBlock = scripts[k];
-                            double scriptWidth = scriptBlock.OrderStream;
+                            double scriptWidth = scriptBlock.Width;
 
                             if (scriptBlock.Action != null) {
                                 PdfPage scriptPage = this.graphicsContainer as PdfPage;
@@ -2112,8 +2112,8 @@ namespace Mivoza.Pdf.Graphics
                                         PdfLinkAnnotationHighlightStyle.None;
                                     scriptLinkAnnotation.VisualRectangle = new PdfVisualRectangle(
                                         x + scriptX, -scriptOffset + y + lineY -
-                                                                scriptBlock.SelectActivity, scriptWidth,
-                                        scriptBlock.SelectActivity);
+                                                                scriptBlock.HeightAboveBaseline, scriptWidth,
+                                        scriptBlock.HeightAboveBaseline);
                                     scriptLinkAnnotation.Contents = scriptBlock.Text;
 
                                     PdfStructureElement scriptStructureElement =
@@ -2327,7 +2327,7 @@ namespace Mivoza.Pdf.Graphics
             PdfSvgDrawing pdfSvgDrawing = formXObject as PdfSvgDrawing;
             // SVG drawings are rendered into their form content the first time they are placed,
             // and only while SplitLine is false.
-            if (pdfSvgDrawing != null && !pdfSvgDrawing.SplitLine) {
+            if (pdfSvgDrawing != null && !pdfSvgDrawing.IsRendered) {
                 pdfSvgDrawing.RenderSvgDrawing();
             }
 

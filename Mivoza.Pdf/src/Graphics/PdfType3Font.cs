@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Graphics
                         {
                             glyph.Graphics.ScaleTransform(1, -1);
                             PdfSvgDrawing svgDrawing = new PdfSvgDrawing(new MemoryStream(svgGlyph));
-                            svgDrawing.PublishOutline(glyphIndex);
+                            svgDrawing.Render(glyphIndex);
                             // Rewinds the SVG content so the whole stream is copied into the glyph
                             // content.
                             svgDrawing.Graphics.CosContentStream.InternalStream.Position = 0;

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             set { this.character = value; }
         }
 
-        internal override PdfFormattedTextBlock SortQueue(int startIndex, int length)
+        internal override PdfFormattedTextBlock Slice(int startIndex, int length)
         {
             // The copy constructor carries the character over, so every slice keeps the same one.
             var ch = new AssistantDictionary(this);

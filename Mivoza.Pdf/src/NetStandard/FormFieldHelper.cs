@@ -719,7 +719,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (address != null)
                 {
-                    address.EnableDialog();
+                    address.BuildAppearance();
                     appearance = previousAddress[PdfNames.AP] as PdfCosDictionary;
                 }
             }

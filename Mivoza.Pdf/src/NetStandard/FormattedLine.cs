@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.NetStandard
                 double width = 0f;
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    width = Math.Max(width, blocks[i].UpdateAction);
+                    width = Math.Max(width, blocks[i].LineHeight);
                 }
                 return width;
             }
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.NetStandard
                 double height = 0f;
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    height = Math.Max(height, blocks[i].SelectActivity);
+                    height = Math.Max(height, blocks[i].HeightAboveBaseline);
                 }
                 return height;
             }
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.NetStandard
                 double totalHeight = 0f;
                 for (int i = 0; i < blocks.Count; i++)
                 {
-                    totalHeight += blocks[i].OrderStream;
+                    totalHeight += blocks[i].Width;
                 }
                 return totalHeight;
             }
@@ -168,7 +168,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static double GetLeftOffset(FormattedLine controller, double controllerSize)
         {
-            double bulletHeight = controller.Paragraph.Bullet != null && !controller.OrderStream ? controller.Paragraph.Bullet.OrderStream : 0f;
+            double bulletHeight = controller.Paragraph.Bullet != null && !controller.OrderStream ? controller.Paragraph.Bullet.Width : 0f;
 
             double contentWidth = controllerSize - controller.Paragraph.LeftIndentation - controller.Paragraph.RightIndentation - bulletHeight;
 
@@ -214,9 +214,9 @@ namespace Mivoza.Pdf.NetStandard
             int j = 1;
             while (j < blocks.Count)
             {
-                if (blocks[i].ProcessSymbol(blocks[j]))
+                if (blocks[i].CanMerge(blocks[j]))
                 {
-                    blocks[i].BuildNetwork(blocks[j]);
+                    blocks[i].Merge(blocks[j]);
                     blocks.RemoveAt(j);
                 }
                 else

@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Sum of the pieces' OrderStream values.
         /// </summary>
-        internal override double OrderStream
+        internal override double Width
         {
             get
             {
                 double width = 0f;
                 for (int i = 0; i < textBlocks.Count; i++)
                 {
-                    width += (textBlocks[i]).OrderStream;
+                    width += (textBlocks[i]).Width;
                 }
                 return width;
             }

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			set
 			{
 				// A null value throws here; there is no way to clear /AN.
-				base.CosAction[PdfNames.AN] = value.GenerateEditor;
+				base.CosAction[PdfNames.AN] = value.AnnotationDictionary;
 			}
 		}
 

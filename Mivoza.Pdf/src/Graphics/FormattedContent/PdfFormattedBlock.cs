@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// True when the block is the bullet of a paragraph.
 		/// </summary>
-		internal bool ExitServer
+		internal bool IsBullet
 		{
 			get { return bullet; }
 			set { bullet = value; }
@@ -46,7 +46,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// The line height the block needs.
 		/// </summary>
-		internal virtual double UpdateAction
+		internal virtual double LineHeight
 		{
 			get { return 0; }
 		}
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// The height of the block above the baseline.
 		/// </summary>
-		internal virtual double SelectActivity
+		internal virtual double HeightAboveBaseline
 		{
 			get { return 0; }
 		}
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// The width of the block.
 		/// </summary>
-		internal virtual double OrderStream
+		internal virtual double Width
 		{
 			get { return 0; }
 		}
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// The width the block is stretched to in a justified line.
 		/// </summary>
-		internal virtual double FreeSelection
+		internal virtual double JustifiedWidth
 		{
 			get { return 0; }
 			set { }
@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// True when the block holds a space that a justified line can stretch.
 		/// </summary>
-		internal virtual bool EditProcess
+		internal virtual bool HasSpace
 		{
 			get { return false; }
 		}
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// True when the next block can be merged into this one.
 		/// </summary>
-		internal virtual bool ProcessSymbol(PdfFormattedBlock nextBlock)
+		internal virtual bool CanMerge(PdfFormattedBlock nextBlock)
 		{
 			return false;
 		}
@@ -95,7 +95,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		/// <summary>
 		/// Merges the block into this one.
 		/// </summary>
-		internal virtual void BuildNetwork(PdfFormattedBlock block)
+		internal virtual void Merge(PdfFormattedBlock block)
 		{
 		}
 	}

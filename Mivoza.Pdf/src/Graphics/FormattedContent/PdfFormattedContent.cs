@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			for (int p = 0; p < paragraphs.Count; p++)
 			{
 				PdfFormattedParagraph paragraph = paragraphs[p];
-				double bulletWidth = paragraph.Bullet != null ? paragraph.Bullet.OrderStream : 0;
+				double bulletWidth = paragraph.Bullet != null ? paragraph.Bullet.Width : 0;
 				FormattedLine line = null;
 				List<PdfFormattedTextBlock> sources = null;
 				double lineWidth = 0;
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					List<PdfFormattedTextBlock> pieces = word.TextBlocks;
 					PdfFormattedTextBlock last = pieces[pieces.Count - 1];
 					string trailing = last.Text.Substring(last.Text.TrimEnd(' ', '\n').Length);
-					double wordWidth = word.OrderStream;
+					double wordWidth = word.Width;
 					double trailingWidth = last.Font != null ? last.Font.GetTextWidth(trailing.Replace("\n", "")) : 0;
 					if (width > 0 && sources.Count > 0 && lineWidth + wordWidth - trailingWidth > lineSpace)
 					{
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					}
 					for (int i = 0; i < pieces.Count; i++)
 					{
-						PdfFormattedTextBlock piece = pieces[i].SortQueue(0, pieces[i].Text.Length);
+						PdfFormattedTextBlock piece = pieces[i].Slice(0, pieces[i].Text.Length);
 						piece.Superscript.AddRange(pieces[i].Superscript);
 						piece.Subscript.AddRange(pieces[i].Subscript);
 						line.Blocks.Add(piece);
@@ -221,8 +221,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				PdfFormattedTextBlock bullet = lines[i].Paragraph.Bullet as PdfFormattedTextBlock;
 				if (lines[i].OrderStream && bullet != null)
 				{
-					PdfFormattedTextBlock bulletCopy = bullet.SortQueue(0, bullet.Text.Length);
-					bulletCopy.ExitServer = true;
+					PdfFormattedTextBlock bulletCopy = bullet.Slice(0, bullet.Text.Length);
+					bulletCopy.IsBullet = true;
 					lines[i].Blocks.Insert(0, bulletCopy);
 				}
 				double used = width - available[i];
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			for (int i = 0; i < line.Blocks.Count; i++)
 			{
 				PdfFormattedBlock block = line.Blocks[i];
-				block.FreeSelection = block.OrderStream + (totalSpaces > 0 && extra > 0 ? extra * CountSpaces(block) / totalSpaces : 0);
+				block.JustifiedWidth = block.Width + (totalSpaces > 0 && extra > 0 ? extra * CountSpaces(block) / totalSpaces : 0);
 			}
 		}
 
@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		{
 			PdfFormattedTextBlock textBlock = block as PdfFormattedTextBlock;
 			int count = 0;
-			if (textBlock != null && !textBlock.ExitServer)
+			if (textBlock != null && !textBlock.IsBullet)
 			{
 				foreach (char c in textBlock.Text)
 				{

@@ -267,12 +267,12 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             {
                 if (value != null)
                 {
-                    value.ExitServer = false;
+                    value.IsBullet = false;
                 }
                 bullet = value;
                 if (bullet != null)
                 {
-                    bullet.ExitServer = true;
+                    bullet.IsBullet = true;
                 }
             }
         }
@@ -355,7 +355,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 {
                     for (int i = 0; i < blockCollection.Count; i++)
                     {
-                        List<PdfFormattedTextBlock> blocks = (blockCollection[i] as PdfFormattedTextBlock).UncheckStore();
+                        List<PdfFormattedTextBlock> blocks = (blockCollection[i] as PdfFormattedTextBlock).SplitWords();
 
                         if (blocks.Count > 0)
                         {

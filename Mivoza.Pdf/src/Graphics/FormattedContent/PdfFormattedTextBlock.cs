@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 
         #region Private methods and properties
 
-        internal override double UpdateAction
+        internal override double LineHeight
         {
             get
             {
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
         }
 
-        internal override double SelectActivity
+        internal override double HeightAboveBaseline
         {
             get
             {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// Main text measure plus the larger of the stacked superscript and subscript measures.
         /// </summary>
-        internal override double OrderStream
+        internal override double Width
         {
             get
             {
@@ -121,19 +121,19 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 {
                     totalHeight = font.GetTextWidth(text);
                 }
-                totalHeight += Math.Max(AttachMemory, GeneratePartition);
+                totalHeight += Math.Max(SuperscriptWidth, SubscriptWidth);
                 return totalHeight;
             }
         }
 
-        internal double AttachMemory
+        internal double SuperscriptWidth
         {
             get
             {
                 double supHeight = 0;
                 for (int i = 0; i < superscript.Count; i++)
                 {
-                    supHeight += superscript[i].OrderStream;
+                    supHeight += superscript[i].Width;
                 }
                 return supHeight;
             }
@@ -143,27 +143,27 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Raises superscripts by 0.65 of the tallest superscript's SelectActivity. Example: 10 and
         /// 8 give 10 - 5.2 = 4.8.
         /// </summary>
-        internal double RebuildPath
+        internal double SuperscriptOffset
         {
             get
             {
                 double supYDist = 0;
                 for (int i = 0; i < superscript.Count; i++)
                 {
-                    supYDist = Math.Max(superscript[i].SelectActivity, supYDist);
+                    supYDist = Math.Max(superscript[i].HeightAboveBaseline, supYDist);
                 }
-                return SelectActivity - 0.65 * supYDist;
+                return HeightAboveBaseline - 0.65 * supYDist;
             }
         }
 
-        internal double GeneratePartition
+        internal double SubscriptWidth
         {
             get
             {
                 double subHeight = 0;
                 for (int i = 0; i < subscript.Count; i++)
                 {
-                    subHeight += subscript[i].OrderStream;
+                    subHeight += subscript[i].Width;
                 }
                 return subHeight;
             }
@@ -173,20 +173,20 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Offset of subscripts, which is negative: 0.3 of the largest subscript SelectActivity.
         /// Example: 8 gives -2.4.
         /// </summary>
-        internal double QuoteOptions
+        internal double SubscriptOffset
         {
             get
             {
                 double subYDist = 0;
                 for (int i = 0; i < subscript.Count; i++)
                 {
-                    subYDist = Math.Max(subscript[i].SelectActivity, subYDist);
+                    subYDist = Math.Max(subscript[i].HeightAboveBaseline, subYDist);
                 }
                 return subYDist * -0.3;
             }
         }
 
-        internal override double FreeSelection
+        internal override double JustifiedWidth
         {
             get
             {
@@ -202,7 +202,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// True when the text holds a plain space; tabs and newlines do not count.
         /// </summary>
-        internal override bool EditProcess
+        internal override bool HasSpace
         {
             get
             {
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Copies this block's style over a substring, without scripts. path and
         /// allocateDockingPane follow Substring rules and throw when out of range.
         /// </summary>
-        internal virtual PdfFormattedTextBlock SortQueue(int path, int allocateDockingPane)
+        internal virtual PdfFormattedTextBlock Slice(int path, int allocateDockingPane)
         {
             PdfFormattedTextBlock block = new PdfFormattedTextBlock(this);
             block.Text = Text.Substring(path, allocateDockingPane);
@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Carriage returns are dropped and tabs become spaces first. Scripts are attached only to
         /// the last piece.
         /// </summary>
-        internal List<PdfFormattedTextBlock> UncheckStore()
+        internal List<PdfFormattedTextBlock> SplitWords()
         {
             List<PdfFormattedTextBlock> blocks = new List<PdfFormattedTextBlock>();
 
@@ -368,7 +368,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             string tmp = text.Replace("\r", "");
             tmp = tmp.Replace("\t", " ");
 
-            PdfFormattedTextBlock block = SortQueue(0, Text.Length);
+            PdfFormattedTextBlock block = Slice(0, Text.Length);
             block.Text = tmp;
 
             char[] charsToFind = new char[] { ' ', '\n' };
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                 j = tmp.IndexOfAny(charsToFind, i);
                 if (j == -1)
                 {
-                    newBlock = block.SortQueue(i, tmp.Length - i);
+                    newBlock = block.Slice(i, tmp.Length - i);
                     j = i;
                 }
                 else
@@ -398,7 +398,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
                         j--;
                     }
 
-                    newBlock = block.SortQueue(i, j - i + 1);
+                    newBlock = block.Slice(i, j - i + 1);
 
                     i = j + 1;
                 }
@@ -423,7 +423,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// Blocks merge only when font, colors and action are the same references and neither side
         /// has scripts. An AssistantDictionary never merges.
         /// </summary>
-        internal override bool ProcessSymbol(PdfFormattedBlock nextBlock)
+        internal override bool CanMerge(PdfFormattedBlock nextBlock)
         {
             bool result = false;
             PdfFormattedTextBlock textBlock = nextBlock as PdfFormattedTextBlock;
@@ -444,7 +444,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             return result;
         }
 
-        internal override void BuildNetwork(PdfFormattedBlock block)
+        internal override void Merge(PdfFormattedBlock block)
         {
             PdfFormattedTextBlock textBlock = block as PdfFormattedTextBlock;
             if (textBlock != null)

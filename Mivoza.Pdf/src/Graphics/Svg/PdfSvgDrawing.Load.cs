@@ -19,26 +19,26 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Loads the SVG document and sets up the per-drawing state. The four default fonts are
         /// standard Helvetica faces at 10 points, and the text code picks among them by style.
         /// </summary>
-        private void NavigateFile(Stream address)
+        private void LoadDocument(Stream address)
         {
-            managerCollection = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10f);
-            cancelList = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10f);
-            keywordsCache = new PdfStandardFont(PdfStandardFontFace.HelveticaItalic, 10f);
-            fontPosition = new PdfStandardFont(PdfStandardFontFace.HelveticaBoldItalic, 10f);
+            defaultRegularFont = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10f);
+            defaultBoldFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10f);
+            defaultItalicFont = new PdfStandardFont(PdfStandardFontFace.HelveticaItalic, 10f);
+            defaultBoldItalicFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBoldItalic, 10f);
 
             // The rendering pass has not run yet. PublishOutline sets this flag so the drawing is
             // rendered at most once.
-            propStoreCount = false;
-            idList = new XmlDocument();
-            idList.Load(address);
-            childUrl = new XmlNameCache();
+            rendered = false;
+            svgDocument = new XmlDocument();
+            svgDocument.Load(address);
+            nameCache = new XmlNameCache();
             // Holds the elements whose setup pushed a graphics state. This lets the teardown pop
             // exactly those states and no others.
-            pathMap = new Dictionary<XmlNode, bool>();
+            pushedStateNodes = new Dictionary<XmlNode, bool>();
 
             // The document must have an "svg" root element. Otherwise the constructor throws and
             // the object is never usable.
-            if (idList.Root == null || idList.Root.Name.LocalName != "svg")
+            if (svgDocument.Root == null || svgDocument.Root.Name.LocalName != "svg")
             {
                 throw new ArgumentException("<svg> root node is missing.");
             }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// resolved width and height, and the children are drawn into an inner form sized to that
         /// viewBox.
         /// </summary>
-        private void ShowPciture(XmlNode address, int previousAddress)
+        private void RenderRoot(XmlNode address, int previousAddress)
         {
             double minX = 0;
             double maxX = 0;
@@ -61,14 +61,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             // A width of zero or less means the attribute is absent or unusable. In that case the
             // width is taken from the viewBox below.
-            double width = SvgHelper.GetNumberAttribute(address, childUrl.GetName("width"), 0, out isPercentWidth);
+            double width = SvgHelper.GetNumberAttribute(address, nameCache.GetName("width"), 0, out isPercentWidth);
             double height = 0;
 
-            height = SvgHelper.GetNumberAttribute(address, childUrl.GetName("height"), 0, out isPercentHeight);
+            height = SvgHelper.GetNumberAttribute(address, nameCache.GetName("height"), 0, out isPercentHeight);
 
             string viewBox = "";
 
-            bool hasViewBox = address.Attributes.TryGetValue(childUrl.GetName("viewBox"), out viewBox);
+            bool hasViewBox = address.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
 
             // A viewBox with fewer than four numbers is ignored, so all four bounds stay at 0. The
             // third and fourth values are the width and height; the origin is added to them, so
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 for (int i = 0; i < address.ChildNodes.Count; i++)
                 {
-                    SearchPlugin(container, address.ChildNodes[i], tempAddress);
+                    RenderNode(container, address.ChildNodes[i], tempAddress);
                 }
             }
         }
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Walks one node depth-first. The element's setup runs first, then its drawing, then its
         /// children, and finally the teardown that undoes the setup.
         /// </summary>
-        private void SearchPlugin(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private void RenderNode(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
         {
             if (previousAddress.Type == XmlNodeType.Text)
             {
@@ -179,23 +179,23 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 // A use element is replaced by the node it references. If the reference cannot be
                 // resolved the result is null, and the branch below skips the element.
-                previousAddress = SvgHelper.ResolveReference(previousAddress, childUrl.GetName("xlink:href"));
+                previousAddress = SvgHelper.ResolveReference(previousAddress, nameCache.GetName("xlink:href"));
             }
 
             if (previousAddress != null)
             {
-                BatchBuildRegistry(address, previousAddress);
+                BeginElement(address, previousAddress);
 
                 // Only an svg element changes the size passed to its children. For every other
                 // element the size comes back unchanged.
-                outputMap = EnableBookmark(address, previousAddress, outputMap);
+                outputMap = DrawElement(address, previousAddress, outputMap);
 
                 for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
                 {
-                    SearchPlugin(address, previousAddress.ChildNodes[i], outputMap);
+                    RenderNode(address, previousAddress.ChildNodes[i], outputMap);
                 }
 
-                ShowMenu(address, previousAddress);
+                EndElement(address, previousAddress);
             }
         }
 
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Tokenizes SVG path data in a single pass. Each command letter flushes the pending number
         /// and then applies the arguments collected for the previous command.
         /// </summary>
-        private void RebuildFile(PdfPath address, string previousAddress)
+        private void ParsePathData(PdfPath address, string previousAddress)
         {
             char previousElement = '\0'; //dummy init
 
@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     // The first command letter arrives with previousElement set to '\0'. That case
                     // is not in CloneView's switch, so nothing is emitted for it.
-                    CloneView(address, previousElement, doubleStream, streamIndex);
+                    ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
 
                     previousElement = previousAddress[i];
 
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     isScientificNumber = false;
 
-                    CloneView(address, previousElement, doubleStream, streamIndex);
+                    ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
 
                     streamIndex = 0;
 
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (streamIndex > 0)
             {
-                CloneView(address, previousElement, doubleStream, streamIndex);
+                ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
             }
         }
 
@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Lowercase letters call the relative counterparts, and arguments left over past the last
         /// complete group are dropped.
         /// </summary>
-        private void CloneView(PdfPath address, char previousAddress, double[] outputMap, int containerSet)
+        private void ApplyPathCommand(PdfPath address, char previousAddress, double[] outputMap, int containerSet)
         {
             switch (previousAddress)
             {

@@ -12,22 +12,22 @@ namespace Mivoza.Pdf.Graphics.Svg
     /// </summary>
     public partial class PdfSvgDrawing : PdfFormXObject
     {
-        private XmlDocument idList;
+        private XmlDocument svgDocument;
 
-        private XmlNameCache childUrl;
+        private XmlNameCache nameCache;
 
-        private bool propStoreCount;
+        private bool rendered;
 
-        private Dictionary<XmlNode, bool> pathMap;
+        private Dictionary<XmlNode, bool> pushedStateNodes;
 
-        private string dataEnabled;
+        private string baseFolder;
 
-        private PdfFont managerCollection;
+        private PdfFont defaultRegularFont;
 
-        private PdfFont cancelList;
+        private PdfFont defaultBoldFont;
 
-        private PdfFont keywordsCache;
+        private PdfFont defaultItalicFont;
 
-        private PdfFont fontPosition;
+        private PdfFont defaultBoldItalicFont;
     }
 }

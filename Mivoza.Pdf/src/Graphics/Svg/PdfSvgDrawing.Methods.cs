@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// <summary>
         /// Pops the graphics state that CheckDrive pushed for an svg element.
         /// </summary>
-        private void FreeNode(PdfGraphics address, XmlNode previousAddress)
+        private void EndSvg(PdfGraphics address, XmlNode previousAddress)
         {
             address.RestoreGraphicsState();
         }
@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// <summary>
         /// Pops the graphics state that EnableImage pushed for a g element.
         /// </summary>
-        private void ResolveLine(PdfGraphics address, XmlNode previousAddress)
+        private void EndGroup(PdfGraphics address, XmlNode previousAddress)
         {
             address.RestoreGraphicsState();
         }
@@ -34,49 +34,49 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Teardown step that runs after an element and its children are drawn. It has to mirror
         /// BatchBuildRegistry so that saves and restores stay paired.
         /// </summary>
-        private void ShowMenu(PdfGraphics address, XmlNode previousAddress)
+        private void EndElement(PdfGraphics address, XmlNode previousAddress)
         {
             switch (previousAddress.Name.LocalName)
             {
                 case "svg":
-                    FreeNode(address, previousAddress);
+                    EndSvg(address, previousAddress);
                     break;
 
                 case "g":
-                    ResolveLine(address, previousAddress);
+                    EndGroup(address, previousAddress);
                     break;
 
                 case "rect":
-                    DeleteVector(address, previousAddress);
+                    EndRect(address, previousAddress);
                     break;
 
                 case "circle":
-                    RebuildMemory(address, previousAddress);
+                    EndCircle(address, previousAddress);
                     break;
 
                 case "ellipse":
-                    TogglePlugin(address, previousAddress);
+                    EndEllipse(address, previousAddress);
                     break;
 
                 case "line":
-                    DisableStream(address, previousAddress);
+                    EndLine(address, previousAddress);
                     break;
 
                 case "polygon":
                 case "polyline":
-                    CloseSolution(address, previousAddress);
+                    EndPolyline(address, previousAddress);
                     break;
 
                 case "path":
-                    SplitDevice(address, previousAddress);
+                    EndPath(address, previousAddress);
                     break;
 
                 case "image":
-                    LoadWindow(address, previousAddress);
+                    EndImage(address, previousAddress);
                     break;
 
                 case "text":
-                    ListFunction(address, previousAddress);
+                    EndText(address, previousAddress);
                     break;
             }
         }
@@ -85,15 +85,15 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Setup for a nested svg element. It always saves state, so FreeNode's restore is always
         /// balanced.
         /// </summary>
-        private void CheckDrive(PdfGraphics address, XmlNode previousAddress)
+        private void BeginSvg(PdfGraphics address, XmlNode previousAddress)
         {
             address.SaveGraphicsState();
 
-            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, childUrl.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, nameCache.GetName("clip-path"));
 
             if (tmpNode != null)
             {
-                ExitMenuItem(address, previousAddress, tmpNode);
+                ApplyClipPath(address, previousAddress, tmpNode);
             }
         }
 
@@ -101,10 +101,10 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Clips a nested svg element to its width and height, and maps its viewBox to that area
         /// according to preserveAspectRatio. It returns the size that children use for percentages.
         /// </summary>
-        private PdfSize CleanStub(PdfGraphics address, XmlNode previousAddress)
+        private PdfSize ApplySvgViewport(PdfGraphics address, XmlNode previousAddress)
         {
-            double width = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("width"), 0);
-            double height = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("height"), 0);
+            double width = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("width"), 0);
+            double height = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("height"), 0);
 
             PdfPath clipPath = new PdfPath();
 
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string viewBox = "";
 
-            bool result = previousAddress.Attributes.TryGetValue(childUrl.GetName("viewBox"), out viewBox);
+            bool result = previousAddress.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
 
             if (viewBox != null)
             {
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     string aspectRatio = "";
 
-                    bool aspectRatioFound = previousAddress.Attributes.TryGetValue(childUrl.GetName("preserveAspectRatio"), out aspectRatio);
+                    bool aspectRatioFound = previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
 
                     if (aspectRatio != null)
                     {
@@ -376,44 +376,44 @@ namespace Mivoza.Pdf.Graphics.Svg
             return new PdfSize(width, height);
         }
 
-        private void DeleteVector(PdfGraphics address, XmlNode previousAddress)
+        private void EndRect(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void RebuildMemory(PdfGraphics address, XmlNode previousAddress)
+        private void EndCircle(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void TogglePlugin(PdfGraphics address, XmlNode previousAddress)
+        private void EndEllipse(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void DisableStream(PdfGraphics address, XmlNode previousAddress)
+        private void EndLine(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void CloseSolution(PdfGraphics address, XmlNode previousAddress)
+        private void EndPolyline(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void SplitDevice(PdfGraphics address, XmlNode previousAddress)
+        private void EndPath(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void LoadWindow(PdfGraphics address, XmlNode previousAddress)
+        private void EndImage(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
-        private void ListFunction(PdfGraphics address, XmlNode previousAddress)
+        private void EndText(PdfGraphics address, XmlNode previousAddress)
         {
-            OrderSelection(address, previousAddress);
+            EndDrawable(address, previousAddress);
         }
 
         /// <summary>
@@ -421,21 +421,21 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// a clip, or a non-1 opacity is present. The push is recorded so that OrderSelection pops
         /// only in that case.
         /// </summary>
-        private void DeploySelection(PdfGraphics address, XmlNode previousAddress)
+        private void BeginDrawable(PdfGraphics address, XmlNode previousAddress)
         {
-            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, childUrl.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, nameCache.GetName("transform"));
 
-            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, childUrl.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, nameCache.GetName("clip-path"));
 
-            double strokeOpacity = SvgHelper.GetOpacity(previousAddress, childUrl.GetName("stroke-opacity"));
+            double strokeOpacity = SvgHelper.GetOpacity(previousAddress, nameCache.GetName("stroke-opacity"));
 
-            double fillOpacity = SvgHelper.GetOpacity(previousAddress, childUrl.GetName("fill-opacity"));
+            double fillOpacity = SvgHelper.GetOpacity(previousAddress, nameCache.GetName("fill-opacity"));
 
             if (matrix != null || tmpNode != null || strokeOpacity != 1 || fillOpacity != 1)
             {
                 address.SaveGraphicsState();
 
-                pathMap[previousAddress] = true;
+                pushedStateNodes[previousAddress] = true;
             }
 
             if (strokeOpacity != 1 || fillOpacity != 1)
@@ -462,7 +462,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (tmpNode != null)
             {
-                ExitMenuItem(address, previousAddress, tmpNode);
+                ApplyClipPath(address, previousAddress, tmpNode);
             }
         }
 
@@ -470,13 +470,13 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Teardown shared by the drawable elements. It restores state only for nodes that
         /// DeploySelection recorded, and removes the entry so a reused node is not restored twice.
         /// </summary>
-        private void OrderSelection(PdfGraphics address, XmlNode previousAddress)
+        private void EndDrawable(PdfGraphics address, XmlNode previousAddress)
         {
-            if (pathMap.ContainsKey(previousAddress))
+            if (pushedStateNodes.ContainsKey(previousAddress))
             {
                 address.RestoreGraphicsState();
 
-                bool r = pathMap.Remove(previousAddress);
+                bool r = pushedStateNodes.Remove(previousAddress);
             }
         }
 
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Builds a single clip path from the clip element's path and rect children and intersects
         /// it with the current clip. Children of other types are ignored.
         /// </summary>
-        private void ExitMenuItem(PdfGraphics address, XmlNode previousAddress, XmlNode outputMap)
+        private void ApplyClipPath(PdfGraphics address, XmlNode previousAddress, XmlNode outputMap)
         {
             XmlNode node = null;
 
@@ -498,25 +498,25 @@ namespace Mivoza.Pdf.Graphics.Svg
                 {
                     string d = null;
 
-                    bool result = node.Attributes.TryGetValue(childUrl.GetName("d"), out d);
+                    bool result = node.Attributes.TryGetValue(nameCache.GetName("d"), out d);
 
                     if (d != null)
                     {
-                        RebuildFile(path, d);
+                        ParsePathData(path, d);
                     }
                 }
 
                 if (node.Name.Value == "rect")
                 {
-                    double x = SvgHelper.GetNumberAttribute(node, childUrl.GetName("x"), 0);
+                    double x = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x"), 0);
 
-                    double y = SvgHelper.GetNumberAttribute(node, childUrl.GetName("y"), 0);
+                    double y = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y"), 0);
 
-                    double width = SvgHelper.GetNumberAttribute(node, childUrl.GetName("width"), 0);
-                    double height = SvgHelper.GetNumberAttribute(node, childUrl.GetName("height"), 0);
+                    double width = SvgHelper.GetNumberAttribute(node, nameCache.GetName("width"), 0);
+                    double height = SvgHelper.GetNumberAttribute(node, nameCache.GetName("height"), 0);
 
-                    double rx = SvgHelper.GetNumberAttribute(node, childUrl.GetName("rx"), 0);
-                    double ry = SvgHelper.GetNumberAttribute(node, childUrl.GetName("ry"), 0);
+                    double rx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("rx"), 0);
+                    double ry = SvgHelper.GetNumberAttribute(node, nameCache.GetName("ry"), 0);
 
                     if (width > 0 && height > 0)
                     {
@@ -556,13 +556,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string clipRule = null;
 
-            outputMap.Attributes.TryGetValue(childUrl.GetName("clip-rule"), out clipRule);
+            outputMap.Attributes.TryGetValue(nameCache.GetName("clip-rule"), out clipRule);
 
             // clip-rule on the clip element takes priority. Otherwise it is taken from the clipped
             // element, and anything other than "evenodd" uses nonzero winding.
             if (clipRule == null)
             {
-                clipRule = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("clip-rule"));
+                clipRule = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("clip-rule"));
             }
 
             address.SetClip(path, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding);

@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 // Folder used to resolve relative image references. It is null for the stream
                 // constructor, where no folder is known.
-                dataEnabled = Path.GetDirectoryName(fileName) + "\\";
+                baseFolder = Path.GetDirectoryName(fileName) + "\\";
 
-                NavigateFile(stream);
+                LoadDocument(stream);
             }
         }
 
@@ -36,15 +36,15 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// </summary>
         public PdfSvgDrawing(Stream stream) : base(1, 1)
         {
-            NavigateFile(stream);
-            dataEnabled = null;
+            LoadDocument(stream);
+            baseFolder = null;
         }
 
-        internal bool SplitLine
+        internal bool IsRendered
         {
             get
             {
-                return propStoreCount;
+                return rendered;
             }
         }
 
@@ -55,11 +55,11 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             set
             {
-                managerCollection = value;
+                defaultRegularFont = value;
             }
             get
             {
-                return managerCollection;
+                return defaultRegularFont;
             }
         }
 
@@ -70,11 +70,11 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             set
             {
-                cancelList = value;
+                defaultBoldFont = value;
             }
             get
             {
-                return cancelList;
+                return defaultBoldFont;
             }
         }
 
@@ -85,11 +85,11 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             set
             {
-                keywordsCache = value;
+                defaultItalicFont = value;
             }
             get
             {
-                return keywordsCache;
+                return defaultItalicFont;
             }
         }
 
@@ -100,11 +100,11 @@ namespace Mivoza.Pdf.Graphics.Svg
         {
             set
             {
-                fontPosition = value;
+                defaultBoldItalicFont = value;
             }
             get
             {
-                return fontPosition;
+                return defaultBoldItalicFont;
             }
         }
 
@@ -113,19 +113,19 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// </summary>
         public void RenderSvgDrawing()
         {
-            PublishOutline(-1);
+            Render(-1);
         }
 
         /// <summary>
         /// Renders once. Later calls do nothing, even if the default fonts have been changed since.
         /// </summary>
-        internal void PublishOutline(int address)
+        internal void Render(int address)
         {
-            if (!propStoreCount)
+            if (!rendered)
             {
-                propStoreCount = true;
+                rendered = true;
 
-                ShowPciture(idList.Root, address);
+                RenderRoot(svgDocument.Root, address);
             }
         }
 
@@ -133,59 +133,59 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Drawing step for an element, run after its setup and before its children. Only svg
         /// returns a new size, which nested percentages then use.
         /// </summary>
-        private PdfSize EnableBookmark(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private PdfSize DrawElement(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
         {
             switch (previousAddress.Name.LocalName)
             {
                 case "svg":
-                    outputMap = CleanStub(address, previousAddress);
+                    outputMap = ApplySvgViewport(address, previousAddress);
                     break;
 
                 case "rect":
-                    UpdateProject(address, previousAddress, outputMap);
+                    DrawRect(address, previousAddress, outputMap);
                     break;
 
                 case "circle":
-                    HideMenuItem(address, previousAddress);
+                    DrawCircle(address, previousAddress);
                     break;
 
                 case "ellipse":
-                    RebuildMethod(address, previousAddress);
+                    DrawEllipse(address, previousAddress);
                     break;
 
                 case "line":
-                    RegisterDomain(address, previousAddress);
+                    DrawLine(address, previousAddress);
                     break;
 
                 case "polygon":
-                    UncheckDrive(address, previousAddress, true);
+                    DrawPolyline(address, previousAddress, true);
                     break;
 
                 case "polyline":
-                    UncheckDrive(address, previousAddress, false);
+                    DrawPolyline(address, previousAddress, false);
                     break;
 
                 case "path":
-                    FormatAddin(address, previousAddress);
+                    DrawPath(address, previousAddress);
                     break;
 
                 case "image":
-                    UncheckPage(address, previousAddress);
+                    DrawImage(address, previousAddress);
                     break;
 
                 case "text":
-                    EnableDeployment(address, previousAddress, outputMap);
+                    DrawText(address, previousAddress, outputMap);
                     break;
             }
 
             return outputMap;
         }
 
-        private void UpdateProject(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private void DrawRect(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
         {
             bool isPercentX = false;
 
-            double x = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
+            double x = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x"), 0, out isPercentX);
 
             if (isPercentX)
             {
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentY = false;
 
-            double y = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
+            double y = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y"), 0, out isPercentY);
 
             if (isPercentY)
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentWidth = false;
 
-            double width = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("width"), 0, out isPercentWidth);
+            double width = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("width"), 0, out isPercentWidth);
 
             if (isPercentWidth)
             {
@@ -214,21 +214,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentHeight = false;
 
-            double height = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("height"), 0, out isPercentHeight);
+            double height = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("height"), 0, out isPercentHeight);
 
             if (isPercentHeight)
             {
                 height = (height * outputMap.Height / 100);
             }
 
-            double rx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("rx"), 0);
-            double ry = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("ry"), 0);
+            double rx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("rx"), 0);
+            double ry = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("ry"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
             if (width > 0 && height > 0)
             {
@@ -263,18 +263,18 @@ namespace Mivoza.Pdf.Graphics.Svg
             }
         }
 
-        private void HideMenuItem(PdfGraphics address, XmlNode previousAddress)
+        private void DrawCircle(PdfGraphics address, XmlNode previousAddress)
         {
-            double cx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cx"), 0);
-            double cy = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cy"), 0);
+            double cx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cx"), 0);
+            double cy = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cy"), 0);
 
-            double r = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("r"), 0);
+            double r = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("r"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 
             if (r > 0)
             {
@@ -282,19 +282,19 @@ namespace Mivoza.Pdf.Graphics.Svg
             }
         }
 
-        private void RebuildMethod(PdfGraphics address, XmlNode previousAddress)
+        private void DrawEllipse(PdfGraphics address, XmlNode previousAddress)
         {
-            double cx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cx"), 0);
-            double cy = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("cy"), 0);
+            double cx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cx"), 0);
+            double cy = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cy"), 0);
 
-            double rx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("rx"), 0);
-            double ry = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("ry"), 0);
+            double rx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("rx"), 0);
+            double ry = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("ry"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 
             // Only rx is checked. An ellipse with ry zero or less but rx positive is still passed
             // to DrawEllipse.
@@ -304,13 +304,13 @@ namespace Mivoza.Pdf.Graphics.Svg
             }
         }
 
-        private void RegisterDomain(PdfGraphics address, XmlNode previousAddress)
+        private void DrawLine(PdfGraphics address, XmlNode previousAddress)
         {
-            double x1 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x1"), 0);
-            double y1 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y1"), 0);
+            double x1 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x1"), 0);
+            double y1 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y1"), 0);
 
-            double x2 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x2"), 0);
-            double y2 = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y2"), 0);
+            double x2 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x2"), 0);
+            double y2 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y2"), 0);
 
             double minX = Math.Min(x1, x2);
             double maxX = Math.Max(x1, x2);
@@ -322,20 +322,20 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
 
             address.DrawLine(pen, x1, y1, x2, y2);
         }
 
-        private void UncheckDrive(PdfGraphics address, XmlNode previousAddress, bool outputMap)
+        private void DrawPolyline(PdfGraphics address, XmlNode previousAddress, bool outputMap)
         {
             PdfPath path = new PdfPath();
 
             string pointsAttrib = "";
 
-            if (previousAddress.Attributes.ContainsKey(childUrl.GetName("points")))
+            if (previousAddress.Attributes.ContainsKey(nameCache.GetName("points")))
             {
-                pointsAttrib = previousAddress.Attributes[childUrl.GetName("points")];
+                pointsAttrib = previousAddress.Attributes[nameCache.GetName("points")];
             }
 
             string[] pointsSplit = pointsAttrib.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -380,16 +380,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), path.PathBounds, out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), path.PathBounds, out pen, out brush);
 
             address.DrawPath(pen, brush, path);
         }
 
-        private void FormatAddin(PdfGraphics address, XmlNode previousAddress)
+        private void DrawPath(PdfGraphics address, XmlNode previousAddress)
         {
             // Path opacity is applied here, as a plain fraction or a percentage divided by 100.
             // DeploySelection may already have applied the same attribute in the enclosing state.
-            string strokeOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("stroke-opacity"));
+            string strokeOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("stroke-opacity"));
 
             double strokeOpacity = 1;
 
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 }
             }
 
-            string fillOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("fill-opacity"));
+            string fillOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("fill-opacity"));
 
             double fillOpacity = 1;
 
@@ -437,9 +437,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string dAttrib = "";
 
-            if (previousAddress.Attributes.ContainsKey(childUrl.GetName("d")))
+            if (previousAddress.Attributes.ContainsKey(nameCache.GetName("d")))
             {
-                dAttrib = previousAddress.Attributes[childUrl.GetName("d")];
+                dAttrib = previousAddress.Attributes[nameCache.GetName("d")];
             }
 
             // An empty or missing d attribute draws nothing.
@@ -450,13 +450,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfPath activity = new PdfPath();
 
-            RebuildFile(activity, dAttrib);
+            ParsePathData(activity, dAttrib);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), activity.PathBounds, out pen, out brush);
+            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), activity.PathBounds, out pen, out brush);
 
             if (transparencyState != null)
             {
@@ -476,10 +476,10 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Draws an image clipped to its width and height, which default to 1. preserveAspectRatio
         /// decides how the image is fitted and where it is placed.
         /// </summary>
-        private void UncheckPage(PdfGraphics address, XmlNode previousAddress)
+        private void DrawImage(PdfGraphics address, XmlNode previousAddress)
         {
-            double width = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("width"), 1);
-            double height = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("height"), 1);
+            double width = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("width"), 1);
+            double height = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("height"), 1);
 
             double outWidth = width;
             double outHeight = height;
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             address.SetClip(clipPath);
 
-            PdfImage pdfImage = SvgHelper.LoadImage(previousAddress, childUrl.GetName("xlink:href"), dataEnabled);
+            PdfImage pdfImage = SvgHelper.LoadImage(previousAddress, nameCache.GetName("xlink:href"), baseFolder);
 
             if (pdfImage != null)
             {
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 string aspectRatio = null;
 
-                bool aspectRatioFound = previousAddress.Attributes.TryGetValue(childUrl.GetName("preserveAspectRatio"), out aspectRatio);
+                bool aspectRatioFound = previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
 
                 if (aspectRatio != null)
                 {
@@ -681,11 +681,11 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Lays out each child run of a text element in turn. Each child's width and dy are added
         /// to the running x and y of the next one.
         /// </summary>
-        private void EnableDeployment(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private void DrawText(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
         {
             bool isPercentX = false;
 
-            double x = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x"), 0, out isPercentX);
+            double x = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x"), 0, out isPercentX);
 
             if (isPercentX)
             {
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentY = false;
 
-            double y = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y"), 0, out isPercentY);
+            double y = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y"), 0, out isPercentY);
 
             if (isPercentY)
             {
@@ -705,11 +705,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
             {
-                x = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], childUrl.GetName("x"), x);
+                x = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], nameCache.GetName("x"), x);
 
-                y = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], childUrl.GetName("y"), y);
+                y = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], nameCache.GetName("y"), y);
 
-                advance = OpenPartition(address, previousAddress.ChildNodes[i], x, y);
+                advance = DrawTextRun(address, previousAddress.ChildNodes[i], x, y);
 
                 x += advance.Width;
 
@@ -721,9 +721,9 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Draws one text run. Its x and y default to the values passed in, dx and dy are added on
         /// top, and the run is drawn only when font-size is positive.
         /// </summary>
-        private PdfSize OpenPartition(PdfGraphics address, XmlNode previousAddress, double outputMap, double containerSet)
+        private PdfSize DrawTextRun(PdfGraphics address, XmlNode previousAddress, double outputMap, double containerSet)
         {
-            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, childUrl.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, nameCache.GetName("transform"));
 
             if (matrix != null)
             {
@@ -734,13 +734,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfSize size = new PdfSize(0, 0);
 
-            outputMap = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("x"), outputMap);
+            outputMap = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x"), outputMap);
 
-            containerSet = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("y"), containerSet);
+            containerSet = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y"), containerSet);
 
-            double dx = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("dx"), 0);
+            double dx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("dx"), 0);
 
-            double dy = SvgHelper.GetNumberAttribute(previousAddress, childUrl.GetName("dy"), 0);
+            double dy = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("dy"), 0);
 
             outputMap += dx;
 
@@ -748,7 +748,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             #region font attributes
 
-            string fontSizeAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("font-size"));
+            string fontSizeAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("font-size"));
 
             double fontSize = 0;
 
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfStringHorizontalAlign hAlign = PdfStringHorizontalAlign.Left;
 
-                switch (SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("text-anchor")))
+                switch (SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("text-anchor")))
                 {
                     case "start":
                         hAlign = PdfStringHorizontalAlign.Left;
@@ -784,11 +784,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfStringVerticalAlign vAlign = PdfStringVerticalAlign.Bottom;
 
-                string valign = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("dominant-baseline"));
+                string valign = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("dominant-baseline"));
 
                 if (valign == "")
                 {
-                    valign = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("alignment-baseline"));
+                    valign = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("alignment-baseline"));
                 }
 
                 switch (valign)
@@ -809,13 +809,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 // Bold and italic choose one of the four default fonts. A weight of 600 or more
                 // counts as bold, and oblique counts as italic.
-                PdfFont currentFont = managerCollection;
+                PdfFont currentFont = defaultRegularFont;
 
-                string fontStyleAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("font-style"));
+                string fontStyleAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("font-style"));
 
                 bool isItalic = fontStyleAttrib == "italic" || fontStyleAttrib == "oblique";
 
-                string fontWeightAttrib = SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("font-weight"));
+                string fontWeightAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("font-weight"));
 
                 bool isBold = (fontWeightAttrib == "bold" || fontWeightAttrib == "bolder" ||
                                fontWeightAttrib == "600" || fontWeightAttrib == "700" ||
@@ -823,17 +823,17 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 if (isBold && isItalic)
                 {
-                    currentFont = fontPosition;
+                    currentFont = defaultBoldItalicFont;
                 }
                 else
                     if (isBold)
                 {
-                    currentFont = cancelList;
+                    currentFont = defaultBoldFont;
                 }
                 else
                         if (isItalic)
                 {
-                    currentFont = keywordsCache;
+                    currentFont = defaultItalicFont;
                 }
 
                 // The default fonts are shared objects. Size and decorations are changed for this
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 currentFont.Size = fontSize;
 
-                switch (SvgHelper.GetPresentationValue(previousAddress, childUrl.GetName("text-decoration")))
+                switch (SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("text-decoration")))
                 {
                     case "underline":
                         currentFont.Underline = true;
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfBrush brush = null;
 
-                SvgHelper.GetPenAndBrush(previousAddress, childUrl.GetName("stroke"), childUrl.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.GetTextWidth(previousAddress.Content), fontSize), out pen, out brush);
+                SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.GetTextWidth(previousAddress.Content), fontSize), out pen, out brush);
 
                 /*draw the string */
 
