@@ -31,7 +31,7 @@ namespace Mivoza.Pdf
         {
             this.contentStreamContainer = contentStreamContainer;
 
-            // Prefix for the graphic-state keys made by RemoveContext. It is fixed for the life of
+            // Prefix for the graphic-state keys made by AddGraphicsStateResource. It is fixed for the life of
             // this container, and only the counter after it changes.
             graphicsStatePrefix = PdfSyntaxHelper.RandomPrefix(5);
 

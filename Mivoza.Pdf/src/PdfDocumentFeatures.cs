@@ -25,7 +25,7 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
-		/// Sets every switch, including the internal UpdateAction and SelectActivity, to the same
+		/// Sets every switch, including the internal EnableDocumentThreads and EnableDocumentStructureTree, to the same
 		/// value, so one call yields an all-on or all-off set.
 		/// </summary>
 		internal PdfDocumentFeatures(bool enable)
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf
 		}
 
 		/// <summary>
-		/// Internal like UpdateAction; the public constructor sets it to false.
+		/// Internal like EnableDocumentThreads; the public constructor sets it to false.
 		/// </summary>
 		internal bool EnableDocumentStructureTree
 		{

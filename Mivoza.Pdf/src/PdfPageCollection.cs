@@ -31,7 +31,7 @@ namespace Mivoza.Pdf
 
             _pages = document.File.Catalog[PdfNames.Pages] as PdfCosDictionaryContainer;
 
-            // The root /Count is only a starting value. When SortQueue is present, its
+            // The root /Count is only a starting value. When Parser is present, its
             // InsertComponent count replaces it.
             int count = _pages.GetInt("/Count", 0);
 

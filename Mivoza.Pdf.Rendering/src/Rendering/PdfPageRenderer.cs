@@ -262,7 +262,7 @@ namespace Mivoza.Pdf.Rendering
                 surface = new PdfArgbIntRenderingSurface(bounds.X1, bounds.Y1, bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1);
             }
 
-            // JoinEmulator must accept the page size in pixels. A surface that is too small is
+            // CanHold must accept the page size in pixels. A surface that is too small is
             // rejected rather than having the page clipped.
             if (!surface.CanHold(bounds.X2 - bounds.X1, bounds.Y2 - bounds.Y1))
             {

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>
         /// Loading from an existing dictionary reads the font from the DA string through
-        /// EditPartition and does not rebuild the appearance.
+        /// LoadAppearance and does not rebuild the appearance.
         /// </summary>
         internal PdfFreeTextAnnotation(PdfCosDictionary address) : base(address)
         {
@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.Annotations
 
             // The border width comes back as insets for left, top, right and bottom. They are zero
             // when there is no border colour or the width is 0, and they shrink the rectangle
-            // given to SortGroup.
+            // given to Rectangle.
             var offsets = DrawBorder(appearance, false);
             ContentOperatorWriter.Rectangle(appearance.Graphics.CosContentStream.InternalStream, offsets[0], offsets[1],
                 width - offsets[0] - offsets[2], height - offsets[1] - offsets[3], 0d);

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Annotations
                 }
             }
 
-            // A loaded appearance is kept as it is. EnableDialog then only updates its matrix
+            // A loaded appearance is kept as it is. BuildAppearance then only updates its matrix
             // until Placeholder is set.
             if (appearance != null)
             {

@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Annotations
             {
                 PdfRichMediaDeactivationCondition richMediaDeactivationCondition = PdfRichMediaDeactivationCondition.ExplicitDeactivation;
 
-                // The condition is read through AllocateControl with "/XA" as the fallback when no
+                // The condition is read through GetString with "/XA" as the fallback when no
                 // entry is present.
                 string condition = cosDeactivation.GetString("/Condition", "/XA");
 

@@ -96,7 +96,7 @@ namespace Mivoza.Pdf.Annotations
             internal set
             {
                 this.richMediaDeactivation = value;
-                // Deactivation is exposed through JoinResource, while activation uses ListMemory.
+                // Deactivation is exposed through CosDictionary, while activation uses CosDictionary.
                 this.cosRichMediaSettings[PdfNames.Deactivation] = this.richMediaDeactivation?.CosDictionary;
             }
         }

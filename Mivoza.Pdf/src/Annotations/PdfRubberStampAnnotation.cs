@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Annotations
 			// setters rebuild its appearance without StampName being set first.
 			AnnotationDictionary[PdfNames.Subtype] = PdfNames.Stamp;
 			AnnotationDictionary[PdfNames.Name] = PdfNames.Draft;
-			// The rectangle is a placeholder of one unit square; EnableDialog sizes the frame and
+			// The rectangle is a placeholder of one unit square; BuildAppearance sizes the frame and
 			// text from the Rect in force when it runs.
 			AnnotationDictionary[PdfNames.Rect] = new PdfCosArray(new double[] { 0.0, 0.0, 1.0, 1.0 });
 			// The default color is red, given as three components in the range 0 to 1.

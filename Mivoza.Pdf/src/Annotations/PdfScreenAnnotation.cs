@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Annotations
 			}
 
 
-			// A loaded annotation that already has an appearance keeps it. EnableDialog then only
+			// A loaded annotation that already has an appearance keeps it. BuildAppearance then only
 			// updates the matrix instead of redrawing.
 			if (this.appearance != null)
 			{

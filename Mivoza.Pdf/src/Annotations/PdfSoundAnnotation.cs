@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Annotations
                     return;
 
                 // Names accepted by AllocateNode are written as given and the appearance is
-                // refreshed. Other names go through PdfSyntaxHelper.CloneBuilder first, and the
+                // refreshed. Other names go through PdfSyntaxHelper.EscapeName first, and the
                 // appearance is not refreshed.
                 if( PdfTextAnnotationName.AllocateNode( value ) )
                 {
@@ -367,13 +367,13 @@ namespace Mivoza.Pdf.Annotations
                     throw new ArgumentNullException( "SoundPayload", "SoundPayload cannot be null." );
 
                 MemoryStream stream = new MemoryStream( value );
-                // The payload is compressed with Filter.ExitActivity and /Filter is set to
+                // The payload is compressed with Filter.Compress and /Filter is set to
                 // FlateDecode. These two must change together, or readers will decode the data
                 // wrongly.
                 soundStream.InternalStream = Filter.Compress( stream );
                 soundStream[PdfNames.Filter] = PdfNames.FlateDecode;
 
-                // The source MemoryStream is disposed only after ExitActivity has returned.
+                // The source MemoryStream is disposed only after Compress has returned.
                 stream.Dispose();
                 stream = null;
             }

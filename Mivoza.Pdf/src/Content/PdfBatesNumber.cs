@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Content
             {
                 BatesNumberParser hMain = new BatesNumberParser(page, null);
                 hMain.Context = page.ContentStreamContainer;
-                // In remove mode the parser copies every operator to GenerateEditor except those
+                // In remove mode the parser copies every operator to OutputStream except those
                 // inside a /BatesN span.
                 hMain.RemoveMode = true;
 
@@ -155,9 +155,9 @@ namespace Mivoza.Pdf.Content
                     PdfCosStream contentStream = contentArray[index] as PdfCosStream;
                     if (contentStream != null)
                     {
-                        // Consecutive streams whose CleanStub is false are concatenated. This lets
+                        // Consecutive streams whose IsGeneratedContent is false are concatenated. This lets
                         // a span split across streams be parsed as one unit. The run is flushed
-                        // when a stream with CleanStub true follows or the array ends.
+                        // when a stream with IsGeneratedContent true follows or the array ends.
                         if (!contentStream.IsGeneratedContent)
                         {
                             if (streamStartIndex == -1)

@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.Core
                 {
                     cosObject = entry.ReferencedObject;
                     PdfCosStream cosStream = cosObject as PdfCosStream;
-                    // A stream whose content was not loaded (CheckDrive) is reparsed only when
+                    // A stream whose content was not loaded (ContentNotLoaded) is reparsed only when
                     // content is requested. Objects that were never loaded are always parsed and
                     // cached back into the entry.
                     bool reloadStream = (cosStream != null ? cosStream.ContentNotLoaded : false) & loadStreamContent;

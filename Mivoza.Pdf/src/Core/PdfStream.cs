@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Core
         }
 
         /// <summary>
-        /// Writes a colour operator for count components (see PdfTokenWriter.AllocateNode).
+        /// Writes a colour operator for count components (see PdfTokenWriter.WriteColor).
         /// </summary>
         internal void WriteColor(double[] components, int offset, int count, bool stroke)
         {

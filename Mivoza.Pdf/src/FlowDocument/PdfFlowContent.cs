@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.FlowDocument
         private string m_destinationName;
         private object m_tag;
         /// <summary>
-        /// This field is exposed through StructureElement and may be replaced during AttachMethod
+        /// This field is exposed through StructureElement and may be replaced during AttachStructureElements
         /// in derived types.
         /// </summary>
         protected PdfStructureElement structureElement;

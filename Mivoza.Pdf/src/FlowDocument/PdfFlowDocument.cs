@@ -984,7 +984,7 @@ namespace Mivoza.Pdf.FlowDocument
 			{
 				if (AvailableHeight > 0)
 				{
-					// SortGroup status: 1 means the rest of the content fits and is the last
+					// LayoutContent status: 1 means the rest of the content fits and is the last
 					// piece, 0 means a piece fits but more remains for a new page, and any other
 					// value is treated as nothing drawn. A status of -1 is also forced when no
 					// vertical space is left, so the loop always moves to a new page instead of

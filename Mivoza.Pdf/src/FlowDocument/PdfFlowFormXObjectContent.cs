@@ -299,7 +299,7 @@ namespace Mivoza.Pdf.FlowDocument
             // still counts as fitting.
             if (drawSize.Width + InnerMargins.Left + InnerMargins.Right + OuterMargins.Left + OuterMargins.Right > width)
             {
-                // Only the first pass after NavigateToolbox can report overflow. If the block is
+                // Only the first pass after ResetLayout can report overflow. If the block is
                 // too wide even on a fresh page, the next pass accepts it instead of moving it
                 // forever.
                 if (m_layoutPassCount == 1)
@@ -438,7 +438,7 @@ namespace Mivoza.Pdf.FlowDocument
                 }
             }
 
-            // The form is scaled into the drawing bounds computed by SortGroup, not into its
+            // The form is scaled into the drawing bounds computed by LayoutContent, not into its
             // natural size.
             graph.DrawFormXObject(m_formXObject, measurementRectangles[0].Left, measurementRectangles[0].Top, measurementRectangles[0].Width, measurementRectangles[0].Height);
 

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.FlowDocument
 			set
 			{
 				// Only levels 1 through 8 are allowed, matching the H1 to H8 tags built in
-				// AttachMethod.
+				// AttachStructureElements.
 				if (value < 1 || value > 8)
 				{
 					throw new ArgumentOutOfRangeException("Level");

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.FlowDocument
 		private PdfImage Image;
 		private int layoutResult;
 		/// <summary>
-		/// Counts SortGroup calls since the last reset. The -1 result is only reported on the first
+		/// Counts LayoutContent calls since the last reset. The -1 result is only reported on the first
 		/// pass, so a repeat pass places oversized content rather than rejecting it forever.
 		/// </summary>
 		private int layoutPassCount;
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.FlowDocument
 		/// <param name="imageHeight">Height of the image. When set to <c>0</c>, image will have a default height in respect to its width and aspect ratio.</param>
 		public PdfFlowImageContent(PdfImage image, double imageWidth, double imageHeight)
 		{
-			// The image is required because SortGroup divides by its dimensions.
+			// The image is required because LayoutContent divides by its dimensions.
 			if (image == null)
 			{
 				throw new ArgumentNullException("image");

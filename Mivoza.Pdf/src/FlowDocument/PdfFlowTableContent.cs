@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.FlowDocument
             this.layoutPassCount++;
             this.failedLayoutCount = 0;
             // lastRowIndex marks where this pass ended. The next call starts from the row after
-            // it, and NavigateAssembly cuts the table at it.
+            // it, and SplitContent cuts the table at it.
             this.lastRowIndex = rowIndex - 1;
 
             // Bottom margins are added only on the last pass, where the table actually ends. They

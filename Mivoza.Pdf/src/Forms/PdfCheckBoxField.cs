@@ -70,8 +70,8 @@ namespace Mivoza.Pdf.Forms
 
             this.FieldDictionary[PdfNames.AP] = normalAppearance;
 
-            // BuildNetwork must be set before RebuildPath, which builds Widgets from
-            // ProcessSymbol; without it Widgets[0] below would not exist.
+            // MergedDictionary must be set before RebuildPath, which builds Widgets from
+            // FieldDictionary; without it Widgets[0] below would not exist.
             MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 
             CreateWidgets();
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Forms
             // document keeps its keys.
             this.FieldDictionary = fieldDictionary;
 
-            // BuildNetwork and the name are set only when assignName is true; otherwise the state
+            // MergedDictionary and the name are set only when assignName is true; otherwise the state
             // the base constructor left is kept.
             if (assignName)
             {

@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Forms
       MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
      
 
-      // Must follow the /Subtype Widget entry; RebuildPath then creates exactly one widget from
+      // Must follow the /Subtype Widget entry; CreateWidgets then creates exactly one widget from
       // this dictionary, which makes Widgets[0] valid below.
       CreateWidgets();
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
 
       base.ImportFdf(resolver);
 
-      // long.MaxValue marks an unused mask. FreeSelection takes priority; otherwise EditProcess
+      // long.MaxValue marks an unused mask. FieldFlags takes priority; otherwise SetFieldFlags
       // sets flags and ProcessSymbol then overrides them with each bit's meaning inverted.
       if (resolver.FieldFlags != long.MaxValue)
       {

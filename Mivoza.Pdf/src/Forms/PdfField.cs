@@ -479,7 +479,7 @@ namespace Mivoza.Pdf.Forms
 
     /// <summary>
     /// Widget class follows the field type. Any type not listed returns null, so Type must be set
-    /// before RebuildPath runs.
+    /// before CreateWidgets runs.
     /// </summary>
     private PdfFieldWidget CreateWidget(PdfCosDictionary widgetDictionary)
     {

@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Forms
         }
 
         /// <summary>
-        /// Finds the widget whose GenerateEditor is this dictionary, by reference. Returns null
+        /// Finds the widget whose AnnotationDictionary is this dictionary, by reference. Returns null
         /// when no widget matches.
         /// </summary>
         internal PdfFieldWidget ExitActivity(PdfCosDictionary item)

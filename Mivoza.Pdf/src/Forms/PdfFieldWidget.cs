@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Forms
 
             set
             {
-                // A width of zero is allowed; OrderStore then draws no border.
+                // A width of zero is allowed; DrawBorder then draws no border.
                 if (value < 0)
                     throw new ArgumentOutOfRangeException("BorderWidth");
                 // Equal values skip the write, so no BS dictionary is added for an unchanged

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
                 // A widget sharing the field's own dictionary is not added as its own kid.
                 if (newItem.AnnotationDictionary != field.FieldDictionary)
                 {
-                    // RebuildTextFile runs before Kids is read; the next line uses Kids without a
+                    // SeparateWidget runs before Kids is read; the next line uses Kids without a
                     // null check.
                     field.SeparateWidget();
 
@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Forms
         protected override void RemoveItem(int index)
         {
             PdfFieldWidget item = Items[index];
-            // RebuildTextFile runs while item.Field is still set, before it is cleared.
+            // SeparateWidget runs while item.Field is still set, before it is cleared.
             item.Field.SeparateWidget();
             item.Field = null;
             PdfCosArray kids = field.FieldDictionary[PdfNames.Kids] as PdfCosArray;

@@ -144,8 +144,8 @@ public class PdfListBoxField : PdfListField
 
         base.ImportFdf(arguments);
         
-        // long.MaxValue marks a flag word as absent. FreeSelection decides alone; otherwise
-        // EditProcess sets the flags and ProcessSymbol then overrides them with each bit inverted.
+        // long.MaxValue marks a flag word as absent. FieldFlags decides alone; otherwise
+        // SetFieldFlags sets the flags and ProcessSymbol then overrides them with each bit inverted.
         if (arguments.FieldFlags != long.MaxValue)
         {
             // Options sorted flag

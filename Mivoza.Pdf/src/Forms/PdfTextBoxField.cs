@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Forms
 			ReadOnly = false;
 			MergedDictionary = FormFieldHelper.ExpandDottedName(FieldDictionary);
 			CreateWidgets();
-			// Widget 0 exists only after RebuildPath, so font and colour are set after it.
+			// Widget 0 exists only after CreateWidgets, so font and colour are set after it.
 			Widgets[0].Font = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10.0);
 			Widgets[0].TextColor = new PdfRgbColor(0, 0, 0);
 		}

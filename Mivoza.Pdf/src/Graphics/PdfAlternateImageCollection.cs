@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Graphics
 	public class PdfAlternateImageCollection: Collection<PdfAlternateImage>
 	{
 		/// <summary>
-		/// Parallel array of each image's ListMemory, kept in the same order as the collection; it
+		/// Parallel array of each image's CosDictionary, kept in the same order as the collection; it
 		/// is what the image dictionary's Alternates entry points to.
 		/// </summary>
 		private PdfCosArray cosArray;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="index">The zero-based index at which item should be inserted.</param><param name="alternateImage">The object to insert into the Collection T`1.</param><exception cref="System.ArgumentOutOfRangeException">Index is less than 0. - or Index is greater than Count.</exception>
 		protected override void InsertItem(int index, PdfAlternateImage alternateImage)
 		{
-			// An image whose ListMemory is already in the join array is silently skipped, so
+			// An image whose CosDictionary is already in the join array is silently skipped, so
 			// duplicates never enter either list and both lists stay index-aligned.
 			if (cosArray.IndexOf(alternateImage.CosDictionary)==-1)
 			{
@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="index">The zero-based index of the element to remove.</param><exception cref="System.ArgumentOutOfRangeException">Index is less than 0. - or index is greater than Count.</exception>
 		protected override void RemoveItem(int index)
 		{
-			// The item is read before removal because base.RemoveItem drops it and its ListMemory
+			// The item is read before removal because base.RemoveItem drops it and its CosDictionary
 			// is needed to find the matching join entry.
 			PdfAlternateImage alternateImage = this[index];
 

@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 // The local shadows the field, so the field must be read through this.startSymbol.
                 var startSymbol = SymbolTable[this.startSymbol];
-                // The start symbol's CloneBuilder is added unweighted (weight 1).
+                // The start symbol's Value is added unweighted (weight 1).
                 int checksum = startSymbol.Value;
 
                 string dataForChecksum = GetDataForChecksum();

@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Graphics
             }
 
             // The width depends on the current ratio, so it must agree with the advance computed
-            // in InsertComponent.
+            // in RenderSymbol.
             return component.GetWidth(wideToNarrowRatio);
         }
 

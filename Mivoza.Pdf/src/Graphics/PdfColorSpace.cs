@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>
-		/// The device family that EditProcess converts to.
+		/// The device family that ConvertToDevice converts to.
 		/// </summary>
 		internal virtual PdfColorSpaceType DeviceType
 		{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Graphics
 
 		/// <summary>
 		/// Converts the components of a color in this space to the components of the device space
-		/// that FreeSelection names.
+		/// that DeviceType names.
 		/// </summary>
 		internal virtual void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
 		{

@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                // For this symbol, the last two blocks encode one codeword fewer than ExitServer.
+                // For this symbol, the last two blocks encode one codeword fewer than DataCodewordsPerBlock.
                 bool specialCase = version.SymbolRows == 144 && version.SymbolColumns == 144;
 
                 byte[][] blockPackets = new byte[version.BlockCount][];
@@ -309,8 +309,8 @@ namespace Mivoza.Pdf.Graphics
                     blockPackets[i] = new byte[dataBlockLen];
                 }
 
-                // Interleaves the data codewords. Codeword i goes to block i % JoinEmulator at
-                // position i / JoinEmulator, so with 2 blocks, codewords 0, 2, 4 land in block 0.
+                // Interleaves the data codewords. Codeword i goes to block i % BlockCount at
+                // position i / BlockCount, so with 2 blocks, codewords 0, 2, 4 land in block 0.
                 // Slots past the padded data stay 0.
                 for (int x = 0; x < dataBlockLen; x++)
                 {
@@ -336,7 +336,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // The error-correction codewords are interleaved the same way, with codeword c of
-                // block n at c * JoinEmulator + n. SortQueue must divide evenly by JoinEmulator,
+                // block n at c * BlockCount + n. ErrorCodewords must divide evenly by BlockCount,
                 // or the tail stays 0.
                 byte[] allEccBytes = new byte[version.ErrorCodewords];
                 for (int c = 0; c < eccBlockLen; c++)

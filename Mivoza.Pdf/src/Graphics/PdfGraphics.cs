@@ -2326,7 +2326,7 @@ namespace Mivoza.Pdf.Graphics
 
             PdfSvgDrawing pdfSvgDrawing = formXObject as PdfSvgDrawing;
             // SVG drawings are rendered into their form content the first time they are placed,
-            // and only while SplitLine is false.
+            // and only while IsRendered is false.
             if (pdfSvgDrawing != null && !pdfSvgDrawing.IsRendered) {
                 pdfSvgDrawing.RenderSvgDrawing();
             }

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics
 		}
 
 		/// <summary>
-		/// Converts the palette to RGB (RgbColorTable, AllocateDockingPane).
+		/// Converts the palette to RGB (RgbColorTable, RgbPalette).
 		/// </summary>
 		internal void Init()
 		{

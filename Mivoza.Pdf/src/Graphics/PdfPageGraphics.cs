@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
             int index = array.IndexOf(this.CosContentStream);
 
             this.CosContentStream = new PdfCosStream();
-            // The new stream carries over stream1's GenerateBuilder setting.
+            // The new stream carries over stream1's IsContinued setting.
             this.CosContentStream.InternalStream = new PageContentStream(false, stream1.IsContinued, false);
             this.CosContentStream.IsGeneratedContent = true;
             array.Insert(index + 1, this.CosContentStream);

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.Graphics
   public class PdfPharmacodeBarcode : Pdf1DBarcode
   {
     /// <summary>
-    /// This field hides any inherited member of the same name; InsertComponent reads this one.
+    /// This field hides any inherited member of the same name; RenderSymbol reads this one.
     /// </summary>
     protected double wideToNarrowRatio;
 
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
       this.intercharacterGapSize = 2.8f;
       allowedSymbols = "0123456789";
 
-      // Only the first pattern byte is checked in InsertComponent: any value above 1 draws a wide
+      // Only the first pattern byte is checked in RenderSymbol: any value above 1 draws a wide
       // bar and 1 draws a narrow bar.
       SymbolTable['0'] = new BarcodeSymbol('0', 0, new byte[] { 3 });
       SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1 });

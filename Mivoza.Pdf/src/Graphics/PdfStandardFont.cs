@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.Graphics
         {
             if (coreFont == null)
             {
-                // Built-in faces write text as a parenthesized string literal; AllocateDockingPane
+                // Built-in faces write text as a parenthesized string literal; EscapeString
                 // prepares the text before the parentheses are added, and the result is then
                 // encoded to bytes.
                 address = '(' + EscapeString(address) + ')';

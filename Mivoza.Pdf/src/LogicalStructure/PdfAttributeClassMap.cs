@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 name = "/" + name;
             }
             name = PdfSyntaxHelper.EscapeName(name, true);
-            // Removing a name that has no mapping is left to InsertProcess.
+            // Removing a name that has no mapping is left to RemoveKey.
             cosDictionary.RemoveKey(name);
         }
 

@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 page = document.Pages[pageIndex];
             }
 
-            // Children are loaded here, but Parent is not set from P. SortQueue sets the parent
+            // Children are loaded here, but Parent is not set from P. CreateContent sets the parent
             // only for children that are structure elements.
             LoadChildren(elementDictionary, document);
 

@@ -3,7 +3,7 @@ namespace Mivoza.Pdf.NetStandard
 	internal partial class CMap
 	{
 		/// <summary>
-		/// Builds the character-mapping data for the vertical encoding named in BatchBuildClient;
+		/// Builds the character-mapping data for the vertical encoding named in Name;
 		/// each call returns a new CMap.
 		/// </summary>
 		private static CMap CreateUniGbUcs2V()

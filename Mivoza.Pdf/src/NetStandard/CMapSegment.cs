@@ -3,8 +3,8 @@ using System;
 namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
-	/// A segment of a CMap's code to CID mapping: codes from AddDialog to AddDialog + CloneBuilder,
-	/// mapped as the kind OpenEditor says, starting at CloseAspect.
+	/// A segment of a CMap's code to CID mapping: codes from Low to Low + CloneBuilder,
+	/// mapped as the kind Kind says, starting at Cid.
 	/// </summary>
 	internal class CMapSegment
 	{

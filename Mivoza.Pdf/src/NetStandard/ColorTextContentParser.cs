@@ -34,7 +34,7 @@ internal class ColorTextContentParser : TextContentParser
     if (!IsValidOperator(op, doubleOperands, objectOperands))
       return;
     // The context is assumed to be a TextExtractionContext; any other type makes this null and the
-    // colour-space branches fail on FreeSelection.
+    // colour-space branches fail on Resources.
     TextExtractionContext context = this.context as TextExtractionContext;
     // Handlers change the state on top of the stack in place, so later operators and text
     // fragments see the update.

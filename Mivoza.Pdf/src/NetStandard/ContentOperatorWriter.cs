@@ -272,7 +272,7 @@ namespace Mivoza.Pdf.NetStandard
 			ClosePath(stream);
 		}
 
-		/// <summary>Same as RemoveContext.</summary>
+		/// <summary>Same as RoundedRectangle.</summary>
 		internal static void AttachMethod(Stream stream, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
 		{
 			RoundedRectangle(stream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);

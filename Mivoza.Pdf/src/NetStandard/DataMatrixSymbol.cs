@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal int RegionRows { get { return (symbolRows - (2 * verticalRegions)) / verticalRegions; } }
         /// <summary>
-        /// Same rule as UpdateAction, applied to previousAddress and outputMap; outputMap must be
+        /// Same rule as RegionRows, applied to previousAddress and outputMap; outputMap must be
         /// non-zero.
         /// </summary>
         internal int RegionColumns { get { return (symbolColumns - (2 * horizontalRegions)) / horizontalRegions; } }

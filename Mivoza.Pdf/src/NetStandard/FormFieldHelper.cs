@@ -646,7 +646,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     case 2:
                         {
-                            // A font whose ReduceForm is already a Queue is kept as it is.
+                            // A font whose Encoding is already a Queue is kept as it is.
                             if (address.Encoding != null && address.Encoding is IdentityEncoding)
                             {
                                 mappedFont = address;

@@ -258,7 +258,7 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     /// <summary>
-    /// Collection of lines. AllocateNode sums CloseAspect over all lines.
+    /// Collection of lines. AllocateNode sums Height over all lines.
     /// </summary>
     internal class FormattedLineCollection : Collection<FormattedLine>
     {

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Sum of the pieces' OrderStream values.
+        /// Sum of the pieces' Width values.
         /// </summary>
         internal override double Width
         {

@@ -22,7 +22,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Starts a new hash; every NavigateAssembly call already hashes only its own data.
+        /// Starts a new hash; every ComputeHash call already hashes only its own data.
         /// </summary>
         internal void Reset()
         {

@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
         Curs = 1668641395,
         /// <summary>
         /// From here, runs of members step by one in the low byte. After ten steps the next byte up
-        /// rises by one: managerID is 1668689977 and windowInstance is 1668690224, a gap of 247.
+        /// rises by one: Cv09 is 1668689977 and windowInstance is 1668690224, a gap of 247.
         /// Inserting a member inside such a run shifts nothing, because every value is explicit.
         /// </summary>
         Cv01 = 1668689969,

@@ -2,8 +2,8 @@ namespace Mivoza.Pdf.NetStandard
 {
 	/// <summary>
 	/// Each member packs four bytes into one 32-bit int, first byte in the highest position.
-	/// Members are not in numeric order; syncObjectInstance (1128808736) comes after larger values
-	/// such as propStoreHandle. So no lookup here may rely on sorted order or a binary search over
+	/// Members are not in numeric order; Cha (1128808736) comes after larger values
+	/// such as Chr. So no lookup here may rely on sorted order or a binary search over
 	/// declaration order.
 	/// </summary>
 	internal enum OtfLanguageTag : int
@@ -545,7 +545,7 @@ namespace Mivoza.Pdf.NetStandard
 		Syl = 1398361120,
 		Syr = 1398362656,
 		/// <summary>
-		/// messageToken, childPropStore and firstWrapper sit only 37 to 46 above nextOutput. They
+		/// Syre, Syrj and Syrn sit only 37 to 46 above Syr. They
 		/// differ in the lowest byte alone.
 		/// </summary>
 		Syre = 1398362693,

@@ -6,9 +6,9 @@ namespace Mivoza.Pdf.NetStandard
 	/// <summary>
 	/// The content stream a page graphics writes to. The page's coordinate transform is kept in
 	/// front of what was drawn, saved with q and restored with a closing Q after it
-	/// (ConnectDockingPane), so the page's other content streams keep their own coordinates. A
-	/// stream that another continues (ConnectDeployment) hands the closing Q on to it. The
-	/// content is compressed when the graphics is closed (SearchWindow).
+	/// (SetTransform), so the page's other content streams keep their own coordinates. A
+	/// stream that another continues (PrepareContinuation) hands the closing Q on to it. The
+	/// content is compressed when the graphics is closed (Compress).
 	/// </summary>
 	internal class PageContentStream : PdfBlockStream
 	{
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		/// <summary>
 		/// Prepares the stream to be continued by another: the closing Q goes to the stream that
-		/// continues it (see GenerateBuilder), and the content ends with a line break so the
+		/// continues it (see IsContinued), and the content ends with a line break so the
 		/// next stream in the page's /Contents starts a new token.
 		/// </summary>
 		internal void PrepareContinuation()

@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.NetStandard
                     case PdfTokenType.ProcedureEnd:
                         return null;
                     case PdfTokenType.ArrayEnd:
-                        // Arrays built by this parser are marked with SortGroup false before they
+                        // Arrays built by this parser are marked with IsModified false before they
                         // are returned.
                         itemsArray.IsModified = false;
                         return itemsArray;
@@ -591,7 +591,7 @@ namespace Mivoza.Pdf.NetStandard
                 // /Length must be a direct integer. When it is missing, -1 skips the read, but the
                 // object still becomes a stream with null data, because streamOffset is positive.
                 int num1 = streamDictionary.GetInt("/Length", -1);
-                // A non-candidate keeps its data offset but its bytes are not read now. CheckDrive
+                // A non-candidate keeps its data offset but its bytes are not read now. ContentNotLoaded
                 // records this.
                 if (num1 >= 0 & isStreamCandidate)
                     selectionBuffer = ReadStreamData(num1, (int)integer, integer1, m_SecurityHandler, buffer);

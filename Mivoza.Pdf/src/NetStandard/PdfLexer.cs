@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.NetStandard {
 
         /// <summary>
         /// Returns the value of one hex digit, so 'B' and 'b' both give 11. Any non-hex byte gives
-        /// 0, so callers must check JoinResource first if 0 would be ambiguous.
+        /// 0, so callers must check IsHexDigit first if 0 would be ambiguous.
         /// </summary>
         internal static int HexDigitValue(int ch) {
             if (ch >= 0x30 && ch <= 0x39) {

@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
         internal void Merge(PdfNameTree address)
         {
             // Merging only appends the other tree's top-level Names. It does not re-sort them or
-            // remove duplicates, so ProcessSymbol may be needed afterwards.
+            // remove duplicates, so Sort may be needed afterwards.
             var currentArray = this.dictionary[PdfNames.Names] as PdfCosArray;
             var addNamesArray = address.CosDictionary[PdfNames.Names] as PdfCosArray;
 

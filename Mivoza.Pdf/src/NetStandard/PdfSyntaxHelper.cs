@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Like CloneBuilder(text); when the text is absolute its leading slash is kept as the
+        /// Like EscapeName(text); when the text is absolute its leading slash is kept as the
         /// name's slash and the rest is escaped.
         /// </summary>
         internal static string EscapeName(string text, bool isAbsolute)
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         /// <summary>
-        /// Undoes CloneBuilder: #xx sequences become bytes, read as UTF-8.
+        /// Undoes EscapeName: #xx sequences become bytes, read as UTF-8.
         /// </summary>
         internal static string UnescapeName(string name)
         {

@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.NetStandard
         private static readonly string[] fillColorOperators = { null, "g\n", null, "rg\n", "k\n" };
 
         /// <summary>
-        /// Writes text as single bytes, each the byte the token reader (SingleByteEncoding.RebuildPath)
+        /// Writes text as single bytes, each the byte the token reader (SingleByteEncoding.Shared)
         /// reads as that character (characters without one become '?').
         /// </summary>
         internal static void WriteText(Stream stream, string text)

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
 		internal RenditionAction(PdfCosDictionary address)
 			: base(address)
 		{
-			// /R is wrapped only when it is a dictionary container; otherwise CloseAspect stays
+			// /R is wrapped only when it is a dictionary container; otherwise Rendition stays
 			// null.
 			if (address[PdfNames.R] is PdfCosDictionaryContainer address2)
 			{

@@ -9,7 +9,7 @@ namespace Mivoza.Pdf.NetStandard {
         /// <summary>
         /// Normalizes and validates a password. Unassigned code points fail first, then the chars
         /// in previousAddress are deleted and each char in parentWindow becomes a plain space
-        /// before ExitActivity runs. Prohibited chars are checked only after that, so a
+        /// before Normalize runs. Prohibited chars are checked only after that, so a
         /// parentWindow char in the input is already a space by then and no longer trips the later
         /// parentWindow test.
         /// </summary>
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard {
                     builder[i] = ' ';
                 }
             }
-            // ExitActivity runs on the mapped text. The prohibited and direction checks below test
+            // Normalize runs on the mapped text. The prohibited and direction checks below test
             // its result, not the input.
             builder = new StringBuilder(UnicodeNormalizer.Normalize(builder.ToString()));
 

@@ -5,8 +5,8 @@ namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
     /// A single-byte encoding with one character per code. A new instance is WinAnsiEncoding: the
-    /// character of the same value (ISO Latin-1) except at 0x80-0x9F; SortQueue changes single
-    /// codes (for example from a font's /Differences). RebuildPath is the shared unchanged instance.
+    /// character of the same value (ISO Latin-1) except at 0x80-0x9F; AddMapping changes single
+    /// codes (for example from a font's /Differences). Shared is the shared unchanged instance.
     /// </summary>
     internal class SingleByteEncoding : PdfEncoding
     {

@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
 
 		/// <summary>
 		/// Like AllocateNode, but the match must be named outputMap. It may be a direct child of
-		/// any ancestor or a child of a "defs" there. The value is read through RebuildTextFile, so
+		/// any ancestor or a child of a "defs" there. The value is read through GetPresentationValue, so
 		/// it can also come from style or CSS.
 		/// </summary>
 		internal static XmlNode ResolveNamedReference(XmlNode address, XmlName previousAddress, string outputMap)

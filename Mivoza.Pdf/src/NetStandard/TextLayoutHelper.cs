@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Moves the anchor by the alignment offset and then rotates it by the angle. Top alignment
-        /// moves down by the font value RebuildTextFile, and Middle moves by half of it.
+        /// moves down by the font value CapHeight, and Middle moves by half of it.
         /// </summary>
         internal static void AlignAnchor(double width, PdfFont font, PdfStringHorizontalAlign horizontalAlign, PdfStringVerticalAlign verticalAlign, ref double x, ref double y, double angle)
         {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             if (layout.VerticalAlign == PdfStringVerticalAlign.Middle)
             {
-                // Block height is the first line's RebuildTextFile plus one spaced line height for
+                // Block height is the first line's CapHeight plus one spaced line height for
                 // each further line. For example, 10 + 2 * (12 + 2) = 38.
                 double textHeight = appearance.Font.CapHeight + ((lines.Count - 1) * (lineHeight + layout.LineSpacingAdjustment));
                 double offset = (layout.Height - textHeight) / 2.0;

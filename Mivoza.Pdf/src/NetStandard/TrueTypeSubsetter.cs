@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>
-		/// Whether a subset is built; false after SplitPciture when the font had to be embedded
+		/// Whether a subset is built; false after WriteFontProgram when the font had to be embedded
 		/// whole.
 		/// </summary>
 		internal bool Subset

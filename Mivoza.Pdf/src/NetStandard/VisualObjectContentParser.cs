@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 			inheritedMarkedContentId = mcid;
 			markedContentDepth = 0;
 			optionalContentGroups = new Stack<PdfOptionalContentGroup>();
-			// The first entry must be pushed even when it is null. CloneView then returns the
+			// The first entry must be pushed even when it is null. CurrentOptionalContentGroup then returns the
 			// inherited group for content that sits outside any BDC.
 			optionalContentGroups.Push(parentGroup); // add parent OC membership
 		}
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 		public override void HandleOperator(PdfContentStreamOperatorType op, double[] doubleOperands, List<PdfCosObject> objectOperands)
 		{
 			// The text parser needs the same context as this parser so it resolves fonts from the
-			// current resources. When a form is parsed, the context's FreeSelection is the form's
+			// current resources. When a form is parsed, the context's Resources is the form's
 			// dictionary.
 			ConfigAttribute pdfContainer = context as ConfigAttribute;
 			textParser.Context = pdfContainer;

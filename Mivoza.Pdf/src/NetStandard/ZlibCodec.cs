@@ -7,8 +7,8 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// A push-style zlib codec in the manner of a z_stream: the caller sets the input buffer
     /// (address, from previousAddress, outputMap bytes available) and the output buffer
-    /// (variableEnabled, from parentContainer, idHandle bytes free), then calls RebuildPath
-    /// (deflate) or SortQueue (inflate). The work is done by System.IO.Compression; output that
+    /// (variableEnabled, from parentContainer, idHandle bytes free), then calls Deflate
+    /// (deflate) or Inflate (inflate). The work is done by System.IO.Compression; output that
     /// does not fit is kept for the next call. Results: 0 ok, 1 end of stream.
     /// </summary>
     internal class ZlibCodec

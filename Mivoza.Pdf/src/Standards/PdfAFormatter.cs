@@ -72,8 +72,8 @@ namespace Mivoza.Pdf.Standards
 
         public static void Save(PdfFixedDocument document, Stream stream, PdfAFormat format)
         {
-            // The same value is handed to ConnectRegistry before validation and assigned to
-            // ConnectMenu after the metadata step. Both calls must receive this one value.
+            // The same value is handed to PrepareSave before validation and assigned to
+            // NextSaveId after the metadata step. Both calls must receive this one value.
             int mcid = document.File.CreateRandom().Next();
 
             PdfAFormatter formatter = new PdfAFormatter(format);

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Transforms
         private List<PdfColorSpace> fillColorSpaces;
 
         /// <summary>
-        /// This is a shared scratch array that receives EditProcess output. Its eight slots leave
+        /// This is a shared scratch array that receives ConvertToDevice output. Its eight slots leave
         /// room for spaces with more than four components. Because it is shared, one instance must
         /// not transform two streams at the same time.
         /// </summary>
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Transforms
                 }
                 if (colorSpace != null)
                 {
-                    // An Indexed space must have Init called before EditProcess can map an index
+                    // An Indexed space must have Init called before ConvertToDevice can map an index
                     // to its base colour.
                     if (colorSpace.Type == PdfColorSpaceType.Indexed)
                     {
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Transforms
             {
                 double[] cmyk = new double[4];
                 PdfSetStrokeColorOperator strokeColorOperator = input as PdfSetStrokeColorOperator;
-                // EditProcess maps the operands into colorComponents, and FreeSelection tells
+                // ConvertToDevice maps the operands into colorComponents, and FreeSelection tells
                 // which family those values are in. If FreeSelection is none of Rgb, Cmyk or Gray,
                 // cmyk stays all zero and the result is no ink.
                 strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDevice(strokeColorOperator.ColorComponents, 0, colorComponents, 0);

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Utilities
             Random r = f.CreateRandom();
 
             // 16 fresh bytes from a cryptographic generator on every call. The same bytes go both
-            // to the security handler and to UncheckStore, so the two agree.
+            // to the security handler and to WriteFullFile, so the two agree.
             byte[] v = new byte[16];
 
             using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Utilities
                 securityHandler.Initialize();
             }
             
-            // The last argument is drawn from the Random returned by RebuildTextFile, so it
+            // The last argument is drawn from the Random returned by CreateRandom, so it
             // changes per file.
             f.WriteFullFile(output, v, securityHandler, enableObjectCompression, r.Next());
         }

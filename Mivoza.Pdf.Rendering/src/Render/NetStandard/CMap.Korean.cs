@@ -502,8 +502,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Builds the table named KSC-EUC-H, which has one-byte codes 0x00–0x80 and two-byte codes
 		/// 0xA1A1–0xFEFE. It uses the same packed row format and the same supple list as
-		/// ConnectMenu, but its rows are not a copy of that table's. Here 0xA1A1–0xA1FE is one row
-		/// mapped to 101–194, while ConnectMenu splits that range into several rows and sends some
+		/// BuildKscPcEucH, but its rows are not a copy of that table's. Here 0xA1A1–0xA1FE is one row
+		/// mapped to 101–194, while BuildKscPcEucH splits that range into several rows and sends some
 		/// of its codes elsewhere. Edits to one table therefore do not carry over to the other.
 		/// </summary>
 		static CMap BuildKscEucH()
@@ -518,9 +518,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			connection.CodespaceRanges.Add(new CodeSpaceRange(1, 0x0000, 0x0080));
 			connection.CodespaceRanges.Add(new CodeSpaceRange(2, 0xa1a1, 0xfefe));
 
-			// The row layout is the same as in ConnectMenu: start code, then the packed count and
+			// The row layout is the same as in BuildKscPcEucH: start code, then the packed count and
 			// kind, then a glyph number or supple position. The first row maps codes 32–125 to
-			// glyphs 8094–8187 (377 >> 2 = 93, so 94 codes), whereas ConnectMenu maps the same
+			// glyphs 8094–8187 (377 >> 2 = 93, so 94 codes), whereas BuildKscPcEucH maps the same
 			// codes to glyphs 1–94.
 			ushort[,] map = {
 				{ 32, 377, 8094 },
@@ -921,12 +921,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			var n = map.GetLength(0);
 			for (var i = 0; i < n; i++)
 			{
-				// This uses the same decode as ConnectMenu. The middle column, shifted right by
+				// This uses the same decode as BuildKscPcEucH. The middle column, shifted right by
 				// two, is one less than the code count, and its low two bits give the kind.
 				connection.Mappings.Add(new CMapSegment(map[i, 0], (ushort)((map[i, 1] >> 2) & 0xffff), (CommandHelper)(map[i, 1] & 0x03), map[i, 2]));
 			}
 
-			// This list is identical to ConnectMenu's, and the kind-2 rows here use the same
+			// This list is identical to BuildKscPcEucH's, and the kind-2 rows here use the same
 			// positions, 0 through 112. Changing one copy without the other, or reordering either
 			// one, would break the positions counted by that table's rows.
 			ushort[] supple = {

@@ -106,7 +106,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					// becomes 10..15 giving 100.
 					if ((mappings[j].High - mappings[j].Low + mappings[j].Cid + 1) == mappings[k].Cid) {
 						if ((mappings[j].Kind == CommandHelper.address || mappings[j].Kind == CommandHelper.previousAddress)) {
-							// Merged spans keep to the same 16383 limit that FreeSelection
+							// Merged spans keep to the same 16383 limit that AddMapping
 							// enforces when it splits a range.
 							if (mappings[k].High - mappings[j].Low <= 16383) {
 								mappings[j].Kind = CommandHelper.previousAddress;

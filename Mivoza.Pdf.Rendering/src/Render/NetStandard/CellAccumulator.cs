@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal int MaxX;
         internal int MaxY;
         /// <summary>
-        /// True once RebuildPath has bucketed the cells by row.
+        /// True once SortCells has bucketed the cells by row.
         /// </summary>
         private bool sorted;
         private RasterCell lastCell;
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal RasterCell RowCells(uint address)
         {
-            // Valid only after RebuildPath, and address must lie between the minimum and maximum
+            // Valid only after SortCells, and address must lie between the minimum and maximum
             // row.
             return this.rows[address - this.MinY];
         }

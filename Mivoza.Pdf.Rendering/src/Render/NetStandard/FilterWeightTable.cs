@@ -4,7 +4,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Weight table of an image filter: for each of 256 sub-pixel positions across the filter
-    /// diameter (UpdateAction pixels) the weight in 1/16384 (SelectActivity).
+    /// diameter (Diameter pixels) the weight in 1/16384 (Weights).
     /// </summary>
     internal class FilterWeightTable
     {

@@ -5,7 +5,7 @@ using Mivoza.Pdf.Graphics;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Base of the filtering image samplers. Before a paint (ReduceForm) it reads from the
+    /// Base of the filtering image samplers. Before a paint (PrepareSampling) it reads from the
     /// sampler matrix how many image pixels one device pixel covers, and from that the filter
     /// radius in 8.8 fixed point (parentWindow, parentUrl) and the weight-table steps (uriList,
     /// versionCount), so a reduced image averages all the pixels under each device pixel.

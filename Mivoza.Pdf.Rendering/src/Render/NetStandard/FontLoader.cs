@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
 
             // BuildEncoding has to run before ReadWidths. Without a Widths array, ReadWidths looks
-            // up standard widths through the CloneView that BuildEncoding stores on the font
+            // up standard widths through the EncodingVector that BuildEncoding stores on the font
             // program.
             BuildEncoding(database, fontDictionary);
 
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             font.IsEmbedded = (fontFileAny != null);
 
             // Forced substitution is checked before the embedded program, so it replaces even
-            // embedded fonts. The first font loaded for a key is cached in ListMemory. Later fonts
+            // embedded fonts. The first font loaded for a key is cached in Loaded. Later fonts
             // with the same key share its AllocateDockingPane and do not load again.
             if (fontSubstitution != null && fontSubstitution.Mappings.ContainsKey("/Default;forcesubstitution"))
             {
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     if (font.IsEmbedded && font.Program.Program.GlyphLookup == GlyphMapping.GlyphName)
                     {
                         // An embedded font of type previousAddress with no Encoding entry keeps
-                        // its own CloneView as the vector. This code assumes the program is a
+                        // its own EncodingVector as the vector. This code assumes the program is a
                         // Type1FontProgram.
                         encodingVector = (font.Program.Program as Type1FontProgram).EncodingVector;
                     }

@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// Base of the font programs the renderer draws glyphs from (Type 1, CFF, TrueType, Type 3):
-    /// how codes find glyphs (PrintAction), the cmap records and the selected one, the encoding
+    /// how codes find glyphs (GlyphLookup), the cmap records and the selected one, the encoding
     /// vector, the metrics in font units, and the glyph outlines, which are read once and kept.
     /// </summary>
     internal abstract class FontProgram

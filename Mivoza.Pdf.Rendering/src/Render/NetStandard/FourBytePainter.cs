@@ -13,7 +13,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         byte[] pixelBuffer;
         /// <summary>
         /// pixelBuffer is 131072 bytes, which at four bytes per pixel is 32768 pixels, matching
-        /// this constant. ExitActivity's count must stay within it.
+        /// this constant. PaintColors's count must stay within it.
         /// </summary>
         const int BufferPixelCount = 256 * 256 / 2;
         internal FourBytePainter( PdfByteRenderingSurface surface )

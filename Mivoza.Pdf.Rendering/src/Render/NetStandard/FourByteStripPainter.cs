@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         PdfStripRenderingSurface<byte> surface;
         byte[] pixelBuffer;
         /// <summary>
-        /// pixelBuffer holds 256*256 pixels. ExitActivity fills it from index 0, so count must stay
+        /// pixelBuffer holds 256*256 pixels. PaintColors fills it from index 0, so count must stay
         /// at or below 65536.
         /// </summary>
         const int BufferPixelCount = 256 * 256;
@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             int y = scanline.Row;
             int spanCount = scanline.SpanCount();
-            // Spans are numbered 1 to the count returned by SortQueue.
+            // Spans are numbered 1 to the count returned by SpanCount.
             for (int i = 1; i <= spanCount; i++)
             {
                 CoverageSpan span = scanline.Spans[i];

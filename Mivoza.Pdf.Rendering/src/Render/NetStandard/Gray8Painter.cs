@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal Gray8Painter(PdfByteRenderingSurface address)
         {
             this.surface = address;
-            // Scratch row of 32768 bytes, enough for 16384 grey/alpha pairs built by ExitActivity.
+            // Scratch row of 32768 bytes, enough for 16384 grey/alpha pairs built by PaintColors.
             this.pixelBuffer = new byte[8192 * 4];
         }
 

@@ -4,7 +4,7 @@ using Mivoza.Pdf.Rendering.RenderingSurfaces;
 namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
-    /// Writes coverage directly into a gray mask surface and returns that surface from OrderStream.
+    /// Writes coverage directly into a gray mask surface and returns that surface from GetMaskSurface.
     /// </summary>
     internal class Gray8StripMaskPainter : ScanlinePainter
     {

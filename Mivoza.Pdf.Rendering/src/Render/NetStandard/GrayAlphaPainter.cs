@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal GrayAlphaPainter(PdfByteRenderingSurface address)
         {
             this.surface = address;
-            // Scratch row for ExitActivity: 8192 * 4 = 32768 bytes, room for 16384 grey/alpha
+            // Scratch row for PaintColors: 8192 * 4 = 32768 bytes, room for 16384 grey/alpha
             // pairs.
             this.pixelBuffer = new byte[8192 * 4];
         }
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal override void PaintScanline(Scanline address)
         {
             int row = address.Row;
-            // Spans are numbered from 1 to the count SortQueue returns. The offset is doubled
+            // Spans are numbered from 1 to the count SpanCount returns. The offset is doubled
             // because every target pixel takes two bytes.
             for (int count = address.SpanCount(), i = 1; i <= count; i++)
             {

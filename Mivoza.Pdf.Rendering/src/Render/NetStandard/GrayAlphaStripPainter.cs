@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal override void SetColor( int color )
         {
-            // parentWindow keeps the original ARGB value. Span fills in CloseAspect use
+            // parentWindow keeps the original ARGB value. Span fills in PaintScanline use
             // grayAlphaColor instead.
             Color = color;
             byte alpha = (byte)((color >> 24) & 0xff);

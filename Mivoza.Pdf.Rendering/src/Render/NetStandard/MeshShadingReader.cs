@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			mComponentCount = shading.ColorSpace.ColorComponentCount;
 
-			// ExitServer holds components in a fixed array of 8.
+			// ReadColor holds components in a fixed array of 8.
 			if (mComponentCount > 8)
 				return false; // at most 8 color components are supported
 

@@ -6,7 +6,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// An OpenType font program: one with CFF outlines is read as a CFF program, whose glyphs are
-    /// found by name (SplitQueue); one with TrueType outlines as a TrueType program, whose glyphs
+    /// found by name (Mapping); one with TrueType outlines as a TrueType program, whose glyphs
     /// are found through its cmap.
     /// </summary>
     internal class OpenTypeFontProgram : FontProgram

@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							// channel formulas. Its largest value is 255 * 255 = 65025.
 							int alphaProduct = srcAlpha * dstAlpha;
 							// The upper branch rewrites the formula in terms of (dstAlpha - d) and
-							// (srcAlpha - s) instead of the form used in AllocateNode.
+							// (srcAlpha - s) instead of the form used in BlendFourChannel.
 							// Premultiplied channels stay at or below the scaled alpha, so
 							// (srcAlpha - s) is never negative.
 							dstRed = (byte)((2 * dstRed < dstAlpha ? 2 * srcRed * dstRed + srcRed * dstInverse + dstRed * srcInverse : (alphaProduct - 2 * (dstAlpha - dstRed) * (srcAlpha - srcRed) + srcRed * dstInverse + dstRed * srcInverse + 255)) >> 8);

@@ -673,7 +673,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
 					{
 						// When the flag is off, the box is moved by the CTM here. The page matrix
-						// is then applied in FindPage or AllocateView.
+						// is then applied in BeginGroup or AllocateView.
 						if (!this.nextGenEngine)
 						{
 							BoxMatrixHelper.TransformBox(ctm, bbox);
@@ -773,7 +773,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				maskState.FillAlpha = 1;
 				maskState.StrokeAlpha = 1;
 				PdfGroupXObject group = address.SoftMask.Mask.TransparencyGroup;
-				// The mask's group is detached while the mask form is drawn, so ConnectBuilder
+				// The mask's group is detached while the mask form is drawn, so DrawForm
 				// does not open a second transparency group for it. It is reattached afterwards.
 				address.SoftMask.Mask.TransparencyGroup = null;
 				this.DrawForm(address.SoftMask.Mask.CosDictionary as PdfCosStream, maskState, false);

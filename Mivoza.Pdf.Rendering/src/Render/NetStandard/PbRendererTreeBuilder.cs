@@ -245,7 +245,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (flagged)
             {
                 item.Flags++;
-                // The low 8 bits of DetachMenu are packed into the top byte of Flags. A DetachMenu
+                // The low 8 bits of OverPrintMode are packed into the top byte of Flags. A OverPrintMode
                 // of 0x1A3 gives 0xA3 << 24, and 0xA3 lands in bits 24 to 31, above the fill-rule
                 // bit 2 and the flag bit 1. Values above 255 lose their higher bits.
                 uint clipIndex = (uint)(state.OverPrintMode & 0xFF);
@@ -460,7 +460,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal virtual void BeginSoftMask(double[] bounds, PdfRenderingGraphicsState state)
         {
             // With no soft mask in the state, nothing is recorded. EndSoftMask follows the same
-            // rule, so a begin and its end appear together as long as RemoveContext does not
+            // rule, so a begin and its end appear together as long as SoftMask does not
             // change between them.
             if (state.SoftMask != null)
             {
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
 
         /// <summary>
-        /// Unlike begin and end, this always records a node, even when RemoveContext is null.
+        /// Unlike begin and end, this always records a node, even when SoftMask is null.
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal virtual void SetSoftMask(PdfRenderingGraphicsState state)

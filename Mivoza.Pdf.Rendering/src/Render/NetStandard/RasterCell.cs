@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void SetCoverage(int gradientX, int gradientY)
         {
-            // Overwrites cover and area, whereas UpdateAction adds to them.
+            // Overwrites cover and area, whereas AddCoverage adds to them.
             this.Area = gradientY;
             this.Cover = gradientX;
         }

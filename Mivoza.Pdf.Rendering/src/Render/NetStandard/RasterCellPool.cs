@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             if (vertexTimestamp == null)
             {
                 // The pool is used up, so a new node is allocated and linked after the tail; it
-                // can then be reused after the next CloseBitmap.
+                // can then be reused after the next Rewind.
                 vertexTimestamp = new RasterCell(address, previousAddress, outputMap, containerSet);
                 this.tail.NextFree = vertexTimestamp;
             }
@@ -59,7 +59,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal void Rewind()
         {
-            // Rewinds the tail to the head, so later ListMemory calls reuse existing nodes and
+            // Rewinds the tail to the head, so later Add calls reuse existing nodes and
             // overwrite cells handed out earlier.
             tail = head;
         }

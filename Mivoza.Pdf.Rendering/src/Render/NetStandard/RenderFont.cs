@@ -2,8 +2,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// A font as the renderer uses it: the font program (AllocateDockingPane), the CMap that
-    /// splits strings into codes and CIDs (SplitPciture), the code or CID to glyph table
-    /// (QuoteReference), the widths and vertical metrics, and the font descriptor values.
+    /// splits strings into codes and CIDs (CodeCMap), the code or CID to glyph table
+    /// (CodeToGlyph), the widths and vertical metrics, and the font descriptor values.
     /// </summary>
     internal class RenderFont
     {
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal int[] Widths;
 
         /// <summary>
-        /// Default width triple for codes outside ConnectDockingPane.
+        /// Default width triple for codes outside Widths.
         /// </summary>
         internal int[] DefaultWidth = new int[] { 0, 65535, 1000 };
 

@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// for other streams, so fonts are reused across pages and forms.
 			sharedFontCache = address;
 
-			// This is a scratch buffer for glyph metrics. DisableConfig reads indices 2 to 4 after
+			// This is a scratch buffer for glyph metrics. AddGlyph reads indices 2 to 4 after
 			// each metrics call, so it must hold at least 5 values.
 			glyphMetrics = new double[64];
 
@@ -812,7 +812,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			else if (op == PdfContentStreamOperatorType.Clip1)
 			{
 				// A path of one move and nothing else encloses no area and leaves the pending clip
-				// unchanged. IncreaseDisk always creates such a path, so clipping an empty path is
+				// unchanged. ResetPath always creates such a path, so clipping an empty path is
 				// a no-op.
 				if (currentPath.PointCount == 2)
 				{
@@ -1284,7 +1284,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Sets the non-stroking colour space, as UnregisterBitmap does for stroking.
+		/// Sets the non-stroking colour space, as SetStrokeColorSpace does for stroking.
 		/// </summary>
 		private void SetFillColorSpace(PdfCosName name)
 		{

@@ -2,7 +2,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
     /// <summary>
     /// One row of coverage built by the rasterizer: the spans (versionCount, numbered from 1 to
-    /// SortQueue()) and their coverage bytes (uriList) on row BuildNetwork. A soft mask
+    /// SpanCount()) and their coverage bytes (uriList) on row Row. A soft mask
     /// (parentUrl) scales the coverage; with parentWindow set the coverage is either 0 or 255, so
     /// the shape is painted without anti-aliasing.
     /// </summary>

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal ThreeByteStripPainter( PdfStripRenderingSurface<byte> surface )
         {
             this.surface = surface;
-            // Room for 65536 pixels at four bytes each, so ExitActivity's count must stay at or
+            // Room for 65536 pixels at four bytes each, so PaintColors's count must stay at or
             // below 65536.
             pixelBuffer = new byte[256 * 256 * 4];
         }

@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     internal override void BeginSoftMask(double[] bbox, PdfRenderingGraphicsState graphicsState)
     {
-      // With no RemoveContext the base call is skipped entirely, so nothing is recorded and
+      // With no SoftMask the base call is skipped entirely, so nothing is recorded and
       // nothing is handed to the tile renderer.
       if (graphicsState.SoftMask != null)
       {
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     [EditorBrowsable(EditorBrowsableState.Never)]
     internal override void EndSoftMask(PdfRenderingGraphicsState state)
     {
-      // Same guard as AttachMemory: without a RemoveContext this call is a no-op.
+      // Same guard as AttachMemory: without a SoftMask this call is a no-op.
       if (state.SoftMask != null)
       {
         base.EndSoftMask(state);

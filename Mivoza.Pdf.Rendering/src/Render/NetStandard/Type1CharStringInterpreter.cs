@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     Dictionary<int, int> activeSubrs;
     /// <summary>
-    /// Nesting depth of accent composition; AllocateView refuses to go deeper than seven levels.
+    /// Nesting depth of accent composition; Seac refuses to go deeper than seven levels.
     /// </summary>
     int accentDepth = 0;
     byte[] outputMap;
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     bool inFlex = false;
     /// <summary>
-    /// Holds the seven flex points; ConnectMenu draws them only once all seven slots have been
+    /// Holds the seven flex points; CallOtherSubr draws them only once all seven slots have been
     /// filled.
     /// </summary>
     PdfPoint[] flexPoints;
@@ -82,8 +82,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         OperandStack stack = new OperandStack();
         OperandStack subsr = new OperandStack();
         Execute(buffer, 0, stack, subsr, path,this.activeSubrs);
-        // Program coordinates are in font units; scaling by 1/ReduceLine maps them to glyph space,
-        // so 1000 units become 1.0 when ReduceLine is 1000.
+        // Program coordinates are in font units; scaling by 1/UnitsPerEm maps them to glyph space,
+        // so 1000 units become 1.0 when UnitsPerEm is 1000.
         PdfMatrix pdfMatrix = new PdfMatrix(1.0 / font.UnitsPerEm, 0, 0, 1.0 / font.UnitsPerEm, 0, 0);
         path.Transform(pdfMatrix);
         

@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		}
 
 		/// <summary>
-		/// Holds the same code-to-name map as encodingItems. ReplaceResource reads this one and
+		/// Holds the same code-to-name map as encodingItems. BuiltInCharStringForCode reads this one and
 		/// ParseHeader updates both together.
 		/// </summary>
 		private void SetupGlyphNames()

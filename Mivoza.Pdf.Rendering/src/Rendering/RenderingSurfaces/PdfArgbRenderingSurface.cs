@@ -14,7 +14,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 	{
 		/// <summary>
 		/// Holds the same array object as the wrapped surface's Bitmap, typed as object so one
-		/// field serves both byte[] and int[]. It is re-read after every ProcessSymbol so it never
+		/// field serves both byte[] and int[]. It is re-read after every AllocateBitmap so it never
 		/// points at a replaced array.
 		/// </summary>
 		private object _bitmap;

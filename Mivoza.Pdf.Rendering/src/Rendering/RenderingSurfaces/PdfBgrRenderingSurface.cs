@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         public PdfBgrRenderingSurface(int width, int height)
             : this(0, 0, width, height)
         {
-            // Runs after the chained constructor's ProcessSymbol. The parameterless and internal
+            // Runs after the chained constructor's AllocateBitmap. The parameterless and internal
             // constructors do not set this flag here.
             hasAlphaChannel = false;
         }
@@ -253,7 +253,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
         /// <summary>
         /// Each row is swapped to R,G,B in a scratch buffer, leaving the bitmap untouched. This
-        /// differs from QuoteOptions, which swaps in place.
+        /// differs from WriteCompressedStrips, which swaps in place.
         /// </summary>
         internal override void WriteStrips(Stream imageStream, int[] decodeArray, int[] smaskDecodeArray)
         {

@@ -34,7 +34,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         internal PdfBgrStripRenderingSurface(byte[][] bitmap, int x, int y, int width, int height)
             : base(bitmap, x, y, width, height)
         {
-            // The type and pixel size are set before ProcessSymbol so the base allocation can size
+            // The type and pixel size are set before AllocateBitmap so the base allocation can size
             // each row as width * pixelSize.
             this.type = PdfRenderingSurfaceType.BgrByte;
             this.pixelSize = 3;

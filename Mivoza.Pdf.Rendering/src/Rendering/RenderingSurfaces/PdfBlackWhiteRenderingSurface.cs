@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
     public class PdfBlackWhiteRenderingSurface : PdfByteRenderingSurface
     {
         /// <summary>
-        /// Replaced by a new Floyd-Steinberg filter every time ProcessSymbol runs, so a filter set
+        /// Replaced by a new Floyd-Steinberg filter every time AllocateBitmap runs, so a filter set
         /// before a resize does not survive it.
         /// </summary>
         private PdfBinarizationFilter _binarizationFilter;
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
             _binarizationFilter = new PdfFloydSteinbergDitheringFilter();
             PixelWidth = arraySize;
             PixelHeight = partSize;
-            // Rows are packed 8 pixels per byte and rounded up, the same size UncheckStore reports.
+            // Rows are packed 8 pixels per byte and rounded up, the same size BitmapSize reports.
             bitmap = new byte[((arraySize + 7)/8)*partSize];
             channelCount = 1;
             colorSpace = new PdfGrayColorSpace();

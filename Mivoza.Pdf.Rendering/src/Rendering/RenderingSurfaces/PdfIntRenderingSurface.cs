@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
 
         /// <summary>
-        /// Hook run by OrderStream; empty here.
+        /// Hook run by FinishRendering; empty here.
         /// </summary>
         internal virtual void EditProcess()
         {

@@ -285,7 +285,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// <internalonly/>
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfRenderingSurface ShallowClone() {
-            // BuildNetwork gives a surface that shares the pixel array. Everything else is copied
+            // CreateSharedBitmapSurface gives a surface that shares the pixel array. Everything else is copied
             // field by field, so a new field added to this class must be added here too.
             PdfRenderingSurface result = this.CreateSharedBitmapSurface();
             result.Bounds.X1 = this.Bounds.X1;
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces {
         /// <summary>
         /// Grows the surface so it also covers bounds, and does nothing when the union equals the
         /// current bounds. The old pixels are copied to their place in the new buffer. The new area
-        /// is zero, except when a subclass's ExitServer does something more with it.
+        /// is zero, except when a subclass's ReplaceBitmap does something more with it.
         /// </summary>
         internal void EnlargeToInclude(BoundingBox bounds) {
             var result = BoundingBox.Union(this.Bounds, bounds);

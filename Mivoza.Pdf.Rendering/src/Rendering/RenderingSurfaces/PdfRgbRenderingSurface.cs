@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		public override void Clear(byte r, byte g, byte b, byte a)
 		{
 			// The step is 3 and alpha is ignored; this assumes the bitmap length is a multiple of
-			// 3, which ProcessSymbol guarantees.
+			// 3, which AllocateBitmap guarantees.
 			for (int i = 0; i < bitmap.Length; i += 3)
 			{
 				bitmap[i] = r;

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
-			// ProcessSymbol always allocates a fresh zeroed array.
+			// AllocateBitmap always allocates a fresh zeroed array.
 			ConnectBuilder(new int[width * height], x, y, width, height);
 		}
 

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal override void WriteRawPixels(Stream stream)
 		{
 			// Writes the whole array, which may be larger than width * height if a bigger buffer
-			// was attached through ExitServer.
+			// was attached through ReplaceBitmap.
 			stream.Write(bitmap, 0, bitmap.Length);
 		}
 

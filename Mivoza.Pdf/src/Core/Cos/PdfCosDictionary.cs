@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Core.Cos
         }
 
         /// <summary>
-        /// Same flag as SortGroup; cleared where a change must not count as a modification.
+        /// Same flag as IsModified; cleared where a change must not count as a modification.
         /// </summary>
         internal bool NeedUpdateKey
         {

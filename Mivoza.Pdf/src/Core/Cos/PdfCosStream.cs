@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.Core.Cos
 
         internal override void Save(SaveContext saveContext, long objectNumber)
         {
-            // Writing is skipped when saveContextID already equals this save's CloseAspect, so a
+            // Writing is skipped when saveContextID already equals this save's SaveId, so a
             // stream reached twice in one save is written once.
             if (IsModified || (!saveContext.Incremental || LoadedObjectNumber != AssignedObjectNumber))
             {

@@ -261,7 +261,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
             }
 
             // Clears the flag on the incoming block before storing it and sets it again
-            // afterwards, so a block assigned as bullet always ends with ExitServer true. A bullet
+            // afterwards, so a block assigned as bullet always ends with IsBullet true. A bullet
             // that is replaced keeps its flag.
             set
             {
@@ -340,7 +340,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         }
 
         /// <summary>
-        /// Splits the paragraph into words. Each block is cut with UncheckStore. When the previous
+        /// Splits the paragraph into words. Each block is cut with SplitWords. When the previous
         /// word ends without a space or newline and the next piece starts without one, the two are
         /// glued into the same word, so a word may span blocks with different styles. Every block
         /// is cast to a text block, so a block of another type gives a null reference here.

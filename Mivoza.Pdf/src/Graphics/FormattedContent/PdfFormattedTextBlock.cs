@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         }
 
         /// <summary>
-        /// Raises superscripts by 0.65 of the tallest superscript's SelectActivity. Example: 10 and
+        /// Raises superscripts by 0.65 of the tallest superscript's HeightAboveBaseline. Example: 10 and
         /// 8 give 10 - 5.2 = 4.8.
         /// </summary>
         internal double SuperscriptOffset
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         }
 
         /// <summary>
-        /// Offset of subscripts, which is negative: 0.3 of the largest subscript SelectActivity.
+        /// Offset of subscripts, which is negative: 0.3 of the largest subscript HeightAboveBaseline.
         /// Example: 8 gives -2.4.
         /// </summary>
         internal double SubscriptOffset

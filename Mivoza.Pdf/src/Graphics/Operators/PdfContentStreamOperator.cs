@@ -36,14 +36,14 @@ namespace Mivoza.Pdf.Graphics.Operators
         public 
         PdfContentStreamOperator(PdfContentStreamOperatorType type)
         {
-            // The type decides the code written by ShowPciture; subclasses pass their own type
+            // The type decides the code written by Write; subclasses pass their own type
             // here.
             operatorType = type;
         }
 
         /// <summary>
         /// Every operator type that can be written or looked up needs an entry here; a missing one
-        /// makes OpCode and ShowPciture throw KeyNotFoundException.
+        /// makes OpCode and Write throw KeyNotFoundException.
         /// </summary>
         static 
         PdfContentStreamOperator()
@@ -215,7 +215,7 @@ namespace Mivoza.Pdf.Graphics.Operators
         }
 
         /// <summary>
-        /// Same packing as SearchPlugin, but reads the first bufferLength bytes of a raw buffer, so
+        /// Same packing as GetOperatorType, but reads the first bufferLength bytes of a raw buffer, so
         /// text parsed from a stream and a code string give the same value.
         /// </summary>
         internal 

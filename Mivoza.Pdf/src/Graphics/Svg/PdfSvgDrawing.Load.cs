@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                     isScientificNumber = false;
 
                     // The first command letter arrives with previousElement set to '\0'. That case
-                    // is not in CloneView's switch, so nothing is emitted for it.
+                    // is not in ApplyPathCommand's switch, so nothing is emitted for it.
                     ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
 
                     previousElement = previousAddress[i];

@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Graphics.Svg
     public partial class PdfSvgDrawing : PdfFormXObject
     {
         /// <summary>
-        /// Pops the graphics state that CheckDrive pushed for an svg element.
+        /// Pops the graphics state that BeginSvg pushed for an svg element.
         /// </summary>
         private void EndSvg(PdfGraphics address, XmlNode previousAddress)
         {
@@ -82,7 +82,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         }
 
         /// <summary>
-        /// Setup for a nested svg element. It always saves state, so FreeNode's restore is always
+        /// Setup for a nested svg element. It always saves state, so EndSvg's restore is always
         /// balanced.
         /// </summary>
         private void BeginSvg(PdfGraphics address, XmlNode previousAddress)
@@ -418,7 +418,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         /// <summary>
         /// Setup shared by the drawable elements. A graphics state is pushed only when a transform,
-        /// a clip, or a non-1 opacity is present. The push is recorded so that OrderSelection pops
+        /// a clip, or a non-1 opacity is present. The push is recorded so that EndDrawable pops
         /// only in that case.
         /// </summary>
         private void BeginDrawable(PdfGraphics address, XmlNode previousAddress)
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
         /// <summary>
         /// Teardown shared by the drawable elements. It restores state only for nodes that
-        /// DeploySelection recorded, and removes the entry so a reused node is not restored twice.
+        /// BeginDrawable recorded, and removes the entry so a reused node is not restored twice.
         /// </summary>
         private void EndDrawable(PdfGraphics address, XmlNode previousAddress)
         {

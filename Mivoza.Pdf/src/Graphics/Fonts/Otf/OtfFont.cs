@@ -259,7 +259,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		}
 
 		/// <summary>
-		/// Same lookup shape as QuoteBitmap, on the second hmtx array, with 1536 for -1 or an empty
+		/// Same lookup shape as GetGlyphWidth, on the second hmtx array, with 1536 for -1 or an empty
 		/// array.
 		/// </summary>
 		internal ushort GetGlyphAdvanceWidth(int glyphIndex)
@@ -291,7 +291,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 		/// <summary>
 		/// Maps one code point to a glyph index, or -1 if no subtable holds it. Subtables are tried
-		/// in a fixed order: (3,1), (3,0), (1,0), (0,3), (3,10), then whatever SplitForm picks from
+		/// in a fixed order: (3,1), (3,0), (1,0), (0,3), (3,10), then whatever FindOtherEncodingRecord picks from
 		/// that same list. The first one that contains the code point wins.
 		/// </summary>
 		internal int GetGlyphIndexForCodePoint(int codePoint, PdfTrueTypeFontFeatures features)
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					indices = this.m_SubstitutionToken.ApplyStandardLigatures(indices);
 
 					// The array is replaced only when the length changed; a same-length result
-					// from RegisterPlugin is dropped and the pre-ligature glyphs are returned.
+					// from ApplyStandardLigatures is dropped and the pre-ligature glyphs are returned.
 					if (indices.Length != returnValue.Length)
 					{
 						returnValue = new int[indices.Length];
@@ -485,7 +485,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 		/// <summary>
 		/// Records, per glyph used by the text, the code point it came from. Codes 0x80–0x9F are
-		/// stored as the first char FreeSelection gives for them. All other codes are stored
+		/// stored as the first char GetCharacters gives for them. All other codes are stored
 		/// unchanged. When several codes reach the same glyph, the last one wins. Unmapped codes
 		/// are skipped.
 		/// </summary>
