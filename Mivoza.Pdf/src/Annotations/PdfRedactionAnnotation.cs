@@ -156,7 +156,7 @@ namespace Mivoza.Pdf.Annotations
                 var BS = AnnotationDictionary[PdfNames.BS] as PdfCosDictionary;
                 if (BS != null)
                 {
-                    borderWidth = (double)BS.GetNumber("/W", 1.0);
+                    borderWidth = BS.GetNumber("/W", 1.0);
                 }
                 return borderWidth;
             }

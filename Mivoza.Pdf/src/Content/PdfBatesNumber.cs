@@ -174,10 +174,10 @@ namespace Mivoza.Pdf.Content
                             blockStream.Position = 0;
                             hMain.OutputStream = new PdfBlockStream();
                             hMain.ParseContent(blockStream, true, true);
-                            ((PdfBlockStream)hMain.OutputStream).Position = 0;
+                            hMain.OutputStream.Position = 0;
                             PdfCosStream newContentStream = new PdfCosStream();
                             newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                            newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(((PdfBlockStream)hMain.OutputStream));
+                            newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(hMain.OutputStream);
                             for (; numStreams > 0; numStreams--)
                             {
                                 contentArray.RemoveAt(streamStartIndex);
@@ -194,10 +194,10 @@ namespace Mivoza.Pdf.Content
                             // only if it already had a Filter.
                             hMain.OutputStream = new PdfBlockStream();
                             hMain.ParseContent(contentStream.DecodedStream, true, true);
-                            ((PdfBlockStream)hMain.OutputStream).Position = 0;
+                            hMain.OutputStream.Position = 0;
                             if (contentStream[PdfNames.Filter] != null)
                             {
-                                contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(((PdfBlockStream)hMain.OutputStream));
+                                contentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(hMain.OutputStream);
                             }
                             else
                             {
@@ -211,10 +211,10 @@ namespace Mivoza.Pdf.Content
                     blockStream.Position = 0;
                     hMain.OutputStream = new PdfBlockStream();
                     hMain.ParseContent(blockStream, true, true);
-                    ((PdfBlockStream)hMain.OutputStream).Position = 0;
+                    hMain.OutputStream.Position = 0;
                     PdfCosStream newContentStream = new PdfCosStream();
                     newContentStream[PdfNames.Filter] = PdfNames.FlateDecode;
-                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(((PdfBlockStream)hMain.OutputStream));
+                    newContentStream.InternalStream = Mivoza.Pdf.Core.Filters.Filter.Compress(hMain.OutputStream);
                     for (; numStreams > 0; numStreams--)
                     {
                         contentArray.RemoveAt(streamStartIndex);

@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.FlowDocument
 
 				PdfStructureTree pdfStructureTree = new PdfStructureTree();
 				pdfStructureTree.StructureElements = new PdfStructureElement("Document");
-				PdfStructureElement structureElement = (PdfStructureElement)(pdfStructureTree.StructureElements as PdfStructureElement);
+				PdfStructureElement structureElement = pdfStructureTree.StructureElements as PdfStructureElement;
 				_parentStructureElementForContent = new PdfStructureElement("Part");
 				structureElement.Children = _parentStructureElementForContent;
 				_pdfFixedDocument.StructureTree = pdfStructureTree;

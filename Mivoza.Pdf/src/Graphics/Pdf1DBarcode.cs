@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < strToEncode.Length; i++)
             {
-                result += GetSymbolWidth((char)strToEncode[i]);
+                result += GetSymbolWidth(strToEncode[i]);
 
                 if (i != strToEncode.Length - 1)
                 {

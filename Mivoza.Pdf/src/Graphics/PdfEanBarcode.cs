@@ -446,11 +446,11 @@ namespace Mivoza.Pdf.Graphics
 				for (int i = 0; i < text.Length; i++)
 				{
 					BarcodeSymbol diskAttribute = SymbolTable[text[i]];
-					result += (double)diskAttribute.GetWidth(1.0) * xDimension;
+					result += diskAttribute.GetWidth(1.0) * xDimension;
 				}
 				// The gap and the right quiet zone are included, so the overall width reserves
 				// space to the right of the main code.
-				result = result + supplementGap * xDimension + (double)QuietZoneRight * xDimension;
+				result = result + supplementGap * xDimension + QuietZoneRight * xDimension;
 			}
 			return result;
 		}
@@ -636,9 +636,9 @@ namespace Mivoza.Pdf.Graphics
 				double num3 = moduleWidth * num2;
 				for (int i = 0; i < diskAttribute.RunWidths.Length; i++)
 				{
-					if (i % 2 == 0 && (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction > 0.0)
+					if (i % 2 == 0 && (double)(int)diskAttribute.RunWidths[i] * moduleWidth - barWidthReduction > 0.0)
 					{
-						Painter.FillBar(position + (double)barWidthReduction / 2.0, top, (double)(int)diskAttribute.RunWidths[i] * moduleWidth - (double)barWidthReduction - num3, height, barColor);
+						Painter.FillBar(position + barWidthReduction / 2.0, top, (double)(int)diskAttribute.RunWidths[i] * moduleWidth - barWidthReduction - num3, height, barColor);
 					}
 					if (diskAttribute.RunWidths[i] > 0)
 					{

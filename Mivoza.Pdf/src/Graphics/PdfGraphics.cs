@@ -1457,7 +1457,7 @@ namespace Mivoza.Pdf.Graphics
                     // The block's trailing spacing is taken from its width. Superscripts and
                     // subscripts sit in the gap before that spacing is added back.
                     double blockSpacing =
-                        Math.Max((double)textBlock.SuperscriptWidth,
+                        Math.Max(textBlock.SuperscriptWidth,
                             textBlock.SubscriptWidth);
                     blockWidth -= blockSpacing;
 
@@ -1616,8 +1616,8 @@ namespace Mivoza.Pdf.Graphics
 
                     byte[] encodedText = null;
                     double blockWidth = 0.0;
-                    double blockSpacing = Math.Max((double)textBlock.SubscriptWidth,
-                        (double)textBlock.SuperscriptWidth);
+                    double blockSpacing = Math.Max(textBlock.SubscriptWidth,
+                        textBlock.SuperscriptWidth);
                     if (lines[i].Paragraph.HorizontalAlign ==
                         PdfStringHorizontalAlign.Justified &&
                         !lines[i].FreeSelection && !lines[i].SelectActivity) {
@@ -1803,8 +1803,8 @@ namespace Mivoza.Pdf.Graphics
                         scriptBlock.Font.Size);
                     byte[] encodedText = null;
                     double scriptWidth = 0.0;
-                    double scriptSpacing = Math.Max((double)scriptBlock.SubscriptWidth,
-                        (double)scriptBlock.SuperscriptWidth);
+                    double scriptSpacing = Math.Max(scriptBlock.SubscriptWidth,
+                        scriptBlock.SuperscriptWidth);
                     scriptWidth = scriptBlock.Width;
                     encodedText = scriptBlock.Font.EncodeStringOperand(scriptBlock.Text,
                         scriptBlock.Font.UncheckStore);
@@ -1866,7 +1866,7 @@ namespace Mivoza.Pdf.Graphics
                                       ? textBlock.Width
                                       : textBlock.JustifiedWidth;
                     double blockSpacing =
-                        Math.Max((double)textBlock.SuperscriptWidth,
+                        Math.Max(textBlock.SuperscriptWidth,
                             textBlock.SubscriptWidth);
                     blockWidth -= blockSpacing;
 
@@ -2025,7 +2025,7 @@ namespace Mivoza.Pdf.Graphics
                                       ? textBlock.Width
                                       : textBlock.JustifiedWidth;
                     double blockSpacing =
-                        Math.Max((double)textBlock.SuperscriptWidth,
+                        Math.Max(textBlock.SuperscriptWidth,
                             textBlock.SubscriptWidth);
                     blockWidth -= blockSpacing;
 

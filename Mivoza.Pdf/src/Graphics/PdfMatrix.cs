@@ -567,7 +567,7 @@ namespace Mivoza.Pdf.Graphics
         internal double GetRotationAngle()
         {
             // Angle in radians of the transformed x axis, in the range -PI to PI.
-            return Math.Atan2((double)shearY, (double)scaleX);
+            return Math.Atan2(shearY, scaleX);
         }
 
         internal PdfPoint GetRotationScaleFactor()

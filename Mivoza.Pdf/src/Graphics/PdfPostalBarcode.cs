@@ -86,23 +86,23 @@ namespace Mivoza.Pdf.Graphics
 					// is the top 62.5%, 0 is the middle 25%, and 6 is the bottom 62.5%.
 					if (connectionHelper.RunWidths[i] == '\x0001')
 					{
-						Painter.FillBar(position + (double)barWidthReduction / 2.0, top + height / 2.0, moduleWidth - (double)barWidthReduction, height / 2.0, barColor);
+						Painter.FillBar(position + barWidthReduction / 2.0, top + height / 2.0, moduleWidth - barWidthReduction, height / 2.0, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\x0002')
 					{
-						Painter.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, height, barColor);
+						Painter.FillBar(position + barWidthReduction / 2.0, top, moduleWidth - barWidthReduction, height, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\x0003')
 					{
-						Painter.FillBar(position + (double)barWidthReduction / 2.0, top, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
+						Painter.FillBar(position + barWidthReduction / 2.0, top, moduleWidth - barWidthReduction, 0.625 * height, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\0')
 					{
-						Painter.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.25 * height, barColor);
+						Painter.FillBar(position + barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - barWidthReduction, 0.25 * height, barColor);
 					}
 					if (connectionHelper.RunWidths[i] == '\x0006')
 					{
-						Painter.FillBar(position + (double)barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - (double)barWidthReduction, 0.625 * height, barColor);
+						Painter.FillBar(position + barWidthReduction / 2.0, top + 0.375 * height, moduleWidth - barWidthReduction, 0.625 * height, barColor);
 					}
 					// Each element is one module wide and is followed by a one-module space,
 					// except after the last.

@@ -372,8 +372,8 @@ namespace Mivoza.Pdf.Graphics
 						ushort charCode1 = (ushort)w.GetElementAsNumber(i + 1);
 						ushort charWidth = (ushort)w.GetElementAsNumber(i + 2);
 
-						widthList.Add((ushort)charCode);
-						widthList.Add((ushort)charCode1);
+						widthList.Add(charCode);
+						widthList.Add(charCode1);
 						widthList.Add(charWidth);
 
 						i += 3;
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Graphics
 			double width = 0;
 			if (this.font != null)
 			{
-				int glyphIndex = font.GetGlyphIndex((char)charCode, this.captionAvailable);
+				int glyphIndex = font.GetGlyphIndex(charCode, this.captionAvailable);
 				width = font.GetGlyphWidth(glyphIndex);
 			}
 			else

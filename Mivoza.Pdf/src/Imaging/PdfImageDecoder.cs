@@ -1512,9 +1512,9 @@ namespace Mivoza.Pdf.Imaging
 
                     PdfColorUtility.ConvertCmykToRgb(cmykDecode, 0, ref red, ref green, ref blue);
 
-                    rgb[0] = (byte)((double)(red) * 255 + (double).5);
-                    rgb[1] = (byte)((double)(green) * 255 + (double).5);
-                    rgb[2] = (byte)((double)(blue) * 255 + (double).5);
+                    rgb[0] = (byte)((red) * 255 + (double).5);
+                    rgb[1] = (byte)((green) * 255 + (double).5);
+                    rgb[2] = (byte)((blue) * 255 + (double).5);
 
                     Buffer.BlockCopy(rgb, 0, rgbData, num1 + num2, stride);
 

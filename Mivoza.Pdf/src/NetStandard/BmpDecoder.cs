@@ -104,9 +104,9 @@ namespace Mivoza.Pdf.NetStandard
                                 int src = 2 * index;
                                 int dst = 3 * index;
                                 int pixel = rowBuffer[src] + (rowBuffer[src + 1] * 0x100);
-                                rgbBuffer[dst] = (byte)((float)(((pixel & 0x7c00) >> 10) / 31f * 255f));
-                                rgbBuffer[dst + 1] = (byte)((float)(((pixel & 0x3e0) >> 5) / 31f * 255f));
-                                rgbBuffer[dst + 2] = (byte)((float)((pixel & 0x1f) / 31f * 255f));
+                                rgbBuffer[dst] = (byte)(((pixel & 0x7c00) >> 10) / 31f * 255f);
+                                rgbBuffer[dst + 1] = (byte)(((pixel & 0x3e0) >> 5) / 31f * 255f);
+                                rgbBuffer[dst + 2] = (byte)((pixel & 0x1f) / 31f * 255f);
                             }
                             imageStorage.Write(rgbBuffer, 0, rgbBuffer.Length);
                         }

@@ -16,21 +16,21 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
-			List<ushort> glyphs = new List<ushort>((int)address.Length);
-			for (int i = 0; i < (int)address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(address.Length);
+			for (int i = 0; i < address.Length; i++)
 			{
 				bool substituted = false;
 				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
-				if (coverageIndex != -1 && coverageIndex < (int)this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
+				if (coverageIndex != -1 && coverageIndex < this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
 				{
 					ChainContextRule[] rules = this.ruleSets[coverageIndex];
 					int ruleIndex = 0;
-					while (ruleIndex < (int)rules.Length)
+					while (ruleIndex < rules.Length)
 					{
 						ChainContextRule imageType = rules[ruleIndex];
 						int matched = 0;
 						int glyphIndex = i + 1;
-						while (glyphIndex < (int)address.Length && matched < (int)imageType.InputSequence.Length)
+						while (glyphIndex < address.Length && matched < imageType.InputSequence.Length)
 						{
 							if (address[glyphIndex] != imageType.InputSequence[matched])
 							{
@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.NetStandard
 							glyphIndex++;
 							matched++;
 						}
-						if (matched == (int)imageType.InputSequence.Length)
+						if (matched == imageType.InputSequence.Length)
 						{
 							matched = 0;
 							glyphIndex = i - 1;
-							while (glyphIndex >= 0 && matched < (int)imageType.BacktrackSequence.Length)
+							while (glyphIndex >= 0 && matched < imageType.BacktrackSequence.Length)
 							{
 								if (address[glyphIndex] != imageType.BacktrackSequence[matched])
 								{
@@ -52,11 +52,11 @@ namespace Mivoza.Pdf.NetStandard
 								glyphIndex--;
 								matched++;
 							}
-							if (matched == (int)imageType.BacktrackSequence.Length)
+							if (matched == imageType.BacktrackSequence.Length)
 							{
 								matched = 0;
-								glyphIndex = i + (int)imageType.InputSequence.Length + 1;
-								while (glyphIndex < (int)address.Length && matched < (int)imageType.LookaheadSequence.Length)
+								glyphIndex = i + imageType.InputSequence.Length + 1;
+								while (glyphIndex < address.Length && matched < imageType.LookaheadSequence.Length)
 								{
 									if (address[glyphIndex] != imageType.LookaheadSequence[matched])
 									{
@@ -65,24 +65,24 @@ namespace Mivoza.Pdf.NetStandard
 									glyphIndex++;
 									matched++;
 								}
-								if (matched == (int)imageType.LookaheadSequence.Length)
+								if (matched == imageType.LookaheadSequence.Length)
 								{
 									ushort[] records = imageType.LookupRecords;
-									ushort[] sequence = new ushort[(int)imageType.InputSequence.Length + 1];
+									ushort[] sequence = new ushort[imageType.InputSequence.Length + 1];
 									sequence[0] = address[i];
 									imageType.InputSequence.CopyTo(sequence, 1);
-									for (matched = 0; matched < (int)records.Length; matched = matched + 2)
+									for (matched = 0; matched < records.Length; matched = matched + 2)
 									{
 										ushort sequenceIndex = records[matched];
 										ushort lookupIndex = records[matched + 1];
-										if (sequenceIndex <= (int)imageType.InputSequence.Length)
+										if (sequenceIndex <= imageType.InputSequence.Length)
 										{
 											sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 										}
 									}
 									glyphs.AddRange(sequence);
 									substituted = true;
-									i = i + (int)imageType.InputSequence.Length;
+									i = i + imageType.InputSequence.Length;
 									break;
 								}
 							}

@@ -22,23 +22,23 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
-			List<ushort> glyphs = new List<ushort>((int)address.Length);
-			for (int i = 0; i < (int)address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(address.Length);
+			for (int i = 0; i < address.Length; i++)
 			{
 				bool substituted = false;
 				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
 				if (coverageIndex != -1)
 				{
 					int classIndex = this.inputClassDef.GetClass(address[i]);
-					if (classIndex != -1 && classIndex < (int)this.classRuleSets.Length && this.classRuleSets[classIndex] != null)
+					if (classIndex != -1 && classIndex < this.classRuleSets.Length && this.classRuleSets[classIndex] != null)
 					{
 						ChainContextClassRule[] rules = this.classRuleSets[classIndex];
-						for (int j = 0; j < (int)rules.Length; j++)
+						for (int j = 0; j < rules.Length; j++)
 						{
 							ChainContextClassRule iconCollection = rules[j];
 							int matched = 0;
 							int glyphIndex = i + 1;
-							while (glyphIndex < (int)address.Length && matched < (int)iconCollection.InputSequence.Length)
+							while (glyphIndex < address.Length && matched < iconCollection.InputSequence.Length)
 							{
 								classIndex = this.inputClassDef.GetClass(address[glyphIndex]);
 								if (classIndex != iconCollection.InputSequence[matched])
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.NetStandard
 								glyphIndex++;
 								matched++;
 							}
-							if (matched == (int)iconCollection.InputSequence.Length)
+							if (matched == iconCollection.InputSequence.Length)
 							{
 								matched = 0;
 								glyphIndex = i - 1;
-								while (glyphIndex >= 0 && matched < (int)iconCollection.BacktrackSequence.Length)
+								while (glyphIndex >= 0 && matched < iconCollection.BacktrackSequence.Length)
 								{
 									classIndex = this.backtrackClassDef.GetClass(address[glyphIndex]);
 									if (classIndex != iconCollection.BacktrackSequence[matched])
@@ -62,11 +62,11 @@ namespace Mivoza.Pdf.NetStandard
 									glyphIndex--;
 									matched++;
 								}
-								if (matched == (int)iconCollection.BacktrackSequence.Length)
+								if (matched == iconCollection.BacktrackSequence.Length)
 								{
 									matched = 0;
-									glyphIndex = i + (int)iconCollection.InputSequence.Length + 1;
-									while (glyphIndex < (int)address.Length && matched < (int)iconCollection.LookaheadSequence.Length)
+									glyphIndex = i + iconCollection.InputSequence.Length + 1;
+									while (glyphIndex < address.Length && matched < iconCollection.LookaheadSequence.Length)
 									{
 										classIndex = this.lookaheadClassDef.GetClass(address[glyphIndex]);
 										if (classIndex != iconCollection.LookaheadSequence[matched])
@@ -76,23 +76,23 @@ namespace Mivoza.Pdf.NetStandard
 										glyphIndex++;
 										matched++;
 									}
-									if (matched == (int)iconCollection.LookaheadSequence.Length)
+									if (matched == iconCollection.LookaheadSequence.Length)
 									{
 										ushort[] records = iconCollection.LookupRecords;
-										ushort[] sequence = new ushort[(int)iconCollection.InputSequence.Length + 1];
+										ushort[] sequence = new ushort[iconCollection.InputSequence.Length + 1];
 										System.Array.Copy(address, i, sequence, 0, sequence.Length);
-										for (matched = 0; matched < (int)records.Length; matched = matched + 2)
+										for (matched = 0; matched < records.Length; matched = matched + 2)
 										{
 											ushort sequenceIndex = records[matched];
 											ushort lookupIndex = records[matched + 1];
-											if (sequenceIndex <= (int)iconCollection.InputSequence.Length)
+											if (sequenceIndex <= iconCollection.InputSequence.Length)
 											{
 												sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 											}
 										}
 										glyphs.AddRange(sequence);
 										substituted = true;
-										i = i + (int)iconCollection.InputSequence.Length;
+										i = i + iconCollection.InputSequence.Length;
 										break;
 									}
 								}

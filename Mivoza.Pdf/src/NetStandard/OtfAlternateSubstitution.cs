@@ -68,13 +68,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
-			List<ushort> glyphs = new List<ushort>((int)address.Length);
+			List<ushort> glyphs = new List<ushort>(address.Length);
 			if (this.coverage != null)
 			{
-				for (int i = 0; i < (int)address.Length; i++)
+				for (int i = 0; i < address.Length; i++)
 				{
 					int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
-					if (coverageIndex < 0 || coverageIndex >= (int)this.alternateSets.Length)
+					if (coverageIndex < 0 || coverageIndex >= this.alternateSets.Length)
 					{
 						glyphs.Add(address[i]);
 					}

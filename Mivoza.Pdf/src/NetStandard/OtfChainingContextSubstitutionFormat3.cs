@@ -20,13 +20,13 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
-			List<ushort> glyphs = new List<ushort>((int)address.Length);
-			for (int i = 0; i < (int)address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(address.Length);
+			for (int i = 0; i < address.Length; i++)
 			{
 				bool substituted = false;
 				int matched = 0;
 				int glyphIndex = i;
-				while (glyphIndex < (int)address.Length && matched < (int)this.inputCoverages.Length)
+				while (glyphIndex < address.Length && matched < this.inputCoverages.Length)
 				{
 					if (this.inputCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
 					{
@@ -35,11 +35,11 @@ namespace Mivoza.Pdf.NetStandard
 					glyphIndex++;
 					matched++;
 				}
-				if (matched > 0 && matched == (int)this.inputCoverages.Length)
+				if (matched > 0 && matched == this.inputCoverages.Length)
 				{
 					matched = 0;
 					glyphIndex = i - 1;
-					while (glyphIndex >= 0 && matched < (int)this.backtrackCoverages.Length)
+					while (glyphIndex >= 0 && matched < this.backtrackCoverages.Length)
 					{
 						if (this.backtrackCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
 						{
@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.NetStandard
 						glyphIndex--;
 						matched++;
 					}
-					if (matched == (int)this.backtrackCoverages.Length)
+					if (matched == this.backtrackCoverages.Length)
 					{
 						matched = 0;
-						glyphIndex = i + (int)this.inputCoverages.Length;
-						while (glyphIndex < (int)address.Length && matched < (int)this.lookaheadCoverages.Length)
+						glyphIndex = i + this.inputCoverages.Length;
+						while (glyphIndex < address.Length && matched < this.lookaheadCoverages.Length)
 						{
 							if (this.lookaheadCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
 							{
@@ -61,19 +61,19 @@ namespace Mivoza.Pdf.NetStandard
 							glyphIndex++;
 							matched++;
 						}
-						if (matched == (int)this.lookaheadCoverages.Length)
+						if (matched == this.lookaheadCoverages.Length)
 						{
 							matched = 0;
-							ushort[] sequence = new ushort[(int)this.inputCoverages.Length];
+							ushort[] sequence = new ushort[this.inputCoverages.Length];
 							for (int s = 0; s < sequence.Length; s++)
 							{
 								sequence[s] = address[i + s];
 							}
-							while (matched < (int)this.substLookupRecords.Length)
+							while (matched < this.substLookupRecords.Length)
 							{
 								ushort sequenceIndex = this.substLookupRecords[matched];
 								ushort lookupIndex = this.substLookupRecords[matched + 1];
-								if (sequenceIndex < (int)this.inputCoverages.Length && i + sequenceIndex < (int)address.Length)
+								if (sequenceIndex < this.inputCoverages.Length && i + sequenceIndex < address.Length)
 								{
 									ushort glyph = sequence[sequenceIndex];
 									glyph = this.SubstituteGlyph(lookupIndex, glyph);
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							glyphs.AddRange(sequence);
 							substituted = true;
-							i = i + (int)this.inputCoverages.Length - 1;
+							i = i + this.inputCoverages.Length - 1;
 						}
 					}
 				}

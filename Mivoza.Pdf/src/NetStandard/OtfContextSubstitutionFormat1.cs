@@ -16,19 +16,19 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal override ushort[] ApplyToGlyphs(params ushort[] address)
 		{
-			List<ushort> glyphs = new List<ushort>((int)address.Length);
-			for (int i = 0; i < (int)address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(address.Length);
+			for (int i = 0; i < address.Length; i++)
 			{
 				bool substituted = false;
 				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
-				if (coverageIndex != -1 && coverageIndex < (int)this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
+				if (coverageIndex != -1 && coverageIndex < this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
 				{
 					ContextRule[] rules = this.ruleSets[coverageIndex];
-					for (int j = 0; j < (int)rules.Length; j++)
+					for (int j = 0; j < rules.Length; j++)
 					{
 						ContextRule driveSite = rules[j];
 						int matched = 0;
-						for (int k = i + 1; k < (int)address.Length && matched < (int)driveSite.InputSequence.Length; k++)
+						for (int k = i + 1; k < address.Length && matched < driveSite.InputSequence.Length; k++)
 						{
 							if (address[k] != driveSite.InputSequence[matched])
 							{
@@ -36,18 +36,18 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							matched++;
 						}
-						if (matched == (int)driveSite.InputSequence.Length)
+						if (matched == driveSite.InputSequence.Length)
 						{
 							ushort[] records = driveSite.LookupRecords;
-							ushort[] sequence = new ushort[(int)driveSite.InputSequence.Length + 1];
+							ushort[] sequence = new ushort[driveSite.InputSequence.Length + 1];
 							sequence[0] = address[i];
 							driveSite.InputSequence.CopyTo(sequence, 1);
 							matched = 0;
-							while (matched < (int)records.Length)
+							while (matched < records.Length)
 							{
 								ushort sequenceIndex = records[matched];
 								ushort lookupIndex = records[matched + 1];
-								if (sequenceIndex <= (int)driveSite.InputSequence.Length)
+								if (sequenceIndex <= driveSite.InputSequence.Length)
 								{
 									sequence[sequenceIndex] = this.SubstituteGlyph(lookupIndex, sequence[sequenceIndex]);
 								}
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							glyphs.AddRange(sequence);
 							substituted = true;
-							i = i + (int)driveSite.InputSequence.Length;
+							i = i + driveSite.InputSequence.Length;
 							break;
 						}
 					}

@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
 
             foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address.Entries)
             {
-                copyAddress[(PdfCosName)entry.Key] = entry.Value;
+                copyAddress[entry.Key] = entry.Value;
             }
 
             return copyAddress;

@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				cropBox = page.MediaBox;
 			}
-			PdfPoint point = new PdfPoint((double)source.X, (double)source.Y);
+			PdfPoint point = new PdfPoint(source.X, source.Y);
 			PageToVisual(point, cropBox.LLX, cropBox.LLY, cropBox.URX, cropBox.URY, page.Rotation);
 			return point;
 		}
@@ -151,8 +151,8 @@ namespace Mivoza.Pdf.NetStandard
 
 			double left = Math.Min(point1.X, point2.X);
 			double top = Math.Min(point1.Y, point2.Y);
-			double width = Math.Abs((double)(point2.X - point1.X));
-			double height = Math.Abs((double)(point2.Y - point1.Y));
+			double width = Math.Abs(point2.X - point1.X);
+			double height = Math.Abs(point2.Y - point1.Y);
 
 			return new PdfVisualRectangle(left, top, width, height);
 		}

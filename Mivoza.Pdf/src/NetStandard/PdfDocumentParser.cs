@@ -579,7 +579,7 @@ namespace Mivoza.Pdf.NetStandard
                             reader.Seek(stream.DataOffset, SeekOrigin.Begin);
                             int streamLength = (int)length.Value;
                             stream.InternalStream = parser.ReadStreamData(
-                                streamLength, (int)stream.LoadedObjectNumber, (int)stream
+                                streamLength, (int)stream.LoadedObjectNumber, stream
                                 .SequenceNumber, securityHandler, buffer);
                             break;
                         case 'o':
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.NetStandard
                                             int streamLength = (int)length.Value;
                                             objectStream.InternalStream = parser.ReadStreamData
                                                 (streamLength, (int)objectStream.LoadedObjectNumber,
-                                                (int)objectStream.SequenceNumber, securityHandler, buffer);
+                                                objectStream.SequenceNumber, securityHandler, buffer);
                                             pendingStreams.Remove((int)
                                                 objectStream.OriginalObjectNumber);
                                         }
@@ -732,7 +732,7 @@ namespace Mivoza.Pdf.NetStandard
                         if ((subtype != "/Image") && lengthEstimated)
                         {
                             stream.InternalStream = parser.ReadStreamData(
-                                streamLength, (int)stream.LoadedObjectNumber, (int)stream
+                                streamLength, (int)stream.LoadedObjectNumber, stream
                                 .SequenceNumber, new PassThroughSecurityHandler(), buffer);
                             byte[] endStream = { (byte)'e', (byte)'n', (byte)'d', (byte)'s',
                                 (byte)'t', (byte)'r', (byte)'e', (byte)'a', (byte)'m', };
@@ -770,13 +770,13 @@ namespace Mivoza.Pdf.NetStandard
                             {
                                 stream.InternalStream = securityHandler.DecryptData(
                                     stream.InternalStream, (int)stream
-                                    .LoadedObjectNumber, (int)stream.SequenceNumber) as PdfStream;
+                                    .LoadedObjectNumber, stream.SequenceNumber) as PdfStream;
                             }
                         }
                         else
                         {
                             stream.InternalStream = parser.ReadStreamData(
-                                streamLength, (int)stream.LoadedObjectNumber, (int)stream
+                                streamLength, (int)stream.LoadedObjectNumber, stream
                                 .SequenceNumber, securityHandler, buffer);
                         }
                     }
@@ -1960,7 +1960,7 @@ namespace Mivoza.Pdf.NetStandard
                                                     .Begin);
                                                 stream.InternalStream = parser.
                                                     ReadStreamData((int)length.Value, (int)
-                                                    stream.LoadedObjectNumber, (int)stream
+                                                    stream.LoadedObjectNumber, stream
                                                     .SequenceNumber, handler, buffer);
                                             }
                                         }

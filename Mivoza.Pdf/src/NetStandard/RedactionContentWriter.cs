@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.NetStandard
 
             // Shallow edge: whole pixels per row plus a one-pixel carry from the remainder; e.g.
             // dx 7 over 3 rows steps 2 per row with 1 left over.
-            int x_increments = ((int)(x_diff / height)) * increments, remainder = x_diff % height;
+            int x_increments = (x_diff / height) * increments, remainder = x_diff % height;
 
             diff = diff_count >= 0 ? 0 : -height + 1;
 

@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.Portfolios
 
             int index = 0;
 
-            PdfCosDictionary childContext = ((PdfCosObject)parentFolder.CosDictionary[PdfNames.Child]) as PdfCosDictionary;
+            PdfCosDictionary childContext = parentFolder.CosDictionary[PdfNames.Child] as PdfCosDictionary;
 
             // The visited set stops the walk when a Next chain loops back to an earlier folder or
             // to the parent, so a cyclic file cannot loop forever.
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Portfolios
 
                 index++;
 
-                childContext = ((PdfCosObject)childContext[PdfNames.Next]) as PdfCosDictionary;
+                childContext = childContext[PdfNames.Next] as PdfCosDictionary;
             }
         }
 
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Portfolios
         {
             PdfCosDictionary result = null;
 
-            PdfCosDictionary currentFolder = ((PdfCosObject)this.folder.CosDictionary[PdfNames.Child]) as PdfCosDictionary;
+            PdfCosDictionary currentFolder = this.folder.CosDictionary[PdfNames.Child] as PdfCosDictionary;
 
             while (currentFolder != null && currentFolder != folderDictionary)
             {

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Services
 			// Reads four bytes big-endian. A short read is not checked, so bytes left over in the
 			// buffer from an earlier call become part of the value.
 			int count = stream.Read(buffer, 0, 4);
-			return (int)(buffer[0] << 0x18) + (buffer[1] << 0x10) + (buffer[2] << 0x8) + buffer[3];
+			return (buffer[0] << 0x18) + (buffer[1] << 0x10) + (buffer[2] << 0x8) + buffer[3];
 		}
 
 

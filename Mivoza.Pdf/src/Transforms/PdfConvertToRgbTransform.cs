@@ -396,9 +396,9 @@ namespace Mivoza.Pdf.Transforms
             }
             else
             {
-                int bits = (int)visualImage.BitsPerComponent;
-                int width = (int)visualImage.Width;
-                int height = (int)visualImage.Height;
+                int bits = visualImage.BitsPerComponent;
+                int width = visualImage.Width;
+                int height = visualImage.Height;
                 byte[] row = new byte[(width * colorComponent * bits + 7) / 8];
                 double maxValue = (1 << bits) - 1;
                 double[] components = new double[colorComponent];

@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
 			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
-			int width = (int)this.image.Width;
-			int height = (int)this.image.Height;
+			int width = this.image.Width;
+			int height = this.image.Height;
 			int[] sum = new int[4];
 			do
 			{
@@ -58,7 +58,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
+				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, this.image.Height - row - 1));
 				// Example: fractionX = 64 and fractionY = 0 give weights 192 * 256 for the left
 				// neighbour and 64 * 256 for the right one.
 				int weight = (256 - fractionX) * (256 - fractionY);
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
+				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, this.image.Height - row - 1));
 				weight = fractionX * (256 - fractionY);
 				sum[0] += weight * (int)this.palette[4 * index];
 				sum[1] += weight * (int)this.palette[4 * index + 1];
@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
+				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, this.image.Height - row - 1));
 				weight = (256 - fractionX) * fractionY;
 				sum[0] += weight * (int)this.palette[4 * index];
 				sum[1] += weight * (int)this.palette[4 * index + 1];
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
+				index = this.LimitPaletteIndex(this.GetPaletteIndex(column, this.image.Height - row - 1));
 				weight = fractionX * fractionY;
 				sum[0] += weight * (int)this.palette[4 * index];
 				sum[1] += weight * (int)this.palette[4 * index + 1];

@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
 			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
-			int width = (int)this.image.Width;
-			int height = (int)this.image.Height;
+			int width = this.image.Width;
+			int height = this.image.Height;
 			int[] sum = new int[3];
 			do
 			{
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// The row is flipped and then multiplied by 3 bytes per pixel. For example, row 0
 				// of a 10 × 5 image, column 2, starts at byte (4 * 10 + 2) * 3 = 126.
-				int index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
+				int index = BilinearRgbSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				int weight = (256 - fractionX) * (256 - fractionY);
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
+				index = BilinearRgbSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				weight = fractionX * (256 - fractionY);
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
+				index = BilinearRgbSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				weight = (256 - fractionX) * fractionY;
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
+				index = BilinearRgbSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				weight = fractionX * fractionY;
 				sum[0] += weight * (int)data[index++];
 				sum[1] += weight * (int)data[index++];

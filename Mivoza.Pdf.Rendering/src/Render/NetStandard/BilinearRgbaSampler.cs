@@ -19,8 +19,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
 			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
-			int width = (int)this.image.Width;
-			int height = (int)this.image.Height;
+			int width = this.image.Width;
+			int height = this.image.Height;
 			int[] sum = new int[4];
 			int[] maskPixels = new int[count];
 			int start = offset;
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// The offset is clamped so that the 4-byte read stays inside the data even for a
 				// short strip.
-				int index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
+				int index = BilinearRgbaSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				int weight = (256 - fractionX) * (256 - fractionY);
 				if (data[index + 3] == 0)
 				{
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
+				index = BilinearRgbaSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				weight = fractionX * (256 - fractionY);
 				if (data[index + 3] == 0)
 				{
@@ -120,7 +120,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					row = height - 1;
 				}
-				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
+				index = BilinearRgbaSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				weight = (256 - fractionX) * fractionY;
 				if (data[index + 3] == 0)
 				{
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					column = width - 1;
 				}
-				index = BilinearRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
+				index = BilinearRgbaSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				weight = fractionX * fractionY;
 				if (data[index + 3] == 0)
 				{

@@ -9,8 +9,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			this.bytesPerPixel = 1;
 			this.palette = palette;
-			this.width = (int)image.Width;
-			this.height = (int)image.Height;
+			this.width = image.Width;
+			this.height = image.Height;
 			this.samples = ((PdfImageStream)image.ImageStream).Strips[0];
 		}
 

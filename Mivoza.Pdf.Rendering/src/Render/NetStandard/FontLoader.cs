@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     for (int i = 0; i < database.CodeToGlyph.Length; i++)
                     {
-                        database.CodeToGlyph[i] = (ushort)PdfNumberReader.ReadUShort(stream, buffer);
+                        database.CodeToGlyph[i] = PdfNumberReader.ReadUShort(stream, buffer);
                     }
                 }
                 else if (database.Program.IsSubstitute)

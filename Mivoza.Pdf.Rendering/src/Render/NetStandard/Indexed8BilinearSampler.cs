@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override int GetPaletteIndex(int x, int y)
 		{
 			byte[] strip = ((PdfImageStream)this.image.ImageStream).Strips[0];
-			int position = y * (int)this.image.Width + x;
+			int position = y * this.image.Width + x;
 			if (position < 0 || position >= strip.Length)
 			{
 				return 0;

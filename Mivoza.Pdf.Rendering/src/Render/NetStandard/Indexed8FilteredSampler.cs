@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				y = this.height - 1;
 			}
-			int position = y * (int)this.image.Width + x;
+			int position = y * this.image.Width + x;
 			if (position < 0 || position >= this.samples.Length)
 			{
 				return 0;

@@ -22,8 +22,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal override void SampleSpan(int[] pixels, int offset, int x, int y, int count)
 		{
 			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
-			int width = (int)this.image.Width;
-			int height = (int)this.image.Height;
+			int width = this.image.Width;
+			int height = this.image.Height;
 			do
 			{
 				int fixedX = 0;
@@ -48,7 +48,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					row = height - 1;
 				}
 				// The row is flipped because the stored rows run top-down.
-				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, (int)(this.image.Height - row - 1)));
+				int index = this.LimitPaletteIndex(this.GetPaletteIndex(column, this.image.Height - row - 1));
 				// Palette entries are 4 bytes, packed here as ARGB with the fourth byte as alpha.
 				pixels[offset] = (int)this.palette[4 * index + 3] << 24 | (int)this.palette[4 * index] << 16 | (int)this.palette[4 * index + 1] << 8 | (int)this.palette[4 * index + 2];
 				offset++;

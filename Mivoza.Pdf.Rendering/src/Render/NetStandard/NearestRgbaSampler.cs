@@ -18,8 +18,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
 			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
-			int width = (int)this.image.Width;
-			int height = (int)this.image.Height;
+			int width = this.image.Width;
+			int height = this.image.Height;
 			do
 			{
 				int fixedX = 0;
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// Example: row 0 of an image with height 5 and width 10 at column 3 reads byte (4
 				// * 10 + 3) * 4 = 172.
-				int index = NearestRgbaSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
+				int index = NearestRgbaSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 4);
 				pixels[offset] = (int)data[index + 3] << 24 | (int)data[index] << 16 | (int)data[index + 1] << 8 | (int)data[index + 2];
 				offset++;
 				this.mapper = SpanMapper.Advance(this.mapper);

@@ -12,9 +12,9 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal PackedIndexFilteredSampler(PdfVisualImage image, SpanMapper mapper, FilterWeightTable filter, byte[] palette, byte alpha)
             : base(image, mapper, filter, palette, alpha)
         {
-            this.bitsPerComponent = (int)image.BitsPerComponent;
+            this.bitsPerComponent = image.BitsPerComponent;
             this.mask = (1 << this.bitsPerComponent) - 1;
-            this.bytesPerRow = ((int)image.Width * this.bitsPerComponent + 7) / 8;
+            this.bytesPerRow = (image.Width * this.bitsPerComponent + 7) / 8;
         }
 
         internal override int GetPaletteIndex(int x, int y)

@@ -11,19 +11,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 		internal PackedIndexNearestSampler(PdfVisualImage image, SpanMapper mapper, byte[] palette, byte alpha) : base(image, mapper, palette, alpha)
 		{
 			this.bytesPerPixel = 1;
-			this.bitsPerComponent = (int)image.BitsPerComponent;
+			this.bitsPerComponent = image.BitsPerComponent;
 			this.pixelsPerByte = 8 / this.bitsPerComponent;
 			int num = this.bitsPerComponent;
 			if (num == 1)
 			{
 				this.mask = 1;
-				this.bytesPerRow = ((int)image.Width + 7) / 8;
+				this.bytesPerRow = (image.Width + 7) / 8;
 				return;
 			}
 			if (num == 2)
 			{
 				this.mask = 3;
-				this.bytesPerRow = ((int)image.Width + 3) / 4;
+				this.bytesPerRow = (image.Width + 3) / 4;
 				return;
 			}
 			// For any other depth, the mask is 255 and bytesPerRow is left at 0.
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				return;
 			}
 			this.mask = 15;
-			this.bytesPerRow = ((int)image.Width + 1) / 2;
+			this.bytesPerRow = (image.Width + 1) / 2;
 		}
 
 		internal override int GetPaletteIndex(int x, int y)

@@ -17,8 +17,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			this.mapper.BeginSpan((double)x + this.centreOffsetX, (double)y + this.centreOffsetY, count);
 			byte[] data = ((PdfImageStream)this.image.ImageStream).Strips[0];
-			int width = (int)this.image.Width;
-			int height = (int)this.image.Height;
+			int width = this.image.Width;
+			int height = this.image.Height;
 			do
 			{
 				int fixedX = 0;
@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				// The row is flipped and multiplied by 3 bytes per pixel, and the start is clamped
 				// so that 3 bytes fit.
-				int index = RgbNearestSampler.LimitIndex(data, ((int)(this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
+				int index = RgbNearestSampler.LimitIndex(data, ((this.image.Height - row - 1) * width + column) * this.bytesPerPixel, 3);
 				pixels[offset] = (int)this.alpha << 24 | (int)data[index] << 16 | (int)data[index + 1] << 8 | (int)data[index + 2];
 				offset++;
 				this.mapper = SpanMapper.Advance(this.mapper);

@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			do
 			{
 				a = this.stream.ReadByte();
-				skipComment = ParserUtils.IsWhiteSpace((int)a);
+				skipComment = ParserUtils.IsWhiteSpace(a);
 			} while (skipComment);
 
 			// Steps back over the first non-whitespace byte so the next read sees it; at end of

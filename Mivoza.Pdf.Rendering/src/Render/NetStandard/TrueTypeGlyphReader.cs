@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double num3;
 			double num4;
 			double num5;
-			for (int i = 0; i < checked((int)address.Length); i = checked(i + 1))
+			for (int i = 0; i < checked(address.Length); i = checked(i + 1))
 			{
 				bool flag = true;
 				int num6 = address[i];

@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Core.Security
             ms.Write(paddedUserPassword, 0, paddedUserPassword.Length);
             ms.Write(ownerKey, 0, ownerKey.Length);
 
-            long lngPermissions = (long)Permissions;
+            long lngPermissions = Permissions;
 
             //Convert to 32-bit signed quentity
             byte[] perm = new byte[4];

@@ -710,7 +710,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					}
 					else if ((flags[i] & (byte)OtfSimpleGlyfyTableFlags.SAME_X_FEATURE_TABLE) == 0)
 					{
-						x = (short) PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+						x = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
 					}
 
 					xValue += x;
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					}
 					else if ((flags[i] & (byte)OtfSimpleGlyfyTableFlags.SAME_Y_FEATURE_TABLE) == 0)
 					{
-						x = (short)PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+						x = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
 					}
 
 					xValue += x;
