@@ -444,16 +444,16 @@ public class PdfXmpMetadata {
 
 	private void UpdatePdfUA(XmlNode address,XmlNameCache cache) {
 		SetNamespace(address, "pdfuaid", "http://www.aiim.org/pdfua/ns/id/", cache);
-		var part = SetContainer(address, "pdfuaid:part", "1", cache);
+		SetContainer(address, "pdfuaid:part", "1", cache);
 	}
 
 	private void UpdatePdfA(XmlNode address,XmlNameCache cache) {
 		SetNamespace(address, "pdfaid", "http://www.aiim.org/pdfa/ns/id/", cache);
 		SetNamespace(address, "pdfaSchema", "http://www.aiim.org/pdfa/ns/schema#", cache);
 		SetNamespace(address, "pdfaProperty", "http://www.aiim.org/pdfa/ns/property#", cache);
-		var part = SetContainer(address, "pdfaid:part", fPdfALevel, cache);
-		var conformance = SetContainer(address, "pdfaid:conformance", fPdfAConformance, cache);
-		var extensions = GetContainer(address, "pdfaExtension:schemas", cache);
+		SetContainer(address, "pdfaid:part", fPdfALevel, cache);
+		SetContainer(address, "pdfaid:conformance", fPdfAConformance, cache);
+		GetContainer(address, "pdfaExtension:schemas", cache);
 	}
 
 	private void UpdateSchemas(XmlNode extensions,XmlNameCache cache) {
@@ -465,9 +465,9 @@ public class PdfXmpMetadata {
 
 	private void AddPdfSchema(List<XmlNode> items,XmlNameCache cache) {
 		var li = FindOrCreateItemByEqualContainerValue(items, "pdfaSchema:namespaceURI", "http://ns.adobe.com/pdf/1.3/", cache);
-		var namespaceURI = SetContainer(li, "pdfaSchema:namespaceURI", "http://ns.adobe.com/pdf/1.3/", cache);
-		var prefix = SetContainer(li, "pdfaSchema:prefix", "pdf", cache);
-		var schema = SetContainer(li, "pdfaSchema:schema", "Adobe PDF Schema", cache);
+		SetContainer(li, "pdfaSchema:namespaceURI", "http://ns.adobe.com/pdf/1.3/", cache);
+		SetContainer(li, "pdfaSchema:prefix", "pdf", cache);
+		SetContainer(li, "pdfaSchema:schema", "Adobe PDF Schema", cache);
 		var properties = GetContainer(li, "pdfaSchema:property", cache);
 		var property = GetContainer(properties, "rdf:Seq", cache);
 		AddProperty(property . ChildNodes, "Trapped", "internal", "A name object indicating whether the document has been modified to include trapping information", "Text", cache);
@@ -475,9 +475,9 @@ public class PdfXmpMetadata {
 
 	private void AddMediaManagementSchema(List<XmlNode> items,XmlNameCache cache) {
 		var li = FindOrCreateItemByEqualContainerValue(items, "pdfaSchema:namespaceURI", "http://ns.adobe.com/xap/1.0/mm/", cache);
-		var namespaceURI = SetContainer(li, "pdfaSchema:namespaceURI", "http://ns.adobe.com/xap/1.0/mm/", cache);
-		var prefix = SetContainer(li, "pdfaSchema:prefix", "xmpMM", cache);
-		var schema = SetContainer(li, "pdfaSchema:schema", "XMP Media Management Schema", cache);
+		SetContainer(li, "pdfaSchema:namespaceURI", "http://ns.adobe.com/xap/1.0/mm/", cache);
+		SetContainer(li, "pdfaSchema:prefix", "xmpMM", cache);
+		SetContainer(li, "pdfaSchema:schema", "XMP Media Management Schema", cache);
 		var properties = GetContainer(li, "pdfaSchema:property", cache);
 		var property = GetContainer(properties, "rdf:Seq", cache);
 		AddProperty(property . ChildNodes, "InstanceID", "internal", "UUID based identifier for specific incarnation of a document", "URI", cache);
@@ -485,9 +485,9 @@ public class PdfXmpMetadata {
 
 	private void AddPdfAIdSchema(List<XmlNode> items,XmlNameCache cache) {
 		var li = FindOrCreateItemByEqualContainerValue(items, "pdfaSchema:namespaceURI", "http://www.aiim.org/pdfa/ns/id/", cache);
-		var namespaceURI = SetContainer(li, "pdfaSchema:namespaceURI", "http://www.aiim.org/pdfa/ns/id/", cache);
+		SetContainer(li, "pdfaSchema:namespaceURI", "http://www.aiim.org/pdfa/ns/id/", cache);
 		SetContainer(li, "pdfaSchema:prefix", "pdfaid", cache);
-		var schema = SetContainer(li, "pdfaSchema:schema", "PDF/A ID Schema", cache);
+		SetContainer(li, "pdfaSchema:schema", "PDF/A ID Schema", cache);
 		var properties = GetContainer(li, "pdfaSchema:property", cache);
 		var property = GetContainer(properties, "rdf:Seq", cache);
 		AddProperty(property . ChildNodes, "part", "internal", "Part of PDF/A standard", "Integer", cache);
@@ -501,10 +501,10 @@ public class PdfXmpMetadata {
 	/// </summary>
 	private void AddProperty(List<XmlNode> items,string name,string category,string description,string valueType,XmlNameCache cache) {
 		var li = FindOrCreateItemByEqualContainerValue(items, "pdfaProperty:name", name, cache);
-		var p1 = SetContainer(li, "pdfaProperty:category", category, cache);
-		var p2 = SetContainer(li, "pdfaProperty:description", description, cache);
-		var p3 = SetContainer(li, "pdfaProperty:name", name, cache);
-		var p4 = SetContainer(li, "pdfaProperty:valueType", valueType, cache);
+		SetContainer(li, "pdfaProperty:category", category, cache);
+		SetContainer(li, "pdfaProperty:description", description, cache);
+		SetContainer(li, "pdfaProperty:name", name, cache);
+		SetContainer(li, "pdfaProperty:valueType", valueType, cache);
 	}
 
 	/// <summary>

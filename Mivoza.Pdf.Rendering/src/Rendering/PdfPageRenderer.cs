@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Rendering
 
             // The scale passed here uses the same userUnit*dpi/72 factor as ComputePageBounds, so
             // the drawn content lines up with the surface bounds.
-            PdfRenderNode renderNode = _panelStream.RenderPage(pageRenderer, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings, capabilities);
+            _panelStream.RenderPage(pageRenderer, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings, capabilities);
 
             // Rendering has to finish before the encoding step, which reads the surface pixels.
             pageRenderer.EndRender();

@@ -470,7 +470,7 @@ namespace Mivoza.Pdf.Rendering
                         graphicRenderer.EndGroup(address.SoftMask, address.BlendMode);
                         break;
                     case PdfRenderCommand.BeginType3Glyph:
-                        var failed                      = graphicRenderer.BeginType3Glyph(address, scaleX, scaleY);
+                        graphicRenderer.BeginType3Glyph(address, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndType3Glyph:                  
                         graphicRenderer.EndType3Glyph(address);

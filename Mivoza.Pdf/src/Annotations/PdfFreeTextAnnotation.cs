@@ -298,18 +298,18 @@ namespace Mivoza.Pdf.Annotations
                         if (part == "g")
                         {
                             double c;
-                            bool isGray = double.TryParse(parts[i - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out c);
+                            double.TryParse(parts[i - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out c);
                             result = new PdfGrayColor(c);
                             break;
                         }
                         else if (part == "rg")
                         {
                             double r;
-                            bool isRed = double.TryParse(parts[i - 3], NumberStyles.Float, CultureInfo.InvariantCulture, out r);
+                            double.TryParse(parts[i - 3], NumberStyles.Float, CultureInfo.InvariantCulture, out r);
                             double g;
-                            bool isGreen = double.TryParse(parts[i - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out g);
+                            double.TryParse(parts[i - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out g);
                             double b;
-                            bool isBlue = double.TryParse(parts[i - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
+                            double.TryParse(parts[i - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
                             // Components from 0 to 1 are scaled to bytes with rounding. For
                             // example, 0.5 becomes (byte)(127.5 + 0.5) = 128.
                             result = new PdfRgbColor((byte)((r * 255) + 0.5d), (byte)((g * 255) + 0.5d), (byte)((b * 255) + 0.5d));
@@ -318,13 +318,13 @@ namespace Mivoza.Pdf.Annotations
                         else if (part == "k")
                         {
                             double c;
-                            bool isCyan = double.TryParse(parts[i - 4], NumberStyles.Float, CultureInfo.InvariantCulture, out c);
+                            double.TryParse(parts[i - 4], NumberStyles.Float, CultureInfo.InvariantCulture, out c);
                             double y;
-                            bool isYellow = double.TryParse(parts[i - 3], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                            double.TryParse(parts[i - 3], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                             double m;
-                            bool isMagenta = double.TryParse(parts[i - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out m);
+                            double.TryParse(parts[i - 2], NumberStyles.Float, CultureInfo.InvariantCulture, out m);
                             double k;
-                            bool isBlack = double.TryParse(parts[i - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out k);
+                            double.TryParse(parts[i - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out k);
                             result = new PdfCmykColor(c, y, m, k);
                             break;
                         }

@@ -794,7 +794,7 @@ namespace Mivoza.Pdf.FlowDocument
 									while (tocLevels.Count > 0 && tocLevels.Peek() >= _flowHeadings[i].Level)
 									{
 										tocLevels.Pop();
-										PdfStructureElement popped = tocStack.Pop();
+										tocStack.Pop();
 									}
 								}
 							}
@@ -880,7 +880,7 @@ namespace Mivoza.Pdf.FlowDocument
 						tocSettings.ContentsTitle.AttachStructureElements(contentsHolderStructure);
 
 						// instruct flow system to calculate content height, which results in related tags to be created
-						double creationHeight = tocSettings.ContentsTitle.GetContentHeight(999999d, true);
+						tocSettings.ContentsTitle.GetContentHeight(999999d, true);
 					}
 					AddContent(tocSettings.ContentsTitle, false);
 				}

@@ -175,7 +175,7 @@ namespace Mivoza.Pdf.FlowDocument
                 // Measured as a later pass, which never reports overflow, so the sizes are set.
                 m_layoutPassCount = 1;
                 // calculate layout
-                int overflow = LayoutContent(0, 0, width, 999999999, measurementRectangles, ref totalHeight);
+                LayoutContent(0, 0, width, 999999999, measurementRectangles, ref totalHeight);
                 // The pass counter is reset after measuring, so the next layout pass is again
                 // treated as the first and can report overflow.
                 m_layoutPassCount = 0;

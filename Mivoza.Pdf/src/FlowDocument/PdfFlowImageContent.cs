@@ -162,7 +162,7 @@ namespace Mivoza.Pdf.FlowDocument
 				ResetLayout();
 				// A very large height lets the full image height be measured without the height
 				// check failing.
-				int format_content = LayoutContent(0, 0, width, 999999999, render_visuals, ref format_page_number);
+				LayoutContent(0, 0, width, 999999999, render_visuals, ref format_page_number);
 				// Reset so the next real layout counts as a first pass again.
 				layoutPassCount = 0;
 				// Index 2 is the outer box including both margin sets, which is the full space the
@@ -374,7 +374,7 @@ namespace Mivoza.Pdf.FlowDocument
 					objectReference.Page = graphics.GraphicsContainer as PdfPage;
 				}
 			}
-			PdfSize img_size = graphics.DrawImage(Image, renderVisuals[0].Left, renderVisuals[0].Top, renderVisuals[0].Width, renderVisuals[0].Height);
+			graphics.DrawImage(Image, renderVisuals[0].Left, renderVisuals[0].Top, renderVisuals[0].Width, renderVisuals[0].Height);
 			if (structureElement != null)
 			{
 				if (structureElement.GenerateMarkedContentSequence)

@@ -366,7 +366,7 @@ namespace Mivoza.Pdf.FlowDocument
 
                 this.ResetLayout();
 
-                int availableSpace = LayoutContent(0, 0, width, 999999999, final, ref parentHeight);
+                LayoutContent(0, 0, width, 999999999, final, ref parentHeight);
 
                 this.contentHeight = final[2].Height;
             }

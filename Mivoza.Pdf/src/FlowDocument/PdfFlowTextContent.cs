@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.FlowDocument
                 ResetLayout();
                 // An effectively unlimited height makes everything fit, so bounds[2].Height gives
                 // the total height.
-                int validationResult = LayoutContent(0, 0, width, 999999999, bounds, ref parentContainer);
+                LayoutContent(0, 0, width, 999999999, bounds, ref parentContainer);
                 // The pass counter is reset so this measuring pass does not count as a first page
                 // of a later real layout.
                 layoutPlan = 0;

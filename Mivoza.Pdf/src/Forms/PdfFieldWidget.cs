@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.Forms
                             dr = "/" + tokens[tokenIndex - 2];
                         // A "Tf" at index 0 makes this read at -1 and throw; a size that does not
                         // parse leaves fontSize 0.
-                        bool parsed = double.TryParse(tokens[tokenIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out fontSize);
+                        double.TryParse(tokens[tokenIndex - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out fontSize);
                     }
                 }
             }

@@ -148,8 +148,8 @@ namespace Mivoza.Pdf.Forms
 			            // one terminal parent.
 			            if (sortedItemIndex + 1 == sortedFieldList.Count)
 			            {
-				            Core.Cos.PdfCosDictionary currentCopy = FormFieldHelper.GetWidget(currentCosDictionaryNode);
-				            Core.Cos.PdfCosDictionary importCopy = FormFieldHelper.GetWidget(sortedFieldList[sortedItemIndex]);
+				            FormFieldHelper.GetWidget(currentCosDictionaryNode);
+				            FormFieldHelper.GetWidget(sortedFieldList[sortedItemIndex]);
 				            var currentKids = currentCosDictionaryNode[Core.PdfNames.Kids] as Core.Cos.PdfCosArray;
 				            var importKids = sortedFieldList[sortedItemIndex][Core.PdfNames.Kids] as Core.Cos.PdfCosArray;
 				            for (int i = 0; i < importKids.Length; i++)
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Forms
 			PdfTokenWriter.WriteText(stream, "%FDF-1.2\n");
 
 			Core.Cos.PdfCosDictionaryContainer d = new Core.Cos.PdfCosDictionaryContainer();
-			long trailerDictionaryPosition = d.AssignNumberOnce(context, 1L);
+			d.AssignNumberOnce(context, 1L);
 
 			Core.Cos.PdfCosDictionary catDictionary = new Core.Cos.PdfCosDictionary();
 			catDictionary[Core.PdfNames.F] = new Core.Cos.PdfCosString(pdfFileName);

@@ -108,28 +108,28 @@ namespace Mivoza.Pdf.Graphics
 					break;
 				// Rotating 180 degrees about the opposite corner keeps the result inside the box.
 				case PdfImageOrientation.BottomRight:
-					PdfSize s0 = this.graphics.DrawImage(image, width, height, width, height, 180);
+					this.graphics.DrawImage(image, width, height, width, height, 180);
 					break;
 				// BottomLeft is drawn with a vertical flip.
 				case PdfImageOrientation.BottomLeft:
 					this.graphics.DrawImage(image, 0, 0, width, height, 0, PdfFlipDirection.VerticalFlip);
 					break;
 				case PdfImageOrientation.LeftTop:
-					PdfSize s1 = this.graphics.DrawImage(image, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
+					this.graphics.DrawImage(image, width, 0, width, height, -90, PdfFlipDirection.HorizontalFlip);
 					break;
 				// Rotated cases swap width and height in the draw size so the drawn image fills
 				// the width by height box after the turn.
 				case PdfImageOrientation.RightTop:
-					PdfSize s2 = this.graphics.DrawImage(image, width, 0, height, width, -90);
+					this.graphics.DrawImage(image, width, 0, height, width, -90);
 					break;
 				case PdfImageOrientation.RightBottom:
-					PdfSize s3 = this.graphics.DrawImage(image, 0, height, width, height, +90, PdfFlipDirection.HorizontalFlip);
+					this.graphics.DrawImage(image, 0, height, width, height, +90, PdfFlipDirection.HorizontalFlip);
 					break;
 				case PdfImageOrientation.LeftBottom:
-					PdfSize s4 = this.graphics.DrawImage(image, 0, height, height, width, 90);
+					this.graphics.DrawImage(image, 0, height, height, width, 90);
 					break;
 				default:
-					PdfSize s5 = this.graphics.DrawImage(image, 0, 0, width, height);
+					this.graphics.DrawImage(image, 0, 0, width, height);
 					break;
 			}
 			// Restored even though the form now holds the oriented drawing, so the caller's image

@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
 
 				stream.Read(CheckBytes, 0, 8);
 
-				long readBits = stream.Seek(-8, SeekOrigin.Current);
+				stream.Seek(-8, SeekOrigin.Current);
 
 				isJpeg2000 = CheckBytes[4]==0x6A && CheckBytes[5]==0x50 && (CheckBytes[6]==0x32 || CheckBytes[6]==0x20) && CheckBytes[7]==0x20;
 			}

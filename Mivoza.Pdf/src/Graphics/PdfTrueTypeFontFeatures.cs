@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.Graphics
             if (this.enableVerticalGlyphs || this.enableSmallCapsForLowercase
                 || this.enableSmallCapsForUppercase || this.enableOldStyleFigures || this.enableStandardLigatures)
             {
-                bool added = hashSet.Add(1196643650); //GSUB
+                hashSet.Add(1196643650); //GSUB
             }
 
             int[] ret = new int[hashSet.Count];

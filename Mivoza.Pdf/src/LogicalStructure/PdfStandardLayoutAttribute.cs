@@ -379,7 +379,7 @@ namespace Mivoza.Pdf.LogicalStructure
                 // Only a four-element array becomes a rectangle. Anything else returns null.
                 if (rectangleAttr != null && rectangleAttr.Length == 4)
                 {
-                    double[] b = rectangleAttr.GetDoubleArray();
+                    rectangleAttr.GetDoubleArray();
                     rectangle = new PdfStandardRectangle(rectangleAttr.GetDoubleArray());
                 }
                 return rectangle;

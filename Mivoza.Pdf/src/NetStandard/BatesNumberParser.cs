@@ -127,7 +127,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inline image data is skipped byte by byte until an EI delimiter, so image bytes
                 // are not parsed as operators.
-                PdfCosDictionary imageDictionary = cosReader.ParseDictionary(workBuffer, 0, 0);
+                cosReader.ParseDictionary(workBuffer, 0, 0);
                 int hiByte = cosReader.Stream.ReadByte();
                 // A CR LF pair after the image dictionary is consumed as one line ending.
                 if (hiByte == '\r')

@@ -22,14 +22,14 @@ namespace Mivoza.Pdf.NetStandard
             // Reads until Read returns 0, so a short read does not end the loop early.
             while (count > 0)
             {
-                int index = encoder.Write(buffer, 0, count);
+                encoder.Write(buffer, 0, count);
                 count = source.Read(buffer, 0, buffer.Length);
             }
         }
 
         internal void Write(byte[] data, int offset, int count)
         {
-            int index = this.encoder.Write(data, offset, count);
+            this.encoder.Write(data, offset, count);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
             this.bitDepth = reader.ReadInt16();
 
             // Skip some bytes
-            byte[] bytes = reader.ReadBytes(0x18);
+            reader.ReadBytes(0x18);
             // Color table follows the info header, whose size is nSize
             reader.BaseStream.Seek(14 + nSize, SeekOrigin.Begin);
             if ((this.bitDepth == 1) || (this.bitDepth == 4) || (this.bitDepth == 8))

@@ -172,7 +172,7 @@ namespace Mivoza.Pdf.NetStandard
 			// Two bytes are reserved for the opening and closing parentheses around the encoded
 			// text.
 			byte[] buffer = new byte[(EscapeString(text).Length) * (2) + (2)];
-			int count = IdentityEncoding.IdentityH.Encode(text, buffer, 1);
+			IdentityEncoding.IdentityH.Encode(text, buffer, 1);
 			// 40 and 41 are the ASCII codes of "(" and ")", which delimit a PDF literal string.
 			buffer[0] = (byte)40;	//(
 			buffer[buffer.Length - 1] = 41;	//)

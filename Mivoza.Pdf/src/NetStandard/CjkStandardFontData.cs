@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.NetStandard
                         double value = 0;
                         for (int i = 0; i < arr.Length; ++i)
                         {
-                            bool success = double.TryParse(arr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
+                            double.TryParse(arr[i], NumberStyles.Float, CultureInfo.InvariantCulture, out value);
                             fontBBox.Add(new PdfCosNumber(value));
                         }
                     }

@@ -37,14 +37,14 @@ namespace Mivoza.Pdf.NetStandard
 			//определение кандидатов на замещение выборки
 			if (removalMap > 0)
 			{
-				long outputAddress = address.Seek(previousAddress + removalMap, SeekOrigin.Begin);
+				address.Seek(previousAddress + removalMap, SeekOrigin.Begin);
 				sender.coverage = CoverageTable.Read(address);
 			}
 
 			//определение контекста
 			if (synchronizeMap > 0)
 			{
-				long outputAddress = address.Seek(previousAddress + synchronizeMap, SeekOrigin.Begin);
+				address.Seek(previousAddress + synchronizeMap, SeekOrigin.Begin);
 				sender.classDefinition = OtfClassDefinition.Read(address);
 			}
 
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (appMap[i] != 0)
 				{
-					long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+					address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 					//число последовательностей символов для данного обеспечения
 					ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
 					ushort[] optionHandle = new ushort[variableEnabled];
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
 					for (int j = 0; j < variableEnabled; j++)
 					{
 						//последовательность символов
-						long inputAddress = address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
+						address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
 						sender.classRuleSets[i][j] = ContextRule.Read(address);
 					}
 				}

@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 				//начало подтаблицы последовательности символов
 				if (optionHandle[i] > 0)
 				{
-					long outputAddress = address.Seek(previousAddress + optionHandle[i], SeekOrigin.Begin);
+					address.Seek(previousAddress + optionHandle[i], SeekOrigin.Begin);
 					sender.coverages[i] = CoverageTable.Read(address);
 				}
 			}

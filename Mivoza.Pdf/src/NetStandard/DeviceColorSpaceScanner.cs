@@ -79,7 +79,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Inline image data is raw bytes, so it is skipped by hand until the end marker
                 // rather than tokenised.
-                PdfCosDictionary parameters = this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
+                this.cosReader.ParseDictionary(this.workBuffer, 0, 0);
 
                 int current = this.cosReader.Stream.ReadByte();
                 // A CR LF pair after the image dictionary counts as one delimiter.

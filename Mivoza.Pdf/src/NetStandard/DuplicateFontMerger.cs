@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
                     // recorded but never descended into.
                     if (pdfCosDictionaryContainer2 != null && !outputMap.Contains(pdfCosDictionaryContainer2))
                     {
-                        bool flag = outputMap.Add(pdfCosDictionaryContainer2);
+                        outputMap.Add(pdfCosDictionaryContainer2);
                         if (pdfCosDictionaryContainer2.GetKeyValueAsString(PdfNames.Subtype, "") == "/Form")
                         {
                             var pdfCosDictionary3 = pdfCosDictionaryContainer2[PdfNames.Resources] as PdfCosDictionary;

@@ -100,7 +100,7 @@ namespace Mivoza.Pdf.NetStandard
                             // recursive form references.
                             if (!outputMap.Contains(pdfCosDictionaryContainer))
                             {
-                                bool flag = outputMap.Add(pdfCosDictionaryContainer);
+                                outputMap.Add(pdfCosDictionaryContainer);
                                 if (pdfCosDictionary3 != null)
                                 {
                                     MergeResources(pdfCosDictionary3, previousAddress, outputMap);

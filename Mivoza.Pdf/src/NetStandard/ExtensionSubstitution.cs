@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.NetStandard
 			uint containerSet = OtfTable.ReadUInt32(address, ref isValid);
 
 			//переход к началу расчета таблицы lookup-а
-			long outputAddress = address.Seek(previousAddress2 + containerSet, SeekOrigin.Begin);
+			address.Seek(previousAddress2 + containerSet, SeekOrigin.Begin);
 
 			//определение требуемой таблицы
 			switch (outputMap)

@@ -107,9 +107,9 @@ namespace Mivoza.Pdf.NetStandard
             instance.lookupListOffset = ReadUInt16(address, ref instance.isValid);
             // Script list first, then feature list. The feature scans below need the feature list
             // already loaded.
-            var num1 = address.Seek(position1 + instance.scriptListOffset, System.IO.SeekOrigin.Begin);
+            address.Seek(position1 + instance.scriptListOffset, System.IO.SeekOrigin.Begin);
             instance.scriptList = OtfScriptList.Read(address, 0);
-            var position2 = address.Seek(position1 + instance.featureListOffset, System.IO.SeekOrigin.Begin);
+            address.Seek(position1 + instance.featureListOffset, System.IO.SeekOrigin.Begin);
             instance.featureList = OtfFeatureList.Read(address, 0, outputMap);
             // Each enabled feature fills its own index list from the matching feature records.
             // Disabled features leave their list empty, so applying them changes nothing.
@@ -125,7 +125,7 @@ namespace Mivoza.Pdf.NetStandard
                 instance.CollectLookupIndices(instance.standardLigatureLookups, OtfFeatureTag.Liga);
             // Lookups are read last and are given this instance, after the feature lists are
             // filled.
-            var position3 = address.Seek(position1 + instance.lookupListOffset, System.IO.SeekOrigin.Begin);
+            address.Seek(position1 + instance.lookupListOffset, System.IO.SeekOrigin.Begin);
             instance.lookupList = OtfLookupList.Read(address, 0, instance, null);
             return instance;
         }

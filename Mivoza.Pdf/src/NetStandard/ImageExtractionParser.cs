@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
 			{
-				PdfGraphicsState g = graphicsState.Pop();
+				graphicsState.Pop();
 			}
 			else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
 			{

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
             // This offset is relative to outputMap, not to where this header starts, so the caller
             // must pass the right base.
             var num1 = ReadUInt32(address, ref instance.isValid);
-            var num2 = address.Seek(outputMap + num1, System.IO.SeekOrigin.Begin);
+            address.Seek(outputMap + num1, System.IO.SeekOrigin.Begin);
             // The count is inclusive of both ends; a first id of 10 and a last id of 14 give 5
             // entries.
             instance.subtable = IndexSubtable.Read(address, instance.lastGlyph - (uint)instance.firstGlyph + 1U);

@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.NetStandard
             // With a null dictionary the CMYK flag stays false and height stays 0.
             if (this.imageDictionary != null)
             {
-                string colorSpaceName = this.imageDictionary.GetString("/ColorSpace", "");
+                this.imageDictionary.GetString("/ColorSpace", "");
                 isCmyk = IsCmykColorSpace(this.imageDictionary);
                 // Height falls back to -1 when the dictionary has no Height entry.
                 height = this.imageDictionary.GetInt(Mivoza.Pdf.Core.PdfNames.Height, -1);
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
         internal void Decode(System.IO.Stream source, Mivoza.Pdf.Core.PdfStream target, bool firstOption, bool secondOption) {
             JpegDecoder manager = new JpegDecoder(source);
             // The CMYK flag and height are passed in before the output is written.
-            bool viewed = manager.BeginDecode(this.isCmyk, this.height);
+            manager.BeginDecode(this.isCmyk, this.height);
             manager.WritePixels(target, firstOption);
         }
     }

@@ -350,7 +350,7 @@ namespace Mivoza.Pdf.NetStandard
         {
             long start = address.Position;
             bool valid = true;
-            ushort format = OtfTable.ReadUInt16(address, ref valid);
+            OtfTable.ReadUInt16(address, ref valid);
             outputMap = OtfTable.ReadUInt16(address, ref valid);
             uint extensionOffset = OtfTable.ReadUInt32(address, ref valid);
             address.Seek(start + extensionOffset, SeekOrigin.Begin);

@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 // Pops with no check for an unbalanced Q, so a stream with more Q than q would
                 // empty the stack and the next Peek would throw.
-                PdfGraphicsState restoredState = graphicsState.Pop();
+                graphicsState.Pop();
             }
             else if (op == PdfContentStreamOperatorType.ConcatenateMatrix)
             {

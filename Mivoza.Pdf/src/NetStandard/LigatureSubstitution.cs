@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
 			{
-				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
 				sender.coverage = CoverageTable.Read(address);
 			}
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			//подтаблица последовательностей символов, содержащая индивидуальные последовательности символов
 			for (int i = 0; i < containerSet; i++)
 			{
-				long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+				address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 
 				//число последовательностей символов в данной подтаблице
 				ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int j = 0; j < variableEnabled; j++)
 				{
 					//последовательность лигатур
-					long inputAddress = address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
+					address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
 					sender.ligatureSets[i][j] = OtfLigature.Read(address);
 				}
 			}

@@ -49,7 +49,7 @@ internal class OtfBitmapSize : OtfTable
 		uint arrayOffset = ReadUInt32(address, ref builderTree.isValid);
 		builderTree.indexTablesSize = ReadUInt32(address, ref builderTree.isValid);
 		builderTree.indexSubtableCount = ReadUInt32(address, ref builderTree.isValid);
-		uint colorRef = ReadUInt32(address, ref builderTree.isValid);
+		ReadUInt32(address, ref builderTree.isValid);
 		builderTree.horizontalMetrics = OtfSbitLineMetrics.Read(address, 0u);
 		builderTree.verticalMetrics = OtfSbitLineMetrics.Read(address, 0u);
 		builderTree.startGlyphIndex = ReadUInt16(address, ref builderTree.isValid);

@@ -36,7 +36,7 @@ internal class OtfCbdtTable : OtfTable
 		containerSet = null;
 		byte[] data = null;
 		bool isValid = true;
-		long offset = tableStream.Seek(address, SeekOrigin.Begin);
+		tableStream.Seek(address, SeekOrigin.Begin);
 		switch (previousAddress)
 		{
 		case 17:

@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
 			ushort format = OtfTable.ReadUInt16(address, ref isValid);
 			if (isValid)
 			{
-				long newPosition = address.Seek(-2, SeekOrigin.Current);
+				address.Seek(-2, SeekOrigin.Current);
 				if (format == 1)
 				{
 					bitmapList = ChainingContextSubstitutionFormat1.Read(address);

@@ -151,7 +151,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (lookaheadOffsets[k] > 0)
 				{
-					long newPosition = address.Seek(position + (long)((ulong)lookaheadOffsets[k]), SeekOrigin.Begin);
+					address.Seek(position + (long)((ulong)lookaheadOffsets[k]), SeekOrigin.Begin);
 					bitmapSetting.lookaheadCoverages[k] = CoverageTable.Read(address);
 				}
 			}

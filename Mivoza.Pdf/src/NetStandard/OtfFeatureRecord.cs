@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
 				//сохраняем позицию для возврата после действия
 				long currentAddress = address.Position;
 				//переход на позиуию таблицы positions in a secondary structure
-				long outputAddress = address.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
+				address.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
 
 				sender.feature = FeatureTable.Read(address, 0);
 				//возврат на позицию выполнения

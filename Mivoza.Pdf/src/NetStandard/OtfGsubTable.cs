@@ -53,13 +53,13 @@ namespace Mivoza.Pdf.NetStandard
 			d.featureListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
 			d.lookupListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
 
-			long currentKeywords = address.Seek(y + d.scriptListOffset, SeekOrigin.Begin);
+			address.Seek(y + d.scriptListOffset, SeekOrigin.Begin);
 			d.scriptList = OtfScriptList.Read(address, 0);
 
-			long rootVersion = address.Seek(y + d.featureListOffset, SeekOrigin.Begin);
+			address.Seek(y + d.featureListOffset, SeekOrigin.Begin);
 			d.featureList = OtfFeatureList.Read(address, 0, outputMap);
 
-			long userContext = address.Seek(y + d.lookupListOffset, SeekOrigin.Begin);
+			address.Seek(y + d.lookupListOffset, SeekOrigin.Begin);
 			d.lookupList = OtfLookupList.Read(address, 0, null, d);
 
 			return d;

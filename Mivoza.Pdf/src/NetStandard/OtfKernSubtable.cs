@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					pairCount = maxPairs;
 				}
-				long position = address.Seek(6, SeekOrigin.Current);
+				address.Seek(6, SeekOrigin.Current);
 				for (int i = 0; i < pairCount; i++)
 				{
 					UInt16 left = OtfTable.ReadUInt16(address, ref d.isValid);

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = 0; i < sender.lookupCount; i++)
 				{
 					//смещение в LookupList для типов (records)
-					long outputAddress = address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
+					address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
 					sender.lookups[i] = OtfSubstitutionLookup.Read(address, 0, outputMap);
 				}
 			}

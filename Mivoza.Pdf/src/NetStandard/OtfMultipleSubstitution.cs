@@ -84,7 +84,7 @@ namespace Mivoza.Pdf.NetStandard
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
 			{
-				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
 				sender.coverage = CoverageTable.Read(address);
 			}
 
@@ -93,7 +93,7 @@ namespace Mivoza.Pdf.NetStandard
 			//подтаблица последовательностей символов, содержащая только одну последовательность символов
 			for (int i = 0; i < containerSet; i++)
 			{
-				long outputAddress = address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+				address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 				//число последовательностей символов в данной подтаблице
 				ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
 

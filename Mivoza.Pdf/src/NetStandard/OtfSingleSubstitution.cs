@@ -128,7 +128,7 @@ namespace Mivoza.Pdf.NetStandard
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
 			{
-				long outputAddress = address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
 				sender.coverage = CoverageTable.Read(address);
 			}
 

@@ -42,7 +42,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			for (int i = 0; i < sender.subtableOffsets.Length; i++)
 			{
-				long outputAddress = address.Seek(previousAddress2 + sender.subtableOffsets[i], SeekOrigin.Begin);
+				address.Seek(previousAddress2 + sender.subtableOffsets[i], SeekOrigin.Begin);
 
 				ushort captionCollection = sender.lookupType;
 				switch (captionCollection)

@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.NetStandard
 			conditionLayout.xAdvance = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
 			conditionLayout.yAdvance = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
 			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
-			ushort yPlacementDevice = OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
-			ushort xAdvanceDevice = OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
-			ushort yAdvanceDevice = OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
 			return conditionLayout;
 		}
 	}

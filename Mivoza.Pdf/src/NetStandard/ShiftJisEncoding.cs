@@ -72,14 +72,14 @@ namespace Mivoza.Pdf.NetStandard
 						int unicode;
 						if (ShiftJisEncoding.doubleByteCodes.TryGetValue(address[i] * 256 + address[i + 1], out unicode))
 						{
-							StringBuilder stringBuilder2 = stringBuilder.Append((char)unicode);
+							stringBuilder.Append((char)unicode);
 						}
 					}
 					i++;
 				}
 				else if (address[i] >= 161 && address[i] <= 223)
 				{
-					StringBuilder stringBuilder3 = stringBuilder.Append((char)halfWidthKatakana[address[i] - 161]);
+					stringBuilder.Append((char)halfWidthKatakana[address[i] - 161]);
 				}
 			}
 			return stringBuilder.ToString();

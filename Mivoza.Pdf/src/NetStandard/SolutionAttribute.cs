@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
             instance.childKeywords = ReadUInt32(address, ref instance.isValid);
             // After this seek the stream sits past the subtable, not after this record. The caller
             // must re-seek if it expects the stream to be back after the record.
-            var num = address.Seek(outputMap + (long)instance.childKeywords, System.IO.SeekOrigin.Begin);
+            address.Seek(outputMap + (long)instance.childKeywords, System.IO.SeekOrigin.Begin);
             instance.wrapperMap = ActionHelper.Read(address, 0);
             return instance;
         }

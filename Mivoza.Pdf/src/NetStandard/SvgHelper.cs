@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.NetStandard
 							for (int j = 0; j < defs.ChildNodes.Count; j++)
 							{
 								string mid = null;
-								bool res = defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
+								defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
 
 								if (mid == value)
 								{
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.NetStandard
 						if (parent.ChildNodes[i].Name.Value == outputMap)
 						{
 							string rrr = null;
-							var t = parent.ChildNodes[i].Attributes.TryGetValue(xmlName, out rrr);
+							parent.ChildNodes[i].Attributes.TryGetValue(xmlName, out rrr);
 
 							if (rrr == value)
 							{
@@ -117,7 +117,7 @@ namespace Mivoza.Pdf.NetStandard
 							for (int j = 0; j < defs.ChildNodes.Count; j++)
 							{
 								string mid = null;
-								var t = defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
+								defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
 
 								if (defs.ChildNodes[j].Name.Value == outputMap)
 								{
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.NetStandard
 							for (int j = 0; j < defs.ChildNodes.Count; j++)
 							{
 								string mid = null;
-								var t = defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
+								defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
 
 								if (defs.ChildNodes[j].Name.Value == "clipPath")
 								{
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.NetStandard
 						if (parent.ChildNodes[i].Name.Value == "linearGradient" || parent.ChildNodes[i].Name.Value == "radialGradient")
 						{
 							string mid = null;
-							var t = parent.ChildNodes[i].Attributes.TryGetValue(xmlName, out mid);
+							parent.ChildNodes[i].Attributes.TryGetValue(xmlName, out mid);
 
 							if (mid == value)
 							{
@@ -1147,11 +1147,11 @@ namespace Mivoza.Pdf.NetStandard
 						// For translate, a missing y defaults to 0.
 						string[] datTransform = numbers[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double x = 0;
-						bool bool1 = double.TryParse(datTransform[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+						double.TryParse(datTransform[0], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
 						double y = 0;
 						if (datTransform.Length > 1)
 						{
-							bool bool2 = double.TryParse(datTransform[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+							double.TryParse(datTransform[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
 						}
 
 						matrix.Translate(x, y);
@@ -1161,7 +1161,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						string[] datTransform = numbers[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double angle = 0;
-						bool bool1 = double.TryParse(datTransform[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out angle);
+						double.TryParse(datTransform[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out angle);
 
 						matrix.Rotate(angle);
 					}
@@ -1170,12 +1170,12 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						string[] datTransform = numbers[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double scaleX = 0;
-						bool bool1 = double.TryParse(datTransform[0], NumberStyles.Float, CultureInfo.InvariantCulture, out scaleX);
+						double.TryParse(datTransform[0], NumberStyles.Float, CultureInfo.InvariantCulture, out scaleX);
 						// For scale, a missing y repeats x, so "scale(2)" scales both axes by 2.
 						double scaleY = scaleX;
 						if (datTransform.Length > 1)
 						{
-							bool bool2 = double.TryParse(datTransform[1], NumberStyles.Float, CultureInfo.InvariantCulture, out scaleY);
+							double.TryParse(datTransform[1], NumberStyles.Float, CultureInfo.InvariantCulture, out scaleY);
 						}
 
 						matrix.Scale(scaleX, scaleY);
@@ -1187,17 +1187,17 @@ namespace Mivoza.Pdf.NetStandard
 						// fewer throw on indexing.
 						string[] datTransform = numbers[i + 1].Trim().Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
 						double a = 0;
-						bool bool1 = double.TryParse(datTransform[0], NumberStyles.Float, CultureInfo.InvariantCulture, out a);
+						double.TryParse(datTransform[0], NumberStyles.Float, CultureInfo.InvariantCulture, out a);
 						double b = 0;
-						bool bool2 = double.TryParse(datTransform[1], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
+						double.TryParse(datTransform[1], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
 						double c = 0;
-						bool bool3 = double.TryParse(datTransform[2], NumberStyles.Float, CultureInfo.InvariantCulture, out c);
+						double.TryParse(datTransform[2], NumberStyles.Float, CultureInfo.InvariantCulture, out c);
 						double d = 0;
-						bool bool4 = double.TryParse(datTransform[3], NumberStyles.Float, CultureInfo.InvariantCulture, out d);
+						double.TryParse(datTransform[3], NumberStyles.Float, CultureInfo.InvariantCulture, out d);
 						double e = 0;
-						bool bool5 = double.TryParse(datTransform[4], NumberStyles.Float, CultureInfo.InvariantCulture, out e);
+						double.TryParse(datTransform[4], NumberStyles.Float, CultureInfo.InvariantCulture, out e);
 						double f = 0;
-						bool bool6 = double.TryParse(datTransform[5], NumberStyles.Float, CultureInfo.InvariantCulture, out f);
+						double.TryParse(datTransform[5], NumberStyles.Float, CultureInfo.InvariantCulture, out f);
 
 						matrix.Multiply(new PdfMatrix(a, b, c, d, e, f));
 					}

@@ -90,11 +90,11 @@ namespace Mivoza.Pdf.NetStandard
             }
             else if (op == PdfContentStreamOperatorType.RestoreGraphicsState)
             {
-                PdfGraphicsState discard = this.graphicsState.Pop();
+                this.graphicsState.Pop();
             }
             else if (op == PdfContentStreamOperatorType.BeginImage)
             {
-                PdfVisualImage discard = HandleInlineImage(new PdfContentStreamContainer((context.Resources as PdfCosDictionaryContainer)), null, false, null);
+                HandleInlineImage(new PdfContentStreamContainer((context.Resources as PdfCosDictionaryContainer)), null, false, null);
             }
             else if (op == PdfContentStreamOperatorType.DisplayXObject)
             {

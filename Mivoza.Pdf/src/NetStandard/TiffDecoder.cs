@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.NetStandard
                 if ((previousAddress + nextIFDOffset) >= address.Length) break;
                 if (!visitedOffsets.Add(previousAddress + nextIFDOffset)) break;
 
-                long position = address.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
+                address.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
 
                 short entriesCount = bitmapProvider.ReadInt16();
                 if (entriesCount < 0) break;
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.NetStandard
             if ((entryType == TiffFieldType.Short) && (itemCount == 1))
             {
                 offsetOrValue = address.ReadUInt16();
-                short padding = address.ReadInt16();
+                address.ReadInt16();
             }
             else offsetOrValue = address.ReadUInt32();
 

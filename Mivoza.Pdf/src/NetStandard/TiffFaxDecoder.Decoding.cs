@@ -29,11 +29,11 @@ namespace Mivoza.Pdf.NetStandard
 					stripData = strips[bd];
 					stripPosition = 0;
 					stripLength = stripData.Length;
-					bool bk = AllocateRuns();
-					bool bm = BeginStrip(0);
+					AllocateRuns();
+					BeginStrip(0);
 					y = bd;
 				}
-				bool bo = DecodeRows(v, 0, rowBytes, 0);
+				DecodeRows(v, 0, rowBytes, 0);
 				b.Write(v, 0, rowBytes);
 			}
 			return b;
@@ -866,7 +866,7 @@ namespace Mivoza.Pdf.NetStandard
 							PublishOutline(address);
 							return false;
 						}
-						int s = PeekBits(4);
+						PeekBits(4);
 						ConsumeBits(4);
 						eolFound = 1;
 						ret = true;

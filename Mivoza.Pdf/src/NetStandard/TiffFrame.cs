@@ -1263,7 +1263,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 
 							rawDataStream.Position = 0;
-							var totalwriten = stream.Write(buffer2, 0, k);
+							stream.Write(buffer2, 0, k);
 
 							parameters.SecurityHandler.EncryptData(dataBuffer, 0, (int)rawDataStream.Position, parameters.Output);
 						}
@@ -1294,7 +1294,7 @@ namespace Mivoza.Pdf.NetStandard
 						while ((read = readStream.Read(buffer, 0, buffer.Length)) > 0)
 						{
 							ms.Position = 0;
-							var totalwriten = stream2.Write(buffer, 0, read);
+							stream2.Write(buffer, 0, read);
 
 							bufferT = ms.Buffer;
 							len = ms.Position;

@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Portfolios
                 {
                     if (pool.ContainsKey(key))
                     {
-                        bool result = pool.Remove(key);
+                        pool.Remove(key);
                     }
 
                    cosDictionary.RemoveKey(key);

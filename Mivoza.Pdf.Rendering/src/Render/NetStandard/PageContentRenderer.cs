@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					this.AttachHandlers(info);
 					info.ParseContent(stream, true, true);
 					this.DetachHandlers(info);
-					bool deleted = this.activeParsers.Remove(info);
+					this.activeParsers.Remove(info);
 				}
 
 				// Annotation appearances are always drawn with text, images and graphics on,
@@ -722,7 +722,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					info.HandleEndParsing();
 					this.DetachHandlers(info);
-					bool deleted = this.activeParsers.Remove(info);
+					this.activeParsers.Remove(info);
 					this.PopClip();
 					this.RestoreState(formState);
 

@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			for (int i = 0; i < width; i++)
 			{
-				int pixel = GetPixel(x + i, y, span, spanOffset);
+				GetPixel(x + i, y, span, spanOffset);
 				// GetPixel writes four bytes per pixel, so the offset advances by four.
 				spanOffset += 4;
 			}

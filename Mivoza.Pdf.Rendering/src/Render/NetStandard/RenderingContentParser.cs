@@ -111,7 +111,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// The base parser's initial state is swapped for a rendering state, because later code
 			// casts the top of the stack to PdfRenderingGraphicsState.
-			PdfGraphicsState getcolor = graphicsState.Pop();
+			graphicsState.Pop();
 
 			graphicsState.Push(new PdfRenderingGraphicsState());
 
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			parserId = Guid.NewGuid().ToString();
 
-			PdfGraphicsState getcolor = graphicsState.Pop();
+			graphicsState.Pop();
 
 			// A nested parser copies the caller's state, so drawing continues with the inherited
 			// CTM, colours and clip.
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					int clipdepth = state.ClipDepth;
 
-					PdfGraphicsState graphics = graphicsState.Pop();
+					graphicsState.Pop();
 
 					state = graphicsState.Peek();
 

@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					previous[0] = current;
 					for (int i = 1; i < 3; i++)
 					{
-						int tmpPoint = builder.ReadVertex(previous[i], matrix);
+						builder.ReadVertex(previous[i], matrix);
 					}
 				}
 				else
@@ -671,7 +671,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					previous[0] = current;
 					for (int i = 1; i < 3; i++)
 					{
-						int tmpPoint = builder.ReadVertex(previous[i], matrix);
+						builder.ReadVertex(previous[i], matrix);
 					}
 				}
 				else
@@ -1387,7 +1387,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					previous[0] = current;
 					for (int i = 1; i < 3; i++)
 					{
-						int tmpPoint = builder.ReadVertex(previous[i], matrix);
+						builder.ReadVertex(previous[i], matrix);
 					}
 				}
 				else

@@ -234,7 +234,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     var pt1 = renderingMatrix.TransformPoint(llx, lly);
                     var pt2 = renderingMatrix.TransformPoint(llx, ury);
                     var pt3 = renderingMatrix.TransformPoint(urx, ury);
-                    var pt4 = renderingMatrix.TransformPoint(urx, lly);
+                    renderingMatrix.TransformPoint(urx, lly);
 
                     // A rotated or skewed transform can turn the rectangle into a diamond. Crisp
                     // filling is kept only if the device-space edges stay horizontal or vertical.

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			//Write image offsets
 			if (stripCount > 1)
 			{
-				long position = tw.Seek(stripOffsets, SeekOrigin.Begin);
+				tw.Seek(stripOffsets, SeekOrigin.Begin);
 				Buffer.BlockCopy(encodedBitmapSizes, 0, buffer, 0, stripCount * 4);
 				Buffer.BlockCopy(bitmapSizes, 0, buffer, stripCount * 4, stripCount * 4);
 
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else if (surface is PdfBlackWhiteRenderingSurface || tiffCompression != TiffCompression.None)
 			{
-				long position = tw.Seek(offsetToStripByteCount, SeekOrigin.Begin);
+				tw.Seek(offsetToStripByteCount, SeekOrigin.Begin);
 				//Write size of the image data
 				WriteIFDEntry(tw, 0x117, 4, (int)size);
 			}
@@ -84,12 +84,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			//Write next IFD
 			if (offsetToNextIFD > 0)
 			{
-				long position = tw.Seek(offsetToNextIFD, SeekOrigin.Begin);
+				tw.Seek(offsetToNextIFD, SeekOrigin.Begin);
 				// The next IFD is pointed at the position right after the image data.
 				tw.Write((int)startOffset);
 			}
 
-			long offset = tw.BaseStream.Seek((int)startOffset, SeekOrigin.Begin);
+			tw.BaseStream.Seek((int)startOffset, SeekOrigin.Begin);
 		}
 	}
 }

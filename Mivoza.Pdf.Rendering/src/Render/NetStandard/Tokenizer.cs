@@ -137,7 +137,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// stream nothing is pushed back.
 			if (a != -1)
 			{
-                long length = this.stream.Seek(-1, SeekOrigin.Current);
+                this.stream.Seek(-1, SeekOrigin.Current);
 			}
 		}
 
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				else
 				{
 					// Not a number start: pushes back the byte and returns 0.
-					long curPos = this.stream.Seek(-1, SeekOrigin.Current);
+					this.stream.Seek(-1, SeekOrigin.Current);
 				}
 			}
 
@@ -212,7 +212,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						}
 						else
 						{
-							long curPos = this.stream.Seek(-1, SeekOrigin.Current);
+							this.stream.Seek(-1, SeekOrigin.Current);
 							doLoop = true;
 						}
 					}
@@ -249,7 +249,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						}
 						else
 						{
-							long curPos = this.stream.Seek(-1, SeekOrigin.Current);
+							this.stream.Seek(-1, SeekOrigin.Current);
 							doLoop = true;
 						}
 					}
@@ -304,7 +304,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					case '(':
 					case ')':
 						{
-                            long curPos = this.stream.Seek(-1, SeekOrigin.Current);
+                            this.stream.Seek(-1, SeekOrigin.Current);
 							okToLoop = true;
 						}
 
@@ -507,7 +507,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						}
                         else if (data != -1)
 						{
-                            long length = this.stream.Seek(-1, SeekOrigin.Current);
+                            this.stream.Seek(-1, SeekOrigin.Current);
 						}
 					}
 					else if (data >= '0' && data <= '9')
@@ -534,12 +534,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 							}
                             else if (data != -1)
 							{
-                                long length = this.stream.Seek(-1, SeekOrigin.Current);
+                                this.stream.Seek(-1, SeekOrigin.Current);
 							}
 						}
                         else if (data != -1)
 						{
-                            long length = this.stream.Seek(-1, SeekOrigin.Current);
+                            this.stream.Seek(-1, SeekOrigin.Current);
 						}
 
 						// Values above 255 keep only their low 8 bits.

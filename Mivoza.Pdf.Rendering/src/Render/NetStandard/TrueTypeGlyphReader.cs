@@ -64,7 +64,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				return;
 			}
-			short q = PdfNumberReader.ReadShort(address, this.numberBuffer);
+			PdfNumberReader.ReadShort(address, this.numberBuffer);
 			PdfNumberReader.ReadShort(address, this.numberBuffer);
 			PdfNumberReader.ReadShort(address, this.numberBuffer);
 			PdfNumberReader.ReadShort(address, this.numberBuffer);
@@ -83,7 +83,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			int index = PdfNumberReader.ReadUShort(address, this.numberBuffer);
-			long num4 = address.Seek(index, SeekOrigin.Current);
+			address.Seek(index, SeekOrigin.Current);
 			int num5 = checked(array2[array2.Length - 1] + 1);
 			PdfPoint[] array3 = new PdfPoint[checked(num5 + 4)];
 			byte[] array4 = new byte[checked(num5 + 4)];

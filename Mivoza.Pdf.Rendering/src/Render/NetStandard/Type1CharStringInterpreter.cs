@@ -306,25 +306,25 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     private void HStem(OperandStack address)
     {
-      double offset = address.Pop();
+      address.Pop();
       address.Pop();
       address.Clear();
     }
 
     private void HStem3(OperandStack address)
     {
-      double Point1X = address.Pop();
-      double Point1Y = address.Pop();
-      double offset = address.Pop();
-      double index = address.Pop();
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      address.Pop();
+      address.Pop();
+      address.Pop();
+      address.Pop();
+      address.Pop();
+      address.Pop();
       address.Clear();
     }
 
     private void VStem(OperandStack address)
     {
-      double offset = address.Pop();
+      address.Pop();
       address.Pop();
       address.Clear();
     }
@@ -333,11 +333,11 @@ namespace Mivoza.Pdf.Render.NetStandard
     private void VStem3(OperandStack address)
     {
       address.Pop();
-      double offset = address.Pop();
       address.Pop();
-      double index = address.Pop();
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      address.Pop();
+      address.Pop();
+      address.Pop();
+      address.Pop();
       address.Clear();
     }
 
@@ -378,14 +378,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     private void SetCurrentPoint(OperandStack address, GraphicPath previousAddress)
     {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      address.Pop();
+      address.Pop();
       address.Clear();
     }
 
     private void Hsbw(OperandStack address, GraphicPath previousAddress)
     {
-      double sourceIndex = address.Pop();
+      address.Pop();
       double destinationIndex = address.Pop();
       previousAddress.SetMoveToOffset(destinationIndex, 0);
       address.Clear();
@@ -393,8 +393,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     private void Sbw(OperandStack address, GraphicPath previousAddress)
     {
-      double Point3X = address.Pop();
-      double Point3Y = address.Pop();
+      address.Pop();
+      address.Pop();
       double sourceIndex = address.Pop();
       double destinationIndex = address.Pop();
       previousAddress.SetMoveToOffset(destinationIndex, sourceIndex);
@@ -768,7 +768,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				Execute(subr, address, previousAddress, outputMap, containerSet, variableEnabled);
 			}
 
-			bool removed = variableEnabled.Remove(subr_index);
+			variableEnabled.Remove(subr_index);
 		}
 
     /// <summary>
@@ -779,14 +779,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     private void CallOtherSubr(OperandStack address, OperandStack previousAddress, GraphicPath outputMap)
     {
       int operand = (int)address.Pop();
-      double count = address.Pop();
+      address.Pop();
 
 			switch (operand)
 			{
 				case 0:
 					int y = (int)address.Pop();
 					int x = (int)address.Pop();
-					double height = address.Pop();
+					address.Pop();
 					if (flexIndex == 7)
 					{
 						var x1 = flexPoints[0].X;

@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				string name = glyphNames[index];
 				if (name != null)
 				{
-					var valueExists = charStrings.TryGetValue(name, out charStringBuffer);
+					charStrings.TryGetValue(name, out charStringBuffer);
 				}
 			}
 
@@ -495,7 +495,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			byte[] charStringBuffer = null;
 
-			var valueExists = subrsCharStrings.TryGetValue(subrsIndex, out charStringBuffer);
+			subrsCharStrings.TryGetValue(subrsIndex, out charStringBuffer);
 
 			return charStringBuffer;
 		}
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						finished = true;
 					}
 
-					var parsed = double.TryParse(Encoding.UTF8.GetString(this.writeBuffer, 0, length),
+					double.TryParse(Encoding.UTF8.GetString(this.writeBuffer, 0, length),
 						NumberStyles.Float, CultureInfo.InvariantCulture, out val);
 
 					list.Add(val);
@@ -995,11 +995,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			index += 6;
 
 			int count;
-			int index2 = ReadToken(bytes, index, bufferLength, this.writeBuffer, out count);
+			ReadToken(bytes, index, bufferLength, this.writeBuffer, out count);
 
 			if (count > 0)
 			{
-				var valid = int.TryParse(Encoding.UTF8.GetString(this.writeBuffer, 0, count),
+				int.TryParse(Encoding.UTF8.GetString(this.writeBuffer, 0, count),
 					NumberStyles.Float, CultureInfo.InvariantCulture, out subrsLenIV);
 			}
 		}

@@ -39,11 +39,11 @@ namespace Mivoza.Pdf.Core.Encodings
             {
                 int start = "uni".Length;
 
-                bool convertResult = int.TryParse(charName.Substring(start), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uniCode);
+                int.TryParse(charName.Substring(start), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uniCode);
             }
             else if (charName.StartsWith("u"))
             {
-                bool convertResult = int.TryParse(charName.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uniCode);
+                int.TryParse(charName.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uniCode);
             }
             else if (charName.StartsWith("a"))
             {
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Core.Encodings
                 // "a12" gives 12.
                 if (charName.Length >= 3)
                 {
-                    bool convertResult = int.TryParse(charName.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out uniCode);
+                    int.TryParse(charName.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out uniCode);
                 }
             }
 

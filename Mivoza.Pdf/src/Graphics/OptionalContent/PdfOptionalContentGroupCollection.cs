@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Graphics.OptionalContent
 			get
 			{
 				PdfOptionalContentGroup result = null;
-				bool found = mReferenceStrings.TryGetValue(reference, out result);
+				mReferenceStrings.TryGetValue(reference, out result);
 
 				return result;
 			}

@@ -356,7 +356,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 if (pointItem.Length > 1)
                 {
-                    bool isDoubleParsed = double.TryParse(pointItem[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                    double.TryParse(pointItem[1], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
                 }
 
                 if (isFirst)
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 string aspectRatio = null;
 
-                bool aspectRatioFound = previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
+                previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
 
                 if (aspectRatio != null)
                 {
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                     }
                 }
 
-                PdfSize size = address.DrawImage(pdfImage, 0, 0, outWidth, outHeight);
+                address.DrawImage(pdfImage, 0, 0, outWidth, outHeight);
             }
 
             // Pairs with the save above. It runs even when the image could not be loaded.

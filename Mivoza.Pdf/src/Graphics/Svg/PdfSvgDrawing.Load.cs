@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string viewBox = "";
 
-            bool hasViewBox = address.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
+            address.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
 
             // A viewBox with fewer than four numbers is ignored, so all four bounds stay at 0. The
             // third and fourth values are the width and height; the origin is added to them, so
@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Graphics.Svg
                 if (viewSplit.Length >= 4)
                 {
                     double.TryParse(viewSplit[0], NumberStyles.Float, CultureInfo.InvariantCulture, out minX);
-                    bool isDoubleParsed = double.TryParse(viewSplit[1], NumberStyles.Float, CultureInfo.InvariantCulture, out minY);
-                    bool isDoubleParsed2 = double.TryParse(viewSplit[2], NumberStyles.Float, CultureInfo.InvariantCulture, out maxX);
-                    bool isDoubleParsed3 = double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
+                    double.TryParse(viewSplit[1], NumberStyles.Float, CultureInfo.InvariantCulture, out minY);
+                    double.TryParse(viewSplit[2], NumberStyles.Float, CultureInfo.InvariantCulture, out maxX);
+                    double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
                     maxX += minX;
                     maxY += minY;
                 }

@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string viewBox = "";
 
-            bool result = previousAddress.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
+            previousAddress.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
 
             if (viewBox != null)
             {
@@ -135,11 +135,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 double maxX = 0;
 
-                bool isDoubleParsed2 = double.TryParse(viewSplit[2], NumberStyles.Float, CultureInfo.InvariantCulture, out maxX);
+                double.TryParse(viewSplit[2], NumberStyles.Float, CultureInfo.InvariantCulture, out maxX);
 
                 double maxY = 0;
 
-                bool isDoubleParsed3 = double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
+                double.TryParse(viewSplit[3], NumberStyles.Float, CultureInfo.InvariantCulture, out maxY);
 
                 if (maxX > 0 && maxY > 0)
                 {
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     string aspectRatio = "";
 
-                    bool aspectRatioFound = previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
+                    previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
 
                     if (aspectRatio != null)
                     {
@@ -476,7 +476,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 address.RestoreGraphicsState();
 
-                bool r = pushedStateNodes.Remove(previousAddress);
+                pushedStateNodes.Remove(previousAddress);
             }
         }
 
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 {
                     string d = null;
 
-                    bool result = node.Attributes.TryGetValue(nameCache.GetName("d"), out d);
+                    node.Attributes.TryGetValue(nameCache.GetName("d"), out d);
 
                     if (d != null)
                     {

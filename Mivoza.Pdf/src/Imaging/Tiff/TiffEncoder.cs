@@ -361,12 +361,12 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
                 if (offsetToNextIFD > 0)
                 {
-                    long testPos = tw.Seek(offsetToNextIFD, SeekOrigin.Begin);
+                    tw.Seek(offsetToNextIFD, SeekOrigin.Begin);
 
                     tw.Write(stripOffsets + (int)compressedImageDataLen); // image is only 1 strip long.
                 }
 
-                long testPos2 = tw.BaseStream.Seek((int)pos, SeekOrigin.Begin); // go to the end.
+                tw.BaseStream.Seek((int)pos, SeekOrigin.Begin); // go to the end.
             }
             else
                 input.WriteTo(tw.BaseStream);
@@ -433,16 +433,16 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
                         LzwCoder texfile = new LzwCoder(new LzwOutputBuffer(outputStream), "");
 
-                        bool k = texfile.AllocateHashTable();
-                        bool l = texfile.BeginEncode();
+                        texfile.AllocateHashTable();
+                        texfile.BeginEncode();
 
                         for (int i = 0; i < height; i++)
                         {
                             imageDataProvider.ReadProcessedImageLine(i, processedLine, 0, processedLine.Length);
-                            bool z = texfile.Encode(processedLine, 0, processedLine.Length);
+                            texfile.Encode(processedLine, 0, processedLine.Length);
                         }
 
-                        bool j = texfile.EndEncode();
+                        texfile.EndEncode();
                     }
                     else
                     {
@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Imaging.Tiff
 
                 // This restores the position to the end of the image data, so later frames append
                 // after it.
-                long testPos2 = tw.BaseStream.Seek((int)pos, SeekOrigin.Begin); // go to the end.
+                tw.BaseStream.Seek((int)pos, SeekOrigin.Begin); // go to the end.
             }
             else if (imageDataProvider != null)
             {

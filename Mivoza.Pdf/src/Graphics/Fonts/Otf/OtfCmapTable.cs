@@ -141,9 +141,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort segCountX2 = ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort segCount = (ushort)(segCountX2 / 2);
-						ushort searchRange = ReadUInt16(address, ref otfCmapTable.isValid);
-						ushort entrySelector = ReadUInt16(address, ref otfCmapTable.isValid);
-						ushort rangeShift = ReadUInt16(address, ref otfCmapTable.isValid);
+						ReadUInt16(address, ref otfCmapTable.isValid);
+						ReadUInt16(address, ref otfCmapTable.isValid);
+						ReadUInt16(address, ref otfCmapTable.isValid);
 						ushort[] startCodes = new ushort[segCount];
 						ushort[] endCodes = new ushort[segCount];
 						int[] idDeltas = new int[segCount];
@@ -152,7 +152,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						{
 							endCodes[k] = ReadUInt16(address, ref otfCmapTable.isValid);
 						}
-						ushort reservedPad = ReadUInt16(address, ref otfCmapTable.isValid);
+						ReadUInt16(address, ref otfCmapTable.isValid);
 						int codeCount = 0;
 						for (int l = 0; l < segCount; l++)
 						{

@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		public OtfTable GetFontTable(int tableTag)
 		{
 			OtfTable table = null;
-			bool result = this.m_Tables.TryGetValue(tableTag, out table);
+			this.m_Tables.TryGetValue(tableTag, out table);
 
 			return table;
 		}
@@ -633,10 +633,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 			else
 			{
-				short mxMin = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
-				short myMin = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
-				short mxMax = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
-				short myMax = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+				PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+				PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+				PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+				PdfNumberReader.ReadShort(stream, this.m_readBuffer);
 
 				PdfPoint[] dummyPoints = new PdfPoint[] { new PdfPoint(), new PdfPoint(), new PdfPoint(), new PdfPoint() };
 
@@ -652,7 +652,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				int instructionsLength = PdfNumberReader.ReadUShort(stream, this.m_readBuffer);
 
 				// Hinting instructions are skipped, not run.
-				long currentPosition = stream.Seek(instructionsLength, SeekOrigin.Current);
+				stream.Seek(instructionsLength, SeekOrigin.Current);
 
 				// The last contour end index plus one is the total point count; for end points {3,
 				// 7} that is 8.
@@ -796,10 +796,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			List<OtfCompositeGlyph> glyphList = new List<OtfCompositeGlyph>();
 
-			short mxMin = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
-			short myMin = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
-			short mxMax = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
-			short myMax = PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+			PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+			PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+			PdfNumberReader.ReadShort(stream, this.m_readBuffer);
+			PdfNumberReader.ReadShort(stream, this.m_readBuffer);
 
 			do
 			{

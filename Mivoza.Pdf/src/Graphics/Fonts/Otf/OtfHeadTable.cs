@@ -107,10 +107,10 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			d.magicNumber = OtfTable.ReadUInt32(address, ref d.isValid);
 			d.flags = OtfTable.ReadUInt16(address, ref d.isValid);
 			d.unitsPerEm = OtfTable.ReadUInt16(address, ref d.isValid);
-			UInt32 firstFont = OtfTable.ReadUInt32(address, ref d.isValid);
-			UInt32 valuesMap = OtfTable.ReadUInt32(address, ref d.isValid);
-			UInt32 sessionList = OtfTable.ReadUInt32(address, ref d.isValid);
-			UInt32 previousMessage = OtfTable.ReadUInt32(address, ref d.isValid);
+			OtfTable.ReadUInt32(address, ref d.isValid);
+			OtfTable.ReadUInt32(address, ref d.isValid);
+			OtfTable.ReadUInt32(address, ref d.isValid);
+			OtfTable.ReadUInt32(address, ref d.isValid);
 			d.xMin = OtfTable.ReadInt16(address, ref d.isValid);
 			d.yMin = OtfTable.ReadInt16(address, ref d.isValid);
 			d.xMax = OtfTable.ReadInt16(address, ref d.isValid);

@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			{
 				d.advanceWidths[j] = OtfTable.ReadUInt16(address, ref d.isValid);
 				d.scaledAdvanceWidths[j] = (UInt16)((d.advanceWidths[j] * 1000.0) / containerSet + 0.5);    //in PDF it is scaled to 1000-unit text space
-				Int16 leftSideBearing = OtfTable.ReadInt16(address, ref d.isValid);
+				OtfTable.ReadInt16(address, ref d.isValid);
 			}
 
 			return d;
