@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Rendering
         private GraphicSoftMask _softMask;
         private bool _overPrint;
         private int _overPrintMode;
-        private RenderFont _selectionEditor;
+        private RenderFont _font;
         private List<GlyphDisplayContext> _glyphRenderModes;
         private GraphicPath _clipPath;
         private PdfMatrix _deviceMatrix;
@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Rendering
             // device matrix and the list of glyph modes are copied.
             _strokePattern = other.StrokePattern;
             _fillPattern = other.FillPattern;
-            _selectionEditor = other._selectionEditor;
+            _font = other._font;
 
             _glyphRenderModes = new List<GlyphDisplayContext>();
             _glyphRenderModes.AddRange(other.GlyphRenderModes);
@@ -160,10 +160,10 @@ namespace Mivoza.Pdf.Rendering
             set { _overPrintMode = value; }
         }
 
-        internal RenderFont ConnectRegistry
+        internal RenderFont Font
         {
-            get { return _selectionEditor; }
-            set { _selectionEditor = value; }
+            get { return _font; }
+            set { _font = value; }
         }
 
         internal List<GlyphDisplayContext> GlyphRenderModes

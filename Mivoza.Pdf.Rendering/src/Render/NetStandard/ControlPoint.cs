@@ -6,8 +6,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 	internal class ControlPoint
 	{
 
-    private double _autoHideWidth;
-    private double _listener;
+    private double _x;
+    private double _y;
 
     internal ControlPoint()
     {
@@ -15,31 +15,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     internal ControlPoint(double autoHideWidth, double listener)
     {
-      _autoHideWidth = autoHideWidth;
-      _listener = listener;
+      _x = autoHideWidth;
+      _y = listener;
     }
 
-    internal double ListMemory
+    internal double X
     {
       get
       {
-        return _autoHideWidth;
+        return _x;
       }
       set
       {
-        _autoHideWidth = value;
+        _x = value;
       }
     }
 
-    internal double CloseBitmap
+    internal double Y
     {
       get
       {
-        return _listener;
+        return _y;
       }
       set
       {
-        _listener = value;
+        _y = value;
       }
     }
   }

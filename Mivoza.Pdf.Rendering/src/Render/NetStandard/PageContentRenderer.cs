@@ -960,7 +960,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			graphicsAffected.Multiply(this.pageMatrix, true);
 			// Fonts that match this type are drawn glyph by glyph as forms. All others are built
 			// from vector outlines into one path.
-			if (address.ConnectRegistry.Program.Program.GlyphLookup == GlyphMapping.GlyphProcedure)
+			if (address.Font.Program.Program.GlyphLookup == GlyphMapping.GlyphProcedure)
 			{
 				this.ShowType3Text(address);
 			}
@@ -979,9 +979,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					if (address.GlyphRenderModes[index].VectorGlyph != null)
 					{
 						int pathIndex = 0;
-						while (pathIndex < address.GlyphRenderModes[index].VectorGlyph.JoinResource.Count)
+						while (pathIndex < address.GlyphRenderModes[index].VectorGlyph.Paths.Count)
 						{
-							GraphicPath glyphPath = new GraphicPath(address.GlyphRenderModes[index].VectorGlyph.JoinResource[pathIndex]);
+							GraphicPath glyphPath = new GraphicPath(address.GlyphRenderModes[index].VectorGlyph.Paths[pathIndex]);
 							glyphPath.Transform(glyphMatrix);
 							glyphPath.PrependMoveTo(glyphMatrix.TX, glyphMatrix.TY);
 							glyphPath.ClosePath();
@@ -1047,7 +1047,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix ctm = new PdfMatrix(address.CTM);
 			PdfMatrix glyphMatrix = null;
-			Type3FontProgram font = address.ConnectRegistry.Program.Program as Type3FontProgram;
+			Type3FontProgram font = address.Font.Program.Program as Type3FontProgram;
 			// A glyph with no Resources borrows the page's Resources.
 			if (address.FontDictionary[PdfNames.Resources] == null)
 			{
@@ -1071,7 +1071,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfStream decodedStream = font.GetCharProc(address.GlyphRenderModes[index].GlyphIndex);
 				if (decodedStream != null)
 				{
-					address.ConnectRegistry.GetWidth(address.GlyphRenderModes[index].GlyphIndex, configuration);
+					address.Font.GetWidth(address.GlyphRenderModes[index].GlyphIndex, configuration);
 					// A zero value is replaced by 10, so the glyph box is at least plus or minus
 					// 100. A value of 500 gives a box of plus or minus 5000.
 					if (configuration[2] == 0.0)

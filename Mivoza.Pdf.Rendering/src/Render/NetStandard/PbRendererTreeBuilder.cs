@@ -625,13 +625,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class ShadingVertex
     {
-        internal double address;
-        internal double previousAddress;
-        internal double[] outputMap;
+        internal double X;
+        internal double Y;
+        internal double[] Color;
 
         internal ShadingVertex()
         {
-            this.outputMap = new double[32];
+            this.Color = new double[32];
         }
     }
 
@@ -642,16 +642,16 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class MeshShadingParameters
     {
-        internal int address;
-        internal int previousAddress;
-        internal int outputMap;
-        internal int containerSet;
-        internal double variableEnabled;
-        internal double parentContainer;
-        internal double idHandle;
-        internal double parentWindow;
-        internal double[] parentUrl = new double[32];
-        internal double[] uriList = new double[32];
+        internal int VerticesPerRow;
+        internal int BitsPerFlag;
+        internal int BitsPerCoordinate;
+        internal int BitsPerComponent;
+        internal double DecodeXMin;
+        internal double DecodeXMax;
+        internal double DecodeYMin;
+        internal double DecodeYMax;
+        internal double[] DecodeComponentMin = new double[32];
+        internal double[] DecodeComponentMax = new double[32];
     }
 
     /// <summary>
@@ -660,24 +660,24 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// </summary>
     internal class TensorPatch
     {
-        internal ControlPoint[][] address;
+        internal ControlPoint[][] ControlPoints;
 
-        internal double[][] previousAddress;
+        internal double[][] CornerColors;
 
         internal TensorPatch()
         {
-            this.previousAddress = new double[4][];
+            this.CornerColors = new double[4][];
             for (int i = 0; i < 4; i++)
-                this.previousAddress[i] = new double[32];
+                this.CornerColors[i] = new double[32];
 
-            this.address = new ControlPoint[4][];
-            for (int a = 0; a < this.address.Length; a++)
+            this.ControlPoints = new ControlPoint[4][];
+            for (int a = 0; a < this.ControlPoints.Length; a++)
             {
-                this.address[a] = new ControlPoint[4];
+                this.ControlPoints[a] = new ControlPoint[4];
 
-                for (int b = 0; b < this.address[a].Length; b++)
+                for (int b = 0; b < this.ControlPoints[a].Length; b++)
                 {
-                    this.address[a][b] = new ControlPoint();
+                    this.ControlPoints[a][b] = new ControlPoint();
                 }
             }
         }

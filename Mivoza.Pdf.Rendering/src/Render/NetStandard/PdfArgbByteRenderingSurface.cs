@@ -50,7 +50,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             return new PdfArgbByteRenderingSurface(0, 0) { bitmap = bitmap };
         }
 
-        internal override void FreeSelection()
+        internal override void PrepareOutputPixels()
         {
             // Rotates each four-byte group right by one, moving the last byte to the front; the
             // blend below then reads alpha at offset 0.

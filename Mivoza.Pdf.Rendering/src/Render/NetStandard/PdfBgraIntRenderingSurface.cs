@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return new PdfBgraIntRenderingSurface(0, 0) { bitmap = bitmap };
 		}
 
-		internal override void EditProcess()
+		internal override void PrepareOutputPixels()
 		{
 			byte r, g, b, a;
 

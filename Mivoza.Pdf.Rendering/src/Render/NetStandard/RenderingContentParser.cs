@@ -1182,7 +1182,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				PdfRenderingGraphicsState state = (PdfRenderingGraphicsState) graphicsState.Peek();
 
-				state.ConnectRegistry = LoadFont(state, name);
+				state.Font = LoadFont(state, name);
 
 				state.FontSize = fontsize;
 			}
@@ -1328,7 +1328,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 				if (smask != null)
 				{
-					((PdfRenderingGraphicsState) previousAddress).SoftMask = GraphicSoftMask.CloseAspect(smask);
+					((PdfRenderingGraphicsState) previousAddress).SoftMask = GraphicSoftMask.CreateFromCosDictionary(smask);
 				}
 				else
 				{
@@ -1571,7 +1571,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// Without a loaded font, text operators draw nothing and the glyph position stays
 			// where it is.
-			if (state.ConnectRegistry == null)
+			if (state.Font == null)
 			{
 				return;
 			}
@@ -1620,9 +1620,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The code length depends on the font encoding, so nextPos moves by currentsize
 				// and not by one byte.
-				charcode = address.ConnectRegistry.CodeCMap.ReadCode(data, nextPos, out currentsize);
+				charcode = address.Font.CodeCMap.ReadCode(data, nextPos, out currentsize);
 
-				wordindex = address.ConnectRegistry.CodeCMap.Lookup(charcode);
+				wordindex = address.Font.CodeCMap.Lookup(charcode);
 
 				if (wordindex >= 0)
 				{
@@ -1644,7 +1644,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			// Horizontal fonts advance along x, scaled by horizontal scaling. Vertical fonts
 			// advance along y with no scaling.
-			if (address.ConnectRegistry.IsHorizontal)
+			if (address.Font.IsHorizontal)
 			{
 				address.LastMatrix.Translate(previousAddress * address.HorizontalScaling, 0);
 			}
@@ -1658,18 +1658,18 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 			PdfMatrix textmatrix = new PdfMatrix(address.FontSize * address.HorizontalScaling, 0, 0, address.FontSize, 0, address.TextRise);
 
-			int glyphindex = address.ConnectRegistry.GlyphOf(previousAddress);
+			int glyphindex = address.Font.GlyphOf(previousAddress);
 
 			PdfMatrix matriximage = null;
 
 			// For vertical writing the origin is shifted by the glyph position vector taken from
 			// metrics indices 3 and 4 in thousandths. Index 3 = 500 at size 10 shifts x by -5. The
 			// unshifted matrix is kept and restored afterwards.
-			if (!address.ConnectRegistry.IsHorizontal)
+			if (!address.Font.IsHorizontal)
 			{
 				matriximage = new PdfMatrix(address.LastMatrix);
 
-				address.ConnectRegistry.GetVerticalMetrics(previousAddress, glyphMetrics);
+				address.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
 
 				double x = glyphMetrics[3] * 0.001;
 				double y = glyphMetrics[4] * 0.001;
@@ -1705,21 +1705,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			address.GlyphRenderModes.Add(positionedglyph);
 
-			if (address.ConnectRegistry.Program.Program.GlyphLookup != GlyphMapping.GlyphProcedure)
+			if (address.Font.Program.Program.GlyphLookup != GlyphMapping.GlyphProcedure)
 			{
 				// The outline is skipped for a WinAnsi space that maps to glyph 0, since it would
 				// draw nothing.
-				if (!(previousAddress == 32 && glyphindex == 0 && address.ConnectRegistry.CodeCMap.Name == "/WinAnsiEncoding"))
+				if (!(previousAddress == 32 && glyphindex == 0 && address.Font.CodeCMap.Name == "/WinAnsiEncoding"))
 				{
-					GlyphDefinition glyphdef = address.ConnectRegistry.Program.Program.RegisterOutline(glyphindex, address.ConnectRegistry);
+					GlyphDefinition glyphdef = address.Font.Program.Program.RegisterOutline(glyphindex, address.Font);
 
 					positionedglyph.VectorGlyph = glyphdef;
 				}
 			}
 
-			if (address.ConnectRegistry.IsHorizontal)
+			if (address.Font.IsHorizontal)
 			{
-				address.ConnectRegistry.GetWidth(previousAddress, glyphMetrics);
+				address.Font.GetWidth(previousAddress, glyphMetrics);
 
 				// The advance is width/1000 × size plus character spacing. A width of 600 at size
 				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
@@ -1729,7 +1729,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				address.ConnectRegistry.GetVerticalMetrics(previousAddress, glyphMetrics);
+				address.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
 
 				double glyphheight = glyphMetrics[2] * 0.001 * address.FontSize + address.CharacterSpacing;
 

@@ -474,7 +474,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (s is PdfRgbaStripRenderingSurface<Byte>)
                     s = (s as PdfRgbaStripRenderingSurface<Byte>).ToGrayAlphaSurface();
                 else
-                    s = (s as PdfRgbaByteRenderingSurface).ReduceForm();
+                    s = (s as PdfRgbaByteRenderingSurface).ToGrayAlphaSurface();
             }
             // create mask, if required.
             var mask = currentContext.GetPaintMask();

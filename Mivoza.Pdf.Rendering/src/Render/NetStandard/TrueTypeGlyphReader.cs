@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				ReadSimpleGlyph(data, offsets, glyphIndex, glyph, null);
 			}
 			double scale = 1.0 / font.UnitsPerEm;
-			foreach (GraphicPath path in glyph.JoinResource)
+			foreach (GraphicPath path in glyph.Paths)
 			{
 				path.Transform(new PdfMatrix(scale, 0, 0, scale, 0, 0));
 			}
@@ -173,7 +173,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			try
 			{
 				GraphicPath item = BuildContourPath(array2, array3, array4);
-				containerSet.JoinResource.Add(item);
+				containerSet.Paths.Add(item);
 			}
 			catch
 			{

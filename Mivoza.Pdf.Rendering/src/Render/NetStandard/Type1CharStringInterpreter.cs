@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         path.Transform(pdfMatrix);
         
         
-        glyphDefinitionType.JoinResource.Add(path);
+        glyphDefinitionType.Paths.Add(path);
       }
       return glyphDefinitionType;
     }

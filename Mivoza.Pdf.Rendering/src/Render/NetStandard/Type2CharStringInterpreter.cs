@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             path.RemoveFirst();
             PdfMatrix matrix = font.TopDict.FontMatrix ?? new PdfMatrix(0.001, 0, 0, 0.001, 0, 0);
             path.Transform(matrix);
-            result.JoinResource.Add(path);
+            result.Paths.Add(path);
             return result;
         }
 

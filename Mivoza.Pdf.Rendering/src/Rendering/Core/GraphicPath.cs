@@ -15,7 +15,7 @@ namespace Mivoza.Pdf.Rendering.Core
 		/// boundsRight/boundsBottom hold the last end point, used as the origin for relative
 		/// operations; moveToX/moveToY add a one-time offset to the next relative move.
 		/// </summary>
-		double moveToX, moveToY, boundsRight, boundsBottom;
+		double moveToX, moveToY, currentX, currentY;
 		GraphicPathItem head;
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			this.head = item;
 			tail = item;
 			moveToX = moveToY = 0;
-			boundsRight = boundsBottom = 0;
+			currentX = currentY = 0;
 			PointCount = item.Points.Length;
 			OperatorCount = 1;
 		}
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Rendering.Core
 			head = new GraphicPathItem();
 			tail = head;
 			moveToX = moveToY = 0;
-			boundsRight = boundsBottom = 0;
+			currentX = currentY = 0;
 			head.ItemCommand = GraphicPathItemCommand.MoveTo;
 			head.Points = new double[] { 0, 0 };
 			PointCount = 2;
@@ -169,8 +169,8 @@ namespace Mivoza.Pdf.Rendering.Core
 
 		private void GetCurrentPoint(out double x, out double y)
 		{
-			x = boundsRight;
-			y = boundsBottom;
+			x = currentX;
+			y = currentY;
 		}
 
 		internal void SetMoveToOffset(double x, double y)
@@ -185,8 +185,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			item.ItemCommand = GraphicPathItemCommand.MoveTo;
 			item.Points = new double[] { x, y };
 			AddItem(item);
-			boundsRight = x;
-			boundsBottom = y;
+			currentX = x;
+			currentY = y;
 		}
 
 		internal void MoveToRelative(double x, double y)
@@ -204,8 +204,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			item.ItemCommand = GraphicPathItemCommand.LineTo;
 			item.Points = new double[] { x, y };
 			AddItem(item);
-			boundsRight = x;
-			boundsBottom = y;
+			currentX = x;
+			currentY = y;
 		}
 
 		internal void LineToRelative(double x, double y)
@@ -221,8 +221,8 @@ namespace Mivoza.Pdf.Rendering.Core
 			item.ItemCommand = GraphicPathItemCommand.CCurve;
 			item.Points = new double[] { x1, y1, x2, y2, x3, y3 };
 			AddItem(item);
-			boundsRight = x3;
-			boundsBottom = y3;
+			currentX = x3;
+			currentY = y3;
 		}
 
 		/// <summary>

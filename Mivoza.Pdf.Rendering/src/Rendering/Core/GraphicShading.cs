@@ -334,31 +334,31 @@ namespace Mivoza.Pdf.Rendering.Core
                     double cx0 = x0 + ((x1 - x0) * x) / InterpolationCount;
                     double cx1 = x0 + ((x1 - x0) * (x + 1.0)) / InterpolationCount;
 
-                    contexts[0].address = cx0;
-                    contexts[0].previousAddress = cy0;
+                    contexts[0].X = cx0;
+                    contexts[0].Y = cy0;
 
-                    contexts[1].address = cx1;
-                    contexts[1].previousAddress = cy0;
+                    contexts[1].X = cx1;
+                    contexts[1].Y = cy0;
 
-                    contexts[2].address = cx1;
-                    contexts[2].previousAddress = cy1;
+                    contexts[2].X = cx1;
+                    contexts[2].Y = cy1;
 
-                    contexts[3].address = cx0;
-                    contexts[3].previousAddress = cy1;
+                    contexts[3].X = cx0;
+                    contexts[3].Y = cy1;
 
                     for (int vertice = 0; vertice < 4; vertice++)
                     {
-                        input[0] = contexts[vertice].address;
-                        input[1] = contexts[vertice].previousAddress;
+                        input[0] = contexts[vertice].X;
+                        input[1] = contexts[vertice].Y;
 
-                        contexts[vertice].outputMap = result.CalculateColor(input);
+                        contexts[vertice].Color = result.CalculateColor(input);
 
-                        point.X = contexts[vertice].address;
-                        point.Y = contexts[vertice].previousAddress;
+                        point.X = contexts[vertice].X;
+                        point.Y = contexts[vertice].Y;
                         point = matrix.TransformPoint(point.X, point.Y);
 
-                        contexts[vertice].address = point.X;
-                        contexts[vertice].previousAddress = point.Y;
+                        contexts[vertice].X = point.X;
+                        contexts[vertice].Y = point.Y;
                     }
 
                     AddQuad(result, contexts[0], contexts[1], contexts[2], contexts[3]);
@@ -423,16 +423,16 @@ namespace Mivoza.Pdf.Rendering.Core
 
             ShadingVertex TempProcessContext0 = new ShadingVertex();
 
-            TempProcessContext0.address = x0;
-            TempProcessContext0.previousAddress = y0;
-            TempProcessContext0.outputMap[0] = 0;
+            TempProcessContext0.X = x0;
+            TempProcessContext0.Y = y0;
+            TempProcessContext0.Color[0] = 0;
             AddVertex(result, TempProcessContext0);
 
             ShadingVertex TempProcessContext1 = new ShadingVertex();
 
-            TempProcessContext1.address = x1;
-            TempProcessContext1.previousAddress = y1;
-            TempProcessContext1.outputMap[0] = 0;
+            TempProcessContext1.X = x1;
+            TempProcessContext1.Y = y1;
+            TempProcessContext1.Color[0] = 0;
             AddVertex(result, TempProcessContext1);
         }
 
@@ -497,16 +497,16 @@ namespace Mivoza.Pdf.Rendering.Core
 
             ShadingVertex TempProcessContext0 = new ShadingVertex();
 
-            TempProcessContext0.address = x0;
-            TempProcessContext0.previousAddress = y0;
-            TempProcessContext0.outputMap[0] = r0;
+            TempProcessContext0.X = x0;
+            TempProcessContext0.Y = y0;
+            TempProcessContext0.Color[0] = r0;
             AddVertex(result, TempProcessContext0);
 
             ShadingVertex TempProcessContext1 = new ShadingVertex();
 
-            TempProcessContext1.address = x1;
-            TempProcessContext1.previousAddress = y1;
-            TempProcessContext1.outputMap[0] = r1;
+            TempProcessContext1.X = x1;
+            TempProcessContext1.Y = y1;
+            TempProcessContext1.Color[0] = r1;
             AddVertex(result, TempProcessContext1);
         }
 
@@ -518,7 +518,7 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 cc = 1;
-                SampleFunctions(result, functions, shadingInformation.parentUrl[0], shadingInformation.uriList[0]);
+                SampleFunctions(result, functions, shadingInformation.DecodeComponentMin[0], shadingInformation.DecodeComponentMax[0]);
             }
             else
             {
@@ -534,14 +534,14 @@ namespace Mivoza.Pdf.Rendering.Core
             BitStreamReader reader = new BitStreamReader(data);
             while (reader.MoreData)
             {
-                int edgeFlag = reader.ReadBits(shadingInformation.previousAddress);
+                int edgeFlag = reader.ReadBits(shadingInformation.BitsPerFlag);
 
-                TempProcessContext3.address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                TempProcessContext3.previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                TempProcessContext3.X = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeXMin, shadingInformation.DecodeXMax);
+                TempProcessContext3.Y = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeYMin, shadingInformation.DecodeYMax);
 
                 for (int i = 0; i < cc; i++)
                 {
-                    TempProcessContext3.outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                    TempProcessContext3.Color[i] = ReadDecodedValue(reader, shadingInformation.BitsPerComponent, shadingInformation.DecodeComponentMin[i], shadingInformation.DecodeComponentMax[i]);
                 }
 
                 switch (edgeFlag)
@@ -551,24 +551,24 @@ namespace Mivoza.Pdf.Rendering.Core
                         TempProcessContext0 = TempProcessContext3;
                         TempProcessContext3 = spare;
 
-                        int edgeFlags1 = reader.ReadBits(shadingInformation.previousAddress); // just read edge flags1
+                        int edgeFlags1 = reader.ReadBits(shadingInformation.BitsPerFlag); // just read edge flags1
 
-                        TempProcessContext1.address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                        TempProcessContext1.previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                        TempProcessContext1.X = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeXMin, shadingInformation.DecodeXMax);
+                        TempProcessContext1.Y = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeYMin, shadingInformation.DecodeYMax);
 
                         for (int i = 0; i < cc; i++)
                         {
-                            TempProcessContext1.outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                            TempProcessContext1.Color[i] = ReadDecodedValue(reader, shadingInformation.BitsPerComponent, shadingInformation.DecodeComponentMin[i], shadingInformation.DecodeComponentMax[i]);
                         }
 
-                        int edgeFlags2 = reader.ReadBits(shadingInformation.previousAddress);  // just read edge flags2
+                        int edgeFlags2 = reader.ReadBits(shadingInformation.BitsPerFlag);  // just read edge flags2
 
-                        TempProcessContext2.address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                        TempProcessContext2.previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                        TempProcessContext2.X = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeXMin, shadingInformation.DecodeXMax);
+                        TempProcessContext2.Y = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeYMin, shadingInformation.DecodeYMax);
 
                         for (int i = 0; i < cc; i++)
                         {
-                            TempProcessContext2.outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                            TempProcessContext2.Color[i] = ReadDecodedValue(reader, shadingInformation.BitsPerComponent, shadingInformation.DecodeComponentMin[i], shadingInformation.DecodeComponentMax[i]);
                         }
 
                         AddTriangle(result, TempProcessContext0, TempProcessContext1, TempProcessContext2);
@@ -602,24 +602,24 @@ namespace Mivoza.Pdf.Rendering.Core
             if (functions.Count > 0)
             {
                 cc = 1;
-                SampleFunctions(result, functions, shadingInformation.parentUrl[0], shadingInformation.uriList[0]);
+                SampleFunctions(result, functions, shadingInformation.DecodeComponentMin[0], shadingInformation.DecodeComponentMax[0]);
             }
             else
             {
                 cc = result.ColorSpace.ColorComponentCount;
             }
 
-            long bitsPerVertex = (2L * shadingInformation.outputMap) + ((long)cc * shadingInformation.containerSet);
-            if (data != null && data.CanSeek && (long)shadingInformation.address * bitsPerVertex > (data.Length - data.Position) * 8L)
+            long bitsPerVertex = (2L * shadingInformation.BitsPerCoordinate) + ((long)cc * shadingInformation.BitsPerComponent);
+            if (data != null && data.CanSeek && (long)shadingInformation.VerticesPerRow * bitsPerVertex > (data.Length - data.Position) * 8L)
             {
                 return;
             }
 
-            ShadingVertex[] cell0 = new ShadingVertex[shadingInformation.address];
-            ShadingVertex[] cell1 = new ShadingVertex[shadingInformation.address];
+            ShadingVertex[] cell0 = new ShadingVertex[shadingInformation.VerticesPerRow];
+            ShadingVertex[] cell1 = new ShadingVertex[shadingInformation.VerticesPerRow];
 
             int index;
-            for (index = 0; index < shadingInformation.address; index++)
+            for (index = 0; index < shadingInformation.VerticesPerRow; index++)
             {
                 cell0[index] = new ShadingVertex();
                 cell1[index] = new ShadingVertex();
@@ -630,20 +630,20 @@ namespace Mivoza.Pdf.Rendering.Core
             BitStreamReader reader = new BitStreamReader(data);
             while (reader.MoreData)
             {
-                for (index = 0; index < shadingInformation.address; index++)
+                for (index = 0; index < shadingInformation.VerticesPerRow; index++)
                 {
-                    cell0[index].address = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.variableEnabled, shadingInformation.parentContainer);
-                    cell0[index].previousAddress = ReadDecodedValue(reader, shadingInformation.outputMap, shadingInformation.idHandle, shadingInformation.parentWindow);
+                    cell0[index].X = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeXMin, shadingInformation.DecodeXMax);
+                    cell0[index].Y = ReadDecodedValue(reader, shadingInformation.BitsPerCoordinate, shadingInformation.DecodeYMin, shadingInformation.DecodeYMax);
 
                     for (int i = 0; i < cc; i++)
                     {
-                        cell0[index].outputMap[i] = ReadDecodedValue(reader, shadingInformation.containerSet, shadingInformation.parentUrl[i], shadingInformation.uriList[i]);
+                        cell0[index].Color[i] = ReadDecodedValue(reader, shadingInformation.BitsPerComponent, shadingInformation.DecodeComponentMin[i], shadingInformation.DecodeComponentMax[i]);
                     }
                 }
 
                 if (!first)
                 {
-                    for (index = 0; index < shadingInformation.address - 1; index++)
+                    for (index = 0; index < shadingInformation.VerticesPerRow - 1; index++)
                     {
                         AddQuad(result, cell1[index], cell1[index + 1], cell0[index + 1], cell0[index]);
                     }
@@ -673,12 +673,12 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             int cc = result.UseFunction ? 1 : result.ColorSpace.ColorComponentCount;
 
-            result.Mesh.Add(p.address);
-            result.Mesh.Add(p.previousAddress);
+            result.Mesh.Add(p.X);
+            result.Mesh.Add(p.Y);
 
             for (int i = 0; i < cc; i++)
             {
-                result.Mesh.Add(p.outputMap[i]);
+                result.Mesh.Add(p.Color[i]);
             }
         }
 
@@ -733,18 +733,18 @@ namespace Mivoza.Pdf.Rendering.Core
         {
             int i;
             MeshShadingParameters result = new MeshShadingParameters();
-            result.variableEnabled = result.idHandle = 0.0;
-            result.parentContainer = result.parentWindow = 1.0;
-            for (i = 0; i < result.parentUrl.Length; i++)
+            result.DecodeXMin = result.DecodeYMin = 0.0;
+            result.DecodeXMax = result.DecodeYMax = 1.0;
+            for (i = 0; i < result.DecodeComponentMin.Length; i++)
             {
-                result.parentUrl[i] = 0.0;
-                result.uriList[i] = 1.0;
+                result.DecodeComponentMin[i] = 0.0;
+                result.DecodeComponentMax[i] = 1.0;
             }
 
-            result.address = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0); // vertices per row
-            result.previousAddress = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);   // bits per flag
-            result.outputMap = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0); // bits per coordinate
-            result.containerSet = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0); // bits per component
+            result.VerticesPerRow = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.VerticesPerRow, 0); // vertices per row
+            result.BitsPerFlag = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerFlag, 0);   // bits per flag
+            result.BitsPerCoordinate = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerCoordinate, 0); // bits per coordinate
+            result.BitsPerComponent = (int)shadingDictionary.GetKeyValueAsNumber(PdfNames.BitsPerComponent, 0); // bits per component
 
             PdfCosArray decodeArray = shadingDictionary[PdfNames.Decode] as PdfCosArray;
             if (decodeArray != null)
@@ -752,49 +752,49 @@ namespace Mivoza.Pdf.Rendering.Core
                 if (decodeArray.Length >= 6)
                 {
                     double[] decode = NumberArrayReader.ToNumbers(decodeArray);
-                    int n = Math.Min((decode.Length - 4) / 2, result.parentUrl.Length);
-                    result.variableEnabled = decode[0];
-                    result.parentContainer = decode[1];
-                    result.idHandle = decode[2];
-                    result.parentWindow = decode[3];
+                    int n = Math.Min((decode.Length - 4) / 2, result.DecodeComponentMin.Length);
+                    result.DecodeXMin = decode[0];
+                    result.DecodeXMax = decode[1];
+                    result.DecodeYMin = decode[2];
+                    result.DecodeYMax = decode[3];
                     for (i = 0; i < n; i++)
                     {
-                        result.parentUrl[i] = decode[4 + (i * 2)];
-                        result.uriList[i] = decode[5 + (i * 2)];
+                        result.DecodeComponentMin[i] = decode[4 + (i * 2)];
+                        result.DecodeComponentMax[i] = decode[5 + (i * 2)];
                     }
                 }
             }
 
-            if (result.address < 2)
+            if (result.VerticesPerRow < 2)
             {
-                result.address = 2;
+                result.VerticesPerRow = 2;
             }
 
-            if (result.previousAddress != 2 && result.previousAddress != 4 && result.previousAddress != 8)
+            if (result.BitsPerFlag != 2 && result.BitsPerFlag != 4 && result.BitsPerFlag != 8)
             {
-                result.previousAddress = 8;
+                result.BitsPerFlag = 8;
             }
 
-            if (result.outputMap != 1 &&
-                result.outputMap != 2 &&
-                result.outputMap != 4 &&
-                result.outputMap != 8 &&
-                result.outputMap != 12 &&
-                result.outputMap != 16 &&
-                result.outputMap != 24 &&
-                result.outputMap != 32)
+            if (result.BitsPerCoordinate != 1 &&
+                result.BitsPerCoordinate != 2 &&
+                result.BitsPerCoordinate != 4 &&
+                result.BitsPerCoordinate != 8 &&
+                result.BitsPerCoordinate != 12 &&
+                result.BitsPerCoordinate != 16 &&
+                result.BitsPerCoordinate != 24 &&
+                result.BitsPerCoordinate != 32)
             {
-                result.outputMap = 8;
+                result.BitsPerCoordinate = 8;
             }
 
-            if (result.containerSet != 1 &&
-                result.containerSet != 2 &&
-                result.containerSet != 4 &&
-                result.containerSet != 8 &&
-                result.containerSet != 12 &&
-                result.containerSet != 16)
+            if (result.BitsPerComponent != 1 &&
+                result.BitsPerComponent != 2 &&
+                result.BitsPerComponent != 4 &&
+                result.BitsPerComponent != 8 &&
+                result.BitsPerComponent != 12 &&
+                result.BitsPerComponent != 16)
             {
-                result.containerSet = 8;
+                result.BitsPerComponent = 8;
             }
 
             return result;
@@ -812,41 +812,41 @@ namespace Mivoza.Pdf.Rendering.Core
 
             if (edgeFlag == 6)
             {
-                result.address[0][0] = temp[0];
-                result.address[0][1] = temp[1];
-                result.address[0][2] = temp[2];
-                result.address[0][3] = temp[3];
-                result.address[1][3] = temp[4];
-                result.address[2][3] = temp[5];
-                result.address[3][3] = temp[6];
-                result.address[3][2] = temp[7];
-                result.address[3][1] = temp[8];
-                result.address[3][0] = temp[9];
-                result.address[2][0] = temp[10];
-                result.address[1][0] = temp[11];
-                result.address[1][1] = GetInteriorControlPoint(result.address[0][0], result.address[0][1], result.address[1][0], result.address[0][3], result.address[3][0], result.address[3][1], result.address[1][3], result.address[3][3]);
-                result.address[1][2] = GetInteriorControlPoint(result.address[0][3], result.address[0][2], result.address[1][3], result.address[0][0], result.address[3][3], result.address[3][2], result.address[1][0], result.address[3][0]);
-                result.address[2][1] = GetInteriorControlPoint(result.address[3][0], result.address[3][1], result.address[2][0], result.address[3][3], result.address[0][0], result.address[0][1], result.address[2][3], result.address[0][3]);
-                result.address[2][2] = GetInteriorControlPoint(result.address[3][3], result.address[3][2], result.address[2][3], result.address[3][0], result.address[0][3], result.address[0][2], result.address[2][0], result.address[0][0]);
+                result.ControlPoints[0][0] = temp[0];
+                result.ControlPoints[0][1] = temp[1];
+                result.ControlPoints[0][2] = temp[2];
+                result.ControlPoints[0][3] = temp[3];
+                result.ControlPoints[1][3] = temp[4];
+                result.ControlPoints[2][3] = temp[5];
+                result.ControlPoints[3][3] = temp[6];
+                result.ControlPoints[3][2] = temp[7];
+                result.ControlPoints[3][1] = temp[8];
+                result.ControlPoints[3][0] = temp[9];
+                result.ControlPoints[2][0] = temp[10];
+                result.ControlPoints[1][0] = temp[11];
+                result.ControlPoints[1][1] = GetInteriorControlPoint(result.ControlPoints[0][0], result.ControlPoints[0][1], result.ControlPoints[1][0], result.ControlPoints[0][3], result.ControlPoints[3][0], result.ControlPoints[3][1], result.ControlPoints[1][3], result.ControlPoints[3][3]);
+                result.ControlPoints[1][2] = GetInteriorControlPoint(result.ControlPoints[0][3], result.ControlPoints[0][2], result.ControlPoints[1][3], result.ControlPoints[0][0], result.ControlPoints[3][3], result.ControlPoints[3][2], result.ControlPoints[1][0], result.ControlPoints[3][0]);
+                result.ControlPoints[2][1] = GetInteriorControlPoint(result.ControlPoints[3][0], result.ControlPoints[3][1], result.ControlPoints[2][0], result.ControlPoints[3][3], result.ControlPoints[0][0], result.ControlPoints[0][1], result.ControlPoints[2][3], result.ControlPoints[0][3]);
+                result.ControlPoints[2][2] = GetInteriorControlPoint(result.ControlPoints[3][3], result.ControlPoints[3][2], result.ControlPoints[2][3], result.ControlPoints[3][0], result.ControlPoints[0][3], result.ControlPoints[0][2], result.ControlPoints[2][0], result.ControlPoints[0][0]);
             }
             else if (edgeFlag == 7)
             {
-                result.address[0][0] = temp[0];
-                result.address[0][1] = temp[1];
-                result.address[0][2] = temp[2];
-                result.address[0][3] = temp[3];
-                result.address[1][3] = temp[4];
-                result.address[2][3] = temp[5];
-                result.address[3][3] = temp[6];
-                result.address[3][2] = temp[7];
-                result.address[3][1] = temp[8];
-                result.address[3][0] = temp[9];
-                result.address[2][0] = temp[10];
-                result.address[1][0] = temp[11];
-                result.address[1][1] = temp[12];
-                result.address[1][2] = temp[13];
-                result.address[2][2] = temp[14];
-                result.address[2][1] = temp[15];
+                result.ControlPoints[0][0] = temp[0];
+                result.ControlPoints[0][1] = temp[1];
+                result.ControlPoints[0][2] = temp[2];
+                result.ControlPoints[0][3] = temp[3];
+                result.ControlPoints[1][3] = temp[4];
+                result.ControlPoints[2][3] = temp[5];
+                result.ControlPoints[3][3] = temp[6];
+                result.ControlPoints[3][2] = temp[7];
+                result.ControlPoints[3][1] = temp[8];
+                result.ControlPoints[3][0] = temp[9];
+                result.ControlPoints[2][0] = temp[10];
+                result.ControlPoints[1][0] = temp[11];
+                result.ControlPoints[1][1] = temp[12];
+                result.ControlPoints[1][2] = temp[13];
+                result.ControlPoints[2][2] = temp[14];
+                result.ControlPoints[2][1] = temp[15];
             }
 
             return result;
@@ -855,18 +855,18 @@ namespace Mivoza.Pdf.Rendering.Core
         internal static ControlPoint GetInteriorControlPoint(ControlPoint p0, ControlPoint p1, ControlPoint p2, ControlPoint p3, ControlPoint p4, ControlPoint p5, ControlPoint p6, ControlPoint p7)
         {
             ControlPoint result = new ControlPoint();
-            result.ListMemory = -4.0 * p0.ListMemory;
-            result.ListMemory += 6.0 * (p1.ListMemory + p2.ListMemory);
-            result.ListMemory += -2.0 * (p3.ListMemory + p4.ListMemory);
-            result.ListMemory += 3.0 * (p5.ListMemory + p6.ListMemory);
-            result.ListMemory += -1.0 * p7.ListMemory;
-            result.ListMemory = result.ListMemory / 9.0;
-            result.CloseBitmap = -4.0 * p0.CloseBitmap;
-            result.CloseBitmap += 6.0 * (p1.CloseBitmap + p2.CloseBitmap);
-            result.CloseBitmap = result.CloseBitmap + -2.0 * (p3.CloseBitmap + p4.CloseBitmap);
-            result.CloseBitmap += 3.0 * (p5.CloseBitmap + p6.CloseBitmap);
-            result.CloseBitmap += -1.0 * p7.CloseBitmap;
-            result.CloseBitmap = result.CloseBitmap / 9.0;
+            result.X = -4.0 * p0.X;
+            result.X += 6.0 * (p1.X + p2.X);
+            result.X += -2.0 * (p3.X + p4.X);
+            result.X += 3.0 * (p5.X + p6.X);
+            result.X += -1.0 * p7.X;
+            result.X = result.X / 9.0;
+            result.Y = -4.0 * p0.Y;
+            result.Y += 6.0 * (p1.Y + p2.Y);
+            result.Y = result.Y + -2.0 * (p3.Y + p4.Y);
+            result.Y += 3.0 * (p5.Y + p6.Y);
+            result.Y += -1.0 * p7.Y;
+            result.Y = result.Y / 9.0;
             return result;
         }
 
@@ -892,20 +892,20 @@ namespace Mivoza.Pdf.Rendering.Core
 
         internal static void SplitPatch(TensorPatch p, TensorPatch q0, TensorPatch q1)
         {
-            Q0u(p.address[0], q0.address[0], q1.address[0], 1);
-            Q0u(p.address[1], q0.address[1], q1.address[1], 1);
-            Q0u(p.address[2], q0.address[2], q1.address[2], 1);
-            Q0u(p.address[3], q0.address[3], q1.address[3], 1);
+            Q0u(p.ControlPoints[0], q0.ControlPoints[0], q1.ControlPoints[0], 1);
+            Q0u(p.ControlPoints[1], q0.ControlPoints[1], q1.ControlPoints[1], 1);
+            Q0u(p.ControlPoints[2], q0.ControlPoints[2], q1.ControlPoints[2], 1);
+            Q0u(p.ControlPoints[3], q0.ControlPoints[3], q1.ControlPoints[3], 1);
 
-            Array.Copy(p.previousAddress[0], q0.previousAddress[0], p.previousAddress[0].Length);
-            Q0u(q0.previousAddress[1], p.previousAddress[0], p.previousAddress[1]);
-            Q0u(q0.previousAddress[2], p.previousAddress[2], p.previousAddress[3]);
-            Array.Copy(p.previousAddress[3], q0.previousAddress[3], p.previousAddress[3].Length);
+            Array.Copy(p.CornerColors[0], q0.CornerColors[0], p.CornerColors[0].Length);
+            Q0u(q0.CornerColors[1], p.CornerColors[0], p.CornerColors[1]);
+            Q0u(q0.CornerColors[2], p.CornerColors[2], p.CornerColors[3]);
+            Array.Copy(p.CornerColors[3], q0.CornerColors[3], p.CornerColors[3].Length);
 
-            Array.Copy(q0.previousAddress[1], q1.previousAddress[0], q0.previousAddress[1].Length);
-            Array.Copy(p.previousAddress[1], q1.previousAddress[1], p.previousAddress[1].Length);
-            Array.Copy(p.previousAddress[2], q1.previousAddress[2], p.previousAddress[2].Length);
-            Array.Copy(q0.previousAddress[2], q1.previousAddress[3], q0.previousAddress[2].Length);
+            Array.Copy(q0.CornerColors[1], q1.CornerColors[0], q0.CornerColors[1].Length);
+            Array.Copy(p.CornerColors[1], q1.CornerColors[1], p.CornerColors[1].Length);
+            Array.Copy(p.CornerColors[2], q1.CornerColors[2], p.CornerColors[2].Length);
+            Array.Copy(q0.CornerColors[2], q1.CornerColors[3], q0.CornerColors[2].Length);
         }
 
         internal static void Q0u(double[] a, double[] b, double[] c)
@@ -918,32 +918,32 @@ namespace Mivoza.Pdf.Rendering.Core
 
         internal static void Q0u(ControlPoint[] p, ControlPoint[] q0, ControlPoint[] q1, int i)
         {
-            double x = (p[i].ListMemory + p[i + i].ListMemory) * 0.5;
-            double y = (p[i].CloseBitmap + p[i + i].CloseBitmap) * 0.5;
+            double x = (p[i].X + p[i + i].X) * 0.5;
+            double y = (p[i].Y + p[i + i].Y) * 0.5;
 
-            q0[i].ListMemory = (p[0].ListMemory + p[i].ListMemory) * 0.5;
-            q0[i].CloseBitmap = (p[0].CloseBitmap + p[i].CloseBitmap) * 0.5;
+            q0[i].X = (p[0].X + p[i].X) * 0.5;
+            q0[i].Y = (p[0].Y + p[i].Y) * 0.5;
 
-            q1[i + i].ListMemory = (p[i + i].ListMemory + p[i + i + i].ListMemory) * 0.5;
-            q1[i + i].CloseBitmap = (p[i + i].CloseBitmap + p[i + i + i].CloseBitmap) * 0.5;
+            q1[i + i].X = (p[i + i].X + p[i + i + i].X) * 0.5;
+            q1[i + i].Y = (p[i + i].Y + p[i + i + i].Y) * 0.5;
 
-            q0[i + i].ListMemory = (q0[i].ListMemory + x) * 0.5;
-            q0[i + i].CloseBitmap = (q0[i].CloseBitmap + y) * 0.5;
+            q0[i + i].X = (q0[i].X + x) * 0.5;
+            q0[i + i].Y = (q0[i].Y + y) * 0.5;
 
-            q1[i].ListMemory = (x + q1[i + i].ListMemory) * 0.5;
-            q1[i].CloseBitmap = (y + q1[i + i].CloseBitmap) * 0.5;
+            q1[i].X = (x + q1[i + i].X) * 0.5;
+            q1[i].Y = (y + q1[i + i].Y) * 0.5;
 
-            q0[i + i + i].ListMemory = (q0[i + i].ListMemory + q1[i].ListMemory) * 0.5;
-            q0[i + i + i].CloseBitmap = (q0[i + i].CloseBitmap + q1[i].CloseBitmap) * 0.5;
+            q0[i + i + i].X = (q0[i + i].X + q1[i].X) * 0.5;
+            q0[i + i + i].Y = (q0[i + i].Y + q1[i].Y) * 0.5;
 
-            q1[0].ListMemory = (q0[i + i].ListMemory + q1[i].ListMemory) * 0.5;
-            q1[0].CloseBitmap = (q0[i + i].CloseBitmap + q1[i].CloseBitmap) * 0.5;
+            q1[0].X = (q0[i + i].X + q1[i].X) * 0.5;
+            q1[0].Y = (q0[i + i].Y + q1[i].Y) * 0.5;
 
-            q0[0].ListMemory = p[0].ListMemory;
-            q0[0].CloseBitmap = p[0].CloseBitmap;
+            q0[0].X = p[0].X;
+            q0[0].Y = p[0].Y;
 
-            q1[i + i + i].ListMemory = p[i + i + i].ListMemory;
-            q1[i + i + i].CloseBitmap = p[i + i + i].CloseBitmap;
+            q1[i + i + i].X = p[i + i + i].X;
+            q1[i + i + i].Y = p[i + i + i].Y;
         }
 
         internal static void SubdividePatchV(TensorPatch patch, GraphicShading result, int level)
@@ -973,27 +973,27 @@ namespace Mivoza.Pdf.Rendering.Core
             SplitColumn(p, q0, q1, 2);
             SplitColumn(p, q0, q1, 3);
 
-            Array.Copy(p.previousAddress[0], q0.previousAddress[0], p.previousAddress[0].Length);
-            Array.Copy(p.previousAddress[1], q0.previousAddress[1], p.previousAddress[1].Length);
-            Q0u(q0.previousAddress[2], p.previousAddress[1], p.previousAddress[2]);
-            Q0u(q0.previousAddress[3], p.previousAddress[0], p.previousAddress[3]);
+            Array.Copy(p.CornerColors[0], q0.CornerColors[0], p.CornerColors[0].Length);
+            Array.Copy(p.CornerColors[1], q0.CornerColors[1], p.CornerColors[1].Length);
+            Q0u(q0.CornerColors[2], p.CornerColors[1], p.CornerColors[2]);
+            Q0u(q0.CornerColors[3], p.CornerColors[0], p.CornerColors[3]);
 
-            Array.Copy(q0.previousAddress[3], q1.previousAddress[0], q0.previousAddress[3].Length);
-            Array.Copy(q0.previousAddress[2], q1.previousAddress[1], q0.previousAddress[2].Length);
-            Array.Copy(p.previousAddress[2], q1.previousAddress[2], p.previousAddress[2].Length);
-            Array.Copy(p.previousAddress[3], q1.previousAddress[3], p.previousAddress[3].Length);
+            Array.Copy(q0.CornerColors[3], q1.CornerColors[0], q0.CornerColors[3].Length);
+            Array.Copy(q0.CornerColors[2], q1.CornerColors[1], q0.CornerColors[2].Length);
+            Array.Copy(p.CornerColors[2], q1.CornerColors[2], p.CornerColors[2].Length);
+            Array.Copy(p.CornerColors[3], q1.CornerColors[3], p.CornerColors[3].Length);
         }
 
         private static void SplitColumn(TensorPatch p, TensorPatch q0, TensorPatch q1, int j)
         {
-            ControlPoint[] pc = { p.address[0][j], p.address[1][j], p.address[2][j], p.address[3][j] };
-            ControlPoint[] c0 = { q0.address[0][j], q0.address[1][j], q0.address[2][j], q0.address[3][j] };
-            ControlPoint[] c1 = { q1.address[0][j], q1.address[1][j], q1.address[2][j], q1.address[3][j] };
+            ControlPoint[] pc = { p.ControlPoints[0][j], p.ControlPoints[1][j], p.ControlPoints[2][j], p.ControlPoints[3][j] };
+            ControlPoint[] c0 = { q0.ControlPoints[0][j], q0.ControlPoints[1][j], q0.ControlPoints[2][j], q0.ControlPoints[3][j] };
+            ControlPoint[] c1 = { q1.ControlPoints[0][j], q1.ControlPoints[1][j], q1.ControlPoints[2][j], q1.ControlPoints[3][j] };
             Q0u(pc, c0, c1, 1);
             for (int k = 0; k < 4; k++)
             {
-                q0.address[k][j] = c0[k];
-                q1.address[k][j] = c1[k];
+                q0.ControlPoints[k][j] = c0[k];
+                q1.ControlPoints[k][j] = c1[k];
             }
         }
 
@@ -1004,21 +1004,21 @@ namespace Mivoza.Pdf.Rendering.Core
             ShadingVertex temp2 = new ShadingVertex();
             ShadingVertex temp3 = new ShadingVertex();
 
-            temp0.address = p.address[0][0].ListMemory;
-            temp0.previousAddress = p.address[0][0].CloseBitmap;
-            Array.Copy(p.previousAddress[0], temp0.outputMap, temp0.outputMap.Length);
+            temp0.X = p.ControlPoints[0][0].X;
+            temp0.Y = p.ControlPoints[0][0].Y;
+            Array.Copy(p.CornerColors[0], temp0.Color, temp0.Color.Length);
 
-            temp1.address = p.address[0][3].ListMemory;
-            temp1.previousAddress = p.address[0][3].CloseBitmap;
-            Array.Copy(p.previousAddress[1], temp1.outputMap, temp1.outputMap.Length);
+            temp1.X = p.ControlPoints[0][3].X;
+            temp1.Y = p.ControlPoints[0][3].Y;
+            Array.Copy(p.CornerColors[1], temp1.Color, temp1.Color.Length);
 
-            temp2.address = p.address[3][3].ListMemory;
-            temp2.previousAddress = p.address[3][3].CloseBitmap;
-            Array.Copy(p.previousAddress[2], temp2.outputMap, temp2.outputMap.Length);
+            temp2.X = p.ControlPoints[3][3].X;
+            temp2.Y = p.ControlPoints[3][3].Y;
+            Array.Copy(p.CornerColors[2], temp2.Color, temp2.Color.Length);
 
-            temp3.address = p.address[3][0].ListMemory;
-            temp3.previousAddress = p.address[3][0].CloseBitmap;
-            Array.Copy(p.previousAddress[3], temp3.outputMap, temp3.outputMap.Length);
+            temp3.X = p.ControlPoints[3][0].X;
+            temp3.Y = p.ControlPoints[3][0].Y;
+            Array.Copy(p.CornerColors[3], temp3.Color, temp3.Color.Length);
 
             AddQuad(result, temp0, temp1, temp2, temp3);
         }

@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Rendering.Core
         /// Returns null when G is missing or is not a stream, so callers must treat null as no soft
         /// mask.
         /// </summary>
-        internal static GraphicSoftMask CloseAspect( PdfCosDictionary softMaskDictionary )
+        internal static GraphicSoftMask CreateFromCosDictionary( PdfCosDictionary softMaskDictionary )
         {
             GraphicSoftMask softMask = null;
             PdfCosStream maskStream = softMaskDictionary[PdfNames.G] as PdfCosStream;

@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		{
 			// A null bitmap makes ConnectBuilder allocate a width by height array; otherwise the
 			// given array is used as it is, and its length is not checked.
-			ConnectBuilder(bitmap, x, y, width, height);
+			Initialize(bitmap, x, y, width, height);
 		}
 
 		#endregion
@@ -60,10 +60,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 
 		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
-			ConnectBuilder(new int[width * height], x, y, width, height);
+			Initialize(new int[width * height], x, y, width, height);
 		}
 
-		internal void ConnectBuilder(int[] pixels, int x, int y, int width, int height)
+		internal void Initialize(int[] pixels, int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true;
 			PixelWidth = width;
@@ -122,10 +122,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// </summary>
 		public override void ConvertFromBgra()
 		{
-			EditProcess();
+			PrepareOutputPixels();
 		}
 
-		internal override void EditProcess()
+		internal override void PrepareOutputPixels()
 		{
 			if (FlattenOntoWhite)
 			{

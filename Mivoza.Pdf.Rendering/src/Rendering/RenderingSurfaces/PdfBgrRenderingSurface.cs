@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         /// Swaps the first and third byte of every pixel in place, turning BGR into RGB or back.
         /// Calling it twice restores the original bytes.
         /// </summary>
-        internal override void FreeSelection()
+        internal override void PrepareOutputPixels()
         {
             byte temp;
             for (int i = 0; i < bitmap.Length; i += 3)

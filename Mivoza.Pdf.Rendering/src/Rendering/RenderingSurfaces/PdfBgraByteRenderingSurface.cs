@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		}
 		#endregion
 
-		internal override void FreeSelection()
+		internal override void PrepareOutputPixels()
 		{
 			if (FlattenOntoWhite)
 			{

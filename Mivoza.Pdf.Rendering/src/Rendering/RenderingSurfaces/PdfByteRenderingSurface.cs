@@ -63,13 +63,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
         internal override void FinishRendering()
         {
-            FreeSelection();
+            PrepareOutputPixels();
         }
 
         /// <summary>
         /// Hook run by FinishRendering; empty here.
         /// </summary>
-        internal virtual void FreeSelection()
+        internal virtual void PrepareOutputPixels()
         {
         }
     }

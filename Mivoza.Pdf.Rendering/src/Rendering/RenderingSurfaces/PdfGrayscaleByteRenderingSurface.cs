@@ -136,7 +136,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			bitmap = (byte[])data;
 		}
 
-		internal PdfGrayscaleByteRenderingSurface AllocateAssistant(Core.BoundingBox bounds)
+		internal PdfGrayscaleByteRenderingSurface Extract(Core.BoundingBox bounds)
 		{
 			// If the requested bounds equal this surface's bounds, the surface itself is returned,
 			// not a copy.
@@ -174,7 +174,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		/// Multiplies two masks over the given bounds, which must lie inside both surfaces. 0 in
 		/// either mask gives 0 and 255 passes the other value through.
 		/// </summary>
-		internal PdfGrayscaleByteRenderingSurface QuoteReference(PdfGrayscaleByteRenderingSurface surface, Core.BoundingBox bounds)
+		internal PdfGrayscaleByteRenderingSurface Merge(PdfGrayscaleByteRenderingSurface surface, Core.BoundingBox bounds)
 		{
 			int newHeight = bounds.Height, newWidth = bounds.Width;
 			PdfGrayscaleByteRenderingSurface result = new PdfGrayscaleByteRenderingSurface(newWidth, newHeight);

@@ -65,13 +65,13 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         }
         internal override void FinishRendering()
         {
-            EditProcess();
+            PrepareOutputPixels();
         }
 
         /// <summary>
         /// Hook run by FinishRendering; empty here.
         /// </summary>
-        internal virtual void EditProcess()
+        internal virtual void PrepareOutputPixels()
         {
         }
     }

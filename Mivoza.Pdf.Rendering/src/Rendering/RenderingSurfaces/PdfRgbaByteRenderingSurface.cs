@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfRgbaByteRenderingSurface(0, 0) { bitmap = bitmap };
 		}
 
-		internal override void FreeSelection()
+		internal override void PrepareOutputPixels()
 		{
 			// Blends in place onto white with (a*c + (256-a)*255) >> 8; fully opaque pixels are
 			// left unchanged, and fully transparent ones become opaque white.
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			bitmap = (byte[])data;
 		}
 
-		internal PdfGrayAlphaRenderingSurface ReduceForm()
+		internal PdfGrayAlphaRenderingSurface ToGrayAlphaSurface()
 		{
 			var surface = new PdfGrayAlphaRenderingSurface(Bounds.X1, Bounds.Y1, Bounds.Width, Bounds.Height);
 			byte[] destinationBitmap = surface.Bitmap;

@@ -61,7 +61,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 			return new PdfRgbaIntRenderingSurface(0, 0) { bitmap = bitmap };
 		}
 
-		internal override void EditProcess()
+		internal override void PrepareOutputPixels()
 		{
 			byte r, g, b, a;
 

@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Rendering.Core.Fonts
         /// <summary>
         /// Returns the live list, so callers add paths to it directly; it is never null.
         /// </summary>
-        internal List<GraphicPath> JoinResource
+        internal List<GraphicPath> Paths
         {
             get { return list; }
         }
