@@ -306,7 +306,7 @@ namespace Mivoza.Pdf
 
             foreach (var currentPair in patternsDict.Entries)
             {
-                if (currentPair.Value == pattern.ListMemory)
+                if (currentPair.Value == pattern.PatternContent)
                 {
                     patternId = currentPair.Key.Value;
                     break;
@@ -325,7 +325,7 @@ namespace Mivoza.Pdf
                     patternId = String.Format("/PAT{0}", patternCounter);
                 }
 
-                patternsDict[patternId] = pattern.ListMemory;
+                patternsDict[patternId] = pattern.PatternContent;
             }
 
             return patternId;

@@ -146,7 +146,7 @@ namespace Mivoza.Pdf
             form = new PdfForm(this, catalog);
             if (file.Parser != null)
             {
-                form.OrderForm();
+                form.LoadFields();
             }
         }
 

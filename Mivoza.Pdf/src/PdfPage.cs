@@ -60,7 +60,7 @@ namespace Mivoza.Pdf
             if (hasFields)
             {
                 fields = new PdfFieldCollection(null);
-                fields.AddDialog = this;
+                fields.Page = this;
             }
 
             PdfCosStream metadataStream = container[PdfNames.Metadata] as PdfCosStream;
@@ -95,11 +95,11 @@ namespace Mivoza.Pdf
             contents.Add(overGraphics.CosContentStream);
 
             MediaBox = new PdfStandardRectangle(0.0, 0.0, 612.0, 792.0);
-            overGraphics.BuildNetwork((cropBox == null) ? mediaBox : cropBox);
+            overGraphics.SetPageTransform((cropBox == null) ? mediaBox : cropBox);
             graphics = overGraphics;
             annotations = new PdfAnnotationCollection(this);
             fields = new PdfFieldCollection(null);
-            fields.AddDialog = this;
+            fields.Page = this;
             optionalContentGroups = new PdfOptionalContentGroupCollection();
         }
 
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf
             CreateGraphicsStreams(3);
             annotations = new PdfAnnotationCollection(this);
             fields = new PdfFieldCollection(null);
-            fields.AddDialog = this;
+            fields.Page = this;
 
             PdfCosStream metadataStream = contentStreamContainer[PdfNames.Metadata] as PdfCosStream;
             if (metadataStream != null)
@@ -467,13 +467,13 @@ namespace Mivoza.Pdf
             if ((graphicsFlags & 2) == 2)
             {
                 contents.Insert(0, underGraphics.CosContentStream);
-                underGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
+                underGraphics.SetPageTransform((cropBox != null) ? cropBox : mediaBox);
             }
 
             if ((graphicsFlags & 1) == 1)
             {
                 contents.Add(overGraphics.CosContentStream);
-                overGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
+                overGraphics.SetPageTransform((cropBox != null) ? cropBox : mediaBox);
             }
         }
 
@@ -564,7 +564,7 @@ namespace Mivoza.Pdf
                         // A widget that an existing field already owns is reused. Otherwise a
                         // field is built from the widget dictionary and its first widget stands in
                         // for the annotation.
-                        annotation = fields.ExitActivity(annotDictionary);
+                        annotation = fields.FindWidget(annotDictionary);
                         if (annotation == null)
                         {
                             PdfField field = FormFieldHelper.CreateField(annotDictionary, false);
@@ -933,12 +933,12 @@ namespace Mivoza.Pdf
                 {
                     if (underGraphics != null)
                     {
-                        underGraphics.BuildNetwork(mediaBox);
+                        underGraphics.SetPageTransform(mediaBox);
                     }
 
                     if (overGraphics != null)
                     {
-                        overGraphics.BuildNetwork(mediaBox);
+                        overGraphics.SetPageTransform(mediaBox);
                     }
                 }
             }
@@ -963,12 +963,12 @@ namespace Mivoza.Pdf
 
                 if (underGraphics != null)
                 {
-                    underGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
+                    underGraphics.SetPageTransform((cropBox != null) ? cropBox : mediaBox);
                 }
 
                 if (overGraphics != null)
                 {
-                    overGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
+                    overGraphics.SetPageTransform((cropBox != null) ? cropBox : mediaBox);
                 }
             }
         }
@@ -1193,12 +1193,12 @@ namespace Mivoza.Pdf
                     ContentStreamContainer[PdfNames.Rotate] = new PdfCosNumber(value);
                     if (underGraphics != null)
                     {
-                        underGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
+                        underGraphics.SetPageTransform((cropBox != null) ? cropBox : mediaBox);
                     }
 
                     if (overGraphics != null)
                     {
-                        overGraphics.BuildNetwork((cropBox != null) ? cropBox : mediaBox);
+                        overGraphics.SetPageTransform((cropBox != null) ? cropBox : mediaBox);
                     }
                 }
             }

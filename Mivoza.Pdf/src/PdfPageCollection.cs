@@ -105,12 +105,12 @@ namespace Mivoza.Pdf
                     // name from before this page's field was added.
                     PdfField target = _document.Form.Fields[newItem.Fields[i].Name];
 
-                    _document.Form.Fields.CloneBuilder(newItem.Fields[i]);
+                    _document.Form.Fields.AddDocumentField(newItem.Fields[i]);
 
                     if (target != null)
                     {
-                        newItem.Fields.BatchBuildClient(newItem.Fields[i]);
-                        newItem.Fields.CloseAspect(i, target);
+                        newItem.Fields.RemoveDirect(newItem.Fields[i]);
+                        newItem.Fields.InsertDirect(i, target);
                     }
                 }
 

@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Annotations
 				// to two parents.
 				if (this.popup != null)
 				{
-					this.popup.OrderDialog();
+					this.popup.ClearParent();
 				}
 
 				popup = value;
@@ -271,7 +271,7 @@ namespace Mivoza.Pdf.Annotations
 				else
 				{
 					AnnotationDictionary[PdfNames.Popup] = popup.AnnotationDictionary;
-					popup.FormatAddin(this);
+					popup.SetParent(this);
 				}
 			}
 		}
@@ -626,7 +626,7 @@ namespace Mivoza.Pdf.Annotations
 			else if (subtype == "/Ink")
 			{
 				annotation = new PdfInkAnnotation(dictionary);
-				(annotation as PdfInkAnnotation).RegisterDomain();
+				(annotation as PdfInkAnnotation).EnsureRectCoversPoints();
 			}
 			else if (subtype == "/Line")
 			{

@@ -542,7 +542,7 @@ namespace Mivoza.Pdf.Annotations
             // A fresh appearance is built on every change, so each property setter that calls this
             // method regenerates the whole drawing.
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.AllocateNode();
+            NormalAppearance.Graphics.Reset();
 
             PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;

@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Rect is grown to cover the stored strokes but never shrunk.
 		/// </summary>
-		internal void RegisterDomain()
+		internal void EnsureRectCoversPoints()
 		{
 			double minx = 999999;
 			double miny = 999999;

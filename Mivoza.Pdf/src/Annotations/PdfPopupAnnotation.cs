@@ -7,7 +7,7 @@ namespace Mivoza.Pdf.Annotations
 	{
 		#region Members
 
-		private PdfAnnotation valuesHeader;
+		private PdfAnnotation parent;
 
 		#endregion // Members
 
@@ -33,21 +33,21 @@ namespace Mivoza.Pdf.Annotations
 		{
 			get
 			{
-				return valuesHeader;
+				return parent;
 			}
 			set
 			{
 				// Detach from the previous parent first, so an old parent does not keep pointing
 				// at this popup.
-				if (valuesHeader != null)
+				if (parent != null)
 				{
-					valuesHeader.Popup = null;
+					parent.Popup = null;
 				}
-				valuesHeader = value;
-				if (valuesHeader != null)
+				parent = value;
+				if (parent != null)
 				{
 					// Keeps the link two-way by making the new parent reference this popup.
-					valuesHeader.Popup = this;
+					parent.Popup = this;
 				}
 			}
 		}
@@ -60,17 +60,17 @@ namespace Mivoza.Pdf.Annotations
 		/// Clears both the stored parent entry and the in-memory parent without touching the
 		/// parent's popup reference.
 		/// </summary>
-		internal void OrderDialog()
+		internal void ClearParent()
 		{
 			AnnotationDictionary[PdfNames.Parent] = null;
-			valuesHeader = null;
+			parent = null;
 		}
 
-		internal void FormatAddin(PdfAnnotation address)
+		internal void SetParent(PdfAnnotation address)
 		{
 			// Writes the parent's dictionary as the Parent entry, so the address must not be null.
 			AnnotationDictionary[PdfNames.Parent] = address.AnnotationDictionary;
-			valuesHeader = address;
+			parent = address;
 		}
 
 		#endregion // Methods

@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Annotations
             var appearanceDictionary = new PdfCosDictionary();
             appearanceDictionary[PdfNames.N] = normalAppearance;
             // The rollover and down entries both refer to the same stream object.
-            var formStream = RebuildFile();
+            var formStream = BuildOverlayStream();
             appearanceDictionary[PdfNames.R] = formStream;
             appearanceDictionary[PdfNames.D] = formStream;
             AnnotationDictionary[PdfNames.AP] = appearanceDictionary;
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Annotations
         /// A set overlay form is scaled to fill the box. Otherwise a rectangle is filled with the
         /// interior colour, or left unpainted when there is none.
         /// </summary>
-        internal PdfCosStream RebuildFile()
+        internal PdfCosStream BuildOverlayStream()
         {
             PdfCosStream stream = new PdfCosStream();
             stream[PdfNames.Type] = PdfNames.XObject;

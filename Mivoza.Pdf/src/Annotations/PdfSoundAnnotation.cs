@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Annotations
                 // Names accepted by AllocateNode are written as given and the appearance is
                 // refreshed. Other names go through PdfSyntaxHelper.EscapeName first, and the
                 // appearance is not refreshed.
-                if( PdfTextAnnotationName.AllocateNode( value ) )
+                if( PdfTextAnnotationName.IsKnownName( value ) )
                 {
                     AnnotationDictionary[PdfNames.Name] = new PdfCosName( "/" + value );
                     BuildAppearance();

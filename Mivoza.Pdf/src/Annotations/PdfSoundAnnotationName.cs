@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Returns true only for the exact, case-sensitive names Speaker and Microphone.
         /// </summary>
-        internal static bool AllocateNode( string name )
+        internal static bool IsKnownName( string name )
         {
             return name == Speaker || name == Microphone;
         }

@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Annotations
 				{
 					// Only names accepted by AllocateNode rebuild the appearance. Other names are
 					// stored after EscapeName and leave the current appearance as it is.
-					if (PdfTextAnnotationName.AllocateNode(value))
+					if (PdfTextAnnotationName.IsKnownName(value))
 					{
 						AnnotationDictionary[PdfNames.Name] = new PdfCosName("/" + value);
 						BuildAppearance();

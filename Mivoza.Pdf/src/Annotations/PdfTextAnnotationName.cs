@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.Annotations
         /// empty string, falls through to false. A new icon constant must also be added as a case
         /// here, or it will be reported as unknown.
         /// </summary>
-        internal static bool AllocateNode(string name)
+        internal static bool IsKnownName(string name)
         {
             // A switch on string with constant cases gives exact matching, so "note" or "Note " is
             // not accepted.

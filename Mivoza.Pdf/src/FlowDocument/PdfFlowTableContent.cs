@@ -588,7 +588,7 @@ namespace Mivoza.Pdf.FlowDocument
                     {
                         if (layoutRows[rowIndex].EnableRowSplit)
                         {
-                            PdfFlowTableRow[] splitedRows = this.ViewMenu(layoutRows[rowIndex], dif);
+                            PdfFlowTableRow[] splitedRows = this.SplitRow(layoutRows[rowIndex], dif);
                             
                             if (splitedRows[0] != null)
                             {
@@ -1378,7 +1378,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// Returns the position of the cell among the row's ordinary cells and span origins (slots
         /// 0 and 2), or -1 when the cell cannot be found that way.
         /// </summary>
-        internal int InsertProcess(PdfFlowTableCell cell)
+        internal int GetCellPosition(PdfFlowTableCell cell)
         {
             int result = -1;
             int index = this.layoutRows.IndexOf(cell.Row);
@@ -1411,7 +1411,7 @@ namespace Mivoza.Pdf.FlowDocument
         /// because SplitSpannedCells handles spans. Returns {first, second} when any cell gave a
         /// usable upper part. Otherwise it returns {null, row}, and the row is moved whole.
         /// </summary>
-        internal PdfFlowTableRow[] ViewMenu(PdfFlowTableRow row, double availableHeight)
+        internal PdfFlowTableRow[] SplitRow(PdfFlowTableRow row, double availableHeight)
         {
             PdfFlowTableRow newRow1 = new PdfFlowTableRow();
             PdfFlowTableRow newRow2 = new PdfFlowTableRow();

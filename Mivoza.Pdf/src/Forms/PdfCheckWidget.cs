@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal string PublishOutline
+        internal string OnStateName
         {
             get
             {
@@ -134,7 +134,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal string ShowPciture
+        internal string AppearanceState
         {
             get
             {
@@ -144,7 +144,7 @@ namespace Mivoza.Pdf.Forms
             set
             {
                 // Writing the same state again is skipped, so neither /AS nor /V is rewritten.
-                if (value != ShowPciture)
+                if (value != AppearanceState)
                 {
                     AnnotationDictionary[PdfNames.AS] = new PdfCosName(value);
                     // /V is mirrored only when the widget dictionary already holds a non-empty /V.
@@ -325,9 +325,9 @@ namespace Mivoza.Pdf.Forms
                 // value, or "/" plus the index when /Opt is used.
                 if (optionIndex == -1)
                 {
-                    return ShowPciture == "/" + ExportValue;
+                    return AppearanceState == "/" + ExportValue;
                 }
-                return ShowPciture == "/" + optionIndex.ToString();
+                return AppearanceState == "/" + optionIndex.ToString();
             }
             set
             {
@@ -349,13 +349,13 @@ namespace Mivoza.Pdf.Forms
                         PdfCheckWidget item = Field.Widgets[i] as PdfCheckWidget;
                         if (item.ExportValue == ExportValue)
                         {
-                            item.ShowPciture = PdfSyntaxHelper.UnescapeName(item.PublishOutline);
+                            item.AppearanceState = PdfSyntaxHelper.UnescapeName(item.OnStateName);
                             // /V is set from the on-state name the matching widget just received.
-                            dictionary[PdfNames.V] = new PdfCosName(item.ShowPciture);
+                            dictionary[PdfNames.V] = new PdfCosName(item.AppearanceState);
                         }
                         else
                         {
-                            item.ShowPciture = "/Off";
+                            item.AppearanceState = "/Off";
                         }
                     }
                 }
@@ -370,11 +370,11 @@ namespace Mivoza.Pdf.Forms
                         {
                             // /V is cleared only when it names this widget's current state. A
                             // value pointing at another on-state is left unchanged.
-                            if (dictionary.GetString("/V", "") == item2.ShowPciture)
+                            if (dictionary.GetString("/V", "") == item2.AppearanceState)
                             {
                                 dictionary[PdfNames.V] = PdfNames.Off;
                             }
-                            item2.ShowPciture = "/Off";
+                            item2.AppearanceState = "/Off";
                         }
                     }
                 }
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Forms
                 if (appearance != value)
                 {
                     appearance = value;
-                    SetAppearanceStream("/N", PublishOutline, appearance);
+                    SetAppearanceStream("/N", OnStateName, appearance);
                 }
             }
         }
@@ -437,7 +437,7 @@ namespace Mivoza.Pdf.Forms
                 if (checkedRolloverAppearance != value)
                 {
                     checkedRolloverAppearance = value;
-                    SetAppearanceStream("/R", PublishOutline, checkedRolloverAppearance);
+                    SetAppearanceStream("/R", OnStateName, checkedRolloverAppearance);
                 }
             }
         }
@@ -475,7 +475,7 @@ namespace Mivoza.Pdf.Forms
                 if (checkedDownAppearance != value)
                 {
                     checkedDownAppearance = value;
-                    SetAppearanceStream("/D", PublishOutline, checkedDownAppearance);
+                    SetAppearanceStream("/D", OnStateName, checkedDownAppearance);
                 }
             }
         }
@@ -662,13 +662,13 @@ namespace Mivoza.Pdf.Forms
             // Assigning through the property stores the stream in /AP under the on-state name
             // before drawing starts.
             CheckedStateNormalAppearance = new PdfAnnotationAppearance(num, num2);
-            CheckedStateNormalAppearance.Graphics.AllocateNode();
+            CheckedStateNormalAppearance.Graphics.Reset();
             // One matrix array is shared by both the checked and the unchecked stream.
             PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             DrawAppearance(appearance, "/N", true);
             UncheckedStateNormalAppearance = new PdfAnnotationAppearance(num, num2);
-            UncheckedStateNormalAppearance.Graphics.AllocateNode();
+            UncheckedStateNormalAppearance.Graphics.Reset();
             uncheckedNormalAppearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             // The unchecked state gets the same background and border but no mark.
             DrawAppearance(uncheckedNormalAppearance, "/N", false);

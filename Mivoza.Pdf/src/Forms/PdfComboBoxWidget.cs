@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Forms
       // empty
     }
 
-    internal PdfComboBoxField ShowMenu
+    internal PdfComboBoxField ComboBoxField
     {
       get
       {
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.Forms
         height = tmp;
       }
       NormalAppearance = new PdfAnnotationAppearance(width, height);
-      NormalAppearance.Graphics.AllocateNode();
+      NormalAppearance.Graphics.Reset();
       PdfCosArray matrix = GetRotationMatrix();
       appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
       DrawBackground(appearance);
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Forms
       ContentOperatorWriter.Clip(appearance.Graphics.CosContentStream.InternalStream);
 
       // do not generate text if no selection
-      if (Font != null && ShowMenu.SelectedIndex != -1)
+      if (Font != null && ComboBoxField.SelectedIndex != -1)
       {
         // allocate default appearance resource containers
         PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.Forms
         AnnotationDictionary[PdfNames.DA] = new PdfCosString(da);
 
         // draw text
-        string text = ShowMenu.SelectedItem.Name;
+        string text = ComboBoxField.SelectedItem.Name;
 
         PdfFont aFont = AppearanceTextFont(text);
 

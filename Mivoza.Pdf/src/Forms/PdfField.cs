@@ -159,10 +159,10 @@ namespace Mivoza.Pdf.Forms
         {
           if (Form.Fields[value] != null)
           {
-            Form.Fields.BatchBuildClient(this);
+            Form.Fields.RemoveDirect(this);
             for (int i = 0; i < Form.Document.Pages.Count; i++)
             {
-              Form.Document.Pages[i].Fields.BatchBuildClient(this);
+              Form.Document.Pages[i].Fields.RemoveDirect(this);
             }
           }
           Form.RemoveField(this);

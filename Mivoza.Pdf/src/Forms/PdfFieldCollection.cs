@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Forms
     {
         private PdfForm m_parent;
         private bool m_makingAcroForm;
-        private PdfPage m_outputMap;
+        private PdfPage m_page;
 
         /// <summary>
         /// Initializes a new instance of the PdfFieldCollection class.
@@ -49,15 +49,15 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal PdfPage AddDialog
+        internal PdfPage Page
         {
             get
             {
-                return m_outputMap;
+                return m_page;
             }
             set
             {
-                m_outputMap = value;
+                m_page = value;
             }
         }
 
@@ -65,9 +65,9 @@ namespace Mivoza.Pdf.Forms
         /// Registers a field at document level without the page logic. The field is added only if
         /// no field of that name is listed yet.
         /// </summary>
-        internal void CloneBuilder(PdfField field)
+        internal void AddDocumentField(PdfField field)
         {
-            if (m_outputMap != null)
+            if (m_page != null)
             {
                 throw new System.InvalidOperationException("This method can be called only for document Fields.");
             }
@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.Forms
         /// </summary>
         protected override void InsertItem(int index, PdfField newItem)
         {
-            if (m_outputMap == null)
+            if (m_page == null)
             {
                 throw new ArgumentException("A form field can be added only to the Fields collection of a PdfPage.");
             }
@@ -99,10 +99,10 @@ namespace Mivoza.Pdf.Forms
                 // is set.
                 if (newItem.Widgets[i].Rotation == 0 && !m_makingAcroForm)
                 {
-                    newItem.Widgets[i].Rotation = m_outputMap.Rotation;
+                    newItem.Widgets[i].Rotation = m_page.Rotation;
                 }
 
-                m_outputMap.Annotations.Add(newItem.Widgets[i]);
+                m_page.Annotations.Add(newItem.Widgets[i]);
             }
 
             bool isExistingField = false;
@@ -127,9 +127,9 @@ namespace Mivoza.Pdf.Forms
 
             // The document-level name lookup only runs when the page did not already merge the
             // field, so a widget is never merged twice.
-            if (m_outputMap.Document != null && !isExistingField)
+            if (m_page.Document != null && !isExistingField)
             {
-                PdfField documentField = m_outputMap.Document.Form.Fields[newItem.Name];
+                PdfField documentField = m_page.Document.Form.Fields[newItem.Name];
 
                 if (documentField != null)
                 {
@@ -148,7 +148,7 @@ namespace Mivoza.Pdf.Forms
                 }
                 else
                 {
-                    m_outputMap.Document.Form.Fields.CloneBuilder(newItem);
+                    m_page.Document.Form.Fields.AddDocumentField(newItem);
                 }
             }
 
@@ -166,20 +166,20 @@ namespace Mivoza.Pdf.Forms
 
             // On a page, only the widgets on this page are detached. The field leaves the document
             // list only once it has no widgets left on any page.
-            if (m_outputMap != null)
+            if (m_page != null)
             {
                 // Both loops run backwards because removing widgets shifts the later indices.
                 for (int i = removedField.Widgets.Count - 1; i >= 0; i--)
                 {
-                    if (removedField.Widgets[i].Page == m_outputMap)
+                    if (removedField.Widgets[i].Page == m_page)
                     {
                         removedField.Widgets.Remove(removedField.Widgets[i]);
                     }
                 }
 
-                if (removedField.Widgets.Count == 0 && m_outputMap.Document != null)
+                if (removedField.Widgets.Count == 0 && m_page.Document != null)
                 {
-                    m_outputMap.Document.Form.Fields.Remove(removedField);
+                    m_page.Document.Form.Fields.Remove(removedField);
                 }
             }
             else
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Forms
 
             // Each page field goes through RemoveAt so that RemoveItem keeps the document list in
             // step. The loop runs backwards so indices stay valid.
-            if (m_outputMap != null)
+            if (m_page != null)
             {
                 for (int i = fieldCount - 1; i >= 0; i--)
                 {
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Forms
         /// These helpers call the base methods directly, so they skip the page and document
         /// syncing.
         /// </summary>
-        internal void BatchBuildClient(PdfField item)
+        internal void RemoveDirect(PdfField item)
         {
             int index = IndexOf(item);
 
@@ -241,7 +241,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void OpenEditor(PdfField item)
+        internal void AddDirect(PdfField item)
         {
             if (IndexOf(item) == -1)
             {
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Forms
             }
         }
 
-        internal void CloseAspect(int index, PdfField item)
+        internal void InsertDirect(int index, PdfField item)
         {
             if (IndexOf(item) == -1)
             {
@@ -266,7 +266,7 @@ namespace Mivoza.Pdf.Forms
         /// Finds the widget whose AnnotationDictionary is this dictionary, by reference. Returns null
         /// when no widget matches.
         /// </summary>
-        internal PdfFieldWidget ExitActivity(PdfCosDictionary item)
+        internal PdfFieldWidget FindWidget(PdfCosDictionary item)
         {
             for (int i = 0; i < Count; i++)
             {

@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Forms
                 (this.CosDictionary[Core.PdfNames.Fields] as Core.Cos.PdfCosArray).Remove(sortKey);
 		}
 
-	    internal void OrderForm()
+	    internal void LoadFields()
         {
             if(m_acroFormCosDictionary == null)
                 return;
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Forms
 				    // field list.
 				    if (index >= 0)
 				    {
-					    m_document.Pages[index].Fields.OpenEditor(field);
+					    m_document.Pages[index].Fields.AddDirect(field);
 					    field.Widgets[j].Page = m_document.Pages[index];
 				    }
 			    }

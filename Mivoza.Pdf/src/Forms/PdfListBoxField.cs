@@ -130,7 +130,7 @@ public class PdfListBoxField : PdfListField
             {
                 // Values that match no item's export value are skipped, and an empty result leaves
                 // the selection unchanged.
-                index = uriList.CloseBitmap(arguments.Values[i]);
+                index = uriList.IndexOfValue(arguments.Values[i]);
 
                 if (index != -1)
                     indexList.Add(index);

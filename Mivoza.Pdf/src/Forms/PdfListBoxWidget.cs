@@ -22,7 +22,7 @@ public class PdfListBoxWidget : PdfFieldWidget
     {
     }
 
-    internal PdfListBoxField ResolveLine
+    internal PdfListBoxField ListBoxField
     {
         get { return Field as PdfListBoxField; }
     }
@@ -50,7 +50,7 @@ public class PdfListBoxWidget : PdfFieldWidget
         }
 
         NormalAppearance = new PdfAnnotationAppearance(iwidth, iheight);
-        NormalAppearance.Graphics.AllocateNode();
+        NormalAppearance.Graphics.Reset();
 
         PdfCosArray matrix = GetRotationMatrix();
 
@@ -128,17 +128,17 @@ public class PdfListBoxWidget : PdfFieldWidget
         // gives 3.
         int canDisplay = (int)((iheight - margin[1] - margin[3]) / leading);
         int start = 0;
-        int end = ResolveLine.Items.Count - 1;
+        int end = ListBoxField.Items.Count - 1;
 
         // When not every item fits, the window scrolls so the selected item is the last visible
         // row; with no selection it shows the first rows.
-        if (canDisplay < ResolveLine.Items.Count)
+        if (canDisplay < ListBoxField.Items.Count)
         {
-            if (ResolveLine.SelectedIndex != -1)
+            if (ListBoxField.SelectedIndex != -1)
             {
-                if (ResolveLine.SelectedIndex >= canDisplay)
+                if (ListBoxField.SelectedIndex >= canDisplay)
                 {
-                    end = ResolveLine.SelectedIndex;
+                    end = ListBoxField.SelectedIndex;
                     start = end - canDisplay + 1;
                 }
                 else
@@ -155,12 +155,12 @@ public class PdfListBoxWidget : PdfFieldWidget
 
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "/Tx BMC\n");
         
-        int[] indexes = ResolveLine.SelectedIndexes;
+        int[] indexes = ListBoxField.SelectedIndexes;
 
         if (indexes == null)
         {
-            if (ResolveLine.SelectedIndex != -1)
-                indexes = new int[] { ResolveLine.SelectedIndex };
+            if (ListBoxField.SelectedIndex != -1)
+                indexes = new int[] { ListBoxField.SelectedIndex };
         }
 
         if (indexes != null)
@@ -195,7 +195,7 @@ public class PdfListBoxWidget : PdfFieldWidget
             PdfTokenWriter.WriteNumbers(appearance.Graphics.CosContentStream.InternalStream, new double[] { yPos, xPos });
             PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "Td\n");
 
-            byte[] val = Font.EncodeStringOperand(ResolveLine.Items[i].Name, false);
+            byte[] val = Font.EncodeStringOperand(ListBoxField.Items[i].Name, false);
                 
             appearance.Graphics.CosContentStream.InternalStream.Write(val, 0, val.Length);
                 

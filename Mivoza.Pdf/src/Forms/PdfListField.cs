@@ -466,7 +466,7 @@ public abstract class PdfListField : PdfField
 
             for (int i = 0; i < data.Values.Length; i++)
             {
-                index = uriList.CloseBitmap(data.Values[i]);
+                index = uriList.IndexOfValue(data.Values[i]);
                 
                 if (index != -1)
                     indexList.Add(index);
@@ -491,7 +491,7 @@ public abstract class PdfListField : PdfField
 
         for (int i = 0; i < values.Length; i++)
         {
-            index = uriList.CloseBitmap(values[i]);
+            index = uriList.IndexOfValue(values[i]);
             
             if (index != -1)
                 indexList.Add(index);

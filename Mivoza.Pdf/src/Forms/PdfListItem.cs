@@ -21,7 +21,7 @@ public class PdfListItem
         this.value = value;
     }
 
-    internal static PdfListItem ListMemory(string name, string value)
+    internal static PdfListItem Create(string name, string value)
     {
         return new PdfListItem(name, value);
     }

@@ -98,7 +98,7 @@ public class PdfListItemCollection : Collection<PdfListItem>
     /// Returns the first item whose export value matches, or -1; duplicate values resolve to the
     /// lowest index.
     /// </summary>
-    internal int CloseBitmap(string value)
+    internal int IndexOfValue(string value)
     {
         for (int i = 0; i < this.Count; i++)
         {

@@ -432,7 +432,7 @@ namespace Mivoza.Pdf.Forms
             // Each call builds a fresh normal appearance, so earlier drawing in it is discarded
             // rather than layered over.
             this.NormalAppearance = new PdfAnnotationAppearance(appearanceWidth, appearanceHeight);
-            this.NormalAppearance.Graphics.AllocateNode();
+            this.NormalAppearance.Graphics.Reset();
 
             PdfCosArray matrix = GetRotationMatrix();
 

@@ -217,7 +217,7 @@ namespace Mivoza.Pdf.Forms
 				}
 			}
 		}
-		internal bool QuoteBitmap
+		internal bool RichText
 		{
 			get
 			{

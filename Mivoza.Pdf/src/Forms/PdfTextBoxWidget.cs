@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Forms
                 height = tmp;
             }
             NormalAppearance = new PdfAnnotationAppearance(width, height);
-            NormalAppearance.Graphics.AllocateNode();
+            NormalAppearance.Graphics.Reset();
             PdfCosArray matrix = GetRotationMatrix();
             appearance.ContentStreamContainer[PdfNames.Matrix] = matrix;
             DrawBackground(appearance);

@@ -22,11 +22,11 @@ namespace Mivoza.Pdf.Graphics
         public PdfCalGrayColorSpace()
             : base(new PdfCosArray())
         {
-            JoinEmulator.Add(PdfNames.CalGray);
+            CosArray.Add(PdfNames.CalGray);
 
             // Element 1 must be a dictionary; WhitePoint, BlackPoint and Gamma all cast
             // JoinEmulator[1] to one.
-            JoinEmulator.Add(new PdfCosDictionary());
+            CosArray.Add(new PdfCosDictionary());
             // A WhitePoint is always set here because the setter rejects null, so the getter is
             // not null for spaces built with this constructor.
             WhitePoint = new double[] { 0.9505, 1.0000, 1.0890 };
@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.Graphics
 
         #endregion
 
-        internal PdfCosArray JoinEmulator
+        internal PdfCosArray CosArray
         {
             get { return CosColorSpace as PdfCosArray; }
         }
@@ -94,7 +94,7 @@ namespace Mivoza.Pdf.Graphics
                 double[] array = null;
 
                 // Returns null when the dictionary has no WhitePoint array.
-                var cosArray = ((JoinEmulator[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray);
+                var cosArray = ((CosArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] as PdfCosArray);
 
                 if (cosArray != null)
                 {
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("WhitePoint", "WhitePoint array must have 3 elements.");
                 }
 
-                (JoinEmulator[1] as PdfCosDictionary)[PdfNames.WhitePoint] = new PdfCosArray(value);
+                (CosArray[1] as PdfCosDictionary)[PdfNames.WhitePoint] = new PdfCosArray(value);
             }
         }
 
@@ -126,7 +126,7 @@ namespace Mivoza.Pdf.Graphics
             {
                 double[] array = null;
 
-                var cosArray = ((JoinEmulator[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray);
+                var cosArray = ((CosArray[1] as PdfCosDictionary)[PdfNames.BlackPoint] as PdfCosArray);
 
                 if (cosArray != null)
                 {
@@ -143,7 +143,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentOutOfRangeException("BlackPoint", "BlackPoint array must have 3 elements.");
                 }
 
-                var dictionary = JoinEmulator[1] as PdfCosDictionary;
+                var dictionary = CosArray[1] as PdfCosDictionary;
 
                 if (value != null)
                 {
@@ -165,8 +165,8 @@ namespace Mivoza.Pdf.Graphics
         public double Gamma
         {
             // Falls back to 1.0 when the dictionary has no Gamma entry.
-            get { return (JoinEmulator[1] as PdfCosDictionary).GetNumber("/Gamma", 1.0); }
-            set { (JoinEmulator[1] as PdfCosDictionary)[PdfNames.Gamma] = new PdfCosNumber(value); }
+            get { return (CosArray[1] as PdfCosDictionary).GetNumber("/Gamma", 1.0); }
+            set { (CosArray[1] as PdfCosDictionary)[PdfNames.Gamma] = new PdfCosNumber(value); }
         }
 
 

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Graphics
         /// Builds the Mask array as min/max pairs per component; returns null when either color is
         /// missing.
         /// </summary>
-        internal override PdfCosObject ListMemory()
+        internal override PdfCosObject GetMaskObject()
         {
             PdfCosArray colorRange = null;
             if (startColor != null)

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <summary>
 		/// Converts RGB to CMYK with full black generation: K = 1 - max(R, G, B).
 		/// </summary>
-		internal static void AllocateNode(double r, double g, double b, out double c, out double m, out double y, out double k)
+		internal static void ConvertRgbToCmyk(double r, double g, double b, out double c, out double m, out double y, out double k)
 		{
 			k = 1 - System.Math.Max(r, System.Math.Max(g, b));
 			if (k >= 1)

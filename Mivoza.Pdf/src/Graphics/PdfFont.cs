@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region Internal methods
         #region General
-        internal virtual bool UncheckStore { get { return false; } }
+        internal virtual bool UseKerning { get { return false; } }
 
         internal virtual byte[] EncodeStringOperand(string text, bool writeMappedBytesOnly)
         {

@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Graphics
         /// stream, and leaves exactly one graphics state on the stack so RestoreGraphicsState still
         /// has a base to stop at.
         /// </summary>
-        internal virtual void AllocateNode()
+        internal virtual void Reset()
         {
             // The filter entry is removed because the stream is about to hold raw, unencoded
             // operators again.
@@ -97,7 +97,7 @@ namespace Mivoza.Pdf.Graphics
         public void DrawLine(PdfPen pen, double x1, double y1, double x2, double y2)
         {
             if (pen != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen,
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen,
                     this.graphicsContainer);
                 ContentOperatorWriter.Line(this.cosContentStream.InternalStream, x1, y1, x2, y2);
                 ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
@@ -138,8 +138,8 @@ namespace Mivoza.Pdf.Graphics
             double rotation)
         {
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null) {
@@ -186,8 +186,8 @@ namespace Mivoza.Pdf.Graphics
             double ellipseWidth, double ellipseHeight, double rotation)
         {
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.AttachMethod(this.cosContentStream.InternalStream, x, y, width, height,
                     ellipseWidth, ellipseHeight, rotation);
 
@@ -228,8 +228,8 @@ namespace Mivoza.Pdf.Graphics
             }
 
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 path.PathStream.WriteTo(this.cosContentStream.InternalStream);
 
                 if (pen != null && brush != null) {
@@ -279,8 +279,8 @@ namespace Mivoza.Pdf.Graphics
             double rotation)
         {
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Ellipse(this.cosContentStream.InternalStream, x, y, width, height, rotation);
 
                 if (pen != null && brush != null) {
@@ -328,8 +328,8 @@ namespace Mivoza.Pdf.Graphics
             double sweepAngle, double rotation)
         {
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 0, false);
 
@@ -379,8 +379,8 @@ namespace Mivoza.Pdf.Graphics
             double sweepAngle, double rotation)
         {
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 1, false);
 
@@ -441,8 +441,8 @@ namespace Mivoza.Pdf.Graphics
             } else if (donutHeight >= height / 2.0) {
                 this.DrawPie(pen, brush, x, y, width, height, startAngle, sweepAngle, rotation);
             } else if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
 
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 3, false);
@@ -502,8 +502,8 @@ namespace Mivoza.Pdf.Graphics
             double sweepAngle, double rotation)
         {
             if (pen != null || brush != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
                 ContentOperatorWriter.Arc(this.cosContentStream.InternalStream, x, y, width, height, startAngle,
                     sweepAngle, rotation, 2, false);
 
@@ -585,8 +585,8 @@ namespace Mivoza.Pdf.Graphics
                     extension = 90.0;
                 }
 
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
 
                 List<CloudPoint> points = new List<CloudPoint>();
 
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.Graphics
             double x4, double y4)
         {
             if (pen != null) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 ContentOperatorWriter.Bezier(this.cosContentStream.InternalStream, x1, y1, x2, y2, x3, y3, x4, y4);
                 ContentOperatorWriter.Stroke(this.cosContentStream.InternalStream);
             }
@@ -834,7 +834,7 @@ namespace Mivoza.Pdf.Graphics
                 throw new ArgumentOutOfRangeException("Stencil mask width and stencil mask heigt cannot be both zero");
             }
 
-            PdfCosStream maskStream = stencilMask.ListMemory() as PdfCosStream;
+            PdfCosStream maskStream = stencilMask.GetMaskObject() as PdfCosStream;
             string maskName = this.graphicsContainer.AddXObjectResource(maskStream);
             // The aspect ratio comes from the mask stream's /Width and /Height entries, with 0.0
             // used when an entry is absent.
@@ -869,7 +869,7 @@ namespace Mivoza.Pdf.Graphics
             int verticalFlip = (flipDirection & PdfFlipDirection.VerticalFlip) == PdfFlipDirection.VerticalFlip ? -1 : 1;
             int horizontalFlip = (flipDirection & PdfFlipDirection.HorizontalFlip) == PdfFlipDirection.HorizontalFlip ? -1 : 1;
 
-            this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
+            this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
             ContentOperatorWriter.DrawXObject(this.cosContentStream.InternalStream, maskName, x, y, width, height, rotation,
                 width, height, verticalFlip, horizontalFlip, false);
 
@@ -963,9 +963,9 @@ namespace Mivoza.Pdf.Graphics
                 // Pen and brush are applied only when at least one is set. Otherwise the colours
                 // already in the stream are kept.
                 if (pen != null || brush != null) {
-                    this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, pen,
+                    this.CurrentState.Apply(this.cosContentStream.InternalStream, pen,
                         this.graphicsContainer);
-                    this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, brush,
+                    this.CurrentState.Apply(this.cosContentStream.InternalStream, brush,
                         this.graphicsContainer);
                 }
 
@@ -990,7 +990,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 byte[] encodedText =
-                    font.EncodeStringOperand(text, font.UncheckStore);
+                    font.EncodeStringOperand(text, font.UseKerning);
                 // Alignment is resolved here by moving x and y. The decorations below therefore
                 // start from the adjusted origin.
                 TextLayoutHelper.AlignAnchor(text, font, horizontalAlign,
@@ -1080,9 +1080,9 @@ namespace Mivoza.Pdf.Graphics
                 (appearanceOptions.Pen != null && appearanceOptions.Pen.Color != null) ||
                 (appearanceOptions.Brush != null && appearanceOptions.Brush.Color != null);
             if (hasColor) {
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, appearanceOptions.Pen,
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, appearanceOptions.Pen,
                     this.graphicsContainer);
-                this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, appearanceOptions.Brush,
+                this.CurrentState.Apply(this.cosContentStream.InternalStream, appearanceOptions.Brush,
                     this.graphicsContainer);
             }
 
@@ -1175,14 +1175,14 @@ namespace Mivoza.Pdf.Graphics
                         // line is stretched to the box width.
                         if (i != lines.Count - 1) {
                             encodedLine = appearanceOptions.Font.EncodeJustifiedStringOperand(line, layoutOptions.Width,
-                                appearanceOptions.Font.UncheckStore);
+                                appearanceOptions.Font.UseKerning);
                         } else {
                             encodedLine = appearanceOptions.Font.EncodeStringOperand(line,
-                                appearanceOptions.Font.UncheckStore);
+                                appearanceOptions.Font.UseKerning);
                         }
                     } else {
                         encodedLine = appearanceOptions.Font.EncodeStringOperand(line,
-                            appearanceOptions.Font.UncheckStore);
+                            appearanceOptions.Font.UseKerning);
                     }
 
                     ContentOperatorWriter.ShowText(this.cosContentStream.InternalStream, encodedLine);
@@ -1391,7 +1391,7 @@ namespace Mivoza.Pdf.Graphics
                     lineY += lines[i].Paragraph.SpacingAfter;
                     if (lines[i].Paragraph.BackgroundColor != null &&
                         lines[i].Paragraph.BackgroundColor.Color != null) {
-                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.Apply(this.cosContentStream.InternalStream,
                             lines[i].Paragraph.BackgroundColor, this.graphicsContainer);
                         ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, 0.0,
                             lineY - lines[i].Paragraph.BackgroundBaselineOffset,
@@ -1463,7 +1463,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (textBlock.BackgroundColor != null &&
                         textBlock.BackgroundColor.Color != null) {
-                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.Apply(this.cosContentStream.InternalStream,
                             textBlock.BackgroundColor, this.graphicsContainer);
                         ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, blockX,
                             lineY - textBlock.BackgroundBaselineOffset,
@@ -1489,7 +1489,7 @@ namespace Mivoza.Pdf.Graphics
                             double scriptWidth = scriptBlock.Width;
                             if (scriptBlock.BackgroundColor != null &&
                                 scriptBlock.BackgroundColor.Color != null) {
-                                this.CurrentState.NavigateAssembly(
+                                this.CurrentState.Apply(
                                     this.cosContentStream.InternalStream,
                                     scriptBlock.BackgroundColor, this.graphicsContainer);
                                 ContentOperatorWriter.Rectangle(this.cosContentStream.InternalStream, scriptX,
@@ -1586,7 +1586,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (textBlock.TextColor != null &&
                         textBlock.TextColor.Color != null) {
-                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.Apply(this.cosContentStream.InternalStream,
                             textBlock.TextColor, this.graphicsContainer);
                     }
 
@@ -1623,11 +1623,11 @@ namespace Mivoza.Pdf.Graphics
                         !lines[i].FreeSelection && !lines[i].SelectActivity) {
                         blockWidth = textBlock.JustifiedWidth;
                         encodedText = textBlock.Font.EncodeJustifiedStringOperand(text, blockWidth,
-                            textBlock.Font.UncheckStore);
+                            textBlock.Font.UseKerning);
                     } else {
                         blockWidth = textBlock.Width;
                         encodedText = textBlock.Font.EncodeStringOperand(text,
-                            textBlock.Font.UncheckStore);
+                            textBlock.Font.UseKerning);
                     }
 
                     blockWidth -= blockSpacing;
@@ -1775,7 +1775,7 @@ namespace Mivoza.Pdf.Graphics
                     scriptBlock = scripts[j];
                     if (scriptBlock.TextColor != null &&
                         scriptBlock.TextColor.Color != null) {
-                        this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream,
+                        this.CurrentState.Apply(this.cosContentStream.InternalStream,
                             scriptBlock.TextColor, this.graphicsContainer);
                     }
 
@@ -1807,7 +1807,7 @@ namespace Mivoza.Pdf.Graphics
                         scriptBlock.SuperscriptWidth);
                     scriptWidth = scriptBlock.Width;
                     encodedText = scriptBlock.Font.EncodeStringOperand(scriptBlock.Text,
-                        scriptBlock.Font.UncheckStore);
+                        scriptBlock.Font.UseKerning);
                     scriptWidth -= scriptSpacing;
                     // A script block without its own structure element is tagged with its parent
                     // block's element.
@@ -1883,7 +1883,7 @@ namespace Mivoza.Pdf.Graphics
                             // The decoration pen is set once per block, and underline and
                             // strikethrough share it, so the single stroke below draws both
                             // segments.
-                            this.CurrentState.NavigateAssembly(this.cosContentStream.InternalStream, decorationPen,
+                            this.CurrentState.Apply(this.cosContentStream.InternalStream, decorationPen,
                                 this.graphicsContainer);
                             if (textBlock.Font.Underline) {
                                 ContentOperatorWriter.MoveTo(this.cosContentStream.InternalStream, blockX,
@@ -1937,7 +1937,7 @@ namespace Mivoza.Pdf.Graphics
                                     PdfPen scriptPen = new PdfPen(
                                         scriptBlock.TextColor.Color, scriptLineThickness * 0.75);
 
-                                    this.CurrentState.NavigateAssembly(
+                                    this.CurrentState.Apply(
                                         this.cosContentStream.InternalStream, scriptPen,
                                         this.graphicsContainer);
                                     if (scriptBlock.Font.Underline) {

@@ -557,7 +557,7 @@ namespace Mivoza.Pdf.Graphics
         /// Writes only the stroke settings of the pen that differ from this state and updates the
         /// state to match. A null pen writes nothing.
         /// </summary>
-        internal void NavigateAssembly(Stream stream, PdfPen pen, PdfContentStreamContainer container)
+        internal void Apply(Stream stream, PdfPen pen, PdfContentStreamContainer container)
         {
             if (pen != null)
             {
@@ -662,7 +662,7 @@ namespace Mivoza.Pdf.Graphics
         /// when the brush color differs from the current fill color. A null brush or null brush
         /// color writes nothing.
         /// </summary>
-        internal void NavigateAssembly(Stream stream, PdfBrush brush, PdfContentStreamContainer container)
+        internal void Apply(Stream stream, PdfBrush brush, PdfContentStreamContainer container)
         {
             if (brush != null && brush.Color != null)
             {
@@ -726,7 +726,7 @@ namespace Mivoza.Pdf.Graphics
         /// "/ABCDEF+Helvetica" gives "Helvetica" and "/Helvetica" gives "Helvetica". It returns an
         /// empty string when no font is set.
         /// </summary>
-        internal string NavigateToolbox()
+        internal string GetFontNameWithoutSubsetTag()
         {
             string fontName = "";
             if (fontDictionary != null)

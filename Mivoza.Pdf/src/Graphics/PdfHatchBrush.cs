@@ -99,7 +99,7 @@ namespace Mivoza.Pdf.Graphics
             double width = Width;
             double height = Height;
             PdfGraphics graphics = ((color.ColorSpace as PdfPatternColorSpace).Pattern as PdfColoredTilingPattern).Graphics;
-            graphics.AllocateNode();
+            graphics.Reset();
             graphics.GraphicsContainer.BeginGraphics();
             if (backgroundBrush != null)
             {

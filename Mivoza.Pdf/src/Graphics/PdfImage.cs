@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Graphics
 				{
 					// If the mask has no generated object yet, neither entry is written even
 					// though currentMask still holds the mask.
-					PdfCosObject cosMask=currentMask.ListMemory();
+					PdfCosObject cosMask=currentMask.GetMaskObject();
 
 					/* Check that stream have been generated */
 					if (cosMask!=null)

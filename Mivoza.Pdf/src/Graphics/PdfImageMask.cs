@@ -17,7 +17,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Returns null by default, so a base mask adds no mask entry.
         /// </summary>
-        internal virtual PdfCosObject ListMemory()
+        internal virtual PdfCosObject GetMaskObject()
         {
             return null;
         }

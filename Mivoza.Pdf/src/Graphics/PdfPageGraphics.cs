@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics
             this.cosContentStream.InternalStream = new PageContentStream(true, isUnicodeStrict, showInvisibleText);
         }
 
-        internal void BuildNetwork(PdfStandardRectangle rect)
+        internal void SetPageTransform(PdfStandardRectangle rect)
         {
             PdfPage page = this.graphicsContainer as PdfPage;
             // Requires the container to be a PdfPage; any other container throws
@@ -33,7 +33,7 @@ namespace Mivoza.Pdf.Graphics
             (this.cosContentStream.InternalStream as PageContentStream).SetTransform(ms.GetBuffer(), 0, (int)ms.Length);
         }
 
-        internal override void AllocateNode()
+        internal override void Reset()
         {
             // reset flag
             ((PdfPage)this.graphicsContainer).InsertComponent = false;

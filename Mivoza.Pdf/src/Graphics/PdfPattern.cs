@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region PatternContent
 
-        internal virtual PdfCosDictionaryContainer ListMemory
+        internal virtual PdfCosDictionaryContainer PatternContent
         {
             get
             {

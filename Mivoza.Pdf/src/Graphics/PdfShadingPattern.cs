@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.Graphics
 
         #region PatternContent
 
-        internal override PdfCosDictionaryContainer ListMemory
+        internal override PdfCosDictionaryContainer PatternContent
         {
             get
             {

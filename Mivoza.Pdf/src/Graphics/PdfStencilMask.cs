@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
             maskObject = sourceImage.ImageStream;
         }
 
-        internal override PdfCosObject ListMemory()
+        internal override PdfCosObject GetMaskObject()
         {
             return maskObject;
         }

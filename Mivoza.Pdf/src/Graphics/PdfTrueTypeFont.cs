@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Graphics
 			set { this.font = value; }
 		}
 
-		internal override bool UncheckStore { get { return false; } }
+		internal override bool UseKerning { get { return false; } }
 
 		internal bool FindPage
 		{
@@ -442,7 +442,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal override double GetTextWidth(string text)
 		{
-			if (UncheckStore)
+			if (UseKerning)
 			{
 				double l_height = 0;
 

@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         Forms.PdfField field = CreateField(fieldDictionary, false);
 
-                        previousAddress.OpenEditor(field);
+                        previousAddress.AddDirect(field);
 
                     }
 

@@ -265,7 +265,7 @@ namespace Mivoza.Pdf.NetStandard
                             // The vertical scale of CTM times the text matrix gives the size as
                             // drawn on the page.
                             processToken1.TransformedFontSize = previousGraphicsState.FontSize * transformedFontSize.Y;
-                            processToken1.PostScriptFontName = previousGraphicsState.NavigateToolbox();
+                            processToken1.PostScriptFontName = previousGraphicsState.GetFontNameWithoutSubsetTag();
                             processToken1.Font = previousGraphicsState.FontDictionary;
                             processToken1.Glyphs = new PdfTextGlyphCollection(glyphs);
                             processToken1.MarkedContentIdentifier = this.markedContentId;
@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.NetStandard
                         PdfTextFragment generatorText = new PdfTextFragment(contentStreamContainer);
                         generatorText.FontSize = state.FontSize;
                         generatorText.TransformedFontSize = state.FontSize * transformedFontSize.Y;
-                        generatorText.PostScriptFontName = state.NavigateToolbox();
+                        generatorText.PostScriptFontName = state.GetFontNameWithoutSubsetTag();
                         generatorText.Font = state.FontDictionary;
                         generatorText.Glyphs = new PdfTextGlyphCollection(glyphConfiguration);
                         generatorText.MarkedContentIdentifier = markedContentId;

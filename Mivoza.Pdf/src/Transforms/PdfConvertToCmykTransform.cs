@@ -180,7 +180,7 @@ namespace Mivoza.Pdf.Transforms
                 strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDevice(strokeColorOperator.ColorComponents, 0, colorComponents, 0);
                 if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                 {
-                    PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                    PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                 }
                 else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                 {
@@ -204,7 +204,7 @@ namespace Mivoza.Pdf.Transforms
                 fillColorSpaces[fillColorSpaces.Count - 1].ConvertToDevice(fillColorOperator.ColorComponents, 0, colorComponents, 0);
                 if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                 {
-                    PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                    PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                 }
                 else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                 {
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Transforms
                     strokeColorSpaces[strokeColorSpaces.Count - 1].ConvertToDevice(strokeColorNOperator.ColorComponents, 0, colorComponents, 0);
                     if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                     {
-                        PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
                     else if (strokeColorSpaces[strokeColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                     {
@@ -256,7 +256,7 @@ namespace Mivoza.Pdf.Transforms
                     fillColorSpaces[fillColorSpaces.Count - 1].ConvertToDevice(fillColorNOperator.ColorComponents, 0, colorComponents, 0);
                     if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Rgb)
                     {
-                        PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
                     else if (fillColorSpaces[fillColorSpaces.Count - 1].DeviceType == PdfColorSpaceType.Cmyk)
                     {
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.Transforms
                 double[] cmyk = new double[4];
                 // The RGB operator is rewritten through PdfColorUtility.AllocateNode, which writes
                 // four components into cmyk. The four-ink operator then carries those values.
-                PdfColorUtility.AllocateNode(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                PdfColorUtility.ConvertRgbToCmyk(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                 input = new PdfSetCmykStrokeOperator(cmyk[0], cmyk[1], cmyk[2], cmyk[3]);
             }
             else if (input.Type == PdfContentStreamOperatorType.SetRgbFill)
@@ -309,7 +309,7 @@ namespace Mivoza.Pdf.Transforms
                 rgbFillOperator.B
                 };
                 double[] cmyk = new double[4];
-                PdfColorUtility.AllocateNode(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                PdfColorUtility.ConvertRgbToCmyk(rgb[0], rgb[1], rgb[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                 input = new PdfSetCmykFillOperator(cmyk[0], cmyk[1], cmyk[2], cmyk[3]);
             }
             else if (input.Type == PdfContentStreamOperatorType.BeginImageData)
@@ -404,7 +404,7 @@ namespace Mivoza.Pdf.Transforms
                         byte[] colorTable = new byte[colorCount * 4];
                         for (int i = 0; i < colorCount; i++)
                         {
-                            PdfColorUtility.AllocateNode(rgbPalette[3 * i], rgbPalette[3 * i + 1], rgbPalette[3 * i + 2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                            PdfColorUtility.ConvertRgbToCmyk(rgbPalette[3 * i], rgbPalette[3 * i + 1], rgbPalette[3 * i + 2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                             // Values are rounded to the nearest byte: 0.5 * 255 + 0.5 = 128.0,
                             // which gives 128.
                             colorTable[4 * i] = (byte)(cmyk[0] * 255.0 + 0.5);
@@ -466,7 +466,7 @@ namespace Mivoza.Pdf.Transforms
                     image.ColorSpace.ConvertToDevice(pixelComponents, 0, colorComponents, 0);
                     if (image.ColorSpace.DeviceType == PdfColorSpaceType.Rgb)
                     {
-                        PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                        PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
                     }
                     else if (image.ColorSpace.DeviceType == PdfColorSpaceType.Cmyk)
                     {
@@ -526,7 +526,7 @@ namespace Mivoza.Pdf.Transforms
             colorSpace.ConvertToDevice(matteComponents, 0, colorComponents, 0);
             if (colorSpace.DeviceType == PdfColorSpaceType.Rgb)
             {
-                PdfColorUtility.AllocateNode(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
+                PdfColorUtility.ConvertRgbToCmyk(colorComponents[0], colorComponents[1], colorComponents[2], out cmyk[0], out cmyk[1], out cmyk[2], out cmyk[3]);
             }
             else if (colorSpace.DeviceType == PdfColorSpaceType.Cmyk)
             {

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public PdfRgbaIntRenderingSurface(int[] bitmap, int x, int y, int width, int height)
 		{
-			ConnectBuilder(bitmap, x, y, width, height);
+			Initialize(bitmap, x, y, width, height);
 		}
 
 		internal PdfRgbaIntRenderingSurface(int x, int y, int width, int height)
@@ -39,10 +39,10 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 		internal override void AllocateBitmap(int x, int y, int width, int height)
 		{
 			// AllocateBitmap always allocates a fresh zeroed array.
-			ConnectBuilder(new int[width * height], x, y, width, height);
+			Initialize(new int[width * height], x, y, width, height);
 		}
 
-		internal void ConnectBuilder(int[] bitmap, int x, int y, int width, int height)
+		internal void Initialize(int[] bitmap, int x, int y, int width, int height)
 		{
 			hasAlphaChannel = true; PixelWidth = width; PixelHeight = height; this.bitmap = bitmap;
 

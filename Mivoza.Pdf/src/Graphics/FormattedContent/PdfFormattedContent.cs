@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				double lineWidth = 0;
 				double lineSpace = 0;
 				bool newLine = true;
-				List<FormattedWord> words = paragraph.FreeSelection;
+				List<FormattedWord> words = paragraph.Words;
 				for (int w = 0; w <= words.Count; w++)
 				{
 					if (newLine)

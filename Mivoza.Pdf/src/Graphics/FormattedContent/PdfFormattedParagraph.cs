@@ -345,7 +345,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// glued into the same word, so a word may span blocks with different styles. Every block
         /// is cast to a text block, so a block of another type gives a null reference here.
         /// </summary>
-        internal List<FormattedWord> FreeSelection
+        internal List<FormattedWord> Words
         {
             get
             {
@@ -395,7 +395,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
         /// <summary>
         /// True when any block carries an action.
         /// </summary>
-        internal bool EditProcess
+        internal bool HasActions
         {
             get
             {
