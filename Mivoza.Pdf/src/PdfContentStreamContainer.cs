@@ -353,7 +353,7 @@ namespace Mivoza.Pdf
 
             foreach (var currentPair in shadingsDict.Entries)
             {
-                if (currentPair.Value == shading.BatchBuildClient)
+                if (currentPair.Value == shading.CosDictionary)
                 {
                     shadingId = currentPair.Key.Value;
                     break;
@@ -372,7 +372,7 @@ namespace Mivoza.Pdf
                     shadingId = String.Format("/SH{0}", shadingsCounter);
                 }
 
-                shadingsDict[shadingId] = shading.BatchBuildClient;
+                shadingsDict[shadingId] = shading.CosDictionary;
             }
 
             return shadingId;

@@ -782,7 +782,7 @@ namespace Mivoza.Pdf.Annotations
 
         internal virtual PdfCosStream GetNormalAppearanceStream()
         {
-            return FormFieldHelper.UpdateAction(this, this.rootContainer);
+            return FormFieldHelper.GetNormalAppearanceStream(this, this.rootContainer);
         }
 
 		internal virtual void BuildAppearance()
@@ -883,7 +883,7 @@ namespace Mivoza.Pdf.Annotations
 		/// </summary>
         internal void WriteAppearance(System.IO.Stream stream, bool flag)
         {
-            FormFieldHelper.SelectActivity(this, this.rootContainer, stream, flag);
+            FormFieldHelper.FlattenAnnotation(this, this.rootContainer, stream, flag);
         }
 
 		internal void EmbedFonts(int lastIndex)

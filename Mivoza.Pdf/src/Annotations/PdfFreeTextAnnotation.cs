@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.Annotations
                     // Test if font contains characters from string.
                     if (isUnicode || !standardFont.Encoding.CanEncode(displayText))
                     {
-                        usedFont = standardFont.NavigateAssembly();
+                        usedFont = standardFont.CreateUnicodeFont();
                     }
                 }
             }

@@ -16,7 +16,7 @@ namespace Mivoza.Pdf.Content
         /// </summary>
         internal byte[] WorkBuffer = new byte[1024 * 1024];
         private TextExtractionContext textExtractor;
-        private ConfigAttribute extractionHelper;
+        private VisualObjectExtractionContext extractionHelper;
 
         #endregion
 
@@ -28,7 +28,7 @@ namespace Mivoza.Pdf.Content
         public PdfContentExtractionContext()
         {
             textExtractor = new TextExtractionContext(null);
-            extractionHelper = new ConfigAttribute(null);
+            extractionHelper = new VisualObjectExtractionContext(null);
             TextExtractionOptions = new PdfTextExtractionOptions();
         }
 
@@ -52,7 +52,7 @@ namespace Mivoza.Pdf.Content
             get { return this.textExtractor.Options; }
             set { this.textExtractor.Options = value; }
         }
-        internal ConfigAttribute ExtractionHelper
+        internal VisualObjectExtractionContext ExtractionHelper
         {
             get
             {

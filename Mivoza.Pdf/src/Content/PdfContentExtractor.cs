@@ -129,9 +129,9 @@ namespace Mivoza.Pdf.Content
 
                 context.ExtractionHelper.Encodings = this._fonts;
 
-                context.ExtractionHelper.JoinEmulator = includeImageData;
+                context.ExtractionHelper.IncludeImageData = includeImageData;
 
-                context.ExtractionHelper.ExitServer = keepGraphicContainers;
+                context.ExtractionHelper.KeepGraphicContainers = keepGraphicContainers;
 
                 contentParser.Context = context.ExtractionHelper;
 
@@ -562,7 +562,7 @@ namespace Mivoza.Pdf.Content
 
                 contentParser.ParseContent(streamAggregated, true, true);
 
-                textItems.AddRange(contentParser.EnableContext);
+                textItems.AddRange(contentParser.TextItems);
             }
 
             return textItems;

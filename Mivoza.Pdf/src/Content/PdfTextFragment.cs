@@ -354,7 +354,7 @@ namespace Mivoza.Pdf.Content
 						if (structureTree != null)
 						{
 							int structureParentsEntry = this.parentContainer.StructureParent;
-							PdfNumberTree structureParentsTree = structureTree.NameTree;
+							PdfNumberTree structureParentsTree = structureTree.ParentTree;
 							if (structureParentsTree != null)
 							{
 								// Here -1 means the container has no StructParents entry, so there

@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.Content
 					{
 						// Minus one means the owner has no entry in the parent tree.
 						int parentStructKey = _Owner.StructureParent;
-						PdfNumberTree parentTreeArrayManager = structureTree.NameTree;
+						PdfNumberTree parentTreeArrayManager = structureTree.ParentTree;
 						if(parentTreeArrayManager!= null && parentStructKey!= -1)
 						{
 							PdfCosObject parentArrayOrElement = parentTreeArrayManager.Find(parentStructKey);

@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.Core
                                 if (annotation.GetKeyValueAsString(PdfNames.Subtype, "") != "/Widget" && (flags & 2) != 2 && (flags & 32) != 32)
                                 {
                                     annotation[PdfNames.P] = page;
-                                    FormFieldHelper.SelectActivity(null, annotation, annotationsStream.InternalStream, false);
+                                    FormFieldHelper.FlattenAnnotation(null, annotation, annotationsStream.InternalStream, false);
                                     flattened = true;
                                     // Removing the annotation shifts the next one into the current
                                     // slot, so the index only advances when an item is kept.
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Core
                                 if (widget.GetKeyValueAsString(PdfNames.Subtype, "") == "/Widget" && (flags & 2) != 2 && (flags & 32) != 32)
                                 {
                                     widget[PdfNames.P] = page;
-                                    FormFieldHelper.SelectActivity(null, widget, annotationsStream.InternalStream, false);
+                                    FormFieldHelper.FlattenAnnotation(null, widget, annotationsStream.InternalStream, false);
                                     flattened = true;
                                     annots.Remove(widget);
                                 }

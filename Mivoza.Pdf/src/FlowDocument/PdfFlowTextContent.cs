@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.FlowDocument
                 {
                     // The spacing after the last paragraph of the part on this page is dropped, so
                     // it does not add space at the page break.
-                    if (secondPart.Lines[secondPart.Lines.Count - 1].FreeSelection)
+                    if (secondPart.Lines[secondPart.Lines.Count - 1].IsLastLine)
                     {
                         secondPart.Lines[secondPart.Lines.Count - 1].Paragraph.SpacingAfter = 0;
                     }

@@ -427,7 +427,7 @@ namespace Mivoza.Pdf.Forms
                 PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
                 if (trueTypeFont != null)
                 {
-                    trueTypeFont.FindPage = false;
+                    trueTypeFont.Subset = false;
                 }
 
                 // The current TextColor is read back from DA first, so changing the font keeps the
@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.Forms
                     }
                     if (beyondBaseLatin1 || !ttf.Encoding.CanEncode(text))
                     {
-                        aFont = ttf.NavigateAssembly();
+                        aFont = ttf.CreateUnicodeFont();
                     }
                 }
             }

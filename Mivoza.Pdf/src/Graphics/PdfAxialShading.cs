@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
             : base()
         {
             // ShadingType 2 marks this dictionary as an axial shading.
-            BatchBuildClient[PdfNames.ShadingType] = new PdfCosNumber(2);
+            CosDictionary[PdfNames.ShadingType] = new PdfCosNumber(2);
 
             // The function has to be set before the colours, because the StartColor and EndColor
             // setters throw unless Function is a PdfExponentialFunction. Exponent 1 over the
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             // Coords has to exist before StartPoint or EndPoint is set, because their setters
             // index the array without a null check. Four zeros stand for [x0 y0 x1 y1], so both
             // points start at the origin.
-            BatchBuildClient[PdfNames.Coords] = new PdfCosArray(new double[4]);
+            CosDictionary[PdfNames.Coords] = new PdfCosArray(new double[4]);
         }
 
         internal PdfAxialShading(PdfCosDictionary dictionary)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
                 // The field and the /Function entry are updated together, so Function matches what
                 // is written to the dictionary.
                 _function = value;
-                BatchBuildClient[PdfNames.Function] = _function.CosDictionary;
+                CosDictionary[PdfNames.Function] = _function.CosDictionary;
             }
         }
         private PdfFunction _function;
@@ -115,7 +115,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfPoint result = null;
                 // This returns null when /Coords is missing or is not an array. Otherwise it reads
                 // elements 0 and 1.
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
                     double[] values = coords.GetDoubleArray();
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("StartPoint cannot be null.");
                 }
 
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 // Only elements 0 and 1 change, so the end point in elements 2 and 3 is kept.
                 coords[0] = new PdfCosNumber(value.X);
                 coords[1] = new PdfCosNumber(value.Y);
@@ -154,7 +154,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfPoint result = null;
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
                     double[] values = coords.GetDoubleArray();
@@ -169,7 +169,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("EndPoint cannot be null.");
                 }
 
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 // Elements 2 and 3 hold the end point. The start point in elements 0 and 1 is
                 // kept.
                 coords[2] = new PdfCosNumber(value.X);
@@ -190,7 +190,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] result = null;
-                PdfCosArray domain = BatchBuildClient[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domain = CosDictionary[PdfNames.Domain] as PdfCosArray;
                 if (domain != null)
                 {
                     result = domain.GetDoubleArray();
@@ -228,13 +228,13 @@ namespace Mivoza.Pdf.Graphics
                         value[1] = 1;
                     }
 
-                    BatchBuildClient[PdfNames.Domain] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Domain] = new PdfCosArray(value);
                 }
                 else
                 {
                     // Assigning null clears the /Domain entry, after which the getter returns
                     // null.
-                    BatchBuildClient[PdfNames.Domain] = null;
+                    CosDictionary[PdfNames.Domain] = null;
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace Mivoza.Pdf.Graphics
                 // Default - false
                 bool result = false;
 
-                PdfCosArray extend = BatchBuildClient.GetArray("/Extend", null) as PdfCosArray;
+                PdfCosArray extend = CosDictionary.GetArray("/Extend", null) as PdfCosArray;
                 if (extend != null)
                 {
                     // Fewer than two entries, or a first entry that is not a boolean, reads as the
@@ -341,7 +341,7 @@ namespace Mivoza.Pdf.Graphics
             }
             set
             {
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend == null)
                 {
                     // A missing /Extend is created as [false false] so that the index write below
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Graphics
                     extend = new PdfCosArray();
                     extend.Add(new PdfCosBoolean(false));
                     extend.Add(new PdfCosBoolean(false));
-                    BatchBuildClient[PdfNames.Extend] = extend;
+                    CosDictionary[PdfNames.Extend] = extend;
                 }
 
                 // Backward compatibility - convert false to [false, false]
@@ -377,7 +377,7 @@ namespace Mivoza.Pdf.Graphics
                 // Default - false
                 bool result = false;
 
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend != null)
                 {
                     if (extend.Length >= 2)
@@ -394,13 +394,13 @@ namespace Mivoza.Pdf.Graphics
             }
             set
             {
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend == null)
                 {
                     extend = new PdfCosArray();
                     extend.Add(new PdfCosBoolean(false));
                     extend.Add(new PdfCosBoolean(false));
-                    BatchBuildClient[PdfNames.Extend] = extend;
+                    CosDictionary[PdfNames.Extend] = extend;
                 }
 
                 // Backward compatibility - convert false to [false, false]
@@ -416,7 +416,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void CloneBuilder()
+        internal override void ConvertToGray()
         {
             // Only RGB shadings are changed. The function receives the RGB space before ColorSpace
             // is replaced with gray, so it still sees the original space.

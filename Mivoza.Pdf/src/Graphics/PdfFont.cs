@@ -441,7 +441,7 @@ namespace Mivoza.Pdf.Graphics
                 case "/Type0":
                     if (Array.IndexOf(CjkStandardFontData.FontNames, baseFontName) > 0)
                     {
-                        font = new RegistryConverter(fontDict);
+                        font = new CjkStandardFont(fontDict);
                     }
                     else
                     {

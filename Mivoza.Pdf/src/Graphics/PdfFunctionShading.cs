@@ -23,7 +23,7 @@ namespace Mivoza.Pdf.Graphics
             // ShadingType 1 marks this as a function-based shading. Unlike the axial and radial
             // shadings, no default function is created, so Function stays null until it is
             // assigned.
-            BatchBuildClient[PdfNames.ShadingType] = new PdfCosNumber(1);
+            CosDictionary[PdfNames.ShadingType] = new PdfCosNumber(1);
         }
 
         internal PdfFunctionShading(PdfCosDictionary dictionary)
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The field and the /Function entry are updated together, so the getter matches
                 // what is written to the dictionary.
-                BatchBuildClient[PdfNames.Function] = _function.CosDictionary; 
+                CosDictionary[PdfNames.Function] = _function.CosDictionary; 
             }
         }
         private PdfFunction _function;
@@ -72,7 +72,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] result = null;
-                PdfCosArray domain = BatchBuildClient[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domain = CosDictionary[PdfNames.Domain] as PdfCosArray;
                 if (domain != null)
                 {
                     result = domain.GetDoubleArray();
@@ -126,13 +126,13 @@ namespace Mivoza.Pdf.Graphics
                         value[3] = 1;
                     }
 
-                    BatchBuildClient[PdfNames.Domain] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Domain] = new PdfCosArray(value);
                 }
                 else
                 {
                     // Assigning null clears the /Domain entry, after which the getter returns
                     // null.
-                    BatchBuildClient[PdfNames.Domain] = null;
+                    CosDictionary[PdfNames.Domain] = null;
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] result = null;
-                PdfCosArray matrix = BatchBuildClient[PdfNames.Matrix] as PdfCosArray;
+                PdfCosArray matrix = CosDictionary[PdfNames.Matrix] as PdfCosArray;
                 if (matrix != null)
                 {
                     result = matrix.GetDoubleArray();
@@ -168,12 +168,12 @@ namespace Mivoza.Pdf.Graphics
                         throw new ArgumentOutOfRangeException("Matrix", "Matrix array must have 6 elements.");
                     }
 
-                    BatchBuildClient[PdfNames.Matrix] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Matrix] = new PdfCosArray(value);
                 }
                 else
                 {
                     // Clearing /Matrix leaves the identity mapping.
-                    BatchBuildClient[PdfNames.Matrix] = null;
+                    CosDictionary[PdfNames.Matrix] = null;
                 }
             }
         }

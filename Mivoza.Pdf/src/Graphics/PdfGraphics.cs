@@ -188,7 +188,7 @@ namespace Mivoza.Pdf.Graphics
             if (pen != null || brush != null) {
                 this.CurrentState.Apply(this.cosContentStream.InternalStream, pen, this.graphicsContainer);
                 this.CurrentState.Apply(this.cosContentStream.InternalStream, brush, this.graphicsContainer);
-                ContentOperatorWriter.AttachMethod(this.cosContentStream.InternalStream, x, y, width, height,
+                ContentOperatorWriter.RoundRectangle(this.cosContentStream.InternalStream, x, y, width, height,
                     ellipseWidth, ellipseHeight, rotation);
 
                 if (pen != null && brush != null) {
@@ -1307,7 +1307,7 @@ namespace Mivoza.Pdf.Graphics
                 return;
             }
 
-            double firstLineOffset = lines[0].ExitActivity;
+            double firstLineOffset = lines[0].HeightAboveBaseline;
             // The page resources and the font dictionary are created if missing, because the font
             // names written below must resolve through them.
             PdfCosDictionary resources =
@@ -1380,14 +1380,14 @@ namespace Mivoza.Pdf.Graphics
             double lineY = 0.0;
             double firstLineHeight = 0.0;
             for (int i = 0; i < lineCount; i++) {
-                if (lines[i].OrderStream) {
+                if (lines[i].IsFirstLine) {
                     lineY += lines[i].Paragraph.SpacingBefore;
                     // Only the first paragraph of the content adds its first line height to the
                     // rectangle. Later paragraphs start from the previous paragraph's bottom.
                     firstLineHeight = i == 0 ? lines[i].Height : 0.0;
                 }
 
-                if (lines[i].FreeSelection) {
+                if (lines[i].IsLastLine) {
                     lineY += lines[i].Paragraph.SpacingAfter;
                     if (lines[i].Paragraph.BackgroundColor != null &&
                         lines[i].Paragraph.BackgroundColor.Color != null) {
@@ -1403,7 +1403,7 @@ namespace Mivoza.Pdf.Graphics
                     paragraphTop = lineY;
                 }
 
-                if (lines[i].FreeSelection) {
+                if (lines[i].IsLastLine) {
                     lineY += lines[i].Height;
                 } else {
                     switch (lines[i].Paragraph.LineSpacingMode) {
@@ -1436,9 +1436,9 @@ namespace Mivoza.Pdf.Graphics
             int blockIndex = 0;
             for (int i = 0; i < lineCount; i++) {
                 blocks = lines[i].Blocks;
-                blockX = lines[i].ProcessSymbol;
+                blockX = lines[i].LeftOffset;
 
-                if (lines[i].OrderStream) {
+                if (lines[i].IsFirstLine) {
                     lineY += lines[i].Paragraph.SpacingBefore;
                 }
 
@@ -1451,7 +1451,7 @@ namespace Mivoza.Pdf.Graphics
                     // use the natural width.
                     double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
-                                  lines[i].FreeSelection || lines[i].SelectActivity
+                                  lines[i].IsLastLine || lines[i].EndsWithLineBreak
                                       ? textBlock.Width
                                       : textBlock.JustifiedWidth;
                     // The block's trailing spacing is taken from its width. Superscripts and
@@ -1510,7 +1510,7 @@ namespace Mivoza.Pdf.Graphics
                 // that line's baseline. After a paragraph end the line always advances by single
                 // line height, plus spacing after.
                 if (i < lines.Count - 1) {
-                    if (lines[i].FreeSelection) {
+                    if (lines[i].IsLastLine) {
                         lineY += lines[i].Paragraph.SpacingAfter;
                         lineY += lines[i + 1].Height;
                     } else {
@@ -1545,7 +1545,7 @@ namespace Mivoza.Pdf.Graphics
             int renderingMode = 2;
             ContentOperatorWriter.BeginText(this.cosContentStream.InternalStream, 2, 0.0, 0.0, 0.0, 0.0);
             for (int i = 0; i < lineCount; i++) {
-                if (lines[i].OrderStream) {
+                if (lines[i].IsFirstLine) {
                     // A paragraph's structure element opens on its first line unless the first
                     // block has ExitServer set. In that case it opens right after that block
                     // instead.
@@ -1565,7 +1565,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 blocks = lines[i].Blocks;
-                blockX = lines[i].ProcessSymbol;
+                blockX = lines[i].LeftOffset;
                 if (blockX != 0.0) {
                     ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, blockX, 0.0);
                 }
@@ -1620,7 +1620,7 @@ namespace Mivoza.Pdf.Graphics
                         textBlock.SuperscriptWidth);
                     if (lines[i].Paragraph.HorizontalAlign ==
                         PdfStringHorizontalAlign.Justified &&
-                        !lines[i].FreeSelection && !lines[i].SelectActivity) {
+                        !lines[i].IsLastLine && !lines[i].EndsWithLineBreak) {
                         blockWidth = textBlock.JustifiedWidth;
                         encodedText = textBlock.Font.EncodeJustifiedStringOperand(text, blockWidth,
                             textBlock.Font.UseKerning);
@@ -1704,7 +1704,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 if (i < lines.Count - 1) {
-                    if (lines[i].FreeSelection) {
+                    if (lines[i].IsLastLine) {
                         ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, 0.0,
                             -lines[i].Paragraph.SpacingAfter);
                         ContentOperatorWriter.MoveText(this.cosContentStream.InternalStream, -blockX,
@@ -1733,7 +1733,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // The paragraph's structure element closes on the line that ends the paragraph,
                 // matching the open above.
-                if (lines[i].FreeSelection) {
+                if (lines[i].IsLastLine) {
                     if (lines[i].Paragraph.StructureElement != null) {
                         if (lines[i].Paragraph.StructureElement.
                                 GenerateMarkedContentSequence) {
@@ -1851,8 +1851,8 @@ namespace Mivoza.Pdf.Graphics
 
             for (int i = 0; i < lineCount; i++) {
                 blocks = lines[i].Blocks;
-                blockX = lines[i].ProcessSymbol;
-                if (lines[i].OrderStream) {
+                blockX = lines[i].LeftOffset;
+                if (lines[i].IsFirstLine) {
                     lineY += lines[i].Paragraph.SpacingBefore;
                 }
 
@@ -1862,7 +1862,7 @@ namespace Mivoza.Pdf.Graphics
                         (PdfFormattedTextBlock)blocks[blockIndex];
                     double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
-                                  lines[i].FreeSelection || lines[i].SelectActivity
+                                  lines[i].IsLastLine || lines[i].EndsWithLineBreak
                                       ? textBlock.Width
                                       : textBlock.JustifiedWidth;
                     double blockSpacing =
@@ -1972,7 +1972,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 if (i < lines.Count - 1) {
-                    if (lines[i].FreeSelection) {
+                    if (lines[i].IsLastLine) {
                         lineY += lines[i].Paragraph.SpacingAfter;
                         lineY += lines[i + 1].Height;
                     } else {
@@ -2010,8 +2010,8 @@ namespace Mivoza.Pdf.Graphics
             int blockIndex = 0;
             for (int i = 0; i < lineCount; i++) {
                 blocks = lines[i].Blocks;
-                blockX = lines[i].ProcessSymbol;
-                if (lines[i].OrderStream) {
+                blockX = lines[i].LeftOffset;
+                if (lines[i].IsFirstLine) {
                     lineY += lines[i].Paragraph.SpacingBefore;
                 }
 
@@ -2021,7 +2021,7 @@ namespace Mivoza.Pdf.Graphics
                         (PdfFormattedTextBlock)blocks[blockIndex];
                     double blockWidth = lines[i].Paragraph.HorizontalAlign !=
                                   PdfStringHorizontalAlign.Justified ||
-                                  lines[i].FreeSelection || lines[i].SelectActivity
+                                  lines[i].IsLastLine || lines[i].EndsWithLineBreak
                                       ? textBlock.Width
                                       : textBlock.JustifiedWidth;
                     double blockSpacing =
@@ -2160,7 +2160,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 if (i < lines.Count - 1) {
-                    if (lines[i].FreeSelection) {
+                    if (lines[i].IsLastLine) {
                         lineY += lines[i].Paragraph.SpacingAfter;
                         lineY += lines[i + 1].Height;
                     } else {

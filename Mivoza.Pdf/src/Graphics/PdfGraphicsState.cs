@@ -589,7 +589,7 @@ namespace Mivoza.Pdf.Graphics
                             // That way the pattern space refers to the paint color space when it
                             // is written.
                             colorSpaceName = container.AddColorSpaceResource(pen.Color.ColorSpace);
-                            (pen.Color.ColorSpace as PdfPatternColorSpace).QuoteBitmap[1] = new PdfCosName(paintColorSpaceName);
+                            (pen.Color.ColorSpace as PdfPatternColorSpace).CosArray[1] = new PdfCosName(paintColorSpaceName);
                         }
                         else
                         {
@@ -684,7 +684,7 @@ namespace Mivoza.Pdf.Graphics
                         patternPaintColor = patternBrush.UncoloredPatternPaintColor.Components;
                         string paintColorSpaceName = container.AddColorSpaceResource(patternBrush.UncoloredPatternPaintColor.ColorSpace);
                         colorSpaceName = container.AddColorSpaceResource(brush.Color.ColorSpace);
-                        (brush.Color.ColorSpace as PdfPatternColorSpace).QuoteBitmap[1] = new PdfCosName(paintColorSpaceName);
+                        (brush.Color.ColorSpace as PdfPatternColorSpace).CosArray[1] = new PdfCosName(paintColorSpaceName);
                     }
                     else
                     {

@@ -70,7 +70,7 @@ namespace Mivoza.Pdf.Graphics
 
                     if (shadingDict != null)
                     {
-                        pattern = new PdfShadingPattern(PdfShading.OpenEditor(shadingDict));
+                        pattern = new PdfShadingPattern(PdfShading.CreateFromCosDictionary(shadingDict));
                     }
 
                     break;

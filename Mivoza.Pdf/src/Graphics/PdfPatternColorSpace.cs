@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Graphics
 
             // The array reads Pattern then DeviceRGB, so the pattern space has DeviceRGB as its
             // underlying space, with the pattern name following any color components.
-            this.QuoteBitmap.Add(PdfNames.Pattern);
-            this.QuoteBitmap.Add(PdfNames.DeviceRGB);
+            this.CosArray.Add(PdfNames.Pattern);
+            this.CosArray.Add(PdfNames.DeviceRGB);
         }
 
 		
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Gets color space data array.
         /// </summary>
-        internal PdfCosArray QuoteBitmap
+        internal PdfCosArray CosArray
         {
             get
             {

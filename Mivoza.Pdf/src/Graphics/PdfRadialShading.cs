@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Graphics
             : base()
         {
             // ShadingType 3 marks this dictionary as a radial shading.
-            BatchBuildClient[PdfNames.ShadingType] = new PdfCosNumber(3);
+            CosDictionary[PdfNames.ShadingType] = new PdfCosNumber(3);
 
             // The function has to be set before the colours, because the StartColor and EndColor
             // setters throw unless Function is a PdfExponentialFunction. Exponent 1 over the
@@ -39,7 +39,7 @@ namespace Mivoza.Pdf.Graphics
             // Coords has to exist before any centre or radius setter runs, because they index it
             // without a null check. Six zeros stand for [x0 y0 r0 x1 y1 r1], so both circles sit
             // at the origin with radius 0.
-            BatchBuildClient[PdfNames.Coords] = new PdfCosArray(new double[6]);
+            CosDictionary[PdfNames.Coords] = new PdfCosArray(new double[6]);
         }
 
         internal PdfRadialShading(PdfCosDictionary dictionary)
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Graphics
                 _function = value;
                 // The field and the /Function entry are updated together, so Function matches what
                 // is written to the dictionary.
-                BatchBuildClient[PdfNames.Function] = _function.CosDictionary;
+                CosDictionary[PdfNames.Function] = _function.CosDictionary;
             }
         }
         private PdfFunction _function;
@@ -109,7 +109,7 @@ namespace Mivoza.Pdf.Graphics
                 PdfPoint result = null;
                 // This returns null when /Coords is missing or is not an array. Otherwise it reads
                 // elements 0 and 1.
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
                     double[] values = coords.GetDoubleArray();
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("StartCircleCenter cannot be null.");
                 }
 
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 // Only elements 0 and 1 change, so the radius at element 2 and the end circle are
                 // kept.
                 coords[0] = new PdfCosNumber(value.X);
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Graphics
                 // This returns 0 when /Coords is missing, whereas the centre getters return null
                 // in that case.
                 double result = 0;
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
                     result = coords.GetDoubleArray()[2];
@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.Graphics
 
                 // After clamping, -3 is stored as 0. Zero itself passes through unchanged. Only
                 // element 2 is written.
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 coords[2] = new PdfCosNumber(value);
             }
         }
@@ -176,7 +176,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 PdfPoint result = null;
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
                     double[] values = coords.GetDoubleArray();
@@ -192,7 +192,7 @@ namespace Mivoza.Pdf.Graphics
                     throw new ArgumentNullException("EndCircleCenter cannot be null.");
                 }
 
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 // Only elements 3 and 4 change, so the end radius and the start circle are kept.
                 coords[3] = new PdfCosNumber(value.X);
                 coords[4] = new PdfCosNumber(value.Y);
@@ -207,7 +207,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double result = 0;
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 if (coords != null)
                 {
                     // This returns 0 when /Coords is missing, whereas the centre getters return
@@ -226,7 +226,7 @@ namespace Mivoza.Pdf.Graphics
                 }
 
                 // After clamping, a negative radius is stored as 0. Only element 5 is written.
-                PdfCosArray coords = BatchBuildClient[PdfNames.Coords] as PdfCosArray;
+                PdfCosArray coords = CosDictionary[PdfNames.Coords] as PdfCosArray;
                 coords[5] = new PdfCosNumber(value);
             }
         }
@@ -244,7 +244,7 @@ namespace Mivoza.Pdf.Graphics
             get
             {
                 double[] result = null;
-                PdfCosArray domain = BatchBuildClient[PdfNames.Domain] as PdfCosArray;
+                PdfCosArray domain = CosDictionary[PdfNames.Domain] as PdfCosArray;
                 if (domain != null)
                 {
                     result = domain.GetDoubleArray();
@@ -282,13 +282,13 @@ namespace Mivoza.Pdf.Graphics
                         value[1] = 1;
                     }
 
-                    BatchBuildClient[PdfNames.Domain] = new PdfCosArray(value);
+                    CosDictionary[PdfNames.Domain] = new PdfCosArray(value);
                 }
                 else
                 {
                     // Assigning null clears the /Domain entry, after which the getter returns
                     // null.
-                    BatchBuildClient[PdfNames.Domain] = null;
+                    CosDictionary[PdfNames.Domain] = null;
                 }
             }
         }
@@ -375,7 +375,7 @@ namespace Mivoza.Pdf.Graphics
                 // Default - false
                 bool result = false;
 
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend != null)
                 {
                     // Fewer than two entries, or a first entry that is not a boolean, reads as the
@@ -394,7 +394,7 @@ namespace Mivoza.Pdf.Graphics
             }
             set
             {
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend == null)
                 {
                     // A missing /Extend is created as [false false] so that the index write below
@@ -402,7 +402,7 @@ namespace Mivoza.Pdf.Graphics
                     extend = new PdfCosArray();
                     extend.Add(new PdfCosBoolean(false));
                     extend.Add(new PdfCosBoolean(false));
-                    BatchBuildClient[PdfNames.Extend] = extend;
+                    CosDictionary[PdfNames.Extend] = extend;
                 }
 
                 // Backward compatibility - convert false to [false, false]
@@ -430,7 +430,7 @@ namespace Mivoza.Pdf.Graphics
                 // Default - false
                 bool result = false;
 
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend != null)
                 {
                     // Fewer than two entries, or a second entry that is not a boolean, reads as
@@ -449,13 +449,13 @@ namespace Mivoza.Pdf.Graphics
             }
             set
             {
-                PdfCosArray extend = BatchBuildClient[PdfNames.Extend] as PdfCosArray;
+                PdfCosArray extend = CosDictionary[PdfNames.Extend] as PdfCosArray;
                 if (extend == null)
                 {
                     extend = new PdfCosArray();
                     extend.Add(new PdfCosBoolean(false));
                     extend.Add(new PdfCosBoolean(false));
-                    BatchBuildClient[PdfNames.Extend] = extend;
+                    CosDictionary[PdfNames.Extend] = extend;
                 }
 
                 // Backward compatibility - convert false to [false, false]
@@ -471,7 +471,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override void CloneBuilder()
+        internal override void ConvertToGray()
         {
             // Only RGB shadings are changed. The function receives the RGB space before ColorSpace
             // is replaced with gray, so it still sees the original space.

@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Graphics
         // private members
         private PdfCosDictionary _shadingCosDictionary;
 
-        private PdfColorSpace privateConstColorSpace;
+        private PdfColorSpace _colorSpace;
 
         // ctor
         internal PdfShading()
@@ -35,11 +35,11 @@ namespace Mivoza.Pdf.Graphics
             var cosShadingColorspace = shadingCosDictionary[PdfNames.ColorSpace];
 
             if (cosShadingColorspace != null)
-                privateConstColorSpace = PdfColorSpace.CreateFromCosColorSpace(cosShadingColorspace);
+                _colorSpace = PdfColorSpace.CreateFromCosColorSpace(cosShadingColorspace);
         }
 
         // internal properties
-        internal PdfCosDictionary BatchBuildClient
+        internal PdfCosDictionary CosDictionary
         {
             get { return _shadingCosDictionary; }
         }
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public PdfColorSpace ColorSpace
         {
-            get { return privateConstColorSpace; }
+            get { return _colorSpace; }
             set
             {
                 // Null is rejected so the field and the dictionary entry cannot fall out of step
@@ -57,11 +57,11 @@ namespace Mivoza.Pdf.Graphics
                 if (value == null)
                     throw new ArgumentNullException("ColorSpace", "ColorSpace cannot be null.");
 
-                privateConstColorSpace = value;
+                _colorSpace = value;
 
                 // The wrapper and the dictionary entry are updated together; the dictionary is
                 // what gets written out.
-                _shadingCosDictionary["/ColorSpace"] = privateConstColorSpace.CosColorSpace;
+                _shadingCosDictionary["/ColorSpace"] = _colorSpace.CosColorSpace;
             }
         }
 
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Graphics
         }
 
         // internal methods
-        internal static PdfShading OpenEditor(PdfCosDictionary shadingCosDictionary)
+        internal static PdfShading CreateFromCosDictionary(PdfCosDictionary shadingCosDictionary)
         {
             PdfShading shading = null;
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// Subclasses override this; the base shading has nothing extra to copy.
         /// </summary>
-        internal virtual void CloneBuilder()
+        internal virtual void ConvertToGray()
         {
             // nothing to do here
         }

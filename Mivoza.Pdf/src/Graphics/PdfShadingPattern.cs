@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.Graphics
                 {
                     // The shading's dictionary is stored directly, so the pattern dictionary
                     // always follows the Shading property.
-                    this.patternContent[PdfNames.Shading] = shading.BatchBuildClient;
+                    this.patternContent[PdfNames.Shading] = shading.CosDictionary;
                 }
                 else
                 {

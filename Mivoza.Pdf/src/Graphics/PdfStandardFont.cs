@@ -8,14 +8,14 @@ namespace Mivoza.Pdf.Graphics
 {
     /// <summary>
     /// A document font backed either by one of the fourteen built-in faces (face number below 100)
-    /// using static tables, or by a RegistryConverter for higher face numbers, to which widths,
+    /// using static tables, or by a CjkStandardFont for higher face numbers, to which widths,
     /// metrics and encoding are delegated.
     /// </summary>
     public class PdfStandardFont : PdfFont
     {
 
 
-        private RegistryConverter coreFont;
+        private CjkStandardFont coreFont;
 
         private PdfStandardFontFace index;
 
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.Graphics
 
         public PdfStandardFont(PdfStandardFontFace fontFace, double size)
         {
-            // Size is set before CreateFontDictionary because a RegistryConverter is built with
+            // Size is set before CreateFontDictionary because a CjkStandardFont is built with
             // the current Size.
             Size = size;
             index = fontFace;
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                return coreFont.ConnectBuilder(charCode);
+                return coreFont.GetStandardCharWidth(charCode);
             }
         }
 
@@ -343,10 +343,10 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                // Face numbers of 100 and above are handed to RegistryConverter, which supplies
+                // Face numbers of 100 and above are handed to CjkStandardFont, which supplies
                 // the dictionary, metrics and encoding; coreFont being non-null is what routes
                 // every width and metric call to it.
-                coreFont = new RegistryConverter(index, Size);
+                coreFont = new CjkStandardFont(index, Size);
                 fontDictionary = coreFont.FontDictionary as PdfCosDictionaryContainer;
                 encoding = new IdentityEncoding(false);
             }
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                // previousAddress is only used by the RegistryConverter path; built-in faces
+                // previousAddress is only used by the CjkStandardFont path; built-in faces
                 // ignore it.
                 return coreFont.EncodeStringOperand(address, previousAddress);
             }

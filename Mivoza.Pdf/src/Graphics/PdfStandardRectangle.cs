@@ -276,7 +276,7 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal PdfPoint[] AddDialog(PdfPoint[] points)
+        internal PdfPoint[] ClipPolygon(PdfPoint[] points)
         {
             return Mivoza.Pdf.NetStandard.ContentOperatorWriter.ClipPolygon(new PdfPoint[] { new PdfPoint(this.LLX, this.LLY), new PdfPoint(this.URX, this.URY) }, points);
         }

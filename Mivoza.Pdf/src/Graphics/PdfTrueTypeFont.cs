@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Graphics
 		#region Private Fields
 
 		private OtfFont font;
-		internal PdfTrueTypeFontFeatures captionAvailable;
+		internal PdfTrueTypeFontFeatures Features;
 		/// <summary>
 		/// Flat triples of (first code, last code, width); GetCharWidth scans them in order and
 		/// takes the first range that matches.
@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal PdfTrueTypeFont(PdfCosDictionary dictionary, bool unicode)
 		{
-			captionAvailable = new PdfTrueTypeFontFeatures();
+			Features = new PdfTrueTypeFontFeatures();
 			FontDictionary = dictionary;
 
 			PdfCosDictionary fontDescriptor = FontDictionary[PdfNames.FontDescriptor] as PdfCosDictionary;
@@ -108,7 +108,7 @@ namespace Mivoza.Pdf.Graphics
 			charWidths = font.charWidths;
 			baseFontName = font.baseFontName;
 			// Features are not copied, so a copy starts with default glyph features.
-			captionAvailable = new PdfTrueTypeFontFeatures();
+			Features = new PdfTrueTypeFontFeatures();
 		}
 
 		#endregion Internal Constructors
@@ -123,7 +123,7 @@ namespace Mivoza.Pdf.Graphics
 
 		internal override bool UseKerning { get { return false; } }
 
-		internal bool FindPage
+		internal bool Subset
 		{
 			get { return subset; }
 			set
@@ -228,12 +228,12 @@ namespace Mivoza.Pdf.Graphics
 			{
 				features = new PdfTrueTypeFontFeatures();
 			}
-			this.captionAvailable = features;
+			this.Features = features;
 
 			int[] tables = OtfParser.DefaultTableTags;
-			if (captionAvailable != null)
+			if (Features != null)
 			{
-				int[] userTables = captionAvailable.BatchBuildClient();
+				int[] userTables = Features.BatchBuildClient();
 				if (userTables.Length > 0)
 				{
 					// The user's tables are added after the default table list so that both sets
@@ -247,7 +247,7 @@ namespace Mivoza.Pdf.Graphics
 			}
 
 			OtfStreamParser fp = new OtfStreamParser(stream, index, tables);
-			font = fp.LoadFont(captionAvailable, variable);
+			font = fp.LoadFont(Features, variable);
 
 			InitializeFont(embed, variable);
 		}
@@ -396,7 +396,7 @@ namespace Mivoza.Pdf.Graphics
 
 		#region Public Methods
 
-		internal PdfTrueTypeFont NavigateAssembly()
+		internal PdfTrueTypeFont CreateUnicodeFont()
 		{
 			PdfTrueTypeFont font = this;
 
@@ -455,12 +455,12 @@ namespace Mivoza.Pdf.Graphics
 					}
 					else
 					{
-						int charIndex = font.GetGlyphIndex(text[0], this.captionAvailable);
+						int charIndex = font.GetGlyphIndex(text[0], this.Features);
 						l_height = font.GetGlyphWidth(charIndex);
 
 						for (int i = 1; i < text.Length; i++)
 						{
-							int newCharIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
+							int newCharIndex = font.GetGlyphIndex(text[i], this.Features);
 							int cwidth = font.GetGlyphWidth(newCharIndex);
 							l_height += cwidth;
 
@@ -517,7 +517,7 @@ namespace Mivoza.Pdf.Graphics
 
 				for (int i = 0; i < text.Length; i++)
 				{
-					int gid = font.GetGlyphIndex(text[i], this.captionAvailable);
+					int gid = font.GetGlyphIndex(text[i], this.Features);
 					if (gid >= 0)
 					{
 						buffer[2 * i] = (byte)((gid >> 8) & (0xFF));
@@ -549,7 +549,7 @@ namespace Mivoza.Pdf.Graphics
 				if (this.font != null)
 				{
 					int[] gids = font.ToCodePoints(text);
-					int[] gids1 = font.GetGlyphIndices(gids, this.captionAvailable);
+					int[] gids1 = font.GetGlyphIndices(gids, this.Features);
 
 					if (unicode && gids1.Length > 1)
 					{
@@ -633,11 +633,11 @@ namespace Mivoza.Pdf.Graphics
 				{
 					if (text.Length > 1)
 					{
-						int charIndex = font.GetGlyphIndex(text[0], this.captionAvailable);
+						int charIndex = font.GetGlyphIndex(text[0], this.Features);
 						sb.AppendFormat(CultureInfo.InvariantCulture, "{0:X02}{1:X02}", ((charIndex >> 8) & 0xFF), ((charIndex) & 0xFF));
 						for (int i = 1; i < text.Length; i++)
 						{
-							int newCharIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
+							int newCharIndex = font.GetGlyphIndex(text[i], this.Features);
 
 							short kerning = font.GetKerning(charIndex, newCharIndex);
 							if (kerning != 0)
@@ -660,7 +660,7 @@ namespace Mivoza.Pdf.Graphics
 							{
 								sb.Append(justW);
 							}
-							int charIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
+							int charIndex = font.GetGlyphIndex(text[i], this.Features);
 							//Glyph not found - print empty symbol.
 							if (charIndex == -1)
 							{
@@ -680,7 +680,7 @@ namespace Mivoza.Pdf.Graphics
 						{
 							sb.Append(justW);
 						}
-						int charIndex = font.GetGlyphIndex(text[i], this.captionAvailable);
+						int charIndex = font.GetGlyphIndex(text[i], this.Features);
 						//Glyph not found - print empty symbol.
 						if (charIndex == -1)
 						{
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Graphics
 			return buffer;
 		}
 
-		internal void NavigateToolbox(int[] gids)
+		internal void AddGlyphsToSubset(int[] gids)
 		{
 			this.font.AddUsedGlyphs(gids);
 
@@ -770,20 +770,20 @@ namespace Mivoza.Pdf.Graphics
 			if (this.font != null)
 			{
 				int[] gids = this.font.ToCodePoints(text);
-				int[] mappedGids = this.font.GetGlyphIndices(gids, this.captionAvailable);
-				NavigateToolbox(mappedGids);
+				int[] mappedGids = this.font.GetGlyphIndices(gids, this.Features);
+				AddGlyphsToSubset(mappedGids);
 
 				//Prepare ToUnicode CMap - need to keep original text.
 				if (enableTextCopy)
 				{
 					// Keeps the original text so the ToUnicode map lets text be copied out of the
 					// PDF.
-					this.font.AddUsedGlyphs(text, this.captionAvailable);
+					this.font.AddUsedGlyphs(text, this.Features);
 				}
 			}
 		}
 
-		internal UInt16 SortGroup(int gid)
+		internal UInt16 GetGlyphWidth(int gid)
 		{
 			UInt16 width = 0;
 			if (this.font != null)
@@ -794,13 +794,13 @@ namespace Mivoza.Pdf.Graphics
 			return width;
 		}
 
-		internal int RemoveContext(int[] gids)
+		internal int GetTotalGlyphWidth(int[] gids)
 		{
 			int totalWidth = 0;
 
 			for (int i = 0; i < gids.Length; i++)
 			{
-				totalWidth += SortGroup(gids[i]);
+				totalWidth += GetGlyphWidth(gids[i]);
 			}
 
 			return totalWidth;
@@ -837,7 +837,7 @@ namespace Mivoza.Pdf.Graphics
 		/// <param name="glyphs">The glyph indexes.</param>
 		public void UpdateGlyphsSubset(int[] glyphs)
 		{
-			NavigateToolbox(glyphs);
+			AddGlyphsToSubset(glyphs);
 		}
 
 		public override double GetCharWidth(char charCode)
@@ -845,7 +845,7 @@ namespace Mivoza.Pdf.Graphics
 			double width = 0;
 			if (this.font != null)
 			{
-				int glyphIndex = font.GetGlyphIndex(charCode, this.captionAvailable);
+				int glyphIndex = font.GetGlyphIndex(charCode, this.Features);
 				width = font.GetGlyphWidth(glyphIndex);
 			}
 			else
@@ -881,7 +881,7 @@ namespace Mivoza.Pdf.Graphics
 		{
 			PdfPath path = null;
 
-			int g = this.font.GetGlyphIndexForCodePoint(codePoint, captionAvailable);
+			int g = this.font.GetGlyphIndexForCodePoint(codePoint, Features);
 			// -1 means the code point has no glyph, so null is returned.
 			if (g != -1)
 			{

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
             FontDictionary[PdfNames.Widths] = new PdfCosArray(new double[256]);
             FontBBox = new PdfStandardRectangle(0, 0, 0, 0);
             FontMatrix = new PdfMatrix(1, 0, 0, 1, 0, 0);
-            FontDictionary[PdfNames.Encoding] = DetachMenu();
+            FontDictionary[PdfNames.Encoding] = CreateEncodingDictionary();
             FontDictionary[PdfNames.CharProcs] = new PdfCosDictionaryContainer();
             glyphCollection = new PdfType3GlyphCollection(this);
         }
@@ -237,7 +237,7 @@ namespace Mivoza.Pdf.Graphics
         /// The Differences array starts at code 0 and names each code by two hex digits, e.g. 10
         /// becomes /0a, matching the CharProcs keys built by the glyph collection.
         /// </summary>
-        private PdfCosDictionaryContainer DetachMenu()
+        private PdfCosDictionaryContainer CreateEncodingDictionary()
         {
             PdfCosDictionaryContainer encodingDictionary = new PdfCosDictionaryContainer();
             encodingDictionary[PdfNames.Type] = PdfNames.Encoding;
@@ -257,7 +257,7 @@ namespace Mivoza.Pdf.Graphics
         /// Maps each glyph code to its Unicode code point; a later glyph with the same code
         /// overwrites the earlier entry.
         /// </summary>
-        internal PdfCosStream ConnectRegistry()
+        internal PdfCosStream CreateToUnicodeStream()
         {
             Dictionary<int, int[]> charCodesMap = new Dictionary<int, int[]>();
             for (int i = 0; i < glyphCollection.Count; i++)
@@ -328,7 +328,7 @@ namespace Mivoza.Pdf.Graphics
         /// </summary>
         public void EnableTextCopy()
         {
-            PdfCosStream stream = ConnectRegistry();
+            PdfCosStream stream = CreateToUnicodeStream();
             FontDictionary[PdfNames.ToUnicode] = stream;
         }
 
@@ -354,10 +354,10 @@ namespace Mivoza.Pdf.Graphics
         {
             // Without a TrueType source font trueTypeFont is null and this line throws
             // NullReferenceException.
-            int glyphIndex = trueTypeFont.Font.GetGlyphIndexForCodePoint(codePoint, trueTypeFont.captionAvailable);
+            int glyphIndex = trueTypeFont.Font.GetGlyphIndexForCodePoint(codePoint, trueTypeFont.Features);
             if (glyphIndex != -1)
             {
-                double width = trueTypeFont.SortGroup(glyphIndex);
+                double width = trueTypeFont.GetGlyphWidth(glyphIndex);
                 int glyphIndexInFont = characterCode - FirstChar;
                 // The width is stored only when the code falls inside FirstChar..LastChar and the
                 // widths array.

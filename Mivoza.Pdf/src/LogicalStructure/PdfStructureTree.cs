@@ -26,8 +26,8 @@ namespace Mivoza.Pdf.LogicalStructure
 			this.cosDictionary[PdfNames.ParentTreeNextKey] = new PdfCosNumber(0);
 			// A new tree starts with an empty parent tree and next key 0, so keys handed out by
 			// Save begin at 0.
-			this.nameTree = new PdfNumberTree();
-			this.cosDictionary[PdfNames.ParentTree] = this.nameTree.RootDictionary;
+			this.parentTree = new PdfNumberTree();
+			this.cosDictionary[PdfNames.ParentTree] = this.parentTree.RootDictionary;
 
 			this.objectMap = new Dictionary<PdfCosDictionary, PdfStructureElement>();
 		}
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.LogicalStructure
 			PdfCosDictionary parentTreeCosDictionary = cosDictionary[PdfNames.ParentTree] as PdfCosDictionary;
 			if (parentTreeCosDictionary != null)
 			{
-				this.nameTree = new PdfNumberTree(parentTreeCosDictionary);
+				this.parentTree = new PdfNumberTree(parentTreeCosDictionary);
 			}
 			else
 			{
-				this.nameTree = new PdfNumberTree();
-				this.cosDictionary[PdfNames.ParentTree] = this.nameTree.RootDictionary;
+				this.parentTree = new PdfNumberTree();
+				this.cosDictionary[PdfNames.ParentTree] = this.parentTree.RootDictionary;
 			}
 
 			PdfCosDictionary idTreeCosDictionary = cosDictionary[PdfNames.IDTree] as PdfCosDictionary;
@@ -141,7 +141,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			foreach (var item in this.objectMap)
 			{
 				item.Key[PdfNames.StructParent] = new PdfCosNumber(structParentsCounter);
-				this.nameTree.Add(structParentsCounter, item.Value.CosDictionary);
+				this.parentTree.Add(structParentsCounter, item.Value.CosDictionary);
 				structParentsCounter += 1;
 			}
 
@@ -177,7 +177,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					structParentsKey = pageDictionary.GetInt(PdfNames.StructParents, 0);
 				}
 
-				PdfCosArray items = this.nameTree.Find(structParentsKey) as PdfCosArray;
+				PdfCosArray items = this.parentTree.Find(structParentsKey) as PdfCosArray;
 				if (items == null)
 				{
 					items = new PdfCosArray();
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.LogicalStructure
 					items.SetElement((int)index.Value, annotsCos[i + 1], true);
 				}
 
-				this.nameTree.Add(structParentsKey, items);
+				this.parentTree.Add(structParentsKey, items);
 			}
 
 			// Process XForm XObjects.
@@ -308,11 +308,11 @@ namespace Mivoza.Pdf.LogicalStructure
 			}
 		}
 
-		internal PdfNumberTree NameTree
+		internal PdfNumberTree ParentTree
 		{
 			get
 			{
-				return this.nameTree;
+				return this.parentTree;
 			}
 		}
 
@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.LogicalStructure
 
 		private PdfIdMap idTree;
 
-		private PdfNumberTree nameTree;
+		private PdfNumberTree parentTree;
 
 		private PdfRoleMap roleMap;
 

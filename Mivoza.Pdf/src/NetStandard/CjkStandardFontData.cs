@@ -117,12 +117,12 @@ namespace Mivoza.Pdf.NetStandard
     }
 
     #region "Main Class"
-    class RegistryConverter : PdfFont
+    class CjkStandardFont : PdfFont
     {
         private CjkFontFace _fontIndex;
 
         #region "Constructors"
-        internal RegistryConverter(PdfStandardFontFace fontFace, double size)
+        internal CjkStandardFont(PdfStandardFontFace fontFace, double size)
         {
             int faceIndex = (int)fontFace;
             _fontIndex = (CjkFontFace)(faceIndex - 100);
@@ -133,7 +133,7 @@ namespace Mivoza.Pdf.NetStandard
             LoadFontMetrics();
         }
 
-        internal RegistryConverter(CjkFontFace index, double size)
+        internal CjkStandardFont(CjkFontFace index, double size)
         {
             _fontIndex = index;
             Size = size;
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
             LoadFontMetrics();
         }
 
-        internal RegistryConverter(PdfCosDictionary dictionary)
+        internal CjkStandardFont(PdfCosDictionary dictionary)
         {
             this.FontDictionary = dictionary;
             LoadFontMetrics();
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
         #endregion
 
         #region "Properties"
-        internal CjkFontFace SplitPciture
+        internal CjkFontFace FontFace
         {
             get { return _fontIndex; }
             set
@@ -168,10 +168,10 @@ namespace Mivoza.Pdf.NetStandard
 
         public override double GetCharWidth(char charCode)
         {
-            return ConnectBuilder(charCode);
+            return GetStandardCharWidth(charCode);
         }
 
-        internal double ConnectBuilder(char charCode)
+        internal double GetStandardCharWidth(char charCode)
         {
             if (charCode < 256)
             {

@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.NetStandard
                     bool flag = false;
                     foreach (KeyValuePair<string, PdfCosObject> keyValuePair in previousAddress)
                     {
-                        if (ListMemory(keyValuePair.Value, pdfCosObject))
+                        if (IsLogicalMatch(keyValuePair.Value, pdfCosObject))
                         {
                             // Replacement happens during enumeration of Keys and assumes that
                             // setting an existing key does not invalidate the enumerator.
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Equality is delegated entirely to IsLogicalMatch on the stored entry.
         /// </summary>
-        private static bool ListMemory(PdfCosObject address, PdfCosObject previousAddress)
+        private static bool IsLogicalMatch(PdfCosObject address, PdfCosObject previousAddress)
         {
             return address.IsLogicalMatch(previousAddress);
         }

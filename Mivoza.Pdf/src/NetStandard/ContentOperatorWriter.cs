@@ -273,7 +273,7 @@ namespace Mivoza.Pdf.NetStandard
 		}
 
 		/// <summary>Same as RoundedRectangle.</summary>
-		internal static void AttachMethod(Stream stream, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
+		internal static void RoundRectangle(Stream stream, double x, double y, double width, double height, double ellipseWidth, double ellipseHeight, double rotation)
 		{
 			RoundedRectangle(stream, x, y, width, height, ellipseWidth, ellipseHeight, rotation);
 		}

@@ -10,7 +10,7 @@ namespace Mivoza.Pdf.NetStandard
         private uint version;
         private ushort signatureCount;
         private ushort flags;
-        private SolutionAttribute[] signatureRecords;
+        private DsigSignatureRecord[] signatureRecords;
 
         internal DsigTable()
         {
@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.NetStandard
             set => this.flags = value;
         }
 
-        internal SolutionAttribute[] SignatureRecords
+        internal DsigSignatureRecord[] SignatureRecords
         {
             get => this.signatureRecords;
             set => this.signatureRecords = value;
@@ -53,9 +53,9 @@ namespace Mivoza.Pdf.NetStandard
             instance.signatureCount = ReadUInt16(address, ref instance.isValid);
             instance.flags = ReadUInt16(address, ref instance.isValid);
             // The entry count comes straight from the header; zero gives an empty array.
-            instance.signatureRecords = new SolutionAttribute[instance.signatureCount];
+            instance.signatureRecords = new DsigSignatureRecord[instance.signatureCount];
             for (var index = 0; index < (int)instance.signatureCount; ++index)
-                instance.signatureRecords[index] = SolutionAttribute.InsertServer(address, 0, position);
+                instance.signatureRecords[index] = DsigSignatureRecord.Read(address, 0, position);
             return instance;
         }
     }

@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal PdfCosArray ExitServer
+        internal PdfCosArray CosArray
         {
             get
             {

@@ -636,7 +636,7 @@ namespace Mivoza.Pdf.NetStandard
                                     }
                                     else
                                     {
-                                        mappedFont = trueTypeFont.NavigateAssembly();
+                                        mappedFont = trueTypeFont.CreateUnicodeFont();
                                         outputMap["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] = mappedFont;
                                     }
                                 }
@@ -653,11 +653,11 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else if (outputMap.ContainsKey("Font:HanyangSystemsGothicMedium"))
                             {
-                                mappedFont = (outputMap["Font:HanyangSystemsGothicMedium"] as RegistryConverter);
+                                mappedFont = (outputMap["Font:HanyangSystemsGothicMedium"] as CjkStandardFont);
                             }
                             else
                             {
-                                mappedFont = new RegistryConverter(CjkFontFace.HYGoThicMedium, address.Size);
+                                mappedFont = new CjkStandardFont(CjkFontFace.HYGoThicMedium, address.Size);
                                 outputMap["Font:HanyangSystemsGothicMedium"] = mappedFont;
                             }
 
@@ -672,11 +672,11 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else if (outputMap.ContainsKey("Font:SinoTypeSongLight"))
                             {
-                                mappedFont = (outputMap["Font:SinoTypeSongLight"] as RegistryConverter);
+                                mappedFont = (outputMap["Font:SinoTypeSongLight"] as CjkStandardFont);
                             }
                             else
                             {
-                                mappedFont = new RegistryConverter(CjkFontFace.STSongLight, address.Size);
+                                mappedFont = new CjkStandardFont(CjkFontFace.STSongLight, address.Size);
                                 outputMap["Font:SinoTypeSongLight"] = mappedFont;
                             }
 
@@ -691,11 +691,11 @@ namespace Mivoza.Pdf.NetStandard
                             }
                             else if (outputMap.ContainsKey("Font:KozMinProVIRegular"))
                             {
-                                mappedFont = (outputMap["Font:KozMinProVIRegular"] as RegistryConverter);
+                                mappedFont = (outputMap["Font:KozMinProVIRegular"] as CjkStandardFont);
                             }
                             else
                             {
-                                mappedFont = new RegistryConverter(CjkFontFace.KozMinPr6NRegular, address.Size);
+                                mappedFont = new CjkStandardFont(CjkFontFace.KozMinPr6NRegular, address.Size);
                                 outputMap["Font:KozMinProVIRegular"] = mappedFont;
                             }
 
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.NetStandard
             return mappedFont;
         }
 
-        internal static Core.Cos.PdfCosStream UpdateAction(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress)
+        internal static Core.Cos.PdfCosStream GetNormalAppearanceStream(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress)
         {
             PdfCosStream stream = null;
 
@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.NetStandard
             return stream;
         }
 
-        internal static void SelectActivity(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress, System.IO.Stream outputMap, bool containerSet)
+        internal static void FlattenAnnotation(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress, System.IO.Stream outputMap, bool containerSet)
         {
             // When containerSet is true, a text field whose value is empty is flattened only if
             // its /MK entry has a background or border colour. Otherwise nothing would be drawn,
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.NetStandard
             double width = Math.Abs((x2 - x1));
             double height = Math.Abs((y2 - y1));
 
-            PdfCosStream appearanceStream = UpdateAction(address, previousAddress);
+            PdfCosStream appearanceStream = GetNormalAppearanceStream(address, previousAddress);
 
             // Degenerate rectangles, and annotations with no usable normal appearance, are skipped
             // without drawing anything.

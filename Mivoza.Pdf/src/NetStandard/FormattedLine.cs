@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.NetStandard
     {
         private PdfFormattedBlockCollection blocks;
 
-        private bool selectActivity;
-        private bool orderStream;
-        private bool freeSelection;
+        private bool endsWithLineBreak;
+        private bool isFirstLine;
+        private bool isLastLine;
         private PdfFormattedParagraph paragraph;
-        private double processSymbol;
+        private double leftOffset;
         private double buildNetwork;
 
         internal FormattedLine()
@@ -53,7 +53,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Largest value of SelectActivity over the blocks; 0 when the line holds no blocks.
         /// </summary>
-        internal double ExitActivity
+        internal double HeightAboveBaseline
         {
             get
             {
@@ -82,42 +82,42 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal bool SelectActivity
+        internal bool EndsWithLineBreak
         {
             get
             {
-                return selectActivity;
+                return endsWithLineBreak;
             }
 
             set
             {
-                selectActivity = value;
+                endsWithLineBreak = value;
             }
         }
 
-        internal bool OrderStream
+        internal bool IsFirstLine
         {
             get
             {
-                return orderStream;
+                return isFirstLine;
             }
 
             set
             {
-                orderStream = value;
+                isFirstLine = value;
             }
         }
 
-        internal bool FreeSelection
+        internal bool IsLastLine
         {
             get
             {
-                return freeSelection;
+                return isLastLine;
             }
 
             set
             {
-                freeSelection = value;
+                isLastLine = value;
             }
         }
 
@@ -134,16 +134,16 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal double ProcessSymbol
+        internal double LeftOffset
         {
             get
             {
-                return processSymbol;
+                return leftOffset;
             }
 
             set
             {
-                processSymbol = value;
+                leftOffset = value;
             }
         }
 
@@ -168,13 +168,13 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static double GetLeftOffset(FormattedLine controller, double controllerSize)
         {
-            double bulletHeight = controller.Paragraph.Bullet != null && !controller.OrderStream ? controller.Paragraph.Bullet.Width : 0f;
+            double bulletHeight = controller.Paragraph.Bullet != null && !controller.IsFirstLine ? controller.Paragraph.Bullet.Width : 0f;
 
             double contentWidth = controllerSize - controller.Paragraph.LeftIndentation - controller.Paragraph.RightIndentation - bulletHeight;
 
             double leftOffset = controller.Paragraph.LeftIndentation + bulletHeight;
 
-            if (controller.OrderStream)
+            if (controller.IsFirstLine)
             {
                 if (controller.Paragraph.FirstLineIndent >= 0f)
                 {
@@ -182,7 +182,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            if (!controller.OrderStream)
+            if (!controller.IsFirstLine)
             {
                 if (controller.Paragraph.FirstLineIndent < 0f)
                 {

@@ -8,19 +8,19 @@ namespace Mivoza.Pdf.NetStandard
     /// </summary>
     internal class MappingFormatHeader : OtfTable
     {
-        private ushort childData;
-        private ushort urlPosition;
-        private uint parentSyncObject;
+        private ushort format;
+        private ushort imageFormat;
+        private uint imageDataOffset;
 
         internal MappingFormatHeader()
         {
         }
 
-        internal ushort Format => this.childData;
+        internal ushort Format => this.format;
 
-        internal ushort SaveForm => this.urlPosition;
+        internal ushort ImageFormat => this.imageFormat;
 
-        internal uint DetachOptions => this.parentSyncObject;
+        internal uint ImageDataOffset => this.imageDataOffset;
 
         internal static MappingFormatHeader Read(
             System.IO.Stream address,
@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.NetStandard
             var instance = new MappingFormatHeader();
             if (previousAddress > 0U)
                 instance.IsValid = position + previousAddress <= address.Length;
-            instance.childData = ReadUInt16(address, ref instance.isValid);
-            instance.urlPosition = ReadUInt16(address, ref instance.isValid);
-            instance.parentSyncObject = ReadUInt32(address, ref instance.isValid);
+            instance.format = ReadUInt16(address, ref instance.isValid);
+            instance.imageFormat = ReadUInt16(address, ref instance.isValid);
+            instance.imageDataOffset = ReadUInt32(address, ref instance.isValid);
             return instance;
         }
     }

@@ -55,8 +55,8 @@ internal class OtfCblcTable : OtfTable
 				{
 					if (cleanCommand[j].FirstGlyph <= address && address <= cleanCommand[j].LastGlyph)
 					{
-						previousAddress = cleanCommand[j].Subtable.Header.DetachOptions + cleanCommand[j].Subtable.GetGlyphOffset(address, cleanCommand[j].FirstGlyph);
-						outputMap = cleanCommand[j].Subtable.Header.SaveForm;
+						previousAddress = cleanCommand[j].Subtable.Header.ImageDataOffset + cleanCommand[j].Subtable.GetGlyphOffset(address, cleanCommand[j].FirstGlyph);
+						outputMap = cleanCommand[j].Subtable.Header.ImageFormat;
 						return;
 					}
 				}

@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Handles a single-string show operator: writes a redacted TJ array when some glyph falls
         /// in an area, otherwise copies the original operator bytes unchanged.
         /// </summary>
-        protected internal override void NavigateFile(PdfGraphicsState gState, TextExtractionContext service, PdfCosString text, PdfContentStreamOperatorType op, int index)
+        protected internal override void ProcessTextString(PdfGraphicsState gState, TextExtractionContext service, PdfCosString text, PdfContentStreamOperatorType op, int index)
         {
             var result = RedactTextString(gState, service, text, 0);
 
@@ -243,9 +243,9 @@ namespace Mivoza.Pdf.NetStandard
 
             if (gState.FontDictionary != null)
             {
-                if (service.EditProcess.ContainsKey(gState.FontDictionary))
+                if (service.FontDecoderCache.ContainsKey(gState.FontDictionary))
                 {
-                    List<PdfTextGlyph> glyphs = service.EditProcess[gState.FontDictionary].DecodeGlyphs(rawData);
+                    List<PdfTextGlyph> glyphs = service.FontDecoderCache[gState.FontDictionary].DecodeGlyphs(rawData);
 
                     for (int i = 0; i < glyphs.Count; i++)
                     {
@@ -274,7 +274,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         PdfFontMetrics fontMetricsManager = service.FontMetricsCache[gState.FontDictionary];
 
-                        OrderDialog(textFragment, gState, fontMetricsManager, null);
+                        LayoutGlyphs(textFragment, gState, fontMetricsManager, null);
 
                         // Iterates backwards so removing an entry does not shift the indices still
                         // to be visited.
@@ -468,7 +468,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if ((service.RedactTypes[i] & PdfContentRedactType.Image) != 0)
                 {
-                    PdfPoint[] found = service.Rectangles[i].AddDialog(corners);
+                    PdfPoint[] found = service.Rectangles[i].ClipPolygon(corners);
 
                     if (found != null && found.Length > 0)
                     {

@@ -14,8 +14,8 @@ namespace Mivoza.Pdf.NetStandard
         public TextContentParser(byte[] buffer)
             : base(null, buffer)
         {
-            this.pathMap = new List<PdfTextFragment>();
-            this.dataEnabled = new List<string>();
+            this.fragments = new List<PdfTextFragment>();
+            this.textItems = new List<string>();
             lastOperator = PdfContentStreamOperatorType.Stroke;
             this.markedContentId = -1;
             this.markedContentDepth = 0;
@@ -28,17 +28,17 @@ namespace Mivoza.Pdf.NetStandard
         internal TextContentParser(PdfContentStreamContainer container, PdfGraphicsState parentState, int markedContentId, byte[] buffer)
             : base(container, parentState, buffer)
         {
-            this.pathMap = new List<PdfTextFragment>();
-            this.dataEnabled = new List<string>();
+            this.fragments = new List<PdfTextFragment>();
+            this.textItems = new List<string>();
             lastOperator = PdfContentStreamOperatorType.Stroke;
             this.markedContentId = markedContentId;
             this.inheritedMarkedContentId = markedContentId;
             this.markedContentDepth = 0;
         }
 
-        protected List<PdfTextFragment> pathMap;
+        protected List<PdfTextFragment> fragments;
 
-        protected List<string> dataEnabled;
+        protected List<string> textItems;
 
         private PdfContentStreamOperatorType lastOperator;
 
@@ -52,12 +52,12 @@ namespace Mivoza.Pdf.NetStandard
 
         internal List<PdfTextFragment> Fragments
         {
-            get { return this.pathMap; }
+            get { return this.fragments; }
         }
 
-        internal List<string> EnableContext
+        internal List<string> TextItems
         {
-            get { return this.dataEnabled; }
+            get { return this.textItems; }
         }
 
         internal void SetMarkedContentId(int markedContentId)
@@ -145,12 +145,12 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             for (int i = 0; i < childContainer.Fragments.Count; i++)
                             {
-                                pathMap.Add(childContainer.Fragments[i]);
+                                fragments.Add(childContainer.Fragments[i]);
                             }
                         }
                         else
                         {
-                            dataEnabled.AddRange(childContainer.EnableContext);
+                            textItems.AddRange(childContainer.TextItems);
                         }
                     }
                 }
@@ -175,9 +175,9 @@ namespace Mivoza.Pdf.NetStandard
                 }
 
                 // Decoders are cached per font dictionary and built only once.
-                if (!context.EditProcess.ContainsKey(previousGraphicsState.FontDictionary))
+                if (!context.FontDecoderCache.ContainsKey(previousGraphicsState.FontDictionary))
                 {
-                    context.EditProcess[previousGraphicsState.FontDictionary] = new FontTextDecoder(previousGraphicsState.FontDictionary, context.Encodings);
+                    context.FontDecoderCache[previousGraphicsState.FontDictionary] = new FontTextDecoder(previousGraphicsState.FontDictionary, context.Encodings);
                 }
 
                 if (context.Options.EnableExtendedInformation)
@@ -186,7 +186,7 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         // Metrics are cached only when they could be built. Without them,
                         // fragments get no boxes or text.
-                        PdfFontMetrics symbolContainer = PdfFontMetrics.FromDictionaries(previousGraphicsState.FontDictionary, context.EditProcess[previousGraphicsState.FontDictionary].Encoding);
+                        PdfFontMetrics symbolContainer = PdfFontMetrics.FromDictionaries(previousGraphicsState.FontDictionary, context.FontDecoderCache[previousGraphicsState.FontDictionary].Encoding);
                         if (symbolContainer != null)
                         {
                             context.FontMetricsCache[previousGraphicsState.FontDictionary] = symbolContainer;
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.NetStandard
             else if (op == PdfContentStreamOperatorType.ShowText)
             {
                 PdfCosString s = objectOperands[0] as PdfCosString;
-                NavigateFile(previousGraphicsState, context as TextExtractionContext, s, op, markedContentId);
+                ProcessTextString(previousGraphicsState, context as TextExtractionContext, s, op, markedContentId);
             }
             else if (op == PdfContentStreamOperatorType.ShowText3)
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.NetStandard
                 // also sets word and character spacing first.
                 HandleMoveStartNextTextLine(previousGraphicsState);
                 PdfCosString s = objectOperands[0] as PdfCosString;
-                NavigateFile(previousGraphicsState, context as TextExtractionContext, s, op, markedContentId);
+                ProcessTextString(previousGraphicsState, context as TextExtractionContext, s, op, markedContentId);
             }
             else if (op == PdfContentStreamOperatorType.ShowText4)
             {
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.NetStandard
                 previousGraphicsState.CharacterSpacing = doubleOperands[1];
                 HandleMoveStartNextTextLine(previousGraphicsState);
                 PdfCosString s = objectOperands[0] as PdfCosString;
-                NavigateFile(previousGraphicsState, context as TextExtractionContext, s, op, markedContentId);
+                ProcessTextString(previousGraphicsState, context as TextExtractionContext, s, op, markedContentId);
             }
             else if (op == PdfContentStreamOperatorType.ShowText2)
             {
@@ -221,9 +221,9 @@ namespace Mivoza.Pdf.NetStandard
                 context = this.context as TextExtractionContext;
                 if (previousGraphicsState.FontDictionary != null)
                 {
-                    if (context.EditProcess.ContainsKey(previousGraphicsState.FontDictionary))
+                    if (context.FontDecoderCache.ContainsKey(previousGraphicsState.FontDictionary))
                     {
-                        FontTextDecoder processToken = context.EditProcess[previousGraphicsState.FontDictionary];
+                        FontTextDecoder processToken = context.FontDecoderCache[previousGraphicsState.FontDictionary];
                         if (context.Options.EnableExtendedInformation)
                         {
                             // The text array mixes strings and numbers. Each number shifts the
@@ -269,12 +269,12 @@ namespace Mivoza.Pdf.NetStandard
                             processToken1.Font = previousGraphicsState.FontDictionary;
                             processToken1.Glyphs = new PdfTextGlyphCollection(glyphs);
                             processToken1.MarkedContentIdentifier = this.markedContentId;
-                            pathMap.Add(processToken1);
+                            fragments.Add(processToken1);
                             ApplyFragmentStyle(processToken1, previousGraphicsState);
                             if (context.FontMetricsCache.ContainsKey(previousGraphicsState.FontDictionary))
                             {
                                 PdfFontMetrics processSymbol = context.FontMetricsCache[previousGraphicsState.FontDictionary];
-                                OrderDialog(processToken1, previousGraphicsState, processSymbol, context.Options);
+                                LayoutGlyphs(processToken1, previousGraphicsState, processSymbol, context.Options);
                             }
                             if (setCorners != 0d)
                             {
@@ -296,7 +296,7 @@ namespace Mivoza.Pdf.NetStandard
                                     builder.Append(gcp);
                                 }
                             }
-                            dataEnabled.Add(builder.ToString());
+                            textItems.Add(builder.ToString());
                         }
                     }
                 }
@@ -410,14 +410,14 @@ namespace Mivoza.Pdf.NetStandard
         /// decoded string only. Nothing is recorded when the font is missing or has no cached
         /// decoder.
         /// </summary>
-        protected internal virtual void NavigateFile(PdfGraphicsState state, TextExtractionContext serializer, PdfCosString text, PdfContentStreamOperatorType operatorType, int markedContentId)
+        protected internal virtual void ProcessTextString(PdfGraphicsState state, TextExtractionContext serializer, PdfCosString text, PdfContentStreamOperatorType operatorType, int markedContentId)
         {
             byte[] stringValue = text.BinaryValue;
             if (state.FontDictionary != null)
             {
-                if (serializer.EditProcess.ContainsKey(state.FontDictionary))
+                if (serializer.FontDecoderCache.ContainsKey(state.FontDictionary))
                 {
-                    FontTextDecoder processToken = serializer.EditProcess[state.FontDictionary];
+                    FontTextDecoder processToken = serializer.FontDecoderCache[state.FontDictionary];
                     if (serializer.Options.EnableExtendedInformation)
                     {
                         List<PdfTextGlyph> glyphConfiguration = processToken.DecodeGlyphs(stringValue);
@@ -431,18 +431,18 @@ namespace Mivoza.Pdf.NetStandard
                         generatorText.Font = state.FontDictionary;
                         generatorText.Glyphs = new PdfTextGlyphCollection(glyphConfiguration);
                         generatorText.MarkedContentIdentifier = markedContentId;
-                        pathMap.Add(generatorText);
+                        fragments.Add(generatorText);
                         ApplyFragmentStyle(generatorText, state);
                         if (serializer.FontMetricsCache.ContainsKey(state.FontDictionary))
                         {
                             PdfFontMetrics processSymbol = serializer.FontMetricsCache[state.FontDictionary];
-                            OrderDialog(generatorText, state, processSymbol, serializer.Options);
+                            LayoutGlyphs(generatorText, state, processSymbol, serializer.Options);
                         }
                     }
                     else
                     {
                         string value = processToken.DecodeText(stringValue);
-                        dataEnabled.Add(value);
+                        textItems.Add(value);
                     }
                 }
             }
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.NetStandard
         /// glyphDisplacements holds two entries per glyph: start offset, then advance, both in
         /// thousandths of the font size.
         /// </summary>
-        protected void OrderDialog(PdfTextFragment fragment, PdfGraphicsState state, PdfFontMetrics fontMetrics, PdfTextExtractionOptions options)
+        protected void LayoutGlyphs(PdfTextFragment fragment, PdfGraphicsState state, PdfFontMetrics fontMetrics, PdfTextExtractionOptions options)
         {
             fragment.FontMetrics = fontMetrics;
 

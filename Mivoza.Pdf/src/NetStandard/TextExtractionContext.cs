@@ -17,7 +17,7 @@ internal class TextExtractionContext
   /// Keyed by PdfCosDictionary reference, so one cached entry is reused each time the same
   /// dictionary object appears.
   /// </summary>
-  private Dictionary<PdfCosDictionary, FontTextDecoder> variableEnabled;
+  private Dictionary<PdfCosDictionary, FontTextDecoder> fontDecoders;
   private Dictionary<PdfCosDictionary, PdfFontMetrics> fontMetrics;
   private PdfEncodingCollection encodings;
   private PdfTextExtractionOptions options;
@@ -25,7 +25,7 @@ internal class TextExtractionContext
   internal TextExtractionContext(PdfCosDictionary address)
   {
     resources = address;
-    variableEnabled = new Dictionary<PdfCosDictionary, FontTextDecoder>();
+    fontDecoders = new Dictionary<PdfCosDictionary, FontTextDecoder>();
     fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
     // Extraction options start from their defaults, and the setter may replace them; the encoding
     // collection starts unset.
@@ -38,7 +38,7 @@ internal class TextExtractionContext
     set => resources = value;
   }
 
-  internal Dictionary<PdfCosDictionary, FontTextDecoder> EditProcess => variableEnabled;
+  internal Dictionary<PdfCosDictionary, FontTextDecoder> FontDecoderCache => fontDecoders;
 
   internal Dictionary<PdfCosDictionary, PdfFontMetrics> FontMetricsCache => fontMetrics;
 

@@ -88,7 +88,7 @@ namespace Mivoza.Pdf.NetStandard
 			// The text parser needs the same context as this parser so it resolves fonts from the
 			// current resources. When a form is parsed, the context's Resources is the form's
 			// dictionary.
-			ConfigAttribute pdfContainer = context as ConfigAttribute;
+			VisualObjectExtractionContext pdfContainer = context as VisualObjectExtractionContext;
 			textParser.Context = pdfContainer;
 
 			PdfGraphicsState state = graphicsState.Peek();
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.NetStandard
 				// state is in force.
 				state.StateLabel = extGStateName.Value;
 
-				PdfCosDictionary extGState = PdfContentStreamContainer.FindResource((context as ConfigAttribute).Resources, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
+				PdfCosDictionary extGState = PdfContentStreamContainer.FindResource((context as VisualObjectExtractionContext).Resources, PdfNames.ExtGState, extGStateName) as PdfCosDictionary;
 
 				if (extGState != null)
 				{
@@ -313,7 +313,7 @@ namespace Mivoza.Pdf.NetStandard
 						// The pixels are decoded only when JoinEmulator is set. Otherwise the
 						// image is an empty placeholder that still records its size, position and
 						// colour space.
-						PdfVisualImage image = pdfContainer.JoinEmulator ? PdfImageDecoder.Decode(displayXObject, false, true, false, null) : new PdfVisualImage();
+						PdfVisualImage image = pdfContainer.IncludeImageData ? PdfImageDecoder.Decode(displayXObject, false, true, false, null) : new PdfVisualImage();
 
 						image.ImageID = inCoord.Value;
 
@@ -415,7 +415,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						// With ExitServer set, the form's output is wrapped in one form object.
 						// Otherwise its objects are merged flat into this list.
-						if (pdfContainer.ExitServer)
+						if (pdfContainer.KeepGraphicContainers)
 						{
 							PdfPoint[] formCorners = null;
 							double left = 0;
@@ -535,7 +535,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The colour space and data are taken from the decoded result, but the size and
 				// corners computed here are kept.
-				PdfVisualImage imReturned = HandleInlineImage(new PdfContentStreamContainer(pdfContainer.Resources as PdfCosDictionaryContainer), cleanup, pdfContainer.JoinEmulator, null);
+				PdfVisualImage imReturned = HandleInlineImage(new PdfContentStreamContainer(pdfContainer.Resources as PdfCosDictionaryContainer), cleanup, pdfContainer.IncludeImageData, null);
 
 				if (imReturned != null)
 				{
@@ -642,7 +642,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// An sh operator paints the shading over the current clip with the current
 						// CTM. No path is built for it.
-						PdfShading shading = PdfShading.OpenEditor(shDictContainer);
+						PdfShading shading = PdfShading.CreateFromCosDictionary(shDictContainer);
 
 						PdfShadingVisualObject shadObj = new PdfShadingVisualObject(contentStreamContainer);
 						shadObj.Shading = shading;

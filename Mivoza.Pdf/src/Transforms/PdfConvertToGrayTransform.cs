@@ -383,7 +383,7 @@ namespace Mivoza.Pdf.Transforms
                 // conversion.
                 if ((shading.ColorSpace.Type != Mivoza.Pdf.Graphics.PdfColorSpaceType.Gray) && (shading.ColorSpace.Type != Mivoza.Pdf.Graphics.PdfColorSpaceType.CalGray))
                 {
-                    shading.CloneBuilder();
+                    shading.ConvertToGray();
                 }
             }
         }

@@ -166,7 +166,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 						bool first = line == null;
 						line = new FormattedLine();
 						line.Paragraph = paragraph;
-						line.OrderStream = first;
+						line.IsFirstLine = first;
 						sources = new List<PdfFormattedTextBlock>();
 						lines.Add(line);
 						lineSources.Add(sources);
@@ -205,11 +205,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 					lineWidth += wordWidth;
 					if (trailing.EndsWith("\n"))
 					{
-						line.SelectActivity = true;
+						line.EndsWithLineBreak = true;
 						newLine = w < words.Count - 1;
 					}
 				}
-				line.FreeSelection = true;
+				line.IsLastLine = true;
 			}
 
 			for (int i = 0; i < lines.Count; i++)
@@ -219,7 +219,7 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 				// The bullet goes in front of the first line after the merge, so it stays a block
 				// of its own; a copy, because laying out changes the blocks.
 				PdfFormattedTextBlock bullet = lines[i].Paragraph.Bullet as PdfFormattedTextBlock;
-				if (lines[i].OrderStream && bullet != null)
+				if (lines[i].IsFirstLine && bullet != null)
 				{
 					PdfFormattedTextBlock bulletCopy = bullet.Slice(0, bullet.Text.Length);
 					bulletCopy.IsBullet = true;
@@ -234,8 +234,8 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 			{
 				FormattedLine line = lines[i];
 				PdfFormattedParagraph paragraph = line.Paragraph;
-				line.ProcessSymbol = FormattedLine.GetLeftOffset(line, layoutWidth);
-				if (paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.FreeSelection && !line.SelectActivity)
+				line.LeftOffset = FormattedLine.GetLeftOffset(line, layoutWidth);
+				if (paragraph.HorizontalAlign == PdfStringHorizontalAlign.Justified && !line.IsLastLine && !line.EndsWithLineBreak)
 				{
 					Justify(line, available[i] + layoutWidth - width);
 				}
@@ -287,11 +287,11 @@ namespace Mivoza.Pdf.Graphics.FormattedContent
 		{
 			PdfFormattedParagraph paragraph = line.Paragraph;
 			double advance = 0;
-			if (line.OrderStream)
+			if (line.IsFirstLine)
 			{
 				advance += paragraph.SpacingBefore;
 			}
-			if (line.FreeSelection)
+			if (line.IsLastLine)
 			{
 				return advance + paragraph.SpacingAfter + line.Height;
 			}

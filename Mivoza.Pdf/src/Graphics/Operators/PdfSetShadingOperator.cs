@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.Graphics.Operators
                 {
                     if (shadingContainer != null)
                     {
-                        shading = PdfShading.OpenEditor(shadingContainer);
+                        shading = PdfShading.CreateFromCosDictionary(shadingContainer);
                     }
                 }
                 return shading;

@@ -7,16 +7,16 @@ namespace Mivoza.Pdf.NetStandard
     /// Holds two internal flags alongside the dictionary passed to the base class. The flags live
     /// only in fields here and are not written into that dictionary.
     /// </summary>
-    internal class ConfigAttribute : TextExtractionContext
+    internal class VisualObjectExtractionContext : TextExtractionContext
     {
-        private bool joinEmulator;
+        private bool includeImageData;
 
-        private bool exitServer;
+        private bool keepGraphicContainers;
 
         /// <summary>
         /// Initializes a new instance of the object.
         /// </summary>
-        internal ConfigAttribute(PdfCosDictionary address)
+        internal VisualObjectExtractionContext(PdfCosDictionary address)
             : base(address)
         {
         }
@@ -24,18 +24,18 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Plain field-backed flag that this class never reads or writes on its own.
         /// </summary>
-        internal bool JoinEmulator
+        internal bool IncludeImageData
         {
-            get => joinEmulator;
+            get => includeImageData;
 
-            set => joinEmulator = value;
+            set => includeImageData = value;
         }
 
-        internal bool ExitServer
+        internal bool KeepGraphicContainers
         {
-            get => exitServer;
+            get => keepGraphicContainers;
 
-            set => exitServer = value;
+            set => keepGraphicContainers = value;
         }
     }
 }

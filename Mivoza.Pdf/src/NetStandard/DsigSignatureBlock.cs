@@ -5,27 +5,27 @@ namespace Mivoza.Pdf.NetStandard
     /// <summary>
     /// Two 16-bit values, a 32-bit byte length and the bytes themselves.
     /// </summary>
-    internal class ActionHelper : OtfTable
+    internal class DsigSignatureBlock : OtfTable
     {
-        private ushort activeVariable;
-        private ushort timerMap;
+        private ushort reserved1;
+        private ushort reserved2;
         private uint dataLength;
         private byte[] data;
 
-        internal ActionHelper()
+        internal DsigSignatureBlock()
         {
         }
 
-        internal ushort RemoveMethod
+        internal ushort Reserved1
         {
-            get => this.activeVariable;
-            set => this.activeVariable = value;
+            get => this.reserved1;
+            set => this.reserved1 = value;
         }
 
-        internal ushort PublishForm
+        internal ushort Reserved2
         {
-            get => this.timerMap;
-            set => this.timerMap = value;
+            get => this.reserved2;
+            set => this.reserved2 = value;
         }
 
         internal uint DataLength
@@ -40,13 +40,13 @@ namespace Mivoza.Pdf.NetStandard
             set => this.data = value;
         }
 
-        internal static ActionHelper Read(System.IO.Stream address, int previousAddress)
+        internal static DsigSignatureBlock Read(System.IO.Stream address, int previousAddress)
         {
-            var instance = new ActionHelper();
+            var instance = new DsigSignatureBlock();
             if (previousAddress > 0)
                 instance.IsValid = address.Position + previousAddress <= address.Length;
-            instance.activeVariable = ReadUInt16(address, ref instance.isValid);
-            instance.timerMap = ReadUInt16(address, ref instance.isValid);
+            instance.reserved1 = ReadUInt16(address, ref instance.isValid);
+            instance.reserved2 = ReadUInt16(address, ref instance.isValid);
             instance.dataLength = ReadUInt32(address, ref instance.isValid);
             var available = System.Math.Max(0L, address.Length - address.Position);
             // A length beyond the rest of the stream marks the record invalid, and only what
