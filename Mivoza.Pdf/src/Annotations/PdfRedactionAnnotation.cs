@@ -225,7 +225,7 @@ namespace Mivoza.Pdf.Annotations
 
         /// <summary>
         /// Builds the normal appearance from border width, border colour and opacity, and puts the
-        /// rollover and down appearances on one shared stream from RebuildFile. Both streams are
+        /// rollover and down appearances on one shared stream from BuildOverlayStream. Both streams are
         /// written Flate-compressed.
         /// </summary>
         internal override void BuildAppearance()

@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Annotations
                 if( value == IconName )
                     return;
 
-                // Names accepted by AllocateNode are written as given and the appearance is
+                // Names accepted by IsKnownName are written as given and the appearance is
                 // refreshed. Other names go through PdfSyntaxHelper.EscapeName first, and the
                 // appearance is not refreshed.
                 if( PdfTextAnnotationName.IsKnownName( value ) )

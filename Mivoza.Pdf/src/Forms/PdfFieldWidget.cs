@@ -740,7 +740,7 @@ namespace Mivoza.Pdf.Forms
                 if (ttf != null)
                 {
                     // Codes above 255 cannot be written with a single-byte encoding, so these always
-                    // switch to the font returned by NavigateAssembly.
+                    // switch to the font returned by CreateUnicodeFont.
                     bool beyondBaseLatin1 = false;
                     for (int i = 0; i < text.Length; i++)
                     {

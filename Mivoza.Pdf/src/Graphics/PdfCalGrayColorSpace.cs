@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Graphics
             CosArray.Add(PdfNames.CalGray);
 
             // Element 1 must be a dictionary; WhitePoint, BlackPoint and Gamma all cast
-            // JoinEmulator[1] to one.
+            // CosArray[1] to one.
             CosArray.Add(new PdfCosDictionary());
             // A WhitePoint is always set here because the setter rejects null, so the getter is
             // not null for spaces built with this constructor.

@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics
             }
             set
             {
-                // Replacing the container also replaces the dictionary that ListMemory, the steps
+                // Replacing the container also replaces the dictionary that PatternContent, the steps
                 // and the Matrix use, so earlier settings on the old container are lost.
                 patternContainer = value;
             }

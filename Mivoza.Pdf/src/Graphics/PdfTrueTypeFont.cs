@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Graphics
 
 		private void InitializeFont(bool embed, bool unicode)
 		{
-			// New fonts start subset; FindPage can turn this off only once.
+			// New fonts start subset; Subset can turn this off only once.
 			this.subset = true;
 			this.enableTextCopy = true;
 			this.encoding = SingleByteEncoding.Shared;

@@ -228,7 +228,7 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             // The text array mixes strings and numbers. Each number shifts the
                             // following glyphs, and the running total is stored as the first
-                            // corner's X for OrderDialog to subtract.
+                            // corner's X for LayoutGlyphs to subtract.
                             List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
                             double glyphDisplacementAcum = 0;
                             double setCorners = 0;

@@ -413,7 +413,7 @@ namespace Mivoza.Pdf.NetStandard
 
 						pdfContainer.Resources = resources;
 
-						// With ExitServer set, the form's output is wrapped in one form object.
+						// With KeepGraphicContainers set, the form's output is wrapped in one form object.
 						// Otherwise its objects are merged flat into this list.
 						if (pdfContainer.KeepGraphicContainers)
 						{

@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (int x = offset; x < lineWidth + offset; x += 4)
             {
                 // Rotates each pixel left by one byte, the reverse of the rotation in
-                // FreeSelection.
+                // PrepareOutputPixels.
                 blue = buffer[x];
 
                 buffer[x] = buffer[x + 1];

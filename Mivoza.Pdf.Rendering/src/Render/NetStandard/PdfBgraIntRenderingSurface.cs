@@ -8,7 +8,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 {
 	/// <summary>
 	/// Stores one pixel per int with alpha in the top byte and red, green, blue below it, until
-	/// EditProcess repacks the array as B, G, R, A from high byte to low.
+	/// PrepareOutputPixels repacks the array as B, G, R, A from high byte to low.
 	/// </summary>
 	internal class PdfBgraIntRenderingSurface : PdfIntRenderingSurface
 	{
@@ -145,7 +145,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public override int GetPixel(int x, int y, byte[] color, int colorOffset)
 		{
-			// Reads the layout written by EditProcess, with B in the top byte, and returns the
+			// Reads the layout written by PrepareOutputPixels, with B in the top byte, and returns the
 			// bytes in R, G, B, A order.
 			int pixel = bitmap[y * PixelWidth + x];
 

@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Rendering.RenderingSurfaces
         [EditorBrowsable(EditorBrowsableState.Never)]
 		public PdfArgbIntRenderingSurface(int[] bitmap, int x, int y, int width, int height)
 		{
-			// A null bitmap makes ConnectBuilder allocate a width by height array; otherwise the
+			// A null bitmap makes Initialize allocate a width by height array; otherwise the
 			// given array is used as it is, and its length is not checked.
 			Initialize(bitmap, x, y, width, height);
 		}

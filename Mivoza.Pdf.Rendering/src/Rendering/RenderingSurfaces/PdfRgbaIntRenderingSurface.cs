@@ -6,7 +6,7 @@ using System.Linq;
 namespace Mivoza.Pdf.Rendering.RenderingSurfaces
 {
 	/// <summary>
-	/// One int per pixel, with R in the low byte and A in the high byte, until EditProcess repacks
+	/// One int per pixel, with R in the low byte and A in the high byte, until PrepareOutputPixels repacks
 	/// the array as R, G, B, A from high byte to low.
 	/// </summary>
 	public class PdfRgbaIntRenderingSurface : PdfIntRenderingSurface
