@@ -321,12 +321,12 @@ public class PdfXmpMetadata {
 		}
 	}
 
-	private void UpdateDc(XmlNode address,XmlNameCache cache,PdfDocumentInformation docinfo) {
-		var nodetitle = address.SelectSingleNode("dc:title");
+	private void UpdateDc(XmlNode node,XmlNameCache cache,PdfDocumentInformation docinfo) {
+		var nodetitle = node.SelectSingleNode("dc:title");
 		if (nodetitle == null) {
 			nodetitle = new XmlNode(cache.GetName("dc:title"));
-			address.ChildNodes.Add(nodetitle);
-			nodetitle.ParentNode = address;
+			node.ChildNodes.Add(nodetitle);
+			nodetitle.ParentNode = node;
 		}
 		// The title's children are cleared and rebuilt, so only a single x-default language
 		// alternative remains. Other language entries are dropped.
@@ -340,11 +340,11 @@ public class PdfXmpMetadata {
 		nodetitleli.Attributes = new Dictionary < XmlName, string >();
 		nodetitleli.Attributes[cache.GetName("xml:lang")] = "x-default";
 		nodetitleli.Content = docinfo.Title;
-		var nodedescr = address.SelectSingleNode("dc:description");
+		var nodedescr = node.SelectSingleNode("dc:description");
 		if (nodedescr == null) {
 			nodedescr = new XmlNode(cache.GetName("dc:description"));
-			address.ChildNodes.Add(nodedescr);
-			nodedescr.ParentNode = address;
+			node.ChildNodes.Add(nodedescr);
+			nodedescr.ParentNode = node;
 		}
 		nodedescr.ChildNodes.Clear();
 		var nodedescralt = new XmlNode(cache.GetName("rdf:Alt"));
@@ -358,11 +358,11 @@ public class PdfXmpMetadata {
 		nodedescrli.Content = docinfo.Subject;
 		// When Keywords is empty, an existing dc:subject is left untouched rather than cleared.
 		if (docinfo.Keywords.Length > 0) {
-			var nodekeywords = address.SelectSingleNode("dc:subject");
+			var nodekeywords = node.SelectSingleNode("dc:subject");
 			if (nodekeywords == null) {
 				nodekeywords = new XmlNode(cache.GetName("dc:subject"));
-				address.ChildNodes.Add(nodekeywords);
-				nodekeywords.ParentNode = address;
+				node.ChildNodes.Add(nodekeywords);
+				nodekeywords.ParentNode = node;
 			}
 			nodekeywords.ChildNodes.Clear();
 			var nodekeywordsbag = new XmlNode(cache.GetName("rdf:Bag"));
@@ -380,11 +380,11 @@ public class PdfXmpMetadata {
 				nodedescrli.Content = keywords[i].Trim ();
 			}
 		}
-		var nodecreator = address.SelectSingleNode("dc:creator");
+		var nodecreator = node.SelectSingleNode("dc:creator");
 		if (nodecreator == null) {
 			nodecreator = new XmlNode(cache.GetName("dc:creator"));
-			address.ChildNodes.Add(nodecreator);
-			nodecreator.ParentNode = address;
+			node.ChildNodes.Add(nodecreator);
+			nodecreator.ParentNode = node;
 		}
 		// Author is written as a single rdf:Seq item. Any earlier creator list is replaced.
 		nodecreator.ChildNodes.Clear();
@@ -397,63 +397,63 @@ public class PdfXmpMetadata {
 		nodedescrli.Content = docinfo.Author;
 	}
 
-	private void UpdatePdf(XmlNode address,XmlNameCache cache,PdfDocumentInformation docinfo) {
-		var df = address.SelectSingleNode("pdf:Keywords");
+	private void UpdatePdf(XmlNode node,XmlNameCache cache,PdfDocumentInformation docinfo) {
+		var df = node.SelectSingleNode("pdf:Keywords");
 		if (df == null) {
 			df = new XmlNode(cache.GetName("pdf:Keywords"));
-			address.ChildNodes.Add(df);
-			df.ParentNode = address;
+			node.ChildNodes.Add(df);
+			df.ParentNode = node;
 		}
 		// pdf:Keywords keeps the raw, unsplit keyword string. This differs from dc:subject, which
 		// holds split items.
 		df.Content = docinfo.Keywords;
-		df = address.SelectSingleNode("pdf:Producer");
+		df = node.SelectSingleNode("pdf:Producer");
 		if (df == null) {
 			df = new XmlNode(cache.GetName("pdf:Producer"));
-			address.ChildNodes.Add(df);
-			df.ParentNode = address;
+			node.ChildNodes.Add(df);
+			df.ParentNode = node;
 		}
 		df.Content = docinfo.Producer;
 	}
 
-	private void UpdateXmp(XmlNode address,XmlNameCache cache,PdfDocumentInformation docinfo) {
-		var df = address.SelectSingleNode("xmp:CreatorTool");
+	private void UpdateXmp(XmlNode node,XmlNameCache cache,PdfDocumentInformation docinfo) {
+		var df = node.SelectSingleNode("xmp:CreatorTool");
 		if (df == null) {
 			df = new XmlNode(cache.GetName("xmp:CreatorTool"));
-			address.ChildNodes.Add(df);
-			df.ParentNode = address;
+			node.ChildNodes.Add(df);
+			df.ParentNode = node;
 		}
 		df.Content = docinfo.Creator;
-		df = address.SelectSingleNode("xmp:CreateDate");
+		df = node.SelectSingleNode("xmp:CreateDate");
 		if (df == null) {
 			df = new XmlNode(cache.GetName("xmp:CreateDate"));
-			address.ChildNodes.Add(df);
-			df.ParentNode = address;
+			node.ChildNodes.Add(df);
+			df.ParentNode = node;
 		}
 		// Both dates pass through the same conversion, so the created and modified values share
 		// one format.
 		df.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.FormatXmpDate(docinfo.CreationDate);
-		df = address.SelectSingleNode("xmp:ModifyDate");
+		df = node.SelectSingleNode("xmp:ModifyDate");
 		if (df == null) {
 			df = new XmlNode(cache.GetName("xmp:ModifyDate"));
-			address.ChildNodes.Add(df);
-			df.ParentNode = address;
+			node.ChildNodes.Add(df);
+			df.ParentNode = node;
 		}
 		df.Content = Mivoza.Pdf.NetStandard.PdfValueConverter.FormatXmpDate(docinfo.ModifyDate);
 	}
 
-	private void UpdatePdfUA(XmlNode address,XmlNameCache cache) {
-		SetNamespace(address, "pdfuaid", "http://www.aiim.org/pdfua/ns/id/", cache);
-		SetContainer(address, "pdfuaid:part", "1", cache);
+	private void UpdatePdfUA(XmlNode node,XmlNameCache cache) {
+		SetNamespace(node, "pdfuaid", "http://www.aiim.org/pdfua/ns/id/", cache);
+		SetContainer(node, "pdfuaid:part", "1", cache);
 	}
 
-	private void UpdatePdfA(XmlNode address,XmlNameCache cache) {
-		SetNamespace(address, "pdfaid", "http://www.aiim.org/pdfa/ns/id/", cache);
-		SetNamespace(address, "pdfaSchema", "http://www.aiim.org/pdfa/ns/schema#", cache);
-		SetNamespace(address, "pdfaProperty", "http://www.aiim.org/pdfa/ns/property#", cache);
-		SetContainer(address, "pdfaid:part", fPdfALevel, cache);
-		SetContainer(address, "pdfaid:conformance", fPdfAConformance, cache);
-		GetContainer(address, "pdfaExtension:schemas", cache);
+	private void UpdatePdfA(XmlNode node,XmlNameCache cache) {
+		SetNamespace(node, "pdfaid", "http://www.aiim.org/pdfa/ns/id/", cache);
+		SetNamespace(node, "pdfaSchema", "http://www.aiim.org/pdfa/ns/schema#", cache);
+		SetNamespace(node, "pdfaProperty", "http://www.aiim.org/pdfa/ns/property#", cache);
+		SetContainer(node, "pdfaid:part", fPdfALevel, cache);
+		SetContainer(node, "pdfaid:conformance", fPdfAConformance, cache);
+		GetContainer(node, "pdfaExtension:schemas", cache);
 	}
 
 	private void UpdateSchemas(XmlNode extensions,XmlNameCache cache) {
@@ -538,15 +538,15 @@ public class PdfXmpMetadata {
 	/// Adds the namespace declaration, or overwrites it when it is bound to a different URI. This
 	/// keeps a prefix bound to the URI used below.
 	/// </summary>
-	private void SetNamespace(XmlNode address,string prefix,string namespaceUri, XmlNameCache cache) {
+	private void SetNamespace(XmlNode node,string prefix,string namespaceUri, XmlNameCache cache) {
 		var attr = cache.GetName("xmlns:" + prefix);
-		if (address.Attributes.ContainsKey(attr)) {
-			if (address.Attributes[attr] != namespaceUri) {
-				address.Attributes[attr] = namespaceUri;
+		if (node.Attributes.ContainsKey(attr)) {
+			if (node.Attributes[attr] != namespaceUri) {
+				node.Attributes[attr] = namespaceUri;
 			}
 		}
 		else {
-			address.Attributes[attr] = namespaceUri;
+			node.Attributes[attr] = namespaceUri;
 		}
 	}
 

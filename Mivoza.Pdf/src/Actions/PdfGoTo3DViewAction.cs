@@ -108,8 +108,8 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.S] = PdfNames.GoTo3DView;
 		}
 
-		internal PdfGoTo3DViewAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfGoTo3DViewAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 		}
 	}

@@ -44,10 +44,10 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.S] = PdfNames.GoTo;
 		}
 
-		internal PdfGoToAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfGoToAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
-			if (address[PdfNames.D] is PdfCosArray pdfCosArray)
+			if (dictionary[PdfNames.D] is PdfCosArray pdfCosArray)
 			{
 				// An array starting with a number targets a page by number; otherwise its first
 				// item is taken as a page reference.
@@ -60,7 +60,7 @@ namespace Mivoza.Pdf.Actions
 					destination = new PdfPageDirectDestination(pdfCosArray);
 				}
 			}
-			else if (address[PdfNames.D] is PdfCosString pdfCosString)
+			else if (dictionary[PdfNames.D] is PdfCosString pdfCosString)
 			{
 				destination = new PdfNamedDestination();
 				(destination as PdfNamedDestination).NameObject = pdfCosString;

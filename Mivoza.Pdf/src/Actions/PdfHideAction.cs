@@ -38,8 +38,8 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.S] = PdfNames.Hide;
 		}
 
-		internal PdfHideAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfHideAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 		}
 	}

@@ -55,15 +55,15 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.S] = PdfNames.JavaScript;
 		}
 
-		internal PdfJavaScriptAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfJavaScriptAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 			// A script held as a plain string is turned into a stream here, so the Script getter
 			// always finds a stream under /JS.
-			if (!(address[PdfNames.JS] is PdfCosStream pdfCosStream))
+			if (!(dictionary[PdfNames.JS] is PdfCosStream pdfCosStream))
 			{
 				pdfCosStream = new PdfCosStream();
-				string text = address.GetString("/JS", "");
+				string text = dictionary.GetString("/JS", "");
 				if (text != "")
 				{
 					byte[] array = Encoding.BigEndianUnicode.GetBytes("\ufeff" + text);
@@ -77,7 +77,7 @@ namespace Mivoza.Pdf.Actions
 						pdfCosStream.Stream = array;
 					}
 				}
-				address[PdfNames.JS] = pdfCosStream;
+				dictionary[PdfNames.JS] = pdfCosStream;
 			}
 		}
 	}

@@ -89,8 +89,8 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.S] = PdfNames.Launch;
 		}
 
-		internal PdfLaunchAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfLaunchAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 		}
 	}

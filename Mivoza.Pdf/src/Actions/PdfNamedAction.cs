@@ -49,8 +49,8 @@ namespace Mivoza.Pdf.Actions
 			NamedAction = PdfActionName.NextPage;
 		}
 
-		internal PdfNamedAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfNamedAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 		}
 	}

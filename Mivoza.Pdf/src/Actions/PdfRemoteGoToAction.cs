@@ -93,17 +93,17 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.S] = PdfNames.GoToR;
 		}
 
-		internal PdfRemoteGoToAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfRemoteGoToAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 			// An array is always read as a page-number destination; a string is kept only as a
 			// name.
-			if (address[PdfNames.D] is PdfCosArray pdfCosArray)
+			if (dictionary[PdfNames.D] is PdfCosArray pdfCosArray)
 			{
 				destination = new PdfPageNumberDestination(pdfCosArray);
 				return;
 			}
-			if (address[PdfNames.D] is PdfCosString pdfCosString)
+			if (dictionary[PdfNames.D] is PdfCosString pdfCosString)
 			{
 				namedDestination = pdfCosString.Value;
 			}

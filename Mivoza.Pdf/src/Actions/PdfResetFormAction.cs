@@ -71,11 +71,11 @@ namespace Mivoza.Pdf.Actions
 			fields = new List<string>();
 		}
 
-		internal PdfResetFormAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfResetFormAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 			fields = new List<string>();
-			PdfCosArray pdfCosArray = address.GetArray("/Fields", null);
+			PdfCosArray pdfCosArray = dictionary.GetArray("/Fields", null);
 			if (pdfCosArray != null)
 			{
 				int num = 0;

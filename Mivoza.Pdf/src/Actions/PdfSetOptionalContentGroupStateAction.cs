@@ -17,8 +17,8 @@ namespace Mivoza.Pdf.Actions
 			base.CosAction[PdfNames.State] = new PdfCosArray();
 		}
 
-		internal PdfSetOptionalContentGroupStateAction(PdfCosDictionary address)
-			: base(address)
+		internal PdfSetOptionalContentGroupStateAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 		}
 

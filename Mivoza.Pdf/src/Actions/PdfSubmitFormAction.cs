@@ -40,13 +40,13 @@ namespace Mivoza.Pdf.Actions
         /// Wraps an existing action dictionary. The field list is rebuilt from its /Fields entry,
         /// and other settings are read on demand from the dictionary.
         /// </summary>
-        internal PdfSubmitFormAction(PdfCosDictionary address)
-            : base(address)
+        internal PdfSubmitFormAction(PdfCosDictionary dictionary)
+            : base(dictionary)
         {
             fields = new List<string>();
 
             // A missing /Fields entry, or one that is not an array, leaves the list empty.
-            var fieldsArray = address.GetArray("/Fields", null) as PdfCosArray;
+            var fieldsArray = dictionary.GetArray("/Fields", null) as PdfCosArray;
             if (fieldsArray != null)
             {
                 for (int i = 0; i < fieldsArray.Length; i++)

@@ -35,8 +35,8 @@ namespace Mivoza.Pdf.Actions
         /// <summary>
         /// Wraps an existing dictionary without setting /S, so the type comes from the file.
         /// </summary>
-        internal PdfUriAction(PdfCosDictionary address)
-            : base(address)
+        internal PdfUriAction(PdfCosDictionary dictionary)
+            : base(dictionary)
         {
         }
 

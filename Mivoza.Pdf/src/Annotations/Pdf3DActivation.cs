@@ -27,8 +27,8 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DActivation"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DActivation(PdfCosDictionary address) : base(address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DActivation(PdfCosDictionary dictionary) : base(dictionary)
         {
         }
 

@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DAnimation"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DAnimation(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DAnimation(PdfCosDictionary dictionary)
         {
-            CosDictionary = address;
+            CosDictionary = dictionary;
         }
 
         /// <summary>

@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DAnnotation"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DAnnotation(PdfCosDictionary address) : base(address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DAnnotation(PdfCosDictionary dictionary) : base(dictionary)
         {
             // Wraps /3DD only when it is a dictionary. Any other kind of value leaves Stream null.
             PdfCosDictionary stream = this.AnnotationDictionary[PdfNames._3DD] as PdfCosDictionary;

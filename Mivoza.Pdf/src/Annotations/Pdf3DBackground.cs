@@ -30,10 +30,10 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DBackground"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DBackground(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DBackground(PdfCosDictionary dictionary)
         {
-            this.CosDictionary = address;
+            this.CosDictionary = dictionary;
         }
 
         /// <summary>

@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DCrossSection"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DCrossSection(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DCrossSection(PdfCosDictionary dictionary)
         {
-            this.CosDictionary = address;
+            this.CosDictionary = dictionary;
         }
 
         /// <summary>

@@ -19,15 +19,15 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DCrossSectionCollection"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DCrossSectionCollection(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DCrossSectionCollection(PdfCosDictionary dictionary)
         {
             // Wraps every dictionary in the existing /SA array and skips entries of any other
             // kind.
-            this.crossSections = address;
+            this.crossSections = dictionary;
             // The array is read once when the collection is created. This collection and the /SA
             // array are kept in step by the overrides below.
-            var crossSectionArray = address.GetArray("/SA", null);
+            var crossSectionArray = dictionary.GetArray("/SA", null);
             if (crossSectionArray != null)
             {
                 for (int i = 0; i < crossSectionArray.Length; i++)

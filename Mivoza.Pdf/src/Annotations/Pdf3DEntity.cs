@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DEntity"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DEntity(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DEntity(PdfCosDictionary dictionary)
         {
-            this.CosDictionary = address;
+            this.CosDictionary = dictionary;
         }
 
         /// <summary>

@@ -21,10 +21,10 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DLightingScheme"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DLightingScheme(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DLightingScheme(PdfCosDictionary dictionary)
         {
-            this.CosDictionary = address;
+            this.CosDictionary = dictionary;
         }
 
         /// <summary>

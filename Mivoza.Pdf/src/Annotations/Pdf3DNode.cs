@@ -22,10 +22,10 @@ namespace Mivoza.Pdf.Annotations
         /// <summary>
         /// Initializes a new instance of the <see cref="Pdf3DNode"/> class.
         /// </summary>
-        /// <param name="address">The address.</param>
-        internal Pdf3DNode(PdfCosDictionary address)
+        /// <param name="dictionary">The address.</param>
+        internal Pdf3DNode(PdfCosDictionary dictionary)
         {
-            this.CosDictionary = address;
+            this.CosDictionary = dictionary;
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
         /// Loading from an existing dictionary reads the font from the DA string through
         /// LoadAppearance and does not rebuild the appearance.
         /// </summary>
-        internal PdfFreeTextAnnotation(PdfCosDictionary address) : base(address)
+        internal PdfFreeTextAnnotation(PdfCosDictionary dictionary) : base(dictionary)
         {
             annotationType = PdfAnnotationType.FreeText;
             LoadAppearance();

@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Annotations
 		/// <summary>
 		/// Initializes a new instance of the PdfInkAnnotation class from specified PDF dictionary.
 		/// </summary>
-		internal PdfInkAnnotation(PdfCosDictionary address)
-			: base(address)
+		internal PdfInkAnnotation(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 			annotationType = PdfAnnotationType.Ink;
 		}

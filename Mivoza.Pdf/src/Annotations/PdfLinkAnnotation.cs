@@ -35,7 +35,7 @@ namespace Mivoza.Pdf.Annotations
         /// Wraps an existing dictionary; /A, /Dest and /BS are read into typed objects here and
         /// nothing else is changed.
         /// </summary>
-        internal PdfLinkAnnotation(PdfCosDictionary address) : base(address)
+        internal PdfLinkAnnotation(PdfCosDictionary dictionary) : base(dictionary)
         {
             PdfCosDictionary action = AnnotationDictionary[PdfNames.A] as PdfCosDictionary;
             if (action != null)

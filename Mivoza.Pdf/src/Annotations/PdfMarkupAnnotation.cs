@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.Annotations
             Subject = this.GetType().Name;
         }
 
-        internal PdfMarkupAnnotation(PdfCosDictionary address) : base(address)
+        internal PdfMarkupAnnotation(PdfCosDictionary dictionary) : base(dictionary)
         {
 
         }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Annotations
             BuildAppearance();
         }
 
-        internal PdfPolygonAnnotation(PdfCosDictionary address) : base(address)
+        internal PdfPolygonAnnotation(PdfCosDictionary dictionary) : base(dictionary)
         {
             // An existing dictionary keeps its own color and appearance.
             this.annotationType = PdfAnnotationType.Polygon;

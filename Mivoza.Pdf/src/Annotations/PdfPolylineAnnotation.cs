@@ -29,7 +29,7 @@ namespace Mivoza.Pdf.Annotations
 			BuildAppearance();
 		}
 
-		internal PdfPolylineAnnotation(PdfCosDictionary address) : base(address)
+		internal PdfPolylineAnnotation(PdfCosDictionary dictionary) : base(dictionary)
 		{
 			annotationType = PdfAnnotationType.Polyline;
 		}

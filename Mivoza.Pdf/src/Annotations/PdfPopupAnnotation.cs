@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Annotations
 			annotationType = PdfAnnotationType.Popup;
 		}
 
-		internal PdfPopupAnnotation(PdfCosDictionary address) : base(address)
+		internal PdfPopupAnnotation(PdfCosDictionary dictionary) : base(dictionary)
 		{
 			annotationType = PdfAnnotationType.Popup;
 		}

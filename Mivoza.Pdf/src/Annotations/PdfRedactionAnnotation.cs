@@ -28,11 +28,11 @@ namespace Mivoza.Pdf.Annotations
         /// Loading keeps the existing appearance and only wraps an RO stream, if present, as the
         /// overlay form.
         /// </summary>
-        internal PdfRedactionAnnotation(PdfCosDictionary address)
-            : base(address)
+        internal PdfRedactionAnnotation(PdfCosDictionary dictionary)
+            : base(dictionary)
         {
             annotationType = PdfAnnotationType.Redaction;
-            PdfCosStream stream = address[PdfNames.RO] as PdfCosStream;
+            PdfCosStream stream = dictionary[PdfNames.RO] as PdfCosStream;
             if (stream != null)
             {
                 overlayAppearance = new PdfFormXObject(stream);

@@ -31,8 +31,8 @@ namespace Mivoza.Pdf.Annotations
         /// A missing settings dictionary is created and stored, so Settings is never null after
         /// loading. Content can stay null.
         /// </summary>
-        internal PdfRichMediaAnnotation(PdfCosDictionary address)
-            : base(address)
+        internal PdfRichMediaAnnotation(PdfCosDictionary dictionary)
+            : base(dictionary)
         {
             annotationType = PdfAnnotationType.RichMedia;
             var richMediaSettings = AnnotationDictionary[PdfNames.RichMediaSettings] as PdfCosDictionary;

@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.Annotations
 		/// Loads an existing dictionary and fills in a minimum size and colours when they are
 		/// missing or too small.
 		/// </summary>
-		internal PdfTextAnnotation(PdfCosDictionary address) : base(address)
+		internal PdfTextAnnotation(PdfCosDictionary dictionary) : base(dictionary)
 		{
 
 			annotationType = PdfAnnotationType.Text;

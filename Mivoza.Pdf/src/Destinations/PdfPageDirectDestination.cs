@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.Destinations
         /// Wraps a loaded destination array whose first item is the page object (or a reference
         /// to it).
         /// </summary>
-        internal PdfPageDirectDestination(PdfCosArray address)
+        internal PdfPageDirectDestination(PdfCosArray array)
         {
-            this.DestinationArray = address;
+            this.DestinationArray = array;
             this.type = PdfDestinationType.PageDirectDestination;
         }
 

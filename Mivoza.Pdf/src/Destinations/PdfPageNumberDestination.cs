@@ -20,10 +20,10 @@ namespace Mivoza.Pdf.Destinations
         /// <summary>
         /// Initializes a new instance of the PdfPageNumberDestination class for the specified destination array.
         /// </summary>
-        /// <param name="address">The destination array.</param>
-        internal PdfPageNumberDestination(PdfCosArray address)
+        /// <param name="array">The destination array.</param>
+        internal PdfPageNumberDestination(PdfCosArray array)
         {
-            this.DestinationArray = address;
+            this.DestinationArray = array;
             this.type = PdfDestinationType.PageNumberDestination;
         }
 

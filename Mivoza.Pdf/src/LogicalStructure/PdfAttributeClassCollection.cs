@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal constructors
 
-        internal PdfAttributeClassCollection(PdfCosArray address)
+        internal PdfAttributeClassCollection(PdfCosArray array)
         {
-            this.classArray = address;
-            for (var i = 0; i < address.Length; i++)
+            this.classArray = array;
+            for (var i = 0; i < array.Length; i++)
             {
-                var name = address[i] as PdfCosName;
+                var name = array[i] as PdfCosName;
                 if (name != null)
                 {
                     base.InsertItem(i, name.Value);

@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal constructors
 
-        internal PdfAttributeClassMap(PdfCosDictionary address)
+        internal PdfAttributeClassMap(PdfCosDictionary dictionary)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
         }
 
         #endregion Internal constructors

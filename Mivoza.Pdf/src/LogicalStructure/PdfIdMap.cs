@@ -36,9 +36,9 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal constructors
 
-        internal PdfIdMap(PdfCosDictionary address)
+        internal PdfIdMap(PdfCosDictionary dictionary)
         {
-            idTree = new PdfNameTree(address);
+            idTree = new PdfNameTree(dictionary);
             this.elements = new Dictionary<string, PdfStructureElement>();
         }
 

@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal constructors
 
-        internal PdfMarkInformation(PdfCosDictionary address)
+        internal PdfMarkInformation(PdfCosDictionary dictionary)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
         }
 
         #endregion Internal constructors

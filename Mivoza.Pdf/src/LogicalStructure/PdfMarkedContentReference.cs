@@ -36,12 +36,12 @@ namespace Mivoza.Pdf.LogicalStructure
         /// The page is set only when Pg refers to a page found in the document's page list;
         /// otherwise Page stays null.
         /// </summary>
-        internal PdfMarkedContentReference(PdfCosDictionary address, PdfFixedDocument previousAddress)
+        internal PdfMarkedContentReference(PdfCosDictionary dictionary, PdfFixedDocument previousAddress)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
 
             // look up page if any
-            var pg = address[PdfNames.Pg] as PdfCosDictionary;
+            var pg = dictionary[PdfNames.Pg] as PdfCosDictionary;
             if (pg != null)
             {
                 // convert to page indno

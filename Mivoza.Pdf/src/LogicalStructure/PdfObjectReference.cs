@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Constructors
 
-        internal PdfObjectReference(PdfCosDictionary address)
+        internal PdfObjectReference(PdfCosDictionary dictionary)
         {
             // The given dictionary is wrapped as is, with no type entry added, and the page field
             // stays null until the setter runs.
-            _content = address;
+            _content = dictionary;
         }
 
         #endregion

@@ -40,9 +40,9 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Constructors
 
-        internal PdfRoleMap(PdfCosDictionary address)
+        internal PdfRoleMap(PdfCosDictionary dictionary)
         {
-            _container = address;
+            _container = dictionary;
         }
 
         #endregion

@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads an anchor table (formats 1 to 3; the contour point and device tables of formats 2
 		/// and 3 are not used).
 		/// </summary>
-		internal static AnchorTable Read(Stream address)
+		internal static AnchorTable Read(Stream stream)
 		{
 			AnchorTable d = new AnchorTable();
-			ReadUInt16(address, ref d.isValid);	// format
-			d.x = ReadInt16(address, ref d.isValid);
-			d.y = ReadInt16(address, ref d.isValid);
+			ReadUInt16(stream, ref d.isValid);	// format
+			d.x = ReadInt16(stream, ref d.isValid);
+			d.y = ReadInt16(stream, ref d.isValid);
 			return d;
 		}
 	}

@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		#region Ctor
 
-		internal CallbackDataStream(Stream address, bool previousAddress)
+		internal CallbackDataStream(Stream stream, bool previousAddress)
 		{
-			this.source = address;
+			this.source = stream;
 			this.disposeSource = previousAddress;
 			IndirectObjectWrapper pdfCosInteger = new IndirectObjectWrapper(new PdfCosNumber());
 			this[PdfNames.Length] = pdfCosInteger;

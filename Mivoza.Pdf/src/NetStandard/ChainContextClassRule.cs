@@ -19,21 +19,21 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal static ChainContextClassRule Read(Stream address)
+		internal static ChainContextClassRule Read(Stream stream)
 		{
 			ChainContextClassRule iconCollection = new ChainContextClassRule();
-			ushort backtrackCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
+			ushort backtrackCount = OtfTable.ReadUInt16(stream, ref iconCollection.isValid);
 			iconCollection.backtrackSequence = new ushort[backtrackCount];
-			OtfTable.ReadUInt16Array(address, iconCollection.backtrackSequence, ref iconCollection.isValid);
-			iconCollection.inputGlyphCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(stream, iconCollection.backtrackSequence, ref iconCollection.isValid);
+			iconCollection.inputGlyphCount = OtfTable.ReadUInt16(stream, ref iconCollection.isValid);
 			iconCollection.inputSequence = new ushort[iconCollection.inputGlyphCount > 0 ? iconCollection.inputGlyphCount - 1 : 0];
-			OtfTable.ReadUInt16Array(address, iconCollection.inputSequence, ref iconCollection.isValid);
-			ushort lookaheadCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(stream, iconCollection.inputSequence, ref iconCollection.isValid);
+			ushort lookaheadCount = OtfTable.ReadUInt16(stream, ref iconCollection.isValid);
 			iconCollection.lookaheadSequence = new ushort[lookaheadCount];
-			OtfTable.ReadUInt16Array(address, iconCollection.lookaheadSequence, ref iconCollection.isValid);
-			ushort recordCount = OtfTable.ReadUInt16(address, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(stream, iconCollection.lookaheadSequence, ref iconCollection.isValid);
+			ushort recordCount = OtfTable.ReadUInt16(stream, ref iconCollection.isValid);
 			iconCollection.lookupRecords = new ushort[recordCount * 2];
-			OtfTable.ReadUInt16Array(address, iconCollection.lookupRecords, ref iconCollection.isValid);
+			OtfTable.ReadUInt16Array(stream, iconCollection.lookupRecords, ref iconCollection.isValid);
 			return iconCollection;
 		}
 

@@ -19,21 +19,21 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal static ChainContextRule Read(Stream address)
+		internal static ChainContextRule Read(Stream stream)
 		{
 			ChainContextRule imageType = new ChainContextRule();
-			ushort backtrackCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
+			ushort backtrackCount = OtfTable.ReadUInt16(stream, ref imageType.isValid);
 			imageType.backtrackSequence = new ushort[backtrackCount];
-			OtfTable.ReadUInt16Array(address, imageType.backtrackSequence, ref imageType.isValid);
-			imageType.inputGlyphCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(stream, imageType.backtrackSequence, ref imageType.isValid);
+			imageType.inputGlyphCount = OtfTable.ReadUInt16(stream, ref imageType.isValid);
 			imageType.inputSequence = new ushort[imageType.inputGlyphCount > 0 ? imageType.inputGlyphCount - 1 : 0];
-			OtfTable.ReadUInt16Array(address, imageType.inputSequence, ref imageType.isValid);
-			ushort lookaheadCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(stream, imageType.inputSequence, ref imageType.isValid);
+			ushort lookaheadCount = OtfTable.ReadUInt16(stream, ref imageType.isValid);
 			imageType.lookaheadSequence = new ushort[lookaheadCount];
-			OtfTable.ReadUInt16Array(address, imageType.lookaheadSequence, ref imageType.isValid);
-			ushort recordCount = OtfTable.ReadUInt16(address, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(stream, imageType.lookaheadSequence, ref imageType.isValid);
+			ushort recordCount = OtfTable.ReadUInt16(stream, ref imageType.isValid);
 			imageType.lookupRecords = new ushort[recordCount * 2];
-			OtfTable.ReadUInt16Array(address, imageType.lookupRecords, ref imageType.isValid);
+			OtfTable.ReadUInt16Array(stream, imageType.lookupRecords, ref imageType.isValid);
 			return imageType;
 		}
 

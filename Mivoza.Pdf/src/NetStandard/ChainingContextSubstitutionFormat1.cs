@@ -114,34 +114,34 @@ namespace Mivoza.Pdf.NetStandard
 			return lookup != null ? (ushort)lookup.ApplyToGlyph(glyph) : glyph;
 		}
 
-		internal static ChainingContextSubstitutionFormat1 Read(Stream address)
+		internal static ChainingContextSubstitutionFormat1 Read(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			ChainingContextSubstitutionFormat1 referenceInvoker = new ChainingContextSubstitutionFormat1();
-			referenceInvoker.subtableFormat = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
-			ushort coverageOffset = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
-			ushort ruleSetCount = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
+			referenceInvoker.subtableFormat = OtfTable.ReadUInt16(stream, ref referenceInvoker.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(stream, ref referenceInvoker.isValid);
+			ushort ruleSetCount = OtfTable.ReadUInt16(stream, ref referenceInvoker.isValid);
 			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
-			OtfTable.ReadUInt16Array(address, ruleSetOffsets, ref referenceInvoker.isValid);
+			OtfTable.ReadUInt16Array(stream, ruleSetOffsets, ref referenceInvoker.isValid);
 			if (coverageOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				referenceInvoker.coverage = CoverageTable.Read(address);
+				stream.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				referenceInvoker.coverage = CoverageTable.Read(stream);
 			}
 			referenceInvoker.ruleSets = new ChainContextRule[(int)ruleSetCount][];
 			for (int i = 0; i < ruleSetCount; i++)
 			{
 				if (ruleSetOffsets[i] != 0)
 				{
-					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
-					ushort ruleCount = OtfTable.ReadUInt16(address, ref referenceInvoker.isValid);
+					stream.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.ReadUInt16(stream, ref referenceInvoker.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
-					OtfTable.ReadUInt16Array(address, ruleOffsets, ref referenceInvoker.isValid);
+					OtfTable.ReadUInt16Array(stream, ruleOffsets, ref referenceInvoker.isValid);
 					referenceInvoker.ruleSets[i] = new ChainContextRule[ruleCount];
 					for (int j = 0; j < ruleCount; j++)
 					{
-						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
-						referenceInvoker.ruleSets[i][j] = ChainContextRule.Read(address);
+						stream.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						referenceInvoker.ruleSets[i][j] = ChainContextRule.Read(stream);
 					}
 				}
 			}

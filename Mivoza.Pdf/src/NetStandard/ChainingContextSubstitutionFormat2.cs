@@ -124,52 +124,52 @@ namespace Mivoza.Pdf.NetStandard
 			return lookup != null ? (ushort)lookup.ApplyToGlyph(glyph) : glyph;
 		}
 
-		internal static ChainingContextSubstitutionFormat2 Read(Stream address)
+		internal static ChainingContextSubstitutionFormat2 Read(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			ChainingContextSubstitutionFormat2 viewFactory = new ChainingContextSubstitutionFormat2();
-			viewFactory.subtableFormat = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
-			ushort coverageOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
-			ushort backtrackClassOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
-			ushort inputClassOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
-			ushort lookaheadClassOffset = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
-			ushort classSetCount = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+			viewFactory.subtableFormat = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
+			ushort backtrackClassOffset = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
+			ushort inputClassOffset = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
+			ushort lookaheadClassOffset = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
+			ushort classSetCount = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
 			ushort[] classSetOffsets = new ushort[classSetCount];
-			OtfTable.ReadUInt16Array(address, classSetOffsets, ref viewFactory.isValid);
+			OtfTable.ReadUInt16Array(stream, classSetOffsets, ref viewFactory.isValid);
 			if (coverageOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				viewFactory.coverage = CoverageTable.Read(address);
+				stream.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				viewFactory.coverage = CoverageTable.Read(stream);
 			}
 			if (backtrackClassOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)backtrackClassOffset), SeekOrigin.Begin);
-				viewFactory.backtrackClassDef = OtfClassDefinition.Read(address);
+				stream.Seek(position + (long)((ulong)backtrackClassOffset), SeekOrigin.Begin);
+				viewFactory.backtrackClassDef = OtfClassDefinition.Read(stream);
 			}
 			if (inputClassOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)inputClassOffset), SeekOrigin.Begin);
-				viewFactory.inputClassDef = OtfClassDefinition.Read(address);
+				stream.Seek(position + (long)((ulong)inputClassOffset), SeekOrigin.Begin);
+				viewFactory.inputClassDef = OtfClassDefinition.Read(stream);
 			}
 			if (lookaheadClassOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)lookaheadClassOffset), SeekOrigin.Begin);
-				viewFactory.lookaheadClassDef = OtfClassDefinition.Read(address);
+				stream.Seek(position + (long)((ulong)lookaheadClassOffset), SeekOrigin.Begin);
+				viewFactory.lookaheadClassDef = OtfClassDefinition.Read(stream);
 			}
 			viewFactory.classRuleSets = new ChainContextClassRule[classSetCount][];
 			for (int i = 0; i < classSetCount; i++)
 			{
 				if (classSetOffsets[i] != 0)
 				{
-					address.Seek(position + (long)((ulong)classSetOffsets[i]), SeekOrigin.Begin);
-					ushort ruleCount = OtfTable.ReadUInt16(address, ref viewFactory.isValid);
+					stream.Seek(position + (long)((ulong)classSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.ReadUInt16(stream, ref viewFactory.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
-					OtfTable.ReadUInt16Array(address, ruleOffsets, ref viewFactory.isValid);
+					OtfTable.ReadUInt16Array(stream, ruleOffsets, ref viewFactory.isValid);
 					viewFactory.classRuleSets[i] = new ChainContextClassRule[ruleCount];
 					for (ushort j = 0; j < ruleCount; j = (ushort)(j + 1))
 					{
-						address.Seek(position + (long)((ulong)classSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
-						viewFactory.classRuleSets[i][j] = ChainContextClassRule.Read(address);
+						stream.Seek(position + (long)((ulong)classSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						viewFactory.classRuleSets[i][j] = ChainContextClassRule.Read(stream);
 					}
 				}
 			}

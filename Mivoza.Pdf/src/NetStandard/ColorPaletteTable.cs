@@ -20,24 +20,24 @@ internal class ColorPaletteTable : OtfTable
 		tag = 1129333068u;
 	}
 
-	internal static ColorPaletteTable Read(Stream address, uint previousAddress)
+	internal static ColorPaletteTable Read(Stream stream, uint previousAddress)
 	{
-		long position = address.Position;
+		long position = stream.Position;
 		ColorPaletteTable symbolFactory = new ColorPaletteTable();
 		if (previousAddress > 0)
 		{
-			symbolFactory.IsValid = position + previousAddress <= address.Length;
+			symbolFactory.IsValid = position + previousAddress <= stream.Length;
 		}
-		symbolFactory.version = ReadUInt16(address, ref symbolFactory.isValid);
-		symbolFactory.paletteEntryCount = ReadUInt16(address, ref symbolFactory.isValid);
-		ushort indexCount = ReadUInt16(address, ref symbolFactory.isValid);
+		symbolFactory.version = ReadUInt16(stream, ref symbolFactory.isValid);
+		symbolFactory.paletteEntryCount = ReadUInt16(stream, ref symbolFactory.isValid);
+		ushort indexCount = ReadUInt16(stream, ref symbolFactory.isValid);
 		symbolFactory.colorRecordIndices = new ushort[indexCount];
-		ushort valueCount = ReadUInt16(address, ref symbolFactory.isValid);
+		ushort valueCount = ReadUInt16(stream, ref symbolFactory.isValid);
 		symbolFactory.colorRecords = new uint[valueCount];
-		uint valuesOffset = ReadUInt32(address, ref symbolFactory.isValid);
-		ReadUInt16Array(address, symbolFactory.colorRecordIndices, ref symbolFactory.isValid);
-		_ = address.Seek(position + valuesOffset, SeekOrigin.Begin);
-		ReadUInt32Array(address, symbolFactory.colorRecords, ref symbolFactory.isValid);
+		uint valuesOffset = ReadUInt32(stream, ref symbolFactory.isValid);
+		ReadUInt16Array(stream, symbolFactory.colorRecordIndices, ref symbolFactory.isValid);
+		_ = stream.Seek(position + valuesOffset, SeekOrigin.Begin);
+		ReadUInt32Array(stream, symbolFactory.colorRecords, ref symbolFactory.isValid);
 		return symbolFactory;
 	}
 

@@ -21,16 +21,16 @@ internal class ColrBaseGlyphRecord : OtfTable
 	{
 	}
 
-	internal static ColrBaseGlyphRecord Read(Stream address, uint previousAddress)
+	internal static ColrBaseGlyphRecord Read(Stream stream, uint previousAddress)
 	{
 		ColrBaseGlyphRecord deploymentTree = new ColrBaseGlyphRecord();
 		if (previousAddress > 0)
 		{
-			deploymentTree.IsValid = address.Position + previousAddress <= address.Length;
+			deploymentTree.IsValid = stream.Position + previousAddress <= stream.Length;
 		}
-		deploymentTree.glyphId = ReadUInt16(address, ref deploymentTree.isValid);
-		deploymentTree.firstLayerIndex = ReadUInt16(address, ref deploymentTree.isValid);
-		deploymentTree.layerCount = ReadUInt16(address, ref deploymentTree.isValid);
+		deploymentTree.glyphId = ReadUInt16(stream, ref deploymentTree.isValid);
+		deploymentTree.firstLayerIndex = ReadUInt16(stream, ref deploymentTree.isValid);
+		deploymentTree.layerCount = ReadUInt16(stream, ref deploymentTree.isValid);
 		return deploymentTree;
 	}
 }

@@ -17,15 +17,15 @@ internal class ColrLayerRecord : OtfTable
 	{
 	}
 
-	internal static ColrLayerRecord Read(Stream address, uint previousAddress)
+	internal static ColrLayerRecord Read(Stream stream, uint previousAddress)
 	{
 		ColrLayerRecord lineFactory = new ColrLayerRecord();
 		if (previousAddress > 0)
 		{
-			lineFactory.IsValid = address.Position + previousAddress <= address.Length;
+			lineFactory.IsValid = stream.Position + previousAddress <= stream.Length;
 		}
-		lineFactory.glyphId = ReadUInt16(address, ref lineFactory.isValid);
-		lineFactory.paletteIndex = ReadUInt16(address, ref lineFactory.isValid);
+		lineFactory.glyphId = ReadUInt16(stream, ref lineFactory.isValid);
+		lineFactory.paletteIndex = ReadUInt16(stream, ref lineFactory.isValid);
 		return lineFactory;
 	}
 }

@@ -33,22 +33,22 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static ContextRule Read(Stream address)
+		internal static ContextRule Read(Stream stream)
 		{
 			ContextRule sender = new ContextRule();
 
 			//число элементов в последовательности символов (включая SubstLookupRecord)
-			sender.glyphCount = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.glyphCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//число записей подстановки пар последовательности-подстановка
-			ushort valueTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort valueTerminated = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 			//последовательность символов для ввода
 			sender.inputSequence = new ushort[sender.glyphCount - 1];
-			OtfTable.ReadUInt16Array(address, sender.inputSequence, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, sender.inputSequence, ref sender.isValid);
 
 			//массив записей подстановки
 			sender.lookupRecords = new ushort[valueTerminated * 2];
-			OtfTable.ReadUInt16Array(address, sender.lookupRecords, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, sender.lookupRecords, ref sender.isValid);
 
 			return sender;
 		}

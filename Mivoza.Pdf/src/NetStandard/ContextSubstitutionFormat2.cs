@@ -18,34 +18,34 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static ContextSubstitutionFormat2 Read(Stream address)
+		internal static ContextSubstitutionFormat2 Read(Stream stream)
 		{
-			long previousAddress = address.Position;
+			long previousAddress = stream.Position;
 
 			ContextSubstitutionFormat2 sender = new ContextSubstitutionFormat2();
 			//версия
-			sender.subtableFormat = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.subtableFormat = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			ushort removalMap = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort removalMap = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//смещение определения контекста (относительное значение)
-			ushort synchronizeMap = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort synchronizeMap = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//число подтаблиц последовательностей символов
-			ushort containerSet = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort containerSet = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			ushort[] appMap = new ushort[containerSet];
-			OtfTable.ReadUInt16Array(address, appMap, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, appMap, ref sender.isValid);
 
 			//определение кандидатов на замещение выборки
 			if (removalMap > 0)
 			{
-				address.Seek(previousAddress + removalMap, SeekOrigin.Begin);
-				sender.coverage = CoverageTable.Read(address);
+				stream.Seek(previousAddress + removalMap, SeekOrigin.Begin);
+				sender.coverage = CoverageTable.Read(stream);
 			}
 
 			//определение контекста
 			if (synchronizeMap > 0)
 			{
-				address.Seek(previousAddress + synchronizeMap, SeekOrigin.Begin);
-				sender.classDefinition = OtfClassDefinition.Read(address);
+				stream.Seek(previousAddress + synchronizeMap, SeekOrigin.Begin);
+				sender.classDefinition = OtfClassDefinition.Read(stream);
 			}
 
 			sender.classRuleSets = new ContextRule[containerSet][];
@@ -55,19 +55,19 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				if (appMap[i] != 0)
 				{
-					address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+					stream.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 					//число последовательностей символов для данного обеспечения
-					ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
+					ushort variableEnabled = OtfTable.ReadUInt16(stream, ref sender.isValid);
 					ushort[] optionHandle = new ushort[variableEnabled];
-					OtfTable.ReadUInt16Array(address, optionHandle, ref sender.isValid);
+					OtfTable.ReadUInt16Array(stream, optionHandle, ref sender.isValid);
 
 					sender.classRuleSets[i] = new ContextRule[variableEnabled];
 
 					for (int j = 0; j < variableEnabled; j++)
 					{
 						//последовательность символов
-						address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
-						sender.classRuleSets[i][j] = ContextRule.Read(address);
+						stream.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
+						sender.classRuleSets[i][j] = ContextRule.Read(stream);
 					}
 				}
 			}

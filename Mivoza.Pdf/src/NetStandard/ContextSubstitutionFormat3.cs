@@ -16,32 +16,32 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static ContextSubstitutionFormat3 Read(Stream address)
+		internal static ContextSubstitutionFormat3 Read(Stream stream)
 		{
-			long previousAddress = address.Position;
+			long previousAddress = stream.Position;
 
 			ContextSubstitutionFormat3 sender = new ContextSubstitutionFormat3();
 			//версия
-			sender.subtableFormat = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.subtableFormat = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//число групп последовательностей символов
-			ushort sessionTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort sessionTerminated = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//число последовательностей символов во всех группах
-			ushort valueTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort valueTerminated = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			ushort[] optionHandle = new ushort[sessionTerminated];
-			OtfTable.ReadUInt16Array(address, optionHandle, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, optionHandle, ref sender.isValid);
 
 			sender.coverages = new CoverageTable[sessionTerminated];
 
 			sender.lookupRecords = new ushort[valueTerminated * 2];
-			OtfTable.ReadUInt16Array(address, sender.lookupRecords, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, sender.lookupRecords, ref sender.isValid);
 
 			for (int i = 0; i < optionHandle.Length; i++)
 			{
 				//начало подтаблицы последовательности символов
 				if (optionHandle[i] > 0)
 				{
-					address.Seek(previousAddress + optionHandle[i], SeekOrigin.Begin);
-					sender.coverages[i] = CoverageTable.Read(address);
+					stream.Seek(previousAddress + optionHandle[i], SeekOrigin.Begin);
+					sender.coverages[i] = CoverageTable.Read(stream);
 				}
 			}
 

@@ -14,25 +14,25 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a coverage table (format 1: glyph list, format 2: glyph ranges).
 		/// </summary>
-		internal static CoverageTable Read(Stream address)
+		internal static CoverageTable Read(Stream stream)
 		{
 			CoverageTable d = new CoverageTable();
-			ushort format = ReadUInt16(address, ref d.isValid);
-			ushort count = ReadUInt16(address, ref d.isValid);
+			ushort format = ReadUInt16(stream, ref d.isValid);
+			ushort count = ReadUInt16(stream, ref d.isValid);
 			if (format == 1)
 			{
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					d.coverage[ReadUInt16(address, ref d.isValid)] = i;
+					d.coverage[ReadUInt16(stream, ref d.isValid)] = i;
 				}
 			}
 			else if (format == 2)
 			{
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					ushort startGlyph = ReadUInt16(address, ref d.isValid);
-					ushort endGlyph = ReadUInt16(address, ref d.isValid);
-					ushort startIndex = ReadUInt16(address, ref d.isValid);
+					ushort startGlyph = ReadUInt16(stream, ref d.isValid);
+					ushort endGlyph = ReadUInt16(stream, ref d.isValid);
+					ushort startIndex = ReadUInt16(stream, ref d.isValid);
 					for (int g = startGlyph; g <= endGlyph && d.isValid; g++)
 					{
 						d.coverage[g] = startIndex + g - startGlyph;

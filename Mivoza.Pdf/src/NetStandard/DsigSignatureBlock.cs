@@ -40,21 +40,21 @@ namespace Mivoza.Pdf.NetStandard
             set => this.data = value;
         }
 
-        internal static DsigSignatureBlock Read(System.IO.Stream address, int previousAddress)
+        internal static DsigSignatureBlock Read(System.IO.Stream stream, int previousAddress)
         {
             var instance = new DsigSignatureBlock();
             if (previousAddress > 0)
-                instance.IsValid = address.Position + previousAddress <= address.Length;
-            instance.reserved1 = ReadUInt16(address, ref instance.isValid);
-            instance.reserved2 = ReadUInt16(address, ref instance.isValid);
-            instance.dataLength = ReadUInt32(address, ref instance.isValid);
-            var available = System.Math.Max(0L, address.Length - address.Position);
+                instance.IsValid = stream.Position + previousAddress <= stream.Length;
+            instance.reserved1 = ReadUInt16(stream, ref instance.isValid);
+            instance.reserved2 = ReadUInt16(stream, ref instance.isValid);
+            instance.dataLength = ReadUInt32(stream, ref instance.isValid);
+            var available = System.Math.Max(0L, stream.Length - stream.Position);
             // A length beyond the rest of the stream marks the record invalid, and only what
             // remains is read.
             if (instance.dataLength > available)
                 instance.isValid = false;
             instance.data = new byte[System.Math.Min(instance.dataLength, available)];
-            ReadByteArray(address, instance.data, ref instance.isValid);
+            ReadByteArray(stream, instance.data, ref instance.isValid);
             return instance;
         }
     }

@@ -41,20 +41,20 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static DsigSignatureRecord Read(
-          System.IO.Stream address,
+          System.IO.Stream stream,
           int previousAddress,
           long outputMap)
         {
             var instance = new DsigSignatureRecord();
             if (previousAddress > 0)
-                instance.IsValid = address.Position + previousAddress <= address.Length;
-            instance.format = ReadUInt32(address, ref instance.isValid);
-            instance.length = ReadUInt32(address, ref instance.isValid);
-            instance.signatureBlockOffset = ReadUInt32(address, ref instance.isValid);
+                instance.IsValid = stream.Position + previousAddress <= stream.Length;
+            instance.format = ReadUInt32(stream, ref instance.isValid);
+            instance.length = ReadUInt32(stream, ref instance.isValid);
+            instance.signatureBlockOffset = ReadUInt32(stream, ref instance.isValid);
             // After this seek the stream sits past the subtable, not after this record. The caller
             // must re-seek if it expects the stream to be back after the record.
-            address.Seek(outputMap + (long)instance.signatureBlockOffset, System.IO.SeekOrigin.Begin);
-            instance.signatureBlock = DsigSignatureBlock.Read(address, 0);
+            stream.Seek(outputMap + (long)instance.signatureBlockOffset, System.IO.SeekOrigin.Begin);
+            instance.signatureBlock = DsigSignatureBlock.Read(stream, 0);
             return instance;
         }
     }

@@ -41,21 +41,21 @@ namespace Mivoza.Pdf.NetStandard
             set => this.signatureRecords = value;
         }
 
-        internal static DsigTable Read(System.IO.Stream address, uint previousAddress)
+        internal static DsigTable Read(System.IO.Stream stream, uint previousAddress)
         {
             var instance = new DsigTable();
             if (previousAddress > 0U)
-                instance.IsValid = address.Position + previousAddress <= address.Length;
+                instance.IsValid = stream.Position + previousAddress <= stream.Length;
             // This position is taken after the optional length check and before the header is
             // read. Entry offsets are relative to this start.
-            var position = address.Position;
-            instance.version = ReadUInt32(address, ref instance.isValid);
-            instance.signatureCount = ReadUInt16(address, ref instance.isValid);
-            instance.flags = ReadUInt16(address, ref instance.isValid);
+            var position = stream.Position;
+            instance.version = ReadUInt32(stream, ref instance.isValid);
+            instance.signatureCount = ReadUInt16(stream, ref instance.isValid);
+            instance.flags = ReadUInt16(stream, ref instance.isValid);
             // The entry count comes straight from the header; zero gives an empty array.
             instance.signatureRecords = new DsigSignatureRecord[instance.signatureCount];
             for (var index = 0; index < (int)instance.signatureCount; ++index)
-                instance.signatureRecords[index] = DsigSignatureRecord.Read(address, 0, position);
+                instance.signatureRecords[index] = DsigSignatureRecord.Read(stream, 0, position);
             return instance;
         }
     }

@@ -69,9 +69,9 @@ namespace Mivoza.Pdf.NetStandard
         /// descended into with the same registry, so fonts inside forms can merge with page-level
         /// fonts.
         /// </summary>
-        private static void MergeResourceFonts(PdfCosDictionary address, Dictionary<string, PdfCosDictionary> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResourceFonts(PdfCosDictionary dictionary, Dictionary<string, PdfCosDictionary> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
         {
-            var pdfCosDictionary = address[PdfNames.Font] as PdfCosDictionary;
+            var pdfCosDictionary = dictionary[PdfNames.Font] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
                 foreach (string key in pdfCosDictionary.Keys)
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            var pdfCosDictionary2 = address[PdfNames.XObject] as PdfCosDictionary;
+            var pdfCosDictionary2 = dictionary[PdfNames.XObject] as PdfCosDictionary;
             if (pdfCosDictionary2 != null)
             {
                 foreach (string key2 in pdfCosDictionary2.Keys)

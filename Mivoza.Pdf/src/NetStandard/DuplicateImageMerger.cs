@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static void MergeResourceImages(PdfCosDictionary address, Dictionary<string, PdfCosStream> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResourceImages(PdfCosDictionary dictionary, Dictionary<string, PdfCosStream> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
         {
-            var pdfCosDictionary = address[PdfNames.XObject] as PdfCosDictionary;
+            var pdfCosDictionary = dictionary[PdfNames.XObject] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
                 foreach (string key in pdfCosDictionary.Keys)

@@ -55,9 +55,9 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static void MergeResources(PdfCosDictionary address, Dictionary<string, PdfCosObject> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResources(PdfCosDictionary dictionary, Dictionary<string, PdfCosObject> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
         {
-            var pdfCosDictionary = address[PdfNames.ExtGState] as PdfCosDictionary;
+            var pdfCosDictionary = dictionary[PdfNames.ExtGState] as PdfCosDictionary;
             if (pdfCosDictionary != null)
             {
                 foreach (string key in pdfCosDictionary.Keys)
@@ -85,7 +85,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            var pdfCosDictionary2 = address[PdfNames.XObject] as PdfCosDictionary;
+            var pdfCosDictionary2 = dictionary[PdfNames.XObject] as PdfCosDictionary;
             if (pdfCosDictionary2 != null)
             {
                 foreach (string key2 in pdfCosDictionary2.Keys)

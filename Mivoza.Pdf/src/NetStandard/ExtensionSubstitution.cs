@@ -13,45 +13,45 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		/// <param name="address">поток</param>
+		/// <param name="stream">поток</param>
 		/// <param name="outputMap">выходной параметр - формат таблицы - тип поиска</param>
-		internal static LookupSubtable Read(Stream address, GsubTable previousAddress, out ushort outputMap)
+		internal static LookupSubtable Read(Stream stream, GsubTable previousAddress, out ushort outputMap)
 		{
-			long previousAddress2 = address.Position;
+			long previousAddress2 = stream.Position;
 
 			//запускается в том контексте, когда известно, что здесь должны храниться нужные таблицы
 			bool isValid = true;
 			//формат
-			OtfTable.ReadUInt16(address, ref isValid);
+			OtfTable.ReadUInt16(stream, ref isValid);
 			//тип поиска
-			outputMap = OtfTable.ReadUInt16(address, ref isValid);
+			outputMap = OtfTable.ReadUInt16(stream, ref isValid);
 			//смещение структур (начало отсчета information)
-			uint containerSet = OtfTable.ReadUInt32(address, ref isValid);
+			uint containerSet = OtfTable.ReadUInt32(stream, ref isValid);
 
 			//переход к началу расчета таблицы lookup-а
-			address.Seek(previousAddress2 + containerSet, SeekOrigin.Begin);
+			stream.Seek(previousAddress2 + containerSet, SeekOrigin.Begin);
 
 			//определение требуемой таблицы
 			switch (outputMap)
 			{
 				case 1:
 					//Single substitution
-					return OtfSingleSubstitution.Read(address);
+					return OtfSingleSubstitution.Read(stream);
 				case 2:
 					//Multiple substitution
-					return OtfMultipleSubstitution.Read(address);
+					return OtfMultipleSubstitution.Read(stream);
 				case 3:
 					//Alternate substitution
-					return OtfAlternateSubstitution.Read(address);
+					return OtfAlternateSubstitution.Read(stream);
 				case 4:
 					//Ligature substitution
-					return LigatureSubstitution.Read(address);
+					return LigatureSubstitution.Read(stream);
 				case 5:
 					//Contextual substitution
-					return OtfContextSubstitution.Read(address, previousAddress);
+					return OtfContextSubstitution.Read(stream, previousAddress);
 				case 6:
 					//Chained contexts substitution
-					return OtfChainingContextSubstitution.Read(address, previousAddress);
+					return OtfChainingContextSubstitution.Read(stream, previousAddress);
 				case 7:
 					//Extension substitution
 					return null;

@@ -52,20 +52,20 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static FeatureTable Read(Stream address, int previousAddress)
+		internal static FeatureTable Read(Stream stream, int previousAddress)
 		{
-			long previousAddress2 = address.Position;
+			long previousAddress2 = stream.Position;
 
 			FeatureTable sender = new FeatureTable();
 			if (previousAddress > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
 			}
 
-			sender.featureParams = OtfTable.ReadUInt16(address, ref sender.isValid);
-			sender.lookupIndexCount = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.featureParams = OtfTable.ReadUInt16(stream, ref sender.isValid);
+			sender.lookupIndexCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			sender.lookupListIndices = new ushort[sender.lookupIndexCount];
-			OtfTable.ReadUInt16Array(address, sender.lookupListIndices, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, sender.lookupListIndices, ref sender.isValid);
 
 			return sender;
 		}

@@ -23,19 +23,19 @@ namespace Mivoza.Pdf.NetStandard
         /// /FT or /Kids present, is split in two. The annotation keys are moved onto a new child
         /// widget, which is added under the field's /Kids array.
         /// </summary>
-        internal static PdfCosDictionary GetWidget(PdfCosDictionary address)
+        internal static PdfCosDictionary GetWidget(PdfCosDictionary dictionary)
         {
-            String subtype = address.GetString("/Subtype", "");
-            String fieldType = address.GetString("/FT", "");
+            String subtype = dictionary.GetString("/Subtype", "");
+            String fieldType = dictionary.GetString("/FT", "");
 
             PdfCosDictionaryContainer widget = null;
-            PdfCosArray kids = address[PdfNames.Kids] as PdfCosArray;
+            PdfCosArray kids = dictionary[PdfNames.Kids] as PdfCosArray;
 
             // A bare widget, one with no /FT and no /Kids, is already a pure annotation and is
             // returned as it is.
             if (kids == null && (subtype == "/Widget" && fieldType == ""))
             {
-                widget = address as PdfCosDictionaryContainer;
+                widget = dictionary as PdfCosDictionaryContainer;
 
             }
             else
@@ -44,25 +44,25 @@ namespace Mivoza.Pdf.NetStandard
                 if (kids == null)
                 {
                     kids = new PdfCosArray();
-                    address[PdfNames.Kids] = kids;
+                    dictionary[PdfNames.Kids] = kids;
                 }
 
                 widget = new PdfCosDictionaryContainer();
                 widget[PdfNames.Type] = PdfNames.Annot;
                 widget[PdfNames.Subtype] = PdfNames.Widget;
-                widget[PdfNames.Parent] = address;
+                widget[PdfNames.Parent] = dictionary;
                 kids.Add(widget);
 
-                MoveKey("/Type", address, widget);
-                MoveKey("/Subtype", address, widget);
-                MoveKey("/Rect", address, widget);
-                MoveKey("/AP", address, widget);
-                MoveKey("/AA", address, widget);
-                MoveKey("/AS", address, widget);
-                MoveKey("/F", address, widget);
-                MoveKey("/MK", address, widget);
-                MoveKey("/BS", address, widget);
-                MoveKey("/P", address, widget);
+                MoveKey("/Type", dictionary, widget);
+                MoveKey("/Subtype", dictionary, widget);
+                MoveKey("/Rect", dictionary, widget);
+                MoveKey("/AP", dictionary, widget);
+                MoveKey("/AA", dictionary, widget);
+                MoveKey("/AS", dictionary, widget);
+                MoveKey("/F", dictionary, widget);
+                MoveKey("/MK", dictionary, widget);
+                MoveKey("/BS", dictionary, widget);
+                MoveKey("/P", dictionary, widget);
             }
 
             return widget;
@@ -86,11 +86,11 @@ namespace Mivoza.Pdf.NetStandard
         /// /DA is inheritable, so the nearest ancestor with a non-empty value wins. The result is
         /// an empty string when none is found.
         /// </summary>
-        internal static String GetDefaultAppearance(PdfCosDictionary address)
+        internal static String GetDefaultAppearance(PdfCosDictionary dictionary)
         {
-            PdfCosDictionary parent = address[PdfNames.Parent] as PdfCosDictionary;
+            PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
-            String defaultAppearance = address.GetString("/DA", "");
+            String defaultAppearance = dictionary.GetString("/DA", "");
 
             while ((defaultAppearance == "" && parent != null))
             {
@@ -107,11 +107,11 @@ namespace Mivoza.Pdf.NetStandard
         /// of these fail, a Type1 font dictionary is built for the Arial, Helvetica or Courier
         /// names. The result is null for any other name.
         /// </summary>
-        internal static PdfCosDictionary FindFont(PdfCosDictionary address, String previousAddress)
+        internal static PdfCosDictionary FindFont(PdfCosDictionary dictionary, String previousAddress)
         {
             PdfCosDictionary font = null;
 
-            PdfCosDictionary appearance = address[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary appearance = dictionary[PdfNames.AP] as PdfCosDictionary;
 
             if (appearance != null)
             {
@@ -140,7 +140,7 @@ namespace Mivoza.Pdf.NetStandard
 
             do
             {
-                PdfCosDictionary current = address;
+                PdfCosDictionary current = dictionary;
 
                 if (font == null)
                 {
@@ -216,12 +216,12 @@ namespace Mivoza.Pdf.NetStandard
                 // requested name, so later lookups find it locally.
                 if (inherited)
                 {
-                    PdfCosDictionary defaultResources = address[PdfNames.DR] as PdfCosDictionary;
+                    PdfCosDictionary defaultResources = dictionary[PdfNames.DR] as PdfCosDictionary;
 
                     if (defaultResources == null)
                     {
                         defaultResources = new PdfCosDictionary();
-                        address[PdfNames.DR] = defaultResources;
+                        dictionary[PdfNames.DR] = defaultResources;
                     }
 
                     PdfCosDictionary fontResources = defaultResources[PdfNames.Font] as PdfCosDictionary;
@@ -244,21 +244,21 @@ namespace Mivoza.Pdf.NetStandard
         /// inherited entries merged in. It returns null when no field type is found anywhere in the
         /// chain.
         /// </summary>
-        internal static PdfCosDictionary CreateStandaloneField(PdfCosDictionary address)
+        internal static PdfCosDictionary CreateStandaloneField(PdfCosDictionary dictionary)
         {
-            if (address == null)
+            if (dictionary == null)
             {
                 return null;
             }
 
-            PdfCosDictionaryContainer field = new PdfCosDictionaryContainer(address);
+            PdfCosDictionaryContainer field = new PdfCosDictionaryContainer(dictionary);
 
             field[PdfNames.Parent] = null;
 
-            String fullName = address.GetString("/T", "");
-            String fieldType = address.GetString("/FT", "");
+            String fullName = dictionary.GetString("/T", "");
+            String fieldType = dictionary.GetString("/FT", "");
 
-            var parent = address[PdfNames.Parent] as PdfCosDictionary;
+            var parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
             while ((parent != null))
             {
@@ -348,13 +348,13 @@ namespace Mivoza.Pdf.NetStandard
         /// whose first kid is a widget without /T counts as terminal, because its kids are widgets
         /// rather than child fields.
         /// </summary>
-        internal static void CollectFields(PdfCosArray address, Forms.PdfFieldCollection previousAddress)
+        internal static void CollectFields(PdfCosArray array, Forms.PdfFieldCollection previousAddress)
         {
 
-            for (int i = 0; (i < address.Length); i++)
+            for (int i = 0; (i < array.Length); i++)
             {
 
-                PdfCosDictionary fieldDictionary = address[i] as PdfCosDictionary;
+                PdfCosDictionary fieldDictionary = array[i] as PdfCosDictionary;
 
                 if ((fieldDictionary != null))
                 {
@@ -413,13 +413,13 @@ namespace Mivoza.Pdf.NetStandard
         /// Turns a dotted /T into a chain of new parent nodes. For example, "a.b.c" keeps "c" on
         /// the given dictionary under new parents "b" and "a". The topmost node is returned.
         /// </summary>
-        internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary address)
+        internal static PdfCosDictionary ExpandDottedName(PdfCosDictionary dictionary)
         {
-            String[] nameParts = address.GetString("/T", "").Split(new char[] { '.' });
+            String[] nameParts = dictionary.GetString("/T", "").Split(new char[] { '.' });
 
-            PdfCosDictionary root = address;
+            PdfCosDictionary root = dictionary;
 
-            address[PdfNames.T] = new PdfCosString(nameParts[(nameParts.Length - 1)]);
+            dictionary[PdfNames.T] = new PdfCosString(nameParts[(nameParts.Length - 1)]);
 
             for (int i = (nameParts.Length - 2); i >= 0; i--)
             {
@@ -447,19 +447,19 @@ namespace Mivoza.Pdf.NetStandard
         /// parent's /T, /FT and /Ff are tried. An empty name is replaced by a random GUID, so the
         /// field can still be keyed.
         /// </summary>
-        internal static Forms.PdfField CreateField(PdfCosDictionary address, bool previousAddress)
+        internal static Forms.PdfField CreateField(PdfCosDictionary dictionary, bool previousAddress)
         {
-            String name = address.GetString("/T", "");
-            String fieldType = address.GetString("/FT", "");
-            int flags = address.GetInt("/Ff", 0);
+            String name = dictionary.GetString("/T", "");
+            String fieldType = dictionary.GetString("/FT", "");
+            int flags = dictionary.GetInt("/Ff", 0);
 
             Forms.PdfFieldType type = GetFieldType(fieldType, flags);
 
             if (type == Forms.PdfFieldType.Unknown)
             {
-                if (address[PdfNames.Parent] != null)
+                if (dictionary[PdfNames.Parent] != null)
                 {
-                    PdfCosDictionary parent = address[PdfNames.Parent] as PdfCosDictionary;
+                    PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
                     if (parent != null)
                     {
@@ -487,31 +487,31 @@ namespace Mivoza.Pdf.NetStandard
             {
 
                 case Forms.PdfFieldType.TextBox:
-                    field = new Forms.PdfTextBoxField(name, address, previousAddress);
+                    field = new Forms.PdfTextBoxField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.PushButton:
-                    field = new Forms.PdfPushButtonField(name, address, previousAddress);
+                    field = new Forms.PdfPushButtonField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.CheckBox:
-                    field = new Forms.PdfCheckBoxField(name, address, previousAddress);
+                    field = new Forms.PdfCheckBoxField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.RadioButton:
-                    field = new Forms.PdfRadioButtonField(name, address, previousAddress);
+                    field = new Forms.PdfRadioButtonField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.ComboBox:
-                    field = new Forms.PdfComboBoxField(name, address, previousAddress);
+                    field = new Forms.PdfComboBoxField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.ListBox:
-                    field = new Forms.PdfListBoxField(name, address, previousAddress);
+                    field = new Forms.PdfListBoxField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.Signature:
-                    field = new Forms.PdfSignatureField(name, address, previousAddress);
+                    field = new Forms.PdfSignatureField(name, dictionary, previousAddress);
                     break;
 
                 case Forms.PdfFieldType.Unknown:
@@ -707,11 +707,11 @@ namespace Mivoza.Pdf.NetStandard
             return mappedFont;
         }
 
-        internal static Core.Cos.PdfCosStream GetNormalAppearanceStream(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress)
+        internal static Core.Cos.PdfCosStream GetNormalAppearanceStream(Annotations.PdfAnnotation address, PdfCosDictionary dictionary)
         {
             PdfCosStream stream = null;
 
-            PdfCosDictionary appearance = previousAddress[PdfNames.AP] as PdfCosDictionary;
+            PdfCosDictionary appearance = dictionary[PdfNames.AP] as PdfCosDictionary;
 
             // When /AP is missing, the annotation is asked to build its appearance, and /AP is
             // then read again from the same dictionary.
@@ -720,7 +720,7 @@ namespace Mivoza.Pdf.NetStandard
                 if (address != null)
                 {
                     address.BuildAppearance();
-                    appearance = previousAddress[PdfNames.AP] as PdfCosDictionary;
+                    appearance = dictionary[PdfNames.AP] as PdfCosDictionary;
                 }
             }
 
@@ -728,7 +728,7 @@ namespace Mivoza.Pdf.NetStandard
             {
                 PdfCosDictionary normal = appearance[PdfNames.N] as PdfCosDictionary;
 
-                String state = previousAddress.GetKeyValueAsString(PdfNames.AS, "");
+                String state = dictionary.GetKeyValueAsString(PdfNames.AS, "");
 
                 // Widgets with several states, such as check boxes, keep one stream per state
                 // under /N, and /AS chooses which one is used.
@@ -752,7 +752,7 @@ namespace Mivoza.Pdf.NetStandard
             return stream;
         }
 
-        internal static void FlattenAnnotation(Annotations.PdfAnnotation address, PdfCosDictionary previousAddress, System.IO.Stream outputMap, bool containerSet)
+        internal static void FlattenAnnotation(Annotations.PdfAnnotation address, PdfCosDictionary dictionary, System.IO.Stream stream, bool containerSet)
         {
             // When containerSet is true, a text field whose value is empty is flattened only if
             // its /MK entry has a background or border colour. Otherwise nothing would be drawn,
@@ -763,16 +763,16 @@ namespace Mivoza.Pdf.NetStandard
                 String fieldType = "";
 
                 bool inheritsFromParent = false;
-                if ((previousAddress[PdfNames.FT] != null))
+                if ((dictionary[PdfNames.FT] != null))
                 {
 
-                    fieldType = previousAddress.GetKeyValueAsString(PdfNames.FT, "");
+                    fieldType = dictionary.GetKeyValueAsString(PdfNames.FT, "");
 
                 }
                 else
                 {
 
-                    PdfCosDictionary parent = previousAddress[PdfNames.Parent] as PdfCosDictionary;
+                    PdfCosDictionary parent = dictionary[PdfNames.Parent] as PdfCosDictionary;
 
                     if ((parent != null))
                     {
@@ -790,10 +790,10 @@ namespace Mivoza.Pdf.NetStandard
 
                     String value = "";
 
-                    if ((previousAddress[PdfNames.V] != null))
+                    if ((dictionary[PdfNames.V] != null))
                     {
 
-                        value = previousAddress.GetKeyValueAsString(PdfNames.V, "");
+                        value = dictionary.GetKeyValueAsString(PdfNames.V, "");
 
 
                         // When the widget has no field type of its own, an empty value on the
@@ -801,7 +801,7 @@ namespace Mivoza.Pdf.NetStandard
                         if ((value == "" & inheritsFromParent))
                         {
 
-                            value = (previousAddress[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+                            value = (dictionary[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
 
                         }
 
@@ -809,14 +809,14 @@ namespace Mivoza.Pdf.NetStandard
                     else if ((inheritsFromParent))
                     {
 
-                        value = (previousAddress[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
+                        value = (dictionary[PdfNames.Parent] as PdfCosDictionary).GetKeyValueAsString(PdfNames.V, "");
 
                     }
 
                     if ((value == ""))
                     {
 
-                        PdfCosDictionary appearanceCharacteristics = previousAddress[PdfNames.MK] as PdfCosDictionary;
+                        PdfCosDictionary appearanceCharacteristics = dictionary[PdfNames.MK] as PdfCosDictionary;
 
                         if ((appearanceCharacteristics == null))
                         {
@@ -840,7 +840,7 @@ namespace Mivoza.Pdf.NetStandard
 
             }
 
-            var rect = previousAddress[PdfNames.Rect] as PdfCosArray;
+            var rect = dictionary[PdfNames.Rect] as PdfCosArray;
 
             if ((rect == null || rect.Length != 4))
             {
@@ -859,14 +859,14 @@ namespace Mivoza.Pdf.NetStandard
             double width = Math.Abs((x2 - x1));
             double height = Math.Abs((y2 - y1));
 
-            PdfCosStream appearanceStream = GetNormalAppearanceStream(address, previousAddress);
+            PdfCosStream appearanceStream = GetNormalAppearanceStream(address, dictionary);
 
             // Degenerate rectangles, and annotations with no usable normal appearance, are skipped
             // without drawing anything.
             if (((appearanceStream != null) && (width > 0) && (height > 0)))
             {
 
-                var page = previousAddress[PdfNames.P] as PdfCosDictionary;
+                var page = dictionary[PdfNames.P] as PdfCosDictionary;
                 var resources = page[PdfNames.Resources] as PdfCosDictionary;
                 // With no /Resources on the page, the page tree is walked up through /Parent to
                 // find inherited resources. A new dictionary is created on the page only when no
@@ -956,12 +956,12 @@ namespace Mivoza.Pdf.NetStandard
 
                 // The new drawing is appended after the existing page content, so it paints on top
                 // of it.
-                outputMap.Seek(0, System.IO.SeekOrigin.End);
+                stream.Seek(0, System.IO.SeekOrigin.End);
 
-                PdfTokenWriter.WriteText(outputMap, "q ");
-                PdfTokenWriter.WriteNumbers(outputMap, new double[] { scaleX, 0, 0, scaleY, offsetX, offsetY });
+                PdfTokenWriter.WriteText(stream, "q ");
+                PdfTokenWriter.WriteNumbers(stream, new double[] { scaleX, 0, 0, scaleY, offsetX, offsetY });
 
-                PdfTokenWriter.WriteText(outputMap, " cm ");
+                PdfTokenWriter.WriteText(stream, " cm ");
 
                 int index = 1;
 
@@ -972,7 +972,7 @@ namespace Mivoza.Pdf.NetStandard
                     index += 1;
                     xObjectName = "/An" + index.ToString();
                 }
-                PdfTokenWriter.WriteText(outputMap, (xObjectName + " Do Q\n"));
+                PdfTokenWriter.WriteText(stream, (xObjectName + " Do Q\n"));
 
                 xObjects[xObjectName] = appearanceStream;
             }

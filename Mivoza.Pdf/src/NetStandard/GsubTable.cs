@@ -92,25 +92,25 @@ namespace Mivoza.Pdf.NetStandard
         /// Offsets in the header are relative to position1, the start of the table.
         /// </summary>
         internal static GsubTable Read(
-          System.IO.Stream address,
+          System.IO.Stream stream,
           uint previousAddress,
           PdfTrueTypeFontFeatures outputMap)
         {
-            var position1 = address.Position;
+            var position1 = stream.Position;
             var instance = new GsubTable();
             if (previousAddress > 0U)
-                instance.IsValid = position1 + previousAddress <= address.Length;
-            instance.majorVersion = ReadUInt16(address, ref instance.isValid);
-            instance.minorVersion = ReadUInt16(address, ref instance.isValid);
-            instance.scriptListOffset = ReadUInt16(address, ref instance.isValid);
-            instance.featureListOffset = ReadUInt16(address, ref instance.isValid);
-            instance.lookupListOffset = ReadUInt16(address, ref instance.isValid);
+                instance.IsValid = position1 + previousAddress <= stream.Length;
+            instance.majorVersion = ReadUInt16(stream, ref instance.isValid);
+            instance.minorVersion = ReadUInt16(stream, ref instance.isValid);
+            instance.scriptListOffset = ReadUInt16(stream, ref instance.isValid);
+            instance.featureListOffset = ReadUInt16(stream, ref instance.isValid);
+            instance.lookupListOffset = ReadUInt16(stream, ref instance.isValid);
             // Script list first, then feature list. The feature scans below need the feature list
             // already loaded.
-            address.Seek(position1 + instance.scriptListOffset, System.IO.SeekOrigin.Begin);
-            instance.scriptList = OtfScriptList.Read(address, 0);
-            address.Seek(position1 + instance.featureListOffset, System.IO.SeekOrigin.Begin);
-            instance.featureList = OtfFeatureList.Read(address, 0, outputMap);
+            stream.Seek(position1 + instance.scriptListOffset, System.IO.SeekOrigin.Begin);
+            instance.scriptList = OtfScriptList.Read(stream, 0);
+            stream.Seek(position1 + instance.featureListOffset, System.IO.SeekOrigin.Begin);
+            instance.featureList = OtfFeatureList.Read(stream, 0, outputMap);
             // Each enabled feature fills its own index list from the matching feature records.
             // Disabled features leave their list empty, so applying them changes nothing.
             if (outputMap.EnableVerticalGlyphs)
@@ -125,8 +125,8 @@ namespace Mivoza.Pdf.NetStandard
                 instance.CollectLookupIndices(instance.standardLigatureLookups, OtfFeatureTag.Liga);
             // Lookups are read last and are given this instance, after the feature lists are
             // filled.
-            address.Seek(position1 + instance.lookupListOffset, System.IO.SeekOrigin.Begin);
-            instance.lookupList = OtfLookupList.Read(address, 0, instance, null);
+            stream.Seek(position1 + instance.lookupListOffset, System.IO.SeekOrigin.Begin);
+            instance.lookupList = OtfLookupList.Read(stream, 0, instance, null);
             return instance;
         }
 

@@ -17,30 +17,30 @@ namespace Mivoza.Pdf.NetStandard
         internal MappingFormatHeader Header => header;
 
         internal static IndexSubtable Read(
-          System.IO.Stream address,
+          System.IO.Stream stream,
           uint previousAddress)
         {
             // Any format number other than 1 to 5 yields null, so callers must handle a missing
             // mapping.
             IndexSubtable resourceResolver = null;
             // Zero skips the length check here, because the header length is fixed.
-            var instance = MappingFormatHeader.Read(address, 0U);
+            var instance = MappingFormatHeader.Read(stream, 0U);
             switch (instance.Format)
             {
                 case 1:
-                    resourceResolver = IndexSubtableFormat1.Read(address, previousAddress);
+                    resourceResolver = IndexSubtableFormat1.Read(stream, previousAddress);
                     break;
                 case 2:
-                    resourceResolver = IndexSubtableFormat2.Read(address);
+                    resourceResolver = IndexSubtableFormat2.Read(stream);
                     break;
                 case 3:
-                    resourceResolver = IndexSubtableFormat3.Read(address, previousAddress);
+                    resourceResolver = IndexSubtableFormat3.Read(stream, previousAddress);
                     break;
                 case 4:
-                    resourceResolver = IndexSubtableFormat4.Read(address);
+                    resourceResolver = IndexSubtableFormat4.Read(stream);
                     break;
                 case 5:
-                    resourceResolver = IndexSubtableFormat5.Read(address);
+                    resourceResolver = IndexSubtableFormat5.Read(stream);
                     break;
             }
             if (resourceResolver != null)

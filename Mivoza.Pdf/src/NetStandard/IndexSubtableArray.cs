@@ -22,23 +22,23 @@ namespace Mivoza.Pdf.NetStandard
         internal IndexSubtable Subtable => this.subtable;
 
         internal static IndexSubtableArray Read(
-            System.IO.Stream address,
+            System.IO.Stream stream,
             uint previousAddress,
             uint outputMap)
         {
-            var position = address.Position;
+            var position = stream.Position;
             var instance = new IndexSubtableArray();
             if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= address.Length;
-            instance.firstGlyph = ReadUInt16(address, ref instance.isValid);
-            instance.lastGlyph = ReadUInt16(address, ref instance.isValid);
+                instance.IsValid = position + previousAddress <= stream.Length;
+            instance.firstGlyph = ReadUInt16(stream, ref instance.isValid);
+            instance.lastGlyph = ReadUInt16(stream, ref instance.isValid);
             // This offset is relative to outputMap, not to where this header starts, so the caller
             // must pass the right base.
-            var num1 = ReadUInt32(address, ref instance.isValid);
-            address.Seek(outputMap + num1, System.IO.SeekOrigin.Begin);
+            var num1 = ReadUInt32(stream, ref instance.isValid);
+            stream.Seek(outputMap + num1, System.IO.SeekOrigin.Begin);
             // The count is inclusive of both ends; a first id of 10 and a last id of 14 give 5
             // entries.
-            instance.subtable = IndexSubtable.Read(address, instance.lastGlyph - (uint)instance.firstGlyph + 1U);
+            instance.subtable = IndexSubtable.Read(stream, instance.lastGlyph - (uint)instance.firstGlyph + 1U);
             return instance;
         }
     }

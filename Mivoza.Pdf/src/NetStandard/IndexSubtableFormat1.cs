@@ -13,18 +13,18 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat1 Read(System.IO.Stream address, uint previousAddress)
+        internal static IndexSubtableFormat1 Read(System.IO.Stream stream, uint previousAddress)
         {
             // The entry count is capped by the bytes left. For example, 100 bytes left and 30
             // entries requested give 25 entries and mark the table invalid.
-            var available = System.Math.Max(0L, address.Length - address.Position) / 4;
+            var available = System.Math.Max(0L, stream.Length - stream.Position) / 4;
             var instance = new IndexSubtableFormat1()
             {
                 offsets = new uint[System.Math.Min(previousAddress, available)],
             };
             if (previousAddress > available)
                 instance.isValid = false;
-            ReadUInt32Array(address, instance.offsets, ref instance.isValid);
+            ReadUInt32Array(stream, instance.offsets, ref instance.isValid);
             return instance;
         }
 

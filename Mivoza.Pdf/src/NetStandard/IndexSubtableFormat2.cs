@@ -14,11 +14,11 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat2 Read(System.IO.Stream address)
+        internal static IndexSubtableFormat2 Read(System.IO.Stream stream)
         {
             var instance = new IndexSubtableFormat2();
-            instance.imageSize = ReadUInt32(address, ref instance.isValid);
-            instance.namesMap = OtfBigGlyphMetrics.Read(address, 0U);
+            instance.imageSize = ReadUInt32(stream, ref instance.isValid);
+            instance.namesMap = OtfBigGlyphMetrics.Read(stream, 0U);
             return instance;
         }
 

@@ -13,18 +13,18 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat3 Read(System.IO.Stream address, uint previousAddress)
+        internal static IndexSubtableFormat3 Read(System.IO.Stream stream, uint previousAddress)
         {
             // Entries are two bytes each, so the bytes left are halved to get the cap. A request
             // beyond that cap marks the table invalid.
-            var available = System.Math.Max(0L, address.Length - address.Position) / 2;
+            var available = System.Math.Max(0L, stream.Length - stream.Position) / 2;
             var instance = new IndexSubtableFormat3()
             {
                 syncObjectCollection = new ushort[System.Math.Min(previousAddress, available)],
             };
             if (previousAddress > available)
                 instance.isValid = false;
-            ReadUInt16Array(address, instance.syncObjectCollection, ref instance.isValid);
+            ReadUInt16Array(stream, instance.syncObjectCollection, ref instance.isValid);
             return instance;
         }
 

@@ -14,12 +14,12 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat4 Read(System.IO.Stream address)
+        internal static IndexSubtableFormat4 Read(System.IO.Stream stream)
         {
             var instance = new IndexSubtableFormat4();
             // The stored value is one less than the number of pairs, so one is added.
-            var count = (long)ReadUInt32(address, ref instance.isValid) + 1;
-            var available = System.Math.Max(0L, address.Length - address.Position) / 4;
+            var count = (long)ReadUInt32(stream, ref instance.isValid) + 1;
+            var available = System.Math.Max(0L, stream.Length - stream.Position) / 4;
             if (count > available)
             {
                 instance.isValid = false;
@@ -27,7 +27,7 @@ namespace Mivoza.Pdf.NetStandard
             }
             // Two ushorts per pair: even slots hold ids and odd slots hold offsets.
             var dataCollection = new ushort[count * 2];
-            ReadUInt16Array(address, dataCollection, ref instance.isValid);
+            ReadUInt16Array(stream, dataCollection, ref instance.isValid);
             instance.glyphOffsets = new Dictionary<ushort, ushort>();
             for (var index = 0; index < dataCollection.Length; index += 2)
                 instance.glyphOffsets[dataCollection[index]] = dataCollection[index + 1];

@@ -17,19 +17,19 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat5 Read(System.IO.Stream address)
+        internal static IndexSubtableFormat5 Read(System.IO.Stream stream)
         {
             var instance = new IndexSubtableFormat5();
-            instance.imageSize = ReadUInt32(address, ref instance.isValid);
-            instance.namesMap = OtfBigGlyphMetrics.Read(address, 0U);
-            var size = ReadUInt32(address, ref instance.isValid);
-            var available = Math.Max(0L, address.Length - address.Position) / 2;
+            instance.imageSize = ReadUInt32(stream, ref instance.isValid);
+            instance.namesMap = OtfBigGlyphMetrics.Read(stream, 0U);
+            var size = ReadUInt32(stream, ref instance.isValid);
+            var available = Math.Max(0L, stream.Length - stream.Position) / 2;
             if (size > available)
                 instance.isValid = false;
             // The list is capped to what the stream can still hold, and an oversized count marks
             // the table invalid.
             instance.glyphIds = new ushort[Math.Min(size, available)];
-            ReadUInt16Array(address, instance.glyphIds, ref instance.isValid);
+            ReadUInt16Array(stream, instance.glyphIds, ref instance.isValid);
             return instance;
         }
 

@@ -13,10 +13,10 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		#region Public methods
 
-		internal IndirectObjectWrapper(PdfCosObject address)
+		internal IndirectObjectWrapper(PdfCosObject cosObject)
 		{
 			this.ObjectType = PdfCosObjectType.CosContainer;
-			this.wrappedObject = address;
+			this.wrappedObject = cosObject;
 		}
 
 		#endregion

@@ -186,9 +186,9 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal bool HasAdobeMarker => hasAdobeMarker;
 
-		internal JpegDecoder(Stream address)
+		internal JpegDecoder(Stream stream)
 		{
-			input = address;
+			input = stream;
 			colorTransform = -1;
 			this.progressive = (interleavedScan = false);
 			width = (height = 0);
@@ -336,13 +336,13 @@ namespace Mivoza.Pdf.NetStandard
 			return true;
 		}
 
-		internal void WritePixels(Stream address, bool previousAddress)
+		internal void WritePixels(Stream stream, bool previousAddress)
 		{
 			int num = ((componentCount == 3 && isCmyk) ? 4 : componentCount);
 			if (previousAddress)
 			{
 				byte[] array2 = new byte[num];
-				byte[] array3 = (address as PdfImageStream).Strips[0];
+				byte[] array3 = (stream as PdfImageStream).Strips[0];
 				if (isCmyk)
 				{
 					double n = 0.0;
@@ -389,7 +389,7 @@ namespace Mivoza.Pdf.NetStandard
 					ReadPixel(array5, num2);
 					num2 += num;
 				}
-				address.Write(array5, 0, array5.Length);
+				stream.Write(array5, 0, array5.Length);
 			}
 		}
 

@@ -13,32 +13,32 @@ namespace Mivoza.Pdf.NetStandard
         internal ChainContextPositioningFormat3()
         {}
 
-        internal static ChainContextPositioningFormat3 Read(Stream address)
+        internal static ChainContextPositioningFormat3 Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             ChainContextPositioningFormat3 lookup = new ChainContextPositioningFormat3();
-            lookup.pathToken = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort backtrackCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.pathToken = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort backtrackCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] backtrackOffsets = new ushort[backtrackCount];
-            OtfTable.ReadUInt16Array(address, backtrackOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, backtrackOffsets, ref lookup.isValid);
             lookup.backtrackCoverages = new CoverageTable[backtrackCount];
-            ushort inputCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort inputCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] inputOffsets = new ushort[inputCount];
-            OtfTable.ReadUInt16Array(address, inputOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, inputOffsets, ref lookup.isValid);
             lookup.inputCoverages = new CoverageTable[inputCount];
-            ushort lookaheadCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort lookaheadCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] lookaheadOffsets = new ushort[lookaheadCount];
-            OtfTable.ReadUInt16Array(address, lookaheadOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, lookaheadOffsets, ref lookup.isValid);
             lookup.lookaheadCoverages = new CoverageTable[lookaheadCount];
-            ushort recordCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            ushort recordCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             lookup.lookupRecords = new ushort[recordCount * 2];
-            OtfTable.ReadUInt16Array(address, lookup.lookupRecords, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, lookup.lookupRecords, ref lookup.isValid);
             for (int i = 0; i < backtrackCount; i++)
             {
                 if (backtrackOffsets[i] > 0)
                 {
-                    address.Seek(start + backtrackOffsets[i], SeekOrigin.Begin);
-                    lookup.backtrackCoverages[i] = CoverageTable.Read(address);
+                    stream.Seek(start + backtrackOffsets[i], SeekOrigin.Begin);
+                    lookup.backtrackCoverages[i] = CoverageTable.Read(stream);
                 }
             }
 
@@ -46,8 +46,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (inputOffsets[i] > 0)
                 {
-                    address.Seek(start + inputOffsets[i], SeekOrigin.Begin);
-                    lookup.inputCoverages[i] = CoverageTable.Read(address);
+                    stream.Seek(start + inputOffsets[i], SeekOrigin.Begin);
+                    lookup.inputCoverages[i] = CoverageTable.Read(stream);
                 }
             }
 
@@ -55,8 +55,8 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (lookaheadOffsets[i] > 0)
                 {
-                    address.Seek(start + lookaheadOffsets[i], SeekOrigin.Begin);
-                    lookup.lookaheadCoverages[i] = CoverageTable.Read(address);
+                    stream.Seek(start + lookaheadOffsets[i], SeekOrigin.Begin);
+                    lookup.lookaheadCoverages[i] = CoverageTable.Read(stream);
                 }
             }
 
@@ -102,27 +102,27 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static ContextPositioning Read(
-            Stream address, OtfGsubTable previousAddress)
+            Stream stream, OtfGsubTable previousAddress)
         {
-            long start = address.Position;
+            long start = stream.Position;
             ContextPositioning lookup = null;
             bool valid = true;
-            ushort format = OtfTable.ReadUInt16(address, ref valid);
+            ushort format = OtfTable.ReadUInt16(stream, ref valid);
             if (valid)
             {
-                address.Seek(-2, SeekOrigin.Current);
+                stream.Seek(-2, SeekOrigin.Current);
                 switch (format)
                 {
                     case 1:
-                        lookup = ContextPositioningFormat1.Read(address);
+                        lookup = ContextPositioningFormat1.Read(stream);
                         break;
 
                     case 2:
-                        lookup = ContextPositioningFormat2.Read(address);
+                        lookup = ContextPositioningFormat2.Read(stream);
                         break;
 
                     case 3:
-                        lookup = ContextPositioningFormat3.Read(address);
+                        lookup = ContextPositioningFormat3.Read(stream);
                         break;
                 }
             }
@@ -149,19 +149,19 @@ namespace Mivoza.Pdf.NetStandard
         internal ContextPositioningFormat1()
         {}
 
-        internal static ContextPositioningFormat1 Read(Stream address)
+        internal static ContextPositioningFormat1 Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             ContextPositioningFormat1 lookup = new ContextPositioningFormat1();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort ruleSetCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort ruleSetCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] ruleSetOffsets = new ushort[ruleSetCount];
-            OtfTable.ReadUInt16Array(address, ruleSetOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, ruleSetOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
-                address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = CoverageTable.Read(address);
+                stream.Seek(start + coverageOffset, SeekOrigin.Begin);
+                lookup.coverage = CoverageTable.Read(stream);
             }
 
             lookup.ruleSets = new ContextRule[ruleSetCount][];
@@ -169,15 +169,15 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (ruleSetOffsets[i] != 0)
                 {
-                    address.Seek(start + ruleSetOffsets[i], SeekOrigin.Begin);
-                    ushort ruleCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                    stream.Seek(start + ruleSetOffsets[i], SeekOrigin.Begin);
+                    ushort ruleCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
-                    OtfTable.ReadUInt16Array(address, ruleOffsets, ref lookup.isValid);
+                    OtfTable.ReadUInt16Array(stream, ruleOffsets, ref lookup.isValid);
                     lookup.ruleSets[i] = new ContextRule[ruleCount];
                     for (int j = 0; j < ruleCount; j++)
                     {
-                        address.Seek(start + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        lookup.ruleSets[i][j] = ContextRule.Read(address);
+                        stream.Seek(start + ruleSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
+                        lookup.ruleSets[i][j] = ContextRule.Read(stream);
                     }
                 }
             }
@@ -200,26 +200,26 @@ namespace Mivoza.Pdf.NetStandard
         internal ContextPositioningFormat2()
         {}
 
-        internal static ContextPositioningFormat2 Read(Stream address)
+        internal static ContextPositioningFormat2 Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             ContextPositioningFormat2 lookup = new ContextPositioningFormat2();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classDefOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classSetCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classDefOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classSetCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] classSetOffsets = new ushort[classSetCount];
-            OtfTable.ReadUInt16Array(address, classSetOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, classSetOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
-                address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = CoverageTable.Read(address);
+                stream.Seek(start + coverageOffset, SeekOrigin.Begin);
+                lookup.coverage = CoverageTable.Read(stream);
             }
 
             if (classDefOffset > 0)
             {
-                address.Seek(start + classDefOffset, SeekOrigin.Begin);
-                lookup.classDefinition = OtfClassDefinition.Read(address);
+                stream.Seek(start + classDefOffset, SeekOrigin.Begin);
+                lookup.classDefinition = OtfClassDefinition.Read(stream);
             }
 
             lookup.classRuleSets = new ContextRule[classSetCount][];
@@ -227,15 +227,15 @@ namespace Mivoza.Pdf.NetStandard
             {
                 if (classSetOffsets[i] != 0)
                 {
-                    address.Seek(start + classSetOffsets[i], SeekOrigin.Begin);
-                    ushort ruleCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                    stream.Seek(start + classSetOffsets[i], SeekOrigin.Begin);
+                    ushort ruleCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                     ushort[] ruleOffsets = new ushort[ruleCount];
-                    OtfTable.ReadUInt16Array(address, ruleOffsets, ref lookup.isValid);
+                    OtfTable.ReadUInt16Array(stream, ruleOffsets, ref lookup.isValid);
                     lookup.classRuleSets[i] = new ContextRule[ruleCount];
                     for (int j = 0; j < ruleCount; j++)
                     {
-                        address.Seek(start + classSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
-                        lookup.classRuleSets[i][j] = ContextRule.Read(address);
+                        stream.Seek(start + classSetOffsets[i] + ruleOffsets[j], SeekOrigin.Begin);
+                        lookup.classRuleSets[i][j] = ContextRule.Read(stream);
                     }
                 }
             }
@@ -257,24 +257,24 @@ namespace Mivoza.Pdf.NetStandard
         internal ContextPositioningFormat3()
         {}
 
-        internal static ContextPositioningFormat3 Read(Stream address)
+        internal static ContextPositioningFormat3 Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             ContextPositioningFormat3 lookup = new ContextPositioningFormat3();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort glyphCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort recordCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort glyphCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort recordCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] coverageOffsets = new ushort[glyphCount];
-            OtfTable.ReadUInt16Array(address, coverageOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, coverageOffsets, ref lookup.isValid);
             lookup.coverages = new CoverageTable[glyphCount];
             lookup.lookupRecords = new ushort[recordCount * 2];
-            OtfTable.ReadUInt16Array(address, lookup.lookupRecords, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, lookup.lookupRecords, ref lookup.isValid);
             for (int i = 0; i < coverageOffsets.Length; i++)
             {
                 if (coverageOffsets[i] > 0)
                 {
-                    address.Seek(start + coverageOffsets[i], SeekOrigin.Begin);
-                    lookup.coverages[i] = CoverageTable.Read(address);
+                    stream.Seek(start + coverageOffsets[i], SeekOrigin.Begin);
+                    lookup.coverages[i] = CoverageTable.Read(stream);
                 }
             }
 
@@ -307,28 +307,28 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static CursivePositioning Read(Stream address)
+        internal static CursivePositioning Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             CursivePositioning lookup = new CursivePositioning();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort entryExitCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort entryExitCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             lookup.entryExitAnchors = new AnchorTable[entryExitCount * 2];
             ushort[] anchorOffsets = new ushort[entryExitCount * 2];
-            OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, anchorOffsets, ref lookup.isValid);
             if (coverageOffset > 0)
             {
-                address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = CoverageTable.Read(address);
+                stream.Seek(start + coverageOffset, SeekOrigin.Begin);
+                lookup.coverage = CoverageTable.Read(stream);
             }
 
             for (int i = 0; i < anchorOffsets.Length; i++)
             {
                 if (anchorOffsets[i] != 0)
                 {
-                    address.Seek(start + anchorOffsets[i], SeekOrigin.Begin);
-                    lookup.entryExitAnchors[i] = AnchorTable.Read(address);
+                    stream.Seek(start + anchorOffsets[i], SeekOrigin.Begin);
+                    lookup.entryExitAnchors[i] = AnchorTable.Read(stream);
                 }
             }
 
@@ -346,24 +346,24 @@ namespace Mivoza.Pdf.NetStandard
         {}
 
         internal static PositioningSubtable Read(
-            Stream address, OtfGsubTable previousAddress, out ushort outputMap)
+            Stream stream, OtfGsubTable previousAddress, out ushort outputMap)
         {
-            long start = address.Position;
+            long start = stream.Position;
             bool valid = true;
-            OtfTable.ReadUInt16(address, ref valid);
-            outputMap = OtfTable.ReadUInt16(address, ref valid);
-            uint extensionOffset = OtfTable.ReadUInt32(address, ref valid);
-            address.Seek(start + extensionOffset, SeekOrigin.Begin);
+            OtfTable.ReadUInt16(stream, ref valid);
+            outputMap = OtfTable.ReadUInt16(stream, ref valid);
+            uint extensionOffset = OtfTable.ReadUInt32(stream, ref valid);
+            stream.Seek(start + extensionOffset, SeekOrigin.Begin);
             switch (outputMap)
             {
-                case 1: return SinglePositioning.Read(address);
-                case 2: return PairPositioning.Read(address);
-                case 3: return CursivePositioning.Read(address);
-                case 4: return MarkToBasePositioning.Read(address);
-                case 5: return MarkToLigaturePositioning.Read(address);
-                case 6: return MarkToMarkPositioning.Read(address);
-                case 7: return ContextPositioning.Read(address, previousAddress);
-                case 8: return OtfChainingContextPositioning.Read(address, previousAddress);
+                case 1: return SinglePositioning.Read(stream);
+                case 2: return PairPositioning.Read(stream);
+                case 3: return CursivePositioning.Read(stream);
+                case 4: return MarkToBasePositioning.Read(stream);
+                case 5: return MarkToLigaturePositioning.Read(stream);
+                case 6: return MarkToMarkPositioning.Read(stream);
+                case 7: return ContextPositioning.Read(stream, previousAddress);
+                case 8: return OtfChainingContextPositioning.Read(stream, previousAddress);
             }
 
             return null;
@@ -396,50 +396,50 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static PositioningLookup Read(
-            Stream address, int previousAddress, OtfGsubTable outputMap)
+            Stream stream, int previousAddress, OtfGsubTable outputMap)
         {
-            long start = address.Position;
+            long start = stream.Position;
             PositioningLookup table = new PositioningLookup();
             if (previousAddress > 0)
             {
-                table.IsValid = start + previousAddress <= address.Length;
+                table.IsValid = start + previousAddress <= stream.Length;
             }
 
-            LookupTable.ReadHeader(table, address);
+            LookupTable.ReadHeader(table, stream);
             table.subtables = new PositioningSubtable[table.subtableOffsets.Length];
             for (int i = 0; i < table.subtableOffsets.Length; i++)
             {
-                address.Seek(start + table.subtableOffsets[i], SeekOrigin.Begin);
+                stream.Seek(start + table.subtableOffsets[i], SeekOrigin.Begin);
                 ushort lookupType = table.lookupType;
                 switch (lookupType)
                 {
                     case 1:
-                        table.subtables[i] = SinglePositioning.Read(address);
+                        table.subtables[i] = SinglePositioning.Read(stream);
                         continue;
                     case 2:
-                        table.subtables[i] = PairPositioning.Read(address);
+                        table.subtables[i] = PairPositioning.Read(stream);
                         continue;
                     case 3:
-                        table.subtables[i] = CursivePositioning.Read(address);
+                        table.subtables[i] = CursivePositioning.Read(stream);
                         continue;
                     case 4:
-                        table.subtables[i] = MarkToBasePositioning.Read(address);
+                        table.subtables[i] = MarkToBasePositioning.Read(stream);
                         continue;
                     case 5:
-                        table.subtables[i] = MarkToLigaturePositioning.Read(address);
+                        table.subtables[i] = MarkToLigaturePositioning.Read(stream);
                         continue;
                     case 6:
-                        table.subtables[i] = MarkToMarkPositioning.Read(address);
+                        table.subtables[i] = MarkToMarkPositioning.Read(stream);
                         continue;
                     case 7:
-                        table.subtables[i] = ContextPositioning.Read(address, outputMap);
+                        table.subtables[i] = ContextPositioning.Read(stream, outputMap);
                         continue;
                     case 8:
-                        table.subtables[i] = OtfChainingContextPositioning.Read(address, outputMap);
+                        table.subtables[i] = OtfChainingContextPositioning.Read(stream, outputMap);
                         continue;
                     case 9:
                         ushort extensionType;
-                        table.subtables[i] = ExtensionPositioning.Read(address, outputMap, out extensionType);
+                        table.subtables[i] = ExtensionPositioning.Read(stream, outputMap, out extensionType);
                         continue;
                 }
             }
@@ -473,16 +473,16 @@ namespace Mivoza.Pdf.NetStandard
         public MarkArray()
         {}
 
-        internal static MarkRecord[] Read(Stream address)
+        internal static MarkRecord[] Read(Stream stream)
         {
             MarkRecord[] records = null;
             bool valid = true;
-            uint start = (uint)address.Position;
-            ushort count = OtfTable.ReadUInt16(address, ref valid);
+            uint start = (uint)stream.Position;
+            ushort count = OtfTable.ReadUInt16(stream, ref valid);
             records = new MarkRecord[count];
             for (ushort i = 0; i < count; i++)
             {
-                records[i] = MarkRecord.Read(address, start);
+                records[i] = MarkRecord.Read(stream, start);
             }
 
             return records;
@@ -497,17 +497,17 @@ namespace Mivoza.Pdf.NetStandard
         public MarkRecord()
         {}
 
-        internal static MarkRecord Read(Stream address, uint previousAddress)
+        internal static MarkRecord Read(Stream stream, uint previousAddress)
         {
             MarkRecord record = new MarkRecord();
-            record.markClass = OtfTable.ReadUInt16(address, ref record.isValid);
-            ushort anchorOffset = OtfTable.ReadUInt16(address, ref record.isValid);
+            record.markClass = OtfTable.ReadUInt16(stream, ref record.isValid);
+            ushort anchorOffset = OtfTable.ReadUInt16(stream, ref record.isValid);
             if (anchorOffset != 0)
             {
-                long position = address.Position;
-                address.Seek(previousAddress + anchorOffset, SeekOrigin.Begin);
-                record.markAnchor = AnchorTable.Read(address);
-                address.Position = position;
+                long position = stream.Position;
+                stream.Seek(previousAddress + anchorOffset, SeekOrigin.Begin);
+                record.markAnchor = AnchorTable.Read(stream);
+                stream.Position = position;
             }
 
             return record;
@@ -537,40 +537,40 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static MarkToBasePositioning Read(Stream address)
+        internal static MarkToBasePositioning Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             MarkToBasePositioning lookup = new MarkToBasePositioning();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort markCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort baseCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort markArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort baseArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort markCoverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort baseCoverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort markArrayOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort baseArrayOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             if (markCoverageOffset > 0)
             {
-                address.Seek(start + markCoverageOffset, SeekOrigin.Begin);
-                lookup.markCoverage = CoverageTable.Read(address);
+                stream.Seek(start + markCoverageOffset, SeekOrigin.Begin);
+                lookup.markCoverage = CoverageTable.Read(stream);
             }
 
             if (baseCoverageOffset > 0)
             {
-                address.Seek(start + baseCoverageOffset, SeekOrigin.Begin);
-                lookup.baseCoverage = CoverageTable.Read(address);
+                stream.Seek(start + baseCoverageOffset, SeekOrigin.Begin);
+                lookup.baseCoverage = CoverageTable.Read(stream);
             }
 
             if (markArrayOffset > 0)
             {
-                address.Seek(start + markArrayOffset, SeekOrigin.Begin);
-                lookup.markArray = MarkArray.Read(address);
+                stream.Seek(start + markArrayOffset, SeekOrigin.Begin);
+                lookup.markArray = MarkArray.Read(stream);
             }
 
             if (baseArrayOffset > 0)
             {
-                address.Seek(start + baseArrayOffset, SeekOrigin.Begin);
-                ushort baseCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                stream.Seek(start + baseArrayOffset, SeekOrigin.Begin);
+                ushort baseCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[baseCount * classCount];
-                OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
+                OtfTable.ReadUInt16Array(stream, anchorOffsets, ref lookup.isValid);
                 lookup.baseAnchors = new AnchorTable[baseCount][];
                 for (int i = 0; i < baseCount; i++)
                 {
@@ -579,8 +579,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (anchorOffsets[i * classCount + j] != 0)
                         {
-                            address.Seek(start + baseArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
-                            lookup.baseAnchors[i][j] = AnchorTable.Read(address);
+                            stream.Seek(start + baseArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
+                            lookup.baseAnchors[i][j] = AnchorTable.Read(stream);
                         }
                     }
                 }
@@ -617,48 +617,48 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static MarkToLigaturePositioning Read(Stream address)
+        internal static MarkToLigaturePositioning Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             MarkToLigaturePositioning lookup = new MarkToLigaturePositioning();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort markCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort ligatureCoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort markArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort ligatureArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort markCoverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort ligatureCoverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort markArrayOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort ligatureArrayOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             if (markCoverageOffset > 0)
             {
-                address.Seek(start + markCoverageOffset, SeekOrigin.Begin);
-                lookup.markCoverage = CoverageTable.Read(address);
+                stream.Seek(start + markCoverageOffset, SeekOrigin.Begin);
+                lookup.markCoverage = CoverageTable.Read(stream);
             }
 
             if (ligatureCoverageOffset > 0)
             {
-                address.Seek(start + ligatureCoverageOffset, SeekOrigin.Begin);
-                lookup.ligatureCoverage = CoverageTable.Read(address);
+                stream.Seek(start + ligatureCoverageOffset, SeekOrigin.Begin);
+                lookup.ligatureCoverage = CoverageTable.Read(stream);
             }
 
             if (markArrayOffset > 0)
             {
-                address.Seek(start + markArrayOffset, SeekOrigin.Begin);
-                lookup.markArray = MarkArray.Read(address);
+                stream.Seek(start + markArrayOffset, SeekOrigin.Begin);
+                lookup.markArray = MarkArray.Read(stream);
             }
 
             if (ligatureArrayOffset > 0)
             {
-                address.Seek(start + ligatureArrayOffset, SeekOrigin.Begin);
-                ushort ligatureCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                stream.Seek(start + ligatureArrayOffset, SeekOrigin.Begin);
+                ushort ligatureCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                 ushort[] ligatureOffsets = new ushort[ligatureCount];
-                OtfTable.ReadUInt16Array(address, ligatureOffsets, ref lookup.isValid);
+                OtfTable.ReadUInt16Array(stream, ligatureOffsets, ref lookup.isValid);
                 lookup.ligatureAnchors = new AnchorTable[ligatureCount][][];
                 for (int i = 0; i < ligatureCount; i++)
                 {
-                    address.Seek(start + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
-                    ushort componentCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                    stream.Seek(start + ligatureArrayOffset + ligatureOffsets[i], SeekOrigin.Begin);
+                    ushort componentCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                     lookup.ligatureAnchors[i] = new AnchorTable[componentCount][];
                     ushort[] anchorOffsets = new ushort[componentCount * classCount];
-                    OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
+                    OtfTable.ReadUInt16Array(stream, anchorOffsets, ref lookup.isValid);
                     for (int j = 0; j < componentCount; j++)
                     {
                         lookup.ligatureAnchors[i][j] = new AnchorTable[classCount];
@@ -666,8 +666,8 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             if (anchorOffsets[j * classCount + k] != 0)
                             {
-                                address.Seek(start + ligatureArrayOffset + ligatureOffsets[i] + anchorOffsets[j * classCount + k], SeekOrigin.Begin);
-                                lookup.ligatureAnchors[i][j][k] = AnchorTable.Read(address);
+                                stream.Seek(start + ligatureArrayOffset + ligatureOffsets[i] + anchorOffsets[j * classCount + k], SeekOrigin.Begin);
+                                lookup.ligatureAnchors[i][j][k] = AnchorTable.Read(stream);
                             }
                         }
                     }
@@ -705,40 +705,40 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static MarkToMarkPositioning Read(Stream address)
+        internal static MarkToMarkPositioning Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             MarkToMarkPositioning lookup = new MarkToMarkPositioning();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort mark1CoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort mark2CoverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort mark1ArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort mark2ArrayOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort mark1CoverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort mark2CoverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort mark1ArrayOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort mark2ArrayOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             if (mark1CoverageOffset > 0)
             {
-                address.Seek(start + mark1CoverageOffset, SeekOrigin.Begin);
-                lookup.mark1Coverage = CoverageTable.Read(address);
+                stream.Seek(start + mark1CoverageOffset, SeekOrigin.Begin);
+                lookup.mark1Coverage = CoverageTable.Read(stream);
             }
 
             if (mark2CoverageOffset > 0)
             {
-                address.Seek(start + mark2CoverageOffset, SeekOrigin.Begin);
-                lookup.mark2Coverage = CoverageTable.Read(address);
+                stream.Seek(start + mark2CoverageOffset, SeekOrigin.Begin);
+                lookup.mark2Coverage = CoverageTable.Read(stream);
             }
 
             if (mark1ArrayOffset > 0)
             {
-                address.Seek(start + mark1ArrayOffset, SeekOrigin.Begin);
-                lookup.mark1Array = MarkArray.Read(address);
+                stream.Seek(start + mark1ArrayOffset, SeekOrigin.Begin);
+                lookup.mark1Array = MarkArray.Read(stream);
             }
 
             if (mark2ArrayOffset > 0)
             {
-                address.Seek(start + mark2ArrayOffset, SeekOrigin.Begin);
-                ushort mark2Count = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                stream.Seek(start + mark2ArrayOffset, SeekOrigin.Begin);
+                ushort mark2Count = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                 ushort[] anchorOffsets = new ushort[mark2Count * classCount];
-                OtfTable.ReadUInt16Array(address, anchorOffsets, ref lookup.isValid);
+                OtfTable.ReadUInt16Array(stream, anchorOffsets, ref lookup.isValid);
                 lookup.mark2Anchors = new AnchorTable[mark2Count][];
                 for (int i = 0; i < mark2Count; i++)
                 {
@@ -747,8 +747,8 @@ namespace Mivoza.Pdf.NetStandard
                     {
                         if (anchorOffsets[i * classCount + j] != 0)
                         {
-                            address.Seek(start + mark2ArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
-                            lookup.mark2Anchors[i][j] = AnchorTable.Read(address);
+                            stream.Seek(start + mark2ArrayOffset + anchorOffsets[i * classCount + j], SeekOrigin.Begin);
+                            lookup.mark2Anchors[i][j] = AnchorTable.Read(stream);
                         }
                     }
                 }
@@ -784,23 +784,23 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static PairPositioning Read(Stream address)
+        internal static PairPositioning Read(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             PairPositioning lookup = null;
             bool valid = true;
-            ushort format = OtfTable.ReadUInt16(address, ref valid);
+            ushort format = OtfTable.ReadUInt16(stream, ref valid);
             if (valid)
             {
-                address.Seek(-2, SeekOrigin.Current);
+                stream.Seek(-2, SeekOrigin.Current);
                 switch (format)
                 {
                     case 1:
-                        lookup = PairPositioningFormat1.ReadFormat1(address);
+                        lookup = PairPositioningFormat1.ReadFormat1(stream);
                         break;
 
                     case 2:
-                        lookup = PairPositioningFormat2.ReadFormat2(address);
+                        lookup = PairPositioningFormat2.ReadFormat2(stream);
                         break;
                 }
             }
@@ -816,33 +816,33 @@ namespace Mivoza.Pdf.NetStandard
         internal PairPositioningFormat1()
         {}
 
-        internal static PairPositioningFormat1 ReadFormat1(Stream address)
+        internal static PairPositioningFormat1 ReadFormat1(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             PairPositioningFormat1 lookup = new PairPositioningFormat1();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            lookup.valueFormat1 = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            lookup.valueFormat2 = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort pairSetCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            lookup.valueFormat1 = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            lookup.valueFormat2 = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort pairSetCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             ushort[] pairSetOffsets = new ushort[pairSetCount];
-            OtfTable.ReadUInt16Array(address, pairSetOffsets, ref lookup.isValid);
+            OtfTable.ReadUInt16Array(stream, pairSetOffsets, ref lookup.isValid);
             lookup.pairSets = new PairValueRecord[pairSetCount][];
             for (int i = 0; i < pairSetCount; i++)
             {
-                address.Seek(start + pairSetOffsets[i], SeekOrigin.Begin);
-                ushort pairCount = OtfTable.ReadUInt16(address, ref lookup.isValid);
+                stream.Seek(start + pairSetOffsets[i], SeekOrigin.Begin);
+                ushort pairCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
                 lookup.pairSets[i] = new PairValueRecord[pairCount];
                 for (int j = 0; j < pairCount; j++)
                 {
-                    lookup.pairSets[i][j] = PairValueRecord.Read(address, true, lookup.valueFormat1, lookup.valueFormat2);
+                    lookup.pairSets[i][j] = PairValueRecord.Read(stream, true, lookup.valueFormat1, lookup.valueFormat2);
                 }
             }
 
             if (coverageOffset > 0)
             {
-                address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = CoverageTable.Read(address);
+                stream.Seek(start + coverageOffset, SeekOrigin.Begin);
+                lookup.coverage = CoverageTable.Read(stream);
             }
 
             return lookup;
@@ -862,44 +862,44 @@ namespace Mivoza.Pdf.NetStandard
         internal PairPositioningFormat2()
         {}
 
-        internal static PairPositioningFormat2 ReadFormat2(Stream address)
+        internal static PairPositioningFormat2 ReadFormat2(Stream stream)
         {
-            long start = address.Position;
+            long start = stream.Position;
             PairPositioningFormat2 lookup = new PairPositioningFormat2();
-            lookup.format = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort coverageOffset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            lookup.valueFormat1 = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            lookup.valueFormat2 = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classDef1Offset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort classDef2Offset = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort class1Count = OtfTable.ReadUInt16(address, ref lookup.isValid);
-            ushort class2Count = OtfTable.ReadUInt16(address, ref lookup.isValid);
+            lookup.format = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort coverageOffset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            lookup.valueFormat1 = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            lookup.valueFormat2 = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classDef1Offset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort classDef2Offset = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort class1Count = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+            ushort class2Count = OtfTable.ReadUInt16(stream, ref lookup.isValid);
             lookup.class1Records = new PairValueRecord[class1Count][];
             for (int i = 0; i < class1Count; i++)
             {
                 lookup.class1Records[i] = new PairValueRecord[class2Count];
                 for (int j = 0; j < class2Count; j++)
                 {
-                    lookup.class1Records[i][j] = PairValueRecord.Read(address, false, lookup.valueFormat1, lookup.valueFormat2);
+                    lookup.class1Records[i][j] = PairValueRecord.Read(stream, false, lookup.valueFormat1, lookup.valueFormat2);
                 }
             }
 
             if (coverageOffset > 0)
             {
-                address.Seek(start + coverageOffset, SeekOrigin.Begin);
-                lookup.coverage = CoverageTable.Read(address);
+                stream.Seek(start + coverageOffset, SeekOrigin.Begin);
+                lookup.coverage = CoverageTable.Read(stream);
             }
 
             if (classDef1Offset > 0)
             {
-                address.Seek(start + classDef1Offset, SeekOrigin.Begin);
-                lookup.classDefinition1 = OtfClassDefinition.Read(address);
+                stream.Seek(start + classDef1Offset, SeekOrigin.Begin);
+                lookup.classDefinition1 = OtfClassDefinition.Read(stream);
             }
 
             if (classDef2Offset > 0)
             {
-                address.Seek(start + classDef2Offset, SeekOrigin.Begin);
-                lookup.classDefinition2 = OtfClassDefinition.Read(address);
+                stream.Seek(start + classDef2Offset, SeekOrigin.Begin);
+                lookup.classDefinition2 = OtfClassDefinition.Read(stream);
             }
 
             return lookup;
@@ -920,22 +920,22 @@ namespace Mivoza.Pdf.NetStandard
         {}
 
         internal static PairValueRecord Read(
-            Stream address, bool previousAddress, ushort outputMap, ushort containerSet)
+            Stream stream, bool previousAddress, ushort outputMap, ushort containerSet)
         {
             PairValueRecord record = new PairValueRecord();
             if (previousAddress)
             {
-                record.secondGlyph = OtfTable.ReadUInt16(address, ref record.isValid);
+                record.secondGlyph = OtfTable.ReadUInt16(stream, ref record.isValid);
             }
 
             if (outputMap != 0)
             {
-                record.value1 = OtfValueRecord.Read(address);
+                record.value1 = OtfValueRecord.Read(stream);
             }
 
             if (containerSet != 0)
             {
-                record.value2 = OtfValueRecord.Read(address);
+                record.value2 = OtfValueRecord.Read(stream);
             }
 
             return record;

@@ -67,25 +67,25 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static LigatureSubstitution Read(Stream address)
+		internal static LigatureSubstitution Read(Stream stream)
 		{
-			long previousAddress = address.Position;
+			long previousAddress = stream.Position;
 
 			LigatureSubstitution sender = new LigatureSubstitution();
 			//версия
-			sender.format = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.format = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			sender.coverageOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.coverageOffset = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//число подтаблиц последовательностей символов
-			ushort containerSet = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort containerSet = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			ushort[] appMap = new ushort[containerSet];
-			OtfTable.ReadUInt16Array(address, appMap, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, appMap, ref sender.isValid);
 
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
 			{
-				address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
-				sender.coverage = CoverageTable.Read(address);
+				stream.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				sender.coverage = CoverageTable.Read(stream);
 			}
 
 			sender.ligatureSets = new OtfLigature[containerSet][];
@@ -93,20 +93,20 @@ namespace Mivoza.Pdf.NetStandard
 			//подтаблица последовательностей символов, содержащая индивидуальные последовательности символов
 			for (int i = 0; i < containerSet; i++)
 			{
-				address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+				stream.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 
 				//число последовательностей символов в данной подтаблице
-				ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
+				ushort variableEnabled = OtfTable.ReadUInt16(stream, ref sender.isValid);
 				ushort[] optionHandle = new ushort[variableEnabled];
-				OtfTable.ReadUInt16Array(address, optionHandle, ref sender.isValid);
+				OtfTable.ReadUInt16Array(stream, optionHandle, ref sender.isValid);
 
 				sender.ligatureSets[i] = new OtfLigature[variableEnabled];
 
 				for (int j = 0; j < variableEnabled; j++)
 				{
 					//последовательность лигатур
-					address.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
-					sender.ligatureSets[i][j] = OtfLigature.Read(address);
+					stream.Seek(previousAddress + appMap[i] + optionHandle[j], SeekOrigin.Begin);
+					sender.ligatureSets[i][j] = OtfLigature.Read(stream);
 				}
 			}
 

@@ -75,18 +75,18 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static void ReadHeader(LookupTable address, Stream previousAddress)
+		internal static void ReadHeader(LookupTable address, Stream stream)
 		{
-			address.lookupType = OtfTable.ReadUInt16(previousAddress, ref address.isValid);
-			address.lookupFlags = (LookupFlags)OtfTable.ReadUInt16(previousAddress, ref address.isValid);
-			address.subtableCount = OtfTable.ReadUInt16(previousAddress, ref address.isValid);
+			address.lookupType = OtfTable.ReadUInt16(stream, ref address.isValid);
+			address.lookupFlags = (LookupFlags)OtfTable.ReadUInt16(stream, ref address.isValid);
+			address.subtableCount = OtfTable.ReadUInt16(stream, ref address.isValid);
 			address.subtableOffsets = new ushort[address.subtableCount];
-			OtfTable.ReadUInt16Array(previousAddress, address.subtableOffsets, ref address.isValid);
+			OtfTable.ReadUInt16Array(stream, address.subtableOffsets, ref address.isValid);
 
 			//если присутствует подтаблица последовательностей таблиц - применяется только к заданным GlyphId (установлен флаг и не найден - значит игнорально)
 			if ((address.LookupFlags & LookupFlags.UseMarkFilteringSet) == LookupFlags.UseMarkFilteringSet)
 			{
-				address.markFilteringSet = OtfTable.ReadUInt16(previousAddress, ref address.isValid);
+				address.markFilteringSet = OtfTable.ReadUInt16(stream, ref address.isValid);
 			}
 		}
 	}

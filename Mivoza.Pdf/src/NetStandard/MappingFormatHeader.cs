@@ -23,16 +23,16 @@ namespace Mivoza.Pdf.NetStandard
         internal uint ImageDataOffset => this.imageDataOffset;
 
         internal static MappingFormatHeader Read(
-            System.IO.Stream address,
+            System.IO.Stream stream,
             uint previousAddress)
         {
-            var position = address.Position;
+            var position = stream.Position;
             var instance = new MappingFormatHeader();
             if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= address.Length;
-            instance.format = ReadUInt16(address, ref instance.isValid);
-            instance.imageFormat = ReadUInt16(address, ref instance.isValid);
-            instance.imageDataOffset = ReadUInt32(address, ref instance.isValid);
+                instance.IsValid = position + previousAddress <= stream.Length;
+            instance.format = ReadUInt16(stream, ref instance.isValid);
+            instance.imageFormat = ReadUInt16(stream, ref instance.isValid);
+            instance.imageDataOffset = ReadUInt32(stream, ref instance.isValid);
             return instance;
         }
     }

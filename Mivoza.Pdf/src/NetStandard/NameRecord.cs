@@ -28,23 +28,23 @@ namespace Mivoza.Pdf.NetStandard
 		internal UInt16 Length { get { return this.length; } set { this.length = value; } }
 		internal UInt16 Offset { get { return this.offset; } set { this.offset = value; } }
 
-		internal static NameRecord Read(Stream address, Int32 previousAddress)
+		internal static NameRecord Read(Stream stream, Int32 previousAddress)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			NameRecord d = new NameRecord();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.platformId = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.encodingId = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.languageId = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.nameId = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.length = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.offset = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.platformId = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.encodingId = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.languageId = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.nameId = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.length = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.offset = OtfTable.ReadUInt16(stream, ref d.isValid);
 
 			return d;
 		}

@@ -93,27 +93,27 @@ namespace Mivoza.Pdf.NetStandard
 			return "Alternate lookup";
 		}
 
-		internal static OtfAlternateSubstitution Read(Stream address)
+		internal static OtfAlternateSubstitution Read(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			OtfAlternateSubstitution methodInfo = new OtfAlternateSubstitution();
-			methodInfo.format = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
-			methodInfo.coverageOffset = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
-			ushort alternateSetCount = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
+			methodInfo.format = OtfTable.ReadUInt16(stream, ref methodInfo.isValid);
+			methodInfo.coverageOffset = OtfTable.ReadUInt16(stream, ref methodInfo.isValid);
+			ushort alternateSetCount = OtfTable.ReadUInt16(stream, ref methodInfo.isValid);
 			ushort[] alternateSetOffsets = new ushort[alternateSetCount];
-			OtfTable.ReadUInt16Array(address, alternateSetOffsets, ref methodInfo.isValid);
+			OtfTable.ReadUInt16Array(stream, alternateSetOffsets, ref methodInfo.isValid);
 			if (methodInfo.coverageOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)methodInfo.coverageOffset), SeekOrigin.Begin);
-				methodInfo.coverage = CoverageTable.Read(address);
+				stream.Seek(position + (long)((ulong)methodInfo.coverageOffset), SeekOrigin.Begin);
+				methodInfo.coverage = CoverageTable.Read(stream);
 			}
 			methodInfo.alternateSets = new ushort[alternateSetCount][];
 			for (int i = 0; i < (int)alternateSetCount; i++)
 			{
-				address.Seek(position + (long)((ulong)alternateSetOffsets[i]), SeekOrigin.Begin);
-				ushort glyphCount = OtfTable.ReadUInt16(address, ref methodInfo.isValid);
+				stream.Seek(position + (long)((ulong)alternateSetOffsets[i]), SeekOrigin.Begin);
+				ushort glyphCount = OtfTable.ReadUInt16(stream, ref methodInfo.isValid);
 				methodInfo.alternateSets[i] = new ushort[glyphCount];
-				OtfTable.ReadUInt16Array(address, methodInfo.alternateSets[i], ref methodInfo.isValid);
+				OtfTable.ReadUInt16Array(stream, methodInfo.alternateSets[i], ref methodInfo.isValid);
 			}
 			return methodInfo;
 		}

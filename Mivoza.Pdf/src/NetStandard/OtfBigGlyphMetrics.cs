@@ -43,20 +43,20 @@ namespace Mivoza.Pdf.NetStandard
         /// The stream is left just after the eight bytes, which the format 2 and 5 readers depend
         /// on when they read what follows.
         /// </summary>
-        internal static OtfBigGlyphMetrics Read(System.IO.Stream address, uint previousAddress)
+        internal static OtfBigGlyphMetrics Read(System.IO.Stream stream, uint previousAddress)
         {
-            var position = address.Position;
+            var position = stream.Position;
             var instance = new OtfBigGlyphMetrics();
             if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= address.Length;
-            instance.height = ReadByte(address, ref instance.isValid);
-            instance.width = ReadByte(address, ref instance.isValid);
-            instance.horiBearingX = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.horiBearingY = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.horiAdvance = ReadByte(address, ref instance.isValid);
-            instance.vertBearingX = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.vertBearingY = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.vertAdvance = ReadByte(address, ref instance.isValid);
+                instance.IsValid = position + previousAddress <= stream.Length;
+            instance.height = ReadByte(stream, ref instance.isValid);
+            instance.width = ReadByte(stream, ref instance.isValid);
+            instance.horiBearingX = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.horiBearingY = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.horiAdvance = ReadByte(stream, ref instance.isValid);
+            instance.vertBearingX = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.vertBearingY = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.vertAdvance = ReadByte(stream, ref instance.isValid);
             return instance;
         }
     }

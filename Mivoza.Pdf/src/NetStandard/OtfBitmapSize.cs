@@ -38,28 +38,28 @@ internal class OtfBitmapSize : OtfTable
 	{
 	}
 
-	internal static OtfBitmapSize Read(Stream address, uint previousAddress, uint outputMap)
+	internal static OtfBitmapSize Read(Stream stream, uint previousAddress, uint outputMap)
 	{
-		long position = address.Position;
+		long position = stream.Position;
 		OtfBitmapSize builderTree = new OtfBitmapSize();
 		if (previousAddress > 0)
 		{
-			builderTree.IsValid = position + previousAddress <= address.Length;
+			builderTree.IsValid = position + previousAddress <= stream.Length;
 		}
-		uint arrayOffset = ReadUInt32(address, ref builderTree.isValid);
-		builderTree.indexTablesSize = ReadUInt32(address, ref builderTree.isValid);
-		builderTree.indexSubtableCount = ReadUInt32(address, ref builderTree.isValid);
-		ReadUInt32(address, ref builderTree.isValid);
-		builderTree.horizontalMetrics = OtfSbitLineMetrics.Read(address, 0u);
-		builderTree.verticalMetrics = OtfSbitLineMetrics.Read(address, 0u);
-		builderTree.startGlyphIndex = ReadUInt16(address, ref builderTree.isValid);
-		builderTree.endGlyphIndex = ReadUInt16(address, ref builderTree.isValid);
-		builderTree.ppemX = ReadByte(address, ref builderTree.isValid);
-		builderTree.ppemY = ReadByte(address, ref builderTree.isValid);
-		builderTree.bitDepth = ReadByte(address, ref builderTree.isValid);
-		builderTree.flags = ReadByte(address, ref builderTree.isValid);
-		_ = address.Seek(outputMap + arrayOffset, SeekOrigin.Begin);
-		long available = (address.Length - ((long)outputMap + arrayOffset)) / 8;
+		uint arrayOffset = ReadUInt32(stream, ref builderTree.isValid);
+		builderTree.indexTablesSize = ReadUInt32(stream, ref builderTree.isValid);
+		builderTree.indexSubtableCount = ReadUInt32(stream, ref builderTree.isValid);
+		ReadUInt32(stream, ref builderTree.isValid);
+		builderTree.horizontalMetrics = OtfSbitLineMetrics.Read(stream, 0u);
+		builderTree.verticalMetrics = OtfSbitLineMetrics.Read(stream, 0u);
+		builderTree.startGlyphIndex = ReadUInt16(stream, ref builderTree.isValid);
+		builderTree.endGlyphIndex = ReadUInt16(stream, ref builderTree.isValid);
+		builderTree.ppemX = ReadByte(stream, ref builderTree.isValid);
+		builderTree.ppemY = ReadByte(stream, ref builderTree.isValid);
+		builderTree.bitDepth = ReadByte(stream, ref builderTree.isValid);
+		builderTree.flags = ReadByte(stream, ref builderTree.isValid);
+		_ = stream.Seek(outputMap + arrayOffset, SeekOrigin.Begin);
+		long available = (stream.Length - ((long)outputMap + arrayOffset)) / 8;
 		if (builderTree.indexSubtableCount > available)
 		{
 			builderTree.isValid = false;
@@ -68,8 +68,8 @@ internal class OtfBitmapSize : OtfTable
 		builderTree.indexSubtables = new IndexSubtableArray[builderTree.indexSubtableCount];
 		for (uint index = 0u; index < builderTree.indexSubtableCount; index++)
 		{
-			_ = address.Seek(outputMap + arrayOffset + index * 8, SeekOrigin.Begin);
-			builderTree.indexSubtables[index] = IndexSubtableArray.Read(address, 0u, outputMap + arrayOffset);
+			_ = stream.Seek(outputMap + arrayOffset + index * 8, SeekOrigin.Begin);
+			builderTree.indexSubtables[index] = IndexSubtableArray.Read(stream, 0u, outputMap + arrayOffset);
 		}
 		return builderTree;
 	}

@@ -15,17 +15,17 @@ internal class OtfCbdtTable : OtfTable
 		tag = 1128416340u;
 	}
 
-	internal static OtfCbdtTable Read(Stream address, uint previousAddress)
+	internal static OtfCbdtTable Read(Stream stream, uint previousAddress)
 	{
-		long position = address.Position;
+		long position = stream.Position;
 		OtfCbdtTable queueType = new OtfCbdtTable();
 		if (previousAddress > 0)
 		{
-			queueType.IsValid = position + previousAddress <= address.Length;
+			queueType.IsValid = position + previousAddress <= stream.Length;
 		}
-		long tableLength = Math.Min((long)previousAddress, Math.Max(0L, address.Length - position));
+		long tableLength = Math.Min((long)previousAddress, Math.Max(0L, stream.Length - position));
 		queueType.tableData = new byte[tableLength];
-		int bytesRead = address.Read(queueType.tableData, 0, (int)tableLength);
+		int bytesRead = stream.Read(queueType.tableData, 0, (int)tableLength);
 		queueType.tableStream = new MemoryStream(queueType.tableData);
 		return queueType;
 	}

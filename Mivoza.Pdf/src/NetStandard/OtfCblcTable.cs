@@ -17,18 +17,18 @@ internal class OtfCblcTable : OtfTable
 		tag = 1128418371u;
 	}
 
-	internal static OtfCblcTable Read(Stream address, uint previousAddress)
+	internal static OtfCblcTable Read(Stream stream, uint previousAddress)
 	{
-		long position = address.Position;
+		long position = stream.Position;
 		OtfCblcTable pageScope = new OtfCblcTable();
 		if (previousAddress > 0)
 		{
-			pageScope.IsValid = position + previousAddress <= address.Length;
+			pageScope.IsValid = position + previousAddress <= stream.Length;
 		}
-		pageScope.majorVersion = ReadUInt16(address, ref pageScope.isValid);
-		pageScope.minorVersion = ReadUInt16(address, ref pageScope.isValid);
-		uint tableCount = ReadUInt32(address, ref pageScope.isValid);
-		long remaining = address.Length - address.Position;
+		pageScope.majorVersion = ReadUInt16(stream, ref pageScope.isValid);
+		pageScope.minorVersion = ReadUInt16(stream, ref pageScope.isValid);
+		uint tableCount = ReadUInt32(stream, ref pageScope.isValid);
+		long remaining = stream.Length - stream.Position;
 		if (tableCount > remaining)
 		{
 			pageScope.isValid = false;
@@ -37,7 +37,7 @@ internal class OtfCblcTable : OtfTable
 		pageScope.bitmapSizes = new OtfBitmapSize[tableCount];
 		for (int i = 0; i < tableCount; i++)
 		{
-			pageScope.bitmapSizes[i] = OtfBitmapSize.Read(address, 0u, (uint)position);
+			pageScope.bitmapSizes[i] = OtfBitmapSize.Read(stream, 0u, (uint)position);
 		}
 		return pageScope;
 	}

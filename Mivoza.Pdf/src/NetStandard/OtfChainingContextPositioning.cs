@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		protected ushort pathToken;
 
-		internal static PositioningSubtable Read(Stream address, OtfGsubTable previousAddress)
+		internal static PositioningSubtable Read(Stream stream, OtfGsubTable previousAddress)
 		{
 			bool valid = true;
-			ushort format = ReadUInt16(address, ref valid);
-			address.Seek(-2, SeekOrigin.Current);
-			return valid && format == 3 ? ChainContextPositioningFormat3.Read(address) : null;
+			ushort format = ReadUInt16(stream, ref valid);
+			stream.Seek(-2, SeekOrigin.Current);
+			return valid && format == 3 ? ChainContextPositioningFormat3.Read(stream) : null;
 		}
 
 		public virtual string GetDescription()

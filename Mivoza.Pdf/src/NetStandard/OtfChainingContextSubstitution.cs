@@ -47,26 +47,26 @@ namespace Mivoza.Pdf.NetStandard
 			return "Chaining context lookup";
 		}
 
-		internal static OtfChainingContextSubstitution Read(Stream address, GsubTable previousAddress)
+		internal static OtfChainingContextSubstitution Read(Stream stream, GsubTable previousAddress)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			OtfChainingContextSubstitution bitmapList = null;
 			bool isValid = true;
-			ushort format = OtfTable.ReadUInt16(address, ref isValid);
+			ushort format = OtfTable.ReadUInt16(stream, ref isValid);
 			if (isValid)
 			{
-				address.Seek(-2, SeekOrigin.Current);
+				stream.Seek(-2, SeekOrigin.Current);
 				if (format == 1)
 				{
-					bitmapList = ChainingContextSubstitutionFormat1.Read(address);
+					bitmapList = ChainingContextSubstitutionFormat1.Read(stream);
 				}
 				if (format == 2)
 				{
-					bitmapList = ChainingContextSubstitutionFormat2.Read(address);
+					bitmapList = ChainingContextSubstitutionFormat2.Read(stream);
 				}
 				if (format == 3)
 				{
-					bitmapList = OtfChainingContextSubstitutionFormat3.ReadFormat3(address);
+					bitmapList = OtfChainingContextSubstitutionFormat3.ReadFormat3(stream);
 				}
 			}
 			if (bitmapList != null)

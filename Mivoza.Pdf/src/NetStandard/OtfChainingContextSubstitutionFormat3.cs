@@ -111,48 +111,48 @@ namespace Mivoza.Pdf.NetStandard
 			return lookup != null ? (ushort)lookup.ApplyToGlyph(glyph) : glyph;
 		}
 
-		internal static OtfChainingContextSubstitutionFormat3 ReadFormat3(Stream address)
+		internal static OtfChainingContextSubstitutionFormat3 ReadFormat3(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			OtfChainingContextSubstitutionFormat3 bitmapSetting = new OtfChainingContextSubstitutionFormat3();
-			bitmapSetting.subtableFormat = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
-			ushort backtrackCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
+			bitmapSetting.subtableFormat = OtfTable.ReadUInt16(stream, ref bitmapSetting.isValid);
+			ushort backtrackCount = OtfTable.ReadUInt16(stream, ref bitmapSetting.isValid);
 			ushort[] backtrackOffsets = new ushort[backtrackCount];
-			OtfTable.ReadUInt16Array(address, backtrackOffsets, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(stream, backtrackOffsets, ref bitmapSetting.isValid);
 			bitmapSetting.backtrackCoverages = new CoverageTable[backtrackCount];
-			ushort inputCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
+			ushort inputCount = OtfTable.ReadUInt16(stream, ref bitmapSetting.isValid);
 			ushort[] inputOffsets = new ushort[inputCount];
-			OtfTable.ReadUInt16Array(address, inputOffsets, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(stream, inputOffsets, ref bitmapSetting.isValid);
 			bitmapSetting.inputCoverages = new CoverageTable[inputCount];
-			ushort lookaheadCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
+			ushort lookaheadCount = OtfTable.ReadUInt16(stream, ref bitmapSetting.isValid);
 			ushort[] lookaheadOffsets = new ushort[lookaheadCount];
-			OtfTable.ReadUInt16Array(address, lookaheadOffsets, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(stream, lookaheadOffsets, ref bitmapSetting.isValid);
 			bitmapSetting.lookaheadCoverages = new CoverageTable[lookaheadCount];
-			ushort recordCount = OtfTable.ReadUInt16(address, ref bitmapSetting.isValid);
+			ushort recordCount = OtfTable.ReadUInt16(stream, ref bitmapSetting.isValid);
 			bitmapSetting.substLookupRecords = new ushort[recordCount * 2];
-			OtfTable.ReadUInt16Array(address, bitmapSetting.substLookupRecords, ref bitmapSetting.isValid);
+			OtfTable.ReadUInt16Array(stream, bitmapSetting.substLookupRecords, ref bitmapSetting.isValid);
 			for (int i = 0; i < (int)backtrackCount; i++)
 			{
 				if (backtrackOffsets[i] > 0)
 				{
-					address.Seek(position + (long)((ulong)backtrackOffsets[i]), SeekOrigin.Begin);
-					bitmapSetting.backtrackCoverages[i] = CoverageTable.Read(address);
+					stream.Seek(position + (long)((ulong)backtrackOffsets[i]), SeekOrigin.Begin);
+					bitmapSetting.backtrackCoverages[i] = CoverageTable.Read(stream);
 				}
 			}
 			for (int j = 0; j < (int)inputCount; j++)
 			{
 				if (inputOffsets[j] > 0)
 				{
-					address.Seek(position + (long)((ulong)inputOffsets[j]), SeekOrigin.Begin);
-					bitmapSetting.inputCoverages[j] = CoverageTable.Read(address);
+					stream.Seek(position + (long)((ulong)inputOffsets[j]), SeekOrigin.Begin);
+					bitmapSetting.inputCoverages[j] = CoverageTable.Read(stream);
 				}
 			}
 			for (int k = 0; k < (int)lookaheadCount; k++)
 			{
 				if (lookaheadOffsets[k] > 0)
 				{
-					address.Seek(position + (long)((ulong)lookaheadOffsets[k]), SeekOrigin.Begin);
-					bitmapSetting.lookaheadCoverages[k] = CoverageTable.Read(address);
+					stream.Seek(position + (long)((ulong)lookaheadOffsets[k]), SeekOrigin.Begin);
+					bitmapSetting.lookaheadCoverages[k] = CoverageTable.Read(stream);
 				}
 			}
 			return bitmapSetting;

@@ -14,27 +14,27 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads a class definition table (format 1: class array, format 2: class ranges).
 		/// </summary>
-		internal static OtfClassDefinition Read(Stream address)
+		internal static OtfClassDefinition Read(Stream stream)
 		{
 			OtfClassDefinition d = new OtfClassDefinition();
-			ushort format = ReadUInt16(address, ref d.isValid);
+			ushort format = ReadUInt16(stream, ref d.isValid);
 			if (format == 1)
 			{
-				ushort startGlyph = ReadUInt16(address, ref d.isValid);
-				ushort count = ReadUInt16(address, ref d.isValid);
+				ushort startGlyph = ReadUInt16(stream, ref d.isValid);
+				ushort count = ReadUInt16(stream, ref d.isValid);
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					d.classes[startGlyph + i] = ReadUInt16(address, ref d.isValid);
+					d.classes[startGlyph + i] = ReadUInt16(stream, ref d.isValid);
 				}
 			}
 			else if (format == 2)
 			{
-				ushort count = ReadUInt16(address, ref d.isValid);
+				ushort count = ReadUInt16(stream, ref d.isValid);
 				for (int i = 0; i < count && d.isValid; i++)
 				{
-					ushort startGlyph = ReadUInt16(address, ref d.isValid);
-					ushort endGlyph = ReadUInt16(address, ref d.isValid);
-					ushort glyphClass = ReadUInt16(address, ref d.isValid);
+					ushort startGlyph = ReadUInt16(stream, ref d.isValid);
+					ushort endGlyph = ReadUInt16(stream, ref d.isValid);
+					ushort glyphClass = ReadUInt16(stream, ref d.isValid);
 					for (int g = startGlyph; g <= endGlyph && d.isValid; g++)
 					{
 						d.classes[g] = glyphClass;

@@ -22,30 +22,30 @@ internal class OtfColrTable : OtfTable
 		baseGlyphRecords = new Dictionary<ushort, ColrBaseGlyphRecord>();
 	}
 
-	internal static OtfColrTable Read(Stream address, uint previousAddress)
+	internal static OtfColrTable Read(Stream stream, uint previousAddress)
 	{
-		long position = address.Position;
+		long position = stream.Position;
 		OtfColrTable activatorService = new OtfColrTable();
 		if (previousAddress > 0)
 		{
-			activatorService.IsValid = position + previousAddress <= address.Length;
+			activatorService.IsValid = position + previousAddress <= stream.Length;
 		}
-		activatorService.version = ReadUInt16(address, ref activatorService.isValid);
-		ushort recordCount = ReadUInt16(address, ref activatorService.isValid);
-		uint recordsOffset = ReadUInt32(address, ref activatorService.isValid);
-		uint layersOffset = ReadUInt32(address, ref activatorService.isValid);
-		ushort layerCount = ReadUInt16(address, ref activatorService.isValid);
-		_ = address.Seek(position + recordsOffset, SeekOrigin.Begin);
+		activatorService.version = ReadUInt16(stream, ref activatorService.isValid);
+		ushort recordCount = ReadUInt16(stream, ref activatorService.isValid);
+		uint recordsOffset = ReadUInt32(stream, ref activatorService.isValid);
+		uint layersOffset = ReadUInt32(stream, ref activatorService.isValid);
+		ushort layerCount = ReadUInt16(stream, ref activatorService.isValid);
+		_ = stream.Seek(position + recordsOffset, SeekOrigin.Begin);
 		for (int i = 0; i < recordCount; i++)
 		{
-			ColrBaseGlyphRecord deploymentTree = ColrBaseGlyphRecord.Read(address, 0);
+			ColrBaseGlyphRecord deploymentTree = ColrBaseGlyphRecord.Read(stream, 0);
 			activatorService.baseGlyphRecords[deploymentTree.GlyphId] = deploymentTree;
 		}
 		activatorService.layerRecords = new ColrLayerRecord[layerCount];
-		_ = address.Seek(position + layersOffset, SeekOrigin.Begin);
+		_ = stream.Seek(position + layersOffset, SeekOrigin.Begin);
 		for (int j = 0; j < layerCount; j++)
 		{
-			activatorService.layerRecords[j] = ColrLayerRecord.Read(address, 0);
+			activatorService.layerRecords[j] = ColrLayerRecord.Read(stream, 0);
 		}
 		return activatorService;
 	}

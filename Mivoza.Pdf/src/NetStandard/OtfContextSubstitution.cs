@@ -47,26 +47,26 @@ namespace Mivoza.Pdf.NetStandard
 			return "Context lookup";
 		}
 
-		internal static OtfContextSubstitution Read(Stream address, GsubTable previousAddress)
+		internal static OtfContextSubstitution Read(Stream stream, GsubTable previousAddress)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			OtfContextSubstitution activatorQueue = null;
 			bool isValid = true;
-			ushort format = OtfTable.ReadUInt16(address, ref isValid);
+			ushort format = OtfTable.ReadUInt16(stream, ref isValid);
 			if (isValid)
 			{
-				address.Seek(-2, SeekOrigin.Current);
+				stream.Seek(-2, SeekOrigin.Current);
 				if (format == 1)
 				{
-					activatorQueue = OtfContextSubstitutionFormat1.ReadFormat1(address);
+					activatorQueue = OtfContextSubstitutionFormat1.ReadFormat1(stream);
 				}
 				if (format == 2)
 				{
-					activatorQueue = ContextSubstitutionFormat2.Read(address);
+					activatorQueue = ContextSubstitutionFormat2.Read(stream);
 				}
 				if (format == 3)
 				{
-					activatorQueue = ContextSubstitutionFormat3.Read(address);
+					activatorQueue = ContextSubstitutionFormat3.Read(stream);
 				}
 			}
 			if (activatorQueue != null)

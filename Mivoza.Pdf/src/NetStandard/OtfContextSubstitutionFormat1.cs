@@ -84,34 +84,34 @@ namespace Mivoza.Pdf.NetStandard
 			return lookup != null ? (ushort)lookup.ApplyToGlyph(glyph) : glyph;
 		}
 
-		internal static OtfContextSubstitutionFormat1 ReadFormat1(Stream address)
+		internal static OtfContextSubstitutionFormat1 ReadFormat1(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			OtfContextSubstitutionFormat1 configEditor = new OtfContextSubstitutionFormat1();
-			configEditor.subtableFormat = OtfTable.ReadUInt16(address, ref configEditor.isValid);
-			ushort coverageOffset = OtfTable.ReadUInt16(address, ref configEditor.isValid);
-			ushort ruleSetCount = OtfTable.ReadUInt16(address, ref configEditor.isValid);
+			configEditor.subtableFormat = OtfTable.ReadUInt16(stream, ref configEditor.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(stream, ref configEditor.isValid);
+			ushort ruleSetCount = OtfTable.ReadUInt16(stream, ref configEditor.isValid);
 			ushort[] ruleSetOffsets = new ushort[ruleSetCount];
-			OtfTable.ReadUInt16Array(address, ruleSetOffsets, ref configEditor.isValid);
+			OtfTable.ReadUInt16Array(stream, ruleSetOffsets, ref configEditor.isValid);
 			if (coverageOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				configEditor.coverage = CoverageTable.Read(address);
+				stream.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				configEditor.coverage = CoverageTable.Read(stream);
 			}
 			configEditor.ruleSets = new ContextRule[ruleSetCount][];
 			for (int i = 0; i < ruleSetCount; i++)
 			{
 				if (ruleSetOffsets[i] != 0)
 				{
-					address.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
-					ushort ruleCount = OtfTable.ReadUInt16(address, ref configEditor.isValid);
+					stream.Seek(position + (long)((ulong)ruleSetOffsets[i]), SeekOrigin.Begin);
+					ushort ruleCount = OtfTable.ReadUInt16(stream, ref configEditor.isValid);
 					ushort[] ruleOffsets = new ushort[ruleCount];
-					OtfTable.ReadUInt16Array(address, ruleOffsets, ref configEditor.isValid);
+					OtfTable.ReadUInt16Array(stream, ruleOffsets, ref configEditor.isValid);
 					configEditor.ruleSets[i] = new ContextRule[ruleCount];
 					for (int j = 0; j < ruleCount; j++)
 					{
-						address.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
-						configEditor.ruleSets[i][j] = ContextRule.Read(address);
+						stream.Seek(position + (long)((ulong)ruleSetOffsets[i]) + (long)((ulong)ruleOffsets[j]), SeekOrigin.Begin);
+						configEditor.ruleSets[i][j] = ContextRule.Read(stream);
 					}
 				}
 			}

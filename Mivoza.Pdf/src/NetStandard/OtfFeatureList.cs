@@ -41,22 +41,22 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static OtfFeatureList Read(Stream address, int previousAddress, PdfTrueTypeFontFeatures outputMap)
+		internal static OtfFeatureList Read(Stream stream, int previousAddress, PdfTrueTypeFontFeatures outputMap)
 		{
-			long previousAddress2 = address.Position;
+			long previousAddress2 = stream.Position;
 
 			OtfFeatureList sender = new OtfFeatureList();
 			if (previousAddress > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
 			}
 
-			sender.featureCount = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.featureCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 			sender.featureRecords = new List<OtfFeatureRecord>();
 			for (int i = 0; i < sender.featureCount; i++)
 			{
-				OtfFeatureRecord datagram = OtfFeatureRecord.Read(address, 0, previousAddress2, outputMap);
+				OtfFeatureRecord datagram = OtfFeatureRecord.Read(stream, 0, previousAddress2, outputMap);
 				if (datagram != null)
 				{
 					sender.featureRecords.Add(datagram);

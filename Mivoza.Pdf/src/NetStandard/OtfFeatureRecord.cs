@@ -50,18 +50,18 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static OtfFeatureRecord Read(Stream address, int previousAddress, long outputMap, PdfTrueTypeFontFeatures containerSet)
+		internal static OtfFeatureRecord Read(Stream stream, int previousAddress, long outputMap, PdfTrueTypeFontFeatures containerSet)
 		{
-			long previousAddress2 = address.Position;
+			long previousAddress2 = stream.Position;
 
 			OtfFeatureRecord sender = new OtfFeatureRecord();
 			if (previousAddress > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
 			}
 
-			sender.featureTag = (OtfFeatureTag)(OtfTable.ReadUInt32(address, ref sender.isValid));
-			sender.featureOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.featureTag = (OtfFeatureTag)(OtfTable.ReadUInt32(stream, ref sender.isValid));
+			sender.featureOffset = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 			//если таблица необходима - осуществляем переход для прочтения структуры
 			if ((sender.featureTag == OtfFeatureTag.Vert && containerSet.EnableVerticalGlyphs) ||
@@ -71,13 +71,13 @@ namespace Mivoza.Pdf.NetStandard
 				(sender.featureTag == OtfFeatureTag.Liga && containerSet.EnableStandardLigatures))
 			{
 				//сохраняем позицию для возврата после действия
-				long currentAddress = address.Position;
+				long currentAddress = stream.Position;
 				//переход на позиуию таблицы positions in a secondary structure
-				address.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
+				stream.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
 
-				sender.feature = FeatureTable.Read(address, 0);
+				sender.feature = FeatureTable.Read(stream, 0);
 				//возврат на позицию выполнения
-				address.Position = currentAddress;
+				stream.Position = currentAddress;
 
 			}
 			else

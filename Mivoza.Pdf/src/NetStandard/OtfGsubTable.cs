@@ -36,31 +36,31 @@ namespace Mivoza.Pdf.NetStandard
 		internal OtfFeatureList FeatureList { get { return this.featureList; } set { this.featureList = value; } }
 		internal OtfLookupList LookupList { get { return this.lookupList; } set { this.lookupList = value; } }
 
-		internal static OtfGsubTable Read(Stream address, UInt32 previousAddress, PdfTrueTypeFontFeatures outputMap)
+		internal static OtfGsubTable Read(Stream stream, UInt32 previousAddress, PdfTrueTypeFontFeatures outputMap)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 
 			OtfGsubTable d = new OtfGsubTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.majorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.minorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.scriptListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.featureListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.lookupListOffset = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.majorVersion = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.minorVersion = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.scriptListOffset = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.featureListOffset = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.lookupListOffset = OtfTable.ReadUInt16(stream, ref d.isValid);
 
-			address.Seek(y + d.scriptListOffset, SeekOrigin.Begin);
-			d.scriptList = OtfScriptList.Read(address, 0);
+			stream.Seek(y + d.scriptListOffset, SeekOrigin.Begin);
+			d.scriptList = OtfScriptList.Read(stream, 0);
 
-			address.Seek(y + d.featureListOffset, SeekOrigin.Begin);
-			d.featureList = OtfFeatureList.Read(address, 0, outputMap);
+			stream.Seek(y + d.featureListOffset, SeekOrigin.Begin);
+			d.featureList = OtfFeatureList.Read(stream, 0, outputMap);
 
-			address.Seek(y + d.lookupListOffset, SeekOrigin.Begin);
-			d.lookupList = OtfLookupList.Read(address, 0, null, d);
+			stream.Seek(y + d.lookupListOffset, SeekOrigin.Begin);
+			d.lookupList = OtfLookupList.Read(stream, 0, null, d);
 
 			return d;
 		}

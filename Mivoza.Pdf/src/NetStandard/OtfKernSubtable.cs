@@ -28,20 +28,20 @@ namespace Mivoza.Pdf.NetStandard
 		internal bool IsCrossStream { get { return this.crossStream; } }
 		internal Dictionary<UInt32, Int16> KerningPairs { get { return this.kerningPairs; } set { this.kerningPairs = value; } }
 
-		internal static OtfKernSubtable Read(Stream address, uint previousAddress, UInt16 outputMap)
+		internal static OtfKernSubtable Read(Stream stream, uint previousAddress, UInt16 outputMap)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 
 			OtfKernSubtable d = new OtfKernSubtable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.version = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.length = OtfTable.ReadUInt16(address, ref d.isValid);
-			UInt16 coverage = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.version = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.length = OtfTable.ReadUInt16(stream, ref d.isValid);
+			UInt16 coverage = OtfTable.ReadUInt16(stream, ref d.isValid);
 			d.horizontal = (coverage & 1) == 1;
 			d.minimum = (coverage & 2) == 2;
 			d.crossStream = (coverage & 4) == 4;
@@ -51,17 +51,17 @@ namespace Mivoza.Pdf.NetStandard
 			if (d.format == 0)
 			{
 				UInt16 maxPairs = (UInt16)((d.length - 6 - 8) / 6);
-				UInt16 pairCount = OtfTable.ReadUInt16(address, ref d.isValid);
+				UInt16 pairCount = OtfTable.ReadUInt16(stream, ref d.isValid);
 				if (pairCount > maxPairs)
 				{
 					pairCount = maxPairs;
 				}
-				address.Seek(6, SeekOrigin.Current);
+				stream.Seek(6, SeekOrigin.Current);
 				for (int i = 0; i < pairCount; i++)
 				{
-					UInt16 left = OtfTable.ReadUInt16(address, ref d.isValid);
-					UInt16 right = OtfTable.ReadUInt16(address, ref d.isValid);
-					Int16 value = OtfTable.ReadInt16(address, ref d.isValid);
+					UInt16 left = OtfTable.ReadUInt16(stream, ref d.isValid);
+					UInt16 right = OtfTable.ReadUInt16(stream, ref d.isValid);
+					Int16 value = OtfTable.ReadInt16(stream, ref d.isValid);
 					value = (Int16)((value * 1000.0) / outputMap + 0.5);    //in PDF it is scaled to 1000-unit text space
 					d.KerningPairs[((UInt32)left << 16) + right] = value;
 				}

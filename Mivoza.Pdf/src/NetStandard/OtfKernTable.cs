@@ -22,23 +22,23 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal bool HasCrossStream { get { for (int i = 0; i < subtables.Length; i++) { if (subtables[i].IsCrossStream) { return true; } } return false; } }
 
-		internal static OtfKernTable Read(Stream address, uint previousAddress, UInt16 outputMap)
+		internal static OtfKernTable Read(Stream stream, uint previousAddress, UInt16 outputMap)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			OtfKernTable d = new OtfKernTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.version = OtfTable.ReadUInt16(address, ref d.isValid);
-			UInt16 lookupCount = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.version = OtfTable.ReadUInt16(stream, ref d.isValid);
+			UInt16 lookupCount = OtfTable.ReadUInt16(stream, ref d.isValid);
 			d.subtables = new OtfKernSubtable[lookupCount];
 			for (int i = 0; i < lookupCount; i++)
 			{
-				d.subtables[i] = OtfKernSubtable.Read(address, 0, outputMap);
+				d.subtables[i] = OtfKernSubtable.Read(stream, 0, outputMap);
 			}
 
 			return d;

@@ -40,18 +40,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static OtfLigature Read(Stream address)
+		internal static OtfLigature Read(Stream stream)
 		{
 			OtfLigature sender = new OtfLigature();
 
 			//ID лигатуры (в шрифте)
-			sender.ligatureGlyph = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.ligatureGlyph = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//длина последовательности лигатур (вкл-ая наличие или отсутствие первого элемента)
-			ushort valueTerminated = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort valueTerminated = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 			//Sequence = Coverage Index and Ligature Component Glyphs, but exclude the first glyph
 			sender.componentGlyphs = new ushort[valueTerminated - 1];
-			OtfTable.ReadUInt16Array(address, sender.componentGlyphs, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, sender.componentGlyphs, ref sender.isValid);
 
 			return sender;
 		}

@@ -49,19 +49,19 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static OtfLookupList Read(Stream address, int previousAddress, GsubTable outputMap, OtfGsubTable containerSet)
+		internal static OtfLookupList Read(Stream stream, int previousAddress, GsubTable outputMap, OtfGsubTable containerSet)
 		{
-			long previousAddress2 = address.Position;
+			long previousAddress2 = stream.Position;
 
 			OtfLookupList sender = new OtfLookupList();
 			if (previousAddress > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
 			}
 
-			sender.lookupCount = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.lookupCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			sender.lookupOffsets = new ushort[sender.lookupCount];
-			OtfTable.ReadUInt16Array(address, sender.lookupOffsets, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, sender.lookupOffsets, ref sender.isValid);
 
 			sender.lookups = new LookupTable[sender.lookupCount];
 
@@ -70,8 +70,8 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = 0; i < sender.lookupCount; i++)
 				{
 					//смещение в LookupList для типов (records)
-					address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
-					sender.lookups[i] = OtfSubstitutionLookup.Read(address, 0, outputMap);
+					stream.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
+					sender.lookups[i] = OtfSubstitutionLookup.Read(stream, 0, outputMap);
 				}
 			}
 			else if (containerSet != null)
@@ -79,8 +79,8 @@ namespace Mivoza.Pdf.NetStandard
 				for (int i = 0; i < sender.lookupCount; i++)
 				{
 					//смещение в Script-List для типов (records)
-					address.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
-					sender.lookups[i] = PositioningLookup.Read(address, 0, containerSet);
+					stream.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
+					sender.lookups[i] = PositioningLookup.Read(stream, 0, containerSet);
 				}
 			}
 

@@ -67,25 +67,25 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static OtfMultipleSubstitution Read(Stream address)
+		internal static OtfMultipleSubstitution Read(Stream stream)
 		{
-			long previousAddress = address.Position;
+			long previousAddress = stream.Position;
 
 			OtfMultipleSubstitution sender = new OtfMultipleSubstitution();
 			//версия
-			sender.format = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.format = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			sender.coverageOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.coverageOffset = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//число подтаблиц последовательностей символов
-			ushort containerSet = OtfTable.ReadUInt16(address, ref sender.isValid);
+			ushort containerSet = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			ushort[] appMap = new ushort[containerSet];
-			OtfTable.ReadUInt16Array(address, appMap, ref sender.isValid);
+			OtfTable.ReadUInt16Array(stream, appMap, ref sender.isValid);
 
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
 			{
-				address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
-				sender.coverage = CoverageTable.Read(address);
+				stream.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				sender.coverage = CoverageTable.Read(stream);
 			}
 
 			sender.sequences = new ushort[containerSet][];
@@ -93,12 +93,12 @@ namespace Mivoza.Pdf.NetStandard
 			//подтаблица последовательностей символов, содержащая только одну последовательность символов
 			for (int i = 0; i < containerSet; i++)
 			{
-				address.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
+				stream.Seek(previousAddress + appMap[i], SeekOrigin.Begin);
 				//число последовательностей символов в данной подтаблице
-				ushort variableEnabled = OtfTable.ReadUInt16(address, ref sender.isValid);
+				ushort variableEnabled = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 				sender.sequences[i] = new ushort[variableEnabled];
-				OtfTable.ReadUInt16Array(address, sender.sequences[i], ref sender.isValid);
+				OtfTable.ReadUInt16Array(stream, sender.sequences[i], ref sender.isValid);
 			}
 
 			return sender;

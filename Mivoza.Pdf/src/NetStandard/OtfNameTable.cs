@@ -32,25 +32,25 @@ namespace Mivoza.Pdf.NetStandard
 		internal UInt16 StringOffset { get { return this.stringOffset; } set { this.stringOffset = value; } }
 		internal NameRecord[] NameRecords { get { return this.nameRecords; } set { this.nameRecords = value; } }
 
-		internal static OtfNameTable Read(Stream address, uint previousAddress)
+		internal static OtfNameTable Read(Stream stream, uint previousAddress)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			OtfNameTable d = new OtfNameTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.format = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.count = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.stringOffset = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.format = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.count = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.stringOffset = OtfTable.ReadUInt16(stream, ref d.isValid);
 
 			d.nameRecords = new NameRecord[d.count];
 			for (int i = 0; i < d.count; i++)
 			{
-				d.nameRecords[i] = NameRecord.Read(address, 0);
+				d.nameRecords[i] = NameRecord.Read(stream, 0);
 			}
 			for (int i = 0; i < d.count; i++)
 			{
@@ -58,9 +58,9 @@ namespace Mivoza.Pdf.NetStandard
 				UInt16 b = d.nameRecords[i].NameId;
 				int c = d.nameRecords[i].Length;
 				int f = d.nameRecords[i].Offset;
-				address.Seek(y + d.stringOffset + f, SeekOrigin.Begin);
+				stream.Seek(y + d.stringOffset + f, SeekOrigin.Begin);
 				byte[] g = new byte[c];
-				int e = address.Read(g, 0, c);
+				int e = stream.Read(g, 0, c);
 				string str = a == 0 || a == 3 ? (c % 2 == 0 ? Encoding.BigEndianUnicode.GetString(g, 0, g.Length) : SingleByteEncoding.Shared.Decode(g, 0, g.Length)) : SingleByteEncoding.Shared.Decode(g, 0, g.Length);
 				if (b == 1 && d.familyName == "Unknown")
 				{

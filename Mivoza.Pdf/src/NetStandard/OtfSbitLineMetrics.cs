@@ -24,28 +24,28 @@ namespace Mivoza.Pdf.NetStandard
             this.tag = 1128418371;
         }
 
-        internal static OtfSbitLineMetrics Read(System.IO.Stream address, uint previousAddress)
+        internal static OtfSbitLineMetrics Read(System.IO.Stream stream, uint previousAddress)
         {
-            var num = address.Position;
+            var num = stream.Position;
             var instance = new OtfSbitLineMetrics();
             // The length check runs only when a length is given; with zero the fields are still
             // read, and each reader reports a short stream through isValid.
             if (previousAddress > 0U)
-                instance.IsValid = num + previousAddress <= address.Length;
-            instance.ascender = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.descender = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.widthMax = ReadByte(address, ref instance.isValid);
-            instance.caretSlopeNumerator = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.caretSlopeDenominator = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.caretOffset = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.minOriginSB = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.minAdvanceSB = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.maxBeforeBL = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.minAfterBL = (sbyte)ReadByte(address, ref instance.isValid);
+                instance.IsValid = num + previousAddress <= stream.Length;
+            instance.ascender = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.descender = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.widthMax = ReadByte(stream, ref instance.isValid);
+            instance.caretSlopeNumerator = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.caretSlopeDenominator = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.caretOffset = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.minOriginSB = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.minAdvanceSB = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.maxBeforeBL = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.minAfterBL = (sbyte)ReadByte(stream, ref instance.isValid);
             // These two reads keep the stream position at the end of the block for the next
             // reader.
-            ReadByte(address, ref instance.isValid);
-            ReadByte(address, ref instance.isValid);
+            ReadByte(stream, ref instance.isValid);
+            ReadByte(stream, ref instance.isValid);
             return instance;
         }
     }

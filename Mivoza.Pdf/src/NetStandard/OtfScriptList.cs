@@ -15,21 +15,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads the script list at the stream position.
 		/// </summary>
-		internal static OtfScriptList Read(Stream address, int previousAddress)
+		internal static OtfScriptList Read(Stream stream, int previousAddress)
 		{
-			long start = address.Position;
+			long start = stream.Position;
 			OtfScriptList d = new OtfScriptList();
 			if (previousAddress > 0)
 			{
-				d.IsValid = start + previousAddress <= address.Length;
+				d.IsValid = start + previousAddress <= stream.Length;
 			}
-			ushort count = ReadUInt16(address, ref d.isValid);
+			ushort count = ReadUInt16(stream, ref d.isValid);
 			d.scriptTags = new uint[count];
 			d.scriptOffsets = new ushort[count];
 			for (int i = 0; i < count && d.isValid; i++)
 			{
-				d.scriptTags[i] = ReadUInt32(address, ref d.isValid);
-				d.scriptOffsets[i] = ReadUInt16(address, ref d.isValid);
+				d.scriptTags[i] = ReadUInt32(stream, ref d.isValid);
+				d.scriptOffsets[i] = ReadUInt16(stream, ref d.isValid);
 			}
 			return d;
 		}

@@ -93,15 +93,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static OtfSingleSubstitution Read(Stream address)
+		internal static OtfSingleSubstitution Read(Stream stream)
 		{
-			long previousAddress = address.Position;
+			long previousAddress = stream.Position;
 
 			OtfSingleSubstitution sender = new OtfSingleSubstitution();
 			//версия
-			sender.format = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.format = OtfTable.ReadUInt16(stream, ref sender.isValid);
 			//смещение определения кандидатов на замещение выборки (относительное значение)
-			sender.coverageOffset = OtfTable.ReadUInt16(address, ref sender.isValid);
+			sender.coverageOffset = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 			switch (sender.format)
 			{
@@ -109,16 +109,16 @@ namespace Mivoza.Pdf.NetStandard
 					//отдельная подстановка
 
 					//delta для вычисления входного glyphID
-					sender.deltaGlyphId = OtfTable.ReadInt16(address, ref sender.isValid);
+					sender.deltaGlyphId = OtfTable.ReadInt16(stream, ref sender.isValid);
 					break;
 				case 2:
 					//подстановка glyphID-индексов
 
 					//substitute array count
-					sender.glyphCount = OtfTable.ReadUInt16(address, ref sender.isValid);
+					sender.glyphCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 					sender.substituteGlyphIds = new ushort[sender.glyphCount];
-					OtfTable.ReadUInt16Array(address, sender.substituteGlyphIds, ref sender.isValid);
+					OtfTable.ReadUInt16Array(stream, sender.substituteGlyphIds, ref sender.isValid);
 					break;
 				default:
 					sender.isValid = false;
@@ -128,8 +128,8 @@ namespace Mivoza.Pdf.NetStandard
 			//определение кандидатов на замещение выборки
 			if (sender.coverageOffset > 0)
 			{
-				address.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
-				sender.coverage = CoverageTable.Read(address);
+				stream.Seek(previousAddress + sender.coverageOffset, SeekOrigin.Begin);
+				sender.coverage = CoverageTable.Read(stream);
 			}
 
 			return sender;

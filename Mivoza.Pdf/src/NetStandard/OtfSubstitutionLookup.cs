@@ -23,26 +23,26 @@ namespace Mivoza.Pdf.NetStandard
 		/// Альтернатива Substitution или Positioning для LookupSubTables вложенной записи
 		/// Чтение (type - в четвертой записи комментария=GSUB 1,2,3...	GPOS 1,2,3...)
 		/// </summary>
-		/// <param name="address">начало отсчета структур</param>
+		/// <param name="stream">начало отсчета структур</param>
 		/// <param name="previousAddress">ожидаемая длина данных (при значении больше 0 - проверка по длине потока)</param>
-		internal static OtfSubstitutionLookup Read(Stream address, int previousAddress, GsubTable outputMap)
+		internal static OtfSubstitutionLookup Read(Stream stream, int previousAddress, GsubTable outputMap)
 		{
-			long previousAddress2 = address.Position;
+			long previousAddress2 = stream.Position;
 
 			OtfSubstitutionLookup sender = new OtfSubstitutionLookup();
 			if (previousAddress > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= address.Length;
+				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
 			}
 
 			//lookupType
-			LookupTable.ReadHeader(sender, address);
+			LookupTable.ReadHeader(sender, stream);
 
 			sender.subtables = new LookupSubtable[sender.subtableOffsets.Length];
 
 			for (int i = 0; i < sender.subtableOffsets.Length; i++)
 			{
-				address.Seek(previousAddress2 + sender.subtableOffsets[i], SeekOrigin.Begin);
+				stream.Seek(previousAddress2 + sender.subtableOffsets[i], SeekOrigin.Begin);
 
 				ushort captionCollection = sender.lookupType;
 				switch (captionCollection)
@@ -50,26 +50,26 @@ namespace Mivoza.Pdf.NetStandard
 					case 8:
 						break;
 					case 1:
-						sender.subtables[i] = OtfSingleSubstitution.Read(address);
+						sender.subtables[i] = OtfSingleSubstitution.Read(stream);
 						break;
 					case 2:
-						sender.subtables[i] = OtfMultipleSubstitution.Read(address);
+						sender.subtables[i] = OtfMultipleSubstitution.Read(stream);
 						break;
 					case 3:
-						sender.subtables[i] = OtfAlternateSubstitution.Read(address);
+						sender.subtables[i] = OtfAlternateSubstitution.Read(stream);
 						break;
 					case 4:
-						sender.subtables[i] = LigatureSubstitution.Read(address);
+						sender.subtables[i] = LigatureSubstitution.Read(stream);
 						break;
 					case 5:
-						sender.subtables[i] = OtfContextSubstitution.Read(address, outputMap);
+						sender.subtables[i] = OtfContextSubstitution.Read(stream, outputMap);
 						break;
 					case 6:
-						sender.subtables[i] = OtfChainingContextSubstitution.Read(address, outputMap);
+						sender.subtables[i] = OtfChainingContextSubstitution.Read(stream, outputMap);
 						break;
 					case 7:
 						ushort usedFormat;
-						sender.subtables[i] = ExtensionSubstitution.Read(address, outputMap, out usedFormat);
+						sender.subtables[i] = ExtensionSubstitution.Read(stream, outputMap, out usedFormat);
 						break;
 				}
 			}

@@ -16,12 +16,12 @@ namespace Mivoza.Pdf.NetStandard
 			this.tag = 0x53564720;	// "SVG "
 		}
 
-		internal static OtfSvgTable Read(Stream address, uint previousAddress)
+		internal static OtfSvgTable Read(Stream stream, uint previousAddress)
 		{
 			OtfSvgTable d = new OtfSvgTable();
-			long start = address.Position;
+			long start = stream.Position;
 			d.tableData = new byte[previousAddress];
-			d.isValid = address.Read(d.tableData, 0, d.tableData.Length) == d.tableData.Length;
+			d.isValid = stream.Read(d.tableData, 0, d.tableData.Length) == d.tableData.Length;
 			MemoryStream table = new MemoryStream(d.tableData);
 			OtfTable.ReadUInt16(table, ref d.isValid);	// version
 			d.documentListOffset = OtfTable.ReadUInt32(table, ref d.isValid);

@@ -17,17 +17,17 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal static OtfValueRecord Read(Stream address)
+		internal static OtfValueRecord Read(Stream stream)
 		{
 			OtfValueRecord conditionLayout = new OtfValueRecord();
-			conditionLayout.xPlacement = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
-			conditionLayout.yPlacement = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
-			conditionLayout.xAdvance = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
-			conditionLayout.yAdvance = OtfTable.ReadInt16(address, ref conditionLayout.isValid);
-			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
-			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
-			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
-			OtfTable.ReadUInt16(address, ref conditionLayout.isValid);
+			conditionLayout.xPlacement = OtfTable.ReadInt16(stream, ref conditionLayout.isValid);
+			conditionLayout.yPlacement = OtfTable.ReadInt16(stream, ref conditionLayout.isValid);
+			conditionLayout.xAdvance = OtfTable.ReadInt16(stream, ref conditionLayout.isValid);
+			conditionLayout.yAdvance = OtfTable.ReadInt16(stream, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(stream, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(stream, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(stream, ref conditionLayout.isValid);
+			OtfTable.ReadUInt16(stream, ref conditionLayout.isValid);
 			return conditionLayout;
 		}
 	}

@@ -14,22 +14,22 @@ namespace Mivoza.Pdf.NetStandard
         /// Copies a page dictionary, then gives the copy its own Annots and Contents arrays so
         /// editing them leaves the source page unchanged.
         /// </summary>
-        internal static PdfCosDictionary CopyPage(PdfCosDictionary address)
+        internal static PdfCosDictionary CopyPage(PdfCosDictionary dictionary)
         {
-            address = CopyDictionary(address);
-            CopyAnnotations(address);
-            CopyContents(address);
+            dictionary = CopyDictionary(dictionary);
+            CopyAnnotations(dictionary);
+            CopyContents(dictionary);
 
-            return address;
+            return dictionary;
         }
 
-        internal static PdfCosDictionary CopyDictionary(PdfCosDictionary address)
+        internal static PdfCosDictionary CopyDictionary(PdfCosDictionary dictionary)
         {
             // The container subtype is preserved; values are shared, so only the top level is
             // copied.
-            PdfCosDictionary copyAddress = address is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
+            PdfCosDictionary copyAddress = dictionary is PdfCosDictionaryContainer ? new PdfCosDictionaryContainer() : new PdfCosDictionary();
 
-            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address.Entries)
+            foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in dictionary.Entries)
             {
                 copyAddress[entry.Key] = entry.Value;
             }
@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.NetStandard
             return copyAddress;
         }
 
-        internal static void CopyAnnotations(PdfCosDictionary address)
+        internal static void CopyAnnotations(PdfCosDictionary dictionary)
         {
-            PdfCosArray annotsAddress = address[PdfNames.Annots] as PdfCosArray;
+            PdfCosArray annotsAddress = dictionary[PdfNames.Annots] as PdfCosArray;
             if (annotsAddress != null)
             {
                 PdfCosArray copyAddresses = new PdfCosArray();
@@ -63,13 +63,13 @@ namespace Mivoza.Pdf.NetStandard
                     }
                 }
 
-                address[PdfNames.Annots] = copyAddresses;
+                dictionary[PdfNames.Annots] = copyAddresses;
             }
         }
 
-        internal static void CopyContents(PdfCosDictionary address)
+        internal static void CopyContents(PdfCosDictionary dictionary)
         {
-            PdfCosArray contentsAddress = address[PdfNames.Contents] as PdfCosArray;
+            PdfCosArray contentsAddress = dictionary[PdfNames.Contents] as PdfCosArray;
             if (contentsAddress != null)
             {
                 // Only the array is new; the stream objects themselves are shared with the source.
@@ -81,7 +81,7 @@ namespace Mivoza.Pdf.NetStandard
                     copyContentsArray.Add(contentsAddress[i]);
                 }
 
-                address[PdfNames.Contents] = copyContentsArray;
+                dictionary[PdfNames.Contents] = copyContentsArray;
             }
         }
     }

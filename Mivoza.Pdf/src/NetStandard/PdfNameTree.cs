@@ -49,12 +49,12 @@ namespace Mivoza.Pdf.NetStandard
         }
         #endregion
 
-        internal void Add(string address, PdfCosObject previousAddress)
+        internal void Add(string address, PdfCosObject cosObject)
         {
             if (this.dictionary[PdfNames.Names] != null)
             {
                 // A root that holds Names directly is treated as one flat leaf.
-                InsertPair(this.dictionary[PdfNames.Names] as PdfCosArray, address, previousAddress);
+                InsertPair(this.dictionary[PdfNames.Names] as PdfCosArray, address, cosObject);
             }
             else
             {
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
                     nodeDictionary[PdfNames.Names] = nodeNamesArray;
                 }
 
-                InsertPair(nodeNamesArray, address, previousAddress);
+                InsertPair(nodeNamesArray, address, cosObject);
             }
         }
 
@@ -142,15 +142,15 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void InsertPair(PdfCosArray address, string previousAddress, PdfCosObject outputMap)
+        private void InsertPair(PdfCosArray array, string previousAddress, PdfCosObject cosObject)
         {
             int j = 0;
 
             // The loop steps by two, once for the loop increment and once for the j++ inside, so j
             // only ever lands on keys.
-            for (j = 0; j < address.Length; j++)
+            for (j = 0; j < array.Length; j++)
             {
-                if (String.CompareOrdinal((address[j] as PdfCosString).Value, previousAddress) > 0)
+                if (String.CompareOrdinal((array[j] as PdfCosString).Value, previousAddress) > 0)
                 {
                     break;
                 }
@@ -159,57 +159,57 @@ namespace Mivoza.Pdf.NetStandard
 
             // The new pair goes in front of the first larger key; an equal key is passed over, so
             // a duplicate goes after the existing entry.
-            address.Insert(j, new PdfCosString(previousAddress));
-            address.Insert(j + 1, outputMap);
+            array.Insert(j, new PdfCosString(previousAddress));
+            array.Insert(j + 1, cosObject);
         }
 
-        private void RemovePair(PdfCosArray address, string previousAddress)
+        private void RemovePair(PdfCosArray array, string previousAddress)
         {
-            for (int j = 0; j < address.Length; j++)
+            for (int j = 0; j < array.Length; j++)
             {
-                if (String.CompareOrdinal((address[j] as PdfCosString).Value, previousAddress) == 0)
+                if (String.CompareOrdinal((array[j] as PdfCosString).Value, previousAddress) == 0)
                 {
                     // The value is removed before its key so that index j still refers to the key
                     // when it is removed.
-                    address.RemoveAt(j + 1);
-                    address.RemoveAt(j);
+                    array.RemoveAt(j + 1);
+                    array.RemoveAt(j);
                     break;
                 }
                 j++;
             }
         }
 
-        private PdfCosObject FindValue(PdfCosArray address, string previousAddress)
+        private PdfCosObject FindValue(PdfCosArray array, string previousAddress)
         {
             PdfCosObject result = null;
 
-            for (int j = 0; j < address.Length; j += 2)
+            for (int j = 0; j < array.Length; j += 2)
             {
-                if (String.CompareOrdinal((address[j] as PdfCosString).Value, previousAddress) == 0)
+                if (String.CompareOrdinal((array[j] as PdfCosString).Value, previousAddress) == 0)
                 {
-                    result = address[j + 1];
+                    result = array[j + 1];
                     break;
                 }
             }
             return (result);
         }
 
-        private List<PdfCosDictionary> FindInsertPath(PdfCosArray address, string previousAddress)
+        private List<PdfCosDictionary> FindInsertPath(PdfCosArray array, string previousAddress)
         {
             List<PdfCosDictionary> outputMap = new List<PdfCosDictionary>();
-            FindInsertPath(address, previousAddress, outputMap);
+            FindInsertPath(array, previousAddress, outputMap);
             return (outputMap);
         }
 
-        private void FindInsertPath(PdfCosArray address, string previousAddress, List<PdfCosDictionary> outputMap)
+        private void FindInsertPath(PdfCosArray array, string previousAddress, List<PdfCosDictionary> outputMap)
         {
             PdfCosDictionary resultDictionary = null;
 
-            for (int j = 0; j < address.Length; j++)
+            for (int j = 0; j < array.Length; j++)
             {
                 resultDictionary = null;
 
-                var nodeDictionary = address[j] as PdfCosDictionary;
+                var nodeDictionary = array[j] as PdfCosDictionary;
                 var nodeLimits = nodeDictionary[PdfNames.Limits] as PdfCosArray;
                 string minLimit = (nodeLimits[0] as PdfCosString).Value;
                 string maxLimit = (nodeLimits[1] as PdfCosString).Value;
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 else
                 {
-                    if (j == address.Length - 1)
+                    if (j == array.Length - 1)
                     {
                         resultDictionary = nodeDictionary;
                     }
@@ -265,19 +265,19 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private List<PdfCosDictionary> FindLookupPath(PdfCosArray address, string previousAddress)
+        private List<PdfCosDictionary> FindLookupPath(PdfCosArray array, string previousAddress)
         {
             var outputMap = new List<PdfCosDictionary>();
-            FindLookupPath(address, previousAddress, outputMap);
+            FindLookupPath(array, previousAddress, outputMap);
             return (outputMap);
         }
 
-        private void FindLookupPath(PdfCosArray address, string previousAddress, List<PdfCosDictionary> outputMap)
+        private void FindLookupPath(PdfCosArray array, string previousAddress, List<PdfCosDictionary> outputMap)
         {
             var succeeded = false;
-            for (int j = 0; j < address.Length; j++)
+            for (int j = 0; j < array.Length; j++)
             {
-                var nodeDictionary = address[j] as PdfCosDictionary;
+                var nodeDictionary = array[j] as PdfCosDictionary;
                 var nodeLimits = nodeDictionary[PdfNames.Limits] as PdfCosArray;
                 string minLimit = (nodeLimits[0] as PdfCosString).Value;
                 string maxLimit = (nodeLimits[1] as PdfCosString).Value;
@@ -318,9 +318,9 @@ namespace Mivoza.Pdf.NetStandard
             dictionary[PdfNames.Names] = resultNamesArray;
         }
 
-        private void CollectNames(PdfCosArray address, PdfCosDictionary previousAddress)
+        private void CollectNames(PdfCosArray array, PdfCosDictionary dictionary)
         {
-            var nodeNamesArray = previousAddress[PdfNames.Names] as PdfCosArray;
+            var nodeNamesArray = dictionary[PdfNames.Names] as PdfCosArray;
             if (nodeNamesArray != null)
             {
                 var numberOfEntries = nodeNamesArray.Length / 2;
@@ -332,19 +332,19 @@ namespace Mivoza.Pdf.NetStandard
                     // dropped.
                     if (nameObject != null && dictObject != null)
                     {
-                        address.Add(nameObject);
-                        address.Add(dictObject);
+                        array.Add(nameObject);
+                        array.Add(dictObject);
                     }
                 }
             }
 
-            var kidsArray = previousAddress[PdfNames.Kids] as PdfCosArray;
+            var kidsArray = dictionary[PdfNames.Kids] as PdfCosArray;
             if (kidsArray != null)
             {
                 for (int j = 0; j < kidsArray.Length; j++)
                 {
                     var nodeDictionary = kidsArray[j] as PdfCosDictionary;
-                    CollectNames(address, nodeDictionary);
+                    CollectNames(array, nodeDictionary);
                 }
             }
         }

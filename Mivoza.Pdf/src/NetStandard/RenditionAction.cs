@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.NetStandard
 			base.CosAction[PdfNames.Next] = null;
 		}
 
-		internal RenditionAction(PdfCosDictionary address)
-			: base(address)
+		internal RenditionAction(PdfCosDictionary dictionary)
+			: base(dictionary)
 		{
 			// /R is wrapped only when it is a dictionary container; otherwise Rendition stays
 			// null.
-			if (address[PdfNames.R] is PdfCosDictionaryContainer address2)
+			if (dictionary[PdfNames.R] is PdfCosDictionaryContainer address2)
 			{
 				rendition = new Rendition(address2);
 			}

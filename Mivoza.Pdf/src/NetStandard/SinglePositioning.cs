@@ -27,22 +27,22 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static SinglePositioning Read(Stream address)
+		internal static SinglePositioning Read(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			SinglePositioning iconLoader = null;
 			bool isValid = true;
-			ushort format = OtfTable.ReadUInt16(address, ref isValid);
+			ushort format = OtfTable.ReadUInt16(stream, ref isValid);
 			if (isValid)
 			{
-				address.Seek(-2, SeekOrigin.Current);
+				stream.Seek(-2, SeekOrigin.Current);
 				if (format == 1)
 				{
-					iconLoader = SinglePositioningFormat1.Read(address);
+					iconLoader = SinglePositioningFormat1.Read(stream);
 				}
 				if (format == 2)
 				{
-					iconLoader = SinglePositioningFormat2.Read(address);
+					iconLoader = SinglePositioningFormat2.Read(stream);
 				}
 			}
 			return iconLoader;

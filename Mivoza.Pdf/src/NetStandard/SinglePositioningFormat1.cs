@@ -16,18 +16,18 @@ namespace Mivoza.Pdf.NetStandard
 			return "Single adjustment lookup - format 1";
 		}
 
-		internal static SinglePositioningFormat1 Read(Stream address)
+		internal static SinglePositioningFormat1 Read(Stream stream)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			SinglePositioningFormat1 symbolManager = new SinglePositioningFormat1();
-			symbolManager.format = OtfTable.ReadUInt16(address, ref symbolManager.isValid);
-			ushort coverageOffset = OtfTable.ReadUInt16(address, ref symbolManager.isValid);
-			symbolManager.valueFormat = OtfTable.ReadUInt16(address, ref symbolManager.isValid);
-			symbolManager.valueRecord = OtfValueRecord.Read(address);
+			symbolManager.format = OtfTable.ReadUInt16(stream, ref symbolManager.isValid);
+			ushort coverageOffset = OtfTable.ReadUInt16(stream, ref symbolManager.isValid);
+			symbolManager.valueFormat = OtfTable.ReadUInt16(stream, ref symbolManager.isValid);
+			symbolManager.valueRecord = OtfValueRecord.Read(stream);
 			if (coverageOffset > 0)
 			{
-				address.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
-				symbolManager.coverage = CoverageTable.Read(address);
+				stream.Seek(position + (long)((ulong)coverageOffset), SeekOrigin.Begin);
+				symbolManager.coverage = CoverageTable.Read(stream);
 			}
 			return symbolManager;
 		}

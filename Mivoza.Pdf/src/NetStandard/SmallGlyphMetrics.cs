@@ -28,17 +28,17 @@ namespace Mivoza.Pdf.NetStandard
 
         internal byte Advance => this.advance;
 
-        internal static SmallGlyphMetrics Read(System.IO.Stream address, uint previousAddress)
+        internal static SmallGlyphMetrics Read(System.IO.Stream stream, uint previousAddress)
         {
-            var position = address.Position;
+            var position = stream.Position;
             var instance = new SmallGlyphMetrics();
             if (previousAddress > 0U)
-                instance.IsValid = position + (long)previousAddress <= address.Length;
-            instance.height = ReadByte(address, ref instance.isValid);
-            instance.width = ReadByte(address, ref instance.isValid);
-            instance.bearingX = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.bearingY = (sbyte)ReadByte(address, ref instance.isValid);
-            instance.advance = ReadByte(address, ref instance.isValid);
+                instance.IsValid = position + (long)previousAddress <= stream.Length;
+            instance.height = ReadByte(stream, ref instance.isValid);
+            instance.width = ReadByte(stream, ref instance.isValid);
+            instance.bearingX = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.bearingY = (sbyte)ReadByte(stream, ref instance.isValid);
+            instance.advance = ReadByte(stream, ref instance.isValid);
             return instance;
         }
     }

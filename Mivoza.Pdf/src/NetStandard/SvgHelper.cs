@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads an opacity-like number. "50%" becomes 0.5 and "0.5" stays 0.5. A missing or
 		/// unparsable value gives 1. The result is not clamped, so "150%" yields 1.5.
 		/// </summary>
-		internal static double GetOpacity(XmlNode address, XmlName previousAddress)
+		internal static double GetOpacity(XmlNode node, XmlName previousAddress)
 		{
 			double output = 1;
 
-			string content = GetPresentationValue(address, previousAddress);
+			string content = GetPresentationValue(node, previousAddress);
 			if (!string.IsNullOrEmpty(content))
 			{
 				double div = 1;
@@ -229,14 +229,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Loads a PNG or JPEG from a base64 data URI or from a local file. Any other scheme,
 		/// including http, yields null.
 		/// </summary>
-		internal static PdfImage LoadImage(XmlNode address, XmlName previousAddress, string outputMap)
+		internal static PdfImage LoadImage(XmlNode node, XmlName previousAddress, string outputMap)
 		{
 			PdfImage image = null;
 
 			XmlName uriAddress = new XmlName("id");
 
 			string uri = null;
-			if (address.Attributes.TryGetValue(previousAddress, out uri))
+			if (node.Attributes.TryGetValue(previousAddress, out uri))
 			{
 				// The MIME type in the header decides the decoder. If the header names neither png
 				// nor jpg/jpeg, no image is produced.
@@ -302,7 +302,7 @@ namespace Mivoza.Pdf.NetStandard
 				// A mask is attached only when the mask's first child is an image that decodes to
 				// 8-bit, single-component data, which is the form a soft mask accepts. Other masks
 				// are ignored.
-				XmlNode dataNode = ResolveNamedReference(address, new XmlName("mask"), "mask");
+				XmlNode dataNode = ResolveNamedReference(node, new XmlName("mask"), "mask");
 				if (dataNode != null)
 				{
 					if (dataNode.ChildNodes.Count >0)
@@ -477,18 +477,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// Axial gradient. Coordinates default to 0,0 and 1,1. Under objectBoundingBox they map
 		/// into the rectangle; for example, on a 100×50 box at (10,20), x2=1 gives 110.
 		/// </summary>
-		private static PdfColor CreateLinearGradient(XmlNode address, PdfVisualRectangle previousAddress)
+		private static PdfColor CreateLinearGradient(XmlNode node, PdfVisualRectangle previousAddress)
 		{
 			//get gradient coord
-			double x1 = GetNumberAttribute(address, new XmlName("x1"), 0);
-			double y1 = GetNumberAttribute(address, new XmlName("y1"), 0);
-			double x2 = GetNumberAttribute(address, new XmlName("x2"), 1);
-			double y2 = GetNumberAttribute(address, new XmlName("y2"), 1);
+			double x1 = GetNumberAttribute(node, new XmlName("x1"), 0);
+			double y1 = GetNumberAttribute(node, new XmlName("y1"), 0);
+			double x2 = GetNumberAttribute(node, new XmlName("x2"), 1);
+			double y2 = GetNumberAttribute(node, new XmlName("y2"), 1);
 
 			string gradientUnits = "objectBoundingBox";
 			// TryGetValue sets the out value to null on a miss, so the default has to be
 			// reassigned.
-			if (!address.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
+			if (!node.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
 			if (gradientUnits == "objectBoundingBox")
 			{
 				x1 = previousAddress.Left + previousAddress.Width * x1;
@@ -498,7 +498,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			//build function
-			PdfFunction f = CreateStopsFunction(address);
+			PdfFunction f = CreateStopsFunction(node);
 
 			// Both ends are extended, so the colours before the first stop and after the last stop
 			// continue to the shape's edge.
@@ -522,17 +522,17 @@ namespace Mivoza.Pdf.NetStandard
 				);
 		}
 
-		private static PdfColor CreateRadialGradient(XmlNode address, PdfVisualRectangle previousAddress)
+		private static PdfColor CreateRadialGradient(XmlNode node, PdfVisualRectangle previousAddress)
 		{
 			//get gradient coord
-			double cx = GetNumberAttribute(address, new XmlName("cx"), 0);
-			double cy = GetNumberAttribute(address, new XmlName("cy"), 0);
-			double r =  GetNumberAttribute(address, new XmlName("r"),  0.5);
-			double fx = GetNumberAttribute(address, new XmlName("fx"), cx);
-			double fy = GetNumberAttribute(address, new XmlName("fy"), cy);
+			double cx = GetNumberAttribute(node, new XmlName("cx"), 0);
+			double cy = GetNumberAttribute(node, new XmlName("cy"), 0);
+			double r =  GetNumberAttribute(node, new XmlName("r"),  0.5);
+			double fx = GetNumberAttribute(node, new XmlName("fx"), cx);
+			double fy = GetNumberAttribute(node, new XmlName("fy"), cy);
 
 			string gradientUnits = "objectBoundingBox";
-			if (!address.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
+			if (!node.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
 			if (gradientUnits == "objectBoundingBox")
 			{
 				cx = previousAddress.Left + previousAddress.Width * cx;
@@ -543,7 +543,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 
 			//build function
-			PdfFunction f = CreateStopsFunction(address);
+			PdfFunction f = CreateStopsFunction(node);
 
 			return new PdfPatternColor
 				(
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// linear piece per interval. The gradient must have at least one child, or bounds[0]
 		/// throws.
 		/// </summary>
-		private static PdfFunction CreateStopsFunction(XmlNode address)
+		private static PdfFunction CreateStopsFunction(XmlNode node)
 		{
 			PdfFunction f = null;
 
@@ -585,9 +585,9 @@ namespace Mivoza.Pdf.NetStandard
 
 			bool isInPercent = false;
 
-			for (int i = 0; i < address.ChildNodes.Count; i++)
+			for (int i = 0; i < node.ChildNodes.Count; i++)
 			{
-				XmlNode v = address.ChildNodes[i];
+				XmlNode v = node.ChildNodes[i];
 
 				// Offsets are used in the order the stops appear and are neither sorted nor
 				// clamped. "40%" becomes 0.4.
@@ -668,17 +668,17 @@ namespace Mivoza.Pdf.NetStandard
 		/// outputMap, and the related stroke-* and fill-opacity values. Either output is null when
 		/// the colour is "none" or missing, or the width or opacity is zero.
 		/// </summary>
-		internal static void GetPenAndBrush(XmlNode address, XmlName previousAddress, XmlName outputMap,  //Stroke | Fill
+		internal static void GetPenAndBrush(XmlNode node, XmlName previousAddress, XmlName outputMap,  //Stroke | Fill
 											PdfVisualRectangle containerSet,
 											out PdfPen variableEnabled,
 											out PdfBrush parentContainer)
 		{
 			//Stroke (Pen)
 			PdfColor penColor = null;
-			string value = GetPresentationValue(address, previousAddress);
+			string value = GetPresentationValue(node, previousAddress);
 			if(value.StartsWith("url"))
 			{
-				penColor = CreateGradientColor(address, previousAddress, containerSet, null);
+				penColor = CreateGradientColor(node, previousAddress, containerSet, null);
 			}
 			else
 			{
@@ -686,29 +686,29 @@ namespace Mivoza.Pdf.NetStandard
 				penColor = ParseColor(value, null);
 			}
 
-			string strokeWidthValue = GetPresentationValue(address, new XmlName("stroke-width"));
+			string strokeWidthValue = GetPresentationValue(node, new XmlName("stroke-width"));
 			double strokeWidth = 1;
 			// The non-output overload of EditProcess ignores the default. An unparsable width
 			// therefore gives 0, and a zero width produces no pen.
 			if (strokeWidthValue.Length >0)
 				strokeWidth = ParseLength(strokeWidthValue, strokeWidth);
 
-			string strokeLineCapType = GetPresentationValue(address, new XmlName("stroke-linecap"));
+			string strokeLineCapType = GetPresentationValue(node, new XmlName("stroke-linecap"));
 			PdfLineCap strokeLineCap = PdfLineCap.Flat;
 			if (strokeLineCapType.Length > 0)
 				strokeLineCap = ParseLineCap(strokeLineCapType, strokeLineCap);
 
-			string strokeLineJoinType = GetPresentationValue(address, new XmlName("stroke-linejoin"));
+			string strokeLineJoinType = GetPresentationValue(node, new XmlName("stroke-linejoin"));
 			PdfLineJoin strokeLineJoin = PdfLineJoin.Miter;
 			if (strokeLineJoinType.Length > 0)
 				strokeLineJoin = ParseLineJoin(strokeLineJoinType, strokeLineJoin);
 
-			string strokeDashOffsetValue = GetPresentationValue(address, new XmlName("stroke-dashoffset"));
+			string strokeDashOffsetValue = GetPresentationValue(node, new XmlName("stroke-dashoffset"));
 			double strokeDashOffset = 0;
 			if (strokeDashOffsetValue.Length > 0)
 				double.TryParse(strokeDashOffsetValue, NumberStyles.Float, CultureInfo.InvariantCulture, out strokeDashOffset);
 
-			string strokeDashArrayValue = GetPresentationValue(address, new XmlName("stroke-dasharray"));
+			string strokeDashArrayValue = GetPresentationValue(node, new XmlName("stroke-dasharray"));
 			double[] strokeDashArray = null;
 			if (strokeDashArrayValue.Length > 0)
 			{
@@ -726,10 +726,10 @@ namespace Mivoza.Pdf.NetStandard
 
 			//Fill (Brush)
 			PdfColor brushColor = PdfRgbColor.Black;
-			string value2 = GetPresentationValue(address, outputMap);
+			string value2 = GetPresentationValue(node, outputMap);
 			if (value2.StartsWith("url"))
 			{
-				brushColor = CreateGradientColor(address, outputMap, containerSet, null);
+				brushColor = CreateGradientColor(node, outputMap, containerSet, null);
 			}
 			else
 			{
@@ -738,7 +738,7 @@ namespace Mivoza.Pdf.NetStandard
 				brushColor = ParseColor(value2, PdfRgbColor.Black);
 			}
 
-			string opacityOfFilling = GetPresentationValue(address, new XmlName("fill-opacity"));
+			string opacityOfFilling = GetPresentationValue(node, new XmlName("fill-opacity"));
 			double opacity = 1;
 			if (opacityOfFilling.Length > 0)
 			{
@@ -844,24 +844,24 @@ namespace Mivoza.Pdf.NetStandard
 			return output * indent;
 		}
 
-		internal static double GetNumberAttribute(XmlNode address, XmlName previousAddress, double outputMap)
+		internal static double GetNumberAttribute(XmlNode node, XmlName previousAddress, double outputMap)
 		{
 			bool b = false;
-			return GetNumberAttribute(address, previousAddress, outputMap, out b);
+			return GetNumberAttribute(node, previousAddress, outputMap, out b);
 		}
 
 		/// <summary>
 		/// Reads a numeric attribute directly from the node, without style or CSS. The default
 		/// applies only when the attribute is absent.
 		/// </summary>
-		internal static double GetNumberAttribute(XmlNode address, XmlName previousAddress, double outputMap, out bool containerSet)
+		internal static double GetNumberAttribute(XmlNode node, XmlName previousAddress, double outputMap, out bool containerSet)
 		{
 			containerSet = false;
 
 			double output = outputMap;
 
 			string content = null;
-			if(address.Attributes.TryGetValue(previousAddress, out content))
+			if(node.Attributes.TryGetValue(previousAddress, out content))
 			{
 				output = ParseLength(content, outputMap, out containerSet);
 			}
@@ -869,12 +869,12 @@ namespace Mivoza.Pdf.NetStandard
 			return output;
 		}
 
-		internal static PdfColor GetColorAttribute(XmlNode address, XmlName previousAddress, PdfColor outputMap)
+		internal static PdfColor GetColorAttribute(XmlNode node, XmlName previousAddress, PdfColor outputMap)
 		{
 			PdfColor color = outputMap;
 
 			string content = null;
-			if (address.Attributes.TryGetValue(previousAddress, out content))
+			if (node.Attributes.TryGetValue(previousAddress, out content))
 			{
 				color = ParseColor(content, color);
 			}
@@ -1128,12 +1128,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// name/argument pairs, which are applied in order. Null is returned only when the
 		/// attribute is absent; unknown names are skipped.
 		/// </summary>
-		internal static PdfMatrix GetTransform(XmlNode address, XmlName previousAddress)
+		internal static PdfMatrix GetTransform(XmlNode node, XmlName previousAddress)
 		{
 			PdfMatrix matrix = null;
 
 			string value = null;
-			if (address.Attributes.TryGetValue(previousAddress, out value))
+			if (node.Attributes.TryGetValue(previousAddress, out value))
 			{
 				matrix = new PdfMatrix();
 
@@ -1215,14 +1215,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// inline style, class rule, element-name rule. The result is "" when the value is not
 		/// found anywhere, never null.
 		/// </summary>
-		internal static string GetPresentationValue(XmlNode address, XmlName previousAddress)
+		internal static string GetPresentationValue(XmlNode node, XmlName previousAddress)
 		{
 			string value = "";
 			Dictionary<string/*name*/, string/*value*/> cash = new Dictionary<string, string>();
 
 			XmlName classAddress = new XmlName("class");
 
-			for (XmlNode parent = address; parent != null; parent = parent.ParentNode)
+			for (XmlNode parent = node; parent != null; parent = parent.ParentNode)
 			{
 				if (parent.Attributes.TryGetValue(previousAddress, out value))
 				{

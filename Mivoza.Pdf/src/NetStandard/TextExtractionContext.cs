@@ -22,9 +22,9 @@ internal class TextExtractionContext
   private PdfEncodingCollection encodings;
   private PdfTextExtractionOptions options;
 
-  internal TextExtractionContext(PdfCosDictionary address)
+  internal TextExtractionContext(PdfCosDictionary dictionary)
   {
-    resources = address;
+    resources = dictionary;
     fontDecoders = new Dictionary<PdfCosDictionary, FontTextDecoder>();
     fontMetrics = new Dictionary<PdfCosDictionary, PdfFontMetrics>();
     // Extraction options start from their defaults, and the setter may replace them; the encoding

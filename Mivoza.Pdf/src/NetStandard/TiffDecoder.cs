@@ -21,20 +21,20 @@ namespace Mivoza.Pdf.NetStandard
         }
 
 
-        internal void Initialize(Stream address)
+        internal void Initialize(Stream stream)
         {
-            Initialize(address, 0L, true, true);
+            Initialize(stream, 0L, true, true);
         }
 
-        internal void Initialize(Stream address, long previousAddress, bool outputMap, bool containerSet)
+        internal void Initialize(Stream stream, long previousAddress, bool outputMap, bool containerSet)
         {
             BinaryFieldReader bitmapProvider = null;
 
-            byte firstByte = (byte)address.ReadByte();
-            byte secondByte = (byte)address.ReadByte();
+            byte firstByte = (byte)stream.ReadByte();
+            byte secondByte = (byte)stream.ReadByte();
 
-            if (firstByte == 0x49 && secondByte == 0x49) bitmapProvider = new LittleEndianFieldReader(address);
-            else if (firstByte == 0x4D && secondByte == 0x4D) bitmapProvider = new BigEndianFieldReader(address);
+            if (firstByte == 0x49 && secondByte == 0x49) bitmapProvider = new LittleEndianFieldReader(stream);
+            else if (firstByte == 0x4D && secondByte == 0x4D) bitmapProvider = new BigEndianFieldReader(stream);
             else throw new TiffDecodeException("Invalid TIFF marker, unknown byte order");
 
             int marker = bitmapProvider.ReadInt16();
@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.NetStandard
                 uint nextIFDOffset = bitmapProvider.ReadUInt32();
 
                 if (nextIFDOffset <= 0) break;
-                if ((previousAddress + nextIFDOffset) >= address.Length) break;
+                if ((previousAddress + nextIFDOffset) >= stream.Length) break;
                 if (!visitedOffsets.Add(previousAddress + nextIFDOffset)) break;
 
-                address.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
+                stream.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
 
                 short entriesCount = bitmapProvider.ReadInt16();
                 if (entriesCount < 0) break;

@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Initializes a new instance of the object.
         /// </summary>
-        internal VisualObjectExtractionContext(PdfCosDictionary address)
-            : base(address)
+        internal VisualObjectExtractionContext(PdfCosDictionary dictionary)
+            : base(dictionary)
         {
         }
 

@@ -8,8 +8,8 @@ namespace Mivoza.Pdf.PdfFunctions
 {
 	public class PdfExponentialFunction : PdfFunction
 	{
-		internal PdfExponentialFunction(PdfCosDictionary address) :
-			base(address)
+		internal PdfExponentialFunction(PdfCosDictionary dictionary) :
+			base(dictionary)
 		{
 		}
 

@@ -21,9 +21,9 @@ namespace Mivoza.Pdf.PdfFunctions
     {
         private PdfCosDictionary cosDictionary;
 
-        internal PdfFunction(PdfCosDictionary address)
+        internal PdfFunction(PdfCosDictionary dictionary)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
         }
 
         public PdfFunction()
@@ -175,21 +175,21 @@ namespace Mivoza.Pdf.PdfFunctions
     {
         private PdfCosArray cosArray;
 
-        internal PdfFunctionCollection(PdfCosArray address)
+        internal PdfFunctionCollection(PdfCosArray array)
         {
-            this.cosArray = address;
+            this.cosArray = array;
 
             int index = 0;
             PdfCosDictionary f;
             PdfFunction item;
 
-            while (index < address.Length)
+            while (index < array.Length)
             {
-                PdfCosDictionaryContainer tmp = address[index] as PdfCosDictionaryContainer;
+                PdfCosDictionaryContainer tmp = array[index] as PdfCosDictionaryContainer;
 
                 if (tmp == null)
                 {
-                    PdfCosDictionary reference = address.GetElement(index) as PdfCosDictionary;
+                    PdfCosDictionary reference = array.GetElement(index) as PdfCosDictionary;
 
                     if (reference != null)
                     {

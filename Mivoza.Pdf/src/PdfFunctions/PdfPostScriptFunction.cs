@@ -16,8 +16,8 @@ namespace Mivoza.Pdf.PdfFunctions
 	{
 		private List<object> program;
 
-		internal PdfPostScriptFunction(PdfCosDictionary address) :
-			base(address)
+		internal PdfPostScriptFunction(PdfCosDictionary dictionary) :
+			base(dictionary)
 		{
 		}
 

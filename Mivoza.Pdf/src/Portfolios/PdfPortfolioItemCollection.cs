@@ -24,10 +24,10 @@ namespace Mivoza.Pdf.Portfolios
 
         #region Internal constructors
 
-        internal PdfPortfolioItemCollection(PdfCosDictionary address)
+        internal PdfPortfolioItemCollection(PdfCosDictionary dictionary)
         {
             // search for embedded files
-            var embeddedFilesDictionary = address[PdfNames.Names] as PdfCosDictionary;
+            var embeddedFilesDictionary = dictionary[PdfNames.Names] as PdfCosDictionary;
             if (embeddedFilesDictionary != null)
             {
                 var emdeddedFilesCollection = embeddedFilesDictionary[PdfNames.EmbeddedFiles] as PdfCosDictionary;
@@ -66,10 +66,10 @@ namespace Mivoza.Pdf.Portfolios
         /// <summary>
         /// Collects every leaf pair of a name tree into one new array, in tree order.
         /// </summary>
-        private PdfCosArray FlattenNameTree(PdfCosDictionary address)
+        private PdfCosArray FlattenNameTree(PdfCosDictionary dictionary)
         {
             var newAddress = new PdfCosArray();
-            CollectNameTreeEntries(newAddress, address);
+            CollectNameTreeEntries(newAddress, dictionary);
             return newAddress;
         }
 
@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.Portfolios
         /// node that is reached twice, or a cycle in Kids, from being read again or looping
         /// forever.
         /// </summary>
-        private void CollectNameTreeEntries(PdfCosArray address, PdfCosDictionary previousAddress)
+        private void CollectNameTreeEntries(PdfCosArray array, PdfCosDictionary dictionary)
         {
             var visited = new HashSet<PdfCosDictionary>();
             var pending = new Stack<PdfCosDictionary>();
-            pending.Push(previousAddress);
+            pending.Push(dictionary);
 
             while (pending.Count > 0)
             {
@@ -104,8 +104,8 @@ namespace Mivoza.Pdf.Portfolios
                         // pairing of the output array stays intact.
                         if (fileStream != null)
                         {
-                            address.Add(fileName);
-                            address.Add(fileStream);
+                            array.Add(fileName);
+                            array.Add(fileStream);
                         }
                     }
                 }

@@ -31,9 +31,9 @@ namespace Mivoza.Pdf.Portfolios
 
         #region Internal constructors
 
-        internal PdfPortfolioSortInformation(PdfCosDictionary address)
+        internal PdfPortfolioSortInformation(PdfCosDictionary dictionary)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
         }
 
         #endregion Internal constructors

@@ -23,9 +23,9 @@ namespace Mivoza.Pdf.Spatial
             cosDictionary[PdfNames.Subtype] = PdfNames.Cloud;  
         }
 
-        internal PdfPointData(PdfCosDictionary address)
+        internal PdfPointData(PdfCosDictionary dictionary)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
         }
 
         internal PdfCosDictionary CosPointData

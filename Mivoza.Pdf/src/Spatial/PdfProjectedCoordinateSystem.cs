@@ -16,9 +16,9 @@ namespace Mivoza.Pdf.Spatial
             cosCoodinateSystem[PdfNames.Type] = PdfNames.PROJCS;
         }
 
-        internal PdfProjectedCoordinateSystem(PdfCosDictionary address)
+        internal PdfProjectedCoordinateSystem(PdfCosDictionary dictionary)
         {
-            cosCoodinateSystem = address; 
+            cosCoodinateSystem = dictionary; 
         }
     }
 }

@@ -27,9 +27,9 @@ namespace Mivoza.Pdf.Spatial
         /// Wrapping an existing dictionary leaves the format fields null even when the dictionary
         /// already holds X, Y, D, A, T or S entries.
         /// </summary>
-        internal PdfRectilinearMeasure(PdfCosDictionary address)
+        internal PdfRectilinearMeasure(PdfCosDictionary dictionary)
         {
-            cosMeasure = address; 
+            cosMeasure = dictionary; 
         }
 
         public string ScaleRatio

@@ -25,13 +25,13 @@ namespace Mivoza.Pdf.Spatial
             Bounds = new PdfStandardRectangle(0,0,0,0);
         }
 
-        internal PdfViewport(PdfCosDictionary address)
+        internal PdfViewport(PdfCosDictionary dictionary)
         {
-            this.cosDictionary = address;
+            this.cosDictionary = dictionary;
 
             // Wrappers are built once here; later direct edits to the dictionary are not reflected
             // in these fields.
-            PdfCosArray array = address[PdfNames.BBox] as PdfCosArray;
+            PdfCosArray array = dictionary[PdfNames.BBox] as PdfCosArray;
             if (array != null)
             {
                 // The rectangle shares the existing BBox array rather than copying it.
@@ -39,14 +39,14 @@ namespace Mivoza.Pdf.Spatial
                 bounds.CosArray = array;
             }
 
-            PdfCosDictionary measureAddress = address[PdfNames.Measure] as PdfCosDictionary;
+            PdfCosDictionary measureAddress = dictionary[PdfNames.Measure] as PdfCosDictionary;
             if (measureAddress != null)
             {
                 // The factory picks the measure subclass from the stored dictionary.
                 measure = PdfMeasure.Create(measureAddress);
             }
 
-            PdfCosDictionary pointAddress = address[PdfNames.PtData] as PdfCosDictionary;
+            PdfCosDictionary pointAddress = dictionary[PdfNames.PtData] as PdfCosDictionary;
             if (pointAddress != null)
             {
                 pointData = new PdfPointData(pointAddress);

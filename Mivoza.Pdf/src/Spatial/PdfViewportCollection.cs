@@ -18,13 +18,13 @@ namespace Mivoza.Pdf.Spatial
             cosArray = new PdfCosArray();
         }
 
-        internal PdfViewportCollection(PdfCosArray address)
+        internal PdfViewportCollection(PdfCosArray array)
         {
-            this.cosArray = address;
+            this.cosArray = array;
 
-            for (int i = 0; i < address.Length; i++)
+            for (int i = 0; i < array.Length; i++)
             {
-                PdfCosDictionary viewportAddress = address[i] as PdfCosDictionary;
+                PdfCosDictionary viewportAddress = array[i] as PdfCosDictionary;
 
                 if (viewportAddress != null)
                 {

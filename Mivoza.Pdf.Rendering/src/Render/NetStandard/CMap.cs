@@ -377,12 +377,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// after data ends the token. The buffer's size caps the token length, and 0 means the
 		/// stream ended first.
 		/// </summary>
-		private static int ReadToken(Stream address, byte[] previousAddress) {
+		private static int ReadToken(Stream stream, byte[] previousAddress) {
 			int j = 0;
 			int code = 0;
 			bool exitBlock = false;
 			while (j < previousAddress.Length) {
-				code = address.ReadByte();
+				code = stream.ReadByte();
 				if (code == -1) break; //EOF
 				if (code == 0x20 || code == 0x0A || code == 0x0D || code == 0x09) {
 					if (exitBlock == false) {

@@ -446,114 +446,114 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// The state's CTM is copied before the page matrix is applied, so the state itself is left
 		/// unchanged.
 		/// </summary>
-		private void SaveState(PdfRenderingGraphicsState address)
+		private void SaveState(PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(address.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			this.recorder.SaveGraphicsState(address, ctm);
+			this.recorder.SaveGraphicsState(state, ctm);
 		}
 
-		private void RestoreState(PdfRenderingGraphicsState address)
+		private void RestoreState(PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(address.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			this.recorder.RestoreGraphicsState(address, ctm);
+			this.recorder.RestoreGraphicsState(state, ctm);
 		}
 
-		private void SetBlendMode(PdfRenderingGraphicsState address)
+		private void SetBlendMode(PdfRenderingGraphicsState state)
 		{
-			this.recorder.SetBlendMode(address);
+			this.recorder.SetBlendMode(state);
 		}
 
-		private void StrokePath(GraphicPath address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		private void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, bool outputMap)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
 			// With no stroke colour space nothing is stroked. A Pattern colour space without a
 			// pattern object falls through to a plain stroke.
-			if (previousAddress.StrokeColorSpace != null)
+			if (state.StrokeColorSpace != null)
 			{
-				if (previousAddress.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+				if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
 				{
-					if (previousAddress.StrokePattern != null)
+					if (state.StrokePattern != null)
 					{
-						if (previousAddress.StrokePattern.Shading != null)
+						if (state.StrokePattern.Shading != null)
 						{
 							// A shaded pattern is painted as save, clip to the path, paint the
 							// shading, pop, and restore. ClipDepth is lowered by one between the
 							// pop and the restore.
-							this.recorder.SaveGraphicsState(previousAddress, ctm);
-							this.recorder.ClipStrokePath(address, previousAddress, ctm);
-							this.recorder.FillShading(previousAddress.StrokePattern.Shading, previousAddress, this.pageMatrix, false, true);
+							this.recorder.SaveGraphicsState(state, ctm);
+							this.recorder.ClipStrokePath(path, state, ctm);
+							this.recorder.FillShading(state.StrokePattern.Shading, state, this.pageMatrix, false, true);
 							this.recorder.EndClip();
-							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-							this.recorder.RestoreGraphicsState(previousAddress, ctm);
+							state.ClipDepth = (state.ClipDepth - 1);
+							this.recorder.RestoreGraphicsState(state, ctm);
 							return;
 						}
 						// A tiling pattern follows the same order, but the tile fills the clipped
 						// path instead of a shading.
-						this.recorder.SaveGraphicsState(previousAddress, ctm);
-						this.recorder.ClipStrokePath(address, previousAddress, ctm);
-						this.recorder.RenderPattern(address, previousAddress, this.pageMatrix, true);
+						this.recorder.SaveGraphicsState(state, ctm);
+						this.recorder.ClipStrokePath(path, state, ctm);
+						this.recorder.RenderPattern(path, state, this.pageMatrix, true);
 						this.recorder.EndClip();
-						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-						this.recorder.RestoreGraphicsState(previousAddress, ctm);
+						state.ClipDepth = (state.ClipDepth - 1);
+						this.recorder.RestoreGraphicsState(state, ctm);
 						return;
 					}
 				}
-				this.recorder.StrokePath(address, previousAddress, ctm, outputMap);
+				this.recorder.StrokePath(path, state, ctm, outputMap);
 			}
 		}
 
-		private void FillPath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		private void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode outputMap, bool containerSet)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
 			// Fill follows the same rules as the stroke in AttachMemory, but uses the fill
 			// pattern, the fill mode and the flag.
-			if (previousAddress.FillColorSpace != null)
+			if (state.FillColorSpace != null)
 			{
-				if (previousAddress.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+				if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
 				{
-					if (previousAddress.FillPattern != null)
+					if (state.FillPattern != null)
 					{
-						if (previousAddress.FillPattern.Shading != null)
+						if (state.FillPattern.Shading != null)
 						{
-							this.recorder.SaveGraphicsState(previousAddress, ctm);
-							this.recorder.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
-							this.recorder.FillShading(previousAddress.FillPattern.Shading, previousAddress, this.pageMatrix, containerSet, false);
+							this.recorder.SaveGraphicsState(state, ctm);
+							this.recorder.ClipPath(path, state, ctm, outputMap, containerSet);
+							this.recorder.FillShading(state.FillPattern.Shading, state, this.pageMatrix, containerSet, false);
 							this.recorder.EndClip();
-							previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-							this.recorder.RestoreGraphicsState(previousAddress, ctm);
+							state.ClipDepth = (state.ClipDepth - 1);
+							this.recorder.RestoreGraphicsState(state, ctm);
 							return;
 						}
-						this.recorder.SaveGraphicsState(previousAddress, ctm);
-						this.recorder.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
-						this.recorder.RenderPattern(address, previousAddress, this.pageMatrix, containerSet);
+						this.recorder.SaveGraphicsState(state, ctm);
+						this.recorder.ClipPath(path, state, ctm, outputMap, containerSet);
+						this.recorder.RenderPattern(path, state, this.pageMatrix, containerSet);
 						this.recorder.EndClip();
-						previousAddress.ClipDepth = (previousAddress.ClipDepth - 1);
-						this.recorder.RestoreGraphicsState(previousAddress, ctm);
+						state.ClipDepth = (state.ClipDepth - 1);
+						this.recorder.RestoreGraphicsState(state, ctm);
 						return;
 					}
 				}
-				this.recorder.FillPath(address, previousAddress, ctm, outputMap, containerSet);
+				this.recorder.FillPath(path, state, ctm, outputMap, containerSet);
 			}
 		}
 
-		private void FillStrokePath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		private void FillStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode outputMap, bool containerSet)
 		{
 			// The fill is drawn before the stroke so that the stroke lies on top.
-			this.FillPath(address, previousAddress, outputMap, containerSet);
-			this.StrokePath(address, previousAddress, containerSet);
+			this.FillPath(path, state, outputMap, containerSet);
+			this.StrokePath(path, state, containerSet);
 		}
 
-		private void ClipPath(GraphicPath address, PdfRenderingGraphicsState previousAddress, PdfFillMode outputMap, bool containerSet)
+		private void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode outputMap, bool containerSet)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
 			// The path is prepared before it is used as a clip.
-			address.ClosePath();
-			this.recorder.ClipPath(address, previousAddress, ctm, outputMap, containerSet);
+			path.ClosePath();
+			this.recorder.ClipPath(path, state, ctm, outputMap, containerSet);
 		}
 
 		private void PopClip()
@@ -561,11 +561,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.recorder.EndClip();
 		}
 
-		private void PaintShading(GraphicShading address, PdfRenderingGraphicsState previousAddress)
+		private void PaintShading(GraphicShading address, PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			this.recorder.FillShading(address, previousAddress, ctm, true, false);
+			this.recorder.FillShading(address, state, ctm, true, false);
 		}
 
 		/// <summary>
@@ -573,10 +573,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// multiplied by the page matrix. Its six fields are written back afterwards, so the state
 		/// object keeps its original values.
 		/// </summary>
-		private void DrawImage(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		private void DrawImage(GraphicImage address, PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			PdfMatrix stateCtm = previousAddress.CTM;
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
+			PdfMatrix stateCtm = state.CTM;
 			double m11 = stateCtm.M11;
 			double m12 = stateCtm.M12;
 			double m21 = stateCtm.M21;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.pageMatrix, true);
-			this.recorder.FillImage(address, previousAddress, ctm);
+			this.recorder.FillImage(address, state, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -593,10 +593,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stateCtm.TY = ty;
 		}
 
-		private void DrawMaskedImage(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		private void DrawMaskedImage(GraphicImage address, PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			PdfMatrix stateCtm = previousAddress.CTM;
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
+			PdfMatrix stateCtm = state.CTM;
 			double m11 = stateCtm.M11;
 			double m12 = stateCtm.M12;
 			double m21 = stateCtm.M21;
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.pageMatrix, true);
-			this.recorder.FillImageWithMask(address, previousAddress, ctm);
+			this.recorder.FillImageWithMask(address, state, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -613,10 +613,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stateCtm.TY = ty;
 		}
 
-		private void DrawImageMask(GraphicImage address, PdfRenderingGraphicsState previousAddress)
+		private void DrawImageMask(GraphicImage address, PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
-			PdfMatrix stateCtm = previousAddress.CTM;
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
+			PdfMatrix stateCtm = state.CTM;
 			double m11 = stateCtm.M11;
 			double m12 = stateCtm.M12;
 			double m21 = stateCtm.M21;
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.pageMatrix, true);
-			this.recorder.FillImageMask(address, previousAddress, ctm);
+			this.recorder.FillImageMask(address, state, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -638,14 +638,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// transparency group, save, clip to BBox, parse, restore, then close the transparency
 		/// group before the blend or mask group.
 		/// </summary>
-		private void DrawForm(PdfCosStream address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		private void DrawForm(PdfCosStream address, PdfRenderingGraphicsState state, bool outputMap)
 		{
 			// A form that draws itself, directly or through another form, is drawn only once.
 			if (this.activeForms.Exists(s => ReferenceEquals(s, address)))
 			{
 				return;
 			}
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			PdfFormXObject formXObject = new PdfFormXObject(address);
 			PdfMatrix matrix = formXObject.Matrix;
 			if (matrix != null)
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// The form Matrix is applied before the caller's CTM.
 				ctm.Multiply(matrix, false);
 			}
-			PdfRenderingGraphicsState formState = new PdfRenderingGraphicsState(previousAddress);
+			PdfRenderingGraphicsState formState = new PdfRenderingGraphicsState(state);
 			formState.OverPrint = true;
 			formState.CTM = ctm;
 			formState.RenderingIntent = "FormXObjectGS";
@@ -670,7 +670,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				if (bbox.Length >= 4)
 				{
 					GraphicPath path = this.BuildBoxPath(bbox);
-					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
+					if (state.BlendMode != PdfBlendMode.Normal || state.SoftMask != null)
 					{
 						// When the flag is off, the box is moved by the CTM here. The page matrix
 						// is then applied in BeginGroup or AllocateView.
@@ -683,7 +683,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					PdfTransparencyGroup group = formXObject.TransparencyGroup as PdfTransparencyGroup;
 					if (group != null)
 					{
-						if (previousAddress.BlendMode == PdfBlendMode.Normal)
+						if (state.BlendMode == PdfBlendMode.Normal)
 						{
 							if (!this.nextGenEngine)
 							{
@@ -728,11 +728,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					if (group != null)
 					{
-						this.EndTransparencyGroup(previousAddress, group);
+						this.EndTransparencyGroup(state, group);
 					}
-					if (previousAddress.BlendMode != PdfBlendMode.Normal || previousAddress.SoftMask != null)
+					if (state.BlendMode != PdfBlendMode.Normal || state.SoftMask != null)
 					{
-						this.EndGroup(previousAddress);
+						this.EndGroup(state);
 					}
 				}
 			}
@@ -742,16 +742,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Applies a soft mask before its content. The mask form is rendered inside its own bounds
 		/// with normal blending and full alpha.
 		/// </summary>
-		private void ApplySoftMask(PdfRenderingGraphicsState address)
+		private void ApplySoftMask(PdfRenderingGraphicsState state)
 		{
-			if (address.SoftMask != null)
+			if (state.SoftMask != null)
 			{
-				double[] bbox = NumberArrayReader.ToNumbers(address.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
-				PdfMatrix maskMatrix = new PdfMatrix(address.CTM);
-				PdfMatrix savedCtm = address.CTM;
-				if (address.SoftMask.Mask.Matrix != null)
+				double[] bbox = NumberArrayReader.ToNumbers(state.SoftMask.Mask.CosDictionary[PdfNames.BBox] as PdfCosArray);
+				PdfMatrix maskMatrix = new PdfMatrix(state.CTM);
+				PdfMatrix savedCtm = state.CTM;
+				if (state.SoftMask.Mask.Matrix != null)
 				{
-					maskMatrix.Multiply(address.SoftMask.Mask.Matrix, false);
+					maskMatrix.Multiply(state.SoftMask.Mask.Matrix, false);
 				}
 				if (!this.nextGenEngine)
 				{
@@ -763,24 +763,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else
 				{
-					address.CTM = maskMatrix;
+					state.CTM = maskMatrix;
 				}
-				this.recorder.BeginSoftMask(bbox, address);
-				address.CTM = savedCtm;
-				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(address);
+				this.recorder.BeginSoftMask(bbox, state);
+				state.CTM = savedCtm;
+				PdfRenderingGraphicsState maskState = new PdfRenderingGraphicsState(state);
 				maskState.SoftMask = null;
 				maskState.BlendMode = PdfBlendMode.Normal;
 				maskState.FillAlpha = 1;
 				maskState.StrokeAlpha = 1;
-				PdfGroupXObject group = address.SoftMask.Mask.TransparencyGroup;
+				PdfGroupXObject group = state.SoftMask.Mask.TransparencyGroup;
 				// The mask's group is detached while the mask form is drawn, so DrawForm
 				// does not open a second transparency group for it. It is reattached afterwards.
-				address.SoftMask.Mask.TransparencyGroup = null;
-				this.DrawForm(address.SoftMask.Mask.CosDictionary as PdfCosStream, maskState, false);
-				address.SoftMask.Mask.TransparencyGroup = group;
-				this.recorder.EndSoftMask(address);
+				state.SoftMask.Mask.TransparencyGroup = null;
+				this.DrawForm(state.SoftMask.Mask.CosDictionary as PdfCosStream, maskState, false);
+				state.SoftMask.Mask.TransparencyGroup = group;
+				this.recorder.EndSoftMask(state);
 			}
-			this.recorder.SetSoftMask(address);
+			this.recorder.SetSoftMask(state);
 		}
 
 		/// <summary>
@@ -828,11 +828,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return path;
 		}
 
-		private void BeginPatternTile(GraphicPattern address, PdfRenderingGraphicsState previousAddress)
+		private void BeginPatternTile(GraphicPattern address, PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			this.recorder.BeginPatternTile(address, previousAddress, ctm);
+			this.recorder.BeginPatternTile(address, state, ctm);
 		}
 
 		private void EndPatternTile(GraphicPattern address)
@@ -840,15 +840,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.recorder.EndPatternTile(address);
 		}
 
-		private void SetTilingPattern(PdfCosDictionary address, PdfRenderingGraphicsState previousAddress, bool outputMap)
+		private void SetTilingPattern(PdfCosDictionary dictionary, PdfRenderingGraphicsState state, bool outputMap)
 		{
 			// Only tiling patterns are handled; a missing PatternType counts as tiling. PaintType
 			// 1 means coloured and any other value uncoloured, though only 2 takes the base colour
 			// below.
-			if ((int)address.GetKeyValueAsNumber(PdfNames.PatternType, 1) == 1)
+			if ((int)dictionary.GetKeyValueAsNumber(PdfNames.PatternType, 1) == 1)
 			{
 				PdfTilingPattern tilingPattern = null;
-				int paintType = (int)address.GetKeyValueAsNumber(PdfNames.PaintType, 1);
+				int paintType = (int)dictionary.GetKeyValueAsNumber(PdfNames.PaintType, 1);
 				if (paintType == 1)
 				{
 					tilingPattern = new PdfColoredTilingPattern(1, 1);
@@ -857,10 +857,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					tilingPattern = new PdfUncoloredTilingPattern(1, 1);
 				}
-				tilingPattern.PatternContainer = new PdfFormXObject(address as PdfCosStream);
+				tilingPattern.PatternContainer = new PdfFormXObject(dictionary as PdfCosStream);
 				GraphicPattern pattern = new GraphicPattern();
-				pattern.XStep = address.GetKeyValueAsNumber(PdfNames.XStep, 0);
-				pattern.YStep = address.GetKeyValueAsNumber(PdfNames.YStep, 0);
+				pattern.XStep = dictionary.GetKeyValueAsNumber(PdfNames.XStep, 0);
+				pattern.YStep = dictionary.GetKeyValueAsNumber(PdfNames.YStep, 0);
 				// The pattern matrix defaults to identity when Matrix is absent.
 				double[] position = new double[]
 				{
@@ -871,7 +871,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					0.0,
 					0.0
 				};
-				PdfCosArray point = (address[PdfNames.Matrix] as PdfCosArray);
+				PdfCosArray point = (dictionary[PdfNames.Matrix] as PdfCosArray);
 				if (point != null)
 				{
 					position = NumberArrayReader.ToNumbers(point);
@@ -879,7 +879,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				pattern.Matrix = new PdfMatrix(position[0], position[1], position[2], position[3], position[4], position[5]);
 				PdfRenderingGraphicsState resource = new PdfRenderingGraphicsState();
 				resource.CTM = new PdfMatrix(pattern.Matrix);
-				PdfCosArray label = (address[PdfNames.BBox] as PdfCosArray);
+				PdfCosArray label = (dictionary[PdfNames.BBox] as PdfCosArray);
 				if (label != null)
 				{
 					double[] bbox = NumberArrayReader.ToNumbers(label);
@@ -893,7 +893,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						info.Context = tilingPattern.PatternContainer;
 						info.ImageDecoderContext = this.imageDecoderContext;
 						this.AttachHandlers(info);
-						info.ParseContent((address as PdfCosStream).DecodedStream, true, true);
+						info.ParseContent((dictionary as PdfCosStream).DecodedStream, true, true);
 						this.DetachHandlers(info);
 						this.EndPatternTile(pattern);
 					}
@@ -902,15 +902,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 				PdfPatternColorSpace patternColorSpace;
 				if (outputMap)
 				{
-					color = previousAddress.StrokeColor;
-					previousAddress.StrokePattern = pattern;
-					patternColorSpace = (previousAddress.StrokeColorSpace as PdfPatternColorSpace);
+					color = state.StrokeColor;
+					state.StrokePattern = pattern;
+					patternColorSpace = (state.StrokeColorSpace as PdfPatternColorSpace);
 				}
 				else
 				{
-					color = previousAddress.FillColor;
-					previousAddress.FillPattern = pattern;
-					patternColorSpace = (previousAddress.FillColorSpace as PdfPatternColorSpace);
+					color = state.FillColor;
+					state.FillPattern = pattern;
+					patternColorSpace = (state.FillColorSpace as PdfPatternColorSpace);
 				}
 				// An uncoloured pattern takes its colour from the current colour components in the
 				// base space. Only the three device spaces are recognised; any other base leaves
@@ -954,34 +954,34 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ShowText(PdfRenderingGraphicsState address)
+		private void ShowText(PdfRenderingGraphicsState state)
 		{
-			PdfMatrix graphicsAffected = new PdfMatrix(address.CTM);
+			PdfMatrix graphicsAffected = new PdfMatrix(state.CTM);
 			graphicsAffected.Multiply(this.pageMatrix, true);
 			// Fonts that match this type are drawn glyph by glyph as forms. All others are built
 			// from vector outlines into one path.
-			if (address.Font.Program.Program.GlyphLookup == GlyphMapping.GlyphProcedure)
+			if (state.Font.Program.Program.GlyphLookup == GlyphMapping.GlyphProcedure)
 			{
-				this.ShowType3Text(address);
+				this.ShowType3Text(state);
 			}
 			else
 			{
 				PdfMatrix glyphMatrix = null;
 				GraphicPath textPath = new GraphicPath();
 				int index = 0;
-				while (index < address.GlyphRenderModes.Count)
+				while (index < state.GlyphRenderModes.Count)
 				{
 					// Each glyph's outline is moved to its own position before it is merged into
 					// the text path.
-					glyphMatrix = new PdfMatrix(address.DeviceMatrix);
-					glyphMatrix.TX = address.GlyphRenderModes[index].X;
-					glyphMatrix.TY = address.GlyphRenderModes[index].Y;
-					if (address.GlyphRenderModes[index].VectorGlyph != null)
+					glyphMatrix = new PdfMatrix(state.DeviceMatrix);
+					glyphMatrix.TX = state.GlyphRenderModes[index].X;
+					glyphMatrix.TY = state.GlyphRenderModes[index].Y;
+					if (state.GlyphRenderModes[index].VectorGlyph != null)
 					{
 						int pathIndex = 0;
-						while (pathIndex < address.GlyphRenderModes[index].VectorGlyph.Paths.Count)
+						while (pathIndex < state.GlyphRenderModes[index].VectorGlyph.Paths.Count)
 						{
-							GraphicPath glyphPath = new GraphicPath(address.GlyphRenderModes[index].VectorGlyph.Paths[pathIndex]);
+							GraphicPath glyphPath = new GraphicPath(state.GlyphRenderModes[index].VectorGlyph.Paths[pathIndex]);
 							glyphPath.Transform(glyphMatrix);
 							glyphPath.PrependMoveTo(glyphMatrix.TX, glyphMatrix.TY);
 							glyphPath.ClosePath();
@@ -994,48 +994,48 @@ namespace Mivoza.Pdf.Render.NetStandard
 				textPath.RemoveFirst();
 				// A clip collected by earlier clip-only text is applied before any text that
 				// paints, and is then cleared.
-				if (address.TextRenderingMode != PdfTextRenderingMode.AddTextToClipingPath)
+				if (state.TextRenderingMode != PdfTextRenderingMode.AddTextToClipingPath)
 				{
-					if (address.ClipPath != null)
+					if (state.ClipPath != null)
 					{
-						this.ClipPath(address.ClipPath, address, PdfFillMode.Winding, false);
-						address.ClipPath = null;
+						this.ClipPath(state.ClipPath, state, PdfFillMode.Winding, false);
+						state.ClipPath = null;
 					}
 				}
-				switch (address.TextRenderingMode)
+				switch (state.TextRenderingMode)
 				{
 					case PdfTextRenderingMode.FillText:
-						this.FillPath(textPath, address, PdfFillMode.Winding, true);
+						this.FillPath(textPath, state, PdfFillMode.Winding, true);
 						return;
 					case PdfTextRenderingMode.StrokeText:
-						this.StrokePath(textPath, address, true);
+						this.StrokePath(textPath, state, true);
 						return;
 					case PdfTextRenderingMode.FillThenStrokeText:
-						this.FillPath(textPath, address, PdfFillMode.Winding, true);
-						this.StrokePath(textPath, address, true);
+						this.FillPath(textPath, state, PdfFillMode.Winding, true);
+						this.StrokePath(textPath, state, true);
 						return;
 					case PdfTextRenderingMode.FillTextAndAddToClipingPath:
-						this.FillPath(textPath, address, PdfFillMode.Winding, true);
-						this.ClipPath(textPath, address, PdfFillMode.Winding, true);
+						this.FillPath(textPath, state, PdfFillMode.Winding, true);
+						this.ClipPath(textPath, state, PdfFillMode.Winding, true);
 						return;
 					case PdfTextRenderingMode.StrokeTextAndAddToClipingPath:
-						this.StrokePath(textPath, address, true);
-						this.ClipPath(textPath, address, PdfFillMode.Winding, true);
+						this.StrokePath(textPath, state, true);
+						this.ClipPath(textPath, state, PdfFillMode.Winding, true);
 						return;
 					case PdfTextRenderingMode.FillThenStrokeTextAndAddToClipingPath:
-						this.FillPath(textPath, address, PdfFillMode.Winding, true);
-						this.StrokePath(textPath, address, true);
-						this.ClipPath(textPath, address, PdfFillMode.Winding, true);
+						this.FillPath(textPath, state, PdfFillMode.Winding, true);
+						this.StrokePath(textPath, state, true);
+						this.ClipPath(textPath, state, PdfFillMode.Winding, true);
 						return;
 					// Clip-only text is not applied yet. It accumulates in InsertComponent until
 					// the next painting text operation.
 					case PdfTextRenderingMode.AddTextToClipingPath:
-						if (address.ClipPath != null)
+						if (state.ClipPath != null)
 						{
-							address.ClipPath.Append(textPath);
+							state.ClipPath.Append(textPath);
 							return;
 						}
-						address.ClipPath = textPath;
+						state.ClipPath = textPath;
 						return;
 					default:
 						return;
@@ -1043,35 +1043,35 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ShowType3Text(PdfRenderingGraphicsState address)
+		private void ShowType3Text(PdfRenderingGraphicsState state)
 		{
-			PdfMatrix ctm = new PdfMatrix(address.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			PdfMatrix glyphMatrix = null;
-			Type3FontProgram font = address.Font.Program.Program as Type3FontProgram;
+			Type3FontProgram font = state.Font.Program.Program as Type3FontProgram;
 			// A glyph with no Resources borrows the page's Resources.
-			if (address.FontDictionary[PdfNames.Resources] == null)
+			if (state.FontDictionary[PdfNames.Resources] == null)
 			{
-				address.FontDictionary[PdfNames.Resources] = this.page.CosDictionary[PdfNames.Resources];
+				state.FontDictionary[PdfNames.Resources] = this.page.CosDictionary[PdfNames.Resources];
 			}
 			// The state is copied so that setting stroke colour from fill colour affects only
 			// these glyphs.
-			address = new PdfRenderingGraphicsState(address);
-			address.StrokeColor = address.FillColor;
-			address.StrokeColorSpace = address.FillColorSpace;
+			state = new PdfRenderingGraphicsState(state);
+			state.StrokeColor = state.FillColor;
+			state.StrokeColorSpace = state.FillColorSpace;
 			double[] configuration = new double[3];
 			int index = 0;
-			while (index < address.GlyphRenderModes.Count)
+			while (index < state.GlyphRenderModes.Count)
 			{
-				glyphMatrix = new PdfMatrix(address.DeviceMatrix);
-				glyphMatrix.TX = address.GlyphRenderModes[index].X;
-				glyphMatrix.TY = address.GlyphRenderModes[index].Y;
-				address.CTM = new PdfMatrix(ctm);
-				address.CTM.Multiply(glyphMatrix);
+				glyphMatrix = new PdfMatrix(state.DeviceMatrix);
+				glyphMatrix.TX = state.GlyphRenderModes[index].X;
+				glyphMatrix.TY = state.GlyphRenderModes[index].Y;
+				state.CTM = new PdfMatrix(ctm);
+				state.CTM.Multiply(glyphMatrix);
 				PdfMatrix fontMatrix = font.FontMatrix;
-				PdfStream decodedStream = font.GetCharProc(address.GlyphRenderModes[index].GlyphIndex);
+				PdfStream decodedStream = font.GetCharProc(state.GlyphRenderModes[index].GlyphIndex);
 				if (decodedStream != null)
 				{
-					address.Font.GetWidth(address.GlyphRenderModes[index].GlyphIndex, configuration);
+					state.Font.GetWidth(state.GlyphRenderModes[index].GlyphIndex, configuration);
 					// A zero value is replaced by 10, so the glyph box is at least plus or minus
 					// 100. A value of 500 gives a box of plus or minus 5000.
 					if (configuration[2] == 0.0)
@@ -1097,10 +1097,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					matrix.Add(new PdfCosNumber(fontMatrix.TX));
 					matrix.Add(new PdfCosNumber(fontMatrix.TY));
 					glyphStream[PdfNames.Matrix] = matrix;
-					glyphStream[PdfNames.Resources] = address.FontDictionary[PdfNames.Resources];
+					glyphStream[PdfNames.Resources] = state.FontDictionary[PdfNames.Resources];
 					// Each glyph is drawn as a form carrying the font matrix and the glyph
 					// position in its CTM.
-					this.DrawForm(glyphStream, address, true);
+					this.DrawForm(glyphStream, state, true);
 				}
 				index++;
 			}
@@ -1109,32 +1109,32 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The group receives both the original box and the box moved by the page matrix only.
 		/// </summary>
-		private void BeginTransparencyGroup(double[] address, PdfRenderingGraphicsState previousAddress, PdfTransparencyGroup outputMap)
+		private void BeginTransparencyGroup(double[] address, PdfRenderingGraphicsState state, PdfTransparencyGroup outputMap)
 		{
-			PdfMatrix ctm = new PdfMatrix(previousAddress.CTM);
+			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
 			double[] transformedBox = new double[address.Length];
 			Array.Copy(address, transformedBox, address.Length);
 			BoxMatrixHelper.TransformBox(this.pageMatrix, transformedBox);
-			this.recorder.BeginTransparencyGroup(address, transformedBox, previousAddress, ctm, outputMap);
+			this.recorder.BeginTransparencyGroup(address, transformedBox, state, ctm, outputMap);
 		}
 
-		private void EndTransparencyGroup(PdfRenderingGraphicsState address, PdfTransparencyGroup previousAddress)
+		private void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup previousAddress)
 		{
-			this.recorder.EndTransparencyGroup(address, previousAddress);
+			this.recorder.EndTransparencyGroup(state, previousAddress);
 		}
 
-		private void BeginGroup(double[] address, PdfRenderingGraphicsState previousAddress)
+		private void BeginGroup(double[] address, PdfRenderingGraphicsState state)
 		{
 			double[] transformedBox = new double[address.Length];
 			Array.Copy(address, transformedBox, address.Length);
 			BoxMatrixHelper.TransformBox(this.pageMatrix, transformedBox);
-			this.recorder.BeginGroup(transformedBox, previousAddress);
+			this.recorder.BeginGroup(transformedBox, state);
 		}
 
-		private void EndGroup(PdfRenderingGraphicsState address)
+		private void EndGroup(PdfRenderingGraphicsState state)
 		{
-			this.recorder.EndGroup(address);
+			this.recorder.EndGroup(state);
 		}
 
 	}

@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			renderingErrors = outputMap;
 		}
 
-		internal RenderingContentParser(PdfRenderingGraphicsState address, Dictionary<long, object> previousAddress, int outputMap, List<PdfRenderingError> containerSet, byte[] variableEnabled) : base(null,  address, variableEnabled)
+		internal RenderingContentParser(PdfRenderingGraphicsState state, Dictionary<long, object> previousAddress, int outputMap, List<PdfRenderingError> containerSet, byte[] variableEnabled) : base(null,  state, variableEnabled)
 		{
 			parserId = Guid.NewGuid().ToString();
 
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// A nested parser copies the caller's state, so drawing continues with the inherited
 			// CTM, colours and clip.
-			graphicsState.Push(new PdfRenderingGraphicsState(address));
+			graphicsState.Push(new PdfRenderingGraphicsState(state));
 
 			ResetPath();
 
@@ -160,9 +160,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// The starting clip depth and text-object counter come from the inherited state.
 			// HandleEndParsing then closes only clips opened by this stream, and the text counter
 			// keeps increasing across nested streams.
-			initialClipDepth = address.ClipDepth;
+			initialClipDepth = state.ClipDepth;
 
-			textObjectCount = address.OverPrintMode;
+			textObjectCount = state.OverPrintMode;
 
 			errorHandling = PdfRenderingErrorHandling.IgnorePageContentErrors;
 
@@ -1379,19 +1379,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return LoadShading(address, shadingdictionary);
 		}
 
-		private GraphicShading LoadShading(PdfGraphicsState address, PdfCosDictionary previousAddress)
+		private GraphicShading LoadShading(PdfGraphicsState address, PdfCosDictionary dictionary)
 		{
 			GraphicShading f = null;
 
 			PdfMatrix item = null;
 
-			if (previousAddress != null)
+			if (dictionary != null)
 			{
 				// A pattern dictionary is unwrapped to its shading. The pattern Matrix becomes
 				// both the shading matrix and its CTM, so the current CTM is not applied to it.
-				if (previousAddress[PdfNames.PatternType] != null)
+				if (dictionary[PdfNames.PatternType] != null)
 				{
-					PdfCosArray registryKeys = previousAddress[PdfNames.Matrix] as PdfCosArray;
+					PdfCosArray registryKeys = dictionary[PdfNames.Matrix] as PdfCosArray;
 
 					if (registryKeys != null)
 					{
@@ -1401,12 +1401,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 						item = new PdfMatrix(settingvalues[0], settingvalues[1], settingvalues[2], settingvalues[3], settingvalues[4], settingvalues[5]);
 					}
 
-					previousAddress = previousAddress[PdfNames.Shading] as PdfCosDictionary;
+					dictionary = dictionary[PdfNames.Shading] as PdfCosDictionary;
 				}
 
-				if (previousAddress != null)
+				if (dictionary != null)
 				{
-					f = GraphicShading.CreateFromCosShadingDictionary(previousAddress);
+					f = GraphicShading.CreateFromCosShadingDictionary(dictionary);
 				}
 			}
 
@@ -1565,7 +1565,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return result;
 		}
 
-		private void ShowTextOperand(PdfCosObject address)
+		private void ShowTextOperand(PdfCosObject cosObject)
 		{
 			PdfRenderingGraphicsState state = graphicsState.Peek() as PdfRenderingGraphicsState;
 
@@ -1580,9 +1580,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// handler.
 			state.GlyphRenderModes = new List<GlyphDisplayContext>();
 
-			if (address.Type == PdfCosObjectType.Array)
+			if (cosObject.Type == PdfCosObjectType.Array)
 			{
-				PdfCosArray displayarray = address as PdfCosArray;
+				PdfCosArray displayarray = cosObject as PdfCosArray;
 
 				for (int i = 0; i < displayarray.Length; i++)
 				{
@@ -1598,9 +1598,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 				}
 			}
-			else if (address.Type == PdfCosObjectType.String)
+			else if (cosObject.Type == PdfCosObjectType.String)
 			{
-				PdfCosString singledisplay = address as PdfCosString;
+				PdfCosString singledisplay = cosObject as PdfCosString;
 
 				AddStringGlyphs(state, singledisplay);
 			}
@@ -1608,7 +1608,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ShowText.Invoke(state);
 		}
 
-		private void AddStringGlyphs(PdfRenderingGraphicsState address, PdfCosString previousAddress)
+		private void AddStringGlyphs(PdfRenderingGraphicsState state, PdfCosString previousAddress)
 		{
 			byte[] data = previousAddress.BinaryValue;
 
@@ -1620,79 +1620,79 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The code length depends on the font encoding, so nextPos moves by currentsize
 				// and not by one byte.
-				charcode = address.Font.CodeCMap.ReadCode(data, nextPos, out currentsize);
+				charcode = state.Font.CodeCMap.ReadCode(data, nextPos, out currentsize);
 
-				wordindex = address.Font.CodeCMap.Lookup(charcode);
+				wordindex = state.Font.CodeCMap.Lookup(charcode);
 
 				if (wordindex >= 0)
 				{
-					AddGlyph(address, wordindex);
+					AddGlyph(state, wordindex);
 				}
 
 				// Word spacing applies only to single-byte code 32 and not to 32 inside multi-byte
 				// codes.
 				if (charcode == 32 && currentsize == 1)
 				{
-					AdvanceTextPosition(address, address.WordSpacing);
+					AdvanceTextPosition(state, state.WordSpacing);
 				}
 
 				nextPos += currentsize;
 			}
 		}
 
-		private void AdvanceTextPosition(PdfRenderingGraphicsState address, double previousAddress)
+		private void AdvanceTextPosition(PdfRenderingGraphicsState state, double previousAddress)
 		{
 			// Horizontal fonts advance along x, scaled by horizontal scaling. Vertical fonts
 			// advance along y with no scaling.
-			if (address.Font.IsHorizontal)
+			if (state.Font.IsHorizontal)
 			{
-				address.LastMatrix.Translate(previousAddress * address.HorizontalScaling, 0);
+				state.LastMatrix.Translate(previousAddress * state.HorizontalScaling, 0);
 			}
 			else
 			{
-				address.LastMatrix.Translate(0, previousAddress);
+				state.LastMatrix.Translate(0, previousAddress);
 			}
 		}
 
-		private void AddGlyph(PdfRenderingGraphicsState address, int previousAddress)
+		private void AddGlyph(PdfRenderingGraphicsState state, int previousAddress)
 		{
-			PdfMatrix textmatrix = new PdfMatrix(address.FontSize * address.HorizontalScaling, 0, 0, address.FontSize, 0, address.TextRise);
+			PdfMatrix textmatrix = new PdfMatrix(state.FontSize * state.HorizontalScaling, 0, 0, state.FontSize, 0, state.TextRise);
 
-			int glyphindex = address.Font.GlyphOf(previousAddress);
+			int glyphindex = state.Font.GlyphOf(previousAddress);
 
 			PdfMatrix matriximage = null;
 
 			// For vertical writing the origin is shifted by the glyph position vector taken from
 			// metrics indices 3 and 4 in thousandths. Index 3 = 500 at size 10 shifts x by -5. The
 			// unshifted matrix is kept and restored afterwards.
-			if (!address.Font.IsHorizontal)
+			if (!state.Font.IsHorizontal)
 			{
-				matriximage = new PdfMatrix(address.LastMatrix);
+				matriximage = new PdfMatrix(state.LastMatrix);
 
-				address.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
+				state.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
 
 				double x = glyphMetrics[3] * 0.001;
 				double y = glyphMetrics[4] * 0.001;
 
-				double x2 = x * address.FontSize;
-				double y2 = y * address.FontSize;
+				double x2 = x * state.FontSize;
+				double y2 = y * state.FontSize;
 
-				address.LastMatrix.Translate(-x2, -y2);
+				state.LastMatrix.Translate(-x2, -y2);
 			}
 
-			PdfMatrix newctm = new PdfMatrix(address.LastMatrix);
+			PdfMatrix newctm = new PdfMatrix(state.LastMatrix);
 
 			newctm.Multiply(textmatrix);
 
 			// The first glyph's combined matrix, without translation, becomes the shared glyph
 			// transform for this string.
-			if (address.GlyphRenderModes.Count == 0)
+			if (state.GlyphRenderModes.Count == 0)
 			{
-				address.DeviceMatrix = new PdfMatrix(newctm);
+				state.DeviceMatrix = new PdfMatrix(newctm);
 
-				address.DeviceMatrix.TX = 0;
+				state.DeviceMatrix.TX = 0;
 
-				address.DeviceMatrix.TY = 0;
+				state.DeviceMatrix.TY = 0;
 			}
 
 			GlyphDisplayContext positionedglyph = new GlyphDisplayContext();
@@ -1703,41 +1703,41 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			positionedglyph.Y = newctm.TY;
 
-			address.GlyphRenderModes.Add(positionedglyph);
+			state.GlyphRenderModes.Add(positionedglyph);
 
-			if (address.Font.Program.Program.GlyphLookup != GlyphMapping.GlyphProcedure)
+			if (state.Font.Program.Program.GlyphLookup != GlyphMapping.GlyphProcedure)
 			{
 				// The outline is skipped for a WinAnsi space that maps to glyph 0, since it would
 				// draw nothing.
-				if (!(previousAddress == 32 && glyphindex == 0 && address.Font.CodeCMap.Name == "/WinAnsiEncoding"))
+				if (!(previousAddress == 32 && glyphindex == 0 && state.Font.CodeCMap.Name == "/WinAnsiEncoding"))
 				{
-					GlyphDefinition glyphdef = address.Font.Program.Program.RegisterOutline(glyphindex, address.Font);
+					GlyphDefinition glyphdef = state.Font.Program.Program.RegisterOutline(glyphindex, state.Font);
 
 					positionedglyph.VectorGlyph = glyphdef;
 				}
 			}
 
-			if (address.Font.IsHorizontal)
+			if (state.Font.IsHorizontal)
 			{
-				address.Font.GetWidth(previousAddress, glyphMetrics);
+				state.Font.GetWidth(previousAddress, glyphMetrics);
 
 				// The advance is width/1000 × size plus character spacing. A width of 600 at size
 				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
-				double glyphwidth = glyphMetrics[2] * 0.001 * address.FontSize + address.CharacterSpacing;
+				double glyphwidth = glyphMetrics[2] * 0.001 * state.FontSize + state.CharacterSpacing;
 
-				address.LastMatrix.Translate(glyphwidth * address.HorizontalScaling, 0);
+				state.LastMatrix.Translate(glyphwidth * state.HorizontalScaling, 0);
 			}
 			else
 			{
-				address.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
+				state.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
 
-				double glyphheight = glyphMetrics[2] * 0.001 * address.FontSize + address.CharacterSpacing;
+				double glyphheight = glyphMetrics[2] * 0.001 * state.FontSize + state.CharacterSpacing;
 
 				// The position is reset to the unshifted matrix before the vertical advance, so
 				// the origin shift does not accumulate.
-				address.LastMatrix = matriximage;
+				state.LastMatrix = matriximage;
 
-				address.LastMatrix.Translate(0, glyphheight);
+				state.LastMatrix.Translate(0, glyphheight);
 			}
 
 		}

@@ -52,22 +52,22 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return glyph;
 		}
 
-		private void ReadSimpleGlyph(Stream address, uint[] previousAddress, int outputMap, GlyphDefinition containerSet, PdfMatrix variableEnabled)
+		private void ReadSimpleGlyph(Stream stream, uint[] previousAddress, int outputMap, GlyphDefinition containerSet, PdfMatrix variableEnabled)
 		{
 			if (outputMap < 0 || outputMap >= previousAddress.Length)
 			{
 				return;
 			}
-			address.Seek(previousAddress[outputMap], SeekOrigin.Begin);
-			short num = PdfNumberReader.ReadShort(address, this.numberBuffer);
+			stream.Seek(previousAddress[outputMap], SeekOrigin.Begin);
+			short num = PdfNumberReader.ReadShort(stream, this.numberBuffer);
 			if (0 >= num || num > 128)
 			{
 				return;
 			}
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
 			PdfPoint[] array = new PdfPoint[4]
 			{
 				new PdfPoint(),
@@ -79,24 +79,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ushort[] array2 = new ushort[num];
 			for (num2 = 0; num2 < num; num2 = checked(num2 + 1))
 			{
-				array2[num2] = PdfNumberReader.ReadUShort(address, this.numberBuffer);
+				array2[num2] = PdfNumberReader.ReadUShort(stream, this.numberBuffer);
 			}
 
-			int index = PdfNumberReader.ReadUShort(address, this.numberBuffer);
-			address.Seek(index, SeekOrigin.Current);
+			int index = PdfNumberReader.ReadUShort(stream, this.numberBuffer);
+			stream.Seek(index, SeekOrigin.Current);
 			int num5 = checked(array2[array2.Length - 1] + 1);
 			PdfPoint[] array3 = new PdfPoint[checked(num5 + 4)];
 			byte[] array4 = new byte[checked(num5 + 4)];
 			num2 = 0;
 			while (num2 < num5)
 			{
-				byte b = (byte)PdfNumberReader.ReadByte(address);
+				byte b = (byte)PdfNumberReader.ReadByte(stream);
 				array4[num2] = b;
 				array3[num2] = new PdfPoint();
 				if ((array4[num2] & 8) == 8)
 				{
 					byte b5;
-					for (b5 = (byte)PdfNumberReader.ReadByte(address); b5 > 0; b5 = checked((byte)unchecked((int)b5 - 1)))
+					for (b5 = (byte)PdfNumberReader.ReadByte(stream); b5 > 0; b5 = checked((byte)unchecked((int)b5 - 1)))
 					{
 						num2 = checked(num2 + 1);
 						if (num2 < num5)
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				num6 = 0;
 				if ((array4[num2] & 2) != 0)
 				{
-					num6 = PdfNumberReader.ReadByte(address);
+					num6 = PdfNumberReader.ReadByte(stream);
 					if ((array4[num2] & 0x10) == 0)
 					{
 						num6 = -num6;
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else if ((array4[num2] & 0x10) == 0)
 				{
-					num6 = PdfNumberReader.ReadShort(address, this.numberBuffer);
+					num6 = PdfNumberReader.ReadShort(stream, this.numberBuffer);
 				}
 				num7 += num6;
 				array3[num2].X = num7;
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				num6 = 0;
 				if ((array4[num2] & 4) != 0)
 				{
-					num6 = PdfNumberReader.ReadByte(address);
+					num6 = PdfNumberReader.ReadByte(stream);
 					if ((array4[num2] & 0x20) == 0)
 					{
 						num6 = -num6;
@@ -147,7 +147,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				else if ((array4[num2] & 0x20) == 0)
 				{
-					num6 = PdfNumberReader.ReadShort(address, this.numberBuffer);
+					num6 = PdfNumberReader.ReadShort(stream, this.numberBuffer);
 				}
 				num7 += num6;
 				array3[num2].Y = num7;
@@ -180,50 +180,50 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void ReadCompositeGlyph(Stream address, uint[] previousAddress, GlyphDefinition outputMap)
+		private void ReadCompositeGlyph(Stream stream, uint[] previousAddress, GlyphDefinition outputMap)
 		{
 			OtfCompositeGlyph otfCompositeGlyph = null;
 			ushort flags = 0;
 			List<OtfCompositeGlyph> list = new List<OtfCompositeGlyph>();
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
-			PdfNumberReader.ReadShort(address, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
+			PdfNumberReader.ReadShort(stream, this.numberBuffer);
 			do
 			{
 				otfCompositeGlyph = new OtfCompositeGlyph();
 				list.Add(otfCompositeGlyph);
-				flags = PdfNumberReader.ReadUShort(address, this.numberBuffer);
+				flags = PdfNumberReader.ReadUShort(stream, this.numberBuffer);
 				otfCompositeGlyph.Flags = flags;
-				otfCompositeGlyph.GlyphIndex = PdfNumberReader.ReadUShort(address, this.numberBuffer);
+				otfCompositeGlyph.GlyphIndex = PdfNumberReader.ReadUShort(stream, this.numberBuffer);
 				otfCompositeGlyph.XScale = 1.0;
 				otfCompositeGlyph.YScale = 1.0;
 				if ((flags & 1u) == 1)
 				{
-					otfCompositeGlyph.Argument1 = PdfNumberReader.ReadShort(address, this.numberBuffer);
-					otfCompositeGlyph.Argument2 = PdfNumberReader.ReadShort(address, this.numberBuffer);
+					otfCompositeGlyph.Argument1 = PdfNumberReader.ReadShort(stream, this.numberBuffer);
+					otfCompositeGlyph.Argument2 = PdfNumberReader.ReadShort(stream, this.numberBuffer);
 				}
 				else
 				{
-					otfCompositeGlyph.Argument1 = (sbyte)PdfNumberReader.ReadByte(address);
-					otfCompositeGlyph.Argument2 = (sbyte)PdfNumberReader.ReadByte(address);
+					otfCompositeGlyph.Argument1 = (sbyte)PdfNumberReader.ReadByte(stream);
+					otfCompositeGlyph.Argument2 = (sbyte)PdfNumberReader.ReadByte(stream);
 				}
 				if ((flags & 8u) == 8)
 				{
-					otfCompositeGlyph.XScale = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
+					otfCompositeGlyph.XScale = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
 					otfCompositeGlyph.YScale = otfCompositeGlyph.XScale;
 				}
 				else if ((flags & 0x40u) == 64)
 				{
-					otfCompositeGlyph.XScale = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
-					otfCompositeGlyph.YScale = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
+					otfCompositeGlyph.XScale = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
+					otfCompositeGlyph.YScale = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
 				}
 				else if ((flags & 0x80u) == 128 || flags == 4367)
 				{
-					otfCompositeGlyph.XScale = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
-					otfCompositeGlyph.Scale01 = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
-					otfCompositeGlyph.Scale10 = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
-					otfCompositeGlyph.YScale = PdfNumberReader.ReadF2Dot14(address, this.numberBuffer);
+					otfCompositeGlyph.XScale = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
+					otfCompositeGlyph.Scale01 = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
+					otfCompositeGlyph.Scale10 = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
+					otfCompositeGlyph.YScale = PdfNumberReader.ReadF2Dot14(stream, this.numberBuffer);
 				}
 			}
 			while ((flags & 0x20u) != 0);
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					numRef3 = otfCompositeGlyph.YScale;
 				}
 				PdfMatrix variableEnabled = new PdfMatrix(numRef1, numRef2, num, numRef3, num2, num3);
-				ReadSimpleGlyph(address, previousAddress, otfCompositeGlyph.GlyphIndex, outputMap, variableEnabled);
+				ReadSimpleGlyph(stream, previousAddress, otfCompositeGlyph.GlyphIndex, outputMap, variableEnabled);
 				num4++;
 			}
 		}

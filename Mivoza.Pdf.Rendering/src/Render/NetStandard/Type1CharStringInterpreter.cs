@@ -304,111 +304,111 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// <summary>
     /// Hint operators only consume their operands, because hints have no effect on the outline.
     /// </summary>
-    private void HStem(OperandStack address)
+    private void HStem(OperandStack stack)
     {
-      address.Pop();
-      address.Pop();
-      address.Clear();
+      stack.Pop();
+      stack.Pop();
+      stack.Clear();
     }
 
-    private void HStem3(OperandStack address)
+    private void HStem3(OperandStack stack)
     {
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Clear();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Clear();
     }
 
-    private void VStem(OperandStack address)
+    private void VStem(OperandStack stack)
     {
-      address.Pop();
-      address.Pop();
-      address.Clear();
+      stack.Pop();
+      stack.Pop();
+      stack.Clear();
     }
 
 
-    private void VStem3(OperandStack address)
+    private void VStem3(OperandStack stack)
     {
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Pop();
-      address.Clear();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Pop();
+      stack.Clear();
     }
 
     /// <summary>
     /// Returns the hint mask length in bytes, with one byte per eight hints rounded up; 9 hints
     /// need 2 bytes and 0 hints need 0 bytes.
     /// </summary>
-    private int HintMask(OperandStack address, ref int previousAddress, ref bool outputMap)
+    private int HintMask(OperandStack stack, ref int previousAddress, ref bool outputMap)
     {
       int result = 0;
-      if (address.Count > 0)
+      if (stack.Count > 0)
       {
-        VStem(address);
+        VStem(stack);
       }
       if (previousAddress > 0)
       {
         result = ((previousAddress - 1) / 8) + 1;
       }
-      address.Clear();
+      stack.Clear();
       return result;
 
     }
 
-    private int CntrMask(OperandStack address, ref int previousAddress, ref bool outputMap)
+    private int CntrMask(OperandStack stack, ref int previousAddress, ref bool outputMap)
     {
       int result = 0;
-      if (address.Count > 0)
+      if (stack.Count > 0)
       {
-        VStem(address);
+        VStem(stack);
       }
       if (previousAddress > 0)
       {
         result = ((previousAddress - 1) / 8) + 1;
       }
-      address.Clear();
+      stack.Clear();
       return result;
     }
 
-    private void SetCurrentPoint(OperandStack address, GraphicPath previousAddress)
+    private void SetCurrentPoint(OperandStack stack, GraphicPath path)
     {
-      address.Pop();
-      address.Pop();
-      address.Clear();
+      stack.Pop();
+      stack.Pop();
+      stack.Clear();
     }
 
-    private void Hsbw(OperandStack address, GraphicPath previousAddress)
+    private void Hsbw(OperandStack stack, GraphicPath path)
     {
-      address.Pop();
-      double destinationIndex = address.Pop();
-      previousAddress.SetMoveToOffset(destinationIndex, 0);
-      address.Clear();
+      stack.Pop();
+      double destinationIndex = stack.Pop();
+      path.SetMoveToOffset(destinationIndex, 0);
+      stack.Clear();
     }
 
-    private void Sbw(OperandStack address, GraphicPath previousAddress)
+    private void Sbw(OperandStack stack, GraphicPath path)
     {
-      address.Pop();
-      address.Pop();
-      double sourceIndex = address.Pop();
-      double destinationIndex = address.Pop();
-      previousAddress.SetMoveToOffset(destinationIndex, sourceIndex);
-      address.Clear();
+      stack.Pop();
+      stack.Pop();
+      double sourceIndex = stack.Pop();
+      double destinationIndex = stack.Pop();
+      path.SetMoveToOffset(destinationIndex, sourceIndex);
+      stack.Clear();
     }
 
     /// <summary>
     /// rmoveto: inside a flex the point is stored in the current slot rather than moved to. The
     /// values are popped y first and then x.
     /// </summary>
-    private void RMoveTo(OperandStack address, GraphicPath previousAddress, ref bool outputMap)
+    private void RMoveTo(OperandStack stack, GraphicPath path, ref bool outputMap)
     {
-      double valueY = address.Pop();
-      double value = address.Pop();
+      double valueY = stack.Pop();
+      double value = stack.Pop();
       if (inFlex && flexIndex >= 0 && flexIndex < 7)
       {
         flexPoints[flexIndex] = new PdfPoint();
@@ -417,15 +417,15 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
       else
       {
-        previousAddress.MoveToRelative(value, valueY);
+        path.MoveToRelative(value, valueY);
       }
 
-      address.Clear();
+      stack.Clear();
     }
 
-    private void HMoveTo(OperandStack address, GraphicPath previousAddress, ref bool outputMap)
+    private void HMoveTo(OperandStack stack, GraphicPath path, ref bool outputMap)
     {
-      double sourceIndex = address.Pop();
+      double sourceIndex = stack.Pop();
       if (inFlex && flexIndex >= 0 && flexIndex < 7)
       {
         flexPoints[flexIndex] = new PdfPoint();
@@ -434,18 +434,18 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
       else
       {
-        previousAddress.MoveToRelative(sourceIndex, 0);
+        path.MoveToRelative(sourceIndex, 0);
       }
 
-      address.Clear();
+      stack.Clear();
     }
 
     /// <summary>
     /// vmoveto: only a vertical offset is taken, and the horizontal one is fixed at 0.
     /// </summary>
-    private void VMoveTo(OperandStack address, GraphicPath previousAddress, ref bool outputMap)
+    private void VMoveTo(OperandStack stack, GraphicPath path, ref bool outputMap)
     {
-      double sourceIndex = address.Pop();
+      double sourceIndex = stack.Pop();
       if (inFlex && flexIndex >= 0 && flexIndex < 7)
       {
         flexPoints[flexIndex] = new PdfPoint();
@@ -454,240 +454,240 @@ namespace Mivoza.Pdf.Render.NetStandard
       }
       else
       {
-        previousAddress.MoveToRelative(0, sourceIndex);
+        path.MoveToRelative(0, sourceIndex);
       }
 
-      address.Clear();
+      stack.Clear();
     }
 
-    private void RLineTo(OperandStack address, GraphicPath previousAddress)
+    private void RLineTo(OperandStack stack, GraphicPath path)
     {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
-      previousAddress.LineToRelative(sourceIndex, destinationIndex);
-      address.Clear();
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
+      path.LineToRelative(sourceIndex, destinationIndex);
+      stack.Clear();
     }
 
-    private void HLineTo(OperandStack address, GraphicPath previousAddress)
+    private void HLineTo(OperandStack stack, GraphicPath path)
     {
-      double sourceIndex = address.Pop();
-      previousAddress.LineToRelative(sourceIndex, 0);
-      address.Clear();
+      double sourceIndex = stack.Pop();
+      path.LineToRelative(sourceIndex, 0);
+      stack.Clear();
     }
 
     /// <summary>
     /// Unlike its siblings, this handler leaves the stack uncleared.
     /// </summary>
-    private void VLineTo(OperandStack address, GraphicPath previousAddress)
+    private void VLineTo(OperandStack stack, GraphicPath path)
     {
-      double sourceIndex = address.Pop();
-      previousAddress.LineToRelative(0, sourceIndex);
+      double sourceIndex = stack.Pop();
+      path.LineToRelative(0, sourceIndex);
     }
 
     /// <summary>
     /// Operands are popped last-first, so the path receives them in reverse of their push order.
     /// </summary>
-    private void RRCurveTo(OperandStack address, GraphicPath previousAddress)
+    private void RRCurveTo(OperandStack stack, GraphicPath path)
     {
-      double Point1X = address.Pop();
-      double Point1Y = address.Pop();
-      double Point2X = address.Pop();
-      double Point2Y = address.Pop();
-      double Point3X = address.Pop();
-      double Point3Y = address.Pop();
-      previousAddress.CurveToRelative(Point3Y, Point3X, Point2Y, Point2X, Point1Y, Point1X);
-      address.Clear();
+      double Point1X = stack.Pop();
+      double Point1Y = stack.Pop();
+      double Point2X = stack.Pop();
+      double Point2Y = stack.Pop();
+      double Point3X = stack.Pop();
+      double Point3Y = stack.Pop();
+      path.CurveToRelative(Point3Y, Point3X, Point2Y, Point2X, Point1Y, Point1X);
+      stack.Clear();
     }
 
     /// <summary>
     /// Reads operands from the bottom of the stack in push order, unlike the popping handlers.
     /// </summary>
-    private void RCurveLine(OperandStack address, GraphicPath previousAddress)
+    private void RCurveLine(OperandStack stack, GraphicPath path)
     {
-      while (address.Count >= 8)
+      while (stack.Count >= 8)
       {
-        double Point1X = address.PopBottom();
-        double Point1Y = address.PopBottom();
-        double Point2X = address.PopBottom();
-        double Point2Y = address.PopBottom();
-        double Point3X = address.PopBottom();
-        double Point3Y = address.PopBottom();
-        previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+        double Point1X = stack.PopBottom();
+        double Point1Y = stack.PopBottom();
+        double Point2X = stack.PopBottom();
+        double Point2Y = stack.PopBottom();
+        double Point3X = stack.PopBottom();
+        double Point3Y = stack.PopBottom();
+        path.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
       }
-      double sourceIndex = address.PopBottom();
-      double destinationIndex = address.PopBottom();
-      previousAddress.LineToRelative(sourceIndex, destinationIndex);
-      address.Clear();
+      double sourceIndex = stack.PopBottom();
+      double destinationIndex = stack.PopBottom();
+      path.LineToRelative(sourceIndex, destinationIndex);
+      stack.Clear();
     }
 
-    private void RLineCurve(OperandStack address, GraphicPath previousAddress)
+    private void RLineCurve(OperandStack stack, GraphicPath path)
     {
-      while (address.Count >= 8)
+      while (stack.Count >= 8)
       {
-        double sourceIndex = address.PopBottom();
-        double destinationIndex = address.PopBottom();
-        previousAddress.LineToRelative(sourceIndex, destinationIndex);
+        double sourceIndex = stack.PopBottom();
+        double destinationIndex = stack.PopBottom();
+        path.LineToRelative(sourceIndex, destinationIndex);
       }
-      double index = address.PopBottom();
-      double offset = address.PopBottom();
-      double Point1X = address.PopBottom();
-      double Point1Y = address.PopBottom();
-      double Point2X = address.PopBottom();
-      double Point2Y = address.PopBottom();
-      previousAddress.CurveToRelative(index, offset, Point1X, Point1Y, Point2X, Point2Y);
-      address.Clear();
+      double index = stack.PopBottom();
+      double offset = stack.PopBottom();
+      double Point1X = stack.PopBottom();
+      double Point1Y = stack.PopBottom();
+      double Point2X = stack.PopBottom();
+      double Point2Y = stack.PopBottom();
+      path.CurveToRelative(index, offset, Point1X, Point1Y, Point2X, Point2Y);
+      stack.Clear();
     }
 
     /// <summary>
     /// An odd operand count means the first value is an extra leading offset; it applies only to
     /// the first curve and is reset to 0 afterwards.
     /// </summary>
-    private void VVCurveTo(OperandStack address, GraphicPath previousAddress)
+    private void VVCurveTo(OperandStack stack, GraphicPath path)
     {
       double value = 0;
-      if (address.Count % 2 == 1)
+      if (stack.Count % 2 == 1)
       {
-        value = address.PopBottom();
+        value = stack.PopBottom();
       }
-      while (address.Count >= 4)
+      while (stack.Count >= 4)
       {
-        double Point1Y = address.PopBottom();
-        double Point2X = address.PopBottom();
-        double Point2Y = address.PopBottom();
-        double Point3Y = address.PopBottom();
-        previousAddress.CurveToRelative(value, Point1Y, Point2X, Point2Y, 0, Point3Y);
+        double Point1Y = stack.PopBottom();
+        double Point2X = stack.PopBottom();
+        double Point2Y = stack.PopBottom();
+        double Point3Y = stack.PopBottom();
+        path.CurveToRelative(value, Point1Y, Point2X, Point2Y, 0, Point3Y);
         value = 0;
       }
-      address.Clear();
+      stack.Clear();
     }
 
-    private void HHCurveTo(OperandStack address, GraphicPath previousAddress)
+    private void HHCurveTo(OperandStack stack, GraphicPath path)
     {
       double value = 0;
-      if (address.Count % 2 == 1)
+      if (stack.Count % 2 == 1)
       {
-        value = address.PopBottom();
+        value = stack.PopBottom();
       }
-      while (address.Count >= 4)
+      while (stack.Count >= 4)
       {
-        double Point1X = address.PopBottom();
-        double Point2X = address.PopBottom();
-        double Point2Y = address.PopBottom();
-        double Point3X = address.PopBottom();
-        previousAddress.CurveToRelative(Point1X, value, Point2X, Point2Y, Point3X, 0);
+        double Point1X = stack.PopBottom();
+        double Point2X = stack.PopBottom();
+        double Point2Y = stack.PopBottom();
+        double Point3X = stack.PopBottom();
+        path.CurveToRelative(Point1X, value, Point2X, Point2Y, Point3X, 0);
         value = 0;
       }
-      address.Clear();
+      stack.Clear();
     }
 
-    private void VHCurveTo(OperandStack address, GraphicPath previousAddress)
+    private void VHCurveTo(OperandStack stack, GraphicPath path)
     {
-      double sourceIndex = address.Pop();
-      double destinationIndex = address.Pop();
-      double index = address.Pop();
-      double offset = address.Pop();
-      previousAddress.CurveToRelative(0, offset, index, destinationIndex, sourceIndex, 0);
-      address.Clear();
+      double sourceIndex = stack.Pop();
+      double destinationIndex = stack.Pop();
+      double index = stack.Pop();
+      double offset = stack.Pop();
+      path.CurveToRelative(0, offset, index, destinationIndex, sourceIndex, 0);
+      stack.Clear();
     }
 
-    private void HVCurveTo(OperandStack address, GraphicPath previousAddress)
+    private void HVCurveTo(OperandStack stack, GraphicPath path)
     {
-      double sourceIndex = address.Pop();
-      double destinationIndex = address.Pop();
-      double index = address.Pop();
-      double offset = address.Pop();
-      previousAddress.CurveToRelative(offset, 0, index, destinationIndex, 0, sourceIndex);
+      double sourceIndex = stack.Pop();
+      double destinationIndex = stack.Pop();
+      double index = stack.Pop();
+      double offset = stack.Pop();
+      path.CurveToRelative(offset, 0, index, destinationIndex, 0, sourceIndex);
 	
-      address.Clear();
+      stack.Clear();
     }
 
-    private void Flex(OperandStack address, GraphicPath previousAddress)
+    private void Flex(OperandStack stack, GraphicPath path)
       {
-      double Point1X = address.PopBottom();
-      double Point1Y = address.PopBottom();
-      double Point2X = address.PopBottom();
-      double Point2Y = address.PopBottom();
-      double Point3X = address.PopBottom();
-      double Point3Y = address.PopBottom();
-      previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
-      Point1X = address.PopBottom();
-      Point1Y = address.PopBottom();
-      Point2X = address.PopBottom();
-      Point2Y = address.PopBottom();
-      Point3X = address.PopBottom();
-      Point3Y = address.PopBottom();
-      previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
-      address.Clear();
+      double Point1X = stack.PopBottom();
+      double Point1Y = stack.PopBottom();
+      double Point2X = stack.PopBottom();
+      double Point2Y = stack.PopBottom();
+      double Point3X = stack.PopBottom();
+      double Point3Y = stack.PopBottom();
+      path.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      Point1X = stack.PopBottom();
+      Point1Y = stack.PopBottom();
+      Point2X = stack.PopBottom();
+      Point2Y = stack.PopBottom();
+      Point3X = stack.PopBottom();
+      Point3Y = stack.PopBottom();
+      path.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, Point3Y);
+      stack.Clear();
       }
 
-    private void HFlex(OperandStack address, GraphicPath previousAddress)
+    private void HFlex(OperandStack stack, GraphicPath path)
       {
-      double Point1X = address.PopBottom();
-      double Point1Y = address.PopBottom();
-      double Point2X = address.PopBottom();
-      double Point2Y = address.PopBottom();
-      double Point3X = address.PopBottom();
-      double Point3Y = address.PopBottom();
-      double Point3X2 = address.PopBottom();
-      previousAddress.CurveToRelative(Point1X, 0, Point1Y, Point2X, Point2Y, 0);
-      previousAddress.CurveToRelative(Point3X, 0, Point3Y, 0, Point3X2, 0);
-      address.Clear();
+      double Point1X = stack.PopBottom();
+      double Point1Y = stack.PopBottom();
+      double Point2X = stack.PopBottom();
+      double Point2Y = stack.PopBottom();
+      double Point3X = stack.PopBottom();
+      double Point3Y = stack.PopBottom();
+      double Point3X2 = stack.PopBottom();
+      path.CurveToRelative(Point1X, 0, Point1Y, Point2X, Point2Y, 0);
+      path.CurveToRelative(Point3X, 0, Point3Y, 0, Point3X2, 0);
+      stack.Clear();
       }
 
     /// <summary>
     /// Curve endpoint direction follows the dominant total offset: if the x sums exceed the y sums,
     /// the last value is taken as an x offset, otherwise as a y offset.
     /// </summary>
-    private void Flex1(OperandStack address, GraphicPath previousAddress)
+    private void Flex1(OperandStack stack, GraphicPath path)
       {
-      double value1 = address.PopBottom();
-      double value2 = address.PopBottom();
-      double value3 = address.PopBottom();
-      double value4 = address.PopBottom();
-      double value5 = address.PopBottom();
-      double value6 = address.PopBottom();
-      double value7 = address.PopBottom();
-      double value8 = address.PopBottom();
-      double value9 = address.PopBottom();
-      double value10 = address.PopBottom();
+      double value1 = stack.PopBottom();
+      double value2 = stack.PopBottom();
+      double value3 = stack.PopBottom();
+      double value4 = stack.PopBottom();
+      double value5 = stack.PopBottom();
+      double value6 = stack.PopBottom();
+      double value7 = stack.PopBottom();
+      double value8 = stack.PopBottom();
+      double value9 = stack.PopBottom();
+      double value10 = stack.PopBottom();
       double sum1 = value1 + value3 + value5 + value7 + value9;
       double sum2 = value2 + value4 + value6 + value8 + value10;
-      double value11 = address.PopBottom();
+      double value11 = stack.PopBottom();
       double Point3X = 0;
       double Point3Y = 0;
       if (Math.Abs(sum1) > Math.Abs(sum2))
         Point3X = value11;
       else
         Point3Y = value11;
-      previousAddress.CurveToRelative(value1, value2, value3, value4, value5, value6);
-      previousAddress.CurveToRelative(value7, value8, value9, value10, Point3X, Point3Y);
-      address.Clear();
+      path.CurveToRelative(value1, value2, value3, value4, value5, value6);
+      path.CurveToRelative(value7, value8, value9, value10, Point3X, Point3Y);
+      stack.Clear();
       }
 
-    private void HFlex1(OperandStack address, GraphicPath previousAddress)
+    private void HFlex1(OperandStack stack, GraphicPath path)
       {
-      double Point1X = address.PopBottom();
-      double Point1Y = address.PopBottom();
-      double Point2X = address.PopBottom();
-      double Point2Y = address.PopBottom();
-      double Point3X = address.PopBottom();
-      double Point3Y = address.PopBottom();
-      double value1 = address.PopBottom();
-      double value2 = address.PopBottom();
-      double value3 = address.PopBottom();
-      previousAddress.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, 0);
-      previousAddress.CurveToRelative(Point3Y, 0, value1, value2, value3, 0);
-      address.Clear();
+      double Point1X = stack.PopBottom();
+      double Point1Y = stack.PopBottom();
+      double Point2X = stack.PopBottom();
+      double Point2Y = stack.PopBottom();
+      double Point3X = stack.PopBottom();
+      double Point3Y = stack.PopBottom();
+      double value1 = stack.PopBottom();
+      double value2 = stack.PopBottom();
+      double value3 = stack.PopBottom();
+      path.CurveToRelative(Point1X, Point1Y, Point2X, Point2Y, Point3X, 0);
+      path.CurveToRelative(Point3Y, 0, value1, value2, value3, 0);
+      stack.Clear();
       }
 
-    private void ClosePath(OperandStack address, GraphicPath previousAddress)
+    private void ClosePath(OperandStack stack, GraphicPath path)
       {
-      previousAddress.ClosePath();
+      path.ClosePath();
       }
 
-    private void EndChar(OperandStack address, GraphicPath previousAddress)
+    private void EndChar(OperandStack stack, GraphicPath path)
       {
-      previousAddress.ClosePath();
+      path.ClosePath();
       }
 
     /// <summary>
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// The depth counter is always restored, except on the early return where it is left
     /// incremented.
     /// </summary>
-    private void Seac(OperandStack address, OperandStack previousAddress, GraphicPath outputMap, Dictionary<int, int> containerSet)
+    private void Seac(OperandStack address, OperandStack previousAddress, GraphicPath path, Dictionary<int, int> containerSet)
     {
 
 
@@ -714,9 +714,9 @@ namespace Mivoza.Pdf.Render.NetStandard
       {
         if (address2 != null)
         {
-          Execute(address2, 0, address, previousAddress, outputMap, containerSet);
-          outputMap.MoveTo(index, result);
-          Execute(address1, 0, address, previousAddress, outputMap, containerSet);
+          Execute(address2, 0, address, previousAddress, path, containerSet);
+          path.MoveTo(index, result);
+          Execute(address1, 0, address, previousAddress, path, containerSet);
         }
       }
       this.accentDepth--;
@@ -726,22 +726,22 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Uses the last four stack values; any extra operands below them are discarded from the bottom
     /// first.
     /// </summary>
-    private void PopSeacArguments(OperandStack address, out byte[] value1, out byte[] value2, out double value3, out double value4)
+    private void PopSeacArguments(OperandStack stack, out byte[] value1, out byte[] value2, out double value3, out double value4)
     {
       int num2;
 			int num1;
       value4 = value3 = 0;
       value2 = value1 = null;
-      if (address.Count >= 4)
+      if (stack.Count >= 4)
         {
-        while (address.Count >= 5)
+        while (stack.Count >= 5)
           {
-          address.PopBottom();
+          stack.PopBottom();
           }
-        value3 = address.PopBottom();
-        value4 = address.PopBottom();
-        num2 = (int)address.PopBottom();
-        num1 = (int)address.PopBottom();
+        value3 = stack.PopBottom();
+        value4 = stack.PopBottom();
+        num2 = (int)stack.PopBottom();
+        num1 = (int)stack.PopBottom();
         value2 = this.font.BuiltInCharStringForCode(num2);          
         value1 = this.font.BuiltInCharStringForCode(num1);
         }
@@ -755,7 +755,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Calls a subroutine by popped index. The index is marked before the call and removed
     /// afterwards, so the same subroutine may run again later but not while it is still active.
     /// </summary>
-    private void CallSubr(int address, OperandStack previousAddress, OperandStack outputMap, GraphicPath containerSet, Dictionary<int, int> variableEnabled)
+    private void CallSubr(int address, OperandStack previousAddress, OperandStack outputMap, GraphicPath path, Dictionary<int, int> variableEnabled)
     {
 			int subr_index = (int)previousAddress.Pop();
       if (variableEnabled.ContainsKey(subr_index))
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			byte[] subr = this.font.Subr(subr_index);
 			if (subr != null)
 			{
-				Execute(subr, address, previousAddress, outputMap, containerSet, variableEnabled);
+				Execute(subr, address, previousAddress, outputMap, path, variableEnabled);
 			}
 
 			variableEnabled.Remove(subr_index);
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// two curves from the seven collected points and then pushes two values back for the following
     /// pop operators.
     /// </summary>
-    private void CallOtherSubr(OperandStack address, OperandStack previousAddress, GraphicPath outputMap)
+    private void CallOtherSubr(OperandStack address, OperandStack previousAddress, GraphicPath path)
     {
       int operand = (int)address.Pop();
       address.Pop();
@@ -799,7 +799,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						var y3 = flexPoints[2].Y;
 						var x4 = flexPoints[3].X;
 						var y4 = flexPoints[3].Y;
-						outputMap.CurveToRelative(x2, y2, x3, y3, x4, y4);
+						path.CurveToRelative(x2, y2, x3, y3, x4, y4);
 
 						x2 = flexPoints[4].X;
 						y2 = flexPoints[4].Y;
@@ -807,7 +807,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						y3 = flexPoints[5].Y;
 						x4 = flexPoints[6].X;
 						y4 = flexPoints[6].Y;
-						outputMap.CurveToRelative(x2, y2, x3, y3, x4, y4);
+						path.CurveToRelative(x2, y2, x3, y3, x4, y4);
 					}
 					inFlex = false;
 					flexIndex = 0;
@@ -848,204 +848,204 @@ namespace Mivoza.Pdf.Render.NetStandard
 
     }
 
-    private void And(OperandStack address)
+    private void And(OperandStack stack)
     {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
       if ((sourceIndex != 0) && (destinationIndex != 0))
       {
-        address.Push(1);
+        stack.Push(1);
       }
       else
       {
-        address.Push(0);
+        stack.Push(0);
       }
 
     }
 
-    private void Or(OperandStack address)
+    private void Or(OperandStack stack)
     {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
       if ((sourceIndex != 0) || (destinationIndex != 0))
       {
-        address.Push(1);
+        stack.Push(1);
       }
       else
       {
-        address.Push(0);
+        stack.Push(0);
       }
 
     }
 
-    private void Not(OperandStack address)
+    private void Not(OperandStack stack)
     {
-      double offset = address.Pop();
+      double offset = stack.Pop();
       if (offset == 0)
       {
-        address.Push(1);
+        stack.Push(1);
       }
       else
       {
-        address.Push(0);
+        stack.Push(0);
       }
 
     }
 
-    private void Eq(OperandStack address)
+    private void Eq(OperandStack stack)
     {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
       if (sourceIndex == destinationIndex)
       {
-        address.Push(1);
+        stack.Push(1);
       }
       else
       {
-        address.Push(0);
+        stack.Push(0);
       }
     }
 
-    private void IfElse(OperandStack address)
+    private void IfElse(OperandStack stack)
     {
-      double destinationIndex = address.Pop();
-			double sourceIndex = address.Pop();
-			double sss = address.Pop();
-			double ddd = address.Pop();
+      double destinationIndex = stack.Pop();
+			double sourceIndex = stack.Pop();
+			double sss = stack.Pop();
+			double ddd = stack.Pop();
 			if (sourceIndex <= destinationIndex)
 			{
-        address.Push(ddd);
+        stack.Push(ddd);
       }
       else
       {
-        address.Push(sss);
+        stack.Push(sss);
       }
     }
 
-    private void Put(OperandStack address)
+    private void Put(OperandStack stack)
     {
-      int index = (int)address.Pop();
-      double value = address.Pop();
+      int index = (int)stack.Pop();
+      double value = stack.Pop();
       if (index >= 0 && index < storage.Length)
       {
         storage[index] = value;
       }
     }
 
-    private void Get(OperandStack address)
+    private void Get(OperandStack stack)
     {
-      int index = (int)address.Pop();
+      int index = (int)stack.Pop();
       if (index >= 0 && index < storage.Length)
       {
-        address.Push(storage[index]);
+        stack.Push(storage[index]);
       }
     }
 
     /// <summary>
     /// Returns a value in (0,1], with 0 replaced by 1 so that the result is never zero.
     /// </summary>
-    private void RandomValue(OperandStack address)
+    private void RandomValue(OperandStack stack)
     {
       double interim = (float)new Random().NextDouble();
       if (interim == 0)
         interim = 1;
 
-      address.Push(interim);
+      stack.Push(interim);
     }
 
-    private void Sqrt(OperandStack address)
+    private void Sqrt(OperandStack stack)
       {
-      double value = address.Pop();
+      double value = stack.Pop();
       if (value < 0)
         value = 0;
-      address.Push((float)Math.Sqrt(value));
+      stack.Push((float)Math.Sqrt(value));
       }
 
-    private void Drop(OperandStack address)
+    private void Drop(OperandStack stack)
       {
-      address.Pop();
+      stack.Pop();
       }
 
-    private void Abs(OperandStack address)
+    private void Abs(OperandStack stack)
       {
-      double value = address.Pop();
-      address.Push(Math.Abs(value));
+      double value = stack.Pop();
+      stack.Push(Math.Abs(value));
       }
 
-    private void Add(OperandStack address)
+    private void Add(OperandStack stack)
       {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
-      address.Push(sourceIndex + destinationIndex);
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
+      stack.Push(sourceIndex + destinationIndex);
       }
 
-    private void Exch(OperandStack address)
+    private void Exch(OperandStack stack)
       {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
-      address.Push(destinationIndex);
-      address.Push(sourceIndex);
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
+      stack.Push(destinationIndex);
+      stack.Push(sourceIndex);
       }
 
-    private void Sub(OperandStack address)
+    private void Sub(OperandStack stack)
       {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
-      address.Push(sourceIndex - destinationIndex);
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
+      stack.Push(sourceIndex - destinationIndex);
       }
 
     /// <summary>
     /// Division by zero yields 0 rather than infinity.
     /// </summary>
-    private void Div(OperandStack address)
+    private void Div(OperandStack stack)
       {
-      double destinationIndex = address.Pop();
-      double sourceIndex = address.Pop();
+      double destinationIndex = stack.Pop();
+      double sourceIndex = stack.Pop();
       if (destinationIndex == 0)
         {
-        address.Push(0);
+        stack.Push(0);
         }
       else
         {
-        address.Push(sourceIndex / destinationIndex);
+        stack.Push(sourceIndex / destinationIndex);
         }
       }
 
-    private void Neg(OperandStack address)
+    private void Neg(OperandStack stack)
       {
-      double value = address.Pop();
-      address.Push(-value);
+      double value = stack.Pop();
+      stack.Push(-value);
       }
 
-    private void Mul(OperandStack address)
+    private void Mul(OperandStack stack)
       {
-      double value1 = address.Pop();
-      double value2 = address.Pop();
-      address.Push(value2 * value1);
+      double value1 = stack.Pop();
+      double value2 = stack.Pop();
+      stack.Push(value2 * value1);
       }
 
     /// <summary>
     /// Index copy: an out-of-range index falls back to 0, which duplicates the top of the stack.
     /// </summary>
-    private void Index(OperandStack address)
+    private void Index(OperandStack stack)
       {
-      int index = (int)address.Pop();
-      if (index < 0 || index >= address.Count)
+      int index = (int)stack.Pop();
+      if (index < 0 || index >= stack.Count)
         index = 0;
-      address.Push(address[address.Count - index - 1]);
+      stack.Push(stack[stack.Count - index - 1]);
       }
 
-    private void Roll(OperandStack address)
+    private void Roll(OperandStack stack)
       {
-      int shift = (int)address.Pop();
-      int count = (int)address.Pop();
+      int shift = (int)stack.Pop();
+      int count = (int)stack.Pop();
       if (count > 0)
-        address.Roll(count, shift);
+        stack.Roll(count, shift);
       }
 
-    private void Dup(OperandStack address)
+    private void Dup(OperandStack stack)
       {
-      address.Push(address.Peek());
+      stack.Push(stack.Peek());
       }
   }
 

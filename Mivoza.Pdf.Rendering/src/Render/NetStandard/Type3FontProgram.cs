@@ -100,14 +100,14 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Keys each stream by its code position, using the name at that code, prefixed with a slash,
     /// as the dictionary key. Codes with no name or no stream are skipped.
     /// </summary>
-    internal void ReadCharProcs(PdfCosDictionary address)
+    internal void ReadCharProcs(PdfCosDictionary dictionary)
       {
       for (int i = 0; i < encodingVector.Length; i++)
         {       
         if (encodingVector[i] != null)
           {
           string item = "/" + encodingVector[i];
-          PdfCosStream stream = address[item] as PdfCosStream;
+          PdfCosStream stream = dictionary[item] as PdfCosStream;
           if (stream != null)
             {
             charProcs[i] = stream.DecodedStream;

@@ -125,9 +125,9 @@ namespace Mivoza.Pdf.Core.Cos
         /// both parentheses are escaped, and all other bytes pass through unchanged. For example,
         /// a(b becomes (a\(b). A null array writes ().
         /// </summary>
-        internal void WriteLiteral(Stream address, byte[] previousAddress)
+        internal void WriteLiteral(Stream stream, byte[] previousAddress)
         {
-            address.WriteByte((byte)'(');
+            stream.WriteByte((byte)'(');
 
             if (previousAddress != null)
             {
@@ -135,52 +135,52 @@ namespace Mivoza.Pdf.Core.Cos
                 {
                     if (previousAddress[j] == (byte)'\r')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'r');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'r');
                     }
                     else if (previousAddress[j] == (byte)'\n')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'n');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'n');
                     }
                     else if (previousAddress[j] == (byte)'\t')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'t');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'t');
                     }
                     else if (previousAddress[j] == (byte)'\b')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'b');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'b');
                     }
                     else if (previousAddress[j] == (byte)'\f')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'f');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'f');
                     }
                     else if (previousAddress[j] == (byte)'\\')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'\\');
                     }
                     else if (previousAddress[j] == (byte)'(')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)'(');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)'(');
                     }
                     else if (previousAddress[j] == (byte)')')
                     {
-                        address.WriteByte((byte)'\\');
-                        address.WriteByte((byte)')');
+                        stream.WriteByte((byte)'\\');
+                        stream.WriteByte((byte)')');
                     }
                     else
                     {
-                        address.WriteByte(previousAddress[j]);
+                        stream.WriteByte(previousAddress[j]);
                     }
                 }
             }
 
-            address.WriteByte((byte)')');
+            stream.WriteByte((byte)')');
         }
 
         protected internal override bool IsLogicalMatch(PdfCosObject objectToMatch)

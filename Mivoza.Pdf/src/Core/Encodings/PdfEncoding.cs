@@ -81,17 +81,17 @@ namespace Mivoza.Pdf.Core.Encodings
 			return pdfEncoding;
 		}
 
-		internal static PdfEncoding CreateFromCosObject(PdfCosObject address)
+		internal static PdfEncoding CreateFromCosObject(PdfCosObject cosObject)
 		{
 			PdfEncoding pdfEncoding = new SingleByteEncoding();
-			PdfCosName pdfCosName = address as PdfCosName;
+			PdfCosName pdfCosName = cosObject as PdfCosName;
 			if (pdfCosName != null)
 			{
 				pdfEncoding = PdfEncoding.CreateFromName(pdfCosName.Value);
 			}
 			else
 			{
-				PdfCosDictionary pdfCosDictionary = address as PdfCosDictionary;
+				PdfCosDictionary pdfCosDictionary = cosObject as PdfCosDictionary;
 				if (pdfCosDictionary != null)
 				{
 					pdfCosName = (pdfCosDictionary[PdfNames.BaseEncoding] as PdfCosName);

@@ -133,59 +133,59 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Drawing step for an element, run after its setup and before its children. Only svg
         /// returns a new size, which nested percentages then use.
         /// </summary>
-        private PdfSize DrawElement(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private PdfSize DrawElement(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
         {
-            switch (previousAddress.Name.LocalName)
+            switch (node.Name.LocalName)
             {
                 case "svg":
-                    outputMap = ApplySvgViewport(address, previousAddress);
+                    outputMap = ApplySvgViewport(graphics, node);
                     break;
 
                 case "rect":
-                    DrawRect(address, previousAddress, outputMap);
+                    DrawRect(graphics, node, outputMap);
                     break;
 
                 case "circle":
-                    DrawCircle(address, previousAddress);
+                    DrawCircle(graphics, node);
                     break;
 
                 case "ellipse":
-                    DrawEllipse(address, previousAddress);
+                    DrawEllipse(graphics, node);
                     break;
 
                 case "line":
-                    DrawLine(address, previousAddress);
+                    DrawLine(graphics, node);
                     break;
 
                 case "polygon":
-                    DrawPolyline(address, previousAddress, true);
+                    DrawPolyline(graphics, node, true);
                     break;
 
                 case "polyline":
-                    DrawPolyline(address, previousAddress, false);
+                    DrawPolyline(graphics, node, false);
                     break;
 
                 case "path":
-                    DrawPath(address, previousAddress);
+                    DrawPath(graphics, node);
                     break;
 
                 case "image":
-                    DrawImage(address, previousAddress);
+                    DrawImage(graphics, node);
                     break;
 
                 case "text":
-                    DrawText(address, previousAddress, outputMap);
+                    DrawText(graphics, node, outputMap);
                     break;
             }
 
             return outputMap;
         }
 
-        private void DrawRect(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private void DrawRect(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
         {
             bool isPercentX = false;
 
-            double x = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x"), 0, out isPercentX);
+            double x = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x"), 0, out isPercentX);
 
             if (isPercentX)
             {
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentY = false;
 
-            double y = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y"), 0, out isPercentY);
+            double y = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y"), 0, out isPercentY);
 
             if (isPercentY)
             {
@@ -205,7 +205,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentWidth = false;
 
-            double width = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("width"), 0, out isPercentWidth);
+            double width = SvgHelper.GetNumberAttribute(node, nameCache.GetName("width"), 0, out isPercentWidth);
 
             if (isPercentWidth)
             {
@@ -214,21 +214,21 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentHeight = false;
 
-            double height = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("height"), 0, out isPercentHeight);
+            double height = SvgHelper.GetNumberAttribute(node, nameCache.GetName("height"), 0, out isPercentHeight);
 
             if (isPercentHeight)
             {
                 height = (height * outputMap.Height / 100);
             }
 
-            double rx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("rx"), 0);
-            double ry = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("ry"), 0);
+            double rx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("rx"), 0);
+            double ry = SvgHelper.GetNumberAttribute(node, nameCache.GetName("ry"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
+            SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(x, y, width, height), out pen, out brush);
 
             if (width > 0 && height > 0)
             {
@@ -254,63 +254,63 @@ namespace Mivoza.Pdf.Graphics.Svg
                         ry = height / 2;
                     }
 
-                    address.DrawRoundRectangle(pen, brush, x, y, width, height, rx * 2, ry * 2);
+                    graphics.DrawRoundRectangle(pen, brush, x, y, width, height, rx * 2, ry * 2);
                 }
                 else
                 {
-                    address.DrawRectangle(pen, brush, x, y, width, height);
+                    graphics.DrawRectangle(pen, brush, x, y, width, height);
                 }
             }
         }
 
-        private void DrawCircle(PdfGraphics address, XmlNode previousAddress)
+        private void DrawCircle(PdfGraphics graphics, XmlNode node)
         {
-            double cx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cx"), 0);
-            double cy = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cy"), 0);
+            double cx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("cx"), 0);
+            double cy = SvgHelper.GetNumberAttribute(node, nameCache.GetName("cy"), 0);
 
-            double r = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("r"), 0);
+            double r = SvgHelper.GetNumberAttribute(node, nameCache.GetName("r"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
+            SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(cx - r, cy - r, 2 * r, 2 * r), out pen, out brush);
 
             if (r > 0)
             {
-                address.DrawEllipse(pen, brush, cx - r, cy - r, 2 * r, 2 * r);
+                graphics.DrawEllipse(pen, brush, cx - r, cy - r, 2 * r, 2 * r);
             }
         }
 
-        private void DrawEllipse(PdfGraphics address, XmlNode previousAddress)
+        private void DrawEllipse(PdfGraphics graphics, XmlNode node)
         {
-            double cx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cx"), 0);
-            double cy = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("cy"), 0);
+            double cx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("cx"), 0);
+            double cy = SvgHelper.GetNumberAttribute(node, nameCache.GetName("cy"), 0);
 
-            double rx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("rx"), 0);
-            double ry = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("ry"), 0);
+            double rx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("rx"), 0);
+            double ry = SvgHelper.GetNumberAttribute(node, nameCache.GetName("ry"), 0);
 
             PdfPen pen = null;
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
+            SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(cx - rx, cy - ry, 2 * rx, 2 * ry), out pen, out brush);
 
             // Only rx is checked. An ellipse with ry zero or less but rx positive is still passed
             // to DrawEllipse.
             if (rx > 0)
             {
-                address.DrawEllipse(pen, brush, cx - rx, cy - ry, 2 * rx, 2 * ry);
+                graphics.DrawEllipse(pen, brush, cx - rx, cy - ry, 2 * rx, 2 * ry);
             }
         }
 
-        private void DrawLine(PdfGraphics address, XmlNode previousAddress)
+        private void DrawLine(PdfGraphics graphics, XmlNode node)
         {
-            double x1 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x1"), 0);
-            double y1 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y1"), 0);
+            double x1 = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x1"), 0);
+            double y1 = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y1"), 0);
 
-            double x2 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x2"), 0);
-            double y2 = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y2"), 0);
+            double x2 = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x2"), 0);
+            double y2 = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y2"), 0);
 
             double minX = Math.Min(x1, x2);
             double maxX = Math.Max(x1, x2);
@@ -322,20 +322,20 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
+            SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(minX, minY, maxX - minX, maxY - minY), out pen, out brush);
 
-            address.DrawLine(pen, x1, y1, x2, y2);
+            graphics.DrawLine(pen, x1, y1, x2, y2);
         }
 
-        private void DrawPolyline(PdfGraphics address, XmlNode previousAddress, bool outputMap)
+        private void DrawPolyline(PdfGraphics graphics, XmlNode node, bool outputMap)
         {
             PdfPath path = new PdfPath();
 
             string pointsAttrib = "";
 
-            if (previousAddress.Attributes.ContainsKey(nameCache.GetName("points")))
+            if (node.Attributes.ContainsKey(nameCache.GetName("points")))
             {
-                pointsAttrib = previousAddress.Attributes[nameCache.GetName("points")];
+                pointsAttrib = node.Attributes[nameCache.GetName("points")];
             }
 
             string[] pointsSplit = pointsAttrib.Split(new char[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -380,16 +380,16 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), path.PathBounds, out pen, out brush);
+            SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), path.PathBounds, out pen, out brush);
 
-            address.DrawPath(pen, brush, path);
+            graphics.DrawPath(pen, brush, path);
         }
 
-        private void DrawPath(PdfGraphics address, XmlNode previousAddress)
+        private void DrawPath(PdfGraphics graphics, XmlNode node)
         {
             // Path opacity is applied here, as a plain fraction or a percentage divided by 100.
             // DeploySelection may already have applied the same attribute in the enclosing state.
-            string strokeOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("stroke-opacity"));
+            string strokeOpacityAttrib = SvgHelper.GetPresentationValue(node, nameCache.GetName("stroke-opacity"));
 
             double strokeOpacity = 1;
 
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 }
             }
 
-            string fillOpacityAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("fill-opacity"));
+            string fillOpacityAttrib = SvgHelper.GetPresentationValue(node, nameCache.GetName("fill-opacity"));
 
             double fillOpacity = 1;
 
@@ -437,9 +437,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string dAttrib = "";
 
-            if (previousAddress.Attributes.ContainsKey(nameCache.GetName("d")))
+            if (node.Attributes.ContainsKey(nameCache.GetName("d")))
             {
-                dAttrib = previousAddress.Attributes[nameCache.GetName("d")];
+                dAttrib = node.Attributes[nameCache.GetName("d")];
             }
 
             // An empty or missing d attribute draws nothing.
@@ -456,19 +456,19 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfBrush brush = null;
 
-            SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), activity.PathBounds, out pen, out brush);
+            SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), activity.PathBounds, out pen, out brush);
 
             if (transparencyState != null)
             {
-                address.SaveGraphicsState();
-                address.SetExtendedGraphicState(transparencyState);
+                graphics.SaveGraphicsState();
+                graphics.SetExtendedGraphicState(transparencyState);
             }
 
-            address.DrawPath(pen, brush, activity);
+            graphics.DrawPath(pen, brush, activity);
 
             if (transparencyState != null)
             {
-                address.RestoreGraphicsState();
+                graphics.RestoreGraphicsState();
             }
         }
 
@@ -476,23 +476,23 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Draws an image clipped to its width and height, which default to 1. preserveAspectRatio
         /// decides how the image is fitted and where it is placed.
         /// </summary>
-        private void DrawImage(PdfGraphics address, XmlNode previousAddress)
+        private void DrawImage(PdfGraphics graphics, XmlNode node)
         {
-            double width = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("width"), 1);
-            double height = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("height"), 1);
+            double width = SvgHelper.GetNumberAttribute(node, nameCache.GetName("width"), 1);
+            double height = SvgHelper.GetNumberAttribute(node, nameCache.GetName("height"), 1);
 
             double outWidth = width;
             double outHeight = height;
 
-            address.SaveGraphicsState();
+            graphics.SaveGraphicsState();
 
             PdfPath clipPath = new PdfPath();
 
             clipPath.AddRectangle(0, 0, width, height);
 
-            address.SetClip(clipPath);
+            graphics.SetClip(clipPath);
 
-            PdfImage pdfImage = SvgHelper.LoadImage(previousAddress, nameCache.GetName("xlink:href"), baseFolder);
+            PdfImage pdfImage = SvgHelper.LoadImage(node, nameCache.GetName("xlink:href"), baseFolder);
 
             if (pdfImage != null)
             {
@@ -501,7 +501,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 string aspectRatio = null;
 
-                previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
+                node.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
 
                 if (aspectRatio != null)
                 {
@@ -566,13 +566,13 @@ namespace Mivoza.Pdf.Graphics.Svg
                                         case "xMidYMin":
                                         case "xMidYMid":
                                         case "xMidYMax":
-                                            address.TranslateTransform((width - outWidth) / 2, 0);
+                                            graphics.TranslateTransform((width - outWidth) / 2, 0);
                                             break;
 
                                         case "xMaxYMin":
                                         case "xMaxYMid":
                                         case "xMaxYMax":
-                                            address.TranslateTransform(width - outWidth, 0);
+                                            graphics.TranslateTransform(width - outWidth, 0);
                                             break;
                                     }
                                 }
@@ -594,13 +594,13 @@ namespace Mivoza.Pdf.Graphics.Svg
                                         case "xMinYMid":
                                         case "xMidYMid":
                                         case "xMaxYMid":
-                                            address.TranslateTransform(0, (height - outHeight) / 2);
+                                            graphics.TranslateTransform(0, (height - outHeight) / 2);
                                             break;
 
                                         case "xMinYMax":
                                         case "xMidYMax":
                                         case "xMaxYMax":
-                                            address.TranslateTransform(0, height - outHeight);
+                                            graphics.TranslateTransform(0, height - outHeight);
                                             break;
                                     }
                                 }
@@ -627,13 +627,13 @@ namespace Mivoza.Pdf.Graphics.Svg
                                         case "xMidYMin":
                                         case "xMidYMid":
                                         case "xMidYMax":
-                                            address.TranslateTransform((width - outWidth) / 2, 0);
+                                            graphics.TranslateTransform((width - outWidth) / 2, 0);
                                             break;
 
                                         case "xMaxYMin":
                                         case "xMaxYMid":
                                         case "xMaxYMax":
-                                            address.TranslateTransform(width - outWidth, 0);
+                                            graphics.TranslateTransform(width - outWidth, 0);
                                             break;
                                     }
                                 }
@@ -655,13 +655,13 @@ namespace Mivoza.Pdf.Graphics.Svg
                                         case "xMinYMid":
                                         case "xMidYMid":
                                         case "xMaxYMid":
-                                            address.TranslateTransform(0, (height - outHeight) / 2);
+                                            graphics.TranslateTransform(0, (height - outHeight) / 2);
                                             break;
 
                                         case "xMinYMax":
                                         case "xMidYMax":
                                         case "xMaxYMax":
-                                            address.TranslateTransform(0, height - outHeight);
+                                            graphics.TranslateTransform(0, height - outHeight);
                                             break;
                                     }
                                 }
@@ -670,22 +670,22 @@ namespace Mivoza.Pdf.Graphics.Svg
                     }
                 }
 
-                address.DrawImage(pdfImage, 0, 0, outWidth, outHeight);
+                graphics.DrawImage(pdfImage, 0, 0, outWidth, outHeight);
             }
 
             // Pairs with the save above. It runs even when the image could not be loaded.
-            address.RestoreGraphicsState();
+            graphics.RestoreGraphicsState();
         }
 
         /// <summary>
         /// Lays out each child run of a text element in turn. Each child's width and dy are added
         /// to the running x and y of the next one.
         /// </summary>
-        private void DrawText(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private void DrawText(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
         {
             bool isPercentX = false;
 
-            double x = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x"), 0, out isPercentX);
+            double x = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x"), 0, out isPercentX);
 
             if (isPercentX)
             {
@@ -694,7 +694,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool isPercentY = false;
 
-            double y = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y"), 0, out isPercentY);
+            double y = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y"), 0, out isPercentY);
 
             if (isPercentY)
             {
@@ -703,13 +703,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfSize advance = new PdfSize(0, 0);
 
-            for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
+            for (int i = 0; i < node.ChildNodes.Count; i++)
             {
-                x = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], nameCache.GetName("x"), x);
+                x = SvgHelper.GetNumberAttribute(node.ChildNodes[i], nameCache.GetName("x"), x);
 
-                y = SvgHelper.GetNumberAttribute(previousAddress.ChildNodes[i], nameCache.GetName("y"), y);
+                y = SvgHelper.GetNumberAttribute(node.ChildNodes[i], nameCache.GetName("y"), y);
 
-                advance = DrawTextRun(address, previousAddress.ChildNodes[i], x, y);
+                advance = DrawTextRun(graphics, node.ChildNodes[i], x, y);
 
                 x += advance.Width;
 
@@ -721,26 +721,26 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Draws one text run. Its x and y default to the values passed in, dx and dy are added on
         /// top, and the run is drawn only when font-size is positive.
         /// </summary>
-        private PdfSize DrawTextRun(PdfGraphics address, XmlNode previousAddress, double outputMap, double containerSet)
+        private PdfSize DrawTextRun(PdfGraphics graphics, XmlNode node, double outputMap, double containerSet)
         {
-            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, nameCache.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(node, nameCache.GetName("transform"));
 
             if (matrix != null)
             {
-                address.SaveGraphicsState();
+                graphics.SaveGraphicsState();
 
-                address.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+                graphics.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
             }
 
             PdfSize size = new PdfSize(0, 0);
 
-            outputMap = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("x"), outputMap);
+            outputMap = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x"), outputMap);
 
-            containerSet = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("y"), containerSet);
+            containerSet = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y"), containerSet);
 
-            double dx = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("dx"), 0);
+            double dx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("dx"), 0);
 
-            double dy = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("dy"), 0);
+            double dy = SvgHelper.GetNumberAttribute(node, nameCache.GetName("dy"), 0);
 
             outputMap += dx;
 
@@ -748,7 +748,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             #region font attributes
 
-            string fontSizeAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("font-size"));
+            string fontSizeAttrib = SvgHelper.GetPresentationValue(node, nameCache.GetName("font-size"));
 
             double fontSize = 0;
 
@@ -765,7 +765,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfStringHorizontalAlign hAlign = PdfStringHorizontalAlign.Left;
 
-                switch (SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("text-anchor")))
+                switch (SvgHelper.GetPresentationValue(node, nameCache.GetName("text-anchor")))
                 {
                     case "start":
                         hAlign = PdfStringHorizontalAlign.Left;
@@ -784,11 +784,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfStringVerticalAlign vAlign = PdfStringVerticalAlign.Bottom;
 
-                string valign = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("dominant-baseline"));
+                string valign = SvgHelper.GetPresentationValue(node, nameCache.GetName("dominant-baseline"));
 
                 if (valign == "")
                 {
-                    valign = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("alignment-baseline"));
+                    valign = SvgHelper.GetPresentationValue(node, nameCache.GetName("alignment-baseline"));
                 }
 
                 switch (valign)
@@ -811,11 +811,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                 // counts as bold, and oblique counts as italic.
                 PdfFont currentFont = defaultRegularFont;
 
-                string fontStyleAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("font-style"));
+                string fontStyleAttrib = SvgHelper.GetPresentationValue(node, nameCache.GetName("font-style"));
 
                 bool isItalic = fontStyleAttrib == "italic" || fontStyleAttrib == "oblique";
 
-                string fontWeightAttrib = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("font-weight"));
+                string fontWeightAttrib = SvgHelper.GetPresentationValue(node, nameCache.GetName("font-weight"));
 
                 bool isBold = (fontWeightAttrib == "bold" || fontWeightAttrib == "bolder" ||
                                fontWeightAttrib == "600" || fontWeightAttrib == "700" ||
@@ -842,7 +842,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 currentFont.Size = fontSize;
 
-                switch (SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("text-decoration")))
+                switch (SvgHelper.GetPresentationValue(node, nameCache.GetName("text-decoration")))
                 {
                     case "underline":
                         currentFont.Underline = true;
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfBrush brush = null;
 
-                SvgHelper.GetPenAndBrush(previousAddress, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.GetTextWidth(previousAddress.Content), fontSize), out pen, out brush);
+                SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.GetTextWidth(node.Content), fontSize), out pen, out brush);
 
                 /*draw the string */
 
@@ -888,9 +888,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 // A trailing space is drawn and measured, so consecutive runs do not touch each
                 // other.
-                address.DrawString(previousAddress.Content + " ", appearanceOptions, layoutOptions);
+                graphics.DrawString(node.Content + " ", appearanceOptions, layoutOptions);
 
-                double tWidth = currentFont.GetTextWidth(previousAddress.Content + " ");
+                double tWidth = currentFont.GetTextWidth(node.Content + " ");
 
                 size.Width = dx + tWidth;
 
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             // This restore pairs with the save made when the transform parsed to a matrix.
             if (matrix != null)
             {
-                address.RestoreGraphicsState();
+                graphics.RestoreGraphicsState();
             }
 
             #endregion

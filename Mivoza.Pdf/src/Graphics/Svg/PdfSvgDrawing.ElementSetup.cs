@@ -15,49 +15,49 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Setup step run before an element is drawn. Each case has to pair with the teardown in
         /// ShowMenu.
         /// </summary>
-        private void BeginElement(PdfGraphics address, XmlNode previousAddress)
+        private void BeginElement(PdfGraphics graphics, XmlNode node)
         {
-            switch (previousAddress.Name.LocalName)
+            switch (node.Name.LocalName)
             {
                 case "svg":
-                    BeginSvg(address, previousAddress);
+                    BeginSvg(graphics, node);
                     break;
 
                 case "g":
-                    BeginGroup(address, previousAddress);
+                    BeginGroup(graphics, node);
                     break;
 
                 case "rect":
-                    BeginRect(address, previousAddress);
+                    BeginRect(graphics, node);
                     break;
 
                 case "circle":
-                    BeginCircle(address, previousAddress);
+                    BeginCircle(graphics, node);
                     break;
 
                 case "ellipse":
-                    BeginEllipse(address, previousAddress);
+                    BeginEllipse(graphics, node);
                     break;
 
                 case "line":
-                    BeginLine(address, previousAddress);
+                    BeginLine(graphics, node);
                     break;
 
                 case "polygon":
                 case "polyline":
-                    BeginPolyline(address, previousAddress);
+                    BeginPolyline(graphics, node);
                     break;
 
                 case "path":
-                    BeginPath(address, previousAddress);
+                    BeginPath(graphics, node);
                     break;
 
                 case "image":
-                    BeginImage(address, previousAddress);
+                    BeginImage(graphics, node);
                     break;
 
                 case "text":
-                    BeginText(address, previousAddress);
+                    BeginText(graphics, node);
                     break;
             }
         }
@@ -66,63 +66,63 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Setup for a group. It always saves state so ResolveLine's restore is always balanced,
         /// and the transform is applied before the clip, so the clip is in group units.
         /// </summary>
-        private void BeginGroup(PdfGraphics address, XmlNode previousAddress)
+        private void BeginGroup(PdfGraphics graphics, XmlNode node)
         {
-            address.SaveGraphicsState();
+            graphics.SaveGraphicsState();
 
-            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, nameCache.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(node, nameCache.GetName("transform"));
 
             if (matrix != null)
             {
-                address.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+                graphics.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
             }
 
-            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, nameCache.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(node, nameCache.GetName("clip-path"));
 
             if (tmpNode != null)
             {
-                ApplyClipPath(address, previousAddress, tmpNode);
+                ApplyClipPath(graphics, node, tmpNode);
             }
         }
 
-        private void BeginRect(PdfGraphics address, XmlNode previousAddress)
+        private void BeginRect(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginCircle(PdfGraphics address, XmlNode previousAddress)
+        private void BeginCircle(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginEllipse(PdfGraphics address, XmlNode previousAddress)
+        private void BeginEllipse(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginLine(PdfGraphics address, XmlNode previousAddress)
+        private void BeginLine(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginPolyline(PdfGraphics address, XmlNode previousAddress)
+        private void BeginPolyline(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginPath(PdfGraphics address, XmlNode previousAddress)
+        private void BeginPath(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginImage(PdfGraphics address, XmlNode previousAddress)
+        private void BeginImage(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
 
-        private void BeginText(PdfGraphics address, XmlNode previousAddress)
+        private void BeginText(PdfGraphics graphics, XmlNode node)
         {
-            BeginDrawable(address, previousAddress);
+            BeginDrawable(graphics, node);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Loads the SVG document and sets up the per-drawing state. The four default fonts are
         /// standard Helvetica faces at 10 points, and the text code picks among them by style.
         /// </summary>
-        private void LoadDocument(Stream address)
+        private void LoadDocument(Stream stream)
         {
             defaultRegularFont = new PdfStandardFont(PdfStandardFontFace.Helvetica, 10f);
             defaultBoldFont = new PdfStandardFont(PdfStandardFontFace.HelveticaBold, 10f);
@@ -30,7 +30,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             // rendered at most once.
             rendered = false;
             svgDocument = new XmlDocument();
-            svgDocument.Load(address);
+            svgDocument.Load(stream);
             nameCache = new XmlNameCache();
             // Holds the elements whose setup pushed a graphics state. This lets the teardown pop
             // exactly those states and no others.
@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// resolved width and height, and the children are drawn into an inner form sized to that
         /// viewBox.
         /// </summary>
-        private void RenderRoot(XmlNode address, int previousAddress)
+        private void RenderRoot(XmlNode node, int previousAddress)
         {
             double minX = 0;
             double maxX = 0;
@@ -61,14 +61,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             // A width of zero or less means the attribute is absent or unusable. In that case the
             // width is taken from the viewBox below.
-            double width = SvgHelper.GetNumberAttribute(address, nameCache.GetName("width"), 0, out isPercentWidth);
+            double width = SvgHelper.GetNumberAttribute(node, nameCache.GetName("width"), 0, out isPercentWidth);
             double height = 0;
 
-            height = SvgHelper.GetNumberAttribute(address, nameCache.GetName("height"), 0, out isPercentHeight);
+            height = SvgHelper.GetNumberAttribute(node, nameCache.GetName("height"), 0, out isPercentHeight);
 
             string viewBox = "";
 
-            address.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
+            node.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
 
             // A viewBox with fewer than four numbers is ignored, so all four bounds stay at 0. The
             // third and fourth values are the width and height; the origin is added to them, so
@@ -150,9 +150,9 @@ namespace Mivoza.Pdf.Graphics.Svg
                     tempAddress = new PdfSize(tempStreamContainer.Width, tempStreamContainer.Height);
                 }
 
-                for (int i = 0; i < address.ChildNodes.Count; i++)
+                for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
-                    RenderNode(container, address.ChildNodes[i], tempAddress);
+                    RenderNode(container, node.ChildNodes[i], tempAddress);
                 }
             }
         }
@@ -161,41 +161,41 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Walks one node depth-first. The element's setup runs first, then its drawing, then its
         /// children, and finally the teardown that undoes the setup.
         /// </summary>
-        private void RenderNode(PdfGraphics address, XmlNode previousAddress, PdfSize outputMap)
+        private void RenderNode(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
         {
-            if (previousAddress.Type == XmlNodeType.Text)
+            if (node.Type == XmlNodeType.Text)
             {
                 return;
             }
 
             // Definition containers are never drawn directly. Clip paths are used only when an
             // element references them.
-            if (previousAddress.Name.Value == "defs" || previousAddress.Name.Value == "clipPath")
+            if (node.Name.Value == "defs" || node.Name.Value == "clipPath")
             {
                 return;
             }
 
-            if (previousAddress.Name.Value == "use")
+            if (node.Name.Value == "use")
             {
                 // A use element is replaced by the node it references. If the reference cannot be
                 // resolved the result is null, and the branch below skips the element.
-                previousAddress = SvgHelper.ResolveReference(previousAddress, nameCache.GetName("xlink:href"));
+                node = SvgHelper.ResolveReference(node, nameCache.GetName("xlink:href"));
             }
 
-            if (previousAddress != null)
+            if (node != null)
             {
-                BeginElement(address, previousAddress);
+                BeginElement(graphics, node);
 
                 // Only an svg element changes the size passed to its children. For every other
                 // element the size comes back unchanged.
-                outputMap = DrawElement(address, previousAddress, outputMap);
+                outputMap = DrawElement(graphics, node, outputMap);
 
-                for (int i = 0; i < previousAddress.ChildNodes.Count; i++)
+                for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
-                    RenderNode(address, previousAddress.ChildNodes[i], outputMap);
+                    RenderNode(graphics, node.ChildNodes[i], outputMap);
                 }
 
-                EndElement(address, previousAddress);
+                EndElement(graphics, node);
             }
         }
 

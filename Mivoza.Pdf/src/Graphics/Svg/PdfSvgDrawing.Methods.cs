@@ -17,66 +17,66 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// <summary>
         /// Pops the graphics state that BeginSvg pushed for an svg element.
         /// </summary>
-        private void EndSvg(PdfGraphics address, XmlNode previousAddress)
+        private void EndSvg(PdfGraphics graphics, XmlNode node)
         {
-            address.RestoreGraphicsState();
+            graphics.RestoreGraphicsState();
         }
 
         /// <summary>
         /// Pops the graphics state that EnableImage pushed for a g element.
         /// </summary>
-        private void EndGroup(PdfGraphics address, XmlNode previousAddress)
+        private void EndGroup(PdfGraphics graphics, XmlNode node)
         {
-            address.RestoreGraphicsState();
+            graphics.RestoreGraphicsState();
         }
 
         /// <summary>
         /// Teardown step that runs after an element and its children are drawn. It has to mirror
         /// BatchBuildRegistry so that saves and restores stay paired.
         /// </summary>
-        private void EndElement(PdfGraphics address, XmlNode previousAddress)
+        private void EndElement(PdfGraphics graphics, XmlNode node)
         {
-            switch (previousAddress.Name.LocalName)
+            switch (node.Name.LocalName)
             {
                 case "svg":
-                    EndSvg(address, previousAddress);
+                    EndSvg(graphics, node);
                     break;
 
                 case "g":
-                    EndGroup(address, previousAddress);
+                    EndGroup(graphics, node);
                     break;
 
                 case "rect":
-                    EndRect(address, previousAddress);
+                    EndRect(graphics, node);
                     break;
 
                 case "circle":
-                    EndCircle(address, previousAddress);
+                    EndCircle(graphics, node);
                     break;
 
                 case "ellipse":
-                    EndEllipse(address, previousAddress);
+                    EndEllipse(graphics, node);
                     break;
 
                 case "line":
-                    EndLine(address, previousAddress);
+                    EndLine(graphics, node);
                     break;
 
                 case "polygon":
                 case "polyline":
-                    EndPolyline(address, previousAddress);
+                    EndPolyline(graphics, node);
                     break;
 
                 case "path":
-                    EndPath(address, previousAddress);
+                    EndPath(graphics, node);
                     break;
 
                 case "image":
-                    EndImage(address, previousAddress);
+                    EndImage(graphics, node);
                     break;
 
                 case "text":
-                    EndText(address, previousAddress);
+                    EndText(graphics, node);
                     break;
             }
         }
@@ -85,15 +85,15 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Setup for a nested svg element. It always saves state, so EndSvg's restore is always
         /// balanced.
         /// </summary>
-        private void BeginSvg(PdfGraphics address, XmlNode previousAddress)
+        private void BeginSvg(PdfGraphics graphics, XmlNode node)
         {
-            address.SaveGraphicsState();
+            graphics.SaveGraphicsState();
 
-            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, nameCache.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(node, nameCache.GetName("clip-path"));
 
             if (tmpNode != null)
             {
-                ApplyClipPath(address, previousAddress, tmpNode);
+                ApplyClipPath(graphics, node, tmpNode);
             }
         }
 
@@ -101,20 +101,20 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Clips a nested svg element to its width and height, and maps its viewBox to that area
         /// according to preserveAspectRatio. It returns the size that children use for percentages.
         /// </summary>
-        private PdfSize ApplySvgViewport(PdfGraphics address, XmlNode previousAddress)
+        private PdfSize ApplySvgViewport(PdfGraphics graphics, XmlNode node)
         {
-            double width = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("width"), 0);
-            double height = SvgHelper.GetNumberAttribute(previousAddress, nameCache.GetName("height"), 0);
+            double width = SvgHelper.GetNumberAttribute(node, nameCache.GetName("width"), 0);
+            double height = SvgHelper.GetNumberAttribute(node, nameCache.GetName("height"), 0);
 
             PdfPath clipPath = new PdfPath();
 
             clipPath.AddRectangle(0, 0, width, height);
 
-            address.SetClip(clipPath);
+            graphics.SetClip(clipPath);
 
             string viewBox = "";
 
-            previousAddress.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
+            node.Attributes.TryGetValue(nameCache.GetName("viewBox"), out viewBox);
 
             if (viewBox != null)
             {
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     string aspectRatio = "";
 
-                    previousAddress.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
+                    node.Attributes.TryGetValue(nameCache.GetName("preserveAspectRatio"), out aspectRatio);
 
                     if (aspectRatio != null)
                     {
@@ -219,11 +219,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                                                 // Centers the leftover height. For example, with
                                                 // height 100, a scale of 1 and a viewBox height of
                                                 // 50, the offset is (100 - 50) / 2 = 25.
-                                                address.TranslateTransform(0, (height - minScale * svgHeight) / 2);
+                                                graphics.TranslateTransform(0, (height - minScale * svgHeight) / 2);
                                                 break;
 
                                             case "xMinYMax":
-                                                address.TranslateTransform(0, height - minScale * svgHeight);
+                                                graphics.TranslateTransform(0, height - minScale * svgHeight);
                                                 break;
 
                                             case "xMidYMin":
@@ -231,11 +231,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                                                 break;
 
                                             case "xMidYMid":
-                                                address.TranslateTransform(0, (height - minScale * svgHeight) / 2);
+                                                graphics.TranslateTransform(0, (height - minScale * svgHeight) / 2);
                                                 break;
 
                                             case "xMidYMax":
-                                                address.TranslateTransform(0, height - minScale * svgHeight);
+                                                graphics.TranslateTransform(0, height - minScale * svgHeight);
                                                 break;
 
                                             case "xMaxYMin":
@@ -243,17 +243,17 @@ namespace Mivoza.Pdf.Graphics.Svg
                                                 break;
 
                                             case "xMaxYMid":
-                                                address.TranslateTransform(0, (height - minScale * svgHeight) / 2);
+                                                graphics.TranslateTransform(0, (height - minScale * svgHeight) / 2);
                                                 break;
 
                                             case "xMaxYMax":
-                                                address.TranslateTransform(0, height - minScale * svgHeight);
+                                                graphics.TranslateTransform(0, height - minScale * svgHeight);
                                                 break;
                                         }
 
                                         // The translation is applied before the scale, so offsets
                                         // are measured in the outer units.
-                                        address.ScaleTransform(minScale, minScale);
+                                        graphics.ScaleTransform(minScale, minScale);
                                     }
                                     else
                                     {
@@ -274,31 +274,31 @@ namespace Mivoza.Pdf.Graphics.Svg
                                                 break;
 
                                             case "xMidYMin":
-                                                address.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
+                                                graphics.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
                                                 break;
 
                                             case "xMidYMid":
-                                                address.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
+                                                graphics.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
                                                 break;
 
                                             case "xMidYMax":
-                                                address.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
+                                                graphics.TranslateTransform((width - maxScale * svgWidth) / 2, 0);
                                                 break;
 
                                             case "xMaxYMin":
-                                                address.TranslateTransform(width - maxScale * svgWidth, 0);
+                                                graphics.TranslateTransform(width - maxScale * svgWidth, 0);
                                                 break;
 
                                             case "xMaxYMid":
-                                                address.TranslateTransform(width - maxScale * svgWidth, 0);
+                                                graphics.TranslateTransform(width - maxScale * svgWidth, 0);
                                                 break;
 
                                             case "xMaxYMax":
-                                                address.TranslateTransform(width - maxScale * svgWidth, 0);
+                                                graphics.TranslateTransform(width - maxScale * svgWidth, 0);
                                                 break;
                                         }
 
-                                        address.ScaleTransform(maxScale, maxScale);
+                                        graphics.ScaleTransform(maxScale, maxScale);
                                     }
                                 }
                                 else
@@ -318,17 +318,17 @@ namespace Mivoza.Pdf.Graphics.Svg
                                             case "xMidYMin":
                                             case "xMidYMid":
                                             case "xMidYMax":
-                                                address.TranslateTransform((width - minScale * svgWidth) / 2, 0);
+                                                graphics.TranslateTransform((width - minScale * svgWidth) / 2, 0);
                                                 break;
 
                                             case "xMaxYMin":
                                             case "xMaxYMid":
                                             case "xMaxYMax":
-                                                address.TranslateTransform(width - minScale * svgWidth, 0);
+                                                graphics.TranslateTransform(width - minScale * svgWidth, 0);
                                                 break;
                                         }
 
-                                        address.ScaleTransform(minScale, minScale);
+                                        graphics.ScaleTransform(minScale, minScale);
                                     }
                                     else
                                     {
@@ -345,17 +345,17 @@ namespace Mivoza.Pdf.Graphics.Svg
                                             case "xMinYMid":
                                             case "xMidYMid":
                                             case "xMaxYMid":
-                                                address.TranslateTransform(0, (height - maxScale * svgHeight) / 2);
+                                                graphics.TranslateTransform(0, (height - maxScale * svgHeight) / 2);
                                                 break;
 
                                             case "xMinYMax":
                                             case "xMidYMax":
                                             case "xMaxYMax":
-                                                address.TranslateTransform(0, height - maxScale * svgHeight);
+                                                graphics.TranslateTransform(0, height - maxScale * svgHeight);
                                                 break;
                                         }
 
-                                        address.ScaleTransform(maxScale, maxScale);
+                                        graphics.ScaleTransform(maxScale, maxScale);
                                     }
                                 }
                             }
@@ -366,54 +366,54 @@ namespace Mivoza.Pdf.Graphics.Svg
                     // preserveAspectRatio is absent, "none", or empty.
                     if (scale)
                     {
-                        address.ScaleTransform(width / svgWidth, height / svgHeight);
+                        graphics.ScaleTransform(width / svgWidth, height / svgHeight);
                     }
 
-                    address.TranslateTransform(-minX, -minY);
+                    graphics.TranslateTransform(-minX, -minY);
                 }
             }
 
             return new PdfSize(width, height);
         }
 
-        private void EndRect(PdfGraphics address, XmlNode previousAddress)
+        private void EndRect(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndCircle(PdfGraphics address, XmlNode previousAddress)
+        private void EndCircle(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndEllipse(PdfGraphics address, XmlNode previousAddress)
+        private void EndEllipse(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndLine(PdfGraphics address, XmlNode previousAddress)
+        private void EndLine(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndPolyline(PdfGraphics address, XmlNode previousAddress)
+        private void EndPolyline(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndPath(PdfGraphics address, XmlNode previousAddress)
+        private void EndPath(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndImage(PdfGraphics address, XmlNode previousAddress)
+        private void EndImage(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
-        private void EndText(PdfGraphics address, XmlNode previousAddress)
+        private void EndText(PdfGraphics graphics, XmlNode node)
         {
-            EndDrawable(address, previousAddress);
+            EndDrawable(graphics, node);
         }
 
         /// <summary>
@@ -421,21 +421,21 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// a clip, or a non-1 opacity is present. The push is recorded so that EndDrawable pops
         /// only in that case.
         /// </summary>
-        private void BeginDrawable(PdfGraphics address, XmlNode previousAddress)
+        private void BeginDrawable(PdfGraphics graphics, XmlNode node)
         {
-            PdfMatrix matrix = SvgHelper.GetTransform(previousAddress, nameCache.GetName("transform"));
+            PdfMatrix matrix = SvgHelper.GetTransform(node, nameCache.GetName("transform"));
 
-            XmlNode tmpNode = SvgHelper.ResolveClipPath(previousAddress, nameCache.GetName("clip-path"));
+            XmlNode tmpNode = SvgHelper.ResolveClipPath(node, nameCache.GetName("clip-path"));
 
-            double strokeOpacity = SvgHelper.GetOpacity(previousAddress, nameCache.GetName("stroke-opacity"));
+            double strokeOpacity = SvgHelper.GetOpacity(node, nameCache.GetName("stroke-opacity"));
 
-            double fillOpacity = SvgHelper.GetOpacity(previousAddress, nameCache.GetName("fill-opacity"));
+            double fillOpacity = SvgHelper.GetOpacity(node, nameCache.GetName("fill-opacity"));
 
             if (matrix != null || tmpNode != null || strokeOpacity != 1 || fillOpacity != 1)
             {
-                address.SaveGraphicsState();
+                graphics.SaveGraphicsState();
 
-                pushedStateNodes[previousAddress] = true;
+                pushedStateNodes[node] = true;
             }
 
             if (strokeOpacity != 1 || fillOpacity != 1)
@@ -452,17 +452,17 @@ namespace Mivoza.Pdf.Graphics.Svg
                     transparencyState.FillAlpha = fillOpacity;
                 }
 
-                address.SetExtendedGraphicState(transparencyState);
+                graphics.SetExtendedGraphicState(transparencyState);
             }
 
             if (matrix != null)
             {
-                address.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
+                graphics.MultiplyTransform(matrix.M11, matrix.M12, matrix.M21, matrix.M22, matrix.TX, matrix.TY);
             }
 
             if (tmpNode != null)
             {
-                ApplyClipPath(address, previousAddress, tmpNode);
+                ApplyClipPath(graphics, node, tmpNode);
             }
         }
 
@@ -470,13 +470,13 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Teardown shared by the drawable elements. It restores state only for nodes that
         /// BeginDrawable recorded, and removes the entry so a reused node is not restored twice.
         /// </summary>
-        private void EndDrawable(PdfGraphics address, XmlNode previousAddress)
+        private void EndDrawable(PdfGraphics graphics, XmlNode node)
         {
-            if (pushedStateNodes.ContainsKey(previousAddress))
+            if (pushedStateNodes.ContainsKey(node))
             {
-                address.RestoreGraphicsState();
+                graphics.RestoreGraphicsState();
 
-                pushedStateNodes.Remove(previousAddress);
+                pushedStateNodes.Remove(node);
             }
         }
 
@@ -484,7 +484,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Builds a single clip path from the clip element's path and rect children and intersects
         /// it with the current clip. Children of other types are ignored.
         /// </summary>
-        private void ApplyClipPath(PdfGraphics address, XmlNode previousAddress, XmlNode outputMap)
+        private void ApplyClipPath(PdfGraphics graphics, XmlNode previousAddress, XmlNode outputMap)
         {
             XmlNode node = null;
 
@@ -565,7 +565,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 clipRule = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("clip-rule"));
             }
 
-            address.SetClip(path, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding);
+            graphics.SetClip(path, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding);
         }
     }
 }

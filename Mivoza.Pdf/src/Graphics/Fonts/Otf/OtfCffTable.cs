@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
     {
         internal OtfCffTable() => this.tag = 1128678944;
 
-        internal static OtfCffTable Read(System.IO.Stream address, uint previousAddress)
+        internal static OtfCffTable Read(System.IO.Stream stream, uint previousAddress)
         {
-            var position = address.Position;
+            var position = stream.Position;
             var instance = new OtfCffTable();
             if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= address.Length;
-            var available = System.Math.Max(0L, address.Length - position);
+                instance.IsValid = position + previousAddress <= stream.Length;
+            var available = System.Math.Max(0L, stream.Length - position);
             // The buffer is capped to the bytes left in the stream. The count from Read is not
             // checked, so a short read leaves zeros at the end.
             instance.tableData = new byte[System.Math.Min(previousAddress, available)];
-            var count = address.Read(instance.tableData, 0, instance.tableData.Length);
+            var count = stream.Read(instance.tableData, 0, instance.tableData.Length);
             return instance;
         }
     }

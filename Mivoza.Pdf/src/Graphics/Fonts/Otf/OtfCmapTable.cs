@@ -87,76 +87,76 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return null;
 		}
 
-		internal static OtfCmapTable Read(Stream address, uint previousAddress)
+		internal static OtfCmapTable Read(Stream stream, uint previousAddress)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			long tableStart = position;
 			OtfCmapTable otfCmapTable = new OtfCmapTable();
 			if (previousAddress > 0)
 			{
-				otfCmapTable.IsValid = tableStart + previousAddress <= address.Length;
+				otfCmapTable.IsValid = tableStart + previousAddress <= stream.Length;
 			}
-			otfCmapTable.version = ReadUInt16(address, ref otfCmapTable.isValid);
-			otfCmapTable.encodingRecordCount = ReadUInt16(address, ref otfCmapTable.isValid);
+			otfCmapTable.version = ReadUInt16(stream, ref otfCmapTable.isValid);
+			otfCmapTable.encodingRecordCount = ReadUInt16(stream, ref otfCmapTable.isValid);
 			otfCmapTable.encodingRecords = new OtfEncodingRecordTable[otfCmapTable.encodingRecordCount];
 			for (int i = 0; i < otfCmapTable.encodingRecordCount; i++)
 			{
-				otfCmapTable.encodingRecords[i] = OtfEncodingRecordTable.Read(address, 0);
+				otfCmapTable.encodingRecords[i] = OtfEncodingRecordTable.Read(stream, 0);
 			}
 			for (int j = 0; j < otfCmapTable.encodingRecordCount; j++)
 			{
-				if (otfCmapTable.EncodingRecords[j].Offset >= 0 && otfCmapTable.EncodingRecords[j].Offset < address.Length)
+				if (otfCmapTable.EncodingRecords[j].Offset >= 0 && otfCmapTable.EncodingRecords[j].Offset < stream.Length)
 				{
-					address.Seek(tableStart + otfCmapTable.EncodingRecords[j].Offset, SeekOrigin.Begin);
-					otfCmapTable.EncodingRecords[j].Format = ReadUInt16(address, ref otfCmapTable.isValid);
+					stream.Seek(tableStart + otfCmapTable.EncodingRecords[j].Offset, SeekOrigin.Begin);
+					otfCmapTable.EncodingRecords[j].Format = ReadUInt16(stream, ref otfCmapTable.isValid);
 					_ = otfCmapTable.EncodingRecords[j].Format;
 					switch (otfCmapTable.EncodingRecords[j].Format)
 					{
 					case 0:
-						_ = ReadUInt16(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(stream, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(stream, ref otfCmapTable.isValid);
 						for (ushort code = 0; code < 256; code = (ushort)(code + 1))
 						{
-							otfCmapTable.EncodingRecords[j].EncodingMap[code] = ReadByte(address, ref otfCmapTable.isValid);
+							otfCmapTable.EncodingRecords[j].EncodingMap[code] = ReadByte(stream, ref otfCmapTable.isValid);
 						}
 						break;
 					default:
 						continue;
 					case 6:
 					{
-						_ = ReadUInt16(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
-						ushort firstCode = ReadUInt16(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(stream, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(stream, ref otfCmapTable.isValid);
+						ushort firstCode = ReadUInt16(stream, ref otfCmapTable.isValid);
 						ushort startCode = firstCode;
-						ushort entryCount = ReadUInt16(address, ref otfCmapTable.isValid);
+						ushort entryCount = ReadUInt16(stream, ref otfCmapTable.isValid);
 						for (ushort index = 0; index < entryCount; index = (ushort)(index + 1))
 						{
-							otfCmapTable.EncodingRecords[j].EncodingMap[(ushort)(index + startCode)] = ReadUInt16(address, ref otfCmapTable.isValid);
+							otfCmapTable.EncodingRecords[j].EncodingMap[(ushort)(index + startCode)] = ReadUInt16(stream, ref otfCmapTable.isValid);
 						}
 						break;
 					}
 					case 4:
 					{
-						int length = ReadUInt16(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
-						ushort segCountX2 = ReadUInt16(address, ref otfCmapTable.isValid);
+						int length = ReadUInt16(stream, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(stream, ref otfCmapTable.isValid);
+						ushort segCountX2 = ReadUInt16(stream, ref otfCmapTable.isValid);
 						ushort segCount = (ushort)(segCountX2 / 2);
-						ReadUInt16(address, ref otfCmapTable.isValid);
-						ReadUInt16(address, ref otfCmapTable.isValid);
-						ReadUInt16(address, ref otfCmapTable.isValid);
+						ReadUInt16(stream, ref otfCmapTable.isValid);
+						ReadUInt16(stream, ref otfCmapTable.isValid);
+						ReadUInt16(stream, ref otfCmapTable.isValid);
 						ushort[] startCodes = new ushort[segCount];
 						ushort[] endCodes = new ushort[segCount];
 						int[] idDeltas = new int[segCount];
 						ushort[] idRangeOffsets = new ushort[segCount];
 						for (int k = 0; k < segCount; k++)
 						{
-							endCodes[k] = ReadUInt16(address, ref otfCmapTable.isValid);
+							endCodes[k] = ReadUInt16(stream, ref otfCmapTable.isValid);
 						}
-						ReadUInt16(address, ref otfCmapTable.isValid);
+						ReadUInt16(stream, ref otfCmapTable.isValid);
 						int codeCount = 0;
 						for (int l = 0; l < segCount; l++)
 						{
-							startCodes[l] = ReadUInt16(address, ref otfCmapTable.isValid);
+							startCodes[l] = ReadUInt16(stream, ref otfCmapTable.isValid);
 							if (endCodes[l] != ushort.MaxValue)
 							{
 								codeCount += endCodes[l] - startCodes[l] + 1;
@@ -164,11 +164,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						}
 						for (int m = 0; m < segCount; m++)
 						{
-							idDeltas[m] = ReadInt16(address, ref otfCmapTable.isValid);
+							idDeltas[m] = ReadInt16(stream, ref otfCmapTable.isValid);
 						}
 						for (int n = 0; n < segCount; n++)
 						{
-							idRangeOffsets[n] = ReadUInt16(address, ref otfCmapTable.isValid);
+							idRangeOffsets[n] = ReadUInt16(stream, ref otfCmapTable.isValid);
 						}
 						length -= 8 * segCount + 16;
 						if (length <= 0)
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						ushort[] glyphIds = new ushort[length / 2];
 						for (int glyphIndex = 0; glyphIndex < glyphIds.Length; glyphIndex++)
 						{
-							glyphIds[glyphIndex] = ReadUInt16(address, ref otfCmapTable.isValid);
+							glyphIds[glyphIndex] = ReadUInt16(stream, ref otfCmapTable.isValid);
 						}
 						uint mappedCount = 0u;
 						for (int segment = 0; segment < segCount; segment++)
@@ -222,13 +222,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					}
 					case 2:
 					{
-						_ = ReadUInt16(address, ref otfCmapTable.isValid);
-						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(stream, ref otfCmapTable.isValid);
+						otfCmapTable.EncodingRecords[j].Language = ReadUInt16(stream, ref otfCmapTable.isValid);
 						ushort[] subHeaderKeys = new ushort[256];
 						int maxSubHeader = 0;
 						for (int keyIndex = 0; keyIndex < subHeaderKeys.Length; keyIndex++)
 						{
-							subHeaderKeys[keyIndex] = ReadUInt16(address, ref otfCmapTable.isValid);
+							subHeaderKeys[keyIndex] = ReadUInt16(stream, ref otfCmapTable.isValid);
 							maxSubHeader = Math.Max(maxSubHeader, subHeaderKeys[keyIndex] / 8);
 						}
 						ushort[] firstCodes = new ushort[maxSubHeader + 1];
@@ -238,16 +238,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						long[] rangeOffsetPositions = new long[maxSubHeader + 1];
 						for (int subHeader = 0; subHeader <= maxSubHeader; subHeader++)
 						{
-							firstCodes[subHeader] = ReadUInt16(address, ref otfCmapTable.isValid);
-							entryCounts[subHeader] = ReadUInt16(address, ref otfCmapTable.isValid);
-							idDeltas[subHeader] = ReadInt16(address, ref otfCmapTable.isValid);
-							rangeOffsetPositions[subHeader] = address.Position;
-							idRangeOffsets[subHeader] = ReadUInt16(address, ref otfCmapTable.isValid);
+							firstCodes[subHeader] = ReadUInt16(stream, ref otfCmapTable.isValid);
+							entryCounts[subHeader] = ReadUInt16(stream, ref otfCmapTable.isValid);
+							idDeltas[subHeader] = ReadInt16(stream, ref otfCmapTable.isValid);
+							rangeOffsetPositions[subHeader] = stream.Position;
+							idRangeOffsets[subHeader] = ReadUInt16(stream, ref otfCmapTable.isValid);
 						}
 						for (int subHeader = 0; subHeader <= maxSubHeader; subHeader++)
 						{
 							int firstCode = firstCodes[subHeader];
-							address.Seek(rangeOffsetPositions[subHeader] + idRangeOffsets[subHeader], SeekOrigin.Begin);
+							stream.Seek(rangeOffsetPositions[subHeader] + idRangeOffsets[subHeader], SeekOrigin.Begin);
 							int highByte = 0;
 							for (int keyIndex = 0; subHeader > 0 && keyIndex < subHeaderKeys.Length; keyIndex++)
 							{
@@ -260,7 +260,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 							for (int entry = 0; entry < entryCounts[subHeader]; entry++)
 							{
 								int code = (highByte << 8) + (firstCode + entry);
-								ushort glyphId = ReadUInt16(address, ref otfCmapTable.isValid);
+								ushort glyphId = ReadUInt16(stream, ref otfCmapTable.isValid);
 								int value = glyphId;
 								value += idDeltas[subHeader] % 65536;
 								otfCmapTable.EncodingRecords[j].EncodingMap[(ushort)code] = value;
@@ -277,18 +277,18 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 						break;
 					case 12:
 					{
-						_ = ReadUInt16(address, ref otfCmapTable.isValid);
-						uint length = ReadUInt32(address, ref otfCmapTable.isValid);
+						_ = ReadUInt16(stream, ref otfCmapTable.isValid);
+						uint length = ReadUInt32(stream, ref otfCmapTable.isValid);
 						if (length > 0)
 						{
-							_ = ReadUInt32(address, ref otfCmapTable.isValid);
-							uint groupCount = ReadUInt32(address, ref otfCmapTable.isValid);
+							_ = ReadUInt32(stream, ref otfCmapTable.isValid);
+							uint groupCount = ReadUInt32(stream, ref otfCmapTable.isValid);
 							for (uint group = 0u; group < groupCount; group++)
 							{
-								uint startChar = ReadUInt32(address, ref otfCmapTable.isValid);
-								uint endChar = ReadUInt32(address, ref otfCmapTable.isValid);
+								uint startChar = ReadUInt32(stream, ref otfCmapTable.isValid);
+								uint endChar = ReadUInt32(stream, ref otfCmapTable.isValid);
 								int endCode = (int)endChar;
-								int glyphId = (int)ReadUInt32(address, ref otfCmapTable.isValid);
+								int glyphId = (int)ReadUInt32(stream, ref otfCmapTable.isValid);
 								for (int charCode = (int)startChar; charCode <= endCode; charCode++)
 								{
 									otfCmapTable.EncodingRecords[j].EncodingMap[charCode] = glyphId;
@@ -420,17 +420,17 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal static OtfEncodingRecordTable Read(Stream address, int previousAddress)
+		internal static OtfEncodingRecordTable Read(Stream stream, int previousAddress)
 		{
-			long position = address.Position;
+			long position = stream.Position;
 			OtfEncodingRecordTable otfEncodingRecordTable = new OtfEncodingRecordTable();
 			if (previousAddress > 0)
 			{
-				otfEncodingRecordTable.IsValid = position + previousAddress <= address.Length;
+				otfEncodingRecordTable.IsValid = position + previousAddress <= stream.Length;
 			}
-			otfEncodingRecordTable.platformID = ReadUInt16(address, ref otfEncodingRecordTable.isValid);
-			otfEncodingRecordTable.encodingID = ReadUInt16(address, ref otfEncodingRecordTable.isValid);
-			otfEncodingRecordTable.offset = ReadUInt32(address, ref otfEncodingRecordTable.isValid);
+			otfEncodingRecordTable.platformID = ReadUInt16(stream, ref otfEncodingRecordTable.isValid);
+			otfEncodingRecordTable.encodingID = ReadUInt16(stream, ref otfEncodingRecordTable.isValid);
+			otfEncodingRecordTable.offset = ReadUInt32(stream, ref otfEncodingRecordTable.isValid);
 			otfEncodingRecordTable.Encoding = GetEncoding(otfEncodingRecordTable.platformID, otfEncodingRecordTable.encodingID);
 			return otfEncodingRecordTable;
 		}

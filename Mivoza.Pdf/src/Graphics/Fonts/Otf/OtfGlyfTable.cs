@@ -28,16 +28,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set => this.categoryAvailable = value;
         }
 
-        internal static OtfGlyfTable Read(System.IO.Stream address, uint previousAddress)
+        internal static OtfGlyfTable Read(System.IO.Stream stream, uint previousAddress)
         {
-            var position = address.Position;
+            var position = stream.Position;
             var instance = new OtfGlyfTable();
             if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= address.Length;
-            var available = System.Math.Max(0L, address.Length - position);
+                instance.IsValid = position + previousAddress <= stream.Length;
+            var available = System.Math.Max(0L, stream.Length - position);
             // The length is capped to the bytes left in the stream.
             instance.tableData = new byte[System.Math.Min(previousAddress, available)];
-            var count = address.Read(instance.tableData, 0, instance.tableData.Length);
+            var count = stream.Read(instance.tableData, 0, instance.tableData.Length);
             return instance;
         }
     }

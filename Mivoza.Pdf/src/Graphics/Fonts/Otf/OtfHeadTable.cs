@@ -89,37 +89,37 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal Int16 IndexToLocFormat { get { return this.indexToLocFormat; } set { this.indexToLocFormat = value; } }
 		internal Int16 GlyphDataFormat { get { return this.glyphDataFormat; } set { this.glyphDataFormat = value; } }
 
-		internal static OtfHeadTable Read(Stream address, uint previousAddress)
+		internal static OtfHeadTable Read(Stream stream, uint previousAddress)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			OtfHeadTable d = new OtfHeadTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.majorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.minorVersion = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.fontRevision = OtfTable.ReadFixed(address, ref d.isValid);
-			d.checkSumAdjustment = OtfTable.ReadUInt32(address, ref d.isValid);
-			d.magicNumber = OtfTable.ReadUInt32(address, ref d.isValid);
-			d.flags = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.unitsPerEm = OtfTable.ReadUInt16(address, ref d.isValid);
-			OtfTable.ReadUInt32(address, ref d.isValid);
-			OtfTable.ReadUInt32(address, ref d.isValid);
-			OtfTable.ReadUInt32(address, ref d.isValid);
-			OtfTable.ReadUInt32(address, ref d.isValid);
-			d.xMin = OtfTable.ReadInt16(address, ref d.isValid);
-			d.yMin = OtfTable.ReadInt16(address, ref d.isValid);
-			d.xMax = OtfTable.ReadInt16(address, ref d.isValid);
-			d.yMax = OtfTable.ReadInt16(address, ref d.isValid);
-			d.macStyle = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.lowestRecPPEM = OtfTable.ReadUInt16(address, ref d.isValid);
-			d.fontDirectionHint = OtfTable.ReadInt16(address, ref d.isValid);
-			d.indexToLocFormat = OtfTable.ReadInt16(address, ref d.isValid);
-			d.glyphDataFormat = OtfTable.ReadInt16(address, ref d.isValid);
+			d.majorVersion = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.minorVersion = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.fontRevision = OtfTable.ReadFixed(stream, ref d.isValid);
+			d.checkSumAdjustment = OtfTable.ReadUInt32(stream, ref d.isValid);
+			d.magicNumber = OtfTable.ReadUInt32(stream, ref d.isValid);
+			d.flags = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.unitsPerEm = OtfTable.ReadUInt16(stream, ref d.isValid);
+			OtfTable.ReadUInt32(stream, ref d.isValid);
+			OtfTable.ReadUInt32(stream, ref d.isValid);
+			OtfTable.ReadUInt32(stream, ref d.isValid);
+			OtfTable.ReadUInt32(stream, ref d.isValid);
+			d.xMin = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.yMin = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.xMax = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.yMax = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.macStyle = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.lowestRecPPEM = OtfTable.ReadUInt16(stream, ref d.isValid);
+			d.fontDirectionHint = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.indexToLocFormat = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.glyphDataFormat = OtfTable.ReadInt16(stream, ref d.isValid);
 
 			return d;
 		}

@@ -92,35 +92,35 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal Int16 MetricDataFormat { get { return this.metricDataFormat; } set { this.metricDataFormat = value; } }
 		internal UInt16 NumberOfHMetrics { get { return this.numberOfHMetrics; } set { this.numberOfHMetrics = value; } }
 
-		internal static OtfHheaTable Read(Stream address, uint previousAddress, int outputMap)
+		internal static OtfHheaTable Read(Stream stream, uint previousAddress, int outputMap)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 
 			OtfHheaTable d = new OtfHheaTable(outputMap);
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.majorVersion = ReadUInt16(address, ref d.isValid);
-			d.minorVersion = ReadUInt16(address, ref d.isValid);
-			d.ascender = ReadInt16(address, ref d.isValid);
-			d.descender = ReadInt16(address, ref d.isValid);
-			d.lineGap = ReadInt16(address, ref d.isValid);
-			d.advanceWidthMax = ReadUInt16(address, ref d.isValid);
-			d.minLeftSideBearing = ReadInt16(address, ref d.isValid);
-			d.minRightSideBearing = ReadInt16(address, ref d.isValid);
-			d.xMaxExtent = ReadInt16(address, ref d.isValid);
-			d.caretSlopeRise = ReadInt16(address, ref d.isValid);
-			d.caretSlopeRun = ReadInt16(address, ref d.isValid);
-			d.caretOffset = ReadInt16(address, ref d.isValid);
-			d.reserved1 = ReadInt16(address, ref d.isValid);
-			d.reserved2 = ReadInt16(address, ref d.isValid);
-			d.reserved3 = ReadInt16(address, ref d.isValid);
-			d.reserved4 = ReadInt16(address, ref d.isValid);
-			d.metricDataFormat = ReadInt16(address, ref d.isValid);
-			d.numberOfHMetrics = ReadUInt16(address, ref d.isValid);
+			d.majorVersion = ReadUInt16(stream, ref d.isValid);
+			d.minorVersion = ReadUInt16(stream, ref d.isValid);
+			d.ascender = ReadInt16(stream, ref d.isValid);
+			d.descender = ReadInt16(stream, ref d.isValid);
+			d.lineGap = ReadInt16(stream, ref d.isValid);
+			d.advanceWidthMax = ReadUInt16(stream, ref d.isValid);
+			d.minLeftSideBearing = ReadInt16(stream, ref d.isValid);
+			d.minRightSideBearing = ReadInt16(stream, ref d.isValid);
+			d.xMaxExtent = ReadInt16(stream, ref d.isValid);
+			d.caretSlopeRise = ReadInt16(stream, ref d.isValid);
+			d.caretSlopeRun = ReadInt16(stream, ref d.isValid);
+			d.caretOffset = ReadInt16(stream, ref d.isValid);
+			d.reserved1 = ReadInt16(stream, ref d.isValid);
+			d.reserved2 = ReadInt16(stream, ref d.isValid);
+			d.reserved3 = ReadInt16(stream, ref d.isValid);
+			d.reserved4 = ReadInt16(stream, ref d.isValid);
+			d.metricDataFormat = ReadInt16(stream, ref d.isValid);
+			d.numberOfHMetrics = ReadUInt16(stream, ref d.isValid);
 
 			return d;
 		}

@@ -21,15 +21,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal UInt16[] ScaledAdvanceWidths { get { return this.scaledAdvanceWidths; } set { this.scaledAdvanceWidths = value; } }
 		internal UInt16[] AdvanceWidths { get { return this.advanceWidths; } set { this.advanceWidths = value; } }
 
-		internal static OtfHmtxTable Read(Stream address, uint previousAddress, int outputMap, int containerSet)
+		internal static OtfHmtxTable Read(Stream stream, uint previousAddress, int outputMap, int containerSet)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			OtfHmtxTable d = new OtfHmtxTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
 			d.scaledAdvanceWidths = new UInt16[outputMap];
@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 			for (int j = 0; j < outputMap; j++)
 			{
-				d.advanceWidths[j] = OtfTable.ReadUInt16(address, ref d.isValid);
+				d.advanceWidths[j] = OtfTable.ReadUInt16(stream, ref d.isValid);
 				d.scaledAdvanceWidths[j] = (UInt16)((d.advanceWidths[j] * 1000.0) / containerSet + 0.5);    //in PDF it is scaled to 1000-unit text space
-				OtfTable.ReadInt16(address, ref d.isValid);
+				OtfTable.ReadInt16(stream, ref d.isValid);
 			}
 
 			return d;

@@ -27,15 +27,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public UInt32[] Offsets { get { return this.offsets; } set { this.offsets = value; } }
 
-		internal static OtfLocaTable Read(Stream address, uint previousAddress, int outputMap, int containerSet)
+		internal static OtfLocaTable Read(Stream stream, uint previousAddress, int outputMap, int containerSet)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			OtfLocaTable d = new OtfLocaTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
 			d.offsets = new UInt32[containerSet + 1];
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				case 0:
 					UInt16[] width = new UInt16[Math.Min(d.offsets.Length, previousAddress / 2)];
 					d.isValid = d.isValid && (d.offsets.Length == width.Length);
-					OtfTable.ReadUInt16Array(address, width, ref d.isValid);
+					OtfTable.ReadUInt16Array(stream, width, ref d.isValid);
 					for (int i = 0; i < width.Length; i++)
 					{
 						d.offsets[i] = width[i] * 2U;
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 				case 1:
 				case 256:
 					bool y1 = d.isValid;
-					OtfTable.ReadUInt32Array(address, d.offsets, ref d.isValid);
+					OtfTable.ReadUInt32Array(stream, d.offsets, ref d.isValid);
 					if (y1 && !d.isValid)
 					{
 						d.isValid = true;

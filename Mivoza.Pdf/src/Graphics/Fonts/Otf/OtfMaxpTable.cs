@@ -26,19 +26,19 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public UInt16 NumGlyphs { get { return this.numGlyphs; } set { this.numGlyphs = value; } }
 
-		internal static OtfMaxpTable Read(Stream address, uint previousAddress)
+		internal static OtfMaxpTable Read(Stream stream, uint previousAddress)
 		{
-			long y = address.Position;
+			long y = stream.Position;
 			
 			OtfMaxpTable d = new OtfMaxpTable();
 
 			if (previousAddress > 0)
 			{
-				d.IsValid = y + previousAddress <= address.Length;
+				d.IsValid = y + previousAddress <= stream.Length;
 			}
 
-			d.version = OtfTable.ReadUInt32(address, ref d.isValid);
-			d.numGlyphs = OtfTable.ReadUInt16(address, ref d.isValid);
+			d.version = OtfTable.ReadUInt32(stream, ref d.isValid);
+			d.numGlyphs = OtfTable.ReadUInt16(stream, ref d.isValid);
 
 			return d;
 		}

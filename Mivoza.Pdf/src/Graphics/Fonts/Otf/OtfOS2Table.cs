@@ -31,27 +31,27 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// </summary>
 		internal short CapHeight { get { return this.capHeight; } }
 
-		internal static OtfOS2Table Read(Stream address, uint previousAddress)
+		internal static OtfOS2Table Read(Stream stream, uint previousAddress)
 		{
-			long start = address.Position;
+			long start = stream.Position;
 			OtfOS2Table d = new OtfOS2Table();
 			if (previousAddress > 0)
 			{
-				d.IsValid = start + previousAddress <= address.Length;
+				d.IsValid = start + previousAddress <= stream.Length;
 			}
-			ushort version = OtfTable.ReadUInt16(address, ref d.isValid);
+			ushort version = OtfTable.ReadUInt16(stream, ref d.isValid);
 			// xAvgCharWidth to sFamilyClass (15 int16), panose (10), ulUnicodeRange1-4 (16),
 			// achVendID (4), fsSelection, usFirstCharIndex, usLastCharIndex (6).
-			address.Seek(start + 68, SeekOrigin.Begin);
-			d.typoAscender = OtfTable.ReadInt16(address, ref d.isValid);
-			d.typoDescender = OtfTable.ReadInt16(address, ref d.isValid);
-			d.typoLineGap = OtfTable.ReadInt16(address, ref d.isValid);
+			stream.Seek(start + 68, SeekOrigin.Begin);
+			d.typoAscender = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.typoDescender = OtfTable.ReadInt16(stream, ref d.isValid);
+			d.typoLineGap = OtfTable.ReadInt16(stream, ref d.isValid);
 			d.capHeight = d.typoAscender;
 			if (version >= 2 && previousAddress >= 90)
 			{
 				// usWinAscent, usWinDescent, ulCodePageRange1-2, sxHeight, then sCapHeight.
-				address.Seek(start + 88, SeekOrigin.Begin);
-				d.capHeight = OtfTable.ReadInt16(address, ref d.isValid);
+				stream.Seek(start + 88, SeekOrigin.Begin);
+				d.capHeight = OtfTable.ReadInt16(stream, ref d.isValid);
 			}
 			return d;
 		}

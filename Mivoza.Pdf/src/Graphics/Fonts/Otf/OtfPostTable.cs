@@ -28,19 +28,19 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// </summary>
 		internal uint IsFixedPitch { get { return this.isFixedPitch; } }
 
-		internal static OtfPostTable Read(Stream address, uint previousAddress)
+		internal static OtfPostTable Read(Stream stream, uint previousAddress)
 		{
-			long start = address.Position;
+			long start = stream.Position;
 			OtfPostTable d = new OtfPostTable();
 			if (previousAddress > 0)
 			{
-				d.IsValid = start + previousAddress <= address.Length;
+				d.IsValid = start + previousAddress <= stream.Length;
 			}
-			OtfTable.ReadUInt32(address, ref d.isValid);	// version
-			d.italicAngle = OtfTable.ReadFixed(address, ref d.isValid);
-			OtfTable.ReadInt16(address, ref d.isValid);	// underlinePosition
-			OtfTable.ReadInt16(address, ref d.isValid);	// underlineThickness
-			d.isFixedPitch = OtfTable.ReadUInt32(address, ref d.isValid);
+			OtfTable.ReadUInt32(stream, ref d.isValid);	// version
+			d.italicAngle = OtfTable.ReadFixed(stream, ref d.isValid);
+			OtfTable.ReadInt16(stream, ref d.isValid);	// underlinePosition
+			OtfTable.ReadInt16(stream, ref d.isValid);	// underlineThickness
+			d.isFixedPitch = OtfTable.ReadUInt32(stream, ref d.isValid);
 			return d;
 		}
 	}
