@@ -14,47 +14,47 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Overloads a mode does not override throw NotSupportedException, so calling a layout the
         /// mode lacks fails loudly.
         /// </summary>
-        internal virtual void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal virtual void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal virtual void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal virtual void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             throw new NotSupportedException();
         }
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This overload has an empty body, so a mode that does not override it silently leaves the
         /// destination unchanged.
         /// </summary>
-        internal virtual void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
         }
     }

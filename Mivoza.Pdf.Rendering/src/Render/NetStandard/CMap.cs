@@ -47,11 +47,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Appends a value to the shared table and returns false when the table already holds 65536
 		/// values, because entries index it with a ushort offset.
 		/// </summary>
-		private bool AddValue(ushort address) {
+		private bool AddValue(ushort value) {
 			if (values.Count >= 65536) {
 				return false;
 			}
-			values.Add(address);
+			values.Add(value);
 			return true;
 		}
 
@@ -62,24 +62,24 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// value +16383. The shared code 16383 falls in both pieces and maps to the same value.
 		/// Reversed bounds are ignored.
 		/// </summary>
-		internal void AddMapping(ushort address, ushort previousAddress, CommandHelper outputMap, ushort containerSet) {
-			if (address > previousAddress) return;
-			if (previousAddress - address > 16383) {
-				AddMapping(address, (ushort) (address + 16383), outputMap, containerSet);
-				AddMapping((ushort) (address + 16383), previousAddress, outputMap, (ushort) (containerSet + 16383));
+		internal void AddMapping(ushort low, ushort high, CommandHelper kind, ushort cid) {
+			if (low > high) return;
+			if (high - low > 16383) {
+				AddMapping(low, (ushort) (low + 16383), kind, cid);
+				AddMapping((ushort) (low + 16383), high, kind, (ushort) (cid + 16383));
 				return;
 			}
 			CMapSegment option = new CMapSegment();
-			option.Low = address;
-			option.Span = (ushort) (previousAddress - address);
-			option.Kind = outputMap;
-			option.Cid = containerSet;
+			option.Low = low;
+			option.Span = (ushort) (high - low);
+			option.Kind = kind;
+			option.Cid = cid;
 			mappings.Add(option);
 		}
-		internal void AddRange(ushort address, ushort previousAddress, ushort outputMap){
-			ushort lo = address;
-			ushort hi = previousAddress;
-			AddMapping(lo, hi, (previousAddress - address) == 0 ? CommandHelper.address : CommandHelper.previousAddress, outputMap);
+		internal void AddRange(ushort low, ushort high, ushort cid){
+			ushort lo = low;
+			ushort hi = high;
+			AddMapping(lo, hi, (high - low) == 0 ? CommandHelper.address : CommandHelper.previousAddress, cid);
 		}
 		/// <summary>
 		/// Sorts the entries and then compacts them in place, with j as the write slot and k as the
@@ -192,22 +192,22 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// length. The byte count goes to the out parameter. With no match, 0 is returned with a
 		/// length of 1, so the caller always moves forward.
 		/// </summary>
-		internal int ReadCode(byte[] address, int previousAddress, out int outputMap) {
+		internal int ReadCode(byte[] data, int offset, out int length) {
 			int code = 0;
 			{
 				int i, j;
-				int key = Math.Min(address.Length - previousAddress, 4);
+				int key = Math.Min(data.Length - offset, 4);
 				for (j = 0; j < key; j++) {
-					code = (code << 8) | address[j + previousAddress];
+					code = (code << 8) | data[j + offset];
 					for (i = 0; i < codespaceRanges.Count; i++) {
 						if (codespaceRanges[i].CodeLength == (j + 1) && code >= codespaceRanges[i].Low && code <= codespaceRanges[i].High) {
-							outputMap = j + 1;
+							length = j + 1;
 							return code;
 						}
 					}
 				}
 			}
-			outputMap = 1;
+			length = 1;
 			return 0;
 		}
 		/// <summary>
@@ -215,16 +215,16 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// table value, and -1 for entries of kind containerSet. A miss falls through to the parent
 		/// map when one is set, and otherwise gives -1.
 		/// </summary>
-		internal int Lookup(int address) {
+		internal int Lookup(int code) {
 			int j = 0, k = mappings.Count - 1;
 			while (j <= k) {
 				int i = (j + k) >> 1;
-				if (address < mappings[i].Low) {
+				if (code < mappings[i].Low) {
 					k = i - 1;
-				} else if (address > mappings[i].High) {
+				} else if (code > mappings[i].High) {
 					j = i + 1;
 				} else {
-					int m = address - mappings[i].Low + mappings[i].Cid;
+					int m = code - mappings[i].Low + mappings[i].Cid;
 					if (mappings[i].Kind == CommandHelper.outputMap) {
 						return values[m];
 					}
@@ -235,7 +235,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 				}
 			}
 			if (useCMap != null) {
-				return useCMap.Lookup(address);
+				return useCMap.Lookup(code);
 			}
 			return -1;
 		}
@@ -244,34 +244,34 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// wrote. For entries of kind containerSet, the table holds a count followed by that many
 		/// values, so the array must be large enough.
 		/// </summary>
-		internal int LookupAll(int address, int[] previousAddress) {
+		internal int LookupAll(int code, int[] results) {
 			int i, j, k;
 			int left = 0, right = mappings.Count - 1;
 			while (left <= right) {
 				int mid = (left + right) >> 1;
-				if (address < mappings[mid].Low) {
+				if (code < mappings[mid].Low) {
 					right = mid - 1;
-				} else if (address > mappings[mid].High) {
+				} else if (code > mappings[mid].High) {
 					left = mid + 1;
 				} else {
-					j = address - mappings[mid].Low + mappings[mid].Cid;
+					j = code - mappings[mid].Low + mappings[mid].Cid;
 					if (mappings[mid].Kind == CommandHelper.outputMap) {
-						previousAddress[0] = values[j];
+						results[0] = values[j];
 						return 1;
 					}
 					if (mappings[mid].Kind == CommandHelper.containerSet) {
 						k = mappings[mid].Cid;
 						for (i = 0; i < values[k]; i++) {
-							previousAddress[i] = values[k + 1 + i];
+							results[i] = values[k + 1 + i];
 						}
 						return values[k];
 					}
-					previousAddress[0] = j;
+					results[0] = j;
 					return 1;
 				}
 			}
 			if(this.useCMap != null){
-				return this.useCMap.LookupAll(address, previousAddress);
+				return this.useCMap.LookupAll(code, results);
 			}
 			return 0;
 		}
@@ -279,23 +279,23 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Builds an identity map: every 2-byte code from 0 to 65535 maps to itself in a single
 		/// range. The second argument is stored as that range's first constructor argument.
 		/// </summary>
-		internal static CMap CreateIdentity(bool address, int previousAddress) {
+		internal static CMap CreateIdentity(bool horizontal, int codeLength) {
 			CMap site = new CMap();
-			site.Name = "Identity-" + (address ? "H" : "V");
-			site.IsHorizontal = address;
-			site.CodespaceRanges.Add(new CodeSpaceRange((ushort)previousAddress, (ushort)0, 65535));
+			site.Name = "Identity-" + (horizontal ? "H" : "V");
+			site.IsHorizontal = horizontal;
+			site.CodespaceRanges.Add(new CodeSpaceRange((ushort)codeLength, (ushort)0, 65535));
 			site.AddRange((ushort)0, (ushort)65535, (ushort)0);
 			site.SortAndMerge();
 			return site;
 		}
-		internal static CMap Parse(PdfCosStream address) {
+		internal static CMap Parse(PdfCosStream stream) {
 			CMap site = new CMap();
 			site.IsHorizontal = true;
 			byte[] buf = new byte[16384];
 			bool firstForm = false;
 			bool firstMaster = false;
 			bool firstType = false;
-			PdfBlockStream memStream = address.DecodedStream as PdfBlockStream;
+			PdfBlockStream memStream = stream.DecodedStream as PdfBlockStream;
 			bool exitSelect = false;
 			int operandCount = 0, j = 0;
 			// Holds value and length pairs for one mapping line: 4 slots for a single char and 6
@@ -377,11 +377,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// after data ends the token. The buffer's size caps the token length, and 0 means the
 		/// stream ended first.
 		/// </summary>
-		private static int ReadToken(Stream stream, byte[] previousAddress) {
+		private static int ReadToken(Stream stream, byte[] buffer) {
 			int j = 0;
 			int code = 0;
 			bool exitBlock = false;
-			while (j < previousAddress.Length) {
+			while (j < buffer.Length) {
 				code = stream.ReadByte();
 				if (code == -1) break; //EOF
 				if (code == 0x20 || code == 0x0A || code == 0x0D || code == 0x09) {
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						break;
 					}
 				}
-				previousAddress[j++] = (byte)code;
+				buffer[j++] = (byte)code;
 				exitBlock = true;
 			}
 			return j;
@@ -400,23 +400,23 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Hex bytes become a code. Only lengths of 1 and 2 are decoded, and any other length gives
 		/// 0.
 		/// </summary>
-		private static ushort ParseHexCode(byte[] address, int previousAddress) {
+		private static ushort ParseHexCode(byte[] buffer, int length) {
 			ushort code = 0;
-			if (previousAddress == 1) {
-				code = address[0];
-			} else if (previousAddress == 2) {
-				code = (ushort) ((address[0] << 8) + address[1]);
+			if (length == 1) {
+				code = buffer[0];
+			} else if (length == 2) {
+				code = (ushort) ((buffer[0] << 8) + buffer[1]);
 			}
 			return code;
 		}
 		/// <summary>
 		/// Has no digit check, so non-digit bytes still add their offset from '0'.
 		/// </summary>
-		private static int ParseDecimal(byte[] address, int previousAddress) {
+		private static int ParseDecimal(byte[] buffer, int length) {
 			int value = 0;
 			int multiplier = 1;
-			for (int j = previousAddress - 1; j >= 0; --j) {
-				value += (address[j] - '0') * multiplier;
+			for (int j = length - 1; j >= 0; --j) {
+				value += (buffer[j] - '0') * multiplier;
 				multiplier *= 10;
 			}
 			return value;
@@ -426,60 +426,60 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// down on comparisons. Some names share a builder, such as both 90ms-RKSJ forms and both
 		/// GBK2K forms. Null or unknown names throw NotSupportedException.
 		/// </summary>
-		internal static CMap GetPredefined(string address) {
+		internal static CMap GetPredefined(string cmapName) {
 			CMap site = null;
-			if (address != null) {
-			switch (address.Length) {
+			if (cmapName != null) {
+			switch (cmapName.Length) {
 				case 15:
-					switch (address[4]) {
+					switch (cmapName[4]) {
 						case 'b':
-							if (address == "/Adobe-GB1-UCS2") site = LoadAdobeGb1Ucs2();
+							if (cmapName == "/Adobe-GB1-UCS2") site = LoadAdobeGb1Ucs2();
 							break;
 						case 'C':
-							if (address == "/UniCNS-UTF16-H") site = LoadUniCnsUtf16H();
+							if (cmapName == "/UniCNS-UTF16-H") site = LoadUniCnsUtf16H();
 							break;
 						case 'J':
-							if (address == "/UniJIS-UTF16-H") site = LoadUniJisUcs2H();
+							if (cmapName == "/UniJIS-UTF16-H") site = LoadUniJisUcs2H();
 							break;
 					}
 					break;
 				case 18:
-					switch (address[7]) {
+					switch (cmapName[7]) {
 						case 'J':
-							if (address == "/Adobe-Japan1-UCS2" || address == "/Adobe-Japan2-UCS2") site = LoadAdobeJapan1Ucs2();
+							if (cmapName == "/Adobe-Japan1-UCS2" || cmapName == "/Adobe-Japan2-UCS2") site = LoadAdobeJapan1Ucs2();
 							break;
 						case 'K':
-							if (address == "/Adobe-Korea1-UCS2") site = LoadAdobeKorea1Ucs2();
+							if (cmapName == "/Adobe-Korea1-UCS2") site = LoadAdobeKorea1Ucs2();
 							break;
 					}
 					break;
 				case 12:
-					switch (address[4]) {
+					switch (cmapName[4]) {
 						case 'm':
-							if (address == "/KSCms-UHC-H") site = LoadKscmsUhcH();
+							if (cmapName == "/KSCms-UHC-H") site = LoadKscmsUhcH();
 							break;
 						case 'p':
-							if (address == "/KSCpc-EUC-H") site = BuildKscPcEucH();
+							if (cmapName == "/KSCpc-EUC-H") site = BuildKscPcEucH();
 							break;
 						case 's':
-							if (address == "/90ms-RKSJ-H" || address == "/90ms-RKSJ-V") site = Load90msRksjH();
+							if (cmapName == "/90ms-RKSJ-H" || cmapName == "/90ms-RKSJ-V") site = Load90msRksjH();
 							break;
 						case 'v':
-							if (address == "/83pv-RKSJ-H") site = Load83pvRksjH();
+							if (cmapName == "/83pv-RKSJ-H") site = Load83pvRksjH();
 							break;
 					}
 					break;
 				case 13:
-					switch (address[4]) {
+					switch (cmapName[4]) {
 						case 'G':
-							if (address == "/UniGB-UCS2-H") site = LoadUniGbUcs2H();
-							else if (address == "/UniGB-UCS2-V") site = LoadUniGbUcs2V();
+							if (cmapName == "/UniGB-UCS2-H") site = LoadUniGbUcs2H();
+							else if (cmapName == "/UniGB-UCS2-V") site = LoadUniGbUcs2V();
 							break;
 						case 'K':
-							if (address == "/UniKS-UCS2-H") site = LoadUniKsUcs2H();
+							if (cmapName == "/UniKS-UCS2-H") site = LoadUniKsUcs2H();
 							break;
 						case 's':
-							switch (address) {
+							switch (cmapName) {
 								case "/90msp-RKSJ-H":
 									site = Load90mspRksjH();
 									break;
@@ -488,18 +488,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					}
 					break;
 				case 14:
-					switch (address[4]) {
+					switch (cmapName[4]) {
 						case 'C':
-							if (address == "/UniCNS-UCS2-H") site = LoadUniCnsUcs2H();
+							if (cmapName == "/UniCNS-UCS2-H") site = LoadUniCnsUcs2H();
 							break;
 						case 'G':
-							if (address == "/UniGB-UTF16-H") site = LoadUniGbUtf16H();
+							if (cmapName == "/UniGB-UTF16-H") site = LoadUniGbUtf16H();
 							break;
 						case 'J':
-							if (address == "/UniJIS-UCS2-H") site = LoadUniJisUcs2H();
+							if (cmapName == "/UniJIS-UCS2-H") site = LoadUniJisUcs2H();
 							break;
 						case 'K':
-							switch (address) {
+							switch (cmapName) {
 								case "/UniKS-UTF16-H":
 									site = LoadUniKsUtf16H();
 									break;
@@ -508,37 +508,37 @@ namespace Mivoza.Pdf.Render.NetStandard {
 					}
 					break;
 				case 10:
-					switch (address[1]) {
+					switch (cmapName[1]) {
 						case 'G':
-							if (address == "/GBK-EUC-H") site = LoadGbkEucH();
+							if (cmapName == "/GBK-EUC-H") site = LoadGbkEucH();
 							break;
 						case 'K':
-							if (address == "/KSC-EUC-H") site = BuildKscEucH();
+							if (cmapName == "/KSC-EUC-H") site = BuildKscEucH();
 							break;
 					}
 					break;
 				case 8:
-					switch (address[7]) {
+					switch (cmapName[7]) {
 						case 'H':
-							switch (address) {
+							switch (cmapName) {
 								case "/GBK2K-H":
 									site = LoadGbk2kH();
 									break;
 							}
 							break;
 						case 'V':
-							if (address == "/GBK2K-V") site = LoadGbk2kH();
+							if (cmapName == "/GBK2K-V") site = LoadGbk2kH();
 							break;
 					}
 					break;
 				case 16:
-					if (address == "/Adobe-CNS1-UCS2") site = LoadAdobeCns1Ucs2();
+					if (cmapName == "/Adobe-CNS1-UCS2") site = LoadAdobeCns1Ucs2();
 					break;
 				case 11:
-					if (address == "/GBKp-EUC-H") site = LoadGbkEucH();
+					if (cmapName == "/GBKp-EUC-H") site = LoadGbkEucH();
 					break;
 				case 17:
-					if (address == "/UniJIS-UCS2-HW-H") site = BuildUniJisUcs2HwH();
+					if (cmapName == "/UniJIS-UCS2-HW-H") site = BuildUniJisUcs2HwH();
 					break;
 			}
 			}

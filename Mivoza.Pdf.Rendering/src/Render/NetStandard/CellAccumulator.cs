@@ -94,20 +94,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
         }
 
-        private void MoveToCell(int address, int previousAddress)
+        private void MoveToCell(int cellX, int cellY)
         {
             // A move within the same cell keeps adding to it. Cells are never merged, so coming
             // back to an earlier cell creates a second cell with the same coordinates.
-            if (this.currentCell.X != address || this.currentCell.Y != previousAddress)
+            if (this.currentCell.X != cellX || this.currentCell.Y != cellY)
             {
                 this.CommitCell();
-                this.currentCell = this.cellPool.Add(address, previousAddress, 0, 0);
+                this.currentCell = this.cellPool.Add(cellX, cellY, 0, 0);
 
-                if (address < this.MinX) { this.MinX = address; }
-                if (address > this.MaxX) { this.MaxX = address; }
+                if (cellX < this.MinX) { this.MinX = cellX; }
+                if (cellX > this.MaxX) { this.MaxX = cellX; }
 
-                if (previousAddress < this.MinY) { this.MinY = previousAddress; }
-                if (previousAddress > this.MaxY) { this.MaxY = previousAddress; }
+                if (cellY < this.MinY) { this.MinY = cellY; }
+                if (cellY > this.MaxY) { this.MaxY = cellY; }
             }
         }
 
@@ -126,39 +126,39 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// containerSet are the x ends in 24.8, and outputMap and variableEnabled are the y
         /// fractions 0..256 within the row.
         /// </summary>
-        private void AddRowSegment(int address, int previousAddress, int outputMap, int containerSet, int variableEnabled)
+        private void AddRowSegment(int row, int x1, int fracY1, int x2, int fracY2)
         {
-            int cellX1 = previousAddress >> 8;
-            int cellX2 = containerSet >> 8;
-            int fracX1 = previousAddress & 0xFF;
-            int fracX2 = containerSet & 0xFF;
+            int cellX1 = x1 >> 8;
+            int cellX2 = x2 >> 8;
+            int fracX1 = x1 & 0xFF;
+            int fracX2 = x2 & 0xFF;
 
-            if (outputMap == variableEnabled)
+            if (fracY1 == fracY2)
             {
-                this.MoveToCell(cellX2, address);
+                this.MoveToCell(cellX2, row);
             }
 
             else if (cellX1 == cellX2)
             {
                 // For a single cell, cover is dy and area is (fx1 + fx2) * dy. With fx1 = 64, fx2
                 // = 192 and dy = 256 that gives cover 256 and area 65536.
-                int delta = variableEnabled - outputMap;
+                int delta = fracY2 - fracY1;
                 this.currentCell.AddCoverage(delta, (fracX1 + fracX2) * delta);
             }
             else
             {
                 // Set integer multiple numerator and denumiter to min possible size.
                 // Linear interpolation will be used for X coordinate.
-                int product = (0x100 - fracX1) * (variableEnabled - outputMap);
+                int product = (0x100 - fracX1) * (fracY2 - fracY1);
                 // first is the x fraction of the exit edge: 256 going right, 0 going left.
                 int first = 0x100;
                 int deltaX;
                 int step = 1;
-                deltaX = containerSet - previousAddress;
+                deltaX = x2 - x1;
 
                 if (deltaX < 0)
                 {
-                    product = fracX1 * (variableEnabled - outputMap);
+                    product = fracX1 * (fracY2 - fracY1);
                     first = 0x00;
                     step = -1;
                     deltaX = -deltaX;
@@ -181,15 +181,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.currentCell.AddCoverage(delta, (fracX1 + first) * delta);
 
                 cellX1 += step;
-                this.MoveToCell(cellX1, address);
+                this.MoveToCell(cellX1, row);
 
-                outputMap += delta;
+                fracY1 += delta;
 
                 if (cellX1 != cellX2)
                 {
                     // outputMap has already moved by delta, so this is 256 times the whole dy, and
                     // lift is the dy per fully crossed cell.
-                    product = 0x100 * (variableEnabled - outputMap + delta);
+                    product = 0x100 * (fracY2 - fracY1 + delta);
                     int lift = product / deltaX;
                     int rem = product % deltaX;
                     if (rem < 0)
@@ -214,44 +214,44 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // A fully crossed cell spans x fractions 0 to 256, so its area factor is
                         // 256.
                         this.currentCell.AddCoverage(delta, 0x100 * delta);
-                        outputMap += delta;
+                        fracY1 += delta;
 
                         cellX1 += step;
-                        this.MoveToCell(cellX1, address);
+                        this.MoveToCell(cellX1, row);
                     }
                 }
 
                 // The last cell takes the rest of dy, so the cover always totals exactly dy. Its
                 // area runs from the entry edge to fx2.
-                delta = variableEnabled - outputMap;
+                delta = fracY2 - fracY1;
                 this.currentCell.AddCoverage(delta, (fracX2 + 0x100 - first) * delta);
             }
         }
 
-        private void AddLine(int address, int previousAddress, int outputMap, int containerSet)
+        private void AddLine(int x1, int y1, int x2, int y2)
         {
             // 0x400000 is 16384 pixels in 24.8 fixed point.
             int limit = 0x400000;
-            int deltaX = outputMap - address;
+            int deltaX = x2 - x1;
 
             if (deltaX >= limit || deltaX <= -limit)
             {
-                int midX = (address + outputMap) >> 1;
-                int midY = (previousAddress + containerSet) >> 1;
-                this.AddLine(address, previousAddress, midX, midY);
-                this.AddLine(midX, midY, outputMap, containerSet);
+                int midX = (x1 + x2) >> 1;
+                int midY = (y1 + y2) >> 1;
+                this.AddLine(x1, y1, midX, midY);
+                this.AddLine(midX, midY, x2, y2);
                 return;
             }
 
-            int deltaY = containerSet - previousAddress;
-            int row = previousAddress >> 8;
-            int lastRow = containerSet >> 8;
-            int fracY1 = previousAddress & 0xFF;
-            int fracY2 = containerSet & 0xFF;
+            int deltaY = y2 - y1;
+            int row = y1 >> 8;
+            int lastRow = y2 >> 8;
+            int fracY1 = y1 & 0xFF;
+            int fracY2 = y2 & 0xFF;
 
             if (row == lastRow)
             {
-                this.AddRowSegment(row, address, fracY1, outputMap, fracY2);
+                this.AddRowSegment(row, x1, fracY1, x2, fracY2);
             }
             else
             {
@@ -260,10 +260,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                 if (deltaX == 0)
                 {
                     // Vertical line.
-                    int column = address >> 8;
+                    int column = x1 >> 8;
                     // Shift binds looser than subtraction, so this is twice the x fraction, which
                     // equals fx1 + fx2 for a vertical line.
-                    int twoFracX = address - (column << 8) << 1;
+                    int twoFracX = x1 - (column << 8) << 1;
 
                     int first = 0x100;
                     if (deltaY < 0)
@@ -319,8 +319,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
 
                     // === Points on first row.
-                    int x = address + delta;
-                    this.AddRowSegment(row, address, fracY1, x, first);
+                    int x = x1 + delta;
+                    this.AddRowSegment(row, x1, fracY1, x, first);
 
                     // === Points in line interior.
 
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
 
                     // === Points on last row.
-                    this.AddRowSegment(row, x, 0x100 - first, outputMap, fracY2);
+                    this.AddRowSegment(row, x, 0x100 - first, x2, fracY2);
                 }
             }
         }
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             this.sorted = false;
         }
 
-        internal void MoveTo(int address, int previousAddress)
+        internal void MoveTo(int x, int y)
         {
             // A move after sorting starts a new path and drops the old cells.
             if (this.sorted)
@@ -398,17 +398,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                 this.Reset();
             }
 
-            this.MoveToCell(address >> 8, previousAddress >> 8);
-            this.penX = address;
-            this.penY = previousAddress;
+            this.MoveToCell(x >> 8, y >> 8);
+            this.penX = x;
+            this.penY = y;
         }
 
-        internal void LineTo(int address, int previousAddress)
+        internal void LineTo(int x, int y)
         {
             // Add filled points and for new segment.
-            this.AddLine(this.penX, this.penY, address, previousAddress);
-            this.penX = address;
-            this.penY = previousAddress;
+            this.AddLine(this.penX, this.penY, x, y);
+            this.penX = x;
+            this.penY = y;
 
             // New cells make an earlier sort stale.
             this.sorted = false;
@@ -490,11 +490,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             return 0;
         }
 
-        internal RasterCell RowCells(uint address)
+        internal RasterCell RowCells(uint row)
         {
             // Valid only after SortCells, and address must lie between the minimum and maximum
             // row.
-            return this.rows[address - this.MinY];
+            return this.rows[row - this.MinY];
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed per-pixel source onto a packed destination, with alpha in bits 24-31 and red,
         /// green and blue below it.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -21,26 +21,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcRed = 0;
             byte srcGreen = 0;
             byte srcBlue = 0;
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    srcAlpha = (byte)((containerSet[variableEnabled + i] >> 24) & 255);
-                    srcRed = (byte)((containerSet[variableEnabled + i] >> 16) & 255);
-                    srcGreen = (byte)((containerSet[variableEnabled + i] >> 8) & 255);
-                    srcBlue = (byte)(containerSet[variableEnabled + i] & 255);
+                    srcAlpha = (byte)((source[variableEnabled + i] >> 24) & 255);
+                    srcRed = (byte)((source[variableEnabled + i] >> 16) & 255);
+                    srcGreen = (byte)((source[variableEnabled + i] >> 8) & 255);
+                    srcBlue = (byte)(source[variableEnabled + i] & 255);
 
                     // Scaling is skipped at full coverage, so a mask of 255 keeps the source alpha
                     // exact. The rounding formula also returns 255 for 255 * 255.
-                    if (parentContainer[idHandle + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    if (parentContainer[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
-                        dstAlpha = (byte)((address[previousAddress + i] >> 24) & 255);
-                        dstRed = (byte)((address[previousAddress + i] >> 16) & 255);
-                        dstGreen = (byte)((address[previousAddress + i] >> 8) & 255);
-                        dstBlue = (byte)(address[previousAddress + i] & 255);
+                        dstAlpha = (byte)((destination[destinationOffset + i] >> 24) & 255);
+                        dstRed = (byte)((destination[destinationOffset + i] >> 16) & 255);
+                        dstGreen = (byte)((destination[destinationOffset + i] >> 8) & 255);
+                        dstBlue = (byte)(destination[destinationOffset + i] & 255);
                         // Complements of the two alphas, each within 0 to 255.
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
                         // Channels are repacked as alpha, red, green and blue, in the same bit
                         // positions they were read from.
-                        address[previousAddress + i] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+                        destination[destinationOffset + i] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
                     }
                 }
             }
@@ -75,32 +75,32 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour with the same formula. Only the alpha is scaled by the mask, and the
         /// colour channels are used unscaled.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
             byte dstGreen = 0;
             byte dstBlue = 0;
             byte srcAlpha = 0;
-            byte srcRed = (byte)((containerSet >> 16) & 255);
-            byte srcGreen = (byte)((containerSet >> 8) & 255);
-            byte srcBlue = (byte)(containerSet & 255);
+            byte srcRed = (byte)((source >> 16) & 255);
+            byte srcGreen = (byte)((source >> 8) & 255);
+            byte srcBlue = (byte)(source & 255);
 
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
                     // The alpha is reloaded from the colour each pixel, because the previous
                     // pixel's mask scaling overwrote it.
-                    srcAlpha = (byte)((containerSet >> 24) & 255);
+                    srcAlpha = (byte)((source >> 24) & 255);
                     if (variableEnabled[parentContainer + i] < 255)
                         srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
                     if (srcAlpha != 0)
                     {
-                        dstAlpha = (byte)((address[previousAddress + i] >> 24) & 255);
-                        dstRed = (byte)((address[previousAddress + i] >> 16) & 255);
-                        dstGreen = (byte)((address[previousAddress + i] >> 8) & 255);
-                        dstBlue = (byte)(address[previousAddress + i] & 255);
+                        dstAlpha = (byte)((destination[destinationOffset + i] >> 24) & 255);
+                        dstRed = (byte)((destination[destinationOffset + i] >> 16) & 255);
+                        dstGreen = (byte)((destination[destinationOffset + i] >> 8) & 255);
+                        dstBlue = (byte)(destination[destinationOffset + i] & 255);
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstRedTerm = dstRed * srcAlpha;
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstGreen = (byte)((((srcGreenTerm + dstGreenTerm) <= alphaProduct) ? (srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha) : (srcAlpha * (srcGreenTerm + dstGreenTerm - alphaProduct) / srcGreen + srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha + 255)) >> 8);
                         dstBlue = (byte)((((srcBlueTerm + dstBlueTerm) <= alphaProduct) ? (srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha) : (srcAlpha * (srcBlueTerm + dstBlueTerm - alphaProduct) / srcBlue + srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha + 255)) >> 8);
                         dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-                        address[previousAddress + i] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+                        destination[destinationOffset + i] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
                     }
                 }
             }
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Four-channel R, G, B, A source onto a four-channel destination, four bytes per pixel,
         /// using the second formula.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -134,25 +134,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcRed = 0;
             byte srcGreen = 0;
             byte srcBlue = 0;
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    srcRed = containerSet[variableEnabled + i * 4];
-                    srcGreen = containerSet[variableEnabled + i * 4 + 1];
-                    srcBlue = containerSet[variableEnabled + i * 4 + 2];
-                    srcAlpha = containerSet[variableEnabled + i * 4 + 3];
+                    srcRed = source[variableEnabled + i * 4];
+                    srcGreen = source[variableEnabled + i * 4 + 1];
+                    srcBlue = source[variableEnabled + i * 4 + 2];
+                    srcAlpha = source[variableEnabled + i * 4 + 3];
 
                     // The mask scales only the source alpha, never the source colour channels.
-                    if (parentContainer[idHandle + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    if (parentContainer[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
-                        dstRed = address[previousAddress + i * 4];
-                        dstGreen = address[previousAddress + i * 4 + 1];
-                        dstBlue = address[previousAddress + i * 4 + 2];
-                        dstAlpha = address[previousAddress + i * 4 + 3];
+                        dstRed = destination[destinationOffset + i * 4];
+                        dstGreen = destination[destinationOffset + i * 4 + 1];
+                        dstBlue = destination[destinationOffset + i * 4 + 2];
+                        dstAlpha = destination[destinationOffset + i * 4 + 3];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstRedTerm = dstRed * srcAlpha;
@@ -166,10 +166,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstGreen = (byte)((((srcGreenTerm + dstGreenTerm) <= alphaProduct) ? (srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha) : (srcAlpha * (srcGreenTerm + dstGreenTerm - alphaProduct) / srcGreen + srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha + 255)) >> 8);
                         dstBlue = (byte)((((srcBlueTerm + dstBlueTerm) <= alphaProduct) ? (srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha) : (srcAlpha * (srcBlueTerm + dstBlueTerm - alphaProduct) / srcBlue + srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha + 255)) >> 8);
                         dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-                        address[previousAddress + i * 4] = dstRed;
-                        address[previousAddress + i * 4 + 1] = dstGreen;
-                        address[previousAddress + i * 4 + 2] = dstBlue;
-                        address[previousAddress + i * 4 + 3] = dstAlpha;
+                        destination[destinationOffset + i * 4] = dstRed;
+                        destination[destinationOffset + i * 4 + 1] = dstGreen;
+                        destination[destinationOffset + i * 4 + 2] = dstBlue;
+                        destination[destinationOffset + i * 4 + 3] = dstAlpha;
                     }
                 }
             }
@@ -178,32 +178,32 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid packed colour onto a four-channel R, G, B, A buffer, using the second formula.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
             byte dstGreen = 0;
             byte dstBlue = 0;
             byte srcAlpha = 0;
-            byte srcRed = (byte)((containerSet >> 16) & 255);
-            byte srcGreen = (byte)((containerSet >> 8) & 255);
-            byte srcBlue = (byte)(containerSet & 255);
+            byte srcRed = (byte)((source >> 16) & 255);
+            byte srcGreen = (byte)((source >> 8) & 255);
+            byte srcBlue = (byte)(source & 255);
 
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    srcAlpha = (byte)((containerSet >> 24) & 255);
+                    srcAlpha = (byte)((source >> 24) & 255);
 
                     if (variableEnabled[parentContainer + i] < 255)
                         srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
-                        dstRed = address[previousAddress + i * 4];
-                        dstGreen = address[previousAddress + i * 4 + 1];
-                        dstBlue = address[previousAddress + i * 4 + 2];
-                        dstAlpha = address[previousAddress + i * 4 + 3];
+                        dstRed = destination[destinationOffset + i * 4];
+                        dstGreen = destination[destinationOffset + i * 4 + 1];
+                        dstBlue = destination[destinationOffset + i * 4 + 2];
+                        dstAlpha = destination[destinationOffset + i * 4 + 3];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstRedTerm = dstRed * srcAlpha;
@@ -217,10 +217,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstGreen = (byte)((((srcGreenTerm + dstGreenTerm) <= alphaProduct) ? (srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha) : (srcAlpha * (srcGreenTerm + dstGreenTerm - alphaProduct) / srcGreen + srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha + 255)) >> 8);
                         dstBlue = (byte)((((srcBlueTerm + dstBlueTerm) <= alphaProduct) ? (srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha) : (srcAlpha * (srcBlueTerm + dstBlueTerm - alphaProduct) / srcBlue + srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha + 255)) >> 8);
                         dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-                        address[previousAddress + i * 4] = dstRed;
-                        address[previousAddress + i * 4 + 1] = dstGreen;
-                        address[previousAddress + i * 4 + 2] = dstBlue;
-                        address[previousAddress + i * 4 + 3] = dstAlpha;
+                        destination[destinationOffset + i * 4] = dstRed;
+                        destination[destinationOffset + i * 4 + 1] = dstGreen;
+                        destination[destinationOffset + i * 4 + 2] = dstBlue;
+                        destination[destinationOffset + i * 4 + 3] = dstAlpha;
                     }
                 }
             }
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// fixed at 255, so inverseDstAlpha is always 0 and only the source's complement weights
         /// the destination.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstRed = 0;
@@ -241,24 +241,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcRed = 0;
             byte srcGreen = 0;
             byte srcBlue = 0;
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    srcRed = containerSet[variableEnabled + i * 4];
-                    srcGreen = containerSet[variableEnabled + i * 4 + 1];
-                    srcBlue = containerSet[variableEnabled + i * 4 + 2];
-                    srcAlpha = containerSet[variableEnabled + i * 4 + 3];
+                    srcRed = source[variableEnabled + i * 4];
+                    srcGreen = source[variableEnabled + i * 4 + 1];
+                    srcBlue = source[variableEnabled + i * 4 + 2];
+                    srcAlpha = source[variableEnabled + i * 4 + 3];
 
-                    if (parentContainer[idHandle + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    if (parentContainer[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
                         // The destination stride is three bytes, while the source stride is four.
-                        dstRed = address[previousAddress + i * 3];
-                        dstGreen = address[previousAddress + i * 3 + 1];
-                        dstBlue = address[previousAddress + i * 3 + 2];
+                        dstRed = destination[destinationOffset + i * 3];
+                        dstGreen = destination[destinationOffset + i * 3 + 1];
+                        dstBlue = destination[destinationOffset + i * 3 + 2];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstRedTerm = dstRed * srcAlpha;
@@ -271,9 +271,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstRed = (byte)((((srcRedTerm + dstRedTerm) <= alphaProduct) ? (srcRed * inverseDstAlpha + dstRed * inverseSrcAlpha) : (srcAlpha * (srcRedTerm + dstRedTerm - alphaProduct) / srcRed + srcRed * inverseDstAlpha + dstRed * inverseSrcAlpha + 255)) >> 8);
                         dstGreen = (byte)((((srcGreenTerm + dstGreenTerm) <= alphaProduct) ? (srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha) : (srcAlpha * (srcGreenTerm + dstGreenTerm - alphaProduct) / srcGreen + srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha + 255)) >> 8);
                         dstBlue = (byte)((((srcBlueTerm + dstBlueTerm) <= alphaProduct) ? (srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha) : (srcAlpha * (srcBlueTerm + dstBlueTerm - alphaProduct) / srcBlue + srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha + 255)) >> 8);
-                        address[previousAddress + i * 3] = dstRed;
-                        address[previousAddress + i * 3 + 1] = dstGreen;
-                        address[previousAddress + i * 3 + 2] = dstBlue;
+                        destination[destinationOffset + i * 3] = dstRed;
+                        destination[destinationOffset + i * 3 + 1] = dstGreen;
+                        destination[destinationOffset + i * 3 + 2] = dstBlue;
                     }
                 }
             }
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid colour onto a three-channel destination that is treated as opaque.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstRed = 0;
@@ -292,14 +292,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcRed = 0;
             byte srcGreen = 0;
             byte srcBlue = 0;
-            byte colorRed = (byte)((containerSet >> 16) & 255);
-            byte colorGreen = (byte)((containerSet >> 8) & 255);
-            byte colorBlue = (byte)(containerSet & 255);
-            for (int i = 0; i < outputMap; i++)
+            byte colorRed = (byte)((source >> 16) & 255);
+            byte colorGreen = (byte)((source >> 8) & 255);
+            byte colorBlue = (byte)(source & 255);
+            for (int i = 0; i < count; i++)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    srcAlpha = (byte)((containerSet >> 24) & 255);
+                    srcAlpha = (byte)((source >> 24) & 255);
                     srcRed = colorRed;
                     srcGreen = colorGreen;
                     srcBlue = colorBlue;
@@ -316,9 +316,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     if (srcAlpha != 0)
                     {
-                        dstRed = address[previousAddress + i * 3];
-                        dstGreen = address[previousAddress + i * 3 + 1];
-                        dstBlue = address[previousAddress + i * 3 + 2];
+                        dstRed = destination[destinationOffset + i * 3];
+                        dstGreen = destination[destinationOffset + i * 3 + 1];
+                        dstBlue = destination[destinationOffset + i * 3 + 2];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstRedTerm = dstRed * srcAlpha;
@@ -331,9 +331,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstRed = (byte)((((srcRedTerm + dstRedTerm) <= alphaProduct) ? (srcRed * inverseDstAlpha + dstRed * inverseSrcAlpha) : (srcAlpha * (srcRedTerm + dstRedTerm - alphaProduct) / srcRed + srcRed * inverseDstAlpha + dstRed * inverseSrcAlpha + 255)) >> 8);
                         dstGreen = (byte)((((srcGreenTerm + dstGreenTerm) <= alphaProduct) ? (srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha) : (srcAlpha * (srcGreenTerm + dstGreenTerm - alphaProduct) / srcGreen + srcGreen * inverseDstAlpha + dstGreen * inverseSrcAlpha + 255)) >> 8);
                         dstBlue = (byte)((((srcBlueTerm + dstBlueTerm) <= alphaProduct) ? (srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha) : (srcAlpha * (srcBlueTerm + dstBlueTerm - alphaProduct) / srcBlue + srcBlue * inverseDstAlpha + dstBlue * inverseSrcAlpha + 255)) >> 8);
-                        address[previousAddress + i * 3] = dstRed;
-                        address[previousAddress + i * 3 + 1] = dstGreen;
-                        address[previousAddress + i * 3 + 2] = dstBlue;
+                        destination[destinationOffset + i * 3] = dstRed;
+                        destination[destinationOffset + i * 3 + 1] = dstGreen;
+                        destination[destinationOffset + i * 3 + 2] = dstBlue;
                     }
                 }
             }
@@ -343,32 +343,32 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source, two bytes per pixel, onto a plain gray destination. The
         /// destination alpha is fixed at 255 because the buffer stores none.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte srcAlpha = 0;
             byte dstGray = 0;
             byte srcGray = 0;
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    srcGray = containerSet[variableEnabled + i * 2];
-                    srcAlpha = containerSet[variableEnabled + i * 2 + 1];
+                    srcGray = source[variableEnabled + i * 2];
+                    srcAlpha = source[variableEnabled + i * 2 + 1];
 
-                    if (parentContainer[idHandle + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    if (parentContainer[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
-                        dstGray = address[previousAddress + i];
+                        dstGray = destination[destinationOffset + i];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstTerm = dstGray * srcAlpha;
                         int srcTerm = srcGray * dstAlpha;
                         int alphaProduct = srcAlpha * dstAlpha;
                         dstGray = (byte)((((srcTerm + dstTerm) <= alphaProduct) ? (srcGray * inverseDstAlpha + dstGray * inverseSrcAlpha) : (srcAlpha * (srcTerm + dstTerm - alphaProduct) / srcGray + srcGray * inverseDstAlpha + dstGray * inverseSrcAlpha + 255)) >> 8);
-                        address[previousAddress + i] = dstGray;
+                        destination[destinationOffset + i] = dstGray;
                     }
                 }
             }
@@ -378,14 +378,14 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour (gray in bits 0-7, alpha in 8-15) onto a plain gray destination
         /// treated as opaque.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstGray = 0;
             byte srcAlpha = 0;
-            byte colorAlpha = (byte)((containerSet >> 8) & 255);
-            byte srcGray = (byte)(containerSet & 255);
-            for (int i = 0; i < outputMap; i++)
+            byte colorAlpha = (byte)((source >> 8) & 255);
+            byte srcGray = (byte)(source & 255);
+            for (int i = 0; i < count; i++)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
@@ -397,14 +397,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                     if (srcAlpha != 0)
                     {
-                        dstGray = address[previousAddress + i];
+                        dstGray = destination[destinationOffset + i];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstTerm = dstGray * srcAlpha;
                         int srcTerm = srcGray * dstAlpha;
                         int alphaProduct = srcAlpha * dstAlpha;
                         dstGray = (byte)((((srcTerm + dstTerm) <= alphaProduct) ? (srcGray * inverseDstAlpha + dstGray * inverseSrcAlpha) : (srcAlpha * (srcTerm + dstTerm - alphaProduct) / srcGray + srcGray * inverseDstAlpha + dstGray * inverseSrcAlpha + 255)) >> 8);
-                        address[previousAddress + i] = dstGray;
+                        destination[destinationOffset + i] = dstGray;
                     }
                 }
             }
@@ -414,25 +414,25 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source onto a gray-with-alpha destination, both gray then alpha. The
         /// destination alpha is updated with the union formula.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
             byte srcAlpha = 0;
             byte srcGray = 0;
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    srcGray = containerSet[variableEnabled + i * 2];
-                    srcAlpha = containerSet[variableEnabled + i * 2 + 1];
-                    if (parentContainer[idHandle + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                    srcGray = source[variableEnabled + i * 2];
+                    srcAlpha = source[variableEnabled + i * 2 + 1];
+                    if (parentContainer[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
-                        dstGray = address[previousAddress + i * 2];
-                        dstAlpha = address[previousAddress + i * 2 + 1];
+                        dstGray = destination[destinationOffset + i * 2];
+                        dstAlpha = destination[destinationOffset + i * 2 + 1];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstTerm = dstGray * srcAlpha;
@@ -442,8 +442,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Alpha is computed after the gray channel, because the gray formula needs
                         // the old destination alpha.
                         dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-                        address[previousAddress + i * 2] = dstGray;
-                        address[previousAddress + i * 2 + 1] = dstAlpha;
+                        destination[destinationOffset + i * 2] = dstGray;
+                        destination[destinationOffset + i * 2 + 1] = dstAlpha;
                     }
                 }
             }
@@ -453,15 +453,15 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour onto a gray-with-alpha buffer. The initial destination alpha of 255 is
         /// replaced by each pixel's stored alpha before use.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstGray = 0;
             byte srcAlpha = 0;
-            byte colorAlpha = (byte)((containerSet >> 8) & 255);
-            byte srcGray = (byte)(containerSet & 255);
+            byte colorAlpha = (byte)((source >> 8) & 255);
+            byte srcGray = (byte)(source & 255);
 
-            for (int i = 0; i < outputMap; i++)
+            for (int i = 0; i < count; i++)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
@@ -470,8 +470,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
                     if (srcAlpha != 0)
                     {
-                        dstGray = address[previousAddress + i * 2];
-                        dstAlpha = address[previousAddress + i * 2 + 1];
+                        dstGray = destination[destinationOffset + i * 2];
+                        dstAlpha = destination[destinationOffset + i * 2 + 1];
                         byte inverseDstAlpha = (byte)(255 - dstAlpha);
                         byte inverseSrcAlpha = (byte)(255 - srcAlpha);
                         int dstTerm = dstGray * srcAlpha;
@@ -481,8 +481,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // For example, source alpha 255 gives 255 + da - da = 255, so full source
                         // coverage always makes the pixel opaque.
                         dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-                        address[previousAddress + i * 2] = dstGray;
-                        address[previousAddress + i * 2 + 1] = dstAlpha;
+                        destination[destinationOffset + i * 2] = dstGray;
+                        destination[destinationOffset + i * 2 + 1] = dstAlpha;
                     }
                 }
             }

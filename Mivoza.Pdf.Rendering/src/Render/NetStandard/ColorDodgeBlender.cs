@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// blue. Both rows and the mask start at their own offsets and advance one element per
         /// pixel.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             int i = 0;
             int index;
@@ -30,31 +30,31 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 // The stride is one element because each int holds a whole pixel.
                 index = i * 1;
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sa = (byte)((containerSet[variableEnabled + index] >> 24) & 0xFF);
-                    sr = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
-                    sg = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
-                    sb = (byte)((containerSet[variableEnabled + index]) & 0xFF);
+                    sa = (byte)((source[variableEnabled + index] >> 24) & 0xFF);
+                    sr = (byte)((source[variableEnabled + index] >> 16) & 0xFF);
+                    sg = (byte)((source[variableEnabled + index] >> 8) & 0xFF);
+                    sb = (byte)((source[variableEnabled + index]) & 0xFF);
                     // Partial coverage scales only the source alpha, rounding up by adding 255
                     // before the shift. For example, alpha 200 under mask 128 gives (25600 + 255)
                     // >> 8 = 100. A full mask of 255 leaves alpha unchanged.
-                    if (parentContainer[idHandle + i] < 255)
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        sa = (byte)(((sa * parentContainer[idHandle + i]) + 255) >> 8);
+                        sa = (byte)(((sa * parentContainer[maskOffset + i]) + 255) >> 8);
                     }
                     // A zero effective alpha leaves the destination untouched. This check also
                     // guards the later divisions by sa.
                     if (sa != 0)
                     {
-                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
-                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
-                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
-                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        na = (byte)((destination[destinationOffset + index] >> 24) & 0xFF);
+                        nri = (byte)((destination[destinationOffset + index] >> 16) & 0xFF);
+                        ngi = (byte)((destination[destinationOffset + index] >> 8) & 0xFF);
+                        nbi = (byte)((destination[destinationOffset + index]) & 0xFF);
                         // rs is the part of the source left showing where the destination is
                         // transparent, and rsa is the part of the destination left showing where
                         // the source is transparent.
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
                         // The write uses i rather than index, which is the same value only because
                         // the stride is one.
-                        address[previousAddress + i] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                        destination[destinationOffset + i] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
                     }
                 }
             }
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same blend with one packed colour for every pixel. The colour is unpacked again for each
         /// pixel because the mask step overwrites sa.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             int i = 0;
             int index;
@@ -100,25 +100,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 1;
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    sa = (byte)((containerSet >> 24) & 0xFF);
-                    sr = (byte)((containerSet >> 16) & 0xFF);
-                    sg = (byte)((containerSet >> 8) & 0xFF);
-                    sb = (byte)((containerSet) & 0xFF);
+                    sa = (byte)((source >> 24) & 0xFF);
+                    sr = (byte)((source >> 16) & 0xFF);
+                    sg = (byte)((source >> 8) & 0xFF);
+                    sb = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         sa = (byte)(((sa * variableEnabled[parentContainer + i]) + 255) >> 8);
                     }
                     if (sa != 0)
                     {
-                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
-                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
-                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
-                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        na = (byte)((destination[destinationOffset + index] >> 24) & 0xFF);
+                        nri = (byte)((destination[destinationOffset + index] >> 16) & 0xFF);
+                        ngi = (byte)((destination[destinationOffset + index] >> 8) & 0xFF);
+                        nbi = (byte)((destination[destinationOffset + index]) & 0xFF);
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         int rsri = nri * sa;
@@ -132,7 +132,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
                         rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + i] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                        destination[destinationOffset + i] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
                     }
                 }
             }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Byte rows hold four bytes per pixel in R, G, B, A order, in both source and destination,
         /// so index is i * 4 for each.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             int i = 0;
             int index;
@@ -152,25 +152,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 4;
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sr = containerSet[variableEnabled + index];
-                    sg = containerSet[variableEnabled + index + 1];
-                    sb = containerSet[variableEnabled + index + 2];
-                    sa = containerSet[variableEnabled + index + 3];
-                    if (parentContainer[idHandle + i] < 255)
+                    sr = source[variableEnabled + index];
+                    sg = source[variableEnabled + index + 1];
+                    sb = source[variableEnabled + index + 2];
+                    sa = source[variableEnabled + index + 3];
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        sa = (byte)((sa * parentContainer[idHandle + i] + 255) >> 8);
+                        sa = (byte)((sa * parentContainer[maskOffset + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
-                        na = address[previousAddress + index + 3];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
+                        na = destination[destinationOffset + index + 3];
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         int rsri = nri * sa;
@@ -184,10 +184,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
                         rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
-                        address[previousAddress + index + 3] = na;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
+                        destination[destinationOffset + index + 3] = na;
                     }
                 }
             }
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Single packed colour in alpha-high ARGB order, blended into a destination row of four
         /// bytes per pixel in R, G, B, A order.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             int i = 0;
             int index;
@@ -207,25 +207,25 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 4;
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    sa = (byte)((containerSet >> 24) & 0xFF);
-                    sr = (byte)((containerSet >> 16) & 0xFF);
-                    sg = (byte)((containerSet >> 8) & 0xFF);
-                    sb = (byte)((containerSet) & 0xFF);
+                    sa = (byte)((source >> 24) & 0xFF);
+                    sr = (byte)((source >> 16) & 0xFF);
+                    sg = (byte)((source >> 8) & 0xFF);
+                    sb = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         sa = (byte)((sa * variableEnabled[parentContainer + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
-                        na = address[previousAddress + index + 3];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
+                        na = destination[destinationOffset + index + 3];
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         int rsri = nri * sa;
@@ -239,10 +239,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / sa)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
                         rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / sa)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
-                        address[previousAddress + index + 3] = na;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
+                        destination[destinationOffset + index + 3] = na;
                     }
                 }
             }
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// four bytes per pixel, so it advances by i &lt;&lt; 2 while the destination advances by i
         /// * 3. No alpha is written back.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -264,24 +264,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 3;
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sr = containerSet[variableEnabled + (i << 2)];
-                    sg = containerSet[variableEnabled + (i << 2) + 1];
-                    sb = containerSet[variableEnabled + (i << 2) + 2];
-                    byte destinationAlpha = containerSet[variableEnabled + (i << 2) + 3];
-                    if (parentContainer[idHandle + i] < 255)
+                    sr = source[variableEnabled + (i << 2)];
+                    sg = source[variableEnabled + (i << 2) + 1];
+                    sb = source[variableEnabled + (i << 2) + 2];
+                    byte destinationAlpha = source[variableEnabled + (i << 2) + 3];
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
                         // rs is always 0 here because the opaque destination leaves none of the
                         // source uncovered.
                         rs = (byte)(255 - sa);
@@ -296,9 +296,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
                         rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / destinationAlpha)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
                         rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / destinationAlpha)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
                     }
                 }
             }
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed single colour onto a three-byte destination with no alpha. The unpacked source
         /// alpha goes into destinationAlpha, which is the source alpha despite its name.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -318,24 +318,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 3;
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    byte destinationAlpha = (byte)((containerSet >> 24) & 0xFF);
-                    sr = (byte)((containerSet >> 16) & 0xFF);
-                    sg = (byte)((containerSet >> 8) & 0xFF);
-                    sb = (byte)((containerSet) & 0xFF);
+                    byte destinationAlpha = (byte)((source >> 24) & 0xFF);
+                    sr = (byte)((source >> 16) & 0xFF);
+                    sg = (byte)((source >> 8) & 0xFF);
+                    sb = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
                         rs = (byte)(255 - sa);
                         rsa = (byte)(255 - destinationAlpha);
                         int rsri = nri * destinationAlpha;
@@ -348,9 +348,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                         rr = (byte)((((rarG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
                         rg = (byte)((((ragG + rsgi) >= rab) ? ((rab + (sg * rs) + (ngi * rsa) + 255) >> 8) : rsgi / (255 - ((sg << 8) / destinationAlpha)) + (((sg * rs) + (ngi * rsa) + 255) >> 8)));
                         rb = (byte)((((rabG + rsbi) >= rab) ? ((rab + (sb * rs) + (nbi * rsa) + 255) >> 8) : rsbi / (255 - ((sb << 8) / destinationAlpha)) + (((sb * rs) + (nbi * rsa) + 255) >> 8)));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
                     }
                 }
             }
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Grey rows: the source has two bytes per pixel (grey, then alpha) and the destination has
         /// one opaque grey byte per pixel.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -368,26 +368,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte destinationAlpha;
             byte rsa, rs;
             byte nri, rr;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sr = containerSet[variableEnabled + (i << 1)];
-                    destinationAlpha = containerSet[variableEnabled + (i << 1) + 1];
-                    if (parentContainer[idHandle + i] < 255)
+                    sr = source[variableEnabled + (i << 1)];
+                    destinationAlpha = source[variableEnabled + (i << 1) + 1];
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + i];
+                        nri = destination[destinationOffset + i];
                         rs = (byte)(255 - sa);
                         rsa = (byte)(255 - destinationAlpha);
                         int rsri = nri * destinationAlpha;
                         int rararG = sr * sa;
                         int rab = destinationAlpha * sa;
                         rr = (byte)((((rararG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
-                        address[previousAddress + i] = rr;
+                        destination[destinationOffset + i] = rr;
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// A single grey colour packed with grey in the low byte and alpha in the next byte. The
         /// upper bytes are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -405,26 +405,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte destinationAlpha;
             byte rsa, rs;
             byte nri, rr;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    destinationAlpha = (byte)((containerSet >> 8) & 0xFF);
-                    sr = (byte)((containerSet) & 0xFF);
+                    destinationAlpha = (byte)((source >> 8) & 0xFF);
+                    sr = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + i];
+                        nri = destination[destinationOffset + i];
                         rs = (byte)(255 - sa);
                         rsa = (byte)(255 - destinationAlpha);
                         int rsri = nri * destinationAlpha;
                         int rararG = sr * sa;
                         int rab = destinationAlpha * sa;
                         rr = (byte)((((rararG + rsri) >= rab) ? ((rab + (sr * rs) + (nri * rsa) + 255) >> 8) : rsri / (255 - ((sr << 8) / destinationAlpha)) + (((sr * rs) + (nri * rsa) + 255) >> 8)));
-                        address[previousAddress + i] = rr;
+                        destination[destinationOffset + i] = rr;
                     }
                 }
             }

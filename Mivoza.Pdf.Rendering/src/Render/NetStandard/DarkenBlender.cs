@@ -20,8 +20,8 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed 32-bit ARGB source row onto a packed destination row.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap,
-            int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count,
+            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             int i = 0;
             int index;
@@ -31,30 +31,30 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 1;
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sa = (byte)((containerSet[variableEnabled + index] >> 24) & 0xFF);
-                    sr = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
-                    sg = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
-                    sb = (byte)((containerSet[variableEnabled + index]) & 0xFF);
+                    sa = (byte)((source[variableEnabled + index] >> 24) & 0xFF);
+                    sr = (byte)((source[variableEnabled + index] >> 16) & 0xFF);
+                    sg = (byte)((source[variableEnabled + index] >> 8) & 0xFF);
+                    sb = (byte)((source[variableEnabled + index]) & 0xFF);
                     // Colour channels are scaled along with alpha. This keeps them proportional to
                     // the reduced coverage before the min against the destination.
-                    if (parentContainer[idHandle + i] < 255)
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        sa = (byte)(((sa * parentContainer[idHandle + i]) + 255) >> 8);
-                        sr = (byte)(((sr * parentContainer[idHandle + i]) + 255) >> 8);
-                        sg = (byte)(((sg * parentContainer[idHandle + i]) + 255) >> 8);
-                        sb = (byte)(((sb * parentContainer[idHandle + i]) + 255) >> 8);
+                        sa = (byte)(((sa * parentContainer[maskOffset + i]) + 255) >> 8);
+                        sr = (byte)(((sr * parentContainer[maskOffset + i]) + 255) >> 8);
+                        sg = (byte)(((sg * parentContainer[maskOffset + i]) + 255) >> 8);
+                        sb = (byte)(((sb * parentContainer[maskOffset + i]) + 255) >> 8);
                     }
                     if (sa != 0)
                     {
-                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
-                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
-                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
-                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        na = (byte)((destination[destinationOffset + index] >> 24) & 0xFF);
+                        nri = (byte)((destination[destinationOffset + index] >> 16) & 0xFF);
+                        ngi = (byte)((destination[destinationOffset + index] >> 8) & 0xFF);
+                        nbi = (byte)((destination[destinationOffset + index]) & 0xFF);
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         // Darken takes the smaller of the two cross-weighted channels and adds the
@@ -65,7 +65,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
                         rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + index] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                        destination[destinationOffset + index] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
                     }
                 }
             }
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Single packed ARGB colour; it is rescaled from the original for each pixel.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             int i = 0;
             int index;
@@ -84,15 +84,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 1;
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    sa = (byte)((containerSet >> 24) & 0xFF);
-                    sr = (byte)((containerSet >> 16) & 0xFF);
-                    sg = (byte)((containerSet >> 8) & 0xFF);
-                    sb = (byte)((containerSet) & 0xFF);
+                    sa = (byte)((source >> 24) & 0xFF);
+                    sr = (byte)((source >> 16) & 0xFF);
+                    sg = (byte)((source >> 8) & 0xFF);
+                    sb = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         sa = (byte)(((sa * variableEnabled[parentContainer + i]) + 255) >> 8);
@@ -102,17 +102,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     if (sa != 0)
                     {
-                        na = (byte)((address[previousAddress + index] >> 24) & 0xFF);
-                        nri = (byte)((address[previousAddress + index] >> 16) & 0xFF);
-                        ngi = (byte)((address[previousAddress + index] >> 8) & 0xFF);
-                        nbi = (byte)((address[previousAddress + index]) & 0xFF);
+                        na = (byte)((destination[destinationOffset + index] >> 24) & 0xFF);
+                        nri = (byte)((destination[destinationOffset + index] >> 16) & 0xFF);
+                        ngi = (byte)((destination[destinationOffset + index] >> 8) & 0xFF);
+                        nbi = (byte)((destination[destinationOffset + index]) & 0xFF);
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
                         rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
                         rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + index] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
+                        destination[destinationOffset + index] = ((na << 24) + (rr << 16) + (rg << 8) + rb);
                     }
                 }
             }
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Four bytes per pixel in R, G, B, A order on both sides.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             int i = 0;
             int index;
@@ -131,38 +131,38 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 4;
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sr = containerSet[variableEnabled + index];
-                    sg = containerSet[variableEnabled + index + 1];
-                    sb = containerSet[variableEnabled + index + 2];
-                    sa = containerSet[variableEnabled + index + 3];
-                    if (parentContainer[idHandle + i] < 255)
+                    sr = source[variableEnabled + index];
+                    sg = source[variableEnabled + index + 1];
+                    sb = source[variableEnabled + index + 2];
+                    sa = source[variableEnabled + index + 3];
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        sa = (byte)((sa * parentContainer[idHandle + i] + 255) >> 8);
-                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
-                        sg = (byte)((sg * parentContainer[idHandle + i] + 255) >> 8);
-                        sb = (byte)((sb * parentContainer[idHandle + i] + 255) >> 8);
+                        sa = (byte)((sa * parentContainer[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[maskOffset + i] + 255) >> 8);
+                        sg = (byte)((sg * parentContainer[maskOffset + i] + 255) >> 8);
+                        sb = (byte)((sb * parentContainer[maskOffset + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
-                        na = address[previousAddress + index + 3];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
+                        na = destination[destinationOffset + index + 3];
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
                         rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
                         rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
-                        address[previousAddress + index + 3] = na;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
+                        destination[destinationOffset + index + 3] = na;
                     }
                 }
             }
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB colour onto a destination of four bytes per pixel in R, G, B, A order.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             int i = 0;
             int index;
@@ -181,15 +181,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 4;
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    sa = (byte)((containerSet >> 24) & 0xFF);
-                    sr = (byte)((containerSet >> 16) & 0xFF);
-                    sg = (byte)((containerSet >> 8) & 0xFF);
-                    sb = (byte)((containerSet) & 0xFF);
+                    sa = (byte)((source >> 24) & 0xFF);
+                    sr = (byte)((source >> 16) & 0xFF);
+                    sg = (byte)((source >> 8) & 0xFF);
+                    sb = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         sa = (byte)((sa * variableEnabled[parentContainer + i] + 255) >> 8);
@@ -199,20 +199,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     if (sa != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
-                        na = address[previousAddress + index + 3];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
+                        na = destination[destinationOffset + index + 3];
                         rs = (byte)(255 - na);
                         rsa = (byte)(255 - sa);
                         rr = (byte)((Math.Min(sr * na, nri * sa) + ((sr * rs) + (nri * rsa) + 255) >> 8));
                         rg = (byte)((Math.Min(sg * na, ngi * sa) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
                         rb = (byte)((Math.Min(sb * na, nbi * sa) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
                         na = (byte)(sa + na - (((sa * na) + 255) >> 8));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
-                        address[previousAddress + index + 3] = na;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
+                        destination[destinationOffset + index + 3] = na;
                     }
                 }
             }
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Opaque destination with three bytes per pixel: sa is 255, so rs is 0 and only the
         /// destination keeps its uncovered part. The source advances four bytes per pixel.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -232,35 +232,35 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 3;
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sr = containerSet[variableEnabled + (i << 2)];
-                    sg = containerSet[variableEnabled + (i << 2) + 1];
-                    sb = containerSet[variableEnabled + (i << 2) + 2];
-                    destinationAlpha = containerSet[variableEnabled + (i << 2) + 3];
-                    if (parentContainer[idHandle + i] < 255)
+                    sr = source[variableEnabled + (i << 2)];
+                    sg = source[variableEnabled + (i << 2) + 1];
+                    sb = source[variableEnabled + (i << 2) + 2];
+                    destinationAlpha = source[variableEnabled + (i << 2) + 3];
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
-                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
-                        sg = (byte)((sg * parentContainer[idHandle + i] + 255) >> 8);
-                        sb = (byte)((sb * parentContainer[idHandle + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[maskOffset + i] + 255) >> 8);
+                        sg = (byte)((sg * parentContainer[maskOffset + i] + 255) >> 8);
+                        sb = (byte)((sb * parentContainer[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
                         rs = (byte)(255 - sa);
                         var rsa = (byte)(255 - destinationAlpha);
                         rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
                         rg = (byte)((Math.Min(sg * sa, ngi * destinationAlpha) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
                         rb = (byte)((Math.Min(sb * sa, nbi * destinationAlpha) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
                     }
                 }
             }
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed colour onto a three-byte opaque destination. destinationAlpha holds the source
         /// alpha after the mask.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -280,15 +280,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             byte nbi, rb;
             byte ngi, rg;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 index = i * 3;
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    destinationAlpha = (byte)((containerSet >> 24) & 0xFF);
-                    sr = (byte)((containerSet >> 16) & 0xFF);
-                    sg = (byte)((containerSet >> 8) & 0xFF);
-                    sb = (byte)((containerSet) & 0xFF);
+                    destinationAlpha = (byte)((source >> 24) & 0xFF);
+                    sr = (byte)((source >> 16) & 0xFF);
+                    sg = (byte)((source >> 8) & 0xFF);
+                    sb = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
@@ -298,17 +298,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + index];
-                        ngi = address[previousAddress + index + 1];
-                        nbi = address[previousAddress + index + 2];
+                        nri = destination[destinationOffset + index];
+                        ngi = destination[destinationOffset + index + 1];
+                        nbi = destination[destinationOffset + index + 2];
                         rs = (byte)(255 - sa);
                         var rsa = (byte)(255 - destinationAlpha);
                         rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
                         rg = (byte)((Math.Min(sg * sa, ngi * destinationAlpha) + ((sg * rs) + (ngi * rsa) + 255) >> 8));
                         rb = (byte)((Math.Min(sb * sa, nbi * destinationAlpha) + ((sb * rs) + (nbi * rsa) + 255) >> 8));
-                        address[previousAddress + index] = rr;
-                        address[previousAddress + index + 1] = rg;
-                        address[previousAddress + index + 2] = rb;
+                        destination[destinationOffset + index] = rr;
+                        destination[destinationOffset + index + 1] = rg;
+                        destination[destinationOffset + index + 2] = rb;
                     }
                 }
             }
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Grey with an alpha source onto a one-byte grey destination. Here both the alpha and
         /// the grey value are scaled by the mask.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -326,24 +326,24 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte destinationAlpha;
             byte rs;
             byte nri, rr;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
-                if (parentContainer[idHandle + i] != 0)
+                if (parentContainer[maskOffset + i] != 0)
                 {
-                    sr = containerSet[variableEnabled + (i << 1)];
-                    destinationAlpha = containerSet[variableEnabled + (i << 1) + 1];
-                    if (parentContainer[idHandle + i] < 255)
+                    sr = source[variableEnabled + (i << 1)];
+                    destinationAlpha = source[variableEnabled + (i << 1) + 1];
+                    if (parentContainer[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[idHandle + i] + 255) >> 8);
-                        sr = (byte)((sr * parentContainer[idHandle + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * parentContainer[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + i];
+                        nri = destination[destinationOffset + i];
                         rs = (byte)(255 - sa);
                         var rsa = (byte)(255 - destinationAlpha);
                         rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
-                        address[previousAddress + i] = rr;
+                        destination[destinationOffset + i] = rr;
                     }
                 }
             }
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// A grey colour packed with grey in the low byte and alpha in the next byte. The upper
         /// bytes are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -361,12 +361,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte destinationAlpha;
             byte rs;
             byte nri, rr;
-            for (; i < outputMap; ++i)
+            for (; i < count; ++i)
             {
                 if (variableEnabled[parentContainer + i] != 0)
                 {
-                    destinationAlpha = (byte)((containerSet >> 8) & 0xFF);
-                    sr = (byte)((containerSet) & 0xFF);
+                    destinationAlpha = (byte)((source >> 8) & 0xFF);
+                    sr = (byte)((source) & 0xFF);
                     if (variableEnabled[parentContainer + i] < 255)
                     {
                         destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
@@ -374,11 +374,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     if (destinationAlpha != 0)
                     {
-                        nri = address[previousAddress + i];
+                        nri = destination[destinationOffset + i];
                         rs = (byte)(255 - sa);
                         var rsa = (byte)(255 - destinationAlpha);
                         rr = (byte)((Math.Min(sr * sa, nri * destinationAlpha) + ((sr * rs) + (nri * rsa) + 255) >> 8));
-                        address[previousAddress + i] = rr;
+                        destination[destinationOffset + i] = rr;
                     }
                 }
             }

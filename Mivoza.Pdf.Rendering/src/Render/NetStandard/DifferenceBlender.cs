@@ -11,41 +11,41 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         public DifferenceBlender() { }
 
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
-            int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
+            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             {
                 // outputMap is the pixel count. Each of the destination, source and mask is read
                 // from its own start offset, so the caller must ensure all three hold outputMap
                 // pixels from there.
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // A zero mask byte leaves the destination pixel untouched.
-                    if (parentContainer[idHandle + i] != 0)
+                    if (parentContainer[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(containerSet[variableEnabled + i] >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet[variableEnabled + i] >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet[variableEnabled + i] >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet[variableEnabled + i] & 0xFF);
+                        byte aa = (byte)(source[variableEnabled + i] >> 24 & 0xFF);
+                        byte bb = (byte)(source[variableEnabled + i] >> 16 & 0xFF);
+                        byte cc = (byte)(source[variableEnabled + i] >> 8 & 0xFF);
+                        byte ee = (byte)(source[variableEnabled + i] & 0xFF);
                         // Partial coverage scales the colour channels as well as alpha, keeping
                         // the source premultiplied. Full coverage (255) skips the multiply so it
                         // stays exact. Example: 200 at mask 128 gives (25600 + 255) >> 8 = 100.
-                        if (parentContainer[idHandle + i] < 255)
+                        if (parentContainer[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * parentContainer[idHandle + i] + 255 >> 8);
-                            cc = (byte)(cc * parentContainer[idHandle + i] + 255 >> 8);
-                            ee = (byte)(ee * parentContainer[idHandle + i] + 255 >> 8);
-                            aa = (byte)(aa * parentContainer[idHandle + i] + 255 >> 8);
+                            bb = (byte)(bb * parentContainer[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * parentContainer[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * parentContainer[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
                         }
                         // A source whose alpha is zero after masking would change nothing, so the
                         // read-modify-write is skipped.
                         if (aa != 0)
                         {
-                            a = (byte)(address[previousAddress + i] >> 24 & 0xFF);
-                            b = (byte)(address[previousAddress + i] >> 16 & 0xFF);
-                            c = (byte)(address[previousAddress + i] >> 8 & 0xFF);
-                            e = (byte)(address[previousAddress + i] & 0xFF);
+                            a = (byte)(destination[destinationOffset + i] >> 24 & 0xFF);
+                            b = (byte)(destination[destinationOffset + i] >> 16 & 0xFF);
+                            c = (byte)(destination[destinationOffset + i] >> 8 & 0xFF);
+                            e = (byte)(destination[destinationOffset + i] & 0xFF);
                             // Both products are at most 255 * 255, so the int arithmetic never
                             // overflows. For opaque pixels with source 100 and backdrop 50: 150 -
                             // ((2 * 12750 + 255) >> 8) = 150 - 100 = 50.
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
                             // The shifts must use the new values. Alpha is recomputed last because
                             // the colour lines above still need the old backdrop alpha.
-                            address[previousAddress + i] = (a << 24) + (b << 16) + (c << 8) + e;
+                            destination[destinationOffset + i] = (a << 24) + (b << 16) + (c << 8) + e;
                         }
                     }
                 }
@@ -68,21 +68,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same as the per-pixel overload, with one solid ARGB colour in containerSet for every
         /// pixel.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
-            int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
+            int source, byte[] variableEnabled, int parentContainer)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (variableEnabled[parentContainer + i] != 0)
                     {
                         byte a, b, c, e;
                         // The colour is unpacked again on every pixel because mask scaling below
                         // overwrites these locals.
-                        byte aa = (byte)(containerSet >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet & 0xFF);
+                        byte aa = (byte)(source >> 24 & 0xFF);
+                        byte bb = (byte)(source >> 16 & 0xFF);
+                        byte cc = (byte)(source >> 8 & 0xFF);
+                        byte ee = (byte)(source & 0xFF);
                         if (variableEnabled[parentContainer + i] < 255)
                         {
                             bb = (byte)(bb * variableEnabled[parentContainer + i] + 255 >> 8);
@@ -92,15 +92,15 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         if (aa != 0)
                         {
-                            a = (byte)(address[previousAddress + i] >> 24 & 0xFF);
-                            b = (byte)(address[previousAddress + i] >> 16 & 0xFF);
-                            c = (byte)(address[previousAddress + i] >> 8 & 0xFF);
-                            e = (byte)(address[previousAddress + i] & 0xFF);
+                            a = (byte)(destination[destinationOffset + i] >> 24 & 0xFF);
+                            b = (byte)(destination[destinationOffset + i] >> 16 & 0xFF);
+                            c = (byte)(destination[destinationOffset + i] >> 8 & 0xFF);
+                            e = (byte)(destination[destinationOffset + i] & 0xFF);
                             b = (byte)(bb + b - (2 * Math.Min(a * bb, b * aa) + 255 >> 8));
                             c = (byte)(cc + c - (2 * Math.Min(a * cc, c * aa) + 255 >> 8));
                             e = (byte)(ee + e - (2 * Math.Min(a * ee, e * aa) + 255 >> 8));
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
-                            address[previousAddress + i] = (a << 24) + (b << 16) + (c << 8) + e;
+                            destination[destinationOffset + i] = (a << 24) + (b << 16) + (c << 8) + e;
                         }
                     }
                 }
@@ -111,43 +111,43 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// In byte buffers a pixel is 4 bytes: the three colour bytes at offsets 0 to 2 and alpha
         /// at offset 3, in both the source and the destination.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
-            byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
+            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[idHandle + i] != 0)
+                    if (parentContainer[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte bb = containerSet[variableEnabled + 4 * i];
-                        byte cc = containerSet[variableEnabled + 4 * i + 1];
-                        byte ee = containerSet[variableEnabled + 4 * i + 2];
-                        byte dd = containerSet[variableEnabled + 4 * i + 3];
-                        if (parentContainer[idHandle + i] < 255)
+                        byte bb = source[variableEnabled + 4 * i];
+                        byte cc = source[variableEnabled + 4 * i + 1];
+                        byte ee = source[variableEnabled + 4 * i + 2];
+                        byte dd = source[variableEnabled + 4 * i + 3];
+                        if (parentContainer[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * parentContainer[idHandle + i] + 255 >> 8);
-                            cc = (byte)(cc * parentContainer[idHandle + i] + 255 >> 8);
-                            ee = (byte)(ee * parentContainer[idHandle + i] + 255 >> 8);
-                            dd = (byte)(dd * parentContainer[idHandle + i] + 255 >> 8);
+                            bb = (byte)(bb * parentContainer[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * parentContainer[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * parentContainer[maskOffset + i] + 255 >> 8);
+                            dd = (byte)(dd * parentContainer[maskOffset + i] + 255 >> 8);
                         }
                         
                         if (dd != 0)
                         {
-                            b = address[previousAddress + 4 * i];
-                            c = address[previousAddress + 4 * i + 1];
-                            e = address[previousAddress + 4 * i + 2];
+                            b = destination[destinationOffset + 4 * i];
+                            c = destination[destinationOffset + 4 * i + 1];
+                            e = destination[destinationOffset + 4 * i + 2];
                             // Backdrop alpha is read before the colour formulas, which weight the
                             // source by it.
-                            a = address[previousAddress + 4 * i + 3];
+                            a = destination[destinationOffset + 4 * i + 3];
                             b = (byte)(bb + b - (2 * Math.Min(bb * a, b * dd) + 255 >> 8));
                             c = (byte)(cc + c - (2 * Math.Min(cc * a, c * dd) + 255 >> 8));
                             e = (byte)(ee + e - (2 * Math.Min(ee * a, e * dd) + 255 >> 8));
                             a = (byte)(dd + a - (dd * a + 255 >> 8));
-                            address[previousAddress + 4 * i] = b;
-                            address[previousAddress + 4 * i + 1] = c;
-                            address[previousAddress + 4 * i + 2] = e;
-                            address[previousAddress + 4 * i + 3] = a;
+                            destination[destinationOffset + 4 * i] = b;
+                            destination[destinationOffset + 4 * i + 1] = c;
+                            destination[destinationOffset + 4 * i + 2] = e;
+                            destination[destinationOffset + 4 * i + 3] = a;
                         }
                     }
                 }
@@ -158,19 +158,19 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid-colour variant for byte buffers. The colour arrives as a packed ARGB int, but the
         /// result is written in the 4-byte layout.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
-            int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
+            int source, byte[] variableEnabled, int parentContainer)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (variableEnabled[parentContainer + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(containerSet >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet & 0xFF);
+                        byte aa = (byte)(source >> 24 & 0xFF);
+                        byte bb = (byte)(source >> 16 & 0xFF);
+                        byte cc = (byte)(source >> 8 & 0xFF);
+                        byte ee = (byte)(source & 0xFF);
                         if (variableEnabled[parentContainer + i] < 255)
                         {
                             bb = (byte)(bb * variableEnabled[parentContainer + i] + 255 >> 8);
@@ -180,18 +180,18 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         if (aa != 0)
                         {
-                            b = address[previousAddress + 4 * i];
-                            c = address[previousAddress + 4 * i + 1];
-                            e = address[previousAddress + 4 * i + 2];
-                            a = address[previousAddress + 4 * i + 3];
+                            b = destination[destinationOffset + 4 * i];
+                            c = destination[destinationOffset + 4 * i + 1];
+                            e = destination[destinationOffset + 4 * i + 2];
+                            a = destination[destinationOffset + 4 * i + 3];
                             b = (byte)(bb + b - (2 * Math.Min(a * bb, b * aa) + 255 >> 8));
                             c = (byte)(cc + c - (2 * Math.Min(a * cc, c * aa) + 255 >> 8));
                             e = (byte)(ee + e - (2 * Math.Min(a * ee, e * aa) + 255 >> 8));
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
-                            address[previousAddress + 4 * i] = b;
-                            address[previousAddress + 4 * i + 1] = c;
-                            address[previousAddress + 4 * i + 2] = e;
-                            address[previousAddress + 4 * i + 3] = a;
+                            destination[destinationOffset + 4 * i] = b;
+                            destination[destinationOffset + 4 * i + 1] = c;
+                            destination[destinationOffset + 4 * i + 2] = e;
+                            destination[destinationOffset + 4 * i + 3] = a;
                         }
                     }
                 }

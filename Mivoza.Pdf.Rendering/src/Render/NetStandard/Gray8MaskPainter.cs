@@ -7,9 +7,9 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         private PdfGray8RenderingSurface maskSurface;
 
-        internal Gray8MaskPainter(PdfGray8RenderingSurface address)
+        internal Gray8MaskPainter(PdfGray8RenderingSurface surface)
         {
-            this.maskSurface = address;
+            this.maskSurface = surface;
         }
 
         internal override IMaskRenderingSurface GetMaskSurface()
@@ -17,17 +17,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             return this.maskSurface;
         }
 
-        internal override void PaintScanline(Scanline address)
+        internal override void PaintScanline(Scanline scanline)
         {
-            int row = address.Row;
+            int row = scanline.Row;
 
-            int count = address.SpanCount();
+            int count = scanline.SpanCount();
             for (int i = 1; i <= count; i++)
             {
-                CoverageSpan span = address.Spans[i];
+                CoverageSpan span = scanline.Spans[i];
                 // Coverage bytes are copied one per pixel from uriList, starting at
                 // span.outputMap, span.previousAddress bytes long. Spans are numbered from 1.
-                System.Buffer.BlockCopy(address.Coverage, span.CoverageOffset, this.maskSurface.Bitmap, (row - this.maskSurface.Bounds.Y1) * this.maskSurface.PixelWidth + span.X - this.maskSurface.Bounds.X1, span.Length);
+                System.Buffer.BlockCopy(scanline.Coverage, span.CoverageOffset, this.maskSurface.Bitmap, (row - this.maskSurface.Bounds.Y1) * this.maskSurface.PixelWidth + span.X - this.maskSurface.Bounds.X1, span.Length);
             }
         }
     }

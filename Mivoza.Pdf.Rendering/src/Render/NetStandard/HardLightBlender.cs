@@ -9,32 +9,32 @@ namespace Mivoza.Pdf.Render.NetStandard
     {
         public HardLightBlender() { }
 
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
-            int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
+            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[idHandle + i] != 0)
+                    if (parentContainer[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(containerSet[variableEnabled + i] >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet[variableEnabled + i] >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet[variableEnabled + i] >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet[variableEnabled + i] & 0xFF);
+                        byte aa = (byte)(source[variableEnabled + i] >> 24 & 0xFF);
+                        byte bb = (byte)(source[variableEnabled + i] >> 16 & 0xFF);
+                        byte cc = (byte)(source[variableEnabled + i] >> 8 & 0xFF);
+                        byte ee = (byte)(source[variableEnabled + i] & 0xFF);
                         // Only alpha is scaled by the mask here; the colour channels stay as read.
                         // The 2*s < alpha test and the formulas therefore compare unscaled colour
                         // against masked alpha.
-                        if (parentContainer[idHandle + i] < 255)
+                        if (parentContainer[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[idHandle + i] + 255 >> 8);
+                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
-                            a = (byte)(address[previousAddress + i] >> 24 & 0xFF);
-                            b = (byte)(address[previousAddress + i] >> 16 & 0xFF);
-                            c = (byte)(address[previousAddress + i] >> 8 & 0xFF);
-                            e = (byte)(address[previousAddress + i] & 0xFF);
+                            a = (byte)(destination[destinationOffset + i] >> 24 & 0xFF);
+                            b = (byte)(destination[destinationOffset + i] >> 16 & 0xFF);
+                            c = (byte)(destination[destinationOffset + i] >> 8 & 0xFF);
+                            e = (byte)(destination[destinationOffset + i] & 0xFF);
                             // d and f are the backdrop and source transparency. Where alpha is
                             // full, their terms drop out.
                             byte d = (byte)(255 - a);
@@ -51,7 +51,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             // Colours are computed before alpha because both branches read the
                             // backdrop alpha a.
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
-                            address[previousAddress + i] = (a << 24) + (b << 16) + (c << 8) + e;
+                            destination[destinationOffset + i] = (a << 24) + (b << 16) + (c << 8) + e;
                         }
                     }
                 }
@@ -61,29 +61,29 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Hard light with one solid ARGB colour under a per-pixel mask.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, 
-            int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
+            int source, byte[] variableEnabled, int parentContainer)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (variableEnabled[parentContainer + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(containerSet >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet & 0xFF);
+                        byte aa = (byte)(source >> 24 & 0xFF);
+                        byte bb = (byte)(source >> 16 & 0xFF);
+                        byte cc = (byte)(source >> 8 & 0xFF);
+                        byte ee = (byte)(source & 0xFF);
                         if (variableEnabled[parentContainer + i] < 255)
                         {
                             aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
-                            a = (byte)(address[previousAddress + i] >> 24 & 0xFF);
-                            b = (byte)(address[previousAddress + i] >> 16 & 0xFF);
-                            c = (byte)(address[previousAddress + i] >> 8 & 0xFF);
-                            e = (byte)(address[previousAddress + i] & 0xFF);
+                            a = (byte)(destination[destinationOffset + i] >> 24 & 0xFF);
+                            b = (byte)(destination[destinationOffset + i] >> 16 & 0xFF);
+                            c = (byte)(destination[destinationOffset + i] >> 8 & 0xFF);
+                            e = (byte)(destination[destinationOffset + i] & 0xFF);
                             byte d = (byte)(255 - a);
                             byte f = (byte)(255 - aa);
                             int l = aa * a;
@@ -91,7 +91,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             c = (byte)((2 * cc < aa ? 2 * cc * c + cc * d + c * f : l - 2 * (a - c) * (aa - cc) + cc * d + c * f + 255) >> 8);
                             e = (byte)((2 * ee < aa ? 2 * ee * e + ee * d + e * f : l - 2 * (a - e) * (aa - ee) + ee * d + e * f + 255) >> 8);
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
-                            address[previousAddress + i] = (a << 24) + (b << 16) + (c << 8) + e;
+                            destination[destinationOffset + i] = (a << 24) + (b << 16) + (c << 8) + e;
                         }
                     }
                 }
@@ -101,29 +101,29 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Hard light on 4-byte pixels, with colour in bytes 0 to 2 and alpha in byte 3.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
-            byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
+            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[idHandle + i] != 0)
+                    if (parentContainer[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte bb = containerSet[variableEnabled + 4 * i];
-                        byte cc = containerSet[variableEnabled + 4 * i + 1];
-                        byte ee = containerSet[variableEnabled + 4 * i + 2];
-                        byte aa = containerSet[variableEnabled + 4 * i + 3];
-                        if (parentContainer[idHandle + i] < 255)
+                        byte bb = source[variableEnabled + 4 * i];
+                        byte cc = source[variableEnabled + 4 * i + 1];
+                        byte ee = source[variableEnabled + 4 * i + 2];
+                        byte aa = source[variableEnabled + 4 * i + 3];
+                        if (parentContainer[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[idHandle + i] + 255 >> 8);
+                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
-                            b = address[previousAddress + 4 * i];
-                            c = address[previousAddress + 4 * i + 1];
-                            e = address[previousAddress + 4 * i + 2];
-                            a = address[previousAddress + 4 * i + 3];
+                            b = destination[destinationOffset + 4 * i];
+                            c = destination[destinationOffset + 4 * i + 1];
+                            e = destination[destinationOffset + 4 * i + 2];
+                            a = destination[destinationOffset + 4 * i + 3];
                             byte d = (byte)(255 - a);
                             byte f = (byte)(255 - aa);
                             int l = aa * a;
@@ -131,10 +131,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                             c = (byte)((2 * cc < aa ? 2 * cc * c + cc * d + c * f : l - 2 * (a - c) * (aa - cc) + cc * d + c * f + 255) >> 8);
                             e = (byte)((2 * ee < aa ? 2 * ee * e + ee * d + e * f : l - 2 * (a - e) * (aa - ee) + ee * d + e * f + 255) >> 8);
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
-                            address[previousAddress + 4 * i] = b;
-                            address[previousAddress + 4 * i + 1] = c;
-                            address[previousAddress + 4 * i + 2] = e;
-                            address[previousAddress + 4 * i + 3] = a;
+                            destination[destinationOffset + 4 * i] = b;
+                            destination[destinationOffset + 4 * i + 1] = c;
+                            destination[destinationOffset + 4 * i + 2] = e;
+                            destination[destinationOffset + 4 * i + 3] = a;
                         }
                     }
                 }
@@ -144,29 +144,29 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Hard light of a packed solid colour into a 4-byte buffer.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, 
-            int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
+            int source, byte[] variableEnabled, int parentContainer)
         {
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (variableEnabled[parentContainer + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(containerSet >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet & 0xFF);
+                        byte aa = (byte)(source >> 24 & 0xFF);
+                        byte bb = (byte)(source >> 16 & 0xFF);
+                        byte cc = (byte)(source >> 8 & 0xFF);
+                        byte ee = (byte)(source & 0xFF);
                         if (variableEnabled[parentContainer + i] < 255)
                         {
                             aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
-                            b = address[previousAddress + 4 * i];
-                            c = address[previousAddress + 4 * i + 1];
-                            e = address[previousAddress + 4 * i + 2];
-                            a = address[previousAddress + 4 * i + 3];
+                            b = destination[destinationOffset + 4 * i];
+                            c = destination[destinationOffset + 4 * i + 1];
+                            e = destination[destinationOffset + 4 * i + 2];
+                            a = destination[destinationOffset + 4 * i + 3];
                             byte d = (byte)(255 - a);
                             byte f = (byte)(255 - aa);
                             int l = aa * a;
@@ -174,10 +174,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                             c = (byte)((2 * cc < aa ? 2 * cc * c + cc * d + c * f : l - 2 * (a - c) * (aa - cc) + cc * d + c * f + 255) >> 8);
                             e = (byte)((2 * ee < aa ? 2 * ee * e + ee * d + e * f : l - 2 * (a - e) * (aa - ee) + ee * d + e * f + 255) >> 8);
                             a = (byte)(aa + a - (aa * a + 255 >> 8));
-                            address[previousAddress + 4 * i] = b;
-                            address[previousAddress + 4 * i + 1] = c;
-                            address[previousAddress + 4 * i + 2] = e;
-                            address[previousAddress + 4 * i + 3] = a;
+                            destination[destinationOffset + 4 * i] = b;
+                            destination[destinationOffset + 4 * i + 1] = c;
+                            destination[destinationOffset + 4 * i + 2] = e;
+                            destination[destinationOffset + 4 * i + 3] = a;
                         }
                     }
                 }
@@ -188,34 +188,34 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Hard light into a 3-byte RGB target with no alpha channel. The backdrop is taken as
         /// fully opaque, and no alpha is written back.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, 
-            byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, 
+            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // A backdrop alpha of 255 makes f zero, so the terms that keep the source where the
             // backdrop is transparent vanish.
             byte d = 255;
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[idHandle + i] != 0)
+                    if (parentContainer[maskOffset + i] != 0)
                     {
                         byte b, c, e;
-                        byte bb = containerSet[variableEnabled + 4 * i];
-                        byte cc = containerSet[variableEnabled + 4 * i + 1];
-                        byte ee = containerSet[variableEnabled + 4 * i + 2];
-                        byte aa = containerSet[variableEnabled + 4 * i + 3];
-                        if (parentContainer[idHandle + i] < 255)
+                        byte bb = source[variableEnabled + 4 * i];
+                        byte cc = source[variableEnabled + 4 * i + 1];
+                        byte ee = source[variableEnabled + 4 * i + 2];
+                        byte aa = source[variableEnabled + 4 * i + 3];
+                        if (parentContainer[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[idHandle + i] + 255 >> 8);
+                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
                         }
                         
                         if (aa != 0)
                         {
                             // The destination stride is 3 bytes per pixel, while the source stays
                             // at 4.
-                            b = address[previousAddress + 3 * i];
-                            c = address[previousAddress + 3 * i + 1];
-                            e = address[previousAddress + 3 * i + 2];
+                            b = destination[destinationOffset + 3 * i];
+                            c = destination[destinationOffset + 3 * i + 1];
+                            e = destination[destinationOffset + 3 * i + 2];
                             byte f = (byte)(255 - d);
                             byte g = (byte)(255 - aa);
                             // With d fixed at 255, l is aa * 255, the most the screen branch can
@@ -224,9 +224,9 @@ namespace Mivoza.Pdf.Render.NetStandard
                             b = (byte)((2 * bb < aa ? 2 * bb * b + bb * f + b * g : l - 2 * (d - b) * (aa - bb) + bb * f + b * g + 255) >> 8);
                             c = (byte)((2 * cc < aa ? 2 * cc * c + cc * f + c * g : l - 2 * (d - c) * (aa - cc) + cc * f + c * g + 255) >> 8);
                             e = (byte)((2 * ee < aa ? 2 * ee * e + ee * f + e * g : l - 2 * (d - e) * (aa - ee) + ee * f + e * g + 255) >> 8);
-                            address[previousAddress + 3 * i] = b;
-                            address[previousAddress + 3 * i + 1] = c;
-                            address[previousAddress + 3 * i + 2] = e;
+                            destination[destinationOffset + 3 * i] = b;
+                            destination[destinationOffset + 3 * i + 1] = c;
+                            destination[destinationOffset + 3 * i + 2] = e;
                         }
                     }
                 }
@@ -236,38 +236,38 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid-colour hard light into an opaque 3-byte RGB target.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, 
-            int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, 
+            int source, byte[] variableEnabled, int parentContainer)
         {
             byte d = 255;
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (variableEnabled[parentContainer + i] != 0)
                     {
                         byte b, c, e;
-                        byte aa = (byte)(containerSet >> 24 & 0xFF);
-                        byte bb = (byte)(containerSet >> 16 & 0xFF);
-                        byte cc = (byte)(containerSet >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet & 0xFF);
+                        byte aa = (byte)(source >> 24 & 0xFF);
+                        byte bb = (byte)(source >> 16 & 0xFF);
+                        byte cc = (byte)(source >> 8 & 0xFF);
+                        byte ee = (byte)(source & 0xFF);
                         if (variableEnabled[parentContainer + i] < 255)
                         {
                             aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
-                            b = address[previousAddress + 3 * i];
-                            c = address[previousAddress + 3 * i + 1];
-                            e = address[previousAddress + 3 * i + 2];
+                            b = destination[destinationOffset + 3 * i];
+                            c = destination[destinationOffset + 3 * i + 1];
+                            e = destination[destinationOffset + 3 * i + 2];
                             byte f = (byte)(255 - d);
                             byte g = (byte)(255 - aa);
                             int l = aa * d;
                             b = (byte)((2 * bb < aa ? 2 * bb * b + bb * f + b * g : l - 2 * (d - b) * (aa - bb) + bb * f + b * g + 255) >> 8);
                             c = (byte)((2 * cc < aa ? 2 * cc * c + cc * f + c * g : l - 2 * (d - c) * (aa - cc) + cc * f + c * g + 255) >> 8);
                             e = (byte)((2 * ee < aa ? 2 * ee * e + ee * f + e * g : l - 2 * (d - e) * (aa - ee) + ee * f + e * g + 255) >> 8);
-                            address[previousAddress + 3 * i] = b;
-                            address[previousAddress + 3 * i + 1] = c;
-                            address[previousAddress + 3 * i + 2] = e;
+                            destination[destinationOffset + 3 * i] = b;
+                            destination[destinationOffset + 3 * i + 1] = c;
+                            destination[destinationOffset + 3 * i + 2] = e;
                         }
                     }
                 }
@@ -278,34 +278,34 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Hard light into a 1-byte grayscale target with an opaque backdrop. The source uses 2
         /// bytes per pixel: gray, then alpha.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, 
-            byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, 
+            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte d = 255;
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[idHandle + i] != 0)
+                    if (parentContainer[maskOffset + i] != 0)
                     {
                         byte b;
-                        byte ee = containerSet[variableEnabled + 2 * i];
-                        byte aa = containerSet[variableEnabled + 2 * i + 1];
-                        if (parentContainer[idHandle + i] < 255)
+                        byte ee = source[variableEnabled + 2 * i];
+                        byte aa = source[variableEnabled + 2 * i + 1];
+                        if (parentContainer[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[idHandle + i] + 255 >> 8);
+                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
                             // The destination holds one byte per pixel, so it is indexed by i
                             // alone.
-                            b = address[previousAddress + i];
+                            b = destination[destinationOffset + i];
                             byte f = (byte)(255 - d);
                             byte g = (byte)(255 - aa);
                             int l = aa * d;
                             // The same two-branch rule as the colour variants, applied to the
                             // single gray channel.
                             b = (byte)((2 * ee < aa ? 2 * ee * b + ee * f + b * g : l - 2 * (d - b) * (aa - ee) + ee * f + b * g + 255) >> 8);
-                            address[previousAddress + i] = b;
+                            destination[destinationOffset + i] = b;
                         }
                     }
                 }
@@ -316,30 +316,30 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray hard light. The packed value holds alpha in bits 8 to 15 and gray in the low
         /// byte, and the higher bits are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, 
-            int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, 
+            int source, byte[] variableEnabled, int parentContainer)
         {
             byte d = 255;
             {
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (variableEnabled[parentContainer + i] != 0)
                     {
                         byte b;
-                        byte aa = (byte)(containerSet >> 8 & 0xFF);
-                        byte ee = (byte)(containerSet & 0xFF);
+                        byte aa = (byte)(source >> 8 & 0xFF);
+                        byte ee = (byte)(source & 0xFF);
                         if (variableEnabled[parentContainer + i] < 255)
                         {
                             aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
-                            b = address[previousAddress + i];
+                            b = destination[destinationOffset + i];
                             byte f = (byte)(255 - d);
                             byte g = (byte)(255 - aa);
                             int l = aa * d;
                             b = (byte)((2 * ee < aa ? 2 * ee * b + ee * f + b * g : l - 2 * (d - b) * (aa - ee) + ee * f + b * g + 255) >> 8);
-                            address[previousAddress + i] = b;
+                            destination[destinationOffset + i] = b;
                         }
                     }
                 }

@@ -16,29 +16,29 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends packed ARGB source pixels into packed ARGB destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // Pins the destination, source and mask arrays so raw pointers can walk them. Offsets
             // are not range-checked, so the caller must keep previousAddress, variableEnabled and
             // idHandle plus outputMap inside each array.
-            fixed (int* pa = address)
-            fixed (int* pv = containerSet)
+            fixed (int* pa = destination)
+            fixed (int* pv = source)
             fixed (byte* pd = parentContainer)
             {
                 byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
-                int* psa = pa + previousAddress;
+                int* psa = pa + destinationOffset;
                 int* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
+                byte* pds = pd + maskOffset;
 
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     // A zero mask value leaves the destination pixel exactly as it was, with no
                     // arithmetic done.
@@ -104,36 +104,36 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a packed ARGB color into packed ARGB destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The color channels of the single source color are extracted once before the loop
             // because they are the same for every pixel.
             byte ba, br, bg, bb, na, nr, ng, nb, mr, mg, mb, mi;
-            byte nr1 = (byte)((containerSet >> 16) & 0xFF);
-            byte ng1 = (byte)((containerSet >> 8) & 0xFF);
-            byte nb1 = (byte)(containerSet & 0xFF);
+            byte nr1 = (byte)((source >> 16) & 0xFF);
+            byte ng1 = (byte)((source >> 8) & 0xFF);
+            byte nb1 = (byte)(source & 0xFF);
 
-            fixed (int* pa = address)
+            fixed (int* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 // Here psa walks the mask and pvs walks the destination, the reverse of the
                 // pixel-source overload.
                 byte* psa = pv + parentContainer;
-                int* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                int* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
                         // Alpha is re-read from the color on every pixel because the mask step
                         // below overwrites mi.
-                        mi = (byte)((containerSet >> 24) & 0xFF);
+                        mi = (byte)((source >> 24) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -171,28 +171,28 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends four byte per pixel source pixels into four byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // In four-byte buffers the channel order is red, green, blue, alpha, which differs
             // from the packed integer layout.
             byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
-                for (int i = 0; i < outputMap; i++)
+                byte* pds = pd + maskOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -243,32 +243,32 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a packed ARGB color into four byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The color channels are read once from the packed integer, and the results are
             // written in byte order red, green, blue, alpha.
             byte ba, br, bg, bb, na, nr, ng, nb, mr, mg, mb, mi;
-            byte nr1 = (byte)((containerSet >> 16) & 0xFF);
-            byte ng1 = (byte)((containerSet >> 8) & 0xFF);
-            byte nb1 = (byte)(containerSet & 0xFF);
+            byte nr1 = (byte)((source >> 16) & 0xFF);
+            byte ng1 = (byte)((source >> 8) & 0xFF);
+            byte nb1 = (byte)(source & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 24) & 0xFF);
+                        mi = (byte)((source >> 24) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -309,30 +309,30 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends four byte per pixel source pixels into opaque three byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // The destination has no alpha channel and is treated as fully opaque, so its colors
             // need no premultiply and no alpha is written.
             const byte ba = 255; //Total alpha
             byte br, bg, bb, nr, ng, nb, ma, mr, mg, mb, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
+                byte* pds = pd + maskOffset;
 
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -384,33 +384,33 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a packed ARGB color into opaque three byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The destination is opaque three-byte, so the alpha is fixed at 255 and no alpha byte
             // is stored.
             const byte ba = 255; //Total alpha
             byte br, bg, bb, nr, ng, nb, mr, mg, mb, mi;
-            byte nr1 = (byte)((containerSet >> 16) & 0xFF);
-            byte ng1 = (byte)((containerSet >> 8) & 0xFF);
-            byte nb1 = (byte)(containerSet & 0xFF);
+            byte nr1 = (byte)((source >> 16) & 0xFF);
+            byte ng1 = (byte)((source >> 8) & 0xFF);
+            byte nb1 = (byte)(source & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 24) & 0xFF);
+                        mi = (byte)((source >> 24) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -448,28 +448,28 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends gray and alpha source pixels into opaque gray destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // The destination is opaque gray, one byte per pixel, with alpha fixed at 255.
             const byte ba = 255; //Total alpha
             byte na, mr, mg, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
-                for (int i = 0; i < outputMap; i++)
+                byte* pds = pd + maskOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -504,30 +504,30 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a gray and alpha color into opaque gray destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The gray color packs gray in the low byte and alpha in the next byte up.
             const byte ba = 255; //Total alpha
             byte na, mr, mg, mi;
-            byte ng1 = (byte)((containerSet) & 0xFF);
+            byte ng1 = (byte)((source) & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 8) & 0xFF);
+                        mi = (byte)((source >> 8) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -552,27 +552,27 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends gray and alpha source pixels into gray and alpha destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // The destination is two bytes per pixel, gray then alpha, and both are updated.
             byte ba, na, mr, mg, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
-                for (int i = 0; i < outputMap; i++)
+                byte* pds = pd + maskOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -607,30 +607,30 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a gray and alpha color into gray and alpha destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             byte ba, na, mr, mg, mi;
             // The gray value is the low byte of containerSet; the alpha is read from the next byte
             // inside the loop.
-            byte ng1 = (byte)((containerSet) & 0xFF);
+            byte ng1 = (byte)((source) & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 8) & 0xFF);
+                        mi = (byte)((source >> 8) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 

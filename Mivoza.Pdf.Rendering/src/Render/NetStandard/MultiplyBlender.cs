@@ -14,28 +14,28 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends packed ARGB source pixels into packed ARGB destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // Pins the buffers for pointer access. The caller must keep every offset plus
             // outputMap inside its array, because the indexing is not checked.
-            fixed (int* pa = address)
-            fixed (int* pv = containerSet)
+            fixed (int* pa = destination)
+            fixed (int* pv = source)
             fixed (byte* pd = parentContainer)
             {
                 byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
-                int* psa = pa + previousAddress;
+                int* psa = pa + destinationOffset;
                 int* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
+                byte* pds = pd + maskOffset;
 
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -102,34 +102,34 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a packed ARGB color into packed ARGB destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The color channels are extracted once before the loop because they are the same for
             // every destination pixel.
             byte ba, br, bg, bb, na, nr, ng, nb, mr, mg, mb, mi;
-            byte nr1 = (byte)((containerSet >> 16) & 0xFF);
-            byte ng1 = (byte)((containerSet >> 8) & 0xFF);
-            byte nb1 = (byte)(containerSet & 0xFF);
+            byte nr1 = (byte)((source >> 16) & 0xFF);
+            byte ng1 = (byte)((source >> 8) & 0xFF);
+            byte nb1 = (byte)(source & 0xFF);
 
-            fixed (int* pa = address)
+            fixed (int* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 // psa is the mask cursor and pvs the destination cursor here.
                 byte* psa = pv + parentContainer;
-                int* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                int* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
                         // Alpha is re-read each pixel because mi is scaled by the mask below.
-                        mi = (byte)((containerSet >> 24) & 0xFF);
+                        mi = (byte)((source >> 24) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -177,27 +177,27 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends four byte per pixel source pixels into four byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // Four-byte buffers store red, green, blue, alpha in that order.
             byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
-                for (int i = 0; i < outputMap; i++)
+                byte* pds = pd + maskOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -259,32 +259,32 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a packed ARGB color into four byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The packed color is split once; destination writes use the byte order red, green,
             // blue, alpha.
             byte ba, br, bg, bb, na, nr, ng, nb, mr, mg, mb, mi;
-            byte nr1 = (byte)((containerSet >> 16) & 0xFF);
-            byte ng1 = (byte)((containerSet >> 8) & 0xFF);
-            byte nb1 = (byte)(containerSet & 0xFF);
+            byte nr1 = (byte)((source >> 16) & 0xFF);
+            byte ng1 = (byte)((source >> 8) & 0xFF);
+            byte nb1 = (byte)(source & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 24) & 0xFF);
+                        mi = (byte)((source >> 24) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -335,30 +335,30 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends four byte per pixel source pixels into opaque three byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // The destination is opaque three-byte, so its alpha is treated as 255 and no alpha is
             // written.
             const byte ba = 255; //Total alpha
             byte ma, br, bg, bb, nr, ng, nb, na, mr, mg, mb, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
+                byte* pds = pd + maskOffset;
 
-                for (int i = 0; i < outputMap; i++)
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -410,33 +410,33 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a packed ARGB color into opaque three byte per pixel destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             // The destination is opaque, so the alpha is fixed at 255 and only three color bytes
             // per pixel are read and written.
             const byte ba = 255; //Total alpha
             byte ma, br, bg, bb, nr, ng, nb, na, mr, mg, mb, mi;
-            byte nr1 = (byte)((containerSet >> 16) & 0xFF);
-            byte ng1 = (byte)((containerSet >> 8) & 0xFF);
-            byte nb1 = (byte)(containerSet & 0xFF);
+            byte nr1 = (byte)((source >> 16) & 0xFF);
+            byte ng1 = (byte)((source >> 8) & 0xFF);
+            byte nb1 = (byte)(source & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 24) & 0xFF);
+                        mi = (byte)((source >> 24) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -474,28 +474,28 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends gray and alpha source pixels into opaque gray destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // The destination is opaque gray, one byte per pixel.
             const byte ba = 255; //Total alpha
             byte na, mr, mg, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
-                for (int i = 0; i < outputMap; i++)
+                byte* pds = pd + maskOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -527,31 +527,31 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a gray and alpha color into opaque gray destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             const byte ba = 255; //Total alpha
             byte na, mr, mg, mi;
             // The gray value is in the low byte; the alpha is in the next byte and is read per
             // pixel.
-            byte ng1 = (byte)((containerSet) & 0xFF);
+            byte ng1 = (byte)((source) & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 8) & 0xFF);
+                        mi = (byte)((source >> 8) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
@@ -578,27 +578,27 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends gray and alpha source pixels into gray and alpha destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source pixels.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source pixels.</param>
         /// <param name="variableEnabled">Starting element in the source.</param>
         /// <param name="parentContainer">Opacity mask.</param>
-        /// <param name="idHandle">Starting element in the opacity mask.</param>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet,
-            int variableEnabled, byte[] parentContainer, int idHandle)
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source,
+            int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // The destination is gray and alpha, two bytes per pixel, and both are updated.
             byte ba, na, mr, mg, mi;
 
-            fixed (byte* pa = address)
-            fixed (byte* pv = containerSet)
+            fixed (byte* pa = destination)
+            fixed (byte* pv = source)
             fixed (byte* pd = parentContainer)
             {
-                byte* psa = pa + previousAddress;
+                byte* psa = pa + destinationOffset;
                 byte* pvs = pv + variableEnabled;
-                byte* pds = pd + idHandle;
-                for (int i = 0; i < outputMap; i++)
+                byte* pds = pd + maskOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (pds[i] != 0)
                     {
@@ -634,29 +634,29 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Overridden. Blends a gray and alpha color into gray and alpha destination pixels through an opacity mask.
         /// </summary>
-        /// <param name="address">Destination pixels.</param>
-        /// <param name="previousAddress">Starting element in the destination.</param>
-        /// <param name="outputMap">Number of pixels to blend.</param>
-        /// <param name="containerSet">Source color.</param>
+        /// <param name="destination">Destination pixels.</param>
+        /// <param name="destinationOffset">Starting element in the destination.</param>
+        /// <param name="count">Number of pixels to blend.</param>
+        /// <param name="source">Source color.</param>
         /// <param name="variableEnabled">Opacity mask.</param>
         /// <param name="parentContainer">Starting element in the opacity mask.</param>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet,
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source,
             byte[] variableEnabled, int parentContainer)
         {
             byte ba, na, mr, mg, mi;
             // Gray comes from the low byte and alpha from the byte above it.
-            byte ng1 = (byte)((containerSet) & 0xFF);
+            byte ng1 = (byte)((source) & 0xFF);
 
-            fixed (byte* pa = address)
+            fixed (byte* pa = destination)
             fixed (byte* pv = variableEnabled)
             {
                 byte* psa = pv + parentContainer;
-                byte* pvs = pa + previousAddress;
-                for (int i = 0; i < outputMap; i++)
+                byte* pvs = pa + destinationOffset;
+                for (int i = 0; i < count; i++)
                 {
                     if (psa[i] != 0)
                     {
-                        mi = (byte)((containerSet >> 8) & 0xFF);
+                        mi = (byte)((source >> 8) & 0xFF);
                         if (psa[i] < byte.MaxValue)
                             mi = (byte)((mi * psa[i] + 255) >> 8);
 
