@@ -165,33 +165,33 @@ namespace Mivoza.Pdf.Rendering
             cancelRequested                = true;
         }
 
-        internal void BeginRender(PdfRenderingSurface address, BoundingBox previousAddress, PdfStandardRectangle outputMap, PdfStandardRectangle containerSet, PdfRendererSettings variableEnabled, int parentContainer, double idHandle)
+        internal void BeginRender(PdfRenderingSurface surface, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, int rotation, double userUnit)
         {
             // The parameters shadow the fields. Here containerSet is the visible box, stored in
             // the field as LLX, LLY, URX, URY.
-            this.visibleArea        = new double[] { containerSet.LLX, containerSet.LLY, containerSet.URX, containerSet.URY };
+            this.visibleArea        = new double[] { visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY };
 
-            address.Clear(variableEnabled.BackgroundColor);
+            surface.Clear(settings.BackgroundColor);
             // Alpha is flattened onto white only when no background colour was set.
-            address.FlattenOntoWhite      = !variableEnabled.BackgroundColorSpecified;
+            surface.FlattenOntoWhite      = !settings.BackgroundColorSpecified;
 
             // Moves the bounds to the origin and keeps their size. For example, (100, 200, 700,
             // 1000) becomes (0, 0, 600, 800). The shifted bounds go to both the surface and Init.
-            previousAddress.X2          = previousAddress.X2 - previousAddress.X1;
-            previousAddress.Y2          = previousAddress.Y2 - previousAddress.Y1;
-            previousAddress.X1          = 0;
-            previousAddress.Y1          = 0;
-            address.Bounds              = previousAddress;
+            pageImageBounds.X2          = pageImageBounds.X2 - pageImageBounds.X1;
+            pageImageBounds.Y2          = pageImageBounds.Y2 - pageImageBounds.Y1;
+            pageImageBounds.X1          = 0;
+            pageImageBounds.Y1          = 0;
+            surface.Bounds              = pageImageBounds;
 
             if (this.graphicRenderer == null)
             {
                 this.graphicRenderer    = new SurfaceGraphicRenderer(new Dictionary<object,object>());
             }
-            var initialMatrix           = this.graphicRenderer.GetRenderingMatrix(outputMap.LLX, outputMap.LLY, outputMap.URX, outputMap.URY, parentContainer);
+            var initialMatrix           = this.graphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, rotation);
             
             // The scale folds in idHandle. With idHandle 2 at 144 DPI, the factor is 2 * 144 / 72
             // = 4.
-            this.graphicRenderer.Init(address, initialMatrix, previousAddress, outputMap, parentContainer, idHandle * variableEnabled.DpiX / 72d, idHandle * variableEnabled.DpiY / 72d, variableEnabled.SnapRectanglesToGrid);
+            this.graphicRenderer.Init(surface, initialMatrix, pageImageBounds, pageBox, rotation, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings.SnapRectanglesToGrid);
         }
 
         internal void EndRender()
@@ -204,16 +204,16 @@ namespace Mivoza.Pdf.Rendering
         /// Replays the command list from address onward, using the settings in previousAddress and
         /// skipping the kinds they switch off.
         /// </summary>
-        internal void RenderCommands(PdfRenderNode address, PdfRendererSettings previousAddress)
+        internal void RenderCommands(PdfRenderNode node, PdfRendererSettings settings)
         {
             PdfMatrix calcMatrix;
             PdfMatrix mTemp             = null;
             PdfMatrix imageMatrix       = null;
-            var scaleX                  = previousAddress.DpiX / 72d;
-            var scaleY                  = previousAddress.DpiY / 72d;
+            var scaleX                  = settings.DpiX / 72d;
+            var scaleY                  = settings.DpiY / 72d;
 
             // Commands form a singly linked list, and a null node ends the replay.
-            while (address != null)
+            while (node != null)
             {
                 if (cancelRequested)
                 {
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Rendering
 
                 // Scales the node's matrix from points to pixels. At 144 DPI both factors are 2,
                 // so a TX of 10 becomes 20.
-                calcMatrix              = new PdfMatrix(address.RenderingMatrix);
+                calcMatrix              = new PdfMatrix(node.RenderingMatrix);
                 calcMatrix.M11          *= scaleX;
                 calcMatrix.M12          *= scaleX;
                 calcMatrix.M21          *= scaleY;
@@ -231,88 +231,88 @@ namespace Mivoza.Pdf.Rendering
                 calcMatrix.TY           *= scaleY;
 
                 // Commands not listed below are passed over without drawing.
-                switch (address.Command)
+                switch (node.Command)
                 {
                     case PdfRenderCommand.SaveGraphicsState:
-                        graphicRenderer.SaveGraphicsState(address, calcMatrix);
+                        graphicRenderer.SaveGraphicsState(node, calcMatrix);
                         break;
                     case PdfRenderCommand.RestoreGraphicsState:
-                        graphicRenderer.RestoreGraphicsState(address, calcMatrix);
+                        graphicRenderer.RestoreGraphicsState(node, calcMatrix);
                         break;
                     case PdfRenderCommand.SetBlendMode:
-                        graphicRenderer.SetBlendMode(address);
+                        graphicRenderer.SetBlendMode(node);
                         break;
                     case PdfRenderCommand.StrokePath:
                         // Flag bit 1 marks a path drawn for text, which RenderText governs. Other
                         // paths follow RenderGraphics.
-                        if ((address.Flags & 1) == 1)
+                        if ((node.Flags & 1) == 1)
                         {
-                            if (!previousAddress.RenderText)
+                            if (!settings.RenderText)
                             {                                
                                 // Advance before continue, because continue skips the advance at
                                 // the bottom of the loop.
-                                address = address.Next;
+                                node = node.Next;
                                 continue;
                             }
                         }
-                        else if (!previousAddress.RenderGraphics)
+                        else if (!settings.RenderGraphics)
                         {
-                            address                 = address.Next;
+                            node                 = node.Next;
                             continue;
                         }
-                        graphicRenderer.StrokePath(address, calcMatrix);
+                        graphicRenderer.StrokePath(node, calcMatrix);
                         break;
                     case PdfRenderCommand.FillPath:
-                        if ((address.Flags & 1) == 1)
+                        if ((node.Flags & 1) == 1)
                         {
-                            if (!previousAddress.RenderText)
+                            if (!settings.RenderText)
                             {                              
-                                address = address.Next;
+                                node = node.Next;
                                 continue;
                             }
                         }
-                        else if (!previousAddress.RenderGraphics)
+                        else if (!settings.RenderGraphics)
                         {
-                            address = address.Next;
+                            node = node.Next;
                             continue;
                         }
-                        graphicRenderer.FillPath(address, calcMatrix);
+                        graphicRenderer.FillPath(node, calcMatrix);
                         break;
                     case PdfRenderCommand.ClipPath:
-                        graphicRenderer.ClipPath(address, calcMatrix);
+                        graphicRenderer.ClipPath(node, calcMatrix);
                         break;
                     case PdfRenderCommand.ClipStrokePath:
-                        graphicRenderer.ClipStrokePath(address, calcMatrix);
+                        graphicRenderer.ClipStrokePath(node, calcMatrix);
                         break;
                     case PdfRenderCommand.EndClip:
                         graphicRenderer.ApplyClipPath();
                         break;
                     case PdfRenderCommand.FillShading:
-                        if (!previousAddress.RenderGraphics)
+                        if (!settings.RenderGraphics)
                         {                           
-                            address = address.Next;
+                            node = node.Next;
                             continue;
                         }
-                        graphicRenderer.FillShading(address, calcMatrix);
+                        graphicRenderer.FillShading(node, calcMatrix);
                         break;
                     case PdfRenderCommand.FillImage:
-                        if (!previousAddress.RenderImages)
+                        if (!settings.RenderImages)
                         {                            
-                            address = address.Next;
+                            node = node.Next;
                             continue;
                         }
                         object bitmap1                 = null;
                         // Locking on the node keeps two threads from scaling the same image at
                         // once. Writes to the shared cache take the cache's own lock as well.
-                        lock (address)
+                        lock (node)
                         {
-                            if (!this.imageCache.TryGetValue(address, out bitmap1))
+                            if (!this.imageCache.TryGetValue(node, out bitmap1))
                             {
                                 mTemp                   = new PdfMatrix(calcMatrix);
-                                bitmap1                = GraphicRenderer.ScaleImage(address, calcMatrix, mTemp);
+                                bitmap1                = GraphicRenderer.ScaleImage(node, calcMatrix, mTemp);
                                 lock (this.imageCache)
                                 {
-                                    this.imageCache[address] = bitmap1;
+                                    this.imageCache[node] = bitmap1;
                                     this.imageCache[bitmap1] = mTemp;
                                 }
                             }
@@ -328,21 +328,21 @@ namespace Mivoza.Pdf.Rendering
                             GraphicRenderer.PrepareImage((GraphicImage)bitmap1);
                         }
 
-                        graphicRenderer.RenderImage(address, (GraphicImage)bitmap1, calcMatrix, mTemp);
+                        graphicRenderer.RenderImage(node, (GraphicImage)bitmap1, calcMatrix, mTemp);
                         break;
                     // Not gated by RenderImages, so the mask still clips when images are turned
                     // off.
                     case PdfRenderCommand.ClipImageMask:
                         object bitmap2                 = null;
-                        lock (address)
+                        lock (node)
                         {
-                            if (!this.imageCache.TryGetValue(address, out bitmap2))
+                            if (!this.imageCache.TryGetValue(node, out bitmap2))
                             {
                                 mTemp                   = new PdfMatrix(calcMatrix);
-                                bitmap2                = GraphicRenderer.ScaleClipImageMask(address, calcMatrix, mTemp);
+                                bitmap2                = GraphicRenderer.ScaleClipImageMask(node, calcMatrix, mTemp);
                                 lock (this.imageCache)
                                 {
-                                    this.imageCache[address] = bitmap2;
+                                    this.imageCache[node] = bitmap2;
                                     this.imageCache[bitmap2] = mTemp;
                                 }
                             }
@@ -353,40 +353,40 @@ namespace Mivoza.Pdf.Rendering
                                 this.imageCache.Clear();
                             }
                         }
-                        graphicRenderer.RenderClipImageMask(address, (GraphicImage)bitmap2, calcMatrix, mTemp);
+                        graphicRenderer.RenderClipImageMask(node, (GraphicImage)bitmap2, calcMatrix, mTemp);
                         break;
                     case PdfRenderCommand.FillImageWithMask:
-                        if (!previousAddress.RenderImages)
+                        if (!settings.RenderImages)
                         {
-                            address = address.Next;
+                            node = node.Next;
                             continue;
                         }
                         object bitmap3                 = null;
                         object bitmap3Mask            = null;
-                        lock (address)
+                        lock (node)
                         {
-                            if (!this.imageCache.TryGetValue(address, out bitmap3))
+                            if (!this.imageCache.TryGetValue(node, out bitmap3))
                             {
                                 // DisplayItem holds the image and its mask as a two-element array.
-                                var para                = address.DisplayItem as object[];
+                                var para                = node.DisplayItem as object[];
                                 var bm                  = para[0] as GraphicImage;
                                 var mask                = para[1] as GraphicImage;
                                 mTemp                   = new PdfMatrix(calcMatrix);
                                 // Temporary nodes carry the image and the mask on their own, so
                                 // each goes through the plain image or mask scaler.
-                                var part                = new PdfRenderNode(address);
+                                var part                = new PdfRenderNode(node);
                                 part.Command            = PdfRenderCommand.FillImage;
                                 part.DisplayItem        = bm;
                                 bitmap3                = GraphicRenderer.ScaleImage(part, calcMatrix, mTemp);
                                 imageMatrix             = new PdfMatrix(calcMatrix);
-                                var cmd                 = new PdfRenderNode(address);
+                                var cmd                 = new PdfRenderNode(node);
                                 cmd.Command             = PdfRenderCommand.ClipImageMask;
                                 cmd.DisplayItem         = mask;
                                 bitmap3Mask            = GraphicRenderer.ScaleClipImageMask(cmd, calcMatrix, imageMatrix);
 
                                 lock (this.imageCache)
                                 {
-                                    this.imageCache[address] = bitmap3;
+                                    this.imageCache[node] = bitmap3;
                                     // The cached value holds the image matrix, the mask matrix and
                                     // the scaled mask, read back below in that order.
                                     this.imageCache[bitmap3] = new object[] { mTemp, imageMatrix, bitmap3Mask };
@@ -406,24 +406,24 @@ namespace Mivoza.Pdf.Rendering
                             GraphicRenderer.PrepareImage((GraphicImage)bitmap3);
                         }
 
-                        graphicRenderer.RenderImageWithMask(address, (GraphicImage)bitmap3, (GraphicImage)bitmap3Mask, calcMatrix, mTemp, imageMatrix);
+                        graphicRenderer.RenderImageWithMask(node, (GraphicImage)bitmap3, (GraphicImage)bitmap3Mask, calcMatrix, mTemp, imageMatrix);
                         break;
                     case PdfRenderCommand.FillImageMask:
-                        if (!previousAddress.RenderImages)
+                        if (!settings.RenderImages)
                         {
-                            address = address.Next;
+                            node = node.Next;
                             continue;
                         }
                         object bitmap4                 = null;
-                        lock (address)
+                        lock (node)
                         {
-                            if (!this.imageCache.TryGetValue(address, out bitmap4))
+                            if (!this.imageCache.TryGetValue(node, out bitmap4))
                             {
                                 mTemp                   = new PdfMatrix(calcMatrix);
-                                bitmap4                = GraphicRenderer.ScaleImageMask(address, calcMatrix, mTemp);
+                                bitmap4                = GraphicRenderer.ScaleImageMask(node, calcMatrix, mTemp);
                                 lock (this.imageCache)
                                 {
-                                    this.imageCache[address] = bitmap4;
+                                    this.imageCache[node] = bitmap4;
                                     this.imageCache[bitmap4] = mTemp;
                                 }
                             }
@@ -435,51 +435,51 @@ namespace Mivoza.Pdf.Rendering
                             }
                         }
 
-                        graphicRenderer.RenderImageMask(address, (GraphicImage)bitmap4, calcMatrix, mTemp);
+                        graphicRenderer.RenderImageMask(node, (GraphicImage)bitmap4, calcMatrix, mTemp);
                         break;
                     case PdfRenderCommand.BeginPatternTile:
-                        graphicRenderer.BeginPatternTile(address, calcMatrix);
+                        graphicRenderer.BeginPatternTile(node, calcMatrix);
                         break;
                     case PdfRenderCommand.EndPatternTile:
-                        graphicRenderer.EndPatternTile(address, this.imageCache);
+                        graphicRenderer.EndPatternTile(node, this.imageCache);
                         break;
                     case PdfRenderCommand.RenderPattern:
-                        graphicRenderer.RenderPattern(address, calcMatrix, this.imageCache);
+                        graphicRenderer.RenderPattern(node, calcMatrix, this.imageCache);
                         break;
                     case PdfRenderCommand.BeginSoftMask:                    
                         // Soft masks and groups take the bare scale factors rather than a node
                         // matrix.
-                        graphicRenderer.BeginSoftMask(address, scaleX, scaleY);
+                        graphicRenderer.BeginSoftMask(node, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndSoftMask:
-						graphicRenderer.EndSoftMask(address);
+						graphicRenderer.EndSoftMask(node);
                         break;
                     case PdfRenderCommand.SetSoftMask:
-                        graphicRenderer.SetSoftMask(address);
+                        graphicRenderer.SetSoftMask(node);
                         break;
                     case PdfRenderCommand.BeginTransparencyGroup:                    
-                        graphicRenderer.BeginTransparencyGroup(address, scaleX, scaleY);
+                        graphicRenderer.BeginTransparencyGroup(node, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndTransparencyGroup:
-                        graphicRenderer.EndTransparencyGroup(address);
+                        graphicRenderer.EndTransparencyGroup(node);
                         break;
                     case PdfRenderCommand.BeginGroup:
-                        graphicRenderer.BeginGroup(address, scaleX, scaleY);
+                        graphicRenderer.BeginGroup(node, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndGroup:                    
-                        graphicRenderer.EndGroup(address.SoftMask, address.BlendMode);
+                        graphicRenderer.EndGroup(node.SoftMask, node.BlendMode);
                         break;
                     case PdfRenderCommand.BeginType3Glyph:
-                        graphicRenderer.BeginType3Glyph(address, scaleX, scaleY);
+                        graphicRenderer.BeginType3Glyph(node, scaleX, scaleY);
                         break;
                     case PdfRenderCommand.EndType3Glyph:                  
-                        graphicRenderer.EndType3Glyph(address);
+                        graphicRenderer.EndType3Glyph(node);
                         break;
                     case PdfRenderCommand.RenderType3Text:
-                        graphicRenderer.RenderType3Text(address, calcMatrix);
+                        graphicRenderer.RenderType3Text(node, calcMatrix);
                         break;
                 }
-                address             = address.Next;
+                node             = node.Next;
             }
         }
     }

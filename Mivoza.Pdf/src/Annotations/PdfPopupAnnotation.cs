@@ -66,11 +66,11 @@ namespace Mivoza.Pdf.Annotations
 			parent = null;
 		}
 
-		internal void SetParent(PdfAnnotation address)
+		internal void SetParent(PdfAnnotation parentAnnotation)
 		{
 			// Writes the parent's dictionary as the Parent entry, so the address must not be null.
-			AnnotationDictionary[PdfNames.Parent] = address.AnnotationDictionary;
-			parent = address;
+			AnnotationDictionary[PdfNames.Parent] = parentAnnotation.AnnotationDictionary;
+			parent = parentAnnotation;
 		}
 
 		#endregion // Methods

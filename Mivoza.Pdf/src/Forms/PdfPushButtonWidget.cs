@@ -445,7 +445,7 @@ namespace Mivoza.Pdf.Forms
             ProcessFormXObject(this.appearance, "/N");
         }
 
-        private void ProcessFormXObject(PdfAnnotationAppearance appearance, String previousAddress)
+        private void ProcessFormXObject(PdfAnnotationAppearance appearance, String appearanceState)
         {
             double formXObjectWidth = appearance.Width;
             double formXObjectHeight = appearance.Height;
@@ -454,7 +454,7 @@ namespace Mivoza.Pdf.Forms
 
             // Passing true only for the down state lets the border be drawn pressed; the four
             // returned values are the left, bottom, right and top insets used below.
-            double[] border = DrawBorder(appearance, previousAddress == "/D");
+            double[] border = DrawBorder(appearance, appearanceState == "/D");
 
             // The inner box is the appearance minus the borders; for a 100 x 20 form with 1 unit
             // borders it is 98 x 18 starting at (1, 1).

@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Graphics
             rgb[rgbOffset + 2] = (byte)(GrayTable[valueIndex] & 0xFF);
         }
 
-        internal override void ConvertToDevice(double[] componentValues, int componentOffset, double[] outputMap, int outputOffset)
+        internal override void ConvertToDevice(double[] componentValues, int componentOffset, double[] output, int outputOffset)
         {
             int valueIndex = (int)(componentValues[componentOffset] * 255d + 0.5);
 
@@ -229,7 +229,7 @@ namespace Mivoza.Pdf.Graphics
 
             // The average of the three channels is scaled back to 0 to 1. The channels are equal,
             // so this is one channel divided by 255.
-            outputMap[outputOffset] = (((PdfCalGrayColorSpace.GrayTable[valueIndex] >> 16) & 0xFF)
+            output[outputOffset] = (((PdfCalGrayColorSpace.GrayTable[valueIndex] >> 16) & 0xFF)
                                      + ((PdfCalGrayColorSpace.GrayTable[valueIndex] >> 8) & 0xFF)
                                      + (PdfCalGrayColorSpace.GrayTable[valueIndex] & 0xFF)) / 3 / 255d;
         }

@@ -64,13 +64,13 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = (byte)(output[2] * 255.0 + 0.5);
 		}
 
-		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] color, int colorOffset, double[] output, int outputOffset)
 		{
 			double[] gamma = GetParameter(PdfNames.Gamma, new double[] { 1, 1, 1 });
 			double[] m = GetParameter(PdfNames.Matrix, new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 });
-			double a = Math.Pow(Math.Max(0, address[previousAddress]), gamma[0]);
-			double b = Math.Pow(Math.Max(0, address[previousAddress + 1]), gamma[1]);
-			double c = Math.Pow(Math.Max(0, address[previousAddress + 2]), gamma[2]);
+			double a = Math.Pow(Math.Max(0, color[colorOffset]), gamma[0]);
+			double b = Math.Pow(Math.Max(0, color[colorOffset + 1]), gamma[1]);
+			double c = Math.Pow(Math.Max(0, color[colorOffset + 2]), gamma[2]);
 			double x = m[0] * a + m[3] * b + m[6] * c;
 			double y = m[1] * a + m[4] * b + m[7] * c;
 			double z = m[2] * a + m[5] * b + m[8] * c;
@@ -84,13 +84,13 @@ namespace Mivoza.Pdf.Graphics
 			for (int i = 0; i < 3; i++)
 			{
 				double v = Math.Max(0, Math.Min(1, linear[i]));
-				outputMap[containerSet + i] = v <= 0.0031308 ? 12.92 * v : 1.055 * Math.Pow(v, 1 / 2.4) - 0.055;
+				output[outputOffset + i] = v <= 0.0031308 ? 12.92 * v : 1.055 * Math.Pow(v, 1 / 2.4) - 0.055;
 			}
 		}
 
-		internal override PdfColor CreateColor(double[] address)
+		internal override PdfColor CreateColor(double[] components)
 		{
-			return new PdfCalRgbColor(this) { Red = address[0], Green = address[1], Blue = address[2] };
+			return new PdfCalRgbColor(this) { Red = components[0], Green = components[1], Blue = components[2] };
 		}
 	}
 }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Blends packed source pixels onto packed destination pixels. Each int holds alpha in bits
         /// 24-31, red in 16-23, green in 8-15 and blue in 0-7.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -25,9 +25,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             double inverseWeight = 0.0;
             double resultAlpha = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
-                if (parentContainer[idHandle + index] != 0)
+                if (parentContainer[maskOffset + index] != 0)
                 {
                     // Mask and source alpha are read before any colour channel, so fully masked or
                     // fully transparent pixels cost no further work.
@@ -37,20 +37,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // (a * m + 255) >> 8 approximates a * m / 255 and rounds up. For example,
                         // a = 128 and m = 128 give 16639 >> 8 = 64, and a = m = 255 give exactly
                         // 255.
-                        srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 0xFF) >> 8);
+                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 0xFF) >> 8);
                         // An effective alpha of 255 means the source covers the pixel fully, so
                         // the packed source value is copied as is, alpha included.
                         if (srcAlpha == 0xFF)
-                            address[previousAddress + index] = containerSet[variableEnabled + index];
+                            destination[destinationOffset + index] = containerSet[variableEnabled + index];
                         else
                         {
                             srcRed = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
                             srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
                             srcBlue = (byte)(containerSet[variableEnabled + index] & 0xFF);
-                            dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xFF);
-                            dstRed = (byte)((address[previousAddress + index] >> 16) & 0xFF);
-                            dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xFF);
-                            dstBlue = (byte)(address[previousAddress + index] & 0xFF);
+                            dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 0xFF);
+                            dstRed = (byte)((destination[destinationOffset + index] >> 16) & 0xFF);
+                            dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 0xFF);
+                            dstBlue = (byte)(destination[destinationOffset + index] & 0xFF);
                             // The weight is the source's share of the colour, between 0 and 1.
                             weight = srcAlpha / 255.0;
                             // An opaque destination stays opaque, so the plain mix below is
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
                             // An alpha of 128 or more shifted into bit 31 makes the int negative.
                             // Only the bit pattern matters.
-                            address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+                            destination[destinationOffset + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
                         }
                     }
                 }
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same blend as the packed-source version, but with one solid packed colour. The colour
         /// channels are unpacked once, outside the loop.
         /// </summary>
-        internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double inverseWeight = 0.0;
             double resultAlpha = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
                 if (variableEnabled[parentContainer + index] != 0)
                 {
@@ -111,13 +111,13 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Only the alpha is scaled by the mask. The colour channels stay as given.
                         srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
                         if (srcAlpha == 255)
-                            address[previousAddress + index] = containerSet;
+                            destination[destinationOffset + index] = containerSet;
                         else
                         {
-                            dstAlpha = (byte)((address[previousAddress + index] >> 24) & 255);
-                            dstRed = (byte)((address[previousAddress + index] >> 16) & 255);
-                            dstGreen = (byte)((address[previousAddress + index] >> 8) & 255);
-                            dstBlue = (byte)(address[previousAddress + index] & 255);
+                            dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 255);
+                            dstRed = (byte)((destination[destinationOffset + index] >> 16) & 255);
+                            dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 255);
+                            dstBlue = (byte)(destination[destinationOffset + index] & 255);
                             weight = srcAlpha / 255.0;
                             if (dstAlpha != 255)
                             {
@@ -130,7 +130,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
                             dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
                             dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
-                            address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+                            destination[destinationOffset + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
                         }
                     }
                 }
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Blends a four-channel source onto a four-channel destination. Both are laid out R, G, B,
         /// A at four bytes per pixel, so pixel i starts at offset + i * 4.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -153,9 +153,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             double inverseWeight = 0.0;
             double resultAlpha = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
-                if (parentContainer[idHandle + index] != 0)
+                if (parentContainer[maskOffset + index] != 0)
                 {
                     srcAlpha = containerSet[variableEnabled + index * 4 + 3];
                     if (srcAlpha != 0)
@@ -163,14 +163,14 @@ namespace Mivoza.Pdf.Render.NetStandard
                         byte srcRed = containerSet[variableEnabled + index * 4];
                         byte srcGreen = containerSet[variableEnabled + index * 4 + 1];
                         byte srcBlue = containerSet[variableEnabled + index * 4 + 2];
-                        dstRed = address[previousAddress + index * 4];
-                        dstGreen = address[previousAddress + index * 4 + 1];
-                        dstBlue = address[previousAddress + index * 4 + 2];
-                        dstAlpha = address[previousAddress + index * 4 + 3];
+                        dstRed = destination[destinationOffset + index * 4];
+                        dstGreen = destination[destinationOffset + index * 4 + 1];
+                        dstBlue = destination[destinationOffset + index * 4 + 2];
+                        dstAlpha = destination[destinationOffset + index * 4 + 3];
                         // Mask and alpha are combined in floating point, not with the integer
                         // rounding used in the packed versions. There is no fast path for full
                         // coverage. For example, m = 255 and a = 255 give a weight of exactly 1.0.
-                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         if (dstAlpha != 255)
                         {
                             resultAlpha = dstAlpha / 255.0;
@@ -185,10 +185,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                         dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
                         dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
                         // Channels are written back in the same R, G, B, A order they were read.
-                        address[previousAddress + index * 4] = dstRed;
-                        address[previousAddress + index * 4 + 1] = dstGreen;
-                        address[previousAddress + index * 4 + 2] = dstBlue;
-                        address[previousAddress + index * 4 + 3] = dstAlpha;
+                        destination[destinationOffset + index * 4] = dstRed;
+                        destination[destinationOffset + index * 4 + 1] = dstGreen;
+                        destination[destinationOffset + index * 4 + 2] = dstBlue;
+                        destination[destinationOffset + index * 4 + 3] = dstAlpha;
                     }
                 }
                 index++;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a four-channel R, G, B, A buffer. The colour is unpacked from
         /// bits 16-23, 8-15 and 0-7.
         /// </summary>
-        internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -213,7 +213,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             double inverseWeight = 0.0;
             double resultAlpha = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
                 if (variableEnabled[parentContainer + index] != 0)
                 {
@@ -225,17 +225,17 @@ namespace Mivoza.Pdf.Render.NetStandard
                         srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
                         if (srcAlpha == 255)
                         {
-                            address[previousAddress + index * 4] = srcRed;
-                            address[previousAddress + index * 4 + 1] = srcGreen;
-                            address[previousAddress + index * 4 + 2] = srcBlue;
-                            address[previousAddress + index * 4 + 3] = srcAlpha;
+                            destination[destinationOffset + index * 4] = srcRed;
+                            destination[destinationOffset + index * 4 + 1] = srcGreen;
+                            destination[destinationOffset + index * 4 + 2] = srcBlue;
+                            destination[destinationOffset + index * 4 + 3] = srcAlpha;
                         }
                         else
                         {
-                            dstRed = address[previousAddress + index * 4];
-                            dstGreen = address[previousAddress + index * 4 + 1];
-                            dstBlue = address[previousAddress + index * 4 + 2];
-                            dstAlpha = address[previousAddress + index * 4 + 3];
+                            dstRed = destination[destinationOffset + index * 4];
+                            dstGreen = destination[destinationOffset + index * 4 + 1];
+                            dstBlue = destination[destinationOffset + index * 4 + 2];
+                            dstAlpha = destination[destinationOffset + index * 4 + 3];
                             weight = srcAlpha / 255.0;
                             if (dstAlpha != 255)
                             {
@@ -248,10 +248,10 @@ namespace Mivoza.Pdf.Render.NetStandard
                             dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
                             dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
                             dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
-                            address[previousAddress + index * 4] = dstRed;
-                            address[previousAddress + index * 4 + 1] = dstGreen;
-                            address[previousAddress + index * 4 + 2] = dstBlue;
-                            address[previousAddress + index * 4 + 3] = dstAlpha;
+                            destination[destinationOffset + index * 4] = dstRed;
+                            destination[destinationOffset + index * 4 + 1] = dstGreen;
+                            destination[destinationOffset + index * 4 + 2] = dstBlue;
+                            destination[destinationOffset + index * 4 + 3] = dstAlpha;
                         }
                     }
                 }
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Four-channel source onto a three-channel R, G, B destination. The destination has no
         /// alpha and is treated as opaque, so the plain weighted mix is the final result.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstRed = 0;
             byte dstGreen = 0;
@@ -275,9 +275,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             double weight = 0.0;
             double inverseWeight = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
-                if (parentContainer[idHandle + index] != 0)
+                if (parentContainer[maskOffset + index] != 0)
                 {
                     srcAlpha = containerSet[variableEnabled + index * 4 + 3];
                     if (srcAlpha != 0)
@@ -287,20 +287,20 @@ namespace Mivoza.Pdf.Render.NetStandard
                         srcBlue = containerSet[variableEnabled + index * 4 + 2];
                         // Destination pixels are three bytes apart, while source pixels are four
                         // bytes apart.
-                        dstRed = address[previousAddress + index * 3];
-                        dstGreen = address[previousAddress + index * 3 + 1];
-                        dstBlue = address[previousAddress + index * 3 + 2];
+                        dstRed = destination[destinationOffset + index * 3];
+                        dstGreen = destination[destinationOffset + index * 3 + 1];
+                        dstBlue = destination[destinationOffset + index * 3 + 2];
                         // For example, mask 255 and source alpha 128 give a weight of about 0.502.
                         // Each channel then becomes roughly an even mix of the source and
                         // destination.
-                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         inverseWeight = 1.0 - weight;
                         dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
                         dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
                         dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
-                        address[previousAddress + index * 3] = dstRed;
-                        address[previousAddress + index * 3 + 1] = dstGreen;
-                        address[previousAddress + index * 3 + 2] = dstBlue;
+                        destination[destinationOffset + index * 3] = dstRed;
+                        destination[destinationOffset + index * 3 + 1] = dstGreen;
+                        destination[destinationOffset + index * 3 + 2] = dstBlue;
                     }
                 }
                 index++;
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a three-channel buffer with an opaque destination. The mask and
         /// colour alpha are combined in floating point.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstRed = 0;
             byte dstGreen = 0;
@@ -323,23 +323,23 @@ namespace Mivoza.Pdf.Render.NetStandard
             double weight = 0.0;
             double inverseWeight = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
                 // Source alpha is constant for the whole call. When it is 0, the loop writes
                 // nothing.
                 if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
                 {
-                    dstRed = address[previousAddress + index * 3];
-                    dstGreen = address[previousAddress + index * 3 + 1];
-                    dstBlue = address[previousAddress + index * 3 + 2];
+                    dstRed = destination[destinationOffset + index * 3];
+                    dstGreen = destination[destinationOffset + index * 3 + 1];
+                    dstBlue = destination[destinationOffset + index * 3 + 2];
                     weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
                     inverseWeight = 1.0 - weight;
                     dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
                     dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
                     dstRed = (byte)(dstRed * inverseWeight + srcRed * weight);
-                    address[previousAddress + index * 3] = dstRed;
-                    address[previousAddress + index * 3 + 1] = dstGreen;
-                    address[previousAddress + index * 3 + 2] = dstBlue;
+                    destination[destinationOffset + index * 3] = dstRed;
+                    destination[destinationOffset + index * 3 + 1] = dstGreen;
+                    destination[destinationOffset + index * 3 + 2] = dstBlue;
                 }
                 index++;
             }
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source, two bytes per pixel (gray then alpha), onto a one-byte plain
         /// gray destination. The destination has no alpha and is treated as opaque.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstGray = 0;
             byte srcAlpha = 0;
@@ -357,9 +357,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             double weight = 0.0;
             double inverseWeight = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
-                if (parentContainer[idHandle + index] != 0)
+                if (parentContainer[maskOffset + index] != 0)
                 {
                     srcAlpha = containerSet[variableEnabled + index * 2 + 1];
                     if (srcAlpha != 0)
@@ -367,11 +367,11 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // The source gray is at even offsets and its alpha is at the following odd
                         // offset.
                         srcGray = containerSet[variableEnabled + index * 2];
-                        dstGray = address[previousAddress + index];
-                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        dstGray = destination[destinationOffset + index];
+                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         inverseWeight = 1.0 - weight;
                         dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
-                        address[previousAddress + index] = dstGray;
+                        destination[destinationOffset + index] = dstGray;
                     }
                 }
                 index++;
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour onto a plain gray buffer. The value carries gray in bits 0-7 and alpha
         /// in bits 8-15, and higher bits are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstGray = 0;
             byte srcAlpha = (byte)((containerSet >> 8) & 255);
@@ -390,15 +390,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             double weight = 0.0;
             double inverseWeight = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
                 if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
                 {
-                    dstGray = address[previousAddress + index];
+                    dstGray = destination[destinationOffset + index];
                     weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
                     inverseWeight = 1.0 - weight;
                     dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
-                    address[previousAddress + index] = dstGray;
+                    destination[destinationOffset + index] = dstGray;
                 }
                 index++;
             }
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source onto a gray-with-alpha destination, both laid out as gray then
         /// alpha. The alpha is updated with the same union formula used for colour.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
@@ -418,17 +418,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             double inverseWeight = 0.0;
             double resultAlpha = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
-                if (parentContainer[idHandle + index] != 0)
+                if (parentContainer[maskOffset + index] != 0)
                 {
                     srcAlpha = containerSet[variableEnabled + index * 2 + 1];
                     if (srcAlpha != 0)
                     {
                         srcGray = containerSet[variableEnabled + index * 2];
-                        dstGray = address[previousAddress + index * 2];
-                        dstAlpha = address[previousAddress + index * 2 + 1];
-                        weight = parentContainer[idHandle + index] * srcAlpha / 255.0 / 255.0;
+                        dstGray = destination[destinationOffset + index * 2];
+                        dstAlpha = destination[destinationOffset + index * 2 + 1];
+                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         // Only a non-opaque destination changes its alpha and rescales the weight.
                         if (dstAlpha != 255)
                         {
@@ -439,8 +439,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                         }
                         inverseWeight = 1.0 - weight;
                         dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
-                        address[previousAddress + index * 2] = dstGray;
-                        address[previousAddress + index * 2 + 1] = dstAlpha;
+                        destination[destinationOffset + index * 2] = dstGray;
+                        destination[destinationOffset + index * 2 + 1] = dstAlpha;
                     }
                 }
                 index++;
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid gray colour (gray in bits 0-7, alpha in 8-15) onto a gray-with-alpha buffer.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
@@ -460,12 +460,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             double inverseWeight = 0.0;
             double resultAlpha = 0.0;
             int index = 0;
-            while (index < outputMap)
+            while (index < count)
             {
                 if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
                 {
-                    dstGray = address[previousAddress + index * 2];
-                    dstAlpha = address[previousAddress + index * 2 + 1];
+                    dstGray = destination[destinationOffset + index * 2];
+                    dstAlpha = destination[destinationOffset + index * 2 + 1];
                     weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
                     if (dstAlpha != 255)
                     {
@@ -476,8 +476,8 @@ namespace Mivoza.Pdf.Render.NetStandard
                     }
                     inverseWeight = 1.0 - weight;
                     dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
-                    address[previousAddress + index * 2] = dstGray;
-                    address[previousAddress + index * 2 + 1] = dstAlpha;
+                    destination[destinationOffset + index * 2] = dstGray;
+                    destination[destinationOffset + index * 2 + 1] = dstAlpha;
                 }
                 index++;
             }

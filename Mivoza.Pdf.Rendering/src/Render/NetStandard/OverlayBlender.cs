@@ -14,14 +14,14 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// then red, green and blue. Both buffers and the mask are indexed one entry per pixel, so
 		/// each needs at least outputMap entries past its offset.
 		/// </summary>
-		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					// A mask value of zero skips the pixel, so uncovered destination pixels are
 					// never read or rewritten.
-					if (parentContainer[idHandle + index] != 0) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcAlpha = (byte)((containerSet[variableEnabled + index] >> 24) & 0xff);
 						srcRed = (byte)((containerSet[variableEnabled + index] >> 16) & 0xff);
 						srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xff);
@@ -30,8 +30,8 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						// channels are premultiplied from this scaled alpha just below. A full
 						// mask of 255 skips the scaling so coverage cannot shave a step off alpha.
 						// For example, alpha 200 at coverage 128 gives (25600 + 255) >> 8 = 100.
-						if (parentContainer[idHandle + index] < 255) {
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						// A source alpha that rounds down to zero leaves the destination pixel
 						// unchanged, with no write-back.
@@ -42,10 +42,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
-							dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xff);
-							dstRed = (byte)((address[previousAddress + index] >> 16) & 0xff);
-							dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xff);
-							dstBlue = (byte)(address[previousAddress + index] & 0xff);
+							dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 0xff);
+							dstRed = (byte)((destination[destinationOffset + index] >> 16) & 0xff);
+							dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 0xff);
+							dstBlue = (byte)(destination[destinationOffset + index] & 0xff);
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -67,7 +67,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							// The channels are packed back with + instead of |, which gives the
 							// same bits because the fields do not overlap. Alpha values of 128 or
 							// more set the sign bit of the int.
-							address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+							destination[destinationOffset + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
 						}
 					}
 				}
@@ -78,11 +78,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// The same blend as the packed overload, but with one solid ARGB colour applied at every
 		/// pixel. Only the mask varies across the span.
 		/// </summary>
-		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						// The colour is unpacked again on every pixel because the coverage step
 						// below overwrites srcAlpha.
@@ -97,10 +97,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
-							dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xff);
-							dstRed = (byte)((address[previousAddress + index] >> 16) & 0xff);
-							dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xff);
-							dstBlue = (byte)(address[previousAddress + index] & 0xff);
+							dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 0xff);
+							dstRed = (byte)((destination[destinationOffset + index] >> 16) & 0xff);
+							dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 0xff);
+							dstBlue = (byte)(destination[destinationOffset + index] & 0xff);
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -110,7 +110,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstGreen = (byte)((2 * dstGreen < dstAlpha ? 2 * srcGreenPre * dstGreenPre + srcGreenPre * dstInverse + dstGreenPre * srcInverse : (srcGreenPre * (255 + dstAlpha) + dstGreenPre * (255 + srcAlpha) - 2 * dstGreenPre * srcGreenPre - dstAlpha * srcAlpha + 255)) >> 8);
 							dstBlue = (byte)((2 * dstBlue < dstAlpha ? 2 * srcBluePre * dstBluePre + srcBluePre * dstInverse + dstBluePre * srcInverse : (srcBluePre * (255 + dstAlpha) + dstBluePre * (255 + srcAlpha) - 2 * dstBluePre * srcBluePre - dstAlpha * srcAlpha + 255)) >> 8);
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-							address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+							destination[destinationOffset + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
 						}
 					}
 				}
@@ -122,29 +122,29 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// destination. The mask stays one byte per pixel, so the mask index is not multiplied by
 		/// 4.
 		/// </summary>
-		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcRed = containerSet[variableEnabled + 4 * index];
 						srcGreen = containerSet[variableEnabled + 4 * index + 1];
 						srcBlue = containerSet[variableEnabled + 4 * index + 2];
 						srcAlpha = containerSet[variableEnabled + 4 * index + 3];
 						// As in the packed form, only alpha takes the coverage, and
 						// premultiplication carries it into the colour channels.
-						if (parentContainer[idHandle + index] < 255) {
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
-							dstRed = address[previousAddress + 4 * index];
-							dstGreen = address[previousAddress + 4 * index + 1];
-							dstBlue = address[previousAddress + 4 * index + 2];
-							dstAlpha = address[previousAddress + 4 * index + 3];
+							dstRed = destination[destinationOffset + 4 * index];
+							dstGreen = destination[destinationOffset + 4 * index + 1];
+							dstBlue = destination[destinationOffset + 4 * index + 2];
+							dstAlpha = destination[destinationOffset + 4 * index + 3];
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -156,10 +156,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							// Alpha is computed after the colour channels because they still need
 							// the old dstAlpha.
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-							address[previousAddress + 4 * index] = dstRed;
-							address[previousAddress + 4 * index + 1] = dstGreen;
-							address[previousAddress + 4 * index + 2] = dstBlue;
-							address[previousAddress + 4 * index + 3] = dstAlpha;
+							destination[destinationOffset + 4 * index] = dstRed;
+							destination[destinationOffset + 4 * index + 1] = dstGreen;
+							destination[destinationOffset + 4 * index + 2] = dstBlue;
+							destination[destinationOffset + 4 * index + 3] = dstAlpha;
 						}
 					}
 				}
@@ -170,11 +170,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// One solid packed ARGB colour composited onto an RGBA byte destination. The source is
 		/// read in packed order while the destination is written in R, G, B, A byte order.
 		/// </summary>
-		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
@@ -187,10 +187,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * srcAlpha + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * srcAlpha + 255) >> 8);
-							dstRed = address[previousAddress + 4 * index];
-							dstGreen = address[previousAddress + 4 * index + 1];
-							dstBlue = address[previousAddress + 4 * index + 2];
-							dstAlpha = address[previousAddress + 4 * index + 3];
+							dstRed = destination[destinationOffset + 4 * index];
+							dstGreen = destination[destinationOffset + 4 * index + 1];
+							dstBlue = destination[destinationOffset + 4 * index + 2];
+							dstAlpha = destination[destinationOffset + 4 * index + 3];
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -200,10 +200,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstGreen = (byte)((2 * dstGreen < dstAlpha ? 2 * srcGreenPre * dstGreenPre + srcGreenPre * dstInverse + dstGreenPre * srcInverse : (srcGreenPre * (255 + dstAlpha) + dstGreenPre * (255 + srcAlpha) - 2 * dstGreenPre * srcGreenPre - dstAlpha * srcAlpha + 255)) >> 8);
 							dstBlue = (byte)((2 * dstBlue < dstAlpha ? 2 * srcBluePre * dstBluePre + srcBluePre * dstInverse + dstBluePre * srcInverse : (srcBluePre * (255 + dstAlpha) + dstBluePre * (255 + srcAlpha) - 2 * dstBluePre * srcBluePre - dstAlpha * srcAlpha + 255)) >> 8);
 							dstAlpha = (byte)(srcAlpha + dstAlpha - ((srcAlpha * dstAlpha + 255) >> 8));
-							address[previousAddress + 4 * index] = dstRed;
-							address[previousAddress + 4 * index + 1] = dstGreen;
-							address[previousAddress + 4 * index + 2] = dstBlue;
-							address[previousAddress + 4 * index + 3] = dstAlpha;
+							destination[destinationOffset + 4 * index] = dstRed;
+							destination[destinationOffset + 4 * index + 1] = dstGreen;
+							destination[destinationOffset + 4 * index + 2] = dstBlue;
+							destination[destinationOffset + 4 * index + 3] = dstAlpha;
 						}
 					}
 				}
@@ -215,13 +215,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// destination is treated as fully opaque, so dstAlpha stays at 255 and the result alpha is
 		/// never stored.
 		/// </summary>
-		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, srcAlpha, srcRed, srcGreen, srcBlue;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcRed = containerSet[variableEnabled + 4 * index];
 						srcGreen = containerSet[variableEnabled + 4 * index + 1];
 						srcBlue = containerSet[variableEnabled + 4 * index + 2];
@@ -230,16 +230,16 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						srcGreen = (byte)((srcGreen * srcAlpha + 255) >> 8);
 						srcBlue = (byte)((srcBlue * srcAlpha + 255) >> 8);
 						// Here coverage scales all four channels of the premultiplied source.
-						if (parentContainer[idHandle + index] < 255) {
-							srcRed = (byte)((srcRed * parentContainer[idHandle + index] + 255) >> 8);
-							srcGreen = (byte)((srcGreen * parentContainer[idHandle + index] + 255) >> 8);
-							srcBlue = (byte)((srcBlue * parentContainer[idHandle + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcRed = (byte)((srcRed * parentContainer[maskOffset + index] + 255) >> 8);
+							srcGreen = (byte)((srcGreen * parentContainer[maskOffset + index] + 255) >> 8);
+							srcBlue = (byte)((srcBlue * parentContainer[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							dstRed = address[previousAddress + 3 * index];
-							dstGreen = address[previousAddress + 3 * index + 1];
-							dstBlue = address[previousAddress + 3 * index + 2];
+							dstRed = destination[destinationOffset + 3 * index];
+							dstGreen = destination[destinationOffset + 3 * index + 1];
+							dstBlue = destination[destinationOffset + 3 * index + 2];
 							// With dstAlpha fixed at 255, dstInverse is always 0, so the
 							// source-only term drops out. The branch splits at channel 128, where
 							// twice the channel reaches 255 or more.
@@ -255,9 +255,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstRed = (byte)((2 * dstRed < dstAlpha ? 2 * srcRed * dstRed + srcRed * dstInverse + dstRed * srcInverse : (alphaProduct - 2 * (dstAlpha - dstRed) * (srcAlpha - srcRed) + srcRed * dstInverse + dstRed * srcInverse + 255)) >> 8);
 							dstGreen = (byte)((2 * dstGreen < dstAlpha ? 2 * srcGreen * dstGreen + srcGreen * dstInverse + dstGreen * srcInverse : (alphaProduct - 2 * (dstAlpha - dstGreen) * (srcAlpha - srcGreen) + srcGreen * dstInverse + dstGreen * srcInverse + 255)) >> 8);
 							dstBlue = (byte)((2 * dstBlue < dstAlpha ? 2 * srcBlue * dstBlue + srcBlue * dstInverse + dstBlue * srcInverse : (alphaProduct - 2 * (dstAlpha - dstBlue) * (srcAlpha - srcBlue) + srcBlue * dstInverse + dstBlue * srcInverse + 255)) >> 8);
-							address[previousAddress + 3 * index] = dstRed;
-							address[previousAddress + 3 * index + 1] = dstGreen;
-							address[previousAddress + 3 * index + 2] = dstBlue;
+							destination[destinationOffset + 3 * index] = dstRed;
+							destination[destinationOffset + 3 * index + 1] = dstGreen;
+							destination[destinationOffset + 3 * index + 2] = dstBlue;
 						}
 					}
 				}
@@ -268,12 +268,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an RGB destination. It uses the same opaque-destination
 		/// rule and the same formula as the buffer overload above.
 		/// </summary>
-		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, srcAlpha, srcRed, srcGreen, srcBlue;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
@@ -289,18 +289,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							dstRed = address[previousAddress + 3 * index];
-							dstGreen = address[previousAddress + 3 * index + 1];
-							dstBlue = address[previousAddress + 3 * index + 2];
+							dstRed = destination[destinationOffset + 3 * index];
+							dstGreen = destination[destinationOffset + 3 * index + 1];
+							dstBlue = destination[destinationOffset + 3 * index + 2];
 							byte dstInverse = (byte)(255 - dstAlpha);
 							byte srcInverse = (byte)(255 - srcAlpha);
 							int alphaProduct = srcAlpha * dstAlpha;
 							dstRed = (byte)((2 * dstRed < dstAlpha ? 2 * srcRed * dstRed + srcRed * dstInverse + dstRed * srcInverse : (alphaProduct - 2 * (dstAlpha - dstRed) * (srcAlpha - srcRed) + srcRed * dstInverse + dstRed * srcInverse + 255)) >> 8);
 							dstGreen = (byte)((2 * dstGreen < dstAlpha ? 2 * srcGreen * dstGreen + srcGreen * dstInverse + dstGreen * srcInverse : (alphaProduct - 2 * (dstAlpha - dstGreen) * (srcAlpha - srcGreen) + srcGreen * dstInverse + dstGreen * srcInverse + 255)) >> 8);
 							dstBlue = (byte)((2 * dstBlue < dstAlpha ? 2 * srcBlue * dstBlue + srcBlue * dstInverse + dstBlue * srcInverse : (alphaProduct - 2 * (dstAlpha - dstBlue) * (srcAlpha - srcBlue) + srcBlue * dstInverse + dstBlue * srcInverse + 255)) >> 8);
-							address[previousAddress + 3 * index] = dstRed;
-							address[previousAddress + 3 * index + 1] = dstGreen;
-							address[previousAddress + 3 * index + 2] = dstBlue;
+							destination[destinationOffset + 3 * index] = dstRed;
+							destination[destinationOffset + 3 * index + 1] = dstGreen;
+							destination[destinationOffset + 3 * index + 2] = dstBlue;
 						}
 					}
 				}
@@ -312,29 +312,29 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// that is treated as opaque. The source index steps by 2 while the destination and mask
 		/// indices step by 1.
 		/// </summary>
-		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, srcAlpha, srcGray;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcGray = containerSet[variableEnabled + 2 * index];
 						srcAlpha = containerSet[variableEnabled + 2 * index + 1];
 						srcGray = (byte)((srcGray * srcAlpha + 255) >> 8);
-						if (parentContainer[idHandle + index] < 255) {
-							srcGray = (byte)((srcGray * parentContainer[idHandle + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcGray = (byte)((srcGray * parentContainer[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							dstGray = address[previousAddress + index];
+							dstGray = destination[destinationOffset + index];
 							byte dstInverse = (byte)(255 - dstAlpha);
 							byte srcInverse = (byte)(255 - srcAlpha);
 							int alphaProduct = srcAlpha * dstAlpha;
 							// With dstAlpha at 255 the lower branch covers gray below 128. From
 							// 128 upward the complement form applies.
 							dstGray = (byte)((2 * dstGray < dstAlpha ? 2 * srcGray * dstGray + srcGray * dstInverse + dstGray * srcInverse : (alphaProduct - 2 * (dstAlpha - dstGray) * (srcAlpha - srcGray) + srcGray * dstInverse + dstGray * srcInverse + 255)) >> 8);
-							address[previousAddress + index] = dstGray;
+							destination[destinationOffset + index] = dstGray;
 						}
 					}
 				}
@@ -345,12 +345,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid gray-alpha colour held in the low 16 bits of containerSet: alpha in bits 8 to 15,
 		/// gray in bits 0 to 7. Higher bits are ignored.
 		/// </summary>
-		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, srcAlpha, srcGray;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 8) & 0xff);
 						srcGray = (byte)(containerSet & 0xff);
@@ -360,12 +360,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
-							dstGray = address[previousAddress + index];
+							dstGray = destination[destinationOffset + index];
 							byte dstInverse = (byte)(255 - dstAlpha);
 							byte srcInverse = (byte)(255 - srcAlpha);
 							int alphaProduct = srcAlpha * dstAlpha;
 							dstGray = (byte)((2 * dstGray < dstAlpha ? 2 * srcGray * dstGray + srcGray * dstInverse + dstGray * srcInverse : (alphaProduct - 2 * (dstAlpha - dstGray) * (srcAlpha - srcGray) + srcGray * dstInverse + dstGray * srcInverse + 255)) >> 8);
-							address[previousAddress + index] = dstGray;
+							destination[destinationOffset + index] = dstGray;
 						}
 					}
 				}

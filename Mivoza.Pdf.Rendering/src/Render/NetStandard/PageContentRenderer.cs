@@ -29,17 +29,17 @@ namespace Mivoza.Pdf.Render.NetStandard
 		private PdfFontSubstitution fontSubstitution;
 		private Dictionary<long, object> sharedFontCache;
 		private bool stopRequested;
-		internal PageContentRenderer(PdfPage address, int previousAddress, List<PdfRenderingError> outputMap)
+		internal PageContentRenderer(PdfPage pdfPage, int index, List<PdfRenderingError> errors)
 		{
-			this.page = address;
+			this.page = pdfPage;
 			this.activeParsers = new List<RenderingContentParser>();
 			this.stopRequested = false;
 			this.nextGenEngine = false;
-			this.pageIndex = previousAddress;
-			this.renderingErrors = outputMap;
+			this.pageIndex = index;
+			this.renderingErrors = errors;
 		}
 
-		internal PdfRenderNode RenderPage(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		internal PdfRenderNode RenderPage(PdfTileRenderer tileRenderer, double dpiScaleX, double dpiScaleY, PdfRendererSettings settings, Dictionary<string, string> capabilities)
 		{
 			// Falls back to MediaBox when the page has no CropBox. The box is then rebuilt through
 			// BoundingBox, so later code sees the form that BoundingBox gives it.
@@ -62,23 +62,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			// With either of these keys set, and a tile renderer present, the tile renderer
 			// supplies its own matrix instead of the one built above. The surface bounds are also
 			// moved to start at 0,0.
-			if (variableEnabled.ContainsKey("Quadrifoglio") || variableEnabled.ContainsKey("Experimental"))
+			if (capabilities.ContainsKey("Quadrifoglio") || capabilities.ContainsKey("Experimental"))
 			{
 				this.nextGenEngine = true;
-				if (containerSet.RenderingSurface != null)
+				if (settings.RenderingSurface != null)
 				{
-					containerSet.RenderingSurface.BaseSurface.Bounds = new BoundingBox(0, 0, containerSet.RenderingSurface.BaseSurface.Bounds.Width, containerSet.RenderingSurface.BaseSurface.Bounds.Height);
+					settings.RenderingSurface.BaseSurface.Bounds = new BoundingBox(0, 0, settings.RenderingSurface.BaseSurface.Bounds.Width, settings.RenderingSurface.BaseSurface.Bounds.Height);
 				}
-				if (address != null)
+				if (tileRenderer != null)
 				{
-					this.pageMatrix = address.GraphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, this.page.Rotation);
+					this.pageMatrix = tileRenderer.GraphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, this.page.Rotation);
 				}
 			}
 			PdfRenderNode response = null;
 			// Once FreeSelection has run, no parsing starts and the result is null.
 			if (!this.stopRequested)
 			{
-				response = this.RecordPage(address, previousAddress, outputMap, containerSet, variableEnabled);
+				response = this.RecordPage(tileRenderer, dpiScaleX, dpiScaleY, settings, capabilities);
 			}
 			return response;
 		}
@@ -99,31 +99,31 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private PdfRenderNode RecordPage(PdfTileRenderer address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		private PdfRenderNode RecordPage(PdfTileRenderer address, double dpiScaleX, double dpiScaleY, PdfRendererSettings settings, Dictionary<string, string> capabilities)
 		{
 			if (address != null)
 			{
 				// This writes into the caller's dictionary. The next overload reads the key back
 				// to switch buffered image decoding on.
-				variableEnabled["UseBuffer"] = "true";
-				this.recorder = new TileForwardingTreeBuilder(address, containerSet);
+				capabilities["UseBuffer"] = "true";
+				this.recorder = new TileForwardingTreeBuilder(address, settings);
 			}
 			else
 			{
 				this.recorder = new RenderNodeRecorder();
 			}
-			return this.RecordPage(this.recorder, previousAddress, outputMap, containerSet, variableEnabled);
+			return this.RecordPage(this.recorder, dpiScaleX, dpiScaleY, settings, capabilities);
 		}
 
-		private PdfRenderNode RecordPage(RenderNodeRecorder address, double previousAddress, double outputMap, PdfRendererSettings containerSet, Dictionary<string, string> variableEnabled)
+		private PdfRenderNode RecordPage(RenderNodeRecorder address, double dpiScaleX, double dpiScaleY, PdfRendererSettings settings, Dictionary<string, string> capabilities)
 		{
-			this.fontSubstitution = containerSet.FontSubstitution;
-			this.sharedFontCache = containerSet.RenderingSettings;
+			this.fontSubstitution = settings.FontSubstitution;
+			this.sharedFontCache = settings.RenderingSettings;
 			// The flag is set again here from "Quadrifoglio" alone. It replaces whatever
 			// OrderStream set, and it decides whether boxes are pre-transformed with the page
 			// matrix.
-			this.nextGenEngine = variableEnabled.ContainsKey("Quadrifoglio");
-			this.errorHandling = containerSet.ErrorHandling;
+			this.nextGenEngine = capabilities.ContainsKey("Quadrifoglio");
+			this.errorHandling = settings.ErrorHandling;
 
 			PdfStandardRectangle pageBox = this.page.CropBox;
 			if (pageBox == null)
@@ -132,13 +132,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 
 			this.imageDecoderContext = new PdfImageDecoderContext();
-			this.imageDecoderContext.UseBuffer = variableEnabled.ContainsKey("UseBuffer");
-			this.imageDecoderContext.DecodeForRendering = variableEnabled.ContainsKey("FastJpegHandling");
-			this.imageDecoderContext.DecodeForNextGenEngine = variableEnabled.ContainsKey("Quadrifoglio");
-			this.imageDecoderContext.DecodeForNextGenNativeEngine = variableEnabled.ContainsKey("NativeQuadrifoglio");
-            this.imageDecoderContext.DecodeToBgra = variableEnabled.ContainsKey("DecodeToBgra");
-            this.imageDecoderContext.AlignStrideTo4Bytes = variableEnabled.ContainsKey("AlignStrideTo4Bytes");
-            this.imageDecoderContext.Force32BitImages = variableEnabled.ContainsKey("Force32BitImages");
+			this.imageDecoderContext.UseBuffer = capabilities.ContainsKey("UseBuffer");
+			this.imageDecoderContext.DecodeForRendering = capabilities.ContainsKey("FastJpegHandling");
+			this.imageDecoderContext.DecodeForNextGenEngine = capabilities.ContainsKey("Quadrifoglio");
+			this.imageDecoderContext.DecodeForNextGenNativeEngine = capabilities.ContainsKey("NativeQuadrifoglio");
+            this.imageDecoderContext.DecodeToBgra = capabilities.ContainsKey("DecodeToBgra");
+            this.imageDecoderContext.AlignStrideTo4Bytes = capabilities.ContainsKey("AlignStrideTo4Bytes");
+            this.imageDecoderContext.Force32BitImages = capabilities.ContainsKey("Force32BitImages");
 
             PdfStream stream = null;
 			// Contents may be a single stream or an array of streams. An array is joined into one
@@ -206,12 +206,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Annotation appearances are always drawn with text, images and graphics on,
 				// whatever the caller chose. The caller's three values are put back after the
 				// loop.
-				bool containerHotMap = containerSet.RenderText;
-				bool containerHot = containerSet.RenderImages;
-				bool containerHotJavaObject = containerSet.RenderGraphics;
-				containerSet.RenderText = true;
-				containerSet.RenderImages = true;
-				containerSet.RenderGraphics = true;
+				bool containerHotMap = settings.RenderText;
+				bool containerHot = settings.RenderImages;
+				bool containerHotJavaObject = settings.RenderGraphics;
+				settings.RenderText = true;
+				settings.RenderImages = true;
+				settings.RenderGraphics = true;
 				int index = 0;
 				try
 				{
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 							index++;
 							continue;
 						}
-						if (!containerSet.RenderFormFields)
+						if (!settings.RenderFormFields)
 						{
 							index++;
 							continue;
@@ -239,7 +239,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					else
 					{
-						if (!containerSet.RenderAnnotations || this.page.Annotations[index].Hidden || this.page.Annotations[index].Invisible)
+						if (!settings.RenderAnnotations || this.page.Annotations[index].Hidden || this.page.Annotations[index].Invisible)
 						{
 							index++;
 							continue;
@@ -252,9 +252,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				finally
 				{
-				containerSet.RenderText = containerHotMap;
-				containerSet.RenderImages = containerHot;
-				containerSet.RenderGraphics = containerHotJavaObject;
+				settings.RenderText = containerHotMap;
+				settings.RenderImages = containerHot;
+				settings.RenderGraphics = containerHotJavaObject;
 				}
 
 			}
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				// Page content errors are rethrown under both ThrowException and
 				// ThrowExceptionForAnyErrors. Under other policies they are swallowed and nothing
 				// is recorded.
-				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowException || containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				if (settings.ErrorHandling == PdfRenderingErrorHandling.ThrowException || settings.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 				{
 					throw;
 				}
@@ -272,14 +272,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// Data errors are rethrown only under ThrowExceptionForAnyErrors. Otherwise they
 				// are dropped without being recorded.
-				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				if (settings.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 				{
 					throw;
 				}
 			}
 			catch (Exception ex)
 			{
-				if (containerSet.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
+				if (settings.ErrorHandling == PdfRenderingErrorHandling.ThrowExceptionForAnyErrors)
 				{
 					throw;
 				}
@@ -294,10 +294,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Draws one annotation's normal appearance as a form, mapped onto the annotation's Rect.
 		/// </summary>
-		private void DrawAnnotation(PdfAnnotation address)
+		private void DrawAnnotation(PdfAnnotation annotation)
 		{
 			PdfCosStream stream = null;
-			PdfCheckWidget widget = address as PdfCheckWidget;
+			PdfCheckWidget widget = annotation as PdfCheckWidget;
 			if (widget != null)
 			{
 				// A check box uses the appearance for its current state. A widget never gets a
@@ -308,25 +308,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 					stream = appearance.CosDictionary as PdfCosStream;
 				}
 			}
-			else if (address.NormalAppearance != null)
+			else if (annotation.NormalAppearance != null)
 			{
-				stream = address.NormalAppearance.CosDictionary as PdfCosStream;
+				stream = annotation.NormalAppearance.CosDictionary as PdfCosStream;
 			}
 			if (stream == null && widget == null)
 			{
-				if (address.VisualRectangle != null)
+				if (annotation.VisualRectangle != null)
 				{
-					PdfVisualRectangle visualRect = address.VisualRectangle;
+					PdfVisualRectangle visualRect = annotation.VisualRectangle;
 					// An appearance is generated only for a non-widget with a positive width and
 					// height.
 					if (visualRect.Width > 0)
 					{
 						if (visualRect.Height > 0)
 						{
-							address.CreateAppearance(true);
-							if (address.NormalAppearance != null)
+							annotation.CreateAppearance(true);
+							if (annotation.NormalAppearance != null)
 							{
-								stream = address.NormalAppearance.CosDictionary as PdfCosStream;
+								stream = annotation.NormalAppearance.CosDictionary as PdfCosStream;
 							}
 						}
 
@@ -335,7 +335,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			if (stream != null)
 			{
-				PdfCosArray rect = address.CosDictionary[PdfNames.Rect] as PdfCosArray;
+				PdfCosArray rect = annotation.CosDictionary[PdfNames.Rect] as PdfCosArray;
 				if (rect != null)
 				{
 					double left = rect.GetElementAsNumber(0);
@@ -400,46 +400,46 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void AttachHandlers(RenderingContentParser address)
+		private void AttachHandlers(RenderingContentParser parser)
 		{
 			// Every handler added here must be removed in SortQueue. Removal matches on the same
 			// method and target, so the two lists must stay in step.
-			address.SaveState += new SaveStateHandler(this.SaveState);
-			address.RestoreState += new RestoreStateHandler(this.RestoreState);
-			address.BlendModeChanged += new BlendModeHandler(this.SetBlendMode);
-			address.StrokePath += new StrokePathHandler(this.StrokePath);
-			address.FillPath += new FillPathHandler(this.FillPath);
-			address.FillStrokePath += new FillStrokePathHandler(this.FillStrokePath);
-			address.ClipPath += new ClipPathHandler(this.ClipPath);
-			address.PopClip += new PopClipHandler(this.PopClip);
-			address.PaintShading += new ShadingHandler(this.PaintShading);
-			address.AlphaChanged += new AlphaSoftMaskHandler(this.ApplySoftMask);
-			address.DrawImage += new ImageHandler(this.DrawImage);
-			address.DrawMaskedImage += new ImageHandler(this.DrawMaskedImage);
-			address.DrawImageMask += new ImageHandler(this.DrawImageMask);
-			address.DrawForm += new FormXObjectHandler(this.DrawForm);
-			address.SetPattern += new PatternHandler(this.SetTilingPattern);
-			address.ShowText += new ShowTextHandler(this.ShowText);
+			parser.SaveState += new SaveStateHandler(this.SaveState);
+			parser.RestoreState += new RestoreStateHandler(this.RestoreState);
+			parser.BlendModeChanged += new BlendModeHandler(this.SetBlendMode);
+			parser.StrokePath += new StrokePathHandler(this.StrokePath);
+			parser.FillPath += new FillPathHandler(this.FillPath);
+			parser.FillStrokePath += new FillStrokePathHandler(this.FillStrokePath);
+			parser.ClipPath += new ClipPathHandler(this.ClipPath);
+			parser.PopClip += new PopClipHandler(this.PopClip);
+			parser.PaintShading += new ShadingHandler(this.PaintShading);
+			parser.AlphaChanged += new AlphaSoftMaskHandler(this.ApplySoftMask);
+			parser.DrawImage += new ImageHandler(this.DrawImage);
+			parser.DrawMaskedImage += new ImageHandler(this.DrawMaskedImage);
+			parser.DrawImageMask += new ImageHandler(this.DrawImageMask);
+			parser.DrawForm += new FormXObjectHandler(this.DrawForm);
+			parser.SetPattern += new PatternHandler(this.SetTilingPattern);
+			parser.ShowText += new ShowTextHandler(this.ShowText);
 		}
 
-		private void DetachHandlers(RenderingContentParser address)
+		private void DetachHandlers(RenderingContentParser parser)
 		{
-			address.SaveState -= new SaveStateHandler(this.SaveState);
-			address.RestoreState -= new RestoreStateHandler(this.RestoreState);
-			address.BlendModeChanged -= new BlendModeHandler(this.SetBlendMode);
-			address.StrokePath -= new StrokePathHandler(this.StrokePath);
-			address.FillPath -= new FillPathHandler(this.FillPath);
-			address.FillStrokePath -= new FillStrokePathHandler(this.FillStrokePath);
-			address.ClipPath -= new ClipPathHandler(this.ClipPath);
-			address.PopClip -= new PopClipHandler(this.PopClip);
-			address.PaintShading -= new ShadingHandler(this.PaintShading);
-			address.AlphaChanged -= new AlphaSoftMaskHandler(this.ApplySoftMask);
-			address.DrawImage -= new ImageHandler(this.DrawImage);
-			address.DrawMaskedImage -= new ImageHandler(this.DrawMaskedImage);
-			address.DrawImageMask -= new ImageHandler(this.DrawImageMask);
-			address.DrawForm -= new FormXObjectHandler(this.DrawForm);
-			address.SetPattern -= new PatternHandler(this.SetTilingPattern);
-			address.ShowText -= new ShowTextHandler(this.ShowText);
+			parser.SaveState -= new SaveStateHandler(this.SaveState);
+			parser.RestoreState -= new RestoreStateHandler(this.RestoreState);
+			parser.BlendModeChanged -= new BlendModeHandler(this.SetBlendMode);
+			parser.StrokePath -= new StrokePathHandler(this.StrokePath);
+			parser.FillPath -= new FillPathHandler(this.FillPath);
+			parser.FillStrokePath -= new FillStrokePathHandler(this.FillStrokePath);
+			parser.ClipPath -= new ClipPathHandler(this.ClipPath);
+			parser.PopClip -= new PopClipHandler(this.PopClip);
+			parser.PaintShading -= new ShadingHandler(this.PaintShading);
+			parser.AlphaChanged -= new AlphaSoftMaskHandler(this.ApplySoftMask);
+			parser.DrawImage -= new ImageHandler(this.DrawImage);
+			parser.DrawMaskedImage -= new ImageHandler(this.DrawMaskedImage);
+			parser.DrawImageMask -= new ImageHandler(this.DrawImageMask);
+			parser.DrawForm -= new FormXObjectHandler(this.DrawForm);
+			parser.SetPattern -= new PatternHandler(this.SetTilingPattern);
+			parser.ShowText -= new ShowTextHandler(this.ShowText);
 		}
 
 		/// <summary>
@@ -465,7 +465,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.recorder.SetBlendMode(state);
 		}
 
-		private void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, bool outputMap)
+		private void StrokePath(GraphicPath path, PdfRenderingGraphicsState state, bool isTextPath)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
@@ -501,11 +501,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 						return;
 					}
 				}
-				this.recorder.StrokePath(path, state, ctm, outputMap);
+				this.recorder.StrokePath(path, state, ctm, isTextPath);
 			}
 		}
 
-		private void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode outputMap, bool containerSet)
+		private void FillPath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode fillMode, bool isTextPath)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
@@ -520,40 +520,40 @@ namespace Mivoza.Pdf.Render.NetStandard
 						if (state.FillPattern.Shading != null)
 						{
 							this.recorder.SaveGraphicsState(state, ctm);
-							this.recorder.ClipPath(path, state, ctm, outputMap, containerSet);
-							this.recorder.FillShading(state.FillPattern.Shading, state, this.pageMatrix, containerSet, false);
+							this.recorder.ClipPath(path, state, ctm, fillMode, isTextPath);
+							this.recorder.FillShading(state.FillPattern.Shading, state, this.pageMatrix, isTextPath, false);
 							this.recorder.EndClip();
 							state.ClipDepth = (state.ClipDepth - 1);
 							this.recorder.RestoreGraphicsState(state, ctm);
 							return;
 						}
 						this.recorder.SaveGraphicsState(state, ctm);
-						this.recorder.ClipPath(path, state, ctm, outputMap, containerSet);
-						this.recorder.RenderPattern(path, state, this.pageMatrix, containerSet);
+						this.recorder.ClipPath(path, state, ctm, fillMode, isTextPath);
+						this.recorder.RenderPattern(path, state, this.pageMatrix, isTextPath);
 						this.recorder.EndClip();
 						state.ClipDepth = (state.ClipDepth - 1);
 						this.recorder.RestoreGraphicsState(state, ctm);
 						return;
 					}
 				}
-				this.recorder.FillPath(path, state, ctm, outputMap, containerSet);
+				this.recorder.FillPath(path, state, ctm, fillMode, isTextPath);
 			}
 		}
 
-		private void FillStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode outputMap, bool containerSet)
+		private void FillStrokePath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode fillMode, bool isTextPath)
 		{
 			// The fill is drawn before the stroke so that the stroke lies on top.
-			this.FillPath(path, state, outputMap, containerSet);
-			this.StrokePath(path, state, containerSet);
+			this.FillPath(path, state, fillMode, isTextPath);
+			this.StrokePath(path, state, isTextPath);
 		}
 
-		private void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode outputMap, bool containerSet)
+		private void ClipPath(GraphicPath path, PdfRenderingGraphicsState state, PdfFillMode fillMode, bool isTextPath)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
 			// The path is prepared before it is used as a clip.
 			path.ClosePath();
-			this.recorder.ClipPath(path, state, ctm, outputMap, containerSet);
+			this.recorder.ClipPath(path, state, ctm, fillMode, isTextPath);
 		}
 
 		private void PopClip()
@@ -561,11 +561,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 			this.recorder.EndClip();
 		}
 
-		private void PaintShading(GraphicShading address, PdfRenderingGraphicsState state)
+		private void PaintShading(GraphicShading shading, PdfRenderingGraphicsState state)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			this.recorder.FillShading(address, state, ctm, true, false);
+			this.recorder.FillShading(shading, state, ctm, true, false);
 		}
 
 		/// <summary>
@@ -573,7 +573,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// multiplied by the page matrix. Its six fields are written back afterwards, so the state
 		/// object keeps its original values.
 		/// </summary>
-		private void DrawImage(GraphicImage address, PdfRenderingGraphicsState state)
+		private void DrawImage(GraphicImage image, PdfRenderingGraphicsState state)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			PdfMatrix stateCtm = state.CTM;
@@ -584,7 +584,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.pageMatrix, true);
-			this.recorder.FillImage(address, state, ctm);
+			this.recorder.FillImage(image, state, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -593,7 +593,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stateCtm.TY = ty;
 		}
 
-		private void DrawMaskedImage(GraphicImage address, PdfRenderingGraphicsState state)
+		private void DrawMaskedImage(GraphicImage image, PdfRenderingGraphicsState state)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			PdfMatrix stateCtm = state.CTM;
@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.pageMatrix, true);
-			this.recorder.FillImageWithMask(address, state, ctm);
+			this.recorder.FillImageWithMask(image, state, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -613,7 +613,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			stateCtm.TY = ty;
 		}
 
-		private void DrawImageMask(GraphicImage address, PdfRenderingGraphicsState state)
+		private void DrawImageMask(GraphicImage image, PdfRenderingGraphicsState state)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			PdfMatrix stateCtm = state.CTM;
@@ -624,7 +624,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double tx = stateCtm.TX;
 			double ty = stateCtm.TY;
 			stateCtm.Multiply(this.pageMatrix, true);
-			this.recorder.FillImageMask(address, state, ctm);
+			this.recorder.FillImageMask(image, state, ctm);
 			stateCtm.M11 = m11;
 			stateCtm.M12 = m12;
 			stateCtm.M21 = m21;
@@ -638,15 +638,15 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// transparency group, save, clip to BBox, parse, restore, then close the transparency
 		/// group before the blend or mask group.
 		/// </summary>
-		private void DrawForm(PdfCosStream address, PdfRenderingGraphicsState state, bool outputMap)
+		private void DrawForm(PdfCosStream formStream, PdfRenderingGraphicsState state, bool isType3Glyph)
 		{
 			// A form that draws itself, directly or through another form, is drawn only once.
-			if (this.activeForms.Exists(s => ReferenceEquals(s, address)))
+			if (this.activeForms.Exists(s => ReferenceEquals(s, formStream)))
 			{
 				return;
 			}
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
-			PdfFormXObject formXObject = new PdfFormXObject(address);
+			PdfFormXObject formXObject = new PdfFormXObject(formStream);
 			PdfMatrix matrix = formXObject.Matrix;
 			if (matrix != null)
 			{
@@ -657,7 +657,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			formState.OverPrint = true;
 			formState.CTM = ctm;
 			formState.RenderingIntent = "FormXObjectGS";
-			PdfCosArray bboxArray = (address[PdfNames.BBox] as PdfCosArray);
+			PdfCosArray bboxArray = (formStream[PdfNames.BBox] as PdfCosArray);
 			if (bboxArray != null)
 			{
 				double[] bbox = NumberArrayReader.ToNumbers(bboxArray);
@@ -698,16 +698,16 @@ namespace Mivoza.Pdf.Render.NetStandard
 					RenderingContentParser info = new RenderingContentParser(formState, this.sharedFontCache, this.pageIndex, this.renderingErrors, null);
 					info.ErrorHandling = this.errorHandling;
 					info.FontSubstitution = this.fontSubstitution;
-					info.Context = new PdfFormXObject(address);
+					info.Context = new PdfFormXObject(formStream);
 					info.ImageDecoderContext = this.imageDecoderContext;
 					this.activeParsers.Add(info);
 					this.AttachHandlers(info);
-					this.activeForms.Add(address);
+					this.activeForms.Add(formStream);
 					try
 					{
 						// Form content errors follow the same policy as page content errors. After
 						// a swallowed error, parsing is still ended and the state is restored.
-						info.ParseContent(address.DecodedStream, true, false);
+						info.ParseContent(formStream.DecodedStream, true, false);
 					}
 					catch (PdfInvalidPageContentException)
 					{
@@ -787,38 +787,38 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Builds a closed rectangle path from a box laid out as x0,y0,x1,y1. It visits the corners
 		/// in the order (x0,y0), (x1,y0), (x1,y1), (x0,y1).
 		/// </summary>
-		private GraphicPath BuildBoxPath(double[] address)
+		private GraphicPath BuildBoxPath(double[] box)
 		{
 			GraphicPathItem moveTo = new GraphicPathItem();
 			moveTo.ItemCommand = 1;
 			moveTo.Points = new double[]
 			{
-				address[0],
-				address[1]
+				box[0],
+				box[1]
 			};
 			GraphicPath path = new GraphicPath(moveTo);
 			GraphicPathItem firstLine = new GraphicPathItem();
 			firstLine.ItemCommand = 2;
 			firstLine.Points = new double[]
 			{
-				address[2],
-				address[1]
+				box[2],
+				box[1]
 			};
 			path.AddItem(firstLine);
 			GraphicPathItem secondLine = new GraphicPathItem();
 			secondLine.ItemCommand = 2;
 			secondLine.Points = new double[]
 			{
-				address[2],
-				address[3]
+				box[2],
+				box[3]
 			};
 			path.AddItem(secondLine);
 			GraphicPathItem thirdLine = new GraphicPathItem();
 			thirdLine.ItemCommand = 2;
 			thirdLine.Points = new double[]
 			{
-				address[0],
-				address[3]
+				box[0],
+				box[3]
 			};
 			path.AddItem(thirdLine);
 			GraphicPathItem close = new GraphicPathItem();
@@ -828,19 +828,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return path;
 		}
 
-		private void BeginPatternTile(GraphicPattern address, PdfRenderingGraphicsState state)
+		private void BeginPatternTile(GraphicPattern pattern, PdfRenderingGraphicsState state)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			this.recorder.BeginPatternTile(address, state, ctm);
+			this.recorder.BeginPatternTile(pattern, state, ctm);
 		}
 
-		private void EndPatternTile(GraphicPattern address)
+		private void EndPatternTile(GraphicPattern pattern)
 		{
-			this.recorder.EndPatternTile(address);
+			this.recorder.EndPatternTile(pattern);
 		}
 
-		private void SetTilingPattern(PdfCosDictionary dictionary, PdfRenderingGraphicsState state, bool outputMap)
+		private void SetTilingPattern(PdfCosDictionary dictionary, PdfRenderingGraphicsState state, bool isStroke)
 		{
 			// Only tiling patterns are handled; a missing PatternType counts as tiling. PaintType
 			// 1 means coloured and any other value uncoloured, though only 2 takes the base colour
@@ -900,7 +900,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 				double[] color;
 				PdfPatternColorSpace patternColorSpace;
-				if (outputMap)
+				if (isStroke)
 				{
 					color = state.StrokeColor;
 					state.StrokePattern = pattern;
@@ -1109,25 +1109,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// The group receives both the original box and the box moved by the page matrix only.
 		/// </summary>
-		private void BeginTransparencyGroup(double[] address, PdfRenderingGraphicsState state, PdfTransparencyGroup outputMap)
+		private void BeginTransparencyGroup(double[] bounds, PdfRenderingGraphicsState state, PdfTransparencyGroup group)
 		{
 			PdfMatrix ctm = new PdfMatrix(state.CTM);
 			ctm.Multiply(this.pageMatrix, true);
-			double[] transformedBox = new double[address.Length];
-			Array.Copy(address, transformedBox, address.Length);
+			double[] transformedBox = new double[bounds.Length];
+			Array.Copy(bounds, transformedBox, bounds.Length);
 			BoxMatrixHelper.TransformBox(this.pageMatrix, transformedBox);
-			this.recorder.BeginTransparencyGroup(address, transformedBox, state, ctm, outputMap);
+			this.recorder.BeginTransparencyGroup(bounds, transformedBox, state, ctm, group);
 		}
 
-		private void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup previousAddress)
+		private void EndTransparencyGroup(PdfRenderingGraphicsState state, PdfTransparencyGroup group)
 		{
-			this.recorder.EndTransparencyGroup(state, previousAddress);
+			this.recorder.EndTransparencyGroup(state, group);
 		}
 
-		private void BeginGroup(double[] address, PdfRenderingGraphicsState state)
+		private void BeginGroup(double[] bounds, PdfRenderingGraphicsState state)
 		{
-			double[] transformedBox = new double[address.Length];
-			Array.Copy(address, transformedBox, address.Length);
+			double[] transformedBox = new double[bounds.Length];
+			Array.Copy(bounds, transformedBox, bounds.Length);
 			BoxMatrixHelper.TransformBox(this.pageMatrix, transformedBox);
 			this.recorder.BeginGroup(transformedBox, state);
 		}

@@ -18,12 +18,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         internal RasterCell NextFree;
         internal RasterCell NextCommitted;
 
-        internal RasterCell(int address, int previousAddress, int outputMap, int containerSet)
+        internal RasterCell(int x, int y, int cover, int area)
         {
-            this.X = address;
-            this.Y = previousAddress;
-            this.Area = containerSet;
-            this.Cover = outputMap;
+            this.X = x;
+            this.Y = y;
+            this.Area = area;
+            this.Cover = cover;
         }
 
         internal void Set(int vertexX, int vertexY, int gradientX, int gradientY)

@@ -21,12 +21,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Add point to the list.
         /// </summary>
-        /// <param name="address">X position of a point.</param>
-        /// <param name="previousAddress">Y position of a point.</param>
-        /// <param name="outputMap">Initial cover value.</param>
-        /// <param name="containerSet">Initial area value.</param>
+        /// <param name="x">X position of a point.</param>
+        /// <param name="y">Y position of a point.</param>
+        /// <param name="cover">Initial cover value.</param>
+        /// <param name="area">Initial area value.</param>
         /// <returns><see cref="RasterCell"/> class instance.</returns>
-        internal RasterCell Add(int address, int previousAddress, int outputMap, int containerSet)
+        internal RasterCell Add(int x, int y, int cover, int area)
         {
             // Reuse Points in list.
             RasterCell vertexTimestamp = this.tail.NextFree;
@@ -36,16 +36,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The pool is used up, so a new node is allocated and linked after the tail; it
                 // can then be reused after the next Rewind.
-                vertexTimestamp = new RasterCell(address, previousAddress, outputMap, containerSet);
+                vertexTimestamp = new RasterCell(x, y, cover, area);
                 this.tail.NextFree = vertexTimestamp;
             }
             else
             {
                 // Update point in list.
-                vertexTimestamp.X = address;
-                vertexTimestamp.Y = previousAddress;
-                vertexTimestamp.Cover = outputMap;
-                vertexTimestamp.Area = containerSet;
+                vertexTimestamp.X = x;
+                vertexTimestamp.Y = y;
+                vertexTimestamp.Cover = cover;
+                vertexTimestamp.Area = area;
                 // Clearing both links is required: RebuildPath makes a cell the head of a row list
                 // without resetting its row link.
                 vertexTimestamp.NextInRow = null;

@@ -104,7 +104,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			set { errorHandling = value; }
 		}
 
-		internal RenderingContentParser(Dictionary<long, object> address, int previousAddress, List<PdfRenderingError> outputMap, byte[] containerSet) : base(null, containerSet)
+		internal RenderingContentParser(Dictionary<long, object> fontCache, int previousAddress, List<PdfRenderingError> outputMap, byte[] containerSet) : base(null, containerSet)
 		{
 			// Each parser gets a unique identifier string.
 			parserId = Guid.NewGuid().ToString();
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			// This object-number cache is shared with the caller and may already hold fonts loaded
 			// for other streams, so fonts are reused across pages and forms.
-			sharedFontCache = address;
+			sharedFontCache = fontCache;
 
 			// This is a scratch buffer for glyph metrics. AddGlyph reads indices 2 to 4 after
 			// each metrics call, so it must hold at least 5 values.
@@ -139,7 +139,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			renderingErrors = outputMap;
 		}
 
-		internal RenderingContentParser(PdfRenderingGraphicsState state, Dictionary<long, object> previousAddress, int outputMap, List<PdfRenderingError> containerSet, byte[] variableEnabled) : base(null,  state, variableEnabled)
+		internal RenderingContentParser(PdfRenderingGraphicsState state, Dictionary<long, object> previousAddress, int outputMap, List<PdfRenderingError> containerSet, byte[] buffer) : base(null,  state, buffer)
 		{
 			parserId = Guid.NewGuid().ToString();
 
@@ -1312,23 +1312,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return color;
 		}
 
-		private void ApplyExtGState(PdfCosName address, PdfGraphicsState previousAddress)
+		private void ApplyExtGState(PdfCosName resourceName, PdfGraphicsState state)
 		{
-			PdfCosDictionary graphicsstate = (context as PdfContentStreamContainer).GetGraphicsStateResource(address);
+			PdfCosDictionary graphicsstate = (context as PdfContentStreamContainer).GetGraphicsStateResource(resourceName);
 
 			if (graphicsstate != null)
 			{
 				// Missing keys keep the current values, so an ExtGState only overrides what it
 				// names.
-				previousAddress.FillAlpha = graphicsstate.GetKeyValueAsNumber(PdfNames.ca, previousAddress.FillAlpha);
+				state.FillAlpha = graphicsstate.GetKeyValueAsNumber(PdfNames.ca, state.FillAlpha);
 
-				previousAddress.StrokeAlpha = graphicsstate.GetKeyValueAsNumber(PdfNames.CA, previousAddress.StrokeAlpha);
+				state.StrokeAlpha = graphicsstate.GetKeyValueAsNumber(PdfNames.CA, state.StrokeAlpha);
 
 				PdfCosDictionary smask = graphicsstate[PdfNames.SMask] as PdfCosDictionary;
 
 				if (smask != null)
 				{
-					((PdfRenderingGraphicsState) previousAddress).SoftMask = GraphicSoftMask.CreateFromCosDictionary(smask);
+					((PdfRenderingGraphicsState) state).SoftMask = GraphicSoftMask.CreateFromCosDictionary(smask);
 				}
 				else
 				{
@@ -1340,14 +1340,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// values leave the mask unchanged.
 						if (name.Value == "/None")
 						{
-							((PdfRenderingGraphicsState) previousAddress).SoftMask = null;
+							((PdfRenderingGraphicsState) state).SoftMask = null;
 						}
 					}
 				}
 
 				// The alpha and soft-mask handler is notified before the blend mode is parsed, so
 				// a bad blend mode cannot block alpha updates.
-				AlphaChanged.Invoke(previousAddress as PdfRenderingGraphicsState);
+				AlphaChanged.Invoke(state as PdfRenderingGraphicsState);
 
 				try
 				{
@@ -1362,9 +1362,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 					// Substring(1) removes the leading slash before the case-insensitive enum
 					// lookup. An unknown blend mode throws, and the empty catch then skips only
 					// the blend update.
-					previousAddress.BlendMode = (PdfBlendMode) Enum.Parse(typeof(PdfBlendMode), blendmode.Substring(1), true);
+					state.BlendMode = (PdfBlendMode) Enum.Parse(typeof(PdfBlendMode), blendmode.Substring(1), true);
 
-					BlendModeChanged.Invoke(previousAddress as PdfRenderingGraphicsState);
+					BlendModeChanged.Invoke(state as PdfRenderingGraphicsState);
 				}
 				catch
 				{
@@ -1372,14 +1372,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private GraphicShading LoadShading(PdfGraphicsState address, PdfCosName previousAddress)
+		private GraphicShading LoadShading(PdfGraphicsState state, PdfCosName resourceName)
 		{
-			PdfCosDictionary shadingdictionary = (context as PdfContentStreamContainer).GetShadingResource(previousAddress);
+			PdfCosDictionary shadingdictionary = (context as PdfContentStreamContainer).GetShadingResource(resourceName);
 
-			return LoadShading(address, shadingdictionary);
+			return LoadShading(state, shadingdictionary);
 		}
 
-		private GraphicShading LoadShading(PdfGraphicsState address, PdfCosDictionary dictionary)
+		private GraphicShading LoadShading(PdfGraphicsState state, PdfCosDictionary dictionary)
 		{
 			GraphicShading f = null;
 
@@ -1424,28 +1424,28 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 					// A plain shading has no matrix of its own and uses a snapshot of the current
 					// CTM.
-					f.CTM = new PdfMatrix(address.CTM);
+					f.CTM = new PdfMatrix(state.CTM);
 				}
 			}
 
 			return f;
 		}
 
-		private RenderFont LoadFont(PdfGraphicsState address, PdfCosName previousAddress)
+		private RenderFont LoadFont(PdfGraphicsState state, PdfCosName resourceName)
 		{
 			RenderFont result = null;
 
 			// The cache key is scoped to the resource name, so two streams that use one name in
 			// the same parser share an entry.
-			string fontresourcename = "F:" + previousAddress.Value;
+			string fontresourcename = "F:" + resourceName.Value;
 
 			long resourceobjectnumber = 0;
 
-			PdfCosDictionary fontdictionary = (context as PdfContentStreamContainer).GetFontResource(previousAddress);
+			PdfCosDictionary fontdictionary = (context as PdfContentStreamContainer).GetFontResource(resourceName);
 
 			if (fontdictionary == null)
 			{
-				string message = string.Format("Font {0} cannot be found", previousAddress.Value);
+				string message = string.Format("Font {0} cannot be found", resourceName.Value);
 
 				switch (errorHandling)
 				{
@@ -1491,7 +1491,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			address.FontDictionary = fontdictionary;
+			state.FontDictionary = fontdictionary;
 
 			// The name cache is checked first, then the cross-stream object cache. A new font is
 			// stored in both, and null results are not cached, so they are retried.
@@ -1608,9 +1608,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 			ShowText.Invoke(state);
 		}
 
-		private void AddStringGlyphs(PdfRenderingGraphicsState state, PdfCosString previousAddress)
+		private void AddStringGlyphs(PdfRenderingGraphicsState state, PdfCosString text)
 		{
-			byte[] data = previousAddress.BinaryValue;
+			byte[] data = text.BinaryValue;
 
 			int nextPos = 0;
 
@@ -1640,25 +1640,25 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 		}
 
-		private void AdvanceTextPosition(PdfRenderingGraphicsState state, double previousAddress)
+		private void AdvanceTextPosition(PdfRenderingGraphicsState state, double advance)
 		{
 			// Horizontal fonts advance along x, scaled by horizontal scaling. Vertical fonts
 			// advance along y with no scaling.
 			if (state.Font.IsHorizontal)
 			{
-				state.LastMatrix.Translate(previousAddress * state.HorizontalScaling, 0);
+				state.LastMatrix.Translate(advance * state.HorizontalScaling, 0);
 			}
 			else
 			{
-				state.LastMatrix.Translate(0, previousAddress);
+				state.LastMatrix.Translate(0, advance);
 			}
 		}
 
-		private void AddGlyph(PdfRenderingGraphicsState state, int previousAddress)
+		private void AddGlyph(PdfRenderingGraphicsState state, int charCode)
 		{
 			PdfMatrix textmatrix = new PdfMatrix(state.FontSize * state.HorizontalScaling, 0, 0, state.FontSize, 0, state.TextRise);
 
-			int glyphindex = state.Font.GlyphOf(previousAddress);
+			int glyphindex = state.Font.GlyphOf(charCode);
 
 			PdfMatrix matriximage = null;
 
@@ -1669,7 +1669,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				matriximage = new PdfMatrix(state.LastMatrix);
 
-				state.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
+				state.Font.GetVerticalMetrics(charCode, glyphMetrics);
 
 				double x = glyphMetrics[3] * 0.001;
 				double y = glyphMetrics[4] * 0.001;
@@ -1709,7 +1709,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			{
 				// The outline is skipped for a WinAnsi space that maps to glyph 0, since it would
 				// draw nothing.
-				if (!(previousAddress == 32 && glyphindex == 0 && state.Font.CodeCMap.Name == "/WinAnsiEncoding"))
+				if (!(charCode == 32 && glyphindex == 0 && state.Font.CodeCMap.Name == "/WinAnsiEncoding"))
 				{
 					GlyphDefinition glyphdef = state.Font.Program.Program.RegisterOutline(glyphindex, state.Font);
 
@@ -1719,7 +1719,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			if (state.Font.IsHorizontal)
 			{
-				state.Font.GetWidth(previousAddress, glyphMetrics);
+				state.Font.GetWidth(charCode, glyphMetrics);
 
 				// The advance is width/1000 × size plus character spacing. A width of 600 at size
 				// 10 with spacing 1 gives 7, then multiplied by horizontal scaling.
@@ -1729,7 +1729,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			}
 			else
 			{
-				state.Font.GetVerticalMetrics(previousAddress, glyphMetrics);
+				state.Font.GetVerticalMetrics(charCode, glyphMetrics);
 
 				double glyphheight = glyphMetrics[2] * 0.001 * state.FontSize + state.CharacterSpacing;
 

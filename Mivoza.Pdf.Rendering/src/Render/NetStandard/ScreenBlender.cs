@@ -11,12 +11,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Packed ARGB source onto packed ARGB destination, one int per pixel in each buffer and
 		/// one mask byte per pixel.
 		/// </summary>
-		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcAlpha = (byte)((containerSet[variableEnabled + index] >> 24) & 0xff);
 						srcRed = (byte)((containerSet[variableEnabled + index] >> 16) & 0xff);
 						srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xff);
@@ -25,21 +25,21 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						// premultiplied by the unscaled source alpha, so partial coverage dims
 						// colour once. For example, red 255, alpha 255 at coverage 128 gives red
 						// 128 and then red-pre (128 * 255 + 255) >> 8 = 128.
-						if (parentContainer[idHandle + index] < 255) {
-							srcRed = (byte)((srcRed * parentContainer[idHandle + index] + 255) >> 8);
-							srcGreen = (byte)((srcGreen * parentContainer[idHandle + index] + 255) >> 8);
-							srcBlue = (byte)((srcBlue * parentContainer[idHandle + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcRed = (byte)((srcRed * parentContainer[maskOffset + index] + 255) >> 8);
+							srcGreen = (byte)((srcGreen * parentContainer[maskOffset + index] + 255) >> 8);
+							srcBlue = (byte)((srcBlue * parentContainer[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						// A source alpha of zero after coverage leaves the destination untouched.
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * ((containerSet[variableEnabled + index] >> 24) & 0xff) + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * ((containerSet[variableEnabled + index] >> 24) & 0xff) + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * ((containerSet[variableEnabled + index] >> 24) & 0xff) + 255) >> 8);
-							dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xff);
-							dstRed = (byte)((address[previousAddress + index] >> 16) & 0xff);
-							dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xff);
-							dstBlue = (byte)(address[previousAddress + index] & 0xff);
+							dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 0xff);
+							dstRed = (byte)((destination[destinationOffset + index] >> 16) & 0xff);
+							dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 0xff);
+							dstBlue = (byte)(destination[destinationOffset + index] & 0xff);
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstRed = (byte)(dstRed * 255 / dstAlpha);
 							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
 							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
-							address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+							destination[destinationOffset + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
 						}
 					}
 				}
@@ -67,11 +67,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// <summary>
 		/// Solid packed ARGB colour at every covered pixel, using the same screen steps as above.
 		/// </summary>
-		override internal void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
@@ -87,10 +87,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcRedPre = (byte)((srcRed * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * ((containerSet >> 24) & 0xff) + 255) >> 8);
-							dstAlpha = (byte)((address[previousAddress + index] >> 24) & 0xff);
-							dstRed = (byte)((address[previousAddress + index] >> 16) & 0xff);
-							dstGreen = (byte)((address[previousAddress + index] >> 8) & 0xff);
-							dstBlue = (byte)(address[previousAddress + index] & 0xff);
+							dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 0xff);
+							dstRed = (byte)((destination[destinationOffset + index] >> 16) & 0xff);
+							dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 0xff);
+							dstBlue = (byte)(destination[destinationOffset + index] & 0xff);
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -101,7 +101,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstRed = (byte)(dstRed * 255 / dstAlpha);
 							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
 							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
-							address[previousAddress + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
+							destination[destinationOffset + index] = (dstAlpha << 24) + (dstRed << 16) + (dstGreen << 8) + dstBlue;
 						}
 					}
 				}
@@ -111,30 +111,30 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// <summary>
 		/// RGBA byte buffers in R, G, B, A order with a stride of 4. The mask uses a stride of 1.
 		/// </summary>
-		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcRed = containerSet[variableEnabled + 4 * index];
 						srcGreen = containerSet[variableEnabled + 4 * index + 1];
 						srcBlue = containerSet[variableEnabled + 4 * index + 2];
 						srcAlpha = containerSet[variableEnabled + 4 * index + 3];
-						if (parentContainer[idHandle + index] < 255) {
-							srcRed = (byte)((srcRed * parentContainer[idHandle + index] + 255) >> 8);
-							srcGreen = (byte)((srcGreen * parentContainer[idHandle + index] + 255) >> 8);
-							srcBlue = (byte)((srcBlue * parentContainer[idHandle + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcRed = (byte)((srcRed * parentContainer[maskOffset + index] + 255) >> 8);
+							srcGreen = (byte)((srcGreen * parentContainer[maskOffset + index] + 255) >> 8);
+							srcBlue = (byte)((srcBlue * parentContainer[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
-							dstRed = address[previousAddress + 4 * index];
-							dstGreen = address[previousAddress + 4 * index + 1];
-							dstBlue = address[previousAddress + 4 * index + 2];
-							dstAlpha = address[previousAddress + 4 * index + 3];
+							dstRed = destination[destinationOffset + 4 * index];
+							dstGreen = destination[destinationOffset + 4 * index + 1];
+							dstBlue = destination[destinationOffset + 4 * index + 2];
+							dstAlpha = destination[destinationOffset + 4 * index + 3];
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -147,10 +147,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
 							// The bytes are stored in the order they were read, so the channel
 							// layout of the destination is preserved.
-							address[previousAddress + 4 * index] = dstRed;
-							address[previousAddress + 4 * index + 1] = dstGreen;
-							address[previousAddress + 4 * index + 2] = dstBlue;
-							address[previousAddress + 4 * index + 3] = dstAlpha;
+							destination[destinationOffset + 4 * index] = dstRed;
+							destination[destinationOffset + 4 * index + 1] = dstGreen;
+							destination[destinationOffset + 4 * index + 2] = dstBlue;
+							destination[destinationOffset + 4 * index + 3] = dstAlpha;
 						}
 					}
 				}
@@ -161,11 +161,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an RGBA byte destination, converting between the packed
 		/// and byte channel orders.
 		/// </summary>
-		override internal void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
@@ -181,10 +181,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcRedPre = (byte)((srcRed * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * ((containerSet >> 24) & 0xff) + 255) >> 8);
-							dstRed = address[previousAddress + 4 * index];
-							dstGreen = address[previousAddress + 4 * index + 1];
-							dstBlue = address[previousAddress + 4 * index + 2];
-							dstAlpha = address[previousAddress + 4 * index + 3];
+							dstRed = destination[destinationOffset + 4 * index];
+							dstGreen = destination[destinationOffset + 4 * index + 1];
+							dstBlue = destination[destinationOffset + 4 * index + 2];
+							dstAlpha = destination[destinationOffset + 4 * index + 3];
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -195,10 +195,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstRed = (byte)(dstRed * 255 / dstAlpha);
 							dstGreen = (byte)(dstGreen * 255 / dstAlpha);
 							dstBlue = (byte)(dstBlue * 255 / dstAlpha);
-							address[previousAddress + 4 * index] = dstRed;
-							address[previousAddress + 4 * index + 1] = dstGreen;
-							address[previousAddress + 4 * index + 2] = dstBlue;
-							address[previousAddress + 4 * index + 3] = dstAlpha;
+							destination[destinationOffset + 4 * index] = dstRed;
+							destination[destinationOffset + 4 * index + 1] = dstGreen;
+							destination[destinationOffset + 4 * index + 2] = dstBlue;
+							destination[destinationOffset + 4 * index + 3] = dstAlpha;
 						}
 					}
 				}
@@ -209,30 +209,30 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// RGB destination with a stride of 3 and no alpha. dstAlpha is fixed at 255, so
 		/// premultiplying the destination returns the same value: (d * 255 + 255) &gt;&gt; 8 = d.
 		/// </summary>
-		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcRed = containerSet[variableEnabled + 4 * index];
 						srcGreen = containerSet[variableEnabled + 4 * index + 1];
 						srcBlue = containerSet[variableEnabled + 4 * index + 2];
 						srcAlpha = containerSet[variableEnabled + 4 * index + 3];
-						if (parentContainer[idHandle + index] < 255) {
-							srcRed = (byte)((srcRed * parentContainer[idHandle + index] + 255) >> 8);
-							srcGreen = (byte)((srcGreen * parentContainer[idHandle + index] + 255) >> 8);
-							srcBlue = (byte)((srcBlue * parentContainer[idHandle + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcRed = (byte)((srcRed * parentContainer[maskOffset + index] + 255) >> 8);
+							srcGreen = (byte)((srcGreen * parentContainer[maskOffset + index] + 255) >> 8);
+							srcBlue = (byte)((srcBlue * parentContainer[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * containerSet[variableEnabled + 4 * index + 3] + 255) >> 8);
-							dstRed = address[previousAddress + 3 * index];
-							dstGreen = address[previousAddress + 3 * index + 1];
-							dstBlue = address[previousAddress + 3 * index + 2];
+							dstRed = destination[destinationOffset + 3 * index];
+							dstGreen = destination[destinationOffset + 3 * index + 1];
+							dstBlue = destination[destinationOffset + 3 * index + 2];
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
@@ -241,9 +241,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							dstRed = (byte)(srcRedPre + dstRedPre - ((srcRedPre * dstRedPre + 255) >> 8));
 							dstGreen = (byte)(srcGreenPre + dstGreenPre - ((srcGreenPre * dstGreenPre + 255) >> 8));
 							dstBlue = (byte)(srcBluePre + dstBluePre - ((srcBluePre * dstBluePre + 255) >> 8));
-							address[previousAddress + 3 * index] = dstRed;
-							address[previousAddress + 3 * index + 1] = dstGreen;
-							address[previousAddress + 3 * index + 2] = dstBlue;
+							destination[destinationOffset + 3 * index] = dstRed;
+							destination[destinationOffset + 3 * index + 1] = dstGreen;
+							destination[destinationOffset + 3 * index + 2] = dstBlue;
 						}
 					}
 				}
@@ -254,12 +254,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an opaque RGB destination, using the same steps as the
 		/// buffer overload.
 		/// </summary>
-		override internal void BlendThreeChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
@@ -275,18 +275,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 							srcRedPre = (byte)((srcRed * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							srcGreenPre = (byte)((srcGreen * ((containerSet >> 24) & 0xff) + 255) >> 8);
 							srcBluePre = (byte)((srcBlue * ((containerSet >> 24) & 0xff) + 255) >> 8);
-							dstRed = address[previousAddress + 3 * index];
-							dstGreen = address[previousAddress + 3 * index + 1];
-							dstBlue = address[previousAddress + 3 * index + 2];
+							dstRed = destination[destinationOffset + 3 * index];
+							dstGreen = destination[destinationOffset + 3 * index + 1];
+							dstBlue = destination[destinationOffset + 3 * index + 2];
 							dstRedPre = (byte)((dstRed * dstAlpha + 255) >> 8);
 							dstGreenPre = (byte)((dstGreen * dstAlpha + 255) >> 8);
 							dstBluePre = (byte)((dstBlue * dstAlpha + 255) >> 8);
 							dstRed = (byte)(srcRedPre + dstRedPre - ((srcRedPre * dstRedPre + 255) >> 8));
 							dstGreen = (byte)(srcGreenPre + dstGreenPre - ((srcGreenPre * dstGreenPre + 255) >> 8));
 							dstBlue = (byte)(srcBluePre + dstBluePre - ((srcBluePre * dstBluePre + 255) >> 8));
-							address[previousAddress + 3 * index] = dstRed;
-							address[previousAddress + 3 * index + 1] = dstGreen;
-							address[previousAddress + 3 * index + 2] = dstBlue;
+							destination[destinationOffset + 3 * index] = dstRed;
+							destination[destinationOffset + 3 * index + 1] = dstGreen;
+							destination[destinationOffset + 3 * index + 2] = dstBlue;
 						}
 					}
 				}
@@ -297,27 +297,27 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Gray-alpha source (gray then alpha, stride 2) screened onto a one-byte gray destination
 		/// that is treated as opaque.
 		/// </summary>
-		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle) {
+		override internal void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, dstGrayPre, srcAlpha, srcGray, srcGrayPre;
 				int index = 0;
-				for (; index < outputMap; index++) {
-					if (parentContainer[idHandle + index] != 0) {
+				for (; index < count; index++) {
+					if (parentContainer[maskOffset + index] != 0) {
 						srcGray = containerSet[variableEnabled + 2 * index];
 						srcAlpha = containerSet[variableEnabled + 2 * index + 1];
-						if (parentContainer[idHandle + index] < 255) {
-							srcGray = (byte)((srcGray * parentContainer[idHandle + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[idHandle + index] + 255) >> 8);
+						if (parentContainer[maskOffset + index] < 255) {
+							srcGray = (byte)((srcGray * parentContainer[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcGrayPre = (byte)((srcGray * containerSet[variableEnabled + 2 * index + 1] + 255) >> 8);
-							dstGray = address[previousAddress + index];
+							dstGray = destination[destinationOffset + index];
 							// With dstAlpha at 255 this leaves dstGray unchanged. It is kept to
 							// mirror the colour forms.
 							dstGrayPre = (byte)((dstGray * dstAlpha + 255) >> 8);
 							dstGray = (byte)(srcGrayPre + dstGrayPre - ((srcGrayPre * dstGrayPre + 255) >> 8));
-							address[previousAddress + index] = dstGray;
+							destination[destinationOffset + index] = dstGray;
 						}
 					}
 				}
@@ -328,12 +328,12 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid gray-alpha colour taken from the low 16 bits of containerSet, with alpha in the
 		/// high byte of those bits.
 		/// </summary>
-		override internal void BlendGray(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, dstGrayPre, srcAlpha, srcGray, srcGrayPre;
 				int index = 0;
-				for (; index < outputMap; index++) {
+				for (; index < count; index++) {
 					if (variableEnabled[parentContainer + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 8) & 0xff);
 						srcGray = (byte)(containerSet & 0xff);
@@ -343,10 +343,10 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						}
 						if (srcAlpha != 0) {
 							srcGrayPre = (byte)((srcGray * ((containerSet >> 8) & 0xff) + 255) >> 8);
-							dstGray = address[previousAddress + index];
+							dstGray = destination[destinationOffset + index];
 							dstGrayPre = (byte)((dstGray * dstAlpha + 255) >> 8);
 							dstGray = (byte)(srcGrayPre + dstGrayPre - ((srcGrayPre * dstGrayPre + 255) >> 8));
-							address[previousAddress + index] = dstGray;
+							destination[destinationOffset + index] = dstGray;
 						}
 					}
 				}

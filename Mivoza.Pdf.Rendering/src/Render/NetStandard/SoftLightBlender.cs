@@ -17,13 +17,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 		}
 
-		internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
 		{
 			// Each overload walks outputMap pixels; a zero mask byte leaves the pixel untouched,
 			// so only covered pixels are ever read or written.
-			for (int j = 0; j < outputMap; j++)
+			for (int j = 0; j < count; j++)
 			{
-				if (parentContainer[idHandle + j] != 0)
+				if (parentContainer[maskOffset + j] != 0)
 				{
 					// Source colors here are packed ARGB ints, alpha in the top byte, one per
 					// pixel.
@@ -34,10 +34,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					byte b2 = (byte)(containerSet[variableEnabled + j] & 0xff);
 					// Dividing by 65025 (255 * 255) scales the channel by both itself and the mask
 					// to 0..1, e.g. r2 = 255 with mask 128 gives about 0.502.
-					double r2d = (r2 * parentContainer[idHandle + j]) / 65025.0;
-					double g2d = (g2 * parentContainer[idHandle + j]) / 65025.0;
-					double b2d = (b2 * parentContainer[idHandle + j]) / 65025.0;
-					double a2 = (k * parentContainer[idHandle + j]) / 65025.0;
+					double r2d = (r2 * parentContainer[maskOffset + j]) / 65025.0;
+					double g2d = (g2 * parentContainer[maskOffset + j]) / 65025.0;
+					double b2d = (b2 * parentContainer[maskOffset + j]) / 65025.0;
+					double a2 = (k * parentContainer[maskOffset + j]) / 65025.0;
 
 					// A fully transparent source contributes nothing, so the stored pixel is kept
 					// as is.
@@ -49,10 +49,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 						byte g;
 						byte b;
 
-						a = (byte)((address[previousAddress + j] >> 24) & 0xff);
-						r = (byte)((address[previousAddress + j] >> 16) & 0xff);
-						g = (byte)((address[previousAddress + j] >> 8) & 0xff);
-						b = (byte)(address[previousAddress + j] & 0xff);
+						a = (byte)((destination[destinationOffset + j] >> 24) & 0xff);
+						r = (byte)((destination[destinationOffset + j] >> 16) & 0xff);
+						g = (byte)((destination[destinationOffset + j] >> 8) & 0xff);
+						b = (byte)(destination[destinationOffset + j] & 0xff);
 
 						double rd = r / 255.0;
 						double gd = g / 255.0;
@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double ad = aInt / 255.0;
 
 						// multiply alpha from brush color with alpha from texture and alpha from image
-						if (parentContainer[idHandle + j] < 255)
-							k = (byte)((k * parentContainer[idHandle + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+						if (parentContainer[maskOffset + j] < 255)
+							k = (byte)((k * parentContainer[maskOffset + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
 
 						// setup return color
 
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						// The result is written back as packed ARGB in the same layout it was
 						// read.
-						address[previousAddress + j] = (a << 24) + (r << 16) + (g << 8) + b;
+						destination[destinationOffset + j] = (a << 24) + (r << 16) + (g << 8) + b;
 
 					}
 				}
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Solid color variant: containerSet is a single packed ARGB value used for every pixel in
 		/// the span.
 		/// </summary>
-		internal override void BlendFourChannel(int[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
 		{
 			byte r;
 			byte g;
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			byte g2s = (byte)((containerSet >> 8) & 0xff);
 			byte b2s = (byte)(containerSet & 0xff);
 
-			for (int j = 0; j < outputMap; j++)
+			for (int j = 0; j < count; j++)
 			{
 				if (variableEnabled[parentContainer + j] != 0)
 				{
@@ -148,10 +148,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 
 						// read current color
-						a = (byte)((address[previousAddress + j] >> 24) & 0xff);
-						r = (byte)((address[previousAddress + j] >> 16) & 0xff);
-						g = (byte)((address[previousAddress + j] >> 8) & 0xff);
-						b = (byte)(address[previousAddress + j] & 0xff);
+						a = (byte)((destination[destinationOffset + j] >> 24) & 0xff);
+						r = (byte)((destination[destinationOffset + j] >> 16) & 0xff);
+						g = (byte)((destination[destinationOffset + j] >> 8) & 0xff);
+						b = (byte)(destination[destinationOffset + j] & 0xff);
 
 						double rd = r / 255.0;
 						double gd = g / 255.0;
@@ -196,7 +196,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 						a = (byte)(a2 + a - ((a2 * a + 255) >> 8));
 
 
-						address[previousAddress + j] = (a << 24) + (r << 16) + (g << 8) + b;
+						destination[destinationOffset + j] = (a << 24) + (r << 16) + (g << 8) + b;
 					}
 				}
 			}
@@ -206,21 +206,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Byte buffer variant: both source and destination store four bytes per pixel in R, G, B,
 		/// A order, so offsets step by j * 4.
 		/// </summary>
-		internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, byte[] containerSet, int variableEnabled, byte[] parentContainer, int idHandle)
+		internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
 		{
-			for (int j = 0; j < outputMap; j++)
+			for (int j = 0; j < count; j++)
 			{
-				if (parentContainer[idHandle + j] != 0)
+				if (parentContainer[maskOffset + j] != 0)
 				{
 					byte r2 = containerSet[variableEnabled + (j * 4)];
 					byte g2 = containerSet[variableEnabled + (j * 4) + 1];
 					byte b2 = containerSet[variableEnabled + (j * 4) + 2];
 					byte a2 = containerSet[variableEnabled + (j * 4) + 3];
 
-					double r2d = (r2 * parentContainer[idHandle + j]) / 65025.0;
-					double g2d = (g2 * parentContainer[idHandle + j]) / 65025.0;
-					double b2d = (b2 * parentContainer[idHandle + j]) / 65025.0;
-					double a2d = (a2 * parentContainer[idHandle + j]) / 65025.0;
+					double r2d = (r2 * parentContainer[maskOffset + j]) / 65025.0;
+					double g2d = (g2 * parentContainer[maskOffset + j]) / 65025.0;
+					double b2d = (b2 * parentContainer[maskOffset + j]) / 65025.0;
+					double a2d = (a2 * parentContainer[maskOffset + j]) / 65025.0;
 
 					if (a2d > 0)
 					{
@@ -230,10 +230,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 						byte b;
 						byte a;
 
-						r = address[previousAddress + (j * 4)];
-						g = address[previousAddress + (j * 4) + 1];
-						b = address[previousAddress + (j * 4) + 2];
-						a = address[previousAddress + (j * 4) + 3];
+						r = destination[destinationOffset + (j * 4)];
+						g = destination[destinationOffset + (j * 4) + 1];
+						b = destination[destinationOffset + (j * 4) + 2];
+						a = destination[destinationOffset + (j * 4) + 3];
 
 						double rd = r / 255.0;
 						double gd = g / 255.0;
@@ -245,8 +245,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double ad = aInt / 255.0;
 
 						// multiply alpha from brush color with alpha from texture and alpha from image
-						if (parentContainer[idHandle + j] < 255)
-							a2 = (byte)((a2 * parentContainer[idHandle + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+						if (parentContainer[maskOffset + j] < 255)
+							a2 = (byte)((a2 * parentContainer[maskOffset + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
 
 						// setup return color
 
@@ -280,10 +280,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						// Channels are written back in the same R, G, B, A byte order they were
 						// read.
-						address[previousAddress + (j * 4)] = r;
-						address[previousAddress + (j * 4) + 1] = g;
-						address[previousAddress + (j * 4) + 2] = b;
-						address[previousAddress + (j * 4) + 3] = a;
+						destination[destinationOffset + (j * 4)] = r;
+						destination[destinationOffset + (j * 4) + 1] = g;
+						destination[destinationOffset + (j * 4) + 2] = b;
+						destination[destinationOffset + (j * 4) + 3] = a;
 
 
 					}
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid color variant on a byte buffer; the packed ARGB color is unpacked once.
 		/// </summary>
-		internal override void BlendFourChannel(byte[] address, int previousAddress, int outputMap, int containerSet, byte[] variableEnabled, int parentContainer)
+		internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
 		{
 			byte r;
 			byte g;
@@ -306,7 +306,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			byte g2 = (byte)((containerSet >> 8) & 0xff);
 			byte b2 = (byte)(containerSet & 0xff);
 
-			for (int j = 0; j < outputMap; j++)
+			for (int j = 0; j < count; j++)
 			{
 				if (variableEnabled[parentContainer + j] != 0)
 				{
@@ -319,10 +319,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					{
 
 						// read current color
-						r = address[previousAddress + (j * 4)];
-						g = address[previousAddress + (j * 4) + 1];
-						b = address[previousAddress + (j * 4) + 2];
-						a = address[previousAddress + (j * 4) + 3];
+						r = destination[destinationOffset + (j * 4)];
+						g = destination[destinationOffset + (j * 4) + 1];
+						b = destination[destinationOffset + (j * 4) + 2];
+						a = destination[destinationOffset + (j * 4) + 3];
 
 						double rd = r / 255.0;
 						double gd = g / 255.0;
@@ -366,10 +366,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 						// pre multiply
 						a = (byte)(a2m + a - ((a2m * a + 255) >> 8));
 
-						address[previousAddress + (j * 4)] = r;
-						address[previousAddress + (j * 4) + 1] = g;
-						address[previousAddress + (j * 4) + 2] = b;
-						address[previousAddress + (j * 4) + 3] = a;
+						destination[destinationOffset + (j * 4)] = r;
+						destination[destinationOffset + (j * 4) + 1] = g;
+						destination[destinationOffset + (j * 4) + 2] = b;
+						destination[destinationOffset + (j * 4) + 3] = a;
 					}
 				}
 			}

@@ -604,7 +604,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Apply the transformation matrix
         /// </summary>
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public void ApplyTransform(PdfRenderNode address, PdfMatrix previousAddress)
+        public void ApplyTransform(PdfRenderNode node, PdfMatrix renderingMatrix)
         {
         }
 

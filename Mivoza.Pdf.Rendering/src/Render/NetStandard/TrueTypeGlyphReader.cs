@@ -15,9 +15,9 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		private TrueTypeFontProgram font;
 
-		internal TrueTypeGlyphReader(TrueTypeFontProgram address)
+		internal TrueTypeGlyphReader(TrueTypeFontProgram fontProgram)
 		{
-			font = address;
+			font = fontProgram;
 			this.numberBuffer = new byte[32];
 		}
 
@@ -52,13 +52,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 			return glyph;
 		}
 
-		private void ReadSimpleGlyph(Stream stream, uint[] previousAddress, int outputMap, GlyphDefinition containerSet, PdfMatrix variableEnabled)
+		private void ReadSimpleGlyph(Stream stream, uint[] glyphOffsets, int glyphIndex, GlyphDefinition glyph, PdfMatrix transform)
 		{
-			if (outputMap < 0 || outputMap >= previousAddress.Length)
+			if (glyphIndex < 0 || glyphIndex >= glyphOffsets.Length)
 			{
 				return;
 			}
-			stream.Seek(previousAddress[outputMap], SeekOrigin.Begin);
+			stream.Seek(glyphOffsets[glyphIndex], SeekOrigin.Begin);
 			short num = PdfNumberReader.ReadShort(stream, this.numberBuffer);
 			if (0 >= num || num > 128)
 			{
@@ -166,21 +166,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 					num2 = checked(num2 + 1);
 				}
 			}
-			if (variableEnabled != null)
+			if (transform != null)
 			{
-				variableEnabled.TransformPoints(array3);
+				transform.TransformPoints(array3);
 			}
 			try
 			{
 				GraphicPath item = BuildContourPath(array2, array3, array4);
-				containerSet.Paths.Add(item);
+				glyph.Paths.Add(item);
 			}
 			catch
 			{
 			}
 		}
 
-		private void ReadCompositeGlyph(Stream stream, uint[] previousAddress, GlyphDefinition outputMap)
+		private void ReadCompositeGlyph(Stream stream, uint[] glyphOffsets, GlyphDefinition glyph)
 		{
 			OtfCompositeGlyph otfCompositeGlyph = null;
 			ushort flags = 0;
@@ -263,12 +263,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 					numRef3 = otfCompositeGlyph.YScale;
 				}
 				PdfMatrix variableEnabled = new PdfMatrix(numRef1, numRef2, num, numRef3, num2, num3);
-				ReadSimpleGlyph(stream, previousAddress, otfCompositeGlyph.GlyphIndex, outputMap, variableEnabled);
+				ReadSimpleGlyph(stream, glyphOffsets, otfCompositeGlyph.GlyphIndex, glyph, variableEnabled);
 				num4++;
 			}
 		}
 
-		private GraphicPath BuildContourPath(ushort[] address, PdfPoint[] previousAddress, byte[] outputMap)
+		private GraphicPath BuildContourPath(ushort[] contourEndPoints, PdfPoint[] points, byte[] flags)
 		{
 			GraphicPath graphicPath = new GraphicPath(new GraphicPathItem
 			{
@@ -282,24 +282,24 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double num3;
 			double num4;
 			double num5;
-			for (int i = 0; i < checked(address.Length); i = checked(i + 1))
+			for (int i = 0; i < checked(contourEndPoints.Length); i = checked(i + 1))
 			{
 				bool flag = true;
-				int num6 = address[i];
-				x = previousAddress[num].X;
-				y = previousAddress[num].Y;
-				num2 = previousAddress[num6].X;
-				num3 = previousAddress[num6].Y;
+				int num6 = contourEndPoints[i];
+				x = points[num].X;
+				y = points[num].Y;
+				num2 = points[num6].X;
+				num3 = points[num6].Y;
 				num4 = x;
 				num5 = y;
-				byte b = (byte)(outputMap[num] & 3);
+				byte b = (byte)(flags[num] & 3);
 				switch (b)
 				{
 				case 2:
 					return null;
 				case 0:
 				{
-					if ((outputMap[num6] & 3) == 1)
+					if ((flags[num6] & 3) == 1)
 					{
 						x = num2;
 						y = num3;
@@ -320,23 +320,23 @@ namespace Mivoza.Pdf.Render.NetStandard
 				while (num < num6)
 				{
 					num = checked(num + 1);
-					b = (byte)(outputMap[num] & 3);
+					b = (byte)(flags[num] & 3);
 					switch (b)
 					{
 					case 1:
-						graphicPath.LineTo(previousAddress[num].X, previousAddress[num].Y);
+						graphicPath.LineTo(points[num].X, points[num].Y);
 						break;
 					case 0:
 					{
 						bool flag2 = false;
-						num4 = previousAddress[num].X;
-						num5 = previousAddress[num].Y;
+						num4 = points[num].X;
+						num5 = points[num].Y;
 						while (num < num6)
 						{
 							num = checked(num + 1);
-							b = (byte)(outputMap[num] & 3);
-							double x2 = previousAddress[num].X;
-							double y2 = previousAddress[num].Y;
+							b = (byte)(flags[num] & 3);
+							double x2 = points[num].X;
+							double y2 = points[num].Y;
 							if (b == 1)
 							{
 								graphicPath.QuadraticCurveTo(num4, num5, x2, y2);
@@ -362,19 +362,19 @@ namespace Mivoza.Pdf.Render.NetStandard
 					}
 					default:
 					{
-						if (num + 1 > num6 || (outputMap[num + 1] & 3) != 2)
+						if (num + 1 > num6 || (flags[num + 1] & 3) != 2)
 						{
 							return null;
 						}
 						num = checked(num + 2);
-						double x3 = previousAddress[checked(num - 2)].X;
-						double y3 = previousAddress[checked(num - 2)].Y;
-						double x4 = previousAddress[checked(num - 1)].X;
-						double y4 = previousAddress[checked(num - 1)].Y;
+						double x3 = points[checked(num - 2)].X;
+						double y3 = points[checked(num - 2)].Y;
+						double x4 = points[checked(num - 1)].X;
+						double y4 = points[checked(num - 1)].Y;
 						if (num <= num6)
 						{
-							double x5 = previousAddress[num].X;
-							double y5 = previousAddress[num].Y;
+							double x5 = points[num].X;
+							double y5 = points[num].Y;
 							graphicPath.CurveTo(x3, y3, x4, y4, x5, y5);
 						}
 						else
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 				{
 					graphicPath.LineTo(x, y);
 				}
-				num = checked(address[i] + 1);
+				num = checked(contourEndPoints[i] + 1);
 			}
 			graphicPath.ClosePath();
 			graphicPath.RemoveFirst();

@@ -46,10 +46,10 @@ namespace Mivoza.Pdf.Render.NetStandard
     int flexIndex = 0;
 
 
-    internal Type1CharStringInterpreter(Type1FontProgram address)
+    internal Type1CharStringInterpreter(Type1FontProgram fontProgram)
     {
 
-      font = address;
+      font = fontProgram;
       outputMap = new byte[32];
       storage = new double[64];
       flexPoints = new PdfPoint[7];
@@ -61,13 +61,13 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Returns an empty definition for codes of 256 or more, or when the stream yields no program
     /// bytes.
     /// </summary>
-    internal GlyphDefinitionType GetOutline(int address)
+    internal GlyphDefinitionType GetOutline(int charCode)
     {
 			
       GlyphDefinitionType glyphDefinitionType = new GlyphDefinitionType();
-      if (address >= 256)
+      if (charCode >= 256)
         return glyphDefinitionType;
-      byte[] buffer = font.CharStringForCode(address);
+      byte[] buffer = font.CharStringForCode(charCode);
       if (buffer != null)
       {
         // Per-glyph state must be reset here, because a program that aborted mid-flex or
@@ -98,54 +98,54 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// truncated operand or escape at the end clears the stack, and for the short forms it also
     /// stops execution.
     /// </summary>
-    private void Execute(byte[] address, int previousAddress, OperandStack outputMap, OperandStack containerSet, GraphicPath variableEnabled, Dictionary<int,int> parentContainer)
+    private void Execute(byte[] charString, int previousAddress, OperandStack stack, OperandStack otherSubrResults, GraphicPath path, Dictionary<int,int> activeSubrIndices)
     {
       bool reset = true;
       int num = 0;
       double operand;
-      for (int i = 0; i < address.Length; i++)
+      for (int i = 0; i < charString.Length; i++)
       {
-        num = address[i];
+        num = charString[i];
 				if (num >= 32 && num <= 246)
         {
           // Single-byte operand: 32 maps to -107 and 246 maps to 107.
           operand = num - 139;
-          outputMap.Push(operand);
+          stack.Push(operand);
           continue;
         }
         else if (num >= 247 && num <= 250)
         {
-          if (i + 1 < address.Length)
+          if (i + 1 < charString.Length)
           {
-            int num3 = address[i + 1];
+            int num3 = charString[i + 1];
             // Two-byte positive operand in the range 108 to 1131; for example 247 followed by 0
             // gives 108, and 250 followed by 255 gives 1131.
             operand = ((num - 247) * 256) + num3 + 108;
-            outputMap.Push(operand);
+            stack.Push(operand);
             i++;
             continue;
           }
           else
           {
-            outputMap.Clear();
+            stack.Clear();
             return;
           }
         }
         else if (num >= 251 && num <= 254)
         {
-          if (i + 1 < address.Length)
+          if (i + 1 < charString.Length)
           {
-            int num4 = address[i + 1];
+            int num4 = charString[i + 1];
             // Two-byte negative operand in the range -108 to -1131; for example 251 followed by 0
             // gives -108.
             operand = ((-(num - 251) * 256) - num4) - 108;
-            outputMap.Push(operand);
+            stack.Push(operand);
             i++;
             continue;
           }
           else
           {
-            outputMap.Clear();
+            stack.Clear();
             return;
           }
         }
@@ -160,28 +160,28 @@ namespace Mivoza.Pdf.Render.NetStandard
           case 17:
             break;
           case 1:
-            HStem(outputMap);
+            HStem(stack);
             break;
           case 3:
-            VStem(outputMap);
+            VStem(stack);
             break;
           case 4:
-            VMoveTo(outputMap, variableEnabled, ref reset);
+            VMoveTo(stack, path, ref reset);
             break;
           case 5:
-            RLineTo(outputMap, variableEnabled);
+            RLineTo(stack, path);
             break;
           case 6:
-            HLineTo(outputMap, variableEnabled);
+            HLineTo(stack, path);
             break;
           case 7:
-            VLineTo(outputMap, variableEnabled);
+            VLineTo(stack, path);
             break;
           case 8:
-            RRCurveTo(outputMap, variableEnabled);
+            RRCurveTo(stack, path);
             break;
           case 9:
-            ClosePath(outputMap, variableEnabled);
+            ClosePath(stack, path);
             break;
           case 19:
             break;
@@ -198,23 +198,23 @@ namespace Mivoza.Pdf.Render.NetStandard
           case 27:
             break;
           case 28:
-            if (i + 2 < address.Length)
+            if (i + 2 < charString.Length)
             {
               // The cast to short sign-extends the 16-bit value, so 0xFF 0xFF gives -1 and not
               // 65535.
-              operand = (short)((address[i + 1] << 8) + address[i + 2]);
-              outputMap.Push(operand);
+              operand = (short)((charString[i + 1] << 8) + charString[i + 2]);
+              stack.Push(operand);
               i += 2;
             }
             else
             {
-              outputMap.Clear();
+              stack.Clear();
             }
             break;
           case 29:
             break;
           case 10:
-            CallSubr(previousAddress, outputMap, containerSet, variableEnabled, parentContainer);
+            CallSubr(previousAddress, stack, otherSubrResults, path, activeSubrIndices);
             break;
 
           case 11:
@@ -222,34 +222,34 @@ namespace Mivoza.Pdf.Render.NetStandard
             break;
 
           case 12:
-            if (i + 1 < address.Length)
+            if (i + 1 < charString.Length)
             {
-              switch (address[i + 1])
+              switch (charString[i + 1])
               {         
 
                 case 1:
-                  VStem3(outputMap);
+                  VStem3(stack);
                   break;
                 case 2:
-                  HStem3(outputMap);
+                  HStem3(stack);
                   break;
                 case 6:
-                  Seac(outputMap, containerSet, variableEnabled, parentContainer);
+                  Seac(stack, otherSubrResults, path, activeSubrIndices);
                   break;
                 case 7:
-                  Sbw(outputMap, variableEnabled);
+                  Sbw(stack, path);
                   break;
                 case 12:
-                  Div(outputMap);
+                  Div(stack);
                   break;
                 case 16:
-                  CallOtherSubr(outputMap, containerSet, variableEnabled);
+                  CallOtherSubr(stack, otherSubrResults, path);
                   break;
                 case 17:
-                  PopOtherSubrResult(outputMap,containerSet);
+                  PopOtherSubrResult(stack,otherSubrResults);
                   break;
                 case 33:
-                  SetCurrentPoint(outputMap, variableEnabled);
+                  SetCurrentPoint(stack, path);
                   break;
 
                 default:
@@ -261,41 +261,41 @@ namespace Mivoza.Pdf.Render.NetStandard
             }
             else
             {
-              outputMap.Clear();
+              stack.Clear();
             }
             break;
           case 13:
-            Hsbw(outputMap, variableEnabled);
+            Hsbw(stack, path);
             break;
           case 14:
-            EndChar(outputMap, variableEnabled);
+            EndChar(stack, path);
             break;         
           case 18:
-            HStem(outputMap);
+            HStem(stack);
             break;
           case 21:
-            RMoveTo(outputMap, variableEnabled, ref reset);
+            RMoveTo(stack, path, ref reset);
             break;
           case 22:
-            HMoveTo(outputMap, variableEnabled, ref reset);
+            HMoveTo(stack, path, ref reset);
             break;
           case 30:
-            VHCurveTo(outputMap, variableEnabled);
+            VHCurveTo(stack, path);
             break;
 					case 255:
-						if (i + 4 < address.Length)
-							operand = (address[i + 1] << 24) + (address[i + 2] << 16) + (address[i + 3] << 8) + address[i + 4];
+						if (i + 4 < charString.Length)
+							operand = (charString[i + 1] << 24) + (charString[i + 2] << 16) + (charString[i + 3] << 8) + charString[i + 4];
 						else
 						{
-							outputMap.Clear();
+							stack.Clear();
 							break;
 						}
-						outputMap.Push(operand);
+						stack.Push(operand);
 						i += 4;
 						break;
 					default:
             if (num == 31)
-              HVCurveTo(outputMap, variableEnabled);
+              HVCurveTo(stack, path);
             break;
         }
       }
@@ -345,32 +345,32 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Returns the hint mask length in bytes, with one byte per eight hints rounded up; 9 hints
     /// need 2 bytes and 0 hints need 0 bytes.
     /// </summary>
-    private int HintMask(OperandStack stack, ref int previousAddress, ref bool outputMap)
+    private int HintMask(OperandStack stack, ref int hintCount, ref bool outputMap)
     {
       int result = 0;
       if (stack.Count > 0)
       {
         VStem(stack);
       }
-      if (previousAddress > 0)
+      if (hintCount > 0)
       {
-        result = ((previousAddress - 1) / 8) + 1;
+        result = ((hintCount - 1) / 8) + 1;
       }
       stack.Clear();
       return result;
 
     }
 
-    private int CntrMask(OperandStack stack, ref int previousAddress, ref bool outputMap)
+    private int CntrMask(OperandStack stack, ref int hintCount, ref bool outputMap)
     {
       int result = 0;
       if (stack.Count > 0)
       {
         VStem(stack);
       }
-      if (previousAddress > 0)
+      if (hintCount > 0)
       {
-        result = ((previousAddress - 1) / 8) + 1;
+        result = ((hintCount - 1) / 8) + 1;
       }
       stack.Clear();
       return result;
@@ -695,7 +695,7 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// The depth counter is always restored, except on the early return where it is left
     /// incremented.
     /// </summary>
-    private void Seac(OperandStack address, OperandStack previousAddress, GraphicPath path, Dictionary<int, int> containerSet)
+    private void Seac(OperandStack stack, OperandStack otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrIndices)
     {
 
 
@@ -709,14 +709,14 @@ namespace Mivoza.Pdf.Render.NetStandard
 			double result;
 
 			// A missing base or accent program means nothing is drawn.
-			PopSeacArguments(address, out address1, out address2, out index, out result);
+			PopSeacArguments(stack, out address1, out address2, out index, out result);
       if (address1 != null)
       {
         if (address2 != null)
         {
-          Execute(address2, 0, address, previousAddress, path, containerSet);
+          Execute(address2, 0, stack, otherSubrResults, path, activeSubrIndices);
           path.MoveTo(index, result);
-          Execute(address1, 0, address, previousAddress, path, containerSet);
+          Execute(address1, 0, stack, otherSubrResults, path, activeSubrIndices);
         }
       }
       this.accentDepth--;
@@ -755,20 +755,20 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Calls a subroutine by popped index. The index is marked before the call and removed
     /// afterwards, so the same subroutine may run again later but not while it is still active.
     /// </summary>
-    private void CallSubr(int address, OperandStack previousAddress, OperandStack outputMap, GraphicPath path, Dictionary<int, int> variableEnabled)
+    private void CallSubr(int address, OperandStack stack, OperandStack otherSubrResults, GraphicPath path, Dictionary<int, int> activeSubrIndices)
     {
-			int subr_index = (int)previousAddress.Pop();
-      if (variableEnabled.ContainsKey(subr_index))
+			int subr_index = (int)stack.Pop();
+      if (activeSubrIndices.ContainsKey(subr_index))
         return;
 			
-			variableEnabled[subr_index] = subr_index;
+			activeSubrIndices[subr_index] = subr_index;
 			byte[] subr = this.font.Subr(subr_index);
 			if (subr != null)
 			{
-				Execute(subr, address, previousAddress, outputMap, path, variableEnabled);
+				Execute(subr, address, stack, otherSubrResults, path, activeSubrIndices);
 			}
 
-			variableEnabled.Remove(subr_index);
+			activeSubrIndices.Remove(subr_index);
 		}
 
     /// <summary>
@@ -776,17 +776,17 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// two curves from the seven collected points and then pushes two values back for the following
     /// pop operators.
     /// </summary>
-    private void CallOtherSubr(OperandStack address, OperandStack previousAddress, GraphicPath path)
+    private void CallOtherSubr(OperandStack stack, OperandStack otherSubrResults, GraphicPath path)
     {
-      int operand = (int)address.Pop();
-      address.Pop();
+      int operand = (int)stack.Pop();
+      stack.Pop();
 
 			switch (operand)
 			{
 				case 0:
-					int y = (int)address.Pop();
-					int x = (int)address.Pop();
-					address.Pop();
+					int y = (int)stack.Pop();
+					int x = (int)stack.Pop();
+					stack.Pop();
 					if (flexIndex == 7)
 					{
 						var x1 = flexPoints[0].X;
@@ -812,8 +812,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 					inFlex = false;
 					flexIndex = 0;
 
-					previousAddress.Push(y);
-					previousAddress.Push(x);
+					otherSubrResults.Push(y);
+					otherSubrResults.Push(x);
 					break;
 				case 1:
 					inFlex = true;
@@ -823,7 +823,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 					flexIndex++;
 					break;
 				case 3:
-					previousAddress.Push(3);
+					otherSubrResults.Push(3);
 					break;
 				default:
 					break;
@@ -834,16 +834,16 @@ namespace Mivoza.Pdf.Render.NetStandard
     /// Moves one value from the subroutine result stack to the operand stack, pushing 0 when that
     /// stack is empty.
     /// </summary>
-    private void PopOtherSubrResult(OperandStack address, OperandStack previousAddress)
+    private void PopOtherSubrResult(OperandStack stack, OperandStack otherSubrResults)
     {
-      if (previousAddress.Count > 0)
+      if (otherSubrResults.Count > 0)
       {
-        double value = previousAddress.Pop();
-        address.Push(value);
+        double value = otherSubrResults.Pop();
+        stack.Push(value);
       }
       else
       {
-        address.Push(0);
+        stack.Push(0);
       }
 
     }

@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         }
       }
 
-    internal PdfStream GetCharProc(int address)
+    internal PdfStream GetCharProc(int code)
       {
       PdfStream stream = null;
 
-      if (charProcs.ContainsKey(address))
-        stream = charProcs[address];
+      if (charProcs.ContainsKey(code))
+        stream = charProcs[code];
 
       return stream;
       }
@@ -78,21 +78,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Code 0xF000 maps to 0; every other code passes through unchanged.
 		/// </summary>
-		internal override int GetGlyphForCode(int address)
+		internal override int GetGlyphForCode(int code)
       {
- 			if (address == 0xf000)
+ 			if (code == 0xf000)
         {
-        address = 0;
+        code = 0;
         }
 
-      return address;
+      return code;
       }
-    protected override GlyphDefinition ReadOutline(int address)
+    protected override GlyphDefinition ReadOutline(int glyph)
       {
       return null;
       }
 
-    internal override int GetGlyphForName(string address)
+    internal override int GetGlyphForName(string name)
       {
       return -1;
       }

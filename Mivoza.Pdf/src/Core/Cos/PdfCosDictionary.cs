@@ -30,12 +30,12 @@ namespace Mivoza.Pdf.Core.Cos
         /// <summary>
         /// The entries are copied, so the new dictionary does not share its map with the caller.
         /// </summary>
-        internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> address)
+        internal PdfCosDictionary(Dictionary<PdfCosName, PdfCosObject> initialEntries)
             : this()
         {
-            if (address != null)
+            if (initialEntries != null)
             {
-                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in address)
+                foreach (KeyValuePair<PdfCosName, PdfCosObject> entry in initialEntries)
                 {
                     this.entries[entry.Key] = entry.Value;
                 }

@@ -36,8 +36,8 @@ namespace Mivoza.Pdf.Core.Cos
             ObjectType = PdfCosObjectType.Cos;
         }
 
-        internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> address)
-            : base(address)
+        internal PdfCosDictionaryContainer(Dictionary<PdfCosName, PdfCosObject> initialEntries)
+            : base(initialEntries)
         {
             ObjectType = PdfCosObjectType.Cos;
         }

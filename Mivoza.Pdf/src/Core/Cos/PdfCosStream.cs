@@ -32,8 +32,8 @@ namespace Mivoza.Pdf.Core.Cos
         {
         }
 
-        internal PdfCosStream(Dictionary<PdfCosName, PdfCosObject> address)
-            : base(address)
+        internal PdfCosStream(Dictionary<PdfCosName, PdfCosObject> initialEntries)
+            : base(initialEntries)
         {
         }
 

@@ -41,10 +41,10 @@ namespace Mivoza.Pdf.Core.Cos
 
         #region Internal constructors
 
-        internal PdfCosString(byte[] address)
+        internal PdfCosString(byte[] data)
             : this()
         {
-            binaryValue = address;
+            binaryValue = data;
         }
 
         #endregion
@@ -125,57 +125,57 @@ namespace Mivoza.Pdf.Core.Cos
         /// both parentheses are escaped, and all other bytes pass through unchanged. For example,
         /// a(b becomes (a\(b). A null array writes ().
         /// </summary>
-        internal void WriteLiteral(Stream stream, byte[] previousAddress)
+        internal void WriteLiteral(Stream stream, byte[] data)
         {
             stream.WriteByte((byte)'(');
 
-            if (previousAddress != null)
+            if (data != null)
             {
-                for (int j = 0; j < previousAddress.Length; j++)
+                for (int j = 0; j < data.Length; j++)
                 {
-                    if (previousAddress[j] == (byte)'\r')
+                    if (data[j] == (byte)'\r')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'r');
                     }
-                    else if (previousAddress[j] == (byte)'\n')
+                    else if (data[j] == (byte)'\n')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'n');
                     }
-                    else if (previousAddress[j] == (byte)'\t')
+                    else if (data[j] == (byte)'\t')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'t');
                     }
-                    else if (previousAddress[j] == (byte)'\b')
+                    else if (data[j] == (byte)'\b')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'b');
                     }
-                    else if (previousAddress[j] == (byte)'\f')
+                    else if (data[j] == (byte)'\f')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'f');
                     }
-                    else if (previousAddress[j] == (byte)'\\')
+                    else if (data[j] == (byte)'\\')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'\\');
                     }
-                    else if (previousAddress[j] == (byte)'(')
+                    else if (data[j] == (byte)'(')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)'(');
                     }
-                    else if (previousAddress[j] == (byte)')')
+                    else if (data[j] == (byte)')')
                     {
                         stream.WriteByte((byte)'\\');
                         stream.WriteByte((byte)')');
                     }
                     else
                     {
-                        stream.WriteByte(previousAddress[j]);
+                        stream.WriteByte(data[j]);
                     }
                 }
             }

@@ -55,10 +55,10 @@ namespace Mivoza.Pdf.Core.Encodings
 			return fontCMapReader;
 		}
 
-		internal static PdfEncoding CreateFromName(string address)
+		internal static PdfEncoding CreateFromName(string name)
 		{
 			PdfEncoding pdfEncoding = new SingleByteEncoding();
-			switch (address)
+			switch (name)
 			{
 			case "/Identity-H":
 			case "/UniJIS-UCS2-H":
@@ -147,58 +147,58 @@ namespace Mivoza.Pdf.Core.Encodings
 			}
 		}
 
-		internal virtual void AddMapping(int address, string previousAddress)
+		internal virtual void AddMapping(int code, string text)
 		{
 		}
 
-		internal virtual int GetCode(char address)
+		internal virtual int GetCode(char character)
 		{
 			return -1;
 		}
 
-		internal virtual char[] GetCharacters(int address)
+		internal virtual char[] GetCharacters(int code)
 		{
 			return null;
 		}
 
-		internal virtual byte[] Encode(string address)
+		internal virtual byte[] Encode(string text)
 		{
 			return null;
 		}
 
-		internal virtual int Encode(string address, byte[] previousAddress, int outputMap)
+		internal virtual int Encode(string text, byte[] buffer, int offset)
 		{
 			return 0;
 		}
 
-		internal string Decode(byte[] address)
+		internal string Decode(byte[] bytes)
 		{
-			if (address == null)
+			if (bytes == null)
 			{
 				return null;
 			}
-			return this.Decode(address, 0, address.Length);
+			return this.Decode(bytes, 0, bytes.Length);
 		}
 
-		internal virtual string Decode(byte[] address, int previousAddress, int outputMap)
+		internal virtual string Decode(byte[] bytes, int offset, int count)
 		{
 			return null;
 		}
 
-		internal virtual bool CanEncode(string address)
+		internal virtual bool CanEncode(string text)
 		{
 			return true;
 		}
 
-		internal static bool HasNonLatin1Characters(string address)
+		internal static bool HasNonLatin1Characters(string text)
 		{
-			if (address == null)
+			if (text == null)
 			{
 				return false;
 			}
-			for (int i = 0; i < address.Length; i++)
+			for (int i = 0; i < text.Length; i++)
 			{
-				if (address[i] > 'ÿ')
+				if (text[i] > 'ÿ')
 				{
 					return true;
 				}

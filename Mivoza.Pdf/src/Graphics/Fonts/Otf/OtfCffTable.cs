@@ -10,16 +10,16 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
     {
         internal OtfCffTable() => this.tag = 1128678944;
 
-        internal static OtfCffTable Read(System.IO.Stream stream, uint previousAddress)
+        internal static OtfCffTable Read(System.IO.Stream stream, uint tableLength)
         {
             var position = stream.Position;
             var instance = new OtfCffTable();
-            if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= stream.Length;
+            if (tableLength > 0U)
+                instance.IsValid = position + tableLength <= stream.Length;
             var available = System.Math.Max(0L, stream.Length - position);
             // The buffer is capped to the bytes left in the stream. The count from Read is not
             // checked, so a short read leaves zeros at the end.
-            instance.tableData = new byte[System.Math.Min(previousAddress, available)];
+            instance.tableData = new byte[System.Math.Min(tableLength, available)];
             var count = stream.Read(instance.tableData, 0, instance.tableData.Length);
             return instance;
         }

@@ -55,11 +55,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal OtfEncodingRecordTable FindEncodingRecord(ushort address, ushort previousAddress)
+		internal OtfEncodingRecordTable FindEncodingRecord(ushort platformId, ushort encodingId)
 		{
 			for (int i = 0; i < encodingRecords.Length; i++)
 			{
-				if (encodingRecords[i].PlatformID == address && encodingRecords[i].EncodingID == previousAddress)
+				if (encodingRecords[i].PlatformID == platformId && encodingRecords[i].EncodingID == encodingId)
 				{
 					return encodingRecords[i];
 				}
@@ -67,14 +67,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return null;
 		}
 
-		internal OtfEncodingRecordTable FindOtherEncodingRecord(ushort[] address)
+		internal OtfEncodingRecordTable FindOtherEncodingRecord(ushort[] excludedIdPairs)
 		{
 			for (int i = 0; i < encodingRecords.Length; i++)
 			{
 				bool found = false;
-				for (int j = 0; j < address.Length; j += 2)
+				for (int j = 0; j < excludedIdPairs.Length; j += 2)
 				{
-					if (encodingRecords[i].PlatformID == address[j] && encodingRecords[i].EncodingID == address[j + 1])
+					if (encodingRecords[i].PlatformID == excludedIdPairs[j] && encodingRecords[i].EncodingID == excludedIdPairs[j + 1])
 					{
 						found = true;
 					}
@@ -87,14 +87,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return null;
 		}
 
-		internal static OtfCmapTable Read(Stream stream, uint previousAddress)
+		internal static OtfCmapTable Read(Stream stream, uint tableLength)
 		{
 			long position = stream.Position;
 			long tableStart = position;
 			OtfCmapTable otfCmapTable = new OtfCmapTable();
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				otfCmapTable.IsValid = tableStart + previousAddress <= stream.Length;
+				otfCmapTable.IsValid = tableStart + tableLength <= stream.Length;
 			}
 			otfCmapTable.version = ReadUInt16(stream, ref otfCmapTable.isValid);
 			otfCmapTable.encodingRecordCount = ReadUInt16(stream, ref otfCmapTable.isValid);
@@ -420,13 +420,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			}
 		}
 
-		internal static OtfEncodingRecordTable Read(Stream stream, int previousAddress)
+		internal static OtfEncodingRecordTable Read(Stream stream, int tableLength)
 		{
 			long position = stream.Position;
 			OtfEncodingRecordTable otfEncodingRecordTable = new OtfEncodingRecordTable();
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				otfEncodingRecordTable.IsValid = position + previousAddress <= stream.Length;
+				otfEncodingRecordTable.IsValid = position + tableLength <= stream.Length;
 			}
 			otfEncodingRecordTable.platformID = ReadUInt16(stream, ref otfEncodingRecordTable.isValid);
 			otfEncodingRecordTable.encodingID = ReadUInt16(stream, ref otfEncodingRecordTable.isValid);
@@ -435,49 +435,49 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			return otfEncodingRecordTable;
 		}
 
-		internal static Core.Encodings.PdfFontEncoding GetEncoding(int address, int previousAddress)
+		internal static Core.Encodings.PdfFontEncoding GetEncoding(int platformId, int encodingId)
 		{
-			if (address == 2 && previousAddress == -1)
+			if (platformId == 2 && encodingId == -1)
 			{
 				return Core.Encodings.PdfFontEncoding.Unicode;
 			}
-			if (address == 0 && previousAddress == -1)
+			if (platformId == 0 && encodingId == -1)
 			{
 				return Core.Encodings.PdfFontEncoding.Unicode;
 			}
-			if (address == 1 && previousAddress == 0)
+			if (platformId == 1 && encodingId == 0)
 			{
 				return Core.Encodings.PdfFontEncoding.MacRoman;
 			}
-			if (address == 3 && previousAddress == 0)
+			if (platformId == 3 && encodingId == 0)
 			{
 				return Core.Encodings.PdfFontEncoding.MicrosoftSymbol;
 			}
-			if (address == 3 && previousAddress == 10)
+			if (platformId == 3 && encodingId == 10)
 			{
 				return Core.Encodings.PdfFontEncoding.Unicode;
 			}
-			if (address == 3 && previousAddress == 1)
+			if (platformId == 3 && encodingId == 1)
 			{
 				return Core.Encodings.PdfFontEncoding.Unicode;
 			}
-			if (address == 3 && previousAddress == 2)
+			if (platformId == 3 && encodingId == 2)
 			{
 				return Core.Encodings.PdfFontEncoding.ShiftJis;
 			}
-			if (address == 3 && previousAddress == 3)
+			if (platformId == 3 && encodingId == 3)
 			{
 				return Core.Encodings.PdfFontEncoding.GB2312;
 			}
-			if (address == 3 && previousAddress == 4)
+			if (platformId == 3 && encodingId == 4)
 			{
 				return Core.Encodings.PdfFontEncoding.Big5;
 			}
-			if (address == 3 && previousAddress == 5)
+			if (platformId == 3 && encodingId == 5)
 			{
 				return Core.Encodings.PdfFontEncoding.Wansung;
 			}
-			if (address == 3 && previousAddress == 6)
+			if (platformId == 3 && encodingId == 6)
 			{
 				return Core.Encodings.PdfFontEncoding.Johab;
 			}

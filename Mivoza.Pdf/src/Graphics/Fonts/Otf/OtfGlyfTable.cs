@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
             set => this.categoryAvailable = value;
         }
 
-        internal static OtfGlyfTable Read(System.IO.Stream stream, uint previousAddress)
+        internal static OtfGlyfTable Read(System.IO.Stream stream, uint tableLength)
         {
             var position = stream.Position;
             var instance = new OtfGlyfTable();
-            if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= stream.Length;
+            if (tableLength > 0U)
+                instance.IsValid = position + tableLength <= stream.Length;
             var available = System.Math.Max(0L, stream.Length - position);
             // The length is capped to the bytes left in the stream.
-            instance.tableData = new byte[System.Math.Min(previousAddress, available)];
+            instance.tableData = new byte[System.Math.Min(tableLength, available)];
             var count = stream.Read(instance.tableData, 0, instance.tableData.Length);
             return instance;
         }

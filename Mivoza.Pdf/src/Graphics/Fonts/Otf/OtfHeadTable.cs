@@ -89,15 +89,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal Int16 IndexToLocFormat { get { return this.indexToLocFormat; } set { this.indexToLocFormat = value; } }
 		internal Int16 GlyphDataFormat { get { return this.glyphDataFormat; } set { this.glyphDataFormat = value; } }
 
-		internal static OtfHeadTable Read(Stream stream, uint previousAddress)
+		internal static OtfHeadTable Read(Stream stream, uint tableLength)
 		{
 			long y = stream.Position;
 			
 			OtfHeadTable d = new OtfHeadTable();
 
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + tableLength <= stream.Length;
 			}
 
 			d.majorVersion = OtfTable.ReadUInt16(stream, ref d.isValid);

@@ -35,11 +35,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 		#endregion
 
-		internal OtfHheaTable(int address) : base()
+		internal OtfHheaTable(int fontUnitsPerEm) : base()
 		{
 			this.tag = 0x68686561;  // "hhea"
 
-			this.unitsPerEm = address;
+			this.unitsPerEm = fontUnitsPerEm;
 		}
 
 		internal ushort MajorVersion { get { return this.majorVersion; } set { this.majorVersion = value; } }
@@ -92,15 +92,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal Int16 MetricDataFormat { get { return this.metricDataFormat; } set { this.metricDataFormat = value; } }
 		internal UInt16 NumberOfHMetrics { get { return this.numberOfHMetrics; } set { this.numberOfHMetrics = value; } }
 
-		internal static OtfHheaTable Read(Stream stream, uint previousAddress, int outputMap)
+		internal static OtfHheaTable Read(Stream stream, uint tableLength, int fontUnitsPerEm)
 		{
 			long y = stream.Position;
 
-			OtfHheaTable d = new OtfHheaTable(outputMap);
+			OtfHheaTable d = new OtfHheaTable(fontUnitsPerEm);
 
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + tableLength <= stream.Length;
 			}
 
 			d.majorVersion = ReadUInt16(stream, ref d.isValid);

@@ -21,24 +21,24 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		internal UInt16[] ScaledAdvanceWidths { get { return this.scaledAdvanceWidths; } set { this.scaledAdvanceWidths = value; } }
 		internal UInt16[] AdvanceWidths { get { return this.advanceWidths; } set { this.advanceWidths = value; } }
 
-		internal static OtfHmtxTable Read(Stream stream, uint previousAddress, int outputMap, int containerSet)
+		internal static OtfHmtxTable Read(Stream stream, uint tableLength, int metricCount, int fontUnitsPerEm)
 		{
 			long y = stream.Position;
 			
 			OtfHmtxTable d = new OtfHmtxTable();
 
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + tableLength <= stream.Length;
 			}
 
-			d.scaledAdvanceWidths = new UInt16[outputMap];
-			d.advanceWidths = new UInt16[outputMap];
+			d.scaledAdvanceWidths = new UInt16[metricCount];
+			d.advanceWidths = new UInt16[metricCount];
 
-			for (int j = 0; j < outputMap; j++)
+			for (int j = 0; j < metricCount; j++)
 			{
 				d.advanceWidths[j] = OtfTable.ReadUInt16(stream, ref d.isValid);
-				d.scaledAdvanceWidths[j] = (UInt16)((d.advanceWidths[j] * 1000.0) / containerSet + 0.5);    //in PDF it is scaled to 1000-unit text space
+				d.scaledAdvanceWidths[j] = (UInt16)((d.advanceWidths[j] * 1000.0) / fontUnitsPerEm + 0.5);    //in PDF it is scaled to 1000-unit text space
 				OtfTable.ReadInt16(stream, ref d.isValid);
 			}
 

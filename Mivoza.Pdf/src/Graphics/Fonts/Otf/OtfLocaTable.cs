@@ -27,23 +27,23 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public UInt32[] Offsets { get { return this.offsets; } set { this.offsets = value; } }
 
-		internal static OtfLocaTable Read(Stream stream, uint previousAddress, int outputMap, int containerSet)
+		internal static OtfLocaTable Read(Stream stream, uint tableLength, int indexToLocFormat, int glyphCount)
 		{
 			long y = stream.Position;
 			
 			OtfLocaTable d = new OtfLocaTable();
 
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + tableLength <= stream.Length;
 			}
 
-			d.offsets = new UInt32[containerSet + 1];
+			d.offsets = new UInt32[glyphCount + 1];
 
-			switch (outputMap)
+			switch (indexToLocFormat)
 			{
 				case 0:
-					UInt16[] width = new UInt16[Math.Min(d.offsets.Length, previousAddress / 2)];
+					UInt16[] width = new UInt16[Math.Min(d.offsets.Length, tableLength / 2)];
 					d.isValid = d.isValid && (d.offsets.Length == width.Length);
 					OtfTable.ReadUInt16Array(stream, width, ref d.isValid);
 					for (int i = 0; i < width.Length; i++)

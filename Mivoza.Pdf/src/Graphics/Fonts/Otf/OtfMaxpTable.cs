@@ -26,15 +26,15 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public UInt16 NumGlyphs { get { return this.numGlyphs; } set { this.numGlyphs = value; } }
 
-		internal static OtfMaxpTable Read(Stream stream, uint previousAddress)
+		internal static OtfMaxpTable Read(Stream stream, uint tableLength)
 		{
 			long y = stream.Position;
 			
 			OtfMaxpTable d = new OtfMaxpTable();
 
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + tableLength <= stream.Length;
 			}
 
 			d.version = OtfTable.ReadUInt32(stream, ref d.isValid);

@@ -31,13 +31,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// </summary>
 		internal short CapHeight { get { return this.capHeight; } }
 
-		internal static OtfOS2Table Read(Stream stream, uint previousAddress)
+		internal static OtfOS2Table Read(Stream stream, uint tableLength)
 		{
 			long start = stream.Position;
 			OtfOS2Table d = new OtfOS2Table();
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = start + previousAddress <= stream.Length;
+				d.IsValid = start + tableLength <= stream.Length;
 			}
 			ushort version = OtfTable.ReadUInt16(stream, ref d.isValid);
 			// xAvgCharWidth to sFamilyClass (15 int16), panose (10), ulUnicodeRange1-4 (16),
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 			d.typoDescender = OtfTable.ReadInt16(stream, ref d.isValid);
 			d.typoLineGap = OtfTable.ReadInt16(stream, ref d.isValid);
 			d.capHeight = d.typoAscender;
-			if (version >= 2 && previousAddress >= 90)
+			if (version >= 2 && tableLength >= 90)
 			{
 				// usWinAscent, usWinDescent, ulCodePageRange1-2, sxHeight, then sCapHeight.
 				stream.Seek(start + 88, SeekOrigin.Begin);

@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		/// </summary>
 		internal uint IsFixedPitch { get { return this.isFixedPitch; } }
 
-		internal static OtfPostTable Read(Stream stream, uint previousAddress)
+		internal static OtfPostTable Read(Stream stream, uint tableLength)
 		{
 			long start = stream.Position;
 			OtfPostTable d = new OtfPostTable();
-			if (previousAddress > 0)
+			if (tableLength > 0)
 			{
-				d.IsValid = start + previousAddress <= stream.Length;
+				d.IsValid = start + tableLength <= stream.Length;
 			}
 			OtfTable.ReadUInt32(stream, ref d.isValid);	// version
 			d.italicAngle = OtfTable.ReadFixed(stream, ref d.isValid);
