@@ -38,12 +38,12 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfCmykColor(cyan, magenta, yellow, black);
 		}
 
-		internal override int WriteComponents(double[] address, int previousAddress)
+		internal override int WriteComponents(double[] buffer, int offset)
 		{
-			address[previousAddress] = cyan;
-			address[previousAddress + 1] = magenta;
-			address[previousAddress + 2] = yellow;
-			address[previousAddress + 3] = black;
+			buffer[offset] = cyan;
+			buffer[offset + 1] = magenta;
+			buffer[offset + 2] = yellow;
+			buffer[offset + 3] = black;
 			return 4;
 		}
 	}

@@ -48,13 +48,13 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = (byte)(b * 255.0 + 0.5);
 		}
 
-		internal override PdfColor CreateColor(double[] address)
+		internal override PdfColor CreateColor(double[] components)
 		{
-			if (address == null || address.Length != 4)
+			if (components == null || components.Length != 4)
 			{
 				return new PdfCmykColor(0, 0, 0, 0);
 			}
-			return new PdfCmykColor(address[0], address[1], address[2], address[3]);
+			return new PdfCmykColor(components[0], components[1], components[2], components[3]);
 		}
 	}
 }

@@ -462,14 +462,14 @@ namespace Mivoza.Pdf.Graphics
             return buffer.ToString();
         }
 
-        private char LoadWindow(char address)
+        private char LoadWindow(char symbol)
         {
-            while (this.SymbolTable.ContainsKey(address))
+            while (this.SymbolTable.ContainsKey(symbol))
             {
-                address += (char)256;
+                symbol += (char)256;
             }
 
-            return address;
+            return symbol;
         }
         #endregion
     }

@@ -44,7 +44,7 @@ namespace Mivoza.Pdf.Graphics
 		/// Writes the component values, in the 0..1 range of the content stream operators, into the
 		/// buffer at the offset and returns how many were written.
 		/// </summary>
-		internal abstract int WriteComponents(double[] address, int previousAddress);
+		internal abstract int WriteComponents(double[] buffer, int offset);
 
 		/// <summary>
 		/// The component values of this color, a new array on every call.
@@ -64,20 +64,20 @@ namespace Mivoza.Pdf.Graphics
 		/// True when the given component values are those of this color. A color without
 		/// components (a pattern color) never matches, so it is always written.
 		/// </summary>
-		internal bool HasComponents(double[] address)
+		internal bool HasComponents(double[] values)
 		{
-			if (address == null)
+			if (values == null)
 			{
 				return false;
 			}
 			double[] components = Components;
-			if (components.Length == 0 || components.Length != address.Length)
+			if (components.Length == 0 || components.Length != values.Length)
 			{
 				return false;
 			}
 			for (int i = 0; i < components.Length; i++)
 			{
-				if (components[i] != address[i])
+				if (components[i] != values[i])
 				{
 					return false;
 				}

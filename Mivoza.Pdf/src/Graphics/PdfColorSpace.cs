@@ -94,18 +94,18 @@ namespace Mivoza.Pdf.Graphics
 		/// Converts the components of a color in this space to the components of the device space
 		/// that DeviceType names.
 		/// </summary>
-		internal virtual void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal virtual void ConvertToDevice(double[] color, int colorOffset, double[] deviceColor, int deviceOffset)
 		{
 			for (int i = 0; i < ColorComponentCount; i++)
 			{
-				outputMap[containerSet + i] = address[previousAddress + i];
+				deviceColor[deviceOffset + i] = color[colorOffset + i];
 			}
 		}
 
 		/// <summary>
 		/// Creates a color of this space from its component values.
 		/// </summary>
-		internal abstract PdfColor CreateColor(double[] address);
+		internal abstract PdfColor CreateColor(double[] components);
 
 		/// <summary>
 		/// Creates the color space that a COS color space object (a name or an array) describes.

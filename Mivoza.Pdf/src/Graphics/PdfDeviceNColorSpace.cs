@@ -54,14 +54,14 @@ namespace Mivoza.Pdf.Graphics
 			alternateColorSpace.ConvertToRgb(ToAlternate(color, colorOffset), 0, rgb, rgbOffset);
 		}
 
-		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] color, int colorOffset, double[] deviceColor, int deviceOffset)
 		{
-			alternateColorSpace.ConvertToDevice(ToAlternate(address, previousAddress), 0, outputMap, containerSet);
+			alternateColorSpace.ConvertToDevice(ToAlternate(color, colorOffset), 0, deviceColor, deviceOffset);
 		}
 
-		internal override PdfColor CreateColor(double[] address)
+		internal override PdfColor CreateColor(double[] components)
 		{
-			return alternateColorSpace.CreateColor(ToAlternate(address, 0));
+			return alternateColorSpace.CreateColor(ToAlternate(components, 0));
 		}
 	}
 }

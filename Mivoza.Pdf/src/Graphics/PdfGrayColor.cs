@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfGrayColor(gray);
 		}
 
-		internal override int WriteComponents(double[] address, int previousAddress)
+		internal override int WriteComponents(double[] buffer, int offset)
 		{
-			address[previousAddress] = gray;
+			buffer[offset] = gray;
 			return 1;
 		}
 	}

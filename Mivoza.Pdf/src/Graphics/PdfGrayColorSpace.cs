@@ -48,9 +48,9 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = value;
 		}
 
-		internal override PdfColor CreateColor(double[] address)
+		internal override PdfColor CreateColor(double[] components)
 		{
-			return new PdfGrayColor(address != null && address.Length > 0 ? address[0] : 0);
+			return new PdfGrayColor(components != null && components.Length > 0 ? components[0] : 0);
 		}
 	}
 }

@@ -130,14 +130,14 @@ namespace Mivoza.Pdf.Graphics
 			AlternateColorSpace.ConvertToRgb(color, colorOffset, rgb, rgbOffset);
 		}
 
-		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] color, int colorOffset, double[] deviceColor, int deviceOffset)
 		{
-			AlternateColorSpace.ConvertToDevice(address, previousAddress, outputMap, containerSet);
+			AlternateColorSpace.ConvertToDevice(color, colorOffset, deviceColor, deviceOffset);
 		}
 
-		internal override PdfColor CreateColor(double[] address)
+		internal override PdfColor CreateColor(double[] components)
 		{
-			return AlternateColorSpace.CreateColor(address);
+			return AlternateColorSpace.CreateColor(components);
 		}
 	}
 }

@@ -170,19 +170,19 @@ namespace Mivoza.Pdf.Graphics
 			rgb[rgbOffset + 2] = rgbColorTable[3 * index + 2];
 		}
 
-		internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+		internal override void ConvertToDevice(double[] color, int colorOffset, double[] deviceColor, int deviceOffset)
 		{
 			byte[] rgb = new byte[3];
-			ConvertToRgb(address, previousAddress, rgb, 0);
-			outputMap[containerSet] = rgb[0] / 255.0;
-			outputMap[containerSet + 1] = rgb[1] / 255.0;
-			outputMap[containerSet + 2] = rgb[2] / 255.0;
+			ConvertToRgb(color, colorOffset, rgb, 0);
+			deviceColor[deviceOffset] = rgb[0] / 255.0;
+			deviceColor[deviceOffset + 1] = rgb[1] / 255.0;
+			deviceColor[deviceOffset + 2] = rgb[2] / 255.0;
 		}
 
-		internal override PdfColor CreateColor(double[] address)
+		internal override PdfColor CreateColor(double[] components)
 		{
 			byte[] rgb = new byte[3];
-			ConvertToRgb(address, 0, rgb, 0);
+			ConvertToRgb(components, 0, rgb, 0);
 			return new PdfRgbColor(rgb[0], rgb[1], rgb[2]);
 		}
 	}

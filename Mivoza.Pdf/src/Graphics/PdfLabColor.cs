@@ -60,11 +60,11 @@ namespace Mivoza.Pdf.Graphics
 			return new PdfLabColor(ColorSpace as PdfLabColorSpace) { L = l, A = a, B = b };
 		}
 
-		internal override int WriteComponents(double[] address, int previousAddress)
+		internal override int WriteComponents(double[] buffer, int offset)
 		{
-			address[previousAddress] = l;
-			address[previousAddress + 1] = a;
-			address[previousAddress + 2] = b;
+			buffer[offset] = l;
+			buffer[offset + 1] = a;
+			buffer[offset + 2] = b;
 			return 3;
 		}
 	}

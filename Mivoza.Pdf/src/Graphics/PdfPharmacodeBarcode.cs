@@ -78,9 +78,9 @@ namespace Mivoza.Pdf.Graphics
       SymbolTable['1'] = new BarcodeSymbol('1', 1, new byte[] { 1 });
     }
 
-    internal override double RenderSymbol(char address, double startingPosition, double drawingPosition, double ultimateValue, double currentValue)
+    internal override double RenderSymbol(char symbol, double startingPosition, double drawingPosition, double ultimateValue, double currentValue)
     {
-      BarcodeSymbol source = SymbolTable[address];
+      BarcodeSymbol source = SymbolTable[symbol];
       double originalLocation = startingPosition;
       // Drawing uses the left offset, but the returned width subtracts both left and the original
       // position, so it holds only the bar's own advance.

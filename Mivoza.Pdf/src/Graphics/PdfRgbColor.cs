@@ -137,11 +137,11 @@ namespace Mivoza.Pdf.Graphics
         /// many were written. For example, r = 255 gives 1.0 and r = 51 gives 0.2. The array needs
         /// at least three free slots from that index.
         /// </summary>
-        internal override int WriteComponents(double[] address, int previousAddress)
+        internal override int WriteComponents(double[] buffer, int offset)
         {
-            address[previousAddress] = this.r / 255.0;
-            address[previousAddress + 1] = this.g / 255.0;
-            address[previousAddress + 2] = this.b / 255.0;
+            buffer[offset] = this.r / 255.0;
+            buffer[offset + 1] = this.g / 255.0;
+            buffer[offset + 2] = this.b / 255.0;
             return 3;
         }
 

@@ -98,22 +98,22 @@ namespace Mivoza.Pdf.Graphics
         /// <summary>
         /// RGB components are already in the output form, so the three values are copied unchanged.
         /// </summary>
-        internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+        internal override void ConvertToDevice(double[] color, int colorOffset, double[] deviceColor, int deviceOffset)
         {
-            outputMap[containerSet] = address[previousAddress];
-            outputMap[containerSet + 1] = address[previousAddress + 1];
-            outputMap[containerSet + 2] = address[previousAddress + 2];
+            deviceColor[deviceOffset] = color[colorOffset];
+            deviceColor[deviceOffset + 1] = color[colorOffset + 1];
+            deviceColor[deviceOffset + 2] = color[colorOffset + 2];
         }
 
-        internal override PdfColor CreateColor(double[] address)
+        internal override PdfColor CreateColor(double[] components)
         {
             // Input that is null or does not have exactly three values gives the default color
             // with all components 0, instead of throwing.
-            if (address == null || address.Length != 3)
+            if (components == null || components.Length != 3)
             {
                 return new PdfRgbColor();
             }
-            return new PdfRgbColor((byte)(address[0] * 255.0 + 0.5), (byte)(address[1] * 255.0 + 0.5), (byte)(address[2] * 255.0 + 0.5));
+            return new PdfRgbColor((byte)(components[0] * 255.0 + 0.5), (byte)(components[1] * 255.0 + 0.5), (byte)(components[2] * 255.0 + 0.5));
         }
     }
 }

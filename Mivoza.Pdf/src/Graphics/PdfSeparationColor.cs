@@ -79,9 +79,9 @@ namespace Mivoza.Pdf.Graphics
         /// A separation color has a single component, the tint, so one slot is written and 1 is
         /// returned.
         /// </summary>
-        internal override int WriteComponents(double[] address, int previousAddress)
+        internal override int WriteComponents(double[] buffer, int offset)
         {
-            address[previousAddress] = this.tint;
+            buffer[offset] = this.tint;
             return 1;
         }
 

@@ -197,17 +197,17 @@ namespace Mivoza.Pdf.Graphics
             colors[color[colorOffset]] = currentColor;
         }
 
-        internal override void ConvertToDevice(double[] address, int previousAddress, double[] outputMap, int containerSet)
+        internal override void ConvertToDevice(double[] color, int colorOffset, double[] deviceColor, int deviceOffset)
         {
             // There is no caching here. Every call evaluates the tint transform.
-            double[] newColor = this.function.Calculate(new double[] { address[previousAddress] });
-            this.alternateColorSpace.ConvertToDevice(newColor, 0, outputMap, containerSet);
+            double[] newColor = this.function.Calculate(new double[] { color[colorOffset] });
+            this.alternateColorSpace.ConvertToDevice(newColor, 0, deviceColor, deviceOffset);
         }
 
-        internal override PdfColor CreateColor(double[] address)
+        internal override PdfColor CreateColor(double[] components)
         {
             // The tint setter clamps the first value into 0.0-1.0.
-            return new PdfSeparationColor(this) { Tint = address[0] };
+            return new PdfSeparationColor(this) { Tint = components[0] };
         }
     }
 }

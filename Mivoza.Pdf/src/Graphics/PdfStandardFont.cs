@@ -385,21 +385,21 @@ namespace Mivoza.Pdf.Graphics
             }
         }
 
-        internal override byte[] EncodeStringOperand(string address, bool previousAddress)
+        internal override byte[] EncodeStringOperand(string text, bool writeMappedBytesOnly)
         {
             if (coreFont == null)
             {
                 // Built-in faces write text as a parenthesized string literal; EscapeString
                 // prepares the text before the parentheses are added, and the result is then
                 // encoded to bytes.
-                address = '(' + EscapeString(address) + ')';
-                return SingleByteEncoding.Shared.Encode(address);
+                text = '(' + EscapeString(text) + ')';
+                return SingleByteEncoding.Shared.Encode(text);
             }
             else
             {
                 // previousAddress is only used by the CjkStandardFont path; built-in faces
                 // ignore it.
-                return coreFont.EncodeStringOperand(address, previousAddress);
+                return coreFont.EncodeStringOperand(text, writeMappedBytesOnly);
             }
         }
     }

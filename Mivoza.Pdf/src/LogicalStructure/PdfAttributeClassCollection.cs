@@ -55,10 +55,10 @@ namespace Mivoza.Pdf.LogicalStructure
             }
         }
 
-        internal PdfAttributeClassCollection(PdfCosName address)
+        internal PdfAttributeClassCollection(PdfCosName name)
         {
-            className = address;
-            base.InsertItem(0, address.Value);
+            className = name;
+            base.InsertItem(0, name.Value);
         }
 
         #endregion Internal constructors

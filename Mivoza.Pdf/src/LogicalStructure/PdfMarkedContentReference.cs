@@ -36,7 +36,7 @@ namespace Mivoza.Pdf.LogicalStructure
         /// The page is set only when Pg refers to a page found in the document's page list;
         /// otherwise Page stays null.
         /// </summary>
-        internal PdfMarkedContentReference(PdfCosDictionary dictionary, PdfFixedDocument previousAddress)
+        internal PdfMarkedContentReference(PdfCosDictionary dictionary, PdfFixedDocument document)
         {
             this.cosDictionary = dictionary;
 
@@ -45,10 +45,10 @@ namespace Mivoza.Pdf.LogicalStructure
             if (pg != null)
             {
                 // convert to page indno
-                var pgIndno = previousAddress.Pages.IndexOf(pg);
+                var pgIndno = document.Pages.IndexOf(pg);
                 if (pgIndno != -1)
                 {
-                    page = previousAddress.Pages[pgIndno];
+                    page = document.Pages[pgIndno];
                 }
             }
         }

@@ -37,9 +37,9 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal constructors
 
-        internal PdfMarkedContentSequenceIdentifier(PdfCosNumber address)
+        internal PdfMarkedContentSequenceIdentifier(PdfCosNumber mcid)
         {
-            this.cosNumber = address;
+            this.cosNumber = mcid;
         }
 
         #endregion Internal constructors

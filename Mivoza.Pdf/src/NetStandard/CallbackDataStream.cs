@@ -15,10 +15,10 @@ namespace Mivoza.Pdf.NetStandard
 	{
 		#region Ctor
 
-		internal CallbackDataStream(Stream stream, bool previousAddress)
+		internal CallbackDataStream(Stream stream, bool disposeStream)
 		{
 			this.source = stream;
-			this.disposeSource = previousAddress;
+			this.disposeSource = disposeStream;
 			IndirectObjectWrapper pdfCosInteger = new IndirectObjectWrapper(new PdfCosNumber());
 			this[PdfNames.Length] = pdfCosInteger;
 		}

@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> glyphs = new List<ushort>(address.Length);
-			for (int i = 0; i < address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(glyphIds.Length);
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
 				bool substituted = false;
-				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+				int coverageIndex = this.coverage.GetCoverageIndex(glyphIds[i]);
 				if (coverageIndex != -1 && coverageIndex < this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
 				{
 					ChainContextRule[] rules = this.ruleSets[coverageIndex];
@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.NetStandard
 						ChainContextRule imageType = rules[ruleIndex];
 						int matched = 0;
 						int glyphIndex = i + 1;
-						while (glyphIndex < address.Length && matched < imageType.InputSequence.Length)
+						while (glyphIndex < glyphIds.Length && matched < imageType.InputSequence.Length)
 						{
-							if (address[glyphIndex] != imageType.InputSequence[matched])
+							if (glyphIds[glyphIndex] != imageType.InputSequence[matched])
 							{
 								break;
 							}
@@ -45,7 +45,7 @@ namespace Mivoza.Pdf.NetStandard
 							glyphIndex = i - 1;
 							while (glyphIndex >= 0 && matched < imageType.BacktrackSequence.Length)
 							{
-								if (address[glyphIndex] != imageType.BacktrackSequence[matched])
+								if (glyphIds[glyphIndex] != imageType.BacktrackSequence[matched])
 								{
 									break;
 								}
@@ -56,9 +56,9 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								matched = 0;
 								glyphIndex = i + imageType.InputSequence.Length + 1;
-								while (glyphIndex < address.Length && matched < imageType.LookaheadSequence.Length)
+								while (glyphIndex < glyphIds.Length && matched < imageType.LookaheadSequence.Length)
 								{
-									if (address[glyphIndex] != imageType.LookaheadSequence[matched])
+									if (glyphIds[glyphIndex] != imageType.LookaheadSequence[matched])
 									{
 										break;
 									}
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
 								{
 									ushort[] records = imageType.LookupRecords;
 									ushort[] sequence = new ushort[imageType.InputSequence.Length + 1];
-									sequence[0] = address[i];
+									sequence[0] = glyphIds[i];
 									imageType.InputSequence.CopyTo(sequence, 1);
 									for (matched = 0; matched < records.Length; matched = matched + 2)
 									{
@@ -92,7 +92,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (!substituted)
 				{
-					glyphs.Add(address[i]);
+					glyphs.Add(glyphIds[i]);
 				}
 			}
 			return glyphs.ToArray();

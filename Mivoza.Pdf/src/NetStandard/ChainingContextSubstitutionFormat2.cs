@@ -20,16 +20,16 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> glyphs = new List<ushort>(address.Length);
-			for (int i = 0; i < address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(glyphIds.Length);
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
 				bool substituted = false;
-				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+				int coverageIndex = this.coverage.GetCoverageIndex(glyphIds[i]);
 				if (coverageIndex != -1)
 				{
-					int classIndex = this.inputClassDef.GetClass(address[i]);
+					int classIndex = this.inputClassDef.GetClass(glyphIds[i]);
 					if (classIndex != -1 && classIndex < this.classRuleSets.Length && this.classRuleSets[classIndex] != null)
 					{
 						ChainContextClassRule[] rules = this.classRuleSets[classIndex];
@@ -38,9 +38,9 @@ namespace Mivoza.Pdf.NetStandard
 							ChainContextClassRule iconCollection = rules[j];
 							int matched = 0;
 							int glyphIndex = i + 1;
-							while (glyphIndex < address.Length && matched < iconCollection.InputSequence.Length)
+							while (glyphIndex < glyphIds.Length && matched < iconCollection.InputSequence.Length)
 							{
-								classIndex = this.inputClassDef.GetClass(address[glyphIndex]);
+								classIndex = this.inputClassDef.GetClass(glyphIds[glyphIndex]);
 								if (classIndex != iconCollection.InputSequence[matched])
 								{
 									break;
@@ -54,7 +54,7 @@ namespace Mivoza.Pdf.NetStandard
 								glyphIndex = i - 1;
 								while (glyphIndex >= 0 && matched < iconCollection.BacktrackSequence.Length)
 								{
-									classIndex = this.backtrackClassDef.GetClass(address[glyphIndex]);
+									classIndex = this.backtrackClassDef.GetClass(glyphIds[glyphIndex]);
 									if (classIndex != iconCollection.BacktrackSequence[matched])
 									{
 										break;
@@ -66,9 +66,9 @@ namespace Mivoza.Pdf.NetStandard
 								{
 									matched = 0;
 									glyphIndex = i + iconCollection.InputSequence.Length + 1;
-									while (glyphIndex < address.Length && matched < iconCollection.LookaheadSequence.Length)
+									while (glyphIndex < glyphIds.Length && matched < iconCollection.LookaheadSequence.Length)
 									{
-										classIndex = this.lookaheadClassDef.GetClass(address[glyphIndex]);
+										classIndex = this.lookaheadClassDef.GetClass(glyphIds[glyphIndex]);
 										if (classIndex != iconCollection.LookaheadSequence[matched])
 										{
 											break;
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 									{
 										ushort[] records = iconCollection.LookupRecords;
 										ushort[] sequence = new ushort[iconCollection.InputSequence.Length + 1];
-										System.Array.Copy(address, i, sequence, 0, sequence.Length);
+										System.Array.Copy(glyphIds, i, sequence, 0, sequence.Length);
 										for (matched = 0; matched < records.Length; matched = matched + 2)
 										{
 											ushort sequenceIndex = records[matched];
@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (!substituted)
 				{
-					glyphs.Add(address[i]);
+					glyphs.Add(glyphIds[i]);
 				}
 			}
 			return glyphs.ToArray();

@@ -376,7 +376,7 @@ namespace Mivoza.Pdf.NetStandard
             return retVal;
         }
 
-        internal override byte[] EncodeStringOperand(string text, bool outputMap)
+        internal override byte[] EncodeStringOperand(string text, bool writeMappedBytesOnly)
         {
             StringBuilder sb = new StringBuilder("<");
 
@@ -390,7 +390,7 @@ namespace Mivoza.Pdf.NetStandard
             return SingleByteEncoding.Shared.Encode(sb.ToString());
         }
 
-        internal override byte[] EncodeJustifiedStringOperand(string text, double width, bool outputMap)
+        internal override byte[] EncodeJustifiedStringOperand(string text, double width, bool justified)
         {
             int ixspaces = 0;
             for (int i = 0; i < text.Length; ++i)

@@ -20,13 +20,13 @@ internal class ColorPaletteTable : OtfTable
 		tag = 1129333068u;
 	}
 
-	internal static ColorPaletteTable Read(Stream stream, uint previousAddress)
+	internal static ColorPaletteTable Read(Stream stream, uint length)
 	{
 		long position = stream.Position;
 		ColorPaletteTable symbolFactory = new ColorPaletteTable();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			symbolFactory.IsValid = position + previousAddress <= stream.Length;
+			symbolFactory.IsValid = position + length <= stream.Length;
 		}
 		symbolFactory.version = ReadUInt16(stream, ref symbolFactory.isValid);
 		symbolFactory.paletteEntryCount = ReadUInt16(stream, ref symbolFactory.isValid);
@@ -41,9 +41,9 @@ internal class ColorPaletteTable : OtfTable
 		return symbolFactory;
 	}
 
-	internal uint GetColor(int address, int previousAddress)
+	internal uint GetColor(int paletteIndex, int entryIndex)
 	{
-		int index = colorRecordIndices[address] + previousAddress;
+		int index = colorRecordIndices[paletteIndex] + entryIndex;
 		return colorRecords[index];
 	}
 }

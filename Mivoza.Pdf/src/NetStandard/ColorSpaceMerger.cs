@@ -15,20 +15,20 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static void MergeColorSpaces(PdfDocumentParser address)
+        internal static void MergeColorSpaces(PdfDocumentParser document)
         {
             // Names are generated as "Cs" plus the count only to keep the keys unique. Matching
             // scans every stored value, so the work is quadratic in the number of distinct colour
             // spaces.
             var previousAddress = new Dictionary<string, PdfCosObject>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
-            address.Pages.Clear();
-            address.ResolvePageTree(baseObject);
+            var baseObject = document.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            document.Pages.Clear();
+            document.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResources(dictionary, previousAddress, outputMap);
@@ -38,14 +38,14 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static void MergeColorSpaces(PdfFixedDocument address)
+        internal static void MergeColorSpaces(PdfFixedDocument document)
         {
             var previousAddress = new Dictionary<string, PdfCosObject>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResources(dictionary, previousAddress, outputMap);
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static void MergeResources(PdfCosDictionary dictionary, Dictionary<string, PdfCosObject> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResources(PdfCosDictionary dictionary, Dictionary<string, PdfCosObject> uniqueColorSpaces, HashSet<PdfCosDictionaryContainer> visitedForms)
         {
             var pdfCosDictionary = dictionary[PdfNames.ColorSpace] as PdfCosDictionary;
             if (pdfCosDictionary != null)
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
                     // IsLogicalMatch decides whether two entries are equal.
                     var pdfCosObject = pdfCosDictionary[key];
                     bool flag = false;
-                    foreach (KeyValuePair<string, PdfCosObject> keyValuePair in previousAddress)
+                    foreach (KeyValuePair<string, PdfCosObject> keyValuePair in uniqueColorSpaces)
                     {
                         if (IsLogicalMatch(keyValuePair.Value, pdfCosObject))
                         {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (!flag)
                     {
-                        previousAddress["Cs" + previousAddress.Count.ToString()] = pdfCosObject;
+                        uniqueColorSpaces["Cs" + uniqueColorSpaces.Count.ToString()] = pdfCosObject;
                     }
                 }
             }
@@ -97,12 +97,12 @@ namespace Mivoza.Pdf.NetStandard
                         {
                             var pdfCosDictionary3 = pdfCosDictionaryContainer[PdfNames.Resources] as PdfCosDictionary;
                             // Recorded before recursing, so cyclic form references terminate.
-                            if (!outputMap.Contains(pdfCosDictionaryContainer))
+                            if (!visitedForms.Contains(pdfCosDictionaryContainer))
                             {
-                                outputMap.Add(pdfCosDictionaryContainer);
+                                visitedForms.Add(pdfCosDictionaryContainer);
                                 if (pdfCosDictionary3 != null)
                                 {
-                                    MergeResources(pdfCosDictionary3, previousAddress, outputMap);
+                                    MergeResources(pdfCosDictionary3, uniqueColorSpaces, visitedForms);
                                 }
                             }
                         }
@@ -114,9 +114,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Equality is delegated entirely to IsLogicalMatch on the stored entry.
         /// </summary>
-        private static bool IsLogicalMatch(PdfCosObject address, PdfCosObject previousAddress)
+        private static bool IsLogicalMatch(PdfCosObject colorSpace, PdfCosObject otherColorSpace)
         {
-            return address.IsLogicalMatch(previousAddress);
+            return colorSpace.IsLogicalMatch(otherColorSpace);
         }
     }
 }

@@ -10,17 +10,17 @@ namespace Mivoza.Pdf.NetStandard;
 
 internal class ColorTextContentParser : TextContentParser
 {
-  public ColorTextContentParser(byte[] address)
-    : base(address)
+  public ColorTextContentParser(byte[] content)
+    : base(content)
   {
   }
 
   internal ColorTextContentParser(
-    PdfContentStreamContainer address,
-    PdfGraphicsState previousAddress,
-    int outputMap,
-    byte[] containerSet)
-    : base(address, previousAddress, outputMap, containerSet)
+    PdfContentStreamContainer content,
+    PdfGraphicsState parentState,
+    int markedContentId,
+    byte[] buffer)
+    : base(content, parentState, markedContentId, buffer)
   {
   }
 
@@ -72,33 +72,33 @@ internal class ColorTextContentParser : TextContentParser
   }
 
   protected override void ApplyFragmentStyle(
-    PdfTextFragment address,
-    PdfGraphicsState previousAddress)
+    PdfTextFragment fragment,
+    PdfGraphicsState state)
   {
     // Fill settings apply only in the four rendering modes that paint the glyph interior, and only
     // once both a fill colour space and a fill colour have been set; otherwise the fragment's
     // brush is left untouched.
-    if ((previousAddress.TextRenderingMode == PdfTextRenderingMode.FillText || previousAddress.TextRenderingMode == PdfTextRenderingMode.FillAndClipText || (previousAddress.TextRenderingMode == PdfTextRenderingMode.FillStrokeText || previousAddress.TextRenderingMode == PdfTextRenderingMode.FillStrokeAndClipText)) && previousAddress.FillColorSpace != null && previousAddress.FillColor != null)
+    if ((state.TextRenderingMode == PdfTextRenderingMode.FillText || state.TextRenderingMode == PdfTextRenderingMode.FillAndClipText || (state.TextRenderingMode == PdfTextRenderingMode.FillStrokeText || state.TextRenderingMode == PdfTextRenderingMode.FillStrokeAndClipText)) && state.FillColorSpace != null && state.FillColor != null)
     {
       // Pattern colour spaces need a pattern brush, so the converted colour is cast to
       // PdfPatternColor; a failed cast would pass null into the brush.
-      if (previousAddress.FillColorSpace.Type == PdfColorSpaceType.Pattern)
-        address.Brush = new PdfPatternBrush(previousAddress.FillColorSpace.CreateColor(previousAddress.FillColor) as PdfPatternColor);
+      if (state.FillColorSpace.Type == PdfColorSpaceType.Pattern)
+        fragment.Brush = new PdfPatternBrush(state.FillColorSpace.CreateColor(state.FillColor) as PdfPatternColor);
       else
-        address.Brush = new PdfBrush(previousAddress.FillColorSpace.CreateColor(previousAddress.FillColor));
+        fragment.Brush = new PdfBrush(state.FillColorSpace.CreateColor(state.FillColor));
     }
     // Outline settings follow the same rule for the stroking modes, using the stroke colour space
     // and stroke colour.
-    if ((previousAddress.TextRenderingMode == PdfTextRenderingMode.StrokeText || previousAddress.TextRenderingMode == PdfTextRenderingMode.StrokeAndClipText || (previousAddress.TextRenderingMode == PdfTextRenderingMode.FillStrokeText || previousAddress.TextRenderingMode == PdfTextRenderingMode.FillStrokeAndClipText)) && previousAddress.StrokeColorSpace != null && previousAddress.StrokeColor != null)
+    if ((state.TextRenderingMode == PdfTextRenderingMode.StrokeText || state.TextRenderingMode == PdfTextRenderingMode.StrokeAndClipText || (state.TextRenderingMode == PdfTextRenderingMode.FillStrokeText || state.TextRenderingMode == PdfTextRenderingMode.FillStrokeAndClipText)) && state.StrokeColorSpace != null && state.StrokeColor != null)
     {
-      if (previousAddress.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
-        address.Pen = new PdfPatternPen(previousAddress.StrokeColorSpace.CreateColor(previousAddress.StrokeColor) as PdfPatternColor, previousAddress.LineWidth);
+      if (state.StrokeColorSpace.Type == PdfColorSpaceType.Pattern)
+        fragment.Pen = new PdfPatternPen(state.StrokeColorSpace.CreateColor(state.StrokeColor) as PdfPatternColor, state.LineWidth);
       else
-        address.Pen = new PdfPen(previousAddress.StrokeColorSpace.CreateColor(previousAddress.StrokeColor), previousAddress.LineWidth);
+        fragment.Pen = new PdfPen(state.StrokeColorSpace.CreateColor(state.StrokeColor), state.LineWidth);
       // Cap and join are copied after the pen is built, so both the pattern and plain pen branches
       // carry the current line style.
-      address.Pen.LineCap = previousAddress.LineCap;
-      address.Pen.LineJoin = previousAddress.LineJoin;
+      fragment.Pen.LineCap = state.LineCap;
+      fragment.Pen.LineJoin = state.LineJoin;
     }
   }
 }

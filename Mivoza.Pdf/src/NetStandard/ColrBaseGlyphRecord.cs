@@ -21,12 +21,12 @@ internal class ColrBaseGlyphRecord : OtfTable
 	{
 	}
 
-	internal static ColrBaseGlyphRecord Read(Stream stream, uint previousAddress)
+	internal static ColrBaseGlyphRecord Read(Stream stream, uint length)
 	{
 		ColrBaseGlyphRecord deploymentTree = new ColrBaseGlyphRecord();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			deploymentTree.IsValid = stream.Position + previousAddress <= stream.Length;
+			deploymentTree.IsValid = stream.Position + length <= stream.Length;
 		}
 		deploymentTree.glyphId = ReadUInt16(stream, ref deploymentTree.isValid);
 		deploymentTree.firstLayerIndex = ReadUInt16(stream, ref deploymentTree.isValid);

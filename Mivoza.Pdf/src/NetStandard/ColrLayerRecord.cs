@@ -17,12 +17,12 @@ internal class ColrLayerRecord : OtfTable
 	{
 	}
 
-	internal static ColrLayerRecord Read(Stream stream, uint previousAddress)
+	internal static ColrLayerRecord Read(Stream stream, uint length)
 	{
 		ColrLayerRecord lineFactory = new ColrLayerRecord();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			lineFactory.IsValid = stream.Position + previousAddress <= stream.Length;
+			lineFactory.IsValid = stream.Position + length <= stream.Length;
 		}
 		lineFactory.glyphId = ReadUInt16(stream, ref lineFactory.isValid);
 		lineFactory.paletteIndex = ReadUInt16(stream, ref lineFactory.isValid);

@@ -75,21 +75,21 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> data = new List<ushort>(address.Length);
+			List<ushort> data = new List<ushort>(glyphIds.Length);
 
-			for (int i = 0; i < address.Length; i++)
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
 				bool isSubstituted = false;
 
 				//подтаблица последовательностей символов, к которой есть доступ по таблице покрытия
-				int containerSet = coverage.GetCoverageIndex(address[i]);
+				int containerSet = coverage.GetCoverageIndex(glyphIds[i]);
 
 				if (containerSet != -1)
 				{
 					//индекс последовательности символов в шрифте, используемый как индекс покрытия
-					int variableEnabled = classDefinition.GetClass(address[i]);
+					int variableEnabled = classDefinition.GetClass(glyphIds[i]);
 
 					//обрабатываем только при наличии последовательности в шрифте
 					if (variableEnabled != -1 && variableEnabled < classRuleSets.Length && classRuleSets[variableEnabled] != null)
@@ -98,9 +98,9 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							int valueAddress = 0;
 							int j = i + 1;
-							while (j < address.Length && valueAddress < handler.InputSequence.Length)
+							while (j < glyphIds.Length && valueAddress < handler.InputSequence.Length)
 							{
-								variableEnabled = classDefinition.GetClass(address[j]);
+								variableEnabled = classDefinition.GetClass(glyphIds[j]);
 								if (variableEnabled != handler.InputSequence[valueAddress])
 								{
 									break;
@@ -114,7 +114,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								var subInput = handler.LookupRecords;
 								ushort[] sequence = new ushort[handler.InputSequence.Length + 1];
-								Array.Copy(address, i, sequence, 0, sequence.Length);
+								Array.Copy(glyphIds, i, sequence, 0, sequence.Length);
 
 								valueAddress = 0;
 								for (; valueAddress + 1 < subInput.Length; valueAddress += 2)
@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (!isSubstituted)
 				{
-					data.Add(address[i]);
+					data.Add(glyphIds[i]);
 				}
 			}
 

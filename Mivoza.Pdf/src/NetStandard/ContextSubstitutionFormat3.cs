@@ -48,11 +48,11 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> data = new List<ushort>(address.Length);
+			List<ushort> data = new List<ushort>(glyphIds.Length);
 
-			for (int i = 0; i < address.Length; i++)
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
 				bool isSubstituted = false;
 
@@ -61,9 +61,9 @@ namespace Mivoza.Pdf.NetStandard
 
 				//Begin sequence check
 				//Check the current glyph with the sbstitution rule
-				for (int j = i; j < address.Length && namesFramework < coverages.Length; j++, namesFramework++)
+				for (int j = i; j < glyphIds.Length && namesFramework < coverages.Length; j++, namesFramework++)
 				{
-					if (coverages[namesFramework].GetCoverageIndex(address[j]) == -1)
+					if (coverages[namesFramework].GetCoverageIndex(glyphIds[j]) == -1)
 					{
 						break;
 					}
@@ -73,7 +73,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					namesFramework = 0;
 					ushort[] matched = new ushort[coverages.Length];
-					System.Array.Copy(address, i, matched, 0, matched.Length);
+					System.Array.Copy(glyphIds, i, matched, 0, matched.Length);
 
 					for (; namesFramework + 1 < lookupRecords.Length; namesFramework += 2)
 					{
@@ -105,7 +105,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				if (!isSubstituted)
 				{
-					data.Add(address[i]);
+					data.Add(glyphIds[i]);
 				}
 			}
 

@@ -15,17 +15,17 @@ namespace Mivoza.Pdf.NetStandard
         /// Values are stored as given; no range checks, so derived properties can go negative or
         /// divide by zero.
         /// </summary>
-        internal DataMatrixSymbol(int address, int previousAddress, int outputMap, int containerSet, int variableEnabled,
-            int parentContainer, int idHandle, int parentWindow)
+        internal DataMatrixSymbol(int rows, int columns, int horizontalRegionCount, int verticalRegionCount, int dataCodewordCount,
+            int errorCodewordCount, int interleavedBlockCount, int blockDataCodewordCount)
         {
-            this.symbolRows = address;
-            this.symbolColumns = previousAddress;
-            this.horizontalRegions = outputMap;
-            this.verticalRegions = containerSet;
-            this.dataCodewords = variableEnabled;
-            this.errorCodewords = parentContainer;
-            this.blockCount = idHandle;
-            this.dataCodewordsPerBlock = parentWindow;
+            this.symbolRows = rows;
+            this.symbolColumns = columns;
+            this.horizontalRegions = horizontalRegionCount;
+            this.verticalRegions = verticalRegionCount;
+            this.dataCodewords = dataCodewordCount;
+            this.errorCodewords = errorCodewordCount;
+            this.blockCount = interleavedBlockCount;
+            this.dataCodewordsPerBlock = blockDataCodewordCount;
         }
 
         internal int SymbolRows { get { return symbolRows; } }

@@ -40,11 +40,11 @@ namespace Mivoza.Pdf.NetStandard
             set => this.data = value;
         }
 
-        internal static DsigSignatureBlock Read(System.IO.Stream stream, int previousAddress)
+        internal static DsigSignatureBlock Read(System.IO.Stream stream, int length)
         {
             var instance = new DsigSignatureBlock();
-            if (previousAddress > 0)
-                instance.IsValid = stream.Position + previousAddress <= stream.Length;
+            if (length > 0)
+                instance.IsValid = stream.Position + length <= stream.Length;
             instance.reserved1 = ReadUInt16(stream, ref instance.isValid);
             instance.reserved2 = ReadUInt16(stream, ref instance.isValid);
             instance.dataLength = ReadUInt32(stream, ref instance.isValid);

@@ -41,11 +41,11 @@ namespace Mivoza.Pdf.NetStandard
             set => this.signatureRecords = value;
         }
 
-        internal static DsigTable Read(System.IO.Stream stream, uint previousAddress)
+        internal static DsigTable Read(System.IO.Stream stream, uint length)
         {
             var instance = new DsigTable();
-            if (previousAddress > 0U)
-                instance.IsValid = stream.Position + previousAddress <= stream.Length;
+            if (length > 0U)
+                instance.IsValid = stream.Position + length <= stream.Length;
             // This position is taken after the optional length check and before the header is
             // read. Entry offsets are relative to this start.
             var position = stream.Position;

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.NetStandard
         /// Rebuilds the InsertComponent page list from the Pages root before scanning, so the scan
         /// always sees the current page tree rather than a stale list.
         /// </summary>
-        internal static void MergeFonts(PdfDocumentParser address)
+        internal static void MergeFonts(PdfDocumentParser document)
         {
             // Keyed by BaseFont name, so only the first font seen under each name is ever a merge
             // target; a later font with the same name that fails the comparison is left in place
@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.NetStandard
             // Shared across all pages so a form XObject used on many pages has its resources
             // scanned only once, and form cycles cannot recurse forever.
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
-            address.Pages.Clear();
-            address.ResolvePageTree(baseObject);
+            var baseObject = document.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            document.Pages.Clear();
+            document.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResourceFonts(dictionary, previousAddress, outputMap);
@@ -47,14 +47,14 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Same scan over an open document's pages; no page list is rebuilt here.
         /// </summary>
-        internal static void MergeFonts(PdfFixedDocument address)
+        internal static void MergeFonts(PdfFixedDocument document)
         {
             var previousAddress = new Dictionary<string, PdfCosDictionary>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResourceFonts(dictionary, previousAddress, outputMap);
@@ -69,7 +69,7 @@ namespace Mivoza.Pdf.NetStandard
         /// descended into with the same registry, so fonts inside forms can merge with page-level
         /// fonts.
         /// </summary>
-        private static void MergeResourceFonts(PdfCosDictionary dictionary, Dictionary<string, PdfCosDictionary> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResourceFonts(PdfCosDictionary dictionary, Dictionary<string, PdfCosDictionary> fontsByName, HashSet<PdfCosDictionaryContainer> visitedForms)
         {
             var pdfCosDictionary = dictionary[PdfNames.Font] as PdfCosDictionary;
             if (pdfCosDictionary != null)
@@ -83,19 +83,19 @@ namespace Mivoza.Pdf.NetStandard
                         // Fonts without a BaseFont are never merged or registered.
                         if (keyValueAsString != "")
                         {
-                            if (previousAddress.ContainsKey(keyValueAsString))
+                            if (fontsByName.ContainsKey(keyValueAsString))
                             {
-                                if (AreFontsEquivalent(previousAddress[keyValueAsString], pdfCosDictionaryContainer))
+                                if (AreFontsEquivalent(fontsByName[keyValueAsString], pdfCosDictionaryContainer))
                                 {
                                     // Replaces the entry in the Font dictionary while enumerating
                                     // its Keys; this relies on the dictionary tolerating value
                                     // replacement during enumeration.
-                                    pdfCosDictionary[key] = previousAddress[keyValueAsString];
+                                    pdfCosDictionary[key] = fontsByName[keyValueAsString];
                                 }
                             }
                             else
                             {
-                                previousAddress[keyValueAsString] = pdfCosDictionaryContainer;
+                                fontsByName[keyValueAsString] = pdfCosDictionaryContainer;
                             }
                         }
                     }
@@ -110,15 +110,15 @@ namespace Mivoza.Pdf.NetStandard
                     var pdfCosDictionaryContainer2 = pdfCosDictionary2[key2] as PdfCosDictionaryContainer;
                     // The visited check comes before the subtype test, so an image XObject is also
                     // recorded but never descended into.
-                    if (pdfCosDictionaryContainer2 != null && !outputMap.Contains(pdfCosDictionaryContainer2))
+                    if (pdfCosDictionaryContainer2 != null && !visitedForms.Contains(pdfCosDictionaryContainer2))
                     {
-                        outputMap.Add(pdfCosDictionaryContainer2);
+                        visitedForms.Add(pdfCosDictionaryContainer2);
                         if (pdfCosDictionaryContainer2.GetKeyValueAsString(PdfNames.Subtype, "") == "/Form")
                         {
                             var pdfCosDictionary3 = pdfCosDictionaryContainer2[PdfNames.Resources] as PdfCosDictionary;
                             if (pdfCosDictionary3 != null)
                             {
-                                MergeResourceFonts(pdfCosDictionary3, previousAddress, outputMap);
+                                MergeResourceFonts(pdfCosDictionary3, fontsByName, visitedForms);
                             }
                         }
                     }
@@ -132,10 +132,10 @@ namespace Mivoza.Pdf.NetStandard
         /// stream lengths, and identical Widths. Font programs are compared by Length only, not by
         /// content.
         /// </summary>
-        private static bool AreFontsEquivalent(PdfCosDictionary address, PdfCosDictionary previousAddress)
+        private static bool AreFontsEquivalent(PdfCosDictionary font, PdfCosDictionary otherFont)
         {
-            string keyValueAsString = address.GetKeyValueAsString(PdfNames.Subtype, "");
-            string keyValueAsString2 = previousAddress.GetKeyValueAsString(PdfNames.Subtype, "");
+            string keyValueAsString = font.GetKeyValueAsString(PdfNames.Subtype, "");
+            string keyValueAsString2 = otherFont.GetKeyValueAsString(PdfNames.Subtype, "");
             // An empty Subtype on both sides counts as a mismatch, so fonts missing the key never
             // merge.
             if (keyValueAsString != keyValueAsString2 || (keyValueAsString == keyValueAsString2 && keyValueAsString == ""))
@@ -143,8 +143,8 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            string keyValueAsString3 = address.GetKeyValueAsString(PdfNames.Encoding, "");
-            string keyValueAsString4 = previousAddress.GetKeyValueAsString(PdfNames.Encoding, "");
+            string keyValueAsString3 = font.GetKeyValueAsString(PdfNames.Encoding, "");
+            string keyValueAsString4 = otherFont.GetKeyValueAsString(PdfNames.Encoding, "");
             // The same rule applies to Encoding: a missing Encoding on both fonts blocks the
             // merge.
             if (keyValueAsString3 != keyValueAsString4 || (keyValueAsString3 == keyValueAsString4 && keyValueAsString3 == ""))
@@ -152,8 +152,8 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            var pdfCosArray = address[PdfNames.DescendantFonts] as PdfCosArray;
-            var pdfCosArray2 = previousAddress[PdfNames.DescendantFonts] as PdfCosArray;
+            var pdfCosArray = font[PdfNames.DescendantFonts] as PdfCosArray;
+            var pdfCosArray2 = otherFont[PdfNames.DescendantFonts] as PdfCosArray;
             if ((pdfCosArray == null && pdfCosArray2 != null) || (pdfCosArray != null && pdfCosArray2 == null))
             {
                 return false;
@@ -164,12 +164,12 @@ namespace Mivoza.Pdf.NetStandard
             // next index would then fail.
             if (pdfCosArray != null && pdfCosArray2 != null)
             {
-                address = (pdfCosArray[0] as PdfCosDictionary);
-                previousAddress = (pdfCosArray2[0] as PdfCosDictionary);
+                font = (pdfCosArray[0] as PdfCosDictionary);
+                otherFont = (pdfCosArray2[0] as PdfCosDictionary);
             }
 
-            var pdfCosDictionary = address[PdfNames.FontDescriptor] as PdfCosDictionary;
-            var pdfCosDictionary2 = previousAddress[PdfNames.FontDescriptor] as PdfCosDictionary;
+            var pdfCosDictionary = font[PdfNames.FontDescriptor] as PdfCosDictionary;
+            var pdfCosDictionary2 = otherFont[PdfNames.FontDescriptor] as PdfCosDictionary;
             if ((pdfCosDictionary == null && pdfCosDictionary2 != null) || (pdfCosDictionary != null && pdfCosDictionary2 == null))
             {
                 return false;
@@ -216,8 +216,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            var pdfCosArray3 = address[PdfNames.Widths] as PdfCosArray;
-            var pdfCosArray4 = previousAddress[PdfNames.Widths] as PdfCosArray;
+            var pdfCosArray3 = font[PdfNames.Widths] as PdfCosArray;
+            var pdfCosArray4 = otherFont[PdfNames.Widths] as PdfCosArray;
             if ((pdfCosArray3 == null && pdfCosArray4 != null) || (pdfCosArray3 != null && pdfCosArray4 == null))
             {
                 return false;

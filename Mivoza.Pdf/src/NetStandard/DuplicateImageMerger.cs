@@ -15,20 +15,20 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static void MergeDuplicateImages(PdfDocumentParser address)
+        internal static void MergeDuplicateImages(PdfDocumentParser document)
         {
             // The registry keys are generated as "Im" plus the count (Im0, Im1, ...) and are never
             // looked up. Every candidate is compared linearly against all registered images, so
             // the cost grows quadratically with the number of distinct images.
             var previousAddress = new Dictionary<string, PdfCosStream>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
-            address.Pages.Clear();
-            address.ResolvePageTree(baseObject);
+            var baseObject = document.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            document.Pages.Clear();
+            document.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResourceImages(dictionary, previousAddress, outputMap);
@@ -38,14 +38,14 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static void MergeDuplicateImages(PdfFixedDocument address)
+        internal static void MergeDuplicateImages(PdfFixedDocument document)
         {
             var previousAddress = new Dictionary<string, PdfCosStream>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResourceImages(dictionary, previousAddress, outputMap);
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static void MergeResourceImages(PdfCosDictionary dictionary, Dictionary<string, PdfCosStream> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResourceImages(PdfCosDictionary dictionary, Dictionary<string, PdfCosStream> uniqueImages, HashSet<PdfCosDictionaryContainer> visitedForms)
         {
             var pdfCosDictionary = dictionary[PdfNames.XObject] as PdfCosDictionary;
             if (pdfCosDictionary != null)
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
                         if (keyValueAsString == "/Image")
                         {
                             bool flag = false;
-                            foreach (KeyValuePair<string, PdfCosStream> keyValuePair in previousAddress)
+                            foreach (KeyValuePair<string, PdfCosStream> keyValuePair in uniqueImages)
                             {
                                 if (AreImagesEqual(keyValuePair.Value, pdfCosStream))
                                 {
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
 
                             if (!flag)
                             {
-                                previousAddress["Im" + previousAddress.Count.ToString()] = pdfCosStream;
+                                uniqueImages["Im" + uniqueImages.Count.ToString()] = pdfCosStream;
                             }
                         }
 
@@ -95,12 +95,12 @@ namespace Mivoza.Pdf.NetStandard
                             var pdfCosDictionary2 = pdfCosStream[PdfNames.Resources] as PdfCosDictionary;
                             // Forms already visited are skipped, which prevents repeated work and
                             // infinite recursion through self-referencing forms.
-                            if (!outputMap.Contains(pdfCosStream))
+                            if (!visitedForms.Contains(pdfCosStream))
                             {
-                                outputMap.Add(pdfCosStream);
+                                visitedForms.Add(pdfCosStream);
                                 if (pdfCosDictionary2 != null)
                                 {
-                                    MergeResourceImages(pdfCosDictionary2, previousAddress, outputMap);
+                                    MergeResourceImages(pdfCosDictionary2, uniqueImages, visitedForms);
                                 }
                             }
                         }
@@ -114,46 +114,46 @@ namespace Mivoza.Pdf.NetStandard
         /// equal and nonzero, and when ColorSpace matches by its string form or both are image
         /// masks. Pixel data is never compared.
         /// </summary>
-        private static bool AreImagesEqual(PdfCosStream address, PdfCosStream previousAddress)
+        private static bool AreImagesEqual(PdfCosStream image, PdfCosStream otherImage)
         {
-            int num = address.GetInt(PdfNames.Width, 0);
-            int num2 = previousAddress.GetInt(PdfNames.Width, 0);
+            int num = image.GetInt(PdfNames.Width, 0);
+            int num2 = otherImage.GetInt(PdfNames.Width, 0);
             if (num != num2 || (num == num2 && num == 0))
             {
                 return false;
             }
 
-            int num3 = address.GetInt(PdfNames.Height, 0);
-            int num4 = previousAddress.GetInt(PdfNames.Height, 0);
+            int num3 = image.GetInt(PdfNames.Height, 0);
+            int num4 = otherImage.GetInt(PdfNames.Height, 0);
             if (num3 != num4 || (num3 == num4 && num3 == 0))
             {
                 return false;
             }
 
-            int num5 = address.GetInt(PdfNames.BitsPerComponent, 0);
-            int num6 = previousAddress.GetInt(PdfNames.BitsPerComponent, 0);
+            int num5 = image.GetInt(PdfNames.BitsPerComponent, 0);
+            int num6 = otherImage.GetInt(PdfNames.BitsPerComponent, 0);
             if (num5 != num6 || (num5 == num6 && num5 == 0))
             {
                 return false;
             }
 
-            string keyValueAsString = address.GetKeyValueAsString(PdfNames.ColorSpace, "");
-            string keyValueAsString2 = previousAddress.GetKeyValueAsString(PdfNames.ColorSpace, "");
+            string keyValueAsString = image.GetKeyValueAsString(PdfNames.ColorSpace, "");
+            string keyValueAsString2 = otherImage.GetKeyValueAsString(PdfNames.ColorSpace, "");
             // If the colour spaces differ or are both missing, the images can still match when
             // both carry an ImageMask that is not "false". A missing ImageMask defaults to "false"
             // and blocks the match.
             if (keyValueAsString != keyValueAsString2 || (keyValueAsString == keyValueAsString2 && keyValueAsString == ""))
             {
-                string keyValueAsString3 = address.GetKeyValueAsString(PdfNames.ImageMask, "false");
-                string keyValueAsString4 = previousAddress.GetKeyValueAsString(PdfNames.ImageMask, "false");
+                string keyValueAsString3 = image.GetKeyValueAsString(PdfNames.ImageMask, "false");
+                string keyValueAsString4 = otherImage.GetKeyValueAsString(PdfNames.ImageMask, "false");
                 if (keyValueAsString3 != keyValueAsString4 || (keyValueAsString3 == keyValueAsString4 && keyValueAsString3 == "false"))
                 {
                     return false;
                 }
             }
 
-            int num7 = address.GetInt(PdfNames.Length, 0);
-            int num8 = previousAddress.GetInt(PdfNames.Length, 0);
+            int num7 = image.GetInt(PdfNames.Length, 0);
+            int num8 = otherImage.GetInt(PdfNames.Length, 0);
             // A zero or missing Length on both sides blocks the match, so images of unknown size
             // are never merged.
             if (num7 != num8 || (num7 == num8 && num7 == 0))

@@ -10,31 +10,31 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override void AddMapping(int address, string previousAddress)
+		internal override void AddMapping(int code, string text)
 		{
 		}
 
-		internal override int GetCode(char address)
+		internal override int GetCode(char character)
 		{
 			return -1;
 		}
 
-		internal override char[] GetCharacters(int address)
+		internal override char[] GetCharacters(int code)
 		{
 			return null;
 		}
 
-		internal override byte[] Encode(string address)
+		internal override byte[] Encode(string text)
 		{
 			return null;
 		}
 
-		internal override int Encode(string address, byte[] previousAddress, int outputMap)
+		internal override int Encode(string text, byte[] buffer, int offset)
 		{
 			return 0;
 		}
 
-		internal override string Decode(byte[] address, int previousAddress, int outputMap)
+		internal override string Decode(byte[] bytes, int offset, int count)
 		{
 			return null;
 		}

@@ -15,20 +15,20 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static void Merge(PdfDocumentParser address)
+        internal static void Merge(PdfDocumentParser document)
         {
             // Names are generated as "Gs" plus the count for uniqueness only. Lookup is a linear
             // scan with IsLogicalMatch, so the cost is quadratic in the number of distinct states.
             var previousAddress = new Dictionary<string, PdfCosObject>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
-            var baseObject = address.Catalog[PdfNames.Pages] as PdfCosDictionary;
+            var baseObject = document.Catalog[PdfNames.Pages] as PdfCosDictionary;
             // Rebuilds the page list from the Pages root before scanning.
-            address.Pages.Clear();
-            address.ResolvePageTree(baseObject);
+            document.Pages.Clear();
+            document.ResolvePageTree(baseObject);
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num][PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num][PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResources(dictionary, previousAddress, outputMap);
@@ -38,14 +38,14 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        internal static void Merge(PdfFixedDocument address)
+        internal static void Merge(PdfFixedDocument document)
         {
             var previousAddress = new Dictionary<string, PdfCosObject>();
             var outputMap = new HashSet<PdfCosDictionaryContainer>();
             int num = 0;
-            while (num < address.Pages.Count)
+            while (num < document.Pages.Count)
             {
-                var dictionary = address.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
+                var dictionary = document.Pages[num].CosDictionary[PdfNames.Resources] as PdfCosDictionary;
                 if (dictionary != null)
                 {
                     MergeResources(dictionary, previousAddress, outputMap);
@@ -55,7 +55,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private static void MergeResources(PdfCosDictionary dictionary, Dictionary<string, PdfCosObject> previousAddress, HashSet<PdfCosDictionaryContainer> outputMap)
+        private static void MergeResources(PdfCosDictionary dictionary, Dictionary<string, PdfCosObject> uniqueStates, HashSet<PdfCosDictionaryContainer> visitedForms)
         {
             var pdfCosDictionary = dictionary[PdfNames.ExtGState] as PdfCosDictionary;
             if (pdfCosDictionary != null)
@@ -66,7 +66,7 @@ namespace Mivoza.Pdf.NetStandard
                     // entry.
                     var pdfCosObject = pdfCosDictionary[key];
                     bool flag = false;
-                    foreach (KeyValuePair<string, PdfCosObject> keyValuePair in previousAddress)
+                    foreach (KeyValuePair<string, PdfCosObject> keyValuePair in uniqueStates)
                     {
                         if (AreEqual(keyValuePair.Value, pdfCosObject))
                         {
@@ -80,7 +80,7 @@ namespace Mivoza.Pdf.NetStandard
 
                     if (!flag)
                     {
-                        previousAddress["Gs" + previousAddress.Count.ToString()] = pdfCosObject;
+                        uniqueStates["Gs" + uniqueStates.Count.ToString()] = pdfCosObject;
                     }
                 }
             }
@@ -98,12 +98,12 @@ namespace Mivoza.Pdf.NetStandard
                             var pdfCosDictionary3 = pdfCosDictionaryContainer[PdfNames.Resources] as PdfCosDictionary;
                             // Each form is visited at most once per run, which also guards against
                             // recursive form references.
-                            if (!outputMap.Contains(pdfCosDictionaryContainer))
+                            if (!visitedForms.Contains(pdfCosDictionaryContainer))
                             {
-                                outputMap.Add(pdfCosDictionaryContainer);
+                                visitedForms.Add(pdfCosDictionaryContainer);
                                 if (pdfCosDictionary3 != null)
                                 {
-                                    MergeResources(pdfCosDictionary3, previousAddress, outputMap);
+                                    MergeResources(pdfCosDictionary3, uniqueStates, visitedForms);
                                 }
                             }
                         }
@@ -115,9 +115,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Equality is decided only by IsLogicalMatch.
         /// </summary>
-        private static bool AreEqual(PdfCosObject address, PdfCosObject previousAddress)
+        private static bool AreEqual(PdfCosObject state, PdfCosObject otherState)
         {
-            return address.IsLogicalMatch(previousAddress);
+            return state.IsLogicalMatch(otherState);
         }
     }
 }

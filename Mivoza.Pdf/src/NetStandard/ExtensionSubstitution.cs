@@ -14,8 +14,8 @@ namespace Mivoza.Pdf.NetStandard
 		/// Чтение
 		/// </summary>
 		/// <param name="stream">поток</param>
-		/// <param name="outputMap">выходной параметр - формат таблицы - тип поиска</param>
-		internal static LookupSubtable Read(Stream stream, GsubTable previousAddress, out ushort outputMap)
+		/// <param name="lookupType">выходной параметр - формат таблицы - тип поиска</param>
+		internal static LookupSubtable Read(Stream stream, GsubTable ownerTable, out ushort lookupType)
 		{
 			long previousAddress2 = stream.Position;
 
@@ -24,7 +24,7 @@ namespace Mivoza.Pdf.NetStandard
 			//формат
 			OtfTable.ReadUInt16(stream, ref isValid);
 			//тип поиска
-			outputMap = OtfTable.ReadUInt16(stream, ref isValid);
+			lookupType = OtfTable.ReadUInt16(stream, ref isValid);
 			//смещение структур (начало отсчета information)
 			uint containerSet = OtfTable.ReadUInt32(stream, ref isValid);
 
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 			stream.Seek(previousAddress2 + containerSet, SeekOrigin.Begin);
 
 			//определение требуемой таблицы
-			switch (outputMap)
+			switch (lookupType)
 			{
 				case 1:
 					//Single substitution
@@ -48,10 +48,10 @@ namespace Mivoza.Pdf.NetStandard
 					return LigatureSubstitution.Read(stream);
 				case 5:
 					//Contextual substitution
-					return OtfContextSubstitution.Read(stream, previousAddress);
+					return OtfContextSubstitution.Read(stream, ownerTable);
 				case 6:
 					//Chained contexts substitution
-					return OtfChainingContextSubstitution.Read(stream, previousAddress);
+					return OtfChainingContextSubstitution.Read(stream, ownerTable);
 				case 7:
 					//Extension substitution
 					return null;

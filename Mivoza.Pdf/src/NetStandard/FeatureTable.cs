@@ -52,14 +52,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static FeatureTable Read(Stream stream, int previousAddress)
+		internal static FeatureTable Read(Stream stream, int length)
 		{
 			long previousAddress2 = stream.Position;
 
 			FeatureTable sender = new FeatureTable();
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
+				sender.IsValid = (previousAddress2 + length) <= stream.Length;
 			}
 
 			sender.featureParams = OtfTable.ReadUInt16(stream, ref sender.isValid);

@@ -72,13 +72,13 @@ namespace Mivoza.Pdf.NetStandard
         /// Moves a key from one dictionary to another, so the key ends up in only one of them. A
         /// key that is absent is left alone.
         /// </summary>
-        private static void MoveKey(String address, PdfCosDictionary previousAddress, PdfCosDictionary outputMap)
+        private static void MoveKey(String key, PdfCosDictionary source, PdfCosDictionary target)
         {
-            PdfCosObject value = previousAddress[address];
+            PdfCosObject value = source[key];
             if (value != null)
             {
-                previousAddress[address] = null;
-                outputMap[address] = value;
+                source[key] = null;
+                target[key] = value;
             }
         }
 
@@ -107,7 +107,7 @@ namespace Mivoza.Pdf.NetStandard
         /// of these fail, a Type1 font dictionary is built for the Arial, Helvetica or Courier
         /// names. The result is null for any other name.
         /// </summary>
-        internal static PdfCosDictionary FindFont(PdfCosDictionary dictionary, String previousAddress)
+        internal static PdfCosDictionary FindFont(PdfCosDictionary dictionary, String fontName)
         {
             PdfCosDictionary font = null;
 
@@ -127,13 +127,13 @@ namespace Mivoza.Pdf.NetStandard
 
                         if (fonts != null)
                         {
-                            font = fonts[previousAddress] as PdfCosDictionary;
+                            font = fonts[fontName] as PdfCosDictionary;
                         }
                     }
                 }
             }
 
-            String[] fontNames = new String[] { previousAddress, "/Helv", "/Helvetica" };
+            String[] fontNames = new String[] { fontName, "/Helv", "/Helvetica" };
             int nameIndex = 0;
 
             bool inherited = false;
@@ -185,7 +185,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (font == null)
             {
-                if (previousAddress == "/Arial" || previousAddress == "/ArialMT")
+                if (fontName == "/Arial" || fontName == "/ArialMT")
                 {
                     font = new PdfCosDictionaryContainer();
                     font[PdfNames.Type] = PdfNames.Font;
@@ -193,7 +193,7 @@ namespace Mivoza.Pdf.NetStandard
                     font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
                     font[PdfNames.BaseFont] = PdfNames.Helvetica;
                 }
-                else if (previousAddress == "/Helv" || previousAddress == "/Helvetica")
+                else if (fontName == "/Helv" || fontName == "/Helvetica")
                 {
                     font = new PdfCosDictionaryContainer();
                     font[PdfNames.Type] = PdfNames.Font;
@@ -201,7 +201,7 @@ namespace Mivoza.Pdf.NetStandard
                     font[PdfNames.Encoding] = PdfNames.WinAnsiEncoding;
                     font[PdfNames.BaseFont] = PdfNames.Helvetica;
                 }
-                else if (previousAddress == "/Cour" || previousAddress == "/Courier")
+                else if (fontName == "/Cour" || fontName == "/Courier")
                 {
                     font = new PdfCosDictionaryContainer();
                     font[PdfNames.Type] = PdfNames.Font;
@@ -232,7 +232,7 @@ namespace Mivoza.Pdf.NetStandard
                         defaultResources[PdfNames.Font] = fontResources;
                     }
 
-                    fontResources[previousAddress] = font;
+                    fontResources[fontName] = font;
                 }
             }
 
@@ -348,7 +348,7 @@ namespace Mivoza.Pdf.NetStandard
         /// whose first kid is a widget without /T counts as terminal, because its kids are widgets
         /// rather than child fields.
         /// </summary>
-        internal static void CollectFields(PdfCosArray array, Forms.PdfFieldCollection previousAddress)
+        internal static void CollectFields(PdfCosArray array, Forms.PdfFieldCollection fields)
         {
 
             for (int i = 0; (i < array.Length); i++)
@@ -391,7 +391,7 @@ namespace Mivoza.Pdf.NetStandard
                     if (hasChildFields)
                     {
 
-                        CollectFields(kids, previousAddress);
+                        CollectFields(kids, fields);
 
                     }
                     else
@@ -399,7 +399,7 @@ namespace Mivoza.Pdf.NetStandard
 
                         Forms.PdfField field = CreateField(fieldDictionary, false);
 
-                        previousAddress.AddDirect(field);
+                        fields.AddDirect(field);
 
                     }
 
@@ -447,7 +447,7 @@ namespace Mivoza.Pdf.NetStandard
         /// parent's /T, /FT and /Ff are tried. An empty name is replaced by a random GUID, so the
         /// field can still be keyed.
         /// </summary>
-        internal static Forms.PdfField CreateField(PdfCosDictionary dictionary, bool previousAddress)
+        internal static Forms.PdfField CreateField(PdfCosDictionary dictionary, bool hasMergedWidget)
         {
             String name = dictionary.GetString("/T", "");
             String fieldType = dictionary.GetString("/FT", "");
@@ -487,31 +487,31 @@ namespace Mivoza.Pdf.NetStandard
             {
 
                 case Forms.PdfFieldType.TextBox:
-                    field = new Forms.PdfTextBoxField(name, dictionary, previousAddress);
+                    field = new Forms.PdfTextBoxField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.PushButton:
-                    field = new Forms.PdfPushButtonField(name, dictionary, previousAddress);
+                    field = new Forms.PdfPushButtonField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.CheckBox:
-                    field = new Forms.PdfCheckBoxField(name, dictionary, previousAddress);
+                    field = new Forms.PdfCheckBoxField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.RadioButton:
-                    field = new Forms.PdfRadioButtonField(name, dictionary, previousAddress);
+                    field = new Forms.PdfRadioButtonField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.ComboBox:
-                    field = new Forms.PdfComboBoxField(name, dictionary, previousAddress);
+                    field = new Forms.PdfComboBoxField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.ListBox:
-                    field = new Forms.PdfListBoxField(name, dictionary, previousAddress);
+                    field = new Forms.PdfListBoxField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.Signature:
-                    field = new Forms.PdfSignatureField(name, dictionary, previousAddress);
+                    field = new Forms.PdfSignatureField(name, dictionary, hasMergedWidget);
                     break;
 
                 case Forms.PdfFieldType.Unknown:
@@ -528,43 +528,43 @@ namespace Mivoza.Pdf.NetStandard
         /// radio bit and 131072 the combo bit. When both the push-button and radio bits are set,
         /// the result is a push button.
         /// </summary>
-        private static Forms.PdfFieldType GetFieldType(String address, int previousAddress)
+        private static Forms.PdfFieldType GetFieldType(String fieldType, int flags)
         {
             Forms.PdfFieldType type = Forms.PdfFieldType.Unknown;
 
-            if (address == "/Tx")
+            if (fieldType == "/Tx")
             {
                 type = Forms.PdfFieldType.TextBox;
             }
-            if ((address == "/Btn" && ((previousAddress & 65536) == 65536)))
+            if ((fieldType == "/Btn" && ((flags & 65536) == 65536)))
             {
                 type = Forms.PdfFieldType.PushButton;
             }
-            if (((address == "/Btn"
-                        && ((previousAddress & 65536) != 65536)
-                        && ((previousAddress & 32768) != 32768))))
+            if (((fieldType == "/Btn"
+                        && ((flags & 65536) != 65536)
+                        && ((flags & 32768) != 32768))))
             {
                 type = Forms.PdfFieldType.CheckBox;
             }
 
-            if (((address == "/Btn"
-                        && ((previousAddress & 65536) != 65536)
-                        && ((previousAddress & 32768) == 32768))))
+            if (((fieldType == "/Btn"
+                        && ((flags & 65536) != 65536)
+                        && ((flags & 32768) == 32768))))
             {
                 type = Forms.PdfFieldType.RadioButton;
             }
 
-            if ((address == "/Ch" && ((previousAddress & 131072) == 131072)))
+            if ((fieldType == "/Ch" && ((flags & 131072) == 131072)))
             {
                 type = Forms.PdfFieldType.ComboBox;
             }
 
-            if ((address == "/Ch" && ((previousAddress & 131072) != 131072)))
+            if ((fieldType == "/Ch" && ((flags & 131072) != 131072)))
             {
                 type = Forms.PdfFieldType.ListBox;
             }
 
-            if ((address == "/Sig"))
+            if ((fieldType == "/Sig"))
             {
                 type = Forms.PdfFieldType.Signature;
             }
@@ -577,20 +577,20 @@ namespace Mivoza.Pdf.NetStandard
         /// TrueType one, and kinds 2 to 4 use the matching predefined font. Results are cached in
         /// outputMap under "Font:" keys, so each font is built only once per map.
         /// </summary>
-        internal static Graphics.PdfFont SelectFont(Graphics.PdfFont address, String previousAddress, Dictionary<String, Object> outputMap)
+        internal static Graphics.PdfFont SelectFont(Graphics.PdfFont font, String text, Dictionary<String, Object> fontCache)
         {
-            Graphics.PdfFont mappedFont = address;
+            Graphics.PdfFont mappedFont = font;
 
-            if ((String.IsNullOrEmpty(previousAddress) == false))
+            if ((String.IsNullOrEmpty(text) == false))
             {
 
-                int fontType = TextLayoutHelper.GetScriptKind(previousAddress);
+                int fontType = TextLayoutHelper.GetScriptKind(text);
 
                 switch (fontType)
                 {
                     case 1:
                         {
-                            PdfStandardFont standardFont = address as PdfStandardFont;
+                            PdfStandardFont standardFont = font as PdfStandardFont;
                             if (standardFont != null)
                             {
                                 String fontName = "Arial";
@@ -607,9 +607,9 @@ namespace Mivoza.Pdf.NetStandard
                                         break;
                                 }
 
-                                if (outputMap.ContainsKey("Font:" + fontName))
+                                if (fontCache.ContainsKey("Font:" + fontName))
                                 {
-                                    mappedFont = (outputMap["Font:" + fontName] as PdfTrueTypeFont);
+                                    mappedFont = (fontCache["Font:" + fontName] as PdfTrueTypeFont);
                                 }
                                 else
                                 {
@@ -620,24 +620,24 @@ namespace Mivoza.Pdf.NetStandard
                                         // before it is cached. A cached font keeps the size it was
                                         // first created with.
                                         mappedFont = new PdfTrueTypeFont(fontStream, 0, 10, true, true, (PdfTrueTypeFontFeatures)null);
-                                        mappedFont.Size = address.Size;
-                                        outputMap["Font:" + fontName] = mappedFont;
+                                        mappedFont.Size = font.Size;
+                                        fontCache["Font:" + fontName] = mappedFont;
                                     }
                                 }
                             }
                             else
                             {
-                                PdfTrueTypeFont trueTypeFont = address as PdfTrueTypeFont;
+                                PdfTrueTypeFont trueTypeFont = font as PdfTrueTypeFont;
                                 if (trueTypeFont != null && trueTypeFont.IsSimpleFont == true)
                                 {
-                                    if (outputMap.ContainsKey("Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag))
+                                    if (fontCache.ContainsKey("Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag))
                                     {
-                                        mappedFont = (outputMap["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] as PdfTrueTypeFont);
+                                        mappedFont = (fontCache["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] as PdfTrueTypeFont);
                                     }
                                     else
                                     {
                                         mappedFont = trueTypeFont.CreateUnicodeFont();
-                                        outputMap["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] = mappedFont;
+                                        fontCache["Font:" + trueTypeFont.BaseFontNameWithoutSubsetTag] = mappedFont;
                                     }
                                 }
                             }
@@ -647,18 +647,18 @@ namespace Mivoza.Pdf.NetStandard
                     case 2:
                         {
                             // A font whose Encoding is already a Queue is kept as it is.
-                            if (address.Encoding != null && address.Encoding is IdentityEncoding)
+                            if (font.Encoding != null && font.Encoding is IdentityEncoding)
                             {
-                                mappedFont = address;
+                                mappedFont = font;
                             }
-                            else if (outputMap.ContainsKey("Font:HanyangSystemsGothicMedium"))
+                            else if (fontCache.ContainsKey("Font:HanyangSystemsGothicMedium"))
                             {
-                                mappedFont = (outputMap["Font:HanyangSystemsGothicMedium"] as CjkStandardFont);
+                                mappedFont = (fontCache["Font:HanyangSystemsGothicMedium"] as CjkStandardFont);
                             }
                             else
                             {
-                                mappedFont = new CjkStandardFont(CjkFontFace.HYGoThicMedium, address.Size);
-                                outputMap["Font:HanyangSystemsGothicMedium"] = mappedFont;
+                                mappedFont = new CjkStandardFont(CjkFontFace.HYGoThicMedium, font.Size);
+                                fontCache["Font:HanyangSystemsGothicMedium"] = mappedFont;
                             }
 
                             break;
@@ -666,18 +666,18 @@ namespace Mivoza.Pdf.NetStandard
 
                     case 3:
                         {
-                            if (address.Encoding != null && address.Encoding is IdentityEncoding)
+                            if (font.Encoding != null && font.Encoding is IdentityEncoding)
                             {
-                                mappedFont = address;
+                                mappedFont = font;
                             }
-                            else if (outputMap.ContainsKey("Font:SinoTypeSongLight"))
+                            else if (fontCache.ContainsKey("Font:SinoTypeSongLight"))
                             {
-                                mappedFont = (outputMap["Font:SinoTypeSongLight"] as CjkStandardFont);
+                                mappedFont = (fontCache["Font:SinoTypeSongLight"] as CjkStandardFont);
                             }
                             else
                             {
-                                mappedFont = new CjkStandardFont(CjkFontFace.STSongLight, address.Size);
-                                outputMap["Font:SinoTypeSongLight"] = mappedFont;
+                                mappedFont = new CjkStandardFont(CjkFontFace.STSongLight, font.Size);
+                                fontCache["Font:SinoTypeSongLight"] = mappedFont;
                             }
 
                             break;
@@ -685,18 +685,18 @@ namespace Mivoza.Pdf.NetStandard
 
                     case 4:
                         {
-                            if (address.Encoding != null && address.Encoding is IdentityEncoding)
+                            if (font.Encoding != null && font.Encoding is IdentityEncoding)
                             {
-                                mappedFont = address;
+                                mappedFont = font;
                             }
-                            else if (outputMap.ContainsKey("Font:KozMinProVIRegular"))
+                            else if (fontCache.ContainsKey("Font:KozMinProVIRegular"))
                             {
-                                mappedFont = (outputMap["Font:KozMinProVIRegular"] as CjkStandardFont);
+                                mappedFont = (fontCache["Font:KozMinProVIRegular"] as CjkStandardFont);
                             }
                             else
                             {
-                                mappedFont = new CjkStandardFont(CjkFontFace.KozMinPr6NRegular, address.Size);
-                                outputMap["Font:KozMinProVIRegular"] = mappedFont;
+                                mappedFont = new CjkStandardFont(CjkFontFace.KozMinPr6NRegular, font.Size);
+                                fontCache["Font:KozMinProVIRegular"] = mappedFont;
                             }
 
                             break;
@@ -707,7 +707,7 @@ namespace Mivoza.Pdf.NetStandard
             return mappedFont;
         }
 
-        internal static Core.Cos.PdfCosStream GetNormalAppearanceStream(Annotations.PdfAnnotation address, PdfCosDictionary dictionary)
+        internal static Core.Cos.PdfCosStream GetNormalAppearanceStream(Annotations.PdfAnnotation annotation, PdfCosDictionary dictionary)
         {
             PdfCosStream stream = null;
 
@@ -717,9 +717,9 @@ namespace Mivoza.Pdf.NetStandard
             // then read again from the same dictionary.
             if (appearance == null)
             {
-                if (address != null)
+                if (annotation != null)
                 {
-                    address.BuildAppearance();
+                    annotation.BuildAppearance();
                     appearance = dictionary[PdfNames.AP] as PdfCosDictionary;
                 }
             }
@@ -752,12 +752,12 @@ namespace Mivoza.Pdf.NetStandard
             return stream;
         }
 
-        internal static void FlattenAnnotation(Annotations.PdfAnnotation address, PdfCosDictionary dictionary, System.IO.Stream stream, bool containerSet)
+        internal static void FlattenAnnotation(Annotations.PdfAnnotation annotation, PdfCosDictionary dictionary, System.IO.Stream stream, bool skipEmptyTextFields)
         {
             // When containerSet is true, a text field whose value is empty is flattened only if
             // its /MK entry has a background or border colour. Otherwise nothing would be drawn,
             // so the method returns early.
-            if ((containerSet))
+            if ((skipEmptyTextFields))
             {
 
                 String fieldType = "";
@@ -859,7 +859,7 @@ namespace Mivoza.Pdf.NetStandard
             double width = Math.Abs((x2 - x1));
             double height = Math.Abs((y2 - y1));
 
-            PdfCosStream appearanceStream = GetNormalAppearanceStream(address, dictionary);
+            PdfCosStream appearanceStream = GetNormalAppearanceStream(annotation, dictionary);
 
             // Degenerate rectangles, and annotations with no usable normal appearance, are skipped
             // without drawing anything.

@@ -93,13 +93,13 @@ namespace Mivoza.Pdf.NetStandard
         /// </summary>
         internal static GsubTable Read(
           System.IO.Stream stream,
-          uint previousAddress,
-          PdfTrueTypeFontFeatures outputMap)
+          uint length,
+          PdfTrueTypeFontFeatures features)
         {
             var position1 = stream.Position;
             var instance = new GsubTable();
-            if (previousAddress > 0U)
-                instance.IsValid = position1 + previousAddress <= stream.Length;
+            if (length > 0U)
+                instance.IsValid = position1 + length <= stream.Length;
             instance.majorVersion = ReadUInt16(stream, ref instance.isValid);
             instance.minorVersion = ReadUInt16(stream, ref instance.isValid);
             instance.scriptListOffset = ReadUInt16(stream, ref instance.isValid);
@@ -110,18 +110,18 @@ namespace Mivoza.Pdf.NetStandard
             stream.Seek(position1 + instance.scriptListOffset, System.IO.SeekOrigin.Begin);
             instance.scriptList = OtfScriptList.Read(stream, 0);
             stream.Seek(position1 + instance.featureListOffset, System.IO.SeekOrigin.Begin);
-            instance.featureList = OtfFeatureList.Read(stream, 0, outputMap);
+            instance.featureList = OtfFeatureList.Read(stream, 0, features);
             // Each enabled feature fills its own index list from the matching feature records.
             // Disabled features leave their list empty, so applying them changes nothing.
-            if (outputMap.EnableVerticalGlyphs)
+            if (features.EnableVerticalGlyphs)
                 instance.CollectLookupIndices(instance.verticalGlyphLookups, OtfFeatureTag.Vert);
-            if (outputMap.EnableSmallCapsForUppercase)
+            if (features.EnableSmallCapsForUppercase)
                 instance.CollectLookupIndices(instance.smallCapsForUppercaseLookups, OtfFeatureTag.C2sc);
-            if (outputMap.EnableSmallCapsForLowercase)
+            if (features.EnableSmallCapsForLowercase)
                 instance.CollectLookupIndices(instance.smallCapsForLowercaseLookups, OtfFeatureTag.Smcp);
-            if (outputMap.EnableOldStyleFigures)
+            if (features.EnableOldStyleFigures)
                 instance.CollectLookupIndices(instance.oldStyleFigureLookups, OtfFeatureTag.Onum);
-            if (outputMap.EnableStandardLigatures)
+            if (features.EnableStandardLigatures)
                 instance.CollectLookupIndices(instance.standardLigatureLookups, OtfFeatureTag.Liga);
             // Lookups are read last and are given this instance, after the feature lists are
             // filled.
@@ -133,13 +133,13 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Appends every feature record whose tag equals previousAddress, in table order.
         /// </summary>
-        internal void FindFeatureRecords(List<OtfFeatureRecord> address, OtfFeatureTag previousAddress)
+        internal void FindFeatureRecords(List<OtfFeatureRecord> records, OtfFeatureTag featureTag)
         {
             var index = 0;
             while (index < this.featureList.FeatureRecords.Count)
             {
-                if (this.featureList.FeatureRecords[index].FeatureTag == previousAddress)
-                    address.Add(this.featureList.FeatureRecords[index]);
+                if (this.featureList.FeatureRecords[index].FeatureTag == featureTag)
+                    records.Add(this.featureList.FeatureRecords[index]);
                 ++index;
             }
         }
@@ -149,14 +149,14 @@ namespace Mivoza.Pdf.NetStandard
         /// duplicates, and sorting makes lookups run in ascending index order.
         /// </summary>
         internal void CollectLookupIndices(
-          List<int> address,
-          OtfFeatureTag previousAddress)
+          List<int> lookupIndices,
+          OtfFeatureTag featureTag)
         {
             var hashSet = new HashSet<int>();
             var index1 = 0;
             while (index1 < this.featureList.FeatureRecords.Count)
             {
-                if (this.featureList.FeatureRecords[index1].FeatureTag == previousAddress)
+                if (this.featureList.FeatureRecords[index1].FeatureTag == featureTag)
                 {
                     var index2 = 0;
                     while (index2 < this.featureList.FeatureRecords[index1].Feature.LookupListIndices.Length)
@@ -167,8 +167,8 @@ namespace Mivoza.Pdf.NetStandard
                 }
                 ++index1;
             }
-            address.AddRange(hashSet);
-            address.Sort();
+            lookupIndices.AddRange(hashSet);
+            lookupIndices.Sort();
         }
 
         /// <summary>
@@ -176,9 +176,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Indices outside the lookup array are skipped, and an empty list returns the glyph
         /// unchanged.
         /// </summary>
-        internal int ApplyVerticalGlyphs(int address)
+        internal int ApplyVerticalGlyphs(int glyphId)
         {
-            var num1 = address;
+            var num1 = glyphId;
             var index1 = 0;
             while (index1 < this.verticalGlyphLookups.Count)
             {
@@ -193,9 +193,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Same chain as above, using the small-capitals lookups for uppercase.
         /// </summary>
-        internal int ApplySmallCapsForUppercase(int address)
+        internal int ApplySmallCapsForUppercase(int glyphId)
         {
-            var num1 = address;
+            var num1 = glyphId;
             var index1 = 0;
             while (index1 < this.smallCapsForUppercaseLookups.Count)
             {
@@ -210,9 +210,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Same chain as above, for the lowercase small-capitals lookups.
         /// </summary>
-        internal int ApplySmallCapsForLowercase(int address)
+        internal int ApplySmallCapsForLowercase(int glyphId)
         {
-            var num1 = address;
+            var num1 = glyphId;
             var index1 = 0;
             while (index1 < this.smallCapsForLowercaseLookups.Count)
             {
@@ -227,9 +227,9 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Old-style figure lookups, applied with the same range checks as the other chains.
         /// </summary>
-        internal int ApplyOldStyleFigures(int address)
+        internal int ApplyOldStyleFigures(int glyphId)
         {
-            var num1 = address;
+            var num1 = glyphId;
             var index1 = 0;
             while (index1 < this.oldStyleFigureLookups.Count)
             {
@@ -244,9 +244,9 @@ namespace Mivoza.Pdf.NetStandard
             OtfSubstitutionLookup getPosition(int val) => this.lookupList.Lookups[val] as OtfSubstitutionLookup;
         }
 
-        internal int UnregisterActivity(int address)
+        internal int UnregisterActivity(int glyphId)
         {
-            var num1 = address;
+            var num1 = glyphId;
             var index1 = 0;
             while (index1 < this.keywordsToken.Count)
             {
@@ -258,9 +258,9 @@ namespace Mivoza.Pdf.NetStandard
             return num1;
         }
 
-        internal int SortConfig(int address)
+        internal int SortConfig(int glyphId)
         {
-            var num1 = address;
+            var num1 = glyphId;
             var index1 = 0;
             while (index1 < this.timerID.Count)
             {
@@ -276,9 +276,9 @@ namespace Mivoza.Pdf.NetStandard
         /// Ligature lookups work on the whole glyph array, since one lookup can change its length.
         /// Each lookup's output feeds the next.
         /// </summary>
-        internal ushort[] ApplyStandardLigatures(ushort[] address)
+        internal ushort[] ApplyStandardLigatures(ushort[] glyphIds)
         {
-            var numArray = address;
+            var numArray = glyphIds;
             var index = 0;
             while (index < this.standardLigatureLookups.Count)
             {
@@ -290,9 +290,9 @@ namespace Mivoza.Pdf.NetStandard
             return numArray;
         }
 
-        internal ushort[] PublishNode(ushort[] address)
+        internal ushort[] PublishNode(ushort[] glyphIds)
         {
-            var numArray = address;
+            var numArray = glyphIds;
             var index1 = 0;
             while (index1 < this.windowInitialized.Count)
             {

@@ -15,11 +15,11 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal BarcodeSymbol(char address, int previousAddress, params byte[] outputMap)
+        internal BarcodeSymbol(char symbol, int symbolValue, params byte[] widths)
         {
-            this.character = address;
-            this.value = previousAddress;
-            this.runWidths = outputMap;
+            this.character = symbol;
+            this.value = symbolValue;
+            this.runWidths = widths;
         }
 
         internal char Character
@@ -84,8 +84,8 @@ namespace Mivoza.Pdf.NetStandard
 
         }
 
-        internal PostalBarcodeSymbol(char address, int previousAddress, byte[] outputMap) :
-            base(address, previousAddress, outputMap)
+        internal PostalBarcodeSymbol(char symbol, int symbolValue, byte[] widths) :
+            base(symbol, symbolValue, widths)
         {
 
         }

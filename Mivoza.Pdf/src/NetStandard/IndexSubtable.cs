@@ -18,7 +18,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static IndexSubtable Read(
           System.IO.Stream stream,
-          uint previousAddress)
+          uint glyphCount)
         {
             // Any format number other than 1 to 5 yields null, so callers must handle a missing
             // mapping.
@@ -28,13 +28,13 @@ namespace Mivoza.Pdf.NetStandard
             switch (instance.Format)
             {
                 case 1:
-                    resourceResolver = IndexSubtableFormat1.Read(stream, previousAddress);
+                    resourceResolver = IndexSubtableFormat1.Read(stream, glyphCount);
                     break;
                 case 2:
                     resourceResolver = IndexSubtableFormat2.Read(stream);
                     break;
                 case 3:
-                    resourceResolver = IndexSubtableFormat3.Read(stream, previousAddress);
+                    resourceResolver = IndexSubtableFormat3.Read(stream, glyphCount);
                     break;
                 case 4:
                     resourceResolver = IndexSubtableFormat4.Read(stream);
@@ -51,6 +51,6 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// With no data, every glyph maps to offset 0.
         /// </summary>
-        internal virtual uint GetGlyphOffset(ushort address, ushort previousAddress) => 0;
+        internal virtual uint GetGlyphOffset(ushort glyphId, ushort firstGlyph) => 0;
     }
 }

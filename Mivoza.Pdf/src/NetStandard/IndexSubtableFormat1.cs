@@ -13,16 +13,16 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat1 Read(System.IO.Stream stream, uint previousAddress)
+        internal static IndexSubtableFormat1 Read(System.IO.Stream stream, uint glyphCount)
         {
             // The entry count is capped by the bytes left. For example, 100 bytes left and 30
             // entries requested give 25 entries and mark the table invalid.
             var available = System.Math.Max(0L, stream.Length - stream.Position) / 4;
             var instance = new IndexSubtableFormat1()
             {
-                offsets = new uint[System.Math.Min(previousAddress, available)],
+                offsets = new uint[System.Math.Min(glyphCount, available)],
             };
-            if (previousAddress > available)
+            if (glyphCount > available)
                 instance.isValid = false;
             ReadUInt32Array(stream, instance.offsets, ref instance.isValid);
             return instance;
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
         /// The lookup uses the glyph's position within the run; a position past the stored entries
         /// gives 0.
         /// </summary>
-        internal override uint GetGlyphOffset(ushort address, ushort previousAddress) =>
-          address - previousAddress >= this.offsets.Length ? 0U : this.offsets[address - previousAddress];
+        internal override uint GetGlyphOffset(ushort glyphId, ushort firstGlyph) =>
+          glyphId - firstGlyph >= this.offsets.Length ? 0U : this.offsets[glyphId - firstGlyph];
     }
 }

@@ -25,6 +25,6 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// For example, glyph 7 in a run starting at 3 with size 12 gives (7 - 3) * 12 = 48.
         /// </summary>
-        internal override uint GetGlyphOffset(ushort address, ushort previousAddress) => (address - (uint)previousAddress) * this.imageSize;
+        internal override uint GetGlyphOffset(ushort glyphId, ushort firstGlyph) => (glyphId - (uint)firstGlyph) * this.imageSize;
     }
 }

@@ -13,16 +13,16 @@ namespace Mivoza.Pdf.NetStandard
         {
         }
 
-        internal static IndexSubtableFormat3 Read(System.IO.Stream stream, uint previousAddress)
+        internal static IndexSubtableFormat3 Read(System.IO.Stream stream, uint glyphCount)
         {
             // Entries are two bytes each, so the bytes left are halved to get the cap. A request
             // beyond that cap marks the table invalid.
             var available = System.Math.Max(0L, stream.Length - stream.Position) / 2;
             var instance = new IndexSubtableFormat3()
             {
-                syncObjectCollection = new ushort[System.Math.Min(previousAddress, available)],
+                syncObjectCollection = new ushort[System.Math.Min(glyphCount, available)],
             };
-            if (previousAddress > available)
+            if (glyphCount > available)
                 instance.isValid = false;
             ReadUInt16Array(stream, instance.syncObjectCollection, ref instance.isValid);
             return instance;
@@ -31,7 +31,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Positions past the stored entries map to 0.
         /// </summary>
-        internal override uint GetGlyphOffset(ushort address, ushort previousAddress) =>
-          address - previousAddress >= this.syncObjectCollection.Length ? 0U : this.syncObjectCollection[address - previousAddress];
+        internal override uint GetGlyphOffset(ushort glyphId, ushort firstGlyph) =>
+          glyphId - firstGlyph >= this.syncObjectCollection.Length ? 0U : this.syncObjectCollection[glyphId - firstGlyph];
     }
 }

@@ -37,6 +37,6 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Ids that are not listed map to 0.
         /// </summary>
-        internal override uint GetGlyphOffset(ushort address, ushort previousAddress) => !this.glyphOffsets.ContainsKey(address) ? 0U : this.glyphOffsets[address];
+        internal override uint GetGlyphOffset(ushort glyphId, ushort firstGlyph) => !this.glyphOffsets.ContainsKey(glyphId) ? 0U : this.glyphOffsets[glyphId];
     }
 }

@@ -33,10 +33,10 @@ namespace Mivoza.Pdf.NetStandard
             return instance;
         }
 
-        internal override uint GetGlyphOffset(ushort address, ushort previousAddress)
+        internal override uint GetGlyphOffset(ushort glyphId, ushort firstGlyph)
         {
             // This is a linear search; if an id is listed twice, the first occurrence is used.
-            var index = Array.IndexOf(this.glyphIds, address);
+            var index = Array.IndexOf(this.glyphIds, glyphId);
             // An unlisted glyph gives 0, the same as a glyph at index 0.
             return (uint)(index != -1 ? index * this.imageSize : 0L);
         }

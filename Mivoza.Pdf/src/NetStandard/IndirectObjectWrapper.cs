@@ -81,15 +81,15 @@ namespace Mivoza.Pdf.NetStandard
 
 		#region Mivoza.Pdf.Core.Serializable Members
 
-		internal long AssignNumber(SaveContext address, long previousAddress)
+		internal long AssignNumber(SaveContext context, long nextObjectNumber)
 		{
-			if (address.SaveId != this.numberedSaveId)
+			if (context.SaveId != this.numberedSaveId)
 			{
-				this.numberedSaveId = address.SaveId;
-				this.objectNumber = previousAddress;
-				++previousAddress;
+				this.numberedSaveId = context.SaveId;
+				this.objectNumber = nextObjectNumber;
+				++nextObjectNumber;
 			}
-			return previousAddress;
+			return nextObjectNumber;
 		}
 
 		public bool ProcessObject(object saveContext)

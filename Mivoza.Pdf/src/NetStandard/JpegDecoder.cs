@@ -239,9 +239,9 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal bool BeginDecode(bool address, int previousAddress)
+		internal bool BeginDecode(bool cmyk, int imageHeight)
 		{
-			isCmyk = address;
+			isCmyk = cmyk;
 			this.progressive = (this.interleavedScan = false);
 			width = (height = 0);
 			componentCount = 0;
@@ -256,9 +256,9 @@ namespace Mivoza.Pdf.NetStandard
 				readY = height;
 				return false;
 			}
-			if (previousAddress >= 0)
+			if (imageHeight >= 0)
 			{
-				height = previousAddress;
+				height = imageHeight;
 			}
 			if (componentCount == 1)
 			{
@@ -336,10 +336,10 @@ namespace Mivoza.Pdf.NetStandard
 			return true;
 		}
 
-		internal void WritePixels(Stream stream, bool previousAddress)
+		internal void WritePixels(Stream stream, bool writeRgbStrip)
 		{
 			int num = ((componentCount == 3 && isCmyk) ? 4 : componentCount);
-			if (previousAddress)
+			if (writeRgbStrip)
 			{
 				byte[] array2 = new byte[num];
 				byte[] array3 = (stream as PdfImageStream).Strips[0];
@@ -457,7 +457,7 @@ namespace Mivoza.Pdf.NetStandard
 			return result;
 		}
 
-		internal void ReadPixel(byte[] address, int previousAddress)
+		internal void ReadPixel(byte[] buffer, int offset)
 		{
 			if (readY >= height)
 			{
@@ -467,7 +467,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				for (int i = 0; i < componentCount; i++)
 				{
-					address[i + previousAddress] = (byte)planes[i][readY * paddedWidth + readX];
+					buffer[i + offset] = (byte)planes[i][readY * paddedWidth + readX];
 				}
 				readComponent = 0;
 				if (++readX == width)
@@ -490,7 +490,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			for (int i = 0; i < componentCount; i++)
 			{
-				address[i + previousAddress] = (byte)bandRows[i][bandRow][readX];
+				buffer[i + offset] = (byte)bandRows[i][bandRow][readX];
 			}
 			readComponent = 0;
 			if (++readX == width)
@@ -787,9 +787,9 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private bool DecodeBaselineBlock(BuilderAttribute address, BuilderAttribute previousAddress, ref int outputMap, int[] containerSet)
+		private bool DecodeBaselineBlock(BuilderAttribute dcTable, BuilderAttribute acTable, ref int dcPredictor, int[] coefficients)
 		{
-			int num = DecodeHuffman(address);
+			int num = DecodeHuffman(dcTable);
 			if (num == 9999)
 			{
 				return false;
@@ -799,16 +799,16 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				return false;
 			}
-			containerSet[0] = (outputMap += num2);
+			coefficients[0] = (dcPredictor += num2);
 			for (int i = 1; i < 64; i++)
 			{
-				containerSet[i] = 0;
+				coefficients[i] = 0;
 			}
 			for (int i = 1; i < 64; )
 			{
 				int num3 = 0;
 				int num4;
-				for (num4 = DecodeHuffman(previousAddress); num4 == 240 && num3 < 48; num4 = DecodeHuffman(previousAddress))
+				for (num4 = DecodeHuffman(acTable); num4 == 240 && num3 < 48; num4 = DecodeHuffman(acTable))
 				{
 					num3 += 16;
 				}
@@ -831,20 +831,20 @@ namespace Mivoza.Pdf.NetStandard
 				if (i < 64)
 				{
 					int num5 = zigZag[i++];
-					containerSet[num5] = num2;
+					coefficients[num5] = num2;
 				}
 			}
 			return true;
 		}
 
-		private bool DecodeProgressiveBlock(BuilderAttribute address, BuilderAttribute previousAddress, ref int outputMap, int[] containerSet)
+		private bool DecodeProgressiveBlock(BuilderAttribute dcTable, BuilderAttribute acTable, ref int dcPredictor, int[] coefficients)
 		{
 			int num = scan.variableEnabled;
 			if (num == 0)
 			{
 				if (scan.idHandle == 0)
 				{
-					int num2 = DecodeHuffman(address);
+					int num2 = DecodeHuffman(dcTable);
 					if (num2 == 9999)
 					{
 						return false;
@@ -854,7 +854,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						return false;
 					}
-					containerSet[0] += (outputMap += num3) << scan.parentWindow;
+					coefficients[0] += (dcPredictor += num3) << scan.parentWindow;
 				}
 				else
 				{
@@ -863,7 +863,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						return false;
 					}
-					containerSet[0] += num2 << scan.parentWindow;
+					coefficients[0] += num2 << scan.parentWindow;
 				}
 				num++;
 			}
@@ -876,7 +876,7 @@ namespace Mivoza.Pdf.NetStandard
 				while (num <= scan.parentContainer)
 				{
 					int num4 = zigZag[num++];
-					if (containerSet[num4] != 0)
+					if (coefficients[num4] != 0)
 					{
 						int num5 = ReadBit();
 						if (num5 == -1)
@@ -885,7 +885,7 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						if (num5 != 0)
 						{
-							containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << scan.parentWindow;
+							coefficients[num4] += (coefficients[num4] > 0 ? 1 : -1) << scan.parentWindow;
 						}
 					}
 				}
@@ -895,7 +895,7 @@ namespace Mivoza.Pdf.NetStandard
 			{
 				while (num <= scan.parentContainer)
 				{
-					int num6 = DecodeHuffman(previousAddress);
+					int num6 = DecodeHuffman(acTable);
 					if (num6 == 9999)
 					{
 						return false;
@@ -906,7 +906,7 @@ namespace Mivoza.Pdf.NetStandard
 						for (int i = 0; i < 16; )
 						{
 							int num4 = zigZag[num++ % zigZag.Length];
-							if (containerSet[num4] == 0)
+							if (coefficients[num4] == 0)
 							{
 								i++;
 								continue;
@@ -918,7 +918,7 @@ namespace Mivoza.Pdf.NetStandard
 							}
 							if (num5 != 0)
 							{
-								containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << scan.parentWindow;
+								coefficients[num4] += (coefficients[num4] > 0 ? 1 : -1) << scan.parentWindow;
 							}
 						}
 					}
@@ -943,7 +943,7 @@ namespace Mivoza.Pdf.NetStandard
 							while (num <= scan.parentContainer)
 							{
 								num4 = zigZag[num++];
-								if (containerSet[num4] != 0)
+								if (coefficients[num4] != 0)
 								{
 									num5 = ReadBit();
 									if (num5 == -1)
@@ -952,7 +952,7 @@ namespace Mivoza.Pdf.NetStandard
 									}
 									if (num5 != 0)
 									{
-										containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << scan.parentWindow;
+										coefficients[num4] += (coefficients[num4] > 0 ? 1 : -1) << scan.parentWindow;
 									}
 								}
 							}
@@ -970,7 +970,7 @@ namespace Mivoza.Pdf.NetStandard
 						do
 						{
 							num4 = zigZag[num++ % zigZag.Length];
-							while (containerSet[num4] != 0)
+							while (coefficients[num4] != 0)
 							{
 								num5 = ReadBit();
 								if (num5 == -1)
@@ -979,14 +979,14 @@ namespace Mivoza.Pdf.NetStandard
 								}
 								if (num5 != 0)
 								{
-									containerSet[num4] += (containerSet[num4] > 0 ? 1 : -1) << scan.parentWindow;
+									coefficients[num4] += (coefficients[num4] > 0 ? 1 : -1) << scan.parentWindow;
 								}
 								num4 = zigZag[num++ % zigZag.Length];
 							}
 							i++;
 						}
 						while (i <= num7);
-						containerSet[num4] = num8 << scan.parentWindow;
+						coefficients[num4] = num8 << scan.parentWindow;
 					}
 				}
 			}
@@ -1148,35 +1148,35 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		private void InverseDct(short[] address, int[] previousAddress, int[] outputMap)
+		private void InverseDct(short[] quantTable, int[] coefficients, int[] samples)
 		{
 			for (int i = 0; i < 64; i++)
 			{
-				previousAddress[i] *= address[i];
+				coefficients[i] *= quantTable[i];
 			}
 			for (int i = 0; i < 64; i += 8)
 			{
-				if (previousAddress[i + 1] == 0 && previousAddress[i + 2] == 0 && previousAddress[i + 3] == 0 && previousAddress[i + 4] == 0 && previousAddress[i + 5] == 0 && previousAddress[i + 6] == 0 && previousAddress[i + 7] == 0)
+				if (coefficients[i + 1] == 0 && coefficients[i + 2] == 0 && coefficients[i + 3] == 0 && coefficients[i + 4] == 0 && coefficients[i + 5] == 0 && coefficients[i + 6] == 0 && coefficients[i + 7] == 0)
 				{
-					int num = (5793 * previousAddress[i] + 512) >> 10;
-					previousAddress[i] = num;
-					previousAddress[i + 1] = num;
-					previousAddress[i + 2] = num;
-					previousAddress[i + 3] = num;
-					previousAddress[i + 4] = num;
-					previousAddress[i + 5] = num;
-					previousAddress[i + 6] = num;
-					previousAddress[i + 7] = num;
+					int num = (5793 * coefficients[i] + 512) >> 10;
+					coefficients[i] = num;
+					coefficients[i + 1] = num;
+					coefficients[i + 2] = num;
+					coefficients[i + 3] = num;
+					coefficients[i + 4] = num;
+					coefficients[i + 5] = num;
+					coefficients[i + 6] = num;
+					coefficients[i + 7] = num;
 					continue;
 				}
-				int num2 = (5793 * previousAddress[i] + 128) >> 8;
-				int num3 = (5793 * previousAddress[i + 4] + 128) >> 8;
-				int num4 = previousAddress[i + 2];
-				int num5 = previousAddress[i + 6];
-				int num6 = (2896 * (previousAddress[i + 1] - previousAddress[i + 7]) + 128) >> 8;
-				int num7 = (2896 * (previousAddress[i + 1] + previousAddress[i + 7]) + 128) >> 8;
-				int num8 = previousAddress[i + 3] << 4;
-				int num9 = previousAddress[i + 5] << 4;
+				int num2 = (5793 * coefficients[i] + 128) >> 8;
+				int num3 = (5793 * coefficients[i + 4] + 128) >> 8;
+				int num4 = coefficients[i + 2];
+				int num5 = coefficients[i + 6];
+				int num6 = (2896 * (coefficients[i + 1] - coefficients[i + 7]) + 128) >> 8;
+				int num7 = (2896 * (coefficients[i + 1] + coefficients[i + 7]) + 128) >> 8;
+				int num8 = coefficients[i + 3] << 4;
+				int num9 = coefficients[i + 5] << 4;
 				int num10 = (num2 - num3 + 1) >> 1;
 				num2 = (num2 + num3 + 1) >> 1;
 				num3 = num10;
@@ -1201,38 +1201,38 @@ namespace Mivoza.Pdf.NetStandard
 				num10 = (num8 * 799 + num9 * 4017 + 2048) >> 12;
 				num8 = (num8 * 4017 - num9 * 799 + 2048) >> 12;
 				num9 = num10;
-				previousAddress[i] = num2 + num7;
-				previousAddress[i + 7] = num2 - num7;
-				previousAddress[i + 1] = num3 + num9;
-				previousAddress[i + 6] = num3 - num9;
-				previousAddress[i + 2] = num4 + num8;
-				previousAddress[i + 5] = num4 - num8;
-				previousAddress[i + 3] = num5 + num6;
-				previousAddress[i + 4] = num5 - num6;
+				coefficients[i] = num2 + num7;
+				coefficients[i + 7] = num2 - num7;
+				coefficients[i + 1] = num3 + num9;
+				coefficients[i + 6] = num3 - num9;
+				coefficients[i + 2] = num4 + num8;
+				coefficients[i + 5] = num4 - num8;
+				coefficients[i + 3] = num5 + num6;
+				coefficients[i + 4] = num5 - num6;
 			}
 			for (int i = 0; i < 8; i++)
 			{
-				if (previousAddress[i + 8] == 0 && previousAddress[i + 16] == 0 && previousAddress[i + 24] == 0 && previousAddress[i + 32] == 0 && previousAddress[i + 40] == 0 && previousAddress[i + 48] == 0 && previousAddress[i + 56] == 0)
+				if (coefficients[i + 8] == 0 && coefficients[i + 16] == 0 && coefficients[i + 24] == 0 && coefficients[i + 32] == 0 && coefficients[i + 40] == 0 && coefficients[i + 48] == 0 && coefficients[i + 56] == 0)
 				{
-					int num = (5793 * previousAddress[i] + 8192) >> 14;
-					previousAddress[i] = num;
-					previousAddress[i + 8] = num;
-					previousAddress[i + 16] = num;
-					previousAddress[i + 24] = num;
-					previousAddress[i + 32] = num;
-					previousAddress[i + 40] = num;
-					previousAddress[i + 48] = num;
-					previousAddress[i + 56] = num;
+					int num = (5793 * coefficients[i] + 8192) >> 14;
+					coefficients[i] = num;
+					coefficients[i + 8] = num;
+					coefficients[i + 16] = num;
+					coefficients[i + 24] = num;
+					coefficients[i + 32] = num;
+					coefficients[i + 40] = num;
+					coefficients[i + 48] = num;
+					coefficients[i + 56] = num;
 					continue;
 				}
-				int num2 = (5793 * previousAddress[i] + 2048) >> 12;
-				int num3 = (5793 * previousAddress[i + 32] + 2048) >> 12;
-				int num4 = previousAddress[i + 16];
-				int num5 = previousAddress[i + 48];
-				int num6 = (2896 * (previousAddress[i + 8] - previousAddress[i + 56]) + 2048) >> 12;
-				int num7 = (2896 * (previousAddress[i + 8] + previousAddress[i + 56]) + 2048) >> 12;
-				int num8 = previousAddress[i + 24];
-				int num9 = previousAddress[i + 40];
+				int num2 = (5793 * coefficients[i] + 2048) >> 12;
+				int num3 = (5793 * coefficients[i + 32] + 2048) >> 12;
+				int num4 = coefficients[i + 16];
+				int num5 = coefficients[i + 48];
+				int num6 = (2896 * (coefficients[i + 8] - coefficients[i + 56]) + 2048) >> 12;
+				int num7 = (2896 * (coefficients[i + 8] + coefficients[i + 56]) + 2048) >> 12;
+				int num8 = coefficients[i + 24];
+				int num9 = coefficients[i + 40];
 				int num10 = (num2 - num3 + 1) >> 1;
 				num2 = (num2 + num3 + 1) >> 1;
 				num3 = num10;
@@ -1257,26 +1257,26 @@ namespace Mivoza.Pdf.NetStandard
 				num10 = (num8 * 799 + num9 * 4017 + 2048) >> 12;
 				num8 = (num8 * 4017 - num9 * 799 + 2048) >> 12;
 				num9 = num10;
-				previousAddress[i] = num2 + num7;
-				previousAddress[i + 56] = num2 - num7;
-				previousAddress[i + 8] = num3 + num9;
-				previousAddress[i + 48] = num3 - num9;
-				previousAddress[i + 16] = num4 + num8;
-				previousAddress[i + 40] = num4 - num8;
-				previousAddress[i + 24] = num5 + num6;
-				previousAddress[i + 32] = num5 - num6;
+				coefficients[i] = num2 + num7;
+				coefficients[i + 56] = num2 - num7;
+				coefficients[i + 8] = num3 + num9;
+				coefficients[i + 48] = num3 - num9;
+				coefficients[i + 16] = num4 + num8;
+				coefficients[i + 40] = num4 - num8;
+				coefficients[i + 24] = num5 + num6;
+				coefficients[i + 32] = num5 - num6;
 			}
 			for (int i = 0; i < 64; i++)
 			{
-				int num11 = 384 + ((previousAddress[i] + 8) >> 4);
+				int num11 = 384 + ((coefficients[i] + 8) >> 4);
 				if (num11 >= 0 && num11 < clampTable.Length)
 				{
-					outputMap[i] = clampTable[num11];
+					samples[i] = clampTable[num11];
 				}
 			}
 		}
 
-		private int DecodeHuffman(BuilderAttribute address)
+		private int DecodeHuffman(BuilderAttribute huffmanTable)
 		{
 			short num = 0;
 			int num2 = 0;
@@ -1289,10 +1289,10 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				num = (short)((num << 1) + num3);
 				num2++;
-				if (num - address.previousAddress[num2] < address.outputMap[num2])
+				if (num - huffmanTable.previousAddress[num2] < huffmanTable.outputMap[num2])
 				{
-					num -= address.previousAddress[num2];
-					return address.containerSet[address.address[num2] + num];
+					num -= huffmanTable.previousAddress[num2];
+					return huffmanTable.containerSet[huffmanTable.address[num2] + num];
 				}
 				if (num2 >= 16)
 				{
@@ -1302,10 +1302,10 @@ namespace Mivoza.Pdf.NetStandard
 			return 9999;
 		}
 
-		private int ReceiveExtend(int address)
+		private int ReceiveExtend(int bitCount)
 		{
 			int num = 0;
-			for (int i = 0; i < address; i++)
+			for (int i = 0; i < bitCount; i++)
 			{
 				int num2;
 				if ((num2 = ReadBit()) == -1)
@@ -1314,9 +1314,9 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				num = (num << 1) + num2;
 			}
-			if (num < 1 << address - 1)
+			if (num < 1 << bitCount - 1)
 			{
-				num -= (1 << address) - 1;
+				num -= (1 << bitCount) - 1;
 			}
 			return num;
 		}

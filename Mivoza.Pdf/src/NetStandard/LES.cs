@@ -102,7 +102,7 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static ContextPositioning Read(
-            Stream stream, OtfGsubTable previousAddress)
+            Stream stream, OtfGsubTable ownerTable)
         {
             long start = stream.Position;
             ContextPositioning lookup = null;
@@ -129,7 +129,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (lookup != null)
             {
-                lookup.layoutTable = previousAddress;
+                lookup.layoutTable = ownerTable;
             }
 
             return lookup;
@@ -346,15 +346,15 @@ namespace Mivoza.Pdf.NetStandard
         {}
 
         internal static PositioningSubtable Read(
-            Stream stream, OtfGsubTable previousAddress, out ushort outputMap)
+            Stream stream, OtfGsubTable ownerTable, out ushort lookupType)
         {
             long start = stream.Position;
             bool valid = true;
             OtfTable.ReadUInt16(stream, ref valid);
-            outputMap = OtfTable.ReadUInt16(stream, ref valid);
+            lookupType = OtfTable.ReadUInt16(stream, ref valid);
             uint extensionOffset = OtfTable.ReadUInt32(stream, ref valid);
             stream.Seek(start + extensionOffset, SeekOrigin.Begin);
-            switch (outputMap)
+            switch (lookupType)
             {
                 case 1: return SinglePositioning.Read(stream);
                 case 2: return PairPositioning.Read(stream);
@@ -362,8 +362,8 @@ namespace Mivoza.Pdf.NetStandard
                 case 4: return MarkToBasePositioning.Read(stream);
                 case 5: return MarkToLigaturePositioning.Read(stream);
                 case 6: return MarkToMarkPositioning.Read(stream);
-                case 7: return ContextPositioning.Read(stream, previousAddress);
-                case 8: return OtfChainingContextPositioning.Read(stream, previousAddress);
+                case 7: return ContextPositioning.Read(stream, ownerTable);
+                case 8: return OtfChainingContextPositioning.Read(stream, ownerTable);
             }
 
             return null;
@@ -396,13 +396,13 @@ namespace Mivoza.Pdf.NetStandard
         }
 
         internal static PositioningLookup Read(
-            Stream stream, int previousAddress, OtfGsubTable outputMap)
+            Stream stream, int length, OtfGsubTable ownerTable)
         {
             long start = stream.Position;
             PositioningLookup table = new PositioningLookup();
-            if (previousAddress > 0)
+            if (length > 0)
             {
-                table.IsValid = start + previousAddress <= stream.Length;
+                table.IsValid = start + length <= stream.Length;
             }
 
             LookupTable.ReadHeader(table, stream);
@@ -432,14 +432,14 @@ namespace Mivoza.Pdf.NetStandard
                         table.subtables[i] = MarkToMarkPositioning.Read(stream);
                         continue;
                     case 7:
-                        table.subtables[i] = ContextPositioning.Read(stream, outputMap);
+                        table.subtables[i] = ContextPositioning.Read(stream, ownerTable);
                         continue;
                     case 8:
-                        table.subtables[i] = OtfChainingContextPositioning.Read(stream, outputMap);
+                        table.subtables[i] = OtfChainingContextPositioning.Read(stream, ownerTable);
                         continue;
                     case 9:
                         ushort extensionType;
-                        table.subtables[i] = ExtensionPositioning.Read(stream, outputMap, out extensionType);
+                        table.subtables[i] = ExtensionPositioning.Read(stream, ownerTable, out extensionType);
                         continue;
                 }
             }
@@ -497,7 +497,7 @@ namespace Mivoza.Pdf.NetStandard
         public MarkRecord()
         {}
 
-        internal static MarkRecord Read(Stream stream, uint previousAddress)
+        internal static MarkRecord Read(Stream stream, uint markArrayStart)
         {
             MarkRecord record = new MarkRecord();
             record.markClass = OtfTable.ReadUInt16(stream, ref record.isValid);
@@ -505,7 +505,7 @@ namespace Mivoza.Pdf.NetStandard
             if (anchorOffset != 0)
             {
                 long position = stream.Position;
-                stream.Seek(previousAddress + anchorOffset, SeekOrigin.Begin);
+                stream.Seek(markArrayStart + anchorOffset, SeekOrigin.Begin);
                 record.markAnchor = AnchorTable.Read(stream);
                 stream.Position = position;
             }
@@ -920,20 +920,20 @@ namespace Mivoza.Pdf.NetStandard
         {}
 
         internal static PairValueRecord Read(
-            Stream stream, bool previousAddress, ushort outputMap, ushort containerSet)
+            Stream stream, bool readSecondGlyph, ushort valueFormat1, ushort valueFormat2)
         {
             PairValueRecord record = new PairValueRecord();
-            if (previousAddress)
+            if (readSecondGlyph)
             {
                 record.secondGlyph = OtfTable.ReadUInt16(stream, ref record.isValid);
             }
 
-            if (outputMap != 0)
+            if (valueFormat1 != 0)
             {
                 record.value1 = OtfValueRecord.Read(stream);
             }
 
-            if (containerSet != 0)
+            if (valueFormat2 != 0)
             {
                 record.value2 = OtfValueRecord.Read(stream);
             }

@@ -113,16 +113,16 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
 			List<ushort> data = new List<ushort>();
 			if (coverage != null)
 			{
 				//supported glyph shapes in font inside and after sequence[i]
-				for (int i = 0; i < address.Length; i++)
+				for (int i = 0; i < glyphIds.Length; i++)
 				{
 					//индекс последовательности лигатур в покрытии, на основании которого начинается поиск
-					int containerSet = coverage.GetCoverageIndex(address[i]);
+					int containerSet = coverage.GetCoverageIndex(glyphIds[i]);
 					if (containerSet >= 0 && containerSet < ligatureSets.Length)
 					{
 						OtfLigature[] instance = ligatureSets[containerSet];
@@ -134,9 +134,9 @@ namespace Mivoza.Pdf.NetStandard
 							//проверяем на точное совпадение лигатуру (кроме первого символов), добавляем в случае совпадения и переходим далее
 							int userMethod = 0;
 							int sessionAddress = i + 1;
-							while (sessionAddress < address.Length && userMethod < instance[j].ComponentGlyphs.Length)
+							while (sessionAddress < glyphIds.Length && userMethod < instance[j].ComponentGlyphs.Length)
 							{
-								if (address[sessionAddress] != instance[j].ComponentGlyphs[userMethod])
+								if (glyphIds[sessionAddress] != instance[j].ComponentGlyphs[userMethod])
 								{
 									break;
 								}
@@ -159,19 +159,19 @@ namespace Mivoza.Pdf.NetStandard
 
 						if (!isSubstituted)
 						{
-							data.Add(address[i]);
+							data.Add(glyphIds[i]);
 						}
 					}
 					else
 					{
-						data.Add(address[i]);
+						data.Add(glyphIds[i]);
 					}
 				}
 
-				address = data.ToArray();
+				glyphIds = data.ToArray();
 			}
 
-			return address;
+			return glyphIds;
 		}
 
 		public virtual string GetDescription()

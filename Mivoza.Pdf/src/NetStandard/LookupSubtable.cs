@@ -8,12 +8,12 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal virtual int ApplyToGlyph(int address)
+		internal virtual int ApplyToGlyph(int glyphId)
 		{
 			return -1;
 		}
 
-		internal virtual ushort[] ApplyToGlyphs(params ushort[] address)
+		internal virtual ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
 			return null;
 		}

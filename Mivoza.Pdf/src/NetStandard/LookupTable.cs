@@ -75,18 +75,18 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static void ReadHeader(LookupTable address, Stream stream)
+		internal static void ReadHeader(LookupTable lookup, Stream stream)
 		{
-			address.lookupType = OtfTable.ReadUInt16(stream, ref address.isValid);
-			address.lookupFlags = (LookupFlags)OtfTable.ReadUInt16(stream, ref address.isValid);
-			address.subtableCount = OtfTable.ReadUInt16(stream, ref address.isValid);
-			address.subtableOffsets = new ushort[address.subtableCount];
-			OtfTable.ReadUInt16Array(stream, address.subtableOffsets, ref address.isValid);
+			lookup.lookupType = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+			lookup.lookupFlags = (LookupFlags)OtfTable.ReadUInt16(stream, ref lookup.isValid);
+			lookup.subtableCount = OtfTable.ReadUInt16(stream, ref lookup.isValid);
+			lookup.subtableOffsets = new ushort[lookup.subtableCount];
+			OtfTable.ReadUInt16Array(stream, lookup.subtableOffsets, ref lookup.isValid);
 
 			//если присутствует подтаблица последовательностей таблиц - применяется только к заданным GlyphId (установлен флаг и не найден - значит игнорально)
-			if ((address.LookupFlags & LookupFlags.UseMarkFilteringSet) == LookupFlags.UseMarkFilteringSet)
+			if ((lookup.LookupFlags & LookupFlags.UseMarkFilteringSet) == LookupFlags.UseMarkFilteringSet)
 			{
-				address.markFilteringSet = OtfTable.ReadUInt16(stream, ref address.isValid);
+				lookup.markFilteringSet = OtfTable.ReadUInt16(stream, ref lookup.isValid);
 			}
 		}
 	}

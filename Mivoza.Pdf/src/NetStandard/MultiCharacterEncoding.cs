@@ -14,23 +14,23 @@ namespace Mivoza.Pdf.NetStandard
 			multiCharacterTexts = new Dictionary<int, char[]>();
 		}
 
-		internal override void AddMapping(int address, string previousAddress)
+		internal override void AddMapping(int code, string text)
 		{
-			if (previousAddress.Length == 1)
+			if (text.Length == 1)
 			{
-				base.AddMapping(address, previousAddress);
+				base.AddMapping(code, text);
 				return;
 			}
-			multiCharacterTexts[address] = previousAddress.ToCharArray();
+			multiCharacterTexts[code] = text.ToCharArray();
 		}
 
-		internal override char[] GetCharacters(int address)
+		internal override char[] GetCharacters(int code)
 		{
-			if (multiCharacterTexts.ContainsKey(address))
+			if (multiCharacterTexts.ContainsKey(code))
 			{
-				return multiCharacterTexts[address];
+				return multiCharacterTexts[code];
 			}
-			return base.GetCharacters(address);
+			return base.GetCharacters(code);
 		}
 	}
 }

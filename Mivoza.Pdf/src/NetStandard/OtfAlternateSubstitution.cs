@@ -66,26 +66,26 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> glyphs = new List<ushort>(address.Length);
+			List<ushort> glyphs = new List<ushort>(glyphIds.Length);
 			if (this.coverage != null)
 			{
-				for (int i = 0; i < address.Length; i++)
+				for (int i = 0; i < glyphIds.Length; i++)
 				{
-					int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+					int coverageIndex = this.coverage.GetCoverageIndex(glyphIds[i]);
 					if (coverageIndex < 0 || coverageIndex >= this.alternateSets.Length)
 					{
-						glyphs.Add(address[i]);
+						glyphs.Add(glyphIds[i]);
 					}
 					else
 					{
 						glyphs.AddRange(this.alternateSets[coverageIndex]);
 					}
 				}
-				address = glyphs.ToArray();
+				glyphIds = glyphs.ToArray();
 			}
-			return address;
+			return glyphIds;
 		}
 
 		public virtual string GetDescription()

@@ -43,12 +43,12 @@ namespace Mivoza.Pdf.NetStandard
         /// The stream is left just after the eight bytes, which the format 2 and 5 readers depend
         /// on when they read what follows.
         /// </summary>
-        internal static OtfBigGlyphMetrics Read(System.IO.Stream stream, uint previousAddress)
+        internal static OtfBigGlyphMetrics Read(System.IO.Stream stream, uint length)
         {
             var position = stream.Position;
             var instance = new OtfBigGlyphMetrics();
-            if (previousAddress > 0U)
-                instance.IsValid = position + previousAddress <= stream.Length;
+            if (length > 0U)
+                instance.IsValid = position + length <= stream.Length;
             instance.height = ReadByte(stream, ref instance.isValid);
             instance.width = ReadByte(stream, ref instance.isValid);
             instance.horiBearingX = (sbyte)ReadByte(stream, ref instance.isValid);

@@ -119,13 +119,13 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// <summary>
         /// Renders once. Later calls do nothing, even if the default fonts have been changed since.
         /// </summary>
-        internal void Render(int address)
+        internal void Render(int glyphIndex)
         {
             if (!rendered)
             {
                 rendered = true;
 
-                RenderRoot(svgDocument.Root, address);
+                RenderRoot(svgDocument.Root, glyphIndex);
             }
         }
 
@@ -133,16 +133,16 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Drawing step for an element, run after its setup and before its children. Only svg
         /// returns a new size, which nested percentages then use.
         /// </summary>
-        private PdfSize DrawElement(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
+        private PdfSize DrawElement(PdfGraphics graphics, XmlNode node, PdfSize viewportSize)
         {
             switch (node.Name.LocalName)
             {
                 case "svg":
-                    outputMap = ApplySvgViewport(graphics, node);
+                    viewportSize = ApplySvgViewport(graphics, node);
                     break;
 
                 case "rect":
-                    DrawRect(graphics, node, outputMap);
+                    DrawRect(graphics, node, viewportSize);
                     break;
 
                 case "circle":
@@ -174,14 +174,14 @@ namespace Mivoza.Pdf.Graphics.Svg
                     break;
 
                 case "text":
-                    DrawText(graphics, node, outputMap);
+                    DrawText(graphics, node, viewportSize);
                     break;
             }
 
-            return outputMap;
+            return viewportSize;
         }
 
-        private void DrawRect(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
+        private void DrawRect(PdfGraphics graphics, XmlNode node, PdfSize viewportSize)
         {
             bool isPercentX = false;
 
@@ -191,7 +191,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             {
                 // A percentage is taken against the enclosing size. For example, x = 10% in a
                 // 300-wide area gives 30.
-                x = (x * outputMap.Width / 100);
+                x = (x * viewportSize.Width / 100);
             }
 
             bool isPercentY = false;
@@ -200,7 +200,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (isPercentY)
             {
-                y = (y * outputMap.Height / 100);
+                y = (y * viewportSize.Height / 100);
             }
 
             bool isPercentWidth = false;
@@ -209,7 +209,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (isPercentWidth)
             {
-                width = (width * outputMap.Width / 100);
+                width = (width * viewportSize.Width / 100);
             }
 
             bool isPercentHeight = false;
@@ -218,7 +218,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (isPercentHeight)
             {
-                height = (height * outputMap.Height / 100);
+                height = (height * viewportSize.Height / 100);
             }
 
             double rx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("rx"), 0);
@@ -327,7 +327,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             graphics.DrawLine(pen, x1, y1, x2, y2);
         }
 
-        private void DrawPolyline(PdfGraphics graphics, XmlNode node, bool outputMap)
+        private void DrawPolyline(PdfGraphics graphics, XmlNode node, bool closed)
         {
             PdfPath path = new PdfPath();
 
@@ -371,7 +371,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 }
             }
 
-            if (outputMap)
+            if (closed)
             {
                 path.CloseSubpath();
             }
@@ -681,7 +681,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Lays out each child run of a text element in turn. Each child's width and dy are added
         /// to the running x and y of the next one.
         /// </summary>
-        private void DrawText(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
+        private void DrawText(PdfGraphics graphics, XmlNode node, PdfSize viewportSize)
         {
             bool isPercentX = false;
 
@@ -689,7 +689,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (isPercentX)
             {
-                x = (x * outputMap.Width / 100);
+                x = (x * viewportSize.Width / 100);
             }
 
             bool isPercentY = false;
@@ -698,7 +698,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (isPercentY)
             {
-                y = (y * outputMap.Height / 100);
+                y = (y * viewportSize.Height / 100);
             }
 
             PdfSize advance = new PdfSize(0, 0);
@@ -721,7 +721,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Draws one text run. Its x and y default to the values passed in, dx and dy are added on
         /// top, and the run is drawn only when font-size is positive.
         /// </summary>
-        private PdfSize DrawTextRun(PdfGraphics graphics, XmlNode node, double outputMap, double containerSet)
+        private PdfSize DrawTextRun(PdfGraphics graphics, XmlNode node, double x, double y)
         {
             PdfMatrix matrix = SvgHelper.GetTransform(node, nameCache.GetName("transform"));
 
@@ -734,17 +734,17 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             PdfSize size = new PdfSize(0, 0);
 
-            outputMap = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x"), outputMap);
+            x = SvgHelper.GetNumberAttribute(node, nameCache.GetName("x"), x);
 
-            containerSet = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y"), containerSet);
+            y = SvgHelper.GetNumberAttribute(node, nameCache.GetName("y"), y);
 
             double dx = SvgHelper.GetNumberAttribute(node, nameCache.GetName("dx"), 0);
 
             double dy = SvgHelper.GetNumberAttribute(node, nameCache.GetName("dy"), 0);
 
-            outputMap += dx;
+            x += dx;
 
-            containerSet += dy;
+            y += dy;
 
             #region font attributes
 
@@ -856,7 +856,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 PdfBrush brush = null;
 
-                SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(outputMap, containerSet, currentFont.GetTextWidth(node.Content), fontSize), out pen, out brush);
+                SvgHelper.GetPenAndBrush(node, nameCache.GetName("stroke"), nameCache.GetName("fill"), new PdfVisualRectangle(x, y, currentFont.GetTextWidth(node.Content), fontSize), out pen, out brush);
 
                 /*draw the string */
 
@@ -864,9 +864,9 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 #region PdfStringLayoutOptions
 
-                layoutOptions.X = outputMap;
+                layoutOptions.X = x;
 
-                layoutOptions.Y = containerSet;
+                layoutOptions.Y = y;
 
                 layoutOptions.HorizontalAlign = hAlign;
 

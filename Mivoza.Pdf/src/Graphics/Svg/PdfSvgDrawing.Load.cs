@@ -49,7 +49,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// resolved width and height, and the children are drawn into an inner form sized to that
         /// viewBox.
         /// </summary>
-        private void RenderRoot(XmlNode node, int previousAddress)
+        private void RenderRoot(XmlNode node, int glyphIndex)
         {
             double minX = 0;
             double maxX = 0;
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.Graphics.Svg
             // Children are still rendered when the size is unusable, but only if the caller passed
             // a positive value. RenderSvgDrawing passes -1, so an SVG with no size and no viewBox
             // draws nothing.
-            if ((width > 0 && height > 0) || previousAddress > 0)
+            if ((width > 0 && height > 0) || glyphIndex > 0)
             {
                 // The bounding box and the fresh content stream are replaced only when the size is
                 // known. Otherwise the form keeps the 1x1 size it got from the constructor.
@@ -161,7 +161,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Walks one node depth-first. The element's setup runs first, then its drawing, then its
         /// children, and finally the teardown that undoes the setup.
         /// </summary>
-        private void RenderNode(PdfGraphics graphics, XmlNode node, PdfSize outputMap)
+        private void RenderNode(PdfGraphics graphics, XmlNode node, PdfSize viewportSize)
         {
             if (node.Type == XmlNodeType.Text)
             {
@@ -188,11 +188,11 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 // Only an svg element changes the size passed to its children. For every other
                 // element the size comes back unchanged.
-                outputMap = DrawElement(graphics, node, outputMap);
+                viewportSize = DrawElement(graphics, node, viewportSize);
 
                 for (int i = 0; i < node.ChildNodes.Count; i++)
                 {
-                    RenderNode(graphics, node.ChildNodes[i], outputMap);
+                    RenderNode(graphics, node.ChildNodes[i], viewportSize);
                 }
 
                 EndElement(graphics, node);
@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Tokenizes SVG path data in a single pass. Each command letter flushes the pending number
         /// and then applies the arguments collected for the previous command.
         /// </summary>
-        private void ParsePathData(PdfPath address, string previousAddress)
+        private void ParsePathData(PdfPath path, string pathData)
         {
             char previousElement = '\0'; //dummy init
 
@@ -226,18 +226,18 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             bool pointFound = false;
 
-            for (int i = 0; i < previousAddress.Length; i++)
+            for (int i = 0; i < pathData.Length; i++)
             {
                 if (streamIndex >= doubleStream.Length)
                 {
                     Array.Resize(ref doubleStream, doubleStream.Length * 2);
                 }
 
-                if (previousAddress[i] == 'M' || previousAddress[i] == 'm' || previousAddress[i] == 'L' || previousAddress[i] == 'l' ||
-                    previousAddress[i] == 'H' || previousAddress[i] == 'h' || previousAddress[i] == 'V' || previousAddress[i] == 'v' ||
-                    previousAddress[i] == 'C' || previousAddress[i] == 'c' || previousAddress[i] == 'S' || previousAddress[i] == 's' ||
-                    previousAddress[i] == 'Q' || previousAddress[i] == 'q' || previousAddress[i] == 'T' || previousAddress[i] == 't' ||
-                    previousAddress[i] == 'A' || previousAddress[i] == 'a')
+                if (pathData[i] == 'M' || pathData[i] == 'm' || pathData[i] == 'L' || pathData[i] == 'l' ||
+                    pathData[i] == 'H' || pathData[i] == 'h' || pathData[i] == 'V' || pathData[i] == 'v' ||
+                    pathData[i] == 'C' || pathData[i] == 'c' || pathData[i] == 'S' || pathData[i] == 's' ||
+                    pathData[i] == 'Q' || pathData[i] == 'q' || pathData[i] == 'T' || pathData[i] == 't' ||
+                    pathData[i] == 'A' || pathData[i] == 'a')
                 {
                     // Finishes the number in progress. The digits are accumulated as an integer,
                     // then the sign is applied and the value is divided by 10^decimals.
@@ -272,14 +272,14 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     // The first command letter arrives with previousElement set to '\0'. That case
                     // is not in ApplyPathCommand's switch, so nothing is emitted for it.
-                    ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
+                    ApplyPathCommand(path, previousElement, doubleStream, streamIndex);
 
-                    previousElement = previousAddress[i];
+                    previousElement = pathData[i];
 
                     streamIndex = 0;
                 }
 
-                if (previousAddress[i] == 'Z' || previousAddress[i] == 'z')
+                if (pathData[i] == 'Z' || pathData[i] == 'z')
                 {
                     if (isNumber)
                     {
@@ -307,7 +307,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     isScientificNumber = false;
 
-                    ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
+                    ApplyPathCommand(path, previousElement, doubleStream, streamIndex);
 
                     streamIndex = 0;
 
@@ -316,11 +316,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                     // Close-path applies the pending arguments first and then closes the subpath.
                     // previousElement is cleared, so numbers that follow without a new letter have
                     // no command.
-                    address.CloseSubpath();
+                    path.CloseSubpath();
                 }
 
-                if (previousAddress[i] == ' ' || previousAddress[i] == ',' ||
-                    previousAddress[i] == '\t' || previousAddress[i] == '\n' || previousAddress[i] == '\r')
+                if (pathData[i] == ' ' || pathData[i] == ',' ||
+                    pathData[i] == '\t' || pathData[i] == '\n' || pathData[i] == '\r')
                 {
                     //value ended
 
@@ -351,11 +351,11 @@ namespace Mivoza.Pdf.Graphics.Svg
                     isScientificNumber = false;
                 }
 
-                if (previousAddress[i] >= '0' && previousAddress[i] <= '9')
+                if (pathData[i] >= '0' && pathData[i] <= '9')
                 {
                     isNumber = true;
 
-                    numberPart = numberPart * 10 + (previousAddress[i] - 48);
+                    numberPart = numberPart * 10 + (pathData[i] - 48);
 
                     if (pointFound)
                     {
@@ -365,7 +365,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 // A minus sign ends the current number, since "10-5" is two values. The sign is
                 // then set to negative for the next number.
-                if (previousAddress[i] == '-')
+                if (pathData[i] == '-')
                 {
                     if (isNumber && !isScientificNumber)
                     {
@@ -387,7 +387,7 @@ namespace Mivoza.Pdf.Graphics.Svg
                 }
 
                 // The check is for lowercase 'e' only.
-                if (previousAddress[i] == 'e')
+                if (pathData[i] == 'e')
                 {
                     if (isNumber)
                     {
@@ -409,7 +409,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                 // A second decimal point ends the current number and starts a new fractional one.
                 // For example, "0.5.5" reads as 0.5 and then .5.
-                if (previousAddress[i] == '.')
+                if (pathData[i] == '.')
                 {
                     //point found
                     if (isNumber && !isScientificNumber && pointFound)
@@ -461,7 +461,7 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             if (streamIndex > 0)
             {
-                ApplyPathCommand(address, previousElement, doubleStream, streamIndex);
+                ApplyPathCommand(path, previousElement, doubleStream, streamIndex);
             }
         }
 
@@ -470,133 +470,133 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Lowercase letters call the relative counterparts, and arguments left over past the last
         /// complete group are dropped.
         /// </summary>
-        private void ApplyPathCommand(PdfPath address, char previousAddress, double[] outputMap, int containerSet)
+        private void ApplyPathCommand(PdfPath path, char command, double[] arguments, int argumentCount)
         {
-            switch (previousAddress)
+            switch (command)
             {
                 case 'M':
                     // The step equals the count, so this loop runs at most once. It takes the
                     // first pair as the move-to point, and the pairs after it become implicit
                     // line-tos.
-                    for (int i = 0; i < containerSet - 1; i += containerSet)
+                    for (int i = 0; i < argumentCount - 1; i += argumentCount)
                     {
-                        address.StartSubpath(outputMap[i], outputMap[i + 1]);
+                        path.StartSubpath(arguments[i], arguments[i + 1]);
                     }
 
-                    for (int i = 2; i < containerSet - 1; i += 2)
+                    for (int i = 2; i < argumentCount - 1; i += 2)
                     {
-                        address.AddLineTo(outputMap[i], outputMap[i + 1]);
+                        path.AddLineTo(arguments[i], arguments[i + 1]);
                     }
 
                     break;
                 case 'm':
-                    for (int i = 0; i < containerSet - 1; i += containerSet)
+                    for (int i = 0; i < argumentCount - 1; i += argumentCount)
                     {
-                        address.StartSubpathRelative(outputMap[i], outputMap[i + 1]);
+                        path.StartSubpathRelative(arguments[i], arguments[i + 1]);
                     }
 
-                    for (int i = 2; i < containerSet - 1; i += 2)
+                    for (int i = 2; i < argumentCount - 1; i += 2)
                     {
-                        address.AddLineToRelative(outputMap[i], outputMap[i + 1]);
+                        path.AddLineToRelative(arguments[i], arguments[i + 1]);
                     }
 
                     break;
                 case 'L':
-                    for (int i = 0; i < containerSet - 1; i += 2)
+                    for (int i = 0; i < argumentCount - 1; i += 2)
                     {
-                        address.AddLineTo(outputMap[i], outputMap[i + 1]);
+                        path.AddLineTo(arguments[i], arguments[i + 1]);
                     }
 
                     break;
                 case 'l':
-                    for (int i = 0; i < containerSet - 1; i += 2)
+                    for (int i = 0; i < argumentCount - 1; i += 2)
                     {
-                        address.AddLineToRelative(outputMap[i], outputMap[i + 1]);
+                        path.AddLineToRelative(arguments[i], arguments[i + 1]);
                     }
 
                     break;
                 case 'H':
-                    for (int i = 0; i < containerSet; i++)
+                    for (int i = 0; i < argumentCount; i++)
                     {
-                        address.AddLineTo(outputMap[i], address.LastPoint.Y);
+                        path.AddLineTo(arguments[i], path.LastPoint.Y);
                     }
 
                     break;
                 case 'h':
-                    for (int i = 0; i < containerSet; i++)
+                    for (int i = 0; i < argumentCount; i++)
                     {
                         // A relative horizontal line moves only along x, so the y offset is 0.
-                        address.AddLineToRelative(outputMap[i], 0);
+                        path.AddLineToRelative(arguments[i], 0);
                     }
 
                     break;
                 case 'V':
-                    for (int i = 0; i < containerSet; i++)
+                    for (int i = 0; i < argumentCount; i++)
                     {
-                        address.AddLineTo(address.LastPoint.X, outputMap[i]);
+                        path.AddLineTo(path.LastPoint.X, arguments[i]);
                     }
 
                     break;
                 case 'v':
-                    for (int i = 0; i < containerSet; i++)
+                    for (int i = 0; i < argumentCount; i++)
                     {
-                        address.AddLineToRelative(0, outputMap[i]);
+                        path.AddLineToRelative(0, arguments[i]);
                     }
 
                     break;
                 case 'C':
-                    for (int i = 0; i < containerSet - 5; i += 6)
+                    for (int i = 0; i < argumentCount - 5; i += 6)
                     {
-                        address.AddBezierTo(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3], outputMap[i + 4], outputMap[i + 5]);
+                        path.AddBezierTo(arguments[i], arguments[i + 1], arguments[i + 2], arguments[i + 3], arguments[i + 4], arguments[i + 5]);
                     }
 
                     break;
                 case 'c':
-                    for (int i = 0; i < containerSet - 5; i += 6)
+                    for (int i = 0; i < argumentCount - 5; i += 6)
                     {
-                        address.AddBezierToRelative(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3], outputMap[i + 4], outputMap[i + 5]);
+                        path.AddBezierToRelative(arguments[i], arguments[i + 1], arguments[i + 2], arguments[i + 3], arguments[i + 4], arguments[i + 5]);
                     }
 
                     break;
                 case 'S':
-                    for (int i = 0; i < containerSet - 3; i += 4)
+                    for (int i = 0; i < argumentCount - 3; i += 4)
                     {
-                        address.AddReflectedBezierTo(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        path.AddReflectedBezierTo(arguments[i], arguments[i + 1], arguments[i + 2], arguments[i + 3]);
                     }
 
                     break;
                 case 's':
-                    for (int i = 0; i < containerSet - 3; i += 4)
+                    for (int i = 0; i < argumentCount - 3; i += 4)
                     {
-                        address.AddReflectedBezierToRelative(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        path.AddReflectedBezierToRelative(arguments[i], arguments[i + 1], arguments[i + 2], arguments[i + 3]);
                     }
 
                     break;
                 case 'Q':
-                    for (int i = 0; i < containerSet - 3; i += 4)
+                    for (int i = 0; i < argumentCount - 3; i += 4)
                     {
-                        address.AddQuadraticBezierTo(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        path.AddQuadraticBezierTo(arguments[i], arguments[i + 1], arguments[i + 2], arguments[i + 3]);
                     }
 
                     break;
                 case 'q':
-                    for (int i = 0; i < containerSet - 3; i += 4)
+                    for (int i = 0; i < argumentCount - 3; i += 4)
                     {
-                        address.AddQuadraticBezierToRelative(outputMap[i], outputMap[i + 1], outputMap[i + 2], outputMap[i + 3]);
+                        path.AddQuadraticBezierToRelative(arguments[i], arguments[i + 1], arguments[i + 2], arguments[i + 3]);
                     }
 
                     break;
                 case 'T':
-                    for (int i = 0; i < containerSet - 1; i += 2)
+                    for (int i = 0; i < argumentCount - 1; i += 2)
                     {
-                        address.AddQuadraticReflectedBezierTo(outputMap[i], outputMap[i + 1]);
+                        path.AddQuadraticReflectedBezierTo(arguments[i], arguments[i + 1]);
                     }
 
                     break;
                 case 't':
-                    for (int i = 0; i < containerSet - 1; i += 2)
+                    for (int i = 0; i < argumentCount - 1; i += 2)
                     {
-                        address.AddQuadraticReflectedBezierToRelative(outputMap[i], outputMap[i + 1]);
+                        path.AddQuadraticReflectedBezierToRelative(arguments[i], arguments[i + 1]);
                     }
 
                     break;
@@ -610,35 +610,35 @@ namespace Mivoza.Pdf.Graphics.Svg
 
                     // Arcs take seven numbers each: rx ry rotation large-arc sweep x y. Any
                     // leftover numbers that do not make a full group are ignored.
-                    for (int i = containerSet / 7, j = 0; j < i; j++)
+                    for (int i = argumentCount / 7, j = 0; j < i; j++)
                     {
-                        double radiusX = outputMap[7 * j];
-                        double radiusY = outputMap[7 * j + 1];
-                        double xAxisRotation = outputMap[7 * j + 2];
-                        bool largeArcFlag = outputMap[7 * j + 3] != 0 ? true : false;
-                        bool sweepFlag = outputMap[7 * j + 4] != 0 ? true : false;
-                        double endX = outputMap[7 * j + 5];
-                        double endY = outputMap[7 * j + 6];
+                        double radiusX = arguments[7 * j];
+                        double radiusY = arguments[7 * j + 1];
+                        double xAxisRotation = arguments[7 * j + 2];
+                        bool largeArcFlag = arguments[7 * j + 3] != 0 ? true : false;
+                        bool sweepFlag = arguments[7 * j + 4] != 0 ? true : false;
+                        double endX = arguments[7 * j + 5];
+                        double endY = arguments[7 * j + 6];
 
                         // An arc with a zero radius is drawn as a straight line to the endpoint.
                         if (radiusX == 0 || radiusY == 0)
                         {
                             //Skip arc, just draw a line
-                            address.AddLineTo(endX, endY);
+                            path.AddLineTo(endX, endY);
 
                             continue;
                         }
 
                         endPoint = new PdfPoint(endX, endY);
 
-                        if (previousAddress == 'a')
+                        if (command == 'a')
                         {
                             // A relative arc endpoint is offset from the current point.
-                            endPoint.X = address.LastPoint.X + endPoint.X;
-                            endPoint.Y = address.LastPoint.Y + endPoint.Y;
+                            endPoint.X = path.LastPoint.X + endPoint.X;
+                            endPoint.Y = path.LastPoint.Y + endPoint.Y;
                         }
 
-                        parameters = SvgHelper.ArcEndpointToCenter(address.LastPoint, endPoint, radiusX,
+                        parameters = SvgHelper.ArcEndpointToCenter(path.LastPoint, endPoint, radiusX,
                             radiusY, xAxisRotation, largeArcFlag, sweepFlag);
 
                         // Computes the arc's bounding box origin relative to the center, using the
@@ -679,8 +679,8 @@ namespace Mivoza.Pdf.Graphics.Svg
                         // curve itself.
                         for (int k = 0; k < convexPolygon.Length; k += 8)
                         {
-                            address.AddLineTo(convexPolygon[k], convexPolygon[k + 1]);
-                            address.AddBezierTo(convexPolygon[k + 2], convexPolygon[k + 3], convexPolygon[k + 4], convexPolygon[k + 5], convexPolygon[k + 6], convexPolygon[k + 7]);
+                            path.AddLineTo(convexPolygon[k], convexPolygon[k + 1]);
+                            path.AddBezierTo(convexPolygon[k + 2], convexPolygon[k + 3], convexPolygon[k + 4], convexPolygon[k + 5], convexPolygon[k + 6], convexPolygon[k + 7]);
                         }
                     }
 

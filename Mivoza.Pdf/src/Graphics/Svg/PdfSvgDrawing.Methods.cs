@@ -484,15 +484,15 @@ namespace Mivoza.Pdf.Graphics.Svg
         /// Builds a single clip path from the clip element's path and rect children and intersects
         /// it with the current clip. Children of other types are ignored.
         /// </summary>
-        private void ApplyClipPath(PdfGraphics graphics, XmlNode previousAddress, XmlNode outputMap)
+        private void ApplyClipPath(PdfGraphics graphics, XmlNode clippedNode, XmlNode clipNode)
         {
             XmlNode node = null;
 
             PdfPath path = new PdfPath();
 
-            for (int i = 0; i < outputMap.ChildNodes.Count; i++)
+            for (int i = 0; i < clipNode.ChildNodes.Count; i++)
             {
-                node = outputMap.ChildNodes[i];
+                node = clipNode.ChildNodes[i];
 
                 if (node.Name.Value == "path")
                 {
@@ -556,13 +556,13 @@ namespace Mivoza.Pdf.Graphics.Svg
 
             string clipRule = null;
 
-            outputMap.Attributes.TryGetValue(nameCache.GetName("clip-rule"), out clipRule);
+            clipNode.Attributes.TryGetValue(nameCache.GetName("clip-rule"), out clipRule);
 
             // clip-rule on the clip element takes priority. Otherwise it is taken from the clipped
             // element, and anything other than "evenodd" uses nonzero winding.
             if (clipRule == null)
             {
-                clipRule = SvgHelper.GetPresentationValue(previousAddress, nameCache.GetName("clip-rule"));
+                clipRule = SvgHelper.GetPresentationValue(clippedNode, nameCache.GetName("clip-rule"));
             }
 
             graphics.SetClip(path, (clipRule == "evenodd") ? PdfFillMode.EvenOdd : PdfFillMode.Winding);
