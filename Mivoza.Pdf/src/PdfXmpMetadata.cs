@@ -554,12 +554,12 @@ public class PdfXmpMetadata {
 	/// Returns the first child with this name, appending an empty one if none exists. The child's
 	/// content is never changed.
 	/// </summary>
-	private XmlNode GetContainer(XmlNode address,string name, XmlNameCache cache) {
-		var node = address.SelectSingleNode(name);
+	private XmlNode GetContainer(XmlNode parent,string name, XmlNameCache cache) {
+		var node = parent.SelectSingleNode(name);
 		if (node == null) {
 			node = new XmlNode(cache.GetName(name));
-			address.ChildNodes.Add(node);
-			node.ParentNode = address;
+			parent.ChildNodes.Add(node);
+			node.ParentNode = parent;
 		}
 		return node;
 	}
@@ -568,12 +568,12 @@ public class PdfXmpMetadata {
 	/// Like GetContainer, but always overwrites the child's content. The node is therefore reused,
 	/// never duplicated.
 	/// </summary>
-	private XmlNode SetContainer(XmlNode address,string name,string content, XmlNameCache cache) {
-		var node = address.SelectSingleNode(name);
+	private XmlNode SetContainer(XmlNode parent,string name,string content, XmlNameCache cache) {
+		var node = parent.SelectSingleNode(name);
 		if (node == null) {
 			node = new XmlNode(cache.GetName(name));
-			address.ChildNodes.Add(node);
-			node.ParentNode = address;
+			parent.ChildNodes.Add(node);
+			node.ParentNode = parent;
 		}
 		node.Content = content;
 		return node;

@@ -38,13 +38,13 @@ internal class OtfBitmapSize : OtfTable
 	{
 	}
 
-	internal static OtfBitmapSize Read(Stream stream, uint previousAddress, uint outputMap)
+	internal static OtfBitmapSize Read(Stream stream, uint length, uint tableStart)
 	{
 		long position = stream.Position;
 		OtfBitmapSize builderTree = new OtfBitmapSize();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			builderTree.IsValid = position + previousAddress <= stream.Length;
+			builderTree.IsValid = position + length <= stream.Length;
 		}
 		uint arrayOffset = ReadUInt32(stream, ref builderTree.isValid);
 		builderTree.indexTablesSize = ReadUInt32(stream, ref builderTree.isValid);
@@ -58,8 +58,8 @@ internal class OtfBitmapSize : OtfTable
 		builderTree.ppemY = ReadByte(stream, ref builderTree.isValid);
 		builderTree.bitDepth = ReadByte(stream, ref builderTree.isValid);
 		builderTree.flags = ReadByte(stream, ref builderTree.isValid);
-		_ = stream.Seek(outputMap + arrayOffset, SeekOrigin.Begin);
-		long available = (stream.Length - ((long)outputMap + arrayOffset)) / 8;
+		_ = stream.Seek(tableStart + arrayOffset, SeekOrigin.Begin);
+		long available = (stream.Length - ((long)tableStart + arrayOffset)) / 8;
 		if (builderTree.indexSubtableCount > available)
 		{
 			builderTree.isValid = false;
@@ -68,8 +68,8 @@ internal class OtfBitmapSize : OtfTable
 		builderTree.indexSubtables = new IndexSubtableArray[builderTree.indexSubtableCount];
 		for (uint index = 0u; index < builderTree.indexSubtableCount; index++)
 		{
-			_ = stream.Seek(outputMap + arrayOffset + index * 8, SeekOrigin.Begin);
-			builderTree.indexSubtables[index] = IndexSubtableArray.Read(stream, 0u, outputMap + arrayOffset);
+			_ = stream.Seek(tableStart + arrayOffset + index * 8, SeekOrigin.Begin);
+			builderTree.indexSubtables[index] = IndexSubtableArray.Read(stream, 0u, tableStart + arrayOffset);
 		}
 		return builderTree;
 	}

@@ -15,36 +15,36 @@ internal class OtfCbdtTable : OtfTable
 		tag = 1128416340u;
 	}
 
-	internal static OtfCbdtTable Read(Stream stream, uint previousAddress)
+	internal static OtfCbdtTable Read(Stream stream, uint length)
 	{
 		long position = stream.Position;
 		OtfCbdtTable queueType = new OtfCbdtTable();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			queueType.IsValid = position + previousAddress <= stream.Length;
+			queueType.IsValid = position + length <= stream.Length;
 		}
-		long tableLength = Math.Min((long)previousAddress, Math.Max(0L, stream.Length - position));
+		long tableLength = Math.Min((long)length, Math.Max(0L, stream.Length - position));
 		queueType.tableData = new byte[tableLength];
 		int bytesRead = stream.Read(queueType.tableData, 0, (int)tableLength);
 		queueType.tableStream = new MemoryStream(queueType.tableData);
 		return queueType;
 	}
 
-	internal byte[] GetGlyphData(uint address, ushort previousAddress, out SmallGlyphMetrics outputMap, out OtfBigGlyphMetrics containerSet)
+	internal byte[] GetGlyphData(uint dataOffset, ushort imageFormat, out SmallGlyphMetrics smallMetrics, out OtfBigGlyphMetrics bigMetrics)
 	{
-		outputMap = null;
-		containerSet = null;
+		smallMetrics = null;
+		bigMetrics = null;
 		byte[] data = null;
 		bool isValid = true;
-		tableStream.Seek(address, SeekOrigin.Begin);
-		switch (previousAddress)
+		tableStream.Seek(dataOffset, SeekOrigin.Begin);
+		switch (imageFormat)
 		{
 		case 17:
-			outputMap = SmallGlyphMetrics.Read(tableStream, 0u);
+			smallMetrics = SmallGlyphMetrics.Read(tableStream, 0u);
 			data = ReadData(ref isValid);
 			break;
 		case 18:
-			containerSet = OtfBigGlyphMetrics.Read(tableStream, 0u);
+			bigMetrics = OtfBigGlyphMetrics.Read(tableStream, 0u);
 			data = ReadData(ref isValid);
 			break;
 		case 19:

@@ -17,13 +17,13 @@ internal class OtfCblcTable : OtfTable
 		tag = 1128418371u;
 	}
 
-	internal static OtfCblcTable Read(Stream stream, uint previousAddress)
+	internal static OtfCblcTable Read(Stream stream, uint length)
 	{
 		long position = stream.Position;
 		OtfCblcTable pageScope = new OtfCblcTable();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			pageScope.IsValid = position + previousAddress <= stream.Length;
+			pageScope.IsValid = position + length <= stream.Length;
 		}
 		pageScope.majorVersion = ReadUInt16(stream, ref pageScope.isValid);
 		pageScope.minorVersion = ReadUInt16(stream, ref pageScope.isValid);
@@ -42,21 +42,21 @@ internal class OtfCblcTable : OtfTable
 		return pageScope;
 	}
 
-	internal void GetGlyphLocation(ushort address, out uint previousAddress, out ushort outputMap)
+	internal void GetGlyphLocation(ushort glyphId, out uint dataOffset, out ushort imageFormat)
 	{
-		previousAddress = 0u;
-		outputMap = 0;
+		dataOffset = 0u;
+		imageFormat = 0;
 		for (int i = 0; i < bitmapSizes.Length; i++)
 		{
-			if (bitmapSizes[i].StartGlyphIndex <= address && address <= bitmapSizes[i].EndGlyphIndex)
+			if (bitmapSizes[i].StartGlyphIndex <= glyphId && glyphId <= bitmapSizes[i].EndGlyphIndex)
 			{
 				IndexSubtableArray[] cleanCommand = bitmapSizes[i].IndexSubtables;
 				for (int j = 0; j < cleanCommand.Length; j++)
 				{
-					if (cleanCommand[j].FirstGlyph <= address && address <= cleanCommand[j].LastGlyph)
+					if (cleanCommand[j].FirstGlyph <= glyphId && glyphId <= cleanCommand[j].LastGlyph)
 					{
-						previousAddress = cleanCommand[j].Subtable.Header.ImageDataOffset + cleanCommand[j].Subtable.GetGlyphOffset(address, cleanCommand[j].FirstGlyph);
-						outputMap = cleanCommand[j].Subtable.Header.ImageFormat;
+						dataOffset = cleanCommand[j].Subtable.Header.ImageDataOffset + cleanCommand[j].Subtable.GetGlyphOffset(glyphId, cleanCommand[j].FirstGlyph);
+						imageFormat = cleanCommand[j].Subtable.Header.ImageFormat;
 						return;
 					}
 				}

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
 			return null;
 		}
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 			return "Chaining context lookup";
 		}
 
-		internal static OtfChainingContextSubstitution Read(Stream stream, GsubTable previousAddress)
+		internal static OtfChainingContextSubstitution Read(Stream stream, GsubTable gsubTable)
 		{
 			long position = stream.Position;
 			OtfChainingContextSubstitution bitmapList = null;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (bitmapList != null)
 			{
-				bitmapList.ownerTable = previousAddress;
+				bitmapList.ownerTable = gsubTable;
 			}
 			return bitmapList;
 		}

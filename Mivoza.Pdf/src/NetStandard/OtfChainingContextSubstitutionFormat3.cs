@@ -18,17 +18,17 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> glyphs = new List<ushort>(address.Length);
-			for (int i = 0; i < address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(glyphIds.Length);
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
 				bool substituted = false;
 				int matched = 0;
 				int glyphIndex = i;
-				while (glyphIndex < address.Length && matched < this.inputCoverages.Length)
+				while (glyphIndex < glyphIds.Length && matched < this.inputCoverages.Length)
 				{
-					if (this.inputCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
+					if (this.inputCoverages[matched].GetCoverageIndex(glyphIds[glyphIndex]) == -1)
 					{
 						break;
 					}
@@ -41,7 +41,7 @@ namespace Mivoza.Pdf.NetStandard
 					glyphIndex = i - 1;
 					while (glyphIndex >= 0 && matched < this.backtrackCoverages.Length)
 					{
-						if (this.backtrackCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
+						if (this.backtrackCoverages[matched].GetCoverageIndex(glyphIds[glyphIndex]) == -1)
 						{
 							break;
 						}
@@ -52,9 +52,9 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						matched = 0;
 						glyphIndex = i + this.inputCoverages.Length;
-						while (glyphIndex < address.Length && matched < this.lookaheadCoverages.Length)
+						while (glyphIndex < glyphIds.Length && matched < this.lookaheadCoverages.Length)
 						{
-							if (this.lookaheadCoverages[matched].GetCoverageIndex(address[glyphIndex]) == -1)
+							if (this.lookaheadCoverages[matched].GetCoverageIndex(glyphIds[glyphIndex]) == -1)
 							{
 								break;
 							}
@@ -67,13 +67,13 @@ namespace Mivoza.Pdf.NetStandard
 							ushort[] sequence = new ushort[this.inputCoverages.Length];
 							for (int s = 0; s < sequence.Length; s++)
 							{
-								sequence[s] = address[i + s];
+								sequence[s] = glyphIds[i + s];
 							}
 							while (matched < this.substLookupRecords.Length)
 							{
 								ushort sequenceIndex = this.substLookupRecords[matched];
 								ushort lookupIndex = this.substLookupRecords[matched + 1];
-								if (sequenceIndex < this.inputCoverages.Length && i + sequenceIndex < address.Length)
+								if (sequenceIndex < this.inputCoverages.Length && i + sequenceIndex < glyphIds.Length)
 								{
 									ushort glyph = sequence[sequenceIndex];
 									glyph = this.SubstituteGlyph(lookupIndex, glyph);
@@ -89,7 +89,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (!substituted)
 				{
-					glyphs.Add(address[i]);
+					glyphs.Add(glyphIds[i]);
 				}
 			}
 			return glyphs.ToArray();

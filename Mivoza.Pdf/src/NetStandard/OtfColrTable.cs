@@ -22,13 +22,13 @@ internal class OtfColrTable : OtfTable
 		baseGlyphRecords = new Dictionary<ushort, ColrBaseGlyphRecord>();
 	}
 
-	internal static OtfColrTable Read(Stream stream, uint previousAddress)
+	internal static OtfColrTable Read(Stream stream, uint length)
 	{
 		long position = stream.Position;
 		OtfColrTable activatorService = new OtfColrTable();
-		if (previousAddress > 0)
+		if (length > 0)
 		{
-			activatorService.IsValid = position + previousAddress <= stream.Length;
+			activatorService.IsValid = position + length <= stream.Length;
 		}
 		activatorService.version = ReadUInt16(stream, ref activatorService.isValid);
 		ushort recordCount = ReadUInt16(stream, ref activatorService.isValid);

@@ -37,7 +37,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
 			return null;
 		}
@@ -47,7 +47,7 @@ namespace Mivoza.Pdf.NetStandard
 			return "Context lookup";
 		}
 
-		internal static OtfContextSubstitution Read(Stream stream, GsubTable previousAddress)
+		internal static OtfContextSubstitution Read(Stream stream, GsubTable gsubTable)
 		{
 			long position = stream.Position;
 			OtfContextSubstitution activatorQueue = null;
@@ -71,7 +71,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 			if (activatorQueue != null)
 			{
-				activatorQueue.ownerTable = previousAddress;
+				activatorQueue.ownerTable = gsubTable;
 			}
 			return activatorQueue;
 		}

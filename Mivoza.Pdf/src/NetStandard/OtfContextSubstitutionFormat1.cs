@@ -14,13 +14,13 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			List<ushort> glyphs = new List<ushort>(address.Length);
-			for (int i = 0; i < address.Length; i++)
+			List<ushort> glyphs = new List<ushort>(glyphIds.Length);
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
 				bool substituted = false;
-				int coverageIndex = this.coverage.GetCoverageIndex(address[i]);
+				int coverageIndex = this.coverage.GetCoverageIndex(glyphIds[i]);
 				if (coverageIndex != -1 && coverageIndex < this.ruleSets.Length && this.ruleSets[coverageIndex] != null)
 				{
 					ContextRule[] rules = this.ruleSets[coverageIndex];
@@ -28,9 +28,9 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						ContextRule driveSite = rules[j];
 						int matched = 0;
-						for (int k = i + 1; k < address.Length && matched < driveSite.InputSequence.Length; k++)
+						for (int k = i + 1; k < glyphIds.Length && matched < driveSite.InputSequence.Length; k++)
 						{
-							if (address[k] != driveSite.InputSequence[matched])
+							if (glyphIds[k] != driveSite.InputSequence[matched])
 							{
 								break;
 							}
@@ -40,7 +40,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							ushort[] records = driveSite.LookupRecords;
 							ushort[] sequence = new ushort[driveSite.InputSequence.Length + 1];
-							sequence[0] = address[i];
+							sequence[0] = glyphIds[i];
 							driveSite.InputSequence.CopyTo(sequence, 1);
 							matched = 0;
 							while (matched < records.Length)
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (!substituted)
 				{
-					glyphs.Add(address[i]);
+					glyphs.Add(glyphIds[i]);
 				}
 			}
 			return glyphs.ToArray();

@@ -41,14 +41,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Чтение
 		/// </summary>
-		internal static OtfFeatureList Read(Stream stream, int previousAddress, PdfTrueTypeFontFeatures outputMap)
+		internal static OtfFeatureList Read(Stream stream, int length, PdfTrueTypeFontFeatures features)
 		{
 			long previousAddress2 = stream.Position;
 
 			OtfFeatureList sender = new OtfFeatureList();
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
+				sender.IsValid = (previousAddress2 + length) <= stream.Length;
 			}
 
 			sender.featureCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
@@ -56,7 +56,7 @@ namespace Mivoza.Pdf.NetStandard
 			sender.featureRecords = new List<OtfFeatureRecord>();
 			for (int i = 0; i < sender.featureCount; i++)
 			{
-				OtfFeatureRecord datagram = OtfFeatureRecord.Read(stream, 0, previousAddress2, outputMap);
+				OtfFeatureRecord datagram = OtfFeatureRecord.Read(stream, 0, previousAddress2, features);
 				if (datagram != null)
 				{
 					sender.featureRecords.Add(datagram);

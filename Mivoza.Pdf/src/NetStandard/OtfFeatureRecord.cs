@@ -50,30 +50,30 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static OtfFeatureRecord Read(Stream stream, int previousAddress, long outputMap, PdfTrueTypeFontFeatures containerSet)
+		internal static OtfFeatureRecord Read(Stream stream, int length, long featureListStart, PdfTrueTypeFontFeatures features)
 		{
 			long previousAddress2 = stream.Position;
 
 			OtfFeatureRecord sender = new OtfFeatureRecord();
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
+				sender.IsValid = (previousAddress2 + length) <= stream.Length;
 			}
 
 			sender.featureTag = (OtfFeatureTag)(OtfTable.ReadUInt32(stream, ref sender.isValid));
 			sender.featureOffset = OtfTable.ReadUInt16(stream, ref sender.isValid);
 
 			//если таблица необходима - осуществляем переход для прочтения структуры
-			if ((sender.featureTag == OtfFeatureTag.Vert && containerSet.EnableVerticalGlyphs) ||
-				(sender.featureTag == OtfFeatureTag.C2sc && containerSet.EnableSmallCapsForUppercase) ||
-				(sender.featureTag == OtfFeatureTag.Smcp && containerSet.EnableSmallCapsForLowercase) ||
-				(sender.featureTag == OtfFeatureTag.Onum && containerSet.EnableOldStyleFigures) ||
-				(sender.featureTag == OtfFeatureTag.Liga && containerSet.EnableStandardLigatures))
+			if ((sender.featureTag == OtfFeatureTag.Vert && features.EnableVerticalGlyphs) ||
+				(sender.featureTag == OtfFeatureTag.C2sc && features.EnableSmallCapsForUppercase) ||
+				(sender.featureTag == OtfFeatureTag.Smcp && features.EnableSmallCapsForLowercase) ||
+				(sender.featureTag == OtfFeatureTag.Onum && features.EnableOldStyleFigures) ||
+				(sender.featureTag == OtfFeatureTag.Liga && features.EnableStandardLigatures))
 			{
 				//сохраняем позицию для возврата после действия
 				long currentAddress = stream.Position;
 				//переход на позиуию таблицы positions in a secondary structure
-				stream.Seek(outputMap + sender.featureOffset, SeekOrigin.Begin);
+				stream.Seek(featureListStart + sender.featureOffset, SeekOrigin.Begin);
 
 				sender.feature = FeatureTable.Read(stream, 0);
 				//возврат на позицию выполнения

@@ -36,15 +36,15 @@ namespace Mivoza.Pdf.NetStandard
 		internal OtfFeatureList FeatureList { get { return this.featureList; } set { this.featureList = value; } }
 		internal OtfLookupList LookupList { get { return this.lookupList; } set { this.lookupList = value; } }
 
-		internal static OtfGsubTable Read(Stream stream, UInt32 previousAddress, PdfTrueTypeFontFeatures outputMap)
+		internal static OtfGsubTable Read(Stream stream, UInt32 length, PdfTrueTypeFontFeatures features)
 		{
 			long y = stream.Position;
 
 			OtfGsubTable d = new OtfGsubTable();
 
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + length <= stream.Length;
 			}
 
 			d.majorVersion = OtfTable.ReadUInt16(stream, ref d.isValid);
@@ -57,7 +57,7 @@ namespace Mivoza.Pdf.NetStandard
 			d.scriptList = OtfScriptList.Read(stream, 0);
 
 			stream.Seek(y + d.featureListOffset, SeekOrigin.Begin);
-			d.featureList = OtfFeatureList.Read(stream, 0, outputMap);
+			d.featureList = OtfFeatureList.Read(stream, 0, features);
 
 			stream.Seek(y + d.lookupListOffset, SeekOrigin.Begin);
 			d.lookupList = OtfLookupList.Read(stream, 0, null, d);

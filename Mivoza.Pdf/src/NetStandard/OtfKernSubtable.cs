@@ -28,15 +28,15 @@ namespace Mivoza.Pdf.NetStandard
 		internal bool IsCrossStream { get { return this.crossStream; } }
 		internal Dictionary<UInt32, Int16> KerningPairs { get { return this.kerningPairs; } set { this.kerningPairs = value; } }
 
-		internal static OtfKernSubtable Read(Stream stream, uint previousAddress, UInt16 outputMap)
+		internal static OtfKernSubtable Read(Stream stream, uint subtableLength, UInt16 unitsPerEm)
 		{
 			long y = stream.Position;
 
 			OtfKernSubtable d = new OtfKernSubtable();
 
-			if (previousAddress > 0)
+			if (subtableLength > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + subtableLength <= stream.Length;
 			}
 
 			d.version = OtfTable.ReadUInt16(stream, ref d.isValid);
@@ -62,7 +62,7 @@ namespace Mivoza.Pdf.NetStandard
 					UInt16 left = OtfTable.ReadUInt16(stream, ref d.isValid);
 					UInt16 right = OtfTable.ReadUInt16(stream, ref d.isValid);
 					Int16 value = OtfTable.ReadInt16(stream, ref d.isValid);
-					value = (Int16)((value * 1000.0) / outputMap + 0.5);    //in PDF it is scaled to 1000-unit text space
+					value = (Int16)((value * 1000.0) / unitsPerEm + 0.5);    //in PDF it is scaled to 1000-unit text space
 					d.KerningPairs[((UInt32)left << 16) + right] = value;
 				}
 			}

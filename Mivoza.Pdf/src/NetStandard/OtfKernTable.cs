@@ -22,15 +22,15 @@ namespace Mivoza.Pdf.NetStandard
 
 		internal bool HasCrossStream { get { for (int i = 0; i < subtables.Length; i++) { if (subtables[i].IsCrossStream) { return true; } } return false; } }
 
-		internal static OtfKernTable Read(Stream stream, uint previousAddress, UInt16 outputMap)
+		internal static OtfKernTable Read(Stream stream, uint length, UInt16 unitsPerEm)
 		{
 			long y = stream.Position;
 			
 			OtfKernTable d = new OtfKernTable();
 
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + length <= stream.Length;
 			}
 
 			d.version = OtfTable.ReadUInt16(stream, ref d.isValid);
@@ -38,7 +38,7 @@ namespace Mivoza.Pdf.NetStandard
 			d.subtables = new OtfKernSubtable[lookupCount];
 			for (int i = 0; i < lookupCount; i++)
 			{
-				d.subtables[i] = OtfKernSubtable.Read(stream, 0, outputMap);
+				d.subtables[i] = OtfKernSubtable.Read(stream, 0, unitsPerEm);
 			}
 
 			return d;

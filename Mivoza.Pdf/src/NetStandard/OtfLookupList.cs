@@ -49,14 +49,14 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		internal static OtfLookupList Read(Stream stream, int previousAddress, GsubTable outputMap, OtfGsubTable containerSet)
+		internal static OtfLookupList Read(Stream stream, int length, GsubTable gsubTable, OtfGsubTable positioningTable)
 		{
 			long previousAddress2 = stream.Position;
 
 			OtfLookupList sender = new OtfLookupList();
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
+				sender.IsValid = (previousAddress2 + length) <= stream.Length;
 			}
 
 			sender.lookupCount = OtfTable.ReadUInt16(stream, ref sender.isValid);
@@ -65,22 +65,22 @@ namespace Mivoza.Pdf.NetStandard
 
 			sender.lookups = new LookupTable[sender.lookupCount];
 
-			if (outputMap != null)
+			if (gsubTable != null)
 			{
 				for (int i = 0; i < sender.lookupCount; i++)
 				{
 					//смещение в LookupList для типов (records)
 					stream.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
-					sender.lookups[i] = OtfSubstitutionLookup.Read(stream, 0, outputMap);
+					sender.lookups[i] = OtfSubstitutionLookup.Read(stream, 0, gsubTable);
 				}
 			}
-			else if (containerSet != null)
+			else if (positioningTable != null)
 			{
 				for (int i = 0; i < sender.lookupCount; i++)
 				{
 					//смещение в Script-List для типов (records)
 					stream.Seek(previousAddress2 + sender.lookupOffsets[i], SeekOrigin.Begin);
-					sender.lookups[i] = PositioningLookup.Read(stream, 0, containerSet);
+					sender.lookups[i] = PositioningLookup.Read(stream, 0, positioningTable);
 				}
 			}
 

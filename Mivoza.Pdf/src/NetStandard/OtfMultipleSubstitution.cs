@@ -104,31 +104,31 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
 			if (coverage != null)
 			{
 				List<ushort> data = new List<ushort>();
 
 				//New result sequence
-				for (int i = 0; i < address.Length; i++)
+				for (int i = 0; i < glyphIds.Length; i++)
 				{
 					//определение индекса последовательности символов в покрытии входного glyph-а
-					int containerSet = coverage.GetCoverageIndex(address[i]);
+					int containerSet = coverage.GetCoverageIndex(glyphIds[i]);
 					if (containerSet >= 0 && containerSet < sequences.Length)
 					{
 						data.AddRange(sequences[containerSet]);
 					}
 					else
 					{
-						data.Add(address[i]);
+						data.Add(glyphIds[i]);
 					}
 				}
 
-				address = data.ToArray();
+				glyphIds = data.ToArray();
 			}
 
-			return address;
+			return glyphIds;
 		}
 
 		public virtual string GetDescription()

@@ -32,15 +32,15 @@ namespace Mivoza.Pdf.NetStandard
 		internal UInt16 StringOffset { get { return this.stringOffset; } set { this.stringOffset = value; } }
 		internal NameRecord[] NameRecords { get { return this.nameRecords; } set { this.nameRecords = value; } }
 
-		internal static OtfNameTable Read(Stream stream, uint previousAddress)
+		internal static OtfNameTable Read(Stream stream, uint length)
 		{
 			long y = stream.Position;
 			
 			OtfNameTable d = new OtfNameTable();
 
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				d.IsValid = y + previousAddress <= stream.Length;
+				d.IsValid = y + length <= stream.Length;
 			}
 
 			d.format = OtfTable.ReadUInt16(stream, ref d.isValid);

@@ -24,14 +24,14 @@ namespace Mivoza.Pdf.NetStandard
             this.tag = 1128418371;
         }
 
-        internal static OtfSbitLineMetrics Read(System.IO.Stream stream, uint previousAddress)
+        internal static OtfSbitLineMetrics Read(System.IO.Stream stream, uint length)
         {
             var num = stream.Position;
             var instance = new OtfSbitLineMetrics();
             // The length check runs only when a length is given; with zero the fields are still
             // read, and each reader reports a short stream through isValid.
-            if (previousAddress > 0U)
-                instance.IsValid = num + previousAddress <= stream.Length;
+            if (length > 0U)
+                instance.IsValid = num + length <= stream.Length;
             instance.ascender = (sbyte)ReadByte(stream, ref instance.isValid);
             instance.descender = (sbyte)ReadByte(stream, ref instance.isValid);
             instance.widthMax = ReadByte(stream, ref instance.isValid);

@@ -15,13 +15,13 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// Reads the script list at the stream position.
 		/// </summary>
-		internal static OtfScriptList Read(Stream stream, int previousAddress)
+		internal static OtfScriptList Read(Stream stream, int length)
 		{
 			long start = stream.Position;
 			OtfScriptList d = new OtfScriptList();
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				d.IsValid = start + previousAddress <= stream.Length;
+				d.IsValid = start + length <= stream.Length;
 			}
 			ushort count = ReadUInt16(stream, ref d.isValid);
 			d.scriptTags = new uint[count];

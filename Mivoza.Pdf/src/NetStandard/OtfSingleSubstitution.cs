@@ -135,21 +135,21 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal override int ApplyToGlyph(int address)
+		internal override int ApplyToGlyph(int glyphId)
 		{
-			int data = address;
+			int data = glyphId;
 
 			switch (format)
 			{
 				case 1:
 					//отдельная подстановка
-					data = address + deltaGlyphId;
+					data = glyphId + deltaGlyphId;
 					break;
 				case 2:
 					//подстановка glyphID-индексов
 					if (coverage != null)
 					{
-						int containerSet = coverage.GetCoverageIndex(address);
+						int containerSet = coverage.GetCoverageIndex(glyphId);
 						if (containerSet >= 0 && containerSet < substituteGlyphIds.Length)
 						{
 							data = substituteGlyphIds[containerSet];
@@ -161,14 +161,14 @@ namespace Mivoza.Pdf.NetStandard
 			return data;
 		}
 
-		internal override ushort[] ApplyToGlyphs(params ushort[] address)
+		internal override ushort[] ApplyToGlyphs(params ushort[] glyphIds)
 		{
-			for (int i = 0; i < address.Length; i++)
+			for (int i = 0; i < glyphIds.Length; i++)
 			{
-				address[i] = (ushort)(ApplyToGlyph(address[i]));
+				glyphIds[i] = (ushort)(ApplyToGlyph(glyphIds[i]));
 			}
 
-			return address;
+			return glyphIds;
 		}
 
 		public virtual string GetDescription()

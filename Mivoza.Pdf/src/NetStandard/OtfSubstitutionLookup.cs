@@ -24,15 +24,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// Чтение (type - в четвертой записи комментария=GSUB 1,2,3...	GPOS 1,2,3...)
 		/// </summary>
 		/// <param name="stream">начало отсчета структур</param>
-		/// <param name="previousAddress">ожидаемая длина данных (при значении больше 0 - проверка по длине потока)</param>
-		internal static OtfSubstitutionLookup Read(Stream stream, int previousAddress, GsubTable outputMap)
+		/// <param name="length">ожидаемая длина данных (при значении больше 0 - проверка по длине потока)</param>
+		internal static OtfSubstitutionLookup Read(Stream stream, int length, GsubTable gsubTable)
 		{
 			long previousAddress2 = stream.Position;
 
 			OtfSubstitutionLookup sender = new OtfSubstitutionLookup();
-			if (previousAddress > 0)
+			if (length > 0)
 			{
-				sender.IsValid = (previousAddress2 + previousAddress) <= stream.Length;
+				sender.IsValid = (previousAddress2 + length) <= stream.Length;
 			}
 
 			//lookupType
@@ -62,14 +62,14 @@ namespace Mivoza.Pdf.NetStandard
 						sender.subtables[i] = LigatureSubstitution.Read(stream);
 						break;
 					case 5:
-						sender.subtables[i] = OtfContextSubstitution.Read(stream, outputMap);
+						sender.subtables[i] = OtfContextSubstitution.Read(stream, gsubTable);
 						break;
 					case 6:
-						sender.subtables[i] = OtfChainingContextSubstitution.Read(stream, outputMap);
+						sender.subtables[i] = OtfChainingContextSubstitution.Read(stream, gsubTable);
 						break;
 					case 7:
 						ushort usedFormat;
-						sender.subtables[i] = ExtensionSubstitution.Read(stream, outputMap, out usedFormat);
+						sender.subtables[i] = ExtensionSubstitution.Read(stream, gsubTable, out usedFormat);
 						break;
 				}
 			}
@@ -77,9 +77,9 @@ namespace Mivoza.Pdf.NetStandard
 			return sender;
 		}
 
-		internal int ApplyToGlyph(int address)
+		internal int ApplyToGlyph(int glyphId)
 		{
-			int outputAddress = address;
+			int outputAddress = glyphId;
 			for (int i = 0; i < subtables.Length; i++)
 			{
 				if (subtables[i] != null)
@@ -90,9 +90,9 @@ namespace Mivoza.Pdf.NetStandard
 			return outputAddress;
 		}
 
-		internal ushort[] ApplyToGlyphs(ushort[] address)
+		internal ushort[] ApplyToGlyphs(ushort[] glyphIds)
 		{
-			ushort[] outputAddress = address;
+			ushort[] outputAddress = glyphIds;
 			for (int i = 0; i < subtables.Length; i++)
 			{
 				if (subtables[i] != null)

@@ -16,11 +16,11 @@ namespace Mivoza.Pdf.NetStandard
 			this.tag = 0x53564720;	// "SVG "
 		}
 
-		internal static OtfSvgTable Read(Stream stream, uint previousAddress)
+		internal static OtfSvgTable Read(Stream stream, uint length)
 		{
 			OtfSvgTable d = new OtfSvgTable();
 			long start = stream.Position;
-			d.tableData = new byte[previousAddress];
+			d.tableData = new byte[length];
 			d.isValid = stream.Read(d.tableData, 0, d.tableData.Length) == d.tableData.Length;
 			MemoryStream table = new MemoryStream(d.tableData);
 			OtfTable.ReadUInt16(table, ref d.isValid);	// version

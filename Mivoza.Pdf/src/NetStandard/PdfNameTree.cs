@@ -32,9 +32,9 @@ namespace Mivoza.Pdf.NetStandard
             dictionary[PdfNames.Kids] = kidsArray;
         }
 
-        internal PdfNameTree(PdfCosDictionary address)
+        internal PdfNameTree(PdfCosDictionary cosDictionary)
         {
-            this.dictionary = address;
+            this.dictionary = cosDictionary;
         }
         #endregion
 
@@ -49,20 +49,20 @@ namespace Mivoza.Pdf.NetStandard
         }
         #endregion
 
-        internal void Add(string address, PdfCosObject cosObject)
+        internal void Add(string key, PdfCosObject cosObject)
         {
             if (this.dictionary[PdfNames.Names] != null)
             {
                 // A root that holds Names directly is treated as one flat leaf.
-                InsertPair(this.dictionary[PdfNames.Names] as PdfCosArray, address, cosObject);
+                InsertPair(this.dictionary[PdfNames.Names] as PdfCosArray, key, cosObject);
             }
             else
             {
                 var kidsArray = this.dictionary[PdfNames.Kids] as PdfCosArray;
-                var stackElement = FindInsertPath(kidsArray, address);
+                var stackElement = FindInsertPath(kidsArray, key);
                 // Limits on the path are widened before the insert, so every ancestor still covers
                 // the new key afterwards.
-                ExtendLimits(stackElement, address);
+                ExtendLimits(stackElement, key);
                 // The last node on the path is the leaf, because the descent stops only at a node
                 // without Kids.
                 var nodeDictionary = stackElement[stackElement.Count - 1];
@@ -73,20 +73,20 @@ namespace Mivoza.Pdf.NetStandard
                     nodeDictionary[PdfNames.Names] = nodeNamesArray;
                 }
 
-                InsertPair(nodeNamesArray, address, cosObject);
+                InsertPair(nodeNamesArray, key, cosObject);
             }
         }
 
-        internal void Remove(string address)
+        internal void Remove(string key)
         {
             if (this.dictionary[PdfNames.Names] != null)
             {
-                RemovePair(this.dictionary[PdfNames.Names] as PdfCosArray, address);
+                RemovePair(this.dictionary[PdfNames.Names] as PdfCosArray, key);
             }
             else
             {
                 var kidsArray = this.dictionary[PdfNames.Kids] as PdfCosArray;
-                var stackElement = FindLookupPath(kidsArray, address);
+                var stackElement = FindLookupPath(kidsArray, key);
                 // SelectActivity adds null when no node covers the key, so a missing key does
                 // nothing here.
                 var nodeDictionary = stackElement[stackElement.Count - 1];
@@ -94,40 +94,40 @@ namespace Mivoza.Pdf.NetStandard
                 if (nodeDictionary != null)
                 {
                     var nodeNamesArray = nodeDictionary[PdfNames.Names] as PdfCosArray;
-                    RemovePair(nodeNamesArray, address);
+                    RemovePair(nodeNamesArray, key);
                 }
             }
         }
 
-        internal PdfCosObject Find(string address)
+        internal PdfCosObject Find(string key)
         {
             PdfCosObject result = null;
 
             if (this.dictionary[PdfNames.Names] != null)
             {
-                result = FindValue(this.dictionary[PdfNames.Names] as PdfCosArray, address);
+                result = FindValue(this.dictionary[PdfNames.Names] as PdfCosArray, key);
             }
             else
             {
                 var kidsArray = this.dictionary[PdfNames.Kids] as PdfCosArray;
-                var stackElement = FindLookupPath(kidsArray, address);
+                var stackElement = FindLookupPath(kidsArray, key);
                 var nodeDictionary = stackElement[stackElement.Count - 1];
                 if (nodeDictionary != null)
                 {
                     var nodeNamesArray = nodeDictionary[PdfNames.Names] as PdfCosArray;
-                    result = FindValue(nodeNamesArray, address);
+                    result = FindValue(nodeNamesArray, key);
                 }
             }
 
             return (result);
         }
 
-        internal void Merge(PdfNameTree address)
+        internal void Merge(PdfNameTree otherTree)
         {
             // Merging only appends the other tree's top-level Names. It does not re-sort them or
             // remove duplicates, so Sort may be needed afterwards.
             var currentArray = this.dictionary[PdfNames.Names] as PdfCosArray;
-            var addNamesArray = address.CosDictionary[PdfNames.Names] as PdfCosArray;
+            var addNamesArray = otherTree.CosDictionary[PdfNames.Names] as PdfCosArray;
 
             if (addNamesArray != null)
             {
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private void InsertPair(PdfCosArray array, string previousAddress, PdfCosObject cosObject)
+        private void InsertPair(PdfCosArray array, string key, PdfCosObject cosObject)
         {
             int j = 0;
 
@@ -150,7 +150,7 @@ namespace Mivoza.Pdf.NetStandard
             // only ever lands on keys.
             for (j = 0; j < array.Length; j++)
             {
-                if (String.CompareOrdinal((array[j] as PdfCosString).Value, previousAddress) > 0)
+                if (String.CompareOrdinal((array[j] as PdfCosString).Value, key) > 0)
                 {
                     break;
                 }
@@ -159,15 +159,15 @@ namespace Mivoza.Pdf.NetStandard
 
             // The new pair goes in front of the first larger key; an equal key is passed over, so
             // a duplicate goes after the existing entry.
-            array.Insert(j, new PdfCosString(previousAddress));
+            array.Insert(j, new PdfCosString(key));
             array.Insert(j + 1, cosObject);
         }
 
-        private void RemovePair(PdfCosArray array, string previousAddress)
+        private void RemovePair(PdfCosArray array, string key)
         {
             for (int j = 0; j < array.Length; j++)
             {
-                if (String.CompareOrdinal((array[j] as PdfCosString).Value, previousAddress) == 0)
+                if (String.CompareOrdinal((array[j] as PdfCosString).Value, key) == 0)
                 {
                     // The value is removed before its key so that index j still refers to the key
                     // when it is removed.
@@ -179,13 +179,13 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        private PdfCosObject FindValue(PdfCosArray array, string previousAddress)
+        private PdfCosObject FindValue(PdfCosArray array, string key)
         {
             PdfCosObject result = null;
 
             for (int j = 0; j < array.Length; j += 2)
             {
-                if (String.CompareOrdinal((array[j] as PdfCosString).Value, previousAddress) == 0)
+                if (String.CompareOrdinal((array[j] as PdfCosString).Value, key) == 0)
                 {
                     result = array[j + 1];
                     break;
@@ -194,14 +194,14 @@ namespace Mivoza.Pdf.NetStandard
             return (result);
         }
 
-        private List<PdfCosDictionary> FindInsertPath(PdfCosArray array, string previousAddress)
+        private List<PdfCosDictionary> FindInsertPath(PdfCosArray array, string key)
         {
             List<PdfCosDictionary> outputMap = new List<PdfCosDictionary>();
-            FindInsertPath(array, previousAddress, outputMap);
+            FindInsertPath(array, key, outputMap);
             return (outputMap);
         }
 
-        private void FindInsertPath(PdfCosArray array, string previousAddress, List<PdfCosDictionary> outputMap)
+        private void FindInsertPath(PdfCosArray array, string key, List<PdfCosDictionary> path)
         {
             PdfCosDictionary resultDictionary = null;
 
@@ -216,7 +216,7 @@ namespace Mivoza.Pdf.NetStandard
                 // Descent goes into the first child whose upper limit is not below the key. A key
                 // above every limit goes into the last child, and the caller then widens that
                 // child's limits.
-                if (String.CompareOrdinal(previousAddress, maxLimit) <= 0)
+                if (String.CompareOrdinal(key, maxLimit) <= 0)
                 {
                     resultDictionary = nodeDictionary;
                 }
@@ -230,7 +230,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 if (resultDictionary != null) // found
                 {
-                    outputMap.Add(resultDictionary);
+                    path.Add(resultDictionary);
                     var kidsArray = resultDictionary[PdfNames.Kids] as PdfCosArray;
 
                     if (kidsArray == null) // end-node found
@@ -238,41 +238,41 @@ namespace Mivoza.Pdf.NetStandard
                         break;
                     }
 
-                    FindInsertPath(kidsArray, previousAddress, outputMap);
+                    FindInsertPath(kidsArray, key, path);
                     break;
                 }
             }
         }
 
-        private void ExtendLimits(List<PdfCosDictionary> address, string previousAddress)
+        private void ExtendLimits(List<PdfCosDictionary> path, string key)
         {
-            for (int j = 0; j < address.Count; j++)
+            for (int j = 0; j < path.Count; j++)
             {
-                var nodeLimits = address[j][PdfNames.Limits] as PdfCosArray;
+                var nodeLimits = path[j][PdfNames.Limits] as PdfCosArray;
                 var minLimit = (nodeLimits[0] as PdfCosString).Value;
                 var maxLimit = (nodeLimits[1] as PdfCosString).Value;
 
-                if (String.CompareOrdinal(previousAddress, minLimit) < 0)
+                if (String.CompareOrdinal(key, minLimit) < 0)
                 {
-                    nodeLimits[0] = new PdfCosString(previousAddress);
+                    nodeLimits[0] = new PdfCosString(key);
                     nodeLimits.IsModified = true;
                 }
-                if (String.CompareOrdinal(previousAddress, maxLimit) > 0)
+                if (String.CompareOrdinal(key, maxLimit) > 0)
                 {
-                    nodeLimits[1] = new PdfCosString(previousAddress);
+                    nodeLimits[1] = new PdfCosString(key);
                     nodeLimits.IsModified = true;
                 }
             }
         }
 
-        private List<PdfCosDictionary> FindLookupPath(PdfCosArray array, string previousAddress)
+        private List<PdfCosDictionary> FindLookupPath(PdfCosArray array, string key)
         {
             var outputMap = new List<PdfCosDictionary>();
-            FindLookupPath(array, previousAddress, outputMap);
+            FindLookupPath(array, key, outputMap);
             return (outputMap);
         }
 
-        private void FindLookupPath(PdfCosArray array, string previousAddress, List<PdfCosDictionary> outputMap)
+        private void FindLookupPath(PdfCosArray array, string key, List<PdfCosDictionary> path)
         {
             var succeeded = false;
             for (int j = 0; j < array.Length; j++)
@@ -283,16 +283,16 @@ namespace Mivoza.Pdf.NetStandard
                 string maxLimit = (nodeLimits[1] as PdfCosString).Value;
 
                 // Unlike the insert path, this descent needs the key to lie within both limits.
-                if (String.CompareOrdinal(previousAddress, minLimit) >= 0)
+                if (String.CompareOrdinal(key, minLimit) >= 0)
                 {
-                    if (String.CompareOrdinal(previousAddress, maxLimit) <= 0)
+                    if (String.CompareOrdinal(key, maxLimit) <= 0)
                     {
-                        outputMap.Add(nodeDictionary);
+                        path.Add(nodeDictionary);
                         var kidsArray = nodeDictionary[PdfNames.Kids] as PdfCosArray;
 
                         if (kidsArray != null) // non-leaf
                         {
-                            FindLookupPath(kidsArray, previousAddress, outputMap);
+                            FindLookupPath(kidsArray, key, path);
                         }
 
                         succeeded = true;
@@ -303,7 +303,7 @@ namespace Mivoza.Pdf.NetStandard
 
             if (!succeeded)
             {
-                outputMap.Add(null);
+                path.Add(null);
             }
         }
 
@@ -392,7 +392,7 @@ namespace Mivoza.Pdf.NetStandard
         /// 7 pairs with a count of 3 give leaves of 3, 3 and 1, then a single root with 3 kids. A
         /// count of zero throws DivideByZeroException.
         /// </summary>
-        internal void Rebalance(int address)
+        internal void Rebalance(int maxItemsPerNode)
         {
             var namesArray = this.dictionary[PdfNames.Names] as PdfCosArray;
             var namesArraySize = namesArray.Length / 2;
@@ -407,7 +407,7 @@ namespace Mivoza.Pdf.NetStandard
 
             for (var j = 0; j < namesArraySize; j++)
             {
-                if (j != 0 && (j % address) == 0)
+                if (j != 0 && (j % maxItemsPerNode) == 0)
                 {
                     // The leaf's limits are its first key and its last key; the last key sits at
                     // Length - 2 because the final element is a value.
@@ -449,7 +449,7 @@ namespace Mivoza.Pdf.NetStandard
 
                 for (int j = 0;j < nodes.Count;j++)
                 {
-                    if (j != 0 && (j % address) == 0)
+                    if (j != 0 && (j % maxItemsPerNode) == 0)
                     {
                         var minLimit = (((((kidsArray[0] as PdfCosDictionary)[PdfNames.Limits] as PdfCosArray)[0]) as PdfCosString));
                         var maxLimit = (((((kidsArray[kidsArray.Length - 1] as PdfCosDictionary)[PdfNames.Limits] as PdfCosArray)[1]) as PdfCosString));

@@ -11,9 +11,9 @@ namespace Mivoza.Pdf.NetStandard
     {
         protected string fileName;
 
-        internal PfmParser(string address)
+        internal PfmParser(string filePath)
         {
-            this.fileName = address;
+            this.fileName = filePath;
         }
 
         /// <summary>

@@ -9,12 +9,12 @@ namespace Mivoza.Pdf.NetStandard
     {
         private static string[] address = new string[0];
         private static string[] previousAddress = new string[0];
-        internal static string ListMemory(string address)
+        internal static string ListMemory(string key)
         {
 
             string output = "";
 
-            int addressOffset = Array.IndexOf(QueueAttribute.address, address);
+            int addressOffset = Array.IndexOf(QueueAttribute.address, key);
 
             // Returns an empty string when the key is absent or its index has no paired entry.
             if (addressOffset >= 0 && addressOffset < QueueAttribute.previousAddress.Length)

@@ -30,9 +30,9 @@ namespace Mivoza.Pdf.NetStandard
 
         #region Internal constructors
 
-        internal Rendition(PdfCosDictionaryContainer address)
+        internal Rendition(PdfCosDictionaryContainer cosDictionary)
         {
-            this.dictionary = address;
+            this.dictionary = cosDictionary;
         }
 
         #endregion Internal constructors

@@ -14,23 +14,23 @@ namespace Mivoza.Pdf.NetStandard
 
 		private static Dictionary<int, int> doubleByteCodes;
 
-		internal override List<PdfTextGlyph> DecodeGlyphs(byte[] address)
+		internal override List<PdfTextGlyph> DecodeGlyphs(byte[] bytes)
 		{
 			List<PdfTextGlyph> list = new List<PdfTextGlyph>();
-			for (int i = 0; i < address.Length; i++)
+			for (int i = 0; i < bytes.Length; i++)
 			{
 				PdfTextGlyph pdfTextGlyph = null;
-				if (address[i] < 128)
+				if (bytes[i] < 128)
 				{
 					pdfTextGlyph = new PdfTextGlyph();
-					pdfTextGlyph.Offset = address[i];
-					pdfTextGlyph.Text = ((char)address[i]).ToString();
+					pdfTextGlyph.Offset = bytes[i];
+					pdfTextGlyph.Text = ((char)bytes[i]).ToString();
 				}
-				else if ((address[i] >= 129 && address[i] <= 132) || (address[i] >= 135 && address[i] <= 159) || (address[i] >= 224 && address[i] <= 234))
+				else if ((bytes[i] >= 129 && bytes[i] <= 132) || (bytes[i] >= 135 && bytes[i] <= 159) || (bytes[i] >= 224 && bytes[i] <= 234))
 				{
-					if (i + 1 < address.Length)
+					if (i + 1 < bytes.Length)
 					{
-						int code = address[i] * 256 + address[i + 1];
+						int code = bytes[i] * 256 + bytes[i + 1];
 						int unicode;
 						if (ShiftJisEncoding.doubleByteCodes.TryGetValue(code, out unicode))
 						{
@@ -42,11 +42,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					i++;
 				}
-				else if (address[i] >= 161 && address[i] <= 223)
+				else if (bytes[i] >= 161 && bytes[i] <= 223)
 				{
 					pdfTextGlyph = new PdfTextGlyph();
-					pdfTextGlyph.Offset = address[i];
-					pdfTextGlyph.Text = ((char)halfWidthKatakana[address[i] - 161]).ToString();
+					pdfTextGlyph.Offset = bytes[i];
+					pdfTextGlyph.Text = ((char)halfWidthKatakana[bytes[i] - 161]).ToString();
 				}
 				if (pdfTextGlyph != null)
 				{
@@ -56,30 +56,30 @@ namespace Mivoza.Pdf.NetStandard
 			return list;
 		}
 
-		internal override string DecodeText(byte[] address)
+		internal override string DecodeText(byte[] bytes)
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			for (int i = 0; i < address.Length; i++)
+			for (int i = 0; i < bytes.Length; i++)
 			{
-				if (address[i] < 128)
+				if (bytes[i] < 128)
 				{
-					stringBuilder.Append((char)address[i]);
+					stringBuilder.Append((char)bytes[i]);
 				}
-				else if ((address[i] >= 129 && address[i] <= 132) || (address[i] >= 135 && address[i] <= 159) || (address[i] >= 224 && address[i] <= 234))
+				else if ((bytes[i] >= 129 && bytes[i] <= 132) || (bytes[i] >= 135 && bytes[i] <= 159) || (bytes[i] >= 224 && bytes[i] <= 234))
 				{
-					if (i + 1 < address.Length)
+					if (i + 1 < bytes.Length)
 					{
 						int unicode;
-						if (ShiftJisEncoding.doubleByteCodes.TryGetValue(address[i] * 256 + address[i + 1], out unicode))
+						if (ShiftJisEncoding.doubleByteCodes.TryGetValue(bytes[i] * 256 + bytes[i + 1], out unicode))
 						{
 							stringBuilder.Append((char)unicode);
 						}
 					}
 					i++;
 				}
-				else if (address[i] >= 161 && address[i] <= 223)
+				else if (bytes[i] >= 161 && bytes[i] <= 223)
 				{
-					stringBuilder.Append((char)halfWidthKatakana[address[i] - 161]);
+					stringBuilder.Append((char)halfWidthKatakana[bytes[i] - 161]);
 				}
 			}
 			return stringBuilder.ToString();

@@ -28,12 +28,12 @@ namespace Mivoza.Pdf.NetStandard
 
         internal byte Advance => this.advance;
 
-        internal static SmallGlyphMetrics Read(System.IO.Stream stream, uint previousAddress)
+        internal static SmallGlyphMetrics Read(System.IO.Stream stream, uint length)
         {
             var position = stream.Position;
             var instance = new SmallGlyphMetrics();
-            if (previousAddress > 0U)
-                instance.IsValid = position + (long)previousAddress <= stream.Length;
+            if (length > 0U)
+                instance.IsValid = position + (long)length <= stream.Length;
             instance.height = ReadByte(stream, ref instance.isValid);
             instance.width = ReadByte(stream, ref instance.isValid);
             instance.bearingX = (sbyte)ReadByte(stream, ref instance.isValid);

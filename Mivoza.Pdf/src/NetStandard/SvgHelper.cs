@@ -16,14 +16,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// ancestors, nearest ancestor first. The result is null when the attribute is absent or no
 		/// match is found.
 		/// </summary>
-		internal static XmlNode ResolveReference(XmlNode address, XmlName previousAddress)
+		internal static XmlNode ResolveReference(XmlNode element, XmlName attributeName)
 		{
 			XmlNode node = null;
 			XmlName xmlName = new XmlName("id");
 
 			//get referenced name value
 			string value = null;
-			if (address.Attributes.TryGetValue(previousAddress, out value))
+			if (element.Attributes.TryGetValue(attributeName, out value))
 			{
 				// Strips "url(" and the final character, so the value must end in ")". A bare
 				// "url(" shorter than five characters makes Substring throw.
@@ -32,7 +32,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The search starts at the parent, so "defs" that are siblings of the referencing
 				// node are found. "defs" inside the node itself are not.
-				for (XmlNode parent = address.ParentNode; parent != null; parent = parent.ParentNode)
+				for (XmlNode parent = element.ParentNode; parent != null; parent = parent.ParentNode)
 				{
 					for(int i=0; i<parent.ChildNodes.Count; i++)
 					{
@@ -63,15 +63,15 @@ namespace Mivoza.Pdf.NetStandard
 			XmlName masAddress = new XmlName("mask");
 			// The referencing node's mask and transform are copied onto the shared definition
 			// node. This changes the element for every other use of the same id.
-			if (node != null && address.Attributes.ContainsKey(masAddress))
+			if (node != null && element.Attributes.ContainsKey(masAddress))
 			{
-				node.Attributes[masAddress] = address.Attributes[masAddress];
+				node.Attributes[masAddress] = element.Attributes[masAddress];
 			}
 
 			XmlName transformAddress = new XmlName("transform");
-			if (node != null && address.Attributes.ContainsKey(transformAddress))
+			if (node != null && element.Attributes.ContainsKey(transformAddress))
 			{
-				node.Attributes[transformAddress] = address.Attributes[transformAddress];
+				node.Attributes[transformAddress] = element.Attributes[transformAddress];
 			}
 
 			return node;
@@ -82,23 +82,23 @@ namespace Mivoza.Pdf.NetStandard
 		/// any ancestor or a child of a "defs" there. The value is read through GetPresentationValue, so
 		/// it can also come from style or CSS.
 		/// </summary>
-		internal static XmlNode ResolveNamedReference(XmlNode address, XmlName previousAddress, string outputMap)
+		internal static XmlNode ResolveNamedReference(XmlNode element, XmlName attributeName, string elementName)
 		{
 			XmlNode node = null;
 			XmlName xmlName = new XmlName("id");
 
 			//get referenced name value
-			string value = GetPresentationValue(address, previousAddress);
+			string value = GetPresentationValue(element, attributeName);
 			if (!string.IsNullOrEmpty(value))
 			{
 				if (value.StartsWith("url(")) value = value.Substring(4, value.Length - 5);
 				if (value.StartsWith("#")) value = value.Substring(1);
 
-				for (XmlNode parent = address.ParentNode; parent != null; parent = parent.ParentNode)
+				for (XmlNode parent = element.ParentNode; parent != null; parent = parent.ParentNode)
 				{
 					for (int i = 0; i < parent.ChildNodes.Count; i++)
 					{
-						if (parent.ChildNodes[i].Name.Value == outputMap)
+						if (parent.ChildNodes[i].Name.Value == elementName)
 						{
 							string rrr = null;
 							parent.ChildNodes[i].Attributes.TryGetValue(xmlName, out rrr);
@@ -119,7 +119,7 @@ namespace Mivoza.Pdf.NetStandard
 								string mid = null;
 								defs.ChildNodes[j].Attributes.TryGetValue(xmlName, out mid);
 
-								if (defs.ChildNodes[j].Name.Value == outputMap)
+								if (defs.ChildNodes[j].Name.Value == elementName)
 								{
 									if (mid == value)
 									{
@@ -142,19 +142,19 @@ namespace Mivoza.Pdf.NetStandard
 		/// child of an ancestor or sit inside an ancestor's "defs". The nearest ancestor level
 		/// containing a match is used.
 		/// </summary>
-		internal static XmlNode ResolveClipPath(XmlNode address, XmlName previousAddress)
+		internal static XmlNode ResolveClipPath(XmlNode element, XmlName attributeName)
 		{
 			XmlNode node = null;
 			XmlName xmlName = new XmlName("id");
 
 			//get referenced name value
 			string maskValue = null;
-			if (address.Attributes.TryGetValue(previousAddress, out maskValue))
+			if (element.Attributes.TryGetValue(attributeName, out maskValue))
 			{
 				if (maskValue.StartsWith("url(")) maskValue = maskValue.Substring(4, maskValue.Length-5);
 				if (maskValue.StartsWith("#")) maskValue = maskValue.Substring(1);
 
-				for (XmlNode parent = address.ParentNode; parent != null; parent = parent.ParentNode)
+				for (XmlNode parent = element.ParentNode; parent != null; parent = parent.ParentNode)
 				{
 					for(int i=0; i<parent.ChildNodes.Count; i++)
 					{
@@ -201,11 +201,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// Reads an opacity-like number. "50%" becomes 0.5 and "0.5" stays 0.5. A missing or
 		/// unparsable value gives 1. The result is not clamped, so "150%" yields 1.5.
 		/// </summary>
-		internal static double GetOpacity(XmlNode node, XmlName previousAddress)
+		internal static double GetOpacity(XmlNode node, XmlName attributeName)
 		{
 			double output = 1;
 
-			string content = GetPresentationValue(node, previousAddress);
+			string content = GetPresentationValue(node, attributeName);
 			if (!string.IsNullOrEmpty(content))
 			{
 				double div = 1;
@@ -229,14 +229,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Loads a PNG or JPEG from a base64 data URI or from a local file. Any other scheme,
 		/// including http, yields null.
 		/// </summary>
-		internal static PdfImage LoadImage(XmlNode node, XmlName previousAddress, string outputMap)
+		internal static PdfImage LoadImage(XmlNode node, XmlName attributeName, string baseFolder)
 		{
 			PdfImage image = null;
 
 			XmlName uriAddress = new XmlName("id");
 
 			string uri = null;
-			if (node.Attributes.TryGetValue(previousAddress, out uri))
+			if (node.Attributes.TryGetValue(attributeName, out uri))
 			{
 				// The MIME type in the header decides the decoder. If the header names neither png
 				// nor jpg/jpeg, no image is produced.
@@ -272,12 +272,12 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						// Relative paths are resolved against outputMap by plain concatenation, so
 						// outputMap must already end with a separator.
-						if (outputMap != null) uri = outputMap + uri;
+						if (baseFolder != null) uri = baseFolder + uri;
 
 						// When a base folder is given, the combined path must stay inside it after
 						// normalisation, so "../" segments cannot reach files outside. A null base
 						// allows any existing path.
-						if ((outputMap == null || LiesWithin(outputMap, uri)) && File.Exists(uri))
+						if ((baseFolder == null || LiesWithin(baseFolder, uri)) && File.Exists(uri))
 						{
 							byte[] data = File.ReadAllBytes(uri);
 							MemoryStream ms = new MemoryStream(data);
@@ -312,7 +312,7 @@ namespace Mivoza.Pdf.NetStandard
 							// The recursive call reads the mask image's href under the same
 							// attribute name. A mask image that itself has a mask is resolved in
 							// turn.
-							PdfImage maskImage = LoadImage(dataNode.ChildNodes[0], previousAddress, outputMap);
+							PdfImage maskImage = LoadImage(dataNode.ChildNodes[0], attributeName, baseFolder);
 							if (maskImage != null)
 							{
 								if (maskImage.BitsPerComponent == 8)
@@ -359,18 +359,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// inherits through xlink:href, the base gradient is returned, with the referencing
 		/// gradient's geometry attributes copied onto it.
 		/// </summary>
-		internal static XmlNode ResolveGradient(XmlNode address, XmlName previousAddress)
+		internal static XmlNode ResolveGradient(XmlNode element, XmlName attributeName)
 		{
 			XmlNode node = null;
 			XmlName xmlName = new XmlName("id");
 
 			string value = null;
-			if (address.Attributes.TryGetValue(previousAddress, out value))
+			if (element.Attributes.TryGetValue(attributeName, out value))
 			{
 				if (value.StartsWith("url(")) value = value.Substring(4, value.Length-5);
 				if (value.StartsWith("#")) value = value.Substring(1);
 
-				for (XmlNode parent = address.ParentNode; parent != null; parent = parent.ParentNode)
+				for (XmlNode parent = element.ParentNode; parent != null; parent = parent.ParentNode)
 				{
 					for(int i=0; i<parent.ChildNodes.Count; i++)
 					{
@@ -437,14 +437,14 @@ namespace Mivoza.Pdf.NetStandard
 		/// Copies the listed attributes from address onto previousAddress, overwriting existing
 		/// ones. Attributes missing on the source are left untouched.
 		/// </summary>
-		private static void CopyAttributes(XmlNode address, XmlNode previousAddress, string[] outputMap)
+		private static void CopyAttributes(XmlNode source, XmlNode target, string[] attributeNames)
 		{
-			for(int i=0; i<outputMap.Length; i++)
+			for(int i=0; i<attributeNames.Length; i++)
 			{
-				XmlName address2 = new XmlName(outputMap[i]);
-				if (address.Attributes.ContainsKey(address2))
+				XmlName address2 = new XmlName(attributeNames[i]);
+				if (source.Attributes.ContainsKey(address2))
 				{
-					previousAddress.Attributes[address2] = address.Attributes[address2];
+					target.Attributes[address2] = source.Attributes[address2];
 				}
 			}
 		}
@@ -453,20 +453,20 @@ namespace Mivoza.Pdf.NetStandard
 		/// Builds a pattern colour for a gradient reference, using the shape's bounds for
 		/// bounding-box units. When nothing resolves, containerSet is returned unchanged.
 		/// </summary>
-		internal static PdfColor CreateGradientColor(XmlNode address, XmlName previousAddress, PdfVisualRectangle outputMap, PdfColor containerSet)
+		internal static PdfColor CreateGradientColor(XmlNode element, XmlName attributeName, PdfVisualRectangle bounds, PdfColor defaultValue)
 		{
-			PdfColor color = containerSet;
+			PdfColor color = defaultValue;
 
-			XmlNode node = ResolveGradient(address, previousAddress);
+			XmlNode node = ResolveGradient(element, attributeName);
 			if (node != null)
 			{
 				if (node.Name.Value == "linearGradient")
 				{
-					color = CreateLinearGradient(node, outputMap);
+					color = CreateLinearGradient(node, bounds);
 				}
 				if (node.Name.Value == "radialGradient")
 				{
-					color = CreateRadialGradient(node, outputMap);
+					color = CreateRadialGradient(node, bounds);
 				}
 			}
 
@@ -477,7 +477,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// Axial gradient. Coordinates default to 0,0 and 1,1. Under objectBoundingBox they map
 		/// into the rectangle; for example, on a 100×50 box at (10,20), x2=1 gives 110.
 		/// </summary>
-		private static PdfColor CreateLinearGradient(XmlNode node, PdfVisualRectangle previousAddress)
+		private static PdfColor CreateLinearGradient(XmlNode node, PdfVisualRectangle bounds)
 		{
 			//get gradient coord
 			double x1 = GetNumberAttribute(node, new XmlName("x1"), 0);
@@ -491,10 +491,10 @@ namespace Mivoza.Pdf.NetStandard
 			if (!node.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
 			if (gradientUnits == "objectBoundingBox")
 			{
-				x1 = previousAddress.Left + previousAddress.Width * x1;
-				y1 = previousAddress.Top + previousAddress.Height * y1;
-				x2 = previousAddress.Left + previousAddress.Width * x2;
-				y2 = previousAddress.Top + previousAddress.Height * y2;
+				x1 = bounds.Left + bounds.Width * x1;
+				y1 = bounds.Top + bounds.Height * y1;
+				x2 = bounds.Left + bounds.Width * x2;
+				y2 = bounds.Top + bounds.Height * y2;
 			}
 
 			//build function
@@ -522,7 +522,7 @@ namespace Mivoza.Pdf.NetStandard
 				);
 		}
 
-		private static PdfColor CreateRadialGradient(XmlNode node, PdfVisualRectangle previousAddress)
+		private static PdfColor CreateRadialGradient(XmlNode node, PdfVisualRectangle bounds)
 		{
 			//get gradient coord
 			double cx = GetNumberAttribute(node, new XmlName("cx"), 0);
@@ -535,11 +535,11 @@ namespace Mivoza.Pdf.NetStandard
 			if (!node.Attributes.TryGetValue(new XmlName("gradientUnits"), out gradientUnits)) gradientUnits = "objectBoundingBox";
 			if (gradientUnits == "objectBoundingBox")
 			{
-				cx = previousAddress.Left + previousAddress.Width * cx;
-				cy = previousAddress.Top + previousAddress.Height * cy;
-				r  = previousAddress.Width * r;
-				fx = previousAddress.Left + previousAddress.Width * fx;
-				fy = previousAddress.Top + previousAddress.Height * fy;
+				cx = bounds.Left + bounds.Width * cx;
+				cy = bounds.Top + bounds.Height * cy;
+				r  = bounds.Width * r;
+				fx = bounds.Left + bounds.Width * fx;
+				fy = bounds.Top + bounds.Height * fy;
 			}
 
 			//build function
@@ -668,17 +668,17 @@ namespace Mivoza.Pdf.NetStandard
 		/// outputMap, and the related stroke-* and fill-opacity values. Either output is null when
 		/// the colour is "none" or missing, or the width or opacity is zero.
 		/// </summary>
-		internal static void GetPenAndBrush(XmlNode node, XmlName previousAddress, XmlName outputMap,  //Stroke | Fill
-											PdfVisualRectangle containerSet,
-											out PdfPen variableEnabled,
-											out PdfBrush parentContainer)
+		internal static void GetPenAndBrush(XmlNode node, XmlName strokeAttributeName, XmlName fillAttributeName,  //Stroke | Fill
+											PdfVisualRectangle bounds,
+											out PdfPen pen,
+											out PdfBrush brush)
 		{
 			//Stroke (Pen)
 			PdfColor penColor = null;
-			string value = GetPresentationValue(node, previousAddress);
+			string value = GetPresentationValue(node, strokeAttributeName);
 			if(value.StartsWith("url"))
 			{
-				penColor = CreateGradientColor(node, previousAddress, containerSet, null);
+				penColor = CreateGradientColor(node, strokeAttributeName, bounds, null);
 			}
 			else
 			{
@@ -726,10 +726,10 @@ namespace Mivoza.Pdf.NetStandard
 
 			//Fill (Brush)
 			PdfColor brushColor = PdfRgbColor.Black;
-			string value2 = GetPresentationValue(node, outputMap);
+			string value2 = GetPresentationValue(node, fillAttributeName);
 			if (value2.StartsWith("url"))
 			{
-				brushColor = CreateGradientColor(node, outputMap, containerSet, null);
+				brushColor = CreateGradientColor(node, fillAttributeName, bounds, null);
 			}
 			else
 			{
@@ -750,53 +750,53 @@ namespace Mivoza.Pdf.NetStandard
 
 			// Pattern colours need the pattern-specific brush and pen types. Everything else uses
 			// the plain ones.
-			parentContainer = brushColor != null ? (brushColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfBrush(brushColor) : new PdfPatternBrush(brushColor as PdfPatternColor)) : null;
-			variableEnabled = penColor != null && strokeWidth != 0 ? (penColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfPen(penColor, strokeWidth) : new PdfPatternPen(penColor as PdfPatternColor, strokeWidth)) : null;
-			if (variableEnabled != null)
+			brush = brushColor != null ? (brushColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfBrush(brushColor) : new PdfPatternBrush(brushColor as PdfPatternColor)) : null;
+			pen = penColor != null && strokeWidth != 0 ? (penColor.ColorSpace.Type != PdfColorSpaceType.Pattern ? new PdfPen(penColor, strokeWidth) : new PdfPatternPen(penColor as PdfPatternColor, strokeWidth)) : null;
+			if (pen != null)
 			{
-				variableEnabled.LineCap = strokeLineCap;
-				variableEnabled.LineJoin = strokeLineJoin;
-				variableEnabled.DashOffset = strokeDashOffset;
-				variableEnabled.DashPattern = strokeDashArray;
+				pen.LineCap = strokeLineCap;
+				pen.LineJoin = strokeLineJoin;
+				pen.DashOffset = strokeDashOffset;
+				pen.DashPattern = strokeDashArray;
 			}
 		}
 
 		/// <summary>
 		/// Maps a line-cap keyword. "butt" and unknown words keep the given default.
 		/// </summary>
-		internal static PdfLineCap ParseLineCap(string address, PdfLineCap previousAddress)
+		internal static PdfLineCap ParseLineCap(string value, PdfLineCap defaultValue)
 		{
-			switch (address)
+			switch (value)
 			{
 				case "butt": break;
-				case "round": previousAddress = PdfLineCap.Round; break;
-				case "square": previousAddress = PdfLineCap.Square; break;
+				case "round": defaultValue = PdfLineCap.Round; break;
+				case "square": defaultValue = PdfLineCap.Square; break;
 
 			}
 
-			return previousAddress;
+			return defaultValue;
 		}
 
 		/// <summary>
 		/// Maps a line-join keyword. "miter" and unknown words keep the given default.
 		/// </summary>
-		internal static PdfLineJoin ParseLineJoin(string address, PdfLineJoin previousAddress)
+		internal static PdfLineJoin ParseLineJoin(string value, PdfLineJoin defaultValue)
 		{
-			switch (address)
+			switch (value)
 			{
 				case "miter": break;
-				case "round": previousAddress = PdfLineJoin.Round; break;
-				case "bevel": previousAddress = PdfLineJoin.Bevel; break;
+				case "round": defaultValue = PdfLineJoin.Round; break;
+				case "bevel": defaultValue = PdfLineJoin.Bevel; break;
 
 			}
 
-			return previousAddress;
+			return defaultValue;
 		}
 
-		internal static double ParseLength(string address, double previousAddress)
+		internal static double ParseLength(string value, double defaultValue)
 		{
 			bool b;
-			return ParseLength(address, 0, out b);
+			return ParseLength(value, 0, out b);
 		}
 
 		/// <summary>
@@ -804,77 +804,77 @@ namespace Mivoza.Pdf.NetStandard
 		/// px and em are taken as the bare number. For example, "1in" gives 72 and "25.4mm" gives
 		/// 72. A trailing % sets the flag, and the number is returned unscaled.
 		/// </summary>
-		internal static double ParseLength(string address, double previousAddress, out bool outputMap)
+		internal static double ParseLength(string value, double defaultValue, out bool isPercent)
 		{
-			outputMap = false;
+			isPercent = false;
 
-			double output = previousAddress;
+			double output = defaultValue;
 			double indent = 1;
 
-			address = address.Trim();
-			if (address.EndsWith("%"))
+			value = value.Trim();
+			if (value.EndsWith("%"))
 			{
-				outputMap = true;
-				address = address.Substring(0, address.Length - 1);
+				isPercent = true;
+				value = value.Substring(0, value.Length - 1);
 			}
 
-			if (address.EndsWith("cm"))
+			if (value.EndsWith("cm"))
 			{
 				indent = 72 / 2.54d;
-				address = address.Substring(0, address.Length - 2);
+				value = value.Substring(0, value.Length - 2);
 			}
-			else if (address.EndsWith("mm"))
+			else if (value.EndsWith("mm"))
 			{
 				indent = 72 / (10*2.54);
-				address = address.Substring(0, address.Length - 2);
+				value = value.Substring(0, value.Length - 2);
 			}
-			else if (address.EndsWith("in"))
+			else if (value.EndsWith("in"))
 			{
 				indent = 72;
-				address = address.Substring(0, address.Length - 2);
+				value = value.Substring(0, value.Length - 2);
 			}
-			else if (address.EndsWith("pt") || address.EndsWith("px") || address.EndsWith("em"))
+			else if (value.EndsWith("pt") || value.EndsWith("px") || value.EndsWith("em"))
 			{
-				address = address.Substring(0, address.Length - 2);
+				value = value.Substring(0, value.Length - 2);
 			}
 
 			// On a parse failure TryParse sets output to 0, so the default is lost and the result
 			// is 0.
-			double.TryParse(address, NumberStyles.Float, CultureInfo.InvariantCulture, out output);
+			double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out output);
 			return output * indent;
 		}
 
-		internal static double GetNumberAttribute(XmlNode node, XmlName previousAddress, double outputMap)
+		internal static double GetNumberAttribute(XmlNode node, XmlName attributeName, double defaultValue)
 		{
 			bool b = false;
-			return GetNumberAttribute(node, previousAddress, outputMap, out b);
+			return GetNumberAttribute(node, attributeName, defaultValue, out b);
 		}
 
 		/// <summary>
 		/// Reads a numeric attribute directly from the node, without style or CSS. The default
 		/// applies only when the attribute is absent.
 		/// </summary>
-		internal static double GetNumberAttribute(XmlNode node, XmlName previousAddress, double outputMap, out bool containerSet)
+		internal static double GetNumberAttribute(XmlNode node, XmlName attributeName, double defaultValue, out bool isPercent)
 		{
-			containerSet = false;
+			isPercent = false;
 
-			double output = outputMap;
+			double output = defaultValue;
 
 			string content = null;
-			if(node.Attributes.TryGetValue(previousAddress, out content))
+			if(node.Attributes.TryGetValue(attributeName, out content))
 			{
-				output = ParseLength(content, outputMap, out containerSet);
+				output = ParseLength(content, defaultValue, out isPercent);
 			}
 
 			return output;
 		}
 
-		internal static PdfColor GetColorAttribute(XmlNode node, XmlName previousAddress, PdfColor outputMap)
+		internal static PdfColor GetColorAttribute(XmlNode node, XmlName attributeName, PdfColor defaultValue)
 		{
-			PdfColor color = outputMap;
+			PdfColor color = defaultValue;
 
 			string content = null;
-			if (node.Attributes.TryGetValue(previousAddress, out content))
+			if (node.Attributes.TryGetValue(attributeName, out content))
 			{
 				color = ParseColor(content, color);
 			}
@@ -886,18 +886,18 @@ namespace Mivoza.Pdf.NetStandard
 		/// Parses "none" to null, "#rgb" or "#rrggbb", "rgb(r,g,b)" with integers, or a named
 		/// colour. Empty or unrecognised text keeps the given default.
 		/// </summary>
-		internal static PdfColor ParseColor(string address, PdfColor previousAddress)
+		internal static PdfColor ParseColor(string value, PdfColor defaultValue)
 		{
-			PdfColor colorOut = previousAddress;
+			PdfColor colorOut = defaultValue;
 
-			address = address.Trim();
-			if (address == "none")
+			value = value.Trim();
+			if (value == "none")
 			{
 				colorOut = null;
 			}
-			else if (address != "")
+			else if (value != "")
 			{
-				if (address.StartsWith("#"))
+				if (value.StartsWith("#"))
 				{
 					int r = 0;
 					int g = 0;
@@ -905,11 +905,11 @@ namespace Mivoza.Pdf.NetStandard
 
 					// Any length other than 7 is read as the short form, one hex digit per
 					// channel. A shorter string makes Substring throw.
-					int coef = address.Length == 7 ? 2 : 1;
+					int coef = value.Length == 7 ? 2 : 1;
 
-					int.TryParse(address.Substring(1, coef), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out r);
-					int.TryParse(address.Substring(1+coef, coef), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out g);
-					int.TryParse(address.Substring(1+2*coef, coef), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out b);
+					int.TryParse(value.Substring(1, coef), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out r);
+					int.TryParse(value.Substring(1+coef, coef), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out g);
+					int.TryParse(value.Substring(1+2*coef, coef), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out b);
 
 					if (coef == 1)
 					{
@@ -922,12 +922,12 @@ namespace Mivoza.Pdf.NetStandard
 					colorOut = new PdfRgbColor((byte)r, (byte)g, (byte)b);
 				}
 				else
-					if(address.StartsWith("rgb"))
+					if(value.StartsWith("rgb"))
 				{
-					address = address.Substring(3);
-					address = address.Replace("(", "");
-					address = address.Replace(")", "");
-					string[] numbersOriginal = address.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+					value = value.Substring(3);
+					value = value.Replace("(", "");
+					value = value.Replace(")", "");
+					string[] numbersOriginal = value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 					if (numbersOriginal.Length == 3)
 					{
@@ -946,153 +946,153 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				else
 				{
-					if (address == "aliceblue") {colorOut = new PdfRgbColor((byte) 240, (byte) 248, (byte) 255);} else
-					if (address == "antiquewhite") {colorOut = new PdfRgbColor((byte) 250, (byte) 235, (byte) 215);} else
-					if (address == "aqua") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 255);} else
-					if (address == "aquamarine") {colorOut = new PdfRgbColor((byte) 127, (byte) 255, (byte) 212);} else
-					if (address == "azure") {colorOut = new PdfRgbColor((byte) 240, (byte) 255, (byte) 255);} else
-					if (address == "beige") {colorOut = new PdfRgbColor((byte) 245, (byte) 245, (byte) 220);} else
-					if (address == "bisque") {colorOut = new PdfRgbColor((byte) 255, (byte) 228, (byte) 196);} else
-					if (address == "black") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 0);} else
-					if (address == "blanchedalmond") {colorOut = new PdfRgbColor((byte) 255, (byte) 235, (byte) 205);} else
-					if (address == "blue") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 255);} else
-					if (address == "blueviolet") {colorOut = new PdfRgbColor((byte) 138, (byte) 43, (byte) 226);} else
-					if (address == "brown") {colorOut = new PdfRgbColor((byte) 165, (byte) 42, (byte) 42);} else
-					if (address == "burlywood") {colorOut = new PdfRgbColor((byte) 222, (byte) 184, (byte) 135);} else
-					if (address == "cadetblue") {colorOut = new PdfRgbColor((byte) 95, (byte) 158, (byte) 160);} else
-					if (address == "chartreuse") {colorOut = new PdfRgbColor((byte) 127, (byte) 255, (byte) 0);} else
-					if (address == "chocolate") {colorOut = new PdfRgbColor((byte) 210, (byte) 105, (byte) 30);} else
-					if (address == "coral") {colorOut = new PdfRgbColor((byte) 255, (byte) 127, (byte) 80);} else
-					if (address == "cornflowerblue") {colorOut = new PdfRgbColor((byte) 100, (byte) 149, (byte) 237);} else
-					if (address == "cornsilk") {colorOut = new PdfRgbColor((byte) 255, (byte) 248, (byte) 220);} else
-					if (address == "crimson") {colorOut = new PdfRgbColor((byte) 220, (byte) 20, (byte) 60);} else
-					if (address == "cyan") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 255);} else
-					if (address == "darkblue") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 139);} else
-					if (address == "darkcyan") {colorOut = new PdfRgbColor((byte) 0, (byte) 139, (byte) 139);} else
-					if (address == "darkgoldenrod") {colorOut = new PdfRgbColor((byte) 184, (byte) 134, (byte) 11);} else
-					if (address == "darkgray") {colorOut = new PdfRgbColor((byte) 169, (byte) 169, (byte) 169);} else
-					if (address == "darkgreen") {colorOut = new PdfRgbColor((byte) 0, (byte) 100, (byte) 0);} else
-					if (address == "darkgrey") {colorOut = new PdfRgbColor((byte) 169, (byte) 169, (byte) 169);} else
-					if (address == "darkkhaki") {colorOut = new PdfRgbColor((byte) 189, (byte) 183, (byte) 107);} else
-					if (address == "darkmagenta") {colorOut = new PdfRgbColor((byte) 139, (byte) 0, (byte) 139);} else
-					if (address == "darkolivegreen") {colorOut = new PdfRgbColor((byte) 85, (byte) 107, (byte) 47);} else
-					if (address == "darkorange") {colorOut = new PdfRgbColor((byte) 255, (byte) 140, (byte) 0);} else
-					if (address == "darkorchid") {colorOut = new PdfRgbColor((byte) 153, (byte) 50, (byte) 204);} else
-					if (address == "darkred") {colorOut = new PdfRgbColor((byte) 139, (byte) 0, (byte) 0);} else
-					if (address == "darksalmon") {colorOut = new PdfRgbColor((byte) 233, (byte) 150, (byte) 122);} else
-					if (address == "darkseagreen") {colorOut = new PdfRgbColor((byte) 143, (byte) 188, (byte) 143);} else
-					if (address == "darkslateblue") {colorOut = new PdfRgbColor((byte) 72, (byte) 61, (byte) 139);} else
-					if (address == "darkslategray") {colorOut = new PdfRgbColor((byte) 47, (byte) 79, (byte) 79);} else
-					if (address == "darkslategrey") {colorOut = new PdfRgbColor((byte) 47, (byte) 79, (byte) 79);} else
-					if (address == "darkturquoise") {colorOut = new PdfRgbColor((byte) 0, (byte) 206, (byte) 209);} else
-					if (address == "darkviolet") {colorOut = new PdfRgbColor((byte) 148, (byte) 0, (byte) 211);} else
-					if (address == "deeppink") {colorOut = new PdfRgbColor((byte) 255, (byte) 20, (byte) 147);} else
-					if (address == "deepskyblue") {colorOut = new PdfRgbColor((byte) 0, (byte) 191, (byte) 255);} else
-					if (address == "dimgray") {colorOut = new PdfRgbColor((byte) 105, (byte) 105, (byte) 105);} else
-					if (address == "dimgrey") {colorOut = new PdfRgbColor((byte) 105, (byte) 105, (byte) 105);} else
-					if (address == "dodgerblue") {colorOut = new PdfRgbColor((byte) 30, (byte) 144, (byte) 255);} else
-					if (address == "firebrick") {colorOut = new PdfRgbColor((byte) 178, (byte) 34, (byte) 34);} else
-					if (address == "floralwhite") {colorOut = new PdfRgbColor((byte) 255, (byte) 250, (byte) 240);} else
-					if (address == "forestgreen") {colorOut = new PdfRgbColor((byte) 34, (byte) 139, (byte) 34);} else
-					if (address == "fuchsia") {colorOut = new PdfRgbColor((byte) 255, (byte) 0, (byte) 255);} else
-					if (address == "gainsboro") {colorOut = new PdfRgbColor((byte) 220, (byte) 220, (byte) 220);} else
-					if (address == "ghostwhite") {colorOut = new PdfRgbColor((byte) 248, (byte) 248, (byte) 255);} else
-					if (address == "gold") {colorOut = new PdfRgbColor((byte) 255, (byte) 215, (byte) 0);} else
-					if (address == "goldenrod") {colorOut = new PdfRgbColor((byte) 218, (byte) 165, (byte) 32);} else
-					if (address == "gray") {colorOut = new PdfRgbColor((byte) 128, (byte) 128, (byte) 128);} else
-					if (address == "green") {colorOut = new PdfRgbColor((byte) 0, (byte) 128, (byte) 0);} else
-					if (address == "greenyellow") {colorOut = new PdfRgbColor((byte) 173, (byte) 255, (byte) 47);} else
-					if (address == "grey") {colorOut = new PdfRgbColor((byte) 128, (byte) 128, (byte) 128);} else
-					if (address == "honeydew") {colorOut = new PdfRgbColor((byte) 240, (byte) 255, (byte) 240);} else
-					if (address == "hotpink") {colorOut = new PdfRgbColor((byte) 255, (byte) 105, (byte) 180);} else
-					if (address == "indianred") {colorOut = new PdfRgbColor((byte) 205, (byte) 92, (byte) 92);} else
-					if (address == "indigo") {colorOut = new PdfRgbColor((byte) 75, (byte) 0, (byte) 130);} else
-					if (address == "ivory") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 240);} else
-					if (address == "khaki") {colorOut = new PdfRgbColor((byte) 240, (byte) 230, (byte) 140);} else
-					if (address == "lavender") {colorOut = new PdfRgbColor((byte) 230, (byte) 230, (byte) 250);} else
-					if (address == "lavenderblush") {colorOut = new PdfRgbColor((byte) 255, (byte) 240, (byte) 245);} else
-					if (address == "lawngreen") {colorOut = new PdfRgbColor((byte) 124, (byte) 252, (byte) 0);} else
-					if (address == "lemonchiffon") {colorOut = new PdfRgbColor((byte) 255, (byte) 250, (byte) 205);} else
-					if (address == "lightblue") {colorOut = new PdfRgbColor((byte) 173, (byte) 216, (byte) 230);} else
-					if (address == "lightcoral") {colorOut = new PdfRgbColor((byte) 240, (byte) 128, (byte) 128);} else
-					if (address == "lightcyan") {colorOut = new PdfRgbColor((byte) 224, (byte) 255, (byte) 255);} else
-					if (address == "lightgoldenrodyellow") {colorOut = new PdfRgbColor((byte) 250, (byte) 250, (byte) 210);} else
-					if (address == "lightgray") {colorOut = new PdfRgbColor((byte) 211, (byte) 211, (byte) 211);} else
-					if (address == "lightgreen") {colorOut = new PdfRgbColor((byte) 144, (byte) 238, (byte) 144);} else
-					if (address == "lightgrey") {colorOut = new PdfRgbColor((byte) 211, (byte) 211, (byte) 211);} else
-					if (address == "lightpink") {colorOut = new PdfRgbColor((byte) 255, (byte) 182, (byte) 193);} else
-					if (address == "lightsalmon") {colorOut = new PdfRgbColor((byte) 255, (byte) 160, (byte) 122);} else
-					if (address == "lightseagreen") {colorOut = new PdfRgbColor((byte) 32, (byte) 178, (byte) 170);} else
-					if (address == "lightskyblue") {colorOut = new PdfRgbColor((byte) 135, (byte) 206, (byte) 250);} else
-					if (address == "lightslategray") {colorOut = new PdfRgbColor((byte) 119, (byte) 136, (byte) 153);} else
-					if (address == "lightslategrey") {colorOut = new PdfRgbColor((byte) 119, (byte) 136, (byte) 153);} else
-					if (address == "lightsteelblue") {colorOut = new PdfRgbColor((byte) 176, (byte) 196, (byte) 222);} else
-					if (address == "lightyellow") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 224);} else
-					if (address == "lime") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 0);} else
-					if (address == "limegreen") {colorOut = new PdfRgbColor((byte) 50, (byte) 205, (byte) 50);} else
-					if (address == "linen") {colorOut = new PdfRgbColor((byte) 250, (byte) 240, (byte) 230);} else
-					if (address == "magenta") {colorOut = new PdfRgbColor((byte) 255, (byte) 0, (byte) 255);} else
-					if (address == "maroon") {colorOut = new PdfRgbColor((byte) 128, (byte) 0, (byte) 0);} else
-					if (address == "mediumaquamarine") {colorOut = new PdfRgbColor((byte) 102, (byte) 205, (byte) 170);} else
-					if (address == "mediumblue") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 205);} else
-					if (address == "mediumorchid") {colorOut = new PdfRgbColor((byte) 186, (byte) 85, (byte) 211);} else
-					if (address == "mediumpurple") {colorOut = new PdfRgbColor((byte) 147, (byte) 112, (byte) 219);} else
-					if (address == "mediumseagreen") {colorOut = new PdfRgbColor((byte) 60, (byte) 179, (byte) 113);} else
-					if (address == "mediumslateblue") {colorOut = new PdfRgbColor((byte) 123, (byte) 104, (byte) 238);} else
-					if (address == "mediumspringgreen") {colorOut = new PdfRgbColor((byte) 0, (byte) 250, (byte) 154);} else
-					if (address == "mediumturquoise") {colorOut = new PdfRgbColor((byte) 72, (byte) 209, (byte) 204);} else
-					if (address == "mediumvioletred") {colorOut = new PdfRgbColor((byte) 199, (byte) 21, (byte) 133);} else
-					if (address == "midnightblue") {colorOut = new PdfRgbColor((byte) 25, (byte) 25, (byte) 112);} else
-					if (address == "mintcream") {colorOut = new PdfRgbColor((byte) 245, (byte) 255, (byte) 250);} else
-					if (address == "mistyrose") {colorOut = new PdfRgbColor((byte) 255, (byte) 228, (byte) 225);} else
-					if (address == "moccasin") {colorOut = new PdfRgbColor((byte) 255, (byte) 228, (byte) 181);} else
-					if (address == "navajowhite") {colorOut = new PdfRgbColor((byte) 255, (byte) 222, (byte) 173);} else
-					if (address == "navy") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 128);} else
-					if (address == "oldlace") {colorOut = new PdfRgbColor((byte) 253, (byte) 245, (byte) 230);} else
-					if (address == "olive") {colorOut = new PdfRgbColor((byte) 128, (byte) 128, (byte) 0);} else
-					if (address == "olivedrab") {colorOut = new PdfRgbColor((byte) 107, (byte) 142, (byte) 35);} else
-					if (address == "orange") {colorOut = new PdfRgbColor((byte) 255, (byte) 165, (byte) 0);} else
-					if (address == "orangered") {colorOut = new PdfRgbColor((byte) 255, (byte) 69, (byte) 0);} else
-					if (address == "orchid") {colorOut = new PdfRgbColor((byte) 218, (byte) 112, (byte) 214);} else
-					if (address == "palegoldenrod") {colorOut = new PdfRgbColor((byte) 238, (byte) 232, (byte) 170);} else
-					if (address == "palegreen") {colorOut = new PdfRgbColor((byte) 152, (byte) 251, (byte) 152);} else
-					if (address == "paleturquoise") {colorOut = new PdfRgbColor((byte) 175, (byte) 238, (byte) 238);} else
-					if (address == "palevioletred") {colorOut = new PdfRgbColor((byte) 219, (byte) 112, (byte) 147);} else
-					if (address == "papayawhip") {colorOut = new PdfRgbColor((byte) 255, (byte) 239, (byte) 213);} else
-					if (address == "peachpuff") {colorOut = new PdfRgbColor((byte) 255, (byte) 218, (byte) 185);} else
-					if (address == "peru") {colorOut = new PdfRgbColor((byte) 205, (byte) 133, (byte) 63);} else
-					if (address == "pink") {colorOut = new PdfRgbColor((byte) 255, (byte) 192, (byte) 203);} else
-					if (address == "plum") {colorOut = new PdfRgbColor((byte) 221, (byte) 160, (byte) 221);} else
-					if (address == "powderblue") {colorOut = new PdfRgbColor((byte) 176, (byte) 224, (byte) 230);} else
-					if (address == "purple") {colorOut = new PdfRgbColor((byte) 128, (byte) 0, (byte) 128);} else
-					if (address == "red") {colorOut = new PdfRgbColor((byte) 255, (byte) 0, (byte) 0);} else
-					if (address == "rosybrown") {colorOut = new PdfRgbColor((byte) 188, (byte) 143, (byte) 143);} else
-					if (address == "royalblue") {colorOut = new PdfRgbColor((byte) 65, (byte) 105, (byte) 225);} else
-					if (address == "saddlebrown") {colorOut = new PdfRgbColor((byte) 139, (byte) 69, (byte) 19);} else
-					if (address == "salmon") {colorOut = new PdfRgbColor((byte) 250, (byte) 128, (byte) 114);} else
-					if (address == "sandybrown") {colorOut = new PdfRgbColor((byte) 244, (byte) 164, (byte) 96);} else
-					if (address == "seagreen") {colorOut = new PdfRgbColor((byte) 46, (byte) 139, (byte) 87);} else
-					if (address == "seashell") {colorOut = new PdfRgbColor((byte) 255, (byte) 245, (byte) 238);} else
-					if (address == "sienna") {colorOut = new PdfRgbColor((byte) 160, (byte) 82, (byte) 45);} else
-					if (address == "silver") {colorOut = new PdfRgbColor((byte) 192, (byte) 192, (byte) 192);} else
-					if (address == "skyblue") {colorOut = new PdfRgbColor((byte) 135, (byte) 206, (byte) 235);} else
-					if (address == "slateblue") {colorOut = new PdfRgbColor((byte) 106, (byte) 90, (byte) 205);} else
-					if (address == "slategray") {colorOut = new PdfRgbColor((byte) 112, (byte) 128, (byte) 144);} else
-					if (address == "slategrey") {colorOut = new PdfRgbColor((byte) 112, (byte) 128, (byte) 144);} else
-					if (address == "snow") {colorOut = new PdfRgbColor((byte) 255, (byte) 250, (byte) 250);} else
-					if (address == "springgreen") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 127);} else
-					if (address == "steelblue") {colorOut = new PdfRgbColor((byte) 70, (byte) 130, (byte) 180);} else
-					if (address == "tan") {colorOut = new PdfRgbColor((byte) 210, (byte) 180, (byte) 140);} else
-					if (address == "teal") {colorOut = new PdfRgbColor((byte) 0, (byte) 128, (byte) 128);} else
-					if (address == "thistle") {colorOut = new PdfRgbColor((byte) 216, (byte) 191, (byte) 216);} else
-					if (address == "tomato") {colorOut = new PdfRgbColor((byte) 255, (byte) 99, (byte) 71);} else
-					if (address == "turquoise") {colorOut = new PdfRgbColor((byte) 64, (byte) 224, (byte) 208);} else
-					if (address == "violet") {colorOut = new PdfRgbColor((byte) 238, (byte) 130, (byte) 238);} else
-					if (address == "wheat") {colorOut = new PdfRgbColor((byte) 245, (byte) 222, (byte) 179);} else
-					if (address == "white") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 255);} else
-					if (address == "whitesmoke") {colorOut = new PdfRgbColor((byte) 245, (byte) 245, (byte) 245);} else
-					if (address == "yellow") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 0);} else
-					if (address == "yellowgreen") {colorOut = new PdfRgbColor((byte) 154, (byte) 205, (byte) 50);}
+					if (value == "aliceblue") {colorOut = new PdfRgbColor((byte) 240, (byte) 248, (byte) 255);} else
+					if (value == "antiquewhite") {colorOut = new PdfRgbColor((byte) 250, (byte) 235, (byte) 215);} else
+					if (value == "aqua") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 255);} else
+					if (value == "aquamarine") {colorOut = new PdfRgbColor((byte) 127, (byte) 255, (byte) 212);} else
+					if (value == "azure") {colorOut = new PdfRgbColor((byte) 240, (byte) 255, (byte) 255);} else
+					if (value == "beige") {colorOut = new PdfRgbColor((byte) 245, (byte) 245, (byte) 220);} else
+					if (value == "bisque") {colorOut = new PdfRgbColor((byte) 255, (byte) 228, (byte) 196);} else
+					if (value == "black") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 0);} else
+					if (value == "blanchedalmond") {colorOut = new PdfRgbColor((byte) 255, (byte) 235, (byte) 205);} else
+					if (value == "blue") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 255);} else
+					if (value == "blueviolet") {colorOut = new PdfRgbColor((byte) 138, (byte) 43, (byte) 226);} else
+					if (value == "brown") {colorOut = new PdfRgbColor((byte) 165, (byte) 42, (byte) 42);} else
+					if (value == "burlywood") {colorOut = new PdfRgbColor((byte) 222, (byte) 184, (byte) 135);} else
+					if (value == "cadetblue") {colorOut = new PdfRgbColor((byte) 95, (byte) 158, (byte) 160);} else
+					if (value == "chartreuse") {colorOut = new PdfRgbColor((byte) 127, (byte) 255, (byte) 0);} else
+					if (value == "chocolate") {colorOut = new PdfRgbColor((byte) 210, (byte) 105, (byte) 30);} else
+					if (value == "coral") {colorOut = new PdfRgbColor((byte) 255, (byte) 127, (byte) 80);} else
+					if (value == "cornflowerblue") {colorOut = new PdfRgbColor((byte) 100, (byte) 149, (byte) 237);} else
+					if (value == "cornsilk") {colorOut = new PdfRgbColor((byte) 255, (byte) 248, (byte) 220);} else
+					if (value == "crimson") {colorOut = new PdfRgbColor((byte) 220, (byte) 20, (byte) 60);} else
+					if (value == "cyan") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 255);} else
+					if (value == "darkblue") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 139);} else
+					if (value == "darkcyan") {colorOut = new PdfRgbColor((byte) 0, (byte) 139, (byte) 139);} else
+					if (value == "darkgoldenrod") {colorOut = new PdfRgbColor((byte) 184, (byte) 134, (byte) 11);} else
+					if (value == "darkgray") {colorOut = new PdfRgbColor((byte) 169, (byte) 169, (byte) 169);} else
+					if (value == "darkgreen") {colorOut = new PdfRgbColor((byte) 0, (byte) 100, (byte) 0);} else
+					if (value == "darkgrey") {colorOut = new PdfRgbColor((byte) 169, (byte) 169, (byte) 169);} else
+					if (value == "darkkhaki") {colorOut = new PdfRgbColor((byte) 189, (byte) 183, (byte) 107);} else
+					if (value == "darkmagenta") {colorOut = new PdfRgbColor((byte) 139, (byte) 0, (byte) 139);} else
+					if (value == "darkolivegreen") {colorOut = new PdfRgbColor((byte) 85, (byte) 107, (byte) 47);} else
+					if (value == "darkorange") {colorOut = new PdfRgbColor((byte) 255, (byte) 140, (byte) 0);} else
+					if (value == "darkorchid") {colorOut = new PdfRgbColor((byte) 153, (byte) 50, (byte) 204);} else
+					if (value == "darkred") {colorOut = new PdfRgbColor((byte) 139, (byte) 0, (byte) 0);} else
+					if (value == "darksalmon") {colorOut = new PdfRgbColor((byte) 233, (byte) 150, (byte) 122);} else
+					if (value == "darkseagreen") {colorOut = new PdfRgbColor((byte) 143, (byte) 188, (byte) 143);} else
+					if (value == "darkslateblue") {colorOut = new PdfRgbColor((byte) 72, (byte) 61, (byte) 139);} else
+					if (value == "darkslategray") {colorOut = new PdfRgbColor((byte) 47, (byte) 79, (byte) 79);} else
+					if (value == "darkslategrey") {colorOut = new PdfRgbColor((byte) 47, (byte) 79, (byte) 79);} else
+					if (value == "darkturquoise") {colorOut = new PdfRgbColor((byte) 0, (byte) 206, (byte) 209);} else
+					if (value == "darkviolet") {colorOut = new PdfRgbColor((byte) 148, (byte) 0, (byte) 211);} else
+					if (value == "deeppink") {colorOut = new PdfRgbColor((byte) 255, (byte) 20, (byte) 147);} else
+					if (value == "deepskyblue") {colorOut = new PdfRgbColor((byte) 0, (byte) 191, (byte) 255);} else
+					if (value == "dimgray") {colorOut = new PdfRgbColor((byte) 105, (byte) 105, (byte) 105);} else
+					if (value == "dimgrey") {colorOut = new PdfRgbColor((byte) 105, (byte) 105, (byte) 105);} else
+					if (value == "dodgerblue") {colorOut = new PdfRgbColor((byte) 30, (byte) 144, (byte) 255);} else
+					if (value == "firebrick") {colorOut = new PdfRgbColor((byte) 178, (byte) 34, (byte) 34);} else
+					if (value == "floralwhite") {colorOut = new PdfRgbColor((byte) 255, (byte) 250, (byte) 240);} else
+					if (value == "forestgreen") {colorOut = new PdfRgbColor((byte) 34, (byte) 139, (byte) 34);} else
+					if (value == "fuchsia") {colorOut = new PdfRgbColor((byte) 255, (byte) 0, (byte) 255);} else
+					if (value == "gainsboro") {colorOut = new PdfRgbColor((byte) 220, (byte) 220, (byte) 220);} else
+					if (value == "ghostwhite") {colorOut = new PdfRgbColor((byte) 248, (byte) 248, (byte) 255);} else
+					if (value == "gold") {colorOut = new PdfRgbColor((byte) 255, (byte) 215, (byte) 0);} else
+					if (value == "goldenrod") {colorOut = new PdfRgbColor((byte) 218, (byte) 165, (byte) 32);} else
+					if (value == "gray") {colorOut = new PdfRgbColor((byte) 128, (byte) 128, (byte) 128);} else
+					if (value == "green") {colorOut = new PdfRgbColor((byte) 0, (byte) 128, (byte) 0);} else
+					if (value == "greenyellow") {colorOut = new PdfRgbColor((byte) 173, (byte) 255, (byte) 47);} else
+					if (value == "grey") {colorOut = new PdfRgbColor((byte) 128, (byte) 128, (byte) 128);} else
+					if (value == "honeydew") {colorOut = new PdfRgbColor((byte) 240, (byte) 255, (byte) 240);} else
+					if (value == "hotpink") {colorOut = new PdfRgbColor((byte) 255, (byte) 105, (byte) 180);} else
+					if (value == "indianred") {colorOut = new PdfRgbColor((byte) 205, (byte) 92, (byte) 92);} else
+					if (value == "indigo") {colorOut = new PdfRgbColor((byte) 75, (byte) 0, (byte) 130);} else
+					if (value == "ivory") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 240);} else
+					if (value == "khaki") {colorOut = new PdfRgbColor((byte) 240, (byte) 230, (byte) 140);} else
+					if (value == "lavender") {colorOut = new PdfRgbColor((byte) 230, (byte) 230, (byte) 250);} else
+					if (value == "lavenderblush") {colorOut = new PdfRgbColor((byte) 255, (byte) 240, (byte) 245);} else
+					if (value == "lawngreen") {colorOut = new PdfRgbColor((byte) 124, (byte) 252, (byte) 0);} else
+					if (value == "lemonchiffon") {colorOut = new PdfRgbColor((byte) 255, (byte) 250, (byte) 205);} else
+					if (value == "lightblue") {colorOut = new PdfRgbColor((byte) 173, (byte) 216, (byte) 230);} else
+					if (value == "lightcoral") {colorOut = new PdfRgbColor((byte) 240, (byte) 128, (byte) 128);} else
+					if (value == "lightcyan") {colorOut = new PdfRgbColor((byte) 224, (byte) 255, (byte) 255);} else
+					if (value == "lightgoldenrodyellow") {colorOut = new PdfRgbColor((byte) 250, (byte) 250, (byte) 210);} else
+					if (value == "lightgray") {colorOut = new PdfRgbColor((byte) 211, (byte) 211, (byte) 211);} else
+					if (value == "lightgreen") {colorOut = new PdfRgbColor((byte) 144, (byte) 238, (byte) 144);} else
+					if (value == "lightgrey") {colorOut = new PdfRgbColor((byte) 211, (byte) 211, (byte) 211);} else
+					if (value == "lightpink") {colorOut = new PdfRgbColor((byte) 255, (byte) 182, (byte) 193);} else
+					if (value == "lightsalmon") {colorOut = new PdfRgbColor((byte) 255, (byte) 160, (byte) 122);} else
+					if (value == "lightseagreen") {colorOut = new PdfRgbColor((byte) 32, (byte) 178, (byte) 170);} else
+					if (value == "lightskyblue") {colorOut = new PdfRgbColor((byte) 135, (byte) 206, (byte) 250);} else
+					if (value == "lightslategray") {colorOut = new PdfRgbColor((byte) 119, (byte) 136, (byte) 153);} else
+					if (value == "lightslategrey") {colorOut = new PdfRgbColor((byte) 119, (byte) 136, (byte) 153);} else
+					if (value == "lightsteelblue") {colorOut = new PdfRgbColor((byte) 176, (byte) 196, (byte) 222);} else
+					if (value == "lightyellow") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 224);} else
+					if (value == "lime") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 0);} else
+					if (value == "limegreen") {colorOut = new PdfRgbColor((byte) 50, (byte) 205, (byte) 50);} else
+					if (value == "linen") {colorOut = new PdfRgbColor((byte) 250, (byte) 240, (byte) 230);} else
+					if (value == "magenta") {colorOut = new PdfRgbColor((byte) 255, (byte) 0, (byte) 255);} else
+					if (value == "maroon") {colorOut = new PdfRgbColor((byte) 128, (byte) 0, (byte) 0);} else
+					if (value == "mediumaquamarine") {colorOut = new PdfRgbColor((byte) 102, (byte) 205, (byte) 170);} else
+					if (value == "mediumblue") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 205);} else
+					if (value == "mediumorchid") {colorOut = new PdfRgbColor((byte) 186, (byte) 85, (byte) 211);} else
+					if (value == "mediumpurple") {colorOut = new PdfRgbColor((byte) 147, (byte) 112, (byte) 219);} else
+					if (value == "mediumseagreen") {colorOut = new PdfRgbColor((byte) 60, (byte) 179, (byte) 113);} else
+					if (value == "mediumslateblue") {colorOut = new PdfRgbColor((byte) 123, (byte) 104, (byte) 238);} else
+					if (value == "mediumspringgreen") {colorOut = new PdfRgbColor((byte) 0, (byte) 250, (byte) 154);} else
+					if (value == "mediumturquoise") {colorOut = new PdfRgbColor((byte) 72, (byte) 209, (byte) 204);} else
+					if (value == "mediumvioletred") {colorOut = new PdfRgbColor((byte) 199, (byte) 21, (byte) 133);} else
+					if (value == "midnightblue") {colorOut = new PdfRgbColor((byte) 25, (byte) 25, (byte) 112);} else
+					if (value == "mintcream") {colorOut = new PdfRgbColor((byte) 245, (byte) 255, (byte) 250);} else
+					if (value == "mistyrose") {colorOut = new PdfRgbColor((byte) 255, (byte) 228, (byte) 225);} else
+					if (value == "moccasin") {colorOut = new PdfRgbColor((byte) 255, (byte) 228, (byte) 181);} else
+					if (value == "navajowhite") {colorOut = new PdfRgbColor((byte) 255, (byte) 222, (byte) 173);} else
+					if (value == "navy") {colorOut = new PdfRgbColor((byte) 0, (byte) 0, (byte) 128);} else
+					if (value == "oldlace") {colorOut = new PdfRgbColor((byte) 253, (byte) 245, (byte) 230);} else
+					if (value == "olive") {colorOut = new PdfRgbColor((byte) 128, (byte) 128, (byte) 0);} else
+					if (value == "olivedrab") {colorOut = new PdfRgbColor((byte) 107, (byte) 142, (byte) 35);} else
+					if (value == "orange") {colorOut = new PdfRgbColor((byte) 255, (byte) 165, (byte) 0);} else
+					if (value == "orangered") {colorOut = new PdfRgbColor((byte) 255, (byte) 69, (byte) 0);} else
+					if (value == "orchid") {colorOut = new PdfRgbColor((byte) 218, (byte) 112, (byte) 214);} else
+					if (value == "palegoldenrod") {colorOut = new PdfRgbColor((byte) 238, (byte) 232, (byte) 170);} else
+					if (value == "palegreen") {colorOut = new PdfRgbColor((byte) 152, (byte) 251, (byte) 152);} else
+					if (value == "paleturquoise") {colorOut = new PdfRgbColor((byte) 175, (byte) 238, (byte) 238);} else
+					if (value == "palevioletred") {colorOut = new PdfRgbColor((byte) 219, (byte) 112, (byte) 147);} else
+					if (value == "papayawhip") {colorOut = new PdfRgbColor((byte) 255, (byte) 239, (byte) 213);} else
+					if (value == "peachpuff") {colorOut = new PdfRgbColor((byte) 255, (byte) 218, (byte) 185);} else
+					if (value == "peru") {colorOut = new PdfRgbColor((byte) 205, (byte) 133, (byte) 63);} else
+					if (value == "pink") {colorOut = new PdfRgbColor((byte) 255, (byte) 192, (byte) 203);} else
+					if (value == "plum") {colorOut = new PdfRgbColor((byte) 221, (byte) 160, (byte) 221);} else
+					if (value == "powderblue") {colorOut = new PdfRgbColor((byte) 176, (byte) 224, (byte) 230);} else
+					if (value == "purple") {colorOut = new PdfRgbColor((byte) 128, (byte) 0, (byte) 128);} else
+					if (value == "red") {colorOut = new PdfRgbColor((byte) 255, (byte) 0, (byte) 0);} else
+					if (value == "rosybrown") {colorOut = new PdfRgbColor((byte) 188, (byte) 143, (byte) 143);} else
+					if (value == "royalblue") {colorOut = new PdfRgbColor((byte) 65, (byte) 105, (byte) 225);} else
+					if (value == "saddlebrown") {colorOut = new PdfRgbColor((byte) 139, (byte) 69, (byte) 19);} else
+					if (value == "salmon") {colorOut = new PdfRgbColor((byte) 250, (byte) 128, (byte) 114);} else
+					if (value == "sandybrown") {colorOut = new PdfRgbColor((byte) 244, (byte) 164, (byte) 96);} else
+					if (value == "seagreen") {colorOut = new PdfRgbColor((byte) 46, (byte) 139, (byte) 87);} else
+					if (value == "seashell") {colorOut = new PdfRgbColor((byte) 255, (byte) 245, (byte) 238);} else
+					if (value == "sienna") {colorOut = new PdfRgbColor((byte) 160, (byte) 82, (byte) 45);} else
+					if (value == "silver") {colorOut = new PdfRgbColor((byte) 192, (byte) 192, (byte) 192);} else
+					if (value == "skyblue") {colorOut = new PdfRgbColor((byte) 135, (byte) 206, (byte) 235);} else
+					if (value == "slateblue") {colorOut = new PdfRgbColor((byte) 106, (byte) 90, (byte) 205);} else
+					if (value == "slategray") {colorOut = new PdfRgbColor((byte) 112, (byte) 128, (byte) 144);} else
+					if (value == "slategrey") {colorOut = new PdfRgbColor((byte) 112, (byte) 128, (byte) 144);} else
+					if (value == "snow") {colorOut = new PdfRgbColor((byte) 255, (byte) 250, (byte) 250);} else
+					if (value == "springgreen") {colorOut = new PdfRgbColor((byte) 0, (byte) 255, (byte) 127);} else
+					if (value == "steelblue") {colorOut = new PdfRgbColor((byte) 70, (byte) 130, (byte) 180);} else
+					if (value == "tan") {colorOut = new PdfRgbColor((byte) 210, (byte) 180, (byte) 140);} else
+					if (value == "teal") {colorOut = new PdfRgbColor((byte) 0, (byte) 128, (byte) 128);} else
+					if (value == "thistle") {colorOut = new PdfRgbColor((byte) 216, (byte) 191, (byte) 216);} else
+					if (value == "tomato") {colorOut = new PdfRgbColor((byte) 255, (byte) 99, (byte) 71);} else
+					if (value == "turquoise") {colorOut = new PdfRgbColor((byte) 64, (byte) 224, (byte) 208);} else
+					if (value == "violet") {colorOut = new PdfRgbColor((byte) 238, (byte) 130, (byte) 238);} else
+					if (value == "wheat") {colorOut = new PdfRgbColor((byte) 245, (byte) 222, (byte) 179);} else
+					if (value == "white") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 255);} else
+					if (value == "whitesmoke") {colorOut = new PdfRgbColor((byte) 245, (byte) 245, (byte) 245);} else
+					if (value == "yellow") {colorOut = new PdfRgbColor((byte) 255, (byte) 255, (byte) 0);} else
+					if (value == "yellowgreen") {colorOut = new PdfRgbColor((byte) 154, (byte) 205, (byte) 50);}
 
 				}
 			}
@@ -1105,11 +1105,11 @@ namespace Mivoza.Pdf.NetStandard
 		/// later duplicate key overwrites an earlier one. A non-empty segment with no colon makes
 		/// r[1] throw.
 		/// </summary>
-		internal static Dictionary<string, string> ParseStyle(string address)
+		internal static Dictionary<string, string> ParseStyle(string style)
 		{
 			Dictionary<string, string> array = new Dictionary<string, string>();
 
-			string[] splitArray = address.Split(new char[] {';'});
+			string[] splitArray = style.Split(new char[] {';'});
 
 			string key = "";
 
@@ -1128,12 +1128,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// name/argument pairs, which are applied in order. Null is returned only when the
 		/// attribute is absent; unknown names are skipped.
 		/// </summary>
-		internal static PdfMatrix GetTransform(XmlNode node, XmlName previousAddress)
+		internal static PdfMatrix GetTransform(XmlNode node, XmlName attributeName)
 		{
 			PdfMatrix matrix = null;
 
 			string value = null;
-			if (node.Attributes.TryGetValue(previousAddress, out value))
+			if (node.Attributes.TryGetValue(attributeName, out value))
 			{
 				matrix = new PdfMatrix();
 
@@ -1215,7 +1215,7 @@ namespace Mivoza.Pdf.NetStandard
 		/// inline style, class rule, element-name rule. The result is "" when the value is not
 		/// found anywhere, never null.
 		/// </summary>
-		internal static string GetPresentationValue(XmlNode node, XmlName previousAddress)
+		internal static string GetPresentationValue(XmlNode node, XmlName attributeName)
 		{
 			string value = "";
 			Dictionary<string/*name*/, string/*value*/> cash = new Dictionary<string, string>();
@@ -1224,12 +1224,12 @@ namespace Mivoza.Pdf.NetStandard
 
 			for (XmlNode parent = node; parent != null; parent = parent.ParentNode)
 			{
-				if (parent.Attributes.TryGetValue(previousAddress, out value))
+				if (parent.Attributes.TryGetValue(attributeName, out value))
 				{
 					// The attribute is assigned unconditionally, but a lookup on an earlier,
 					// nearer node would already have ended the walk. So in practice this only
 					// fills an empty entry.
-					cash[previousAddress.Value] = value;
+					cash[attributeName.Value] = value;
 				}
 
 				if (parent.Style != null)
@@ -1269,7 +1269,7 @@ namespace Mivoza.Pdf.NetStandard
 
 				// The walk stops as soon as any source on this node supplies the name. Ancestors
 				// are consulted only when the nearer nodes have nothing for it.
-				if (cash.TryGetValue(previousAddress.Value, out value))
+				if (cash.TryGetValue(attributeName.Value, out value))
 				{
 					break;
 				}
@@ -1287,15 +1287,15 @@ namespace Mivoza.Pdf.NetStandard
 		/// point, radii, axis rotation in degrees and the two arc flags. The result is {rx, ry, cx,
 		/// cy, startAngle, sweepAngle}, with angles in degrees and radii possibly enlarged.
 		/// </summary>
-		internal static double[] ArcEndpointToCenter(PdfPoint address, PdfPoint previousAddress, double outputMap, double containerSet, double variableEnabled, bool parentContainer, bool idHandle)
+		internal static double[] ArcEndpointToCenter(PdfPoint startPoint, PdfPoint endPoint, double radiusX, double radiusY, double rotationAngle, bool largeArcFlag, bool sweepFlag)
 		{
 			double[] handle = new double[6];
 
 			//Compute (x1′, y1′) 
-			double x1 = address.X;
-			double y1 = address.Y;
-			double x2 = previousAddress.X;
-			double y2 = previousAddress.Y;
+			double x1 = startPoint.X;
+			double y1 = startPoint.Y;
+			double x2 = endPoint.X;
+			double y2 = endPoint.Y;
 
 			// Half the chord vector, taken from start to end. Rotating it into the ellipse's own
 			// axes gives (x1′, y1′), and every later step works in that frame.
@@ -1303,7 +1303,7 @@ namespace Mivoza.Pdf.NetStandard
 			double yPrim = ((y1 - y2) / 2);
 
 			//convert angle
-			double angleOriginal = variableEnabled;
+			double angleOriginal = rotationAngle;
 			double angle = angleOriginal * Math.PI / 180;
 
 			double cosAngle = Math.Cos(angle);
@@ -1315,10 +1315,10 @@ namespace Mivoza.Pdf.NetStandard
 			double y1Prim = -sinAngle * xPrim + cosAngle * yPrim;
 
 			//Calculate the transformed ellipse radii 
-			outputMap = Math.Abs(outputMap);
-			containerSet = Math.Abs(containerSet);
-			double rx = outputMap;
-			double ry = containerSet;
+			radiusX = Math.Abs(radiusX);
+			radiusY = Math.Abs(radiusY);
+			double rx = radiusX;
+			double ry = radiusY;
 
 			double rxSqr = rx * rx;
 			double rySqr = ry * ry;
@@ -1342,7 +1342,7 @@ namespace Mivoza.Pdf.NetStandard
 
 			// When the two flags are equal, the centre is taken on the negative side of the chord.
 			// Flipping this sign picks the other of the two candidate ellipses.
-			double koef = parentContainer == idHandle ? -1 : 1;
+			double koef = largeArcFlag == sweepFlag ? -1 : 1;
 			double update = (rxSqr * rySqr - rxSqr * y1PrimSqr - rySqr * x1PrimSqr) /
 							(rxSqr * y1PrimSqr + rySqr * x1PrimSqr);
 			// After radius scaling the numerator can come out slightly negative through rounding.
@@ -1394,10 +1394,10 @@ namespace Mivoza.Pdf.NetStandard
 			// The sweep flag forces the direction: without the flag the sweep must be negative,
 			// and with it the sweep must be positive. A full turn is subtracted or added to
 			// satisfy this.
-			if (!idHandle && sweepAngle > 0)
+			if (!sweepFlag && sweepAngle > 0)
 				sweepAngle -= 360;
 			else
-				if (idHandle && sweepAngle < 0)
+				if (sweepFlag && sweepAngle < 0)
 					sweepAngle += 360;
 
 			// C# % keeps the sign of the dividend, so both angles stay in (-360, 360) and keep the

@@ -26,7 +26,7 @@ namespace Mivoza.Pdf.NetStandard
             Initialize(stream, 0L, true, true);
         }
 
-        internal void Initialize(Stream stream, long previousAddress, bool outputMap, bool containerSet)
+        internal void Initialize(Stream stream, long baseOffset, bool readImageData, bool readColorMap)
         {
             BinaryFieldReader bitmapProvider = null;
 
@@ -46,15 +46,15 @@ namespace Mivoza.Pdf.NetStandard
                 uint nextIFDOffset = bitmapProvider.ReadUInt32();
 
                 if (nextIFDOffset <= 0) break;
-                if ((previousAddress + nextIFDOffset) >= stream.Length) break;
-                if (!visitedOffsets.Add(previousAddress + nextIFDOffset)) break;
+                if ((baseOffset + nextIFDOffset) >= stream.Length) break;
+                if (!visitedOffsets.Add(baseOffset + nextIFDOffset)) break;
 
-                stream.Seek(previousAddress + nextIFDOffset, System.IO.SeekOrigin.Begin);
+                stream.Seek(baseOffset + nextIFDOffset, System.IO.SeekOrigin.Begin);
 
                 short entriesCount = bitmapProvider.ReadInt16();
                 if (entriesCount < 0) break;
 
-                TiffFrame entryReader = new TiffFrame(bitmapProvider, !outputMap);
+                TiffFrame entryReader = new TiffFrame(bitmapProvider, !readImageData);
                 this.frames.Add(entryReader);
 
                 while (entriesCount > 0)
@@ -78,7 +78,7 @@ namespace Mivoza.Pdf.NetStandard
                 item.ReadExtraSamples();
             }
 
-            if (outputMap)
+            if (readImageData)
             {
                 foreach (TiffFrame item in this.frames)
                 {
@@ -86,7 +86,7 @@ namespace Mivoza.Pdf.NetStandard
                 }
             }
 
-            if (containerSet)
+            if (readColorMap)
             {
                 foreach (TiffFrame item in this.frames)
                 {
@@ -95,22 +95,22 @@ namespace Mivoza.Pdf.NetStandard
             }
         }
 
-        TiffDirectoryEntry ReadEntry(BinaryFieldReader address)
+        TiffDirectoryEntry ReadEntry(BinaryFieldReader reader)
         {
-            ushort dialogItemFilter = address.ReadUInt16();
+            ushort dialogItemFilter = reader.ReadUInt16();
             if (dialogItemFilter <= 0) return null;
 
 
-            TiffFieldType entryType = (TiffFieldType)address.ReadInt16();
-            int itemCount = address.ReadInt32();
+            TiffFieldType entryType = (TiffFieldType)reader.ReadInt16();
+            int itemCount = reader.ReadInt32();
 
             uint offsetOrValue = 0;
             if ((entryType == TiffFieldType.Short) && (itemCount == 1))
             {
-                offsetOrValue = address.ReadUInt16();
-                address.ReadInt16();
+                offsetOrValue = reader.ReadUInt16();
+                reader.ReadInt16();
             }
-            else offsetOrValue = address.ReadUInt32();
+            else offsetOrValue = reader.ReadUInt32();
 
             TiffDirectoryEntry entry = new TiffDirectoryEntry();
             entry.Tag = (TiffTag)dialogItemFilter;
@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.NetStandard
 
             if (entryType == TiffFieldType.Rational)
             {
-                long originalPosition = address.BaseStream.Position;
-                address.BaseStream.Seek(offsetOrValue, System.IO.SeekOrigin.Begin);
-                uint baseWidth = address.ReadUInt32();
-                uint baseHeight = address.ReadUInt32();
-                address.BaseStream.Position = originalPosition;
+                long originalPosition = reader.BaseStream.Position;
+                reader.BaseStream.Seek(offsetOrValue, System.IO.SeekOrigin.Begin);
+                uint baseWidth = reader.ReadUInt32();
+                uint baseHeight = reader.ReadUInt32();
+                reader.BaseStream.Position = originalPosition;
                 if (baseHeight != 0) entry.RationalValue = (double)baseWidth / (double)baseHeight;
             }
 

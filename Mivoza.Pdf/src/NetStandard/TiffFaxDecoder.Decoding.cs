@@ -59,39 +59,39 @@ namespace Mivoza.Pdf.NetStandard
 			return true;
 		}
 
-		internal bool DecodeRows(byte[] address, int previousAddress, int outputMap, short containerSet)
+		internal bool DecodeRows(byte[] buffer, int offset, int count, short containerSet)
 		{
 			switch (compression)
 			{
 				case TiffCompression.CCITT1D:
 					byteAlignRows = true;
-					return DecodeRle(address, previousAddress, outputMap);
+					return DecodeRle(buffer, offset, count);
 				case TiffCompression.Group3Fax:
-					return Decode2D(address, previousAddress, outputMap);
+					return Decode2D(buffer, offset, count);
 				case TiffCompression.Group4Fax:
-					return DecodeGroup4(address, previousAddress, outputMap);
+					return DecodeGroup4(buffer, offset, count);
 				default:
 					return false;
 			}
 		}
 
-		internal bool AttachMethod(byte[] address, int previousAddress, int outputMap, short containerSet)
+		internal bool AttachMethod(byte[] buffer, int offset, int count, short containerSet)
 		{
-			return DecodeRows(address, previousAddress, outputMap, containerSet);
+			return DecodeRows(buffer, offset, count, containerSet);
 		}
 
-		internal bool DetachMenu(byte[] address, int previousAddress, int outputMap, short containerSet)
+		internal bool DetachMenu(byte[] buffer, int offset, int count, short containerSet)
 		{
-			return DecodeRows(address, previousAddress, outputMap, containerSet);
+			return DecodeRows(buffer, offset, count, containerSet);
 		}
 
-		void AdvanceB1(ref int address)
+		void AdvanceB1(ref int b1)
 		{
 			if (runIndex != rowRunsStart)
 			{
-				while (address <= rowPosition && address < this.width)
+				while (b1 <= rowPosition && b1 < this.width)
 				{
-					address += ReferenceRun(referenceRunIndex) + ReferenceRun(referenceRunIndex + 1);
+					b1 += ReferenceRun(referenceRunIndex) + ReferenceRun(referenceRunIndex + 1);
 					referenceRunIndex += 2;
 				}
 			}
@@ -119,60 +119,60 @@ namespace Mivoza.Pdf.NetStandard
 			return runs[index];
 		}
 
-		static void Swap(ref int address, ref int previousAddress)
+		static void Swap(ref int first, ref int second)
 		{
-			int t = address;
-			address = previousAddress;
-			previousAddress = t;
+			int t = first;
+			first = second;
+			second = t;
 		}
 
-		static bool IsMultipleOf4(int address)
+		static bool IsMultipleOf4(int value)
 		{
-			return address % 4 == 0;
+			return value % 4 == 0;
 		}
 
-		static bool IsEven(int address)
+		static bool IsEven(int value)
 		{
-			return address % 2 == 0;
+			return value % 2 == 0;
 		}
 
-		static void FillBytes(int address, byte[] previousAddress, ref int outputMap, byte containerSet)
+		static void FillBytes(int count, byte[] buffer, ref int offset, byte value)
 		{
-			if (address <= 7 && address > 0)
+			if (count <= 7 && count > 0)
 			{
-				for (int i = address; i > 0; i--)
+				for (int i = count; i > 0; i--)
 				{
-					previousAddress[outputMap + i - 1] = containerSet;
+					buffer[offset + i - 1] = value;
 				}
-				outputMap += address;
+				offset += count;
 			}
 		}
 
-		static void FillRuns(byte[] address, int previousAddress, int[] outputMap, int containerSet, int variableEnabled, int parentContainer)
+		static void FillRuns(byte[] buffer, int offset, int[] runLengths, int runStart, int runEnd, int rowWidth)
 		{
-			if (((variableEnabled - containerSet) & 1) != 0)
+			if (((runEnd - runStart) & 1) != 0)
 			{
-				outputMap[variableEnabled] = 0;
-				variableEnabled++;
+				runLengths[runEnd] = 0;
+				runEnd++;
 			}
 			int addr = 0;
-			while (containerSet < variableEnabled)
+			while (runStart < runEnd)
 			{
-				int l = outputMap[containerSet];
-				if ((((uint)(addr + l) > (uint)parentContainer) | ((uint)l > (uint)parentContainer)))
+				int l = runLengths[runStart];
+				if ((((uint)(addr + l) > (uint)rowWidth) | ((uint)l > (uint)rowWidth)))
 				{
-					outputMap[containerSet] = parentContainer - addr;
-					l = outputMap[containerSet];
+					runLengths[runStart] = rowWidth - addr;
+					l = runLengths[runStart];
 				}
 				if (l != 0)
 				{
-					int i1 = previousAddress + (addr >> 3);
+					int i1 = offset + (addr >> 3);
 					int o1 = addr & 7;
 					if (l > 8 - o1)
 					{
 						if (o1 != 0)
 						{
-							address[i1] &= (byte)(255 << (8 - o1));
+							buffer[i1] &= (byte)(255 << (8 - o1));
 							i1++;
 							l -= 8 - o1;
 						}
@@ -183,7 +183,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								while (r1 != 0 && !IsMultipleOf4(i1))
 								{
-									address[i1] = 0;
+									buffer[i1] = 0;
 									i1++;
 									r1--;
 								}
@@ -191,38 +191,38 @@ namespace Mivoza.Pdf.NetStandard
 								r1 -= y1;
 								for (int ab = y1 + i1; i1 < ab; i1++)
 								{
-									address[i1] = 0;
+									buffer[i1] = 0;
 								}
 							}
-							FillBytes(r1, address, ref i1, (byte)0);
+							FillBytes(r1, buffer, ref i1, (byte)0);
 							l &= 7;
 						}
 						if (l != 0)
 						{
-							address[i1] &= (byte)(255 >> l);
+							buffer[i1] &= (byte)(255 >> l);
 						}
 					}
 					else
 					{
-						address[i1] &= (byte)~(leftBitMasks[l] >> o1);
+						buffer[i1] &= (byte)~(leftBitMasks[l] >> o1);
 					}
-					addr += outputMap[containerSet];
+					addr += runLengths[runStart];
 				}
-				l = outputMap[containerSet + 1];
-				if ((((uint)(addr + l) > (uint)parentContainer) | ((uint)l > (uint)parentContainer)))
+				l = runLengths[runStart + 1];
+				if ((((uint)(addr + l) > (uint)rowWidth) | ((uint)l > (uint)rowWidth)))
 				{
-					outputMap[containerSet + 1] = parentContainer - addr;
-					l = outputMap[containerSet + 1];
+					runLengths[runStart + 1] = rowWidth - addr;
+					l = runLengths[runStart + 1];
 				}
 				if (l != 0)
 				{
-					int o1 = previousAddress + (addr >> 3);
+					int o1 = offset + (addr >> 3);
 					int r1 = addr & 7;
 					if (l > 8 - r1)
 					{
 						if (r1 != 0)
 						{
-							address[o1] |= (byte)(255 >> r1);
+							buffer[o1] |= (byte)(255 >> r1);
 							o1++;
 							l -= 8 - r1;
 						}
@@ -233,7 +233,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								while (y1 != 0 && !IsMultipleOf4(o1))
 								{
-									address[o1] = 255;
+									buffer[o1] = 255;
 									o1++;
 									y1--;
 								}
@@ -241,24 +241,24 @@ namespace Mivoza.Pdf.NetStandard
 								y1 -= ab;
 								for (int ac = ab + o1; o1 < ac; o1++)
 								{
-									address[o1] = 255;
+									buffer[o1] = 255;
 								}
 							}
-							FillBytes(y1, address, ref o1, (byte)255);
+							FillBytes(y1, buffer, ref o1, (byte)255);
 							l &= 7;
 						}
 						if (l != 0)
 						{
-							address[o1] |= (byte)(65280 >> l);
+							buffer[o1] |= (byte)(65280 >> l);
 						}
 					}
 					else
 					{
-						address[o1] |= (byte)(leftBitMasks[l] >> r1);
+						buffer[o1] |= (byte)(leftBitMasks[l] >> r1);
 					}
-					addr += outputMap[containerSet + 1];
+					addr += runLengths[runStart + 1];
 				}
-				containerSet += 2;
+				runStart += 2;
 			}
 		}
 
@@ -267,20 +267,20 @@ namespace Mivoza.Pdf.NetStandard
 			return stripPosition >= stripLength;
 		}
 
-		int PeekBits(int address)
+		int PeekBits(int bits)
 		{
-			return bitBuffer & ((1 << address) - 1);
+			return bitBuffer & ((1 << bits) - 1);
 		}
 
-		void ConsumeBits(int address)
+		void ConsumeBits(int bits)
 		{
-			bitCount -= address;
-			bitBuffer >>= address;
+			bitCount -= bits;
+			bitBuffer >>= bits;
 		}
 
-		bool RefillOneByte(int address)
+		bool RefillOneByte(int bits)
 		{
-			if (bitCount < address)
+			if (bitCount < bits)
 			{
 				if (AtEndOfStrip())
 				{
@@ -288,7 +288,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						return false;
 					}
-					bitCount = address;
+					bitCount = bits;
 				}
 				else
 				{
@@ -300,9 +300,9 @@ namespace Mivoza.Pdf.NetStandard
 			return true;
 		}
 
-		bool RefillTwoBytes(int address)
+		bool RefillTwoBytes(int bits)
 		{
-			if (bitCount < address)
+			if (bitCount < bits)
 			{
 				if (AtEndOfStrip())
 				{
@@ -310,18 +310,18 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						return false;
 					}
-					bitCount = address;
+					bitCount = bits;
 				}
 				else
 				{
 					bitBuffer |= bitOrderTable[stripData[stripPosition]] << bitCount;
 					stripPosition++;
 					bitCount += 8;
-					if (bitCount < address)
+					if (bitCount < bits)
 					{
 						if (AtEndOfStrip())
 						{
-							bitCount = address;
+							bitCount = bits;
 						}
 						else
 						{
@@ -335,34 +335,34 @@ namespace Mivoza.Pdf.NetStandard
 			return true;
 		}
 
-		bool ReadModeCode(out CodeTableEntry address, int previousAddress)
+		bool ReadModeCode(out CodeTableEntry entry, int bits)
 		{
-			if (!RefillOneByte(previousAddress))
+			if (!RefillOneByte(bits))
 			{
-				address = default(CodeTableEntry);
+				entry = default(CodeTableEntry);
 				return false;
 			}
-			address = CodeTableEntry.FromTable(modeCodeTable, PeekBits(previousAddress));
-			ConsumeBits(address.BitLength);
+			entry = CodeTableEntry.FromTable(modeCodeTable, PeekBits(bits));
+			ConsumeBits(entry.BitLength);
 			return true;
 		}
 
-		bool ReadRunCode(out CodeTableEntry address, int previousAddress, bool outputMap)
+		bool ReadRunCode(out CodeTableEntry entry, int bits, bool isBlack)
 		{
-			if (!RefillTwoBytes(previousAddress))
+			if (!RefillTwoBytes(bits))
 			{
-				address = default(CodeTableEntry);
+				entry = default(CodeTableEntry);
 				return false;
 			}
-			if (outputMap)
+			if (isBlack)
 			{
-				address = CodeTableEntry.FromTable(blackCodeTable, PeekBits(previousAddress));
+				entry = CodeTableEntry.FromTable(blackCodeTable, PeekBits(bits));
 			}
 			else
 			{
-				address = CodeTableEntry.FromTable(whiteCodeTable, PeekBits(previousAddress));
+				entry = CodeTableEntry.FromTable(whiteCodeTable, PeekBits(bits));
 			}
-			ConsumeBits(address.BitLength);
+			ConsumeBits(entry.BitLength);
 			return true;
 		}
 
@@ -443,39 +443,39 @@ namespace Mivoza.Pdf.NetStandard
 			return true;
 		}
 
-		bool DecodeRle(byte[] address, int previousAddress, int outputMap)
+		bool DecodeRle(byte[] buffer, int offset, int count)
 		{
 			int y = currentRunsStart;
-			while (outputMap > 0)
+			while (count > 0)
 			{
 				rowPosition = 0;
 				runLength = 0;
 				runIndex = y;
 				if (DecodeRow1D("Fax3DecodeRLE"))
 				{
-					FillRuns(address, previousAddress, runs, y, runIndex, this.width);
+					FillRuns(buffer, offset, runs, y, runIndex, this.width);
 					if (byteAlignRows)
 					{
 						int dx = bitCount - (bitCount & ~7);
 						ConsumeBits(dx);
 					}
-					previousAddress += rowBytes;
-					outputMap -= rowBytes;
+					offset += rowBytes;
+					count -= rowBytes;
 					rowCount++;
 				}
 				else
 				{
-					FillRuns(address, previousAddress, runs, y, runIndex, this.width);
+					FillRuns(buffer, offset, runs, y, runIndex, this.width);
 					return false;
 				}
 			}
 			return true;
 		}
 
-		bool Decode1D(byte[] address, int previousAddress, int outputMap)
+		bool Decode1D(byte[] buffer, int offset, int count)
 		{
 			rowRunsStart = currentRunsStart;
-			while (outputMap > 0)
+			while (count > 0)
 			{
 				rowPosition = 0;
 				runLength = 0;
@@ -483,25 +483,25 @@ namespace Mivoza.Pdf.NetStandard
 				if (!SkipToEol())
 				{
 					FinishRuns("Fax3Decode1D");
-					FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
+					FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
 					return false;
 				}
 				if (!DecodeRow1D("Fax3Decode1D"))
 				{
-					FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
+					FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
 					return false;
 				}
-				FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
-				previousAddress += rowBytes;
-				outputMap -= rowBytes;
+				FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
+				offset += rowBytes;
+				count -= rowBytes;
 				rowCount++;
 			}
 			return true;
 		}
 
-		bool Decode2D(byte[] address, int previousAddress, int outputMap)
+		bool Decode2D(byte[] buffer, int offset, int count)
 		{
-			while (outputMap > 0)
+			while (count > 0)
 			{
 				rowPosition = 0;
 				runLength = 0;
@@ -537,11 +537,11 @@ namespace Mivoza.Pdf.NetStandard
 					}
 					if (flag2)
 					{
-						FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
+						FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
 						AddRun(0);
 						Swap(ref currentRunsStart, ref referenceRunsStart);
-						previousAddress += rowBytes;
-						outputMap -= rowBytes;
+						offset += rowBytes;
+						count -= rowBytes;
 						rowCount++;
 						continue;
 					}
@@ -550,22 +550,22 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					FinishRuns("Fax3Decode2D");
 				}
-				FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
+				FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
 				return false;
 			}
 			return true;
 		}
 
-		void AddRun(int address)
+		void AddRun(int length)
 		{
 			CheckRunSpace();
-			runs[runIndex] = runLength + address;
+			runs[runIndex] = runLength + length;
 			runIndex++;
-			rowPosition += address;
+			rowPosition += length;
 			runLength = 0;
 		}
 
-		void FinishRuns(string address)
+		void FinishRuns(string decoderName)
 		{
 			if (runLength != 0)
 			{
@@ -598,19 +598,19 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		void PublishOutline(string address)
+		void PublishOutline(string decoderName)
 		{
-			FinishRuns(address);
+			FinishRuns(decoderName);
 		}
 
-		bool DecodeRow1D(string address)
+		bool DecodeRow1D(string decoderName)
 		{
 			while (true)
 			{
 				CodeTableEntry site;
 				if (!ReadRunCode(out site, 12, false))
 				{
-					FinishRuns(address);
+					FinishRuns(decoderName);
 					return false;
 				}
 				bool flag = false;
@@ -618,7 +618,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					case 12:
 						eolFound = 1;
-						FinishRuns(address);
+						FinishRuns(decoderName);
 						return true;
 					case 7:
 						AddRun(site.Value);
@@ -630,14 +630,14 @@ namespace Mivoza.Pdf.NetStandard
 						runLength += site.Value;
 						break;
 					default:
-						FinishRuns(address);
+						FinishRuns(decoderName);
 						return true;
 				}
 				if (flag)
 				{
 					if (rowPosition >= this.width)
 					{
-						FinishRuns(address);
+						FinishRuns(decoderName);
 						return true;
 					}
 					bool flag2;
@@ -645,7 +645,7 @@ namespace Mivoza.Pdf.NetStandard
 					{
 						if (!ReadRunCode(out site, 13, true))
 						{
-							FinishRuns(address);
+							FinishRuns(decoderName);
 							return false;
 						}
 						flag2 = false;
@@ -653,7 +653,7 @@ namespace Mivoza.Pdf.NetStandard
 						{
 							case 12:
 								eolFound = 1;
-								FinishRuns(address);
+								FinishRuns(decoderName);
 								return true;
 							case 8:
 								AddRun(site.Value);
@@ -665,14 +665,14 @@ namespace Mivoza.Pdf.NetStandard
 								runLength += site.Value;
 								break;
 							default:
-								FinishRuns(address);
+								FinishRuns(decoderName);
 								return true;
 						}
 					}
 					while (!flag2);
 					if (rowPosition >= this.width)
 					{
-						FinishRuns(address);
+						FinishRuns(decoderName);
 						return true;
 					}
 					if (runs[runIndex - 1] == 0)
@@ -686,7 +686,7 @@ namespace Mivoza.Pdf.NetStandard
 			}
 		}
 
-		bool DecodeRow2D(string address, int previousAddress)
+		bool DecodeRow2D(string decoderName, int b1)
 		{
 			bool ret = false;
 			while (rowPosition < this.width && !ret)
@@ -694,19 +694,19 @@ namespace Mivoza.Pdf.NetStandard
 				CodeTableEntry site;
 				if (!ReadModeCode(out site, 7))
 				{
-					PublishOutline(address);
+					PublishOutline(decoderName);
 					return false;
 				}
 				int f = site.State;
 				switch (f)
 				{
 					case 1:
-						AdvanceB1(ref previousAddress);
-						previousAddress += ReferenceRun(referenceRunIndex);
+						AdvanceB1(ref b1);
+						b1 += ReferenceRun(referenceRunIndex);
 						referenceRunIndex++;
-						runLength += previousAddress - rowPosition;
-						rowPosition = previousAddress;
-						previousAddress += ReferenceRun(referenceRunIndex);
+						runLength += b1 - rowPosition;
+						rowPosition = b1;
+						b1 += ReferenceRun(referenceRunIndex);
 						referenceRunIndex++;
 						break;
 					case 2:
@@ -717,7 +717,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								if (!ReadRunCode(out site, 13, true))
 								{
-									PublishOutline(address);
+									PublishOutline(decoderName);
 									return false;
 								}
 								flag2 = false;
@@ -747,7 +747,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								if (!ReadRunCode(out site, 12, false))
 								{
-									PublishOutline(address);
+									PublishOutline(decoderName);
 									return false;
 								}
 								flag3 = false;
@@ -776,7 +776,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								if (!ReadRunCode(out site, 12, false))
 								{
-									PublishOutline(address);
+									PublishOutline(decoderName);
 									return false;
 								}
 								flag4 = false;
@@ -806,7 +806,7 @@ namespace Mivoza.Pdf.NetStandard
 							{
 								if (!ReadRunCode(out site, 13, true))
 								{
-									PublishOutline(address);
+									PublishOutline(decoderName);
 									return false;
 								}
 								flag5 = false;
@@ -830,26 +830,26 @@ namespace Mivoza.Pdf.NetStandard
 						}
 						if (!ret)
 						{
-							AdvanceB1(ref previousAddress);
+							AdvanceB1(ref b1);
 						}
 						break;
 					case 3:
-						AdvanceB1(ref previousAddress);
-						AddRun(previousAddress - rowPosition);
-						previousAddress += ReferenceRun(referenceRunIndex);
+						AdvanceB1(ref b1);
+						AddRun(b1 - rowPosition);
+						b1 += ReferenceRun(referenceRunIndex);
 						referenceRunIndex++;
 						break;
 					case 4:
-						AdvanceB1(ref previousAddress);
-						AddRun(previousAddress - rowPosition + site.Value);
-						previousAddress += ReferenceRun(referenceRunIndex);
+						AdvanceB1(ref b1);
+						AddRun(b1 - rowPosition + site.Value);
+						b1 += ReferenceRun(referenceRunIndex);
 						referenceRunIndex++;
 						break;
 					case 5:
-						AdvanceB1(ref previousAddress);
-						AddRun(previousAddress - rowPosition - site.Value);
+						AdvanceB1(ref b1);
+						AddRun(b1 - rowPosition - site.Value);
 						referenceRunIndex--;
-						previousAddress -= ReferenceRun(referenceRunIndex);
+						b1 -= ReferenceRun(referenceRunIndex);
 						break;
 					case 6:
 						CheckRunSpace();
@@ -863,7 +863,7 @@ namespace Mivoza.Pdf.NetStandard
 						runIndex++;
 						if (!RefillOneByte(4))
 						{
-							PublishOutline(address);
+							PublishOutline(decoderName);
 							return false;
 						}
 						PeekBits(4);
@@ -882,7 +882,7 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (!RefillOneByte(1))
 					{
-						PublishOutline(address);
+						PublishOutline(decoderName);
 						return false;
 					}
 					if (PeekBits(1) == 0)
@@ -899,13 +899,13 @@ namespace Mivoza.Pdf.NetStandard
 					AddRun(0);
 				}
 			}
-			FinishRuns(address);
+			FinishRuns(decoderName);
 			return true;
 		}
 
-		bool DecodeGroup4(byte[] address, int previousAddress, int outputMap)
+		bool DecodeGroup4(byte[] buffer, int offset, int count)
 		{
-			while (outputMap > 0)
+			while (count > 0)
 			{
 				rowPosition = 0;
 				runLength = 0;
@@ -921,18 +921,18 @@ namespace Mivoza.Pdf.NetStandard
 				}
 				if (flag)
 				{
-					FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
+					FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
 					AddRun(0);
 					Swap(ref currentRunsStart, ref referenceRunsStart);
-					previousAddress += rowBytes;
-					outputMap -= rowBytes;
+					offset += rowBytes;
+					count -= rowBytes;
 					rowCount++;
 				}
 				else
 				{
 					RefillTwoBytes(13);
 					ConsumeBits(13);
-					FillRuns(address, previousAddress, runs, rowRunsStart, runIndex, this.width);
+					FillRuns(buffer, offset, runs, rowRunsStart, runIndex, this.width);
 					return false;
 				}
 			}
@@ -944,17 +944,17 @@ namespace Mivoza.Pdf.NetStandard
 			internal byte State;
 			internal byte BitLength;
 			internal int Value;
-			internal CodeTableEntry(byte address, byte previousAddress, int outputMap)
+			internal CodeTableEntry(byte state, byte bitLength, int value)
 			{
-				this.State = address;
-				this.BitLength = previousAddress;
-				this.Value = outputMap;
+				this.State = state;
+				this.BitLength = bitLength;
+				this.Value = value;
 			}
 
-			internal static CodeTableEntry FromTable(int[] address, int previousAddress)
+			internal static CodeTableEntry FromTable(int[] table, int code)
 			{
-				int a = previousAddress * 3;
-				return new CodeTableEntry((byte)address[a], (byte)address[a + 1], address[a + 2]);
+				int a = code * 3;
+				return new CodeTableEntry((byte)table[a], (byte)table[a + 1], table[a + 2]);
 			}
 		}
 

@@ -49,21 +49,21 @@ namespace Mivoza.Pdf.NetStandard
 		/// Constructor arguments land in fields of different names, shifted by one position, so
 		/// check the mapping below before reordering parameters.
 		/// </summary>
-		internal TiffFaxDecoder(TiffCompression address, int previousAddress, int outputMap, int containerSet, List<byte []> variableEnabled, int parentContainer)
+		internal TiffFaxDecoder(TiffCompression compressionType, int imageWidth, int imageHeight, int stripRowCount, List<byte []> stripBuffers, int bitFillOrder)
 		{
-			compression = address;
+			compression = compressionType;
 
-			this.width = previousAddress;
-			this.height = outputMap;
-			this.rowsPerStrip = containerSet;
-			this.strips = variableEnabled;
-			this.fillOrder = parentContainer;
+			this.width = imageWidth;
+			this.height = imageHeight;
+			this.rowsPerStrip = stripRowCount;
+			this.strips = stripBuffers;
+			this.fillOrder = bitFillOrder;
 			// parentWindow always starts false here.
 			byteAlignRows = false;
 			// Bytes per row, rounding up so a partial trailing byte still counts: previousAddress
 			// 10 gives (10 + 7) / 8 = 2. This assumes previousAddress is a bit count per row; a
 			// zero gives 0 and a negative value can give 0 or less.
-			this.rowBytes = (previousAddress + 7) / 8;
+			this.rowBytes = (imageWidth + 7) / 8;
 		}
 	}
 }

@@ -18,9 +18,9 @@ namespace Mivoza.Pdf.NetStandard
 			this.baseEncoding = baseEncoding;
 		}
 
-		internal override void AddMapping(int address, string previousAddress)
+		internal override void AddMapping(int code, string text)
 		{
-			map[address] = previousAddress;
+			map[code] = text;
 		}
 
 		/// <summary>
@@ -57,26 +57,26 @@ namespace Mivoza.Pdf.NetStandard
 			return SizeOf(code) == 2;
 		}
 
-		internal override int GetCode(char address)
+		internal override int GetCode(char character)
 		{
 			foreach (KeyValuePair<int, string> pair in map)
 			{
-				if (pair.Value.Length == 1 && pair.Value[0] == address)
+				if (pair.Value.Length == 1 && pair.Value[0] == character)
 				{
 					return pair.Key;
 				}
 			}
-			return baseEncoding != null ? baseEncoding.GetCode(address) : -1;
+			return baseEncoding != null ? baseEncoding.GetCode(character) : -1;
 		}
 
-		internal override char[] GetCharacters(int address)
+		internal override char[] GetCharacters(int code)
 		{
 			string text;
-			if (map.TryGetValue(address, out text))
+			if (map.TryGetValue(code, out text))
 			{
 				return text.ToCharArray();
 			}
-			return baseEncoding != null && address < 256 ? baseEncoding.GetCharacters(address) : null;
+			return baseEncoding != null && code < 256 ? baseEncoding.GetCharacters(code) : null;
 		}
 	}
 }

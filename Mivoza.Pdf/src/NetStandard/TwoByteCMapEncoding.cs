@@ -17,46 +17,46 @@ namespace Mivoza.Pdf.NetStandard
 		{
 		}
 
-		internal override void AddMapping(int address, string previousAddress)
+		internal override void AddMapping(int code, string text)
 		{
-			map[address] = previousAddress;
-			if (!string.IsNullOrEmpty(previousAddress) && !reverse.ContainsKey(previousAddress[0]))
+			map[code] = text;
+			if (!string.IsNullOrEmpty(text) && !reverse.ContainsKey(text[0]))
 			{
-				reverse[previousAddress[0]] = address;
+				reverse[text[0]] = code;
 			}
 		}
 
-		internal override int GetCode(char address)
+		internal override int GetCode(char character)
 		{
 			int code;
-			return reverse.TryGetValue(address, out code) ? code : -1;
+			return reverse.TryGetValue(character, out code) ? code : -1;
 		}
 
-		internal override char[] GetCharacters(int address)
+		internal override char[] GetCharacters(int code)
 		{
 			string text;
-			return map.TryGetValue(address, out text) ? text.ToCharArray() : null;
+			return map.TryGetValue(code, out text) ? text.ToCharArray() : null;
 		}
 
-		internal override byte[] Encode(string address)
+		internal override byte[] Encode(string text)
 		{
-			if (address == null)
+			if (text == null)
 			{
 				return null;
 			}
-			byte[] bytes = new byte[2 * address.Length];
-			Encode(address, bytes, 0);
+			byte[] bytes = new byte[2 * text.Length];
+			Encode(text, bytes, 0);
 			return bytes;
 		}
 
-		internal override int Encode(string address, byte[] previousAddress, int outputMap)
+		internal override int Encode(string text, byte[] buffer, int offset)
 		{
 			int count = 0;
-			for (int i = 0; i < address.Length && outputMap + 2 * i + 1 < previousAddress.Length; i++)
+			for (int i = 0; i < text.Length && offset + 2 * i + 1 < buffer.Length; i++)
 			{
-				int code = GetCode(address[i]);
-				previousAddress[outputMap + 2 * i] = (byte)(code >> 8);
-				previousAddress[outputMap + 2 * i + 1] = (byte)code;
+				int code = GetCode(text[i]);
+				buffer[offset + 2 * i] = (byte)(code >> 8);
+				buffer[offset + 2 * i + 1] = (byte)code;
 				count += 2;
 			}
 			return count;
@@ -65,12 +65,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The glyphs of a string of two-byte codes.
 		/// </summary>
-		internal virtual List<PdfTextGlyph> DecodeGlyphs(byte[] address)
+		internal virtual List<PdfTextGlyph> DecodeGlyphs(byte[] bytes)
 		{
 			List<PdfTextGlyph> glyphs = new List<PdfTextGlyph>();
-			for (int i = 0; i + 1 < address.Length; i += 2)
+			for (int i = 0; i + 1 < bytes.Length; i += 2)
 			{
-				int code = address[i] * 256 + address[i + 1];
+				int code = bytes[i] * 256 + bytes[i + 1];
 				char[] text = GetCharacters(code);
 				glyphs.Add(new PdfTextGlyph() { Offset = code, Length = 2, Text = text != null ? new string(text) : "" });
 			}
@@ -80,12 +80,12 @@ namespace Mivoza.Pdf.NetStandard
 		/// <summary>
 		/// The text of a string of two-byte codes.
 		/// </summary>
-		internal virtual string DecodeText(byte[] address)
+		internal virtual string DecodeText(byte[] bytes)
 		{
 			StringBuilder text = new StringBuilder();
-			for (int i = 0; i + 1 < address.Length; i += 2)
+			for (int i = 0; i + 1 < bytes.Length; i += 2)
 			{
-				text.Append(GetCharacters(address[i] * 256 + address[i + 1]));
+				text.Append(GetCharacters(bytes[i] * 256 + bytes[i + 1]));
 			}
 			return text.ToString();
 		}

@@ -158,7 +158,7 @@ namespace Mivoza.Pdf.PdfFunctions
 
         #region Methods
 
-        internal virtual void ConvertToGray(PdfColorSpace address)
+        internal virtual void ConvertToGray(PdfColorSpace colorSpace)
         {
         }
 
