@@ -167,7 +167,7 @@ namespace Mivoza.Pdf.Rendering
 
         internal void BeginRender(PdfRenderingSurface surface, BoundingBox pageImageBounds, PdfStandardRectangle pageBox, PdfStandardRectangle visibleBox, PdfRendererSettings settings, int rotation, double userUnit)
         {
-            // The parameters shadow the fields. Here containerSet is the visible box, stored in
+            // The parameters shadow the fields. Here visibleBox is the visible box, stored in
             // the field as LLX, LLY, URX, URY.
             this.visibleArea        = new double[] { visibleBox.LLX, visibleBox.LLY, visibleBox.URX, visibleBox.URY };
 
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Rendering
             }
             var initialMatrix           = this.graphicRenderer.GetRenderingMatrix(pageBox.LLX, pageBox.LLY, pageBox.URX, pageBox.URY, rotation);
             
-            // The scale folds in idHandle. With idHandle 2 at 144 DPI, the factor is 2 * 144 / 72
+            // The scale folds in userUnit. With userUnit 2 at 144 DPI, the factor is 2 * 144 / 72
             // = 4.
             this.graphicRenderer.Init(surface, initialMatrix, pageImageBounds, pageBox, rotation, userUnit * settings.DpiX / 72d, userUnit * settings.DpiY / 72d, settings.SnapRectanglesToGrid);
         }

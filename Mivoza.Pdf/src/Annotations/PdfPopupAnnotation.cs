@@ -68,7 +68,7 @@ namespace Mivoza.Pdf.Annotations
 
 		internal void SetParent(PdfAnnotation parentAnnotation)
 		{
-			// Writes the parent's dictionary as the Parent entry, so the address must not be null.
+			// Writes the parent's dictionary as the Parent entry, so the parentAnnotation must not be null.
 			AnnotationDictionary[PdfNames.Parent] = parentAnnotation.AnnotationDictionary;
 			parent = parentAnnotation;
 		}

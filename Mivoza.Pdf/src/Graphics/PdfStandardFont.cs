@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Graphics
             }
             else
             {
-                // previousAddress is only used by the CjkStandardFont path; built-in faces
+                // writeMappedBytesOnly is only used by the CjkStandardFont path; built-in faces
                 // ignore it.
                 return coreFont.EncodeStringOperand(text, writeMappedBytesOnly);
             }

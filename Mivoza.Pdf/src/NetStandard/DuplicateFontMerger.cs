@@ -160,7 +160,7 @@ namespace Mivoza.Pdf.NetStandard
             }
 
             // For composite fonts, the descriptor and widths checks move to the first descendant
-            // font. A DescendantFonts entry that is not a dictionary leaves address null, and the
+            // font. A DescendantFonts entry that is not a dictionary leaves font null, and the
             // next index would then fail.
             if (pdfCosArray != null && pdfCosArray2 != null)
             {

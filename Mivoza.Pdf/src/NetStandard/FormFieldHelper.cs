@@ -754,7 +754,7 @@ namespace Mivoza.Pdf.NetStandard
 
         internal static void FlattenAnnotation(Annotations.PdfAnnotation annotation, PdfCosDictionary dictionary, System.IO.Stream stream, bool skipEmptyTextFields)
         {
-            // When containerSet is true, a text field whose value is empty is flattened only if
+            // When skipEmptyTextFields is true, a text field whose value is empty is flattened only if
             // its /MK entry has a background or border colour. Otherwise nothing would be drawn,
             // so the method returns early.
             if ((skipEmptyTextFields))

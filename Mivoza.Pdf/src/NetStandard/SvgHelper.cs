@@ -270,8 +270,8 @@ namespace Mivoza.Pdf.NetStandard
 				{
 					if (!uri.StartsWith("http"))
 					{
-						// Relative paths are resolved against outputMap by plain concatenation, so
-						// outputMap must already end with a separator.
+						// Relative paths are resolved against baseFolder by plain concatenation, so
+						// baseFolder must already end with a separator.
 						if (baseFolder != null) uri = baseFolder + uri;
 
 						// When a base folder is given, the combined path must stay inside it after

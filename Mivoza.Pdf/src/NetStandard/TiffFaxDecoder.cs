@@ -60,8 +60,8 @@ namespace Mivoza.Pdf.NetStandard
 			this.fillOrder = bitFillOrder;
 			// parentWindow always starts false here.
 			byteAlignRows = false;
-			// Bytes per row, rounding up so a partial trailing byte still counts: previousAddress
-			// 10 gives (10 + 7) / 8 = 2. This assumes previousAddress is a bit count per row; a
+			// Bytes per row, rounding up so a partial trailing byte still counts: imageWidth
+			// 10 gives (10 + 7) / 8 = 2. This assumes imageWidth is a bit count per row; a
 			// zero gives 0 and a negative value can give 0 or less.
 			this.rowBytes = (imageWidth + 7) / 8;
 		}

@@ -187,7 +187,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
                 if (cellX1 != cellX2)
                 {
-                    // outputMap has already moved by delta, so this is 256 times the whole dy, and
+                    // fracY1 has already moved by delta, so this is 256 times the whole dy, and
                     // lift is the dy per fully crossed cell.
                     product = 0x100 * (fracY2 - fracY1 + delta);
                     int lift = product / deltaX;
@@ -492,7 +492,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
         internal RasterCell RowCells(uint row)
         {
-            // Valid only after SortCells, and address must lie between the minimum and maximum
+            // Valid only after SortCells, and row must lie between the minimum and maximum
             // row.
             return this.rows[row - this.MinY];
         }

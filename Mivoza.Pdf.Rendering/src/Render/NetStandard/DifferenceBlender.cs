@@ -15,8 +15,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             {
-                // outputMap is the pixel count. Each of the destination, source and mask is read
-                // from its own start offset, so the caller must ensure all three hold outputMap
+                // count is the pixel count. Each of the destination, source and mask is read
+                // from its own start offset, so the caller must ensure all three hold count
                 // pixels from there.
                 for (int i = 0; i < count; i++)
                 {

@@ -27,8 +27,8 @@ namespace Mivoza.Pdf.Render.NetStandard
             int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // Pins the destination, source and mask arrays so raw pointers can walk them. Offsets
-            // are not range-checked, so the caller must keep previousAddress, variableEnabled and
-            // idHandle plus outputMap inside each array.
+            // are not range-checked, so the caller must keep destinationOffset, variableEnabled and
+            // maskOffset plus count inside each array.
             fixed (int* pa = destination)
             fixed (int* pv = source)
             fixed (byte* pd = parentContainer)
@@ -278,7 +278,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                             mg = (byte)((ng1 * mi + 255) >> 8);
                             mb = (byte)((nb1 * mi + 255) >> 8);
 
-                            // The destination is indexed at 4*i, so previousAddress is a byte
+                            // The destination is indexed at 4*i, so destinationOffset is a byte
                             // offset, not a pixel offset.
                             br = pvs[4 * i];
                             bg = pvs[4 * i + 1];
@@ -617,7 +617,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte[] variableEnabled, int parentContainer)
         {
             byte ba, na, mr, mg, mi;
-            // The gray value is the low byte of containerSet; the alpha is read from the next byte
+            // The gray value is the low byte of source; the alpha is read from the next byte
             // inside the loop.
             byte ng1 = (byte)((source) & 0xFF);
 

@@ -25,7 +25,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             int variableEnabled, byte[] parentContainer, int maskOffset)
         {
             // Pins the buffers for pointer access. The caller must keep every offset plus
-            // outputMap inside its array, because the indexing is not checked.
+            // count inside its array, because the indexing is not checked.
             fixed (int* pa = destination)
             fixed (int* pv = source)
             fixed (byte* pd = parentContainer)

@@ -19,7 +19,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
 		{
-			// Each overload walks outputMap pixels; a zero mask byte leaves the pixel untouched,
+			// Each overload walks count pixels; a zero mask byte leaves the pixel untouched,
 			// so only covered pixels are ever read or written.
 			for (int j = 0; j < count; j++)
 			{
