@@ -14,47 +14,47 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Overloads a mode does not override throw NotSupportedException, so calling a layout the
         /// mode lacks fails loudly.
         /// </summary>
-        internal virtual void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal virtual void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal virtual void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
 
-        internal virtual void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal virtual void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             throw new NotSupportedException();
         }
@@ -63,7 +63,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// This overload has an empty body, so a mode that does not override it silently leaves the
         /// destination unchanged.
         /// </summary>
-        internal virtual void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal virtual void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
         }
     }

@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed per-pixel source onto a packed destination, with alpha in bits 24-31 and red,
         /// green and blue below it.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -23,17 +23,17 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcBlue = 0;
             for (int i = 0; i < count; i++)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    srcAlpha = (byte)((source[variableEnabled + i] >> 24) & 255);
-                    srcRed = (byte)((source[variableEnabled + i] >> 16) & 255);
-                    srcGreen = (byte)((source[variableEnabled + i] >> 8) & 255);
-                    srcBlue = (byte)(source[variableEnabled + i] & 255);
+                    srcAlpha = (byte)((source[sourceOffset + i] >> 24) & 255);
+                    srcRed = (byte)((source[sourceOffset + i] >> 16) & 255);
+                    srcGreen = (byte)((source[sourceOffset + i] >> 8) & 255);
+                    srcBlue = (byte)(source[sourceOffset + i] & 255);
 
                     // Scaling is skipped at full coverage, so a mask of 255 keeps the source alpha
                     // exact. The rounding formula also returns 255 for 255 * 255.
-                    if (parentContainer[maskOffset + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -75,7 +75,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour with the same formula. Only the alpha is scaled by the mask, and the
         /// colour channels are used unscaled.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -88,13 +88,13 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             for (int i = 0; i < count; i++)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     // The alpha is reloaded from the colour each pixel, because the previous
                     // pixel's mask scaling overwrote it.
                     srcAlpha = (byte)((source >> 24) & 255);
-                    if (variableEnabled[parentContainer + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
                     if (srcAlpha != 0)
                     {
                         dstAlpha = (byte)((destination[destinationOffset + i] >> 24) & 255);
@@ -124,7 +124,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Four-channel R, G, B, A source onto a four-channel destination, four bytes per pixel,
         /// using the second formula.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -136,16 +136,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcBlue = 0;
             for (int i = 0; i < count; i++)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    srcRed = source[variableEnabled + i * 4];
-                    srcGreen = source[variableEnabled + i * 4 + 1];
-                    srcBlue = source[variableEnabled + i * 4 + 2];
-                    srcAlpha = source[variableEnabled + i * 4 + 3];
+                    srcRed = source[sourceOffset + i * 4];
+                    srcGreen = source[sourceOffset + i * 4 + 1];
+                    srcBlue = source[sourceOffset + i * 4 + 2];
+                    srcAlpha = source[sourceOffset + i * 4 + 3];
 
                     // The mask scales only the source alpha, never the source colour channels.
-                    if (parentContainer[maskOffset + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -178,7 +178,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid packed colour onto a four-channel R, G, B, A buffer, using the second formula.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -191,12 +191,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             for (int i = 0; i < count; i++)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     srcAlpha = (byte)((source >> 24) & 255);
 
-                    if (variableEnabled[parentContainer + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -231,7 +231,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// fixed at 255, so inverseDstAlpha is always 0 and only the source's complement weights
         /// the destination.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstRed = 0;
@@ -243,15 +243,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcBlue = 0;
             for (int i = 0; i < count; i++)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    srcRed = source[variableEnabled + i * 4];
-                    srcGreen = source[variableEnabled + i * 4 + 1];
-                    srcBlue = source[variableEnabled + i * 4 + 2];
-                    srcAlpha = source[variableEnabled + i * 4 + 3];
+                    srcRed = source[sourceOffset + i * 4];
+                    srcGreen = source[sourceOffset + i * 4 + 1];
+                    srcBlue = source[sourceOffset + i * 4 + 2];
+                    srcAlpha = source[sourceOffset + i * 4 + 3];
 
-                    if (parentContainer[maskOffset + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -282,7 +282,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid colour onto a three-channel destination that is treated as opaque.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstRed = 0;
@@ -297,7 +297,7 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte colorBlue = (byte)(source & 255);
             for (int i = 0; i < count; i++)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     srcAlpha = (byte)((source >> 24) & 255);
                     srcRed = colorRed;
@@ -307,12 +307,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                     // Unlike the other solid overloads, a partial mask here scales the colour
                     // channels as well as the alpha. For example, a mask of 128 with red 255 gives
                     // (32640 + 255) >> 8 = 128.
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        srcRed = (byte)((srcRed * variableEnabled[parentContainer + i] + 255) >> 8);
-                        srcGreen = (byte)((srcGreen * variableEnabled[parentContainer + i] + 255) >> 8);
-                        srcBlue = (byte)((srcBlue * variableEnabled[parentContainer + i] + 255) >> 8);
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                        srcRed = (byte)((srcRed * mask[maskOffset + i] + 255) >> 8);
+                        srcGreen = (byte)((srcGreen * mask[maskOffset + i] + 255) >> 8);
+                        srcBlue = (byte)((srcBlue * mask[maskOffset + i] + 255) >> 8);
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (srcAlpha != 0)
                     {
@@ -343,7 +343,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source, two bytes per pixel, onto a plain gray destination. The
         /// destination alpha is fixed at 255 because the buffer stores none.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte srcAlpha = 0;
@@ -351,13 +351,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcGray = 0;
             for (int i = 0; i < count; i++)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    srcGray = source[variableEnabled + i * 2];
-                    srcAlpha = source[variableEnabled + i * 2 + 1];
+                    srcGray = source[sourceOffset + i * 2];
+                    srcAlpha = source[sourceOffset + i * 2 + 1];
 
-                    if (parentContainer[maskOffset + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -378,7 +378,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour (gray in bits 0-7, alpha in 8-15) onto a plain gray destination
         /// treated as opaque.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstGray = 0;
@@ -387,13 +387,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcGray = (byte)(source & 255);
             for (int i = 0; i < count; i++)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     // The alpha is restored from the colour each pixel, because mask scaling
                     // overwrites srcAlpha.
                     srcAlpha = colorAlpha;
-                    if (variableEnabled[parentContainer + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -414,7 +414,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source onto a gray-with-alpha destination, both gray then alpha. The
         /// destination alpha is updated with the union formula.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
@@ -422,12 +422,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte srcGray = 0;
             for (int i = 0; i < count; i++)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    srcGray = source[variableEnabled + i * 2];
-                    srcAlpha = source[variableEnabled + i * 2 + 1];
-                    if (parentContainer[maskOffset + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                    srcGray = source[sourceOffset + i * 2];
+                    srcAlpha = source[sourceOffset + i * 2 + 1];
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
 
                     if (srcAlpha != 0)
                     {
@@ -453,7 +453,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour onto a gray-with-alpha buffer. The initial destination alpha of 255 is
         /// replaced by each pixel's stored alpha before use.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte dstAlpha = byte.MaxValue;
             byte dstGray = 0;
@@ -463,11 +463,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             for (int i = 0; i < count; i++)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     srcAlpha = colorAlpha;
-                    if (variableEnabled[parentContainer + i] < 255)
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                    if (mask[maskOffset + i] < 255)
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + i] + 255) >> 8);
                     if (srcAlpha != 0)
                     {
                         dstGray = destination[destinationOffset + i * 2];

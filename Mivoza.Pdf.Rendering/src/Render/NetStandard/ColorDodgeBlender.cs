@@ -20,7 +20,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// blue. Both rows and the mask start at their own offsets and advance one element per
         /// pixel.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -34,18 +34,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // The stride is one element because each int holds a whole pixel.
                 index = i * 1;
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sa = (byte)((source[variableEnabled + index] >> 24) & 0xFF);
-                    sr = (byte)((source[variableEnabled + index] >> 16) & 0xFF);
-                    sg = (byte)((source[variableEnabled + index] >> 8) & 0xFF);
-                    sb = (byte)((source[variableEnabled + index]) & 0xFF);
+                    sa = (byte)((source[sourceOffset + index] >> 24) & 0xFF);
+                    sr = (byte)((source[sourceOffset + index] >> 16) & 0xFF);
+                    sg = (byte)((source[sourceOffset + index] >> 8) & 0xFF);
+                    sb = (byte)((source[sourceOffset + index]) & 0xFF);
                     // Partial coverage scales only the source alpha, rounding up by adding 255
                     // before the shift. For example, alpha 200 under mask 128 gives (25600 + 255)
                     // >> 8 = 100. A full mask of 255 leaves alpha unchanged.
-                    if (parentContainer[maskOffset + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)(((sa * parentContainer[maskOffset + i]) + 255) >> 8);
+                        sa = (byte)(((sa * mask[maskOffset + i]) + 255) >> 8);
                     }
                     // A zero effective alpha leaves the destination untouched. This check also
                     // guards the later divisions by sa.
@@ -90,7 +90,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same blend with one packed colour for every pixel. The colour is unpacked again for each
         /// pixel because the mask step overwrites sa.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -103,15 +103,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 1;
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     sa = (byte)((source >> 24) & 0xFF);
                     sr = (byte)((source >> 16) & 0xFF);
                     sg = (byte)((source >> 8) & 0xFF);
                     sb = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)(((sa * variableEnabled[parentContainer + i]) + 255) >> 8);
+                        sa = (byte)(((sa * mask[maskOffset + i]) + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Byte rows hold four bytes per pixel in R, G, B, A order, in both source and destination,
         /// so index is i * 4 for each.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -155,15 +155,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 4;
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sr = source[variableEnabled + index];
-                    sg = source[variableEnabled + index + 1];
-                    sb = source[variableEnabled + index + 2];
-                    sa = source[variableEnabled + index + 3];
-                    if (parentContainer[maskOffset + i] < 255)
+                    sr = source[sourceOffset + index];
+                    sg = source[sourceOffset + index + 1];
+                    sb = source[sourceOffset + index + 2];
+                    sa = source[sourceOffset + index + 3];
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)((sa * parentContainer[maskOffset + i] + 255) >> 8);
+                        sa = (byte)((sa * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -197,7 +197,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Single packed colour in alpha-high ARGB order, blended into a destination row of four
         /// bytes per pixel in R, G, B, A order.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -210,15 +210,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 4;
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     sa = (byte)((source >> 24) & 0xFF);
                     sr = (byte)((source >> 16) & 0xFF);
                     sg = (byte)((source >> 8) & 0xFF);
                     sb = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)((sa * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sa = (byte)((sa * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -254,7 +254,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// four bytes per pixel, so it advances by i &lt;&lt; 2 while the destination advances by i
         /// * 3. No alpha is written back.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -267,15 +267,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 3;
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sr = source[variableEnabled + (i << 2)];
-                    sg = source[variableEnabled + (i << 2) + 1];
-                    sb = source[variableEnabled + (i << 2) + 2];
-                    byte destinationAlpha = source[variableEnabled + (i << 2) + 3];
-                    if (parentContainer[maskOffset + i] < 255)
+                    sr = source[sourceOffset + (i << 2)];
+                    sg = source[sourceOffset + (i << 2) + 1];
+                    sb = source[sourceOffset + (i << 2) + 2];
+                    byte destinationAlpha = source[sourceOffset + (i << 2) + 3];
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -308,7 +308,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed single colour onto a three-byte destination with no alpha. The unpacked source
         /// alpha goes into destinationAlpha, which is the source alpha despite its name.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -321,15 +321,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 3;
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     byte destinationAlpha = (byte)((source >> 24) & 0xFF);
                     sr = (byte)((source >> 16) & 0xFF);
                     sg = (byte)((source >> 8) & 0xFF);
                     sb = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -360,7 +360,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Grey rows: the source has two bytes per pixel (grey, then alpha) and the destination has
         /// one opaque grey byte per pixel.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -370,13 +370,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             for (; i < count; ++i)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sr = source[variableEnabled + (i << 1)];
-                    destinationAlpha = source[variableEnabled + (i << 1) + 1];
-                    if (parentContainer[maskOffset + i] < 255)
+                    sr = source[sourceOffset + (i << 1)];
+                    destinationAlpha = source[sourceOffset + (i << 1) + 1];
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -397,7 +397,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// A single grey colour packed with grey in the low byte and alpha in the next byte. The
         /// upper bytes are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -407,13 +407,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             for (; i < count; ++i)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     destinationAlpha = (byte)((source >> 8) & 0xFF);
                     sr = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {

@@ -21,7 +21,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed 32-bit ARGB source row onto a packed destination row.
         /// </summary>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count,
-            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -34,20 +34,20 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 1;
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sa = (byte)((source[variableEnabled + index] >> 24) & 0xFF);
-                    sr = (byte)((source[variableEnabled + index] >> 16) & 0xFF);
-                    sg = (byte)((source[variableEnabled + index] >> 8) & 0xFF);
-                    sb = (byte)((source[variableEnabled + index]) & 0xFF);
+                    sa = (byte)((source[sourceOffset + index] >> 24) & 0xFF);
+                    sr = (byte)((source[sourceOffset + index] >> 16) & 0xFF);
+                    sg = (byte)((source[sourceOffset + index] >> 8) & 0xFF);
+                    sb = (byte)((source[sourceOffset + index]) & 0xFF);
                     // Colour channels are scaled along with alpha. This keeps them proportional to
                     // the reduced coverage before the min against the destination.
-                    if (parentContainer[maskOffset + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)(((sa * parentContainer[maskOffset + i]) + 255) >> 8);
-                        sr = (byte)(((sr * parentContainer[maskOffset + i]) + 255) >> 8);
-                        sg = (byte)(((sg * parentContainer[maskOffset + i]) + 255) >> 8);
-                        sb = (byte)(((sb * parentContainer[maskOffset + i]) + 255) >> 8);
+                        sa = (byte)(((sa * mask[maskOffset + i]) + 255) >> 8);
+                        sr = (byte)(((sr * mask[maskOffset + i]) + 255) >> 8);
+                        sg = (byte)(((sg * mask[maskOffset + i]) + 255) >> 8);
+                        sb = (byte)(((sb * mask[maskOffset + i]) + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -74,7 +74,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Single packed ARGB colour; it is rescaled from the original for each pixel.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -87,18 +87,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 1;
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     sa = (byte)((source >> 24) & 0xFF);
                     sr = (byte)((source >> 16) & 0xFF);
                     sg = (byte)((source >> 8) & 0xFF);
                     sb = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)(((sa * variableEnabled[parentContainer + i]) + 255) >> 8);
-                        sr = (byte)(((sr * variableEnabled[parentContainer + i]) + 255) >> 8);
-                        sg = (byte)(((sg * variableEnabled[parentContainer + i]) + 255) >> 8);
-                        sb = (byte)(((sb * variableEnabled[parentContainer + i]) + 255) >> 8);
+                        sa = (byte)(((sa * mask[maskOffset + i]) + 255) >> 8);
+                        sr = (byte)(((sr * mask[maskOffset + i]) + 255) >> 8);
+                        sg = (byte)(((sg * mask[maskOffset + i]) + 255) >> 8);
+                        sb = (byte)(((sb * mask[maskOffset + i]) + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -121,7 +121,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Four bytes per pixel in R, G, B, A order on both sides.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -134,18 +134,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 4;
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sr = source[variableEnabled + index];
-                    sg = source[variableEnabled + index + 1];
-                    sb = source[variableEnabled + index + 2];
-                    sa = source[variableEnabled + index + 3];
-                    if (parentContainer[maskOffset + i] < 255)
+                    sr = source[sourceOffset + index];
+                    sg = source[sourceOffset + index + 1];
+                    sb = source[sourceOffset + index + 2];
+                    sa = source[sourceOffset + index + 3];
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)((sa * parentContainer[maskOffset + i] + 255) >> 8);
-                        sr = (byte)((sr * parentContainer[maskOffset + i] + 255) >> 8);
-                        sg = (byte)((sg * parentContainer[maskOffset + i] + 255) >> 8);
-                        sb = (byte)((sb * parentContainer[maskOffset + i] + 255) >> 8);
+                        sa = (byte)((sa * mask[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * mask[maskOffset + i] + 255) >> 8);
+                        sg = (byte)((sg * mask[maskOffset + i] + 255) >> 8);
+                        sb = (byte)((sb * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -171,7 +171,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Packed ARGB colour onto a destination of four bytes per pixel in R, G, B, A order.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             int i = 0;
             int index;
@@ -184,18 +184,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 4;
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     sa = (byte)((source >> 24) & 0xFF);
                     sr = (byte)((source >> 16) & 0xFF);
                     sg = (byte)((source >> 8) & 0xFF);
                     sb = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        sa = (byte)((sa * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sg = (byte)((sg * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sb = (byte)((sb * variableEnabled[parentContainer + i] + 255) >> 8);
+                        sa = (byte)((sa * mask[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * mask[maskOffset + i] + 255) >> 8);
+                        sg = (byte)((sg * mask[maskOffset + i] + 255) >> 8);
+                        sb = (byte)((sb * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (sa != 0)
                     {
@@ -222,7 +222,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Opaque destination with three bytes per pixel: sa is 255, so rs is 0 and only the
         /// destination keeps its uncovered part. The source advances four bytes per pixel.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -235,18 +235,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 3;
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sr = source[variableEnabled + (i << 2)];
-                    sg = source[variableEnabled + (i << 2) + 1];
-                    sb = source[variableEnabled + (i << 2) + 2];
-                    destinationAlpha = source[variableEnabled + (i << 2) + 3];
-                    if (parentContainer[maskOffset + i] < 255)
+                    sr = source[sourceOffset + (i << 2)];
+                    sg = source[sourceOffset + (i << 2) + 1];
+                    sb = source[sourceOffset + (i << 2) + 2];
+                    destinationAlpha = source[sourceOffset + (i << 2) + 3];
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
-                        sr = (byte)((sr * parentContainer[maskOffset + i] + 255) >> 8);
-                        sg = (byte)((sg * parentContainer[maskOffset + i] + 255) >> 8);
-                        sb = (byte)((sb * parentContainer[maskOffset + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * mask[maskOffset + i] + 255) >> 8);
+                        sg = (byte)((sg * mask[maskOffset + i] + 255) >> 8);
+                        sb = (byte)((sb * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -270,7 +270,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Packed colour onto a three-byte opaque destination. destinationAlpha holds the source
         /// alpha after the mask.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -283,18 +283,18 @@ namespace Mivoza.Pdf.Render.NetStandard
             for (; i < count; ++i)
             {
                 index = i * 3;
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     destinationAlpha = (byte)((source >> 24) & 0xFF);
                     sr = (byte)((source >> 16) & 0xFF);
                     sg = (byte)((source >> 8) & 0xFF);
                     sb = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sg = (byte)((sg * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sb = (byte)((sb * variableEnabled[parentContainer + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * mask[maskOffset + i] + 255) >> 8);
+                        sg = (byte)((sg * mask[maskOffset + i] + 255) >> 8);
+                        sb = (byte)((sb * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -318,7 +318,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Grey with an alpha source onto a one-byte grey destination. Here both the alpha and
         /// the grey value are scaled by the mask.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -328,14 +328,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             for (; i < count; ++i)
             {
-                if (parentContainer[maskOffset + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
-                    sr = source[variableEnabled + (i << 1)];
-                    destinationAlpha = source[variableEnabled + (i << 1) + 1];
-                    if (parentContainer[maskOffset + i] < 255)
+                    sr = source[sourceOffset + (i << 1)];
+                    destinationAlpha = source[sourceOffset + (i << 1) + 1];
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * parentContainer[maskOffset + i] + 255) >> 8);
-                        sr = (byte)((sr * parentContainer[maskOffset + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {
@@ -353,7 +353,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// A grey colour packed with grey in the low byte and alpha in the next byte. The upper
         /// bytes are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source, byte[] mask, int maskOffset)
         {
             byte sa = 0xFF;
             int i = 0;
@@ -363,14 +363,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nri, rr;
             for (; i < count; ++i)
             {
-                if (variableEnabled[parentContainer + i] != 0)
+                if (mask[maskOffset + i] != 0)
                 {
                     destinationAlpha = (byte)((source >> 8) & 0xFF);
                     sr = (byte)((source) & 0xFF);
-                    if (variableEnabled[parentContainer + i] < 255)
+                    if (mask[maskOffset + i] < 255)
                     {
-                        destinationAlpha = (byte)((destinationAlpha * variableEnabled[parentContainer + i] + 255) >> 8);
-                        sr = (byte)((sr * variableEnabled[parentContainer + i] + 255) >> 8);
+                        destinationAlpha = (byte)((destinationAlpha * mask[maskOffset + i] + 255) >> 8);
+                        sr = (byte)((sr * mask[maskOffset + i] + 255) >> 8);
                     }
                     if (destinationAlpha != 0)
                     {

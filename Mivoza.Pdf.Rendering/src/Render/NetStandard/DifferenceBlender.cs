@@ -12,7 +12,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         public DifferenceBlender() { }
 
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
-            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             {
                 // count is the pixel count. Each of the destination, source and mask is read
@@ -21,22 +21,22 @@ namespace Mivoza.Pdf.Render.NetStandard
                 for (int i = 0; i < count; i++)
                 {
                     // A zero mask byte leaves the destination pixel untouched.
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(source[variableEnabled + i] >> 24 & 0xFF);
-                        byte bb = (byte)(source[variableEnabled + i] >> 16 & 0xFF);
-                        byte cc = (byte)(source[variableEnabled + i] >> 8 & 0xFF);
-                        byte ee = (byte)(source[variableEnabled + i] & 0xFF);
+                        byte aa = (byte)(source[sourceOffset + i] >> 24 & 0xFF);
+                        byte bb = (byte)(source[sourceOffset + i] >> 16 & 0xFF);
+                        byte cc = (byte)(source[sourceOffset + i] >> 8 & 0xFF);
+                        byte ee = (byte)(source[sourceOffset + i] & 0xFF);
                         // Partial coverage scales the colour channels as well as alpha, keeping
                         // the source premultiplied. Full coverage (255) skips the multiply so it
                         // stays exact. Example: 200 at mask 128 gives (25600 + 255) >> 8 = 100.
-                        if (parentContainer[maskOffset + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * parentContainer[maskOffset + i] + 255 >> 8);
-                            cc = (byte)(cc * parentContainer[maskOffset + i] + 255 >> 8);
-                            ee = (byte)(ee * parentContainer[maskOffset + i] + 255 >> 8);
-                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         // A source whose alpha is zero after masking would change nothing, so the
                         // read-modify-write is skipped.
@@ -69,12 +69,12 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// pixel.
         /// </summary>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
                         // The colour is unpacked again on every pixel because mask scaling below
@@ -83,12 +83,12 @@ namespace Mivoza.Pdf.Render.NetStandard
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * variableEnabled[parentContainer + i] + 255 >> 8);
-                            cc = (byte)(cc * variableEnabled[parentContainer + i] + 255 >> 8);
-                            ee = (byte)(ee * variableEnabled[parentContainer + i] + 255 >> 8);
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -112,24 +112,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// at offset 3, in both the source and the destination.
         /// </summary>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
-            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte bb = source[variableEnabled + 4 * i];
-                        byte cc = source[variableEnabled + 4 * i + 1];
-                        byte ee = source[variableEnabled + 4 * i + 2];
-                        byte dd = source[variableEnabled + 4 * i + 3];
-                        if (parentContainer[maskOffset + i] < 255)
+                        byte bb = source[sourceOffset + 4 * i];
+                        byte cc = source[sourceOffset + 4 * i + 1];
+                        byte ee = source[sourceOffset + 4 * i + 2];
+                        byte dd = source[sourceOffset + 4 * i + 3];
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * parentContainer[maskOffset + i] + 255 >> 8);
-                            cc = (byte)(cc * parentContainer[maskOffset + i] + 255 >> 8);
-                            ee = (byte)(ee * parentContainer[maskOffset + i] + 255 >> 8);
-                            dd = (byte)(dd * parentContainer[maskOffset + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            dd = (byte)(dd * mask[maskOffset + i] + 255 >> 8);
                         }
                         
                         if (dd != 0)
@@ -159,24 +159,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// result is written in the 4-byte layout.
         /// </summary>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
                         byte aa = (byte)(source >> 24 & 0xFF);
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * variableEnabled[parentContainer + i] + 255 >> 8);
-                            cc = (byte)(cc * variableEnabled[parentContainer + i] + 255 >> 8);
-                            ee = (byte)(ee * variableEnabled[parentContainer + i] + 255 >> 8);
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {

@@ -10,24 +10,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         public ExclusionBlender() { }
 
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
-            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(source[variableEnabled + i] >> 24 & 0xFF);
-                        byte bb = (byte)(source[variableEnabled + i] >> 16 & 0xFF);
-                        byte cc = (byte)(source[variableEnabled + i] >> 8 & 0xFF);
-                        byte ee = (byte)(source[variableEnabled + i] & 0xFF);
-                        if (parentContainer[maskOffset + i] < 255)
+                        byte aa = (byte)(source[sourceOffset + i] >> 24 & 0xFF);
+                        byte bb = (byte)(source[sourceOffset + i] >> 16 & 0xFF);
+                        byte cc = (byte)(source[sourceOffset + i] >> 8 & 0xFF);
+                        byte ee = (byte)(source[sourceOffset + i] & 0xFF);
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * parentContainer[maskOffset + i] + 255 >> 8);
-                            cc = (byte)(cc * parentContainer[maskOffset + i] + 255 >> 8);
-                            ee = (byte)(ee * parentContainer[maskOffset + i] + 255 >> 8);
-                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -59,24 +59,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Exclusion with one solid ARGB colour applied under a per-pixel mask.
         /// </summary>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
                         byte aa = (byte)(source >> 24 & 0xFF);
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * variableEnabled[parentContainer + i] + 255 >> 8);
-                            cc = (byte)(cc * variableEnabled[parentContainer + i] + 255 >> 8);
-                            ee = (byte)(ee * variableEnabled[parentContainer + i] + 255 >> 8);
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -101,24 +101,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Exclusion on 4-byte pixels. dd holds the source alpha taken from byte 3.
         /// </summary>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
-            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte bb = source[variableEnabled + 4 * i];
-                        byte cc = source[variableEnabled + 4 * i + 1];
-                        byte ee = source[variableEnabled + 4 * i + 2];
-                        byte dd = source[variableEnabled + 4 * i + 3];
-                        if (parentContainer[maskOffset + i] < 255)
+                        byte bb = source[sourceOffset + 4 * i];
+                        byte cc = source[sourceOffset + 4 * i + 1];
+                        byte ee = source[sourceOffset + 4 * i + 2];
+                        byte dd = source[sourceOffset + 4 * i + 3];
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * parentContainer[maskOffset + i] + 255 >> 8);
-                            cc = (byte)(cc * parentContainer[maskOffset + i] + 255 >> 8);
-                            ee = (byte)(ee * parentContainer[maskOffset + i] + 255 >> 8);
-                            dd = (byte)(dd * parentContainer[maskOffset + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            dd = (byte)(dd * mask[maskOffset + i] + 255 >> 8);
                         }
                         
                         if (dd != 0)
@@ -147,24 +147,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Exclusion of a packed solid colour into a 4-byte buffer.
         /// </summary>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
                         byte aa = (byte)(source >> 24 & 0xFF);
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            bb = (byte)(bb * variableEnabled[parentContainer + i] + 255 >> 8);
-                            cc = (byte)(cc * variableEnabled[parentContainer + i] + 255 >> 8);
-                            ee = (byte)(ee * variableEnabled[parentContainer + i] + 255 >> 8);
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            bb = (byte)(bb * mask[maskOffset + i] + 255 >> 8);
+                            cc = (byte)(cc * mask[maskOffset + i] + 255 >> 8);
+                            ee = (byte)(ee * mask[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {

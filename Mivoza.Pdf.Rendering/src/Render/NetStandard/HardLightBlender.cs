@@ -10,24 +10,24 @@ namespace Mivoza.Pdf.Render.NetStandard
         public HardLightBlender() { }
 
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
-            int[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            int[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte aa = (byte)(source[variableEnabled + i] >> 24 & 0xFF);
-                        byte bb = (byte)(source[variableEnabled + i] >> 16 & 0xFF);
-                        byte cc = (byte)(source[variableEnabled + i] >> 8 & 0xFF);
-                        byte ee = (byte)(source[variableEnabled + i] & 0xFF);
+                        byte aa = (byte)(source[sourceOffset + i] >> 24 & 0xFF);
+                        byte bb = (byte)(source[sourceOffset + i] >> 16 & 0xFF);
+                        byte cc = (byte)(source[sourceOffset + i] >> 8 & 0xFF);
+                        byte ee = (byte)(source[sourceOffset + i] & 0xFF);
                         // Only alpha is scaled by the mask here; the colour channels stay as read.
                         // The 2*s < alpha test and the formulas therefore compare unscaled colour
                         // against masked alpha.
-                        if (parentContainer[maskOffset + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -62,21 +62,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Hard light with one solid ARGB colour under a per-pixel mask.
         /// </summary>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
                         byte aa = (byte)(source >> 24 & 0xFF);
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -102,21 +102,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Hard light on 4-byte pixels, with colour in bytes 0 to 2 and alpha in byte 3.
         /// </summary>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
-            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
-                        byte bb = source[variableEnabled + 4 * i];
-                        byte cc = source[variableEnabled + 4 * i + 1];
-                        byte ee = source[variableEnabled + 4 * i + 2];
-                        byte aa = source[variableEnabled + 4 * i + 3];
-                        if (parentContainer[maskOffset + i] < 255)
+                        byte bb = source[sourceOffset + 4 * i];
+                        byte cc = source[sourceOffset + 4 * i + 1];
+                        byte ee = source[sourceOffset + 4 * i + 2];
+                        byte aa = source[sourceOffset + 4 * i + 3];
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -145,21 +145,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Hard light of a packed solid colour into a 4-byte buffer.
         /// </summary>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte a, b, c, e;
                         byte aa = (byte)(source >> 24 & 0xFF);
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -189,7 +189,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// fully opaque, and no alpha is written back.
         /// </summary>
         internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, 
-            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             // A backdrop alpha of 255 makes f zero, so the terms that keep the source where the
             // backdrop is transparent vanish.
@@ -197,16 +197,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte b, c, e;
-                        byte bb = source[variableEnabled + 4 * i];
-                        byte cc = source[variableEnabled + 4 * i + 1];
-                        byte ee = source[variableEnabled + 4 * i + 2];
-                        byte aa = source[variableEnabled + 4 * i + 3];
-                        if (parentContainer[maskOffset + i] < 255)
+                        byte bb = source[sourceOffset + 4 * i];
+                        byte cc = source[sourceOffset + 4 * i + 1];
+                        byte ee = source[sourceOffset + 4 * i + 2];
+                        byte aa = source[sourceOffset + 4 * i + 3];
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         
                         if (aa != 0)
@@ -237,22 +237,22 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid-colour hard light into an opaque 3-byte RGB target.
         /// </summary>
         internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             byte d = 255;
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte b, c, e;
                         byte aa = (byte)(source >> 24 & 0xFF);
                         byte bb = (byte)(source >> 16 & 0xFF);
                         byte cc = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -279,20 +279,20 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// bytes per pixel: gray, then alpha.
         /// </summary>
         internal override void BlendGray(byte[] destination, int destinationOffset, int count, 
-            byte[] source, int variableEnabled, byte[] parentContainer, int maskOffset)
+            byte[] source, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte d = 255;
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (parentContainer[maskOffset + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte b;
-                        byte ee = source[variableEnabled + 2 * i];
-                        byte aa = source[variableEnabled + 2 * i + 1];
-                        if (parentContainer[maskOffset + i] < 255)
+                        byte ee = source[sourceOffset + 2 * i];
+                        byte aa = source[sourceOffset + 2 * i + 1];
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * parentContainer[maskOffset + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {
@@ -317,20 +317,20 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// byte, and the higher bits are ignored.
         /// </summary>
         internal override void BlendGray(byte[] destination, int destinationOffset, int count, 
-            int source, byte[] variableEnabled, int parentContainer)
+            int source, byte[] mask, int maskOffset)
         {
             byte d = 255;
             {
                 for (int i = 0; i < count; i++)
                 {
-                    if (variableEnabled[parentContainer + i] != 0)
+                    if (mask[maskOffset + i] != 0)
                     {
                         byte b;
                         byte aa = (byte)(source >> 8 & 0xFF);
                         byte ee = (byte)(source & 0xFF);
-                        if (variableEnabled[parentContainer + i] < 255)
+                        if (mask[maskOffset + i] < 255)
                         {
-                            aa = (byte)(aa * variableEnabled[parentContainer + i] + 255 >> 8);
+                            aa = (byte)(aa * mask[maskOffset + i] + 255 >> 8);
                         }
                         if (aa != 0)
                         {

@@ -20,22 +20,22 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // Pins the destination, source and mask arrays so raw pointers can walk them. Offsets
-            // are not range-checked, so the caller must keep destinationOffset, variableEnabled and
+            // are not range-checked, so the caller must keep destinationOffset, sourceOffset and
             // maskOffset plus count inside each array.
             fixed (int* pa = destination)
             fixed (int* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
                 int* psa = pa + destinationOffset;
-                int* pvs = pv + variableEnabled;
+                int* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
 
                 for (int i = 0; i < count; i++)
@@ -108,10 +108,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The color channels of the single source color are extracted once before the loop
             // because they are the same for every pixel.
@@ -121,11 +121,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nb1 = (byte)(source & 0xFF);
 
             fixed (int* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
                 // Here psa walks the mask and pvs walks the destination, the reverse of the
                 // pixel-source overload.
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 int* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -175,11 +175,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // In four-byte buffers the channel order is red, green, blue, alpha, which differs
             // from the packed integer layout.
@@ -187,10 +187,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -247,10 +247,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The color channels are read once from the packed integer, and the results are
             // written in byte order red, green, blue, alpha.
@@ -260,9 +260,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nb1 = (byte)(source & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -313,11 +313,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // The destination has no alpha channel and is treated as fully opaque, so its colors
             // need no premultiply and no alpha is written.
@@ -326,10 +326,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
 
                 for (int i = 0; i < count; i++)
@@ -388,10 +388,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The destination is opaque three-byte, so the alpha is fixed at 255 and no alpha byte
             // is stored.
@@ -402,9 +402,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nb1 = (byte)(source & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -452,11 +452,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // The destination is opaque gray, one byte per pixel, with alpha fixed at 255.
             const byte ba = 255; //Total alpha
@@ -464,10 +464,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -508,10 +508,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The gray color packs gray in the low byte and alpha in the next byte up.
             const byte ba = 255; //Total alpha
@@ -519,9 +519,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte ng1 = (byte)((source) & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -556,21 +556,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // The destination is two bytes per pixel, gray then alpha, and both are updated.
             byte ba, na, mr, mg, mi;
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -611,10 +611,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             byte ba, na, mr, mg, mi;
             // The gray value is the low byte of source; the alpha is read from the next byte
@@ -622,9 +622,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte ng1 = (byte)((source) & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {

@@ -18,21 +18,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // Pins the buffers for pointer access. The caller must keep every offset plus
             // count inside its array, because the indexing is not checked.
             fixed (int* pa = destination)
             fixed (int* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
                 int* psa = pa + destinationOffset;
-                int* pvs = pv + variableEnabled;
+                int* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
 
                 for (int i = 0; i < count; i++)
@@ -106,10 +106,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The color channels are extracted once before the loop because they are the same for
             // every destination pixel.
@@ -119,10 +119,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nb1 = (byte)(source & 0xFF);
 
             fixed (int* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
                 // psa is the mask cursor and pvs the destination cursor here.
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 int* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -181,21 +181,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // Four-byte buffers store red, green, blue, alpha in that order.
             byte ba, br, bg, bb, na, ng, nb, cr, cg, cb, mr, mg, mb, mi;
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -263,10 +263,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The packed color is split once; destination writes use the byte order red, green,
             // blue, alpha.
@@ -276,9 +276,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nb1 = (byte)(source & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -339,11 +339,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // The destination is opaque three-byte, so its alpha is treated as 255 and no alpha is
             // written.
@@ -352,10 +352,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
 
                 for (int i = 0; i < count; i++)
@@ -414,10 +414,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             // The destination is opaque, so the alpha is fixed at 255 and only three color bytes
             // per pixel are read and written.
@@ -428,9 +428,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte nb1 = (byte)(source & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -478,11 +478,11 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // The destination is opaque gray, one byte per pixel.
             const byte ba = 255; //Total alpha
@@ -490,10 +490,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -531,10 +531,10 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGray(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             const byte ba = 255; //Total alpha
             byte na, mr, mg, mi;
@@ -543,9 +543,9 @@ namespace Mivoza.Pdf.Render.NetStandard
             byte ng1 = (byte)((source) & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -582,21 +582,21 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source pixels.</param>
-        /// <param name="variableEnabled">Starting element in the source.</param>
-        /// <param name="parentContainer">Opacity mask.</param>
+        /// <param name="sourceOffset">Starting element in the source.</param>
+        /// <param name="mask">Opacity mask.</param>
         /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] source,
-            int variableEnabled, byte[] parentContainer, int maskOffset)
+            int sourceOffset, byte[] mask, int maskOffset)
         {
             // The destination is gray and alpha, two bytes per pixel, and both are updated.
             byte ba, na, mr, mg, mi;
 
             fixed (byte* pa = destination)
             fixed (byte* pv = source)
-            fixed (byte* pd = parentContainer)
+            fixed (byte* pd = mask)
             {
                 byte* psa = pa + destinationOffset;
-                byte* pvs = pv + variableEnabled;
+                byte* pvs = pv + sourceOffset;
                 byte* pds = pd + maskOffset;
                 for (int i = 0; i < count; i++)
                 {
@@ -638,19 +638,19 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <param name="destinationOffset">Starting element in the destination.</param>
         /// <param name="count">Number of pixels to blend.</param>
         /// <param name="source">Source color.</param>
-        /// <param name="variableEnabled">Opacity mask.</param>
-        /// <param name="parentContainer">Starting element in the opacity mask.</param>
+        /// <param name="mask">Opacity mask.</param>
+        /// <param name="maskOffset">Starting element in the opacity mask.</param>
         internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int source,
-            byte[] variableEnabled, int parentContainer)
+            byte[] mask, int maskOffset)
         {
             byte ba, na, mr, mg, mi;
             // Gray comes from the low byte and alpha from the byte above it.
             byte ng1 = (byte)((source) & 0xFF);
 
             fixed (byte* pa = destination)
-            fixed (byte* pv = variableEnabled)
+            fixed (byte* pv = mask)
             {
-                byte* psa = pv + parentContainer;
+                byte* psa = pv + maskOffset;
                 byte* pvs = pa + destinationOffset;
                 for (int i = 0; i < count; i++)
                 {

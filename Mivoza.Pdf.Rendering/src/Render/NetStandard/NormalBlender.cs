@@ -11,7 +11,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Blends packed source pixels onto packed destination pixels. Each int holds alpha in bits
         /// 24-31, red in 16-23, green in 8-15 and blue in 0-7.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -27,26 +27,26 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (parentContainer[maskOffset + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
                     // Mask and source alpha are read before any colour channel, so fully masked or
                     // fully transparent pixels cost no further work.
-                    srcAlpha = (byte)((containerSet[variableEnabled + index] >> 24) & 0xFF);
+                    srcAlpha = (byte)((containerSet[sourceOffset + index] >> 24) & 0xFF);
                     if (srcAlpha != 0)
                     {
                         // (a * m + 255) >> 8 approximates a * m / 255 and rounds up. For example,
                         // a = 128 and m = 128 give 16639 >> 8 = 64, and a = m = 255 give exactly
                         // 255.
-                        srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 0xFF) >> 8);
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 0xFF) >> 8);
                         // An effective alpha of 255 means the source covers the pixel fully, so
                         // the packed source value is copied as is, alpha included.
                         if (srcAlpha == 0xFF)
-                            destination[destinationOffset + index] = containerSet[variableEnabled + index];
+                            destination[destinationOffset + index] = containerSet[sourceOffset + index];
                         else
                         {
-                            srcRed = (byte)((containerSet[variableEnabled + index] >> 16) & 0xFF);
-                            srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xFF);
-                            srcBlue = (byte)(containerSet[variableEnabled + index] & 0xFF);
+                            srcRed = (byte)((containerSet[sourceOffset + index] >> 16) & 0xFF);
+                            srcGreen = (byte)((containerSet[sourceOffset + index] >> 8) & 0xFF);
+                            srcBlue = (byte)(containerSet[sourceOffset + index] & 0xFF);
                             dstAlpha = (byte)((destination[destinationOffset + index] >> 24) & 0xFF);
                             dstRed = (byte)((destination[destinationOffset + index] >> 16) & 0xFF);
                             dstGreen = (byte)((destination[destinationOffset + index] >> 8) & 0xFF);
@@ -87,7 +87,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Same blend as the packed-source version, but with one solid packed colour. The colour
         /// channels are unpacked once, outside the loop.
         /// </summary>
-        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -103,13 +103,13 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (variableEnabled[parentContainer + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
                     srcAlpha = (byte)((containerSet >> 24) & 255);
                     if (srcAlpha != 0)
                     {
                         // Only the alpha is scaled by the mask. The colour channels stay as given.
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
                         if (srcAlpha == 255)
                             destination[destinationOffset + index] = containerSet;
                         else
@@ -142,7 +142,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Blends a four-channel source onto a four-channel destination. Both are laid out R, G, B,
         /// A at four bytes per pixel, so pixel i starts at offset + i * 4.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -155,14 +155,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (parentContainer[maskOffset + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    srcAlpha = containerSet[variableEnabled + index * 4 + 3];
+                    srcAlpha = containerSet[sourceOffset + index * 4 + 3];
                     if (srcAlpha != 0)
                     {
-                        byte srcRed = containerSet[variableEnabled + index * 4];
-                        byte srcGreen = containerSet[variableEnabled + index * 4 + 1];
-                        byte srcBlue = containerSet[variableEnabled + index * 4 + 2];
+                        byte srcRed = containerSet[sourceOffset + index * 4];
+                        byte srcGreen = containerSet[sourceOffset + index * 4 + 1];
+                        byte srcBlue = containerSet[sourceOffset + index * 4 + 2];
                         dstRed = destination[destinationOffset + index * 4];
                         dstGreen = destination[destinationOffset + index * 4 + 1];
                         dstBlue = destination[destinationOffset + index * 4 + 2];
@@ -170,7 +170,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // Mask and alpha are combined in floating point, not with the integer
                         // rounding used in the packed versions. There is no fast path for full
                         // coverage. For example, m = 255 and a = 255 give a weight of exactly 1.0.
-                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
+                        weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         if (dstAlpha != 255)
                         {
                             resultAlpha = dstAlpha / 255.0;
@@ -199,7 +199,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a four-channel R, G, B, A buffer. The colour is unpacked from
         /// bits 16-23, 8-15 and 0-7.
         /// </summary>
-        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstRed = 0;
@@ -215,14 +215,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (variableEnabled[parentContainer + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
                     srcAlpha = (byte)((containerSet >> 24) & 255);
                     if (srcAlpha != 0)
                     {
                         // The alpha is rounded up with the integer formula. At 255 the solid
                         // colour is stored directly with alpha 255.
-                        srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+                        srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
                         if (srcAlpha == 255)
                         {
                             destination[destinationOffset + index * 4] = srcRed;
@@ -263,7 +263,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Four-channel source onto a three-channel R, G, B destination. The destination has no
         /// alpha and is treated as opaque, so the plain weighted mix is the final result.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstRed = 0;
             byte dstGreen = 0;
@@ -277,14 +277,14 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (parentContainer[maskOffset + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    srcAlpha = containerSet[variableEnabled + index * 4 + 3];
+                    srcAlpha = containerSet[sourceOffset + index * 4 + 3];
                     if (srcAlpha != 0)
                     {
-                        srcRed = containerSet[variableEnabled + index * 4];
-                        srcGreen = containerSet[variableEnabled + index * 4 + 1];
-                        srcBlue = containerSet[variableEnabled + index * 4 + 2];
+                        srcRed = containerSet[sourceOffset + index * 4];
+                        srcGreen = containerSet[sourceOffset + index * 4 + 1];
+                        srcBlue = containerSet[sourceOffset + index * 4 + 2];
                         // Destination pixels are three bytes apart, while source pixels are four
                         // bytes apart.
                         dstRed = destination[destinationOffset + index * 3];
@@ -293,7 +293,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                         // For example, mask 255 and source alpha 128 give a weight of about 0.502.
                         // Each channel then becomes roughly an even mix of the source and
                         // destination.
-                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
+                        weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         inverseWeight = 1.0 - weight;
                         dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
                         dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
@@ -311,7 +311,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid packed colour onto a three-channel buffer with an opaque destination. The mask and
         /// colour alpha are combined in floating point.
         /// </summary>
-        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
         {
             byte dstRed = 0;
             byte dstGreen = 0;
@@ -327,12 +327,12 @@ namespace Mivoza.Pdf.Render.NetStandard
             {
                 // Source alpha is constant for the whole call. When it is 0, the loop writes
                 // nothing.
-                if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
+                if (mask[maskOffset + index] != 0 && srcAlpha != 0)
                 {
                     dstRed = destination[destinationOffset + index * 3];
                     dstGreen = destination[destinationOffset + index * 3 + 1];
                     dstBlue = destination[destinationOffset + index * 3 + 2];
-                    weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
+                    weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                     inverseWeight = 1.0 - weight;
                     dstBlue = (byte)(dstBlue * inverseWeight + srcBlue * weight);
                     dstGreen = (byte)(dstGreen * inverseWeight + srcGreen * weight);
@@ -349,7 +349,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source, two bytes per pixel (gray then alpha), onto a one-byte plain
         /// gray destination. The destination has no alpha and is treated as opaque.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstGray = 0;
             byte srcAlpha = 0;
@@ -359,16 +359,16 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (parentContainer[maskOffset + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    srcAlpha = containerSet[variableEnabled + index * 2 + 1];
+                    srcAlpha = containerSet[sourceOffset + index * 2 + 1];
                     if (srcAlpha != 0)
                     {
                         // The source gray is at even offsets and its alpha is at the following odd
                         // offset.
-                        srcGray = containerSet[variableEnabled + index * 2];
+                        srcGray = containerSet[sourceOffset + index * 2];
                         dstGray = destination[destinationOffset + index];
-                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
+                        weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         inverseWeight = 1.0 - weight;
                         dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
                         destination[destinationOffset + index] = dstGray;
@@ -382,7 +382,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Solid gray colour onto a plain gray buffer. The value carries gray in bits 0-7 and alpha
         /// in bits 8-15, and higher bits are ignored.
         /// </summary>
-        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
         {
             byte dstGray = 0;
             byte srcAlpha = (byte)((containerSet >> 8) & 255);
@@ -392,10 +392,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
+                if (mask[maskOffset + index] != 0 && srcAlpha != 0)
                 {
                     dstGray = destination[destinationOffset + index];
-                    weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
+                    weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                     inverseWeight = 1.0 - weight;
                     dstGray = (byte)(dstGray * inverseWeight + srcGray * weight);
                     destination[destinationOffset + index] = dstGray;
@@ -408,7 +408,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// Gray-with-alpha source onto a gray-with-alpha destination, both laid out as gray then
         /// alpha. The alpha is updated with the same union formula used for colour.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
@@ -420,15 +420,15 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (parentContainer[maskOffset + index] != 0)
+                if (mask[maskOffset + index] != 0)
                 {
-                    srcAlpha = containerSet[variableEnabled + index * 2 + 1];
+                    srcAlpha = containerSet[sourceOffset + index * 2 + 1];
                     if (srcAlpha != 0)
                     {
-                        srcGray = containerSet[variableEnabled + index * 2];
+                        srcGray = containerSet[sourceOffset + index * 2];
                         dstGray = destination[destinationOffset + index * 2];
                         dstAlpha = destination[destinationOffset + index * 2 + 1];
-                        weight = parentContainer[maskOffset + index] * srcAlpha / 255.0 / 255.0;
+                        weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                         // Only a non-opaque destination changes its alpha and rescales the weight.
                         if (dstAlpha != 255)
                         {
@@ -450,7 +450,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         /// <summary>
         /// Solid gray colour (gray in bits 0-7, alpha in 8-15) onto a gray-with-alpha buffer.
         /// </summary>
-        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+        internal override void BlendGrayAlpha(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
         {
             byte dstAlpha = 0;
             byte dstGray = 0;
@@ -462,11 +462,11 @@ namespace Mivoza.Pdf.Render.NetStandard
             int index = 0;
             while (index < count)
             {
-                if (variableEnabled[parentContainer + index] != 0 && srcAlpha != 0)
+                if (mask[maskOffset + index] != 0 && srcAlpha != 0)
                 {
                     dstGray = destination[destinationOffset + index * 2];
                     dstAlpha = destination[destinationOffset + index * 2 + 1];
-                    weight = variableEnabled[parentContainer + index] * srcAlpha / 255.0 / 255.0;
+                    weight = mask[maskOffset + index] * srcAlpha / 255.0 / 255.0;
                     if (dstAlpha != 255)
                     {
                         resultAlpha = dstAlpha / 255.0;

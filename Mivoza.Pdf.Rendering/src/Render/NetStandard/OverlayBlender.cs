@@ -14,24 +14,24 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// then red, green and blue. Both buffers and the mask are indexed one entry per pixel, so
 		/// each needs at least outputMap entries past its offset.
 		/// </summary>
-		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
+		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int sourceOffset, byte[] mask, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
 				for (; index < count; index++) {
 					// A mask value of zero skips the pixel, so uncovered destination pixels are
 					// never read or rewritten.
-					if (parentContainer[maskOffset + index] != 0) {
-						srcAlpha = (byte)((containerSet[variableEnabled + index] >> 24) & 0xff);
-						srcRed = (byte)((containerSet[variableEnabled + index] >> 16) & 0xff);
-						srcGreen = (byte)((containerSet[variableEnabled + index] >> 8) & 0xff);
-						srcBlue = (byte)(containerSet[variableEnabled + index] & 0xff);
+					if (mask[maskOffset + index] != 0) {
+						srcAlpha = (byte)((containerSet[sourceOffset + index] >> 24) & 0xff);
+						srcRed = (byte)((containerSet[sourceOffset + index] >> 16) & 0xff);
+						srcGreen = (byte)((containerSet[sourceOffset + index] >> 8) & 0xff);
+						srcBlue = (byte)(containerSet[sourceOffset + index] & 0xff);
 						// Only alpha is scaled by partial coverage here, because the colour
 						// channels are premultiplied from this scaled alpha just below. A full
 						// mask of 255 skips the scaling so coverage cannot shave a step off alpha.
 						// For example, alpha 200 at coverage 128 gives (25600 + 255) >> 8 = 100.
-						if (parentContainer[maskOffset + index] < 255) {
-							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						// A source alpha that rounds down to zero leaves the destination pixel
 						// unchanged, with no write-back.
@@ -78,20 +78,20 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// The same blend as the packed overload, but with one solid ARGB colour applied at every
 		/// pixel. Only the mask varies across the span.
 		/// </summary>
-		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
 				for (; index < count; index++) {
-					if (variableEnabled[parentContainer + index] != 0) {
+					if (mask[maskOffset + index] != 0) {
 						// The colour is unpacked again on every pixel because the coverage step
 						// below overwrites srcAlpha.
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
 						srcGreen = (byte)((containerSet >> 8) & 0xff);
 						srcBlue = (byte)(containerSet & 0xff);
-						if (variableEnabled[parentContainer + index] < 255) {
-							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
@@ -122,20 +122,20 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// destination. The mask stays one byte per pixel, so the mask index is not multiplied by
 		/// 4.
 		/// </summary>
-		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
+		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
 				for (; index < count; index++) {
-					if (parentContainer[maskOffset + index] != 0) {
-						srcRed = containerSet[variableEnabled + 4 * index];
-						srcGreen = containerSet[variableEnabled + 4 * index + 1];
-						srcBlue = containerSet[variableEnabled + 4 * index + 2];
-						srcAlpha = containerSet[variableEnabled + 4 * index + 3];
+					if (mask[maskOffset + index] != 0) {
+						srcRed = containerSet[sourceOffset + 4 * index];
+						srcGreen = containerSet[sourceOffset + 4 * index + 1];
+						srcBlue = containerSet[sourceOffset + 4 * index + 2];
+						srcAlpha = containerSet[sourceOffset + 4 * index + 3];
 						// As in the packed form, only alpha takes the coverage, and
 						// premultiplication carries it into the colour channels.
-						if (parentContainer[maskOffset + index] < 255) {
-							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
@@ -170,18 +170,18 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// One solid packed ARGB colour composited onto an RGBA byte destination. The source is
 		/// read in packed order while the destination is written in R, G, B, A byte order.
 		/// </summary>
-		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset) {
 			{
 				byte dstAlpha, dstRed, dstGreen, dstBlue, dstRedPre, dstGreenPre, dstBluePre, srcAlpha, srcRed, srcGreen, srcBlue, srcRedPre, srcGreenPre, srcBluePre;
 				int index = 0;
 				for (; index < count; index++) {
-					if (variableEnabled[parentContainer + index] != 0) {
+					if (mask[maskOffset + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
 						srcGreen = (byte)((containerSet >> 8) & 0xff);
 						srcBlue = (byte)(containerSet & 0xff);
-						if (variableEnabled[parentContainer + index] < 255) {
-							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							srcRedPre = (byte)((srcRed * srcAlpha + 255) >> 8);
@@ -215,26 +215,26 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// destination is treated as fully opaque, so dstAlpha stays at 255 and the result alpha is
 		/// never stored.
 		/// </summary>
-		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
+		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, srcAlpha, srcRed, srcGreen, srcBlue;
 				int index = 0;
 				for (; index < count; index++) {
-					if (parentContainer[maskOffset + index] != 0) {
-						srcRed = containerSet[variableEnabled + 4 * index];
-						srcGreen = containerSet[variableEnabled + 4 * index + 1];
-						srcBlue = containerSet[variableEnabled + 4 * index + 2];
-						srcAlpha = containerSet[variableEnabled + 4 * index + 3];
+					if (mask[maskOffset + index] != 0) {
+						srcRed = containerSet[sourceOffset + 4 * index];
+						srcGreen = containerSet[sourceOffset + 4 * index + 1];
+						srcBlue = containerSet[sourceOffset + 4 * index + 2];
+						srcAlpha = containerSet[sourceOffset + 4 * index + 3];
 						srcRed = (byte)((srcRed * srcAlpha + 255) >> 8);
 						srcGreen = (byte)((srcGreen * srcAlpha + 255) >> 8);
 						srcBlue = (byte)((srcBlue * srcAlpha + 255) >> 8);
 						// Here coverage scales all four channels of the premultiplied source.
-						if (parentContainer[maskOffset + index] < 255) {
-							srcRed = (byte)((srcRed * parentContainer[maskOffset + index] + 255) >> 8);
-							srcGreen = (byte)((srcGreen * parentContainer[maskOffset + index] + 255) >> 8);
-							srcBlue = (byte)((srcBlue * parentContainer[maskOffset + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcRed = (byte)((srcRed * mask[maskOffset + index] + 255) >> 8);
+							srcGreen = (byte)((srcGreen * mask[maskOffset + index] + 255) >> 8);
+							srcBlue = (byte)((srcBlue * mask[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							dstRed = destination[destinationOffset + 3 * index];
@@ -268,13 +268,13 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid packed ARGB colour onto an RGB destination. It uses the same opaque-destination
 		/// rule and the same formula as the buffer overload above.
 		/// </summary>
-		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendThreeChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstRed, dstGreen, dstBlue, srcAlpha, srcRed, srcGreen, srcBlue;
 				int index = 0;
 				for (; index < count; index++) {
-					if (variableEnabled[parentContainer + index] != 0) {
+					if (mask[maskOffset + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 24) & 0xff);
 						srcRed = (byte)((containerSet >> 16) & 0xff);
 						srcGreen = (byte)((containerSet >> 8) & 0xff);
@@ -282,11 +282,11 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						srcRed = (byte)((srcRed * srcAlpha + 255) >> 8);
 						srcGreen = (byte)((srcGreen * srcAlpha + 255) >> 8);
 						srcBlue = (byte)((srcBlue * srcAlpha + 255) >> 8);
-						if (variableEnabled[parentContainer + index] < 255) {
-							srcRed = (byte)((srcRed * variableEnabled[parentContainer + index] + 255) >> 8);
-							srcGreen = (byte)((srcGreen * variableEnabled[parentContainer + index] + 255) >> 8);
-							srcBlue = (byte)((srcBlue * variableEnabled[parentContainer + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcRed = (byte)((srcRed * mask[maskOffset + index] + 255) >> 8);
+							srcGreen = (byte)((srcGreen * mask[maskOffset + index] + 255) >> 8);
+							srcBlue = (byte)((srcBlue * mask[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							dstRed = destination[destinationOffset + 3 * index];
@@ -312,19 +312,19 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// that is treated as opaque. The source index steps by 2 while the destination and mask
 		/// indices step by 1.
 		/// </summary>
-		override internal void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset) {
+		override internal void BlendGray(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, srcAlpha, srcGray;
 				int index = 0;
 				for (; index < count; index++) {
-					if (parentContainer[maskOffset + index] != 0) {
-						srcGray = containerSet[variableEnabled + 2 * index];
-						srcAlpha = containerSet[variableEnabled + 2 * index + 1];
+					if (mask[maskOffset + index] != 0) {
+						srcGray = containerSet[sourceOffset + 2 * index];
+						srcAlpha = containerSet[sourceOffset + 2 * index + 1];
 						srcGray = (byte)((srcGray * srcAlpha + 255) >> 8);
-						if (parentContainer[maskOffset + index] < 255) {
-							srcGray = (byte)((srcGray * parentContainer[maskOffset + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * parentContainer[maskOffset + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcGray = (byte)((srcGray * mask[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							dstGray = destination[destinationOffset + index];
@@ -345,19 +345,19 @@ namespace Mivoza.Pdf.Render.NetStandard {
 		/// Solid gray-alpha colour held in the low 16 bits of containerSet: alpha in bits 8 to 15,
 		/// gray in bits 0 to 7. Higher bits are ignored.
 		/// </summary>
-		override internal void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer) {
+		override internal void BlendGray(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset) {
 			byte dstAlpha = 255;
 			{
 				byte dstGray, srcAlpha, srcGray;
 				int index = 0;
 				for (; index < count; index++) {
-					if (variableEnabled[parentContainer + index] != 0) {
+					if (mask[maskOffset + index] != 0) {
 						srcAlpha = (byte)((containerSet >> 8) & 0xff);
 						srcGray = (byte)(containerSet & 0xff);
 						srcGray = (byte)((srcGray * srcAlpha + 255) >> 8);
-						if (variableEnabled[parentContainer + index] < 255) {
-							srcGray = (byte)((srcGray * variableEnabled[parentContainer + index] + 255) >> 8);
-							srcAlpha = (byte)((srcAlpha * variableEnabled[parentContainer + index] + 255) >> 8);
+						if (mask[maskOffset + index] < 255) {
+							srcGray = (byte)((srcGray * mask[maskOffset + index] + 255) >> 8);
+							srcAlpha = (byte)((srcAlpha * mask[maskOffset + index] + 255) >> 8);
 						}
 						if (srcAlpha != 0) {
 							dstGray = destination[destinationOffset + index];

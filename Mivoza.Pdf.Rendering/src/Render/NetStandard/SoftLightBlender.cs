@@ -17,27 +17,27 @@ namespace Mivoza.Pdf.Render.NetStandard
 		{
 		}
 
-		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			// Each overload walks count pixels; a zero mask byte leaves the pixel untouched,
 			// so only covered pixels are ever read or written.
 			for (int j = 0; j < count; j++)
 			{
-				if (parentContainer[maskOffset + j] != 0)
+				if (mask[maskOffset + j] != 0)
 				{
 					// Source colors here are packed ARGB ints, alpha in the top byte, one per
 					// pixel.
-					byte k = (byte)((containerSet[variableEnabled + j] >> 24) & 0xff);
+					byte k = (byte)((containerSet[sourceOffset + j] >> 24) & 0xff);
 					// Next color
-					byte r2 = (byte)((containerSet[variableEnabled + j] >> 16) & 0xff);
-					byte g2 = (byte)((containerSet[variableEnabled + j] >> 8) & 0xff);
-					byte b2 = (byte)(containerSet[variableEnabled + j] & 0xff);
+					byte r2 = (byte)((containerSet[sourceOffset + j] >> 16) & 0xff);
+					byte g2 = (byte)((containerSet[sourceOffset + j] >> 8) & 0xff);
+					byte b2 = (byte)(containerSet[sourceOffset + j] & 0xff);
 					// Dividing by 65025 (255 * 255) scales the channel by both itself and the mask
 					// to 0..1, e.g. r2 = 255 with mask 128 gives about 0.502.
-					double r2d = (r2 * parentContainer[maskOffset + j]) / 65025.0;
-					double g2d = (g2 * parentContainer[maskOffset + j]) / 65025.0;
-					double b2d = (b2 * parentContainer[maskOffset + j]) / 65025.0;
-					double a2 = (k * parentContainer[maskOffset + j]) / 65025.0;
+					double r2d = (r2 * mask[maskOffset + j]) / 65025.0;
+					double g2d = (g2 * mask[maskOffset + j]) / 65025.0;
+					double b2d = (b2 * mask[maskOffset + j]) / 65025.0;
+					double a2 = (k * mask[maskOffset + j]) / 65025.0;
 
 					// A fully transparent source contributes nothing, so the stored pixel is kept
 					// as is.
@@ -65,8 +65,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double ad = aInt / 255.0;
 
 						// multiply alpha from brush color with alpha from texture and alpha from image
-						if (parentContainer[maskOffset + j] < 255)
-							k = (byte)((k * parentContainer[maskOffset + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+						if (mask[maskOffset + j] < 255)
+							k = (byte)((k * mask[maskOffset + j] + 255) >> 8); // * mask[ip] / 255 rounding
 
 						// setup return color
 
@@ -116,7 +116,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Solid color variant: containerSet is a single packed ARGB value used for every pixel in
 		/// the span.
 		/// </summary>
-		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+		internal override void BlendFourChannel(int[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
 		{
 			byte r;
 			byte g;
@@ -131,7 +131,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int j = 0; j < count; j++)
 			{
-				if (variableEnabled[parentContainer + j] != 0)
+				if (mask[maskOffset + j] != 0)
 				{
 					// Per-pixel copies keep a2 rescaling below from compounding across iterations.
 					byte r2 = r2s;
@@ -139,10 +139,10 @@ namespace Mivoza.Pdf.Render.NetStandard
 					byte b2 = b2s;
 					byte a2 = a2s;
 
-					double r2d = (r2 * variableEnabled[parentContainer + j]) / 65025.0;
-					double g2d = (g2 * variableEnabled[parentContainer + j]) / 65025.0;
-					double b2d = (b2 * variableEnabled[parentContainer + j]) / 65025.0;
-					double a2d = (a2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double r2d = (r2 * mask[maskOffset + j]) / 65025.0;
+					double g2d = (g2 * mask[maskOffset + j]) / 65025.0;
+					double b2d = (b2 * mask[maskOffset + j]) / 65025.0;
+					double a2d = (a2 * mask[maskOffset + j]) / 65025.0;
 
 					if (a2d > 0)
 					{
@@ -162,8 +162,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double ad = aInt / 255.0;
 
 						// multiply alpha from brush color with alpha from texture and alpha from image
-						if (variableEnabled[parentContainer + j] < 255)
-							a2 = (byte)((a2 * variableEnabled[parentContainer + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+						if (mask[maskOffset + j] < 255)
+							a2 = (byte)((a2 * mask[maskOffset + j] + 255) >> 8); // * mask[ip] / 255 rounding
 
 
 
@@ -206,21 +206,21 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// Byte buffer variant: both source and destination store four bytes per pixel in R, G, B,
 		/// A order, so offsets step by j * 4.
 		/// </summary>
-		internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int variableEnabled, byte[] parentContainer, int maskOffset)
+		internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, byte[] containerSet, int sourceOffset, byte[] mask, int maskOffset)
 		{
 			for (int j = 0; j < count; j++)
 			{
-				if (parentContainer[maskOffset + j] != 0)
+				if (mask[maskOffset + j] != 0)
 				{
-					byte r2 = containerSet[variableEnabled + (j * 4)];
-					byte g2 = containerSet[variableEnabled + (j * 4) + 1];
-					byte b2 = containerSet[variableEnabled + (j * 4) + 2];
-					byte a2 = containerSet[variableEnabled + (j * 4) + 3];
+					byte r2 = containerSet[sourceOffset + (j * 4)];
+					byte g2 = containerSet[sourceOffset + (j * 4) + 1];
+					byte b2 = containerSet[sourceOffset + (j * 4) + 2];
+					byte a2 = containerSet[sourceOffset + (j * 4) + 3];
 
-					double r2d = (r2 * parentContainer[maskOffset + j]) / 65025.0;
-					double g2d = (g2 * parentContainer[maskOffset + j]) / 65025.0;
-					double b2d = (b2 * parentContainer[maskOffset + j]) / 65025.0;
-					double a2d = (a2 * parentContainer[maskOffset + j]) / 65025.0;
+					double r2d = (r2 * mask[maskOffset + j]) / 65025.0;
+					double g2d = (g2 * mask[maskOffset + j]) / 65025.0;
+					double b2d = (b2 * mask[maskOffset + j]) / 65025.0;
+					double a2d = (a2 * mask[maskOffset + j]) / 65025.0;
 
 					if (a2d > 0)
 					{
@@ -245,8 +245,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 						double ad = aInt / 255.0;
 
 						// multiply alpha from brush color with alpha from texture and alpha from image
-						if (parentContainer[maskOffset + j] < 255)
-							a2 = (byte)((a2 * parentContainer[maskOffset + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+						if (mask[maskOffset + j] < 255)
+							a2 = (byte)((a2 * mask[maskOffset + j] + 255) >> 8); // * mask[ip] / 255 rounding
 
 						// setup return color
 
@@ -294,7 +294,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 		/// <summary>
 		/// Solid color variant on a byte buffer; the packed ARGB color is unpacked once.
 		/// </summary>
-		internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] variableEnabled, int parentContainer)
+		internal override void BlendFourChannel(byte[] destination, int destinationOffset, int count, int containerSet, byte[] mask, int maskOffset)
 		{
 			byte r;
 			byte g;
@@ -308,12 +308,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 			for (int j = 0; j < count; j++)
 			{
-				if (variableEnabled[parentContainer + j] != 0)
+				if (mask[maskOffset + j] != 0)
 				{
-					double r2d = (r2 * variableEnabled[parentContainer + j]) / 65025.0;
-					double g2d = (g2 * variableEnabled[parentContainer + j]) / 65025.0;
-					double b2d = (b2 * variableEnabled[parentContainer + j]) / 65025.0;
-					double a2d = (a2 * variableEnabled[parentContainer + j]) / 65025.0;
+					double r2d = (r2 * mask[maskOffset + j]) / 65025.0;
+					double g2d = (g2 * mask[maskOffset + j]) / 65025.0;
+					double b2d = (b2 * mask[maskOffset + j]) / 65025.0;
+					double a2d = (a2 * mask[maskOffset + j]) / 65025.0;
 
 					if (a2d > 0)
 					{
@@ -334,8 +334,8 @@ namespace Mivoza.Pdf.Render.NetStandard
 
 						// multiply alpha from brush color with alpha from texture and alpha from image
 						byte a2m = a2;
-						if (variableEnabled[parentContainer + j] < 255)
-							a2m = (byte)((a2m * variableEnabled[parentContainer + j] + 255) >> 8); // * parentContainer[ip] / 255 rounding
+						if (mask[maskOffset + j] < 255)
+							a2m = (byte)((a2m * mask[maskOffset + j] + 255) >> 8); // * mask[ip] / 255 rounding
 
 
 						if (2 * r2d < a2d)
