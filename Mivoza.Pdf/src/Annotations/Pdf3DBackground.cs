@@ -16,14 +16,13 @@ namespace Mivoza.Pdf.Annotations
         public Pdf3DBackground()
         {
             // A new background is created with the DeviceRGB colour space, Extend off, and a /C
-            // array built from white (1, 1, 1) with a name inserted at the front.
+            // array holding white (1, 1, 1).
             this.CosDictionary = new PdfCosDictionaryContainer();
             this.CosDictionary[PdfNames.Subtype] = PdfNames.SC;
             this.CosDictionary[PdfNames.Type] = PdfNames._3DBG;
             this.CosDictionary[PdfNames.CS] = PdfNames.DeviceRGB;
             this.CosDictionary[PdfNames.EA] = new PdfCosBoolean(false);
             var colorArray = new PdfCosArray(new double[] { 1, 1, 1 });
-            colorArray.Insert(0, PdfNames.DeviceRGB);
             this.CosDictionary[PdfNames.C] = colorArray;
         }
 
