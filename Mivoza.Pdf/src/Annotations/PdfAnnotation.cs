@@ -500,9 +500,18 @@ namespace Mivoza.Pdf.Annotations
 
 						bool isNewStream = true;
 
-						// Assumes the page has a page, and that /Contents is an array; a single
-						// stream or no page would fail here.
+						// Assumes the annotation is on a page. A /Contents that is a single stream
+						// (or absent) is first wrapped in an array so the appearance can be added.
 						PdfCosArray array = this.Page.ContentStreamContainer[PdfNames.Contents] as PdfCosArray;
+						if (array == null)
+						{
+							array = new PdfCosArray();
+							if (this.Page.ContentStreamContainer[PdfNames.Contents] != null)
+							{
+								array.Add(this.Page.ContentStreamContainer[PdfNames.Contents]);
+							}
+							this.Page.ContentStreamContainer[PdfNames.Contents] = array;
+						}
 
 						for (int i = 0; i < array.Length; i++)
 						{
