@@ -292,7 +292,7 @@ namespace Mivoza.Pdf.Annotations
 						PdfCosArray pointsArray = ink_list[index] as PdfCosArray;
 						if (pointsArray != null)
 						{
-							for (int index2 = 0; index2 < pointsArray.Length; index2 += 2)
+							for (int index2 = 0; index2 + 1 < pointsArray.Length; index2 += 2)
 							{
 								double x = pointsArray.GetElementAsNumber(index2);
 								double y = pointsArray.GetElementAsNumber(index2 + 1);
@@ -437,9 +437,8 @@ namespace Mivoza.Pdf.Annotations
 								NetStandard.PdfTokenWriter.WriteText(appearanceStream.InternalStream, "m\n");
 							}
 							
-							// Stepping by 2 reads points[pointIndex + 1], so an odd count of
-							// numbers would index past the end of the array.
-							for (int pointIndex = 2; pointIndex < points.Length; pointIndex += 2)
+							// Points are read in pairs; an odd trailing number is ignored.
+							for (int pointIndex = 2; pointIndex + 1 < points.Length; pointIndex += 2)
 							{
 								double x = points[pointIndex] - rect.LLX;
 								double y = points[pointIndex + 1] - rect.LLY;

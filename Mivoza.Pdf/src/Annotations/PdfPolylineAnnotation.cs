@@ -359,7 +359,7 @@ namespace Mivoza.Pdf.Annotations
 						_as.InternalStream.WriteNumbers(x, y);
 						_as.InternalStream.WriteText("m\n");
 					}
-					for (int i = 2; i < points.Length; i += 2)
+					for (int i = 2; i + 1 < points.Length; i += 2)
 					{
 						double x = points[i] - _rect.LLX;
 						double y = points[i + 1] - _rect.LLY;
