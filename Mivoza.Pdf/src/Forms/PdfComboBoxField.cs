@@ -149,7 +149,7 @@ namespace Mivoza.Pdf.Forms
       base.ImportFdf(resolver);
 
       // long.MaxValue marks an unused mask. FieldFlags takes priority; otherwise SetFieldFlags
-      // sets flags and ProcessSymbol then overrides them with each bit's meaning inverted.
+      // sets and ClearFieldFlags clears only the bits each carries.
       if (resolver.FieldFlags != long.MaxValue)
       {
         Editable = (resolver.FieldFlags & FieldFlags.Edit) == FieldFlags.Edit;
@@ -161,17 +161,17 @@ namespace Mivoza.Pdf.Forms
       {
         if (resolver.SetFieldFlags != long.MaxValue)
         {
-          Editable = (resolver.SetFieldFlags & FieldFlags.Edit) == FieldFlags.Edit;
-          Sort = (resolver.SetFieldFlags & FieldFlags.Sort) == FieldFlags.Sort;
-          EnableSpellCheck = !((resolver.SetFieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck);
-          CommitOnSelectionChange = (resolver.SetFieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange;
+          if ((resolver.SetFieldFlags & FieldFlags.Edit) == FieldFlags.Edit) Editable = true;
+          if ((resolver.SetFieldFlags & FieldFlags.Sort) == FieldFlags.Sort) Sort = true;
+          if ((resolver.SetFieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck) EnableSpellCheck = false;
+          if ((resolver.SetFieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange) CommitOnSelectionChange = true;
         }
         if (resolver.ClearFieldFlags != long.MaxValue)
         {
-          Editable     = !((resolver.ClearFieldFlags & FieldFlags.Edit) == FieldFlags.Edit);
-          Sort         = !((resolver.ClearFieldFlags & FieldFlags.Sort) == FieldFlags.Sort);
-          EnableSpellCheck = (resolver.ClearFieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck;
-          CommitOnSelectionChange = !((resolver.ClearFieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange);
+          if ((resolver.ClearFieldFlags & FieldFlags.Edit) == FieldFlags.Edit) Editable = false;
+          if ((resolver.ClearFieldFlags & FieldFlags.Sort) == FieldFlags.Sort) Sort = false;
+          if ((resolver.ClearFieldFlags & FieldFlags.DoNotSpellCheck) == FieldFlags.DoNotSpellCheck) EnableSpellCheck = true;
+          if ((resolver.ClearFieldFlags & FieldFlags.CommitOnSelChange) == FieldFlags.CommitOnSelChange) CommitOnSelectionChange = false;
         }
       }
     }

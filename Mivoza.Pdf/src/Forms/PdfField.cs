@@ -588,18 +588,19 @@ namespace Mivoza.Pdf.Forms
       }
       else
       {
+        // The set and clear flag sets change only the bits they carry.
         if (resolver.SetFieldFlags != long.MaxValue)
         {
-          ReadOnly = (resolver.SetFieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly;
-          Required = (resolver.SetFieldFlags & FieldFlags.Required) == FieldFlags.Required;
-          Export = !((resolver.SetFieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport);
+          if ((resolver.SetFieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly) ReadOnly = true;
+          if ((resolver.SetFieldFlags & FieldFlags.Required) == FieldFlags.Required) Required = true;
+          if ((resolver.SetFieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport) Export = false;
         }
 
         if (resolver.ClearFieldFlags != long.MaxValue)
         {
-          ReadOnly = !((resolver.ClearFieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly);
-          Required = !((resolver.ClearFieldFlags & FieldFlags.Required) == FieldFlags.Required);
-          Export = (resolver.ClearFieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport;
+          if ((resolver.ClearFieldFlags & FieldFlags.ReadOnly) == FieldFlags.ReadOnly) ReadOnly = false;
+          if ((resolver.ClearFieldFlags & FieldFlags.Required) == FieldFlags.Required) Required = false;
+          if ((resolver.ClearFieldFlags & FieldFlags.DoNotExport) == FieldFlags.DoNotExport) Export = true;
         }
       }
     }

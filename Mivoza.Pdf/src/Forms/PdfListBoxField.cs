@@ -145,7 +145,7 @@ public class PdfListBoxField : PdfListField
         base.ImportFdf(arguments);
         
         // long.MaxValue marks a flag word as absent. FieldFlags decides alone; otherwise
-        // SetFieldFlags sets the flags and ProcessSymbol then overrides them with each bit inverted.
+        // SetFieldFlags sets and ClearFieldFlags clears only the bits each carries.
         if (arguments.FieldFlags != long.MaxValue)
         {
             // Options sorted flag
@@ -159,19 +159,19 @@ public class PdfListBoxField : PdfListField
         else if (arguments.SetFieldFlags != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.SetFieldFlags & 0x80000) == 0x80000;
+            if ((arguments.SetFieldFlags & 0x80000) == 0x80000) Sort = true;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.SetFieldFlags & 0x04000000) == 0x04000000;
+            if ((arguments.SetFieldFlags & 0x04000000) == 0x04000000) CommitOnSelectionChange = true;
         }
         
         if (arguments.ClearFieldFlags != long.MaxValue)
         {
             // Options sorted flag
-            Sort = (arguments.ClearFieldFlags & 0x80000) != 0x80000;
+            if ((arguments.ClearFieldFlags & 0x80000) == 0x80000) Sort = false;
 
             // Commit on change
-            CommitOnSelectionChange = (arguments.ClearFieldFlags & 0x04000000) != 0x04000000;
+            if ((arguments.ClearFieldFlags & 0x04000000) == 0x04000000) CommitOnSelectionChange = false;
         }
     }
 }

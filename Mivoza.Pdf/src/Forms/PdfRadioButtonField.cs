@@ -344,16 +344,18 @@ namespace Mivoza.Pdf.Forms
                 return;
             }
 
+            // The set and clear flag sets change only the bits they carry; a bit in the clear set
+            // turns NoToggleToOff off, and a missing bit leaves the flag as it is.
             if (source.SetFieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = (source.SetFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag;
+                if ((source.SetFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag)
+                    this.NoToggleToOff = true;
             }
 
-            // This flag set is read inverted: the bit being set turns NoToggleToOff off, and it
-            // overrides the value taken just above.
             if (source.ClearFieldFlags != Int64.MaxValue)
             {
-                this.NoToggleToOff = !((source.ClearFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag);
+                if ((source.ClearFieldFlags & NoToggleToOffFlag) == NoToggleToOffFlag)
+                    this.NoToggleToOff = false;
             }
         }
 

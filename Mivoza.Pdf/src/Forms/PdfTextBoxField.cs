@@ -294,21 +294,22 @@ namespace Mivoza.Pdf.Forms
 				Comb = ((source.FieldFlags & 16777216L) == 16777216L);
 				return;
 			}
+			// The set and clear flag sets change only the bits they carry.
 			if (source.SetFieldFlags != 9223372036854775807L)
 			{
-				Multiline = ((source.SetFieldFlags & 4096L) == 4096L);
-				Password = ((source.SetFieldFlags & 8192L) == 8192L);
-				SpellCheck = ((source.SetFieldFlags & 4194304L) != 4194304L);
-				Scroll = ((source.SetFieldFlags & 8388608L) != 8388608L);
-				Comb = ((source.SetFieldFlags & 16777216L) == 16777216L);
+				if ((source.SetFieldFlags & 4096L) == 4096L) Multiline = true;
+				if ((source.SetFieldFlags & 8192L) == 8192L) Password = true;
+				if ((source.SetFieldFlags & 4194304L) == 4194304L) SpellCheck = false;
+				if ((source.SetFieldFlags & 8388608L) == 8388608L) Scroll = false;
+				if ((source.SetFieldFlags & 16777216L) == 16777216L) Comb = true;
 			}
 			if (source.ClearFieldFlags != 9223372036854775807L)
 			{
-				Multiline = ((source.ClearFieldFlags & 4096L) != 4096L);
-				Password = ((source.ClearFieldFlags & 8192L) != 8192L);
-				SpellCheck = ((source.ClearFieldFlags & 4194304L) == 4194304L);
-				Scroll = ((source.ClearFieldFlags & 8388608L) == 8388608L);
-				Comb = ((source.ClearFieldFlags & 16777216L) != 16777216L);
+				if ((source.ClearFieldFlags & 4096L) == 4096L) Multiline = false;
+				if ((source.ClearFieldFlags & 8192L) == 8192L) Password = false;
+				if ((source.ClearFieldFlags & 4194304L) == 4194304L) SpellCheck = true;
+				if ((source.ClearFieldFlags & 8388608L) == 8388608L) Scroll = true;
+				if ((source.ClearFieldFlags & 16777216L) == 16777216L) Comb = false;
 			}
 		}
 
