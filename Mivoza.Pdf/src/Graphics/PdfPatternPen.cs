@@ -28,6 +28,10 @@ namespace Mivoza.Pdf.Graphics
         public PdfPatternPen(PdfPatternPen pen)
             : base(pen)
         {
+            if (pen.uncoloredPaintColor != null)
+            {
+                this.uncoloredPaintColor = pen.uncoloredPaintColor.Copy();
+            }
         }
 
         /// <summary>

@@ -40,8 +40,9 @@ namespace Mivoza.Pdf.Graphics
             {
                 throw new System.ArgumentNullException("pen");
             }
-            // Pattern pens are refused; use the PdfPatternPen copy constructor's own path instead.
-            if (pen is PdfPatternPen) 
+            // A plain pen cannot be made from a pattern pen; only the PdfPatternPen copy
+            // constructor copies one.
+            if (pen is PdfPatternPen && !(this is PdfPatternPen)) 
             {
                 throw new System.ArgumentException("A pen cannot created from a pattern pen.");
             }
