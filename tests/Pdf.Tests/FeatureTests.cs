@@ -4,6 +4,7 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
@@ -195,6 +196,60 @@ namespace Pdf.Tests
             Assert.Equal("Jane Example", loadedField.Text);
             // The widget's appearance shows the value.
             Assert.Contains("Jane Example", Run("pdftotext", "\"" + path + "\" -"));
+        }
+
+        /// <summary>An annotation is flattened onto a page whose /Contents is a single stream, not an array.</summary>
+        [Fact]
+        public void AnnotationIsFlattenedOntoAPageWithASingleContentStream()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.ContentStreamContainer["/Contents"] = (page.ContentStreamContainer["/Contents"] as PdfCosArray)[0];
+            PdfSquareAnnotation square = new PdfSquareAnnotation();
+            page.Annotations.Add(square);
+            square.VisualRectangle = new PdfVisualRectangle(50, 50, 100, 100);
+
+            square.Flatten();
+
+            Assert.Empty(page.Annotations);
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+            PdfTestFiles.AssertValid(path);
+        }
+
+        /// <summary>An ink stroke holding an odd count of numbers (a trailing lone x) still gets an appearance.</summary>
+        [Fact]
+        public void InkStrokeWithAnOddCountOfNumbersGetsAnAppearance()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfInkAnnotation ink = new PdfInkAnnotation();
+            page.Annotations.Add(ink);
+            ink.CosDictionary["/InkList"] = new PdfCosArray(new PdfCosObject[] { new PdfCosArray(100, 100, 150, 150, 200) });
+
+            ink.CreateAppearance(true);
+
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+            PdfTestFiles.AssertValid(path);
+        }
+
+        /// <summary>Imported FDF data whose clear-flags (ClrFf) hold only the Required bit leaves a radio group's other flags as they were.</summary>
+        [Fact]
+        public void FdfClearFlagsChangeOnlyTheBitsTheyCarry()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfRadioButtonField radio = new PdfRadioButtonField("rhythm");
+            page.Fields.Add(radio);
+            radio.Required = true;
+            string fdf = "%FDF-1.2\n1 0 obj\n<< /FDF << /Fields [ << /T (rhythm) /ClrFf 2 >> ] >> >>\nendobj\ntrailer\n<< /Root 1 0 R >>\n%%EOF\n";
+
+            document.Form.ImportData(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(fdf)), PdfFormDataFormat.FDF);
+
+            Assert.False(radio.Required);
+            Assert.False(radio.NoToggleToOff);
+            Assert.False(radio.ReadOnly);
         }
 
         [Fact]
