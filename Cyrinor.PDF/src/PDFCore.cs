@@ -2039,6 +2039,8 @@ namespace Cyrinor.PDF
                 // The file holds no fonts ([XmlIgnore]): its gaps are filled from the processed settings.
                 saveSettings.CopyFrom(s, true);
                 s = saveSettings;
+                // Fixed, checked and handed to the report like the settings of the other conversions.
+                pdf.ProcessSettings(ref s, customSettingPath, xml_exam);
             }
 
             pdf.PatientDataToPdf(xml_exam, s);

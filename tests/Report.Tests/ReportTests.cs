@@ -123,7 +123,7 @@ namespace Cyrinor.Report.Tests
                 Assert.Contains((i + 1) + "/11", pages[i]);
         }
 
-        /// <summary>A single-lead exam as XML (Cyrinor.ECGXmlLibrary's format) gives its report.</summary>
+        /// <summary>A single-lead exam as XML (Cyrinor.ECGXmlLibrary's format) gives its report, with the gain of the settings file.</summary>
         [Fact]
         public void XmlExamGivesItsReport()
         {
@@ -159,13 +159,14 @@ namespace Cyrinor.Report.Tests
             string config = Directory.CreateTempSubdirectory().FullName;
             // a settings file written by an earlier report in the configuration folder
             File.WriteAllText(Path.Combine(config, PDFCore.Settings.FILE_SETTINGS_XML),
-                "<?xml version=\"1.0\"?><Settings><ShowNotes>false</ShowNotes></Settings>");
+                "<?xml version=\"1.0\"?><Settings><ShowNotes>false</ShowNotes><Gain>gain20mm_mV</Gain></Settings>");
             using (var ms = new MemoryStream())
             {
                 PDFCore.XMLToPDF(System.Text.Encoding.UTF8.GetBytes(exam.ToXml()), ms, new PDFCore.Settings { CultureInfo = new System.Globalization.CultureInfo("en-GB"), LayoutName = PDFCore.LeadView._1x1 }, config);
                 var report = Records.CheckPdfA3a(Records.Save(ms.ToArray()));
                 Assert.Contains("Lovelace", report.text);
                 Assert.Matches(@"HR/AvgRR:\s+75", Regex.Replace(report.text, @"\s+", " "));
+                Assert.Contains("20mm/mV", report.text);
             }
         }
 
