@@ -151,17 +151,17 @@ namespace Cyrinor.HtmlToPDF
 			{
 				if (align == null || align.Length == 0) return;
 				if (align.Length == 0) align = "left";
+				// Horizontal values (left, right, center) leave the vertical alignment as it is.
 				switch (align)
 				{
-					case "left":
-						content.HorizontalAlign = PdfGraphicAlign.Left;
+					case "top":
+						content.VerticalAlign = PdfGraphicAlign.Near;
 						break;
-					case "right":
-						content.HorizontalAlign = PdfGraphicAlign.Right;
+					case "bottom":
+						content.VerticalAlign = PdfGraphicAlign.Far;
 						break;
-					case "center":
-					default:
-						content.HorizontalAlign = PdfGraphicAlign.Center;
+					case "middle":
+						content.VerticalAlign = PdfGraphicAlign.Center;
 						break;
 				}
 			}
