@@ -193,5 +193,27 @@ namespace Cyrinor.Report.Tests
             using (var record = SCP2000.SCPDecode(exam.ScpBlob, true))
                 Assert.Contains("QRS: " + record.QRSDuration.Value, first);
         }
+
+        /// <summary>An image of the HTML template is laid out at the top or the bottom of its row, as its align asks.</summary>
+        [Fact]
+        public void AnImageOfTheHtmlTemplateTakesItsVerticalAlignment()
+        {
+            string config = "conf";
+            SettingsCore.CheckPath(ref config, PATH_TYPE_OUTPUT.PRINT);
+            File.WriteAllText(Path.Combine(config, PDFCore.Settings.FILE_SETTINGS_XML),
+                "<?xml version=\"1.0\"?><Settings><ReportCustom>true</ReportCustom><CustomReportFirstPage>true</CustomReportFirstPage></Settings>");
+            int ImageTop(string align)
+            {
+                File.WriteAllText(Path.Combine(config, "CustomReport.html"), "<html><body><table><tr><td><img width=\"5\" height=\"5\" align=\"" + align +
+                    "\" src=\"data:image/png;base64,iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR4nGP4z8AARAwQCgAf7gP9i18U1AAAAABJRU5ErkJggg==\"></td>" +
+                    "<td>a<br>b<br>c<br>d<br>e<br>f</td></tr></table></body></html>");
+                Exam exam = Records.Analysed();
+                Assert.True(PDFHelper.New(exam, true));
+                string file = Records.Save(exam.PdfBlob);
+                return int.Parse(Regex.Match(Records.Run("pdftohtml", "-xml", "-stdout", "-f", "1", "-l", "1", file, file + ".html"), "<image top=\"(\\d+)\"").Groups[1].Value);
+            }
+
+            Assert.True(ImageTop("bottom") > ImageTop("top"));
+        }
     }
 }

@@ -218,10 +218,10 @@ namespace Mivoza.Pdf.FlowDocument
 		/// </summary>
 		internal override int LayoutContent(double startX, double startY, double availableWidth, double availableHeight, PdfVisualRectangle[] renderVisuals, ref double contentHeight)
 		{
-			PdfPoint node_location = default(PdfPoint);
-			PdfSize image_renderSize = default(PdfSize);
-			PdfPoint unsupportedData = default(PdfPoint);
-			PdfSize symbol = default(PdfSize);
+			PdfPoint node_location = new PdfPoint();
+			PdfSize image_renderSize = new PdfSize();
+			PdfPoint unsupportedData = new PdfPoint();
+			PdfSize symbol = new PdfSize();
 			contentHeight = 0;
 			layoutPassCount++;
 			// Width over height. For example, a 200 by 100 image gives 2.
