@@ -4,6 +4,7 @@ using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
+using Mivoza.Pdf.LogicalStructure;
 using Mivoza.Pdf.Standards;
 using Mivoza.Pdf.Utilities;
 
@@ -166,6 +167,27 @@ namespace Pdf.Tests
             handler.UserPassword = "user";
             handler.OwnerPassword = "owner";
             return handler;
+        }
+
+        [Fact]
+        public void IdMapOfALoadedDocumentFindsTheElementStoredUnderAnId()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add();
+            document.StructureTree = new PdfStructureTree();
+            PdfStructureElement section = new PdfStructureElement("Sect");
+            section.ID = "rhythm";
+            document.StructureTree.StructureElements = section;
+            document.StructureTree.IdentifierMap = new PdfIdMap();
+            document.StructureTree.IdentifierMap["rhythm"] = section;
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(path);
+            PdfStructureElement found = loaded.StructureTree.IdentifierMap["rhythm"];
+            Assert.NotNull(found);
+            Assert.Same(loaded.StructureTree.StructureElements, found);
+            Assert.Null(loaded.StructureTree.IdentifierMap["missing"]);
         }
 
         [Theory]

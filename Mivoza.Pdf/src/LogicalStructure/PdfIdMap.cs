@@ -13,11 +13,12 @@ namespace Mivoza.Pdf.LogicalStructure
         #region Fields
 
         /// <summary>
-        /// A cache of elements assigned through this instance. It starts empty even when read from
-        /// a file, so the getter only finds ids that have been set here.
+        /// A cache of elements assigned or looked up through this instance. It starts empty even
+        /// when read from a file; the getter then finds the id in the name tree.
         /// </summary>
         private Dictionary<string, PdfStructureElement> elements;
         private PdfNameTree idTree;
+        private PdfFixedDocument document;
 
         #endregion Fields
 
@@ -36,10 +37,11 @@ namespace Mivoza.Pdf.LogicalStructure
 
         #region Internal constructors
 
-        internal PdfIdMap(PdfCosDictionary dictionary)
+        internal PdfIdMap(PdfCosDictionary dictionary, PdfFixedDocument document)
         {
             idTree = new PdfNameTree(dictionary);
             this.elements = new Dictionary<string, PdfStructureElement>();
+            this.document = document;
         }
 
         #endregion Internal constructors
@@ -70,6 +72,20 @@ namespace Mivoza.Pdf.LogicalStructure
                 if (elements.ContainsKey(identifier))
                 {
                     elem = elements[identifier];
+                }
+                else
+                {
+                    // An id read from the file maps to the element already loaded for its
+                    // dictionary, or to a new element over that dictionary.
+                    PdfCosDictionary elementDictionary = idTree.Find(identifier) as PdfCosDictionary;
+                    if (elementDictionary != null)
+                    {
+                        if (!document.StructureElements.TryGetValue(elementDictionary, out elem))
+                        {
+                            elem = new PdfStructureElement(elementDictionary, document);
+                        }
+                        elements[identifier] = elem;
+                    }
                 }
 
                 return elem;

@@ -76,7 +76,7 @@ namespace Mivoza.Pdf.LogicalStructure
 			PdfCosDictionary idTreeCosDictionary = cosDictionary[PdfNames.IDTree] as PdfCosDictionary;
 			if (idTreeCosDictionary != null)
 			{
-				this.idTree = new PdfIdMap(idTreeCosDictionary);
+				this.idTree = new PdfIdMap(idTreeCosDictionary, document);
 			}
 
 			PdfCosDictionary roleMapCosDictionary = cosDictionary[PdfNames.RoleMap] as PdfCosDictionary;
