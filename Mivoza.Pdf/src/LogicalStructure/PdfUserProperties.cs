@@ -19,11 +19,19 @@ namespace Mivoza.Pdf.LogicalStructure
 		}
 
 		/// <summary>
-		/// When read from a document, Properties is left null by this constructor.
+		/// When read from a document, Properties lists the entries of the P array, and adding
+		/// properties updates that array.
 		/// </summary>
 		internal PdfUserProperties(PdfCosDictionary cosDictionary)
 			: base(cosDictionary)
 		{
+			PdfCosArray propertiesArray = cosDictionary[PdfNames.P] as PdfCosArray;
+			if (propertiesArray == null)
+			{
+				propertiesArray = new PdfCosArray();
+				cosDictionary[PdfNames.P] = propertiesArray;
+			}
+			this.properties = new PdfUserPropertyCollection(propertiesArray);
 		}
 
 		#endregion // Constructors

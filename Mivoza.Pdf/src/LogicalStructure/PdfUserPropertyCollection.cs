@@ -15,12 +15,17 @@ namespace Mivoza.Pdf.LogicalStructure
 		}
 
 		/// <summary>
-		/// Wraps an existing array without reading its items, so the list starts empty even if the
-		/// array is not.
+		/// Wraps an existing array and lists its property dictionaries; loading calls
+		/// base.InsertItem, so they are not written to the array again.
 		/// </summary>
 		internal PdfUserPropertyCollection(PdfCosArray cosArray)
 		{
 			this.cosArray = cosArray;
+
+			for (int index = 0; index < cosArray.Length; index++)
+			{
+				base.InsertItem(index, new PdfUserProperty(cosArray[index] as PdfCosDictionary));
+			}
 		}
 
 		#endregion // Constructors
