@@ -147,7 +147,8 @@ namespace Mivoza.Pdf.NetStandard
 
         /// <summary>
         /// Handles a single-string show operator: writes a redacted TJ array when some glyph falls
-        /// in an area, otherwise copies the original operator bytes unchanged.
+        /// in an area, preceded by the line move (and for " the word and character spacing) that
+        /// ' and " make, otherwise copies the original operator bytes unchanged.
         /// </summary>
         protected internal override void ProcessTextString(PdfGraphicsState gState, TextExtractionContext service, PdfCosString text, PdfContentStreamOperatorType op, int index)
         {
@@ -155,6 +156,15 @@ namespace Mivoza.Pdf.NetStandard
 
             if (result != null)
             {
+                if (op == PdfContentStreamOperatorType.ShowText4)
+                {
+                    PdfTokenWriter.WriteText(outputStream, "\n" + PdfTokenWriter.FormatNumber(gState.WordSpacing) + " Tw " + PdfTokenWriter.FormatNumber(gState.CharacterSpacing) + " Tc T*\n");
+                }
+                else if (op == PdfContentStreamOperatorType.ShowText3)
+                {
+                    PdfTokenWriter.WriteText(outputStream, "\nT*\n");
+                }
+
                 var writer = new SaveContext(0, outputStream, new PassThroughSecurityHandler(), false);
 
                 result.Save(writer, 0);
