@@ -4,6 +4,7 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Actions;
 using Mivoza.Pdf.Annotations;
 using Mivoza.Pdf.Content;
+using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.FlowDocument;
 using Mivoza.Pdf.Forms;
 using Mivoza.Pdf.Graphics;
@@ -240,6 +241,51 @@ namespace Pdf.Tests
             int row = image.Length - 20 * 3 * 5;
             Assert.Equal(new byte[] { 54, 54, 54 }, image[(row + 5 * 3)..(row + 5 * 3 + 3)]);
             Assert.Equal(new byte[] { 255, 255, 255 }, image[(row + 15 * 3)..(row + 15 * 3 + 3)]);
+        }
+
+        /// <summary>
+        /// Red images become gray when their images are converted: one Flate-coded with a PNG
+        /// predictor (DecodeParms), one with an indexed colour space.
+        /// </summary>
+        [Fact]
+        public void PredictedAndIndexedImagesAreConvertedToGray()
+        {
+            // One row of two red pixels, led by the PNG filter byte 0 (none).
+            PdfRawImage predicted = new PdfRawImage(new MemoryStream(new byte[] { 0, 255, 0, 0, 255, 0, 0 }));
+            predicted.Width = 2;
+            predicted.Height = 1;
+            predicted.ColorSpace = new PdfRgbColorSpace();
+            predicted.BitsPerComponent = 8;
+            PdfCosDictionary decodeParms = new PdfCosDictionary();
+            decodeParms["/Predictor"] = new PdfCosNumber(15);
+            decodeParms["/Colors"] = new PdfCosNumber(3);
+            decodeParms["/Columns"] = new PdfCosNumber(2);
+            predicted.CosDictionary["/DecodeParms"] = decodeParms;
+            PdfRawImage indexed = new PdfRawImage(new MemoryStream(new byte[] { 0, 0 }));
+            indexed.Width = 2;
+            indexed.Height = 1;
+            PdfIndexedColorSpace palette = new PdfIndexedColorSpace();
+            palette.BaseColorSpace = new PdfRgbColorSpace();
+            palette.ColorCount = 1;
+            palette.ColorTable = new byte[] { 255, 0, 0 };
+            indexed.ColorSpace = palette;
+            indexed.BitsPerComponent = 8;
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 20;
+            page.Height = 10;
+            page.Graphics.DrawImage(predicted, 0, 0, 10, 10);
+            page.Graphics.DrawImage(indexed, 10, 0, 10, 10);
+            new PdfPageTransformer(page).ApplyTransform(new PdfConvertImagesToGrayTransform());
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            string ppm = Path.ChangeExtension(path, null);
+            Run("pdftoppm", "-r 72 -singlefile \"" + path + "\" \"" + ppm + "\"");
+            byte[] image = File.ReadAllBytes(ppm + ".ppm");
+            int row = image.Length - 20 * 3 * 5;
+            Assert.Equal(new byte[] { 54, 54, 54 }, image[(row + 5 * 3)..(row + 5 * 3 + 3)]);
+            Assert.Equal(new byte[] { 54, 54, 54 }, image[(row + 15 * 3)..(row + 15 * 3 + 3)]);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace Mivoza.Pdf.Transforms
             if (imageXObject != null)
             {
               string colorSpaceName = imageXObject.GetString("/ColorSpace", "");
-              if (colorSpaceName != "")
+              if (imageXObject[PdfNames.ColorSpace] != null)
               {
                 // Only images with a /ColorSpace entry that is not already /DeviceGray are
                 // replaced; images without one, such as masks, stay untouched.
@@ -75,6 +75,7 @@ namespace Mivoza.Pdf.Transforms
       {
         result = new PdfCosStream(image.CosStream.Entries);
         result[PdfNames.Filter] = PdfNames.FlateDecode;
+        result[PdfNames.DecodeParms] = null;
         result[PdfNames.ColorSpace] = PdfNames.DeviceGray;
         result.InternalStream = Filter.Compress(image.ImageStream);
       }
@@ -150,6 +151,7 @@ namespace Mivoza.Pdf.Transforms
       return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
+        [PdfNames.DecodeParms] = null,
         [PdfNames.ColorSpace] = PdfNames.DeviceGray,
         [PdfNames.BitsPerComponent] = new PdfCosNumber(8),
         InternalStream = Filter.Compress(stream)
@@ -175,6 +177,7 @@ namespace Mivoza.Pdf.Transforms
       return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
+        [PdfNames.DecodeParms] = null,
         [PdfNames.ColorSpace] = colorSpace.CosColorSpace,
         InternalStream = Filter.Compress(image.ImageStream)
       };
@@ -209,6 +212,7 @@ namespace Mivoza.Pdf.Transforms
       return new PdfCosStream(image.CosStream.Entries)
       {
         [PdfNames.Filter] = PdfNames.FlateDecode,
+        [PdfNames.DecodeParms] = null,
         [PdfNames.ColorSpace] = PdfNames.DeviceGray,
         [PdfNames.BitsPerComponent] = new PdfCosNumber(8),
         InternalStream = Filter.Compress(stream)
