@@ -198,6 +198,15 @@ namespace Pdf.Tests
             Assert.Contains("Jane Example", Run("pdftotext", "\"" + path + "\" -"));
         }
 
+        /// <summary>A new 3D background is white.</summary>
+        [Fact]
+        public void ANew3DBackgroundIsWhite()
+        {
+            PdfRgbColor color = new Pdf3DBackground().Color;
+
+            Assert.Equal((255, 255, 255), (color.R, color.G, color.B));
+        }
+
         /// <summary>An annotation is flattened onto a page whose /Contents is a single stream, not an array.</summary>
         [Fact]
         public void AnnotationIsFlattenedOntoAPageWithASingleContentStream()

@@ -67,6 +67,20 @@ namespace Pdf.Tests
                 .ToArray();
         }
 
+        /// <summary>A copy of a pattern pen draws the pattern like the pen it was copied from.</summary>
+        [Fact]
+        public void ACopiedPatternPenDrawsItsPattern()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            PdfColoredTilingPattern pattern = new PdfColoredTilingPattern(10, 10);
+            pattern.Graphics.DrawRectangle(new PdfBrush(new PdfRgbColor(255, 0, 0)), 0, 0, 10, 10);
+            PdfPatternPen pen = new PdfPatternPen(new PdfPatternColor(new PdfPatternColorSpace(pattern)), 20);
+            page.Graphics.DrawLine(new PdfPatternPen(pen), 50, 50, 300, 50);
+
+            Assert.Equal((255, 0, 0), Render(Save(document))(175, 50));
+        }
+
         [Fact]
         public void LinesRectanglesAndPathsAreDrawnWithPensAndBrushesInRgb()
         {
