@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 
 namespace Pdf.Tests
 {
@@ -44,6 +45,32 @@ namespace Pdf.Tests
         internal static string PdfInfo(string path, string userPassword)
         {
             return Run("pdfinfo", (userPassword != null ? "-upw " + userPassword + " " : "") + "\"" + path + "\"").Output;
+        }
+
+        /// <summary>
+        /// Writes a PDF whose objects are numbered from 1 in the given order (object 1 is the
+        /// catalog), with a cross-reference table, for input the library cannot make itself.
+        /// </summary>
+        internal static byte[] RawPdf(params string[] objects)
+        {
+            StringBuilder pdf = new StringBuilder("%PDF-1.4\n");
+            StringBuilder xref = new StringBuilder("xref\n0 " + (objects.Length + 1) + "\n0000000000 65535 f \n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                xref.Append(pdf.Length.ToString("D10")).Append(" 00000 n \n");
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int start = pdf.Length;
+            pdf.Append(xref).Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(start).Append("\n%%EOF\n");
+            return Encoding.Latin1.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>
+        /// A stream object with the given dictionary entries and data.
+        /// </summary>
+        internal static string RawStream(string entries, string data)
+        {
+            return "<< " + entries + " /Length " + data.Length + " >>\nstream\n" + data + "\nendstream";
         }
 
         /// <summary>

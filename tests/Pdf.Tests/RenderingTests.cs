@@ -291,6 +291,43 @@ namespace Pdf.Tests
             Assert.True(image.Sample(75, 75) > 200, "outside the domain");
         }
 
+        /// <summary>
+        /// Renders a 100 x 100 point page on the 8-bit gray surface; the objects are numbered from
+        /// 4, after the catalog, the page tree and the page, whose resources and content are given.
+        /// </summary>
+        private static byte[] RenderRaw(string resources, string content, params string[] objects)
+        {
+            string[] all = new string[objects.Length + 4];
+            all[0] = "<< /Type /Catalog /Pages 2 0 R >>";
+            all[1] = "<< /Type /Pages /Kids [3 0 R] /Count 1 >>";
+            all[2] = "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 100 100] /Contents 4 0 R /Resources << " + resources + " >> >>";
+            all[3] = PdfTestFiles.RawStream("", content);
+            objects.CopyTo(all, 4);
+            PdfGray8RenderingSurface surface = new PdfGray8RenderingSurface(100, 100);
+            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(PdfTestFiles.RawPdf(all))).Pages[0]);
+            renderer.ConvertPageToImage(new MemoryStream(), PdfPageImageFormat.Png, new PdfRendererSettings(72, 72, surface));
+            return surface.Bitmap;
+        }
+
+        /// <summary>
+        /// The one-byte codes of the KSCpc-EUC-H map are read one at a time: "AB" shows the same
+        /// glyphs (CIDs 34 and 35 of an embedded font) as the Identity-H codes 0022 0023.
+        /// </summary>
+        [Fact]
+        public void KscPcEucOneByteCodesShowTheirOwnGlyphs()
+        {
+            string font = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(DejaVuSans));
+            Func<string, string, byte[]> render = (encoding, text) => RenderRaw("/Font << /F1 5 0 R >>", "BT /F1 30 Tf 5 40 Td <" + text + "> Tj ET",
+                "<< /Type /Font /Subtype /Type0 /BaseFont /DejaVuSans /Encoding " + encoding + " /DescendantFonts [6 0 R] >>",
+                "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /DejaVuSans /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> /FontDescriptor 7 0 R /CIDToGIDMap /Identity >>",
+                "<< /Type /FontDescriptor /FontName /DejaVuSans /Flags 4 /FontBBox [0 -250 1000 1000] /ItalicAngle 0 /Ascent 900 /Descent -250 /CapHeight 700 /StemV 80 /FontFile2 8 0 R >>",
+                PdfTestFiles.RawStream("", font));
+
+            byte[] expected = render("/Identity-H", "00220023");
+            Assert.Contains(expected, pixel => pixel < 128);
+            Assert.Equal(expected, render("/KSCpc-EUC-H", "4142"));
+        }
+
         [Fact]
         public void SurfaceSmallerThanThePageIsRefused()
         {

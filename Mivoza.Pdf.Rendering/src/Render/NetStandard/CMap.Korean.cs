@@ -15,12 +15,12 @@ namespace Mivoza.Pdf.Render.NetStandard
 			connection.Name = "KSCpc-EUC-H";
 			connection.IsHorizontal = true;
 
-			// Input codes are split by byte length: two bytes up to 0xD7FF, four bytes for
-			// 0xDC00–0xDFFF, and two bytes again from 0xE000. No range covers 0xD800–0xDBFF, so
-			// codes there match none of these entries.
-			connection.CodespaceRanges.Add(new CodeSpaceRange(2, 0x0000, 0xd7ff));
-			connection.CodespaceRanges.Add(new CodeSpaceRange(4, 0xdc00, 0xdfff));
-			connection.CodespaceRanges.Add(new CodeSpaceRange(2, 0xe000, 0xffff));
+			// Input codes are split by byte length: one byte for 0x00–0x83 and 0xFE–0xFF, which
+			// hold the one-byte rows below, and two bytes for 0xA141–0xFDFE, the span of the
+			// two-byte rows.
+			connection.CodespaceRanges.Add(new CodeSpaceRange(1, 0x0000, 0x0083));
+			connection.CodespaceRanges.Add(new CodeSpaceRange(1, 0x00fe, 0x00ff));
+			connection.CodespaceRanges.Add(new CodeSpaceRange(2, 0xa141, 0xfdfe));
 
 			// Each row is { start code, packed count and kind, glyph number }. The middle column
 			// holds one less than the number of codes covered above its low two bits, and a kind
