@@ -310,22 +310,50 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// Renders the codes (hex) in a Type0 font with the given Encoding, whose descendant embeds
+        /// DejaVu Sans with CID = glyph number; further objects are numbered from 9.
+        /// </summary>
+        private static byte[] RenderCodes(string encoding, string codes, params string[] objects)
+        {
+            string[] all = new string[objects.Length + 4];
+            all[0] = "<< /Type /Font /Subtype /Type0 /BaseFont /DejaVuSans /Encoding " + encoding + " /DescendantFonts [6 0 R] >>";
+            all[1] = "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /DejaVuSans /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> /FontDescriptor 7 0 R /CIDToGIDMap /Identity >>";
+            all[2] = "<< /Type /FontDescriptor /FontName /DejaVuSans /Flags 4 /FontBBox [0 -250 1000 1000] /ItalicAngle 0 /Ascent 900 /Descent -250 /CapHeight 700 /StemV 80 /FontFile2 8 0 R >>";
+            all[3] = PdfTestFiles.RawStream("", System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(DejaVuSans)));
+            objects.CopyTo(all, 4);
+            return RenderRaw("/Font << /F1 5 0 R >>", "BT /F1 30 Tf 5 40 Td <" + codes + "> Tj ET", all);
+        }
+
+        /// <summary>
         /// The one-byte codes of the KSCpc-EUC-H map are read one at a time: "AB" shows the same
-        /// glyphs (CIDs 34 and 35 of an embedded font) as the Identity-H codes 0022 0023.
+        /// glyphs (CIDs 34 and 35) as the Identity-H codes 0022 0023.
         /// </summary>
         [Fact]
         public void KscPcEucOneByteCodesShowTheirOwnGlyphs()
         {
-            string font = System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(DejaVuSans));
-            Func<string, string, byte[]> render = (encoding, text) => RenderRaw("/Font << /F1 5 0 R >>", "BT /F1 30 Tf 5 40 Td <" + text + "> Tj ET",
-                "<< /Type /Font /Subtype /Type0 /BaseFont /DejaVuSans /Encoding " + encoding + " /DescendantFonts [6 0 R] >>",
-                "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /DejaVuSans /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> /FontDescriptor 7 0 R /CIDToGIDMap /Identity >>",
-                "<< /Type /FontDescriptor /FontName /DejaVuSans /Flags 4 /FontBBox [0 -250 1000 1000] /ItalicAngle 0 /Ascent 900 /Descent -250 /CapHeight 700 /StemV 80 /FontFile2 8 0 R >>",
-                PdfTestFiles.RawStream("", font));
-
-            byte[] expected = render("/Identity-H", "00220023");
+            byte[] expected = RenderCodes("/Identity-H", "00220023");
             Assert.Contains(expected, pixel => pixel < 128);
-            Assert.Equal(expected, render("/KSCpc-EUC-H", "4142"));
+            Assert.Equal(expected, RenderCodes("/KSCpc-EUC-H", "4142"));
+        }
+
+        /// <summary>
+        /// An embedded CMap of 33000 single codes in a row whose CIDs do not run on: code 8000
+        /// still shows its own CID (36 + 2 * (32768 % 1500) = 2572), after the CMap's shared
+        /// table has been filled by the codes before it.
+        /// </summary>
+        [Fact]
+        public void EmbeddedCMapWithManyAdjacentSingleCodesMapsEachCode()
+        {
+            System.Text.StringBuilder cmap = new System.Text.StringBuilder("begincodespacerange <0000> <FFFF> endcodespacerange\nbegincidchar\n");
+            for (int code = 0; code < 33000; code++)
+            {
+                cmap.Append('<').Append(code.ToString("X4")).Append("> ").Append(36 + 2 * (code % 1500)).Append('\n');
+            }
+            cmap.Append("endcidchar");
+
+            byte[] expected = RenderCodes("/Identity-H", "0A0C");
+            Assert.Contains(expected, pixel => pixel < 128);
+            Assert.Equal(expected, RenderCodes("9 0 R", "8000", PdfTestFiles.RawStream("/Type /CMap", cmap.ToString())));
         }
 
         [Fact]

@@ -143,9 +143,9 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						if (mappings[j].Kind == CommandHelper.address) {
 							if (mappings[k].Kind == CommandHelper.address) {
 								int count = values.Count;
-								// The non-short-circuit | makes sure both values are appended even
-								// when the first append fails.
-								if (!(AddValue(mappings[j].Cid) | AddValue(mappings[k].Cid))) {
+								// The two codes become one table entry only when both values
+								// could be appended.
+								if (AddValue(mappings[j].Cid) && AddValue(mappings[k].Cid)) {
 									mappings[j].Kind = CommandHelper.outputMap;
 									mappings[j].Span = (ushort)(mappings[k].High - mappings[j].Low);
 									// Count - 2 points this entry at the first of the two values
@@ -164,7 +164,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 						if ((mappings[j].Kind == CommandHelper.outputMap)) {
 							if (mappings[k].Kind == CommandHelper.address) {
 								if (mappings[k].High - mappings[j].Low <= 16383) {
-									if(!AddValue(mappings[k].Cid)){
+									if(AddValue(mappings[k].Cid)){
 										mappings[j].Span = (ushort)(mappings[k].High - mappings[j].Low);
 										k++;
 										continue;
