@@ -356,6 +356,22 @@ namespace Pdf.Tests
             Assert.Equal(expected, RenderCodes("9 0 R", "8000", PdfTestFiles.RawStream("/Type /CMap", cmap.ToString())));
         }
 
+        /// <summary>
+        /// A tiling pattern (black 10 x 10 squares every 20 points) filled inside a transparency
+        /// group whose box starts at 30, 30 keeps the page's tile grid, as without the group.
+        /// </summary>
+        [Fact]
+        public void TilingPatternInsideTransparencyGroupKeepsThePageGrid()
+        {
+            byte[] page = RenderRaw("/XObject << /G0 6 0 R >>", "/G0 Do",
+                PdfTestFiles.RawStream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "0 g 0 0 10 10 re f"),
+                PdfTestFiles.RawStream("/Type /XObject /Subtype /Form /BBox [30 30 90 90] /Group << /S /Transparency >> /Resources << /Pattern << /P0 5 0 R >> >>", "/Pattern cs /P0 scn 30 30 60 60 re f"));
+
+            // Device row 55 is y = 45 on the page: x = 45 is inside a square, x = 55 between two.
+            Assert.Equal(0, page[55 * 100 + 45]);
+            Assert.Equal(255, page[55 * 100 + 55]);
+        }
+
         [Fact]
         public void SurfaceSmallerThanThePageIsRefused()
         {

@@ -1019,7 +1019,7 @@ namespace Mivoza.Pdf.Render.NetStandard
                 currentMatrix.TX -= bb.X1;
                 currentMatrix.TY -= bb.Y1;
                 currentContext.SetBaseMatrix(currentMatrix);
-                currentContext.SetPatternMatrix(pageMatrix);
+                currentContext.SetPatternMatrix(currentMatrix);
                 currentContext.ClipRectangle(0, 0, bb.Width, bb.Height);
             }
             // The area is stored on the group context, so EndTransparencyGroup can find where to
