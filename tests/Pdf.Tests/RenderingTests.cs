@@ -5,6 +5,7 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.Imaging;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
@@ -370,6 +371,27 @@ namespace Pdf.Tests
             // Device row 55 is y = 45 on the page: x = 45 is inside a square, x = 55 between two.
             Assert.Equal(0, page[55 * 100 + 45]);
             Assert.Equal(255, page[55 * 100 + 55]);
+        }
+
+        /// <summary>
+        /// A tile renderer with no renderer of its own draws a second tile like the first: into
+        /// the caller's pixels, with the page rotation (here a quarter turn, 200 x 300 pixels).
+        /// </summary>
+        [Fact]
+        public void SecondTileWithTheDefaultRendererMatchesTheFirst()
+        {
+            PdfRenderList list = new PdfPageRenderer(MakePage()).ConvertPageToRenderList();
+            PdfTileRenderer tiles = new PdfTileRenderer();
+            Func<int[]> tile = () =>
+            {
+                int[] pixels = new int[200 * 300];
+                tiles.RenderTile(0, pixels, new BoundingBox(0, 0, 200, 300), new PdfStandardRectangle(0, 0, 300, 200), 1, new PdfStandardRectangle(0, 0, 300, 200), 0, 0, 200, 300, 1, list, null);
+                return pixels;
+            };
+
+            int[] first = tile();
+            Assert.Contains(first, pixel => pixel == -1);
+            Assert.Equal(first, tile());
         }
 
         [Fact]

@@ -130,8 +130,9 @@ namespace Mivoza.Pdf.Rendering
 
             PdfRenderingSurface rs      = null;
             // Without a renderer, falls back to an ARGB int surface over tileSurface and a default
-            // renderer.
-            if (graphicRenderer == null)
+            // renderer, which is dropped again after this tile.
+            var defaultRenderer         = graphicRenderer == null;
+            if (defaultRenderer)
             {
                 rs                      = new PdfArgbIntRenderingSurface(tileSurface, x, y, width, height);       
                 graphicRenderer         = new SurfaceGraphicRenderer(new Dictionary<object,object>());
@@ -152,6 +153,10 @@ namespace Mivoza.Pdf.Rendering
             // scale of 2 gives 144 DPI and a factor of 2.
             RenderCommands(renderList.RenderNode, new PdfRendererSettings(scale * 72d, scale * 72d));
             graphicRenderer.Release();         
+            if (defaultRenderer)
+            {
+                graphicRenderer         = null;
+            }
         }
 
         /// <summary>
