@@ -5,6 +5,7 @@ using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.PdfFunctions;
 using Mivoza.Pdf.Rendering;
+using Mivoza.Pdf.Rendering.Core;
 using Mivoza.Pdf.Rendering.Imaging;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
@@ -289,6 +290,108 @@ namespace Pdf.Tests
             // The page graphics put the origin at the top-left, so the square is at the top-left.
             Assert.True(image.Sample(25, 25) < 60, "inside the domain");
             Assert.True(image.Sample(75, 75) > 200, "outside the domain");
+        }
+
+        /// <summary>
+        /// Renders a 100 x 100 point page on the 8-bit gray surface; the objects are numbered from
+        /// 4, after the catalog, the page tree and the page, whose resources and content are given.
+        /// </summary>
+        private static byte[] RenderRaw(string resources, string content, params string[] objects)
+        {
+            string[] all = new string[objects.Length + 4];
+            all[0] = "<< /Type /Catalog /Pages 2 0 R >>";
+            all[1] = "<< /Type /Pages /Kids [3 0 R] /Count 1 >>";
+            all[2] = "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 100 100] /Contents 4 0 R /Resources << " + resources + " >> >>";
+            all[3] = PdfTestFiles.RawStream("", content);
+            objects.CopyTo(all, 4);
+            PdfGray8RenderingSurface surface = new PdfGray8RenderingSurface(100, 100);
+            PdfPageRenderer renderer = new PdfPageRenderer(new PdfFixedDocument(new MemoryStream(PdfTestFiles.RawPdf(all))).Pages[0]);
+            renderer.ConvertPageToImage(new MemoryStream(), PdfPageImageFormat.Png, new PdfRendererSettings(72, 72, surface));
+            return surface.Bitmap;
+        }
+
+        /// <summary>
+        /// Renders the codes (hex) in a Type0 font with the given Encoding, whose descendant embeds
+        /// DejaVu Sans with CID = glyph number; further objects are numbered from 9.
+        /// </summary>
+        private static byte[] RenderCodes(string encoding, string codes, params string[] objects)
+        {
+            string[] all = new string[objects.Length + 4];
+            all[0] = "<< /Type /Font /Subtype /Type0 /BaseFont /DejaVuSans /Encoding " + encoding + " /DescendantFonts [6 0 R] >>";
+            all[1] = "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /DejaVuSans /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> /FontDescriptor 7 0 R /CIDToGIDMap /Identity >>";
+            all[2] = "<< /Type /FontDescriptor /FontName /DejaVuSans /Flags 4 /FontBBox [0 -250 1000 1000] /ItalicAngle 0 /Ascent 900 /Descent -250 /CapHeight 700 /StemV 80 /FontFile2 8 0 R >>";
+            all[3] = PdfTestFiles.RawStream("", System.Text.Encoding.Latin1.GetString(File.ReadAllBytes(DejaVuSans)));
+            objects.CopyTo(all, 4);
+            return RenderRaw("/Font << /F1 5 0 R >>", "BT /F1 30 Tf 5 40 Td <" + codes + "> Tj ET", all);
+        }
+
+        /// <summary>
+        /// The one-byte codes of the KSCpc-EUC-H map are read one at a time: "AB" shows the same
+        /// glyphs (CIDs 34 and 35) as the Identity-H codes 0022 0023.
+        /// </summary>
+        [Fact]
+        public void KscPcEucOneByteCodesShowTheirOwnGlyphs()
+        {
+            byte[] expected = RenderCodes("/Identity-H", "00220023");
+            Assert.Contains(expected, pixel => pixel < 128);
+            Assert.Equal(expected, RenderCodes("/KSCpc-EUC-H", "4142"));
+        }
+
+        /// <summary>
+        /// An embedded CMap of 33000 single codes in a row whose CIDs do not run on: code 8000
+        /// still shows its own CID (36 + 2 * (32768 % 1500) = 2572), after the CMap's shared
+        /// table has been filled by the codes before it.
+        /// </summary>
+        [Fact]
+        public void EmbeddedCMapWithManyAdjacentSingleCodesMapsEachCode()
+        {
+            System.Text.StringBuilder cmap = new System.Text.StringBuilder("begincodespacerange <0000> <FFFF> endcodespacerange\nbegincidchar\n");
+            for (int code = 0; code < 33000; code++)
+            {
+                cmap.Append('<').Append(code.ToString("X4")).Append("> ").Append(36 + 2 * (code % 1500)).Append('\n');
+            }
+            cmap.Append("endcidchar");
+
+            byte[] expected = RenderCodes("/Identity-H", "0A0C");
+            Assert.Contains(expected, pixel => pixel < 128);
+            Assert.Equal(expected, RenderCodes("9 0 R", "8000", PdfTestFiles.RawStream("/Type /CMap", cmap.ToString())));
+        }
+
+        /// <summary>
+        /// A tiling pattern (black 10 x 10 squares every 20 points) filled inside a transparency
+        /// group whose box starts at 30, 30 keeps the page's tile grid, as without the group.
+        /// </summary>
+        [Fact]
+        public void TilingPatternInsideTransparencyGroupKeepsThePageGrid()
+        {
+            byte[] page = RenderRaw("/XObject << /G0 6 0 R >>", "/G0 Do",
+                PdfTestFiles.RawStream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "0 g 0 0 10 10 re f"),
+                PdfTestFiles.RawStream("/Type /XObject /Subtype /Form /BBox [30 30 90 90] /Group << /S /Transparency >> /Resources << /Pattern << /P0 5 0 R >> >>", "/Pattern cs /P0 scn 30 30 60 60 re f"));
+
+            // Device row 55 is y = 45 on the page: x = 45 is inside a square, x = 55 between two.
+            Assert.Equal(0, page[55 * 100 + 45]);
+            Assert.Equal(255, page[55 * 100 + 55]);
+        }
+
+        /// <summary>
+        /// A tile renderer with no renderer of its own draws a second tile like the first: into
+        /// the caller's pixels, with the page rotation (here a quarter turn, 200 x 300 pixels).
+        /// </summary>
+        [Fact]
+        public void SecondTileWithTheDefaultRendererMatchesTheFirst()
+        {
+            PdfRenderList list = new PdfPageRenderer(MakePage()).ConvertPageToRenderList();
+            PdfTileRenderer tiles = new PdfTileRenderer();
+            Func<int[]> tile = () =>
+            {
+                int[] pixels = new int[200 * 300];
+                tiles.RenderTile(0, pixels, new BoundingBox(0, 0, 200, 300), new PdfStandardRectangle(0, 0, 300, 200), 1, new PdfStandardRectangle(0, 0, 300, 200), 0, 0, 200, 300, 1, list, null);
+                return pixels;
+            };
+
+            int[] first = tile();
+            Assert.Contains(first, pixel => pixel == -1);
+            Assert.Equal(first, tile());
         }
 
         [Fact]
