@@ -861,12 +861,9 @@ namespace Cyrinor.uicontrols
                                             newSample[iLeadsOrder[i]][h++] = (int)Math.Round(Distance[g]);
                                             newSample[iLeadsOrder[i]][h++] = Sample[j][iLeadsOrder[i]];
 
-                                            // Marks are worked out only on the first channel of a
-                                            // later column (6 or 12). For column 0 in Seconds mode
-                                            // no marks are computed, and channels 0 to 5 are drawn
-                                            // with whatever the shared map and list hold at that
-                                            // time.
-                                            if ((i == 6 | i == 12) && j != 0)
+                                            // Marks are worked out on the first channel of each
+                                            // column (0, 6 or 12).
+                                            if ((i == 0 | i == 6 | i == 12) && j != 0)
                                             {
                                                 for (ushort p = 0; p < PaceMaker.Count; p++)
                                                 {
@@ -877,7 +874,7 @@ namespace Cyrinor.uicontrols
                                                 }
                                             }
 
-                                            if ((i == 6 | i == 12) && j != 0)
+                                            if ((i == 0 | i == 6 | i == 12) && j != 0)
                                             {
                                                 for (ushort b = 0; b < Bookmark.Count(); b++)
                                                 {

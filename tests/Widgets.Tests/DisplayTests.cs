@@ -15,20 +15,20 @@ namespace Widgets.Tests
         private static readonly int Plot = System.Drawing.Color.Black.ToArgb();
 
         /// <summary>
-        /// The display as the main form builds it: 12 leads, 25 mm/s, 10 mm/mV, 1 mm grid, all
+        /// The display as the main form builds it: 12 leads (or 15), 25 mm/s, 10 mm/mV, 1 mm grid, all
         /// leads one above the other, then laid out on the screen.
         /// </summary>
-        private static viwDisplayECGsingle CreateDisplay(float dpi)
+        private static viwDisplayECGsingle CreateDisplay(float dpi, byte leads = 12)
         {
             LEAD[] rhythm = { LEAD.I, LEAD.II, LEAD.III };
-            Enumeration.LeadFacility.Create(12, null, rhythm, LEAD.II, false);
+            Enumeration.LeadFacility.Create(leads, leads == 15 ? new[] { LEAD.V7, LEAD.V8, LEAD.V9 } : null, rhythm, LEAD.II, false);
             WallPaper.WallpaperColorBackground = System.Drawing.Color.White.ToArgb();
             WallPaper.WallpaperColorGrid = System.Drawing.Color.Pink.ToArgb();
             WallPaper.WallpaperColorGridHi = System.Drawing.Color.Red.ToArgb();
             WallPaper.GridColor = Enumeration.GRID_COLOR.Color;
 
             viwDisplayECGsingle display = new viwDisplayECGsingle();
-            display.setNumOfLeads(12);
+            display.setNumOfLeads(leads);
             display.setRhythmLeads(rhythm);
             display.setDisplayType(Enumeration.DISPLAY_TYPE.Pixel);
             display.setDpi(dpi);
@@ -154,6 +154,32 @@ namespace Widgets.Tests
             Channel[] channels = DisplayECGsingle.channels;
             Assert.Equal(Width / 2 + channels[6].CanvasWidth, channels[6].lead.PointXStart);
             Assert.Equal(channels[0].lead.Offset, channels[6].lead.Offset);
+        });
+
+        [Fact]
+        public void PlotOffLine_TripleColumnInSeconds_DrawsTheBookmarkOnTheFirstColumn() => FormsHost.Run(() =>
+        {
+            viwDisplayECGsingle display = CreateDisplay(96, 15);
+            display.setDisplayType(Enumeration.DISPLAY_TYPE.Seconds);
+            display.setLayout(Enumeration.LEADS_VIEW.WAVE_TRIPLE_COLUMN);
+            try
+            {
+                Channel first = DisplayECGsingle.channels[0];
+                int frames = Width;
+                short[][] samples = Enumerable.Range(0, frames).Select(f => new short[15]).ToArray();
+                double[] distance = Enumerable.Range(0, frames).Select(f => (double)f).ToArray();
+                int bookmarkX = first.lead.PointXStart + 40;
+                display.PlotOffLine(samples, distance, true, new System.Collections.Generic.List<double> { bookmarkX }, new System.Collections.Generic.List<double>());
+
+                int bookmark = System.Drawing.Color.OrangeRed.ToArgb();
+                bool marked = Enumerable.Range(first.lead.PointXStart, first.lead.PointXEnd - first.lead.PointXStart)
+                    .Any(x => Lead.wBitmap.GetPixel(x, first.lead.Offset - 5) == bookmark);
+                Assert.True(marked);
+            }
+            finally
+            {
+                display.setDisplayType(Enumeration.DISPLAY_TYPE.Pixel);
+            }
         });
     }
 }
