@@ -448,6 +448,8 @@ namespace Cyrinor
                     {
                         // force stop
                         myLogger.Warn("Waited too long for displayEcg component.");
+                        this.stop = true;
+                        this.stopReally = true;
                         ma.LaunchOnMainThread(() => ma.StopAll(this.automatically, true));
                         return;
                     }

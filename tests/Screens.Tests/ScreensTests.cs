@@ -494,6 +494,24 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J13c_RunThatFindsNoDisplayEndsAndTheLiveEcgStartsAgain()
+        {
+            StartAtHome();
+            app.Main(() =>
+            {
+                app.Activity.Stop(false, false);
+                app.Activity.DisplayEcg.Layout(new Rectangle(0, 0, 0, 0));
+                app.Activity.Start(false);
+            });
+
+            // The run gives up on the display after 4 s; the main screen starts the live ECG again.
+            Thread.Sleep(5000);
+            WaitForHome();
+            int samples = app.Main(() => app.Activity.BufSampleACHP.Count);
+            app.WaitFor(() => app.Activity.BufSampleACHP.Count > samples, 10);
+        }
+
+        [Fact]
         public void J99_QuitReturnsTheScpAndThePdfToTheCaller()
         {
             StartAtHome();
