@@ -23,6 +23,7 @@ namespace Cyrinor.sound
             Syntetize(stream, freq, tenthseconds);
             player = new MediaPlayer();
             player.SetDataSource(new StreamMediaDataSource(stream));
+            player.Prepare();
         }   
 
         private void Syntetize(MemoryStream audioStream, double freq, uint tenthseconds) 

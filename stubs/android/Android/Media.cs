@@ -35,6 +35,8 @@ namespace Android.Media
 
         public void SetDataSource(MediaDataSource dataSource) => source = "data source of " + dataSource.Size + " bytes";
 
+        public void Prepare() { }
+
         public void Start()
         {
             Android.Util.Log.Info("MediaPlayer", "play " + source + (Looping ? " (looping)" : ""));
