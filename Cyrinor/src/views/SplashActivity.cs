@@ -22,6 +22,8 @@ namespace Cyrinor.views
 		const ushort TOUCHECG_REQUEST_CODE = 2011;
 		public const string BUNDLE_NAME = "CYRINOR_BUNDLE";
 		const string BROADCAST_NAME = "com.cyrinor.touchECG.broadcast";
+		// Only apps holding this permission (declared in AndroidManifest.xml) receive the returned recording.
+		const string BROADCAST_PERMISSION = "com.cyrinor.touchECG.permission.RECEIVE_BROADCAST";
 		const int RequestStorageId = 0;
 		readonly string[] PermissionsStorage = 
 		{
@@ -212,7 +214,7 @@ namespace Cyrinor.views
             this.SetResult(resultCode, returnIndent);
             try 
             {
-                SendBroadcast(returnIndent);
+                SendBroadcast(returnIndent, BROADCAST_PERMISSION);
                 iBroadCast_Idx++;
             } catch (System.Exception ex)
             {
@@ -235,7 +237,7 @@ namespace Cyrinor.views
             try 
             {
 
-                SendBroadcast(returnIndent);
+                SendBroadcast(returnIndent, BROADCAST_PERMISSION);
             } catch (System.Exception ex)
             {
                 Android.Util.Log.Error(BUNDLE_NAME, ex.ToString());

@@ -33,7 +33,7 @@ namespace Android.Content
         };
 
         public virtual void StartActivity(Intent intent) => Host.StartActivity(null, intent, -1);
-        public void SendBroadcast(Intent intent) => Host.SendBroadcast(intent);
+        public void SendBroadcast(Intent intent, string receiverPermission) => Host.SendBroadcast(intent);
         public Permission CheckSelfPermission(string permission) => Permission.Granted;
     }
 
