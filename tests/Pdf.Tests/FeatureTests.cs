@@ -243,6 +243,66 @@ namespace Pdf.Tests
             PdfTestFiles.AssertValid(path);
         }
 
+        /// <summary>A loaded square annotation with no border effect is a plain square, not a cloud square.</summary>
+        [Fact]
+        public void LoadedSquareWithoutBorderEffectIsAPlainSquare()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Annotations.Add(new PdfSquareAnnotation());
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(stream.ToArray()));
+
+            Assert.IsType<PdfSquareAnnotation>(loaded.Pages[0].Annotations[0]);
+        }
+
+        /// <summary>Clearing the strokes of an ink annotation also clears them from its appearance.</summary>
+        [Fact]
+        public void ClearedInkPointsAreNoLongerDrawn()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfInkAnnotation ink = new PdfInkAnnotation();
+            document.Pages.Add().Annotations.Add(ink);
+            ink.Points = new PdfPoint[][] { new PdfPoint[] { new PdfPoint(100, 100), new PdfPoint(150, 150) } };
+
+            ink.Points = null;
+
+            PdfCosStream appearance = (ink.CosDictionary["/AP"] as PdfCosDictionary)["/N"] as PdfCosStream;
+            Assert.DoesNotContain("S\n", new StreamReader(appearance.DecodedStream).ReadToEnd());
+        }
+
+        /// <summary>The appearance of a combo box with no selected item is closed (compressed) like any other.</summary>
+        [Fact]
+        public void ComboBoxWithoutSelectionClosesItsAppearance()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfComboBoxField combo = new PdfComboBoxField("lead");
+            document.Pages.Add().Fields.Add(combo);
+
+            combo.Widgets[0].VisualRectangle = new PdfVisualRectangle(50, 50, 100, 20);
+
+            PdfCosStream appearance = (combo.Widgets[0].CosDictionary["/AP"] as PdfCosDictionary)["/N"] as PdfCosStream;
+            Assert.Equal("/FlateDecode", appearance["/Filter"].ToString());
+        }
+
+        /// <summary>The current value of a radio group can be made its default value.</summary>
+        [Fact]
+        public void RadioGroupTakesItsCurrentValueAsDefault()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRadioButtonField radio = new PdfRadioButtonField("rhythm");
+            document.Pages.Add().Fields.Add(radio);
+            PdfRadioButtonWidget widget = new PdfRadioButtonWidget();
+            radio.Widgets.Add(widget);
+            widget.ExportValue = "Sinus";
+            widget.Checked = true;
+
+            radio.DefaultValue = radio.Value;
+
+            Assert.Equal("Sinus", radio.DefaultValue);
+        }
+
         /// <summary>Imported FDF data whose clear-flags (ClrFf) hold only the Required bit leaves a radio group's other flags as they were.</summary>
         [Fact]
         public void FdfClearFlagsChangeOnlyTheBitsTheyCarry()

@@ -621,15 +621,13 @@ namespace Mivoza.Pdf.Annotations
 					style = BorderEffect.GetKeyValueAsString(PdfNames.S, "");
 				}
 
-				// For squares, the cloudy border style /C maps to PdfSquareAnnotation and every
-				// other style to the cloud class, the reverse of the polygon branch below.
 				if (style == "/C")
 				{
-					annotation = new PdfSquareAnnotation(dictionary);
+					annotation = new PdfCloudSquareAnnotation(dictionary);
 				}
 				else
 				{
-					annotation = new PdfCloudSquareAnnotation(dictionary);
+					annotation = new PdfSquareAnnotation(dictionary);
 				}
 			}
 			else if (subtype == "/Ink")

@@ -95,6 +95,7 @@ namespace Mivoza.Pdf.Annotations
 				if (value == null)
 				{
 					AnnotationDictionary[PdfNames.InkList] = null;
+					BuildAppearance();
 					return;
 				}
 

@@ -203,7 +203,7 @@ namespace Mivoza.Pdf.Forms
         {
             // This compares object references, not text, so an equal string held in a different
             // object is still written.
-            if (value != this.Value)
+            if (value != this.DefaultValue)
             {
                 // Null is stored as an empty name rather than removing DV.
                 string dv = value != null ? value.ToString() : "";

@@ -129,8 +129,8 @@ namespace Mivoza.Pdf.Forms
         appearance.Graphics.CosContentStream.InternalStream.Write(bytes, 0, bytes.Length);
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, " Tj\n");
         PdfTokenWriter.WriteText(appearance.Graphics.CosContentStream.InternalStream, "ET\nEMC\n");
-        appearance.Graphics.CompressAndClose();
       }
+      appearance.Graphics.CompressAndClose();
     }
 
   }

@@ -69,7 +69,10 @@ public class PdfListBoxWidget : PdfFieldWidget
         // Without a font only the border and decoration are drawn; no text or highlight is
         // written.
         if (Font == null)
+        {
+            appearance.Graphics.CompressAndClose();
             return;
+        }
 
         PdfCosDictionary dr = AnnotationDictionary[PdfNames.DR] as PdfCosDictionary;
 

@@ -306,9 +306,9 @@ namespace Mivoza.Pdf.Forms
         /// <param name="value">Default value to set for field.</param>
         protected override void SetFieldDefaultValue(object value)        
         {
-            // The default is written only when it differs from the current value, compared by
+            // The default is written only when it differs from the current default, compared by
             // reference.
-            if (value != this.Value)
+            if (value != this.DefaultValue)
             {
                 String stringValue = value != null ? value.ToString() : "";
 

@@ -114,8 +114,8 @@ namespace Mivoza.Pdf.Forms
                     PdfTokenWriter.WriteText(content, " Tj\n");
                 }
                 PdfTokenWriter.WriteText(content, "ET\nEMC\n");
-                appearance.Graphics.CompressAndClose();
             }
+            appearance.Graphics.CompressAndClose();
         }
     }
 }
