@@ -5,6 +5,7 @@ using Mivoza.Pdf.Core.Cos;
 using Mivoza.Pdf.Core.Exceptions;
 using Mivoza.Pdf.Core.Security;
 using Mivoza.Pdf.LogicalStructure;
+using Mivoza.Pdf.Spatial;
 using Mivoza.Pdf.Standards;
 using Mivoza.Pdf.Utilities;
 
@@ -153,6 +154,26 @@ namespace Pdf.Tests
             loaded.Save(resaved);
             PdfTestFiles.AssertValid(resaved);
             Assert.Contains("Compressed", PdfTestFiles.PdfInfo(resaved, null));
+        }
+
+        /// <summary>A loaded rectilinear measure gives back the number formats stored in it.</summary>
+        [Fact]
+        public void LoadedRectilinearMeasureKeepsItsNumberFormats()
+        {
+            PdfRectilinearMeasure measure = new PdfRectilinearMeasure();
+            measure.X = new PdfNumberFormatCollection();
+            measure.Distance = new PdfNumberFormatCollection();
+            PdfViewport viewport = new PdfViewport();
+            viewport.Measure = measure;
+            PdfFixedDocument document = new PdfFixedDocument();
+            document.Pages.Add().Viewports = new PdfViewportCollection { viewport };
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            measure = (PdfRectilinearMeasure)new PdfFixedDocument(path).Pages[0].Viewports[0].Measure;
+            Assert.NotNull(measure.X);
+            Assert.NotNull(measure.Distance);
+            Assert.Null(measure.Area);
         }
 
         public static TheoryData<string> SecurityHandlers => new TheoryData<string> { "RC4-128", "AES-128", "AES-256" };

@@ -145,6 +145,26 @@ namespace Pdf.Tests
             Assert.True(new FileInfo(path).Length < new FileInfo(DejaVuSans).Length / 5);
         }
 
+        /// <summary>The outline of a glyph of a font with 1000 units per em (not 2048) is scaled by its em.</summary>
+        [Fact]
+        public void GlyphOutlineIsScaledByTheUnitsPerEmOfItsFont()
+        {
+            PdfUnicodeTrueTypeFont font;
+            using (FileStream stream = File.OpenRead("/usr/share/fonts/truetype/dejavu/DejaVuMathTeXGyre.ttf"))
+            {
+                font = new PdfUnicodeTrueTypeFont(stream, 10, false);
+            }
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            // 1000 units become 100 points, y upwards from the baseline at y = 200.
+            page.Graphics.TranslateTransform(100, 200);
+            page.Graphics.ScaleTransform(0.1, -0.1);
+            page.Graphics.DrawPath(new PdfBrush(PdfRgbColor.Black), font.GetGlyphOutline('I'));
+
+            // The stem of the I (x 55 to 340, 729 units high) reaches 60 points above the baseline.
+            Assert.Equal((0, 0, 0), Render(Save(document))(120, 140));
+        }
+
         private static PdfFormattedContent Paragraph(string text, PdfStringHorizontalAlign align)
         {
             PdfFormattedParagraph paragraph = new PdfFormattedParagraph();

@@ -575,7 +575,8 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Picks a font that can render the given text. Script kind 1 swaps a standard font for a
         /// TrueType one, and kinds 2 to 4 use the matching predefined font. Results are cached in
-        /// outputMap under "Font:" keys, so each font is built only once per map.
+        /// fontCache under "Font:" keys, so each font is built only once per map, and are given
+        /// the size of the font asked for each time.
         /// </summary>
         internal static Graphics.PdfFont SelectFont(Graphics.PdfFont font, String text, Dictionary<String, Object> fontCache)
         {
@@ -617,8 +618,7 @@ namespace Mivoza.Pdf.NetStandard
                                     if (fontStream != null)
                                     {
                                         // The TrueType font is given the original font's size
-                                        // before it is cached. A cached font keeps the size it was
-                                        // first created with.
+                                        // before it is cached.
                                         mappedFont = new PdfTrueTypeFont(fontStream, 0, 10, true, true, (PdfTrueTypeFontFeatures)null);
                                         mappedFont.Size = font.Size;
                                         fontCache["Font:" + fontName] = mappedFont;
@@ -702,6 +702,8 @@ namespace Mivoza.Pdf.NetStandard
                             break;
                         }
                 }
+
+                mappedFont.Size = font.Size;
             }
 
             return mappedFont;

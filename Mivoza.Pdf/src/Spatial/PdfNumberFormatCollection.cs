@@ -19,6 +19,14 @@ namespace Mivoza.Pdf.Spatial
         }
 
         /// <summary>
+        /// Wraps a loaded array of number format dictionaries.
+        /// </summary>
+        internal PdfNumberFormatCollection(PdfCosArray array)
+        {
+            numberFormats = array;
+        }
+
+        /// <summary>
         /// Gets the array of number format dictionaries.
         /// </summary>
         internal PdfCosArray CosArray

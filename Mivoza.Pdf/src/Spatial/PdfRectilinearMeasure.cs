@@ -24,12 +24,24 @@ namespace Mivoza.Pdf.Spatial
         }
 
         /// <summary>
-        /// Wrapping an existing dictionary leaves the format fields null even when the dictionary
-        /// already holds X, Y, D, A, T or S entries.
+        /// Wrapping an existing dictionary wraps its X, Y, D, A, T and S arrays in the format
+        /// fields; an absent entry leaves its field null.
         /// </summary>
         internal PdfRectilinearMeasure(PdfCosDictionary dictionary)
         {
             cosMeasure = dictionary; 
+            x = LoadFormats(PdfNames.X);
+            y = LoadFormats(PdfNames.Y);
+            distance = LoadFormats(PdfNames.D);
+            area = LoadFormats(PdfNames.A);
+            angle = LoadFormats(PdfNames.T);
+            slope = LoadFormats(PdfNames.S);
+        }
+
+        private PdfNumberFormatCollection LoadFormats(PdfCosName key)
+        {
+            PdfCosArray array = cosMeasure[key] as PdfCosArray;
+            return array != null ? new PdfNumberFormatCollection(array) : null;
         }
 
         public string ScaleRatio

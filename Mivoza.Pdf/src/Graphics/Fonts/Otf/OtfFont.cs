@@ -761,8 +761,8 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					}
 				}
 
-				// The transform is applied in font units, before the 1000/2048 scaling in
-				// BuildGlyphPath.
+				// The transform is applied in font units, before the scaling to 1000 units per em
+				// in BuildGlyphPath.
 				if (transform != null)
 				{
 					transform.TransformPoints(points);
@@ -887,13 +887,14 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 		}
 
 		/// <summary>
-		/// Builds PDF path segments from TrueType contours. Coordinates are scaled by 1000/2048, so
-		/// x = 1024 becomes 500; this fixes the em at 2048 units whatever the font states. Returns
+		/// Builds PDF path segments from TrueType contours. Coordinates are scaled by 1000 over the
+		/// font's units per em, so x = 1024 becomes 500 with 2048 units per em. Returns
 		/// null, dropping the whole glyph, on a flag value it cannot place.
 		/// </summary>
 		private PdfPath BuildGlyphPath(ushort[] contourEndPoints, PdfPoint[] points, byte[] pointFlags)
 		{
 			PdfPath containerSet = new PdfPath();
+			int unitsPerEm = this.m_headTable.UnitsPerEm;
 			int j = 0;
 
 			for (int j0 = 0; j0 < contourEndPoints.Length; j0++)
@@ -938,7 +939,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 					j--;
 				}
 
-				containerSet.StartSubpath(x0 * 1000 / 2048, y0 * 1000 / 2048);
+				containerSet.StartSubpath(x0 * 1000 / unitsPerEm, y0 * 1000 / unitsPerEm);
 
 				while (j < k)
 				{
@@ -947,7 +948,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 					if (flag1 == 1)
 					{
-						containerSet.AddLineTo(points[j].X * 1000 / 2048, points[j].Y * 1000 / 2048);
+						containerSet.AddLineTo(points[j].X * 1000 / unitsPerEm, points[j].Y * 1000 / unitsPerEm);
 					}
 					else if (flag1 == 0)
 					{
@@ -968,7 +969,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 							if (flag1 == 1)
 							{
-								containerSet.AddQuadraticBezierTo(x3 * 1000 / 2048, y3 * 1000 / 2048, xValue2 * 1000 / 2048, yValue2 * 1000 / 2048);
+								containerSet.AddQuadraticBezierTo(x3 * 1000 / unitsPerEm, y3 * 1000 / unitsPerEm, xValue2 * 1000 / unitsPerEm, yValue2 * 1000 / unitsPerEm);
 								flag = true;
 								break;
 							}
@@ -977,7 +978,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 								double xValue3 = (x3 + xValue2) / 2;
 								double yValue3 = (y3 + yValue2) / 2;
 
-								containerSet.AddQuadraticBezierTo(x3 * 1000 / 2048, y3 * 1000 / 2048, xValue3 * 1000 / 2048, yValue3 * 1000 / 2048);
+								containerSet.AddQuadraticBezierTo(x3 * 1000 / unitsPerEm, y3 * 1000 / unitsPerEm, xValue3 * 1000 / unitsPerEm, yValue3 * 1000 / unitsPerEm);
 								x3 = xValue2;
 								y3 = yValue2;
 							}
@@ -994,7 +995,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 						// Off-curve points run to the contour end, so the last curve closes back
 						// to the start point and no closing line is added.
-						containerSet.AddQuadraticBezierTo(x3 * 1000 / 2048, y3 * 1000 / 2048, x0 * 1000 / 2048, y0 * 1000 / 2048);
+						containerSet.AddQuadraticBezierTo(x3 * 1000 / unitsPerEm, y3 * 1000 / unitsPerEm, x0 * 1000 / unitsPerEm, y0 * 1000 / unitsPerEm);
 
 						state = false;
 
@@ -1021,11 +1022,11 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 							double val31 = points[j].X;
 							double val32 = points[j].Y;
 
-							containerSet.AddBezierTo(value1 * 1000 / 2048, value2 * 1000 / 2048, value3 * 1000 / 2048, value4 * 1000 / 2048, val31 * 1000 / 2048, val32 * 1000 / 2048);
+							containerSet.AddBezierTo(value1 * 1000 / unitsPerEm, value2 * 1000 / unitsPerEm, value3 * 1000 / unitsPerEm, value4 * 1000 / unitsPerEm, val31 * 1000 / unitsPerEm, val32 * 1000 / unitsPerEm);
 						}
 						else
 						{
-							containerSet.AddBezierTo(value1 * 1000 / 2048, value2 * 1000 / 2048, value3 * 1000 / 2048, value4 * 1000 / 2048, x0 * 1000 / 2048, y0 * 1000 / 2048);
+							containerSet.AddBezierTo(value1 * 1000 / unitsPerEm, value2 * 1000 / unitsPerEm, value3 * 1000 / unitsPerEm, value4 * 1000 / unitsPerEm, x0 * 1000 / unitsPerEm, y0 * 1000 / unitsPerEm);
 							state = false;
 							break;
 						}
@@ -1034,7 +1035,7 @@ namespace Mivoza.Pdf.Graphics.Fonts.Otf
 
 				if (state)
 				{
-					containerSet.AddLineTo(x0 * 1000 / 2048, y0 * 1000 / 2048);
+					containerSet.AddLineTo(x0 * 1000 / unitsPerEm, y0 * 1000 / unitsPerEm);
 				}
 
 				// Resyncs to the next contour's first point whatever j ended at inside the loop.
