@@ -374,6 +374,54 @@ namespace Pdf.Tests
         }
 
         /// <summary>
+        /// A half-transparent tiling pattern (solid black tiles) is drawn at half strength, both
+        /// in a rectangle of its own (top half) and under a triangular clip, which it leaves as it
+        /// was: a black fill under that clip afterwards is black.
+        /// </summary>
+        [Fact]
+        public void HalfTransparentPatternFillIsHalfStrengthAndLeavesTheClip()
+        {
+            byte[] page = RenderRaw("/ExtGState << /G0 << /ca 0.5 >> >> /Pattern << /P0 5 0 R >>",
+                "q /G0 gs /Pattern cs /P0 scn 0 50 100 50 re f Q 0 0 m 100 0 l 0 50 l h W n q /G0 gs /Pattern cs /P0 scn -10 -10 120 70 re f Q 0 g -10 -10 120 70 re f",
+                PdfTestFiles.RawStream("/PatternType 1 /PaintType 1 /TilingType 1 /BBox [0 0 20 20] /XStep 20 /YStep 20 /Resources << >>", "0 g 0 0 20 20 re f"));
+
+            Assert.InRange(page[25 * 100 + 50], 120, 135);
+            Assert.Equal(0, page[90 * 100 + 10]);
+        }
+
+        /// <summary>
+        /// Text that fills and adds to the clip keeps a second glyph running off the top edge in
+        /// the clip: a black fill under the clip afterwards shows that H above the white text.
+        /// </summary>
+        [Fact]
+        public void TextClipKeepsAGlyphAcrossTheTopEdge()
+        {
+            byte[] page = RenderRaw("/Font << /F1 5 0 R >>", "BT /F1 40 Tf 1 g 4 Tr 5 10 Td (H) Tj 40 75 Td (H) Tj ET 0 g 0 0 100 100 re f",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>");
+
+            Assert.Contains(page[..1500], pixel => pixel < 128);
+        }
+
+        /// <summary>
+        /// A tile renderer given a rendering cache keeps the image it drew in it for later tiles.
+        /// </summary>
+        [Fact]
+        public void TileRendererKeepsImagesInTheGivenCache()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Width = 100;
+            page.Height = 100;
+            page.Graphics.DrawImage(new PdfJpegImage(new MemoryStream(Convert.FromBase64String(FeatureTests.JpegBase64))), 0, 0, 100, 100);
+            PdfRenderList list = new PdfPageRenderer(Reload(document)).ConvertPageToRenderList();
+            var cache = new System.Collections.Generic.Dictionary<object, object>();
+            PdfStandardRectangle box = new PdfStandardRectangle(0, 0, 100, 100);
+            new PdfTileRenderer(cache).RenderTile(0, new int[100 * 100], new BoundingBox(0, 0, 100, 100), box, 0, box, 0, 0, 100, 100, 1, list, null);
+
+            Assert.NotEmpty(cache);
+        }
+
+        /// <summary>
         /// A tile renderer with no renderer of its own draws a second tile like the first: into
         /// the caller's pixels, with the page rotation (here a quarter turn, 200 x 300 pixels).
         /// </summary>

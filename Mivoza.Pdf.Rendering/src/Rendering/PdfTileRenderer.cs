@@ -54,6 +54,7 @@ namespace Mivoza.Pdf.Rendering
         [EditorBrowsable(EditorBrowsableState.Never)]
         public PdfTileRenderer(Dictionary<object, object> renderingCache)
         {
+            keepImageCache               = true;
             imageCache         = renderingCache;
         }
 
@@ -308,8 +309,9 @@ namespace Mivoza.Pdf.Rendering
                         }
                         object bitmap1                 = null;
                         // Locking on the node keeps two threads from scaling the same image at
-                        // once. Writes to the shared cache take the cache's own lock as well.
+                        // once. The shared cache is read, written and cleared under its own lock.
                         lock (node)
+                        lock (this.imageCache)
                         {
                             if (!this.imageCache.TryGetValue(node, out bitmap1))
                             {
@@ -340,6 +342,7 @@ namespace Mivoza.Pdf.Rendering
                     case PdfRenderCommand.ClipImageMask:
                         object bitmap2                 = null;
                         lock (node)
+                        lock (this.imageCache)
                         {
                             if (!this.imageCache.TryGetValue(node, out bitmap2))
                             {
@@ -369,6 +372,7 @@ namespace Mivoza.Pdf.Rendering
                         object bitmap3                 = null;
                         object bitmap3Mask            = null;
                         lock (node)
+                        lock (this.imageCache)
                         {
                             if (!this.imageCache.TryGetValue(node, out bitmap3))
                             {
@@ -421,6 +425,7 @@ namespace Mivoza.Pdf.Rendering
                         }
                         object bitmap4                 = null;
                         lock (node)
+                        lock (this.imageCache)
                         {
                             if (!this.imageCache.TryGetValue(node, out bitmap4))
                             {

@@ -98,6 +98,7 @@ namespace Mivoza.Pdf.Render.NetStandard {
 			int k = 1;
 			CMapSegment descr = mappings[k];
 			while (k < mappings.Count) {
+				descr = mappings[k];
 				if (descr.Kind == CommandHelper.containerSet) {
 					mappings[++j] = mappings[k];
 				} else if (mappings[j].High + 1 == mappings[k].Low) {

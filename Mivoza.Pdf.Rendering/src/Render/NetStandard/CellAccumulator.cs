@@ -429,13 +429,6 @@ namespace Mivoza.Pdf.Render.NetStandard
                 return;
             }
 
-            // Bounds that span both negative and positive rows are not bucketed; the path stays
-            // unsorted.
-            if (this.MaxY > 0 && this.MinY < 0)
-            {
-                return;
-            }
-
             int rowCount;
             // One list per row from min to max row inclusive, so rows 3..7 give 5 lists.
             rowCount = this.MaxY - this.MinY + 1;
@@ -494,7 +487,7 @@ namespace Mivoza.Pdf.Render.NetStandard
         {
             // Valid only after SortCells, and row must lie between the minimum and maximum
             // row.
-            return this.rows[row - this.MinY];
+            return this.rows[(int)row - this.MinY];
         }
     }
 }

@@ -198,7 +198,7 @@ namespace Mivoza.Pdf.Render.NetStandard
 			} else {
 				glyphCount = charStrings.Count;
 			}
-			fontBoundingBox = new Mivoza.Pdf.Rendering.Core.BoundingBox ();
+			fontBoundingBox = new Mivoza.Pdf.Rendering.Core.BoundingBox (topDict.FontBBox [0], topDict.FontBBox [1], topDict.FontBBox [2], topDict.FontBBox [3]);
 			emUnits = (ushort)topDict.UnitsPerEm;
 			ascender = (short)fontBoundingBox.Y2;
 			descender = (short)fontBoundingBox.Y1;

@@ -995,11 +995,11 @@ namespace Mivoza.Pdf.Render.NetStandard
 				}
 			}
 
-			if (mask != null)
+			if (alpha != 1)
 			{
-				// The alpha is applied to the soft mask, which is then used for the single final
-				// copy of the tiled surface.
-				mask.Adjust((byte)(255 * alpha + 0.5));
+				// The alpha is applied to the tiled surface, not to the clip's mask, which later
+				// draws share; the single final copy then goes through that mask.
+				tiledSurface.AdjustAlpha((byte)(255 * alpha + 0.5));
 			}
 
 			CopySurface(tiledSurface, 0, 0, tiledSurface.PixelWidth, tiledSurface.PixelHeight, clipBox.X1, clipBox.Y1, mask, 0);

@@ -714,7 +714,10 @@ namespace Mivoza.Pdf.Render.NetStandard
             // The finished tile is stored both on the pattern and in the cache, and RenderPattern
             // skips any pattern without a tile.
             pattern.Tile = currentSurface;
-            renderingCache[pattern] = currentSurface;
+            lock (renderingCache)
+            {
+                renderingCache[pattern] = currentSurface;
+            }
 
             currentSurface = surfaceStack.Pop();
             currentContext = contextStack.Pop();
