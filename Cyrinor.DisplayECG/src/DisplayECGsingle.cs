@@ -1400,8 +1400,8 @@ namespace Cyrinor.uicontrols
 
         /// <summary>
         /// Entry point for every size change, for display or print. Lead.Disable is set while the
-        /// channels are laid out again and cleared afterwards. A return before the end, which
-        /// happens in Seconds mode, leaves Lead.Disable true and isReady unchanged.
+        /// channels are laid out again and cleared afterwards. A return before the layout, which
+        /// happens in Seconds mode, leaves Lead.Disable and isReady unchanged.
         /// </summary>
         public void SizeToChange(System.Drawing.Rectangle size, Enumeration.OUTPUT_TYPE OutputType, bool callFromUserControl)
         {
@@ -1415,8 +1415,6 @@ namespace Cyrinor.uicontrols
             {
                 MaxSize.Width = size.Width;
             }
-
-            Lead.Disable = true;
 
             if (displayType == Enumeration.DISPLAY_TYPE.Seconds)
             {
@@ -1438,6 +1436,8 @@ namespace Cyrinor.uicontrols
                     }
                 }
             }
+
+            Lead.Disable = true;
 
             // Questo if deve per forza stare dopo il controllo sulla dimensione corretta.
             if (displayType == Enumeration.DISPLAY_TYPE.Seconds)
@@ -1856,7 +1856,7 @@ namespace Cyrinor.uicontrols
                         channels[9].lead.FirstLeadPrint = true;
                         if (partX == 5)
                         {
-                            channels[12].lead.LastLead = true;
+                            channels[12].lead.FirstLead = true;
                             channels[12].lead.LastLeadPrint = true;
                         }
                     }
@@ -1926,7 +1926,7 @@ namespace Cyrinor.uicontrols
                                 sizeLead5Column.Width = size.Width / partX;
                             }
                         }
-                        yBordoInferiore = size.Height;
+                        yBordoInferiore = (size.Height / partRowY) * 3;
                         intervalo = size.Y;
 
                         for (int i = 0; i < nrOfChannel; i++)
@@ -1968,7 +1968,7 @@ namespace Cyrinor.uicontrols
                         channels[9].lead.FirstLeadPrint = true;
                         if (partX == 5)
                         {
-                            channels[12].lead.LastLead = true;
+                            channels[12].lead.FirstLead = true;
                             channels[12].lead.LastLeadPrint = true;
                         }
 
@@ -1981,7 +1981,7 @@ namespace Cyrinor.uicontrols
 
                         sizeLead.Height = size.Height / partRowY;
                         pointYStart = (size.Height - sizeLead.Height / 2) + size.Y;
-                        yBordoInferiore = size.Height / partRowY;
+                        yBordoInferiore = size.Height;
                         intervalo = (size.Height - sizeLead.Height) + size.Y;
                         // channelsPlus[0] is created by ChangeLayout for this view only, so
                         // ChangeLayout must have run for this view before this point.
@@ -2104,11 +2104,11 @@ namespace Cyrinor.uicontrols
 
                         sizeLead.Height = size.Height / partRowY;
                         // The three rhythm strips are each stacked one row height below the y of
-                        // the last grid channel. Their intervalo and lower edges are set apart
-                        // from that.
+                        // the last grid channel. Only the first strip erases, so its rubber spans
+                        // the three strip rows.
                         pointYStart = sizeLead.Height + pointYStart;
-                        yBordoInferiore = size.Height / partRowY;
-                        intervalo = (size.Height - sizeLead.Height) + size.Y;
+                        yBordoInferiore = size.Height;
+                        intervalo = (size.Height - sizeLead.Height * 3) + size.Y;
                         channelsPlus[0].Initialize(sizeLead, pointXStart, pointXEnd, pointYStart, intervalo, yBordoInferiore, 0, OutputType);
                         channelsPlus[0].lead.FirstLead = true;
                         channelsPlus[0].lead.LastLead = false;

@@ -51,7 +51,7 @@ namespace Widgets.Tests
             for (int f = 0; f < frames; f++)
             {
                 distance[f] = fromX + f;
-                samples[f] = Enumerable.Range(0, 12).Select(value).ToArray();
+                samples[f] = Enumerable.Range(0, 15).Select(value).ToArray();
             }
             display.Plot(samples, distance, new bool[frames], false);
         }
@@ -154,6 +154,49 @@ namespace Widgets.Tests
             Channel[] channels = DisplayECGsingle.channels;
             Assert.Equal(Width / 2 + channels[6].CanvasWidth, channels[6].lead.PointXStart);
             Assert.Equal(channels[0].lead.Offset, channels[6].lead.Offset);
+        });
+
+        [Theory]
+        [InlineData(Enumeration.LEADS_VIEW.WAVE_TRIPLE_COLUMN_PLUS_II)]
+        [InlineData(Enumeration.LEADS_VIEW.WAVE_TRIPLE_COLUMN_PLUS_III)]
+        public void RhythmStrips_OnlyTheRubberAheadOfTheTraceWipesTheLastStrip(Enumeration.LEADS_VIEW view) => FormsHost.Run(() =>
+        {
+            viwDisplayECGsingle display = CreateDisplay(96);
+            display.setLayout(view);
+            Channel last = DisplayECGsingle.channelsPlus.Last();
+            int band = last.lead.PointXEnd - last.lead.PointXStart;
+            PlotFrames(display, 0, band - 1, p => -4);
+            PlotFrames(display, band, band + 59, p => 5);
+            PlotFrames(display, band + 60, band + 60, p => 5);
+            Assert.True(Traced(last, 30, 5));
+            Assert.False(Traced(last, 59 + Lead.RubberWidth / 2, -4));
+            Assert.All(Enumerable.Range(59 + Lead.RubberWidth + 2, band - 120), x => Assert.True(Traced(last, x, -4)));
+        });
+
+        [Fact]
+        public void FourColumnsOfFifteenLeads_TheFifthColumnIsWipedAtTheWrap() => FormsHost.Run(() =>
+        {
+            viwDisplayECGsingle display = CreateDisplay(96, 15);
+            display.setLayout(Enumeration.LEADS_VIEW.FOUR_COLUMN_THREE_RHYTHM_ONETWO);
+            Channel fifth = DisplayECGsingle.channels[12];
+            int band = fifth.lead.PointXEnd - fifth.lead.PointXStart;
+            PlotFrames(display, 0, band - 1, p => -4);
+            PlotFrames(display, band, band + 19, p => 5);
+            PlotFrames(display, band + 20, band + 20, p => 5);
+            Assert.False(Traced(fifth, 20 + Lead.RubberWidth / 2, -4));
+        });
+
+        [Fact]
+        public void SizeChangeSkippedWhileFrozenInSeconds_LeavesTheTracesDrawing() => FormsHost.Run(() =>
+        {
+            viwDisplayECGsingle display = CreateDisplay(96);
+            display.setDisplayType(Enumeration.DISPLAY_TYPE.Seconds);
+            display.Freeze = true;
+            display.Layout(new Rectangle(0, 0, Width, Height - 1));
+            display.Freeze = false;
+            display.setDisplayType(Enumeration.DISPLAY_TYPE.Pixel);
+            PlotFrames(display, 0, 100, p => -4);
+            Assert.Contains(Lead.wBitmap.Pixels, pixel => pixel == Plot);
         });
 
         [Fact]
