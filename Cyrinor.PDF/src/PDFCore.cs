@@ -2144,7 +2144,8 @@ namespace Cyrinor.PDF
                 out_pdf_filename = Path.ChangeExtension(out_pdf_filename, ".pdf");
             }
 
-            var docName = new FileStream(out_pdf_filename, FileMode.Create);
+            // Without overwrite an existing expanded name is kept: CreateNew throws on it.
+            var docName = new FileStream(out_pdf_filename, filename_overwrite ? FileMode.Create : FileMode.CreateNew);
             try
             {
                 PDFCore.ScpToPDF(buffer_scp, docName, s, customSettingPath);

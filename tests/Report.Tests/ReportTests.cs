@@ -194,6 +194,17 @@ namespace Cyrinor.Report.Tests
                 Assert.Contains("QRS: " + record.QRSDuration.Value, first);
         }
 
+        /// <summary>Without overwrite, a report file already there under the name its tokens give is kept.</summary>
+        [Fact]
+        public void AnExistingReportFileIsNotOverwritten()
+        {
+            string dir = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(dir, "P-42.pdf"), "kept");
+            var settings = new PDFCore.Settings { CultureInfo = new System.Globalization.CultureInfo("en-GB"), PDFFileName = Path.Combine(dir, "{PATIENTID}.pdf") };
+            Assert.ThrowsAny<IOException>(() => PDFCore.ScpToPDFFile(Records.Analysed().ScpBlob, out _, settings, false));
+            Assert.Equal("kept", File.ReadAllText(Path.Combine(dir, "P-42.pdf")));
+        }
+
         /// <summary>An image of the HTML template is laid out at the top or the bottom of its row, as its align asks.</summary>
         [Fact]
         public void AnImageOfTheHtmlTemplateTakesItsVerticalAlignment()

@@ -219,6 +219,22 @@ namespace Screens.Tests
         }
 
         [Fact]
+        public void J05a_ScreensCreatedAgainActOnceOnATap()
+        {
+            // as a new start of the main screen does
+            var patient = app.Main(() => new Cyrinor.controls.cntPatient());
+            app.Main(() => { new PageAcquiredView(new Cyrinor.controls.cntAcquired()); new PagePatientView(patient); });
+            double height = app.Main(() => app.Activity.myGrid.RowDefinitions[0].Height.Value);
+            bool sound = app.Main(() => SettingsCore.QrsSound);
+            app.Tap("imgExpand");
+            app.Main(() => Launcher.Screen.Tap(patient.imgSound));
+            Assert.NotEqual(height, app.Main(() => app.Activity.myGrid.RowDefinitions[0].Height.Value));
+            Assert.NotEqual(sound, app.Main(() => SettingsCore.QrsSound));
+            app.Tap("imgExpand");
+            app.Main(() => Launcher.Screen.Tap(patient.imgSound));
+        }
+
+        [Fact]
         public void J06_SaveWritesTheScpFileTheDatabaseRowAndThePdf()
         {
             app.Tap("btnSave");
@@ -509,6 +525,31 @@ namespace Screens.Tests
             WaitForHome();
             int samples = app.Main(() => app.Activity.BufSampleACHP.Count);
             app.WaitFor(() => app.Activity.BufSampleACHP.Count > samples, 10);
+        }
+
+        [Fact]
+        public void J13d_SettingsSelectTheStoredPluginWhoseDescriptionHasNoTranslation()
+        {
+            StartAtHome();
+            string own = app.Main(() => Cyrinor.Localization.ResourceLocalizer.ResourcePath), dir = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllLines(Path.Combine(dir, "LanguageFile.xml"), File.ReadAllLines(Path.Combine(own, "LanguageFile.xml")).Where(l => !l.Contains(".description\"")));
+            app.Main(() => Cyrinor.Localization.ResourceLocalizer.ResourcePath = dir);
+            try
+            {
+                app.Tap("btnSettings");
+                app.Type("txtPin", "1234");
+                app.Tap("btnYes");
+                app.Tap("btnConnectivity");
+                string description = app.Main(() => MainFormView.myTouchPlugins.Single(p => p.Name == Session.WEB_APP).Description);
+                Assert.Equal(description, app.Main(() => PageSettingsView.pickTouchPlugGet.SelectedValue));
+                Assert.Equal(description, app.Main(() => PageSettingsView.pickTouchPlugSend.SelectedValue));
+                app.Tap("btnExit");
+            }
+            finally
+            {
+                app.Main(() => Cyrinor.Localization.ResourceLocalizer.ResourcePath = own);
+            }
+            WaitForHome();
         }
 
         [Fact]

@@ -19,6 +19,7 @@ namespace Cyrinor.views
         private cntAcquired myCntAcquired;
         private bool _restore;
         private Exam myExam;
+        private static PageAcquiredView current;
 
         #endregion
 
@@ -39,8 +40,15 @@ namespace Cyrinor.views
             myCntAcquired.imgInterpretation.Source = (ImageSource)SettingsCore.DContentRes[Enumeration.IMAGELIST.ic_interpretation.ToString()];
 
             // These are static events on cntAcquired, so the handlers stay attached to the class,
-            // not to the control passed in. Each new PageAcquiredView adds another set, and one
-            // tap then runs the handler of every instance created so far.
+            // not to the control passed in. A new PageAcquiredView (the main screen created again)
+            // takes them over from the one before, which is let go.
+            if (current != null)
+            {
+                cntAcquired.IDEvent -= current.GridId_MouseDown;
+                cntAcquired.INTEREvent -= current.GridRevision_MouseDown;
+                cntAcquired.EXPAND_IDEvent -= current.EXPAND_IDEventCall;
+            }
+            current = this;
             cntAcquired.IDEvent += GridId_MouseDown;
             cntAcquired.INTEREvent += GridRevision_MouseDown;
             cntAcquired.EXPAND_IDEvent += EXPAND_IDEventCall;

@@ -12,6 +12,7 @@ namespace Cyrinor.views
     {
         Exam myExam;
         static controls.cntPatient myCntPatient; 
+        static PagePatientView current;
 
         public static Image imgBatteryPercentage, imgLeadFail, imgHeart, imgBlueTooth, imgPrintCounter, imgSound, imgPatient, imgLinkCounter, imgAlarm;
 
@@ -33,8 +34,15 @@ namespace Cyrinor.views
             Initialization();
             Content = myCntPatient;
 
-            // Static events of cntPatient get a handler per constructed view, and nothing here
-            // removes them, so two views mean every tap is forwarded twice.
+            // Static events of cntPatient: a new view takes the handlers over from the one before,
+            // so a tap is forwarded once.
+            if (current != null)
+            {
+                controls.cntPatient.IDEvent -= current.Patient_MouseDown;
+                controls.cntPatient.SOUNDEvent -= current.Sound_MouseDown;
+                controls.cntPatient.ALARMEvent -= current.Alarm_MouseDown;
+            }
+            current = this;
             controls.cntPatient.IDEvent += Patient_MouseDown;
             controls.cntPatient.SOUNDEvent += Sound_MouseDown;
             controls.cntPatient.ALARMEvent += Alarm_MouseDown;

@@ -700,9 +700,8 @@ namespace Cyrinor.views
                 }
             }
             AddValues(pickTouchPlugGet, plugins);
-            // Selection uses the localized text of the stored plugin name's description key, which
-            // LanguageFile.xml holds for each plug-in (004, 006, 015), so it matches the list entry.
-            key = ResourceLocalizer.LocalizeString(SettingsCore.TouchPlugGet.ToLowerInvariant() + ".description");
+            // Selection uses the list entry of the stored plugin name, the text shown for it.
+            plugins.TryGetValue(SettingsCore.TouchPlugGet, out key);
             pickTouchPlugGet.SelectedValue = key;
 
             plugins = new Dictionary<string, string>();
@@ -724,7 +723,7 @@ namespace Cyrinor.views
                 }
             }
             AddValues(pickTouchPlugSend, plugins);
-            key = ResourceLocalizer.LocalizeString(SettingsCore.TouchPlugSend.ToLowerInvariant() + ".description");
+            plugins.TryGetValue(SettingsCore.TouchPlugSend, out key);
             pickTouchPlugSend.SelectedValue = key;
 
             plugins = new Dictionary<string, string>();
