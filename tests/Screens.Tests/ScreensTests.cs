@@ -36,6 +36,16 @@ namespace Screens.Tests
             return Directory.Exists(folder) ? Directory.GetFiles(folder, pattern, SearchOption.AllDirectories).Length : 0;
         }
 
+        /// <summary>The pages of the newest report in the folder once there are more than before and
+        /// it is written whole: the save thread writes it while the screen goes on.</summary>
+        private string[] NewReportPages(string folder, int before)
+        {
+            string[] pages = null;
+            app.WaitFor(() => Files(folder, "*.pdf") > before
+                && (pages = Session.PdfPages(Directory.GetFiles(folder, "*.pdf", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTime).Last())).Length > 0, 30);
+            return pages;
+        }
+
         /// <summary>
         /// A job that starts on the main screen starts there even when the job before it stopped
         /// half-way.
@@ -237,8 +247,10 @@ namespace Screens.Tests
         [Fact]
         public void J06_SaveWritesTheScpFileTheDatabaseRowAndThePdf()
         {
+            int pdfs = Files(SettingsCore.PathPdf, "*.pdf");
             app.Tap("btnSave");
 
+            string[] pages = NewReportPages(SettingsCore.PathPdf, pdfs);
             app.WaitFor(() => Files(SettingsCore.PathScp, "*CONFIRMED.scp") > 0 && Files(SettingsCore.PathPdf, "*CONFIRMED.pdf") > 0, 30);
             Exam exam = app.Main(() => app.Activity.DatabaseExam);
             Exam stored = new Exam { Id = exam.Id };
@@ -246,7 +258,7 @@ namespace Screens.Tests
             Assert.Equal("P-1", stored.PatientId);
             Assert.True(Cyrinor.scp.SCPHelper.Load(stored, true, false));
             Assert.Equal("Dr Verdi", stored.Physician);
-            Assert.Contains("1970", Session.PdfPages(Directory.GetFiles(SettingsCore.PathPdf, "*CONFIRMED.pdf").Single())[0]);
+            Assert.Contains("1970", pages[0]);
         }
 
         [Fact]
@@ -367,8 +379,7 @@ namespace Screens.Tests
             app.Tap("btnPrintRealtime");
             TimeSpan second = DateTime.Now.TimeOfDay;
 
-            app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs, 30);
-            string[] pages = Session.PdfPages(Directory.GetFiles(SettingsCore.PathPdf, "*.pdf", SearchOption.AllDirectories).OrderBy(File.GetLastWriteTime).Last());
+            string[] pages = NewReportPages(SettingsCore.PathPdf, pdfs);
             Assert.Single(pages);
             Assert.Contains("Rossi, Anna", pages[0]);
             Assert.Contains("P-1", pages[0]);
@@ -394,8 +405,7 @@ namespace Screens.Tests
             string[] pdfs = Directory.GetFiles(SettingsCore.PathPdf, "*.pdf");
             app.Tap("btnSaveRevision");
 
-            app.WaitFor(() => Files(SettingsCore.PathPdf, "*.pdf") > pdfs.Length, 30);
-            string page = Session.PdfPages(Directory.GetFiles(SettingsCore.PathPdf, "*.pdf").Except(pdfs).Single())[0];
+            string page = NewReportPages(SettingsCore.PathPdf, pdfs.Length)[0];
             TimeSpan from = TimeSpan.Parse(Regex.Match(page, @"(\d\d:\d\d:\d\d)-\d\d:\d\d:\d\d").Groups[1].Value, CultureInfo.InvariantCulture);
             Assert.InRange((from - app.Main(() => app.Activity.DatabaseExam.TimeOfAcquisition).TimeOfDay).TotalSeconds, 19, 21);
             app.Tap("btnExit");
