@@ -407,7 +407,9 @@ namespace Screens.Tests
 
             string page = NewReportPages(SettingsCore.PathPdf, pdfs.Length)[0];
             TimeSpan from = TimeSpan.Parse(Regex.Match(page, @"(\d\d:\d\d:\d\d)-\d\d:\d\d:\d\d").Groups[1].Value, CultureInfo.InvariantCulture);
-            Assert.InRange((from - app.Main(() => app.Activity.DatabaseExam.TimeOfAcquisition).TimeOfDay).TotalSeconds, 19, 21);
+            // the page shows whole seconds, so the start of the recording is taken in whole seconds too
+            TimeSpan start = app.Main(() => app.Activity.DatabaseExam.TimeOfAcquisition).TimeOfDay;
+            Assert.InRange((from - TimeSpan.FromSeconds(Math.Floor(start.TotalSeconds))).TotalSeconds, 19, 21);
             app.Tap("btnExit");
             Assert.Equal(SCREEN.LOCK_IDLE, Screen);
             app.Tap("btnNo");
