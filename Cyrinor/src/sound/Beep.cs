@@ -98,6 +98,7 @@ namespace Cyrinor.sound
         {
             MediaPlayer player = this.player;
             this.player = null;
+            player?.Release();
         }
 
         ~Beep()

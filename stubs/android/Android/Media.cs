@@ -43,5 +43,7 @@ namespace Android.Media
         }
 
         public void Stop() => Android.Util.Log.Info("MediaPlayer", "stop " + source);
+
+        public void Release() => Android.Util.Log.Info("MediaPlayer", "release " + source);
     }
 }
