@@ -3260,10 +3260,12 @@ namespace Cyrinor.uicontrols
         /// <summary>
         /// Builds a second display on the same view control and copies the current settings across.
         /// Most of these settings are static and so are shared with this instance, and Initialize
-        /// replaces the shared channel array.
+        /// replaces the shared channel array. Initialize also resets the shared display type to Pixel,
+        /// so it is read before the new display is built.
         /// </summary>
         public DisplayECGsingle Clone()
         {
+            Enumeration.DISPLAY_TYPE displayType = DisplayECGsingle.displayType;
             DisplayECGsingle displayECGsingle = new DisplayECGsingle(control);
             displayECGsingle.Initialize();
             displayECGsingle.setAntialias(antialias);

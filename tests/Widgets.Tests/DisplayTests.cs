@@ -200,6 +200,22 @@ namespace Widgets.Tests
         });
 
         [Fact]
+        public void CloneInSeconds_KeepsSecondsMode() => FormsHost.Run(() =>
+        {
+            viwDisplayECGsingle display = CreateDisplay(96);
+            display.setDisplayType(Enumeration.DISPLAY_TYPE.Seconds);
+            try
+            {
+                display.DisplayECGsingle.Clone();
+                Assert.Equal(Enumeration.DISPLAY_TYPE.Seconds, DisplayECGsingle.DisplayType);
+            }
+            finally
+            {
+                display.setDisplayType(Enumeration.DISPLAY_TYPE.Pixel);
+            }
+        });
+
+        [Fact]
         public void PlotOffLine_TripleColumnInSeconds_DrawsTheBookmarkOnTheFirstColumn() => FormsHost.Run(() =>
         {
             viwDisplayECGsingle display = CreateDisplay(96, 15);
