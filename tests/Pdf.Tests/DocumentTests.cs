@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Core;
 using Mivoza.Pdf.Core.Cos;
@@ -124,6 +125,25 @@ namespace Pdf.Tests
             new PdfFixedDocument(path).Save(resaved);
             PdfTestFiles.AssertValid(resaved);
             Assert.Contains("/A\u0080B", File.ReadAllText(resaved, System.Text.Encoding.Latin1));
+        }
+
+        /// <summary>Two images alike in size, depth and colour space but not in pixels are not merged as duplicates.</summary>
+        [Fact]
+        public void ImagesWithDifferentPixelsAreNotMergedAsDuplicates()
+        {
+            string image = "/Type /XObject /Subtype /Image /Width 2 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8";
+            string page = "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 20 10] /Resources << /XObject << /Im0 {0} 0 R >> >> >>";
+            PdfFixedDocument document = new PdfFixedDocument(new MemoryStream(PdfTestFiles.RawPdf(
+                "<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R 4 0 R] /Count 2 >>",
+                string.Format(page, 5), string.Format(page, 6),
+                PdfTestFiles.RawStream(image, "AB"), PdfTestFiles.RawStream(image, "CD"))));
+
+            typeof(PdfFixedDocument).Assembly.GetType("Mivoza.Pdf.NetStandard.DuplicateImageMerger")
+                .GetMethod("MergeDuplicateImages", BindingFlags.NonPublic | BindingFlags.Static, new[] { typeof(PdfFixedDocument) })
+                .Invoke(null, new object[] { document });
+
+            PdfCosDictionary resources = document.Pages[1].CosDictionary["/Resources"] as PdfCosDictionary;
+            Assert.Equal("CD"u8.ToArray(), ((resources["/XObject"] as PdfCosDictionary)["/Im0"] as PdfCosStream).Stream);
         }
 
         [Fact]

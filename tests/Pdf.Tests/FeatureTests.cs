@@ -198,6 +198,36 @@ namespace Pdf.Tests
             Assert.Contains("Jane Example", Run("pdftotext", "\"" + path + "\" -"));
         }
 
+        /// <summary>The flash file name set on a new rich media annotation before its payload is kept.</summary>
+        [Fact]
+        public void RichMediaFileNameSetBeforeThePayloadIsKept()
+        {
+            PdfRichMediaAnnotation media = new PdfRichMediaAnnotation();
+
+            media.FlashFile = "clips/ecg.swf";
+            media.FlashPayload = new byte[] { 1, 2, 3 };
+
+            Assert.Equal("ecg.swf", media.FlashFile);
+            Assert.Equal(new byte[] { 1, 2, 3 }, media.FlashPayload);
+        }
+
+        /// <summary>The flash file name set after the payload is read back from the saved file.</summary>
+        [Fact]
+        public void RichMediaFileNameIsReadBackFromTheSavedFile()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfRichMediaAnnotation media = new PdfRichMediaAnnotation();
+            document.Pages.Add().Annotations.Add(media);
+            media.FlashPayload = new byte[] { 1, 2, 3 };
+            media.FlashFile = "ecg.swf";
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream);
+
+            PdfFixedDocument loaded = new PdfFixedDocument(new MemoryStream(stream.ToArray()));
+
+            Assert.Equal("ecg.swf", (loaded.Pages[0].Annotations[0] as PdfRichMediaAnnotation).FlashFile);
+        }
+
         /// <summary>A new 3D background is white.</summary>
         [Fact]
         public void ANew3DBackgroundIsWhite()
@@ -364,6 +394,22 @@ namespace Pdf.Tests
             int row = image.Length - 20 * 3 * 5;
             Assert.Equal(new byte[] { 54, 54, 54 }, image[(row + 5 * 3)..(row + 5 * 3 + 3)]);
             Assert.Equal(new byte[] { 255, 255, 255 }, image[(row + 15 * 3)..(row + 15 * 3 + 3)]);
+        }
+
+        /// <summary>An image with a soft mask keeps the mask when the page is converted to gray.</summary>
+        [Fact]
+        public void ImageConvertedToGrayKeepsItsSoftMask()
+        {
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawImage(new PdfPngImage(new MemoryStream(Convert.FromBase64String(PngBase64))), 50, 50, 80, 80);
+            new PdfPageTransformer(page).ApplyTransform(new PdfConvertToGrayTransform());
+            string path = PdfTestFiles.NewPath();
+            document.Save(path);
+
+            string[] lines = Run("pdfimages", "-list \"" + path + "\"").Split('\n');
+            Assert.Contains(lines, l => l.Contains(" image ") && l.Contains("8     8  gray"));
+            Assert.Contains(lines, l => l.Contains(" smask ") && l.Contains("8     8  gray"));
         }
 
         /// <summary>

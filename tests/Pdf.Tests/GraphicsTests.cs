@@ -6,6 +6,7 @@ using System.Text.RegularExpressions;
 using Mivoza.Pdf;
 using Mivoza.Pdf.Graphics;
 using Mivoza.Pdf.Graphics.FormattedContent;
+using Mivoza.Pdf.Graphics.Svg;
 using Mivoza.Pdf.Rendering;
 using Mivoza.Pdf.Rendering.RenderingSurfaces;
 
@@ -79,6 +80,22 @@ namespace Pdf.Tests
             page.Graphics.DrawLine(new PdfPatternPen(pen), 50, 50, 300, 50);
 
             Assert.Equal((255, 0, 0), Render(Save(document))(175, 50));
+        }
+
+        /// <summary>A definition used twice, first moved by a transform, is drawn the second time where it is defined.</summary>
+        [Fact]
+        public void ASecondUseOfADefinitionDoesNotTakeTheTransformOfTheFirst()
+        {
+            string svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" width=\"200\" height=\"100\">"
+                + "<defs><rect id=\"r\" width=\"50\" height=\"50\" fill=\"red\"/></defs>"
+                + "<use xlink:href=\"#r\" transform=\"translate(100,0)\"/><use xlink:href=\"#r\"/></svg>";
+            PdfFixedDocument document = new PdfFixedDocument();
+            PdfPage page = document.Pages.Add();
+            page.Graphics.DrawFormXObject(new PdfSvgDrawing(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(svg))), 0, 0, 200, 100);
+
+            var pixel = Render(Save(document));
+            Assert.Equal((255, 0, 0), pixel(125, 25));
+            Assert.Equal((255, 0, 0), pixel(25, 25));
         }
 
         [Fact]

@@ -135,7 +135,8 @@ namespace Mivoza.Pdf.Annotations
                 }
                 else
                 {
-                    content.Assets[0] = new PdfRichMediaAsset("FlashData", value);
+                    // The asset keeps its name, which FlashFile may have set before.
+                    content.Assets[0] = new PdfRichMediaAsset(content.Assets[0].AssetName, value);
                 }
 
                 // Each set adds one more configuration and instance, but only configuration 0 and
@@ -178,9 +179,25 @@ namespace Mivoza.Pdf.Annotations
                 }
 
                 // Only the file name part is stored, so "dir/movie.swf" is saved as "movie.swf".
-                // This needs content to be present and to already hold a first asset.
+                // Missing content and a missing first asset (with no data until FlashPayload is
+                // set) are created here.
+                if (content == null)
+                {
+                    content = new PdfRichMediaContent();
+                    AnnotationDictionary[PdfNames.RichMediaContent] = content.CosDictionary;
+                }
+
+                if (content.Assets == null || content.Assets.Count == 0)
+                {
+                    content.Assets = new PdfRichMediaAssetCollection();
+                    content.Assets.Add(new PdfRichMediaAsset(Path.GetFileName(value), new byte[0]));
+                }
+
                 content.Assets[0].FileSpecification.FileName = Path.GetFileName(value);
                 content.Assets[0].AssetName = Path.GetFileName(value);
+                // The asset's key in the Assets name tree follows, as a loaded asset takes its name
+                // from that key.
+                (content.Assets.CosDictionary[PdfNames.Names] as PdfCosArray)[0] = new PdfCosString(Path.GetFileName(value));
             }
         }
 

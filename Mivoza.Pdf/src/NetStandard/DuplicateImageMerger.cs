@@ -6,8 +6,8 @@ using Mivoza.Pdf.Core.Cos;
 namespace Mivoza.Pdf.NetStandard
 {
     /// <summary>
-    /// Merges image XObjects that look identical by their dictionary fields, and recurses into form
-    /// XObjects to reach nested images.
+    /// Merges image XObjects that are identical by their dictionary fields and pixel data, and
+    /// recurses into form XObjects to reach nested images.
     /// </summary>
     internal class DuplicateImageMerger
     {
@@ -112,7 +112,7 @@ namespace Mivoza.Pdf.NetStandard
         /// <summary>
         /// Treats two images as equal when Width, Height, BitsPerComponent and stream Length are
         /// equal and nonzero, and when ColorSpace matches by its string form or both are image
-        /// masks. Pixel data is never compared.
+        /// masks, and when their stored stream bytes (the pixel data) are the same.
         /// </summary>
         private static bool AreImagesEqual(PdfCosStream image, PdfCosStream otherImage)
         {
@@ -161,7 +161,12 @@ namespace Mivoza.Pdf.NetStandard
                 return false;
             }
 
-            return true;
+            // Images alike in all the fields above still differ when their pixel data differs.
+            var data = new System.IO.MemoryStream();
+            var otherData = new System.IO.MemoryStream();
+            image.InternalStream?.WriteTo(data);
+            otherImage.InternalStream?.WriteTo(otherData);
+            return image.InternalStream != null && data.ToArray().AsSpan().SequenceEqual(otherData.ToArray());
         }
     }
 }

@@ -11,10 +11,10 @@ namespace Mivoza.Pdf.NetStandard
 	class SvgHelper
 	{
 		/// <summary>
-		/// Resolves a url(#id) or #id reference held in the given attribute to the first element
-		/// with that id. The element is searched for only inside "defs" children of the node's
-		/// ancestors, nearest ancestor first. The result is null when the attribute is absent or no
-		/// match is found.
+		/// Resolves a url(#id) or #id reference held in the given attribute to a copy of the first
+		/// element with that id. The element is searched for only inside "defs" children of the
+		/// node's ancestors, nearest ancestor first. The result is null when the attribute is absent
+		/// or no match is found.
 		/// </summary>
 		internal static XmlNode ResolveReference(XmlNode element, XmlName attributeName)
 		{
@@ -60,9 +60,17 @@ namespace Mivoza.Pdf.NetStandard
 				}
 			}
 
+			// The referencing node's mask and transform go onto a copy of the definition node
+			// (same parent, children and style), so every other use of the same id keeps the
+			// definition as it is.
+			if (node != null)
+			{
+				XmlNode copy = new XmlNode(node.Name) { Type = node.Type, Attributes = new Dictionary<XmlName, string>(node.Attributes), ParentNode = node.ParentNode, Content = node.Content, XmlNamespace = node.XmlNamespace, Style = node.Style };
+				copy.ChildNodes.AddRange(node.ChildNodes);
+				node = copy;
+			}
+
 			XmlName masAddress = new XmlName("mask");
-			// The referencing node's mask and transform are copied onto the shared definition
-			// node. This changes the element for every other use of the same id.
 			if (node != null && element.Attributes.ContainsKey(masAddress))
 			{
 				node.Attributes[masAddress] = element.Attributes[masAddress];

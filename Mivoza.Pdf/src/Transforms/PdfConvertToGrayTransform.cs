@@ -517,6 +517,11 @@ namespace Mivoza.Pdf.Transforms
             // The output always has one 8-bit DeviceGray component per pixel at the source width
             // and height, whatever the input space was.
             convertedGrayImage[PdfNames.BitsPerComponent] = new PdfCosNumber(8);
+            // A soft mask and a stencil mask stay valid for the gray image. A color key Mask array
+            // holds ranges per source component, and the source Decode array is already applied
+            // to the gray values, so neither of those is carried over.
+            convertedGrayImage[PdfNames.SMask] = image.CosStream[PdfNames.SMask];
+            convertedGrayImage[PdfNames.Mask] = image.CosStream[PdfNames.Mask] as PdfCosStream;
 
             // Only XObject images ask for this path. Inline image data is kept uncompressed.
             if (compress)
