@@ -343,8 +343,11 @@ namespace Cyrinor.HtmlToPDF
 
             PDFPaperDimension pagesize = new PDFPaperDimension(PDFPaperDimension.A4_WIDTH_MM, PDFPaperDimension.A4_HEIGHT_MM);
 
-            dest.Pages[0].Height = pagesize.PixelSize.Height;
-            dest.Pages[0].Width = pagesize.PixelSize.Width;
+            foreach (PdfPage page in dest.Pages)
+            {
+                page.Height = pagesize.PixelSize.Height;
+                page.Width = pagesize.PixelSize.Width;
+            }
 
             outStream.Position = 0;
 

@@ -226,5 +226,22 @@ namespace Cyrinor.Report.Tests
 
             Assert.True(ImageTop("bottom") > ImageTop("top"));
         }
+
+        /// <summary>An HTML template long enough for two pages gives two A4 pages.</summary>
+        [Fact]
+        public void EveryPageOfALongHtmlTemplateIsA4()
+        {
+            string config = "conf";
+            SettingsCore.CheckPath(ref config, PATH_TYPE_OUTPUT.PRINT);
+            File.WriteAllText(Path.Combine(config, PDFCore.Settings.FILE_SETTINGS_XML),
+                "<?xml version=\"1.0\"?><Settings><ReportCustom>true</ReportCustom><CustomReportFirstPage>true</CustomReportFirstPage></Settings>");
+            File.WriteAllText(Path.Combine(config, "CustomReport.html"),
+                "<html><body><table>" + string.Concat(System.Linq.Enumerable.Repeat("<tr><td>row</td></tr>", 80)) + "</table></body></html>");
+            Exam exam = Records.Analysed();
+            Assert.True(PDFHelper.New(exam, true));
+
+            string info = Records.Run("pdfinfo", "-f", "1", "-l", "2", Records.Save(exam.PdfBlob));
+            Assert.Matches(@"Page\s+2 size:\s+595\.\d+ x 841\.\d+", info);
+        }
     }
 }
