@@ -2226,6 +2226,7 @@ namespace Cyrinor.PDF
             //merge all
             string file_to_merge = Path.GetTempFileName();
             Mivoza.Pdf.Utilities.PdfMerger.MergeFiles(file_to_merge, files.ToArray());
+            files.ForEach(File.Delete);
 
             PdfFixedDocument document = new PdfFixedDocument(file_to_merge);
 
@@ -2234,6 +2235,7 @@ namespace Cyrinor.PDF
             PrintFooterPagesForSplit(array_scp, document, settings, customSettingPath);
 
             document.Save(out_stream);
+            File.Delete(file_to_merge);
 
         }
 
@@ -2954,7 +2956,6 @@ namespace Cyrinor.PDF
             privateFonts.AddMemoryFont(dataPointer, (int)streamFont.Length);
 
             streamFont.Close();
-            Marshal.FreeCoTaskMem(dataPointer);
             return new Font(privateFonts.Families[0], size, style);
         }
         /// <summary>
@@ -2967,6 +2968,7 @@ namespace Cyrinor.PDF
         public static Font LoadFontFamilyNew(Stream streamFont, int size, FontStyle style)
         {
             byte[] fr = new byte[streamFont.Length];
+            streamFont.Read(fr, 0, fr.Length);
             IntPtr fontPtr = Marshal.AllocCoTaskMem(fr.Length);
             Marshal.Copy(fr, 0, fontPtr, fr.Length);
             uint cFonts = 0;
@@ -2975,7 +2977,6 @@ namespace Cyrinor.PDF
             collection.AddMemoryFont(fontPtr, fr.Length);
 
             AddFontMemResourceEx(fontPtr, (uint)fr.Length, IntPtr.Zero, ref cFonts);
-            Marshal.FreeCoTaskMem(fontPtr);
             return new Font(collection.Families[0], size, style);
         }
 
@@ -3007,11 +3008,9 @@ namespace Cyrinor.PDF
         /// <returns></returns>
         public static FontFamily LoadFontFamily(string fileName)
         {
-            using (var pfc = new PrivateFontCollection())
-            {
-                pfc.AddFontFile(fileName);
-                return pfc.Families[0];
-            }
+            var pfc = new PrivateFontCollection();
+            pfc.AddFontFile(fileName);
+            return pfc.Families[0];
         }
         /// <summary>
         ///  Get font resources
@@ -3037,12 +3036,9 @@ namespace Cyrinor.PDF
             try
             {
                 var ptr = Marshal.UnsafeAddrOfPinnedArrayElement(buffer, 0);
-                using (var pfc = new PrivateFontCollection())
-                {
-                    pfc.AddMemoryFont(ptr, buffer.Length);
-                    return pfc.Families[0];
-
-                }
+                var pfc = new PrivateFontCollection();
+                pfc.AddMemoryFont(ptr, buffer.Length);
+                return pfc.Families[0];
             }
             finally
             {

@@ -163,12 +163,10 @@ namespace Cyrinor.PDF
             Font fontTextHeader = new Font(fontNormal.FontFamily, this.CustomReportXML.FontReferto, FontStyle.Regular);
             // The rectangle takes SizePrint.Height as its width and SizePrint.Width as its height.
             RectangleF reportHeader = new RectangleF(print.SizePrint.X, print.SizePrint.Y, print.SizePrint.Height, print.SizePrint.Width); 
-            // The width is widened by the drawn header image height, which stays 0 when there is
-            // no header image.
-            reportHeader.Width += imgheader.Height;
             // X is half the header width and serves as the centre line. Each custom line is drawn
-            // at X minus half its measured width, so it is centred there.
-            RectangleF reportHeaderPosition = new RectangleF(reportHeader.Width / 2, this.MarginsLeft, reportHeader.Width, reportHeader.Height);
+            // at X minus half its measured width, so it is centred there. The lines start below the
+            // drawn header image, whose height stays 0 when there is no header image.
+            RectangleF reportHeaderPosition = new RectangleF(reportHeader.Width / 2, this.MarginsLeft + imgheader.Height, reportHeader.Width, reportHeader.Height);
             // The height of "O" in the referto font is the line height used whenever a measured
             // string comes back empty.
             float stringHeight = xGraphics.MeasureString("O", fontTextHeader).Height;

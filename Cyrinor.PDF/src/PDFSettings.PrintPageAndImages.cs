@@ -112,9 +112,9 @@ namespace Cyrinor.PDF
 		/// <summary>
 		/// Uses the default resolution of 203 by 508 dpi.
 		/// </summary>
-		public void SavePDFToBitmap(Stream targetStream, short copies, bool InverseColors = false)
+		public Stream SavePDFToBitmap(Stream targetStream, short copies, bool InverseColors = false)
 		{
-			SavePDFToBitmap(targetStream, copies, new PointF(203f, 508f), InverseColors);
+			return SavePDFToBitmap(targetStream, copies, new PointF(203f, 508f), InverseColors);
 		}
 
 		/// <summary>

@@ -123,6 +123,24 @@ namespace Cyrinor.Report.Tests
                 Assert.Contains((i + 1) + "/11", pages[i]);
         }
 
+        /// <summary>The chunk and merge files a report of several records is made through are gone once it is written.</summary>
+        [Fact]
+        public void AMergedReportLeavesNoTemporaryFiles()
+        {
+            Exam exam = Records.Analysed();
+            string tmp = Directory.CreateTempSubdirectory().FullName, before = Environment.GetEnvironmentVariable("TMPDIR");
+            Environment.SetEnvironmentVariable("TMPDIR", tmp);
+            try
+            {
+                Assert.True(PDFHelper.New(exam, new List<byte[]> { exam.ScpBlob, exam.ScpBlob }));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TMPDIR", before);
+            }
+            Assert.Empty(Directory.GetFileSystemEntries(tmp));
+        }
+
         /// <summary>A single-lead exam as XML (Cyrinor.ECGXmlLibrary's format) gives its report, with the gain of the settings file.</summary>
         [Fact]
         public void XmlExamGivesItsReport()
